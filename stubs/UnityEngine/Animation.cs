@@ -1,0 +1,249 @@
+// Stand-in for Unity's animation (Unity engine): Animation, AnimationState, AnimationClip,
+// AnimationCurve, Keyframe, Animator. Nothing moves: Play records the clip that plays, and a clip
+// stops playing once its length has passed (unless it loops).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum AnimationBlendMode { Blend, Additive }
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		public Keyframe[] keys = new Keyframe[0];
+		public WrapMode preWrapMode { get; set; }
+		public WrapMode postWrapMode { get; set; }
+
+		public AnimationCurve() { }
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; Sort(); }
+
+		public int length { get { return keys.Length; } }
+		public Keyframe this[int index] { get { return keys[index]; } }
+
+		void Sort() { Array.Sort(keys, (a, b) => a.time.CompareTo(b.time)); }
+
+		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+
+		public int AddKey(Keyframe key)
+		{
+			List<Keyframe> l = new List<Keyframe>(keys);
+			l.Add(key);
+			keys = l.ToArray();
+			Sort();
+			return Array.IndexOf(keys, key);
+		}
+
+		public void RemoveKey(int index)
+		{
+			List<Keyframe> l = new List<Keyframe>(keys);
+			l.RemoveAt(index);
+			keys = l.ToArray();
+		}
+
+		/// <summary>Hermite interpolation between keys, as Unity evaluates curves.</summary>
+		public float Evaluate(float time)
+		{
+			if (keys.Length == 0) return 0f;
+			if (time <= keys[0].time) return keys[0].value;
+			Keyframe last = keys[keys.Length - 1];
+			if (time >= last.time) return last.value;
+			for (int i = 0; i < keys.Length - 1; i++)
+			{
+				Keyframe a = keys[i], b = keys[i + 1];
+				if (time > b.time) continue;
+				float dt = b.time - a.time;
+				if (dt <= 0f) return b.value;
+				float t = (time - a.time) / dt;
+				float t2 = t * t, t3 = t2 * t;
+				float m0 = a.outTangent * dt, m1 = b.inTangent * dt;
+				if (float.IsInfinity(m0) || float.IsInfinity(m1)) return a.value;
+				return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * m0 + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * m1;
+			}
+			return last.value;
+		}
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+		}
+
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+		}
+	}
+
+	public sealed class AnimationEvent
+	{
+		public float time { get; set; }
+		public string functionName { get; set; }
+		public string stringParameter { get; set; }
+		public float floatParameter { get; set; }
+		public int intParameter { get; set; }
+		public Object objectReferenceParameter { get; set; }
+	}
+
+	public class AnimationClip : Object
+	{
+		readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+		public float length { get; set; } = 1f;
+		public float frameRate { get; set; } = 30f;
+		public WrapMode wrapMode { get; set; }
+		public bool legacy { get; set; } = true;
+		public Bounds localBounds { get; set; }
+		public AnimationEvent[] events { get { return m_events.ToArray(); } set { m_events.Clear(); if (value != null) m_events.AddRange(value); } }
+		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
+		public void SampleAnimation(GameObject go, float time) { }
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
+		public void ClearCurves() { }
+	}
+
+	public class AnimationState
+	{
+		internal Animation m_owner;
+		internal float m_startTime;
+		public AnimationClip clip { get; internal set; }
+		public string name { get; set; }
+		public bool enabled { get; set; }
+		public float weight { get; set; } = 1f;
+		public WrapMode wrapMode { get; set; }
+		public float speed { get; set; } = 1f;
+		public int layer { get; set; }
+		public AnimationBlendMode blendMode { get; set; }
+		public float length { get { return (object)clip == null ? 0f : clip.length; } }
+
+		public float time
+		{
+			get { return enabled ? (Time.time - m_startTime) * speed : 0f; }
+			set { m_startTime = Time.time - (speed == 0f ? 0f : value / speed); }
+		}
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+	}
+
+	public class Animation : Behaviour, IEnumerable
+	{
+		readonly List<AnimationState> m_states = new List<AnimationState>();
+
+		public AnimationClip clip { get; set; }
+		public bool playAutomatically { get; set; } = true;
+		public WrapMode wrapMode { get; set; }
+		public AnimationCullingType cullingType { get; set; }
+		public bool animatePhysics { get; set; }
+		public Bounds localBounds { get; set; }
+
+		/// <summary>The name of the clip last played (for the launcher and tests).</summary>
+		public string LastPlayed { get; private set; }
+
+		public AnimationState this[string name] { get { return State(name); } }
+
+		AnimationState State(string name)
+		{
+			foreach (AnimationState s in m_states) if (s.name == name) return s;
+			return null;
+		}
+
+		public int GetClipCount() { return m_states.Count; }
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			if ((object)clip == null) return;
+			AnimationState s = State(newName);
+			if (s == null) { s = new AnimationState { name = newName, m_owner = this }; m_states.Add(s); }
+			s.clip = clip;
+			s.wrapMode = clip.wrapMode;
+		}
+
+		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) { AddClip(clip, newName); }
+		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame) { AddClip(clip, newName); }
+
+		public void RemoveClip(string clipName) { m_states.RemoveAll(s => s.name == clipName); }
+		public void RemoveClip(AnimationClip clip) { m_states.RemoveAll(s => s.clip == clip); }
+
+		public AnimationClip GetClip(string name)
+		{
+			AnimationState s = State(name);
+			return s == null ? null : s.clip;
+		}
+
+		bool Running(AnimationState s)
+		{
+			if (!s.enabled) return false;
+			WrapMode w = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+			if (w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever) return true;
+			return s.time < s.length;
+		}
+
+		public bool isPlaying
+		{
+			get
+			{
+				foreach (AnimationState s in m_states) if (Running(s)) return true;
+				return false;
+			}
+		}
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState s = State(name);
+			return s != null && Running(s);
+		}
+
+		public bool Play() { return (object)clip != null ? Play(clip.name) : false; }
+		public bool Play(PlayMode mode) { return Play(); }
+		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
+
+		public bool Play(string animation, PlayMode mode)
+		{
+			AnimationState s = State(animation);
+			if (s == null)
+			{
+				if ((object)clip != null && clip.name == animation) { AddClip(clip, animation); s = State(animation); }
+				else return false;
+			}
+			foreach (AnimationState o in m_states)
+				if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) o.enabled = false;
+			s.enabled = true;
+			s.time = 0f;
+			LastPlayed = animation;
+			return true;
+		}
+
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
+		public AnimationState CrossFadeQueued(string animation) { Play(animation); return State(animation); }
+		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { Play(animation); return State(animation); }
+		public AnimationState PlayQueued(string animation) { Play(animation); return State(animation); }
+		public AnimationState PlayQueued(string animation, QueueMode queue) { Play(animation); return State(animation); }
+		public void Blend(string animation) { Play(animation); }
+		public void Blend(string animation, float targetWeight, float fadeLength) { Play(animation); }
+
+		public void Stop() { foreach (AnimationState s in m_states) s.enabled = false; }
+		public void Stop(string name) { AnimationState s = State(name); if (s != null) s.enabled = false; }
+		public void Rewind() { foreach (AnimationState s in m_states) s.time = 0f; }
+		public void Rewind(string name) { AnimationState s = State(name); if (s != null) s.time = 0f; }
+		public void Sample() { }
+
+		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }
+	}
+}

@@ -1,0 +1,126 @@
+// Stand-in for Unity's sound (Unity engine): AudioClip, AudioSource, AudioListener, Microphone.
+// No sound is made: sources keep their clip, volume and playing state (a clip plays for its length).
+using System;
+
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		float[] m_data = new float[0];
+		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+		public int samples { get; private set; }
+		public int channels { get; private set; } = 1;
+		public int frequency { get; private set; } = 44100;
+		public bool LoadAudioData() { return true; }
+		public bool UnloadAudioData() { return true; }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			AudioClip c = new AudioClip();
+			c.name = name;
+			c.samples = lengthSamples;
+			c.channels = channels;
+			c.frequency = frequency;
+			c.m_data = new float[lengthSamples * channels];
+			return c;
+		}
+
+		public bool GetData(float[] data, int offsetSamples)
+		{
+			for (int i = 0; i < data.Length; i++)
+			{
+				int j = offsetSamples * channels + i;
+				data[i] = j < m_data.Length ? m_data[j] : 0f;
+			}
+			return true;
+		}
+
+		public bool SetData(float[] data, int offsetSamples)
+		{
+			for (int i = 0; i < data.Length; i++)
+			{
+				int j = offsetSamples * channels + i;
+				if (j < m_data.Length) m_data[j] = data[i];
+			}
+			return true;
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		float m_startTime = -1f;
+		public AudioClip clip { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool loop { get; set; }
+		public bool mute { get; set; }
+		public bool playOnAwake { get; set; } = true;
+		public float spatialBlend { get; set; }
+		public int priority { get; set; } = 128;
+		public float minDistance { get; set; } = 1f;
+		public float maxDistance { get; set; } = 500f;
+
+		public bool isPlaying
+		{
+			get
+			{
+				if (m_startTime < 0f || (object)clip == null) return false;
+				return loop || Time.time - m_startTime < clip.length;
+			}
+		}
+
+		public float time
+		{
+			get { return m_startTime < 0f ? 0f : Time.time - m_startTime; }
+			set { m_startTime = Time.time - value; }
+		}
+
+		public void Play() { m_startTime = Time.time; }
+		public void Play(ulong delay) { m_startTime = Time.time; }
+		public void PlayDelayed(float delay) { m_startTime = Time.time + delay; }
+		public void Stop() { m_startTime = -1f; }
+		public void Pause() { m_startTime = -1f; }
+		public void UnPause() { if ((object)clip != null) m_startTime = Time.time; }
+		public void PlayOneShot(AudioClip clip) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+	}
+
+	public class AudioListener : Behaviour
+	{
+		public static float volume { get; set; } = 1f;
+		public static bool pause { get; set; }
+	}
+
+	/// <summary>No recording device here: devices is empty and Start records silence.</summary>
+	public static class Microphone
+	{
+		static string s_recording;
+		static float s_startTime;
+		static AudioClip s_clip;
+
+		public static string[] devices { get { return new string[0]; } }
+
+		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+		{
+			s_recording = deviceName ?? "";
+			s_startTime = Time.realtimeSinceStartup;
+			s_clip = AudioClip.Create("Microphone", Math.Max(1, lengthSec * frequency), 1, frequency, false);
+			return s_clip;
+		}
+
+		public static void End(string deviceName) { s_recording = null; }
+
+		public static bool IsRecording(string deviceName) { return s_recording != null; }
+
+		public static int GetPosition(string deviceName)
+		{
+			if (s_recording == null || (object)s_clip == null) return 0;
+			int pos = (int)((Time.realtimeSinceStartup - s_startTime) * s_clip.frequency);
+			return Math.Min(pos, s_clip.samples);
+		}
+
+		public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
+	}
+}

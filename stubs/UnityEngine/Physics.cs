@@ -1,0 +1,202 @@
+// Stand-in for Unity's physics (Unity engine): colliders keep their shape, rigid bodies their
+// settings; there is no physics world, so ray casts hit nothing.
+using System;
+
+namespace UnityEngine
+{
+	public struct LayerMask
+	{
+		int m_Mask;
+		public int value { get { return m_Mask; } set { m_Mask = value; } }
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
+
+		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+
+		public static string LayerToName(int layer)
+		{
+			if (layer >= 0 && layer < s_names.Length) return s_names[layer];
+			return EngineLoop.Setting("layer" + layer, "");
+		}
+
+		public static int NameToLayer(string layerName)
+		{
+			for (int i = 0; i < 32; i++)
+				if (LayerToName(i) == layerName && layerName.Length > 0) return i;
+			return -1;
+		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (string n in layerNames)
+			{
+				int l = NameToLayer(n);
+				if (l >= 0) mask |= 1 << l;
+			}
+			return mask;
+		}
+	}
+
+	public struct RaycastHit
+	{
+		internal Vector3 m_Point, m_Normal;
+		internal float m_Distance;
+		internal Collider m_Collider;
+		public Vector3 point { get { return m_Point; } set { m_Point = value; } }
+		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
+		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+		public Collider collider { get { return m_Collider; } }
+		public Transform transform { get { return (object)m_Collider == null ? null : m_Collider.transform; } }
+		public Rigidbody rigidbody { get { return (object)m_Collider == null ? null : m_Collider.attachedRigidbody; } }
+	}
+
+	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+	public class Collider : Component
+	{
+		bool m_enabled = true;
+		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+		public bool isTrigger { get; set; }
+		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = new RaycastHit();
+			float d;
+			if (!m_enabled || !gameObject.activeInHierarchy || !bounds.IntersectRay(ray, out d) || d > maxDistance) return false;
+			hitInfo.m_Point = ray.GetPoint(d);
+			hitInfo.m_Distance = d;
+			hitInfo.m_Collider = this;
+			hitInfo.m_Normal = -ray.direction;
+			return true;
+		}
+
+		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 c = transform.TransformPoint(center);
+				Vector3 s = Vector3.Scale(size, transform.lossyScale);
+				return new Bounds(c, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			}
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale;
+				float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+				return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
+			}
+		}
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		public int direction { get; set; } = 1;
+	}
+
+	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+	/// <summary>Moves without collisions: Move adds the motion to the position.</summary>
+	public class CharacterController : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		public float slopeLimit { get; set; } = 45f;
+		public float stepOffset { get; set; } = 0.3f;
+		public float skinWidth { get; set; } = 0.08f;
+		public bool detectCollisions { get; set; } = true;
+		public Vector3 velocity { get; private set; }
+		public bool isGrounded { get; private set; } = true;
+		public CollisionFlags collisionFlags { get; private set; }
+
+		public CollisionFlags Move(Vector3 motion)
+		{
+			transform.position += motion;
+			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
+			collisionFlags = CollisionFlags.None;
+			return collisionFlags;
+		}
+
+		public bool SimpleMove(Vector3 speed)
+		{
+			speed.y = 0f;
+			Move(speed * Time.deltaTime);
+			return isGrounded;
+		}
+	}
+
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+		public float mass { get; set; } = 1f;
+		public float drag { get; set; }
+		public bool useGravity { get; set; } = true;
+		public bool isKinematic { get; set; }
+		public bool detectCollisions { get; set; } = true;
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public void MovePosition(Vector3 position) { transform.position = position; }
+		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+		public void AddForce(Vector3 force, ForceMode mode) { if (mode == ForceMode.VelocityChange) velocity += force; else if (mode == ForceMode.Impulse) velocity += force / mass; }
+		public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
+		public void WakeUp() { }
+	}
+
+	public static class Physics
+	{
+		public const int IgnoreRaycastLayer = 4;
+		public const int DefaultRaycastLayers = -5;
+		public const int AllLayers = -1;
+		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray) { return false; }
+		public static bool Raycast(Ray ray, float maxDistance) { return false; }
+		public static bool Raycast(Ray ray, float maxDistance, int layerMask) { return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
+		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
+	}
+}
