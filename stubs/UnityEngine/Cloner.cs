@@ -118,7 +118,7 @@ namespace UnityEngine
 				{
 					if (f.IsInitOnly || f.IsLiteral) continue;
 					if (t.Assembly == s_engine) { list.Add(f); continue; }
-					if (f.IsNotSerialized) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					if (!IsSerializable(f.FieldType, 0)) continue;
 					list.Add(f);
