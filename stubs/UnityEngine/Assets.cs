@@ -75,6 +75,18 @@ namespace UnityEngine
 			return m_pixels[y * m_width + x];
 		}
 
+		/// <summary>Bilinear sample at normalized (u, v), clamped at the edges.</summary>
+		public Color GetPixelBilinear(float u, float v)
+		{
+			if (m_width == 0 || m_height == 0) return Color.clear;
+			float x = u * m_width - 0.5f, y = v * m_height - 0.5f;
+			int x0 = Mathf.FloorToInt(x), y0 = Mathf.FloorToInt(y);
+			float fx = x - x0, fy = y - y0;
+			Color a = Color.LerpUnclamped(GetPixel(x0, y0), GetPixel(x0 + 1, y0), fx);
+			Color b = Color.LerpUnclamped(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
+			return Color.LerpUnclamped(a, b, fy);
+		}
+
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= m_width || y >= m_height) return;

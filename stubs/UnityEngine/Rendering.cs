@@ -202,6 +202,18 @@ namespace UnityEngine
 			set { }
 		}
 
+		public void CopyFrom(Camera other)
+		{
+			if ((object)other == null) return;
+			fieldOfView = other.fieldOfView; orthographic = other.orthographic; orthographicSize = other.orthographicSize;
+			nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; depth = other.depth;
+			cullingMask = other.cullingMask; eventMask = other.eventMask; clearFlags = other.clearFlags;
+			backgroundColor = other.backgroundColor; rect = other.rect; targetTexture = other.targetTexture;
+			useOcclusionCulling = other.useOcclusionCulling; allowHDR = other.allowHDR; depthTextureMode = other.depthTextureMode;
+			transform.position = other.transform.position;
+			transform.rotation = other.transform.rotation;
+		}
+
 		public void ResetProjectionMatrix() { }
 		public void ResetAspect() { }
 		public void Render() { }
