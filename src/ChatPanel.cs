@@ -9,7 +9,7 @@ using Database;
 using Game;
 using Common;
 using Locale;
-using Game.Sig;
+using static Game.Sig;
 using Network;
 using GameLogic;
 using Goods;
