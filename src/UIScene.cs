@@ -3,9 +3,9 @@ using Common;
 using UnityEngine;
 
 /// <summary>
-/// Base of every UI screen. UIManager.OpenScene creates a holder object carrying the scene
-/// component, loads the screen's view (prefab) under it and then calls OnUIResLoaded; the view's
-/// root is rootTransform. Update forwards to OnUpdate once the view is loaded. CloseScene calls
+/// Base of every UI screen. UIManager.OpenScene loads the screen's view (prefab), adds the scene
+/// component to the view's root object (rootTransform, the same as transform) and then calls
+/// OnUIResLoaded. Update forwards to OnUpdate once the view is loaded. CloseScene calls
 /// OnPreDestroy, unloads the textures listed in m_dynaUsedTextures and destroys the holder.
 /// </summary>
 public class UIScene : MonoBehaviour
@@ -108,8 +108,8 @@ public class UIScene : MonoBehaviour
     }
 
     /// <summary>
-    /// Called by UIManager once the view is instantiated: parents it under this scene's object and
-    /// runs OnUIResLoaded.
+    /// Called by UIManager once the view is instantiated and carries this component: marks it
+    /// loaded and runs OnUIResLoaded.
     /// </summary>
     internal void AttachView(Transform view)
     {
@@ -117,9 +117,6 @@ public class UIScene : MonoBehaviour
         {
             return;
         }
-        view.SetParent(transform, false);
-        view.localPosition = Vector3.zero;
-        view.localScale = Vector3.one;
         _rootTransform = view;
         _rootGameObject = view.gameObject;
         m_hasLoaded = true;

@@ -6,8 +6,9 @@ namespace Common
 {
     /// <summary>
     /// Opens, finds, hides and closes UI screens (UIScene) and owns the UI root and cameras.
-    /// A screen opens as a holder object under the UI root carrying its component; its view is
-    /// loaded through ExMethodRegForUI.LoadUIPrefab (Resources.Load when no hook is set). Opening a
+    /// A screen opens by loading its view (prefab) through ExMethodRegForUI.LoadUIPrefab
+    /// (Resources.Load when no hook is set), putting it under the UI root and adding the screen's
+    /// component to the view's root object. Opening a
     /// screen that is not an overlay closes the open screens the exclusion table marks exclusive.
     /// Full-screen (Maximize) screens form a list of which only the top one is shown.
     /// </summary>
@@ -133,9 +134,14 @@ namespace Common
                 CloseExclusiveScenes(typeName);
             }
 
-            GameObject holder = new GameObject(typeName);
-            holder.transform.SetParent(m_root.transform, false);
-            T scene = holder.AddComponent<T>();
+            Transform view = LoadView(path);
+            view.gameObject.name = typeName;
+            view.SetParent(m_root.transform, false);
+            T scene = view.GetComponent<T>();
+            if (scene == null)
+            {
+                scene = view.gameObject.AddComponent<T>();
+            }
             scene.SetOpenFlags(path, isMonopolize, isOverlay);
             m_scenes.Add(scene);
 
@@ -144,7 +150,7 @@ namespace Common
                 PushMaximize(scene);
             }
 
-            LoadView(scene, path);
+            scene.AttachView(view);
             if (scene == null || scene.hasClosed)
             {
                 return scene;
@@ -197,30 +203,34 @@ namespace Common
             return null;
         }
 
-        private void LoadView(UIScene scene, string path)
+        /// <summary>
+        /// Loads and instantiates the view at path synchronously, through the game's loader hook
+        /// when set, else Resources.Load. A missing view gives an empty object.
+        /// </summary>
+        private static Transform LoadView(string path)
         {
+            Transform view = null;
             if (ExMethodRegForUI.LoadUIPrefab != null)
             {
-                ExMethodRegForUI.LoadUIPrefab(path, null, true, delegate (Transform view, string p, object[] arr)
+                ExMethodRegForUI.LoadUIPrefab(path, null, true, delegate (Transform t, string p, object[] arr)
                 {
-                    if (scene != null && !scene.hasClosed)
-                    {
-                        scene.AttachView(view);
-                    }
-                    else if (view != null)
-                    {
-                        UnityEngine.Object.Destroy(view.gameObject);
-                    }
+                    view = t;
                 });
-                return;
             }
-            UnityEngine.Object prefab = Resources.Load(path);
-            GameObject view = prefab != null ? UnityEngine.Object.Instantiate(prefab) as GameObject : null;
+            else
+            {
+                UnityEngine.Object prefab = Resources.Load(path);
+                GameObject go = prefab != null ? UnityEngine.Object.Instantiate(prefab) as GameObject : null;
+                if (go != null)
+                {
+                    view = go.transform;
+                }
+            }
             if (view == null)
             {
-                view = new GameObject(System.IO.Path.GetFileName(path));
+                view = new GameObject(System.IO.Path.GetFileName(path)).transform;
             }
-            scene.AttachView(view.transform);
+            return view;
         }
 
         /// <summary>
