@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Common
+{
+    /// <summary>
+    /// Small helpers over the scene graph.
+    /// </summary>
+    public static class UnityUtils
+    {
+        /// <summary>
+        /// The component of type T on go, added when missing.
+        /// </summary>
+        public static T RequireComponent<T>(GameObject go) where T : Component
+        {
+            T comp = go.GetComponent<T>();
+            if (comp == null)
+            {
+                comp = go.AddComponent<T>();
+            }
+            return comp;
+        }
+
+        /// <summary>
+        /// Sets local position and rotation to zero and local scale to one.
+        /// </summary>
+        public static void Reset(Transform t)
+        {
+            if (t == null)
+            {
+                return;
+            }
+            t.localPosition = Vector3.zero;
+            t.localRotation = Quaternion.identity;
+            t.localScale = Vector3.one;
+        }
+
+        public static void Reset(GameObject go)
+        {
+            if (go != null)
+            {
+                Reset(go.transform);
+            }
+        }
+
+        /// <summary>
+        /// Sets the local scale so that the world (lossy) scale becomes one.
+        /// </summary>
+        public static void ResetLossyScale(Transform t)
+        {
+            if (t == null)
+            {
+                return;
+            }
+            Vector3 parentScale = t.parent != null ? t.parent.lossyScale : Vector3.one;
+            t.localScale = new Vector3(
+                parentScale.x != 0f ? 1f / parentScale.x : 1f,
+                parentScale.y != 0f ? 1f / parentScale.y : 1f,
+                parentScale.z != 0f ? 1f / parentScale.z : 1f);
+        }
+
+        /// <summary>
+        /// Puts t and all its descendants on layer; with includeInactive false, inactive children
+        /// (and what is under them) keep their layer.
+        /// </summary>
+        public static void SetLayerRecursively(Transform t, int layer, bool includeInactive = true)
+        {
+            if (t == null)
+            {
+                return;
+            }
+            t.gameObject.layer = layer;
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform child = t.GetChild(i);
+                if (includeInactive || child.gameObject.activeSelf)
+                {
+                    SetLayerRecursively(child, layer, includeInactive);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets the sorting order of the renderers on t (and, with recursive, under it), so effects
+        /// draw in front of or behind the UI.
+        /// </summary>
+        public static void SetRenderOrder(Transform t, int order, bool recursive = true)
+        {
+            if (t == null)
+            {
+                return;
+            }
+            Renderer[] renderers = recursive ? t.GetComponentsInChildren<Renderer>(true) : t.GetComponents<Renderer>();
+            for (int i = 0; i < renderers.Length; i++)
+            {
+                renderers[i].sortingOrder = order;
+            }
+        }
+
+        /// <summary>
+        /// The nearest ancestor of t (t included) named name, or null.
+        /// </summary>
+        public static Transform GetParentTrans(Transform t, string name)
+        {
+            while (t != null)
+            {
+                if (t.name == name)
+                {
+                    return t;
+                }
+                t = t.parent;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Finds a scene object by path from a root object, e.g. "SceneRoot/sky/sky".
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return null;
+            }
+            GameObject found = GameObject.Find(path);
+            if (found != null)
+            {
+                return found;
+            }
+            int slash = path.IndexOf('/');
+            if (slash < 0)
+            {
+                return null;
+            }
+            GameObject rootObj = GameObject.Find(path.Substring(0, slash));
+            if (rootObj == null)
+            {
+                return null;
+            }
+            Transform child = rootObj.transform.Find(path.Substring(slash + 1));
+            return child != null ? child.gameObject : null;
+        }
+
+        /// <summary>
+        /// Mask of the named layers.
+        /// </summary>
+        public static LayerMask GetLayerMask(params string[] layerNames)
+        {
+            return LayerMask.GetMask(layerNames);
+        }
+
+        /// <summary>
+        /// Splits a bit set into the powers of two it contains, lowest first: 384 gives 128, 256.
+        /// </summary>
+        public static List<int> DecimalNumDecompse(int value)
+        {
+            List<int> result = new List<int>();
+            for (int bit = 0; bit < 31; bit++)
+            {
+                int v = 1 << bit;
+                if ((value & v) != 0)
+                {
+                    result.Add(v);
+                }
+            }
+            return result;
+        }
+    }
+}
