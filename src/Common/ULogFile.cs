@@ -145,6 +145,21 @@ namespace Common
             Write(folder, "ERROR", text);
         }
 
+        public void LogEx<T>(string folder, string format, T arg)
+        {
+            LogEx(folder, format, new object[] { arg });
+        }
+
+        public void LogWarningEx<T>(string folder, string format, T arg)
+        {
+            LogWarningEx(folder, format, new object[] { arg });
+        }
+
+        public void LogErrorEx<T>(string folder, string format, T arg)
+        {
+            LogErrorEx(folder, format, new object[] { arg });
+        }
+
         public void LogEx(ULogFolderEnum folder, string format, params object[] args)
         {
             LogEx(folder.ToString(), format, args);
