@@ -380,7 +380,7 @@ public class VoicePanel : MonoBehaviour
                     int compareSize = 0;
                     // The clip is compressed with Wideband mode and a gain of 1.0 before it is
                     // queued for sending.
-                    byte[] data = USpeakAudioClipCompressor.CompressAudioClip(m_audioClip, ref compareSize, BandMode.Wideband, 1.00F);
+                    byte[] data = USpeakAudioClipCompressor.CompressAudioClip(m_audioClip, ref compareSize, BandMode.Wide, 1.00F);
                     Singleton<VoiceManager>.Instance.SendAudio(ref data, time);
                 }
                 AudioRecordPanel.Close();
