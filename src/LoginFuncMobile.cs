@@ -51,7 +51,7 @@ public class LoginFuncMobile : LoginFunc
                     m_versionPackageHash = UnityEngine.Application.bundleIdentifier.GetHashCode()
                 };
 
-                MD5 md5Reader = new MD5CryptoServiceProvider();
+                System.Security.Cryptography.MD5 md5Reader = new MD5CryptoServiceProvider();
                 var s = platformUserInfo.m_token + loginMsg.m_time + loginMsg.m_deviceId;
                 byte[] bb = Encoding.Default.GetBytes(s ?? string.Empty);
                 loginMsg.m_sign = md5Reader.ComputeHash(bb).ToString();

@@ -7,15 +7,31 @@ namespace Network.Messages
 {
     public class AchieveSchedule : SerializeAble
     {
+        public int m_achieveID;
+
+        public int m_scheduleCompleteID;
+
+        public uint m_scheduleCompleteNum;
+
+        public int m_scheduleRewardID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_achieveID);
+            MessageSerializer.Write_Int32(writer, m_scheduleCompleteID);
+            MessageSerializer.Write_UInt32(writer, m_scheduleCompleteNum);
+            MessageSerializer.Write_Int32(writer, m_scheduleRewardID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_achieveID = MessageSerializer.Read_Int32(reader);
+            m_scheduleCompleteID = MessageSerializer.Read_Int32(reader);
+            m_scheduleCompleteNum = MessageSerializer.Read_UInt32(reader);
+            m_scheduleRewardID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

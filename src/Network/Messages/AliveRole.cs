@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class AliveRole : SerializeAble
     {
+        public List<int> m_listVE = new List<int>();
+
+        public AliveRoleInfo m_role;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_listVE);
+            MessageSerializer.Write_AliveRoleInfo(writer, m_role);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listVE = MessageSerializer.ReadList_Int32(reader);
+            m_role = MessageSerializer.Read_AliveRoleInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

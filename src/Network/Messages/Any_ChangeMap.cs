@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_Any_ChangeMap;
 
+        public uint m_lineID;
+
+        public int m_mapId;
+
+        public float m_x;
+
+        public float m_y;
+
         public static BaseMessage Create(BinaryReader s)
         {
             Any_ChangeMap ret = new Any_ChangeMap();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_lineID);
+            MessageSerializer.Write_Int32(writer, m_mapId);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lineID = MessageSerializer.Read_UInt32(reader);
+            m_mapId = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

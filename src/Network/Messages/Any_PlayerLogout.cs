@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_Any_PlayerLogout;
 
+        public ulong m_code;
+
+        public byte m_reason;
+
         public static BaseMessage Create(BinaryReader s)
         {
             Any_PlayerLogout ret = new Any_PlayerLogout();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Byte(writer, m_reason);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_reason = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_Any_UpdateBitVariant;
 
+        public List<BitVariantInfo> m_updateVariantList = new List<BitVariantInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             Any_UpdateBitVariant ret = new Any_UpdateBitVariant();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_BitVariantInfo(writer, m_updateVariantList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_updateVariantList = MessageSerializer.ReadList_BitVariantInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

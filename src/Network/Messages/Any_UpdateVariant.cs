@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_Any_UpdateVariant;
 
+        public int m_updateVariantList;
+
         public static BaseMessage Create(BinaryReader s)
         {
             Any_UpdateVariant ret = new Any_UpdateVariant();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_updateVariantList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_updateVariantList = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

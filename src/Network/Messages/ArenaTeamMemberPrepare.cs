@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_ArenaTeamMemberPrepare;
 
+        public int m_id;
+
+        public int m_isPrepare;
+
         public static BaseMessage Create(BinaryReader s)
         {
             ArenaTeamMemberPrepare ret = new ArenaTeamMemberPrepare();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Int32(writer, m_isPrepare);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_isPrepare = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

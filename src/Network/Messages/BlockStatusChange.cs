@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class BlockStatusChange : SerializeAble
     {
+        public int m_blockName;
+
+        public int m_blockStatus;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_blockName);
+            MessageSerializer.Write_Int32(writer, m_blockStatus);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_blockName = MessageSerializer.Read_Int32(reader);
+            m_blockStatus = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,167 @@ namespace Network.Messages
 {
     public class Business : SerializeAble
     {
+        public byte m_activityType;
+
+        public uint m_claimConsume;
+
+        public int m_claimConsumeType;
+
+        public int m_claimGold;
+
+        public int m_claimLevel;
+
+        public int m_claimMoney;
+
+        public uint m_claimNum;
+
+        public int m_des;
+
+        public double m_endTime;
+
+        public byte m_id;
+
+        public int m_item1;
+
+        public int m_item10;
+
+        public int m_item2;
+
+        public int m_item3;
+
+        public int m_item4;
+
+        public int m_item5;
+
+        public int m_item6;
+
+        public int m_item7;
+
+        public int m_item8;
+
+        public int m_item9;
+
+        public int m_name;
+
+        public int m_num1;
+
+        public int m_num10;
+
+        public int m_num2;
+
+        public int m_num3;
+
+        public int m_num4;
+
+        public int m_num5;
+
+        public int m_num6;
+
+        public int m_num7;
+
+        public int m_num8;
+
+        public int m_num9;
+
+        public string m_pic = string.Empty;
+
+        public int m_picType;
+
+        public string m_platformItemID = string.Empty;
+
+        public uint m_rewardCoinNum;
+
+        public int m_rewardCoinType;
+
+        public int m_rewardPackageID;
+
+        public double m_startTime;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_activityType);
+            MessageSerializer.Write_UInt32(writer, m_claimConsume);
+            MessageSerializer.Write_Int32(writer, m_claimConsumeType);
+            MessageSerializer.Write_Int32(writer, m_claimGold);
+            MessageSerializer.Write_Int32(writer, m_claimLevel);
+            MessageSerializer.Write_Int32(writer, m_claimMoney);
+            MessageSerializer.Write_UInt32(writer, m_claimNum);
+            MessageSerializer.Write_Int32(writer, m_des);
+            MessageSerializer.Write_Double(writer, m_endTime);
+            MessageSerializer.Write_Byte(writer, m_id);
+            MessageSerializer.Write_Int32(writer, m_item1);
+            MessageSerializer.Write_Int32(writer, m_item10);
+            MessageSerializer.Write_Int32(writer, m_item2);
+            MessageSerializer.Write_Int32(writer, m_item3);
+            MessageSerializer.Write_Int32(writer, m_item4);
+            MessageSerializer.Write_Int32(writer, m_item5);
+            MessageSerializer.Write_Int32(writer, m_item6);
+            MessageSerializer.Write_Int32(writer, m_item7);
+            MessageSerializer.Write_Int32(writer, m_item8);
+            MessageSerializer.Write_Int32(writer, m_item9);
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_num1);
+            MessageSerializer.Write_Int32(writer, m_num10);
+            MessageSerializer.Write_Int32(writer, m_num2);
+            MessageSerializer.Write_Int32(writer, m_num3);
+            MessageSerializer.Write_Int32(writer, m_num4);
+            MessageSerializer.Write_Int32(writer, m_num5);
+            MessageSerializer.Write_Int32(writer, m_num6);
+            MessageSerializer.Write_Int32(writer, m_num7);
+            MessageSerializer.Write_Int32(writer, m_num8);
+            MessageSerializer.Write_Int32(writer, m_num9);
+            MessageSerializer.Write_String(writer, m_pic);
+            MessageSerializer.Write_Int32(writer, m_picType);
+            MessageSerializer.Write_String(writer, m_platformItemID);
+            MessageSerializer.Write_UInt32(writer, m_rewardCoinNum);
+            MessageSerializer.Write_Int32(writer, m_rewardCoinType);
+            MessageSerializer.Write_Int32(writer, m_rewardPackageID);
+            MessageSerializer.Write_Double(writer, m_startTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_activityType = MessageSerializer.Read_Byte(reader);
+            m_claimConsume = MessageSerializer.Read_UInt32(reader);
+            m_claimConsumeType = MessageSerializer.Read_Int32(reader);
+            m_claimGold = MessageSerializer.Read_Int32(reader);
+            m_claimLevel = MessageSerializer.Read_Int32(reader);
+            m_claimMoney = MessageSerializer.Read_Int32(reader);
+            m_claimNum = MessageSerializer.Read_UInt32(reader);
+            m_des = MessageSerializer.Read_Int32(reader);
+            m_endTime = MessageSerializer.Read_Double(reader);
+            m_id = MessageSerializer.Read_Byte(reader);
+            m_item1 = MessageSerializer.Read_Int32(reader);
+            m_item10 = MessageSerializer.Read_Int32(reader);
+            m_item2 = MessageSerializer.Read_Int32(reader);
+            m_item3 = MessageSerializer.Read_Int32(reader);
+            m_item4 = MessageSerializer.Read_Int32(reader);
+            m_item5 = MessageSerializer.Read_Int32(reader);
+            m_item6 = MessageSerializer.Read_Int32(reader);
+            m_item7 = MessageSerializer.Read_Int32(reader);
+            m_item8 = MessageSerializer.Read_Int32(reader);
+            m_item9 = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_num1 = MessageSerializer.Read_Int32(reader);
+            m_num10 = MessageSerializer.Read_Int32(reader);
+            m_num2 = MessageSerializer.Read_Int32(reader);
+            m_num3 = MessageSerializer.Read_Int32(reader);
+            m_num4 = MessageSerializer.Read_Int32(reader);
+            m_num5 = MessageSerializer.Read_Int32(reader);
+            m_num6 = MessageSerializer.Read_Int32(reader);
+            m_num7 = MessageSerializer.Read_Int32(reader);
+            m_num8 = MessageSerializer.Read_Int32(reader);
+            m_num9 = MessageSerializer.Read_Int32(reader);
+            m_pic = MessageSerializer.Read_String(reader);
+            m_picType = MessageSerializer.Read_Int32(reader);
+            m_platformItemID = MessageSerializer.Read_String(reader);
+            m_rewardCoinNum = MessageSerializer.Read_UInt32(reader);
+            m_rewardCoinType = MessageSerializer.Read_Int32(reader);
+            m_rewardPackageID = MessageSerializer.Read_Int32(reader);
+            m_startTime = MessageSerializer.Read_Double(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

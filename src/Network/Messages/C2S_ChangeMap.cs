@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_C2S_ChangeMap;
 
+        public uint m_mapId;
+
+        public string m_waypointName = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             C2S_ChangeMap ret = new C2S_ChangeMap();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_mapId);
+            MessageSerializer.Write_String(writer, m_waypointName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mapId = MessageSerializer.Read_UInt32(reader);
+            m_waypointName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,31 @@ namespace Network.Messages
 {
     public class CopyObj : SerializeAble
     {
+        public int m_allNumber;
+
+        public int m_curNumber;
+
+        public int m_targetID;
+
+        public int m_targetType;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_allNumber);
+            MessageSerializer.Write_Int32(writer, m_curNumber);
+            MessageSerializer.Write_Int32(writer, m_targetID);
+            MessageSerializer.Write_Int32(writer, m_targetType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_allNumber = MessageSerializer.Read_Int32(reader);
+            m_curNumber = MessageSerializer.Read_Int32(reader);
+            m_targetID = MessageSerializer.Read_Int32(reader);
+            m_targetType = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

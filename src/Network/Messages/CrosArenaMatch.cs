@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_CrosArenaMatch;
 
+        public bool m_isMatch;
+
         public static BaseMessage Create(BinaryReader s)
         {
             CrosArenaMatch ret = new CrosArenaMatch();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isMatch);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isMatch = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,39 @@ namespace Network.Messages
 {
     public class DarknessPlayerRank : SerializeAble
     {
+        public int m_integral;
+
+        public int m_mapPos;
+
+        public int m_rank;
+
+        public ulong m_roleID;
+
+        public int m_roleLevel;
+
+        public string m_roleName = string.Empty;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_integral);
+            MessageSerializer.Write_Int32(writer, m_mapPos);
+            MessageSerializer.Write_Int32(writer, m_rank);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_roleLevel);
+            MessageSerializer.Write_String(writer, m_roleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_integral = MessageSerializer.Read_Int32(reader);
+            m_mapPos = MessageSerializer.Read_Int32(reader);
+            m_rank = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_roleLevel = MessageSerializer.Read_Int32(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

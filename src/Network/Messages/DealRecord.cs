@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class DealRecord : SerializeAble
     {
+        public int m_buyorsell;
+
+        public double m_dealTime;
+
+        public int m_diamond;
+
+        public uint m_itemID;
+
+        public int m_tax;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_buyorsell);
+            MessageSerializer.Write_Double(writer, m_dealTime);
+            MessageSerializer.Write_Int32(writer, m_diamond);
+            MessageSerializer.Write_UInt32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_tax);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buyorsell = MessageSerializer.Read_Int32(reader);
+            m_dealTime = MessageSerializer.Read_Double(reader);
+            m_diamond = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_UInt32(reader);
+            m_tax = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

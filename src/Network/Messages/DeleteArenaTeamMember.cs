@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_DeleteArenaTeamMember;
 
+        public ulong m_id;
+
+        public bool m_isMyself;
+
         public static BaseMessage Create(BinaryReader s)
         {
             DeleteArenaTeamMember ret = new DeleteArenaTeamMember();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_id);
+            MessageSerializer.Write_Boolean(writer, m_isMyself);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt64(reader);
+            m_isMyself = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

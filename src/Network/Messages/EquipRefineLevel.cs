@@ -7,15 +7,27 @@ namespace Network.Messages
 {
     public class EquipRefineLevel : SerializeAble
     {
+        public ushort m_bless;
+
+        public int m_level;
+
+        public int m_type;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_bless);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_bless = MessageSerializer.Read_UInt16(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

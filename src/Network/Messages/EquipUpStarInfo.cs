@@ -7,15 +7,31 @@ namespace Network.Messages
 {
     public class EquipUpStarInfo : SerializeAble
     {
+        public int m_bless;
+
+        public int m_level;
+
+        public int m_pos;
+
+        public int m_prog;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_bless);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_pos);
+            MessageSerializer.Write_Int32(writer, m_prog);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_bless = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_pos = MessageSerializer.Read_Int32(reader);
+            m_prog = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

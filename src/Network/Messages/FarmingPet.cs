@@ -7,15 +7,31 @@ namespace Network.Messages
 {
     public class FarmingPet : SerializeAble
     {
+        public ulong m_deltaTime;
+
+        public int m_itemUid;
+
+        public int m_petID;
+
+        public ulong m_time;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_deltaTime);
+            MessageSerializer.Write_Int32(writer, m_itemUid);
+            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_UInt64(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_deltaTime = MessageSerializer.Read_UInt64(reader);
+            m_itemUid = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_Int32(reader);
+            m_time = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

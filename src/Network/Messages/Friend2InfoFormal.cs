@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class Friend2InfoFormal : SerializeAble
     {
+        public Friend2InfoBase m_base;
+
+        public int m_closeness;
+
+        public bool m_isBeGiveAP;
+
+        public bool m_isGainAP;
+
+        public bool m_isGiveAP;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Friend2InfoBase(writer, m_base);
+            MessageSerializer.Write_Int32(writer, m_closeness);
+            MessageSerializer.Write_Boolean(writer, m_isBeGiveAP);
+            MessageSerializer.Write_Boolean(writer, m_isGainAP);
+            MessageSerializer.Write_Boolean(writer, m_isGiveAP);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_base = MessageSerializer.Read_Friend2InfoBase(reader);
+            m_closeness = MessageSerializer.Read_Int32(reader);
+            m_isBeGiveAP = MessageSerializer.Read_Boolean(reader);
+            m_isGainAP = MessageSerializer.Read_Boolean(reader);
+            m_isGiveAP = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AchieveSchedule;
 
+        public int m_achieveID;
+
+        public int m_scheduleCompleteID;
+
+        public uint m_scheduleCompleteNum;
+
+        public int m_scheduleRewardID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             // Pooled type: a recycled instance is reused, every field is read anew.
@@ -29,12 +37,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_achieveID);
+            MessageSerializer.Write_Int32(writer, m_scheduleCompleteID);
+            MessageSerializer.Write_UInt32(writer, m_scheduleCompleteNum);
+            MessageSerializer.Write_Int32(writer, m_scheduleRewardID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_achieveID = MessageSerializer.Read_Int32(reader);
+            m_scheduleCompleteID = MessageSerializer.Read_Int32(reader);
+            m_scheduleCompleteNum = MessageSerializer.Read_UInt32(reader);
+            m_scheduleRewardID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

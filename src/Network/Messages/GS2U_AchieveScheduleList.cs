@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AchieveScheduleList;
 
+        public List<AchieveSchedule> m_scheduleList = new List<AchieveSchedule>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AchieveScheduleList ret = new GS2U_AchieveScheduleList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_AchieveSchedule(writer, m_scheduleList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_scheduleList = MessageSerializer.ReadList_AchieveSchedule(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

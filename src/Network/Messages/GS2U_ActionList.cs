@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ActionList;
 
+        public uint m_correctID;
+
+        public List<uint> m_danceIDs = new List<uint>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ActionList ret = new GS2U_ActionList();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_correctID);
+            MessageSerializer.WriteList_UInt32(writer, m_danceIDs);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_correctID = MessageSerializer.Read_UInt32(reader);
+            m_danceIDs = MessageSerializer.ReadList_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

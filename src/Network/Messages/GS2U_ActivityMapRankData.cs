@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ActivityMapRankData;
 
+        public List<ActivityMapRankData> m_data = new List<ActivityMapRankData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ActivityMapRankData ret = new GS2U_ActivityMapRankData();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_ActivityMapRankData(writer, m_data);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_data = MessageSerializer.ReadList_ActivityMapRankData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ActivityState;
 
+        public int m_activityID;
+
+        public int m_phase;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ActivityState ret = new GS2U_ActivityState();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_activityID);
+            MessageSerializer.Write_Int32(writer, m_phase);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_activityID = MessageSerializer.Read_Int32(reader);
+            m_phase = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AddArenaTeamMemberRequest;
 
+        public int m_name;
+
+        public int m_roleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AddArenaTeamMemberRequest ret = new GS2U_AddArenaTeamMemberRequest();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

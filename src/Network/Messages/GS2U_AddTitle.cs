@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AddTitle;
 
+        public long m_endTime;
+
+        public int m_titleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AddTitle ret = new GS2U_AddTitle();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int64(writer, m_endTime);
+            MessageSerializer.Write_Int32(writer, m_titleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_endTime = MessageSerializer.Read_Int64(reader);
+            m_titleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AllBattleProp;
 
+        public int m_battlePropInfo;
+
+        public int m_code;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AllBattleProp ret = new GS2U_AllBattleProp();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_battlePropInfo);
+            MessageSerializer.Write_Int32(writer, m_code);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_battlePropInfo = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AngelInvestmentList;
 
+        public List<AngelInvestmentData> m_lists = new List<AngelInvestmentData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AngelInvestmentList ret = new GS2U_AngelInvestmentList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_AngelInvestmentData(writer, m_lists);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lists = MessageSerializer.ReadList_AngelInvestmentData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,20 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AttackResult;
 
+        public int m_ahp_per;
+
+        public List<AttackResultList> m_arList = new List<AttackResultList>();
+
+        public float m_bhp_per;
+
+        public List<int> m_damageHp = new List<int>();
+
+        public int m_skillId;
+
+        public ulong m_targetCode;
+
+        public int m_userCode;
+
         public static BaseMessage Create(BinaryReader s)
         {
             // Pooled type: a recycled instance is reused, every field is read anew.
@@ -29,12 +43,26 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_ahp_per);
+            MessageSerializer.WriteList_AttackResultList(writer, m_arList);
+            MessageSerializer.Write_Single(writer, m_bhp_per);
+            MessageSerializer.WriteList_Int32(writer, m_damageHp);
+            MessageSerializer.Write_Int32(writer, m_skillId);
+            MessageSerializer.Write_UInt64(writer, m_targetCode);
+            MessageSerializer.Write_Int32(writer, m_userCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_ahp_per = MessageSerializer.Read_Int32(reader);
+            m_arList = MessageSerializer.ReadList_AttackResultList(reader);
+            m_bhp_per = MessageSerializer.Read_Single(reader);
+            m_damageHp = MessageSerializer.ReadList_Int32(reader);
+            m_skillId = MessageSerializer.Read_Int32(reader);
+            m_targetCode = MessageSerializer.Read_UInt64(reader);
+            m_userCode = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class GS2U_AttackResultEx : SerializeAble
     {
+        public int excuted;
+
+        public GS2U_AttackResultHandled result;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, excuted);
+            MessageSerializer.Write_GS2U_AttackResultHandled(writer, result);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            excuted = MessageSerializer.Read_Int32(reader);
+            result = MessageSerializer.Read_GS2U_AttackResultHandled(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,43 @@ namespace Network.Messages
 {
     public class GS2U_AttackResultHandled : SerializeAble
     {
+        public int m_ahp_disPer;
+
+        public int m_attackHpChange;
+
+        public int m_bhp_disPer;
+
+        public List<int> m_damageHp = new List<int>();
+
+        public List<int> m_realDamageHp = new List<int>();
+
+        public int m_targetCode;
+
+        public int m_targetLifeIndex;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_ahp_disPer);
+            MessageSerializer.Write_Int32(writer, m_attackHpChange);
+            MessageSerializer.Write_Int32(writer, m_bhp_disPer);
+            MessageSerializer.WriteList_Int32(writer, m_damageHp);
+            MessageSerializer.WriteList_Int32(writer, m_realDamageHp);
+            MessageSerializer.Write_Int32(writer, m_targetCode);
+            MessageSerializer.Write_Int32(writer, m_targetLifeIndex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_ahp_disPer = MessageSerializer.Read_Int32(reader);
+            m_attackHpChange = MessageSerializer.Read_Int32(reader);
+            m_bhp_disPer = MessageSerializer.Read_Int32(reader);
+            m_damageHp = MessageSerializer.ReadList_Int32(reader);
+            m_realDamageHp = MessageSerializer.ReadList_Int32(reader);
+            m_targetCode = MessageSerializer.Read_Int32(reader);
+            m_targetLifeIndex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

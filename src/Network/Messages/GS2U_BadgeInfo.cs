@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BadgeInfo;
 
+        public uint m_itemID;
+
+        public int m_mapID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BadgeInfo ret = new GS2U_BadgeInfo();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_mapID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemID = MessageSerializer.Read_UInt32(reader);
+            m_mapID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

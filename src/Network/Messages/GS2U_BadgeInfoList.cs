@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BadgeInfoList;
 
+        public List<BadgeInfo> m_badgeInfoList = new List<BadgeInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BadgeInfoList ret = new GS2U_BadgeInfoList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_BadgeInfo(writer, m_badgeInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_badgeInfoList = MessageSerializer.ReadList_BadgeInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

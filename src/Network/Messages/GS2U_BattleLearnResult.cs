@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BattleLearnResult;
 
+        public int m_code;
+
+        public int m_result;
+
+        public int m_targetCode;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BattleLearnResult ret = new GS2U_BattleLearnResult();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_result);
+            MessageSerializer.Write_Int32(writer, m_targetCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_result = MessageSerializer.Read_Int32(reader);
+            m_targetCode = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BattlePropList;
 
+        public List<BattleProp> m_battleProp = new List<BattleProp>();
+
+        public int m_code;
+
+        public int m_id;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BattlePropList ret = new GS2U_BattlePropList();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_BattleProp(writer, m_battleProp);
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_battleProp = MessageSerializer.ReadList_BattleProp(reader);
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

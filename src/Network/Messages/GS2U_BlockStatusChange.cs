@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BlockStatusChange;
 
+        public List<BlockStatusChange> m_changes = new List<BlockStatusChange>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BlockStatusChange ret = new GS2U_BlockStatusChange();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_BlockStatusChange(writer, m_changes);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_changes = MessageSerializer.ReadList_BlockStatusChange(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

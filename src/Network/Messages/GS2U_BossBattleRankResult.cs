@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BossBattleRankResult;
 
+        public List<BossRankInfo> m_guildrankList = new List<BossRankInfo>();
+
+        public List<BossRankInfo> m_rankList = new List<BossRankInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BossBattleRankResult ret = new GS2U_BossBattleRankResult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_BossRankInfo(writer, m_guildrankList);
+            MessageSerializer.WriteList_BossRankInfo(writer, m_rankList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_guildrankList = MessageSerializer.ReadList_BossRankInfo(reader);
+            m_rankList = MessageSerializer.ReadList_BossRankInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BroadcastDisapearFast;
 
+        public List<ulong> m_code = new List<ulong>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BroadcastDisapearFast ret = new GS2U_BroadcastDisapearFast();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt64(writer, m_code);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.ReadList_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BroadcastVisibleEquipOn;
 
+        public int m_code;
+
+        public VisibleEquipInfo m_equip;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BroadcastVisibleEquipOn ret = new GS2U_BroadcastVisibleEquipOn();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_VisibleEquipInfo(writer, m_equip);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_equip = MessageSerializer.Read_VisibleEquipInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BuffHurt;
 
+        public uint m_buffID;
+
+        public ulong m_buffUID;
+
+        public int m_code;
+
+        public float m_damageHp;
+
+        public byte m_hp_per;
+
         public static BaseMessage Create(BinaryReader s)
         {
             // Pooled type: a recycled instance is reused, every field is read anew.
@@ -29,12 +39,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_buffID);
+            MessageSerializer.Write_UInt64(writer, m_buffUID);
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Single(writer, m_damageHp);
+            MessageSerializer.Write_Byte(writer, m_hp_per);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buffID = MessageSerializer.Read_UInt32(reader);
+            m_buffUID = MessageSerializer.Read_UInt64(reader);
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_damageHp = MessageSerializer.Read_Single(reader);
+            m_hp_per = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,22 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BuffInfo;
 
+        public uint m_buffID;
+
+        public ulong m_buffUID;
+
+        public int m_code;
+
+        public int m_endTime;
+
+        public int m_flag;
+
+        public uint m_level;
+
+        public uint m_serial;
+
+        public uint m_skillID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             // Pooled type: a recycled instance is reused, every field is read anew.
@@ -29,12 +45,28 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_buffID);
+            MessageSerializer.Write_UInt64(writer, m_buffUID);
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_endTime);
+            MessageSerializer.Write_Int32(writer, m_flag);
+            MessageSerializer.Write_UInt32(writer, m_level);
+            MessageSerializer.Write_UInt32(writer, m_serial);
+            MessageSerializer.Write_UInt32(writer, m_skillID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buffID = MessageSerializer.Read_UInt32(reader);
+            m_buffUID = MessageSerializer.Read_UInt64(reader);
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_endTime = MessageSerializer.Read_Int32(reader);
+            m_flag = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_UInt32(reader);
+            m_serial = MessageSerializer.Read_UInt32(reader);
+            m_skillID = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BusinessInfo;
 
+        public List<Business> m_lists = new List<Business>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BusinessInfo ret = new GS2U_BusinessInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Business(writer, m_lists);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lists = MessageSerializer.ReadList_Business(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

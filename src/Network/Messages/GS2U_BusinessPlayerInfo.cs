@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BusinessPlayerInfo;
 
+        public int m_activityType;
+
+        public List<int> m_claimConsume = new List<int>();
+
+        public int m_claimGold;
+
+        public int m_claimMoney;
+
+        public List<ActivityNum> m_claimNum = new List<ActivityNum>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BusinessPlayerInfo ret = new GS2U_BusinessPlayerInfo();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_activityType);
+            MessageSerializer.WriteList_Int32(writer, m_claimConsume);
+            MessageSerializer.Write_Int32(writer, m_claimGold);
+            MessageSerializer.Write_Int32(writer, m_claimMoney);
+            MessageSerializer.WriteList_ActivityNum(writer, m_claimNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_activityType = MessageSerializer.Read_Int32(reader);
+            m_claimConsume = MessageSerializer.ReadList_Int32(reader);
+            m_claimGold = MessageSerializer.Read_Int32(reader);
+            m_claimMoney = MessageSerializer.Read_Int32(reader);
+            m_claimNum = MessageSerializer.ReadList_ActivityNum(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CallSkill;
 
+        public uint m_skillId;
+
+        public int m_userCode;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CallSkill ret = new GS2U_CallSkill();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_skillId);
+            MessageSerializer.Write_Int32(writer, m_userCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_skillId = MessageSerializer.Read_UInt32(reader);
+            m_userCode = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

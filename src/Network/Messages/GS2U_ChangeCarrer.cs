@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ChangeCarrer;
 
+        public int m_newCareer;
+
+        public bool m_result;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ChangeCarrer ret = new GS2U_ChangeCarrer();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_newCareer);
+            MessageSerializer.Write_Boolean(writer, m_result);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_newCareer = MessageSerializer.Read_Int32(reader);
+            m_result = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ChangeLineResponse;
 
+        public List<GameServerInfo> m_gameServers = new List<GameServerInfo>();
+
+        public string m_identity = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ChangeLineResponse ret = new GS2U_ChangeLineResponse();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GameServerInfo(writer, m_gameServers);
+            MessageSerializer.Write_String(writer, m_identity);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_gameServers = MessageSerializer.ReadList_GameServerInfo(reader);
+            m_identity = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

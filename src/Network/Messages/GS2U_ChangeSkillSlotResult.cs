@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ChangeSkillSlotResult;
 
+        public int m_changeType;
+
+        public int m_newSkillInfo;
+
+        public int m_oldIndex;
+
+        public int m_skillType;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ChangeSkillSlotResult ret = new GS2U_ChangeSkillSlotResult();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_changeType);
+            MessageSerializer.Write_Int32(writer, m_newSkillInfo);
+            MessageSerializer.Write_Int32(writer, m_oldIndex);
+            MessageSerializer.Write_Int32(writer, m_skillType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_changeType = MessageSerializer.Read_Int32(reader);
+            m_newSkillInfo = MessageSerializer.Read_Int32(reader);
+            m_oldIndex = MessageSerializer.Read_Int32(reader);
+            m_skillType = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

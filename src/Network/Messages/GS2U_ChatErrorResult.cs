@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ChatErrorResult;
 
+        public sbyte m_reason;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ChatErrorResult ret = new GS2U_ChatErrorResult();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_SByte(writer, m_reason);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_reason = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,28 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Chatinfo;
 
+        public sbyte m_channel;
+
+        public string m_content = string.Empty;
+
+        public int m_senderCareer;
+
+        public ulong m_senderCode;
+
+        public int m_senderHead;
+
+        public int m_senderID;
+
+        public int m_senderLevel;
+
+        public string m_senderName = string.Empty;
+
+        public int m_senderRace;
+
+        public int m_senderSex;
+
+        public int m_senderVip;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Chatinfo ret = new GS2U_Chatinfo();
@@ -24,12 +46,34 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_SByte(writer, m_channel);
+            MessageSerializer.Write_String(writer, m_content);
+            MessageSerializer.Write_Int32(writer, m_senderCareer);
+            MessageSerializer.Write_UInt64(writer, m_senderCode);
+            MessageSerializer.Write_Int32(writer, m_senderHead);
+            MessageSerializer.Write_Int32(writer, m_senderID);
+            MessageSerializer.Write_Int32(writer, m_senderLevel);
+            MessageSerializer.Write_String(writer, m_senderName);
+            MessageSerializer.Write_Int32(writer, m_senderRace);
+            MessageSerializer.Write_Int32(writer, m_senderSex);
+            MessageSerializer.Write_Int32(writer, m_senderVip);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_channel = MessageSerializer.Read_SByte(reader);
+            m_content = MessageSerializer.Read_String(reader);
+            m_senderCareer = MessageSerializer.Read_Int32(reader);
+            m_senderCode = MessageSerializer.Read_UInt64(reader);
+            m_senderHead = MessageSerializer.Read_Int32(reader);
+            m_senderID = MessageSerializer.Read_Int32(reader);
+            m_senderLevel = MessageSerializer.Read_Int32(reader);
+            m_senderName = MessageSerializer.Read_String(reader);
+            m_senderRace = MessageSerializer.Read_Int32(reader);
+            m_senderSex = MessageSerializer.Read_Int32(reader);
+            m_senderVip = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CollectionWords_Sync;
 
+        public List<collectionWords_RewardCfg> m_listRewardCfg = new List<collectionWords_RewardCfg>();
+
+        public collectionWords_State m_state;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CollectionWords_Sync ret = new GS2U_CollectionWords_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_collectionWords_RewardCfg(writer, m_listRewardCfg);
+            MessageSerializer.Write_collectionWords_State(writer, m_state);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listRewardCfg = MessageSerializer.ReadList_collectionWords_RewardCfg(reader);
+            m_state = MessageSerializer.Read_collectionWords_State(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

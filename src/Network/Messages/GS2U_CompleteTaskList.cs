@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CompleteTaskList;
 
+        public List<SubmittedTaskInfo> m_list = new List<SubmittedTaskInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CompleteTaskList ret = new GS2U_CompleteTaskList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_SubmittedTaskInfo(writer, m_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_list = MessageSerializer.ReadList_SubmittedTaskInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CopyMapProcess;
 
+        public int m_allSchedule;
+
+        public int m_curSchedule;
+
+        public List<CopyObj> m_scheduleList = new List<CopyObj>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CopyMapProcess ret = new GS2U_CopyMapProcess();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_allSchedule);
+            MessageSerializer.Write_Int32(writer, m_curSchedule);
+            MessageSerializer.WriteList_CopyObj(writer, m_scheduleList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_allSchedule = MessageSerializer.Read_Int32(reader);
+            m_curSchedule = MessageSerializer.Read_Int32(reader);
+            m_scheduleList = MessageSerializer.ReadList_CopyObj(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

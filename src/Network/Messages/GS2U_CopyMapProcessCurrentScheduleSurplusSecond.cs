@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CopyMapProcessCurrentScheduleSurplusSecond;
 
+        public int m_curSchedule;
+
+        public int m_surplusSecond;
+
+        public int m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CopyMapProcessCurrentScheduleSurplusSecond ret = new GS2U_CopyMapProcessCurrentScheduleSurplusSecond();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_curSchedule);
+            MessageSerializer.Write_Int32(writer, m_surplusSecond);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_curSchedule = MessageSerializer.Read_Int32(reader);
+            m_surplusSecond = MessageSerializer.Read_Int32(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

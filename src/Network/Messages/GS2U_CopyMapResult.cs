@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CopyMapResult;
 
+        public ushort m_copyMapID;
+
+        public List<CopyMapDropItem> m_dropItems = new List<CopyMapDropItem>();
+
+        public uint m_expReward;
+
+        public int m_goldReward;
+
+        public bool m_isAssist;
+
+        public int m_second;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CopyMapResult ret = new GS2U_CopyMapResult();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_copyMapID);
+            MessageSerializer.WriteList_CopyMapDropItem(writer, m_dropItems);
+            MessageSerializer.Write_UInt32(writer, m_expReward);
+            MessageSerializer.Write_Int32(writer, m_goldReward);
+            MessageSerializer.Write_Boolean(writer, m_isAssist);
+            MessageSerializer.Write_Int32(writer, m_second);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_copyMapID = MessageSerializer.Read_UInt16(reader);
+            m_dropItems = MessageSerializer.ReadList_CopyMapDropItem(reader);
+            m_expReward = MessageSerializer.Read_UInt32(reader);
+            m_goldReward = MessageSerializer.Read_Int32(reader);
+            m_isAssist = MessageSerializer.Read_Boolean(reader);
+            m_second = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

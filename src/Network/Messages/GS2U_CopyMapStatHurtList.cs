@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CopyMapStatHurtList;
 
+        public List<CopyMapStatHurt> m_statList = new List<CopyMapStatHurt>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CopyMapStatHurtList ret = new GS2U_CopyMapStatHurtList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_CopyMapStatHurt(writer, m_statList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_statList = MessageSerializer.ReadList_CopyMapStatHurt(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

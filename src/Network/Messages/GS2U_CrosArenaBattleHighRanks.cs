@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CrosArenaBattleHighRanks;
 
+        public List<CrosArenaBattleHighRank> m_ranks = new List<CrosArenaBattleHighRank>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_CrosArenaBattleHighRanks ret = new GS2U_CrosArenaBattleHighRanks();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_CrosArenaBattleHighRank(writer, m_ranks);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_ranks = MessageSerializer.ReadList_CrosArenaBattleHighRank(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

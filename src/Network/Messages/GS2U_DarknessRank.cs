@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DarknessRank;
 
+        public List<DarknessPlayerRank> m_camp1 = new List<DarknessPlayerRank>();
+
+        public List<DarknessPlayerRank> m_camp2 = new List<DarknessPlayerRank>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DarknessRank ret = new GS2U_DarknessRank();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_DarknessPlayerRank(writer, m_camp1);
+            MessageSerializer.WriteList_DarknessPlayerRank(writer, m_camp2);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_camp1 = MessageSerializer.ReadList_DarknessPlayerRank(reader);
+            m_camp2 = MessageSerializer.ReadList_DarknessPlayerRank(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Date_RefreshSocre_Sync;
 
+        public bool m_hitA;
+
+        public bool m_hitB;
+
+        public int m_score;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Date_RefreshSocre_Sync ret = new GS2U_Date_RefreshSocre_Sync();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_hitA);
+            MessageSerializer.Write_Boolean(writer, m_hitB);
+            MessageSerializer.Write_Int32(writer, m_score);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_hitA = MessageSerializer.Read_Boolean(reader);
+            m_hitB = MessageSerializer.Read_Boolean(reader);
+            m_score = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Date_ResetPoolShooting_Sync;
 
+        public List<byte> m_listPoolShootingPosIndex = new List<byte>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Date_ResetPoolShooting_Sync ret = new GS2U_Date_ResetPoolShooting_Sync();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Byte(writer, m_listPoolShootingPosIndex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listPoolShootingPosIndex = MessageSerializer.ReadList_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Dead;
 
+        public ulong m_deadActorCode;
+
+        public int m_killerCode;
+
+        public string m_killerName = string.Empty;
+
+        public int m_monsterID;
+
+        public int m_serverstringsID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Dead ret = new GS2U_Dead();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_deadActorCode);
+            MessageSerializer.Write_Int32(writer, m_killerCode);
+            MessageSerializer.Write_String(writer, m_killerName);
+            MessageSerializer.Write_Int32(writer, m_monsterID);
+            MessageSerializer.Write_Int32(writer, m_serverstringsID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_deadActorCode = MessageSerializer.Read_UInt64(reader);
+            m_killerCode = MessageSerializer.Read_Int32(reader);
+            m_killerName = MessageSerializer.Read_String(reader);
+            m_monsterID = MessageSerializer.Read_Int32(reader);
+            m_serverstringsID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DeadToTeam;
 
+        public int m_killerName;
+
+        public int m_monsterID;
+
+        public int m_serverstringsID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DeadToTeam ret = new GS2U_DeadToTeam();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_killerName);
+            MessageSerializer.Write_Int32(writer, m_monsterID);
+            MessageSerializer.Write_Int32(writer, m_serverstringsID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_killerName = MessageSerializer.Read_Int32(reader);
+            m_monsterID = MessageSerializer.Read_Int32(reader);
+            m_serverstringsID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

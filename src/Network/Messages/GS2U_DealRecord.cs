@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DealRecord;
 
+        public List<DealRecord> m_dealRecord = new List<DealRecord>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DealRecord ret = new GS2U_DealRecord();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_DealRecord(writer, m_dealRecord);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_dealRecord = MessageSerializer.ReadList_DealRecord(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

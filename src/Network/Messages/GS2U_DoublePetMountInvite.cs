@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DoublePetMountInvite;
 
+        public int m_petID;
+
+        public int m_srcName;
+
+        public int m_srcRoleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DoublePetMountInvite ret = new GS2U_DoublePetMountInvite();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_Int32(writer, m_srcName);
+            MessageSerializer.Write_Int32(writer, m_srcRoleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petID = MessageSerializer.Read_Int32(reader);
+            m_srcName = MessageSerializer.Read_Int32(reader);
+            m_srcRoleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

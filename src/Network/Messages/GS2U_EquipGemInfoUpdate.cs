@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipGemInfoUpdate;
 
+        public EquipGemInfo m_equipGemInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipGemInfoUpdate ret = new GS2U_EquipGemInfoUpdate();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_EquipGemInfo(writer, m_equipGemInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipGemInfo = MessageSerializer.Read_EquipGemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipGemInfos;
 
+        public List<EquipGemInfo> m_equipGemInfos = new List<EquipGemInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipGemInfos ret = new GS2U_EquipGemInfos();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_EquipGemInfo(writer, m_equipGemInfos);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipGemInfos = MessageSerializer.ReadList_EquipGemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

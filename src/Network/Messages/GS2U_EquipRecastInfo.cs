@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipRecastInfo;
 
+        public RecastPosInfo m_recastInfo;
+
+        public ushort m_recastType;
+
+        public ushort m_score;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipRecastInfo ret = new GS2U_EquipRecastInfo();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_RecastPosInfo(writer, m_recastInfo);
+            MessageSerializer.Write_UInt16(writer, m_recastType);
+            MessageSerializer.Write_UInt16(writer, m_score);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_recastInfo = MessageSerializer.Read_RecastPosInfo(reader);
+            m_recastType = MessageSerializer.Read_UInt16(reader);
+            m_score = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

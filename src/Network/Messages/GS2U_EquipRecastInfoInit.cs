@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipRecastInfoInit;
 
+        public List<RecastPosInfo> m_recastInfoList = new List<RecastPosInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipRecastInfoInit ret = new GS2U_EquipRecastInfoInit();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_RecastPosInfo(writer, m_recastInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_recastInfoList = MessageSerializer.ReadList_RecastPosInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipRefineLevel;
 
+        public List<EquipRefineLevel> m_equipRefines = new List<EquipRefineLevel>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipRefineLevel ret = new GS2U_EquipRefineLevel();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_EquipRefineLevel(writer, m_equipRefines);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipRefines = MessageSerializer.ReadList_EquipRefineLevel(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipRefineResult;
 
+        public ushort m_bless;
+
+        public int m_code;
+
+        public byte m_level;
+
+        public byte m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipRefineResult ret = new GS2U_EquipRefineResult();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_bless);
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Byte(writer, m_level);
+            MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_bless = MessageSerializer.Read_UInt16(reader);
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Byte(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

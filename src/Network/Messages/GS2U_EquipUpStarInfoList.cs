@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipUpStarInfoList;
 
+        public List<EquipUpStarInfo> m_equipUpStars = new List<EquipUpStarInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipUpStarInfoList ret = new GS2U_EquipUpStarInfoList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_EquipUpStarInfo(writer, m_equipUpStars);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipUpStars = MessageSerializer.ReadList_EquipUpStarInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EquipUpStarRes;
 
+        public EquipUpStarInfo m_equipUpStarInfo;
+
+        public byte m_res;
+
+        public byte m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EquipUpStarRes ret = new GS2U_EquipUpStarRes();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_EquipUpStarInfo(writer, m_equipUpStarInfo);
+            MessageSerializer.Write_Byte(writer, m_res);
+            MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipUpStarInfo = MessageSerializer.Read_EquipUpStarInfo(reader);
+            m_res = MessageSerializer.Read_Byte(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

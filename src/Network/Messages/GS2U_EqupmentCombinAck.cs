@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EqupmentCombinAck;
 
+        public int m_combinID;
+
+        public bool m_success;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_EqupmentCombinAck ret = new GS2U_EqupmentCombinAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_combinID);
+            MessageSerializer.Write_Boolean(writer, m_success);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_combinID = MessageSerializer.Read_Int32(reader);
+            m_success = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

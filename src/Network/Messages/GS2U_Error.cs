@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Error;
 
+        public uint m_errorCode;
+
+        public List<string> m_params = new List<string>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Error ret = new GS2U_Error();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_errorCode);
+            MessageSerializer.WriteList_String(writer, m_params);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_errorCode = MessageSerializer.Read_UInt32(reader);
+            m_params = MessageSerializer.ReadList_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FashionList;
 
+        public List<FashionInfo> m_datas = new List<FashionInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_FashionList ret = new GS2U_FashionList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_FashionInfo(writer, m_datas);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_datas = MessageSerializer.ReadList_FashionInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

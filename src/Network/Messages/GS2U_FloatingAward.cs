@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FloatingAward;
 
+        public List<FloatingAward> m_rewardList = new List<FloatingAward>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_FloatingAward ret = new GS2U_FloatingAward();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_FloatingAward(writer, m_rewardList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_rewardList = MessageSerializer.ReadList_FloatingAward(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FloatingSchedule;
 
+        public List<Conditions> m_condList = new List<Conditions>();
+
+        public bool m_isInit;
+
+        public int m_lastcluesID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_FloatingSchedule ret = new GS2U_FloatingSchedule();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Conditions(writer, m_condList);
+            MessageSerializer.Write_Boolean(writer, m_isInit);
+            MessageSerializer.Write_Int32(writer, m_lastcluesID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_condList = MessageSerializer.ReadList_Conditions(reader);
+            m_isInit = MessageSerializer.Read_Boolean(reader);
+            m_lastcluesID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

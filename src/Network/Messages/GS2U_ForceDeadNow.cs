@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ForceDeadNow;
 
+        public int m_deadActorCode;
+
+        public int m_killerName;
+
+        public int m_monsterID;
+
+        public int m_serverstringsID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             // Pooled type: a recycled instance is reused, every field is read anew.
@@ -29,12 +37,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_deadActorCode);
+            MessageSerializer.Write_Int32(writer, m_killerName);
+            MessageSerializer.Write_Int32(writer, m_monsterID);
+            MessageSerializer.Write_Int32(writer, m_serverstringsID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_deadActorCode = MessageSerializer.Read_Int32(reader);
+            m_killerName = MessageSerializer.Read_Int32(reader);
+            m_monsterID = MessageSerializer.Read_Int32(reader);
+            m_serverstringsID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

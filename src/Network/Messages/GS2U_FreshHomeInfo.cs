@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FreshHomeInfo;
 
+        public int m_comfort;
+
+        public int m_homeID;
+
+        public int m_homeLvl;
+
+        public string m_homeName = string.Empty;
+
+        public int m_popularity;
+
+        public int m_stylish;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_FreshHomeInfo ret = new GS2U_FreshHomeInfo();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_comfort);
+            MessageSerializer.Write_Int32(writer, m_homeID);
+            MessageSerializer.Write_Int32(writer, m_homeLvl);
+            MessageSerializer.Write_String(writer, m_homeName);
+            MessageSerializer.Write_Int32(writer, m_popularity);
+            MessageSerializer.Write_Int32(writer, m_stylish);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_comfort = MessageSerializer.Read_Int32(reader);
+            m_homeID = MessageSerializer.Read_Int32(reader);
+            m_homeLvl = MessageSerializer.Read_Int32(reader);
+            m_homeName = MessageSerializer.Read_String(reader);
+            m_popularity = MessageSerializer.Read_Int32(reader);
+            m_stylish = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

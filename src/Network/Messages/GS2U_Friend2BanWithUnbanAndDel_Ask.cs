@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2BanWithUnbanAndDel_Ask;
 
+        public int m_idDel;
+
+        public int m_idUnban;
+
+        public int m_nameDel;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2BanWithUnbanAndDel_Ask ret = new GS2U_Friend2BanWithUnbanAndDel_Ask();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_idDel);
+            MessageSerializer.Write_Int32(writer, m_idUnban);
+            MessageSerializer.Write_Int32(writer, m_nameDel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_idDel = MessageSerializer.Read_Int32(reader);
+            m_idUnban = MessageSerializer.Read_Int32(reader);
+            m_nameDel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2BlackReset_Sync;
 
+        public int m_count;
+
+        public List<Friend2InfoBase> m_listInfo = new List<Friend2InfoBase>();
+
+        public int m_page;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2BlackReset_Sync ret = new GS2U_Friend2BlackReset_Sync();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_count);
+            MessageSerializer.WriteList_Friend2InfoBase(writer, m_listInfo);
+            MessageSerializer.Write_Int32(writer, m_page);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Int32(reader);
+            m_listInfo = MessageSerializer.ReadList_Friend2InfoBase(reader);
+            m_page = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

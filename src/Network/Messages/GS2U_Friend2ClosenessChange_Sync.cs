@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2ClosenessChange_Sync;
 
+        public int m_closeness;
+
+        public int m_id;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2ClosenessChange_Sync ret = new GS2U_Friend2ClosenessChange_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_closeness);
+            MessageSerializer.Write_Int32(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_closeness = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2CrossAdd2Failed_Ack;
 
+        public List<int> m_listDel = new List<int>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2CrossAdd2Failed_Ack ret = new GS2U_Friend2CrossAdd2Failed_Ack();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_listDel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listDel = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

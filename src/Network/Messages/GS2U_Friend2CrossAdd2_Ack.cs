@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2CrossAdd2_Ack;
 
+        public Friend2InfoCross m_info;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2CrossAdd2_Ack ret = new GS2U_Friend2CrossAdd2_Ack();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Friend2InfoCross(writer, m_info);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info = MessageSerializer.Read_Friend2InfoCross(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2CrossAdd_Sync;
 
+        public Friend2InfoCross m_info;
+
+        public List<int> m_listDel = new List<int>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2CrossAdd_Sync ret = new GS2U_Friend2CrossAdd_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Friend2InfoCross(writer, m_info);
+            MessageSerializer.WriteList_Int32(writer, m_listDel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info = MessageSerializer.Read_Friend2InfoCross(reader);
+            m_listDel = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2CrossAll_Sync;
 
+        public List<Friend2InfoCross> m_listAll = new List<Friend2InfoCross>();
+
+        public int m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2CrossAll_Sync ret = new GS2U_Friend2CrossAll_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Friend2InfoCross(writer, m_listAll);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listAll = MessageSerializer.ReadList_Friend2InfoCross(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2CrossInit_Sync;
 
+        public List<Friend2InfoCross> m_listApply = new List<Friend2InfoCross>();
+
+        public List<Friend2InfoCross> m_listCross = new List<Friend2InfoCross>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2CrossInit_Sync ret = new GS2U_Friend2CrossInit_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Friend2InfoCross(writer, m_listApply);
+            MessageSerializer.WriteList_Friend2InfoCross(writer, m_listCross);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listApply = MessageSerializer.ReadList_Friend2InfoCross(reader);
+            m_listCross = MessageSerializer.ReadList_Friend2InfoCross(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,22 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2FormalChatVoice_AckR;
 
+        public byte m_count;
+
+        public List<byte> m_data = new List<byte>();
+
+        public float m_duration;
+
+        public int m_index;
+
+        public ulong m_receiverID;
+
+        public int m_relation;
+
+        public ulong m_senderID;
+
+        public uint m_time;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2FormalChatVoice_AckR ret = new GS2U_Friend2FormalChatVoice_AckR();
@@ -24,12 +40,28 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_count);
+            MessageSerializer.WriteList_Byte(writer, m_data);
+            MessageSerializer.Write_Single(writer, m_duration);
+            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.Write_UInt64(writer, m_receiverID);
+            MessageSerializer.Write_Int32(writer, m_relation);
+            MessageSerializer.Write_UInt64(writer, m_senderID);
+            MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Byte(reader);
+            m_data = MessageSerializer.ReadList_Byte(reader);
+            m_duration = MessageSerializer.Read_Single(reader);
+            m_index = MessageSerializer.Read_Int32(reader);
+            m_receiverID = MessageSerializer.Read_UInt64(reader);
+            m_relation = MessageSerializer.Read_Int32(reader);
+            m_senderID = MessageSerializer.Read_UInt64(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

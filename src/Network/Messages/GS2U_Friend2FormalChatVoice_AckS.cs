@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2FormalChatVoice_AckS;
 
+        public ulong m_receiverID;
+
+        public ulong m_senderID;
+
+        public uint m_time;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2FormalChatVoice_AckS ret = new GS2U_Friend2FormalChatVoice_AckS();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_receiverID);
+            MessageSerializer.Write_UInt64(writer, m_senderID);
+            MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_receiverID = MessageSerializer.Read_UInt64(reader);
+            m_senderID = MessageSerializer.Read_UInt64(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2FormalChat_Ack;
 
+        public string m_content = string.Empty;
+
+        public ulong m_receiverID;
+
+        public int m_relation;
+
+        public ulong m_senderID;
+
+        public uint m_time;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2FormalChat_Ack ret = new GS2U_Friend2FormalChat_Ack();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_content);
+            MessageSerializer.Write_UInt64(writer, m_receiverID);
+            MessageSerializer.Write_Int32(writer, m_relation);
+            MessageSerializer.Write_UInt64(writer, m_senderID);
+            MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_content = MessageSerializer.Read_String(reader);
+            m_receiverID = MessageSerializer.Read_UInt64(reader);
+            m_relation = MessageSerializer.Read_Int32(reader);
+            m_senderID = MessageSerializer.Read_UInt64(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

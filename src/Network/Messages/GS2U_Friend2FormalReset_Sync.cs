@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2FormalReset_Sync;
 
+        public int m_count;
+
+        public int m_hasAP;
+
+        public List<Friend2InfoFormal> m_listInfo = new List<Friend2InfoFormal>();
+
+        public int m_page;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2FormalReset_Sync ret = new GS2U_Friend2FormalReset_Sync();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_count);
+            MessageSerializer.Write_Int32(writer, m_hasAP);
+            MessageSerializer.WriteList_Friend2InfoFormal(writer, m_listInfo);
+            MessageSerializer.Write_Int32(writer, m_page);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Int32(reader);
+            m_hasAP = MessageSerializer.Read_Int32(reader);
+            m_listInfo = MessageSerializer.ReadList_Friend2InfoFormal(reader);
+            m_page = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

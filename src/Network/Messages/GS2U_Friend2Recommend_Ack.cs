@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2Recommend_Ack;
 
+        public bool m_isPush;
+
+        public List<Friend2InfoBase> m_listInfo = new List<Friend2InfoBase>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2Recommend_Ack ret = new GS2U_Friend2Recommend_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isPush);
+            MessageSerializer.WriteList_Friend2InfoBase(writer, m_listInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isPush = MessageSerializer.Read_Boolean(reader);
+            m_listInfo = MessageSerializer.ReadList_Friend2InfoBase(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

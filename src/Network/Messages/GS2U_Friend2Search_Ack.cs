@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2Search_Ack;
 
+        public List<Friend2InfoBase> m_listInfo = new List<Friend2InfoBase>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2Search_Ack ret = new GS2U_Friend2Search_Ack();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Friend2InfoBase(writer, m_listInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listInfo = MessageSerializer.ReadList_Friend2InfoBase(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2SimpleList_Ack;
 
+        public int m_index;
+
+        public List<Friend2InfoSimple> m_listInfo = new List<Friend2InfoSimple>();
+
+        public int m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2SimpleList_Ack ret = new GS2U_Friend2SimpleList_Ack();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.WriteList_Friend2InfoSimple(writer, m_listInfo);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_index = MessageSerializer.Read_Int32(reader);
+            m_listInfo = MessageSerializer.ReadList_Friend2InfoSimple(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

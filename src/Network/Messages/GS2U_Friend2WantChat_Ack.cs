@@ -9,6 +9,20 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2WantChat_Ack;
 
+        public int m_count;
+
+        public int m_hasAP;
+
+        public int m_id;
+
+        public Friend2InfoBase m_info;
+
+        public List<Friend2InfoFormal> m_listInfo = new List<Friend2InfoFormal>();
+
+        public int m_page;
+
+        public int m_relation;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2WantChat_Ack ret = new GS2U_Friend2WantChat_Ack();
@@ -24,12 +38,26 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_count);
+            MessageSerializer.Write_Int32(writer, m_hasAP);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Friend2InfoBase(writer, m_info);
+            MessageSerializer.WriteList_Friend2InfoFormal(writer, m_listInfo);
+            MessageSerializer.Write_Int32(writer, m_page);
+            MessageSerializer.Write_Int32(writer, m_relation);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Int32(reader);
+            m_hasAP = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_info = MessageSerializer.Read_Friend2InfoBase(reader);
+            m_listInfo = MessageSerializer.ReadList_Friend2InfoFormal(reader);
+            m_page = MessageSerializer.Read_Int32(reader);
+            m_relation = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GetChargeOrUseGiftAck;
 
+        public int m_ruleID;
+
+        public bool m_success;
+
+        public int m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GetChargeOrUseGiftAck ret = new GS2U_GetChargeOrUseGiftAck();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_ruleID);
+            MessageSerializer.Write_Boolean(writer, m_success);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_ruleID = MessageSerializer.Read_Int32(reader);
+            m_success = MessageSerializer.Read_Boolean(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GetRewardUpdateResource;
 
+        public List<UpdateResourceResult> m_resultList = new List<UpdateResourceResult>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GetRewardUpdateResource ret = new GS2U_GetRewardUpdateResource();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UpdateResourceResult(writer, m_resultList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_resultList = MessageSerializer.ReadList_UpdateResourceResult(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

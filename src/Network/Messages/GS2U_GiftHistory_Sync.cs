@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GiftHistory_Sync;
 
+        public List<GiftHistory> m_listHistory = new List<GiftHistory>();
+
+        public List<ushort> m_listItemCount = new List<ushort>();
+
+        public List<ushort> m_listItemID = new List<ushort>();
+
+        public List<NameTable> m_nameTables = new List<NameTable>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GiftHistory_Sync ret = new GS2U_GiftHistory_Sync();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GiftHistory(writer, m_listHistory);
+            MessageSerializer.WriteList_UInt16(writer, m_listItemCount);
+            MessageSerializer.WriteList_UInt16(writer, m_listItemID);
+            MessageSerializer.WriteList_NameTable(writer, m_nameTables);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listHistory = MessageSerializer.ReadList_GiftHistory(reader);
+            m_listItemCount = MessageSerializer.ReadList_UInt16(reader);
+            m_listItemID = MessageSerializer.ReadList_UInt16(reader);
+            m_nameTables = MessageSerializer.ReadList_NameTable(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

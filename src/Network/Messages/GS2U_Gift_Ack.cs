@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Gift_Ack;
 
+        public GiftHistoryInfo m_history;
+
+        public List<int> m_nameTables = new List<int>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Gift_Ack ret = new GS2U_Gift_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_GiftHistoryInfo(writer, m_history);
+            MessageSerializer.WriteList_Int32(writer, m_nameTables);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_history = MessageSerializer.Read_GiftHistoryInfo(reader);
+            m_nameTables = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

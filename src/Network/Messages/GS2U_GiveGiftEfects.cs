@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GiveGiftEfects;
 
+        public int m_itemCount;
+
+        public int m_itemID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GiveGiftEfects ret = new GS2U_GiveGiftEfects();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_itemCount);
+            MessageSerializer.Write_Int32(writer, m_itemID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemCount = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GiveRewardAck;
 
+        public List<itemInfo> m_infos = new List<itemInfo>();
+
+        public int m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GiveRewardAck ret = new GS2U_GiveRewardAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_itemInfo(writer, m_infos);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_infos = MessageSerializer.ReadList_itemInfo(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GridPlayerRotw;
 
+        public List<int> m_codes = new List<int>();
+
+        public int m_rotw;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GridPlayerRotw ret = new GS2U_GridPlayerRotw();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_codes);
+            MessageSerializer.Write_Int32(writer, m_rotw);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_codes = MessageSerializer.ReadList_Int32(reader);
+            m_rotw = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GroupBuyGoodsBuyAck;
 
+        public int m_buyCode;
+
+        public List<GroupBuyCountInfo> m_goodsBuyCountListInfo = new List<GroupBuyCountInfo>();
+
+        public int m_goodsNum;
+
+        public int m_id;
+
+        public int m_lockDiamond;
+
+        public ulong m_scoreNew;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GroupBuyGoodsBuyAck ret = new GS2U_GroupBuyGoodsBuyAck();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_buyCode);
+            MessageSerializer.WriteList_GroupBuyCountInfo(writer, m_goodsBuyCountListInfo);
+            MessageSerializer.Write_Int32(writer, m_goodsNum);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Int32(writer, m_lockDiamond);
+            MessageSerializer.Write_UInt64(writer, m_scoreNew);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buyCode = MessageSerializer.Read_Int32(reader);
+            m_goodsBuyCountListInfo = MessageSerializer.ReadList_GroupBuyCountInfo(reader);
+            m_goodsNum = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_lockDiamond = MessageSerializer.Read_Int32(reader);
+            m_scoreNew = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

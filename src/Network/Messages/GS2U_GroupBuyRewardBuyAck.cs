@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GroupBuyRewardBuyAck;
 
+        public List<GroupBuyCountInfo> m_goodsBuyCountListInfo = new List<GroupBuyCountInfo>();
+
+        public int m_id;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GroupBuyRewardBuyAck ret = new GS2U_GroupBuyRewardBuyAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GroupBuyCountInfo(writer, m_goodsBuyCountListInfo);
+            MessageSerializer.Write_Int32(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_goodsBuyCountListInfo = MessageSerializer.ReadList_GroupBuyCountInfo(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,26 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GroupBuyWhenOpen;
 
+        public List<GroupBuyGoodsInfo> m_goodsListInfo = new List<GroupBuyGoodsInfo>();
+
+        public List<GroupBuyPersonalInfo> m_goodsPersonalListInfo = new List<GroupBuyPersonalInfo>();
+
+        public string m_image = string.Empty;
+
+        public int m_limit_time;
+
+        public int m_open_time;
+
+        public ulong m_personalScore;
+
+        public List<GroupBuyRewardInfo> m_rewardListInfo = new List<GroupBuyRewardInfo>();
+
+        public List<int> m_rewardPersonalListInfo = new List<int>();
+
+        public int m_score_add_time;
+
+        public int m_state;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GroupBuyWhenOpen ret = new GS2U_GroupBuyWhenOpen();
@@ -24,12 +44,32 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GroupBuyGoodsInfo(writer, m_goodsListInfo);
+            MessageSerializer.WriteList_GroupBuyPersonalInfo(writer, m_goodsPersonalListInfo);
+            MessageSerializer.Write_String(writer, m_image);
+            MessageSerializer.Write_Int32(writer, m_limit_time);
+            MessageSerializer.Write_Int32(writer, m_open_time);
+            MessageSerializer.Write_UInt64(writer, m_personalScore);
+            MessageSerializer.WriteList_GroupBuyRewardInfo(writer, m_rewardListInfo);
+            MessageSerializer.WriteList_Int32(writer, m_rewardPersonalListInfo);
+            MessageSerializer.Write_Int32(writer, m_score_add_time);
+            MessageSerializer.Write_Int32(writer, m_state);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_goodsListInfo = MessageSerializer.ReadList_GroupBuyGoodsInfo(reader);
+            m_goodsPersonalListInfo = MessageSerializer.ReadList_GroupBuyPersonalInfo(reader);
+            m_image = MessageSerializer.Read_String(reader);
+            m_limit_time = MessageSerializer.Read_Int32(reader);
+            m_open_time = MessageSerializer.Read_Int32(reader);
+            m_personalScore = MessageSerializer.Read_UInt64(reader);
+            m_rewardListInfo = MessageSerializer.ReadList_GroupBuyRewardInfo(reader);
+            m_rewardPersonalListInfo = MessageSerializer.ReadList_Int32(reader);
+            m_score_add_time = MessageSerializer.Read_Int32(reader);
+            m_state = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

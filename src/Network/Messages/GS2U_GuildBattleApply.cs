@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildBattleApply;
 
+        public List<GuildBattleInfo> m_list = new List<GuildBattleInfo>();
+
+        public int m_selfGuildID;
+
+        public int m_targetGuildID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GuildBattleApply ret = new GS2U_GuildBattleApply();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GuildBattleInfo(writer, m_list);
+            MessageSerializer.Write_Int32(writer, m_selfGuildID);
+            MessageSerializer.Write_Int32(writer, m_targetGuildID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_list = MessageSerializer.ReadList_GuildBattleInfo(reader);
+            m_selfGuildID = MessageSerializer.Read_Int32(reader);
+            m_targetGuildID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

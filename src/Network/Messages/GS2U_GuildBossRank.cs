@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildBossRank;
 
+        public int m_buffLevel;
+
+        public List<GuildHurtList> m_listHurtList = new List<GuildHurtList>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GuildBossRank ret = new GS2U_GuildBossRank();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_buffLevel);
+            MessageSerializer.WriteList_GuildHurtList(writer, m_listHurtList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buffLevel = MessageSerializer.Read_Int32(reader);
+            m_listHurtList = MessageSerializer.ReadList_GuildHurtList(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_HateInfo;
 
+        public int m_code;
+
+        public int m_hateCode;
+
+        public int m_opreate;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_HateInfo ret = new GS2U_HateInfo();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_hateCode);
+            MessageSerializer.Write_Int32(writer, m_opreate);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_hateCode = MessageSerializer.Read_Int32(reader);
+            m_opreate = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

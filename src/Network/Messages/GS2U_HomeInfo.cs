@@ -9,6 +9,30 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_HomeInfo;
 
+        public List<HomeAreaInfo> m_areas = new List<HomeAreaInfo>();
+
+        public int m_comfort;
+
+        public ulong m_homeID;
+
+        public int m_homeLvl;
+
+        public string m_homeName = string.Empty;
+
+        public string m_leftName = string.Empty;
+
+        public string m_mateName = string.Empty;
+
+        public ulong m_ownerID;
+
+        public int m_ownerName;
+
+        public int m_popularity;
+
+        public string m_rightName = string.Empty;
+
+        public int m_stylish;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_HomeInfo ret = new GS2U_HomeInfo();
@@ -24,12 +48,36 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_HomeAreaInfo(writer, m_areas);
+            MessageSerializer.Write_Int32(writer, m_comfort);
+            MessageSerializer.Write_UInt64(writer, m_homeID);
+            MessageSerializer.Write_Int32(writer, m_homeLvl);
+            MessageSerializer.Write_String(writer, m_homeName);
+            MessageSerializer.Write_String(writer, m_leftName);
+            MessageSerializer.Write_String(writer, m_mateName);
+            MessageSerializer.Write_UInt64(writer, m_ownerID);
+            MessageSerializer.Write_Int32(writer, m_ownerName);
+            MessageSerializer.Write_Int32(writer, m_popularity);
+            MessageSerializer.Write_String(writer, m_rightName);
+            MessageSerializer.Write_Int32(writer, m_stylish);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_areas = MessageSerializer.ReadList_HomeAreaInfo(reader);
+            m_comfort = MessageSerializer.Read_Int32(reader);
+            m_homeID = MessageSerializer.Read_UInt64(reader);
+            m_homeLvl = MessageSerializer.Read_Int32(reader);
+            m_homeName = MessageSerializer.Read_String(reader);
+            m_leftName = MessageSerializer.Read_String(reader);
+            m_mateName = MessageSerializer.Read_String(reader);
+            m_ownerID = MessageSerializer.Read_UInt64(reader);
+            m_ownerName = MessageSerializer.Read_Int32(reader);
+            m_popularity = MessageSerializer.Read_Int32(reader);
+            m_rightName = MessageSerializer.Read_String(reader);
+            m_stylish = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_HomePlantOperate_Ack;
 
+        public int m_operateType;
+
+        public Plant m_plant;
+
+        public int m_reason;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_HomePlantOperate_Ack ret = new GS2U_HomePlantOperate_Ack();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_operateType);
+            MessageSerializer.Write_Plant(writer, m_plant);
+            MessageSerializer.Write_Int32(writer, m_reason);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_operateType = MessageSerializer.Read_Int32(reader);
+            m_plant = MessageSerializer.Read_Plant(reader);
+            m_reason = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

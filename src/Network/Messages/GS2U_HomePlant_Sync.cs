@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_HomePlant_Sync;
 
+        public List<Plant> m_listPlant = new List<Plant>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_HomePlant_Sync ret = new GS2U_HomePlant_Sync();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Plant(writer, m_listPlant);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listPlant = MessageSerializer.ReadList_Plant(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_HomeVisitList;
 
+        public int m_allnumber;
+
+        public int m_paga;
+
+        public List<HomeVisit> m_visits = new List<HomeVisit>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_HomeVisitList ret = new GS2U_HomeVisitList();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_allnumber);
+            MessageSerializer.Write_Int32(writer, m_paga);
+            MessageSerializer.WriteList_HomeVisit(writer, m_visits);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_allnumber = MessageSerializer.Read_Int32(reader);
+            m_paga = MessageSerializer.Read_Int32(reader);
+            m_visits = MessageSerializer.ReadList_HomeVisit(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_IdentityCharm_Sync;
 
+        public ulong m_roleID;
+
+        public ulong m_tarRoleID;
+
+        public uint m_valueNew;
+
+        public uint m_valueUpdate;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_IdentityCharm_Sync ret = new GS2U_IdentityCharm_Sync();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_UInt64(writer, m_tarRoleID);
+            MessageSerializer.Write_UInt32(writer, m_valueNew);
+            MessageSerializer.Write_UInt32(writer, m_valueUpdate);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_tarRoleID = MessageSerializer.Read_UInt64(reader);
+            m_valueNew = MessageSerializer.Read_UInt32(reader);
+            m_valueUpdate = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_IdentityLike_Sync;
 
+        public int m_tarRoleID;
+
+        public int m_valueNew;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_IdentityLike_Sync ret = new GS2U_IdentityLike_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_tarRoleID);
+            MessageSerializer.Write_Int32(writer, m_valueNew);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_tarRoleID = MessageSerializer.Read_Int32(reader);
+            m_valueNew = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

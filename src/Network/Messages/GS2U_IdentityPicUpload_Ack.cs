@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_IdentityPicUpload_Ack;
 
+        public bool m_isComplete;
+
+        public List<byte> m_md5 = new List<byte>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_IdentityPicUpload_Ack ret = new GS2U_IdentityPicUpload_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isComplete);
+            MessageSerializer.WriteList_Byte(writer, m_md5);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isComplete = MessageSerializer.Read_Boolean(reader);
+            m_md5 = MessageSerializer.ReadList_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,38 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Identity_Ack;
 
+        public int m_career;
+
+        public int m_id;
+
+        public byte m_idi_age;
+
+        public byte m_idi_birthday;
+
+        public int m_idi_birthmonth;
+
+        public byte m_idi_bloodType;
+
+        public List<byte> m_idi_face = new List<byte>();
+
+        public byte m_idi_hometown1;
+
+        public byte m_idi_hometown2;
+
+        public List<IdentityPicInfo> m_idi_listPic = new List<IdentityPicInfo>();
+
+        public List<byte> m_idi_listTag = new List<byte>();
+
+        public byte m_idi_location1;
+
+        public byte m_idi_location2;
+
+        public string m_idi_sign = string.Empty;
+
+        public byte m_idi_zodiac;
+
+        public int m_like;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Identity_Ack ret = new GS2U_Identity_Ack();
@@ -24,12 +56,44 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Byte(writer, m_idi_age);
+            MessageSerializer.Write_Byte(writer, m_idi_birthday);
+            MessageSerializer.Write_Int32(writer, m_idi_birthmonth);
+            MessageSerializer.Write_Byte(writer, m_idi_bloodType);
+            MessageSerializer.WriteList_Byte(writer, m_idi_face);
+            MessageSerializer.Write_Byte(writer, m_idi_hometown1);
+            MessageSerializer.Write_Byte(writer, m_idi_hometown2);
+            MessageSerializer.WriteList_IdentityPicInfo(writer, m_idi_listPic);
+            MessageSerializer.WriteList_Byte(writer, m_idi_listTag);
+            MessageSerializer.Write_Byte(writer, m_idi_location1);
+            MessageSerializer.Write_Byte(writer, m_idi_location2);
+            MessageSerializer.Write_String(writer, m_idi_sign);
+            MessageSerializer.Write_Byte(writer, m_idi_zodiac);
+            MessageSerializer.Write_Int32(writer, m_like);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_idi_age = MessageSerializer.Read_Byte(reader);
+            m_idi_birthday = MessageSerializer.Read_Byte(reader);
+            m_idi_birthmonth = MessageSerializer.Read_Int32(reader);
+            m_idi_bloodType = MessageSerializer.Read_Byte(reader);
+            m_idi_face = MessageSerializer.ReadList_Byte(reader);
+            m_idi_hometown1 = MessageSerializer.Read_Byte(reader);
+            m_idi_hometown2 = MessageSerializer.Read_Byte(reader);
+            m_idi_listPic = MessageSerializer.ReadList_IdentityPicInfo(reader);
+            m_idi_listTag = MessageSerializer.ReadList_Byte(reader);
+            m_idi_location1 = MessageSerializer.Read_Byte(reader);
+            m_idi_location2 = MessageSerializer.Read_Byte(reader);
+            m_idi_sign = MessageSerializer.Read_String(reader);
+            m_idi_zodiac = MessageSerializer.Read_Byte(reader);
+            m_like = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InitGodWeapon;
 
+        public List<GodWeaponInfo> m_infos = new List<GodWeaponInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_InitGodWeapon ret = new GS2U_InitGodWeapon();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GodWeaponInfo(writer, m_infos);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_infos = MessageSerializer.ReadList_GodWeaponInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

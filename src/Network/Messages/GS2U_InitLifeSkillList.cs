@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InitLifeSkillList;
 
+        public List<LifeSkillInfo> m_infos = new List<LifeSkillInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_InitLifeSkillList ret = new GS2U_InitLifeSkillList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_LifeSkillInfo(writer, m_infos);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_infos = MessageSerializer.ReadList_LifeSkillInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InitWarriorTrialAck;
 
+        public int m_coin;
+
+        public int m_cur;
+
+        public int m_curCount;
+
+        public int m_max;
+
+        public int m_maxReward;
+
+        public int m_record;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_InitWarriorTrialAck ret = new GS2U_InitWarriorTrialAck();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_coin);
+            MessageSerializer.Write_Int32(writer, m_cur);
+            MessageSerializer.Write_Int32(writer, m_curCount);
+            MessageSerializer.Write_Int32(writer, m_max);
+            MessageSerializer.Write_Int32(writer, m_maxReward);
+            MessageSerializer.Write_Int32(writer, m_record);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_coin = MessageSerializer.Read_Int32(reader);
+            m_cur = MessageSerializer.Read_Int32(reader);
+            m_curCount = MessageSerializer.Read_Int32(reader);
+            m_max = MessageSerializer.Read_Int32(reader);
+            m_maxReward = MessageSerializer.Read_Int32(reader);
+            m_record = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_IsTriggerCountDown;
 
+        public int m_flag;
+
+        public int m_isTrigger;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_IsTriggerCountDown ret = new GS2U_IsTriggerCountDown();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_flag);
+            MessageSerializer.Write_Int32(writer, m_isTrigger);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_flag = MessageSerializer.Read_Int32(reader);
+            m_isTrigger = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

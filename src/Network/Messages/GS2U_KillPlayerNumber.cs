@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_KillPlayerNumber;
 
+        public int m_gatherNumber;
+
+        public int m_killNumber;
+
+        public int m_needGatherNumber;
+
+        public int m_needKill;
+
+        public int m_remainSecond;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_KillPlayerNumber ret = new GS2U_KillPlayerNumber();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_gatherNumber);
+            MessageSerializer.Write_Int32(writer, m_killNumber);
+            MessageSerializer.Write_Int32(writer, m_needGatherNumber);
+            MessageSerializer.Write_Int32(writer, m_needKill);
+            MessageSerializer.Write_Int32(writer, m_remainSecond);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_gatherNumber = MessageSerializer.Read_Int32(reader);
+            m_killNumber = MessageSerializer.Read_Int32(reader);
+            m_needGatherNumber = MessageSerializer.Read_Int32(reader);
+            m_needKill = MessageSerializer.Read_Int32(reader);
+            m_remainSecond = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_KingBattleBuffInfo;
 
+        public ulong m_attackerBuffcfgID;
+
+        public ulong m_defenderBuffcfgID;
+
+        public ulong m_mirrorBuffcfgID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_KingBattleBuffInfo ret = new GS2U_KingBattleBuffInfo();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_attackerBuffcfgID);
+            MessageSerializer.Write_UInt64(writer, m_defenderBuffcfgID);
+            MessageSerializer.Write_UInt64(writer, m_mirrorBuffcfgID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_attackerBuffcfgID = MessageSerializer.Read_UInt64(reader);
+            m_defenderBuffcfgID = MessageSerializer.Read_UInt64(reader);
+            m_mirrorBuffcfgID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

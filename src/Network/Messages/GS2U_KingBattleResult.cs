@@ -9,6 +9,30 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_KingBattleResult;
 
+        public int m_career;
+
+        public int m_days;
+
+        public List<KingBattleEquipInfo> m_equipIDList = new List<KingBattleEquipInfo>();
+
+        public int m_fashionIDs;
+
+        public int m_head;
+
+        public bool m_isNewKing;
+
+        public float m_killNumOrHurt;
+
+        public int m_name;
+
+        public int m_race;
+
+        public int m_roleID;
+
+        public int m_sex;
+
+        public int m_wingLevel;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_KingBattleResult ret = new GS2U_KingBattleResult();
@@ -24,12 +48,36 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_days);
+            MessageSerializer.WriteList_KingBattleEquipInfo(writer, m_equipIDList);
+            MessageSerializer.Write_Int32(writer, m_fashionIDs);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Boolean(writer, m_isNewKing);
+            MessageSerializer.Write_Single(writer, m_killNumOrHurt);
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.Write_Int32(writer, m_wingLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_days = MessageSerializer.Read_Int32(reader);
+            m_equipIDList = MessageSerializer.ReadList_KingBattleEquipInfo(reader);
+            m_fashionIDs = MessageSerializer.Read_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_isNewKing = MessageSerializer.Read_Boolean(reader);
+            m_killNumOrHurt = MessageSerializer.Read_Single(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_wingLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LBS_BesideRole_Ack;
 
+        public int m_dist;
+
+        public List<LBSRole> m_listRole = new List<LBSRole>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LBS_BesideRole_Ack ret = new GS2U_LBS_BesideRole_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_dist);
+            MessageSerializer.WriteList_LBSRole(writer, m_listRole);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_dist = MessageSerializer.Read_Int32(reader);
+            m_listRole = MessageSerializer.ReadList_LBSRole(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LevelUpGodWeaponResult;
 
+        public int m_weaponID;
+
+        public byte m_weaponLevel;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LevelUpGodWeaponResult ret = new GS2U_LevelUpGodWeaponResult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_weaponID);
+            MessageSerializer.Write_Byte(writer, m_weaponLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_weaponID = MessageSerializer.Read_Int32(reader);
+            m_weaponLevel = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LifeSkillCanUseCount;
 
+        public List<lifeSkillCanUseCount> m_listNew = new List<lifeSkillCanUseCount>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LifeSkillCanUseCount ret = new GS2U_LifeSkillCanUseCount();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_lifeSkillCanUseCount(writer, m_listNew);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listNew = MessageSerializer.ReadList_lifeSkillCanUseCount(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LookInfoItemListAtNpcStore;
 
+        public List<LookInfoItem> m_item_list = new List<LookInfoItem>();
+
+        public int m_storeType;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LookInfoItemListAtNpcStore ret = new GS2U_LookInfoItemListAtNpcStore();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_LookInfoItem(writer, m_item_list);
+            MessageSerializer.Write_Int32(writer, m_storeType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_item_list = MessageSerializer.ReadList_LookInfoItem(reader);
+            m_storeType = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LookRPInfo_Fashion;
 
+        public List<LookFashionData> m_datas = new List<LookFashionData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LookRPInfo_Fashion ret = new GS2U_LookRPInfo_Fashion();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_LookFashionData(writer, m_datas);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_datas = MessageSerializer.ReadList_LookFashionData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

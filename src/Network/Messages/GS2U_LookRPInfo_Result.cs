@@ -9,6 +9,36 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LookRPInfo_Result;
 
+        public int m_career;
+
+        public int m_equipRefines;
+
+        public int m_equipStar;
+
+        public int m_equips;
+
+        public int m_fashionList;
+
+        public int m_head;
+
+        public int m_level;
+
+        public int m_playerKillValue;
+
+        public List<float> m_propValues = new List<float>();
+
+        public int m_race;
+
+        public int m_roleForce;
+
+        public int m_roleID;
+
+        public int m_roleName;
+
+        public int m_sex;
+
+        public int m_wingLevel;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LookRPInfo_Result ret = new GS2U_LookRPInfo_Result();
@@ -24,12 +54,42 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_equipRefines);
+            MessageSerializer.Write_Int32(writer, m_equipStar);
+            MessageSerializer.Write_Int32(writer, m_equips);
+            MessageSerializer.Write_Int32(writer, m_fashionList);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_playerKillValue);
+            MessageSerializer.WriteList_Single(writer, m_propValues);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_Int32(writer, m_roleForce);
+            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_roleName);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.Write_Int32(writer, m_wingLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_equipRefines = MessageSerializer.Read_Int32(reader);
+            m_equipStar = MessageSerializer.Read_Int32(reader);
+            m_equips = MessageSerializer.Read_Int32(reader);
+            m_fashionList = MessageSerializer.Read_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_playerKillValue = MessageSerializer.Read_Int32(reader);
+            m_propValues = MessageSerializer.ReadList_Single(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_roleForce = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_roleName = MessageSerializer.Read_Int32(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_wingLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

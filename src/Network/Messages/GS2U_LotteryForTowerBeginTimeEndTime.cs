@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LotteryForTowerBeginTimeEndTime;
 
+        public ulong m_beginTime;
+
+        public ulong m_endTime;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LotteryForTowerBeginTimeEndTime ret = new GS2U_LotteryForTowerBeginTimeEndTime();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_beginTime);
+            MessageSerializer.Write_UInt64(writer, m_endTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_beginTime = MessageSerializer.Read_UInt64(reader);
+            m_endTime = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

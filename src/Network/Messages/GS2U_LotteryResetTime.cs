@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LotteryResetTime;
 
+        public int m_diamondFreeRstTime;
+
+        public int m_goldFreeRstTime;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LotteryResetTime ret = new GS2U_LotteryResetTime();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_diamondFreeRstTime);
+            MessageSerializer.Write_Int32(writer, m_goldFreeRstTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_diamondFreeRstTime = MessageSerializer.Read_Int32(reader);
+            m_goldFreeRstTime = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

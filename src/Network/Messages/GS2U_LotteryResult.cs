@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LotteryResult;
 
+        public List<LotteryItem> m_item = new List<LotteryItem>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LotteryResult ret = new GS2U_LotteryResult();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_LotteryItem(writer, m_item);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_item = MessageSerializer.ReadList_LotteryItem(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

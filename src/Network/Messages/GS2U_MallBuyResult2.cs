@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MallBuyResult2;
 
+        public uint m_buyCount;
+
+        public uint m_db_id;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MallBuyResult2 ret = new GS2U_MallBuyResult2();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_buyCount);
+            MessageSerializer.Write_UInt32(writer, m_db_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buyCount = MessageSerializer.Read_UInt32(reader);
+            m_db_id = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MallInfoList;
 
+        public List<MallInfo> m_mallinfolist = new List<MallInfo>();
+
+        public int m_seed;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MallInfoList ret = new GS2U_MallInfoList();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_MallInfo(writer, m_mallinfolist);
+            MessageSerializer.Write_Int32(writer, m_seed);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mallinfolist = MessageSerializer.ReadList_MallInfo(reader);
+            m_seed = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

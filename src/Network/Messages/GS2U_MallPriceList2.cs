@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MallPriceList2;
 
+        public List<MallInfo> m_mallinfolist = new List<MallInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MallPriceList2 ret = new GS2U_MallPriceList2();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_MallInfo(writer, m_mallinfolist);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mallinfolist = MessageSerializer.ReadList_MallInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

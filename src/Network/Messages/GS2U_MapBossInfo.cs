@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MapBossInfo;
 
+        public ulong m_code;
+
+        public bool m_isTeam;
+
+        public int m_name;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MapBossInfo ret = new GS2U_MapBossInfo();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Boolean(writer, m_isTeam);
+            MessageSerializer.Write_Int32(writer, m_name);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_isTeam = MessageSerializer.Read_Boolean(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

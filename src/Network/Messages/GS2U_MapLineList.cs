@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MapLineList;
 
+        public List<MapLineInfo> m_lineList = new List<MapLineInfo>();
+
+        public int m_mapID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MapLineList ret = new GS2U_MapLineList();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_MapLineInfo(writer, m_lineList);
+            MessageSerializer.Write_Int32(writer, m_mapID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lineList = MessageSerializer.ReadList_MapLineInfo(reader);
+            m_mapID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MarriageRingUp_Sync;
 
+        public int m_expNew;
+
+        public int m_lvNew;
+
+        public int m_topNew;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MarriageRingUp_Sync ret = new GS2U_MarriageRingUp_Sync();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_expNew);
+            MessageSerializer.Write_Int32(writer, m_lvNew);
+            MessageSerializer.Write_Int32(writer, m_topNew);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_expNew = MessageSerializer.Read_Int32(reader);
+            m_lvNew = MessageSerializer.Read_Int32(reader);
+            m_topNew = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

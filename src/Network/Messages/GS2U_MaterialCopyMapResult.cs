@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MaterialCopyMapResult;
 
+        public int m_copyMapID;
+
+        public int m_finishChapter;
+
+        public bool m_isAssist;
+
+        public int m_state;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MaterialCopyMapResult ret = new GS2U_MaterialCopyMapResult();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_copyMapID);
+            MessageSerializer.Write_Int32(writer, m_finishChapter);
+            MessageSerializer.Write_Boolean(writer, m_isAssist);
+            MessageSerializer.Write_Int32(writer, m_state);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_copyMapID = MessageSerializer.Read_Int32(reader);
+            m_finishChapter = MessageSerializer.Read_Int32(reader);
+            m_isAssist = MessageSerializer.Read_Boolean(reader);
+            m_state = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MoneyChanges;
 
+        public List<MoneyChanges> m_changes = new List<MoneyChanges>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MoneyChanges ret = new GS2U_MoneyChanges();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_MoneyChanges(writer, m_changes);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_changes = MessageSerializer.ReadList_MoneyChanges(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MonsterBookNeed_Sync;
 
+        public List<ushort> m_listRewardID = new List<ushort>();
+
+        public List<ushort> m_listUnlockID = new List<ushort>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MonsterBookNeed_Sync ret = new GS2U_MonsterBookNeed_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt16(writer, m_listRewardID);
+            MessageSerializer.WriteList_UInt16(writer, m_listUnlockID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listRewardID = MessageSerializer.ReadList_UInt16(reader);
+            m_listUnlockID = MessageSerializer.ReadList_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

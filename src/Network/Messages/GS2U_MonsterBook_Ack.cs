@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MonsterBook_Ack;
 
+        public List<int> m_listMapID = new List<int>();
+
+        public List<MonsterBook> m_listMonster = new List<MonsterBook>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MonsterBook_Ack ret = new GS2U_MonsterBook_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_listMapID);
+            MessageSerializer.WriteList_MonsterBook(writer, m_listMonster);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listMapID = MessageSerializer.ReadList_Int32(reader);
+            m_listMonster = MessageSerializer.ReadList_MonsterBook(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

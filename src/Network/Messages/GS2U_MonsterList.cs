@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MonsterList;
 
+        public List<LookInfoMonster> m_monster_list = new List<LookInfoMonster>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MonsterList ret = new GS2U_MonsterList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_LookInfoMonster(writer, m_monster_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_monster_list = MessageSerializer.ReadList_LookInfoMonster(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

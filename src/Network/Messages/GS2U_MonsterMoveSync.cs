@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MonsterMoveSync;
 
+        public List<MonsterPosInfo> m_monsterPosList = new List<MonsterPosInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MonsterMoveSync ret = new GS2U_MonsterMoveSync();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_MonsterPosInfo(writer, m_monsterPosList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_monsterPosList = MessageSerializer.ReadList_MonsterPosInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MsgBoxTips;
 
+        public int m_code;
+
+        public int m_msg;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MsgBoxTips ret = new GS2U_MsgBoxTips();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_msg);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_msg = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MyGuildBossRank;
 
+        public double m_myhurt;
+
+        public int m_rank;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MyGuildBossRank ret = new GS2U_MyGuildBossRank();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Double(writer, m_myhurt);
+            MessageSerializer.Write_Int32(writer, m_rank);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_myhurt = MessageSerializer.Read_Double(reader);
+            m_rank = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

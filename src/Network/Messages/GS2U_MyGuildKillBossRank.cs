@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MyGuildKillBossRank;
 
+        public List<GuildFastrecord> m_listTopTenGuildList = new List<GuildFastrecord>();
+
+        public int m_rank;
+
+        public ulong m_ustime;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MyGuildKillBossRank ret = new GS2U_MyGuildKillBossRank();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GuildFastrecord(writer, m_listTopTenGuildList);
+            MessageSerializer.Write_Int32(writer, m_rank);
+            MessageSerializer.Write_UInt64(writer, m_ustime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listTopTenGuildList = MessageSerializer.ReadList_GuildFastrecord(reader);
+            m_rank = MessageSerializer.Read_Int32(reader);
+            m_ustime = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

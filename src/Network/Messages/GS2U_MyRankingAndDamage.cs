@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MyRankingAndDamage;
 
+        public int m_damage;
+
+        public int m_ranking;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MyRankingAndDamage ret = new GS2U_MyRankingAndDamage();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_damage);
+            MessageSerializer.Write_Int32(writer, m_ranking);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_damage = MessageSerializer.Read_Int32(reader);
+            m_ranking = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

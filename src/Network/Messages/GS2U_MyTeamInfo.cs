@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MyTeamInfo;
 
+        public TeamBaseInfo m_base;
+
+        public List<TeamMemberInfo> m_infos = new List<TeamMemberInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MyTeamInfo ret = new GS2U_MyTeamInfo();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_TeamBaseInfo(writer, m_base);
+            MessageSerializer.WriteList_TeamMemberInfo(writer, m_infos);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_base = MessageSerializer.Read_TeamBaseInfo(reader);
+            m_infos = MessageSerializer.ReadList_TeamMemberInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

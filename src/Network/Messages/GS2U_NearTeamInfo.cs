@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NearTeamInfo;
 
+        public List<NearTeamInfo> m_teamInfoList = new List<NearTeamInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NearTeamInfo ret = new GS2U_NearTeamInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_NearTeamInfo(writer, m_teamInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_teamInfoList = MessageSerializer.ReadList_NearTeamInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NearbyPlayer_Ack;
 
+        public List<NotTeamMemberInfo> m_list = new List<NotTeamMemberInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NearbyPlayer_Ack ret = new GS2U_NearbyPlayer_Ack();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_NotTeamMemberInfo(writer, m_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_list = MessageSerializer.ReadList_NotTeamMemberInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NewMemberJoin;
 
+        public TeamMemberInfo m_info;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NewMemberJoin ret = new GS2U_NewMemberJoin();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_TeamMemberInfo(writer, m_info);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info = MessageSerializer.Read_TeamMemberInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

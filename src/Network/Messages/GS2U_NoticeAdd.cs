@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NoticeAdd;
 
+        public List<NoticeInfo> m_notice = new List<NoticeInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NoticeAdd ret = new GS2U_NoticeAdd();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_NoticeInfo(writer, m_notice);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_notice = MessageSerializer.ReadList_NoticeInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

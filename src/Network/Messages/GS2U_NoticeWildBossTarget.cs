@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NoticeWildBossTarget;
 
+        public bool m_isTeam;
+
+        public int m_name;
+
+        public int m_targetCode;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NoticeWildBossTarget ret = new GS2U_NoticeWildBossTarget();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isTeam);
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_targetCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isTeam = MessageSerializer.Read_Boolean(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_targetCode = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NpcList;
 
+        public List<LookInfoNpc> m_npc_list = new List<LookInfoNpc>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NpcList ret = new GS2U_NpcList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_LookInfoNpc(writer, m_npc_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_npc_list = MessageSerializer.ReadList_LookInfoNpc(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

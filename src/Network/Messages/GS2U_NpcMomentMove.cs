@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NpcMomentMove;
 
+        public int m_npcCode;
+
+        public int m_tX;
+
+        public int m_tY;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NpcMomentMove ret = new GS2U_NpcMomentMove();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_npcCode);
+            MessageSerializer.Write_Int32(writer, m_tX);
+            MessageSerializer.Write_Int32(writer, m_tY);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_npcCode = MessageSerializer.Read_Int32(reader);
+            m_tX = MessageSerializer.Read_Int32(reader);
+            m_tY = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NpcTitleChange;
 
+        public List<NpcTitleInfo> m_npclists = new List<NpcTitleInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_NpcTitleChange ret = new GS2U_NpcTitleChange();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_NpcTitleInfo(writer, m_npclists);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_npclists = MessageSerializer.ReadList_NpcTitleInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OffMountPetAck;
 
+        public int m_code;
+
+        public int m_x;
+
+        public int m_y;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OffMountPetAck ret = new GS2U_OffMountPetAck();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_x);
+            MessageSerializer.Write_Int32(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Int32(reader);
+            m_y = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OnMountPetAck;
 
+        public int m_guestCode;
+
+        public int m_ownerCode;
+
+        public int m_petCode;
+
+        public int m_petId;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OnMountPetAck ret = new GS2U_OnMountPetAck();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_guestCode);
+            MessageSerializer.Write_Int32(writer, m_ownerCode);
+            MessageSerializer.Write_Int32(writer, m_petCode);
+            MessageSerializer.Write_Int32(writer, m_petId);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_guestCode = MessageSerializer.Read_Int32(reader);
+            m_ownerCode = MessageSerializer.Read_Int32(reader);
+            m_petCode = MessageSerializer.Read_Int32(reader);
+            m_petId = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

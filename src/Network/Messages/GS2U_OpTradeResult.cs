@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OpTradeResult;
 
+        public byte m_opCode;
+
+        public int m_orderID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OpTradeResult ret = new GS2U_OpTradeResult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_opCode);
+            MessageSerializer.Write_Int32(writer, m_orderID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_opCode = MessageSerializer.Read_Byte(reader);
+            m_orderID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OpenGuildForm;
 
+        public int m_denoter;
+
+        public string m_guildName = string.Empty;
+
+        public int m_liveness;
+
+        public int m_memberNumber;
+
+        public string m_notice = string.Empty;
+
+        public int m_resource;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OpenGuildForm ret = new GS2U_OpenGuildForm();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_denoter);
+            MessageSerializer.Write_String(writer, m_guildName);
+            MessageSerializer.Write_Int32(writer, m_liveness);
+            MessageSerializer.Write_Int32(writer, m_memberNumber);
+            MessageSerializer.Write_String(writer, m_notice);
+            MessageSerializer.Write_Int32(writer, m_resource);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_denoter = MessageSerializer.Read_Int32(reader);
+            m_guildName = MessageSerializer.Read_String(reader);
+            m_liveness = MessageSerializer.Read_Int32(reader);
+            m_memberNumber = MessageSerializer.Read_Int32(reader);
+            m_notice = MessageSerializer.Read_String(reader);
+            m_resource = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OpenSkill;
 
+        public int m_level;
+
+        public int m_skillId;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OpenSkill ret = new GS2U_OpenSkill();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_skillId);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_skillId = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

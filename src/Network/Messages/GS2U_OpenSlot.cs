@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OpenSlot;
 
+        public OpenSlotInfo m_openSlot;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OpenSlot ret = new GS2U_OpenSlot();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_OpenSlotInfo(writer, m_openSlot);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_openSlot = MessageSerializer.Read_OpenSlotInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OpenSlotList;
 
+        public List<OpenSlotInfo> m_slotList = new List<OpenSlotInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OpenSlotList ret = new GS2U_OpenSlotList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_OpenSlotInfo(writer, m_slotList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_slotList = MessageSerializer.ReadList_OpenSlotInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,30 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OperateAct_Exchange;
 
+        public int m_content;
+
+        public uint m_endTime;
+
+        public int m_exchangeArg;
+
+        public byte m_exchangeID;
+
+        public int m_exchangeNum;
+
+        public int m_exchangeType;
+
+        public int m_name;
+
+        public List<ExchangeRequireInfo> m_requireList = new List<ExchangeRequireInfo>();
+
+        public int m_roleExchangedNum;
+
+        public int m_roleMaxExchangeNum;
+
+        public uint m_startTime;
+
+        public string m_title = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OperateAct_Exchange ret = new GS2U_OperateAct_Exchange();
@@ -24,12 +48,36 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_content);
+            MessageSerializer.Write_UInt32(writer, m_endTime);
+            MessageSerializer.Write_Int32(writer, m_exchangeArg);
+            MessageSerializer.Write_Byte(writer, m_exchangeID);
+            MessageSerializer.Write_Int32(writer, m_exchangeNum);
+            MessageSerializer.Write_Int32(writer, m_exchangeType);
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.WriteList_ExchangeRequireInfo(writer, m_requireList);
+            MessageSerializer.Write_Int32(writer, m_roleExchangedNum);
+            MessageSerializer.Write_Int32(writer, m_roleMaxExchangeNum);
+            MessageSerializer.Write_UInt32(writer, m_startTime);
+            MessageSerializer.Write_String(writer, m_title);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_content = MessageSerializer.Read_Int32(reader);
+            m_endTime = MessageSerializer.Read_UInt32(reader);
+            m_exchangeArg = MessageSerializer.Read_Int32(reader);
+            m_exchangeID = MessageSerializer.Read_Byte(reader);
+            m_exchangeNum = MessageSerializer.Read_Int32(reader);
+            m_exchangeType = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_requireList = MessageSerializer.ReadList_ExchangeRequireInfo(reader);
+            m_roleExchangedNum = MessageSerializer.Read_Int32(reader);
+            m_roleMaxExchangeNum = MessageSerializer.Read_Int32(reader);
+            m_startTime = MessageSerializer.Read_UInt32(reader);
+            m_title = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OwnTitleList;
 
+        public List<TitleInfo> m_titleInfoList = new List<TitleInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_OwnTitleList ret = new GS2U_OwnTitleList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_TitleInfo(writer, m_titleInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_titleInfoList = MessageSerializer.ReadList_TitleInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

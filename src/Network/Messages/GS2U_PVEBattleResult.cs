@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PVEBattleResult;
 
+        public int m_coin;
+
+        public int m_exp;
+
+        public List<PveItem> m_itemList = new List<PveItem>();
+
+        public sbyte m_res;
+
+        public sbyte m_score;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PVEBattleResult ret = new GS2U_PVEBattleResult();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_coin);
+            MessageSerializer.Write_Int32(writer, m_exp);
+            MessageSerializer.WriteList_PveItem(writer, m_itemList);
+            MessageSerializer.Write_SByte(writer, m_res);
+            MessageSerializer.Write_SByte(writer, m_score);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_coin = MessageSerializer.Read_Int32(reader);
+            m_exp = MessageSerializer.Read_Int32(reader);
+            m_itemList = MessageSerializer.ReadList_PveItem(reader);
+            m_res = MessageSerializer.Read_SByte(reader);
+            m_score = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetAddAttaRes;
 
+        public ushort m_petID;
+
+        public int m_propList;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetAddAttaRes ret = new GS2U_PetAddAttaRes();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_petID);
+            MessageSerializer.Write_Int32(writer, m_propList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petID = MessageSerializer.Read_UInt16(reader);
+            m_propList = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetAssistInit;
 
+        public List<PetAssistInfo> m_infoList = new List<PetAssistInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetAssistInit ret = new GS2U_PetAssistInit();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_PetAssistInfo(writer, m_infoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_infoList = MessageSerializer.ReadList_PetAssistInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

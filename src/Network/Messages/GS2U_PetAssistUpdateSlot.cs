@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetAssistUpdateSlot;
 
+        public int m_petID;
+
+        public int m_slot;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetAssistUpdateSlot ret = new GS2U_PetAssistUpdateSlot();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_Int32(writer, m_slot);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petID = MessageSerializer.Read_Int32(reader);
+            m_slot = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetAttaSaveRes;
 
+        public ushort m_petID;
+
+        public List<AddProp> m_propList = new List<AddProp>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetAttaSaveRes ret = new GS2U_PetAttaSaveRes();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_petID);
+            MessageSerializer.WriteList_AddProp(writer, m_propList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petID = MessageSerializer.Read_UInt16(reader);
+            m_propList = MessageSerializer.ReadList_AddProp(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

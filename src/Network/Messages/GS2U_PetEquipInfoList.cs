@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetEquipInfoList;
 
+        public List<PetEquipInfo> m_petEquipInfoList = new List<PetEquipInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetEquipInfoList ret = new GS2U_PetEquipInfoList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_PetEquipInfo(writer, m_petEquipInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petEquipInfoList = MessageSerializer.ReadList_PetEquipInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

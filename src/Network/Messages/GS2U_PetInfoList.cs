@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetInfoList;
 
+        public List<PetBaseInfo> m_petInfoList = new List<PetBaseInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetInfoList ret = new GS2U_PetInfoList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_PetBaseInfo(writer, m_petInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petInfoList = MessageSerializer.ReadList_PetBaseInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetList;
 
+        public List<PetListInfo> m_pet_list = new List<PetListInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetList ret = new GS2U_PetList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_PetListInfo(writer, m_pet_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_pet_list = MessageSerializer.ReadList_PetListInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetSkillCastResult;
 
+        public int m_petID;
+
+        public List<PetSkillCastResult> m_skillList = new List<PetSkillCastResult>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetSkillCastResult ret = new GS2U_PetSkillCastResult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.WriteList_PetSkillCastResult(writer, m_skillList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petID = MessageSerializer.Read_Int32(reader);
+            m_skillList = MessageSerializer.ReadList_PetSkillCastResult(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

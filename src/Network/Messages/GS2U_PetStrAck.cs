@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetStrAck;
 
+        public PetEquipInfo m_petEquipInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetStrAck ret = new GS2U_PetStrAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_PetEquipInfo(writer, m_petEquipInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petEquipInfo = MessageSerializer.Read_PetEquipInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

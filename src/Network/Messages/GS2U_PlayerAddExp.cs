@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerAddExp;
 
+        public int m_addExp;
+
+        public int m_addPercent;
+
+        public int m_curExp;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PlayerAddExp ret = new GS2U_PlayerAddExp();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_addExp);
+            MessageSerializer.Write_Int32(writer, m_addPercent);
+            MessageSerializer.Write_Int32(writer, m_curExp);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_addExp = MessageSerializer.Read_Int32(reader);
+            m_addPercent = MessageSerializer.Read_Int32(reader);
+            m_curExp = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerChangedWealth;
 
+        public int m_reason;
+
+        public int m_type;
+
+        public uint m_wealth;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PlayerChangedWealth ret = new GS2U_PlayerChangedWealth();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_reason);
+            MessageSerializer.Write_Int32(writer, m_type);
+            MessageSerializer.Write_UInt32(writer, m_wealth);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_reason = MessageSerializer.Read_Int32(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
+            m_wealth = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerLevelUp;
 
+        public int m_addExp;
+
+        public int m_addPercent;
+
+        public int m_code;
+
+        public int m_curExp;
+
+        public int m_level;
+
+        public int m_maxExp;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PlayerLevelUp ret = new GS2U_PlayerLevelUp();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_addExp);
+            MessageSerializer.Write_Int32(writer, m_addPercent);
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_curExp);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_maxExp);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_addExp = MessageSerializer.Read_Int32(reader);
+            m_addPercent = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_curExp = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_maxExp = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

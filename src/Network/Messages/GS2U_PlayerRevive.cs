@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerRevive;
 
+        public float m_curHp;
+
+        public int m_curPower;
+
+        public int m_maxHp;
+
+        public int m_x;
+
+        public int m_y;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PlayerRevive ret = new GS2U_PlayerRevive();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Single(writer, m_curHp);
+            MessageSerializer.Write_Int32(writer, m_curPower);
+            MessageSerializer.Write_Int32(writer, m_maxHp);
+            MessageSerializer.Write_Int32(writer, m_x);
+            MessageSerializer.Write_Int32(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_curHp = MessageSerializer.Read_Single(reader);
+            m_curPower = MessageSerializer.Read_Int32(reader);
+            m_maxHp = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Int32(reader);
+            m_y = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

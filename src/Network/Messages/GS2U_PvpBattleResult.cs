@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PvpBattleResult;
 
+        public int m_coin;
+
+        public int m_exp;
+
+        public sbyte m_res;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PvpBattleResult ret = new GS2U_PvpBattleResult();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_coin);
+            MessageSerializer.Write_Int32(writer, m_exp);
+            MessageSerializer.Write_SByte(writer, m_res);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_coin = MessageSerializer.Read_Int32(reader);
+            m_exp = MessageSerializer.Read_Int32(reader);
+            m_res = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryRoleListAck;
 
+        public List<OnlineMemberSnapshot> m_playerList = new List<OnlineMemberSnapshot>();
+
+        public int m_queryType;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueryRoleListAck ret = new GS2U_QueryRoleListAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_OnlineMemberSnapshot(writer, m_playerList);
+            MessageSerializer.Write_Int32(writer, m_queryType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_playerList = MessageSerializer.ReadList_OnlineMemberSnapshot(reader);
+            m_queryType = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryTeamListAck;
 
+        public List<TeamSnapshot> m_teamSnapshot = new List<TeamSnapshot>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueryTeamListAck ret = new GS2U_QueryTeamListAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_TeamSnapshot(writer, m_teamSnapshot);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_teamSnapshot = MessageSerializer.ReadList_TeamSnapshot(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryTerritoryInfo_Ack;
 
+        public bool m_isOpenPanel;
+
+        public List<PetTerritoryInfo> m_listPet = new List<PetTerritoryInfo>();
+
+        public List<TerritoryInfo> m_listTerritory = new List<TerritoryInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueryTerritoryInfo_Ack ret = new GS2U_QueryTerritoryInfo_Ack();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isOpenPanel);
+            MessageSerializer.WriteList_PetTerritoryInfo(writer, m_listPet);
+            MessageSerializer.WriteList_TerritoryInfo(writer, m_listTerritory);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isOpenPanel = MessageSerializer.Read_Boolean(reader);
+            m_listPet = MessageSerializer.ReadList_PetTerritoryInfo(reader);
+            m_listTerritory = MessageSerializer.ReadList_TerritoryInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

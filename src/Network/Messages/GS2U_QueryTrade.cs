@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryTrade;
 
+        public byte m_opCode;
+
+        public int m_pageNumber;
+
+        public List<QueryTradeInfo> m_queryTradeList = new List<QueryTradeInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueryTrade ret = new GS2U_QueryTrade();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_opCode);
+            MessageSerializer.Write_Int32(writer, m_pageNumber);
+            MessageSerializer.WriteList_QueryTradeInfo(writer, m_queryTradeList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_opCode = MessageSerializer.Read_Byte(reader);
+            m_pageNumber = MessageSerializer.Read_Int32(reader);
+            m_queryTradeList = MessageSerializer.ReadList_QueryTradeInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryTradeInfo;
 
+        public int m_allNumber;
+
+        public byte m_opCode;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueryTradeInfo ret = new GS2U_QueryTradeInfo();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_allNumber);
+            MessageSerializer.Write_Byte(writer, m_opCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_allNumber = MessageSerializer.Read_Int32(reader);
+            m_opCode = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RawPetResult;
 
+        public int m_curRaw;
+
+        public int m_petID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RawPetResult ret = new GS2U_RawPetResult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_curRaw);
+            MessageSerializer.Write_Int32(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_curRaw = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

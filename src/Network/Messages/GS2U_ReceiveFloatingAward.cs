@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ReceiveFloatingAward;
 
+        public bool m_isSuccss;
+
+        public FloatingRewardInfo m_reward;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ReceiveFloatingAward ret = new GS2U_ReceiveFloatingAward();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isSuccss);
+            MessageSerializer.Write_FloatingRewardInfo(writer, m_reward);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isSuccss = MessageSerializer.Read_Boolean(reader);
+            m_reward = MessageSerializer.Read_FloatingRewardInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

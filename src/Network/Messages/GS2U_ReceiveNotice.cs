@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ReceiveNotice;
 
+        public int m_mapID;
+
+        public int m_sendRoleName;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ReceiveNotice ret = new GS2U_ReceiveNotice();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_mapID);
+            MessageSerializer.Write_Int32(writer, m_sendRoleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mapID = MessageSerializer.Read_Int32(reader);
+            m_sendRoleName = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

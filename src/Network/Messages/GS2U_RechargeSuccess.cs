@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RechargeSuccess;
 
+        public byte m_activityType;
+
+        public List<CoinConsume> m_coins = new List<CoinConsume>();
+
+        public List<ActivitySuccessItem> m_items = new List<ActivitySuccessItem>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RechargeSuccess ret = new GS2U_RechargeSuccess();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_activityType);
+            MessageSerializer.WriteList_CoinConsume(writer, m_coins);
+            MessageSerializer.WriteList_ActivitySuccessItem(writer, m_items);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_activityType = MessageSerializer.Read_Byte(reader);
+            m_coins = MessageSerializer.ReadList_CoinConsume(reader);
+            m_items = MessageSerializer.ReadList_ActivitySuccessItem(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RedEnvelopeHistoryAck;
 
+        public List<redEnvelopeHistory> m_historyList = new List<redEnvelopeHistory>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RedEnvelopeHistoryAck ret = new GS2U_RedEnvelopeHistoryAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_redEnvelopeHistory(writer, m_historyList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_historyList = MessageSerializer.ReadList_redEnvelopeHistory(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RedEnvelopeQuery;
 
+        public List<RedEnvelopeData> m_redEnvelopeList = new List<RedEnvelopeData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RedEnvelopeQuery ret = new GS2U_RedEnvelopeQuery();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_RedEnvelopeData(writer, m_redEnvelopeList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_redEnvelopeList = MessageSerializer.ReadList_RedEnvelopeData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

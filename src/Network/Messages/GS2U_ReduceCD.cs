@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ReduceCD;
 
+        public int m_cd;
+
+        public int m_skillId;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ReduceCD ret = new GS2U_ReduceCD();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_cd);
+            MessageSerializer.Write_Int32(writer, m_skillId);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_cd = MessageSerializer.Read_Int32(reader);
+            m_skillId = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ReferenceItem;
 
+        public ReferenceItem m_referenceItem;
+
+        public List<ReferenceItemInfo> m_referenceItems = new List<ReferenceItemInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ReferenceItem ret = new GS2U_ReferenceItem();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_ReferenceItem(writer, m_referenceItem);
+            MessageSerializer.WriteList_ReferenceItemInfo(writer, m_referenceItems);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_referenceItem = MessageSerializer.Read_ReferenceItem(reader);
+            m_referenceItems = MessageSerializer.ReadList_ReferenceItemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

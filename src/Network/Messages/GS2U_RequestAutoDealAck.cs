@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestAutoDealAck;
 
+        public List<AutoDealCoinReward> m_coinReward = new List<AutoDealCoinReward>();
+
+        public int m_copyMapID;
+
+        public List<CopyMapDropItem> m_dropItems = new List<CopyMapDropItem>();
+
+        public int m_expReward;
+
+        public bool m_isSuccess;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestAutoDealAck ret = new GS2U_RequestAutoDealAck();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_AutoDealCoinReward(writer, m_coinReward);
+            MessageSerializer.Write_Int32(writer, m_copyMapID);
+            MessageSerializer.WriteList_CopyMapDropItem(writer, m_dropItems);
+            MessageSerializer.Write_Int32(writer, m_expReward);
+            MessageSerializer.Write_Boolean(writer, m_isSuccess);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_coinReward = MessageSerializer.ReadList_AutoDealCoinReward(reader);
+            m_copyMapID = MessageSerializer.Read_Int32(reader);
+            m_dropItems = MessageSerializer.ReadList_CopyMapDropItem(reader);
+            m_expReward = MessageSerializer.Read_Int32(reader);
+            m_isSuccess = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,20 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestChargeOrUseListAck;
 
+        public int m_activityDesc;
+
+        public int m_activityName;
+
+        public int m_amountInTime;
+
+        public uint m_beginTime;
+
+        public uint m_endTime;
+
+        public List<ChargeOrUseRuleInfo> m_ruleInfoList = new List<ChargeOrUseRuleInfo>();
+
+        public int m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestChargeOrUseListAck ret = new GS2U_RequestChargeOrUseListAck();
@@ -24,12 +38,26 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_activityDesc);
+            MessageSerializer.Write_Int32(writer, m_activityName);
+            MessageSerializer.Write_Int32(writer, m_amountInTime);
+            MessageSerializer.Write_UInt32(writer, m_beginTime);
+            MessageSerializer.Write_UInt32(writer, m_endTime);
+            MessageSerializer.WriteList_ChargeOrUseRuleInfo(writer, m_ruleInfoList);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_activityDesc = MessageSerializer.Read_Int32(reader);
+            m_activityName = MessageSerializer.Read_Int32(reader);
+            m_amountInTime = MessageSerializer.Read_Int32(reader);
+            m_beginTime = MessageSerializer.Read_UInt32(reader);
+            m_endTime = MessageSerializer.Read_UInt32(reader);
+            m_ruleInfoList = MessageSerializer.ReadList_ChargeOrUseRuleInfo(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

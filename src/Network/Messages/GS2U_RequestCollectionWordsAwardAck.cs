@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestCollectionWordsAwardAck;
 
+        public bool m_isSuccess;
+
+        public int m_requestAwardID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestCollectionWordsAwardAck ret = new GS2U_RequestCollectionWordsAwardAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isSuccess);
+            MessageSerializer.Write_Int32(writer, m_requestAwardID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isSuccess = MessageSerializer.Read_Boolean(reader);
+            m_requestAwardID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestForeverLimitIDAck;
 
+        public List<int> m_iDList = new List<int>();
+
+        public byte m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestForeverLimitIDAck ret = new GS2U_RequestForeverLimitIDAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_iDList);
+            MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_iDList = MessageSerializer.ReadList_Int32(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

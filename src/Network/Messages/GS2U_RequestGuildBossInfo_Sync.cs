@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestGuildBossInfo_Sync;
 
+        public int m_curGuilBosslevel;
+
+        public int m_guildBosslevel;
+
+        public int m_hurtBosslevel;
+
+        public List<GuildBossFastRecord> m_listFastrecord = new List<GuildBossFastRecord>();
+
+        public List<GuildHurtList> m_listHurtList = new List<GuildHurtList>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestGuildBossInfo_Sync ret = new GS2U_RequestGuildBossInfo_Sync();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_curGuilBosslevel);
+            MessageSerializer.Write_Int32(writer, m_guildBosslevel);
+            MessageSerializer.Write_Int32(writer, m_hurtBosslevel);
+            MessageSerializer.WriteList_GuildBossFastRecord(writer, m_listFastrecord);
+            MessageSerializer.WriteList_GuildHurtList(writer, m_listHurtList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_curGuilBosslevel = MessageSerializer.Read_Int32(reader);
+            m_guildBosslevel = MessageSerializer.Read_Int32(reader);
+            m_hurtBosslevel = MessageSerializer.Read_Int32(reader);
+            m_listFastrecord = MessageSerializer.ReadList_GuildBossFastRecord(reader);
+            m_listHurtList = MessageSerializer.ReadList_GuildHurtList(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestPictureNoticeAck;
 
+        public List<Picture_notice> m_data = new List<Picture_notice>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestPictureNoticeAck ret = new GS2U_RequestPictureNoticeAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Picture_notice(writer, m_data);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_data = MessageSerializer.ReadList_Picture_notice(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

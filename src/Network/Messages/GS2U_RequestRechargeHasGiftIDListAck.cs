@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestRechargeHasGiftIDListAck;
 
+        public List<RechargeGiftConfInfo> m_confIDList = new List<RechargeGiftConfInfo>();
+
+        public List<int> m_takenIDList = new List<int>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestRechargeHasGiftIDListAck ret = new GS2U_RequestRechargeHasGiftIDListAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_RechargeGiftConfInfo(writer, m_confIDList);
+            MessageSerializer.WriteList_Int32(writer, m_takenIDList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_confIDList = MessageSerializer.ReadList_RechargeGiftConfInfo(reader);
+            m_takenIDList = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

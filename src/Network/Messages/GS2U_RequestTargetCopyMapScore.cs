@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestTargetCopyMapScore;
 
+        public int m_highestScore;
+
+        public int m_targetCopyMapID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestTargetCopyMapScore ret = new GS2U_RequestTargetCopyMapScore();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_highestScore);
+            MessageSerializer.Write_Int32(writer, m_targetCopyMapID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_highestScore = MessageSerializer.Read_Int32(reader);
+            m_targetCopyMapID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

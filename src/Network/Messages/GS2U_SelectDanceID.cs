@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SelectDanceID;
 
+        public bool m_correct;
+
+        public int m_danceID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SelectDanceID ret = new GS2U_SelectDanceID();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_correct);
+            MessageSerializer.Write_Int32(writer, m_danceID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_correct = MessageSerializer.Read_Boolean(reader);
+            m_danceID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

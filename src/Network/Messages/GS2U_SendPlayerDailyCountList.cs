@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SendPlayerDailyCountList;
 
+        public List<PlayerDailyCount> m_playerDailyCountList = new List<PlayerDailyCount>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SendPlayerDailyCountList ret = new GS2U_SendPlayerDailyCountList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_PlayerDailyCount(writer, m_playerDailyCountList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_playerDailyCountList = MessageSerializer.ReadList_PlayerDailyCount(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,26 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SendPropList;
 
+        public uint m_career;
+
+        public List<PlayerEquip> m_equipIDList = new List<PlayerEquip>();
+
+        public List<PlayerEquipLevel> m_equipLevelList = new List<PlayerEquipLevel>();
+
+        public List<int> m_fashionIDs = new List<int>();
+
+        public int m_head;
+
+        public ulong m_playerCode;
+
+        public sbyte m_race;
+
+        public ulong m_roleID;
+
+        public sbyte m_sex;
+
+        public int m_wingLevel;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SendPropList ret = new GS2U_SendPropList();
@@ -24,12 +44,32 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_career);
+            MessageSerializer.WriteList_PlayerEquip(writer, m_equipIDList);
+            MessageSerializer.WriteList_PlayerEquipLevel(writer, m_equipLevelList);
+            MessageSerializer.WriteList_Int32(writer, m_fashionIDs);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_UInt64(writer, m_playerCode);
+            MessageSerializer.Write_SByte(writer, m_race);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_SByte(writer, m_sex);
+            MessageSerializer.Write_Int32(writer, m_wingLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_UInt32(reader);
+            m_equipIDList = MessageSerializer.ReadList_PlayerEquip(reader);
+            m_equipLevelList = MessageSerializer.ReadList_PlayerEquipLevel(reader);
+            m_fashionIDs = MessageSerializer.ReadList_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_playerCode = MessageSerializer.Read_UInt64(reader);
+            m_race = MessageSerializer.Read_SByte(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_sex = MessageSerializer.Read_SByte(reader);
+            m_wingLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

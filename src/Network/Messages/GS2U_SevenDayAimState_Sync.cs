@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SevenDayAimState_Sync;
 
+        public List<ushort> m_alreadyReward = new List<ushort>();
+
+        public List<SevenDayAimUpdate> m_conditions = new List<SevenDayAimUpdate>();
+
+        public uint m_timeBegin;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SevenDayAimState_Sync ret = new GS2U_SevenDayAimState_Sync();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt16(writer, m_alreadyReward);
+            MessageSerializer.WriteList_SevenDayAimUpdate(writer, m_conditions);
+            MessageSerializer.Write_UInt32(writer, m_timeBegin);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_alreadyReward = MessageSerializer.ReadList_UInt16(reader);
+            m_conditions = MessageSerializer.ReadList_SevenDayAimUpdate(reader);
+            m_timeBegin = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SevenMissionDataList;
 
+        public int m_days;
+
+        public List<SevenMissionData> m_lists = new List<SevenMissionData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SevenMissionDataList ret = new GS2U_SevenMissionDataList();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_days);
+            MessageSerializer.WriteList_SevenMissionData(writer, m_lists);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_days = MessageSerializer.Read_Int32(reader);
+            m_lists = MessageSerializer.ReadList_SevenMissionData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

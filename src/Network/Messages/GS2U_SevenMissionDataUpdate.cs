@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SevenMissionDataUpdate;
 
+        public bool m_isFinish;
+
+        public int m_max;
+
+        public int m_number;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SevenMissionDataUpdate ret = new GS2U_SevenMissionDataUpdate();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isFinish);
+            MessageSerializer.Write_Int32(writer, m_max);
+            MessageSerializer.Write_Int32(writer, m_number);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isFinish = MessageSerializer.Read_Boolean(reader);
+            m_max = MessageSerializer.Read_Int32(reader);
+            m_number = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

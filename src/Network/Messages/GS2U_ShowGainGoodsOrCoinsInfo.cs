@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ShowGainGoodsOrCoinsInfo;
 
+        public List<GainGoodsInfo> m_listGoods = new List<GainGoodsInfo>();
+
+        public List<GainCoinInfo> m_listcoins = new List<GainCoinInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ShowGainGoodsOrCoinsInfo ret = new GS2U_ShowGainGoodsOrCoinsInfo();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GainGoodsInfo(writer, m_listGoods);
+            MessageSerializer.WriteList_GainCoinInfo(writer, m_listcoins);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listGoods = MessageSerializer.ReadList_GainGoodsInfo(reader);
+            m_listcoins = MessageSerializer.ReadList_GainCoinInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SignIn;
 
+        public List<SignInInfo> m_info_list = new List<SignInInfo>();
+
+        public int m_time;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SignIn ret = new GS2U_SignIn();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_SignInInfo(writer, m_info_list);
+            MessageSerializer.Write_Int32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info_list = MessageSerializer.ReadList_SignInInfo(reader);
+            m_time = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SpecificEvent_Sync;
 
+        public uint m_eventID;
+
+        public bool m_initOrSettle;
+
+        public uint m_scheduleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SpecificEvent_Sync ret = new GS2U_SpecificEvent_Sync();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_eventID);
+            MessageSerializer.Write_Boolean(writer, m_initOrSettle);
+            MessageSerializer.Write_UInt32(writer, m_scheduleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_eventID = MessageSerializer.Read_UInt32(reader);
+            m_initOrSettle = MessageSerializer.Read_Boolean(reader);
+            m_scheduleID = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SyncStateLoopTask;
 
+        public int m_allFive;
+
+        public List<LoopTaskStateInfo> m_list = new List<LoopTaskStateInfo>();
+
+        public int m_state;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SyncStateLoopTask ret = new GS2U_SyncStateLoopTask();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_allFive);
+            MessageSerializer.WriteList_LoopTaskStateInfo(writer, m_list);
+            MessageSerializer.Write_Int32(writer, m_state);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_allFive = MessageSerializer.Read_Int32(reader);
+            m_list = MessageSerializer.ReadList_LoopTaskStateInfo(reader);
+            m_state = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

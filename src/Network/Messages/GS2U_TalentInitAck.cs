@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TalentInitAck;
 
+        public List<TalentInfo> m_talentInfos = new List<TalentInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_TalentInitAck ret = new GS2U_TalentInitAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_TalentInfo(writer, m_talentInfos);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_talentInfos = MessageSerializer.ReadList_TalentInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TeammateStartCopymapAck;
 
+        public int m_isAgree;
+
+        public ulong m_playerID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_TeammateStartCopymapAck ret = new GS2U_TeammateStartCopymapAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_isAgree);
+            MessageSerializer.Write_UInt64(writer, m_playerID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isAgree = MessageSerializer.Read_Int32(reader);
+            m_playerID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ThirtyDayLoginGiftState_Sync;
 
+        public ushort m_alreadyReward;
+
+        public uint m_timeBegin;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ThirtyDayLoginGiftState_Sync ret = new GS2U_ThirtyDayLoginGiftState_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_alreadyReward);
+            MessageSerializer.Write_UInt32(writer, m_timeBegin);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_alreadyReward = MessageSerializer.Read_UInt16(reader);
+            m_timeBegin = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

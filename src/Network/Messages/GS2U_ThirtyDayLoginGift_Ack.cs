@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ThirtyDayLoginGift_Ack;
 
+        public ushort m_id;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ThirtyDayLoginGift_Ack ret = new GS2U_ThirtyDayLoginGift_Ack();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

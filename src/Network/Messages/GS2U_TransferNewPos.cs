@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TransferNewPos;
 
+        public int m_code;
+
+        public TransferPosInfo m_pos;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_TransferNewPos ret = new GS2U_TransferNewPos();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_TransferPosInfo(writer, m_pos);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_pos = MessageSerializer.Read_TransferPosInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

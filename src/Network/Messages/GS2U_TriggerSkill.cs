@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TriggerSkill;
 
+        public uint m_skillId;
+
+        public ulong m_targetCode;
+
+        public int m_userCode;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_TriggerSkill ret = new GS2U_TriggerSkill();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_skillId);
+            MessageSerializer.Write_UInt64(writer, m_targetCode);
+            MessageSerializer.Write_Int32(writer, m_userCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_skillId = MessageSerializer.Read_UInt32(reader);
+            m_targetCode = MessageSerializer.Read_UInt64(reader);
+            m_userCode = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TrunBattleInitList;
 
+        public List<TurnBattleInit> m_il = new List<TurnBattleInit>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_TrunBattleInitList ret = new GS2U_TrunBattleInitList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_TurnBattleInit(writer, m_il);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_il = MessageSerializer.ReadList_TurnBattleInit(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpStartPetResult;
 
+        public byte m_curStar;
+
+        public int m_petID;
+
+        public int m_petSkillID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UpStartPetResult ret = new GS2U_UpStartPetResult();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_curStar);
+            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_Int32(writer, m_petSkillID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_curStar = MessageSerializer.Read_Byte(reader);
+            m_petID = MessageSerializer.Read_Int32(reader);
+            m_petSkillID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

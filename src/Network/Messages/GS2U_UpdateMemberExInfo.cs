@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpdateMemberExInfo;
 
+        public TeamMemberInfoEx m_infoEx;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UpdateMemberExInfo ret = new GS2U_UpdateMemberExInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_TeamMemberInfoEx(writer, m_infoEx);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_infoEx = MessageSerializer.Read_TeamMemberInfoEx(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

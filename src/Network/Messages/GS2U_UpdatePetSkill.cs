@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpdatePetSkill;
 
+        public ushort m_petID;
+
+        public SkillInfo m_skillInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UpdatePetSkill ret = new GS2U_UpdatePetSkill();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_petID);
+            MessageSerializer.Write_SkillInfo(writer, m_skillInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petID = MessageSerializer.Read_UInt16(reader);
+            m_skillInfo = MessageSerializer.Read_SkillInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpdateTeamInfo;
 
+        public TeamBaseInfo m_base;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UpdateTeamInfo ret = new GS2U_UpdateTeamInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_TeamBaseInfo(writer, m_base);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_base = MessageSerializer.Read_TeamBaseInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

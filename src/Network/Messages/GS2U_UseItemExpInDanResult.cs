@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UseItemExpInDanResult;
 
+        public float m_expInDanType;
+
+        public float m_remainTime;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UseItemExpInDanResult ret = new GS2U_UseItemExpInDanResult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Single(writer, m_expInDanType);
+            MessageSerializer.Write_Single(writer, m_remainTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_expInDanType = MessageSerializer.Read_Single(reader);
+            m_remainTime = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UseItemResult;
 
+        public int m_itemID;
+
+        public int m_itemNum;
+
+        public List<int> m_result = new List<int>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UseItemResult ret = new GS2U_UseItemResult();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_itemNum);
+            MessageSerializer.WriteList_Int32(writer, m_result);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_itemNum = MessageSerializer.Read_Int32(reader);
+            m_result = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

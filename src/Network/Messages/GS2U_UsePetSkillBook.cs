@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UsePetSkillBook;
 
+        public ushort m_newSkillId;
+
+        public int m_newSkillLevel;
+
+        public int m_oldSkillId;
+
+        public int m_petID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UsePetSkillBook ret = new GS2U_UsePetSkillBook();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_newSkillId);
+            MessageSerializer.Write_Int32(writer, m_newSkillLevel);
+            MessageSerializer.Write_Int32(writer, m_oldSkillId);
+            MessageSerializer.Write_Int32(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_newSkillId = MessageSerializer.Read_UInt16(reader);
+            m_newSkillLevel = MessageSerializer.Read_Int32(reader);
+            m_oldSkillId = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UseSkillToObject;
 
+        public int m_serial;
+
+        public int m_skillId;
+
+        public List<ulong> m_targetCodeList = new List<ulong>();
+
+        public int m_time;
+
+        public ulong m_userCode;
+
         public static BaseMessage Create(BinaryReader s)
         {
             // Pooled type: a recycled instance is reused, every field is read anew.
@@ -29,12 +39,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_serial);
+            MessageSerializer.Write_Int32(writer, m_skillId);
+            MessageSerializer.WriteList_UInt64(writer, m_targetCodeList);
+            MessageSerializer.Write_Int32(writer, m_time);
+            MessageSerializer.Write_UInt64(writer, m_userCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_serial = MessageSerializer.Read_Int32(reader);
+            m_skillId = MessageSerializer.Read_Int32(reader);
+            m_targetCodeList = MessageSerializer.ReadList_UInt64(reader);
+            m_time = MessageSerializer.Read_Int32(reader);
+            m_userCode = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UserPlayerList;
 
+        public List<UserPlayerData> m_info = new List<UserPlayerData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UserPlayerList ret = new GS2U_UserPlayerList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UserPlayerData(writer, m_info);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info = MessageSerializer.ReadList_UserPlayerData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

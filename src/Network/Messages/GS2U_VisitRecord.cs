@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_VisitRecord;
 
+        public List<VisitRecord> m_lists = new List<VisitRecord>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_VisitRecord ret = new GS2U_VisitRecord();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_VisitRecord(writer, m_lists);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lists = MessageSerializer.ReadList_VisitRecord(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

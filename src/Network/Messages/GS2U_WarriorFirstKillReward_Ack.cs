@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_WarriorFirstKillReward_Ack;
 
+        public bool m_isOK;
+
+        public int m_maxReward;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_WarriorFirstKillReward_Ack ret = new GS2U_WarriorFirstKillReward_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isOK);
+            MessageSerializer.Write_Int32(writer, m_maxReward);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isOK = MessageSerializer.Read_Boolean(reader);
+            m_maxReward = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

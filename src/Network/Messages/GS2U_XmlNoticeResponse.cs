@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_XmlNoticeResponse;
 
+        public string m_content = string.Empty;
+
+        public string m_sign = string.Empty;
+
+        public byte m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_XmlNoticeResponse ret = new GS2U_XmlNoticeResponse();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_content);
+            MessageSerializer.Write_String(writer, m_sign);
+            MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_content = MessageSerializer.Read_String(reader);
+            m_sign = MessageSerializer.Read_String(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_action_point_info;
 
+        public int m_lastUpdateUtcTime;
+
+        public int m_value;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_action_point_info ret = new GS2U_action_point_info();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_lastUpdateUtcTime);
+            MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lastUpdateUtcTime = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_copy_map_destory_time;
 
+        public int m_copyMapID;
+
+        public int m_destoryTime;
+
+        public int m_waitTime;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_copy_map_destory_time ret = new GS2U_copy_map_destory_time();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_copyMapID);
+            MessageSerializer.Write_Int32(writer, m_destoryTime);
+            MessageSerializer.Write_Int32(writer, m_waitTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_copyMapID = MessageSerializer.Read_Int32(reader);
+            m_destoryTime = MessageSerializer.Read_Int32(reader);
+            m_waitTime = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_lottery_award_items;
 
+        public List<LotteryAwardItem> m_award_item_list = new List<LotteryAwardItem>();
+
+        public List<LotteryAwardItem> m_award_item_list_sp = new List<LotteryAwardItem>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_lottery_award_items ret = new GS2U_lottery_award_items();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_LotteryAwardItem(writer, m_award_item_list);
+            MessageSerializer.WriteList_LotteryAwardItem(writer, m_award_item_list_sp);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_award_item_list = MessageSerializer.ReadList_LotteryAwardItem(reader);
+            m_award_item_list_sp = MessageSerializer.ReadList_LotteryAwardItem(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_lottery_sys_info;
 
+        public int m_goblin_lottery_free_cd;
+
+        public int m_goblin_lottery_last_free_times;
+
+        public int m_treasure_lottery_free_cd;
+
+        public int m_treasure_lottery_last_free_times;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_lottery_sys_info ret = new GS2U_lottery_sys_info();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_goblin_lottery_free_cd);
+            MessageSerializer.Write_Int32(writer, m_goblin_lottery_last_free_times);
+            MessageSerializer.Write_Int32(writer, m_treasure_lottery_free_cd);
+            MessageSerializer.Write_Int32(writer, m_treasure_lottery_last_free_times);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_goblin_lottery_free_cd = MessageSerializer.Read_Int32(reader);
+            m_goblin_lottery_last_free_times = MessageSerializer.Read_Int32(reader);
+            m_treasure_lottery_free_cd = MessageSerializer.Read_Int32(reader);
+            m_treasure_lottery_last_free_times = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2u_Friend2Like_Ack;
 
+        public ulong m_id;
+
+        public uint m_like;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2u_Friend2Like_Ack ret = new GS2u_Friend2Like_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_id);
+            MessageSerializer.Write_UInt32(writer, m_like);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt64(reader);
+            m_like = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

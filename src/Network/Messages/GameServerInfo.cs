@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class GameServerInfo : SerializeAble
     {
+        public string m_ip = string.Empty;
+
+        public short m_lineid;
+
+        public string m_name = string.Empty;
+
+        public int m_port;
+
+        public sbyte m_state;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_ip);
+            MessageSerializer.Write_Int16(writer, m_lineid);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_port);
+            MessageSerializer.Write_SByte(writer, m_state);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_ip = MessageSerializer.Read_String(reader);
+            m_lineid = MessageSerializer.Read_Int16(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_port = MessageSerializer.Read_Int32(reader);
+            m_state = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_LS2U_GameLineServerList;
 
+        public List<GameServerInfo> m_gameServers = new List<GameServerInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             LS2U_GameLineServerList ret = new LS2U_GameLineServerList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GameServerInfo(writer, m_gameServers);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_gameServers = MessageSerializer.ReadList_GameServerInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_LS2U_LoginResult;
 
+        public ulong m_accountID;
+
+        public string m_identity = string.Empty;
+
+        public int m_msg;
+
+        public int m_result;
+
         public static BaseMessage Create(BinaryReader s)
         {
             LS2U_LoginResult ret = new LS2U_LoginResult();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_accountID);
+            MessageSerializer.Write_String(writer, m_identity);
+            MessageSerializer.Write_Int32(writer, m_msg);
+            MessageSerializer.Write_Int32(writer, m_result);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_accountID = MessageSerializer.Read_UInt64(reader);
+            m_identity = MessageSerializer.Read_String(reader);
+            m_msg = MessageSerializer.Read_Int32(reader);
+            m_result = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,27 @@ namespace Network.Messages
 {
     public class LookInfoNpc : SerializeAble
     {
+        public int m_code;
+
+        public int m_id;
+
+        public string m_name = string.Empty;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_String(writer, m_name);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,43 @@ namespace Network.Messages
 {
     public class LotteryItem : SerializeAble
     {
+        public int m_isBind;
+
+        public int m_itemId;
+
+        public int m_itemNumber;
+
+        public int m_onlyID;
+
+        public int m_pondID;
+
+        public int m_roleID;
+
+        public int m_roleName;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_isBind);
+            MessageSerializer.Write_Int32(writer, m_itemId);
+            MessageSerializer.Write_Int32(writer, m_itemNumber);
+            MessageSerializer.Write_Int32(writer, m_onlyID);
+            MessageSerializer.Write_Int32(writer, m_pondID);
+            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_roleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isBind = MessageSerializer.Read_Int32(reader);
+            m_itemId = MessageSerializer.Read_Int32(reader);
+            m_itemNumber = MessageSerializer.Read_Int32(reader);
+            m_onlyID = MessageSerializer.Read_Int32(reader);
+            m_pondID = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_roleName = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -14,6 +14,14 @@ namespace Network.Messages
         public static void Write_ActivityMapRankData(BinaryWriter writer, ActivityMapRankData value) { Write_Struct(writer, value); }
         public static List<ActivityMapRankData> ReadList_ActivityMapRankData(BinaryReader reader) { return ReadList_Struct<ActivityMapRankData>(reader); }
         public static void WriteList_ActivityMapRankData(BinaryWriter writer, List<ActivityMapRankData> list) { WriteList_Struct(writer, list); }
+        public static ActivityNum Read_ActivityNum(BinaryReader reader) { return Read_Struct<ActivityNum>(reader); }
+        public static void Write_ActivityNum(BinaryWriter writer, ActivityNum value) { Write_Struct(writer, value); }
+        public static List<ActivityNum> ReadList_ActivityNum(BinaryReader reader) { return ReadList_Struct<ActivityNum>(reader); }
+        public static void WriteList_ActivityNum(BinaryWriter writer, List<ActivityNum> list) { WriteList_Struct(writer, list); }
+        public static ActivitySuccessItem Read_ActivitySuccessItem(BinaryReader reader) { return Read_Struct<ActivitySuccessItem>(reader); }
+        public static void Write_ActivitySuccessItem(BinaryWriter writer, ActivitySuccessItem value) { Write_Struct(writer, value); }
+        public static List<ActivitySuccessItem> ReadList_ActivitySuccessItem(BinaryReader reader) { return ReadList_Struct<ActivitySuccessItem>(reader); }
+        public static void WriteList_ActivitySuccessItem(BinaryWriter writer, List<ActivitySuccessItem> list) { WriteList_Struct(writer, list); }
         public static AddProp Read_AddProp(BinaryReader reader) { return Read_Struct<AddProp>(reader); }
         public static void Write_AddProp(BinaryWriter writer, AddProp value) { Write_Struct(writer, value); }
         public static List<AddProp> ReadList_AddProp(BinaryReader reader) { return ReadList_Struct<AddProp>(reader); }
@@ -22,22 +30,74 @@ namespace Network.Messages
         public static void Write_AliveRole(BinaryWriter writer, AliveRole value) { Write_Struct(writer, value); }
         public static List<AliveRole> ReadList_AliveRole(BinaryReader reader) { return ReadList_Struct<AliveRole>(reader); }
         public static void WriteList_AliveRole(BinaryWriter writer, List<AliveRole> list) { WriteList_Struct(writer, list); }
+        public static AliveRoleInfo Read_AliveRoleInfo(BinaryReader reader) { return Read_Struct<AliveRoleInfo>(reader); }
+        public static void Write_AliveRoleInfo(BinaryWriter writer, AliveRoleInfo value) { Write_Struct(writer, value); }
+        public static List<AliveRoleInfo> ReadList_AliveRoleInfo(BinaryReader reader) { return ReadList_Struct<AliveRoleInfo>(reader); }
+        public static void WriteList_AliveRoleInfo(BinaryWriter writer, List<AliveRoleInfo> list) { WriteList_Struct(writer, list); }
+        public static AngelInvestmentData Read_AngelInvestmentData(BinaryReader reader) { return Read_Struct<AngelInvestmentData>(reader); }
+        public static void Write_AngelInvestmentData(BinaryWriter writer, AngelInvestmentData value) { Write_Struct(writer, value); }
+        public static List<AngelInvestmentData> ReadList_AngelInvestmentData(BinaryReader reader) { return ReadList_Struct<AngelInvestmentData>(reader); }
+        public static void WriteList_AngelInvestmentData(BinaryWriter writer, List<AngelInvestmentData> list) { WriteList_Struct(writer, list); }
+        public static AttackResultList Read_AttackResultList(BinaryReader reader) { return Read_Struct<AttackResultList>(reader); }
+        public static void Write_AttackResultList(BinaryWriter writer, AttackResultList value) { Write_Struct(writer, value); }
+        public static List<AttackResultList> ReadList_AttackResultList(BinaryReader reader) { return ReadList_Struct<AttackResultList>(reader); }
+        public static void WriteList_AttackResultList(BinaryWriter writer, List<AttackResultList> list) { WriteList_Struct(writer, list); }
+        public static AutoDealCoinReward Read_AutoDealCoinReward(BinaryReader reader) { return Read_Struct<AutoDealCoinReward>(reader); }
+        public static void Write_AutoDealCoinReward(BinaryWriter writer, AutoDealCoinReward value) { Write_Struct(writer, value); }
+        public static List<AutoDealCoinReward> ReadList_AutoDealCoinReward(BinaryReader reader) { return ReadList_Struct<AutoDealCoinReward>(reader); }
+        public static void WriteList_AutoDealCoinReward(BinaryWriter writer, List<AutoDealCoinReward> list) { WriteList_Struct(writer, list); }
+        public static BadgeInfo Read_BadgeInfo(BinaryReader reader) { return Read_Struct<BadgeInfo>(reader); }
+        public static void Write_BadgeInfo(BinaryWriter writer, BadgeInfo value) { Write_Struct(writer, value); }
+        public static List<BadgeInfo> ReadList_BadgeInfo(BinaryReader reader) { return ReadList_Struct<BadgeInfo>(reader); }
+        public static void WriteList_BadgeInfo(BinaryWriter writer, List<BadgeInfo> list) { WriteList_Struct(writer, list); }
+        public static BaseProp Read_BaseProp(BinaryReader reader) { return Read_Struct<BaseProp>(reader); }
+        public static void Write_BaseProp(BinaryWriter writer, BaseProp value) { Write_Struct(writer, value); }
+        public static List<BaseProp> ReadList_BaseProp(BinaryReader reader) { return ReadList_Struct<BaseProp>(reader); }
+        public static void WriteList_BaseProp(BinaryWriter writer, List<BaseProp> list) { WriteList_Struct(writer, list); }
         public static BattleProp Read_BattleProp(BinaryReader reader) { return Read_Struct<BattleProp>(reader); }
         public static void Write_BattleProp(BinaryWriter writer, BattleProp value) { Write_Struct(writer, value); }
         public static List<BattleProp> ReadList_BattleProp(BinaryReader reader) { return ReadList_Struct<BattleProp>(reader); }
         public static void WriteList_BattleProp(BinaryWriter writer, List<BattleProp> list) { WriteList_Struct(writer, list); }
+        public static BitVariantInfo Read_BitVariantInfo(BinaryReader reader) { return Read_Struct<BitVariantInfo>(reader); }
+        public static void Write_BitVariantInfo(BinaryWriter writer, BitVariantInfo value) { Write_Struct(writer, value); }
+        public static List<BitVariantInfo> ReadList_BitVariantInfo(BinaryReader reader) { return ReadList_Struct<BitVariantInfo>(reader); }
+        public static void WriteList_BitVariantInfo(BinaryWriter writer, List<BitVariantInfo> list) { WriteList_Struct(writer, list); }
         public static BlockStatusChange Read_BlockStatusChange(BinaryReader reader) { return Read_Struct<BlockStatusChange>(reader); }
         public static void Write_BlockStatusChange(BinaryWriter writer, BlockStatusChange value) { Write_Struct(writer, value); }
         public static List<BlockStatusChange> ReadList_BlockStatusChange(BinaryReader reader) { return ReadList_Struct<BlockStatusChange>(reader); }
         public static void WriteList_BlockStatusChange(BinaryWriter writer, List<BlockStatusChange> list) { WriteList_Struct(writer, list); }
+        public static BossRankInfo Read_BossRankInfo(BinaryReader reader) { return Read_Struct<BossRankInfo>(reader); }
+        public static void Write_BossRankInfo(BinaryWriter writer, BossRankInfo value) { Write_Struct(writer, value); }
+        public static List<BossRankInfo> ReadList_BossRankInfo(BinaryReader reader) { return ReadList_Struct<BossRankInfo>(reader); }
+        public static void WriteList_BossRankInfo(BinaryWriter writer, List<BossRankInfo> list) { WriteList_Struct(writer, list); }
         public static Business Read_Business(BinaryReader reader) { return Read_Struct<Business>(reader); }
         public static void Write_Business(BinaryWriter writer, Business value) { Write_Struct(writer, value); }
         public static List<Business> ReadList_Business(BinaryReader reader) { return ReadList_Struct<Business>(reader); }
         public static void WriteList_Business(BinaryWriter writer, List<Business> list) { WriteList_Struct(writer, list); }
+        public static ChargeOrUseRuleInfo Read_ChargeOrUseRuleInfo(BinaryReader reader) { return Read_Struct<ChargeOrUseRuleInfo>(reader); }
+        public static void Write_ChargeOrUseRuleInfo(BinaryWriter writer, ChargeOrUseRuleInfo value) { Write_Struct(writer, value); }
+        public static List<ChargeOrUseRuleInfo> ReadList_ChargeOrUseRuleInfo(BinaryReader reader) { return ReadList_Struct<ChargeOrUseRuleInfo>(reader); }
+        public static void WriteList_ChargeOrUseRuleInfo(BinaryWriter writer, List<ChargeOrUseRuleInfo> list) { WriteList_Struct(writer, list); }
+        public static CoinConsume Read_CoinConsume(BinaryReader reader) { return Read_Struct<CoinConsume>(reader); }
+        public static void Write_CoinConsume(BinaryWriter writer, CoinConsume value) { Write_Struct(writer, value); }
+        public static List<CoinConsume> ReadList_CoinConsume(BinaryReader reader) { return ReadList_Struct<CoinConsume>(reader); }
+        public static void WriteList_CoinConsume(BinaryWriter writer, List<CoinConsume> list) { WriteList_Struct(writer, list); }
+        public static Conditions Read_Conditions(BinaryReader reader) { return Read_Struct<Conditions>(reader); }
+        public static void Write_Conditions(BinaryWriter writer, Conditions value) { Write_Struct(writer, value); }
+        public static List<Conditions> ReadList_Conditions(BinaryReader reader) { return ReadList_Struct<Conditions>(reader); }
+        public static void WriteList_Conditions(BinaryWriter writer, List<Conditions> list) { WriteList_Struct(writer, list); }
+        public static CopyMapDropItem Read_CopyMapDropItem(BinaryReader reader) { return Read_Struct<CopyMapDropItem>(reader); }
+        public static void Write_CopyMapDropItem(BinaryWriter writer, CopyMapDropItem value) { Write_Struct(writer, value); }
+        public static List<CopyMapDropItem> ReadList_CopyMapDropItem(BinaryReader reader) { return ReadList_Struct<CopyMapDropItem>(reader); }
+        public static void WriteList_CopyMapDropItem(BinaryWriter writer, List<CopyMapDropItem> list) { WriteList_Struct(writer, list); }
         public static CopyMapRankInfo Read_CopyMapRankInfo(BinaryReader reader) { return Read_Struct<CopyMapRankInfo>(reader); }
         public static void Write_CopyMapRankInfo(BinaryWriter writer, CopyMapRankInfo value) { Write_Struct(writer, value); }
         public static List<CopyMapRankInfo> ReadList_CopyMapRankInfo(BinaryReader reader) { return ReadList_Struct<CopyMapRankInfo>(reader); }
         public static void WriteList_CopyMapRankInfo(BinaryWriter writer, List<CopyMapRankInfo> list) { WriteList_Struct(writer, list); }
+        public static CopyMapStatHurt Read_CopyMapStatHurt(BinaryReader reader) { return Read_Struct<CopyMapStatHurt>(reader); }
+        public static void Write_CopyMapStatHurt(BinaryWriter writer, CopyMapStatHurt value) { Write_Struct(writer, value); }
+        public static List<CopyMapStatHurt> ReadList_CopyMapStatHurt(BinaryReader reader) { return ReadList_Struct<CopyMapStatHurt>(reader); }
+        public static void WriteList_CopyMapStatHurt(BinaryWriter writer, List<CopyMapStatHurt> list) { WriteList_Struct(writer, list); }
         public static CopyObj Read_CopyObj(BinaryReader reader) { return Read_Struct<CopyObj>(reader); }
         public static void Write_CopyObj(BinaryWriter writer, CopyObj value) { Write_Struct(writer, value); }
         public static List<CopyObj> ReadList_CopyObj(BinaryReader reader) { return ReadList_Struct<CopyObj>(reader); }
@@ -50,6 +110,10 @@ namespace Network.Messages
         public static void Write_CopyRankTeamMemberInfo(BinaryWriter writer, CopyRankTeamMemberInfo value) { Write_Struct(writer, value); }
         public static List<CopyRankTeamMemberInfo> ReadList_CopyRankTeamMemberInfo(BinaryReader reader) { return ReadList_Struct<CopyRankTeamMemberInfo>(reader); }
         public static void WriteList_CopyRankTeamMemberInfo(BinaryWriter writer, List<CopyRankTeamMemberInfo> list) { WriteList_Struct(writer, list); }
+        public static CrosArenaBattleHighRank Read_CrosArenaBattleHighRank(BinaryReader reader) { return Read_Struct<CrosArenaBattleHighRank>(reader); }
+        public static void Write_CrosArenaBattleHighRank(BinaryWriter writer, CrosArenaBattleHighRank value) { Write_Struct(writer, value); }
+        public static List<CrosArenaBattleHighRank> ReadList_CrosArenaBattleHighRank(BinaryReader reader) { return ReadList_Struct<CrosArenaBattleHighRank>(reader); }
+        public static void WriteList_CrosArenaBattleHighRank(BinaryWriter writer, List<CrosArenaBattleHighRank> list) { WriteList_Struct(writer, list); }
         public static DarknessPlayerRank Read_DarknessPlayerRank(BinaryReader reader) { return Read_Struct<DarknessPlayerRank>(reader); }
         public static void Write_DarknessPlayerRank(BinaryWriter writer, DarknessPlayerRank value) { Write_Struct(writer, value); }
         public static List<DarknessPlayerRank> ReadList_DarknessPlayerRank(BinaryReader reader) { return ReadList_Struct<DarknessPlayerRank>(reader); }
@@ -62,6 +126,10 @@ namespace Network.Messages
         public static void Write_DevilCopyMapStarInfo(BinaryWriter writer, DevilCopyMapStarInfo value) { Write_Struct(writer, value); }
         public static List<DevilCopyMapStarInfo> ReadList_DevilCopyMapStarInfo(BinaryReader reader) { return ReadList_Struct<DevilCopyMapStarInfo>(reader); }
         public static void WriteList_DevilCopyMapStarInfo(BinaryWriter writer, List<DevilCopyMapStarInfo> list) { WriteList_Struct(writer, list); }
+        public static EquipGemInfo Read_EquipGemInfo(BinaryReader reader) { return Read_Struct<EquipGemInfo>(reader); }
+        public static void Write_EquipGemInfo(BinaryWriter writer, EquipGemInfo value) { Write_Struct(writer, value); }
+        public static List<EquipGemInfo> ReadList_EquipGemInfo(BinaryReader reader) { return ReadList_Struct<EquipGemInfo>(reader); }
+        public static void WriteList_EquipGemInfo(BinaryWriter writer, List<EquipGemInfo> list) { WriteList_Struct(writer, list); }
         public static EquipRefineLevel Read_EquipRefineLevel(BinaryReader reader) { return Read_Struct<EquipRefineLevel>(reader); }
         public static void Write_EquipRefineLevel(BinaryWriter writer, EquipRefineLevel value) { Write_Struct(writer, value); }
         public static List<EquipRefineLevel> ReadList_EquipRefineLevel(BinaryReader reader) { return ReadList_Struct<EquipRefineLevel>(reader); }
@@ -70,10 +138,30 @@ namespace Network.Messages
         public static void Write_EquipUpStarInfo(BinaryWriter writer, EquipUpStarInfo value) { Write_Struct(writer, value); }
         public static List<EquipUpStarInfo> ReadList_EquipUpStarInfo(BinaryReader reader) { return ReadList_Struct<EquipUpStarInfo>(reader); }
         public static void WriteList_EquipUpStarInfo(BinaryWriter writer, List<EquipUpStarInfo> list) { WriteList_Struct(writer, list); }
+        public static ExchangeRequireInfo Read_ExchangeRequireInfo(BinaryReader reader) { return Read_Struct<ExchangeRequireInfo>(reader); }
+        public static void Write_ExchangeRequireInfo(BinaryWriter writer, ExchangeRequireInfo value) { Write_Struct(writer, value); }
+        public static List<ExchangeRequireInfo> ReadList_ExchangeRequireInfo(BinaryReader reader) { return ReadList_Struct<ExchangeRequireInfo>(reader); }
+        public static void WriteList_ExchangeRequireInfo(BinaryWriter writer, List<ExchangeRequireInfo> list) { WriteList_Struct(writer, list); }
         public static FarmingPet Read_FarmingPet(BinaryReader reader) { return Read_Struct<FarmingPet>(reader); }
         public static void Write_FarmingPet(BinaryWriter writer, FarmingPet value) { Write_Struct(writer, value); }
         public static List<FarmingPet> ReadList_FarmingPet(BinaryReader reader) { return ReadList_Struct<FarmingPet>(reader); }
         public static void WriteList_FarmingPet(BinaryWriter writer, List<FarmingPet> list) { WriteList_Struct(writer, list); }
+        public static FashionInfo Read_FashionInfo(BinaryReader reader) { return Read_Struct<FashionInfo>(reader); }
+        public static void Write_FashionInfo(BinaryWriter writer, FashionInfo value) { Write_Struct(writer, value); }
+        public static List<FashionInfo> ReadList_FashionInfo(BinaryReader reader) { return ReadList_Struct<FashionInfo>(reader); }
+        public static void WriteList_FashionInfo(BinaryWriter writer, List<FashionInfo> list) { WriteList_Struct(writer, list); }
+        public static FloatingAward Read_FloatingAward(BinaryReader reader) { return Read_Struct<FloatingAward>(reader); }
+        public static void Write_FloatingAward(BinaryWriter writer, FloatingAward value) { Write_Struct(writer, value); }
+        public static List<FloatingAward> ReadList_FloatingAward(BinaryReader reader) { return ReadList_Struct<FloatingAward>(reader); }
+        public static void WriteList_FloatingAward(BinaryWriter writer, List<FloatingAward> list) { WriteList_Struct(writer, list); }
+        public static FloatingRewardInfo Read_FloatingRewardInfo(BinaryReader reader) { return Read_Struct<FloatingRewardInfo>(reader); }
+        public static void Write_FloatingRewardInfo(BinaryWriter writer, FloatingRewardInfo value) { Write_Struct(writer, value); }
+        public static List<FloatingRewardInfo> ReadList_FloatingRewardInfo(BinaryReader reader) { return ReadList_Struct<FloatingRewardInfo>(reader); }
+        public static void WriteList_FloatingRewardInfo(BinaryWriter writer, List<FloatingRewardInfo> list) { WriteList_Struct(writer, list); }
+        public static Friend2InfoBase Read_Friend2InfoBase(BinaryReader reader) { return Read_Struct<Friend2InfoBase>(reader); }
+        public static void Write_Friend2InfoBase(BinaryWriter writer, Friend2InfoBase value) { Write_Struct(writer, value); }
+        public static List<Friend2InfoBase> ReadList_Friend2InfoBase(BinaryReader reader) { return ReadList_Struct<Friend2InfoBase>(reader); }
+        public static void WriteList_Friend2InfoBase(BinaryWriter writer, List<Friend2InfoBase> list) { WriteList_Struct(writer, list); }
         public static Friend2InfoCross Read_Friend2InfoCross(BinaryReader reader) { return Read_Struct<Friend2InfoCross>(reader); }
         public static void Write_Friend2InfoCross(BinaryWriter writer, Friend2InfoCross value) { Write_Struct(writer, value); }
         public static List<Friend2InfoCross> ReadList_Friend2InfoCross(BinaryReader reader) { return ReadList_Struct<Friend2InfoCross>(reader); }
@@ -102,22 +190,122 @@ namespace Network.Messages
         public static void Write_GS2U_AttackResultHandled(BinaryWriter writer, GS2U_AttackResultHandled value) { Write_Struct(writer, value); }
         public static List<GS2U_AttackResultHandled> ReadList_GS2U_AttackResultHandled(BinaryReader reader) { return ReadList_Struct<GS2U_AttackResultHandled>(reader); }
         public static void WriteList_GS2U_AttackResultHandled(BinaryWriter writer, List<GS2U_AttackResultHandled> list) { WriteList_Struct(writer, list); }
+        public static GainCoinInfo Read_GainCoinInfo(BinaryReader reader) { return Read_Struct<GainCoinInfo>(reader); }
+        public static void Write_GainCoinInfo(BinaryWriter writer, GainCoinInfo value) { Write_Struct(writer, value); }
+        public static List<GainCoinInfo> ReadList_GainCoinInfo(BinaryReader reader) { return ReadList_Struct<GainCoinInfo>(reader); }
+        public static void WriteList_GainCoinInfo(BinaryWriter writer, List<GainCoinInfo> list) { WriteList_Struct(writer, list); }
+        public static GainGoodsInfo Read_GainGoodsInfo(BinaryReader reader) { return Read_Struct<GainGoodsInfo>(reader); }
+        public static void Write_GainGoodsInfo(BinaryWriter writer, GainGoodsInfo value) { Write_Struct(writer, value); }
+        public static List<GainGoodsInfo> ReadList_GainGoodsInfo(BinaryReader reader) { return ReadList_Struct<GainGoodsInfo>(reader); }
+        public static void WriteList_GainGoodsInfo(BinaryWriter writer, List<GainGoodsInfo> list) { WriteList_Struct(writer, list); }
         public static GameServerInfo Read_GameServerInfo(BinaryReader reader) { return Read_Struct<GameServerInfo>(reader); }
         public static void Write_GameServerInfo(BinaryWriter writer, GameServerInfo value) { Write_Struct(writer, value); }
         public static List<GameServerInfo> ReadList_GameServerInfo(BinaryReader reader) { return ReadList_Struct<GameServerInfo>(reader); }
         public static void WriteList_GameServerInfo(BinaryWriter writer, List<GameServerInfo> list) { WriteList_Struct(writer, list); }
+        public static GemEmbedInfo Read_GemEmbedInfo(BinaryReader reader) { return Read_Struct<GemEmbedInfo>(reader); }
+        public static void Write_GemEmbedInfo(BinaryWriter writer, GemEmbedInfo value) { Write_Struct(writer, value); }
+        public static List<GemEmbedInfo> ReadList_GemEmbedInfo(BinaryReader reader) { return ReadList_Struct<GemEmbedInfo>(reader); }
+        public static void WriteList_GemEmbedInfo(BinaryWriter writer, List<GemEmbedInfo> list) { WriteList_Struct(writer, list); }
+        public static GiftHistory Read_GiftHistory(BinaryReader reader) { return Read_Struct<GiftHistory>(reader); }
+        public static void Write_GiftHistory(BinaryWriter writer, GiftHistory value) { Write_Struct(writer, value); }
+        public static List<GiftHistory> ReadList_GiftHistory(BinaryReader reader) { return ReadList_Struct<GiftHistory>(reader); }
+        public static void WriteList_GiftHistory(BinaryWriter writer, List<GiftHistory> list) { WriteList_Struct(writer, list); }
+        public static GiftHistoryInfo Read_GiftHistoryInfo(BinaryReader reader) { return Read_Struct<GiftHistoryInfo>(reader); }
+        public static void Write_GiftHistoryInfo(BinaryWriter writer, GiftHistoryInfo value) { Write_Struct(writer, value); }
+        public static List<GiftHistoryInfo> ReadList_GiftHistoryInfo(BinaryReader reader) { return ReadList_Struct<GiftHistoryInfo>(reader); }
+        public static void WriteList_GiftHistoryInfo(BinaryWriter writer, List<GiftHistoryInfo> list) { WriteList_Struct(writer, list); }
         public static GivingFurniTrue Read_GivingFurniTrue(BinaryReader reader) { return Read_Struct<GivingFurniTrue>(reader); }
         public static void Write_GivingFurniTrue(BinaryWriter writer, GivingFurniTrue value) { Write_Struct(writer, value); }
         public static List<GivingFurniTrue> ReadList_GivingFurniTrue(BinaryReader reader) { return ReadList_Struct<GivingFurniTrue>(reader); }
         public static void WriteList_GivingFurniTrue(BinaryWriter writer, List<GivingFurniTrue> list) { WriteList_Struct(writer, list); }
+        public static GodWeaponInfo Read_GodWeaponInfo(BinaryReader reader) { return Read_Struct<GodWeaponInfo>(reader); }
+        public static void Write_GodWeaponInfo(BinaryWriter writer, GodWeaponInfo value) { Write_Struct(writer, value); }
+        public static List<GodWeaponInfo> ReadList_GodWeaponInfo(BinaryReader reader) { return ReadList_Struct<GodWeaponInfo>(reader); }
+        public static void WriteList_GodWeaponInfo(BinaryWriter writer, List<GodWeaponInfo> list) { WriteList_Struct(writer, list); }
+        public static GroupBuyCountInfo Read_GroupBuyCountInfo(BinaryReader reader) { return Read_Struct<GroupBuyCountInfo>(reader); }
+        public static void Write_GroupBuyCountInfo(BinaryWriter writer, GroupBuyCountInfo value) { Write_Struct(writer, value); }
+        public static List<GroupBuyCountInfo> ReadList_GroupBuyCountInfo(BinaryReader reader) { return ReadList_Struct<GroupBuyCountInfo>(reader); }
+        public static void WriteList_GroupBuyCountInfo(BinaryWriter writer, List<GroupBuyCountInfo> list) { WriteList_Struct(writer, list); }
+        public static GroupBuyGoodsInfo Read_GroupBuyGoodsInfo(BinaryReader reader) { return Read_Struct<GroupBuyGoodsInfo>(reader); }
+        public static void Write_GroupBuyGoodsInfo(BinaryWriter writer, GroupBuyGoodsInfo value) { Write_Struct(writer, value); }
+        public static List<GroupBuyGoodsInfo> ReadList_GroupBuyGoodsInfo(BinaryReader reader) { return ReadList_Struct<GroupBuyGoodsInfo>(reader); }
+        public static void WriteList_GroupBuyGoodsInfo(BinaryWriter writer, List<GroupBuyGoodsInfo> list) { WriteList_Struct(writer, list); }
+        public static GroupBuyPersonalInfo Read_GroupBuyPersonalInfo(BinaryReader reader) { return Read_Struct<GroupBuyPersonalInfo>(reader); }
+        public static void Write_GroupBuyPersonalInfo(BinaryWriter writer, GroupBuyPersonalInfo value) { Write_Struct(writer, value); }
+        public static List<GroupBuyPersonalInfo> ReadList_GroupBuyPersonalInfo(BinaryReader reader) { return ReadList_Struct<GroupBuyPersonalInfo>(reader); }
+        public static void WriteList_GroupBuyPersonalInfo(BinaryWriter writer, List<GroupBuyPersonalInfo> list) { WriteList_Struct(writer, list); }
+        public static GroupBuyRewardInfo Read_GroupBuyRewardInfo(BinaryReader reader) { return Read_Struct<GroupBuyRewardInfo>(reader); }
+        public static void Write_GroupBuyRewardInfo(BinaryWriter writer, GroupBuyRewardInfo value) { Write_Struct(writer, value); }
+        public static List<GroupBuyRewardInfo> ReadList_GroupBuyRewardInfo(BinaryReader reader) { return ReadList_Struct<GroupBuyRewardInfo>(reader); }
+        public static void WriteList_GroupBuyRewardInfo(BinaryWriter writer, List<GroupBuyRewardInfo> list) { WriteList_Struct(writer, list); }
+        public static GuildBattleInfo Read_GuildBattleInfo(BinaryReader reader) { return Read_Struct<GuildBattleInfo>(reader); }
+        public static void Write_GuildBattleInfo(BinaryWriter writer, GuildBattleInfo value) { Write_Struct(writer, value); }
+        public static List<GuildBattleInfo> ReadList_GuildBattleInfo(BinaryReader reader) { return ReadList_Struct<GuildBattleInfo>(reader); }
+        public static void WriteList_GuildBattleInfo(BinaryWriter writer, List<GuildBattleInfo> list) { WriteList_Struct(writer, list); }
+        public static GuildBossFastRecord Read_GuildBossFastRecord(BinaryReader reader) { return Read_Struct<GuildBossFastRecord>(reader); }
+        public static void Write_GuildBossFastRecord(BinaryWriter writer, GuildBossFastRecord value) { Write_Struct(writer, value); }
+        public static List<GuildBossFastRecord> ReadList_GuildBossFastRecord(BinaryReader reader) { return ReadList_Struct<GuildBossFastRecord>(reader); }
+        public static void WriteList_GuildBossFastRecord(BinaryWriter writer, List<GuildBossFastRecord> list) { WriteList_Struct(writer, list); }
+        public static GuildFastrecord Read_GuildFastrecord(BinaryReader reader) { return Read_Struct<GuildFastrecord>(reader); }
+        public static void Write_GuildFastrecord(BinaryWriter writer, GuildFastrecord value) { Write_Struct(writer, value); }
+        public static List<GuildFastrecord> ReadList_GuildFastrecord(BinaryReader reader) { return ReadList_Struct<GuildFastrecord>(reader); }
+        public static void WriteList_GuildFastrecord(BinaryWriter writer, List<GuildFastrecord> list) { WriteList_Struct(writer, list); }
+        public static GuildHurtList Read_GuildHurtList(BinaryReader reader) { return Read_Struct<GuildHurtList>(reader); }
+        public static void Write_GuildHurtList(BinaryWriter writer, GuildHurtList value) { Write_Struct(writer, value); }
+        public static List<GuildHurtList> ReadList_GuildHurtList(BinaryReader reader) { return ReadList_Struct<GuildHurtList>(reader); }
+        public static void WriteList_GuildHurtList(BinaryWriter writer, List<GuildHurtList> list) { WriteList_Struct(writer, list); }
+        public static HomeAreaInfo Read_HomeAreaInfo(BinaryReader reader) { return Read_Struct<HomeAreaInfo>(reader); }
+        public static void Write_HomeAreaInfo(BinaryWriter writer, HomeAreaInfo value) { Write_Struct(writer, value); }
+        public static List<HomeAreaInfo> ReadList_HomeAreaInfo(BinaryReader reader) { return ReadList_Struct<HomeAreaInfo>(reader); }
+        public static void WriteList_HomeAreaInfo(BinaryWriter writer, List<HomeAreaInfo> list) { WriteList_Struct(writer, list); }
         public static HomeLayoutInfo Read_HomeLayoutInfo(BinaryReader reader) { return Read_Struct<HomeLayoutInfo>(reader); }
         public static void Write_HomeLayoutInfo(BinaryWriter writer, HomeLayoutInfo value) { Write_Struct(writer, value); }
         public static List<HomeLayoutInfo> ReadList_HomeLayoutInfo(BinaryReader reader) { return ReadList_Struct<HomeLayoutInfo>(reader); }
         public static void WriteList_HomeLayoutInfo(BinaryWriter writer, List<HomeLayoutInfo> list) { WriteList_Struct(writer, list); }
+        public static HomeVisit Read_HomeVisit(BinaryReader reader) { return Read_Struct<HomeVisit>(reader); }
+        public static void Write_HomeVisit(BinaryWriter writer, HomeVisit value) { Write_Struct(writer, value); }
+        public static List<HomeVisit> ReadList_HomeVisit(BinaryReader reader) { return ReadList_Struct<HomeVisit>(reader); }
+        public static void WriteList_HomeVisit(BinaryWriter writer, List<HomeVisit> list) { WriteList_Struct(writer, list); }
+        public static IdentityPicInfo Read_IdentityPicInfo(BinaryReader reader) { return Read_Struct<IdentityPicInfo>(reader); }
+        public static void Write_IdentityPicInfo(BinaryWriter writer, IdentityPicInfo value) { Write_Struct(writer, value); }
+        public static List<IdentityPicInfo> ReadList_IdentityPicInfo(BinaryReader reader) { return ReadList_Struct<IdentityPicInfo>(reader); }
+        public static void WriteList_IdentityPicInfo(BinaryWriter writer, List<IdentityPicInfo> list) { WriteList_Struct(writer, list); }
+        public static KingBattleEquipInfo Read_KingBattleEquipInfo(BinaryReader reader) { return Read_Struct<KingBattleEquipInfo>(reader); }
+        public static void Write_KingBattleEquipInfo(BinaryWriter writer, KingBattleEquipInfo value) { Write_Struct(writer, value); }
+        public static List<KingBattleEquipInfo> ReadList_KingBattleEquipInfo(BinaryReader reader) { return ReadList_Struct<KingBattleEquipInfo>(reader); }
+        public static void WriteList_KingBattleEquipInfo(BinaryWriter writer, List<KingBattleEquipInfo> list) { WriteList_Struct(writer, list); }
+        public static LBSRole Read_LBSRole(BinaryReader reader) { return Read_Struct<LBSRole>(reader); }
+        public static void Write_LBSRole(BinaryWriter writer, LBSRole value) { Write_Struct(writer, value); }
+        public static List<LBSRole> ReadList_LBSRole(BinaryReader reader) { return ReadList_Struct<LBSRole>(reader); }
+        public static void WriteList_LBSRole(BinaryWriter writer, List<LBSRole> list) { WriteList_Struct(writer, list); }
+        public static LifeSkillInfo Read_LifeSkillInfo(BinaryReader reader) { return Read_Struct<LifeSkillInfo>(reader); }
+        public static void Write_LifeSkillInfo(BinaryWriter writer, LifeSkillInfo value) { Write_Struct(writer, value); }
+        public static List<LifeSkillInfo> ReadList_LifeSkillInfo(BinaryReader reader) { return ReadList_Struct<LifeSkillInfo>(reader); }
+        public static void WriteList_LifeSkillInfo(BinaryWriter writer, List<LifeSkillInfo> list) { WriteList_Struct(writer, list); }
+        public static LookFashionData Read_LookFashionData(BinaryReader reader) { return Read_Struct<LookFashionData>(reader); }
+        public static void Write_LookFashionData(BinaryWriter writer, LookFashionData value) { Write_Struct(writer, value); }
+        public static List<LookFashionData> ReadList_LookFashionData(BinaryReader reader) { return ReadList_Struct<LookFashionData>(reader); }
+        public static void WriteList_LookFashionData(BinaryWriter writer, List<LookFashionData> list) { WriteList_Struct(writer, list); }
+        public static LookInfoItem Read_LookInfoItem(BinaryReader reader) { return Read_Struct<LookInfoItem>(reader); }
+        public static void Write_LookInfoItem(BinaryWriter writer, LookInfoItem value) { Write_Struct(writer, value); }
+        public static List<LookInfoItem> ReadList_LookInfoItem(BinaryReader reader) { return ReadList_Struct<LookInfoItem>(reader); }
+        public static void WriteList_LookInfoItem(BinaryWriter writer, List<LookInfoItem> list) { WriteList_Struct(writer, list); }
+        public static LookInfoMonster Read_LookInfoMonster(BinaryReader reader) { return Read_Struct<LookInfoMonster>(reader); }
+        public static void Write_LookInfoMonster(BinaryWriter writer, LookInfoMonster value) { Write_Struct(writer, value); }
+        public static List<LookInfoMonster> ReadList_LookInfoMonster(BinaryReader reader) { return ReadList_Struct<LookInfoMonster>(reader); }
+        public static void WriteList_LookInfoMonster(BinaryWriter writer, List<LookInfoMonster> list) { WriteList_Struct(writer, list); }
         public static LookInfoNpc Read_LookInfoNpc(BinaryReader reader) { return Read_Struct<LookInfoNpc>(reader); }
         public static void Write_LookInfoNpc(BinaryWriter writer, LookInfoNpc value) { Write_Struct(writer, value); }
         public static List<LookInfoNpc> ReadList_LookInfoNpc(BinaryReader reader) { return ReadList_Struct<LookInfoNpc>(reader); }
         public static void WriteList_LookInfoNpc(BinaryWriter writer, List<LookInfoNpc> list) { WriteList_Struct(writer, list); }
+        public static LoopTaskStateInfo Read_LoopTaskStateInfo(BinaryReader reader) { return Read_Struct<LoopTaskStateInfo>(reader); }
+        public static void Write_LoopTaskStateInfo(BinaryWriter writer, LoopTaskStateInfo value) { Write_Struct(writer, value); }
+        public static List<LoopTaskStateInfo> ReadList_LoopTaskStateInfo(BinaryReader reader) { return ReadList_Struct<LoopTaskStateInfo>(reader); }
+        public static void WriteList_LoopTaskStateInfo(BinaryWriter writer, List<LoopTaskStateInfo> list) { WriteList_Struct(writer, list); }
+        public static LotteryAwardItem Read_LotteryAwardItem(BinaryReader reader) { return Read_Struct<LotteryAwardItem>(reader); }
+        public static void Write_LotteryAwardItem(BinaryWriter writer, LotteryAwardItem value) { Write_Struct(writer, value); }
+        public static List<LotteryAwardItem> ReadList_LotteryAwardItem(BinaryReader reader) { return ReadList_Struct<LotteryAwardItem>(reader); }
+        public static void WriteList_LotteryAwardItem(BinaryWriter writer, List<LotteryAwardItem> list) { WriteList_Struct(writer, list); }
         public static LotteryItem Read_LotteryItem(BinaryReader reader) { return Read_Struct<LotteryItem>(reader); }
         public static void Write_LotteryItem(BinaryWriter writer, LotteryItem value) { Write_Struct(writer, value); }
         public static List<LotteryItem> ReadList_LotteryItem(BinaryReader reader) { return ReadList_Struct<LotteryItem>(reader); }
@@ -126,14 +314,62 @@ namespace Network.Messages
         public static void Write_MD5(BinaryWriter writer, MD5 value) { Write_Struct(writer, value); }
         public static List<MD5> ReadList_MD5(BinaryReader reader) { return ReadList_Struct<MD5>(reader); }
         public static void WriteList_MD5(BinaryWriter writer, List<MD5> list) { WriteList_Struct(writer, list); }
+        public static MallInfo Read_MallInfo(BinaryReader reader) { return Read_Struct<MallInfo>(reader); }
+        public static void Write_MallInfo(BinaryWriter writer, MallInfo value) { Write_Struct(writer, value); }
+        public static List<MallInfo> ReadList_MallInfo(BinaryReader reader) { return ReadList_Struct<MallInfo>(reader); }
+        public static void WriteList_MallInfo(BinaryWriter writer, List<MallInfo> list) { WriteList_Struct(writer, list); }
+        public static MapLineInfo Read_MapLineInfo(BinaryReader reader) { return Read_Struct<MapLineInfo>(reader); }
+        public static void Write_MapLineInfo(BinaryWriter writer, MapLineInfo value) { Write_Struct(writer, value); }
+        public static List<MapLineInfo> ReadList_MapLineInfo(BinaryReader reader) { return ReadList_Struct<MapLineInfo>(reader); }
+        public static void WriteList_MapLineInfo(BinaryWriter writer, List<MapLineInfo> list) { WriteList_Struct(writer, list); }
+        public static MoneyChanges Read_MoneyChanges(BinaryReader reader) { return Read_Struct<MoneyChanges>(reader); }
+        public static void Write_MoneyChanges(BinaryWriter writer, MoneyChanges value) { Write_Struct(writer, value); }
+        public static List<MoneyChanges> ReadList_MoneyChanges(BinaryReader reader) { return ReadList_Struct<MoneyChanges>(reader); }
+        public static void WriteList_MoneyChanges(BinaryWriter writer, List<MoneyChanges> list) { WriteList_Struct(writer, list); }
         public static MonsterBook Read_MonsterBook(BinaryReader reader) { return Read_Struct<MonsterBook>(reader); }
         public static void Write_MonsterBook(BinaryWriter writer, MonsterBook value) { Write_Struct(writer, value); }
         public static List<MonsterBook> ReadList_MonsterBook(BinaryReader reader) { return ReadList_Struct<MonsterBook>(reader); }
         public static void WriteList_MonsterBook(BinaryWriter writer, List<MonsterBook> list) { WriteList_Struct(writer, list); }
+        public static MonsterPosInfo Read_MonsterPosInfo(BinaryReader reader) { return Read_Struct<MonsterPosInfo>(reader); }
+        public static void Write_MonsterPosInfo(BinaryWriter writer, MonsterPosInfo value) { Write_Struct(writer, value); }
+        public static List<MonsterPosInfo> ReadList_MonsterPosInfo(BinaryReader reader) { return ReadList_Struct<MonsterPosInfo>(reader); }
+        public static void WriteList_MonsterPosInfo(BinaryWriter writer, List<MonsterPosInfo> list) { WriteList_Struct(writer, list); }
+        public static NameTable Read_NameTable(BinaryReader reader) { return Read_Struct<NameTable>(reader); }
+        public static void Write_NameTable(BinaryWriter writer, NameTable value) { Write_Struct(writer, value); }
+        public static List<NameTable> ReadList_NameTable(BinaryReader reader) { return ReadList_Struct<NameTable>(reader); }
+        public static void WriteList_NameTable(BinaryWriter writer, List<NameTable> list) { WriteList_Struct(writer, list); }
+        public static NearTeamInfo Read_NearTeamInfo(BinaryReader reader) { return Read_Struct<NearTeamInfo>(reader); }
+        public static void Write_NearTeamInfo(BinaryWriter writer, NearTeamInfo value) { Write_Struct(writer, value); }
+        public static List<NearTeamInfo> ReadList_NearTeamInfo(BinaryReader reader) { return ReadList_Struct<NearTeamInfo>(reader); }
+        public static void WriteList_NearTeamInfo(BinaryWriter writer, List<NearTeamInfo> list) { WriteList_Struct(writer, list); }
         public static NormalItemInfo Read_NormalItemInfo(BinaryReader reader) { return Read_Struct<NormalItemInfo>(reader); }
         public static void Write_NormalItemInfo(BinaryWriter writer, NormalItemInfo value) { Write_Struct(writer, value); }
         public static List<NormalItemInfo> ReadList_NormalItemInfo(BinaryReader reader) { return ReadList_Struct<NormalItemInfo>(reader); }
         public static void WriteList_NormalItemInfo(BinaryWriter writer, List<NormalItemInfo> list) { WriteList_Struct(writer, list); }
+        public static NotTeamMemberInfo Read_NotTeamMemberInfo(BinaryReader reader) { return Read_Struct<NotTeamMemberInfo>(reader); }
+        public static void Write_NotTeamMemberInfo(BinaryWriter writer, NotTeamMemberInfo value) { Write_Struct(writer, value); }
+        public static List<NotTeamMemberInfo> ReadList_NotTeamMemberInfo(BinaryReader reader) { return ReadList_Struct<NotTeamMemberInfo>(reader); }
+        public static void WriteList_NotTeamMemberInfo(BinaryWriter writer, List<NotTeamMemberInfo> list) { WriteList_Struct(writer, list); }
+        public static NoticeInfo Read_NoticeInfo(BinaryReader reader) { return Read_Struct<NoticeInfo>(reader); }
+        public static void Write_NoticeInfo(BinaryWriter writer, NoticeInfo value) { Write_Struct(writer, value); }
+        public static List<NoticeInfo> ReadList_NoticeInfo(BinaryReader reader) { return ReadList_Struct<NoticeInfo>(reader); }
+        public static void WriteList_NoticeInfo(BinaryWriter writer, List<NoticeInfo> list) { WriteList_Struct(writer, list); }
+        public static NpcTitleInfo Read_NpcTitleInfo(BinaryReader reader) { return Read_Struct<NpcTitleInfo>(reader); }
+        public static void Write_NpcTitleInfo(BinaryWriter writer, NpcTitleInfo value) { Write_Struct(writer, value); }
+        public static List<NpcTitleInfo> ReadList_NpcTitleInfo(BinaryReader reader) { return ReadList_Struct<NpcTitleInfo>(reader); }
+        public static void WriteList_NpcTitleInfo(BinaryWriter writer, List<NpcTitleInfo> list) { WriteList_Struct(writer, list); }
+        public static OnlineMemberSnapshot Read_OnlineMemberSnapshot(BinaryReader reader) { return Read_Struct<OnlineMemberSnapshot>(reader); }
+        public static void Write_OnlineMemberSnapshot(BinaryWriter writer, OnlineMemberSnapshot value) { Write_Struct(writer, value); }
+        public static List<OnlineMemberSnapshot> ReadList_OnlineMemberSnapshot(BinaryReader reader) { return ReadList_Struct<OnlineMemberSnapshot>(reader); }
+        public static void WriteList_OnlineMemberSnapshot(BinaryWriter writer, List<OnlineMemberSnapshot> list) { WriteList_Struct(writer, list); }
+        public static OpenSlotInfo Read_OpenSlotInfo(BinaryReader reader) { return Read_Struct<OpenSlotInfo>(reader); }
+        public static void Write_OpenSlotInfo(BinaryWriter writer, OpenSlotInfo value) { Write_Struct(writer, value); }
+        public static List<OpenSlotInfo> ReadList_OpenSlotInfo(BinaryReader reader) { return ReadList_Struct<OpenSlotInfo>(reader); }
+        public static void WriteList_OpenSlotInfo(BinaryWriter writer, List<OpenSlotInfo> list) { WriteList_Struct(writer, list); }
+        public static PetAssistInfo Read_PetAssistInfo(BinaryReader reader) { return Read_Struct<PetAssistInfo>(reader); }
+        public static void Write_PetAssistInfo(BinaryWriter writer, PetAssistInfo value) { Write_Struct(writer, value); }
+        public static List<PetAssistInfo> ReadList_PetAssistInfo(BinaryReader reader) { return ReadList_Struct<PetAssistInfo>(reader); }
+        public static void WriteList_PetAssistInfo(BinaryWriter writer, List<PetAssistInfo> list) { WriteList_Struct(writer, list); }
         public static PetBaseInfo Read_PetBaseInfo(BinaryReader reader) { return Read_Struct<PetBaseInfo>(reader); }
         public static void Write_PetBaseInfo(BinaryWriter writer, PetBaseInfo value) { Write_Struct(writer, value); }
         public static List<PetBaseInfo> ReadList_PetBaseInfo(BinaryReader reader) { return ReadList_Struct<PetBaseInfo>(reader); }
@@ -142,6 +378,10 @@ namespace Network.Messages
         public static void Write_PetEquipInfo(BinaryWriter writer, PetEquipInfo value) { Write_Struct(writer, value); }
         public static List<PetEquipInfo> ReadList_PetEquipInfo(BinaryReader reader) { return ReadList_Struct<PetEquipInfo>(reader); }
         public static void WriteList_PetEquipInfo(BinaryWriter writer, List<PetEquipInfo> list) { WriteList_Struct(writer, list); }
+        public static PetListInfo Read_PetListInfo(BinaryReader reader) { return Read_Struct<PetListInfo>(reader); }
+        public static void Write_PetListInfo(BinaryWriter writer, PetListInfo value) { Write_Struct(writer, value); }
+        public static List<PetListInfo> ReadList_PetListInfo(BinaryReader reader) { return ReadList_Struct<PetListInfo>(reader); }
+        public static void WriteList_PetListInfo(BinaryWriter writer, List<PetListInfo> list) { WriteList_Struct(writer, list); }
         public static PetSkillBaseInfo Read_PetSkillBaseInfo(BinaryReader reader) { return Read_Struct<PetSkillBaseInfo>(reader); }
         public static void Write_PetSkillBaseInfo(BinaryWriter writer, PetSkillBaseInfo value) { Write_Struct(writer, value); }
         public static List<PetSkillBaseInfo> ReadList_PetSkillBaseInfo(BinaryReader reader) { return ReadList_Struct<PetSkillBaseInfo>(reader); }
@@ -154,18 +394,78 @@ namespace Network.Messages
         public static void Write_PetTerritoryInfo(BinaryWriter writer, PetTerritoryInfo value) { Write_Struct(writer, value); }
         public static List<PetTerritoryInfo> ReadList_PetTerritoryInfo(BinaryReader reader) { return ReadList_Struct<PetTerritoryInfo>(reader); }
         public static void WriteList_PetTerritoryInfo(BinaryWriter writer, List<PetTerritoryInfo> list) { WriteList_Struct(writer, list); }
+        public static Picture_notice Read_Picture_notice(BinaryReader reader) { return Read_Struct<Picture_notice>(reader); }
+        public static void Write_Picture_notice(BinaryWriter writer, Picture_notice value) { Write_Struct(writer, value); }
+        public static List<Picture_notice> ReadList_Picture_notice(BinaryReader reader) { return ReadList_Struct<Picture_notice>(reader); }
+        public static void WriteList_Picture_notice(BinaryWriter writer, List<Picture_notice> list) { WriteList_Struct(writer, list); }
         public static Plant Read_Plant(BinaryReader reader) { return Read_Struct<Plant>(reader); }
         public static void Write_Plant(BinaryWriter writer, Plant value) { Write_Struct(writer, value); }
         public static List<Plant> ReadList_Plant(BinaryReader reader) { return ReadList_Struct<Plant>(reader); }
         public static void WriteList_Plant(BinaryWriter writer, List<Plant> list) { WriteList_Struct(writer, list); }
-        public static PlantOperate Read_PlantOperate(BinaryReader reader) { return Read_Struct<PlantOperate>(reader); }
-        public static void Write_PlantOperate(BinaryWriter writer, PlantOperate value) { Write_Struct(writer, value); }
-        public static List<PlantOperate> ReadList_PlantOperate(BinaryReader reader) { return ReadList_Struct<PlantOperate>(reader); }
-        public static void WriteList_PlantOperate(BinaryWriter writer, List<PlantOperate> list) { WriteList_Struct(writer, list); }
+        public static PlayerDailyCount Read_PlayerDailyCount(BinaryReader reader) { return Read_Struct<PlayerDailyCount>(reader); }
+        public static void Write_PlayerDailyCount(BinaryWriter writer, PlayerDailyCount value) { Write_Struct(writer, value); }
+        public static List<PlayerDailyCount> ReadList_PlayerDailyCount(BinaryReader reader) { return ReadList_Struct<PlayerDailyCount>(reader); }
+        public static void WriteList_PlayerDailyCount(BinaryWriter writer, List<PlayerDailyCount> list) { WriteList_Struct(writer, list); }
+        public static PlayerEquip Read_PlayerEquip(BinaryReader reader) { return Read_Struct<PlayerEquip>(reader); }
+        public static void Write_PlayerEquip(BinaryWriter writer, PlayerEquip value) { Write_Struct(writer, value); }
+        public static List<PlayerEquip> ReadList_PlayerEquip(BinaryReader reader) { return ReadList_Struct<PlayerEquip>(reader); }
+        public static void WriteList_PlayerEquip(BinaryWriter writer, List<PlayerEquip> list) { WriteList_Struct(writer, list); }
+        public static PlayerEquipLevel Read_PlayerEquipLevel(BinaryReader reader) { return Read_Struct<PlayerEquipLevel>(reader); }
+        public static void Write_PlayerEquipLevel(BinaryWriter writer, PlayerEquipLevel value) { Write_Struct(writer, value); }
+        public static List<PlayerEquipLevel> ReadList_PlayerEquipLevel(BinaryReader reader) { return ReadList_Struct<PlayerEquipLevel>(reader); }
+        public static void WriteList_PlayerEquipLevel(BinaryWriter writer, List<PlayerEquipLevel> list) { WriteList_Struct(writer, list); }
+        public static PropInfo Read_PropInfo(BinaryReader reader) { return Read_Struct<PropInfo>(reader); }
+        public static void Write_PropInfo(BinaryWriter writer, PropInfo value) { Write_Struct(writer, value); }
+        public static List<PropInfo> ReadList_PropInfo(BinaryReader reader) { return ReadList_Struct<PropInfo>(reader); }
+        public static void WriteList_PropInfo(BinaryWriter writer, List<PropInfo> list) { WriteList_Struct(writer, list); }
+        public static PveItem Read_PveItem(BinaryReader reader) { return Read_Struct<PveItem>(reader); }
+        public static void Write_PveItem(BinaryWriter writer, PveItem value) { Write_Struct(writer, value); }
+        public static List<PveItem> ReadList_PveItem(BinaryReader reader) { return ReadList_Struct<PveItem>(reader); }
+        public static void WriteList_PveItem(BinaryWriter writer, List<PveItem> list) { WriteList_Struct(writer, list); }
+        public static QueryTradeInfo Read_QueryTradeInfo(BinaryReader reader) { return Read_Struct<QueryTradeInfo>(reader); }
+        public static void Write_QueryTradeInfo(BinaryWriter writer, QueryTradeInfo value) { Write_Struct(writer, value); }
+        public static List<QueryTradeInfo> ReadList_QueryTradeInfo(BinaryReader reader) { return ReadList_Struct<QueryTradeInfo>(reader); }
+        public static void WriteList_QueryTradeInfo(BinaryWriter writer, List<QueryTradeInfo> list) { WriteList_Struct(writer, list); }
+        public static RandProp Read_RandProp(BinaryReader reader) { return Read_Struct<RandProp>(reader); }
+        public static void Write_RandProp(BinaryWriter writer, RandProp value) { Write_Struct(writer, value); }
+        public static List<RandProp> ReadList_RandProp(BinaryReader reader) { return ReadList_Struct<RandProp>(reader); }
+        public static void WriteList_RandProp(BinaryWriter writer, List<RandProp> list) { WriteList_Struct(writer, list); }
+        public static RankInfo Read_RankInfo(BinaryReader reader) { return Read_Struct<RankInfo>(reader); }
+        public static void Write_RankInfo(BinaryWriter writer, RankInfo value) { Write_Struct(writer, value); }
+        public static List<RankInfo> ReadList_RankInfo(BinaryReader reader) { return ReadList_Struct<RankInfo>(reader); }
+        public static void WriteList_RankInfo(BinaryWriter writer, List<RankInfo> list) { WriteList_Struct(writer, list); }
+        public static RecastPosInfo Read_RecastPosInfo(BinaryReader reader) { return Read_Struct<RecastPosInfo>(reader); }
+        public static void Write_RecastPosInfo(BinaryWriter writer, RecastPosInfo value) { Write_Struct(writer, value); }
+        public static List<RecastPosInfo> ReadList_RecastPosInfo(BinaryReader reader) { return ReadList_Struct<RecastPosInfo>(reader); }
+        public static void WriteList_RecastPosInfo(BinaryWriter writer, List<RecastPosInfo> list) { WriteList_Struct(writer, list); }
+        public static RechargeGiftConfInfo Read_RechargeGiftConfInfo(BinaryReader reader) { return Read_Struct<RechargeGiftConfInfo>(reader); }
+        public static void Write_RechargeGiftConfInfo(BinaryWriter writer, RechargeGiftConfInfo value) { Write_Struct(writer, value); }
+        public static List<RechargeGiftConfInfo> ReadList_RechargeGiftConfInfo(BinaryReader reader) { return ReadList_Struct<RechargeGiftConfInfo>(reader); }
+        public static void WriteList_RechargeGiftConfInfo(BinaryWriter writer, List<RechargeGiftConfInfo> list) { WriteList_Struct(writer, list); }
+        public static RedEnvelopeBaseInfo Read_RedEnvelopeBaseInfo(BinaryReader reader) { return Read_Struct<RedEnvelopeBaseInfo>(reader); }
+        public static void Write_RedEnvelopeBaseInfo(BinaryWriter writer, RedEnvelopeBaseInfo value) { Write_Struct(writer, value); }
+        public static List<RedEnvelopeBaseInfo> ReadList_RedEnvelopeBaseInfo(BinaryReader reader) { return ReadList_Struct<RedEnvelopeBaseInfo>(reader); }
+        public static void WriteList_RedEnvelopeBaseInfo(BinaryWriter writer, List<RedEnvelopeBaseInfo> list) { WriteList_Struct(writer, list); }
+        public static RedEnvelopeData Read_RedEnvelopeData(BinaryReader reader) { return Read_Struct<RedEnvelopeData>(reader); }
+        public static void Write_RedEnvelopeData(BinaryWriter writer, RedEnvelopeData value) { Write_Struct(writer, value); }
+        public static List<RedEnvelopeData> ReadList_RedEnvelopeData(BinaryReader reader) { return ReadList_Struct<RedEnvelopeData>(reader); }
+        public static void WriteList_RedEnvelopeData(BinaryWriter writer, List<RedEnvelopeData> list) { WriteList_Struct(writer, list); }
+        public static ReferenceItem Read_ReferenceItem(BinaryReader reader) { return Read_Struct<ReferenceItem>(reader); }
+        public static void Write_ReferenceItem(BinaryWriter writer, ReferenceItem value) { Write_Struct(writer, value); }
+        public static List<ReferenceItem> ReadList_ReferenceItem(BinaryReader reader) { return ReadList_Struct<ReferenceItem>(reader); }
+        public static void WriteList_ReferenceItem(BinaryWriter writer, List<ReferenceItem> list) { WriteList_Struct(writer, list); }
+        public static ReferenceItemInfo Read_ReferenceItemInfo(BinaryReader reader) { return Read_Struct<ReferenceItemInfo>(reader); }
+        public static void Write_ReferenceItemInfo(BinaryWriter writer, ReferenceItemInfo value) { Write_Struct(writer, value); }
+        public static List<ReferenceItemInfo> ReadList_ReferenceItemInfo(BinaryReader reader) { return ReadList_Struct<ReferenceItemInfo>(reader); }
+        public static void WriteList_ReferenceItemInfo(BinaryWriter writer, List<ReferenceItemInfo> list) { WriteList_Struct(writer, list); }
         public static RidePlayerInfo Read_RidePlayerInfo(BinaryReader reader) { return Read_Struct<RidePlayerInfo>(reader); }
         public static void Write_RidePlayerInfo(BinaryWriter writer, RidePlayerInfo value) { Write_Struct(writer, value); }
         public static List<RidePlayerInfo> ReadList_RidePlayerInfo(BinaryReader reader) { return ReadList_Struct<RidePlayerInfo>(reader); }
         public static void WriteList_RidePlayerInfo(BinaryWriter writer, List<RidePlayerInfo> list) { WriteList_Struct(writer, list); }
+        public static RoleHeadPic Read_RoleHeadPic(BinaryReader reader) { return Read_Struct<RoleHeadPic>(reader); }
+        public static void Write_RoleHeadPic(BinaryWriter writer, RoleHeadPic value) { Write_Struct(writer, value); }
+        public static List<RoleHeadPic> ReadList_RoleHeadPic(BinaryReader reader) { return ReadList_Struct<RoleHeadPic>(reader); }
+        public static void WriteList_RoleHeadPic(BinaryWriter writer, List<RoleHeadPic> list) { WriteList_Struct(writer, list); }
         public static RuneInfo Read_RuneInfo(BinaryReader reader) { return Read_Struct<RuneInfo>(reader); }
         public static void Write_RuneInfo(BinaryWriter writer, RuneInfo value) { Write_Struct(writer, value); }
         public static List<RuneInfo> ReadList_RuneInfo(BinaryReader reader) { return ReadList_Struct<RuneInfo>(reader); }
@@ -174,10 +474,22 @@ namespace Network.Messages
         public static void Write_SC_ShopItem_Sync(BinaryWriter writer, SC_ShopItem_Sync value) { Write_Struct(writer, value); }
         public static List<SC_ShopItem_Sync> ReadList_SC_ShopItem_Sync(BinaryReader reader) { return ReadList_Struct<SC_ShopItem_Sync>(reader); }
         public static void WriteList_SC_ShopItem_Sync(BinaryWriter writer, List<SC_ShopItem_Sync> list) { WriteList_Struct(writer, list); }
+        public static SevenDayAimUpdate Read_SevenDayAimUpdate(BinaryReader reader) { return Read_Struct<SevenDayAimUpdate>(reader); }
+        public static void Write_SevenDayAimUpdate(BinaryWriter writer, SevenDayAimUpdate value) { Write_Struct(writer, value); }
+        public static List<SevenDayAimUpdate> ReadList_SevenDayAimUpdate(BinaryReader reader) { return ReadList_Struct<SevenDayAimUpdate>(reader); }
+        public static void WriteList_SevenDayAimUpdate(BinaryWriter writer, List<SevenDayAimUpdate> list) { WriteList_Struct(writer, list); }
+        public static SevenMissionData Read_SevenMissionData(BinaryReader reader) { return Read_Struct<SevenMissionData>(reader); }
+        public static void Write_SevenMissionData(BinaryWriter writer, SevenMissionData value) { Write_Struct(writer, value); }
+        public static List<SevenMissionData> ReadList_SevenMissionData(BinaryReader reader) { return ReadList_Struct<SevenMissionData>(reader); }
+        public static void WriteList_SevenMissionData(BinaryWriter writer, List<SevenMissionData> list) { WriteList_Struct(writer, list); }
         public static SignInInfo Read_SignInInfo(BinaryReader reader) { return Read_Struct<SignInInfo>(reader); }
         public static void Write_SignInInfo(BinaryWriter writer, SignInInfo value) { Write_Struct(writer, value); }
         public static List<SignInInfo> ReadList_SignInInfo(BinaryReader reader) { return ReadList_Struct<SignInInfo>(reader); }
         public static void WriteList_SignInInfo(BinaryWriter writer, List<SignInInfo> list) { WriteList_Struct(writer, list); }
+        public static SignItem Read_SignItem(BinaryReader reader) { return Read_Struct<SignItem>(reader); }
+        public static void Write_SignItem(BinaryWriter writer, SignItem value) { Write_Struct(writer, value); }
+        public static List<SignItem> ReadList_SignItem(BinaryReader reader) { return ReadList_Struct<SignItem>(reader); }
+        public static void WriteList_SignItem(BinaryWriter writer, List<SignItem> list) { WriteList_Struct(writer, list); }
         public static SkillInfo Read_SkillInfo(BinaryReader reader) { return Read_Struct<SkillInfo>(reader); }
         public static void Write_SkillInfo(BinaryWriter writer, SkillInfo value) { Write_Struct(writer, value); }
         public static List<SkillInfo> ReadList_SkillInfo(BinaryReader reader) { return ReadList_Struct<SkillInfo>(reader); }
@@ -190,10 +502,30 @@ namespace Network.Messages
         public static void Write_SubmittedTaskInfo(BinaryWriter writer, SubmittedTaskInfo value) { Write_Struct(writer, value); }
         public static List<SubmittedTaskInfo> ReadList_SubmittedTaskInfo(BinaryReader reader) { return ReadList_Struct<SubmittedTaskInfo>(reader); }
         public static void WriteList_SubmittedTaskInfo(BinaryWriter writer, List<SubmittedTaskInfo> list) { WriteList_Struct(writer, list); }
+        public static TalentInfo Read_TalentInfo(BinaryReader reader) { return Read_Struct<TalentInfo>(reader); }
+        public static void Write_TalentInfo(BinaryWriter writer, TalentInfo value) { Write_Struct(writer, value); }
+        public static List<TalentInfo> ReadList_TalentInfo(BinaryReader reader) { return ReadList_Struct<TalentInfo>(reader); }
+        public static void WriteList_TalentInfo(BinaryWriter writer, List<TalentInfo> list) { WriteList_Struct(writer, list); }
+        public static TaskInfo Read_TaskInfo(BinaryReader reader) { return Read_Struct<TaskInfo>(reader); }
+        public static void Write_TaskInfo(BinaryWriter writer, TaskInfo value) { Write_Struct(writer, value); }
+        public static List<TaskInfo> ReadList_TaskInfo(BinaryReader reader) { return ReadList_Struct<TaskInfo>(reader); }
+        public static void WriteList_TaskInfo(BinaryWriter writer, List<TaskInfo> list) { WriteList_Struct(writer, list); }
+        public static TaskListInfo Read_TaskListInfo(BinaryReader reader) { return Read_Struct<TaskListInfo>(reader); }
+        public static void Write_TaskListInfo(BinaryWriter writer, TaskListInfo value) { Write_Struct(writer, value); }
+        public static List<TaskListInfo> ReadList_TaskListInfo(BinaryReader reader) { return ReadList_Struct<TaskListInfo>(reader); }
+        public static void WriteList_TaskListInfo(BinaryWriter writer, List<TaskListInfo> list) { WriteList_Struct(writer, list); }
+        public static TeamBaseInfo Read_TeamBaseInfo(BinaryReader reader) { return Read_Struct<TeamBaseInfo>(reader); }
+        public static void Write_TeamBaseInfo(BinaryWriter writer, TeamBaseInfo value) { Write_Struct(writer, value); }
+        public static List<TeamBaseInfo> ReadList_TeamBaseInfo(BinaryReader reader) { return ReadList_Struct<TeamBaseInfo>(reader); }
+        public static void WriteList_TeamBaseInfo(BinaryWriter writer, List<TeamBaseInfo> list) { WriteList_Struct(writer, list); }
         public static TeamMemberInfo Read_TeamMemberInfo(BinaryReader reader) { return Read_Struct<TeamMemberInfo>(reader); }
         public static void Write_TeamMemberInfo(BinaryWriter writer, TeamMemberInfo value) { Write_Struct(writer, value); }
         public static List<TeamMemberInfo> ReadList_TeamMemberInfo(BinaryReader reader) { return ReadList_Struct<TeamMemberInfo>(reader); }
         public static void WriteList_TeamMemberInfo(BinaryWriter writer, List<TeamMemberInfo> list) { WriteList_Struct(writer, list); }
+        public static TeamMemberInfoEx Read_TeamMemberInfoEx(BinaryReader reader) { return Read_Struct<TeamMemberInfoEx>(reader); }
+        public static void Write_TeamMemberInfoEx(BinaryWriter writer, TeamMemberInfoEx value) { Write_Struct(writer, value); }
+        public static List<TeamMemberInfoEx> ReadList_TeamMemberInfoEx(BinaryReader reader) { return ReadList_Struct<TeamMemberInfoEx>(reader); }
+        public static void WriteList_TeamMemberInfoEx(BinaryWriter writer, List<TeamMemberInfoEx> list) { WriteList_Struct(writer, list); }
         public static TeamMemberSnapshot Read_TeamMemberSnapshot(BinaryReader reader) { return Read_Struct<TeamMemberSnapshot>(reader); }
         public static void Write_TeamMemberSnapshot(BinaryWriter writer, TeamMemberSnapshot value) { Write_Struct(writer, value); }
         public static List<TeamMemberSnapshot> ReadList_TeamMemberSnapshot(BinaryReader reader) { return ReadList_Struct<TeamMemberSnapshot>(reader); }
@@ -210,6 +542,18 @@ namespace Network.Messages
         public static void Write_TitleInfo(BinaryWriter writer, TitleInfo value) { Write_Struct(writer, value); }
         public static List<TitleInfo> ReadList_TitleInfo(BinaryReader reader) { return ReadList_Struct<TitleInfo>(reader); }
         public static void WriteList_TitleInfo(BinaryWriter writer, List<TitleInfo> list) { WriteList_Struct(writer, list); }
+        public static TransferPosInfo Read_TransferPosInfo(BinaryReader reader) { return Read_Struct<TransferPosInfo>(reader); }
+        public static void Write_TransferPosInfo(BinaryWriter writer, TransferPosInfo value) { Write_Struct(writer, value); }
+        public static List<TransferPosInfo> ReadList_TransferPosInfo(BinaryReader reader) { return ReadList_Struct<TransferPosInfo>(reader); }
+        public static void WriteList_TransferPosInfo(BinaryWriter writer, List<TransferPosInfo> list) { WriteList_Struct(writer, list); }
+        public static TurnBattleInit Read_TurnBattleInit(BinaryReader reader) { return Read_Struct<TurnBattleInit>(reader); }
+        public static void Write_TurnBattleInit(BinaryWriter writer, TurnBattleInit value) { Write_Struct(writer, value); }
+        public static List<TurnBattleInit> ReadList_TurnBattleInit(BinaryReader reader) { return ReadList_Struct<TurnBattleInit>(reader); }
+        public static void WriteList_TurnBattleInit(BinaryWriter writer, List<TurnBattleInit> list) { WriteList_Struct(writer, list); }
+        public static UpdateResourceResult Read_UpdateResourceResult(BinaryReader reader) { return Read_Struct<UpdateResourceResult>(reader); }
+        public static void Write_UpdateResourceResult(BinaryWriter writer, UpdateResourceResult value) { Write_Struct(writer, value); }
+        public static List<UpdateResourceResult> ReadList_UpdateResourceResult(BinaryReader reader) { return ReadList_Struct<UpdateResourceResult>(reader); }
+        public static void WriteList_UpdateResourceResult(BinaryWriter writer, List<UpdateResourceResult> list) { WriteList_Struct(writer, list); }
         public static UpgradeHomeData Read_UpgradeHomeData(BinaryReader reader) { return Read_Struct<UpgradeHomeData>(reader); }
         public static void Write_UpgradeHomeData(BinaryWriter writer, UpgradeHomeData value) { Write_Struct(writer, value); }
         public static List<UpgradeHomeData> ReadList_UpgradeHomeData(BinaryReader reader) { return ReadList_Struct<UpgradeHomeData>(reader); }
@@ -218,6 +562,14 @@ namespace Network.Messages
         public static void Write_UserPlayerData(BinaryWriter writer, UserPlayerData value) { Write_Struct(writer, value); }
         public static List<UserPlayerData> ReadList_UserPlayerData(BinaryReader reader) { return ReadList_Struct<UserPlayerData>(reader); }
         public static void WriteList_UserPlayerData(BinaryWriter writer, List<UserPlayerData> list) { WriteList_Struct(writer, list); }
+        public static VisibleEquipInfo Read_VisibleEquipInfo(BinaryReader reader) { return Read_Struct<VisibleEquipInfo>(reader); }
+        public static void Write_VisibleEquipInfo(BinaryWriter writer, VisibleEquipInfo value) { Write_Struct(writer, value); }
+        public static List<VisibleEquipInfo> ReadList_VisibleEquipInfo(BinaryReader reader) { return ReadList_Struct<VisibleEquipInfo>(reader); }
+        public static void WriteList_VisibleEquipInfo(BinaryWriter writer, List<VisibleEquipInfo> list) { WriteList_Struct(writer, list); }
+        public static VisitRecord Read_VisitRecord(BinaryReader reader) { return Read_Struct<VisitRecord>(reader); }
+        public static void Write_VisitRecord(BinaryWriter writer, VisitRecord value) { Write_Struct(writer, value); }
+        public static List<VisitRecord> ReadList_VisitRecord(BinaryReader reader) { return ReadList_Struct<VisitRecord>(reader); }
+        public static void WriteList_VisitRecord(BinaryWriter writer, List<VisitRecord> list) { WriteList_Struct(writer, list); }
         public static WakeInfo Read_WakeInfo(BinaryReader reader) { return Read_Struct<WakeInfo>(reader); }
         public static void Write_WakeInfo(BinaryWriter writer, WakeInfo value) { Write_Struct(writer, value); }
         public static List<WakeInfo> ReadList_WakeInfo(BinaryReader reader) { return ReadList_Struct<WakeInfo>(reader); }
@@ -226,9 +578,45 @@ namespace Network.Messages
         public static void Write_chapterInfo(BinaryWriter writer, chapterInfo value) { Write_Struct(writer, value); }
         public static List<chapterInfo> ReadList_chapterInfo(BinaryReader reader) { return ReadList_Struct<chapterInfo>(reader); }
         public static void WriteList_chapterInfo(BinaryWriter writer, List<chapterInfo> list) { WriteList_Struct(writer, list); }
+        public static collectionWords_RewardCfg Read_collectionWords_RewardCfg(BinaryReader reader) { return Read_Struct<collectionWords_RewardCfg>(reader); }
+        public static void Write_collectionWords_RewardCfg(BinaryWriter writer, collectionWords_RewardCfg value) { Write_Struct(writer, value); }
+        public static List<collectionWords_RewardCfg> ReadList_collectionWords_RewardCfg(BinaryReader reader) { return ReadList_Struct<collectionWords_RewardCfg>(reader); }
+        public static void WriteList_collectionWords_RewardCfg(BinaryWriter writer, List<collectionWords_RewardCfg> list) { WriteList_Struct(writer, list); }
+        public static collectionWords_State Read_collectionWords_State(BinaryReader reader) { return Read_Struct<collectionWords_State>(reader); }
+        public static void Write_collectionWords_State(BinaryWriter writer, collectionWords_State value) { Write_Struct(writer, value); }
+        public static List<collectionWords_State> ReadList_collectionWords_State(BinaryReader reader) { return ReadList_Struct<collectionWords_State>(reader); }
+        public static void WriteList_collectionWords_State(BinaryWriter writer, List<collectionWords_State> list) { WriteList_Struct(writer, list); }
+        public static itemInfo Read_itemInfo(BinaryReader reader) { return Read_Struct<itemInfo>(reader); }
+        public static void Write_itemInfo(BinaryWriter writer, itemInfo value) { Write_Struct(writer, value); }
+        public static List<itemInfo> ReadList_itemInfo(BinaryReader reader) { return ReadList_Struct<itemInfo>(reader); }
+        public static void WriteList_itemInfo(BinaryWriter writer, List<itemInfo> list) { WriteList_Struct(writer, list); }
+        public static lifeSkillCanUseCount Read_lifeSkillCanUseCount(BinaryReader reader) { return Read_Struct<lifeSkillCanUseCount>(reader); }
+        public static void Write_lifeSkillCanUseCount(BinaryWriter writer, lifeSkillCanUseCount value) { Write_Struct(writer, value); }
+        public static List<lifeSkillCanUseCount> ReadList_lifeSkillCanUseCount(BinaryReader reader) { return ReadList_Struct<lifeSkillCanUseCount>(reader); }
+        public static void WriteList_lifeSkillCanUseCount(BinaryWriter writer, List<lifeSkillCanUseCount> list) { WriteList_Struct(writer, list); }
+        public static redEnvelopeHistory Read_redEnvelopeHistory(BinaryReader reader) { return Read_Struct<redEnvelopeHistory>(reader); }
+        public static void Write_redEnvelopeHistory(BinaryWriter writer, redEnvelopeHistory value) { Write_Struct(writer, value); }
+        public static List<redEnvelopeHistory> ReadList_redEnvelopeHistory(BinaryReader reader) { return ReadList_Struct<redEnvelopeHistory>(reader); }
+        public static void WriteList_redEnvelopeHistory(BinaryWriter writer, List<redEnvelopeHistory> list) { WriteList_Struct(writer, list); }
+        public static refineLevel Read_refineLevel(BinaryReader reader) { return Read_Struct<refineLevel>(reader); }
+        public static void Write_refineLevel(BinaryWriter writer, refineLevel value) { Write_Struct(writer, value); }
+        public static List<refineLevel> ReadList_refineLevel(BinaryReader reader) { return ReadList_Struct<refineLevel>(reader); }
+        public static void WriteList_refineLevel(BinaryWriter writer, List<refineLevel> list) { WriteList_Struct(writer, list); }
+        public static takeHistory Read_takeHistory(BinaryReader reader) { return Read_Struct<takeHistory>(reader); }
+        public static void Write_takeHistory(BinaryWriter writer, takeHistory value) { Write_Struct(writer, value); }
+        public static List<takeHistory> ReadList_takeHistory(BinaryReader reader) { return ReadList_Struct<takeHistory>(reader); }
+        public static void WriteList_takeHistory(BinaryWriter writer, List<takeHistory> list) { WriteList_Struct(writer, list); }
+        public static taskInfo Read_taskInfo(BinaryReader reader) { return Read_Struct<taskInfo>(reader); }
+        public static void Write_taskInfo(BinaryWriter writer, taskInfo value) { Write_Struct(writer, value); }
+        public static List<taskInfo> ReadList_taskInfo(BinaryReader reader) { return ReadList_Struct<taskInfo>(reader); }
+        public static void WriteList_taskInfo(BinaryWriter writer, List<taskInfo> list) { WriteList_Struct(writer, list); }
         public static towerInfo Read_towerInfo(BinaryReader reader) { return Read_Struct<towerInfo>(reader); }
         public static void Write_towerInfo(BinaryWriter writer, towerInfo value) { Write_Struct(writer, value); }
         public static List<towerInfo> ReadList_towerInfo(BinaryReader reader) { return ReadList_Struct<towerInfo>(reader); }
         public static void WriteList_towerInfo(BinaryWriter writer, List<towerInfo> list) { WriteList_Struct(writer, list); }
+        public static visibleEquip Read_visibleEquip(BinaryReader reader) { return Read_Struct<visibleEquip>(reader); }
+        public static void Write_visibleEquip(BinaryWriter writer, visibleEquip value) { Write_Struct(writer, value); }
+        public static List<visibleEquip> ReadList_visibleEquip(BinaryReader reader) { return ReadList_Struct<visibleEquip>(reader); }
+        public static void WriteList_visibleEquip(BinaryWriter writer, List<visibleEquip> list) { WriteList_Struct(writer, list); }
     }
 }

@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class MonsterBook : SerializeAble
     {
+        public uint m_id;
+
+        public bool m_isReward;
+
+        public bool m_isSnap;
+
+        public bool m_isUnlock;
+
+        public int m_kill;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_id);
+            MessageSerializer.Write_Boolean(writer, m_isReward);
+            MessageSerializer.Write_Boolean(writer, m_isSnap);
+            MessageSerializer.Write_Boolean(writer, m_isUnlock);
+            MessageSerializer.Write_Int32(writer, m_kill);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt32(reader);
+            m_isReward = MessageSerializer.Read_Boolean(reader);
+            m_isSnap = MessageSerializer.Read_Boolean(reader);
+            m_isUnlock = MessageSerializer.Read_Boolean(reader);
+            m_kill = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

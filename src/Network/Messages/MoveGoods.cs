@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_MoveGoods;
 
+        public int m_itemUID;
+
+        public int m_source;
+
+        public int m_target;
+
         public static BaseMessage Create(BinaryReader s)
         {
             MoveGoods ret = new MoveGoods();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_itemUID);
+            MessageSerializer.Write_Int32(writer, m_source);
+            MessageSerializer.Write_Int32(writer, m_target);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemUID = MessageSerializer.Read_Int32(reader);
+            m_source = MessageSerializer.Read_Int32(reader);
+            m_target = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

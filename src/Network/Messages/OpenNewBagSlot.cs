@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_OpenNewBagSlot;
 
+        public byte m_bagType;
+
+        public byte m_openNum;
+
         public static BaseMessage Create(BinaryReader s)
         {
             OpenNewBagSlot ret = new OpenNewBagSlot();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_bagType);
+            MessageSerializer.Write_Byte(writer, m_openNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_bagType = MessageSerializer.Read_Byte(reader);
+            m_openNum = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,63 @@ namespace Network.Messages
 {
     public class PetBaseInfo : SerializeAble
     {
+        public int m_petExp;
+
+        public int m_petForce;
+
+        public int m_petID;
+
+        public int m_petLevel;
+
+        public int m_petName;
+
+        public int m_petProps;
+
+        public int m_petRaw;
+
+        public byte m_petStar;
+
+        public int m_petTime;
+
+        public List<PetSkillBaseInfo> m_skillList = new List<PetSkillBaseInfo>();
+
+        public int m_status;
+
+        public int m_upCount;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_petExp);
+            MessageSerializer.Write_Int32(writer, m_petForce);
+            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_Int32(writer, m_petLevel);
+            MessageSerializer.Write_Int32(writer, m_petName);
+            MessageSerializer.Write_Int32(writer, m_petProps);
+            MessageSerializer.Write_Int32(writer, m_petRaw);
+            MessageSerializer.Write_Byte(writer, m_petStar);
+            MessageSerializer.Write_Int32(writer, m_petTime);
+            MessageSerializer.WriteList_PetSkillBaseInfo(writer, m_skillList);
+            MessageSerializer.Write_Int32(writer, m_status);
+            MessageSerializer.Write_Int32(writer, m_upCount);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petExp = MessageSerializer.Read_Int32(reader);
+            m_petForce = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_Int32(reader);
+            m_petLevel = MessageSerializer.Read_Int32(reader);
+            m_petName = MessageSerializer.Read_Int32(reader);
+            m_petProps = MessageSerializer.Read_Int32(reader);
+            m_petRaw = MessageSerializer.Read_Int32(reader);
+            m_petStar = MessageSerializer.Read_Byte(reader);
+            m_petTime = MessageSerializer.Read_Int32(reader);
+            m_skillList = MessageSerializer.ReadList_PetSkillBaseInfo(reader);
+            m_status = MessageSerializer.Read_Int32(reader);
+            m_upCount = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class PetSkillBaseInfo : SerializeAble
     {
+        public int m_petSkillCd;
+
+        public ushort m_petSkillId;
+
+        public int m_petSkillIndex;
+
+        public int m_petSkillIsUnlock;
+
+        public byte m_petSkillLv;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_petSkillCd);
+            MessageSerializer.Write_UInt16(writer, m_petSkillId);
+            MessageSerializer.Write_Int32(writer, m_petSkillIndex);
+            MessageSerializer.Write_Int32(writer, m_petSkillIsUnlock);
+            MessageSerializer.Write_Byte(writer, m_petSkillLv);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petSkillCd = MessageSerializer.Read_Int32(reader);
+            m_petSkillId = MessageSerializer.Read_UInt16(reader);
+            m_petSkillIndex = MessageSerializer.Read_Int32(reader);
+            m_petSkillIsUnlock = MessageSerializer.Read_Int32(reader);
+            m_petSkillLv = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,27 @@ namespace Network.Messages
 {
     public class PetTerritoryInfo : SerializeAble
     {
+        public ulong m_petForce;
+
+        public ushort m_petID;
+
+        public int m_territoryID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_petForce);
+            MessageSerializer.Write_UInt16(writer, m_petID);
+            MessageSerializer.Write_Int32(writer, m_territoryID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petForce = MessageSerializer.Read_UInt64(reader);
+            m_petID = MessageSerializer.Read_UInt16(reader);
+            m_territoryID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,43 @@ namespace Network.Messages
 {
     public class Plant : SerializeAble
     {
+        public int m_areaType;
+
+        public int m_health;
+
+        public ulong m_homeID;
+
+        public int m_id;
+
+        public bool m_isPestis;
+
+        public ulong m_itemUid;
+
+        public long m_time;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_areaType);
+            MessageSerializer.Write_Int32(writer, m_health);
+            MessageSerializer.Write_UInt64(writer, m_homeID);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Boolean(writer, m_isPestis);
+            MessageSerializer.Write_UInt64(writer, m_itemUid);
+            MessageSerializer.Write_Int64(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_areaType = MessageSerializer.Read_Int32(reader);
+            m_health = MessageSerializer.Read_Int32(reader);
+            m_homeID = MessageSerializer.Read_UInt64(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_isPestis = MessageSerializer.Read_Boolean(reader);
+            m_itemUid = MessageSerializer.Read_UInt64(reader);
+            m_time = MessageSerializer.Read_Int64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

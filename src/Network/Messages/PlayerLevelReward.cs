@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_PlayerLevelReward;
 
+        public List<byte> m_receiveRewardLevel = new List<byte>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             PlayerLevelReward ret = new PlayerLevelReward();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Byte(writer, m_receiveRewardLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_receiveRewardLevel = MessageSerializer.ReadList_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

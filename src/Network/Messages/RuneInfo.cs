@@ -7,15 +7,51 @@ namespace Network.Messages
 {
     public class RuneInfo : SerializeAble
     {
+        public List<BaseProp> m_baseProps = new List<BaseProp>();
+
+        public uint m_exp;
+
+        public bool m_isBind;
+
+        public int m_level;
+
+        public ushort m_pos;
+
+        public List<RandProp> m_randProps = new List<RandProp>();
+
+        public uint m_runeID;
+
+        public ulong m_runeUID;
+
+        public int m_validSecond;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_BaseProp(writer, m_baseProps);
+            MessageSerializer.Write_UInt32(writer, m_exp);
+            MessageSerializer.Write_Boolean(writer, m_isBind);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_UInt16(writer, m_pos);
+            MessageSerializer.WriteList_RandProp(writer, m_randProps);
+            MessageSerializer.Write_UInt32(writer, m_runeID);
+            MessageSerializer.Write_UInt64(writer, m_runeUID);
+            MessageSerializer.Write_Int32(writer, m_validSecond);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_baseProps = MessageSerializer.ReadList_BaseProp(reader);
+            m_exp = MessageSerializer.Read_UInt32(reader);
+            m_isBind = MessageSerializer.Read_Boolean(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_pos = MessageSerializer.Read_UInt16(reader);
+            m_randProps = MessageSerializer.ReadList_RandProp(reader);
+            m_runeID = MessageSerializer.Read_UInt32(reader);
+            m_runeUID = MessageSerializer.Read_UInt64(reader);
+            m_validSecond = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,27 @@ namespace Network.Messages
 {
     public class SignInInfo : SerializeAble
     {
+        public List<SignItem> m_itemList = new List<SignItem>();
+
+        public byte m_signState;
+
+        public byte m_signType;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_SignItem(writer, m_itemList);
+            MessageSerializer.Write_Byte(writer, m_signState);
+            MessageSerializer.Write_Byte(writer, m_signType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemList = MessageSerializer.ReadList_SignItem(reader);
+            m_signState = MessageSerializer.Read_Byte(reader);
+            m_signType = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class SubmittedTaskInfo : SerializeAble
     {
+        public int m_slot;
+
+        public ulong m_value;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_slot);
+            MessageSerializer.Write_UInt64(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_slot = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

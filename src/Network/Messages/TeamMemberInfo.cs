@@ -7,15 +7,99 @@ namespace Network.Messages
 {
     public class TeamMemberInfo : SerializeAble
     {
+        public int m_actionPoint;
+
+        public ushort m_assistMapID;
+
+        public uint m_career;
+
+        public ulong m_code;
+
+        public int m_copyMapLeftCount;
+
+        public int m_copyMapStar;
+
+        public int m_force;
+
+        public int m_groupID;
+
+        public int m_guildID;
+
+        public int m_head;
+
+        public float m_hpPercent;
+
+        public int m_level;
+
+        public int m_mapID;
+
+        public uint m_mapInstanceID;
+
+        public ulong m_playerID;
+
+        public string m_playerName = string.Empty;
+
+        public int m_race;
+
+        public uint m_serverID;
+
+        public int m_sex;
+
+        public int m_x;
+
+        public int m_y;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_actionPoint);
+            MessageSerializer.Write_UInt16(writer, m_assistMapID);
+            MessageSerializer.Write_UInt32(writer, m_career);
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_copyMapLeftCount);
+            MessageSerializer.Write_Int32(writer, m_copyMapStar);
+            MessageSerializer.Write_Int32(writer, m_force);
+            MessageSerializer.Write_Int32(writer, m_groupID);
+            MessageSerializer.Write_Int32(writer, m_guildID);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Single(writer, m_hpPercent);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_mapID);
+            MessageSerializer.Write_UInt32(writer, m_mapInstanceID);
+            MessageSerializer.Write_UInt64(writer, m_playerID);
+            MessageSerializer.Write_String(writer, m_playerName);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_UInt32(writer, m_serverID);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.Write_Int32(writer, m_x);
+            MessageSerializer.Write_Int32(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_actionPoint = MessageSerializer.Read_Int32(reader);
+            m_assistMapID = MessageSerializer.Read_UInt16(reader);
+            m_career = MessageSerializer.Read_UInt32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_copyMapLeftCount = MessageSerializer.Read_Int32(reader);
+            m_copyMapStar = MessageSerializer.Read_Int32(reader);
+            m_force = MessageSerializer.Read_Int32(reader);
+            m_groupID = MessageSerializer.Read_Int32(reader);
+            m_guildID = MessageSerializer.Read_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_hpPercent = MessageSerializer.Read_Single(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_mapID = MessageSerializer.Read_Int32(reader);
+            m_mapInstanceID = MessageSerializer.Read_UInt32(reader);
+            m_playerID = MessageSerializer.Read_UInt64(reader);
+            m_playerName = MessageSerializer.Read_String(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_serverID = MessageSerializer.Read_UInt32(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Int32(reader);
+            m_y = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

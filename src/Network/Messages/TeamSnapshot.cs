@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class TeamSnapshot : SerializeAble
     {
+        public TeamBaseInfo m_base;
+
+        public List<TeamMemberSnapshot> m_members = new List<TeamMemberSnapshot>();
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_TeamBaseInfo(writer, m_base);
+            MessageSerializer.WriteList_TeamMemberSnapshot(writer, m_members);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_base = MessageSerializer.Read_TeamBaseInfo(reader);
+            m_members = MessageSerializer.ReadList_TeamMemberSnapshot(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,43 @@ namespace Network.Messages
 {
     public class TerritoryInfo : SerializeAble
     {
+        public int m_cfgReward;
+
+        public uint m_rewardCount1;
+
+        public uint m_rewardCount2;
+
+        public uint m_territoryID;
+
+        public uint m_timeEnd;
+
+        public int m_timeFresh;
+
+        public uint m_timeSafe;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_cfgReward);
+            MessageSerializer.Write_UInt32(writer, m_rewardCount1);
+            MessageSerializer.Write_UInt32(writer, m_rewardCount2);
+            MessageSerializer.Write_UInt32(writer, m_territoryID);
+            MessageSerializer.Write_UInt32(writer, m_timeEnd);
+            MessageSerializer.Write_Int32(writer, m_timeFresh);
+            MessageSerializer.Write_UInt32(writer, m_timeSafe);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_cfgReward = MessageSerializer.Read_Int32(reader);
+            m_rewardCount1 = MessageSerializer.Read_UInt32(reader);
+            m_rewardCount2 = MessageSerializer.Read_UInt32(reader);
+            m_territoryID = MessageSerializer.Read_UInt32(reader);
+            m_timeEnd = MessageSerializer.Read_UInt32(reader);
+            m_timeFresh = MessageSerializer.Read_Int32(reader);
+            m_timeSafe = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class TitleInfo : SerializeAble
     {
+        public long m_endTime;
+
+        public int m_titleID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int64(writer, m_endTime);
+            MessageSerializer.Write_Int32(writer, m_titleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_endTime = MessageSerializer.Read_Int64(reader);
+            m_titleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

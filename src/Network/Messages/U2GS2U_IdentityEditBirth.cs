@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS2U_IdentityEditBirth;
 
+        public byte m_idi_birthday;
+
+        public int m_idi_birthmonth;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS2U_IdentityEditBirth ret = new U2GS2U_IdentityEditBirth();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_idi_birthday);
+            MessageSerializer.Write_Int32(writer, m_idi_birthmonth);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_idi_birthday = MessageSerializer.Read_Byte(reader);
+            m_idi_birthmonth = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

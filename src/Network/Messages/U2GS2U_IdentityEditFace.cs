@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS2U_IdentityEditFace;
 
+        public List<byte> m_idi_face = new List<byte>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS2U_IdentityEditFace ret = new U2GS2U_IdentityEditFace();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Byte(writer, m_idi_face);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_idi_face = MessageSerializer.ReadList_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

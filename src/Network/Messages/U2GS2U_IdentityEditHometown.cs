@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS2U_IdentityEditHometown;
 
+        public byte m_idi_hometown1;
+
+        public byte m_idi_hometown2;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS2U_IdentityEditHometown ret = new U2GS2U_IdentityEditHometown();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_idi_hometown1);
+            MessageSerializer.Write_Byte(writer, m_idi_hometown2);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_idi_hometown1 = MessageSerializer.Read_Byte(reader);
+            m_idi_hometown2 = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS2U_IdentityEditLocation;
 
+        public byte m_idi_location1;
+
+        public byte m_idi_location2;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS2U_IdentityEditLocation ret = new U2GS2U_IdentityEditLocation();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_idi_location1);
+            MessageSerializer.Write_Byte(writer, m_idi_location2);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_idi_location1 = MessageSerializer.Read_Byte(reader);
+            m_idi_location2 = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS2U_RequestRoleHeadPic;
 
+        public List<RoleHeadPic> m_heads = new List<RoleHeadPic>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS2U_RequestRoleHeadPic ret = new U2GS2U_RequestRoleHeadPic();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_RoleHeadPic(writer, m_heads);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_heads = MessageSerializer.ReadList_RoleHeadPic(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_AckInviteJoinTeam;
 
+        public ulong m_inviterPlayerID;
+
+        public byte m_isAgree;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_AckInviteJoinTeam ret = new U2GS_AckInviteJoinTeam();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_inviterPlayerID);
+            MessageSerializer.Write_Byte(writer, m_isAgree);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_inviterPlayerID = MessageSerializer.Read_UInt64(reader);
+            m_isAgree = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_BuyFashion;
 
+        public uint m_fashionID;
+
+        public uint m_time;
+
+        public byte m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_BuyFashion ret = new U2GS_BuyFashion();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_fashionID);
+            MessageSerializer.Write_UInt32(writer, m_time);
+            MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_fashionID = MessageSerializer.Read_UInt32(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_BuyItemAtShopIDRequest;
 
+        public int m_itemid;
+
+        public ushort m_number;
+
+        public ulong m_shopID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_BuyItemAtShopIDRequest ret = new U2GS_BuyItemAtShopIDRequest();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_itemid);
+            MessageSerializer.Write_UInt16(writer, m_number);
+            MessageSerializer.Write_UInt64(writer, m_shopID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemid = MessageSerializer.Read_Int32(reader);
+            m_number = MessageSerializer.Read_UInt16(reader);
+            m_shopID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ChangeHomeName;
 
+        public ulong m_homeID;
+
+        public int m_homeName;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ChangeHomeName ret = new U2GS_ChangeHomeName();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_homeID);
+            MessageSerializer.Write_Int32(writer, m_homeName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_homeID = MessageSerializer.Read_UInt64(reader);
+            m_homeName = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

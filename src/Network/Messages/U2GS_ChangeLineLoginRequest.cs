@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ChangeLineLoginRequest;
 
+        public int m_accountID;
+
+        public int m_key;
+
+        public int m_protocolVer;
+
+        public int m_roleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ChangeLineLoginRequest ret = new U2GS_ChangeLineLoginRequest();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_accountID);
+            MessageSerializer.Write_Int32(writer, m_key);
+            MessageSerializer.Write_Int32(writer, m_protocolVer);
+            MessageSerializer.Write_Int32(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_accountID = MessageSerializer.Read_Int32(reader);
+            m_key = MessageSerializer.Read_Int32(reader);
+            m_protocolVer = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

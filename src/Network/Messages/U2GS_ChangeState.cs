@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ChangeState;
 
+        public byte m_cardID;
+
+        public byte m_state;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ChangeState ret = new U2GS_ChangeState();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_cardID);
+            MessageSerializer.Write_Byte(writer, m_state);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_cardID = MessageSerializer.Read_Byte(reader);
+            m_state = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

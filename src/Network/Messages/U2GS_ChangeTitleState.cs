@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ChangeTitleState;
 
+        public ushort m_colorSlot;
+
+        public ushort m_floorSlot;
+
+        public ushort m_titleSlot1;
+
+        public ushort m_titleSlot2;
+
+        public ushort m_titleSlot3;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ChangeTitleState ret = new U2GS_ChangeTitleState();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_colorSlot);
+            MessageSerializer.Write_UInt16(writer, m_floorSlot);
+            MessageSerializer.Write_UInt16(writer, m_titleSlot1);
+            MessageSerializer.Write_UInt16(writer, m_titleSlot2);
+            MessageSerializer.Write_UInt16(writer, m_titleSlot3);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_colorSlot = MessageSerializer.Read_UInt16(reader);
+            m_floorSlot = MessageSerializer.Read_UInt16(reader);
+            m_titleSlot1 = MessageSerializer.Read_UInt16(reader);
+            m_titleSlot2 = MessageSerializer.Read_UInt16(reader);
+            m_titleSlot3 = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

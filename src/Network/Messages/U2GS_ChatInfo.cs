@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ChatInfo;
 
+        public sbyte m_channel;
+
+        public string m_content = string.Empty;
+
+        public ulong m_receiverID;
+
+        public string m_receiverName = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ChatInfo ret = new U2GS_ChatInfo();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_SByte(writer, m_channel);
+            MessageSerializer.Write_String(writer, m_content);
+            MessageSerializer.Write_UInt64(writer, m_receiverID);
+            MessageSerializer.Write_String(writer, m_receiverName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_channel = MessageSerializer.Read_SByte(reader);
+            m_content = MessageSerializer.Read_String(reader);
+            m_receiverID = MessageSerializer.Read_UInt64(reader);
+            m_receiverName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ChatVoice;
 
+        public sbyte m_channel;
+
+        public int m_count;
+
+        public List<byte> m_data = new List<byte>();
+
+        public byte m_index;
+
+        public uint m_key;
+
+        public ulong m_playerID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ChatVoice ret = new U2GS_ChatVoice();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_SByte(writer, m_channel);
+            MessageSerializer.Write_Int32(writer, m_count);
+            MessageSerializer.WriteList_Byte(writer, m_data);
+            MessageSerializer.Write_Byte(writer, m_index);
+            MessageSerializer.Write_UInt32(writer, m_key);
+            MessageSerializer.Write_UInt64(writer, m_playerID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_channel = MessageSerializer.Read_SByte(reader);
+            m_count = MessageSerializer.Read_Int32(reader);
+            m_data = MessageSerializer.ReadList_Byte(reader);
+            m_index = MessageSerializer.Read_Byte(reader);
+            m_key = MessageSerializer.Read_UInt32(reader);
+            m_playerID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ConvenientBuyItem;
 
+        public uint m_buynumber;
+
+        public uint m_itemid;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ConvenientBuyItem ret = new U2GS_ConvenientBuyItem();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_buynumber);
+            MessageSerializer.Write_UInt32(writer, m_itemid);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buynumber = MessageSerializer.Read_UInt32(reader);
+            m_itemid = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_CreateHome;
 
+        public uint m_adminAreaID;
+
+        public int m_homeName;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_CreateHome ret = new U2GS_CreateHome();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_adminAreaID);
+            MessageSerializer.Write_Int32(writer, m_homeName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_adminAreaID = MessageSerializer.Read_UInt32(reader);
+            m_homeName = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

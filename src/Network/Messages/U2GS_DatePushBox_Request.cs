@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_DatePushBox_Request;
 
+        public int m_code;
+
+        public bool m_isDelete;
+
+        public int m_x;
+
+        public int m_z;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_DatePushBox_Request ret = new U2GS_DatePushBox_Request();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Boolean(writer, m_isDelete);
+            MessageSerializer.Write_Int32(writer, m_x);
+            MessageSerializer.Write_Int32(writer, m_z);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_isDelete = MessageSerializer.Read_Boolean(reader);
+            m_x = MessageSerializer.Read_Int32(reader);
+            m_z = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

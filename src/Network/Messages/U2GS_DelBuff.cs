@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_DelBuff;
 
+        public uint m_buffID;
+
+        public int m_code;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_DelBuff ret = new U2GS_DelBuff();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_buffID);
+            MessageSerializer.Write_Int32(writer, m_code);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_buffID = MessageSerializer.Read_UInt32(reader);
+            m_code = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_DigTransferMap;
 
+        public uint m_mapId;
+
+        public string m_waypointName = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_DigTransferMap ret = new U2GS_DigTransferMap();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_mapId);
+            MessageSerializer.Write_String(writer, m_waypointName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mapId = MessageSerializer.Read_UInt32(reader);
+            m_waypointName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_EquipRecastAdvance;
 
+        public ushort m_equipPos;
+
+        public ushort m_pos;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_EquipRecastAdvance ret = new U2GS_EquipRecastAdvance();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_equipPos);
+            MessageSerializer.Write_UInt16(writer, m_pos);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipPos = MessageSerializer.Read_UInt16(reader);
+            m_pos = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

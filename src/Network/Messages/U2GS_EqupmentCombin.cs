@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_EqupmentCombin;
 
+        public uint m_combinID;
+
+        public uint m_combinNum;
+
+        public List<ulong> m_equpmentUIDList = new List<ulong>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_EqupmentCombin ret = new U2GS_EqupmentCombin();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_combinID);
+            MessageSerializer.Write_UInt32(writer, m_combinNum);
+            MessageSerializer.WriteList_UInt64(writer, m_equpmentUIDList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_combinID = MessageSerializer.Read_UInt32(reader);
+            m_combinNum = MessageSerializer.Read_UInt32(reader);
+            m_equpmentUIDList = MessageSerializer.ReadList_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

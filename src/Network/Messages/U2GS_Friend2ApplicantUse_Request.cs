@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_Friend2ApplicantUse_Request;
 
+        public ulong m_id;
+
+        public bool m_isAgreed;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_Friend2ApplicantUse_Request ret = new U2GS_Friend2ApplicantUse_Request();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_id);
+            MessageSerializer.Write_Boolean(writer, m_isAgreed);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt64(reader);
+            m_isAgreed = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

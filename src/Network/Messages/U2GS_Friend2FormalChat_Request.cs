@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_Friend2FormalChat_Request;
 
+        public string m_content = string.Empty;
+
+        public ulong m_receiverID;
+
+        public uint m_time;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_Friend2FormalChat_Request ret = new U2GS_Friend2FormalChat_Request();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_content);
+            MessageSerializer.Write_UInt64(writer, m_receiverID);
+            MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_content = MessageSerializer.Read_String(reader);
+            m_receiverID = MessageSerializer.Read_UInt64(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

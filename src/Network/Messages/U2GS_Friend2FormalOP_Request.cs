@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_Friend2FormalOP_Request;
 
+        public ulong m_id;
+
+        public byte m_opType;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_Friend2FormalOP_Request ret = new U2GS_Friend2FormalOP_Request();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_id);
+            MessageSerializer.Write_Byte(writer, m_opType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt64(reader);
+            m_opType = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_Friend2Recommend_Request;
 
+        public bool m_isNear;
+
+        public bool m_isPush;
+
+        public byte m_sex;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_Friend2Recommend_Request ret = new U2GS_Friend2Recommend_Request();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isNear);
+            MessageSerializer.Write_Boolean(writer, m_isPush);
+            MessageSerializer.Write_Byte(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isNear = MessageSerializer.Read_Boolean(reader);
+            m_isPush = MessageSerializer.Read_Boolean(reader);
+            m_sex = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

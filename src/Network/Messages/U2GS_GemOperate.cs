@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_GemOperate;
 
+        public ushort m_equipPos;
+
+        public byte m_gemPos;
+
+        public ushort m_opType;
+
+        public ulong m_params;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_GemOperate ret = new U2GS_GemOperate();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_equipPos);
+            MessageSerializer.Write_Byte(writer, m_gemPos);
+            MessageSerializer.Write_UInt16(writer, m_opType);
+            MessageSerializer.Write_UInt64(writer, m_params);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipPos = MessageSerializer.Read_UInt16(reader);
+            m_gemPos = MessageSerializer.Read_Byte(reader);
+            m_opType = MessageSerializer.Read_UInt16(reader);
+            m_params = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_GetVipReward;
 
+        public short m_vipLevel;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_GetVipReward ret = new U2GS_GetVipReward();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int16(writer, m_vipLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_vipLevel = MessageSerializer.Read_Int16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_GroupBuyGoodsBuyRequest;
 
+        public ushort m_goodsNum;
+
+        public int m_id;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_GroupBuyGoodsBuyRequest ret = new U2GS_GroupBuyGoodsBuyRequest();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_goodsNum);
+            MessageSerializer.Write_Int32(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_goodsNum = MessageSerializer.Read_UInt16(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_HomePlantOperate_Request;
 
+        public byte m_areaType;
+
+        public int m_homeID;
+
+        public ushort m_itemID;
+
+        public ulong m_itemUid;
+
+        public byte m_operateType;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_HomePlantOperate_Request ret = new U2GS_HomePlantOperate_Request();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_areaType);
+            MessageSerializer.Write_Int32(writer, m_homeID);
+            MessageSerializer.Write_UInt16(writer, m_itemID);
+            MessageSerializer.Write_UInt64(writer, m_itemUid);
+            MessageSerializer.Write_Byte(writer, m_operateType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_areaType = MessageSerializer.Read_Byte(reader);
+            m_homeID = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_UInt16(reader);
+            m_itemUid = MessageSerializer.Read_UInt64(reader);
+            m_operateType = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

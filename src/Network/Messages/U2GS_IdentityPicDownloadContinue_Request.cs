@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_IdentityPicDownloadContinue_Request;
 
+        public List<byte> m_md5 = new List<byte>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_IdentityPicDownloadContinue_Request ret = new U2GS_IdentityPicDownloadContinue_Request();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Byte(writer, m_md5);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_md5 = MessageSerializer.ReadList_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

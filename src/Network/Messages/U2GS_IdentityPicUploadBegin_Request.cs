@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_IdentityPicUploadBegin_Request;
 
+        public List<byte> m_md5 = new List<byte>();
+
+        public bool m_opType;
+
+        public byte m_pos;
+
+        public uint m_size;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_IdentityPicUploadBegin_Request ret = new U2GS_IdentityPicUploadBegin_Request();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Byte(writer, m_md5);
+            MessageSerializer.Write_Boolean(writer, m_opType);
+            MessageSerializer.Write_Byte(writer, m_pos);
+            MessageSerializer.Write_UInt32(writer, m_size);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_md5 = MessageSerializer.ReadList_Byte(reader);
+            m_opType = MessageSerializer.Read_Boolean(reader);
+            m_pos = MessageSerializer.Read_Byte(reader);
+            m_size = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

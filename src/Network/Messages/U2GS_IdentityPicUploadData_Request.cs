@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_IdentityPicUploadData_Request;
 
+        public byte m_count;
+
+        public List<byte> m_data = new List<byte>();
+
+        public byte m_index;
+
+        public List<byte> m_md5 = new List<byte>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_IdentityPicUploadData_Request ret = new U2GS_IdentityPicUploadData_Request();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_count);
+            MessageSerializer.WriteList_Byte(writer, m_data);
+            MessageSerializer.Write_Byte(writer, m_index);
+            MessageSerializer.WriteList_Byte(writer, m_md5);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Byte(reader);
+            m_data = MessageSerializer.ReadList_Byte(reader);
+            m_index = MessageSerializer.Read_Byte(reader);
+            m_md5 = MessageSerializer.ReadList_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ItemBuyRequest;
 
+        public uint m_db_id;
+
+        public int m_itemid;
+
+        public int m_itemnum;
+
+        public int m_moneytype;
+
+        public ulong m_tarRoleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ItemBuyRequest ret = new U2GS_ItemBuyRequest();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_db_id);
+            MessageSerializer.Write_Int32(writer, m_itemid);
+            MessageSerializer.Write_Int32(writer, m_itemnum);
+            MessageSerializer.Write_Int32(writer, m_moneytype);
+            MessageSerializer.Write_UInt64(writer, m_tarRoleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_db_id = MessageSerializer.Read_UInt32(reader);
+            m_itemid = MessageSerializer.Read_Int32(reader);
+            m_itemnum = MessageSerializer.Read_Int32(reader);
+            m_moneytype = MessageSerializer.Read_Int32(reader);
+            m_tarRoleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

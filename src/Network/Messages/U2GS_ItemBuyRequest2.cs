@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ItemBuyRequest2;
 
+        public int m_db_id;
+
+        public int m_itemid;
+
+        public int m_itemnum;
+
+        public sbyte m_moneytype;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ItemBuyRequest2 ret = new U2GS_ItemBuyRequest2();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_db_id);
+            MessageSerializer.Write_Int32(writer, m_itemid);
+            MessageSerializer.Write_Int32(writer, m_itemnum);
+            MessageSerializer.Write_SByte(writer, m_moneytype);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_db_id = MessageSerializer.Read_Int32(reader);
+            m_itemid = MessageSerializer.Read_Int32(reader);
+            m_itemnum = MessageSerializer.Read_Int32(reader);
+            m_moneytype = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_LBS_Request;
 
+        public int m_lat;
+
+        public int m_lng;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_LBS_Request ret = new U2GS_LBS_Request();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_lat);
+            MessageSerializer.Write_Int32(writer, m_lng);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lat = MessageSerializer.Read_Int32(reader);
+            m_lng = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

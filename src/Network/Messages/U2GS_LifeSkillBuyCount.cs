@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_LifeSkillBuyCount;
 
+        public short m_count;
+
+        public short m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_LifeSkillBuyCount ret = new U2GS_LifeSkillBuyCount();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int16(writer, m_count);
+            MessageSerializer.Write_Int16(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Int16(reader);
+            m_type = MessageSerializer.Read_Int16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

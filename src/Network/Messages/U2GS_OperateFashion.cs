@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_OperateFashion;
 
+        public uint m_fashionID;
+
+        public bool m_flag;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_OperateFashion ret = new U2GS_OperateFashion();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_fashionID);
+            MessageSerializer.Write_Boolean(writer, m_flag);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_fashionID = MessageSerializer.Read_UInt32(reader);
+            m_flag = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_PetAddAtta;
 
+        public int m_num;
+
+        public int m_petID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_PetAddAtta ret = new U2GS_PetAddAtta();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_num);
+            MessageSerializer.Write_Int32(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_num = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_PetAssistBattle;
 
+        public ushort m_petID;
+
+        public byte m_slot;
+
+        public byte m_status;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_PetAssistBattle ret = new U2GS_PetAssistBattle();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_petID);
+            MessageSerializer.Write_Byte(writer, m_slot);
+            MessageSerializer.Write_Byte(writer, m_status);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petID = MessageSerializer.Read_UInt16(reader);
+            m_slot = MessageSerializer.Read_Byte(reader);
+            m_status = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

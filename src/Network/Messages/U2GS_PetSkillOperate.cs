@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_PetSkillOperate;
 
+        public ushort m_operationType;
+
+        public ushort m_petID;
+
+        public ushort m_petSkillId;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_PetSkillOperate ret = new U2GS_PetSkillOperate();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_operationType);
+            MessageSerializer.Write_UInt16(writer, m_petID);
+            MessageSerializer.Write_UInt16(writer, m_petSkillId);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_operationType = MessageSerializer.Read_UInt16(reader);
+            m_petID = MessageSerializer.Read_UInt16(reader);
+            m_petSkillId = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_PlayerAnswer;
 
+        public string m_answers = string.Empty;
+
+        public bool m_isVoice;
+
+        public bool m_isright;
+
+        public int m_questionID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_PlayerAnswer ret = new U2GS_PlayerAnswer();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_answers);
+            MessageSerializer.Write_Boolean(writer, m_isVoice);
+            MessageSerializer.Write_Boolean(writer, m_isright);
+            MessageSerializer.Write_Int32(writer, m_questionID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_answers = MessageSerializer.Read_String(reader);
+            m_isVoice = MessageSerializer.Read_Boolean(reader);
+            m_isright = MessageSerializer.Read_Boolean(reader);
+            m_questionID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

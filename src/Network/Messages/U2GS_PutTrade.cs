@@ -9,6 +9,20 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_PutTrade;
 
+        public string m_destRoleName = string.Empty;
+
+        public uint m_diamond;
+
+        public int m_itemID;
+
+        public int m_itemUID;
+
+        public int m_opCode;
+
+        public ushort m_sellNumber;
+
+        public byte m_tradeClass;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_PutTrade ret = new U2GS_PutTrade();
@@ -24,12 +38,26 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_destRoleName);
+            MessageSerializer.Write_UInt32(writer, m_diamond);
+            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_itemUID);
+            MessageSerializer.Write_Int32(writer, m_opCode);
+            MessageSerializer.Write_UInt16(writer, m_sellNumber);
+            MessageSerializer.Write_Byte(writer, m_tradeClass);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_destRoleName = MessageSerializer.Read_String(reader);
+            m_diamond = MessageSerializer.Read_UInt32(reader);
+            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_itemUID = MessageSerializer.Read_Int32(reader);
+            m_opCode = MessageSerializer.Read_Int32(reader);
+            m_sellNumber = MessageSerializer.Read_UInt16(reader);
+            m_tradeClass = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

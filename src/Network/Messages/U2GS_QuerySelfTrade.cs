@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_QuerySelfTrade;
 
+        public int m_opCode;
+
+        public int m_tradeClass;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_QuerySelfTrade ret = new U2GS_QuerySelfTrade();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_opCode);
+            MessageSerializer.Write_Int32(writer, m_tradeClass);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_opCode = MessageSerializer.Read_Int32(reader);
+            m_tradeClass = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,28 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_QueryTrade;
 
+        public short m_career;
+
+        public byte m_itemClass;
+
+        public int m_itemList;
+
+        public sbyte m_itemLvlMax;
+
+        public sbyte m_itemLvlMin;
+
+        public sbyte m_itemQuality;
+
+        public sbyte m_itemSubType;
+
+        public List<sbyte> m_itemTypeList = new List<sbyte>();
+
+        public sbyte m_oneNumber;
+
+        public int m_opCode;
+
+        public byte m_tradeClass;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_QueryTrade ret = new U2GS_QueryTrade();
@@ -24,12 +46,34 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int16(writer, m_career);
+            MessageSerializer.Write_Byte(writer, m_itemClass);
+            MessageSerializer.Write_Int32(writer, m_itemList);
+            MessageSerializer.Write_SByte(writer, m_itemLvlMax);
+            MessageSerializer.Write_SByte(writer, m_itemLvlMin);
+            MessageSerializer.Write_SByte(writer, m_itemQuality);
+            MessageSerializer.Write_SByte(writer, m_itemSubType);
+            MessageSerializer.WriteList_SByte(writer, m_itemTypeList);
+            MessageSerializer.Write_SByte(writer, m_oneNumber);
+            MessageSerializer.Write_Int32(writer, m_opCode);
+            MessageSerializer.Write_Byte(writer, m_tradeClass);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int16(reader);
+            m_itemClass = MessageSerializer.Read_Byte(reader);
+            m_itemList = MessageSerializer.Read_Int32(reader);
+            m_itemLvlMax = MessageSerializer.Read_SByte(reader);
+            m_itemLvlMin = MessageSerializer.Read_SByte(reader);
+            m_itemQuality = MessageSerializer.Read_SByte(reader);
+            m_itemSubType = MessageSerializer.Read_SByte(reader);
+            m_itemTypeList = MessageSerializer.ReadList_SByte(reader);
+            m_oneNumber = MessageSerializer.Read_SByte(reader);
+            m_opCode = MessageSerializer.Read_Int32(reader);
+            m_tradeClass = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_QuickTeamMatch;
 
+        public List<ushort> m_mapList = new List<ushort>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_QuickTeamMatch ret = new U2GS_QuickTeamMatch();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt16(writer, m_mapList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mapList = MessageSerializer.ReadList_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RecClientEvent;
 
+        public string m_eventArgs = string.Empty;
+
+        public uint m_eventID;
+
+        public uint m_eventTime;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RecClientEvent ret = new U2GS_RecClientEvent();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_eventArgs);
+            MessageSerializer.Write_UInt32(writer, m_eventID);
+            MessageSerializer.Write_UInt32(writer, m_eventTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_eventArgs = MessageSerializer.Read_String(reader);
+            m_eventID = MessageSerializer.Read_UInt32(reader);
+            m_eventTime = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RechargeGettingEvent;
 
+        public uint m_grade;
+
+        public uint m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RechargeGettingEvent ret = new U2GS_RechargeGettingEvent();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_grade);
+            MessageSerializer.Write_UInt32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_grade = MessageSerializer.Read_UInt32(reader);
+            m_type = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

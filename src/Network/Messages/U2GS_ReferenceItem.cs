@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ReferenceItem;
 
+        public uint m_itemID;
+
+        public int m_requestNumber;
+
+        public int m_tradeClass;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ReferenceItem ret = new U2GS_ReferenceItem();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_requestNumber);
+            MessageSerializer.Write_Int32(writer, m_tradeClass);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemID = MessageSerializer.Read_UInt32(reader);
+            m_requestNumber = MessageSerializer.Read_Int32(reader);
+            m_tradeClass = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestCreatePlayer;
 
+        public int m_camp;
+
+        public uint m_career;
+
+        public int m_head;
+
+        public string m_name = string.Empty;
+
+        public sbyte m_race;
+
+        public sbyte m_sex;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RequestCreatePlayer ret = new U2GS_RequestCreatePlayer();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_camp);
+            MessageSerializer.Write_UInt32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_SByte(writer, m_race);
+            MessageSerializer.Write_SByte(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_camp = MessageSerializer.Read_Int32(reader);
+            m_career = MessageSerializer.Read_UInt32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_race = MessageSerializer.Read_SByte(reader);
+            m_sex = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

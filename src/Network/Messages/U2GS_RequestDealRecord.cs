@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestDealRecord;
 
+        public int m_oneNumber;
+
+        public int m_opCode;
+
+        public byte m_pageNumber;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RequestDealRecord ret = new U2GS_RequestDealRecord();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_oneNumber);
+            MessageSerializer.Write_Int32(writer, m_opCode);
+            MessageSerializer.Write_Byte(writer, m_pageNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_oneNumber = MessageSerializer.Read_Int32(reader);
+            m_opCode = MessageSerializer.Read_Int32(reader);
+            m_pageNumber = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

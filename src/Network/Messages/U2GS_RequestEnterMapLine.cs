@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestEnterMapLine;
 
+        public uint m_lineID;
+
+        public ushort m_mapID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RequestEnterMapLine ret = new U2GS_RequestEnterMapLine();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_lineID);
+            MessageSerializer.Write_UInt16(writer, m_mapID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_lineID = MessageSerializer.Read_UInt32(reader);
+            m_mapID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestHandIn;
 
+        public uint m_itemCount;
+
+        public ushort m_itemID;
+
+        public ulong m_npcCode;
+
+        public ushort m_taskID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RequestHandIn ret = new U2GS_RequestHandIn();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_itemCount);
+            MessageSerializer.Write_UInt16(writer, m_itemID);
+            MessageSerializer.Write_UInt64(writer, m_npcCode);
+            MessageSerializer.Write_UInt16(writer, m_taskID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemCount = MessageSerializer.Read_UInt32(reader);
+            m_itemID = MessageSerializer.Read_UInt16(reader);
+            m_npcCode = MessageSerializer.Read_UInt64(reader);
+            m_taskID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

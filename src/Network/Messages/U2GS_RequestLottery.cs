@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestLottery;
 
+        public bool m_isFree;
+
+        public bool m_isGold;
+
+        public int m_number;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RequestLottery ret = new U2GS_RequestLottery();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isFree);
+            MessageSerializer.Write_Boolean(writer, m_isGold);
+            MessageSerializer.Write_Int32(writer, m_number);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isFree = MessageSerializer.Read_Boolean(reader);
+            m_isGold = MessageSerializer.Read_Boolean(reader);
+            m_number = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

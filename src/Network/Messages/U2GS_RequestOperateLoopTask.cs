@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestOperateLoopTask;
 
+        public byte m_opType;
+
+        public ushort m_taskID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RequestOperateLoopTask ret = new U2GS_RequestOperateLoopTask();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_opType);
+            MessageSerializer.Write_UInt16(writer, m_taskID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_opType = MessageSerializer.Read_Byte(reader);
+            m_taskID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestRecharge;
 
+        public string m_extArgs = string.Empty;
+
+        public int m_selrifenAccessToken;
+
+        public int m_selrifenCilentID;
+
+        public string m_selrifenOrderID = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RequestRecharge ret = new U2GS_RequestRecharge();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_extArgs);
+            MessageSerializer.Write_Int32(writer, m_selrifenAccessToken);
+            MessageSerializer.Write_Int32(writer, m_selrifenCilentID);
+            MessageSerializer.Write_String(writer, m_selrifenOrderID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_extArgs = MessageSerializer.Read_String(reader);
+            m_selrifenAccessToken = MessageSerializer.Read_Int32(reader);
+            m_selrifenCilentID = MessageSerializer.Read_Int32(reader);
+            m_selrifenOrderID = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ResourceExchange;
 
+        public uint m_id;
+
+        public ushort m_itemCount;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ResourceExchange ret = new U2GS_ResourceExchange();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_id);
+            MessageSerializer.Write_UInt16(writer, m_itemCount);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt32(reader);
+            m_itemCount = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ResultSort;
 
+        public int m_opCode;
+
+        public byte m_pageNumber;
+
+        public byte m_sortIndex;
+
+        public byte m_sortType;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_ResultSort ret = new U2GS_ResultSort();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_opCode);
+            MessageSerializer.Write_Byte(writer, m_pageNumber);
+            MessageSerializer.Write_Byte(writer, m_sortIndex);
+            MessageSerializer.Write_Byte(writer, m_sortType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_opCode = MessageSerializer.Read_Int32(reader);
+            m_pageNumber = MessageSerializer.Read_Byte(reader);
+            m_sortIndex = MessageSerializer.Read_Byte(reader);
+            m_sortType = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RuneCast;
 
+        public int m_indexNumber;
+
+        public ulong m_materialUID;
+
+        public ulong m_targetUID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RuneCast ret = new U2GS_RuneCast();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_indexNumber);
+            MessageSerializer.Write_UInt64(writer, m_materialUID);
+            MessageSerializer.Write_UInt64(writer, m_targetUID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_indexNumber = MessageSerializer.Read_Int32(reader);
+            m_materialUID = MessageSerializer.Read_UInt64(reader);
+            m_targetUID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RuneEmbedOff;
 
+        public List<ulong> m_runeUIDs = new List<ulong>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RuneEmbedOff ret = new U2GS_RuneEmbedOff();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt64(writer, m_runeUIDs);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_runeUIDs = MessageSerializer.ReadList_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

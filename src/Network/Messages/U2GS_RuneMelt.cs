@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RuneMelt;
 
+        public List<ulong> m_materialUIDS = new List<ulong>();
+
+        public ulong m_targetRuneUID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_RuneMelt ret = new U2GS_RuneMelt();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt64(writer, m_materialUIDS);
+            MessageSerializer.Write_UInt64(writer, m_targetRuneUID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_materialUIDS = MessageSerializer.ReadList_UInt64(reader);
+            m_targetRuneUID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_SendMail;
 
+        public string m_mailContent = string.Empty;
+
+        public string m_mailTitle = string.Empty;
+
+        public int m_toRoleName;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_SendMail ret = new U2GS_SendMail();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_mailContent);
+            MessageSerializer.Write_String(writer, m_mailTitle);
+            MessageSerializer.Write_Int32(writer, m_toRoleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mailContent = MessageSerializer.Read_String(reader);
+            m_mailTitle = MessageSerializer.Read_String(reader);
+            m_toRoleName = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

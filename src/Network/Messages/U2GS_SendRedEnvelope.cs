@@ -9,6 +9,18 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_SendRedEnvelope;
 
+        public uint m_allMoney;
+
+        public uint m_allNumber;
+
+        public string m_luckContent = string.Empty;
+
+        public byte m_targetType;
+
+        public ulong m_targetUID;
+
+        public byte m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_SendRedEnvelope ret = new U2GS_SendRedEnvelope();
@@ -24,12 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_allMoney);
+            MessageSerializer.Write_UInt32(writer, m_allNumber);
+            MessageSerializer.Write_String(writer, m_luckContent);
+            MessageSerializer.Write_Byte(writer, m_targetType);
+            MessageSerializer.Write_UInt64(writer, m_targetUID);
+            MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_allMoney = MessageSerializer.Read_UInt32(reader);
+            m_allNumber = MessageSerializer.Read_UInt32(reader);
+            m_luckContent = MessageSerializer.Read_String(reader);
+            m_targetType = MessageSerializer.Read_Byte(reader);
+            m_targetUID = MessageSerializer.Read_UInt64(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_TeamOp;
 
+        public byte m_operateType;
+
+        public ulong m_operatedID;
+
+        public ulong m_param1;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_TeamOp ret = new U2GS_TeamOp();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_operateType);
+            MessageSerializer.Write_UInt64(writer, m_operatedID);
+            MessageSerializer.Write_UInt64(writer, m_param1);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_operateType = MessageSerializer.Read_Byte(reader);
+            m_operatedID = MessageSerializer.Read_UInt64(reader);
+            m_param1 = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

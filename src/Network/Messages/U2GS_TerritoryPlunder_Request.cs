@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_TerritoryPlunder_Request;
 
+        public List<uint> m_listPetID = new List<uint>();
+
+        public ulong m_roleID;
+
+        public uint m_territoryID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_TerritoryPlunder_Request ret = new U2GS_TerritoryPlunder_Request();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt32(writer, m_listPetID);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_UInt32(writer, m_territoryID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listPetID = MessageSerializer.ReadList_UInt32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_territoryID = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_TradeBuy;
 
+        public int m_opCode;
+
+        public int m_orderID;
+
+        public int m_tradeClass;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_TradeBuy ret = new U2GS_TradeBuy();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_opCode);
+            MessageSerializer.Write_Int32(writer, m_orderID);
+            MessageSerializer.Write_Int32(writer, m_tradeClass);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_opCode = MessageSerializer.Read_Int32(reader);
+            m_orderID = MessageSerializer.Read_Int32(reader);
+            m_tradeClass = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_UpgradeHome;
 
+        public List<UpgradeHomeData> m_upgredeDataList = new List<UpgradeHomeData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_UpgradeHome ret = new U2GS_UpgradeHome();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UpgradeHomeData(writer, m_upgredeDataList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_upgredeDataList = MessageSerializer.ReadList_UpgradeHomeData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

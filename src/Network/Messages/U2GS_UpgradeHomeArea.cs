@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_UpgradeHomeArea;
 
+        public int m_areaID;
+
+        public ulong m_homeID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_UpgradeHomeArea ret = new U2GS_UpgradeHomeArea();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_areaID);
+            MessageSerializer.Write_UInt64(writer, m_homeID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_areaID = MessageSerializer.Read_Int32(reader);
+            m_homeID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

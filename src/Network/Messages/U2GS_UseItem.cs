@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_UseItem;
 
+        public ulong m_itemUID;
+
+        public int m_useNum;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_UseItem ret = new U2GS_UseItem();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
+            MessageSerializer.Write_Int32(writer, m_useNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
+            m_useNum = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_UseLifeSkill;
 
+        public long m_npcCode;
+
+        public long m_param;
+
+        public short m_times;
+
+        public short m_type;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_UseLifeSkill ret = new U2GS_UseLifeSkill();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int64(writer, m_npcCode);
+            MessageSerializer.Write_Int64(writer, m_param);
+            MessageSerializer.Write_Int16(writer, m_times);
+            MessageSerializer.Write_Int16(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_npcCode = MessageSerializer.Read_Int64(reader);
+            m_param = MessageSerializer.Read_Int64(reader);
+            m_times = MessageSerializer.Read_Int16(reader);
+            m_type = MessageSerializer.Read_Int16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

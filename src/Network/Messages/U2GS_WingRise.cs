@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_WingRise;
 
+        public int m_firstBind;
+
+        public uint m_itemID;
+
+        public uint m_itemNum;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2GS_WingRise ret = new U2GS_WingRise();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_firstBind);
+            MessageSerializer.Write_UInt32(writer, m_itemID);
+            MessageSerializer.Write_UInt32(writer, m_itemNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_firstBind = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_UInt32(reader);
+            m_itemNum = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

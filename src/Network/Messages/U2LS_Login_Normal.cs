@@ -9,6 +9,36 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2LS_Login_Normal;
 
+        public int m_deviceId;
+
+        public string m_extParam = string.Empty;
+
+        public string m_idfa = string.Empty;
+
+        public string m_imei = string.Empty;
+
+        public string m_mac = string.Empty;
+
+        public string m_platformAccount = string.Empty;
+
+        public string m_platformName = string.Empty;
+
+        public string m_platformNickName = string.Empty;
+
+        public string m_sign = string.Empty;
+
+        public long m_time;
+
+        public int m_versionExe;
+
+        public int m_versionGame;
+
+        public int m_versionPackageHash;
+
+        public int m_versionPro;
+
+        public int m_versionRes;
+
         public static BaseMessage Create(BinaryReader s)
         {
             U2LS_Login_Normal ret = new U2LS_Login_Normal();
@@ -24,12 +54,42 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_deviceId);
+            MessageSerializer.Write_String(writer, m_extParam);
+            MessageSerializer.Write_String(writer, m_idfa);
+            MessageSerializer.Write_String(writer, m_imei);
+            MessageSerializer.Write_String(writer, m_mac);
+            MessageSerializer.Write_String(writer, m_platformAccount);
+            MessageSerializer.Write_String(writer, m_platformName);
+            MessageSerializer.Write_String(writer, m_platformNickName);
+            MessageSerializer.Write_String(writer, m_sign);
+            MessageSerializer.Write_Int64(writer, m_time);
+            MessageSerializer.Write_Int32(writer, m_versionExe);
+            MessageSerializer.Write_Int32(writer, m_versionGame);
+            MessageSerializer.Write_Int32(writer, m_versionPackageHash);
+            MessageSerializer.Write_Int32(writer, m_versionPro);
+            MessageSerializer.Write_Int32(writer, m_versionRes);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_deviceId = MessageSerializer.Read_Int32(reader);
+            m_extParam = MessageSerializer.Read_String(reader);
+            m_idfa = MessageSerializer.Read_String(reader);
+            m_imei = MessageSerializer.Read_String(reader);
+            m_mac = MessageSerializer.Read_String(reader);
+            m_platformAccount = MessageSerializer.Read_String(reader);
+            m_platformName = MessageSerializer.Read_String(reader);
+            m_platformNickName = MessageSerializer.Read_String(reader);
+            m_sign = MessageSerializer.Read_String(reader);
+            m_time = MessageSerializer.Read_Int64(reader);
+            m_versionExe = MessageSerializer.Read_Int32(reader);
+            m_versionGame = MessageSerializer.Read_Int32(reader);
+            m_versionPackageHash = MessageSerializer.Read_Int32(reader);
+            m_versionPro = MessageSerializer.Read_Int32(reader);
+            m_versionRes = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

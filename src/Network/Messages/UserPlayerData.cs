@@ -7,15 +7,71 @@ namespace Network.Messages
 {
     public class UserPlayerData : SerializeAble
     {
+        public bool m_canRename;
+
+        public int m_career;
+
+        public List<ushort> m_fashionList = new List<ushort>();
+
+        public int m_head;
+
+        public int m_level;
+
+        public int m_mapID;
+
+        public string m_name = string.Empty;
+
+        public int m_oldMapID;
+
+        public int m_race;
+
+        public List<refineLevel> m_refine_levels = new List<refineLevel>();
+
+        public ulong m_roleID;
+
+        public int m_sex;
+
+        public List<visibleEquip> m_visible_equips = new List<visibleEquip>();
+
+        public int m_wingLevel;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_canRename);
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.WriteList_UInt16(writer, m_fashionList);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_mapID);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_oldMapID);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.WriteList_refineLevel(writer, m_refine_levels);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.WriteList_visibleEquip(writer, m_visible_equips);
+            MessageSerializer.Write_Int32(writer, m_wingLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_canRename = MessageSerializer.Read_Boolean(reader);
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_fashionList = MessageSerializer.ReadList_UInt16(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_mapID = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_oldMapID = MessageSerializer.Read_Int32(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_refine_levels = MessageSerializer.ReadList_refineLevel(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_visible_equips = MessageSerializer.ReadList_visibleEquip(reader);
+            m_wingLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

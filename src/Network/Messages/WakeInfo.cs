@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class WakeInfo : SerializeAble
     {
+        public int m_activeProgress;
+
+        public int m_cardID;
+
+        public int m_curState;
+
+        public int m_level;
+
+        public int m_unlockStateMax;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_activeProgress);
+            MessageSerializer.Write_Int32(writer, m_cardID);
+            MessageSerializer.Write_Int32(writer, m_curState);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_unlockStateMax);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_activeProgress = MessageSerializer.Read_Int32(reader);
+            m_cardID = MessageSerializer.Read_Int32(reader);
+            m_curState = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_unlockStateMax = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class PlantOperate : SerializeAble
+    public class PveItem : SerializeAble
     {
         public override int Serialize(BinaryWriter writer)
         {
