@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GetRewardUpdateResource;
 
-        public List<UpdateResourceResult> m_resultList = new List<UpdateResourceResult>();
+        public List<RewardUpdateResource> m_resultList = new List<RewardUpdateResource>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_UpdateResourceResult(writer, m_resultList);
+            MessageSerializer.WriteList_RewardUpdateResource(writer, m_resultList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_resultList = MessageSerializer.ReadList_UpdateResourceResult(reader);
+            m_resultList = MessageSerializer.ReadList_RewardUpdateResource(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

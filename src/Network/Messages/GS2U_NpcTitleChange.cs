@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NpcTitleChange;
 
-        public List<NpcTitleInfo> m_npclists = new List<NpcTitleInfo>();
+        public List<NpcTitle> m_npclists = new List<NpcTitle>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_NpcTitleInfo(writer, m_npclists);
+            MessageSerializer.WriteList_NpcTitle(writer, m_npclists);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_npclists = MessageSerializer.ReadList_NpcTitleInfo(reader);
+            m_npclists = MessageSerializer.ReadList_NpcTitle(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetList;
 
-        public List<PetListInfo> m_pet_list = new List<PetListInfo>();
+        public List<LookInfoPet> m_pet_list = new List<LookInfoPet>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_PetListInfo(writer, m_pet_list);
+            MessageSerializer.WriteList_LookInfoPet(writer, m_pet_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_pet_list = MessageSerializer.ReadList_PetListInfo(reader);
+            m_pet_list = MessageSerializer.ReadList_LookInfoPet(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

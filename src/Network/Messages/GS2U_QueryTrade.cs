@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_pageNumber;
 
-        public List<QueryTradeInfo> m_queryTradeList = new List<QueryTradeInfo>();
+        public List<QueryTradeList> m_queryTradeList = new List<QueryTradeList>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Byte(writer, m_opCode);
             MessageSerializer.Write_Int32(writer, m_pageNumber);
-            MessageSerializer.WriteList_QueryTradeInfo(writer, m_queryTradeList);
+            MessageSerializer.WriteList_QueryTradeList(writer, m_queryTradeList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_opCode = MessageSerializer.Read_Byte(reader);
             m_pageNumber = MessageSerializer.Read_Int32(reader);
-            m_queryTradeList = MessageSerializer.ReadList_QueryTradeInfo(reader);
+            m_queryTradeList = MessageSerializer.ReadList_QueryTradeList(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public bool m_isSuccss;
 
-        public FloatingRewardInfo m_reward;
+        public FloatingAward m_reward;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Boolean(writer, m_isSuccss);
-            MessageSerializer.Write_FloatingRewardInfo(writer, m_reward);
+            MessageSerializer.Write_FloatingAward(writer, m_reward);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_isSuccss = MessageSerializer.Read_Boolean(reader);
-            m_reward = MessageSerializer.Read_FloatingRewardInfo(reader);
+            m_reward = MessageSerializer.Read_FloatingAward(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

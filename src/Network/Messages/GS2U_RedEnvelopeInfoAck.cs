@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RedEnvelopeInfoAck;
 
-        public RedEnvelopeData m_red;
+        public redEnvelopeInfo m_red;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_RedEnvelopeData(writer, m_red);
+            MessageSerializer.Write_redEnvelopeInfo(writer, m_red);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_red = MessageSerializer.Read_RedEnvelopeData(reader);
+            m_red = MessageSerializer.Read_redEnvelopeInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RedEnvelopeQuery;
 
-        public List<RedEnvelopeData> m_redEnvelopeList = new List<RedEnvelopeData>();
+        public List<redEnvelopeBaseInfo> m_redEnvelopeList = new List<redEnvelopeBaseInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_RedEnvelopeData(writer, m_redEnvelopeList);
+            MessageSerializer.WriteList_redEnvelopeBaseInfo(writer, m_redEnvelopeList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_redEnvelopeList = MessageSerializer.ReadList_RedEnvelopeData(reader);
+            m_redEnvelopeList = MessageSerializer.ReadList_redEnvelopeBaseInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TaskList;
 
-        public List<TaskListInfo> m_list = new List<TaskListInfo>();
+        public List<taskInfo> m_list = new List<taskInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_TaskListInfo(writer, m_list);
+            MessageSerializer.WriteList_taskInfo(writer, m_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_list = MessageSerializer.ReadList_TaskListInfo(reader);
+            m_list = MessageSerializer.ReadList_taskInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

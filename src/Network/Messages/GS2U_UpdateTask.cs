@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpdateTask;
 
-        public TaskListInfo m_info;
+        public taskInfo m_info;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_TaskListInfo(writer, m_info);
+            MessageSerializer.Write_taskInfo(writer, m_info);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_info = MessageSerializer.Read_TaskListInfo(reader);
+            m_info = MessageSerializer.Read_taskInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

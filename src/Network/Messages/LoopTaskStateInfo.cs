@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_state;
 
-        public TaskInfo m_task;
+        public taskInfo m_task;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_state);
-            MessageSerializer.Write_TaskInfo(writer, m_task);
+            MessageSerializer.Write_taskInfo(writer, m_task);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_state = MessageSerializer.Read_Int32(reader);
-            m_task = MessageSerializer.Read_TaskInfo(reader);
+            m_task = MessageSerializer.Read_taskInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -50,6 +50,10 @@ namespace Network.Messages
         public static void Write_BadgeInfo(BinaryWriter writer, BadgeInfo value) { Write_Struct(writer, value); }
         public static List<BadgeInfo> ReadList_BadgeInfo(BinaryReader reader) { return ReadList_Struct<BadgeInfo>(reader); }
         public static void WriteList_BadgeInfo(BinaryWriter writer, List<BadgeInfo> list) { WriteList_Struct(writer, list); }
+        public static BaseInfo Read_BaseInfo(BinaryReader reader) { return Read_Struct<BaseInfo>(reader); }
+        public static void Write_BaseInfo(BinaryWriter writer, BaseInfo value) { Write_Struct(writer, value); }
+        public static List<BaseInfo> ReadList_BaseInfo(BinaryReader reader) { return ReadList_Struct<BaseInfo>(reader); }
+        public static void WriteList_BaseInfo(BinaryWriter writer, List<BaseInfo> list) { WriteList_Struct(writer, list); }
         public static BaseProp Read_BaseProp(BinaryReader reader) { return Read_Struct<BaseProp>(reader); }
         public static void Write_BaseProp(BinaryWriter writer, BaseProp value) { Write_Struct(writer, value); }
         public static List<BaseProp> ReadList_BaseProp(BinaryReader reader) { return ReadList_Struct<BaseProp>(reader); }
@@ -154,10 +158,6 @@ namespace Network.Messages
         public static void Write_FloatingAward(BinaryWriter writer, FloatingAward value) { Write_Struct(writer, value); }
         public static List<FloatingAward> ReadList_FloatingAward(BinaryReader reader) { return ReadList_Struct<FloatingAward>(reader); }
         public static void WriteList_FloatingAward(BinaryWriter writer, List<FloatingAward> list) { WriteList_Struct(writer, list); }
-        public static FloatingRewardInfo Read_FloatingRewardInfo(BinaryReader reader) { return Read_Struct<FloatingRewardInfo>(reader); }
-        public static void Write_FloatingRewardInfo(BinaryWriter writer, FloatingRewardInfo value) { Write_Struct(writer, value); }
-        public static List<FloatingRewardInfo> ReadList_FloatingRewardInfo(BinaryReader reader) { return ReadList_Struct<FloatingRewardInfo>(reader); }
-        public static void WriteList_FloatingRewardInfo(BinaryWriter writer, List<FloatingRewardInfo> list) { WriteList_Struct(writer, list); }
         public static Friend2InfoBase Read_Friend2InfoBase(BinaryReader reader) { return Read_Struct<Friend2InfoBase>(reader); }
         public static void Write_Friend2InfoBase(BinaryWriter writer, Friend2InfoBase value) { Write_Struct(writer, value); }
         public static List<Friend2InfoBase> ReadList_Friend2InfoBase(BinaryReader reader) { return ReadList_Struct<Friend2InfoBase>(reader); }
@@ -298,6 +298,10 @@ namespace Network.Messages
         public static void Write_LookInfoNpc(BinaryWriter writer, LookInfoNpc value) { Write_Struct(writer, value); }
         public static List<LookInfoNpc> ReadList_LookInfoNpc(BinaryReader reader) { return ReadList_Struct<LookInfoNpc>(reader); }
         public static void WriteList_LookInfoNpc(BinaryWriter writer, List<LookInfoNpc> list) { WriteList_Struct(writer, list); }
+        public static LookInfoPet Read_LookInfoPet(BinaryReader reader) { return Read_Struct<LookInfoPet>(reader); }
+        public static void Write_LookInfoPet(BinaryWriter writer, LookInfoPet value) { Write_Struct(writer, value); }
+        public static List<LookInfoPet> ReadList_LookInfoPet(BinaryReader reader) { return ReadList_Struct<LookInfoPet>(reader); }
+        public static void WriteList_LookInfoPet(BinaryWriter writer, List<LookInfoPet> list) { WriteList_Struct(writer, list); }
         public static LoopTaskStateInfo Read_LoopTaskStateInfo(BinaryReader reader) { return Read_Struct<LoopTaskStateInfo>(reader); }
         public static void Write_LoopTaskStateInfo(BinaryWriter writer, LoopTaskStateInfo value) { Write_Struct(writer, value); }
         public static List<LoopTaskStateInfo> ReadList_LoopTaskStateInfo(BinaryReader reader) { return ReadList_Struct<LoopTaskStateInfo>(reader); }
@@ -354,10 +358,10 @@ namespace Network.Messages
         public static void Write_NoticeInfo(BinaryWriter writer, NoticeInfo value) { Write_Struct(writer, value); }
         public static List<NoticeInfo> ReadList_NoticeInfo(BinaryReader reader) { return ReadList_Struct<NoticeInfo>(reader); }
         public static void WriteList_NoticeInfo(BinaryWriter writer, List<NoticeInfo> list) { WriteList_Struct(writer, list); }
-        public static NpcTitleInfo Read_NpcTitleInfo(BinaryReader reader) { return Read_Struct<NpcTitleInfo>(reader); }
-        public static void Write_NpcTitleInfo(BinaryWriter writer, NpcTitleInfo value) { Write_Struct(writer, value); }
-        public static List<NpcTitleInfo> ReadList_NpcTitleInfo(BinaryReader reader) { return ReadList_Struct<NpcTitleInfo>(reader); }
-        public static void WriteList_NpcTitleInfo(BinaryWriter writer, List<NpcTitleInfo> list) { WriteList_Struct(writer, list); }
+        public static NpcTitle Read_NpcTitle(BinaryReader reader) { return Read_Struct<NpcTitle>(reader); }
+        public static void Write_NpcTitle(BinaryWriter writer, NpcTitle value) { Write_Struct(writer, value); }
+        public static List<NpcTitle> ReadList_NpcTitle(BinaryReader reader) { return ReadList_Struct<NpcTitle>(reader); }
+        public static void WriteList_NpcTitle(BinaryWriter writer, List<NpcTitle> list) { WriteList_Struct(writer, list); }
         public static OnlineMemberSnapshot Read_OnlineMemberSnapshot(BinaryReader reader) { return Read_Struct<OnlineMemberSnapshot>(reader); }
         public static void Write_OnlineMemberSnapshot(BinaryWriter writer, OnlineMemberSnapshot value) { Write_Struct(writer, value); }
         public static List<OnlineMemberSnapshot> ReadList_OnlineMemberSnapshot(BinaryReader reader) { return ReadList_Struct<OnlineMemberSnapshot>(reader); }
@@ -378,10 +382,6 @@ namespace Network.Messages
         public static void Write_PetEquipInfo(BinaryWriter writer, PetEquipInfo value) { Write_Struct(writer, value); }
         public static List<PetEquipInfo> ReadList_PetEquipInfo(BinaryReader reader) { return ReadList_Struct<PetEquipInfo>(reader); }
         public static void WriteList_PetEquipInfo(BinaryWriter writer, List<PetEquipInfo> list) { WriteList_Struct(writer, list); }
-        public static PetListInfo Read_PetListInfo(BinaryReader reader) { return Read_Struct<PetListInfo>(reader); }
-        public static void Write_PetListInfo(BinaryWriter writer, PetListInfo value) { Write_Struct(writer, value); }
-        public static List<PetListInfo> ReadList_PetListInfo(BinaryReader reader) { return ReadList_Struct<PetListInfo>(reader); }
-        public static void WriteList_PetListInfo(BinaryWriter writer, List<PetListInfo> list) { WriteList_Struct(writer, list); }
         public static PetSkillBaseInfo Read_PetSkillBaseInfo(BinaryReader reader) { return Read_Struct<PetSkillBaseInfo>(reader); }
         public static void Write_PetSkillBaseInfo(BinaryWriter writer, PetSkillBaseInfo value) { Write_Struct(writer, value); }
         public static List<PetSkillBaseInfo> ReadList_PetSkillBaseInfo(BinaryReader reader) { return ReadList_Struct<PetSkillBaseInfo>(reader); }
@@ -422,10 +422,10 @@ namespace Network.Messages
         public static void Write_PveItem(BinaryWriter writer, PveItem value) { Write_Struct(writer, value); }
         public static List<PveItem> ReadList_PveItem(BinaryReader reader) { return ReadList_Struct<PveItem>(reader); }
         public static void WriteList_PveItem(BinaryWriter writer, List<PveItem> list) { WriteList_Struct(writer, list); }
-        public static QueryTradeInfo Read_QueryTradeInfo(BinaryReader reader) { return Read_Struct<QueryTradeInfo>(reader); }
-        public static void Write_QueryTradeInfo(BinaryWriter writer, QueryTradeInfo value) { Write_Struct(writer, value); }
-        public static List<QueryTradeInfo> ReadList_QueryTradeInfo(BinaryReader reader) { return ReadList_Struct<QueryTradeInfo>(reader); }
-        public static void WriteList_QueryTradeInfo(BinaryWriter writer, List<QueryTradeInfo> list) { WriteList_Struct(writer, list); }
+        public static QueryTradeList Read_QueryTradeList(BinaryReader reader) { return Read_Struct<QueryTradeList>(reader); }
+        public static void Write_QueryTradeList(BinaryWriter writer, QueryTradeList value) { Write_Struct(writer, value); }
+        public static List<QueryTradeList> ReadList_QueryTradeList(BinaryReader reader) { return ReadList_Struct<QueryTradeList>(reader); }
+        public static void WriteList_QueryTradeList(BinaryWriter writer, List<QueryTradeList> list) { WriteList_Struct(writer, list); }
         public static RandProp Read_RandProp(BinaryReader reader) { return Read_Struct<RandProp>(reader); }
         public static void Write_RandProp(BinaryWriter writer, RandProp value) { Write_Struct(writer, value); }
         public static List<RandProp> ReadList_RandProp(BinaryReader reader) { return ReadList_Struct<RandProp>(reader); }
@@ -442,14 +442,6 @@ namespace Network.Messages
         public static void Write_RechargeGiftConfInfo(BinaryWriter writer, RechargeGiftConfInfo value) { Write_Struct(writer, value); }
         public static List<RechargeGiftConfInfo> ReadList_RechargeGiftConfInfo(BinaryReader reader) { return ReadList_Struct<RechargeGiftConfInfo>(reader); }
         public static void WriteList_RechargeGiftConfInfo(BinaryWriter writer, List<RechargeGiftConfInfo> list) { WriteList_Struct(writer, list); }
-        public static RedEnvelopeBaseInfo Read_RedEnvelopeBaseInfo(BinaryReader reader) { return Read_Struct<RedEnvelopeBaseInfo>(reader); }
-        public static void Write_RedEnvelopeBaseInfo(BinaryWriter writer, RedEnvelopeBaseInfo value) { Write_Struct(writer, value); }
-        public static List<RedEnvelopeBaseInfo> ReadList_RedEnvelopeBaseInfo(BinaryReader reader) { return ReadList_Struct<RedEnvelopeBaseInfo>(reader); }
-        public static void WriteList_RedEnvelopeBaseInfo(BinaryWriter writer, List<RedEnvelopeBaseInfo> list) { WriteList_Struct(writer, list); }
-        public static RedEnvelopeData Read_RedEnvelopeData(BinaryReader reader) { return Read_Struct<RedEnvelopeData>(reader); }
-        public static void Write_RedEnvelopeData(BinaryWriter writer, RedEnvelopeData value) { Write_Struct(writer, value); }
-        public static List<RedEnvelopeData> ReadList_RedEnvelopeData(BinaryReader reader) { return ReadList_Struct<RedEnvelopeData>(reader); }
-        public static void WriteList_RedEnvelopeData(BinaryWriter writer, List<RedEnvelopeData> list) { WriteList_Struct(writer, list); }
         public static ReferenceItem Read_ReferenceItem(BinaryReader reader) { return Read_Struct<ReferenceItem>(reader); }
         public static void Write_ReferenceItem(BinaryWriter writer, ReferenceItem value) { Write_Struct(writer, value); }
         public static List<ReferenceItem> ReadList_ReferenceItem(BinaryReader reader) { return ReadList_Struct<ReferenceItem>(reader); }
@@ -458,6 +450,10 @@ namespace Network.Messages
         public static void Write_ReferenceItemInfo(BinaryWriter writer, ReferenceItemInfo value) { Write_Struct(writer, value); }
         public static List<ReferenceItemInfo> ReadList_ReferenceItemInfo(BinaryReader reader) { return ReadList_Struct<ReferenceItemInfo>(reader); }
         public static void WriteList_ReferenceItemInfo(BinaryWriter writer, List<ReferenceItemInfo> list) { WriteList_Struct(writer, list); }
+        public static RewardUpdateResource Read_RewardUpdateResource(BinaryReader reader) { return Read_Struct<RewardUpdateResource>(reader); }
+        public static void Write_RewardUpdateResource(BinaryWriter writer, RewardUpdateResource value) { Write_Struct(writer, value); }
+        public static List<RewardUpdateResource> ReadList_RewardUpdateResource(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource>(reader); }
+        public static void WriteList_RewardUpdateResource(BinaryWriter writer, List<RewardUpdateResource> list) { WriteList_Struct(writer, list); }
         public static RidePlayerInfo Read_RidePlayerInfo(BinaryReader reader) { return Read_Struct<RidePlayerInfo>(reader); }
         public static void Write_RidePlayerInfo(BinaryWriter writer, RidePlayerInfo value) { Write_Struct(writer, value); }
         public static List<RidePlayerInfo> ReadList_RidePlayerInfo(BinaryReader reader) { return ReadList_Struct<RidePlayerInfo>(reader); }
@@ -506,14 +502,6 @@ namespace Network.Messages
         public static void Write_TalentInfo(BinaryWriter writer, TalentInfo value) { Write_Struct(writer, value); }
         public static List<TalentInfo> ReadList_TalentInfo(BinaryReader reader) { return ReadList_Struct<TalentInfo>(reader); }
         public static void WriteList_TalentInfo(BinaryWriter writer, List<TalentInfo> list) { WriteList_Struct(writer, list); }
-        public static TaskInfo Read_TaskInfo(BinaryReader reader) { return Read_Struct<TaskInfo>(reader); }
-        public static void Write_TaskInfo(BinaryWriter writer, TaskInfo value) { Write_Struct(writer, value); }
-        public static List<TaskInfo> ReadList_TaskInfo(BinaryReader reader) { return ReadList_Struct<TaskInfo>(reader); }
-        public static void WriteList_TaskInfo(BinaryWriter writer, List<TaskInfo> list) { WriteList_Struct(writer, list); }
-        public static TaskListInfo Read_TaskListInfo(BinaryReader reader) { return Read_Struct<TaskListInfo>(reader); }
-        public static void Write_TaskListInfo(BinaryWriter writer, TaskListInfo value) { Write_Struct(writer, value); }
-        public static List<TaskListInfo> ReadList_TaskListInfo(BinaryReader reader) { return ReadList_Struct<TaskListInfo>(reader); }
-        public static void WriteList_TaskListInfo(BinaryWriter writer, List<TaskListInfo> list) { WriteList_Struct(writer, list); }
         public static TeamBaseInfo Read_TeamBaseInfo(BinaryReader reader) { return Read_Struct<TeamBaseInfo>(reader); }
         public static void Write_TeamBaseInfo(BinaryWriter writer, TeamBaseInfo value) { Write_Struct(writer, value); }
         public static List<TeamBaseInfo> ReadList_TeamBaseInfo(BinaryReader reader) { return ReadList_Struct<TeamBaseInfo>(reader); }
@@ -550,10 +538,6 @@ namespace Network.Messages
         public static void Write_TurnBattleInit(BinaryWriter writer, TurnBattleInit value) { Write_Struct(writer, value); }
         public static List<TurnBattleInit> ReadList_TurnBattleInit(BinaryReader reader) { return ReadList_Struct<TurnBattleInit>(reader); }
         public static void WriteList_TurnBattleInit(BinaryWriter writer, List<TurnBattleInit> list) { WriteList_Struct(writer, list); }
-        public static UpdateResourceResult Read_UpdateResourceResult(BinaryReader reader) { return Read_Struct<UpdateResourceResult>(reader); }
-        public static void Write_UpdateResourceResult(BinaryWriter writer, UpdateResourceResult value) { Write_Struct(writer, value); }
-        public static List<UpdateResourceResult> ReadList_UpdateResourceResult(BinaryReader reader) { return ReadList_Struct<UpdateResourceResult>(reader); }
-        public static void WriteList_UpdateResourceResult(BinaryWriter writer, List<UpdateResourceResult> list) { WriteList_Struct(writer, list); }
         public static UpgradeHomeData Read_UpgradeHomeData(BinaryReader reader) { return Read_Struct<UpgradeHomeData>(reader); }
         public static void Write_UpgradeHomeData(BinaryWriter writer, UpgradeHomeData value) { Write_Struct(writer, value); }
         public static List<UpgradeHomeData> ReadList_UpgradeHomeData(BinaryReader reader) { return ReadList_Struct<UpgradeHomeData>(reader); }
@@ -594,10 +578,18 @@ namespace Network.Messages
         public static void Write_lifeSkillCanUseCount(BinaryWriter writer, lifeSkillCanUseCount value) { Write_Struct(writer, value); }
         public static List<lifeSkillCanUseCount> ReadList_lifeSkillCanUseCount(BinaryReader reader) { return ReadList_Struct<lifeSkillCanUseCount>(reader); }
         public static void WriteList_lifeSkillCanUseCount(BinaryWriter writer, List<lifeSkillCanUseCount> list) { WriteList_Struct(writer, list); }
+        public static redEnvelopeBaseInfo Read_redEnvelopeBaseInfo(BinaryReader reader) { return Read_Struct<redEnvelopeBaseInfo>(reader); }
+        public static void Write_redEnvelopeBaseInfo(BinaryWriter writer, redEnvelopeBaseInfo value) { Write_Struct(writer, value); }
+        public static List<redEnvelopeBaseInfo> ReadList_redEnvelopeBaseInfo(BinaryReader reader) { return ReadList_Struct<redEnvelopeBaseInfo>(reader); }
+        public static void WriteList_redEnvelopeBaseInfo(BinaryWriter writer, List<redEnvelopeBaseInfo> list) { WriteList_Struct(writer, list); }
         public static redEnvelopeHistory Read_redEnvelopeHistory(BinaryReader reader) { return Read_Struct<redEnvelopeHistory>(reader); }
         public static void Write_redEnvelopeHistory(BinaryWriter writer, redEnvelopeHistory value) { Write_Struct(writer, value); }
         public static List<redEnvelopeHistory> ReadList_redEnvelopeHistory(BinaryReader reader) { return ReadList_Struct<redEnvelopeHistory>(reader); }
         public static void WriteList_redEnvelopeHistory(BinaryWriter writer, List<redEnvelopeHistory> list) { WriteList_Struct(writer, list); }
+        public static redEnvelopeInfo Read_redEnvelopeInfo(BinaryReader reader) { return Read_Struct<redEnvelopeInfo>(reader); }
+        public static void Write_redEnvelopeInfo(BinaryWriter writer, redEnvelopeInfo value) { Write_Struct(writer, value); }
+        public static List<redEnvelopeInfo> ReadList_redEnvelopeInfo(BinaryReader reader) { return ReadList_Struct<redEnvelopeInfo>(reader); }
+        public static void WriteList_redEnvelopeInfo(BinaryWriter writer, List<redEnvelopeInfo> list) { WriteList_Struct(writer, list); }
         public static refineLevel Read_refineLevel(BinaryReader reader) { return Read_Struct<refineLevel>(reader); }
         public static void Write_refineLevel(BinaryWriter writer, refineLevel value) { Write_Struct(writer, value); }
         public static List<refineLevel> ReadList_refineLevel(BinaryReader reader) { return ReadList_Struct<refineLevel>(reader); }

@@ -7,15 +7,27 @@ namespace Network.Messages
 {
     public class taskInfo : SerializeAble
     {
+        public int m_curNumber;
+
+        public int m_maxNumber;
+
+        public int m_taskID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_curNumber);
+            MessageSerializer.Write_Int32(writer, m_maxNumber);
+            MessageSerializer.Write_Int32(writer, m_taskID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_curNumber = MessageSerializer.Read_Int32(reader);
+            m_maxNumber = MessageSerializer.Read_Int32(reader);
+            m_taskID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

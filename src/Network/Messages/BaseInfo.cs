@@ -5,21 +5,21 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class FloatingRewardInfo : SerializeAble
+    public class BaseInfo : SerializeAble
     {
-        public int m_pieceID;
+        public ulong m_redUID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_pieceID);
+            MessageSerializer.Write_UInt64(writer, m_redUID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_pieceID = MessageSerializer.Read_Int32(reader);
+            m_redUID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

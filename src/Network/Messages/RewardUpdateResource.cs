@@ -5,29 +5,21 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class TaskListInfo : SerializeAble
+    public class RewardUpdateResource : SerializeAble
     {
-        public int m_curNumber;
-
-        public int m_maxNumber;
-
-        public int m_taskID;
+        public bool m_flag;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_curNumber);
-            MessageSerializer.Write_Int32(writer, m_maxNumber);
-            MessageSerializer.Write_Int32(writer, m_taskID);
+            MessageSerializer.Write_Boolean(writer, m_flag);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_curNumber = MessageSerializer.Read_Int32(reader);
-            m_maxNumber = MessageSerializer.Read_Int32(reader);
-            m_taskID = MessageSerializer.Read_Int32(reader);
+            m_flag = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

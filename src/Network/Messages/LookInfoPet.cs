@@ -5,7 +5,7 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class PetListInfo : SerializeAble
+    public class LookInfoPet : SerializeAble
     {
         public int m_id;
 

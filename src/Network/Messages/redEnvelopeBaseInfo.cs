@@ -5,21 +5,21 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class QueryTradeInfo : SerializeAble
+    public class redEnvelopeBaseInfo : SerializeAble
     {
-        public int m_orderID;
+        public int m_targetType;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_orderID);
+            MessageSerializer.Write_Int32(writer, m_targetType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_orderID = MessageSerializer.Read_Int32(reader);
+            m_targetType = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

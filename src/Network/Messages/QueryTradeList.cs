@@ -5,21 +5,21 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class NpcTitleInfo : SerializeAble
+    public class QueryTradeList : SerializeAble
     {
-        public int m_new_title;
+        public int m_orderID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_new_title);
+            MessageSerializer.Write_Int32(writer, m_orderID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_new_title = MessageSerializer.Read_Int32(reader);
+            m_orderID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -5,21 +5,21 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class TaskInfo : SerializeAble
+    public class NpcTitle : SerializeAble
     {
-        public int m_taskID;
+        public int m_new_title;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_taskID);
+            MessageSerializer.Write_Int32(writer, m_new_title);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_taskID = MessageSerializer.Read_Int32(reader);
+            m_new_title = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -5,21 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class RedEnvelopeBaseInfo : SerializeAble
+    public class redEnvelopeInfo : SerializeAble
     {
-        public ulong m_redUID;
+        public BaseInfo m_baseInfo;
+
+        public List<takeHistory> m_takenList = new List<takeHistory>();
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt64(writer, m_redUID);
+            MessageSerializer.Write_BaseInfo(writer, m_baseInfo);
+            MessageSerializer.WriteList_takeHistory(writer, m_takenList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_redUID = MessageSerializer.Read_UInt64(reader);
+            m_baseInfo = MessageSerializer.Read_BaseInfo(reader);
+            m_takenList = MessageSerializer.ReadList_takeHistory(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
