@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+
+namespace Database
+{
+	/// <summary>
+	/// One row of the ItemTinker table, keyed by id; rows are decoded from ConfigManager.baAll on first access.
+	/// </summary>
+	public class CfgItemTinker
+	{
+		public const string fileName = "ItemTinker";
+
+		private static CfgItemTinker[] arrData;
+		private static int _rowCount;
+		private static bool hasKeyColumn;
+		private static int[] arrID;
+		private static int[] arrRowDataPosition;
+
+		private int m_id;
+		public int id{ get{ return m_id; } }
+		
+		private int[] m_NeedItem;
+		public int[] NeedItem{ get{ return m_NeedItem; } }
+		
+		private int m_Occupation;
+		public int Occupation{ get{ return m_Occupation; } }
+		
+		private int m_Quality;
+		public int Quality{ get{ return m_Quality; } }
+		
+		private string m_Sub_Groupname;
+		public string Sub_Groupname{ get{ return m_Sub_Groupname; } }
+		
+		private int m_itemid;
+		public int itemid{ get{ return m_itemid; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
+		private int m_maxchange_day;
+		public int maxchange_day{ get{ return m_maxchange_day; } }
+		
+		private string m_name;
+		private int m_name_ba_pos;
+		public string name
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_name_ba_pos != -2 )
+				{
+					if( m_name_ba_pos == -1 ) m_name = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_name_ba_pos;
+						m_name = ba.Read_string();
+						ba.position = pos;
+					}
+					m_name_ba_pos = -2;
+				}
+				return m_name;
+			}
+		}
+		
+		private int m_openlv;
+		public int openlv{ get{ return m_openlv; } }
+		
+		private int[][] m_payItem;
+		public int[][] payItem{ get{ return m_payItem; } }
+		
+		private int m_sourceType;
+		public int sourceType{ get{ return m_sourceType; } }
+		
+		private string m_subgroupname;
+		public string subgroupname{ get{ return m_subgroupname; } }
+		
+		// on demand load properties
+		public static CfgItemTinker Get( int v )
+		{
+			// Linear search by key; null when not present.
+			for(int i=0;i<_rowCount;i++)
+			{
+				if( arrID[i] == v ) 
+				{
+					if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+					
+					return arrData[i];
+				}
+			}
+			return null;
+		}
+
+		public static CfgItemTinker[] GetAll()
+		{
+			CacheAll();
+			return arrData;
+		}
+
+		public static int rowCount{ get{ return _rowCount; } }
+		private static int readedRowCount = 0;
+
+		public static bool CacheAll()
+		{
+			if( arrData == null ) return false;
+			if( (readedRowCount >= _rowCount) ) return true;
+
+			for (int i = 0; i < _rowCount; i++)
+			{
+				if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+			}
+			return true;
+		}
+
+		internal static void Clear()
+		{
+			arrData = null;
+			readedRowCount = 0;
+		}
+
+		private static int tableDataOffset = -1;
+		private static int stringDataOffset = -1;
+		
+		/// <summary>
+		/// Reads the header and id-to-offset index; row bytes are decoded on demand.
+		/// </summary>
+		internal static void FillBinary(ByteArray ba)
+		{
+			_rowCount = ba.Read_int();
+			
+			int localStringArrayLength = ba.Read_int();
+			stringDataOffset = ba.position;
+			ba.position += localStringArrayLength; // skip local string array
+			hasKeyColumn = ba.Read_int() == 1; // has sys_id column
+			ba.Read_int(); // primary key type: int,string
+			
+			arrID = new int[_rowCount];
+			arrRowDataPosition = new int[_rowCount];
+			
+			arrData = new CfgItemTinker[_rowCount];
+			
+			int i; for (i = 0; i < _rowCount; i++)
+			{
+				arrID[i] = ba.Read_int();
+				arrRowDataPosition[i] = ba.Read_int();
+			}
+			int tableDataLength = ba.Read_int();
+			tableDataOffset = ba.position;
+			ba.position += tableDataLength;
+		}
+		
+		private static void ReadRow(int rowIndex)
+		{
+			ReadRow( arrID[rowIndex], rowIndex, arrRowDataPosition[rowIndex] );
+		}
+
+		private static void ReadRow(int id, int rowIndex, int dataPosition)
+		{
+			if(tableDataOffset == -1) return;
+			++readedRowCount;
+			ByteArray ba = ConfigManager.baAll;
+			int savedPosition = ba.position;
+			ba.position = (tableDataOffset + dataPosition);
+			CfgItemTinker data = new CfgItemTinker();
+			arrData[rowIndex] = data;
+			
+			// Column order must match the packed row layout (assets/config/schema.txt).
+			data.m_id = id;
+			data.m_NeedItem = ba.Read_int_array();
+			data.m_Occupation = ba.Read_int();
+			data.m_Quality = ba.Read_int();
+			data.m_Sub_Groupname = ba.Read_localize();
+			data.m_itemid = ba.Read_int();
+			data.m_level = ba.Read_int();
+			data.m_maxchange_day = ba.Read_int();
+			data.m_name_ba_pos = ba.Read_int();
+			data.m_openlv = ba.Read_int();
+			data.m_payItem = ba.Read_int_array_2d();
+			data.m_sourceType = ba.Read_int();
+			data.m_subgroupname = ba.Read_localize();
+			ba.position = savedPosition;
+		}
+	}
+}

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+
+namespace Database
+{
+	/// <summary>
+	/// One row of the allplayerquestion table, keyed by id; rows are decoded from ConfigManager.baAll on first access.
+	/// </summary>
+	public class Cfgallplayerquestion
+	{
+		public const string fileName = "allplayerquestion";
+
+		private static Cfgallplayerquestion[] arrData;
+		private static int _rowCount;
+		private static bool hasKeyColumn;
+		private static int[] arrID;
+		private static int[] arrRowDataPosition;
+
+		private int m_id;
+		public int id{ get{ return m_id; } }
+		
+		private string m_answer1;
+		private int m_answer1_ba_pos;
+		public string answer1
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_answer1_ba_pos != -2 )
+				{
+					if( m_answer1_ba_pos == -1 ) m_answer1 = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_answer1_ba_pos;
+						m_answer1 = ba.Read_string();
+						ba.position = pos;
+					}
+					m_answer1_ba_pos = -2;
+				}
+				return m_answer1;
+			}
+		}
+		
+		private string m_answer2;
+		private int m_answer2_ba_pos;
+		public string answer2
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_answer2_ba_pos != -2 )
+				{
+					if( m_answer2_ba_pos == -1 ) m_answer2 = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_answer2_ba_pos;
+						m_answer2 = ba.Read_string();
+						ba.position = pos;
+					}
+					m_answer2_ba_pos = -2;
+				}
+				return m_answer2;
+			}
+		}
+		
+		private string m_answer3;
+		private int m_answer3_ba_pos;
+		public string answer3
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_answer3_ba_pos != -2 )
+				{
+					if( m_answer3_ba_pos == -1 ) m_answer3 = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_answer3_ba_pos;
+						m_answer3 = ba.Read_string();
+						ba.position = pos;
+					}
+					m_answer3_ba_pos = -2;
+				}
+				return m_answer3;
+			}
+		}
+		
+		private string m_answer4;
+		private int m_answer4_ba_pos;
+		public string answer4
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_answer4_ba_pos != -2 )
+				{
+					if( m_answer4_ba_pos == -1 ) m_answer4 = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_answer4_ba_pos;
+						m_answer4 = ba.Read_string();
+						ba.position = pos;
+					}
+					m_answer4_ba_pos = -2;
+				}
+				return m_answer4;
+			}
+		}
+		
+		private string m_question;
+		private int m_question_ba_pos;
+		public string question
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_question_ba_pos != -2 )
+				{
+					if( m_question_ba_pos == -1 ) m_question = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_question_ba_pos;
+						m_question = ba.Read_string();
+						ba.position = pos;
+					}
+					m_question_ba_pos = -2;
+				}
+				return m_question;
+			}
+		}
+		
+		private int[][] m_reward_client;
+		public int[][] reward_client{ get{ return m_reward_client; } }
+		
+		// on demand load properties
+		public static Cfgallplayerquestion Get( int v )
+		{
+			// Linear search by key; null when not present.
+			for(int i=0;i<_rowCount;i++)
+			{
+				if( arrID[i] == v ) 
+				{
+					if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+					
+					return arrData[i];
+				}
+			}
+			return null;
+		}
+
+		public static Cfgallplayerquestion[] GetAll()
+		{
+			CacheAll();
+			return arrData;
+		}
+
+		public static int rowCount{ get{ return _rowCount; } }
+		private static int readedRowCount = 0;
+
+		public static bool CacheAll()
+		{
+			if( arrData == null ) return false;
+			if( (readedRowCount >= _rowCount) ) return true;
+
+			for (int i = 0; i < _rowCount; i++)
+			{
+				if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+			}
+			return true;
+		}
+
+		internal static void Clear()
+		{
+			arrData = null;
+			readedRowCount = 0;
+		}
+
+		private static int tableDataOffset = -1;
+		private static int stringDataOffset = -1;
+		
+		/// <summary>
+		/// Reads the header and id-to-offset index; row bytes are decoded on demand.
+		/// </summary>
+		internal static void FillBinary(ByteArray ba)
+		{
+			_rowCount = ba.Read_int();
+			
+			int localStringArrayLength = ba.Read_int();
+			stringDataOffset = ba.position;
+			ba.position += localStringArrayLength; // skip local string array
+			hasKeyColumn = ba.Read_int() == 1; // has sys_id column
+			ba.Read_int(); // primary key type: int,string
+			
+			arrID = new int[_rowCount];
+			arrRowDataPosition = new int[_rowCount];
+			
+			arrData = new Cfgallplayerquestion[_rowCount];
+			
+			int i; for (i = 0; i < _rowCount; i++)
+			{
+				arrID[i] = ba.Read_int();
+				arrRowDataPosition[i] = ba.Read_int();
+			}
+			int tableDataLength = ba.Read_int();
+			tableDataOffset = ba.position;
+			ba.position += tableDataLength;
+		}
+		
+		private static void ReadRow(int rowIndex)
+		{
+			ReadRow( arrID[rowIndex], rowIndex, arrRowDataPosition[rowIndex] );
+		}
+
+		private static void ReadRow(int id, int rowIndex, int dataPosition)
+		{
+			if(tableDataOffset == -1) return;
+			++readedRowCount;
+			ByteArray ba = ConfigManager.baAll;
+			int savedPosition = ba.position;
+			ba.position = (tableDataOffset + dataPosition);
+			Cfgallplayerquestion data = new Cfgallplayerquestion();
+			arrData[rowIndex] = data;
+			
+			// Column order must match the packed row layout (assets/config/schema.txt).
+			data.m_id = id;
+			data.m_answer1_ba_pos = ba.Read_int();
+			data.m_answer2_ba_pos = ba.Read_int();
+			data.m_answer3_ba_pos = ba.Read_int();
+			data.m_answer4_ba_pos = ba.Read_int();
+			data.m_question_ba_pos = ba.Read_int();
+			data.m_reward_client = ba.Read_int_array_2d();
+			ba.position = savedPosition;
+		}
+	}
+}

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+
+namespace Database
+{
+	/// <summary>
+	/// One row of the battlePropInfo table, keyed by id; rows are decoded from ConfigManager.baAll on first access.
+	/// </summary>
+	public class CfgbattlePropInfo
+	{
+		public const string fileName = "battlePropInfo";
+
+		private static CfgbattlePropInfo[] arrData;
+		private static int _rowCount;
+		private static bool hasKeyColumn;
+		private static int[] arrID;
+		private static int[] arrRowDataPosition;
+
+		private int m_id;
+		public int id{ get{ return m_id; } }
+		
+		private int m_Propclass;
+		public int Propclass{ get{ return m_Propclass; } }
+		
+		private int m_RolePanelShow;
+		public int RolePanelShow{ get{ return m_RolePanelShow; } }
+		
+		private string m_desc;
+		public string desc{ get{ return m_desc; } }
+		
+		private int m_display;
+		public int display{ get{ return m_display; } }
+		
+		private string m_minitips;
+		public string minitips{ get{ return m_minitips; } }
+		
+		private int m_propertyId;
+		public int propertyId{ get{ return m_propertyId; } }
+		
+		private int m_sequence;
+		public int sequence{ get{ return m_sequence; } }
+		
+		// on demand load properties
+		public static CfgbattlePropInfo Get( int v )
+		{
+			// Linear search by key; null when not present.
+			for(int i=0;i<_rowCount;i++)
+			{
+				if( arrID[i] == v ) 
+				{
+					if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+					
+					return arrData[i];
+				}
+			}
+			return null;
+		}
+
+		public static CfgbattlePropInfo[] GetAll()
+		{
+			CacheAll();
+			return arrData;
+		}
+
+		public static int rowCount{ get{ return _rowCount; } }
+		private static int readedRowCount = 0;
+
+		public static bool CacheAll()
+		{
+			if( arrData == null ) return false;
+			if( (readedRowCount >= _rowCount) ) return true;
+
+			for (int i = 0; i < _rowCount; i++)
+			{
+				if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+			}
+			return true;
+		}
+
+		internal static void Clear()
+		{
+			arrData = null;
+			readedRowCount = 0;
+		}
+
+		private static int tableDataOffset = -1;
+		private static int stringDataOffset = -1;
+		
+		/// <summary>
+		/// Reads the header and id-to-offset index; row bytes are decoded on demand.
+		/// </summary>
+		internal static void FillBinary(ByteArray ba)
+		{
+			_rowCount = ba.Read_int();
+			
+			int localStringArrayLength = ba.Read_int();
+			stringDataOffset = ba.position;
+			ba.position += localStringArrayLength; // skip local string array
+			hasKeyColumn = ba.Read_int() == 1; // has sys_id column
+			ba.Read_int(); // primary key type: int,string
+			
+			arrID = new int[_rowCount];
+			arrRowDataPosition = new int[_rowCount];
+			
+			arrData = new CfgbattlePropInfo[_rowCount];
+			
+			int i; for (i = 0; i < _rowCount; i++)
+			{
+				arrID[i] = ba.Read_int();
+				arrRowDataPosition[i] = ba.Read_int();
+			}
+			int tableDataLength = ba.Read_int();
+			tableDataOffset = ba.position;
+			ba.position += tableDataLength;
+		}
+		
+		private static void ReadRow(int rowIndex)
+		{
+			ReadRow( arrID[rowIndex], rowIndex, arrRowDataPosition[rowIndex] );
+		}
+
+		private static void ReadRow(int id, int rowIndex, int dataPosition)
+		{
+			if(tableDataOffset == -1) return;
+			++readedRowCount;
+			ByteArray ba = ConfigManager.baAll;
+			int savedPosition = ba.position;
+			ba.position = (tableDataOffset + dataPosition);
+			CfgbattlePropInfo data = new CfgbattlePropInfo();
+			arrData[rowIndex] = data;
+			
+			// Column order must match the packed row layout (assets/config/schema.txt).
+			data.m_id = id;
+			data.m_Propclass = ba.Read_int();
+			data.m_RolePanelShow = ba.Read_int();
+			data.m_desc = ba.Read_localize();
+			data.m_display = ba.Read_int();
+			data.m_minitips = ba.Read_localize();
+			data.m_propertyId = ba.Read_int();
+			data.m_sequence = ba.Read_int();
+			ba.position = savedPosition;
+		}
+	}
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+
+namespace Database
+{
+	/// <summary>
+	/// One row of the equipIntenLevel table, keyed by id; rows are decoded from ConfigManager.baAll on first access.
+	/// </summary>
+	public class CfgequipIntenLevel
+	{
+		public const string fileName = "equipIntenLevel";
+
+		private static CfgequipIntenLevel[] arrData;
+		private static int _rowCount;
+		private static bool hasKeyColumn;
+		private static int[] arrID;
+		private static int[] arrRowDataPosition;
+
+		private int m_id;
+		public int id{ get{ return m_id; } }
+		
+		private int m_Level;
+		public int Level{ get{ return m_Level; } }
+		
+		private int m_SuitIs;
+		public int SuitIs{ get{ return m_SuitIs; } }
+		
+		private int m_Vfx_templates;
+		public int Vfx_templates{ get{ return m_Vfx_templates; } }
+		
+		private int[] m_arrAllbonus;
+		public int[] arrAllbonus{ get{ return m_arrAllbonus; } }
+		
+		private int[] m_arrBonus;
+		public int[] arrBonus{ get{ return m_arrBonus; } }
+		
+		private int[] m_arrMaterialTransform;
+		public int[] arrMaterialTransform{ get{ return m_arrMaterialTransform; } }
+		
+		private int m_arrMaterialcost;
+		public int arrMaterialcost{ get{ return m_arrMaterialcost; } }
+		
+		private int m_limit_level;
+		public int limit_level{ get{ return m_limit_level; } }
+		
+		private float m_odd;
+		public float odd{ get{ return m_odd; } }
+		
+		private int m_rune_odd;
+		public int rune_odd{ get{ return m_rune_odd; } }
+		
+		private int m_standard_odd;
+		public int standard_odd{ get{ return m_standard_odd; } }
+		
+		// on demand load properties
+		public static CfgequipIntenLevel Get( int v )
+		{
+			// Linear search by key; null when not present.
+			for(int i=0;i<_rowCount;i++)
+			{
+				if( arrID[i] == v ) 
+				{
+					if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+					
+					return arrData[i];
+				}
+			}
+			return null;
+		}
+
+		public static CfgequipIntenLevel[] GetAll()
+		{
+			CacheAll();
+			return arrData;
+		}
+
+		public static int rowCount{ get{ return _rowCount; } }
+		private static int readedRowCount = 0;
+
+		public static bool CacheAll()
+		{
+			if( arrData == null ) return false;
+			if( (readedRowCount >= _rowCount) ) return true;
+
+			for (int i = 0; i < _rowCount; i++)
+			{
+				if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+			}
+			return true;
+		}
+
+		internal static void Clear()
+		{
+			arrData = null;
+			readedRowCount = 0;
+		}
+
+		private static int tableDataOffset = -1;
+		private static int stringDataOffset = -1;
+		
+		/// <summary>
+		/// Reads the header and id-to-offset index; row bytes are decoded on demand.
+		/// </summary>
+		internal static void FillBinary(ByteArray ba)
+		{
+			_rowCount = ba.Read_int();
+			
+			int localStringArrayLength = ba.Read_int();
+			stringDataOffset = ba.position;
+			ba.position += localStringArrayLength; // skip local string array
+			hasKeyColumn = ba.Read_int() == 1; // has sys_id column
+			ba.Read_int(); // primary key type: int,string
+			
+			arrID = new int[_rowCount];
+			arrRowDataPosition = new int[_rowCount];
+			
+			arrData = new CfgequipIntenLevel[_rowCount];
+			
+			int i; for (i = 0; i < _rowCount; i++)
+			{
+				arrID[i] = ba.Read_int();
+				arrRowDataPosition[i] = ba.Read_int();
+			}
+			int tableDataLength = ba.Read_int();
+			tableDataOffset = ba.position;
+			ba.position += tableDataLength;
+		}
+		
+		private static void ReadRow(int rowIndex)
+		{
+			ReadRow( arrID[rowIndex], rowIndex, arrRowDataPosition[rowIndex] );
+		}
+
+		private static void ReadRow(int id, int rowIndex, int dataPosition)
+		{
+			if(tableDataOffset == -1) return;
+			++readedRowCount;
+			ByteArray ba = ConfigManager.baAll;
+			int savedPosition = ba.position;
+			ba.position = (tableDataOffset + dataPosition);
+			CfgequipIntenLevel data = new CfgequipIntenLevel();
+			arrData[rowIndex] = data;
+			
+			// Column order must match the packed row layout (assets/config/schema.txt).
+			data.m_id = id;
+			data.m_Level = ba.Read_int();
+			data.m_SuitIs = ba.Read_int();
+			data.m_Vfx_templates = ba.Read_int();
+			data.m_arrAllbonus = ba.Read_int_array();
+			data.m_arrBonus = ba.Read_int_array();
+			data.m_arrMaterialTransform = ba.Read_int_array();
+			data.m_arrMaterialcost = ba.Read_int();
+			data.m_limit_level = ba.Read_int();
+			data.m_odd = ba.Read_float();
+			data.m_rune_odd = ba.Read_int();
+			data.m_standard_odd = ba.Read_int();
+			ba.position = savedPosition;
+		}
+	}
+}

@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+
+namespace Database
+{
+	/// <summary>
+	/// One row of the equipstar table, keyed by id; rows are decoded from ConfigManager.baAll on first access.
+	/// </summary>
+	public class Cfgequipstar
+	{
+		public const string fileName = "equipstar";
+
+		private static Cfgequipstar[] arrData;
+		private static int _rowCount;
+		private static bool hasKeyColumn;
+		private static int[] arrID;
+		private static int[] arrRowDataPosition;
+
+		private int m_id;
+		public int id{ get{ return m_id; } }
+		
+		private int m_allImproInfo;
+		public int allImproInfo{ get{ return m_allImproInfo; } }
+		
+		private int m_cost_coin;
+		public int cost_coin{ get{ return m_cost_coin; } }
+		
+		private int m_cost_item;
+		public int cost_item{ get{ return m_cost_item; } }
+		
+		private int m_cost_num;
+		public int cost_num{ get{ return m_cost_num; } }
+		
+		private string m_desc;
+		public string desc{ get{ return m_desc; } }
+		
+		private int m_fail_odd;
+		public int fail_odd{ get{ return m_fail_odd; } }
+		
+		private int m_improInfo;
+		public int improInfo{ get{ return m_improInfo; } }
+		
+		private int m_isup;
+		public int isup{ get{ return m_isup; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
+		private int m_limit_level;
+		public int limit_level{ get{ return m_limit_level; } }
+		
+		private int m_odd;
+		public int odd{ get{ return m_odd; } }
+		
+		private string m_progress;
+		private int m_progress_ba_pos;
+		public string progress
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_progress_ba_pos != -2 )
+				{
+					if( m_progress_ba_pos == -1 ) m_progress = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_progress_ba_pos;
+						m_progress = ba.Read_string();
+						ba.position = pos;
+					}
+					m_progress_ba_pos = -2;
+				}
+				return m_progress;
+			}
+		}
+		
+		private int m_ratio;
+		public int ratio{ get{ return m_ratio; } }
+		
+		private int m_starProps;
+		public int starProps{ get{ return m_starProps; } }
+		
+		private int m_transform_item;
+		public int transform_item{ get{ return m_transform_item; } }
+		
+		private int m_transform_num;
+		public int transform_num{ get{ return m_transform_num; } }
+		
+		private int m_type;
+		public int type{ get{ return m_type; } }
+		
+		// on demand load properties
+		public static Cfgequipstar Get( int v )
+		{
+			// Linear search by key; null when not present.
+			for(int i=0;i<_rowCount;i++)
+			{
+				if( arrID[i] == v ) 
+				{
+					if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+					
+					return arrData[i];
+				}
+			}
+			return null;
+		}
+
+		public static Cfgequipstar[] GetAll()
+		{
+			CacheAll();
+			return arrData;
+		}
+
+		public static int rowCount{ get{ return _rowCount; } }
+		private static int readedRowCount = 0;
+
+		public static bool CacheAll()
+		{
+			if( arrData == null ) return false;
+			if( (readedRowCount >= _rowCount) ) return true;
+
+			for (int i = 0; i < _rowCount; i++)
+			{
+				if( arrData[i] == null ) ReadRow( arrID[i], i, arrRowDataPosition[i] );
+			}
+			return true;
+		}
+
+		internal static void Clear()
+		{
+			arrData = null;
+			readedRowCount = 0;
+		}
+
+		private static int tableDataOffset = -1;
+		private static int stringDataOffset = -1;
+		
+		/// <summary>
+		/// Reads the header and id-to-offset index; row bytes are decoded on demand.
+		/// </summary>
+		internal static void FillBinary(ByteArray ba)
+		{
+			_rowCount = ba.Read_int();
+			
+			int localStringArrayLength = ba.Read_int();
+			stringDataOffset = ba.position;
+			ba.position += localStringArrayLength; // skip local string array
+			hasKeyColumn = ba.Read_int() == 1; // has sys_id column
+			ba.Read_int(); // primary key type: int,string
+			
+			arrID = new int[_rowCount];
+			arrRowDataPosition = new int[_rowCount];
+			
+			arrData = new Cfgequipstar[_rowCount];
+			
+			int i; for (i = 0; i < _rowCount; i++)
+			{
+				arrID[i] = ba.Read_int();
+				arrRowDataPosition[i] = ba.Read_int();
+			}
+			int tableDataLength = ba.Read_int();
+			tableDataOffset = ba.position;
+			ba.position += tableDataLength;
+		}
+		
+		private static void ReadRow(int rowIndex)
+		{
+			ReadRow( arrID[rowIndex], rowIndex, arrRowDataPosition[rowIndex] );
+		}
+
+		private static void ReadRow(int id, int rowIndex, int dataPosition)
+		{
+			if(tableDataOffset == -1) return;
+			++readedRowCount;
+			ByteArray ba = ConfigManager.baAll;
+			int savedPosition = ba.position;
+			ba.position = (tableDataOffset + dataPosition);
+			Cfgequipstar data = new Cfgequipstar();
+			arrData[rowIndex] = data;
+			
+			// Column order must match the packed row layout (assets/config/schema.txt).
+			data.m_id = id;
+			data.m_allImproInfo = ba.Read_int();
+			data.m_cost_coin = ba.Read_int();
+			data.m_cost_item = ba.Read_int();
+			data.m_cost_num = ba.Read_int();
+			data.m_desc = ba.Read_localize();
+			data.m_fail_odd = ba.Read_int();
+			data.m_improInfo = ba.Read_int();
+			data.m_isup = ba.Read_int();
+			data.m_level = ba.Read_int();
+			data.m_limit_level = ba.Read_int();
+			data.m_odd = ba.Read_int();
+			data.m_progress_ba_pos = ba.Read_int();
+			data.m_ratio = ba.Read_int();
+			data.m_starProps = ba.Read_int();
+			data.m_transform_item = ba.Read_int();
+			data.m_transform_num = ba.Read_int();
+			data.m_type = ba.Read_int();
+			ba.position = savedPosition;
+		}
+	}
+}

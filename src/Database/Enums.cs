@@ -1,0 +1,101 @@
+namespace Database
+{
+	/// <summary>Kind of a map (Cfgmapsetting.type).</summary>
+	public enum TMapType
+	{
+		Map = 0,
+		City = 1,
+		Copy = 2,
+		Planes = 3,
+		PlayMap = 4,
+	}
+
+	/// <summary>Kind of a copy map (Cfgmapsetting.subtype when type is Copy).</summary>
+	public enum TMapSubType
+	{
+		None = 0,
+		StoryCopy = 1,
+		HeroCopy = 2,
+		SpaceHoles = 3,
+		DevilWorld = 4,
+		Boss = 5,
+	}
+
+	/// <summary>Kind of a planes map (Cfgmapsetting.subtype when type is Planes).</summary>
+	public enum TPlanesType
+	{
+		None = 0,
+		Space = 1,
+		Guild = 2,
+	}
+
+	/// <summary>Sub kind of a planes map.</summary>
+	public enum TPlanesSubType
+	{
+		None = 0,
+		TestPlanes = 1,
+	}
+
+	/// <summary>Kind of battle a map hosts.</summary>
+	public enum TBattleType
+	{
+		None = 0,
+		WildBoss = 1,
+	}
+
+	/// <summary>Copy kinds (Cfgmapsetting.subtype) that the team screens group.</summary>
+	public enum CopyType
+	{
+		CopyType_None = 0,
+		CopyType_CircleMission = 6,
+	}
+
+	/// <summary>Difficulty of a circle mission copy (Cfgmapsetting.difficulty).</summary>
+	public enum MissionType
+	{
+		MissionType_General = 1,
+		MissionType_Hard = 2,
+		MissionType_Hell = 3,
+	}
+
+	/// <summary>Use kinds of items (Cfgitem.use_type).</summary>
+	public enum EnumUseItemType
+	{
+		None = 0,
+		ExpBook = 1,
+	}
+
+	/// <summary>Which count of bought map entries is asked for.</summary>
+	public enum EnterTimesType : ushort
+	{
+		NOW = 0,
+		WILLRESULT = 1,
+	}
+
+	/// <summary>Reward kinds that are no item, as keys of reward dictionaries beside item ids.</summary>
+	public enum ResType
+	{
+		exp = 9001,
+		Contribution = 9002,
+		SpecialContribution = 9003,
+	}
+
+	/// <summary>Constants of the task tables.</summary>
+	public static class TaskConst
+	{
+		/// <summary>Target types of a task (Cfgtask_new target type column).</summary>
+		public enum TaskType
+		{
+			None = 0,
+			TargetType11 = 11,
+			TargetType12 = 12,
+			TargetType13 = 13,
+			TargetType14 = 14,
+			TargetType15 = 15,
+			TargetType16 = 16,
+			TargetType17 = 17,
+			TargetType18 = 18,
+			TargetType19 = 19,
+		}
+	}
+}

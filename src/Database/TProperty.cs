@@ -1,0 +1,11 @@
+namespace Database
+{
+	/// <summary>
+	/// One property bonus: property id and value.
+	/// </summary>
+	public class TProperty
+	{
+		public int id;
+		public int value;
+	}
+}
