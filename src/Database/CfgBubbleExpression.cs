@@ -170,5 +170,12 @@ namespace Database
 			data.m_type = ba.Read_int();
 			ba.position = savedPosition;
 		}
+
+		/// <summary>The name of the expression with the given id; "" when there is none.</summary>
+		public static string GetPlizNames(int id)
+		{
+			CfgBubbleExpression row = Get(id);
+			return row == null ? "" : row.name;
+		}
 	}
 }

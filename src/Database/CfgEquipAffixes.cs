@@ -28,6 +28,12 @@ namespace Database
 		private int m_PropType;
 		public int PropType{ get{ return m_PropType; } }
 		
+		private int m_affixid;
+		public int affixid{ get{ return m_affixid; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
 		// on demand load properties
 		public static CfgEquipAffixes Get( int v )
 		{
@@ -122,7 +128,19 @@ namespace Database
 			data.m_Min = ba.Read_int();
 			data.m_MulityOrPlus = ba.Read_int();
 			data.m_PropType = ba.Read_int();
+			data.m_affixid = ba.Read_int();
+			data.m_level = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static CfgEquipAffixes GetByIdAndLevel(int a, int b)
+		{
+			CfgEquipAffixes[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].affixid == a && all[i].level == b) return all[i];
+			return null;
 		}
 	}
 }

@@ -157,5 +157,32 @@ namespace Database
 			data.m_name = ba.Read_localize();
 			ba.position = savedPosition;
 		}
+
+		/// <summary>The first parameter (the level the advice starts at).</summary>
+		public int GetStartParameter()
+		{
+			return allParameter == null || allParameter.Length == 0 ? 0 : allParameter[0];
+		}
+
+		/// <summary>The largest parameter not above value (the first one when all are above).</summary>
+		public int GetMaxParameter(int value)
+		{
+			int best = GetStartParameter();
+			if (allParameter != null)
+				for (int i = 0; i < allParameter.Length; i++)
+					if (allParameter[i] <= value && allParameter[i] > best) best = allParameter[i];
+			return best;
+		}
+
+		/// <summary>The smallest parameter not below value (the last one when all are below).</summary>
+		public int GetMinParameter(int value)
+		{
+			if (allParameter == null || allParameter.Length == 0)
+				return 0;
+			int best = int.MaxValue;
+			for (int i = 0; i < allParameter.Length; i++)
+				if (allParameter[i] >= value && allParameter[i] < best) best = allParameter[i];
+			return best == int.MaxValue ? allParameter[allParameter.Length - 1] : best;
+		}
 	}
 }

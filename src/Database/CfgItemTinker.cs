@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int[] m_NeedItem;
-		public int[] NeedItem{ get{ return m_NeedItem; } }
+		private Materialcost[] m_NeedItem;
+		public Materialcost[] NeedItem{ get{ return m_NeedItem; } }
 		
 		private int m_Occupation;
 		public int Occupation{ get{ return m_Occupation; } }
@@ -75,6 +75,15 @@ namespace Database
 		
 		private string m_subgroupname;
 		public string subgroupname{ get{ return m_subgroupname; } }
+		
+		private int m_type;
+		public int type{ get{ return m_type; } }
+		
+		private int m_sub_type;
+		public int sub_type{ get{ return m_sub_type; } }
+		
+		private int m_group;
+		public int group{ get{ return m_group; } }
 		
 		// on demand load properties
 		public static CfgItemTinker Get( int v )
@@ -167,7 +176,7 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_NeedItem = ba.Read_int_array();
+			data.m_NeedItem = TableConvert.ToMaterialcosts(ba.Read_int_array_2d());
 			data.m_Occupation = ba.Read_int();
 			data.m_Quality = ba.Read_int();
 			data.m_Sub_Groupname = ba.Read_localize();
@@ -179,7 +188,73 @@ namespace Database
 			data.m_payItem = ba.Read_int_array_2d();
 			data.m_sourceType = ba.Read_int();
 			data.m_subgroupname = ba.Read_localize();
+			data.m_type = ba.Read_int();
+			data.m_sub_type = ba.Read_int();
+			data.m_group = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>One suit of a category of equipment recipes: its index (sub_type) and rows.</summary>
+		public class MakeEquimentInfo
+		{
+			public int m_index;
+			public List<CfgItemTinker> m_equimentList = new List<CfgItemTinker>();
+		}
+
+		/// <summary>The row ids of the recipes of a type, grouped by their group column.</summary>
+		public static void GetDataIndexByType(int type, out Dictionary<int, List<int>> data)
+		{
+			data = new Dictionary<int, List<int>>();
+			CfgItemTinker[] all = GetAll();
+			if (all == null)
+				return;
+			for (int i = 0; i < all.Length; i++)
+			{
+				CfgItemTinker r = all[i];
+				if (r == null || r.type != type)
+					continue;
+				List<int> list;
+				if (!data.TryGetValue(r.group, out list))
+					data[r.group] = list = new List<int>();
+				list.Add(r.m_id);
+			}
+		}
+
+		/// <summary>The equipment recipes of a type by group, each group split into suits by sub_type.</summary>
+		public static void GetMakeEquimentList(int type, out Dictionary<int, List<MakeEquimentInfo>> dataGroup)
+		{
+			dataGroup = new Dictionary<int, List<MakeEquimentInfo>>();
+			CfgItemTinker[] all = GetAll();
+			if (all == null)
+				return;
+			for (int i = 0; i < all.Length; i++)
+			{
+				CfgItemTinker r = all[i];
+				if (r == null || r.type != type)
+					continue;
+				List<MakeEquimentInfo> suits;
+				if (!dataGroup.TryGetValue(r.group, out suits))
+					dataGroup[r.group] = suits = new List<MakeEquimentInfo>();
+				MakeEquimentInfo info = suits.Find(s => s.m_index == r.sub_type);
+				if (info == null)
+				{
+					info = new MakeEquimentInfo();
+					info.m_index = r.sub_type;
+					suits.Add(info);
+				}
+				info.m_equimentList.Add(r);
+			}
+		}
+
+		/// <summary>The recipes of a suit (sub_type).</summary>
+		public static List<CfgItemTinker> GetSuitList(int index)
+		{
+			List<CfgItemTinker> list = new List<CfgItemTinker>();
+			CfgItemTinker[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].sub_type == index) list.Add(all[i]);
+			return list;
 		}
 	}
 }

@@ -19,6 +19,12 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private int[][] m_reward1;
+		public int[][] reward1{ get{ return m_reward1; } }
+		
+		private int[][] m_reward2;
+		public int[][] reward2{ get{ return m_reward2; } }
+		
 		// on demand load properties
 		public static CfgMonthCard Get( int v )
 		{
@@ -110,7 +116,32 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_reward1 = ba.Read_int_array_2d();
+			data.m_reward2 = ba.Read_int_array_2d();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>An item a month card gives: item id and count.</summary>
+		public class Reward
+		{
+			public int id;
+			public int param;
+		}
+
+		/// <summary>The rewards of kind 1 (on buying, reward1) or 2 (daily, reward2).</summary>
+		public Reward[] GetReward(int kind)
+		{
+			int[][] raw = kind == 1 ? reward1 : reward2;
+			if (raw == null)
+				return new Reward[0];
+			Reward[] arr = new Reward[raw.Length];
+			for (int i = 0; i < raw.Length; i++)
+			{
+				arr[i] = new Reward();
+				arr[i].id = raw[i].Length > 0 ? raw[i][0] : 0;
+				arr[i].param = raw[i].Length > 1 ? raw[i][1] : 0;
+			}
+			return arr;
 		}
 	}
 }

@@ -94,6 +94,9 @@ namespace Database
 		private int m_Value4;
 		public int Value4{ get{ return m_Value4; } }
 		
+		private int m_class_id;
+		public int class_id{ get{ return m_class_id; } }
+		
 		// on demand load properties
 		public static CfgTierBonus Get( int v )
 		{
@@ -203,7 +206,19 @@ namespace Database
 			data.m_Value2 = ba.Read_int();
 			data.m_Value3 = ba.Read_int();
 			data.m_Value4 = ba.Read_int();
+			data.m_class_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<CfgTierBonus> GetTierBonusList(int classId)
+		{
+			List<CfgTierBonus> list = new List<CfgTierBonus>();
+			CfgTierBonus[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].class_id == classId) list.Add(all[i]);
+			return list;
 		}
 	}
 }

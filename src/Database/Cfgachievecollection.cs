@@ -55,6 +55,9 @@ namespace Database
 		private int m_rank;
 		public int rank{ get{ return m_rank; } }
 		
+		private int[] m_items;
+		public int[] items{ get{ return m_items; } }
+		
 		// on demand load properties
 		public static Cfgachievecollection Get( int v )
 		{
@@ -151,7 +154,24 @@ namespace Database
 			data.m_map = ba.Read_int();
 			data.m_pic_ba_pos = ba.Read_int();
 			data.m_rank = ba.Read_int();
+			data.m_items = ba.Read_int_array();
 			ba.position = savedPosition;
+		}
+
+		public List<int> GetItems()
+		{
+			return new List<int>(items ?? new int[0]);
+		}
+
+		/// <summary>The number of items of all collections.</summary>
+		public static int GetTotalItemsCount()
+		{
+			int sum = 0;
+			Cfgachievecollection[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].items != null) sum += all[i].items.Length;
+			return sum;
 		}
 	}
 }

@@ -46,6 +46,21 @@ namespace Database
 		private int m_type;
 		public int type{ get{ return m_type; } }
 		
+		private int m_is_open;
+		public int is_open{ get{ return m_is_open; } }
+		
+		private int[] m_target_num;
+		public int[] target_num{ get{ return m_target_num; } }
+		
+		private int[] m_diamond;
+		public int[] diamond{ get{ return m_diamond; } }
+		
+		private int[][] m_reward;
+		public int[][] reward{ get{ return m_reward; } }
+		
+		private string m_description;
+		public string description{ get{ return m_description; } }
+		
 		// on demand load properties
 		public static Cfgachievement Get( int v )
 		{
@@ -139,7 +154,80 @@ namespace Database
 			data.m_id = id;
 			data.m_name_ba_pos = ba.Read_int();
 			data.m_type = ba.Read_int();
+			data.m_is_open = ba.Read_int();
+			data.m_target_num = ba.Read_int_array();
+			data.m_diamond = ba.Read_int_array();
+			data.m_reward = ba.Read_int_array_2d();
+			data.m_description = ba.Read_localize();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<Cfgachievement> GetAchievementByType(int t)
+		{
+			List<Cfgachievement> list = new List<Cfgachievement>();
+			Cfgachievement[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].type == t) list.Add(all[i]);
+			return list;
+		}
+
+		/// <summary>Ids of the achievements that are open (is_open).</summary>
+		public static List<int> GetOpenedAchievements()
+		{
+			List<int> list = new List<int>();
+			Cfgachievement[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].is_open != 0) list.Add(all[i].m_id);
+			return list;
+		}
+
+		public int GetStepCount()
+		{
+			return target_num == null ? 0 : target_num.Length;
+		}
+
+		/// <summary>The target of a step; -1 past the last step.</summary>
+		public int GetTargetNum(int step)
+		{
+			if (target_num == null || step < 0 || step >= target_num.Length)
+				return -1;
+			return target_num[step];
+		}
+
+		public int GetDiamendCurrentStep(int step)
+		{
+			if (diamond == null || step < 0 || step >= diamond.Length)
+				return 0;
+			return diamond[step];
+		}
+
+		/// <summary>The diamonds of the steps before step.</summary>
+		public int GetTotalDiamendUntilCurrentStep(int step)
+		{
+			int sum = 0;
+			if (diamond != null)
+				for (int i = 0; i < step && i < diamond.Length; i++)
+					sum += diamond[i];
+			return sum;
+		}
+
+		/// <summary>The reward of a step: [item id, count, ...].</summary>
+		public List<int> GetReward(int step)
+		{
+			if (reward == null || step < 0 || step >= reward.Length)
+				return new List<int>();
+			return new List<int>(reward[step]);
+		}
+
+		/// <summary>The description with the step's target filled in for {0}.</summary>
+		public string Getdescription(int step)
+		{
+			string d = description ?? "";
+			int target = GetTargetNum(step);
+			return d.Replace("{0}", (target < 0 ? 0 : target).ToString());
 		}
 	}
 }

@@ -34,6 +34,9 @@ namespace Database
 		private int[][] m_starttime;
 		public int[][] starttime{ get{ return m_starttime; } }
 		
+		private int m_open;
+		public int open{ get{ return m_open; } }
+		
 		// on demand load properties
 		public static Cfgactivity Get( int v )
 		{
@@ -130,7 +133,15 @@ namespace Database
 			data.m_mapidlist = ba.Read_int_array();
 			data.m_stage = ba.Read_int_array_2d();
 			data.m_starttime = ba.Read_int_array_2d();
+			data.m_open = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>True when the activity's row is marked open.</summary>
+		public static bool IsOpenActivity(int id)
+		{
+			Cfgactivity row = Get(id);
+			return row != null && row.open != 0;
 		}
 	}
 }

@@ -19,6 +19,9 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private int m_object_id;
+		public int object_id{ get{ return m_object_id; } }
+		
 		// on demand load properties
 		public static Cfgalive Get( int v )
 		{
@@ -110,7 +113,18 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_object_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgalive GetCfgaliveByObjectID(int v)
+		{
+			Cfgalive[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].object_id == v) return all[i];
+			return null;
 		}
 	}
 }

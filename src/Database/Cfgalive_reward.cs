@@ -22,6 +22,9 @@ namespace Database
 		private int[] m_Rewards;
 		public int[] Rewards{ get{ return m_Rewards; } }
 		
+		private int m_rank;
+		public int rank{ get{ return m_rank; } }
+		
 		// on demand load properties
 		public static Cfgalive_reward Get( int v )
 		{
@@ -114,7 +117,18 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_Rewards = ba.Read_int_array();
+			data.m_rank = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgalive_reward GetCfgalive_reward(int v)
+		{
+			Cfgalive_reward[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].rank == v) return all[i];
+			return null;
 		}
 	}
 }

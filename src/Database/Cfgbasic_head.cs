@@ -43,6 +43,15 @@ namespace Database
 			}
 		}
 		
+		private int[][] m_head_icon;
+		public int[][] head_icon{ get{ return m_head_icon; } }
+		
+		private int[][] m_head_icon_server;
+		public int[][] head_icon_server{ get{ return m_head_icon_server; } }
+		
+		private string[] m_head_model;
+		public string[] head_model{ get{ return m_head_model; } }
+		
 		// on demand load properties
 		public static Cfgbasic_head Get( int v )
 		{
@@ -135,7 +144,41 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_model_ba_pos = ba.Read_int();
+			data.m_head_icon = ba.Read_int_array_2d();
+			data.m_head_icon_server = ba.Read_int_array_2d();
+			data.m_head_model = ba.Read_string_array();
 			ba.position = savedPosition;
+		}
+
+		private static int Pick(int[][] table, int race, int sex)
+		{
+			if (table == null || table.Length == 0)
+				return 0;
+			int[] row = table[Math.Max(0, Math.Min(race, table.Length - 1))];
+			if (row == null || row.Length == 0)
+				return 0;
+			return row[Math.Max(0, Math.Min(sex, row.Length - 1))];
+		}
+
+		/// <summary>The head icon for a race and sex: head_icon[race][sex].</summary>
+		public int GetHeadIcon(int race, int sex)
+		{
+			return Pick(head_icon, race, sex);
+		}
+
+		/// <summary>The head icon the server-side lists use: head_icon_server[race][sex].</summary>
+		public int GetHeadIconServer(int race, int sex)
+		{
+			return Pick(head_icon_server, race, sex);
+		}
+
+		/// <summary>The head model for a race and sex: head_model[race * 2 + sex], else model.</summary>
+		public string GetHeadModelName(int race, int sex)
+		{
+			int index = race * 2 + sex;
+			if (head_model != null && index >= 0 && index < head_model.Length && !string.IsNullOrEmpty(head_model[index]))
+				return head_model[index];
+			return model;
 		}
 	}
 }

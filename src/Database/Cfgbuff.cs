@@ -37,29 +37,8 @@ namespace Database
 		private int m_BuffEffect;
 		public int BuffEffect{ get{ return m_BuffEffect; } }
 		
-		private string m_BuffICON;
-		private int m_BuffICON_ba_pos;
-		public string BuffICON
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_BuffICON_ba_pos != -2 )
-				{
-					if( m_BuffICON_ba_pos == -1 ) m_BuffICON = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_BuffICON_ba_pos;
-						m_BuffICON = ba.Read_string();
-						ba.position = pos;
-					}
-					m_BuffICON_ba_pos = -2;
-				}
-				return m_BuffICON;
-			}
-		}
+		private int m_BuffICON;
+		public int BuffICON{ get{ return m_BuffICON; } }
 		
 		private string m_BuffName;
 		public string BuffName{ get{ return m_BuffName; } }
@@ -76,8 +55,29 @@ namespace Database
 		private int m_BuffParam4;
 		public int BuffParam4{ get{ return m_BuffParam4; } }
 		
-		private int m_BuffSfx;
-		public int BuffSfx{ get{ return m_BuffSfx; } }
+		private string m_BuffSfx;
+		private int m_BuffSfx_ba_pos;
+		public string BuffSfx
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_BuffSfx_ba_pos != -2 )
+				{
+					if( m_BuffSfx_ba_pos == -1 ) m_BuffSfx = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_BuffSfx_ba_pos;
+						m_BuffSfx = ba.Read_string();
+						ba.position = pos;
+					}
+					m_BuffSfx_ba_pos = -2;
+				}
+				return m_BuffSfx;
+			}
+		}
 		
 		private int m_BuffSfxSlots;
 		public int BuffSfxSlots{ get{ return m_BuffSfxSlots; } }
@@ -88,8 +88,8 @@ namespace Database
 		private int m_DurationDisplay;
 		public int DurationDisplay{ get{ return m_DurationDisplay; } }
 		
-		private int[] m_Property;
-		public int[] Property{ get{ return m_Property; } }
+		private float[][] m_Property;
+		public float[][] Property{ get{ return m_Property; } }
 		
 		private int m_SfxScal;
 		public int SfxScal{ get{ return m_SfxScal; } }
@@ -197,17 +197,17 @@ namespace Database
 			data.m_BuffDescribe = ba.Read_localize();
 			data.m_BuffDuration = ba.Read_int_array();
 			data.m_BuffEffect = ba.Read_int();
-			data.m_BuffICON_ba_pos = ba.Read_int();
+			data.m_BuffICON = ba.Read_int();
 			data.m_BuffName = ba.Read_localize();
 			data.m_BuffParam1 = ba.Read_int();
 			data.m_BuffParam2 = ba.Read_int();
 			data.m_BuffParam3 = ba.Read_int();
 			data.m_BuffParam4 = ba.Read_int();
-			data.m_BuffSfx = ba.Read_int();
+			data.m_BuffSfx_ba_pos = ba.Read_int();
 			data.m_BuffSfxSlots = ba.Read_int();
 			data.m_BuffType = ba.Read_int();
 			data.m_DurationDisplay = ba.Read_int();
-			data.m_Property = ba.Read_int_array();
+			data.m_Property = ba.Read_float_array_2d();
 			data.m_SfxScal = ba.Read_int();
 			data.m_isdisplay = ba.Read_int();
 			data.m_ishaloed = ba.Read_int();

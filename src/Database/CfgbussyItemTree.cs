@@ -64,6 +64,9 @@ namespace Database
 		private int[] m_type;
 		public int[] type{ get{ return m_type; } }
 		
+		private int m_parent_id;
+		public int parent_id{ get{ return m_parent_id; } }
+		
 		// on demand load properties
 		public static CfgbussyItemTree Get( int v )
 		{
@@ -163,7 +166,19 @@ namespace Database
 			data.m_subType = ba.Read_int();
 			data.m_text = ba.Read_localize();
 			data.m_type = ba.Read_int_array();
+			data.m_parent_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<CfgbussyItemTree> GetSubItems(int parent)
+		{
+			List<CfgbussyItemTree> list = new List<CfgbussyItemTree>();
+			CfgbussyItemTree[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].parent_id == parent) list.Add(all[i]);
+			return list;
 		}
 	}
 }

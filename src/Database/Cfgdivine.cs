@@ -25,6 +25,12 @@ namespace Database
 		private int m_Need_onboard;
 		public int Need_onboard{ get{ return m_Need_onboard; } }
 		
+		private int m_pond_id;
+		public int pond_id{ get{ return m_pond_id; } }
+		
+		private int m_only_id;
+		public int only_id{ get{ return m_only_id; } }
+		
 		// on demand load properties
 		public static Cfgdivine Get( int v )
 		{
@@ -118,7 +124,19 @@ namespace Database
 			data.m_id = id;
 			data.m_Is_flash = ba.Read_int();
 			data.m_Need_onboard = ba.Read_int();
+			data.m_pond_id = ba.Read_int();
+			data.m_only_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgdivine GetEx(int a, int b)
+		{
+			Cfgdivine[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].pond_id == a && all[i].only_id == b) return all[i];
+			return null;
 		}
 	}
 }

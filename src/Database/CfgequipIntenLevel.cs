@@ -28,8 +28,8 @@ namespace Database
 		private int m_Vfx_templates;
 		public int Vfx_templates{ get{ return m_Vfx_templates; } }
 		
-		private int[] m_arrAllbonus;
-		public int[] arrAllbonus{ get{ return m_arrAllbonus; } }
+		private TProperty[] m_arrAllbonus;
+		public TProperty[] arrAllbonus{ get{ return m_arrAllbonus; } }
 		
 		private int[] m_arrBonus;
 		public int[] arrBonus{ get{ return m_arrBonus; } }
@@ -46,11 +46,14 @@ namespace Database
 		private float m_odd;
 		public float odd{ get{ return m_odd; } }
 		
-		private int m_rune_odd;
-		public int rune_odd{ get{ return m_rune_odd; } }
+		private float[][] m_rune_odd;
+		public float[][] rune_odd{ get{ return m_rune_odd; } }
 		
 		private int m_standard_odd;
 		public int standard_odd{ get{ return m_standard_odd; } }
+		
+		private int m_part;
+		public int part{ get{ return m_part; } }
 		
 		// on demand load properties
 		public static CfgequipIntenLevel Get( int v )
@@ -146,15 +149,63 @@ namespace Database
 			data.m_Level = ba.Read_int();
 			data.m_SuitIs = ba.Read_int();
 			data.m_Vfx_templates = ba.Read_int();
-			data.m_arrAllbonus = ba.Read_int_array();
+			data.m_arrAllbonus = TableConvert.ToProperties(ba.Read_int_array_2d());
 			data.m_arrBonus = ba.Read_int_array();
 			data.m_arrMaterialTransform = ba.Read_int_array();
 			data.m_arrMaterialcost = ba.Read_int();
 			data.m_limit_level = ba.Read_int();
 			data.m_odd = ba.Read_float();
-			data.m_rune_odd = ba.Read_int();
+			data.m_rune_odd = ba.Read_float_array_2d();
 			data.m_standard_odd = ba.Read_int();
+			data.m_part = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static CfgequipIntenLevel GetDataByLevelAndPart(int a, int b)
+		{
+			CfgequipIntenLevel[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].Level == a && all[i].part == b) return all[i];
+			return null;
+		}
+
+		/// <summary>The highest level of the table.</summary>
+		public static int maxLevel
+		{
+			get
+			{
+				int max = 0;
+				CfgequipIntenLevel[] all = GetAll();
+				if (all != null)
+					for (int i = 0; i < all.Length; i++)
+						if (all[i] != null && all[i].Level > max) max = all[i].Level;
+				return max;
+			}
+		}
+
+		/// <summary>
+		/// The whole-set rows (part 0) around level: cur is the highest one at or below level,
+		/// next the lowest one above it; either is null when there is none.
+		/// </summary>
+		public static void GetShowSetProps(int level, out CfgequipIntenLevel cur, out CfgequipIntenLevel next)
+		{
+			cur = null;
+			next = null;
+			CfgequipIntenLevel[] all = GetAll();
+			if (all == null)
+				return;
+			for (int i = 0; i < all.Length; i++)
+			{
+				CfgequipIntenLevel r = all[i];
+				if (r == null || r.part != 0 || r.SuitIs != 1)
+					continue;
+				if (r.Level <= level && (cur == null || r.Level > cur.Level))
+					cur = r;
+				if (r.Level > level && (next == null || r.Level < next.Level))
+					next = r;
+			}
 		}
 	}
 }

@@ -19,6 +19,15 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private int m_career;
+		public int career{ get{ return m_career; } }
+		
+		private int m_type;
+		public int type{ get{ return m_type; } }
+		
+		private int[][] m_infos;
+		public int[][] infos{ get{ return m_infos; } }
+		
 		// on demand load properties
 		public static CfgequipNewInten Get( int v )
 		{
@@ -110,7 +119,44 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_career = ba.Read_int();
+			data.m_type = ba.Read_int();
+			data.m_infos = ba.Read_int_array_2d();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>One property an improvement raises: value = base * valueOne + valueTwo * level.</summary>
+		public class ImproInfo
+		{
+			public int key;
+			public float valueOne;
+			public float valueTwo;
+		}
+
+		/// <summary>The improvement properties of a career and part type (infos: [key, valueOne, valueTwo] each).</summary>
+		public static ImproInfo[] GetEquipImproInfoByCareerType(int career, int type)
+		{
+			CfgequipNewInten[] all = GetAll();
+			if (all != null)
+			{
+				for (int i = 0; i < all.Length; i++)
+				{
+					CfgequipNewInten r = all[i];
+					if (r == null || r.career != career || r.type != type || r.infos == null)
+						continue;
+					ImproInfo[] arr = new ImproInfo[r.infos.Length];
+					for (int j = 0; j < arr.Length; j++)
+					{
+						int[] e = r.infos[j];
+						arr[j] = new ImproInfo();
+						arr[j].key = e.Length > 0 ? e[0] : 0;
+						arr[j].valueOne = e.Length > 1 ? e[1] : 0;
+						arr[j].valueTwo = e.Length > 2 ? e[2] : 0;
+					}
+					return arr;
+				}
+			}
+			return new ImproInfo[0];
 		}
 	}
 }

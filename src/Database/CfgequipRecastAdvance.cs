@@ -22,14 +22,14 @@ namespace Database
 		private int m_Career;
 		public int Career{ get{ return m_Career; } }
 		
-		private int m_Cost_1;
-		public int Cost_1{ get{ return m_Cost_1; } }
+		private int[][] m_Cost_1;
+		public int[][] Cost_1{ get{ return m_Cost_1; } }
 		
-		private int m_Cost_2;
-		public int Cost_2{ get{ return m_Cost_2; } }
+		private int[][] m_Cost_2;
+		public int[][] Cost_2{ get{ return m_Cost_2; } }
 		
-		private int m_Cost_3;
-		public int Cost_3{ get{ return m_Cost_3; } }
+		private int[][] m_Cost_3;
+		public int[][] Cost_3{ get{ return m_Cost_3; } }
 		
 		private int m_Level;
 		public int Level{ get{ return m_Level; } }
@@ -147,9 +147,9 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_Career = ba.Read_int();
-			data.m_Cost_1 = ba.Read_int();
-			data.m_Cost_2 = ba.Read_int();
-			data.m_Cost_3 = ba.Read_int();
+			data.m_Cost_1 = ba.Read_int_array_2d();
+			data.m_Cost_2 = ba.Read_int_array_2d();
+			data.m_Cost_3 = ba.Read_int_array_2d();
 			data.m_Level = ba.Read_int();
 			data.m_Props_1 = ba.Read_int_array();
 			data.m_Props_2 = ba.Read_int_array();

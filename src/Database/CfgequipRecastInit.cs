@@ -34,8 +34,8 @@ namespace Database
 		private int m_Slot;
 		public int Slot{ get{ return m_Slot; } }
 		
-		private int[] m_cost;
-		public int[] cost{ get{ return m_cost; } }
+		private int[][] m_cost;
+		public int[][] cost{ get{ return m_cost; } }
 		
 		// on demand load properties
 		public static CfgequipRecastInit Get( int v )
@@ -133,7 +133,7 @@ namespace Database
 			data.m_LockCastVal = ba.Read_int_array();
 			data.m_ReCastValue = ba.Read_int_array();
 			data.m_Slot = ba.Read_int();
-			data.m_cost = ba.Read_int_array();
+			data.m_cost = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
 	}

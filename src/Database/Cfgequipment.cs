@@ -73,8 +73,8 @@ namespace Database
 			}
 		}
 		
-		private int m_ItemJump;
-		public int ItemJump{ get{ return m_ItemJump; } }
+		private int[,] m_ItemJump;
+		public int[,] ItemJump{ get{ return m_ItemJump; } }
 		
 		private int m_ItemLevel;
 		public int ItemLevel{ get{ return m_ItemLevel; } }
@@ -165,6 +165,12 @@ namespace Database
 		
 		private int m_usefulLife;
 		public int usefulLife{ get{ return m_usefulLife; } }
+		
+		private string[] m_body_name;
+		public string[] body_name{ get{ return m_body_name; } }
+		
+		private string[] m_weapon_name;
+		public string[] weapon_name{ get{ return m_weapon_name; } }
 		
 		// on demand load properties
 		public static Cfgequipment Get( int v )
@@ -261,7 +267,7 @@ namespace Database
 			data.m_EquipLevel = ba.Read_int();
 			data.m_Explain_ba_pos = ba.Read_int();
 			data.m_Icon_ba_pos = ba.Read_int();
-			data.m_ItemJump = ba.Read_int();
+			data.m_ItemJump = TableConvert.ToRect(ba.Read_int_array_2d());
 			data.m_ItemLevel = ba.Read_int();
 			data.m_Min1 = ba.Read_int();
 			data.m_Min2 = ba.Read_int();
@@ -285,7 +291,43 @@ namespace Database
 			data.m_iconclass_ba_pos = ba.Read_int();
 			data.m_propsCount = ba.Read_int();
 			data.m_usefulLife = ba.Read_int();
+			data.m_body_name = ba.Read_string_array();
+			data.m_weapon_name = ba.Read_string_array();
 			ba.position = savedPosition;
+		}
+
+		private static Dictionary<int, Cfgequipment> s_dict;
+
+		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
+		public static Cfgequipment GetFromDict(int id)
+		{
+			if (s_dict == null || s_dict.Count != _rowCount)
+			{
+				s_dict = new Dictionary<int, Cfgequipment>();
+				Cfgequipment[] all = GetAll();
+				if (all != null)
+					for (int i = 0; i < all.Length; i++)
+						if (all[i] != null) s_dict[arrID[i]] = all[i];
+			}
+			Cfgequipment row;
+			return s_dict.TryGetValue(id, out row) ? row : null;
+		}
+
+		/// <summary>The body model of this equipment for a sex (body_name[sex]).</summary>
+		public string GetBodyName(int sex)
+		{
+			if (body_name == null || body_name.Length == 0)
+				return "";
+			return body_name[Math.Max(0, Math.Min(sex, body_name.Length - 1))];
+		}
+
+		/// <summary>The weapon model: weapon_name[0] for the main hand, [1] for the other.</summary>
+		public string GetWeaponName(bool mainHand)
+		{
+			if (weapon_name == null || weapon_name.Length == 0)
+				return "";
+			int index = mainHand ? 0 : 1;
+			return index < weapon_name.Length ? weapon_name[index] : weapon_name[0];
 		}
 	}
 }

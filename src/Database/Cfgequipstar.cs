@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_allImproInfo;
-		public int allImproInfo{ get{ return m_allImproInfo; } }
+		private TProperty[] m_allImproInfo;
+		public TProperty[] allImproInfo{ get{ return m_allImproInfo; } }
 		
 		private int m_cost_coin;
 		public int cost_coin{ get{ return m_cost_coin; } }
@@ -37,8 +37,8 @@ namespace Database
 		private int m_fail_odd;
 		public int fail_odd{ get{ return m_fail_odd; } }
 		
-		private int m_improInfo;
-		public int improInfo{ get{ return m_improInfo; } }
+		private TProperty[] m_improInfo;
+		public TProperty[] improInfo{ get{ return m_improInfo; } }
 		
 		private int m_isup;
 		public int isup{ get{ return m_isup; } }
@@ -52,35 +52,14 @@ namespace Database
 		private int m_odd;
 		public int odd{ get{ return m_odd; } }
 		
-		private string m_progress;
-		private int m_progress_ba_pos;
-		public string progress
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_progress_ba_pos != -2 )
-				{
-					if( m_progress_ba_pos == -1 ) m_progress = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_progress_ba_pos;
-						m_progress = ba.Read_string();
-						ba.position = pos;
-					}
-					m_progress_ba_pos = -2;
-				}
-				return m_progress;
-			}
-		}
+		private int m_progress;
+		public int progress{ get{ return m_progress; } }
 		
 		private int m_ratio;
 		public int ratio{ get{ return m_ratio; } }
 		
-		private int m_starProps;
-		public int starProps{ get{ return m_starProps; } }
+		private float[][] m_starProps;
+		public float[][] starProps{ get{ return m_starProps; } }
 		
 		private int m_transform_item;
 		public int transform_item{ get{ return m_transform_item; } }
@@ -90,6 +69,9 @@ namespace Database
 		
 		private int m_type;
 		public int type{ get{ return m_type; } }
+		
+		private int m_part;
+		public int part{ get{ return m_part; } }
 		
 		// on demand load properties
 		public static Cfgequipstar Get( int v )
@@ -182,24 +164,35 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_allImproInfo = ba.Read_int();
+			data.m_allImproInfo = TableConvert.ToProperties(ba.Read_int_array_2d());
 			data.m_cost_coin = ba.Read_int();
 			data.m_cost_item = ba.Read_int();
 			data.m_cost_num = ba.Read_int();
 			data.m_desc = ba.Read_localize();
 			data.m_fail_odd = ba.Read_int();
-			data.m_improInfo = ba.Read_int();
+			data.m_improInfo = TableConvert.ToProperties(ba.Read_int_array_2d());
 			data.m_isup = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_limit_level = ba.Read_int();
 			data.m_odd = ba.Read_int();
-			data.m_progress_ba_pos = ba.Read_int();
+			data.m_progress = ba.Read_int();
 			data.m_ratio = ba.Read_int();
-			data.m_starProps = ba.Read_int();
+			data.m_starProps = ba.Read_float_array_2d();
 			data.m_transform_item = ba.Read_int();
 			data.m_transform_num = ba.Read_int();
 			data.m_type = ba.Read_int();
+			data.m_part = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgequipstar GetStarByLvAndPart(int a, int b)
+		{
+			Cfgequipstar[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].level == a && all[i].part == b) return all[i];
+			return null;
 		}
 	}
 }

@@ -55,20 +55,20 @@ namespace Database
 		private int m_SubType;
 		public int SubType{ get{ return m_SubType; } }
 		
-		private int m_career;
-		public int career{ get{ return m_career; } }
+		private int[] m_career;
+		public int[] career{ get{ return m_career; } }
 		
-		private int m_condition;
-		public int condition{ get{ return m_condition; } }
+		private int[][] m_condition;
+		public int[][] condition{ get{ return m_condition; } }
 		
 		private int m_cost;
 		public int cost{ get{ return m_cost; } }
 		
-		private int m_costItem;
-		public int costItem{ get{ return m_costItem; } }
+		private int[] m_costItem;
+		public int[] costItem{ get{ return m_costItem; } }
 		
-		private int m_costItemForever;
-		public int costItemForever{ get{ return m_costItemForever; } }
+		private int[] m_costItemForever;
+		public int[] costItemForever{ get{ return m_costItemForever; } }
 		
 		private string m_fashion;
 		private int m_fashion_ba_pos;
@@ -106,8 +106,8 @@ namespace Database
 		private string m_name;
 		public string name{ get{ return m_name; } }
 		
-		private int m_race;
-		public int race{ get{ return m_race; } }
+		private int[][] m_race;
+		public int[][] race{ get{ return m_race; } }
 		
 		private int m_set;
 		public int set{ get{ return m_set; } }
@@ -126,6 +126,12 @@ namespace Database
 		
 		private int m_type;
 		public int type{ get{ return m_type; } }
+		
+		private int m_item_id;
+		public int item_id{ get{ return m_item_id; } }
+		
+		private string[] m_model_name;
+		public string[] model_name{ get{ return m_model_name; } }
 		
 		// on demand load properties
 		public static Cfgfashion Get( int v )
@@ -223,24 +229,51 @@ namespace Database
 			data.m_Icon = ba.Read_int_array();
 			data.m_Quality = ba.Read_int();
 			data.m_SubType = ba.Read_int();
-			data.m_career = ba.Read_int();
-			data.m_condition = ba.Read_int();
+			data.m_career = ba.Read_int_array();
+			data.m_condition = ba.Read_int_array_2d();
 			data.m_cost = ba.Read_int();
-			data.m_costItem = ba.Read_int();
-			data.m_costItemForever = ba.Read_int();
+			data.m_costItem = ba.Read_int_array();
+			data.m_costItemForever = ba.Read_int_array();
 			data.m_fashion_ba_pos = ba.Read_int();
 			data.m_fashionPoint = ba.Read_int();
 			data.m_fieldtype = ba.Read_int();
 			data.m_limitTime = ba.Read_int();
 			data.m_name = ba.Read_localize();
-			data.m_race = ba.Read_int();
+			data.m_race = ba.Read_int_array_2d();
 			data.m_set = ba.Read_int();
 			data.m_sort = ba.Read_int();
 			data.m_sourceshop_id = ba.Read_int();
 			data.m_suits = ba.Read_int_array();
 			data.m_timeLimit = ba.Read_int_array();
 			data.m_type = ba.Read_int();
+			data.m_item_id = ba.Read_int();
+			data.m_model_name = ba.Read_string_array();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The item that gives a fashion (item_id of its row); 0 when none.</summary>
+		public static int GetItemIDByFashion(int fashionId)
+		{
+			Cfgfashion row = Get(fashionId);
+			return row == null ? 0 : row.item_id;
+		}
+
+		/// <summary>How many days the fashion lasts (limitTime); 0 for a permanent one.</summary>
+		public int GetLimitDays()
+		{
+			return limitTime;
+		}
+
+		/// <summary>The model of this fashion for a race and sex: model_name[race * 2 + sex]
+		/// (the first one when the row has fewer); career-specific models are not kept apart.</summary>
+		public string GetModelName(int race, int sex, int career, bool isUI)
+		{
+			if (model_name == null || model_name.Length == 0)
+				return fashion ?? "";
+			int index = race * 2 + sex;
+			if (index < 0 || index >= model_name.Length)
+				index = 0;
+			return model_name[index];
 		}
 	}
 }

@@ -19,17 +19,17 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_Assassin;
-		public int Assassin{ get{ return m_Assassin; } }
+		private float[][] m_Assassin;
+		public float[][] Assassin{ get{ return m_Assassin; } }
 		
 		private int m_Extra_gain;
 		public int Extra_gain{ get{ return m_Extra_gain; } }
 		
-		private int m_Paladin;
-		public int Paladin{ get{ return m_Paladin; } }
+		private float[][] m_Paladin;
+		public float[][] Paladin{ get{ return m_Paladin; } }
 		
-		private int m_Wizard;
-		public int Wizard{ get{ return m_Wizard; } }
+		private float[][] m_Wizard;
+		public float[][] Wizard{ get{ return m_Wizard; } }
 		
 		private int m_gender;
 		public int gender{ get{ return m_gender; } }
@@ -131,10 +131,10 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_Assassin = ba.Read_int();
+			data.m_Assassin = ba.Read_float_array_2d();
 			data.m_Extra_gain = ba.Read_int();
-			data.m_Paladin = ba.Read_int();
-			data.m_Wizard = ba.Read_int();
+			data.m_Paladin = ba.Read_float_array_2d();
+			data.m_Wizard = ba.Read_float_array_2d();
 			data.m_gender = ba.Read_int();
 			data.m_name = ba.Read_localize();
 			data.m_suitPoint = ba.Read_int();

@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_Attribute;
-		public int Attribute{ get{ return m_Attribute; } }
+		private float[][] m_Attribute;
+		public float[][] Attribute{ get{ return m_Attribute; } }
 		
 		private int m_Exp;
 		public int Exp{ get{ return m_Exp; } }
@@ -119,7 +119,7 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_Attribute = ba.Read_int();
+			data.m_Attribute = ba.Read_float_array_2d();
 			data.m_Exp = ba.Read_int();
 			data.m_Level = ba.Read_int();
 			ba.position = savedPosition;

@@ -19,6 +19,12 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private int m_career;
+		public int career{ get{ return m_career; } }
+		
+		private int[][] m_add_props;
+		public int[][] add_props{ get{ return m_add_props; } }
+		
 		// on demand load properties
 		public static CfgfightForce Get( int v )
 		{
@@ -110,7 +116,28 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_career = ba.Read_int();
+			data.m_add_props = ba.Read_int_array_2d();
 			ba.position = savedPosition;
+		}
+
+
+		public static CfgfightForce GetByCareer(int v)
+		{
+			CfgfightForce[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].career == v) return all[i];
+			return null;
+		}
+
+		/// <summary>The fight force one point of a property adds (add_props: [property, factor * 1000]).</summary>
+		public float GetAddProps(int propKey)
+		{
+			if (add_props != null)
+				for (int i = 0; i < add_props.Length; i++)
+					if (add_props[i].Length > 1 && add_props[i][0] == propKey) return add_props[i][1] / 1000f;
+			return 0f;
 		}
 	}
 }

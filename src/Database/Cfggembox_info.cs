@@ -120,5 +120,22 @@ namespace Database
 			data.m_level = ba.Read_int();
 			ba.position = savedPosition;
 		}
+
+		private static Dictionary<int, Cfggembox_info> s_dict;
+
+		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
+		public static Cfggembox_info GetFromDict(int id)
+		{
+			if (s_dict == null || s_dict.Count != _rowCount)
+			{
+				s_dict = new Dictionary<int, Cfggembox_info>();
+				Cfggembox_info[] all = GetAll();
+				if (all != null)
+					for (int i = 0; i < all.Length; i++)
+						if (all[i] != null) s_dict[arrID[i]] = all[i];
+			}
+			Cfggembox_info row;
+			return s_dict.TryGetValue(id, out row) ? row : null;
+		}
 	}
 }

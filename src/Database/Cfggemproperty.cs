@@ -120,5 +120,22 @@ namespace Database
 			data.m_pro = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
+
+		private static Dictionary<int, Cfggemproperty> s_dict;
+
+		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
+		public static Cfggemproperty GetFromDict(int id)
+		{
+			if (s_dict == null || s_dict.Count != _rowCount)
+			{
+				s_dict = new Dictionary<int, Cfggemproperty>();
+				Cfggemproperty[] all = GetAll();
+				if (all != null)
+					for (int i = 0; i < all.Length; i++)
+						if (all[i] != null) s_dict[arrID[i]] = all[i];
+			}
+			Cfggemproperty row;
+			return s_dict.TryGetValue(id, out row) ? row : null;
+		}
 	}
 }

@@ -19,8 +19,53 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_setpara;
-		public int setpara{ get{ return m_setpara; } }
+		private string m_setpara;
+		private int m_setpara_ba_pos;
+		public string setpara
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_setpara_ba_pos != -2 )
+				{
+					if( m_setpara_ba_pos == -1 ) m_setpara = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_setpara_ba_pos;
+						m_setpara = ba.Read_string();
+						ba.position = pos;
+					}
+					m_setpara_ba_pos = -2;
+				}
+				return m_setpara;
+			}
+		}
+		
+		private string m_key;
+		private int m_key_ba_pos;
+		public string key
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_key_ba_pos != -2 )
+				{
+					if( m_key_ba_pos == -1 ) m_key = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_key_ba_pos;
+						m_key = ba.Read_string();
+						ba.position = pos;
+					}
+					m_key_ba_pos = -2;
+				}
+				return m_key;
+			}
+		}
 		
 		// on demand load properties
 		public static Cfgglobalsetup Get( int v )
@@ -113,8 +158,77 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_setpara = ba.Read_int();
+			data.m_setpara_ba_pos = ba.Read_int();
+			data.m_key_ba_pos = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		// The setup table is a list of named settings: key (string) and value (text that each
+		// getter parses: "1", "0.5", "[1,2]", "[[1,2],[3,4]]").
+		private static Dictionary<string, Cfgglobalsetup> s_byKey;
+
+		private static Cfgglobalsetup Find(string key)
+		{
+			if (s_byKey == null || s_byKey.Count != _rowCount)
+			{
+				Dictionary<string, Cfgglobalsetup> dict = new Dictionary<string, Cfgglobalsetup>();
+				Cfgglobalsetup[] all = GetAll();
+				if (all != null)
+				{
+					for (int i = 0; i < all.Length; i++)
+					{
+						if (all[i] != null && !string.IsNullOrEmpty(all[i].key))
+							dict[all[i].key] = all[i];
+					}
+				}
+				s_byKey = dict;
+			}
+			Cfgglobalsetup row;
+			if (key != null && s_byKey.TryGetValue(key, out row))
+				return row;
+			return null;
+		}
+
+		public static string GetString(string key)
+		{
+			Cfgglobalsetup row = Find(key);
+			return row == null ? "" : row.setpara;
+		}
+
+		public static int GetInt(string key)
+		{
+			return DataConvert.Convert_int(GetString(key), fileName, 1);
+		}
+
+		public static float GetFloat(string key)
+		{
+			return DataConvert.Convert_float(GetString(key), fileName, 1);
+		}
+
+		public static int[] GetIntArray(string key)
+		{
+			return DataConvert.Convert_int_array(GetString(key), fileName, 1);
+		}
+
+		public static float[] GetFloatArray(string key)
+		{
+			return DataConvert.Convert_float_array(GetString(key), fileName, 1);
+		}
+
+		public static int[][] GetIntArray_2d(string key)
+		{
+			return DataConvert.Convert_int_array_2d(GetString(key), fileName, 1);
+		}
+
+		public static float[][] GetFloatArray_2d(string key)
+		{
+			return DataConvert.Convert_float_array_2d(GetString(key), fileName, 1);
+		}
+
+		/// <summary>Skill pairs that cancel each other on weapon-material maps.</summary>
+		public static int[][] soulactivity_skillopposite
+		{
+			get { return GetIntArray_2d("soulactivity_skillopposite"); }
 		}
 	}
 }

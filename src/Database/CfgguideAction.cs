@@ -70,8 +70,32 @@ namespace Database
 		private int m_triggerParam;
 		public int triggerParam{ get{ return m_triggerParam; } }
 		
-		private int m_triggerParam_UI;
-		public int triggerParam_UI{ get{ return m_triggerParam_UI; } }
+		private string m_triggerParam_UI;
+		private int m_triggerParam_UI_ba_pos;
+		public string triggerParam_UI
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_triggerParam_UI_ba_pos != -2 )
+				{
+					if( m_triggerParam_UI_ba_pos == -1 ) m_triggerParam_UI = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_triggerParam_UI_ba_pos;
+						m_triggerParam_UI = ba.Read_string();
+						ba.position = pos;
+					}
+					m_triggerParam_UI_ba_pos = -2;
+				}
+				return m_triggerParam_UI;
+			}
+		}
+		
+		private int m_pre_guide;
+		public int pre_guide{ get{ return m_pre_guide; } }
 		
 		// on demand load properties
 		public static CfgguideAction Get( int v )
@@ -174,8 +198,19 @@ namespace Database
 			data.m_resControl_ba_pos = ba.Read_int();
 			data.m_trigger = ba.Read_int();
 			data.m_triggerParam = ba.Read_int();
-			data.m_triggerParam_UI = ba.Read_int();
+			data.m_triggerParam_UI_ba_pos = ba.Read_int();
+			data.m_pre_guide = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static CfgguideAction GetNextGuide(int v)
+		{
+			CfgguideAction[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].pre_guide == v) return all[i];
+			return null;
 		}
 	}
 }

@@ -43,8 +43,8 @@ namespace Database
 			}
 		}
 		
-		private int m_activityreward;
-		public int activityreward{ get{ return m_activityreward; } }
+		private int[] m_activityreward;
+		public int[] activityreward{ get{ return m_activityreward; } }
 		
 		private int m_background;
 		public int background{ get{ return m_background; } }
@@ -147,7 +147,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_BossClass_ba_pos = ba.Read_int();
-			data.m_activityreward = ba.Read_int();
+			data.m_activityreward = ba.Read_int_array();
 			data.m_background = ba.Read_int();
 			data.m_boss_describe = ba.Read_localize();
 			data.m_monsterID = ba.Read_int();

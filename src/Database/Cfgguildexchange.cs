@@ -58,8 +58,8 @@ namespace Database
 		private string m_name;
 		public string name{ get{ return m_name; } }
 		
-		private int m_property;
-		public int property{ get{ return m_property; } }
+		private int[][] m_property;
+		public int[][] property{ get{ return m_property; } }
 		
 		// on demand load properties
 		public static Cfgguildexchange Get( int v )
@@ -158,7 +158,7 @@ namespace Database
 			data.m_icon_ba_pos = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_name = ba.Read_localize();
-			data.m_property = ba.Read_int();
+			data.m_property = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
 	}

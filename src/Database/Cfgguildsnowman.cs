@@ -43,8 +43,8 @@ namespace Database
 			}
 		}
 		
-		private int m_reward;
-		public int reward{ get{ return m_reward; } }
+		private int[][] m_reward;
+		public int[][] reward{ get{ return m_reward; } }
 		
 		// on demand load properties
 		public static Cfgguildsnowman Get( int v )
@@ -138,7 +138,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_icon_ba_pos = ba.Read_int();
-			data.m_reward = ba.Read_int();
+			data.m_reward = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
 	}

@@ -46,6 +46,9 @@ namespace Database
 			}
 		}
 		
+		private int m_home_level;
+		public int home_level{ get{ return m_home_level; } }
+		
 		// on demand load properties
 		public static Cfghome_area Get( int v )
 		{
@@ -139,7 +142,29 @@ namespace Database
 			data.m_id = id;
 			data.m_level = ba.Read_int();
 			data.m_name_ba_pos = ba.Read_int();
+			data.m_home_level = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfghome_area GetByHomeLevel(int v)
+		{
+			Cfghome_area[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].home_level == v) return all[i];
+			return null;
+		}
+
+		/// <summary>The areas open at home levels up to level.</summary>
+		public static List<Cfghome_area> GetByMaxHomeLevel(int level)
+		{
+			List<Cfghome_area> list = new List<Cfghome_area>();
+			Cfghome_area[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].home_level <= level) list.Add(all[i]);
+			return list;
 		}
 	}
 }

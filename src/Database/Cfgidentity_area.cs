@@ -73,6 +73,12 @@ namespace Database
 		private int m_id2;
 		public int id2{ get{ return m_id2; } }
 		
+		private int m_province_id;
+		public int province_id{ get{ return m_province_id; } }
+		
+		private int m_city_id;
+		public int city_id{ get{ return m_city_id; } }
+		
 		// on demand load properties
 		public static Cfgidentity_area Get( int v )
 		{
@@ -168,7 +174,40 @@ namespace Database
 			data.m_area2_ba_pos = ba.Read_int();
 			data.m_id1 = ba.Read_int();
 			data.m_id2 = ba.Read_int();
+			data.m_province_id = ba.Read_int();
+			data.m_city_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The province ids, in table order, each once.</summary>
+		public static List<int> GetKeys()
+		{
+			List<int> keys = new List<int>();
+			Cfgidentity_area[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && !keys.Contains(all[i].province_id)) keys.Add(all[i].province_id);
+			return keys;
+		}
+
+		/// <summary>The cities of a province.</summary>
+		public static Cfgidentity_area[] GetById(int provinceId)
+		{
+			List<Cfgidentity_area> list = new List<Cfgidentity_area>();
+			Cfgidentity_area[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].province_id == provinceId) list.Add(all[i]);
+			return list.ToArray();
+		}
+
+		public static Cfgidentity_area GetByProvinceAndCityID(int provinceId, int cityId)
+		{
+			Cfgidentity_area[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].province_id == provinceId && all[i].city_id == cityId) return all[i];
+			return null;
 		}
 	}
 }

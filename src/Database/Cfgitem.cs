@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_ItemJump;
-		public int ItemJump{ get{ return m_ItemJump; } }
+		private int[,] m_ItemJump;
+		public int[,] ItemJump{ get{ return m_ItemJump; } }
 		
 		private int m_UseJumpPage;
 		public int UseJumpPage{ get{ return m_UseJumpPage; } }
@@ -127,29 +127,8 @@ namespace Database
 		private int m_useMaxCount;
 		public int useMaxCount{ get{ return m_useMaxCount; } }
 		
-		private string m_useParam1;
-		private int m_useParam1_ba_pos;
-		public string useParam1
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_useParam1_ba_pos != -2 )
-				{
-					if( m_useParam1_ba_pos == -1 ) m_useParam1 = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_useParam1_ba_pos;
-						m_useParam1 = ba.Read_string();
-						ba.position = pos;
-					}
-					m_useParam1_ba_pos = -2;
-				}
-				return m_useParam1;
-			}
-		}
+		private int m_useParam1;
+		public int useParam1{ get{ return m_useParam1; } }
 		
 		private int m_useParam2;
 		public int useParam2{ get{ return m_useParam2; } }
@@ -260,7 +239,7 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_ItemJump = ba.Read_int();
+			data.m_ItemJump = TableConvert.ToRect(ba.Read_int_array_2d());
 			data.m_UseJumpPage = ba.Read_int();
 			data.m_cdGroup = ba.Read_int();
 			data.m_desc = ba.Read_localize();
@@ -275,7 +254,7 @@ namespace Database
 			data.m_quality = ba.Read_int();
 			data.m_txt_ba_pos = ba.Read_int();
 			data.m_useMaxCount = ba.Read_int();
-			data.m_useParam1_ba_pos = ba.Read_int();
+			data.m_useParam1 = ba.Read_int();
 			data.m_useParam2 = ba.Read_int();
 			data.m_useParam3 = ba.Read_int();
 			data.m_useParam4 = ba.Read_int();
@@ -283,6 +262,34 @@ namespace Database
 			data.m_useType = ba.Read_int();
 			data.m_usefulLife = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		private static Dictionary<int, Cfgitem> s_dict;
+
+		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
+		public static Cfgitem GetFromDict(int id)
+		{
+			if (s_dict == null || s_dict.Count != _rowCount)
+			{
+				s_dict = new Dictionary<int, Cfgitem>();
+				Cfgitem[] all = GetAll();
+				if (all != null)
+					for (int i = 0; i < all.Length; i++)
+						if (all[i] != null) s_dict[arrID[i]] = all[i];
+			}
+			Cfgitem row;
+			return s_dict.TryGetValue(id, out row) ? row : null;
+		}
+
+		/// <summary>The items of an item type, in table order.</summary>
+		public static List<Cfgitem> GetByType(int type)
+		{
+			List<Cfgitem> list = new List<Cfgitem>();
+			Cfgitem[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].itemType == type) list.Add(all[i]);
+			return list;
 		}
 	}
 }

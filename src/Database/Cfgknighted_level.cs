@@ -207,5 +207,16 @@ namespace Database
 			data.m_txt_ba_pos = ba.Read_int();
 			ba.position = savedPosition;
 		}
+
+
+		public static List<Cfgknighted_level> GetAllList()
+		{
+			Cfgknighted_level[] all = GetAll();
+			List<Cfgknighted_level> list = new List<Cfgknighted_level>();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null) list.Add(all[i]);
+			return list;
+		}
 	}
 }

@@ -31,6 +31,18 @@ namespace Database
 		private int m_skill_level;
 		public int skill_level{ get{ return m_skill_level; } }
 		
+		private int m_skill_type;
+		public int skill_type{ get{ return m_skill_type; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
+		private int[][] m_buy_info;
+		public int[][] buy_info{ get{ return m_buy_info; } }
+		
+		private int m_limit_times;
+		public int limit_times{ get{ return m_limit_times; } }
+		
 		// on demand load properties
 		public static Cfglifeskill Get( int v )
 		{
@@ -126,7 +138,45 @@ namespace Database
 			data.m_product = ba.Read_int_array();
 			data.m_skill_exp = ba.Read_int();
 			data.m_skill_level = ba.Read_int();
+			data.m_skill_type = ba.Read_int();
+			data.m_level = ba.Read_int();
+			data.m_buy_info = ba.Read_int_array_2d();
+			data.m_limit_times = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfglifeskill GetSkillDataByTypeAndLevel(int a, int b)
+		{
+			Cfglifeskill[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].skill_type == a && all[i].level == b) return all[i];
+			return null;
+		}
+
+		public static List<Cfglifeskill> GetSkillDatasByType(int type)
+		{
+			List<Cfglifeskill> list = new List<Cfglifeskill>();
+			Cfglifeskill[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].skill_type == type) list.Add(all[i]);
+			return list;
+		}
+
+		/// <summary>The buy prices of a skill at a level (buy_info: [count, wealth type, price] each).</summary>
+		public static int[][] GetBuyInfo(int type, int level)
+		{
+			Cfglifeskill row = GetSkillDataByTypeAndLevel(type, level);
+			return row == null || row.buy_info == null ? new int[0][] : row.buy_info;
+		}
+
+		/// <summary>How many times a day a skill's energy can be bought (limit_times of its first row).</summary>
+		public static int GetLimitTimes(int type)
+		{
+			List<Cfglifeskill> rows = GetSkillDatasByType(type);
+			return rows.Count == 0 ? 0 : rows[0].limit_times;
 		}
 	}
 }

@@ -25,8 +25,8 @@ namespace Database
 		private int m_get_exp;
 		public int get_exp{ get{ return m_get_exp; } }
 		
-		private int m_get_num;
-		public int get_num{ get{ return m_get_num; } }
+		private int[] m_get_num;
+		public int[] get_num{ get{ return m_get_num; } }
 		
 		private int[] m_get_way;
 		public int[] get_way{ get{ return m_get_way; } }
@@ -67,8 +67,8 @@ namespace Database
 		private int m_poolid;
 		public int poolid{ get{ return m_poolid; } }
 		
-		private int[] m_stuff;
-		public int[] stuff{ get{ return m_stuff; } }
+		private int[][] m_stuff;
+		public int[][] stuff{ get{ return m_stuff; } }
 		
 		private int[] m_target;
 		public int[] target{ get{ return m_target; } }
@@ -169,17 +169,27 @@ namespace Database
 			data.m_id = id;
 			data.m_energy_cost = ba.Read_int();
 			data.m_get_exp = ba.Read_int();
-			data.m_get_num = ba.Read_int();
+			data.m_get_num = ba.Read_int_array();
 			data.m_get_way = ba.Read_int_array();
 			data.m_ifshow = ba.Read_int();
 			data.m_item_id = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_name_ba_pos = ba.Read_int();
 			data.m_poolid = ba.Read_int();
-			data.m_stuff = ba.Read_int_array();
+			data.m_stuff = ba.Read_int_array_2d();
 			data.m_target = ba.Read_int_array();
 			data.m_type = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfglifeskill_info GetByItemId(int v)
+		{
+			Cfglifeskill_info[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].item_id == v) return all[i];
+			return null;
 		}
 	}
 }

@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_endTime;
-		public int endTime{ get{ return m_endTime; } }
+		private int[] m_endTime;
+		public int[] endTime{ get{ return m_endTime; } }
 		
 		private int m_itemID;
 		public int itemID{ get{ return m_itemID; } }
@@ -28,11 +28,14 @@ namespace Database
 		private int m_specialty;
 		public int specialty{ get{ return m_specialty; } }
 		
-		private int m_startTime;
-		public int startTime{ get{ return m_startTime; } }
+		private int[] m_startTime;
+		public int[] startTime{ get{ return m_startTime; } }
 		
 		private int m_week;
 		public int week{ get{ return m_week; } }
+		
+		private int m_store_id;
+		public int store_id{ get{ return m_store_id; } }
 		
 		// on demand load properties
 		public static Cfglottery_store Get( int v )
@@ -125,12 +128,24 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_endTime = ba.Read_int();
+			data.m_endTime = ba.Read_int_array();
 			data.m_itemID = ba.Read_int();
 			data.m_specialty = ba.Read_int();
-			data.m_startTime = ba.Read_int();
+			data.m_startTime = ba.Read_int_array();
 			data.m_week = ba.Read_int();
+			data.m_store_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The goods of the given stores, in table order.</summary>
+		public static List<Cfglottery_store> GetCfgByStoreId(List<int> storeIds)
+		{
+			List<Cfglottery_store> list = new List<Cfglottery_store>();
+			Cfglottery_store[] all = GetAll();
+			if (all != null && storeIds != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && storeIds.Contains(all[i].store_id)) list.Add(all[i]);
+			return list;
 		}
 	}
 }

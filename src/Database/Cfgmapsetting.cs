@@ -61,35 +61,14 @@ namespace Database
 			}
 		}
 		
-		private string m_animation;
-		private int m_animation_ba_pos;
-		public string animation
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_animation_ba_pos != -2 )
-				{
-					if( m_animation_ba_pos == -1 ) m_animation = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_animation_ba_pos;
-						m_animation = ba.Read_string();
-						ba.position = pos;
-					}
-					m_animation_ba_pos = -2;
-				}
-				return m_animation;
-			}
-		}
+		private int m_animation;
+		public int animation{ get{ return m_animation; } }
 		
 		private int m_auto_battle;
 		public int auto_battle{ get{ return m_auto_battle; } }
 		
-		private int m_buycost;
-		public int buycost{ get{ return m_buycost; } }
+		private int[][] m_buycost;
+		public int[][] buycost{ get{ return m_buycost; } }
 		
 		private int m_buytime;
 		public int buytime{ get{ return m_buytime; } }
@@ -154,11 +133,11 @@ namespace Database
 		private int m_m_lstCopySubCondition;
 		public int m_lstCopySubCondition{ get{ return m_m_lstCopySubCondition; } }
 		
-		private float m_maxnum;
-		public float maxnum{ get{ return m_maxnum; } }
+		private int m_maxnum;
+		public int maxnum{ get{ return m_maxnum; } }
 		
-		private int m_monster_collect;
-		public int monster_collect{ get{ return m_monster_collect; } }
+		private int[][] m_monster_collect;
+		public int[][] monster_collect{ get{ return m_monster_collect; } }
 		
 		private string m_music;
 		private int m_music_ba_pos;
@@ -310,8 +289,86 @@ namespace Database
 			}
 		}
 		
-		private int m_worldMapHighlight;
-		public int worldMapHighlight{ get{ return m_worldMapHighlight; } }
+		private int[] m_worldMapHighlight;
+		public int[] worldMapHighlight{ get{ return m_worldMapHighlight; } }
+		
+		private string m_level_name;
+		private int m_level_name_ba_pos;
+		public string level_name
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_level_name_ba_pos != -2 )
+				{
+					if( m_level_name_ba_pos == -1 ) m_level_name = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_level_name_ba_pos;
+						m_level_name = ba.Read_string();
+						ba.position = pos;
+					}
+					m_level_name_ba_pos = -2;
+				}
+				return m_level_name;
+			}
+		}
+		
+		private string m_pathgrid_suffix;
+		private int m_pathgrid_suffix_ba_pos;
+		public string pathgrid_suffix
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_pathgrid_suffix_ba_pos != -2 )
+				{
+					if( m_pathgrid_suffix_ba_pos == -1 ) m_pathgrid_suffix = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_pathgrid_suffix_ba_pos;
+						m_pathgrid_suffix = ba.Read_string();
+						ba.position = pos;
+					}
+					m_pathgrid_suffix_ba_pos = -2;
+				}
+				return m_pathgrid_suffix;
+			}
+		}
+		
+		private string m_mapinfo_suffix;
+		private int m_mapinfo_suffix_ba_pos;
+		public string mapinfo_suffix
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_mapinfo_suffix_ba_pos != -2 )
+				{
+					if( m_mapinfo_suffix_ba_pos == -1 ) m_mapinfo_suffix = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_mapinfo_suffix_ba_pos;
+						m_mapinfo_suffix = ba.Read_string();
+						ba.position = pos;
+					}
+					m_mapinfo_suffix_ba_pos = -2;
+				}
+				return m_mapinfo_suffix;
+			}
+		}
+		
+		private int[] m_additional_monsters;
+		public int[] additional_monsters{ get{ return m_additional_monsters; } }
+		
+		private int[] m_additional_objs;
+		public int[] additional_objs{ get{ return m_additional_objs; } }
 		
 		// on demand load properties
 		public static Cfgmapsetting Get( int v )
@@ -411,9 +468,9 @@ namespace Database
 			data.m_WorldMapy = ba.Read_int();
 			data.m_all_time = ba.Read_int();
 			data.m_ambient_ba_pos = ba.Read_int();
-			data.m_animation_ba_pos = ba.Read_int();
+			data.m_animation = ba.Read_int();
 			data.m_auto_battle = ba.Read_int();
-			data.m_buycost = ba.Read_int();
+			data.m_buycost = ba.Read_int_array_2d();
 			data.m_buytime = ba.Read_int();
 			data.m_cam_yaw = ba.Read_int();
 			data.m_cam_yawmove = ba.Read_int();
@@ -428,8 +485,8 @@ namespace Database
 			data.m_finish_time = ba.Read_int();
 			data.m_guidmonsterAndgroundPosition = ba.Read_int();
 			data.m_m_lstCopySubCondition = ba.Read_int();
-			data.m_maxnum = ba.Read_float();
-			data.m_monster_collect = ba.Read_int();
+			data.m_maxnum = ba.Read_int();
+			data.m_monster_collect = ba.Read_int_array_2d();
 			data.m_music_ba_pos = ba.Read_int();
 			data.m_name_ba_pos = ba.Read_int();
 			data.m_pkflag = ba.Read_int();
@@ -445,8 +502,48 @@ namespace Database
 			data.m_type = ba.Read_int();
 			data.m_useVitality = ba.Read_int();
 			data.m_useminimap_ba_pos = ba.Read_int();
-			data.m_worldMapHighlight = ba.Read_int();
+			data.m_worldMapHighlight = ba.Read_int_array();
+			data.m_level_name_ba_pos = ba.Read_int();
+			data.m_pathgrid_suffix_ba_pos = ba.Read_int();
+			data.m_mapinfo_suffix_ba_pos = ba.Read_int();
+			data.m_additional_monsters = ba.Read_int_array();
+			data.m_additional_objs = ba.Read_int_array();
 			ba.position = savedPosition;
+		}
+
+		public TMapType GetMapType()
+		{
+			return (TMapType)m_type;
+		}
+
+		/// <summary>The scene (level) file of the map: level_name, or "map" + id when empty.</summary>
+		public string GetLevelName()
+		{
+			return string.IsNullOrEmpty(level_name) ? "map" + m_id : level_name;
+		}
+
+		/// <summary>Suffix of the map's path grid file; "" for the default grid.</summary>
+		public string GetPathGridSuffix()
+		{
+			return pathgrid_suffix ?? "";
+		}
+
+		/// <summary>Suffix of the map's info file; "" for the default.</summary>
+		public string GetMapInfoSuffix()
+		{
+			return mapinfo_suffix ?? "";
+		}
+
+		/// <summary>Monster ids placed on the map beside those of its map info (additional_monsters).</summary>
+		public List<int> GetAdditionalMonsterIds()
+		{
+			return new List<int>(additional_monsters ?? new int[0]);
+		}
+
+		/// <summary>Object ids placed on the map beside those of its map info (additional_objs).</summary>
+		public List<int> GetAdditionalObjIds()
+		{
+			return new List<int>(additional_objs ?? new int[0]);
 		}
 	}
 }

@@ -121,6 +121,9 @@ namespace Database
 		private int m_wingLv;
 		public int wingLv{ get{ return m_wingLv; } }
 		
+		private int m_boss;
+		public int boss{ get{ return m_boss; } }
+		
 		// on demand load properties
 		public static Cfgmonster Get( int v )
 		{
@@ -232,7 +235,30 @@ namespace Database
 			data.m_sex = ba.Read_int();
 			data.m_weapon = ba.Read_int();
 			data.m_wingLv = ba.Read_int();
+			data.m_boss = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		private static Dictionary<int, Cfgmonster> s_dict;
+
+		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
+		public static Cfgmonster GetFromDict(int id)
+		{
+			if (s_dict == null || s_dict.Count != _rowCount)
+			{
+				s_dict = new Dictionary<int, Cfgmonster>();
+				Cfgmonster[] all = GetAll();
+				if (all != null)
+					for (int i = 0; i < all.Length; i++)
+						if (all[i] != null) s_dict[arrID[i]] = all[i];
+			}
+			Cfgmonster row;
+			return s_dict.TryGetValue(id, out row) ? row : null;
+		}
+
+		public bool IsBoss()
+		{
+			return boss != 0;
 		}
 	}
 }

@@ -151,11 +151,17 @@ namespace Database
 		private int m_time;
 		public int time{ get{ return m_time; } }
 		
-		private int m_trigger1;
-		public int trigger1{ get{ return m_trigger1; } }
+		private int[] m_trigger1;
+		public int[] trigger1{ get{ return m_trigger1; } }
 		
-		private int m_trigger2;
-		public int trigger2{ get{ return m_trigger2; } }
+		private int[] m_trigger2;
+		public int[] trigger2{ get{ return m_trigger2; } }
+		
+		private int m_monster_id;
+		public int monster_id{ get{ return m_monster_id; } }
+		
+		private int[] m_monster_ids;
+		public int[] monster_ids{ get{ return m_monster_ids; } }
 		
 		// on demand load properties
 		public static Cfgmonsterbox Get( int v )
@@ -257,9 +263,27 @@ namespace Database
 			data.m_p4_ba_pos = ba.Read_int();
 			data.m_param2 = ba.Read_int();
 			data.m_time = ba.Read_int();
-			data.m_trigger1 = ba.Read_int();
-			data.m_trigger2 = ba.Read_int();
+			data.m_trigger1 = ba.Read_int_array();
+			data.m_trigger2 = ba.Read_int_array();
+			data.m_monster_id = ba.Read_int();
+			data.m_monster_ids = ba.Read_int_array();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<Cfgmonsterbox> GetByMonsterId(int monsterId)
+		{
+			List<Cfgmonsterbox> list = new List<Cfgmonsterbox>();
+			Cfgmonsterbox[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].monster_id == monsterId) list.Add(all[i]);
+			return list;
+		}
+
+		public bool ContainID(int monsterId)
+		{
+			return monster_id == monsterId || (monster_ids != null && Array.IndexOf(monster_ids, monsterId) >= 0);
 		}
 	}
 }

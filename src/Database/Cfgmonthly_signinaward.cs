@@ -67,6 +67,9 @@ namespace Database
 		private int m_tpye5;
 		public int tpye5{ get{ return m_tpye5; } }
 		
+		private int m_month;
+		public int month{ get{ return m_month; } }
+		
 		// on demand load properties
 		public static Cfgmonthly_signinaward Get( int v )
 		{
@@ -174,7 +177,19 @@ namespace Database
 			data.m_tpye3 = ba.Read_int();
 			data.m_tpye4 = ba.Read_int();
 			data.m_tpye5 = ba.Read_int();
+			data.m_month = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<Cfgmonthly_signinaward> GetByMonth(int month)
+		{
+			List<Cfgmonthly_signinaward> list = new List<Cfgmonthly_signinaward>();
+			Cfgmonthly_signinaward[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].month == month) list.Add(all[i]);
+			return list;
 		}
 	}
 }

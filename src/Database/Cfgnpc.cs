@@ -73,56 +73,14 @@ namespace Database
 			}
 		}
 		
-		private string m_modelUIScale;
-		private int m_modelUIScale_ba_pos;
-		public string modelUIScale
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_modelUIScale_ba_pos != -2 )
-				{
-					if( m_modelUIScale_ba_pos == -1 ) m_modelUIScale = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_modelUIScale_ba_pos;
-						m_modelUIScale = ba.Read_string();
-						ba.position = pos;
-					}
-					m_modelUIScale_ba_pos = -2;
-				}
-				return m_modelUIScale;
-			}
-		}
+		private float m_modelUIScale;
+		public float modelUIScale{ get{ return m_modelUIScale; } }
 		
 		private string m_name;
 		public string name{ get{ return m_name; } }
 		
-		private string m_ncp_miniicon;
-		private int m_ncp_miniicon_ba_pos;
-		public string ncp_miniicon
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_ncp_miniicon_ba_pos != -2 )
-				{
-					if( m_ncp_miniicon_ba_pos == -1 ) m_ncp_miniicon = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_ncp_miniicon_ba_pos;
-						m_ncp_miniicon = ba.Read_string();
-						ba.position = pos;
-					}
-					m_ncp_miniicon_ba_pos = -2;
-				}
-				return m_ncp_miniicon;
-			}
-		}
+		private int m_ncp_miniicon;
+		public int ncp_miniicon{ get{ return m_ncp_miniicon; } }
 		
 		private int m_npc_head;
 		public int npc_head{ get{ return m_npc_head; } }
@@ -276,9 +234,9 @@ namespace Database
 			data.m_istalk = ba.Read_int();
 			data.m_model_ba_pos = ba.Read_int();
 			data.m_modelPath_ba_pos = ba.Read_int();
-			data.m_modelUIScale_ba_pos = ba.Read_int();
+			data.m_modelUIScale = ba.Read_float();
 			data.m_name = ba.Read_localize();
-			data.m_ncp_miniicon_ba_pos = ba.Read_int();
+			data.m_ncp_miniicon = ba.Read_int();
 			data.m_npc_head = ba.Read_int();
 			data.m_npc_level = ba.Read_int();
 			data.m_refname_ba_pos = ba.Read_int();

@@ -19,8 +19,29 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_dialogue;
-		public int dialogue{ get{ return m_dialogue; } }
+		private string m_dialogue;
+		private int m_dialogue_ba_pos;
+		public string dialogue
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_dialogue_ba_pos != -2 )
+				{
+					if( m_dialogue_ba_pos == -1 ) m_dialogue = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_dialogue_ba_pos;
+						m_dialogue = ba.Read_string();
+						ba.position = pos;
+					}
+					m_dialogue_ba_pos = -2;
+				}
+				return m_dialogue;
+			}
+		}
 		
 		private int m_type;
 		public int type{ get{ return m_type; } }
@@ -116,7 +137,7 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_dialogue = ba.Read_int();
+			data.m_dialogue_ba_pos = ba.Read_int();
 			data.m_type = ba.Read_int();
 			ba.position = savedPosition;
 		}

@@ -100,29 +100,8 @@ namespace Database
 		private int m_collect_time;
 		public int collect_time{ get{ return m_collect_time; } }
 		
-		private string m_freshCD;
-		private int m_freshCD_ba_pos;
-		public string freshCD
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_freshCD_ba_pos != -2 )
-				{
-					if( m_freshCD_ba_pos == -1 ) m_freshCD = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_freshCD_ba_pos;
-						m_freshCD = ba.Read_string();
-						ba.position = pos;
-					}
-					m_freshCD_ba_pos = -2;
-				}
-				return m_freshCD;
-			}
-		}
+		private int m_freshCD;
+		public int freshCD{ get{ return m_freshCD; } }
 		
 		private string m_name;
 		private int m_name_ba_pos;
@@ -248,7 +227,7 @@ namespace Database
 			data.m_collect_sfx = ba.Read_int();
 			data.m_collect_string_ba_pos = ba.Read_int();
 			data.m_collect_time = ba.Read_int();
-			data.m_freshCD_ba_pos = ba.Read_int();
+			data.m_freshCD = ba.Read_int();
 			data.m_name_ba_pos = ba.Read_int();
 			data.m_type = ba.Read_int();
 			ba.position = savedPosition;

@@ -19,6 +19,9 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private string m_word;
+		public string word{ get{ return m_word; } }
+		
 		// on demand load properties
 		public static Cfgoffstringingame Get( int v )
 		{
@@ -110,7 +113,44 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_word = ba.Read_localize();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>True when text holds any of the table's words (case-insensitive).</summary>
+		public static bool IsContainsSensitiveWord(string text)
+		{
+			if (string.IsNullOrEmpty(text))
+				return false;
+			Cfgoffstringingame[] all = GetAll();
+			if (all == null)
+				return false;
+			for (int i = 0; i < all.Length; i++)
+			{
+				if (all[i] != null && !string.IsNullOrEmpty(all[i].word) && text.IndexOf(all[i].word, StringComparison.OrdinalIgnoreCase) >= 0)
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>text with each of the table's words replaced by as many '*'.</summary>
+		public static string ReplaceKeyWords(string text)
+		{
+			if (string.IsNullOrEmpty(text))
+				return text;
+			Cfgoffstringingame[] all = GetAll();
+			if (all == null)
+				return text;
+			for (int i = 0; i < all.Length; i++)
+			{
+				string w = all[i] == null ? null : all[i].word;
+				if (string.IsNullOrEmpty(w))
+					continue;
+				int at;
+				while ((at = text.IndexOf(w, StringComparison.OrdinalIgnoreCase)) >= 0)
+					text = text.Substring(0, at) + new string('*', w.Length) + text.Substring(at + w.Length);
+			}
+			return text;
 		}
 	}
 }

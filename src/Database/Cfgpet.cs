@@ -112,29 +112,8 @@ namespace Database
 		private int[] m_TalentSkill2;
 		public int[] TalentSkill2{ get{ return m_TalentSkill2; } }
 		
-		private string m_UIModelScale;
-		private int m_UIModelScale_ba_pos;
-		public string UIModelScale
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_UIModelScale_ba_pos != -2 )
-				{
-					if( m_UIModelScale_ba_pos == -1 ) m_UIModelScale = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_UIModelScale_ba_pos;
-						m_UIModelScale = ba.Read_string();
-						ba.position = pos;
-					}
-					m_UIModelScale_ba_pos = -2;
-				}
-				return m_UIModelScale;
-			}
-		}
+		private int m_UIModelScale;
+		public int UIModelScale{ get{ return m_UIModelScale; } }
 		
 		private int[] m_avatar;
 		public int[] avatar{ get{ return m_avatar; } }
@@ -214,29 +193,8 @@ namespace Database
 		private int[] m_reborn_scale;
 		public int[] reborn_scale{ get{ return m_reborn_scale; } }
 		
-		private string m_showmodel;
-		private int m_showmodel_ba_pos;
-		public string showmodel
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_showmodel_ba_pos != -2 )
-				{
-					if( m_showmodel_ba_pos == -1 ) m_showmodel = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_showmodel_ba_pos;
-						m_showmodel = ba.Read_string();
-						ba.position = pos;
-					}
-					m_showmodel_ba_pos = -2;
-				}
-				return m_showmodel;
-			}
-		}
+		private int m_showmodel;
+		public int showmodel{ get{ return m_showmodel; } }
 		
 		private int m_showpanel;
 		public int showpanel{ get{ return m_showpanel; } }
@@ -244,32 +202,17 @@ namespace Database
 		private int[] m_stronger;
 		public int[] stronger{ get{ return m_stronger; } }
 		
-		private string m_strongervalue;
-		private int m_strongervalue_ba_pos;
-		public string strongervalue
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_strongervalue_ba_pos != -2 )
-				{
-					if( m_strongervalue_ba_pos == -1 ) m_strongervalue = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_strongervalue_ba_pos;
-						m_strongervalue = ba.Read_string();
-						ba.position = pos;
-					}
-					m_strongervalue_ba_pos = -2;
-				}
-				return m_strongervalue;
-			}
-		}
+		private float m_strongervalue;
+		public float strongervalue{ get{ return m_strongervalue; } }
 		
 		private int m_time;
 		public int time{ get{ return m_time; } }
+		
+		private int m_item_id;
+		public int item_id{ get{ return m_item_id; } }
+		
+		private int m_monster_id;
+		public int monster_id{ get{ return m_monster_id; } }
 		
 		// on demand load properties
 		public static Cfgpet Get( int v )
@@ -386,7 +329,7 @@ namespace Database
 			data.m_RunSpeed = ba.Read_int();
 			data.m_TalentSkill = ba.Read_int();
 			data.m_TalentSkill2 = ba.Read_int_array();
-			data.m_UIModelScale_ba_pos = ba.Read_int();
+			data.m_UIModelScale = ba.Read_int();
 			data.m_avatar = ba.Read_int_array();
 			data.m_base_Multi = ba.Read_int();
 			data.m_modelPath_ba_pos = ba.Read_int();
@@ -399,12 +342,33 @@ namespace Database
 			data.m_reborn_effect_bone = ba.Read_int();
 			data.m_reborn_effect_scale = ba.Read_int();
 			data.m_reborn_scale = ba.Read_int_array();
-			data.m_showmodel_ba_pos = ba.Read_int();
+			data.m_showmodel = ba.Read_int();
 			data.m_showpanel = ba.Read_int();
 			data.m_stronger = ba.Read_int_array();
-			data.m_strongervalue_ba_pos = ba.Read_int();
+			data.m_strongervalue = ba.Read_float();
 			data.m_time = ba.Read_int();
+			data.m_item_id = ba.Read_int();
+			data.m_monster_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgpet GetPet(int v)
+		{
+			Cfgpet[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].item_id == v) return all[i];
+			return null;
+		}
+
+		public static Cfgpet GetPetByMonsterID(int v)
+		{
+			Cfgpet[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].monster_id == v) return all[i];
+			return null;
 		}
 	}
 }

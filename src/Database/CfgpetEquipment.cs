@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int[] m_BaseProperty;
-		public int[] BaseProperty{ get{ return m_BaseProperty; } }
+		private float[][] m_BaseProperty;
+		public float[][] BaseProperty{ get{ return m_BaseProperty; } }
 		
 		private string m_Icon;
 		private int m_Icon_ba_pos;
@@ -170,7 +170,7 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_BaseProperty = ba.Read_int_array();
+			data.m_BaseProperty = ba.Read_float_array_2d();
 			data.m_Icon_ba_pos = ba.Read_int();
 			data.m_Name = ba.Read_localize();
 			data.m_Parts = ba.Read_int();

@@ -19,11 +19,14 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int[] m_PropertyIndex;
-		public int[] PropertyIndex{ get{ return m_PropertyIndex; } }
+		private int[][] m_PropertyIndex;
+		public int[][] PropertyIndex{ get{ return m_PropertyIndex; } }
 		
 		private int[][] m_coin;
 		public int[][] coin{ get{ return m_coin; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
 		
 		// on demand load properties
 		public static CfgpetEquipmentLevel Get( int v )
@@ -116,9 +119,24 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_PropertyIndex = ba.Read_int_array();
+			data.m_PropertyIndex = ba.Read_int_array_2d();
 			data.m_coin = ba.Read_int_array_2d();
+			data.m_level = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The highest equipment level of the table.</summary>
+		public static int maxLevel
+		{
+			get
+			{
+				int max = 0;
+				CfgpetEquipmentLevel[] all = GetAll();
+				if (all != null)
+					for (int i = 0; i < all.Length; i++)
+						if (all[i] != null && all[i].level > max) max = all[i].level;
+				return max;
+			}
 		}
 	}
 }

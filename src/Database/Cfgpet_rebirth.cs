@@ -157,6 +157,12 @@ namespace Database
 		private int m_RebirthGrow;
 		public int RebirthGrow{ get{ return m_RebirthGrow; } }
 		
+		private int m_rebirth;
+		public int rebirth{ get{ return m_rebirth; } }
+		
+		private int m_quality;
+		public int quality{ get{ return m_quality; } }
+		
 		// on demand load properties
 		public static Cfgpet_rebirth Get( int v )
 		{
@@ -259,7 +265,19 @@ namespace Database
 			data.m_PhysicalDefence = ba.Read_int();
 			data.m_PhysicalDefenceMultiply_ba_pos = ba.Read_int();
 			data.m_RebirthGrow = ba.Read_int();
+			data.m_rebirth = ba.Read_int();
+			data.m_quality = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgpet_rebirth GetRebirthByRebirthAndQuality(int a, int b)
+		{
+			Cfgpet_rebirth[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].rebirth == a && all[i].quality == b) return all[i];
+			return null;
 		}
 	}
 }

@@ -61,6 +61,12 @@ namespace Database
 		private int m_star_limit;
 		public int star_limit{ get{ return m_star_limit; } }
 		
+		private int m_skill_id;
+		public int skill_id{ get{ return m_skill_id; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
 		// on demand load properties
 		public static Cfgpet_skills_upgrading Get( int v )
 		{
@@ -159,7 +165,19 @@ namespace Database
 			data.m_level_limit = ba.Read_int();
 			data.m_reborn_limit = ba.Read_int();
 			data.m_star_limit = ba.Read_int();
+			data.m_skill_id = ba.Read_int();
+			data.m_level = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgpet_skills_upgrading GetPetSkillGradeByIDAndLv(int a, int b)
+		{
+			Cfgpet_skills_upgrading[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].skill_id == a && all[i].level == b) return all[i];
+			return null;
 		}
 	}
 }

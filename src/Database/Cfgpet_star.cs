@@ -34,6 +34,12 @@ namespace Database
 		private int m_PhysicalDefence;
 		public int PhysicalDefence{ get{ return m_PhysicalDefence; } }
 		
+		private int m_star;
+		public int star{ get{ return m_star; } }
+		
+		private int m_quality;
+		public int quality{ get{ return m_quality; } }
+		
 		// on demand load properties
 		public static Cfgpet_star Get( int v )
 		{
@@ -130,7 +136,19 @@ namespace Database
 			data.m_MaxHP2 = ba.Read_int();
 			data.m_PhysicalAttack = ba.Read_int();
 			data.m_PhysicalDefence = ba.Read_int();
+			data.m_star = ba.Read_int();
+			data.m_quality = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgpet_star GetStarByStarAndQuality(int a, int b)
+		{
+			Cfgpet_star[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].star == a && all[i].quality == b) return all[i];
+			return null;
 		}
 	}
 }

@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_Bouns;
-		public int Bouns{ get{ return m_Bouns; } }
+		private int[][] m_Bouns;
+		public int[][] Bouns{ get{ return m_Bouns; } }
 		
 		private string m_Model_G;
 		private int m_Model_G_ba_pos;
@@ -76,11 +76,11 @@ namespace Database
 		private int m_point;
 		public int point{ get{ return m_point; } }
 		
-		private int m_skill;
-		public int skill{ get{ return m_skill; } }
+		private int[] m_skill;
+		public int[] skill{ get{ return m_skill; } }
 		
-		private int m_skill1;
-		public int skill1{ get{ return m_skill1; } }
+		private int[][] m_skill1;
+		public int[][] skill1{ get{ return m_skill1; } }
 		
 		// on demand load properties
 		public static Cfgpetfairy_level Get( int v )
@@ -173,13 +173,13 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_Bouns = ba.Read_int();
+			data.m_Bouns = ba.Read_int_array_2d();
 			data.m_Model_G_ba_pos = ba.Read_int();
 			data.m_effects_G = ba.Read_int();
 			data.m_modelY_ba_pos = ba.Read_int();
 			data.m_point = ba.Read_int();
-			data.m_skill = ba.Read_int();
-			data.m_skill1 = ba.Read_int();
+			data.m_skill = ba.Read_int_array();
+			data.m_skill1 = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
 	}

@@ -22,8 +22,8 @@ namespace Database
 		private int m_groupid;
 		public int groupid{ get{ return m_groupid; } }
 		
-		private int[] m_item_star;
-		public int[] item_star{ get{ return m_item_star; } }
+		private int[][] m_item_star;
+		public int[][] item_star{ get{ return m_item_star; } }
 		
 		private int m_limit_reborn;
 		public int limit_reborn{ get{ return m_limit_reborn; } }
@@ -135,7 +135,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_groupid = ba.Read_int();
-			data.m_item_star = ba.Read_int_array();
+			data.m_item_star = ba.Read_int_array_2d();
 			data.m_limit_reborn = ba.Read_int();
 			data.m_limit_star = ba.Read_int();
 			data.m_lv = ba.Read_int();

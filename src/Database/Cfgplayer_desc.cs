@@ -19,11 +19,11 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int[] m_DIYBody;
-		public int[] DIYBody{ get{ return m_DIYBody; } }
+		private int[][] m_DIYBody;
+		public int[][] DIYBody{ get{ return m_DIYBody; } }
 		
-		private int[] m_DIYWeapon;
-		public int[] DIYWeapon{ get{ return m_DIYWeapon; } }
+		private int[][] m_DIYWeapon;
+		public int[][] DIYWeapon{ get{ return m_DIYWeapon; } }
 		
 		private int m_MoveSpeed;
 		public int MoveSpeed{ get{ return m_MoveSpeed; } }
@@ -55,11 +55,11 @@ namespace Database
 		private int m_showHead;
 		public int showHead{ get{ return m_showHead; } }
 		
-		private int[] m_showModelPos;
-		public int[] showModelPos{ get{ return m_showModelPos; } }
+		private UnityEngine.Vector3[] m_showModelPos;
+		public UnityEngine.Vector3[] showModelPos{ get{ return m_showModelPos; } }
 		
-		private int[] m_showModelRotation;
-		public int[] showModelRotation{ get{ return m_showModelRotation; } }
+		private UnityEngine.Vector3[] m_showModelRotation;
+		public UnityEngine.Vector3[] showModelRotation{ get{ return m_showModelRotation; } }
 		
 		private int[] m_showRace;
 		public int[] showRace{ get{ return m_showRace; } }
@@ -78,6 +78,18 @@ namespace Database
 		
 		private int m_zhanli_limit;
 		public int zhanli_limit{ get{ return m_zhanli_limit; } }
+		
+		private int m_base_career;
+		public int base_career{ get{ return m_base_career; } }
+		
+		private int m_pre_career;
+		public int pre_career{ get{ return m_pre_career; } }
+		
+		private string[] m_model_name;
+		public string[] model_name{ get{ return m_model_name; } }
+		
+		private string[] m_weapon_name;
+		public string[] weapon_name{ get{ return m_weapon_name; } }
 		
 		// on demand load properties
 		public static Cfgplayer_desc Get( int v )
@@ -170,8 +182,8 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_DIYBody = ba.Read_int_array();
-			data.m_DIYWeapon = ba.Read_int_array();
+			data.m_DIYBody = ba.Read_int_array_2d();
+			data.m_DIYWeapon = ba.Read_int_array_2d();
 			data.m_MoveSpeed = ba.Read_int();
 			data.m_WingLevel = ba.Read_int();
 			data.m_base_head = ba.Read_int();
@@ -182,15 +194,85 @@ namespace Database
 			data.m_name = ba.Read_localize();
 			data.m_showEquips = ba.Read_int_array();
 			data.m_showHead = ba.Read_int();
-			data.m_showModelPos = ba.Read_int_array();
-			data.m_showModelRotation = ba.Read_int_array();
+			data.m_showModelPos = TableConvert.ToVector3s(ba.Read_float_array_2d());
+			data.m_showModelRotation = TableConvert.ToVector3s(ba.Read_float_array_2d());
 			data.m_showRace = ba.Read_int_array();
 			data.m_show_para = ba.Read_int_array();
 			data.m_task_need = ba.Read_int();
 			data.m_transfer_music = ba.Read_int();
 			data.m_weapon = ba.Read_int();
 			data.m_zhanli_limit = ba.Read_int();
+			data.m_base_career = ba.Read_int();
+			data.m_pre_career = ba.Read_int();
+			data.m_model_name = ba.Read_string_array();
+			data.m_weapon_name = ba.Read_string_array();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The class (Career) of a career: its base_career, or the career itself when it has no row.</summary>
+		public static int GetBaseCareer(int career)
+		{
+			Cfgplayer_desc row = Get(career);
+			if (row == null || row.base_career == 0)
+				return career;
+			return row.base_career;
+		}
+
+		/// <summary>The first-stage career a career grows from (following pre_career to its root).</summary>
+		public static int CalculateFirstCareer(int career)
+		{
+			int cur = career;
+			for (int guard = 0; guard < 16; guard++)
+			{
+				Cfgplayer_desc row = Get(cur);
+				if (row == null || row.pre_career == 0 || row.pre_career == cur)
+					break;
+				cur = row.pre_career;
+			}
+			return cur;
+		}
+
+		/// <summary>The careers whose previous stage is career, in table order.</summary>
+		public static List<int> GetNextStageCareers(int career)
+		{
+			List<int> list = new List<int>();
+			Cfgplayer_desc[] all = GetAll();
+			if (all == null)
+				return list;
+			for (int i = 0; i < all.Length; i++)
+			{
+				if (all[i] != null && all[i].pre_career == career && all[i].m_id != career)
+					list.Add(all[i].m_id);
+			}
+			return list;
+		}
+
+		/// <summary>The body model of a career for a sex (model_name[sex]); "" when unknown.</summary>
+		public static string GetBaseModelName(int career, int sex)
+		{
+			Cfgplayer_desc row = Get(career);
+			if (row == null || row.model_name == null || row.model_name.Length == 0)
+				return "";
+			return row.model_name[Math.Max(0, Math.Min(sex, row.model_name.Length - 1))];
+		}
+
+		/// <summary>The default weapon model of a career: weapon_name[0] for the main hand, [1] for the other.</summary>
+		public static string GetBaseWeaponName(int career, bool mainHand)
+		{
+			Cfgplayer_desc row = Get(career);
+			if (row == null || row.weapon_name == null || row.weapon_name.Length == 0)
+				return "";
+			int index = mainHand ? 0 : 1;
+			return index < row.weapon_name.Length ? row.weapon_name[index] : "";
+		}
+
+		/// <summary>The career's description for a race: the strings-table text describles[race].</summary>
+		public string GetCareerDesc(int race)
+		{
+			if (describles == null || describles.Length == 0)
+				return "";
+			int index = Math.Max(0, Math.Min(race, describles.Length - 1));
+			return Locale.Dataset.LocalizeString(describles[index]);
 		}
 	}
 }

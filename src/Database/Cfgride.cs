@@ -28,6 +28,12 @@ namespace Database
 		private int m_ride_distance;
 		public int ride_distance{ get{ return m_ride_distance; } }
 		
+		private int m_ride_id;
+		public int ride_id{ get{ return m_ride_id; } }
+		
+		private int m_admin_npc_id;
+		public int admin_npc_id{ get{ return m_admin_npc_id; } }
+		
 		// on demand load properties
 		public static Cfgride Get( int v )
 		{
@@ -122,7 +128,28 @@ namespace Database
 			data.m_maxTimes = ba.Read_int();
 			data.m_open = ba.Read_int();
 			data.m_ride_distance = ba.Read_int();
+			data.m_ride_id = ba.Read_int();
+			data.m_admin_npc_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgride GetCfgride(int v)
+		{
+			Cfgride[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].ride_id == v) return all[i];
+			return null;
+		}
+
+		public static Cfgride GetCfgrideByAdiminNPCID(int v)
+		{
+			Cfgride[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].admin_npc_id == v) return all[i];
+			return null;
 		}
 	}
 }

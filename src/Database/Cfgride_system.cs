@@ -19,6 +19,9 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private int m_npc_id;
+		public int npc_id{ get{ return m_npc_id; } }
+		
 		// on demand load properties
 		public static Cfgride_system Get( int v )
 		{
@@ -110,7 +113,19 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_npc_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>True (with its row) when an NPC is one the system places as a ride set.</summary>
+		public static bool IsSystemNPCSet(int npcId, out Cfgride_system cfg)
+		{
+			cfg = null;
+			Cfgride_system[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].npc_id == npcId) { cfg = all[i]; return true; }
+			return false;
 		}
 	}
 }

@@ -25,6 +25,15 @@ namespace Database
 		private int m_exp;
 		public int exp{ get{ return m_exp; } }
 		
+		private int m_group_id;
+		public int group_id{ get{ return m_group_id; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
+		private float m_att_rate;
+		public float att_rate{ get{ return m_att_rate; } }
+		
 		// on demand load properties
 		public static Cfgrune_level Get( int v )
 		{
@@ -118,7 +127,62 @@ namespace Database
 			data.m_id = id;
 			data.m_cost = ba.Read_int();
 			data.m_exp = ba.Read_int();
+			data.m_group_id = ba.Read_int();
+			data.m_level = ba.Read_int();
+			data.m_att_rate = ba.Read_float();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgrune_level GetByIdAndLevel(int a, int b)
+		{
+			Cfgrune_level[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].group_id == a && all[i].level == b) return all[i];
+			return null;
+		}
+
+		private static int ExpOf(int groupId, int level)
+		{
+			Cfgrune_level r = GetByIdAndLevel(groupId, level);
+			return r == null ? 0 : r.exp;
+		}
+
+		/// <summary>The experience a rune of a group has in total at level plus exp gained in it.</summary>
+		public static int GetLevelExp(int groupId, int level, int exp)
+		{
+			int sum = exp;
+			for (int l = 1; l < level; l++)
+				sum += ExpOf(groupId, l);
+			return sum;
+		}
+
+		/// <summary>How many levels a rune at level rises when it gets exp (exp[l] is what level l needs).</summary>
+		public static int GetAddedExpLevel(int groupId, int level, int exp)
+		{
+			int added = 0;
+			int l = level;
+			while (true)
+			{
+				int need = ExpOf(groupId, l);
+				if (need <= 0 || exp < need)
+					break;
+				exp -= need;
+				l++;
+				added++;
+			}
+			return added;
+		}
+
+		/// <summary>A property value after addedLevel more levels: scaled by the att_rate of the levels.</summary>
+		public static float GetTargetAtt(int groupId, int level, int addedLevel, float value)
+		{
+			Cfgrune_level cur = GetByIdAndLevel(groupId, level);
+			Cfgrune_level target = GetByIdAndLevel(groupId, level + addedLevel);
+			if (cur == null || target == null || cur.att_rate == 0)
+				return value;
+			return value * target.att_rate / cur.att_rate;
 		}
 	}
 }

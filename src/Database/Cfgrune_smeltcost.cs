@@ -19,6 +19,12 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private int m_quality;
+		public int quality{ get{ return m_quality; } }
+		
+		private int m_cost;
+		public int cost{ get{ return m_cost; } }
+		
 		// on demand load properties
 		public static Cfgrune_smeltcost Get( int v )
 		{
@@ -110,7 +116,21 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_quality = ba.Read_int();
+			data.m_cost = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The recasting cost of a rune: the cost of the row of its quality.</summary>
+		public static int GetCost(Cfgrune rune)
+		{
+			if (rune == null)
+				return 0;
+			Cfgrune_smeltcost[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].quality == rune.quality) return all[i].cost;
+			return 0;
 		}
 	}
 }

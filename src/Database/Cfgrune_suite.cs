@@ -25,6 +25,9 @@ namespace Database
 		private int[][] m_property;
 		public int[][] property{ get{ return m_property; } }
 		
+		private int m_suite_id;
+		public int suite_id{ get{ return m_suite_id; } }
+		
 		// on demand load properties
 		public static Cfgrune_suite Get( int v )
 		{
@@ -118,7 +121,19 @@ namespace Database
 			data.m_id = id;
 			data.m_num = ba.Read_int();
 			data.m_property = ba.Read_int_array_2d();
+			data.m_suite_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<Cfgrune_suite> GetById(int suiteId)
+		{
+			List<Cfgrune_suite> list = new List<Cfgrune_suite>();
+			Cfgrune_suite[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].suite_id == suiteId) list.Add(all[i]);
+			return list;
 		}
 	}
 }

@@ -19,11 +19,11 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_AssassinAttribute;
-		public int AssassinAttribute{ get{ return m_AssassinAttribute; } }
+		private TProperty[] m_AssassinAttribute;
+		public TProperty[] AssassinAttribute{ get{ return m_AssassinAttribute; } }
 		
-		private int m_MechanicAttribute;
-		public int MechanicAttribute{ get{ return m_MechanicAttribute; } }
+		private TProperty[] m_MechanicAttribute;
+		public TProperty[] MechanicAttribute{ get{ return m_MechanicAttribute; } }
 		
 		private int[] m_NeedItem;
 		public int[] NeedItem{ get{ return m_NeedItem; } }
@@ -31,14 +31,14 @@ namespace Database
 		private int[] m_NeedMoney;
 		public int[] NeedMoney{ get{ return m_NeedMoney; } }
 		
-		private int m_PaladinAttribute;
-		public int PaladinAttribute{ get{ return m_PaladinAttribute; } }
+		private TProperty[] m_PaladinAttribute;
+		public TProperty[] PaladinAttribute{ get{ return m_PaladinAttribute; } }
 		
-		private int m_SoulReaperAttribute;
-		public int SoulReaperAttribute{ get{ return m_SoulReaperAttribute; } }
+		private TProperty[] m_SoulReaperAttribute;
+		public TProperty[] SoulReaperAttribute{ get{ return m_SoulReaperAttribute; } }
 		
-		private int m_WizardAttribute;
-		public int WizardAttribute{ get{ return m_WizardAttribute; } }
+		private TProperty[] m_WizardAttribute;
+		public TProperty[] WizardAttribute{ get{ return m_WizardAttribute; } }
 		
 		private int m_level;
 		public int level{ get{ return m_level; } }
@@ -46,8 +46,11 @@ namespace Database
 		private string m_name;
 		public string name{ get{ return m_name; } }
 		
-		private int m_skill;
-		public int skill{ get{ return m_skill; } }
+		private int[] m_skill;
+		public int[] skill{ get{ return m_skill; } }
+		
+		private int m_shenqi_id;
+		public int shenqi_id{ get{ return m_shenqi_id; } }
 		
 		// on demand load properties
 		public static Cfgshenqi Get( int v )
@@ -140,17 +143,38 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_AssassinAttribute = ba.Read_int();
-			data.m_MechanicAttribute = ba.Read_int();
+			data.m_AssassinAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
+			data.m_MechanicAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
 			data.m_NeedItem = ba.Read_int_array();
 			data.m_NeedMoney = ba.Read_int_array();
-			data.m_PaladinAttribute = ba.Read_int();
-			data.m_SoulReaperAttribute = ba.Read_int();
-			data.m_WizardAttribute = ba.Read_int();
+			data.m_PaladinAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
+			data.m_SoulReaperAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
+			data.m_WizardAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
 			data.m_level = ba.Read_int();
 			data.m_name = ba.Read_localize();
-			data.m_skill = ba.Read_int();
+			data.m_skill = ba.Read_int_array();
+			data.m_shenqi_id = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgshenqi GetByIdAndLevel(int a, int b)
+		{
+			Cfgshenqi[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].shenqi_id == a && all[i].level == b) return all[i];
+			return null;
+		}
+
+		public static List<Cfgshenqi> GetByLevel(int lv)
+		{
+			List<Cfgshenqi> list = new List<Cfgshenqi>();
+			Cfgshenqi[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].level == lv) list.Add(all[i]);
+			return list;
 		}
 	}
 }

@@ -22,6 +22,9 @@ namespace Database
 		private int m_signtype;
 		public int signtype{ get{ return m_signtype; } }
 		
+		private int m_type;
+		public int type{ get{ return m_type; } }
+		
 		// on demand load properties
 		public static Cfgsigninaward Get( int v )
 		{
@@ -114,7 +117,19 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_signtype = ba.Read_int();
+			data.m_type = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<Cfgsigninaward> GetByType(int t)
+		{
+			List<Cfgsigninaward> list = new List<Cfgsigninaward>();
+			Cfgsigninaward[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].type == t) list.Add(all[i]);
+			return list;
 		}
 	}
 }

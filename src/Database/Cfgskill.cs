@@ -178,8 +178,29 @@ namespace Database
 			}
 		}
 		
-		private int[] m_SkillMissileSfx;
-		public int[] SkillMissileSfx{ get{ return m_SkillMissileSfx; } }
+		private string m_SkillMissileSfx;
+		private int m_SkillMissileSfx_ba_pos;
+		public string SkillMissileSfx
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_SkillMissileSfx_ba_pos != -2 )
+				{
+					if( m_SkillMissileSfx_ba_pos == -1 ) m_SkillMissileSfx = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_SkillMissileSfx_ba_pos;
+						m_SkillMissileSfx = ba.Read_string();
+						ba.position = pos;
+					}
+					m_SkillMissileSfx_ba_pos = -2;
+				}
+				return m_SkillMissileSfx;
+			}
+		}
 		
 		private string m_SkillName;
 		public string SkillName{ get{ return m_SkillName; } }
@@ -316,7 +337,7 @@ namespace Database
 			data.m_SkillIcon_ba_pos = ba.Read_int();
 			data.m_SkillInfo_ba_pos = ba.Read_int();
 			data.m_SkillInfo_sp_ba_pos = ba.Read_int();
-			data.m_SkillMissileSfx = ba.Read_int_array();
+			data.m_SkillMissileSfx_ba_pos = ba.Read_int();
 			data.m_SkillName = ba.Read_localize();
 			data.m_SkillPrepareSfx_ba_pos = ba.Read_int();
 			data.m_SkillType = ba.Read_int();

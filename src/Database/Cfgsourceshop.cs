@@ -34,6 +34,12 @@ namespace Database
 		private int[][] m_payItem;
 		public int[][] payItem{ get{ return m_payItem; } }
 		
+		private int m_item_id;
+		public int item_id{ get{ return m_item_id; } }
+		
+		private int[] m_career;
+		public int[] career{ get{ return m_career; } }
+		
 		// on demand load properties
 		public static Cfgsourceshop Get( int v )
 		{
@@ -130,7 +136,25 @@ namespace Database
 			data.m_itemid = ba.Read_int();
 			data.m_openlv = ba.Read_int();
 			data.m_payItem = ba.Read_int_array_2d();
+			data.m_item_id = ba.Read_int();
+			data.m_career = ba.Read_int_array();
 			ba.position = savedPosition;
+		}
+
+
+		public static Cfgsourceshop GetPetExchangeSourceshop(int v)
+		{
+			Cfgsourceshop[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].item_id == v) return all[i];
+			return null;
+		}
+
+		/// <summary>True when the goods are for the career (an empty career list means every career).</summary>
+		public bool CheckCareer(int career)
+		{
+			return career == 0 || this.career == null || this.career.Length == 0 || Array.IndexOf(this.career, career) >= 0;
 		}
 	}
 }

@@ -67,6 +67,9 @@ namespace Database
 		private int m_type2;
 		public int type2{ get{ return m_type2; } }
 		
+		private int m_type;
+		public int type{ get{ return m_type; } }
+		
 		// on demand load properties
 		public static Cfgtitlesystem Get( int v )
 		{
@@ -167,7 +170,19 @@ namespace Database
 			data.m_title = ba.Read_localize();
 			data.m_type1 = ba.Read_int();
 			data.m_type2 = ba.Read_int();
+			data.m_type = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+
+		public static List<Cfgtitlesystem> GetByType(int t)
+		{
+			List<Cfgtitlesystem> list = new List<Cfgtitlesystem>();
+			Cfgtitlesystem[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].type == t) list.Add(all[i]);
+			return list;
 		}
 	}
 }

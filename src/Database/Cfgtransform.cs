@@ -73,6 +73,18 @@ namespace Database
 		private int m_stateMax;
 		public int stateMax{ get{ return m_stateMax; } }
 		
+		private int m_career;
+		public int career{ get{ return m_career; } }
+		
+		private int m_card_type;
+		public int card_type{ get{ return m_card_type; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
+		private int m_slot;
+		public int slot{ get{ return m_slot; } }
+		
 		// on demand load properties
 		public static Cfgtransform Get( int v )
 		{
@@ -175,7 +187,38 @@ namespace Database
 			data.m_activeTaskList = ba.Read_int_array();
 			data.m_passiveSkills = ba.Read_int_array();
 			data.m_stateMax = ba.Read_int();
+			data.m_career = ba.Read_int();
+			data.m_card_type = ba.Read_int();
+			data.m_level = ba.Read_int();
+			data.m_slot = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The first-level cards of a career, in table order (wakeInfos: the cards the player woke; not needed to list them).</summary>
+		public static List<Cfgtransform> GetCareerCard(int career, System.Collections.IEnumerable wakeInfos)
+		{
+			List<Cfgtransform> list = new List<Cfgtransform>();
+			Cfgtransform[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].career == career && all[i].level <= 1) list.Add(all[i]);
+			return list;
+		}
+
+		/// <summary>The next level of a card (same card and slot, level + 1); null at the top.</summary>
+		public static Cfgtransform GetNextLevelGoddessCfg(Cfgtransform cur, bool active, int slot)
+		{
+			if (cur == null)
+				return null;
+			Cfgtransform[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+				{
+					Cfgtransform r = all[i];
+					if (r != null && r.CardID == cur.CardID && r.level == cur.level + 1 && (active || r.slot == slot || slot < 0))
+						return r;
+				}
+			return null;
 		}
 	}
 }

@@ -132,5 +132,16 @@ namespace Database
 			data.m_txt = ba.Read_int();
 			ba.position = savedPosition;
 		}
+
+
+		public static List<Cfgvip_power> GetAllList()
+		{
+			Cfgvip_power[] all = GetAll();
+			List<Cfgvip_power> list = new List<Cfgvip_power>();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null) list.Add(all[i]);
+			return list;
+		}
 	}
 }

@@ -28,8 +28,8 @@ namespace Database
 		private int m_bossid;
 		public int bossid{ get{ return m_bossid; } }
 		
-		private int m_dailykillaward;
-		public int dailykillaward{ get{ return m_dailykillaward; } }
+		private int[][] m_dailykillaward;
+		public int[][] dailykillaward{ get{ return m_dailykillaward; } }
 		
 		private int m_mapid;
 		public int mapid{ get{ return m_mapid; } }
@@ -131,7 +131,7 @@ namespace Database
 			data.m_arrFirstkillaward = ba.Read_int_array();
 			data.m_attack = ba.Read_int();
 			data.m_bossid = ba.Read_int();
-			data.m_dailykillaward = ba.Read_int();
+			data.m_dailykillaward = ba.Read_int_array_2d();
 			data.m_mapid = ba.Read_int();
 			data.m_maxTime = ba.Read_int();
 			ba.position = savedPosition;

@@ -25,8 +25,8 @@ namespace Database
 		private int m_bust;
 		public int bust{ get{ return m_bust; } }
 		
-		private int m_item;
-		public int item{ get{ return m_item; } }
+		private int[] m_item;
+		public int[] item{ get{ return m_item; } }
 		
 		private int m_mapID;
 		public int mapID{ get{ return m_mapID; } }
@@ -127,7 +127,7 @@ namespace Database
 			data.m_id = id;
 			data.m_BossID = ba.Read_int();
 			data.m_bust = ba.Read_int();
-			data.m_item = ba.Read_int();
+			data.m_item = ba.Read_int_array();
 			data.m_mapID = ba.Read_int();
 			data.m_pos = ba.Read_int_array();
 			ba.position = savedPosition;

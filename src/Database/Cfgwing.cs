@@ -19,8 +19,8 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int[] m_Property;
-		public int[] Property{ get{ return m_Property; } }
+		private int[][] m_Property;
+		public int[][] Property{ get{ return m_Property; } }
 		
 		private int m_cast_money;
 		public int cast_money{ get{ return m_cast_money; } }
@@ -39,6 +39,18 @@ namespace Database
 		
 		private int[] m_wing_skillID;
 		public int[] wing_skillID{ get{ return m_wing_skillID; } }
+		
+		private int m_stage;
+		public int stage{ get{ return m_stage; } }
+		
+		private int[] m_model_id;
+		public int[] model_id{ get{ return m_model_id; } }
+		
+		private float[] m_model_scale;
+		public float[] model_scale{ get{ return m_model_scale; } }
+		
+		private int[][] m_show_model;
+		public int[][] show_model{ get{ return m_show_model; } }
 		
 		// on demand load properties
 		public static Cfgwing Get( int v )
@@ -131,14 +143,70 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_Property = ba.Read_int_array();
+			data.m_Property = ba.Read_int_array_2d();
 			data.m_cast_money = ba.Read_int();
 			data.m_exp = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_shownumber = ba.Read_int();
 			data.m_use_itemID = ba.Read_int_array();
 			data.m_wing_skillID = ba.Read_int_array();
+			data.m_stage = ba.Read_int();
+			data.m_model_id = ba.Read_int_array();
+			data.m_model_scale = ba.Read_float_array();
+			data.m_show_model = ba.Read_int_array_2d();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The wing row of a stage.</summary>
+		public static Cfgwing GetByStage(int stage)
+		{
+			Cfgwing[] all = GetAll();
+			if (all == null)
+				return null;
+			for (int i = 0; i < all.Length; i++)
+				if (all[i] != null && all[i].stage == stage) return all[i];
+			return null;
+		}
+
+		/// <summary>The wing models a race can show: show_model entries [race, model id, closet level needed].</summary>
+		public static List<int[]> GetAllModelByRace(int race)
+		{
+			List<int[]> list = new List<int[]>();
+			Cfgwing[] all = GetAll();
+			if (all == null)
+				return list;
+			for (int i = 0; i < all.Length; i++)
+			{
+				if (all[i] == null || all[i].show_model == null)
+					continue;
+				for (int j = 0; j < all[i].show_model.Length; j++)
+				{
+					int[] e = all[i].show_model[j];
+					if (e.Length >= 3 && e[0] == race)
+						list.Add(e);
+				}
+			}
+			return list;
+		}
+
+		public bool ContainUseItem(int itemId)
+		{
+			return use_itemID != null && Array.IndexOf(use_itemID, itemId) >= 0;
+		}
+
+		/// <summary>The wing model for a race: model_id[race] (the first one when missing).</summary>
+		public int GetWingModelIDByRace(int race)
+		{
+			if (model_id == null || model_id.Length == 0)
+				return 0;
+			return model_id[race >= 0 && race < model_id.Length ? race : 0];
+		}
+
+		public float GetWingModelScaleByRace(int race)
+		{
+			if (model_scale == null || model_scale.Length == 0)
+				return 1f;
+			return model_scale[race >= 0 && race < model_scale.Length ? race : 0];
 		}
 	}
 }
