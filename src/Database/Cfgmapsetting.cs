@@ -130,8 +130,8 @@ namespace Database
 		private int m_guidmonsterAndgroundPosition;
 		public int guidmonsterAndgroundPosition{ get{ return m_guidmonsterAndgroundPosition; } }
 		
-		private int m_m_lstCopySubCondition;
-		public int m_lstCopySubCondition{ get{ return m_m_lstCopySubCondition; } }
+		private int[][] m_m_lstCopySubCondition;
+		public int[][] m_lstCopySubCondition{ get{ return m_m_lstCopySubCondition; } }
 		
 		private int m_maxnum;
 		public int maxnum{ get{ return m_maxnum; } }
@@ -370,6 +370,12 @@ namespace Database
 		private int[] m_additional_objs;
 		public int[] additional_objs{ get{ return m_additional_objs; } }
 		
+		private int m_cross;
+		public int cross{ get{ return m_cross; } }
+		
+		private int m_copyrand;
+		public int copyrand{ get{ return m_copyrand; } }
+		
 		// on demand load properties
 		public static Cfgmapsetting Get( int v )
 		{
@@ -484,7 +490,7 @@ namespace Database
 			data.m_drop_show = ba.Read_int_array_2d();
 			data.m_finish_time = ba.Read_int();
 			data.m_guidmonsterAndgroundPosition = ba.Read_int();
-			data.m_m_lstCopySubCondition = ba.Read_int();
+			data.m_m_lstCopySubCondition = ba.Read_int_array_2d();
 			data.m_maxnum = ba.Read_int();
 			data.m_monster_collect = ba.Read_int_array_2d();
 			data.m_music_ba_pos = ba.Read_int();
@@ -508,6 +514,8 @@ namespace Database
 			data.m_mapinfo_suffix_ba_pos = ba.Read_int();
 			data.m_additional_monsters = ba.Read_int_array();
 			data.m_additional_objs = ba.Read_int_array();
+			data.m_cross = ba.Read_int();
+			data.m_copyrand = ba.Read_int();
 			ba.position = savedPosition;
 		}
 
