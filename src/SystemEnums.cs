@@ -1,0 +1,329 @@
+// Small enumerations of the game systems (chat, careers, life skills, welfare, friends,
+// furniture, ...) that the screens and managers name. Values sent to or read from the server or
+// the config tables keep the numbering those use; the others only have to be distinct.
+
+/// <summary>Chat channels; the order is that of the chat screen's tabs.</summary>
+public enum ChatChannel
+{
+    ALL = 0,
+    WORLD = 1,
+    PRIVATE = 2,
+    TEAM = 3,
+    CLIQUE = 4,
+    GUILD = CLIQUE,
+    LABA = 5,
+    SYSTEM = 6,
+    CHANNAL_COUNT = 7,
+    CHAT = 7,
+    SYSTEMNOTICE = 8,
+    AREALABA = 9,
+    END = 10,
+}
+
+/// <summary>
+/// Careers: the five base careers (Cfgplayer_desc.GetBaseCareer answers one of them) and the
+/// careers they grow into.
+/// </summary>
+public enum Career
+{
+    None = 0,
+    Warrior = 1,
+    Magician = 2,
+    Bravo = 3,
+    SoulReaper = 4,
+    Mechanic = 5,
+    enc_Ace = 6,
+    Mercenary = 11,
+    Fighter = 12,
+    Guardian = 13,
+    Infantry = 14,
+    Swordsman = 15,
+    Warlock = 21,
+    Wizard = 22,
+    Minister = 23,
+    GodSworn = 24,
+    Monk = 25,
+    Archer = 31,
+    Rogue = 32,
+    Traveler = 41,
+    Thief = 42,
+    Scout = 51,
+}
+
+/// <summary>Life skills, indexed as LifeSkillManager keeps them.</summary>
+public enum LifeSkillType
+{
+    None = 0,
+    Cooking = 1,
+    Making = 2,
+    Hunting = 3,
+    Fishing = 4,
+    Mining = 5,
+}
+
+/// <summary>State of a welfare check-in or claim row.</summary>
+public enum CheckState
+{
+    UnCheck = 0,
+    Check = 1,
+    Checked = 2,
+    Unbind = 3,
+}
+
+/// <summary>Kinds of welfare check-in (the sign type of the server's sign-in list).</summary>
+public enum CheckType
+{
+    EveryDay = 0,
+    MobileBind = 1,
+    Day1 = 2,
+    Day7 = 3,
+}
+
+/// <summary>Direction of the last change of the friend list's sort.</summary>
+public enum FriendUpdateType
+{
+    None = 0,
+    Up = 1,
+    Down = 2,
+}
+
+/// <summary>Friend stamina operations: give stamina to a friend or take what one gave.</summary>
+public enum FriendAPOT
+{
+    EFAPOT_Give = 0,
+    EFAPOT_Gain = 1,
+}
+
+/// <summary>Friend relation operations.</summary>
+public enum FriendFOT
+{
+    EFFOT_Add = 0,
+    EFFOT_Del = 1,
+    EFFOT_Black = 2,
+    EFFOT_UnBlack = 3,
+}
+
+/// <summary>The friend lists, as FriendsManager.RequestAllListByType numbers them.</summary>
+public enum FriendsCategory
+{
+    Friend = 0,
+    Temp = 1,
+    Black = 2,
+    Cross = 3,
+}
+
+/// <summary>The friend lists, as FriendsManager.RequestAllListByType numbers them.</summary>
+public enum Friend2Type
+{
+    FriendType = FriendsCategory.Friend,
+    TempType = FriendsCategory.Temp,
+    BlackType = FriendsCategory.Black,
+    CrossType = FriendsCategory.Cross,
+}
+
+/// <summary>What a furniture piece does when used (Cfgfurniture function type).</summary>
+public enum FurnitureFunctionType
+{
+    General = 0,
+    SingleInteraction = 1,
+    MultiplayerInteraction = 2,
+    Feed = 3,
+    Plant = 4,
+    Ornament = 5,
+    Wallpaper = 6,
+    Digital = 7,
+    Utilities = 8,
+}
+
+/// <summary>Where a furniture piece is put (Cfgfurniture type); values from FurnitureConst.FURNITURE_TYPE_HOME on are whole rooms.</summary>
+public enum FurniturePutType
+{
+    Floor = 0,
+    Wall = 1,
+    FurnitureOnFloor = 2,
+    FurnitureOnWall = 3,
+}
+
+/// <summary>Furniture parts that rotate in place instead of being turned around.</summary>
+public enum FurnitureRotatePart
+{
+    None = 0,
+    Cupboard = 1,
+}
+
+/// <summary>Home areas (plant field, pet farm).</summary>
+public enum HomeAreaType
+{
+    Area_House = 0,
+    Area_Plant = 1,
+    Area_Pet = 2,
+}
+
+/// <summary>The player lists of the team invite screen, as the server's QueryRoleList numbers them.</summary>
+public enum DirectionType
+{
+    none = 0,
+    Near = 1,
+    Friend = 2,
+    Guild = 3,
+    Recommend = 4,
+}
+
+/// <summary>The flag of a duel countdown message.</summary>
+public enum DuelCountDownState
+{
+    Undefine = 0,
+    DuelStart = 1,
+    DuelEnd = 2,
+}
+
+/// <summary>Fashion kinds as the inspect screen groups them (Cfgfashion.SubType).</summary>
+public enum FashionType
+{
+    WeaponType = 0,
+    HeadType = 1,
+    ExpressionType = 2,
+    ClothesType = 3,
+    WingType = 4,
+    SpiritType = 5,
+}
+
+/// <summary>useParam4 of a fashion item: worn by one sex or by both.</summary>
+public enum FashionMaleAndFemale
+{
+    Male = 0,
+    Female = 1,
+    Male_Female = 2,
+}
+
+/// <summary>State of the all-server quiz.</summary>
+public enum AnswerState
+{
+    Close = 0,
+    OpenWait = 1,
+    Opening = 2,
+}
+
+/// <summary>What the 30-day login gift shows as its model.</summary>
+public enum DisplayType
+{
+    EQUIP = 1,
+    PET = 2,
+    NPC = 3,
+    FASHION = 4,
+}
+
+/// <summary>Kinds of a floating-stone reward.</summary>
+public enum ERewardType
+{
+    E_ERT_ITEM = 0,
+    E_ERT_MONEY = 1,
+    E_ERT_PROP = 2,
+}
+
+/// <summary>How a rune property is computed: as points, or as a percentage.</summary>
+public enum E_PropType
+{
+    basePoint = 0,
+    percent = 1,
+}
+
+/// <summary>Item Type values of equipment-like items (wings, one-hand weapons).</summary>
+public enum ECF_Type
+{
+    ECF_Weapon_1H_Start = 1,
+    ECF_Wing = 9,
+}
+
+/// <summary>Pet attribute keys shown with their own text.</summary>
+public enum EA
+{
+    Life = 1,
+}
+
+/// <summary>Pet attribute keys of the formula table.</summary>
+public enum FormulaKey
+{
+    petlife = 1,
+    petphysicattack = 2,
+    petphysicdefense = 3,
+    petmagicattack = 4,
+    PetMagicDef = 5,
+    petspeed = 6,
+}
+
+/// <summary>Team operations named by the player menu.</summary>
+public enum ETeamOpType
+{
+    InviteMember = 1,
+    NotExist_InviteStrangers = 11,
+}
+
+/// <summary>Achievement kinds.</summary>
+public enum AchievementType
+{
+    Achievement = 0,
+    Badge = 1,
+}
+
+/// <summary>Load priority of an asynchronously loaded asset.</summary>
+public enum AssetLoadPriority
+{
+    Low = 0,
+    Middle = 1,
+    High = 2,
+}
+
+/// <summary>Load priority of a resource, highest first.</summary>
+public enum LoadResPriority
+{
+    RES_HIGHEST = 0,
+    RES_HIGH = 1,
+    RES_NORMAL = 2,
+    RES_LOW = 3,
+}
+
+/// <summary>Flag marking which screen asked for an asynchronous load.</summary>
+public enum AsyncLoadResFlag
+{
+    None = 0,
+    Panel_Common_Bg = 1,
+}
+
+/// <summary>Whether a downloaded texture is cached.</summary>
+public enum CachedTextureOption
+{
+    Cache = 0,
+    NotCache = 1,
+}
+
+/// <summary>Map ids given to special entries counted by DailyManager.</summary>
+public enum AssignMap
+{
+    TeamPetPowerEnter = 1,
+}
+
+/// <summary>Counter kinds of a daily purchase.</summary>
+public enum DailyBuyCounter
+{
+    DailyCounter = 0,
+    WeeklyCounter = 1,
+}
+
+/// <summary>Kinds of a face (emoji) attached to a message.</summary>
+public enum EnumTFaceType
+{
+    FACE_TYPE_NORMAL = 0,
+    FACE_TYPE_VIP = 1,
+}
+
+/// <summary>Quality (colour) of an item frame.</summary>
+public enum GoodsMagic
+{
+    Whiteness = 1,
+    Green = 2,
+    Blue = 3,
+    Purple = 4,
+    Orange = 5,
+    Red = 6,
+}
