@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using Common;
+using Database;
+using UnityEngine;
+using MountAndPet;
+using OperationActivity;
+using PlayerInfo_Panel;
+
+/// <summary>
+/// The main menu's functions: whether a function (TMenuType, a CfgmainMenu row) is open for the
+/// local player, and opening the screen of a function from the menu, the item source jumps and
+/// the improve-force screen.
+/// </summary>
+public class MainMenuPanel
+{
+    /// <summary>Panels the server can switch on or off.</summary>
+    public enum ServerActiveID
+    {
+        BattleRoyaleRank = 1,
+    }
+
+    /// <summary>Open condition kinds of CfgmainMenu.type and CfgDailyInterface.openconditions.</summary>
+    public const int ConditionNone = 0;
+    public const int ConditionLevel = 1;
+    public const int ConditionTaskCompleted = 3;
+
+    private static readonly Dictionary<ServerActiveID, bool> s_serverActive = new Dictionary<ServerActiveID, bool>();
+
+    /// <summary>
+    /// True when the function's open condition holds for the local player. A function with no
+    /// CfgmainMenu row is open.
+    /// </summary>
+    public static bool IsMenuActive(TMenuType type)
+    {
+        CfgmainMenu cfg = CfgmainMenu.Get((int)type);
+        if (cfg == null)
+            return true;
+        return IsMenuActive(cfg.type, cfg.Parameters);
+    }
+
+    /// <summary>
+    /// True when an open condition (kind and parameter) holds for the local player: level reached or
+    /// task completed.
+    /// </summary>
+    public static bool IsMenuActive(int condition, int parameter)
+    {
+        switch (condition)
+        {
+            case ConditionLevel:
+                return GetLocalLevel() >= parameter;
+            case ConditionTaskCompleted:
+                return TaskManager.GetInstance().IsTaskCompleted(parameter);
+            default:
+                return true;
+        }
+    }
+
+    /// <summary>
+    /// IsMenuActive for an item source jump (menu id, sub kind): a daily sub kind must also be open.
+    /// </summary>
+    public static bool IsActiveMenuActive(int menuId, int sonType)
+    {
+        if (!IsMenuActive((TMenuType)menuId))
+            return false;
+        if (menuId == (int)TMenuType.DailyPanel && sonType != 0)
+            return Singleton<Daily.DailyManager>.Instance.IsDailyActive(sonType);
+        return true;
+    }
+
+    /// <summary>
+    /// True when the server has switched the panel on.
+    /// </summary>
+    public static bool GetServerPanelActive(ServerActiveID id)
+    {
+        bool active;
+        return s_serverActive.TryGetValue(id, out active) && active;
+    }
+
+    /// <summary>
+    /// Keeps the server's switch of a panel.
+    /// </summary>
+    public static void SetServerPanelActive(ServerActiveID id, bool active)
+    {
+        s_serverActive[id] = active;
+    }
+
+    /// <summary>
+    /// Leaves the world for the start screen after showing the reason.
+    /// </summary>
+    public static void QuitToStartGame(string reason)
+    {
+        LoginLogic.QuitToStartGame(reason, true, true);
+    }
+
+    /// <summary>
+    /// The name of the screen MainMenuFunc opens for a function (the name its close reports).
+    /// </summary>
+    public static string GetPanelNameByType(TMenuType type)
+    {
+        Type panel = GetPanelType(type);
+        return panel == null ? string.Empty : panel.Name;
+    }
+
+    private static Type GetPanelType(TMenuType type)
+    {
+        switch (type)
+        {
+            case TMenuType.Achievement: return typeof(AchievementPanel);
+            case TMenuType.Welfare: return typeof(Welfare.NewWelfarePanel);
+            case TMenuType.Daily:
+            case TMenuType.DailyPanel:
+            case TMenuType.DailyActive: return typeof(NewDailyPanel);
+            case TMenuType.Treasurehouse: return typeof(TreasurehousePanel);
+            case TMenuType.SevenDayTarget: return typeof(SevenDayTagertPanel);
+            case TMenuType.ThirtyDayTarget: return typeof(ThirtyDaysLandingPanel);
+            case TMenuType.FirstCharge: return typeof(FristRechargePanel);
+            case TMenuType.OperationActivity: return typeof(OperationActivityPanel);
+            case TMenuType.Collectword: return typeof(CollectFontPanel);
+            case TMenuType.Shop:
+            case TMenuType.SHOP:
+            case TMenuType.SecretShop:
+            case TMenuType.RES_EXCHANGE:
+            case TMenuType.Resolve: return typeof(NewShopPanel);
+            case TMenuType.RechargeActivity:
+            case TMenuType.RechargeReturn: return typeof(RechargeActivityPanel);
+            case TMenuType.Rank: return typeof(RankPanel);
+            case TMenuType.ImproveForcePanel: return typeof(ImproveFoece.ImproveForcePanel);
+            case TMenuType.Team: return typeof(NewTeamPanel);
+            case TMenuType.Copy: return typeof(CopyPanel);
+            case TMenuType.EquipRefining:
+            case TMenuType.EquipInlayGem:
+            case TMenuType.EquipUpStar:
+            case TMenuType.EquipReplace:
+            case TMenuType.EquipSmelt:
+            case TMenuType.Skill: return typeof(PlayerInfoPanel);
+            case TMenuType.Mount:
+            case TMenuType.PetEquip: return typeof(RidePetPanel);
+            case TMenuType.TransformP: return typeof(TransformPanel);
+            case TMenuType.Wing: return typeof(WingPanel);
+            case TMenuType.PetTerritoryExploit:
+            case TMenuType.PetTerritoryRob: return typeof(PetTerritoryPanel);
+            case TMenuType.Fishing:
+            case TMenuType.Hunting:
+            case TMenuType.Mining:
+            case TMenuType.Cooking:
+            case TMenuType.Making: return typeof(LifeSkillPanel);
+            case TMenuType.Mail: return typeof(MailPanel);
+            case TMenuType.Friend: return typeof(NewFriendsPanel);
+            case TMenuType.Home: return typeof(HomeInfoPanel);
+            case TMenuType.CashGift: return typeof(CashGiftPanel);
+            case TMenuType.ResourceMake_Item:
+            case TMenuType.ResourceMake_Equip: return typeof(ResourceMakePanel);
+            case TMenuType.Rune: return typeof(Rune.RunePanel);
+            case TMenuType.Notice: return typeof(NoticePanel);
+            case TMenuType.Guild: return typeof(Guild.MyGuildPanel);
+            case TMenuType.Closet: return typeof(Closet.UI.ClosetPanel);
+            case TMenuType.Bussy: return typeof(Bussiness.BussyPanel);
+            case TMenuType.WeaponImprove: return typeof(WeaponImprovePanel);
+            case TMenuType.RedEnvelope: return typeof(RedEnvelopePanel);
+            default: return null;
+        }
+    }
+
+    /// <summary>
+    /// Opens the screen of a main-menu function; sonType picks the page or sub kind where the
+    /// screen has several. A function that is not open yet shows the "not open" hint.
+    /// </summary>
+    public static void MainMenuFunc(TMenuType type, int sonType = 0)
+    {
+        if (!IsMenuActive(type))
+        {
+            Debug.Log("MainMenuFunc: function " + type + " is not open yet");
+            return;
+        }
+        switch (type)
+        {
+            case TMenuType.Achievement: AchievementPanel.Open(); break;
+            case TMenuType.Welfare: Welfare.NewWelfarePanel.Open(sonType == 0 ? Welfare.WelfareType.Undefine : (Welfare.WelfareType)sonType); break;
+            case TMenuType.Daily:
+            case TMenuType.DailyActive: NewDailyPanel.Open(); break;
+            case TMenuType.DailyPanel: NewDailyPanel.Open(0, sonType); break;
+            case TMenuType.Treasurehouse: TreasurehousePanel.Open(); break;
+            case TMenuType.SevenDayTarget: SevenDayTagertPanel.Open(); break;
+            case TMenuType.ThirtyDayTarget: ThirtyDaysLandingPanel.Open(); break;
+            case TMenuType.FirstCharge: FristRechargePanel.Open(); break;
+            case TMenuType.OperationActivity: OperationActivityPanel.Open(); break;
+            case TMenuType.Collectword: CollectFontPanel.Open(); break;
+            case TMenuType.Shop:
+            case TMenuType.SHOP: NewShopPanel.Open(NewShopPanel.ShopPanelType.ShopPanel); break;
+            case TMenuType.SecretShop: NewShopPanel.Open(NewShopPanel.ShopPanelType.SecretShop); break;
+            case TMenuType.RES_EXCHANGE:
+            case TMenuType.Resolve: NewShopPanel.Open(NewShopPanel.ShopPanelType.ResExchangePanel); break;
+            case TMenuType.RechargeActivity:
+            case TMenuType.RechargeReturn: RechargeActivityPanel.Open(); break;
+            case TMenuType.Rank: RankPanel.Open(); break;
+            case TMenuType.ImproveForcePanel: ImproveFoece.ImproveForcePanel.Open((ImproveFoece.ImproveForcePanel.PageType)sonType); break;
+            case TMenuType.Team: NewTeamPanel.Open(true, sonType); break;
+            case TMenuType.Copy: CopyPanel.Open(sonType); break;
+            case TMenuType.EquipRefining: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Refining); break;
+            case TMenuType.EquipUpStar: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.UpStar); break;
+            case TMenuType.EquipInlayGem: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.InlayGem); break;
+            case TMenuType.EquipReplace: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Recast); break;
+            case TMenuType.EquipSmelt: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Smelt); break;
+            case TMenuType.Skill: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Skill); break;
+            case TMenuType.Mount:
+            case TMenuType.PetEquip: RidePetPanel.Open(); break;
+            case TMenuType.TransformP: TransformPanel.Open(); break;
+            case TMenuType.Wing: Singleton<SinglePanelMgr>.Instance.GetWingPanel(); break;
+            case TMenuType.PetTerritoryExploit: PetTerritoryPanel.Open(0); break;
+            case TMenuType.PetTerritoryRob: PetTerritoryPanel.Open(1); break;
+            case TMenuType.Fishing: LifeSkillPanel.Open(LifeSkillType.Fishing); break;
+            case TMenuType.Hunting: LifeSkillPanel.Open(LifeSkillType.Hunting); break;
+            case TMenuType.Mining: LifeSkillPanel.Open(LifeSkillType.Mining); break;
+            case TMenuType.Cooking: LifeSkillPanel.Open(LifeSkillType.Cooking); break;
+            case TMenuType.Making: LifeSkillPanel.Open(LifeSkillType.Making); break;
+            case TMenuType.Mail: Singleton<SinglePanelMgr>.Instance.GetMailPanel(); break;
+            case TMenuType.Friend: NewFriendsPanel.Open(); break;
+            case TMenuType.Home: HomeInfoPanel.Open(); break;
+            case TMenuType.CashGift: CashGiftPanel.Open(); break;
+            case TMenuType.ResourceMake_Item: ResourceMakePanel.Open(ResourceMakePanel.ResourcePage.Items); break;
+            case TMenuType.ResourceMake_Equip: ResourceMakePanel.Open(ResourceMakePanel.ResourcePage.Equips); break;
+            case TMenuType.Rune: Rune.RunePanel.Open(); break;
+            case TMenuType.Notice: NoticePanel.OpenPanel(1); break;
+            case TMenuType.Guild: Guild.MyGuildPanel.Open(); break;
+            case TMenuType.Closet: Closet.UI.ClosetPanel.Open(); break;
+            case TMenuType.Bussy: Bussiness.BussyPanel.Open(); break;
+            case TMenuType.RedEnvelope: RedEnvelopePanel.Open(RedEnvelopePanel.TotalPageType.RedEnvelope, RedEnvelopePanel.RedEnvelopePageType.Friend, 0); break;
+            default:
+                Debug.Log("MainMenuFunc: no screen for function " + type);
+                break;
+        }
+    }
+
+    private static int GetLocalLevel()
+    {
+        if (PelnoTra.LPersistentData.props == null)
+            return 0;
+        return PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
+    }
+}

@@ -1,0 +1,62 @@
+/// <summary>
+/// A team target copy kind (team hall and team screens group daily copies by it).
+/// </summary>
+public enum TeamCopyType
+{
+    NormalDaily = 1,
+    AthleticDaily,
+    God,
+    ElementalDefense,
+    SlimeSecret,
+    DateStage,
+    ChallengeCopy,
+    UndergroundDate,
+}
+
+/// <summary>
+/// A team operation the client asks for (NewTeamManager.RequestTeamOp).
+/// </summary>
+public enum TEAM_OP_C2S : byte
+{
+    CREATE_TEAM_C2S = 1,
+    INVITE_TO_TEAM_C2S,
+    INVITE_TEAM_WITH_MAP_C2S,
+    PLAYER_STATE_READY_C2S,
+}
+
+/// <summary>
+/// Team operation codes of the team notice exchange.
+/// </summary>
+public enum TeamOp : byte
+{
+    TEAMOP_SET_CANNOT_BE_SEARCHED = 20,
+    TEAMOP_ACCEPT_ACCEPT_INVITE,
+}
+
+/// <summary>
+/// Team hall operation codes (NewTeamManager.RequestTeamOp).
+/// </summary>
+public enum TeamOpCodes : uint
+{
+    Teamop_Create = 1,
+    Teamop_CancelQuickTeam,
+    Teamop_GetCopyMatchState,
+    Teamop_TransferToTarget,
+}
+
+/// <summary>
+/// Whether a team member can be found by team search (m_canBeSearched).
+/// </summary>
+public enum TmemberCanbeSearched : byte
+{
+    TEAM_MEMBER_CAN_BE_CANNOT = 0,
+    TEAM_MEMBER_CAN_BE_SEARCHED,
+}
+
+/// <summary>
+/// Operation cool-down slots of OperateCD for packets.
+/// </summary>
+public enum PacketCD
+{
+    TEAM_QUICK_ENTER = 100,
+}
