@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Common;
+
+namespace MountAndPet
+{
+    /// <summary>
+    /// Shared helpers of the pet info pages.
+    /// </summary>
+    public class MAndPInfoBasePanel
+    {
+    }
+}

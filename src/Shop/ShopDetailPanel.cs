@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Common;
+
+namespace Shop
+{
+    /// <summary>
+    /// Shop item detail screen.
+    /// </summary>
+    public class ShopDetailPanel : UIScene
+    {
+    }
+}
