@@ -1,11 +1,11 @@
 using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
+using Network.Messages;
 
 /// <summary>
-/// A mail with its detail.
+/// A mail of the mail box list: its header (MailInfo) and, once read, its detail.
 /// </summary>
 public class MailInfoEx
 {
+    public MailInfo m_mailInfo;
+    public MailDetail m_mailDetail;
 }

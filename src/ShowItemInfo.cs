@@ -1,11 +1,12 @@
 using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
 
 /// <summary>
-/// An item to show (id and count).
+/// An item to show in a reward list: item id, count, quality and whether it is bound (1).
 /// </summary>
 public class ShowItemInfo
 {
+    public uint id;
+    public uint num;
+    public byte quality;
+    public byte isBind;
 }

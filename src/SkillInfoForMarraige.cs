@@ -1,11 +1,11 @@
 using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
 
 /// <summary>
-/// A couple skill.
+/// A couple skill of the marriage: the skill group id and the experience gathered in it (the
+/// level follows from the experience, NewMarriageManager.GetSkillByGroupIDAndExp).
 /// </summary>
 public class SkillInfoForMarraige
 {
+    public uint m_id;
+    public uint m_exp;
 }
