@@ -713,6 +713,8 @@ public class NewTeamManager : Singleton<NewTeamManager>
         teamMsg.m_param1 = paraml;
         Network.Networker.Instance.SendMessage(teamMsg);
     }
+    public void RequestTeamOp(TEAM_OP_C2S type, ulong id = 0, ulong paraml = 0) { RequestTeamOp((byte)type, id, paraml); }
+    public void RequestTeamOp(uint type, ulong id = 0, ulong paraml = 0) { RequestTeamOp((byte)type, id, paraml); }
 
     public void RequestQueryTeamList(List<int> m_mapIDList)
     {

@@ -60,3 +60,23 @@ public enum PacketCD
 {
     TEAM_QUICK_ENTER = 100,
 }
+
+/// <summary>
+/// Team operation codes of U2GS_TeamOp (m_operateType) that the old team screens and the team
+/// managers send: invite, apply, kick, change leader, quit, and the nearby and position queries.
+/// </summary>
+public enum TEAM_OP : byte
+{
+    TEAM_OP_CREATE = 1,
+    TEAM_OP_INVITE = 2,
+    TEAM_OP_APPLY = 3,
+    TEAM_OP_KICK = 4,
+    TEAM_OP_CHANGE_LEADER = 5,
+    TEAM_OP_QUIT = 10,
+    TEAM_OP_LEAVE_TEAM_TO_COPY = 11,
+    TEAM_OP_QUERY_NEARBY_PLAYER = 30,
+    TEAM_OP_QUERY_NEARBY_TEAM = 31,
+    TEAM_OP_QUERY_TEAMMATE_FORCE = 32,
+    TEAM_OP_SET_ALLOW_INVITE = 33,
+    TEAM_OP_QUERY_MEMBER_POS = 34,
+}
