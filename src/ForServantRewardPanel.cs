@@ -302,7 +302,7 @@ public class ForServantRewardPanel : UIScene {
         
         // The callback may run after the panel has closed. It looks the panel up again and unloads
         // the texture if none exists, otherwise keeps it in m_dynaUsedTextures.
-        TextureLoader.AsyncLoadTexture("Textures/UI/BG_Diamond", delegate(Object retObject)
+        TextureLoader.AsyncLoadTexture("Textures/UI/BG_Diamond", delegate(UnityEngine.Object retObject)
         {
             ForServantRewardPanel panel = UIManager.Instance.FindUISceneByType<ForServantRewardPanel>(false);
             Texture2D cn = retObject as Texture2D;
@@ -381,7 +381,7 @@ public class ForServantRewardPanel : UIScene {
     }
     private void LoadTexture(string path, UITexture go)
     {
-        TextureLoader.AsyncLoadTexture(path, delegate(Object retObject)
+        TextureLoader.AsyncLoadTexture(path, delegate(UnityEngine.Object retObject)
         {
             ForServantRewardPanel panel = UIManager.Instance.FindUISceneByType<ForServantRewardPanel>(false);
             Texture2D newTexture = retObject as Texture2D;

@@ -101,7 +101,7 @@ internal class RechargePanel : MaximizeBasePanel
 			for (int i = m_items.Count - 1; i >= 0; i--)
 			{
 				if (m_items[i].gameObject != null)
-					Object.Destroy(m_items[i].gameObject);
+					UnityEngine.Object.Destroy(m_items[i].gameObject);
 			}
 		}
 		m_items.Clear();

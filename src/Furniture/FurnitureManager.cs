@@ -55,7 +55,7 @@ namespace Furniture
 					GameObject gameObject = new GameObject("[FurnitureManager]");
 					_ins = gameObject.AddComponent<FurnitureManager>();
 					_ins.myTrans = gameObject.transform;
-					Object.DontDestroyOnLoad(gameObject);
+					UnityEngine.Object.DontDestroyOnLoad(gameObject);
 				}
 				if (_ins != null)
 				{
@@ -106,7 +106,7 @@ namespace Furniture
 		{
 			// Destroy is deferred to the end of the frame, so the cleanup below still runs on a
 			// live object.
-			Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(base.gameObject);
 			if (CameraControl.Instance != null)
 			{
 				CameraControl.Instance.ResetViewSetting();

@@ -1105,8 +1105,8 @@ namespace Rune
             Transform transParent = rootTransform.Find("BgBag/Grid");
             for (int i = 0; i < count; i++)
             {
-                Object o = ResManager.Instance.SyncLoadUIAsset<Object>("UI/Panel/Rune/RuneItem", null);
-                GameObject go = Object.Instantiate(o) as GameObject;
+                UnityEngine.Object o = ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>("UI/Panel/Rune/RuneItem", null);
+                GameObject go = UnityEngine.Object.Instantiate(o) as GameObject;
                 listRuneBagItem.Add(go.AddComponent<RuneBagItem>());
                 go.transform.parent = transParent;
                 go.transform.localScale = Vector3.one;
@@ -1711,7 +1711,7 @@ namespace Rune
             RunePanel panel = this;
             // A local copy is captured so the callback can check whether the panel is still alive.
             // Unity's null check on a destroyed panel makes it unload the texture instead.
-            TextureLoader.AsyncLoadTexture("Textures/UI/BG_Rune", (Object retObject) =>
+            TextureLoader.AsyncLoadTexture("Textures/UI/BG_Rune", (UnityEngine.Object retObject) =>
             {
                 Texture2D tex = retObject as Texture2D;
                 if (panel != null)
