@@ -93,7 +93,7 @@ public class MemoryUtils
 			{
 				MemoryUtils.m_eRAMLevel = MemoryUtils.MemoryLevel.Low;
 				// Low memory also clears Unity's download cache on every low sample.
-				Caching.CleanCache();
+				UnityEngine.Caching.CleanCache();
 			}
 			else if (MemoryUtils.m_fLastRAMValue <= MemoryUtils.m_fMidRAMStandard)
 			{

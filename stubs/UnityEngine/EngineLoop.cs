@@ -526,6 +526,21 @@ namespace UnityEngine
 			s_gameObjects.RemoveAll(g => g.m_destroyed);
 		}
 
+		/// <summary>Destroys every object (DontDestroyOnLoad ones too), stops every coroutine and
+		/// Invoke and drops pending destroys and scene loads: a fresh scene (for tests).</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in Roots()) DestroyNow(go);
+			foreach (Coroutine co in s_coroutines.ToArray()) co.m_done = true;
+			s_coroutines.Clear();
+			s_invokes.Clear();
+			s_destroyQueue.Clear();
+			s_pendingScene = null;
+			s_needCompact = true;
+			Compact();
+			QuitRequested = false;
+		}
+
 		// clears the scene (objects not kept by DontDestroyOnLoad) for a scene load
 		internal static void ClearScene()
 		{

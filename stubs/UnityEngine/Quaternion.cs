@@ -137,7 +137,7 @@ namespace UnityEngine
 		{
 			a %= 360f;
 			if (a < 0f) a += 360f;
-			if (a >= 359.9999f) a = 0f;
+			if (a >= 359.9999f || a == 0f) a = 0f;
 			return a;
 		}
 
