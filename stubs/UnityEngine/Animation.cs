@@ -1,6 +1,6 @@
 // Stand-in for Unity's animation (Unity engine): Animation, AnimationState, AnimationClip,
-// AnimationCurve, Keyframe, Animator. Nothing moves: Play records the clip that plays, and a clip
-// stops playing once its length has passed (unless it loops).
+// AnimationCurve, Keyframe. Nothing moves: Play records the clip that plays (a clip the art lacks
+// plays as a blank one-second clip) and a clip stops playing once its length has passed (unless it loops).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -214,11 +214,14 @@ namespace UnityEngine
 
 		public bool Play(string animation, PlayMode mode)
 		{
+			if (animation == null) return false;
 			AnimationState s = State(animation);
 			if (s == null)
 			{
-				if ((object)clip != null && clip.name == animation) { AddClip(clip, animation); s = State(animation); }
-				else return false;
+				// the art is absent: a missing clip plays as a blank one-second clip
+				AnimationClip c = (object)clip != null && clip.name == animation ? clip : new AnimationClip { name = animation };
+				AddClip(c, animation);
+				s = State(animation);
 			}
 			foreach (AnimationState o in m_states)
 				if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) o.enabled = false;
