@@ -84,14 +84,9 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
-			Messages_OnApplicationQuit();
+			EngineLoop.SendToAll("OnApplicationQuit", null);
 			PlayerPrefs.Save();
 			EngineLoop.QuitRequested = true;
-		}
-
-		static void Messages_OnApplicationQuit()
-		{
-			foreach (GameObject root in EngineLoop.Roots()) Messages.Broadcast(root.transform, "OnApplicationQuit");
 		}
 	}
 }

@@ -71,6 +71,15 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
+		/// <summary>Sends a message (e.g. "OnApplicationPause", true) to every MonoBehaviour of the
+		/// active scene that has it, as the player does for application events.</summary>
+		public static void SendToAll(string methodName, object value)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (!mb.m_destroyed && !mb.m_gameObject.m_isAsset && mb.m_gameObject.activeInHierarchy)
+					Messages.Send(mb, methodName, value, true);
+		}
+
 		/// <summary>Runs frames until cond() is true or maxFrames have run; returns cond().</summary>
 		public static bool RunUntil(Func<bool> cond, int maxFrames)
 		{
