@@ -34,8 +34,9 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
+			if (ReferenceEquals(this, other)) return true;
 			Object o = other as Object;
-			if (other != null && o == null) return false;
+			if (other != null && (object)o == null) return false;
 			return CompareBaseObjects(this, o);
 		}
 
