@@ -1,12 +1,205 @@
-// Does the engine's part: loads the first scene (a GameObject holding Start) and runs the player loop.
+// Does the engine's part and no more: sets the engine stand-in's folders, creates the first scene
+// (a GameObject holding Start), runs the player loop, and between frames takes typed commands in
+// place of a screen and a mouse:
+//   screens            print each open screen with its active labels, inputs, toggles and sprites
+//   click PATH         click an object: "PanelType/child/path" inside an open screen, or a scene path
+//   type PATH TEXT     type TEXT into the UIInput at PATH (fires its change and submit events)
+//   wait N | wait Ns   run N frames, or N seconds of frames
+//   quit
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Common;
+using UnityEngine;
+
 namespace Launcher
 {
+    public class GameHost
+    {
+        public TextWriter Output = Console.Out;
+
+        /// <summary>Sets the engine's folders and loads the first scene, as the engine does on start.</summary>
+        public void Boot(string assetsRoot, string dataFolder)
+        {
+            EngineLoop.AssetsRoot = Path.GetFullPath(assetsRoot);
+            EngineLoop.DataFolder = Path.GetFullPath(dataFolder);
+            Directory.CreateDirectory(EngineLoop.DataFolder);
+            new GameObject("Start").AddComponent<Start>();
+            EngineLoop.RunFrame();
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count && !EngineLoop.QuitRequested; i++) EngineLoop.RunFrame();
+        }
+
+        public void Seconds(float seconds)
+        {
+            Frames(Math.Max(1, (int)Math.Ceiling(seconds / EngineLoop.FixedStep)));
+        }
+
+        /// <summary>Runs frames until cond holds, at most maxSeconds of game time.</summary>
+        public bool RunUntil(Func<bool> cond, float maxSeconds)
+        {
+            return EngineLoop.RunUntil(cond, (int)Math.Ceiling(maxSeconds / EngineLoop.FixedStep));
+        }
+
+        public List<UIScene> OpenScreens()
+        {
+            List<UIScene> open = new List<UIScene>();
+            foreach (UIScene scene in UIManager.Instance.scenes)
+            {
+                if (scene != null && scene.rootGameObject != null && scene.rootGameObject.activeInHierarchy) open.Add(scene);
+            }
+            return open;
+        }
+
+        public T Screen<T>() where T : UIScene
+        {
+            foreach (UIScene scene in OpenScreens()) if (scene is T) return (T)scene;
+            return null;
+        }
+
+        /// <summary>Each open screen with its active labels, inputs, toggles, sliders and sprites.</summary>
+        public string DescribeScreens()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (UIScene scene in OpenScreens())
+            {
+                sb.AppendLine("[" + scene.GetType().Name + "]");
+                Describe(scene.rootTransform, "", sb);
+            }
+            return sb.ToString();
+        }
+
+        private static void Describe(Transform t, string path, StringBuilder sb)
+        {
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Transform child = t.GetChild(i);
+                if (!child.gameObject.activeSelf) continue;
+                string p = path.Length == 0 ? child.name : path + "/" + child.name;
+                UILabel label = child.GetComponent<UILabel>();
+                UIInput input = child.GetComponent<UIInput>();
+                UIToggle toggle = child.GetComponent<UIToggle>();
+                UIProgressBar bar = child.GetComponent<UIProgressBar>();
+                UISprite sprite = child.GetComponent<UISprite>();
+                if (input != null) sb.AppendLine("  " + p + " input \"" + input.value + "\"");
+                else if (label != null && !string.IsNullOrEmpty(label.text)) sb.AppendLine("  " + p + " \"" + label.text + "\"");
+                if (toggle != null) sb.AppendLine("  " + p + " toggle " + (toggle.value ? "on" : "off"));
+                if (bar != null) sb.AppendLine("  " + p + " value " + bar.value);
+                if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.AppendLine("  " + p + " sprite " + sprite.spriteName);
+                Describe(child, p, sb);
+            }
+        }
+
+        /// <summary>"PanelType/child/path" inside an open screen, else a path from a scene root.</summary>
+        public GameObject Find(string path)
+        {
+            int slash = path.IndexOf('/');
+            string head = slash < 0 ? path : path.Substring(0, slash);
+            foreach (UIScene scene in OpenScreens())
+            {
+                if (scene.GetType().Name != head) continue;
+                if (slash < 0) return scene.rootGameObject;
+                Transform t = scene.rootTransform.Find(path.Substring(slash + 1));
+                if (t != null) return t.gameObject;
+            }
+            return GameObject.Find(path);
+        }
+
+        public bool Click(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null || !go.activeInHierarchy) return false;
+            UICamera.Notify(go, "OnClick", null);
+            return true;
+        }
+
+        public bool Type(string path, string text)
+        {
+            GameObject go = Find(path);
+            UIInput input = go == null ? null : go.GetComponent<UIInput>();
+            if (input == null) return false;
+            input.value = text;
+            UIInput.current = input;
+            EventDelegate.Execute(input.onSubmit);
+            UIInput.current = null;
+            return true;
+        }
+
+        /// <summary>Runs one typed command; false for quit.</summary>
+        public bool Command(string line)
+        {
+            string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return true;
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "screens":
+                    Output.Write(DescribeScreens());
+                    break;
+                case "click":
+                    if (parts.Length < 2 || !Click(parts[1])) Output.WriteLine("no active object " + (parts.Length < 2 ? "" : parts[1]));
+                    break;
+                case "type":
+                    if (parts.Length < 3 || !Type(parts[1], parts[2])) Output.WriteLine("no input at " + (parts.Length < 2 ? "" : parts[1]));
+                    break;
+                case "wait":
+                    string n = parts.Length < 2 ? "1" : parts[1];
+                    if (n.EndsWith("s")) Seconds(float.Parse(n.TrimEnd('s'), System.Globalization.CultureInfo.InvariantCulture));
+                    else Frames(int.Parse(n));
+                    break;
+                default:
+                    Output.WriteLine("commands: screens | click PATH | type PATH TEXT | wait N | wait Ns | quit");
+                    break;
+            }
+            return true;
+        }
+    }
+
     public static class Program
     {
         public static int Main(string[] args)
         {
-            System.Console.WriteLine("launcher: the game does not compile yet.");
+            string assets = args.Length > 0 ? args[0] : FindAssets();
+            string data = args.Length > 1 ? args[1] : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(assets)), "run", "data");
+            GameHost host = new GameHost();
+            host.Boot(assets, data);
+            BlockingCollection<string> commands = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) commands.Add(line);
+                commands.Add("quit");
+            }) { IsBackground = true }.Start();
+            TimeSpan step = TimeSpan.FromSeconds(EngineLoop.FixedStep);
+            while (!EngineLoop.QuitRequested)
+            {
+                string line;
+                if (commands.TryTake(out line, step))
+                {
+                    if (!host.Command(line)) break;
+                }
+                else
+                {
+                    EngineLoop.RunFrame();
+                }
+            }
             return 0;
+        }
+
+        private static string FindAssets()
+        {
+            for (DirectoryInfo d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
+            {
+                if (Directory.Exists(Path.Combine(d.FullName, "assets"))) return Path.Combine(d.FullName, "assets");
+            }
+            return "assets";
         }
     }
 }

@@ -1,11 +1,419 @@
-// Plain stand-in for the game's servers (server list over HTTP, login and game server over TCP on 127.0.0.1).
+// Plain stand-in for the game's servers, on 127.0.0.1 only: the server list (and any file under
+// its www folder, such as notices and version files) over HTTP, the login server and the game
+// server over TCP, speaking the framing of Network.Framing with the game assembly's message
+// classes. It answers the login, the role list, role creation and deletion, and entering the map,
+// from what the client sent; it keeps nothing else, logs every message it gets, and sends the
+// clients any message typed on its console (or read from a file with "file PATH"):
+//     TypeName m_field=value m_other=value
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Network;
+using Network.Messages;
+
 namespace GameServer
 {
+    public class Settings
+    {
+        public string Host = "127.0.0.1";
+        public int HttpPort = 18080;
+        public int LoginPort = 18081;
+        public int GamePort = 18082;
+        public string WwwFolder;
+
+        /// <summary>Reads key=value lines (httpPort, loginPort, gamePort); missing keys keep defaults.</summary>
+        public static Settings Load(string path)
+        {
+            Settings s = new Settings();
+            if (path != null && File.Exists(path))
+            {
+                foreach (string line in File.ReadAllLines(path))
+                {
+                    int eq = line.IndexOf('=');
+                    if (line.TrimStart().StartsWith("#") || eq <= 0) continue;
+                    string key = line.Substring(0, eq).Trim(), value = line.Substring(eq + 1).Trim();
+                    if (key == "httpPort") s.HttpPort = int.Parse(value);
+                    else if (key == "loginPort") s.LoginPort = int.Parse(value);
+                    else if (key == "gamePort") s.GamePort = int.Parse(value);
+                }
+                s.WwwFolder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), "server");
+            }
+            return s;
+        }
+    }
+
+    /// <summary>One client connection: reads frames on its own thread, writes under a lock.</summary>
+    public class Connection
+    {
+        private readonly TcpClient m_client;
+        private readonly Stream m_stream;
+        private readonly object m_writeLock = new object();
+        public readonly string Name;
+
+        public Connection(TcpClient client, string name)
+        {
+            m_client = client;
+            m_stream = client.GetStream();
+            Name = name;
+        }
+
+        public void Send(BaseMessage msg)
+        {
+            byte[] frame = Framing.Encode(msg);
+            lock (m_writeLock)
+            {
+                m_stream.Write(frame, 0, frame.Length);
+                m_stream.Flush();
+            }
+            Server.Log(Name + " <- " + msg.GetType().Name);
+        }
+
+        /// <summary>Calls onMessage for each message until the client closes.</summary>
+        public void Run(Action<Connection, BaseMessage> onMessage)
+        {
+            try
+            {
+                MessageType id;
+                byte[] body;
+                while (Framing.ReadFrame(m_stream, out id, out body))
+                {
+                    BaseMessage msg = Framing.DecodeAny(id, body);
+                    Server.Log(Name + " -> " + (msg == null ? "unknown id " + (int)id : Server.Describe(msg)));
+                    if (msg != null) onMessage(this, msg);
+                }
+            }
+            catch (Exception e) when (e is IOException || e is InvalidDataException || e is ObjectDisposedException)
+            {
+                Server.Log(Name + " closed: " + e.Message);
+            }
+            finally
+            {
+                m_client.Close();
+            }
+        }
+    }
+
+    public class Role
+    {
+        public ulong Id;
+        public string Name;
+        public int Career, Sex, Head, Race, Level = 1, MapId;
+    }
+
+    public class Server
+    {
+        public static readonly object LogLock = new object();
+        public static TextWriter LogWriter = Console.Out;
+
+        public static void Log(string line)
+        {
+            lock (LogLock) LogWriter.WriteLine("[server] " + line);
+        }
+
+        public readonly Settings Settings;
+        private readonly List<Connection> m_gameClients = new List<Connection>();
+        private readonly List<Role> m_roles = new List<Role>();
+        private ulong m_nextRoleId = 1000;
+        private readonly List<TcpListener> m_listeners = new List<TcpListener>();
+        private HttpListener m_http;
+        public int MapId = 1;
+
+        public Server(Settings settings)
+        {
+            Settings = settings;
+        }
+
+        public void Start()
+        {
+            Listen(Settings.LoginPort, "login", OnLoginMessage);
+            Listen(Settings.GamePort, "game", OnGameMessage);
+            m_http = new HttpListener();
+            m_http.Prefixes.Add("http://" + Settings.Host + ":" + Settings.HttpPort + "/");
+            m_http.Start();
+            new Thread(ServeHttp) { IsBackground = true }.Start();
+            Log("serving http " + Settings.HttpPort + ", login " + Settings.LoginPort + ", game " + Settings.GamePort + " on " + Settings.Host);
+        }
+
+        public void Stop()
+        {
+            foreach (TcpListener l in m_listeners) l.Stop();
+            if (m_http != null) m_http.Close();
+        }
+
+        private void Listen(int port, string name, Action<Connection, BaseMessage> handler)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Parse(Settings.Host), port);
+            listener.Start();
+            m_listeners.Add(listener);
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        Connection conn = new Connection(client, name);
+                        if (name == "game") lock (m_gameClients) m_gameClients.Add(conn);
+                        new Thread(() =>
+                        {
+                            conn.Run(handler);
+                            lock (m_gameClients) m_gameClients.Remove(conn);
+                        }) { IsBackground = true }.Start();
+                    }
+                }
+                catch (SocketException) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>The server list the client's launcher parses (error_code, data.list[], announcement).</summary>
+        public string ServerListJson()
+        {
+            return "{\"error_code\":\"P1111\",\"data\":{\"list\":[{\"serverid\":\"1\",\"name\":\"Local\",\"status\":\"open\",\"label\":\"0\",\"ip\":\""
+                + Settings.Host + "\",\"port\":\"" + Settings.LoginPort + "\",\"version\":\"1\",\"open_time\":\"2020-01-01 00:00:00\",\"white_key\":\"\"}]},"
+                + "\"announcement\":{\"content\":\"\"}}";
+        }
+
+        private void ServeHttp()
+        {
+            while (m_http.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = m_http.GetContext(); }
+                catch (Exception) { return; }
+                string path = ctx.Request.Url.AbsolutePath.Trim('/');
+                byte[] body = null;
+                if (path.EndsWith("serverlist")) body = Encoding.UTF8.GetBytes(ServerListJson());
+                else if (Settings.WwwFolder != null && !path.Contains("..") && File.Exists(Path.Combine(Settings.WwwFolder, path)))
+                    body = File.ReadAllBytes(Path.Combine(Settings.WwwFolder, path));
+                Log("http " + ctx.Request.HttpMethod + " /" + path + (body == null ? " 404" : " 200"));
+                ctx.Response.StatusCode = body == null ? 404 : 200;
+                if (body != null) ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            }
+        }
+
+        private void OnLoginMessage(Connection conn, BaseMessage msg)
+        {
+            if (msg is U2LS_Login_Normal)
+            {
+                LS2U_LoginResult result = new LS2U_LoginResult();
+                Set(result, "m_result", "0");
+                Set(result, "m_accountID", "1");
+                Set(result, "m_identity", Get(msg, "m_platformAccount"));
+                conn.Send(result);
+            }
+            else if (msg is U2LS_RequestGSLine)
+            {
+                GameServerInfo info = new GameServerInfo();
+                Set(info, "m_ip", Settings.Host);
+                Set(info, "m_port", Settings.GamePort.ToString());
+                Set(info, "m_lineid", "1");
+                Set(info, "m_name", "Line 1");
+                Set(info, "m_state", "0");
+                LS2U_GameLineServerList list = new LS2U_GameLineServerList();
+                list.m_gameServers.Add(info);
+                conn.Send(list);
+            }
+        }
+
+        private void OnGameMessage(Connection conn, BaseMessage msg)
+        {
+            if (msg is U2GS_RequestLogin)
+            {
+                GS2U_LoginResult result = new GS2U_LoginResult();
+                Set(result, "m_result", "0");
+                conn.Send(result);
+                conn.Send(RoleList());
+            }
+            else if (msg is U2GS_RequestCreatePlayer)
+            {
+                string name = Get(msg, "m_name");
+                GS2U_CreatePlayerResult result = new GS2U_CreatePlayerResult();
+                Role role = null;
+                lock (m_roles)
+                {
+                    if (string.IsNullOrEmpty(name) || m_roles.Exists(r => r.Name == name))
+                    {
+                        Set(result, "m_errorCode", "1");
+                    }
+                    else
+                    {
+                        role = new Role { Id = m_nextRoleId++, Name = name, MapId = MapId };
+                        int.TryParse(Get(msg, "m_career"), out role.Career);
+                        int.TryParse(Get(msg, "m_sex"), out role.Sex);
+                        int.TryParse(Get(msg, "m_head"), out role.Head);
+                        int.TryParse(Get(msg, "m_race"), out role.Race);
+                        m_roles.Add(role);
+                        Set(result, "m_errorCode", "0");
+                        Set(result, "m_roleID", role.Id.ToString());
+                    }
+                }
+                conn.Send(result);
+                if (role != null) conn.Send(RoleList());
+            }
+            else if (msg is U2GS_RequestDeletePlayer)
+            {
+                string id = Get(msg, "m_roleID");
+                int removed;
+                lock (m_roles) removed = m_roles.RemoveAll(r => r.Id.ToString() == id);
+                GS2U_DeletePlayerResult result = new GS2U_DeletePlayerResult();
+                Set(result, "m_errorCode", removed > 0 ? "0" : "1");
+                Set(result, "m_roleID", id);
+                conn.Send(result);
+                conn.Send(RoleList());
+            }
+            else if (msg is U2GS_SelPlayerEnterGame)
+            {
+                string id = Get(msg, "m_roleID");
+                Role role;
+                lock (m_roles) role = m_roles.Find(r => r.Id.ToString() == id);
+                GS2U_SelPlayerResult result = new GS2U_SelPlayerResult();
+                Set(result, "m_result", role == null ? "1" : "0");
+                conn.Send(result);
+                if (role == null) return;
+                GS2U_PlayerBaseInfo info = new GS2U_PlayerBaseInfo();
+                FillRole(info, role);
+                conn.Send(info);
+                Any_ChangeMap change = new Any_ChangeMap();
+                Set(change, "m_mapId", role.MapId.ToString());
+                Set(change, "m_lineID", "1");
+                conn.Send(change);
+            }
+        }
+
+        private GS2U_UserPlayerList RoleList()
+        {
+            GS2U_UserPlayerList list = new GS2U_UserPlayerList();
+            lock (m_roles)
+            {
+                foreach (Role role in m_roles)
+                {
+                    UserPlayerData data = new UserPlayerData();
+                    FillRole(data, role);
+                    list.m_info.Add(data);
+                }
+            }
+            return list;
+        }
+
+        /// <summary>Copies a role into whichever of the usual role fields the target has.</summary>
+        private static void FillRole(object target, Role role)
+        {
+            Set(target, "m_roleID", role.Id.ToString());
+            Set(target, "m_id", role.Id.ToString());
+            Set(target, "m_name", role.Name);
+            Set(target, "m_career", role.Career.ToString());
+            Set(target, "m_sex", role.Sex.ToString());
+            Set(target, "m_head", role.Head.ToString());
+            Set(target, "m_race", role.Race.ToString());
+            Set(target, "m_level", role.Level.ToString());
+            Set(target, "m_mapID", role.MapId.ToString());
+            Set(target, "m_mapId", role.MapId.ToString());
+        }
+
+        /// <summary>Sends a message to every connected game client.</summary>
+        public int Broadcast(BaseMessage msg)
+        {
+            List<Connection> clients;
+            lock (m_gameClients) clients = new List<Connection>(m_gameClients);
+            foreach (Connection c in clients) c.Send(msg);
+            return clients.Count;
+        }
+
+        /// <summary>Builds a message from "TypeName m_field=value ...": null with an error when it can't.</summary>
+        public static BaseMessage Parse(string line, out string error)
+        {
+            error = null;
+            string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            Type type = parts.Length == 0 ? null : typeof(BaseMessage).Assembly.GetType("Network.Messages." + parts[0]);
+            if (type == null || !typeof(BaseMessage).IsAssignableFrom(type))
+            {
+                error = "no message type " + (parts.Length == 0 ? "" : parts[0]);
+                return null;
+            }
+            BaseMessage msg = (BaseMessage)Activator.CreateInstance(type);
+            for (int i = 1; i < parts.Length; i++)
+            {
+                int eq = parts[i].IndexOf('=');
+                if (eq <= 0 || !Set(msg, parts[i].Substring(0, eq), parts[i].Substring(eq + 1)))
+                {
+                    error = "bad field " + parts[i];
+                    return null;
+                }
+            }
+            return msg;
+        }
+
+        /// <summary>Sets a field from text, converting to its type; false when there is no such field.</summary>
+        public static bool Set(object target, string field, string value)
+        {
+            FieldInfo f = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (f == null) return false;
+            Type t = f.FieldType;
+            object v;
+            if (t == typeof(string)) v = value;
+            else if (t.IsEnum) v = Enum.Parse(t, value);
+            else if (t == typeof(bool)) v = value == "1" || value.ToLowerInvariant() == "true";
+            else v = Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
+            f.SetValue(target, v);
+            return true;
+        }
+
+        public static string Get(object target, string field)
+        {
+            FieldInfo f = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            object v = f == null ? null : f.GetValue(target);
+            return v == null ? "" : Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>A message with its simple fields, for the log.</summary>
+        public static string Describe(BaseMessage msg)
+        {
+            StringBuilder sb = new StringBuilder(msg.GetType().Name);
+            foreach (FieldInfo f in msg.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (f.FieldType.IsPrimitive || f.FieldType == typeof(string) || f.FieldType.IsEnum)
+                    sb.Append(' ').Append(f.Name).Append('=').Append(f.GetValue(msg));
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>A console line: "file PATH" sends each line of a file, anything else is one message.</summary>
+        public void Command(string line)
+        {
+            if (string.IsNullOrWhiteSpace(line) || line.TrimStart().StartsWith("#")) return;
+            if (line.StartsWith("file "))
+            {
+                foreach (string l in File.ReadAllLines(line.Substring(5).Trim())) Command(l);
+                return;
+            }
+            string error;
+            BaseMessage msg = Parse(line, out error);
+            if (msg == null) Log(error);
+            else Log("sent to " + Broadcast(msg) + " client(s)");
+        }
+    }
+
     public static class Program
     {
         public static int Main(string[] args)
         {
-            System.Console.WriteLine("GameServer stand-in: not serving yet.");
+            string settings = args.Length > 0 ? args[0] : Path.Combine("assets", "settings.txt");
+            Server server = new Server(Settings.Load(settings));
+            server.Start();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (line.Trim() == "quit") break;
+                server.Command(line);
+            }
+            if (line == null) Thread.Sleep(Timeout.Infinite);
+            server.Stop();
             return 0;
         }
     }
