@@ -100,8 +100,10 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+		List<AnimationEvent> m_events = new List<AnimationEvent>();
 		public float length { get; set; } = 1f;
+
+		internal override void OnCloned() { m_events = new List<AnimationEvent>(m_events); }
 		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
 		public bool legacy { get; set; } = true;

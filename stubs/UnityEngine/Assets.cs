@@ -34,6 +34,8 @@ namespace UnityEngine
 	{
 		Color32[] m_pixels;
 		public TextureFormat format { get; private set; }
+
+		internal override void OnCloned() { m_pixels = (Color32[])m_pixels.Clone(); }
 		public int mipmapCount { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -216,8 +218,14 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> m_props = new Dictionary<string, object>();
+		Dictionary<string, object> m_props = new Dictionary<string, object>();
 		public Shader shader { get; set; }
+
+		internal override void OnCloned()
+		{
+			m_props = new Dictionary<string, object>(m_props);
+			shaderKeywords = (string[])shaderKeywords.Clone();
+		}
 		public int renderQueue { get; set; } = 2000;
 		public string[] shaderKeywords { get; set; } = new string[0];
 

@@ -28,6 +28,7 @@ namespace UnityEngine
 			if ((object)srcGo == null)
 			{
 				Object copy = original.ShallowCopy();
+				copy.OnCloned();
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -116,8 +117,9 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsLiteral) continue;
+					if (f.IsLiteral) continue;
 					if (t.Assembly == s_engine) { list.Add(f); continue; }
+					if (f.IsInitOnly) continue;
 					if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					if (!IsSerializable(f.FieldType, 0)) continue;
@@ -181,6 +183,13 @@ namespace UnityEngine
 				IList src = (IList)value;
 				IList copy = (IList)Activator.CreateInstance(t);
 				foreach (object o in src) copy.Add(Copy(o, map, depth + 1));
+				return copy;
+			}
+			IDictionary dict = value as IDictionary;
+			if (dict != null && t.GetConstructor(Type.EmptyTypes) != null)
+			{
+				IDictionary copy = (IDictionary)Activator.CreateInstance(t);
+				foreach (DictionaryEntry e in dict) copy[Copy(e.Key, map, depth + 1)] = Copy(e.Value, map, depth + 1);
 				return copy;
 			}
 			if (typeof(Delegate).IsAssignableFrom(t)) return null;

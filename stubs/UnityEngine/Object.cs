@@ -26,6 +26,9 @@ namespace UnityEngine
 			return o;
 		}
 
+		// Instantiate of a non-GameObject asset: the copy takes its own copies of mutable state
+		internal virtual void OnCloned() { }
+
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return m_instanceId; }
