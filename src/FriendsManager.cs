@@ -7,7 +7,6 @@ using Network;
 using Network.Messages;
 using Locale;
 using Common;
-using GUI;
 using Item;
 using Pet;
 using Pet.Model;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using US2C_UserProto;
-using Event;
 using Network.Messages;
 using Network;
 using Database;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Network.Messages;
 using Network;
-using Font;
 using Locale;
 
 /// <summary>

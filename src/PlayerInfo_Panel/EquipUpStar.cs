@@ -6,7 +6,6 @@ using Twihose;
 using Common;
 using System.Collections.Generic;
 using UniScene;
-using ParticleSystem;
 using Database;
 using Network.Messages;
 using Goods;
