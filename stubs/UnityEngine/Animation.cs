@@ -9,9 +9,6 @@ namespace UnityEngine
 {
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend, Additive }
 
 	[Serializable]
 	public struct Keyframe
@@ -25,34 +22,17 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		public Keyframe[] keys = new Keyframe[0];
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
 
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; Sort(); }
+
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			this.keys = keys ?? new Keyframe[0];
+			Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
+		}
 
 		public int length { get { return keys.Length; } }
 		public Keyframe this[int index] { get { return keys[index]; } }
-
-		void Sort() { Array.Sort(keys, (a, b) => a.time.CompareTo(b.time)); }
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-		public int AddKey(Keyframe key)
-		{
-			List<Keyframe> l = new List<Keyframe>(keys);
-			l.Add(key);
-			keys = l.ToArray();
-			Sort();
-			return Array.IndexOf(keys, key);
-		}
-
-		public void RemoveKey(int index)
-		{
-			List<Keyframe> l = new List<Keyframe>(keys);
-			l.RemoveAt(index);
-			keys = l.ToArray();
-		}
 
 		/// <summary>Hermite interpolation between keys, as Unity evaluates curves.</summary>
 		public float Evaluate(float time)
@@ -75,49 +55,21 @@ namespace UnityEngine
 			}
 			return last.value;
 		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
-	}
-
-	public sealed class AnimationEvent
-	{
-		public float time { get; set; }
-		public string functionName { get; set; }
-		public string stringParameter { get; set; }
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
-		public Object objectReferenceParameter { get; set; }
 	}
 
 	public class AnimationClip : Object
 	{
-		List<AnimationEvent> m_events = new List<AnimationEvent>();
 		public float length { get; set; } = 1f;
-
-		internal override void OnCloned() { m_events = new List<AnimationEvent>(m_events); }
 		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
 		public bool legacy { get; set; } = true;
-		public Bounds localBounds { get; set; }
-		public AnimationEvent[] events { get { return m_events.ToArray(); } set { m_events.Clear(); if (value != null) m_events.AddRange(value); } }
-		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
+
+		/// <summary>No pose to set: the clip has no curves here.</summary>
 		public void SampleAnimation(GameObject go, float time) { }
-		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
-		public void ClearCurves() { }
 	}
 
 	public class AnimationState
 	{
-		internal Animation m_owner;
 		internal float m_startTime;
 		public AnimationClip clip { get; internal set; }
 		public string name { get; set; }
@@ -126,7 +78,6 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 		public float speed { get; set; } = 1f;
 		public int layer { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
 		public float length { get { return (object)clip == null ? 0f : clip.length; } }
 
 		public float time
@@ -147,11 +98,8 @@ namespace UnityEngine
 		readonly List<AnimationState> m_states = new List<AnimationState>();
 
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
-		public bool animatePhysics { get; set; }
-		public Bounds localBounds { get; set; }
 
 		/// <summary>The name of the clip last played (for the launcher and tests).</summary>
 		public string LastPlayed { get; private set; }
@@ -164,19 +112,14 @@ namespace UnityEngine
 			return null;
 		}
 
-		public int GetClipCount() { return m_states.Count; }
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if ((object)clip == null) return;
 			AnimationState s = State(newName);
-			if (s == null) { s = new AnimationState { name = newName, m_owner = this }; m_states.Add(s); }
+			if (s == null) { s = new AnimationState { name = newName }; m_states.Add(s); }
 			s.clip = clip;
 			s.wrapMode = clip.wrapMode;
 		}
-
-		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) { AddClip(clip, newName); }
-		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame) { AddClip(clip, newName); }
 
 		public void RemoveClip(string clipName) { m_states.RemoveAll(s => s.name == clipName); }
 		public void RemoveClip(AnimationClip clip) { m_states.RemoveAll(s => s.clip == clip); }
@@ -211,10 +154,8 @@ namespace UnityEngine
 		}
 
 		public bool Play() { return (object)clip != null ? Play(clip.name) : false; }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 
-		public bool Play(string animation, PlayMode mode)
+		public bool Play(string animation)
 		{
 			if (animation == null) return false;
 			AnimationState s = State(animation);
@@ -226,27 +167,17 @@ namespace UnityEngine
 				s = State(animation);
 			}
 			foreach (AnimationState o in m_states)
-				if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) o.enabled = false;
+				if (o != s && o.layer == s.layer) o.enabled = false;
 			s.enabled = true;
 			s.time = 0f;
 			LastPlayed = animation;
 			return true;
 		}
 
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-		public AnimationState CrossFadeQueued(string animation) { Play(animation); return State(animation); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { Play(animation); return State(animation); }
-		public AnimationState PlayQueued(string animation) { Play(animation); return State(animation); }
-		public AnimationState PlayQueued(string animation, QueueMode queue) { Play(animation); return State(animation); }
-		public void Blend(string animation) { Play(animation); }
-		public void Blend(string animation, float targetWeight, float fadeLength) { Play(animation); }
-
 		public void Stop() { foreach (AnimationState s in m_states) s.enabled = false; }
 		public void Stop(string name) { AnimationState s = State(name); if (s != null) s.enabled = false; }
-		public void Rewind() { foreach (AnimationState s in m_states) s.time = 0f; }
-		public void Rewind(string name) { AnimationState s = State(name); if (s != null) s.time = 0f; }
+
+		/// <summary>No pose to set: nothing moves.</summary>
 		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }

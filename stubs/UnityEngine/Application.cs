@@ -20,22 +20,16 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
 		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
 			LogCallback h = logMessageReceived;
-			LogCallback t = logMessageReceivedThreaded;
 			try
 			{
 				if (h != null) h(condition, stackTrace, type);
-				if (t != null) t(condition, stackTrace, type);
 			}
 			catch (Exception e) { Console.Error.WriteLine("log callback failed: " + e.Message); }
 		}
-
-		[Obsolete("use logMessageReceived")]
-		public static void RegisterLogCallback(LogCallback handler) { logMessageReceived += handler; }
 
 		static string Dir(string path)
 		{
@@ -47,7 +41,6 @@ namespace UnityEngine
 		public static string dataPath { get { return EngineLoop.AssetsRoot.Replace('\\', '/').TrimEnd('/'); } }
 		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 		public static string persistentDataPath { get { return Dir(Path.Combine(EngineLoop.DataFolder, "persistent")); } }
-		public static string temporaryCachePath { get { return Dir(Path.Combine(EngineLoop.DataFolder, "cache")); } }
 
 		public static RuntimePlatform platform
 		{
@@ -59,16 +52,9 @@ namespace UnityEngine
 		}
 
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static string bundleIdentifier { get { return EngineLoop.Setting("bundleIdentifier", "com.game.client"); } }
-		public static string identifier { get { return bundleIdentifier; } }
 		public static string version { get { return EngineLoop.Setting("appVersion", "1.0.0"); } }
-		public static string productName { get { return EngineLoop.Setting("productName", "Game"); } }
-		public static string unityVersion { get { return "5.6.7f1"; } }
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static NetworkReachability internetReachability
 		{

@@ -9,28 +9,11 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundle m_bundle;
-		public AssetBundle assetBundle { get { return m_bundle; } }
-	}
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		internal Object m_asset;
-		internal Object[] m_all;
-		public Object asset { get { return m_asset; } }
-		public Object[] allAssets { get { return m_all ?? (m_asset == null ? new Object[0] : new[] { m_asset }); } }
-	}
-
 	public class AssetBundle : Object
 	{
 		static readonly List<AssetBundle> s_loaded = new List<AssetBundle>();
 		string[] m_names = new string[0];
 		string m_path;
-
-		public Object mainAsset { get { return m_names.Length > 0 ? LoadAsset(m_names[0]) : null; } }
-		public bool isStreamedSceneAssetBundle { get; private set; }
 
 		static AssetBundle Make(byte[] data, string path)
 		{
@@ -47,7 +30,6 @@ namespace UnityEngine
 				}
 			}
 			b.m_names = names.ToArray();
-			b.isStreamedSceneAssetBundle = names.Exists(n => n.EndsWith(".unity", StringComparison.OrdinalIgnoreCase));
 			s_loaded.Add(b);
 			return b;
 		}
@@ -71,29 +53,8 @@ namespace UnityEngine
 			return Make(File.ReadAllBytes(path), path);
 		}
 
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-		{
-			AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-			r.m_bundle = LoadFromFile(path);
-			r.Complete();
-			return r;
-		}
-
-		public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : Make(binary, null); }
-
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-		{
-			AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-			r.m_bundle = LoadFromMemory(binary);
-			r.Complete();
-			return r;
-		}
-
-		[Obsolete("use LoadFromMemory")]
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return LoadFromMemory(binary); }
-
-		[Obsolete("use LoadFromFile")]
-		public static AssetBundle CreateFromFile(string path) { return LoadFromFile(path); }
+		// a bundle downloaded by WWW
+		internal static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : Make(binary, null); }
 
 		/// <summary>"Assets/Resources/UI/X.prefab" → ("UI/X", GameObject).</summary>
 		static string ResourcePath(string name, out Type type)
@@ -138,17 +99,6 @@ namespace UnityEngine
 			return (object)o != null && type.IsInstanceOfType(o) ? o : null;
 		}
 
-		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
-
-		public AssetBundleRequest LoadAssetAsync(string name, Type type)
-		{
-			AssetBundleRequest r = new AssetBundleRequest();
-			r.m_asset = LoadAsset(name, type);
-			r.Complete();
-			return r;
-		}
-
 		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
 
 		public Object[] LoadAllAssets(Type type)
@@ -170,22 +120,11 @@ namespace UnityEngine
 			return r;
 		}
 
-		public AssetBundleRequest LoadAllAssetsAsync()
-		{
-			AssetBundleRequest r = new AssetBundleRequest();
-			r.m_all = LoadAllAssets();
-			r.Complete();
-			return r;
-		}
-
 		public bool Contains(string name)
 		{
 			foreach (string n in m_names) if (string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) return true;
 			return false;
 		}
-
-		public string[] GetAllAssetNames() { return (string[])m_names.Clone(); }
-		public string[] GetAllScenePaths() { return Array.FindAll(m_names, n => n.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)); }
 
 		public void Unload(bool unloadAllLoadedObjects)
 		{
@@ -193,9 +132,5 @@ namespace UnityEngine
 			m_destroyed = true;
 		}
 
-		public static void UnloadAllAssetBundles(bool unloadAllObjects)
-		{
-			foreach (AssetBundle b in s_loaded.ToArray()) b.Unload(unloadAllObjects);
-		}
 	}
 }

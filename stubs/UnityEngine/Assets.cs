@@ -25,8 +25,6 @@ namespace UnityEngine
 		public virtual int height { get { return m_height; } set { m_height = value; } }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
 		public IntPtr GetNativeTexturePtr() { return new IntPtr(m_instanceId); }
 	}
 
@@ -36,7 +34,6 @@ namespace UnityEngine
 		public TextureFormat format { get; private set; }
 
 		internal override void OnCloned() { m_pixels = (Color32[])m_pixels.Clone(); }
-		public int mipmapCount { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
@@ -44,33 +41,12 @@ namespace UnityEngine
 		{
 			m_width = width; m_height = height;
 			this.format = format;
-			mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
 			m_pixels = new Color32[Math.Max(0, width * height)];
 		}
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
-		public static Texture2D whiteTexture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(4, 4);
-				for (int i = 0; i < t.m_pixels.Length; i++) t.m_pixels[i] = new Color32(255, 255, 255, 255);
-				return t;
-			}
-		}
-
-		public static Texture2D blackTexture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(4, 4);
-				for (int i = 0; i < t.m_pixels.Length; i++) t.m_pixels[i] = new Color32(0, 0, 0, 255);
-				return t;
-			}
-		}
-
-		public Color GetPixel(int x, int y)
+		internal Color GetPixel(int x, int y)
 		{
 			if (m_width == 0 || m_height == 0) return Color.clear;
 			x = Mathf.Clamp(x, 0, m_width - 1); y = Mathf.Clamp(y, 0, m_height - 1);
@@ -93,25 +69,6 @@ namespace UnityEngine
 		{
 			if (x < 0 || y < 0 || x >= m_width || y >= m_height) return;
 			m_pixels[y * m_width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			Color[] c = new Color[m_pixels.Length];
-			for (int i = 0; i < c.Length; i++) c[i] = m_pixels[i];
-			return c;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			for (int i = 0; i < m_pixels.Length && i < colors.Length; i++) m_pixels[i] = colors[i];
-		}
-
-		public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
-
-		public void SetPixels32(Color32[] colors)
-		{
-			for (int i = 0; i < m_pixels.Length && i < colors.Length; i++) m_pixels[i] = colors[i];
 		}
 
 		public void Apply() { }
@@ -162,7 +119,6 @@ namespace UnityEngine
 			return new Texture2D(width, height, format, mipmap);
 		}
 
-		public void UpdateExternalTexture(IntPtr nativeTex) { }
 	}
 
 	public class RenderTexture : Texture
@@ -170,7 +126,6 @@ namespace UnityEngine
 		public static RenderTexture active { get; set; }
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool isCreated { get; private set; }
 
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
@@ -179,22 +134,13 @@ namespace UnityEngine
 			m_width = width; m_height = height; this.depth = depth; this.format = format;
 		}
 
-		public bool Create() { isCreated = true; return true; }
-		public void Release() { isCreated = false; }
-		public bool IsCreated() { return isCreated; }
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-		{
-			return new RenderTexture(width, height, depthBuffer, format);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp) { if ((object)temp != null) temp.Release(); }
+		public bool Create() { return true; }
+		public void Release() { }
 	}
 
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
-		static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
 
 		public static Shader Find(string name)
 		{
@@ -204,16 +150,6 @@ namespace UnityEngine
 			return s;
 		}
 
-		public static int PropertyToID(string name)
-		{
-			int id;
-			if (!s_ids.TryGetValue(name, out id)) { id = s_ids.Count + 1; s_ids[name] = id; }
-			return id;
-		}
-
-		public bool isSupported { get { return true; } }
-		public int maximumLOD { get; set; } = -1;
-		public static int globalMaximumLOD { get; set; } = int.MaxValue;
 	}
 
 	public class Material : Object
@@ -224,10 +160,8 @@ namespace UnityEngine
 		internal override void OnCloned()
 		{
 			m_props = new Dictionary<string, object>(m_props);
-			shaderKeywords = (string[])shaderKeywords.Clone();
 		}
 		public int renderQueue { get; set; } = 2000;
-		public string[] shaderKeywords { get; set; } = new string[0];
 
 		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
 
@@ -248,11 +182,8 @@ namespace UnityEngine
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+		public Texture mainTexture { get { return Get<Texture>("_MainTex", null); } set { SetTexture("_MainTex", value); } }
 
-		public bool HasProperty(string name) { return shader != null; }
 		public void SetColor(string name, Color value) { m_props[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float value) { m_props[name] = value; }
@@ -260,31 +191,7 @@ namespace UnityEngine
 		public void SetInt(string name, int value) { m_props[name] = (float)value; }
 		public int GetInt(string name) { return (int)Get(name, 0f); }
 		public void SetVector(string name, Vector4 value) { m_props[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture value) { m_props[name] = value; }
-		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-		public void SetTextureOffset(string name, Vector2 value) { m_props[name + "_ST_offset"] = value; }
-		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_offset", Vector2.zero); }
-		public void SetTextureScale(string name, Vector2 value) { m_props[name + "_ST_scale"] = value; }
-		public Vector2 GetTextureScale(string name) { return Get(name + "_ST_scale", Vector2.one); }
-		public void SetMatrix(string name, Matrix4x4 value) { m_props[name] = value; }
-		public void EnableKeyword(string keyword)
-		{
-			List<string> k = new List<string>(shaderKeywords);
-			if (!k.Contains(keyword)) k.Add(keyword);
-			shaderKeywords = k.ToArray();
-		}
-		public void DisableKeyword(string keyword)
-		{
-			List<string> k = new List<string>(shaderKeywords);
-			k.Remove(keyword);
-			shaderKeywords = k.ToArray();
-		}
-		public bool IsKeywordEnabled(string keyword) { return Array.IndexOf(shaderKeywords, keyword) >= 0; }
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			foreach (KeyValuePair<string, object> kv in mat.m_props) m_props[kv.Key] = kv.Value;
-		}
 	}
 
 	public class TextAsset : Object

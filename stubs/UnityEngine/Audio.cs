@@ -1,4 +1,4 @@
-// Stand-in for Unity's sound (Unity engine): AudioClip, AudioSource, AudioListener, Microphone.
+// Stand-in for Unity's sound (Unity engine): AudioClip, AudioSource, Microphone.
 // No sound is made: sources keep their clip, volume and playing state (a clip plays for its length).
 using System;
 
@@ -11,8 +11,6 @@ namespace UnityEngine
 		public int samples { get; private set; }
 		public int channels { get; private set; } = 1;
 		public int frequency { get; private set; } = 44100;
-		public bool LoadAudioData() { return true; }
-		public bool UnloadAudioData() { return true; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
@@ -54,11 +52,6 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public float spatialBlend { get; set; }
-		public int priority { get; set; } = 128;
-		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
 
 		public bool isPlaying
 		{
@@ -77,20 +70,8 @@ namespace UnityEngine
 
 		public void Play() { m_startTime = Time.time; }
 		public void Play(ulong delay) { m_startTime = Time.time; }
-		public void PlayDelayed(float delay) { m_startTime = Time.time + delay; }
 		public void Stop() { m_startTime = -1f; }
 		public void Pause() { m_startTime = -1f; }
-		public void UnPause() { if ((object)clip != null) m_startTime = Time.time; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	/// <summary>No recording device here: devices is empty and Start records silence.</summary>
@@ -113,14 +94,5 @@ namespace UnityEngine
 		public static void End(string deviceName) { s_recording = null; }
 
 		public static bool IsRecording(string deviceName) { return s_recording != null; }
-
-		public static int GetPosition(string deviceName)
-		{
-			if (s_recording == null || (object)s_clip == null) return 0;
-			int pos = (int)((Time.realtimeSinceStartup - s_startTime) * s_clip.frequency);
-			return Math.Min(pos, s_clip.samples);
-		}
-
-		public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
 	}
 }

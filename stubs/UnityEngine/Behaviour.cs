@@ -35,8 +35,6 @@ namespace UnityEngine
 		internal bool m_started;
 		internal bool m_enableCalled;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public static void print(object message) { Debug.Log(message); }
 
 		// ---- coroutines ----
@@ -50,9 +48,6 @@ namespace UnityEngine
 			}
 			return EngineLoop.StartCoroutine(this, routine, null);
 		}
-
-		[Obsolete("use StartCoroutine")]
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 

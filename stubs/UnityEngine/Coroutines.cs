@@ -10,7 +10,7 @@ namespace UnityEngine
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum WaitKind { NextFrame, Seconds, Realtime, EndOfFrame, Fixed, Coroutine, Custom }
+		internal enum WaitKind { NextFrame, Seconds, EndOfFrame, Fixed, Coroutine, Custom }
 		internal MonoBehaviour m_owner;
 		internal IEnumerator m_routine;
 		internal string m_methodName;
@@ -31,24 +31,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		public float waitTime { get; set; }
-		float m_WaitUntilTime = -1f;
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (m_WaitUntilTime < 0f) m_WaitUntilTime = Time.realtimeSinceStartup + waitTime;
-				bool wait = Time.realtimeSinceStartup < m_WaitUntilTime;
-				if (!wait) m_WaitUntilTime = -1f;
-				return wait;
-			}
-		}
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
@@ -61,20 +43,6 @@ namespace UnityEngine
 		public virtual void Reset() { }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return !m_Predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_isDone;
@@ -82,7 +50,6 @@ namespace UnityEngine
 		public bool isDone { get { return m_isDone; } }
 		public float progress { get { return m_isDone ? 1f : m_progress; } }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed;
 
 		internal void Complete()

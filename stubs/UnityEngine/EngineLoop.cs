@@ -352,12 +352,6 @@ namespace UnityEngine
 					co.m_until = Time.time + ((WaitForSeconds)y).m_Seconds;
 					return;
 				}
-				if (y is WaitForSecondsRealtime)
-				{
-					co.m_kind = Coroutine.WaitKind.Realtime;
-					co.m_until = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)y).waitTime;
-					return;
-				}
 				if (y is WaitForEndOfFrame) { co.m_kind = Coroutine.WaitKind.EndOfFrame; return; }
 				if (y is WaitForFixedUpdate) { co.m_kind = Coroutine.WaitKind.Fixed; return; }
 				Coroutine other = y as Coroutine;
@@ -417,8 +411,6 @@ namespace UnityEngine
 						ready = phase == Coroutine.WaitKind.NextFrame && Time.s_frameCount > co.m_waitFrame; break;
 					case Coroutine.WaitKind.Seconds:
 						ready = phase == Coroutine.WaitKind.NextFrame && Time.s_frameCount > co.m_waitFrame && Time.time >= co.m_until; break;
-					case Coroutine.WaitKind.Realtime:
-						ready = phase == Coroutine.WaitKind.NextFrame && Time.s_frameCount > co.m_waitFrame && Time.realtimeSinceStartup >= co.m_until; break;
 					case Coroutine.WaitKind.Custom:
 						ready = phase == Coroutine.WaitKind.NextFrame && !StillWaiting(co.m_waitObject); break;
 					case Coroutine.WaitKind.EndOfFrame:

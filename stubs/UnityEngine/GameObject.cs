@@ -47,7 +47,7 @@ namespace UnityEngine
 
 		public bool isStatic { get; set; }
 
-		public bool CompareTag(string tag) { return m_tag == tag; }
+		internal bool CompareTag(string tag) { return m_tag == tag; }
 
 		public bool activeSelf { get { return m_activeSelf; } }
 
@@ -72,12 +72,6 @@ namespace UnityEngine
 			if (!value && wasActive) EngineLoop.DeactivateTree(this);
 			m_activeSelf = value;
 			if (value && activeInHierarchy) EngineLoop.ActivateTree(this);
-		}
-
-		[Obsolete("use SetActive")]
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_transform.DepthFirst(true)) t.gameObject.SetActive(state);
 		}
 
 		// ---- components ----
@@ -248,34 +242,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
 
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (Transform t = m_transform; (object)t != null; t = t.m_parent)
-			{
-				foreach (Component c in t.gameObject.m_components.ToArray())
-					if (!c.m_destroyed && Messages.Send(c, methodName, value, true)) received = true;
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver! (" + name + ")");
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			foreach (Transform t in m_transform.DepthFirst(false))
-			{
-				foreach (Component c in t.gameObject.m_components.ToArray())
-					if (!c.m_destroyed && Messages.Send(c, methodName, parameter, true)) received = true;
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver! (" + name + ")");
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
 		// ---- find ----
 		public static GameObject Find(string name)
 		{
@@ -302,40 +268,7 @@ namespace UnityEngine
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineLoop.SceneGameObjects())
-				if (go.m_tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineLoop.SceneGameObjects())
-				if (go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			switch (type)
-			{
-				case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
-				case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
-				default: go.AddComponent<BoxCollider>(); break;
-			}
-			return go;
-		}
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -6,10 +6,10 @@ namespace UnityEngine
 	[Serializable]
 	public struct Matrix4x4 : IEquatable<Matrix4x4>
 	{
-		public float m00, m10, m20, m30;
-		public float m01, m11, m21, m31;
-		public float m02, m12, m22, m32;
-		public float m03, m13, m23, m33;
+		internal float m00, m10, m20, m30;
+		internal float m01, m11, m21, m31;
+		internal float m02, m12, m22, m32;
+		internal float m03, m13, m23, m33;
 
 		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
 		{
@@ -59,9 +59,7 @@ namespace UnityEngine
 		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
+		internal Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
@@ -94,7 +92,7 @@ namespace UnityEngine
 			return new Vector3(x * w, y * w, z * w);
 		}
 
-		public Vector3 MultiplyPoint3x4(Vector3 v)
+		internal Vector3 MultiplyPoint3x4(Vector3 v)
 		{
 			return new Vector3(
 				m00 * v.x + m01 * v.y + m02 * v.z + m03,
@@ -143,9 +141,8 @@ namespace UnityEngine
 			return Translate(pos) * Rotate(q) * Scale(s);
 		}
 
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
+		internal static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
 		{
 			Matrix4x4 m = identity;
 			m.m00 = 2f / (right - left);
@@ -157,7 +154,7 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+		internal static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
 			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad / 2f);
 			Matrix4x4 m = new Matrix4x4();
@@ -167,16 +164,6 @@ namespace UnityEngine
 			m.m23 = 2f * zFar * zNear / (zNear - zFar);
 			m.m32 = -1f;
 			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 r = new Matrix4x4();
-				for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i];
-				return r;
-			}
 		}
 
 		public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
@@ -214,7 +201,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isIdentity { get { return this == identity; } }
 
 		public override bool Equals(object other) { return other is Matrix4x4 && Equals((Matrix4x4)other); }
 

@@ -75,8 +75,6 @@ namespace UnityEngine
 			EngineLoop.DestroyNow(obj);
 		}
 
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -160,11 +158,6 @@ namespace UnityEngine
 			List<T> list = new List<T>();
 			foreach (Object o in EngineLoop.SceneObjectsOfType(typeof(T), false)) list.Add((T)o);
 			return list.ToArray();
-		}
-
-		public static Object[] FindObjectsOfTypeAll(Type type)
-		{
-			return new List<Object>(EngineLoop.SceneObjectsOfType(type, true)).ToArray();
 		}
 	}
 }

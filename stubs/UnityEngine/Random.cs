@@ -24,7 +24,7 @@ namespace UnityEngine
 			return s_rng.Next(min, max);
 		}
 
-		public static Vector3 insideUnitSphere
+		internal static Vector3 insideUnitSphere
 		{
 			get
 			{
@@ -54,9 +54,5 @@ namespace UnityEngine
 			}
 		}
 
-		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
-		public static Quaternion rotationUniform { get { return rotation; } }
-
-		public static Color ColorHSV() { return Color.HSVToRGB(value, value, value); }
 	}
 }

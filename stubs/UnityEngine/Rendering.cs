@@ -11,10 +11,6 @@ namespace UnityEngine
 	{
 		public static int width { get { int w; return int.TryParse(EngineLoop.Setting("screenWidth", "1280"), out w) ? w : 1280; } }
 		public static int height { get { int h; return int.TryParse(EngineLoop.Setting("screenHeight", "720"), out h) ? h : 720; } }
-		public static float dpi { get { return 96f; } }
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; }
-		public static void SetResolution(int width, int height, bool fullscreen) { }
 	}
 
 	public class Renderer : Component
@@ -25,15 +21,10 @@ namespace UnityEngine
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public bool isVisible { get { return m_enabled && gameObject.activeInHierarchy; } }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool receiveShadows { get; set; } = true;
-		public int lightmapIndex { get; set; } = -1;
-		public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
 
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
-		public Material sharedMaterial
+		internal Material sharedMaterial
 		{
 			get { return m_materials.Length > 0 ? m_materials[0] : null; }
 			set { if (m_materials.Length == 0) m_materials = new Material[1]; m_materials[0] = value; }
@@ -80,25 +71,15 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
-	}
-
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];
-		public Color32[] colors32 { get; set; } = new Color32[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
-		public int vertexCount { get { return vertices.Length; } }
 		public Bounds bounds { get; set; }
 
-		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0]; normals = new Vector3[0]; triangles = new int[0]; }
+		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
 
 		public void RecalculateBounds()
 		{
@@ -108,37 +89,31 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		public void RecalculateNormals() { }
 		public void MarkDynamic() { }
 	}
 
 	public class MeshFilter : Component
 	{
-		public Mesh sharedMesh { get; set; }
+		Mesh m_mesh;
 		public Mesh mesh
 		{
-			get { if ((object)sharedMesh == null) sharedMesh = new Mesh(); return sharedMesh; }
-			set { sharedMesh = value; }
+			get { if ((object)m_mesh == null) m_mesh = new Mesh(); return m_mesh; }
+			set { m_mesh = value; }
 		}
 	}
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
-		public float nearClipPlane { get; set; } = 0.3f;
+		internal bool orthographic = false;
+		internal float orthographicSize = 5f;
+		internal float nearClipPlane = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public int eventMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public RenderTexture targetTexture { get; set; }
-		public bool useOcclusionCulling { get; set; } = true;
-		public bool allowHDR { get; set; }
-		public DepthTextureMode depthTextureMode { get; set; }
 
 		public static Camera current { get { return main; } }
 
@@ -152,43 +127,28 @@ namespace UnityEngine
 				{
 					Camera c = (Camera)o;
 					if (!c.enabled) continue;
-					if (c.CompareTag("MainCamera")) return c;
+					if (c.gameObject.CompareTag("MainCamera")) return c;
 					if ((object)byName == null && c.name == "Main Camera") byName = c;
 				}
 				return byName;
 			}
 		}
 
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (Object o in EngineLoop.SceneObjectsOfType(typeof(Camera), false))
-					if (((Camera)o).enabled) list.Add((Camera)o);
-				return list.ToArray();
-			}
-		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
-
-		public Rect pixelRect
+		internal Rect pixelRect
 		{
 			get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); }
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { Rect r = pixelRect; return r.height == 0f ? 1f : r.width / r.height; } set { } }
 
-		public Matrix4x4 worldToCameraMatrix
+		internal Matrix4x4 worldToCameraMatrix
 		{
 			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * transform.worldToLocalMatrix; }
 		}
 
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
+		internal Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
-		public Matrix4x4 projectionMatrix
+		internal Matrix4x4 projectionMatrix
 		{
 			get
 			{
@@ -199,7 +159,6 @@ namespace UnityEngine
 				}
 				return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
 			}
-			set { }
 		}
 
 		public void CopyFrom(Camera other)
@@ -207,15 +166,12 @@ namespace UnityEngine
 			if ((object)other == null) return;
 			fieldOfView = other.fieldOfView; orthographic = other.orthographic; orthographicSize = other.orthographicSize;
 			nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; depth = other.depth;
-			cullingMask = other.cullingMask; eventMask = other.eventMask; clearFlags = other.clearFlags;
-			backgroundColor = other.backgroundColor; rect = other.rect; targetTexture = other.targetTexture;
-			useOcclusionCulling = other.useOcclusionCulling; allowHDR = other.allowHDR; depthTextureMode = other.depthTextureMode;
+			cullingMask = other.cullingMask; clearFlags = other.clearFlags;
+			backgroundColor = other.backgroundColor; rect = other.rect;
 			transform.position = other.transform.position;
 			transform.rotation = other.transform.rotation;
 		}
 
-		public void ResetProjectionMatrix() { }
-		public void ResetAspect() { }
 		public void Render() { }
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
@@ -247,7 +203,7 @@ namespace UnityEngine
 			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
 		}
 
-		public Vector3 ScreenToViewportPoint(Vector3 position)
+		internal Vector3 ScreenToViewportPoint(Vector3 position)
 		{
 			Rect r = pixelRect;
 			return new Vector3(r.width == 0f ? 0f : (position.x - r.x) / r.width, r.height == 0f ? 0f : (position.y - r.y) / r.height, position.z);
@@ -256,7 +212,7 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
-		public Ray ViewportPointToRay(Vector3 position)
+		internal Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
 			Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
@@ -266,5 +222,4 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 	}
 
-	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 }

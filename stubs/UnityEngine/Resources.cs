@@ -31,17 +31,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public static Object[] LoadAll(string path) { return AssetStore.LoadAll(path, typeof(Object)); }
-		public static Object[] LoadAll(string path, Type systemTypeInstance) { return AssetStore.LoadAll(path, systemTypeInstance); }
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			Object[] all = AssetStore.LoadAll(path, typeof(T));
-			T[] r = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
-			return r;
-		}
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			AsyncOperation op = new AsyncOperation();
@@ -107,24 +96,6 @@ namespace UnityEngine
 				return go.GetComponent(kind) ?? go.AddComponent(kind);
 			}
 			return Cached("placeholder:" + kind.Name + ":" + path, () => Placeholder(kind, path, full));
-		}
-
-		internal static Object[] LoadAll(string path, Type type)
-		{
-			path = Normalize(path);
-			string dir = Path.Combine(ResourcesDir, path);
-			List<Object> list = new List<Object>();
-			if (!Directory.Exists(dir)) return list.ToArray();
-			HashSet<string> seen = new HashSet<string>();
-			foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-			{
-				string rel = Path.GetRelativePath(ResourcesDir, f).Replace('\\', '/');
-				string noExt = rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
-				if (!seen.Add(noExt)) continue;
-				Object o = Load(noExt, type);
-				if ((object)o != null && type.IsInstanceOfType(o)) list.Add(o);
-			}
-			return list.ToArray();
 		}
 
 		static Object Cached(string key, Func<Object> make)

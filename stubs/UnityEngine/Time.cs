@@ -8,7 +8,6 @@ namespace UnityEngine
 		static readonly Stopwatch s_clock = Stopwatch.StartNew();
 		internal static int s_frameCount;
 		static float s_time, s_unscaledTime, s_deltaTime, s_unscaledDeltaTime, s_timeScale = 1f;
-		static float s_timeSinceLevelLoadStart;
 
 		internal static void Advance(float step)
 		{
@@ -19,22 +18,15 @@ namespace UnityEngine
 			s_time += s_deltaTime;
 		}
 
-		internal static void LevelLoaded() { s_timeSinceLevelLoadStart = s_time; }
-
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return s_deltaTime; } }
 		public static float smoothDeltaTime { get { return s_deltaTime; } }
 		public static float unscaledTime { get { return s_unscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
 		public static float fixedTime { get { return s_time; } }
-		public static float fixedUnscaledTime { get { return s_unscaledTime; } }
 		public static float fixedDeltaTime { get { return EngineLoop.FixedStep; } set { if (value > 0f) EngineLoop.FixedStep = value; } }
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
-		public static float timeSinceLevelLoad { get { return s_time - s_timeSinceLevelLoadStart; } }
 		public static float realtimeSinceStartup { get { return (float)s_clock.Elapsed.TotalSeconds; } }
 		public static int frameCount { get { return s_frameCount; } }
-		public static int renderedFrameCount { get { return s_frameCount; } }
-		public static int captureFramerate { get; set; }
 
 		public static float timeScale
 		{

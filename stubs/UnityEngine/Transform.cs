@@ -18,25 +18,23 @@ namespace UnityEngine
 
 		internal Transform() { }
 
-		public bool hasChanged { get; set; }
-
 		// ---- local ----
 		public Vector3 localPosition
 		{
 			get { return m_localPosition; }
-			set { m_localPosition = value; hasChanged = true; }
+			set { m_localPosition = value; }
 		}
 
 		public Quaternion localRotation
 		{
 			get { return m_localRotation; }
-			set { m_localRotation = value.Normalized(); hasChanged = true; }
+			set { m_localRotation = value.Normalized(); }
 		}
 
 		public Vector3 localScale
 		{
 			get { return m_localScale; }
-			set { m_localScale = value; hasChanged = true; }
+			set { m_localScale = value; }
 		}
 
 		public Vector3 localEulerAngles
@@ -103,22 +101,11 @@ namespace UnityEngine
 			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
-
 		public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
 		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 vector) { return localToWorldMatrix.MultiplyVector(vector); }
-		public Vector3 InverseTransformVector(Vector3 vector) { return worldToLocalMatrix.MultiplyVector(vector); }
+		internal Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
@@ -154,13 +141,6 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self) localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target) { if ((object)target != null) LookAt(target.position, Vector3.up); }
@@ -204,7 +184,6 @@ namespace UnityEngine
 				Vector3 ps = (object)newParent == null ? Vector3.one : newParent.lossyScale;
 				localScale = new Vector3(ps.x == 0 ? ws.x : ws.x / ps.x, ps.y == 0 ? ws.y : ws.y / ps.y, ps.z == 0 ? ws.z : ws.z / ps.z);
 			}
-			hasChanged = true;
 			bool nowActive = m_gameObject.activeInHierarchy;
 			if (wasActive != nowActive)
 			{
@@ -260,18 +239,6 @@ namespace UnityEngine
 		[Obsolete("use Find")]
 		public Transform FindChild(string name) { return Find(name); }
 
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_children.ToArray()) c.SetParent(null, true);
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; (object)t != null; t = t.m_parent)
-				if ((object)t == (object)parent) return true;
-			return false;
-		}
-
 		public int GetSiblingIndex()
 		{
 			if ((object)m_parent != null) return m_parent.m_children.IndexOf(this);
@@ -287,9 +254,6 @@ namespace UnityEngine
 			if (index > list.Count) index = list.Count;
 			list.Insert(index, this);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 

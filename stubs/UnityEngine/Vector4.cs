@@ -6,7 +6,7 @@ namespace UnityEngine
 	[Serializable]
 	public struct Vector4 : IEquatable<Vector4>
 	{
-		public const float kEpsilon = 1E-05f;
+		internal const float kEpsilon = 1E-05f;
 		public float x, y, z, w;
 
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }

@@ -9,42 +9,20 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
+	/// <summary>Form fields, posted url-encoded as Unity does for a form without binary data.</summary>
 	public class WWWForm
 	{
-		readonly List<KeyValuePair<string, byte[]>> m_fields = new List<KeyValuePair<string, byte[]>>();
-		readonly List<string> m_fileNames = new List<string>();
-		readonly List<string> m_types = new List<string>();
-		readonly string m_boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N").Substring(0, 16);
-		bool m_multipart;
+		readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
 
-		public void AddField(string fieldName, string value) { AddField(fieldName, value, Encoding.UTF8); }
-
-		public void AddField(string fieldName, string value, Encoding e)
-		{
-			m_fields.Add(new KeyValuePair<string, byte[]>(fieldName, e.GetBytes(value ?? "")));
-			m_fileNames.Add(null);
-			m_types.Add("text/plain; charset=\"" + e.WebName + "\"");
-		}
-
+		public void AddField(string fieldName, string value) { m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			m_multipart = true;
-			m_fields.Add(new KeyValuePair<string, byte[]>(fieldName, contents ?? new byte[0]));
-			m_fileNames.Add(fileName ?? fieldName + ".dat");
-			m_types.Add(mimeType ?? "application/octet-stream");
-		}
 
 		public Dictionary<string, string> headers
 		{
 			get
 			{
 				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = m_multipart ? "multipart/form-data; boundary=\"" + m_boundary + "\"" : "application/x-www-form-urlencoded";
+				h["Content-Type"] = "application/x-www-form-urlencoded";
 				return h;
 			}
 		}
@@ -53,33 +31,13 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_multipart)
-				{
-					StringBuilder sb = new StringBuilder();
-					for (int i = 0; i < m_fields.Count; i++)
-					{
-						if (i > 0) sb.Append('&');
-						sb.Append(Uri.EscapeDataString(m_fields[i].Key)).Append('=').Append(Uri.EscapeDataString(Encoding.UTF8.GetString(m_fields[i].Value)));
-					}
-					return Encoding.UTF8.GetBytes(sb.ToString());
-				}
-				MemoryStream ms = new MemoryStream();
+				StringBuilder sb = new StringBuilder();
 				for (int i = 0; i < m_fields.Count; i++)
 				{
-					StringBuilder part = new StringBuilder();
-					part.Append("--").Append(m_boundary).Append("\r\n");
-					part.Append("Content-Type: ").Append(m_types[i]).Append("\r\n");
-					part.Append("Content-disposition: form-data; name=\"").Append(m_fields[i].Key).Append('"');
-					if (m_fileNames[i] != null) part.Append("; filename=\"").Append(m_fileNames[i]).Append('"');
-					part.Append("\r\n\r\n");
-					byte[] head = Encoding.UTF8.GetBytes(part.ToString());
-					ms.Write(head, 0, head.Length);
-					ms.Write(m_fields[i].Value, 0, m_fields[i].Value.Length);
-					ms.Write(new byte[] { 13, 10 }, 0, 2);
+					if (i > 0) sb.Append('&');
+					sb.Append(Uri.EscapeDataString(m_fields[i].Key)).Append('=').Append(Uri.EscapeDataString(m_fields[i].Value));
 				}
-				byte[] end = Encoding.UTF8.GetBytes("--" + m_boundary + "--\r\n");
-				ms.Write(end, 0, end.Length);
-				return ms.ToArray();
+				return Encoding.UTF8.GetBytes(sb.ToString());
 			}
 		}
 	}
@@ -92,7 +50,6 @@ namespace UnityEngine
 		volatile bool m_done;
 		string m_error;
 		byte[] m_bytes = new byte[0];
-		Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
 		Texture2D m_texture;
 		AssetBundle m_bundle;
 
@@ -136,11 +93,6 @@ namespace UnityEngine
 				}
 				using (HttpResponseMessage resp = await s_client.SendAsync(req).ConfigureAwait(false))
 				{
-					Dictionary<string, string> rh = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-					rh["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-					foreach (var h in resp.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					foreach (var h in resp.Content.Headers) rh[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					m_responseHeaders = rh;
 					m_bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 					if (!resp.IsSuccessStatusCode) m_error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 				}
@@ -154,11 +106,8 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_done; } }
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
-		public int bytesDownloaded { get { return m_done ? m_bytes.Length : 0; } }
 		public string url { get { return m_url; } }
 		public string error { get { return m_done ? m_error : null; } }
-		public Dictionary<string, string> responseHeaders { get { return m_done ? m_responseHeaders : new Dictionary<string, string>(); } }
 
 		void Check()
 		{
@@ -193,13 +142,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Texture2D textureNonReadable { get { return texture; } }
-
-		public void LoadImageIntoTexture(Texture2D tex)
-		{
-			Check();
-			if ((object)tex != null) tex.LoadImage(m_bytes);
-		}
 
 		public AssetBundle assetBundle
 		{
@@ -211,31 +153,7 @@ namespace UnityEngine
 			}
 		}
 
-		public AudioClip GetAudioClip(bool threeD) { AudioClip c = AudioClip.Create(Path.GetFileNameWithoutExtension(m_url), 0, 1, 44100, false); return c; }
-		public AudioClip audioClip { get { return GetAudioClip(false); } }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
-
-		public static string EscapeURL(string s) { return EscapeURL(s, Encoding.UTF8); }
-
-		public static string EscapeURL(string s, Encoding e)
-		{
-			if (s == null) return null;
-			if (s.Length == 0) return "";
-			StringBuilder sb = new StringBuilder();
-			foreach (byte b in e.GetBytes(s))
-			{
-				char c = (char)b;
-				if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '-' || c == '_' || c == '.' || c == '*') sb.Append(c);
-				else if (c == ' ') sb.Append('+');
-				else sb.Append('%').Append(b.ToString("x2"));
-			}
-			return sb.ToString();
-		}
-
-		public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
-		public static string UnEscapeURL(string s, Encoding e) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
 
 		public void Dispose() { m_texture = null; m_bundle = null; }
 	}
