@@ -174,6 +174,9 @@ namespace UnityEngine
 			return true;
 		}
 
+		/// <summary>Nothing blends here: the queued clip plays at once.</summary>
+		public AnimationState CrossFadeQueued(string animation) { Play(animation); return State(animation); }
+
 		public void Stop() { foreach (AnimationState s in m_states) s.enabled = false; }
 		public void Stop(string name) { AnimationState s = State(name); if (s != null) s.enabled = false; }
 

@@ -53,7 +53,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			object r = Messages.CallWithArg(this, methodName, value);
+			object r = MessageCalls.CallWithArg(this, methodName, value);
 			IEnumerator e = r as IEnumerator;
 			if (e == null)
 			{

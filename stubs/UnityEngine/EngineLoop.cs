@@ -77,7 +77,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (!mb.m_destroyed && !mb.m_gameObject.m_isAsset && mb.m_gameObject.activeInHierarchy)
-					Messages.Send(mb, methodName, value, true);
+					MessageCalls.Send(mb, methodName, value, true);
 		}
 
 		/// <summary>Runs frames until cond() is true or maxFrames have run; returns cond().</summary>
@@ -191,19 +191,19 @@ namespace UnityEngine
 		{
 			if (mb.m_awoken) return;
 			mb.m_awoken = true;
-			Messages.Call(mb, "Awake");
+			MessageCalls.Call(mb, "Awake");
 		}
 
 		static void Enable(MonoBehaviour mb)
 		{
 			mb.m_enableCalled = true;
-			Messages.Call(mb, "OnEnable");
+			MessageCalls.Call(mb, "OnEnable");
 		}
 
 		static void Disable(MonoBehaviour mb)
 		{
 			mb.m_enableCalled = false;
-			Messages.Call(mb, "OnDisable");
+			MessageCalls.Call(mb, "OnDisable");
 		}
 
 		// go has just become active in the hierarchy: Awake/OnEnable through its active subtree
@@ -273,7 +273,7 @@ namespace UnityEngine
 			if ((object)mb != null)
 			{
 				if (mb.m_enableCalled) Disable(mb);
-				if (mb.m_awoken && !mb.m_destroyed) Messages.Call(mb, "OnDestroy");
+				if (mb.m_awoken && !mb.m_destroyed) MessageCalls.Call(mb, "OnDestroy");
 				StopCoroutines(mb, co => true);
 				CancelInvoke(mb, null);
 				s_needCompact = true;
@@ -456,7 +456,7 @@ namespace UnityEngine
 				if (i.repeat > 0f) i.time += i.repeat;
 				else s_invokes.Remove(i);
 				if (!i.owner.m_gameObject.activeInHierarchy && i.repeat > 0f) continue;
-				Messages.Call(i.owner, i.method);
+				MessageCalls.Call(i.owner, i.method);
 			}
 		}
 
@@ -479,7 +479,7 @@ namespace UnityEngine
 				MonoBehaviour mb = s_behaviours[i];
 				if (mb.m_started || mb.m_destroyed || !mb.m_awoken || !mb.isActiveAndEnabled || mb.m_gameObject.m_isAsset) continue;
 				mb.m_started = true;
-				object r = Messages.Call(mb, "Start");
+				object r = MessageCalls.Call(mb, "Start");
 				IEnumerator e = r as IEnumerator;
 				if (e != null && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) StartCoroutine(mb, e, "Start");
 			}
@@ -507,7 +507,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in all)
 			{
 				if (mb.m_destroyed || (startedOnly && !mb.m_started) || !mb.isActiveAndEnabled || mb.m_gameObject.m_isAsset) continue;
-				Messages.Call(mb, message);
+				MessageCalls.Call(mb, message);
 			}
 		}
 

@@ -236,7 +236,7 @@ namespace UnityEngine
 			foreach (Component c in m_components.ToArray())
 			{
 				if (c.m_destroyed) continue;
-				if (Messages.Send(c, methodName, value, true)) received = true;
+				if (MessageCalls.Send(c, methodName, value, true)) received = true;
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");

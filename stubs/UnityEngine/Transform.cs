@@ -197,7 +197,7 @@ namespace UnityEngine
 					m_parent = np;
 				}
 			}
-			Messages.Broadcast(this, "OnTransformParentChanged");
+			MessageCalls.Broadcast(this, "OnTransformParentChanged");
 		}
 
 		public Transform root

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	internal static class Messages
+	internal static class MessageCalls
 	{
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> s_cache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
