@@ -21,8 +21,10 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
+		// as in Unity, logMessageReceived hears the main thread only
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
+			if (!EngineLoop.OnMainThread) return;
 			LogCallback h = logMessageReceived;
 			try
 			{

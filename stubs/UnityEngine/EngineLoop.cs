@@ -465,10 +465,19 @@ namespace UnityEngine
 
 		internal static void RequestSceneLoad(string name) { s_pendingScene = name; }
 
+		static int s_mainThread = -1;
+
+		// the thread that runs the frames (or, before the first frame, any thread)
+		internal static bool OnMainThread
+		{
+			get { return s_mainThread < 0 || s_mainThread == System.Threading.Thread.CurrentThread.ManagedThreadId; }
+		}
+
 		/// <summary>Runs one frame: FixedUpdate, Start, Update, coroutines and Invokes, LateUpdate,
 		/// end-of-frame coroutines, the destroy queue and a pending scene load.</summary>
 		public static void RunFrame()
 		{
+			s_mainThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
 			Time.Advance(FixedStep);
 
 			CallAll("FixedUpdate", true);
