@@ -255,7 +255,6 @@ public class UIScrollView : MonoBehaviour
 	}
 
 	/// <summary>Puts the content back at its start (by contentPivot).</summary>
-	[ContextMenu("Reset Clipping Position")]
 	public void ResetPosition()
 	{
 		if (NGUITools.GetActive(this))
