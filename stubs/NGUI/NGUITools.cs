@@ -159,6 +159,11 @@ public static class NGUITools
 		return go != null ? go.GetComponent<T>() : null;
 	}
 
+	public static T GetComponent<T>(Component comp) where T : Component
+	{
+		return comp != null ? comp.GetComponent<T>() : null;
+	}
+
 	public static T GetComponent<T>(Transform trans, string path) where T : Component
 	{
 		return FindChildComponent<T>(trans, path);

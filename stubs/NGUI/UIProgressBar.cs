@@ -1,6 +1,8 @@
 // Stand-in for NGUI's UIProgressBar: a value from 0 to 1 shown by the foreground widget (its
 // fill amount when it is a filled sprite, else its drawn region); a change runs onChange with
-// UIProgressBar.current set.
+// UIProgressBar.current set. Views cannot hold references: an unset foreground is the child
+// widget named Foreground (else the first child widget), an unset background the bar's own
+// widget or its child named Background.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -99,6 +101,41 @@ public class UIProgressBar : UIWidgetContainer
 	protected bool isHorizontal { get { return mFill == FillDirection.LeftToRight || mFill == FillDirection.RightToLeft; } }
 
 	protected bool isInverted { get { return mFill == FillDirection.RightToLeft || mFill == FillDirection.TopToBottom; } }
+
+	protected virtual void Awake()
+	{
+		Transform t = cachedTransform;
+		if (mFG == null)
+		{
+			Transform fg = FindChild(t, "Foreground");
+			if (fg != null) mFG = fg.GetComponent<UIWidget>();
+			for (int i = 0; mFG == null && i < t.childCount; ++i)
+			{
+				Transform child = t.GetChild(i);
+				if (!string.Equals(child.name, "Background", System.StringComparison.OrdinalIgnoreCase) && !string.Equals(child.name, "Thumb", System.StringComparison.OrdinalIgnoreCase))
+					mFG = child.GetComponent<UIWidget>();
+			}
+		}
+		if (mBG == null)
+		{
+			mBG = GetComponent<UIWidget>();
+			if (mBG == null)
+			{
+				Transform bg = FindChild(t, "Background");
+				if (bg != null) mBG = bg.GetComponent<UIWidget>();
+			}
+		}
+	}
+
+	static Transform FindChild(Transform t, string name)
+	{
+		for (int i = 0; i < t.childCount; ++i)
+		{
+			Transform child = t.GetChild(i);
+			if (string.Equals(child.name, name, System.StringComparison.OrdinalIgnoreCase)) return child;
+		}
+		return null;
+	}
 
 	protected virtual void Start()
 	{

@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UIToggle: a check box or, with a group, one of a set of radio buttons.
 // A click flips it; a change shows or hides the active sprite and runs onChange with
-// UIToggle.current set.
+// UIToggle.current set. Views cannot hold references: an unset active sprite is the child
+// widget named Checkmark, Select, Selected or Check (the names the prefabs use).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -53,6 +54,28 @@ public class UIToggle : UIWidgetContainer
 			if (toggle != null && toggle.group == group && toggle.mIsActive) return toggle;
 		}
 		return null;
+	}
+
+	static readonly string[] s_activeSpriteNames = { "Checkmark", "Select", "Selected", "Check" };
+
+	protected virtual void Awake()
+	{
+		if (activeSprite == null)
+		{
+			Transform t = transform;
+			for (int n = 0; n < s_activeSpriteNames.Length && activeSprite == null; ++n)
+			{
+				for (int i = 0; i < t.childCount; ++i)
+				{
+					Transform child = t.GetChild(i);
+					if (string.Equals(child.name, s_activeSpriteNames[n], System.StringComparison.OrdinalIgnoreCase))
+					{
+						activeSprite = child.GetComponent<UIWidget>();
+						if (activeSprite != null) break;
+					}
+				}
+			}
+		}
 	}
 
 	protected virtual void OnEnable() { if (!list.Contains(this)) list.Add(this); }
