@@ -30,7 +30,7 @@ public class SpringPosition : MonoBehaviour
 	protected virtual void Update()
 	{
 		if (mTrans == null) mTrans = transform;
-		float delta = Time.deltaTime;
+		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		if (worldSpace)
 		{
 			if (mThreshold == 0f) mThreshold = (target - mTrans.position).sqrMagnitude * 0.001f;

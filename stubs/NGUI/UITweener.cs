@@ -66,8 +66,8 @@ public abstract class UITweener : MonoBehaviour
 
 	protected virtual void Update()
 	{
-		float delta = Time.deltaTime;
-		float time = Time.time;
+		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
 
 		if (!mStarted)
 		{

@@ -278,6 +278,7 @@ public class UIWidget : UIRect
 			mMoved = true;
 			if (autoResizeBoxCollider) ResizeCollider();
 			MarkAsChanged();
+			if (onChange != null && mStarted) onChange();
 		}
 	}
 
@@ -314,11 +315,7 @@ public class UIWidget : UIRect
 		box.size = new Vector3(x1 - x0, y1 - y0, box.size.z);
 	}
 
-	public virtual void MarkAsChanged()
-	{
-		mChanged = true;
-		if (onChange != null && mStarted) onChange();
-	}
+	public virtual void MarkAsChanged() { mChanged = true; }
 
 	public void SetDirty() { MarkAsChanged(); }
 
