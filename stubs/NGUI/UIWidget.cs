@@ -32,7 +32,6 @@ public class UIWidget : UIRect
 
 	protected Vector4 mDrawRegion = new Vector4(0f, 0f, 1f, 1f);
 	protected bool mMoved = false;
-	Vector3[] mCorners = new Vector3[4];
 
 	public Vector4 drawRegion
 	{
@@ -161,11 +160,7 @@ public class UIWidget : UIRect
 			float y0 = -offset.y * mHeight;
 			float x1 = x0 + mWidth;
 			float y1 = y0 + mHeight;
-			mCorners[0] = new Vector3(x0, y0);
-			mCorners[1] = new Vector3(x0, y1);
-			mCorners[2] = new Vector3(x1, y1);
-			mCorners[3] = new Vector3(x1, y0);
-			return mCorners;
+			return new Vector3[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
 		}
 	}
 
