@@ -137,7 +137,7 @@ public static class PlatformInterface
 			if (t.IsFaulted || t.IsCanceled || string.IsNullOrEmpty(t.Result))
 			{
 				string why = t.Exception != null ? t.Exception.GetBaseException().Message : "empty answer";
-				Post(() =>
+				s_pending.Enqueue(() =>
 				{
 					Log("GetServerList failed: " + why);
 					Call(callback_onGetServerListFail, "");
@@ -146,9 +146,11 @@ public static class PlatformInterface
 			else
 			{
 				string text = t.Result;
-				Post(() => Call(callback_onGetServerListSuccess, text));
+				s_pending.Enqueue(() => Call(callback_onGetServerListSuccess, text));
 			}
 		});
+		// The answer arrives on a worker thread: it only queues, the pump (made here, on the
+		// main thread) runs it.
 		EnsurePump();
 	}
 
