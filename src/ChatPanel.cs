@@ -877,13 +877,13 @@ public class ChatPanel : UIScene
         {
             nameLabel.text = msg._info.m_senderName;
             lvLabel.text = msg._info.m_senderLevel.ToString();
-            chanSpr.GetChatChannel(msg._channel);
+            UIResourPath.GetChatChannel(chanSpr, msg._channel);
             OnPicDownloadHandler(msg._info, headPic, headTexture);
         }
         else
         {
             nameLabel.text = TextManager.GetText_S(TextDef.chat_system_name);
-            chanSpr.GetChatChannel(msg._channel);
+            UIResourPath.GetChatChannel(chanSpr, msg._channel);
             headPic.gameObject.SetActive(true);
             headTexture.gameObject.SetActive(false);
             headPic.spriteName = "System";
@@ -1108,7 +1108,7 @@ public class ChatPanel : UIScene
             }
             // Chat Channel Spr
             UISprite chanSpr = useNode.Find("Sprite").GetComponent<UISprite>();
-            chanSpr.GetChatChannel(msg._channel);
+            UIResourPath.GetChatChannel(chanSpr, msg._channel);
 
             UILabel time = useNode.Find("Time").GetComponent<UILabel>();
 
