@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class ActivityNum : SerializeAble
     {
-        public byte m_claimNum;
+        public uint m_claimNum;
 
         public int m_id;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_claimNum);
+            MessageSerializer.Write_UInt32(writer, m_claimNum);
             MessageSerializer.Write_Int32(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_claimNum = MessageSerializer.Read_Byte(reader);
+            m_claimNum = MessageSerializer.Read_UInt32(reader);
             m_id = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class ActivitySuccessItem : SerializeAble
     {
+        public int m_itemID;
+
+        public int m_num;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_num);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_num = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,11 +7,17 @@ namespace Network.Messages
 {
     public class AngelInvestmentData : SerializeAble
     {
+        public int m_id;
+
+        public bool m_isCanGet;
+
         public int m_leftNumber;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Boolean(writer, m_isCanGet);
             MessageSerializer.Write_Int32(writer, m_leftNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -19,6 +25,8 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_isCanGet = MessageSerializer.Read_Boolean(reader);
             m_leftNumber = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class AttackResultList : SerializeAble
     {
+        public int m_type;
+
+        public int m_value;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_type);
+            MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_type = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class BadgeInfo : SerializeAble
     {
+        public List<int> m_itemList = new List<int>();
+
+        public int m_mapID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_itemList);
+            MessageSerializer.Write_Int32(writer, m_mapID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemList = MessageSerializer.ReadList_Int32(reader);
+            m_mapID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

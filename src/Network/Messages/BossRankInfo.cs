@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class BossRankInfo : SerializeAble
     {
+        public int m_hurt;
+
+        public int m_name;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_hurt);
+            MessageSerializer.Write_Int32(writer, m_name);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_hurt = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

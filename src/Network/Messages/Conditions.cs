@@ -7,19 +7,23 @@ namespace Network.Messages
 {
     public class Conditions : SerializeAble
     {
-        public int m_cluesID;
+        public uint m_cluesID;
+
+        public bool m_condComplete;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_cluesID);
+            MessageSerializer.Write_UInt32(writer, m_cluesID);
+            MessageSerializer.Write_Boolean(writer, m_condComplete);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_cluesID = MessageSerializer.Read_Int32(reader);
+            m_cluesID = MessageSerializer.Read_UInt32(reader);
+            m_condComplete = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class CopyMapDropItem : SerializeAble
     {
+        public bool m_isBind;
+
+        public int m_itemID;
+
+        public int m_itemUID;
+
+        public int m_number;
+
+        public int m_quality;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isBind);
+            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_itemUID);
+            MessageSerializer.Write_Int32(writer, m_number);
+            MessageSerializer.Write_Int32(writer, m_quality);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isBind = MessageSerializer.Read_Boolean(reader);
+            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_itemUID = MessageSerializer.Read_Int32(reader);
+            m_number = MessageSerializer.Read_Int32(reader);
+            m_quality = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,43 @@ namespace Network.Messages
 {
     public class CrosArenaBattleHighRank : SerializeAble
     {
+        public int m_arenaVal;
+
+        public int m_career;
+
+        public int m_force;
+
+        public int m_name;
+
+        public ulong m_roleID;
+
+        public int m_servername;
+
+        public ulong m_time;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_arenaVal);
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_force);
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_servername);
+            MessageSerializer.Write_UInt64(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_arenaVal = MessageSerializer.Read_Int32(reader);
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_force = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_servername = MessageSerializer.Read_Int32(reader);
+            m_time = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class FashionInfo : SerializeAble
     {
+        public int m_fashionID;
+
+        public uint m_time;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_fashionID);
+            MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_fashionID = MessageSerializer.Read_Int32(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

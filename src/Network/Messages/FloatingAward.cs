@@ -7,11 +7,14 @@ namespace Network.Messages
 {
     public class FloatingAward : SerializeAble
     {
+        public bool m_isGeted;
+
         public int m_pieceID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isGeted);
             MessageSerializer.Write_Int32(writer, m_pieceID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -19,6 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isGeted = MessageSerializer.Read_Boolean(reader);
             m_pieceID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2ForLook_Ack;
 
-        public int m_id;
+        public ulong m_id;
 
         public int m_isGiveLike;
 
         public int m_level;
 
-        public int m_like;
+        public uint m_like;
 
         public int m_name;
 
@@ -36,10 +36,10 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_UInt64(writer, m_id);
             MessageSerializer.Write_Int32(writer, m_isGiveLike);
             MessageSerializer.Write_Int32(writer, m_level);
-            MessageSerializer.Write_Int32(writer, m_like);
+            MessageSerializer.Write_UInt32(writer, m_like);
             MessageSerializer.Write_Int32(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_relation);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -48,10 +48,10 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_id = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt64(reader);
             m_isGiveLike = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
-            m_like = MessageSerializer.Read_Int32(reader);
+            m_like = MessageSerializer.Read_UInt32(reader);
             m_name = MessageSerializer.Read_Int32(reader);
             m_relation = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

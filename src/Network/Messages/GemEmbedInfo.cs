@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class GemEmbedInfo : SerializeAble
     {
+        public int m_gemID;
+
+        public int m_slot;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_gemID);
+            MessageSerializer.Write_Int32(writer, m_slot);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_gemID = MessageSerializer.Read_Int32(reader);
+            m_slot = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

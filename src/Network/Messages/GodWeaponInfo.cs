@@ -7,15 +7,27 @@ namespace Network.Messages
 {
     public class GodWeaponInfo : SerializeAble
     {
+        public int m_skillLevel;
+
+        public int m_weaponID;
+
+        public int m_weaponLevel;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_skillLevel);
+            MessageSerializer.Write_Int32(writer, m_weaponID);
+            MessageSerializer.Write_Int32(writer, m_weaponLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_skillLevel = MessageSerializer.Read_Int32(reader);
+            m_weaponID = MessageSerializer.Read_Int32(reader);
+            m_weaponLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

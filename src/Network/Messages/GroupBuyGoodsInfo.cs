@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public ulong m_buy_count;
 
+        public int m_collect_num;
+
         public int m_id;
 
         public int m_item1_id;
@@ -55,6 +57,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_buy_count);
+            MessageSerializer.Write_Int32(writer, m_collect_num);
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.Write_Int32(writer, m_item1_id);
             MessageSerializer.Write_Int32(writer, m_item1_num);
@@ -83,6 +86,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_buy_count = MessageSerializer.Read_UInt64(reader);
+            m_collect_num = MessageSerializer.Read_Int32(reader);
             m_id = MessageSerializer.Read_Int32(reader);
             m_item1_id = MessageSerializer.Read_Int32(reader);
             m_item1_num = MessageSerializer.Read_Int32(reader);

@@ -7,15 +7,39 @@ namespace Network.Messages
 {
     public class GuildBattleInfo : SerializeAble
     {
+        public int m_denoter;
+
+        public int m_fightForce;
+
+        public int m_guildID;
+
+        public int m_guildLevel;
+
+        public int m_guildName;
+
+        public int m_leaderName;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_denoter);
+            MessageSerializer.Write_Int32(writer, m_fightForce);
+            MessageSerializer.Write_Int32(writer, m_guildID);
+            MessageSerializer.Write_Int32(writer, m_guildLevel);
+            MessageSerializer.Write_Int32(writer, m_guildName);
+            MessageSerializer.Write_Int32(writer, m_leaderName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_denoter = MessageSerializer.Read_Int32(reader);
+            m_fightForce = MessageSerializer.Read_Int32(reader);
+            m_guildID = MessageSerializer.Read_Int32(reader);
+            m_guildLevel = MessageSerializer.Read_Int32(reader);
+            m_guildName = MessageSerializer.Read_Int32(reader);
+            m_leaderName = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

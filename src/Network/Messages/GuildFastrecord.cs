@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class GuildFastrecord : SerializeAble
     {
+        public int m_guildname;
+
+        public ulong m_useTime;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_guildname);
+            MessageSerializer.Write_UInt64(writer, m_useTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_guildname = MessageSerializer.Read_Int32(reader);
+            m_useTime = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,47 @@ namespace Network.Messages
 {
     public class HomeVisit : SerializeAble
     {
+        public int m_career;
+
+        public int m_closeness;
+
+        public int m_head;
+
+        public bool m_isdecorate;
+
+        public int m_race;
+
+        public ulong m_roleID;
+
+        public int m_roleName;
+
+        public int m_sex;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_closeness);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Boolean(writer, m_isdecorate);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_roleName);
+            MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_closeness = MessageSerializer.Read_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_isdecorate = MessageSerializer.Read_Boolean(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_roleName = MessageSerializer.Read_Int32(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,67 @@ namespace Network.Messages
 {
     public class LBSRole : SerializeAble
     {
+        public int m_career;
+
+        public int m_dist;
+
+        public List<int> m_face = new List<int>();
+
+        public int m_head;
+
+        public ulong m_id;
+
+        public int m_lat;
+
+        public int m_level;
+
+        public int m_lng;
+
+        public int m_maxForceAll;
+
+        public int m_name;
+
+        public int m_race;
+
+        public int m_server;
+
+        public int m_sex;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_dist);
+            MessageSerializer.WriteList_Int32(writer, m_face);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_UInt64(writer, m_id);
+            MessageSerializer.Write_Int32(writer, m_lat);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_lng);
+            MessageSerializer.Write_Int32(writer, m_maxForceAll);
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_Int32(writer, m_server);
+            MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_dist = MessageSerializer.Read_Int32(reader);
+            m_face = MessageSerializer.ReadList_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt64(reader);
+            m_lat = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_lng = MessageSerializer.Read_Int32(reader);
+            m_maxForceAll = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_server = MessageSerializer.Read_Int32(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

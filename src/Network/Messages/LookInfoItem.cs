@@ -7,15 +7,39 @@ namespace Network.Messages
 {
     public class LookInfoItem : SerializeAble
     {
+        public int m_itemid;
+
+        public int m_quality;
+
+        public uint m_sortid;
+
+        public byte m_type;
+
+        public int m_useLevel;
+
+        public uint m_value;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_itemid);
+            MessageSerializer.Write_Int32(writer, m_quality);
+            MessageSerializer.Write_UInt32(writer, m_sortid);
+            MessageSerializer.Write_Byte(writer, m_type);
+            MessageSerializer.Write_Int32(writer, m_useLevel);
+            MessageSerializer.Write_UInt32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemid = MessageSerializer.Read_Int32(reader);
+            m_quality = MessageSerializer.Read_Int32(reader);
+            m_sortid = MessageSerializer.Read_UInt32(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
+            m_useLevel = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,43 @@ namespace Network.Messages
 {
     public class LookInfoMonster : SerializeAble
     {
+        public int m_code;
+
+        public int m_id;
+
+        public int m_name;
+
+        public int m_type;
+
+        public int m_usercode;
+
+        public int m_x;
+
+        public int m_y;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_type);
+            MessageSerializer.Write_Int32(writer, m_usercode);
+            MessageSerializer.Write_Int32(writer, m_x);
+            MessageSerializer.Write_Int32(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_Int32(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
+            m_usercode = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Int32(reader);
+            m_y = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

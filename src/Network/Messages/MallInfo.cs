@@ -7,15 +7,63 @@ namespace Network.Messages
 {
     public class MallInfo : SerializeAble
     {
+        public int m_bind_gold;
+
+        public int m_buyNumDefalut;
+
+        public uint m_db_id;
+
+        public int m_gold;
+
+        public float m_itemid;
+
+        public int m_leftcount;
+
+        public int m_leftcountMax;
+
+        public int m_lefttime;
+
+        public int m_limitType;
+
+        public int m_mainmenu;
+
+        public int m_rebate;
+
+        public int m_sortNumber;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_bind_gold);
+            MessageSerializer.Write_Int32(writer, m_buyNumDefalut);
+            MessageSerializer.Write_UInt32(writer, m_db_id);
+            MessageSerializer.Write_Int32(writer, m_gold);
+            MessageSerializer.Write_Single(writer, m_itemid);
+            MessageSerializer.Write_Int32(writer, m_leftcount);
+            MessageSerializer.Write_Int32(writer, m_leftcountMax);
+            MessageSerializer.Write_Int32(writer, m_lefttime);
+            MessageSerializer.Write_Int32(writer, m_limitType);
+            MessageSerializer.Write_Int32(writer, m_mainmenu);
+            MessageSerializer.Write_Int32(writer, m_rebate);
+            MessageSerializer.Write_Int32(writer, m_sortNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_bind_gold = MessageSerializer.Read_Int32(reader);
+            m_buyNumDefalut = MessageSerializer.Read_Int32(reader);
+            m_db_id = MessageSerializer.Read_UInt32(reader);
+            m_gold = MessageSerializer.Read_Int32(reader);
+            m_itemid = MessageSerializer.Read_Single(reader);
+            m_leftcount = MessageSerializer.Read_Int32(reader);
+            m_leftcountMax = MessageSerializer.Read_Int32(reader);
+            m_lefttime = MessageSerializer.Read_Int32(reader);
+            m_limitType = MessageSerializer.Read_Int32(reader);
+            m_mainmenu = MessageSerializer.Read_Int32(reader);
+            m_rebate = MessageSerializer.Read_Int32(reader);
+            m_sortNumber = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,13 +9,16 @@ namespace Network.Messages
     {
         public int m_inStates;
 
-        public int m_lineID;
+        public uint m_lineID;
+
+        public int m_number;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_inStates);
-            MessageSerializer.Write_Int32(writer, m_lineID);
+            MessageSerializer.Write_UInt32(writer, m_lineID);
+            MessageSerializer.Write_Int32(writer, m_number);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +26,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_inStates = MessageSerializer.Read_Int32(reader);
-            m_lineID = MessageSerializer.Read_Int32(reader);
+            m_lineID = MessageSerializer.Read_UInt32(reader);
+            m_number = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -50,10 +50,6 @@ namespace Network.Messages
         public static void Write_BadgeInfo(BinaryWriter writer, BadgeInfo value) { Write_Struct(writer, value); }
         public static List<BadgeInfo> ReadList_BadgeInfo(BinaryReader reader) { return ReadList_Struct<BadgeInfo>(reader); }
         public static void WriteList_BadgeInfo(BinaryWriter writer, List<BadgeInfo> list) { WriteList_Struct(writer, list); }
-        public static BaseInfo Read_BaseInfo(BinaryReader reader) { return Read_Struct<BaseInfo>(reader); }
-        public static void Write_BaseInfo(BinaryWriter writer, BaseInfo value) { Write_Struct(writer, value); }
-        public static List<BaseInfo> ReadList_BaseInfo(BinaryReader reader) { return ReadList_Struct<BaseInfo>(reader); }
-        public static void WriteList_BaseInfo(BinaryWriter writer, List<BaseInfo> list) { WriteList_Struct(writer, list); }
         public static BaseProp Read_BaseProp(BinaryReader reader) { return Read_Struct<BaseProp>(reader); }
         public static void Write_BaseProp(BinaryWriter writer, BaseProp value) { Write_Struct(writer, value); }
         public static List<BaseProp> ReadList_BaseProp(BinaryReader reader) { return ReadList_Struct<BaseProp>(reader); }
@@ -282,6 +278,10 @@ namespace Network.Messages
         public static void Write_LifeSkillInfo(BinaryWriter writer, LifeSkillInfo value) { Write_Struct(writer, value); }
         public static List<LifeSkillInfo> ReadList_LifeSkillInfo(BinaryReader reader) { return ReadList_Struct<LifeSkillInfo>(reader); }
         public static void WriteList_LifeSkillInfo(BinaryWriter writer, List<LifeSkillInfo> list) { WriteList_Struct(writer, list); }
+        public static ListReward Read_ListReward(BinaryReader reader) { return Read_Struct<ListReward>(reader); }
+        public static void Write_ListReward(BinaryWriter writer, ListReward value) { Write_Struct(writer, value); }
+        public static List<ListReward> ReadList_ListReward(BinaryReader reader) { return ReadList_Struct<ListReward>(reader); }
+        public static void WriteList_ListReward(BinaryWriter writer, List<ListReward> list) { WriteList_Struct(writer, list); }
         public static LookFashionData Read_LookFashionData(BinaryReader reader) { return Read_Struct<LookFashionData>(reader); }
         public static void Write_LookFashionData(BinaryWriter writer, LookFashionData value) { Write_Struct(writer, value); }
         public static List<LookFashionData> ReadList_LookFashionData(BinaryReader reader) { return ReadList_Struct<LookFashionData>(reader); }
@@ -330,6 +330,10 @@ namespace Network.Messages
         public static void Write_MoneyChanges(BinaryWriter writer, MoneyChanges value) { Write_Struct(writer, value); }
         public static List<MoneyChanges> ReadList_MoneyChanges(BinaryReader reader) { return ReadList_Struct<MoneyChanges>(reader); }
         public static void WriteList_MoneyChanges(BinaryWriter writer, List<MoneyChanges> list) { WriteList_Struct(writer, list); }
+        public static MoneyInit Read_MoneyInit(BinaryReader reader) { return Read_Struct<MoneyInit>(reader); }
+        public static void Write_MoneyInit(BinaryWriter writer, MoneyInit value) { Write_Struct(writer, value); }
+        public static List<MoneyInit> ReadList_MoneyInit(BinaryReader reader) { return ReadList_Struct<MoneyInit>(reader); }
+        public static void WriteList_MoneyInit(BinaryWriter writer, List<MoneyInit> list) { WriteList_Struct(writer, list); }
         public static MonsterBook Read_MonsterBook(BinaryReader reader) { return Read_Struct<MonsterBook>(reader); }
         public static void Write_MonsterBook(BinaryWriter writer, MonsterBook value) { Write_Struct(writer, value); }
         public static List<MonsterBook> ReadList_MonsterBook(BinaryReader reader) { return ReadList_Struct<MonsterBook>(reader); }
@@ -438,6 +442,10 @@ namespace Network.Messages
         public static void Write_RecastPosInfo(BinaryWriter writer, RecastPosInfo value) { Write_Struct(writer, value); }
         public static List<RecastPosInfo> ReadList_RecastPosInfo(BinaryReader reader) { return ReadList_Struct<RecastPosInfo>(reader); }
         public static void WriteList_RecastPosInfo(BinaryWriter writer, List<RecastPosInfo> list) { WriteList_Struct(writer, list); }
+        public static RecastPropInfo Read_RecastPropInfo(BinaryReader reader) { return Read_Struct<RecastPropInfo>(reader); }
+        public static void Write_RecastPropInfo(BinaryWriter writer, RecastPropInfo value) { Write_Struct(writer, value); }
+        public static List<RecastPropInfo> ReadList_RecastPropInfo(BinaryReader reader) { return ReadList_Struct<RecastPropInfo>(reader); }
+        public static void WriteList_RecastPropInfo(BinaryWriter writer, List<RecastPropInfo> list) { WriteList_Struct(writer, list); }
         public static RechargeGiftConfInfo Read_RechargeGiftConfInfo(BinaryReader reader) { return Read_Struct<RechargeGiftConfInfo>(reader); }
         public static void Write_RechargeGiftConfInfo(BinaryWriter writer, RechargeGiftConfInfo value) { Write_Struct(writer, value); }
         public static List<RechargeGiftConfInfo> ReadList_RechargeGiftConfInfo(BinaryReader reader) { return ReadList_Struct<RechargeGiftConfInfo>(reader); }
@@ -454,6 +462,10 @@ namespace Network.Messages
         public static void Write_RewardUpdateResource(BinaryWriter writer, RewardUpdateResource value) { Write_Struct(writer, value); }
         public static List<RewardUpdateResource> ReadList_RewardUpdateResource(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource>(reader); }
         public static void WriteList_RewardUpdateResource(BinaryWriter writer, List<RewardUpdateResource> list) { WriteList_Struct(writer, list); }
+        public static RewardUpdateResource_RewardInfo Read_RewardUpdateResource_RewardInfo(BinaryReader reader) { return Read_Struct<RewardUpdateResource_RewardInfo>(reader); }
+        public static void Write_RewardUpdateResource_RewardInfo(BinaryWriter writer, RewardUpdateResource_RewardInfo value) { Write_Struct(writer, value); }
+        public static List<RewardUpdateResource_RewardInfo> ReadList_RewardUpdateResource_RewardInfo(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource_RewardInfo>(reader); }
+        public static void WriteList_RewardUpdateResource_RewardInfo(BinaryWriter writer, List<RewardUpdateResource_RewardInfo> list) { WriteList_Struct(writer, list); }
         public static RidePlayerInfo Read_RidePlayerInfo(BinaryReader reader) { return Read_Struct<RidePlayerInfo>(reader); }
         public static void Write_RidePlayerInfo(BinaryWriter writer, RidePlayerInfo value) { Write_Struct(writer, value); }
         public static List<RidePlayerInfo> ReadList_RidePlayerInfo(BinaryReader reader) { return ReadList_Struct<RidePlayerInfo>(reader); }
@@ -526,6 +538,10 @@ namespace Network.Messages
         public static void Write_TerritoryInfo(BinaryWriter writer, TerritoryInfo value) { Write_Struct(writer, value); }
         public static List<TerritoryInfo> ReadList_TerritoryInfo(BinaryReader reader) { return ReadList_Struct<TerritoryInfo>(reader); }
         public static void WriteList_TerritoryInfo(BinaryWriter writer, List<TerritoryInfo> list) { WriteList_Struct(writer, list); }
+        public static Title Read_Title(BinaryReader reader) { return Read_Struct<Title>(reader); }
+        public static void Write_Title(BinaryWriter writer, Title value) { Write_Struct(writer, value); }
+        public static List<Title> ReadList_Title(BinaryReader reader) { return ReadList_Struct<Title>(reader); }
+        public static void WriteList_Title(BinaryWriter writer, List<Title> list) { WriteList_Struct(writer, list); }
         public static TitleInfo Read_TitleInfo(BinaryReader reader) { return Read_Struct<TitleInfo>(reader); }
         public static void Write_TitleInfo(BinaryWriter writer, TitleInfo value) { Write_Struct(writer, value); }
         public static List<TitleInfo> ReadList_TitleInfo(BinaryReader reader) { return ReadList_Struct<TitleInfo>(reader); }
@@ -570,6 +586,10 @@ namespace Network.Messages
         public static void Write_collectionWords_State(BinaryWriter writer, collectionWords_State value) { Write_Struct(writer, value); }
         public static List<collectionWords_State> ReadList_collectionWords_State(BinaryReader reader) { return ReadList_Struct<collectionWords_State>(reader); }
         public static void WriteList_collectionWords_State(BinaryWriter writer, List<collectionWords_State> list) { WriteList_Struct(writer, list); }
+        public static itemIdAndCount Read_itemIdAndCount(BinaryReader reader) { return Read_Struct<itemIdAndCount>(reader); }
+        public static void Write_itemIdAndCount(BinaryWriter writer, itemIdAndCount value) { Write_Struct(writer, value); }
+        public static List<itemIdAndCount> ReadList_itemIdAndCount(BinaryReader reader) { return ReadList_Struct<itemIdAndCount>(reader); }
+        public static void WriteList_itemIdAndCount(BinaryWriter writer, List<itemIdAndCount> list) { WriteList_Struct(writer, list); }
         public static itemInfo Read_itemInfo(BinaryReader reader) { return Read_Struct<itemInfo>(reader); }
         public static void Write_itemInfo(BinaryWriter writer, itemInfo value) { Write_Struct(writer, value); }
         public static List<itemInfo> ReadList_itemInfo(BinaryReader reader) { return ReadList_Struct<itemInfo>(reader); }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class MoneyChanges : SerializeAble
     {
+        public int m_code;
+
+        public List<MoneyInit> m_moneys = new List<MoneyInit>();
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.WriteList_MoneyInit(writer, m_moneys);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_code = MessageSerializer.Read_Int32(reader);
+            m_moneys = MessageSerializer.ReadList_MoneyInit(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

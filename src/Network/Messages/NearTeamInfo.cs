@@ -7,15 +7,51 @@ namespace Network.Messages
 {
     public class NearTeamInfo : SerializeAble
     {
+        public int m_career;
+
+        public int m_head;
+
+        public ulong m_leaderID;
+
+        public int m_leaderLevel;
+
+        public int m_leaderName;
+
+        public int m_numberOfTeam;
+
+        public int m_race;
+
+        public int m_sex;
+
+        public int m_teamID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_UInt64(writer, m_leaderID);
+            MessageSerializer.Write_Int32(writer, m_leaderLevel);
+            MessageSerializer.Write_Int32(writer, m_leaderName);
+            MessageSerializer.Write_Int32(writer, m_numberOfTeam);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.Write_Int32(writer, m_teamID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_leaderID = MessageSerializer.Read_UInt64(reader);
+            m_leaderLevel = MessageSerializer.Read_Int32(reader);
+            m_leaderName = MessageSerializer.Read_Int32(reader);
+            m_numberOfTeam = MessageSerializer.Read_Int32(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_teamID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

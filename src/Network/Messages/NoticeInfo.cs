@@ -7,19 +7,47 @@ namespace Network.Messages
 {
     public class NoticeInfo : SerializeAble
     {
+        public int m_afterSecondStart;
+
+        public int m_color;
+
         public int m_content;
+
+        public float m_duration;
+
+        public long m_id;
+
+        public float m_interval;
+
+        public int m_pos;
+
+        public sbyte m_type;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_afterSecondStart);
+            MessageSerializer.Write_Int32(writer, m_color);
             MessageSerializer.Write_Int32(writer, m_content);
+            MessageSerializer.Write_Single(writer, m_duration);
+            MessageSerializer.Write_Int64(writer, m_id);
+            MessageSerializer.Write_Single(writer, m_interval);
+            MessageSerializer.Write_Int32(writer, m_pos);
+            MessageSerializer.Write_SByte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_afterSecondStart = MessageSerializer.Read_Int32(reader);
+            m_color = MessageSerializer.Read_Int32(reader);
             m_content = MessageSerializer.Read_Int32(reader);
+            m_duration = MessageSerializer.Read_Single(reader);
+            m_id = MessageSerializer.Read_Int64(reader);
+            m_interval = MessageSerializer.Read_Single(reader);
+            m_pos = MessageSerializer.Read_Int32(reader);
+            m_type = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

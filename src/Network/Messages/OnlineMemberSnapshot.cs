@@ -7,15 +7,59 @@ namespace Network.Messages
 {
     public class OnlineMemberSnapshot : SerializeAble
     {
+        public int m_career;
+
+        public int m_force;
+
+        public int m_friendState;
+
+        public int m_guildID;
+
+        public string m_guildName = string.Empty;
+
+        public int m_head;
+
+        public int m_level;
+
+        public ulong m_playerID;
+
+        public int m_playerName;
+
+        public int m_race;
+
+        public int m_sex;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_force);
+            MessageSerializer.Write_Int32(writer, m_friendState);
+            MessageSerializer.Write_Int32(writer, m_guildID);
+            MessageSerializer.Write_String(writer, m_guildName);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_UInt64(writer, m_playerID);
+            MessageSerializer.Write_Int32(writer, m_playerName);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_force = MessageSerializer.Read_Int32(reader);
+            m_friendState = MessageSerializer.Read_Int32(reader);
+            m_guildID = MessageSerializer.Read_Int32(reader);
+            m_guildName = MessageSerializer.Read_String(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_playerID = MessageSerializer.Read_UInt64(reader);
+            m_playerName = MessageSerializer.Read_Int32(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,31 @@ namespace Network.Messages
 {
     public class Picture_notice : SerializeAble
     {
+        public int m_site;
+
+        public string m_source = string.Empty;
+
+        public string m_target = string.Empty;
+
+        public int m_ver;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_site);
+            MessageSerializer.Write_String(writer, m_source);
+            MessageSerializer.Write_String(writer, m_target);
+            MessageSerializer.Write_Int32(writer, m_ver);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_site = MessageSerializer.Read_Int32(reader);
+            m_source = MessageSerializer.Read_String(reader);
+            m_target = MessageSerializer.Read_String(reader);
+            m_ver = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

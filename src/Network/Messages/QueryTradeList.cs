@@ -7,19 +7,51 @@ namespace Network.Messages
 {
     public class QueryTradeList : SerializeAble
     {
+        public string m_destRoleName = string.Empty;
+
+        public int m_diamond;
+
+        public uint m_itemID;
+
+        public int m_itemUID;
+
         public int m_orderID;
+
+        public int m_pileCount;
+
+        public int m_putTime;
+
+        public int m_quality;
+
+        public int m_sellType;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_destRoleName);
+            MessageSerializer.Write_Int32(writer, m_diamond);
+            MessageSerializer.Write_UInt32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_orderID);
+            MessageSerializer.Write_Int32(writer, m_pileCount);
+            MessageSerializer.Write_Int32(writer, m_putTime);
+            MessageSerializer.Write_Int32(writer, m_quality);
+            MessageSerializer.Write_Int32(writer, m_sellType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_destRoleName = MessageSerializer.Read_String(reader);
+            m_diamond = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_UInt32(reader);
+            m_itemUID = MessageSerializer.Read_Int32(reader);
             m_orderID = MessageSerializer.Read_Int32(reader);
+            m_pileCount = MessageSerializer.Read_Int32(reader);
+            m_putTime = MessageSerializer.Read_Int32(reader);
+            m_quality = MessageSerializer.Read_Int32(reader);
+            m_sellType = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,19 +7,63 @@ namespace Network.Messages
 {
     public class RankInfo : SerializeAble
     {
+        public int m_career;
+
+        public int m_head;
+
+        public string m_name = string.Empty;
+
+        public int m_race;
+
+        public int m_rankSort;
+
+        public int m_rankSortC;
+
+        public int m_rankValue1;
+
+        public float m_rankValue2;
+
+        public long m_rankValue3;
+
         public ulong m_roleID;
+
+        public int m_sex;
+
+        public Title m_title;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_Int32(writer, m_rankSort);
+            MessageSerializer.Write_Int32(writer, m_rankSortC);
+            MessageSerializer.Write_Int32(writer, m_rankValue1);
+            MessageSerializer.Write_Single(writer, m_rankValue2);
+            MessageSerializer.Write_Int64(writer, m_rankValue3);
             MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.Write_Title(writer, m_title);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_rankSort = MessageSerializer.Read_Int32(reader);
+            m_rankSortC = MessageSerializer.Read_Int32(reader);
+            m_rankValue1 = MessageSerializer.Read_Int32(reader);
+            m_rankValue2 = MessageSerializer.Read_Single(reader);
+            m_rankValue3 = MessageSerializer.Read_Int64(reader);
             m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_title = MessageSerializer.Read_Title(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,23 +7,31 @@ namespace Network.Messages
 {
     public class RecastPosInfo : SerializeAble
     {
-        public List<int> m_recastInfo = new List<int>();
+        public int m_equipPos;
 
-        public List<int> m_recastInfo_ext = new List<int>();
+        public List<RecastPropInfo> m_recastInfo = new List<RecastPropInfo>();
+
+        public List<RecastPropInfo> m_recastInfo_ext = new List<RecastPropInfo>();
+
+        public uint m_recastVal;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_recastInfo);
-            MessageSerializer.WriteList_Int32(writer, m_recastInfo_ext);
+            MessageSerializer.Write_Int32(writer, m_equipPos);
+            MessageSerializer.WriteList_RecastPropInfo(writer, m_recastInfo);
+            MessageSerializer.WriteList_RecastPropInfo(writer, m_recastInfo_ext);
+            MessageSerializer.Write_UInt32(writer, m_recastVal);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_recastInfo = MessageSerializer.ReadList_Int32(reader);
-            m_recastInfo_ext = MessageSerializer.ReadList_Int32(reader);
+            m_equipPos = MessageSerializer.Read_Int32(reader);
+            m_recastInfo = MessageSerializer.ReadList_RecastPropInfo(reader);
+            m_recastInfo_ext = MessageSerializer.ReadList_RecastPropInfo(reader);
+            m_recastVal = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,12 +9,15 @@ namespace Network.Messages
     {
         public int m_diamond;
 
+        public uint m_itemID;
+
         public int m_sellNumber;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_diamond);
+            MessageSerializer.Write_UInt32(writer, m_itemID);
             MessageSerializer.Write_Int32(writer, m_sellNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -23,6 +26,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_diamond = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_UInt32(reader);
             m_sellNumber = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -7,19 +7,27 @@ namespace Network.Messages
 {
     public class RewardUpdateResource : SerializeAble
     {
+        public int m_count;
+
         public bool m_flag;
+
+        public List<RewardUpdateResource_RewardInfo> m_rewardList = new List<RewardUpdateResource_RewardInfo>();
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_count);
             MessageSerializer.Write_Boolean(writer, m_flag);
+            MessageSerializer.WriteList_RewardUpdateResource_RewardInfo(writer, m_rewardList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Int32(reader);
             m_flag = MessageSerializer.Read_Boolean(reader);
+            m_rewardList = MessageSerializer.ReadList_RewardUpdateResource_RewardInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class TurnBattleInit : SerializeAble
     {
+        public int m_camp;
+
+        public int m_hp;
+
+        public int m_id;
+
+        public int m_pos;
+
+        public int m_type;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_camp);
+            MessageSerializer.Write_Int32(writer, m_hp);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Int32(writer, m_pos);
+            MessageSerializer.Write_Int32(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_camp = MessageSerializer.Read_Int32(reader);
+            m_hp = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_pos = MessageSerializer.Read_Int32(reader);
+            m_type = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

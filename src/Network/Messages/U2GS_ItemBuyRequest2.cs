@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_ItemBuyRequest2;
 
-        public int m_db_id;
+        public uint m_db_id;
 
-        public int m_itemid;
+        public float m_itemid;
 
         public int m_itemnum;
 
@@ -32,8 +32,8 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_db_id);
-            MessageSerializer.Write_Int32(writer, m_itemid);
+            MessageSerializer.Write_UInt32(writer, m_db_id);
+            MessageSerializer.Write_Single(writer, m_itemid);
             MessageSerializer.Write_Int32(writer, m_itemnum);
             MessageSerializer.Write_SByte(writer, m_moneytype);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -42,8 +42,8 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_db_id = MessageSerializer.Read_Int32(reader);
-            m_itemid = MessageSerializer.Read_Int32(reader);
+            m_db_id = MessageSerializer.Read_UInt32(reader);
+            m_itemid = MessageSerializer.Read_Single(reader);
             m_itemnum = MessageSerializer.Read_Int32(reader);
             m_moneytype = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -7,15 +7,35 @@ namespace Network.Messages
 {
     public class VisitRecord : SerializeAble
     {
+        public int m_opParam3;
+
+        public int m_opType;
+
+        public ulong m_roleID;
+
+        public int m_roleName;
+
+        public double m_timestamp;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_opParam3);
+            MessageSerializer.Write_Int32(writer, m_opType);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_Int32(writer, m_roleName);
+            MessageSerializer.Write_Double(writer, m_timestamp);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_opParam3 = MessageSerializer.Read_Int32(reader);
+            m_opType = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_roleName = MessageSerializer.Read_Int32(reader);
+            m_timestamp = MessageSerializer.Read_Double(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

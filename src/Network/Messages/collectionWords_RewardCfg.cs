@@ -7,15 +7,31 @@ namespace Network.Messages
 {
     public class collectionWords_RewardCfg : SerializeAble
     {
+        public int m_collect_num;
+
+        public int m_id;
+
+        public List<itemIdAndCount> m_listNeed = new List<itemIdAndCount>();
+
+        public List<ListReward> m_listReward = new List<ListReward>();
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_collect_num);
+            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.WriteList_itemIdAndCount(writer, m_listNeed);
+            MessageSerializer.WriteList_ListReward(writer, m_listReward);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_collect_num = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Int32(reader);
+            m_listNeed = MessageSerializer.ReadList_itemIdAndCount(reader);
+            m_listReward = MessageSerializer.ReadList_ListReward(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

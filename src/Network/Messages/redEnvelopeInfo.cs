@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class redEnvelopeInfo : SerializeAble
     {
-        public BaseInfo m_baseInfo;
+        public redEnvelopeBaseInfo m_baseInfo;
 
         public List<takeHistory> m_takenList = new List<takeHistory>();
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_BaseInfo(writer, m_baseInfo);
+            MessageSerializer.Write_redEnvelopeBaseInfo(writer, m_baseInfo);
             MessageSerializer.WriteList_takeHistory(writer, m_takenList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_baseInfo = MessageSerializer.Read_BaseInfo(reader);
+            m_baseInfo = MessageSerializer.Read_redEnvelopeBaseInfo(reader);
             m_takenList = MessageSerializer.ReadList_takeHistory(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class takeHistory : SerializeAble
     {
+        public int m_takeMoney;
+
+        public int m_takeName;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_takeMoney);
+            MessageSerializer.Write_Int32(writer, m_takeName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_takeMoney = MessageSerializer.Read_Int32(reader);
+            m_takeName = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class visibleEquip : SerializeAble
     {
+        public uint m_equipID;
+
+        public int m_quality;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_equipID);
+            MessageSerializer.Write_Int32(writer, m_quality);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipID = MessageSerializer.Read_UInt32(reader);
+            m_quality = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

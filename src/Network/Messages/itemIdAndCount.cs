@@ -5,21 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class BaseInfo : SerializeAble
+    public class itemIdAndCount : SerializeAble
     {
-        public ulong m_redUID;
+        public int m_count;
+
+        public int m_itemID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt64(writer, m_redUID);
+            MessageSerializer.Write_Int32(writer, m_count);
+            MessageSerializer.Write_Int32(writer, m_itemID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_redUID = MessageSerializer.Read_UInt64(reader);
+            m_count = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
