@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public uint m_claimNum;
 
-        public int m_id;
+        public byte m_id;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_claimNum);
-            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Byte(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_claimNum = MessageSerializer.Read_UInt32(reader);
-            m_id = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

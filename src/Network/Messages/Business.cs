@@ -21,7 +21,7 @@ namespace Network.Messages
 
         public uint m_claimNum;
 
-        public int m_des;
+        public string m_des = string.Empty;
 
         public double m_endTime;
 
@@ -93,7 +93,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_claimLevel);
             MessageSerializer.Write_Int32(writer, m_claimMoney);
             MessageSerializer.Write_UInt32(writer, m_claimNum);
-            MessageSerializer.Write_Int32(writer, m_des);
+            MessageSerializer.Write_String(writer, m_des);
             MessageSerializer.Write_Double(writer, m_endTime);
             MessageSerializer.Write_Byte(writer, m_id);
             MessageSerializer.Write_Int32(writer, m_item1);
@@ -137,7 +137,7 @@ namespace Network.Messages
             m_claimLevel = MessageSerializer.Read_Int32(reader);
             m_claimMoney = MessageSerializer.Read_Int32(reader);
             m_claimNum = MessageSerializer.Read_UInt32(reader);
-            m_des = MessageSerializer.Read_Int32(reader);
+            m_des = MessageSerializer.Read_String(reader);
             m_endTime = MessageSerializer.Read_Double(reader);
             m_id = MessageSerializer.Read_Byte(reader);
             m_item1 = MessageSerializer.Read_Int32(reader);

@@ -11,11 +11,14 @@ namespace Network.Messages
 
         public bool m_hasTake;
 
+        public int m_ruleID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_diamon);
             MessageSerializer.Write_Boolean(writer, m_hasTake);
+            MessageSerializer.Write_Int32(writer, m_ruleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -24,6 +27,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_diamon = MessageSerializer.Read_Int32(reader);
             m_hasTake = MessageSerializer.Read_Boolean(reader);
+            m_ruleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

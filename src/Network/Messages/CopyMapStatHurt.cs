@@ -7,17 +7,17 @@ namespace Network.Messages
 {
     public class CopyMapStatHurt : SerializeAble
     {
-        public int m_petHurt;
+        public uint m_petHurt;
 
-        public ulong m_playerHurt;
+        public uint m_playerHurt;
 
         public int m_roleID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_petHurt);
-            MessageSerializer.Write_UInt64(writer, m_playerHurt);
+            MessageSerializer.Write_UInt32(writer, m_petHurt);
+            MessageSerializer.Write_UInt32(writer, m_playerHurt);
             MessageSerializer.Write_Int32(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -25,8 +25,8 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_petHurt = MessageSerializer.Read_Int32(reader);
-            m_playerHurt = MessageSerializer.Read_UInt64(reader);
+            m_petHurt = MessageSerializer.Read_UInt32(reader);
+            m_playerHurt = MessageSerializer.Read_UInt32(reader);
             m_roleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

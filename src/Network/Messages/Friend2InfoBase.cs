@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_charm;
 
-        public int m_code;
+        public ulong m_code;
 
         public int m_familyName;
 
         public int m_force;
 
-        public int m_isGiveLike;
+        public bool m_isGiveLike;
 
         public uint m_like;
 
@@ -27,10 +27,10 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_charm);
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_familyName);
             MessageSerializer.Write_Int32(writer, m_force);
-            MessageSerializer.Write_Int32(writer, m_isGiveLike);
+            MessageSerializer.Write_Boolean(writer, m_isGiveLike);
             MessageSerializer.Write_UInt32(writer, m_like);
             MessageSerializer.Write_Friend2InfoSimple(writer, m_simple);
             MessageSerializer.Write_Double(writer, m_timeLastOnline);
@@ -41,10 +41,10 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_charm = MessageSerializer.Read_Int32(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_familyName = MessageSerializer.Read_Int32(reader);
             m_force = MessageSerializer.Read_Int32(reader);
-            m_isGiveLike = MessageSerializer.Read_Int32(reader);
+            m_isGiveLike = MessageSerializer.Read_Boolean(reader);
             m_like = MessageSerializer.Read_UInt32(reader);
             m_simple = MessageSerializer.Read_Friend2InfoSimple(reader);
             m_timeLastOnline = MessageSerializer.Read_Double(reader);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AllBattleProp;
 
-        public int m_battlePropInfo;
+        public string m_battlePropInfo = string.Empty;
 
         public int m_code;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_battlePropInfo);
+            MessageSerializer.Write_String(writer, m_battlePropInfo);
             MessageSerializer.Write_Int32(writer, m_code);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_battlePropInfo = MessageSerializer.Read_Int32(reader);
+            m_battlePropInfo = MessageSerializer.Read_String(reader);
             m_code = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -21,7 +21,7 @@ namespace Network.Messages
 
         public ulong m_targetCode;
 
-        public int m_userCode;
+        public ulong m_userCode;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -49,7 +49,7 @@ namespace Network.Messages
             MessageSerializer.WriteList_Int32(writer, m_damageHp);
             MessageSerializer.Write_Int32(writer, m_skillId);
             MessageSerializer.Write_UInt64(writer, m_targetCode);
-            MessageSerializer.Write_Int32(writer, m_userCode);
+            MessageSerializer.Write_UInt64(writer, m_userCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -62,7 +62,7 @@ namespace Network.Messages
             m_damageHp = MessageSerializer.ReadList_Int32(reader);
             m_skillId = MessageSerializer.Read_Int32(reader);
             m_targetCode = MessageSerializer.Read_UInt64(reader);
-            m_userCode = MessageSerializer.Read_Int32(reader);
+            m_userCode = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

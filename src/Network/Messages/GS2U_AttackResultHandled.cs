@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public List<int> m_realDamageHp = new List<int>();
 
-        public int m_targetCode;
+        public ulong m_targetCode;
 
         public int m_targetLifeIndex;
 
@@ -29,7 +29,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_bhp_disPer);
             MessageSerializer.WriteList_Int32(writer, m_damageHp);
             MessageSerializer.WriteList_Int32(writer, m_realDamageHp);
-            MessageSerializer.Write_Int32(writer, m_targetCode);
+            MessageSerializer.Write_UInt64(writer, m_targetCode);
             MessageSerializer.Write_Int32(writer, m_targetLifeIndex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -42,7 +42,7 @@ namespace Network.Messages
             m_bhp_disPer = MessageSerializer.Read_Int32(reader);
             m_damageHp = MessageSerializer.ReadList_Int32(reader);
             m_realDamageHp = MessageSerializer.ReadList_Int32(reader);
-            m_targetCode = MessageSerializer.Read_Int32(reader);
+            m_targetCode = MessageSerializer.Read_UInt64(reader);
             m_targetLifeIndex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

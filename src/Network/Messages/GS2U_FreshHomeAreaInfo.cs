@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FreshHomeAreaInfo;
 
-        public int m_areas;
+        public List<int> m_areas = new List<int>();
 
-        public int m_homeID;
+        public ulong m_homeID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_areas);
-            MessageSerializer.Write_Int32(writer, m_homeID);
+            MessageSerializer.WriteList_Int32(writer, m_areas);
+            MessageSerializer.Write_UInt64(writer, m_homeID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_areas = MessageSerializer.Read_Int32(reader);
-            m_homeID = MessageSerializer.Read_Int32(reader);
+            m_areas = MessageSerializer.ReadList_Int32(reader);
+            m_homeID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

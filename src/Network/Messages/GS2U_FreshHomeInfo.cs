@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_comfort;
 
-        public int m_homeID;
+        public ulong m_homeID;
 
         public int m_homeLvl;
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_comfort);
-            MessageSerializer.Write_Int32(writer, m_homeID);
+            MessageSerializer.Write_UInt64(writer, m_homeID);
             MessageSerializer.Write_Int32(writer, m_homeLvl);
             MessageSerializer.Write_String(writer, m_homeName);
             MessageSerializer.Write_Int32(writer, m_popularity);
@@ -49,7 +49,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_comfort = MessageSerializer.Read_Int32(reader);
-            m_homeID = MessageSerializer.Read_Int32(reader);
+            m_homeID = MessageSerializer.Read_UInt64(reader);
             m_homeLvl = MessageSerializer.Read_Int32(reader);
             m_homeName = MessageSerializer.Read_String(reader);
             m_popularity = MessageSerializer.Read_Int32(reader);

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_closeness;
 
-        public int m_id;
+        public ulong m_id;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_closeness);
-            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_UInt64(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_closeness = MessageSerializer.Read_Int32(reader);
-            m_id = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

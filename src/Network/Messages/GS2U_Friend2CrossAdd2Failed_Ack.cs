@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2CrossAdd2Failed_Ack;
 
-        public List<int> m_listDel = new List<int>();
+        public List<ulong> m_listDel = new List<ulong>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_listDel);
+            MessageSerializer.WriteList_UInt64(writer, m_listDel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_listDel = MessageSerializer.ReadList_Int32(reader);
+            m_listDel = MessageSerializer.ReadList_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public Friend2InfoCross m_info;
 
-        public List<int> m_listDel = new List<int>();
+        public List<ulong> m_listDel = new List<ulong>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Friend2InfoCross(writer, m_info);
-            MessageSerializer.WriteList_Int32(writer, m_listDel);
+            MessageSerializer.WriteList_UInt64(writer, m_listDel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_info = MessageSerializer.Read_Friend2InfoCross(reader);
-            m_listDel = MessageSerializer.ReadList_Int32(reader);
+            m_listDel = MessageSerializer.ReadList_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,13 +11,13 @@ namespace Network.Messages
 
         public ulong m_id;
 
-        public int m_isGiveLike;
+        public bool m_isGiveLike;
 
         public int m_level;
 
         public uint m_like;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_relation;
 
@@ -37,10 +37,10 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_id);
-            MessageSerializer.Write_Int32(writer, m_isGiveLike);
+            MessageSerializer.Write_Boolean(writer, m_isGiveLike);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_UInt32(writer, m_like);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_relation);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -49,10 +49,10 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_id = MessageSerializer.Read_UInt64(reader);
-            m_isGiveLike = MessageSerializer.Read_Int32(reader);
+            m_isGiveLike = MessageSerializer.Read_Boolean(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_like = MessageSerializer.Read_UInt32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_relation = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

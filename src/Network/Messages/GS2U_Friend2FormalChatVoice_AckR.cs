@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public float m_duration;
 
-        public int m_index;
+        public byte m_index;
 
         public ulong m_receiverID;
 
@@ -43,7 +43,7 @@ namespace Network.Messages
             MessageSerializer.Write_Byte(writer, m_count);
             MessageSerializer.WriteList_Byte(writer, m_data);
             MessageSerializer.Write_Single(writer, m_duration);
-            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.Write_Byte(writer, m_index);
             MessageSerializer.Write_UInt64(writer, m_receiverID);
             MessageSerializer.Write_Int32(writer, m_relation);
             MessageSerializer.Write_UInt64(writer, m_senderID);
@@ -57,7 +57,7 @@ namespace Network.Messages
             m_count = MessageSerializer.Read_Byte(reader);
             m_data = MessageSerializer.ReadList_Byte(reader);
             m_duration = MessageSerializer.Read_Single(reader);
-            m_index = MessageSerializer.Read_Int32(reader);
+            m_index = MessageSerializer.Read_Byte(reader);
             m_receiverID = MessageSerializer.Read_UInt64(reader);
             m_relation = MessageSerializer.Read_Int32(reader);
             m_senderID = MessageSerializer.Read_UInt64(reader);

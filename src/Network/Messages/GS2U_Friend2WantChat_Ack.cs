@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_hasAP;
 
-        public int m_id;
+        public ulong m_id;
 
         public Friend2InfoBase m_info;
 
@@ -40,7 +40,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_count);
             MessageSerializer.Write_Int32(writer, m_hasAP);
-            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_UInt64(writer, m_id);
             MessageSerializer.Write_Friend2InfoBase(writer, m_info);
             MessageSerializer.WriteList_Friend2InfoFormal(writer, m_listInfo);
             MessageSerializer.Write_Int32(writer, m_page);
@@ -53,7 +53,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_count = MessageSerializer.Read_Int32(reader);
             m_hasAP = MessageSerializer.Read_Int32(reader);
-            m_id = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt64(reader);
             m_info = MessageSerializer.Read_Friend2InfoBase(reader);
             m_listInfo = MessageSerializer.ReadList_Friend2InfoFormal(reader);
             m_page = MessageSerializer.Read_Int32(reader);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Gift_Ack;
 
-        public GiftHistoryInfo m_history;
+        public GiftHistory m_history;
 
         public List<int> m_nameTables = new List<int>();
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_GiftHistoryInfo(writer, m_history);
+            MessageSerializer.Write_GiftHistory(writer, m_history);
             MessageSerializer.WriteList_Int32(writer, m_nameTables);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_history = MessageSerializer.Read_GiftHistoryInfo(reader);
+            m_history = MessageSerializer.Read_GiftHistory(reader);
             m_nameTables = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

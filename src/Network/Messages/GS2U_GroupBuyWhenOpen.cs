@@ -15,9 +15,9 @@ namespace Network.Messages
 
         public string m_image = string.Empty;
 
-        public int m_limit_time;
+        public ulong m_limit_time;
 
-        public int m_open_time;
+        public ulong m_open_time;
 
         public ulong m_personalScore;
 
@@ -25,7 +25,7 @@ namespace Network.Messages
 
         public List<int> m_rewardPersonalListInfo = new List<int>();
 
-        public int m_score_add_time;
+        public ulong m_score_add_time;
 
         public int m_state;
 
@@ -47,12 +47,12 @@ namespace Network.Messages
             MessageSerializer.WriteList_GroupBuyGoodsInfo(writer, m_goodsListInfo);
             MessageSerializer.WriteList_GroupBuyPersonalInfo(writer, m_goodsPersonalListInfo);
             MessageSerializer.Write_String(writer, m_image);
-            MessageSerializer.Write_Int32(writer, m_limit_time);
-            MessageSerializer.Write_Int32(writer, m_open_time);
+            MessageSerializer.Write_UInt64(writer, m_limit_time);
+            MessageSerializer.Write_UInt64(writer, m_open_time);
             MessageSerializer.Write_UInt64(writer, m_personalScore);
             MessageSerializer.WriteList_GroupBuyRewardInfo(writer, m_rewardListInfo);
             MessageSerializer.WriteList_Int32(writer, m_rewardPersonalListInfo);
-            MessageSerializer.Write_Int32(writer, m_score_add_time);
+            MessageSerializer.Write_UInt64(writer, m_score_add_time);
             MessageSerializer.Write_Int32(writer, m_state);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -63,12 +63,12 @@ namespace Network.Messages
             m_goodsListInfo = MessageSerializer.ReadList_GroupBuyGoodsInfo(reader);
             m_goodsPersonalListInfo = MessageSerializer.ReadList_GroupBuyPersonalInfo(reader);
             m_image = MessageSerializer.Read_String(reader);
-            m_limit_time = MessageSerializer.Read_Int32(reader);
-            m_open_time = MessageSerializer.Read_Int32(reader);
+            m_limit_time = MessageSerializer.Read_UInt64(reader);
+            m_open_time = MessageSerializer.Read_UInt64(reader);
             m_personalScore = MessageSerializer.Read_UInt64(reader);
             m_rewardListInfo = MessageSerializer.ReadList_GroupBuyRewardInfo(reader);
             m_rewardPersonalListInfo = MessageSerializer.ReadList_Int32(reader);
-            m_score_add_time = MessageSerializer.Read_Int32(reader);
+            m_score_add_time = MessageSerializer.Read_UInt64(reader);
             m_state = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_buyCount;
 
-        public int m_db_id;
+        public uint m_db_id;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_buyCount);
-            MessageSerializer.Write_Int32(writer, m_db_id);
+            MessageSerializer.Write_UInt32(writer, m_db_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_buyCount = MessageSerializer.Read_Int32(reader);
-            m_db_id = MessageSerializer.Read_Int32(reader);
+            m_db_id = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -27,6 +27,15 @@ namespace Network.Messages
             return MessageType.MSG_GS2U_QueryTrade;
         }
 
+        /// <summary>
+        /// What a trade query asks for (m_opCode).
+        /// </summary>
+        public enum E_OpCode
+        {
+            Query_All = 0,
+            Query_Selfs = 1,
+        }
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;

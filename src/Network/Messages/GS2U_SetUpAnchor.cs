@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SetUpAnchor;
 
-        public int m_args;
+        public List<long> m_args = new List<long>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_args);
+            MessageSerializer.WriteList_Int64(writer, m_args);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_args = MessageSerializer.Read_Int32(reader);
+            m_args = MessageSerializer.ReadList_Int64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public List<SignInInfo> m_info_list = new List<SignInInfo>();
 
-        public int m_time;
+        public ulong m_time;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.WriteList_SignInInfo(writer, m_info_list);
-            MessageSerializer.Write_Int32(writer, m_time);
+            MessageSerializer.Write_UInt64(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_info_list = MessageSerializer.ReadList_SignInInfo(reader);
-            m_time = MessageSerializer.Read_Int32(reader);
+            m_time = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_itemNum;
 
-        public List<int> m_result = new List<int>();
+        public int m_result;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_itemID);
             MessageSerializer.Write_Int32(writer, m_itemNum);
-            MessageSerializer.WriteList_Int32(writer, m_result);
+            MessageSerializer.Write_Int32(writer, m_result);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_itemID = MessageSerializer.Read_Int32(reader);
             m_itemNum = MessageSerializer.Read_Int32(reader);
-            m_result = MessageSerializer.ReadList_Int32(reader);
+            m_result = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

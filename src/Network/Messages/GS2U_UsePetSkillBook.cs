@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_newSkillLevel;
 
-        public int m_oldSkillId;
+        public ushort m_oldSkillId;
 
         public int m_petID;
 
@@ -34,7 +34,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_newSkillId);
             MessageSerializer.Write_Int32(writer, m_newSkillLevel);
-            MessageSerializer.Write_Int32(writer, m_oldSkillId);
+            MessageSerializer.Write_UInt16(writer, m_oldSkillId);
             MessageSerializer.Write_Int32(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -44,7 +44,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_newSkillId = MessageSerializer.Read_UInt16(reader);
             m_newSkillLevel = MessageSerializer.Read_Int32(reader);
-            m_oldSkillId = MessageSerializer.Read_Int32(reader);
+            m_oldSkillId = MessageSerializer.Read_UInt16(reader);
             m_petID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

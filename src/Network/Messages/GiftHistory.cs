@@ -7,15 +7,31 @@ namespace Network.Messages
 {
     public class GiftHistory : SerializeAble
     {
+        public ushort m_itemCount;
+
+        public int m_itemID;
+
+        public int m_tarRoleID;
+
+        public uint m_time;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt16(writer, m_itemCount);
+            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_tarRoleID);
+            MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemCount = MessageSerializer.Read_UInt16(reader);
+            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_tarRoleID = MessageSerializer.Read_Int32(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

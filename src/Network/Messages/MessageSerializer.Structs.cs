@@ -206,10 +206,6 @@ namespace Network.Messages
         public static void Write_GiftHistory(BinaryWriter writer, GiftHistory value) { Write_Struct(writer, value); }
         public static List<GiftHistory> ReadList_GiftHistory(BinaryReader reader) { return ReadList_Struct<GiftHistory>(reader); }
         public static void WriteList_GiftHistory(BinaryWriter writer, List<GiftHistory> list) { WriteList_Struct(writer, list); }
-        public static GiftHistoryInfo Read_GiftHistoryInfo(BinaryReader reader) { return Read_Struct<GiftHistoryInfo>(reader); }
-        public static void Write_GiftHistoryInfo(BinaryWriter writer, GiftHistoryInfo value) { Write_Struct(writer, value); }
-        public static List<GiftHistoryInfo> ReadList_GiftHistoryInfo(BinaryReader reader) { return ReadList_Struct<GiftHistoryInfo>(reader); }
-        public static void WriteList_GiftHistoryInfo(BinaryWriter writer, List<GiftHistoryInfo> list) { WriteList_Struct(writer, list); }
         public static GivingFurniTrue Read_GivingFurniTrue(BinaryReader reader) { return Read_Struct<GivingFurniTrue>(reader); }
         public static void Write_GivingFurniTrue(BinaryWriter writer, GivingFurniTrue value) { Write_Struct(writer, value); }
         public static List<GivingFurniTrue> ReadList_GivingFurniTrue(BinaryReader reader) { return ReadList_Struct<GivingFurniTrue>(reader); }
@@ -438,6 +434,10 @@ namespace Network.Messages
         public static void Write_RankInfo(BinaryWriter writer, RankInfo value) { Write_Struct(writer, value); }
         public static List<RankInfo> ReadList_RankInfo(BinaryReader reader) { return ReadList_Struct<RankInfo>(reader); }
         public static void WriteList_RankInfo(BinaryWriter writer, List<RankInfo> list) { WriteList_Struct(writer, list); }
+        public static RankTitleInfo Read_RankTitleInfo(BinaryReader reader) { return Read_Struct<RankTitleInfo>(reader); }
+        public static void Write_RankTitleInfo(BinaryWriter writer, RankTitleInfo value) { Write_Struct(writer, value); }
+        public static List<RankTitleInfo> ReadList_RankTitleInfo(BinaryReader reader) { return ReadList_Struct<RankTitleInfo>(reader); }
+        public static void WriteList_RankTitleInfo(BinaryWriter writer, List<RankTitleInfo> list) { WriteList_Struct(writer, list); }
         public static RecastPosInfo Read_RecastPosInfo(BinaryReader reader) { return Read_Struct<RecastPosInfo>(reader); }
         public static void Write_RecastPosInfo(BinaryWriter writer, RecastPosInfo value) { Write_Struct(writer, value); }
         public static List<RecastPosInfo> ReadList_RecastPosInfo(BinaryReader reader) { return ReadList_Struct<RecastPosInfo>(reader); }

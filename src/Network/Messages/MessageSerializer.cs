@@ -116,6 +116,45 @@ namespace Network.Messages
             writer.Write(value.z);
         }
 
+        public static Vector2 Read_Vector2(BinaryReader reader)
+        {
+            float x = reader.ReadSingle();
+            float y = reader.ReadSingle();
+            return new Vector2(x, y);
+        }
+
+        public static void Write_Vector2(BinaryWriter writer, Vector2 value)
+        {
+            writer.Write(value.x);
+            writer.Write(value.y);
+        }
+
+        /// <summary>
+        /// Reads exactly size raw bytes (no length prefix).
+        /// </summary>
+        public static byte[] Read_BytesFixSize(BinaryReader reader, int size)
+        {
+            byte[] bytes = reader.ReadBytes(size);
+            if (bytes.Length < size)
+            {
+                throw new EndOfStreamException("byte field of " + size + " bytes cut short");
+            }
+            return bytes;
+        }
+
+        /// <summary>
+        /// Writes the raw bytes (no length prefix), at most maxSize of them; the reader must know
+        /// the count.
+        /// </summary>
+        public static void Write_BytesFixSize(BinaryWriter writer, byte[] value, int maxSize)
+        {
+            if (value == null)
+            {
+                return;
+            }
+            writer.Write(value, 0, Math.Min(value.Length, maxSize));
+        }
+
         public static Quaternion Read_Quaternion(BinaryReader reader)
         {
             float x = reader.ReadSingle();

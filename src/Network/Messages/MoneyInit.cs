@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class MoneyInit : SerializeAble
     {
+        public int m_moneyType;
+
+        public int m_value;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_moneyType);
+            MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_moneyType = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class MonsterBook : SerializeAble
     {
-        public uint m_id;
+        public byte m_id;
 
         public bool m_isReward;
 
@@ -20,7 +20,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt32(writer, m_id);
+            MessageSerializer.Write_Byte(writer, m_id);
             MessageSerializer.Write_Boolean(writer, m_isReward);
             MessageSerializer.Write_Boolean(writer, m_isSnap);
             MessageSerializer.Write_Boolean(writer, m_isUnlock);
@@ -31,7 +31,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_id = MessageSerializer.Read_UInt32(reader);
+            m_id = MessageSerializer.Read_Byte(reader);
             m_isReward = MessageSerializer.Read_Boolean(reader);
             m_isSnap = MessageSerializer.Read_Boolean(reader);
             m_isUnlock = MessageSerializer.Read_Boolean(reader);

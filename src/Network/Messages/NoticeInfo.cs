@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class NoticeInfo : SerializeAble
     {
-        public int m_afterSecondStart;
+        public float m_afterSecondStart;
 
         public int m_color;
 
@@ -26,7 +26,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_afterSecondStart);
+            MessageSerializer.Write_Single(writer, m_afterSecondStart);
             MessageSerializer.Write_Int32(writer, m_color);
             MessageSerializer.Write_Int32(writer, m_content);
             MessageSerializer.Write_Single(writer, m_duration);
@@ -40,7 +40,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_afterSecondStart = MessageSerializer.Read_Int32(reader);
+            m_afterSecondStart = MessageSerializer.Read_Single(reader);
             m_color = MessageSerializer.Read_Int32(reader);
             m_content = MessageSerializer.Read_Int32(reader);
             m_duration = MessageSerializer.Read_Single(reader);

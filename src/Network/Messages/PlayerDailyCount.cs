@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public int m_dailyID;
 
-        public int m_dailyType;
+        public uint m_dailyType;
 
         public int m_dailyValue;
 
@@ -17,7 +17,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_dailyID);
-            MessageSerializer.Write_Int32(writer, m_dailyType);
+            MessageSerializer.Write_UInt32(writer, m_dailyType);
             MessageSerializer.Write_Int32(writer, m_dailyValue);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -26,7 +26,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_dailyID = MessageSerializer.Read_Int32(reader);
-            m_dailyType = MessageSerializer.Read_Int32(reader);
+            m_dailyType = MessageSerializer.Read_UInt32(reader);
             m_dailyValue = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -29,7 +29,7 @@ namespace Network.Messages
 
         public int m_sex;
 
-        public Title m_title;
+        public RankTitleInfo m_title;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -45,7 +45,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int64(writer, m_rankValue3);
             MessageSerializer.Write_UInt64(writer, m_roleID);
             MessageSerializer.Write_Int32(writer, m_sex);
-            MessageSerializer.Write_Title(writer, m_title);
+            MessageSerializer.Write_RankTitleInfo(writer, m_title);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -63,7 +63,7 @@ namespace Network.Messages
             m_rankValue3 = MessageSerializer.Read_Int64(reader);
             m_roleID = MessageSerializer.Read_UInt64(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
-            m_title = MessageSerializer.Read_Title(reader);
+            m_title = MessageSerializer.Read_RankTitleInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,11 +7,20 @@ namespace Network.Messages
 {
     public class RecastPropInfo : SerializeAble
     {
+        public int m_pos;
+
+        public int m_propIndex;
+
+        public float m_propValMax;
+
         public float m_propValue;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_pos);
+            MessageSerializer.Write_Int32(writer, m_propIndex);
+            MessageSerializer.Write_Single(writer, m_propValMax);
             MessageSerializer.Write_Single(writer, m_propValue);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -19,6 +28,9 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_pos = MessageSerializer.Read_Int32(reader);
+            m_propIndex = MessageSerializer.Read_Int32(reader);
+            m_propValMax = MessageSerializer.Read_Single(reader);
             m_propValue = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,10 +9,13 @@ namespace Network.Messages
     {
         public int m_id;
 
+        public uint m_payMoney;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_UInt32(writer, m_payMoney);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -20,6 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_id = MessageSerializer.Read_Int32(reader);
+            m_payMoney = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,6 +7,16 @@ namespace Network.Messages
 {
     public class SC_ShopItem_Sync : SerializeAble
     {
+        /// <summary>
+        /// Currency a shop item is priced in (m_moneyType).
+        /// </summary>
+        public enum MoneyTypeCode
+        {
+            MTC_Gold = 1,
+            MTC_Diamond = 2,
+            MTC_BindDiamond = 3,
+        }
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;

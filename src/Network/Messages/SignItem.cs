@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_itemID;
 
-        public int m_itemNumber;
+        public uint m_itemNumber;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_itemID);
-            MessageSerializer.Write_Int32(writer, m_itemNumber);
+            MessageSerializer.Write_UInt32(writer, m_itemNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_itemID = MessageSerializer.Read_Int32(reader);
-            m_itemNumber = MessageSerializer.Read_Int32(reader);
+            m_itemNumber = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public int m_searchStartTime;
 
-        public int m_teamID;
+        public ulong m_teamID;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -24,7 +24,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_copyMapID);
             MessageSerializer.Write_UInt64(writer, m_leaderID);
             MessageSerializer.Write_Int32(writer, m_searchStartTime);
-            MessageSerializer.Write_Int32(writer, m_teamID);
+            MessageSerializer.Write_UInt64(writer, m_teamID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -35,7 +35,7 @@ namespace Network.Messages
             m_copyMapID = MessageSerializer.Read_Int32(reader);
             m_leaderID = MessageSerializer.Read_UInt64(reader);
             m_searchStartTime = MessageSerializer.Read_Int32(reader);
-            m_teamID = MessageSerializer.Read_Int32(reader);
+            m_teamID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -25,9 +25,9 @@ namespace Network.Messages
 
         public int m_mapID;
 
-        public int m_mapInstanceID;
+        public uint m_mapInstanceID;
 
-        public int m_playerID;
+        public ulong m_playerID;
 
         public uint m_serverID;
 
@@ -43,8 +43,8 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_hpPercent);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_Int32(writer, m_mapID);
-            MessageSerializer.Write_Int32(writer, m_mapInstanceID);
-            MessageSerializer.Write_Int32(writer, m_playerID);
+            MessageSerializer.Write_UInt32(writer, m_mapInstanceID);
+            MessageSerializer.Write_UInt64(writer, m_playerID);
             MessageSerializer.Write_UInt32(writer, m_serverID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -61,8 +61,8 @@ namespace Network.Messages
             m_hpPercent = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_mapID = MessageSerializer.Read_Int32(reader);
-            m_mapInstanceID = MessageSerializer.Read_Int32(reader);
-            m_playerID = MessageSerializer.Read_Int32(reader);
+            m_mapInstanceID = MessageSerializer.Read_UInt32(reader);
+            m_playerID = MessageSerializer.Read_UInt64(reader);
             m_serverID = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public uint m_timeEnd;
 
-        public int m_timeFresh;
+        public uint m_timeFresh;
 
         public uint m_timeSafe;
 
@@ -29,7 +29,7 @@ namespace Network.Messages
             MessageSerializer.Write_UInt32(writer, m_rewardCount2);
             MessageSerializer.Write_UInt32(writer, m_territoryID);
             MessageSerializer.Write_UInt32(writer, m_timeEnd);
-            MessageSerializer.Write_Int32(writer, m_timeFresh);
+            MessageSerializer.Write_UInt32(writer, m_timeFresh);
             MessageSerializer.Write_UInt32(writer, m_timeSafe);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -42,7 +42,7 @@ namespace Network.Messages
             m_rewardCount2 = MessageSerializer.Read_UInt32(reader);
             m_territoryID = MessageSerializer.Read_UInt32(reader);
             m_timeEnd = MessageSerializer.Read_UInt32(reader);
-            m_timeFresh = MessageSerializer.Read_Int32(reader);
+            m_timeFresh = MessageSerializer.Read_UInt32(reader);
             m_timeSafe = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -7,35 +7,27 @@ namespace Network.Messages
 {
     public class Title : SerializeAble
     {
-        public int m_background;
+        public int Select;
 
-        public int m_color;
+        public int Setup;
 
-        public int m_title1;
-
-        public int m_title2;
-
-        public int m_title3;
+        public bool enable;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_background);
-            MessageSerializer.Write_Int32(writer, m_color);
-            MessageSerializer.Write_Int32(writer, m_title1);
-            MessageSerializer.Write_Int32(writer, m_title2);
-            MessageSerializer.Write_Int32(writer, m_title3);
+            MessageSerializer.Write_Int32(writer, Select);
+            MessageSerializer.Write_Int32(writer, Setup);
+            MessageSerializer.Write_Boolean(writer, enable);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_background = MessageSerializer.Read_Int32(reader);
-            m_color = MessageSerializer.Read_Int32(reader);
-            m_title1 = MessageSerializer.Read_Int32(reader);
-            m_title2 = MessageSerializer.Read_Int32(reader);
-            m_title3 = MessageSerializer.Read_Int32(reader);
+            Select = MessageSerializer.Read_Int32(reader);
+            Setup = MessageSerializer.Read_Int32(reader);
+            enable = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public byte m_itemClass;
 
-        public int m_itemList;
+        public List<int> m_itemList = new List<int>();
 
         public sbyte m_itemLvlMax;
 
@@ -48,7 +48,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int16(writer, m_career);
             MessageSerializer.Write_Byte(writer, m_itemClass);
-            MessageSerializer.Write_Int32(writer, m_itemList);
+            MessageSerializer.WriteList_Int32(writer, m_itemList);
             MessageSerializer.Write_SByte(writer, m_itemLvlMax);
             MessageSerializer.Write_SByte(writer, m_itemLvlMin);
             MessageSerializer.Write_SByte(writer, m_itemQuality);
@@ -65,7 +65,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_career = MessageSerializer.Read_Int16(reader);
             m_itemClass = MessageSerializer.Read_Byte(reader);
-            m_itemList = MessageSerializer.Read_Int32(reader);
+            m_itemList = MessageSerializer.ReadList_Int32(reader);
             m_itemLvlMax = MessageSerializer.Read_SByte(reader);
             m_itemLvlMin = MessageSerializer.Read_SByte(reader);
             m_itemQuality = MessageSerializer.Read_SByte(reader);

@@ -7,11 +7,11 @@ namespace Network.Messages
 {
     public class redEnvelopeBaseInfo : SerializeAble
     {
-        public int m_allMoney;
+        public uint m_allMoney;
 
-        public int m_allNumber;
+        public uint m_allNumber;
 
-        public int m_creatorCareer;
+        public uint m_creatorCareer;
 
         public int m_creatorHead;
 
@@ -19,59 +19,59 @@ namespace Network.Messages
 
         public string m_creatorName = string.Empty;
 
-        public int m_creatorRace;
+        public byte m_creatorRace;
 
         public ulong m_creatorRoleID;
 
-        public int m_creatorSex;
+        public byte m_creatorSex;
 
         public string m_luckContent = string.Empty;
 
         public ulong m_redUID;
 
-        public int m_takenMoney;
+        public uint m_takenMoney;
 
-        public int m_takenNumber;
+        public uint m_takenNumber;
 
-        public int m_targetType;
+        public byte m_targetType;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_allMoney);
-            MessageSerializer.Write_Int32(writer, m_allNumber);
-            MessageSerializer.Write_Int32(writer, m_creatorCareer);
+            MessageSerializer.Write_UInt32(writer, m_allMoney);
+            MessageSerializer.Write_UInt32(writer, m_allNumber);
+            MessageSerializer.Write_UInt32(writer, m_creatorCareer);
             MessageSerializer.Write_Int32(writer, m_creatorHead);
             MessageSerializer.Write_Int32(writer, m_creatorLevel);
             MessageSerializer.Write_String(writer, m_creatorName);
-            MessageSerializer.Write_Int32(writer, m_creatorRace);
+            MessageSerializer.Write_Byte(writer, m_creatorRace);
             MessageSerializer.Write_UInt64(writer, m_creatorRoleID);
-            MessageSerializer.Write_Int32(writer, m_creatorSex);
+            MessageSerializer.Write_Byte(writer, m_creatorSex);
             MessageSerializer.Write_String(writer, m_luckContent);
             MessageSerializer.Write_UInt64(writer, m_redUID);
-            MessageSerializer.Write_Int32(writer, m_takenMoney);
-            MessageSerializer.Write_Int32(writer, m_takenNumber);
-            MessageSerializer.Write_Int32(writer, m_targetType);
+            MessageSerializer.Write_UInt32(writer, m_takenMoney);
+            MessageSerializer.Write_UInt32(writer, m_takenNumber);
+            MessageSerializer.Write_Byte(writer, m_targetType);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_allMoney = MessageSerializer.Read_Int32(reader);
-            m_allNumber = MessageSerializer.Read_Int32(reader);
-            m_creatorCareer = MessageSerializer.Read_Int32(reader);
+            m_allMoney = MessageSerializer.Read_UInt32(reader);
+            m_allNumber = MessageSerializer.Read_UInt32(reader);
+            m_creatorCareer = MessageSerializer.Read_UInt32(reader);
             m_creatorHead = MessageSerializer.Read_Int32(reader);
             m_creatorLevel = MessageSerializer.Read_Int32(reader);
             m_creatorName = MessageSerializer.Read_String(reader);
-            m_creatorRace = MessageSerializer.Read_Int32(reader);
+            m_creatorRace = MessageSerializer.Read_Byte(reader);
             m_creatorRoleID = MessageSerializer.Read_UInt64(reader);
-            m_creatorSex = MessageSerializer.Read_Int32(reader);
+            m_creatorSex = MessageSerializer.Read_Byte(reader);
             m_luckContent = MessageSerializer.Read_String(reader);
             m_redUID = MessageSerializer.Read_UInt64(reader);
-            m_takenMoney = MessageSerializer.Read_Int32(reader);
-            m_takenNumber = MessageSerializer.Read_Int32(reader);
-            m_targetType = MessageSerializer.Read_Int32(reader);
+            m_takenMoney = MessageSerializer.Read_UInt32(reader);
+            m_takenNumber = MessageSerializer.Read_UInt32(reader);
+            m_targetType = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
