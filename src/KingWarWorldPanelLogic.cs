@@ -251,7 +251,7 @@ public class KingWarWorldPanelLogic : Singleton<KingWarWorldPanelLogic>
         base.Initialize();
         // The three OnNetMessage overloads are picked by message type through the generic Bind.
         m_msgReg = new Network.NetMessageReg(new KeyValuePair<Network.Messages.MessageType, Network.NetMessageHandler>[]{
-            Network.NetMessageReg.Bind<Network.Messages.GS2U_KingBattleBuffInfo>(this.SetKingWarBuffData),
+            Network.NetMessageReg.Bind<Network.Messages.GS2U_KingBattleBuffInfo>(SetKingWarBuffData),
 			Network.NetMessageReg.Bind<Network.Messages.GS2U_KingBattleResult>(this.Recv_KingBattleResult),
 			Network.NetMessageReg.Bind<Network.Messages.GS2U_ChangeGuardianDeclaration>(this.Recv_ChangeDeclaration),		
 			Network.NetMessageReg.Bind<Network.Messages.GS2U_KingBattleRepairMirror>(this.Recv_RepairMirror),

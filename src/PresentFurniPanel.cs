@@ -156,7 +156,7 @@ public class PresentFurniPanel : UIScene
             msg.m_homeID = otherInfo.m_homeID;
             msg.m_areaType = (byte)Network.HomeMapArea.Room;
             msg.m_itemID = (ushort)goods.m_id;
-            msg.m_num = chose_num;
+            msg.m_num = (ushort)chose_num;
             Network.Networker.Instance.SendMessage(msg);
         }
     }

@@ -615,8 +615,8 @@ public class TreasurehousePanel : MaximizeBasePanel
     private void InitMeassage()
     {
         m_msgReg = new NetMessageReg(
-            new KeyValuePair<MessageType, NetMessageHandler>(NetMessageReg.Bind<GS2U_lottery_sys_info>((msg) => { OnNetMessage(msg); })),
-            new KeyValuePair<MessageType, NetMessageHandler>(NetMessageReg.Bind<GS2U_lottery_award_items>((msg) => { OnNetMessage(msg); }))
+            NetMessageReg.Bind<GS2U_lottery_sys_info>((msg) => { OnNetMessage(msg); }),
+            NetMessageReg.Bind<GS2U_lottery_award_items>((msg) => { OnNetMessage(msg); })
         );
         //获取抽奖配置信息
         U2GS_get_lottery_sys_info msg1 = new U2GS_get_lottery_sys_info();

@@ -52,7 +52,7 @@ namespace Friends
 
         void RegistMsg()
         {
-            m_msgReg = new NetMessageReg(new KeyValuePair<Messages.MessageType, NetMessageHandler>[]
+            m_msgReg = new NetMessageReg(new KeyValuePair<Network.Messages.MessageType, NetMessageHandler>[]
                 {
                     NetMessageReg.Bind<GS2U_IdentityPicUpload_Ack>(OnNetMessage),
                     NetMessageReg.Bind<GS2U_IdentityPicDownloadData_Ack>(OnNetMessage),

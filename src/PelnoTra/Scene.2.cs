@@ -748,7 +748,7 @@ namespace PelnoTra
         #endregion
 
         #region 对网络消息的响应
-        private void OnNetMessage(Messages.GS2U_PlayerBaseInfo msg)
+        private void OnNetMessage(Network.Messages.GS2U_PlayerBaseInfo msg)
         {
             if (LoadLocalPlayer(new RoleLoader.LocalPlayerInitInfo(msg.m_baseInfo)))
             {
@@ -781,7 +781,7 @@ namespace PelnoTra
         }
 
         //网络消息响应
-        void OnNetMessage(Messages.GS2U_LookInfoPlayer msg)
+        void OnNetMessage(Network.Messages.GS2U_LookInfoPlayer msg)
         {
             if (entities != null)
             {
@@ -805,7 +805,7 @@ namespace PelnoTra
         }
 
         //网络消息响应
-        void OnNetMessage(Messages.GS2U_MonsterList msg)
+        void OnNetMessage(Network.Messages.GS2U_MonsterList msg)
         {
             if (msg.m_monster_list != null)
             {
@@ -881,7 +881,7 @@ namespace PelnoTra
         }
 
         //网络消息响应
-        void OnNetMessage(Messages.GS2U_TaskUseItemList msg)
+        void OnNetMessage(Network.Messages.GS2U_TaskUseItemList msg)
         {
             if (null != msg.m_useItemlist)
             {
@@ -906,7 +906,7 @@ namespace PelnoTra
         }
 
         //网络消息响应
-        void OnNetMessage(Messages.GS2U_MissionObjectList msg)
+        void OnNetMessage(Network.Messages.GS2U_MissionObjectList msg)
         {
             if (null != msg.m_missionObj_list)
             {
@@ -990,7 +990,7 @@ namespace PelnoTra
                 tempNpcList = null;
             }
         }
-        void OnNetMessage(Messages.GS2U_NpcList msg)
+        void OnNetMessage(Network.Messages.GS2U_NpcList msg)
         {
             tempNpcList = msg.m_npc_list;
             InitNpc();
@@ -1015,7 +1015,7 @@ namespace PelnoTra
         }
         #endregion
 
-        void OnNetMessage(Messages.GS2U_PetList msg)
+        void OnNetMessage(Network.Messages.GS2U_PetList msg)
         {
             if (entities != null)
             {

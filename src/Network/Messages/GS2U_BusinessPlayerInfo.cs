@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_activityType;
 
-        public List<int> m_claimConsume = new List<int>();
+        public List<CoinConsume> m_claimConsume = new List<CoinConsume>();
 
         public int m_claimGold;
 
@@ -35,7 +35,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_activityType);
-            MessageSerializer.WriteList_Int32(writer, m_claimConsume);
+            MessageSerializer.WriteList_CoinConsume(writer, m_claimConsume);
             MessageSerializer.Write_Int32(writer, m_claimGold);
             MessageSerializer.Write_Int32(writer, m_claimMoney);
             MessageSerializer.WriteList_ActivityNum(writer, m_claimNum);
@@ -46,7 +46,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_activityType = MessageSerializer.Read_Int32(reader);
-            m_claimConsume = MessageSerializer.ReadList_Int32(reader);
+            m_claimConsume = MessageSerializer.ReadList_CoinConsume(reader);
             m_claimGold = MessageSerializer.Read_Int32(reader);
             m_claimMoney = MessageSerializer.Read_Int32(reader);
             m_claimNum = MessageSerializer.ReadList_ActivityNum(reader);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FreshHomeAreaInfo;
 
-        public List<int> m_areas = new List<int>();
+        public List<HomeAreaInfo> m_areas = new List<HomeAreaInfo>();
 
         public ulong m_homeID;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_areas);
+            MessageSerializer.WriteList_HomeAreaInfo(writer, m_areas);
             MessageSerializer.Write_UInt64(writer, m_homeID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_areas = MessageSerializer.ReadList_Int32(reader);
+            m_areas = MessageSerializer.ReadList_HomeAreaInfo(reader);
             m_homeID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public GiftHistory m_history;
 
-        public List<int> m_nameTables = new List<int>();
+        public List<NameTable> m_nameTables = new List<NameTable>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_GiftHistory(writer, m_history);
-            MessageSerializer.WriteList_Int32(writer, m_nameTables);
+            MessageSerializer.WriteList_NameTable(writer, m_nameTables);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_history = MessageSerializer.Read_GiftHistory(reader);
-            m_nameTables = MessageSerializer.ReadList_Int32(reader);
+            m_nameTables = MessageSerializer.ReadList_NameTable(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_allnumber;
 
-        public int m_paga;
+        public byte m_paga;
 
         public List<HomeVisit> m_visits = new List<HomeVisit>();
 
@@ -31,7 +31,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_allnumber);
-            MessageSerializer.Write_Int32(writer, m_paga);
+            MessageSerializer.Write_Byte(writer, m_paga);
             MessageSerializer.WriteList_HomeVisit(writer, m_visits);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -40,7 +40,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_allnumber = MessageSerializer.Read_Int32(reader);
-            m_paga = MessageSerializer.Read_Int32(reader);
+            m_paga = MessageSerializer.Read_Byte(reader);
             m_visits = MessageSerializer.ReadList_HomeVisit(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

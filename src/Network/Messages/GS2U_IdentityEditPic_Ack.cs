@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_IdentityEditPic_Ack;
 
-        public List<int> m_idi_listPic = new List<int>();
+        public List<IdentityPicInfo> m_idi_listPic = new List<IdentityPicInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_idi_listPic);
+            MessageSerializer.WriteList_IdentityPicInfo(writer, m_idi_listPic);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_idi_listPic = MessageSerializer.ReadList_Int32(reader);
+            m_idi_listPic = MessageSerializer.ReadList_IdentityPicInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public List<KingBattleEquipInfo> m_equipIDList = new List<KingBattleEquipInfo>();
 
-        public int m_fashionIDs;
+        public List<int> m_fashionIDs = new List<int>();
 
         public int m_head;
 
@@ -51,7 +51,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_career);
             MessageSerializer.Write_Int32(writer, m_days);
             MessageSerializer.WriteList_KingBattleEquipInfo(writer, m_equipIDList);
-            MessageSerializer.Write_Int32(writer, m_fashionIDs);
+            MessageSerializer.WriteList_Int32(writer, m_fashionIDs);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Boolean(writer, m_isNewKing);
             MessageSerializer.Write_Single(writer, m_killNumOrHurt);
@@ -69,7 +69,7 @@ namespace Network.Messages
             m_career = MessageSerializer.Read_Int32(reader);
             m_days = MessageSerializer.Read_Int32(reader);
             m_equipIDList = MessageSerializer.ReadList_KingBattleEquipInfo(reader);
-            m_fashionIDs = MessageSerializer.Read_Int32(reader);
+            m_fashionIDs = MessageSerializer.ReadList_Int32(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_isNewKing = MessageSerializer.Read_Boolean(reader);
             m_killNumOrHurt = MessageSerializer.Read_Single(reader);

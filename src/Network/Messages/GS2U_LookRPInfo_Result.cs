@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public int m_equips;
 
-        public int m_fashionList;
+        public List<int> m_fashionList = new List<int>();
 
         public int m_head;
 
@@ -58,7 +58,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_equipRefines);
             MessageSerializer.Write_Int32(writer, m_equipStar);
             MessageSerializer.Write_Int32(writer, m_equips);
-            MessageSerializer.Write_Int32(writer, m_fashionList);
+            MessageSerializer.WriteList_Int32(writer, m_fashionList);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_Int32(writer, m_playerKillValue);
@@ -79,7 +79,7 @@ namespace Network.Messages
             m_equipRefines = MessageSerializer.Read_Int32(reader);
             m_equipStar = MessageSerializer.Read_Int32(reader);
             m_equips = MessageSerializer.Read_Int32(reader);
-            m_fashionList = MessageSerializer.Read_Int32(reader);
+            m_fashionList = MessageSerializer.ReadList_Int32(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_playerKillValue = MessageSerializer.Read_Int32(reader);

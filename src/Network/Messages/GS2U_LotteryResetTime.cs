@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LotteryResetTime;
 
-        public int m_diamondFreeRstTime;
+        public ulong m_diamondFreeRstTime;
 
-        public int m_goldFreeRstTime;
+        public ulong m_goldFreeRstTime;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_diamondFreeRstTime);
-            MessageSerializer.Write_Int32(writer, m_goldFreeRstTime);
+            MessageSerializer.Write_UInt64(writer, m_diamondFreeRstTime);
+            MessageSerializer.Write_UInt64(writer, m_goldFreeRstTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_diamondFreeRstTime = MessageSerializer.Read_Int32(reader);
-            m_goldFreeRstTime = MessageSerializer.Read_Int32(reader);
+            m_diamondFreeRstTime = MessageSerializer.Read_UInt64(reader);
+            m_goldFreeRstTime = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public ushort m_itemCount;
 
-        public int m_itemID;
+        public ushort m_itemID;
 
         public int m_tarRoleID;
 
@@ -19,7 +19,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_itemCount);
-            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_UInt16(writer, m_itemID);
             MessageSerializer.Write_Int32(writer, m_tarRoleID);
             MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_itemCount = MessageSerializer.Read_UInt16(reader);
-            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_itemID = MessageSerializer.Read_UInt16(reader);
             m_tarRoleID = MessageSerializer.Read_Int32(reader);
             m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -538,10 +538,6 @@ namespace Network.Messages
         public static void Write_TerritoryInfo(BinaryWriter writer, TerritoryInfo value) { Write_Struct(writer, value); }
         public static List<TerritoryInfo> ReadList_TerritoryInfo(BinaryReader reader) { return ReadList_Struct<TerritoryInfo>(reader); }
         public static void WriteList_TerritoryInfo(BinaryWriter writer, List<TerritoryInfo> list) { WriteList_Struct(writer, list); }
-        public static Title Read_Title(BinaryReader reader) { return Read_Struct<Title>(reader); }
-        public static void Write_Title(BinaryWriter writer, Title value) { Write_Struct(writer, value); }
-        public static List<Title> ReadList_Title(BinaryReader reader) { return ReadList_Struct<Title>(reader); }
-        public static void WriteList_Title(BinaryWriter writer, List<Title> list) { WriteList_Struct(writer, list); }
         public static TitleInfo Read_TitleInfo(BinaryReader reader) { return Read_Struct<TitleInfo>(reader); }
         public static void Write_TitleInfo(BinaryWriter writer, TitleInfo value) { Write_Struct(writer, value); }
         public static List<TitleInfo> ReadList_TitleInfo(BinaryReader reader) { return ReadList_Struct<TitleInfo>(reader); }

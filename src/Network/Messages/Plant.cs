@@ -19,7 +19,7 @@ namespace Network.Messages
 
         public ulong m_itemUid;
 
-        public long m_time;
+        public uint m_time;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -30,7 +30,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.Write_Boolean(writer, m_isPestis);
             MessageSerializer.Write_UInt64(writer, m_itemUid);
-            MessageSerializer.Write_Int64(writer, m_time);
+            MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -43,7 +43,7 @@ namespace Network.Messages
             m_id = MessageSerializer.Read_Int32(reader);
             m_isPestis = MessageSerializer.Read_Boolean(reader);
             m_itemUid = MessageSerializer.Read_UInt64(reader);
-            m_time = MessageSerializer.Read_Int64(reader);
+            m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
