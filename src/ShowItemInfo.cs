@@ -1,0 +1,12 @@
+using System;
+
+/// <summary>
+/// An item to show in a reward list: item id, count, quality and whether it is bound (1).
+/// </summary>
+public class ShowItemInfo
+{
+    public uint id;
+    public uint num;
+    public byte quality;
+    public byte isBind;
+}
