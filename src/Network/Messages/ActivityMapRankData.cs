@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class ActivityMapRankData : SerializeAble
     {
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

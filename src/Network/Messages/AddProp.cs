@@ -7,23 +7,23 @@ namespace Network.Messages
 {
     public class AddProp : SerializeAble
     {
-        public int m_prop;
+        public byte m_prop;
 
-        public int m_value;
+        public float m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_prop);
-            MessageSerializer.Write_Int32(writer, m_value);
+            MessageSerializer.Write_Byte(writer, m_prop);
+            MessageSerializer.Write_Single(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_prop = MessageSerializer.Read_Int32(reader);
-            m_value = MessageSerializer.Read_Int32(reader);
+            m_prop = MessageSerializer.Read_Byte(reader);
+            m_value = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_hurt;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_hurt);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_hurt = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -47,7 +47,7 @@ namespace Network.Messages
 
         public int m_item9;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_num1;
 
@@ -106,7 +106,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_item7);
             MessageSerializer.Write_Int32(writer, m_item8);
             MessageSerializer.Write_Int32(writer, m_item9);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_num1);
             MessageSerializer.Write_Int32(writer, m_num10);
             MessageSerializer.Write_Int32(writer, m_num2);
@@ -150,7 +150,7 @@ namespace Network.Messages
             m_item7 = MessageSerializer.Read_Int32(reader);
             m_item8 = MessageSerializer.Read_Int32(reader);
             m_item9 = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_num1 = MessageSerializer.Read_Int32(reader);
             m_num10 = MessageSerializer.Read_Int32(reader);
             m_num2 = MessageSerializer.Read_Int32(reader);

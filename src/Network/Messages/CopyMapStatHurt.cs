@@ -11,14 +11,14 @@ namespace Network.Messages
 
         public uint m_playerHurt;
 
-        public int m_roleID;
+        public ulong m_roleID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_petHurt);
             MessageSerializer.Write_UInt32(writer, m_playerHurt);
-            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -27,7 +27,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_petHurt = MessageSerializer.Read_UInt32(reader);
             m_playerHurt = MessageSerializer.Read_UInt32(reader);
-            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

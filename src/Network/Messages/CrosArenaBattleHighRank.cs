@@ -13,11 +13,11 @@ namespace Network.Messages
 
         public int m_force;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public ulong m_roleID;
 
-        public int m_servername;
+        public string m_servername = string.Empty;
 
         public ulong m_time;
 
@@ -27,9 +27,9 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_arenaVal);
             MessageSerializer.Write_Int32(writer, m_career);
             MessageSerializer.Write_Int32(writer, m_force);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_UInt64(writer, m_roleID);
-            MessageSerializer.Write_Int32(writer, m_servername);
+            MessageSerializer.Write_String(writer, m_servername);
             MessageSerializer.Write_UInt64(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -40,9 +40,9 @@ namespace Network.Messages
             m_arenaVal = MessageSerializer.Read_Int32(reader);
             m_career = MessageSerializer.Read_Int32(reader);
             m_force = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_roleID = MessageSerializer.Read_UInt64(reader);
-            m_servername = MessageSerializer.Read_Int32(reader);
+            m_servername = MessageSerializer.Read_String(reader);
             m_time = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public ulong m_deltaTime;
 
-        public int m_itemUid;
+        public ulong m_itemUid;
 
         public int m_petID;
 
@@ -19,7 +19,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_deltaTime);
-            MessageSerializer.Write_Int32(writer, m_itemUid);
+            MessageSerializer.Write_UInt64(writer, m_itemUid);
             MessageSerializer.Write_Int32(writer, m_petID);
             MessageSerializer.Write_UInt64(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_deltaTime = MessageSerializer.Read_UInt64(reader);
-            m_itemUid = MessageSerializer.Read_Int32(reader);
+            m_itemUid = MessageSerializer.Read_UInt64(reader);
             m_petID = MessageSerializer.Read_Int32(reader);
             m_time = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);

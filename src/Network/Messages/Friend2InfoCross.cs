@@ -15,11 +15,11 @@ namespace Network.Messages
 
         public int m_level;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_race;
 
-        public int m_server;
+        public string m_server = string.Empty;
 
         public int m_sex;
 
@@ -34,9 +34,9 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_UInt64(writer, m_id);
             MessageSerializer.Write_Int32(writer, m_level);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_race);
-            MessageSerializer.Write_Int32(writer, m_server);
+            MessageSerializer.Write_String(writer, m_server);
             MessageSerializer.Write_Int32(writer, m_sex);
             MessageSerializer.Write_Int32(writer, m_timeLastOnline);
             MessageSerializer.Write_Int32(writer, m_whereis);
@@ -50,9 +50,9 @@ namespace Network.Messages
             m_head = MessageSerializer.Read_Int32(reader);
             m_id = MessageSerializer.Read_UInt64(reader);
             m_level = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_race = MessageSerializer.Read_Int32(reader);
-            m_server = MessageSerializer.Read_Int32(reader);
+            m_server = MessageSerializer.Read_String(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
             m_timeLastOnline = MessageSerializer.Read_Int32(reader);
             m_whereis = MessageSerializer.Read_Int32(reader);

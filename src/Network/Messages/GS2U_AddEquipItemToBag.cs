@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AddEquipItemToBag;
 
+        public EquipItemInfo m_equipInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AddEquipItemToBag ret = new GS2U_AddEquipItemToBag();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_EquipItemInfo(writer, m_equipInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipInfo = MessageSerializer.Read_EquipItemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AddTeamMemberInfo;
 
+        public TeamMemberInfo m_member;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AddTeamMemberInfo ret = new GS2U_AddTeamMemberInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_TeamMemberInfo(writer, m_member);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_member = MessageSerializer.Read_TeamMemberInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

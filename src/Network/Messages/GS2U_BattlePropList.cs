@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_code;
 
-        public int m_id;
+        public ushort m_id;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.WriteList_BattleProp(writer, m_battleProp);
             MessageSerializer.Write_Int32(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_UInt16(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_battleProp = MessageSerializer.ReadList_BattleProp(reader);
             m_code = MessageSerializer.Read_Int32(reader);
-            m_id = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,9 +13,9 @@ namespace Network.Messages
 
         public int m_hpPC;
 
-        public int m_x;
+        public float m_x;
 
-        public int m_y;
+        public float m_y;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -34,8 +34,8 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_hpPC);
-            MessageSerializer.Write_Int32(writer, m_x);
-            MessageSerializer.Write_Int32(writer, m_y);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -44,8 +44,8 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_Int32(reader);
             m_hpPC = MessageSerializer.Read_Int32(reader);
-            m_x = MessageSerializer.Read_Int32(reader);
-            m_y = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

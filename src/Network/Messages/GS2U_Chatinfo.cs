@@ -19,7 +19,7 @@ namespace Network.Messages
 
         public int m_senderHead;
 
-        public int m_senderID;
+        public ulong m_senderID;
 
         public int m_senderLevel;
 
@@ -51,7 +51,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_senderCareer);
             MessageSerializer.Write_UInt64(writer, m_senderCode);
             MessageSerializer.Write_Int32(writer, m_senderHead);
-            MessageSerializer.Write_Int32(writer, m_senderID);
+            MessageSerializer.Write_UInt64(writer, m_senderID);
             MessageSerializer.Write_Int32(writer, m_senderLevel);
             MessageSerializer.Write_String(writer, m_senderName);
             MessageSerializer.Write_Int32(writer, m_senderRace);
@@ -68,7 +68,7 @@ namespace Network.Messages
             m_senderCareer = MessageSerializer.Read_Int32(reader);
             m_senderCode = MessageSerializer.Read_UInt64(reader);
             m_senderHead = MessageSerializer.Read_Int32(reader);
-            m_senderID = MessageSerializer.Read_Int32(reader);
+            m_senderID = MessageSerializer.Read_UInt64(reader);
             m_senderLevel = MessageSerializer.Read_Int32(reader);
             m_senderName = MessageSerializer.Read_String(reader);
             m_senderRace = MessageSerializer.Read_Int32(reader);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DeadToTeam;
 
-        public int m_killerName;
+        public string m_killerName = string.Empty;
 
         public int m_monsterID;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_killerName);
+            MessageSerializer.Write_String(writer, m_killerName);
             MessageSerializer.Write_Int32(writer, m_monsterID);
             MessageSerializer.Write_Int32(writer, m_serverstringsID);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_killerName = MessageSerializer.Read_Int32(reader);
+            m_killerName = MessageSerializer.Read_String(reader);
             m_monsterID = MessageSerializer.Read_Int32(reader);
             m_serverstringsID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

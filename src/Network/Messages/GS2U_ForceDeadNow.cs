@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_deadActorCode;
 
-        public int m_killerName;
+        public string m_killerName = string.Empty;
 
         public int m_monsterID;
 
@@ -38,7 +38,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_deadActorCode);
-            MessageSerializer.Write_Int32(writer, m_killerName);
+            MessageSerializer.Write_String(writer, m_killerName);
             MessageSerializer.Write_Int32(writer, m_monsterID);
             MessageSerializer.Write_Int32(writer, m_serverstringsID);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -48,7 +48,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_deadActorCode = MessageSerializer.Read_Int32(reader);
-            m_killerName = MessageSerializer.Read_Int32(reader);
+            m_killerName = MessageSerializer.Read_String(reader);
             m_monsterID = MessageSerializer.Read_Int32(reader);
             m_serverstringsID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public ulong m_homeID;
 
-        public int m_homeLvl;
+        public uint m_homeLvl;
 
         public string m_homeName = string.Empty;
 
@@ -38,7 +38,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_comfort);
             MessageSerializer.Write_UInt64(writer, m_homeID);
-            MessageSerializer.Write_Int32(writer, m_homeLvl);
+            MessageSerializer.Write_UInt32(writer, m_homeLvl);
             MessageSerializer.Write_String(writer, m_homeName);
             MessageSerializer.Write_Int32(writer, m_popularity);
             MessageSerializer.Write_Int32(writer, m_stylish);
@@ -50,7 +50,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_comfort = MessageSerializer.Read_Int32(reader);
             m_homeID = MessageSerializer.Read_UInt64(reader);
-            m_homeLvl = MessageSerializer.Read_Int32(reader);
+            m_homeLvl = MessageSerializer.Read_UInt32(reader);
             m_homeName = MessageSerializer.Read_String(reader);
             m_popularity = MessageSerializer.Read_Int32(reader);
             m_stylish = MessageSerializer.Read_Int32(reader);

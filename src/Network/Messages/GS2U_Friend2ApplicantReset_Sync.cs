@@ -11,6 +11,8 @@ namespace Network.Messages
 
         public List<int> m_listInfo = new List<int>();
 
+        public byte m_page;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Friend2ApplicantReset_Sync ret = new GS2U_Friend2ApplicantReset_Sync();
@@ -27,6 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.WriteList_Int32(writer, m_listInfo);
+            MessageSerializer.Write_Byte(writer, m_page);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -34,6 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_listInfo = MessageSerializer.ReadList_Int32(reader);
+            m_page = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public List<Friend2InfoBase> m_listInfo = new List<Friend2InfoBase>();
 
-        public int m_page;
+        public byte m_page;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_count);
             MessageSerializer.WriteList_Friend2InfoBase(writer, m_listInfo);
-            MessageSerializer.Write_Int32(writer, m_page);
+            MessageSerializer.Write_Byte(writer, m_page);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_count = MessageSerializer.Read_Int32(reader);
             m_listInfo = MessageSerializer.ReadList_Friend2InfoBase(reader);
-            m_page = MessageSerializer.Read_Int32(reader);
+            m_page = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public List<Friend2InfoFormal> m_listInfo = new List<Friend2InfoFormal>();
 
-        public int m_page;
+        public byte m_page;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -35,7 +35,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_count);
             MessageSerializer.Write_Int32(writer, m_hasAP);
             MessageSerializer.WriteList_Friend2InfoFormal(writer, m_listInfo);
-            MessageSerializer.Write_Int32(writer, m_page);
+            MessageSerializer.Write_Byte(writer, m_page);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -45,7 +45,7 @@ namespace Network.Messages
             m_count = MessageSerializer.Read_Int32(reader);
             m_hasAP = MessageSerializer.Read_Int32(reader);
             m_listInfo = MessageSerializer.ReadList_Friend2InfoFormal(reader);
-            m_page = MessageSerializer.Read_Int32(reader);
+            m_page = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

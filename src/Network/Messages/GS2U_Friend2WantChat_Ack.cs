@@ -19,7 +19,7 @@ namespace Network.Messages
 
         public List<Friend2InfoFormal> m_listInfo = new List<Friend2InfoFormal>();
 
-        public int m_page;
+        public byte m_page;
 
         public int m_relation;
 
@@ -43,7 +43,7 @@ namespace Network.Messages
             MessageSerializer.Write_UInt64(writer, m_id);
             MessageSerializer.Write_Friend2InfoBase(writer, m_info);
             MessageSerializer.WriteList_Friend2InfoFormal(writer, m_listInfo);
-            MessageSerializer.Write_Int32(writer, m_page);
+            MessageSerializer.Write_Byte(writer, m_page);
             MessageSerializer.Write_Int32(writer, m_relation);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -56,7 +56,7 @@ namespace Network.Messages
             m_id = MessageSerializer.Read_UInt64(reader);
             m_info = MessageSerializer.Read_Friend2InfoBase(reader);
             m_listInfo = MessageSerializer.ReadList_Friend2InfoFormal(reader);
-            m_page = MessageSerializer.Read_Int32(reader);
+            m_page = MessageSerializer.Read_Byte(reader);
             m_relation = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public List<int> m_codes = new List<int>();
 
-        public int m_rotw;
+        public float m_rotw;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.WriteList_Int32(writer, m_codes);
-            MessageSerializer.Write_Int32(writer, m_rotw);
+            MessageSerializer.Write_Single(writer, m_rotw);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_codes = MessageSerializer.ReadList_Int32(reader);
-            m_rotw = MessageSerializer.Read_Int32(reader);
+            m_rotw = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public ulong m_homeID;
 
-        public int m_homeLvl;
+        public uint m_homeLvl;
 
         public string m_homeName = string.Empty;
 
@@ -25,7 +25,7 @@ namespace Network.Messages
 
         public ulong m_ownerID;
 
-        public int m_ownerName;
+        public string m_ownerName = string.Empty;
 
         public int m_popularity;
 
@@ -51,12 +51,12 @@ namespace Network.Messages
             MessageSerializer.WriteList_HomeAreaInfo(writer, m_areas);
             MessageSerializer.Write_Int32(writer, m_comfort);
             MessageSerializer.Write_UInt64(writer, m_homeID);
-            MessageSerializer.Write_Int32(writer, m_homeLvl);
+            MessageSerializer.Write_UInt32(writer, m_homeLvl);
             MessageSerializer.Write_String(writer, m_homeName);
             MessageSerializer.Write_String(writer, m_leftName);
             MessageSerializer.Write_String(writer, m_mateName);
             MessageSerializer.Write_UInt64(writer, m_ownerID);
-            MessageSerializer.Write_Int32(writer, m_ownerName);
+            MessageSerializer.Write_String(writer, m_ownerName);
             MessageSerializer.Write_Int32(writer, m_popularity);
             MessageSerializer.Write_String(writer, m_rightName);
             MessageSerializer.Write_Int32(writer, m_stylish);
@@ -69,12 +69,12 @@ namespace Network.Messages
             m_areas = MessageSerializer.ReadList_HomeAreaInfo(reader);
             m_comfort = MessageSerializer.Read_Int32(reader);
             m_homeID = MessageSerializer.Read_UInt64(reader);
-            m_homeLvl = MessageSerializer.Read_Int32(reader);
+            m_homeLvl = MessageSerializer.Read_UInt32(reader);
             m_homeName = MessageSerializer.Read_String(reader);
             m_leftName = MessageSerializer.Read_String(reader);
             m_mateName = MessageSerializer.Read_String(reader);
             m_ownerID = MessageSerializer.Read_UInt64(reader);
-            m_ownerName = MessageSerializer.Read_Int32(reader);
+            m_ownerName = MessageSerializer.Read_String(reader);
             m_popularity = MessageSerializer.Read_Int32(reader);
             m_rightName = MessageSerializer.Read_String(reader);
             m_stylish = MessageSerializer.Read_Int32(reader);

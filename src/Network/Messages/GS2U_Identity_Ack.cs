@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public byte m_idi_birthday;
 
-        public int m_idi_birthmonth;
+        public byte m_idi_birthmonth;
 
         public byte m_idi_bloodType;
 
@@ -60,7 +60,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.Write_Byte(writer, m_idi_age);
             MessageSerializer.Write_Byte(writer, m_idi_birthday);
-            MessageSerializer.Write_Int32(writer, m_idi_birthmonth);
+            MessageSerializer.Write_Byte(writer, m_idi_birthmonth);
             MessageSerializer.Write_Byte(writer, m_idi_bloodType);
             MessageSerializer.WriteList_Byte(writer, m_idi_face);
             MessageSerializer.Write_Byte(writer, m_idi_hometown1);
@@ -82,7 +82,7 @@ namespace Network.Messages
             m_id = MessageSerializer.Read_Int32(reader);
             m_idi_age = MessageSerializer.Read_Byte(reader);
             m_idi_birthday = MessageSerializer.Read_Byte(reader);
-            m_idi_birthmonth = MessageSerializer.Read_Int32(reader);
+            m_idi_birthmonth = MessageSerializer.Read_Byte(reader);
             m_idi_bloodType = MessageSerializer.Read_Byte(reader);
             m_idi_face = MessageSerializer.ReadList_Byte(reader);
             m_idi_hometown1 = MessageSerializer.Read_Byte(reader);

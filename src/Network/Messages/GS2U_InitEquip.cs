@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InitEquip;
 
+        public List<EquipItemInfo> m_equipList = new List<EquipItemInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_InitEquip ret = new GS2U_InitEquip();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_EquipItemInfo(writer, m_equipList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_equipList = MessageSerializer.ReadList_EquipItemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InitItem;
 
+        public int m_bagType;
+
+        public List<EquipItemInfo> m_equipList = new List<EquipItemInfo>();
+
+        public List<NormalItemInfo> m_itemList = new List<NormalItemInfo>();
+
+        public int m_maxNum;
+
+        public int m_openNum;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_InitItem ret = new GS2U_InitItem();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_bagType);
+            MessageSerializer.WriteList_EquipItemInfo(writer, m_equipList);
+            MessageSerializer.WriteList_NormalItemInfo(writer, m_itemList);
+            MessageSerializer.Write_Int32(writer, m_maxNum);
+            MessageSerializer.Write_Int32(writer, m_openNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_bagType = MessageSerializer.Read_Int32(reader);
+            m_equipList = MessageSerializer.ReadList_EquipItemInfo(reader);
+            m_itemList = MessageSerializer.ReadList_NormalItemInfo(reader);
+            m_maxNum = MessageSerializer.Read_Int32(reader);
+            m_openNum = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

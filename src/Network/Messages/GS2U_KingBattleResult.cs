@@ -23,7 +23,7 @@ namespace Network.Messages
 
         public float m_killNumOrHurt;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_race;
 
@@ -55,7 +55,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Boolean(writer, m_isNewKing);
             MessageSerializer.Write_Single(writer, m_killNumOrHurt);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_Int32(writer, m_roleID);
             MessageSerializer.Write_Int32(writer, m_sex);
@@ -73,7 +73,7 @@ namespace Network.Messages
             m_head = MessageSerializer.Read_Int32(reader);
             m_isNewKing = MessageSerializer.Read_Boolean(reader);
             m_killNumOrHurt = MessageSerializer.Read_Single(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_race = MessageSerializer.Read_Int32(reader);
             m_roleID = MessageSerializer.Read_Int32(reader);
             m_sex = MessageSerializer.Read_Int32(reader);

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LockGoods;
 
+        public bool m_isLock;
+
+        public ulong m_itemUID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LockGoods ret = new GS2U_LockGoods();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isLock);
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isLock = MessageSerializer.Read_Boolean(reader);
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_code;
 
-        public int m_servername;
+        public string m_servername = string.Empty;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_servername);
+            MessageSerializer.Write_String(writer, m_servername);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_Int32(reader);
-            m_servername = MessageSerializer.Read_Int32(reader);
+            m_servername = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

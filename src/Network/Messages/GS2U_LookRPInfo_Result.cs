@@ -11,11 +11,11 @@ namespace Network.Messages
 
         public int m_career;
 
-        public int m_equipRefines;
+        public List<EquipRefineLevel> m_equipRefines = new List<EquipRefineLevel>();
 
-        public int m_equipStar;
+        public List<EquipStarLevel> m_equipStar = new List<EquipStarLevel>();
 
-        public int m_equips;
+        public List<EquipItemInfo> m_equips = new List<EquipItemInfo>();
 
         public List<int> m_fashionList = new List<int>();
 
@@ -33,7 +33,7 @@ namespace Network.Messages
 
         public int m_roleID;
 
-        public int m_roleName;
+        public string m_roleName = string.Empty;
 
         public int m_sex;
 
@@ -55,9 +55,9 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_career);
-            MessageSerializer.Write_Int32(writer, m_equipRefines);
-            MessageSerializer.Write_Int32(writer, m_equipStar);
-            MessageSerializer.Write_Int32(writer, m_equips);
+            MessageSerializer.WriteList_EquipRefineLevel(writer, m_equipRefines);
+            MessageSerializer.WriteList_EquipStarLevel(writer, m_equipStar);
+            MessageSerializer.WriteList_EquipItemInfo(writer, m_equips);
             MessageSerializer.WriteList_Int32(writer, m_fashionList);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Int32(writer, m_level);
@@ -66,7 +66,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_Int32(writer, m_roleForce);
             MessageSerializer.Write_Int32(writer, m_roleID);
-            MessageSerializer.Write_Int32(writer, m_roleName);
+            MessageSerializer.Write_String(writer, m_roleName);
             MessageSerializer.Write_Int32(writer, m_sex);
             MessageSerializer.Write_Int32(writer, m_wingLevel);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -76,9 +76,9 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_career = MessageSerializer.Read_Int32(reader);
-            m_equipRefines = MessageSerializer.Read_Int32(reader);
-            m_equipStar = MessageSerializer.Read_Int32(reader);
-            m_equips = MessageSerializer.Read_Int32(reader);
+            m_equipRefines = MessageSerializer.ReadList_EquipRefineLevel(reader);
+            m_equipStar = MessageSerializer.ReadList_EquipStarLevel(reader);
+            m_equips = MessageSerializer.ReadList_EquipItemInfo(reader);
             m_fashionList = MessageSerializer.ReadList_Int32(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
@@ -87,7 +87,7 @@ namespace Network.Messages
             m_race = MessageSerializer.Read_Int32(reader);
             m_roleForce = MessageSerializer.Read_Int32(reader);
             m_roleID = MessageSerializer.Read_Int32(reader);
-            m_roleName = MessageSerializer.Read_Int32(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
             m_wingLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

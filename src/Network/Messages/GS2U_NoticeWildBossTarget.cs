@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public bool m_isTeam;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_targetCode;
 
@@ -31,7 +31,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Boolean(writer, m_isTeam);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_targetCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -40,7 +40,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_isTeam = MessageSerializer.Read_Boolean(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_targetCode = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

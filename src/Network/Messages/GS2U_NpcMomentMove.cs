@@ -11,9 +11,9 @@ namespace Network.Messages
 
         public int m_npcCode;
 
-        public int m_tX;
+        public float m_tX;
 
-        public int m_tY;
+        public float m_tY;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,8 +31,8 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_npcCode);
-            MessageSerializer.Write_Int32(writer, m_tX);
-            MessageSerializer.Write_Int32(writer, m_tY);
+            MessageSerializer.Write_Single(writer, m_tX);
+            MessageSerializer.Write_Single(writer, m_tY);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -40,8 +40,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_npcCode = MessageSerializer.Read_Int32(reader);
-            m_tX = MessageSerializer.Read_Int32(reader);
-            m_tY = MessageSerializer.Read_Int32(reader);
+            m_tX = MessageSerializer.Read_Single(reader);
+            m_tY = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

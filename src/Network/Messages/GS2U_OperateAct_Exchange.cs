@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OperateAct_Exchange;
 
-        public int m_content;
+        public string m_content = string.Empty;
 
         public uint m_endTime;
 
@@ -21,7 +21,7 @@ namespace Network.Messages
 
         public int m_exchangeType;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public List<ExchangeRequireInfo> m_requireList = new List<ExchangeRequireInfo>();
 
@@ -48,13 +48,13 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_content);
+            MessageSerializer.Write_String(writer, m_content);
             MessageSerializer.Write_UInt32(writer, m_endTime);
             MessageSerializer.Write_Int32(writer, m_exchangeArg);
             MessageSerializer.Write_Byte(writer, m_exchangeID);
             MessageSerializer.Write_Int32(writer, m_exchangeNum);
             MessageSerializer.Write_Int32(writer, m_exchangeType);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.WriteList_ExchangeRequireInfo(writer, m_requireList);
             MessageSerializer.Write_Int32(writer, m_roleExchangedNum);
             MessageSerializer.Write_Int32(writer, m_roleMaxExchangeNum);
@@ -66,13 +66,13 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_content = MessageSerializer.Read_Int32(reader);
+            m_content = MessageSerializer.Read_String(reader);
             m_endTime = MessageSerializer.Read_UInt32(reader);
             m_exchangeArg = MessageSerializer.Read_Int32(reader);
             m_exchangeID = MessageSerializer.Read_Byte(reader);
             m_exchangeNum = MessageSerializer.Read_Int32(reader);
             m_exchangeType = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_requireList = MessageSerializer.ReadList_ExchangeRequireInfo(reader);
             m_roleExchangedNum = MessageSerializer.Read_Int32(reader);
             m_roleMaxExchangeNum = MessageSerializer.Read_Int32(reader);

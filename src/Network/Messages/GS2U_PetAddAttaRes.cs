@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ushort m_petID;
 
-        public int m_propList;
+        public List<AddProp> m_propList = new List<AddProp>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_petID);
-            MessageSerializer.Write_Int32(writer, m_propList);
+            MessageSerializer.WriteList_AddProp(writer, m_propList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_petID = MessageSerializer.Read_UInt16(reader);
-            m_propList = MessageSerializer.Read_Int32(reader);
+            m_propList = MessageSerializer.ReadList_AddProp(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

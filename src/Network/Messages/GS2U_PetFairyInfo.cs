@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetFairyInfo;
 
+        public int m_level;
+
+        public int m_point;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PetFairyInfo ret = new GS2U_PetFairyInfo();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_point);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_point = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetLevelUp;
 
-        public int m_petExp;
+        public ulong m_petExp;
 
         public ushort m_petID;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_petExp);
+            MessageSerializer.Write_UInt64(writer, m_petExp);
             MessageSerializer.Write_UInt16(writer, m_petID);
             MessageSerializer.Write_Int32(writer, m_petLevel);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_petExp = MessageSerializer.Read_Int32(reader);
+            m_petExp = MessageSerializer.Read_UInt64(reader);
             m_petID = MessageSerializer.Read_UInt16(reader);
             m_petLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

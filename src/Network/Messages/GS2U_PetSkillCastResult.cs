@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PetSkillCastResult;
 
-        public int m_petID;
+        public ushort m_petID;
 
         public List<PetSkillCastResult> m_skillList = new List<PetSkillCastResult>();
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_UInt16(writer, m_petID);
             MessageSerializer.WriteList_PetSkillCastResult(writer, m_skillList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_petID = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_UInt16(reader);
             m_skillList = MessageSerializer.ReadList_PetSkillCastResult(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerChangedWealth;
 
-        public int m_reason;
+        public ushort m_reason;
 
         public int m_type;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_reason);
+            MessageSerializer.Write_UInt16(writer, m_reason);
             MessageSerializer.Write_Int32(writer, m_type);
             MessageSerializer.Write_UInt32(writer, m_wealth);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_reason = MessageSerializer.Read_Int32(reader);
+            m_reason = MessageSerializer.Read_UInt16(reader);
             m_type = MessageSerializer.Read_Int32(reader);
             m_wealth = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

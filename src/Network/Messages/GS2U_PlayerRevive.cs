@@ -15,9 +15,9 @@ namespace Network.Messages
 
         public int m_maxHp;
 
-        public int m_x;
+        public float m_x;
 
-        public int m_y;
+        public float m_y;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -37,8 +37,8 @@ namespace Network.Messages
             MessageSerializer.Write_Single(writer, m_curHp);
             MessageSerializer.Write_Int32(writer, m_curPower);
             MessageSerializer.Write_Int32(writer, m_maxHp);
-            MessageSerializer.Write_Int32(writer, m_x);
-            MessageSerializer.Write_Int32(writer, m_y);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -48,8 +48,8 @@ namespace Network.Messages
             m_curHp = MessageSerializer.Read_Single(reader);
             m_curPower = MessageSerializer.Read_Int32(reader);
             m_maxHp = MessageSerializer.Read_Int32(reader);
-            m_x = MessageSerializer.Read_Int32(reader);
-            m_y = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryEquipResult;
 
-        public string m_equipInfo = string.Empty;
+        public EquipItemInfo m_equipInfo;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_String(writer, m_equipInfo);
+            MessageSerializer.Write_EquipItemInfo(writer, m_equipInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_equipInfo = MessageSerializer.Read_String(reader);
+            m_equipInfo = MessageSerializer.Read_EquipItemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

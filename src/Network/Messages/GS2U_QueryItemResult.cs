@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryItemResult;
 
-        public string m_itemInfo = string.Empty;
+        public NormalItemInfo m_itemInfo;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_String(writer, m_itemInfo);
+            MessageSerializer.Write_NormalItemInfo(writer, m_itemInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_itemInfo = MessageSerializer.Read_String(reader);
+            m_itemInfo = MessageSerializer.Read_NormalItemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestChargeOrUseListAck;
 
-        public int m_activityDesc;
+        public string m_activityDesc = string.Empty;
 
-        public int m_activityName;
+        public string m_activityName = string.Empty;
 
         public int m_amountInTime;
 
@@ -38,8 +38,8 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_activityDesc);
-            MessageSerializer.Write_Int32(writer, m_activityName);
+            MessageSerializer.Write_String(writer, m_activityDesc);
+            MessageSerializer.Write_String(writer, m_activityName);
             MessageSerializer.Write_Int32(writer, m_amountInTime);
             MessageSerializer.Write_UInt32(writer, m_beginTime);
             MessageSerializer.Write_UInt32(writer, m_endTime);
@@ -51,8 +51,8 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_activityDesc = MessageSerializer.Read_Int32(reader);
-            m_activityName = MessageSerializer.Read_Int32(reader);
+            m_activityDesc = MessageSerializer.Read_String(reader);
+            m_activityName = MessageSerializer.Read_String(reader);
             m_amountInTime = MessageSerializer.Read_Int32(reader);
             m_beginTime = MessageSerializer.Read_UInt32(reader);
             m_endTime = MessageSerializer.Read_UInt32(reader);

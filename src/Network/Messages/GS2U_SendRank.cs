@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public List<RankInfo> m_datas = new List<RankInfo>();
 
-        public int m_type;
+        public byte m_type;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.WriteList_RankInfo(writer, m_datas);
-            MessageSerializer.Write_Int32(writer, m_type);
+            MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_datas = MessageSerializer.ReadList_RankInfo(reader);
-            m_type = MessageSerializer.Read_Int32(reader);
+            m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,9 +11,9 @@ namespace Network.Messages
 
         public ulong m_code;
 
-        public int m_posX;
+        public float m_posX;
 
-        public int m_posY;
+        public float m_posY;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,8 +31,8 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_posX);
-            MessageSerializer.Write_Int32(writer, m_posY);
+            MessageSerializer.Write_Single(writer, m_posX);
+            MessageSerializer.Write_Single(writer, m_posY);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -40,8 +40,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_UInt64(reader);
-            m_posX = MessageSerializer.Read_Int32(reader);
-            m_posY = MessageSerializer.Read_Int32(reader);
+            m_posX = MessageSerializer.Read_Single(reader);
+            m_posY = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TeamInfo;
 
+        public ulong m_leaderID;
+
+        public List<TeamMemberInfo> m_members = new List<TeamMemberInfo>();
+
+        public ulong m_teamID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_TeamInfo ret = new GS2U_TeamInfo();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_leaderID);
+            MessageSerializer.WriteList_TeamMemberInfo(writer, m_members);
+            MessageSerializer.Write_UInt64(writer, m_teamID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_leaderID = MessageSerializer.Read_UInt64(reader);
+            m_members = MessageSerializer.ReadList_TeamMemberInfo(reader);
+            m_teamID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_petID;
 
-        public int m_petSkillID;
+        public ushort m_petSkillID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Byte(writer, m_curStar);
             MessageSerializer.Write_Int32(writer, m_petID);
-            MessageSerializer.Write_Int32(writer, m_petSkillID);
+            MessageSerializer.Write_UInt16(writer, m_petSkillID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_curStar = MessageSerializer.Read_Byte(reader);
             m_petID = MessageSerializer.Read_Int32(reader);
-            m_petSkillID = MessageSerializer.Read_Int32(reader);
+            m_petSkillID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpdateNormalItem;
 
+        public NormalItemInfo m_itemInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UpdateNormalItem ret = new GS2U_UpdateNormalItem();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_NormalItemInfo(writer, m_itemInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemInfo = MessageSerializer.Read_NormalItemInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ushort m_petID;
 
-        public SkillInfo m_skillInfo;
+        public PetSkillBaseInfo m_skillInfo;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_petID);
-            MessageSerializer.Write_SkillInfo(writer, m_skillInfo);
+            MessageSerializer.Write_PetSkillBaseInfo(writer, m_skillInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_petID = MessageSerializer.Read_UInt16(reader);
-            m_skillInfo = MessageSerializer.Read_SkillInfo(reader);
+            m_skillInfo = MessageSerializer.Read_PetSkillBaseInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

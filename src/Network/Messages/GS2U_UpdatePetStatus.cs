@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpdatePetStatus;
 
-        public int m_petID;
+        public ushort m_petID;
 
         public byte m_status;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_UInt16(writer, m_petID);
             MessageSerializer.Write_Byte(writer, m_status);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_petID = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_UInt16(reader);
             m_status = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

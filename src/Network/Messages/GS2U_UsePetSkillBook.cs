@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public ushort m_oldSkillId;
 
-        public int m_petID;
+        public ushort m_petID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -35,7 +35,7 @@ namespace Network.Messages
             MessageSerializer.Write_UInt16(writer, m_newSkillId);
             MessageSerializer.Write_Int32(writer, m_newSkillLevel);
             MessageSerializer.Write_UInt16(writer, m_oldSkillId);
-            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_UInt16(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -45,7 +45,7 @@ namespace Network.Messages
             m_newSkillId = MessageSerializer.Read_UInt16(reader);
             m_newSkillLevel = MessageSerializer.Read_Int32(reader);
             m_oldSkillId = MessageSerializer.Read_UInt16(reader);
-            m_petID = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,6 +11,8 @@ namespace Network.Messages
 
         public List<UserPlayerData> m_info = new List<UserPlayerData>();
 
+        public int m_unlockNewRace;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UserPlayerList ret = new GS2U_UserPlayerList();
@@ -27,6 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.WriteList_UserPlayerData(writer, m_info);
+            MessageSerializer.Write_Int32(writer, m_unlockNewRace);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -34,6 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_info = MessageSerializer.ReadList_UserPlayerData(reader);
+            m_unlockNewRace = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,9 +11,9 @@ namespace Network.Messages
 
         public int m_copyMapID;
 
-        public int m_destoryTime;
+        public double m_destoryTime;
 
-        public int m_waitTime;
+        public double m_waitTime;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,8 +31,8 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_copyMapID);
-            MessageSerializer.Write_Int32(writer, m_destoryTime);
-            MessageSerializer.Write_Int32(writer, m_waitTime);
+            MessageSerializer.Write_Double(writer, m_destoryTime);
+            MessageSerializer.Write_Double(writer, m_waitTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -40,8 +40,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_copyMapID = MessageSerializer.Read_Int32(reader);
-            m_destoryTime = MessageSerializer.Read_Int32(reader);
-            m_waitTime = MessageSerializer.Read_Int32(reader);
+            m_destoryTime = MessageSerializer.Read_Double(reader);
+            m_waitTime = MessageSerializer.Read_Double(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

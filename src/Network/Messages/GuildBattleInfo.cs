@@ -15,9 +15,9 @@ namespace Network.Messages
 
         public int m_guildLevel;
 
-        public int m_guildName;
+        public string m_guildName = string.Empty;
 
-        public int m_leaderName;
+        public string m_leaderName = string.Empty;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -26,8 +26,8 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_fightForce);
             MessageSerializer.Write_Int32(writer, m_guildID);
             MessageSerializer.Write_Int32(writer, m_guildLevel);
-            MessageSerializer.Write_Int32(writer, m_guildName);
-            MessageSerializer.Write_Int32(writer, m_leaderName);
+            MessageSerializer.Write_String(writer, m_guildName);
+            MessageSerializer.Write_String(writer, m_leaderName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -38,8 +38,8 @@ namespace Network.Messages
             m_fightForce = MessageSerializer.Read_Int32(reader);
             m_guildID = MessageSerializer.Read_Int32(reader);
             m_guildLevel = MessageSerializer.Read_Int32(reader);
-            m_guildName = MessageSerializer.Read_Int32(reader);
-            m_leaderName = MessageSerializer.Read_Int32(reader);
+            m_guildName = MessageSerializer.Read_String(reader);
+            m_leaderName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class GuildFastrecord : SerializeAble
     {
-        public int m_guildname;
+        public string m_guildname = string.Empty;
 
         public ulong m_useTime;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_guildname);
+            MessageSerializer.Write_String(writer, m_guildname);
             MessageSerializer.Write_UInt64(writer, m_useTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_guildname = MessageSerializer.Read_Int32(reader);
+            m_guildname = MessageSerializer.Read_String(reader);
             m_useTime = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -19,7 +19,7 @@ namespace Network.Messages
 
         public ulong m_roleID;
 
-        public int m_roleName;
+        public string m_roleName = string.Empty;
 
         public int m_sex;
 
@@ -32,7 +32,7 @@ namespace Network.Messages
             MessageSerializer.Write_Boolean(writer, m_isdecorate);
             MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_UInt64(writer, m_roleID);
-            MessageSerializer.Write_Int32(writer, m_roleName);
+            MessageSerializer.Write_String(writer, m_roleName);
             MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -46,7 +46,7 @@ namespace Network.Messages
             m_isdecorate = MessageSerializer.Read_Boolean(reader);
             m_race = MessageSerializer.Read_Int32(reader);
             m_roleID = MessageSerializer.Read_UInt64(reader);
-            m_roleName = MessageSerializer.Read_Int32(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -7,19 +7,19 @@ namespace Network.Messages
 {
     public class IdentityPicInfo : SerializeAble
     {
-        public string m_md5 = string.Empty;
+        public List<byte> m_md5 = new List<byte>();
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_String(writer, m_md5);
+            MessageSerializer.WriteList_Byte(writer, m_md5);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_md5 = MessageSerializer.Read_String(reader);
+            m_md5 = MessageSerializer.ReadList_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -17,19 +17,19 @@ namespace Network.Messages
 
         public ulong m_id;
 
-        public int m_lat;
+        public float m_lat;
 
         public int m_level;
 
-        public int m_lng;
+        public float m_lng;
 
         public int m_maxForceAll;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_race;
 
-        public int m_server;
+        public string m_server = string.Empty;
 
         public int m_sex;
 
@@ -41,13 +41,13 @@ namespace Network.Messages
             MessageSerializer.WriteList_Int32(writer, m_face);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_UInt64(writer, m_id);
-            MessageSerializer.Write_Int32(writer, m_lat);
+            MessageSerializer.Write_Single(writer, m_lat);
             MessageSerializer.Write_Int32(writer, m_level);
-            MessageSerializer.Write_Int32(writer, m_lng);
+            MessageSerializer.Write_Single(writer, m_lng);
             MessageSerializer.Write_Int32(writer, m_maxForceAll);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_race);
-            MessageSerializer.Write_Int32(writer, m_server);
+            MessageSerializer.Write_String(writer, m_server);
             MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -60,13 +60,13 @@ namespace Network.Messages
             m_face = MessageSerializer.ReadList_Int32(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_id = MessageSerializer.Read_UInt64(reader);
-            m_lat = MessageSerializer.Read_Int32(reader);
+            m_lat = MessageSerializer.Read_Single(reader);
             m_level = MessageSerializer.Read_Int32(reader);
-            m_lng = MessageSerializer.Read_Int32(reader);
+            m_lng = MessageSerializer.Read_Single(reader);
             m_maxForceAll = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_race = MessageSerializer.Read_Int32(reader);
-            m_server = MessageSerializer.Read_Int32(reader);
+            m_server = MessageSerializer.Read_String(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public string m_identity = string.Empty;
 
-        public int m_msg;
+        public string m_msg = string.Empty;
 
         public int m_result;
 
@@ -34,7 +34,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_accountID);
             MessageSerializer.Write_String(writer, m_identity);
-            MessageSerializer.Write_Int32(writer, m_msg);
+            MessageSerializer.Write_String(writer, m_msg);
             MessageSerializer.Write_Int32(writer, m_result);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -44,7 +44,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_accountID = MessageSerializer.Read_UInt64(reader);
             m_identity = MessageSerializer.Read_String(reader);
-            m_msg = MessageSerializer.Read_Int32(reader);
+            m_msg = MessageSerializer.Read_String(reader);
             m_result = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

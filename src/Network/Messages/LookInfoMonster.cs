@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_id;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_type;
 
@@ -26,7 +26,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_id);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_type);
             MessageSerializer.Write_Int32(writer, m_usercode);
             MessageSerializer.Write_Int32(writer, m_x);
@@ -39,7 +39,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_Int32(reader);
             m_id = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_type = MessageSerializer.Read_Int32(reader);
             m_usercode = MessageSerializer.Read_Int32(reader);
             m_x = MessageSerializer.Read_Int32(reader);

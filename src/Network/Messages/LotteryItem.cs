@@ -19,7 +19,7 @@ namespace Network.Messages
 
         public int m_roleID;
 
-        public int m_roleName;
+        public string m_roleName = string.Empty;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -30,7 +30,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_onlyID);
             MessageSerializer.Write_Int32(writer, m_pondID);
             MessageSerializer.Write_Int32(writer, m_roleID);
-            MessageSerializer.Write_Int32(writer, m_roleName);
+            MessageSerializer.Write_String(writer, m_roleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -43,7 +43,7 @@ namespace Network.Messages
             m_onlyID = MessageSerializer.Read_Int32(reader);
             m_pondID = MessageSerializer.Read_Int32(reader);
             m_roleID = MessageSerializer.Read_Int32(reader);
-            m_roleName = MessageSerializer.Read_Int32(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public int m_gold;
 
-        public float m_itemid;
+        public uint m_itemid;
 
         public int m_leftcount;
 
@@ -38,7 +38,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_buyNumDefalut);
             MessageSerializer.Write_UInt32(writer, m_db_id);
             MessageSerializer.Write_Int32(writer, m_gold);
-            MessageSerializer.Write_Single(writer, m_itemid);
+            MessageSerializer.Write_UInt32(writer, m_itemid);
             MessageSerializer.Write_Int32(writer, m_leftcount);
             MessageSerializer.Write_Int32(writer, m_leftcountMax);
             MessageSerializer.Write_Int32(writer, m_lefttime);
@@ -56,7 +56,7 @@ namespace Network.Messages
             m_buyNumDefalut = MessageSerializer.Read_Int32(reader);
             m_db_id = MessageSerializer.Read_UInt32(reader);
             m_gold = MessageSerializer.Read_Int32(reader);
-            m_itemid = MessageSerializer.Read_Single(reader);
+            m_itemid = MessageSerializer.Read_UInt32(reader);
             m_leftcount = MessageSerializer.Read_Int32(reader);
             m_leftcountMax = MessageSerializer.Read_Int32(reader);
             m_lefttime = MessageSerializer.Read_Int32(reader);

@@ -10,6 +10,10 @@ namespace Network.Messages
         public static void Write_AchieveSchedule(BinaryWriter writer, AchieveSchedule value) { Write_Struct(writer, value); }
         public static List<AchieveSchedule> ReadList_AchieveSchedule(BinaryReader reader) { return ReadList_Struct<AchieveSchedule>(reader); }
         public static void WriteList_AchieveSchedule(BinaryWriter writer, List<AchieveSchedule> list) { WriteList_Struct(writer, list); }
+        public static ActivityAnswerRankData Read_ActivityAnswerRankData(BinaryReader reader) { return Read_Struct<ActivityAnswerRankData>(reader); }
+        public static void Write_ActivityAnswerRankData(BinaryWriter writer, ActivityAnswerRankData value) { Write_Struct(writer, value); }
+        public static List<ActivityAnswerRankData> ReadList_ActivityAnswerRankData(BinaryReader reader) { return ReadList_Struct<ActivityAnswerRankData>(reader); }
+        public static void WriteList_ActivityAnswerRankData(BinaryWriter writer, List<ActivityAnswerRankData> list) { WriteList_Struct(writer, list); }
         public static ActivityMapRankData Read_ActivityMapRankData(BinaryReader reader) { return Read_Struct<ActivityMapRankData>(reader); }
         public static void Write_ActivityMapRankData(BinaryWriter writer, ActivityMapRankData value) { Write_Struct(writer, value); }
         public static List<ActivityMapRankData> ReadList_ActivityMapRankData(BinaryReader reader) { return ReadList_Struct<ActivityMapRankData>(reader); }
@@ -54,6 +58,10 @@ namespace Network.Messages
         public static void Write_BaseProp(BinaryWriter writer, BaseProp value) { Write_Struct(writer, value); }
         public static List<BaseProp> ReadList_BaseProp(BinaryReader reader) { return ReadList_Struct<BaseProp>(reader); }
         public static void WriteList_BaseProp(BinaryWriter writer, List<BaseProp> list) { WriteList_Struct(writer, list); }
+        public static BattleInfo Read_BattleInfo(BinaryReader reader) { return Read_Struct<BattleInfo>(reader); }
+        public static void Write_BattleInfo(BinaryWriter writer, BattleInfo value) { Write_Struct(writer, value); }
+        public static List<BattleInfo> ReadList_BattleInfo(BinaryReader reader) { return ReadList_Struct<BattleInfo>(reader); }
+        public static void WriteList_BattleInfo(BinaryWriter writer, List<BattleInfo> list) { WriteList_Struct(writer, list); }
         public static BattleProp Read_BattleProp(BinaryReader reader) { return Read_Struct<BattleProp>(reader); }
         public static void Write_BattleProp(BinaryWriter writer, BattleProp value) { Write_Struct(writer, value); }
         public static List<BattleProp> ReadList_BattleProp(BinaryReader reader) { return ReadList_Struct<BattleProp>(reader); }
@@ -118,6 +126,10 @@ namespace Network.Messages
         public static void Write_DarknessPlayerRank(BinaryWriter writer, DarknessPlayerRank value) { Write_Struct(writer, value); }
         public static List<DarknessPlayerRank> ReadList_DarknessPlayerRank(BinaryReader reader) { return ReadList_Struct<DarknessPlayerRank>(reader); }
         public static void WriteList_DarknessPlayerRank(BinaryWriter writer, List<DarknessPlayerRank> list) { WriteList_Struct(writer, list); }
+        public static DeadInfo Read_DeadInfo(BinaryReader reader) { return Read_Struct<DeadInfo>(reader); }
+        public static void Write_DeadInfo(BinaryWriter writer, DeadInfo value) { Write_Struct(writer, value); }
+        public static List<DeadInfo> ReadList_DeadInfo(BinaryReader reader) { return ReadList_Struct<DeadInfo>(reader); }
+        public static void WriteList_DeadInfo(BinaryWriter writer, List<DeadInfo> list) { WriteList_Struct(writer, list); }
         public static DealRecord Read_DealRecord(BinaryReader reader) { return Read_Struct<DealRecord>(reader); }
         public static void Write_DealRecord(BinaryWriter writer, DealRecord value) { Write_Struct(writer, value); }
         public static List<DealRecord> ReadList_DealRecord(BinaryReader reader) { return ReadList_Struct<DealRecord>(reader); }
@@ -130,10 +142,22 @@ namespace Network.Messages
         public static void Write_EquipGemInfo(BinaryWriter writer, EquipGemInfo value) { Write_Struct(writer, value); }
         public static List<EquipGemInfo> ReadList_EquipGemInfo(BinaryReader reader) { return ReadList_Struct<EquipGemInfo>(reader); }
         public static void WriteList_EquipGemInfo(BinaryWriter writer, List<EquipGemInfo> list) { WriteList_Struct(writer, list); }
+        public static EquipItemInfo Read_EquipItemInfo(BinaryReader reader) { return Read_Struct<EquipItemInfo>(reader); }
+        public static void Write_EquipItemInfo(BinaryWriter writer, EquipItemInfo value) { Write_Struct(writer, value); }
+        public static List<EquipItemInfo> ReadList_EquipItemInfo(BinaryReader reader) { return ReadList_Struct<EquipItemInfo>(reader); }
+        public static void WriteList_EquipItemInfo(BinaryWriter writer, List<EquipItemInfo> list) { WriteList_Struct(writer, list); }
+        public static EquipProp Read_EquipProp(BinaryReader reader) { return Read_Struct<EquipProp>(reader); }
+        public static void Write_EquipProp(BinaryWriter writer, EquipProp value) { Write_Struct(writer, value); }
+        public static List<EquipProp> ReadList_EquipProp(BinaryReader reader) { return ReadList_Struct<EquipProp>(reader); }
+        public static void WriteList_EquipProp(BinaryWriter writer, List<EquipProp> list) { WriteList_Struct(writer, list); }
         public static EquipRefineLevel Read_EquipRefineLevel(BinaryReader reader) { return Read_Struct<EquipRefineLevel>(reader); }
         public static void Write_EquipRefineLevel(BinaryWriter writer, EquipRefineLevel value) { Write_Struct(writer, value); }
         public static List<EquipRefineLevel> ReadList_EquipRefineLevel(BinaryReader reader) { return ReadList_Struct<EquipRefineLevel>(reader); }
         public static void WriteList_EquipRefineLevel(BinaryWriter writer, List<EquipRefineLevel> list) { WriteList_Struct(writer, list); }
+        public static EquipStarLevel Read_EquipStarLevel(BinaryReader reader) { return Read_Struct<EquipStarLevel>(reader); }
+        public static void Write_EquipStarLevel(BinaryWriter writer, EquipStarLevel value) { Write_Struct(writer, value); }
+        public static List<EquipStarLevel> ReadList_EquipStarLevel(BinaryReader reader) { return ReadList_Struct<EquipStarLevel>(reader); }
+        public static void WriteList_EquipStarLevel(BinaryWriter writer, List<EquipStarLevel> list) { WriteList_Struct(writer, list); }
         public static EquipUpStarInfo Read_EquipUpStarInfo(BinaryReader reader) { return Read_Struct<EquipUpStarInfo>(reader); }
         public static void Write_EquipUpStarInfo(BinaryWriter writer, EquipUpStarInfo value) { Write_Struct(writer, value); }
         public static List<EquipUpStarInfo> ReadList_EquipUpStarInfo(BinaryReader reader) { return ReadList_Struct<EquipUpStarInfo>(reader); }
@@ -142,6 +166,10 @@ namespace Network.Messages
         public static void Write_ExchangeRequireInfo(BinaryWriter writer, ExchangeRequireInfo value) { Write_Struct(writer, value); }
         public static List<ExchangeRequireInfo> ReadList_ExchangeRequireInfo(BinaryReader reader) { return ReadList_Struct<ExchangeRequireInfo>(reader); }
         public static void WriteList_ExchangeRequireInfo(BinaryWriter writer, List<ExchangeRequireInfo> list) { WriteList_Struct(writer, list); }
+        public static ExchangeResource Read_ExchangeResource(BinaryReader reader) { return Read_Struct<ExchangeResource>(reader); }
+        public static void Write_ExchangeResource(BinaryWriter writer, ExchangeResource value) { Write_Struct(writer, value); }
+        public static List<ExchangeResource> ReadList_ExchangeResource(BinaryReader reader) { return ReadList_Struct<ExchangeResource>(reader); }
+        public static void WriteList_ExchangeResource(BinaryWriter writer, List<ExchangeResource> list) { WriteList_Struct(writer, list); }
         public static FarmingPet Read_FarmingPet(BinaryReader reader) { return Read_Struct<FarmingPet>(reader); }
         public static void Write_FarmingPet(BinaryWriter writer, FarmingPet value) { Write_Struct(writer, value); }
         public static List<FarmingPet> ReadList_FarmingPet(BinaryReader reader) { return ReadList_Struct<FarmingPet>(reader); }
@@ -246,6 +274,22 @@ namespace Network.Messages
         public static void Write_GuildHurtList(BinaryWriter writer, GuildHurtList value) { Write_Struct(writer, value); }
         public static List<GuildHurtList> ReadList_GuildHurtList(BinaryReader reader) { return ReadList_Struct<GuildHurtList>(reader); }
         public static void WriteList_GuildHurtList(BinaryWriter writer, List<GuildHurtList> list) { WriteList_Struct(writer, list); }
+        public static GuildInfo Read_GuildInfo(BinaryReader reader) { return Read_Struct<GuildInfo>(reader); }
+        public static void Write_GuildInfo(BinaryWriter writer, GuildInfo value) { Write_Struct(writer, value); }
+        public static List<GuildInfo> ReadList_GuildInfo(BinaryReader reader) { return ReadList_Struct<GuildInfo>(reader); }
+        public static void WriteList_GuildInfo(BinaryWriter writer, List<GuildInfo> list) { WriteList_Struct(writer, list); }
+        public static GuildLoopTaskGiveHistory Read_GuildLoopTaskGiveHistory(BinaryReader reader) { return Read_Struct<GuildLoopTaskGiveHistory>(reader); }
+        public static void Write_GuildLoopTaskGiveHistory(BinaryWriter writer, GuildLoopTaskGiveHistory value) { Write_Struct(writer, value); }
+        public static List<GuildLoopTaskGiveHistory> ReadList_GuildLoopTaskGiveHistory(BinaryReader reader) { return ReadList_Struct<GuildLoopTaskGiveHistory>(reader); }
+        public static void WriteList_GuildLoopTaskGiveHistory(BinaryWriter writer, List<GuildLoopTaskGiveHistory> list) { WriteList_Struct(writer, list); }
+        public static GuildLoopTaskGiveHistory2 Read_GuildLoopTaskGiveHistory2(BinaryReader reader) { return Read_Struct<GuildLoopTaskGiveHistory2>(reader); }
+        public static void Write_GuildLoopTaskGiveHistory2(BinaryWriter writer, GuildLoopTaskGiveHistory2 value) { Write_Struct(writer, value); }
+        public static List<GuildLoopTaskGiveHistory2> ReadList_GuildLoopTaskGiveHistory2(BinaryReader reader) { return ReadList_Struct<GuildLoopTaskGiveHistory2>(reader); }
+        public static void WriteList_GuildLoopTaskGiveHistory2(BinaryWriter writer, List<GuildLoopTaskGiveHistory2> list) { WriteList_Struct(writer, list); }
+        public static GuildLoopTask_Get Read_GuildLoopTask_Get(BinaryReader reader) { return Read_Struct<GuildLoopTask_Get>(reader); }
+        public static void Write_GuildLoopTask_Get(BinaryWriter writer, GuildLoopTask_Get value) { Write_Struct(writer, value); }
+        public static List<GuildLoopTask_Get> ReadList_GuildLoopTask_Get(BinaryReader reader) { return ReadList_Struct<GuildLoopTask_Get>(reader); }
+        public static void WriteList_GuildLoopTask_Get(BinaryWriter writer, List<GuildLoopTask_Get> list) { WriteList_Struct(writer, list); }
         public static HomeAreaInfo Read_HomeAreaInfo(BinaryReader reader) { return Read_Struct<HomeAreaInfo>(reader); }
         public static void Write_HomeAreaInfo(BinaryWriter writer, HomeAreaInfo value) { Write_Struct(writer, value); }
         public static List<HomeAreaInfo> ReadList_HomeAreaInfo(BinaryReader reader) { return ReadList_Struct<HomeAreaInfo>(reader); }
@@ -266,10 +310,18 @@ namespace Network.Messages
         public static void Write_KingBattleEquipInfo(BinaryWriter writer, KingBattleEquipInfo value) { Write_Struct(writer, value); }
         public static List<KingBattleEquipInfo> ReadList_KingBattleEquipInfo(BinaryReader reader) { return ReadList_Struct<KingBattleEquipInfo>(reader); }
         public static void WriteList_KingBattleEquipInfo(BinaryWriter writer, List<KingBattleEquipInfo> list) { WriteList_Struct(writer, list); }
+        public static KingRole Read_KingRole(BinaryReader reader) { return Read_Struct<KingRole>(reader); }
+        public static void Write_KingRole(BinaryWriter writer, KingRole value) { Write_Struct(writer, value); }
+        public static List<KingRole> ReadList_KingRole(BinaryReader reader) { return ReadList_Struct<KingRole>(reader); }
+        public static void WriteList_KingRole(BinaryWriter writer, List<KingRole> list) { WriteList_Struct(writer, list); }
         public static LBSRole Read_LBSRole(BinaryReader reader) { return Read_Struct<LBSRole>(reader); }
         public static void Write_LBSRole(BinaryWriter writer, LBSRole value) { Write_Struct(writer, value); }
         public static List<LBSRole> ReadList_LBSRole(BinaryReader reader) { return ReadList_Struct<LBSRole>(reader); }
         public static void WriteList_LBSRole(BinaryWriter writer, List<LBSRole> list) { WriteList_Struct(writer, list); }
+        public static LadderTargetInfo Read_LadderTargetInfo(BinaryReader reader) { return Read_Struct<LadderTargetInfo>(reader); }
+        public static void Write_LadderTargetInfo(BinaryWriter writer, LadderTargetInfo value) { Write_Struct(writer, value); }
+        public static List<LadderTargetInfo> ReadList_LadderTargetInfo(BinaryReader reader) { return ReadList_Struct<LadderTargetInfo>(reader); }
+        public static void WriteList_LadderTargetInfo(BinaryWriter writer, List<LadderTargetInfo> list) { WriteList_Struct(writer, list); }
         public static LifeSkillInfo Read_LifeSkillInfo(BinaryReader reader) { return Read_Struct<LifeSkillInfo>(reader); }
         public static void Write_LifeSkillInfo(BinaryWriter writer, LifeSkillInfo value) { Write_Struct(writer, value); }
         public static List<LifeSkillInfo> ReadList_LifeSkillInfo(BinaryReader reader) { return ReadList_Struct<LifeSkillInfo>(reader); }
@@ -314,6 +366,22 @@ namespace Network.Messages
         public static void Write_MD5(BinaryWriter writer, MD5 value) { Write_Struct(writer, value); }
         public static List<MD5> ReadList_MD5(BinaryReader reader) { return ReadList_Struct<MD5>(reader); }
         public static void WriteList_MD5(BinaryWriter writer, List<MD5> list) { WriteList_Struct(writer, list); }
+        public static MailCoin Read_MailCoin(BinaryReader reader) { return Read_Struct<MailCoin>(reader); }
+        public static void Write_MailCoin(BinaryWriter writer, MailCoin value) { Write_Struct(writer, value); }
+        public static List<MailCoin> ReadList_MailCoin(BinaryReader reader) { return ReadList_Struct<MailCoin>(reader); }
+        public static void WriteList_MailCoin(BinaryWriter writer, List<MailCoin> list) { WriteList_Struct(writer, list); }
+        public static MailDetail Read_MailDetail(BinaryReader reader) { return Read_Struct<MailDetail>(reader); }
+        public static void Write_MailDetail(BinaryWriter writer, MailDetail value) { Write_Struct(writer, value); }
+        public static List<MailDetail> ReadList_MailDetail(BinaryReader reader) { return ReadList_Struct<MailDetail>(reader); }
+        public static void WriteList_MailDetail(BinaryWriter writer, List<MailDetail> list) { WriteList_Struct(writer, list); }
+        public static MailInfo Read_MailInfo(BinaryReader reader) { return Read_Struct<MailInfo>(reader); }
+        public static void Write_MailInfo(BinaryWriter writer, MailInfo value) { Write_Struct(writer, value); }
+        public static List<MailInfo> ReadList_MailInfo(BinaryReader reader) { return ReadList_Struct<MailInfo>(reader); }
+        public static void WriteList_MailInfo(BinaryWriter writer, List<MailInfo> list) { WriteList_Struct(writer, list); }
+        public static MailItem Read_MailItem(BinaryReader reader) { return Read_Struct<MailItem>(reader); }
+        public static void Write_MailItem(BinaryWriter writer, MailItem value) { Write_Struct(writer, value); }
+        public static List<MailItem> ReadList_MailItem(BinaryReader reader) { return ReadList_Struct<MailItem>(reader); }
+        public static void WriteList_MailItem(BinaryWriter writer, List<MailItem> list) { WriteList_Struct(writer, list); }
         public static MallInfo Read_MallInfo(BinaryReader reader) { return Read_Struct<MallInfo>(reader); }
         public static void Write_MallInfo(BinaryWriter writer, MallInfo value) { Write_Struct(writer, value); }
         public static List<MallInfo> ReadList_MallInfo(BinaryReader reader) { return ReadList_Struct<MallInfo>(reader); }
@@ -370,6 +438,10 @@ namespace Network.Messages
         public static void Write_OpenSlotInfo(BinaryWriter writer, OpenSlotInfo value) { Write_Struct(writer, value); }
         public static List<OpenSlotInfo> ReadList_OpenSlotInfo(BinaryReader reader) { return ReadList_Struct<OpenSlotInfo>(reader); }
         public static void WriteList_OpenSlotInfo(BinaryWriter writer, List<OpenSlotInfo> list) { WriteList_Struct(writer, list); }
+        public static PayItemOfExchange Read_PayItemOfExchange(BinaryReader reader) { return Read_Struct<PayItemOfExchange>(reader); }
+        public static void Write_PayItemOfExchange(BinaryWriter writer, PayItemOfExchange value) { Write_Struct(writer, value); }
+        public static List<PayItemOfExchange> ReadList_PayItemOfExchange(BinaryReader reader) { return ReadList_Struct<PayItemOfExchange>(reader); }
+        public static void WriteList_PayItemOfExchange(BinaryWriter writer, List<PayItemOfExchange> list) { WriteList_Struct(writer, list); }
         public static PetAssistInfo Read_PetAssistInfo(BinaryReader reader) { return Read_Struct<PetAssistInfo>(reader); }
         public static void Write_PetAssistInfo(BinaryWriter writer, PetAssistInfo value) { Write_Struct(writer, value); }
         public static List<PetAssistInfo> ReadList_PetAssistInfo(BinaryReader reader) { return ReadList_Struct<PetAssistInfo>(reader); }
@@ -434,6 +506,10 @@ namespace Network.Messages
         public static void Write_RankInfo(BinaryWriter writer, RankInfo value) { Write_Struct(writer, value); }
         public static List<RankInfo> ReadList_RankInfo(BinaryReader reader) { return ReadList_Struct<RankInfo>(reader); }
         public static void WriteList_RankInfo(BinaryWriter writer, List<RankInfo> list) { WriteList_Struct(writer, list); }
+        public static RankTitle Read_RankTitle(BinaryReader reader) { return Read_Struct<RankTitle>(reader); }
+        public static void Write_RankTitle(BinaryWriter writer, RankTitle value) { Write_Struct(writer, value); }
+        public static List<RankTitle> ReadList_RankTitle(BinaryReader reader) { return ReadList_Struct<RankTitle>(reader); }
+        public static void WriteList_RankTitle(BinaryWriter writer, List<RankTitle> list) { WriteList_Struct(writer, list); }
         public static RankTitleInfo Read_RankTitleInfo(BinaryReader reader) { return Read_Struct<RankTitleInfo>(reader); }
         public static void Write_RankTitleInfo(BinaryWriter writer, RankTitleInfo value) { Write_Struct(writer, value); }
         public static List<RankTitleInfo> ReadList_RankTitleInfo(BinaryReader reader) { return ReadList_Struct<RankTitleInfo>(reader); }
@@ -458,6 +534,14 @@ namespace Network.Messages
         public static void Write_ReferenceItemInfo(BinaryWriter writer, ReferenceItemInfo value) { Write_Struct(writer, value); }
         public static List<ReferenceItemInfo> ReadList_ReferenceItemInfo(BinaryReader reader) { return ReadList_Struct<ReferenceItemInfo>(reader); }
         public static void WriteList_ReferenceItemInfo(BinaryWriter writer, List<ReferenceItemInfo> list) { WriteList_Struct(writer, list); }
+        public static RefindResInfo Read_RefindResInfo(BinaryReader reader) { return Read_Struct<RefindResInfo>(reader); }
+        public static void Write_RefindResInfo(BinaryWriter writer, RefindResInfo value) { Write_Struct(writer, value); }
+        public static List<RefindResInfo> ReadList_RefindResInfo(BinaryReader reader) { return ReadList_Struct<RefindResInfo>(reader); }
+        public static void WriteList_RefindResInfo(BinaryWriter writer, List<RefindResInfo> list) { WriteList_Struct(writer, list); }
+        public static RewardItemNumber Read_RewardItemNumber(BinaryReader reader) { return Read_Struct<RewardItemNumber>(reader); }
+        public static void Write_RewardItemNumber(BinaryWriter writer, RewardItemNumber value) { Write_Struct(writer, value); }
+        public static List<RewardItemNumber> ReadList_RewardItemNumber(BinaryReader reader) { return ReadList_Struct<RewardItemNumber>(reader); }
+        public static void WriteList_RewardItemNumber(BinaryWriter writer, List<RewardItemNumber> list) { WriteList_Struct(writer, list); }
         public static RewardUpdateResource Read_RewardUpdateResource(BinaryReader reader) { return Read_Struct<RewardUpdateResource>(reader); }
         public static void Write_RewardUpdateResource(BinaryWriter writer, RewardUpdateResource value) { Write_Struct(writer, value); }
         public static List<RewardUpdateResource> ReadList_RewardUpdateResource(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource>(reader); }
@@ -482,6 +566,10 @@ namespace Network.Messages
         public static void Write_SC_ShopItem_Sync(BinaryWriter writer, SC_ShopItem_Sync value) { Write_Struct(writer, value); }
         public static List<SC_ShopItem_Sync> ReadList_SC_ShopItem_Sync(BinaryReader reader) { return ReadList_Struct<SC_ShopItem_Sync>(reader); }
         public static void WriteList_SC_ShopItem_Sync(BinaryWriter writer, List<SC_ShopItem_Sync> list) { WriteList_Struct(writer, list); }
+        public static SelfBattleInfo Read_SelfBattleInfo(BinaryReader reader) { return Read_Struct<SelfBattleInfo>(reader); }
+        public static void Write_SelfBattleInfo(BinaryWriter writer, SelfBattleInfo value) { Write_Struct(writer, value); }
+        public static List<SelfBattleInfo> ReadList_SelfBattleInfo(BinaryReader reader) { return ReadList_Struct<SelfBattleInfo>(reader); }
+        public static void WriteList_SelfBattleInfo(BinaryWriter writer, List<SelfBattleInfo> list) { WriteList_Struct(writer, list); }
         public static SevenDayAimUpdate Read_SevenDayAimUpdate(BinaryReader reader) { return Read_Struct<SevenDayAimUpdate>(reader); }
         public static void Write_SevenDayAimUpdate(BinaryWriter writer, SevenDayAimUpdate value) { Write_Struct(writer, value); }
         public static List<SevenDayAimUpdate> ReadList_SevenDayAimUpdate(BinaryReader reader) { return ReadList_Struct<SevenDayAimUpdate>(reader); }
@@ -570,6 +658,10 @@ namespace Network.Messages
         public static void Write_WakeInfo(BinaryWriter writer, WakeInfo value) { Write_Struct(writer, value); }
         public static List<WakeInfo> ReadList_WakeInfo(BinaryReader reader) { return ReadList_Struct<WakeInfo>(reader); }
         public static void WriteList_WakeInfo(BinaryWriter writer, List<WakeInfo> list) { WriteList_Struct(writer, list); }
+        public static WildBossInfo Read_WildBossInfo(BinaryReader reader) { return Read_Struct<WildBossInfo>(reader); }
+        public static void Write_WildBossInfo(BinaryWriter writer, WildBossInfo value) { Write_Struct(writer, value); }
+        public static List<WildBossInfo> ReadList_WildBossInfo(BinaryReader reader) { return ReadList_Struct<WildBossInfo>(reader); }
+        public static void WriteList_WildBossInfo(BinaryWriter writer, List<WildBossInfo> list) { WriteList_Struct(writer, list); }
         public static chapterInfo Read_chapterInfo(BinaryReader reader) { return Read_Struct<chapterInfo>(reader); }
         public static void Write_chapterInfo(BinaryWriter writer, chapterInfo value) { Write_Struct(writer, value); }
         public static List<chapterInfo> ReadList_chapterInfo(BinaryReader reader) { return ReadList_Struct<chapterInfo>(reader); }

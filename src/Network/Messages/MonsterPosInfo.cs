@@ -9,16 +9,16 @@ namespace Network.Messages
     {
         public int m_code;
 
-        public int m_x;
+        public float m_x;
 
-        public int m_z;
+        public float m_z;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_x);
-            MessageSerializer.Write_Int32(writer, m_z);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_z);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -26,8 +26,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_Int32(reader);
-            m_x = MessageSerializer.Read_Int32(reader);
-            m_z = MessageSerializer.Read_Int32(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_z = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

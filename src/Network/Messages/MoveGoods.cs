@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_MoveGoods;
 
-        public int m_itemUID;
+        public ulong m_itemUID;
 
         public int m_source;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_itemUID);
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_source);
             MessageSerializer.Write_Int32(writer, m_target);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_itemUID = MessageSerializer.Read_Int32(reader);
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
             m_source = MessageSerializer.Read_Int32(reader);
             m_target = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public int m_leaderLevel;
 
-        public int m_leaderName;
+        public string m_leaderName = string.Empty;
 
         public int m_numberOfTeam;
 
@@ -32,7 +32,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_UInt64(writer, m_leaderID);
             MessageSerializer.Write_Int32(writer, m_leaderLevel);
-            MessageSerializer.Write_Int32(writer, m_leaderName);
+            MessageSerializer.Write_String(writer, m_leaderName);
             MessageSerializer.Write_Int32(writer, m_numberOfTeam);
             MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_Int32(writer, m_sex);
@@ -47,7 +47,7 @@ namespace Network.Messages
             m_head = MessageSerializer.Read_Int32(reader);
             m_leaderID = MessageSerializer.Read_UInt64(reader);
             m_leaderLevel = MessageSerializer.Read_Int32(reader);
-            m_leaderName = MessageSerializer.Read_Int32(reader);
+            m_leaderName = MessageSerializer.Read_String(reader);
             m_numberOfTeam = MessageSerializer.Read_Int32(reader);
             m_race = MessageSerializer.Read_Int32(reader);
             m_sex = MessageSerializer.Read_Int32(reader);

@@ -7,19 +7,47 @@ namespace Network.Messages
 {
     public class NormalItemInfo : SerializeAble
     {
-        public int m_itemID;
+        public int m_containerType;
+
+        public uint m_expiredTime;
+
+        public int m_index;
+
+        public bool m_isBind;
+
+        public bool m_isLocked;
+
+        public uint m_itemID;
+
+        public ulong m_itemUID;
+
+        public uint m_number;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_containerType);
+            MessageSerializer.Write_UInt32(writer, m_expiredTime);
+            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.Write_Boolean(writer, m_isBind);
+            MessageSerializer.Write_Boolean(writer, m_isLocked);
+            MessageSerializer.Write_UInt32(writer, m_itemID);
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
+            MessageSerializer.Write_UInt32(writer, m_number);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_containerType = MessageSerializer.Read_Int32(reader);
+            m_expiredTime = MessageSerializer.Read_UInt32(reader);
+            m_index = MessageSerializer.Read_Int32(reader);
+            m_isBind = MessageSerializer.Read_Boolean(reader);
+            m_isLocked = MessageSerializer.Read_Boolean(reader);
+            m_itemID = MessageSerializer.Read_UInt32(reader);
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
+            m_number = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

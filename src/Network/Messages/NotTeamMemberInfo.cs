@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public int m_level;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public int m_race;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_UInt64(writer, m_id);
             MessageSerializer.Write_Int32(writer, m_level);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -41,7 +41,7 @@ namespace Network.Messages
             m_head = MessageSerializer.Read_Int32(reader);
             m_id = MessageSerializer.Read_UInt64(reader);
             m_level = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_race = MessageSerializer.Read_Int32(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

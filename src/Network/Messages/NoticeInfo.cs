@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_color;
 
-        public int m_content;
+        public string m_content = string.Empty;
 
         public float m_duration;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Single(writer, m_afterSecondStart);
             MessageSerializer.Write_Int32(writer, m_color);
-            MessageSerializer.Write_Int32(writer, m_content);
+            MessageSerializer.Write_String(writer, m_content);
             MessageSerializer.Write_Single(writer, m_duration);
             MessageSerializer.Write_Int64(writer, m_id);
             MessageSerializer.Write_Single(writer, m_interval);
@@ -42,7 +42,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_afterSecondStart = MessageSerializer.Read_Single(reader);
             m_color = MessageSerializer.Read_Int32(reader);
-            m_content = MessageSerializer.Read_Int32(reader);
+            m_content = MessageSerializer.Read_String(reader);
             m_duration = MessageSerializer.Read_Single(reader);
             m_id = MessageSerializer.Read_Int64(reader);
             m_interval = MessageSerializer.Read_Single(reader);

@@ -23,7 +23,7 @@ namespace Network.Messages
 
         public ulong m_playerID;
 
-        public int m_playerName;
+        public string m_playerName = string.Empty;
 
         public int m_race;
 
@@ -40,7 +40,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_UInt64(writer, m_playerID);
-            MessageSerializer.Write_Int32(writer, m_playerName);
+            MessageSerializer.Write_String(writer, m_playerName);
             MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -57,7 +57,7 @@ namespace Network.Messages
             m_head = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_playerID = MessageSerializer.Read_UInt64(reader);
-            m_playerName = MessageSerializer.Read_Int32(reader);
+            m_playerName = MessageSerializer.Read_String(reader);
             m_race = MessageSerializer.Read_Int32(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

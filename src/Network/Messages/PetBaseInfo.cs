@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class PetBaseInfo : SerializeAble
     {
-        public int m_petExp;
+        public ulong m_petExp;
 
         public int m_petForce;
 
@@ -15,55 +15,55 @@ namespace Network.Messages
 
         public int m_petLevel;
 
-        public int m_petName;
+        public string m_petName = string.Empty;
 
-        public int m_petProps;
+        public List<AddProp> m_petProps = new List<AddProp>();
 
-        public int m_petRaw;
+        public byte m_petRaw;
 
         public byte m_petStar;
 
-        public int m_petTime;
+        public uint m_petTime;
 
         public List<PetSkillBaseInfo> m_skillList = new List<PetSkillBaseInfo>();
 
         public int m_status;
 
-        public int m_upCount;
+        public uint m_upCount;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_petExp);
+            MessageSerializer.Write_UInt64(writer, m_petExp);
             MessageSerializer.Write_Int32(writer, m_petForce);
             MessageSerializer.Write_Int32(writer, m_petID);
             MessageSerializer.Write_Int32(writer, m_petLevel);
-            MessageSerializer.Write_Int32(writer, m_petName);
-            MessageSerializer.Write_Int32(writer, m_petProps);
-            MessageSerializer.Write_Int32(writer, m_petRaw);
+            MessageSerializer.Write_String(writer, m_petName);
+            MessageSerializer.WriteList_AddProp(writer, m_petProps);
+            MessageSerializer.Write_Byte(writer, m_petRaw);
             MessageSerializer.Write_Byte(writer, m_petStar);
-            MessageSerializer.Write_Int32(writer, m_petTime);
+            MessageSerializer.Write_UInt32(writer, m_petTime);
             MessageSerializer.WriteList_PetSkillBaseInfo(writer, m_skillList);
             MessageSerializer.Write_Int32(writer, m_status);
-            MessageSerializer.Write_Int32(writer, m_upCount);
+            MessageSerializer.Write_UInt32(writer, m_upCount);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_petExp = MessageSerializer.Read_Int32(reader);
+            m_petExp = MessageSerializer.Read_UInt64(reader);
             m_petForce = MessageSerializer.Read_Int32(reader);
             m_petID = MessageSerializer.Read_Int32(reader);
             m_petLevel = MessageSerializer.Read_Int32(reader);
-            m_petName = MessageSerializer.Read_Int32(reader);
-            m_petProps = MessageSerializer.Read_Int32(reader);
-            m_petRaw = MessageSerializer.Read_Int32(reader);
+            m_petName = MessageSerializer.Read_String(reader);
+            m_petProps = MessageSerializer.ReadList_AddProp(reader);
+            m_petRaw = MessageSerializer.Read_Byte(reader);
             m_petStar = MessageSerializer.Read_Byte(reader);
-            m_petTime = MessageSerializer.Read_Int32(reader);
+            m_petTime = MessageSerializer.Read_UInt32(reader);
             m_skillList = MessageSerializer.ReadList_PetSkillBaseInfo(reader);
             m_status = MessageSerializer.Read_Int32(reader);
-            m_upCount = MessageSerializer.Read_Int32(reader);
+            m_upCount = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class PetEquipInfo : SerializeAble
     {
-        public byte m_equipID;
+        public int m_equipID;
 
         public int m_equipLv;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_equipID);
+            MessageSerializer.Write_Int32(writer, m_equipID);
             MessageSerializer.Write_Int32(writer, m_equipLv);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_equipID = MessageSerializer.Read_Byte(reader);
+            m_equipID = MessageSerializer.Read_Int32(reader);
             m_equipLv = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_PetReName;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
-        public int m_petID;
+        public ushort m_petID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_name);
-            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_UInt16(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_name = MessageSerializer.Read_Int32(reader);
-            m_petID = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_petID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,14 +11,14 @@ namespace Network.Messages
 
         public int m_newSkillLevel;
 
-        public int m_oldSkillID;
+        public ushort m_oldSkillID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_newSkillID);
             MessageSerializer.Write_Int32(writer, m_newSkillLevel);
-            MessageSerializer.Write_Int32(writer, m_oldSkillID);
+            MessageSerializer.Write_UInt16(writer, m_oldSkillID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -27,7 +27,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_newSkillID = MessageSerializer.Read_UInt16(reader);
             m_newSkillLevel = MessageSerializer.Read_Int32(reader);
-            m_oldSkillID = MessageSerializer.Read_Int32(reader);
+            m_oldSkillID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

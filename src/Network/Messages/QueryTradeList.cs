@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public byte m_itemID;
 
-        public int m_itemUID;
+        public ulong m_itemUID;
 
         public int m_orderID;
 
@@ -31,7 +31,7 @@ namespace Network.Messages
             MessageSerializer.Write_String(writer, m_destRoleName);
             MessageSerializer.Write_Int32(writer, m_diamond);
             MessageSerializer.Write_Byte(writer, m_itemID);
-            MessageSerializer.Write_Int32(writer, m_itemUID);
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_orderID);
             MessageSerializer.Write_Int32(writer, m_pileCount);
             MessageSerializer.Write_Int32(writer, m_putTime);
@@ -46,7 +46,7 @@ namespace Network.Messages
             m_destRoleName = MessageSerializer.Read_String(reader);
             m_diamond = MessageSerializer.Read_Int32(reader);
             m_itemID = MessageSerializer.Read_Byte(reader);
-            m_itemUID = MessageSerializer.Read_Int32(reader);
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
             m_orderID = MessageSerializer.Read_Int32(reader);
             m_pileCount = MessageSerializer.Read_Int32(reader);
             m_putTime = MessageSerializer.Read_Int32(reader);

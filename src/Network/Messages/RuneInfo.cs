@@ -23,7 +23,7 @@ namespace Network.Messages
 
         public ulong m_runeUID;
 
-        public int m_validSecond;
+        public uint m_validSecond;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -36,7 +36,7 @@ namespace Network.Messages
             MessageSerializer.WriteList_RandProp(writer, m_randProps);
             MessageSerializer.Write_UInt32(writer, m_runeID);
             MessageSerializer.Write_UInt64(writer, m_runeUID);
-            MessageSerializer.Write_Int32(writer, m_validSecond);
+            MessageSerializer.Write_UInt32(writer, m_validSecond);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -51,7 +51,7 @@ namespace Network.Messages
             m_randProps = MessageSerializer.ReadList_RandProp(reader);
             m_runeID = MessageSerializer.Read_UInt32(reader);
             m_runeUID = MessageSerializer.Read_UInt64(reader);
-            m_validSecond = MessageSerializer.Read_Int32(reader);
+            m_validSecond = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

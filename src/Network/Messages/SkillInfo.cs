@@ -9,13 +9,10 @@ namespace Network.Messages
     {
         public int m_id;
 
-        public int m_petSkillId;
-
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_id);
-            MessageSerializer.Write_Int32(writer, m_petSkillId);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +20,6 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_id = MessageSerializer.Read_Int32(reader);
-            m_petSkillId = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

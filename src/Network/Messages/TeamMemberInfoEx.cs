@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class TeamMemberInfoEx : SerializeAble
     {
-        public ulong m_actionPoint;
+        public int m_actionPoint;
 
         public ushort m_assistMapID;
 
@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public int m_copyMapStar;
 
-        public int m_force;
+        public ulong m_force;
 
         public int m_hpPercent;
 
@@ -34,12 +34,12 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt64(writer, m_actionPoint);
+            MessageSerializer.Write_Int32(writer, m_actionPoint);
             MessageSerializer.Write_UInt16(writer, m_assistMapID);
             MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_copyMapLeftCount);
             MessageSerializer.Write_Int32(writer, m_copyMapStar);
-            MessageSerializer.Write_Int32(writer, m_force);
+            MessageSerializer.Write_UInt64(writer, m_force);
             MessageSerializer.Write_Int32(writer, m_hpPercent);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_Int32(writer, m_mapID);
@@ -52,12 +52,12 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_actionPoint = MessageSerializer.Read_UInt64(reader);
+            m_actionPoint = MessageSerializer.Read_Int32(reader);
             m_assistMapID = MessageSerializer.Read_UInt16(reader);
             m_code = MessageSerializer.Read_UInt64(reader);
             m_copyMapLeftCount = MessageSerializer.Read_Int32(reader);
             m_copyMapStar = MessageSerializer.Read_Int32(reader);
-            m_force = MessageSerializer.Read_Int32(reader);
+            m_force = MessageSerializer.Read_UInt64(reader);
             m_hpPercent = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_mapID = MessageSerializer.Read_Int32(reader);

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public byte m_idi_birthday;
 
-        public int m_idi_birthmonth;
+        public byte m_idi_birthmonth;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Byte(writer, m_idi_birthday);
-            MessageSerializer.Write_Int32(writer, m_idi_birthmonth);
+            MessageSerializer.Write_Byte(writer, m_idi_birthmonth);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_idi_birthday = MessageSerializer.Read_Byte(reader);
-            m_idi_birthmonth = MessageSerializer.Read_Int32(reader);
+            m_idi_birthmonth = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

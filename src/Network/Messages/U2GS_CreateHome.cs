@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public uint m_adminAreaID;
 
-        public int m_homeName;
+        public string m_homeName = string.Empty;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_adminAreaID);
-            MessageSerializer.Write_Int32(writer, m_homeName);
+            MessageSerializer.Write_String(writer, m_homeName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_adminAreaID = MessageSerializer.Read_UInt32(reader);
-            m_homeName = MessageSerializer.Read_Int32(reader);
+            m_homeName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public byte m_areaType;
 
-        public int m_homeID;
+        public ulong m_homeID;
 
         public ushort m_itemID;
 
@@ -35,7 +35,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Byte(writer, m_areaType);
-            MessageSerializer.Write_Int32(writer, m_homeID);
+            MessageSerializer.Write_UInt64(writer, m_homeID);
             MessageSerializer.Write_UInt16(writer, m_itemID);
             MessageSerializer.Write_UInt64(writer, m_itemUid);
             MessageSerializer.Write_Byte(writer, m_operateType);
@@ -46,7 +46,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_areaType = MessageSerializer.Read_Byte(reader);
-            m_homeID = MessageSerializer.Read_Int32(reader);
+            m_homeID = MessageSerializer.Read_UInt64(reader);
             m_itemID = MessageSerializer.Read_UInt16(reader);
             m_itemUid = MessageSerializer.Read_UInt64(reader);
             m_operateType = MessageSerializer.Read_Byte(reader);

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public uint m_db_id;
 
-        public float m_itemid;
+        public uint m_itemid;
 
         public int m_itemnum;
 
@@ -33,7 +33,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_db_id);
-            MessageSerializer.Write_Single(writer, m_itemid);
+            MessageSerializer.Write_UInt32(writer, m_itemid);
             MessageSerializer.Write_Int32(writer, m_itemnum);
             MessageSerializer.Write_SByte(writer, m_moneytype);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -43,7 +43,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_db_id = MessageSerializer.Read_UInt32(reader);
-            m_itemid = MessageSerializer.Read_Single(reader);
+            m_itemid = MessageSerializer.Read_UInt32(reader);
             m_itemnum = MessageSerializer.Read_Int32(reader);
             m_moneytype = MessageSerializer.Read_SByte(reader);
             return (int)(reader.BaseStream.Position - beginPos);

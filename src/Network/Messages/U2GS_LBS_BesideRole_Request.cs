@@ -11,9 +11,9 @@ namespace Network.Messages
 
         public int m_dist;
 
-        public int m_lat;
+        public float m_lat;
 
-        public int m_lng;
+        public float m_lng;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,8 +31,8 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_dist);
-            MessageSerializer.Write_Int32(writer, m_lat);
-            MessageSerializer.Write_Int32(writer, m_lng);
+            MessageSerializer.Write_Single(writer, m_lat);
+            MessageSerializer.Write_Single(writer, m_lng);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -40,8 +40,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_dist = MessageSerializer.Read_Int32(reader);
-            m_lat = MessageSerializer.Read_Int32(reader);
-            m_lng = MessageSerializer.Read_Int32(reader);
+            m_lat = MessageSerializer.Read_Single(reader);
+            m_lng = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

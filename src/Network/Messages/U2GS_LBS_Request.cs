@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_LBS_Request;
 
-        public int m_lat;
+        public float m_lat;
 
-        public int m_lng;
+        public float m_lng;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_lat);
-            MessageSerializer.Write_Int32(writer, m_lng);
+            MessageSerializer.Write_Single(writer, m_lat);
+            MessageSerializer.Write_Single(writer, m_lng);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_lat = MessageSerializer.Read_Int32(reader);
-            m_lng = MessageSerializer.Read_Int32(reader);
+            m_lat = MessageSerializer.Read_Single(reader);
+            m_lng = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

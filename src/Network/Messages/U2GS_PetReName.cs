@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public string m_name = string.Empty;
 
-        public int m_petID;
+        public ushort m_petID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_String(writer, m_name);
-            MessageSerializer.Write_Int32(writer, m_petID);
+            MessageSerializer.Write_UInt16(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_name = MessageSerializer.Read_String(reader);
-            m_petID = MessageSerializer.Read_Int32(reader);
+            m_petID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

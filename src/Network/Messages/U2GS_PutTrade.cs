@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public byte m_itemID;
 
-        public int m_itemUID;
+        public ulong m_itemUID;
 
         public int m_opCode;
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             MessageSerializer.Write_String(writer, m_destRoleName);
             MessageSerializer.Write_UInt32(writer, m_diamond);
             MessageSerializer.Write_Byte(writer, m_itemID);
-            MessageSerializer.Write_Int32(writer, m_itemUID);
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_opCode);
             MessageSerializer.Write_UInt16(writer, m_sellNumber);
             MessageSerializer.Write_Byte(writer, m_tradeClass);
@@ -54,7 +54,7 @@ namespace Network.Messages
             m_destRoleName = MessageSerializer.Read_String(reader);
             m_diamond = MessageSerializer.Read_UInt32(reader);
             m_itemID = MessageSerializer.Read_Byte(reader);
-            m_itemUID = MessageSerializer.Read_Int32(reader);
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
             m_opCode = MessageSerializer.Read_Int32(reader);
             m_sellNumber = MessageSerializer.Read_UInt16(reader);
             m_tradeClass = MessageSerializer.Read_Byte(reader);

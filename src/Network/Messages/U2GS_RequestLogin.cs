@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_RequestLogin;
 
-        public int m_accountID;
+        public ulong m_accountID;
 
-        public int m_key;
+        public string m_key = string.Empty;
 
         public int m_protocolVer;
 
@@ -30,8 +30,8 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_accountID);
-            MessageSerializer.Write_Int32(writer, m_key);
+            MessageSerializer.Write_UInt64(writer, m_accountID);
+            MessageSerializer.Write_String(writer, m_key);
             MessageSerializer.Write_Int32(writer, m_protocolVer);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -39,8 +39,8 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_accountID = MessageSerializer.Read_Int32(reader);
-            m_key = MessageSerializer.Read_Int32(reader);
+            m_accountID = MessageSerializer.Read_UInt64(reader);
+            m_key = MessageSerializer.Read_String(reader);
             m_protocolVer = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -11,9 +11,9 @@ namespace Network.Messages
 
         public string m_extArgs = string.Empty;
 
-        public int m_selrifenAccessToken;
+        public string m_selrifenAccessToken = string.Empty;
 
-        public int m_selrifenCilentID;
+        public string m_selrifenCilentID = string.Empty;
 
         public string m_selrifenOrderID = string.Empty;
 
@@ -33,8 +33,8 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_String(writer, m_extArgs);
-            MessageSerializer.Write_Int32(writer, m_selrifenAccessToken);
-            MessageSerializer.Write_Int32(writer, m_selrifenCilentID);
+            MessageSerializer.Write_String(writer, m_selrifenAccessToken);
+            MessageSerializer.Write_String(writer, m_selrifenCilentID);
             MessageSerializer.Write_String(writer, m_selrifenOrderID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -43,8 +43,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_extArgs = MessageSerializer.Read_String(reader);
-            m_selrifenAccessToken = MessageSerializer.Read_Int32(reader);
-            m_selrifenCilentID = MessageSerializer.Read_Int32(reader);
+            m_selrifenAccessToken = MessageSerializer.Read_String(reader);
+            m_selrifenCilentID = MessageSerializer.Read_String(reader);
             m_selrifenOrderID = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public string m_mailTitle = string.Empty;
 
-        public int m_toRoleName;
+        public string m_toRoleName = string.Empty;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_String(writer, m_mailContent);
             MessageSerializer.Write_String(writer, m_mailTitle);
-            MessageSerializer.Write_Int32(writer, m_toRoleName);
+            MessageSerializer.Write_String(writer, m_toRoleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_mailContent = MessageSerializer.Read_String(reader);
             m_mailTitle = MessageSerializer.Read_String(reader);
-            m_toRoleName = MessageSerializer.Read_Int32(reader);
+            m_toRoleName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ulong m_itemUID;
 
-        public int m_useNum;
+        public ushort m_useNum;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_itemUID);
-            MessageSerializer.Write_Int32(writer, m_useNum);
+            MessageSerializer.Write_UInt16(writer, m_useNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_itemUID = MessageSerializer.Read_UInt64(reader);
-            m_useNum = MessageSerializer.Read_Int32(reader);
+            m_useNum = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

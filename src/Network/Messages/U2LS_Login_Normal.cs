@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2LS_Login_Normal;
 
-        public int m_deviceId;
+        public string m_deviceId = string.Empty;
 
         public string m_extParam = string.Empty;
 
@@ -54,7 +54,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_deviceId);
+            MessageSerializer.Write_String(writer, m_deviceId);
             MessageSerializer.Write_String(writer, m_extParam);
             MessageSerializer.Write_String(writer, m_idfa);
             MessageSerializer.Write_String(writer, m_imei);
@@ -75,7 +75,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_deviceId = MessageSerializer.Read_Int32(reader);
+            m_deviceId = MessageSerializer.Read_String(reader);
             m_extParam = MessageSerializer.Read_String(reader);
             m_idfa = MessageSerializer.Read_String(reader);
             m_imei = MessageSerializer.Read_String(reader);

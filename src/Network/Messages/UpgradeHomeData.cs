@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class UpgradeHomeData : SerializeAble
     {
-        public ushort m_itemID;
+        public int m_itemID;
 
         public int m_num;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt16(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_itemID);
             MessageSerializer.Write_Int32(writer, m_num);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_itemID = MessageSerializer.Read_UInt16(reader);
+            m_itemID = MessageSerializer.Read_Int32(reader);
             m_num = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_takeMoney;
 
-        public int m_takeName;
+        public string m_takeName = string.Empty;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_takeMoney);
-            MessageSerializer.Write_Int32(writer, m_takeName);
+            MessageSerializer.Write_String(writer, m_takeName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_takeMoney = MessageSerializer.Read_Int32(reader);
-            m_takeName = MessageSerializer.Read_Int32(reader);
+            m_takeName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
