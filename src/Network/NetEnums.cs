@@ -23,11 +23,12 @@ namespace Network
     }
 
     /// <summary>
-    /// Kind of map as the server classes them; MAP_RESERVED is a map kind not in use.
+    /// Map kinds as the server names them, in the values of the map config (Database.TMapType).
+    /// MAP_RESERVED is the kind kept for play maps that no task runs on.
     /// </summary>
-    public enum MAP_TYPE
+    public static class MAP_TYPE
     {
-        MAP_RESERVED = 0,
+        public const Database.TMapType MAP_RESERVED = Database.TMapType.PlayMap;
     }
 
     /// <summary>

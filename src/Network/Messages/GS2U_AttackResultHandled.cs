@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_attackHpChange;
 
-        public int m_bhp_disPer;
+        public float m_bhp_disPer;
 
         public List<int> m_damageHp = new List<int>();
 
@@ -26,7 +26,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_ahp_disPer);
             MessageSerializer.Write_Int32(writer, m_attackHpChange);
-            MessageSerializer.Write_Int32(writer, m_bhp_disPer);
+            MessageSerializer.Write_Single(writer, m_bhp_disPer);
             MessageSerializer.WriteList_Int32(writer, m_damageHp);
             MessageSerializer.WriteList_Int32(writer, m_realDamageHp);
             MessageSerializer.Write_UInt64(writer, m_targetCode);
@@ -39,7 +39,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_ahp_disPer = MessageSerializer.Read_Int32(reader);
             m_attackHpChange = MessageSerializer.Read_Int32(reader);
-            m_bhp_disPer = MessageSerializer.Read_Int32(reader);
+            m_bhp_disPer = MessageSerializer.Read_Single(reader);
             m_damageHp = MessageSerializer.ReadList_Int32(reader);
             m_realDamageHp = MessageSerializer.ReadList_Int32(reader);
             m_targetCode = MessageSerializer.Read_UInt64(reader);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ChangeNameResult;
 
-        public string m_errorCode = string.Empty;
+        public int m_errorCode;
 
         public string m_name = string.Empty;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_String(writer, m_errorCode);
+            MessageSerializer.Write_Int32(writer, m_errorCode);
             MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_UInt64(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_errorCode = MessageSerializer.Read_String(reader);
+            m_errorCode = MessageSerializer.Read_Int32(reader);
             m_name = MessageSerializer.Read_String(reader);
             m_roleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NoticeDel;
 
-        public string m_id = string.Empty;
+        public long m_id;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_String(writer, m_id);
+            MessageSerializer.Write_Int64(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_id = MessageSerializer.Read_String(reader);
+            m_id = MessageSerializer.Read_Int64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_dist;
 
-        public List<int> m_face = new List<int>();
+        public List<byte> m_face = new List<byte>();
 
         public int m_head;
 
@@ -38,7 +38,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_career);
             MessageSerializer.Write_Int32(writer, m_dist);
-            MessageSerializer.WriteList_Int32(writer, m_face);
+            MessageSerializer.WriteList_Byte(writer, m_face);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_UInt64(writer, m_id);
             MessageSerializer.Write_Single(writer, m_lat);
@@ -57,7 +57,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_career = MessageSerializer.Read_Int32(reader);
             m_dist = MessageSerializer.Read_Int32(reader);
-            m_face = MessageSerializer.ReadList_Int32(reader);
+            m_face = MessageSerializer.ReadList_Byte(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_id = MessageSerializer.Read_UInt64(reader);
             m_lat = MessageSerializer.Read_Single(reader);

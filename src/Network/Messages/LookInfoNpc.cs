@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class LookInfoNpc : SerializeAble
     {
-        public int m_code;
+        public ulong m_code;
 
         public int m_id;
 
@@ -16,7 +16,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.Write_String(writer, m_name);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -25,7 +25,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_id = MessageSerializer.Read_Int32(reader);
             m_name = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);

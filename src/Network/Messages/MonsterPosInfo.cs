@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class MonsterPosInfo : SerializeAble
     {
-        public int m_code;
+        public ulong m_code;
 
         public float m_x;
 
@@ -16,7 +16,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Single(writer, m_x);
             MessageSerializer.Write_Single(writer, m_z);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -25,7 +25,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_x = MessageSerializer.Read_Single(reader);
             m_z = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);

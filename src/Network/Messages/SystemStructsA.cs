@@ -84,7 +84,7 @@ namespace Network.Messages
         public uint m_fightForce;
         public int m_memberNumber;
         public int m_maxMemberNumber;
-        public bool m_isRequest;
+        public byte m_isRequest;
     }
 
 
@@ -101,9 +101,9 @@ namespace Network.Messages
         public int m_head;
         public int m_level;
         public int m_roleGuildLevel;
-        public uint m_itemID;
-        public uint m_itemM;
-        public uint m_itemN;
+        public int m_itemID;
+        public int m_itemM;
+        public int m_itemN;
         public bool m_isGive;
     }
 

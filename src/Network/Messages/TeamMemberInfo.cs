@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class TeamMemberInfo : SerializeAble
     {
-        public int m_actionPoint;
+        public uint m_actionPoint;
 
         public ushort m_assistMapID;
 
@@ -52,7 +52,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_actionPoint);
+            MessageSerializer.Write_UInt32(writer, m_actionPoint);
             MessageSerializer.Write_UInt16(writer, m_assistMapID);
             MessageSerializer.Write_Byte(writer, m_career);
             MessageSerializer.Write_UInt64(writer, m_code);
@@ -79,7 +79,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_actionPoint = MessageSerializer.Read_Int32(reader);
+            m_actionPoint = MessageSerializer.Read_UInt32(reader);
             m_assistMapID = MessageSerializer.Read_UInt16(reader);
             m_career = MessageSerializer.Read_Byte(reader);
             m_code = MessageSerializer.Read_UInt64(reader);

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public uint m_diamond;
 
-        public byte m_itemID;
+        public uint m_itemID;
 
         public ulong m_itemUID;
 
@@ -40,7 +40,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_String(writer, m_destRoleName);
             MessageSerializer.Write_UInt32(writer, m_diamond);
-            MessageSerializer.Write_Byte(writer, m_itemID);
+            MessageSerializer.Write_UInt32(writer, m_itemID);
             MessageSerializer.Write_UInt64(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_opCode);
             MessageSerializer.Write_UInt16(writer, m_sellNumber);
@@ -53,7 +53,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_destRoleName = MessageSerializer.Read_String(reader);
             m_diamond = MessageSerializer.Read_UInt32(reader);
-            m_itemID = MessageSerializer.Read_Byte(reader);
+            m_itemID = MessageSerializer.Read_UInt32(reader);
             m_itemUID = MessageSerializer.Read_UInt64(reader);
             m_opCode = MessageSerializer.Read_Int32(reader);
             m_sellNumber = MessageSerializer.Read_UInt16(reader);

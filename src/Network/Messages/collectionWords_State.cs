@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public string m_image = string.Empty;
 
-        public int m_info_1;
+        public string m_info_1 = string.Empty;
 
         public string m_info_2 = string.Empty;
 
@@ -21,7 +21,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_String(writer, m_image);
-            MessageSerializer.Write_Int32(writer, m_info_1);
+            MessageSerializer.Write_String(writer, m_info_1);
             MessageSerializer.Write_String(writer, m_info_2);
             MessageSerializer.Write_Int32(writer, m_limit_time);
             MessageSerializer.WriteList_Int32(writer, m_open_y_m_d);
@@ -32,7 +32,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_image = MessageSerializer.Read_String(reader);
-            m_info_1 = MessageSerializer.Read_Int32(reader);
+            m_info_1 = MessageSerializer.Read_String(reader);
             m_info_2 = MessageSerializer.Read_String(reader);
             m_limit_time = MessageSerializer.Read_Int32(reader);
             m_open_y_m_d = MessageSerializer.ReadList_Int32(reader);
