@@ -5,29 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class GiftHistoryInfo : SerializeAble
+    public class MoneyInit : SerializeAble
     {
-        public int m_itemCount;
+        public int m_moneyType;
 
-        public int m_itemID;
-
-        public int m_tarRoleID;
+        public int m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_itemCount);
-            MessageSerializer.Write_Int32(writer, m_itemID);
-            MessageSerializer.Write_Int32(writer, m_tarRoleID);
+            MessageSerializer.Write_Int32(writer, m_moneyType);
+            MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_itemCount = MessageSerializer.Read_Int32(reader);
-            m_itemID = MessageSerializer.Read_Int32(reader);
-            m_tarRoleID = MessageSerializer.Read_Int32(reader);
+            m_moneyType = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
