@@ -121,17 +121,19 @@ namespace Database
 			ba.position = savedPosition;
 		}
 
-		/// <summary>An item a month card gives: item id and count.</summary>
+		/// <summary>An item a month card gives: item id, count and the career it is for (0: all).</summary>
 		public class Reward
 		{
 			public int id;
 			public int param;
+			public int carrer;
 		}
 
-		/// <summary>The rewards of kind 1 (on buying, reward1) or 2 (daily, reward2).</summary>
-		public Reward[] GetReward(int kind)
+		/// <summary>The rewards of a day of the card: day 1 gets reward1, every later day reward2
+		/// ([item id, count, career] each).</summary>
+		public Reward[] GetReward(int day)
 		{
-			int[][] raw = kind == 1 ? reward1 : reward2;
+			int[][] raw = day <= 1 ? reward1 : reward2;
 			if (raw == null)
 				return new Reward[0];
 			Reward[] arr = new Reward[raw.Length];
@@ -140,6 +142,7 @@ namespace Database
 				arr[i] = new Reward();
 				arr[i].id = raw[i].Length > 0 ? raw[i][0] : 0;
 				arr[i].param = raw[i].Length > 1 ? raw[i][1] : 0;
+				arr[i].carrer = raw[i].Length > 2 ? raw[i][2] : 0;
 			}
 			return arr;
 		}

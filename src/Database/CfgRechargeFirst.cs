@@ -22,8 +22,8 @@ namespace Database
 		private int m_diamond;
 		public int diamond{ get{ return m_diamond; } }
 		
-		private int m_reward;
-		public int reward{ get{ return m_reward; } }
+		private int[][] m_reward_raw;
+		public int[][] reward_raw{ get{ return m_reward_raw; } }
 		
 		// on demand load properties
 		public static CfgRechargeFirst Get( int v )
@@ -117,8 +117,41 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_diamond = ba.Read_int();
-			data.m_reward = ba.Read_int();
+			data.m_reward_raw = ba.Read_int_array_2d();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>A reward of the first recharge: item id, count, the career it is for (0: all), and whether it shows an effect.</summary>
+		public class Reward
+		{
+			public int id;
+			public int param;
+			public int carrer;
+			public bool effect;
+		}
+
+		private Reward[] m_rewards;
+
+		/// <summary>The rewards, from reward_raw: [id, count, career, effect] each.</summary>
+		public Reward[] reward
+		{
+			get
+			{
+				if (m_rewards == null)
+				{
+					Database.Reward[] raw = TableConvert.ToRewards(reward_raw);
+					m_rewards = new Reward[raw.Length];
+					for (int i = 0; i < raw.Length; i++)
+					{
+						m_rewards[i] = new Reward();
+						m_rewards[i].id = raw[i].id;
+						m_rewards[i].param = raw[i].param;
+						m_rewards[i].carrer = raw[i].carrer;
+						m_rewards[i].effect = raw[i].effect;
+					}
+				}
+				return m_rewards;
+			}
 		}
 	}
 }

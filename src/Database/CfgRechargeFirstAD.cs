@@ -19,11 +19,11 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_reward;
-		public int reward{ get{ return m_reward; } }
-		
 		private int m_showequipment;
 		public int showequipment{ get{ return m_showequipment; } }
+		
+		private int[][] m_reward_raw;
+		public int[][] reward_raw{ get{ return m_reward_raw; } }
 		
 		// on demand load properties
 		public static CfgRechargeFirstAD Get( int v )
@@ -116,9 +116,42 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_reward = ba.Read_int();
 			data.m_showequipment = ba.Read_int();
+			data.m_reward_raw = ba.Read_int_array_2d();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>A reward of the first recharge: item id, count, the career it is for (0: all), and whether it shows an effect.</summary>
+		public class Reward
+		{
+			public int id;
+			public int param;
+			public int carrer;
+			public bool effect;
+		}
+
+		private Reward[] m_rewards;
+
+		/// <summary>The rewards, from reward_raw: [id, count, career, effect] each.</summary>
+		public Reward[] reward
+		{
+			get
+			{
+				if (m_rewards == null)
+				{
+					Database.Reward[] raw = TableConvert.ToRewards(reward_raw);
+					m_rewards = new Reward[raw.Length];
+					for (int i = 0; i < raw.Length; i++)
+					{
+						m_rewards[i] = new Reward();
+						m_rewards[i].id = raw[i].id;
+						m_rewards[i].param = raw[i].param;
+						m_rewards[i].carrer = raw[i].carrer;
+						m_rewards[i].effect = raw[i].effect;
+					}
+				}
+				return m_rewards;
+			}
 		}
 	}
 }

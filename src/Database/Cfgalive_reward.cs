@@ -19,11 +19,11 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int[] m_Rewards;
-		public int[] Rewards{ get{ return m_Rewards; } }
-		
 		private int m_rank;
 		public int rank{ get{ return m_rank; } }
+		
+		private int[][] m_rewards_raw;
+		public int[][] rewards_raw{ get{ return m_rewards_raw; } }
 		
 		// on demand load properties
 		public static Cfgalive_reward Get( int v )
@@ -116,8 +116,8 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_Rewards = ba.Read_int_array();
 			data.m_rank = ba.Read_int();
+			data.m_rewards_raw = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
 
@@ -129,6 +129,36 @@ namespace Database
 				for (int i = 0; i < all.Length; i++)
 					if (all[i] != null && all[i].rank == v) return all[i];
 			return null;
+		}
+
+		/// <summary>An item a rank gets: item id and count.</summary>
+		public class RewardItem
+		{
+			public int id;
+			public int num;
+		}
+
+		private List<RewardItem> m_rewards;
+
+		/// <summary>The rank's items, from rewards_raw: [item id, count] each.</summary>
+		public List<RewardItem> Rewards
+		{
+			get
+			{
+				if (m_rewards == null)
+				{
+					m_rewards = new List<RewardItem>();
+					if (rewards_raw != null)
+						for (int i = 0; i < rewards_raw.Length; i++)
+						{
+							RewardItem r = new RewardItem();
+							r.id = rewards_raw[i].Length > 0 ? rewards_raw[i][0] : 0;
+							r.num = rewards_raw[i].Length > 1 ? rewards_raw[i][1] : 0;
+							m_rewards.Add(r);
+						}
+				}
+				return m_rewards;
+			}
 		}
 	}
 }

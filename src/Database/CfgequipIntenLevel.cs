@@ -31,14 +31,14 @@ namespace Database
 		private TProperty[] m_arrAllbonus;
 		public TProperty[] arrAllbonus{ get{ return m_arrAllbonus; } }
 		
-		private int[] m_arrBonus;
-		public int[] arrBonus{ get{ return m_arrBonus; } }
+		private TProperty[] m_arrBonus;
+		public TProperty[] arrBonus{ get{ return m_arrBonus; } }
 		
-		private int[] m_arrMaterialTransform;
-		public int[] arrMaterialTransform{ get{ return m_arrMaterialTransform; } }
+		private Materialcost[] m_arrMaterialTransform;
+		public Materialcost[] arrMaterialTransform{ get{ return m_arrMaterialTransform; } }
 		
-		private int m_arrMaterialcost;
-		public int arrMaterialcost{ get{ return m_arrMaterialcost; } }
+		private Materialcost m_arrMaterialcost;
+		public Materialcost arrMaterialcost{ get{ return m_arrMaterialcost; } }
 		
 		private int m_limit_level;
 		public int limit_level{ get{ return m_limit_level; } }
@@ -149,10 +149,10 @@ namespace Database
 			data.m_Level = ba.Read_int();
 			data.m_SuitIs = ba.Read_int();
 			data.m_Vfx_templates = ba.Read_int();
-			data.m_arrAllbonus = TableConvert.ToProperties(ba.Read_int_array_2d());
-			data.m_arrBonus = ba.Read_int_array();
-			data.m_arrMaterialTransform = ba.Read_int_array();
-			data.m_arrMaterialcost = ba.Read_int();
+			data.m_arrAllbonus = TableConvert.ToProperties(ba.Read_float_array_2d());
+			data.m_arrBonus = TableConvert.ToProperties(ba.Read_float_array_2d());
+			data.m_arrMaterialTransform = TableConvert.ToMaterialcosts(ba.Read_int_array_2d());
+			data.m_arrMaterialcost = TableConvert.ToMaterialcost(ba.Read_int_array());
 			data.m_limit_level = ba.Read_int();
 			data.m_odd = ba.Read_float();
 			data.m_rune_odd = ba.Read_float_array_2d();

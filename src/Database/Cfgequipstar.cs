@@ -164,13 +164,13 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_allImproInfo = TableConvert.ToProperties(ba.Read_int_array_2d());
+			data.m_allImproInfo = TableConvert.ToProperties(ba.Read_float_array_2d());
 			data.m_cost_coin = ba.Read_int();
 			data.m_cost_item = ba.Read_int();
 			data.m_cost_num = ba.Read_int();
 			data.m_desc = ba.Read_localize();
 			data.m_fail_odd = ba.Read_int();
-			data.m_improInfo = TableConvert.ToProperties(ba.Read_int_array_2d());
+			data.m_improInfo = TableConvert.ToProperties(ba.Read_float_array_2d());
 			data.m_isup = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_limit_level = ba.Read_int();

@@ -22,8 +22,8 @@ namespace Database
 		private float[][] m_Assassin;
 		public float[][] Assassin{ get{ return m_Assassin; } }
 		
-		private int m_Extra_gain;
-		public int Extra_gain{ get{ return m_Extra_gain; } }
+		private float[][] m_Extra_gain;
+		public float[][] Extra_gain{ get{ return m_Extra_gain; } }
 		
 		private float[][] m_Paladin;
 		public float[][] Paladin{ get{ return m_Paladin; } }
@@ -132,7 +132,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_Assassin = ba.Read_float_array_2d();
-			data.m_Extra_gain = ba.Read_int();
+			data.m_Extra_gain = ba.Read_float_array_2d();
 			data.m_Paladin = ba.Read_float_array_2d();
 			data.m_Wizard = ba.Read_float_array_2d();
 			data.m_gender = ba.Read_int();

@@ -22,9 +22,6 @@ namespace Database
 		private int m_Powers;
 		public int Powers{ get{ return m_Powers; } }
 		
-		private int[] m_Rewards;
-		public int[] Rewards{ get{ return m_Rewards; } }
-		
 		private int m_exp;
 		public int exp{ get{ return m_exp; } }
 		
@@ -105,6 +102,9 @@ namespace Database
 				return m_txt;
 			}
 		}
+		
+		private int[][] m_rewards_raw;
+		public int[][] rewards_raw{ get{ return m_rewards_raw; } }
 		
 		// on demand load properties
 		public static Cfgknighted_level Get( int v )
@@ -198,13 +198,13 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_Powers = ba.Read_int();
-			data.m_Rewards = ba.Read_int_array();
 			data.m_exp = ba.Read_int();
 			data.m_icon_ba_pos = ba.Read_int();
 			data.m_is_effect = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_show_ba_pos = ba.Read_int();
 			data.m_txt_ba_pos = ba.Read_int();
+			data.m_rewards_raw = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
 
@@ -217,6 +217,35 @@ namespace Database
 				for (int i = 0; i < all.Length; i++)
 					if (all[i] != null) list.Add(all[i]);
 			return list;
+		}
+
+		/// <summary>An item a knight level gives: item id and count.</summary>
+		public class RewardItem
+		{
+			public int id;
+			public int number;
+		}
+
+		private RewardItem[] m_rewards;
+
+		/// <summary>The level's items, from rewards_raw: [item id, count] each.</summary>
+		public RewardItem[] Rewards
+		{
+			get
+			{
+				if (m_rewards == null)
+				{
+					int n = rewards_raw == null ? 0 : rewards_raw.Length;
+					m_rewards = new RewardItem[n];
+					for (int i = 0; i < n; i++)
+					{
+						m_rewards[i] = new RewardItem();
+						m_rewards[i].id = rewards_raw[i].Length > 0 ? rewards_raw[i][0] : 0;
+						m_rewards[i].number = rewards_raw[i].Length > 1 ? rewards_raw[i][1] : 0;
+					}
+				}
+				return m_rewards;
+			}
 		}
 	}
 }

@@ -130,9 +130,6 @@ namespace Database
 		private int m_guidmonsterAndgroundPosition;
 		public int guidmonsterAndgroundPosition{ get{ return m_guidmonsterAndgroundPosition; } }
 		
-		private int[][] m_m_lstCopySubCondition;
-		public int[][] m_lstCopySubCondition{ get{ return m_m_lstCopySubCondition; } }
-		
 		private int m_maxnum;
 		public int maxnum{ get{ return m_maxnum; } }
 		
@@ -376,6 +373,18 @@ namespace Database
 		private int m_copyrand;
 		public int copyrand{ get{ return m_copyrand; } }
 		
+		private int[][] m_copy_sub_condition;
+		public int[][] copy_sub_condition{ get{ return m_copy_sub_condition; } }
+		
+		private int[][] m_unlock_condition;
+		public int[][] unlock_condition{ get{ return m_unlock_condition; } }
+		
+		private int m_playerEnter_MaxLevel;
+		public int playerEnter_MaxLevel{ get{ return m_playerEnter_MaxLevel; } }
+		
+		private int m_attack;
+		public int attack{ get{ return m_attack; } }
+		
 		// on demand load properties
 		public static Cfgmapsetting Get( int v )
 		{
@@ -490,7 +499,6 @@ namespace Database
 			data.m_drop_show = ba.Read_int_array_2d();
 			data.m_finish_time = ba.Read_int();
 			data.m_guidmonsterAndgroundPosition = ba.Read_int();
-			data.m_m_lstCopySubCondition = ba.Read_int_array_2d();
 			data.m_maxnum = ba.Read_int();
 			data.m_monster_collect = ba.Read_int_array_2d();
 			data.m_music_ba_pos = ba.Read_int();
@@ -516,6 +524,10 @@ namespace Database
 			data.m_additional_objs = ba.Read_int_array();
 			data.m_cross = ba.Read_int();
 			data.m_copyrand = ba.Read_int();
+			data.m_copy_sub_condition = ba.Read_int_array_2d();
+			data.m_unlock_condition = ba.Read_int_array_2d();
+			data.m_playerEnter_MaxLevel = ba.Read_int();
+			data.m_attack = ba.Read_int();
 			ba.position = savedPosition;
 		}
 
@@ -552,6 +564,27 @@ namespace Database
 		public List<int> GetAdditionalObjIds()
 		{
 			return new List<int>(additional_objs ?? new int[0]);
+		}
+
+		private List<KeyValuePair<int, int>> m_subConditions;
+
+		/// <summary>The copy's schedule steps in order: [schedule init id, count] each (copy_sub_condition).</summary>
+		public List<KeyValuePair<int, int>> m_lstCopySubCondition
+		{
+			get
+			{
+				if (m_subConditions == null)
+				{
+					m_subConditions = new List<KeyValuePair<int, int>>();
+					if (copy_sub_condition != null)
+						for (int i = 0; i < copy_sub_condition.Length; i++)
+						{
+							int[] e = copy_sub_condition[i];
+							m_subConditions.Add(new KeyValuePair<int, int>(e.Length > 0 ? e[0] : 0, e.Length > 1 ? e[1] : 0));
+						}
+				}
+				return m_subConditions;
+			}
 		}
 	}
 }

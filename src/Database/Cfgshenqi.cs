@@ -25,11 +25,11 @@ namespace Database
 		private TProperty[] m_MechanicAttribute;
 		public TProperty[] MechanicAttribute{ get{ return m_MechanicAttribute; } }
 		
-		private int[] m_NeedItem;
-		public int[] NeedItem{ get{ return m_NeedItem; } }
+		private Materialcost[] m_NeedItem;
+		public Materialcost[] NeedItem{ get{ return m_NeedItem; } }
 		
-		private int[] m_NeedMoney;
-		public int[] NeedMoney{ get{ return m_NeedMoney; } }
+		private Materialcost[] m_NeedMoney;
+		public Materialcost[] NeedMoney{ get{ return m_NeedMoney; } }
 		
 		private TProperty[] m_PaladinAttribute;
 		public TProperty[] PaladinAttribute{ get{ return m_PaladinAttribute; } }
@@ -143,13 +143,13 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_AssassinAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
-			data.m_MechanicAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
-			data.m_NeedItem = ba.Read_int_array();
-			data.m_NeedMoney = ba.Read_int_array();
-			data.m_PaladinAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
-			data.m_SoulReaperAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
-			data.m_WizardAttribute = TableConvert.ToProperties(ba.Read_int_array_2d());
+			data.m_AssassinAttribute = TableConvert.ToProperties(ba.Read_float_array_2d());
+			data.m_MechanicAttribute = TableConvert.ToProperties(ba.Read_float_array_2d());
+			data.m_NeedItem = TableConvert.ToMaterialcosts(ba.Read_int_array_2d());
+			data.m_NeedMoney = TableConvert.ToMaterialcosts(ba.Read_int_array_2d());
+			data.m_PaladinAttribute = TableConvert.ToProperties(ba.Read_float_array_2d());
+			data.m_SoulReaperAttribute = TableConvert.ToProperties(ba.Read_float_array_2d());
+			data.m_WizardAttribute = TableConvert.ToProperties(ba.Read_float_array_2d());
 			data.m_level = ba.Read_int();
 			data.m_name = ba.Read_localize();
 			data.m_skill = ba.Read_int_array();

@@ -85,6 +85,30 @@ namespace Database
 		private int m_slot;
 		public int slot{ get{ return m_slot; } }
 		
+		private string m_Icon;
+		private int m_Icon_ba_pos;
+		public string Icon
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_Icon_ba_pos != -2 )
+				{
+					if( m_Icon_ba_pos == -1 ) m_Icon = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_Icon_ba_pos;
+						m_Icon = ba.Read_string();
+						ba.position = pos;
+					}
+					m_Icon_ba_pos = -2;
+				}
+				return m_Icon;
+			}
+		}
+		
 		// on demand load properties
 		public static Cfgtransform Get( int v )
 		{
@@ -191,6 +215,7 @@ namespace Database
 			data.m_card_type = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_slot = ba.Read_int();
+			data.m_Icon_ba_pos = ba.Read_int();
 			ba.position = savedPosition;
 		}
 

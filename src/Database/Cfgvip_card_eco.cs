@@ -31,6 +31,9 @@ namespace Database
 		private int[] m_vip_card_des;
 		public int[] vip_card_des{ get{ return m_vip_card_des; } }
 		
+		private int m_type;
+		public int type{ get{ return m_type; } }
+		
 		// on demand load properties
 		public static Cfgvip_card_eco Get( int v )
 		{
@@ -126,6 +129,7 @@ namespace Database
 			data.m_price = ba.Read_int();
 			data.m_rmb = ba.Read_int();
 			data.m_vip_card_des = ba.Read_int_array();
+			data.m_type = ba.Read_int();
 			ba.position = savedPosition;
 		}
 	}

@@ -17,7 +17,7 @@ namespace Database
 			Task = 3,
 		}
 
-		/// <summary>One unlock condition of a copy (m_lstCopySubCondition: [cond, param, difficulty]).</summary>
+		/// <summary>One unlock condition of a copy (unlock_condition: [cond, param, difficulty]).</summary>
 		public class Condition
 		{
 			public TCondition m_cond;
@@ -82,11 +82,11 @@ namespace Database
 					continue;
 				CopyData data = new CopyData();
 				data.m_map = map;
-				if (map.m_lstCopySubCondition != null)
+				if (map.unlock_condition != null)
 				{
-					for (int j = 0; j < map.m_lstCopySubCondition.Length; j++)
+					for (int j = 0; j < map.unlock_condition.Length; j++)
 					{
-						int[] c = map.m_lstCopySubCondition[j];
+						int[] c = map.unlock_condition[j];
 						if (c.Length < 2)
 							continue;
 						Condition cond = new Condition();

@@ -5,17 +5,20 @@ namespace Database
 	/// </summary>
 	internal static class TableConvert
 	{
-		/// <summary>[[property id, value], ...] to properties; a short entry gives value 0.</summary>
-		public static TProperty[] ToProperties(int[][] raw)
+		/// <summary>[[property id, value, calc type, value1], ...] to properties; missing values are 0.</summary>
+		public static TProperty[] ToProperties(float[][] raw)
 		{
 			if (raw == null)
 				return new TProperty[0];
 			TProperty[] props = new TProperty[raw.Length];
 			for (int i = 0; i < raw.Length; i++)
 			{
+				float[] e = raw[i];
 				props[i] = new TProperty();
-				if (raw[i].Length > 0) props[i].id = raw[i][0];
-				if (raw[i].Length > 1) props[i].value = raw[i][1];
+				props[i].id = e.Length > 0 ? (int)e[0] : 0;
+				props[i].value = e.Length > 1 ? e[1] : 0f;
+				props[i].calcType = e.Length > 2 && e[2] != 0f;
+				props[i].value1 = e.Length > 3 ? e[3] : 0f;
 			}
 			return props;
 		}
