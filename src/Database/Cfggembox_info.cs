@@ -25,6 +25,12 @@ namespace Database
 		private int m_level;
 		public int level{ get{ return m_level; } }
 		
+		private int m_part;
+		public int part{ get{ return m_part; } }
+		
+		private int m_pos;
+		public int pos{ get{ return m_pos; } }
+		
 		// on demand load properties
 		public static Cfggembox_info Get( int v )
 		{
@@ -118,24 +124,19 @@ namespace Database
 			data.m_id = id;
 			data.m_color = ba.Read_int();
 			data.m_level = ba.Read_int();
+			data.m_part = ba.Read_int();
+			data.m_pos = ba.Read_int();
 			ba.position = savedPosition;
 		}
 
-		private static Dictionary<int, Cfggembox_info> s_dict;
-
-		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
-		public static Cfggembox_info GetFromDict(int id)
+		/// <summary>The gem slot pos of an equipment part.</summary>
+		public static Cfggembox_info GetFromDict(int part, int pos)
 		{
-			if (s_dict == null || s_dict.Count != _rowCount)
-			{
-				s_dict = new Dictionary<int, Cfggembox_info>();
-				Cfggembox_info[] all = GetAll();
-				if (all != null)
-					for (int i = 0; i < all.Length; i++)
-						if (all[i] != null) s_dict[arrID[i]] = all[i];
-			}
-			Cfggembox_info row;
-			return s_dict.TryGetValue(id, out row) ? row : null;
+			Cfggembox_info[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].part == part && all[i].pos == pos) return all[i];
+			return null;
 		}
 	}
 }

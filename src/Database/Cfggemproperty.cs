@@ -25,6 +25,12 @@ namespace Database
 		private int[][] m_pro;
 		public int[][] pro{ get{ return m_pro; } }
 		
+		private int m_gem_id;
+		public int gem_id{ get{ return m_gem_id; } }
+		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
 		// on demand load properties
 		public static Cfggemproperty Get( int v )
 		{
@@ -118,24 +124,19 @@ namespace Database
 			data.m_id = id;
 			data.m_cost = ba.Read_int_array_2d();
 			data.m_pro = ba.Read_int_array_2d();
+			data.m_gem_id = ba.Read_int();
+			data.m_level = ba.Read_int();
 			ba.position = savedPosition;
 		}
 
-		private static Dictionary<int, Cfggemproperty> s_dict;
-
-		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
-		public static Cfggemproperty GetFromDict(int id)
+		/// <summary>The property row of a gem at a level.</summary>
+		public static Cfggemproperty GetFromDict(int gemId, int level)
 		{
-			if (s_dict == null || s_dict.Count != _rowCount)
-			{
-				s_dict = new Dictionary<int, Cfggemproperty>();
-				Cfggemproperty[] all = GetAll();
-				if (all != null)
-					for (int i = 0; i < all.Length; i++)
-						if (all[i] != null) s_dict[arrID[i]] = all[i];
-			}
-			Cfggemproperty row;
-			return s_dict.TryGetValue(id, out row) ? row : null;
+			Cfggemproperty[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].gem_id == gemId && all[i].level == level) return all[i];
+			return null;
 		}
 	}
 }

@@ -586,5 +586,12 @@ namespace Database
 				return m_subConditions;
 			}
 		}
+
+		/// <summary>The map a text names: its first number ("1001" or "[1001,1002]").</summary>
+		public static Cfgmapsetting Get(string id)
+		{
+			int[] ids = DataConvert.Convert_int_array(id ?? "", fileName, 0);
+			return ids.Length == 0 ? null : Get(ids[0]);
+		}
 	}
 }

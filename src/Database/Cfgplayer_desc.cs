@@ -218,7 +218,8 @@ namespace Database
 			return row.base_career;
 		}
 
-		/// <summary>The first-stage career a career grows from (following pre_career to its root).</summary>
+		/// <summary>The class (GetBaseCareer) of the first-stage career a career grows from
+		/// (following pre_career to its root): 1 for the first class, 2 for the second, ...</summary>
 		public static int CalculateFirstCareer(int career)
 		{
 			int cur = career;
@@ -229,7 +230,7 @@ namespace Database
 					break;
 				cur = row.pre_career;
 			}
-			return cur;
+			return GetBaseCareer(cur);
 		}
 
 		/// <summary>The careers whose previous stage is career, in table order.</summary>

@@ -79,9 +79,6 @@ namespace Database
 		private int m_card_type;
 		public int card_type{ get{ return m_card_type; } }
 		
-		private int m_level;
-		public int level{ get{ return m_level; } }
-		
 		private int m_slot;
 		public int slot{ get{ return m_slot; } }
 		
@@ -213,7 +210,6 @@ namespace Database
 			data.m_stateMax = ba.Read_int();
 			data.m_career = ba.Read_int();
 			data.m_card_type = ba.Read_int();
-			data.m_level = ba.Read_int();
 			data.m_slot = ba.Read_int();
 			data.m_Icon_ba_pos = ba.Read_int();
 			ba.position = savedPosition;
@@ -226,7 +222,7 @@ namespace Database
 			Cfgtransform[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].career == career && all[i].level <= 1) list.Add(all[i]);
+					if (all[i] != null && all[i].career == career && all[i].Level <= 1) list.Add(all[i]);
 			return list;
 		}
 
@@ -240,9 +236,29 @@ namespace Database
 				for (int i = 0; i < all.Length; i++)
 				{
 					Cfgtransform r = all[i];
-					if (r != null && r.CardID == cur.CardID && r.level == cur.level + 1 && (active || r.slot == slot || slot < 0))
+					if (r != null && r.CardID == cur.CardID && r.Level == cur.Level + 1 && (active || r.slot == slot || slot < 0))
 						return r;
 				}
+			return null;
+		}
+
+		/// <summary>The row of a card at a level.</summary>
+		public static Cfgtransform Get(int cardId, int level)
+		{
+			Cfgtransform[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].CardID == cardId && all[i].Level == level) return all[i];
+			return null;
+		}
+
+		/// <summary>The row of a career's card at a level.</summary>
+		public static Cfgtransform Get(int career, int cardId, int level)
+		{
+			Cfgtransform[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].career == career && all[i].CardID == cardId && all[i].Level == level) return all[i];
 			return null;
 		}
 	}

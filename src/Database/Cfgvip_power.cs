@@ -143,5 +143,15 @@ namespace Database
 					if (all[i] != null) list.Add(all[i]);
 			return list;
 		}
+
+		/// <summary>The row of a power at a vip level.</summary>
+		public static Cfgvip_power Get(int powerId, int vipLevel)
+		{
+			Cfgvip_power[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].powerid == powerId && all[i].level == vipLevel) return all[i];
+			return null;
+		}
 	}
 }
