@@ -34,14 +34,14 @@ namespace Database
 		private int m_base_head;
 		public int base_head{ get{ return m_base_head; } }
 		
-		private int[] m_cameraPos;
-		public int[] cameraPos{ get{ return m_cameraPos; } }
+		private UnityEngine.Vector3[] m_cameraPos;
+		public UnityEngine.Vector3[] cameraPos{ get{ return m_cameraPos; } }
 		
-		private int[] m_cameraRotation;
-		public int[] cameraRotation{ get{ return m_cameraRotation; } }
+		private UnityEngine.Vector3[] m_cameraRotation;
+		public UnityEngine.Vector3[] cameraRotation{ get{ return m_cameraRotation; } }
 		
-		private int[] m_describles;
-		public int[] describles{ get{ return m_describles; } }
+		private string[] m_describles;
+		public string[] describles{ get{ return m_describles; } }
 		
 		private int m_level_limit;
 		public int level_limit{ get{ return m_level_limit; } }
@@ -64,8 +64,8 @@ namespace Database
 		private int[] m_showRace;
 		public int[] showRace{ get{ return m_showRace; } }
 		
-		private int[] m_show_para;
-		public int[] show_para{ get{ return m_show_para; } }
+		private float[] m_show_para;
+		public float[] show_para{ get{ return m_show_para; } }
 		
 		private int m_task_need;
 		public int task_need{ get{ return m_task_need; } }
@@ -187,9 +187,9 @@ namespace Database
 			data.m_MoveSpeed = ba.Read_int();
 			data.m_WingLevel = ba.Read_int();
 			data.m_base_head = ba.Read_int();
-			data.m_cameraPos = ba.Read_int_array();
-			data.m_cameraRotation = ba.Read_int_array();
-			data.m_describles = ba.Read_int_array();
+			data.m_cameraPos = TableConvert.ToVector3s(ba.Read_float_array_2d());
+			data.m_cameraRotation = TableConvert.ToVector3s(ba.Read_float_array_2d());
+			data.m_describles = ba.Read_string_array();
 			data.m_level_limit = ba.Read_int();
 			data.m_name = ba.Read_localize();
 			data.m_showEquips = ba.Read_int_array();
@@ -197,7 +197,7 @@ namespace Database
 			data.m_showModelPos = TableConvert.ToVector3s(ba.Read_float_array_2d());
 			data.m_showModelRotation = TableConvert.ToVector3s(ba.Read_float_array_2d());
 			data.m_showRace = ba.Read_int_array();
-			data.m_show_para = ba.Read_int_array();
+			data.m_show_para = ba.Read_float_array();
 			data.m_task_need = ba.Read_int();
 			data.m_transfer_music = ba.Read_int();
 			data.m_weapon = ba.Read_int();
@@ -267,13 +267,13 @@ namespace Database
 			return index < row.weapon_name.Length ? row.weapon_name[index] : "";
 		}
 
-		/// <summary>The career's description for a race: the strings-table text describles[race].</summary>
+		/// <summary>The career's description for a race: describles[race].</summary>
 		public string GetCareerDesc(int race)
 		{
 			if (describles == null || describles.Length == 0)
 				return "";
 			int index = Math.Max(0, Math.Min(race, describles.Length - 1));
-			return Locale.Dataset.LocalizeString(describles[index]);
+			return describles[index];
 		}
 	}
 }
