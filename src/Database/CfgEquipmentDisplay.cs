@@ -22,6 +22,9 @@ namespace Database
 		private int m_Occupation_ID;
 		public int Occupation_ID{ get{ return m_Occupation_ID; } }
 		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
 		private string m_name;
 		public string name{ get{ return m_name; } }
 		
@@ -117,6 +120,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_Occupation_ID = ba.Read_int();
+			data.m_level = ba.Read_int();
 			data.m_name = ba.Read_localize();
 			ba.position = savedPosition;
 		}

@@ -19,6 +19,9 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private string m_desc;
+		public string desc{ get{ return m_desc; } }
+		
 		private string m_icon;
 		private int m_icon_ba_pos;
 		public string icon
@@ -56,28 +59,7 @@ namespace Database
 		public int stoneid{ get{ return m_stoneid; } }
 		
 		private string m_stonename;
-		private int m_stonename_ba_pos;
-		public string stonename
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_stonename_ba_pos != -2 )
-				{
-					if( m_stonename_ba_pos == -1 ) m_stonename = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_stonename_ba_pos;
-						m_stonename = ba.Read_string();
-						ba.position = pos;
-					}
-					m_stonename_ba_pos = -2;
-				}
-				return m_stonename;
-			}
-		}
+		public string stonename{ get{ return m_stonename; } }
 		
 		private string m_story;
 		private int m_story_ba_pos;
@@ -218,12 +200,13 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_desc = ba.Read_localize();
 			data.m_icon_ba_pos = ba.Read_int();
 			data.m_isusing = ba.Read_int();
 			data.m_openfunction = ba.Read_int();
 			data.m_piecereward = ba.Read_int_array_2d();
 			data.m_stoneid = ba.Read_int();
-			data.m_stonename_ba_pos = ba.Read_int();
+			data.m_stonename = ba.Read_localize();
 			data.m_story_ba_pos = ba.Read_int();
 			data.m_texturepath_ba_pos = ba.Read_int();
 			ba.position = savedPosition;

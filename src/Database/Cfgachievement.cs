@@ -43,6 +43,9 @@ namespace Database
 			}
 		}
 		
+		private int m_subtype;
+		public int subtype{ get{ return m_subtype; } }
+		
 		private int m_type;
 		public int type{ get{ return m_type; } }
 		
@@ -153,6 +156,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_name_ba_pos = ba.Read_int();
+			data.m_subtype = ba.Read_int();
 			data.m_type = ba.Read_int();
 			data.m_is_open = ba.Read_int();
 			data.m_target_num = ba.Read_int_array();

@@ -136,29 +136,8 @@ namespace Database
 		private int m_UniqTierID;
 		public int UniqTierID{ get{ return m_UniqTierID; } }
 		
-		private string m_iconclass;
-		private int m_iconclass_ba_pos;
-		public string iconclass
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_iconclass_ba_pos != -2 )
-				{
-					if( m_iconclass_ba_pos == -1 ) m_iconclass = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_iconclass_ba_pos;
-						m_iconclass = ba.Read_string();
-						ba.position = pos;
-					}
-					m_iconclass_ba_pos = -2;
-				}
-				return m_iconclass;
-			}
-		}
+		private int m_iconclass;
+		public int iconclass{ get{ return m_iconclass; } }
 		
 		private int m_propsCount;
 		public int propsCount{ get{ return m_propsCount; } }
@@ -288,7 +267,7 @@ namespace Database
 			data.m_TierBonusID = ba.Read_int();
 			data.m_Type = ba.Read_int();
 			data.m_UniqTierID = ba.Read_int();
-			data.m_iconclass_ba_pos = ba.Read_int();
+			data.m_iconclass = ba.Read_int();
 			data.m_propsCount = ba.Read_int();
 			data.m_usefulLife = ba.Read_int();
 			data.m_body_name = ba.Read_string_array();

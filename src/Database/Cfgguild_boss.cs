@@ -46,8 +46,29 @@ namespace Database
 		private int[] m_activityreward;
 		public int[] activityreward{ get{ return m_activityreward; } }
 		
-		private int m_background;
-		public int background{ get{ return m_background; } }
+		private string m_background;
+		private int m_background_ba_pos;
+		public string background
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_background_ba_pos != -2 )
+				{
+					if( m_background_ba_pos == -1 ) m_background = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_background_ba_pos;
+						m_background = ba.Read_string();
+						ba.position = pos;
+					}
+					m_background_ba_pos = -2;
+				}
+				return m_background;
+			}
+		}
 		
 		private string m_boss_describe;
 		public string boss_describe{ get{ return m_boss_describe; } }
@@ -148,7 +169,7 @@ namespace Database
 			data.m_id = id;
 			data.m_BossClass_ba_pos = ba.Read_int();
 			data.m_activityreward = ba.Read_int_array();
-			data.m_background = ba.Read_int();
+			data.m_background_ba_pos = ba.Read_int();
 			data.m_boss_describe = ba.Read_localize();
 			data.m_monsterID = ba.Read_int();
 			ba.position = savedPosition;

@@ -19,8 +19,29 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_tag;
-		public int tag{ get{ return m_tag; } }
+		private string m_tag;
+		private int m_tag_ba_pos;
+		public string tag
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_tag_ba_pos != -2 )
+				{
+					if( m_tag_ba_pos == -1 ) m_tag = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_tag_ba_pos;
+						m_tag = ba.Read_string();
+						ba.position = pos;
+					}
+					m_tag_ba_pos = -2;
+				}
+				return m_tag;
+			}
+		}
 		
 		// on demand load properties
 		public static Cfgidentity_tag Get( int v )
@@ -113,7 +134,7 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_tag = ba.Read_int();
+			data.m_tag_ba_pos = ba.Read_int();
 			ba.position = savedPosition;
 		}
 	}

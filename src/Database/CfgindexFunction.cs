@@ -28,6 +28,9 @@ namespace Database
 		private string m_map_name;
 		public string map_name{ get{ return m_map_name; } }
 		
+		private int[] m_monster_id;
+		public int[] monster_id{ get{ return m_monster_id; } }
+		
 		private int[] m_squaredance_exp;
 		public int[] squaredance_exp{ get{ return m_squaredance_exp; } }
 		
@@ -125,6 +128,7 @@ namespace Database
 			data.m_OffLineExpFreeAll = ba.Read_int();
 			data.m_coinAddition = ba.Read_int();
 			data.m_map_name = ba.Read_localize();
+			data.m_monster_id = ba.Read_int_array();
 			data.m_squaredance_exp = ba.Read_int_array();
 			ba.position = savedPosition;
 		}

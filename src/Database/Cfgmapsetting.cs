@@ -64,6 +64,9 @@ namespace Database
 		private int m_animation;
 		public int animation{ get{ return m_animation; } }
 		
+		private int m_attack;
+		public int attack{ get{ return m_attack; } }
+		
 		private int m_auto_battle;
 		public int auto_battle{ get{ return m_auto_battle; } }
 		
@@ -82,6 +85,9 @@ namespace Database
 		private int m_checkpoint_information;
 		public int checkpoint_information{ get{ return m_checkpoint_information; } }
 		
+		private int m_copyrand;
+		public int copyrand{ get{ return m_copyrand; } }
+		
 		private int m_daily_effectivecount;
 		public int daily_effectivecount{ get{ return m_daily_effectivecount; } }
 		
@@ -95,28 +101,7 @@ namespace Database
 		public int daynight{ get{ return m_daynight; } }
 		
 		private string m_desc;
-		private int m_desc_ba_pos;
-		public string desc
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_desc_ba_pos != -2 )
-				{
-					if( m_desc_ba_pos == -1 ) m_desc = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_desc_ba_pos;
-						m_desc = ba.Read_string();
-						ba.position = pos;
-					}
-					m_desc_ba_pos = -2;
-				}
-				return m_desc;
-			}
-		}
+		public string desc{ get{ return m_desc; } }
 		
 		private int m_difficulty;
 		public int difficulty{ get{ return m_difficulty; } }
@@ -161,31 +146,13 @@ namespace Database
 		}
 		
 		private string m_name;
-		private int m_name_ba_pos;
-		public string name
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_name_ba_pos != -2 )
-				{
-					if( m_name_ba_pos == -1 ) m_name = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_name_ba_pos;
-						m_name = ba.Read_string();
-						ba.position = pos;
-					}
-					m_name_ba_pos = -2;
-				}
-				return m_name;
-			}
-		}
+		public string name{ get{ return m_name; } }
 		
 		private int m_pkflag;
 		public int pkflag{ get{ return m_pkflag; } }
+		
+		private int m_playerEnter_MaxLevel;
+		public int playerEnter_MaxLevel{ get{ return m_playerEnter_MaxLevel; } }
 		
 		private int m_playerEnter_MinLevel;
 		public int playerEnter_MinLevel{ get{ return m_playerEnter_MinLevel; } }
@@ -370,20 +337,11 @@ namespace Database
 		private int m_cross;
 		public int cross{ get{ return m_cross; } }
 		
-		private int m_copyrand;
-		public int copyrand{ get{ return m_copyrand; } }
-		
 		private int[][] m_copy_sub_condition;
 		public int[][] copy_sub_condition{ get{ return m_copy_sub_condition; } }
 		
 		private int[][] m_unlock_condition;
 		public int[][] unlock_condition{ get{ return m_unlock_condition; } }
-		
-		private int m_playerEnter_MaxLevel;
-		public int playerEnter_MaxLevel{ get{ return m_playerEnter_MaxLevel; } }
-		
-		private int m_attack;
-		public int attack{ get{ return m_attack; } }
 		
 		// on demand load properties
 		public static Cfgmapsetting Get( int v )
@@ -484,17 +442,19 @@ namespace Database
 			data.m_all_time = ba.Read_int();
 			data.m_ambient_ba_pos = ba.Read_int();
 			data.m_animation = ba.Read_int();
+			data.m_attack = ba.Read_int();
 			data.m_auto_battle = ba.Read_int();
 			data.m_buycost = ba.Read_int_array_2d();
 			data.m_buytime = ba.Read_int();
 			data.m_cam_yaw = ba.Read_int();
 			data.m_cam_yawmove = ba.Read_int();
 			data.m_checkpoint_information = ba.Read_int();
+			data.m_copyrand = ba.Read_int();
 			data.m_daily_effectivecount = ba.Read_int();
 			data.m_daily_entercount = ba.Read_int();
 			data.m_daily_entercount_group = ba.Read_int();
 			data.m_daynight = ba.Read_int();
-			data.m_desc_ba_pos = ba.Read_int();
+			data.m_desc = ba.Read_localize();
 			data.m_difficulty = ba.Read_int();
 			data.m_drop_show = ba.Read_int_array_2d();
 			data.m_finish_time = ba.Read_int();
@@ -502,8 +462,9 @@ namespace Database
 			data.m_maxnum = ba.Read_int();
 			data.m_monster_collect = ba.Read_int_array_2d();
 			data.m_music_ba_pos = ba.Read_int();
-			data.m_name_ba_pos = ba.Read_int();
+			data.m_name = ba.Read_localize();
 			data.m_pkflag = ba.Read_int();
+			data.m_playerEnter_MaxLevel = ba.Read_int();
 			data.m_playerEnter_MinLevel = ba.Read_int();
 			data.m_rank = ba.Read_int();
 			data.m_res1_ba_pos = ba.Read_int();
@@ -523,11 +484,8 @@ namespace Database
 			data.m_additional_monsters = ba.Read_int_array();
 			data.m_additional_objs = ba.Read_int_array();
 			data.m_cross = ba.Read_int();
-			data.m_copyrand = ba.Read_int();
 			data.m_copy_sub_condition = ba.Read_int_array_2d();
 			data.m_unlock_condition = ba.Read_int_array_2d();
-			data.m_playerEnter_MaxLevel = ba.Read_int();
-			data.m_attack = ba.Read_int();
 			ba.position = savedPosition;
 		}
 

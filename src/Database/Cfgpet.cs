@@ -62,28 +62,7 @@ namespace Database
 		public int PetModelID{ get{ return m_PetModelID; } }
 		
 		private string m_PetName;
-		private int m_PetName_ba_pos;
-		public string PetName
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_PetName_ba_pos != -2 )
-				{
-					if( m_PetName_ba_pos == -1 ) m_PetName = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_PetName_ba_pos;
-						m_PetName = ba.Read_string();
-						ba.position = pos;
-					}
-					m_PetName_ba_pos = -2;
-				}
-				return m_PetName;
-			}
-		}
+		public string PetName{ get{ return m_PetName; } }
 		
 		private int m_PetToMaster;
 		public int PetToMaster{ get{ return m_PetToMaster; } }
@@ -115,8 +94,8 @@ namespace Database
 		private int m_UIModelScale;
 		public int UIModelScale{ get{ return m_UIModelScale; } }
 		
-		private int[] m_avatar;
-		public int[] avatar{ get{ return m_avatar; } }
+		private int[][] m_avatar;
+		public int[][] avatar{ get{ return m_avatar; } }
 		
 		private int m_base_Multi;
 		public int base_Multi{ get{ return m_base_Multi; } }
@@ -319,7 +298,7 @@ namespace Database
 			data.m_PetID = ba.Read_int();
 			data.m_PetInfo = ba.Read_int();
 			data.m_PetModelID = ba.Read_int();
-			data.m_PetName_ba_pos = ba.Read_int();
+			data.m_PetName = ba.Read_localize();
 			data.m_PetToMaster = ba.Read_int();
 			data.m_Petquality = ba.Read_int();
 			data.m_PhysicalAttack_Multi = ba.Read_int();
@@ -330,7 +309,7 @@ namespace Database
 			data.m_TalentSkill = ba.Read_int();
 			data.m_TalentSkill2 = ba.Read_int_array();
 			data.m_UIModelScale = ba.Read_int();
-			data.m_avatar = ba.Read_int_array();
+			data.m_avatar = ba.Read_int_array_2d();
 			data.m_base_Multi = ba.Read_int();
 			data.m_modelPath_ba_pos = ba.Read_int();
 			data.m_mountModelPath_ba_pos = ba.Read_int();

@@ -49,29 +49,8 @@ namespace Database
 		private int m_effects_G;
 		public int effects_G{ get{ return m_effects_G; } }
 		
-		private string m_modelY;
-		private int m_modelY_ba_pos;
-		public string modelY
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_modelY_ba_pos != -2 )
-				{
-					if( m_modelY_ba_pos == -1 ) m_modelY = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_modelY_ba_pos;
-						m_modelY = ba.Read_string();
-						ba.position = pos;
-					}
-					m_modelY_ba_pos = -2;
-				}
-				return m_modelY;
-			}
-		}
+		private float m_modelY;
+		public float modelY{ get{ return m_modelY; } }
 		
 		private int m_point;
 		public int point{ get{ return m_point; } }
@@ -176,7 +155,7 @@ namespace Database
 			data.m_Bouns = ba.Read_int_array_2d();
 			data.m_Model_G_ba_pos = ba.Read_int();
 			data.m_effects_G = ba.Read_int();
-			data.m_modelY_ba_pos = ba.Read_int();
+			data.m_modelY = ba.Read_float();
 			data.m_point = ba.Read_int();
 			data.m_skill = ba.Read_int_array();
 			data.m_skill1 = ba.Read_int_array_2d();

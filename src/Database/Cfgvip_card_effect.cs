@@ -22,6 +22,9 @@ namespace Database
 		private int m_Param1;
 		public int Param1{ get{ return m_Param1; } }
 		
+		private int m_Param2;
+		public int Param2{ get{ return m_Param2; } }
+		
 		private string m_des;
 		private int m_des_ba_pos;
 		public string des
@@ -147,6 +150,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_Param1 = ba.Read_int();
+			data.m_Param2 = ba.Read_int();
 			data.m_des_ba_pos = ba.Read_int();
 			data.m_effect_id = ba.Read_int();
 			data.m_is_num_show = ba.Read_int();

@@ -19,9 +19,6 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int[] m_arrFirstkillaward;
-		public int[] arrFirstkillaward{ get{ return m_arrFirstkillaward; } }
-		
 		private int m_attack;
 		public int attack{ get{ return m_attack; } }
 		
@@ -36,6 +33,9 @@ namespace Database
 		
 		private int m_maxTime;
 		public int maxTime{ get{ return m_maxTime; } }
+		
+		private int[][] m_firstkillaward;
+		public int[][] firstkillaward{ get{ return m_firstkillaward; } }
 		
 		// on demand load properties
 		public static Cfgwarriortrial Get( int v )
@@ -128,13 +128,42 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_arrFirstkillaward = ba.Read_int_array();
 			data.m_attack = ba.Read_int();
 			data.m_bossid = ba.Read_int();
 			data.m_dailykillaward = ba.Read_int_array_2d();
 			data.m_mapid = ba.Read_int();
 			data.m_maxTime = ba.Read_int();
+			data.m_firstkillaward = ba.Read_int_array_2d();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>An item of the first-kill award: item id and count.</summary>
+		public class Award
+		{
+			public int m_id;
+			public int m_num;
+		}
+
+		private Award[] m_firstKillAwards;
+
+		/// <summary>The first-kill award, from firstkillaward: [item id, count] each.</summary>
+		public Award[] arrFirstkillaward
+		{
+			get
+			{
+				if (m_firstKillAwards == null)
+				{
+					int n = firstkillaward == null ? 0 : firstkillaward.Length;
+					m_firstKillAwards = new Award[n];
+					for (int i = 0; i < n; i++)
+					{
+						m_firstKillAwards[i] = new Award();
+						m_firstKillAwards[i].m_id = firstkillaward[i].Length > 0 ? firstkillaward[i][0] : 0;
+						m_firstKillAwards[i].m_num = firstkillaward[i].Length > 1 ? firstkillaward[i][1] : 0;
+					}
+				}
+				return m_firstKillAwards;
+			}
 		}
 	}
 }
