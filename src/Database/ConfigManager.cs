@@ -123,6 +123,7 @@ namespace Database
 			new TableEntry(Cfggemproperty.fileName, Cfggemproperty.FillBinary, Cfggemproperty.Clear),
 			new TableEntry(Cfgglobalsetup.fileName, Cfgglobalsetup.FillBinary, Cfgglobalsetup.Clear),
 			new TableEntry(CfgguideAction.fileName, CfgguideAction.FillBinary, CfgguideAction.Clear),
+			new TableEntry(Cfgguild.fileName, Cfgguild.FillBinary, Cfgguild.Clear),
 			new TableEntry(CfgguildDonation_reward.fileName, CfgguildDonation_reward.FillBinary, CfgguildDonation_reward.Clear),
 			new TableEntry(Cfgguild_boss.fileName, Cfgguild_boss.FillBinary, Cfgguild_boss.Clear),
 			new TableEntry(Cfgguild_ride.fileName, Cfgguild_ride.FillBinary, Cfgguild_ride.Clear),

@@ -98,4 +98,11 @@ namespace Database
 			TargetType19 = 19,
 		}
 	}
+
+	/// <summary>Kinds of award the client asks the server for (U2GS_RechargeGettingEvent.m_type).</summary>
+	public enum E_AwardIdType
+	{
+		award_none = 0,
+		award_feedback = 1,
+	}
 }

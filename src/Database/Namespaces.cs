@@ -25,3 +25,11 @@ namespace DataCenter
 	{
 	}
 }
+
+namespace Locale.Client
+{
+	/// <summary>Marks the namespace of the client-side localization helpers; WriteMailComponent imports it.</summary>
+	internal static class NamespaceMarker
+	{
+	}
+}
