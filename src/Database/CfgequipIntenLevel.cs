@@ -49,8 +49,8 @@ namespace Database
 		private float[][] m_rune_odd;
 		public float[][] rune_odd{ get{ return m_rune_odd; } }
 		
-		private int m_standard_odd;
-		public int standard_odd{ get{ return m_standard_odd; } }
+		private float m_standard_odd;
+		public float standard_odd{ get{ return m_standard_odd; } }
 		
 		private int m_part;
 		public int part{ get{ return m_part; } }
@@ -156,7 +156,7 @@ namespace Database
 			data.m_limit_level = ba.Read_int();
 			data.m_odd = ba.Read_float();
 			data.m_rune_odd = ba.Read_float_array_2d();
-			data.m_standard_odd = ba.Read_int();
+			data.m_standard_odd = ba.Read_float();
 			data.m_part = ba.Read_int();
 			ba.position = savedPosition;
 		}

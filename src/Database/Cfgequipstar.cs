@@ -34,8 +34,8 @@ namespace Database
 		private string m_desc;
 		public string desc{ get{ return m_desc; } }
 		
-		private int m_fail_odd;
-		public int fail_odd{ get{ return m_fail_odd; } }
+		private float m_fail_odd;
+		public float fail_odd{ get{ return m_fail_odd; } }
 		
 		private TProperty[] m_improInfo;
 		public TProperty[] improInfo{ get{ return m_improInfo; } }
@@ -49,14 +49,14 @@ namespace Database
 		private int m_limit_level;
 		public int limit_level{ get{ return m_limit_level; } }
 		
-		private int m_odd;
-		public int odd{ get{ return m_odd; } }
+		private float m_odd;
+		public float odd{ get{ return m_odd; } }
 		
 		private int m_progress;
 		public int progress{ get{ return m_progress; } }
 		
-		private int m_ratio;
-		public int ratio{ get{ return m_ratio; } }
+		private float m_ratio;
+		public float ratio{ get{ return m_ratio; } }
 		
 		private float[][] m_starProps;
 		public float[][] starProps{ get{ return m_starProps; } }
@@ -169,14 +169,14 @@ namespace Database
 			data.m_cost_item = ba.Read_int();
 			data.m_cost_num = ba.Read_int();
 			data.m_desc = ba.Read_localize();
-			data.m_fail_odd = ba.Read_int();
+			data.m_fail_odd = ba.Read_float();
 			data.m_improInfo = TableConvert.ToProperties(ba.Read_float_array_2d());
 			data.m_isup = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_limit_level = ba.Read_int();
-			data.m_odd = ba.Read_int();
+			data.m_odd = ba.Read_float();
 			data.m_progress = ba.Read_int();
-			data.m_ratio = ba.Read_int();
+			data.m_ratio = ba.Read_float();
 			data.m_starProps = ba.Read_float_array_2d();
 			data.m_transform_item = ba.Read_int();
 			data.m_transform_num = ba.Read_int();

@@ -70,8 +70,8 @@ namespace Database
 		private string m_ShowName;
 		public string ShowName{ get{ return m_ShowName; } }
 		
-		private int m_UIScale;
-		public int UIScale{ get{ return m_UIScale; } }
+		private float m_UIScale;
+		public float UIScale{ get{ return m_UIScale; } }
 		
 		private int m_body;
 		public int body{ get{ return m_body; } }
@@ -225,7 +225,7 @@ namespace Database
 			data.m_PhysicalAttack = ba.Read_int();
 			data.m_PhysicalDefence = ba.Read_int();
 			data.m_ShowName = ba.Read_localize();
-			data.m_UIScale = ba.Read_int();
+			data.m_UIScale = ba.Read_float();
 			data.m_body = ba.Read_int();
 			data.m_career = ba.Read_int();
 			data.m_head = ba.Read_int();

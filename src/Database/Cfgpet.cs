@@ -22,26 +22,26 @@ namespace Database
 		private int[] m_BaseSkill;
 		public int[] BaseSkill{ get{ return m_BaseSkill; } }
 		
-		private int m_CriticalLevel_Multi;
-		public int CriticalLevel_Multi{ get{ return m_CriticalLevel_Multi; } }
+		private float m_CriticalLevel_Multi;
+		public float CriticalLevel_Multi{ get{ return m_CriticalLevel_Multi; } }
 		
 		private int m_EnhCost;
 		public int EnhCost{ get{ return m_EnhCost; } }
 		
-		private int m_HitLevel_Multi;
-		public int HitLevel_Multi{ get{ return m_HitLevel_Multi; } }
+		private float m_HitLevel_Multi;
+		public float HitLevel_Multi{ get{ return m_HitLevel_Multi; } }
 		
-		private int m_MagicAttack_Multi;
-		public int MagicAttack_Multi{ get{ return m_MagicAttack_Multi; } }
+		private float m_MagicAttack_Multi;
+		public float MagicAttack_Multi{ get{ return m_MagicAttack_Multi; } }
 		
-		private int m_MagicDefence_Multi;
-		public int MagicDefence_Multi{ get{ return m_MagicDefence_Multi; } }
+		private float m_MagicDefence_Multi;
+		public float MagicDefence_Multi{ get{ return m_MagicDefence_Multi; } }
 		
 		private int m_MasterAdd;
 		public int MasterAdd{ get{ return m_MasterAdd; } }
 		
-		private int m_MaxHP_Multi;
-		public int MaxHP_Multi{ get{ return m_MaxHP_Multi; } }
+		private float m_MaxHP_Multi;
+		public float MaxHP_Multi{ get{ return m_MaxHP_Multi; } }
 		
 		private int m_MountModelID;
 		public int MountModelID{ get{ return m_MountModelID; } }
@@ -70,11 +70,11 @@ namespace Database
 		private int m_Petquality;
 		public int Petquality{ get{ return m_Petquality; } }
 		
-		private int m_PhysicalAttack_Multi;
-		public int PhysicalAttack_Multi{ get{ return m_PhysicalAttack_Multi; } }
+		private float m_PhysicalAttack_Multi;
+		public float PhysicalAttack_Multi{ get{ return m_PhysicalAttack_Multi; } }
 		
-		private int m_PhysicalDefence_Multi;
-		public int PhysicalDefence_Multi{ get{ return m_PhysicalDefence_Multi; } }
+		private float m_PhysicalDefence_Multi;
+		public float PhysicalDefence_Multi{ get{ return m_PhysicalDefence_Multi; } }
 		
 		private int m_PutoutInfo;
 		public int PutoutInfo{ get{ return m_PutoutInfo; } }
@@ -82,8 +82,8 @@ namespace Database
 		private int[] m_RandomSkill;
 		public int[] RandomSkill{ get{ return m_RandomSkill; } }
 		
-		private int m_RunSpeed;
-		public int RunSpeed{ get{ return m_RunSpeed; } }
+		private float m_RunSpeed;
+		public float RunSpeed{ get{ return m_RunSpeed; } }
 		
 		private int m_TalentSkill;
 		public int TalentSkill{ get{ return m_TalentSkill; } }
@@ -91,14 +91,14 @@ namespace Database
 		private int[] m_TalentSkill2;
 		public int[] TalentSkill2{ get{ return m_TalentSkill2; } }
 		
-		private int m_UIModelScale;
-		public int UIModelScale{ get{ return m_UIModelScale; } }
+		private float m_UIModelScale;
+		public float UIModelScale{ get{ return m_UIModelScale; } }
 		
 		private int[][] m_avatar;
 		public int[][] avatar{ get{ return m_avatar; } }
 		
-		private int m_base_Multi;
-		public int base_Multi{ get{ return m_base_Multi; } }
+		private float m_base_Multi;
+		public float base_Multi{ get{ return m_base_Multi; } }
 		
 		private string m_modelPath;
 		private int m_modelPath_ba_pos;
@@ -157,8 +157,8 @@ namespace Database
 		private int m_prosType;
 		public int prosType{ get{ return m_prosType; } }
 		
-		private int m_quality_Multi;
-		public int quality_Multi{ get{ return m_quality_Multi; } }
+		private float m_quality_Multi;
+		public float quality_Multi{ get{ return m_quality_Multi; } }
 		
 		private int m_reborn_effect;
 		public int reborn_effect{ get{ return m_reborn_effect; } }
@@ -166,8 +166,8 @@ namespace Database
 		private int m_reborn_effect_bone;
 		public int reborn_effect_bone{ get{ return m_reborn_effect_bone; } }
 		
-		private int m_reborn_effect_scale;
-		public int reborn_effect_scale{ get{ return m_reborn_effect_scale; } }
+		private float m_reborn_effect_scale;
+		public float reborn_effect_scale{ get{ return m_reborn_effect_scale; } }
 		
 		private int[] m_reborn_scale;
 		public int[] reborn_scale{ get{ return m_reborn_scale; } }
@@ -285,13 +285,13 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_BaseSkill = ba.Read_int_array();
-			data.m_CriticalLevel_Multi = ba.Read_int();
+			data.m_CriticalLevel_Multi = ba.Read_float();
 			data.m_EnhCost = ba.Read_int();
-			data.m_HitLevel_Multi = ba.Read_int();
-			data.m_MagicAttack_Multi = ba.Read_int();
-			data.m_MagicDefence_Multi = ba.Read_int();
+			data.m_HitLevel_Multi = ba.Read_float();
+			data.m_MagicAttack_Multi = ba.Read_float();
+			data.m_MagicDefence_Multi = ba.Read_float();
 			data.m_MasterAdd = ba.Read_int();
-			data.m_MaxHP_Multi = ba.Read_int();
+			data.m_MaxHP_Multi = ba.Read_float();
 			data.m_MountModelID = ba.Read_int();
 			data.m_MountSpeed = ba.Read_int();
 			data.m_PetHeadIco = ba.Read_int();
@@ -301,25 +301,25 @@ namespace Database
 			data.m_PetName = ba.Read_localize();
 			data.m_PetToMaster = ba.Read_int();
 			data.m_Petquality = ba.Read_int();
-			data.m_PhysicalAttack_Multi = ba.Read_int();
-			data.m_PhysicalDefence_Multi = ba.Read_int();
+			data.m_PhysicalAttack_Multi = ba.Read_float();
+			data.m_PhysicalDefence_Multi = ba.Read_float();
 			data.m_PutoutInfo = ba.Read_int();
 			data.m_RandomSkill = ba.Read_int_array();
-			data.m_RunSpeed = ba.Read_int();
+			data.m_RunSpeed = ba.Read_float();
 			data.m_TalentSkill = ba.Read_int();
 			data.m_TalentSkill2 = ba.Read_int_array();
-			data.m_UIModelScale = ba.Read_int();
+			data.m_UIModelScale = ba.Read_float();
 			data.m_avatar = ba.Read_int_array_2d();
-			data.m_base_Multi = ba.Read_int();
+			data.m_base_Multi = ba.Read_float();
 			data.m_modelPath_ba_pos = ba.Read_int();
 			data.m_mountModelPath_ba_pos = ba.Read_int();
 			data.m_need_fragment = ba.Read_int_array();
 			data.m_petpanelDisplay = ba.Read_int();
 			data.m_prosType = ba.Read_int();
-			data.m_quality_Multi = ba.Read_int();
+			data.m_quality_Multi = ba.Read_float();
 			data.m_reborn_effect = ba.Read_int();
 			data.m_reborn_effect_bone = ba.Read_int();
-			data.m_reborn_effect_scale = ba.Read_int();
+			data.m_reborn_effect_scale = ba.Read_float();
 			data.m_reborn_scale = ba.Read_int_array();
 			data.m_showmodel = ba.Read_int();
 			data.m_showpanel = ba.Read_int();

@@ -22,137 +22,32 @@ namespace Database
 		private int m_MagicAttack;
 		public int MagicAttack{ get{ return m_MagicAttack; } }
 		
-		private string m_MagicAttackMultiply;
-		private int m_MagicAttackMultiply_ba_pos;
-		public string MagicAttackMultiply
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_MagicAttackMultiply_ba_pos != -2 )
-				{
-					if( m_MagicAttackMultiply_ba_pos == -1 ) m_MagicAttackMultiply = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_MagicAttackMultiply_ba_pos;
-						m_MagicAttackMultiply = ba.Read_string();
-						ba.position = pos;
-					}
-					m_MagicAttackMultiply_ba_pos = -2;
-				}
-				return m_MagicAttackMultiply;
-			}
-		}
+		private float m_MagicAttackMultiply;
+		public float MagicAttackMultiply{ get{ return m_MagicAttackMultiply; } }
 		
 		private int m_MagicDefence;
 		public int MagicDefence{ get{ return m_MagicDefence; } }
 		
-		private string m_MagicDefenceMultiply;
-		private int m_MagicDefenceMultiply_ba_pos;
-		public string MagicDefenceMultiply
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_MagicDefenceMultiply_ba_pos != -2 )
-				{
-					if( m_MagicDefenceMultiply_ba_pos == -1 ) m_MagicDefenceMultiply = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_MagicDefenceMultiply_ba_pos;
-						m_MagicDefenceMultiply = ba.Read_string();
-						ba.position = pos;
-					}
-					m_MagicDefenceMultiply_ba_pos = -2;
-				}
-				return m_MagicDefenceMultiply;
-			}
-		}
+		private float m_MagicDefenceMultiply;
+		public float MagicDefenceMultiply{ get{ return m_MagicDefenceMultiply; } }
 		
 		private int m_MaxHP2;
 		public int MaxHP2{ get{ return m_MaxHP2; } }
 		
-		private string m_MaxHP2Multiply;
-		private int m_MaxHP2Multiply_ba_pos;
-		public string MaxHP2Multiply
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_MaxHP2Multiply_ba_pos != -2 )
-				{
-					if( m_MaxHP2Multiply_ba_pos == -1 ) m_MaxHP2Multiply = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_MaxHP2Multiply_ba_pos;
-						m_MaxHP2Multiply = ba.Read_string();
-						ba.position = pos;
-					}
-					m_MaxHP2Multiply_ba_pos = -2;
-				}
-				return m_MaxHP2Multiply;
-			}
-		}
+		private float m_MaxHP2Multiply;
+		public float MaxHP2Multiply{ get{ return m_MaxHP2Multiply; } }
 		
 		private int m_PhysicalAttack;
 		public int PhysicalAttack{ get{ return m_PhysicalAttack; } }
 		
-		private string m_PhysicalAttackMultiply;
-		private int m_PhysicalAttackMultiply_ba_pos;
-		public string PhysicalAttackMultiply
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_PhysicalAttackMultiply_ba_pos != -2 )
-				{
-					if( m_PhysicalAttackMultiply_ba_pos == -1 ) m_PhysicalAttackMultiply = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_PhysicalAttackMultiply_ba_pos;
-						m_PhysicalAttackMultiply = ba.Read_string();
-						ba.position = pos;
-					}
-					m_PhysicalAttackMultiply_ba_pos = -2;
-				}
-				return m_PhysicalAttackMultiply;
-			}
-		}
+		private float m_PhysicalAttackMultiply;
+		public float PhysicalAttackMultiply{ get{ return m_PhysicalAttackMultiply; } }
 		
 		private int m_PhysicalDefence;
 		public int PhysicalDefence{ get{ return m_PhysicalDefence; } }
 		
-		private string m_PhysicalDefenceMultiply;
-		private int m_PhysicalDefenceMultiply_ba_pos;
-		public string PhysicalDefenceMultiply
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_PhysicalDefenceMultiply_ba_pos != -2 )
-				{
-					if( m_PhysicalDefenceMultiply_ba_pos == -1 ) m_PhysicalDefenceMultiply = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_PhysicalDefenceMultiply_ba_pos;
-						m_PhysicalDefenceMultiply = ba.Read_string();
-						ba.position = pos;
-					}
-					m_PhysicalDefenceMultiply_ba_pos = -2;
-				}
-				return m_PhysicalDefenceMultiply;
-			}
-		}
+		private float m_PhysicalDefenceMultiply;
+		public float PhysicalDefenceMultiply{ get{ return m_PhysicalDefenceMultiply; } }
 		
 		private int m_RebirthGrow;
 		public int RebirthGrow{ get{ return m_RebirthGrow; } }
@@ -255,15 +150,15 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_MagicAttack = ba.Read_int();
-			data.m_MagicAttackMultiply_ba_pos = ba.Read_int();
+			data.m_MagicAttackMultiply = ba.Read_float();
 			data.m_MagicDefence = ba.Read_int();
-			data.m_MagicDefenceMultiply_ba_pos = ba.Read_int();
+			data.m_MagicDefenceMultiply = ba.Read_float();
 			data.m_MaxHP2 = ba.Read_int();
-			data.m_MaxHP2Multiply_ba_pos = ba.Read_int();
+			data.m_MaxHP2Multiply = ba.Read_float();
 			data.m_PhysicalAttack = ba.Read_int();
-			data.m_PhysicalAttackMultiply_ba_pos = ba.Read_int();
+			data.m_PhysicalAttackMultiply = ba.Read_float();
 			data.m_PhysicalDefence = ba.Read_int();
-			data.m_PhysicalDefenceMultiply_ba_pos = ba.Read_int();
+			data.m_PhysicalDefenceMultiply = ba.Read_float();
 			data.m_RebirthGrow = ba.Read_int();
 			data.m_rebirth = ba.Read_int();
 			data.m_quality = ba.Read_int();

@@ -22,29 +22,8 @@ namespace Database
 		private int[][] m_Bouns;
 		public int[][] Bouns{ get{ return m_Bouns; } }
 		
-		private string m_Model_G;
-		private int m_Model_G_ba_pos;
-		public string Model_G
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_Model_G_ba_pos != -2 )
-				{
-					if( m_Model_G_ba_pos == -1 ) m_Model_G = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_Model_G_ba_pos;
-						m_Model_G = ba.Read_string();
-						ba.position = pos;
-					}
-					m_Model_G_ba_pos = -2;
-				}
-				return m_Model_G;
-			}
-		}
+		private int m_Model_G;
+		public int Model_G{ get{ return m_Model_G; } }
 		
 		private int m_effects_G;
 		public int effects_G{ get{ return m_effects_G; } }
@@ -153,7 +132,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_Bouns = ba.Read_int_array_2d();
-			data.m_Model_G_ba_pos = ba.Read_int();
+			data.m_Model_G = ba.Read_int();
 			data.m_effects_G = ba.Read_int();
 			data.m_modelY = ba.Read_float();
 			data.m_point = ba.Read_int();
