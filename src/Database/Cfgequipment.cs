@@ -276,12 +276,14 @@ namespace Database
 		}
 
 		private static Dictionary<int, Cfgequipment> s_dict;
+		private static Cfgequipment[] s_dictSource;
 
 		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
 		public static Cfgequipment GetFromDict(int id)
 		{
-			if (s_dict == null || s_dict.Count != _rowCount)
+			if (s_dict == null || s_dictSource != arrData)
 			{
+				s_dictSource = arrData;
 				s_dict = new Dictionary<int, Cfgequipment>();
 				Cfgequipment[] all = GetAll();
 				if (all != null)

@@ -166,11 +166,13 @@ namespace Database
 		// The setup table is a list of named settings: key (string) and value (text that each
 		// getter parses: "1", "0.5", "[1,2]", "[[1,2],[3,4]]").
 		private static Dictionary<string, Cfgglobalsetup> s_byKey;
+		private static Cfgglobalsetup[] s_byKeySource;
 
 		private static Cfgglobalsetup Find(string key)
 		{
-			if (s_byKey == null || s_byKey.Count != _rowCount)
+			if (s_byKey == null || s_byKeySource != arrData)
 			{
+				s_byKeySource = arrData;
 				Dictionary<string, Cfgglobalsetup> dict = new Dictionary<string, Cfgglobalsetup>();
 				Cfgglobalsetup[] all = GetAll();
 				if (all != null)

@@ -265,12 +265,14 @@ namespace Database
 		}
 
 		private static Dictionary<int, Cfgitem> s_dict;
+		private static Cfgitem[] s_dictSource;
 
 		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
 		public static Cfgitem GetFromDict(int id)
 		{
-			if (s_dict == null || s_dict.Count != _rowCount)
+			if (s_dict == null || s_dictSource != arrData)
 			{
+				s_dictSource = arrData;
 				s_dict = new Dictionary<int, Cfgitem>();
 				Cfgitem[] all = GetAll();
 				if (all != null)

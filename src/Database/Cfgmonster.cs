@@ -240,12 +240,14 @@ namespace Database
 		}
 
 		private static Dictionary<int, Cfgmonster> s_dict;
+		private static Cfgmonster[] s_dictSource;
 
 		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
 		public static Cfgmonster GetFromDict(int id)
 		{
-			if (s_dict == null || s_dict.Count != _rowCount)
+			if (s_dict == null || s_dictSource != arrData)
 			{
+				s_dictSource = arrData;
 				s_dict = new Dictionary<int, Cfgmonster>();
 				Cfgmonster[] all = GetAll();
 				if (all != null)

@@ -1,35 +1,8 @@
 // Namespaces that files of the game import (using Database.Editor; using Action = Database.Action;
-// using DataCenter;) but take no type from. A namespace exists only while it holds a type, so
-// each holds the marker below.
+// using DataCenter; using Locale.Client;) but take no type from. A namespace declaration, even an
+// empty one, makes the namespace exist for those directives.
 
-namespace Database.Editor
-{
-	/// <summary>Marks the namespace of the config tables' editor tools (none in the client).</summary>
-	internal static class NamespaceMarker
-	{
-	}
-}
-
-namespace Database.Action
-{
-	/// <summary>Marks the namespace of the config action tables; EntityStateMachine aliases it.</summary>
-	internal static class NamespaceMarker
-	{
-	}
-}
-
-namespace DataCenter
-{
-	/// <summary>Marks the namespace of the client's data center (the config tables live in Database).</summary>
-	internal static class NamespaceMarker
-	{
-	}
-}
-
-namespace Locale.Client
-{
-	/// <summary>Marks the namespace of the client-side localization helpers; WriteMailComponent imports it.</summary>
-	internal static class NamespaceMarker
-	{
-	}
-}
+namespace Database.Editor { }
+namespace Database.Action { }
+namespace DataCenter { }
+namespace Locale.Client { }
