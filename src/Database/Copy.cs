@@ -48,6 +48,7 @@ namespace Database
 
 		private static Dictionary<int, CopyData> s_copies;
 		private static Dictionary<int, List<CopyData>> s_groups;
+		private static Cfgmapsetting[] s_source;
 
 		/// <summary>The copies by subtype (copy kind), each list in table order.</summary>
 		public static Dictionary<int, List<CopyData>> CopyGroup
@@ -59,7 +60,7 @@ namespace Database
 			}
 		}
 
-		/// <summary>Builds the copy lookups from Cfgmapsetting (again, after a reload).</summary>
+		/// <summary>Builds the copy lookups from Cfgmapsetting (again, forgetting the best scores).</summary>
 		public static void InitCopyConfig()
 		{
 			s_copies = null;
@@ -68,11 +69,13 @@ namespace Database
 
 		private static void Init()
 		{
-			if (s_copies != null)
+			Cfgmapsetting[] all = Cfgmapsetting.GetAll();
+			// Built again when the map table was loaded again (a new row array).
+			if (s_copies != null && s_source == all)
 				return;
+			s_source = all;
 			s_copies = new Dictionary<int, CopyData>();
 			s_groups = new Dictionary<int, List<CopyData>>();
-			Cfgmapsetting[] all = Cfgmapsetting.GetAll();
 			if (all == null)
 				return;
 			for (int i = 0; i < all.Length; i++)
