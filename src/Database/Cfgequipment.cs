@@ -49,29 +49,8 @@ namespace Database
 			}
 		}
 		
-		private string m_Icon;
-		private int m_Icon_ba_pos;
-		public string Icon
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_Icon_ba_pos != -2 )
-				{
-					if( m_Icon_ba_pos == -1 ) m_Icon = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_Icon_ba_pos;
-						m_Icon = ba.Read_string();
-						ba.position = pos;
-					}
-					m_Icon_ba_pos = -2;
-				}
-				return m_Icon;
-			}
-		}
+		private int m_Icon;
+		public int Icon{ get{ return m_Icon; } }
 		
 		private int[,] m_ItemJump;
 		public int[,] ItemJump{ get{ return m_ItemJump; } }
@@ -245,7 +224,7 @@ namespace Database
 			data.m_Class = ba.Read_int();
 			data.m_EquipLevel = ba.Read_int();
 			data.m_Explain_ba_pos = ba.Read_int();
-			data.m_Icon_ba_pos = ba.Read_int();
+			data.m_Icon = ba.Read_int();
 			data.m_ItemJump = TableConvert.ToRect(ba.Read_int_array_2d());
 			data.m_ItemLevel = ba.Read_int();
 			data.m_Min1 = ba.Read_int();

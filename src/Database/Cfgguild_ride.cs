@@ -19,6 +19,9 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private int m_level;
+		public int level{ get{ return m_level; } }
+		
 		// on demand load properties
 		public static Cfgguild_ride Get( int v )
 		{
@@ -110,6 +113,7 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_level = ba.Read_int();
 			ba.position = savedPosition;
 		}
 	}

@@ -147,13 +147,15 @@ namespace Database
 		}
 
 
-		public static Cfghome_area GetByHomeLevel(int v)
+		/// <summary>The areas that open at a home level.</summary>
+		public static List<Cfghome_area> GetByHomeLevel(int level)
 		{
+			List<Cfghome_area> list = new List<Cfghome_area>();
 			Cfghome_area[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].home_level == v) return all[i];
-			return null;
+					if (all[i] != null && all[i].home_level == level) list.Add(all[i]);
+			return list;
 		}
 
 		/// <summary>The areas open at home levels up to level.</summary>

@@ -31,29 +31,8 @@ namespace Database
 		private string m_desc;
 		public string desc{ get{ return m_desc; } }
 		
-		private string m_iconPath;
-		private int m_iconPath_ba_pos;
-		public string iconPath
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_iconPath_ba_pos != -2 )
-				{
-					if( m_iconPath_ba_pos == -1 ) m_iconPath = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_iconPath_ba_pos;
-						m_iconPath = ba.Read_string();
-						ba.position = pos;
-					}
-					m_iconPath_ba_pos = -2;
-				}
-				return m_iconPath;
-			}
-		}
+		private int m_iconPath;
+		public int iconPath{ get{ return m_iconPath; } }
 		
 		private int m_itemType;
 		public int itemType{ get{ return m_itemType; } }
@@ -243,7 +222,7 @@ namespace Database
 			data.m_UseJumpPage = ba.Read_int();
 			data.m_cdGroup = ba.Read_int();
 			data.m_desc = ba.Read_localize();
-			data.m_iconPath_ba_pos = ba.Read_int();
+			data.m_iconPath = ba.Read_int();
 			data.m_itemType = ba.Read_int();
 			data.m_level = ba.Read_int();
 			data.m_maxAmount = ba.Read_int();

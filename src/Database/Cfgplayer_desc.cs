@@ -70,8 +70,29 @@ namespace Database
 		private int m_task_need;
 		public int task_need{ get{ return m_task_need; } }
 		
-		private int m_transfer_music;
-		public int transfer_music{ get{ return m_transfer_music; } }
+		private string m_transfer_music;
+		private int m_transfer_music_ba_pos;
+		public string transfer_music
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_transfer_music_ba_pos != -2 )
+				{
+					if( m_transfer_music_ba_pos == -1 ) m_transfer_music = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_transfer_music_ba_pos;
+						m_transfer_music = ba.Read_string();
+						ba.position = pos;
+					}
+					m_transfer_music_ba_pos = -2;
+				}
+				return m_transfer_music;
+			}
+		}
 		
 		private int m_weapon;
 		public int weapon{ get{ return m_weapon; } }
@@ -199,7 +220,7 @@ namespace Database
 			data.m_showRace = ba.Read_int_array();
 			data.m_show_para = ba.Read_float_array();
 			data.m_task_need = ba.Read_int();
-			data.m_transfer_music = ba.Read_int();
+			data.m_transfer_music_ba_pos = ba.Read_int();
 			data.m_weapon = ba.Read_int();
 			data.m_zhanli_limit = ba.Read_int();
 			data.m_base_career = ba.Read_int();

@@ -22,29 +22,8 @@ namespace Database
 		private string m_Description;
 		public string Description{ get{ return m_Description; } }
 		
-		private string m_Icon;
-		private int m_Icon_ba_pos;
-		public string Icon
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_Icon_ba_pos != -2 )
-				{
-					if( m_Icon_ba_pos == -1 ) m_Icon = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_Icon_ba_pos;
-						m_Icon = ba.Read_string();
-						ba.position = pos;
-					}
-					m_Icon_ba_pos = -2;
-				}
-				return m_Icon;
-			}
-		}
+		private int m_Icon;
+		public int Icon{ get{ return m_Icon; } }
 		
 		private string m_Name;
 		public string Name{ get{ return m_Name; } }
@@ -156,7 +135,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_ID = id;
 			data.m_Description = ba.Read_localize();
-			data.m_Icon_ba_pos = ba.Read_int();
+			data.m_Icon = ba.Read_int();
 			data.m_Name = ba.Read_localize();
 			data.m_Subtype = ba.Read_int();
 			data.m_Type = ba.Read_int();

@@ -235,6 +235,9 @@ namespace Database
 		private int m_Unnormal;
 		public int Unnormal{ get{ return m_Unnormal; } }
 		
+		private int m_Career;
+		public int Career{ get{ return m_Career; } }
+		
 		// on demand load properties
 		public static Cfgskill Get( int v )
 		{
@@ -342,6 +345,7 @@ namespace Database
 			data.m_SkillPrepareSfx_ba_pos = ba.Read_int();
 			data.m_SkillType = ba.Read_int();
 			data.m_Unnormal = ba.Read_int();
+			data.m_Career = ba.Read_int();
 			ba.position = savedPosition;
 		}
 	}
