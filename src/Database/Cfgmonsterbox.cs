@@ -145,8 +145,8 @@ namespace Database
 			}
 		}
 		
-		private int m_param2;
-		public int param2{ get{ return m_param2; } }
+		private int[] m_param2;
+		public int[] param2{ get{ return m_param2; } }
 		
 		private int m_time;
 		public int time{ get{ return m_time; } }
@@ -261,7 +261,7 @@ namespace Database
 			data.m_p2_ba_pos = ba.Read_int();
 			data.m_p3_ba_pos = ba.Read_int();
 			data.m_p4_ba_pos = ba.Read_int();
-			data.m_param2 = ba.Read_int();
+			data.m_param2 = ba.Read_int_array();
 			data.m_time = ba.Read_int();
 			data.m_trigger1 = ba.Read_int_array();
 			data.m_trigger2 = ba.Read_int_array();

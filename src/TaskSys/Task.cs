@@ -938,7 +938,7 @@ namespace TaskSys
             Database.Cfgmapsetting maps = Database.Cfgmapsetting.Get(WorldState.activeScene.mapId);
             // Running executor data is cleared only when the current map has no config entry or is
             // of the reserved map type.
-            if (maps != null && maps.GetMapType() != Network.MAP_TYPE.MAP_RESERVED)
+            if (maps != null && (int)maps.GetMapType() != (int)Network.MAP_TYPE.MAP_RESERVED)
             {
                 return;
             }
