@@ -19,6 +19,30 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
+		private string m_panelName;
+		private int m_panelName_ba_pos;
+		public string panelName
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_panelName_ba_pos != -2 )
+				{
+					if( m_panelName_ba_pos == -1 ) m_panelName = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_panelName_ba_pos;
+						m_panelName = ba.Read_string();
+						ba.position = pos;
+					}
+					m_panelName_ba_pos = -2;
+				}
+				return m_panelName;
+			}
+		}
+		
 		// on demand load properties
 		public static CfgPanelHelp Get( int v )
 		{
@@ -110,7 +134,20 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
+			data.m_panelName_ba_pos = ba.Read_int();
 			ba.position = savedPosition;
+		}
+
+		/// <summary>The help of a panel, by the panel's name; null when the panel has no help.</summary>
+		public static CfgPanelHelp Get(string panelName)
+		{
+			if (string.IsNullOrEmpty(panelName))
+				return null;
+			CfgPanelHelp[] all = GetAll();
+			if (all != null)
+				for (int i = 0; i < all.Length; i++)
+					if (all[i] != null && all[i].panelName == panelName) return all[i];
+			return null;
 		}
 	}
 }

@@ -232,5 +232,11 @@ namespace Database
 		{
 			get { return GetIntArray_2d("soulactivity_skillopposite"); }
 		}
+
+		/// <summary>The row of a setting name; null when the setting is not in the table.</summary>
+		public static Cfgglobalsetup Get(string key)
+		{
+			return Find(key);
+		}
 	}
 }
