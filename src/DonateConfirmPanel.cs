@@ -4,6 +4,7 @@ using Common;
 using Guild;
 using Goods;
 using Locale;
+using Database;
 
 /// <summary>
 /// Lets the player pick how many of one item to give a club member. The count is limited to the

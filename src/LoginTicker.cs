@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using GameLogic;
 using ProtoTable; 
+using Database;
 public class LoginTicker : MonoBehaviour
 {
     // Enum

@@ -2,6 +2,7 @@ using UnityEngine;
 using Common;
 using Daily;
 using Res;
+using Database;
 
 /// <summary>
 /// Container with three tabs (everyday, limited, rewards); it instantiates each subpanel and picks
