@@ -13,7 +13,7 @@ using FrameWork;
 using Protocol;
 using ProtoBuf;
 using Database;
-using Utils;
+using static Utils;
 using Vip;
 using Team;
 using Character;

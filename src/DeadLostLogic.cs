@@ -39,7 +39,7 @@ public class DeadLostLogic : Singleton<DeadLostLogic>
                             buttom.buttonFunc = null;
                             SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.beKillLostMagicCrystal), killerName, moenyInit.m_value), buttom);
                             //层级设置
-                            Common.MessageBox.MessageBoxPanel messBoxPanel = Common.UIManager.Instance.FindUISceneByType<Common.MessageBox.MessageBoxPanel>();
+                            MessageBoxPanel messBoxPanel = Common.UIManager.Instance.FindUISceneByType<MessageBoxPanel>();
                             if (messBoxPanel != null)
                             {
                                 UIPanel panel = messBoxPanel.GetComponent<UIPanel>();

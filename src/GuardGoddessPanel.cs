@@ -290,8 +290,8 @@ public class GuardGoddessPanel : MaximizeBasePanel
                 InitBuyCopyEnterTimesData(MapSet);
                 m_opentime.gameObject.SetActive(true);
                 m_opentime.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.guildResidentRemainCount), m_openCount, cfg.num);
-                m_quickTeamBtnLab.text = m_openCount > 0 ? Common.Locale.TextManager.GetText_S(
-                                                       Locale.TextDef.team_up) : Common.Locale.TextManager.GetText_S(
+                m_quickTeamBtnLab.text = m_openCount > 0 ? Locale.TextManager.GetText_S(
+                                                       Locale.TextDef.team_up) : Locale.TextManager.GetText_S(
                                                        Locale.TextDef.buy_times);
             }
 

@@ -445,7 +445,7 @@ public class LoginModule
     /// </summary>
     protected void CloseMaskPanel()
     {
-        Type except = LoginLogic.SelectMaskPanel();
+        var except = LoginLogic.SelectMaskPanel();
         UIManager.Instance.CloseAllSceneButTypeOf(except);
     }
     #endregion

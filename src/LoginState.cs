@@ -148,11 +148,11 @@ public class SameResSceneLoadingState : GameStateBase
             if (nextState != null && cue.state != null)
             {
                 // Going back to login, or to state id 0, tears down the world data.
-                if (nextState.GetStateId() == GameLogic.GameStateId.Login ||
+                if (nextState.GetStateId() == GameStateId.Login ||
                     (int)nextState.GetStateId() == 0)
                 {
                     SoundSystem.masterVolumeScale = 0f;
-                    Common.UIManager.Instance.CloseAllSceneButTypeOf(GameLogic.LoginLogic.SelectMaskPanel());
+                    Common.UIManager.Instance.CloseAllSceneButTypeOf(LoginLogic.SelectMaskPanel());
                     Game.Sig.scene.emit_ExitGame();
                     ReleaseData();
                 }

@@ -16,7 +16,7 @@ using Database;
 using Priveza;
 using ProtoBuf;
 using Locale;
-using Utils;
+using static Utils;
 using Object = System.Object;
 using MessageID = Network.MessageID;
 using Friends;

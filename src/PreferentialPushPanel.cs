@@ -9,7 +9,7 @@ using Utility;
 using Locale;
 using Network;
 using Network.Messages;
-using Global;
+using static Common.Global;
 using Shop;
 using PelnoTra;
 using GameSystem.Operation;

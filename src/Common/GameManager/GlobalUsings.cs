@@ -1,0 +1,5 @@
+// The files name the state framework both with and without "using Common.GameManager;" and
+// also as "GameManager.IGameScene" under "using Common;". Importing the namespace for the
+// whole project, and naming it GameManager, lets every form resolve to the same types.
+global using Common.GameManager;
+global using GameManager = Common.GameManager;
