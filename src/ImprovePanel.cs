@@ -40,7 +40,7 @@ public class ImprovePanel : UIScene {
     }
     protected override void OnPreDestroy() 
     {
-        Singleton<UICommon.BaseTips>.Instance.CloseAllTips(UICommon.ItemType.Count); //关闭所有tips
+        Singleton<UICommon.BaseTips>.Instance.CloseAllTips(ItemType.Count); //关闭所有tips
         Game.Sig.goods.slot_GoodsUpdateOne -= OnGoodsUpdateOne;
     }
 

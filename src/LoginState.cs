@@ -30,7 +30,7 @@ public class LoginState : GameStateBase
     {
         object arg = cue.stateEnterArg;
 
-        if(Singleton<GameLogic.GameSettingData>.Instance.GetMusicSwitchData() == true)
+        if(Singleton<GameSettingData>.Instance.GetMusicSwitchData() == true)
         {
             SoundSystem.Instance.PlayBGMusic("start");
         }

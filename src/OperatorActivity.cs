@@ -287,7 +287,7 @@ public class OperatorActivity : MonoBehaviour
         UISprite _spriteObj = _sprite == null ? null : _sprite.GetComponent<UISprite>();
         if (_spriteObj)
         {
-          UICommon.UIResourPath.SetAllIcon(UICommon.ResourceType.Item, _spriteObj, _config.iconPath.ToString());
+          UICommon.UIResourPath.SetAllIcon(ResourceType.Item, _spriteObj, _config.iconPath.ToString());
           UIEventListener.Get(_sprite.gameObject).onClick = (_go) => Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(id, _go);
         }
 

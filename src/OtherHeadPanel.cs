@@ -823,8 +823,8 @@ public class OtherHeadPanel : UIScene {
             var buffFront = tran.FindChild("bufficon/buffFront").GetComponent<UISprite>();
             var buffIcon = tran.FindChild("bufficon/buffIcon").GetComponent<UISprite>();
 
-            UIResourPath.SetAllIcon(Common.ResourceType.Skill, buffIcon, buff.BuffICON.ToString());
-            UIResourPath.SetAllIcon(Common.ResourceType.Skill, buffFront, buff.BuffICON.ToString());
+            UIResourPath.SetAllIcon(ResourceType.Skill, buffIcon, buff.BuffICON.ToString());
+            UIResourPath.SetAllIcon(ResourceType.Skill, buffFront, buff.BuffICON.ToString());
             //计算阴影填充
             Buff NowBuff = m_character.buffCache.FindBuffByID(node.m_id);
             if(NowBuff == null)
@@ -874,8 +874,8 @@ public class OtherHeadPanel : UIScene {
                 UISprite icon = aaa.FindChild("Icon").GetComponent<UISprite>();
                 UISprite bg = aaa.FindChild("BG").GetComponent<UISprite>();
 
-                UIResourPath.SetAllIcon(Common.ResourceType.Skill, bg, buff.BuffICON.ToString());
-                UIResourPath.SetAllIcon(Common.ResourceType.Skill, icon, buff.BuffICON.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Skill, bg, buff.BuffICON.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Skill, icon, buff.BuffICON.ToString());
                 Buff NowBuff = m_character.buffCache.FindBuffByID(node.m_id);
                 double TotalTime = (buff.BuffDuration[0] + (double)buff.BuffDuration[1] * (double)(NowBuff.m_level - 1)) / 1000.0;
                 float fRemainTime = (float)(node.m_remainTime / 1000.0);

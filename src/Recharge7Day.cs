@@ -239,7 +239,7 @@ public class Recharge7Day : MonoBehaviour
 			RechargeData.RequstBuy(string.Empty, TRechargeType.cash, true);
 		};
 		string content = TextManager.GetText_S (TextDef.recharge_reward_not_enougth_recharge_confirm);
-		Common.SinglePanelMgr.Instance.MessagePanel (MsgType.SystemMsg, content, butConfirm, butCancel);
+		SinglePanelMgr.Instance.MessagePanel (MsgType.SystemMsg, content, butConfirm, butCancel);
 	}
 
 	private void OnPrizeLevelChangedEx( GameSettingData.GameSettingType type )

@@ -380,7 +380,7 @@ public class WeaponImprovePanel : UIScene
 			UILabel lbl = trs.GetComponent<UILabel>();
 			if (isMoney)
 			{
-				itemDb = Cfgitem.GetFromDict(ItemSet.GetWealthyItemId((Common.WealthType)materials[i].id));
+				itemDb = Cfgitem.GetFromDict(ItemSet.GetWealthyItemId((WealthType)materials[i].id));
 				// Money entries are passed as the negated wealth id. Any item shortage already
 				// recorded keeps priority over money.
 				if (UILabelTool.SetMaterial(lbl, (int)-materials[i].id, materials[i].needNum) && materialNoEnoughId == 0 && itemDb != null)

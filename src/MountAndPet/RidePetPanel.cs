@@ -526,7 +526,7 @@ namespace MountAndPet
             Database.Cfgpet load = Database.Cfgpet.Get(info.ID);
             if (load != null)
             {
-                UIResourPath.SetAllIcon(Res.ResourceType.Item, itemSp, info.Icon.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Item, itemSp, info.Icon.ToString());
             }
 
             itemSp.color = info.IsLight ? Color.white : Color.gray;
@@ -590,7 +590,7 @@ namespace MountAndPet
                     else if (id < 0)
                     {
                         data = (uint)BackpackInfoManager.GetItemNum(1, -id);
-                        id = (int)ItemSet.GetWealthyItemId((Database.WealthType)(-id));
+                        id = (int)ItemSet.GetWealthyItemId((WealthType)(-id));
                     }
 
                     if (text != null)
@@ -815,7 +815,7 @@ namespace MountAndPet
             else if (needFragmentID < 0)
             {
                 data = (uint)BackpackInfoManager.GetItemNum(1, -needFragmentID);
-                needFragmentID = (int)ItemSet.GetWealthyItemId((Database.WealthType)(-needFragmentID));
+                needFragmentID = (int)ItemSet.GetWealthyItemId((WealthType)(-needFragmentID));
             }
 
             if (info.IsLight)//合成

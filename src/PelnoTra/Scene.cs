@@ -5,7 +5,7 @@ using UniLuax;
 using UniLuax.LuaTasker;
 using UnityEngine;
 using Common;
-using GameSettingData = Common.GameSettingData;
+using GameSettingData = global::GameSettingData;
 using JxGUI;
 
 namespace PelnoTra {

@@ -3,3 +3,7 @@
 // whole project, and naming it GameManager, lets every form resolve to the same types.
 global using Common.GameManager;
 global using GameManager = Common.GameManager;
+
+// The helper classes of Common.CommonHelper are named "CommonHelper.UIHelps" both inside and
+// outside namespace Common.
+global using CommonHelper = Common.CommonHelper;
