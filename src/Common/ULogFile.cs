@@ -90,7 +90,7 @@ namespace Common
                         Directory.CreateDirectory(dir);
                     }
                     File.AppendAllText(Path.Combine(dir, folder + ".log"),
-                        string.Format("[{0}] {1} {2}\n", Utils.GetFormatedLocalTime(), level, text));
+                        string.Format("[{0}] {1} {2}\n", global::Utils.GetFormatedLocalTime(), level, text));
                 }
             }
             catch (Exception)
