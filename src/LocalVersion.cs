@@ -8,7 +8,7 @@ using UnityEngine;
 /// server list URL. LoadFileContain reads the packaged "version.txt" of the data folder;
 /// LoadFile then applies the writable copy an update left in the persistent folder. Both files
 /// hold key=value lines (appVersion, resVersion, pkgLevel, developer, serverListURL); the
-/// setting "serverListURL" overrides the file's URL.
+/// setting "serverListUrl" overrides the file's URL.
 /// </summary>
 public class LocalVersion : Singleton<LocalVersion>
 {
@@ -29,7 +29,7 @@ public class LocalVersion : Singleton<LocalVersion>
 
     public string serverListURL
     {
-        get { return UnityEngine.EngineLoop.Setting("serverListURL", m_serverListURL); }
+        get { return UnityEngine.EngineLoop.Setting("serverListUrl", m_serverListURL); }
     }
 
     /// <summary>

@@ -230,7 +230,7 @@ public class LoginLogic : Singleton<LoginLogic>
         if (!GameUpdateModule.m_entered)
             return;
 
-        platformUserInfo.Set(result);
+        platformUserInfo.Set(result, false);
         LoginModuleEx.OnPlatformLogin(platformUserInfo.m_userID);
 
         bool gotValidState = false;

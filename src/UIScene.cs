@@ -17,8 +17,11 @@ public class UIScene : MonoBehaviour
     public static AssetBundle atlasAndFontBundle = null;
     public static AssetBundle uiSkin = null;
 
-    protected Transform _rootTransform;
-    protected GameObject _rootGameObject;
+    /// <summary>
+    /// Root of the loaded view (the same object as this scene's); null until loaded.
+    /// </summary>
+    public Transform _rootTransform;
+    public GameObject _rootGameObject;
 
     /// <summary>
     /// Textures loaded at run time for this screen; they are unloaded when it closes.
