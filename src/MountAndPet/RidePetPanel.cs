@@ -526,7 +526,7 @@ namespace MountAndPet
             Database.Cfgpet load = Database.Cfgpet.Get(info.ID);
             if (load != null)
             {
-                UIResourPath.SetAllIcon(Res.ResourceType.Item, itemSp, info.Icon.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Item, itemSp, info.Icon.ToString());
             }
 
             itemSp.color = info.IsLight ? Color.white : Color.gray;
