@@ -17,7 +17,6 @@ using PlayerInfo.perk;
 using StoryDialog;
 using GCGame;
 using Misc;
-using Skill;
 using GameCamera;
 using MessageBox;
 using Entries;

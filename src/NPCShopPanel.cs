@@ -5,7 +5,6 @@ using Database;
 using PelnoTra;
 using Locale;
 using Network.Messages;
-using Skill;
 using UnityEngine;
 
 /// <summary>

@@ -8,7 +8,6 @@ using Network.Messages;
 using Locale;
 using OperationActivity;
 using PelnoTra;
-using Shared;
 using UniScene;
 internal class RechargePanel : MaximizeBasePanel
 {

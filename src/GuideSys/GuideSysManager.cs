@@ -5,6 +5,7 @@ using Game;
 
 using Common;
 using PelnoTra;
+using PlayerBT = PelnoTra.PlayerBT;
 
 namespace GuideSys
 {

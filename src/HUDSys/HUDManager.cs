@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Game;
-using SGAudio;
 using JsonFx.Json;
 using UnityEngine;
 using Database;

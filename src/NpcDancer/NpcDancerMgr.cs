@@ -5,7 +5,6 @@ using Common;
 using Database;
 using PelnoTra;
 using HUDSys;
-using Properties;
 using Res;
 using UnityEngine;
 

@@ -4,8 +4,6 @@ using Network;
 using Network.Messages;
 using UniScene;
 using UniScene.VFX;
-using Skill;
-using EntityPre;
 
 
 namespace PelnoTra

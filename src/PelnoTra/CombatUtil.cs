@@ -5,7 +5,6 @@ using Locale;
 using Guild;
 using PelnoTra.PlayerBT;
 using Database;
-using Macros;
 using Network.Messages;
 using Network;
 using UniScene;

@@ -10,7 +10,6 @@ using Locale;
 using MapElement;
 using Network;
 using Network.Messages;
-using ResourceManagement;
 using UniScene;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -3,12 +3,8 @@ using UniScene;
 using System;
 using PelnoTra.VFX;
 using Network.Messages;
-using Role;
-using PelnoTra.Vanilla;
 using PelnoTra;
-using PelnoTra.Basic;
 using Database;
-using PelnoTra.Load;
 
 namespace PelnoTra
 {

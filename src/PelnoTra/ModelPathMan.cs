@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Object = UnityEngine.Object;
 using Common;
-using Role;
 using UniScene;
 
 namespace PelnoTra

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 using PelnoTra;
-using GameMessage;
 using PlayerBT;
 using UniScene;
 using GCGame;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using RoleLoader;
+using static PelnoTra.RoleLoader;
 using Network;
 using Network.Messages;
 using MapElement;

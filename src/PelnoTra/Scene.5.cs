@@ -11,10 +11,8 @@ using Guild;
 using HUDSys;
 using Database;
 using MapElement;
-using PelnoTra.User;
 using Locale;
 using Game;
-using UniScene.AOI;
 namespace PelnoTra
 {
     public partial class Scene : UniScene.BaseScene

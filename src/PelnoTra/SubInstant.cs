@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UniScene;
 using UniScene.VFX;
-using GS2U;
 using UnityEngine;
 
 namespace PelnoTra

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniScene;
 using UniScene.VFX;
-using GS2U;
 using PelnoTra.PlayerBT;
 
 namespace PelnoTra

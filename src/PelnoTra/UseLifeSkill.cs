@@ -1,7 +1,6 @@
 using UnityEngine;
 using Common;
 using PelnoTra;
-using GameMessage;
 using UniScene;
 using System.Collections.Generic;
 using Locale;

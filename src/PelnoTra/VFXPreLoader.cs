@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using Common;
-using ResData;
 using UnityEngine;
 using UniScene;
 

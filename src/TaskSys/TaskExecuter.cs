@@ -5,6 +5,7 @@ using Network;
 using Network.Messages;
 using System.Collections.Generic;
 using UnityEngine;
+using PlayerBT = PelnoTra.PlayerBT;
 
 namespace TaskSys
 {

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using Npc;
 using UnityEngine;
 using Database;
-using UniExplorer.IMGUI.Window;
 using PelnoTra;
 using System.Linq;
 using Locale;
 using Daily;
 using Common;
 using Guild;
-using GwActivity.Hunting;
 
 namespace TaskSys
 {

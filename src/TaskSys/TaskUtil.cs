@@ -7,6 +7,7 @@ using Goods;
 using PelnoTra;
 using MapElement;
 using UnityEngine;
+using PlayerBT = PelnoTra.PlayerBT;
 
 namespace TaskSys
 {

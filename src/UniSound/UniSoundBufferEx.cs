@@ -1,5 +1,4 @@
 using UnityEngine;
-using UniInterface;
 
 namespace UniSound
 {

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+
+namespace GuideSys
+{
+    public class GuideArrowTipAction : GuideUIAction
+    {
+
+            public object Twinkle;
+    }
+}

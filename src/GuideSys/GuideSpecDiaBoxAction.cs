@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+
+namespace GuideSys
+{
+    public class GuideSpecDiaBoxAction : GuideUIAction
+    {
+
+            public eGuideSpecialLocation GuideSpecialLocation;
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+
+namespace GuideSys
+{
+    public interface IGuideActionLayer
+    {
+
+            bool PreGuideActionDone { get; set; }
+    }
+}

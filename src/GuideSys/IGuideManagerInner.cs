@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+
+namespace GuideSys
+{
+    public interface IGuideManagerInner
+    {
+
+            void SetGuideUILayer(object p0);
+    }
+}

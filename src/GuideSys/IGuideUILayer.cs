@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+
+namespace GuideSys
+{
+    public interface IGuideUILayer
+    {
+
+            void Refrash();
+        void Show(bool p0);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using PelnoTra;
+using UniScene;
+using UICommon;
+
+namespace HUDSys
+{
+    public class HUDStreamerStyle_Enemy : HUDStreamerStyle
+    {
+
+    }
+}

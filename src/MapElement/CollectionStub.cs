@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using PelnoTra;
+
+namespace MapElement
+{
+    public class CollectionStub : SceneObject
+    {
+
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace NpcDancer
+{
+    public enum eDancerState
+    {
+            BeginDance,
+            Dancing,
+            BeginRest,
+            Rest,
+    }
+}

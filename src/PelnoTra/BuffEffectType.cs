@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    public enum BuffEffectType
+    {
+            BuffEffectScale,
+            BuffEffectTaskTransform,
+            BuffEffectFreeze,
+            BuffEffectSlowdown,
+            BuffEffectSilence,
+            BuffEffectDizzy,
+            BuffLimitTimeDance,
+            eBuff_Max,
+    }
+}

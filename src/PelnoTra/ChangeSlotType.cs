@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    public enum ChangeSlotType
+    {
+            CS_ACTIVE,
+            CS_PASSIVE,
+            CS_TRANSFORM,
+    }
+}

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using PelnoTra.PFSM;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    /// <summary>
+    /// A living entity: it has properties (hp, level, ...), buffs, skills, a death state and
+    /// parallel states (pfsm). Players, npcs, monsters, pets and carriers are characters.
+    /// </summary>
+    public class Character : Entity
+    {
+        /// <summary>What the scene signal slot_RoleDead carries about a death.</summary>
+        public class DeadInfo : global::DeadInfo
+        {
+        }
+
+        protected BuffCache m_buffCache;
+        protected SkillCache m_skillCache;
+        protected NetMsgCache m_netMsgCache = new NetMsgCache();
+        protected List<Pet> m_petList = new List<Pet>();
+        protected int m_lifeIndex;
+        protected Vector2 m_latestServerStandPosition;
+        protected float m_direction;
+
+        public bool m_mountAsPassenger;
+        public global::DeadInfo deadDetail;
+        public float logicScale = 1f;
+        public float bodyScale = 1f;
+
+        public int id { get { return m_id; } }
+        public BuffCache buffCache { get { return m_buffCache; } }
+        public SkillCache skillCache { get { return m_skillCache; } }
+        public NetMsgCache netMsgCache { get { return m_netMsgCache; } }
+        public List<Pet> petList { get { return m_petList; } }
+        public int lifeIndex { get { return m_lifeIndex; } }
+        public Vector2 latestServerStandPosition { get { return m_latestServerStandPosition; } }
+
+        /// <summary>The body model, or null while it is not loaded.</summary>
+        public Transform model { get { return skin != null ? skin.GetSkin(SkinComponentsType.Body) : null; } }
+
+        protected override bool InitializeComponent()
+        {
+            m_buffCache = new BuffCache();
+            m_buffCache.Owner = this;
+            m_skillCache = new SkillCache();
+            m_skillCache.SetOwner(this);
+            return base.InitializeComponent();
+        }
+
+        protected override bool ReInitializeCustom()
+        {
+            if (m_buffCache == null)
+            {
+                m_buffCache = new BuffCache();
+                m_buffCache.Owner = this;
+            }
+            if (m_skillCache == null)
+            {
+                m_skillCache = new SkillCache();
+                m_skillCache.SetOwner(this);
+            }
+            return base.ReInitializeCustom();
+        }
+
+        /// <summary>Applies the properties of a server sync.</summary>
+        public virtual void SyncInfo(RoleLoader.EntityInfo info)
+        {
+            if (info == null) return;
+            props.SetBaseProp(RolebaseAttribute.Code, info.m_code);
+            if (!string.IsNullOrEmpty(info.m_name))
+                props.SetBaseProp(RolebaseAttribute.Name, info.m_name);
+            RayCastToGroundXOZ(new Vector2(info.m_x, info.m_z));
+            SetDirection(info.GetDirection(), false, false);
+        }
+
+        // ------------------------------------------------------------------ death
+
+        public virtual bool IsDead()
+        {
+            if (fsm == null) return false;
+            EntityFState st = fsm.GetCurrentState();
+            if (st == null) return false;
+            uint id = st.GetId();
+            return id == (uint)EntityState.Dead || id == (uint)EntityState.Death || id == (uint)EntityState.SimpleDead;
+        }
+
+        public virtual bool IsDeadOrSleep()
+        {
+            return IsDead();
+        }
+
+        /// <summary>A new life begins (revive): caches keyed on the old life are dropped.</summary>
+        public void IncreaseLifeIndex()
+        {
+            ++m_lifeIndex;
+            m_netMsgCache.ClearAll();
+        }
+
+        public virtual void OnHandleDeadMessage(GS2U_Dead msg)
+        {
+            global::DeadInfo info = new DeadInfo();
+            info.m_killerCode = msg.m_killerCode;
+            info.m_killerName = msg.m_killerName;
+            deadDetail = info;
+            CtrCmd cmd = SimplePool<CtrCmd>.sharedInstance.Allocate();
+            using (DataWriter writer = cmd.CreateWriter())
+            {
+                writer.Write<bool>(false);
+            }
+            if (fsm != null)
+                fsm.TryTransTo(EntityState.Dead, cmd);
+            Game.Sig.scene.emit_RoleDead(this, info as DeadInfo);
+        }
+
+        /// <summary>The server kills the character at once, without the dying animation.</summary>
+        public virtual void OnHandleForceDead(GS2U_ForceDeadNow msg)
+        {
+            CtrCmd cmd = SimplePool<CtrCmd>.sharedInstance.Allocate();
+            using (DataWriter writer = cmd.CreateWriter())
+            {
+                writer.Write<bool>(true);
+            }
+            if (fsm != null)
+                fsm.TryTransTo(EntityState.Dead, cmd);
+        }
+
+        public virtual void OnHandleSleep(GS2U_ForceDeadNow msg, bool sleep)
+        {
+            OnHandleForceDead(msg);
+        }
+
+        /// <summary>Called when the dead state has played out.</summary>
+        public virtual void OnDeadResponse()
+        {
+            if (buffCache != null)
+                buffCache.HandleDisplay(false);
+        }
+
+        // ------------------------------------------------------------------ parallel states
+
+        /// <summary>Whether parallel state `goal` may be added while `current` is active.</summary>
+        public virtual bool IsPTransAble(uint current, uint goal)
+        {
+            return current != goal;
+        }
+
+        /// <summary>Whether `goal` replaces `current` when added (they cannot coexist).</summary>
+        public virtual bool IsPMutex(uint current, uint goal)
+        {
+            return false;
+        }
+
+        public virtual StateBase CreateSateByID(uint id)
+        {
+            return StateBase.Create(id);
+        }
+
+        // ------------------------------------------------------------------ skills, buffs
+
+        public virtual SkillComponent GetSkillCompent()
+        {
+            return null;
+        }
+
+        public virtual void UpdateSkillStatus(uint skillId)
+        {
+        }
+
+        public virtual ulong GetForce(bool isAll = false)
+        {
+            ulong val = props.GetBaseProp<ulong>(RolebaseAttribute.PriProp_PlayerForce);
+            if (isAll)
+                val += props.GetBaseProp<ulong>(RolebaseAttribute.PriProp_PetForce);
+            return val;
+        }
+
+        /// <summary>Applies the hp change a buff tick caused.</summary>
+        public virtual void OnHandleBuffResult(BuffHurtData info)
+        {
+            if (info == null) return;
+            // m_value is the signed change (negative hurts); m_disHpPer the hp percent left.
+            int hp = props.GetBaseProp<int>(RolebaseAttribute.Hp) + (int)info.m_value;
+            props.SetBaseProp(RolebaseAttribute.Hp, hp < 0 ? 0 : hp);
+            if (info.m_hpPerent != 0xff)
+                props.SetBaseProp(RolebaseAttribute.HpPerecnt, info.m_disHpPer);
+        }
+
+        public void UpdateLatestServerStandPosition(Vector2 pos)
+        {
+            m_latestServerStandPosition = pos;
+        }
+
+        /// <summary>Speed factor of the move animation: the move speed over the base move speed.</summary>
+        public float GetCurrentMoveAnimSpeedScale()
+        {
+            float baseSpeed = props.GetBaseProp<float>(RolebaseAttribute.BaseMoveSpeed);
+            float speed = props.GetBattleProp(AllBattleProp.PriProp_MoveSpeed);
+            if (baseSpeed <= 0 || speed <= 0) return moveSpeedScale;
+            return speed / baseSpeed * moveSpeedScale;
+        }
+
+        /// <summary>Faces the direction given in degrees around the y axis.</summary>
+        public void ResetDirection(float degree)
+        {
+            m_direction = degree;
+            if (transform != null)
+                transform.rotation = Quaternion.Euler(0, degree, 0);
+        }
+
+        // ------------------------------------------------------------------ equipment
+
+        /// <summary>Whether an item of this sort goes to an equipment slot.</summary>
+        public static bool CheckNeedEquipType(byte sortId)
+        {
+            return Enum.IsDefined(typeof(EquipmentDefine.EquipmentType), (int)sortId);
+        }
+
+        public virtual void Equip(EquipmentDefine.EquipmentType type, int equipId)
+        {
+            props.SetBaseProp((RolebaseAttribute)((int)RolebaseAttribute.__EquipmentIDBegin + (int)type), equipId);
+        }
+
+        public virtual void UnEquip(EquipmentDefine.EquipmentType type)
+        {
+            Equip(type, 0);
+        }
+
+        public virtual void EquipFashion(EquipmentDefine.FashionEquipType type, int fashionId)
+        {
+            props.SetBaseProp((RolebaseAttribute)((int)RolebaseAttribute.FashionClothes + (int)type), fashionId);
+        }
+
+        // ------------------------------------------------------------------ looks
+
+        /// <summary>Shows the reborn ring effect under the character.</summary>
+        public void DisplayRebornRing()
+        {
+            if (vfxPlayer != null)
+                vfxPlayer.Play("other/vfx_reborn_ring", true, null, null, LayerUtils.SceneObject, 1f, 1f);
+        }
+
+        public void UninstallGoddessShape()
+        {
+            if (skin != null)
+                skin.SetSkinPath(SkinComponentsType.GoddessShape, null);
+        }
+
+        public void RemoveAllPassenger()
+        {
+            for (int i = 0; i < m_passengers.Count; ++i)
+            {
+                m_passengers[i].m_mountAsPassenger = false;
+            }
+            m_passengers.Clear();
+        }
+
+        protected List<Character> m_passengers = new List<Character>();
+        public List<Character> passengers { get { return m_passengers; } }
+
+        public override void Update(float elapsedTime)
+        {
+            base.Update(elapsedTime);
+            if (m_buffCache != null)
+                m_buffCache.Tick(elapsedTime);
+        }
+
+        public override void Uninitialize()
+        {
+            m_petList.Clear();
+            m_netMsgCache.ClearAll();
+            base.Uninitialize();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+using PelnoTra;
+
+namespace PelnoTra.PFSM
+{
+    public class StateBuffGoddess : StateBase
+    {
+
+            public virtual void GoToGoddessCreateWorldPos(Vector3 p0) { }
+    }
+}

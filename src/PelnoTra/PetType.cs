@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    public enum PetType
+    {
+            System,
+            PetType_Atomic,
+            SystemPet,
+            SkillPet,
+    }
+}

@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Network;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    /// <summary>
+    /// A player character (the local player or another one): it has a career, equipment and
+    /// fashion, pets, and can ride a mount alone, with a passenger, or as a passenger.
+    /// </summary>
+    public class Player : Character
+    {
+        public bool inAwaken;
+        public bool doubleMounted;
+        protected bool m_mounted;
+        protected int m_mountId;
+        protected FurnitureInteraction m_furniture;
+
+        public bool mounted { get { return m_mounted; } }
+        public bool mountedAsPassenger { get { return m_mountAsPassenger; } }
+        public int mountId { get { return m_mountId; } }
+        public FurnitureInteraction furniture { get { return m_furniture; } }
+
+        /// <summary>The animation player of the mount model, when mounted.</summary>
+        public AnimationPlayer mountAnim
+        {
+            get { return (m_mounted && skin != null) ? skin.GetAnimationPlayer(SkinComponentsType.Mount) : null; }
+        }
+
+        // ------------------------------------------------------------------ properties
+
+        public int GetProp_Level() { return props.GetBaseProp<int>(RolebaseAttribute.Level); }
+        public string GetProp_Name() { return props.GetBaseProp<string>(RolebaseAttribute.Name); }
+        public ulong GetProp_RoleID() { return props.GetBaseProp<ulong>(RolebaseAttribute.RoleID); }
+        public Career GetProp_Career() { return (Career)props.GetBaseProp<int>(RolebaseAttribute.Career); }
+        public int GetProp_Race() { return props.GetBaseProp<int>(RolebaseAttribute.Race); }
+        public int GetProp_Sex() { return props.GetBaseProp<int>(RolebaseAttribute.Sex); }
+        public int GetProp_BaseHead() { return props.GetBaseProp<int>(RolebaseAttribute.BaseHeadID); }
+
+        /// <summary>The fashion ids worn, in PlayerSkinUI.SetFashion order (clothes, head, expression, major hand, spirit, wing).</summary>
+        public List<int> GetProp_FashionList()
+        {
+            return new List<int>
+            {
+                props.GetBaseProp<int>(RolebaseAttribute.FashionClothes),
+                props.GetBaseProp<int>(RolebaseAttribute.FashionHead),
+                props.GetBaseProp<int>(RolebaseAttribute.FashionExpression),
+                props.GetBaseProp<int>(RolebaseAttribute.FashionMajorHand),
+                props.GetBaseProp<int>(RolebaseAttribute.FashionSpirit),
+                props.GetBaseProp<int>(RolebaseAttribute.FashionWing),
+            };
+        }
+
+        /// <summary>0 when no weapon is equipped, else the weapon's equipment id.</summary>
+        public int CheckWeaponType()
+        {
+            return props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin);
+        }
+
+        public override void Equip(EquipmentDefine.EquipmentType type, int equipId)
+        {
+            RolebaseAttribute attr;
+            string name = type.ToString();
+            if (name == "Weapon")
+                attr = RolebaseAttribute.__EquipmentIDBegin;
+            else if (!Enum.TryParse(name, out attr))
+                attr = (RolebaseAttribute)((int)RolebaseAttribute.__EquipmentIDBegin + (int)type);
+            props.SetBaseProp(attr, equipId);
+            PlayerSkin ps = skin as PlayerSkin;
+            if (ps != null)
+                ps.equipDataForEntity.SetEquip(type, equipId);
+        }
+
+        public override void EquipFashion(EquipmentDefine.FashionEquipType type, int fashionId)
+        {
+            RolebaseAttribute attr;
+            string name = type.ToString();
+            if (name == "Body" || name == "Clothes")
+                attr = RolebaseAttribute.FashionClothes;
+            else if (!Enum.TryParse("Fashion" + name, out attr))
+                attr = (RolebaseAttribute)((int)RolebaseAttribute.FashionClothes + (int)type);
+            props.SetBaseProp(attr, fashionId);
+            PlayerSkin ps = skin as PlayerSkin;
+            if (ps != null)
+                ps.equipDataForEntity.SetFashion(type, fashionId);
+        }
+
+        /// <summary>Takes the visible equipment of the init info onto the skin.</summary>
+        protected void SyncVisualEquips(RoleLoader.PlayerInitInfo initInfo)
+        {
+            if (initInfo == null || initInfo.m_equips == null) return;
+            foreach (var kv in initInfo.m_equips)
+                Equip(kv.Key, kv.Value);
+        }
+
+        // ------------------------------------------------------------------ pets
+
+        /// <summary>The pet that follows this player (the system pet), or null.</summary>
+        public Pet FindSystemPet()
+        {
+            for (int i = 0; i < petList.Count; ++i)
+            {
+                Pet p = petList[i];
+                if (p != null && p.petType == PetType.SystemPet)
+                    return p;
+            }
+            return null;
+        }
+
+        public bool IsMyPet(ulong code)
+        {
+            return petList.Exists(p => p != null && p.code == code);
+        }
+
+        public void ClearPetSkillCache()
+        {
+            for (int i = 0; i < petList.Count; ++i)
+            {
+                if (petList[i] != null && petList[i].skillCache != null)
+                    petList[i].skillCache.Clear();
+            }
+        }
+
+        // ------------------------------------------------------------------ mount
+
+        /// <summary>True while this player drives a mount (alone or with a passenger).</summary>
+        public bool mountedAsDriver { get { return m_mounted; } }
+
+        /// <summary>Rides mount (pet) `mountId`; `guest` rides along as passenger, or null.</summary>
+        public void MountUp(int mountId, Player guest = null)
+        {
+            m_mountId = mountId;
+            m_mounted = true;
+            doubleMounted = guest != null;
+            props.SetBaseProp(RolebaseAttribute.MountID, mountId);
+            if (guest != null)
+                guest.HandleForMount(this, null);
+            PlayerSkin ps = skin as PlayerSkin;
+            if (ps != null)
+            {
+                ps.equipDataForEntity._mount = mountId;
+                skin.SetSkinPath(SkinComponentsType.Mount, EntitySkinUtils.GetSkinPath(SkinComponentsType.Mount, ps.equipDataForEntity));
+            }
+            OnMountUp();
+        }
+
+        /// <summary>Gets on `driver`'s mount as passenger (driver null: gets off).</summary>
+        public void HandleForMount(Player driver, object arg)
+        {
+            if (driver == null)
+            {
+                MountDownSelf();
+                return;
+            }
+            m_mountAsPassenger = true;
+            if (!driver.m_passengers.Contains(this))
+                driver.m_passengers.Add(this);
+            if (fsm != null)
+                fsm.TryTransTo(EntityState.MountAsPassenger);
+        }
+
+        /// <summary>Gets off the mount, landing at (x, z).</summary>
+        public void MountDown(float x, float z)
+        {
+            if (!m_mounted) return;
+            m_mounted = false;
+            doubleMounted = false;
+            m_mountId = 0;
+            props.SetBaseProp(RolebaseAttribute.MountID, 0);
+            RemoveAllPassenger();
+            if (skin != null)
+                skin.SetSkinPath(SkinComponentsType.Mount, null);
+            RayCastToGroundXOZ(new Vector2(x, z));
+            OnMountDown();
+        }
+
+        /// <summary>Leaves another player's mount (riding as passenger).</summary>
+        public void MountDownSelf()
+        {
+            m_mountAsPassenger = false;
+            if (transform != null && scene != null && scene.entityRoot != null && !IsLocalPlayer())
+                transform.parent = scene.entityRoot;
+            RayCastToGroundXOZ(position2d);
+        }
+
+        protected virtual void OnMountUp() { }
+        protected virtual void OnMountDown() { }
+
+        /// <summary>Removes the launch carrier a transfer trigger put the player on.</summary>
+        public void UninstallLaunchCarrier()
+        {
+            if (skin != null)
+                skin.SetSkinPath(SkinComponentsType.TransferTriggerCarrier, null);
+        }
+
+        public void ReinstallGoddessShpae()
+        {
+            int shape = props.GetBaseProp<int>(RolebaseAttribute.GoddessShapeId);
+            PlayerSkin ps = skin as PlayerSkin;
+            if (shape != 0 && ps != null)
+                ps.SetSkinPath(SkinComponentsType.GoddessShape, EntitySkinUtils.GetSkinPath(SkinComponentsType.GoddessShape, ps.equipDataForEntity));
+        }
+
+        // ------------------------------------------------------------------ actions
+
+        /// <summary>
+        /// Finds a path to `pos` (stopping `radius` short of it) and moves along it; `onPath`
+        /// gets the player code and the path. Returns false when no path is found.
+        /// </summary>
+        public bool Action_MoveTo(Vector3 pos, float radius, Action<ulong, List<Vector3>> onPath = null)
+        {
+            if (scene == null) return false;
+            List<Vector3> path = new List<Vector3>();
+            Vector2 from = position2d;
+            Vector2 to = new Vector2(pos.x, pos.z);
+            Vector2 dir = to - from;
+            float dist = dir.magnitude;
+            if (dist > radius && dist > 0)
+                to = from + dir / dist * (dist - radius);
+            path.Add(BaseScene.GetTerrainPosition(to.x, to.y));
+            SetTargetPosition(path[path.Count - 1]);
+            if (onPath != null)
+                onPath(code, path);
+            return true;
+        }
+
+        public bool Action_MoveTo(Vector3 pos, float radius, bool notify)
+        {
+            return Action_MoveTo(pos, radius, (Action<ulong, List<Vector3>>)null);
+        }
+
+        /// <summary>Dashes to the ground point `end`; false while the fsm refuses the dash.</summary>
+        public bool Action_Dash(Vector2 end)
+        {
+            if (!IsTransAble(EntityState.Dash))
+                return false;
+            SetTargetPosition(BaseScene.GetTerrainPosition(end.x, end.y));
+            return fsm.TryTransTo(EntityState.Dash);
+        }
+
+        public void SetFurniture(FurnitureInteraction furniture)
+        {
+            m_furniture = furniture;
+        }
+
+        public void ClearCurrentSelection()
+        {
+            PlayerController ctr = actionCmdController as PlayerController;
+            if (ctr != null && ctr.blackboard != null)
+            {
+                ctr.blackboard.EraseAll();
+            }
+            Deselect();
+        }
+    }
+
+    public class RemotePlayer : Player
+    {
+        protected override EntitySkin LoadSkin(EntityInitInfo baseInfo)
+        {
+            PlayerSkin s = EntitySkinManager.Instance.NewEntitySkin<PlayerSkin>(m_id, LayerUtils.RemotePlayer);
+            s.SetChangeCallback(OnSkinChange);
+            return s;
+        }
+
+        protected override bool InitializeCustom(EntityInitInfo baseInfo)
+        {
+            base.InitializeCustom(baseInfo);
+            RoleLoader.PlayerInitInfo info = baseInfo as RoleLoader.PlayerInitInfo;
+            if (info != null)
+            {
+                props.SetBaseProp(RolebaseAttribute.Code, info.m_code);
+                props.SetBaseProp(RolebaseAttribute.RoleID, info.m_roleID);
+                props.SetBaseProp(RolebaseAttribute.Name, info.m_name);
+                props.SetBaseProp(RolebaseAttribute.Career, info.m_career);
+                props.SetBaseProp(RolebaseAttribute.Level, info.m_level);
+                props.SetBaseProp(RolebaseAttribute.Race, info.m_race);
+                props.SetBaseProp(RolebaseAttribute.Sex, info.m_sex);
+                SyncVisualEquips(info);
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+using PelnoTra;
+
+namespace PelnoTra.PlayerBT
+{
+    public class Action_UseableObj : FAction
+    {
+
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+
+namespace PelnoTra
+{
+    /// <summary>
+    /// The skin of a player model: its parts come from what the player wears
+    /// (equipDataForEntity), through EntitySkinUtils.
+    /// </summary>
+    public class PlayerSkin : EntitySkin
+    {
+        public EquipDataForEntity equipDataForEntity = new EquipDataForEntity();
+
+        int m_weaponType = -1;
+        bool m_weaponTypeChanged;
+
+        /// <summary>True once after the weapon type changed, until read.</summary>
+        public bool weaponTypeChanged
+        {
+            get
+            {
+                bool v = m_weaponTypeChanged;
+                m_weaponTypeChanged = false;
+                return v;
+            }
+        }
+
+        public void SetBaseInfo(Race race, Sex sex, Career career)
+        {
+            equipDataForEntity._race = race;
+            equipDataForEntity._sex = sex;
+            equipDataForEntity._career = career;
+        }
+
+        /// <summary>Records the equipped weapon id; a different weapon changes the idle/run animation set.</summary>
+        public void SetWeaponType(int weaponId)
+        {
+            if (m_weaponType != weaponId)
+            {
+                m_weaponType = weaponId;
+                m_weaponTypeChanged = true;
+            }
+        }
+
+        /// <summary>Loads every part that the equipment data names.</summary>
+        public void RefreshAll()
+        {
+            Dictionary<SkinComponentsType, string> paths = EntitySkinUtils.GetSkinPath(equipDataForEntity);
+            if (paths != null)
+                SetSkinPath(paths, false);
+        }
+    }
+}

@@ -1,0 +1,294 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    /// <summary>
+    /// The properties of a character: base attributes (RolebaseAttribute: name, level, hp,
+    /// money, ...) and battle properties (AllBattleProp: attack, move speed, ...), plus the
+    /// combat bookkeeping kept with them (hatred list, duel, counter attack). Setting an integer
+    /// base attribute emits Game.Sig.property.slot_AttributeChange_int; setting a battle property
+    /// emits slot_BattleProp.
+    /// </summary>
+    public class RolePropertyComponent
+    {
+        readonly Dictionary<RolebaseAttribute, object> m_baseProps = new Dictionary<RolebaseAttribute, object>();
+        readonly Dictionary<AllBattleProp, float> m_battleProps = new Dictionary<AllBattleProp, float>();
+        readonly List<ulong> m_hateList = new List<ulong>();
+        readonly List<ulong> m_counterAttackList = new List<ulong>();
+
+        /// <summary>Seconds a character stays "in combat" after its last hatred change.</summary>
+        public const float CombatKeepTime = 5f;
+
+        public Character owner;
+        public ulong id;
+        public PetState petAttackState;
+        public bool IsInRequestDuelInterval;
+
+        ulong m_duelCode;
+        float m_combatTimer;
+
+        public RolePropertyComponent(Character owner)
+        {
+            this.owner = owner;
+        }
+
+        public ulong DuelCode { get { return m_duelCode; } }
+        public List<ulong> hatelistProp { get { return m_hateList; } }
+        public bool IsInGuildPVP { get { return GetBaseProp<int>(RolebaseAttribute.GroupID) != 0 && GetBaseProp<int>(RolebaseAttribute.GuildID) != 0; } }
+
+        // ------------------------------------------------------------------ base attributes
+
+        public bool HasBaseProp(RolebaseAttribute type)
+        {
+            return m_baseProps.ContainsKey(type);
+        }
+
+        /// <summary>The attribute converted to T; default(T) when it was never set.</summary>
+        public T GetBaseProp<T>(RolebaseAttribute type)
+        {
+            object v;
+            if (!m_baseProps.TryGetValue(type, out v) || v == null)
+            {
+                if (typeof(T) == typeof(string))
+                    return (T)(object)string.Empty;
+                return default(T);
+            }
+            if (v is T)
+                return (T)v;
+            try
+            {
+                Type t = typeof(T);
+                if (t.IsEnum)
+                    return (T)Enum.ToObject(t, Convert.ToInt64(v));
+                return (T)Convert.ChangeType(v, t);
+            }
+            catch (Exception)
+            {
+                return default(T);
+            }
+        }
+
+        public void SetBaseProp<T>(RolebaseAttribute type, T value)
+        {
+            SetBaseProp(type, value, false);
+        }
+
+        /// <summary>
+        /// Stores the attribute. With relativeValue the value is added to the current one.
+        /// Integer-like values are announced through slot_AttributeChange_int.
+        /// </summary>
+        public void SetBaseProp<T>(RolebaseAttribute type, T value, bool relativeValue)
+        {
+            object stored = value;
+            if (relativeValue && IsNumber(value))
+            {
+                double sum = Convert.ToDouble(GetBaseProp<double>(type)) + Convert.ToDouble(value);
+                stored = Convert.ChangeType(sum, value.GetType());
+            }
+            m_baseProps[type] = stored;
+            if (type == RolebaseAttribute.Hp)
+                m_combatTimer = m_combatTimer > 0 ? m_combatTimer : 0;
+
+            if (IsNumber(stored) && Game.Sig.property.slot_AttributeChange_int != null)
+            {
+                int iv;
+                try { iv = Convert.ToInt32(stored); }
+                catch (OverflowException) { iv = int.MaxValue; }
+                Game.Sig.property.slot_AttributeChange_int(owner, type, relativeValue ? Convert.ToInt32(value) : iv, relativeValue);
+            }
+        }
+
+        static bool IsNumber(object v)
+        {
+            return v is int || v is uint || v is long || v is ulong || v is short || v is ushort
+                || v is byte || v is sbyte || v is float || v is double;
+        }
+
+        // ------------------------------------------------------------------ battle properties
+
+        public float GetBattleProp(AllBattleProp type)
+        {
+            float v;
+            return m_battleProps.TryGetValue(type, out v) ? v : 0f;
+        }
+
+        public void SetBattleProp(AllBattleProp type, float value)
+        {
+            m_battleProps[type] = value;
+            if (Game.Sig.property.slot_BattleProp != null)
+                Game.Sig.property.slot_BattleProp(owner, type, value);
+        }
+
+        /// <summary>
+        /// Applies a list of battle properties from the server. Each element carries a property
+        /// id and a value (fields m_type/m_id/m_key and m_value).
+        /// </summary>
+        public void SetAllBattleProp(IEnumerable list)
+        {
+            if (list == null) return;
+            foreach (object item in list)
+            {
+                int key; double val;
+                if (ReadPair(item, out key, out val))
+                    SetBattleProp((AllBattleProp)key, (float)val);
+            }
+        }
+
+        /// <summary>
+        /// Applies a property sync from the server: every list in the message holds pairs of a
+        /// base attribute id and its value.
+        /// </summary>
+        public void PropSync(object msg)
+        {
+            if (msg == null) return;
+            foreach (FieldInfo f in msg.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                IEnumerable list = f.GetValue(msg) as IEnumerable;
+                if (list == null || list is string) continue;
+                foreach (object item in list)
+                {
+                    int key; double val;
+                    if (ReadPair(item, out key, out val))
+                        SetBaseProp((RolebaseAttribute)key, (int)val);
+                }
+            }
+        }
+
+        static bool ReadPair(object item, out int key, out double val)
+        {
+            key = 0; val = 0;
+            if (item == null) return false;
+            Type t = item.GetType();
+            FieldInfo k = t.GetField("m_type") ?? t.GetField("m_id") ?? t.GetField("m_key") ?? t.GetField("m_propId");
+            FieldInfo v = t.GetField("m_value") ?? t.GetField("m_val");
+            if (k == null || v == null) return false;
+            key = Convert.ToInt32(k.GetValue(item));
+            val = Convert.ToDouble(v.GetValue(item));
+            return true;
+        }
+
+        // ------------------------------------------------------------------ hp
+
+        /// <summary>Announces an hp change of `delta` (int.MaxValue: refresh the whole bar).</summary>
+        public void EmitHpMesg(int delta)
+        {
+            SetBaseProp(RolebaseAttribute.Hp, GetBaseProp<int>(RolebaseAttribute.Hp));
+        }
+
+        /// <summary>Announces an hp percentage change of `delta` (200 or more: refresh).</summary>
+        public void EmitHpPerMesg(int delta)
+        {
+            SetBaseProp(RolebaseAttribute.HpPerecnt, GetBaseProp<int>(RolebaseAttribute.HpPerecnt));
+        }
+
+        /// <summary>
+        /// Splits a server hp change into the value shown (performance) and the hp to store,
+        /// which is never below 0 nor above the maximum hp.
+        /// </summary>
+        public void ReCorrectHpChange(int change, out int performance, out int hp)
+        {
+            int cur = GetBaseProp<int>(RolebaseAttribute.Hp);
+            int max = (int)GetBattleProp(AllBattleProp.PriProp_HP);
+            hp = cur + change;
+            if (hp < 0) hp = 0;
+            if (max > 0 && hp > max) hp = max;
+            performance = change;
+        }
+
+        // ------------------------------------------------------------------ combat
+
+        public bool IsInCombatState()
+        {
+            return m_hateList.Count > 0 || m_combatTimer > 0;
+        }
+
+        /// <summary>op 0 adds the code to the hatred list, 1 removes it, 2 clears the list.</summary>
+        public void OperatorHatredList(ulong code, int op)
+        {
+            switch (op)
+            {
+                case 0:
+                    if (!m_hateList.Contains(code)) m_hateList.Add(code);
+                    break;
+                case 1:
+                    m_hateList.Remove(code);
+                    break;
+                default:
+                    m_hateList.Clear();
+                    break;
+            }
+            m_combatTimer = CombatKeepTime;
+        }
+
+        public ulong GetTopHatredObject()
+        {
+            return m_hateList.Count > 0 ? m_hateList[0] : 0;
+        }
+
+        public void ClearTopHatredObject()
+        {
+            if (m_hateList.Count > 0)
+                m_hateList.RemoveAt(0);
+        }
+
+        public void SetDuelCode(ulong code)
+        {
+            m_duelCode = code;
+            IsInRequestDuelInterval = false;
+        }
+
+        public void CanelDuelCode()
+        {
+            m_duelCode = 0;
+        }
+
+        public bool IsInDuel()
+        {
+            return m_duelCode != 0;
+        }
+
+        public bool IsInDuelPanles()
+        {
+            return m_duelCode != 0 || IsInRequestDuelInterval;
+        }
+
+        public void HandleAddCounterAttack(ulong code)
+        {
+            if (!m_counterAttackList.Contains(code))
+                m_counterAttackList.Add(code);
+        }
+
+        public void RemoveCounterAttackList(IList<ulong> codes)
+        {
+            if (codes == null) return;
+            for (int i = 0; i < codes.Count; ++i)
+                m_counterAttackList.Remove(codes[i]);
+        }
+
+        public bool IsInCounterAttack(ulong code)
+        {
+            return m_counterAttackList.Contains(code);
+        }
+
+        public void Tick(float deltaTime)
+        {
+            if (m_combatTimer > 0)
+                m_combatTimer -= deltaTime;
+        }
+
+        public string Dump()
+        {
+            var sb = new System.Text.StringBuilder();
+            foreach (var kv in m_baseProps)
+                sb.Append(kv.Key).Append('=').Append(kv.Value).Append('\n');
+            foreach (var kv in m_battleProps)
+                sb.Append(kv.Key).Append('=').Append(kv.Value).Append('\n');
+            return sb.ToString();
+        }
+    }
+}

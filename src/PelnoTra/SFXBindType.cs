@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    public enum SFXBindType
+    {
+            CHAR_BODY,
+    }
+}

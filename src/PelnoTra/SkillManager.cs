@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+using PelnoTra;
+
+public class SkillManager
+{
+
+        public static object Instance;
+        public object skillVfxTemperature;
+        public object skillVfxTemperatureDelta;
+        public object skillVfxTemperatureMax;
+    }

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    public enum TCareer
+    {
+            Knight,
+            Witch,
+            Priest,
+            Hunter,
+            Engineer,
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniScene;
+using Common;
+using UICommon;
+using Database;
+using Network.Messages;
+
+namespace PelnoTra
+{
+    public enum eDuelResultShow
+    {
+            eDuelResult_localLost,
+            eDuelResult_localWin,
+            eDuelResult_Null,
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+using Database;
+
+namespace TaskSys
+{
+    public class CollectTaskExecuter : TaskExecuter
+    {
+
+            public virtual void ExecuteDirect() { }
+    }
+}

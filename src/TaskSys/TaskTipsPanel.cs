@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+using Database;
+
+namespace TaskSys
+{
+    public class TaskTipsPanel : UIScene
+    {
+
+            public object mRootTP;
+        public object transform;
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+using Database;
+
+namespace TaskSys
+{
+    public class TaskUIModule
+    {
+
+            public static void Instance() { }
+        public static void InstanceOuter() { }
+    }
+}

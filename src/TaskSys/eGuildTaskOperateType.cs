@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+using Database;
+
+namespace TaskSys
+{
+    public enum eGuildTaskOperateType
+    {
+            FreeRefrash,
+            PayRefrash,
+            LevelUp,
+            OneKeyLevelUp,
+            GiveUp,
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+using Database;
+
+namespace TaskSys
+{
+    public enum eGuildTaskState
+    {
+            Doing,
+            Complated,
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UICommon;
+using Common;
+using Database;
+
+namespace TaskSys
+{
+    public enum eSortIndexType
+    {
+            First,
+            Second,
+            Third,
+            Fourth,
+            Five,
+            Six,
+            Seven,
+            Eighth,
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using PelnoTra;
+using Common;
+using UICommon;
+
+namespace UniScene
+{
+    public enum DyBlockType
+    {
+            AABB,
+            None,
+            Circle,
+            OBB,
+    }
+}

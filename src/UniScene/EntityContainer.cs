@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using PelnoTra;
+using Common;
+using UICommon;
+
+namespace UniScene
+{
+    public class EntityContainer
+    {
+
+    }
+}

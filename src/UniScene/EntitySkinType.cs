@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using PelnoTra;
+using Common;
+using UICommon;
+
+namespace UniScene
+{
+    public enum EntitySkinType
+    {
+            EST_CHANGE_COMPONENT,
+            EST_MESH_LOADED,
+    }
+}

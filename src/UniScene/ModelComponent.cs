@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using PelnoTra;
+using Common;
+using UICommon;
+
+namespace UniScene
+{
+    public enum ModelComponent
+    {
+            Collider,
+            AnimEventDispatcher,
+            Shadow,
+            VFXPlayer,
+            HitGrass,
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using PelnoTra;
+using Common;
+using UICommon;
+using UniScene;
+
+namespace UniScene.VFX
+{
+    public class VFXMissile : VFXffect
+    {
+
+            public object onFinish;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UniSound
+{
+    public enum ChannelPlayType
+    {
+            Once,
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UniSound
+{
+    public static class SoundBank
+    {
+
+            public static void CheckAndUnloadBufferClip() { }
+        public static object _loader;
+    }
+}
