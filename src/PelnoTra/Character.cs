@@ -14,7 +14,7 @@ namespace PelnoTra
     public class Character : Entity
     {
         /// <summary>What the scene signal slot_RoleDead carries about a death.</summary>
-        public class DeadInfo : global::DeadInfo
+        public class DeadInfo : Network.Messages.DeadInfo
         {
         }
 
@@ -27,7 +27,7 @@ namespace PelnoTra
         protected float m_direction;
 
         public bool m_mountAsPassenger;
-        public global::DeadInfo deadDetail;
+        public Network.Messages.DeadInfo deadDetail;
         public float logicScale = 1f;
         public float bodyScale = 1f;
 
@@ -102,7 +102,7 @@ namespace PelnoTra
 
         public virtual void OnHandleDeadMessage(GS2U_Dead msg)
         {
-            global::DeadInfo info = new DeadInfo();
+            DeadInfo info = new DeadInfo();
             info.m_killerCode = msg.m_killerCode;
             info.m_killerName = msg.m_killerName;
             deadDetail = info;
@@ -113,7 +113,6 @@ namespace PelnoTra
             }
             if (fsm != null)
                 fsm.TryTransTo(EntityState.Dead, cmd);
-            Game.Sig.scene.emit_RoleDead(this, info as DeadInfo);
         }
 
         /// <summary>The server kills the character at once, without the dying animation.</summary>
@@ -266,6 +265,8 @@ namespace PelnoTra
             base.Update(elapsedTime);
             if (m_buffCache != null)
                 m_buffCache.Tick(elapsedTime);
+            if (m_skillCache != null)
+                m_skillCache.Tick(elapsedTime);
         }
 
         public override void Uninitialize()

@@ -1,28 +1,25 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
 using UniScene;
-using Common;
-using UICommon;
-using Database;
-using Network.Messages;
 
 namespace PelnoTra
 {
+    /// <summary>
+    /// Ids of the entity states the combat logic asks for. Entity_ST_CombatStand is a state of
+    /// the entity machine (standing in combat is the idle state); the others are parallel states
+    /// (pfsm) set by buffs and the server, numbered from 100 so they never meet an EntityState.
+    /// </summary>
     public static class EntityFSMDefine
     {
-
-            public static object Entity_ST_CombatStand;
-        public static object Entity_ST_Courage_CountDown;
-        public static object Entity_ST_Dead;
-        public static bool Entity_ST_Disarm;
-        public static bool Entity_ST_Floating;
-        public static object Entity_ST_IsStealth;
-        public static bool Entity_ST_PKProtect;
-        public static bool Entity_ST_Scale;
-        public static bool Entity_ST_Silence;
-        public static bool Entity_ST_Soaring;
-        public static object Entity_ST_Stun;
-        public static bool Entity_ST_safetyZone;
+        public const uint Entity_ST_CombatStand = (uint)EntityState.Idle;
+        public const uint Entity_ST_Dead = (uint)EntityState.Dead;
+        public const uint Entity_ST_Stun = 100;
+        public const uint Entity_ST_Silence = 101;
+        public const uint Entity_ST_Disarm = 102;
+        public const uint Entity_ST_Floating = 103;
+        public const uint Entity_ST_Soaring = 104;
+        public const uint Entity_ST_IsStealth = 105;
+        public const uint Entity_ST_PKProtect = 106;
+        public const uint Entity_ST_Scale = 107;
+        public const uint Entity_ST_safetyZone = 108;
+        public const uint Entity_ST_Courage_CountDown = 109;
     }
 }

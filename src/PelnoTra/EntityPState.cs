@@ -11,6 +11,7 @@ namespace PelnoTra
 {
     public enum EntityPState
     {
-            TranBuff,
+            TranBuff = 300,
+            TranBack,
     }
 }

@@ -11,6 +11,6 @@ namespace PelnoTra
 {
     public enum FsmStateEnum
     {
-            AESkill_Strengthen,
+            AESkill_Strengthen = 500,
     }
 }

@@ -1,17 +1,130 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UniScene;
-using Common;
-using UICommon;
-using Database;
-using Network.Messages;
 
 namespace PelnoTra
 {
+    /// <summary>
+    /// Walking: the host runs towards its target position (SetTargetPosition, or the ground
+    /// point a Move/MoveTo command carries) at its move speed, playing the run animation.
+    /// </summary>
     public class Move : EntityFState
     {
+        protected const string Anim_Run = "run";
+        protected float m_runSpeed;
 
-            public virtual void OnSyncMoveSpeedAnim() { }
+        public Move() : base(EntityState.Move)
+        {
+        }
+
+        public Character character { get { return m_host; } }
+
+        protected override bool OnEnable()
+        {
+            ReadCommand();
+            m_host.Play(Anim_Run, WrapMode.Loop, true, 0.2f);
+            OnSyncMoveSpeedAnim();
+            return true;
+        }
+
+        protected override void OnRefresh()
+        {
+            ReadCommand();
+        }
+
+        void ReadCommand()
+        {
+            if (m_cmd == null) return;
+            ActionCmdId id = (ActionCmdId)m_cmd.id;
+            if (id != ActionCmdId.Move && id != ActionCmdId.MoveTo) return;
+            using (DataReader r = m_cmd.CreateReader())
+            {
+                if (r == null) return;
+                Vector2 start = r.Read<Vector2>();
+                Vector2 dest = r.Read<Vector2>();
+                m_host.SetTargetPosition(dest);
+            }
+        }
+
+        /// <summary>Sets the run animation speed from the move speed.</summary>
+        protected virtual void OnSyncMoveSpeedAnim()
+        {
+            m_runSpeed = m_host.props.GetBattleProp(AllBattleProp.PriProp_MoveSpeed);
+            AnimationPlayer ap = m_host.animation;
+            if (ap != null)
+                ap.SetCurrentSpeed(m_host.GetCurrentMoveAnimSpeedScale());
+        }
+
+        protected override bool OnUpdate(float dt)
+        {
+            m_runSpeed = m_host.props.GetBattleProp(AllBattleProp.PriProp_MoveSpeed);
+            float speed = m_runSpeed > 0 ? m_runSpeed : 5f;
+            Vector2 target = new Vector2(m_host.targetPosition.x, m_host.targetPosition.z);
+            Vector2 pos = m_host.position2d;
+            Vector2 dir = target - pos;
+            float dist = dir.magnitude;
+            float step = speed * m_host.moveSpeedScale * dt;
+            if (dist <= step || dist < 1e-4f)
+            {
+                m_host.RayCastToGroundXOZ(target);
+            }
+            else
+            {
+                m_host.SetDirection2d(dir, true, false);
+                m_host.RayCastToGroundXOZ(pos + dir / dist * step);
+            }
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Using a skill: the skill handed over by Prepare (SKillCmdData in the machine's user
+    /// data) is played until its phases end, then the host goes back to idle.
+    /// </summary>
+    public class UseSkill : TransitionState
+    {
+        Skill m_skill;
+
+        public UseSkill() : base(EntityState.UseSkill, EntityState.Idle)
+        {
+        }
+
+        public Skill skill { get { return m_skill; } }
+
+        protected override bool OnEnable()
+        {
+            SKillCmdData data = GetParent() != null ? GetParent().GetUserData() as SKillCmdData : null;
+            m_skill = data != null ? data.m_skill : null;
+            if (data != null && data.m_cmd != null)
+                m_cmd = data.m_cmd;
+            return true;
+        }
+
+        protected override float GetTransitionTime()
+        {
+            return float.MaxValue;
+        }
+
+        protected override bool OnUpdate(float dt)
+        {
+            base.OnUpdate(dt);
+            // The skill is played by the owner's SkillCache; the state lasts until it is done.
+            if (m_skill == null || m_skill.isDeleted)
+                base.FinishTransition();
+            return true;
+        }
+
+        /// <summary>Ends the state now (the skill's target is gone).</summary>
+        public new void FinishTransition()
+        {
+            base.FinishTransition();
+        }
+
+        protected override void OnDisable()
+        {
+            m_skill = null;
+            if (GetParent() != null)
+                GetParent().SetUserData(null);
+        }
     }
 }

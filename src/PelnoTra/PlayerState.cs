@@ -11,7 +11,7 @@ namespace PelnoTra
 {
     public enum PlayerState
     {
-            StateOfAvata,
+            StateOfAvata = 200,
             Cast,
             Fix,
     }

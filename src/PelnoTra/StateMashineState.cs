@@ -11,6 +11,6 @@ namespace PelnoTra
 {
     public enum StateMashineState
     {
-            player_buff_goddess,
+            player_buff_goddess = 400,
     }
 }

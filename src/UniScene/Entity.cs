@@ -356,6 +356,12 @@ namespace UniScene
             m_targetPosition = pos;
         }
 
+        /// <summary>Sets the ground point (x, z) a move state walks to.</summary>
+        public void SetTargetPosition(Vector2 pos)
+        {
+            m_targetPosition = BaseScene.GetTerrainPosition(pos.x, pos.y);
+        }
+
         /// <summary>Stops (true) or resumes (false) every animation of the skin.</summary>
         public void FreezeAnimation(bool freeze)
         {
