@@ -113,6 +113,7 @@ namespace PelnoTra
             }
             if (fsm != null)
                 fsm.TryTransTo(EntityState.Dead, cmd);
+            Game.Sig.scene.emit_RoleDead(this, info);
         }
 
         /// <summary>The server kills the character at once, without the dying animation.</summary>
@@ -231,6 +232,58 @@ namespace PelnoTra
         public virtual void EquipFashion(EquipmentDefine.FashionEquipType type, int fashionId)
         {
             props.SetBaseProp((RolebaseAttribute)((int)RolebaseAttribute.FashionClothes + (int)type), fashionId);
+        }
+
+        // ------------------------------------------------------------------ selection, actions
+
+        protected Entity m_curSelectedTarget;
+
+        public Entity GetCurSelectedTarget()
+        {
+            if (m_curSelectedTarget != null && m_curSelectedTarget.gameObject == null)
+                m_curSelectedTarget = null;
+            return m_curSelectedTarget;
+        }
+
+        public void SetCurSelectedTarget(Entity target)
+        {
+            if (m_curSelectedTarget == target) return;
+            if (m_curSelectedTarget != null)
+            {
+                m_curSelectedTarget.Deselect();
+                OnDeselectTarget(m_curSelectedTarget);
+            }
+            m_curSelectedTarget = target;
+            if (target != null)
+            {
+                target.Select();
+                OnSelectTarget(target);
+            }
+        }
+
+        /// <summary>Direction (x, 0, z) to the selected target, or the facing direction without one.</summary>
+        public Vector3 GetCurSelectedTargetDirectionXOZ(SlotTool.Slot slot = SlotTool.Slot.FRONT)
+        {
+            Entity t = GetCurSelectedTarget();
+            Vector2 d = t != null ? t.position2d - position2d : GetFacingDirection2d();
+            if (d.sqrMagnitude < 1e-6f) d = GetFacingDirection2d();
+            d.Normalize();
+            return new Vector3(d.x, 0, d.y);
+        }
+
+        /// <summary>Whether the current state lets the character take action `id` now.</summary>
+        public bool IsActionEnable(ActionCmdId id)
+        {
+            if (IsDead()) return false;
+            return IsTransAble(ActionCmdIdToState.GetTargetState(id));
+        }
+
+        /// <summary>Whether the current state is `state`.</summary>
+        public bool IsXState(EntityState state)
+        {
+            if (fsm == null) return false;
+            EntityFState cur = fsm.GetCurrentState();
+            return cur != null && cur.GetId() == (uint)state;
         }
 
         // ------------------------------------------------------------------ looks

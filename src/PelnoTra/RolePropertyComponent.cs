@@ -94,12 +94,12 @@ namespace PelnoTra
             if (type == RolebaseAttribute.Hp)
                 m_combatTimer = m_combatTimer > 0 ? m_combatTimer : 0;
 
-            if (IsNumber(stored) && Game.Sig.property.slot_AttributeChange_int != null)
+            if (IsNumber(stored))
             {
                 int iv;
                 try { iv = Convert.ToInt32(stored); }
                 catch (OverflowException) { iv = int.MaxValue; }
-                Game.Sig.property.slot_AttributeChange_int(owner, type, relativeValue ? Convert.ToInt32(value) : iv, relativeValue);
+                Game.Sig.property.emit_AttributeChange_int(owner, type, relativeValue ? Convert.ToInt32(value) : iv, relativeValue);
             }
         }
 
@@ -120,8 +120,7 @@ namespace PelnoTra
         public void SetBattleProp(AllBattleProp type, float value)
         {
             m_battleProps[type] = value;
-            if (Game.Sig.property.slot_BattleProp != null)
-                Game.Sig.property.slot_BattleProp(owner, type, value);
+            Game.Sig.property.emit_BattleProp(owner, type, value);
         }
 
         /// <summary>
