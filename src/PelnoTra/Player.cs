@@ -17,12 +17,12 @@ namespace PelnoTra
         public bool doubleMounted;
         protected bool m_mounted;
         protected int m_mountId;
-        protected FurnitureInteraction m_furniture;
+        protected Furniture.FurnitureInteraction m_furniture;
 
         public bool mounted { get { return m_mounted; } }
         public bool mountedAsPassenger { get { return m_mountAsPassenger; } }
         public int mountId { get { return m_mountId; } }
-        public FurnitureInteraction furniture { get { return m_furniture; } }
+        public Furniture.FurnitureInteraction furniture { get { return m_furniture; } }
 
         /// <summary>The animation player of the mount model, when mounted.</summary>
         public AnimationPlayer mountAnim
@@ -241,7 +241,7 @@ namespace PelnoTra
             return fsm.TryTransTo(EntityState.Dash);
         }
 
-        public void SetFurniture(FurnitureInteraction furniture)
+        public void SetFurniture(Furniture.FurnitureInteraction furniture)
         {
             m_furniture = furniture;
         }

@@ -12,10 +12,9 @@ namespace PelnoTra
         public string name = string.Empty;
     }
 
-    /// <summary>Which scene is active, and whether the player has entered a map.</summary>
+    /// <summary>The active scene, as the game's world state (global WorldState) tells it.</summary>
     public static class WorldState
     {
-        public static Scene activeScene;
-        public static bool m_isEnterdMap;
+        public static Scene activeScene { get { return global::WorldState.activeScene; } }
     }
 }

@@ -79,7 +79,6 @@ namespace UniScene
             m_entityRoot.parent = m_root;
             m_navigator = new Navigator(id, pathSuffix, mapInfoSuffix);
             CollectMapElements();
-            WorldState.activeScene = this as PelnoTra.Scene;
             m_loaded = true;
             return OnCreate();
         }
@@ -117,8 +116,6 @@ namespace UniScene
                 UnityEngine.Object.Destroy(m_root.gameObject);
             m_root = null;
             m_entityRoot = null;
-            if (WorldState.activeScene == this)
-                WorldState.activeScene = null;
             m_loaded = false;
         }
 
@@ -205,7 +202,7 @@ namespace UniScene
             m_cameraTarget = target;
             if (target != null && target.transform != null)
             {
-                CameraControl control = CameraControl.Instance;
+                global::CameraControl control = global::CameraControl.Instance;
                 if (control != null)
                     control.targetTransform = target.transform;
             }
@@ -252,7 +249,7 @@ namespace UniScene
         /// <summary>Ground height at (x, z) from the active map's navigation; false (height 0) without one.</summary>
         public static bool GetHeightOnTerrain(float x, float z, out float height)
         {
-            PelnoTra.Scene s = WorldState.activeScene;
+            PelnoTra.Scene s = global::WorldState.activeScene;
             if (s != null && s.navigator != null)
                 return s.navigator.GetHeight(x, z, out height);
             height = 0f;

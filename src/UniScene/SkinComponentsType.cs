@@ -1,30 +1,27 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using PelnoTra;
-using Common;
-using UICommon;
-
 namespace UniScene
 {
+    /// <summary>
+    /// The parts of an entity skin. Parts before LeftFoot stay under the skin root; the others
+    /// are attached to a slot (bone) of the mount or body (see EntitySkin.GetSlot).
+    /// </summary>
     public enum SkinComponentsType
     {
-            RightFoot,
-            Count,
-            LeftFoot,
-            RightHand,
-            Body,
-            LeftHand,
-            Mount,
-            Head,
-            Wing,
-            GoddessShape,
-            Hit,
-            Face,
-            VFXPetRebornHit,
-            VFXLeftHand,
-            VFXRightHand,
-            VFXBody,
-            TransferTriggerCarrier,
+        Body,
+        Mount,
+        Face,
+        LeftFoot,
+        RightFoot,
+        Head,
+        LeftHand,
+        RightHand,
+        Wing,
+        VFXBody,
+        VFXLeftHand,
+        VFXRightHand,
+        GoddessShape,
+        Hit,
+        TransferTriggerCarrier,
+        VFXPetRebornHit,
+        Count,
     }
 }
