@@ -164,7 +164,7 @@ namespace Network.Messages
         public int m_head;
         public int m_level;
         public int m_roleGuildLevel;
-        public uint m_itemID;
+        public ushort m_itemID;
         public uint m_itemM;
         public uint m_itemN;
         public bool m_isGive;

@@ -1,0 +1,609 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Common;
+using Database;
+using Game;
+using Goods;
+using Locale;
+using Network;
+using Network.Messages;
+using PelnoTra;
+
+namespace Guild
+{
+    /// <summary>
+    /// Keeps the player's guild as the server reports it (id, name, level, title, notice, members,
+    /// resources, the player's contribution), the guild skills learnt, the guild list pages, the
+    /// loop-task wishes and donations, the snowman event, the territory facilities and the guild
+    /// battle sign-up, and sends the guild requests the screens ask for.
+    /// </summary>
+    public class GuildManager : Singleton<GuildManager>
+    {
+        /// <summary>Levels of a learnt guild skill: the level learnt and the level in force.</summary>
+        public class GuildExchangeInfo
+        {
+            public uint learnLevel;
+            public uint validLevel;
+        }
+
+        public ulong guildID;
+        public string guildName = string.Empty;
+        public int guildLevel;
+        /// <summary>The player's title in the guild (9: ordinary member).</summary>
+        public int guildTitle = 9;
+        /// <summary>The level of the player's guild post, for guild features that need one.</summary>
+        public int selfGuildLevel;
+        public ulong selfContribute;
+        public string notice = string.Empty;
+        public int memberNumber;
+        public int maxMemberNumber;
+        public ulong resource;
+        public uint liveness;
+        public int denoter;
+        public uint fightForce;
+
+        /// <summary>Guild list paging of the other-guilds screen.</summary>
+        public uint listGuildInfoCurrPage;
+        public uint listGuildInfoMaxPage;
+
+        /// <summary>A pending recruit invitation and its cool-down (seconds).</summary>
+        public GuildInfo recruitGuildInfo;
+        public ulong recruitRoleID;
+        public string recruitRoleName = string.Empty;
+        public uint recruitCD;
+
+        public Dictionary<uint, GuildExchangeInfo> guildExchangeInfo = new Dictionary<uint, GuildExchangeInfo>();
+
+        /// <summary>Loop-task wishes: the player's own and those of the other members; donation records.</summary>
+        public GuildLoopTask_Get myLoopTask_Get;
+        public List<GuildLoopTask_Get> loopTask_GetList = new List<GuildLoopTask_Get>();
+        public List<GuildLoopTaskGiveHistory2> loopTaskGetHistory = new List<GuildLoopTaskGiveHistory2>();
+        public Dictionary<ulong, string> loopTaskGetNameHistory = new Dictionary<ulong, string>();
+
+        /// <summary>Snowman event: the stage (1-based) and the player's materials per stage; snowman effects by id.</summary>
+        public int guildSnowMaterialProcess = 1;
+        public uint[] guildSnowmanResorceOnPlayer;
+        public Dictionary<int, Transform> snowVfxDic = new Dictionary<int, Transform>();
+
+        /// <summary>Territory facilities: NPC id to NPC code, and the players riding facilities by role.</summary>
+        public Dictionary<uint, ulong> NpcAndFacilities = new Dictionary<uint, ulong>();
+        public Dictionary<ulong, RidePlayerInfo> rideSetInfo = new Dictionary<ulong, RidePlayerInfo>();
+
+        /// <summary>Guild battle: the last sign-up list and whether the matching is over.</summary>
+        public GS2U_GuildBattleApply guildBattleInfo;
+        public bool isBattleMatchOver;
+
+        private readonly Dictionary<ulong, ulong> m_systemNpcSets = new Dictionary<ulong, ulong>();
+        private readonly Dictionary<ulong, uint> m_rideItemUses = new Dictionary<ulong, uint>();
+        private int m_ownerBaseNpc;
+        private Dictionary<uint, Dictionary<uint, Cfgguildexchange>> m_allExchange;
+        private NetMessageReg m_msgReg;
+        private bool m_isInit;
+
+        public override void Initialize()
+        {
+            if (m_isInit)
+            {
+                return;
+            }
+            m_isInit = true;
+            m_msgReg = new NetMessageReg(
+                NetMessageReg.Bind<GS2U_OpenGuildForm>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildList>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_JoinGuild_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Recruit>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_ExchangeAll_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_Exchange_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_ShopBuy_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildLoopTask_MyGet_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildLoopTask_OpenUI_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildLoopTask_History_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_SnowmanPlayer_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_FairgroundRide_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildBattleApply>(OnNetMessage));
+        }
+
+        public override void Uninitialize()
+        {
+            if (!m_isInit)
+            {
+                return;
+            }
+            m_isInit = false;
+            if (m_msgReg != null)
+            {
+                m_msgReg.Dispose();
+                m_msgReg = null;
+            }
+        }
+
+        #region guild data
+
+        /// <summary>Every guild skill by id and level (the guild exchange table).</summary>
+        public Dictionary<uint, Dictionary<uint, Cfgguildexchange>> AllGuildExchange
+        {
+            get
+            {
+                if (m_allExchange == null)
+                {
+                    m_allExchange = new Dictionary<uint, Dictionary<uint, Cfgguildexchange>>();
+                    Cfgguildexchange[] all = Cfgguildexchange.GetAll();
+                    if (all != null)
+                    {
+                        foreach (Cfgguildexchange row in all)
+                        {
+                            if (row == null) continue;
+                            Dictionary<uint, Cfgguildexchange> levels;
+                            if (!m_allExchange.TryGetValue((uint)row.id, out levels))
+                            {
+                                levels = new Dictionary<uint, Cfgguildexchange>();
+                                m_allExchange.Add((uint)row.id, levels);
+                            }
+                            levels[(uint)row.level] = row;
+                        }
+                    }
+                }
+                return m_allExchange;
+            }
+        }
+
+        /// <summary>The facility row of a facility id at a level.</summary>
+        public Cfgguild_ride GetRideByIDAndLevel(int id, int level)
+        {
+            Cfgguild_ride[] all = Cfgguild_ride.GetAll();
+            if (all == null) return null;
+            for (int i = 0; i < all.Length; ++i)
+            {
+                if (all[i] != null && all[i].id == id && all[i].level == level)
+                {
+                    return all[i];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Fragments a member may wish for at once, by pet quality ("guild_wish_N" setup array).</summary>
+        public int GetGuildWishValueN(int quality)
+        {
+            float[] values = GoodsValue.GetFloatArray("guild_wish_num", new float[] { 10 });
+            int index = quality - 1;
+            if (index < 0) index = 0;
+            if (index >= values.Length) index = values.Length - 1;
+            return (int)values[index];
+        }
+
+        public string GetLoopTaskGetNameByID(ulong roleID)
+        {
+            string name;
+            return loopTaskGetNameHistory.TryGetValue(roleID, out name) ? name : string.Empty;
+        }
+
+        /// <summary>Whether two actors (players or their pets' owners) are in the same guild.</summary>
+        public bool IsInSameGuild(ulong ownerCode, ulong targetCode)
+        {
+            Scene scene = WorldState.activeScene;
+            if (scene == null) return false;
+            Character a = scene.Find<Character>(ownerCode);
+            Character b = scene.Find<Character>(targetCode);
+            if (a == null || b == null || a.props == null || b.props == null) return false;
+            ulong ga = a.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID);
+            return ga != 0 && ga == b.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID);
+        }
+
+        #endregion
+
+        #region loop tasks
+
+        /// <summary>A loop task the player may ask the guild's help for: a hand-in task, in a guild.</summary>
+        public bool CanLoopTaskGet(Cfgtask cfg)
+        {
+            return cfg != null && guildID != 0 && myLoopTask_Get == null;
+        }
+
+        /// <summary>Whether the player has asked for help as often as allowed today.</summary>
+        public bool LoopTaskGetCountEngouh()
+        {
+            return Singleton<Daily.DailyManager>.Instance.GetDailyCounter(Daily.TDailyCounter.LoopTaskNum, 7) >= GoodsValue.GetInt("guild_looptask_get_max", 1);
+        }
+
+        public void GuildLoopTask_WantGet_Request(ushort taskID)
+        {
+            U2GS_GuildLoopTask_WantGet_Request msg = new U2GS_GuildLoopTask_WantGet_Request();
+            msg.m_taskID = taskID;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        public void GuildLoopTask_Give_Request(ulong roleID, ushort id, uint count)
+        {
+            U2GS_GuildLoopTask_Give_Request msg = new U2GS_GuildLoopTask_Give_Request();
+            msg.m_roleID = roleID;
+            msg.m_id = id;
+            msg.m_count = count;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        public void GuildLoopTask_History_Request()
+        {
+            Networker.Instance.SendMessage(new U2GS_GuildLoopTask_History_Request());
+        }
+
+        public void RequestGuildSupplicate(ushort itemID)
+        {
+            U2GS_Guild_Supplicate_Request msg = new U2GS_Guild_Supplicate_Request();
+            msg.m_itemID = itemID;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        #endregion
+
+        #region shop and skills
+
+        public void RequestGuildShopBuy(uint shopID, uint count)
+        {
+            U2GS_Guild_ShopBuy_Request msg = new U2GS_Guild_ShopBuy_Request();
+            msg.m_shopID = shopID;
+            msg.m_count = count;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        public void RequestGuildExchange(uint id, uint level)
+        {
+            U2GS_Guild_Exchange_Request msg = new U2GS_Guild_Exchange_Request();
+            msg.m_id = id;
+            msg.m_level = level;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        #endregion
+
+        #region territory, snowman and facilities
+
+        public void RequestFairgroundEnter(ulong id)
+        {
+            U2GS_Guild_FairgroundEnter_Request msg = new U2GS_Guild_FairgroundEnter_Request();
+            msg.m_guildID = id;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        public void RequestDonateSnowmanResorce(uint process, uint index)
+        {
+            U2GS_Guild_SnowmanDonate_Request msg = new U2GS_Guild_SnowmanDonate_Request();
+            msg.m_process = process;
+            msg.m_index = index;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        /// <summary>Near a snowman: its donate button (the snowman screen) shows; away from it, it closes.</summary>
+        public void ShowSnowManSubmitBtn(bool show, int snowID)
+        {
+            if (show)
+            {
+                GuildActivityPanel.Open((uint)snowID);
+            }
+            else
+            {
+                GuildActivityPanel.Close();
+            }
+        }
+
+        /// <summary>The 0-based index of a snowman among the snowmen of the map, by its id.</summary>
+        public int GetSnowIndexByID(uint id)
+        {
+            List<int> ids = new List<int>(snowVfxDic.Keys);
+            ids.Sort();
+            int index = ids.IndexOf((int)id);
+            return index < 0 ? 0 : index;
+        }
+
+        /// <summary>A snowman NPC came into view; its effect is shown at its stage.</summary>
+        public void SetSnowModel(NpcInfo npc)
+        {
+            Transform vfx;
+            if (npc != null && snowVfxDic.TryGetValue((int)npc.m_id, out vfx) && vfx != null)
+            {
+                vfx.gameObject.SetActive(true);
+            }
+        }
+
+        /// <summary>Whether an NPC is a guild facility (it has a facility row).</summary>
+        public bool NpcIsSet(int npcId)
+        {
+            return Cfgride.GetCfgride(npcId) != null;
+        }
+
+        public void SetSetNpcs(NpcInfo npc, Cfgnpc cfg)
+        {
+            if (npc != null && cfg != null)
+            {
+                NpcAndFacilities[(uint)cfg.id] = npc.m_code;
+            }
+        }
+
+        public void SetSystemNPCSet(ulong code, Cfgride_system cfg)
+        {
+            if (cfg != null)
+            {
+                m_systemNpcSets[code] = (ulong)cfg.id;
+            }
+        }
+
+        /// <summary>On the guild battle map: the base NPC (30027 or 30028) of the player's side.</summary>
+        public void SetOwnerBaseNpc(NpcInfo npc)
+        {
+            if (npc != null && (npc.m_id == 30027u || npc.m_id == 30028u) && npc.m_guildID == guildID)
+            {
+                m_ownerBaseNpc = (int)npc.m_id;
+            }
+        }
+
+        public int GetOwnerBaseNpc
+        {
+            get { return m_ownerBaseNpc; }
+        }
+
+        /// <summary>The sign-in marks of the two guild battle bases (the base NPC ids).</summary>
+        public int[] GetT_Oguildsignid()
+        {
+            return new int[] { 30027, 30028 };
+        }
+
+        /// <summary>The name shown on the world map for a guild mark (the NPC's name).</summary>
+        public string GetMapStringById(uint id)
+        {
+            Cfgnpc cfg = Cfgnpc.Get((int)id);
+            return cfg == null ? string.Empty : cfg.name;
+        }
+
+        /// <summary>Talking to a facility NPC: a rider is shown the ride, anyone else the facility.</summary>
+        public void TalkToNpc(ulong code, Cfgnpc cfgnpc, Cfgride ride)
+        {
+            RidePlayerInfo info;
+            if (rideSetInfo.TryGetValue(LPersistentData.lpRoleId, out info))
+            {
+                GuildFacilitiesPlayPanel.Open(info);
+                return;
+            }
+            GoodsInfoBase goods = null;
+            foreach (GoodsInfoBase g in BackpackInfoManager.Instance.GetBaseInfo(ContainerType.Item_Location_Bag))
+            {
+                if (ride != null && g.m_id == (uint)ride.id)
+                {
+                    goods = g;
+                    break;
+                }
+            }
+            GuildFacilitiesPanel.Open(goods);
+        }
+
+        /// <summary>Whether the player rides a facility now.</summary>
+        public bool IsPlayingSet()
+        {
+            return rideSetInfo.ContainsKey(LPersistentData.lpRoleId);
+        }
+
+        /// <summary>Whether a facility item is built (in use) now.</summary>
+        public bool IsPlaying(GoodsInfoBase goods)
+        {
+            if (goods == null) return false;
+            foreach (RidePlayerInfo info in rideSetInfo.Values)
+            {
+                if (info.m_itemUID == goods.m_uid)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Uses left of a facility item: the ride row's uses less the uses the server reported.</summary>
+        public int GetRideItemLeftTime(ulong uid, int itemId)
+        {
+            Cfgride ride = Cfgride.Get(itemId);
+            int max = ride == null ? 0 : ride.maxTimes;
+            uint used;
+            m_rideItemUses.TryGetValue(uid, out used);
+            return Math.Max(0, max - (int)used);
+        }
+
+        /// <summary>A facility may be built where no other facility stands within distance.</summary>
+        public bool CanBuildSet(int distance)
+        {
+            LocalPlayer player = GameUtil.GetLocalPlayer();
+            Scene scene = WorldState.activeScene;
+            if (player == null || scene == null) return true;
+            foreach (ulong code in NpcAndFacilities.Values)
+            {
+                Character npc = scene.Find<Character>(code);
+                if (npc != null && Vector3.Distance(npc.position, player.position) < distance)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public void RequestUseRideSet(ulong uid, bool change)
+        {
+            U2GS_Guild_FairgroundRide_Request msg = new U2GS_Guild_FairgroundRide_Request();
+            msg.m_itemUID = uid;
+            msg.m_change = change;
+            Networker.Instance.SendMessage(msg);
+        }
+
+        public void RequestDownRideSet()
+        {
+            Networker.Instance.SendMessage(new U2GS_Guild_FairgroundRideDown_Request());
+        }
+
+        /// <summary>The player left the facility: the ride screen closes.</summary>
+        public void RideSetDown()
+        {
+            rideSetInfo.Remove(LPersistentData.lpRoleId);
+            GuildFacilitiesPlayPanel.Close();
+        }
+
+        #endregion
+
+        #region guild battle
+
+        /// <summary>Asks for the sign-up list; its answer opens the guild battle screen.</summary>
+        public void OpenGuildBattleSignUpPanel()
+        {
+            if (guildBattleInfo != null)
+            {
+                GuildBattlePanel.Open(guildBattleInfo);
+            }
+            Networker.Instance.SendMessage(new U2GS_GuildBattleApply_Request());
+        }
+
+        #endregion
+
+        #region server messages
+
+        private void OnNetMessage(GS2U_OpenGuildForm msg)
+        {
+            guildID = msg.m_guildID;
+            guildName = msg.m_guildName ?? string.Empty;
+            guildLevel = msg.m_guildLevel;
+            guildTitle = msg.m_guildTitle;
+            notice = msg.m_notice ?? string.Empty;
+            memberNumber = msg.m_memberNumber;
+            maxMemberNumber = msg.m_maxMemberNumber;
+            resource = msg.m_resource;
+            liveness = msg.m_liveness;
+            denoter = msg.m_denoter;
+            fightForce = msg.m_fightForce;
+            selfContribute = msg.m_selfContribute;
+        }
+
+        private void OnNetMessage(GS2U_GuildList msg)
+        {
+            listGuildInfoCurrPage = msg.m_pageNumber;
+            listGuildInfoMaxPage = msg.m_maxPageNumber;
+        }
+
+        private void OnNetMessage(GS2U_JoinGuild_Sync msg)
+        {
+            guildID = msg.m_guildID;
+            guildName = msg.m_guildName ?? string.Empty;
+            if (guildID == 0)
+            {
+                guildTitle = 9;
+                selfContribute = 0;
+                guildExchangeInfo.Clear();
+            }
+        }
+
+        private void OnNetMessage(GS2U_Recruit msg)
+        {
+            recruitGuildInfo = msg.m_guildInfo;
+            recruitRoleID = msg.m_roleID;
+            recruitRoleName = msg.m_roleName ?? string.Empty;
+            MainPanel main = UIManager.Instance.FindUISceneByType<MainPanel>(false);
+            if (main != null && recruitGuildInfo != null)
+            {
+                main.ShowGuildRecruited(true);
+            }
+        }
+
+        private void OnNetMessage(GS2U_Guild_ExchangeAll_Sync msg)
+        {
+            guildExchangeInfo.Clear();
+            if (msg.m_list == null) return;
+            for (int i = 0; i < msg.m_list.Count; ++i)
+            {
+                GuildExchangeInfo info = new GuildExchangeInfo();
+                info.learnLevel = msg.m_list[i].m_learnLevel;
+                info.validLevel = msg.m_list[i].m_validLevel;
+                guildExchangeInfo[msg.m_list[i].m_id] = info;
+            }
+        }
+
+        private void OnNetMessage(GS2U_Guild_Exchange_Ack msg)
+        {
+            if (msg.m_result != 0) return;
+            GuildExchangeInfo info;
+            if (!guildExchangeInfo.TryGetValue(msg.m_id, out info))
+            {
+                info = new GuildExchangeInfo();
+                guildExchangeInfo.Add(msg.m_id, info);
+            }
+            info.learnLevel = msg.m_learnLevel;
+            info.validLevel = msg.m_validLevel;
+        }
+
+        private void OnNetMessage(GS2U_Guild_ShopBuy_Ack msg)
+        {
+            selfContribute = msg.m_contribute;
+        }
+
+        private void OnNetMessage(GS2U_GuildLoopTask_MyGet_Sync msg)
+        {
+            myLoopTask_Get = msg.m_info;
+        }
+
+        private void OnNetMessage(GS2U_GuildLoopTask_OpenUI_Ack msg)
+        {
+            myLoopTask_Get = msg.m_myInfo;
+            loopTask_GetList.Clear();
+            if (msg.m_list != null)
+            {
+                loopTask_GetList.AddRange(msg.m_list);
+            }
+        }
+
+        private void OnNetMessage(GS2U_GuildLoopTask_History_Ack msg)
+        {
+            loopTaskGetHistory.Clear();
+            if (msg.m_list == null) return;
+            for (int i = 0; i < msg.m_list.Count; ++i)
+            {
+                GuildLoopTaskGiveHistory2 h = msg.m_list[i];
+                loopTaskGetHistory.Add(h);
+                if (h.m_history != null)
+                {
+                    loopTaskGetNameHistory[h.m_history.m_roleID] = h.m_history.m_roleName;
+                    loopTaskGetNameHistory[h.m_history.m_tarRoleID] = h.m_history.m_tarRoleName;
+                }
+            }
+        }
+
+        private void OnNetMessage(GS2U_Guild_SnowmanPlayer_Sync msg)
+        {
+            guildSnowMaterialProcess = Math.Max(1, (int)msg.m_process);
+            guildSnowmanResorceOnPlayer = msg.m_resources == null ? null : msg.m_resources.ToArray();
+        }
+
+        private void OnNetMessage(GS2U_Guild_FairgroundRide_Sync msg)
+        {
+            if (msg.m_info == null) return;
+            if (msg.m_isDown)
+            {
+                rideSetInfo.Remove(msg.m_info.m_roleID);
+                if (msg.m_info.m_roleID == LPersistentData.lpRoleId)
+                {
+                    GuildFacilitiesPlayPanel.Close();
+                }
+            }
+            else
+            {
+                rideSetInfo[msg.m_info.m_roleID] = msg.m_info;
+                m_rideItemUses[msg.m_info.m_itemUID] = msg.m_usedTimes;
+                if (msg.m_info.m_roleID == LPersistentData.lpRoleId)
+                {
+                    GuildFacilitiesPlayPanel.Open(msg.m_info);
+                }
+            }
+        }
+
+        private void OnNetMessage(GS2U_GuildBattleApply msg)
+        {
+            guildBattleInfo = msg;
+            isBattleMatchOver = msg.m_targetGuildID > 0;
+            GuildBattlePanel.Open(msg);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,108 @@
+using System.IO;
+
+// Requests of the guild, rune-free item and daily systems that the screens ask their managers
+// for but that no first-commit file names. Their ids follow the generated MessageType list
+// (SystemRequestIds); their bodies are their public fields in declaration order.
+namespace Network.Messages
+{
+    /// <summary>Ids of the requests below, numbered after the generated MessageType values.</summary>
+    public static class SystemRequestIds
+    {
+        public const MessageType U2GS_Guild_ShopBuy_Request = (MessageType)3001;
+        public const MessageType U2GS_Guild_Exchange_Request = (MessageType)3002;
+        public const MessageType U2GS_Guild_FairgroundEnter_Request = (MessageType)3003;
+        public const MessageType U2GS_Guild_SnowmanDonate_Request = (MessageType)3004;
+        public const MessageType U2GS_Guild_FairgroundRide_Request = (MessageType)3005;
+        public const MessageType U2GS_Guild_FairgroundRideDown_Request = (MessageType)3006;
+        public const MessageType U2GS_GuildLoopTask_WantGet_Request = (MessageType)3007;
+        public const MessageType U2GS_GuildLoopTask_Give_Request = (MessageType)3008;
+        public const MessageType U2GS_GuildLoopTask_History_Request = (MessageType)3009;
+        public const MessageType U2GS_Guild_Supplicate_Request = (MessageType)3010;
+        public const MessageType U2GS_GuildBattleApply_Request = (MessageType)3011;
+    }
+
+    /// <summary>Base of the requests above: a message the client only sends.</summary>
+    public abstract class SystemRequest : BaseMessage
+    {
+    }
+
+    /// <summary>Buy count pieces of guild shop row m_shopID with contribution.</summary>
+    public class U2GS_Guild_ShopBuy_Request : SystemRequest
+    {
+        public uint m_shopID;
+        public uint m_count;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_ShopBuy_Request; }
+    }
+
+    /// <summary>Learn or raise guild skill m_id to m_level.</summary>
+    public class U2GS_Guild_Exchange_Request : SystemRequest
+    {
+        public uint m_id;
+        public uint m_level;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_Exchange_Request; }
+    }
+
+    /// <summary>Enter the territory (fairground) of guild m_guildID.</summary>
+    public class U2GS_Guild_FairgroundEnter_Request : SystemRequest
+    {
+        public ulong m_guildID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_FairgroundEnter_Request; }
+    }
+
+    /// <summary>Give the materials of stage m_process to snowman m_index (1-based).</summary>
+    public class U2GS_Guild_SnowmanDonate_Request : SystemRequest
+    {
+        public uint m_process;
+        public uint m_index;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_SnowmanDonate_Request; }
+    }
+
+    /// <summary>Use (build or ride) the facility item m_itemUID; m_change moves an already built one.</summary>
+    public class U2GS_Guild_FairgroundRide_Request : SystemRequest
+    {
+        public ulong m_itemUID;
+        public bool m_change;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_FairgroundRide_Request; }
+    }
+
+    /// <summary>Leave the facility the player rides.</summary>
+    public class U2GS_Guild_FairgroundRideDown_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_FairgroundRideDown_Request; }
+    }
+
+    /// <summary>Ask the guild for the item of loop task m_taskID.</summary>
+    public class U2GS_GuildLoopTask_WantGet_Request : SystemRequest
+    {
+        public ushort m_taskID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_GuildLoopTask_WantGet_Request; }
+    }
+
+    /// <summary>Give m_count of the wanted item to member m_roleID for wish m_id.</summary>
+    public class U2GS_GuildLoopTask_Give_Request : SystemRequest
+    {
+        public ulong m_roleID;
+        public ushort m_id;
+        public uint m_count;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_GuildLoopTask_Give_Request; }
+    }
+
+    /// <summary>Ask for the donation record.</summary>
+    public class U2GS_GuildLoopTask_History_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_GuildLoopTask_History_Request; }
+    }
+
+    /// <summary>Wish for fragments of item m_itemID from the guild.</summary>
+    public class U2GS_Guild_Supplicate_Request : SystemRequest
+    {
+        public ushort m_itemID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_Supplicate_Request; }
+    }
+
+    /// <summary>Ask for the guild battle sign-up list (answered by GS2U_GuildBattleApply).</summary>
+    public class U2GS_GuildBattleApply_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_GuildBattleApply_Request; }
+    }
+}
