@@ -297,7 +297,7 @@ namespace Guild
         }
 
         /// <summary>A snowman NPC came into view; its effect is shown at its stage.</summary>
-        public void SetSnowModel(NpcInfo npc)
+        public void SetSnowModel(LookInfoNpc npc)
         {
             Transform vfx;
             if (npc != null && snowVfxDic.TryGetValue((int)npc.m_id, out vfx) && vfx != null)
@@ -312,7 +312,7 @@ namespace Guild
             return Cfgride.GetCfgride(npcId) != null;
         }
 
-        public void SetSetNpcs(NpcInfo npc, Cfgnpc cfg)
+        public void SetSetNpcs(LookInfoNpc npc, Cfgnpc cfg)
         {
             if (npc != null && cfg != null)
             {
@@ -328,10 +328,10 @@ namespace Guild
             }
         }
 
-        /// <summary>On the guild battle map: the base NPC (30027 or 30028) of the player's side.</summary>
-        public void SetOwnerBaseNpc(NpcInfo npc)
+        /// <summary>On the guild battle map: the base NPC (30027 or 30028) named after the player's guild.</summary>
+        public void SetOwnerBaseNpc(LookInfoNpc npc)
         {
-            if (npc != null && (npc.m_id == 30027u || npc.m_id == 30028u) && npc.m_guildID == guildID)
+            if (npc != null && (npc.m_id == 30027u || npc.m_id == 30028u) && !string.IsNullOrEmpty(guildName) && npc.m_name == guildName)
             {
                 m_ownerBaseNpc = (int)npc.m_id;
             }
