@@ -381,4 +381,18 @@ namespace Network.Messages
         public bool m_isGiveLike;
         public uint m_force;
     }
+
+    /// <summary>A member of a cross-server arena team.</summary>
+    public class ArenaTeamMemberInfo : SerializeAble
+    {
+        public ulong m_roleID;
+        public ulong m_code;
+        public string m_name;
+        public int m_level;
+        public int m_career;
+        public uint m_force;
+        public uint m_arenaVal;
+        public bool m_isLeader;
+        public bool m_isPrepare;
+    }
 }
