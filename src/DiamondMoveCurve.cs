@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using EasyMath;
 
 /// <summary>
 /// Flies a copy of the diamond in two eased legs, out to a random nearby point and then on to

@@ -281,7 +281,7 @@ public class EquipTips : UIScene
         {
             // An item not found in the worn container counts as not worn. If comparison is on, the
             // worn item of the same type opens as a second tip at TopLeft.
-            GoodsInfo goods = BackpackInfoManager.Instance.GetGoodsByUID(ContainerType.Item_Location_Dress, m.equipInfo.m_uid);
+            GoodsInfoBase goods = BackpackInfoManager.Instance.GetGoodsByUID(ContainerType.Item_Location_Dress, m.equipInfo.m_uid);
             isOtter = goods == null;
             if (goods == null && isCompareOther)
             {

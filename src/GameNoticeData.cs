@@ -247,7 +247,7 @@ public class GameNoticeData : Singleton<GameNoticeData>
             // queued.
             case (sbyte)NoticeInfoType.NOTICEINFO_NORMAL://一次性播放，立即播放
                 {
-                    GCGame.GameSceneManager gm = GameSceneManager.sharedInstance;
+                    GameSceneManager gm = GameSceneManager.sharedInstance;
                     if (gm != null)
                     {
                         IGameScene currentIGameScene = gm.GetCurrentTickScene();

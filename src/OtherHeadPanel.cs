@@ -951,7 +951,7 @@ public class OtherHeadPanel : UIScene {
         {
             m_bossShow.enabled = setShow;
             string tmp_path = "Textures/UI/BossHeadUI";
-            GameData.TextureLoader.AsyncLoadTexture(tmp_path, (retObject) => {
+            TextureLoader.AsyncLoadTexture(tmp_path, (retObject) => {
                 Texture2D t2d = retObject as Texture2D;
                 if (m_bossShow != null && t2d != null)
                 {
@@ -960,7 +960,7 @@ public class OtherHeadPanel : UIScene {
                 }
                 else
                 {
-                    GameData.TextureLoader.UnloadTexture(ref t2d);
+                    TextureLoader.UnloadTexture(ref t2d);
                 }
             });
         }

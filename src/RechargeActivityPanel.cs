@@ -228,7 +228,7 @@ public class RechargeActivityPanel : UIScene
 
         // 计算剩余时间
         var player = PelnoTra.WorldState.activeScene.GetLocalPlayer();
-        var roleCreateTime = player == null ? 0 : player.props.GetBaseProp<int>(GwData.RolebaseAttribute.PriProp_RoleCreateTime);
+        var roleCreateTime = player == null ? 0 : player.props.GetBaseProp<int>(RolebaseAttribute.PriProp_RoleCreateTime);
         int cur = (int)GameTime.GetCurTime;
         // A missing player gives a creation time of 0, so delta is the whole current time and
         // _total goes far negative; the countdown then reads as ended.

@@ -461,7 +461,7 @@ public class RechargeDay : MonoBehaviour
             {
                 // A career of 0 shows the reward to every career. Otherwise only the player's own
                 // career sees it.
-                if (item.carrer == 0 || item.carrer == Global.ItemCheck.GetCareer)
+                if (item.carrer == 0 || item.carrer == ItemCheck.GetCareer)
                 {
                     GameObject obj = Res.ItemSet.SetTipsItem(list, item.id, (uint)(item.param), true, true, false);
                     if(obj == null)

@@ -104,21 +104,21 @@ public enum FriendFOT
 }
 
 /// <summary>The friend lists, as FriendsManager.RequestAllListByType numbers them.</summary>
-public enum FriendsCategory
+public static class FriendsCategory
 {
-    Friend = 0,
-    Temp = 1,
-    Black = 2,
-    Cross = 3,
+    public const byte Friend = 0;
+    public const byte Temp = 1;
+    public const byte Black = 2;
+    public const byte Cross = 3;
 }
 
 /// <summary>The friend lists, as FriendsManager.RequestAllListByType numbers them.</summary>
 public enum Friend2Type
 {
-    FriendType = FriendsCategory.Friend,
-    TempType = FriendsCategory.Temp,
-    BlackType = FriendsCategory.Black,
-    CrossType = FriendsCategory.Cross,
+    FriendType = 0,
+    TempType = 1,
+    BlackType = 2,
+    CrossType = 3,
 }
 
 /// <summary>What a furniture piece does when used (Cfgfurniture function type).</summary>
@@ -259,11 +259,11 @@ public enum ETeamOpType
     NotExist_InviteStrangers = 11,
 }
 
-/// <summary>Achievement kinds.</summary>
-public enum AchievementType
+/// <summary>Achievement kinds, as AchievementManager.GetOrdedSchedulesByType numbers them.</summary>
+public static class AchievementType
 {
-    Achievement = 0,
-    Badge = 1,
+    public const int Achievement = 1;
+    public const int Badge = 2;
 }
 
 /// <summary>Load priority of an asynchronously loaded asset.</summary>
@@ -318,12 +318,12 @@ public enum EnumTFaceType
 }
 
 /// <summary>Quality (colour) of an item frame.</summary>
-public enum GoodsMagic
+public static class GoodsMagic
 {
-    Whiteness = 1,
-    Green = 2,
-    Blue = 3,
-    Purple = 4,
-    Orange = 5,
-    Red = 6,
+    public const int Whiteness = 1;
+    public const int Green = 2;
+    public const int Blue = 3;
+    public const int Purple = 4;
+    public const int Orange = 5;
+    public const int Red = 6;
 }

@@ -384,7 +384,7 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
         // where they already stand.
         GetInstance().ClearTaskRunningData();
 
-        GSGameLogic.PelnoTra.LocalPlayer player = GameUtil.GetLocalPlayer();
+        PelnoTra.LocalPlayer player = GameUtil.GetLocalPlayer();
         PelnoTra.PlayerBT.Blackboard blackboard = PelnoTra.LPersistentData.backboard;
         if (player != null && blackboard != null && player.animation.IsPlaying("run"))
         {

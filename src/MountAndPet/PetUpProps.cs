@@ -5,7 +5,7 @@ using Common;
 using Config;
 using Database;
 using GF.ClientNetwork;
-using Goods.Extend;
+using Goods;
 using Network;
 using Network.Messages;
 using PlayerStore;

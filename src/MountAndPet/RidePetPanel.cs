@@ -747,7 +747,7 @@ namespace MountAndPet
             m_data = info;
 
             // The level label shows the player's level, not the pet's.
-            int playerNowLevel = LPersistentData.props.GetBaseProp<int>(Bs.RolebaseAttribute.Level);
+            int playerNowLevel = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
             m_level.text = playerNowLevel.ToString();
 
             m_name.text = info.Name;

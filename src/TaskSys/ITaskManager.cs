@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using TaskSys;
 
-/// <summary>What the other systems ask of the task manager.</summary>
-public interface ITaskManager
+/// <summary>What the other systems ask of the task manager (the task screens get the internal part through it too).</summary>
+public interface ITaskManager : ITaskMangerInternal
 {
+    TaskSys.eTaskState QueryTaskState(int id);
+    bool IsTaskCompleted(int taskId);
     List<Task> GetDailyTasks();
     void ClearTaskRunningData();
     void StopFindTaskTarget();
@@ -19,7 +21,7 @@ public interface ITaskManager
 }
 
 /// <summary>What the task system's own parts (tasks, executers, task screens) ask of the task manager.</summary>
-internal interface ITaskMangerInternal
+public interface ITaskMangerInternal
 {
     void AddCompletedList(Task task);
     void SubmitCompeletedTask();

@@ -4,7 +4,7 @@ namespace TaskSys
     /// <summary>
     /// Pairs a guild task with its current guild-task state.
     /// </summary>
-    class sGuildTaskState
+    public class sGuildTaskState
     {
         /// <summary>
         /// 公会任务枚举

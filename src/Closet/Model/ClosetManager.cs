@@ -511,7 +511,7 @@ namespace Closet.Model
             // For wear and remove results a value of 0 is ignored; for purchases 0 is meaningful
             // as a permanent grant.
             if (msg.m_type != 0 && msg.m_value == 0) return;
-            eFashionType type = (EquipmentDefine.eFashionType)cfg.SubType;
+            eFashionType type = (eFashionType)cfg.SubType;
 
             if (msg.m_type == 0)//购买结果
             {
