@@ -86,37 +86,6 @@ public class ComplexCurve
     }
 }
 
-/// <summary>Whether a welfare entry can be claimed now.</summary>
-public delegate bool CheckIsValid();
-
-/// <summary>
-/// Sends the client's errors and exceptions to the log: Init hooks it to the engine's log, and
-/// LogHandler writes one entry (the condition, its stack and its kind) to the client log file.
-/// </summary>
-public static class LogUploader
-{
-    private static bool s_inited;
-
-    public static void Init()
-    {
-        if (s_inited)
-        {
-            return;
-        }
-        s_inited = true;
-        Application.logMessageReceived += LogHandler;
-    }
-
-    public static void LogHandler(string condition, string stackTrace, LogType type)
-    {
-        if (type != LogType.Error && type != LogType.Exception && type != LogType.Assert)
-        {
-            return;
-        }
-        ULogFile.sharedInstance.LogError(string.Format("[{0}] {1}\n{2}", type, condition, stackTrace));
-    }
-}
-
 /// <summary>Highest refine, star and quality reached, for the wardrobe's unlock conditions.</summary>
 public static class DataUtil
 {

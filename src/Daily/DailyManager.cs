@@ -55,10 +55,10 @@ namespace Daily
             }
             m_isInit = true;
             BuildDailyInfo();
-            Cfgglobalsetup kingWar = Cfgglobalsetup.Get("kingwar_npc");
-            if (kingWar != null && !string.IsNullOrEmpty(kingWar.setpara))
+            string kingWar = Cfgglobalsetup.GetString("kingwar_npc");
+            if (!string.IsNullOrEmpty(kingWar))
             {
-                foreach (string s in kingWar.setpara.Split(','))
+                foreach (string s in kingWar.Split(','))
                 {
                     int id;
                     if (int.TryParse(s.Trim(), out id))

@@ -129,7 +129,7 @@ namespace Goods
         /// <summary>The kind of an item (Cfgitem.itemType) for its tips.</summary>
         public static string GetItemType(int itemType)
         {
-            if (itemType == (int)UICommon.ItemType.Fashion || itemType == (int)UICommon.ItemType.Fashion_Special)
+            if (itemType == (int)ItemType.Fashion || itemType == (int)ItemType.Fashion_Special)
             {
                 return TextManager.GetText_S(TextDef.fashion_string_1);
             }
@@ -156,8 +156,8 @@ namespace Goods
 
         static string GetSetting(string key)
         {
-            Cfgglobalsetup row = Cfgglobalsetup.Get(key);
-            return row == null ? null : row.setpara;
+            string text = Cfgglobalsetup.GetString(key);
+            return string.IsNullOrEmpty(text) ? null : text;
         }
 
         public static int GetInt(string key, int defaultValue)
