@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Common;
+
+/// <summary>The photo screen shown while riding a facility or dancing: a button takes the shot, another closes.</summary>
+public class CameraPanel : UIScene
+{
+    public const string ResPath = "UI/Panel/CameraPanel";
+
+    public static CameraPanel Open()
+    {
+        return SysPanelUtil.Open<CameraPanel>(ResPath);
+    }
+
+    public static void Close()
+    {
+        SysPanelUtil.Close<CameraPanel>();
+    }
+
+    protected override void OnUIResLoaded()
+    {
+        SysPanelUtil.OnClick(this, "BtnClose", Close);
+    }
+}
