@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Common;
+
+/// <summary>
+/// Shows a list of items just gained (a grid of item icons with counts); it closes on a click
+/// or, when asked, by itself after closeTime seconds.
+/// </summary>
+public class ItemShowPanel : UIScene
+{
+    public const string ResPath = "UI/Panel/ItemShowPanel";
+
+    private List<ShowItemInfo> m_items = new List<ShowItemInfo>();
+    private float m_closeAt = -1f;
+
+    public static ItemShowPanel OpenWithList(List<ShowItemInfo> items, bool autoClose = false, float closeTime = 0f, bool showTitle = true)
+    {
+        ItemShowPanel panel = SysPanelUtil.Open<ItemShowPanel>(ResPath);
+        panel.m_items = items ?? new List<ShowItemInfo>();
+        panel.m_closeAt = autoClose && closeTime > 0f ? Time.time + closeTime : -1f;
+        Transform title = panel.rootTransform == null ? null : panel.rootTransform.Find("Title");
+        if (title != null) title.gameObject.SetActive(showTitle);
+        panel.Fill();
+        return panel;
+    }
+
+    public static void Close()
+    {
+        SysPanelUtil.Close<ItemShowPanel>();
+    }
+
+    private void Fill()
+    {
+        Transform grid = rootTransform == null ? null : rootTransform.Find("Grid");
+        if (grid == null)
+        {
+            return;
+        }
+        for (int i = grid.childCount - 1; i >= 0; --i)
+        {
+            GameObject.Destroy(grid.GetChild(i).gameObject);
+        }
+        foreach (ShowItemInfo info in m_items)
+        {
+            GameObject cell = new GameObject("Item" + info.id);
+            cell.transform.parent = grid;
+            cell.transform.localScale = Vector3.one;
+            ItemSet.SetItem(cell, (int)info.id, info.num, info.isBind != 0);
+        }
+        UIGrid uiGrid = grid.GetComponent<UIGrid>();
+        if (uiGrid != null) uiGrid.Reposition();
+    }
+
+    protected override void OnUIResLoaded()
+    {
+        SysPanelUtil.OnClick(this, "Bg", Close);
+        Fill();
+    }
+
+    public override void OnUpdate()
+    {
+        if (m_closeAt > 0f && Time.time >= m_closeAt)
+        {
+            Close();
+        }
+    }
+}
