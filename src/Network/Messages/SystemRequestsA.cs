@@ -19,6 +19,7 @@ namespace Network.Messages
         public const MessageType U2GS_GuildLoopTask_History_Request = (MessageType)3009;
         public const MessageType U2GS_Guild_Supplicate_Request = (MessageType)3010;
         public const MessageType U2GS_GuildBattleApply_Request = (MessageType)3011;
+        public const MessageType U2GS_DateLink_Select_Request = (MessageType)3012;
     }
 
     /// <summary>Base of the requests above: a message the client only sends.</summary>
@@ -104,5 +105,12 @@ namespace Network.Messages
     public class U2GS_GuildBattleApply_Request : SystemRequest
     {
         public override MessageType GetId() { return SystemRequestIds.U2GS_GuildBattleApply_Request; }
+    }
+
+    /// <summary>Select gem m_index of the date link board (answered by GS2U_DateLink_Select_Ack).</summary>
+    public class U2GS_DateLink_Select_Request : SystemRequest
+    {
+        public int m_index;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_DateLink_Select_Request; }
     }
 }
