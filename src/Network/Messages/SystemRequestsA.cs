@@ -20,6 +20,7 @@ namespace Network.Messages
         public const MessageType U2GS_Guild_Supplicate_Request = (MessageType)3010;
         public const MessageType U2GS_GuildBattleApply_Request = (MessageType)3011;
         public const MessageType U2GS_DateLink_Select_Request = (MessageType)3012;
+        public const MessageType U2GS_Guild_GodBless_Request = (MessageType)3013;
     }
 
     /// <summary>Base of the requests above: a message the client only sends.</summary>
@@ -112,5 +113,11 @@ namespace Network.Messages
     {
         public int m_index;
         public override MessageType GetId() { return SystemRequestIds.U2GS_DateLink_Select_Request; }
+    }
+
+    /// <summary>Ask the guild goddess for her blessing (answered by GS2U_Guild_GodBless_Ack).</summary>
+    public class U2GS_Guild_GodBless_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_GodBless_Request; }
     }
 }
