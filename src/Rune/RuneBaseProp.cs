@@ -1,14 +1,15 @@
 using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
 
 namespace Rune
 {
     /// <summary>
-    /// A rune base property.
+    /// A property summed over runes (RuneManager.CollectBaseProps): the battle property key, its
+    /// total and whether it is a base-point (flat) value rather than a rate.
     /// </summary>
     public class RuneBaseProp
     {
+        public int m_prop;
+        public float m_value;
+        public bool m_calcType;
     }
 }
