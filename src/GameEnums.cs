@@ -206,19 +206,14 @@ public enum TGuildTitle
 }
 
 /// <summary>
-/// A monster kind; the world map keeps an icon per kind, MHBTipPanel indexes its sprites with it.
+/// A monster kind (Cfgmonster type): normal, elite, boss, or a controllable object.
 /// </summary>
 public enum MonsterType
 {
-    Monster_Normal = 0,
-    Monster_Elite,
-    Monster_Boss,
-    Monster_Panel,
-    NPC_Null,
     Normal = 0,
+    Elite = 1,
     Boss = 2,
     CONTROL = 5,
-    name_goddess,
 }
 
 /// <summary>

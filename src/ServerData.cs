@@ -1,11 +1,8 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
-
 /// <summary>
-/// Server data keys of GameSettingData.
+/// Keys of the values the server keeps for the role (GameSettingData.TryGetServerDataFromDict).
 /// </summary>
-public enum ServerData
+public enum ServerData : ushort
 {
+    cash_total = 10,
+    recharge_reseAD = 11,
 }

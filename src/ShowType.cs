@@ -1,11 +1,11 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
-
 /// <summary>
-/// Show effect kinds.
+/// A full-screen show effect that ShowEffectUIController plays in turn (task or chapter completed, level up, force change).
 /// </summary>
 public enum ShowType
 {
+    None = 0,
+    TaskCompleted,
+    ChapterCompleted,
+    LevelUp,
+    ForceChange,
 }

@@ -3,6 +3,7 @@
 //
 using System;
 using System.Collections.Generic;
+using Common;
 using Common.CommonHelper;
 using UnityEngine;
 using Network;
