@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
-using Common;
 
 /// <summary>
-/// A plain visual effect.
+/// A plain visual effect (a prefab of particles and animations) played through VFXManager.
 /// </summary>
 public class VFXffect : VFXBase
 {
