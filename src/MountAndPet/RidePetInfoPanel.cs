@@ -6,9 +6,45 @@ using Common;
 namespace MountAndPet
 {
     /// <summary>
-    /// Pet detail screen.
+    /// The detail screen of one pet (UI/Panel/MountAndPet/RidePetInfoPanel): its information page
+    /// (MAndPInfoPanel) with the attribute page, opened from the pet list and the reborn screen.
     /// </summary>
     public class RidePetInfoPanel : UIScene
     {
+        public const string ViewPath = "UI/Panel/MountAndPet/RidePetInfoPanel";
+
+        private static MAPNode s_openData;
+
+        public MAndPInfoPanel m_infoPanel;
+        public MAndPInfoPanel M_InfoPanel { get { return m_infoPanel; } }
+
+        public static RidePetInfoPanel Open(MAPNode data)
+        {
+            s_openData = data;
+            RidePetInfoPanel panel = UIManager.Instance.FindUISceneByType<RidePetInfoPanel>(false);
+            if (panel == null)
+                panel = UIManager.Instance.OpenScene<RidePetInfoPanel>(ViewPath, true, false);
+            else if (panel.m_infoPanel != null)
+                panel.m_infoPanel.UpdataUI(data);
+            return panel;
+        }
+
+        public static void Close()
+        {
+            RidePetInfoPanel panel = UIManager.Instance.FindUISceneByType<RidePetInfoPanel>(false);
+            if (panel != null)
+                UIManager.Instance.CloseScene(panel, true);
+        }
+
+        protected override void OnUIResLoaded()
+        {
+            base.OnUIResLoaded();
+            Transform info = rootTransform.Find("Anchor/InfoPanel");
+            m_infoPanel = Common.UnityUtils.RequireComponent<MAndPInfoPanel>((info == null ? rootTransform : info).gameObject);
+            m_infoPanel.UpdataUI(s_openData);
+            Transform close = rootTransform.Find("Anchor/BtnClose");
+            if (close != null)
+                UIEventListener.Get(close.gameObject).onClick = go => Close();
+        }
     }
 }
