@@ -8,12 +8,57 @@ using OperationActivity;
 using PlayerInfo_Panel;
 
 /// <summary>
-/// The main menu's functions: whether a function (TMenuType, a CfgmainMenu row) is open for the
-/// local player, and opening the screen of a function from the menu, the item source jumps and
-/// the improve-force screen.
+/// The system menu screen of the main screen (UI/Panel/MainMenuPanel, through GlobalUI): one
+/// button per main-menu function, named after its TMenuType and shown while the function is
+/// open; a click opens the function's screen and closes the menu. Its static part tells whether a
+/// function (TMenuType, a CfgmainMenu row) is open for the local player and opens the screen of a
+/// function for the menu, the item source jumps and the improve-force screen.
 /// </summary>
-public class MainMenuPanel
+public class MainMenuPanel : UIScene
 {
+    /// <summary>Parent of the function buttons (each named after its TMenuType).</summary>
+    public const string ButtonRoot = "Anchor/Grid";
+
+    protected override void OnUIResLoaded()
+    {
+        base.OnUIResLoaded();
+        Transform close = rootTransform.Find("Anchor/BtnClose");
+        if (close != null)
+            UIEventListener.Get(close.gameObject).onClick = OnClose;
+        RefreshButtons();
+    }
+
+    /// <summary>Shows the buttons of the open functions and binds their clicks.</summary>
+    public void RefreshButtons()
+    {
+        Transform root = rootTransform.Find(ButtonRoot);
+        if (root == null)
+            return;
+        for (int i = 0; i < root.childCount; i++)
+        {
+            Transform button = root.GetChild(i);
+            TMenuType type;
+            if (!Enum.TryParse(button.name, out type))
+                continue;
+            button.gameObject.SetActive(IsMenuActive(type));
+            UIEventListener.Get(button.gameObject).onClick = go =>
+            {
+                MainMenuFunc(type);
+                OnClose(go);
+            };
+        }
+        UIGrid grid = root.GetComponent<UIGrid>();
+        if (grid != null)
+            grid.Reposition();
+    }
+
+    /// <summary>Closes the menu.</summary>
+    public void OnClose(GameObject go)
+    {
+        Game.GlobalUI.sharedInstance.Remove<MainMenuPanel>();
+        UIManager.Instance.CloseScene(this, true);
+    }
+
     /// <summary>Panels the server can switch on or off.</summary>
     public enum ServerActiveID
     {

@@ -79,13 +79,13 @@ public class NewMarriageManager : Singleton<NewMarriageManager>
     /// <summary>True when the role is the local player's spouse.</summary>
     public bool IsMyCouple(ulong roleId)
     {
-        return IsMarried() && marrigaeInfo.m_id == roleId;
+        return IsMarried() && (ulong)marrigaeInfo.m_id == roleId;
     }
 
     #region ring
 
     /// <summary>The ring row of a stage and level, or null.</summary>
-    public Cfgweddingring GetRingCfg(uint stage, uint level)
+    public Cfgweddingring GetRingCfg(long stage, long level)
     {
         Cfgweddingring[] all = Cfgweddingring.GetAll();
         if (all == null)
@@ -115,7 +115,7 @@ public class NewMarriageManager : Singleton<NewMarriageManager>
     /// True when the ring is at the last level of its stage with all the stage's experience: the
     /// next raise moves it to level 1 of the next stage.
     /// </summary>
-    public bool IsRingUpStage(uint stage, uint level, uint exp)
+    public bool IsRingUpStage(long stage, long level, long exp)
     {
         if (GetRingCfg(stage, level + 1) != null)
             return false;
