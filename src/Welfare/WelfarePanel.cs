@@ -2,13 +2,73 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Common;
+using Network.Messages;
 
 namespace Welfare
 {
     /// <summary>
-    /// The old welfare screen.
+    /// The older welfare screen (UI/Panel/Welfare/WelfarePanel), still opened by the copy and
+    /// daily screens for the money tree: it opens the page of a welfare entry (as NewWelfarePanel
+    /// does) and holds the resource-update reward page (ResUpdateReward).
     /// </summary>
     public class WelfarePanel : UIScene
     {
+        public const string ViewPath = "UI/Panel/Welfare/WelfarePanel";
+
+        private static WelfareType s_openType = WelfareType.Undefine;
+
+        /// <summary>The resource-update reward page of the screen.</summary>
+        public ResUpdateReward resUpdateReward;
+        private MoneyTreePanel m_moneyTree;
+
+        public static WelfarePanel Open(WelfareType type)
+        {
+            s_openType = type;
+            WelfarePanel panel = UIManager.Instance.FindUISceneByType<WelfarePanel>(false);
+            if (panel != null)
+            {
+                panel.ShowPage(type);
+                return panel;
+            }
+            return UIManager.Instance.OpenScene<WelfarePanel>(ViewPath, true, false);
+        }
+
+        public static void Close()
+        {
+            WelfarePanel panel = UIManager.Instance.FindUISceneByType<WelfarePanel>(false);
+            if (panel != null)
+                UIManager.Instance.CloseScene(panel, true);
+        }
+
+        protected override void OnUIResLoaded()
+        {
+            base.OnUIResLoaded();
+            UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
+            resUpdateReward = Common.UnityUtils.RequireComponent<ResUpdateReward>(rootTransform.Find("Anchor/ResUpdate").gameObject);
+            ShowPage(s_openType);
+        }
+
+        protected override void OnPreDestroy()
+        {
+            if (m_moneyTree != null && !m_moneyTree.hasClosed)
+                UIManager.Instance.CloseScene(m_moneyTree, false);
+            base.OnPreDestroy();
+        }
+
+        private void ShowPage(WelfareType type)
+        {
+            if (!hasLoaded)
+                return;
+            resUpdateReward.gameObject.SetActive(type == WelfareType.ResUpdate);
+            if (type == WelfareType.MoneyTree && (m_moneyTree == null || m_moneyTree.hasClosed))
+                m_moneyTree = UIManager.Instance.OpenScene<MoneyTreePanel>("UI/Panel/Welfare/MoneyTreePanel");
+        }
+
+        /// <summary>The money tree answered: the money tree page shows it.</summary>
+        public void MoneyTreeCheckState(GS2U_MoneyTreeAck msg)
+        {
+            if (m_moneyTree != null && !m_moneyTree.hasClosed)
+                m_moneyTree.UpdatePanel(msg);
+        }
     }
 }
