@@ -270,7 +270,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Guild: Guild.MyGuildPanel.Open(); break;
             case TMenuType.Closet: Closet.UI.ClosetPanel.Open(); break;
             case TMenuType.Bussy: Bussiness.BussyPanel.Open(); break;
-            case TMenuType.RedEnvelope: RedEnvelopePanel.Open(RedEnvelopePanel.TotalPageType.RedEnvelope, RedEnvelopePanel.RedEnvelopePageType.Friend, 0); break;
+            case TMenuType.RedEnvelope: RedEnvelopePanel.Open(RedEnvelopePanel.TotalPageType.Send, RedEnvelopePanel.RedEnvelopePageType.Friend, 0); break;
             default:
                 Debug.Log("MainMenuFunc: no screen for function " + type);
                 break;
