@@ -2,13 +2,93 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Common;
+using Database;
+using Network.Messages;
 
 namespace Shop
 {
     /// <summary>
-    /// Shop item detail screen.
+    /// The purchase detail of a mall goods (UI/Panel/Shop/ShopDetailPanel): the item, its price
+    /// after the rebate, the count to buy (1 to what is left) and the total. Buying goes through
+    /// ShopManager.BuyRequest, paid in diamonds when the goods has a diamond price and in bound
+    /// diamonds otherwise, or to the caller's own buy action when one is given (the chat horn).
     /// </summary>
     public class ShopDetailPanel : UIScene
     {
+        public const string ViewPath = "UI/Panel/Shop/ShopDetailPanel";
+
+        private static MallInfo s_info;
+        private static Action<int, int> s_onBuy;
+
+        private int m_count = 1;
+        private UILabel m_countLabel;
+        private UILabel m_total;
+
+        public static ShopDetailPanel Open(MallInfo info, Action<int, int> onBuy = null)
+        {
+            s_info = info;
+            s_onBuy = onBuy;
+            ShopDetailPanel panel = UIManager.Instance.FindUISceneByType<ShopDetailPanel>(false);
+            if (panel != null)
+            {
+                panel.Show();
+                return panel;
+            }
+            return UIManager.Instance.OpenScene<ShopDetailPanel>(ViewPath, true, true);
+        }
+
+        public static void Close()
+        {
+            ShopDetailPanel panel = UIManager.Instance.FindUISceneByType<ShopDetailPanel>(false);
+            if (panel != null)
+                UIManager.Instance.CloseScene(panel, true);
+        }
+
+        /// <summary>Price of one after the rebate.</summary>
+        public static int UnitPrice(MallInfo info)
+        {
+            int price = info.m_gold > 0 ? info.m_gold : info.m_bind_gold;
+            return price * info.m_rebate / 100;
+        }
+
+        protected override void OnUIResLoaded()
+        {
+            base.OnUIResLoaded();
+            m_countLabel = rootTransform.Find("Anchor/Count").GetComponent<UILabel>();
+            m_total = rootTransform.Find("Anchor/Total").GetComponent<UILabel>();
+            UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
+            UIEventListener.Get(rootTransform.Find("Anchor/BtnAdd").gameObject).onClick = go => SetCount(m_count + 1);
+            UIEventListener.Get(rootTransform.Find("Anchor/BtnSub").gameObject).onClick = go => SetCount(m_count - 1);
+            UIEventListener.Get(rootTransform.Find("Anchor/BtnBuy").gameObject).onClick = OnClickBuy;
+            Show();
+        }
+
+        private void Show()
+        {
+            if (s_info == null)
+                return;
+            Cfgitem cfg = Cfgitem.GetFromDict((int)s_info.m_itemid);
+            rootTransform.Find("Anchor/Name").GetComponent<UILabel>().text = cfg == null ? string.Empty : cfg.name;
+            SetCount(1);
+        }
+
+        private void SetCount(int count)
+        {
+            int max = s_info == null || s_info.m_leftcount <= 0 ? 1 : s_info.m_leftcount;
+            m_count = Mathf.Clamp(count, 1, max);
+            m_countLabel.text = m_count.ToString();
+            m_total.text = s_info == null ? "0" : (UnitPrice(s_info) * m_count).ToString();
+        }
+
+        private void OnClickBuy(GameObject go)
+        {
+            if (s_info == null)
+                return;
+            if (s_onBuy != null)
+                s_onBuy((int)s_info.m_itemid, m_count);
+            else
+                Singleton<ShopManager>.Instance.BuyRequest(s_info, m_count, s_info.m_gold > 0 ? WealthType.Diamond : WealthType.BindDiamond, null);
+            Close();
+        }
     }
 }
