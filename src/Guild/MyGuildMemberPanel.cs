@@ -6,9 +6,77 @@ using Common;
 namespace Guild
 {
     /// <summary>
-    /// Guild member list screen.
+    /// The guild member screen (UI/Panel/Guild/MyGuildMemberPanel), opened on its member page (1)
+    /// or its application page (2) from the guild screen or by talking to the guild steward NPC
+    /// (NpcID). The donation page opened from it is kept in donatePanel while open.
     /// </summary>
     public class MyGuildMemberPanel : UIScene
     {
+        public const string ViewPath = "UI/Panel/Guild/MyGuildMemberPanel";
+        /// <summary>The guild steward NPC that opens this screen.</summary>
+        public static int NpcID = 5430;
+
+        public const int MemberPage = 1;
+        public const int ApplyPage = 2;
+
+        private static int s_page = MemberPage;
+
+        /// <summary>The donation page opened from this screen, while it is open.</summary>
+        public GuildDonatePanel donatePanel;
+
+        public int page { get { return s_page; } }
+
+        public static MyGuildMemberPanel Open(int page)
+        {
+            s_page = page == ApplyPage ? ApplyPage : MemberPage;
+            MyGuildMemberPanel panel = UIManager.Instance.FindUISceneByType<MyGuildMemberPanel>(false);
+            if (panel != null)
+            {
+                panel.ShowPage();
+                return panel;
+            }
+            return UIManager.Instance.OpenScene<MyGuildMemberPanel>(ViewPath, true, false);
+        }
+
+        public static void Close()
+        {
+            MyGuildMemberPanel panel = UIManager.Instance.FindUISceneByType<MyGuildMemberPanel>(false);
+            if (panel != null)
+                UIManager.Instance.CloseScene(panel, true);
+        }
+
+        /// <summary>The name of a guild title (TGuildTitle value).</summary>
+        public static string GetGuildTitle(int title)
+        {
+            switch ((TGuildTitle)title)
+            {
+                case TGuildTitle.tgPresident: return "President";
+                case TGuildTitle.tgViceChairman: return "Vice Chairman";
+                default: return "Member";
+            }
+        }
+
+        protected override void OnUIResLoaded()
+        {
+            base.OnUIResLoaded();
+            UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
+            UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Member").gameObject).onClick = go => { s_page = MemberPage; ShowPage(); };
+            UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Apply").gameObject).onClick = go => { s_page = ApplyPage; ShowPage(); };
+            ShowPage();
+        }
+
+        private void ShowPage()
+        {
+            rootTransform.Find("Anchor/MemberPage").gameObject.SetActive(s_page == MemberPage);
+            rootTransform.Find("Anchor/ApplyPage").gameObject.SetActive(s_page == ApplyPage);
+        }
+
+        protected override void OnPreDestroy()
+        {
+            if (donatePanel != null && !donatePanel.hasClosed)
+                UIManager.Instance.CloseScene(donatePanel, false);
+            donatePanel = null;
+            base.OnPreDestroy();
+        }
     }
 }
