@@ -1,10 +1,10 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Common;
 
 /// <summary>
-/// Shows one NPC talking.
+/// The single-NPC talk show of copies (UI/Panel/NpcShowOnePanel, through GlobalUI); the copy
+/// progress screen hides itself while it is open.
 /// </summary>
 public class NpcShowOnePanel : UIScene
 {
