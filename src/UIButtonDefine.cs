@@ -1,11 +1,11 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
-using Common;
 
 /// <summary>
-/// Marks a button that plays a click sound.
+/// Marks a button that plays a click sound: type is the sound (EventSound.SoundEvents; the UI
+/// sound row is type + 1).
 /// </summary>
 public class UIButtonDefine : MonoBehaviour
 {
+    public EventSound.SoundEvents type = EventSound.SoundEvents.Click_Effect;
 }

@@ -6,13 +6,11 @@ using PelnoTra;
 
 /// <summary>
 /// The VIP screen (UI/Panel/Vip/VipPanel): the player's VIP level and the recharge needed for
-/// the next one; its detail button opens the level privileges (VipDetailPanel) and its recharge
-/// button the recharge screen.
+/// the next one; its recharge button opens the recharge screen.
 /// </summary>
 public class VipPanel : UIScene
 {
     public const string ViewPath = "UI/Panel/Vip/VipPanel";
-    public const string DetailPath = "UI/Panel/Vip/VipDetailPanel";
 
     public static VipPanel Open()
     {
@@ -26,7 +24,6 @@ public class VipPanel : UIScene
     {
         base.OnUIResLoaded();
         UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => CloseSelf();
-        UIEventListener.Get(rootTransform.Find("Anchor/BtnDetail").gameObject).onClick = go => UIManager.Instance.OpenScene<VipDetailPanel>(DetailPath, true, false);
         UIEventListener.Get(rootTransform.Find("Anchor/BtnRecharge").gameObject).onClick = go =>
         {
             CloseSelf();
