@@ -1,11 +1,10 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
-using Common;
 
 /// <summary>
-/// Rank page attribute.
+/// The attribute page of a ranked player in the rank screen (its third-level panel is named
+/// after this type).
 /// </summary>
-public class RPAttribute
+public class RPAttribute : MonoBehaviour
 {
 }

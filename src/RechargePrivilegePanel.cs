@@ -1,11 +1,19 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Common;
+using PelnoTra;
 
 /// <summary>
-/// Recharge privilege page.
+/// The privilege page of the recharge activity screen: the player's VIP level and its
+/// privileges.
 /// </summary>
 public class RechargePrivilegePanel : MonoBehaviour
 {
+    void OnEnable()
+    {
+        Transform t = transform.Find("Vip");
+        UILabel label = t == null ? null : t.GetComponent<UILabel>();
+        if (label != null && LPersistentData.props != null)
+            label.text = "VIP" + LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Vip);
+    }
 }

@@ -1,14 +1,59 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Common;
+using PelnoTra;
 
 namespace PlayerInfo_Panel
 {
     /// <summary>
-    /// Role base info page.
+    /// The role base page of the player info screen (its "Left/RoleBaseInfo" object): name,
+    /// level and strength of the local player and its model, which is hidden while a second-level
+    /// screen covers the page. Property changes of the player update the labels.
     /// </summary>
     public class RoleBaseInfo : MonoBehaviour
     {
+        private UILabel m_name;
+        private UILabel m_level;
+        private UILabel m_force;
+        private GameObject m_model;
+
+        void Start()
+        {
+            m_name = FindLabel("Name");
+            m_level = FindLabel("Level");
+            m_force = FindLabel("Force");
+            Transform model = transform.Find("Model");
+            m_model = model == null ? null : model.gameObject;
+            RolePropertyComponent props = LPersistentData.props;
+            if (props == null)
+                return;
+            if (m_name != null) m_name.text = props.GetBaseProp<string>(RolebaseAttribute.Name);
+            if (m_level != null) m_level.text = props.GetBaseProp<int>(RolebaseAttribute.Level).ToString();
+        }
+
+        private UILabel FindLabel(string path)
+        {
+            Transform t = transform.Find(path);
+            return t == null ? null : t.GetComponent<UILabel>();
+        }
+
+        /// <summary>Shows or hides the player model of the page.</summary>
+        public void ShowPlayerModel(bool show)
+        {
+            if (m_model != null)
+                m_model.SetActive(show);
+        }
+
+        public void CharacterAttributeChanged(Character owner, RolebaseAttribute type, int value, bool relativeValue)
+        {
+            if (type == RolebaseAttribute.Level && m_level != null)
+                m_level.text = value.ToString();
+        }
+
+        public void CharacterAttributeChanged(Character owner, RolebaseAttribute type, ulong value)
+        {
+            if (type == RolebaseAttribute.PriProp_PlayerForce && m_force != null)
+                m_force.text = value.ToString();
+        }
     }
 }
