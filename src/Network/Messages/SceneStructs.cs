@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace Network.Messages
 {
-    /// <summary>An amount of one kind of money (see WealthType).</summary>
-    public class MoneyInit : SerializeAble
-    {
-        public int m_moneyType;
-        public long m_value;
-    }
 
     /// <summary>One buff on a character: instance id, buff id and seconds left.</summary>
     public class BuffBaseInfo : SerializeAble
