@@ -7,15 +7,27 @@ namespace Network.Messages
 {
     public class CopyMapStatHurt : SerializeAble
     {
+        public uint m_petHurt;
+
+        public uint m_playerHurt;
+
+        public ulong m_roleID;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_petHurt);
+            MessageSerializer.Write_UInt32(writer, m_playerHurt);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petHurt = MessageSerializer.Read_UInt32(reader);
+            m_playerHurt = MessageSerializer.Read_UInt32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
