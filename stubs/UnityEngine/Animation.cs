@@ -174,6 +174,10 @@ namespace UnityEngine
 			return true;
 		}
 
+		/// <summary>Nothing blends here: the clip plays at once.</summary>
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+
 		/// <summary>Nothing blends here: the queued clip plays at once.</summary>
 		public AnimationState CrossFadeQueued(string animation) { Play(animation); return State(animation); }
 

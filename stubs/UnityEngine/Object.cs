@@ -10,12 +10,12 @@ namespace UnityEngine
 		static int s_nextId = 1;
 		internal int m_instanceId = s_nextId++;
 		internal bool m_destroyed;
-		string m_name = "";
+		string m_objectName = "";
 
 		public virtual string name
 		{
-			get { return m_name; }
-			set { m_name = value ?? ""; }
+			get { return m_objectName; }
+			set { m_objectName = value ?? ""; }
 		}
 
 		internal Object ShallowCopy()

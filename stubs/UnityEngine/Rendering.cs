@@ -24,7 +24,7 @@ namespace UnityEngine
 
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
-		internal Material sharedMaterial
+		public Material sharedMaterial
 		{
 			get { return m_materials.Length > 0 ? m_materials[0] : null; }
 			set { if (m_materials.Length == 0) m_materials = new Material[1]; m_materials[0] = value; }
