@@ -185,6 +185,27 @@ public class SpawnPool : MonoBehaviour
 		Debug.LogError(string.Format("SpawnPool {0}: {1} has not been spawned by this pool.", poolName, instance.name));
 	}
 
+	/// <summary>
+	/// Drops the prefab pools that have no spawned instance (destroying their despawned ones and
+	/// forgetting their prefabs), except those whose prefab name is in keep (this copy's addition).
+	/// </summary>
+	public void TrimUnusedPools(IEnumerable<string> keep = null)
+	{
+		if (_lockCount > 0) return;
+		HashSet<string> kept = keep != null ? new HashSet<string>(keep) : null;
+		for (int i = _prefabPools.Count - 1; i >= 0; --i)
+		{
+			PrefabPool pp = _prefabPools[i];
+			if (pp._spawned.Count > 0) continue;
+			if (kept != null && pp._prefabName != null && kept.Contains(pp._prefabName)) continue;
+			for (int j = 0; j < pp._despawned.Count; ++j)
+				if (pp._despawned[j] != null) Object.Destroy(pp._despawned[j].gameObject);
+			pp._despawned.Clear();
+			_prefabPools.RemoveAt(i);
+			if (pp._prefabName != null) prefabs.Remove(pp._prefabName);
+		}
+	}
+
 	public bool IsSpawned(Transform instance)
 	{
 		for (int i = 0; i < _prefabPools.Count; ++i)
