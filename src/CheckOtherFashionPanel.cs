@@ -4,6 +4,7 @@ using System;
 using Common;
 using EquipmentDefine;
 using Fashion;
+using Network.Messages;
 
 /// <summary>
 /// Screen that shows the inspected player's outfit sets, read from the role and fashion data cached

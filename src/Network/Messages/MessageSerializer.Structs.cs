@@ -206,14 +206,6 @@ namespace Network.Messages
         public static void Write_FurniTruePlayerInfo(BinaryWriter writer, FurniTruePlayerInfo value) { Write_Struct(writer, value); }
         public static List<FurniTruePlayerInfo> ReadList_FurniTruePlayerInfo(BinaryReader reader) { return ReadList_Struct<FurniTruePlayerInfo>(reader); }
         public static void WriteList_FurniTruePlayerInfo(BinaryWriter writer, List<FurniTruePlayerInfo> list) { WriteList_Struct(writer, list); }
-        public static GS2U_AttackResultEx Read_GS2U_AttackResultEx(BinaryReader reader) { return Read_Struct<GS2U_AttackResultEx>(reader); }
-        public static void Write_GS2U_AttackResultEx(BinaryWriter writer, GS2U_AttackResultEx value) { Write_Struct(writer, value); }
-        public static List<GS2U_AttackResultEx> ReadList_GS2U_AttackResultEx(BinaryReader reader) { return ReadList_Struct<GS2U_AttackResultEx>(reader); }
-        public static void WriteList_GS2U_AttackResultEx(BinaryWriter writer, List<GS2U_AttackResultEx> list) { WriteList_Struct(writer, list); }
-        public static GS2U_AttackResultHandled Read_GS2U_AttackResultHandled(BinaryReader reader) { return Read_Struct<GS2U_AttackResultHandled>(reader); }
-        public static void Write_GS2U_AttackResultHandled(BinaryWriter writer, GS2U_AttackResultHandled value) { Write_Struct(writer, value); }
-        public static List<GS2U_AttackResultHandled> ReadList_GS2U_AttackResultHandled(BinaryReader reader) { return ReadList_Struct<GS2U_AttackResultHandled>(reader); }
-        public static void WriteList_GS2U_AttackResultHandled(BinaryWriter writer, List<GS2U_AttackResultHandled> list) { WriteList_Struct(writer, list); }
         public static GainCoinInfo Read_GainCoinInfo(BinaryReader reader) { return Read_Struct<GainCoinInfo>(reader); }
         public static void Write_GainCoinInfo(BinaryWriter writer, GainCoinInfo value) { Write_Struct(writer, value); }
         public static List<GainCoinInfo> ReadList_GainCoinInfo(BinaryReader reader) { return ReadList_Struct<GainCoinInfo>(reader); }

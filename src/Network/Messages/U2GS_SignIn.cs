@@ -5,25 +5,31 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class GS2U_AttackResultEx : SerializeAble
+    public class U2GS_SignIn : BaseMessage
     {
-        public int excuted;
+        public const MessageType ID = MessageType.MSG_U2GS_SignIn;
 
-        public GS2U_AttackResultHandled result;
+        public static BaseMessage Create(BinaryReader s)
+        {
+            U2GS_SignIn ret = new U2GS_SignIn();
+            ret.Deserialize(s);
+            return ret;
+        }
+
+        public override MessageType GetId()
+        {
+            return MessageType.MSG_U2GS_SignIn;
+        }
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, excuted);
-            MessageSerializer.Write_GS2U_AttackResultHandled(writer, result);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            excuted = MessageSerializer.Read_Int32(reader);
-            result = MessageSerializer.Read_GS2U_AttackResultHandled(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
