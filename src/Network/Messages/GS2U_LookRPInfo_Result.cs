@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public List<EquipItemInfo> m_equips = new List<EquipItemInfo>();
 
-        public List<int> m_fashionList = new List<int>();
+        public List<uint> m_fashionList = new List<uint>();
 
         public int m_head;
 
@@ -58,7 +58,7 @@ namespace Network.Messages
             MessageSerializer.WriteList_EquipRefineLevel(writer, m_equipRefines);
             MessageSerializer.WriteList_EquipStarLevel(writer, m_equipStar);
             MessageSerializer.WriteList_EquipItemInfo(writer, m_equips);
-            MessageSerializer.WriteList_Int32(writer, m_fashionList);
+            MessageSerializer.WriteList_UInt32(writer, m_fashionList);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_Int32(writer, m_playerKillValue);
@@ -79,7 +79,7 @@ namespace Network.Messages
             m_equipRefines = MessageSerializer.ReadList_EquipRefineLevel(reader);
             m_equipStar = MessageSerializer.ReadList_EquipStarLevel(reader);
             m_equips = MessageSerializer.ReadList_EquipItemInfo(reader);
-            m_fashionList = MessageSerializer.ReadList_Int32(reader);
+            m_fashionList = MessageSerializer.ReadList_UInt32(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_playerKillValue = MessageSerializer.Read_Int32(reader);

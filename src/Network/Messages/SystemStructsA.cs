@@ -114,7 +114,7 @@ namespace Network.Messages
         public ulong m_tarRoleID;
         public string m_roleName;
         public string m_tarRoleName;
-        public uint m_itemID;
+        public int m_itemID;
         public uint m_itemNum;
         public uint m_time;
     }
@@ -162,8 +162,8 @@ namespace Network.Messages
     /// <summary>An item that can be bought for resources.</summary>
     public class ExchangeResource : SerializeAble
     {
-        public int m_id;
-        public int m_itemID;
+        public uint m_id;
+        public uint m_itemID;
         public int m_limit;
         public uint m_playerLevel;
         public List<PayItemOfExchange> m_payItem = new List<PayItemOfExchange>();
