@@ -17,7 +17,7 @@ namespace Database
 			Task = 3,
 		}
 
-		/// <summary>One unlock condition of a copy (m_lstCopySubCondition: [cond, param, difficulty]).</summary>
+		/// <summary>One unlock condition of a copy (unlock_condition: [cond, param, difficulty]).</summary>
 		public class Condition
 		{
 			public TCondition m_cond;
@@ -48,6 +48,7 @@ namespace Database
 
 		private static Dictionary<int, CopyData> s_copies;
 		private static Dictionary<int, List<CopyData>> s_groups;
+		private static Cfgmapsetting[] s_source;
 
 		/// <summary>The copies by subtype (copy kind), each list in table order.</summary>
 		public static Dictionary<int, List<CopyData>> CopyGroup
@@ -59,7 +60,7 @@ namespace Database
 			}
 		}
 
-		/// <summary>Builds the copy lookups from Cfgmapsetting (again, after a reload).</summary>
+		/// <summary>Builds the copy lookups from Cfgmapsetting (again, forgetting the best scores).</summary>
 		public static void InitCopyConfig()
 		{
 			s_copies = null;
@@ -68,11 +69,13 @@ namespace Database
 
 		private static void Init()
 		{
-			if (s_copies != null)
+			Cfgmapsetting[] all = Cfgmapsetting.GetAll();
+			// Built again when the map table was loaded again (a new row array).
+			if (s_copies != null && s_source == all)
 				return;
+			s_source = all;
 			s_copies = new Dictionary<int, CopyData>();
 			s_groups = new Dictionary<int, List<CopyData>>();
-			Cfgmapsetting[] all = Cfgmapsetting.GetAll();
 			if (all == null)
 				return;
 			for (int i = 0; i < all.Length; i++)
@@ -82,11 +85,11 @@ namespace Database
 					continue;
 				CopyData data = new CopyData();
 				data.m_map = map;
-				if (map.m_lstCopySubCondition != null)
+				if (map.unlock_condition != null)
 				{
-					for (int j = 0; j < map.m_lstCopySubCondition.Length; j++)
+					for (int j = 0; j < map.unlock_condition.Length; j++)
 					{
-						int[] c = map.m_lstCopySubCondition[j];
+						int[] c = map.unlock_condition[j];
 						if (c.Length < 2)
 							continue;
 						Condition cond = new Condition();

@@ -71,6 +71,15 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
+		/// <summary>Sends a message (e.g. "OnApplicationPause", true) to every MonoBehaviour of the
+		/// active scene that has it, as the player does for application events.</summary>
+		public static void SendToAll(string methodName, object value)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (!mb.m_destroyed && !mb.m_gameObject.m_isAsset && mb.m_gameObject.activeInHierarchy)
+					MessageCalls.Send(mb, methodName, value, true);
+		}
+
 		/// <summary>Runs frames until cond() is true or maxFrames have run; returns cond().</summary>
 		public static bool RunUntil(Func<bool> cond, int maxFrames)
 		{
@@ -182,19 +191,19 @@ namespace UnityEngine
 		{
 			if (mb.m_awoken) return;
 			mb.m_awoken = true;
-			Messages.Call(mb, "Awake");
+			MessageCalls.Call(mb, "Awake");
 		}
 
 		static void Enable(MonoBehaviour mb)
 		{
 			mb.m_enableCalled = true;
-			Messages.Call(mb, "OnEnable");
+			MessageCalls.Call(mb, "OnEnable");
 		}
 
 		static void Disable(MonoBehaviour mb)
 		{
 			mb.m_enableCalled = false;
-			Messages.Call(mb, "OnDisable");
+			MessageCalls.Call(mb, "OnDisable");
 		}
 
 		// go has just become active in the hierarchy: Awake/OnEnable through its active subtree
@@ -264,7 +273,7 @@ namespace UnityEngine
 			if ((object)mb != null)
 			{
 				if (mb.m_enableCalled) Disable(mb);
-				if (mb.m_awoken && !mb.m_destroyed) Messages.Call(mb, "OnDestroy");
+				if (mb.m_awoken && !mb.m_destroyed) MessageCalls.Call(mb, "OnDestroy");
 				StopCoroutines(mb, co => true);
 				CancelInvoke(mb, null);
 				s_needCompact = true;
@@ -343,12 +352,6 @@ namespace UnityEngine
 					co.m_until = Time.time + ((WaitForSeconds)y).m_Seconds;
 					return;
 				}
-				if (y is WaitForSecondsRealtime)
-				{
-					co.m_kind = Coroutine.WaitKind.Realtime;
-					co.m_until = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)y).waitTime;
-					return;
-				}
 				if (y is WaitForEndOfFrame) { co.m_kind = Coroutine.WaitKind.EndOfFrame; return; }
 				if (y is WaitForFixedUpdate) { co.m_kind = Coroutine.WaitKind.Fixed; return; }
 				Coroutine other = y as Coroutine;
@@ -408,8 +411,6 @@ namespace UnityEngine
 						ready = phase == Coroutine.WaitKind.NextFrame && Time.s_frameCount > co.m_waitFrame; break;
 					case Coroutine.WaitKind.Seconds:
 						ready = phase == Coroutine.WaitKind.NextFrame && Time.s_frameCount > co.m_waitFrame && Time.time >= co.m_until; break;
-					case Coroutine.WaitKind.Realtime:
-						ready = phase == Coroutine.WaitKind.NextFrame && Time.s_frameCount > co.m_waitFrame && Time.realtimeSinceStartup >= co.m_until; break;
 					case Coroutine.WaitKind.Custom:
 						ready = phase == Coroutine.WaitKind.NextFrame && !StillWaiting(co.m_waitObject); break;
 					case Coroutine.WaitKind.EndOfFrame:
@@ -455,7 +456,7 @@ namespace UnityEngine
 				if (i.repeat > 0f) i.time += i.repeat;
 				else s_invokes.Remove(i);
 				if (!i.owner.m_gameObject.activeInHierarchy && i.repeat > 0f) continue;
-				Messages.Call(i.owner, i.method);
+				MessageCalls.Call(i.owner, i.method);
 			}
 		}
 
@@ -464,10 +465,19 @@ namespace UnityEngine
 
 		internal static void RequestSceneLoad(string name) { s_pendingScene = name; }
 
+		static int s_mainThread = -1;
+
+		// the thread that runs the frames (or, before the first frame, any thread)
+		internal static bool OnMainThread
+		{
+			get { return s_mainThread < 0 || s_mainThread == System.Threading.Thread.CurrentThread.ManagedThreadId; }
+		}
+
 		/// <summary>Runs one frame: FixedUpdate, Start, Update, coroutines and Invokes, LateUpdate,
 		/// end-of-frame coroutines, the destroy queue and a pending scene load.</summary>
 		public static void RunFrame()
 		{
+			s_mainThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
 			Time.Advance(FixedStep);
 
 			CallAll("FixedUpdate", true);
@@ -478,7 +488,7 @@ namespace UnityEngine
 				MonoBehaviour mb = s_behaviours[i];
 				if (mb.m_started || mb.m_destroyed || !mb.m_awoken || !mb.isActiveAndEnabled || mb.m_gameObject.m_isAsset) continue;
 				mb.m_started = true;
-				object r = Messages.Call(mb, "Start");
+				object r = MessageCalls.Call(mb, "Start");
 				IEnumerator e = r as IEnumerator;
 				if (e != null && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) StartCoroutine(mb, e, "Start");
 			}
@@ -506,7 +516,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in all)
 			{
 				if (mb.m_destroyed || (startedOnly && !mb.m_started) || !mb.isActiveAndEnabled || mb.m_gameObject.m_isAsset) continue;
-				Messages.Call(mb, message);
+				MessageCalls.Call(mb, message);
 			}
 		}
 
@@ -524,6 +534,21 @@ namespace UnityEngine
 			s_needCompact = false;
 			s_behaviours.RemoveAll(b => b.m_destroyed);
 			s_gameObjects.RemoveAll(g => g.m_destroyed);
+		}
+
+		/// <summary>Destroys every object (DontDestroyOnLoad ones too), stops every coroutine and
+		/// Invoke and drops pending destroys and scene loads: a fresh scene (for tests).</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in Roots()) DestroyNow(go);
+			foreach (Coroutine co in s_coroutines.ToArray()) co.m_done = true;
+			s_coroutines.Clear();
+			s_invokes.Clear();
+			s_destroyQueue.Clear();
+			s_pendingScene = null;
+			s_needCompact = true;
+			Compact();
+			QuitRequested = false;
 		}
 
 		// clears the scene (objects not kept by DontDestroyOnLoad) for a scene load
