@@ -8,7 +8,8 @@ namespace Network
     /// Keeps the game-server connection alive and measures its round trip: while initialized and
     /// connected, Update sends U2GS_HeartBeat every Interval seconds carrying the client's clock,
     /// and the server's GS2U_HeartBeatAck echoes it back; latency is the last round trip in
-    /// milliseconds (0 while unknown).
+    /// milliseconds (0 while unknown). Sig.Net's HeartBeatSent and HeartBeatReceived tell the
+    /// rest of the game (SimpleNetDelay) about each beat.
     /// </summary>
     public class Heartbeater
     {
@@ -63,7 +64,10 @@ namespace Network
                 s_lastSentMs = now;
                 U2GS_HeartBeat msg = new U2GS_HeartBeat();
                 msg.m_clientTime = (ulong)now;
-                Networker.Instance.SendMessage(msg);
+                if (Networker.Instance.SendMessage(msg))
+                {
+                    Game.Sig.Net.emit_HeartBeatSent();
+                }
             }
         }
 
@@ -99,6 +103,7 @@ namespace Network
                     latency = 1;
                 }
             }
+            Game.Sig.Net.emit_HeartBeatReceived();
         }
     }
 }

@@ -17,7 +17,8 @@ namespace Network
     /// MessageFactory.Create and hands each message to the handlers NetMessageReg registered for
     /// its id, or to defaultHandler when there are none. AddSkipFrame pauses that dispatch for a
     /// number of Updates (messages wait in the queue), ClearSkipFrame resumes it. Status changes
-    /// (Connected, ConnectFailed, Disconnected) reach onStateChanged from Update too.
+    /// (Connected, ConnectFailed, Disconnected) reach onStateChanged from Update too, and
+    /// Sig.NetCondition's NetConditionChanged after it.
     /// </summary>
     public class Networker
     {
@@ -365,6 +366,7 @@ namespace Network
             {
                 handlers(state);
             }
+            Game.Sig.NetCondition.emit_NetConditionChanged(state);
         }
 
         private void EnsureFactory()

@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class BlockStatusChange : SerializeAble
     {
-        public int m_blockName;
+        public string m_blockName = string.Empty;
 
         public int m_blockStatus;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_blockName);
+            MessageSerializer.Write_String(writer, m_blockName);
             MessageSerializer.Write_Int32(writer, m_blockStatus);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_blockName = MessageSerializer.Read_Int32(reader);
+            m_blockName = MessageSerializer.Read_String(reader);
             m_blockStatus = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AnswerQuestion;
 
+        public int m_index;
+
+        public uint m_questionID;
+
+        public ulong m_second;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AnswerQuestion ret = new GS2U_AnswerQuestion();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.Write_UInt32(writer, m_questionID);
+            MessageSerializer.Write_UInt64(writer, m_second);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_index = MessageSerializer.Read_Int32(reader);
+            m_questionID = MessageSerializer.Read_UInt32(reader);
+            m_second = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

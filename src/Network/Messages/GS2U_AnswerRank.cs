@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AnswerRank;
 
+        public List<ActivityAnswerRankData> m_rankList = new List<ActivityAnswerRankData>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AnswerRank ret = new GS2U_AnswerRank();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_ActivityAnswerRankData(writer, m_rankList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_rankList = MessageSerializer.ReadList_ActivityAnswerRankData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

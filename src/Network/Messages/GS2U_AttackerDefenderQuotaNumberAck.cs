@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AttackerDefenderQuotaNumberAck;
 
+        public int m_acctackerQuotaNum;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AttackerDefenderQuotaNumberAck ret = new GS2U_AttackerDefenderQuotaNumberAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_acctackerQuotaNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_acctackerQuotaNum = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,11 +9,11 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BattleLearnResult;
 
-        public int m_code;
+        public ulong m_code;
 
         public int m_result;
 
-        public int m_targetCode;
+        public ulong m_targetCode;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -30,18 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_result);
-            MessageSerializer.Write_Int32(writer, m_targetCode);
+            MessageSerializer.Write_UInt64(writer, m_targetCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_result = MessageSerializer.Read_Int32(reader);
-            m_targetCode = MessageSerializer.Read_Int32(reader);
+            m_targetCode = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

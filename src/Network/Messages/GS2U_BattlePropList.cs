@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public List<BattleProp> m_battleProp = new List<BattleProp>();
 
-        public int m_code;
+        public ulong m_code;
 
         public ushort m_id;
 
@@ -31,7 +31,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.WriteList_BattleProp(writer, m_battleProp);
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_UInt16(writer, m_id);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -40,7 +40,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_battleProp = MessageSerializer.ReadList_BattleProp(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_id = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

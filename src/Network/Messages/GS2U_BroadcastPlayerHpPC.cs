@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BroadcastPlayerHpPC;
 
-        public int m_code;
+        public ulong m_code;
 
         public int m_hpPC;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_hpPC);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_hpPC = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BroadcastPlayerRevive;
 
-        public int m_code;
+        public ulong m_code;
 
         public int m_hpPC;
 
@@ -32,7 +32,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_hpPC);
             MessageSerializer.Write_Single(writer, m_x);
             MessageSerializer.Write_Single(writer, m_y);
@@ -42,7 +42,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_hpPC = MessageSerializer.Read_Int32(reader);
             m_x = MessageSerializer.Read_Single(reader);
             m_y = MessageSerializer.Read_Single(reader);

@@ -13,9 +13,9 @@ namespace Network.Messages
 
         public ulong m_buffUID;
 
-        public int m_code;
+        public ulong m_code;
 
-        public float m_damageHp;
+        public int m_damageHp;
 
         public byte m_hp_per;
 
@@ -41,8 +41,8 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_buffID);
             MessageSerializer.Write_UInt64(writer, m_buffUID);
-            MessageSerializer.Write_Int32(writer, m_code);
-            MessageSerializer.Write_Single(writer, m_damageHp);
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_damageHp);
             MessageSerializer.Write_Byte(writer, m_hp_per);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -52,8 +52,8 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_buffID = MessageSerializer.Read_UInt32(reader);
             m_buffUID = MessageSerializer.Read_UInt64(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
-            m_damageHp = MessageSerializer.Read_Single(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_damageHp = MessageSerializer.Read_Int32(reader);
             m_hp_per = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

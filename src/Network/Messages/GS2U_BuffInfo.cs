@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public ulong m_buffUID;
 
-        public int m_code;
+        public ulong m_code;
 
         public int m_endTime;
 
@@ -47,7 +47,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_buffID);
             MessageSerializer.Write_UInt64(writer, m_buffUID);
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_endTime);
             MessageSerializer.Write_Int32(writer, m_flag);
             MessageSerializer.Write_UInt32(writer, m_level);
@@ -61,7 +61,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_buffID = MessageSerializer.Read_UInt32(reader);
             m_buffUID = MessageSerializer.Read_UInt64(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_endTime = MessageSerializer.Read_Int32(reader);
             m_flag = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_UInt32(reader);

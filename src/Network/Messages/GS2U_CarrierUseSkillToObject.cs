@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CarrierUseSkillToObject;
 
-        public int m_userCode;
+        public ulong m_userCode;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,14 +31,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_userCode);
+            MessageSerializer.Write_UInt64(writer, m_userCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_userCode = MessageSerializer.Read_Int32(reader);
+            m_userCode = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_camp;
 
-        public int m_code;
+        public ulong m_code;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_camp);
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_camp = MessageSerializer.Read_Int32(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ClearFightObject;
 
-        public List<int> m_objs = new List<int>();
+        public List<ulong> m_objs = new List<ulong>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_objs);
+            MessageSerializer.WriteList_UInt64(writer, m_objs);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_objs = MessageSerializer.ReadList_Int32(reader);
+            m_objs = MessageSerializer.ReadList_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DashTo;
 
-        public int m_code;
+        public ulong m_code;
 
         public float m_posX;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Single(writer, m_posX);
             MessageSerializer.Write_Single(writer, m_posY);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_posX = MessageSerializer.Read_Single(reader);
             m_posY = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DateLink_Link_Sync;
 
+        public List<int> m_gemList = new List<int>();
+
+        public int m_score;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DateLink_Link_Sync ret = new GS2U_DateLink_Link_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_gemList);
+            MessageSerializer.Write_Int32(writer, m_score);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_gemList = MessageSerializer.ReadList_Int32(reader);
+            m_score = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DateLink_ResetGem_Sync;
 
+        public List<int> m_gemList = new List<int>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DateLink_ResetGem_Sync ret = new GS2U_DateLink_ResetGem_Sync();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_gemList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_gemList = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DateLink_Welcome_Sync;
 
+        public List<int> m_gemList = new List<int>();
+
+        public int m_time;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DateLink_Welcome_Sync ret = new GS2U_DateLink_Welcome_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_gemList);
+            MessageSerializer.Write_Int32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_gemList = MessageSerializer.ReadList_Int32(reader);
+            m_time = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

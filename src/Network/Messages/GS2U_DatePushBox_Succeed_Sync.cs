@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DatePushBox_Succeed_Sync;
 
-        public int m_code;
+        public ulong m_code;
 
         public bool m_isDelete;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Boolean(writer, m_isDelete);
             MessageSerializer.Write_Int32(writer, m_score);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_isDelete = MessageSerializer.Read_Boolean(reader);
             m_score = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DeletePet;
 
-        public ushort m_petID;
+        public int m_petID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt16(writer, m_petID);
+            MessageSerializer.Write_Int32(writer, m_petID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_petID = MessageSerializer.Read_UInt16(reader);
+            m_petID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

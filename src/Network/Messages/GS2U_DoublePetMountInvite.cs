@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_srcName;
 
-        public int m_srcRoleID;
+        public ulong m_srcRoleID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_petID);
             MessageSerializer.Write_Int32(writer, m_srcName);
-            MessageSerializer.Write_Int32(writer, m_srcRoleID);
+            MessageSerializer.Write_UInt64(writer, m_srcRoleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_petID = MessageSerializer.Read_Int32(reader);
             m_srcName = MessageSerializer.Read_Int32(reader);
-            m_srcRoleID = MessageSerializer.Read_Int32(reader);
+            m_srcRoleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

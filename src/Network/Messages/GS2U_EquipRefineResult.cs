@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ushort m_bless;
 
-        public int m_code;
+        public ulong m_code;
 
         public byte m_level;
 
@@ -33,7 +33,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_bless);
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Byte(writer, m_level);
             MessageSerializer.Write_Byte(writer, m_type);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -43,7 +43,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_bless = MessageSerializer.Read_UInt16(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_level = MessageSerializer.Read_Byte(reader);
             m_type = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_EveryDayGetPower_Sync;
 
-        public int m_isGetSuc;
+        public bool m_isGetSuc;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_isGetSuc);
+            MessageSerializer.Write_Boolean(writer, m_isGetSuc);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_isGetSuc = MessageSerializer.Read_Int32(reader);
+            m_isGetSuc = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FashionRoomLevelUp;
 
-        public int m_roomLevel;
+        public uint m_roomLevel;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_roomLevel);
+            MessageSerializer.Write_UInt32(writer, m_roomLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_roomLevel = MessageSerializer.Read_Int32(reader);
+            m_roomLevel = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ForceDeadNow;
 
-        public int m_deadActorCode;
+        public ulong m_deadActorCode;
 
         public string m_killerName = string.Empty;
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_deadActorCode);
+            MessageSerializer.Write_UInt64(writer, m_deadActorCode);
             MessageSerializer.Write_String(writer, m_killerName);
             MessageSerializer.Write_Int32(writer, m_monsterID);
             MessageSerializer.Write_Int32(writer, m_serverstringsID);
@@ -47,7 +47,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_deadActorCode = MessageSerializer.Read_Int32(reader);
+            m_deadActorCode = MessageSerializer.Read_UInt64(reader);
             m_killerName = MessageSerializer.Read_String(reader);
             m_monsterID = MessageSerializer.Read_Int32(reader);
             m_serverstringsID = MessageSerializer.Read_Int32(reader);

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2ApplicantReset_Sync;
 
-        public List<int> m_listInfo = new List<int>();
+        public List<Friend2InfoBase> m_listInfo = new List<Friend2InfoBase>();
 
         public byte m_page;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_listInfo);
+            MessageSerializer.WriteList_Friend2InfoBase(writer, m_listInfo);
             MessageSerializer.Write_Byte(writer, m_page);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_listInfo = MessageSerializer.ReadList_Int32(reader);
+            m_listInfo = MessageSerializer.ReadList_Friend2InfoBase(reader);
             m_page = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

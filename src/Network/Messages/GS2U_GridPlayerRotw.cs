@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GridPlayerRotw;
 
-        public List<int> m_codes = new List<int>();
+        public List<ulong> m_codes = new List<ulong>();
 
         public float m_rotw;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_codes);
+            MessageSerializer.WriteList_UInt64(writer, m_codes);
             MessageSerializer.Write_Single(writer, m_rotw);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_codes = MessageSerializer.ReadList_Int32(reader);
+            m_codes = MessageSerializer.ReadList_UInt64(reader);
             m_rotw = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

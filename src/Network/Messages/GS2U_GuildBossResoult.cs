@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildBossResoult;
 
+        public int m_hurt;
+
+        public int m_rank;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GuildBossResoult ret = new GS2U_GuildBossResoult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_hurt);
+            MessageSerializer.Write_Int32(writer, m_rank);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_hurt = MessageSerializer.Read_Int32(reader);
+            m_rank = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildList;
 
+        public uint m_maxPageNumber;
+
+        public uint m_pageNumber;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GuildList ret = new GS2U_GuildList();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_maxPageNumber);
+            MessageSerializer.Write_UInt32(writer, m_pageNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_maxPageNumber = MessageSerializer.Read_UInt32(reader);
+            m_pageNumber = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

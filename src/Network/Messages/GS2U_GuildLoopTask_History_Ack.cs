@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildLoopTask_History_Ack;
 
+        public List<GuildLoopTaskGiveHistory2> m_list = new List<GuildLoopTaskGiveHistory2>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GuildLoopTask_History_Ack ret = new GS2U_GuildLoopTask_History_Ack();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GuildLoopTaskGiveHistory2(writer, m_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_list = MessageSerializer.ReadList_GuildLoopTaskGiveHistory2(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

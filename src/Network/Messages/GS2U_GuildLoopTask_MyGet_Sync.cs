@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildLoopTask_MyGet_Sync;
 
+        public GuildLoopTask_Get m_info;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GuildLoopTask_MyGet_Sync ret = new GS2U_GuildLoopTask_MyGet_Sync();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_GuildLoopTask_Get(writer, m_info);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info = MessageSerializer.Read_GuildLoopTask_Get(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildLoopTask_OpenUI_Ack;
 
+        public List<GuildLoopTask_Get> m_list = new List<GuildLoopTask_Get>();
+
+        public GuildLoopTask_Get m_myInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_GuildLoopTask_OpenUI_Ack ret = new GS2U_GuildLoopTask_OpenUI_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GuildLoopTask_Get(writer, m_list);
+            MessageSerializer.Write_GuildLoopTask_Get(writer, m_myInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_list = MessageSerializer.ReadList_GuildLoopTask_Get(reader);
+            m_myInfo = MessageSerializer.Read_GuildLoopTask_Get(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

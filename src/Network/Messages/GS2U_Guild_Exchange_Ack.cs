@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Guild_Exchange_Ack;
 
+        public uint m_id;
+
+        public uint m_learnLevel;
+
+        public int m_result;
+
+        public uint m_validLevel;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Guild_Exchange_Ack ret = new GS2U_Guild_Exchange_Ack();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_id);
+            MessageSerializer.Write_UInt32(writer, m_learnLevel);
+            MessageSerializer.Write_Int32(writer, m_result);
+            MessageSerializer.Write_UInt32(writer, m_validLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_id = MessageSerializer.Read_UInt32(reader);
+            m_learnLevel = MessageSerializer.Read_UInt32(reader);
+            m_result = MessageSerializer.Read_Int32(reader);
+            m_validLevel = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Guild_FairgroundRide_Sync;
 
+        public RidePlayerInfo m_info;
+
+        public bool m_isDown;
+
+        public uint m_usedTimes;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Guild_FairgroundRide_Sync ret = new GS2U_Guild_FairgroundRide_Sync();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_RidePlayerInfo(writer, m_info);
+            MessageSerializer.Write_Boolean(writer, m_isDown);
+            MessageSerializer.Write_UInt32(writer, m_usedTimes);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info = MessageSerializer.Read_RidePlayerInfo(reader);
+            m_isDown = MessageSerializer.Read_Boolean(reader);
+            m_usedTimes = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Guild_SnowmanPlayer_Sync;
 
+        public int m_process;
+
+        public List<int> m_resources = new List<int>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Guild_SnowmanPlayer_Sync ret = new GS2U_Guild_SnowmanPlayer_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_process);
+            MessageSerializer.WriteList_Int32(writer, m_resources);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_process = MessageSerializer.Read_Int32(reader);
+            m_resources = MessageSerializer.ReadList_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

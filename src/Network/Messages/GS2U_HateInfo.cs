@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_HateInfo;
 
-        public int m_code;
+        public ulong m_code;
 
-        public int m_hateCode;
+        public ulong m_hateCode;
 
         public int m_opreate;
 
@@ -30,8 +30,8 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_hateCode);
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_hateCode);
             MessageSerializer.Write_Int32(writer, m_opreate);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -39,8 +39,8 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
-            m_hateCode = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_hateCode = MessageSerializer.Read_UInt64(reader);
             m_opreate = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_IdentityLike_Sync;
 
-        public int m_tarRoleID;
+        public ulong m_tarRoleID;
 
         public int m_valueNew;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_tarRoleID);
+            MessageSerializer.Write_UInt64(writer, m_tarRoleID);
             MessageSerializer.Write_Int32(writer, m_valueNew);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_tarRoleID = MessageSerializer.Read_Int32(reader);
+            m_tarRoleID = MessageSerializer.Read_UInt64(reader);
             m_valueNew = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_career;
 
-        public int m_id;
+        public ulong m_id;
 
         public byte m_idi_age;
 
@@ -57,7 +57,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_career);
-            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_UInt64(writer, m_id);
             MessageSerializer.Write_Byte(writer, m_idi_age);
             MessageSerializer.Write_Byte(writer, m_idi_birthday);
             MessageSerializer.Write_Byte(writer, m_idi_birthmonth);
@@ -79,7 +79,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_career = MessageSerializer.Read_Int32(reader);
-            m_id = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt64(reader);
             m_idi_age = MessageSerializer.Read_Byte(reader);
             m_idi_birthday = MessageSerializer.Read_Byte(reader);
             m_idi_birthmonth = MessageSerializer.Read_Byte(reader);

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InitWildBossInfo;
 
+        public List<WildBossInfo> m_bossInfoList = new List<WildBossInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_InitWildBossInfo ret = new GS2U_InitWildBossInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_WildBossInfo(writer, m_bossInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_bossInfoList = MessageSerializer.ReadList_WildBossInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_JoinGuild_Sync;
 
+        public ulong m_guildID;
+
+        public string m_guildName = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_JoinGuild_Sync ret = new GS2U_JoinGuild_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_guildID);
+            MessageSerializer.Write_String(writer, m_guildName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_guildID = MessageSerializer.Read_UInt64(reader);
+            m_guildName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -27,7 +27,7 @@ namespace Network.Messages
 
         public int m_race;
 
-        public int m_roleID;
+        public ulong m_roleID;
 
         public int m_sex;
 
@@ -57,7 +57,7 @@ namespace Network.Messages
             MessageSerializer.Write_Single(writer, m_killNumOrHurt);
             MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_race);
-            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             MessageSerializer.Write_Int32(writer, m_sex);
             MessageSerializer.Write_Int32(writer, m_wingLevel);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -75,7 +75,7 @@ namespace Network.Messages
             m_killNumOrHurt = MessageSerializer.Read_Single(reader);
             m_name = MessageSerializer.Read_String(reader);
             m_race = MessageSerializer.Read_Int32(reader);
-            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
             m_wingLevel = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

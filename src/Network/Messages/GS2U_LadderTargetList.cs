@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LadderTargetList;
 
+        public SelfBattleInfo m_selfInfo;
+
+        public List<LadderTargetInfo> m_targetList = new List<LadderTargetInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LadderTargetList ret = new GS2U_LadderTargetList();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_SelfBattleInfo(writer, m_selfInfo);
+            MessageSerializer.WriteList_LadderTargetInfo(writer, m_targetList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_selfInfo = MessageSerializer.Read_SelfBattleInfo(reader);
+            m_targetList = MessageSerializer.ReadList_LadderTargetInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,15 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MarriageBaseInfo_Sync;
 
-        public int m_id;
+        public byte m_closeness;
+
+        public ulong m_id;
+
+        public string m_name = string.Empty;
+
+        public int m_sex;
+
+        public uint m_weddingDay;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_id);
+            MessageSerializer.Write_Byte(writer, m_closeness);
+            MessageSerializer.Write_UInt64(writer, m_id);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.Write_UInt32(writer, m_weddingDay);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_id = MessageSerializer.Read_Int32(reader);
+            m_closeness = MessageSerializer.Read_Byte(reader);
+            m_id = MessageSerializer.Read_UInt64(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_weddingDay = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

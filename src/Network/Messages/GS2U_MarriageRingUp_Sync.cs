@@ -11,9 +11,9 @@ namespace Network.Messages
 
         public int m_expNew;
 
-        public int m_lvNew;
+        public long m_lvNew;
 
-        public int m_topNew;
+        public long m_topNew;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,8 +31,8 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_expNew);
-            MessageSerializer.Write_Int32(writer, m_lvNew);
-            MessageSerializer.Write_Int32(writer, m_topNew);
+            MessageSerializer.Write_Int64(writer, m_lvNew);
+            MessageSerializer.Write_Int64(writer, m_topNew);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -40,8 +40,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_expNew = MessageSerializer.Read_Int32(reader);
-            m_lvNew = MessageSerializer.Read_Int32(reader);
-            m_topNew = MessageSerializer.Read_Int32(reader);
+            m_lvNew = MessageSerializer.Read_Int64(reader);
+            m_topNew = MessageSerializer.Read_Int64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MarriageSkillUp_Ack;
 
+        public byte m_closeness;
+
+        public SkillInfoForMarraige m_skill;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MarriageSkillUp_Ack ret = new GS2U_MarriageSkillUp_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_closeness);
+            MessageSerializer.Write_SkillInfoForMarraige(writer, m_skill);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_closeness = MessageSerializer.Read_Byte(reader);
+            m_skill = MessageSerializer.Read_SkillInfoForMarraige(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

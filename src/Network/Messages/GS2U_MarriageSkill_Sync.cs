@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MarriageSkill_Sync;
 
+        public List<SkillInfoForMarraige> m_skillList = new List<SkillInfoForMarraige>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MarriageSkill_Sync ret = new GS2U_MarriageSkill_Sync();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_SkillInfoForMarraige(writer, m_skillList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_skillList = MessageSerializer.ReadList_SkillInfoForMarraige(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,11 +9,11 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MoneyTreeAck;
 
-        public int m_boxMoney;
+        public uint m_boxMoney;
 
         public int m_rate;
 
-        public int m_totalMoney;
+        public uint m_totalMoney;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -30,18 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_boxMoney);
+            MessageSerializer.Write_UInt32(writer, m_boxMoney);
             MessageSerializer.Write_Int32(writer, m_rate);
-            MessageSerializer.Write_Int32(writer, m_totalMoney);
+            MessageSerializer.Write_UInt32(writer, m_totalMoney);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_boxMoney = MessageSerializer.Read_Int32(reader);
+            m_boxMoney = MessageSerializer.Read_UInt32(reader);
             m_rate = MessageSerializer.Read_Int32(reader);
-            m_totalMoney = MessageSerializer.Read_Int32(reader);
+            m_totalMoney = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

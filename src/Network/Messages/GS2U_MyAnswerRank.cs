@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MyAnswerRank;
 
+        public ActivityAnswerRankData m_myRank;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MyAnswerRank ret = new GS2U_MyAnswerRank();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_ActivityAnswerRankData(writer, m_myRank);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_myRank = MessageSerializer.Read_ActivityAnswerRankData(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public string m_name = string.Empty;
 
-        public int m_targetCode;
+        public ulong m_targetCode;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Boolean(writer, m_isTeam);
             MessageSerializer.Write_String(writer, m_name);
-            MessageSerializer.Write_Int32(writer, m_targetCode);
+            MessageSerializer.Write_UInt64(writer, m_targetCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_isTeam = MessageSerializer.Read_Boolean(reader);
             m_name = MessageSerializer.Read_String(reader);
-            m_targetCode = MessageSerializer.Read_Int32(reader);
+            m_targetCode = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_NpcMomentMove;
 
-        public int m_npcCode;
+        public ulong m_npcCode;
 
         public float m_tX;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_npcCode);
+            MessageSerializer.Write_UInt64(writer, m_npcCode);
             MessageSerializer.Write_Single(writer, m_tX);
             MessageSerializer.Write_Single(writer, m_tY);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -39,7 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_npcCode = MessageSerializer.Read_Int32(reader);
+            m_npcCode = MessageSerializer.Read_UInt64(reader);
             m_tX = MessageSerializer.Read_Single(reader);
             m_tY = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);

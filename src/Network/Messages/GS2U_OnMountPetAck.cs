@@ -9,11 +9,11 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_OnMountPetAck;
 
-        public int m_guestCode;
+        public ulong m_guestCode;
 
-        public int m_ownerCode;
+        public ulong m_ownerCode;
 
-        public int m_petCode;
+        public ulong m_petCode;
 
         public int m_petId;
 
@@ -32,9 +32,9 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_guestCode);
-            MessageSerializer.Write_Int32(writer, m_ownerCode);
-            MessageSerializer.Write_Int32(writer, m_petCode);
+            MessageSerializer.Write_UInt64(writer, m_guestCode);
+            MessageSerializer.Write_UInt64(writer, m_ownerCode);
+            MessageSerializer.Write_UInt64(writer, m_petCode);
             MessageSerializer.Write_Int32(writer, m_petId);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -42,9 +42,9 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_guestCode = MessageSerializer.Read_Int32(reader);
-            m_ownerCode = MessageSerializer.Read_Int32(reader);
-            m_petCode = MessageSerializer.Read_Int32(reader);
+            m_guestCode = MessageSerializer.Read_UInt64(reader);
+            m_ownerCode = MessageSerializer.Read_UInt64(reader);
+            m_petCode = MessageSerializer.Read_UInt64(reader);
             m_petId = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -11,15 +11,27 @@ namespace Network.Messages
 
         public int m_denoter;
 
+        public uint m_fightForce;
+
+        public ulong m_guildID;
+
+        public int m_guildLevel;
+
         public string m_guildName = string.Empty;
 
-        public int m_liveness;
+        public int m_guildTitle;
+
+        public uint m_liveness;
+
+        public int m_maxMemberNumber;
 
         public int m_memberNumber;
 
         public string m_notice = string.Empty;
 
-        public int m_resource;
+        public ulong m_resource;
+
+        public ulong m_selfContribute;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -37,11 +49,17 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_denoter);
+            MessageSerializer.Write_UInt32(writer, m_fightForce);
+            MessageSerializer.Write_UInt64(writer, m_guildID);
+            MessageSerializer.Write_Int32(writer, m_guildLevel);
             MessageSerializer.Write_String(writer, m_guildName);
-            MessageSerializer.Write_Int32(writer, m_liveness);
+            MessageSerializer.Write_Int32(writer, m_guildTitle);
+            MessageSerializer.Write_UInt32(writer, m_liveness);
+            MessageSerializer.Write_Int32(writer, m_maxMemberNumber);
             MessageSerializer.Write_Int32(writer, m_memberNumber);
             MessageSerializer.Write_String(writer, m_notice);
-            MessageSerializer.Write_Int32(writer, m_resource);
+            MessageSerializer.Write_UInt64(writer, m_resource);
+            MessageSerializer.Write_UInt64(writer, m_selfContribute);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -49,11 +67,17 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_denoter = MessageSerializer.Read_Int32(reader);
+            m_fightForce = MessageSerializer.Read_UInt32(reader);
+            m_guildID = MessageSerializer.Read_UInt64(reader);
+            m_guildLevel = MessageSerializer.Read_Int32(reader);
             m_guildName = MessageSerializer.Read_String(reader);
-            m_liveness = MessageSerializer.Read_Int32(reader);
+            m_guildTitle = MessageSerializer.Read_Int32(reader);
+            m_liveness = MessageSerializer.Read_UInt32(reader);
+            m_maxMemberNumber = MessageSerializer.Read_Int32(reader);
             m_memberNumber = MessageSerializer.Read_Int32(reader);
             m_notice = MessageSerializer.Read_String(reader);
-            m_resource = MessageSerializer.Read_Int32(reader);
+            m_resource = MessageSerializer.Read_UInt64(reader);
+            m_selfContribute = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerAnswer;
 
+        public string m_answers = string.Empty;
+
+        public string m_audio = string.Empty;
+
+        public float m_duration;
+
+        public bool m_isVoice;
+
+        public int m_roleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PlayerAnswer ret = new GS2U_PlayerAnswer();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_answers);
+            MessageSerializer.Write_String(writer, m_audio);
+            MessageSerializer.Write_Single(writer, m_duration);
+            MessageSerializer.Write_Boolean(writer, m_isVoice);
+            MessageSerializer.Write_Int32(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_answers = MessageSerializer.Read_String(reader);
+            m_audio = MessageSerializer.Read_String(reader);
+            m_duration = MessageSerializer.Read_Single(reader);
+            m_isVoice = MessageSerializer.Read_Boolean(reader);
+            m_roleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_type;
 
-        public uint m_wealth;
+        public byte m_wealth;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_reason);
             MessageSerializer.Write_Int32(writer, m_type);
-            MessageSerializer.Write_UInt32(writer, m_wealth);
+            MessageSerializer.Write_Byte(writer, m_wealth);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_reason = MessageSerializer.Read_UInt16(reader);
             m_type = MessageSerializer.Read_Int32(reader);
-            m_wealth = MessageSerializer.Read_UInt32(reader);
+            m_wealth = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

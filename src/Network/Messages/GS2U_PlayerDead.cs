@@ -9,7 +9,17 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerDead;
 
-        public int m_code;
+        public ulong m_code;
+
+        public List<MoneyInit> m_lostMoney = new List<MoneyInit>();
+
+        public int m_moneyType;
+
+        public uint m_normalReviveCDTime;
+
+        public int m_revivaType;
+
+        public uint m_value;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +36,24 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.WriteList_MoneyInit(writer, m_lostMoney);
+            MessageSerializer.Write_Int32(writer, m_moneyType);
+            MessageSerializer.Write_UInt32(writer, m_normalReviveCDTime);
+            MessageSerializer.Write_Int32(writer, m_revivaType);
+            MessageSerializer.Write_UInt32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_lostMoney = MessageSerializer.ReadList_MoneyInit(reader);
+            m_moneyType = MessageSerializer.Read_Int32(reader);
+            m_normalReviveCDTime = MessageSerializer.Read_UInt32(reader);
+            m_revivaType = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_addPercent;
 
-        public int m_code;
+        public ulong m_code;
 
         public int m_curExp;
 
@@ -38,7 +38,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_addExp);
             MessageSerializer.Write_Int32(writer, m_addPercent);
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_curExp);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_Int32(writer, m_maxExp);
@@ -50,7 +50,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_addExp = MessageSerializer.Read_Int32(reader);
             m_addPercent = MessageSerializer.Read_Int32(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_curExp = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_maxExp = MessageSerializer.Read_Int32(reader);

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_curPower;
 
-        public int m_maxHp;
+        public float m_maxHp;
 
         public float m_x;
 
@@ -36,7 +36,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Single(writer, m_curHp);
             MessageSerializer.Write_Int32(writer, m_curPower);
-            MessageSerializer.Write_Int32(writer, m_maxHp);
+            MessageSerializer.Write_Single(writer, m_maxHp);
             MessageSerializer.Write_Single(writer, m_x);
             MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -47,7 +47,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_curHp = MessageSerializer.Read_Single(reader);
             m_curPower = MessageSerializer.Read_Int32(reader);
-            m_maxHp = MessageSerializer.Read_Int32(reader);
+            m_maxHp = MessageSerializer.Read_Single(reader);
             m_x = MessageSerializer.Read_Single(reader);
             m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);

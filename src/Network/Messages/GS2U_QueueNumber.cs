@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueueNumber;
 
+        public bool m_isIMApply;
+
+        public int m_queueNumber;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueueNumber ret = new GS2U_QueueNumber();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isIMApply);
+            MessageSerializer.Write_Int32(writer, m_queueNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isIMApply = MessageSerializer.Read_Boolean(reader);
+            m_queueNumber = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Recruit;
 
+        public GuildInfo m_guildInfo;
+
+        public ulong m_roleID;
+
+        public string m_roleName = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Recruit ret = new GS2U_Recruit();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_GuildInfo(writer, m_guildInfo);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_String(writer, m_roleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_guildInfo = MessageSerializer.Read_GuildInfo(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,16 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RespChatVoice;
 
+        public byte m_count;
+
+        public List<byte> m_data = new List<byte>();
+
+        public int m_index;
+
+        public uint m_key;
+
+        public ulong m_playerID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RespChatVoice ret = new GS2U_RespChatVoice();
@@ -24,12 +34,22 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Byte(writer, m_count);
+            MessageSerializer.WriteList_Byte(writer, m_data);
+            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.Write_UInt32(writer, m_key);
+            MessageSerializer.Write_UInt64(writer, m_playerID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_count = MessageSerializer.Read_Byte(reader);
+            m_data = MessageSerializer.ReadList_Byte(reader);
+            m_index = MessageSerializer.Read_Int32(reader);
+            m_key = MessageSerializer.Read_UInt32(reader);
+            m_playerID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

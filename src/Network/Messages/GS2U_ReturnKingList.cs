@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ReturnKingList;
 
+        public List<KingRole> m_kingList = new List<KingRole>();
+
+        public int m_worshipCount;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ReturnKingList ret = new GS2U_ReturnKingList();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_KingRole(writer, m_kingList);
+            MessageSerializer.Write_Int32(writer, m_worshipCount);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_kingList = MessageSerializer.ReadList_KingRole(reader);
+            m_worshipCount = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RuneEmbedOffAck;
 
+        public List<RuneInfo> m_runeList = new List<RuneInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RuneEmbedOffAck ret = new GS2U_RuneEmbedOffAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_RuneInfo(writer, m_runeList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_runeList = MessageSerializer.ReadList_RuneInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

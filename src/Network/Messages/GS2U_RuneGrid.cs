@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RuneGrid;
 
+        public int m_petGridCurr;
+
+        public int m_petGridMax;
+
+        public int m_playerGridCurr;
+
+        public int m_playerGridMax;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RuneGrid ret = new GS2U_RuneGrid();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_petGridCurr);
+            MessageSerializer.Write_Int32(writer, m_petGridMax);
+            MessageSerializer.Write_Int32(writer, m_playerGridCurr);
+            MessageSerializer.Write_Int32(writer, m_playerGridMax);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_petGridCurr = MessageSerializer.Read_Int32(reader);
+            m_petGridMax = MessageSerializer.Read_Int32(reader);
+            m_playerGridCurr = MessageSerializer.Read_Int32(reader);
+            m_playerGridMax = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RuneMeltAck;
 
+        public List<ulong> m_deleteUIDs = new List<ulong>();
+
+        public List<RuneInfo> m_runeList = new List<RuneInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RuneMeltAck ret = new GS2U_RuneMeltAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt64(writer, m_deleteUIDs);
+            MessageSerializer.WriteList_RuneInfo(writer, m_runeList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_deleteUIDs = MessageSerializer.ReadList_UInt64(reader);
+            m_runeList = MessageSerializer.ReadList_RuneInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

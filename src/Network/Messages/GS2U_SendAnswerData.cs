@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SendAnswerData;
 
+        public ulong m_questionTime;
+
+        public ulong m_roomID;
+
+        public int m_state;
+
+        public ulong m_waitTime;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SendAnswerData ret = new GS2U_SendAnswerData();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_questionTime);
+            MessageSerializer.Write_UInt64(writer, m_roomID);
+            MessageSerializer.Write_Int32(writer, m_state);
+            MessageSerializer.Write_UInt64(writer, m_waitTime);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_questionTime = MessageSerializer.Read_UInt64(reader);
+            m_roomID = MessageSerializer.Read_UInt64(reader);
+            m_state = MessageSerializer.Read_Int32(reader);
+            m_waitTime = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

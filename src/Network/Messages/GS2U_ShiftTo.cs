@@ -9,11 +9,11 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ShiftTo;
 
-        public int m_code;
+        public ulong m_code;
 
-        public int m_posX;
+        public float m_posX;
 
-        public int m_posY;
+        public float m_posY;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -30,18 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_posX);
-            MessageSerializer.Write_Int32(writer, m_posY);
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Single(writer, m_posX);
+            MessageSerializer.Write_Single(writer, m_posY);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
-            m_posX = MessageSerializer.Read_Int32(reader);
-            m_posY = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_posX = MessageSerializer.Read_Single(reader);
+            m_posY = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public ulong m_targetCode;
 
-        public int m_userCode;
+        public ulong m_userCode;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -32,7 +32,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_skillId);
             MessageSerializer.Write_UInt64(writer, m_targetCode);
-            MessageSerializer.Write_Int32(writer, m_userCode);
+            MessageSerializer.Write_UInt64(writer, m_userCode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,7 +41,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_skillId = MessageSerializer.Read_UInt32(reader);
             m_targetCode = MessageSerializer.Read_UInt64(reader);
-            m_userCode = MessageSerializer.Read_Int32(reader);
+            m_userCode = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

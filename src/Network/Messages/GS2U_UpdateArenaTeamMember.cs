@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_UpdateArenaTeamMember;
 
+        public bool m_isMatch;
+
+        public List<ArenaTeamMemberInfo> m_members = new List<ArenaTeamMemberInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_UpdateArenaTeamMember ret = new GS2U_UpdateArenaTeamMember();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isMatch);
+            MessageSerializer.WriteList_ArenaTeamMemberInfo(writer, m_members);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isMatch = MessageSerializer.Read_Boolean(reader);
+            m_members = MessageSerializer.ReadList_ArenaTeamMemberInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

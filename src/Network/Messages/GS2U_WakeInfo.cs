@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_WakeInfo;
 
+        public WakeInfo m_wakeInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_WakeInfo ret = new GS2U_WakeInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_WakeInfo(writer, m_wakeInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_wakeInfo = MessageSerializer.Read_WakeInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

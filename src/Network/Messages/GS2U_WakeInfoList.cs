@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_WakeInfoList;
 
+        public List<WakeInfo> m_wakeInfoList = new List<WakeInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_WakeInfoList ret = new GS2U_WakeInfoList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_WakeInfo(writer, m_wakeInfoList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_wakeInfoList = MessageSerializer.ReadList_WakeInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_WingRise;
 
+        public int m_exp;
+
+        public int m_level;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_WingRise ret = new GS2U_WingRise();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_exp);
+            MessageSerializer.Write_Int32(writer, m_level);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_exp = MessageSerializer.Read_Int32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_action_point_info;
 
-        public int m_lastUpdateUtcTime;
+        public ulong m_lastUpdateUtcTime;
 
         public int m_value;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_lastUpdateUtcTime);
+            MessageSerializer.Write_UInt64(writer, m_lastUpdateUtcTime);
             MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_lastUpdateUtcTime = MessageSerializer.Read_Int32(reader);
+            m_lastUpdateUtcTime = MessageSerializer.Read_UInt64(reader);
             m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

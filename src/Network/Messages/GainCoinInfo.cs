@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_coinType;
 
-        public int m_value;
+        public uint m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_coinType);
-            MessageSerializer.Write_Int32(writer, m_value);
+            MessageSerializer.Write_UInt32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_coinType = MessageSerializer.Read_Int32(reader);
-            m_value = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_itemID;
 
-        public int m_itemNum;
+        public uint m_itemNum;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_itemID);
-            MessageSerializer.Write_Int32(writer, m_itemNum);
+            MessageSerializer.Write_UInt32(writer, m_itemNum);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_itemID = MessageSerializer.Read_Int32(reader);
-            m_itemNum = MessageSerializer.Read_Int32(reader);
+            m_itemNum = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

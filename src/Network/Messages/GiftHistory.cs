@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ushort m_itemID;
 
-        public int m_tarRoleID;
+        public ulong m_tarRoleID;
 
         public uint m_time;
 
@@ -20,7 +20,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt16(writer, m_itemCount);
             MessageSerializer.Write_UInt16(writer, m_itemID);
-            MessageSerializer.Write_Int32(writer, m_tarRoleID);
+            MessageSerializer.Write_UInt64(writer, m_tarRoleID);
             MessageSerializer.Write_UInt32(writer, m_time);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -30,7 +30,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_itemCount = MessageSerializer.Read_UInt16(reader);
             m_itemID = MessageSerializer.Read_UInt16(reader);
-            m_tarRoleID = MessageSerializer.Read_Int32(reader);
+            m_tarRoleID = MessageSerializer.Read_UInt64(reader);
             m_time = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

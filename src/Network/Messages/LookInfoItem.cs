@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_quality;
 
-        public uint m_sortid;
+        public long m_sortid;
 
         public byte m_type;
 
@@ -24,7 +24,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_itemid);
             MessageSerializer.Write_Int32(writer, m_quality);
-            MessageSerializer.Write_UInt32(writer, m_sortid);
+            MessageSerializer.Write_Int64(writer, m_sortid);
             MessageSerializer.Write_Byte(writer, m_type);
             MessageSerializer.Write_Int32(writer, m_useLevel);
             MessageSerializer.Write_UInt32(writer, m_value);
@@ -36,7 +36,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_itemid = MessageSerializer.Read_Int32(reader);
             m_quality = MessageSerializer.Read_Int32(reader);
-            m_sortid = MessageSerializer.Read_UInt32(reader);
+            m_sortid = MessageSerializer.Read_Int64(reader);
             m_type = MessageSerializer.Read_Byte(reader);
             m_useLevel = MessageSerializer.Read_Int32(reader);
             m_value = MessageSerializer.Read_UInt32(reader);

@@ -15,11 +15,11 @@ namespace Network.Messages
 
         public int m_type;
 
-        public int m_usercode;
+        public ulong m_usercode;
 
-        public int m_x;
+        public float m_x;
 
-        public int m_y;
+        public float m_y;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -28,9 +28,9 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_type);
-            MessageSerializer.Write_Int32(writer, m_usercode);
-            MessageSerializer.Write_Int32(writer, m_x);
-            MessageSerializer.Write_Int32(writer, m_y);
+            MessageSerializer.Write_UInt64(writer, m_usercode);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -41,9 +41,9 @@ namespace Network.Messages
             m_id = MessageSerializer.Read_Int32(reader);
             m_name = MessageSerializer.Read_String(reader);
             m_type = MessageSerializer.Read_Int32(reader);
-            m_usercode = MessageSerializer.Read_Int32(reader);
-            m_x = MessageSerializer.Read_Int32(reader);
-            m_y = MessageSerializer.Read_Int32(reader);
+            m_usercode = MessageSerializer.Read_UInt64(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -42,6 +42,10 @@ namespace Network.Messages
         public static void Write_AngelInvestmentData(BinaryWriter writer, AngelInvestmentData value) { Write_Struct(writer, value); }
         public static List<AngelInvestmentData> ReadList_AngelInvestmentData(BinaryReader reader) { return ReadList_Struct<AngelInvestmentData>(reader); }
         public static void WriteList_AngelInvestmentData(BinaryWriter writer, List<AngelInvestmentData> list) { WriteList_Struct(writer, list); }
+        public static ArenaTeamMemberInfo Read_ArenaTeamMemberInfo(BinaryReader reader) { return Read_Struct<ArenaTeamMemberInfo>(reader); }
+        public static void Write_ArenaTeamMemberInfo(BinaryWriter writer, ArenaTeamMemberInfo value) { Write_Struct(writer, value); }
+        public static List<ArenaTeamMemberInfo> ReadList_ArenaTeamMemberInfo(BinaryReader reader) { return ReadList_Struct<ArenaTeamMemberInfo>(reader); }
+        public static void WriteList_ArenaTeamMemberInfo(BinaryWriter writer, List<ArenaTeamMemberInfo> list) { WriteList_Struct(writer, list); }
         public static AttackResultList Read_AttackResultList(BinaryReader reader) { return Read_Struct<AttackResultList>(reader); }
         public static void Write_AttackResultList(BinaryWriter writer, AttackResultList value) { Write_Struct(writer, value); }
         public static List<AttackResultList> ReadList_AttackResultList(BinaryReader reader) { return ReadList_Struct<AttackResultList>(reader); }
@@ -78,6 +82,10 @@ namespace Network.Messages
         public static void Write_BossRankInfo(BinaryWriter writer, BossRankInfo value) { Write_Struct(writer, value); }
         public static List<BossRankInfo> ReadList_BossRankInfo(BinaryReader reader) { return ReadList_Struct<BossRankInfo>(reader); }
         public static void WriteList_BossRankInfo(BinaryWriter writer, List<BossRankInfo> list) { WriteList_Struct(writer, list); }
+        public static BuffBaseInfo Read_BuffBaseInfo(BinaryReader reader) { return Read_Struct<BuffBaseInfo>(reader); }
+        public static void Write_BuffBaseInfo(BinaryWriter writer, BuffBaseInfo value) { Write_Struct(writer, value); }
+        public static List<BuffBaseInfo> ReadList_BuffBaseInfo(BinaryReader reader) { return ReadList_Struct<BuffBaseInfo>(reader); }
+        public static void WriteList_BuffBaseInfo(BinaryWriter writer, List<BuffBaseInfo> list) { WriteList_Struct(writer, list); }
         public static Business Read_Business(BinaryReader reader) { return Read_Struct<Business>(reader); }
         public static void Write_Business(BinaryWriter writer, Business value) { Write_Struct(writer, value); }
         public static List<Business> ReadList_Business(BinaryReader reader) { return ReadList_Struct<Business>(reader); }
@@ -282,6 +290,10 @@ namespace Network.Messages
         public static void Write_GuildLoopTask_Get(BinaryWriter writer, GuildLoopTask_Get value) { Write_Struct(writer, value); }
         public static List<GuildLoopTask_Get> ReadList_GuildLoopTask_Get(BinaryReader reader) { return ReadList_Struct<GuildLoopTask_Get>(reader); }
         public static void WriteList_GuildLoopTask_Get(BinaryWriter writer, List<GuildLoopTask_Get> list) { WriteList_Struct(writer, list); }
+        public static Guild_ExchangeAll_SyncList Read_Guild_ExchangeAll_SyncList(BinaryReader reader) { return Read_Struct<Guild_ExchangeAll_SyncList>(reader); }
+        public static void Write_Guild_ExchangeAll_SyncList(BinaryWriter writer, Guild_ExchangeAll_SyncList value) { Write_Struct(writer, value); }
+        public static List<Guild_ExchangeAll_SyncList> ReadList_Guild_ExchangeAll_SyncList(BinaryReader reader) { return ReadList_Struct<Guild_ExchangeAll_SyncList>(reader); }
+        public static void WriteList_Guild_ExchangeAll_SyncList(BinaryWriter writer, List<Guild_ExchangeAll_SyncList> list) { WriteList_Struct(writer, list); }
         public static HomeAreaInfo Read_HomeAreaInfo(BinaryReader reader) { return Read_Struct<HomeAreaInfo>(reader); }
         public static void Write_HomeAreaInfo(BinaryWriter writer, HomeAreaInfo value) { Write_Struct(writer, value); }
         public static List<HomeAreaInfo> ReadList_HomeAreaInfo(BinaryReader reader) { return ReadList_Struct<HomeAreaInfo>(reader); }
@@ -498,10 +510,6 @@ namespace Network.Messages
         public static void Write_RankInfo(BinaryWriter writer, RankInfo value) { Write_Struct(writer, value); }
         public static List<RankInfo> ReadList_RankInfo(BinaryReader reader) { return ReadList_Struct<RankInfo>(reader); }
         public static void WriteList_RankInfo(BinaryWriter writer, List<RankInfo> list) { WriteList_Struct(writer, list); }
-        public static RankTitle Read_RankTitle(BinaryReader reader) { return Read_Struct<RankTitle>(reader); }
-        public static void Write_RankTitle(BinaryWriter writer, RankTitle value) { Write_Struct(writer, value); }
-        public static List<RankTitle> ReadList_RankTitle(BinaryReader reader) { return ReadList_Struct<RankTitle>(reader); }
-        public static void WriteList_RankTitle(BinaryWriter writer, List<RankTitle> list) { WriteList_Struct(writer, list); }
         public static RankTitleInfo Read_RankTitleInfo(BinaryReader reader) { return Read_Struct<RankTitleInfo>(reader); }
         public static void Write_RankTitleInfo(BinaryWriter writer, RankTitleInfo value) { Write_Struct(writer, value); }
         public static List<RankTitleInfo> ReadList_RankTitleInfo(BinaryReader reader) { return ReadList_Struct<RankTitleInfo>(reader); }
@@ -530,10 +538,6 @@ namespace Network.Messages
         public static void Write_RefindResInfo(BinaryWriter writer, RefindResInfo value) { Write_Struct(writer, value); }
         public static List<RefindResInfo> ReadList_RefindResInfo(BinaryReader reader) { return ReadList_Struct<RefindResInfo>(reader); }
         public static void WriteList_RefindResInfo(BinaryWriter writer, List<RefindResInfo> list) { WriteList_Struct(writer, list); }
-        public static RewardItemNumber Read_RewardItemNumber(BinaryReader reader) { return Read_Struct<RewardItemNumber>(reader); }
-        public static void Write_RewardItemNumber(BinaryWriter writer, RewardItemNumber value) { Write_Struct(writer, value); }
-        public static List<RewardItemNumber> ReadList_RewardItemNumber(BinaryReader reader) { return ReadList_Struct<RewardItemNumber>(reader); }
-        public static void WriteList_RewardItemNumber(BinaryWriter writer, List<RewardItemNumber> list) { WriteList_Struct(writer, list); }
         public static RewardUpdateResource Read_RewardUpdateResource(BinaryReader reader) { return Read_Struct<RewardUpdateResource>(reader); }
         public static void Write_RewardUpdateResource(BinaryWriter writer, RewardUpdateResource value) { Write_Struct(writer, value); }
         public static List<RewardUpdateResource> ReadList_RewardUpdateResource(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource>(reader); }
@@ -554,6 +558,10 @@ namespace Network.Messages
         public static void Write_RuneInfo(BinaryWriter writer, RuneInfo value) { Write_Struct(writer, value); }
         public static List<RuneInfo> ReadList_RuneInfo(BinaryReader reader) { return ReadList_Struct<RuneInfo>(reader); }
         public static void WriteList_RuneInfo(BinaryWriter writer, List<RuneInfo> list) { WriteList_Struct(writer, list); }
+        public static RuneRandProp Read_RuneRandProp(BinaryReader reader) { return Read_Struct<RuneRandProp>(reader); }
+        public static void Write_RuneRandProp(BinaryWriter writer, RuneRandProp value) { Write_Struct(writer, value); }
+        public static List<RuneRandProp> ReadList_RuneRandProp(BinaryReader reader) { return ReadList_Struct<RuneRandProp>(reader); }
+        public static void WriteList_RuneRandProp(BinaryWriter writer, List<RuneRandProp> list) { WriteList_Struct(writer, list); }
         public static SC_ShopItem_Sync Read_SC_ShopItem_Sync(BinaryReader reader) { return Read_Struct<SC_ShopItem_Sync>(reader); }
         public static void Write_SC_ShopItem_Sync(BinaryWriter writer, SC_ShopItem_Sync value) { Write_Struct(writer, value); }
         public static List<SC_ShopItem_Sync> ReadList_SC_ShopItem_Sync(BinaryReader reader) { return ReadList_Struct<SC_ShopItem_Sync>(reader); }
@@ -582,6 +590,10 @@ namespace Network.Messages
         public static void Write_SkillInfo(BinaryWriter writer, SkillInfo value) { Write_Struct(writer, value); }
         public static List<SkillInfo> ReadList_SkillInfo(BinaryReader reader) { return ReadList_Struct<SkillInfo>(reader); }
         public static void WriteList_SkillInfo(BinaryWriter writer, List<SkillInfo> list) { WriteList_Struct(writer, list); }
+        public static SkillInfoForMarraige Read_SkillInfoForMarraige(BinaryReader reader) { return Read_Struct<SkillInfoForMarraige>(reader); }
+        public static void Write_SkillInfoForMarraige(BinaryWriter writer, SkillInfoForMarraige value) { Write_Struct(writer, value); }
+        public static List<SkillInfoForMarraige> ReadList_SkillInfoForMarraige(BinaryReader reader) { return ReadList_Struct<SkillInfoForMarraige>(reader); }
+        public static void WriteList_SkillInfoForMarraige(BinaryWriter writer, List<SkillInfoForMarraige> list) { WriteList_Struct(writer, list); }
         public static SkillSlotInfo Read_SkillSlotInfo(BinaryReader reader) { return Read_Struct<SkillSlotInfo>(reader); }
         public static void Write_SkillSlotInfo(BinaryWriter writer, SkillSlotInfo value) { Write_Struct(writer, value); }
         public static List<SkillSlotInfo> ReadList_SkillSlotInfo(BinaryReader reader) { return ReadList_Struct<SkillSlotInfo>(reader); }

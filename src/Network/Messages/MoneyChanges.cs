@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class MoneyChanges : SerializeAble
     {
-        public int m_code;
+        public ulong m_code;
 
         public List<MoneyInit> m_moneys = new List<MoneyInit>();
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.WriteList_MoneyInit(writer, m_moneys);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_moneys = MessageSerializer.ReadList_MoneyInit(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public int m_new_title;
 
-        public int m_npccode;
+        public ulong m_npccode;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_new_title);
-            MessageSerializer.Write_Int32(writer, m_npccode);
+            MessageSerializer.Write_UInt64(writer, m_npccode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_new_title = MessageSerializer.Read_Int32(reader);
-            m_npccode = MessageSerializer.Read_Int32(reader);
+            m_npccode = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

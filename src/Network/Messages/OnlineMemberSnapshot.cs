@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public int m_friendState;
 
-        public int m_guildID;
+        public ulong m_guildID;
 
         public string m_guildName = string.Empty;
 
@@ -35,7 +35,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_career);
             MessageSerializer.Write_Int32(writer, m_force);
             MessageSerializer.Write_Int32(writer, m_friendState);
-            MessageSerializer.Write_Int32(writer, m_guildID);
+            MessageSerializer.Write_UInt64(writer, m_guildID);
             MessageSerializer.Write_String(writer, m_guildName);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Int32(writer, m_level);
@@ -52,7 +52,7 @@ namespace Network.Messages
             m_career = MessageSerializer.Read_Int32(reader);
             m_force = MessageSerializer.Read_Int32(reader);
             m_friendState = MessageSerializer.Read_Int32(reader);
-            m_guildID = MessageSerializer.Read_Int32(reader);
+            m_guildID = MessageSerializer.Read_UInt64(reader);
             m_guildName = MessageSerializer.Read_String(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);

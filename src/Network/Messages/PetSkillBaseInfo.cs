@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public int m_petSkillIsUnlock;
 
-        public byte m_petSkillLv;
+        public int m_petSkillLv;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -24,7 +24,7 @@ namespace Network.Messages
             MessageSerializer.Write_UInt16(writer, m_petSkillId);
             MessageSerializer.Write_Int32(writer, m_petSkillIndex);
             MessageSerializer.Write_Int32(writer, m_petSkillIsUnlock);
-            MessageSerializer.Write_Byte(writer, m_petSkillLv);
+            MessageSerializer.Write_Int32(writer, m_petSkillLv);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -35,7 +35,7 @@ namespace Network.Messages
             m_petSkillId = MessageSerializer.Read_UInt16(reader);
             m_petSkillIndex = MessageSerializer.Read_Int32(reader);
             m_petSkillIsUnlock = MessageSerializer.Read_Int32(reader);
-            m_petSkillLv = MessageSerializer.Read_Byte(reader);
+            m_petSkillLv = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -23,7 +23,7 @@ namespace Network.Messages
 
         public int m_groupID;
 
-        public int m_guildID;
+        public ulong m_guildID;
 
         public byte m_head;
 
@@ -60,7 +60,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_copyMapStar);
             MessageSerializer.Write_UInt64(writer, m_force);
             MessageSerializer.Write_Int32(writer, m_groupID);
-            MessageSerializer.Write_Int32(writer, m_guildID);
+            MessageSerializer.Write_UInt64(writer, m_guildID);
             MessageSerializer.Write_Byte(writer, m_head);
             MessageSerializer.Write_Int32(writer, m_hpPercent);
             MessageSerializer.Write_Int32(writer, m_level);
@@ -87,7 +87,7 @@ namespace Network.Messages
             m_copyMapStar = MessageSerializer.Read_Int32(reader);
             m_force = MessageSerializer.Read_UInt64(reader);
             m_groupID = MessageSerializer.Read_Int32(reader);
-            m_guildID = MessageSerializer.Read_Int32(reader);
+            m_guildID = MessageSerializer.Read_UInt64(reader);
             m_head = MessageSerializer.Read_Byte(reader);
             m_hpPercent = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);

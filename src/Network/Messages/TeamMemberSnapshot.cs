@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public int m_career;
 
-        public int m_guildID;
+        public ulong m_guildID;
 
         public int m_head;
 
@@ -27,7 +27,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_career);
-            MessageSerializer.Write_Int32(writer, m_guildID);
+            MessageSerializer.Write_UInt64(writer, m_guildID);
             MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_UInt64(writer, m_playerID);
@@ -41,7 +41,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_career = MessageSerializer.Read_Int32(reader);
-            m_guildID = MessageSerializer.Read_Int32(reader);
+            m_guildID = MessageSerializer.Read_UInt64(reader);
             m_head = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_playerID = MessageSerializer.Read_UInt64(reader);

@@ -11,9 +11,9 @@ namespace Network.Messages
 
         public byte m_agree;
 
-        public int m_guildID;
+        public ulong m_guildID;
 
-        public int m_roleID;
+        public ulong m_roleID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,8 +31,8 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Byte(writer, m_agree);
-            MessageSerializer.Write_Int32(writer, m_guildID);
-            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_UInt64(writer, m_guildID);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -40,8 +40,8 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_agree = MessageSerializer.Read_Byte(reader);
-            m_guildID = MessageSerializer.Read_Int32(reader);
-            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_guildID = MessageSerializer.Read_UInt64(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public sbyte m_channel;
 
-        public int m_count;
+        public byte m_count;
 
         public List<byte> m_data = new List<byte>();
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_SByte(writer, m_channel);
-            MessageSerializer.Write_Int32(writer, m_count);
+            MessageSerializer.Write_Byte(writer, m_count);
             MessageSerializer.WriteList_Byte(writer, m_data);
             MessageSerializer.Write_Byte(writer, m_index);
             MessageSerializer.Write_UInt32(writer, m_key);
@@ -49,7 +49,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_channel = MessageSerializer.Read_SByte(reader);
-            m_count = MessageSerializer.Read_Int32(reader);
+            m_count = MessageSerializer.Read_Byte(reader);
             m_data = MessageSerializer.ReadList_Byte(reader);
             m_index = MessageSerializer.Read_Byte(reader);
             m_key = MessageSerializer.Read_UInt32(reader);

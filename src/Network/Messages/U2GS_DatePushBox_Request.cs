@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_U2GS_DatePushBox_Request;
 
-        public int m_code;
+        public ulong m_code;
 
         public bool m_isDelete;
 
@@ -32,7 +32,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Boolean(writer, m_isDelete);
             MessageSerializer.Write_Single(writer, m_x);
             MessageSerializer.Write_Single(writer, m_z);
@@ -42,7 +42,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             m_isDelete = MessageSerializer.Read_Boolean(reader);
             m_x = MessageSerializer.Read_Single(reader);
             m_z = MessageSerializer.Read_Single(reader);

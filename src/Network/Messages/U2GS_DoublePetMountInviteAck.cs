@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_agree;
 
-        public int m_srcRoleID;
+        public ulong m_srcRoleID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_agree);
-            MessageSerializer.Write_Int32(writer, m_srcRoleID);
+            MessageSerializer.Write_UInt64(writer, m_srcRoleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_agree = MessageSerializer.Read_Int32(reader);
-            m_srcRoleID = MessageSerializer.Read_Int32(reader);
+            m_srcRoleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

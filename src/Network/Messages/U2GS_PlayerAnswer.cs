@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public bool m_isright;
 
-        public int m_questionID;
+        public uint m_questionID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -35,7 +35,7 @@ namespace Network.Messages
             MessageSerializer.Write_String(writer, m_answers);
             MessageSerializer.Write_Boolean(writer, m_isVoice);
             MessageSerializer.Write_Boolean(writer, m_isright);
-            MessageSerializer.Write_Int32(writer, m_questionID);
+            MessageSerializer.Write_UInt32(writer, m_questionID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -45,7 +45,7 @@ namespace Network.Messages
             m_answers = MessageSerializer.Read_String(reader);
             m_isVoice = MessageSerializer.Read_Boolean(reader);
             m_isright = MessageSerializer.Read_Boolean(reader);
-            m_questionID = MessageSerializer.Read_Int32(reader);
+            m_questionID = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
