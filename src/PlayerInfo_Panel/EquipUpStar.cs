@@ -7,6 +7,7 @@ using Common;
 using System.Collections.Generic;
 using UniScene;
 using Database;
+using Network;
 using Network.Messages;
 using Goods;
 

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public byte m_calcType;
 
-        public byte m_prop;
+        public int m_prop;
 
         public float m_value;
 
@@ -17,7 +17,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Byte(writer, m_calcType);
-            MessageSerializer.Write_Byte(writer, m_prop);
+            MessageSerializer.Write_Int32(writer, m_prop);
             MessageSerializer.Write_Single(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -26,7 +26,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_calcType = MessageSerializer.Read_Byte(reader);
-            m_prop = MessageSerializer.Read_Byte(reader);
+            m_prop = MessageSerializer.Read_Int32(reader);
             m_value = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

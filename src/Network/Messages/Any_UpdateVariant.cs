@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_Any_UpdateVariant;
 
-        public int m_updateVariantList;
+        public List<VariantInfo> m_updateVariantList = new List<VariantInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_updateVariantList);
+            MessageSerializer.WriteList_VariantInfo(writer, m_updateVariantList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_updateVariantList = MessageSerializer.Read_Int32(reader);
+            m_updateVariantList = MessageSerializer.ReadList_VariantInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

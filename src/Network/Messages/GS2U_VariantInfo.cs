@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_VariantInfo;
 
-        public int m_variantList;
+        public List<VariantInfo> m_variantList = new List<VariantInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_variantList);
+            MessageSerializer.WriteList_VariantInfo(writer, m_variantList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_variantList = MessageSerializer.Read_Int32(reader);
+            m_variantList = MessageSerializer.ReadList_VariantInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

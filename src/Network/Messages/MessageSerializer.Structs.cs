@@ -58,10 +58,6 @@ namespace Network.Messages
         public static void Write_BadgeInfo(BinaryWriter writer, BadgeInfo value) { Write_Struct(writer, value); }
         public static List<BadgeInfo> ReadList_BadgeInfo(BinaryReader reader) { return ReadList_Struct<BadgeInfo>(reader); }
         public static void WriteList_BadgeInfo(BinaryWriter writer, List<BadgeInfo> list) { WriteList_Struct(writer, list); }
-        public static BaseProp Read_BaseProp(BinaryReader reader) { return Read_Struct<BaseProp>(reader); }
-        public static void Write_BaseProp(BinaryWriter writer, BaseProp value) { Write_Struct(writer, value); }
-        public static List<BaseProp> ReadList_BaseProp(BinaryReader reader) { return ReadList_Struct<BaseProp>(reader); }
-        public static void WriteList_BaseProp(BinaryWriter writer, List<BaseProp> list) { WriteList_Struct(writer, list); }
         public static BattleInfo Read_BattleInfo(BinaryReader reader) { return Read_Struct<BattleInfo>(reader); }
         public static void Write_BattleInfo(BinaryWriter writer, BattleInfo value) { Write_Struct(writer, value); }
         public static List<BattleInfo> ReadList_BattleInfo(BinaryReader reader) { return ReadList_Struct<BattleInfo>(reader); }
@@ -490,10 +486,6 @@ namespace Network.Messages
         public static void Write_PlayerEquipLevel(BinaryWriter writer, PlayerEquipLevel value) { Write_Struct(writer, value); }
         public static List<PlayerEquipLevel> ReadList_PlayerEquipLevel(BinaryReader reader) { return ReadList_Struct<PlayerEquipLevel>(reader); }
         public static void WriteList_PlayerEquipLevel(BinaryWriter writer, List<PlayerEquipLevel> list) { WriteList_Struct(writer, list); }
-        public static PropInfo Read_PropInfo(BinaryReader reader) { return Read_Struct<PropInfo>(reader); }
-        public static void Write_PropInfo(BinaryWriter writer, PropInfo value) { Write_Struct(writer, value); }
-        public static List<PropInfo> ReadList_PropInfo(BinaryReader reader) { return ReadList_Struct<PropInfo>(reader); }
-        public static void WriteList_PropInfo(BinaryWriter writer, List<PropInfo> list) { WriteList_Struct(writer, list); }
         public static PveItem Read_PveItem(BinaryReader reader) { return Read_Struct<PveItem>(reader); }
         public static void Write_PveItem(BinaryWriter writer, PveItem value) { Write_Struct(writer, value); }
         public static List<PveItem> ReadList_PveItem(BinaryReader reader) { return ReadList_Struct<PveItem>(reader); }
@@ -502,10 +494,6 @@ namespace Network.Messages
         public static void Write_QueryTradeList(BinaryWriter writer, QueryTradeList value) { Write_Struct(writer, value); }
         public static List<QueryTradeList> ReadList_QueryTradeList(BinaryReader reader) { return ReadList_Struct<QueryTradeList>(reader); }
         public static void WriteList_QueryTradeList(BinaryWriter writer, List<QueryTradeList> list) { WriteList_Struct(writer, list); }
-        public static RandProp Read_RandProp(BinaryReader reader) { return Read_Struct<RandProp>(reader); }
-        public static void Write_RandProp(BinaryWriter writer, RandProp value) { Write_Struct(writer, value); }
-        public static List<RandProp> ReadList_RandProp(BinaryReader reader) { return ReadList_Struct<RandProp>(reader); }
-        public static void WriteList_RandProp(BinaryWriter writer, List<RandProp> list) { WriteList_Struct(writer, list); }
         public static RankInfo Read_RankInfo(BinaryReader reader) { return Read_Struct<RankInfo>(reader); }
         public static void Write_RankInfo(BinaryWriter writer, RankInfo value) { Write_Struct(writer, value); }
         public static List<RankInfo> ReadList_RankInfo(BinaryReader reader) { return ReadList_Struct<RankInfo>(reader); }
@@ -650,6 +638,10 @@ namespace Network.Messages
         public static void Write_UserPlayerData(BinaryWriter writer, UserPlayerData value) { Write_Struct(writer, value); }
         public static List<UserPlayerData> ReadList_UserPlayerData(BinaryReader reader) { return ReadList_Struct<UserPlayerData>(reader); }
         public static void WriteList_UserPlayerData(BinaryWriter writer, List<UserPlayerData> list) { WriteList_Struct(writer, list); }
+        public static VariantInfo Read_VariantInfo(BinaryReader reader) { return Read_Struct<VariantInfo>(reader); }
+        public static void Write_VariantInfo(BinaryWriter writer, VariantInfo value) { Write_Struct(writer, value); }
+        public static List<VariantInfo> ReadList_VariantInfo(BinaryReader reader) { return ReadList_Struct<VariantInfo>(reader); }
+        public static void WriteList_VariantInfo(BinaryWriter writer, List<VariantInfo> list) { WriteList_Struct(writer, list); }
         public static VisibleEquipInfo Read_VisibleEquipInfo(BinaryReader reader) { return Read_Struct<VisibleEquipInfo>(reader); }
         public static void Write_VisibleEquipInfo(BinaryWriter writer, VisibleEquipInfo value) { Write_Struct(writer, value); }
         public static List<VisibleEquipInfo> ReadList_VisibleEquipInfo(BinaryReader reader) { return ReadList_Struct<VisibleEquipInfo>(reader); }

@@ -5,29 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class BaseProp : SerializeAble
+    public class VariantInfo : SerializeAble
     {
-        public byte m_calcType;
+        public int m_index;
 
-        public int m_prop;
-
-        public float m_value;
+        public int m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_calcType);
-            MessageSerializer.Write_Int32(writer, m_prop);
-            MessageSerializer.Write_Single(writer, m_value);
+            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_calcType = MessageSerializer.Read_Byte(reader);
-            m_prop = MessageSerializer.Read_Int32(reader);
-            m_value = MessageSerializer.Read_Single(reader);
+            m_index = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
