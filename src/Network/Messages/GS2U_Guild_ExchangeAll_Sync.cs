@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Guild_ExchangeAll_Sync;
 
-        public List<Guild_ExchangeAll_SyncList> m_list = new List<Guild_ExchangeAll_SyncList>();
+        public List<GuildExchangeItem> m_list = new List<GuildExchangeItem>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Guild_ExchangeAll_SyncList(writer, m_list);
+            MessageSerializer.WriteList_GuildExchangeItem(writer, m_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_list = MessageSerializer.ReadList_Guild_ExchangeAll_SyncList(reader);
+            m_list = MessageSerializer.ReadList_GuildExchangeItem(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_process;
 
-        public List<int> m_resources = new List<int>();
+        public List<uint> m_resources = new List<uint>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_process);
-            MessageSerializer.WriteList_Int32(writer, m_resources);
+            MessageSerializer.WriteList_UInt32(writer, m_resources);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_process = MessageSerializer.Read_Int32(reader);
-            m_resources = MessageSerializer.ReadList_Int32(reader);
+            m_resources = MessageSerializer.ReadList_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

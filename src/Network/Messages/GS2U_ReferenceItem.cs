@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ReferenceItem m_referenceItem;
 
-        public List<ReferenceItemInfo> m_referenceItems = new List<ReferenceItemInfo>();
+        public List<ReferenceItem> m_referenceItems = new List<ReferenceItem>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_ReferenceItem(writer, m_referenceItem);
-            MessageSerializer.WriteList_ReferenceItemInfo(writer, m_referenceItems);
+            MessageSerializer.WriteList_ReferenceItem(writer, m_referenceItems);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_referenceItem = MessageSerializer.Read_ReferenceItem(reader);
-            m_referenceItems = MessageSerializer.ReadList_ReferenceItemInfo(reader);
+            m_referenceItems = MessageSerializer.ReadList_ReferenceItem(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -94,6 +94,10 @@ namespace Network.Messages
         public static void Write_CoinConsume(BinaryWriter writer, CoinConsume value) { Write_Struct(writer, value); }
         public static List<CoinConsume> ReadList_CoinConsume(BinaryReader reader) { return ReadList_Struct<CoinConsume>(reader); }
         public static void WriteList_CoinConsume(BinaryWriter writer, List<CoinConsume> list) { WriteList_Struct(writer, list); }
+        public static CollectWordsReward Read_CollectWordsReward(BinaryReader reader) { return Read_Struct<CollectWordsReward>(reader); }
+        public static void Write_CollectWordsReward(BinaryWriter writer, CollectWordsReward value) { Write_Struct(writer, value); }
+        public static List<CollectWordsReward> ReadList_CollectWordsReward(BinaryReader reader) { return ReadList_Struct<CollectWordsReward>(reader); }
+        public static void WriteList_CollectWordsReward(BinaryWriter writer, List<CollectWordsReward> list) { WriteList_Struct(writer, list); }
         public static Conditions Read_Conditions(BinaryReader reader) { return Read_Struct<Conditions>(reader); }
         public static void Write_Conditions(BinaryWriter writer, Conditions value) { Write_Struct(writer, value); }
         public static List<Conditions> ReadList_Conditions(BinaryReader reader) { return ReadList_Struct<Conditions>(reader); }
@@ -262,6 +266,10 @@ namespace Network.Messages
         public static void Write_GuildBossFastRecord(BinaryWriter writer, GuildBossFastRecord value) { Write_Struct(writer, value); }
         public static List<GuildBossFastRecord> ReadList_GuildBossFastRecord(BinaryReader reader) { return ReadList_Struct<GuildBossFastRecord>(reader); }
         public static void WriteList_GuildBossFastRecord(BinaryWriter writer, List<GuildBossFastRecord> list) { WriteList_Struct(writer, list); }
+        public static GuildExchangeItem Read_GuildExchangeItem(BinaryReader reader) { return Read_Struct<GuildExchangeItem>(reader); }
+        public static void Write_GuildExchangeItem(BinaryWriter writer, GuildExchangeItem value) { Write_Struct(writer, value); }
+        public static List<GuildExchangeItem> ReadList_GuildExchangeItem(BinaryReader reader) { return ReadList_Struct<GuildExchangeItem>(reader); }
+        public static void WriteList_GuildExchangeItem(BinaryWriter writer, List<GuildExchangeItem> list) { WriteList_Struct(writer, list); }
         public static GuildFastrecord Read_GuildFastrecord(BinaryReader reader) { return Read_Struct<GuildFastrecord>(reader); }
         public static void Write_GuildFastrecord(BinaryWriter writer, GuildFastrecord value) { Write_Struct(writer, value); }
         public static List<GuildFastrecord> ReadList_GuildFastrecord(BinaryReader reader) { return ReadList_Struct<GuildFastrecord>(reader); }
@@ -286,10 +294,6 @@ namespace Network.Messages
         public static void Write_GuildLoopTask_Get(BinaryWriter writer, GuildLoopTask_Get value) { Write_Struct(writer, value); }
         public static List<GuildLoopTask_Get> ReadList_GuildLoopTask_Get(BinaryReader reader) { return ReadList_Struct<GuildLoopTask_Get>(reader); }
         public static void WriteList_GuildLoopTask_Get(BinaryWriter writer, List<GuildLoopTask_Get> list) { WriteList_Struct(writer, list); }
-        public static Guild_ExchangeAll_SyncList Read_Guild_ExchangeAll_SyncList(BinaryReader reader) { return Read_Struct<Guild_ExchangeAll_SyncList>(reader); }
-        public static void Write_Guild_ExchangeAll_SyncList(BinaryWriter writer, Guild_ExchangeAll_SyncList value) { Write_Struct(writer, value); }
-        public static List<Guild_ExchangeAll_SyncList> ReadList_Guild_ExchangeAll_SyncList(BinaryReader reader) { return ReadList_Struct<Guild_ExchangeAll_SyncList>(reader); }
-        public static void WriteList_Guild_ExchangeAll_SyncList(BinaryWriter writer, List<Guild_ExchangeAll_SyncList> list) { WriteList_Struct(writer, list); }
         public static HomeAreaInfo Read_HomeAreaInfo(BinaryReader reader) { return Read_Struct<HomeAreaInfo>(reader); }
         public static void Write_HomeAreaInfo(BinaryWriter writer, HomeAreaInfo value) { Write_Struct(writer, value); }
         public static List<HomeAreaInfo> ReadList_HomeAreaInfo(BinaryReader reader) { return ReadList_Struct<HomeAreaInfo>(reader); }
@@ -326,10 +330,6 @@ namespace Network.Messages
         public static void Write_LifeSkillInfo(BinaryWriter writer, LifeSkillInfo value) { Write_Struct(writer, value); }
         public static List<LifeSkillInfo> ReadList_LifeSkillInfo(BinaryReader reader) { return ReadList_Struct<LifeSkillInfo>(reader); }
         public static void WriteList_LifeSkillInfo(BinaryWriter writer, List<LifeSkillInfo> list) { WriteList_Struct(writer, list); }
-        public static ListReward Read_ListReward(BinaryReader reader) { return Read_Struct<ListReward>(reader); }
-        public static void Write_ListReward(BinaryWriter writer, ListReward value) { Write_Struct(writer, value); }
-        public static List<ListReward> ReadList_ListReward(BinaryReader reader) { return ReadList_Struct<ListReward>(reader); }
-        public static void WriteList_ListReward(BinaryWriter writer, List<ListReward> list) { WriteList_Struct(writer, list); }
         public static LookFashionData Read_LookFashionData(BinaryReader reader) { return Read_Struct<LookFashionData>(reader); }
         public static void Write_LookFashionData(BinaryWriter writer, LookFashionData value) { Write_Struct(writer, value); }
         public static List<LookFashionData> ReadList_LookFashionData(BinaryReader reader) { return ReadList_Struct<LookFashionData>(reader); }
@@ -518,10 +518,6 @@ namespace Network.Messages
         public static void Write_ReferenceItem(BinaryWriter writer, ReferenceItem value) { Write_Struct(writer, value); }
         public static List<ReferenceItem> ReadList_ReferenceItem(BinaryReader reader) { return ReadList_Struct<ReferenceItem>(reader); }
         public static void WriteList_ReferenceItem(BinaryWriter writer, List<ReferenceItem> list) { WriteList_Struct(writer, list); }
-        public static ReferenceItemInfo Read_ReferenceItemInfo(BinaryReader reader) { return Read_Struct<ReferenceItemInfo>(reader); }
-        public static void Write_ReferenceItemInfo(BinaryWriter writer, ReferenceItemInfo value) { Write_Struct(writer, value); }
-        public static List<ReferenceItemInfo> ReadList_ReferenceItemInfo(BinaryReader reader) { return ReadList_Struct<ReferenceItemInfo>(reader); }
-        public static void WriteList_ReferenceItemInfo(BinaryWriter writer, List<ReferenceItemInfo> list) { WriteList_Struct(writer, list); }
         public static RefindResInfo Read_RefindResInfo(BinaryReader reader) { return Read_Struct<RefindResInfo>(reader); }
         public static void Write_RefindResInfo(BinaryWriter writer, RefindResInfo value) { Write_Struct(writer, value); }
         public static List<RefindResInfo> ReadList_RefindResInfo(BinaryReader reader) { return ReadList_Struct<RefindResInfo>(reader); }
@@ -530,10 +526,6 @@ namespace Network.Messages
         public static void Write_RewardUpdateResource(BinaryWriter writer, RewardUpdateResource value) { Write_Struct(writer, value); }
         public static List<RewardUpdateResource> ReadList_RewardUpdateResource(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource>(reader); }
         public static void WriteList_RewardUpdateResource(BinaryWriter writer, List<RewardUpdateResource> list) { WriteList_Struct(writer, list); }
-        public static RewardUpdateResource_RewardInfo Read_RewardUpdateResource_RewardInfo(BinaryReader reader) { return Read_Struct<RewardUpdateResource_RewardInfo>(reader); }
-        public static void Write_RewardUpdateResource_RewardInfo(BinaryWriter writer, RewardUpdateResource_RewardInfo value) { Write_Struct(writer, value); }
-        public static List<RewardUpdateResource_RewardInfo> ReadList_RewardUpdateResource_RewardInfo(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource_RewardInfo>(reader); }
-        public static void WriteList_RewardUpdateResource_RewardInfo(BinaryWriter writer, List<RewardUpdateResource_RewardInfo> list) { WriteList_Struct(writer, list); }
         public static RidePlayerInfo Read_RidePlayerInfo(BinaryReader reader) { return Read_Struct<RidePlayerInfo>(reader); }
         public static void Write_RidePlayerInfo(BinaryWriter writer, RidePlayerInfo value) { Write_Struct(writer, value); }
         public static List<RidePlayerInfo> ReadList_RidePlayerInfo(BinaryReader reader) { return ReadList_Struct<RidePlayerInfo>(reader); }
@@ -630,6 +622,10 @@ namespace Network.Messages
         public static void Write_TurnBattleInit(BinaryWriter writer, TurnBattleInit value) { Write_Struct(writer, value); }
         public static List<TurnBattleInit> ReadList_TurnBattleInit(BinaryReader reader) { return ReadList_Struct<TurnBattleInit>(reader); }
         public static void WriteList_TurnBattleInit(BinaryWriter writer, List<TurnBattleInit> list) { WriteList_Struct(writer, list); }
+        public static UpdateResourceReward Read_UpdateResourceReward(BinaryReader reader) { return Read_Struct<UpdateResourceReward>(reader); }
+        public static void Write_UpdateResourceReward(BinaryWriter writer, UpdateResourceReward value) { Write_Struct(writer, value); }
+        public static List<UpdateResourceReward> ReadList_UpdateResourceReward(BinaryReader reader) { return ReadList_Struct<UpdateResourceReward>(reader); }
+        public static void WriteList_UpdateResourceReward(BinaryWriter writer, List<UpdateResourceReward> list) { WriteList_Struct(writer, list); }
         public static UpgradeHomeData Read_UpgradeHomeData(BinaryReader reader) { return Read_Struct<UpgradeHomeData>(reader); }
         public static void Write_UpgradeHomeData(BinaryWriter writer, UpgradeHomeData value) { Write_Struct(writer, value); }
         public static List<UpgradeHomeData> ReadList_UpgradeHomeData(BinaryReader reader) { return ReadList_Struct<UpgradeHomeData>(reader); }

@@ -11,14 +11,14 @@ namespace Network.Messages
 
         public bool m_flag;
 
-        public List<RewardUpdateResource_RewardInfo> m_rewardList = new List<RewardUpdateResource_RewardInfo>();
+        public List<UpdateResourceReward> m_rewardList = new List<UpdateResourceReward>();
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_count);
             MessageSerializer.Write_Boolean(writer, m_flag);
-            MessageSerializer.WriteList_RewardUpdateResource_RewardInfo(writer, m_rewardList);
+            MessageSerializer.WriteList_UpdateResourceReward(writer, m_rewardList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -27,7 +27,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_count = MessageSerializer.Read_Int32(reader);
             m_flag = MessageSerializer.Read_Boolean(reader);
-            m_rewardList = MessageSerializer.ReadList_RewardUpdateResource_RewardInfo(reader);
+            m_rewardList = MessageSerializer.ReadList_UpdateResourceReward(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -144,6 +144,8 @@ namespace Network.Messages
     {
         public string m_name;
         public int m_value;
+        public int m_rank;
+        public int m_scroe;
     }
 
     /// <summary>Who killed the player.</summary>

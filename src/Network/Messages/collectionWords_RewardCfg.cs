@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public List<itemIdAndCount> m_listNeed = new List<itemIdAndCount>();
 
-        public List<ListReward> m_listReward = new List<ListReward>();
+        public List<CollectWordsReward> m_listReward = new List<CollectWordsReward>();
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -21,7 +21,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_collect_num);
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.WriteList_itemIdAndCount(writer, m_listNeed);
-            MessageSerializer.WriteList_ListReward(writer, m_listReward);
+            MessageSerializer.WriteList_CollectWordsReward(writer, m_listReward);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -31,7 +31,7 @@ namespace Network.Messages
             m_collect_num = MessageSerializer.Read_Int32(reader);
             m_id = MessageSerializer.Read_Int32(reader);
             m_listNeed = MessageSerializer.ReadList_itemIdAndCount(reader);
-            m_listReward = MessageSerializer.ReadList_ListReward(reader);
+            m_listReward = MessageSerializer.ReadList_CollectWordsReward(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

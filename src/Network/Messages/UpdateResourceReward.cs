@@ -5,25 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class ReferenceItemInfo : SerializeAble
+    public class UpdateResourceReward : SerializeAble
     {
-        public int m_diamond;
+        public int m_itemid;
 
-        public uint m_itemID;
+        public int m_number;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_diamond);
-            MessageSerializer.Write_UInt32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_itemid);
+            MessageSerializer.Write_Int32(writer, m_number);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_diamond = MessageSerializer.Read_Int32(reader);
-            m_itemID = MessageSerializer.Read_UInt32(reader);
+            m_itemid = MessageSerializer.Read_Int32(reader);
+            m_number = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -5,25 +5,29 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class ListReward : SerializeAble
+    public class GuildExchangeItem : SerializeAble
     {
-        public uint m_count;
+        public uint m_id;
 
-        public byte m_itemID;
+        public uint m_learnLevel;
+
+        public uint m_validLevel;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt32(writer, m_count);
-            MessageSerializer.Write_Byte(writer, m_itemID);
+            MessageSerializer.Write_UInt32(writer, m_id);
+            MessageSerializer.Write_UInt32(writer, m_learnLevel);
+            MessageSerializer.Write_UInt32(writer, m_validLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_count = MessageSerializer.Read_UInt32(reader);
-            m_itemID = MessageSerializer.Read_Byte(reader);
+            m_id = MessageSerializer.Read_UInt32(reader);
+            m_learnLevel = MessageSerializer.Read_UInt32(reader);
+            m_validLevel = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

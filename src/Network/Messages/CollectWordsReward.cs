@@ -5,29 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class Guild_ExchangeAll_SyncList : SerializeAble
+    public class CollectWordsReward : SerializeAble
     {
-        public int m_id;
+        public uint m_count;
 
-        public uint m_learnLevel;
-
-        public uint m_validLevel;
+        public byte m_itemID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_id);
-            MessageSerializer.Write_UInt32(writer, m_learnLevel);
-            MessageSerializer.Write_UInt32(writer, m_validLevel);
+            MessageSerializer.Write_UInt32(writer, m_count);
+            MessageSerializer.Write_Byte(writer, m_itemID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_id = MessageSerializer.Read_Int32(reader);
-            m_learnLevel = MessageSerializer.Read_UInt32(reader);
-            m_validLevel = MessageSerializer.Read_UInt32(reader);
+            m_count = MessageSerializer.Read_UInt32(reader);
+            m_itemID = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
