@@ -6,9 +6,10 @@ namespace PelnoTra
     /// <summary>
     /// A GS2U_AttackResult as the client has applied it: who hit whom (by life index, so a
     /// result is not played on an entity that died and came back), the HP percent and HP changes
-    /// worked out against the values held before the hit, and the damage actually shown.
+    /// worked out against the values held before the hit, and the damage actually shown. It is
+    /// cached per frame with the other messages of its attacker, under the id of the result.
     /// </summary>
-    public class GS2U_AttackResultHandled
+    public class GS2U_AttackResultHandled : BaseMessage
     {
         public int m_userLifeIndex;
         public int m_targetLifeIndex;
@@ -49,6 +50,11 @@ namespace PelnoTra
                 m_damageHp = msg.m_damageHp;
             }
             m_realDamageHp = m_damageHp;
+        }
+
+        public override MessageType GetId()
+        {
+            return MessageType.MSG_GS2U_AttackResult;
         }
     }
 

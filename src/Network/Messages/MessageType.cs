@@ -1060,5 +1060,9 @@ namespace Network.Messages
         MSG_UpLoadingPhoto = 1050,
         MSG_UpdataGuildHurtToBoss = 1051,
         MSG_UpdataHurtToBoss = 1052,
+
+        // Not messages: ids of message boxes that the team screen passes as their depth.
+        MapBuyTimesMessageBox = 60001,
+        VitalityMessageBox = 60002,
     }
 }
