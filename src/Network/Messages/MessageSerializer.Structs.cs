@@ -42,6 +42,10 @@ namespace Network.Messages
         public static void Write_AngelInvestmentData(BinaryWriter writer, AngelInvestmentData value) { Write_Struct(writer, value); }
         public static List<AngelInvestmentData> ReadList_AngelInvestmentData(BinaryReader reader) { return ReadList_Struct<AngelInvestmentData>(reader); }
         public static void WriteList_AngelInvestmentData(BinaryWriter writer, List<AngelInvestmentData> list) { WriteList_Struct(writer, list); }
+        public static ArenaTeamMemberInfo Read_ArenaTeamMemberInfo(BinaryReader reader) { return Read_Struct<ArenaTeamMemberInfo>(reader); }
+        public static void Write_ArenaTeamMemberInfo(BinaryWriter writer, ArenaTeamMemberInfo value) { Write_Struct(writer, value); }
+        public static List<ArenaTeamMemberInfo> ReadList_ArenaTeamMemberInfo(BinaryReader reader) { return ReadList_Struct<ArenaTeamMemberInfo>(reader); }
+        public static void WriteList_ArenaTeamMemberInfo(BinaryWriter writer, List<ArenaTeamMemberInfo> list) { WriteList_Struct(writer, list); }
         public static AttackResultList Read_AttackResultList(BinaryReader reader) { return Read_Struct<AttackResultList>(reader); }
         public static void Write_AttackResultList(BinaryWriter writer, AttackResultList value) { Write_Struct(writer, value); }
         public static List<AttackResultList> ReadList_AttackResultList(BinaryReader reader) { return ReadList_Struct<AttackResultList>(reader); }
@@ -54,10 +58,6 @@ namespace Network.Messages
         public static void Write_BadgeInfo(BinaryWriter writer, BadgeInfo value) { Write_Struct(writer, value); }
         public static List<BadgeInfo> ReadList_BadgeInfo(BinaryReader reader) { return ReadList_Struct<BadgeInfo>(reader); }
         public static void WriteList_BadgeInfo(BinaryWriter writer, List<BadgeInfo> list) { WriteList_Struct(writer, list); }
-        public static BaseProp Read_BaseProp(BinaryReader reader) { return Read_Struct<BaseProp>(reader); }
-        public static void Write_BaseProp(BinaryWriter writer, BaseProp value) { Write_Struct(writer, value); }
-        public static List<BaseProp> ReadList_BaseProp(BinaryReader reader) { return ReadList_Struct<BaseProp>(reader); }
-        public static void WriteList_BaseProp(BinaryWriter writer, List<BaseProp> list) { WriteList_Struct(writer, list); }
         public static BattleInfo Read_BattleInfo(BinaryReader reader) { return Read_Struct<BattleInfo>(reader); }
         public static void Write_BattleInfo(BinaryWriter writer, BattleInfo value) { Write_Struct(writer, value); }
         public static List<BattleInfo> ReadList_BattleInfo(BinaryReader reader) { return ReadList_Struct<BattleInfo>(reader); }
@@ -78,6 +78,10 @@ namespace Network.Messages
         public static void Write_BossRankInfo(BinaryWriter writer, BossRankInfo value) { Write_Struct(writer, value); }
         public static List<BossRankInfo> ReadList_BossRankInfo(BinaryReader reader) { return ReadList_Struct<BossRankInfo>(reader); }
         public static void WriteList_BossRankInfo(BinaryWriter writer, List<BossRankInfo> list) { WriteList_Struct(writer, list); }
+        public static BuffBaseInfo Read_BuffBaseInfo(BinaryReader reader) { return Read_Struct<BuffBaseInfo>(reader); }
+        public static void Write_BuffBaseInfo(BinaryWriter writer, BuffBaseInfo value) { Write_Struct(writer, value); }
+        public static List<BuffBaseInfo> ReadList_BuffBaseInfo(BinaryReader reader) { return ReadList_Struct<BuffBaseInfo>(reader); }
+        public static void WriteList_BuffBaseInfo(BinaryWriter writer, List<BuffBaseInfo> list) { WriteList_Struct(writer, list); }
         public static Business Read_Business(BinaryReader reader) { return Read_Struct<Business>(reader); }
         public static void Write_Business(BinaryWriter writer, Business value) { Write_Struct(writer, value); }
         public static List<Business> ReadList_Business(BinaryReader reader) { return ReadList_Struct<Business>(reader); }
@@ -90,6 +94,10 @@ namespace Network.Messages
         public static void Write_CoinConsume(BinaryWriter writer, CoinConsume value) { Write_Struct(writer, value); }
         public static List<CoinConsume> ReadList_CoinConsume(BinaryReader reader) { return ReadList_Struct<CoinConsume>(reader); }
         public static void WriteList_CoinConsume(BinaryWriter writer, List<CoinConsume> list) { WriteList_Struct(writer, list); }
+        public static CollectWordsReward Read_CollectWordsReward(BinaryReader reader) { return Read_Struct<CollectWordsReward>(reader); }
+        public static void Write_CollectWordsReward(BinaryWriter writer, CollectWordsReward value) { Write_Struct(writer, value); }
+        public static List<CollectWordsReward> ReadList_CollectWordsReward(BinaryReader reader) { return ReadList_Struct<CollectWordsReward>(reader); }
+        public static void WriteList_CollectWordsReward(BinaryWriter writer, List<CollectWordsReward> list) { WriteList_Struct(writer, list); }
         public static Conditions Read_Conditions(BinaryReader reader) { return Read_Struct<Conditions>(reader); }
         public static void Write_Conditions(BinaryWriter writer, Conditions value) { Write_Struct(writer, value); }
         public static List<Conditions> ReadList_Conditions(BinaryReader reader) { return ReadList_Struct<Conditions>(reader); }
@@ -206,14 +214,6 @@ namespace Network.Messages
         public static void Write_FurniTruePlayerInfo(BinaryWriter writer, FurniTruePlayerInfo value) { Write_Struct(writer, value); }
         public static List<FurniTruePlayerInfo> ReadList_FurniTruePlayerInfo(BinaryReader reader) { return ReadList_Struct<FurniTruePlayerInfo>(reader); }
         public static void WriteList_FurniTruePlayerInfo(BinaryWriter writer, List<FurniTruePlayerInfo> list) { WriteList_Struct(writer, list); }
-        public static GS2U_AttackResultEx Read_GS2U_AttackResultEx(BinaryReader reader) { return Read_Struct<GS2U_AttackResultEx>(reader); }
-        public static void Write_GS2U_AttackResultEx(BinaryWriter writer, GS2U_AttackResultEx value) { Write_Struct(writer, value); }
-        public static List<GS2U_AttackResultEx> ReadList_GS2U_AttackResultEx(BinaryReader reader) { return ReadList_Struct<GS2U_AttackResultEx>(reader); }
-        public static void WriteList_GS2U_AttackResultEx(BinaryWriter writer, List<GS2U_AttackResultEx> list) { WriteList_Struct(writer, list); }
-        public static GS2U_AttackResultHandled Read_GS2U_AttackResultHandled(BinaryReader reader) { return Read_Struct<GS2U_AttackResultHandled>(reader); }
-        public static void Write_GS2U_AttackResultHandled(BinaryWriter writer, GS2U_AttackResultHandled value) { Write_Struct(writer, value); }
-        public static List<GS2U_AttackResultHandled> ReadList_GS2U_AttackResultHandled(BinaryReader reader) { return ReadList_Struct<GS2U_AttackResultHandled>(reader); }
-        public static void WriteList_GS2U_AttackResultHandled(BinaryWriter writer, List<GS2U_AttackResultHandled> list) { WriteList_Struct(writer, list); }
         public static GainCoinInfo Read_GainCoinInfo(BinaryReader reader) { return Read_Struct<GainCoinInfo>(reader); }
         public static void Write_GainCoinInfo(BinaryWriter writer, GainCoinInfo value) { Write_Struct(writer, value); }
         public static List<GainCoinInfo> ReadList_GainCoinInfo(BinaryReader reader) { return ReadList_Struct<GainCoinInfo>(reader); }
@@ -266,6 +266,10 @@ namespace Network.Messages
         public static void Write_GuildBossFastRecord(BinaryWriter writer, GuildBossFastRecord value) { Write_Struct(writer, value); }
         public static List<GuildBossFastRecord> ReadList_GuildBossFastRecord(BinaryReader reader) { return ReadList_Struct<GuildBossFastRecord>(reader); }
         public static void WriteList_GuildBossFastRecord(BinaryWriter writer, List<GuildBossFastRecord> list) { WriteList_Struct(writer, list); }
+        public static GuildExchangeItem Read_GuildExchangeItem(BinaryReader reader) { return Read_Struct<GuildExchangeItem>(reader); }
+        public static void Write_GuildExchangeItem(BinaryWriter writer, GuildExchangeItem value) { Write_Struct(writer, value); }
+        public static List<GuildExchangeItem> ReadList_GuildExchangeItem(BinaryReader reader) { return ReadList_Struct<GuildExchangeItem>(reader); }
+        public static void WriteList_GuildExchangeItem(BinaryWriter writer, List<GuildExchangeItem> list) { WriteList_Struct(writer, list); }
         public static GuildFastrecord Read_GuildFastrecord(BinaryReader reader) { return Read_Struct<GuildFastrecord>(reader); }
         public static void Write_GuildFastrecord(BinaryWriter writer, GuildFastrecord value) { Write_Struct(writer, value); }
         public static List<GuildFastrecord> ReadList_GuildFastrecord(BinaryReader reader) { return ReadList_Struct<GuildFastrecord>(reader); }
@@ -326,10 +330,6 @@ namespace Network.Messages
         public static void Write_LifeSkillInfo(BinaryWriter writer, LifeSkillInfo value) { Write_Struct(writer, value); }
         public static List<LifeSkillInfo> ReadList_LifeSkillInfo(BinaryReader reader) { return ReadList_Struct<LifeSkillInfo>(reader); }
         public static void WriteList_LifeSkillInfo(BinaryWriter writer, List<LifeSkillInfo> list) { WriteList_Struct(writer, list); }
-        public static ListReward Read_ListReward(BinaryReader reader) { return Read_Struct<ListReward>(reader); }
-        public static void Write_ListReward(BinaryWriter writer, ListReward value) { Write_Struct(writer, value); }
-        public static List<ListReward> ReadList_ListReward(BinaryReader reader) { return ReadList_Struct<ListReward>(reader); }
-        public static void WriteList_ListReward(BinaryWriter writer, List<ListReward> list) { WriteList_Struct(writer, list); }
         public static LookFashionData Read_LookFashionData(BinaryReader reader) { return Read_Struct<LookFashionData>(reader); }
         public static void Write_LookFashionData(BinaryWriter writer, LookFashionData value) { Write_Struct(writer, value); }
         public static List<LookFashionData> ReadList_LookFashionData(BinaryReader reader) { return ReadList_Struct<LookFashionData>(reader); }
@@ -486,10 +486,6 @@ namespace Network.Messages
         public static void Write_PlayerEquipLevel(BinaryWriter writer, PlayerEquipLevel value) { Write_Struct(writer, value); }
         public static List<PlayerEquipLevel> ReadList_PlayerEquipLevel(BinaryReader reader) { return ReadList_Struct<PlayerEquipLevel>(reader); }
         public static void WriteList_PlayerEquipLevel(BinaryWriter writer, List<PlayerEquipLevel> list) { WriteList_Struct(writer, list); }
-        public static PropInfo Read_PropInfo(BinaryReader reader) { return Read_Struct<PropInfo>(reader); }
-        public static void Write_PropInfo(BinaryWriter writer, PropInfo value) { Write_Struct(writer, value); }
-        public static List<PropInfo> ReadList_PropInfo(BinaryReader reader) { return ReadList_Struct<PropInfo>(reader); }
-        public static void WriteList_PropInfo(BinaryWriter writer, List<PropInfo> list) { WriteList_Struct(writer, list); }
         public static PveItem Read_PveItem(BinaryReader reader) { return Read_Struct<PveItem>(reader); }
         public static void Write_PveItem(BinaryWriter writer, PveItem value) { Write_Struct(writer, value); }
         public static List<PveItem> ReadList_PveItem(BinaryReader reader) { return ReadList_Struct<PveItem>(reader); }
@@ -498,18 +494,10 @@ namespace Network.Messages
         public static void Write_QueryTradeList(BinaryWriter writer, QueryTradeList value) { Write_Struct(writer, value); }
         public static List<QueryTradeList> ReadList_QueryTradeList(BinaryReader reader) { return ReadList_Struct<QueryTradeList>(reader); }
         public static void WriteList_QueryTradeList(BinaryWriter writer, List<QueryTradeList> list) { WriteList_Struct(writer, list); }
-        public static RandProp Read_RandProp(BinaryReader reader) { return Read_Struct<RandProp>(reader); }
-        public static void Write_RandProp(BinaryWriter writer, RandProp value) { Write_Struct(writer, value); }
-        public static List<RandProp> ReadList_RandProp(BinaryReader reader) { return ReadList_Struct<RandProp>(reader); }
-        public static void WriteList_RandProp(BinaryWriter writer, List<RandProp> list) { WriteList_Struct(writer, list); }
         public static RankInfo Read_RankInfo(BinaryReader reader) { return Read_Struct<RankInfo>(reader); }
         public static void Write_RankInfo(BinaryWriter writer, RankInfo value) { Write_Struct(writer, value); }
         public static List<RankInfo> ReadList_RankInfo(BinaryReader reader) { return ReadList_Struct<RankInfo>(reader); }
         public static void WriteList_RankInfo(BinaryWriter writer, List<RankInfo> list) { WriteList_Struct(writer, list); }
-        public static RankTitle Read_RankTitle(BinaryReader reader) { return Read_Struct<RankTitle>(reader); }
-        public static void Write_RankTitle(BinaryWriter writer, RankTitle value) { Write_Struct(writer, value); }
-        public static List<RankTitle> ReadList_RankTitle(BinaryReader reader) { return ReadList_Struct<RankTitle>(reader); }
-        public static void WriteList_RankTitle(BinaryWriter writer, List<RankTitle> list) { WriteList_Struct(writer, list); }
         public static RankTitleInfo Read_RankTitleInfo(BinaryReader reader) { return Read_Struct<RankTitleInfo>(reader); }
         public static void Write_RankTitleInfo(BinaryWriter writer, RankTitleInfo value) { Write_Struct(writer, value); }
         public static List<RankTitleInfo> ReadList_RankTitleInfo(BinaryReader reader) { return ReadList_Struct<RankTitleInfo>(reader); }
@@ -530,26 +518,14 @@ namespace Network.Messages
         public static void Write_ReferenceItem(BinaryWriter writer, ReferenceItem value) { Write_Struct(writer, value); }
         public static List<ReferenceItem> ReadList_ReferenceItem(BinaryReader reader) { return ReadList_Struct<ReferenceItem>(reader); }
         public static void WriteList_ReferenceItem(BinaryWriter writer, List<ReferenceItem> list) { WriteList_Struct(writer, list); }
-        public static ReferenceItemInfo Read_ReferenceItemInfo(BinaryReader reader) { return Read_Struct<ReferenceItemInfo>(reader); }
-        public static void Write_ReferenceItemInfo(BinaryWriter writer, ReferenceItemInfo value) { Write_Struct(writer, value); }
-        public static List<ReferenceItemInfo> ReadList_ReferenceItemInfo(BinaryReader reader) { return ReadList_Struct<ReferenceItemInfo>(reader); }
-        public static void WriteList_ReferenceItemInfo(BinaryWriter writer, List<ReferenceItemInfo> list) { WriteList_Struct(writer, list); }
         public static RefindResInfo Read_RefindResInfo(BinaryReader reader) { return Read_Struct<RefindResInfo>(reader); }
         public static void Write_RefindResInfo(BinaryWriter writer, RefindResInfo value) { Write_Struct(writer, value); }
         public static List<RefindResInfo> ReadList_RefindResInfo(BinaryReader reader) { return ReadList_Struct<RefindResInfo>(reader); }
         public static void WriteList_RefindResInfo(BinaryWriter writer, List<RefindResInfo> list) { WriteList_Struct(writer, list); }
-        public static RewardItemNumber Read_RewardItemNumber(BinaryReader reader) { return Read_Struct<RewardItemNumber>(reader); }
-        public static void Write_RewardItemNumber(BinaryWriter writer, RewardItemNumber value) { Write_Struct(writer, value); }
-        public static List<RewardItemNumber> ReadList_RewardItemNumber(BinaryReader reader) { return ReadList_Struct<RewardItemNumber>(reader); }
-        public static void WriteList_RewardItemNumber(BinaryWriter writer, List<RewardItemNumber> list) { WriteList_Struct(writer, list); }
         public static RewardUpdateResource Read_RewardUpdateResource(BinaryReader reader) { return Read_Struct<RewardUpdateResource>(reader); }
         public static void Write_RewardUpdateResource(BinaryWriter writer, RewardUpdateResource value) { Write_Struct(writer, value); }
         public static List<RewardUpdateResource> ReadList_RewardUpdateResource(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource>(reader); }
         public static void WriteList_RewardUpdateResource(BinaryWriter writer, List<RewardUpdateResource> list) { WriteList_Struct(writer, list); }
-        public static RewardUpdateResource_RewardInfo Read_RewardUpdateResource_RewardInfo(BinaryReader reader) { return Read_Struct<RewardUpdateResource_RewardInfo>(reader); }
-        public static void Write_RewardUpdateResource_RewardInfo(BinaryWriter writer, RewardUpdateResource_RewardInfo value) { Write_Struct(writer, value); }
-        public static List<RewardUpdateResource_RewardInfo> ReadList_RewardUpdateResource_RewardInfo(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource_RewardInfo>(reader); }
-        public static void WriteList_RewardUpdateResource_RewardInfo(BinaryWriter writer, List<RewardUpdateResource_RewardInfo> list) { WriteList_Struct(writer, list); }
         public static RidePlayerInfo Read_RidePlayerInfo(BinaryReader reader) { return Read_Struct<RidePlayerInfo>(reader); }
         public static void Write_RidePlayerInfo(BinaryWriter writer, RidePlayerInfo value) { Write_Struct(writer, value); }
         public static List<RidePlayerInfo> ReadList_RidePlayerInfo(BinaryReader reader) { return ReadList_Struct<RidePlayerInfo>(reader); }
@@ -562,6 +538,10 @@ namespace Network.Messages
         public static void Write_RuneInfo(BinaryWriter writer, RuneInfo value) { Write_Struct(writer, value); }
         public static List<RuneInfo> ReadList_RuneInfo(BinaryReader reader) { return ReadList_Struct<RuneInfo>(reader); }
         public static void WriteList_RuneInfo(BinaryWriter writer, List<RuneInfo> list) { WriteList_Struct(writer, list); }
+        public static RuneRandProp Read_RuneRandProp(BinaryReader reader) { return Read_Struct<RuneRandProp>(reader); }
+        public static void Write_RuneRandProp(BinaryWriter writer, RuneRandProp value) { Write_Struct(writer, value); }
+        public static List<RuneRandProp> ReadList_RuneRandProp(BinaryReader reader) { return ReadList_Struct<RuneRandProp>(reader); }
+        public static void WriteList_RuneRandProp(BinaryWriter writer, List<RuneRandProp> list) { WriteList_Struct(writer, list); }
         public static SC_ShopItem_Sync Read_SC_ShopItem_Sync(BinaryReader reader) { return Read_Struct<SC_ShopItem_Sync>(reader); }
         public static void Write_SC_ShopItem_Sync(BinaryWriter writer, SC_ShopItem_Sync value) { Write_Struct(writer, value); }
         public static List<SC_ShopItem_Sync> ReadList_SC_ShopItem_Sync(BinaryReader reader) { return ReadList_Struct<SC_ShopItem_Sync>(reader); }
@@ -590,6 +570,10 @@ namespace Network.Messages
         public static void Write_SkillInfo(BinaryWriter writer, SkillInfo value) { Write_Struct(writer, value); }
         public static List<SkillInfo> ReadList_SkillInfo(BinaryReader reader) { return ReadList_Struct<SkillInfo>(reader); }
         public static void WriteList_SkillInfo(BinaryWriter writer, List<SkillInfo> list) { WriteList_Struct(writer, list); }
+        public static SkillInfoForMarraige Read_SkillInfoForMarraige(BinaryReader reader) { return Read_Struct<SkillInfoForMarraige>(reader); }
+        public static void Write_SkillInfoForMarraige(BinaryWriter writer, SkillInfoForMarraige value) { Write_Struct(writer, value); }
+        public static List<SkillInfoForMarraige> ReadList_SkillInfoForMarraige(BinaryReader reader) { return ReadList_Struct<SkillInfoForMarraige>(reader); }
+        public static void WriteList_SkillInfoForMarraige(BinaryWriter writer, List<SkillInfoForMarraige> list) { WriteList_Struct(writer, list); }
         public static SkillSlotInfo Read_SkillSlotInfo(BinaryReader reader) { return Read_Struct<SkillSlotInfo>(reader); }
         public static void Write_SkillSlotInfo(BinaryWriter writer, SkillSlotInfo value) { Write_Struct(writer, value); }
         public static List<SkillSlotInfo> ReadList_SkillSlotInfo(BinaryReader reader) { return ReadList_Struct<SkillSlotInfo>(reader); }
@@ -638,6 +622,10 @@ namespace Network.Messages
         public static void Write_TurnBattleInit(BinaryWriter writer, TurnBattleInit value) { Write_Struct(writer, value); }
         public static List<TurnBattleInit> ReadList_TurnBattleInit(BinaryReader reader) { return ReadList_Struct<TurnBattleInit>(reader); }
         public static void WriteList_TurnBattleInit(BinaryWriter writer, List<TurnBattleInit> list) { WriteList_Struct(writer, list); }
+        public static UpdateResourceReward Read_UpdateResourceReward(BinaryReader reader) { return Read_Struct<UpdateResourceReward>(reader); }
+        public static void Write_UpdateResourceReward(BinaryWriter writer, UpdateResourceReward value) { Write_Struct(writer, value); }
+        public static List<UpdateResourceReward> ReadList_UpdateResourceReward(BinaryReader reader) { return ReadList_Struct<UpdateResourceReward>(reader); }
+        public static void WriteList_UpdateResourceReward(BinaryWriter writer, List<UpdateResourceReward> list) { WriteList_Struct(writer, list); }
         public static UpgradeHomeData Read_UpgradeHomeData(BinaryReader reader) { return Read_Struct<UpgradeHomeData>(reader); }
         public static void Write_UpgradeHomeData(BinaryWriter writer, UpgradeHomeData value) { Write_Struct(writer, value); }
         public static List<UpgradeHomeData> ReadList_UpgradeHomeData(BinaryReader reader) { return ReadList_Struct<UpgradeHomeData>(reader); }
@@ -646,6 +634,10 @@ namespace Network.Messages
         public static void Write_UserPlayerData(BinaryWriter writer, UserPlayerData value) { Write_Struct(writer, value); }
         public static List<UserPlayerData> ReadList_UserPlayerData(BinaryReader reader) { return ReadList_Struct<UserPlayerData>(reader); }
         public static void WriteList_UserPlayerData(BinaryWriter writer, List<UserPlayerData> list) { WriteList_Struct(writer, list); }
+        public static VariantInfo Read_VariantInfo(BinaryReader reader) { return Read_Struct<VariantInfo>(reader); }
+        public static void Write_VariantInfo(BinaryWriter writer, VariantInfo value) { Write_Struct(writer, value); }
+        public static List<VariantInfo> ReadList_VariantInfo(BinaryReader reader) { return ReadList_Struct<VariantInfo>(reader); }
+        public static void WriteList_VariantInfo(BinaryWriter writer, List<VariantInfo> list) { WriteList_Struct(writer, list); }
         public static VisibleEquipInfo Read_VisibleEquipInfo(BinaryReader reader) { return Read_Struct<VisibleEquipInfo>(reader); }
         public static void Write_VisibleEquipInfo(BinaryWriter writer, VisibleEquipInfo value) { Write_Struct(writer, value); }
         public static List<VisibleEquipInfo> ReadList_VisibleEquipInfo(BinaryReader reader) { return ReadList_Struct<VisibleEquipInfo>(reader); }

@@ -5,29 +5,31 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class BaseProp : SerializeAble
+    public class U2GS_SignIn : BaseMessage
     {
-        public byte m_calcType;
+        public const MessageType ID = MessageType.MSG_U2GS_SignIn;
 
-        public int m_prop;
+        public static BaseMessage Create(BinaryReader s)
+        {
+            U2GS_SignIn ret = new U2GS_SignIn();
+            ret.Deserialize(s);
+            return ret;
+        }
 
-        public float m_value;
+        public override MessageType GetId()
+        {
+            return MessageType.MSG_U2GS_SignIn;
+        }
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_calcType);
-            MessageSerializer.Write_Int32(writer, m_prop);
-            MessageSerializer.Write_Single(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_calcType = MessageSerializer.Read_Byte(reader);
-            m_prop = MessageSerializer.Read_Int32(reader);
-            m_value = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -5,25 +5,31 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class ReferenceItemInfo : SerializeAble
+    public class U2GS_Guild_FastJoin_Request : BaseMessage
     {
-        public int m_diamond;
+        public const MessageType ID = MessageType.MSG_U2GS_Guild_FastJoin_Request;
 
-        public uint m_itemID;
+        public static BaseMessage Create(BinaryReader s)
+        {
+            U2GS_Guild_FastJoin_Request ret = new U2GS_Guild_FastJoin_Request();
+            ret.Deserialize(s);
+            return ret;
+        }
+
+        public override MessageType GetId()
+        {
+            return MessageType.MSG_U2GS_Guild_FastJoin_Request;
+        }
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_diamond);
-            MessageSerializer.Write_UInt32(writer, m_itemID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_diamond = MessageSerializer.Read_Int32(reader);
-            m_itemID = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

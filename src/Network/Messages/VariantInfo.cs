@@ -5,25 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class ListReward : SerializeAble
+    public class VariantInfo : SerializeAble
     {
-        public uint m_count;
+        public int m_index;
 
-        public byte m_itemID;
+        public int m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_UInt32(writer, m_count);
-            MessageSerializer.Write_Byte(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_index);
+            MessageSerializer.Write_Int32(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_count = MessageSerializer.Read_UInt32(reader);
-            m_itemID = MessageSerializer.Read_Byte(reader);
+            m_index = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -5,29 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class PropInfo : SerializeAble
+    public class UpdateResourceReward : SerializeAble
     {
-        public byte m_calcType;
+        public int m_itemid;
 
-        public int m_prop;
-
-        public float m_value;
+        public int m_number;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_calcType);
-            MessageSerializer.Write_Int32(writer, m_prop);
-            MessageSerializer.Write_Single(writer, m_value);
+            MessageSerializer.Write_Int32(writer, m_itemid);
+            MessageSerializer.Write_Int32(writer, m_number);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_calcType = MessageSerializer.Read_Byte(reader);
-            m_prop = MessageSerializer.Read_Int32(reader);
-            m_value = MessageSerializer.Read_Single(reader);
+            m_itemid = MessageSerializer.Read_Int32(reader);
+            m_number = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -5,25 +5,29 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class RewardUpdateResource_RewardInfo : SerializeAble
+    public class GuildExchangeItem : SerializeAble
     {
-        public int m_itemid;
+        public uint m_id;
 
-        public int m_number;
+        public uint m_learnLevel;
+
+        public uint m_validLevel;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_itemid);
-            MessageSerializer.Write_Int32(writer, m_number);
+            MessageSerializer.Write_UInt32(writer, m_id);
+            MessageSerializer.Write_UInt32(writer, m_learnLevel);
+            MessageSerializer.Write_UInt32(writer, m_validLevel);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_itemid = MessageSerializer.Read_Int32(reader);
-            m_number = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt32(reader);
+            m_learnLevel = MessageSerializer.Read_UInt32(reader);
+            m_validLevel = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

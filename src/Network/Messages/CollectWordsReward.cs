@@ -5,25 +5,25 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class RandProp : SerializeAble
+    public class CollectWordsReward : SerializeAble
     {
-        public int m_indexNumber;
+        public uint m_count;
 
-        public PropInfo m_prop;
+        public byte m_itemID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_indexNumber);
-            MessageSerializer.Write_PropInfo(writer, m_prop);
+            MessageSerializer.Write_UInt32(writer, m_count);
+            MessageSerializer.Write_Byte(writer, m_itemID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_indexNumber = MessageSerializer.Read_Int32(reader);
-            m_prop = MessageSerializer.Read_PropInfo(reader);
+            m_count = MessageSerializer.Read_UInt32(reader);
+            m_itemID = MessageSerializer.Read_Byte(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
