@@ -134,12 +134,13 @@ namespace Database
 		}
 
 
-		public static CfgEquipAffixes GetByIdAndLevel(int a, int b)
+		/// <summary>The row whose affixid is affixid and level is level; null when there is none.</summary>
+		public static CfgEquipAffixes GetByIdAndLevel(int affixid, int level)
 		{
 			CfgEquipAffixes[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].affixid == a && all[i].level == b) return all[i];
+					if (all[i] != null && all[i].affixid == affixid && all[i].level == level) return all[i];
 			return null;
 		}
 	}

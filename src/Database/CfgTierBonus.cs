@@ -211,6 +211,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose class_id is classId, in table order.</summary>
 		public static List<CfgTierBonus> GetTierBonusList(int classId)
 		{
 			List<CfgTierBonus> list = new List<CfgTierBonus>();

@@ -158,6 +158,7 @@ namespace Database
 			ba.position = savedPosition;
 		}
 
+		/// <summary>The items of the collection, in order.</summary>
 		public List<int> GetItems()
 		{
 			return new List<int>(items ?? new int[0]);

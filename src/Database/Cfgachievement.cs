@@ -167,6 +167,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose type is t, in table order.</summary>
 		public static List<Cfgachievement> GetAchievementByType(int t)
 		{
 			List<Cfgachievement> list = new List<Cfgachievement>();
@@ -188,6 +189,7 @@ namespace Database
 			return list;
 		}
 
+		/// <summary>How many steps the achievement has (one target each).</summary>
 		public int GetStepCount()
 		{
 			return target_num == null ? 0 : target_num.Length;
@@ -201,6 +203,7 @@ namespace Database
 			return target_num[step];
 		}
 
+		/// <summary>The diamonds step gives; 0 past the last step.</summary>
 		public int GetDiamendCurrentStep(int step)
 		{
 			if (diamond == null || step < 0 || step >= diamond.Length)

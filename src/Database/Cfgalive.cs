@@ -118,12 +118,13 @@ namespace Database
 		}
 
 
-		public static Cfgalive GetCfgaliveByObjectID(int v)
+		/// <summary>The first row whose object_id is object_id; null when there is none.</summary>
+		public static Cfgalive GetCfgaliveByObjectID(int object_id)
 		{
 			Cfgalive[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].object_id == v) return all[i];
+					if (all[i] != null && all[i].object_id == object_id) return all[i];
 			return null;
 		}
 	}

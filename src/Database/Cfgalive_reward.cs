@@ -122,12 +122,13 @@ namespace Database
 		}
 
 
-		public static Cfgalive_reward GetCfgalive_reward(int v)
+		/// <summary>The first row whose rank is rank; null when there is none.</summary>
+		public static Cfgalive_reward GetCfgalive_reward(int rank)
 		{
 			Cfgalive_reward[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].rank == v) return all[i];
+					if (all[i] != null && all[i].rank == rank) return all[i];
 			return null;
 		}
 

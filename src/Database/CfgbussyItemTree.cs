@@ -171,6 +171,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose parent_id is parent, in table order.</summary>
 		public static List<CfgbussyItemTree> GetSubItems(int parent)
 		{
 			List<CfgbussyItemTree> list = new List<CfgbussyItemTree>();

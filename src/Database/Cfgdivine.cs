@@ -130,12 +130,13 @@ namespace Database
 		}
 
 
-		public static Cfgdivine GetEx(int a, int b)
+		/// <summary>The row whose pond_id is pond_id and only_id is only_id; null when there is none.</summary>
+		public static Cfgdivine GetEx(int pond_id, int only_id)
 		{
 			Cfgdivine[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].pond_id == a && all[i].only_id == b) return all[i];
+					if (all[i] != null && all[i].pond_id == pond_id && all[i].only_id == only_id) return all[i];
 			return null;
 		}
 	}

@@ -162,12 +162,13 @@ namespace Database
 		}
 
 
-		public static CfgequipIntenLevel GetDataByLevelAndPart(int a, int b)
+		/// <summary>The row whose Level is level and part is part; null when there is none.</summary>
+		public static CfgequipIntenLevel GetDataByLevelAndPart(int level, int part)
 		{
 			CfgequipIntenLevel[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].Level == a && all[i].part == b) return all[i];
+					if (all[i] != null && all[i].Level == level && all[i].part == part) return all[i];
 			return null;
 		}
 

@@ -186,12 +186,13 @@ namespace Database
 		}
 
 
-		public static Cfgequipstar GetStarByLvAndPart(int a, int b)
+		/// <summary>The row whose level is level and part is part; null when there is none.</summary>
+		public static Cfgequipstar GetStarByLvAndPart(int level, int part)
 		{
 			Cfgequipstar[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].level == a && all[i].part == b) return all[i];
+					if (all[i] != null && all[i].level == level && all[i].part == part) return all[i];
 			return null;
 		}
 	}

@@ -122,12 +122,13 @@ namespace Database
 		}
 
 
-		public static CfgfightForce GetByCareer(int v)
+		/// <summary>The first row whose career is career; null when there is none.</summary>
+		public static CfgfightForce GetByCareer(int career)
 		{
 			CfgfightForce[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].career == v) return all[i];
+					if (all[i] != null && all[i].career == career) return all[i];
 			return null;
 		}
 

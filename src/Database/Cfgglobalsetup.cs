@@ -191,37 +191,44 @@ namespace Database
 			return null;
 		}
 
+		/// <summary>The text value of a setting; "" when the setting is not in the table.</summary>
 		public static string GetString(string key)
 		{
 			Cfgglobalsetup row = Find(key);
 			return row == null ? "" : row.setpara;
 		}
 
+		/// <summary>A setting as an int (0 when missing or not a number).</summary>
 		public static int GetInt(string key)
 		{
 			return DataConvert.Convert_int(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting as a float (0 when missing or not a number).</summary>
 		public static float GetFloat(string key)
 		{
 			return DataConvert.Convert_float(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[1,2,3]" as an int array (empty when missing).</summary>
 		public static int[] GetIntArray(string key)
 		{
 			return DataConvert.Convert_int_array(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[1.5,2]" as a float array (empty when missing).</summary>
 		public static float[] GetFloatArray(string key)
 		{
 			return DataConvert.Convert_float_array(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[[1,2],[3,4]]" as a 2d int array (empty when missing).</summary>
 		public static int[][] GetIntArray_2d(string key)
 		{
 			return DataConvert.Convert_int_array_2d(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[[1.5,2],[3,4]]" as a 2d float array (empty when missing).</summary>
 		public static float[][] GetFloatArray_2d(string key)
 		{
 			return DataConvert.Convert_float_array_2d(GetString(key), fileName, 1);

@@ -204,12 +204,13 @@ namespace Database
 		}
 
 
-		public static CfgguideAction GetNextGuide(int v)
+		/// <summary>The first row whose pre_guide is pre_guide; null when there is none.</summary>
+		public static CfgguideAction GetNextGuide(int pre_guide)
 		{
 			CfgguideAction[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].pre_guide == v) return all[i];
+					if (all[i] != null && all[i].pre_guide == pre_guide) return all[i];
 			return null;
 		}
 	}

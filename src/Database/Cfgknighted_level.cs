@@ -209,6 +209,7 @@ namespace Database
 		}
 
 
+		/// <summary>Every knight level, in table order.</summary>
 		public static List<Cfgknighted_level> GetAllList()
 		{
 			Cfgknighted_level[] all = GetAll();

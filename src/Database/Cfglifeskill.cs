@@ -146,15 +146,17 @@ namespace Database
 		}
 
 
-		public static Cfglifeskill GetSkillDataByTypeAndLevel(int a, int b)
+		/// <summary>The row whose skill_type is skill_type and level is level; null when there is none.</summary>
+		public static Cfglifeskill GetSkillDataByTypeAndLevel(int skill_type, int level)
 		{
 			Cfglifeskill[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].skill_type == a && all[i].level == b) return all[i];
+					if (all[i] != null && all[i].skill_type == skill_type && all[i].level == level) return all[i];
 			return null;
 		}
 
+		/// <summary>The rows whose skill_type is type, in table order.</summary>
 		public static List<Cfglifeskill> GetSkillDatasByType(int type)
 		{
 			List<Cfglifeskill> list = new List<Cfglifeskill>();

@@ -183,12 +183,13 @@ namespace Database
 		}
 
 
-		public static Cfglifeskill_info GetByItemId(int v)
+		/// <summary>The first row whose item_id is item_id; null when there is none.</summary>
+		public static Cfglifeskill_info GetByItemId(int item_id)
 		{
 			Cfglifeskill_info[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].item_id == v) return all[i];
+					if (all[i] != null && all[i].item_id == item_id) return all[i];
 			return null;
 		}
 	}

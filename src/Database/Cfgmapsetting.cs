@@ -489,6 +489,7 @@ namespace Database
 			ba.position = savedPosition;
 		}
 
+		/// <summary>The kind of the map (its type column).</summary>
 		public TMapType GetMapType()
 		{
 			return (TMapType)m_type;

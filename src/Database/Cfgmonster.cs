@@ -258,6 +258,7 @@ namespace Database
 			return s_dict.TryGetValue(id, out row) ? row : null;
 		}
 
+		/// <summary>True for a boss (boss column set), which shows the boss name bar.</summary>
 		public bool IsBoss()
 		{
 			return boss != 0;

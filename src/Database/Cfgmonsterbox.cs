@@ -271,6 +271,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose monster_id is monsterId, in table order.</summary>
 		public static List<Cfgmonsterbox> GetByMonsterId(int monsterId)
 		{
 			List<Cfgmonsterbox> list = new List<Cfgmonsterbox>();
@@ -281,6 +282,7 @@ namespace Database
 			return list;
 		}
 
+		/// <summary>True when the row is for the monster: its monster_id or one of monster_ids.</summary>
 		public bool ContainID(int monsterId)
 		{
 			return monster_id == monsterId || (monster_ids != null && Array.IndexOf(monster_ids, monsterId) >= 0);

@@ -182,6 +182,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose month is month, in table order.</summary>
 		public static List<Cfgmonthly_signinaward> GetByMonth(int month)
 		{
 			List<Cfgmonthly_signinaward> list = new List<Cfgmonthly_signinaward>();

@@ -332,21 +332,23 @@ namespace Database
 		}
 
 
-		public static Cfgpet GetPet(int v)
+		/// <summary>The first row whose item_id is item_id; null when there is none.</summary>
+		public static Cfgpet GetPet(int item_id)
 		{
 			Cfgpet[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].item_id == v) return all[i];
+					if (all[i] != null && all[i].item_id == item_id) return all[i];
 			return null;
 		}
 
-		public static Cfgpet GetPetByMonsterID(int v)
+		/// <summary>The first row whose monster_id is monster_id; null when there is none.</summary>
+		public static Cfgpet GetPetByMonsterID(int monster_id)
 		{
 			Cfgpet[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].monster_id == v) return all[i];
+					if (all[i] != null && all[i].monster_id == monster_id) return all[i];
 			return null;
 		}
 	}

@@ -166,12 +166,13 @@ namespace Database
 		}
 
 
-		public static Cfgpet_rebirth GetRebirthByRebirthAndQuality(int a, int b)
+		/// <summary>The row whose rebirth is rebirth and quality is quality; null when there is none.</summary>
+		public static Cfgpet_rebirth GetRebirthByRebirthAndQuality(int rebirth, int quality)
 		{
 			Cfgpet_rebirth[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].rebirth == a && all[i].quality == b) return all[i];
+					if (all[i] != null && all[i].rebirth == rebirth && all[i].quality == quality) return all[i];
 			return null;
 		}
 	}

@@ -171,12 +171,13 @@ namespace Database
 		}
 
 
-		public static Cfgpet_skills_upgrading GetPetSkillGradeByIDAndLv(int a, int b)
+		/// <summary>The row whose skill_id is skill_id and level is level; null when there is none.</summary>
+		public static Cfgpet_skills_upgrading GetPetSkillGradeByIDAndLv(int skill_id, int level)
 		{
 			Cfgpet_skills_upgrading[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].skill_id == a && all[i].level == b) return all[i];
+					if (all[i] != null && all[i].skill_id == skill_id && all[i].level == level) return all[i];
 			return null;
 		}
 	}

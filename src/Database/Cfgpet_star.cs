@@ -142,12 +142,13 @@ namespace Database
 		}
 
 
-		public static Cfgpet_star GetStarByStarAndQuality(int a, int b)
+		/// <summary>The row whose star is star and quality is quality; null when there is none.</summary>
+		public static Cfgpet_star GetStarByStarAndQuality(int star, int quality)
 		{
 			Cfgpet_star[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].star == a && all[i].quality == b) return all[i];
+					if (all[i] != null && all[i].star == star && all[i].quality == quality) return all[i];
 			return null;
 		}
 	}

@@ -134,21 +134,23 @@ namespace Database
 		}
 
 
-		public static Cfgride GetCfgride(int v)
+		/// <summary>The first row whose ride_id is ride_id; null when there is none.</summary>
+		public static Cfgride GetCfgride(int ride_id)
 		{
 			Cfgride[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].ride_id == v) return all[i];
+					if (all[i] != null && all[i].ride_id == ride_id) return all[i];
 			return null;
 		}
 
-		public static Cfgride GetCfgrideByAdiminNPCID(int v)
+		/// <summary>The first row whose admin_npc_id is admin_npc_id; null when there is none.</summary>
+		public static Cfgride GetCfgrideByAdiminNPCID(int admin_npc_id)
 		{
 			Cfgride[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].admin_npc_id == v) return all[i];
+					if (all[i] != null && all[i].admin_npc_id == admin_npc_id) return all[i];
 			return null;
 		}
 	}

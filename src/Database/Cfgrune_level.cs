@@ -134,12 +134,13 @@ namespace Database
 		}
 
 
-		public static Cfgrune_level GetByIdAndLevel(int a, int b)
+		/// <summary>The row whose group_id is group_id and level is level; null when there is none.</summary>
+		public static Cfgrune_level GetByIdAndLevel(int group_id, int level)
 		{
 			Cfgrune_level[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].group_id == a && all[i].level == b) return all[i];
+					if (all[i] != null && all[i].group_id == group_id && all[i].level == level) return all[i];
 			return null;
 		}
 

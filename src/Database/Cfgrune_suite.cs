@@ -126,6 +126,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose suite_id is suiteId, in table order.</summary>
 		public static List<Cfgrune_suite> GetById(int suiteId)
 		{
 			List<Cfgrune_suite> list = new List<Cfgrune_suite>();

@@ -158,15 +158,17 @@ namespace Database
 		}
 
 
-		public static Cfgshenqi GetByIdAndLevel(int a, int b)
+		/// <summary>The row whose shenqi_id is shenqi_id and level is level; null when there is none.</summary>
+		public static Cfgshenqi GetByIdAndLevel(int shenqi_id, int level)
 		{
 			Cfgshenqi[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].shenqi_id == a && all[i].level == b) return all[i];
+					if (all[i] != null && all[i].shenqi_id == shenqi_id && all[i].level == level) return all[i];
 			return null;
 		}
 
+		/// <summary>The rows whose level is lv, in table order.</summary>
 		public static List<Cfgshenqi> GetByLevel(int lv)
 		{
 			List<Cfgshenqi> list = new List<Cfgshenqi>();

@@ -122,6 +122,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose type is t, in table order.</summary>
 		public static List<Cfgsigninaward> GetByType(int t)
 		{
 			List<Cfgsigninaward> list = new List<Cfgsigninaward>();

@@ -142,12 +142,13 @@ namespace Database
 		}
 
 
-		public static Cfgsourceshop GetPetExchangeSourceshop(int v)
+		/// <summary>The first row whose item_id is item_id; null when there is none.</summary>
+		public static Cfgsourceshop GetPetExchangeSourceshop(int item_id)
 		{
 			Cfgsourceshop[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].item_id == v) return all[i];
+					if (all[i] != null && all[i].item_id == item_id) return all[i];
 			return null;
 		}
 

@@ -175,6 +175,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose type is t, in table order.</summary>
 		public static List<Cfgtitlesystem> GetByType(int t)
 		{
 			List<Cfgtitlesystem> list = new List<Cfgtitlesystem>();

@@ -134,6 +134,7 @@ namespace Database
 		}
 
 
+		/// <summary>Every vip power row, in table order.</summary>
 		public static List<Cfgvip_power> GetAllList()
 		{
 			Cfgvip_power[] all = GetAll();

@@ -189,6 +189,7 @@ namespace Database
 			return list;
 		}
 
+		/// <summary>True when itemId is one of the items that raise this wing (use_itemID).</summary>
 		public bool ContainUseItem(int itemId)
 		{
 			return use_itemID != null && Array.IndexOf(use_itemID, itemId) >= 0;
@@ -202,6 +203,7 @@ namespace Database
 			return model_id[race >= 0 && race < model_id.Length ? race : 0];
 		}
 
+		/// <summary>The wing model scale for a race: model_scale[race] (1 when missing).</summary>
 		public float GetWingModelScaleByRace(int race)
 		{
 			if (model_scale == null || model_scale.Length == 0)
