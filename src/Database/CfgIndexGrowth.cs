@@ -202,6 +202,12 @@ namespace Database
 		private int m_Index9;
 		public int Index9{ get{ return m_Index9; } }
 		
+		private int m_Energy_limit1;
+		public int Energy_limit1{ get{ return m_Energy_limit1; } }
+		
+		private int m_Energy_limit2;
+		public int Energy_limit2{ get{ return m_Energy_limit2; } }
+		
 		// on demand load properties
 		public static CfgIndexGrowth Get( int v )
 		{
@@ -354,6 +360,8 @@ namespace Database
 			data.m_Index7 = ba.Read_int();
 			data.m_Index8 = ba.Read_int();
 			data.m_Index9 = ba.Read_int();
+			data.m_Energy_limit1 = ba.Read_int();
+			data.m_Energy_limit2 = ba.Read_int();
 			ba.position = savedPosition;
 		}
 	}

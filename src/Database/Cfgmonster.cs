@@ -124,6 +124,9 @@ namespace Database
 		private int m_boss;
 		public int boss{ get{ return m_boss; } }
 		
+		private string m_name;
+		public string name{ get{ return m_name; } }
+		
 		// on demand load properties
 		public static Cfgmonster Get( int v )
 		{
@@ -236,6 +239,7 @@ namespace Database
 			data.m_weapon = ba.Read_int();
 			data.m_wingLv = ba.Read_int();
 			data.m_boss = ba.Read_int();
+			data.m_name = ba.Read_localize();
 			ba.position = savedPosition;
 		}
 
