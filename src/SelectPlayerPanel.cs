@@ -362,7 +362,7 @@ class SelectPlayerPanel : UIScene
         // a normal map; otherwise the role goes back to its previous map.
         if (null != cfgmap && null != cfgOldMap)
         {
-            if (cfgmap.GetMapType() == Common.eMapType.Normal)
+            if (cfgmap.GetMapType() == Database.TMapType.Map)
                 cfginfo = cfgmap;
             else
                 cfginfo = cfgOldMap;
