@@ -21,13 +21,70 @@ File format (all little-endian; a string is an int byte length then UTF-8 bytes)
     per row: int id, int row offset; int row data length; row data (the columns in order).
   Arrays are an int count then their items; a 2d array an int count then that many arrays.
 
-Run: python3 assets/config/make.py   (writes assets/config.bt)
+Run: python3 assets/config/make.py            (writes assets/config.bt)
+     python3 assets/config/make.py --schema   (first writes schema.txt again from the table
+                                               order of ConfigManager.cs and the ReadRow code of
+                                               src/Database/Cfg*.cs, after a table changed)
 """
 import os, re, struct, sys
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 OUT = os.path.join(HERE, '..', 'config.bt')
-TEXTDEF = os.path.join(HERE, '..', '..', 'src', 'Locale', 'TextDef.cs')
+SRC = os.path.join(HERE, '..', '..', 'src')
+TEXTDEF = os.path.join(SRC, 'Locale', 'TextDef.cs')
+
+READ_TYPES = {'Read_int': 'int', 'Read_float': 'float', 'Read_long': 'long', 'Read_localize': 'localize',
+              'Read_string': 'localize', 'Read_int_array': 'int[]', 'Read_int_array_2d': 'int[][]',
+              'Read_float_array': 'float[]', 'Read_float_array_2d': 'float[][]', 'Read_string_array': 'string[]'}
+
+
+def method_body(src, start):
+    depth, i = 1, start
+    while depth and i < len(src):
+        if src[i] == '{':
+            depth += 1
+        elif src[i] == '}':
+            depth -= 1
+        i += 1
+    return src[start:i]
+
+
+def write_schema():
+    """schema.txt from the C# code: the order of ConfigManager's s_tables, then per table the
+    reads of its ReadRow(int, int, int) in order ('m_x_ba_pos = ...Read_int()' is a string of the
+    string block; 'm_key = id;' the key)."""
+    db = os.path.join(SRC, 'Database')
+    order = re.findall(r'new TableEntry\((\w+)\.fileName', open(os.path.join(db, 'ConfigManager.cs'), encoding='utf-8').read())
+    out = ['# The tables of config.bt, in the order ConfigManager reads them (generated from the ReadRow',
+           '# code of src/Database/Cfg*.cs by make.py --schema). "table <class> <file name>" then one line a',
+           '# column in row order: <name> <type>. The key column (type key) is the row id.',
+           '# Types: int float long string (string block) localize (inline text) int[] int[][] float[]',
+           '# float[][] string[]', '']
+    for cls in order:
+        src = open(os.path.join(db, cls + '.cs'), encoding='utf-8').read()
+        file_name = re.search(r'const string fileName\s*=\s*"([^"]+)"', src).group(1)
+        m = re.search(r'static\s+\w+\s+ReadRow\s*\(\s*int\s+\w+\s*,\s*int\s+\w+\s*,\s*int\s+\w+\s*\)\s*\{', src)
+        cols, key = [], None
+        for line in method_body(src, m.end()).split('\n'):
+            line = line.split('//')[0]
+            km = re.search(r'\.m_(\w+)\s*=\s*(id|\w*[iI][dD])\s*;', line)
+            if km and 'Read' not in line and key is None:
+                key = km.group(1)
+                cols.append((key, 'key'))
+                continue
+            pm = re.search(r'\.?m_(\w+)_ba_pos\s*=\s*\w+\.Read_int\(\)', line)
+            if pm:
+                cols.append((pm.group(1), 'string'))
+                continue
+            rm = re.search(r'\.?m_(\w+)\s*=\s*(?:[\w.]+\()?\w+\.(Read_\w+)\(\)', line)
+            if rm:
+                cols.append((rm.group(1), READ_TYPES[rm.group(2)]))
+        if key is None:
+            cols.insert(0, ('id', 'key'))
+        out.append('table %s %s' % (cls, file_name))
+        out.extend('  %s %s' % c for c in cols)
+    open(os.path.join(HERE, 'schema.txt'), 'w', encoding='utf-8').write('\n'.join(out) + '\n')
+    print('schema.txt: %d tables' % len(order))
 
 
 def read_schema():
@@ -216,6 +273,8 @@ def table_block(t):
 
 
 def main():
+    if '--schema' in sys.argv[1:]:
+        write_schema()
     tables = read_schema()
     out = Writer()
     out.i32(len(tables))
