@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 using Common.CommonHelper;
-using Common.CommonHelper.ContainerUtils;
+using static Common.CommonHelper.ContainerUtils;
 using Locale;
 using Network.Messages;
 using Network;
