@@ -23,5 +23,23 @@ namespace Common
         /// A target is selected only by a second click on it.
         /// </summary>
         public static bool DoubleSelect = false;
+
+        /// <summary>
+        /// Facts about the local player that item checks compare against.
+        /// </summary>
+        public static class ItemCheck
+        {
+            /// <summary>
+            /// The local player's career, 0 outside the world.
+            /// </summary>
+            public static int GetCareer
+            {
+                get
+                {
+                    PelnoTra.LocalPlayer lp = GameUtil.GetLocalPlayer();
+                    return lp != null ? (int)lp.GetProp_Career() : 0;
+                }
+            }
+        }
     }
 }

@@ -35,9 +35,12 @@ namespace Res
 namespace Common
 {
     /// <summary>
-    /// UIData under the name Common.UIData (same static helpers).
+    /// UIData under the name Common.UIData (same static helpers), with the time unit constants.
     /// </summary>
     public class UIData : global::UIData
     {
+        public const int MINUTE_SECONDS = 60;
+        public const int HOUR_SECONDS = 3600;
+        public const int DAY_SECONDS = 86400;
     }
 }

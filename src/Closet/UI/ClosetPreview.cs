@@ -244,7 +244,7 @@ namespace Closet.UI
             }
             mItemListPriview.Clear();
             yield return true;
-            var scrollView = (mItemGrid as NGUIMonoBehaviour).GetComponent<UIScrollView>();
+            var scrollView = mItemGrid.GetComponent<UIScrollView>();
             bool isFirst = true;
             foreach (Cfgfashion cfg in itemList)
             {

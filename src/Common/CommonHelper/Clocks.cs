@@ -61,7 +61,7 @@ namespace Common.CommonHelper
         /// <summary>
         /// Stops the clock without calling onEnd.
         /// </summary>
-        public void Stop()
+        public void StopAlarm()
         {
             m_running = false;
         }
