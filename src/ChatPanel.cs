@@ -1584,7 +1584,7 @@ public class ChatPanel : UIScene
             case (int)ChatChannel.TEAM://队伍,
                 //如果玩家有队伍则显示队伍聊天，否则提示玩家不在队伍
                 {
-                    var teamID = PelnoTra.LPersistentData.props.GetBaseProp<UInt64>(GameLogic.RolebaseAttribute.TeamID);
+                    var teamID = PelnoTra.LPersistentData.props.GetBaseProp<UInt64>(RolebaseAttribute.TeamID);
                     if (teamID != 0 || NewTeamManager.Instance.myTeamInfo != null)
                     {
                         m_btnNode.gameObject.SetActive(true);
@@ -1609,7 +1609,7 @@ public class ChatPanel : UIScene
                     }
                     //如果玩家有军团则显示军团聊天，否则提示玩家不在军团
                     var guildID = LPersistentData.props.GetBaseProp<UInt64>(
-                        GameLogic.RolebaseAttribute.GuildID);
+                        RolebaseAttribute.GuildID);
                     if (guildID != 0)
                     {
                         m_btnNode.gameObject.SetActive(true);

@@ -664,7 +664,7 @@ public class ItemSet
                     Cfgitem tmpitem = Cfgitem.GetFromDict((int)info[gemPos].m_info.m_gemID);
                     if (tmpitem != null)
                     {
-                        UIResourPath.SetAllIcon(EquipmentDefine.ResourceType.Item, spr, tmpitem.iconPath.ToString());
+                        UIResourPath.SetAllIcon(ResourceType.Item, spr, tmpitem.iconPath.ToString());
                     }
                 }
                 else

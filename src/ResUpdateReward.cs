@@ -9,7 +9,7 @@ using UICommon;
 using Locale;
 using Database;
 using ItemCfg = Database.Cfgitem;
-using GameSetting;
+using static GameSetting;
 
 /// <summary>
 /// Welfare-panel page that grants a reward for each completed resource-pack update and can start

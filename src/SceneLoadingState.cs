@@ -22,7 +22,7 @@ using UnityEngine.SceneManagement;
 using Util;
 using UniScene;
 using UnityEngine.Rendering;
-using Utils;
+using static Utils;
 using HUDSys;
 using UI.ArtCraft;
 using Selrifen.Code.Logic;

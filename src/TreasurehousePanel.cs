@@ -13,7 +13,7 @@ using System;
 using System.Collections.Generic;
 using UniScene;
 using UnityEngine;
-using Utils;
+using static Utils;
 using Welfare;
 
 public class TreasurehousePanel : MaximizeBasePanel

@@ -26,6 +26,7 @@ public class UIArrayTexture : MonoBehaviour
 
     private string m_text = string.Empty;
     private Color m_color = Color.white;
+    private float m_fontScale = 1f;
     private StrAndChar[] m_content = new StrAndChar[0];
 
     /// <summary>
@@ -46,6 +47,29 @@ public class UIArrayTexture : MonoBehaviour
     public StrAndChar[] content
     {
         get { return m_content; }
+    }
+
+    /// <summary>
+    /// Opacity of the characters.
+    /// </summary>
+    public float alpha
+    {
+        get { return m_color.a; }
+        set { m_color.a = Mathf.Clamp01(value); }
+    }
+
+    public float fontScale
+    {
+        get { return m_fontScale; }
+    }
+
+    /// <summary>
+    /// Scales the character images (1 is their natural size).
+    /// </summary>
+    public void SetFontScale(float scale)
+    {
+        m_fontScale = scale;
+        transform.localScale = new Vector3(scale, scale, 1f);
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 using PelnoTra;
 using UniScene;
-using CommonHelper;
+using Common.CommonHelper;
 
 
 namespace PelnoTra

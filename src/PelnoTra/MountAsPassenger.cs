@@ -143,7 +143,7 @@ namespace PelnoTra
             // next update.
             if (string.IsNullOrEmpty(m_mountAnimation) && m_hostCharacter != null)
             {
-                CfgMountSkin cfgMountSkin = CfgMountSkin.Get(m_hostCharacter.props.GetBaseProp<int>(PelnoTra.RolebaseAttribute.MountModelID));
+                CfgMountSkin cfgMountSkin = CfgMountSkin.Get(m_hostCharacter.props.GetBaseProp<int>(RolebaseAttribute.MountModelID));
                 if (cfgMountSkin != null)
                 {
                     m_mountAnimation = cfgMountSkin.passengerMountAnim;

@@ -1,4 +1,4 @@
-using CommonHelper;
+using Common.CommonHelper;
 
 namespace PelnoTra
 {

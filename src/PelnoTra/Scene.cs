@@ -5,7 +5,6 @@ using UniLuax;
 using UniLuax.LuaTasker;
 using UnityEngine;
 using Common;
-using GameSettingData = global::GameSettingData;
 using JxGUI;
 
 namespace PelnoTra {

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Runs the data side of the screens (the "panel logics": mail, chat, tasks, welfare, ...)
+/// together with the world: Initialize creates each logic when the world is entered, Tick
+/// forwards the frame time to those that tick, Uninitialize disposes them when the world is
+/// left; BackToLoginClearData and EnterToLoginInitData let each drop or prepare its data on
+/// the way back to login and into a new role; RegisterUINetMsg and DisposeUINetMsg switch the
+/// screens' network handlers on and off around map changes. A logic is called only for the
+/// steps it implements.
+/// </summary>
+public class PanelLogicManager : Singleton<PanelLogicManager>
+{
+    /// <summary>
+    /// Type names of the panel logics, in the order they are set up.
+    /// </summary>
+    public static readonly string[] LogicTypeNames =
+    {
+        "ChatManager", "MailPanelLogic", "TaskManager", "GuideSys.GuideSysManager", "HUDSys.HUDManager",
+        "CollectFontManager", "LifeSkillManager", "MountAndPet.MAndPManager", "BussyManager",
+        "CountDownPanelLogic", "KingWarWorldPanelLogic", "RedEnvelopeManager", "Welfare.WelfareManager",
+        "ThirtyDaysLandingManager", "InlayGemManager", "CinemaManager", "PetRoundBattleResultLogic",
+        "FloatingStoneManager",
+    };
+
+    private List<Type> m_types;
+    private bool m_running;
+
+    public bool isRunning
+    {
+        get { return m_running; }
+    }
+
+    private List<Type> Types()
+    {
+        if (m_types == null)
+        {
+            m_types = new List<Type>();
+            Assembly asm = typeof(PanelLogicManager).Assembly;
+            for (int i = 0; i < LogicTypeNames.Length; i++)
+            {
+                Type t = asm.GetType(LogicTypeNames[i]);
+                if (t != null)
+                {
+                    m_types.Add(t);
+                }
+            }
+        }
+        return m_types;
+    }
+
+    private static object GetInstance(Type t, bool create)
+    {
+        Type singleton = typeof(Singleton<>).MakeGenericType(t);
+        if (singleton.IsAssignableFrom(t))
+        {
+            if (!create && !(bool)singleton.GetProperty("HasInstance").GetValue(null, null))
+            {
+                return null;
+            }
+            return singleton.GetProperty("Instance").GetValue(null, null);
+        }
+        PropertyInfo p = t.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+        return p != null ? p.GetValue(null, null) : null;
+    }
+
+    private void CallAll(string method, object[] args, bool create)
+    {
+        List<Type> types = Types();
+        for (int i = 0; i < types.Count; i++)
+        {
+            Type[] argTypes = new Type[args.Length];
+            for (int a = 0; a < args.Length; a++)
+            {
+                argTypes[a] = args[a].GetType();
+            }
+            MethodInfo m = types[i].GetMethod(method, BindingFlags.Public | BindingFlags.Instance, null, argTypes, null);
+            if (m == null)
+            {
+                continue;
+            }
+            object inst = GetInstance(types[i], create);
+            if (inst == null)
+            {
+                continue;
+            }
+            try
+            {
+                m.Invoke(inst, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The world is entered: every panel logic is created (and so set up).
+    /// </summary>
+    public override void Initialize()
+    {
+        if (m_running)
+        {
+            return;
+        }
+        m_running = true;
+        List<Type> types = Types();
+        for (int i = 0; i < types.Count; i++)
+        {
+            GetInstance(types[i], true);
+        }
+    }
+
+    /// <summary>
+    /// The world is left: the panel logics are disposed, to be made anew next time.
+    /// </summary>
+    public override void Uninitialize()
+    {
+        if (!m_running)
+        {
+            return;
+        }
+        m_running = false;
+        List<Type> types = Types();
+        for (int i = 0; i < types.Count; i++)
+        {
+            Type singleton = typeof(Singleton<>).MakeGenericType(types[i]);
+            if (singleton.IsAssignableFrom(types[i]))
+            {
+                singleton.GetMethod("Destroy", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
+            }
+        }
+    }
+
+    public void Tick(float deltaTime)
+    {
+        if (m_running)
+        {
+            CallAll("Tick", new object[] { deltaTime }, false);
+        }
+    }
+
+    public void BackToLoginClearData()
+    {
+        CallAll("BackToLoginClearData", new object[0], false);
+    }
+
+    public void EnterToLoginInitData()
+    {
+        CallAll("EnterToLoginInitData", new object[0], true);
+    }
+
+    public void RegisterUINetMsg()
+    {
+        CallAll("RegisterUINetMsg", new object[0], false);
+    }
+
+    public void DisposeUINetMsg()
+    {
+        CallAll("DisposeUINetMsg", new object[0], false);
+    }
+}
