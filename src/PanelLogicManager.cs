@@ -28,6 +28,11 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
 
     private List<Type> m_types;
     private bool m_running;
+    /// <summary>
+    /// Singleton calls Initialize once when the manager is created; that call only creates the
+    /// manager, the world's Initialize comes later.
+    /// </summary>
+    private bool m_created;
 
     public bool isRunning
     {
@@ -103,6 +108,11 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
     /// </summary>
     public override void Initialize()
     {
+        if (!m_created)
+        {
+            m_created = true;
+            return;
+        }
         if (m_running)
         {
             return;

@@ -234,9 +234,9 @@ namespace PelnoTra {
             }
 
             if (isIn) {
-                Selrifen.Sound.EventSound.play(Selrifen.Sound.EventSound.TEvent.PlanesIn, false);
+                EventSound.play(EventSound.TEvent.PlanesIn, false);
             } else {
-                Selrifen.Sound.EventSound.play(Selrifen.Sound.EventSound.TEvent.PlanesOut, false);
+                EventSound.play(EventSound.TEvent.PlanesOut, false);
             }
         }
 
