@@ -1,17 +1,19 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UICommon;
+using Database;
+using Network.Messages;
 using Common;
 
 namespace GuideSys
 {
     public interface IGuideManager
     {
-
-            int IsDoingGuideAction();
-        void Pause(object p0);
-        void ReStart(receives p0);
+        int IsDoingGuideAction();
+        void Pause(UnityEngine.Object sender);
+        void ReStart(UnityEngine.Object sender);
+        bool IsPaused();
+        void Show(bool isShow);
         void RefrashUI();
     }
 }

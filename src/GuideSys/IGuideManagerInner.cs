@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UICommon;
+using Database;
+using Network.Messages;
 using Common;
 
 namespace GuideSys
 {
     public interface IGuideManagerInner
     {
-
-            void SetGuideUILayer(object p0);
+        bool Pasue { get; set; }
+        void PushInNext(Database.CfgguideAction cfg);
+        void SetGuideUILayer(IGuideUILayer iguideUiLayer);
+        bool FunctionOpen(Database.CfgguideAction cfg);
     }
 }

@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UICommon;
+using Database;
+using Network.Messages;
 using Common;
 
 namespace GuideSys
 {
     public interface IGuideUIToInternal
     {
-
+        List<GuideUIAction>.Enumerator GetUIAction();
     }
 }

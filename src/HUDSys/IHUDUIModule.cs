@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PelnoTra;
-using UniScene;
-using UICommon;
+using Database;
+using Network.Messages;
 
 namespace HUDSys
 {
     public interface IHUDUIModule
     {
-
-            void ShutDown(bool p0);
-        object UINodeCache { get; set; }
-        object UINodeImmovableShow { get; set; }
-        object UINodeRemovableShow { get; set; }
-        Transform UINodeTemplateLib { get; set; }
+        Transform UINodeCache { get; }
+        Transform UINodeRemovableShow { get; }
+        Transform UINodeImmovableShow { get; }
+        Transform UINodeTemplateLib { get; }
+        float Width { get; }
+        float Height { get; }
+        void ShutDown(bool value);
     }
 }

@@ -104,7 +104,7 @@ namespace PelnoTra
         public virtual void OnHandleDeadMessage(GS2U_Dead msg)
         {
             DeadInfo info = new DeadInfo();
-            info.m_killerCode = msg.m_killerCode;
+            info.m_killerCode = (ulong)msg.m_killerCode;
             info.m_killerName = msg.m_killerName;
             deadDetail = info;
             CtrCmd cmd = SimplePool<CtrCmd>.sharedInstance.Allocate();

@@ -71,6 +71,15 @@ namespace PelnoTra
             hostCode = data.hostCode;
             petType = data.petType;
             posIndexId = data.posIndexId;
+            if (data.data != null && data.data.Count == (int)PetObjectDef.POD_COUNT)
+            {
+                RolePropertyComponent p = data.data[(int)PetObjectDef.POD_Props] as RolePropertyComponent;
+                if (p != null) { m_props = p; p.owner = this; }
+                BuffCache b = data.data[(int)PetObjectDef.POD_BuffCache] as BuffCache;
+                if (b != null) { m_buffCache = b; b.Owner = this; }
+                SkillCache sc = data.data[(int)PetObjectDef.POD_SkillCache] as SkillCache;
+                if (sc != null) { m_skillCache = sc; sc.SetOwner(this); }
+            }
             m_isLocal = true;
             m_blackboard = new PlayerBT.Blackboard();
             Character host = hostEntity;

@@ -13,7 +13,7 @@ namespace PelnoTra
     /// </summary>
     public static class RoleLoader
     {
-        public const string MonsterPath = "Prefab/monster/";
+        public const string MonsterPath = "Prefab/role/monster/";
         public const string NpcPath = "Prefab/npc/";
         public const string ObjectPath = "Prefab/object/";
 
@@ -27,7 +27,7 @@ namespace PelnoTra
 
             public string GetResourcePath() { return m_resPath; }
 
-            public static string GetResourcePath(Cfgmonster cfg) { return cfg == null ? string.Empty : MonsterPath + cfg.Animation; }
+            public static string GetResourcePath(Cfgmonster cfg) { return (cfg == null || cfg.Animation == null || cfg.Animation.Length == 0) ? string.Empty : MonsterPath + "m_" + cfg.Animation[0]; }
             public static string GetResourcePath(Cfgnpc cfg) { return cfg == null ? string.Empty : NpcPath + cfg.name; }
             public static string GetResourcePath(Cfgobject cfg) { return cfg == null ? string.Empty : ObjectPath + cfg.id; }
         }

@@ -1,19 +1,18 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UICommon;
-using Common;
 using Database;
+using Network.Messages;
 
 namespace TaskSys
 {
     public interface ITask
     {
-
-            void RefrashNetInfo(taskInfo p0 = default(taskInfo));
-        void SubmitTask();
-        Cfgtask TaskLocalInfo();
         taskInfo TaskNetInfo();
-        object TaskState();
+        Cfgtask TaskLocalInfo();
+        void RefrashNetInfo(taskInfo netInfo);
+        eTaskState TaskState();
+        void SubmitTask();
+        void RotateObjectToLP();
     }
 }

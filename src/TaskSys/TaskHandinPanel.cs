@@ -49,11 +49,11 @@ namespace TaskSys
             }
         }
 
-        public override UISceneManager.UISceneType sceneType
+        public override UISceneType sceneType
         {
             get
             {
-                return UISceneManager.UISceneType.TOP;
+                return UISceneType.TOP;
             }
         }
 

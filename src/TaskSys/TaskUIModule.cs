@@ -1,16 +1,306 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UICommon;
 using Common;
-using Database;
+using PelnoTra;
+
+/// <summary>What the task manager asks of the task screens.</summary>
+public interface ITaskUIModuleInner
+{
+    void OpenTaskSysPanel(TaskSys.Task task, int taskType = 1);
+    bool CouldOpenTaskTipsPanel();
+    void CloseRunningUI();
+    void ClearAllTaskTips();
+    void OpenTaskNoticePanel(uint star, string content, string name);
+    void RefrashTaskUI(TaskSys.Task task);
+    void DeleteTaskUI(TaskSys.Task task);
+    void AddTaskUI(TaskSys.Task task);
+    void OpenProectionUI(bool isOpen);
+}
+
+/// <summary>What other screens ask of the task screens.</summary>
+public interface ITaskUIModuleOutter
+{
+    TaskSys.TaskTipsPanel GetTaskTipsPanel();
+    void ShowTaskTipsAndTeamPanel(bool isShow);
+    void OpenNewDialoguePanel(uint npcId, ulong npcCode);
+}
 
 namespace TaskSys
 {
-    public class TaskUIModule
+    /// <summary>
+    /// The task screens seen from the task system: the task list beside the main screen
+    /// (TaskTipsPanel), the task book (TaskPanel), the action bar with the read bar and collect
+    /// button (TaskActionUI), hand-in, notice and npc dialogue screens.
+    /// </summary>
+    public class TaskUIModule : ITaskUIModuleInner, ITaskUIModuleOutter
     {
+        static TaskUIModule s_instance;
 
-            public static void Instance() { }
-        public static void InstanceOuter() { }
+        public static TaskUIModule Instance()
+        {
+            return s_instance ?? (s_instance = new TaskUIModule());
+        }
+
+        public static ITaskUIModuleOutter InstanceOuter()
+        {
+            return Instance();
+        }
+
+        TaskActionUI ActionUI()
+        {
+            TaskActionUI ui = UIManager.Instance.FindUISceneByType<TaskActionUI>(true);
+            return ui != null ? ui : TaskActionUI.Open();
+        }
+
+        // ------------------------------------------------------------------ task list and book
+
+        public void OpenTaskSysPanel(Task task, int taskType = 1)
+        {
+            TaskPanel.Open(task, taskType);
+        }
+
+        public bool CouldOpenTaskTipsPanel()
+        {
+            return UIManager.Instance.FindUISceneByType<TaskTipsPanel>(false) == null;
+        }
+
+        public TaskTipsPanel GetTaskTipsPanel()
+        {
+            return TaskTipsPanel.Open();
+        }
+
+        public bool TaskTipsPanelIsOpen()
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(false);
+            return p != null && !p.hasHide;
+        }
+
+        public void ShowTaskTipsAndTeamPanel(bool isShow)
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
+            if (p != null && p.mRootTP != null)
+                p.mRootTP.gameObject.SetActive(isShow);
+        }
+
+        public void AddTaskUI(Task task)
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
+            if (p != null) p.SetTask(task);
+        }
+
+        public void RefrashTaskUI(Task task)
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
+            if (p != null) p.SetTask(task);
+        }
+
+        public void DeleteTaskUI(Task task)
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
+            if (p != null) p.RemoveTask(task);
+        }
+
+        public void ClearAllTaskTips()
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
+            if (p != null) p.ClearTasks();
+        }
+
+        /// <summary>Closes the screens of the task being done (action bar, hand in, dialogue).</summary>
+        public void CloseRunningUI()
+        {
+            TaskActionUI.Close();
+            TaskHandinPanel.Close();
+            NpcDialoguePanel.ForceClose();
+        }
+
+        public void OpenTaskNoticePanel(uint star, string content, string name)
+        {
+            TaskNoticePanel.Open(star, content, name);
+        }
+
+        public void OpenProectionUI(bool isOpen)
+        {
+            ActionUI().OpenProtectionUI(isOpen);
+        }
+
+        public void OpenHandinPanel(Dictionary<int, int> items, ushort taskId, ulong npcCode)
+        {
+            TaskHandinPanel.Open(items, taskId, npcCode);
+        }
+
+        public void OpenNewDialoguePanel(uint npcId, ulong npcCode)
+        {
+            NpcDialoguePanel.Open((int)npcId, npcCode);
+        }
+
+        // ------------------------------------------------------------------ action bar
+
+        public void ResetActionUI() { ActionUI().Reset(); }
+        public void ReadBar(float value, string name) { ActionUI().ReadBar(value, name); }
+        public void CloseReadbar() { TaskActionUI ui = UIManager.Instance.FindUISceneByType<TaskActionUI>(true); if (ui != null) ui.CloseReadbar(); }
+        public void CountDown(float value) { ActionUI().CountDown(value); }
+        public void InitClikBtn(string name, Action action) { ActionUI().InitClikBtn(name, action); }
+        public void ClikBtn() { ActionUI().ClikBtn(); }
+        public void ShowCollectBtn(bool show, int itemId, Action doSth) { ActionUI().CollectBtn(show, itemId, doSth); }
+    }
+
+    /// <summary>
+    /// The list of the player's tasks beside the main screen; mRootTP is the list's root (hidden
+    /// in copies). Each task shows its name and what is left to do.
+    /// </summary>
+    public class TaskTipsPanel : UIScene
+    {
+        public const string ResPath = "UI/Panel/Task/TaskTipsPanel";
+
+        public Transform mRootTP;
+        UIGrid mGrid;
+        readonly List<Task> mTasks = new List<Task>();
+
+        public static TaskTipsPanel Open()
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
+            if (p == null)
+                p = UIManager.Instance.OpenScene<TaskTipsPanel>(ResPath);
+            return p;
+        }
+
+        public static void Close()
+        {
+            TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
+            if (p != null)
+                UIManager.Instance.CloseScene(p);
+        }
+
+        protected override void OnUIResLoaded()
+        {
+            mRootTP = rootTransform.Find("Anchor/TaskRoot");
+            if (mRootTP == null)
+                mRootTP = rootTransform;
+            mGrid = mRootTP.GetComponentInChildren<UIGrid>();
+            Refresh();
+        }
+
+        public List<Task> tasks { get { return mTasks; } }
+
+        public void SetTask(Task task)
+        {
+            if (task != null && !mTasks.Contains(task))
+                mTasks.Add(task);
+            Refresh();
+        }
+
+        public void RemoveTask(Task task)
+        {
+            mTasks.Remove(task);
+            Refresh();
+        }
+
+        public void ClearTasks()
+        {
+            mTasks.Clear();
+            Refresh();
+        }
+
+        /// <summary>One label a task: its name.</summary>
+        void Refresh()
+        {
+            if (mRootTP == null) return;
+            UILabel[] labels = mRootTP.GetComponentsInChildren<UILabel>(true);
+            for (int i = 0; i < labels.Length; ++i)
+            {
+                if (i < mTasks.Count)
+                {
+                    labels[i].text = mTasks[i].Name;
+                    labels[i].gameObject.SetActive(true);
+                }
+                else
+                {
+                    labels[i].gameObject.SetActive(false);
+                }
+            }
+            if (mGrid != null)
+                mGrid.Reposition();
+        }
+    }
+
+    /// <summary>
+    /// An npc's dialogue for a task: the npc's name and the dialogue text of id `dialogueId`;
+    /// the player clicks through it and the task is told when it is over (IsOver).
+    /// </summary>
+    public class NpcDialoguePanel : UIScene
+    {
+        public const string ResPath = "UI/Panel/Task/NpcDialoguePanel";
+
+        static int s_dialogueId;
+        static ulong s_npcCode;
+        static ITask s_task;
+        static bool s_over = true;
+
+        UILabel mName;
+        UILabel mContent;
+
+        public static NpcDialoguePanel Open(int dialogueId, object npc = null, ITask task = null)
+        {
+            s_dialogueId = dialogueId;
+            s_npcCode = npc is ulong ? (ulong)npc : 0;
+            s_task = task;
+            s_over = false;
+            NpcDialoguePanel p = UIManager.Instance.FindUISceneByType<NpcDialoguePanel>(true);
+            if (p == null)
+                p = UIManager.Instance.OpenScene<NpcDialoguePanel>(ResPath);
+            else
+                p.Refresh();
+            return p;
+        }
+
+        public static bool IsOver()
+        {
+            return s_over;
+        }
+
+        /// <summary>Closes the dialogue without finishing it (the scene changes).</summary>
+        public static void ForceClose()
+        {
+            NpcDialoguePanel p = UIManager.Instance.FindUISceneByType<NpcDialoguePanel>(true);
+            if (p != null)
+                UIManager.Instance.CloseScene(p);
+            s_task = null;
+            s_over = true;
+        }
+
+        protected override void OnUIResLoaded()
+        {
+            mName = GetChildComponent<UILabel>("Anchor/Name");
+            mContent = GetChildComponent<UILabel>("Anchor/Content");
+            Transform next = rootTransform.Find("Anchor/BtnNext");
+            if (next != null)
+                UIEventListener.Get(next.gameObject).onClick = go => Finish();
+            Refresh();
+        }
+
+        void Refresh()
+        {
+            if (mContent != null)
+                mContent.text = Locale.TextManager.GetText_S(s_dialogueId);
+            if (mName != null)
+            {
+                PelnoTra.Scene scene = global::WorldState.activeScene;
+                Npc npc = scene != null ? scene.Find<Npc>(s_npcCode) : null;
+                mName.text = npc != null ? npc.props.GetBaseProp<string>(RolebaseAttribute.Name) : string.Empty;
+            }
+        }
+
+        /// <summary>The player read the dialogue: the task may submit.</summary>
+        void Finish()
+        {
+            s_over = true;
+            ITask task = s_task;
+            s_task = null;
+            UIManager.Instance.CloseScene(this);
+            if (task != null && task.TaskState() == eTaskState.Completed)
+                task.SubmitTask();
+        }
     }
 }
