@@ -49,29 +49,8 @@ namespace Database
 			}
 		}
 		
-		private string m_Icon;
-		private int m_Icon_ba_pos;
-		public string Icon
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_Icon_ba_pos != -2 )
-				{
-					if( m_Icon_ba_pos == -1 ) m_Icon = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_Icon_ba_pos;
-						m_Icon = ba.Read_string();
-						ba.position = pos;
-					}
-					m_Icon_ba_pos = -2;
-				}
-				return m_Icon;
-			}
-		}
+		private int m_Icon;
+		public int Icon{ get{ return m_Icon; } }
 		
 		private int[,] m_ItemJump;
 		public int[,] ItemJump{ get{ return m_ItemJump; } }
@@ -136,29 +115,8 @@ namespace Database
 		private int m_UniqTierID;
 		public int UniqTierID{ get{ return m_UniqTierID; } }
 		
-		private string m_iconclass;
-		private int m_iconclass_ba_pos;
-		public string iconclass
-		{
-			get
-			{
-				// -2: already decoded, -1: empty, else an offset into the string block.
-				if( m_iconclass_ba_pos != -2 )
-				{
-					if( m_iconclass_ba_pos == -1 ) m_iconclass = "";
-					else
-					{
-						var ba = ConfigManager.baAll;
-						int pos = ba.position;
-						ba.position = stringDataOffset + m_iconclass_ba_pos;
-						m_iconclass = ba.Read_string();
-						ba.position = pos;
-					}
-					m_iconclass_ba_pos = -2;
-				}
-				return m_iconclass;
-			}
-		}
+		private int m_iconclass;
+		public int iconclass{ get{ return m_iconclass; } }
 		
 		private int m_propsCount;
 		public int propsCount{ get{ return m_propsCount; } }
@@ -266,7 +224,7 @@ namespace Database
 			data.m_Class = ba.Read_int();
 			data.m_EquipLevel = ba.Read_int();
 			data.m_Explain_ba_pos = ba.Read_int();
-			data.m_Icon_ba_pos = ba.Read_int();
+			data.m_Icon = ba.Read_int();
 			data.m_ItemJump = TableConvert.ToRect(ba.Read_int_array_2d());
 			data.m_ItemLevel = ba.Read_int();
 			data.m_Min1 = ba.Read_int();
@@ -288,7 +246,7 @@ namespace Database
 			data.m_TierBonusID = ba.Read_int();
 			data.m_Type = ba.Read_int();
 			data.m_UniqTierID = ba.Read_int();
-			data.m_iconclass_ba_pos = ba.Read_int();
+			data.m_iconclass = ba.Read_int();
 			data.m_propsCount = ba.Read_int();
 			data.m_usefulLife = ba.Read_int();
 			data.m_body_name = ba.Read_string_array();
@@ -297,12 +255,14 @@ namespace Database
 		}
 
 		private static Dictionary<int, Cfgequipment> s_dict;
+		private static Cfgequipment[] s_dictSource;
 
 		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
 		public static Cfgequipment GetFromDict(int id)
 		{
-			if (s_dict == null || s_dict.Count != _rowCount)
+			if (s_dict == null || s_dictSource != arrData)
 			{
+				s_dictSource = arrData;
 				s_dict = new Dictionary<int, Cfgequipment>();
 				Cfgequipment[] all = GetAll();
 				if (all != null)

@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public bool m_isGiveLike;
 
-        public int m_like;
+        public uint m_like;
 
         public Friend2InfoSimple m_simple;
 
@@ -31,7 +31,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_familyName);
             MessageSerializer.Write_Int32(writer, m_force);
             MessageSerializer.Write_Boolean(writer, m_isGiveLike);
-            MessageSerializer.Write_Int32(writer, m_like);
+            MessageSerializer.Write_UInt32(writer, m_like);
             MessageSerializer.Write_Friend2InfoSimple(writer, m_simple);
             MessageSerializer.Write_Double(writer, m_timeLastOnline);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -45,7 +45,7 @@ namespace Network.Messages
             m_familyName = MessageSerializer.Read_Int32(reader);
             m_force = MessageSerializer.Read_Int32(reader);
             m_isGiveLike = MessageSerializer.Read_Boolean(reader);
-            m_like = MessageSerializer.Read_Int32(reader);
+            m_like = MessageSerializer.Read_UInt32(reader);
             m_simple = MessageSerializer.Read_Friend2InfoSimple(reader);
             m_timeLastOnline = MessageSerializer.Read_Double(reader);
             return (int)(reader.BaseStream.Position - beginPos);
