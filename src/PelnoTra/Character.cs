@@ -279,6 +279,15 @@ namespace PelnoTra
             return IsTransAble(ActionCmdIdToState.GetTargetState(id));
         }
 
+        /// <summary>Dashes to the ground point `end`; false while the fsm refuses the dash.</summary>
+        public bool Action_Dash(Vector2 end)
+        {
+            if (!IsTransAble(EntityState.Dash))
+                return false;
+            SetTargetPosition(BaseScene.GetTerrainPosition(end.x, end.y));
+            return fsm.TryTransTo(EntityState.Dash);
+        }
+
         /// <summary>Whether the current state is `state`.</summary>
         public bool IsXState(EntityState state)
         {

@@ -74,6 +74,14 @@ namespace PelnoTra
                 ps.equipDataForEntity.SetEquip(type, equipId);
         }
 
+        /// <summary>Equips item `equipId`; its slot comes from the equipment table (weapon when unknown).</summary>
+        public void Equip(int equipId)
+        {
+            Database.Cfgequipment cfg = Database.Cfgequipment.GetFromDict(equipId);
+            EquipmentDefine.EquipmentType type = cfg != null ? (EquipmentDefine.EquipmentType)cfg.SubType : default(EquipmentDefine.EquipmentType);
+            Equip(type, equipId);
+        }
+
         public override void EquipFashion(EquipmentDefine.FashionEquipType type, int fashionId)
         {
             RolebaseAttribute attr;
@@ -230,15 +238,6 @@ namespace PelnoTra
         public bool Action_MoveTo(Vector3 pos, float radius, bool notify)
         {
             return Action_MoveTo(pos, radius, (Action<ulong, List<Vector3>>)null);
-        }
-
-        /// <summary>Dashes to the ground point `end`; false while the fsm refuses the dash.</summary>
-        public bool Action_Dash(Vector2 end)
-        {
-            if (!IsTransAble(EntityState.Dash))
-                return false;
-            SetTargetPosition(BaseScene.GetTerrainPosition(end.x, end.y));
-            return fsm.TryTransTo(EntityState.Dash);
         }
 
         public void SetFurniture(Furniture.FurnitureInteraction furniture)

@@ -69,7 +69,8 @@ namespace PelnoTra
         public class PlayerInitInfo : EntityInfo
         {
             public ulong m_roleID;
-            public int m_career;
+            public uint m_career;
+            public float m_speed;
             public int m_race;
             public int m_sex;
             public int m_level;
@@ -95,7 +96,6 @@ namespace PelnoTra
             public uint m_unionContrib;
             public int m_pkMode;
             public uint m_max_courage;
-            public float m_speed;
             public string m_serverName = string.Empty;
             public string m_myServerName = string.Empty;
             public int m_crossFlag;

@@ -246,9 +246,9 @@ namespace PelnoTra
             m_duelCode = 0;
         }
 
-        public bool IsInDuel()
+        public bool IsInDuel
         {
-            return m_duelCode != 0;
+            get { return m_duelCode != 0; }
         }
 
         public bool IsInDuelPanles()
@@ -269,9 +269,10 @@ namespace PelnoTra
                 m_counterAttackList.Remove(codes[i]);
         }
 
-        public bool IsInCounterAttack(ulong code)
+        /// <summary>Whether `target` attacked this character first (killing it is self defence).</summary>
+        public bool IsInCounterAttack(Character target)
         {
-            return m_counterAttackList.Contains(code);
+            return target != null && m_counterAttackList.Contains(target.code);
         }
 
         public void Tick(float deltaTime)

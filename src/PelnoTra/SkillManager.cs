@@ -85,6 +85,12 @@ public class SkillManager : Singleton<SkillManager>
 
     public bool IsHalfLockSkill(int skillId) { return IsHalfLockSkill((uint)skillId); }
 
+    /// <summary>Skills that need the main hand weapon (cannot be used disarmed).</summary>
+    public bool IsNeedMainWeapon(SkillProtoClient proto)
+    {
+        return proto != null && proto.m_needWeaponType != WeaponType.WeaponNone;
+    }
+
     /// <summary>Skills that fire without a cast phase.</summary>
     public bool IsImmediateSkill(SkillProtoClient proto)
     {

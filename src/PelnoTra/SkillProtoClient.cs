@@ -90,7 +90,7 @@ public class SkillBaseData
     public int CostCourage;
     public int MaxEffectCount = 1;
     /// <summary>Seconds the skill's phases last together.</summary>
-    public float DurationTimes = 1f;
+    public int DurationTimes = 1;
     public float CastFactor;
     public float m_skillMoveDistance;
     public int BaseLevel;

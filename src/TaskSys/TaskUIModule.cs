@@ -4,28 +4,6 @@ using UnityEngine;
 using Common;
 using PelnoTra;
 
-/// <summary>What the task manager asks of the task screens.</summary>
-public interface ITaskUIModuleInner
-{
-    void OpenTaskSysPanel(TaskSys.Task task, int taskType = 1);
-    bool CouldOpenTaskTipsPanel();
-    void CloseRunningUI();
-    void ClearAllTaskTips();
-    void OpenTaskNoticePanel(uint star, string content, string name);
-    void RefrashTaskUI(TaskSys.Task task);
-    void DeleteTaskUI(TaskSys.Task task);
-    void AddTaskUI(TaskSys.Task task);
-    void OpenProectionUI(bool isOpen);
-}
-
-/// <summary>What other screens ask of the task screens.</summary>
-public interface ITaskUIModuleOutter
-{
-    TaskSys.TaskTipsPanel GetTaskTipsPanel();
-    void ShowTaskTipsAndTeamPanel(bool isShow);
-    void OpenNewDialoguePanel(uint npcId, ulong npcCode);
-}
-
 namespace TaskSys
 {
     /// <summary>
@@ -65,9 +43,10 @@ namespace TaskSys
             return UIManager.Instance.FindUISceneByType<TaskTipsPanel>(false) == null;
         }
 
-        public TaskTipsPanel GetTaskTipsPanel()
+        /// <summary>Opens the task list.</summary>
+        public void GetTaskTipsPanel()
         {
-            return TaskTipsPanel.Open();
+            TaskTipsPanel.Open();
         }
 
         public bool TaskTipsPanelIsOpen()
@@ -225,82 +204,83 @@ namespace TaskSys
         }
     }
 
-    /// <summary>
-    /// An npc's dialogue for a task: the npc's name and the dialogue text of id `dialogueId`;
-    /// the player clicks through it and the task is told when it is over (IsOver).
-    /// </summary>
-    public class NpcDialoguePanel : UIScene
+}
+
+/// <summary>
+/// An npc's dialogue for a task: the npc's name and the dialogue text of id `dialogueId`;
+/// the player clicks through it and the task is told when it is over (IsOver).
+/// </summary>
+public class NpcDialoguePanel : UIScene
+{
+    public const string ResPath = "UI/Panel/Task/NpcDialoguePanel";
+
+    static int s_dialogueId;
+    static ulong s_npcCode;
+    static TaskSys.ITask s_task;
+    static bool s_over = true;
+
+    UILabel mName;
+    UILabel mContent;
+
+    public static NpcDialoguePanel Open(int dialogueId, object npc = null, TaskSys.ITask task = null)
     {
-        public const string ResPath = "UI/Panel/Task/NpcDialoguePanel";
+        s_dialogueId = dialogueId;
+        s_npcCode = npc is ulong ? (ulong)npc : 0;
+        s_task = task;
+        s_over = false;
+        NpcDialoguePanel p = UIManager.Instance.FindUISceneByType<NpcDialoguePanel>(true);
+        if (p == null)
+            p = UIManager.Instance.OpenScene<NpcDialoguePanel>(ResPath);
+        else
+            p.Refresh();
+        return p;
+    }
 
-        static int s_dialogueId;
-        static ulong s_npcCode;
-        static ITask s_task;
-        static bool s_over = true;
+    public static bool IsOver()
+    {
+        return s_over;
+    }
 
-        UILabel mName;
-        UILabel mContent;
+    /// <summary>Closes the dialogue without finishing it (the scene changes).</summary>
+    public static void ForceClose()
+    {
+        NpcDialoguePanel p = UIManager.Instance.FindUISceneByType<NpcDialoguePanel>(true);
+        if (p != null)
+            UIManager.Instance.CloseScene(p);
+        s_task = null;
+        s_over = true;
+    }
 
-        public static NpcDialoguePanel Open(int dialogueId, object npc = null, ITask task = null)
+    protected override void OnUIResLoaded()
+    {
+        mName = GetChildComponent<UILabel>("Anchor/Name");
+        mContent = GetChildComponent<UILabel>("Anchor/Content");
+        Transform next = rootTransform.Find("Anchor/BtnNext");
+        if (next != null)
+            UIEventListener.Get(next.gameObject).onClick = go => Finish();
+        Refresh();
+    }
+
+    void Refresh()
+    {
+        if (mContent != null)
+            mContent.text = Locale.TextManager.GetText_S(s_dialogueId);
+        if (mName != null)
         {
-            s_dialogueId = dialogueId;
-            s_npcCode = npc is ulong ? (ulong)npc : 0;
-            s_task = task;
-            s_over = false;
-            NpcDialoguePanel p = UIManager.Instance.FindUISceneByType<NpcDialoguePanel>(true);
-            if (p == null)
-                p = UIManager.Instance.OpenScene<NpcDialoguePanel>(ResPath);
-            else
-                p.Refresh();
-            return p;
+            PelnoTra.Scene scene = global::WorldState.activeScene;
+            Npc npc = scene != null ? scene.Find<Npc>(s_npcCode) : null;
+            mName.text = npc != null ? npc.props.GetBaseProp<string>(RolebaseAttribute.Name) : string.Empty;
         }
+    }
 
-        public static bool IsOver()
-        {
-            return s_over;
-        }
-
-        /// <summary>Closes the dialogue without finishing it (the scene changes).</summary>
-        public static void ForceClose()
-        {
-            NpcDialoguePanel p = UIManager.Instance.FindUISceneByType<NpcDialoguePanel>(true);
-            if (p != null)
-                UIManager.Instance.CloseScene(p);
-            s_task = null;
-            s_over = true;
-        }
-
-        protected override void OnUIResLoaded()
-        {
-            mName = GetChildComponent<UILabel>("Anchor/Name");
-            mContent = GetChildComponent<UILabel>("Anchor/Content");
-            Transform next = rootTransform.Find("Anchor/BtnNext");
-            if (next != null)
-                UIEventListener.Get(next.gameObject).onClick = go => Finish();
-            Refresh();
-        }
-
-        void Refresh()
-        {
-            if (mContent != null)
-                mContent.text = Locale.TextManager.GetText_S(s_dialogueId);
-            if (mName != null)
-            {
-                PelnoTra.Scene scene = global::WorldState.activeScene;
-                Npc npc = scene != null ? scene.Find<Npc>(s_npcCode) : null;
-                mName.text = npc != null ? npc.props.GetBaseProp<string>(RolebaseAttribute.Name) : string.Empty;
-            }
-        }
-
-        /// <summary>The player read the dialogue: the task may submit.</summary>
-        void Finish()
-        {
-            s_over = true;
-            ITask task = s_task;
-            s_task = null;
-            UIManager.Instance.CloseScene(this);
-            if (task != null && task.TaskState() == eTaskState.Completed)
-                task.SubmitTask();
-        }
+    /// <summary>The player read the dialogue: the task may submit.</summary>
+    void Finish()
+    {
+        s_over = true;
+        TaskSys.ITask task = s_task;
+        s_task = null;
+        UIManager.Instance.CloseScene(this);
+        if (task != null && task.TaskState() == TaskSys.eTaskState.Completed)
+            task.SubmitTask();
     }
 }

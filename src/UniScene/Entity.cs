@@ -32,6 +32,18 @@ namespace UniScene
         private float m_moveSpeedScale = 1f;
         private bool m_ownsObject;
 
+        bool m_selfLODUpdate = true;
+
+        /// <summary>Whether the scene may change this entity's model LOD by itself.</summary>
+        public bool SelfLODUpdateEnabled()
+        {
+            return m_selfLODUpdate && !lodImmutable;
+        }
+
+        public void EnableSelfLODUpdate(bool enable)
+        {
+            m_selfLODUpdate = enable;
+        }
         /// <summary>Weight used to sort entities for model LOD; nearer and more important ones weigh more.</summary>
         public float lodWeight;
         /// <summary>Radius used by the combat logic (target search, attack distance).</summary>

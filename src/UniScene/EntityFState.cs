@@ -65,5 +65,13 @@ namespace UniScene
         protected virtual void OnRefresh()
         {
         }
+
+        // Animation events of the host's model while this state is current (none by default).
+        public virtual void OnAnimEvent_ActionBegin() { }
+        public virtual void OnAnimEvent_ActionEnd() { }
+        public virtual void OnAnimEvent_Hit(int index) { }
+        public virtual void OnAnimEvent_Missile(int index) { }
+        public virtual void OnAnimEvent_PlaySFX(string name) { }
+        public virtual void OnAnimEvent_PlayVFX(string name, string slot) { }
     }
 }

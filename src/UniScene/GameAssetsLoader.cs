@@ -25,7 +25,7 @@ public static class GameAssetsLoader
     /// <summary>
     /// Sets the layer on the root object only. Each flag bit requests one component on the root.
     /// </summary>
-    public static void InitCommonWithLayer(Transform model, int layer, ModelComponent component)
+    public static void InitCommonWithLayer(Transform model, int layer, ModelComponent component = ModelComponent.All)
     {
         model.gameObject.layer = layer;
 

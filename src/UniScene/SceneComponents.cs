@@ -1,0 +1,317 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UniScene
+{
+    /// <summary>What a model's animation events call (the events named in the clips).</summary>
+    public interface IAnimEventInterface
+    {
+        void OnAnimEvent_ActionBegin();
+        void OnAnimEvent_ActionEnd();
+        void OnAnimEvent_BladeBegin();
+        void OnAnimEvent_BladeEnd();
+        void OnAnimEvent_CameraShake();
+        void OnAnimEvent_Command(string cmd);
+        void OnAnimEvent_FootStep();
+        void OnAnimEvent_Hit(int index);
+        void OnAnimEvent_Missile(int index);
+        void OnAnimEvent_MoveBegin();
+        void OnAnimEvent_MoveEnd();
+        void OnAnimEvent_PlaySFX(string name);
+        void OnAnimEvent_PlayVFX(string name, string slot);
+        void OnAnimEvent_SetComboState();
+    }
+
+    /// <summary>
+    /// Receives a model's animation events (Unity calls the methods named by the events on the
+    /// model's object) and queues them; HandleEventQueue hands them to the target in order.
+    /// </summary>
+    public class AnimEventDispatcher : MonoBehaviour
+    {
+        public IAnimEventInterface target;
+        readonly Queue<Action<IAnimEventInterface>> m_queue = new Queue<Action<IAnimEventInterface>>();
+
+        public int pending { get { return m_queue.Count; } }
+
+        void Enqueue(Action<IAnimEventInterface> e) { m_queue.Enqueue(e); }
+
+        public void HandleEventQueue()
+        {
+            while (m_queue.Count > 0)
+            {
+                Action<IAnimEventInterface> e = m_queue.Dequeue();
+                if (target != null)
+                    e(target);
+            }
+        }
+
+        public void ActionBegin() { Enqueue(t => t.OnAnimEvent_ActionBegin()); }
+        public void ActionEnd() { Enqueue(t => t.OnAnimEvent_ActionEnd()); }
+        public void BladeBegin() { Enqueue(t => t.OnAnimEvent_BladeBegin()); }
+        public void BladeEnd() { Enqueue(t => t.OnAnimEvent_BladeEnd()); }
+        public void CameraShake() { Enqueue(t => t.OnAnimEvent_CameraShake()); }
+        public void Command(string cmd) { Enqueue(t => t.OnAnimEvent_Command(cmd)); }
+        public void FootStep() { Enqueue(t => t.OnAnimEvent_FootStep()); }
+        public void Hit(int index) { Enqueue(t => t.OnAnimEvent_Hit(index)); }
+        public void Missile(int index) { Enqueue(t => t.OnAnimEvent_Missile(index)); }
+        public void MoveBegin() { Enqueue(t => t.OnAnimEvent_MoveBegin()); }
+        public void MoveEnd() { Enqueue(t => t.OnAnimEvent_MoveEnd()); }
+        public void PlaySFX(string name) { Enqueue(t => t.OnAnimEvent_PlaySFX(name)); }
+        public void PlayVFX(string arg)
+        {
+            string[] p = (arg ?? string.Empty).Split(',');
+            string name = p[0];
+            string slot = p.Length > 1 ? p[1] : string.Empty;
+            Enqueue(t => t.OnAnimEvent_PlayVFX(name, slot));
+        }
+        public void SetComboState() { Enqueue(t => t.OnAnimEvent_SetComboState()); }
+    }
+
+    /// <summary>
+    /// Cached parts of a model prefab: its main renderers, particle systems, animation and
+    /// interaction slots. particleDensity scales how many particles all models emit.
+    /// </summary>
+    public class ModelInfoCache : MonoBehaviour
+    {
+        public static float particleDensity = 1f;
+
+        public Renderer[] m_mainRenderers = new Renderer[0];
+        public ParticleSystem[] m_particleSystems = new ParticleSystem[0];
+        public Animation m_animation;
+        public Transform[] m_subSlots = new Transform[0];
+
+        void Awake()
+        {
+            Reset();
+        }
+
+        /// <summary>Collects the parts again from the object's children.</summary>
+        public void Reset()
+        {
+            m_mainRenderers = GetComponentsInChildren<Renderer>(true);
+            m_particleSystems = GetComponentsInChildren<ParticleSystem>(true);
+            m_animation = GetComponentInChildren<Animation>();
+        }
+    }
+
+    /// <summary>Settings of the game's look: curves (camera shake waves) by id.</summary>
+    public class UGameConfig : MonoBehaviour
+    {
+        static UGameConfig s_instance;
+
+        public static UGameConfig Instance
+        {
+            get
+            {
+                if (s_instance == null)
+                {
+                    s_instance = FindObjectOfType<UGameConfig>();
+                    if (s_instance == null)
+                        s_instance = new GameObject("[UGameConfig]").AddComponent<UGameConfig>();
+                }
+                return s_instance;
+            }
+        }
+
+        public List<AnimationCurve> curves = new List<AnimationCurve>();
+        public List<float> curveTimes = new List<float>();
+
+        /// <summary>Curve `id`; a linear fall from 1 to 0 when the config has none.</summary>
+        public AnimationCurve GetCurve(int id)
+        {
+            if (id >= 0 && id < curves.Count && curves[id] != null)
+                return curves[id];
+            return AnimationCurve.Linear(0f, 1f, 1f, 0f);
+        }
+
+        /// <summary>Length in seconds of curve `id` (1 by default).</summary>
+        public float GetCurveTime(int id)
+        {
+            if (id >= 0 && id < curveTimes.Count)
+                return curveTimes[id];
+            return 1f;
+        }
+    }
+
+    public static class MathUtils
+    {
+        public static T Max<T>(T a, T b) where T : IComparable<T>
+        {
+            return a.CompareTo(b) >= 0 ? a : b;
+        }
+
+        public static ModelLODLevel Max(ModelLODLevel a, ModelLODLevel b)
+        {
+            return (int)a >= (int)b ? a : b;
+        }
+    }
+}
+
+namespace PelnoTra
+{
+    /// <summary>The scene's effects root: its level of detail (1 to 3) and particle density.</summary>
+    public class SceneVFXRoot : MonoBehaviour
+    {
+        int m_lod = 2;
+        public float particleDensity = 1f;
+
+        public int lod { get { return m_lod; } }
+
+        /// <summary>Shows the children whose name ends with a LOD level up to `lod` ("_lod1".."_lod3"); others are always shown.</summary>
+        public void SetLOD(int lod)
+        {
+            m_lod = Mathf.Clamp(lod, 1, 3);
+            foreach (Transform t in GetComponentsInChildren<Transform>(true))
+            {
+                string n = t.name;
+                int i = n.LastIndexOf("_lod", StringComparison.OrdinalIgnoreCase);
+                int level;
+                if (i >= 0 && int.TryParse(n.Substring(i + 4), out level))
+                    t.gameObject.SetActive(level <= m_lod);
+            }
+        }
+    }
+
+    /// <summary>Frames per second, measured over the last second.</summary>
+    public class FPSCounter : MonoBehaviour
+    {
+        public static float fps = 30f;
+        float m_time;
+        int m_frames;
+
+        void Update()
+        {
+            m_frames++;
+            m_time += Time.unscaledDeltaTime;
+            if (m_time >= 1f)
+            {
+                fps = m_frames / m_time;
+                m_frames = 0;
+                m_time = 0f;
+            }
+        }
+    }
+
+    /// <summary>The low-health screen effect on the camera.</summary>
+    public class DyingEffect : MonoBehaviour
+    {
+        public float intensity;
+    }
+
+    /// <summary>Grass bending where the entity walks; the grass is art, nothing bends here.</summary>
+    public class OnHitGrass : MonoBehaviour
+    {
+    }
+
+    /// <summary>Destroys its object after `lifeTime` seconds.</summary>
+    public class AutoDestory : MonoBehaviour
+    {
+        public float lifeTime = 3f;
+        float m_time;
+
+        void Update()
+        {
+            m_time += Time.deltaTime;
+            if (m_time >= lifeTime)
+                Destroy(gameObject);
+        }
+    }
+
+    /// <summary>Camera moves played by transformations.</summary>
+    public static class CameraMotion
+    {
+        public static int motionCount;
+
+        /// <summary>Pushes the camera in and back (counted; the camera follows its target).</summary>
+        public static void DoMotionMove()
+        {
+            motionCount++;
+        }
+    }
+
+    /// <summary>Animation event constants.</summary>
+    public static class Anim_Event
+    {
+        public enum Slot
+        {
+            Head = (int)UniScene.SlotTool.Slot.Hat,
+            Body = (int)UniScene.SlotTool.Slot.Body,
+            HUD = (int)UniScene.SlotTool.Slot.HUD,
+        }
+    }
+
+    /// <summary>Hooks on the player's ground clicks.</summary>
+    public static class PlayerInput
+    {
+        /// <summary>Asked before the player walks to a clicked point; false keeps the player still.</summary>
+        public static Func<Vector2, bool> preRoleMoveCall;
+    }
+}
+
+/// <summary>Guild constants.</summary>
+public static class GuildConstant
+{
+    public enum E_GuildMapDayOrNight
+    {
+        E_GMDN_DAY = 0,
+        E_GMDN_NIGHT = 1,
+    }
+}
+
+/// <summary>Render texture helpers.</summary>
+public static class GraphicsUtils
+{
+    public static RenderTexture lastTarget;
+    public static Material lastMaterial;
+
+    /// <summary>Draws `mat` into `target`. Nothing is drawn here (no renderer): the pair is kept as the last one drawn.</summary>
+    public static void Blit(RenderTexture target, Material mat)
+    {
+        lastTarget = target;
+        lastMaterial = mat;
+    }
+}
+
+namespace UniSound
+{
+    public enum ChannelPlayType
+    {
+        Once,
+        Loop,
+        BGM,
+    }
+
+    /// <summary>The loaded sound clips; _loader loads a clip asynchronously (set by the sound buffer).</summary>
+    public static class SoundBank
+    {
+        public static Action<string, Action<AudioClip>> _loader;
+        static readonly Dictionary<string, AudioClip> s_clips = new Dictionary<string, AudioClip>();
+
+        public static void Load(string path, Action<AudioClip> done)
+        {
+            AudioClip c;
+            if (s_clips.TryGetValue(path, out c))
+            {
+                if (done != null) done(c);
+                return;
+            }
+            if (_loader == null)
+            {
+                if (done != null) done(null);
+                return;
+            }
+            _loader(path, clip =>
+            {
+                if (clip != null) s_clips[path] = clip;
+                if (done != null) done(clip);
+            });
+        }
+
+        /// <summary>Drops the loaded clips (the scene changes).</summary>
+        public static void CheckAndUnloadBufferClip()
+        {
+            s_clips.Clear();
+        }
+    }
+}
