@@ -1,19 +1,18 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PelnoTra;
 using UniScene;
-using UICommon;
+using PelnoTra;
 
 namespace HUDSys
 {
+    /// <summary>What other systems ask of the head-up displays (HUDManager.GetInstance).</summary>
     public interface IHUDManager
     {
-
-            void CombatMsg(object p0, Character p1, List<uint> p2, List<int> p3, int p4 = default(int), int p5 = default(int));
-        void SetDialogueBox(Monster p0, string p1, int p2);
-        void SetPliz(Monster p0, int p1, int p2);
-        void SetTitle(Character p0, string p1, object p2, string p3);
+        void CombatMsg(Entity user, Entity target, List<uint> attackResult, List<int> damageHp, int damageBack, int index = -1);
+        void SetDialogueBox(Character character, string context, float time);
+        void SetPliz(Character character, int plizID, float time);
+        void SetTitle(Character character, string title, Color styleColor, string styleSprite);
         void TriggerRefrashHUDType();
     }
 }

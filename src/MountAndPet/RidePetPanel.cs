@@ -195,7 +195,7 @@ namespace MountAndPet
         /// </summary>
         private void OnPetDormancy(PelnoTra.Pet pet)
         {
-            if (pet != null && pet.IsLocal() && pet.petType == Pet.PetType.PetType_Atomic)
+            if (pet != null && pet.IsLocal() && pet.petType == PelnoTra.PetType.PetType_Atomic)
             {
                 MAPNode node = this.m_data;
                 m_data = null;

@@ -28,7 +28,7 @@ namespace PelnoTra
         protected float m_direction;
 
         public bool m_mountAsPassenger;
-        public Network.Messages.DeadInfo deadDetail;
+        public DeadInfo deadDetail;
         public float logicScale = 1f;
         public float bodyScale = 1f;
 
@@ -205,8 +205,10 @@ namespace PelnoTra
         }
 
         /// <summary>Faces the direction given in degrees around the y axis.</summary>
-        public void ResetDirection(float degree)
+        public void ResetDirection(float degree = float.NaN)
         {
+            if (float.IsNaN(degree))
+                degree = m_direction;
             m_direction = degree;
             if (transform != null)
                 transform.rotation = Quaternion.Euler(0, degree, 0);
@@ -286,6 +288,37 @@ namespace PelnoTra
                 return false;
             SetTargetPosition(BaseScene.GetTerrainPosition(end.x, end.y));
             return fsm.TryTransTo(EntityState.Dash);
+        }
+
+        /// <summary>Sits down to rest (idle for long).</summary>
+        public bool DoRest()
+        {
+            return fsm != null && fsm.TryTransTo(EntityState.Rest);
+        }
+
+        /// <summary>
+        /// Applies an attack result of one of this character's skills to its target: the
+        /// target's hp drops by the damage (unless already applied, `excuted`).
+        /// </summary>
+        public void OnHandleAttackResult(GS2U_AttackResultEx ret, bool excuted)
+        {
+            if (ret == null || ret.result == null || excuted || scene == null) return;
+            GS2U_AttackResultHandled r = ret.result;
+            Character target = scene.Find<Character>(r.m_targetCode);
+            if (target == null || target.lifeIndex != r.m_targetLifeIndex) return;
+            int damage = 0;
+            if (r.m_realDamageHp != null)
+                for (int i = 0; i < r.m_realDamageHp.Count; ++i) damage += r.m_realDamageHp[i];
+            int hp = target.props.GetBaseProp<int>(RolebaseAttribute.Hp) - damage;
+            target.props.SetBaseProp(RolebaseAttribute.Hp, hp < 0 ? 0 : hp);
+            target.props.SetBaseProp(RolebaseAttribute.HpPerecnt, (int)r.m_bhp_disPer);
+            if (r.m_attackHpChange != 0)
+                props.SetBaseProp(RolebaseAttribute.Hp, props.GetBaseProp<int>(RolebaseAttribute.Hp) + r.m_attackHpChange);
+        }
+
+        public void OnHandleAttackResult(GS2U_AttackResultEx ret, int excuted)
+        {
+            OnHandleAttackResult(ret, excuted != 0);
         }
 
         /// <summary>Whether the current state is `state`.</summary>

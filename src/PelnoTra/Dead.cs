@@ -70,7 +70,7 @@ namespace PelnoTra
             m_host.FreezeAnimation(false);
             if (m_lastAnimTime > 0)
             {
-                if (m_host is Pet && (m_host as Pet).petType == PetBreed.OwnerPet)
+                if (m_host is Pet && (m_host as Pet).petType == PetType.OwnerPet)
                 {
                     m_host.Play(AnimationName, WrapMode.Once, true);
                     if (isPlayDeadEffect)

@@ -167,6 +167,16 @@ namespace PelnoTra
 
     public class Npc : Character
     {
+        /// <summary>The npc's type in the npc table (11: town dancer, 16: fishing, 17: mining).</summary>
+        public int npcType
+        {
+            get
+            {
+                Database.Cfgnpc cfg = Database.Cfgnpc.Get(id);
+                return cfg != null ? cfg.type : 0;
+            }
+        }
+
         protected override bool InitializeCustom(EntityInitInfo baseInfo)
         {
             base.InitializeCustom(baseInfo);

@@ -200,6 +200,7 @@ namespace PelnoTra
         /// <summary>Removes the launch carrier a transfer trigger put the player on.</summary>
         public void UninstallLaunchCarrier()
         {
+            isLaunching = false;
             if (skin != null)
                 skin.SetSkinPath(SkinComponentsType.TransferTriggerCarrier, null);
         }
@@ -218,18 +219,20 @@ namespace PelnoTra
         /// Finds a path to `pos` (stopping `radius` short of it) and moves along it; `onPath`
         /// gets the player code and the path. Returns false when no path is found.
         /// </summary>
-        public bool Action_MoveTo(Vector3 pos, float radius, Action<ulong, List<Vector3>> onPath = null)
+        public bool Action_MoveTo(Vector3 pos, float radius, Action<ulong, List<Vector2>> onPath = null)
         {
             if (scene == null) return false;
-            List<Vector3> path = new List<Vector3>();
+            List<Vector2> path = new List<Vector2>();
             Vector2 from = position2d;
             Vector2 to = new Vector2(pos.x, pos.z);
             Vector2 dir = to - from;
             float dist = dir.magnitude;
             if (dist > radius && dist > 0)
                 to = from + dir / dist * (dist - radius);
-            path.Add(BaseScene.GetTerrainPosition(to.x, to.y));
-            SetTargetPosition(path[path.Count - 1]);
+            if (scene.navigator != null && !scene.navigator.CanGoDirect(from, to))
+                return false;
+            path.Add(to);
+            SetTargetPosition(to);
             if (onPath != null)
                 onPath(code, path);
             return true;
@@ -237,7 +240,19 @@ namespace PelnoTra
 
         public bool Action_MoveTo(Vector3 pos, float radius, bool notify)
         {
-            return Action_MoveTo(pos, radius, (Action<ulong, List<Vector3>>)null);
+            return Action_MoveTo(pos, radius, notify ? (ulong c, List<Vector2> p) => NetCmd.SendMessage_MoveTo(c, p) : (Action<ulong, List<Vector2>>)null);
+        }
+
+        /// <summary>Set while the player flies from a launch pad (TransferTrigger).</summary>
+        public bool isLaunching;
+
+        /// <summary>Puts the launch carrier (the pad's flying mount) under the player.</summary>
+        public void InstallLaunchCarrier()
+        {
+            isLaunching = true;
+            PlayerSkin ps = skin as PlayerSkin;
+            if (ps != null)
+                ps.SetSkinPath(SkinComponentsType.TransferTriggerCarrier, MapElement.TransferTrigger.LaunchCarrierPath);
         }
 
         public void SetFurniture(Furniture.FurnitureInteraction furniture)

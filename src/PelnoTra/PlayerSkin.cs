@@ -44,6 +44,13 @@ namespace PelnoTra
             }
         }
 
+        /// <summary>Plays `anim` on the part `type` (the body's animation for the rider).</summary>
+        public bool Play(SkinComponentsType type, string anim, WrapMode mode, bool crossFade = true)
+        {
+            AnimationPlayer ap = GetAnimationPlayer(type) ?? mainAnimationPlayer;
+            return ap != null && ap.Play(anim, mode, crossFade);
+        }
+
         /// <summary>Loads every part that the equipment data names.</summary>
         public void RefreshAll()
         {

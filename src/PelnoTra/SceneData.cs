@@ -95,13 +95,6 @@ namespace PelnoTra
         public void OnRecvMessage(MountShapeShift msg) { m_received.Add(msg); }
     }
 
-    /// <summary>An invisibility buff: while it lasts the owner's model is hidden (to others).</summary>
-    public class BuffInvisible
-    {
-        /// <summary>Set when invisibility buffs are removed from the scene at once.</summary>
-        public static bool isRemove;
-    }
-
     /// <summary>One fighter of a turn based battle, in order: its entity code and the server's init data.</summary>
     public class RoundBattleSequence
     {
@@ -207,9 +200,10 @@ namespace PelnoTra
         {
             public ulong code;
             public uint id;
-            public string sfx;
+            /// <summary>The collect effect's id.</summary>
+            public int sfx;
 
-            public CollectInfo(ulong code, uint id, string sfx)
+            public CollectInfo(ulong code, uint id, int sfx)
             {
                 this.code = code;
                 this.id = id;

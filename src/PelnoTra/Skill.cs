@@ -26,7 +26,7 @@ namespace PelnoTra
 
         readonly SkillProtoClient m_def;
         readonly List<SkillState> m_states = new List<SkillState>();
-        readonly Queue<Action> m_actions = new Queue<Action>();
+        readonly List<Func<bool>> m_actions = new List<Func<bool>>();
         int m_currIndex = -1;
         bool m_markToDelete;
         bool m_created;
@@ -41,6 +41,8 @@ namespace PelnoTra
         public int hitCount;
         public bool linkToAction;
         public bool m_isSkillUseSucc = true;
+        /// <summary>Set once the skill hit its target (buffs timed on the hit show at once).</summary>
+        public bool isAlreadyOnHit;
         public Vector3 m_toPosition;
 
         public Skill(SkillProtoClient def, uint serial)
@@ -120,8 +122,13 @@ namespace PelnoTra
         /// <summary>Plays the phases; returns false once every phase has finished.</summary>
         public bool Tick(float dt)
         {
-            while (m_actions.Count > 0)
-                m_actions.Dequeue()();
+            for (int i = 0; i < m_actions.Count; )
+            {
+                if (m_actions[i]())
+                    m_actions.RemoveAt(i);
+                else
+                    ++i;
+            }
             if (!m_created || m_markToDelete)
                 return false;
             SkillState cur = currState;
@@ -140,11 +147,11 @@ namespace PelnoTra
             return true;
         }
 
-        /// <summary>Runs `action` at the next Tick.</summary>
-        public void QueueAction(Action action)
+        /// <summary>Runs `action` at each Tick until it returns true (done).</summary>
+        public void QueueAction(Func<bool> action)
         {
             if (action != null)
-                m_actions.Enqueue(action);
+                m_actions.Add(action);
         }
 
         public void MarkToDelete()
@@ -177,6 +184,7 @@ namespace PelnoTra
         /// <summary>The buffs the skill gives are shown when it hits.</summary>
         public void OnTriggerBuffEffect()
         {
+            isAlreadyOnHit = true;
             if (owner != null && owner.buffCache != null)
                 owner.buffCache.TriggerBuff(BuffShowTime.OnSkillHit, skillId);
             if (target != null && target.buffCache != null)

@@ -143,6 +143,44 @@ namespace PelnoTra
     {
         public MissleState(Skill si) : base(si) { }
 
+        /// <summary>Set once the phase ended: missiles landing later do nothing.</summary>
+        protected bool missleFinished;
+        /// <summary>Set when the phase must be released once its last missile landed.</summary>
+        protected bool markUninitialize;
+        int m_hits;
+
+        public override void OnEnable()
+        {
+            base.OnEnable();
+            missleFinished = false;
+            markUninitialize = false;
+            m_hits = 0;
+        }
+
+        /// <summary>Missile `index` hit.</summary>
+        protected virtual void OnHit(int index = 0)
+        {
+            ++m_hits;
+            if (skill != null)
+                skill.isAlreadyOnHit = true;
+        }
+
+        /// <summary>The last missile landed: the phase is over.</summary>
+        protected void OnFinish()
+        {
+            missleFinished = true;
+            FinishState();
+        }
+
+        public override void OnDisable()
+        {
+            if (!missleFinished)
+                markUninitialize = true;
+            base.OnDisable();
+        }
+
+        public int hits { get { return m_hits; } }
+
         /// <summary>Plays the skill's missile effect from `from` to `to`; null when either is gone or the effect has no art.</summary>
         protected VFXMissile PlayMissile(SkillProtoClient def, Character from, Character to)
         {

@@ -44,7 +44,8 @@ namespace PelnoTra.PlayerBT
         /// <summary>A move was requested by a touch on the ground this frame.</summary>
         public bool moveTouched;
         public bool moveToBreakFlag;
-        public bool ContinueMoveToTarget;
+        /// <summary>Where to walk on after a stop (zero: nowhere).</summary>
+        public Vector3 ContinueMoveToTarget;
         public bool isDraging;
         public bool isDragJustEnd;
         public Vector2 joystickDir;
@@ -65,8 +66,8 @@ namespace PelnoTra.PlayerBT
         }
 
         public void Write_MoveToBreakFlag(bool value) { moveToBreakFlag = value; }
-        public void Write_ContinueMoveToTarget(bool value) { ContinueMoveToTarget = value; }
-        public void Erase_ContinueMoveToTarget() { ContinueMoveToTarget = false; }
+        public void Write_ContinueMoveToTarget(Vector3 pos) { ContinueMoveToTarget = pos; }
+        public void Erase_ContinueMoveToTarget() { ContinueMoveToTarget = Vector3.zero; }
 
         public void Write_JoystickCmd(Vector2 dir)
         {
@@ -253,7 +254,7 @@ namespace PelnoTra.PlayerBT
         }
 
         /// <summary>Stops holding the auto-fight position; `back` sends the player back to it first.</summary>
-        public void TerminateLockedPos(bool back)
+        public void TerminateLockedPos(bool back = false)
         {
             backtoLockedPos = back && lockedAttackFlag;
             lockedAttackFlag = false;

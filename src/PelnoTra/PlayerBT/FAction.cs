@@ -65,7 +65,7 @@ namespace PelnoTra.PlayerBT
         protected static void MoveTo(Blackboard o, Vector3 pos, float stopDistance)
         {
             if (o.owner == null || o.controller == null) return;
-            List<Vector3> path = new List<Vector3>();
+            List<Vector2> path = new List<Vector2>();
             Vector2 from = o.owner.position2d;
             Vector2 to = new Vector2(pos.x, pos.z);
             Vector2 d = to - from;
@@ -73,7 +73,7 @@ namespace PelnoTra.PlayerBT
             if (dist <= stopDistance) return;
             if (stopDistance > 0 && dist > 0)
                 to = from + d / dist * (dist - stopDistance);
-            path.Add(BaseScene.GetTerrainPosition(to.x, to.y));
+            path.Add(to);
             NetCmd.SendMessage_MoveTo(o.owner.code, path);
         }
 

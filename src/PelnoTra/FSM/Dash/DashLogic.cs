@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using PelnoTra;
+using UniScene;
 using Database;
 using Common;
 using Locale;
