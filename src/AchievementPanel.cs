@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Common;
+using Locale;
+
+/// <summary>
+/// The achievement book: a tab per achievement kind and one for the badges; each achievement row
+/// shows its progress and, once complete, a button that claims its reward (the diamond flies to
+/// the points counter).
+/// </summary>
+public class AchievementPanel : UIScene
+{
+    public const string ResPath = "UI/Panel/AchievementPanel";
+
+    public enum AchiToggleType
+    {
+        Achievement = 0,
+        Badge = 1,
+    }
+
+    /// <summary>The label before the badge completion percentage (setup text "achievement_badge_done").</summary>
+    public static string BadgeDoneStr
+    {
+        get { return Database.Cfgglobalsetup.GetString("achievement_badge_done"); }
+    }
+
+    public List<AchievementManager.AchieveItem> m_achieveList = new List<AchievementManager.AchieveItem>();
+    private AchiToggleType m_toggle = AchiToggleType.Achievement;
+
+    public static AchievementPanel Open()
+    {
+        AchievementPanel panel = SysPanelUtil.Open<AchievementPanel>(ResPath);
+        panel.Reset();
+        return panel;
+    }
+
+    public static void Close()
+    {
+        SysPanelUtil.Close<AchievementPanel>();
+    }
+
+    /// <summary>Selects the tab shown first.</summary>
+    public void SetBeginToggle(AchiToggleType type)
+    {
+        m_toggle = type;
+        Reset();
+    }
+
+    /// <summary>Draws the list again from m_achieveList.</summary>
+    public void Reset()
+    {
+        if (rootTransform == null)
+        {
+            return;
+        }
+        foreach (AchiToggleType t in Enum.GetValues(typeof(AchiToggleType)))
+        {
+            Transform tab = rootTransform.Find("Tabs/" + t);
+            UIToggle toggle = tab == null ? null : tab.GetComponent<UIToggle>();
+            if (toggle != null) toggle.value = t == m_toggle;
+        }
+        Transform grid = rootTransform.Find("List/Grid");
+        Transform tmp = rootTransform.Find("List/Item");
+        if (grid == null || tmp == null)
+        {
+            return;
+        }
+        tmp.gameObject.SetActive(false);
+        for (int i = grid.childCount - 1; i >= 0; --i)
+        {
+            GameObject.Destroy(grid.GetChild(i).gameObject);
+        }
+        if (m_achieveList == null)
+        {
+            return;
+        }
+        foreach (AchievementManager.AchieveItem item in m_achieveList)
+        {
+            AchievementManager.AchieveItem a = item;
+            GameObject go = NGUITools.AddChild(grid.gameObject, tmp.gameObject);
+            go.SetActive(true);
+            go.name = a.Id.ToString();
+            UILabel progress = go.transform.Find("Progress") == null ? null : go.transform.Find("Progress").GetComponent<UILabel>();
+            if (progress != null) progress.text = string.Format("{0}/{1}", a.CompleteNum, a.TargetNum);
+            Transform btn = go.transform.Find("BtnGet");
+            bool complete = a.CompleteNum >= a.TargetNum;
+            if (btn != null)
+            {
+                btn.gameObject.SetActive(complete);
+                UIEventListener.Get(btn.gameObject).onClick = delegate { Singleton<AchievementManager>.Instance.RequestAchieveValue(a.Id); };
+            }
+        }
+        UIGrid uiGrid = grid.GetComponent<UIGrid>();
+        if (uiGrid != null) uiGrid.Reposition();
+    }
+
+    /// <summary>A copy of the reward diamond at pos, for the flight to the points counter.</summary>
+    public GameObject CopyDiamondGameObject(Vector3 pos)
+    {
+        Transform dia = rootTransform == null ? null : rootTransform.Find("Diamond");
+        GameObject copy = dia != null ? UnityEngine.Object.Instantiate(dia.gameObject) as GameObject : new GameObject("Diamond");
+        copy.transform.parent = rootTransform;
+        copy.transform.localScale = Vector3.one;
+        copy.transform.position = pos;
+        copy.SetActive(true);
+        return copy;
+    }
+
+    protected override void OnUIResLoaded()
+    {
+        SysPanelUtil.OnClick(this, "BtnClose", Close);
+        SysPanelUtil.OnClick(this, "Tabs/Achievement", delegate
+        {
+            m_toggle = AchiToggleType.Achievement;
+            m_achieveList = Singleton<AchievementManager>.Instance.GetOrdedSchedulesByType(AchievementType.Achievement);
+            Reset();
+        });
+        SysPanelUtil.OnClick(this, "Tabs/Badge", delegate
+        {
+            m_toggle = AchiToggleType.Badge;
+            m_achieveList = Singleton<AchievementManager>.Instance.GetOrdedSchedulesByType(AchievementType.Badge);
+            Reset();
+        });
+        Reset();
+    }
+}
