@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Network.Messages;
+
+/// <summary>
+/// The daily super-value gift page of the activity hub: each gift row shows how many times it
+/// was claimed today (the player's claim counts by gift id).
+/// </summary>
+public class DailySuperGift : MonoBehaviour
+{
+    private List<ActivityNum> m_claims = new List<ActivityNum>();
+
+    public void Init(List<ActivityNum> claims)
+    {
+        SetActivityNum(claims);
+    }
+
+    public void SetActivityNum(List<ActivityNum> claims)
+    {
+        m_claims = claims ?? new List<ActivityNum>();
+        Transform grid = transform.Find("Grid");
+        if (grid == null)
+        {
+            return;
+        }
+        for (int i = 0; i < grid.childCount; ++i)
+        {
+            Transform row = grid.GetChild(i);
+            int id;
+            if (!int.TryParse(row.name, out id)) continue;
+            ActivityNum num = m_claims.Find(a => a.m_id == id);
+            Transform label = row.Find("Count");
+            UILabel l = label == null ? null : label.GetComponent<UILabel>();
+            if (l != null) l.text = (num == null ? 0 : (int)num.m_claimNum).ToString();
+        }
+    }
+}
