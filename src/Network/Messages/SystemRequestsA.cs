@@ -21,6 +21,11 @@ namespace Network.Messages
         public const MessageType U2GS_GuildBattleApply_Request = (MessageType)3011;
         public const MessageType U2GS_DateLink_Select_Request = (MessageType)3012;
         public const MessageType U2GS_Guild_GodBless_Request = (MessageType)3013;
+        public const MessageType U2GS_ReadMail_Request = (MessageType)3014;
+        public const MessageType U2GS_GetMailItem_Request = (MessageType)3015;
+        public const MessageType U2GS_LockMail_Request = (MessageType)3016;
+        public const MessageType U2GS_SelfDialInfo_Request = (MessageType)3017;
+        public const MessageType U2GS_LuckyDraw_Request = (MessageType)3018;
     }
 
     /// <summary>Base of the requests above: a message the client only sends.</summary>
@@ -119,5 +124,40 @@ namespace Network.Messages
     public class U2GS_Guild_GodBless_Request : SystemRequest
     {
         public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_GodBless_Request; }
+    }
+
+    /// <summary>Read mail m_mailID (answered by GS2U_Mail with its content).</summary>
+    public class U2GS_ReadMail_Request : SystemRequest
+    {
+        public ulong m_mailID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_ReadMail_Request; }
+    }
+
+    /// <summary>Take attachment m_itemUID of mail m_mailID; 0 takes every attachment and coin (GS2U_GetMailItemAll).</summary>
+    public class U2GS_GetMailItem_Request : SystemRequest
+    {
+        public ulong m_mailID;
+        public ulong m_itemUID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_GetMailItem_Request; }
+    }
+
+    /// <summary>Lock (keep) or unlock mail m_mailID (answered by GS2U_LockMail / GS2U_UnlockMail).</summary>
+    public class U2GS_LockMail_Request : SystemRequest
+    {
+        public ulong m_mailID;
+        public bool m_isLock;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_LockMail_Request; }
+    }
+
+    /// <summary>Ask for the player's lucky wheel state (answered by GS2U_SelfDialInfo).</summary>
+    public class U2GS_SelfDialInfo_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_SelfDialInfo_Request; }
+    }
+
+    /// <summary>Spin the lucky wheel (answered by GS2U_LuckyDrawResult).</summary>
+    public class U2GS_LuckyDraw_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_LuckyDraw_Request; }
     }
 }

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Common;
+using Network;
+using Network.Messages;
+
+/// <summary>
+/// The received-mail page of the mail screen: a row per mail (title, sender, read and attachment
+/// marks), and the selected mail's content with its attachments. Selecting a mail reads it
+/// (asking the server when its content is not cached); the take button takes its attachments,
+/// the lock button keeps it from deletion.
+/// </summary>
+public class GetMailComponent : MonoBehaviour
+{
+    private readonly List<MailInfoEx> m_mails = new List<MailInfoEx>();
+    private MailInfoEx m_selected;
+    private Transform m_grid;
+    private GameObject m_template;
+    private Transform m_content;
+
+    /// <summary>True while "take all" runs, so a mail emptied by it is not offered for deletion one by one.</summary>
+    public bool revcieAll;
+
+    public MailInfoEx selecetMailInfo
+    {
+        get { return m_selected; }
+    }
+
+    /// <summary>How many mails the page lists.</summary>
+    public int Count
+    {
+        get { return m_mails.Count; }
+    }
+
+    public void InitComponent()
+    {
+        Transform page = transform.Find("Anchor/Offset/Get_Mail");
+        if (page == null) page = transform;
+        m_grid = page.Find("Content/Left_Content/Grid");
+        Transform tmp = page.Find("Content/Left_Content/Item");
+        if (tmp != null)
+        {
+            m_template = tmp.gameObject;
+            m_template.SetActive(false);
+        }
+        m_content = page.Find("Content/Right_Content");
+        if (m_content != null)
+        {
+            Transform take = m_content.Find("Get_Button");
+            if (take != null) UIEventListener.Get(take.gameObject).onClick = delegate { TakeAll(); };
+            Transform del = m_content.Find("Delete_Button");
+            if (del != null) UIEventListener.Get(del.gameObject).onClick = delegate { ConfirmForDel(); };
+            Transform lockBtn = m_content.Find("Lock_Button");
+            if (lockBtn != null) UIEventListener.Get(lockBtn.gameObject).onClick = delegate { ToggleLock(); };
+        }
+        FromGet();
+    }
+
+    /// <summary>Lists the mails MailPanelLogic holds.</summary>
+    public void FromGet()
+    {
+        m_mails.Clear();
+        List<MailInfo> infos = Singleton<MailPanelLogic>.Instance.mailInfo;
+        if (infos != null)
+        {
+            AddMail(infos, true);
+        }
+        else
+        {
+            ReArrangement();
+        }
+    }
+
+    /// <summary>Adds mails to the list (replace: the list is built again from them).</summary>
+    public void AddMail(List<MailInfo> infos, bool replace)
+    {
+        if (replace)
+        {
+            m_mails.Clear();
+        }
+        foreach (MailInfo info in infos)
+        {
+            if (info == null || m_mails.Exists(m => m.m_mailInfo.m_mailID == info.m_mailID)) continue;
+            MailInfoEx ex = new MailInfoEx();
+            ex.m_mailInfo = info;
+            ex.m_mailDetail = Singleton<MailPanelLogic>.Instance.SeekCacheMail(info.m_mailID);
+            m_mails.Add(ex);
+        }
+        ReArrangement();
+    }
+
+    public void UpdateComponent()
+    {
+    }
+
+    /// <summary>Draws the mail rows again.</summary>
+    public void ReArrangement()
+    {
+        if (m_grid == null || m_template == null)
+        {
+            return;
+        }
+        for (int i = m_grid.childCount - 1; i >= 0; --i)
+        {
+            Destroy(m_grid.GetChild(i).gameObject);
+        }
+        foreach (MailInfoEx mail in m_mails)
+        {
+            MailInfoEx m = mail;
+            GameObject go = NGUITools.AddChild(m_grid.gameObject, m_template);
+            go.SetActive(true);
+            go.name = m.m_mailInfo.m_mailID.ToString();
+            SetLabel(go.transform, "Title", m.m_mailInfo.m_mailTitle);
+            SetLabel(go.transform, "Sender", m.m_mailInfo.m_senderName);
+            SetActive(go.transform, "Unread", m.m_mailInfo.m_mailReadTime == 0);
+            SetActive(go.transform, "Attach", m.m_mailInfo.m_ishaveAttach);
+            UIEventListener.Get(go).onClick = delegate { Select(m); };
+        }
+        UIGrid grid = m_grid.GetComponent<UIGrid>();
+        if (grid != null) grid.Reposition();
+    }
+
+    public void ReSetGridPanelToStarPos()
+    {
+        UIScrollView scroll = m_grid == null ? null : m_grid.GetComponentInParent<UIScrollView>();
+        if (scroll != null) scroll.ResetPosition();
+    }
+
+    private void Select(MailInfoEx mail)
+    {
+        m_selected = mail;
+        if (mail.m_mailDetail != null)
+        {
+            ShowContent(mail.m_mailDetail);
+            return;
+        }
+        U2GS_ReadMail_Request msg = new U2GS_ReadMail_Request();
+        msg.m_mailID = mail.m_mailInfo.m_mailID;
+        Networker.Instance.SendMessage(msg);
+    }
+
+    /// <summary>The server sent a mail's content; it shows when that mail is selected.</summary>
+    public void WriteMailContent(MailDetail detail)
+    {
+        if (detail == null)
+        {
+            return;
+        }
+        MailInfoEx mail = m_mails.Find(m => m.m_mailInfo.m_mailID == detail.m_mailID);
+        if (mail != null)
+        {
+            mail.m_mailDetail = detail;
+        }
+        if (m_selected != null && m_selected.m_mailInfo.m_mailID == detail.m_mailID)
+        {
+            ShowContent(detail);
+        }
+    }
+
+    /// <summary>A mail was read: its unread mark goes.</summary>
+    public void ReadMailNumOp(MailInfo info)
+    {
+        if (info != null && info.m_mailReadTime == 0)
+        {
+            info.m_mailReadTime = (uint)GameTime.GetCurServeTime;
+        }
+        ReArrangement();
+    }
+
+    private void ShowContent(MailDetail detail)
+    {
+        if (m_content == null)
+        {
+            return;
+        }
+        SetLabel(m_content, "Text", detail.m_mailContent);
+        SetLabel(m_content, "RemainDay", detail.m_remainDay.ToString());
+        Transform items = m_content.Find("Items");
+        if (items != null)
+        {
+            for (int i = items.childCount - 1; i >= 0; --i)
+            {
+                Destroy(items.GetChild(i).gameObject);
+            }
+            if (detail.m_itemList != null)
+            {
+                foreach (MailItem item in detail.m_itemList)
+                {
+                    GameObject cell = new GameObject("Item" + item.m_itemUID);
+                    cell.transform.parent = items;
+                    cell.transform.localScale = Vector3.one;
+                    ItemSet.SetItem(cell, item.m_itemID, item.m_itemCount, false);
+                }
+            }
+            UIGrid grid = items.GetComponent<UIGrid>();
+            if (grid != null) grid.Reposition();
+        }
+        ChangeLockButton(detail.m_mailID, detail.m_isLocked);
+    }
+
+    private void TakeAll()
+    {
+        if (m_selected == null)
+        {
+            return;
+        }
+        revcieAll = true;
+        U2GS_GetMailItem_Request msg = new U2GS_GetMailItem_Request();
+        msg.m_mailID = m_selected.m_mailInfo.m_mailID;
+        msg.m_itemUID = 0;
+        Networker.Instance.SendMessage(msg);
+    }
+
+    private void ToggleLock()
+    {
+        if (m_selected == null || m_selected.m_mailDetail == null)
+        {
+            return;
+        }
+        U2GS_LockMail_Request msg = new U2GS_LockMail_Request();
+        msg.m_mailID = m_selected.m_mailInfo.m_mailID;
+        msg.m_isLock = !m_selected.m_mailDetail.m_isLocked;
+        Networker.Instance.SendMessage(msg);
+    }
+
+    /// <summary>Shows whether the mail is locked.</summary>
+    public void ChangeLockButton(ulong mailID, bool isLock)
+    {
+        MailInfoEx mail = m_mails.Find(m => m.m_mailInfo.m_mailID == mailID);
+        if (mail != null && mail.m_mailDetail != null)
+        {
+            mail.m_mailDetail.m_isLocked = isLock;
+        }
+        if (m_content != null && m_selected == mail)
+        {
+            SetActive(m_content, "Lock_Button/Locked", isLock);
+        }
+    }
+
+    /// <summary>An attachment was taken.</summary>
+    public void DeleteMailItem(ulong mailID, ulong itemUID)
+    {
+        MailInfoEx mail = m_mails.Find(m => m.m_mailInfo.m_mailID == mailID);
+        if (mail == null || mail.m_mailDetail == null || mail.m_mailDetail.m_itemList == null)
+        {
+            return;
+        }
+        mail.m_mailDetail.m_itemList.RemoveAll(i => i.m_itemUID == itemUID);
+        if (m_selected == mail) ShowContent(mail.m_mailDetail);
+    }
+
+    /// <summary>The coins of a mail were taken.</summary>
+    public void DeleteMailIcon(ulong mailID)
+    {
+        MailInfoEx mail = m_mails.Find(m => m.m_mailInfo.m_mailID == mailID);
+        if (mail != null && mail.m_mailDetail != null && mail.m_mailDetail.m_coinList != null)
+        {
+            mail.m_mailDetail.m_coinList.Clear();
+            if (m_selected == mail) ShowContent(mail.m_mailDetail);
+        }
+    }
+
+    /// <summary>Whether a mail has neither attachments nor coins left.</summary>
+    public bool isMailGoodsClear(ulong mailID)
+    {
+        MailInfoEx mail = m_mails.Find(m => m.m_mailInfo.m_mailID == mailID);
+        if (mail == null || mail.m_mailDetail == null)
+        {
+            return mail != null && !mail.m_mailInfo.m_ishaveAttach;
+        }
+        MailDetail d = mail.m_mailDetail;
+        return (d.m_itemList == null || d.m_itemList.Count == 0) && (d.m_coinList == null || d.m_coinList.Count == 0);
+    }
+
+    /// <summary>Offers to delete the selected mail (its attachments being taken).</summary>
+    public void ConfirmForDel()
+    {
+        if (m_selected == null)
+        {
+            return;
+        }
+        Singleton<MailPanelLogic>.Instance.DelMailLock(new List<ulong> { m_selected.m_mailInfo.m_mailID });
+    }
+
+    /// <summary>A mail was deleted.</summary>
+    public void DeleteMailInfo(ulong mailID)
+    {
+        m_mails.RemoveAll(m => m.m_mailInfo.m_mailID == mailID);
+        if (m_selected != null && m_selected.m_mailInfo.m_mailID == mailID)
+        {
+            m_selected = null;
+        }
+    }
+
+    private static void SetLabel(Transform parent, string path, string text)
+    {
+        Transform t = parent.Find(path);
+        UILabel label = t == null ? null : t.GetComponent<UILabel>();
+        if (label != null) label.text = text ?? string.Empty;
+    }
+
+    private static void SetActive(Transform parent, string path, bool active)
+    {
+        Transform t = parent.Find(path);
+        if (t != null) t.gameObject.SetActive(active);
+    }
+}
