@@ -26,6 +26,10 @@ namespace Network.Messages
         public const MessageType U2GS_LockMail_Request = (MessageType)3016;
         public const MessageType U2GS_SelfDialInfo_Request = (MessageType)3017;
         public const MessageType U2GS_LuckyDraw_Request = (MessageType)3018;
+        public const MessageType U2GS_AliveApply_Request = (MessageType)3019;
+        public const MessageType U2GS_AliveCancel_Request = (MessageType)3020;
+        public const MessageType U2GS_AliveMaxForce_Request = (MessageType)3021;
+        public const MessageType U2GS_ChangePKMode_Request = (MessageType)3022;
     }
 
     /// <summary>Base of the requests above: a message the client only sends.</summary>
@@ -159,5 +163,30 @@ namespace Network.Messages
     public class U2GS_LuckyDraw_Request : SystemRequest
     {
         public override MessageType GetId() { return SystemRequestIds.U2GS_LuckyDraw_Request; }
+    }
+
+    /// <summary>Sign up (the team, when its leader) for the battle royale (answered by GS2U_AliveApply_Ack).</summary>
+    public class U2GS_AliveApply_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_AliveApply_Request; }
+    }
+
+    /// <summary>Cancel the battle royale sign-up (answered by GS2U_AliveCancel_Ack).</summary>
+    public class U2GS_AliveCancel_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_AliveCancel_Request; }
+    }
+
+    /// <summary>Ask for the highest force among the battle royale's players.</summary>
+    public class U2GS_AliveMaxForce_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_AliveMaxForce_Request; }
+    }
+
+    /// <summary>Change the PK mode to m_mode (answered by GS2U_ResponseChangePKMode).</summary>
+    public class U2GS_ChangePKMode_Request : SystemRequest
+    {
+        public int m_mode;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_ChangePKMode_Request; }
     }
 }
