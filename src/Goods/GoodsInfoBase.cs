@@ -131,7 +131,8 @@ namespace Goods
         public byte m_propType;
         public int m_propKey;
         public float m_propValue;
-        public byte m_calcType;
+        /// <summary>True when the value is a percentage, false for points.</summary>
+        public bool m_calcType;
         public int m_affixId;
     }
 }

@@ -28,7 +28,7 @@ namespace Network.Messages
         public byte m_propType;
         public int m_propKey;
         public float m_propValue;
-        public byte m_calcType;
+        public bool m_calcType;
         public int m_propAffix;
     }
 
