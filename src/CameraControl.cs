@@ -103,6 +103,19 @@ public class CameraControl : MonoBehaviour
         }
     }
 
+    /// <summary>Whether a boss fight still wants the boss view: the target is in combat.</summary>
+    public bool CheckBossMode()
+    {
+        PelnoTra.LocalPlayer lp = PelnoTra.LPersistentData.localPlayer;
+        return lp != null && lp.props != null && lp.props.IsInCombatState();
+    }
+
+    /// <summary>Leaves the boss view for the view the player chose (3D unless set otherwise).</summary>
+    public void ClearBossView()
+    {
+        curViewType = (ViewType)PlayerPrefs.GetInt("ViewType", (int)ViewType.VIEW_3D);
+    }
+
     /// <summary>Ends any running view tween at its end values.</summary>
     public void EndTween()
     {

@@ -3,9 +3,60 @@ using UnityEngine;
 /// <summary>The group-buy page of the activity hub: each goods row shows its buyers and the player's purchases left.</summary>
 public class DiscountPanel : MonoBehaviour
 {
+    /// <summary>The score-reward view (the rewards for the group's total score).</summary>
+    public GameObject ScrAwardPanel
+    {
+        get
+        {
+            Transform t = transform.Find("ScoreAward");
+            return t == null ? gameObject : t.gameObject;
+        }
+    }
+
     private void Start()
     {
         UpdatePanel();
+    }
+
+    /// <summary>Marks the score reward id as claimed in the score-reward view.</summary>
+    public void UpdateScrAwardPanel(int id)
+    {
+        Transform row = ScrAwardPanel.transform.Find("Grid/" + id);
+        if (row != null)
+        {
+            Transform got = row.Find("Got");
+            if (got != null) got.gameObject.SetActive(true);
+            Transform btn = row.Find("BtnGet");
+            if (btn != null) btn.gameObject.SetActive(false);
+        }
+        UpdatePanel();
+    }
+
+    /// <summary>Shows the red point while a score reward waits to be claimed.</summary>
+    public void UpdateAwardRedPoint()
+    {
+        Transform red = transform.Find("AwardRedPoint");
+        if (red == null)
+        {
+            return;
+        }
+        bool waiting = false;
+        DiscountManager mgr = Singleton<DiscountManager>.Instance;
+        if (mgr.scoreAwards != null)
+        {
+            foreach (DiscountManager.ScoreAward award in mgr.scoreAwards)
+            {
+                if (award.state == 1) waiting = true;
+            }
+        }
+        red.gameObject.SetActive(waiting);
+    }
+
+    /// <summary>Closes the purchase notice of a goods row.</summary>
+    public void CloseNoticePanel()
+    {
+        Transform notice = transform.Find("Notice");
+        if (notice != null) notice.gameObject.SetActive(false);
     }
 
     public void UpdatePanel()

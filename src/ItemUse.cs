@@ -11,7 +11,7 @@ using Database;
 public class ItemUse : MonoBehaviour
 {
     /// <summary>The use type of the potions the button uses.</summary>
-    public const int PotionUseType = 1;
+    public const int PotionUseType = Goods.BackpackInfoManager.HealPotionUseType;
 
     private Transform m_potion;
     private Transform m_hangUp;

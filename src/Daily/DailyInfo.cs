@@ -1,7 +1,7 @@
 namespace Daily
 {
     /// <summary>
-    /// One daily activity as the daily screens show it: which it is, whether the player may take
+    /// One daily activity as the daily screens show it: which it is (and whether it is PvP), whether the player may take
     /// part (isValid: level reached), whether it runs only at set times (isLimitActivity, a row of
     /// the activity table), and its state: 0 closed, 1 open now.
     /// </summary>
@@ -11,6 +11,8 @@ namespace Daily
         public int state;
         public bool isValid;
         public bool isLimitActivity;
+        /// <summary>0 for a player-versus-monster activity, 1 for a player-versus-player one.</summary>
+        public int btnType;
 
         public DailyInfo(DailyType type)
         {

@@ -123,6 +123,7 @@ namespace Daily
                 }
                 DailyInfo info = new DailyInfo((DailyType)all[i].id);
                 info.isLimitActivity = Cfgactivity.Get(all[i].id) != null;
+                info.btnType = all[i].ispvp;
                 m_dailyInfo.Add(info);
                 ChangeDailyInfo(info.type, -1);
             }

@@ -392,6 +392,68 @@ namespace Goods
             return list;
         }
 
+        /// <summary>Every piece of equipment in the equipment bag (with worn, the worn pieces too).</summary>
+        public List<EquipInfo> GetEquipList(bool withWorn)
+        {
+            List<EquipInfo> list = new List<EquipInfo>();
+            List<GoodsInfoBase> goods = GetBaseInfo(ContainerType.Item_Location_Equip_Bag);
+            if (withWorn)
+            {
+                goods.AddRange(GetBaseInfo(ContainerType.Item_Location_Dress));
+            }
+            foreach (GoodsInfoBase g in goods)
+            {
+                EquipInfo equip = g as EquipInfo;
+                if (equip != null)
+                {
+                    list.Add(equip);
+                }
+            }
+            return list;
+        }
+
+        /// <summary>Pieces of goods in a container.</summary>
+        public int GetContainerTypeItemNum(ContainerType type)
+        {
+            int count = 0;
+            foreach (GoodsInfoBase g in GetBaseInfo(type))
+            {
+                count += (int)g.Count;
+            }
+            return count;
+        }
+
+        /// <summary>Whether one of the bags has no free unlocked slot.</summary>
+        public bool BackPackIsfull()
+        {
+            for (int i = 0; i < s_bags.Length; ++i)
+            {
+                BackpackInfo info = GetBackpackInfoByType(s_bags[i]);
+                if (info != null && info.m_openedCount > 0 && info.FreeCount == 0)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The use type of the healing potions used automatically at low health.</summary>
+        public const int HealPotionUseType = 1;
+
+        /// <summary>The first healing potion in the bag the player may use, or null.</summary>
+        public GoodsInfoBase GetUseItemInfo()
+        {
+            foreach (GoodsInfoBase goods in GetBaseInfo(ContainerType.Item_Location_Bag))
+            {
+                Cfgitem cfg = goods.cfg;
+                if (cfg != null && cfg.useType == HealPotionUseType && ItemCheck.CheckItem(cfg.level, cfg.usePlayerClass))
+                {
+                    return goods;
+                }
+            }
+            return null;
+        }
+
         /// <summary>Every item stack of the bag and of the material bag.</summary>
         public List<ItemInfo> GetItemList()
         {
@@ -430,7 +492,7 @@ namespace Goods
         /// </summary>
         public void CheckCanDressEquip(int level)
         {
-            EquipmentDefine.ItemCheck.UnInitialize();
+            ItemCheck.UnInitialize();
             BackpackInfo bag = GetBackpackInfoByType(ContainerType.Item_Location_Equip_Bag);
             if (bag == null)
             {
@@ -441,7 +503,7 @@ namespace Goods
             {
                 EquipInfo equip = goods as EquipInfo;
                 Cfgequipment cfg = equip == null ? null : Cfgequipment.Get((int)equip.m_id);
-                if (cfg == null || cfg.EquipLevel > level || !EquipmentDefine.ItemCheck.CheckEquipCareer(cfg.iconclass))
+                if (cfg == null || cfg.EquipLevel > level || !ItemCheck.CheckEquipCareer(cfg.iconclass))
                 {
                     continue;
                 }
@@ -589,7 +651,7 @@ namespace Goods
         private void AddQuickUse(ItemInfo item)
         {
             Cfgitem cfg = item.cfg;
-            if (cfg == null || cfg.useType == 0 || !EquipmentDefine.ItemCheck.CheckItem(cfg.level, cfg.usePlayerClass))
+            if (cfg == null || cfg.useType == 0 || !ItemCheck.CheckItem(cfg.level, cfg.usePlayerClass))
             {
                 return;
             }

@@ -21,11 +21,13 @@ namespace Goods
         public uint endTime;
         /// <summary>Marks goods shown from another player's data (inspect screens).</summary>
         public bool isOthers;
+        /// <summary>Number of pieces in the stack; a piece of equipment is one.</summary>
+        public uint m_count = 1;
 
-        /// <summary>Number of pieces in the stack; equipment is always one.</summary>
-        public virtual uint Count
+        /// <summary>Number of pieces in the stack.</summary>
+        public uint Count
         {
-            get { return 1; }
+            get { return m_count; }
         }
 
         /// <summary>The item table row of this goods, or null for equipment and unknown ids.</summary>
@@ -38,7 +40,6 @@ namespace Goods
     /// <summary>A stack of ordinary items.</summary>
     public class ItemInfo : GoodsInfoBase
     {
-        public uint m_count;
 
         public ItemInfo()
         {
@@ -59,11 +60,6 @@ namespace Goods
             isBind = info.m_isBind;
             isLock = info.m_isLocked;
             endTime = info.m_expiredTime;
-        }
-
-        public override uint Count
-        {
-            get { return m_count; }
         }
     }
 

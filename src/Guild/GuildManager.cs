@@ -46,6 +46,8 @@ namespace Guild
         /// <summary>Guild list paging of the other-guilds screen.</summary>
         public uint listGuildInfoCurrPage;
         public uint listGuildInfoMaxPage;
+        /// <summary>The guilds of the pages received so far.</summary>
+        public List<GuildInfo> listGuildInfo = new List<GuildInfo>();
 
         /// <summary>A pending recruit invitation and its cool-down (seconds).</summary>
         public GuildInfo recruitGuildInfo;
@@ -481,6 +483,14 @@ namespace Guild
         {
             listGuildInfoCurrPage = msg.m_pageNumber;
             listGuildInfoMaxPage = msg.m_maxPageNumber;
+            if (listGuildInfoCurrPage <= 1)
+            {
+                listGuildInfo.Clear();
+            }
+            if (msg.m_guildList != null)
+            {
+                listGuildInfo.AddRange(msg.m_guildList);
+            }
         }
 
         private void OnNetMessage(GS2U_JoinGuild_Sync msg)

@@ -4,6 +4,7 @@ namespace Closet.Model
     public enum eFashionType
     {
         None = -1,
+        NONE = None,
         Hand = 0,
         Helmat = 1,
         Emoticon = 2,
