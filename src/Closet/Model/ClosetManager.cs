@@ -91,9 +91,9 @@ namespace Closet.Model
 
             PelnoTra.LocalPlayer lp = GameUtil.GetLocalPlayer();
             int career = lp.props.GetBaseProp<int>(RolebaseAttribute.Career);
-            GwDefine.Career careerProp = (GwDefine.Career)Cfgplayer_desc.GetBaseCareer(career);
-            GwDefine.Race raceProp = (GwDefine.Race)lp.props.GetBaseProp<int>(RolebaseAttribute.Race);
-            GwDefine.Sex sexProp = (GwDefine.Sex)lp.props.GetBaseProp<int>(RolebaseAttribute.Sex);
+            Career careerProp = (Career)Cfgplayer_desc.GetBaseCareer(career);
+            Race raceProp = (Race)lp.props.GetBaseProp<int>(RolebaseAttribute.Race);
+            Sex sexProp = (Sex)lp.props.GetBaseProp<int>(RolebaseAttribute.Sex);
 
             Cfgfashion[] allCfg = Cfgfashion.GetAll();
             if (allCfg != null)

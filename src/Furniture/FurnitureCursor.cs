@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Furniture
+{
+    /// <summary>
+    /// The placement cursor of the home builder: a footprint (its own, or that of the piece being
+    /// placed) that moves over the grid, with a marker skin on every cell it covers.
+    /// </summary>
+    public class FurnitureCursor : FurnitureBase
+    {
+        /// <summary>The marker on one covered cell.</summary>
+        public class CellSkin
+        {
+            public FurnitureSkin skin;
+            public CellData cell;
+        }
+
+        public List<CellSkin> m_skinList = new List<CellSkin>();
+        private int m_layer;
+
+        public FurnitureCursor(int id, CellData cell, int unitLength, FurnitureBase baseFurniture)
+            : base(id, 0, 0, 0, cell, unitLength)
+        {
+            if (baseFurniture != null)
+            {
+                TakeFootprint(baseFurniture);
+            }
+        }
+
+        /// <summary>Shows the cursor with its own skin on the given layer.</summary>
+        public void SetFurnitureSkin(int layer)
+        {
+            m_layer = layer;
+            if (m_skin == null)
+            {
+                m_skin = FurnitureManager.Instance.NewFurnitureSkin<FurnitureSkin>(layer, this, null);
+            }
+            m_skin.SetSkin(m_assetsPath);
+            m_skin.Root.localPosition = m_position;
+            m_skin.Root.eulerAngles = m_rotation;
+            UpdateCellList();
+        }
+
+        private void TakeFootprint(FurnitureBase furniture)
+        {
+            m_length = furniture.Length;
+            m_width = furniture.Width;
+            m_type = furniture.m_type;
+            Part = furniture.m_part;
+        }
+
+        /// <summary>
+        /// Puts the cursor on a cell; with a piece given, the cursor takes that piece's footprint
+        /// first.
+        /// </summary>
+        public void ResetCursorToCell(CellData cell, FurnitureBase furniture = null)
+        {
+            if (cell == null)
+            {
+                return;
+            }
+            if (furniture != null)
+            {
+                TakeFootprint(furniture);
+            }
+            SetFurnitureToCell(cell);
+            UpdateCellList();
+        }
+
+        /// <summary>Puts a marker on every covered cell (and takes them off the others).</summary>
+        public void UpdateCellList()
+        {
+            while (m_skinList.Count > m_cellList.Count)
+            {
+                CellSkin last = m_skinList[m_skinList.Count - 1];
+                if (last.skin != null) last.skin.Unload();
+                m_skinList.RemoveAt(m_skinList.Count - 1);
+            }
+            for (int i = 0; i < m_cellList.Count; ++i)
+            {
+                if (i >= m_skinList.Count)
+                {
+                    CellSkin cs = new CellSkin();
+                    cs.skin = FurnitureManager.Instance.NewFurnitureSkin<FurnitureSkin>(m_layer, this, null);
+                    cs.skin.SetSkin(m_assetsPath);
+                    m_skinList.Add(cs);
+                }
+                CellSkin c = m_skinList[i];
+                c.cell = m_cellList[i];
+                if (c.skin != null && c.skin.Root != null)
+                {
+                    c.skin.Root.localPosition = c.cell.m_pos * m_uintLength;
+                }
+            }
+        }
+    }
+}
