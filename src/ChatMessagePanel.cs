@@ -10,7 +10,7 @@ using UI;
 using Lib.Core;
 using MessageBox;
 using Achievement;
-using Task;
+// (using Task; removed: a namespace Task would hide the type TaskSys.Task; nothing from it is used)
 using Sdk;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using PelnoTra;
 using Locale;
 using Network.Messages;
-using Scene;
+// (using Scene; removed: no namespace Scene exists and nothing from it is used)
 using UnityEngine;
 using Game;
 

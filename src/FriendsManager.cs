@@ -13,8 +13,8 @@ using Pet;
 using Pet.Model;
 using Equipment;
 using Equipment.Data;
-using Task;
-using Task.Data;
+// (using Task; removed: a namespace Task would hide the type TaskSys.Task; nothing from it is used)
+// (using Task.Data; removed, as above)
 using PVP;
 using PVP.Data;
 using Pvoe;

@@ -28,7 +28,7 @@ public class GuildDonatePanel : UIScene
 
     protected override void OnUIResLoaded()
     {
-        mRoleID = PelnoTra.LPersistentData.props.GetBaseProp<ulong>(NetDefined.RolebaseAttribute.RoleID);
+        mRoleID = PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
         mgr = Guild.GuildManager.Instance;
         recordBtn = rootTransform.Find("recordBtn").gameObject;
         mySelf = rootTransform.Find("myself").gameObject;

@@ -45,3 +45,9 @@ namespace US2C_UserProto { }
 namespace Unity5AssetHandling { }
 namespace UnityLoader { }
 namespace Vip { }
+namespace Newbie { }
+namespace Newbie.NeedFunctionGuide { }
+namespace OpMap { }
+namespace Shared { }
+namespace U3D_Render.Common { }
+namespace U3D_Render.CommonView { }

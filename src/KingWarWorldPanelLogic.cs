@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Network;
 using Common;
+using Locale;
 
 /// <summary>
 /// Client-side state for the throne war: buffs, the last battle result, mirror info, and the

@@ -92,7 +92,7 @@ public class Main_YMTalkFunction : MonoBehaviour
     void TempGM()
     {
         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
-        string send = "&setupAnchor " + props.GetBaseProp<ulong>(ProtoTable.RolebaseAttribute.RoleID);
+        string send = "&setupAnchor " + props.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
         Singleton<ChatManager>.Instance.SendTextChat(ChatChannel.WORLD, send, 0, "");
     }
 

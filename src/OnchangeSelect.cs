@@ -1,9 +1,4 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
-using Common;
 
-/// <summary>
-/// Select change callback.
-/// </summary>
-public delegate void OnchangeSelect();
+/// <summary>Called with the index and object of the strip that became selected.</summary>
+public delegate void OnchangeSelect(int index, GameObject selected);

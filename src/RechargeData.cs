@@ -328,7 +328,7 @@ public class RechargeData
 				PlatformInterface.SetAreaInfo(Singleton<LoginLogic>.Instance.loginInfo.selectedLSInfo.serverid, Singleton<LoginLogic>.Instance.loginInfo.selectedLSInfo.name);
 			LocalPlayer local = scene.GetLocalPlayer();
 			if(local != null)
-				PlatformInterface.SetRoleInfo(local.GetProp_Name(), local.GetProp_RoleID(), local.GetProp_Career().ToString(), (int)local.props.GetBaseProp<UInt64>(Shared.RolebaseAttribute.PriProp_PlayerForce), local.props.GetBaseProp<int>(Shared.RolebaseAttribute.Diamond), local.GetProp_Level());		
+				PlatformInterface.SetRoleInfo(local.GetProp_Name(), local.GetProp_RoleID(), local.GetProp_Career().ToString(), (int)local.props.GetBaseProp<UInt64>(RolebaseAttribute.PriProp_PlayerForce), local.props.GetBaseProp<int>(RolebaseAttribute.Diamond), local.GetProp_Level());		
 		}
 		
 		// Sending an empty category for all asks the platform for every category.
@@ -368,7 +368,7 @@ public class RechargeData
 				PlatformInterface.SetAreaInfo(Singleton<LoginLogic>.Instance.loginInfo.selectedLSInfo.serverid, Singleton<LoginLogic>.Instance.loginInfo.selectedLSInfo.name);
 			LocalPlayer local = scene.GetLocalPlayer();
 			if (local != null)
-				PlatformInterface.SetRoleInfo(local.GetProp_Name(), local.GetProp_RoleID(), local.GetProp_Career().ToString(), (int)local.props.GetBaseProp<UInt64>(Shared.RolebaseAttribute.PriProp_PlayerForce), local.props.GetBaseProp<int>(Shared.RolebaseAttribute.Diamond), local.GetProp_Level());
+				PlatformInterface.SetRoleInfo(local.GetProp_Name(), local.GetProp_RoleID(), local.GetProp_Career().ToString(), (int)local.props.GetBaseProp<UInt64>(RolebaseAttribute.PriProp_PlayerForce), local.props.GetBaseProp<int>(RolebaseAttribute.Diamond), local.GetProp_Level());
 		}
 		
 		if (data != null)
@@ -392,14 +392,14 @@ public class RechargeData
 			// Without role props, numeric fields and names default to "0" and the guild name to
 			// empty.
 			RolePropertyComponent prop = LPersistentData.props;
-			string gold = prop == null ? "0" : prop.GetBaseProp<int>(Shared.RolebaseAttribute.Gold).ToString();
-			string guildName = prop == null ? "" : prop.GetBaseProp<string>(Shared.RolebaseAttribute.GuildName);
-			string roleId = prop == null ? "0" : prop.GetBaseProp<UInt64>(Shared.RolebaseAttribute.RoleID).ToString();
-			string roleLevel = prop == null ? "0" : prop.GetBaseProp<int>(Shared.RolebaseAttribute.Level).ToString();
-			string roleName = prop == null ? "0" : prop.GetBaseProp<string>(Shared.RolebaseAttribute.Name);
+			string gold = prop == null ? "0" : prop.GetBaseProp<int>(RolebaseAttribute.Gold).ToString();
+			string guildName = prop == null ? "" : prop.GetBaseProp<string>(RolebaseAttribute.GuildName);
+			string roleId = prop == null ? "0" : prop.GetBaseProp<UInt64>(RolebaseAttribute.RoleID).ToString();
+			string roleLevel = prop == null ? "0" : prop.GetBaseProp<int>(RolebaseAttribute.Level).ToString();
+			string roleName = prop == null ? "0" : prop.GetBaseProp<string>(RolebaseAttribute.Name);
 			string serverId = PlayerSetting.GetPlayerSettings_str(GamePlayerSettings.ServerID);
-			string serverName = prop == null ? "0" : prop.GetBaseProp<string>(Shared.RolebaseAttribute.ServerName);
-			string VipLevel = prop == null ? "0" : prop.GetBaseProp<int>(Shared.RolebaseAttribute.Vip).ToString();
+			string serverName = prop == null ? "0" : prop.GetBaseProp<string>(RolebaseAttribute.ServerName);
+			string VipLevel = prop == null ? "0" : prop.GetBaseProp<int>(RolebaseAttribute.Vip).ToString();
 			PlatformInterface.Pay(data.item, data.name, data.category, data.amount, data.discount_price, data.currency, platfrom, null, gold, guildName,
 				roleId, roleLevel, roleName, serverId, serverName, VipLevel);
 		}

@@ -140,7 +140,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         // Guild voice room id is the guild id, so all members share one room.
                         string roomId = id.ToString();
                         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
-                        string roleId = (props == null) ? "0": props.GetBaseProp <ulong>(ProtoTable.RolebaseAttribute.RoleID).ToString();
+                        string roleId = (props == null) ? "0": props.GetBaseProp <ulong>(RolebaseAttribute.RoleID).ToString();
                         PlatformInterface.JoinTalkRoom((int)TalkSchema.Freestyle_Schema, roomId, roleId);
                         CurRoomId = roomId;
                         //切回游戏音乐
@@ -161,7 +161,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, (int)0, MsgPriority.Low, true, true);
                         string roomId = myTeamInfo.m_base.m_teamID.ToString();
                         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
-                        string roleId = (props == null) ? "0" : props.GetBaseProp<ulong>(ProtoTable.RolebaseAttribute.RoleID).ToString();
+                        string roleId = (props == null) ? "0" : props.GetBaseProp<ulong>(RolebaseAttribute.RoleID).ToString();
                         PlatformInterface.JoinTalkRoom((int)TalkSchema.Freestyle_Schema, roomId, roleId);
                         CurRoomId = roomId;
                         GameSettingData.Instance.ForceRePlayMusic();
@@ -180,7 +180,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         curChannel = value;
                         string roomId = anchorChannelRoomId;
                         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
-                        string roleId = (props == null) ? "0" : props.GetBaseProp<ulong>(ProtoTable.RolebaseAttribute.RoleID).ToString();
+                        string roleId = (props == null) ? "0" : props.GetBaseProp<ulong>(RolebaseAttribute.RoleID).ToString();
                         // Role ids on the streamer list join in streamer mode; everyone else joins
                         // as a listener.
                         if (CheckAnchorChannelIsAnchor())
@@ -261,7 +261,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
             return false;
         }
         // The unsigned role id is cast to long to compare with the server's list.
-        long id = (long)((props == null) ? 0 : props.GetBaseProp<ulong>(ProtoTable.RolebaseAttribute.RoleID));
+        long id = (long)((props == null) ? 0 : props.GetBaseProp<ulong>(RolebaseAttribute.RoleID));
         for (int i = 0; i < anchorChannelAnchorList.Count; i++)
         {
             if (id == anchorChannelAnchorList[i])

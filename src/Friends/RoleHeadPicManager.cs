@@ -11,6 +11,7 @@ using System.Collections.Generic;
 #region PI
 using Network;
 using Network.Messages;
+using Messages = Network.Messages;
 #endregion
 
 namespace Friends

@@ -298,7 +298,7 @@ namespace MountAndPet
         {
             int key = 0;
             int playerLv = 0;
-            PelnoTra.LocalPlayer player = State.WorldState.activeScene.GetLocalPlayer();
+            PelnoTra.LocalPlayer player = WorldState.activeScene.GetLocalPlayer();
             if (player != null)
             {
                 playerLv = player.props.GetBaseProp<int>(RolebaseAttribute.Level);

@@ -4,6 +4,7 @@ using System.IO;
 using RoleLoader;
 using Network;
 using Network.Messages;
+using Messages = Network.Messages;
 using MapElement;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

@@ -1,9 +1,0 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
-
-/// <summary>
-/// Task refresh callback.
-/// </summary>
-public delegate void RefrashTaskDelegate();

@@ -1,9 +1,0 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using Common;
-
-/// <summary>
-/// Fashion type change callback.
-/// </summary>
-public delegate void SelectFashionTypeChange();
