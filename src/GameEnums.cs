@@ -217,12 +217,12 @@ public enum MonsterType
 }
 
 /// <summary>
-/// A sound effect id played by EventSound.
+/// Names of the system sound effects EventSound plays.
 /// </summary>
-public enum MusicId
+public static class MusicId
 {
-    SYS_CONFIRM = 1,
-    SYS_ERROR,
+    public const string SYS_CONFIRM = "sys_confirm";
+    public const string SYS_ERROR = "sys_error";
 }
 
 /// <summary>
@@ -260,11 +260,11 @@ public enum WeaponType
 }
 
 /// <summary>
-/// How a message box lays out its buttons.
+/// How a message box lays out its buttons (the align argument of SinglePanelMgr.MessagePanel).
 /// </summary>
-public enum MsgAlignType
+public static class MsgAlignType
 {
-    DefaultButtonCT = 0,
+    public const int DefaultButtonCT = 0;
 }
 
 /// <summary>
