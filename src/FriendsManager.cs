@@ -604,7 +604,7 @@ public class FriendsManager : Singleton<FriendsManager>
 		PresentPanel panel = UIManager.Instance.FindUISceneByType<PresentPanel>();
 		if(panel!=null)
 		{
-			if(panel.RequestType!=PresentPanel.EFriendListRequest.ERefresh)
+			if(panel.RequestType!=FriendUpdateType.None)
 			{
 				panel.UpdateFriendList(msg);
 			}

@@ -280,7 +280,7 @@ public enum OperateType
 /// </summary>
 public enum OpFuncType
 {
-    MailOp = 1,
+    MailOp = 40,
 }
 
 /// <summary>

@@ -26,6 +26,11 @@ public class OperateCD
         OPBackpackSort,//整理背包
         OPDiamond,
     }
+    // Cool-down slots of the pet and main screen operations (after OperateCode's values).
+    public static class Type { public const byte RidePetEquipLevelUp = 30; }
+    public static class OpType { public const byte OpType_PetEnhancePromotion = 31; }
+    public static class CmdType { public const byte MAndP_Op = 32; }
+    public static class OpCdTag { public const byte SwitchMainPanelBtn = 33; }
 
 
 

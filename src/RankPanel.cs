@@ -32,6 +32,8 @@ class RankPanel : MaximizeBasePanel
         Homepopularity,//主宰人气
         End
     }
+    // Rank list types outside TRankType (ClearData keys): the copy rankings.
+    public static class RankType { public const int rt_copyRanking = (int)TRankType.End + 1; }
 
     private class ThirdPanel
     {

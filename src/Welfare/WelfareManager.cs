@@ -532,7 +532,7 @@ namespace Welfare
                 int total = 0;
                 int cnt = 0;
                 NewEveryDayPanel.SignState state = NewEveryDayPanel.GetSignState(backgas, out total, out cnt);
-                if (state == NewEveryDayPanel.SignState.DailySign)
+                if (state == NewEveryDayPanel.SignState.CanSign)
                 {
                     ret = WelfareShowType.ShowAndVfx;
                 }
