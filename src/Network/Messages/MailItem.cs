@@ -11,14 +11,14 @@ namespace Network.Messages
     {
         public ulong m_itemUID;
         public int m_itemID;
-        public uint m_itemCount;
+        public uint m_itemNumber;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_itemID);
-            MessageSerializer.Write_UInt32(writer, m_itemCount);
+            MessageSerializer.Write_UInt32(writer, m_itemNumber);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -27,7 +27,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_itemUID = MessageSerializer.Read_UInt64(reader);
             m_itemID = MessageSerializer.Read_Int32(reader);
-            m_itemCount = MessageSerializer.Read_UInt32(reader);
+            m_itemNumber = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
