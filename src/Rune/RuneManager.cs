@@ -267,41 +267,40 @@ namespace Rune
         #region property helpers
 
         /// <summary>Adds base properties into the totals, one entry per property key.</summary>
-        public static void CollectBaseProps(List<AddProp> props, List<RuneBaseProp> totals)
-        {
-            if (props == null || totals == null)
-                return;
-            for (int i = 0; i < props.Count; i++)
-            {
-                AddTo(totals, props[i]);
-            }
-        }
-
-        /// <summary>Adds random properties into the totals, one entry per property key.</summary>
-        public static void CollectBaseProps(List<RuneRandProp> props, List<RuneBaseProp> totals)
+        public static void CollectBaseProps(List<BaseProp> props, List<RuneBaseProp> totals)
         {
             if (props == null || totals == null)
                 return;
             for (int i = 0; i < props.Count; i++)
             {
                 if (props[i] != null)
-                    AddTo(totals, props[i].m_prop);
+                    AddTo(totals, props[i].m_prop, props[i].m_value, props[i].m_calcType);
             }
         }
 
-        private static void AddTo(List<RuneBaseProp> totals, AddProp prop)
+        /// <summary>Adds random properties into the totals, one entry per property key.</summary>
+        public static void CollectBaseProps(List<RandProp> props, List<RuneBaseProp> totals)
         {
-            if (prop == null)
+            if (props == null || totals == null)
                 return;
-            RuneBaseProp total = totals.Find(t => t.m_prop == prop.m_prop);
+            for (int i = 0; i < props.Count; i++)
+            {
+                if (props[i] != null && props[i].m_prop != null)
+                    AddTo(totals, props[i].m_prop.m_prop, props[i].m_prop.m_value, props[i].m_prop.m_calcType);
+            }
+        }
+
+        private static void AddTo(List<RuneBaseProp> totals, int key, float value, byte calcType)
+        {
+            RuneBaseProp total = totals.Find(t => t.m_prop == key);
             if (total == null)
             {
                 total = new RuneBaseProp();
-                total.m_prop = prop.m_prop;
-                total.m_calcType = prop.m_calcType == (byte)E_PropType.basePoint;
+                total.m_prop = key;
+                total.m_calcType = calcType == (byte)E_PropType.basePoint;
                 totals.Add(total);
             }
-            total.m_value += (float)prop.m_value;
+            total.m_value += value;
         }
 
         /// <summary>
@@ -363,7 +362,7 @@ namespace Rune
                 RuneInfo worn = GetRuneInfo(target, cfg.Subtype);
                 if (worn != null && worn != ri)
                     worn.m_pos = 0;
-                ri.m_pos = target;
+                ri.m_pos = (ushort)target;
             }
             Refresh();
         }

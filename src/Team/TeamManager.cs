@@ -335,12 +335,12 @@ public class TeamManager : Singleton<TeamManager>
         member.m_playerName = info.m_playerName;
         member.m_code = info.m_code;
         member.m_level = info.m_level;
-        member.m_race = info.m_race;
-        member.m_sex = info.m_sex;
-        member.m_career = info.m_career;
-        member.m_head = info.m_head;
-        member.m_force = info.m_force;
-        member.m_hpPC = info.m_hpPercent;
+        member.m_race = (byte)info.m_race;
+        member.m_sex = (byte)info.m_sex;
+        member.m_career = (byte)info.m_career;
+        member.m_head = (byte)info.m_head;
+        member.m_force = (ulong)info.m_force;
+        member.m_hpPC = (int)info.m_hpPercent;
         return member;
     }
 
