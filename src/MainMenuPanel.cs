@@ -177,8 +177,8 @@ public class MainMenuPanel : UIScene
             case TMenuType.EquipInlayGem:
             case TMenuType.EquipUpStar:
             case TMenuType.EquipReplace:
-            case TMenuType.EquipSmelt:
             case TMenuType.Skill: return typeof(PlayerInfoPanel);
+            case TMenuType.EquipSmelt: return typeof(ResolvePanel);
             case TMenuType.Mount:
             case TMenuType.PetEquip: return typeof(RidePetPanel);
             case TMenuType.TransformP: return typeof(TransformPanel);
@@ -246,7 +246,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.EquipUpStar: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.UpStar); break;
             case TMenuType.EquipInlayGem: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.InlayGem); break;
             case TMenuType.EquipReplace: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Recast); break;
-            case TMenuType.EquipSmelt: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Smelt); break;
+            case TMenuType.EquipSmelt: Singleton<SinglePanelMgr>.Instance.GetResolvePanel(); break;
             case TMenuType.Skill: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Skill); break;
             case TMenuType.Mount:
             case TMenuType.PetEquip: RidePetPanel.Open(); break;

@@ -8,7 +8,8 @@ using Network.Messages;
 /// <summary>
 /// The all-people answer (quiz) activity that AllPeopleAnswerPanel shows: its state and count
 /// downs (GS2U_SendAnswerData), the current question (GS2U_AnswerQuestion), the answers the
-/// players post (GS2U_PlayerAnswer, voice answers kept for replay), the ranking
+/// players post (GS2U_PlayerAnswer, voice answers kept for replay) and the result of the local
+/// player's own (GS2U_PlayerAnswerResult), the ranking
 /// (GS2U_AnswerRank) and the local player's place (GS2U_MyAnswerRank). The screen registers
 /// playerAnswerHandle, updateQuestionHandle and updateRankListHandle to redraw.
 /// </summary>
@@ -54,6 +55,7 @@ public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
                 NetMessageReg.Bind<GS2U_PlayerAnswer>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_AnswerRank>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_MyAnswerRank>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_PlayerAnswerResult>(OnNetMessage),
             });
         }
     }
@@ -154,6 +156,16 @@ public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
         m_playerRankList = msg.m_rankList ?? new List<ActivityAnswerRankData>();
         if (updateRankListHandle != null)
             updateRankListHandle(m_playerRankList);
+    }
+
+    /// <summary>Whether the local player's last answer was right (GS2U_PlayerAnswerResult).</summary>
+    public bool m_lastAnswerRight;
+
+    void OnNetMessage(GS2U_PlayerAnswerResult msg)
+    {
+        m_lastAnswerRight = msg.m_isright;
+        if (playerAnswerHandle != null)
+            playerAnswerHandle();
     }
 
     void OnNetMessage(GS2U_MyAnswerRank msg)
