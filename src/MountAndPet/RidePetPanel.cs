@@ -526,7 +526,7 @@ namespace MountAndPet
             Database.Cfgpet load = Database.Cfgpet.Get(info.ID);
             if (load != null)
             {
-                UIResourPath.SetAllIcon(Res.ResourceType.Item, itemSp, info.Icon.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Item, itemSp, info.Icon.ToString());
             }
 
             itemSp.color = info.IsLight ? Color.white : Color.gray;
@@ -590,7 +590,7 @@ namespace MountAndPet
                     else if (id < 0)
                     {
                         data = (uint)BackpackInfoManager.GetItemNum(1, -id);
-                        id = (int)ItemSet.GetWealthyItemId((Database.WealthType)(-id));
+                        id = (int)ItemSet.GetWealthyItemId((WealthType)(-id));
                     }
 
                     if (text != null)
@@ -747,7 +747,7 @@ namespace MountAndPet
             m_data = info;
 
             // The level label shows the player's level, not the pet's.
-            int playerNowLevel = LPersistentData.props.GetBaseProp<int>(Bs.RolebaseAttribute.Level);
+            int playerNowLevel = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
             m_level.text = playerNowLevel.ToString();
 
             m_name.text = info.Name;
@@ -815,7 +815,7 @@ namespace MountAndPet
             else if (needFragmentID < 0)
             {
                 data = (uint)BackpackInfoManager.GetItemNum(1, -needFragmentID);
-                needFragmentID = (int)ItemSet.GetWealthyItemId((Database.WealthType)(-needFragmentID));
+                needFragmentID = (int)ItemSet.GetWealthyItemId((WealthType)(-needFragmentID));
             }
 
             if (info.IsLight)//合成
