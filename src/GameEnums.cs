@@ -52,6 +52,7 @@ public enum Race
 /// </summary>
 public enum SkillType
 {
+    None = 0,
     Passive = 0,
     Channel,
     Spell,
@@ -335,7 +336,7 @@ public enum TMElementType : uint
 /// <summary>
 /// User settings kept on the server (GameSettingData).
 /// </summary>
-public enum UserDataType
+public static class UserDataType
 {
-    OpenIDCardPanel = 30,
+    public const uint OpenIDCardPanel = 30;
 }

@@ -64,6 +64,27 @@ namespace Welfare
                 m_moneyTree = UIManager.Instance.OpenScene<MoneyTreePanel>("UI/Panel/Welfare/MoneyTreePanel");
         }
 
+        /// <summary>
+        /// The page component T of the screen named after a page number (an operator activity
+        /// type), or null when that page is not open.
+        /// </summary>
+        public T GetScript<T>(int page) where T : Component
+        {
+            T[] pages = rootTransform.GetComponentsInChildren<T>(true);
+            for (int i = 0; i < pages.Length; i++)
+            {
+                if (pages[i].gameObject.name == page.ToString())
+                    return pages[i];
+            }
+            return null;
+        }
+
+        /// <summary>The month card page, while it is open.</summary>
+        public RechargeMonthCard monthCard
+        {
+            get { return UIManager.Instance.FindUISceneByType<RechargeMonthCard>(false); }
+        }
+
         /// <summary>The money tree answered: the money tree page shows it.</summary>
         public void MoneyTreeCheckState(GS2U_MoneyTreeAck msg)
         {
