@@ -89,7 +89,7 @@ namespace Rune
             if (cfg != null)
             {
                 if (m_icon != null)
-                    UIResourPath.SetAllIcon(Res.ResourceType.Rune, m_icon, cfg.Icon.ToString());
+                    UIResourPath.SetAllIcon(ResourceType.Rune, m_icon, cfg.Icon.ToString());
                 if (m_quality != null)
                 {
                     if (cfg.quality == 0)
