@@ -152,8 +152,8 @@ public class RedPointManager : Singleton<RedPointManager>
     }
 
     /// <summary>
-    /// Registers a screen's badge callback for the given types and calls it once for each type,
-    /// so that the screen shows the current state at once. RedPointType.Count stands for every type.
+    /// Registers a screen's badge callback for the given types; it is called on later changes
+    /// only (screens draw the current state themselves). RedPointType.Count stands for every type.
     /// </summary>
     public void AddRedPointUpdateUI(UpdateRedPointUI callback, params RedPointType[] types)
     {
@@ -169,10 +169,6 @@ public class RedPointManager : Singleton<RedPointManager>
             }
             if (!list.Contains(callback))
                 list.Add(callback);
-        }
-        foreach (RedPointType type in Expand(types))
-        {
-            callback(type);
         }
     }
 
