@@ -9,6 +9,12 @@ using System.Text;
 
 namespace UnityEngine
 {
+	public class AssetBundleRequest : AsyncOperation
+	{
+		internal Object m_asset;
+		public Object asset { get { return m_asset; } }
+	}
+
 	public class AssetBundle : Object
 	{
 		static readonly List<AssetBundle> s_loaded = new List<AssetBundle>();
@@ -117,6 +123,16 @@ namespace UnityEngine
 			Object[] all = LoadAllAssets(typeof(T));
 			T[] r = new T[all.Length];
 			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
+			return r;
+		}
+
+		/// <summary>Loads at once; the request's asset is the bundle's first asset.</summary>
+		public AssetBundleRequest LoadAllAssetsAsync()
+		{
+			AssetBundleRequest r = new AssetBundleRequest();
+			Object[] all = LoadAllAssets();
+			r.m_asset = all.Length > 0 ? all[0] : null;
+			r.Complete();
 			return r;
 		}
 
