@@ -43,6 +43,7 @@ namespace UnityEngine
 		public static string dataPath { get { return EngineLoop.AssetsRoot.Replace('\\', '/').TrimEnd('/'); } }
 		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 		public static string persistentDataPath { get { return Dir(Path.Combine(EngineLoop.DataFolder, "persistent")); } }
+		public static string temporaryCachePath { get { return Dir(Path.Combine(EngineLoop.DataFolder, "cache")); } }
 
 		public static RuntimePlatform platform
 		{
