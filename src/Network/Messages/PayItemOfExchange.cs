@@ -9,13 +9,13 @@ namespace Network.Messages
     /// </summary>
     public class PayItemOfExchange : SerializeAble
     {
-        public byte m_item;
+        public int m_item;
         public uint m_number;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_item);
+            MessageSerializer.Write_Int32(writer, m_item);
             MessageSerializer.Write_UInt32(writer, m_number);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -23,7 +23,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_item = MessageSerializer.Read_Byte(reader);
+            m_item = MessageSerializer.Read_Int32(reader);
             m_number = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
