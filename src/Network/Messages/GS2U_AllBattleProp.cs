@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AllBattleProp;
 
-        public System.Collections.IEnumerable m_battlePropInfo;
+        public List<BattlePropInfo> m_battlePropInfo = new List<BattlePropInfo>();
 
         public ulong m_code;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Value(writer, typeof(System.Collections.IEnumerable), m_battlePropInfo);
+            MessageSerializer.WriteList_BattlePropInfo(writer, m_battlePropInfo);
             MessageSerializer.Write_UInt64(writer, m_code);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_battlePropInfo = (System.Collections.IEnumerable)MessageSerializer.Read_Value(reader, typeof(System.Collections.IEnumerable));
+            m_battlePropInfo = MessageSerializer.ReadList_BattlePropInfo(reader);
             m_code = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -11,6 +11,8 @@ namespace Network.Messages
 
         public ulong m_code;
 
+        public List<PropSyncItem> m_props = new List<PropSyncItem>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             // Pooled type: a recycled instance is reused, every field is read anew.
@@ -32,6 +34,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.WriteList_PropSyncItem(writer, m_props);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -39,6 +42,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_UInt64(reader);
+            m_props = MessageSerializer.ReadList_PropSyncItem(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

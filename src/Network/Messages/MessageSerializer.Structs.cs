@@ -66,6 +66,10 @@ namespace Network.Messages
         public static void Write_BattleProp(BinaryWriter writer, BattleProp value) { Write_Struct(writer, value); }
         public static List<BattleProp> ReadList_BattleProp(BinaryReader reader) { return ReadList_Struct<BattleProp>(reader); }
         public static void WriteList_BattleProp(BinaryWriter writer, List<BattleProp> list) { WriteList_Struct(writer, list); }
+        public static BattlePropInfo Read_BattlePropInfo(BinaryReader reader) { return Read_Struct<BattlePropInfo>(reader); }
+        public static void Write_BattlePropInfo(BinaryWriter writer, BattlePropInfo value) { Write_Struct(writer, value); }
+        public static List<BattlePropInfo> ReadList_BattlePropInfo(BinaryReader reader) { return ReadList_Struct<BattlePropInfo>(reader); }
+        public static void WriteList_BattlePropInfo(BinaryWriter writer, List<BattlePropInfo> list) { WriteList_Struct(writer, list); }
         public static BitVariantInfo Read_BitVariantInfo(BinaryReader reader) { return Read_Struct<BitVariantInfo>(reader); }
         public static void Write_BitVariantInfo(BinaryWriter writer, BitVariantInfo value) { Write_Struct(writer, value); }
         public static List<BitVariantInfo> ReadList_BitVariantInfo(BinaryReader reader) { return ReadList_Struct<BitVariantInfo>(reader); }
@@ -486,6 +490,10 @@ namespace Network.Messages
         public static void Write_PlayerEquipLevel(BinaryWriter writer, PlayerEquipLevel value) { Write_Struct(writer, value); }
         public static List<PlayerEquipLevel> ReadList_PlayerEquipLevel(BinaryReader reader) { return ReadList_Struct<PlayerEquipLevel>(reader); }
         public static void WriteList_PlayerEquipLevel(BinaryWriter writer, List<PlayerEquipLevel> list) { WriteList_Struct(writer, list); }
+        public static PropSyncItem Read_PropSyncItem(BinaryReader reader) { return Read_Struct<PropSyncItem>(reader); }
+        public static void Write_PropSyncItem(BinaryWriter writer, PropSyncItem value) { Write_Struct(writer, value); }
+        public static List<PropSyncItem> ReadList_PropSyncItem(BinaryReader reader) { return ReadList_Struct<PropSyncItem>(reader); }
+        public static void WriteList_PropSyncItem(BinaryWriter writer, List<PropSyncItem> list) { WriteList_Struct(writer, list); }
         public static PveItem Read_PveItem(BinaryReader reader) { return Read_Struct<PveItem>(reader); }
         public static void Write_PveItem(BinaryWriter writer, PveItem value) { Write_Struct(writer, value); }
         public static List<PveItem> ReadList_PveItem(BinaryReader reader) { return ReadList_Struct<PveItem>(reader); }
