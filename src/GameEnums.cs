@@ -52,6 +52,7 @@ public enum Race
 /// </summary>
 public enum SkillType
 {
+    None = 0,
     Passive = 0,
     Channel,
     Spell,
@@ -217,12 +218,12 @@ public enum MonsterType
 }
 
 /// <summary>
-/// A sound effect id played by EventSound.
+/// Names of the system sound effects EventSound plays.
 /// </summary>
-public enum MusicId
+public static class MusicId
 {
-    SYS_CONFIRM = 1,
-    SYS_ERROR,
+    public const string SYS_CONFIRM = "sys_confirm";
+    public const string SYS_ERROR = "sys_error";
 }
 
 /// <summary>
@@ -260,11 +261,11 @@ public enum WeaponType
 }
 
 /// <summary>
-/// How a message box lays out its buttons.
+/// How a message box lays out its buttons (the align argument of SinglePanelMgr.MessagePanel).
 /// </summary>
-public enum MsgAlignType
+public static class MsgAlignType
 {
-    DefaultButtonCT = 0,
+    public const int DefaultButtonCT = 0;
 }
 
 /// <summary>
@@ -280,7 +281,7 @@ public enum OperateType
 /// </summary>
 public enum OpFuncType
 {
-    MailOp = 1,
+    MailOp = 40,
 }
 
 /// <summary>
@@ -335,7 +336,7 @@ public enum TMElementType : uint
 /// <summary>
 /// User settings kept on the server (GameSettingData).
 /// </summary>
-public enum UserDataType
+public static class UserDataType
 {
-    OpenIDCardPanel = 30,
+    public const uint OpenIDCardPanel = 30;
 }
