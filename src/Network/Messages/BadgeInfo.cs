@@ -7,14 +7,14 @@ namespace Network.Messages
 {
     public class BadgeInfo : SerializeAble
     {
-        public List<int> m_itemList = new List<int>();
+        public List<uint> m_itemList = new List<uint>();
 
         public int m_mapID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_itemList);
+            MessageSerializer.WriteList_UInt32(writer, m_itemList);
             MessageSerializer.Write_Int32(writer, m_mapID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -22,7 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_itemList = MessageSerializer.ReadList_Int32(reader);
+            m_itemList = MessageSerializer.ReadList_UInt32(reader);
             m_mapID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AliveRole_Sync;
 
+        public List<int> m_listVE = new List<int>();
+
+        public ulong m_roleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_AliveRole_Sync ret = new GS2U_AliveRole_Sync();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_Int32(writer, m_listVE);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_listVE = MessageSerializer.ReadList_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_BattleNotes;
 
+        public List<string> m_notes = new List<string>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_BattleNotes ret = new GS2U_BattleNotes();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_String(writer, m_notes);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_notes = MessageSerializer.ReadList_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_CrosArenaBattleRanks;
 
-        public int m_ranks;
+        public List<CrosArenaBattleHighRank> m_ranks = new List<CrosArenaBattleHighRank>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_ranks);
+            MessageSerializer.WriteList_CrosArenaBattleHighRank(writer, m_ranks);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_ranks = MessageSerializer.Read_Int32(reader);
+            m_ranks = MessageSerializer.ReadList_CrosArenaBattleHighRank(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ulong m_deadActorCode;
 
-        public ulong m_killerCode;
+        public int m_killerCode;
 
         public string m_killerName = string.Empty;
 
@@ -35,7 +35,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_deadActorCode);
-            MessageSerializer.Write_UInt64(writer, m_killerCode);
+            MessageSerializer.Write_Int32(writer, m_killerCode);
             MessageSerializer.Write_String(writer, m_killerName);
             MessageSerializer.Write_Int32(writer, m_monsterID);
             MessageSerializer.Write_Int32(writer, m_serverstringsID);
@@ -46,7 +46,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_deadActorCode = MessageSerializer.Read_UInt64(reader);
-            m_killerCode = MessageSerializer.Read_UInt64(reader);
+            m_killerCode = MessageSerializer.Read_Int32(reader);
             m_killerName = MessageSerializer.Read_String(reader);
             m_monsterID = MessageSerializer.Read_Int32(reader);
             m_serverstringsID = MessageSerializer.Read_Int32(reader);

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_errorCode;
 
-        public int m_roleID;
+        public ulong m_roleID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_errorCode);
-            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_errorCode = MessageSerializer.Read_Int32(reader);
-            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GuildList;
 
+        public List<GuildInfo> m_guildList = new List<GuildInfo>();
+
         public uint m_maxPageNumber;
 
         public uint m_pageNumber;
@@ -28,6 +30,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GuildInfo(writer, m_guildList);
             MessageSerializer.Write_UInt32(writer, m_maxPageNumber);
             MessageSerializer.Write_UInt32(writer, m_pageNumber);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -36,6 +39,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_guildList = MessageSerializer.ReadList_GuildInfo(reader);
             m_maxPageNumber = MessageSerializer.Read_UInt32(reader);
             m_pageNumber = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -9,7 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InviteUJoinTeam;
 
-        public int m_inviterPlayerID;
+        public string m_inviterName = string.Empty;
+
+        public ulong m_inviterPlayerID;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_inviterPlayerID);
+            MessageSerializer.Write_String(writer, m_inviterName);
+            MessageSerializer.Write_UInt64(writer, m_inviterPlayerID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_inviterPlayerID = MessageSerializer.Read_Int32(reader);
+            m_inviterName = MessageSerializer.Read_String(reader);
+            m_inviterPlayerID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LuckyDrawResult;
 
+        public int m_itemID;
+
+        public int m_leftCount;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_LuckyDrawResult ret = new GS2U_LuckyDrawResult();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_itemID);
+            MessageSerializer.Write_Int32(writer, m_leftCount);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_itemID = MessageSerializer.Read_Int32(reader);
+            m_leftCount = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -13,11 +13,27 @@ namespace Network.Messages
 
         public string m_audio = string.Empty;
 
+        public int m_career;
+
         public float m_duration;
+
+        public int m_head;
+
+        public int m_isFirstAnser;
 
         public bool m_isVoice;
 
-        public int m_roleID;
+        public bool m_isright;
+
+        public int m_level;
+
+        public int m_race;
+
+        public ulong m_roleID;
+
+        public string m_roleName = string.Empty;
+
+        public int m_sex;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -36,9 +52,17 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_String(writer, m_answers);
             MessageSerializer.Write_String(writer, m_audio);
+            MessageSerializer.Write_Int32(writer, m_career);
             MessageSerializer.Write_Single(writer, m_duration);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Int32(writer, m_isFirstAnser);
             MessageSerializer.Write_Boolean(writer, m_isVoice);
-            MessageSerializer.Write_Int32(writer, m_roleID);
+            MessageSerializer.Write_Boolean(writer, m_isright);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_String(writer, m_roleName);
+            MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -47,9 +71,17 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_answers = MessageSerializer.Read_String(reader);
             m_audio = MessageSerializer.Read_String(reader);
+            m_career = MessageSerializer.Read_Int32(reader);
             m_duration = MessageSerializer.Read_Single(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_isFirstAnser = MessageSerializer.Read_Int32(reader);
             m_isVoice = MessageSerializer.Read_Boolean(reader);
-            m_roleID = MessageSerializer.Read_Int32(reader);
+            m_isright = MessageSerializer.Read_Boolean(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_cd;
 
-        public uint m_skillId;
+        public int m_skillId;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_cd);
-            MessageSerializer.Write_UInt32(writer, m_skillId);
+            MessageSerializer.Write_Int32(writer, m_skillId);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_cd = MessageSerializer.Read_Int32(reader);
-            m_skillId = MessageSerializer.Read_UInt32(reader);
+            m_skillId = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

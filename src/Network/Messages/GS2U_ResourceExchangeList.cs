@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_ResourceExchangeList;
 
+        public List<ExchangeResource> m_list = new List<ExchangeResource>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_ResourceExchangeList ret = new GS2U_ResourceExchangeList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_ExchangeResource(writer, m_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_list = MessageSerializer.ReadList_ExchangeResource(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

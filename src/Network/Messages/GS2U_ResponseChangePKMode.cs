@@ -11,6 +11,8 @@ namespace Network.Messages
 
         public ulong m_code;
 
+        public int m_mode;
+
         public int m_pkMode;
 
         public static BaseMessage Create(BinaryReader s)
@@ -29,6 +31,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Int32(writer, m_mode);
             MessageSerializer.Write_Int32(writer, m_pkMode);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -37,6 +40,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_UInt64(reader);
+            m_mode = MessageSerializer.Read_Int32(reader);
             m_pkMode = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public List<int> m_fashionIDs = new List<int>();
 
-        public byte m_head;
+        public int m_head;
 
         public ulong m_playerCode;
 
@@ -48,7 +48,7 @@ namespace Network.Messages
             MessageSerializer.WriteList_PlayerEquip(writer, m_equipIDList);
             MessageSerializer.WriteList_PlayerEquipLevel(writer, m_equipLevelList);
             MessageSerializer.WriteList_Int32(writer, m_fashionIDs);
-            MessageSerializer.Write_Byte(writer, m_head);
+            MessageSerializer.Write_Int32(writer, m_head);
             MessageSerializer.Write_UInt64(writer, m_playerCode);
             MessageSerializer.Write_SByte(writer, m_race);
             MessageSerializer.Write_UInt64(writer, m_roleID);
@@ -64,7 +64,7 @@ namespace Network.Messages
             m_equipIDList = MessageSerializer.ReadList_PlayerEquip(reader);
             m_equipLevelList = MessageSerializer.ReadList_PlayerEquipLevel(reader);
             m_fashionIDs = MessageSerializer.ReadList_Int32(reader);
-            m_head = MessageSerializer.Read_Byte(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
             m_playerCode = MessageSerializer.Read_UInt64(reader);
             m_race = MessageSerializer.Read_SByte(reader);
             m_roleID = MessageSerializer.Read_UInt64(reader);

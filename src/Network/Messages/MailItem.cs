@@ -13,6 +13,15 @@ namespace Network.Messages
         public int m_itemID;
         public uint m_itemNumber;
 
+        /// <summary>
+        /// The same count under the name the mail screen's item list reads.
+        /// </summary>
+        public uint m_itemCount
+        {
+            get { return m_itemNumber; }
+            set { m_itemNumber = value; }
+        }
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;

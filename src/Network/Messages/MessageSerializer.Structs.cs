@@ -530,6 +530,10 @@ namespace Network.Messages
         public static void Write_RefindResInfo(BinaryWriter writer, RefindResInfo value) { Write_Struct(writer, value); }
         public static List<RefindResInfo> ReadList_RefindResInfo(BinaryReader reader) { return ReadList_Struct<RefindResInfo>(reader); }
         public static void WriteList_RefindResInfo(BinaryWriter writer, List<RefindResInfo> list) { WriteList_Struct(writer, list); }
+        public static RewardItemNumber Read_RewardItemNumber(BinaryReader reader) { return Read_Struct<RewardItemNumber>(reader); }
+        public static void Write_RewardItemNumber(BinaryWriter writer, RewardItemNumber value) { Write_Struct(writer, value); }
+        public static List<RewardItemNumber> ReadList_RewardItemNumber(BinaryReader reader) { return ReadList_Struct<RewardItemNumber>(reader); }
+        public static void WriteList_RewardItemNumber(BinaryWriter writer, List<RewardItemNumber> list) { WriteList_Struct(writer, list); }
         public static RewardUpdateResource Read_RewardUpdateResource(BinaryReader reader) { return Read_Struct<RewardUpdateResource>(reader); }
         public static void Write_RewardUpdateResource(BinaryWriter writer, RewardUpdateResource value) { Write_Struct(writer, value); }
         public static List<RewardUpdateResource> ReadList_RewardUpdateResource(BinaryReader reader) { return ReadList_Struct<RewardUpdateResource>(reader); }

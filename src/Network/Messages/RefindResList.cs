@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_RefindResList;
 
-        public List<int> m_resList = new List<int>();
+        public List<RefindResInfo> m_resList = new List<RefindResInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_resList);
+            MessageSerializer.WriteList_RefindResInfo(writer, m_resList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_resList = MessageSerializer.ReadList_Int32(reader);
+            m_resList = MessageSerializer.ReadList_RefindResInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

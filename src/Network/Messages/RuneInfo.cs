@@ -15,7 +15,7 @@ namespace Network.Messages
 
         public int m_level;
 
-        public uint m_pos;
+        public ushort m_pos;
 
         public List<RuneRandProp> m_randProps = new List<RuneRandProp>();
 
@@ -32,7 +32,7 @@ namespace Network.Messages
             MessageSerializer.Write_UInt32(writer, m_exp);
             MessageSerializer.Write_Boolean(writer, m_isBind);
             MessageSerializer.Write_Int32(writer, m_level);
-            MessageSerializer.Write_UInt32(writer, m_pos);
+            MessageSerializer.Write_UInt16(writer, m_pos);
             MessageSerializer.WriteList_RuneRandProp(writer, m_randProps);
             MessageSerializer.Write_UInt32(writer, m_runeID);
             MessageSerializer.Write_UInt64(writer, m_runeUID);
@@ -47,7 +47,7 @@ namespace Network.Messages
             m_exp = MessageSerializer.Read_UInt32(reader);
             m_isBind = MessageSerializer.Read_Boolean(reader);
             m_level = MessageSerializer.Read_Int32(reader);
-            m_pos = MessageSerializer.Read_UInt32(reader);
+            m_pos = MessageSerializer.Read_UInt16(reader);
             m_randProps = MessageSerializer.ReadList_RuneRandProp(reader);
             m_runeID = MessageSerializer.Read_UInt32(reader);
             m_runeUID = MessageSerializer.Read_UInt64(reader);

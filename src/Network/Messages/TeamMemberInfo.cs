@@ -19,15 +19,15 @@ namespace Network.Messages
 
         public int m_copyMapStar;
 
-        public ulong m_force;
+        public int m_force;
 
         public int m_groupID;
 
         public ulong m_guildID;
 
-        public byte m_head;
+        public int m_head;
 
-        public int m_hpPercent;
+        public float m_hpPercent;
 
         public int m_level;
 
@@ -39,11 +39,11 @@ namespace Network.Messages
 
         public string m_playerName = string.Empty;
 
-        public byte m_race;
+        public int m_race;
 
         public uint m_serverID;
 
-        public byte m_sex;
+        public int m_sex;
 
         public float m_x;
 
@@ -58,19 +58,19 @@ namespace Network.Messages
             MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_copyMapLeftCount);
             MessageSerializer.Write_Int32(writer, m_copyMapStar);
-            MessageSerializer.Write_UInt64(writer, m_force);
+            MessageSerializer.Write_Int32(writer, m_force);
             MessageSerializer.Write_Int32(writer, m_groupID);
             MessageSerializer.Write_UInt64(writer, m_guildID);
-            MessageSerializer.Write_Byte(writer, m_head);
-            MessageSerializer.Write_Int32(writer, m_hpPercent);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Single(writer, m_hpPercent);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_Int32(writer, m_mapID);
             MessageSerializer.Write_UInt32(writer, m_mapInstanceID);
             MessageSerializer.Write_UInt64(writer, m_playerID);
             MessageSerializer.Write_String(writer, m_playerName);
-            MessageSerializer.Write_Byte(writer, m_race);
+            MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_UInt32(writer, m_serverID);
-            MessageSerializer.Write_Byte(writer, m_sex);
+            MessageSerializer.Write_Int32(writer, m_sex);
             MessageSerializer.Write_Single(writer, m_x);
             MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -85,19 +85,19 @@ namespace Network.Messages
             m_code = MessageSerializer.Read_UInt64(reader);
             m_copyMapLeftCount = MessageSerializer.Read_Int32(reader);
             m_copyMapStar = MessageSerializer.Read_Int32(reader);
-            m_force = MessageSerializer.Read_UInt64(reader);
+            m_force = MessageSerializer.Read_Int32(reader);
             m_groupID = MessageSerializer.Read_Int32(reader);
             m_guildID = MessageSerializer.Read_UInt64(reader);
-            m_head = MessageSerializer.Read_Byte(reader);
-            m_hpPercent = MessageSerializer.Read_Int32(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_hpPercent = MessageSerializer.Read_Single(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_mapID = MessageSerializer.Read_Int32(reader);
             m_mapInstanceID = MessageSerializer.Read_UInt32(reader);
             m_playerID = MessageSerializer.Read_UInt64(reader);
             m_playerName = MessageSerializer.Read_String(reader);
-            m_race = MessageSerializer.Read_Byte(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
             m_serverID = MessageSerializer.Read_UInt32(reader);
-            m_sex = MessageSerializer.Read_Byte(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
             m_x = MessageSerializer.Read_Single(reader);
             m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);

@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public int m_copyMapStar;
 
-        public ulong m_force;
+        public int m_force;
 
         public int m_hpPercent;
 
@@ -39,7 +39,7 @@ namespace Network.Messages
             MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_copyMapLeftCount);
             MessageSerializer.Write_Int32(writer, m_copyMapStar);
-            MessageSerializer.Write_UInt64(writer, m_force);
+            MessageSerializer.Write_Int32(writer, m_force);
             MessageSerializer.Write_Int32(writer, m_hpPercent);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_Int32(writer, m_mapID);
@@ -57,7 +57,7 @@ namespace Network.Messages
             m_code = MessageSerializer.Read_UInt64(reader);
             m_copyMapLeftCount = MessageSerializer.Read_Int32(reader);
             m_copyMapStar = MessageSerializer.Read_Int32(reader);
-            m_force = MessageSerializer.Read_UInt64(reader);
+            m_force = MessageSerializer.Read_Int32(reader);
             m_hpPercent = MessageSerializer.Read_Int32(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_mapID = MessageSerializer.Read_Int32(reader);
