@@ -60,4 +60,5 @@ namespace Network.Formatter { }
 namespace Network.Handler { }
 namespace Network.Handlers { }
 namespace Network.FrequentlyControl { }
+namespace Network.ServerConfig { }
 namespace Protocol { }

@@ -7,17 +7,14 @@ namespace Network.Messages
 {
     public class AddProp : SerializeAble
     {
-        public byte m_calcType;
-
-        public int m_prop;
+        public byte m_prop;
 
         public float m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_calcType);
-            MessageSerializer.Write_Int32(writer, m_prop);
+            MessageSerializer.Write_Byte(writer, m_prop);
             MessageSerializer.Write_Single(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -25,8 +22,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_calcType = MessageSerializer.Read_Byte(reader);
-            m_prop = MessageSerializer.Read_Int32(reader);
+            m_prop = MessageSerializer.Read_Byte(reader);
             m_value = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }

@@ -7,23 +7,23 @@ namespace Network.Messages
 {
     public class BitVariantInfo : SerializeAble
     {
-        public int m_bitIndex;
+        public uint m_bitIndex;
 
-        public int m_bitValue;
+        public bool m_bitValue;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_bitIndex);
-            MessageSerializer.Write_Int32(writer, m_bitValue);
+            MessageSerializer.Write_UInt32(writer, m_bitIndex);
+            MessageSerializer.Write_Boolean(writer, m_bitValue);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_bitIndex = MessageSerializer.Read_Int32(reader);
-            m_bitValue = MessageSerializer.Read_Int32(reader);
+            m_bitIndex = MessageSerializer.Read_UInt32(reader);
+            m_bitValue = MessageSerializer.Read_Boolean(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

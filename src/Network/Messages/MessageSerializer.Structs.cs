@@ -58,6 +58,10 @@ namespace Network.Messages
         public static void Write_BadgeInfo(BinaryWriter writer, BadgeInfo value) { Write_Struct(writer, value); }
         public static List<BadgeInfo> ReadList_BadgeInfo(BinaryReader reader) { return ReadList_Struct<BadgeInfo>(reader); }
         public static void WriteList_BadgeInfo(BinaryWriter writer, List<BadgeInfo> list) { WriteList_Struct(writer, list); }
+        public static BaseProp Read_BaseProp(BinaryReader reader) { return Read_Struct<BaseProp>(reader); }
+        public static void Write_BaseProp(BinaryWriter writer, BaseProp value) { Write_Struct(writer, value); }
+        public static List<BaseProp> ReadList_BaseProp(BinaryReader reader) { return ReadList_Struct<BaseProp>(reader); }
+        public static void WriteList_BaseProp(BinaryWriter writer, List<BaseProp> list) { WriteList_Struct(writer, list); }
         public static BattleInfo Read_BattleInfo(BinaryReader reader) { return Read_Struct<BattleInfo>(reader); }
         public static void Write_BattleInfo(BinaryWriter writer, BattleInfo value) { Write_Struct(writer, value); }
         public static List<BattleInfo> ReadList_BattleInfo(BinaryReader reader) { return ReadList_Struct<BattleInfo>(reader); }
@@ -490,6 +494,10 @@ namespace Network.Messages
         public static void Write_PlayerEquipLevel(BinaryWriter writer, PlayerEquipLevel value) { Write_Struct(writer, value); }
         public static List<PlayerEquipLevel> ReadList_PlayerEquipLevel(BinaryReader reader) { return ReadList_Struct<PlayerEquipLevel>(reader); }
         public static void WriteList_PlayerEquipLevel(BinaryWriter writer, List<PlayerEquipLevel> list) { WriteList_Struct(writer, list); }
+        public static PropInfo Read_PropInfo(BinaryReader reader) { return Read_Struct<PropInfo>(reader); }
+        public static void Write_PropInfo(BinaryWriter writer, PropInfo value) { Write_Struct(writer, value); }
+        public static List<PropInfo> ReadList_PropInfo(BinaryReader reader) { return ReadList_Struct<PropInfo>(reader); }
+        public static void WriteList_PropInfo(BinaryWriter writer, List<PropInfo> list) { WriteList_Struct(writer, list); }
         public static PropSyncItem Read_PropSyncItem(BinaryReader reader) { return Read_Struct<PropSyncItem>(reader); }
         public static void Write_PropSyncItem(BinaryWriter writer, PropSyncItem value) { Write_Struct(writer, value); }
         public static List<PropSyncItem> ReadList_PropSyncItem(BinaryReader reader) { return ReadList_Struct<PropSyncItem>(reader); }
@@ -502,6 +510,10 @@ namespace Network.Messages
         public static void Write_QueryTradeList(BinaryWriter writer, QueryTradeList value) { Write_Struct(writer, value); }
         public static List<QueryTradeList> ReadList_QueryTradeList(BinaryReader reader) { return ReadList_Struct<QueryTradeList>(reader); }
         public static void WriteList_QueryTradeList(BinaryWriter writer, List<QueryTradeList> list) { WriteList_Struct(writer, list); }
+        public static RandProp Read_RandProp(BinaryReader reader) { return Read_Struct<RandProp>(reader); }
+        public static void Write_RandProp(BinaryWriter writer, RandProp value) { Write_Struct(writer, value); }
+        public static List<RandProp> ReadList_RandProp(BinaryReader reader) { return ReadList_Struct<RandProp>(reader); }
+        public static void WriteList_RandProp(BinaryWriter writer, List<RandProp> list) { WriteList_Struct(writer, list); }
         public static RankInfo Read_RankInfo(BinaryReader reader) { return Read_Struct<RankInfo>(reader); }
         public static void Write_RankInfo(BinaryWriter writer, RankInfo value) { Write_Struct(writer, value); }
         public static List<RankInfo> ReadList_RankInfo(BinaryReader reader) { return ReadList_Struct<RankInfo>(reader); }
@@ -550,10 +562,6 @@ namespace Network.Messages
         public static void Write_RuneInfo(BinaryWriter writer, RuneInfo value) { Write_Struct(writer, value); }
         public static List<RuneInfo> ReadList_RuneInfo(BinaryReader reader) { return ReadList_Struct<RuneInfo>(reader); }
         public static void WriteList_RuneInfo(BinaryWriter writer, List<RuneInfo> list) { WriteList_Struct(writer, list); }
-        public static RuneRandProp Read_RuneRandProp(BinaryReader reader) { return Read_Struct<RuneRandProp>(reader); }
-        public static void Write_RuneRandProp(BinaryWriter writer, RuneRandProp value) { Write_Struct(writer, value); }
-        public static List<RuneRandProp> ReadList_RuneRandProp(BinaryReader reader) { return ReadList_Struct<RuneRandProp>(reader); }
-        public static void WriteList_RuneRandProp(BinaryWriter writer, List<RuneRandProp> list) { WriteList_Struct(writer, list); }
         public static SC_ShopItem_Sync Read_SC_ShopItem_Sync(BinaryReader reader) { return Read_Struct<SC_ShopItem_Sync>(reader); }
         public static void Write_SC_ShopItem_Sync(BinaryWriter writer, SC_ShopItem_Sync value) { Write_Struct(writer, value); }
         public static List<SC_ShopItem_Sync> ReadList_SC_ShopItem_Sync(BinaryReader reader) { return ReadList_Struct<SC_ShopItem_Sync>(reader); }

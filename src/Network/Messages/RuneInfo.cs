@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class RuneInfo : SerializeAble
     {
-        public List<AddProp> m_baseProps = new List<AddProp>();
+        public List<BaseProp> m_baseProps = new List<BaseProp>();
 
         public uint m_exp;
 
@@ -17,7 +17,7 @@ namespace Network.Messages
 
         public ushort m_pos;
 
-        public List<RuneRandProp> m_randProps = new List<RuneRandProp>();
+        public List<RandProp> m_randProps = new List<RandProp>();
 
         public uint m_runeID;
 
@@ -28,12 +28,12 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_AddProp(writer, m_baseProps);
+            MessageSerializer.WriteList_BaseProp(writer, m_baseProps);
             MessageSerializer.Write_UInt32(writer, m_exp);
             MessageSerializer.Write_Boolean(writer, m_isBind);
             MessageSerializer.Write_Int32(writer, m_level);
             MessageSerializer.Write_UInt16(writer, m_pos);
-            MessageSerializer.WriteList_RuneRandProp(writer, m_randProps);
+            MessageSerializer.WriteList_RandProp(writer, m_randProps);
             MessageSerializer.Write_UInt32(writer, m_runeID);
             MessageSerializer.Write_UInt64(writer, m_runeUID);
             MessageSerializer.Write_UInt32(writer, m_validSecond);
@@ -43,12 +43,12 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_baseProps = MessageSerializer.ReadList_AddProp(reader);
+            m_baseProps = MessageSerializer.ReadList_BaseProp(reader);
             m_exp = MessageSerializer.Read_UInt32(reader);
             m_isBind = MessageSerializer.Read_Boolean(reader);
             m_level = MessageSerializer.Read_Int32(reader);
             m_pos = MessageSerializer.Read_UInt16(reader);
-            m_randProps = MessageSerializer.ReadList_RuneRandProp(reader);
+            m_randProps = MessageSerializer.ReadList_RandProp(reader);
             m_runeID = MessageSerializer.Read_UInt32(reader);
             m_runeUID = MessageSerializer.Read_UInt64(reader);
             m_validSecond = MessageSerializer.Read_UInt32(reader);

@@ -5,25 +5,29 @@ using System.IO;
 
 namespace Network.Messages
 {
-    public class RuneRandProp : SerializeAble
+    public class BaseProp : SerializeAble
     {
-        public int m_indexNumber;
+        public byte m_calcType;
 
-        public AddProp m_prop;
+        public int m_prop;
+
+        public float m_value;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_indexNumber);
-            MessageSerializer.Write_AddProp(writer, m_prop);
+            MessageSerializer.Write_Byte(writer, m_calcType);
+            MessageSerializer.Write_Int32(writer, m_prop);
+            MessageSerializer.Write_Single(writer, m_value);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_indexNumber = MessageSerializer.Read_Int32(reader);
-            m_prop = MessageSerializer.Read_AddProp(reader);
+            m_calcType = MessageSerializer.Read_Byte(reader);
+            m_prop = MessageSerializer.Read_Int32(reader);
+            m_value = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
