@@ -19,9 +19,6 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_Powers;
-		public int Powers{ get{ return m_Powers; } }
-		
 		private int m_exp;
 		public int exp{ get{ return m_exp; } }
 		
@@ -105,6 +102,9 @@ namespace Database
 		
 		private int[][] m_rewards_raw;
 		public int[][] rewards_raw{ get{ return m_rewards_raw; } }
+		
+		private int[][] m_powers_raw;
+		public int[][] powers_raw{ get{ return m_powers_raw; } }
 		
 		// on demand load properties
 		public static Cfgknighted_level Get( int v )
@@ -197,7 +197,6 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_Powers = ba.Read_int();
 			data.m_exp = ba.Read_int();
 			data.m_icon_ba_pos = ba.Read_int();
 			data.m_is_effect = ba.Read_int();
@@ -205,6 +204,7 @@ namespace Database
 			data.m_show_ba_pos = ba.Read_int();
 			data.m_txt_ba_pos = ba.Read_int();
 			data.m_rewards_raw = ba.Read_int_array_2d();
+			data.m_powers_raw = ba.Read_int_array_2d();
 			ba.position = savedPosition;
 		}
 
@@ -246,6 +246,35 @@ namespace Database
 					}
 				}
 				return m_rewards;
+			}
+		}
+
+		/// <summary>A vip power a knight level grants: power id and its level.</summary>
+		public class Power
+		{
+			public int id;
+			public int level;
+		}
+
+		private Power[] m_powers;
+
+		/// <summary>The powers of the level, from powers_raw: [power id, power level] each.</summary>
+		public Power[] Powers
+		{
+			get
+			{
+				if (m_powers == null)
+				{
+					int n = powers_raw == null ? 0 : powers_raw.Length;
+					m_powers = new Power[n];
+					for (int i = 0; i < n; i++)
+					{
+						m_powers[i] = new Power();
+						m_powers[i].id = powers_raw[i].Length > 0 ? powers_raw[i][0] : 0;
+						m_powers[i].level = powers_raw[i].Length > 1 ? powers_raw[i][1] : 0;
+					}
+				}
+				return m_powers;
 			}
 		}
 	}

@@ -138,26 +138,26 @@ namespace Database
 		}
 
 		/// <summary>An item of the first-kill award: item id and count.</summary>
-		public class Award
+		public class Firstkillaward
 		{
 			public int m_id;
 			public int m_num;
 		}
 
-		private Award[] m_firstKillAwards;
+		private Firstkillaward[] m_firstKillAwards;
 
 		/// <summary>The first-kill award, from firstkillaward: [item id, count] each.</summary>
-		public Award[] arrFirstkillaward
+		public Firstkillaward[] arrFirstkillaward
 		{
 			get
 			{
 				if (m_firstKillAwards == null)
 				{
 					int n = firstkillaward == null ? 0 : firstkillaward.Length;
-					m_firstKillAwards = new Award[n];
+					m_firstKillAwards = new Firstkillaward[n];
 					for (int i = 0; i < n; i++)
 					{
-						m_firstKillAwards[i] = new Award();
+						m_firstKillAwards[i] = new Firstkillaward();
 						m_firstKillAwards[i].m_id = firstkillaward[i].Length > 0 ? firstkillaward[i][0] : 0;
 						m_firstKillAwards[i].m_num = firstkillaward[i].Length > 1 ? firstkillaward[i][1] : 0;
 					}
