@@ -112,5 +112,14 @@ namespace Database
 			data.m_id = id;
 			ba.position = savedPosition;
 		}
+
+		/// <summary>One reward of a guild donation: its kind (WealthType; ITEM for an item), the
+		/// item or wealth id, and the count.</summary>
+		public class Donation_reward
+		{
+			public int type;
+			public int id;
+			public int count;
+		}
 	}
 }
