@@ -72,12 +72,15 @@ namespace Database
 		WILLRESULT = 1,
 	}
 
-	/// <summary>Reward kinds that are no item, as keys of reward dictionaries beside item ids.</summary>
+	/// <summary>
+	/// Rewards that are no bag item, as the item ids that stand for them in reward dictionaries
+	/// (beside the wealth items of ItemSet.GetWealthyItemId: guild contribution is item 13 there too).
+	/// </summary>
 	public enum ResType
 	{
-		exp = 9001,
-		Contribution = 9002,
-		SpecialContribution = 9003,
+		exp = 1,
+		Contribution = 13,
+		SpecialContribution = 14,
 	}
 
 	/// <summary>Constants of the task tables.</summary>
