@@ -403,7 +403,7 @@ public class GameNoticeData : Singleton<GameNoticeData>
     {
         if (data != null)
         {
-            ContainerUtils.DictionaryAdd<byte, GS2U_XmlNoticeResponse>(noticeLists_GS, data.m_type, data);
+            Common.CommonHelper.ContainerUtils.DictionaryAdd<byte, GS2U_XmlNoticeResponse>(noticeLists_GS, data.m_type, data);
         }
     }
 

@@ -189,3 +189,24 @@ namespace Base
     {
     }
 }
+
+namespace Network.ServerConfig
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Locale.Client
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Robust
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -34,3 +34,15 @@ namespace UICommon
         }
     }
 }
+
+namespace UICommon
+{
+    /// <summary>
+    /// What the furniture tips panel shows: the furniture's config id and the object clicked.
+    /// </summary>
+    public class FurnitureTipsModel
+    {
+        public int id;
+        public UnityEngine.GameObject clickObj;
+    }
+}
