@@ -210,3 +210,38 @@ namespace Robust
     {
     }
 }
+
+namespace UI.MainCityGuide
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.SceneBuildings
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.ArtCraft
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.World
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.Task
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
