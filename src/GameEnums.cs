@@ -52,6 +52,7 @@ public enum Race
 /// </summary>
 public enum SkillType
 {
+    None = 0,
     Passive = 0,
     Channel,
     Spell,
@@ -206,28 +207,23 @@ public enum TGuildTitle
 }
 
 /// <summary>
-/// A monster kind; the world map keeps an icon per kind, MHBTipPanel indexes its sprites with it.
+/// A monster kind (Cfgmonster type): normal, elite, boss, or a controllable object.
 /// </summary>
 public enum MonsterType
 {
-    Monster_Normal = 0,
-    Monster_Elite,
-    Monster_Boss,
-    Monster_Panel,
-    NPC_Null,
     Normal = 0,
+    Elite = 1,
     Boss = 2,
     CONTROL = 5,
-    name_goddess,
 }
 
 /// <summary>
-/// A sound effect id played by EventSound.
+/// Names of the system sound effects EventSound plays.
 /// </summary>
-public enum MusicId
+public static class MusicId
 {
-    SYS_CONFIRM = 1,
-    SYS_ERROR,
+    public const string SYS_CONFIRM = "sys_confirm";
+    public const string SYS_ERROR = "sys_error";
 }
 
 /// <summary>
@@ -265,11 +261,11 @@ public enum WeaponType
 }
 
 /// <summary>
-/// How a message box lays out its buttons.
+/// How a message box lays out its buttons (the align argument of SinglePanelMgr.MessagePanel).
 /// </summary>
-public enum MsgAlignType
+public static class MsgAlignType
 {
-    DefaultButtonCT = 0,
+    public const int DefaultButtonCT = 0;
 }
 
 /// <summary>
@@ -285,7 +281,7 @@ public enum OperateType
 /// </summary>
 public enum OpFuncType
 {
-    MailOp = 1,
+    MailOp = 40,
 }
 
 /// <summary>
@@ -340,7 +336,7 @@ public enum TMElementType : uint
 /// <summary>
 /// User settings kept on the server (GameSettingData).
 /// </summary>
-public enum UserDataType
+public static class UserDataType
 {
-    OpenIDCardPanel = 30,
+    public const uint OpenIDCardPanel = 30;
 }

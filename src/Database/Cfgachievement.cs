@@ -43,6 +43,9 @@ namespace Database
 			}
 		}
 		
+		private int m_subtype;
+		public int subtype{ get{ return m_subtype; } }
+		
 		private int m_type;
 		public int type{ get{ return m_type; } }
 		
@@ -153,6 +156,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_name_ba_pos = ba.Read_int();
+			data.m_subtype = ba.Read_int();
 			data.m_type = ba.Read_int();
 			data.m_is_open = ba.Read_int();
 			data.m_target_num = ba.Read_int_array();
@@ -163,6 +167,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose type is t, in table order.</summary>
 		public static List<Cfgachievement> GetAchievementByType(int t)
 		{
 			List<Cfgachievement> list = new List<Cfgachievement>();
@@ -184,6 +189,7 @@ namespace Database
 			return list;
 		}
 
+		/// <summary>How many steps the achievement has (one target each).</summary>
 		public int GetStepCount()
 		{
 			return target_num == null ? 0 : target_num.Length;
@@ -197,6 +203,7 @@ namespace Database
 			return target_num[step];
 		}
 
+		/// <summary>The diamonds step gives; 0 past the last step.</summary>
 		public int GetDiamendCurrentStep(int step)
 		{
 			if (diamond == null || step < 0 || step >= diamond.Length)

@@ -49,8 +49,8 @@ namespace Database
 		private float[][] m_rune_odd;
 		public float[][] rune_odd{ get{ return m_rune_odd; } }
 		
-		private int m_standard_odd;
-		public int standard_odd{ get{ return m_standard_odd; } }
+		private float m_standard_odd;
+		public float standard_odd{ get{ return m_standard_odd; } }
 		
 		private int m_part;
 		public int part{ get{ return m_part; } }
@@ -156,18 +156,19 @@ namespace Database
 			data.m_limit_level = ba.Read_int();
 			data.m_odd = ba.Read_float();
 			data.m_rune_odd = ba.Read_float_array_2d();
-			data.m_standard_odd = ba.Read_int();
+			data.m_standard_odd = ba.Read_float();
 			data.m_part = ba.Read_int();
 			ba.position = savedPosition;
 		}
 
 
-		public static CfgequipIntenLevel GetDataByLevelAndPart(int a, int b)
+		/// <summary>The row whose Level is level and part is part; null when there is none.</summary>
+		public static CfgequipIntenLevel GetDataByLevelAndPart(int level, int part)
 		{
 			CfgequipIntenLevel[] all = GetAll();
 			if (all != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].Level == a && all[i].part == b) return all[i];
+					if (all[i] != null && all[i].Level == level && all[i].part == part) return all[i];
 			return null;
 		}
 

@@ -166,11 +166,13 @@ namespace Database
 		// The setup table is a list of named settings: key (string) and value (text that each
 		// getter parses: "1", "0.5", "[1,2]", "[[1,2],[3,4]]").
 		private static Dictionary<string, Cfgglobalsetup> s_byKey;
+		private static Cfgglobalsetup[] s_byKeySource;
 
 		private static Cfgglobalsetup Find(string key)
 		{
-			if (s_byKey == null || s_byKey.Count != _rowCount)
+			if (s_byKey == null || s_byKeySource != arrData)
 			{
+				s_byKeySource = arrData;
 				Dictionary<string, Cfgglobalsetup> dict = new Dictionary<string, Cfgglobalsetup>();
 				Cfgglobalsetup[] all = GetAll();
 				if (all != null)
@@ -189,37 +191,44 @@ namespace Database
 			return null;
 		}
 
+		/// <summary>The text value of a setting; "" when the setting is not in the table.</summary>
 		public static string GetString(string key)
 		{
 			Cfgglobalsetup row = Find(key);
 			return row == null ? "" : row.setpara;
 		}
 
+		/// <summary>A setting as an int (0 when missing or not a number).</summary>
 		public static int GetInt(string key)
 		{
 			return DataConvert.Convert_int(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting as a float (0 when missing or not a number).</summary>
 		public static float GetFloat(string key)
 		{
 			return DataConvert.Convert_float(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[1,2,3]" as an int array (empty when missing).</summary>
 		public static int[] GetIntArray(string key)
 		{
 			return DataConvert.Convert_int_array(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[1.5,2]" as a float array (empty when missing).</summary>
 		public static float[] GetFloatArray(string key)
 		{
 			return DataConvert.Convert_float_array(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[[1,2],[3,4]]" as a 2d int array (empty when missing).</summary>
 		public static int[][] GetIntArray_2d(string key)
 		{
 			return DataConvert.Convert_int_array_2d(GetString(key), fileName, 1);
 		}
 
+		/// <summary>A setting "[[1.5,2],[3,4]]" as a 2d float array (empty when missing).</summary>
 		public static float[][] GetFloatArray_2d(string key)
 		{
 			return DataConvert.Convert_float_array_2d(GetString(key), fileName, 1);
@@ -229,6 +238,12 @@ namespace Database
 		public static int[][] soulactivity_skillopposite
 		{
 			get { return GetIntArray_2d("soulactivity_skillopposite"); }
+		}
+
+		/// <summary>The row of a setting name; null when the setting is not in the table.</summary>
+		public static Cfgglobalsetup Get(string key)
+		{
+			return Find(key);
 		}
 	}
 }

@@ -70,8 +70,8 @@ namespace Database
 		private string m_ShowName;
 		public string ShowName{ get{ return m_ShowName; } }
 		
-		private int m_UIScale;
-		public int UIScale{ get{ return m_UIScale; } }
+		private float m_UIScale;
+		public float UIScale{ get{ return m_UIScale; } }
 		
 		private int m_body;
 		public int body{ get{ return m_body; } }
@@ -123,6 +123,9 @@ namespace Database
 		
 		private int m_boss;
 		public int boss{ get{ return m_boss; } }
+		
+		private string m_name;
+		public string name{ get{ return m_name; } }
 		
 		// on demand load properties
 		public static Cfgmonster Get( int v )
@@ -225,7 +228,7 @@ namespace Database
 			data.m_PhysicalAttack = ba.Read_int();
 			data.m_PhysicalDefence = ba.Read_int();
 			data.m_ShowName = ba.Read_localize();
-			data.m_UIScale = ba.Read_int();
+			data.m_UIScale = ba.Read_float();
 			data.m_body = ba.Read_int();
 			data.m_career = ba.Read_int();
 			data.m_head = ba.Read_int();
@@ -236,16 +239,19 @@ namespace Database
 			data.m_weapon = ba.Read_int();
 			data.m_wingLv = ba.Read_int();
 			data.m_boss = ba.Read_int();
+			data.m_name = ba.Read_localize();
 			ba.position = savedPosition;
 		}
 
 		private static Dictionary<int, Cfgmonster> s_dict;
+		private static Cfgmonster[] s_dictSource;
 
 		/// <summary>The row of an item id, found through a dictionary built on first use.</summary>
 		public static Cfgmonster GetFromDict(int id)
 		{
-			if (s_dict == null || s_dict.Count != _rowCount)
+			if (s_dict == null || s_dictSource != arrData)
 			{
+				s_dictSource = arrData;
 				s_dict = new Dictionary<int, Cfgmonster>();
 				Cfgmonster[] all = GetAll();
 				if (all != null)
@@ -256,6 +262,7 @@ namespace Database
 			return s_dict.TryGetValue(id, out row) ? row : null;
 		}
 
+		/// <summary>True for a boss (boss column set), which shows the boss name bar.</summary>
 		public bool IsBoss()
 		{
 			return boss != 0;

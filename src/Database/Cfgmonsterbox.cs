@@ -145,8 +145,8 @@ namespace Database
 			}
 		}
 		
-		private int m_param2;
-		public int param2{ get{ return m_param2; } }
+		private int[] m_param2;
+		public int[] param2{ get{ return m_param2; } }
 		
 		private int m_time;
 		public int time{ get{ return m_time; } }
@@ -261,7 +261,7 @@ namespace Database
 			data.m_p2_ba_pos = ba.Read_int();
 			data.m_p3_ba_pos = ba.Read_int();
 			data.m_p4_ba_pos = ba.Read_int();
-			data.m_param2 = ba.Read_int();
+			data.m_param2 = ba.Read_int_array();
 			data.m_time = ba.Read_int();
 			data.m_trigger1 = ba.Read_int_array();
 			data.m_trigger2 = ba.Read_int_array();
@@ -271,6 +271,7 @@ namespace Database
 		}
 
 
+		/// <summary>The rows whose monster_id is monsterId, in table order.</summary>
 		public static List<Cfgmonsterbox> GetByMonsterId(int monsterId)
 		{
 			List<Cfgmonsterbox> list = new List<Cfgmonsterbox>();
@@ -281,6 +282,7 @@ namespace Database
 			return list;
 		}
 
+		/// <summary>True when the row is for the monster: its monster_id or one of monster_ids.</summary>
 		public bool ContainID(int monsterId)
 		{
 			return monster_id == monsterId || (monster_ids != null && Array.IndexOf(monster_ids, monsterId) >= 0);

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 #region PI
 using Network;
 using Network.Messages;
+using Messages = Network.Messages;
 #endregion
 
 namespace Friends
@@ -52,7 +53,7 @@ namespace Friends
 
         void RegistMsg()
         {
-            m_msgReg = new NetMessageReg(new KeyValuePair<Messages.MessageType, NetMessageHandler>[]
+            m_msgReg = new NetMessageReg(new KeyValuePair<Network.Messages.MessageType, NetMessageHandler>[]
                 {
                     NetMessageReg.Bind<GS2U_IdentityPicUpload_Ack>(OnNetMessage),
                     NetMessageReg.Bind<GS2U_IdentityPicDownloadData_Ack>(OnNetMessage),

@@ -195,7 +195,7 @@ namespace MountAndPet
         /// </summary>
         private void OnPetDormancy(PelnoTra.Pet pet)
         {
-            if (pet != null && pet.IsLocal() && pet.petType == Pet.PetType.PetType_Atomic)
+            if (pet != null && pet.IsLocal() && pet.petType == PelnoTra.PetType.PetType_Atomic)
             {
                 MAPNode node = this.m_data;
                 m_data = null;
@@ -747,7 +747,7 @@ namespace MountAndPet
             m_data = info;
 
             // The level label shows the player's level, not the pet's.
-            int playerNowLevel = LPersistentData.props.GetBaseProp<int>(Bs.RolebaseAttribute.Level);
+            int playerNowLevel = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
             m_level.text = playerNowLevel.ToString();
 
             m_name.text = info.Name;

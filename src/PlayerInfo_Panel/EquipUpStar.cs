@@ -6,8 +6,8 @@ using Twihose;
 using Common;
 using System.Collections.Generic;
 using UniScene;
-using ParticleSystem;
 using Database;
+using Network;
 using Network.Messages;
 using Goods;
 

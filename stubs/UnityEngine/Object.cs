@@ -10,12 +10,12 @@ namespace UnityEngine
 		static int s_nextId = 1;
 		internal int m_instanceId = s_nextId++;
 		internal bool m_destroyed;
-		string m_name = "";
+		string m_objectName = "";
 
 		public virtual string name
 		{
-			get { return m_name; }
-			set { m_name = value ?? ""; }
+			get { return m_objectName; }
+			set { m_objectName = value ?? ""; }
 		}
 
 		internal Object ShallowCopy()
@@ -26,6 +26,9 @@ namespace UnityEngine
 			return o;
 		}
 
+		// Instantiate of a non-GameObject asset: the copy takes its own copies of mutable state
+		internal virtual void OnCloned() { }
+
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return m_instanceId; }
@@ -34,8 +37,9 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
+			if (ReferenceEquals(this, other)) return true;
 			Object o = other as Object;
-			if (other != null && o == null) return false;
+			if (other != null && (object)o == null) return false;
 			return CompareBaseObjects(this, o);
 		}
 
@@ -71,8 +75,6 @@ namespace UnityEngine
 			EngineLoop.DestroyNow(obj);
 		}
 
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -156,11 +158,6 @@ namespace UnityEngine
 			List<T> list = new List<T>();
 			foreach (Object o in EngineLoop.SceneObjectsOfType(typeof(T), false)) list.Add((T)o);
 			return list.ToArray();
-		}
-
-		public static Object[] FindObjectsOfTypeAll(Type type)
-		{
-			return new List<Object>(EngineLoop.SceneObjectsOfType(type, true)).ToArray();
 		}
 	}
 }

@@ -91,9 +91,9 @@ namespace Closet.Model
 
             PelnoTra.LocalPlayer lp = GameUtil.GetLocalPlayer();
             int career = lp.props.GetBaseProp<int>(RolebaseAttribute.Career);
-            GwDefine.Career careerProp = (GwDefine.Career)Cfgplayer_desc.GetBaseCareer(career);
-            GwDefine.Race raceProp = (GwDefine.Race)lp.props.GetBaseProp<int>(RolebaseAttribute.Race);
-            GwDefine.Sex sexProp = (GwDefine.Sex)lp.props.GetBaseProp<int>(RolebaseAttribute.Sex);
+            Career careerProp = (Career)Cfgplayer_desc.GetBaseCareer(career);
+            Race raceProp = (Race)lp.props.GetBaseProp<int>(RolebaseAttribute.Race);
+            Sex sexProp = (Sex)lp.props.GetBaseProp<int>(RolebaseAttribute.Sex);
 
             Cfgfashion[] allCfg = Cfgfashion.GetAll();
             if (allCfg != null)
@@ -511,7 +511,7 @@ namespace Closet.Model
             // For wear and remove results a value of 0 is ignored; for purchases 0 is meaningful
             // as a permanent grant.
             if (msg.m_type != 0 && msg.m_value == 0) return;
-            eFashionType type = (EquipmentDefine.eFashionType)cfg.SubType;
+            eFashionType type = (eFashionType)cfg.SubType;
 
             if (msg.m_type == 0)//购买结果
             {

@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_GridPlayerRotw;
 
-        public List<int> m_codes = new List<int>();
+        public List<ulong> m_codes = new List<ulong>();
 
-        public int m_rotw;
+        public float m_rotw;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_codes);
-            MessageSerializer.Write_Int32(writer, m_rotw);
+            MessageSerializer.WriteList_UInt64(writer, m_codes);
+            MessageSerializer.Write_Single(writer, m_rotw);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_codes = MessageSerializer.ReadList_Int32(reader);
-            m_rotw = MessageSerializer.Read_Int32(reader);
+            m_codes = MessageSerializer.ReadList_UInt64(reader);
+            m_rotw = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

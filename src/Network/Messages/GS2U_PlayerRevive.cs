@@ -13,11 +13,11 @@ namespace Network.Messages
 
         public int m_curPower;
 
-        public int m_maxHp;
+        public float m_maxHp;
 
-        public int m_x;
+        public float m_x;
 
-        public int m_y;
+        public float m_y;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -36,9 +36,9 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Single(writer, m_curHp);
             MessageSerializer.Write_Int32(writer, m_curPower);
-            MessageSerializer.Write_Int32(writer, m_maxHp);
-            MessageSerializer.Write_Int32(writer, m_x);
-            MessageSerializer.Write_Int32(writer, m_y);
+            MessageSerializer.Write_Single(writer, m_maxHp);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -47,9 +47,9 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_curHp = MessageSerializer.Read_Single(reader);
             m_curPower = MessageSerializer.Read_Int32(reader);
-            m_maxHp = MessageSerializer.Read_Int32(reader);
-            m_x = MessageSerializer.Read_Int32(reader);
-            m_y = MessageSerializer.Read_Int32(reader);
+            m_maxHp = MessageSerializer.Read_Single(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -28,7 +28,7 @@ namespace Network.Messages
         public byte m_propType;
         public int m_propKey;
         public float m_propValue;
-        public byte m_calcType;
+        public bool m_calcType;
         public int m_propAffix;
     }
 
@@ -84,7 +84,7 @@ namespace Network.Messages
         public uint m_fightForce;
         public int m_memberNumber;
         public int m_maxMemberNumber;
-        public bool m_isRequest;
+        public byte m_isRequest;
     }
 
 
@@ -101,9 +101,9 @@ namespace Network.Messages
         public int m_head;
         public int m_level;
         public int m_roleGuildLevel;
-        public uint m_itemID;
-        public uint m_itemM;
-        public uint m_itemN;
+        public int m_itemID;
+        public int m_itemM;
+        public int m_itemN;
         public bool m_isGive;
     }
 
@@ -114,7 +114,7 @@ namespace Network.Messages
         public ulong m_tarRoleID;
         public string m_roleName;
         public string m_tarRoleName;
-        public uint m_itemID;
+        public int m_itemID;
         public uint m_itemNum;
         public uint m_time;
     }
@@ -144,6 +144,8 @@ namespace Network.Messages
     {
         public string m_name;
         public int m_value;
+        public int m_rank;
+        public int m_scroe;
     }
 
     /// <summary>Who killed the player.</summary>
@@ -162,19 +164,24 @@ namespace Network.Messages
     /// <summary>An item that can be bought for resources.</summary>
     public class ExchangeResource : SerializeAble
     {
-        public int m_id;
-        public int m_itemID;
+        public uint m_id;
+        public uint m_itemID;
         public int m_limit;
         public uint m_playerLevel;
         public List<PayItemOfExchange> m_payItem = new List<PayItemOfExchange>();
     }
 
-
-
-
-
-
-
-
-
+    /// <summary>A member of a cross-server arena team.</summary>
+    public class ArenaTeamMemberInfo : SerializeAble
+    {
+        public ulong m_roleID;
+        public ulong m_code;
+        public string m_name;
+        public int m_level;
+        public int m_career;
+        public uint m_force;
+        public uint m_arenaVal;
+        public bool m_isLeader;
+        public bool m_isPrepare;
+    }
 }
