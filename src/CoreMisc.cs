@@ -233,16 +233,22 @@ public static class PowerSaver
         get { return s_saving; }
     }
 
+    /// <summary>
+    /// The frame rate asked for now.
+    /// </summary>
+    public static int frameRate
+    {
+        get { return s_saving ? SavingFrameRate : NormalFrameRate; }
+    }
+
     public static void EnterPowerSaving()
     {
         s_saving = true;
-        Application.targetFrameRate = SavingFrameRate;
     }
 
     public static void ExitPowerSaving()
     {
         s_saving = false;
-        Application.targetFrameRate = NormalFrameRate;
     }
 }
 

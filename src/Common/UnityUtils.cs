@@ -4,14 +4,15 @@ using UnityEngine;
 namespace Common
 {
     /// <summary>
-    /// Small helpers over the scene graph.
+    /// Small helpers over the scene graph, also callable as extension methods
+    /// (go.RequireComponent&lt;T&gt;(), transform.Reset(), ...).
     /// </summary>
     public static class UnityUtils
     {
         /// <summary>
         /// The component of type T on go, added when missing.
         /// </summary>
-        public static T RequireComponent<T>(GameObject go) where T : Component
+        public static T RequireComponent<T>(this GameObject go) where T : Component
         {
             T comp = go.GetComponent<T>();
             if (comp == null)
@@ -24,7 +25,7 @@ namespace Common
         /// <summary>
         /// Sets local position and rotation to zero and local scale to one.
         /// </summary>
-        public static void Reset(Transform t)
+        public static void Reset(this Transform t)
         {
             if (t == null)
             {
@@ -35,7 +36,7 @@ namespace Common
             t.localScale = Vector3.one;
         }
 
-        public static void Reset(GameObject go)
+        public static void Reset(this GameObject go)
         {
             if (go != null)
             {
@@ -46,7 +47,7 @@ namespace Common
         /// <summary>
         /// Sets the local scale so that the world (lossy) scale becomes one.
         /// </summary>
-        public static void ResetLossyScale(Transform t)
+        public static void ResetLossyScale(this Transform t)
         {
             if (t == null)
             {
@@ -63,7 +64,7 @@ namespace Common
         /// Puts t and all its descendants on layer; with includeInactive false, inactive children
         /// (and what is under them) keep their layer.
         /// </summary>
-        public static void SetLayerRecursively(Transform t, int layer, bool includeInactive = true)
+        public static void SetLayerRecursively(this Transform t, int layer, bool includeInactive = true)
         {
             if (t == null)
             {
@@ -84,7 +85,7 @@ namespace Common
         /// Sets the sorting order of the renderers on t (and, with recursive, under it), so effects
         /// draw in front of or behind the UI.
         /// </summary>
-        public static void SetRenderOrder(Transform t, int order, bool recursive = true)
+        public static void SetRenderOrder(this Transform t, int order, bool recursive = true)
         {
             if (t == null)
             {
@@ -139,6 +140,38 @@ namespace Common
             }
             Transform child = rootObj.transform.Find(path.Substring(slash + 1));
             return child != null ? child.gameObject : null;
+        }
+
+        /// <summary>
+        /// The component T on the child at path under t ("" for t itself), or null.
+        /// </summary>
+        public static T FindChildComponent<T>(this Transform t, string path) where T : Component
+        {
+            if (t == null)
+            {
+                return null;
+            }
+            Transform child = string.IsNullOrEmpty(path) ? t : t.Find(path);
+            return child != null ? child.GetComponent<T>() : null;
+        }
+
+        /// <summary>
+        /// The child at path under the component's object, or null.
+        /// </summary>
+        public static Transform FindChild(this Component c, string path)
+        {
+            return c != null ? c.transform.Find(path) : null;
+        }
+
+        /// <summary>
+        /// Shows or hides t's object.
+        /// </summary>
+        public static void SetGameObjectActive(this Transform t, bool active)
+        {
+            if (t != null && t.gameObject.activeSelf != active)
+            {
+                t.gameObject.SetActive(active);
+            }
         }
 
         /// <summary>
