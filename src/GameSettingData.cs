@@ -228,7 +228,7 @@ public class GameSettingData : Singleton<GameSettingData>
             BitVariantInfo info = list[i];
             if (info != null)
             {
-                m_bitData[(uint)info.m_bitIndex] = info.m_bitValue != 0;
+                m_bitData[(uint)info.m_bitIndex] = System.Convert.ToBoolean(info.m_bitValue);
             }
         }
         Game.Sig.Setting.emit_RecvSettingInfo();

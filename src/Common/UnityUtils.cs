@@ -156,14 +156,6 @@ namespace Common
         }
 
         /// <summary>
-        /// The child at path under the component's object, or null.
-        /// </summary>
-        public static Transform FindChild(this Component c, string path)
-        {
-            return c != null ? c.transform.Find(path) : null;
-        }
-
-        /// <summary>
         /// Shows or hides t's object.
         /// </summary>
         public static void SetGameObjectActive(this Transform t, bool active)

@@ -11,6 +11,15 @@ namespace Common.GameManager
     /// </summary>
     public abstract class IGameScene
     {
+        /// <summary>
+        /// Results of the server's notice list answer.
+        /// </summary>
+        public enum var_Notice_Response
+        {
+            VAR_POST_NOTICE_SUCCESS = 0,
+            VAR_POST_NOTICE_FAIL = 1,
+        }
+
         private readonly int m_sceneId;
         private readonly List<IGameState> m_stack = new List<IGameState>();
         private bool m_changing;
