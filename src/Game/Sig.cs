@@ -41,8 +41,8 @@ namespace Game
 		public delegate void AddNewAcceptTask(int id);
 		public delegate void SyncTaskWithServer(int id);
 		public delegate void PlayerRevived(PelnoTra.Player player);
-		public delegate void AttributeChange_float(PelnoTra.Character owner, RolebaseAttribute type, int value, bool relativeValue);
-		public delegate void RefindRes(global::System.Collections.Generic.List<RefindResInfo> ary);
+		public delegate void AttributeChange_float(PelnoTra.Character owner, RolebaseAttribute type, float value);
+		public delegate void RefindRes(global::System.Collections.Generic.List<Network.Messages.RefindResInfo> ary);
 		public delegate void TransformInfoChanged();
 		public delegate void PreLoadSkill(uint skillId);
 		public delegate void SkillInfo(ulong code, uint skillID, uint playerLevel);
@@ -81,7 +81,7 @@ namespace Game
 		public delegate void RequestEnterWorld();
 		public delegate void ClosePanel(string panelName);
 		public delegate void PlayerMoveToWayPointInfo(ulong code, global::System.Collections.Generic.List<UnityEngine.Vector2> ptlist);
-		public delegate void EnterPlanesInstance(int mapid);
+		public delegate void EnterPlanesInstance();
 		public delegate void PetEntityInited(PelnoTra.Pet pet);
 		public delegate void ExitSleepState(PelnoTra.Pet pet);
 		public delegate void NPCEntityInited(PelnoTra.Npc npc);
@@ -336,7 +336,7 @@ namespace Game
 		public event SigDef.AttributeChange_float slot_AttributeChange_float;
 		public SigDef.AttributeChange_float emit_AttributeChange_float
 		{
-			get { return (PelnoTra.Character owner, RolebaseAttribute type, int value, bool relativeValue) => { SigDef.AttributeChange_float h = slot_AttributeChange_float; if (h != null) h(owner, type, value, relativeValue); }; }
+			get { return (PelnoTra.Character owner, RolebaseAttribute type, float value) => { SigDef.AttributeChange_float h = slot_AttributeChange_float; if (h != null) h(owner, type, value); }; }
 		}
 		public event SigDef.AllBattlePropInit slot_AllBattlePropInit;
 		public SigDef.AllBattlePropInit emit_AllBattlePropInit
@@ -570,7 +570,7 @@ namespace Game
 		public event SigDef.EnterPlanesInstance slot_EnterPlanesInstance;
 		public SigDef.EnterPlanesInstance emit_EnterPlanesInstance
 		{
-			get { return (int mapid) => { SigDef.EnterPlanesInstance h = slot_EnterPlanesInstance; if (h != null) h(mapid); }; }
+			get { return () => { SigDef.EnterPlanesInstance h = slot_EnterPlanesInstance; if (h != null) h(); }; }
 		}
 	}
 
@@ -584,7 +584,7 @@ namespace Game
 		public event SigDef.RefindRes slot_RefindRes;
 		public SigDef.RefindRes emit_RefindRes
 		{
-			get { return (global::System.Collections.Generic.List<RefindResInfo> ary) => { SigDef.RefindRes h = slot_RefindRes; if (h != null) h(ary); }; }
+			get { return (global::System.Collections.Generic.List<Network.Messages.RefindResInfo> ary) => { SigDef.RefindRes h = slot_RefindRes; if (h != null) h(ary); }; }
 		}
 		public event SigDef.TransformInfoChanged slot_TransformInfoChanged;
 		public SigDef.TransformInfoChanged emit_TransformInfoChanged
