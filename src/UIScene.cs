@@ -111,6 +111,11 @@ public class UIScene : MonoBehaviour
     }
 
     /// <summary>
+    /// True while UIManager keeps the screen hidden under a newer full-screen screen.
+    /// </summary>
+    internal bool coveredByMaximize;
+
+    /// <summary>
     /// Called by UIManager once the view is instantiated and carries this component: marks it
     /// loaded and runs OnUIResLoaded.
     /// </summary>

@@ -275,6 +275,7 @@ namespace Common
                 if (top != null)
                 {
                     top.OnRemoveFormList();
+                    top.coveredByMaximize = true;
                     top.gameObject.SetActive(false);
                 }
             }
@@ -299,6 +300,7 @@ namespace Common
                     UIScene top = m_maximizeList[m_maximizeList.Count - 1];
                     if (top != null)
                     {
+                        top.coveredByMaximize = false;
                         top.gameObject.SetActive(true);
                         top.OnInsertToList();
                     }
@@ -412,15 +414,16 @@ namespace Common
 
         #region find
         /// <summary>
-        /// The first open screen of type T; with includeInactive a deactivated (reusable) one is
-        /// found too. Null when none is open.
+        /// The first open screen of type T, or null. Screens UIManager itself keeps hidden (under
+        /// a full-screen screen, or by HideAllExclude) count as open; a screen its own code
+        /// deactivated is found only with includeInactive.
         /// </summary>
         public T FindUISceneByType<T>(bool includeInactive = false) where T : UIScene
         {
             for (int i = 0; i < m_scenes.Count; i++)
             {
                 T s = m_scenes[i] as T;
-                if (s != null && !s.hasClosed && (includeInactive || s.gameObject.activeSelf || s.hasHide))
+                if (s != null && !s.hasClosed && (includeInactive || s.gameObject.activeSelf || s.hasHide || s.coveredByMaximize))
                 {
                     return s;
                 }
