@@ -1,15 +1,15 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using PelnoTra;
-using UniScene;
-using UICommon;
-
 namespace HUDSys
 {
+    /// <summary>What a HUD shows.</summary>
     public enum eHUDElement
     {
-            Title,
-            String,
+        String,
+        Name,
+        Title,
+        HP,
+        MP,
+        Level,
+        Guild,
+        Sprite,
     }
 }

@@ -204,7 +204,7 @@ namespace PelnoTra
 
     public class Monster : Character
     {
-        public MonsterType m_monsterType;
+        public global::MonsterType m_monsterType;
         public ulong m_usercode;
         public bool m_playDeadAction = true;
         int m_moveStatus;
@@ -218,7 +218,7 @@ namespace PelnoTra
             Database.Cfgmonster cfg = Database.Cfgmonster.Get(id);
             if (cfg != null)
             {
-                m_monsterType = (MonsterType)cfg.MonsterType;
+                m_monsterType = (global::MonsterType)cfg.MonsterType;
                 props.SetBaseProp(RolebaseAttribute.Name, cfg.ShowName);
             }
             return true;
@@ -232,6 +232,22 @@ namespace PelnoTra
         }
 
         public int moveStatus { get { return m_moveStatus; } }
+
+        /// <summary>The monster's kind in the monster table (6: summoned).</summary>
+        public int MonsterType
+        {
+            get
+            {
+                Database.Cfgmonster cfg = Database.Cfgmonster.Get(id);
+                return cfg != null ? cfg.MonsterType : 0;
+            }
+        }
+
+        public bool IsBoss()
+        {
+            Database.Cfgmonster cfg = Database.Cfgmonster.Get(id);
+            return cfg != null && cfg.boss != 0;
+        }
     }
 
     /// <summary>A vehicle monster (siege machine...) that uses skills on objects.</summary>
