@@ -238,6 +238,11 @@ namespace PelnoTra
             return true;
         }
 
+        public bool Action_MoveTo(Vector3 pos, Action<ulong, List<Vector2>> onPath)
+        {
+            return Action_MoveTo(pos, 0f, onPath);
+        }
+
         public bool Action_MoveTo(Vector3 pos, float radius, bool notify)
         {
             return Action_MoveTo(pos, radius, notify ? (ulong c, List<Vector2> p) => NetCmd.SendMessage_MoveTo(c, p) : (Action<ulong, List<Vector2>>)null);

@@ -95,45 +95,6 @@ namespace UniScene
         }
     }
 
-    /// <summary>Settings of the game's look: curves (camera shake waves) by id.</summary>
-    public class UGameConfig : MonoBehaviour
-    {
-        static UGameConfig s_instance;
-
-        public static UGameConfig Instance
-        {
-            get
-            {
-                if (s_instance == null)
-                {
-                    s_instance = FindObjectOfType<UGameConfig>();
-                    if (s_instance == null)
-                        s_instance = new GameObject("[UGameConfig]").AddComponent<UGameConfig>();
-                }
-                return s_instance;
-            }
-        }
-
-        public List<AnimationCurve> curves = new List<AnimationCurve>();
-        public List<float> curveTimes = new List<float>();
-
-        /// <summary>Curve `id`; a linear fall from 1 to 0 when the config has none.</summary>
-        public AnimationCurve GetCurve(int id)
-        {
-            if (id >= 0 && id < curves.Count && curves[id] != null)
-                return curves[id];
-            return AnimationCurve.Linear(0f, 1f, 1f, 0f);
-        }
-
-        /// <summary>Length in seconds of curve `id` (1 by default).</summary>
-        public float GetCurveTime(int id)
-        {
-            if (id >= 0 && id < curveTimes.Count)
-                return curveTimes[id];
-            return 1f;
-        }
-    }
-
     public static class MathUtils
     {
         public static T Max<T>(T a, T b) where T : IComparable<T>
@@ -313,5 +274,44 @@ namespace UniSound
         {
             s_clips.Clear();
         }
+    }
+}
+
+/// <summary>Settings of the game's look: curves (camera shake waves) by id.</summary>
+public class UGameConfig : MonoBehaviour
+{
+    static UGameConfig s_instance;
+
+    public static UGameConfig Instance
+    {
+        get
+        {
+            if (s_instance == null)
+            {
+                s_instance = FindObjectOfType<UGameConfig>();
+                if (s_instance == null)
+                    s_instance = new GameObject("[UGameConfig]").AddComponent<UGameConfig>();
+            }
+            return s_instance;
+        }
+    }
+
+    public List<AnimationCurve> curves = new List<AnimationCurve>();
+    public List<float> curveTimes = new List<float>();
+
+    /// <summary>Curve `id`; a linear fall from 1 to 0 when the config has none.</summary>
+    public AnimationCurve GetCurve(int id)
+    {
+        if (id >= 0 && id < curves.Count && curves[id] != null)
+            return curves[id];
+        return AnimationCurve.Linear(0f, 1f, 1f, 0f);
+    }
+
+    /// <summary>Length in seconds of curve `id` (1 by default).</summary>
+    public float GetCurveTime(int id)
+    {
+        if (id >= 0 && id < curveTimes.Count)
+            return curveTimes[id];
+        return 1f;
     }
 }
