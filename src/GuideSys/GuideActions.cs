@@ -56,6 +56,9 @@ namespace GuideSys
     /// <summary>The dialogue box of special steps (a fixed place on screen).</summary>
     class GuideSpecDiaBoxAction : GuideDiaBoxAction
     {
+        /// <summary>Where the box goes (None: beside the target).</summary>
+        public eGuideSpecialLocation GuideSpecialLocation;
+
         public GuideSpecDiaBoxAction(GameObject root, GuideSysPanel panel, Action overAction = null) : base(root, panel, overAction)
         {
             mGuideActionType = GUIDEACTION.SpecialDialogBox;
@@ -64,8 +67,13 @@ namespace GuideSys
         public override void UIAction(BoxCollider target, string data = "", float waitingTime = 0, Action overAction = null, Database.CfgguideAction cfg = null)
         {
             base.UIAction(target, data, waitingTime, overAction, cfg);
-            if (mRoot != null && mIsStartAction)
-                mRoot.transform.localPosition = Vector3.zero;
+            if (mRoot == null || !mIsStartAction) return;
+            switch (GuideSpecialLocation)
+            {
+                case eGuideSpecialLocation.Left: mRoot.transform.localPosition = new Vector3(-mWidth / 4, 0, 0); break;
+                case eGuideSpecialLocation.Right: mRoot.transform.localPosition = new Vector3(mWidth / 4, 0, 0); break;
+                case eGuideSpecialLocation.Center: mRoot.transform.localPosition = Vector3.zero; break;
+            }
         }
     }
 

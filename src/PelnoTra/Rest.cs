@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 using PelnoTra;
-using PlayerBT;
+using PelnoTra.PlayerBT;
 using UniScene;
 using GCGame;
 using Database;

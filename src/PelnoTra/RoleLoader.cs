@@ -153,8 +153,13 @@ namespace PelnoTra
             if (shader == null) return;
             foreach (Renderer r in model.GetComponentsInChildren<Renderer>(true))
             {
-                if (r.sharedMaterial != null)
-                    r.sharedMaterial.shader = shader;
+                Material[] mats = r.sharedMaterials;
+                if (mats == null) continue;
+                for (int i = 0; i < mats.Length; ++i)
+                {
+                    if (mats[i] != null)
+                        mats[i].shader = shader;
+                }
             }
         }
     }

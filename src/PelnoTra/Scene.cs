@@ -6,7 +6,6 @@ using UniLuax.LuaTasker;
 using UnityEngine;
 using Common;
 using GameSettingData = global::GameSettingData;
-using JxGUI;
 
 namespace PelnoTra {
     public partial class Scene : UniScene.BaseScene {

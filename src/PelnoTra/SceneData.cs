@@ -128,6 +128,8 @@ namespace PelnoTra
         ulong m_nextCode = 0xF000000000000000UL;
 
         public bool initialized { get { return m_initialized; } }
+        /// <summary>Set when the server ended the current turn.</summary>
+        public bool thisTurnOver;
         public SceneType sceneType { get { return m_type; } }
         public List<Character> actors { get { return m_actors; } }
 
@@ -155,6 +157,12 @@ namespace PelnoTra
                 m_actors.Add(actor);
             }
             return actor;
+        }
+
+        /// <summary>A fighter died: it leaves the battle.</summary>
+        public void RemoveActor(ulong code)
+        {
+            m_actors.RemoveAll(a => a == null || a.code == code);
         }
 
         public void AddBattleMsg(int result)

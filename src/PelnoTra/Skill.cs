@@ -43,7 +43,8 @@ namespace PelnoTra
         public bool m_isSkillUseSucc = true;
         /// <summary>Set once the skill hit its target (buffs timed on the hit show at once).</summary>
         public bool isAlreadyOnHit;
-        public Vector3 m_toPosition;
+        /// <summary>Where a moving skill (sprint) takes the user, when it does.</summary>
+        public Vector2? m_toPosition;
 
         public Skill(SkillProtoClient def, uint serial)
         {
@@ -207,10 +208,13 @@ namespace PelnoTra
             return len > 0 ? len / state.period : 1f;
         }
 
-        public void PlayAnimation(SkillState state, string action, WrapMode mode)
+        /// <summary>Plays `action` at the speed that fits the phase; returns that speed.</summary>
+        public float PlayAnimation(SkillState state, string action, WrapMode mode)
         {
+            float speed = GetAnimationSpeed(action, state);
             if (owner != null && !string.IsNullOrEmpty(action))
-                owner.Play(action, mode, true, 0.1f);
+                owner.Play(action, mode, true, 0.1f, speed);
+            return speed;
         }
 
         /// <summary>Plays `action` stretched to last `length` seconds; returns the speed used.</summary>
@@ -256,9 +260,9 @@ namespace PelnoTra
         public void PlayActionSound(float speed = 1f) { if (m_def != null) PlaySound(m_def.m_baseData.ActionSound, speed); }
         public void PlayerAttackSound() { if (m_def != null) PlaySound(m_def.m_baseData.AttackSound); }
         public void PlayChargeSound(float speed = 1f) { if (m_def != null) PlaySound(m_def.m_baseData.ChargeSound, speed); }
-        public void PlayMissileSound() { if (m_def != null) PlaySound(m_def.m_baseData.MissileSound); }
-        public void PlayAbsorbSound() { if (m_def != null) PlaySound(m_def.m_baseData.AbsorbSound); }
-        public void PlayBeAtkSound() { if (m_def != null) PlaySound(m_def.m_baseData.BeAtkSound); }
+        public void PlayMissileSound(float speed = 1f) { if (m_def != null) PlaySound(m_def.m_baseData.MissileSound, speed); }
+        public void PlayAbsorbSound(float speed = 1f) { if (m_def != null) PlaySound(m_def.m_baseData.AbsorbSound, speed); }
+        public void PlayBeAtkSound(float speed = 1f) { if (m_def != null) PlaySound(m_def.m_baseData.BeAtkSound, speed); }
 
         /// <summary>Ends the skill: every phase is released and its effects unloaded.</summary>
         public void Uninitialize()

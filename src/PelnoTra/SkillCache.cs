@@ -44,8 +44,9 @@ namespace PelnoTra
             }
             if (extra is Vector3)
             {
-                skill.m_toPosition = (Vector3)extra;
-                skill.targetResult.pos = skill.m_toPosition;
+                Vector3 p = (Vector3)extra;
+                skill.m_toPosition = new Vector2(p.x, p.z);
+                skill.targetResult.pos = p;
             }
             skill.owner = m_owner;
             m_skills.Add(skill);

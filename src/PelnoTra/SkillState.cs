@@ -83,6 +83,9 @@ namespace PelnoTra
         {
             m_runtime = 0f;
             m_finished = false;
+            missleFinished = false;
+            markUninitialize = false;
+            m_hits = 0;
         }
 
         public virtual void OnBegin()
@@ -96,6 +99,8 @@ namespace PelnoTra
 
         public virtual void OnDisable()
         {
+            if (!missleFinished)
+                markUninitialize = true;
         }
 
         public virtual bool IsFinish()
@@ -109,53 +114,12 @@ namespace PelnoTra
             m_finished = true;
         }
 
-        /// <summary>The server sent the targets hit by the skill.</summary>
-        public virtual void OnTargetResultRecv()
-        {
-        }
-
-        /// <summary>The server sent the numbers (damage) of hit `index`.</summary>
-        public virtual void OnNumericalResultRecv(int index)
-        {
-        }
-
-        /// <summary>Missile `index` leaves the caster.</summary>
-        public virtual void OnMissile(int index)
-        {
-        }
-    }
-
-    /// <summary>The casting (spell) phase: the caster plays the cast action for the period.</summary>
-    public class Spell : SkillState
-    {
-        public Spell(Skill si) : base(si) { }
-
-        public override void OnEnable()
-        {
-            base.OnEnable();
-            if (skill != null && skillDef != null && skillDef.m_baseData != null)
-                skill.PlayAnimation(this, skillDef.m_baseData.ChargeAction, WrapMode.Loop);
-        }
-    }
-
-    /// <summary>A phase that throws missile effects from the caster to targets.</summary>
-    public class MissleState : SkillState
-    {
-        public MissleState(Skill si) : base(si) { }
-
         /// <summary>Set once the phase ended: missiles landing later do nothing.</summary>
         protected bool missleFinished;
         /// <summary>Set when the phase must be released once its last missile landed.</summary>
         protected bool markUninitialize;
         int m_hits;
 
-        public override void OnEnable()
-        {
-            base.OnEnable();
-            missleFinished = false;
-            markUninitialize = false;
-            m_hits = 0;
-        }
 
         /// <summary>Missile `index` hit.</summary>
         protected virtual void OnHit(int index = 0)
@@ -172,12 +136,6 @@ namespace PelnoTra
             FinishState();
         }
 
-        public override void OnDisable()
-        {
-            if (!missleFinished)
-                markUninitialize = true;
-            base.OnDisable();
-        }
 
         public int hits { get { return m_hits; } }
 
@@ -220,6 +178,40 @@ namespace PelnoTra
                     c.LookAtPosition(owner.position, false);
             }
         }
+
+        /// <summary>The server sent the targets hit by the skill.</summary>
+        public virtual void OnTargetResultRecv()
+        {
+        }
+
+        /// <summary>The server sent the numbers (damage) of hit `index`.</summary>
+        public virtual void OnNumericalResultRecv(int index)
+        {
+        }
+
+        /// <summary>Missile `index` leaves the caster.</summary>
+        public virtual void OnMissile(int index)
+        {
+        }
+    }
+
+    /// <summary>The casting (spell) phase: the caster plays the cast action for the period.</summary>
+    public class Spell : SkillState
+    {
+        public Spell(Skill si) : base(si) { }
+
+        public override void OnEnable()
+        {
+            base.OnEnable();
+            if (skill != null && skillDef != null && skillDef.m_baseData != null)
+                skill.PlayAnimation(this, skillDef.m_baseData.ChargeAction, WrapMode.Loop);
+        }
+    }
+
+    /// <summary>Base of the phases that throw missiles and end on their landing.</summary>
+    public class MissleState : SkillState
+    {
+        public MissleState(Skill si) : base(si) { }
     }
 
     /// <summary>A guided (channelled) phase: the effect stays bound between caster and target.</summary>

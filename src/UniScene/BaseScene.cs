@@ -231,6 +231,14 @@ namespace UniScene
             return best;
         }
 
+        /// <summary>The placed objects of map `id` (its map info file, named by the map's res2), or null.</summary>
+        public MapInfoData.MapBody GetMapBody(int id)
+        {
+            Database.Cfgmapsetting setting = Database.Cfgmapsetting.Get(id);
+            if (setting == null) return null;
+            return MapInfoData.LoadSceneMsg(setting.res2, null, true);
+        }
+
         public DynamicBlocker FindDynamicBlockerByName(string blockName)
         {
             return m_blockers.Find(b => b != null && b.name == blockName);

@@ -342,6 +342,11 @@ namespace UniScene
             return (position2d - pos).sqrMagnitude;
         }
 
+        public float GetSqrDistance2d(ref Vector2 pos)
+        {
+            return (position2d - pos).sqrMagnitude;
+        }
+
         /// <summary>Moves the entity to the ground point at (x, z).</summary>
         public void RayCastToGroundXOZ(Vector2 pos)
         {

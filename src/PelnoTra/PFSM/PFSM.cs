@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UniScene;
 
 namespace PelnoTra.PFSM
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace PelnoTra.PFSM
 {
@@ -68,6 +69,25 @@ namespace PelnoTra.PFSM
         public StateBuffGoddess(uint id) : base(id) { }
 
         public int goddessShapeId;
+        Vector3 m_createPos;
+        bool m_hasCreatePos;
+
+        /// <summary>The goddess appears at `pos` (where the player was when she was summoned).</summary>
+        public void GoToGoddessCreateWorldPos(Vector3 pos)
+        {
+            m_createPos = pos;
+            m_hasCreatePos = true;
+            Player p = HostPFSM != null ? HostPFSM.Host as Player : null;
+            if (p != null && p.skin != null)
+            {
+                Transform shape = p.skin.GetSkin(UniScene.SkinComponentsType.GoddessShape);
+                if (shape != null)
+                    shape.position = pos;
+            }
+        }
+
+        public bool hasCreatePos { get { return m_hasCreatePos; } }
+        public Vector3 createPos { get { return m_createPos; } }
 
         protected override bool OnEnter()
         {

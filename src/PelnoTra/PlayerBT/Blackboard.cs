@@ -189,6 +189,13 @@ namespace PelnoTra.PlayerBT
             attackTargetLocked = false;
         }
 
+        public void Write_UseSkillProto(uint skillId)
+        {
+            Write_UseSkillProto(Singleton<SkillManager>.Instance.GetSkillProto(skillId));
+            if (skillProto == null)
+                skillID = skillId;
+        }
+
         public void Write_UseSkillProto(SkillProtoClient proto)
         {
             skillProto = proto;
