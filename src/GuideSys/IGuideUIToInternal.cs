@@ -7,7 +7,7 @@ using Common;
 
 namespace GuideSys
 {
-    public interface IGuideUIToInternal
+    interface IGuideUIToInternal
     {
         List<GuideUIAction>.Enumerator GetUIAction();
     }

@@ -604,7 +604,7 @@ namespace HUDSys
         /// if one exists. An empty damageHp shows nothing. When damageHp is null, each attack
         /// result produces its own message with zero damage.
         /// </summary>
-        public void CombatMsg(Entity user, Entity target, List<uint> attackResult, List<int> damageHp, int damageBack, int index = -1)
+        public void CombatMsg(Entity user, Entity target, List<uint> attackResult, List<int> damageHp, int damageBack = 0, int index = -1)
         {
             if (target == null)
             {

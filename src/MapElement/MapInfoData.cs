@@ -416,7 +416,7 @@ namespace MapElement
         /// Loads the minimap data for a scene; returns null when the file is missing or any
         /// exception occurs.
         /// </summary>
-        public static MapBody LoadSceneMsg(string sceneName, string gameObjectName, bool needReadName = true)
+        public static MapBody LoadSceneMsg(string sceneName, string gameObjectName = null, bool needReadName = true)
         {
             // Split always returns at least one element, so only the last path segment matters.
             // For "Scenes/Town.unity" the file name becomes "Town_MapInfo.bytes".

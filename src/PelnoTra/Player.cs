@@ -219,7 +219,7 @@ namespace PelnoTra
         /// Finds a path to `pos` (stopping `radius` short of it) and moves along it; `onPath`
         /// gets the player code and the path. Returns false when no path is found.
         /// </summary>
-        public bool Action_MoveTo(Vector3 pos, float radius, Action<ulong, List<Vector2>> onPath = null)
+        public bool Action_MoveTo(Vector3 pos, float radius, Action<ulong, List<Vector2>> onMoveActionCallBack = null)
         {
             if (scene == null) return false;
             List<Vector2> path = new List<Vector2>();
@@ -233,8 +233,8 @@ namespace PelnoTra
                 return false;
             path.Add(to);
             SetTargetPosition(to);
-            if (onPath != null)
-                onPath(code, path);
+            if (onMoveActionCallBack != null)
+                onMoveActionCallBack(code, path);
             return true;
         }
 
@@ -248,6 +248,24 @@ namespace PelnoTra
             return Action_MoveTo(pos, radius, notify ? (ulong c, List<Vector2> p) => NetCmd.SendMessage_MoveTo(c, p) : (Action<ulong, List<Vector2>>)null);
         }
 
+        /// <summary>Model of the launch pads' flying carrier.</summary>
+        public const string LaunchCarrierPath = "Prefab/other/launch_carrier";
+
+        /// <summary>Dances `anim` for `time` seconds (or in a loop): the Dance state reads these three values.</summary>
+        public bool DoDance(string anim, float time, bool loop)
+        {
+            if (fsm == null) return false;
+            CtrCmd cmd = Common.SimplePool<CtrCmd>.sharedInstance.Allocate();
+            cmd.id = (int)EntityState.Dance;
+            using (DataWriter w = cmd.CreateWriter())
+            {
+                w.Write<string>(anim);
+                w.Write<float>(time);
+                w.Write<bool>(loop);
+            }
+            return fsm.TryTransTo(EntityState.Dance, cmd);
+        }
+
         /// <summary>Set while the player flies from a launch pad (TransferTrigger).</summary>
         public bool isLaunching;
 
@@ -257,7 +275,7 @@ namespace PelnoTra
             isLaunching = true;
             PlayerSkin ps = skin as PlayerSkin;
             if (ps != null)
-                ps.SetSkinPath(SkinComponentsType.TransferTriggerCarrier, MapElement.TransferTrigger.LaunchCarrierPath);
+                ps.SetSkinPath(SkinComponentsType.TransferTriggerCarrier, LaunchCarrierPath);
         }
 
         public void SetFurniture(Furniture.FurnitureInteraction furniture)

@@ -1,20 +1,9 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using UniScene;
-using Common;
-using UICommon;
-using Database;
-using Network.Messages;
-
-namespace PelnoTra
+/// <summary>What starts a cinema (cutscene).</summary>
+public enum eCinemaTrigger
 {
-    public enum eCinemaTrigger
-    {
-            TriggerByEnterScene,
-            TriggerByNetMsg,
-            TriggerByTaskSysExecuter,
-            TriggerByTaskSysBegin,
-            TriggerByTaskSysComplete,
-    }
+        TriggerByEnterScene,
+        TriggerByNetMsg,
+        TriggerByTaskSysExecuter,
+        TriggerByTaskSysBegin,
+        TriggerByTaskSysComplete,
 }

@@ -10,7 +10,7 @@ namespace TaskSys
     {
         taskInfo TaskNetInfo();
         Cfgtask TaskLocalInfo();
-        void RefrashNetInfo(taskInfo netInfo);
+        void RefrashNetInfo(taskInfo netInfo = null);
         eTaskState TaskState();
         void SubmitTask();
         void RotateObjectToLP();

@@ -58,10 +58,7 @@ namespace UniScene
             st.wrapMode = wrapMode;
             st.speed = speed * m_speedScale;
             st.normalizedTime = normalizedTime;
-            if (crossFade)
-                m_animation.CrossFade(name, fadeLength);
-            else
-                m_animation.Play(name);
+            m_animation.Play(name);
             m_current = name;
             m_playSpeed = speed;
             return true;

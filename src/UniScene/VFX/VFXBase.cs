@@ -78,7 +78,7 @@ public class VFXBase : MonoBehaviour
     }
 
     /// <summary>Starts the effect; `loop` keeps it playing until Finish.</summary>
-    public virtual void Play(bool loop, bool restart)
+    public virtual void Play(bool loop = false, bool restart = true)
     {
         m_loop = loop;
         if (restart || m_state != VFXState.Playing)
@@ -184,7 +184,13 @@ public class VFXEffectTraction : VFXBase
     float m_length;
 
     public TractionType tractionType { get { return m_type; } }
-    public float length { get { return m_length; } }
+
+    /// <summary>Current beam length (set 0 to restart it).</summary>
+    public float Length
+    {
+        get { return m_length; }
+        set { m_length = value; }
+    }
 
     public void SetTractionType(TractionType type) { m_type = type; }
 
