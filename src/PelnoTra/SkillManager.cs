@@ -55,7 +55,7 @@ public class SkillManager : Singleton<SkillManager>
     /// <summary>Skills the player triggers from a button (not passive, not pet skills).</summary>
     public bool IsActiveSkill(SkillType type)
     {
-        return type != SkillType.None && type != SkillType.PetSkill;
+        return (int)type != 0 && type != SkillType.PetSkill;
     }
 
     /// <summary>Skills with a limited number of uses (Use_Spec 1).</summary>

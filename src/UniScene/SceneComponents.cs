@@ -296,6 +296,12 @@ public class UGameConfig : MonoBehaviour
         }
     }
 
+    /// <summary>The default camera shake: seconds, curve, curve length and strength.</summary>
+    public float m_cameraShakeTime = 0.5f;
+    public AnimationCurve m_cameraShakeCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+    public float m_cameraShakeCurveTime = 0.5f;
+    public float m_cameraShakePower = 0.3f;
+
     public List<AnimationCurve> curves = new List<AnimationCurve>();
     public List<float> curveTimes = new List<float>();
 
@@ -304,7 +310,7 @@ public class UGameConfig : MonoBehaviour
     {
         if (id >= 0 && id < curves.Count && curves[id] != null)
             return curves[id];
-        return AnimationCurve.Linear(0f, 1f, 1f, 0f);
+        return new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
     }
 
     /// <summary>Length in seconds of curve `id` (1 by default).</summary>
