@@ -2,6 +2,7 @@
 // them. Each must exist for the files to compile; they hold nothing.
 // System.Runtime.Remoting.Messaging is a .NET Framework namespace that .NET 10 no longer has
 // (Guild/GuildBossPanel.cs imports it and uses nothing from it).
+namespace JxGUI { }
 namespace MFSBaseCallback { }
 namespace Marriage { }
 namespace MeshVFX { }
