@@ -327,3 +327,36 @@ public static class GoodsMagic
     public const int Orange = 5;
     public const int Red = 6;
 }
+
+/// <summary>The two meals of the daily stamina claim.</summary>
+public enum EveryDayType
+{
+    Day_Info_Noon = 1,
+    Day_Info_Night = 2,
+}
+
+/// <summary>Answers to a cross-server arena team invitation.</summary>
+public static class ArenaTeamAddConstants
+{
+    public enum ResultType
+    {
+        Reject = 0,
+        Agree = 1,
+    }
+}
+
+/// <summary>Action states a system puts the local player's state machine in.</summary>
+public enum ActionState : uint
+{
+    DoNothing = 0,
+}
+
+/// <summary>Ways of leaving a copy map.</summary>
+public static class CommonDefineManager
+{
+    public enum ExitCopyType : byte
+    {
+        Exit_Normal = 0,
+        Exit_Discond = 1,
+    }
+}
