@@ -159,25 +159,25 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
 
     private void OnNetMessage(ArenaTeamMemberPrepare msg)
     {
-        ArenaPlayerData data = GetArenaPlayerDataById(msg.m_id);
+        ArenaPlayerData data = GetArenaPlayerDataById((ulong)msg.m_id);
         if (data != null)
         {
-            data.isPrepare = msg.m_isPrepare;
+            data.isPrepare = Convert.ToBoolean(msg.m_isPrepare);
         }
     }
 
     private void OnNetMessage(CrosArenaMatch msg)
     {
-        isMatch = msg.m_isMatch;
+        isMatch = Convert.ToBoolean(msg.m_isMatch);
     }
 
     private void OnNetMessage(DeleteArenaTeamMember msg)
     {
-        if (msg.m_id == LPersistentData.lpRoleId)
+        if ((ulong)msg.m_id == LPersistentData.lpRoleId)
         {
             ClearData();
             return;
         }
-        m_members.RemoveAll(m => m.id == msg.m_id);
+        m_members.RemoveAll(m => m.id == (ulong)msg.m_id);
     }
 }

@@ -9,6 +9,7 @@ using Network;
 using Network.Messages;
 using PelnoTra;
 using MapElement;
+using TaskSys;
 
 namespace Daily
 {
@@ -535,7 +536,7 @@ namespace Daily
             for (int i = 0; i < msg.m_playerDailyCountList.Count; ++i)
             {
                 PlayerDailyCount c = msg.m_playerDailyCountList[i];
-                m_counters[Key((int)c.m_dailyType, (int)c.m_dailyID)] = c.m_dailyValue;
+                m_counters[Key((int)c.m_dailyType, (int)c.m_dailyID)] = (uint)c.m_dailyValue;
             }
             if (currentTmp != null) currentTmp.UpdateCount();
             if (currentMaterialCopy != null) currentMaterialCopy.UpdateCount();

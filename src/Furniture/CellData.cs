@@ -31,6 +31,22 @@ namespace Furniture
             return false;
         }
 
+        /// <summary>
+        /// Whether furniture may stand on the cell: nothing else stands there, or what stands there
+        /// is a surface (floor or wall piece) and furniture is put on a surface.
+        /// </summary>
+        public bool CheckCanPutInCurCell(FurnitureBase furniture)
+        {
+            bool onSurface = furniture != null && (furniture.m_type == FurniturePutType.FurnitureOnFloor || furniture.m_type == FurniturePutType.FurnitureOnWall);
+            foreach (FurnitureBase f in m_furnitureList)
+            {
+                if (f == furniture) continue;
+                bool isSurface = f.m_type == FurniturePutType.Floor || f.m_type == FurniturePutType.Wall;
+                if (!(onSurface && isSurface)) return false;
+            }
+            return true;
+        }
+
         public void AddFurniture(FurnitureBase furniture)
         {
             if (furniture != null && !m_furnitureList.Contains(furniture))

@@ -49,6 +49,13 @@ namespace Furniture
             }
         }
 
+        /// <summary>The pet left the farm piece.</summary>
+        public void RemoveBreedInfo()
+        {
+            m_pet = null;
+            StopAnimation();
+        }
+
         public void StartAnimation()
         {
             m_playing = true;

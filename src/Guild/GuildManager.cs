@@ -425,11 +425,11 @@ namespace Guild
             return true;
         }
 
-        public void RequestUseRideSet(ulong uid, bool change)
+        public void RequestUseRideSet(ulong uid, byte change)
         {
             U2GS_Guild_FairgroundRide_Request msg = new U2GS_Guild_FairgroundRide_Request();
             msg.m_itemUID = uid;
-            msg.m_change = change;
+            msg.m_change = change != 0;
             Networker.Instance.SendMessage(msg);
         }
 
@@ -472,8 +472,8 @@ namespace Guild
             notice = msg.m_notice ?? string.Empty;
             memberNumber = msg.m_memberNumber;
             maxMemberNumber = msg.m_maxMemberNumber;
-            resource = msg.m_resource;
-            liveness = msg.m_liveness;
+            resource = (ulong)msg.m_resource;
+            liveness = (uint)msg.m_liveness;
             denoter = msg.m_denoter;
             fightForce = msg.m_fightForce;
             selfContribute = msg.m_selfContribute;
