@@ -11,6 +11,11 @@ public class AnswerOhter
     public DateTime m_time;
     public bool isRead;
 
+    public AnswerOhter()
+    {
+        m_time = DateTime.Now;
+    }
+
     public AnswerOhter(GS2U_PlayerAnswer answer)
     {
         m_answer = answer;

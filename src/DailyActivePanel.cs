@@ -22,7 +22,7 @@ public class DailyActivePanel : MonoBehaviour
         UILabel label = points == null ? null : points.GetComponent<UILabel>();
         if (label != null && PelnoTra.LPersistentData.props != null)
         {
-            label.text = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Liveness).ToString();
+            label.text = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.PriProp_Liveness).ToString();
         }
     }
 }

@@ -50,7 +50,7 @@ public class GoldCopy : UIScene
             if (!has) continue;
             Database.Cfgmonster cfg = Database.Cfgmonster.Get(m_info.m_listMonsterID[i]);
             UILabel name = row.Find("Name") == null ? null : row.Find("Name").GetComponent<UILabel>();
-            if (name != null) name.text = cfg == null ? m_info.m_listMonsterID[i].ToString() : cfg.name;
+            if (name != null) name.text = cfg == null ? m_info.m_listMonsterID[i].ToString() : cfg.ShowName;
             int kill = m_info.m_listMonsterCountKill != null && i < m_info.m_listMonsterCountKill.Count ? m_info.m_listMonsterCountKill[i] : 0;
             int max = m_info.m_listMonsterCountMax != null && i < m_info.m_listMonsterCountMax.Count ? m_info.m_listMonsterCountMax[i] : 0;
             UILabel count = row.Find("Count") == null ? null : row.Find("Count").GetComponent<UILabel>();
