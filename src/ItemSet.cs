@@ -253,7 +253,7 @@ public class ItemSet
     /// <param name="itemId">物品id</param>
     /// <param name="num">数量</param>
     /// <returns></returns>
-    public static GameObject SetItem(GameObject parent, int itemId, uint num, bool isBind, bool isNew = false)
+    public static GameObject SetItem(GameObject parent, int itemId, uint num, bool isBind = false, bool isNew = false)
     {
         // Ids below 30000 are looked up as items. Other ids give null here and are handled as
         // equipment by SetEquip.
@@ -280,7 +280,7 @@ public class ItemSet
     /// <param name="itemId">物品id</param>
     /// <param name="num">数量</param>
     /// <returns></returns>
-    public static GameObject SetTipsItem(GameObject parent, int itemId, uint num, bool isBind, bool needTips, bool canUse = false)
+    public static GameObject SetTipsItem(GameObject parent, int itemId, uint num, bool isBind = false, bool needTips = true, bool canUse = false)
     {
         Cfgitem tmpitem = (itemId < 30000) ? Cfgitem.GetFromDict(itemId) : null;
 
@@ -664,7 +664,7 @@ public class ItemSet
                     Cfgitem tmpitem = Cfgitem.GetFromDict((int)info[gemPos].m_info.m_gemID);
                     if (tmpitem != null)
                     {
-                        UIResourPath.SetAllIcon(EquipmentDefine.ResourceType.Item, spr, tmpitem.iconPath.ToString());
+                        UIResourPath.SetAllIcon(ResourceType.Item, spr, tmpitem.iconPath.ToString());
                     }
                 }
                 else

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Common;
+using Goods;
 
 /// <summary>
 /// Shows a list of items just gained (a grid of item icons with counts); it closes on a click

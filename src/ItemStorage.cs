@@ -340,7 +340,7 @@ public class ItemStorage : ItemManagement
             ItemSet.LockState isCanOpen = ItemSet.LockState.NoLock;
             // Uses the level captured at Init, so the openable look can lag behind a level-up
             // until the grid is re-initialised.
-            isCanOpen = CanOpenBag(index, curLevel, false) ? ItemSet.LockState.Openable : ItemSet.LockState.NoOpenable;
+            isCanOpen = CanOpenBag(index, curLevel, false) ? ItemSet.LockState.CanOpenLock : ItemSet.LockState.CanNotOpenLock;
             bg = ItemSet.SetItemBg(gameObject, -1, 0, 0, 0, null, isCanOpen);
             UIEventListener bgListener = UIEventListener.Get(bg);
             bgListener.onClick += Onclick_OpenLable;

@@ -277,14 +277,14 @@ namespace UICommon
         /// <param name="buttonTwo">按钮</param>
         /// <param name="buttonThree">按钮</param>
         /// <param name="isMonopolize">是否独占</param>
-        public void TipsPanelShow(int itemId, GameObject cliObj, bool isBind, ButtonInformation buttonOne = null, ButtonInformation buttonTwo = null, ButtonInformation buttonThree = null, bool isMonopolize = true)
+        public void TipsPanelShow(int itemId, GameObject cliObj, bool isBind = false, ButtonInformation buttonOne = null, ButtonInformation buttonTwo = null, ButtonInformation buttonThree = null, bool isMonopolize = true)
         {
             Database.Cfgitem info = Database.Cfgitem.GetFromDict(itemId);
             if (info != null)
                 TipsPanelShow(info, cliObj, isBind, buttonOne, buttonTwo, buttonThree, isMonopolize);
         }
 
-        public void TipsPanelShow(Database.Cfgitem item, GameObject cliObj, bool isBind, ButtonInformation buttonOne = null, ButtonInformation buttonTwo = null, ButtonInformation buttonThree = null, bool isMonopolize = true)
+        public void TipsPanelShow(Database.Cfgitem item, GameObject cliObj, bool isBind = false, ButtonInformation buttonOne = null, ButtonInformation buttonTwo = null, ButtonInformation buttonThree = null, bool isMonopolize = true)
         {
             if (item == null) return;
             ItemTipsModel model = new ItemTipsModel();
@@ -455,7 +455,7 @@ namespace UICommon
         }
 
         //家园家具tips
-        public void FurnitureTipsShow(int furnitureID, GameObject CliObj, bool isMonopolize = true)
+        public void FurnitureTipsShow(int furnitureID, GameObject CliObj = null, bool isMonopolize = true)
         {
             var cfg_furniture = Database.Cfghome_furniture.Get(furnitureID);
             if (cfg_furniture == null)
