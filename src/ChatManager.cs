@@ -385,7 +385,7 @@ public class ChatManager : Singleton<ChatManager>
     /// matches numbered begin..end inclusive are returned oldest first because each is inserted at
     /// 0. Stops early at the message whose key equals laskKey, which is itself excluded.
     /// </summary>
-    public List<LocalMsg> GetChatMsgsByChannel(ChatChannel channel, int begin, int end, UInt64 laskKey)
+    public List<LocalMsg> GetChatMsgsByChannel(ChatChannel channel, int begin, int end, UInt64 laskKey = 0)
     {
         int k = 0;
         List<LocalMsg> vecMsg = new List<LocalMsg>();

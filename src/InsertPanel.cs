@@ -352,7 +352,7 @@ public class InsertPanel : UIScene
         sprite.color = color;
 
         //动态图片
-        if (face.m_type != HTMLUtilities.TFace.EType.Static)
+        if (face.m_type != HTMLUtilities.TFaceType.Frame)
         {
             UISpriteAnimation anim = go.AddComponent<UISpriteAnimation>();
             var dict = HTMLUtilities.prefixSprs;

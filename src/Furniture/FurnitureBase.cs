@@ -866,7 +866,7 @@ namespace Furniture
         /// Cells are released before the move. If no target cell is found, the furniture keeps its
         /// position but no longer holds any cell until OnFurniturePut.
         /// </summary>
-        public virtual void UpdatePos(MoveDir dir, bool needChange)
+        public virtual void UpdatePos(MoveDir dir, bool needChange = true)
         {
             ClearCellInfo();
             CellData newMainCell = null;

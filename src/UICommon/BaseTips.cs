@@ -645,7 +645,7 @@ namespace UICommon
     /// </summary>
     public class EquipProduced
     {
-        public static EquipInfo ProduceEquip(int equipId, int equipQuality, bool isBind)
+        public static EquipInfo ProduceEquip(int equipId, int equipQuality, bool isBind = false)
         {
             EquipInfo equip = null;
             Database.Cfgequipment dbInfo = Database.Cfgequipment.GetFromDict(equipId);
