@@ -420,7 +420,7 @@ public class ItemSet
         return null;
     }
 
-    public static GameObject SetEquip(GameObject parent, int id, bool needTips, bool isBind, int quality = 0, bool isEquip = false)
+    public static GameObject SetEquip(GameObject parent, int id, bool needTips = false, bool isBind = false, int quality = 0, bool isEquip = false)
     {
         // Only ids of 30000 and above are treated as equipment. Lower ids return null.
         Cfgequipment item = (id < 30000) ? null : Cfgequipment.GetFromDict(id);

@@ -11,7 +11,7 @@ namespace Goods
         public ContainerType m_type;
         public int m_allCount;
         public int m_openedCount;
-        public Dictionary<int, GoodsInfoBase> m_goodsOfIndex = new Dictionary<int, GoodsInfoBase>();
+        public Dictionary<byte, GoodsInfoBase> m_goodsOfIndex = new Dictionary<byte, GoodsInfoBase>();
         public Dictionary<ulong, GoodsInfoBase> m_goodsOfUid = new Dictionary<ulong, GoodsInfoBase>();
 
         public BackpackInfo(ContainerType type)
@@ -65,7 +65,7 @@ namespace Goods
             get
             {
                 int used = 0;
-                foreach (int index in m_goodsOfIndex.Keys)
+                foreach (byte index in m_goodsOfIndex.Keys)
                 {
                     if (index < m_openedCount)
                     {

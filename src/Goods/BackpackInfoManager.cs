@@ -139,7 +139,7 @@ namespace Goods
             BackpackInfo info = GetBackpackInfoByType(type);
             if (info != null)
             {
-                List<int> keys = new List<int>(info.m_goodsOfIndex.Keys);
+                List<byte> keys = new List<byte>(info.m_goodsOfIndex.Keys);
                 keys.Sort();
                 for (int i = 0; i < keys.Count; ++i)
                 {
@@ -160,9 +160,9 @@ namespace Goods
         {
             BackpackInfo info = GetBackpackInfoByType(type);
             GoodsInfoBase goods = null;
-            if (info != null)
+            if (info != null && index >= 0 && index <= byte.MaxValue)
             {
-                info.m_goodsOfIndex.TryGetValue(index, out goods);
+                info.m_goodsOfIndex.TryGetValue((byte)index, out goods);
             }
             return goods;
         }

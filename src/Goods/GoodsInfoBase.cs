@@ -14,7 +14,7 @@ namespace Goods
         public uint m_id;
         public ulong m_uid;
         public ContainerType m_container;
-        public int m_index;
+        public byte m_index;
         public bool isBind;
         public bool isLock;
         /// <summary>Server time (seconds) the goods expire at; 0 for goods that never expire.</summary>
@@ -55,7 +55,7 @@ namespace Goods
             m_id = info.m_itemID;
             m_uid = info.m_itemUID;
             m_container = (ContainerType)info.m_containerType;
-            m_index = info.m_index;
+            m_index = (byte)info.m_index;
             m_count = info.m_number;
             isBind = info.m_isBind;
             isLock = info.m_isLocked;
@@ -88,7 +88,7 @@ namespace Goods
             m_id = data.m_itemID;
             m_uid = data.m_itemUID;
             m_container = (ContainerType)data.m_containerType;
-            m_index = data.m_index;
+            m_index = (byte)data.m_index;
             m_quality = data.m_quality;
             isBind = data.m_isBind;
             isLock = data.m_isLocked;
