@@ -5,7 +5,6 @@ using UniLuax;
 using UniLuax.LuaTasker;
 using UnityEngine;
 using Common;
-using GameSettingData = global::GameSettingData;
 using JxGUI;
 
 namespace PelnoTra {
@@ -235,9 +234,9 @@ namespace PelnoTra {
             }
 
             if (isIn) {
-                Selrifen.Sound.EventSound.play(Selrifen.Sound.EventSound.TEvent.PlanesIn, false);
+                EventSound.play(EventSound.TEvent.PlanesIn, false);
             } else {
-                Selrifen.Sound.EventSound.play(Selrifen.Sound.EventSound.TEvent.PlanesOut, false);
+                EventSound.play(EventSound.TEvent.PlanesOut, false);
             }
         }
 
