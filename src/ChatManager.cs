@@ -858,7 +858,7 @@ public class ChatManager : Singleton<ChatManager>
         }
         if (id > 0)
         {
-            if (!Singleton<AchievementManager>.Instance.AchieveIsComplete((uint)RoleAchievementDic.CopyChat))
+            if (!Singleton<AchievementManager>.Instance.AchieveIsComplete((int)RoleAchievementDic.CopyChat))
             {
                 Network.Messages.U2GS_CopyChat netMsg = new Network.Messages.U2GS_CopyChat();
                 Network.Networker.Instance.SendMessage(netMsg);

@@ -467,7 +467,7 @@ public class EquipTips : UIScene
             SetPropRecast(part);
         }
         SetTierBonus(m.classId, m.classCount);
-        SetRandomProperty(m.equipInfo == null ? null : m.equipInfo.m_randomPropsCount);
+        SetRandomProperty(m.equipInfo == null ? null : new[] { m.equipInfo.m_randomPropsCount });
         // This adds 5 units of bottom padding after the last row.
         panelY += 5f;
     }
@@ -1033,7 +1033,7 @@ public class EquipTips : UIScene
     void SetEquipForce(int value, ref float height)
     {
         UIArrayTexture viewForce = m_equipForce.FindChild("Force").GetComponent<UIArrayTexture>();
-        viewForce.SetStrContent(value.ToString(), Color.white);
+        viewForce.SetStrContent(Color.white, value.ToString());
         // The height grows by the background sprite's height plus 5 units of spacing.
         height += m_equipForce.FindChild("Bg").GetComponent<UISprite>().height + space;
     }
@@ -1057,7 +1057,7 @@ public class EquipTips : UIScene
             }
             else
             {
-                label.text = "+" + UIData.GetAttributrInfo(RolebaseAttribute.HP, value, false);
+                label.text = "+" + UIData.GetAttributrInfo((int)RolebaseAttribute.HP, value, false);
             }
 
         }
@@ -1070,7 +1070,7 @@ public class EquipTips : UIScene
             }
             else
             {
-                label.text = UIData.GetAttributrInfo(RolebaseAttribute.HP, value, false);
+                label.text = UIData.GetAttributrInfo((int)RolebaseAttribute.HP, value, false);
             }
         }
         else

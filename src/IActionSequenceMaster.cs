@@ -6,5 +6,5 @@ public interface IActionSequenceMaster
 {
     void AddAction(string actionSequenceName, ActionSequence.ActionUnit actionUnit);
     void Refrash();
-    void Clear(string actionSequenceName);
+    void Clear(string actionSequenceName = null);
 }

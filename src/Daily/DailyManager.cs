@@ -481,7 +481,7 @@ namespace Daily
             }
             if (pos.HasValue)
             {
-                player.Action_MoveTo(pos.Value, (code, ptlist) => NetCmd.SendMessage_MoveTo(code, ptlist));
+                player.Action_MoveTo(pos.Value, 1f, true);
             }
         }
 

@@ -69,7 +69,7 @@ namespace Guild
         public Dictionary<int, Transform> snowVfxDic = new Dictionary<int, Transform>();
 
         /// <summary>Territory facilities: NPC id to NPC code, and the players riding facilities by role.</summary>
-        public Dictionary<uint, ulong> NpcAndFacilities = new Dictionary<uint, ulong>();
+        public Dictionary<int, ulong> NpcAndFacilities = new Dictionary<int, ulong>();
         public Dictionary<ulong, RidePlayerInfo> rideSetInfo = new Dictionary<ulong, RidePlayerInfo>();
 
         /// <summary>Guild battle: the last sign-up list and whether the matching is over.</summary>
@@ -318,7 +318,7 @@ namespace Guild
         {
             if (npc != null && cfg != null)
             {
-                NpcAndFacilities[(uint)cfg.id] = npc.m_code;
+                NpcAndFacilities[cfg.id] = npc.m_code;
             }
         }
 
