@@ -253,7 +253,7 @@ public class ItemSet
     /// <param name="itemId">物品id</param>
     /// <param name="num">数量</param>
     /// <returns></returns>
-    public static GameObject SetItem(GameObject parent, int itemId, uint num, bool isBind, bool isNew = false)
+    public static GameObject SetItem(GameObject parent, int itemId, uint num, bool isBind = false, bool isNew = false)
     {
         // Ids below 30000 are looked up as items. Other ids give null here and are handled as
         // equipment by SetEquip.
@@ -280,7 +280,7 @@ public class ItemSet
     /// <param name="itemId">物品id</param>
     /// <param name="num">数量</param>
     /// <returns></returns>
-    public static GameObject SetTipsItem(GameObject parent, int itemId, uint num, bool isBind, bool needTips, bool canUse = false)
+    public static GameObject SetTipsItem(GameObject parent, int itemId, uint num, bool isBind = false, bool needTips = true, bool canUse = false)
     {
         Cfgitem tmpitem = (itemId < 30000) ? Cfgitem.GetFromDict(itemId) : null;
 
@@ -420,7 +420,7 @@ public class ItemSet
         return null;
     }
 
-    public static GameObject SetEquip(GameObject parent, int id, bool needTips, bool isBind, int quality = 0, bool isEquip = false)
+    public static GameObject SetEquip(GameObject parent, int id, bool needTips = false, bool isBind = false, int quality = 0, bool isEquip = false)
     {
         // Only ids of 30000 and above are treated as equipment. Lower ids return null.
         Cfgequipment item = (id < 30000) ? null : Cfgequipment.GetFromDict(id);
