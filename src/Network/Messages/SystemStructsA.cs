@@ -101,7 +101,7 @@ namespace Network.Messages
         public int m_head;
         public int m_level;
         public int m_roleGuildLevel;
-        public int m_itemID;
+        public ushort m_itemID;
         public int m_itemM;
         public int m_itemN;
         public bool m_isGive;
@@ -114,7 +114,7 @@ namespace Network.Messages
         public ulong m_tarRoleID;
         public string m_roleName;
         public string m_tarRoleName;
-        public int m_itemID;
+        public ushort m_itemID;
         public uint m_itemNum;
         public uint m_time;
     }
