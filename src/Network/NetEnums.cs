@@ -18,7 +18,6 @@ namespace Network
     /// </summary>
     public enum HomeMapArea : byte
     {
-        Yard = 0,
         Room = 1,
     }
 
