@@ -50,7 +50,7 @@ namespace Database
 		private static Dictionary<int, List<CopyData>> s_groups;
 		private static Cfgmapsetting[] s_source;
 
-		/// <summary>The copies by subtype (copy kind), each list in table order.</summary>
+		/// <summary>The copies by copy group (Instance_group): a group is one copy at its difficulties.</summary>
 		public static Dictionary<int, List<CopyData>> CopyGroup
 		{
 			get
@@ -101,8 +101,8 @@ namespace Database
 				}
 				s_copies[map.id] = data;
 				List<CopyData> list;
-				if (!s_groups.TryGetValue(map.subtype, out list))
-					s_groups[map.subtype] = list = new List<CopyData>();
+				if (!s_groups.TryGetValue(map.Instance_group, out list))
+					s_groups[map.Instance_group] = list = new List<CopyData>();
 				list.Add(data);
 			}
 		}
@@ -114,39 +114,48 @@ namespace Database
 			return s_copies.TryGetValue(mapId, out data) ? data : null;
 		}
 
-		/// <summary>The copies of a kind (subtype) by difficulty; null when there is none.</summary>
+		/// <summary>The copy groups of a kind (subtype): Instance_group to its copies; null when the
+		/// kind has no copy.</summary>
 		public static Dictionary<int, List<CopyData>> difficultys(int subtype)
 		{
 			Init();
-			List<CopyData> list;
-			if (!s_groups.TryGetValue(subtype, out list))
-				return null;
-			Dictionary<int, List<CopyData>> dict = new Dictionary<int, List<CopyData>>();
-			for (int i = 0; i < list.Count; i++)
+			Dictionary<int, List<CopyData>> dict = null;
+			foreach (KeyValuePair<int, List<CopyData>> group in s_groups)
 			{
-				List<CopyData> d;
-				if (!dict.TryGetValue(list[i].m_map.difficulty, out d))
-					dict[list[i].m_map.difficulty] = d = new List<CopyData>();
-				d.Add(list[i]);
+				for (int i = 0; i < group.Value.Count; i++)
+				{
+					if (group.Value[i].m_map.subtype != subtype)
+						continue;
+					if (dict == null)
+						dict = new Dictionary<int, List<CopyData>>();
+					List<CopyData> list;
+					if (!dict.TryGetValue(group.Key, out list))
+						dict[group.Key] = list = new List<CopyData>();
+					list.Add(group.Value[i]);
+				}
 			}
 			return dict;
 		}
 
-		/// <summary>True when a group (subtype) holds copies of the kind subtype: the same kind.</summary>
+		/// <summary>True when the copy group holds a copy of the kind subtype.</summary>
 		public static bool IsMapInGroup(int group, int subtype)
 		{
 			Init();
-			return group == subtype && s_groups.ContainsKey(group);
+			List<CopyData> list;
+			if (!s_groups.TryGetValue(group, out list))
+				return false;
+			for (int i = 0; i < list.Count; i++)
+				if (list[i].m_map.subtype == subtype)
+					return true;
+			return false;
 		}
 
-		/// <summary>The copies of an instance group, by difficulty.</summary>
+		/// <summary>The copies of a copy group (Instance_group), by difficulty.</summary>
 		public static List<CopyData> GetCopyDiffs(int instanceGroup)
 		{
 			Init();
-			List<CopyData> list = new List<CopyData>();
-			foreach (CopyData data in s_copies.Values)
-				if (data.m_map.Instance_group == instanceGroup)
-					list.Add(data);
+			List<CopyData> list;
+			list = s_groups.TryGetValue(instanceGroup, out list) ? new List<CopyData>(list) : new List<CopyData>();
 			list.Sort((a, b) => a.m_map.difficulty.CompareTo(b.m_map.difficulty));
 			return list;
 		}
