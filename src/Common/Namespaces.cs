@@ -190,13 +190,6 @@ namespace Base
     }
 }
 
-namespace Network.ServerConfig
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace Locale.Client
 {
     internal static class NamespaceMarker
