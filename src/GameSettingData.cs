@@ -280,6 +280,19 @@ public class GameSettingData : Singleton<GameSettingData>
     }
 
     /// <summary>
+    /// The server variable's value, or defaultValue when the server has not sent it.
+    /// </summary>
+    public bool TryGetServerDataFromDict(int key, ref uint value, uint defaultValue)
+    {
+        if (TryGetServerDataFromDict(key, ref value))
+        {
+            return true;
+        }
+        value = defaultValue;
+        return false;
+    }
+
+    /// <summary>
     /// Sets a server variable for this session. saveToServer asks for it to be kept on the
     /// server; the client's protocol has no message for that, so the value lives until the
     /// server sends the variable again or the role logs out.

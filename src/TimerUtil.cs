@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Delayed calls run from the player loop: SetTimeOut runs a callback once after a delay (in
-/// seconds of game time) and returns its id (never 0) for RemoveTimeOut; AddFramesAction runs
+/// Delayed calls run from the player loop: SetTimeOut runs a callback after a delay (in seconds
+/// of game time), a given number of times at that interval (-1: until removed), then an optional
+/// finish callback, and returns its id (never 0) for RemoveTimeOut; AddFramesAction runs
 /// an action after a number of frames; AddSpecialAction runs an action on the first frame its
 /// condition holds. Callbacks run in the order they fall due.
 /// </summary>
@@ -16,7 +17,10 @@ public class TimerUtil
     {
         public int id;
         public float dueTime;
+        public float interval;
+        public int timesLeft;
         public Callback callback;
+        public Callback onFinish;
     }
 
     private class FrameAction
@@ -59,9 +63,11 @@ public class TimerUtil
     }
 
     /// <summary>
-    /// Calls callback once, delay seconds from now. Returns the timer id.
+    /// Calls callback delay seconds from now, and again every delay seconds until it has run
+    /// times times (-1: until RemoveTimeOut); onFinish runs after the last call. Returns the
+    /// timer id.
     /// </summary>
-    public static int SetTimeOut(float delay, Callback callback)
+    public static int SetTimeOut(float delay, Callback callback, int times = 1, Callback onFinish = null)
     {
         EnsureRunner();
         Timer t = new Timer();
@@ -70,8 +76,11 @@ public class TimerUtil
         {
             s_nextId = 1;
         }
-        t.dueTime = Time.time + Mathf.Max(0f, delay);
+        t.interval = Mathf.Max(0f, delay);
+        t.dueTime = Time.time + t.interval;
+        t.timesLeft = times == 0 ? 1 : times;
         t.callback = callback;
+        t.onFinish = onFinish;
         s_timers.Add(t);
         return t.id;
     }
@@ -154,11 +163,29 @@ public class TimerUtil
             due.Sort((a, b) => a.dueTime != b.dueTime ? a.dueTime.CompareTo(b.dueTime) : a.id.CompareTo(b.id));
             for (int i = 0; i < due.Count; i++)
             {
-                if (!s_timers.Remove(due[i]))
+                Timer t = due[i];
+                if (!s_timers.Contains(t))
                 {
                     continue;
                 }
-                Run(due[i].callback == null ? null : new Action(due[i].callback));
+                if (t.timesLeft > 0)
+                {
+                    t.timesLeft--;
+                }
+                bool again = t.timesLeft != 0;
+                if (again)
+                {
+                    t.dueTime += t.interval > 0f ? t.interval : Time.deltaTime;
+                }
+                else
+                {
+                    s_timers.Remove(t);
+                }
+                Run(t.callback == null ? null : new Action(t.callback));
+                if (!again)
+                {
+                    Run(t.onFinish == null ? null : new Action(t.onFinish));
+                }
             }
         }
 
