@@ -467,9 +467,9 @@ public class GameSettingData : Singleton<GameSettingData>
     /// <summary>
     /// How many other players the scene shows at most.
     /// </summary>
-    public int GetPlayerShowMaximum()
+    public uint GetPlayerShowMaximum()
     {
-        return m_localSave[GameSettingLocalSave.Player_ShowMaximum];
+        return (uint)Mathf.Max(0, m_localSave[GameSettingLocalSave.Player_ShowMaximum]);
     }
 
     public void SetPlayerShowMaximum(int count)
@@ -512,7 +512,7 @@ public class GameSettingData : Singleton<GameSettingData>
     /// <summary>
     /// Reports the role (name, id, career, force, diamonds, level) to the platform SDK.
     /// </summary>
-    public static void SubmitExtendData(PelnoTra.LocalPlayer player)
+    public static void SubmitExtendData(PelnoTra.Player player)
     {
         if (player == null || player.props == null)
         {
@@ -544,7 +544,7 @@ public class GameSettingData : Singleton<GameSettingData>
     /// <summary>
     /// Reports a level change; with isCreate it is the new role's first report.
     /// </summary>
-    public static void SubmitExtendData_Level(PelnoTra.LocalPlayer player, bool isCreate)
+    public static void SubmitExtendData_Level(PelnoTra.Player player, bool isCreate)
     {
         SubmitExtendData(player);
     }
@@ -559,7 +559,7 @@ public class GameSettingData : Singleton<GameSettingData>
             return;
         }
         s_unionName = value ?? string.Empty;
-        SubmitExtendData(character as PelnoTra.LocalPlayer);
+        SubmitExtendData(character as PelnoTra.Player);
     }
     #endregion
 }

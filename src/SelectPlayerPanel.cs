@@ -598,7 +598,7 @@ class SelectPlayerPanel : UIScene
 			    }
 			    else
 			    {
-			        ULogFile.sharedInstance.LogErrorEx("{0} is not exist in ErrorCode!", retData.m_errorCode);
+			        ULogFile.sharedInstance.LogError("{0} is not exist in ErrorCode!", retData.m_errorCode);
 			    }
 	        }
 	    }

@@ -117,7 +117,7 @@ namespace Common
         /// <summary>
         /// Finds a scene object by path from a root object, e.g. "SceneRoot/sky/sky".
         /// </summary>
-        public static GameObject Find(string path)
+        public static Transform Find(string path)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -126,7 +126,7 @@ namespace Common
             GameObject found = GameObject.Find(path);
             if (found != null)
             {
-                return found;
+                return found.transform;
             }
             int slash = path.IndexOf('/');
             if (slash < 0)
@@ -138,8 +138,7 @@ namespace Common
             {
                 return null;
             }
-            Transform child = rootObj.transform.Find(path.Substring(slash + 1));
-            return child != null ? child.gameObject : null;
+            return rootObj.transform.Find(path.Substring(slash + 1));
         }
 
         /// <summary>

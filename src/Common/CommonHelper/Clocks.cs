@@ -20,7 +20,7 @@ namespace Common.CommonHelper
         private bool m_set;
         private bool m_running;
 
-        public Clocks(float duration, bool useRealTime, Action onStart, Action onEnd)
+        public Clocks(float duration, bool useRealTime = false, Action onStart = null, Action onEnd = null)
         {
             m_duration = duration;
             m_useRealTime = useRealTime;
