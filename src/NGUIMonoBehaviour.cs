@@ -58,6 +58,16 @@ public class NGUIMonoBehaviour : MonoBehaviour
         return null;
     }
 
+    public static T GetComponent<T>(Transform t) where T : Component
+    {
+        return t != null ? GetComponent<T>(t.gameObject) : null;
+    }
+
+    public static T GetComponentInParent<T>(Transform t) where T : Component
+    {
+        return t != null ? GetComponentInParent<T>(t.gameObject) : null;
+    }
+
     public static void ClearCache()
     {
         s_cache.Clear();

@@ -99,4 +99,9 @@ public class UIArrayTexture : MonoBehaviour
     {
         SetStrContent(color, new StrAndChar[] { new StrAndChar(str, set) });
     }
+
+    public void SetStrContent(string str, Color color, char set = '\0')
+    {
+        SetStrContent(color, new StrAndChar[] { new StrAndChar(str, set) });
+    }
 }
