@@ -491,7 +491,7 @@ public class GameSettingData : Singleton<GameSettingData>
     public void ResetQualityLevel()
     {
         mobileDetailSettingLevel = 1;
-        Common.QualitySettingsEx.SetQualitySettings("Level" + mobileDetailSettingLevel);
+        QualitySettings.SetQualityLevel(mobileDetailSettingLevel);
     }
     #endregion
 
