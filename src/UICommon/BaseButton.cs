@@ -35,14 +35,11 @@ namespace UICommon
     }
 }
 
-namespace UICommon
+/// <summary>
+/// What the furniture tips panel shows: the furniture's config id and the object clicked.
+/// </summary>
+public class FurnitureTipsModel
 {
-    /// <summary>
-    /// What the furniture tips panel shows: the furniture's config id and the object clicked.
-    /// </summary>
-    public class FurnitureTipsModel
-    {
-        public int id;
-        public UnityEngine.GameObject clickObj;
-    }
+    public int id;
+    public UnityEngine.GameObject clickObj;
 }
