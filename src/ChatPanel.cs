@@ -9,7 +9,6 @@ using Database;
 using Game;
 using Common;
 using Locale;
-using static Game.Sig;
 using Network;
 using GameLogic;
 using Goods;
