@@ -24,6 +24,16 @@ namespace Common.GameManager
         private readonly List<IGameState> m_stack = new List<IGameState>();
         private bool m_changing;
 
+        private class PendingChange
+        {
+            public IGameState state;
+            public object arg;
+            public ReservedAction action;
+            public bool allowNull;
+        }
+
+        private readonly List<PendingChange> m_pending = new List<PendingChange>();
+
         protected IGameScene(int sceneId)
         {
             m_sceneId = sceneId;
@@ -107,7 +117,8 @@ namespace Common.GameManager
         /// Makes state current. The states the action removes are left first (the current one
         /// last-in first-out), then the new state is entered. A null state is refused unless
         /// allowNull is set, in which case the removals still happen and nothing is entered.
-        /// A change requested while another change runs is refused.
+        /// A change asked for while another one runs (from a state's Enter or Leave) is done
+        /// right after it.
         /// </summary>
         protected bool PushState(IGameState state, object arg, ReservedAction action, bool allowNull = false)
         {
@@ -117,8 +128,26 @@ namespace Common.GameManager
             }
             if (m_changing)
             {
-                return false;
+                PendingChange pending = new PendingChange();
+                pending.state = state;
+                pending.arg = arg;
+                pending.action = action;
+                pending.allowNull = allowNull;
+                m_pending.Add(pending);
+                return true;
             }
+            bool result = DoChange(state, arg, action);
+            while (m_pending.Count > 0)
+            {
+                PendingChange next = m_pending[0];
+                m_pending.RemoveAt(0);
+                DoChange(next.state, next.arg, next.action);
+            }
+            return result;
+        }
+
+        private bool DoChange(IGameState state, object arg, ReservedAction action)
+        {
             m_changing = true;
             try
             {
