@@ -491,7 +491,7 @@ public class GameSettingData : Singleton<GameSettingData>
     public void ResetQualityLevel()
     {
         mobileDetailSettingLevel = 1;
-        QualitySettings.SetQualityLevel(mobileDetailSettingLevel);
+        Common.QualitySettingsEx.SetQualitySettings("Level" + mobileDetailSettingLevel);
     }
     #endregion
 
