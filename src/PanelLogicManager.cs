@@ -4,13 +4,13 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Runs the data side of the screens (the "panel logics": mail, chat, tasks, welfare, ...)
-/// together with the world: Initialize creates each logic when the world is entered, Tick
-/// forwards the frame time to those that tick, Uninitialize disposes them when the world is
-/// left; BackToLoginClearData and EnterToLoginInitData let each drop or prepare its data on
-/// the way back to login and into a new role; RegisterUINetMsg and DisposeUINetMsg switch the
-/// screens' network handlers on and off around map changes. A logic is called only for the
-/// steps it implements.
+/// Runs the data side of the screens together with the world. The panel logics proper (the
+/// *PanelLogic / *Logic classes) are created by Initialize when the world is entered and
+/// disposed by Uninitialize when it is left; Tick forwards the frame time to those that tick.
+/// For every listed manager (chat, tasks, welfare, ... as well), BackToLoginClearData and
+/// EnterToLoginInitData let it drop or prepare its data on the way back to login and into a new
+/// role, and RegisterUINetMsg and DisposeUINetMsg switch the screens' network handlers on and
+/// off around map changes. Each is called only for the steps it implements.
 /// </summary>
 public class PanelLogicManager : Singleton<PanelLogicManager>
 {
@@ -121,8 +121,19 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         List<Type> types = Types();
         for (int i = 0; i < types.Count; i++)
         {
-            GetInstance(types[i], true);
+            if (IsPanelLogic(types[i]))
+            {
+                GetInstance(types[i], true);
+            }
         }
+    }
+
+    /// <summary>
+    /// The classes whose life follows the world's.
+    /// </summary>
+    private static bool IsPanelLogic(Type t)
+    {
+        return t.Name.EndsWith("Logic");
     }
 
     /// <summary>
@@ -138,6 +149,10 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         List<Type> types = Types();
         for (int i = 0; i < types.Count; i++)
         {
+            if (!IsPanelLogic(types[i]))
+            {
+                continue;
+            }
             Type singleton = typeof(Singleton<>).MakeGenericType(types[i]);
             if (singleton.IsAssignableFrom(types[i]))
             {
