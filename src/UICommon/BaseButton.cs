@@ -4,7 +4,9 @@ namespace UICommon
 {
     /// <summary>
     /// Builds the buttons a tips panel shows for an item in a container slot: the caption of
-    /// each action, and for Use the request to use the item.
+    /// each action, for Use the request to use the item, and with closeTips the closing of the
+    /// tips after the click. The client's protocol has no request for the other slot actions,
+    /// so their buttons only close the tips.
     /// </summary>
     public class BaseButton : global::Singleton<BaseButton>
     {
@@ -21,15 +23,19 @@ namespace UICommon
             ButtonInformation info = new ButtonInformation();
             info.type = type;
             info.buttonName = type.ToString();
-            if (type == UIButtonType.Use)
+            ulong uid = goods.m_uid;
+            int id = (int)goods.m_id;
+            info.buttonFunc = delegate ()
             {
-                ulong uid = goods.m_uid;
-                int id = (int)goods.m_id;
-                info.buttonFunc = delegate ()
+                if (type == UIButtonType.Use)
                 {
                     BackpackInfoManager.SendPlayerUseItem(uid, id, 1);
-                };
-            }
+                }
+                if (closeTips)
+                {
+                    global::Singleton<BaseTips>.Instance.CloseAllTips(ItemType.Count);
+                }
+            };
             return info;
         }
     }
