@@ -12,8 +12,8 @@ using Pet;
 using Pet.Model;
 using Equipment;
 using Equipment.Data;
-using Task;
-using Task.Data;
+// (using Task; removed: a namespace Task would hide the type TaskSys.Task; nothing from it is used)
+// (using Task.Data; removed, as above)
 using PVP;
 using PVP.Data;
 using Pvoe;
@@ -603,7 +603,7 @@ public class FriendsManager : Singleton<FriendsManager>
 		PresentPanel panel = UIManager.Instance.FindUISceneByType<PresentPanel>();
 		if(panel!=null)
 		{
-			if(panel.RequestType!=PresentPanel.EFriendListRequest.ERefresh)
+			if(panel.RequestType!=FriendUpdateType.None)
 			{
 				panel.UpdateFriendList(msg);
 			}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using PelnoTra;
 using UniScene;
+using HUDSys.NGUIExtern;
 
 namespace HUDSys
 {

@@ -98,25 +98,6 @@ namespace HUDSys
         }
     }
 
-    /// <summary>The parts of one HUD (name, hp bar, title...) in display order, and whether its kind is hidden now.</summary>
-    public class HUDObjectScheme
-    {
-        public eHUDDataType HUDDataType;
-        public List<HUDUnitScheme> UnitScheme = new List<HUDUnitScheme>();
-
-        public HUDObjectScheme(eHUDDataType type)
-        {
-            HUDDataType = type;
-        }
-
-        public bool Hide { get { return Singleton<HUDSchemeManager>.Instance.CurrentScheme.IsHide(HUDDataType); } }
-
-        public HUDUnitScheme Find(eHUDUnit unit)
-        {
-            return UnitScheme.Find(s => s.UnityType == unit);
-        }
-    }
-
     /// <summary>A HUD part's prefab: its kind and the elements it can show.</summary>
     public class HUDTemplate : MonoBehaviour
     {
@@ -189,24 +170,22 @@ namespace HUDSys
 
 namespace HUDSys.NGUIExtern
 {
-    /// <summary>Stacks the active children of its object upwards (a HUD's parts); Top is the top of the stack.</summary>
-    public class NGUIComposing : MonoBehaviour
+    /// <summary>The parts of one HUD (name, hp bar, title...) in display order, and whether its kind is hidden now.</summary>
+    public class HUDObjectScheme
     {
-        public float spacing = 4f;
-        public float lineHeight = 24f;
-        public Vector3 Top;
+        public eHUDDataType HUDDataType;
+        public List<HUDUnitScheme> UnitScheme = new List<HUDUnitScheme>();
 
-        public void Composing()
+        public HUDObjectScheme(eHUDDataType type)
         {
-            float y = 0;
-            for (int i = 0; i < transform.childCount; ++i)
-            {
-                Transform c = transform.GetChild(i);
-                if (!c.gameObject.activeSelf) continue;
-                c.localPosition = new Vector3(c.localPosition.x, y, c.localPosition.z);
-                y += lineHeight + spacing;
-            }
-            Top = new Vector3(0, y, 0);
+            HUDDataType = type;
+        }
+
+        public bool Hide { get { return Singleton<HUDSchemeManager>.Instance.CurrentScheme.IsHide(HUDDataType); } }
+
+        public HUDUnitScheme Find(eHUDUnit unit)
+        {
+            return UnitScheme.Find(s => s.UnityType == unit);
         }
     }
 }

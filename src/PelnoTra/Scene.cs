@@ -5,7 +5,6 @@ using UniLuax;
 using UniLuax.LuaTasker;
 using UnityEngine;
 using Common;
-using GameSettingData = global::GameSettingData;
 
 namespace PelnoTra {
     public partial class Scene : UniScene.BaseScene {
@@ -234,9 +233,9 @@ namespace PelnoTra {
             }
 
             if (isIn) {
-                Selrifen.Sound.EventSound.play(Selrifen.Sound.EventSound.TEvent.PlanesIn, false);
+                EventSound.play(EventSound.TEvent.PlanesIn, false);
             } else {
-                Selrifen.Sound.EventSound.play(Selrifen.Sound.EventSound.TEvent.PlanesOut, false);
+                EventSound.play(EventSound.TEvent.PlanesOut, false);
             }
         }
 

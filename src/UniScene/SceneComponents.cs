@@ -111,27 +111,9 @@ namespace UniScene
 
 namespace PelnoTra
 {
-    /// <summary>The scene's effects root: its level of detail (1 to 3) and particle density.</summary>
-    public class SceneVFXRoot : MonoBehaviour
+    /// <summary>The scene's effects root (the scene's particle systems, their LOD and density; see global SceneVFXRoot).</summary>
+    public class SceneVFXRoot : global::SceneVFXRoot
     {
-        int m_lod = 2;
-        public float particleDensity = 1f;
-
-        public int lod { get { return m_lod; } }
-
-        /// <summary>Shows the children whose name ends with a LOD level up to `lod` ("_lod1".."_lod3"); others are always shown.</summary>
-        public void SetLOD(int lod)
-        {
-            m_lod = Mathf.Clamp(lod, 1, 3);
-            foreach (Transform t in GetComponentsInChildren<Transform>(true))
-            {
-                string n = t.name;
-                int i = n.LastIndexOf("_lod", StringComparison.OrdinalIgnoreCase);
-                int level;
-                if (i >= 0 && int.TryParse(n.Substring(i + 4), out level))
-                    t.gameObject.SetActive(level <= m_lod);
-            }
-        }
     }
 
     /// <summary>Frames per second, measured over the last second.</summary>

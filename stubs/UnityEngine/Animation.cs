@@ -31,6 +31,12 @@ namespace UnityEngine
 			Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
 		}
 
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+		}
+
 		public int length { get { return keys.Length; } }
 		public Keyframe this[int index] { get { return keys[index]; } }
 
@@ -173,6 +179,10 @@ namespace UnityEngine
 			LastPlayed = animation;
 			return true;
 		}
+
+		/// <summary>Nothing blends here: the clip plays at once.</summary>
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
 		/// <summary>Nothing blends here: the queued clip plays at once.</summary>
 		public AnimationState CrossFadeQueued(string animation) { Play(animation); return State(animation); }

@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AllBattleProp;
 
-        public string m_battlePropInfo = string.Empty;
+        public List<BattlePropInfo> m_battlePropInfo = new List<BattlePropInfo>();
 
-        public int m_code;
+        public ulong m_code;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_String(writer, m_battlePropInfo);
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.WriteList_BattlePropInfo(writer, m_battlePropInfo);
+            MessageSerializer.Write_UInt64(writer, m_code);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_battlePropInfo = MessageSerializer.Read_String(reader);
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_battlePropInfo = MessageSerializer.ReadList_BattlePropInfo(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,32 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerAnswer;
 
+        public string m_answers = string.Empty;
+
+        public string m_audio = string.Empty;
+
+        public int m_career;
+
+        public float m_duration;
+
+        public int m_head;
+
+        public int m_isFirstAnser;
+
+        public bool m_isVoice;
+
+        public bool m_isright;
+
+        public int m_level;
+
+        public int m_race;
+
+        public ulong m_roleID;
+
+        public string m_roleName = string.Empty;
+
+        public int m_sex;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_PlayerAnswer ret = new GS2U_PlayerAnswer();
@@ -24,12 +50,38 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_answers);
+            MessageSerializer.Write_String(writer, m_audio);
+            MessageSerializer.Write_Int32(writer, m_career);
+            MessageSerializer.Write_Single(writer, m_duration);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_Int32(writer, m_isFirstAnser);
+            MessageSerializer.Write_Boolean(writer, m_isVoice);
+            MessageSerializer.Write_Boolean(writer, m_isright);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
+            MessageSerializer.Write_String(writer, m_roleName);
+            MessageSerializer.Write_Int32(writer, m_sex);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_answers = MessageSerializer.Read_String(reader);
+            m_audio = MessageSerializer.Read_String(reader);
+            m_career = MessageSerializer.Read_Int32(reader);
+            m_duration = MessageSerializer.Read_Single(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_isFirstAnser = MessageSerializer.Read_Int32(reader);
+            m_isVoice = MessageSerializer.Read_Boolean(reader);
+            m_isright = MessageSerializer.Read_Boolean(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

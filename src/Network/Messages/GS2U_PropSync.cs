@@ -9,7 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PropSync;
 
-        public int m_code;
+        public ulong m_code;
+
+        public List<PropSyncItem> m_props = new List<PropSyncItem>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -31,14 +33,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_code);
+            MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.WriteList_PropSyncItem(writer, m_props);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_code = MessageSerializer.Read_Int32(reader);
+            m_code = MessageSerializer.Read_UInt64(reader);
+            m_props = MessageSerializer.ReadList_PropSyncItem(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -21,6 +21,15 @@ namespace Network.Messages
         public const MessageType U2GS_GuildBattleApply_Request = (MessageType)3011;
         public const MessageType U2GS_DateLink_Select_Request = (MessageType)3012;
         public const MessageType U2GS_Guild_GodBless_Request = (MessageType)3013;
+        public const MessageType U2GS_ReadMail_Request = (MessageType)3014;
+        public const MessageType U2GS_GetMailItem_Request = (MessageType)3015;
+        public const MessageType U2GS_LockMail_Request = (MessageType)3016;
+        public const MessageType U2GS_SelfDialInfo_Request = (MessageType)3017;
+        public const MessageType U2GS_LuckyDraw_Request = (MessageType)3018;
+        public const MessageType U2GS_AliveApply_Request = (MessageType)3019;
+        public const MessageType U2GS_AliveCancel_Request = (MessageType)3020;
+        public const MessageType U2GS_AliveMaxForce_Request = (MessageType)3021;
+        public const MessageType U2GS_ChangePKMode_Request = (MessageType)3022;
     }
 
     /// <summary>Base of the requests above: a message the client only sends.</summary>
@@ -119,5 +128,65 @@ namespace Network.Messages
     public class U2GS_Guild_GodBless_Request : SystemRequest
     {
         public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_GodBless_Request; }
+    }
+
+    /// <summary>Read mail m_mailID (answered by GS2U_Mail with its content).</summary>
+    public class U2GS_ReadMail_Request : SystemRequest
+    {
+        public ulong m_mailID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_ReadMail_Request; }
+    }
+
+    /// <summary>Take attachment m_itemUID of mail m_mailID; 0 takes every attachment and coin (GS2U_GetMailItemAll).</summary>
+    public class U2GS_GetMailItem_Request : SystemRequest
+    {
+        public ulong m_mailID;
+        public ulong m_itemUID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_GetMailItem_Request; }
+    }
+
+    /// <summary>Lock (keep) or unlock mail m_mailID (answered by GS2U_LockMail / GS2U_UnlockMail).</summary>
+    public class U2GS_LockMail_Request : SystemRequest
+    {
+        public ulong m_mailID;
+        public bool m_isLock;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_LockMail_Request; }
+    }
+
+    /// <summary>Ask for the player's lucky wheel state (answered by GS2U_SelfDialInfo).</summary>
+    public class U2GS_SelfDialInfo_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_SelfDialInfo_Request; }
+    }
+
+    /// <summary>Spin the lucky wheel (answered by GS2U_LuckyDrawResult).</summary>
+    public class U2GS_LuckyDraw_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_LuckyDraw_Request; }
+    }
+
+    /// <summary>Sign up (the team, when its leader) for the battle royale (answered by GS2U_AliveApply_Ack).</summary>
+    public class U2GS_AliveApply_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_AliveApply_Request; }
+    }
+
+    /// <summary>Cancel the battle royale sign-up (answered by GS2U_AliveCancel_Ack).</summary>
+    public class U2GS_AliveCancel_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_AliveCancel_Request; }
+    }
+
+    /// <summary>Ask for the highest force among the battle royale's players.</summary>
+    public class U2GS_AliveMaxForce_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_AliveMaxForce_Request; }
+    }
+
+    /// <summary>Change the PK mode to m_mode (answered by GS2U_ResponseChangePKMode).</summary>
+    public class U2GS_ChangePKMode_Request : SystemRequest
+    {
+        public int m_mode;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_ChangePKMode_Request; }
     }
 }
