@@ -217,6 +217,12 @@ namespace HUDSys
     /// <summary>The pool of floating combat texts, under the HUD panel's removable layer.</summary>
     public class HUDCombatUIMgr : Singleton<HUDCombatUIMgr>
     {
+        /// <summary>Makes the instance (HUD panel start).</summary>
+        public static void Create()
+        {
+            HUDCombatUIMgr m = Instance;
+        }
+
         readonly List<HUDCombat> m_all = new List<HUDCombat>();
 
         public HUDCombat BorrowCombatUI()

@@ -42,6 +42,12 @@ namespace HUDSys
     /// <summary>The HUD schemes by name; the last added is the current one.</summary>
     public class HUDSchemeManager : Singleton<HUDSchemeManager>
     {
+        /// <summary>Makes the instance (HUD panel start).</summary>
+        public static void Create()
+        {
+            HUDSchemeManager m = Instance;
+        }
+
         public const string DefaultName = "default";
         readonly Dictionary<string, HUDScheme> m_schemes = new Dictionary<string, HUDScheme>();
         HUDScheme m_current;

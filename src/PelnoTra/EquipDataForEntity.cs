@@ -53,6 +53,34 @@ namespace PelnoTra
             }
         }
 
+        /// <summary>Wears the fashions `ids` (each goes to its table slot); the other slots are emptied.</summary>
+        public void SetFashion(List<int> ids)
+        {
+            _fashionBody = _fashionHead = _fashionExpression = _fashionWeapon = _fashionSprite = _fashionWing = 0;
+            if (ids == null) return;
+            for (int i = 0; i < ids.Count; ++i)
+            {
+                Database.Cfgfashion cfg = Database.Cfgfashion.Get(ids[i]);
+                if (cfg != null)
+                    SetFashion((EquipmentDefine.FashionEquipType)cfg.SubType, ids[i]);
+            }
+        }
+
+        /// <summary>Stores the fashion `id` of the skin part `type`.</summary>
+        public void SetFashionPartEquip(UniScene.SkinComponentsType type, int id)
+        {
+            switch (type)
+            {
+                case UniScene.SkinComponentsType.Body: _fashionBody = id; break;
+                case UniScene.SkinComponentsType.Head: _fashionHead = id; break;
+                case UniScene.SkinComponentsType.Face: _fashionExpression = id; break;
+                case UniScene.SkinComponentsType.Wing: _fashionWing = id; break;
+                case UniScene.SkinComponentsType.LeftHand:
+                case UniScene.SkinComponentsType.RightHand: _fashionWeapon = id; break;
+                case UniScene.SkinComponentsType.VFXBody: _fashionSprite = id; break;
+            }
+        }
+
         public EquipDataForEntity Clone()
         {
             return (EquipDataForEntity)MemberwiseClone();

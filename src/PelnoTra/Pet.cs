@@ -189,11 +189,6 @@ namespace PelnoTra
             return true;
         }
 
-        public void SetPosition(Vector3 pos)
-        {
-            position = BaseScene.GetTerrainPosition(pos.x, pos.z);
-        }
-
         /// <summary>Whether this npc serves a life skill: npc types 16 (fishing) and 17 (mining).</summary>
         public bool IsLifeSkillNpc()
         {

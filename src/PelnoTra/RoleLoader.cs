@@ -28,6 +28,9 @@ namespace PelnoTra
             public string GetResourcePath() { return m_resPath; }
 
             public static string GetResourcePath(Cfgmonster cfg) { return (cfg == null || cfg.Animation == null || cfg.Animation.Length == 0) ? string.Empty : MonsterPath + "m_" + cfg.Animation[0]; }
+            /// <summary>The model of mount model `mountModelId`.</summary>
+            public static string GetMountResourcePath(int mountModelId) { return MonsterPath + "m_" + mountModelId; }
+
             public static string GetResourcePath(Cfgnpc cfg) { return cfg == null ? string.Empty : NpcPath + cfg.name; }
             public static string GetResourcePath(Cfgobject cfg) { return cfg == null ? string.Empty : ObjectPath + cfg.id; }
         }

@@ -97,6 +97,12 @@ namespace UniScene
             set { m_moveSpeedScale = value; }
         }
 
+        /// <summary>Puts the entity at `pos` (on the ground).</summary>
+        public void SetPosition(Vector3 pos)
+        {
+            position = BaseScene.GetTerrainPosition(pos.x, pos.z);
+        }
+
         public Vector3 position
         {
             get { return transform != null ? transform.position : Vector3.zero; }

@@ -77,6 +77,12 @@ public class VFXBase : MonoBehaviour
         transform.localScale = m_baseScale * m_scaleSize;
     }
 
+    /// <summary>Turns the effect to look at `pos`.</summary>
+    public void SetLookAt(Vector3 pos)
+    {
+        transform.LookAt(pos);
+    }
+
     /// <summary>Starts the effect; `loop` keeps it playing until Finish.</summary>
     public virtual void Play(bool loop = false, bool restart = true)
     {
@@ -125,6 +131,14 @@ public class VFXBase : MonoBehaviour
 /// <summary>A plain effect played at a place or bound to an object.</summary>
 public class VFXffect : VFXBase
 {
+    /// <summary>The effect's renderers (for the UI render queue).</summary>
+    public Renderer[] m_renderers = new Renderer[0];
+
+    protected override void Awake()
+    {
+        base.Awake();
+        m_renderers = GetComponentsInChildren<Renderer>(true);
+    }
 }
 
 /// <summary>An effect that flies from where it is to a target and finishes on arrival.</summary>
