@@ -43,6 +43,23 @@ namespace PelnoTra
         /// <summary>The body model, or null while it is not loaded.</summary>
         public Transform model { get { return skin != null ? skin.GetSkin(SkinComponentsType.Body) : null; } }
 
+        /// <summary>The states every character has; players add theirs (SetupStates).</summary>
+        protected override void SetupStates(EntityFSM fsm)
+        {
+            base.SetupStates(fsm);
+            fsm.AddState(new Move());
+            fsm.AddState(new PlayerFSM.MoveStop());
+            fsm.AddState(new SimpleMove());
+            fsm.AddState(new Dead());
+            fsm.AddState(new SimpleDead());
+            fsm.AddState(new SimpleBeAttacked());
+            fsm.AddState(new OutControl());
+            fsm.AddState(new Rest());
+            fsm.AddState(new Prepare());
+            fsm.AddState(new UseSkill(EntityState.UseSkill));
+            fsm.AddState(new UseSkill(EntityState.Spell));
+        }
+
         protected override bool InitializeComponent()
         {
             m_buffCache = new BuffCache();
@@ -114,7 +131,6 @@ namespace PelnoTra
             }
             if (fsm != null)
                 fsm.TryTransTo(EntityState.Dead, cmd);
-            Game.Sig.scene.emit_RoleDead(this, info);
         }
 
         /// <summary>The server kills the character at once, without the dying animation.</summary>

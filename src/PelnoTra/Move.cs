@@ -85,7 +85,12 @@ namespace PelnoTra
     {
         Skill m_skill;
 
-        public UseSkill() : base(EntityState.UseSkill, EntityState.Idle)
+        public UseSkill() : this(EntityState.UseSkill)
+        {
+        }
+
+        /// <summary>UseSkill plays the skill; Spell (the cast) hands over to UseSkill once the cast phase is over.</summary>
+        public UseSkill(EntityState id) : base(id, id == EntityState.Spell ? EntityState.UseSkill : EntityState.Idle)
         {
         }
 
@@ -108,8 +113,11 @@ namespace PelnoTra
         protected override bool OnUpdate(float dt)
         {
             base.OnUpdate(dt);
-            // The skill is played by the owner's SkillCache; the state lasts until it is done.
+            // The skill is played by the owner's SkillCache; the state lasts until it is done
+            // (a cast until its spell phase is over).
             if (m_skill == null || m_skill.isDeleted)
+                base.FinishTransition();
+            else if (m_id == (uint)EntityState.Spell && !m_skill.IsSpellState() && m_skill.currState != null)
                 base.FinishTransition();
             return true;
         }
@@ -123,7 +131,7 @@ namespace PelnoTra
         protected override void OnDisable()
         {
             m_skill = null;
-            if (GetParent() != null)
+            if (m_id != (uint)EntityState.Spell && GetParent() != null)
                 GetParent().SetUserData(null);
         }
     }

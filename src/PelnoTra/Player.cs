@@ -30,6 +30,19 @@ namespace PelnoTra
             get { return (m_mounted && skin != null) ? skin.GetAnimationPlayer(SkinComponentsType.Mount) : null; }
         }
 
+        protected override void SetupStates(EntityFSM fsm)
+        {
+            base.SetupStates(fsm);
+            fsm.AddState(new FlyTo());
+            fsm.AddState(new Dance());
+            fsm.AddState(new MountAsPassenger());
+            fsm.AddState(new UseItem());
+            fsm.AddState(new UseableObj());
+            fsm.AddState(new UseFurniture());
+            fsm.AddState(new UseLifeSkill());
+            fsm.AddState(new DigTreasure());
+        }
+
         // ------------------------------------------------------------------ properties
 
         public int GetProp_Level() { return props.GetBaseProp<int>(RolebaseAttribute.Level); }

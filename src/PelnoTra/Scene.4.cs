@@ -243,7 +243,7 @@ namespace PelnoTra
 				// Runs even when props is null, as long as the local player exists.
 				if ((player != null) && player.IsLocalPlayer())
 				{
-					GameSettingData.SubmitExtendData_Level(player, false);
+					GameSettingData.SubmitExtendData_Level(player as LocalPlayer, false);
 					Goods.BackpackInfoManager.Instance.CheckCanDressEquip(msg.m_level);
 				}
 			}

@@ -748,7 +748,7 @@ namespace PelnoTra
                             MainPanel mainPanle = Common.UIManager.Instance.FindUISceneByType<MainPanel>(false);
                             if (mainPanle != null && mainPanle.activityPanel != null)
                             {
-                                mainPanle.activityPanel.ChangeMapLine((int)msg.m_lineList[i].m_lineID);
+                                mainPanle.activityPanel.ChangeMapLine((uint)msg.m_lineList[i].m_lineID);
                             }
                         }
                     }
@@ -970,7 +970,7 @@ namespace PelnoTra
                 {
                     if (cteamMemberID == myTeamInfo.m_infos[i].m_playerID)
                     {
-                        myTeamInfo.m_infos[i].m_actionPoint = msg.m_value;
+                        myTeamInfo.m_infos[i].m_actionPoint = (uint)msg.m_value;
                     }
                 }
             }

@@ -646,7 +646,7 @@ namespace PelnoTra
                             }
                         }
 
-                        user.UpdateSkillStatus(skillID);
+                        user.UpdateSkillStatus((uint)skillID);
                         // The message is not recycled on this path because the frame cache keeps
                         // it.
                         CacheMessage_PreFrame<Character>(msg.m_userCode, msg);

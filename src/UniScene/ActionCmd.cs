@@ -272,7 +272,8 @@ namespace UniScene
                 case ActionCmdId.MoveStop:
                     return EntityState.MoveStop;
                 default:
-                    return EntityState.Idle;
+                    // No action: no state asked for (the current state goes on).
+                    return EntityState.Invalid;
             }
         }
     }

@@ -1,23 +1,17 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using PelnoTra;
-using Common;
-using UICommon;
-
 namespace UniScene
 {
+    /// <summary>Kinds of actions an entity's controller executes (0: none yet).</summary>
     public enum ActionCmdId
     {
-            MoveTo,
-            Move,
-            MoveNavTo,
-            MoveStop,
-            ChangeDirection,
-            FaceTo,
-            Dash,
-            UnDefine,
-            SimpleMove,
-            NoAction,
+        UnDefine = 0,
+        NoAction,
+        Move,
+        MoveTo,
+        MoveNavTo,
+        MoveStop,
+        ChangeDirection,
+        FaceTo,
+        Dash,
+        SimpleMove,
     }
 }

@@ -192,15 +192,31 @@ namespace UniScene
             return true;
         }
 
-        /// <summary>Creates the entity state machine with the states the entity supports.</summary>
+        /// <summary>
+        /// Creates the entity's machines: the state machine with its states (SetupStates), the
+        /// parallel states (pfsm), and the ground machine that turns the controller's commands
+        /// into state changes.
+        /// </summary>
         protected virtual bool SetupFSM()
         {
             m_fsm = new EntityFSM(this);
-            m_fsm.AddState(new Idle());
+            SetupStates(m_fsm);
             m_fsm.SetDefaultStateId(EntityState._Begin);
             m_pfsm = new PFSM();
             m_pfsm.Init(this as Character);
+            m_phxFsm = new FSM<PhysicsState>(PhysicsState.None);
+            m_phxFsm.AddState(new PhxState_OnGround(this));
+            m_phxFsm.SetDefaultStateId(PhysicsState.OnGround);
+            m_phxFsm.Init(this);
             return m_fsm.Init(this);
+        }
+
+        protected FSM<PhysicsState> m_phxFsm;
+
+        /// <summary>Adds the states of the entity's machine (Idle here).</summary>
+        protected virtual void SetupStates(EntityFSM fsm)
+        {
+            fsm.AddState(new Idle());
         }
 
         protected virtual bool InitializeCustom(EntityInitInfo baseInfo)
@@ -231,6 +247,11 @@ namespace UniScene
                 m_pfsm.Destroy();
                 m_pfsm = null;
             }
+            if (m_phxFsm != null)
+            {
+                m_phxFsm.Destroy();
+                m_phxFsm = null;
+            }
             if (m_skin != null)
             {
                 // Unloading the skin destroys its root, which is the entity's object.
@@ -250,6 +271,8 @@ namespace UniScene
         {
             if (m_controller != null)
                 m_controller.Update(elapsedTime);
+            if (m_phxFsm != null && m_controller != null)
+                m_phxFsm.Update(elapsedTime);
             if (m_fsm != null)
                 m_fsm.Update(elapsedTime);
             if (m_pfsm != null)

@@ -9,6 +9,7 @@ namespace UniScene
 {
     public enum PhysicsState
     {
+            None = -1,
             OnGround,
     }
 }
