@@ -189,3 +189,59 @@ namespace Base
     {
     }
 }
+
+namespace Network.ServerConfig
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Locale.Client
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Robust
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.MainCityGuide
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.SceneBuildings
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.ArtCraft
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.World
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace UI.Task
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -5,6 +5,7 @@ using UniLuax;
 using UniLuax.LuaTasker;
 using UnityEngine;
 using Common;
+using JxGUI;
 
 namespace PelnoTra {
     public partial class Scene : UniScene.BaseScene {
