@@ -183,15 +183,4 @@ namespace TaskSys
             this.AddAction_TaskOver(false);
         }
     }
-
-    /// <summary>The guild loop task counters the task screen shows.</summary>
-    public class sGuildTaskInfo
-    {
-        public int mLoopCount;
-        public int mSingleLoopProcessCount;
-        public int mStartCount;
-        public int mFreeRefrashCount;
-        public int mPayRefrashCount;
-        public int mOneKeyFiveStartCount;
-    }
 }
