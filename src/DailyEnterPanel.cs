@@ -16,7 +16,6 @@ using Database;
 using static Utils;
 using Vip;
 using Team;
-using Character;
 using BehaviorDesign.Runtime.Tasks.Unity.UnityObject;
 using System.Linq;
 using Daily;

@@ -3,7 +3,6 @@ using Common.CommonHelper;
 using Database;
 using Game;
 using PelnoTra;
-using PelnoTra.Character;
 using Locale;
 using Network;
 using Network.Messages;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using PelnoTra;
-using Access = UniScene.AccessObsolete;
 using LayerUtils = UniScene.LayerUtils;
 using ResManager = Res.ResManager;
 using Locale;

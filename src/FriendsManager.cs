@@ -8,8 +8,6 @@ using Network.Messages;
 using Locale;
 using Common;
 using Item;
-using Pet;
-using Pet.Model;
 using Equipment;
 using Equipment.Data;
 // (using Task; removed: a namespace Task would hide the type TaskSys.Task; nothing from it is used)

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Common;
-using Message;
 using GCGame;
 using GCGame.Table;
 using Globals;

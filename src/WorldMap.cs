@@ -13,6 +13,7 @@ using Game;
 using Newbie;
 using Guild;
 using MapElement;
+using PlayerBT = PelnoTra.PlayerBT;
 
 public class WorldMap : UIScene
 {

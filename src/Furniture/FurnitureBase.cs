@@ -1015,7 +1015,7 @@ namespace Furniture
             // sitting, and the click callback runs only for interactive types.
             if (!Singleton<FurnitureDataManager>.Instance.m_houseFurnitureList.Contains(this)) return;
 
-            if (LPersistentData.localPlayer.fsm.GetCurrentState().GetId() != PlayerFSM.State.Home_Sit)
+            if (LPersistentData.localPlayer.fsm.GetCurrentState().GetId() != (uint)EntityState.UseFurniture)
             {
                 LPersistentData.localPlayer.SetTargetPosition(m_skin.Root.position);
             }

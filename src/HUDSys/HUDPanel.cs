@@ -116,8 +116,8 @@ namespace HUDSys
         /// </summary>
         void ModuleLoad()
         {
-            HUDWarehouse.Create();
-            HUDBase.Create();
+            _ = HUDWarehouse.Instance;
+            _ = HUDBase.Instance;
             HUDSchemeManager.Create();
             HUDCombatUIMgr.Create();
         }

@@ -3,27 +3,30 @@ using System.IO;
 using System.Security;
 using Mono.Xml;
 
-/// <summary>Reads and writes SecurityElement xml files.</summary>
-public static class MonoXmlUtils
+namespace Mono.Xml
 {
-    /// <summary>The parsed file, or null when it does not exist.</summary>
-    public static SecurityParser LoadXml(string path)
+    /// <summary>Reads and writes SecurityElement xml files.</summary>
+    public static class MonoXmlUtils
     {
-        if (string.IsNullOrEmpty(path) || !File.Exists(path))
-            return null;
-        SecurityParser parser = new SecurityParser();
-        parser.LoadXml(File.ReadAllText(path));
-        return parser;
-    }
+        /// <summary>The parsed file, or null when it does not exist.</summary>
+        public static SecurityParser LoadXml(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+                return null;
+            SecurityParser parser = new SecurityParser();
+            parser.LoadXml(File.ReadAllText(path));
+            return parser;
+        }
 
-    public static void SaveXml(string path, SecurityElement root)
-    {
-        if (string.IsNullOrEmpty(path) || root == null)
-            return;
-        string dir = Path.GetDirectoryName(path);
-        if (!string.IsNullOrEmpty(dir))
-            Directory.CreateDirectory(dir);
-        File.WriteAllText(path, root.ToString());
+        public static void SaveXml(string path, SecurityElement root)
+        {
+            if (string.IsNullOrEmpty(path) || root == null)
+                return;
+            string dir = Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(dir))
+                Directory.CreateDirectory(dir);
+            File.WriteAllText(path, root.ToString());
+        }
     }
 }
 

@@ -183,6 +183,30 @@ namespace PelnoTra
             return null;
         }
 
+        /// <summary>
+        /// The walking path from this character to target, stopping range metres short of it.
+        /// warningPos becomes the last reachable point when the way is blocked (path is then
+        /// the part up to it). True when the target itself is reached.
+        /// </summary>
+        public bool SearchPath(Vector3 target, float range, ref Vector3 warningPos, out List<Vector2> path)
+        {
+            path = null;
+            if (scene == null || scene.navigator == null)
+                return false;
+            Vector2 from = position2d;
+            Vector2 to = new Vector2(target.x, target.z);
+            if (range > 0f && Vector2.Distance(from, to) > range)
+                to -= (to - from).normalized * range;
+            path = scene.navigator.GetPath(from, to);
+            if (path != null)
+                return true;
+            Vector2 hit;
+            scene.navigator.Raycast2d(from, to, out hit);
+            warningPos = new Vector3(hit.x, target.y, hit.y);
+            path = new List<Vector2> { from, hit };
+            return false;
+        }
+
         public virtual void UpdateSkillStatus(uint skillId)
         {
         }

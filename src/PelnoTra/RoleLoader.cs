@@ -16,6 +16,7 @@ namespace PelnoTra
         public const string MonsterPath = "Prefab/role/monster/";
         public const string NpcPath = "Prefab/npc/";
         public const string ObjectPath = "Prefab/object/";
+        public const string WingPath = "Prefab/role/wing/";
 
         /// <summary>An entity to load, with the path of its model.</summary>
         public class EntityInfo : EntityInitInfo
@@ -30,6 +31,8 @@ namespace PelnoTra
             public static string GetResourcePath(Cfgmonster cfg) { return (cfg == null || cfg.Animation == null || cfg.Animation.Length == 0) ? string.Empty : MonsterPath + "m_" + cfg.Animation[0]; }
             /// <summary>The model of mount model `mountModelId`.</summary>
             public static string GetMountResourcePath(int mountModelId) { return MonsterPath + "m_" + mountModelId; }
+            /// <summary>The wing model of a race: wings are per race under Prefab/role/wing/.</summary>
+            public static string GetWingResourcePath(int wingModelId, int race) { return WingPath + "wing_" + wingModelId + "_" + race; }
 
             public static string GetResourcePath(Cfgnpc cfg) { return cfg == null ? string.Empty : NpcPath + cfg.name; }
             public static string GetResourcePath(Cfgobject cfg) { return cfg == null ? string.Empty : ObjectPath + cfg.id; }

@@ -95,12 +95,6 @@ namespace PelnoTra
         public void OnRecvMessage(MountShapeShift msg) { m_received.Add(msg); }
     }
 
-    /// <summary>One fighter of a turn based battle, in order: its entity code and the server's init data.</summary>
-    public class RoundBattleSequence
-    {
-        public ulong code;
-        public TurnBattleInit initData;
-    }
 
     /// <summary>Fighters of turn based battles.</summary>
     public static class TurnBasedActor
@@ -248,4 +242,11 @@ namespace PelnoTra
             m_sent = true;
         }
     }
+}
+
+/// <summary>One fighter of a turn based battle, in order: its entity code and the server's init data.</summary>
+public class RoundBattleSequence
+{
+    public ulong code;
+    public Network.Messages.TurnBattleInit initData;
 }
