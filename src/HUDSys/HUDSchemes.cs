@@ -42,6 +42,12 @@ namespace HUDSys
     /// <summary>The HUD schemes by name; the last added is the current one.</summary>
     public class HUDSchemeManager : Singleton<HUDSchemeManager>
     {
+        /// <summary>Makes the instance (HUD panel start).</summary>
+        public static void Create()
+        {
+            HUDSchemeManager m = Instance;
+        }
+
         public const string DefaultName = "default";
         readonly Dictionary<string, HUDScheme> m_schemes = new Dictionary<string, HUDScheme>();
         HUDScheme m_current;
@@ -95,25 +101,6 @@ namespace HUDSys
         public void Replace(HUDUnitScheme other)
         {
             if (SetUnitSchemeAction != null) SetUnitSchemeAction(other);
-        }
-    }
-
-    /// <summary>The parts of one HUD (name, hp bar, title...) in display order, and whether its kind is hidden now.</summary>
-    public class HUDObjectScheme
-    {
-        public eHUDDataType HUDDataType;
-        public List<HUDUnitScheme> UnitScheme = new List<HUDUnitScheme>();
-
-        public HUDObjectScheme(eHUDDataType type)
-        {
-            HUDDataType = type;
-        }
-
-        public bool Hide { get { return Singleton<HUDSchemeManager>.Instance.CurrentScheme.IsHide(HUDDataType); } }
-
-        public HUDUnitScheme Find(eHUDUnit unit)
-        {
-            return UnitScheme.Find(s => s.UnityType == unit);
         }
     }
 
@@ -189,24 +176,22 @@ namespace HUDSys
 
 namespace HUDSys.NGUIExtern
 {
-    /// <summary>Stacks the active children of its object upwards (a HUD's parts); Top is the top of the stack.</summary>
-    public class NGUIComposing : MonoBehaviour
+    /// <summary>The parts of one HUD (name, hp bar, title...) in display order, and whether its kind is hidden now.</summary>
+    public class HUDObjectScheme
     {
-        public float spacing = 4f;
-        public float lineHeight = 24f;
-        public Vector3 Top;
+        public eHUDDataType HUDDataType;
+        public List<HUDUnitScheme> UnitScheme = new List<HUDUnitScheme>();
 
-        public void Composing()
+        public HUDObjectScheme(eHUDDataType type)
         {
-            float y = 0;
-            for (int i = 0; i < transform.childCount; ++i)
-            {
-                Transform c = transform.GetChild(i);
-                if (!c.gameObject.activeSelf) continue;
-                c.localPosition = new Vector3(c.localPosition.x, y, c.localPosition.z);
-                y += lineHeight + spacing;
-            }
-            Top = new Vector3(0, y, 0);
+            HUDDataType = type;
+        }
+
+        public bool Hide { get { return Singleton<HUDSchemeManager>.Instance.CurrentScheme.IsHide(HUDDataType); } }
+
+        public HUDUnitScheme Find(eHUDUnit unit)
+        {
+            return UnitScheme.Find(s => s.UnityType == unit);
         }
     }
 }

@@ -43,6 +43,23 @@ namespace PelnoTra
         /// <summary>The body model, or null while it is not loaded.</summary>
         public Transform model { get { return skin != null ? skin.GetSkin(SkinComponentsType.Body) : null; } }
 
+        /// <summary>The states every character has; players add theirs (SetupStates).</summary>
+        protected override void SetupStates(EntityFSM fsm)
+        {
+            base.SetupStates(fsm);
+            fsm.AddState(new Move());
+            fsm.AddState(new PlayerFSM.MoveStop());
+            fsm.AddState(new SimpleMove());
+            fsm.AddState(new Dead());
+            fsm.AddState(new SimpleDead());
+            fsm.AddState(new SimpleBeAttacked());
+            fsm.AddState(new OutControl());
+            fsm.AddState(new Rest());
+            fsm.AddState(new Prepare());
+            fsm.AddState(new UseSkill(EntityState.UseSkill));
+            fsm.AddState(new UseSkill(EntityState.Spell));
+        }
+
         protected override bool InitializeComponent()
         {
             m_buffCache = new BuffCache();
@@ -114,7 +131,6 @@ namespace PelnoTra
             }
             if (fsm != null)
                 fsm.TryTransTo(EntityState.Dead, cmd);
-            Game.Sig.scene.emit_RoleDead(this, info);
         }
 
         /// <summary>The server kills the character at once, without the dying animation.</summary>
@@ -165,6 +181,30 @@ namespace PelnoTra
         public virtual SkillComponent GetSkillCompent()
         {
             return null;
+        }
+
+        /// <summary>
+        /// The walking path from this character to target, stopping range metres short of it.
+        /// warningPos becomes the last reachable point when the way is blocked (path is then
+        /// the part up to it). True when the target itself is reached.
+        /// </summary>
+        public bool SearchPath(Vector3 target, float range, ref Vector3 warningPos, out List<Vector2> path)
+        {
+            path = null;
+            if (scene == null || scene.navigator == null)
+                return false;
+            Vector2 from = position2d;
+            Vector2 to = new Vector2(target.x, target.z);
+            if (range > 0f && Vector2.Distance(from, to) > range)
+                to -= (to - from).normalized * range;
+            path = scene.navigator.GetPath(from, to);
+            if (path != null)
+                return true;
+            Vector2 hit;
+            scene.navigator.Raycast2d(from, to, out hit);
+            warningPos = new Vector3(hit.x, target.y, hit.y);
+            path = new List<Vector2> { from, hit };
+            return false;
         }
 
         public virtual void UpdateSkillStatus(uint skillId)
