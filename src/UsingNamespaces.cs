@@ -16,9 +16,11 @@ namespace AssetPipeline { }
 namespace Binding { }
 namespace BitStream { }
 namespace Boo.ClientMsg { }
+namespace bnet.PacketDef { }
 namespace Booth.Data { }
 namespace COM_BINGDING { }
 namespace Cfm.UI { }
+namespace cambrian { }
 namespace Cfp.UI.Logic { }
 namespace Cherry { }
 namespace ClientCommon.Utilities { }

@@ -31,7 +31,7 @@ namespace Closet.Model
         bool HavedThis(Cfgfashion cfg);
         bool HavedThis(CfgfashionCollection cfg);
         string GetTime(Cfgfashion cfg);
-        bool FashionActivate(Cfgfashion cfg, bool isRedPoint);
+        bool FashionActivate(Cfgfashion cfg, bool isRedPoint = false);
         bool FashionActivate(eFashionType fashionType, bool isRedPoint);
         void SaveStartState();
         Cfgfashion GetStartFashion(eFashionType fashionType);
