@@ -19,6 +19,11 @@ using Game;
 public class CarryStorePanel : UIScene
 {
     /// <summary>
+    /// Tells the owner screen (the role's bag) when this panel closes (false); cleared then.
+    /// </summary>
+    public event Action<bool> OnOpen_Closed;
+
+    /// <summary>
     /// Reuses an existing instance by reactivating it, so its subscriptions and list rows persist
     /// between openings.
     /// </summary>
@@ -130,6 +135,12 @@ public class CarryStorePanel : UIScene
 
         TimerUtil.RemoveTimeOut(m_timerIndex_1);
         TimerUtil.RemoveTimeOut(m_timerIndex_2);
+
+        if (OnOpen_Closed != null)
+        {
+            OnOpen_Closed(false);
+        }
+        OnOpen_Closed = null;
     }
 
     void InitEvent()

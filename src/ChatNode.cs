@@ -13,6 +13,12 @@ using UI;
 /// </summary>
 public class ChatNode
 {
+    /// <summary>Node type values of m_type, as ints, for comparisons (TNodeType).</summary>
+    public static class Type
+    {
+        public const int TEXT = (int)TNodeType.Text;
+    }
+
     protected int m_reference = 0;
     public int m_type = 0;
 

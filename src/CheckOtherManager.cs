@@ -22,7 +22,9 @@ public enum CheckOtherType
     Pet ,
     Identity ,
     RoleAttribute ,
-    Marriage
+    Marriage,
+    // The role's basic look info (equipment and runes), asked by the "check info" options.
+    Role = EquipOrRune,
 }
 public class CheckOtherManager : Singleton<CheckOtherManager>
 {

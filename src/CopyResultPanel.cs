@@ -941,7 +941,7 @@ public class CopyResultPanel : UIScene
         Cfgmapsetting config_map =  Cfgmapsetting.Get ( (int)result.m_copyMapID);
         if (config_map != null)
         { 
-            if(config_map.subtype==MapSubType.Elements)
+            if(config_map.subtype==(int)MapSubType.Elements)
             {
                 m_Score1.gameObject.SetActive(true);
                 m_scorePic.gameObject.SetActive(false);

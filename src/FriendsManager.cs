@@ -50,6 +50,15 @@ public class FriendsManager : Singleton<FriendsManager>
 	public delegate void IDCardInfoChanged(BaseMessage msg);
 	public const string StrFlag = "_UploadPhoto_";
 
+	/// <summary>List types of RequestAllListByType: formal friends, temporary, blacklist, applicants.</summary>
+	public enum FriendsTabelType
+	{
+		Friends_List = 0,
+		Temp_List = 1,
+		Black_List = 2,
+		Apply_List = 3,
+	}
+
 	protected Dictionary<ulong, FriendInfoBaseWithSort> m_nearbyDict;
 	public Delegate_AddSomeone m_onAddSomeone = null;
 	public Delegate_DelSomeone m_onDelSomeone = null;
@@ -2549,7 +2558,7 @@ public class FriendsManager : Singleton<FriendsManager>
 		
 		PelnoTra.LocalPlayer player = PelnoTra.LPersistentData.localPlayer;
 
-		Texture2D _headTex = Friends.RoleHeadPicManager.Instance.GetRoleHeadPic (PelnoTra.LPersistentData.lpRoleId, isDown: true);
+		Texture2D _headTex = Friends.RoleHeadPicManager.Instance.GetRoleHeadPic (PelnoTra.LPersistentData.lpRoleId, needReq: true);
 		if (_headTex == null) {
 			UISprite item = UISpriteEx.CreateTemUISprite ();
 			Texture2D tex = new Texture2D (100, 100);
@@ -2562,7 +2571,7 @@ public class FriendsManager : Singleton<FriendsManager>
 			UnityEngine.Object.Destroy(item.gameObject);
 		}
 		Debug.LogError ("自己GetSelfLocation" + AMapPlugin.Interface.GetSelfLocation ());
-		AMapPlugin.Interface.CreateMarker(player.code,player.GetProp_Name(), true, true, player.GetProp_Sex() == Sex.Male, player.GetProp_Level(), 0, AMapPlugin.Interface.GetSelfLocation(), _headTex);
+		AMapPlugin.Interface.CreateMarker(player.code,player.GetProp_Name(), true, true, player.GetProp_Sex() == (int)Sex.Male, player.GetProp_Level(), 0, AMapPlugin.Interface.GetSelfLocation(), _headTex);
 	}
 
 	public void ClearLBS()

@@ -41,6 +41,9 @@ public enum ActionType
 
     WeekActivityTime = 33,      //每周开服活动判定时效
     UpdateWelfareTag = 34,      //活动开启动态调整福利红点
+    UpdateGuildWish = 35,       // daily 04:00 reset of the guild wish data (GuildDonatePanel)
+    CheckIn = 36,               // daily 4:00 reset of the welfare check-in state
+    Recharge = 37,              // daily 4:00 reset of the daily recharge counters
 }
 
 public static class GameTime

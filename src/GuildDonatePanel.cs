@@ -5,7 +5,6 @@ using Database;
 using UnityEngine;
 using Common;
 using Goods;
-using GameTime;
 using Locale;
 using Object = UnityEngine.Object;
 using Friends;
@@ -43,7 +42,7 @@ public class GuildDonatePanel : UIScene
         RoleHeadPicManager.Instance.onPicDownload += OnPicDownloadHandler;
         // Registers a 04:00:00 daily reset of wish data. OnPreDestroy removes it with the same
         // key, so the two must stay matched.
-        GameTime.GameTime.AddFunc(ActionType.UpdateGuildWish, () =>{UpdateWish();}, "04:00:00");
+        GameTime.AddFunc(ActionType.UpdateGuildWish, () =>{UpdateWish();}, "04:00:00");
         UpdateUI();
     }
 
@@ -66,7 +65,7 @@ public class GuildDonatePanel : UIScene
         {
             RoleHeadPicManager.Instance.onPicDownload -= OnPicDownloadHandler;
         }       
-        GameTime.GameTime.RemoveFunc(ActionType.UpdateGuildWish, "04:00:00");
+        GameTime.RemoveFunc(ActionType.UpdateGuildWish, "04:00:00");
         var mem = UIManager.Instance.FindUISceneByType<Guild.MyGuildMemberPanel>(false);
         if (mem)
         {
@@ -124,7 +123,7 @@ public class GuildDonatePanel : UIScene
                 iconName = cfg.Icon.ToString();
             }
             ItemInfo tInfo = new ItemInfo();
-            tInfo.m_id = data.m_itemID;
+            tInfo.m_id = (uint)data.m_itemID;
             GameObject item = tmpTf.Find("item").gameObject;
             UICustomDataHolder.Get(item).data = tInfo;
             UIEventListener.Get(item).onClick = ClickItem;
@@ -236,7 +235,7 @@ public class GuildDonatePanel : UIScene
             iconName = cfg.Icon.ToString();
         }
         ItemInfo tInfo = new ItemInfo();
-        tInfo.m_id = mgr.myLoopTask_Get.m_itemID;
+        tInfo.m_id = (uint)mgr.myLoopTask_Get.m_itemID;
         GameObject item = tmpTf.Find("item").gameObject;
         Common.UICustomDataHolder.Get(item).data = tInfo;
         UIEventListener.Get(item).onClick = ClickItem;

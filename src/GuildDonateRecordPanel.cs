@@ -130,7 +130,7 @@ public class GuildDonateRecordPanel : UIScene
 			}
 
 			Goods.ItemInfo itemData = new Goods.ItemInfo();
-			itemData.m_id = info.m_history.m_itemID;
+			itemData.m_id = (uint)info.m_history.m_itemID;
 			
 			GameObject itemBtn = item.Find("item").gameObject;
 			UICustomDataHolder.Get(itemBtn).data = itemData;

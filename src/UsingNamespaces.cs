@@ -80,3 +80,4 @@ namespace LC.Async { }
 namespace Lib.Core { }
 namespace Liveness { }
 namespace Logic.CombatEntity { }
+namespace myt { }

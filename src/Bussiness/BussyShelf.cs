@@ -176,7 +176,7 @@ namespace Bussiness
 
             m_total = m_shelfNode.Find("Total/Value").GetComponent<UILabel>();
 
-            m_maxNum = info.m_count;
+            m_maxNum = (int)info.m_count;
             m_num.text = "X" + m_maxNum;
             UIEventListener.Get(m_icon.gameObject).onClick = null;
             UIEventListener.Get(m_icon.gameObject).onClick += delegate(GameObject go)
@@ -199,10 +199,10 @@ namespace Bussiness
                 m_numNode.gameObject.SetActive(false);
                 // A single item (or count 0/1) hides the quantity controls and sells the whole
                 // count.
-                m_curSellNum = info.m_count;
+                m_curSellNum = (int)info.m_count;
             }
 
-            SetInfo(info.m_id);
+            SetInfo((int)info.m_id);
         }
 
         void SetInfo(int id)

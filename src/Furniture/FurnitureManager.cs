@@ -120,7 +120,7 @@ namespace Furniture
 			m_dataManager.FurnitureOnClick -= SceneFurnitureOnClick;
 			if (m_isBuilding)
 			{
-				m_dataManager.ReqChangeBuildingState(building: false);
+				m_dataManager.ReqChangeBuildingState(false);
 			}
 			ClearFakeWall();
 		}
