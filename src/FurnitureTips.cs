@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Common;
 using Database;
+using UICommon;
 
 /// <summary>
 /// The tips of a furniture piece the player lacks: its name and description, up to three
