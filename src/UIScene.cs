@@ -8,7 +8,7 @@ using UnityEngine;
 /// OnUIResLoaded. Update forwards to OnUpdate once the view is loaded. CloseScene calls
 /// OnPreDestroy, unloads the textures listed in m_dynaUsedTextures and destroys the holder.
 /// </summary>
-public class UIScene : MonoBehaviour
+public partial class UIScene : MonoBehaviour
 {
     /// <summary>
     /// Bundles of the shared atlases/fonts and of the UI skins, loaded at login when UI assets come
