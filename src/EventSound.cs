@@ -8,7 +8,7 @@ using Common;
 /// <summary>
 /// 通过playevent调用
 /// </summary>
-public static class EventSound {
+public static partial class EventSound {
     /// <summary>
     /// These values are IDs into CfgEventSoundCfg, so they must stay in step with the table. The
     /// entries from 43 onward are numbered implicitly, so inserting a value shifts every ID after
@@ -88,6 +88,9 @@ public static class EventSound {
         LoginAssSound7,
 
         ui_message,
+
+        // First of the countdown numbers (five to one), for playing Countdown_5 - n + 1.
+        Countdown_5 = Five,
     }
 
     // 注意跟 CfgUiSoundCfg 的type一致
