@@ -118,7 +118,7 @@ public class ChatPanel : UIScene
     public override void OnUpdate()
     {
         base.OnUpdate();
-        float dTime = Time.deltaTime;
+        float dTime = UnityEngine.Time.deltaTime;
         m_chatCD = m_chatCD + dTime;
         m_upMsgTime -= dTime;
 
@@ -1412,9 +1412,9 @@ public class ChatPanel : UIScene
     /// </summary>
     private void InputMoreThanValidChar(int max)
     {
-        if (Time.time - m_lastMaxWorldTipsTime > 3f)
+        if (UnityEngine.Time.time - m_lastMaxWorldTipsTime > 3f)
         {
-            m_lastMaxWorldTipsTime = Time.time;
+            m_lastMaxWorldTipsTime = UnityEngine.Time.time;
             string temp = Singleton<TextManager>.Instance.GetText(TextDef.B_11);
             temp = string.Format(temp, max);
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);

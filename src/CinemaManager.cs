@@ -508,7 +508,7 @@ public class CinemaManager : Singleton<CinemaManager>
                                 SoundSystem.masterVolumeScale = 0;
                                 // Current limit is saved before being set to 0, so the finish
                                 // handler can restore it.
-                                mCountOfRemotePlayer = GameSettingData.Instance.GetPlayerShowMaximum();
+                                mCountOfRemotePlayer = (uint)GameSettingData.Instance.GetPlayerShowMaximum();
                                 GameSettingData.Instance.SetPlayerShowMaximum(0);
 
                                 if (null != cutscene)

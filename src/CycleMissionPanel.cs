@@ -625,7 +625,7 @@ public class CycleMissionPanel : UIScene
 
         // Travel goes ahead when the player is in an instance map, or when the task is a real-time
         // fight or game-level task.
-        bool bIsLocalMap = (Cfgmapsetting.Get(WorldState.activeScene.mapId).type != MapType.EctypeMap);
+        bool bIsLocalMap = (Cfgmapsetting.Get(WorldState.activeScene.mapId).type != (int)MapType.EctypeMap);
     
         bool bIsRealTimeFight = (task.TaskSubType == TaskSys.eTaskSubType.RealTimeFight ||
             task.TaskSubType == TaskSys.eTaskSubType.GameLevel);

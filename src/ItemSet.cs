@@ -223,7 +223,7 @@ public class ItemSet
     /// <param name="item">物品配置</param>
     /// <param name="num">数量</param>
     /// <returns></returns>
-    public static GameObject SetItem(GameObject parent, Cfgitem item, uint num, bool isBind, bool isNew = false,
+    public static GameObject SetItem(GameObject parent, Cfgitem item, uint num, bool isBind = false, bool isNew = false,
                                         bool useDefaultPic = false, bool canUse = false)
     {
         if (item != null)
