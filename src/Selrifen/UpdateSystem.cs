@@ -56,6 +56,23 @@ namespace Selrifen.Code.Logic
         }
 
         /// <summary>
+        /// Calls onExist when the map's scene can be loaded; otherwise the missing bundle is only
+        /// logged, since there is no update server to fetch it from.
+        /// </summary>
+        public void CheckSceneResExist(int mapId, string scenePath, Action onExist)
+        {
+            if (CheckSceneResExist(mapId, scenePath))
+            {
+                if (onExist != null)
+                {
+                    onExist();
+                }
+                return;
+            }
+            ULogFile.sharedInstance.LogWarningEx("UpdateLog", "Scene of map {0} not installed and no update server: {1}", mapId, scenePath);
+        }
+
+        /// <summary>
         /// Prepares the next map's resources; nothing is missing that could be fetched.
         /// </summary>
         public void DownloadNextSceneRes(int mapId)

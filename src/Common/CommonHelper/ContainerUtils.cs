@@ -7,12 +7,12 @@ namespace Common.CommonHelper
     /// Container helpers: add-or-replace into a dictionary, dictionaries whose ForEach may change
     /// them, and a lazily loaded cached value.
     /// </summary>
-    public class ContainerUtils
+    public static class ContainerUtils
     {
         /// <summary>
-        /// Sets dict[key] = value, adding the key when missing.
+        /// Sets dict[key] = value, adding the key when missing (also an extension method).
         /// </summary>
-        public static void DictionaryAdd<TKey, TValue>(Dictionary<TKey, TValue> dict, TKey key, TValue value)
+        public static void DictionaryAdd<TKey, TValue>(this Dictionary<TKey, TValue> dict, TKey key, TValue value)
         {
             if (dict == null)
             {
