@@ -407,7 +407,7 @@ public class OtherHeadPanel : UIScene {
         }
         else if (character is Collection)
         {
-            Collection Coll = character as Collection;
+            Collection Coll = (object)character as Collection;
             name = Database.Cfgobject.Get(Coll.id).name;
             level = character.props.GetBaseProp<int>(RolebaseAttribute.Level);
             curRole = TargetDefine.Atcion;

@@ -751,7 +751,7 @@ namespace PelnoTra
             }
         }
 
-        public override ulong GetForce(bool isAll)
+        public override ulong GetForce(bool isAll = false)
         {
             ulong val = props.GetBaseProp<ulong>(RolebaseAttribute.PriProp_PlayerForce);
             if (inAwaken)

@@ -1,18 +1,14 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using UniScene;
-using Common;
-using UICommon;
-using Database;
-using Network.Messages;
-
 namespace PelnoTra
 {
-    public enum PlayerState
+    /// <summary>
+    /// Parallel (pfsm) player state ids: the avatar (transformed) state is the server's
+    /// metamorphosis status; Cast (casting, cannot move) and Fix (rooted while transforming)
+    /// are client states numbered from 200, clear of the server status ids.
+    /// </summary>
+    public static class PlayerState
     {
-            StateOfAvata = 200,
-            Cast,
-            Fix,
+        public const uint StateOfAvata = Cmd.TStatus.TSTATUS_ROLE_JOINMETAMORPHOSIS;
+        public const uint Cast = 200;
+        public const uint Fix = 201;
     }
 }
