@@ -24,6 +24,9 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         "CountDownPanelLogic", "KingWarWorldPanelLogic", "RedEnvelopeManager", "Welfare.WelfareManager",
         "ThirtyDaysLandingManager", "InlayGemManager", "CinemaManager", "PetRoundBattleResultLogic",
         "FloatingStoneManager",
+        "Goods.BackpackInfoManager", "Daily.DailyManager", "Guild.GuildManager", "DailyActiveManager",
+        "ArenaPanelManager", "CrossServerArenaManager", "DarkLandLogic", "BattleRoyaleManager",
+        "EquipResolveManager", "LuckyWheelManager", "CharacterAttributePLogic",
     };
 
     private List<Type> m_types;
