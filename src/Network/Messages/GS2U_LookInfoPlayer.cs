@@ -9,9 +9,33 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_LookInfoPlayer;
 
+        public uint m_career;
+
         public ulong m_code;
 
+        public float m_dir;
+
+        public int m_head;
+
+        public uint m_id;
+
+        public int m_level;
+
+        public string m_name = string.Empty;
+
+        public int m_race;
+
+        public ulong m_roleID;
+
         public string m_servername = string.Empty;
+
+        public int m_sex;
+
+        public float m_speed;
+
+        public float m_x;
+
+        public float m_y;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +52,40 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt32(writer, m_career);
             MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Single(writer, m_dir);
+            MessageSerializer.Write_Int32(writer, m_head);
+            MessageSerializer.Write_UInt32(writer, m_id);
+            MessageSerializer.Write_Int32(writer, m_level);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_Int32(writer, m_race);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             MessageSerializer.Write_String(writer, m_servername);
+            MessageSerializer.Write_Int32(writer, m_sex);
+            MessageSerializer.Write_Single(writer, m_speed);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_career = MessageSerializer.Read_UInt32(reader);
             m_code = MessageSerializer.Read_UInt64(reader);
+            m_dir = MessageSerializer.Read_Single(reader);
+            m_head = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt32(reader);
+            m_level = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_race = MessageSerializer.Read_Int32(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             m_servername = MessageSerializer.Read_String(reader);
+            m_sex = MessageSerializer.Read_Int32(reader);
+            m_speed = MessageSerializer.Read_Single(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_PlayerBaseInfo;
 
-        public int m_baseInfo;
+        public PlayerBaseInfo m_baseInfo;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_baseInfo);
+            MessageSerializer.Write_PlayerBaseInfo(writer, m_baseInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_baseInfo = MessageSerializer.Read_Int32(reader);
+            m_baseInfo = MessageSerializer.Read_PlayerBaseInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

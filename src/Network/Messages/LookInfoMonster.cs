@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public ulong m_code;
 
+        public float m_dir;
+
         public int m_id;
 
         public string m_name = string.Empty;
@@ -25,6 +27,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Single(writer, m_dir);
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_type);
@@ -38,6 +41,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_UInt64(reader);
+            m_dir = MessageSerializer.Read_Single(reader);
             m_id = MessageSerializer.Read_Int32(reader);
             m_name = MessageSerializer.Read_String(reader);
             m_type = MessageSerializer.Read_Int32(reader);

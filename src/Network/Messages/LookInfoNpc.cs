@@ -9,16 +9,25 @@ namespace Network.Messages
     {
         public ulong m_code;
 
+        public float m_dir;
+
         public int m_id;
 
         public string m_name = string.Empty;
+
+        public float m_x;
+
+        public float m_y;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt64(writer, m_code);
+            MessageSerializer.Write_Single(writer, m_dir);
             MessageSerializer.Write_Int32(writer, m_id);
             MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_Single(writer, m_x);
+            MessageSerializer.Write_Single(writer, m_y);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -26,8 +35,11 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_UInt64(reader);
+            m_dir = MessageSerializer.Read_Single(reader);
             m_id = MessageSerializer.Read_Int32(reader);
             m_name = MessageSerializer.Read_String(reader);
+            m_x = MessageSerializer.Read_Single(reader);
+            m_y = MessageSerializer.Read_Single(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -482,6 +482,10 @@ namespace Network.Messages
         public static void Write_Plant(BinaryWriter writer, Plant value) { Write_Struct(writer, value); }
         public static List<Plant> ReadList_Plant(BinaryReader reader) { return ReadList_Struct<Plant>(reader); }
         public static void WriteList_Plant(BinaryWriter writer, List<Plant> list) { WriteList_Struct(writer, list); }
+        public static PlayerBaseInfo Read_PlayerBaseInfo(BinaryReader reader) { return Read_Struct<PlayerBaseInfo>(reader); }
+        public static void Write_PlayerBaseInfo(BinaryWriter writer, PlayerBaseInfo value) { Write_Struct(writer, value); }
+        public static List<PlayerBaseInfo> ReadList_PlayerBaseInfo(BinaryReader reader) { return ReadList_Struct<PlayerBaseInfo>(reader); }
+        public static void WriteList_PlayerBaseInfo(BinaryWriter writer, List<PlayerBaseInfo> list) { WriteList_Struct(writer, list); }
         public static PlayerDailyCount Read_PlayerDailyCount(BinaryReader reader) { return Read_Struct<PlayerDailyCount>(reader); }
         public static void Write_PlayerDailyCount(BinaryWriter writer, PlayerDailyCount value) { Write_Struct(writer, value); }
         public static List<PlayerDailyCount> ReadList_PlayerDailyCount(BinaryReader reader) { return ReadList_Struct<PlayerDailyCount>(reader); }

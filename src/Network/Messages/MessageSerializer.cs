@@ -297,11 +297,12 @@ namespace Network.Messages
                 }
                 return array;
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            Type listElement = ListElementType(type);
+            if (listElement != null)
             {
-                Type elementType = type.GetGenericArguments()[0];
+                Type elementType = listElement;
                 ushort count = reader.ReadUInt16();
-                IList list = (IList)Activator.CreateInstance(type, (int)count);
+                IList list = (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < count; i++)
                 {
                     list.Add(Read_Value(reader, elementType));
@@ -309,6 +310,21 @@ namespace Network.Messages
                 return list;
             }
             throw new NotSupportedException("no wire encoding for " + type.FullName);
+        }
+
+        /// <summary>
+        /// The element type of List&lt;T&gt; or of a class derived from it; null for other types.
+        /// </summary>
+        private static Type ListElementType(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            {
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    return t.GetGenericArguments()[0];
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -343,9 +359,9 @@ namespace Network.Messages
                 item.Serialize(writer);
                 return;
             }
-            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            if (type.IsArray || ListElementType(type) != null)
             {
-                Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                Type elementType = type.IsArray ? type.GetElementType() : ListElementType(type);
                 IList list = (IList)value;
                 int count = list == null ? 0 : list.Count;
                 if (count > ushort.MaxValue)
