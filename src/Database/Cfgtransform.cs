@@ -261,5 +261,11 @@ namespace Database
 					if (all[i] != null && all[i].career == career && all[i].CardID == cardId && all[i].Level == level) return all[i];
 			return null;
 		}
+
+		/// <summary>The card's level, as TransformManager names it (the Level column).</summary>
+		public int level
+		{
+			get { return Level; }
+		}
 	}
 }
