@@ -4,33 +4,29 @@ using UnityEngine;
 namespace Common.CommonHelper
 {
     /// <summary>
-    /// An alarm clock over a duration in seconds. SetAlarm (re)starts it and calls onStart;
-    /// TimesUp advances it by a frame's time and calls onEnd once when the duration is reached;
-    /// OverTime and Interval read the time since SetAlarm from the game clock (the real-time
-    /// clock with useRealTime).
+    /// An alarm clock over a duration in seconds, running from its creation. SetAlarm restarts it
+    /// and calls onStart. TimesUp advances it by a frame's time: when the duration is reached it
+    /// calls onEnd and returns true, then stops if the clock is once, or starts the next round.
+    /// OverTime and Interval read the game time since the last start.
     /// </summary>
     public class Clocks
     {
         private readonly float m_duration;
-        private readonly bool m_useRealTime;
+        private readonly bool m_once;
         private readonly Action m_onStart;
         private readonly Action m_onEnd;
         private float m_startTime;
         private float m_ticked;
-        private bool m_set;
         private bool m_running;
 
-        public Clocks(float duration, bool useRealTime = false, Action onStart = null, Action onEnd = null)
+        public Clocks(float duration, bool once = false, Action onStart = null, Action onEnd = null)
         {
             m_duration = duration;
-            m_useRealTime = useRealTime;
+            m_once = once;
             m_onStart = onStart;
             m_onEnd = onEnd;
-        }
-
-        private float Now
-        {
-            get { return m_useRealTime ? Time.realtimeSinceStartup : Time.time; }
+            m_startTime = Time.time;
+            m_running = true;
         }
 
         public float duration
@@ -39,7 +35,7 @@ namespace Common.CommonHelper
         }
 
         /// <summary>
-        /// True between SetAlarm and the end of the duration reached through TimesUp.
+        /// False once a once-clock has rung, or after StopAlarm.
         /// </summary>
         public bool isRunning
         {
@@ -48,9 +44,8 @@ namespace Common.CommonHelper
 
         public void SetAlarm()
         {
-            m_set = true;
             m_running = true;
-            m_startTime = Now;
+            m_startTime = Time.time;
             m_ticked = 0f;
             if (m_onStart != null)
             {
@@ -67,39 +62,50 @@ namespace Common.CommonHelper
         }
 
         /// <summary>
-        /// Adds deltaTime; when the duration is reached the clock stops and onEnd runs.
+        /// Adds deltaTime. Returns true on the call that reaches the end of a round (after onEnd
+        /// has run).
         /// </summary>
-        public void TimesUp(float deltaTime)
+        public bool TimesUp(float deltaTime)
         {
             if (!m_running)
             {
-                return;
+                return false;
             }
             m_ticked += deltaTime;
-            if (m_ticked >= m_duration)
+            if (m_ticked < m_duration)
+            {
+                return false;
+            }
+            if (m_once)
             {
                 m_running = false;
-                if (m_onEnd != null)
-                {
-                    m_onEnd();
-                }
             }
+            else
+            {
+                m_ticked = m_duration > 0f ? m_ticked - m_duration : 0f;
+                m_startTime = Time.time;
+            }
+            if (m_onEnd != null)
+            {
+                m_onEnd();
+            }
+            return true;
         }
 
         /// <summary>
-        /// Seconds since SetAlarm.
+        /// Seconds since the clock was started (SetAlarm or creation).
         /// </summary>
         public float Interval
         {
-            get { return m_set ? Mathf.Max(Now - m_startTime, m_ticked) : 0f; }
+            get { return Mathf.Max(Time.time - m_startTime, m_ticked); }
         }
 
         /// <summary>
-        /// True when the duration has passed since SetAlarm, or the alarm was never set.
+        /// True when the duration has passed since the clock was started.
         /// </summary>
         public bool OverTime()
         {
-            return !m_set || Interval >= m_duration;
+            return Interval >= m_duration;
         }
     }
 }
