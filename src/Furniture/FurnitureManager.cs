@@ -417,7 +417,7 @@ namespace Furniture
 			{
 				return;
 			}
-			Singleton<VFXManager>.Instance.LoadVFX<VFXffect>("other/vfx_26_144", autoUnload: true, delegate(VFXffect vfx, object[] go)
+			Singleton<VFXManager>.Instance.LoadVFX<VFXffect>("other/vfx_26_144", needAddRootPath: true, delegate(VFXffect vfx, object[] go)
 			{
 				if (vfx != null)
 				{

@@ -171,7 +171,7 @@ namespace PelnoTra.PlayerBT
         public void Write_AutoAttack() { autoAttack = true; }
         public void Erase_AutoAttack() { autoAttack = false; EraseCombat(); }
         public void Write_CopyPathFinding(bool value) { copyPathFinding = value; }
-        public void Write_CopyMapAutoMove(bool value) { copyMapAutoMove = value; }
+        public void Write_CopyMapAutoMove(bool value = true) { copyMapAutoMove = value; }
         public void Write_BreakSkillFlag(bool value) { breakSkillFlag = value; }
         public void Write_PrevSkillMovedFlag(bool value = true) { prevSkillMovedFlag = value; }
         public void Write_RadiusDistance(float r) { radiusDistance = r; }
@@ -181,6 +181,15 @@ namespace PelnoTra.PlayerBT
         {
             attackTarget = target;
             attackTargetLocked = locked;
+        }
+
+        /// <summary>Targets the character with this entity code in the active scene (locked by the player's choice).</summary>
+        public void Write_AttackTarget(ulong code, bool locked = true)
+        {
+            Scene scene = WorldState.activeScene;
+            Character target = scene == null ? null : scene.entities.FindByID(code) as Character;
+            if (target != null)
+                Write_AttackTarget(target, locked);
         }
 
         public void Erase_AttackTarget()

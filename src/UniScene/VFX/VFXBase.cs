@@ -83,13 +83,17 @@ public class VFXBase : MonoBehaviour
         transform.LookAt(pos);
     }
 
-    /// <summary>Starts the effect; `loop` keeps it playing until Finish.</summary>
-    public virtual void Play(bool loop = false, bool restart = true)
+    /// <summary>
+    /// Starts the effect; `loop` keeps it playing until Finish, `restart` rewinds one already
+    /// playing, `activate` shows its game object (false plays it hidden, as its owner shows it).
+    /// </summary>
+    public virtual void Play(bool loop = false, bool restart = true, bool activate = true)
     {
         m_loop = loop;
         if (restart || m_state != VFXState.Playing)
             m_time = 0f;
-        gameObject.SetActive(true);
+        if (activate)
+            gameObject.SetActive(true);
         SetState(VFXState.Playing);
     }
 
