@@ -107,7 +107,7 @@ public class ShowEffectUIController
                 EventSound.play(EventSound.TEvent.MissionFinish);
                 break;
             case ShowType.LevelUp:
-                UniScene.VFX.VFXHelper.PlayEntitySlotVFX(tmpType.character, "other/vfx_26_5", SlotTool.Slot.ROOT, out iID, isBorned: true);                
+                UniScene.VFX.VFXHelper.PlayEntitySlotVFX(tmpType.character, "other/vfx_26_5", SlotTool.Slot.ROOT, out iID, bind: true);                
                 m_lstEffectIds.Add(iID);
                 break;
             case ShowType.ChapterCompleted:

@@ -486,7 +486,7 @@ namespace MapElement
         /// Unlike LoadSceneMsg, the last path segment is used as the file name as is, with no
         /// extension stripping or suffix added, and names are always read.
         /// </summary>
-        public static MapBody LoadSceneMsg_ForWorldMap(string sceneName, string gameObjectName)
+        public static MapBody LoadSceneMsg_ForWorldMap(string sceneName, string gameObjectName = null)
         {
             var sceneNameSegments = sceneName.Split(new char[] { '/' });
             if (sceneNameSegments.Length == 0)
