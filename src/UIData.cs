@@ -15,6 +15,21 @@ public class UIData
     }
 
     public static NumShowType curNumShowType = NumShowType.Thousand;
+
+    /// <summary>How GetAttributrInfo prints a value: the numbers are its case labels.</summary>
+    public enum AttriType
+    {
+        Integer = 0,
+        TwoDecimals = 1,
+        Percent = 2,
+        PercentOneDecimal = 3,
+    }
+
+    public static string GetAttributrInfo(AttriType type, float value, bool calcType = false)
+    {
+        return GetAttributrInfo((int)type, value, calcType);
+    }
+
     /// <param name="i">0整数1第一位小数2百分比3特殊类型 </param>
     public static string GetAttributrInfo(int i, float value, bool calcType = false)
     {
