@@ -437,7 +437,7 @@ public partial class CreatePlayerPanel : UIScene
                     AddPlusModel(skin,i);
 	                // Position and rotation are picked by sex, the same way as showRace.
 	                skin.SetPTR(desc.showModelPos[sex], desc.showModelRotation[sex], 1);
-	                skin.SetModelParent(m_playerListTrans.gameObject, m_playerListTrans.gameObject, Vector3.zero);
+	                skin.SetModelParent(m_playerListTrans.gameObject, m_playerListTrans.gameObject, Vector3.zero, 1);
 	            }
 
 	            m_allModels[i] = skin;

@@ -303,7 +303,7 @@ public class RoleIDCard : MonoBehaviour
             // it counts as month 0 and shows a prompt instead.
             if (month == 0)
             {
-                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.friend_9), low: true);
+                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.friend_9), setPriority: MsgPriority.Low);
                 return;
             }
             CardSelectPanel.Open(CardSelectPanel.CardSelectPanelTyp.Two, CardSelectPanel.InfoType.BirthDay);
@@ -346,7 +346,7 @@ public class RoleIDCard : MonoBehaviour
             return;
         if (!value)
         {
-            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, Singleton<Locale.TextManager>.Instance.GetText(Locale.TextDef.unauthorized_camera), low:true);
+            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, Singleton<Locale.TextManager>.Instance.GetText(Locale.TextDef.unauthorized_camera), setPriority: MsgPriority.Low);
             return;
         }
         // The report time is read again here because the cached value from Update can be up to a
@@ -354,7 +354,7 @@ public class RoleIDCard : MonoBehaviour
         reportSTime = LPersistentData.props.GetBaseProp<long>(RolebaseAttribute.PriProp_Report_Time);
         if (reportSTime > (long)GameTime.GetCurServeTime)
         {
-            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.head_Report_2), low: true);
+            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.head_Report_2), setPriority: MsgPriority.Low);
             return;
         }
 
@@ -386,7 +386,7 @@ public class RoleIDCard : MonoBehaviour
                 {
                     PlatformHelper.DevicesOperator.ShowPhotoChooseDialog(256, 256, 0, 75, false);
                 }, ref btn2, Locale.TextManager.GetText_S(Locale.TextDef.D_4), null);
-                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, Locale.TextManager.GetText_S(Locale.TextDef.PersonalityPanel_Tips1), btn1, btn2, low: true);
+                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, Locale.TextManager.GetText_S(Locale.TextDef.PersonalityPanel_Tips1), btn1, btn2, setPriority: MsgPriority.Low);
 
 
             }

@@ -24,9 +24,12 @@ public partial class UIScene : MonoBehaviour
     public GameObject _rootGameObject;
 
     /// <summary>
-    /// Textures loaded at run time for this screen; they are unloaded when it closes.
+    /// Textures loaded at run time for this screen; they are unloaded when it closes. Screens
+    /// read them back as Texture2D; other kinds given to AddDynaUsedTextures go to
+    /// m_otherDynaUsedTextures.
     /// </summary>
-    protected List<Texture> m_dynaUsedTextures = new List<Texture>();
+    protected List<Texture2D> m_dynaUsedTextures = new List<Texture2D>();
+    private List<Texture> m_otherDynaUsedTextures = new List<Texture>();
 
     private string m_resPath;
     private bool m_hasLoaded;
@@ -154,6 +157,14 @@ public partial class UIScene : MonoBehaviour
             }
         }
         m_dynaUsedTextures.Clear();
+        for (int i = 0; i < m_otherDynaUsedTextures.Count; i++)
+        {
+            if (m_otherDynaUsedTextures[i] != null)
+            {
+                TextureLoader.UnloadTexture(m_otherDynaUsedTextures[i]);
+            }
+        }
+        m_otherDynaUsedTextures.Clear();
     }
 
     void Start()

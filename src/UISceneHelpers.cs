@@ -13,9 +13,17 @@ public partial class UIScene
     /// </summary>
     public void AddDynaUsedTextures(Texture texture)
     {
-        if (texture != null && !m_dynaUsedTextures.Contains(texture))
+        Texture2D texture2D = texture as Texture2D;
+        if (texture2D != null)
         {
-            m_dynaUsedTextures.Add(texture);
+            if (!m_dynaUsedTextures.Contains(texture2D))
+            {
+                m_dynaUsedTextures.Add(texture2D);
+            }
+        }
+        else if (texture != null && !m_otherDynaUsedTextures.Contains(texture))
+        {
+            m_otherDynaUsedTextures.Add(texture);
         }
     }
 

@@ -61,10 +61,10 @@ namespace Common
         }
 
         /// <summary>
-        /// Puts t and all its descendants on layer; with includeInactive false, inactive children
-        /// (and what is under them) keep their layer.
+        /// Puts t and all its descendants on layer; with isTrue false, inactive children (and what
+        /// is under them) keep their layer. The parameter keeps the name FurnitureManager passes.
         /// </summary>
-        public static void SetLayerRecursively(this Transform t, int layer, bool includeInactive = true)
+        public static void SetLayerRecursively(this Transform t, int layer, bool isTrue = true)
         {
             if (t == null)
             {
@@ -74,9 +74,9 @@ namespace Common
             for (int i = 0; i < t.childCount; i++)
             {
                 Transform child = t.GetChild(i);
-                if (includeInactive || child.gameObject.activeSelf)
+                if (isTrue || child.gameObject.activeSelf)
                 {
-                    SetLayerRecursively(child, layer, includeInactive);
+                    SetLayerRecursively(child, layer, isTrue);
                 }
             }
         }
