@@ -36,6 +36,20 @@ public class ResourcesUtils
         }
     }
 
+    /// <summary>
+    /// Loads the asset at path through ResManager (Resources first, then a bundle already on
+    /// disk) and calls callback with it, or with null when it is missing, so counting callers
+    /// always get their call. No bundle stays open, so the second argument is null.
+    /// </summary>
+    public static void AsyncLoadAndCallbackWithAsset<T>(string path, System.Action<Object, AssetBundle> callback) where T : Object
+    {
+        Object asset = Res.ResManager.Instance.SyncLoadAsset(path);
+        if (callback != null)
+        {
+            callback(asset as T, null);
+        }
+    }
+
     public static void LoadOffScene()
     {
         UnityEngine.SceneManagement.SceneManager.LoadScene("Off");
