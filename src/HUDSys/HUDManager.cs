@@ -198,7 +198,7 @@ namespace HUDSys
                 var monsterData = Cfgmonster.Get(monster.id);
                 // Only monsters of type CONTROL get a display when they are created. Other
                 // monsters get one when they are targeted or take part in combat messages.
-                if (monsterData != null && monsterData.MonsterType == MonsterType.CONTROL)
+                if (monsterData != null && (MonsterType)monsterData.MonsterType == MonsterType.CONTROL)
                 {
                     AddHUD(monster);
                 }

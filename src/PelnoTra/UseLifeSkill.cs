@@ -150,7 +150,7 @@ namespace PelnoTra
 							}
 							else
 							{
-								panel.ShowLifeSkillBtn(false);
+								panel.ShowLifeSkillBtn(false, null);
 							}
 
 						}
