@@ -280,6 +280,19 @@ public class GameSettingData : Singleton<GameSettingData>
     }
 
     /// <summary>
+    /// The server variable's value, or defaultValue when the server has not sent it.
+    /// </summary>
+    public bool TryGetServerDataFromDict(int key, ref uint value, uint defaultValue)
+    {
+        if (TryGetServerDataFromDict(key, ref value))
+        {
+            return true;
+        }
+        value = defaultValue;
+        return false;
+    }
+
+    /// <summary>
     /// Sets a server variable for this session. saveToServer asks for it to be kept on the
     /// server; the client's protocol has no message for that, so the value lives until the
     /// server sends the variable again or the role logs out.
@@ -454,9 +467,9 @@ public class GameSettingData : Singleton<GameSettingData>
     /// <summary>
     /// How many other players the scene shows at most.
     /// </summary>
-    public int GetPlayerShowMaximum()
+    public uint GetPlayerShowMaximum()
     {
-        return m_localSave[GameSettingLocalSave.Player_ShowMaximum];
+        return (uint)Mathf.Max(0, m_localSave[GameSettingLocalSave.Player_ShowMaximum]);
     }
 
     public void SetPlayerShowMaximum(int count)
@@ -478,7 +491,7 @@ public class GameSettingData : Singleton<GameSettingData>
     public void ResetQualityLevel()
     {
         mobileDetailSettingLevel = 1;
-        QualitySettings.SetQualityLevel(mobileDetailSettingLevel);
+        Common.QualitySettingsEx.SetQualitySettings("Level" + mobileDetailSettingLevel);
     }
     #endregion
 
@@ -499,7 +512,7 @@ public class GameSettingData : Singleton<GameSettingData>
     /// <summary>
     /// Reports the role (name, id, career, force, diamonds, level) to the platform SDK.
     /// </summary>
-    public static void SubmitExtendData(PelnoTra.LocalPlayer player)
+    public static void SubmitExtendData(PelnoTra.Player player)
     {
         if (player == null || player.props == null)
         {
@@ -531,7 +544,7 @@ public class GameSettingData : Singleton<GameSettingData>
     /// <summary>
     /// Reports a level change; with isCreate it is the new role's first report.
     /// </summary>
-    public static void SubmitExtendData_Level(PelnoTra.LocalPlayer player, bool isCreate)
+    public static void SubmitExtendData_Level(PelnoTra.Player player, bool isCreate)
     {
         SubmitExtendData(player);
     }
@@ -546,7 +559,7 @@ public class GameSettingData : Singleton<GameSettingData>
             return;
         }
         s_unionName = value ?? string.Empty;
-        SubmitExtendData(character as PelnoTra.LocalPlayer);
+        SubmitExtendData(character as PelnoTra.Player);
     }
     #endregion
 }
