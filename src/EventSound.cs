@@ -38,8 +38,6 @@ public static partial class EventSound {
         Three = 21, // 倒数数字三
         Two = 22, // 倒数数字二
         One = 23, // 倒数数字一
-        // Base of the 5..1 countdown: Countdown_5 - n + 1 is the voice of number n (Five..One).
-        Countdown_5 = One,
         CombatLose = 24, // 战斗结算失败
         CombatSccess = 25, // 战斗结算胜利
         CombatStart = 26, // 战斗开始
@@ -94,33 +92,6 @@ public static partial class EventSound {
         // First of the countdown numbers (five to one), for playing Countdown_5 - n + 1.
         Countdown_5 = Five,
     }
-
-    /// <summary>
-    /// UI sounds, by CfgUiSoundCfg id (play(int) looks them up): 5 is the close/return button
-    /// (as RidePetPanel plays it). The three enums are the names different panels use.
-    /// </summary>
-    public enum Type
-    {
-        UI_Close = 5,
-        Task_Award = 60,
-        Task_Star = 61,
-    }
-
-    public enum eSound
-    {
-        Normal_UI_Button = 1,
-        messagebox_button = 2,
-    }
-
-    public enum SoundEvents
-    {
-        Click_Effect = 1,
-        Btn_Can_Not_Click = 62,
-    }
-
-    public static void play(uint type) { play((int)type); }
-    public static void play(eSound sound) { play((int)sound); }
-    public static void play(SoundEvents sound) { play((int)sound); }
 
     // 注意跟 CfgUiSoundCfg 的type一致
     const int AttackSoundNum = 3;

@@ -50,7 +50,7 @@ namespace PelnoTra
         public ulong GetProp_RoleID() { return props.GetBaseProp<ulong>(RolebaseAttribute.RoleID); }
         public Career GetProp_Career() { return (Career)props.GetBaseProp<int>(RolebaseAttribute.Career); }
         public int GetProp_Race() { return props.GetBaseProp<int>(RolebaseAttribute.Race); }
-        public Sex GetProp_Sex() { return (Sex)props.GetBaseProp<int>(RolebaseAttribute.Sex); }
+        public int GetProp_Sex() { return props.GetBaseProp<int>(RolebaseAttribute.Sex); }
         public int GetProp_BaseHead() { return props.GetBaseProp<int>(RolebaseAttribute.BaseHeadID); }
 
         /// <summary>The fashion ids worn, in PlayerSkinUI.SetFashion order (clothes, head, expression, major hand, spirit, wing).</summary>
