@@ -100,6 +100,15 @@ namespace PelnoTra
                 try { iv = Convert.ToInt32(stored); }
                 catch (OverflowException) { iv = int.MaxValue; }
                 Game.Sig.property.emit_AttributeChange_int(owner, type, relativeValue ? Convert.ToInt32(value) : iv, relativeValue);
+                // 64-bit and fractional values are also announced whole, for their own listeners.
+                if (stored is ulong || stored is long)
+                    Game.Sig.property.emit_AttributeChange_UInt64(owner, type, stored is long ? (ulong)Math.Max(0L, (long)stored) : (ulong)stored);
+                else if (stored is float || stored is double)
+                    Game.Sig.property.emit_AttributeChange_float(owner, type, Convert.ToSingle(stored));
+            }
+            else if (stored is string)
+            {
+                Game.Sig.property.emit_AttributeChange_str(owner, type, (string)stored);
             }
         }
 
