@@ -636,7 +636,7 @@ public class ActivityPanel : UIScene
         if (tran != null)
         {
             m_btnLeaveCopyMap = tran.gameObject;
-            UIEventListener.Get(tran.gameObject).onClick += this.OnClickLeaveCopyMap;
+            UIEventListener.Get(tran.gameObject).onClick += OnClickLeaveCopyMap;
         }
         var trans = offsettrans.FindChild("Expbutton");
         if (trans != null)
@@ -920,7 +920,7 @@ public class ActivityPanel : UIScene
                     MainPanel mp = Common.UIManager.Instance.FindUISceneByType<MainPanel>();
                     if (mp)
                     {
-                        mp.SetMainPanelCountDown();
+                        mp.SetMainPanelCountDown(false, string.Empty);
                     }
                 }
                 else if (type == Database.TMapType.Planes)

@@ -9,7 +9,7 @@ public class CNGUIHTML : MonoBehaviour
     /// <summary>
     /// Width in pixels at which lines wrap.
     /// </summary>
-    public float maxLineWidth = 300f;
+    public int maxLineWidth = 300;
 
     /// <summary>
     /// Removes the drawn content.

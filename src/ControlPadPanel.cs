@@ -1498,7 +1498,7 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
     /// </summary>
     void UpdateAssitSkill(uint playerLevel = 0)
     {
-        int levle = (int)(playerLevel == 0 ? PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level) : playerLevel);
+        int levle = (int)(playerLevel == 0 ? PelnoTra.LPersistentData.props.GetBaseProp<uint>(RolebaseAttribute.Level) : playerLevel);
 
         for (int iter = 0; iter < m_assitSkillTrans.Length; iter++)
         {

@@ -3,6 +3,7 @@
 // System.Runtime.Remoting.Messaging is a .NET Framework namespace that .NET 10 no longer has
 // (Guild/GuildBossPanel.cs imports it and uses nothing from it).
 namespace JxGUI { }
+namespace user_manager { }
 namespace MFSBaseCallback { }
 namespace Marriage { }
 namespace MeshVFX { }

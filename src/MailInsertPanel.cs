@@ -400,7 +400,7 @@ public class MailInsertPanel : MonoBehaviour
 
         // Non-normal faces animate from their frame list; with no list entry the animation keeps
         // no frames set here.
-        if (face.m_type != EnumTFaceType.FACE_TYPE_NORMAL)
+        if (face.m_type != HTMLUtilities.TFaceType.Frame)
         {
             UISpriteAnimation anim = go.AddComponent<UISpriteAnimation>();
             Dictionary<string, List<string>> map = HTMLUtilities.prefixSprs;
@@ -540,7 +540,7 @@ public class MailInsertPanel : MonoBehaviour
                     {
                         grid2.gameObject.name = goods[i].m_uid.ToString();
                     }
-                    grid2.Set(goods[i]);
+                    grid2.Set(goods[i], 0);
                     grid2.OnClick = eventDelegate;
                 }
                 else

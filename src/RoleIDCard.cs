@@ -156,7 +156,7 @@ public class RoleIDCard : MonoBehaviour
             // when GS2U_Identity_Ack arrives.
             if (Singleton<FriendsManager>.Instance.playerCardInfo == null)
             {
-                Singleton<FriendsManager>.Instance.RequestCardInfoByID(LPersistentData.lpRoleId);
+                Singleton<FriendsManager>.Instance.RequestCardInfoByID(LPersistentData.lpRoleId, true);
             }
             else
             {

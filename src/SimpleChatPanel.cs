@@ -34,6 +34,14 @@ public class SimpleChatPanel : MonoBehaviour
         Add(string.Format("{0} x{1}", item.name, count));
     }
 
+    /// <summary>A prompt for a wealth (currency) got, by its name.</summary>
+    public static void GoodsPrompt(string name, int count)
+    {
+        if (count <= 0)
+            return;
+        Add(string.Format("{0} +{1}", name, count));
+    }
+
     /// <summary>
     /// A prompt with an icon of its own (experience, contribution): name, count and the bonus
     /// percent when there is one.

@@ -310,12 +310,6 @@ public enum DailyBuyCounter
     WeeklyCounter = 1,
 }
 
-/// <summary>Kinds of a face (emoji) attached to a message.</summary>
-public enum EnumTFaceType
-{
-    FACE_TYPE_NORMAL = 0,
-    FACE_TYPE_VIP = 1,
-}
 
 /// <summary>Quality (colour) of an item frame.</summary>
 public static class GoodsMagic

@@ -118,12 +118,12 @@ public class TimerUtil
     /// <summary>
     /// Runs action after the given number of frames (at least one).
     /// </summary>
-    public static void AddFramesAction(Action action, int frames = 1)
+    public static void AddFramesAction(Action action, uint frames = 1)
     {
         EnsureRunner();
         FrameAction fa = new FrameAction();
         fa.action = action;
-        fa.frames = Math.Max(1, frames);
+        fa.frames = (int)Math.Max(1u, frames);
         s_frameActions.Add(fa);
     }
 

@@ -8,6 +8,28 @@ using UnityEngine;
 public partial class UIScene
 {
     /// <summary>
+    /// Lays out a list again after its items changed: repositions its UIGrid and puts its
+    /// UIScrollView back at the start, whichever of the two the list has.
+    /// </summary>
+    protected void ResetGridOrScrollView(Transform list)
+    {
+        if (list == null)
+        {
+            return;
+        }
+        UIGrid grid = list.GetComponent<UIGrid>();
+        if (grid != null)
+        {
+            grid.Reposition();
+        }
+        UIScrollView scrollView = list.GetComponent<UIScrollView>();
+        if (scrollView != null)
+        {
+            scrollView.ResetPosition();
+        }
+    }
+
+    /// <summary>
     /// Records a texture the screen loaded for itself, so closing the screen unloads it (see
     /// m_dynaUsedTextures). A texture already recorded, or null, is not added again.
     /// </summary>

@@ -1795,7 +1795,7 @@ public class WorldMap : UIScene
         // The change-line cooldown is stored as an absolute time. A positive remaining value
         // blocks the request.
         Int64 Cd = LPersistentData.localPlayer.props.GetBaseProp<int>(RolebaseAttribute.PriProp_ChangeLineCD);
-        Int64 remindCd = Cd - GameTime.GetCurTime;
+        Int64 remindCd = Cd - (Int64)GameTime.GetCurTime;
         Scene mScene = GetMainScene();
         if (remindCd > 0)
         {

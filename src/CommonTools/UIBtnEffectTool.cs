@@ -10,12 +10,14 @@ namespace CommonTools
     {
         public const string RingPrefabPath = "UI/Effect/SkillRing";
 
-        public GameObject AddSkillRingAsChild(GameObject parent, int depth, Vector2 size)
+        public GameObject AddSkillRingAsChild(GameObject parent, int depth, Vector2? ringSize)
         {
             if (parent == null)
             {
                 return null;
             }
+            // Without a size the ring keeps the prefab's own (100 x 100).
+            Vector2 size = ringSize ?? new Vector2(100f, 100f);
             GameObject prefab = Resources.Load(RingPrefabPath) as GameObject;
             GameObject ring = prefab != null ? Object.Instantiate(prefab) as GameObject : new GameObject("SkillRing");
             ring.name = "SkillRing";

@@ -179,14 +179,14 @@ namespace Daily
         }
 
         /// <summary>Experience gained today on the experience map, and its daily cap.</summary>
-        public int GotExpValue
+        public uint GotExpValue
         {
-            get { return GetDailyCounter(TDailyCounter.ExpmapEffectTime, 1); }
+            get { return (uint)GetDailyCounter(TDailyCounter.ExpmapEffectTime, 1); }
         }
 
-        public int GotExpUpperLimit
+        public uint GotExpUpperLimit
         {
-            get { return Math.Max(1, Cfgglobalsetup.GetInt("expmap_exp_upperlimit")); }
+            get { return (uint)Math.Max(1, Cfgglobalsetup.GetInt("expmap_exp_upperlimit")); }
         }
 
         #endregion

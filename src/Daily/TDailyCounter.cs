@@ -27,5 +27,7 @@ namespace Daily
         LuckyDrawItemNum,
         DailyType_WildBossEveryDayMust,
         DailyType_WildBossEveryDay,
+        DailySubType_Lottery_DiamondFreeNumber,
+        DailySubType_Lottery_GoldFreeNumber,
     }
 }

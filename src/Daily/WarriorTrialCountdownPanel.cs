@@ -283,10 +283,10 @@ namespace Daily
 			if (mp)
 			{			
 				mp.SetMainPanelCountDown(
-					bEnable:			true,
-					timeStr:			Singleton<WeaponMaterialManager>.Instance.TransTimeFormat((uint)m_curCount),
-					maxVal:				(uint)m_curCount, 
-					frozenAfterComplete:false
+					isShow:			true,
+					time:			Singleton<WeaponMaterialManager>.Instance.TransTimeFormat((uint)m_curCount),
+					uintTime:				(uint)m_curCount, 
+					isShowFloatCountdown:false
 				);
 			}
 		}
@@ -316,10 +316,10 @@ namespace Daily
 					if (mp)
 					{
 						mp.SetMainPanelCountDown(
-							bEnable:			false,
-							timeStr:			"",
-							maxVal:				0,
-		                   	frozenAfterComplete: true
+							isShow:			false,
+							time:			"",
+							uintTime:				0,
+		                   	isShowFloatCountdown: true
 		               	);
 					}
 					string str = Locale.TextManager.GetText_S(Locale.TextDef.common_fight_completed);
@@ -375,10 +375,10 @@ namespace Daily
 					if (mp)
 					{			
 						mp.SetMainPanelCountDown(
-							bEnable:			false,
-							timeStr:			"",
-							maxVal:				0,
-							frozenAfterComplete: true
+							isShow:			false,
+							time:			"",
+							uintTime:				0,
+							isShowFloatCountdown: true
 						);
 					}
 				}

@@ -327,6 +327,26 @@ namespace Goods
             return CountInContainers(s_bags, id, true);
         }
 
+        /// <summary>Pieces of the item id in one container; bind below 0 counts bound and unbound
+        /// pieces, 0 only unbound ones, 1 only bound ones.</summary>
+        public int GetItemCountInBag(int id, ContainerType type, int bind)
+        {
+            int count = 0;
+            BackpackInfo info = GetBackpackInfoByType(type);
+            if (info == null)
+            {
+                return count;
+            }
+            foreach (GoodsInfoBase goods in info.m_goodsOfIndex.Values)
+            {
+                if (goods.m_id == (uint)id && (bind < 0 || goods.isBind == (bind != 0)))
+                {
+                    count += (int)goods.Count;
+                }
+            }
+            return count;
+        }
+
         /// <summary>Pieces of the equipment id in the bags (worn pieces not counted).</summary>
         public int GetEquipCountInBag(int id)
         {

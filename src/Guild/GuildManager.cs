@@ -78,7 +78,7 @@ namespace Guild
 
         private readonly Dictionary<ulong, ulong> m_systemNpcSets = new Dictionary<ulong, ulong>();
         private readonly Dictionary<ulong, uint> m_rideItemUses = new Dictionary<ulong, uint>();
-        private int m_ownerBaseNpc;
+        private ulong m_ownerBaseNpc;
         private Dictionary<uint, Dictionary<uint, Cfgguildexchange>> m_allExchange;
         private NetMessageReg m_msgReg;
         private bool m_isInit;
@@ -335,11 +335,11 @@ namespace Guild
         {
             if (npc != null && (npc.m_id == 30027u || npc.m_id == 30028u) && !string.IsNullOrEmpty(guildName) && npc.m_name == guildName)
             {
-                m_ownerBaseNpc = (int)npc.m_id;
+                m_ownerBaseNpc = (ulong)npc.m_id;
             }
         }
 
-        public int GetOwnerBaseNpc
+        public ulong GetOwnerBaseNpc
         {
             get { return m_ownerBaseNpc; }
         }

@@ -40,7 +40,7 @@ namespace HUDSys
             // The frame rate equals the frame count, so one full cycle always lasts one second.
             mSpriteAnimation.framesPerSecond = spritesName.Count;
             //循环
-            mSpriteAnimation.loop = true;
+            mSpriteAnimation.loop = 1;
             mSpriteAnimation.Play();
             return true;
         }

@@ -93,7 +93,7 @@ namespace MountAndPet
             recordBtn = mTran.Find("Anchor/Offset/main/btns/recordBtn").gameObject;
             UIEventListener.Get(recordBtn).onClick = o =>
             {
-                mgr.RequestQueryTerritoryHistoryRecord();
+                mgr.RequestQueryTerritoryHistoryRecord(false);
             };
             robBtn = mTran.Find("Anchor/Offset/main/btns/robBtn").gameObject;
             // The rob button and the energy counter appear only when the rob menu entry is active.

@@ -335,7 +335,7 @@ namespace MountAndPet
             Cfgpet load = Cfgpet.Get(this.m_data.ID);
             if (load != null && null != load.avatar)
             {
-                MAndPAttributePanel.GetStuffIDAndNumber(0, load.avatar, this.m_data.reBorn, out jumpID, out stuffNum, 1);
+                MAndPAttributePanel.GetStuffIDAndNumber(0, load.avatar, this.m_data.reBorn, ref jumpID, ref stuffNum, 1);
             }
             ItemJumpPanel.ItemJump(stuffNum, new Common.UIPanelName[] { Common.UIPanelName.RidePetPanel });
         }
@@ -641,7 +641,7 @@ namespace MountAndPet
                 int rebornItemId = 0;
                 // The out arguments come back as (count, itemId) here, the reverse of the order
                 // used in OnClickGet.
-                MAndPAttributePanel.GetStuffIDAndNumber(0, cfgInfo.avatar, info.reBorn, out rebornCountNeed, out rebornItemId, 1);
+                MAndPAttributePanel.GetStuffIDAndNumber(0, cfgInfo.avatar, info.reBorn, ref rebornCountNeed, ref rebornItemId, 1);
                 backpackCount = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(rebornItemId);
                 // Zero counts are excluded so a missing config entry can't light the dot on its
                 // own.

@@ -49,6 +49,16 @@ namespace Network
         {
             get { return global::GameTime.GetCurTime; }
         }
+
+        public static ulong GetCurServeTime
+        {
+            get { return global::GameTime.GetCurServeTime; }
+        }
+
+        public static string GetTimeDescrip(ulong timeData)
+        {
+            return global::GameTime.GetTimeDescrip(timeData);
+        }
     }
 }
 

@@ -80,3 +80,13 @@ public enum TEAM_OP : byte
     TEAM_OP_SET_ALLOW_INVITE = 33,
     TEAM_OP_QUERY_MEMBER_POS = 34,
 }
+
+/// <summary>
+/// The team requests that the player menu sends (RoleLookInfo): create a team with the target,
+/// or invite the target into the player's team; the values are TEAM_OP_C2S codes.
+/// </summary>
+public enum TeamOpType
+{
+    CreateRequest = TEAM_OP_C2S.CREATE_TEAM_C2S,
+    InviteRequest = TEAM_OP_C2S.INVITE_TO_TEAM_C2S,
+}

@@ -8,6 +8,8 @@ public class UISpriteAnimation : MonoBehaviour
 	[HideInInspector] [SerializeField] protected int mFPS = 30;
 	[HideInInspector] [SerializeField] protected string mPrefix = "";
 	[HideInInspector] [SerializeField] protected bool mLoop = true;
+	protected int mLoopCount = 0;
+	protected int mCycles = 0;
 	[HideInInspector] [SerializeField] protected bool mSnap = true;
 
 	protected UISprite mSprite;
@@ -35,10 +37,12 @@ public class UISpriteAnimation : MonoBehaviour
 		}
 	}
 
-	public bool loop { get { return mLoop; } set { mLoop = value; } }
+	/// <summary>This copy's loop count: a positive count plays that many cycles and stops; zero or
+	/// less loops for ever.</summary>
+	public int loop { get { return mLoopCount; } set { mLoopCount = value; mLoop = value <= 0; mCycles = 0; } }
 
-	/// <summary>Same as loop (this copy's name for it).</summary>
-	public bool isLoop { get { return mLoop; } set { mLoop = value; } }
+	/// <summary>Whether the animation loops for ever.</summary>
+	public bool isLoop { get { return mLoop; } set { mLoop = value; mLoopCount = value ? 0 : 1; } }
 
 	/// <summary>Whether each frame sizes the sprite to its pixel size.</summary>
 	public bool snap { get { return mSnap; } set { mSnap = value; } }
@@ -72,7 +76,7 @@ public class UISpriteAnimation : MonoBehaviour
 				if (++mIndex >= mSpriteNames.Count)
 				{
 					mIndex = 0;
-					mActive = mLoop;
+					mActive = mLoop || ++mCycles < mLoopCount;
 				}
 				if (mActive) UpdateSprite();
 				else break;

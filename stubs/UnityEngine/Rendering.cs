@@ -81,6 +81,8 @@ namespace UnityEngine
 
 		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
 
+		public void Clear(bool keepVertexLayout) { Clear(); }
+
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0) { bounds = new Bounds(); return; }

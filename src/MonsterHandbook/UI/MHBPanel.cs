@@ -41,7 +41,7 @@ namespace MonsterHandbook.UI
             MainPanel mainPanel = UIManager.Instance.FindUISceneByType<MainPanel>();
             if (mainPanel != null)
             {
-                mainPanel.CloseBottomLeftFunc();
+                mainPanel.CloseBottomLeftFunc(false);
             }
             // An existing instance is reused, so repeated opens never create a second panel.
             MHBPanel panel = UIManager.Instance.FindUISceneByType<MHBPanel>(true);

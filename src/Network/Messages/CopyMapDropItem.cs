@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_itemID;
 
-        public int m_itemUID;
+        public ulong m_itemUID;
 
         public int m_number;
 
@@ -22,7 +22,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Boolean(writer, m_isBind);
             MessageSerializer.Write_Int32(writer, m_itemID);
-            MessageSerializer.Write_Int32(writer, m_itemUID);
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_number);
             MessageSerializer.Write_Int32(writer, m_quality);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -33,7 +33,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_isBind = MessageSerializer.Read_Boolean(reader);
             m_itemID = MessageSerializer.Read_Int32(reader);
-            m_itemUID = MessageSerializer.Read_Int32(reader);
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
             m_number = MessageSerializer.Read_Int32(reader);
             m_quality = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
