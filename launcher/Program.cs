@@ -31,9 +31,17 @@ namespace Launcher
             EngineLoop.RunFrame();
         }
 
+        /// <summary>Runs frames at the engine's pace (one FixedStep of real time each), so that
+        /// network answers and downloads arrive as they would.</summary>
         public void Frames(int count)
         {
-            for (int i = 0; i < count && !EngineLoop.QuitRequested; i++) EngineLoop.RunFrame();
+            for (int i = 0; i < count && !EngineLoop.QuitRequested; i++) Frame();
+        }
+
+        private void Frame()
+        {
+            EngineLoop.RunFrame();
+            Thread.Sleep(TimeSpan.FromSeconds(EngineLoop.FixedStep));
         }
 
         public void Seconds(float seconds)
@@ -44,7 +52,13 @@ namespace Launcher
         /// <summary>Runs frames until cond holds, at most maxSeconds of game time.</summary>
         public bool RunUntil(Func<bool> cond, float maxSeconds)
         {
-            return EngineLoop.RunUntil(cond, (int)Math.Ceiling(maxSeconds / EngineLoop.FixedStep));
+            int frames = (int)Math.Ceiling(maxSeconds / EngineLoop.FixedStep);
+            for (int i = 0; i < frames; i++)
+            {
+                if (cond()) return true;
+                Frame();
+            }
+            return cond();
         }
 
         public List<UIScene> OpenScreens()

@@ -148,9 +148,13 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
+		/// <summary>As in Unity, the array's element type is the type asked for.</summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return new List<Object>(EngineLoop.SceneObjectsOfType(type, false)).ToArray();
+			List<Object> found = new List<Object>(EngineLoop.SceneObjectsOfType(type, false));
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

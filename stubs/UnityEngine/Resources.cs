@@ -150,7 +150,9 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || type == typeof(Object))
 			{
 				EngineLoop.s_loadingAsset++;
-				try { return new GameObject(name); }
+				// A blank model: no mesh, but an Animation as every model prefab has, so that the
+				// code that animates it finds its player.
+				try { GameObject go = new GameObject(name); go.AddComponent<Animation>(); return go; }
 				finally { EngineLoop.s_loadingAsset--; }
 			}
 			if (typeof(Texture).IsAssignableFrom(type) && !typeof(RenderTexture).IsAssignableFrom(type))
