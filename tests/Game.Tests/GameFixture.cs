@@ -1,8 +1,9 @@
+extern alias LauncherApp;
 using System;
 using System.IO;
 using System.Text;
 using GameServer;
-using Launcher;
+using LauncherApp::Launcher;
 using Xunit;
 
 namespace Game.Tests
@@ -19,6 +20,7 @@ namespace Game.Tests
         public readonly Server Server;
         public readonly GameHost Host;
         private readonly StringWriter m_serverLog = new StringWriter();
+        private readonly StringBuilder m_gameLog = new StringBuilder();
 
         public GameFixture()
         {
@@ -26,9 +28,22 @@ namespace Game.Tests
             Server.LogWriter = TextWriter.Synchronized(m_serverLog);
             Server = new Server(Settings.Load(Path.Combine(Root, "assets", "settings.txt")));
             Server.Start();
+            UnityEngine.Application.logMessageReceived += OnGameLog;
             Host = new GameHost { Output = new StringWriter() };
             string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Host.Boot(Path.Combine(Root, "assets"), data);
+        }
+
+        private void OnGameLog(string condition, string stackTrace, UnityEngine.LogType type)
+        {
+            if (type == UnityEngine.LogType.Exception || type == UnityEngine.LogType.Error)
+                m_gameLog.Append('[').Append(type).Append("] ").AppendLine(condition).AppendLine(stackTrace);
+        }
+
+        /// <summary>The errors and exceptions the game logged so far (each with its stack).</summary>
+        public string GameErrors
+        {
+            get { return m_gameLog.ToString(); }
         }
 
         /// <summary>All the server logged so far (every message it got and sent).</summary>
