@@ -136,6 +136,7 @@ namespace UnityEngine
 			if (FindFile(Path.Combine(ResourcesDir, path), s_imageExt, false) != null) return typeof(Texture2D);
 			string p = path.ToLowerInvariant();
 			string last = LastName(p);
+			if (p.Contains("atlas/")) return typeof(GameObject); // an NGUI atlas is a prefab holding a UIAtlas
 			if (p.Contains("material") || last.StartsWith("mat_") || last.EndsWith("_mat") || last.EndsWith("mat")) return typeof(Material);
 			if (p.Contains("font")) return typeof(Font);
 			if (p.Contains("texture") || p.Contains("/tex") || last.StartsWith("tex") || p.Contains("icon") || p.Contains("lightmap")) return typeof(Texture2D);
