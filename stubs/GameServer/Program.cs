@@ -102,7 +102,8 @@ namespace GameServer
     {
         public ulong Id;
         public string Name;
-        public int Career, Sex, Head, Race, Level = 1, MapId;
+        public int Career, Sex, Head, Race, Camp, Level = 1, MapId;
+        public float X = 20f, Y = 20f;
     }
 
     public class Server
@@ -118,6 +119,7 @@ namespace GameServer
         public readonly Settings Settings;
         private readonly List<Connection> m_gameClients = new List<Connection>();
         private readonly List<Role> m_roles = new List<Role>();
+        private readonly Dictionary<Connection, Role> m_entering = new Dictionary<Connection, Role>();
         private ulong m_nextRoleId = 1000;
         private readonly List<TcpListener> m_listeners = new List<TcpListener>();
         private HttpListener m_http;
@@ -248,6 +250,7 @@ namespace GameServer
                         int.TryParse(Get(msg, "m_sex"), out role.Sex);
                         int.TryParse(Get(msg, "m_head"), out role.Head);
                         int.TryParse(Get(msg, "m_race"), out role.Race);
+                        int.TryParse(Get(msg, "m_camp"), out role.Camp);
                         m_roles.Add(role);
                         Set(result, "m_errorCode", "0");
                         Set(result, "m_roleID", role.Id.ToString());
@@ -274,15 +277,32 @@ namespace GameServer
                 lock (m_roles) role = m_roles.Find(r => r.Id.ToString() == id);
                 GS2U_SelPlayerResult result = new GS2U_SelPlayerResult();
                 Set(result, "m_result", role == null ? "1" : "0");
-                conn.Send(result);
-                if (role == null) return;
-                GS2U_PlayerBaseInfo info = new GS2U_PlayerBaseInfo();
-                FillRole(info, role);
-                conn.Send(info);
+                if (role == null)
+                {
+                    conn.Send(result);
+                    return;
+                }
+                // The map first (the role screens keep its id for the loading), then the result;
+                // the role itself follows once the client has loaded the map (U2GS_EnteredMap):
+                // the loaded scene makes it the local player and enters the world.
                 Any_ChangeMap change = new Any_ChangeMap();
                 Set(change, "m_mapId", role.MapId.ToString());
                 Set(change, "m_lineID", "1");
+                change.m_x = role.X;
+                change.m_y = role.Y;
                 conn.Send(change);
+                conn.Send(result);
+                lock (m_entering) m_entering[conn] = role;
+            }
+            else if (msg is U2GS_EnteredMap)
+            {
+                Role role;
+                lock (m_entering)
+                {
+                    if (!m_entering.TryGetValue(conn, out role)) return;
+                    m_entering.Remove(conn);
+                }
+                conn.Send(BaseInfo(role));
             }
         }
 
@@ -299,6 +319,25 @@ namespace GameServer
                 }
             }
             return list;
+        }
+
+        /// <summary>The local player's entry: the role, full health and a walking speed at its spot.</summary>
+        private static GS2U_PlayerBaseInfo BaseInfo(Role role)
+        {
+            PlayerBaseInfo b = new PlayerBaseInfo();
+            FillRole(b, role);
+            b.m_code = role.Id;
+            b.m_camp = role.Camp;
+            b.m_hp = 100;
+            b.m_hpPer = 100;
+            b.m_mp = 100;
+            b.m_maxExp = 100;
+            b.m_speed = 5f;
+            b.m_x = role.X;
+            b.m_y = role.Y;
+            b.m_serverName = "Local";
+            b.m_myServerName = "Local";
+            return new GS2U_PlayerBaseInfo { m_baseInfo = b };
         }
 
         /// <summary>Copies a role into whichever of the usual role fields the target has.</summary>
