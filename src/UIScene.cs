@@ -170,6 +170,13 @@ public partial class UIScene : MonoBehaviour
     void Start()
     {
         m_started = true;
+        // A screen part added onto an open screen's view (RequireComponent on one of its
+        // children) is not opened through UIManager: its view is the object it sits on.
+        if (!m_hasLoaded && !m_hasClosed)
+        {
+            AttachView(transform);
+            return;
+        }
         if (m_hasLoaded && !m_hasClosed)
         {
             OnStart();

@@ -145,6 +145,8 @@ namespace PelnoTra
                 if (ReadPair(item, out key, out val))
                     SetBattleProp((AllBattleProp)key, (float)val);
             }
+            // the whole set has arrived: the panels that show the character read it afresh
+            Game.Sig.property.emit_AllBattlePropInit(owner);
         }
 
         /// <summary>

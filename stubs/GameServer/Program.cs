@@ -303,6 +303,7 @@ namespace GameServer
                     m_entering.Remove(conn);
                 }
                 conn.Send(BaseInfo(role));
+                conn.Send(BattleProps(role));
             }
         }
 
@@ -338,6 +339,18 @@ namespace GameServer
             b.m_serverName = "Local";
             b.m_myServerName = "Local";
             return new GS2U_PlayerBaseInfo { m_baseInfo = b };
+        }
+
+        /// <summary>The role's whole set of battle properties (a starting character's): health,
+        /// speed and every career's energy at 100.</summary>
+        private static GS2U_AllBattleProp BattleProps(Role role)
+        {
+            GS2U_AllBattleProp msg = new GS2U_AllBattleProp { m_code = role.Id };
+            int[] full = { 1, 17, 18, 19, 20, 21, 22 }; // HP, mana and the careers' max energies
+            foreach (int type in full) msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = type, m_value = 100f });
+            msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = 9, m_value = 5f });  // move speed
+            msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = 10, m_value = 5f }); // run speed
+            return msg;
         }
 
         /// <summary>Copies a role into whichever of the usual role fields the target has.</summary>
