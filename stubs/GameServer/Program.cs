@@ -307,6 +307,12 @@ namespace GameServer
             }
         }
 
+        /// <summary>The names of the roles created so far, in order.</summary>
+        public List<string> RoleNames()
+        {
+            lock (m_roles) return m_roles.ConvertAll(r => r.Name);
+        }
+
         private GS2U_UserPlayerList RoleList()
         {
             GS2U_UserPlayerList list = new GS2U_UserPlayerList();

@@ -26,8 +26,16 @@ namespace Game.Tests
         {
             Root = FindRoot();
             Server.LogWriter = TextWriter.Synchronized(m_serverLog);
-            Server = new Server(Settings.Load(Path.Combine(Root, "assets", "settings.txt")));
-            Server.Start();
+            // the ports are this machine's: wait (up to 5 minutes) while another run holds them
+            for (DateTime until = DateTime.Now.AddMinutes(5); ; System.Threading.Thread.Sleep(2000))
+            {
+                Server = new Server(Settings.Load(Path.Combine(Root, "assets", "settings.txt")));
+                try { Server.Start(); break; }
+                catch (Exception e) when ((e is System.Net.Sockets.SocketException || e is System.Net.HttpListenerException) && DateTime.Now < until)
+                {
+                    Server.Stop();
+                }
+            }
             UnityEngine.Application.logMessageReceived += OnGameLog;
             Host = new GameHost { Output = new StringWriter() };
             string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -66,6 +74,91 @@ namespace Game.Tests
         {
             return Host.RunUntil(() => ServerLog.IndexOf("-> " + typeName + " ", mark, StringComparison.Ordinal) >= 0
                 || ServerLog.IndexOf("-> " + typeName + Environment.NewLine, mark, StringComparison.Ordinal) >= 0, maxSeconds);
+        }
+
+        /// <summary>What EnterWorld saw on its first way in (null until it passed there): the
+        /// server name on the server list, whether the create-role screen opened, and the role
+        /// names the role screen listed.</summary>
+        public string SeenServerName;
+        public bool SeenCreateScreen;
+        public string SeenRoleNames;
+
+        /// <summary>The text of the label at a path inside an open screen ("Panel/child/path"), or null.</summary>
+        public string Label(string path)
+        {
+            UnityEngine.GameObject go = Host.Find(path);
+            UILabel label = go == null ? null : go.GetComponent<UILabel>();
+            return label == null ? null : label.text;
+        }
+
+        public bool IsOpen(string panelType)
+        {
+            foreach (UIScene scene in Host.OpenScreens()) if (scene.GetType().Name == panelType) return true;
+            return false;
+        }
+
+        public bool InWorld
+        {
+            get { return IsOpen("MainPanel") && !IsOpen("LoadingPanel") && PelnoTra.LocalPlayerRoot.player != null; }
+        }
+
+        /// <summary>
+        /// Takes the game from wherever it is to the world, as a player does: server list (agree,
+        /// enter), then the create-role screen (a Warrior named "Hero") when the account has no
+        /// role, or the role list (enter with the selected role); returns once MainPanel is up
+        /// and the local player is in the map. Throws, with the screens, when a step doesn't come.
+        /// </summary>
+        public void EnterWorld()
+        {
+            if (InWorld) return;
+            Expect(() => InWorld || IsOpen("CreatePlayerPanel") || IsOpen("SelectPlayerPanel")
+                || Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30, "a start screen");
+            if (!InWorld && !IsOpen("CreatePlayerPanel") && !IsOpen("SelectPlayerPanel"))
+            {
+                Expect(() => !string.IsNullOrEmpty(Label("ServerListPanel/Bottom/Offset/Server")), 10, "a server on the list");
+                if (SeenServerName == null) SeenServerName = Label("ServerListPanel/Bottom/Offset/Server");
+                UIToggle agree = Host.Find("ServerListPanel/Bottom/Offset/Agree").GetComponent<UIToggle>();
+                if (!agree.value) Host.Click("ServerListPanel/Bottom/Offset/Agree");
+                Host.Click("ServerListPanel/Bottom/Offset/EnterGame");
+                Expect(() => InWorld || IsOpen("CreatePlayerPanel") || IsOpen("SelectPlayerPanel"), 30, "the role screens after logging in");
+            }
+            if (IsOpen("CreatePlayerPanel"))
+            {
+                SeenCreateScreen = true;
+                if (Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null) Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
+                Expect(() => Host.Find("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male") != null, 10, "the careers");
+                Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
+                Expect(() => Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10, "the look and name page");
+                Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
+                int mark = Mark();
+                Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
+                Expect(() => ServerLog.IndexOf("game <- GS2U_UserPlayerList", mark, StringComparison.Ordinal) >= 0, 10, "the role list after creating Hero");
+            }
+            else if (IsOpen("SelectPlayerPanel"))
+            {
+                Host.Frames(2);
+                if (SeenRoleNames == null) SeenRoleNames = ListedRoles();
+                Host.Click("SelectPlayerPanel/BottomRight/EnterButton");
+            }
+            Expect(() => InWorld, 60, "MainPanel in the world");
+        }
+
+        /// <summary>The role names the role screen lists (its rows' name labels), comma-separated.</summary>
+        public string ListedRoles()
+        {
+            UnityEngine.GameObject list = Host.Find("SelectPlayerPanel/Left/PlayerList");
+            if (list == null) return "";
+            System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+            foreach (UILabel l in list.GetComponentsInChildren<UILabel>())
+                if (l.name == "Name" && l.gameObject.activeInHierarchy) names.Add(l.text);
+            return string.Join(",", names);
+        }
+
+        private void Expect(Func<bool> cond, float seconds, string what)
+        {
+            if (!Host.RunUntil(cond, seconds))
+                throw new InvalidOperationException("EnterWorld: no " + what + " after " + seconds + " s. Screens:\n"
+                    + Host.DescribeScreens() + "Game errors:\n" + GameErrors);
         }
 
         private static string FindRoot()
