@@ -15,7 +15,7 @@ using System.Threading;
 using Common;
 using UnityEngine;
 
-namespace Launcher
+namespace LauncherHost
 {
     public class GameHost
     {

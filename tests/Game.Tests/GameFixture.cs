@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using GameServer;
-using Launcher;
+using LauncherHost;
 using Xunit;
 
 namespace Game.Tests
