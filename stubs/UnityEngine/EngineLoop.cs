@@ -32,13 +32,22 @@ namespace UnityEngine
 		/// <summary>Seconds of game time that one RunFrame advances (before Time.timeScale).</summary>
 		public static float FixedStep = 1f / 30f;
 
-		/// <summary>Reads key=value lines of AssetsRoot/settings.txt ('#' comments).</summary>
+		static string s_settingsFile;
+
+		/// <summary>The settings file; AssetsRoot/settings.txt unless the launcher or a test sets another.</summary>
+		public static string SettingsFile
+		{
+			get { return s_settingsFile ?? Path.Combine(AssetsRoot, "settings.txt"); }
+			set { s_settingsFile = value; s_settings = null; }
+		}
+
+		/// <summary>Reads key=value lines of the settings file ('#' comments).</summary>
 		public static string Setting(string key, string defaultValue)
 		{
 			if (s_settings == null)
 			{
 				Dictionary<string, string> d = new Dictionary<string, string>();
-				string file = Path.Combine(AssetsRoot, "settings.txt");
+				string file = SettingsFile;
 				if (File.Exists(file))
 				{
 					foreach (string raw in File.ReadAllLines(file))

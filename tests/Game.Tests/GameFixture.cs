@@ -8,8 +8,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// One game for all the tests, as a player runs it: the stand-in servers on this machine (the
-    /// ports of assets/settings.txt) and the program started from Start through the launcher's host.
+    /// One game for all the tests, as a player runs it: the stand-in servers on this machine, on
+    /// free ports that a settings file of the test's own points both sides at, and the program
+    /// started from Start through the launcher's host.
     /// The engine is one per process, so every test that drives the game is in the "game"
     /// collection and they run one after another.
     /// </summary>
@@ -23,11 +24,17 @@ namespace Game.Tests
         public GameFixture()
         {
             Root = FindRoot();
+            string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            int http = FreePort(), login = FreePort(), game = FreePort();
+            string settings = Path.Combine(data, "settings.txt");
+            File.WriteAllText(settings, "account=tester\nserverListUrl=http://127.0.0.1:" + http + "/serverlist\n"
+                + "httpPort=" + http + "\nloginPort=" + login + "\ngamePort=" + game + "\n");
             Server.LogWriter = TextWriter.Synchronized(m_serverLog);
-            Server = new Server(Settings.Load(Path.Combine(Root, "assets", "settings.txt")));
+            Server = new Server(Settings.Load(settings));
             Server.Start();
             Host = new GameHost { Output = new StringWriter() };
-            string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            UnityEngine.EngineLoop.SettingsFile = settings;
             Host.Boot(Path.Combine(Root, "assets"), data);
         }
 
@@ -51,6 +58,15 @@ namespace Game.Tests
         {
             return Host.RunUntil(() => ServerLog.IndexOf("-> " + typeName + " ", mark, StringComparison.Ordinal) >= 0
                 || ServerLog.IndexOf("-> " + typeName + Environment.NewLine, mark, StringComparison.Ordinal) >= 0, maxSeconds);
+        }
+
+        private static int FreePort()
+        {
+            System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
         }
 
         private static string FindRoot()
