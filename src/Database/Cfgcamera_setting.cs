@@ -19,14 +19,14 @@ namespace Database
 		private int m_id;
 		public int id{ get{ return m_id; } }
 		
-		private int m_distance;
-		public int distance{ get{ return m_distance; } }
+		private float[] m_distance;
+		public float[] distance{ get{ return m_distance; } }
 		
-		private int m_lens_following_sensitivity;
-		public int lens_following_sensitivity{ get{ return m_lens_following_sensitivity; } }
+		private float[] m_lens_following_sensitivity;
+		public float[] lens_following_sensitivity{ get{ return m_lens_following_sensitivity; } }
 		
-		private int m_operation_sensitivity;
-		public int operation_sensitivity{ get{ return m_operation_sensitivity; } }
+		private float[] m_operation_sensitivity;
+		public float[] operation_sensitivity{ get{ return m_operation_sensitivity; } }
 		
 		// on demand load properties
 		public static Cfgcamera_setting Get( int v )
@@ -119,9 +119,9 @@ namespace Database
 			
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
-			data.m_distance = ba.Read_int();
-			data.m_lens_following_sensitivity = ba.Read_int();
-			data.m_operation_sensitivity = ba.Read_int();
+			data.m_distance = ba.Read_float_array();
+			data.m_lens_following_sensitivity = ba.Read_float_array();
+			data.m_operation_sensitivity = ba.Read_float_array();
 			ba.position = savedPosition;
 		}
 	}
