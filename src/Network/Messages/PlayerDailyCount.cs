@@ -11,14 +11,14 @@ namespace Network.Messages
 
         public uint m_dailyType;
 
-        public uint m_dailyValue;
+        public long m_dailyValue;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_dailyID);
             MessageSerializer.Write_UInt32(writer, m_dailyType);
-            MessageSerializer.Write_UInt32(writer, m_dailyValue);
+            MessageSerializer.Write_Int64(writer, m_dailyValue);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -27,7 +27,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_dailyID = MessageSerializer.Read_Int32(reader);
             m_dailyType = MessageSerializer.Read_UInt32(reader);
-            m_dailyValue = MessageSerializer.Read_UInt32(reader);
+            m_dailyValue = MessageSerializer.Read_Int64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
