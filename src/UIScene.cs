@@ -8,7 +8,7 @@ using UnityEngine;
 /// OnUIResLoaded. Update forwards to OnUpdate once the view is loaded. CloseScene calls
 /// OnPreDestroy, unloads the textures listed in m_dynaUsedTextures and destroys the holder.
 /// </summary>
-public class UIScene : MonoBehaviour
+public partial class UIScene : MonoBehaviour
 {
     /// <summary>
     /// Bundles of the shared atlases/fonts and of the UI skins, loaded at login when UI assets come
@@ -24,9 +24,12 @@ public class UIScene : MonoBehaviour
     public GameObject _rootGameObject;
 
     /// <summary>
-    /// Textures loaded at run time for this screen; they are unloaded when it closes.
+    /// Textures loaded at run time for this screen; they are unloaded when it closes. Screens
+    /// read them back as Texture2D; other kinds given to AddDynaUsedTextures go to
+    /// m_otherDynaUsedTextures.
     /// </summary>
-    protected List<Texture> m_dynaUsedTextures = new List<Texture>();
+    protected List<Texture2D> m_dynaUsedTextures = new List<Texture2D>();
+    private List<Texture> m_otherDynaUsedTextures = new List<Texture>();
 
     private string m_resPath;
     private bool m_hasLoaded;
@@ -111,6 +114,11 @@ public class UIScene : MonoBehaviour
     }
 
     /// <summary>
+    /// True while UIManager keeps the screen hidden under a newer full-screen screen.
+    /// </summary>
+    internal bool coveredByMaximize;
+
+    /// <summary>
     /// Called by UIManager once the view is instantiated and carries this component: marks it
     /// loaded and runs OnUIResLoaded.
     /// </summary>
@@ -149,6 +157,14 @@ public class UIScene : MonoBehaviour
             }
         }
         m_dynaUsedTextures.Clear();
+        for (int i = 0; i < m_otherDynaUsedTextures.Count; i++)
+        {
+            if (m_otherDynaUsedTextures[i] != null)
+            {
+                TextureLoader.UnloadTexture(m_otherDynaUsedTextures[i]);
+            }
+        }
+        m_otherDynaUsedTextures.Clear();
     }
 
     void Start()

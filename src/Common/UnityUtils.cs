@@ -4,14 +4,15 @@ using UnityEngine;
 namespace Common
 {
     /// <summary>
-    /// Small helpers over the scene graph.
+    /// Small helpers over the scene graph, also callable as extension methods
+    /// (go.RequireComponent&lt;T&gt;(), transform.Reset(), ...).
     /// </summary>
     public static class UnityUtils
     {
         /// <summary>
         /// The component of type T on go, added when missing.
         /// </summary>
-        public static T RequireComponent<T>(GameObject go) where T : Component
+        public static T RequireComponent<T>(this GameObject go) where T : Component
         {
             T comp = go.GetComponent<T>();
             if (comp == null)
@@ -24,7 +25,7 @@ namespace Common
         /// <summary>
         /// Sets local position and rotation to zero and local scale to one.
         /// </summary>
-        public static void Reset(Transform t)
+        public static void Reset(this Transform t)
         {
             if (t == null)
             {
@@ -35,7 +36,7 @@ namespace Common
             t.localScale = Vector3.one;
         }
 
-        public static void Reset(GameObject go)
+        public static void Reset(this GameObject go)
         {
             if (go != null)
             {
@@ -46,7 +47,7 @@ namespace Common
         /// <summary>
         /// Sets the local scale so that the world (lossy) scale becomes one.
         /// </summary>
-        public static void ResetLossyScale(Transform t)
+        public static void ResetLossyScale(this Transform t)
         {
             if (t == null)
             {
@@ -60,10 +61,10 @@ namespace Common
         }
 
         /// <summary>
-        /// Puts t and all its descendants on layer; with includeInactive false, inactive children
-        /// (and what is under them) keep their layer.
+        /// Puts t and all its descendants on layer; with isTrue false, inactive children (and what
+        /// is under them) keep their layer. The parameter keeps the name FurnitureManager passes.
         /// </summary>
-        public static void SetLayerRecursively(Transform t, int layer, bool includeInactive = true)
+        public static void SetLayerRecursively(this Transform t, int layer, bool isTrue = true)
         {
             if (t == null)
             {
@@ -73,9 +74,9 @@ namespace Common
             for (int i = 0; i < t.childCount; i++)
             {
                 Transform child = t.GetChild(i);
-                if (includeInactive || child.gameObject.activeSelf)
+                if (isTrue || child.gameObject.activeSelf)
                 {
-                    SetLayerRecursively(child, layer, includeInactive);
+                    SetLayerRecursively(child, layer, isTrue);
                 }
             }
         }
@@ -84,7 +85,7 @@ namespace Common
         /// Sets the sorting order of the renderers on t (and, with recursive, under it), so effects
         /// draw in front of or behind the UI.
         /// </summary>
-        public static void SetRenderOrder(Transform t, int order, bool recursive = true)
+        public static void SetRenderOrder(this Transform t, int order, bool recursive = true)
         {
             if (t == null)
             {
@@ -116,7 +117,7 @@ namespace Common
         /// <summary>
         /// Finds a scene object by path from a root object, e.g. "SceneRoot/sky/sky".
         /// </summary>
-        public static GameObject Find(string path)
+        public static Transform Find(string path)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -125,7 +126,7 @@ namespace Common
             GameObject found = GameObject.Find(path);
             if (found != null)
             {
-                return found;
+                return found.transform;
             }
             int slash = path.IndexOf('/');
             if (slash < 0)
@@ -137,8 +138,31 @@ namespace Common
             {
                 return null;
             }
-            Transform child = rootObj.transform.Find(path.Substring(slash + 1));
-            return child != null ? child.gameObject : null;
+            return rootObj.transform.Find(path.Substring(slash + 1));
+        }
+
+        /// <summary>
+        /// The component T on the child at path under t ("" for t itself), or null.
+        /// </summary>
+        public static T FindChildComponent<T>(this Transform t, string path) where T : Component
+        {
+            if (t == null)
+            {
+                return null;
+            }
+            Transform child = string.IsNullOrEmpty(path) ? t : t.Find(path);
+            return child != null ? child.GetComponent<T>() : null;
+        }
+
+        /// <summary>
+        /// Shows or hides t's object.
+        /// </summary>
+        public static void SetGameObjectActive(this Transform t, bool active)
+        {
+            if (t != null && t.gameObject.activeSelf != active)
+            {
+                t.gameObject.SetActive(active);
+            }
         }
 
         /// <summary>

@@ -139,7 +139,7 @@ namespace Goods
             BackpackInfo info = GetBackpackInfoByType(type);
             if (info != null)
             {
-                List<int> keys = new List<int>(info.m_goodsOfIndex.Keys);
+                List<byte> keys = new List<byte>(info.m_goodsOfIndex.Keys);
                 keys.Sort();
                 for (int i = 0; i < keys.Count; ++i)
                 {
@@ -160,9 +160,9 @@ namespace Goods
         {
             BackpackInfo info = GetBackpackInfoByType(type);
             GoodsInfoBase goods = null;
-            if (info != null)
+            if (info != null && index >= 0 && index <= byte.MaxValue)
             {
-                info.m_goodsOfIndex.TryGetValue(index, out goods);
+                info.m_goodsOfIndex.TryGetValue((byte)index, out goods);
             }
             return goods;
         }
@@ -325,6 +325,26 @@ namespace Goods
         public int GetItemCountInBag(int id)
         {
             return CountInContainers(s_bags, id, true);
+        }
+
+        /// <summary>Pieces of the item id in one container; bind below 0 counts bound and unbound
+        /// pieces, 0 only unbound ones, 1 only bound ones.</summary>
+        public int GetItemCountInBag(int id, ContainerType type, int bind)
+        {
+            int count = 0;
+            BackpackInfo info = GetBackpackInfoByType(type);
+            if (info == null)
+            {
+                return count;
+            }
+            foreach (GoodsInfoBase goods in info.m_goodsOfIndex.Values)
+            {
+                if (goods.m_id == (uint)id && (bind < 0 || goods.isBind == (bind != 0)))
+                {
+                    count += (int)goods.Count;
+                }
+            }
+            return count;
         }
 
         /// <summary>Pieces of the equipment id in the bags (worn pieces not counted).</summary>

@@ -69,7 +69,7 @@ namespace Guild
         public Dictionary<int, Transform> snowVfxDic = new Dictionary<int, Transform>();
 
         /// <summary>Territory facilities: NPC id to NPC code, and the players riding facilities by role.</summary>
-        public Dictionary<uint, ulong> NpcAndFacilities = new Dictionary<uint, ulong>();
+        public Dictionary<int, ulong> NpcAndFacilities = new Dictionary<int, ulong>();
         public Dictionary<ulong, RidePlayerInfo> rideSetInfo = new Dictionary<ulong, RidePlayerInfo>();
 
         /// <summary>Guild battle: the last sign-up list and whether the matching is over.</summary>
@@ -78,7 +78,7 @@ namespace Guild
 
         private readonly Dictionary<ulong, ulong> m_systemNpcSets = new Dictionary<ulong, ulong>();
         private readonly Dictionary<ulong, uint> m_rideItemUses = new Dictionary<ulong, uint>();
-        private int m_ownerBaseNpc;
+        private ulong m_ownerBaseNpc;
         private Dictionary<uint, Dictionary<uint, Cfgguildexchange>> m_allExchange;
         private NetMessageReg m_msgReg;
         private bool m_isInit;
@@ -318,7 +318,7 @@ namespace Guild
         {
             if (npc != null && cfg != null)
             {
-                NpcAndFacilities[(uint)cfg.id] = npc.m_code;
+                NpcAndFacilities[cfg.id] = npc.m_code;
             }
         }
 
@@ -335,11 +335,11 @@ namespace Guild
         {
             if (npc != null && (npc.m_id == 30027u || npc.m_id == 30028u) && !string.IsNullOrEmpty(guildName) && npc.m_name == guildName)
             {
-                m_ownerBaseNpc = (int)npc.m_id;
+                m_ownerBaseNpc = (ulong)npc.m_id;
             }
         }
 
-        public int GetOwnerBaseNpc
+        public ulong GetOwnerBaseNpc
         {
             get { return m_ownerBaseNpc; }
         }
@@ -425,11 +425,11 @@ namespace Guild
             return true;
         }
 
-        public void RequestUseRideSet(ulong uid, bool change)
+        public void RequestUseRideSet(ulong uid, byte change)
         {
             U2GS_Guild_FairgroundRide_Request msg = new U2GS_Guild_FairgroundRide_Request();
             msg.m_itemUID = uid;
-            msg.m_change = change;
+            msg.m_change = change != 0;
             Networker.Instance.SendMessage(msg);
         }
 
@@ -472,8 +472,8 @@ namespace Guild
             notice = msg.m_notice ?? string.Empty;
             memberNumber = msg.m_memberNumber;
             maxMemberNumber = msg.m_maxMemberNumber;
-            resource = msg.m_resource;
-            liveness = msg.m_liveness;
+            resource = (ulong)msg.m_resource;
+            liveness = (uint)msg.m_liveness;
             denoter = msg.m_denoter;
             fightForce = msg.m_fightForce;
             selfContribute = msg.m_selfContribute;

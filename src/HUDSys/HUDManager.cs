@@ -198,7 +198,7 @@ namespace HUDSys
                 var monsterData = Cfgmonster.Get(monster.id);
                 // Only monsters of type CONTROL get a display when they are created. Other
                 // monsters get one when they are targeted or take part in combat messages.
-                if (monsterData != null && monsterData.MonsterType == MonsterType.CONTROL)
+                if (monsterData != null && (MonsterType)monsterData.MonsterType == MonsterType.CONTROL)
                 {
                     AddHUD(monster);
                 }
@@ -604,7 +604,7 @@ namespace HUDSys
         /// if one exists. An empty damageHp shows nothing. When damageHp is null, each attack
         /// result produces its own message with zero damage.
         /// </summary>
-        public void CombatMsg(Entity user, Entity target, List<uint> attackResult, List<int> damageHp, int damageBack, int index = -1)
+        public void CombatMsg(Entity user, Entity target, List<uint> attackResult, List<int> damageHp, int damageBack = 0, int index = -1)
         {
             if (target == null)
             {

@@ -416,7 +416,7 @@ namespace MapElement
         /// Loads the minimap data for a scene; returns null when the file is missing or any
         /// exception occurs.
         /// </summary>
-        public static MapBody LoadSceneMsg(string sceneName, string gameObjectName, bool needReadName = true)
+        public static MapBody LoadSceneMsg(string sceneName, string gameObjectName = null, bool needReadName = true)
         {
             // Split always returns at least one element, so only the last path segment matters.
             // For "Scenes/Town.unity" the file name becomes "Town_MapInfo.bytes".
@@ -486,7 +486,7 @@ namespace MapElement
         /// Unlike LoadSceneMsg, the last path segment is used as the file name as is, with no
         /// extension stripping or suffix added, and names are always read.
         /// </summary>
-        public static MapBody LoadSceneMsg_ForWorldMap(string sceneName, string gameObjectName)
+        public static MapBody LoadSceneMsg_ForWorldMap(string sceneName, string gameObjectName = null)
         {
             var sceneNameSegments = sceneName.Split(new char[] { '/' });
             if (sceneNameSegments.Length == 0)

@@ -18,7 +18,6 @@ namespace Network
     /// </summary>
     public enum HomeMapArea : byte
     {
-        Yard = 0,
         Room = 1,
     }
 
@@ -50,6 +49,16 @@ namespace Network
         {
             get { return global::GameTime.GetCurTime; }
         }
+
+        public static ulong GetCurServeTime
+        {
+            get { return global::GameTime.GetCurServeTime; }
+        }
+
+        public static string GetTimeDescrip(ulong timeData)
+        {
+            return global::GameTime.GetTimeDescrip(timeData);
+        }
     }
 }
 
@@ -60,4 +69,5 @@ namespace Network.Formatter { }
 namespace Network.Handler { }
 namespace Network.Handlers { }
 namespace Network.FrequentlyControl { }
+namespace Network.ServerConfig { }
 namespace Protocol { }

@@ -95,12 +95,6 @@ namespace PelnoTra
         public void OnRecvMessage(MountShapeShift msg) { m_received.Add(msg); }
     }
 
-    /// <summary>One fighter of a turn based battle, in order: its entity code and the server's init data.</summary>
-    public class RoundBattleSequence
-    {
-        public ulong code;
-        public TurnBattleInit initData;
-    }
 
     /// <summary>Fighters of turn based battles.</summary>
     public static class TurnBasedActor
@@ -128,6 +122,8 @@ namespace PelnoTra
         ulong m_nextCode = 0xF000000000000000UL;
 
         public bool initialized { get { return m_initialized; } }
+        /// <summary>Set when the server ended the current turn.</summary>
+        public bool thisTurnOver;
         public SceneType sceneType { get { return m_type; } }
         public List<Character> actors { get { return m_actors; } }
 
@@ -155,6 +151,12 @@ namespace PelnoTra
                 m_actors.Add(actor);
             }
             return actor;
+        }
+
+        /// <summary>A fighter died: it leaves the battle.</summary>
+        public void RemoveActor(ulong code)
+        {
+            m_actors.RemoveAll(a => a == null || a.code == code);
         }
 
         public void AddBattleMsg(int result)
@@ -240,4 +242,11 @@ namespace PelnoTra
             m_sent = true;
         }
     }
+}
+
+/// <summary>One fighter of a turn based battle, in order: its entity code and the server's init data.</summary>
+public class RoundBattleSequence
+{
+    public ulong code;
+    public Network.Messages.TurnBattleInit initData;
 }

@@ -95,45 +95,6 @@ namespace UniScene
         }
     }
 
-    /// <summary>Settings of the game's look: curves (camera shake waves) by id.</summary>
-    public class UGameConfig : MonoBehaviour
-    {
-        static UGameConfig s_instance;
-
-        public static UGameConfig Instance
-        {
-            get
-            {
-                if (s_instance == null)
-                {
-                    s_instance = FindObjectOfType<UGameConfig>();
-                    if (s_instance == null)
-                        s_instance = new GameObject("[UGameConfig]").AddComponent<UGameConfig>();
-                }
-                return s_instance;
-            }
-        }
-
-        public List<AnimationCurve> curves = new List<AnimationCurve>();
-        public List<float> curveTimes = new List<float>();
-
-        /// <summary>Curve `id`; a linear fall from 1 to 0 when the config has none.</summary>
-        public AnimationCurve GetCurve(int id)
-        {
-            if (id >= 0 && id < curves.Count && curves[id] != null)
-                return curves[id];
-            return AnimationCurve.Linear(0f, 1f, 1f, 0f);
-        }
-
-        /// <summary>Length in seconds of curve `id` (1 by default).</summary>
-        public float GetCurveTime(int id)
-        {
-            if (id >= 0 && id < curveTimes.Count)
-                return curveTimes[id];
-            return 1f;
-        }
-    }
-
     public static class MathUtils
     {
         public static T Max<T>(T a, T b) where T : IComparable<T>
@@ -150,27 +111,9 @@ namespace UniScene
 
 namespace PelnoTra
 {
-    /// <summary>The scene's effects root: its level of detail (1 to 3) and particle density.</summary>
-    public class SceneVFXRoot : MonoBehaviour
+    /// <summary>The scene's effects root (the scene's particle systems, their LOD and density; see global SceneVFXRoot).</summary>
+    public class SceneVFXRoot : global::SceneVFXRoot
     {
-        int m_lod = 2;
-        public float particleDensity = 1f;
-
-        public int lod { get { return m_lod; } }
-
-        /// <summary>Shows the children whose name ends with a LOD level up to `lod` ("_lod1".."_lod3"); others are always shown.</summary>
-        public void SetLOD(int lod)
-        {
-            m_lod = Mathf.Clamp(lod, 1, 3);
-            foreach (Transform t in GetComponentsInChildren<Transform>(true))
-            {
-                string n = t.name;
-                int i = n.LastIndexOf("_lod", StringComparison.OrdinalIgnoreCase);
-                int level;
-                if (i >= 0 && int.TryParse(n.Substring(i + 4), out level))
-                    t.gameObject.SetActive(level <= m_lod);
-            }
-        }
     }
 
     /// <summary>Frames per second, measured over the last second.</summary>
@@ -313,5 +256,50 @@ namespace UniSound
         {
             s_clips.Clear();
         }
+    }
+}
+
+/// <summary>Settings of the game's look: curves (camera shake waves) by id.</summary>
+public class UGameConfig : MonoBehaviour
+{
+    static UGameConfig s_instance;
+
+    public static UGameConfig Instance
+    {
+        get
+        {
+            if (s_instance == null)
+            {
+                s_instance = FindObjectOfType<UGameConfig>();
+                if (s_instance == null)
+                    s_instance = new GameObject("[UGameConfig]").AddComponent<UGameConfig>();
+            }
+            return s_instance;
+        }
+    }
+
+    /// <summary>The default camera shake: seconds, curve, curve length and strength.</summary>
+    public float m_cameraShakeTime = 0.5f;
+    public AnimationCurve m_cameraShakeCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+    public float m_cameraShakeCurveTime = 0.5f;
+    public float m_cameraShakePower = 0.3f;
+
+    public List<AnimationCurve> curves = new List<AnimationCurve>();
+    public List<float> curveTimes = new List<float>();
+
+    /// <summary>Curve `id`; a linear fall from 1 to 0 when the config has none.</summary>
+    public AnimationCurve GetCurve(int id)
+    {
+        if (id >= 0 && id < curves.Count && curves[id] != null)
+            return curves[id];
+        return new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+    }
+
+    /// <summary>Length in seconds of curve `id` (1 by default).</summary>
+    public float GetCurveTime(int id)
+    {
+        if (id >= 0 && id < curveTimes.Count)
+            return curveTimes[id];
+        return 1f;
     }
 }

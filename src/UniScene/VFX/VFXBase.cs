@@ -77,13 +77,23 @@ public class VFXBase : MonoBehaviour
         transform.localScale = m_baseScale * m_scaleSize;
     }
 
-    /// <summary>Starts the effect; `loop` keeps it playing until Finish.</summary>
-    public virtual void Play(bool loop, bool restart)
+    /// <summary>Turns the effect to look at `pos`.</summary>
+    public void SetLookAt(Vector3 pos)
+    {
+        transform.LookAt(pos);
+    }
+
+    /// <summary>
+    /// Starts the effect; `loop` keeps it playing until Finish, `restart` rewinds one already
+    /// playing, `activate` shows its game object (false plays it hidden, as its owner shows it).
+    /// </summary>
+    public virtual void Play(bool loop = false, bool restart = true, bool activate = true)
     {
         m_loop = loop;
         if (restart || m_state != VFXState.Playing)
             m_time = 0f;
-        gameObject.SetActive(true);
+        if (activate)
+            gameObject.SetActive(true);
         SetState(VFXState.Playing);
     }
 
@@ -125,6 +135,14 @@ public class VFXBase : MonoBehaviour
 /// <summary>A plain effect played at a place or bound to an object.</summary>
 public class VFXffect : VFXBase
 {
+    /// <summary>The effect's renderers (for the UI render queue).</summary>
+    public Renderer[] m_renderers = new Renderer[0];
+
+    protected override void Awake()
+    {
+        base.Awake();
+        m_renderers = GetComponentsInChildren<Renderer>(true);
+    }
 }
 
 /// <summary>An effect that flies from where it is to a target and finishes on arrival.</summary>
@@ -184,7 +202,13 @@ public class VFXEffectTraction : VFXBase
     float m_length;
 
     public TractionType tractionType { get { return m_type; } }
-    public float length { get { return m_length; } }
+
+    /// <summary>Current beam length (set 0 to restart it).</summary>
+    public float Length
+    {
+        get { return m_length; }
+        set { m_length = value; }
+    }
 
     public void SetTractionType(TractionType type) { m_type = type; }
 
