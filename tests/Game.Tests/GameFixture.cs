@@ -75,11 +75,11 @@ namespace Game.Tests
         }
 
         /// <summary>What EnterWorld saw on its first way in (null until it passed there): the
-        /// server name on the server list, whether the create-role screen opened, and the role
-        /// names the role screen listed.</summary>
+        /// server name on the server list, whether the create-role screen opened, and the name of
+        /// the role the role screen showed selected (when the account had one).</summary>
         public string SeenServerName;
         public bool SeenCreateScreen;
-        public string SeenRoleNames;
+        public string SeenSelectedRole;
 
         /// <summary>The text of the label at a path inside an open screen ("Panel/child/path"), or null.</summary>
         public string Label(string path)
@@ -135,21 +135,10 @@ namespace Game.Tests
             else if (IsOpen("SelectPlayerPanel"))
             {
                 Host.Frames(2);
-                if (SeenRoleNames == null) SeenRoleNames = ListedRoles();
+                if (SeenSelectedRole == null) SeenSelectedRole = Label("SelectPlayerPanel/Anchor/Name");
                 Host.Click("SelectPlayerPanel/BottomRight/EnterButton");
             }
             Expect(() => InWorld, 60, "MainPanel in the world");
-        }
-
-        /// <summary>The role names the role screen lists (its rows' name labels), comma-separated.</summary>
-        public string ListedRoles()
-        {
-            UnityEngine.GameObject list = Host.Find("SelectPlayerPanel/Left/PlayerList");
-            if (list == null) return "";
-            System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
-            foreach (UILabel l in list.GetComponentsInChildren<UILabel>())
-                if (l.name == "Name" && l.gameObject.activeInHierarchy) names.Add(l.text);
-            return string.Join(",", names);
         }
 
         private void Expect(Func<bool> cond, float seconds, string what)
