@@ -1,4 +1,7 @@
+extern alias LauncherApp;
 using System;
+using Common;
+using LauncherApp::LauncherHost;
 using Xunit;
 
 namespace Game.Tests
@@ -15,10 +18,56 @@ namespace Game.Tests
             World.Enter(game);
         }
 
-        [Fact]
-        public void Explore()
+        private GameHost Host { get { return m_game.Host; } }
+
+        /// <summary>Clicks the first button of the message box the program shows (its "yes").</summary>
+        private bool ConfirmMessageBox()
         {
-            System.IO.File.WriteAllText("/tmp/jobsC/explore.txt", m_game.Host.DescribeScreens() + "\n---- errors\n" + m_game.GameErrors + "\n---- server\n" + m_game.ServerLog);
+            Host.RunUntil(() => Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5);
+            return Host.Click("MessageBoxPanel/Anchor/Offset/Button");
+        }
+
+        [Fact]
+        public void Job14_ReviveAfterDeath()
+        {
+            Assert.NotNull(DisorderedWorldRevivalPanel.Open());
+            Host.Seconds(1);
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("DisorderedWorldRevivalPanel/Anchor/Offset/NormalMode/SureButton"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRevive", mark), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void Job16_InspectAnotherPlayer()
+        {
+            int mark = m_game.Mark();
+            Singleton<CheckOtherManager>.Instance.RequestOther(1000, CheckOtherType.RoleAttribute);
+            Assert.True(m_game.WaitForClientMessage("U2GS_LookRPInfo_Request", mark), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void Job17_AcceptADuel()
+        {
+            int mark = m_game.Mark();
+            m_game.Server.Command("GS2U_BattleLearnRequest m_code=77 m_name=1");
+            Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_BattleLearnAck", mark), m_game.GameErrors);
+            Assert.Contains("m_code=77", m_game.ServerLog.Substring(mark));
+        }
+
+        [Fact]
+        public void Job18_AcceptADoubleMount()
+        {
+            int mark = m_game.Mark();
+            m_game.Server.Command("GS2U_DoublePetMountInvite m_srcRoleID=1001 m_srcName=1 m_petID=" + FirstPetId());
+            Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInviteAck", mark), m_game.GameErrors);
+        }
+
+        private static int FirstPetId()
+        {
+            foreach (var pet in Database.Cfgpet.GetAll()) return pet.id;
+            return 0;
         }
     }
 
