@@ -1,6 +1,7 @@
 extern alias LauncherApp;
 using System;
 using Common;
+using PelnoTra;
 using LauncherApp::LauncherHost;
 using Xunit;
 
@@ -28,13 +29,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job10_TeleportFromTheWorldMap()
+        {
+            WorldMap map = Singleton<SinglePanelMgr>.Instance.worldMapPanel;
+            Host.Frames(3);
+            map.TeleportFunc_ShowTargetMap(2);
+            Host.Frames(3);
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/Teleport_Btn"), Host.DescribeScreens());
+            ConfirmMessageBox();
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        [Fact]
         public void Job14_ReviveAfterDeath()
         {
-            Assert.NotNull(DisorderedWorldRevivalPanel.Open());
-            Host.Seconds(1);
+            Assert.NotNull(RevivalPanel.Open(false));
+            Host.Frames(3);
             int mark = m_game.Mark();
-            Assert.True(Host.Click("DisorderedWorldRevivalPanel/Anchor/Offset/NormalMode/SureButton"), Host.DescribeScreens());
+            Assert.True(Host.Click("RevivalPanel/Anchor/BtnRevive"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRevive", mark), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void Job15_ChangePkMode()
+        {
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/playermode_button"), Host.DescribeScreens());
+            Host.Frames(3);
+            Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/ModeChange/mode_button_2"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChangePKMode_Request", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_ResponseChangePKMode m_code=1000 m_mode=" + (int)PKFlag.TeamMode + " m_pkMode=" + (int)PKFlag.TeamMode);
+            Assert.True(Host.RunUntil(() => Singleton<CharacterAttributePLogic>.Instance.pkMode == (int)PKFlag.TeamMode, 5), m_game.GameErrors);
         }
 
         [Fact]
@@ -62,6 +88,14 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DoublePetMountInvite m_srcRoleID=1001 m_srcName=1 m_petID=" + FirstPetId());
             Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInviteAck", mark), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void Job22_FlyToTheTreasureMap()
+        {
+            int mark = m_game.Mark();
+            m_game.Server.Command("GS2U_returnFriendPos m_mapID=2 m_x=30 m_y=30");
+            Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.GameErrors);
         }
 
         private static int FirstPetId()
