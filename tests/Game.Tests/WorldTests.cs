@@ -1,8 +1,7 @@
-extern alias LauncherApp;
 using System;
 using Common;
 using PelnoTra;
-using LauncherApp::LauncherHost;
+using LauncherHost;
 using Xunit;
 
 namespace Game.Tests
