@@ -94,7 +94,7 @@ namespace Game.Tests
         {
             int mark = m_game.Mark();
             m_game.Server.Command("GS2U_returnFriendPos m_mapID=2 m_x=30 m_y=30");
-            Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
         }
 
         private static int FirstPetId()
@@ -107,10 +107,13 @@ namespace Game.Tests
     /// <summary>Takes the game into the world once (as the player does), for the job tests.</summary>
     internal static class World
     {
+        private static bool s_entered;
+
         public static void Enter(GameFixture game)
         {
             var h = game.Host;
-            if (h.Find("MainPanel") != null && h.Find("LoadingPanel") == null) return;
+            if (s_entered) return;
+            s_entered = true;
             h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20);
             h.Seconds(2);
             h.Click("ServerListPanel/Bottom/Offset/Agree");
