@@ -169,6 +169,11 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         if (m_running)
         {
             CallAll("Tick", new object[] { deltaTime }, false);
+            // The task manager runs its action sequences and tasks once a frame (its Refrash).
+            if (Singleton<TaskManager>.HasInstance)
+            {
+                Singleton<TaskManager>.Instance.Refrash();
+            }
         }
     }
 

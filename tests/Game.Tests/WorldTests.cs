@@ -97,6 +97,18 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
         }
 
+        [Fact]
+        public void Job23_QuickUseANewItem()
+        {
+            var item = new Network.Messages.NormalItemInfo { m_itemUID = 9001, m_itemID = 10001, m_number = 3, m_containerType = 1, m_index = 0 };
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
+            Assert.True(Host.RunUntil(() => Host.Find("MainPanel/TopRight/itemQuickUse/useBtn") != null, 5), Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), m_game.GameErrors);
+            Assert.Contains("m_itemUID=9001", m_game.ServerLog.Substring(mark));
+        }
+
         private static int FirstPetId()
         {
             foreach (var pet in Database.Cfgpet.GetAll()) return pet.id;
