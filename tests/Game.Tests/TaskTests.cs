@@ -67,7 +67,10 @@ namespace Game.Tests
         [Fact]
         public void Job114_HandInItems()
         {
-            Assert.NotNull(TaskHandinPanel.Open(new Dictionary<int, int> { { 1, 1 } }, 2, 5001));
+            var item = new NormalItemInfo { m_itemUID = 9002, m_itemID = 10002, m_number = 2, m_containerType = 1, m_index = 1 };
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = item });
+            Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10002) >= 2, 5);
+            Assert.NotNull(TaskHandinPanel.Open(new Dictionary<int, int> { { 10002, 2 } }, 2, 5001));
             Host.Frames(3);
             int mark = m_game.Mark();
             Assert.True(Host.Click("TaskHandinPanel/handinBtn"), Host.DescribeScreens() + m_game.GameErrors);
