@@ -69,12 +69,12 @@ namespace Game.Tests
         {
             var item = new NormalItemInfo { m_itemUID = 9002, m_itemID = 10002, m_number = 2, m_containerType = 1, m_index = 1 };
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = item });
-            Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10002) >= 2, 5);
+            Assert.True(Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10002) >= 2, 5), m_game.GameErrors);
             Assert.NotNull(TaskHandinPanel.Open(new Dictionary<int, int> { { 10002, 2 } }, 2, 5001));
             Host.Frames(3);
             int mark = m_game.Mark();
             Assert.True(Host.Click("TaskHandinPanel/handinBtn"), Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestHandIn", mark), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestHandIn", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
         }
 
         [Fact]

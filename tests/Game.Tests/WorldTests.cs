@@ -106,7 +106,7 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), "quick-use list " + Goods.BackpackInfoManager.Instance.itemQuickUseList.Count
-                + " handler " + (Goods.BackpackInfoManager.Instance.updateItemQuickUse != null) + m_game.GameErrors);
+                + " handler " + (Goods.BackpackInfoManager.Instance.updateItemQuickUse != null) + m_game.ServerLog.Substring(mark) + m_game.GameErrors);
             Assert.Contains("m_itemUID=9001", m_game.ServerLog.Substring(mark));
         }
 
