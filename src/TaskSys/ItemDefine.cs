@@ -9,6 +9,7 @@ namespace TaskSys
 {
     public enum ItemDefine
     {
-            ITEM_EQUIP_START_TAG,
+            // Ids up to this are plain items, above it equipment (as BussyItem splits them).
+            ITEM_EQUIP_START_TAG = 30000,
     }
 }

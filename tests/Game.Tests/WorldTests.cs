@@ -41,6 +41,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job13_Dismount()
+        {
+            m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=1000 m_guestCode=0 m_petCode=0 m_petId=1");
+            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.GetLocalPlayer().mounted, 5), m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("MainPanel/TopLeft/PetHeadOffset/Mount"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_OffMountPet", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_OffMountPetAck m_code=1000 m_x=20 m_y=20");
+            Assert.True(Host.RunUntil(() => !PelnoTra.WorldState.activeScene.GetLocalPlayer().mounted, 5), m_game.GameErrors);
+        }
+
+        [Fact]
         public void Job14_ReviveAfterDeath()
         {
             Assert.NotNull(RevivalPanel.Open(false));
@@ -106,8 +118,20 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), "quick-use list " + Goods.BackpackInfoManager.Instance.itemQuickUseList.Count
-                + " handler " + (Goods.BackpackInfoManager.Instance.updateItemQuickUse != null) + m_game.ServerLog.Substring(mark) + m_game.GameErrors);
+                + " handler " + (Goods.BackpackInfoManager.Instance.updateItemQuickUse != null) + QuickUseDiag() + m_game.GameErrors);
             Assert.Contains("m_itemUID=9001", m_game.ServerLog.Substring(mark));
+        }
+
+        private static string QuickUseDiag()
+        {
+            string d = "";
+            foreach (ItemQuickUse q in UnityEngine.Object.FindObjectsOfType<ItemQuickUse>())
+            {
+                var f = typeof(ItemQuickUse).GetField("currentItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                var b = typeof(ItemQuickUse).GetField("useBtn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                d += " [" + q.gameObject.name + " item " + (f.GetValue(q) != null) + " btn " + b.GetValue(q) + " listener " + (UIEventListener.Get((UnityEngine.GameObject)b.GetValue(q)).onClick != null) + "]";
+            }
+            return d;
         }
 
         private static int FirstPetId()
