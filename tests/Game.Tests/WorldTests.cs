@@ -114,29 +114,11 @@ namespace Game.Tests
         {
             var item = new Network.Messages.NormalItemInfo { m_itemUID = 9001, m_itemID = 10001, m_number = 3, m_containerType = 1, m_index = 0 };
             m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
-            Assert.True(Host.RunUntil(() => Host.Find("MainPanel/TopRight/itemQuickUse/useBtn") != null, 5), Host.DescribeScreens());
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("TopRight/itemQuickUse/name \"Small Health Potion\""), 5), Host.DescribeScreens());
             int mark = m_game.Mark();
-            m_host = Host;
             Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
-            Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), "quick-use list " + Goods.BackpackInfoManager.Instance.itemQuickUseList.Count
-                + " handler " + (Goods.BackpackInfoManager.Instance.updateItemQuickUse != null) + QuickUseDiag() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), m_game.GameErrors);
             Assert.Contains("m_itemUID=9001", m_game.ServerLog.Substring(mark));
-        }
-
-        private static GameHost m_host;
-
-        private static string QuickUseDiag()
-        {
-            string d = "";
-            foreach (ItemQuickUse q in UnityEngine.Object.FindObjectsOfType<ItemQuickUse>())
-            {
-                var f = typeof(ItemQuickUse).GetField("currentItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                var b = typeof(ItemQuickUse).GetField("useBtn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                d += " [" + q.gameObject.name + " item " + (f.GetValue(q) != null) + " btn " + b.GetValue(q) + " listener " + (UIEventListener.Get((UnityEngine.GameObject)b.GetValue(q)).onClick != null)
-                    + " same " + (m_host.Find("MainPanel/TopRight/itemQuickUse/useBtn") == (UnityEngine.GameObject)b.GetValue(q))
-                    + " level " + PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level) + " maxExp " + PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.MaxExp) + "]";
-            }
-            return d;
         }
 
         private static int FirstPetId()
