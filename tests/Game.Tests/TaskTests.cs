@@ -16,7 +16,7 @@ namespace Game.Tests
         public TaskTests(GameFixture game)
         {
             m_game = game;
-            World.Enter(game);
+            game.EnterWorld();
             if (Task(1) == null || Task(2) == null)
             {
                 GS2U_TaskList list = new GS2U_TaskList();

@@ -15,7 +15,7 @@ namespace Game.Tests
         public WorldTests(GameFixture game)
         {
             m_game = game;
-            World.Enter(game);
+            game.EnterWorld();
         }
 
         private GameHost Host { get { return m_game.Host; } }
@@ -125,40 +125,6 @@ namespace Game.Tests
         {
             foreach (var pet in Database.Cfgpet.GetAll()) return pet.id;
             return 0;
-        }
-    }
-
-    /// <summary>Takes the game into the world once (as the player does), for the job tests.</summary>
-    internal static class World
-    {
-        private static bool s_entered;
-
-        public static void Enter(GameFixture game)
-        {
-            var h = game.Host;
-            if (s_entered) return;
-            s_entered = true;
-            h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20);
-            h.Seconds(2);
-            h.Click("ServerListPanel/Bottom/Offset/Agree");
-            h.Click("ServerListPanel/Bottom/Offset/EnterGame");
-            h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
-            if (h.Find("CreatePlayerPanel") != null)
-            {
-                h.Seconds(2);
-                h.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-                h.Seconds(2);
-                h.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
-                h.Seconds(2);
-                h.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
-                h.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
-                h.RunUntil(() => h.Find("SelectPlayerPanel") != null, 20);
-                h.Seconds(2);
-            }
-            h.Click("SelectPlayerPanel/BottomRight/EnterButton");
-            h.RunUntil(() => h.Find("MainPanel") != null, 30);
-            h.RunUntil(() => h.Find("LoadingPanel") == null, 15);
-            h.Seconds(1);
         }
     }
 }
