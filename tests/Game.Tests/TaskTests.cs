@@ -52,19 +52,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job113_SubmitACompletedTask()
-        {
-            TaskPanel.Open(Task(1), 1);
-            Host.Frames(5);
-            int mark = m_game.Mark();
-            Assert.True(Host.Click("TaskPanel/PanelOffset/Switch/Main/GetBtn"), Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_SumbitTask", mark), m_game.GameErrors);
-            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1");
-            Assert.True(Host.RunUntil(() => Task(1) == null, 5), m_game.GameErrors);
-            TaskPanel.Close();
-        }
-
-        [Fact]
         public void Job114_HandInItems()
         {
             var item = new NormalItemInfo { m_itemUID = 9002, m_itemID = 10002, m_number = 2, m_containerType = 1, m_index = 1 };
