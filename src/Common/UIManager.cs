@@ -145,15 +145,16 @@ namespace Common
             scene.SetOpenFlags(path, isMonopolize, isOverlay);
             m_scenes.Add(scene);
 
-            if (scene.sceneType == UISceneType.Maximize)
-            {
-                PushMaximize(scene);
-            }
-
             scene.AttachView(view);
             if (scene == null || scene.hasClosed)
             {
                 return scene;
+            }
+
+            // A full screen joins the list once its view is attached (OnInsertToList reads it).
+            if (scene.sceneType == UISceneType.Maximize)
+            {
+                PushMaximize(scene);
             }
 
             if (ExMethodRegForUI.EventShowHelpBtn != null && scene.rootTransform != null)

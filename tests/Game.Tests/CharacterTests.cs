@@ -1,0 +1,37 @@
+using PlayerInfo_Panel;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Character and equipment jobs (JOBS.md rows 118-133).</summary>
+    [Collection("game")]
+    public class CharacterTests
+    {
+        private readonly GameFixture m_game;
+
+        public CharacterTests(GameFixture game)
+        {
+            m_game = game;
+            JobsD.EnterWorld(game);
+        }
+
+        private PlayerInfoPanel OpenInfo(PlayerInfoPanel.PageType page)
+        {
+            return JobsD.Open<PlayerInfoPanel>(m_game, () => PlayerInfoPanel.Open(page));
+        }
+
+        [Fact]
+        public void ViewAttributes()
+        {
+            OpenInfo(PlayerInfoPanel.PageType.Attribute);
+            Assert.True(m_game.Host.Find("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Attribute").GetComponent<UIToggle>().value, JobsD.Errors(m_game));
+        }
+
+        [Fact]
+        public void SortTheBag()
+        {
+            OpenInfo(PlayerInfoPanel.PageType.Package);
+            JobsD.Sends(m_game, "U2GS_SortItem", () => JobsD.Click(m_game, "PlayerInfoPanel/PanelOffset/Right/Package/Sort"));
+        }
+    }
+}
