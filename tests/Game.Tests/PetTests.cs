@@ -1,0 +1,58 @@
+using MountAndPet;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Mount and pet jobs (JOBS.md rows 139-153).</summary>
+    [Collection("game")]
+    public class PetTests
+    {
+        private const string Territory = "PetTerritoryPanel/PanelOffset/PetTerritoryPanel/Anchor/Offset/";
+        private readonly GameFixture m_game;
+
+        public PetTests(GameFixture game)
+        {
+            m_game = game;
+            JobsD.EnterWorld(game);
+        }
+
+        private void Confirm()
+        {
+            m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5);
+            JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+        }
+
+        [Fact]
+        public void BuyPetEnergy()
+        {
+            JobsD.Open<MAndPBuyPowerPanel>(m_game, () => MAndPBuyPowerPanel.Open());
+            JobsD.Click(m_game, "MAndPBuyPowerPanel/Anchor/ButtonBuy");
+            JobsD.Sends(m_game, "U2GS_BuyPower", Confirm);
+        }
+
+        /// <summary>The server switches the pet territory on (its function bit).</summary>
+        private void OpenTerritory()
+        {
+            var on = new Network.Messages.Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673616, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            m_game.Host.RunUntil(() => Singleton<GameSettingData>.Instance.TryGetEnumIndexedServerDataFromDict_Bool(1673616), 5);
+            if (m_game.Host.Screen<PetTerritoryPanel>() != null) return;
+            JobsD.Open<PetTerritoryPanel>(m_game, () => m_game.Server.Broadcast(new Network.Messages.GS2U_QueryTerritoryInfo_Ack { m_isOpenPanel = true }));
+        }
+
+        [Fact]
+        public void OpenThePetTerritory()
+        {
+            OpenTerritory();
+            Assert.NotNull(Singleton<MAndPManager>.Instance.territoryDataList);
+        }
+
+        [Fact]
+        public void ViewTheTerritoryRecord()
+        {
+            OpenTerritory();
+            JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
+        }
+    }
+}
