@@ -303,6 +303,7 @@ namespace GameServer
                     m_entering.Remove(conn);
                 }
                 conn.Send(BaseInfo(role));
+                conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
             }
         }
 
