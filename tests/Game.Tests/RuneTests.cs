@@ -73,6 +73,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SmeltRunes()
+        {
+            TwoBagRunes("Melt");
+            ClickBagRune(0);
+            ClickBagRune(1);
+            JobsD.Sends(m_game, "U2GS_RuneMelt", () => JobsD.Click(m_game, "RunePanel/Pages/Melt/BtnDo"));
+        }
+
+        [Fact]
         public void EquipTheRecommendedRunes()
         {
             Runes(0);
