@@ -74,6 +74,80 @@ namespace Game.Tests
                 || ServerLog.IndexOf("-> " + typeName + Environment.NewLine, mark, StringComparison.Ordinal) >= 0, maxSeconds);
         }
 
+        /// <summary>What EnterWorld saw on its first way in (null until it passed there): the
+        /// server name on the server list, whether the create-role screen opened, and the name of
+        /// the role the role screen showed selected (when the account had one).</summary>
+        public string SeenServerName;
+        public bool SeenCreateScreen;
+        public string SeenSelectedRole;
+
+        /// <summary>The text of the label at a path inside an open screen ("Panel/child/path"), or null.</summary>
+        public string Label(string path)
+        {
+            UnityEngine.GameObject go = Host.Find(path);
+            UILabel label = go == null ? null : go.GetComponent<UILabel>();
+            return label == null ? null : label.text;
+        }
+
+        public bool IsOpen(string panelType)
+        {
+            foreach (UIScene scene in Host.OpenScreens()) if (scene.GetType().Name == panelType) return true;
+            return false;
+        }
+
+        public bool InWorld
+        {
+            get { return IsOpen("MainPanel") && !IsOpen("LoadingPanel") && PelnoTra.LocalPlayerRoot.player != null; }
+        }
+
+        /// <summary>
+        /// Takes the game from wherever it is to the world, as a player does: server list (agree,
+        /// enter), then the create-role screen (a Warrior named "Hero") when the account has no
+        /// role, or the role list (enter with the selected role); returns once MainPanel is up
+        /// and the local player is in the map. Throws, with the screens, when a step doesn't come.
+        /// </summary>
+        public void EnterWorld()
+        {
+            if (InWorld) return;
+            Expect(() => InWorld || IsOpen("CreatePlayerPanel") || IsOpen("SelectPlayerPanel")
+                || Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30, "a start screen");
+            if (!InWorld && !IsOpen("CreatePlayerPanel") && !IsOpen("SelectPlayerPanel"))
+            {
+                Expect(() => !string.IsNullOrEmpty(Label("ServerListPanel/Bottom/Offset/Server")), 10, "a server on the list");
+                if (SeenServerName == null) SeenServerName = Label("ServerListPanel/Bottom/Offset/Server");
+                UIToggle agree = Host.Find("ServerListPanel/Bottom/Offset/Agree").GetComponent<UIToggle>();
+                if (!agree.value) Host.Click("ServerListPanel/Bottom/Offset/Agree");
+                Host.Click("ServerListPanel/Bottom/Offset/EnterGame");
+                Expect(() => InWorld || IsOpen("CreatePlayerPanel") || IsOpen("SelectPlayerPanel"), 30, "the role screens after logging in");
+            }
+            if (IsOpen("CreatePlayerPanel"))
+            {
+                SeenCreateScreen = true;
+                if (Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null) Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
+                Expect(() => Host.Find("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male") != null, 10, "the careers");
+                Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
+                Expect(() => Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10, "the look and name page");
+                Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
+                int mark = Mark();
+                Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
+                Expect(() => ServerLog.IndexOf("game <- GS2U_UserPlayerList", mark, StringComparison.Ordinal) >= 0, 10, "the role list after creating Hero");
+            }
+            else if (IsOpen("SelectPlayerPanel"))
+            {
+                Host.Frames(2);
+                if (SeenSelectedRole == null) SeenSelectedRole = Label("SelectPlayerPanel/Anchor/Name");
+                Host.Click("SelectPlayerPanel/BottomRight/EnterButton");
+            }
+            Expect(() => InWorld, 60, "MainPanel in the world");
+        }
+
+        private void Expect(Func<bool> cond, float seconds, string what)
+        {
+            if (!Host.RunUntil(cond, seconds))
+                throw new InvalidOperationException("EnterWorld: no " + what + " after " + seconds + " s. Screens:\n"
+                    + Host.DescribeScreens() + "Game errors:\n" + GameErrors);
+        }
+
         private static int FreePort()
         {
             System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
