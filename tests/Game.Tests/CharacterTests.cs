@@ -31,7 +31,18 @@ namespace Game.Tests
         public void SortTheBag()
         {
             OpenInfo(PlayerInfoPanel.PageType.Package);
+            m_game.Host.RunUntil(() => UnityEngine.Time.time > 6f, 10); // a bag sorts at most once in 5 s
             JobsD.Sends(m_game, "U2GS_SortItem", () => JobsD.Click(m_game, "PlayerInfoPanel/PanelOffset/Right/Package/Sort"));
+        }
+
+        [Fact]
+        public void SetTheAutoResolveFilter()
+        {
+            JobsD.Open<ResolveSettingPanel>(m_game, () => ResolveSettingPanel.Open());
+            bool before = UnityEngine.PlayerPrefs.GetInt(ResolveSettingPanel.ResolveHigthPowerEquip, 0) == 1;
+            JobsD.Click(m_game, "ResolveSettingPanel/HightPower");
+            JobsD.Click(m_game, "ResolveSettingPanel/OK");
+            Assert.Equal(before ? 0 : 1, UnityEngine.PlayerPrefs.GetInt(ResolveSettingPanel.ResolveHigthPowerEquip, 0));
         }
     }
 }

@@ -54,5 +54,16 @@ namespace Game.Tests
             OpenTerritory();
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
         }
+
+        [Fact]
+        public void RenameAPet()
+        {
+            JobsD.EnterWorld(m_game);
+            MAndPReNamePanel.Open(new MAPNode { ID = 3, Name = "Kitty" });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MAndPReNamePanel>() != null, 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.Type("MAndPReNamePanel/Anchor/Offset/InputName", "Tiger"));
+            JobsD.Sends(m_game, "U2GS_PetReName", () => JobsD.Click(m_game, "MAndPReNamePanel/Anchor/Offset/ButtonConfirm"));
+            Assert.Contains("Tiger", m_game.ServerLog);
+        }
     }
 }
