@@ -44,5 +44,14 @@ namespace Game.Tests
             JobsD.Click(m_game, "ResolveSettingPanel/OK");
             Assert.Equal(before ? 0 : 1, UnityEngine.PlayerPrefs.GetInt(ResolveSettingPanel.ResolveHigthPowerEquip, 0));
         }
+
+        [Fact]
+        public void ChangeCareer()
+        {
+            JobsD.Open<TransferPanel>(m_game, () => TransferPanel.Open());
+            JobsD.Click(m_game, "TransferPanel/Trans/CareerDesc/Right/Transfer");
+            m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5);
+            JobsD.Sends(m_game, "U2GS_ChangeCarrer", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+        }
     }
 }
