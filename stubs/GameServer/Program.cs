@@ -304,6 +304,7 @@ namespace GameServer
                 }
                 conn.Send(BaseInfo(role));
                 conn.Send(BattleProps(role));
+                conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
             }
         }
 
