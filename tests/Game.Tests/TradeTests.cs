@@ -1,0 +1,25 @@
+using Network.Messages;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Trading market jobs (JOBS.md rows 173-175).</summary>
+    [Collection("game")]
+    public class TradeTests
+    {
+        private readonly GameFixture m_game;
+
+        public TradeTests(GameFixture game)
+        {
+            m_game = game;
+            JobsE.EnterWorld(game);
+        }
+
+        [Fact]
+        public void BrowseListings()
+        {
+            JobsE.Sends(m_game, "U2GS_QueryTrade", () => JobsE.Open<Bussiness.BussyPanel>(m_game, () => Bussiness.BussyPanel.Open()));
+        }
+    }
+}
