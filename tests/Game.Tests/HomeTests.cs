@@ -40,6 +40,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ViewVisitRecords()
+        {
+            HaveHome();
+            JobsE.Sends(m_game, "U2GS_RequestVisitRecord", () => JobsE.Open<HomeInfoPanel>(m_game, () => HomeInfoPanel.Open()));
+        }
+
+        [Fact]
         public void RenameTheHome()
         {
             HaveHome();
@@ -56,6 +63,14 @@ namespace Game.Tests
             Transform lines = m_game.Host.Find("LevelHomePanel/Anchor/LevelLine").transform;
             Assert.True(lines.childCount > 0);
             JobsE.Sends(m_game, "U2GS_UpgradeHome", () => JobsE.Click(m_game, "LevelHomePanel/Anchor/LevelLine/" + lines.GetChild(0).name + "/Btn"));
+        }
+
+        [Fact]
+        public void LeaveAHome()
+        {
+            HaveHome();
+            JobsE.Open<MyRoomPanel>(m_game, () => MyRoomPanel.Open());
+            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
         }
     }
 }
