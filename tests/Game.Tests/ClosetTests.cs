@@ -22,5 +22,13 @@ namespace Game.Tests
             JobsE.Open<Closet.UI.ClosetPanel>(m_game, () => Closet.UI.ClosetPanel.Open());
             Assert.True(PelnoTra.LPersistentData.props != null, "no props; " + JobsE.Errors(m_game));
         }
+
+        [Fact]
+        public void UpgradeTheWardrobe()
+        {
+            JobsE.Open<Closet.UI.ClosetPanel>(m_game, () => Closet.UI.ClosetPanel.Open());
+            JobsE.Click(m_game, "ClosetPanel/PanelOffset/AnchorCenter/LevelUp");
+            JobsE.Sends(m_game, "U2GS_FashionRoomLevelUp", () => JobsE.Click(m_game, "ClosetPanel/PanelOffset/LevelUp/levelup"));
+        }
     }
 }
