@@ -14,12 +14,24 @@ namespace Game.Tests
         {
             m_game = game;
             JobsE.EnterWorld(game);
+            NewShopPanel open = game.Host.Screen<NewShopPanel>();
+            if (open != null) Common.UIManager.Instance.CloseScene(open);
+            game.Host.RunUntil(() => game.Host.Screen<NewShopPanel>() == null, 2);
         }
 
         [Fact]
         public void BuyInTheMall()
         {
             JobsE.Sends(m_game, "U2GS_MallInfo", () => JobsE.Open<NewShopPanel>(m_game, () => NewShopPanel.Open()));
+        }
+
+        [Fact]
+        public void ViewTheSecretShop()
+        {
+            JobsE.Open<NewShopPanel>(m_game, () => NewShopPanel.Open(NewShopPanel.ShopPanelType.SecretShop));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestMysteriousShop", 0), JobsE.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_MysteriousShop { m_residueTime = 3600 });
+            Assert.True(m_game.Host.RunUntil(() => Shop.ShopManager.Instance.secretShopResidueTime == 3600, 5), JobsE.Errors(m_game));
         }
     }
 }

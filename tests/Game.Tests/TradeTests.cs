@@ -20,6 +20,7 @@ namespace Game.Tests
         public void BrowseListings()
         {
             JobsE.Sends(m_game, "U2GS_QueryTrade", () => JobsE.Open<Bussiness.BussyPanel>(m_game, () => Bussiness.BussyPanel.Open()));
+            JobsE.Sends(m_game, "U2GS_ResultSort", () => JobsE.Click(m_game, "BussyPanel/PanelOffset/Buy/Goods/Titles/Price/Sort"));
         }
     }
 }
