@@ -33,5 +33,12 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_MysteriousShop { m_residueTime = 3600 });
             Assert.True(m_game.Host.RunUntil(() => Shop.ShopManager.Instance.secretShopResidueTime == 3600, 5), JobsE.Errors(m_game));
         }
+
+        [Fact]
+        public void ExchangeResources()
+        {
+            JobsE.Open<NewShopPanel>(m_game, () => NewShopPanel.Open(NewShopPanel.ShopPanelType.ResExchangePanel));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestExchangeResource", 0), JobsE.Errors(m_game));
+        }
     }
 }
