@@ -1,8 +1,9 @@
+extern alias LauncherApp;
 using System;
 using System.IO;
 using System.Text;
 using GameServer;
-using LauncherHost;
+using LauncherApp::LauncherHost;
 using Xunit;
 
 namespace Game.Tests
@@ -20,6 +21,7 @@ namespace Game.Tests
         public readonly Server Server;
         public readonly GameHost Host;
         private readonly StringWriter m_serverLog = new StringWriter();
+        private readonly StringBuilder m_gameLog = new StringBuilder();
 
         public GameFixture()
         {
@@ -33,9 +35,22 @@ namespace Game.Tests
             Server.LogWriter = TextWriter.Synchronized(m_serverLog);
             Server = new Server(Settings.Load(settings));
             Server.Start();
+            UnityEngine.Application.logMessageReceived += OnGameLog;
             Host = new GameHost { Output = new StringWriter() };
             UnityEngine.EngineLoop.SettingsFile = settings;
             Host.Boot(Path.Combine(Root, "assets"), data);
+        }
+
+        private void OnGameLog(string condition, string stackTrace, UnityEngine.LogType type)
+        {
+            if (type == UnityEngine.LogType.Exception || type == UnityEngine.LogType.Error)
+                m_gameLog.Append('[').Append(type).Append("] ").AppendLine(condition).AppendLine(stackTrace);
+        }
+
+        /// <summary>The errors and exceptions the game logged so far (each with its stack).</summary>
+        public string GameErrors
+        {
+            get { return m_gameLog.ToString(); }
         }
 
         /// <summary>All the server logged so far (every message it got and sent).</summary>
