@@ -1,0 +1,51 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Friends and social jobs (JOBS.md 31-44).</summary>
+    [Collection("game")]
+    public class FriendsTests
+    {
+        private const string Panel = "NewFriendsPanel/PanelOffset/Anchor/";
+        private readonly GameFixture m_game;
+
+        public FriendsTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+        }
+
+        private int OpenFriends()
+        {
+            NewFriendsPanel.Close();
+            m_game.Host.Frames(2);
+            int mark = m_game.Mark();
+            NewFriendsPanel.Open();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<NewFriendsPanel>() != null, 5), m_game.GameErrors);
+            return mark;
+        }
+
+        [Fact]
+        public void BrowseTheFriendTempAndBlackLists()
+        {
+            int mark = OpenFriends();
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Temp_Request", mark));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/BlackList"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Black_Request", mark), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void SearchForAPlayerByName()
+        {
+            OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
+            Assert.True(m_game.Host.Type(Panel + "addPanel/up/Input", "Other"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/up/Button"), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_name=Other", m_game.ServerLog.Substring(mark));
+        }
+    }
+}

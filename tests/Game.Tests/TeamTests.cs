@@ -1,0 +1,43 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Team jobs (JOBS.md 49-57).</summary>
+    [Collection("game")]
+    public class TeamTests
+    {
+        private const string Hall = "NewTeamHallPanel/PanelOffset/NewTeamHallPanel/";
+        private readonly GameFixture m_game;
+
+        public TeamTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+        }
+
+        private void OpenHall()
+        {
+            NewTeamHallPanel.Open();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<NewTeamHallPanel>() != null, 5), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void CreateATeam()
+        {
+            OpenHall();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "rightBottom/creatTeamBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_Create + " ", m_game.ServerLog.Substring(mark));
+        }
+
+        [Fact]
+        public void BrowseTheTeamsOfThisLine()
+        {
+            OpenHall();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "leftBottom/nearbyBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamListThisLine", mark), m_game.GameErrors);
+        }
+    }
+}
