@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using Network.Messages;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class DailyTests
+    {
+        private readonly GameFixture m_game;
+
+        public DailyTests(GameFixture game)
+        {
+            m_game = game;
+            JobsB.Begin(game);
+        }
+
+        private void Sends(string message, Action act)
+        {
+            JobsB.Sends(m_game, message, act);
+        }
+
+        private void Click(string path)
+        {
+            JobsB.Click(m_game, path);
+        }
+
+        [Fact]
+        public void Job91_BraveTrialsInit()
+        {
+            Sends("U2GS_WarriorTrialInit", () => BraveTrialsPanel.Open());
+        }
+
+        [Fact]
+        public void Job99_SquareDanceQuit()
+        {
+            Sends("U2GS_DanceArea", () => { TSDPanel.Open(new List<uint> { 1 }); Click("TSDPanel/Anchor/QuitBtn"); });
+        }
+
+        [Fact]
+        public void Job100_KingWarRank()
+        {
+            Sends("U2GS_RequestActivityMapRank", () => KingWarWorldRankPanel.Open(new GS2U_ActivityMapRankData()));
+        }
+
+        [Fact]
+        public void Job101_BattlefieldKillRank()
+        {
+            GlobalUI.sharedInstance.Get<Daily.BattlePanel>(GlobalUI.GroupId.Default);
+            Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
+        }
+
+        [Fact]
+        public void Job103_AcceptLoopMission()
+        {
+            CycleMissionPanel.Open();
+            Sends("U2GS_RequestAcceptLoopTask", () => Click("CycleMissionPanel/tfBottom/btnAccept"));
+        }
+
+        [Fact]
+        public void Job106_ArenaRefreshAndRecord()
+        {
+            Sends("U2GS_RequestLadderTargetList", () => ArenaPanel.Open());
+            Sends("U2GS_RequestRecord", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
+        }
+
+        [Fact]
+        public void Job109_CrossArenaRank()
+        {
+            Sends("U2GS_RequestCrosArenaRanks", () => ArenaRankPanel.OpenCrossArenaRankPanel());
+        }
+    }
+}

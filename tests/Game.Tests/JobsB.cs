@@ -1,0 +1,91 @@
+using System;
+using System.Reflection;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Small helpers of the guild, copy and daily job tests.</summary>
+    internal static class JobsB
+    {
+        private static bool s_tried;
+        private static int s_errors;
+
+        /// <summary>Starts a test: later failures show only the errors logged from here on.</summary>
+        public static void Begin(GameFixture f)
+        {
+            EnterWorld(f);
+            s_errors = f.GameErrors.Length;
+        }
+
+        /// <summary>The first lines of each exception the game logged since Begin.</summary>
+        public static string Errors(GameFixture f)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            string[] lines = f.GameErrors.Substring(Math.Min(s_errors, f.GameErrors.Length)).Split('\n');
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (!lines[i].StartsWith("[Exception]")) continue;
+                for (int j = i; j < Math.Min(i + 4, lines.Length); j++) sb.AppendLine(lines[j]);
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>Runs act (a click or an Open) and waits for the server to get the message.</summary>
+        public static void Sends(GameFixture f, string message, Action act)
+        {
+            int mark = f.Mark();
+            act();
+            bool got = f.WaitForClientMessage(message, mark, 5f);
+            Assert.True(got, message + " not sent; errors:\n" + Errors(f));
+        }
+
+        /// <summary>Clicks path (it must be there and active).</summary>
+        public static void Click(GameFixture f, string path)
+        {
+            f.Host.Frames(2);
+            Assert.True(f.Host.Click(path), "no active " + path + "; errors:\n" + Errors(f));
+        }
+
+        /// <summary>Takes the game to the world with MainPanel shown (once per process).</summary>
+        public static void EnterWorld(GameFixture f)
+        {
+            var h = f.Host;
+            if (h.Find("MainPanel") != null || s_tried) return;
+            s_tried = true;
+            MethodInfo enter = typeof(GameFixture).GetMethod("EnterWorld");
+            if (enter != null)
+            {
+                enter.Invoke(f, null);
+                return;
+            }
+            h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30);
+            h.Seconds(1);
+            h.Click("ServerListPanel/Bottom/Offset/Agree");
+            h.Click("ServerListPanel/Bottom/Offset/EnterGame");
+            h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
+            h.Seconds(1);
+            if (h.Find("CreatePlayerPanel") != null)
+            {
+                h.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
+                h.Seconds(1);
+                h.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
+                h.Seconds(1);
+                h.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
+                h.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
+                h.RunUntil(() => h.Find("SelectPlayerPanel") != null, 20);
+                h.Seconds(1);
+            }
+            h.Click("SelectPlayerPanel/BottomRight/EnterButton");
+            h.RunUntil(() => h.Find("MainPanel") != null, 30);
+            h.Seconds(1);
+        }
+
+        /// <summary>Writes the screens, errors and server log to /tmp/jobsB for a look.</summary>
+        public static void Dump(GameFixture f, string what)
+        {
+            System.IO.Directory.CreateDirectory("/tmp/jobsB");
+            System.IO.File.AppendAllText("/tmp/jobsB/explore.txt", "==== " + what + "\n" + f.Host.DescribeScreens()
+                + "---- errors\n" + f.GameErrors + "\n---- server\n" + f.ServerLog + "\n");
+        }
+    }
+}
