@@ -1,9 +1,8 @@
-extern alias LauncherApp;
 using System;
 using System.IO;
 using System.Text;
 using GameServer;
-using LauncherApp::LauncherHost;
+using LauncherHost;
 using Xunit;
 
 namespace Game.Tests
