@@ -47,5 +47,14 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark), m_game.GameErrors);
             Assert.Contains("m_name=Other", m_game.ServerLog.Substring(mark));
         }
+    
+        [Fact]
+        public void AddAFriendFromThePlayerMenu()
+        {
+            MutualPanel.Open("Other", 77, 0, (uint)(MutualPanel.TOption.AddFriend | MutualPanel.TOption.BlackList));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+        }
     }
 }

@@ -9,16 +9,17 @@ namespace Game.Tests
         {
             System.IO.File.AppendAllText("/tmp/jobsA/explore.txt", "==== " + what + "\n" + g.Host.DescribeScreens() + "---- host\n" + g.Host.Output + "\n---- errors\n" + g.GameErrors + "\n---- server\n" + g.ServerLog + "\n");
         }
+        private static bool s_tried;
         public static void EnterWorld(this GameFixture g)
         {
             var h = g.Host;
-            if (h.Find("MainPanel") != null || h.Find("CreatePlayerPanel") != null) return;
+            if (h.Find("MainPanel") != null || s_tried) return;
+            s_tried = true;
             h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20);
             h.Seconds(1);
             h.Click("ServerListPanel/Bottom/Offset/Agree");
             h.Click("ServerListPanel/Bottom/Offset/EnterGame");
             h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
-            if (System.Environment.GetEnvironmentVariable("JOBSA_FULL") == null) return;
             if (h.Find("CreatePlayerPanel") != null)
             {
                 h.Seconds(1);
@@ -33,7 +34,9 @@ namespace Game.Tests
             h.Seconds(1);
             h.Click("SelectPlayerPanel/BottomRight/EnterButton");
             h.RunUntil(() => h.Find("MainPanel") != null, 30);
+            h.RunUntil(() => h.Find("LoadingPanel") == null, 15);
             h.Seconds(1);
+            Dump(g, "world");
         }
     }
 

@@ -39,5 +39,18 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Hall + "leftBottom/nearbyBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamListThisLine", mark), m_game.GameErrors);
         }
+    
+        [Fact]
+        public void AnswerATeamInvitation()
+        {
+            m_game.Server.Command("GS2U_InviteUJoinTeam m_inviterName=Leader m_inviterPlayerID=88");
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.invites.Count > 0, 5), m_game.GameErrors);
+            NewTeamInvitationPanel.Open();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamInvitationPanel/Anchor/Grid/88/BtnAccept"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_AckInviteJoinTeam", mark), m_game.GameErrors);
+            Assert.Contains("m_inviterPlayerID=88", m_game.ServerLog.Substring(mark));
+            Assert.Empty(NewTeamManager.Instance.invites);
+        }
     }
 }
