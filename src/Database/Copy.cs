@@ -160,7 +160,7 @@ namespace Database
 			return list;
 		}
 
-		/// <summary>The ranked copies of an instance group, keyed 0, 1, ... in rank order.</summary>
+		/// <summary>The ranked copies of an instance group, keyed 1, 2, ... in rank order.</summary>
 		public static Dictionary<int, CopyData> InstanceGroup_RankCopy(int instanceGroup)
 		{
 			List<CopyData> list = new List<CopyData>();
@@ -170,7 +170,7 @@ namespace Database
 			list.Sort((a, b) => a.m_map.rank.CompareTo(b.m_map.rank));
 			Dictionary<int, CopyData> dict = new Dictionary<int, CopyData>();
 			for (int i = 0; i < list.Count; i++)
-				dict[i] = list[i];
+				dict[i + 1] = list[i];
 			return dict;
 		}
 
@@ -192,7 +192,7 @@ namespace Database
 		public static CopyData GetInstanceGroupRank(int instanceGroup, int rank)
 		{
 			CopyData data;
-			return InstanceGroup_RankCopy(instanceGroup).TryGetValue(rank - 1, out data) ? data : null;
+			return InstanceGroup_RankCopy(instanceGroup).TryGetValue(rank, out data) ? data : null;
 		}
 
 		public static void SetCopyHightScore(int mapId, int score, float time)

@@ -17,6 +17,9 @@ namespace Game.Tests
 
         private void OpenHall()
         {
+            // The server's clock, as a live server syncs it after entering (the hall's dates read it).
+            m_game.Server.Command("GS2U_SyncServerTime m_time=" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            m_game.Host.Frames(3);
             NewTeamHallPanel.Open();
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<NewTeamHallPanel>() != null, 5), m_game.GameErrors);
         }
