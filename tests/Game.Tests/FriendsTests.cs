@@ -56,5 +56,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
         }
+    
+        [Fact]
+        public void BlacklistAPlayerFromThePlayerMenu()
+        {
+            MutualPanel.Open("Other", 78, 0, (uint)MutualPanel.TOption.BlackList);
+            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/BlackList"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=78", m_game.ServerLog.Substring(mark));
+        }
     }
 }

@@ -55,5 +55,16 @@ namespace Game.Tests
             Assert.Contains("m_inviterPlayerID=88", m_game.ServerLog.Substring(mark));
             Assert.Empty(NewTeamManager.Instance.invites);
         }
+    
+        [Fact]
+        public void InviteFriendsOrGuildMembers()
+        {
+            int mark = m_game.Mark();
+            NewTeamRecommendPanel.Open();
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryRoleList", mark), m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamRecommendPanel/SwitchButton/Guild"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryRoleList", mark), m_game.GameErrors);
+        }
     }
 }
