@@ -68,5 +68,48 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);
             Assert.Contains("m_id=78", m_game.ServerLog.Substring(mark));
         }
+    
+        private static Network.Messages.Friend2InfoFormal Friend(ulong id, string name)
+        {
+            Network.Messages.Friend2InfoFormal f = new Network.Messages.Friend2InfoFormal();
+            f.m_base = new Network.Messages.Friend2InfoBase();
+            f.m_base.m_simple = new Network.Messages.Friend2InfoSimple { m_id = id, m_name = name, m_level = 30, m_career = 1 };
+            return f;
+        }
+
+        [Fact]
+        public void DeleteAFriend()
+        {
+            NewFriendInfoPanel.Open(Friend(91, "Pal"), TFriendType.EFriendType_Friend);
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Del_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=91", m_game.ServerLog.Substring(mark));
+        }
+
+        [Fact]
+        public void LikeAFriend()
+        {
+            NewFriendInfoPanel.Open(Friend(92, "Buddy"), TFriendType.EFriendType_Friend);
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Title/likeBtn"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=92", m_game.ServerLog.Substring(mark));
+        }
+
+        [Fact]
+        public void ChatPrivatelyWithAFriend()
+        {
+            NewFriendsPanel.Close();
+            m_game.Host.Frames(2);
+            NewFriendsPanel.Open(Friend(93, "Mate"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<NewFriendsPanel>() != null, 5), m_game.GameErrors);
+            Assert.True(m_game.Host.Type(Panel + "friendPanel/chat/Input/Input", "hi mate"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/chat/Input/Button-Send"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalChat_Request", mark), m_game.GameErrors);
+        }
     }
 }
