@@ -100,16 +100,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChatPrivatelyWithAFriend()
+        public void StartAPrivateChatWithAFriend()
         {
             NewFriendsPanel.Close();
             m_game.Host.Frames(2);
-            NewFriendsPanel.Open(Friend(93, "Mate"));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<NewFriendsPanel>() != null, 5), m_game.GameErrors);
-            Assert.True(m_game.Host.Type(Panel + "friendPanel/chat/Input/Input", "hi mate"));
+            NewFriendInfoPanel.Open(Friend(93, "Mate"), TFriendType.EFriendType_Friend, false);
             int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click(Panel + "friendPanel/chat/Input/Button-Send"), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalChat_Request", mark), m_game.GameErrors);
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/Chat"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2WantChat_Request", mark), m_game.GameErrors);
         }
     }
 }
