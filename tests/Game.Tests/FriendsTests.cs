@@ -109,5 +109,18 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/Chat"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2WantChat_Request", mark), m_game.GameErrors);
         }
+    
+        [Fact]
+        public void OldFriendScreenSearchSendsNothing()
+        {
+            // The old screen's search and list requests are empty in the program: nothing goes out.
+            FriendsPanel.Open();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<FriendsPanel>() != null, 5), m_game.GameErrors);
+            Assert.True(m_game.Host.Type("FriendsPanel/Anchor/Content4/Anchor/Input", "Other"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("FriendsPanel/Anchor/Content4/Anchor/Button"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark, 1f));
+            FriendsPanel.Close();
+        }
     }
 }
