@@ -32,6 +32,13 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Hall + "rightBottom/creatTeamBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_Create + " ", m_game.ServerLog.Substring(mark));
+
+            ulong me = PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
+            Network.Messages.GS2U_MyTeamInfo team = new Network.Messages.GS2U_MyTeamInfo();
+            team.m_base = new Network.Messages.TeamBaseInfo { m_teamID = 5, m_leaderID = me };
+            team.m_infos.Add(new Network.Messages.TeamMemberInfo { m_playerID = me, m_playerName = "Hero", m_level = 1 });
+            m_game.Server.Broadcast(team);
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null && NewTeamManager.Instance.myTeamInfo.m_base.m_teamID == 5, 5), m_game.GameErrors);
         }
 
         [Fact]
