@@ -46,6 +46,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Panel + "addPanel/up/Button"), m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark), m_game.GameErrors);
             Assert.Contains("m_name=Other", m_game.ServerLog.Substring(mark));
+
+            // The answer lists the player; its add button asks them to be a friend.
+            Network.Messages.GS2U_Friend2Search_Ack found = new Network.Messages.GS2U_Friend2Search_Ack();
+            found.m_listInfo.Add(Friend(95, "Other").m_base);
+            m_game.Server.Broadcast(found);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform.childCount > 0, 5), m_game.GameErrors);
+            UnityEngine.Transform row = m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform.GetChild(0);
+            mark = m_game.Mark();
+            UICamera.Notify(row.Find("addBtn").gameObject, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=95", m_game.ServerLog.Substring(mark));
         }
     
         [Fact]
