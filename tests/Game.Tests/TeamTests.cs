@@ -48,6 +48,19 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "leftBottom/nearbyBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamListThisLine", mark), m_game.GameErrors);
+
+            // The answer lists a team of this line; its join button asks to join it.
+            Network.Messages.TeamSnapshot team = new Network.Messages.TeamSnapshot();
+            team.m_base = new Network.Messages.TeamBaseInfo { m_teamID = 7, m_leaderID = 70 };
+            team.m_members.Add(new Network.Messages.TeamMemberSnapshot { m_playerID = 70, m_playerName = "Leader", m_level = 20 });
+            Network.Messages.GS2U_QueryTeamListThisLineAck ack = new Network.Messages.GS2U_QueryTeamListThisLineAck();
+            ack.m_teamSnapshot.Add(team);
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Hall + "nearbyPanel/panel/grid/0/joinBtn") != null, 5), m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "nearbyPanel/panel/grid/0/joinBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operatedID=7 ", m_game.ServerLog.Substring(mark));
         }
     
         [Fact]
