@@ -34,6 +34,13 @@ namespace Game.Tests
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/BlackList"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Black_Request", mark), m_game.GameErrors);
+
+            Network.Messages.GS2U_Friend2FormalReset_Sync list = new Network.Messages.GS2U_Friend2FormalReset_Sync();
+            list.m_count = 1;
+            list.m_listInfo.Add(Friend(96, "Pal"));
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => FriendsManager.Instance.friendListInfo != null
+                && FriendsManager.Instance.friendListInfo.m_listInfo.Exists(f => f.m_base.m_simple.m_id == 96), 5), m_game.GameErrors);
         }
 
         [Fact]
