@@ -140,5 +140,20 @@ namespace Game.Tests
             Assert.False(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark, 1f));
             FriendsPanel.Close();
         }
+    
+        [Fact]
+        public void AddAllRecommendedFriends()
+        {
+            Network.Messages.GS2U_Friend2Recommend_Ack push = new Network.Messages.GS2U_Friend2Recommend_Ack();
+            push.m_isPush = true;
+            push.m_listInfo.Add(Friend(97, "Newbie").m_base);
+            m_game.Server.Broadcast(push);
+            Assert.True(m_game.Host.RunUntil(() => FriendsManager.Instance.pushListInfo != null, 5), m_game.GameErrors);
+            PushFriendPanel.Open();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("PushFriendPanel/Anchor/Common/oneKeyAgreeCommonBtn"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=97", m_game.ServerLog.Substring(mark));
+        }
     }
 }
