@@ -15,6 +15,16 @@ namespace Game.Tests
             m_game.EnterWorld();
         }
 
+        /// <summary>Answers any message box left open (cancel where it has one), so the next one is ours.</summary>
+        private void DismissBoxes()
+        {
+            for (int i = 0; i < 5 && m_game.Host.Find("MessageBoxPanel") != null; i++)
+            {
+                if (!m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button2")) m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
+                m_game.Host.Frames(3);
+            }
+        }
+
         private int OpenFriends()
         {
             NewFriendsPanel.Close();
@@ -78,6 +88,7 @@ namespace Game.Tests
         [Fact]
         public void BlacklistAPlayerFromThePlayerMenu()
         {
+            DismissBoxes();
             MutualPanel.Open("Other", 78, 0, (uint)MutualPanel.TOption.BlackList);
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/BlackList"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
@@ -98,6 +109,7 @@ namespace Game.Tests
         [Fact]
         public void DeleteAFriend()
         {
+            DismissBoxes();
             NewFriendInfoPanel.Open(Friend(91, "Pal"), TFriendType.EFriendType_Friend);
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
