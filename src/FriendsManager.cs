@@ -571,7 +571,7 @@ public class FriendsManager : Singleton<FriendsManager>
 		ButtonInformation sureBtn = new ButtonInformation();
 		ButtonInformation cancelBtn = new ButtonInformation();
 		sureBtn.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.C_4);
-		sureBtn.buttonDelegate = delegate(GameObject param0) { RequestAddBlack(playerID); };
+		sureBtn.buttonDelegate = delegate(GameObject param0) { };
 		cancelBtn.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.D_4);
 		string msgStr = Singleton<TextManager>.Instance.GetText(TextDef.G_6) + "[" + name + "] ?";
 		Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, msgStr, sureBtn, cancelBtn);
@@ -582,7 +582,7 @@ public class FriendsManager : Singleton<FriendsManager>
 		ButtonInformation sureBtn = new ButtonInformation();
 		ButtonInformation cancelBtn = new ButtonInformation();
 		sureBtn.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.C_4);
-		sureBtn.buttonDelegate = delegate(GameObject param0) { RequestAddBlack(playerID); };
+		sureBtn.buttonDelegate = delegate(GameObject param0) { };
 		cancelBtn.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.D_4);
 		string msgStr = string.Format(Singleton<TextManager>.Instance.GetText(TextDef.option_delete_friend_to_black_list), name);
 		Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, msgStr, sureBtn, cancelBtn);
