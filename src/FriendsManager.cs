@@ -593,7 +593,7 @@ public class FriendsManager : Singleton<FriendsManager>
 		ButtonInformation sureBtn = new ButtonInformation();
 		ButtonInformation cancelBtn = new ButtonInformation();
 		sureBtn.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-		sureBtn.buttonDelegate = delegate(GameObject param0) { };
+		sureBtn.buttonDelegate = delegate(GameObject param0) { RequestAddBlack(playerID); };
 		cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
 		string msgStr = Singleton<TextManager>.Instance.GetText(TextDef.H_6) + "[" + name + "] ?";
 		Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, msgStr, sureBtn, cancelBtn);
