@@ -10,6 +10,14 @@ namespace Game.Tests
         public ActivityTests(GameFixture game) { m_game = game; JobsF.EnterWorld(game); }
 
         [Fact]
+        public void ActivityHubOpensOnItsFirstTab()
+        {
+            int errors = m_game.GameErrors.Length;
+            JobsF.Open<OperationActivity.OperationActivityPanel>(m_game, () => OperationActivity.OperationActivityPanel.Open());
+            Assert.True(m_game.GameErrors.Length == errors, m_game.GameErrors.Substring(errors));
+        }
+
+        [Fact]
         public void FirstRechargeAsksTheBusinessInfo()
         {
             JobsF.Sends(m_game, "U2GS_RequestBusinessInfo", () => OperationActivity.FristRechargePanel.Open());
