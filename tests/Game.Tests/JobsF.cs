@@ -28,7 +28,7 @@ namespace Game.Tests
         {
             int mark = f.Mark();
             act();
-            Assert.True(f.WaitForClientMessage(message, mark, 5f), message + " not sent; errors:\n" + Errors(f));
+            Assert.True(f.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + f.Host.DescribeScreens() + "errors:\n" + Errors(f));
         }
 
         /// <summary>Clicks path (it must be there and active).</summary>
