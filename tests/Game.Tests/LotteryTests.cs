@@ -28,6 +28,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WordCollectionRewardIsClaimed()
+        {
+            Network.Messages.GS2U_CollectionWords_Sync sync = new Network.Messages.GS2U_CollectionWords_Sync { m_state = new Network.Messages.collectionWords_State() };
+            Network.Messages.collectionWords_RewardCfg award = new Network.Messages.collectionWords_RewardCfg { m_id = 1, m_collect_num = 1 };
+            award.m_listNeed.Add(new Network.Messages.itemIdAndCount { m_itemID = 10001, m_count = 1 });
+            award.m_listReward.Add(new Network.Messages.CollectWordsReward { m_itemID = 2, m_count = 10 });
+            sync.m_listRewardCfg.Add(award);
+            m_game.Server.Broadcast(sync);
+            m_game.Host.Frames(10);
+            JobsF.Open<CollectFontPanel>(m_game, () => CollectFontPanel.Open());
+            JobsF.Sends(m_game, "U2GS_RequestCollectionWordsAward", () => JobsF.Click(m_game, "CollectFontPanel/PanelOffset/AwardPanel/list/1/GetBtn"));
+        }
+
+        [Fact]
         public void FloatingStoneOpensWhenTheServerAllowsIt()
         {
             Network.Messages.Any_UpdateBitVariant bits = new Network.Messages.Any_UpdateBitVariant();
