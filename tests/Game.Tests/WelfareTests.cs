@@ -21,11 +21,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SevenDayTargetOpensWithItsDayTabs()
+        public void OnlineRewardIsClaimed()
         {
-            int errors = m_game.GameErrors.Length;
-            JobsF.Open<SevenDayTagertPanel>(m_game, () => SevenDayTagertPanel.Open());
-            Assert.True(m_game.GameErrors.Length == errors, m_game.GameErrors.Substring(errors));
+            JobsF.Close<Welfare.NewWelfarePanel>(m_game);
+            Welfare.NewWelfarePanel.Open(Welfare.WelfareType.OnlineReward);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<Welfare.OnlineRewardPanel>() != null, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            JobsF.Sends(m_game, "GetPlayerOnlineReward", () => JobsF.Click(m_game, "OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet"));
         }
     }
 }
