@@ -29,7 +29,7 @@ namespace Game.Tests
         [Fact]
         public void Job80_PickAndEnterCopy()
         {
-            Sends("U2GS_get_copy_map_destory_time", () => CopyPanel.Open(2001));
+            Sends("U2GS_get_copy_map_destory_time", () => JobsB.Call("CopyPanel", "Open", 2001));
             Sends("U2GS_EnterCopyMap", () =>
             {
                 Click("CopyPanel/PanelOffset/Copy/Enter");
@@ -41,14 +41,15 @@ namespace Game.Tests
         [Fact]
         public void Job81_BuyStamina()
         {
-            CopyPanel.Open(2001).AddActionPoint(null);
+            object panel = JobsB.Call("CopyPanel", "Open", 2001);
+            panel.GetType().GetMethod("AddActionPoint").Invoke(panel, new object[] { null });
             Sends("U2GS_buy_action_point", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
         [Fact]
         public void Job82_SweepCopy()
         {
-            CopyPanel.Open(2001);
+            JobsB.Call("CopyPanel", "Open", 2001);
             CopyClearPanel.Open(Database.Cfgmapsetting.Get(2001));
             Sends("U2GS_RequestAutoDeal", () => Click("CopyClearPanel/Anchor/Offset/ClearOne"));
         }
@@ -56,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void Job83_DevilRank()
         {
-            CopyPanel.Open(2002);
+            JobsB.Call("CopyPanel", "Open", 2002);
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
             m_game.Server.Broadcast(new GS2U_DevilCopyMapRankList());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<DevilRankPanel>() != null, 5), JobsB.Errors(m_game));

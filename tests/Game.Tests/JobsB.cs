@@ -39,11 +39,22 @@ namespace Game.Tests
             Assert.True(got, message + " not sent; errors:\n" + Errors(f));
         }
 
+        /// <summary>Calls a static method of a game type the tests can't name (an internal screen), e.g. its Open.</summary>
+        public static object Call(string typeName, string method, params object[] args)
+        {
+            Type t = typeof(UIScene).Assembly.GetType(typeName, true);
+            foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (m.Name == method && m.GetParameters().Length == args.Length) return m.Invoke(m.IsStatic ? null : args[0], m.IsStatic ? args : null);
+            }
+            throw new MissingMethodException(typeName, method);
+        }
+
         /// <summary>Clicks path (it must be there and active).</summary>
         public static void Click(GameFixture f, string path)
         {
             f.Host.Frames(2);
-            Assert.True(f.Host.Click(path), "no active " + path + "; errors:\n" + Errors(f));
+            Assert.True(f.Host.Click(path), "no active " + path + "; errors:\n" + Errors(f) + "\nscreens:\n" + f.Host.DescribeScreens());
         }
 
         /// <summary>Takes the game to the world with MainPanel shown (once per process).</summary>
