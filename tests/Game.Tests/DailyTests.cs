@@ -33,6 +33,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job92_FirstKillReward()
+        {
+            BraveTrialsPanel.Open();
+            Sends("U2GS_WarriorFirstKillReward_Request", () => Click("BraveTrialsPanel/PanelOffset/Offset/MAPInfoBasePanel/FirstAward/Get"));
+        }
+
+        [Fact]
         public void Job99_SquareDanceQuit()
         {
             Sends("U2GS_DanceArea", () => { TSDPanel.Open(new List<uint> { 1 }); Click("TSDPanel/Anchor/QuitBtn"); });
@@ -56,6 +63,19 @@ namespace Game.Tests
         {
             CycleMissionPanel.Open();
             Sends("U2GS_RequestAcceptLoopTask", () => Click("CycleMissionPanel/tfBottom/btnAccept"));
+        }
+
+        [Fact]
+        public void Job104_ExpItemMallInfo()
+        {
+            Sends("U2GS_MallInfo", () => Common.UIManager.Instance.OpenScene<UseExpPanel>("UI/Panel/UseExpPanel/UseExpPanel", true, true));
+        }
+
+        [Fact]
+        public void Job107_KingWorship()
+        {
+            ArenaPanel.Open();
+            Sends("U2GS_RequestKingList", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
         }
 
         [Fact]

@@ -103,6 +103,10 @@ namespace Game.Tests
         public void Job70_GuildBattleSignUp()
         {
             GuildManager.Instance.guildTitle = 9;
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673652, m_bitValue = true });
+            m_game.Server.Broadcast(bits);
+            m_game.Host.Frames(5);
             Sends("U2GS_GuildBattleApply_Request", () => { MyGuildPanel.Open(); Click("MyGuildPanel/BtnZC"); });
             m_game.Server.Broadcast(new GS2U_GuildBattleApply());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
@@ -112,8 +116,8 @@ namespace Game.Tests
         [Fact]
         public void Job72_EnterGuildCopy()
         {
-            GuildActivityEnterPanel.Open();
-            Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
+            // The notice closes itself after snowman_notice seconds: the player clicks at once.
+            Sends("U2GS_EnterCopyMap", () => { GuildActivityEnterPanel.Open(); Assert.True(m_game.Host.Click("GuildActivityEnterPanel/Anchor/Offest/okBtn")); });
         }
 
         [Fact]
@@ -121,6 +125,13 @@ namespace Game.Tests
         {
             GuildFacilitiesPlayPanel.Open(new RidePlayerInfo());
             Sends("U2GS_Guild_FairgroundRideDown_Request", () => Click("GuildFacilitiesPlayPanel/right/leave"));
+        }
+
+        [Fact]
+        public void Job74_GiveMemberItems()
+        {
+            DonateConfirmPanel.Open(new DonateConfirmPanel.DonateInfo(5, "Ann", 2, 9));
+            Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace Game.Tests
             string[] lines = f.GameErrors.Substring(Math.Min(s_errors, f.GameErrors.Length)).Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
-                if (!lines[i].StartsWith("[Exception]")) continue;
+                if (!lines[i].StartsWith("[Exception]") && !(lines[i].StartsWith("[Error]") && !lines[i].Contains("archive"))) continue;
                 for (int j = i; j < Math.Min(i + 4, lines.Length); j++) sb.AppendLine(lines[j]);
             }
             return sb.ToString();
