@@ -70,25 +70,27 @@ namespace Game.Tests
                 return;
             }
             h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30);
-            h.Seconds(1);
+            h.Seconds(2);
             h.Click("ServerListPanel/Bottom/Offset/Agree");
             h.Click("ServerListPanel/Bottom/Offset/EnterGame");
             h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
-            h.Seconds(1);
+            h.Seconds(2);
             if (h.Find("CreatePlayerPanel") != null)
             {
                 h.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-                h.Seconds(1);
+                h.Seconds(2);
                 h.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
-                h.Seconds(1);
+                h.Seconds(2);
                 h.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
                 h.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
                 h.RunUntil(() => h.Find("SelectPlayerPanel") != null, 20);
-                h.Seconds(1);
+                h.Seconds(2);
             }
             h.Click("SelectPlayerPanel/BottomRight/EnterButton");
             h.RunUntil(() => h.Find("MainPanel") != null, 30);
-            h.Seconds(1);
+            h.RunUntil(() => h.Find("LoadingPanel") == null, 15);
+            h.Seconds(2);
+            Dump(f, "entered");
         }
 
         /// <summary>Writes the screens, errors and server log to /tmp/jobsB for a look.</summary>
