@@ -304,6 +304,8 @@ namespace GameServer
                 }
                 conn.Send(BaseInfo(role));
                 conn.Send(BattleProps(role));
+                // The server's clock (seconds since 1970): the client's day-bound activities count from it.
+                conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             }
         }
 

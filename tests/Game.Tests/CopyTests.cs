@@ -59,7 +59,7 @@ namespace Game.Tests
         {
             JobsB.Call("CopyPanel", "Open", 2002);
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
-            m_game.Server.Broadcast(new GS2U_DevilCopyMapRankList());
+            m_game.Server.Broadcast(new GS2U_DevilCopyMapRankList { m_instanceGroup = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<DevilRankPanel>() != null, 5), JobsB.Errors(m_game));
         }
 

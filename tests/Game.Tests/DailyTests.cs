@@ -61,6 +61,7 @@ namespace Game.Tests
         [Fact]
         public void Job103_AcceptLoopMission()
         {
+            JobsB.SetLevel(m_game, 30);
             CycleMissionPanel.Open();
             Sends("U2GS_RequestAcceptLoopTask", () => Click("CycleMissionPanel/tfBottom/btnAccept"));
         }

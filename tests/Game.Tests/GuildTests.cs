@@ -82,7 +82,9 @@ namespace Game.Tests
         public void Job65_EnterTerritory()
         {
             MyGuildPanel.Open();
-            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MyGuildPanel/BtnEnter"));
+            Click("MyGuildPanel/BtnEnter");
+            // From a town (map type 1) the player confirms the trip first.
+            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
         [Fact]
@@ -137,8 +139,10 @@ namespace Game.Tests
         [Fact]
         public void Job78_AcceptGuildTask()
         {
+            JobsB.SetLevel(m_game, 30);
             MyGuildPanel.Open();
-            Sends("U2GS_RequestAcceptLoopTask", () => Click("MyGuildPanel/BtnGH"));
+            Click("MyGuildPanel/BtnGH");
+            Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
         [Fact]

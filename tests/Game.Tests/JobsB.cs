@@ -39,6 +39,15 @@ namespace Game.Tests
             Assert.True(got, message + " not sent; errors:\n" + Errors(f));
         }
 
+        /// <summary>The server raises the hero to this level (a property sync of the local player).</summary>
+        public static void SetLevel(GameFixture f, int level)
+        {
+            Network.Messages.GS2U_PropSync sync = new Network.Messages.GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.Level, m_value = level });
+            f.Server.Broadcast(sync);
+            Assert.True(f.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == level, 5));
+        }
+
         /// <summary>Calls a static method of a game type the tests can't name (an internal screen), e.g. its Open.</summary>
         public static object Call(string typeName, string method, params object[] args)
         {
