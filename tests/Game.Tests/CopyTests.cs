@@ -74,6 +74,8 @@ namespace Game.Tests
         {
             m_game.Server.Broadcast(new GS2U_CopyMapResult());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<CopyResultPanel>() != null, 5), JobsB.Errors(m_game));
+            // The leave button shows last, once the result has played in.
+            m_game.Host.RunUntil(() => { UnityEngine.GameObject go = m_game.Host.Find("CopyResultPanel/Anchor/Offset/LeavePrompt"); return go != null && go.activeInHierarchy; }, 15);
             Sends("U2GS_LeaveCopyMap", () => Click("CopyResultPanel/Anchor/Offset/LeavePrompt"));
         }
 
