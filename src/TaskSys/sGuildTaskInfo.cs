@@ -3,9 +3,10 @@ namespace TaskSys
     /// <summary>
     /// Guild loop-task counters the task manager keeps for the task panel: loop progress, the
     /// daily loop/refresh/star counters (from GS2U_SendPlayerDailyCountList) and the one-key
-    /// five-star flag (from GS2U_SyncStateLoopTask).
+    /// five-star flag (from GS2U_SyncStateLoopTask). A struct (the s of its name): all zero until
+    /// the server counts.
     /// </summary>
-    public class sGuildTaskInfo
+    public struct sGuildTaskInfo
     {
         // The daily counters are long: they take the server's uint counters and mix with int
         // config values in the task panel's index arithmetic.

@@ -29,7 +29,8 @@ namespace Game.Tests
         [Fact]
         public void Job80_PickAndEnterCopy()
         {
-            Sends("U2GS_get_copy_map_destory_time", () => JobsB.Call("CopyPanel", "Open", 2001));
+            // 2003 is a copy one player enters alone (2001 and 2002 go through the team hall).
+            Sends("U2GS_get_copy_map_destory_time", () => JobsB.Call("CopyPanel", "Open", 2003));
             Sends("U2GS_EnterCopyMap", () =>
             {
                 Click("CopyPanel/PanelOffset/Copy/Enter");

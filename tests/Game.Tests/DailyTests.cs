@@ -63,6 +63,7 @@ namespace Game.Tests
         {
             JobsB.SetLevel(m_game, 30);
             CycleMissionPanel.Open();
+            m_game.Host.Seconds(0.6f); // the buttons wait half a second after opening
             Sends("U2GS_RequestAcceptLoopTask", () => Click("CycleMissionPanel/tfBottom/btnAccept"));
         }
 
