@@ -61,6 +61,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job62_AcceptRecruitInvite()
+        {
+            m_game.Server.Broadcast(new GS2U_Recruit { m_guildInfo = new GuildInfo { m_guildID = 8, m_guildName = "Owls" }, m_roleID = 77, m_roleName = "Bea" });
+            Assert.True(m_game.Host.RunUntil(() => GuildManager.Instance.recruitRoleID == 77, 5), JobsB.Errors(m_game));
+            Click("MainPanel/Bottom/BottomNode/GuildRecruited");
+            Sends("U2GS_AgreeRecruit", () => Click("ConfirmPanel/BtnOk"));
+            Assert.Contains("m_agree=1", m_game.ServerLog);
+        }
+
+        [Fact]
         public void Job63_EditNotice()
         {
             ChangeGuildNoticePanel.Open();
