@@ -36,6 +36,7 @@ namespace Game.Tests
             int mark = f.Mark();
             act();
             bool got = f.WaitForClientMessage(message, mark, 5f);
+            if (!got) Dump(f, "no " + message);
             Assert.True(got, message + " not sent; errors:\n" + Errors(f));
         }
 
