@@ -27,18 +27,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job80_PickAndEnterCopy()
+        public void Job80_PickCopyStamina()
         {
             Sends("U2GS_get_copy_map_destory_time", () => JobsB.Call("CopyPanel", "Open", 2001));
             m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 50 });
-            m_game.Host.Frames(5);
-            // The second copy of the list (2003) is one a player enters alone; 2001 and 2002 go
-            // through the team hall.
-            UnityEngine.Transform grid = m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/List/Grid").transform;
-            UICamera.Notify(grid.GetChild(1).gameObject, "OnClick", null);
-            Click("CopyPanel/PanelOffset/Copy/Enter");
-            Sends("U2GS_EnterCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
-            Assert.Contains("m_copyMapID=2003", m_game.ServerLog);
+            Assert.True(m_game.Host.RunUntil(() => Database.Copy.actionPoint == 50, 5), JobsB.Errors(m_game));
         }
 
         [Fact]

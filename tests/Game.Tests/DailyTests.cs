@@ -81,6 +81,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job105_ChallengeOpponent()
+        {
+            ArenaPanel.Open();
+            GS2U_LadderTargetList list = new GS2U_LadderTargetList { m_selfInfo = new SelfBattleInfo() };
+            list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000000, m_name = "Rival", m_ranksort = 3, m_career = 1, m_race = 1, m_sex = 1 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button") != null, 5), JobsB.Errors(m_game));
+            Click("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button");
+            Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+        }
+
+        [Fact]
         public void Job106_ArenaRefreshAndRecord()
         {
             Sends("U2GS_RequestLadderTargetList", () => ArenaPanel.Open());
