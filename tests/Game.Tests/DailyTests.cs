@@ -95,7 +95,9 @@ namespace Game.Tests
         [Fact]
         public void Job106_ArenaRefreshAndRecord()
         {
-            Sends("U2GS_RequestLadderTargetList", () => ArenaPanel.Open());
+            // Opening the screen asks for the opponents (once per refresh cool-down).
+            ArenaPanel.Open();
+            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Contains("-> U2GS_RequestLadderTargetList"), 5));
             Sends("U2GS_RequestRecord", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
         }
 
