@@ -7,13 +7,12 @@ namespace Game.Tests
     /// <summary>Small helpers of the guild, copy and daily job tests.</summary>
     internal static class JobsB
     {
-        private static bool s_tried;
         private static int s_errors;
 
         /// <summary>Starts a test: later failures show only the errors logged from here on.</summary>
         public static void Begin(GameFixture f)
         {
-            EnterWorld(f);
+            f.EnterWorld();
             s_errors = f.GameErrors.Length;
         }
 
@@ -65,42 +64,6 @@ namespace Game.Tests
         {
             f.Host.Frames(2);
             Assert.True(f.Host.Click(path), "no active " + path + "; errors:\n" + Errors(f) + "\nscreens:\n" + f.Host.DescribeScreens());
-        }
-
-        /// <summary>Takes the game to the world with MainPanel shown (once per process).</summary>
-        public static void EnterWorld(GameFixture f)
-        {
-            var h = f.Host;
-            if (h.Find("MainPanel") != null || s_tried) return;
-            s_tried = true;
-            MethodInfo enter = typeof(GameFixture).GetMethod("EnterWorld");
-            if (enter != null)
-            {
-                enter.Invoke(f, null);
-                return;
-            }
-            h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30);
-            h.Seconds(2);
-            h.Click("ServerListPanel/Bottom/Offset/Agree");
-            h.Click("ServerListPanel/Bottom/Offset/EnterGame");
-            h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
-            h.Seconds(2);
-            if (h.Find("CreatePlayerPanel") != null)
-            {
-                h.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-                h.Seconds(2);
-                h.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
-                h.Seconds(2);
-                h.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
-                h.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
-                h.RunUntil(() => h.Find("SelectPlayerPanel") != null, 20);
-                h.Seconds(2);
-            }
-            h.Click("SelectPlayerPanel/BottomRight/EnterButton");
-            h.RunUntil(() => h.Find("MainPanel") != null, 30);
-            h.RunUntil(() => h.Find("LoadingPanel") == null, 15);
-            h.Seconds(2);
-            Dump(f, "entered");
         }
 
         /// <summary>Writes the screens, errors and server log to /tmp/jobsB for a look.</summary>
