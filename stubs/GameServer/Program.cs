@@ -306,6 +306,7 @@ namespace GameServer
                 conn.Send(BattleProps(role));
                 // The server's clock (seconds since 1970): the client's day-bound activities count from it.
                 conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+                conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
             }
         }
 
