@@ -61,6 +61,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job62_AcceptRecruitInvite()
+        {
+            m_game.Server.Broadcast(new GS2U_Recruit { m_guildInfo = new GuildInfo { m_guildID = 8, m_guildName = "Owls" }, m_roleID = 77, m_roleName = "Bea" });
+            Assert.True(m_game.Host.RunUntil(() => GuildManager.Instance.recruitRoleID == 77, 5), JobsB.Errors(m_game));
+            Click("MainPanel/Bottom/BottomNode/GuildRecruited");
+            Sends("U2GS_AgreeRecruit", () => Click("ConfirmPanel/BtnOk"));
+            Assert.Contains("m_agree=1", m_game.ServerLog);
+        }
+
+        [Fact]
         public void Job63_EditNotice()
         {
             ChangeGuildNoticePanel.Open();
@@ -82,7 +92,9 @@ namespace Game.Tests
         public void Job65_EnterTerritory()
         {
             MyGuildPanel.Open();
-            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MyGuildPanel/BtnEnter"));
+            Click("MyGuildPanel/BtnEnter");
+            // From a town (map type 1) the player confirms the trip first.
+            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
         [Fact]
@@ -103,6 +115,10 @@ namespace Game.Tests
         public void Job70_GuildBattleSignUp()
         {
             GuildManager.Instance.guildTitle = 9;
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673652, m_bitValue = true });
+            m_game.Server.Broadcast(bits);
+            m_game.Host.Frames(5);
             Sends("U2GS_GuildBattleApply_Request", () => { MyGuildPanel.Open(); Click("MyGuildPanel/BtnZC"); });
             m_game.Server.Broadcast(new GS2U_GuildBattleApply());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
@@ -112,8 +128,8 @@ namespace Game.Tests
         [Fact]
         public void Job72_EnterGuildCopy()
         {
-            GuildActivityEnterPanel.Open();
-            Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
+            // The notice closes itself after snowman_notice seconds: the player clicks at once.
+            Sends("U2GS_EnterCopyMap", () => { GuildActivityEnterPanel.Open(); Assert.True(m_game.Host.Click("GuildActivityEnterPanel/Anchor/Offest/okBtn")); });
         }
 
         [Fact]
@@ -124,10 +140,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job74_GiveMemberItems()
+        {
+            DonateConfirmPanel.Open(new DonateConfirmPanel.DonateInfo(5, "Ann", 2, 9));
+            Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
+        }
+
+        [Fact]
         public void Job78_AcceptGuildTask()
         {
+            JobsB.SetLevel(m_game, 30);
             MyGuildPanel.Open();
-            Sends("U2GS_RequestAcceptLoopTask", () => Click("MyGuildPanel/BtnGH"));
+            Click("MyGuildPanel/BtnGH");
+            Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
         [Fact]

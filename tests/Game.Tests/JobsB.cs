@@ -7,13 +7,12 @@ namespace Game.Tests
     /// <summary>Small helpers of the guild, copy and daily job tests.</summary>
     internal static class JobsB
     {
-        private static bool s_tried;
         private static int s_errors;
 
         /// <summary>Starts a test: later failures show only the errors logged from here on.</summary>
         public static void Begin(GameFixture f)
         {
-            EnterWorld(f);
+            f.EnterWorld();
             s_errors = f.GameErrors.Length;
         }
 
@@ -24,7 +23,7 @@ namespace Game.Tests
             string[] lines = f.GameErrors.Substring(Math.Min(s_errors, f.GameErrors.Length)).Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
-                if (!lines[i].StartsWith("[Exception]")) continue;
+                if (!lines[i].StartsWith("[Exception]") && !(lines[i].StartsWith("[Error]") && !lines[i].Contains("archive"))) continue;
                 for (int j = i; j < Math.Min(i + 4, lines.Length); j++) sb.AppendLine(lines[j]);
             }
             return sb.ToString();
@@ -36,48 +35,35 @@ namespace Game.Tests
             int mark = f.Mark();
             act();
             bool got = f.WaitForClientMessage(message, mark, 5f);
+            if (!got) Dump(f, "no " + message);
             Assert.True(got, message + " not sent; errors:\n" + Errors(f));
+        }
+
+        /// <summary>The server raises the hero to this level (a property sync of the local player).</summary>
+        public static void SetLevel(GameFixture f, int level)
+        {
+            Network.Messages.GS2U_PropSync sync = new Network.Messages.GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.Level, m_value = level });
+            f.Server.Broadcast(sync);
+            Assert.True(f.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == level, 5));
+        }
+
+        /// <summary>Calls a static method of a game type the tests can't name (an internal screen), e.g. its Open.</summary>
+        public static object Call(string typeName, string method, params object[] args)
+        {
+            Type t = typeof(UIScene).Assembly.GetType(typeName, true);
+            foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (m.Name == method && m.GetParameters().Length == args.Length) return m.Invoke(m.IsStatic ? null : args[0], m.IsStatic ? args : null);
+            }
+            throw new MissingMethodException(typeName, method);
         }
 
         /// <summary>Clicks path (it must be there and active).</summary>
         public static void Click(GameFixture f, string path)
         {
             f.Host.Frames(2);
-            Assert.True(f.Host.Click(path), "no active " + path + "; errors:\n" + Errors(f));
-        }
-
-        /// <summary>Takes the game to the world with MainPanel shown (once per process).</summary>
-        public static void EnterWorld(GameFixture f)
-        {
-            var h = f.Host;
-            if (h.Find("MainPanel") != null || s_tried) return;
-            s_tried = true;
-            MethodInfo enter = typeof(GameFixture).GetMethod("EnterWorld");
-            if (enter != null)
-            {
-                enter.Invoke(f, null);
-                return;
-            }
-            h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30);
-            h.Seconds(1);
-            h.Click("ServerListPanel/Bottom/Offset/Agree");
-            h.Click("ServerListPanel/Bottom/Offset/EnterGame");
-            h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
-            h.Seconds(1);
-            if (h.Find("CreatePlayerPanel") != null)
-            {
-                h.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-                h.Seconds(1);
-                h.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
-                h.Seconds(1);
-                h.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
-                h.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
-                h.RunUntil(() => h.Find("SelectPlayerPanel") != null, 20);
-                h.Seconds(1);
-            }
-            h.Click("SelectPlayerPanel/BottomRight/EnterButton");
-            h.RunUntil(() => h.Find("MainPanel") != null, 30);
-            h.Seconds(1);
+            Assert.True(f.Host.Click(path), "no active " + path + "; errors:\n" + Errors(f) + "\nscreens:\n" + f.Host.DescribeScreens());
         }
 
         /// <summary>Writes the screens, errors and server log to /tmp/jobsB for a look.</summary>
