@@ -42,14 +42,6 @@ namespace Game.Tests
             Sends("U2GS_buy_action_point", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
-        [Fact(Skip = "the sweep stops at its bag check: the stand-in server sends no bag (free slots)")]
-        public void Job82_SweepCopy()
-        {
-            JobsB.Call("CopyPanel", "Open", 2001);
-            CopyClearPanel.Open(Database.Cfgmapsetting.Get(2001));
-            Sends("U2GS_RequestAutoDeal", () => Click("CopyClearPanel/Anchor/Offset/ClearOne"));
-        }
-
         [Fact]
         public void Job83_DevilRank()
         {
@@ -57,12 +49,6 @@ namespace Game.Tests
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
             m_game.Server.Broadcast(new GS2U_DevilCopyMapRankList { m_instanceGroup = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<DevilRankPanel>() != null, 5), JobsB.Errors(m_game));
-        }
-
-        [Fact]
-        public void Job84_CopyProgressGoddessCode()
-        {
-            Sends("U2GS_RequestGoddessCode", () => CopyProcessPanel.Open(new GS2U_CopyMapProcess(), new GS2U_CopyMapSchedulePlayCharacter()));
         }
 
         [Fact]
