@@ -1,6 +1,6 @@
 // Stand-in for NGUI's UIToggle: a check box or, with a group, one of a set of radio buttons.
 // A click flips it; a change shows or hides the active sprite and runs onChange with
-// UIToggle.current set. Views cannot hold references: an unset active sprite is the child
+// UIToggle.current set. An unset active sprite is the child
 // widget named Checkmark, Select, Selected or Check (the names the prefabs use).
 using System.Collections.Generic;
 using UnityEngine;
