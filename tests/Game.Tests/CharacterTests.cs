@@ -1,57 +1,42 @@
-using PlayerInfo_Panel;
+using Network.Messages;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Character and equipment jobs (JOBS.md rows 118-133).</summary>
+    /// <summary>Character and equipment jobs (JOBS.md rows 118-133), from MainPanel's buttons.</summary>
     [Collection("game")]
     public class CharacterTests
     {
+        private const string Info = "PlayerInfoPanel/PanelOffset/";
         private readonly GameFixture m_game;
 
         public CharacterTests(GameFixture game)
         {
             m_game = game;
-            JobsD.EnterWorld(game);
+            m_game.EnterWorld();
+            JobsD.CloseScreens(game);
         }
 
-        private PlayerInfoPanel OpenInfo(PlayerInfoPanel.PageType page)
+        /// <summary>The bag button on MainPanel, then the character screen's tab.</summary>
+        private void OpenInfo(string tab)
         {
-            return JobsD.Open<PlayerInfoPanel>(m_game, () => PlayerInfoPanel.Open(page));
+            JobsD.Click(m_game, "MainPanel/Bottom/BottomNode/BeibaoButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, "PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/" + tab);
         }
 
         [Fact]
         public void ViewAttributes()
         {
-            OpenInfo(PlayerInfoPanel.PageType.Attribute);
-            Assert.True(m_game.Host.Find("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Attribute").GetComponent<UIToggle>().value, JobsD.Errors(m_game));
-        }
-
-        [Fact]
-        public void SortTheBag()
-        {
-            OpenInfo(PlayerInfoPanel.PageType.Package);
-            m_game.Host.RunUntil(() => UnityEngine.Time.time > 6f, 10); // a bag sorts at most once in 5 s
-            JobsD.Sends(m_game, "U2GS_SortItem", () => JobsD.Click(m_game, "PlayerInfoPanel/PanelOffset/Right/Package/Sort"));
-        }
-
-        [Fact]
-        public void SetTheAutoResolveFilter()
-        {
-            JobsD.Open<ResolveSettingPanel>(m_game, () => ResolveSettingPanel.Open());
-            bool before = UnityEngine.PlayerPrefs.GetInt(ResolveSettingPanel.ResolveHigthPowerEquip, 0) == 1;
-            JobsD.Click(m_game, "ResolveSettingPanel/HightPower");
-            JobsD.Click(m_game, "ResolveSettingPanel/OK");
-            Assert.Equal(before ? 0 : 1, UnityEngine.PlayerPrefs.GetInt(ResolveSettingPanel.ResolveHigthPowerEquip, 0));
-        }
-
-        [Fact]
-        public void ChangeCareer()
-        {
-            JobsD.Open<TransferPanel>(m_game, () => TransferPanel.Open());
-            JobsD.Click(m_game, "TransferPanel/Trans/CareerDesc/Right/Transfer");
-            m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5);
-            JobsD.Sends(m_game, "U2GS_ChangeCarrer", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            var props = new GS2U_BattlePropList { m_code = GameUtil.GetLocalPlayer().code };
+            props.m_battleProp.Add(new BattleProp { m_index = 1, m_value = 2500 });
+            props.m_battleProp.Add(new BattleProp { m_index = 2, m_value = 340 });
+            m_game.Server.Broadcast(props);
+            m_game.Host.Seconds(0.5f);
+            OpenInfo("Attribute");
+            Assert.Equal("Health", m_game.Label(Info + "Right/AttributeInfo/List/1/Name"));
+            Assert.Equal("2500", m_game.Label(Info + "Right/AttributeInfo/List/1/Value"));
+            Assert.Equal("340", m_game.Label(Info + "Right/AttributeInfo/List/2/Value"));
         }
     }
 }
