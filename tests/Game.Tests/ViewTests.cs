@@ -1,0 +1,52 @@
+using Network.Messages;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs that rest on what the views carry: page switching, fields, objects saved inactive.</summary>
+    [Collection("game")]
+    public class ViewTests
+    {
+        private const string Bag = "PlayerInfoPanel/PanelOffset/Right/Package/";
+        private readonly GameFixture m_game;
+
+        public ViewTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+                if (scene.GetType().Name != "MainPanel") Common.UIManager.Instance.CloseScene(scene);
+            m_game.Host.Frames(3);
+        }
+
+        private void Click(string path)
+        {
+            m_game.Host.Frames(2);
+            Assert.True(m_game.Host.Click(path), "no active " + path + "\n" + m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        /// <summary>Job 119: the bag the server sent shows on the item page alone, and sorting it asks the server.</summary>
+        [Fact]
+        public void TheBagShowsItsItemsOnTheItemPage()
+        {
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 10, m_openNum = 10 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 501, m_number = 3 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10004, m_itemUID = 502, m_number = 2 });
+            m_game.Server.Broadcast(bag);
+            m_game.Host.Seconds(0.5f);
+            Click("MainPanel/Bottom/BottomNode/BeibaoButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), m_game.GameErrors);
+            Click(Bag + "Toggles/Item");
+            m_game.Host.Seconds(0.5f);
+            Assert.False(m_game.Host.Find(Bag + "EquipPackage").activeInHierarchy);
+            Assert.Equal("3", m_game.Label(Bag + "ItemPackage/Panel/Sprite/0/Item(Clone)/Num"));
+            Assert.Equal("2", m_game.Label(Bag + "ItemPackage/Panel/Sprite/1/Item(Clone)/Num"));
+            Assert.Null(m_game.Host.Find(Bag + "ItemPackage/Panel/Sprite/2/Item(Clone)"));
+            m_game.Host.RunUntil(() => UnityEngine.Time.time > 6f, 10); // a bag sorts at most once in 5 s
+            int mark = m_game.Mark();
+            Click(Bag + "Sort");
+            Assert.True(m_game.WaitForClientMessage("U2GS_SortItem", mark, 5));
+            Assert.Contains("U2GS_SortItem m_type=1", m_game.ServerLog.Substring(mark));
+        }
+    }
+}
