@@ -9,7 +9,7 @@ using Res;
 /// The chat strip of the main screen (its "Chat" object). Besides the newest chat line it shows
 /// the goods prompts: what the player just got (an item, experience, contribution), one after
 /// another from a cache, each for PromptSeconds; GoodsPrompt adds to the cache and
-/// GetPromptCacheNum lets busy senders (experience gains) hold back.
+/// GetPromptCacheNum lets busy senders (experience gains) hold back. A click on it opens the chat.
 /// </summary>
 public class SimpleChatPanel : MonoBehaviour
 {
@@ -67,6 +67,7 @@ public class SimpleChatPanel : MonoBehaviour
     {
         Transform t = transform.Find("GoodsPrompt");
         m_prompt = t == null ? null : t.GetComponent<UILabel>();
+        UIEventListener.Get(gameObject).onClick = (GameObject go) => ChatPanel.Open();
     }
 
     void Update()

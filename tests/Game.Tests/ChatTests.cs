@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Chat jobs (JOBS.md 24-30): the chat screen, its horn box and links.</summary>
+    /// <summary>Chat jobs (JOBS.md 24-30): the chat screen, its horn box, voice and links.</summary>
     [Collection("game")]
     public class ChatTests
     {
@@ -12,14 +12,23 @@ namespace Game.Tests
         public ChatTests(GameFixture game)
         {
             m_game = game;
-            m_game.EnterWorld();
         }
 
-        private ChatPanel OpenChat(bool laba = false)
+        /// <summary>The world, then the chat strip on the main screen opens the chat.</summary>
+        private void OpenChat()
         {
-            ChatPanel.Open(laba);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<ChatPanel>() != null, 5), m_game.GameErrors);
-            return m_game.Host.Screen<ChatPanel>();
+            m_game.EnterWorld();
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
+        }
+
+        /// <summary>The texts the chat's lines show now.</summary>
+        private string Shown()
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (UILabel l in m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").GetComponentsInChildren<UILabel>())
+                sb.Append(l.text).Append('|');
+            return sb.ToString();
         }
 
         [Fact]
@@ -32,9 +41,13 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
             Assert.Contains("hello all", m_game.ServerLog.Substring(mark));
 
-            int before = ChatManager.Instance.chatMsgCount;
-            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Other m_senderID=77 m_content=hi");
-            Assert.True(m_game.Host.RunUntil(() => ChatManager.Instance.chatMsgCount == before + 1, 5));
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=hi");
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Bob m_senderID=78 m_senderLevel=13 m_content=yo");
+            Assert.True(m_game.Host.RunUntil(() => Shown().Contains("Bob"), 5), Shown() + m_game.GameErrors);
+            Assert.Matches(@"Ann\|[^|]*hi", Shown());
+            Assert.Matches(@"Bob\|[^|]*yo", Shown());
+            Assert.Matches(@"^\d{4}-\d\d-\d\d$", m_game.Label("ChatPanel/Anchor/Time/Day"));
+            ChatPanel.Close();
         }
     }
 }
