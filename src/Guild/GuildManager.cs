@@ -94,6 +94,9 @@ namespace Guild
                 NetMessageReg.Bind<GS2U_OpenGuildForm>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildList>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_JoinGuild_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildOpResult>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_RequestJoinGuild_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_FastJoin_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Recruit>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_ExchangeAll_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_Exchange_Ack>(OnNetMessage),
@@ -463,8 +466,20 @@ namespace Guild
 
         #region server messages
 
+        /// <summary>
+        /// A guild's details: with the guild list open, another guild's details only show at its
+        /// top; the player's own guild form is kept and opens the guild screen (a level raised
+        /// plays the upgrade effect).
+        /// </summary>
         private void OnNetMessage(GS2U_OpenGuildForm msg)
         {
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null)
+            {
+                other.UpdateTopUI(msg);
+                if (msg.m_guildID != guildID) return;
+            }
+            bool levelUp = guildID == msg.m_guildID && guildLevel > 0 && msg.m_guildLevel > guildLevel;
             guildID = msg.m_guildID;
             guildName = msg.m_guildName ?? string.Empty;
             guildLevel = msg.m_guildLevel;
@@ -477,6 +492,10 @@ namespace Guild
             denoter = msg.m_denoter;
             fightForce = msg.m_fightForce;
             selfContribute = msg.m_selfContribute;
+            if (other != null) return;
+            MyGuildPanel panel = MyGuildPanel.Open();
+            panel.UpdateUI();
+            if (levelUp) panel.ShowImproveVfx();
         }
 
         private void OnNetMessage(GS2U_GuildList msg)
@@ -491,6 +510,7 @@ namespace Guild
             {
                 listGuildInfo.AddRange(msg.m_guildList);
             }
+            OtherGuildPanel.Open().UpdateUI();
         }
 
         private void OnNetMessage(GS2U_JoinGuild_Sync msg)
@@ -502,7 +522,34 @@ namespace Guild
                 guildTitle = 9;
                 selfContribute = 0;
                 guildExchangeInfo.Clear();
+                MyGuildPanel.Close();
             }
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null) other.UpdateUI();
+        }
+
+        /// <summary>A guild operation (create, upgrade) went through: the guild form is asked for again.</summary>
+        private void OnNetMessage(GS2U_GuildOpResult msg)
+        {
+            if (guildID == 0) return;
+            CreateGuildPanel create = UIManager.Instance.FindUISceneByType<CreateGuildPanel>(false);
+            if (create != null) UIManager.Instance.CloseScene(create);
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null) UIManager.Instance.CloseScene(other);
+            Networker.Instance.SendMessage(new U2GS_OpenGuildForm());
+        }
+
+        /// <summary>The application went in: its row on the guild list shows it applied.</summary>
+        private void OnNetMessage(GS2U_RequestJoinGuild_Ack msg)
+        {
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null) other.UpdateGuildList(msg.m_guildID, msg.m_rvGuildID);
+        }
+
+        /// <summary>Quick join answered: once in a guild, its form is asked for as after joining.</summary>
+        private void OnNetMessage(GS2U_Guild_FastJoin_Ack msg)
+        {
+            OnNetMessage(new GS2U_GuildOpResult());
         }
 
         private void OnNetMessage(GS2U_Recruit msg)
@@ -541,11 +588,15 @@ namespace Guild
             }
             info.learnLevel = msg.m_learnLevel;
             info.validLevel = msg.m_validLevel;
+            GuildShopPanel shop = UIManager.Instance.FindUISceneByType<GuildShopPanel>(false);
+            if (shop != null && shop.skillPanel != null) shop.skillPanel.UpdateSkill(msg.m_id, msg.m_validLevel);
         }
 
         private void OnNetMessage(GS2U_Guild_ShopBuy_Ack msg)
         {
             selfContribute = msg.m_contribute;
+            GuildShopPanel shop = UIManager.Instance.FindUISceneByType<GuildShopPanel>(false);
+            if (shop != null) shop.UpdateAfterBuy(msg);
         }
 
         private void OnNetMessage(GS2U_GuildLoopTask_MyGet_Sync msg)

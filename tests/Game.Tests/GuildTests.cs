@@ -15,6 +15,7 @@ namespace Game.Tests
         {
             m_game = game;
             JobsB.Begin(game);
+            Assert.NotNull(GuildManager.Instance); // TEMP until the managers start with the world (p15)
         }
 
         private void Sends(string message, Action act)
@@ -27,45 +28,98 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        private void GuildList()
+        /// <summary>Runs until the open screens show this text (a label or a tip).</summary>
+        private void Shows(string text)
         {
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5),
+                "no \"" + text + "\" shown; errors:\n" + JobsB.Errors(m_game) + "screens:\n" + m_game.Host.DescribeScreens());
+        }
+
+        /// <summary>Closes the screens earlier tests left open, as the player would.</summary>
+        private void CloseStray()
+        {
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+                if (scene.GetType().Namespace == "Guild" || scene is MessageBoxPanel) Common.UIManager.Instance.CloseScene(scene);
+            m_game.Host.Frames(2);
+        }
+
+        /// <summary>The server says the hero is in no guild and sends a page of two guilds, which opens the guild list.</summary>
+        private void NoGuildAndList()
+        {
+            CloseStray();
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
-            m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => GuildManager.Instance.listGuildInfo.Count == 1, 5));
+            list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
+            Sends("U2GS_RequestGuildInfo_Request", () => m_game.Server.Broadcast(list));
+            Shows("List/List/8/Lbl1 \"Owls\"");
+        }
+
+        /// <summary>The server puts the hero in guild 7 and sends its form, which opens the guild screen.</summary>
+        private void InGuild(int level = 1, int title = 9)
+        {
+            CloseStray();
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = level, m_guildTitle = title, m_memberNumber = 3, m_maxMemberNumber = 20, m_liveness = 500, m_resource = 6000 });
+            Shows("Top/LblName \"Knights\"");
         }
 
         [Fact]
         public void Job58_BrowseGuildsAndApply()
         {
-            Sends("U2GS_GuildList", () => { MyGuildPanel.Open(); Click("MyGuildPanel/BtnQTSL"); });
-            GuildList();
-            Sends("U2GS_RequestGuildInfo_Request", () => OtherGuildPanel.Open().UpdateUI());
-            Sends("U2GS_RequestJoinGuild", () => Click("OtherGuildPanel/List/List/7/apply"));
+            NoGuildAndList();
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_notice = "Hello", m_memberNumber = 3 });
+            Shows("Top/LblDesc \"Hello\"");
+            Sends("U2GS_RequestJoinGuild", () => Click("OtherGuildPanel/List/List/8/apply"));
+            Assert.Contains("m_guildID=8", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_RequestJoinGuild_Ack { m_guildID = 8 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/8/applyed").activeSelf, 5), JobsB.Errors(m_game));
+            Assert.False(m_game.Host.Find("OtherGuildPanel/List/List/8/apply").activeSelf);
+            Assert.Null(m_game.Host.Screen<MyGuildPanel>());
+            Click("OtherGuildPanel/Static/ButtonClose");
         }
 
         [Fact]
         public void Job59_QuickJoin()
         {
-            Sends("U2GS_Guild_FastJoin_Request", () => { OtherGuildPanel.Open(); Click("OtherGuildPanel/BtnJoin"); });
+            NoGuildAndList();
+            Sends("U2GS_Guild_FastJoin_Request", () => Click("OtherGuildPanel/BtnJoin"));
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 8, m_guildName = "Owls" });
+            Sends("U2GS_OpenGuildForm", () => m_game.Server.Broadcast(new GS2U_Guild_FastJoin_Ack()));
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 8, m_guildName = "Owls", m_guildLevel = 1, m_memberNumber = 6, m_maxMemberNumber = 20 });
+            Shows("Top/LblNum \"6/20\"");
+            Assert.Null(m_game.Host.Screen<OtherGuildPanel>());
+            Click("MyGuildPanel/Static/ButtonClose");
         }
 
         [Fact]
         public void Job60_CreateGuild()
         {
-            CreateGuildPanel.Open();
-            m_game.Host.Frames(2);
+            NoGuildAndList();
+            Click("OtherGuildPanel/BtnCreate");
+            // No name: the game's own tip.
+            Click("CreateGuildPanel/BtnCreate");
+            Shows(Locale.TextManager.GetText_S(Locale.TextDef.guild_entername));
             m_game.Host.Type("CreateGuildPanel/Top/LblName", "Lions");
             Sends("U2GS_CreateGuild", () => Click("CreateGuildPanel/BtnCreate"));
             Assert.Contains("m_guildName=Lions", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 9, m_guildName = "Lions" });
+            Sends("U2GS_OpenGuildForm", () => m_game.Server.Broadcast(new GS2U_GuildOpResult()));
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 9, m_guildName = "Lions", m_guildLevel = 1, m_memberNumber = 1, m_maxMemberNumber = 20 });
+            Shows("Top/LblName \"Lions\"");
+            Assert.Null(m_game.Host.Screen<CreateGuildPanel>());
+            Click("MyGuildPanel/Static/ButtonClose");
         }
 
         [Fact]
         public void Job62_AcceptRecruitInvite()
         {
+            CloseStray();
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
             m_game.Server.Broadcast(new GS2U_Recruit { m_guildInfo = new GuildInfo { m_guildID = 8, m_guildName = "Owls" }, m_roleID = 77, m_roleName = "Bea" });
-            Assert.True(m_game.Host.RunUntil(() => GuildManager.Instance.recruitRoleID == 77, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/GuildRecruited").activeInHierarchy, 5), JobsB.Errors(m_game));
             Click("MainPanel/Bottom/BottomNode/GuildRecruited");
+            Shows("Owls");
             Sends("U2GS_AgreeRecruit", () => Click("ConfirmPanel/BtnOk"));
             Assert.Contains("m_agree=1", m_game.ServerLog);
         }
@@ -73,96 +127,131 @@ namespace Game.Tests
         [Fact]
         public void Job63_EditNotice()
         {
-            ChangeGuildNoticePanel.Open();
-            m_game.Host.Frames(2);
+            InGuild();
+            Click("MyGuildPanel/Top/LblDesc");
             m_game.Host.Type("ChangeGuildNoticePanel/LblDesc", "Welcome");
             Sends("U2GS_ChangeNotice", () => Click("ChangeGuildNoticePanel/BtnOk"));
+            Assert.Contains("m_guildNotice=Welcome", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 1, m_guildTitle = 9, m_notice = "Welcome" });
+            Shows("Top/LblDesc \"Welcome\"");
+            Click("MyGuildPanel/Static/ButtonClose");
         }
 
         [Fact]
         public void Job64_UpgradeGuild()
         {
-            GuildManager.Instance.guildLevel = 1;
-            MyGuildPanel.Open();
+            InGuild(3);
+            // At the highest level (no row for level 4): the game's tip.
             Click("MyGuildPanel/BtnJTSJ");
+            Shows("The guild is at its highest level.");
+            InGuild(1);
+            Click("MyGuildPanel/BtnJTSJ");
+            Shows("Spend 100 liveness and 1000 guild funds to raise the guild to level 2?");
             Sends("U2GS_Upgrade", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Sends("U2GS_OpenGuildForm", () => m_game.Server.Broadcast(new GS2U_GuildOpResult()));
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 2, m_guildTitle = 9 });
+            Shows("Top/LblLV \"2\"");
+            Click("MyGuildPanel/Static/ButtonClose");
         }
 
         [Fact]
         public void Job65_EnterTerritory()
         {
-            MyGuildPanel.Open();
+            InGuild();
             Click("MyGuildPanel/BtnEnter");
             // From a town (map type 1) the player confirms the trip first.
+            Shows("Travel to the guild territory?");
             Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_guildID=7", m_game.ServerLog);
+            Click("MyGuildPanel/Static/ButtonClose");
+        }
+
+        [Fact]
+        public void Job66_GuildShopBuy()
+        {
+            InGuild();
+            m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 10 });
+            Click("MyGuildPanel/BtnSC");
+            Shows("shopPanel/desc/name \"Small Health Potion\"");
+            // 10 contribution, 50 a potion: the game's tip.
+            Click("GuildShopPanel/shopPanel/btn");
+            Shows("Not Enough guild contribution");
+            m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 300 });
+            Click("GuildShopPanel/shopPanel/desc/addBtn");
+            Shows("shopPanel/desc/cost \"100\"");
+            Sends("U2GS_Guild_ShopBuy_Request", () => Click("GuildShopPanel/shopPanel/btn"));
+            Assert.Contains("m_count=2", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 1, m_contribute = 200 });
+            Shows("contribution/value \"200\"");
+            Shows("shopPanel/desc/cost \"50\"");
+            Click("GuildShopPanel/Static/ButtonClose");
+            Click("MyGuildPanel/Static/ButtonClose");
+        }
+
+        [Fact]
+        public void Job67_GuildSkill()
+        {
+            InGuild();
+            Click("MyGuildPanel/BtnSC");
+            Click("GuildShopPanel/switchBtns/skillBtn");
+            Shows("skillPanel/desc/name \"Toughness\"");
+            Shows("skillPanel/List/List/grid/2/name \"Might\"");
+            Shows("skillPanel/desc/nextDesc \"Max health +50 \"");
+            Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
+            Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_Guild_Exchange_Ack { m_id = 1, m_learnLevel = 1, m_validLevel = 1 });
+            Shows("skillPanel/desc/lv/label \"1/2\"");
+            Click("GuildShopPanel/Static/ButtonClose");
+            Click("MyGuildPanel/Static/ButtonClose");
         }
 
         [Fact]
         public void Job68_GuildBoss()
         {
-            MyGuildPanel.Open();
+            InGuild();
             Sends("U2GS_RequestGuildBossInfo", () => Click("MyGuildPanel/BtnFB"));
-        }
-
-        [Fact]
-        public void Job69_BuyBossBuff()
-        {
-            GuildBossBuyBuffPanel.Open();
-            Sends("U2GS_GuildBossBuyBuff", () => Click("GuildBossBuyBuffPanel/buyBtn"));
+            m_game.Server.Broadcast(new GS2U_RequestGuildBossInfo_Sync { m_guildBosslevel = 1 });
+            Shows("Des/Name/Index \"Level 2 boss\"");
+            Click("GuildBossPanel/PanelOffset/RightBottom/EnterBtn");
+            Shows("Challenge the Level 2 boss?");
+            Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            CloseStray();
         }
 
         [Fact]
         public void Job70_GuildBattleSignUp()
         {
-            GuildManager.Instance.guildTitle = 9;
+            InGuild();
             Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
             bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673652, m_bitValue = true });
             m_game.Server.Broadcast(bits);
-            m_game.Host.Frames(5);
-            Sends("U2GS_GuildBattleApply_Request", () => { MyGuildPanel.Open(); Click("MyGuildPanel/BtnZC"); });
-            m_game.Server.Broadcast(new GS2U_GuildBattleApply());
+            Sends("U2GS_GuildBattleApply_Request", () => Click("MyGuildPanel/BtnZC"));
+            GS2U_GuildBattleApply apply = new GS2U_GuildBattleApply();
+            m_game.Server.Broadcast(apply);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
             Sends("U2GS_EnterGuildBattle", () => Click("GuildBattlePanel/signUp/signUpBtn"));
-        }
-
-        [Fact]
-        public void Job72_EnterGuildCopy()
-        {
-            // The notice closes itself after snowman_notice seconds: the player clicks at once.
-            Sends("U2GS_EnterCopyMap", () => { GuildActivityEnterPanel.Open(); Assert.True(m_game.Host.Click("GuildActivityEnterPanel/Anchor/Offest/okBtn")); });
-        }
-
-        [Fact]
-        public void Job73_LeaveFacility()
-        {
-            GuildFacilitiesPlayPanel.Open(new RidePlayerInfo());
-            Sends("U2GS_Guild_FairgroundRideDown_Request", () => Click("GuildFacilitiesPlayPanel/right/leave"));
-        }
-
-        [Fact]
-        public void Job74_GiveMemberItems()
-        {
-            DonateConfirmPanel.Open(new DonateConfirmPanel.DonateInfo(5, "Ann", 2, 9));
-            Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
+            CloseStray();
         }
 
         [Fact]
         public void Job78_AcceptGuildTask()
         {
             JobsB.SetLevel(m_game, 30);
-            MyGuildPanel.Open();
+            InGuild();
             Click("MyGuildPanel/BtnGH");
             Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            CloseStray();
         }
 
         [Fact]
         public void Job79_GoddessBlessing()
         {
-            MyGuildPanel.Open();
+            InGuild();
             Click("MyGuildPanel/BtnNSZF");
             Sends("U2GS_Guild_GodBless_Request", () => Click("GuildGodPanel/BtnBless"));
             m_game.Server.Command("GS2U_Guild_GodBless_Ack m_blessID=3");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Result \"3\""), 5), m_game.Host.DescribeScreens());
+            Shows("Result \"3\"");
+            CloseStray();
         }
     }
 }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestJoinGuild_Ack;
 
+        public ulong m_guildID;
+
+        public ulong m_rvGuildID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestJoinGuild_Ack ret = new GS2U_RequestJoinGuild_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_guildID);
+            MessageSerializer.Write_UInt64(writer, m_rvGuildID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_guildID = MessageSerializer.Read_UInt64(reader);
+            m_rvGuildID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
