@@ -2,7 +2,9 @@ namespace Daily
 {
     /// <summary>
     /// The daily activities, by their id in the daily tables (CfgDailyInterface,
-    /// Cfgdailyinterface_index, Cfgactivity). Undefine is no activity.
+    /// Cfgdailyinterface_index, Cfgactivity). Undefine is no activity. The activities that
+    /// DailyEnterPanel shows take the ids its pages are made for (4, 30 the experience copy,
+    /// 31 the material copy, 105 the endless abyss).
     /// </summary>
     public enum DailyType
     {
@@ -19,25 +21,25 @@ namespace Daily
         DailyType_Date = 10,
         Daily_ExpTeam = 11,
         ExpMap = 12,
-        CopyExperience = 13,
+        CopyExperience = 30,
         KingCity = 14,
         KingWar = 15,
         UgCopy = 16,
         Momoguardian = 17,
-        AiluoYuanxian = 18,
-        qiankundog = 19,
+        AiluoYuanxian = 4,
+        qiankundog = 30,
         BraveTrials = 20,
         BraveTrialsOld = 21,
-        NewBraveTrials = 22,
+        NewBraveTrials = 105,
         WildBoss = 23,
         PvpArena = 24,
         GCDarkLand = 25,
         MaxTeamCopy = 26,
-        Qinchuan = 27,
+        Qinchuan = 31,
         GuildSnowman = 28,
         GuildBoss = 29,
-        BattleRoyale = 30,
-        ChatLabaSendCount = 31,
+        BattleRoyale = 39,
+        ChatLabaSendCount = 40,
         GuildBattle = 32,
         BikeRace = 33,
         GoldCopy = 34,

@@ -6,7 +6,7 @@ namespace Daily
     public enum TDailyCounter
     {
         DailyType_EveryDay_Get_CollectWordsAward,
-        EnterCopyMap_Vip,
+        EnterCopyMap_Vip = 107,
         ExpmapEffectTime,
         DailyType_Date_PoolParty,
         DailyType_Date_PushBox,

@@ -196,11 +196,11 @@ namespace Database
 
         /// <summary>
         /// Filled only as rows are decoded, so they are complete only after CacheAll or GetAll;
-        /// they stay null while no row of that type has been read.
+        /// they stay empty while no row of that type has been read.
         /// </summary>
-        static List<Cfgdailyinterface_index> dailyList;
-        static List<Cfgdailyinterface_index> limitList;
-        static List<Cfgdailyinterface_index> athleticsList;
+        static List<Cfgdailyinterface_index> dailyList = new List<Cfgdailyinterface_index>();
+        static List<Cfgdailyinterface_index> limitList = new List<Cfgdailyinterface_index>();
+        static List<Cfgdailyinterface_index> athleticsList = new List<Cfgdailyinterface_index>();
 
         public static List<Cfgdailyinterface_index> DailyList { get { return dailyList; } }
         public static List<Cfgdailyinterface_index> LimitList { get { return limitList; } }

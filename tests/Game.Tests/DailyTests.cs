@@ -26,6 +26,96 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
+        /// <summary>Closes what an earlier test left open, so the test starts on the main screen.</summary>
+        private void Home()
+        {
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+            {
+                if (scene.GetType().Name != "MainPanel" && scene.GetType().Name != "HUDPanel") Common.UIManager.Instance.CloseScene(scene, true);
+            }
+            m_game.Host.Frames(2);
+        }
+
+        private void See(string path, string text)
+        {
+            bool seen = m_game.Host.RunUntil(() => m_game.Label(path) == text, 5);
+            if (!seen) JobsB.Dump(m_game, path);
+            Assert.True(seen, path + " shows \"" + m_game.Label(path) + "\", not \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
+        }
+
+        private void Counts(params int[] typeIdValue)
+        {
+            GS2U_SendPlayerDailyCountList list = new GS2U_SendPlayerDailyCountList();
+            for (int i = 0; i < typeIdValue.Length; i += 3)
+                list.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)typeIdValue[i], m_dailyID = typeIdValue[i + 1], m_dailyValue = typeIdValue[i + 2] });
+            m_game.Server.Broadcast(list);
+            m_game.Host.Frames(5);
+        }
+
+        private void OpenDaily()
+        {
+            m_game.Host.Find("MainPanel/TopRight/PlayMethod").SetActive(true); // TEMP until the menus land
+            Click("MainPanel/TopRight/PlayMethod");
+        }
+
+        private const string DailyList = "NewDailyPanel/PanelOffset/daily/DailyList(Clone)/";
+
+        [Fact]
+        public void Job88_DailyListJoin()
+        {
+            Home();
+            Counts(1, 2003, 1, 0, 2003, 1); // one entry of the exp map used, one bought
+            OpenDaily();
+            See(DailyList + "dailys/grid/0/name", "Exp Map");
+            See(DailyList + "dailys/grid/0/times/playCount/value", "3/4");
+            See(DailyList + "dailys/grid/1/name", "Exp Copy");
+            Sends("U2GS_EnterCopyMap", () => Click(DailyList + "dailys/grid/0/btn"));
+            Home();
+        }
+
+        /// <summary>The path of the daily list's row that shows this activity.</summary>
+        private string Row(string name)
+        {
+            string row = null;
+            m_game.Host.RunUntil(() =>
+            {
+                for (int i = 0; i < 20 && row == null; i++)
+                {
+                    if (m_game.Label(DailyList + "dailys/grid/" + i + "/name") == name) row = DailyList + "dailys/grid/" + i + "/";
+                    if (m_game.Label(DailyList + "athletics/grid/" + i + "/name") == name) row = DailyList + "athletics/grid/" + i + "/";
+                }
+                return row != null;
+            }, 5);
+            if (row != null) return row;
+            Assert.Fail("no row " + name + "; screens:\n" + m_game.Host.DescribeScreens() + JobsB.Errors(m_game));
+            return null;
+        }
+
+        private void SetProp(RolebaseAttribute prop, int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
+        }
+
+        [Fact]
+        public void Job89_DailyCopyEnterAndBuy()
+        {
+            Home();
+            SetProp(RolebaseAttribute.Gold, 100);
+            OpenDaily();
+            Click(Row("Exp Copy") + "btn");
+            See("DailyEnterPanel/PublicUI/TopLeft/PageName", "Exp Copy");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/Label", "2/2");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount", "2");
+            Click("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? 2 purchases left today.");
+            Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Sends("U2GS_EnterCopyMap", () => Click("DailyEnterPanel/PanelOffset/Bottom1/Single"));
+            Home();
+        }
+
         [Fact]
         public void Job91_BraveTrialsInit()
         {
