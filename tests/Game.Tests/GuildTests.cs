@@ -196,7 +196,7 @@ namespace Game.Tests
             Click("GuildShopPanel/switchBtns/skillBtn");
             Shows("skillPanel/desc/name \"Toughness\"");
             Shows("skillPanel/List/List/grid/2/name \"Might\"");
-            Shows("skillPanel/desc/nextDesc \"Max health +50 \"");
+            Shows("skillPanel/desc/nextDesc \"Health +50 \"");
             Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
             Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_Guild_Exchange_Ack { m_id = 1, m_learnLevel = 1, m_validLevel = 1 });
