@@ -9,9 +9,9 @@ namespace Shop
 {
     /// <summary>
     /// The purchase detail of a mall goods (UI/Panel/Shop/ShopDetailPanel): the item, its price
-    /// after the rebate, the count to buy (1 to what is left) and the total. Buying goes through
-    /// ShopManager.BuyRequest, paid in diamonds when the goods has a diamond price and in bound
-    /// diamonds otherwise, or to the caller's own buy action when one is given (the chat horn).
+    /// after the rebate, the count to buy (1 to what is left) and the total. Buying sends
+    /// U2GS_ItemBuyRequest for the mall's tabs and goes through ShopManager.BuyRequest for the
+    /// pushed offers (main menu 6/7), or to the caller's own buy action when one is given (the chat horn).
     /// </summary>
     public class ShopDetailPanel : UIScene
     {
@@ -86,8 +86,18 @@ namespace Shop
                 return;
             if (s_onBuy != null)
                 s_onBuy((int)s_info.m_itemid, m_count);
-            else
+            else if (s_info.m_mainmenu == 6 || s_info.m_mainmenu == 7)
                 Singleton<ShopManager>.Instance.BuyRequest(s_info, m_count, s_info.m_gold > 0 ? WealthType.Diamond : WealthType.BindDiamond, null);
+            else
+            {
+                // The mall's own tabs buy as UseExpPanel.ComfirmBuy does: money type 6 for a bound price, else 3.
+                U2GS_ItemBuyRequest msg = new U2GS_ItemBuyRequest();
+                msg.m_db_id = s_info.m_db_id;
+                msg.m_itemid = s_info.m_itemid;
+                msg.m_itemnum = m_count;
+                msg.m_moneytype = s_info.m_bind_gold > 0 ? 6 : 3;
+                Network.Networker.Instance.SendMessage(msg);
+            }
             Close();
         }
     }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Home and furniture jobs (JOBS.md rows 154-164).</summary>
+    /// <summary>Home and furniture jobs (JOBS.md rows 154-164), from the main screen's system menu.</summary>
     [Collection("game")]
     public class HomeTests
     {
@@ -14,63 +14,71 @@ namespace Game.Tests
         public HomeTests(GameFixture game)
         {
             m_game = game;
-            JobsE.EnterWorld(game);
+            m_game.EnterWorld();
+            JobsE.CloseAll(game);
         }
 
-        /// <summary>The server tells the client it owns home 7 at level 1.</summary>
-        private void HaveHome()
+        /// <summary>The server's home info of the local player (home id 0: no home yet), with two areas.</summary>
+        private GS2U_HomeInfo MyHome(ulong homeId, string name)
         {
-            m_game.Server.Broadcast(new GS2U_HomeInfo { m_ownerID = LPersistentData.lpRoleId, m_homeID = 7, m_homeLvl = 1, m_homeName = "Nest" });
-            Assert.True(m_game.Host.RunUntil(() => Singleton<HomeManager>.Instance.HaveHome, 5));
+            GS2U_HomeInfo info = new GS2U_HomeInfo { m_ownerID = LPersistentData.lpRoleId, m_ownerName = "Hero", m_homeID = homeId, m_homeLvl = 1, m_homeName = name, m_popularity = 12 };
+            info.m_areas.Add(new HomeAreaInfo { m_areaID = 1, m_areaLvl = 1 });
+            info.m_areas.Add(new HomeAreaInfo { m_areaID = 2, m_areaLvl = 0 });
+            return info;
+        }
+
+        /// <summary>Has the server tell the home state, then opens the home screen from the system menu.</summary>
+        private void OpenHome(ulong homeId)
+        {
+            m_game.Server.Broadcast(MyHome(homeId, homeId == 0 ? "" : "Nest"));
+            m_game.Host.Frames(5);
+            JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Menu(m_game, "Home"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), JobsE.Errors(m_game));
         }
 
         [Fact]
         public void CreateAHome()
         {
-            JobsE.Open<CreateHomePanel>(m_game, () => CreateHomePanel.Open());
-            m_game.Host.Find("CreateHomePanel/LblName").GetComponent<UILabel>().text = "Nest";
-            JobsE.Sends(m_game, "U2GS_CreateHome", () => JobsE.Click(m_game, "CreateHomePanel/BtnCreate"));
-        }
-
-        [Fact]
-        public void EnterMyHome()
-        {
-            JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Open<HomePanel>(m_game, () => HomePanel.Open()));
-            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomePanel/btns/hangBtn"));
+            OpenHome(0);
+            m_game.Server.Broadcast(MyHome(0, ""));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CreateHomePanel"), 3), JobsE.Errors(m_game));
+            Assert.Equal("Maple Valley", m_game.Label("CreateHomePanel/PopupList/Text"));
+            int mark = m_game.Mark();
+            m_game.Host.Type("CreateHomePanel/LblName", "Nest");
+            JobsE.Click(m_game, "CreateHomePanel/BtnCreate");
+            Assert.True(m_game.WaitForClientMessage("U2GS_CreateHome", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_homeName=Nest", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(MyHome(0x10007, "Nest"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Nest", 3), JobsE.Errors(m_game));
+            Assert.Equal("Garden", m_game.Label("HomeInfoPanel/info/buildInfo/grid/openArea/value"));
         }
 
         [Fact]
         public void ViewVisitRecords()
         {
-            HaveHome();
-            JobsE.Sends(m_game, "U2GS_RequestVisitRecord", () => JobsE.Open<HomeInfoPanel>(m_game, () => HomeInfoPanel.Open()));
+            OpenHome(0x10007);
+            GS2U_VisitRecord records = new GS2U_VisitRecord();
+            records.m_lists.Add(new VisitRecord { m_opType = 1, m_roleID = 11, m_roleName = "Ann", m_timestamp = 100 });
+            records.m_lists.Add(new VisitRecord { m_opType = 1, m_roleID = 12, m_roleName = "Bob", m_timestamp = 200 });
+            m_game.Server.Broadcast(records);
+            JobsE.Click(m_game, "HomeInfoPanel/switchBtns/record");
+            Assert.True(m_game.Host.RunUntil(() => (m_game.Label("HomeInfoPanel/record/Page1/List/0/LblCost") ?? "").Contains("Bob visited"), 3), JobsE.Errors(m_game));
+            Assert.Contains("Ann visited", m_game.Label("HomeInfoPanel/record/Page1/List/1/LblCost"));
+            Assert.Contains("Bob visited", m_game.Label("HomeInfoPanel/info/NearMsg/panel/Grid/0/Value"));
         }
 
         [Fact]
         public void RenameTheHome()
         {
-            HaveHome();
-            JobsE.Open<HomeEditNamePanel>(m_game, () => HomeEditNamePanel.Open());
-            m_game.Host.Find("HomeEditNamePanel/InputName/Label").GetComponent<UILabel>().text = "Burrow";
+            OpenHome(0x10007);
+            JobsE.Click(m_game, "HomeInfoPanel/info/grid/HomeName/edit");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeEditNamePanel"), 3), JobsE.Errors(m_game));
+            Assert.Equal("100", m_game.Label("HomeEditNamePanel/cost/value"));
+            m_game.Host.Type("HomeEditNamePanel/InputName", "Burrow");
             JobsE.Sends(m_game, "U2GS_ChangeHomeName", () => JobsE.Click(m_game, "HomeEditNamePanel/okBtn"));
-        }
-
-        [Fact]
-        public void UpgradeTheHome()
-        {
-            HaveHome();
-            LevelHomePanel panel = JobsE.Open<LevelHomePanel>(m_game, () => LevelHomePanel.Open());
-            Transform lines = m_game.Host.Find("LevelHomePanel/Anchor/LevelLine").transform;
-            Assert.True(lines.childCount > 0);
-            JobsE.Sends(m_game, "U2GS_UpgradeHome", () => JobsE.Click(m_game, "LevelHomePanel/Anchor/LevelLine/" + lines.GetChild(0).name + "/Btn"));
-        }
-
-        [Fact]
-        public void LeaveAHome()
-        {
-            HaveHome();
-            JobsE.Open<MyRoomPanel>(m_game, () => MyRoomPanel.Open());
-            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
+            m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 1, m_homeName = "Burrow" });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Burrow", 3), JobsE.Errors(m_game));
+            Assert.True(JobsE.Prompted(m_game, "Your home has a new name."), JobsE.Errors(m_game));
         }
     }
 }

@@ -1,13 +1,13 @@
 using System;
-using System.Reflection;
+using System.Collections.Generic;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Small helpers of the home, closet, shop and trade job tests.</summary>
+    /// <summary>Small helpers of the home, closet, shop, trade, recharge and activity job tests.</summary>
     internal static class JobsE
     {
-        private static bool s_tried;
+        private static readonly HashSet<string> s_keep = new HashSet<string> { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel" };
 
         /// <summary>The first lines of each exception the game logged.</summary>
         public static string Errors(GameFixture f)
@@ -20,67 +20,58 @@ namespace Game.Tests
                 for (int j = i; j < Math.Min(i + 4, lines.Length); j++) sb.AppendLine(lines[j]);
             }
             string s = sb.ToString();
-            return s.Length > 4000 ? s.Substring(s.Length - 4000) : s;
+            return "screens:\n" + f.Host.DescribeScreens() + "errors:\n" + (s.Length > 4000 ? s.Substring(s.Length - 4000) : s);
         }
 
-        /// <summary>Runs act (a click or an Open) and asserts the server got the message.</summary>
+        /// <summary>Closes every screen a test may have left open, keeping the main screen's own.</summary>
+        public static void CloseAll(GameFixture f)
+        {
+            foreach (UIScene scene in f.Host.OpenScreens())
+                if (!s_keep.Contains(scene.GetType().Name)) Common.UIManager.Instance.CloseScene(scene, true);
+            f.Host.Frames(3);
+        }
+
+        /// <summary>Opens the system menu from the main screen and clicks one of its functions.</summary>
+        public static void Menu(GameFixture f, string function)
+        {
+            for (int i = 0; i < 3 && !f.IsOpen("MainMenuPanel"); i++)
+            {
+                f.Host.Click("MainPanel/BottomLeft/System");
+                f.Host.RunUntil(() => f.IsOpen("MainMenuPanel"), 2);
+            }
+            Click(f, "MainMenuPanel/Anchor/Grid/" + function);
+        }
+
+        /// <summary>Runs act (a click) and asserts the server got the message.</summary>
         public static void Sends(GameFixture f, string message, Action act)
         {
             int mark = f.Mark();
             act();
-            Assert.True(f.WaitForClientMessage(message, mark, 5f), message + " not sent; errors:\n" + Errors(f));
+            Assert.True(f.WaitForClientMessage(message, mark, 5f), message + " not sent; " + Errors(f));
         }
 
         /// <summary>Clicks path (it must be there and active).</summary>
         public static void Click(GameFixture f, string path)
         {
             f.Host.Frames(2);
-            Assert.True(f.Host.Click(path), "no active " + path + "; screens:\n" + f.Host.DescribeScreens() + "errors:\n" + Errors(f));
+            Assert.True(f.Host.Click(path), "no active " + path + "; " + Errors(f));
+            f.Host.Frames(2);
         }
 
-        /// <summary>Opens a screen and waits until it is shown.</summary>
-        public static T Open<T>(GameFixture f, Action open) where T : UIScene
+        /// <summary>The active children of the object at path (the rows of a list).</summary>
+        public static List<UnityEngine.GameObject> Rows(GameFixture f, string path)
         {
-            EnterWorld(f);
-            open();
-            Assert.True(f.Host.RunUntil(() => f.Host.Screen<T>() != null, 5), typeof(T).Name + " not shown; errors:\n" + Errors(f));
-            f.Host.Frames(3);
-            return f.Host.Screen<T>();
+            List<UnityEngine.GameObject> rows = new List<UnityEngine.GameObject>();
+            UnityEngine.GameObject list = f.Host.Find(path);
+            for (int i = 0; list != null && i < list.transform.childCount; i++)
+                if (list.transform.GetChild(i).gameObject.activeSelf) rows.Add(list.transform.GetChild(i).gameObject);
+            return rows;
         }
 
-        /// <summary>Takes the game to the world with MainPanel shown (once per process).</summary>
-        public static void EnterWorld(GameFixture f)
+        /// <summary>True once a screen shows this text (a prompt or a label).</summary>
+        public static bool Prompted(GameFixture f, string text)
         {
-            var h = f.Host;
-            if (h.Find("MainPanel") != null || s_tried) return;
-            s_tried = true;
-            MethodInfo enter = typeof(GameFixture).GetMethod("EnterWorld");
-            if (enter != null)
-            {
-                enter.Invoke(f, null);
-                return;
-            }
-            h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30);
-            h.Seconds(1);
-            h.Click("ServerListPanel/Bottom/Offset/Agree");
-            h.Click("ServerListPanel/Bottom/Offset/EnterGame");
-            h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
-            h.Seconds(2);
-            if (h.Find("CreatePlayerPanel") != null)
-            {
-                h.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-                h.Seconds(2);
-                h.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
-                h.Seconds(2);
-                h.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
-                h.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
-                h.RunUntil(() => h.Find("SelectPlayerPanel") != null, 20);
-                h.Seconds(1);
-            }
-            h.Click("SelectPlayerPanel/BottomRight/EnterButton");
-            h.RunUntil(() => h.Find("MainPanel") != null, 30);
-            h.RunUntil(() => h.Find("LoadingPanel") == null, 15);
-            h.Seconds(1);
+            return f.Host.RunUntil(() => f.Host.DescribeScreens().Contains("\"" + text + "\""), 3);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Network.Messages
 
         public ulong m_roleID;
 
-        public int m_roleName;
+        public string m_roleName = string.Empty;
 
         public double m_timestamp;
 
@@ -23,7 +23,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_opParam3);
             MessageSerializer.Write_Int32(writer, m_opType);
             MessageSerializer.Write_UInt64(writer, m_roleID);
-            MessageSerializer.Write_Int32(writer, m_roleName);
+            MessageSerializer.Write_String(writer, m_roleName);
             MessageSerializer.Write_Double(writer, m_timestamp);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -34,7 +34,7 @@ namespace Network.Messages
             m_opParam3 = MessageSerializer.Read_Int32(reader);
             m_opType = MessageSerializer.Read_Int32(reader);
             m_roleID = MessageSerializer.Read_UInt64(reader);
-            m_roleName = MessageSerializer.Read_Int32(reader);
+            m_roleName = MessageSerializer.Read_String(reader);
             m_timestamp = MessageSerializer.Read_Double(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
