@@ -1,0 +1,47 @@
+using Network.Messages;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Shop jobs (JOBS.md rows 168-172), from the main screen's system menu.</summary>
+    [Collection("game")]
+    public class ShopTests
+    {
+        private const string Shop = "NewShopPanel/PanelOffset/ShopPanel/";
+        private readonly GameFixture m_game;
+
+        public ShopTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+            JobsE.CloseAll(game);
+        }
+
+        [Fact]
+        public void BuyInTheMall()
+        {
+            GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 500 });
+            m_game.Server.Broadcast(money);
+            JobsE.Sends(m_game, "U2GS_MallInfo", () => JobsE.Menu(m_game, "Shop"));
+            GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 3 };
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 1, m_itemid = 10001, m_gold = 10, m_rebate = 100, m_mainmenu = 1, m_limitType = 1, m_leftcount = 5, m_leftcountMax = 5, m_sortNumber = 1 });
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 2, m_itemid = 10002, m_gold = 20, m_rebate = 100, m_mainmenu = 1, m_limitType = 1, m_leftcount = 5, m_leftcountMax = 5, m_sortNumber = 2 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            Assert.Equal("Small Health Potion", m_game.Label(Shop + "List2/0/Name"));
+            Assert.Equal("VIP card: daily goods bonus 100%", m_game.Label(Shop + "Static2/Tips"));
+            JobsE.Click(m_game, Shop + "List2/1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd");
+            Assert.Equal("40", m_game.Label("ShopDetailPanel/Anchor/Total"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_db_id=2 m_itemid=10002 m_itemnum=2 m_moneytype=3", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 2 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "3/5", 3), JobsE.Errors(m_game));
+        }
+    }
+}
