@@ -48,5 +48,36 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_SortItem", mark, 5));
             Assert.Contains("U2GS_SortItem m_type=1", m_game.ServerLog.Substring(mark));
         }
+
+        /// <summary>Job 27: from the chat screen the insert panel opens, and its history page lists the lines sent.</summary>
+        [Fact]
+        public void TheInsertPanelListsTheChatHistory()
+        {
+            const string Chat = "ChatPanel/Anchor/Input-Panel/BtnNode/";
+            const string Insert = "InsertPanel/Anchor/";
+            Click("MainPanel/Bottom/BottomNode/Chat");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
+            foreach (string line in new[] { "first line", "second line" })
+            {
+                if (line != "first line") m_game.Host.Seconds(10.5f); // one line in 10 s
+                Assert.True(m_game.Host.Type(Chat + "Input", line));
+                int mark = m_game.Mark();
+                Click(Chat + "Button-Send");
+                Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
+            }
+            Click(Chat + "Button-Insert");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("InsertPanel"), 5), m_game.GameErrors);
+            Assert.False(m_game.Host.Find(Insert + "HistoryPanel").activeSelf);
+            Click(Insert + "TypeGrid/History");
+            m_game.Host.Frames(3);
+            Assert.False(m_game.Host.Find(Insert + "FacePanel").activeSelf);
+            System.Text.StringBuilder shown = new System.Text.StringBuilder();
+            foreach (UILabel l in m_game.Host.Find(Insert + "HistoryPanel/Mask/Child").GetComponentsInChildren<UILabel>())
+                shown.Append(l.text).Append('|');
+            Assert.Contains("first line|", shown.ToString());
+            Assert.Contains("second line|", shown.ToString());
+            Click(Insert + "Close");
+            ChatPanel.Close();
+        }
     }
 }
