@@ -1,7 +1,7 @@
 // Stand-in for NGUI's UIInput: an input field. It keeps the typed text (value) and shows it on
 // its label; a change of the text runs onChange, Submit runs onSubmit, with UIInput.current
-// set. Typing (Insert) goes through the validation, onValidate and the character limit, as
-// keys do in NGUI.
+// set. Typing (Insert) and setting the value go through the validation, onValidate and the
+// character limit, as in NGUI.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -83,7 +83,7 @@ public class UIInput : MonoBehaviour
 		set
 		{
 			if (mDoInit) Init();
-			if (value == null) value = "";
+			value = Validate(value);
 			if (mValue != value)
 			{
 				mValue = value;
