@@ -66,10 +66,10 @@ namespace Game.Tests
             Home();
             Counts(1, 2003, 1, 0, 2003, 1); // one entry of the exp map used, one bought
             OpenDaily();
-            See(DailyList + "dailys/grid/0/name", "Exp Map");
-            See(DailyList + "dailys/grid/0/times/playCount/value", "3/4");
-            See(DailyList + "dailys/grid/1/name", "Exp Copy");
-            Sends("U2GS_EnterCopyMap", () => Click(DailyList + "dailys/grid/0/btn"));
+            string map = Row("Exp Map");
+            See(map + "times/playCount/value", "3/4");
+            Assert.NotNull(Row("Exp Copy"));
+            Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
             Home();
         }
 

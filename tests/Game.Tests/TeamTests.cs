@@ -39,6 +39,8 @@ namespace Game.Tests
             team.m_infos.Add(new Network.Messages.TeamMemberInfo { m_playerID = me, m_playerName = "Hero", m_level = 1 });
             m_game.Server.Broadcast(team);
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null && NewTeamManager.Instance.myTeamInfo.m_base.m_teamID == 5, 5), m_game.GameErrors);
+            m_game.Server.Command("GS2U_TeamReset");
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo == null, 5), m_game.GameErrors);
         }
 
         [Fact]
