@@ -52,11 +52,18 @@ public class MainMenuPanel : UIScene
             grid.Reposition();
     }
 
-    /// <summary>Closes the menu.</summary>
+    /// <summary>Closes the menu and sets the main screen's System button back to closed.</summary>
     public void OnClose(GameObject go)
     {
         Game.GlobalUI.sharedInstance.Remove<MainMenuPanel>();
         UIManager.Instance.CloseScene(this, true);
+        MainPanel main = UIManager.Instance.FindUISceneByType<MainPanel>(false);
+        if (main != null && main.m_isShowSystem)
+        {
+            main.CloseBottomLeftFunc(false);
+            // Within 1.5 s of the System click the toggle is throttled; the state is set back anyway.
+            main.SetSystemShow(false);
+        }
     }
 
     /// <summary>Panels the server can switch on or off.</summary>
@@ -171,7 +178,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.RechargeReturn: return typeof(RechargeActivityPanel);
             case TMenuType.Rank: return typeof(RankPanel);
             case TMenuType.ImproveForcePanel: return typeof(ImproveFoece.ImproveForcePanel);
-            case TMenuType.Team: return typeof(NewTeamPanel);
+            case TMenuType.Team: return Singleton<NewTeamManager>.Instance.myTeamInfo == null ? typeof(NewTeamHallPanel) : typeof(NewTeamPanel);
             case TMenuType.Copy: return typeof(CopyPanel);
             case TMenuType.EquipRefining:
             case TMenuType.EquipInlayGem:
@@ -198,11 +205,12 @@ public class MainMenuPanel : UIScene
             case TMenuType.ResourceMake_Equip: return typeof(ResourceMakePanel);
             case TMenuType.Rune: return typeof(Rune.RunePanel);
             case TMenuType.Notice: return typeof(NoticePanel);
-            case TMenuType.Guild: return typeof(Guild.MyGuildPanel);
+            case TMenuType.Guild: return PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID) == 0 ? typeof(Guild.OtherGuildPanel) : typeof(Guild.MyGuildPanel);
             case TMenuType.Closet: return typeof(Closet.UI.ClosetPanel);
             case TMenuType.Bussy: return typeof(Bussiness.BussyPanel);
             case TMenuType.WeaponImprove: return typeof(WeaponImprovePanel);
             case TMenuType.RedEnvelope: return typeof(RedEnvelopePanel);
+            case TMenuType.LotteryForm: return typeof(ForServantsPanel);
             default: return null;
         }
     }
@@ -240,7 +248,10 @@ public class MainMenuPanel : UIScene
             case TMenuType.RechargeReturn: RechargeActivityPanel.Open(); break;
             case TMenuType.Rank: RankPanel.Open(); break;
             case TMenuType.ImproveForcePanel: ImproveFoece.ImproveForcePanel.Open((ImproveFoece.ImproveForcePanel.PageType)sonType); break;
-            case TMenuType.Team: NewTeamPanel.Open(true, sonType); break;
+            case TMenuType.Team:
+                if (Singleton<NewTeamManager>.Instance.myTeamInfo == null) NewTeamHallPanel.Open(sonType);
+                else NewTeamPanel.Open(true, sonType);
+                break;
             case TMenuType.Copy: CopyPanel.Open(sonType); break;
             case TMenuType.EquipRefining: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Refining); break;
             case TMenuType.EquipUpStar: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.UpStar); break;
@@ -262,14 +273,19 @@ public class MainMenuPanel : UIScene
             case TMenuType.Mail: Singleton<SinglePanelMgr>.Instance.GetMailPanel(); break;
             case TMenuType.Friend: NewFriendsPanel.Open(); break;
             case TMenuType.Home: HomeInfoPanel.Open(); break;
-            case TMenuType.CashGift: CashGiftPanel.Open(); break;
+            case TMenuType.CashGift: CashGiftPanel.OpenCashPanel(false); break;
             case TMenuType.ResourceMake_Item: ResourceMakePanel.Open(ResourceMakePanel.ResourcePage.Items); break;
             case TMenuType.ResourceMake_Equip: ResourceMakePanel.Open(ResourceMakePanel.ResourcePage.Equips); break;
             case TMenuType.Rune: Rune.RunePanel.Open(); break;
             case TMenuType.Notice: NoticePanel.OpenPanel(1); break;
-            case TMenuType.Guild: Guild.MyGuildPanel.Open(); break;
+            case TMenuType.Guild:
+                if (PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID) == 0) Guild.OtherGuildPanel.Open();
+                else Guild.MyGuildPanel.Open();
+                break;
             case TMenuType.Closet: Closet.UI.ClosetPanel.Open(); break;
             case TMenuType.Bussy: Bussiness.BussyPanel.Open(); break;
+            case TMenuType.WeaponImprove: Game.GlobalUI.sharedInstance.Get<WeaponImprovePanel>(); break;
+            case TMenuType.LotteryForm: Game.GlobalUI.sharedInstance.Get<ForServantsPanel>(); break;
             case TMenuType.RedEnvelope: RedEnvelopePanel.Open(RedEnvelopePanel.TotalPageType.Send, RedEnvelopePanel.RedEnvelopePageType.Friend, 0); break;
             default:
                 Debug.Log("MainMenuFunc: no screen for function " + type);

@@ -27,6 +27,10 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         "Goods.BackpackInfoManager", "Daily.DailyManager", "Guild.GuildManager", "DailyActiveManager",
         "ArenaPanelManager", "CrossServerArenaManager", "DarkLandLogic", "BattleRoyaleManager",
         "EquipResolveManager", "LuckyWheelManager", "CharacterAttributePLogic",
+        "NewTeamManager", "MaterialCopyManager", "TimelimitedSquareDancing", "DiscountManager",
+        "CheckOtherManager", "DateUndergroundManager", "PetActivityManager", "TransferManager",
+        "VoiceManager", "WingPanelLogic", "UICommon.BaseTips", "Shop.ShopManager",
+        "Guild.GuildBossManganer", "Furniture.FurnitureDataManager", "Closet.Model.ClosetManager",
     };
 
     private List<Type> m_types;
@@ -107,7 +111,7 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
     }
 
     /// <summary>
-    /// The world is entered: every panel logic is created (and so set up).
+    /// The world is entered: every panel logic and listed manager is created (and so set up).
     /// </summary>
     public override void Initialize()
     {
@@ -121,12 +125,18 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             return;
         }
         m_running = true;
+        // Every listed manager exists from the world's start, so that the server messages it
+        // binds are kept even before its screen opens.
         List<Type> types = Types();
         for (int i = 0; i < types.Count; i++)
         {
-            if (IsPanelLogic(types[i]))
+            try
             {
                 GetInstance(types[i], true);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e);
             }
         }
     }

@@ -92,9 +92,8 @@ namespace Game.Tests
         public void Job65_EnterTerritory()
         {
             MyGuildPanel.Open();
-            Click("MyGuildPanel/BtnEnter");
-            // From a town (map type 1) the player confirms the trip first.
-            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            // From the start map (a field map) the player goes at once.
+            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MyGuildPanel/BtnEnter"));
         }
 
         [Fact]
