@@ -12,6 +12,8 @@ namespace Shop
     /// after the rebate, the count to buy (1 to what is left) and the total. Buying goes through
     /// ShopManager.BuyRequest, paid in diamonds when the goods has a diamond price and in bound
     /// diamonds otherwise, or to the caller's own buy action when one is given (the chat horn).
+    /// A total the player's diamonds (with bound diamonds, for a bound-diamond price) don't cover
+    /// gets the not-enough tip and buys nothing.
     /// </summary>
     public class ShopDetailPanel : UIScene
     {
@@ -84,6 +86,13 @@ namespace Shop
         {
             if (s_info == null)
                 return;
+            int have = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond)
+                + (s_info.m_gold > 0 ? 0 : PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond));
+            if (UnitPrice(s_info) * m_count > have)
+            {
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.NotEnough_dimond), null, null, 0, MsgPriority.Low, true, true);
+                return;
+            }
             if (s_onBuy != null)
                 s_onBuy((int)s_info.m_itemid, m_count);
             else

@@ -49,5 +49,95 @@ namespace Game.Tests
             Assert.Matches(@"^\d{4}-\d\d-\d\d$", m_game.Label("ChatPanel/Anchor/Time/Day"));
             ChatPanel.Close();
         }
+
+        /// <summary>The server raises the player to level 30 (horns open at 10) and gives two horns.</summary>
+        private void LevelAndHorns()
+        {
+            ulong code = GameUtil.GetLocalPlayer().code;
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + code + " m_level=30 m_curExp=0 m_maxExp=1000");
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = new Network.Messages.NormalItemInfo
+                { m_itemUID = 9105, m_itemID = 10005, m_number = 2, m_containerType = 1, m_index = 5 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 2, 5), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void SendAHornMessage()
+        {
+            m_game.EnterWorld();
+            LevelAndHorns();
+            OpenChat();
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-LaBa"));
+            Assert.Equal("X2", m_game.Label("ChatPanel/Center/LABA/LABACount"));
+            Assert.True(m_game.Host.Type("ChatPanel/Center/LABA/InputLab", "sale today"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ChatPanel/Center/LABA/Send"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
+            Assert.Contains("m_channel=9 ", m_game.ServerLog.Substring(mark));
+            Assert.Contains("sale today", m_game.ServerLog.Substring(mark));
+
+            m_game.Server.Command("GS2U_Chatinfo m_channel=5 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=first");
+            m_game.Server.Command("GS2U_Chatinfo m_channel=5 m_senderName=Bob m_senderID=78 m_senderLevel=13 m_content=second");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("LabaTipsPanel"), 5), m_game.GameErrors);
+            Assert.Contains("first", m_game.Label("LabaTipsPanel/Anchor/Offset/Panel/Describe(Clone)"));
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/G_LABA"));
+            Assert.True(m_game.Host.RunUntil(() => Shown().Contains("second"), 5), Shown() + m_game.GameErrors);
+            Assert.Matches(@"Ann\|[^|]*first", Shown());
+            m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
+            ChatPanel.Close();
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+        }
+
+        /// <summary>Runs until a screen shows this text (a tip); false after 5 s.</summary>
+        private bool Shows(string text)
+        {
+            return m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5);
+        }
+
+        [Fact]
+        public void BuyAHornFromTheChat()
+        {
+            m_game.EnterWorld();
+            LevelAndHorns();
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 0, 5));
+            OpenChat();
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/G_LABA"));
+            // The cooldown after another send lets the next one through after 10 s.
+            Assert.True(m_game.Host.Type(Input, "who sells"));
+            Assert.True(m_game.Host.RunUntil(() => { m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-Send"); return Shows("You have no horn. Buy one?"); }, 12), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ShopDetailPanel"), 5), m_game.GameErrors);
+            Assert.Equal("Horn", m_game.Label("ShopDetailPanel/Anchor/Name"));
+            Assert.Equal("10", m_game.Label("ShopDetailPanel/Anchor/Total"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ShopDetailPanel/Anchor/BtnBuy"));
+            Assert.True(Shows("Not enough diamonds."), m_game.Host.DescribeScreens());
+            Assert.False(m_game.WaitForClientMessage("U2GS_ConvenientBuyItem", mark, 0.5f));
+
+            Diamonds(100);
+            Assert.True(m_game.Host.Click("ShopDetailPanel/Anchor/BtnAdd"));
+            Assert.Equal("20", m_game.Label("ShopDetailPanel/Anchor/Total"));
+            Assert.True(m_game.Host.Click("ShopDetailPanel/Anchor/BtnBuy"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ConvenientBuyItem", mark), m_game.GameErrors);
+            Assert.Contains("m_buynumber=2 m_itemid=10005", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = new Network.Messages.NormalItemInfo
+                { m_itemUID = 9105, m_itemID = 10005, m_number = 2, m_containerType = 1, m_index = 5 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ChatPanel/Anchor/Input-Panel/BtnNode/Button-LaBa/Count") == "2", 5));
+            m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
+            ChatPanel.Close();
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+            Diamonds(0);
+        }
+
+        /// <summary>The server sets the player's diamonds.</summary>
+        private void Diamonds(int n)
+        {
+            Network.Messages.MoneyChanges money = new Network.Messages.MoneyChanges { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_moneys.Add(new Network.Messages.MoneyInit { m_moneyType = (int)WealthType.Diamond, m_value = n });
+            Network.Messages.GS2U_MoneyChanges changes = new Network.Messages.GS2U_MoneyChanges();
+            changes.m_changes.Add(money);
+            m_game.Server.Broadcast(changes);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == n, 5));
+        }
     }
 }
