@@ -240,7 +240,7 @@ public enum PlantType
 /// </summary>
 public enum TimesBuyType
 {
-    TBT_GuardGodess = 1,
+    TBT_GuardGodess = 106,
 }
 
 /// <summary>

@@ -117,6 +117,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job90_GuardGoddessEnterAndBuy()
+        {
+            Home();
+            SetProp(RolebaseAttribute.Gold, 100);
+            Counts(1, 2005, 2, 106, 2005, 0); // both entries of the day used, none bought
+            OpenDaily();
+            Click(Row("Guard Goddess") + "btn");
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 0/2");
+            Assert.Contains("\"Normal: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            Assert.Contains("\"Hard: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            See("GuardGoddessPanel/PanelOffset/ButtonOpen/Label", "Buy entries");
+            Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? 2 purchases left today.");
+            Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+            Counts(1, 2005, 1, 106, 2005, 1); // the server counts the entry bought
+            OpenDaily();
+            Click(Row("Guard Goddess") + "btn");
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 2/2");
+            Sends("U2GS_EnterCopyMap", () => Click("GuardGoddessPanel/PanelOffset/ButtonOpen"));
+            Home();
+        }
+
+        [Fact]
         public void Job91_BraveTrialsInit()
         {
             Sends("U2GS_WarriorTrialInit", () => BraveTrialsPanel.Open());
