@@ -140,17 +140,51 @@ namespace Game.Tests
             Home();
         }
 
-        [Fact]
-        public void Job91_BraveTrialsInit()
+        private const string Trials = "BraveTrialsPanel/PanelOffset/Offset/";
+
+        /// <summary>Opens the brave trials from the daily list; the server answers the floors.</summary>
+        private void OpenTrials(int cur, int record, int maxReward)
         {
-            Sends("U2GS_WarriorTrialInit", () => BraveTrialsPanel.Open());
+            Home();
+            OpenDaily();
+            Sends("U2GS_WarriorTrialInit", () => Click(Row("Brave Trials") + "btn"));
+            m_game.Server.Broadcast(new GS2U_InitWarriorTrialAck { m_cur = cur, m_record = record, m_max = 2, m_maxReward = maxReward, m_curCount = 1, m_coin = 30 });
         }
 
         [Fact]
-        public void Job92_FirstKillReward()
+        public void Job91_BraveTrialsChallenge()
         {
-            BraveTrialsPanel.Open();
-            Sends("U2GS_WarriorFirstKillReward_Request", () => Click("BraveTrialsPanel/PanelOffset/Offset/MAPInfoBasePanel/FirstAward/Get"));
+            OpenTrials(2, 2, 0);
+            See(Trials + "LeftPanel/Atrribute/List/0/Value", "2/2");
+            See(Trials + "RightPanel/time/value", "02:30");
+            See(Trials + "LeftPanel/BOSSname", "Goblin King (first-kill award)");
+            See(Trials + "LeftPanel/Hint/text0", "Your power is above the recommended power.");
+            Assert.Equal(2, m_game.Host.Find(Trials + "RightPanel/Reward").transform.childCount);
+            Sends("U2GS_BeginWarriorTrial", () => Click(Trials + "RightPanel/Atrribute/btnCheckPoint"));
+            Home();
+        }
+
+        [Fact]
+        public void Job92_BraveTrialsFirstKillAndSweep()
+        {
+            OpenTrials(1, 2, 0);
+            See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 1");
+            Sends("U2GS_WarriorFirstKillReward_Request", () => Click(Trials + "MAPInfoBasePanel/FirstAward/Get"));
+            m_game.Server.Broadcast(new GS2U_WarriorFirstKillReward_Ack { m_isOK = true, m_maxReward = 1 });
+            See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), JobsB.Errors(m_game));
+            m_game.Host.Frames(3);
+            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10001") != null, m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10002") != null, JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Click("ItemShowPanel/Bg");
+            foreach (Goods.ContainerType bag in new[] { Goods.ContainerType.Item_Location_Bag, Goods.ContainerType.Item_Location_Equip_Bag })
+                m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = (int)bag, m_maxNum = 40, m_openNum = 40 }); // room for the sweep's loot
+            Click(Trials + "RightPanel/Atrribute/btnSweepCheckPoint");
+            See("CopyClearPanel/Anchor/Offset/Title/Label", "Mossy Hollow");
+            Sends("U2GS_SweepWarriorTrial", () => Click("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep"));
+            m_game.Server.Broadcast(new GS2U_SweepWarriorTrialSuccess { m_cur = 2, m_record = 2, m_coin = 40 });
+            See(Trials + "RightPanel/time/value", "02:30");
+            Home();
         }
 
         [Fact]
