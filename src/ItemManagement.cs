@@ -29,15 +29,17 @@ public class ItemManagement : MonoBehaviour
         return t == null ? null : t.GetComponent<T>();
     }
 
-    /// <summary>The item box in a cell, or null when the cell is empty.</summary>
+    /// <summary>The item box in a cell (a clone of the box template, "Item(Clone)", as
+    /// CollectFontPanel reads it), or the template's own box; null when the cell is empty.</summary>
     public static Transform GetItemTrs(Transform cell)
     {
-        return Part(cell, "Item");
+        return Part(cell, "Item") ?? Part(cell, "Item(Clone)");
     }
 
     public static GameObject GetItem(Transform cell)
     {
-        return PartObj(cell, "Item");
+        Transform t = GetItemTrs(cell);
+        return t == null ? null : t.gameObject;
     }
 
     public static GameObject GetSelectObj(Transform cell)
@@ -53,7 +55,7 @@ public class ItemManagement : MonoBehaviour
     /// <summary>The "new" mark of the item box in a cell (or of a box itself).</summary>
     public static GameObject GetNewObj(Transform trs)
     {
-        return PartObj(trs, "New") ?? PartObj(trs, "Item/New");
+        return PartObj(trs, "New") ?? PartObj(GetItemTrs(trs), "New");
     }
 
     public static UILabel GetItemNum(Transform box)
@@ -84,7 +86,7 @@ public class ItemManagement : MonoBehaviour
     /// <summary>The force up/down mark of a box (or of the box in a cell).</summary>
     public static UISprite GetForceSignSpr(Transform trs)
     {
-        return PartComp<UISprite>(trs, "ForceSign") ?? PartComp<UISprite>(trs, "Item/ForceSign");
+        return PartComp<UISprite>(trs, "ForceSign") ?? PartComp<UISprite>(GetItemTrs(trs), "ForceSign");
     }
 
     public static GameObject GetIsPiece(Transform box)

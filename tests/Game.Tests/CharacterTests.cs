@@ -29,14 +29,44 @@ namespace Game.Tests
         public void ViewAttributes()
         {
             var props = new GS2U_BattlePropList { m_code = GameUtil.GetLocalPlayer().code };
-            props.m_battleProp.Add(new BattleProp { m_index = 1, m_value = 2500 });
-            props.m_battleProp.Add(new BattleProp { m_index = 2, m_value = 340 });
+            props.m_battleProp.Add(new BattleProp { m_index = 6, m_value = 250 });
+            props.m_battleProp.Add(new BattleProp { m_index = 7, m_value = 34 });
             m_game.Server.Broadcast(props);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Attribute");
-            Assert.Equal("Health", m_game.Label(Info + "Right/AttributeInfo/List/1/Name"));
-            Assert.Equal("2500", m_game.Label(Info + "Right/AttributeInfo/List/1/Value"));
-            Assert.Equal("340", m_game.Label(Info + "Right/AttributeInfo/List/2/Value"));
+            Assert.Equal("Hit", m_game.Label(Info + "Right/AttributeInfo/List/6/Name"));
+            Assert.Equal("250", m_game.Label(Info + "Right/AttributeInfo/List/6/Value"));
+            Assert.Equal("34", m_game.Label(Info + "Right/AttributeInfo/List/7/Value"));
+        }
+
+        /// <summary>The server fills the item bag: 30 cells, 25 open, two potions.</summary>
+        private void FillBag()
+        {
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 5 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9002, m_number = 3 });
+            m_game.Server.Broadcast(bag);
+            m_game.Host.Seconds(0.5f);
+        }
+
+        [Fact]
+        public void SortTheBagAndUnlockACell()
+        {
+            FillBag();
+            OpenInfo("Package");
+            JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
+            m_game.Host.Seconds(1);
+            const string Cells = Info + "Right/Package/ItemPackage/Panel/Sprite/";
+            // the bag page shown afresh, as the tab switch does once the view switches pages (UIToggledObjects)
+            var ip = m_game.Host.Find(Info + "Right/Package/ItemPackage"); ip.SetActive(false); ip.SetActive(true); m_game.Host.Seconds(1);
+            Assert.Equal("5", m_game.Label(Cells + "0/Item(Clone)/Num"));
+            Assert.Equal("3", m_game.Label(Cells + "1/Item(Clone)/Num"));
+            m_game.Host.RunUntil(() => UnityEngine.Time.time > 6f, 10); // a bag sorts at most once in 5 s
+            JobsD.Sends(m_game, "U2GS_SortItem", () => JobsD.Click(m_game, Info + "Right/Package/Sort"));
+            JobsD.Click(m_game, Cells + "26");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+            Assert.Equal("Unlock 2 bag cell(s) for 20 diamonds?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+            JobsD.Sends(m_game, "OpenNewBagSlot", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
         }
     }
 }
