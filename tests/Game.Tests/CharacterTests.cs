@@ -68,5 +68,24 @@ namespace Game.Tests
             Assert.Equal("Unlock 2 bag cell(s) for 20 diamonds?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
             JobsD.Sends(m_game, "OpenNewBagSlot", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
         }
+    
+
+        [Fact]
+        public void UseAnItemFromItsTips()
+        {
+            FillBag();
+            OpenInfo("Package");
+            JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
+            // the bag page shown afresh, as the tab switch does once the view switches pages (UIToggledObjects)
+            var ip = m_game.Host.Find(Info + "Right/Package/ItemPackage"); ip.SetActive(false); ip.SetActive(true); m_game.Host.Seconds(1);
+            const string Cell = Info + "Right/Package/ItemPackage/Panel/Sprite/0";
+            JobsD.Click(m_game, Cell);
+            if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Cell);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips"), 5), JobsD.Errors(m_game));
+            Assert.Equal("Small Health Potion", m_game.Label("ItemTips/Anchor/Offset/Top/Name"));
+            JobsD.Sends(m_game, "U2GS_UseItem", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
+            m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cell + "/Item(Clone)/Num") == "4", 5), JobsD.Errors(m_game));
+        }
     }
 }
