@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_diamond;
 
-        public byte m_itemID;
+        public ushort m_itemID;
 
         public ulong m_itemUID;
 
@@ -30,7 +30,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_String(writer, m_destRoleName);
             MessageSerializer.Write_Int32(writer, m_diamond);
-            MessageSerializer.Write_Byte(writer, m_itemID);
+            MessageSerializer.Write_UInt16(writer, m_itemID);
             MessageSerializer.Write_UInt64(writer, m_itemUID);
             MessageSerializer.Write_Int32(writer, m_orderID);
             MessageSerializer.Write_Int32(writer, m_pileCount);
@@ -45,7 +45,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_destRoleName = MessageSerializer.Read_String(reader);
             m_diamond = MessageSerializer.Read_Int32(reader);
-            m_itemID = MessageSerializer.Read_Byte(reader);
+            m_itemID = MessageSerializer.Read_UInt16(reader);
             m_itemUID = MessageSerializer.Read_UInt64(reader);
             m_orderID = MessageSerializer.Read_Int32(reader);
             m_pileCount = MessageSerializer.Read_Int32(reader);

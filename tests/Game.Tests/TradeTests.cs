@@ -1,0 +1,47 @@
+using Network.Messages;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Trading market jobs (JOBS.md rows 173-175), from the main screen's system menu.</summary>
+    [Collection("game")]
+    public class TradeTests
+    {
+        private const string Buy = "BussyPanel/PanelOffset/Buy/";
+        private readonly GameFixture m_game;
+
+        public TradeTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+            JobsE.CloseAll(game);
+        }
+
+        [Fact]
+        public void BrowseAndBuyListings()
+        {
+            JobsE.Menu(m_game, "Bussy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Buy/SubList/Materials");
+            Assert.Equal("Potions", m_game.Label(Buy + "SubList/List/1/Name"));
+            Assert.Equal("Scrolls", m_game.Label(Buy + "SubList/List/2/Name"));
+            JobsE.Sends(m_game, "U2GS_QueryTrade", () => JobsE.Click(m_game, Buy + "SubList/List/1"));
+            m_game.Server.Broadcast(new GS2U_QueryTradeInfo { m_opCode = 1, m_allNumber = 2 });
+            GS2U_QueryTrade listings = new GS2U_QueryTrade { m_opCode = 1, m_pageNumber = 1 };
+            listings.m_queryTradeList.Add(new QueryTradeList { m_orderID = 71, m_itemID = 10001, m_pileCount = 5, m_diamond = 50, m_sellType = 1, m_quality = 1 });
+            listings.m_queryTradeList.Add(new QueryTradeList { m_orderID = 72, m_itemID = 10002, m_pileCount = 2, m_diamond = 30, m_sellType = 1, m_quality = 1 });
+            m_game.Server.Broadcast(listings);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Buy + "Goods/List/1/Total") == "30", 3), JobsE.Errors(m_game));
+            Assert.Equal("15", m_game.Label(Buy + "Goods/List/1/Price"));
+            Assert.Equal("10", m_game.Label(Buy + "Goods/List/0/Price"));
+            JobsE.Click(m_game, Buy + "Goods/List/1");
+            JobsE.Click(m_game, Buy + "Buy/BuyBtn");
+            Assert.True(JobsE.Prompted(m_game, "Buy this listing?"), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_TradeBuy", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_orderID=72", m_game.ServerLog.Substring(mark));
+        }
+    }
+}
