@@ -98,6 +98,7 @@ namespace Game.Tests
         {
             m_game.EnterWorld();
             LevelAndHorns();
+            Diamonds(0);
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 0, 5));
             OpenChat();

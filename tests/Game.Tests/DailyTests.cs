@@ -49,7 +49,8 @@ namespace Game.Tests
             for (int i = 0; i < typeIdValue.Length; i += 3)
                 list.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)typeIdValue[i], m_dailyID = typeIdValue[i + 1], m_dailyValue = typeIdValue[i + 2] });
             m_game.Server.Broadcast(list);
-            m_game.Host.Frames(5);
+            int n = typeIdValue.Length;
+            Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.Instance.GetDailyCounter((Daily.TDailyCounter)typeIdValue[n - 3], typeIdValue[n - 2]) == typeIdValue[n - 1], 5));
         }
 
         private void OpenDaily()

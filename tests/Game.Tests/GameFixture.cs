@@ -108,7 +108,11 @@ namespace Game.Tests
         /// </summary>
         public void EnterWorld()
         {
-            if (InWorld) return;
+            if (InWorld)
+            {
+                CloseScreens();
+                return;
+            }
             Expect(() => InWorld || IsOpen("CreatePlayerPanel") || IsOpen("SelectPlayerPanel")
                 || Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30, "a start screen");
             if (!InWorld && !IsOpen("CreatePlayerPanel") && !IsOpen("SelectPlayerPanel"))
@@ -139,6 +143,14 @@ namespace Game.Tests
                 Host.Click("SelectPlayerPanel/BottomRight/EnterButton");
             }
             Expect(() => InWorld, 60, "MainPanel in the world");
+        }
+
+        /// <summary>Closes every screen but MainPanel that an earlier test left open.</summary>
+        public void CloseScreens()
+        {
+            foreach (UIScene scene in Host.OpenScreens())
+                if (scene.GetType().Name != "MainPanel") Common.UIManager.Instance.CloseScene(scene, true);
+            Host.Frames(3);
         }
 
         private void Expect(Func<bool> cond, float seconds, string what)
