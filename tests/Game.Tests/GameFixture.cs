@@ -145,11 +145,14 @@ namespace Game.Tests
             Expect(() => InWorld, 60, "MainPanel in the world");
         }
 
-        /// <summary>Closes every screen but MainPanel that an earlier test left open.</summary>
+        /// <summary>Closes every screen that an earlier test left open: all but the main screen's own.</summary>
         public void CloseScreens()
         {
             foreach (UIScene scene in Host.OpenScreens())
-                if (scene.GetType().Name != "MainPanel") Common.UIManager.Instance.CloseScene(scene, true);
+            {
+                string n = scene.GetType().Name;
+                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel") Common.UIManager.Instance.CloseScene(scene, true);
+            }
             Host.Frames(3);
         }
 
