@@ -108,7 +108,11 @@ namespace Game.Tests
         /// </summary>
         public void EnterWorld()
         {
-            if (InWorld) return;
+            if (InWorld)
+            {
+                CloseScreens();
+                return;
+            }
             Expect(() => InWorld || IsOpen("CreatePlayerPanel") || IsOpen("SelectPlayerPanel")
                 || Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30, "a start screen");
             if (!InWorld && !IsOpen("CreatePlayerPanel") && !IsOpen("SelectPlayerPanel"))
@@ -139,6 +143,17 @@ namespace Game.Tests
                 Host.Click("SelectPlayerPanel/BottomRight/EnterButton");
             }
             Expect(() => InWorld, 60, "MainPanel in the world");
+        }
+
+        /// <summary>Closes every screen that an earlier test left open: all but the main screen's own.</summary>
+        public void CloseScreens()
+        {
+            foreach (UIScene scene in Host.OpenScreens())
+            {
+                string n = scene.GetType().Name;
+                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel") Common.UIManager.Instance.CloseScene(scene, true);
+            }
+            Host.Frames(3);
         }
 
         private void Expect(Func<bool> cond, float seconds, string what)
