@@ -30,7 +30,7 @@ namespace Game.Tests
         [Fact]
         public void WordCollectionRewardIsClaimed()
         {
-            Network.Messages.GS2U_CollectionWords_Sync sync = new Network.Messages.GS2U_CollectionWords_Sync { m_state = new Network.Messages.collectionWords_State() };
+            Network.Messages.GS2U_CollectionWords_Sync sync = new Network.Messages.GS2U_CollectionWords_Sync { m_state = new Network.Messages.collectionWords_State { m_open_y_m_d = { 2026, 12, 1 } } };
             Network.Messages.collectionWords_RewardCfg award = new Network.Messages.collectionWords_RewardCfg { m_id = 1, m_collect_num = 1 };
             award.m_listNeed.Add(new Network.Messages.itemIdAndCount { m_itemID = 10001, m_count = 1 });
             award.m_listReward.Add(new Network.Messages.CollectWordsReward { m_itemID = 2, m_count = 10 });

@@ -46,7 +46,9 @@ namespace Game.Tests
             var first = new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 };
             if (tab == "Cast") first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo() });
             list.m_runeList.Add(first);
-            list.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 });
+            var second = new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 };
+            if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo() });
+            list.m_runeList.Add(second);
             m_game.Server.Broadcast(list);
             m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7002) != null, 5);
             OpenPanel();

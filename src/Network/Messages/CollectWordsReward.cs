@@ -9,13 +9,13 @@ namespace Network.Messages
     {
         public uint m_count;
 
-        public byte m_itemID;
+        public ushort m_itemID;
 
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_count);
-            MessageSerializer.Write_Byte(writer, m_itemID);
+            MessageSerializer.Write_UInt16(writer, m_itemID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -23,7 +23,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_count = MessageSerializer.Read_UInt32(reader);
-            m_itemID = MessageSerializer.Read_Byte(reader);
+            m_itemID = MessageSerializer.Read_UInt16(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -201,11 +201,16 @@ namespace Network.Messages
         public static void WriteList_Vector3(BinaryWriter writer, List<Vector3> list) { WriteList(writer, list, Write_Vector3); }
 
         /// <summary>
-        /// A list is a UInt16 count, then each element.
+        /// A list is a UInt16 count, then each element. An empty list reads as null: the callers
+        /// take a null list for "none".
         /// </summary>
         public static List<T> ReadList<T>(BinaryReader reader, Func<BinaryReader, T> readOne)
         {
             ushort count = reader.ReadUInt16();
+            if (count == 0)
+            {
+                return null;
+            }
             List<T> list = new List<T>(count);
             for (int i = 0; i < count; i++)
             {
@@ -302,6 +307,10 @@ namespace Network.Messages
             {
                 Type elementType = listElement;
                 ushort count = reader.ReadUInt16();
+                if (count == 0)
+                {
+                    return null;
+                }
                 IList list = (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < count; i++)
                 {
