@@ -57,5 +57,23 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("OtherGuildPanel/Static/ButtonClose"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("OtherGuildPanel"), 2));
         }
+        [Fact]
+        public void Job6_AnnouncementsFromTheMenu()
+        {
+            Begin();
+            int mark = m_game.Mark();
+            Menu("Notice");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticePanel"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_XmlNoticeRequest", mark));
+            m_game.Server.Broadcast(new Network.Messages.GS2U_XmlNoticeResponse { m_type = 1, m_sign = "a1",
+                m_content = "[{\"active_name\":\"Double drops\",\"desc\":\"All weekend\",\"items\":[{\"item_id\":\"10001\",\"item_num\":\"2\"}]},"
+                    + "{\"active_name\":\"Boss week\",\"desc\":\"Bosses return\",\"items\":[]}]" });
+            m_game.Server.Broadcast(new Network.Messages.GS2U_XmlNoticeResponse { m_type = 2, m_sign = "b1",
+                m_content = "{\"text\":\"Version 1.1: pets and homes\"}" });
+            string label = "NoticePanel/Anchor/Offset/Contents/New_Substance/DragableLabel_Component/Label";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(label) == "Version 1.1: pets and homes", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NoticePanel"), 2));
+        }
     }
 }
