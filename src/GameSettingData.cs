@@ -25,6 +25,8 @@ public class GameSettingData : Singleton<GameSettingData>
         PlayerVarReadOnly_ChargeCardBeginTime = 25012,
         PlayerVarReadOnly_ChargeCardEndTime = 25013,
         PlayerVarReadOnly_ChargeCardLevelAndGetPrizeDay = 25014,
+        /// <summary>1 shows the activation code entry of the notice screen.</summary>
+        GlobalVarReadOnly_ActivationCode = 25020,
 
         PlayerBitVar_WorldChatMsg = 1673601,
         PlayerBitVar_GuildChatMsg = 1673602,
@@ -251,6 +253,10 @@ public class GameSettingData : Singleton<GameSettingData>
                 continue;
             }
             m_serverData[(ushort)info.m_index] = (uint)info.m_value;
+            if (info.m_index == (int)GameSettingType.GlobalVarReadOnly_ActivationCode)
+            {
+                NoticePanel.SetShowByCommand_ActCode((uint)info.m_value);
+            }
             Game.Sig.Setting.emit_RecvSettingInfoEX((GameSettingType)info.m_index);
         }
         Game.Sig.Setting.emit_RecvSettingInfo();

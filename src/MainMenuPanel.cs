@@ -277,7 +277,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.ResourceMake_Item: ResourceMakePanel.Open(ResourceMakePanel.ResourcePage.Items); break;
             case TMenuType.ResourceMake_Equip: ResourceMakePanel.Open(ResourceMakePanel.ResourcePage.Equips); break;
             case TMenuType.Rune: Rune.RunePanel.Open(); break;
-            case TMenuType.Notice: NoticePanel.OpenPanel(1); break;
+            case TMenuType.Notice: NoticePanel.OpenPanel(0); break;
             case TMenuType.Guild:
                 if (PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID) == 0) Guild.OtherGuildPanel.Open();
                 else Guild.MyGuildPanel.Open();

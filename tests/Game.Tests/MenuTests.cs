@@ -75,5 +75,41 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NoticePanel"), 2));
         }
+        [Fact]
+        public void Job7_RedeemAnActivationCode()
+        {
+            Begin();
+            Menu("Notice");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticePanel"), 5), m_game.Host.DescribeScreens());
+            string entry = "NoticePanel/Anchor/Offset/Contents/AboutGame/DragPanel/ActivationCode_Btn";
+            // The entry is hidden until the server switches it on.
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(entry).activeInHierarchy, 5));
+            Network.Messages.Any_UpdateVariant on = new Network.Messages.Any_UpdateVariant();
+            on.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = 25020, m_value = 1 });
+            on.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = 25001, m_value = 3 });
+            m_game.Server.Broadcast(on);
+            Network.Messages.Any_UpdateBitVariant bits = new Network.Messages.Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673602, m_bitValue = true });
+            bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673601, m_bitValue = true });
+            m_game.Server.Broadcast(bits);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(entry) != null && m_game.Host.Find(entry).activeInHierarchy, 5), m_game.GameErrors);
+            Assert.Equal("Activation code", m_game.Label(entry + "/Label"));
+            Assert.True(m_game.Host.Click(entry));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ActivationCodeInputPanel"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ActivationCodeInputPanel/Label") == "Enter your activation code.", 2));
+            m_game.Host.Type("ActivationCodeInputPanel/Input/Input_Label", "GIFT-2026");
+            int mark = m_game.Mark();
+            m_game.Host.Seconds(3.1f);
+            Assert.True(m_game.Host.Click("ActivationCodeInputPanel/Commit_Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ActiveCodeRequest", mark));
+            Assert.Contains("U2GS_ActiveCodeRequest m_code=GIFT-2026", m_game.ServerLog.Substring(mark));
+            // A second try at once gets the game's own "wait" tip and sends nothing.
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ActivationCodeInputPanel/Commit_Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Please wait a moment before trying again."), 3), m_game.Host.DescribeScreens());
+            Assert.False(m_game.WaitForClientMessage("U2GS_ActiveCodeRequest", mark, 1));
+            Assert.True(m_game.Host.Click("ActivationCodeInputPanel/Close_Button"));
+            Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
+        }
     }
 }
