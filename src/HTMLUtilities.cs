@@ -540,9 +540,10 @@ public class HTMLUtilities
             }
         }
 
-        // ImageEx is clickable only when a callback is given, and without one its sprite name is
-        // never set. ChannelEx always gets a collider and a listener, but no onClick handler here.
-        if (curNode.m_type == (int)TNodeType.ImageEx)
+        // ImageEx and Audio (the voice speaker) are clickable only when a callback is given, and
+        // without one an ImageEx's sprite name is never set. ChannelEx always gets a collider and
+        // a listener, but no onClick handler here.
+        if (curNode.m_type == (int)TNodeType.ImageEx || curNode.m_type == (int)TNodeType.Audio)
         {
             if (event_call != null)
             {

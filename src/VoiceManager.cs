@@ -5,10 +5,11 @@ using Common;
 using Network;
 using Network.Messages;
 using PelnoTra;
+using MoPhoGames.USpeak.Core;
 
 /// <summary>
 /// Chat voice messages. A recorded clip (compressed bytes) is kept under "roleID_key", announced
-/// in chat as a Voice node (key, length, sender) and queued for VoicePanel to upload in blocks
+/// in chat as an Audio node (key, length, sender) and queued for VoicePanel to upload in blocks
 /// (U2GS_ChatVoice). A voice node received from someone else records its length (AddRecvsLen);
 /// playing it asks the server for the clip (U2GS_ReqChatVoice) unless it is already here, and the
 /// blocks that come back (GS2U_RespChatVoice) are put together before it plays.
@@ -117,7 +118,7 @@ public class VoiceManager : Singleton<VoiceManager>
         m_sendQueue.Enqueue(sendKey);
 
         ChatNode node = new ChatNode();
-        node.m_type = (int)TNodeType.Voice;
+        node.m_type = (int)TNodeType.Audio;
         node.m_param1 = key.ToString();
         node.m_param2 = time.ToString(System.Globalization.CultureInfo.InvariantCulture);
         node.m_param3 = roleID.ToString();
@@ -163,8 +164,9 @@ public class VoiceManager : Singleton<VoiceManager>
     private void Play(string audioKey, ChatAudio audio, GameObject go)
     {
         m_lastPlayed = audioKey;
+        AudioClip clip = USpeakAudioClipCompressor.DecompressAudioClip(audio.m_data, 0, 1, false, BandMode.Wide, 1.0f);
         float length = audio.m_time > 0 ? audio.m_time : GetRecvsLen(audioKey);
-        Debug.Log("[voice] play " + audioKey + " (" + audio.m_data.Length + " bytes, " + length + " s)");
+        AudioPlayPanel.Open(clip, length > 0 ? length : clip.length, go);
     }
 
     /// <summary>One block of a requested clip; the clip plays once all blocks are here.</summary>

@@ -42,6 +42,14 @@ namespace UnityEngine
 			}
 			return true;
 		}
+
+		/// <summary>Keeps the first samples only (what a recording got before it ended).</summary>
+		internal void Cut(int lengthSamples)
+		{
+			if (lengthSamples >= samples) return;
+			samples = Math.Max(1, lengthSamples);
+			Array.Resize(ref m_data, samples * channels);
+		}
 	}
 
 	public class AudioSource : Behaviour
@@ -74,7 +82,8 @@ namespace UnityEngine
 		public void Pause() { m_startTime = -1f; }
 	}
 
-	/// <summary>No recording device here: devices is empty and Start records silence.</summary>
+	/// <summary>No recording device here: devices is empty and Start records silence; End leaves
+	/// the clip as long as the recording ran (at most the length asked).</summary>
 	public static class Microphone
 	{
 		static string s_recording;
@@ -91,7 +100,12 @@ namespace UnityEngine
 			return s_clip;
 		}
 
-		public static void End(string deviceName) { s_recording = null; }
+		public static void End(string deviceName)
+		{
+			if (s_recording != null && (object)s_clip != null)
+				s_clip.Cut((int)((Time.realtimeSinceStartup - s_startTime) * s_clip.frequency));
+			s_recording = null;
+		}
 
 		public static bool IsRecording(string deviceName) { return s_recording != null; }
 	}

@@ -20,6 +20,7 @@ namespace Game.Tests
             m_game.EnterWorld();
             Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat"), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
+            m_game.Host.Frames(2);
         }
 
         /// <summary>The texts the chat's lines show now.</summary>
@@ -127,6 +128,48 @@ namespace Game.Tests
             ChatPanel.Close();
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
             Diamonds(0);
+        }
+
+        [Fact]
+        public void SendAndPlayAVoiceMessage()
+        {
+            OpenChat();
+            UnityEngine.GameObject voice = m_game.Host.Find("ChatPanel/Anchor/Input-Panel/BtnNode/Voice");
+            // A short press gets the game's tip and sends nothing.
+            int mark = m_game.Mark();
+            UICamera.Notify(voice, "OnPress", true);
+            m_game.Host.Seconds(1.5f);
+            UICamera.Notify(voice, "OnPress", false);
+            Assert.True(Shows("The recording is too short."), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // A hold of three seconds sends the clip and announces it on the channel.
+            UICamera.Notify(voice, "OnPress", true);
+            m_game.Host.Seconds(3.6f);
+            UICamera.Notify(voice, "OnPress", false);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChatVoice", mark), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
+            // About three seconds of 16 kHz samples: ten or eleven blocks of 10 KB.
+            Assert.Matches(@"U2GS_ChatVoice m_channel=1 m_count=1[01] m_index=1 ", m_game.ServerLog.Substring(mark));
+
+            // Another player's voice line: its speaker fetches the clip (two blocks, a second) and plays it.
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=8>77,4,5</t>");
+            UnityEngine.Transform text = m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").transform;
+            UnityEngine.GameObject speaker = null;
+            Assert.True(m_game.Host.RunUntil(() => (speaker = FindChild(text, "Audio")) != null, 5), Shown() + m_game.GameErrors);
+            mark = m_game.Mark();
+            UICamera.Notify(speaker, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ReqChatVoice", mark), m_game.GameErrors);
+            Assert.Contains("m_key=5 m_playerID=77", m_game.ServerLog.Substring(mark));
+            for (int i = 1; i <= 2; i++)
+                m_game.Server.Broadcast(new Network.Messages.GS2U_RespChatVoice { m_playerID = 77, m_key = 5, m_count = 2, m_index = i, m_data = new System.Collections.Generic.List<byte>(new byte[16000]) });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AudioPlayPanel"), 5), m_game.GameErrors);
+            ChatPanel.Close();
+        }
+
+        private static UnityEngine.GameObject FindChild(UnityEngine.Transform t, string name)
+        {
+            foreach (UnityEngine.Transform c in t.GetComponentsInChildren<UnityEngine.Transform>())
+                if (c.name == name && c.gameObject.activeInHierarchy) return c.gameObject;
+            return null;
         }
 
         /// <summary>The server sets the player's diamonds.</summary>
