@@ -182,7 +182,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestJoinGuild", mark), m_game.GameErrors);
             Assert.Contains("m_guildID=42", m_game.ServerLog.Substring(mark));
             // A line's channel icon copies the line into the input.
-            UILabel name = System.Array.Find(text.GetComponentsInChildren<UILabel>(), l => l.text == "Bob");
+            UILabel name = System.Array.FindLast(text.GetComponentsInChildren<UILabel>(), l => l.text == "Bob");
             mark = m_game.Mark();
             UICamera.Notify(name.transform.parent.Find("Sprite").gameObject, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyChat", mark), m_game.GameErrors);
