@@ -104,6 +104,8 @@ namespace Guild
                 NetMessageReg.Bind<GS2U_GuildLoopTask_MyGet_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildLoopTask_OpenUI_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildLoopTask_History_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildLoopTask_Give_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_Supplicate_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_SnowmanPlayer_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_FairgroundRide_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildBattleApply>(OnNetMessage));
@@ -602,6 +604,22 @@ namespace Guild
         private void OnNetMessage(GS2U_GuildLoopTask_MyGet_Sync msg)
         {
             myLoopTask_Get = msg.m_info;
+            GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
+            if (donate != null) donate.SetMyself();
+        }
+
+        /// <summary>A gift or a wish went through: the wishes are asked for again.</summary>
+        private void OnNetMessage(GS2U_GuildLoopTask_Give_Ack msg)
+        {
+            if (UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false) != null)
+                Networker.Instance.SendMessage(new U2GS_GuildLoopTask_OpenUI_Request());
+        }
+
+        private void OnNetMessage(GS2U_Guild_Supplicate_Ack msg)
+        {
+            GuildWishItemPanel wish = UIManager.Instance.FindUISceneByType<GuildWishItemPanel>(false);
+            if (wish != null) wish.ClosePanel(null);
+            OnNetMessage(new GS2U_GuildLoopTask_Give_Ack());
         }
 
         private void OnNetMessage(GS2U_GuildLoopTask_OpenUI_Ack msg)
@@ -612,6 +630,8 @@ namespace Guild
             {
                 loopTask_GetList.AddRange(msg.m_list);
             }
+            GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
+            if (donate != null) donate.UpdateUI();
         }
 
         private void OnNetMessage(GS2U_GuildLoopTask_History_Ack msg)
@@ -628,6 +648,8 @@ namespace Guild
                     loopTaskGetNameHistory[h.m_history.m_tarRoleID] = h.m_history.m_tarRoleName;
                 }
             }
+            GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
+            if (donate != null) donate.SetRecordPanel();
         }
 
         private void OnNetMessage(GS2U_Guild_SnowmanPlayer_Sync msg)

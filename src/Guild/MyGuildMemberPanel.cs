@@ -7,8 +7,9 @@ namespace Guild
 {
     /// <summary>
     /// The guild member screen (UI/Panel/Guild/MyGuildMemberPanel), opened on its member page (1)
-    /// or its application page (2) from the guild screen or by talking to the guild steward NPC
-    /// (NpcID). The donation page opened from it is kept in donatePanel while open.
+    /// or its wish page (2) from the guild screen or by talking to the guild steward NPC (NpcID).
+    /// The wish page opens the donation screen (the members' wishes), kept in donatePanel while
+    /// open; its Wish button opens the list of pet fragments to wish for.
     /// </summary>
     public class MyGuildMemberPanel : UIScene
     {
@@ -17,7 +18,7 @@ namespace Guild
         public static int NpcID = 5430;
 
         public const int MemberPage = 1;
-        public const int ApplyPage = 2;
+        public const int WishPage = 2;
 
         private static int s_page = MemberPage;
 
@@ -28,7 +29,7 @@ namespace Guild
 
         public static MyGuildMemberPanel Open(int page)
         {
-            s_page = page == ApplyPage ? ApplyPage : MemberPage;
+            s_page = page == WishPage ? WishPage : MemberPage;
             MyGuildMemberPanel panel = UIManager.Instance.FindUISceneByType<MyGuildMemberPanel>(false);
             if (panel != null)
             {
@@ -61,14 +62,38 @@ namespace Guild
             base.OnUIResLoaded();
             UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
             UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Member").gameObject).onClick = go => { s_page = MemberPage; ShowPage(); };
-            UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Apply").gameObject).onClick = go => { s_page = ApplyPage; ShowPage(); };
+            UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Wish").gameObject).onClick = go => { s_page = WishPage; ShowPage(); };
+            UIEventListener.Get(rootTransform.Find("Anchor/WishPage/BtnWish").gameObject).onClick = go => OpenWishItems();
             ShowPage();
         }
 
         private void ShowPage()
         {
             rootTransform.Find("Anchor/MemberPage").gameObject.SetActive(s_page == MemberPage);
-            rootTransform.Find("Anchor/ApplyPage").gameObject.SetActive(s_page == ApplyPage);
+            rootTransform.Find("Anchor/WishPage").gameObject.SetActive(s_page == WishPage);
+            if (s_page != WishPage)
+            {
+                if (donatePanel != null && !donatePanel.hasClosed)
+                    UIManager.Instance.CloseScene(donatePanel, false);
+                donatePanel = null;
+                return;
+            }
+            if (donatePanel == null)
+                donatePanel = UIManager.Instance.OpenScene<GuildDonatePanel>("UI/Panel/GuildDonatePanel", true, false);
+            Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_GuildLoopTask_OpenUI_Request());
+        }
+
+        /// <summary>The pet fragments the player may wish for (a list that hides itself when closed).</summary>
+        private void OpenWishItems()
+        {
+            GuildWishItemPanel wish = UIManager.Instance.FindUISceneByType<GuildWishItemPanel>(true);
+            if (wish == null)
+            {
+                UIManager.Instance.OpenScene<GuildWishItemPanel>("UI/Panel/GuildWishItemPanel", true, false);
+                return;
+            }
+            wish.gameObject.SetActive(true);
+            wish.UpdateUI();
         }
 
         protected override void OnPreDestroy()

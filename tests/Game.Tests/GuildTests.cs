@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Guild;
 using Network.Messages;
+using PelnoTra;
 using Xunit;
 
 namespace Game.Tests
@@ -39,7 +40,7 @@ namespace Game.Tests
         private void CloseStray()
         {
             foreach (UIScene scene in m_game.Host.OpenScreens())
-                if (scene.GetType().Namespace == "Guild" || scene is MessageBoxPanel) Common.UIManager.Instance.CloseScene(scene);
+                if (scene.GetType().Namespace == "Guild" || scene.GetType().Name.StartsWith("Guild") || scene is MessageBoxPanel) Common.UIManager.Instance.CloseScene(scene);
             m_game.Host.Frames(2);
         }
 
@@ -251,6 +252,64 @@ namespace Game.Tests
             Sends("U2GS_Guild_GodBless_Request", () => Click("GuildGodPanel/BtnBless"));
             m_game.Server.Command("GS2U_Guild_GodBless_Ack m_blessID=3");
             Shows("Result \"3\"");
+            CloseStray();
+        }
+
+        /// <summary>The guild screen's wish button opens the members' wishes; the server answers with two.</summary>
+        private void Wishes()
+        {
+            InGuild();
+            Sends("U2GS_GuildLoopTask_OpenUI_Request", () => Click("MyGuildPanel/BtnQY"));
+            GS2U_GuildLoopTask_OpenUI_Ack ack = new GS2U_GuildLoopTask_OpenUI_Ack();
+            ack.m_myInfo = new GuildLoopTask_Get { m_id = 3, m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_level = 30, m_itemID = 10002, m_itemM = 2, m_itemN = 4 };
+            ack.m_list.Add(new GuildLoopTask_Get { m_id = 1, m_roleID = 501, m_roleName = "Ann", m_level = 12, m_itemID = 10001, m_itemM = 1, m_itemN = 5 });
+            ack.m_list.Add(new GuildLoopTask_Get { m_id = 2, m_roleID = 502, m_roleName = "Bea", m_level = 14, m_itemID = 10003, m_itemM = 0, m_itemN = 2 });
+            m_game.Server.Broadcast(ack);
+            Shows("grid/1/name \"Bea\"");
+            Shows("myself/process/num \"2/4\"");
+        }
+
+        [Fact]
+        public void Job74_GiveMemberItems()
+        {
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7401, m_itemID = 10001, m_number = 6, m_containerType = 1, m_index = 7 } });
+            Wishes();
+            Shows("grid/0/process/num \"1/5\"");
+            Click("GuildDonatePanel/contributePanel/grid/0/contributeBtn");
+            Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
+            Assert.Contains("m_roleID=501", m_game.ServerLog);
+            // The gift went through: the wishes are asked for again.
+            Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_GuildLoopTask_Give_Ack()));
+            CloseStray();
+        }
+
+        [Fact]
+        public void Job76_DonationRecord()
+        {
+            Wishes();
+            Sends("U2GS_GuildLoopTask_History_Request", () => Click("GuildDonatePanel/recordBtn"));
+            GS2U_GuildLoopTask_History_Ack ack = new GS2U_GuildLoopTask_History_Ack();
+            ack.m_list.Add(new GuildLoopTaskGiveHistory2 { m_level = 12, m_history = new GuildLoopTaskGiveHistory { m_roleID = 501, m_roleName = "Ann", m_tarRoleID = LPersistentData.lpRoleId, m_tarRoleName = "Hero", m_itemID = 10001, m_itemNum = 2 } });
+            ack.m_list.Add(new GuildLoopTaskGiveHistory2 { m_level = 14, m_history = new GuildLoopTaskGiveHistory { m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_tarRoleID = 502, m_tarRoleName = "Bea", m_itemID = 10003, m_itemNum = 1 } });
+            m_game.Server.Broadcast(ack);
+            Shows("name \"Ann\"");
+            Shows("name \"Bea\"");
+            Shows("opType \"Received\"");
+            CloseStray();
+        }
+
+        [Fact]
+        public void Job77_WishForFragments()
+        {
+            Wishes();
+            Click("MyGuildMemberPanel/Anchor/WishPage/BtnWish");
+            Shows("Choose the pet whose fragments you wish for.");
+            Shows("grid/1/text \"0/50\"");
+            Click("GuildWishItemPanel/panel/grid/0");
+            Shows("Wish for 10 fragments of White Horse from the guild?");
+            Sends("U2GS_Guild_Supplicate_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_Guild_Supplicate_Ack()));
+            Assert.Null(m_game.Host.Screen<GuildWishItemPanel>());
             CloseStray();
         }
     }

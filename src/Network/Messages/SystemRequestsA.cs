@@ -30,6 +30,7 @@ namespace Network.Messages
         public const MessageType U2GS_AliveCancel_Request = (MessageType)3020;
         public const MessageType U2GS_AliveMaxForce_Request = (MessageType)3021;
         public const MessageType U2GS_ChangePKMode_Request = (MessageType)3022;
+        public const MessageType U2GS_GuildLoopTask_OpenUI_Request = (MessageType)3040;
     }
 
     /// <summary>Base of the requests above: a message the client only sends.</summary>
@@ -102,6 +103,12 @@ namespace Network.Messages
     public class U2GS_GuildLoopTask_History_Request : SystemRequest
     {
         public override MessageType GetId() { return SystemRequestIds.U2GS_GuildLoopTask_History_Request; }
+    }
+
+    /// <summary>Ask for the members' wishes and the player's own (answered by GS2U_GuildLoopTask_OpenUI_Ack).</summary>
+    public class U2GS_GuildLoopTask_OpenUI_Request : SystemRequest
+    {
+        public override MessageType GetId() { return SystemRequestIds.U2GS_GuildLoopTask_OpenUI_Request; }
     }
 
     /// <summary>Wish for fragments of item m_itemID from the guild.</summary>
