@@ -26,17 +26,165 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        [Fact]
-        public void Job91_BraveTrialsInit()
+        /// <summary>Closes what an earlier test left open, so the test starts on the main screen.</summary>
+        private void Home()
         {
-            Sends("U2GS_WarriorTrialInit", () => BraveTrialsPanel.Open());
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+            {
+                if (scene.GetType().Name != "MainPanel" && scene.GetType().Name != "HUDPanel") Common.UIManager.Instance.CloseScene(scene, true);
+            }
+            m_game.Host.Frames(2);
+        }
+
+        private void See(string path, string text)
+        {
+            bool seen = m_game.Host.RunUntil(() => m_game.Label(path) == text, 5);
+            if (!seen) JobsB.Dump(m_game, path);
+            Assert.True(seen, path + " shows \"" + m_game.Label(path) + "\", not \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
+        }
+
+        private void Counts(params int[] typeIdValue)
+        {
+            GS2U_SendPlayerDailyCountList list = new GS2U_SendPlayerDailyCountList();
+            for (int i = 0; i < typeIdValue.Length; i += 3)
+                list.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)typeIdValue[i], m_dailyID = typeIdValue[i + 1], m_dailyValue = typeIdValue[i + 2] });
+            m_game.Server.Broadcast(list);
+            m_game.Host.Frames(5);
+        }
+
+        private void OpenDaily()
+        {
+            m_game.Host.Find("MainPanel/TopRight/PlayMethod").SetActive(true); // TEMP until the menus land
+            Click("MainPanel/TopRight/PlayMethod");
+        }
+
+        private const string DailyList = "NewDailyPanel/PanelOffset/daily/DailyList(Clone)/";
+
+        [Fact]
+        public void Job88_DailyListJoin()
+        {
+            Home();
+            Counts(1, 2003, 1, 0, 2003, 1); // one entry of the exp map used, one bought
+            OpenDaily();
+            string map = Row("Exp Map");
+            See(map + "times/playCount/value", "3/4");
+            Assert.NotNull(Row("Exp Copy"));
+            Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
+            Home();
+        }
+
+        /// <summary>The path of the daily list's row that shows this activity.</summary>
+        private string Row(string name)
+        {
+            string row = null;
+            m_game.Host.RunUntil(() =>
+            {
+                for (int i = 0; i < 20 && row == null; i++)
+                {
+                    if (m_game.Label(DailyList + "dailys/grid/" + i + "/name") == name) row = DailyList + "dailys/grid/" + i + "/";
+                    if (m_game.Label(DailyList + "athletics/grid/" + i + "/name") == name) row = DailyList + "athletics/grid/" + i + "/";
+                }
+                return row != null;
+            }, 5);
+            if (row != null) return row;
+            Assert.Fail("no row " + name + "; screens:\n" + m_game.Host.DescribeScreens() + JobsB.Errors(m_game));
+            return null;
+        }
+
+        private void SetProp(RolebaseAttribute prop, int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
         }
 
         [Fact]
-        public void Job92_FirstKillReward()
+        public void Job89_DailyCopyEnterAndBuy()
         {
-            BraveTrialsPanel.Open();
-            Sends("U2GS_WarriorFirstKillReward_Request", () => Click("BraveTrialsPanel/PanelOffset/Offset/MAPInfoBasePanel/FirstAward/Get"));
+            Home();
+            SetProp(RolebaseAttribute.Gold, 100);
+            OpenDaily();
+            Click(Row("Exp Copy") + "btn");
+            See("DailyEnterPanel/PublicUI/TopLeft/PageName", "Exp Copy");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/Label", "2/2");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount", "2");
+            Click("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? 2 purchases left today.");
+            Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Sends("U2GS_EnterCopyMap", () => Click("DailyEnterPanel/PanelOffset/Bottom1/Single"));
+            Home();
+        }
+
+        [Fact]
+        public void Job90_GuardGoddessEnterAndBuy()
+        {
+            Home();
+            SetProp(RolebaseAttribute.Gold, 100);
+            Counts(1, 2005, 2, 106, 2005, 0); // both entries of the day used, none bought
+            OpenDaily();
+            Click(Row("Guard Goddess") + "btn");
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 0/2");
+            Assert.Contains("\"Normal: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            Assert.Contains("\"Hard: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            See("GuardGoddessPanel/PanelOffset/ButtonOpen/Label", "Buy entries");
+            Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? 2 purchases left today.");
+            Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+            Counts(1, 2005, 1, 106, 2005, 1); // the server counts the entry bought
+            OpenDaily();
+            Click(Row("Guard Goddess") + "btn");
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 2/2");
+            Sends("U2GS_EnterCopyMap", () => Click("GuardGoddessPanel/PanelOffset/ButtonOpen"));
+            Home();
+        }
+
+        private const string Trials = "BraveTrialsPanel/PanelOffset/Offset/";
+
+        /// <summary>Opens the brave trials from the daily list; the server answers the floors.</summary>
+        private void OpenTrials(int cur, int record, int maxReward)
+        {
+            Home();
+            OpenDaily();
+            Sends("U2GS_WarriorTrialInit", () => Click(Row("Brave Trials") + "btn"));
+            m_game.Server.Broadcast(new GS2U_InitWarriorTrialAck { m_cur = cur, m_record = record, m_max = 2, m_maxReward = maxReward, m_curCount = 1, m_coin = 30 });
+        }
+
+        [Fact]
+        public void Job91_BraveTrialsChallenge()
+        {
+            OpenTrials(2, 2, 0);
+            See(Trials + "LeftPanel/Atrribute/List/0/Value", "2/2");
+            See(Trials + "RightPanel/time/value", "02:30");
+            See(Trials + "LeftPanel/BOSSname", "Goblin King (first-kill award)");
+            See(Trials + "LeftPanel/Hint/text0", "Your power is above the recommended power.");
+            Assert.Equal(2, m_game.Host.Find(Trials + "RightPanel/Reward").transform.childCount);
+            Sends("U2GS_BeginWarriorTrial", () => Click(Trials + "RightPanel/Atrribute/btnCheckPoint"));
+            Home();
+        }
+
+        [Fact]
+        public void Job92_BraveTrialsFirstKillAndSweep()
+        {
+            OpenTrials(1, 2, 0);
+            See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 1");
+            Sends("U2GS_WarriorFirstKillReward_Request", () => Click(Trials + "MAPInfoBasePanel/FirstAward/Get"));
+            m_game.Server.Broadcast(new GS2U_WarriorFirstKillReward_Ack { m_isOK = true, m_maxReward = 1 });
+            See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), JobsB.Errors(m_game));
+            m_game.Host.Frames(3);
+            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10001") != null, m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10002") != null, JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Click("ItemShowPanel/Bg");
+            foreach (Goods.ContainerType bag in new[] { Goods.ContainerType.Item_Location_Bag, Goods.ContainerType.Item_Location_Equip_Bag })
+                m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = (int)bag, m_maxNum = 40, m_openNum = 40 }); // room for the sweep's loot
+            Click(Trials + "RightPanel/Atrribute/btnSweepCheckPoint");
+            See("CopyClearPanel/Anchor/Offset/Title/Label", "Mossy Hollow");
+            Sends("U2GS_SweepWarriorTrial", () => Click("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep"));
+            m_game.Server.Broadcast(new GS2U_SweepWarriorTrialSuccess { m_cur = 2, m_record = 2, m_coin = 40 });
+            See(Trials + "RightPanel/time/value", "02:30");
+            Home();
         }
 
         [Fact]

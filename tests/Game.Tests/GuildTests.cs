@@ -159,10 +159,8 @@ namespace Game.Tests
         public void Job65_EnterTerritory()
         {
             InGuild();
-            Click("MyGuildPanel/BtnEnter");
-            // From a town (map type 1) the player confirms the trip first.
-            Shows("Travel to the guild territory?");
-            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            // From the start map (a field map) the player goes at once.
+            Sends("U2GS_Guild_FairgroundEnter_Request", () => Click("MyGuildPanel/BtnEnter"));
             Assert.Contains("m_guildID=7", m_game.ServerLog);
             Click("MyGuildPanel/Static/ButtonClose");
         }
