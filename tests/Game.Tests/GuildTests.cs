@@ -240,6 +240,7 @@ namespace Game.Tests
             Click("MyGuildPanel/BtnGH");
             Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             CloseStray();
+            JobsB.SetLevel(m_game, 1);
         }
 
         [Fact]
