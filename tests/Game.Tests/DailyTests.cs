@@ -187,6 +187,34 @@ namespace Game.Tests
             Home();
         }
 
+        /// <summary>Waits for a floating tip (or any screen text) that reads so.</summary>
+        private void Tip(string text)
+        {
+            bool seen = m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("\"" + text + "\""), 5);
+            Assert.True(seen, "no tip \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
+        }
+
+        [Fact]
+        public void Job94_FieldBoss()
+        {
+            Home();
+            GS2U_InitWildBossInfo bosses = new GS2U_InitWildBossInfo();
+            bosses.m_bossInfoList.Add(new WildBossInfo { m_bossID = 3, m_mapID = 2 });
+            bosses.m_bossInfoList.Add(new WildBossInfo { m_bossID = 4, m_mapID = 3 });
+            m_game.Server.Broadcast(bosses);
+            Counts((int)Daily.TDailyCounter.DailyType_WildBossEveryDayMust, 0, 1); // one boss reward taken today
+            OpenDaily();
+            Click(Row("Field Boss") + "btn");
+            const string boss = "WildBossPanel/PanelOffset/";
+            See(boss + "CurBoss/BossName/Label", "Goblin Scout");
+            See(boss + "getAwardCount/Name", "2/3");
+            See(boss + "KillBossCount/Name", "5/5");
+            Assert.Contains("\"Goblin King\"", m_game.Host.DescribeScreens());
+            Click(boss + "ButtonChallenge"); // the town is no field: no flying from here
+            Tip("You cannot teleport from this map.");
+            Home();
+        }
+
         [Fact]
         public void Job99_SquareDanceQuit()
         {
