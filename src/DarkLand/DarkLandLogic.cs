@@ -8,7 +8,8 @@ using PelnoTra;
 
 /// <summary>
 /// The Dark Land battlefield: the player's own record (whether a camp must still be chosen), the
-/// player's camp, whether the battle's timer runs, and how names show there (as camp names).
+/// player's camp, whether the battle's timer runs, its ranks, and how names show there (as camp
+/// names).
 /// </summary>
 public class DarkLandLogic : Singleton<DarkLandLogic>
 {
@@ -31,7 +32,8 @@ public class DarkLandLogic : Singleton<DarkLandLogic>
         m_msgReg = new NetMessageReg(
             NetMessageReg.Bind<GS2U_SelfDarkness>(OnNetMessage),
             NetMessageReg.Bind<GS2U_DarknessCamp>(OnNetMessage),
-            NetMessageReg.Bind<GS2U_DarknessState>(OnNetMessage));
+            NetMessageReg.Bind<GS2U_DarknessState>(OnNetMessage),
+            NetMessageReg.Bind<GS2U_DarknessRank>(OnNetMessage));
     }
 
     public override void Uninitialize()
@@ -96,6 +98,12 @@ public class DarkLandLogic : Singleton<DarkLandLogic>
     private void OnNetMessage(GS2U_DarknessCamp msg)
     {
         MyDarkCamp = msg;
+    }
+
+    /// <summary>The battle's ranks, by camp, show on the rank screen.</summary>
+    private void OnNetMessage(GS2U_DarknessRank msg)
+    {
+        DarkLand.DarkLandRankPanel.Open(msg);
     }
 
     private void OnNetMessage(GS2U_DarknessState msg)

@@ -216,6 +216,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job95_DarkLandCampAndRank()
+        {
+            Home();
+            int mark = m_game.Mark();
+            OpenDaily();
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelfDarkness", mark), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_SelfDarkness { m_isNeedSelectCamp = true });
+            m_game.Host.Frames(5);
+            Sends("U2GS_OpenSelectCamp", () => Click(Row("Dark Land") + "btn"));
+            m_game.Server.Command("GS2U_DarknessCamp m_camp=2");
+            GS2U_DarknessRank rank = new GS2U_DarknessRank();
+            rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Ann", m_roleLevel = 30, m_integral = 500, m_mapPos = 2 });
+            rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Hero", m_roleLevel = 1, m_integral = 300, m_mapPos = 0, m_roleID = PelnoTra.LPersistentData.lpRoleId });
+            rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 2, m_roleName = "Bob", m_roleLevel = 20, m_integral = 100, m_mapPos = 1 });
+            m_game.Server.Broadcast(rank);
+            const string list = "DarkLandRankPanel/Anchor/Content/";
+            See(list + "List1/0/Name", "Hero"); // the player's camp shows first
+            See(list + "List1/0/Pos", "Waiting");
+            See(list + "List1/1/Name", "Bob");
+            See(list + "List1/1/Pos", "Layer 1");
+            Home();
+        }
+
+        [Fact]
         public void Job99_SquareDanceQuit()
         {
             Sends("U2GS_DanceArea", () => { TSDPanel.Open(new List<uint> { 1 }); Click("TSDPanel/Anchor/QuitBtn"); });
