@@ -26,12 +26,14 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        /// <summary>Closes what an earlier test left open, so the test starts on the main screen.</summary>
+        private static readonly string[] WorldScreens = { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel" };
+
+        /// <summary>Closes what an earlier test left open (or hidden), so the test starts on the main screen.</summary>
         private void Home()
         {
-            foreach (UIScene scene in m_game.Host.OpenScreens())
+            foreach (UIScene scene in new List<UIScene>(Common.UIManager.Instance.scenes))
             {
-                if (scene.GetType().Name != "MainPanel" && scene.GetType().Name != "HUDPanel") Common.UIManager.Instance.CloseScene(scene, true);
+                if (scene != null && Array.IndexOf(WorldScreens, scene.GetType().Name) < 0) Common.UIManager.Instance.CloseScene(scene, true);
             }
             m_game.Host.Frames(2);
         }
@@ -54,7 +56,6 @@ namespace Game.Tests
 
         private void OpenDaily()
         {
-            m_game.Host.Find("MainPanel/TopRight/PlayMethod").SetActive(true); // TEMP until the menus land
             Click("MainPanel/TopRight/PlayMethod");
         }
 
@@ -210,8 +211,7 @@ namespace Game.Tests
             See(boss + "getAwardCount/Name", "2/3");
             See(boss + "KillBossCount/Name", "5/5");
             Assert.Contains("\"Goblin King\"", m_game.Host.DescribeScreens());
-            Click(boss + "ButtonChallenge"); // the town is no field: no flying from here
-            Tip("You cannot teleport from this map.");
+            Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
             Home();
         }
 
