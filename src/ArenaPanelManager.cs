@@ -117,10 +117,10 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
         Networker.Instance.SendMessage(msg);
     }
 
-    /// <summary>A king may be worshipped while worships are left and not twice.</summary>
+    /// <summary>A king may be worshipped while no worship was used today (kingWorshipCount counts the used ones), and not twice.</summary>
     public bool canWorshipTarget(ulong roleID)
     {
-        return kingWorshipCount > 0 && !m_worshipped.Contains(roleID);
+        return kingWorshipCount == 0 && !m_worshipped.Contains(roleID);
     }
 
     public void WorshipTarget(ulong roleID, string name)
@@ -133,7 +133,7 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
         msg.m_roleID = roleID;
         Networker.Instance.SendMessage(msg);
         m_worshipped.Add(roleID);
-        kingWorshipCount--;
+        kingWorshipCount++;
         if (kingWorshipCountChanged != null)
         {
             kingWorshipCountChanged(kingWorshipCount);

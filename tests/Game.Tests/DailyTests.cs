@@ -273,32 +273,62 @@ namespace Game.Tests
             Sends("U2GS_MallInfo", () => Common.UIManager.Instance.OpenScene<UseExpPanel>("UI/Panel/UseExpPanel/UseExpPanel", true, true));
         }
 
-        [Fact]
-        public void Job107_KingWorship()
-        {
-            ArenaPanel.Open();
-            Sends("U2GS_RequestKingList", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
-        }
+        private const string Arena = "ArenaPanel/PanelOffset/";
 
-        [Fact]
-        public void Job105_ChallengeOpponent()
+        /// <summary>Opens the arena from the daily list's athletics rows; it asks for the opponents, the server sends two.</summary>
+        private void OpenArena()
         {
-            ArenaPanel.Open();
-            GS2U_LadderTargetList list = new GS2U_LadderTargetList { m_selfInfo = new SelfBattleInfo() };
+            Home();
+            OpenDaily();
+            Sends("U2GS_RequestLadderTargetList", () => Click(Row("Arena") + "btn"));
+            GS2U_LadderTargetList list = new GS2U_LadderTargetList { m_selfInfo = new SelfBattleInfo { m_ranksort = 9, m_cur_ChallengeTimes = 1, m_max_ChallengeTimes = 5 } };
             list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000000, m_name = "Rival", m_ranksort = 3, m_career = 1, m_race = 1, m_sex = 1 });
+            list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000001, m_name = "Champion", m_ranksort = 1, m_career = 1, m_race = 1, m_sex = 1 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button") != null, 5), JobsB.Errors(m_game));
-            Click("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button");
-            Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Arena + "PlayerCardsShow/List/5000001/Button") != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
         }
 
         [Fact]
-        public void Job106_ArenaRefreshAndRecord()
+        public void Job105_ArenaChallenge()
         {
-            // Opening the screen asks for the opponents (once per refresh cool-down).
-            ArenaPanel.Open();
-            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Contains("-> U2GS_RequestLadderTargetList"), 5));
-            Sends("U2GS_RequestRecord", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
+            OpenArena();
+            Assert.Contains("\"Rival\"", m_game.Host.DescribeScreens());
+            Assert.Contains("\"Champion\"", m_game.Host.DescribeScreens());
+            Click(Arena + "PlayerCardsShow/List/5000000/Button");
+            Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+        }
+
+        [Fact]
+        public void Job106_ArenaRecord()
+        {
+            OpenArena();
+            Sends("U2GS_RequestRecord", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
+            GS2U_BattleNotes notes = new GS2U_BattleNotes();
+            notes.m_notes.Add("You beat Rival and rose to rank 3.");
+            notes.m_notes.Add("Champion beat you; your rank stays 9.");
+            m_game.Server.Broadcast(notes);
+            Tip("You beat Rival and rose to rank 3.");
+            Tip("Champion beat you; your rank stays 9.");
+            Home();
+        }
+
+        [Fact]
+        public void Job107_ArenaKingWorship()
+        {
+            OpenArena();
+            Sends("U2GS_RequestKingList", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
+            GS2U_ReturnKingList kings = new GS2U_ReturnKingList { m_worshipCount = 0 }; // none used today
+            kings.m_kingList.Add(new KingRole { m_roleID = 5000001, m_roleName = "Champion", m_ranksort = 1, m_worshipTimes = 12 });
+            kings.m_kingList.Add(new KingRole { m_roleID = 5000002, m_roleName = "Runner", m_ranksort = 2, m_worshipTimes = 4 });
+            m_game.Server.Broadcast(kings);
+            const string card = "ArenaKingWorshipPanel/PanelOffset/Card1/5000001/";
+            See(card + "Name", "Champion");
+            See("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Name", "Runner");
+            Sends("U2GS_WorshipTarget", () => Click(card + "Button"));
+            // one worship a day: the cards grey out
+            Assert.False(m_game.Host.Find("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Button").GetComponent<UnityEngine.BoxCollider>().enabled);
+            Home();
         }
 
         [Fact]
