@@ -87,5 +87,24 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cell + "/Item(Clone)/Num") == "4", 5), JobsD.Errors(m_game));
         }
+    
+
+        [Fact]
+        public void BuyFromThePortableStore()
+        {
+            OpenInfo("Package");
+            JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
+            JobsD.Sends(m_game, "U2GS_LookInfoItemListAtShopID", () => JobsD.Click(m_game, Info + "Right/Package/ItemPackage/carryStore"));
+            Assert.Contains("m_shopID=31", m_game.ServerLog);
+            var list = new GS2U_LookInfoItemListAtNpcStore();
+            list.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 1, m_value = 5, m_quality = 1 });
+            list.m_item_list.Add(new LookInfoItem { m_itemid = 10002, m_sortid = 2, m_type = 1, m_value = 6, m_quality = 1 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("CarryStorePanel/CommodityList/Item0/Name") == "Small Health Potion", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Small Mana Potion", m_game.Host.Find("CarryStorePanel/CommodityList").transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
+            JobsD.Click(m_game, "CarryStorePanel/BuyInfo/Buy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+            JobsD.Sends(m_game, "U2GS_BuyItemAtShopIDRequest", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+        }
     }
 }
