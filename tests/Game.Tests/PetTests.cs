@@ -1,4 +1,5 @@
 using MountAndPet;
+using Network.Messages;
 using Xunit;
 
 namespace Game.Tests
@@ -8,18 +9,44 @@ namespace Game.Tests
     public class PetTests
     {
         private const string Territory = "PetTerritoryPanel/PanelOffset/PetTerritoryPanel/Anchor/Offset/";
+        private const string Info = "RidePetPanel/PanelOffset/RidePetPanel/Pages/RidePet/InfoPanel/";
         private readonly GameFixture m_game;
 
         public PetTests(GameFixture game)
         {
             m_game = game;
-            JobsD.EnterWorld(game);
+            m_game.EnterWorld();
+            JobsD.CloseScreens(game);
         }
 
         private void Confirm()
         {
             m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5);
             JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+        }
+
+        /// <summary>The server's pet list (two pets, the first out to battle), then the pet head on MainPanel.</summary>
+        private void OpenPets()
+        {
+            var pets = new GS2U_PetInfoList();
+            pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn });
+            pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 2, m_petName = "Blaze", m_petLevel = 5 });
+            m_game.Server.Broadcast(pets);
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, "MainPanel/TopLeft/PetHeadOffset/Head");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RidePetPanel"), 5), JobsD.Errors(m_game));
+            m_game.Host.Frames(5);
+        }
+
+        [Fact]
+        public void SummonAndRestAPet()
+        {
+            OpenPets();
+            Assert.Equal("Snowy", m_game.Label(Info + "Info/PetName"));
+            JobsD.Sends(m_game, "U2GS_HideMountPet", () => JobsD.Click(m_game, Info + "Info/BtnRest"));
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleOut);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Sends(m_game, "U2GS_ShowMountPet", () => JobsD.Click(m_game, Info + "Info/BtnFight"));
         }
 
         [Fact]
