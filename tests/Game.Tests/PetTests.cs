@@ -26,11 +26,11 @@ namespace Game.Tests
         }
 
         /// <summary>The server's pet list (two pets, the first out to battle), then the pet head on MainPanel.</summary>
-        private void OpenPets()
+        private void OpenPets(bool both = true)
         {
             var pets = new GS2U_PetInfoList();
             pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn });
-            pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 2, m_petName = "Blaze", m_petLevel = 5 });
+            if (both) pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 2, m_petName = "Blaze", m_petLevel = 5 });
             m_game.Server.Broadcast(pets);
             m_game.Host.Seconds(0.5f);
             JobsD.Click(m_game, "MainPanel/TopLeft/PetHeadOffset/Head");
@@ -47,6 +47,21 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleOut);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_ShowMountPet", () => JobsD.Click(m_game, Info + "Info/BtnFight"));
+        }
+
+        [Fact]
+        public void HatchAPetFromFragments()
+        {
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9101, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10001, m_itemUID = 9102, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            OpenPets(false);
+            JobsD.Click(m_game, Info + "List/0"); // the pet whose fragments are in the bag comes first
+            Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
+            JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, Info + "Info/BtnBuy"));
+            m_game.Server.Command("GS2U_RawPetResult m_petID=2 m_curRaw=0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label") == "[33db33]Fire Fox[-] is reborn!", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]
