@@ -430,7 +430,11 @@ namespace Rune
         {
             RunePanel panel = UIManager.Instance.FindUISceneByType<RunePanel>(false);
             if (panel != null)
+            {
+                // runes gone (eaten by a melt) leave the melt list before the panel redraws
+                panel.CheckMeltList();
                 panel.UpdateUI();
+            }
             Singleton<RedPointManager>.Instance.MarkRedPointChange(RedPointType.RunePlayer, RedPointType.RunePet);
         }
 

@@ -65,6 +65,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SetAssistPets()
+        {
+            OpenPets();
+            JobsD.Click(m_game, "RidePetPanel/PublicUI/TogglesOffset/Toggles/Assist");
+            const string Slots = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Assist/RidePetAssistPanel(Clone)/Offset/Assist/AssistPetList/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Slots + "OneKeyButton") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True("3" == m_game.Label(Slots + "AssistPet/Assist_0/lv"), m_game.Host.DescribeScreens() + JobsD.Errors(m_game)); // the battle pet
+            JobsD.Sends(m_game, "U2GS_PetAssistBattle", () => JobsD.Click(m_game, Slots + "OneKeyButton"));
+            m_game.Server.Command("GS2U_PetAssistUpdateSlot m_slot=1 m_petID=2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+        }
+
+        [Fact]
         public void BuyPetEnergy()
         {
             JobsD.Open<MAndPBuyPowerPanel>(m_game, () => MAndPBuyPowerPanel.Open());
