@@ -56,6 +56,7 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9101, m_number = 2 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10001, m_itemUID = 9102, m_number = 1 });
             m_game.Server.Broadcast(bag);
+            m_game.Server.Command("GS2U_DeletePet m_petID=2"); // the fox is not owned yet
             OpenPets(false);
             JobsD.Click(m_game, Info + "List/0"); // the pet whose fragments are in the bag comes first
             Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
