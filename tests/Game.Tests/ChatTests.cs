@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Chat jobs (JOBS.md 24-30): the chat screen, its horn box and links.</summary>
+    /// <summary>Chat jobs (JOBS.md 24-30): the chat screen, its horn box, voice and links.</summary>
     [Collection("game")]
     public class ChatTests
     {
@@ -12,14 +12,23 @@ namespace Game.Tests
         public ChatTests(GameFixture game)
         {
             m_game = game;
-            m_game.EnterWorld();
         }
 
-        private ChatPanel OpenChat(bool laba = false)
+        /// <summary>The world, then the chat strip on the main screen opens the chat.</summary>
+        private void OpenChat()
         {
-            ChatPanel.Open(laba);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<ChatPanel>() != null, 5), m_game.GameErrors);
-            return m_game.Host.Screen<ChatPanel>();
+            m_game.EnterWorld();
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
+        }
+
+        /// <summary>The texts the chat's lines show now.</summary>
+        private string Shown()
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (UILabel l in m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").GetComponentsInChildren<UILabel>())
+                sb.Append(l.text).Append('|');
+            return sb.ToString();
         }
 
         [Fact]
@@ -32,9 +41,104 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
             Assert.Contains("hello all", m_game.ServerLog.Substring(mark));
 
-            int before = ChatManager.Instance.chatMsgCount;
-            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Other m_senderID=77 m_content=hi");
-            Assert.True(m_game.Host.RunUntil(() => ChatManager.Instance.chatMsgCount == before + 1, 5));
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=hi");
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Bob m_senderID=78 m_senderLevel=13 m_content=yo");
+            Assert.True(m_game.Host.RunUntil(() => Shown().Contains("Bob"), 5), Shown() + m_game.GameErrors);
+            Assert.Matches(@"Ann\|[^|]*hi", Shown());
+            Assert.Matches(@"Bob\|[^|]*yo", Shown());
+            Assert.Matches(@"^\d{4}-\d\d-\d\d$", m_game.Label("ChatPanel/Anchor/Time/Day"));
+            ChatPanel.Close();
+        }
+
+        /// <summary>The server raises the player to level 30 (horns open at 10) and gives two horns.</summary>
+        private void LevelAndHorns()
+        {
+            ulong code = GameUtil.GetLocalPlayer().code;
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + code + " m_level=30 m_curExp=0 m_maxExp=1000");
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = new Network.Messages.NormalItemInfo
+                { m_itemUID = 9105, m_itemID = 10005, m_number = 2, m_containerType = 1, m_index = 5 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 2, 5), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void SendAHornMessage()
+        {
+            m_game.EnterWorld();
+            LevelAndHorns();
+            OpenChat();
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-LaBa"));
+            Assert.Equal("X2", m_game.Label("ChatPanel/Center/LABA/LABACount"));
+            Assert.True(m_game.Host.Type("ChatPanel/Center/LABA/InputLab", "sale today"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ChatPanel/Center/LABA/Send"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
+            Assert.Contains("m_channel=9 ", m_game.ServerLog.Substring(mark));
+            Assert.Contains("sale today", m_game.ServerLog.Substring(mark));
+
+            m_game.Server.Command("GS2U_Chatinfo m_channel=5 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=first");
+            m_game.Server.Command("GS2U_Chatinfo m_channel=5 m_senderName=Bob m_senderID=78 m_senderLevel=13 m_content=second");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("LabaTipsPanel"), 5), m_game.GameErrors);
+            Assert.Contains("first", m_game.Label("LabaTipsPanel/Anchor/Offset/Panel/Describe(Clone)"));
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/G_LABA"));
+            Assert.True(m_game.Host.RunUntil(() => Shown().Contains("second"), 5), Shown() + m_game.GameErrors);
+            Assert.Matches(@"Ann\|[^|]*first", Shown());
+            m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
+            ChatPanel.Close();
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+        }
+
+        /// <summary>Runs until a screen shows this text (a tip); false after 5 s.</summary>
+        private bool Shows(string text)
+        {
+            return m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5);
+        }
+
+        [Fact]
+        public void BuyAHornFromTheChat()
+        {
+            m_game.EnterWorld();
+            LevelAndHorns();
+            Diamonds(0);
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 0, 5));
+            OpenChat();
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/G_LABA"));
+            // The cooldown after another send lets the next one through after 10 s.
+            Assert.True(m_game.Host.Type(Input, "who sells"));
+            Assert.True(m_game.Host.RunUntil(() => { m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-Send"); return Shows("You have no horn. Buy one?"); }, 12), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ShopDetailPanel"), 5), m_game.GameErrors);
+            Assert.Equal("Horn", m_game.Label("ShopDetailPanel/Anchor/Name"));
+            Assert.Equal("10", m_game.Label("ShopDetailPanel/Anchor/Total"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ShopDetailPanel/Anchor/BtnBuy"));
+            Assert.True(Shows("Not enough diamonds."), m_game.Host.DescribeScreens());
+            Assert.False(m_game.WaitForClientMessage("U2GS_ConvenientBuyItem", mark, 0.5f));
+
+            Diamonds(100);
+            Assert.True(m_game.Host.Click("ShopDetailPanel/Anchor/BtnAdd"));
+            Assert.Equal("20", m_game.Label("ShopDetailPanel/Anchor/Total"));
+            Assert.True(m_game.Host.Click("ShopDetailPanel/Anchor/BtnBuy"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ConvenientBuyItem", mark), m_game.GameErrors);
+            Assert.Contains("m_buynumber=2 m_itemid=10005", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = new Network.Messages.NormalItemInfo
+                { m_itemUID = 9105, m_itemID = 10005, m_number = 2, m_containerType = 1, m_index = 5 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ChatPanel/Anchor/Input-Panel/BtnNode/Button-LaBa/Count") == "2", 5));
+            m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
+            ChatPanel.Close();
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+            Diamonds(0);
+        }
+
+        /// <summary>The server sets the player's diamonds.</summary>
+        private void Diamonds(int n)
+        {
+            Network.Messages.MoneyChanges money = new Network.Messages.MoneyChanges { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_moneys.Add(new Network.Messages.MoneyInit { m_moneyType = (int)WealthType.Diamond, m_value = n });
+            Network.Messages.GS2U_MoneyChanges changes = new Network.Messages.GS2U_MoneyChanges();
+            changes.m_changes.Add(money);
+            m_game.Server.Broadcast(changes);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == n, 5));
         }
     }
 }
