@@ -101,9 +101,14 @@ namespace PelnoTra
             string name = type.ToString();
             if (name == "Body" || name == "Clothes")
                 attr = RolebaseAttribute.FashionClothes;
+            else if (name == "Weapon")
+                attr = RolebaseAttribute.FashionMajorHand;
             else if (!Enum.TryParse("Fashion" + name, out attr))
                 attr = (RolebaseAttribute)((int)RolebaseAttribute.FashionClothes + (int)type);
-            props.SetBaseProp(attr, fashionId);
+            // ClosetManager.OnFashionChange answers a change of this property by equipping again,
+            // so an unchanged value is not set (and announced) once more.
+            if (props.GetBaseProp<int>(attr) != fashionId)
+                props.SetBaseProp(attr, fashionId);
             PlayerSkin ps = skin as PlayerSkin;
             if (ps != null)
                 ps.equipDataForEntity.SetFashion(type, fashionId);

@@ -58,6 +58,14 @@ namespace Game.Tests
             f.Host.Frames(2);
         }
 
+        /// <summary>Clicks an object found on the screen (a row of a list).</summary>
+        public static void ClickObject(GameFixture f, UnityEngine.GameObject go)
+        {
+            Assert.True(go.activeInHierarchy, go.name + " not active; " + Errors(f));
+            UICamera.Notify(go, "OnClick", null);
+            f.Host.Frames(3);
+        }
+
         /// <summary>The active children of the object at path (the rows of a list).</summary>
         public static List<UnityEngine.GameObject> Rows(GameFixture f, string path)
         {

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using Network.Messages;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Closet jobs (JOBS.md rows 165-167), from the main screen's system menu.</summary>
+    [Collection("game")]
+    public class ClosetTests
+    {
+        private const string Right = "ClosetPanel/PanelOffset/AnchorRight/";
+        private readonly GameFixture m_game;
+
+        public ClosetTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+            JobsE.CloseAll(game);
+        }
+
+        /// <summary>The server lists the owned pieces (101 for ever, 102 for a day), then the closet opens from the menu.</summary>
+        private List<GameObject> OpenCloset()
+        {
+            GS2U_FashionList list = new GS2U_FashionList();
+            list.m_datas.Add(new FashionInfo { m_fashionID = 101, m_time = 0 });
+            list.m_datas.Add(new FashionInfo { m_fashionID = 102, m_time = 86400 });
+            m_game.Server.Broadcast(list);
+            m_game.Host.Frames(5);
+            JobsE.Menu(m_game, "Closet");
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Right + "Panel/ItemGrid")).Count == 2, 5), JobsE.Errors(m_game));
+            return rows;
+        }
+
+        [Fact]
+        public void WearAFashionPiece()
+        {
+            List<GameObject> rows = OpenCloset();
+            Assert.Equal("Frost Blade", rows[0].transform.Find("Name").GetComponent<UILabel>().text);
+            Assert.True(rows[0].transform.Find("Limit").gameObject.activeSelf);
+            Assert.Equal("Rose Blade", rows[1].transform.Find("Name").GetComponent<UILabel>().text);
+            JobsE.ClickObject(m_game, rows[1].transform.Find("Btn").gameObject);
+            JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[0]);
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Right + "Btn/Dress");
+            Assert.True(m_game.WaitForClientMessage("U2GS_OperateFashion", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_fashionID=101 m_flag=True", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_FashionResult { m_fashionID = 101, m_type = 1, m_value = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Right + "Btn/Undress").activeSelf && !m_game.Host.Find(Right + "Btn/Dress").activeSelf, 3), JobsE.Errors(m_game));
+        }
+
+        [Fact]
+        public void BuyAFashionPieceForEver()
+        {
+            m_game.Server.Broadcast(new GS2U_FashionList());
+            m_game.Host.Frames(5);
+            JobsE.Menu(m_game, "Closet");
+            List<GameObject> periods = null;
+            Assert.True(m_game.Host.RunUntil(() => (periods = JobsE.Rows(m_game, Right + "TimeLimit/Grid")).Count == 2, 5), JobsE.Errors(m_game));
+            Assert.Equal(2, JobsE.Rows(m_game, Right + "Panel/ItemGrid").Count);
+            JobsE.ClickObject(m_game, periods[0]);
+            Assert.True(m_game.Host.Find(Right + "UnLock").activeSelf, JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Right + "UnLock");
+            Assert.True(m_game.WaitForClientMessage("U2GS_BuyFashion", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_fashionID=101 m_time=0", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_FashionResult { m_fashionID = 101, m_type = 0, m_value = 0 });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Right + "UnLock").activeSelf, 3), JobsE.Errors(m_game));
+        }
+
+        [Fact]
+        public void UpgradeTheWardrobe()
+        {
+            OpenCloset();
+            Assert.Equal("Wardrobe score 0", m_game.Label("ClosetPanel/PanelOffset/AnchorCenter/LevelUp/Label"));
+            JobsE.Click(m_game, "ClosetPanel/PanelOffset/AnchorCenter/LevelUp");
+            Assert.Equal("0 level", m_game.Label("ClosetPanel/PanelOffset/LevelUp/level"));
+            JobsE.Sends(m_game, "U2GS_FashionRoomLevelUp", () => JobsE.Click(m_game, "ClosetPanel/PanelOffset/LevelUp/levelup"));
+            m_game.Server.Broadcast(new GS2U_FashionRoomLevelUp { m_roomLevel = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ClosetPanel/PanelOffset/LevelUp/level") == "1 level", 3), JobsE.Errors(m_game));
+        }
+    }
+}
