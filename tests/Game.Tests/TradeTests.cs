@@ -43,5 +43,22 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TradeBuy", mark), JobsE.Errors(m_game));
             Assert.Contains("m_orderID=72", m_game.ServerLog.Substring(mark));
         }
+    
+        [Fact]
+        public void ViewTheTradeHistory()
+        {
+            JobsE.Menu(m_game, "Bussy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_RequestDealRecord", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/History"));
+            GS2U_DealRecord records = new GS2U_DealRecord();
+            records.m_dealRecord.Add(new DealRecord { m_buyorsell = 1, m_itemID = 10001, m_diamond = 50, m_tax = 0, m_dealTime = GameTime.GetCurServeTime - 60 });
+            records.m_dealRecord.Add(new DealRecord { m_buyorsell = 2, m_itemID = 10002, m_diamond = 30, m_tax = 3, m_dealTime = GameTime.GetCurServeTime });
+            m_game.Server.Broadcast(records);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Type") == "Sold", 3), JobsE.Errors(m_game));
+            Assert.Equal("Sold", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Type"));
+            Assert.True(" [00ff00]30[-]" == m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Money"), JobsE.Errors(m_game));
+            Assert.Equal(" 3", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Revenue"));
+            Assert.Equal("Bought", m_game.Label("BussyPanel/PanelOffset/History/List/Item1/Type"));
+        }
     }
 }
