@@ -164,7 +164,13 @@ namespace PelnoTra
                 {
                     int key; double val;
                     if (ReadPair(item, out key, out val))
-                        SetBaseProp((RolebaseAttribute)key, (int)val);
+                    {
+                        // Times (a VIP card's end, in server seconds) do not fit an int.
+                        if (val >= int.MinValue && val <= int.MaxValue)
+                            SetBaseProp((RolebaseAttribute)key, (int)val);
+                        else
+                            SetBaseProp((RolebaseAttribute)key, (long)val);
+                    }
                 }
             }
         }

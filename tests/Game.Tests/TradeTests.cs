@@ -60,5 +60,43 @@ namespace Game.Tests
             Assert.Equal(" 3", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Revenue"));
             Assert.Equal("Bought", m_game.Label("BussyPanel/PanelOffset/History/List/Item1/Type"));
         }
+    
+        [Fact]
+        public void SellingNeedsTheVipCardThenListsAndWithdraws()
+        {
+            Sync(RolebaseAttribute.PriProp_Vip1, (long)GameTime.GetCurServeTime + 86400);
+            JobsE.Menu(m_game, "Bussy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_QuerySelfTrade", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell"));
+            GS2U_QueryTrade mine = new GS2U_QueryTrade { m_opCode = 1, m_pageNumber = 1 };
+            mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 81, m_itemID = 10001, m_pileCount = 5, m_diamond = 40, m_sellType = 2, m_quality = 1, m_putTime = 10 });
+            mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 82, m_itemID = 10002, m_pileCount = 2, m_diamond = 25, m_sellType = 2, m_quality = 1, m_putTime = 20 });
+            m_game.Server.Broadcast(mine);
+            const string Sell = "BussyPanel/PanelOffset/Sell/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "OnShelf/Clone/Price") == "40", 3), JobsE.Errors(m_game));
+            Assert.Equal("25", m_game.Label(Sell + "OnShelf/Item0/Price"));
+            JobsE.Click(m_game, Sell + "OnShelf/Item0");
+            Assert.Equal("Small Mana Potion", m_game.Label(Sell + "Shelf/Item/Name"));
+            JobsE.Click(m_game, Sell + "Shelf/Reshelf/UnShelf");
+            Assert.True(JobsE.Prompted(m_game, "Take this listing off the market?"), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_DownTrade", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_orderID=82", m_game.ServerLog.Substring(mark));
+            JobsE.CloseAll(m_game);
+            Sync(RolebaseAttribute.PriProp_Vip1, 0);
+            JobsE.Menu(m_game, "Bussy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell");
+            Assert.True(JobsE.Prompted(m_game, "Selling on the market needs the Bronze card."), JobsE.Errors(m_game));
+        }
+
+        private void Sync(RolebaseAttribute prop, long value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            m_game.Host.Frames(5);
+        }
     }
 }
