@@ -127,6 +127,9 @@ namespace Welfare
                 case WelfareType.EveryDay: return UIManager.Instance.OpenScene<NewEveryDayPanel>("UI/Panel/Welfare/NewEveryDayPanel");
                 case WelfareType.OnlineReward: return UIManager.Instance.OpenScene<OnlineRewardPanel>("UI/Panel/Welfare/OnlineRewardPanel");
                 case WelfareType.MobileBind: return UIManager.Instance.OpenScene<MobileBind>("UI/Panel/Welfare/MobileBind");
+                case WelfareType.FoodsGet: return UIManager.Instance.OpenScene<FoodsGetPanel>("UI/Panel/FoodsGetPanel");
+                case WelfareType.GoddessRefindRes: return UIManager.Instance.OpenScene<GoddessRefindRespanel>("UI/Panel/GoddessRefindRespanel");
+                case WelfareType.ResUpdate: return WelfarePanel.Open(WelfareType.ResUpdate);
                 default: return null;
             }
         }
