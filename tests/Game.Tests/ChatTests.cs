@@ -169,6 +169,9 @@ namespace Game.Tests
         [Fact]
         public void ActOnChatLinks()
         {
+            // A player in no guild (the server says so).
+            m_game.Server.Command("GS2U_JoinGuild_Sync m_guildID=0");
+            Assert.True(m_game.Host.RunUntil(() => Guild.GuildManager.Instance.guildID == 0, 5));
             OpenChat();
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=11>,Dragons,42</t>");
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("[Dragons]"), 5), Shown() + m_game.GameErrors);

@@ -53,7 +53,7 @@ namespace Game.Tests
         public void HatchAPetFromFragments()
         {
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9101, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 20002, m_itemUID = 9101, m_number = 50 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10001, m_itemUID = 9102, m_number = 1 });
             m_game.Server.Broadcast(bag);
             m_game.Server.Command("GS2U_DeletePet m_petID=2"); // the fox is not owned yet
@@ -61,6 +61,7 @@ namespace Game.Tests
             JobsD.Click(m_game, Info + "List/0"); // the pet whose fragments are in the bag comes first
             Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
             JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, Info + "Info/BtnBuy"));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9101"); // the fragments are spent
             m_game.Server.Command("GS2U_RawPetResult m_petID=2 m_curRaw=0");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label") == "[33db33]Fire Fox[-] is reborn!", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
