@@ -2,7 +2,8 @@
 // (a GameObject holding Start), runs the player loop, and between frames takes typed commands in
 // place of a screen and a mouse:
 //   screens            print each open screen with its active labels, inputs, toggles and sprites
-//   click PATH         click an object: "PanelType/child/path" inside an open screen, or a scene path
+//   click PATH         click an object: "PanelType/child/path" inside an open screen, or touch a
+//                      scene object by its path from a scene root (select it or walk to it)
 //   type PATH TEXT     type TEXT into the UIInput at PATH (fires its change and submit events)
 //   wait N | wait Ns   run N frames, or N seconds of frames
 //   quit
@@ -125,12 +126,23 @@ namespace LauncherHost
             return GameObject.Find(path);
         }
 
+        /// <summary>Clicks a widget inside an open screen; a scene path is a touch on the world
+        /// (an entity's object selects it, any other object is a point to walk to).</summary>
         public bool Click(string path)
         {
             GameObject go = Find(path);
             if (go == null || !go.activeInHierarchy) return false;
+            if (!InScreen(path) && PelnoTra.PlayerInput.Touch(go)) return true;
             UICamera.Notify(go, "OnClick", null);
             return true;
+        }
+
+        private bool InScreen(string path)
+        {
+            int slash = path.IndexOf('/');
+            string head = slash < 0 ? path : path.Substring(0, slash);
+            foreach (UIScene scene in OpenScreens()) if (scene.GetType().Name == head) return true;
+            return false;
         }
 
         public bool Type(string path, string text)

@@ -59,7 +59,8 @@ namespace HUDSys
         {
             //摄像机要求在切换场景后实时更新
             mUiCamera = UIManager.Instance.camera;
-            mMainCamera = WorldState.activeScene.camera;
+            // A full map load has no scene until its level arrives; the main camera stays the same.
+            mMainCamera = WorldState.activeScene != null ? WorldState.activeScene.camera : Camera.main;
         }
 
         //无角色的头顶单位Object设置初始化位置

@@ -36,7 +36,7 @@ namespace PelnoTra
         {
             if (m_cmd == null) return;
             ActionCmdId id = (ActionCmdId)m_cmd.id;
-            if (id != ActionCmdId.Move && id != ActionCmdId.MoveTo) return;
+            if (id != ActionCmdId.Move && id != ActionCmdId.MoveTo && id != ActionCmdId.MoveNavTo) return;
             using (DataReader r = m_cmd.CreateReader())
             {
                 if (r == null) return;
@@ -67,6 +67,11 @@ namespace PelnoTra
             if (dist <= step || dist < 1e-4f)
             {
                 m_host.RayCastToGroundXOZ(target);
+                // Arrived: the walk command is done and the host stands.
+                ActionCmdInstance walk = m_host.actionCmdController != null ? m_host.actionCmdController.imp.GetCurrent() : null;
+                if (walk != null)
+                    walk.Finish();
+                m_host.fsm.TryTransTo(EntityState.Idle);
             }
             else
             {

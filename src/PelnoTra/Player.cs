@@ -109,12 +109,20 @@ namespace PelnoTra
                 ps.equipDataForEntity.SetFashion(type, fashionId);
         }
 
-        /// <summary>Takes the visible equipment of the init info onto the skin.</summary>
+        /// <summary>Takes the look and visible equipment of the init info onto the skin and loads its parts.</summary>
         protected void SyncVisualEquips(RoleLoader.PlayerInitInfo initInfo)
         {
             if (initInfo == null || initInfo.m_equips == null) return;
+            PlayerSkin ps = skin as PlayerSkin;
+            if (ps != null)
+            {
+                ps.SetBaseInfo((Race)initInfo.m_race, (Sex)initInfo.m_sex, (Career)initInfo.m_career);
+                ps.equipDataForEntity._head = initInfo.m_head;
+            }
             foreach (var kv in initInfo.m_equips)
                 Equip(kv.Key, kv.Value);
+            if (ps != null && ps.available)
+                ps.RefreshAll();
         }
 
         // ------------------------------------------------------------------ pets

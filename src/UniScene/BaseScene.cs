@@ -78,6 +78,7 @@ namespace UniScene
             m_entityRoot = new GameObject("[Entities]").transform;
             m_entityRoot.parent = m_root;
             m_navigator = new Navigator(id, pathSuffix, mapInfoSuffix);
+            LoadSceneObjects(levelName, mapInfoSuffix);
             CollectMapElements();
             m_loaded = true;
             return OnCreate();
@@ -100,6 +101,7 @@ namespace UniScene
             m_mapId = (int)id;
             name = sceneName;
             m_navigator = new Navigator((int)id, pathSuffix, mapInfoSuffix);
+            LoadSceneObjects(levelName ?? sceneName, mapInfoSuffix);
             CollectMapElements();
             return OnReCreate();
         }
@@ -114,9 +116,33 @@ namespace UniScene
             m_blockers.Clear();
             if (m_root != null)
                 UnityEngine.Object.Destroy(m_root.gameObject);
+            if (m_sceneObjects != null)
+                UnityEngine.Object.Destroy(m_sceneObjects.gameObject);
+            m_sceneObjects = null;
             m_root = null;
             m_entityRoot = null;
             m_loaded = false;
+        }
+
+        Transform m_sceneObjects;
+
+        /// <summary>
+        /// Places the map's objects (portals, spawn points, npc and gather stubs) from its map info
+        /// file under Root's [SceneRoot], replacing those of the previous map.
+        /// </summary>
+        protected void LoadSceneObjects(string levelName, string mapInfoSuffix)
+        {
+            Transform sceneRoot = Common.Root.root.Find("[SceneRoot]");
+            if (sceneRoot == null)
+            {
+                sceneRoot = new GameObject("[SceneRoot]").transform;
+                sceneRoot.parent = Common.Root.root;
+            }
+            Transform old = sceneRoot.Find("[SceneObjects]");
+            if (old != null)
+                UnityEngine.Object.DestroyImmediate(old.gameObject);
+            m_sceneObjects = MapElement.MapInfoData.LoadScene(levelName, mapInfoSuffix).transform;
+            m_sceneObjects.parent = sceneRoot;
         }
 
         /// <summary>Finds the map's waypoints and dynamic blockers among the scene's objects.</summary>

@@ -166,8 +166,7 @@ namespace UniScene
             m_code = code;
             m_gameObject = go;
             m_skin = skin;
-            if (scene != null && scene.entityRoot != null)
-                m_gameObject.transform.parent = scene.entityRoot;
+            // The object stays where it is kept between scenes (the local player's root).
             position = BaseScene.GetTerrainPosition(wp.x, wp.y);
             m_props = (this is LocalPlayer && LPersistentData.props != null) ? LPersistentData.props : new RolePropertyComponent(this as Character);
             m_props.owner = this as Character;

@@ -15,8 +15,9 @@ namespace UniScene
         Dash,
         Jump,
         FlyTo,
-        Transfer,
-        Prepare,
+        /// <summary>A portal's flight is the FlyTo state.</summary>
+        Transfer = FlyTo,
+        Prepare = FlyTo + 2,
         UseSkill,
         Spell,
         DirectSkill,

@@ -184,11 +184,39 @@ namespace PelnoTra
         }
     }
 
-    /// <summary>Hooks on the player's ground clicks.</summary>
+    /// <summary>The player's touches on the scene.</summary>
     public static class PlayerInput
     {
-        /// <summary>Asked before the player walks to a clicked point; false keeps the player still.</summary>
+        /// <summary>Asked with the touched screen point before the player walks there; true takes the touch and keeps the player still.</summary>
         public static Func<Vector2, bool> preRoleMoveCall;
+
+        /// <summary>
+        /// A touch on a scene object: an entity's object (npc, gather object, player, monster)
+        /// becomes the clicked object of the player's blackboard, which selects it; any other
+        /// object is a ground point the player walks to. False when there is no local player.
+        /// </summary>
+        public static bool Touch(GameObject go)
+        {
+            Scene scene = WorldState.activeScene;
+            PlayerBT.Blackboard bb = LPersistentData.backboard;
+            if (go == null || scene == null || bb == null || scene.GetLocalPlayer() == null)
+                return false;
+            UniScene.Entity hit = null;
+            scene.entities.ForEach((ulong code, UniScene.Entity e) =>
+            {
+                if (hit == null && e.gameObject != null && go.transform.IsChildOf(e.gameObject.transform))
+                    hit = e;
+            });
+            if (hit != null)
+            {
+                bb.Write_ObjectSelected(hit);
+                return true;
+            }
+            Vector3 screen = scene.camera.WorldToScreenPoint(go.transform.position);
+            if (preRoleMoveCall == null || !preRoleMoveCall(new Vector2(screen.x, screen.y)))
+                bb.Write_MoveTo(go.transform.position);
+            return true;
+        }
     }
 }
 

@@ -490,6 +490,7 @@ namespace UnityEngine
 			Time.Advance(FixedStep);
 
 			CallAll("FixedUpdate", true);
+			Physics.SimulateTriggers();
 			RunCoroutines(Coroutine.WaitKind.Fixed);
 
 			for (int i = 0; i < s_behaviours.Count; i++)

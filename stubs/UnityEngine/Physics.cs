@@ -1,6 +1,8 @@
 // Stand-in for Unity's physics (Unity engine): colliders keep their shape, rigid bodies their
-// settings; there is no physics world, so ray casts hit nothing.
+// settings; there is no physics world, so ray casts hit nothing. Each fixed step a character
+// controller inside a trigger collider sends OnTriggerEnter/Stay/Exit to both objects.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -53,6 +55,8 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
+		internal static readonly List<Collider> s_all = new List<Collider>();
+		public Collider() { s_all.Add(this); }
 		bool m_enabled = true;
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public bool isTrigger { get; set; }
@@ -136,6 +140,40 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		static HashSet<KeyValuePair<Collider, Collider>> s_touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+		static bool Live(Collider c)
+		{
+			return c && c.enabled && !c.gameObject.m_isAsset && c.gameObject.activeInHierarchy;
+		}
+
+		/// <summary>The trigger messages of one fixed step: a character controller whose position is
+		/// inside a trigger collider's bounds touches it.</summary>
+		internal static void SimulateTriggers()
+		{
+			Collider.s_all.RemoveAll(c => !c);
+			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+			foreach (Collider trigger in Collider.s_all)
+			{
+				if (!trigger.isTrigger || !Live(trigger)) continue;
+				foreach (Collider c in Collider.s_all)
+					if (c is CharacterController && Live(c) && c.gameObject != trigger.gameObject && trigger.bounds.Contains(c.transform.position))
+						now.Add(new KeyValuePair<Collider, Collider>(trigger, c));
+			}
+			foreach (KeyValuePair<Collider, Collider> p in now)
+			{
+				string message = s_touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter";
+				if (Live(p.Key) && Live(p.Value)) p.Key.gameObject.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
+				if (Live(p.Key) && Live(p.Value)) p.Value.gameObject.SendMessage(message, p.Key, SendMessageOptions.DontRequireReceiver);
+			}
+			foreach (KeyValuePair<Collider, Collider> p in s_touching)
+			{
+				if (now.Contains(p)) continue;
+				if (p.Key) p.Key.gameObject.SendMessage("OnTriggerExit", p.Value, SendMessageOptions.DontRequireReceiver);
+				if (p.Value) p.Value.gameObject.SendMessage("OnTriggerExit", p.Key, SendMessageOptions.DontRequireReceiver);
+			}
+			s_touching = now;
+		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }

@@ -151,9 +151,9 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || type == typeof(Object))
 			{
 				EngineLoop.s_loadingAsset++;
-				// A blank model: no mesh, but an Animation as every model prefab has, so that the
-				// code that animates it finds its player.
-				try { GameObject go = new GameObject(name); go.AddComponent<Animation>(); return go; }
+				// A blank model: no mesh, but an Animation and a CharacterController as every
+				// character prefab has, so that the code that animates or places it finds them.
+				try { GameObject go = new GameObject(name); go.AddComponent<Animation>(); go.AddComponent<CharacterController>(); return go; }
 				finally { EngineLoop.s_loadingAsset--; }
 			}
 			if (typeof(Texture).IsAssignableFrom(type) && !typeof(RenderTexture).IsAssignableFrom(type))

@@ -132,6 +132,14 @@ namespace UnityEngine
 
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
+		/// <summary>True when this is `parent` or below it.</summary>
+		public bool IsChildOf(Transform parent)
+		{
+			for (Transform p = this; (object)p != null; p = p.m_parent)
+				if ((object)p == (object)parent) return true;
+			return false;
+		}
+
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if ((object)newParent == (object)m_parent) return;

@@ -40,6 +40,24 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), Host.DescribeScreens() + m_game.GameErrors);
         }
 
+        private PelnoTra.LocalPlayer Player { get { return PelnoTra.WorldState.activeScene.GetLocalPlayer(); } }
+
+        /// <summary>The map's objects, as the scene shows them (from assets/MapInfo/map1_MapInfo.xml).</summary>
+        private const string SceneObjects = "[ProgramRoot]/[SceneRoot]/[SceneObjects]/";
+
+        [Fact]
+        public void Job11_WalkThroughAPortal()
+        {
+            int mark = m_game.Mark();
+            Assert.True(Host.Click(SceneObjects + "[TransferTrigger]/Portal_1"), "no portal in the scene");
+            Assert.True(m_game.WaitForClientMessage("U2GS_StopMove", mark), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Telesport", mark), m_game.GameErrors);
+            // The flight lands beyond the arrival point; the server then places the player.
+            Assert.True(Host.RunUntil(() => Player.fsm.GetCurrentState() is PelnoTra.Idle && Player.position2d.x > 60, 10), "the flight did not land");
+            m_game.Server.Broadcast(new Network.Messages.GS2U_TransferNewPos { m_code = Player.code, m_pos = new Network.Messages.TransferPosInfo { m_x = 58, m_y = 59 } });
+            Assert.True(Host.RunUntil(() => Player.position2d == new UnityEngine.Vector2(58, 59), 5), "at " + Player.position2d);
+        }
+
         [Fact]
         public void Job13_Dismount()
         {
