@@ -14,9 +14,6 @@ namespace Game.Tests
         {
             m_game = game;
             m_game.EnterWorld();
-            foreach (UIScene scene in m_game.Host.OpenScreens())
-                if (scene.GetType().Name != "MainPanel") Common.UIManager.Instance.CloseScene(scene);
-            m_game.Host.Frames(3);
         }
 
         private void Click(string path)
@@ -47,6 +44,7 @@ namespace Game.Tests
             Click(Bag + "Sort");
             Assert.True(m_game.WaitForClientMessage("U2GS_SortItem", mark, 5));
             Assert.Contains("U2GS_SortItem m_type=1", m_game.ServerLog.Substring(mark));
+            Click("PlayerInfoPanel/PublicUI/TopLeft/Close");
         }
 
         /// <summary>Job 27: from the chat screen the insert panel opens, and its history page lists the lines sent.</summary>
@@ -78,6 +76,24 @@ namespace Game.Tests
             Assert.Contains("second line|", shown.ToString());
             Click(Insert + "Close");
             ChatPanel.Close();
+        }
+
+        /// <summary>Job 63: the guild notice takes at most 100 characters; at the limit the game's tip shows.</summary>
+        [Fact]
+        public void TheGuildNoticeKeepsToItsLimit()
+        {
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 1, m_guildTitle = 9, m_memberNumber = 2, m_maxMemberNumber = 20 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyGuildPanel"), 5), m_game.GameErrors);
+            Click("MyGuildPanel/Top/LblDesc");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChangeGuildNoticePanel"), 5), m_game.GameErrors);
+            Assert.True(m_game.Host.Type("ChangeGuildNoticePanel/LblDesc", new string('a', 120)));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("The notice is at its length limit."), 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Click("ChangeGuildNoticePanel/BtnOk");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChangeNotice", mark), m_game.GameErrors);
+            Assert.Matches("m_guildNotice=a{100}(?!a)", m_game.ServerLog.Substring(mark));
+            Click("MyGuildPanel/Static/ButtonClose");
         }
     }
 }
