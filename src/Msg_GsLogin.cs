@@ -347,7 +347,8 @@ public class WorldState : GameStateBase
 
     private void LoadExpMapPanel(bool isShow)
     {
-        MainPanel mainPanel = Singleton<SinglePanelMgr>.Instance.mainPanel;
+        // On leaving, the open main screen only: leaving for the login must not open it again.
+        MainPanel mainPanel = isShow ? Singleton<SinglePanelMgr>.Instance.mainPanel : Singleton<SinglePanelMgr>.Instance.TryGetMainPanel();
         if (mainPanel != null && m_scene != null)
         {
             mainPanel.ShowExpMapUI(m_scene.mapId, isShow);

@@ -73,6 +73,12 @@ namespace GameServer
             Server.Log(Name + " <- " + msg.GetType().Name);
         }
 
+        /// <summary>Ends the connection, as a network drop does.</summary>
+        public void Drop()
+        {
+            m_client.Close();
+        }
+
         /// <summary>Calls onMessage for each message until the client closes.</summary>
         public void Run(Action<Connection, BaseMessage> onMessage)
         {
@@ -444,10 +450,19 @@ namespace GameServer
             return sb.ToString();
         }
 
-        /// <summary>A console line: "file PATH" sends each line of a file, anything else is one message.</summary>
+        /// <summary>A console line: "file PATH" sends each line of a file, "drop" ends the game
+        /// connections (a network drop), anything else is one message.</summary>
         public void Command(string line)
         {
             if (string.IsNullOrWhiteSpace(line) || line.TrimStart().StartsWith("#")) return;
+            if (line.Trim() == "drop")
+            {
+                List<Connection> clients;
+                lock (m_gameClients) clients = new List<Connection>(m_gameClients);
+                foreach (Connection c in clients) c.Drop();
+                Log("dropped " + clients.Count + " client(s)");
+                return;
+            }
             if (line.StartsWith("file "))
             {
                 foreach (string l in File.ReadAllLines(line.Substring(5).Trim())) Command(l);

@@ -111,5 +111,30 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("ActivationCodeInputPanel/Close_Button"));
             Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
         }
+        [Fact]
+        public void Job9_ReconnectAfterADropOrGoBackToLogin()
+        {
+            Begin();
+            m_game.Server.Command("drop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
+            Assert.Equal("Reconnect", m_game.Label("ReconnectTipsPanel/Btn2/Label"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn2"));
+            // The saved server is logged in to again and the role enters the world once more.
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestLogin", mark, 20), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelPlayerEnterGame", mark, 20), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && !m_game.IsOpen("ReconnectTipsPanel"), 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+
+            m_game.Server.Command("drop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
+            Assert.Equal("Back to login", m_game.Label("ReconnectTipsPanel/Btn1/Label"));
+            int errors = m_game.GameErrors.Length;
+            Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn1"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20), m_game.Host.DescribeScreens());
+            m_game.Host.Frames(10);
+            Assert.False(m_game.IsOpen("MainPanel"));
+            Assert.DoesNotContain("[Exception]", m_game.GameErrors.Substring(errors));
+            m_game.EnterWorld();
+        }
     }
 }
