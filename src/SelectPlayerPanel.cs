@@ -452,7 +452,7 @@ class SelectPlayerPanel : UIScene
 
         if (index >= 0 && index < m_playerInfoList.Count)
         {
-            Transform role = null;
+            Transform role = m_playerInfoListTrans.GetChild(index);
             
             if (null != role)
                 role.transform.parent.gameObject.SetActive(true);

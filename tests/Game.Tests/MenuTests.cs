@@ -136,5 +136,40 @@ namespace Game.Tests
             Assert.DoesNotContain("[Exception]", m_game.GameErrors.Substring(errors));
             m_game.EnterWorld();
         }
+        /// <summary>From the world back to the role screen, as after a drop: back to login, then in again.</summary>
+        private void BackToRoleScreen()
+        {
+            m_game.Server.Command("drop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn1"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20), m_game.Host.DescribeScreens());
+            m_game.Host.Frames(5);
+            if (!m_game.Host.Find("ServerListPanel/Bottom/Offset/Agree").GetComponent<UIToggle>().value) m_game.Host.Click("ServerListPanel/Bottom/Offset/Agree");
+            Assert.True(m_game.Host.Click("ServerListPanel/Bottom/Offset/EnterGame"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("SelectPlayerPanel/BottomRight/EnterButton") != null, 20), m_game.Host.DescribeScreens());
+        }
+
+        [Fact]
+        public void Job5_RenameARole()
+        {
+            Begin();
+            BackToRoleScreen();
+            UnityEngine.Transform hero = m_game.Host.Find("SelectPlayerPanel/Left/PlayerList").transform.GetChild(0);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/RenameButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReNamePanel"), 5), m_game.Host.DescribeScreens());
+            // No name: the game's own tip, nothing sent.
+            m_game.Host.Type("ReNamePanel/Anchor/Input", "");
+            Assert.True(m_game.Host.Click("ReNamePanel/Anchor/BtnOk"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Enter a name."), 3), m_game.Host.DescribeScreens());
+            m_game.Host.Type("ReNamePanel/Anchor/Input", "Hero2");
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ReNamePanel/Anchor/BtnOk"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChangeName", mark));
+            Assert.Contains("U2GS_ChangeName m_name=Hero2 m_roleID=1000", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_ChangeNameResult m_errorCode=0 m_name=Hero2 m_roleID=1000");
+            Assert.True(m_game.Host.RunUntil(() => hero.Find("Name").GetComponent<UILabel>().text == "Hero2", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy);
+            m_game.EnterWorld();
+        }
     }
 }
