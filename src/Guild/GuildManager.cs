@@ -94,6 +94,9 @@ namespace Guild
                 NetMessageReg.Bind<GS2U_OpenGuildForm>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildList>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_JoinGuild_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildOpResult>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_RequestJoinGuild_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_FastJoin_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Recruit>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_ExchangeAll_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_Exchange_Ack>(OnNetMessage),
@@ -101,6 +104,8 @@ namespace Guild
                 NetMessageReg.Bind<GS2U_GuildLoopTask_MyGet_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildLoopTask_OpenUI_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildLoopTask_History_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_GuildLoopTask_Give_Ack>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_Supplicate_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_SnowmanPlayer_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_FairgroundRide_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildBattleApply>(OnNetMessage));
@@ -463,8 +468,20 @@ namespace Guild
 
         #region server messages
 
+        /// <summary>
+        /// A guild's details: with the guild list open, another guild's details only show at its
+        /// top; the player's own guild form is kept and opens the guild screen (a level raised
+        /// plays the upgrade effect).
+        /// </summary>
         private void OnNetMessage(GS2U_OpenGuildForm msg)
         {
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null)
+            {
+                other.UpdateTopUI(msg);
+                if (msg.m_guildID != guildID) return;
+            }
+            bool levelUp = guildID == msg.m_guildID && guildLevel > 0 && msg.m_guildLevel > guildLevel;
             guildID = msg.m_guildID;
             guildName = msg.m_guildName ?? string.Empty;
             guildLevel = msg.m_guildLevel;
@@ -477,6 +494,10 @@ namespace Guild
             denoter = msg.m_denoter;
             fightForce = msg.m_fightForce;
             selfContribute = msg.m_selfContribute;
+            if (other != null) return;
+            MyGuildPanel panel = MyGuildPanel.Open();
+            panel.UpdateUI();
+            if (levelUp) panel.ShowImproveVfx();
         }
 
         private void OnNetMessage(GS2U_GuildList msg)
@@ -491,6 +512,7 @@ namespace Guild
             {
                 listGuildInfo.AddRange(msg.m_guildList);
             }
+            OtherGuildPanel.Open().UpdateUI();
         }
 
         private void OnNetMessage(GS2U_JoinGuild_Sync msg)
@@ -502,7 +524,34 @@ namespace Guild
                 guildTitle = 9;
                 selfContribute = 0;
                 guildExchangeInfo.Clear();
+                MyGuildPanel.Close();
             }
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null) other.UpdateUI();
+        }
+
+        /// <summary>A guild operation (create, upgrade) went through: the guild form is asked for again.</summary>
+        private void OnNetMessage(GS2U_GuildOpResult msg)
+        {
+            if (guildID == 0) return;
+            CreateGuildPanel create = UIManager.Instance.FindUISceneByType<CreateGuildPanel>(false);
+            if (create != null) UIManager.Instance.CloseScene(create);
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null) UIManager.Instance.CloseScene(other);
+            Networker.Instance.SendMessage(new U2GS_OpenGuildForm());
+        }
+
+        /// <summary>The application went in: its row on the guild list shows it applied.</summary>
+        private void OnNetMessage(GS2U_RequestJoinGuild_Ack msg)
+        {
+            OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
+            if (other != null) other.UpdateGuildList(msg.m_guildID, msg.m_rvGuildID);
+        }
+
+        /// <summary>Quick join answered: once in a guild, its form is asked for as after joining.</summary>
+        private void OnNetMessage(GS2U_Guild_FastJoin_Ack msg)
+        {
+            OnNetMessage(new GS2U_GuildOpResult());
         }
 
         private void OnNetMessage(GS2U_Recruit msg)
@@ -541,16 +590,36 @@ namespace Guild
             }
             info.learnLevel = msg.m_learnLevel;
             info.validLevel = msg.m_validLevel;
+            GuildShopPanel shop = UIManager.Instance.FindUISceneByType<GuildShopPanel>(false);
+            if (shop != null && shop.skillPanel != null) shop.skillPanel.UpdateSkill(msg.m_id, msg.m_validLevel);
         }
 
         private void OnNetMessage(GS2U_Guild_ShopBuy_Ack msg)
         {
             selfContribute = msg.m_contribute;
+            GuildShopPanel shop = UIManager.Instance.FindUISceneByType<GuildShopPanel>(false);
+            if (shop != null) shop.UpdateAfterBuy(msg);
         }
 
         private void OnNetMessage(GS2U_GuildLoopTask_MyGet_Sync msg)
         {
             myLoopTask_Get = msg.m_info;
+            GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
+            if (donate != null) donate.SetMyself();
+        }
+
+        /// <summary>A gift or a wish went through: the wishes are asked for again.</summary>
+        private void OnNetMessage(GS2U_GuildLoopTask_Give_Ack msg)
+        {
+            if (UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false) != null)
+                Networker.Instance.SendMessage(new U2GS_GuildLoopTask_OpenUI_Request());
+        }
+
+        private void OnNetMessage(GS2U_Guild_Supplicate_Ack msg)
+        {
+            GuildWishItemPanel wish = UIManager.Instance.FindUISceneByType<GuildWishItemPanel>(false);
+            if (wish != null) wish.ClosePanel(null);
+            OnNetMessage(new GS2U_GuildLoopTask_Give_Ack());
         }
 
         private void OnNetMessage(GS2U_GuildLoopTask_OpenUI_Ack msg)
@@ -561,6 +630,8 @@ namespace Guild
             {
                 loopTask_GetList.AddRange(msg.m_list);
             }
+            GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
+            if (donate != null) donate.UpdateUI();
         }
 
         private void OnNetMessage(GS2U_GuildLoopTask_History_Ack msg)
@@ -577,6 +648,8 @@ namespace Guild
                     loopTaskGetNameHistory[h.m_history.m_tarRoleID] = h.m_history.m_tarRoleName;
                 }
             }
+            GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
+            if (donate != null) donate.SetRecordPanel();
         }
 
         private void OnNetMessage(GS2U_Guild_SnowmanPlayer_Sync msg)

@@ -26,17 +26,218 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        [Fact]
-        public void Job91_BraveTrialsInit()
+        private static readonly string[] WorldScreens = { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel" };
+
+        /// <summary>Closes what an earlier test left open (or hidden), so the test starts on the main screen.</summary>
+        private void Home()
         {
-            Sends("U2GS_WarriorTrialInit", () => BraveTrialsPanel.Open());
+            foreach (UIScene scene in new List<UIScene>(Common.UIManager.Instance.scenes))
+            {
+                if (scene != null && Array.IndexOf(WorldScreens, scene.GetType().Name) < 0) Common.UIManager.Instance.CloseScene(scene, true);
+            }
+            m_game.Host.Frames(2);
+        }
+
+        private void See(string path, string text)
+        {
+            bool seen = m_game.Host.RunUntil(() => m_game.Label(path) == text, 5);
+            if (!seen) JobsB.Dump(m_game, path);
+            Assert.True(seen, path + " shows \"" + m_game.Label(path) + "\", not \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
+        }
+
+        private void Counts(params int[] typeIdValue)
+        {
+            GS2U_SendPlayerDailyCountList list = new GS2U_SendPlayerDailyCountList();
+            for (int i = 0; i < typeIdValue.Length; i += 3)
+                list.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)typeIdValue[i], m_dailyID = typeIdValue[i + 1], m_dailyValue = typeIdValue[i + 2] });
+            m_game.Server.Broadcast(list);
+            int n = typeIdValue.Length;
+            Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.Instance.GetDailyCounter((Daily.TDailyCounter)typeIdValue[n - 3], typeIdValue[n - 2]) == typeIdValue[n - 1], 5));
+        }
+
+        private void OpenDaily()
+        {
+            Click("MainPanel/TopRight/PlayMethod");
+        }
+
+        private const string DailyList = "NewDailyPanel/PanelOffset/daily/DailyList(Clone)/";
+
+        [Fact]
+        public void Job88_DailyListJoin()
+        {
+            Home();
+            Counts(1, 2003, 1, 0, 2003, 1); // one entry of the exp map used, one bought
+            OpenDaily();
+            string map = Row("Exp Map");
+            See(map + "times/playCount/value", "3/4");
+            Assert.NotNull(Row("Exp Copy"));
+            Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
+            Home();
+        }
+
+        /// <summary>The path of the daily list's row that shows this activity.</summary>
+        private string Row(string name)
+        {
+            string row = null;
+            m_game.Host.RunUntil(() =>
+            {
+                for (int i = 0; i < 20 && row == null; i++)
+                {
+                    if (m_game.Label(DailyList + "dailys/grid/" + i + "/name") == name) row = DailyList + "dailys/grid/" + i + "/";
+                    if (m_game.Label(DailyList + "athletics/grid/" + i + "/name") == name) row = DailyList + "athletics/grid/" + i + "/";
+                }
+                return row != null;
+            }, 5);
+            if (row != null) return row;
+            Assert.Fail("no row " + name + "; screens:\n" + m_game.Host.DescribeScreens() + JobsB.Errors(m_game));
+            return null;
+        }
+
+        private void SetProp(RolebaseAttribute prop, int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
         }
 
         [Fact]
-        public void Job92_FirstKillReward()
+        public void Job89_DailyCopyEnterAndBuy()
         {
-            BraveTrialsPanel.Open();
-            Sends("U2GS_WarriorFirstKillReward_Request", () => Click("BraveTrialsPanel/PanelOffset/Offset/MAPInfoBasePanel/FirstAward/Get"));
+            Home();
+            SetProp(RolebaseAttribute.Gold, 100);
+            OpenDaily();
+            Click(Row("Exp Copy") + "btn");
+            See("DailyEnterPanel/PublicUI/TopLeft/PageName", "Exp Copy");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/Label", "2/2");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount", "2");
+            Click("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? 2 purchases left today.");
+            Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Sends("U2GS_EnterCopyMap", () => Click("DailyEnterPanel/PanelOffset/Bottom1/Single"));
+            Home();
+        }
+
+        [Fact]
+        public void Job90_GuardGoddessEnterAndBuy()
+        {
+            Home();
+            SetProp(RolebaseAttribute.Gold, 100);
+            Counts(1, 2005, 2, 106, 2005, 0); // both entries of the day used, none bought
+            OpenDaily();
+            Click(Row("Guard Goddess") + "btn");
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 0/2");
+            Assert.Contains("\"Normal: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            Assert.Contains("\"Hard: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            See("GuardGoddessPanel/PanelOffset/ButtonOpen/Label", "Buy entries");
+            Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? 2 purchases left today.");
+            Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+            Counts(1, 2005, 1, 106, 2005, 1); // the server counts the entry bought
+            OpenDaily();
+            Click(Row("Guard Goddess") + "btn");
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 2/2");
+            Sends("U2GS_EnterCopyMap", () => Click("GuardGoddessPanel/PanelOffset/ButtonOpen"));
+            Home();
+        }
+
+        private const string Trials = "BraveTrialsPanel/PanelOffset/Offset/";
+
+        /// <summary>Opens the brave trials from the daily list; the server answers the floors.</summary>
+        private void OpenTrials(int cur, int record, int maxReward)
+        {
+            Home();
+            OpenDaily();
+            Sends("U2GS_WarriorTrialInit", () => Click(Row("Brave Trials") + "btn"));
+            m_game.Server.Broadcast(new GS2U_InitWarriorTrialAck { m_cur = cur, m_record = record, m_max = 2, m_maxReward = maxReward, m_curCount = 1, m_coin = 30 });
+        }
+
+        [Fact]
+        public void Job91_BraveTrialsChallenge()
+        {
+            OpenTrials(2, 2, 0);
+            See(Trials + "LeftPanel/Atrribute/List/0/Value", "2/2");
+            See(Trials + "RightPanel/time/value", "02:30");
+            See(Trials + "LeftPanel/BOSSname", "Goblin King (first-kill award)");
+            See(Trials + "LeftPanel/Hint/text0", "Your power is above the recommended power.");
+            Assert.Equal(2, m_game.Host.Find(Trials + "RightPanel/Reward").transform.childCount);
+            Sends("U2GS_BeginWarriorTrial", () => Click(Trials + "RightPanel/Atrribute/btnCheckPoint"));
+            Home();
+        }
+
+        [Fact]
+        public void Job92_BraveTrialsFirstKillAndSweep()
+        {
+            OpenTrials(1, 2, 0);
+            See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 1");
+            Sends("U2GS_WarriorFirstKillReward_Request", () => Click(Trials + "MAPInfoBasePanel/FirstAward/Get"));
+            m_game.Server.Broadcast(new GS2U_WarriorFirstKillReward_Ack { m_isOK = true, m_maxReward = 1 });
+            See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), JobsB.Errors(m_game));
+            m_game.Host.Frames(3);
+            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10001") != null, m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10002") != null, JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Click("ItemShowPanel/Bg");
+            foreach (Goods.ContainerType bag in new[] { Goods.ContainerType.Item_Location_Bag, Goods.ContainerType.Item_Location_Equip_Bag })
+                m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = (int)bag, m_maxNum = 40, m_openNum = 40 }); // room for the sweep's loot
+            Click(Trials + "RightPanel/Atrribute/btnSweepCheckPoint");
+            See("CopyClearPanel/Anchor/Offset/Title/Label", "Mossy Hollow");
+            Sends("U2GS_SweepWarriorTrial", () => Click("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep"));
+            m_game.Server.Broadcast(new GS2U_SweepWarriorTrialSuccess { m_cur = 2, m_record = 2, m_coin = 40 });
+            See(Trials + "RightPanel/time/value", "02:30");
+            Home();
+        }
+
+        /// <summary>Waits for a floating tip (or any screen text) that reads so.</summary>
+        private void Tip(string text)
+        {
+            bool seen = m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("\"" + text + "\""), 5);
+            Assert.True(seen, "no tip \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
+        }
+
+        [Fact]
+        public void Job94_FieldBoss()
+        {
+            Home();
+            GS2U_InitWildBossInfo bosses = new GS2U_InitWildBossInfo();
+            bosses.m_bossInfoList.Add(new WildBossInfo { m_bossID = 3, m_mapID = 2 });
+            bosses.m_bossInfoList.Add(new WildBossInfo { m_bossID = 4, m_mapID = 3 });
+            m_game.Server.Broadcast(bosses);
+            Counts((int)Daily.TDailyCounter.DailyType_WildBossEveryDayMust, 0, 1); // one boss reward taken today
+            OpenDaily();
+            Click(Row("Field Boss") + "btn");
+            const string boss = "WildBossPanel/PanelOffset/";
+            See(boss + "CurBoss/BossName/Label", "Goblin Scout");
+            See(boss + "getAwardCount/Name", "2/3");
+            See(boss + "KillBossCount/Name", "5/5");
+            Assert.Contains("\"Goblin King\"", m_game.Host.DescribeScreens());
+            Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
+            Home();
+        }
+
+        [Fact]
+        public void Job95_DarkLandCampAndRank()
+        {
+            Home();
+            int mark = m_game.Mark();
+            OpenDaily();
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelfDarkness", mark), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_SelfDarkness { m_isNeedSelectCamp = true });
+            m_game.Host.Frames(5);
+            Sends("U2GS_OpenSelectCamp", () => Click(Row("Dark Land") + "btn"));
+            m_game.Server.Command("GS2U_DarknessCamp m_camp=2");
+            GS2U_DarknessRank rank = new GS2U_DarknessRank();
+            rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Ann", m_roleLevel = 30, m_integral = 500, m_mapPos = 2 });
+            rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Hero", m_roleLevel = 1, m_integral = 300, m_mapPos = 0, m_roleID = PelnoTra.LPersistentData.lpRoleId });
+            rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 2, m_roleName = "Bob", m_roleLevel = 20, m_integral = 100, m_mapPos = 1 });
+            m_game.Server.Broadcast(rank);
+            const string list = "DarkLandRankPanel/Anchor/Content/";
+            See(list + "List1/0/Name", "Hero"); // the player's camp shows first
+            See(list + "List1/0/Pos", "Waiting");
+            See(list + "List1/1/Name", "Bob");
+            See(list + "List1/1/Pos", "Layer 1");
+            Home();
         }
 
         [Fact]
@@ -73,32 +274,62 @@ namespace Game.Tests
             Sends("U2GS_MallInfo", () => Common.UIManager.Instance.OpenScene<UseExpPanel>("UI/Panel/UseExpPanel/UseExpPanel", true, true));
         }
 
-        [Fact]
-        public void Job107_KingWorship()
-        {
-            ArenaPanel.Open();
-            Sends("U2GS_RequestKingList", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
-        }
+        private const string Arena = "ArenaPanel/PanelOffset/";
 
-        [Fact]
-        public void Job105_ChallengeOpponent()
+        /// <summary>Opens the arena from the daily list's athletics rows; it asks for the opponents, the server sends two.</summary>
+        private void OpenArena()
         {
-            ArenaPanel.Open();
-            GS2U_LadderTargetList list = new GS2U_LadderTargetList { m_selfInfo = new SelfBattleInfo() };
+            Home();
+            OpenDaily();
+            Sends("U2GS_RequestLadderTargetList", () => Click(Row("Arena") + "btn"));
+            GS2U_LadderTargetList list = new GS2U_LadderTargetList { m_selfInfo = new SelfBattleInfo { m_ranksort = 9, m_cur_ChallengeTimes = 1, m_max_ChallengeTimes = 5 } };
             list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000000, m_name = "Rival", m_ranksort = 3, m_career = 1, m_race = 1, m_sex = 1 });
+            list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000001, m_name = "Champion", m_ranksort = 1, m_career = 1, m_race = 1, m_sex = 1 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button") != null, 5), JobsB.Errors(m_game));
-            Click("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button");
-            Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Arena + "PlayerCardsShow/List/5000001/Button") != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
         }
 
         [Fact]
-        public void Job106_ArenaRefreshAndRecord()
+        public void Job105_ArenaChallenge()
         {
-            // Opening the screen asks for the opponents (once per refresh cool-down).
-            ArenaPanel.Open();
-            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Contains("-> U2GS_RequestLadderTargetList"), 5));
-            Sends("U2GS_RequestRecord", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
+            OpenArena();
+            Assert.Contains("\"Rival\"", m_game.Host.DescribeScreens());
+            Assert.Contains("\"Champion\"", m_game.Host.DescribeScreens());
+            Click(Arena + "PlayerCardsShow/List/5000000/Button");
+            Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+        }
+
+        [Fact]
+        public void Job106_ArenaRecord()
+        {
+            OpenArena();
+            Sends("U2GS_RequestRecord", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
+            GS2U_BattleNotes notes = new GS2U_BattleNotes();
+            notes.m_notes.Add("You beat Rival and rose to rank 3.");
+            notes.m_notes.Add("Champion beat you; your rank stays 9.");
+            m_game.Server.Broadcast(notes);
+            Tip("You beat Rival and rose to rank 3.");
+            Tip("Champion beat you; your rank stays 9.");
+            Home();
+        }
+
+        [Fact]
+        public void Job107_ArenaKingWorship()
+        {
+            OpenArena();
+            Sends("U2GS_RequestKingList", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
+            GS2U_ReturnKingList kings = new GS2U_ReturnKingList { m_worshipCount = 0 }; // none used today
+            kings.m_kingList.Add(new KingRole { m_roleID = 5000001, m_roleName = "Champion", m_ranksort = 1, m_worshipTimes = 12 });
+            kings.m_kingList.Add(new KingRole { m_roleID = 5000002, m_roleName = "Runner", m_ranksort = 2, m_worshipTimes = 4 });
+            m_game.Server.Broadcast(kings);
+            const string card = "ArenaKingWorshipPanel/PanelOffset/Card1/5000001/";
+            See(card + "Name", "Champion");
+            See("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Name", "Runner");
+            Sends("U2GS_WorshipTarget", () => Click(card + "Button"));
+            // one worship a day: the cards grey out
+            Assert.False(m_game.Host.Find("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Button").GetComponent<UnityEngine.BoxCollider>().enabled);
+            Home();
         }
 
         [Fact]
