@@ -96,5 +96,47 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => Rows("ServerFriend").Contains("Far|") && Rows("ServerFriend").Contains("Away|"), 5), Rows("ServerFriend") + m_game.GameErrors);
             NewFriendsPanel.Close();
         }
+
+        /// <summary>The add page: type a name, search; the answer lists two players.</summary>
+        private UnityEngine.Transform Search()
+        {
+            OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
+            Assert.True(m_game.Host.Type(Panel + "addPanel/up/Input", "Oth"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/up/Button"), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_name=Oth", m_game.ServerLog.Substring(mark));
+            GS2U_Friend2Search_Ack found = new GS2U_Friend2Search_Ack();
+            found.m_listInfo.Add(Friend(95, "Other").m_base);
+            found.m_listInfo.Add(Friend(94, "Otho").m_base);
+            m_game.Server.Broadcast(found);
+            UnityEngine.Transform grid = m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform;
+            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 2, 5), m_game.GameErrors);
+            return grid;
+        }
+
+        [Fact]
+        public void SearchForAPlayerByName()
+        {
+            UnityEngine.Transform grid = Search();
+            Assert.Equal("Other", grid.GetChild(0).Find("detail/name").GetComponent<UILabel>().text);
+            Assert.Equal("Otho", grid.GetChild(1).Find("detail/name").GetComponent<UILabel>().text);
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void AddAFriend()
+        {
+            UnityEngine.Transform grid = Search();
+            int mark = m_game.Mark();
+            UICamera.Notify(grid.Find("95/addBtn").gameObject, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=95", m_game.ServerLog.Substring(mark));
+            // Once the player agrees, the server makes them friends: the row leaves the search list.
+            m_game.Server.Command("GS2U_Friend2MakeFormal_Sync m_id=95");
+            Assert.True(m_game.Host.RunUntil(() => grid.Find("95") == null && grid.childCount == 1, 5), m_game.GameErrors);
+            NewFriendsPanel.Close();
+        }
     }
 }
