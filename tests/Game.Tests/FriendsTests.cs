@@ -138,5 +138,28 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => grid.Find("95") == null && grid.childCount == 1, 5), m_game.GameErrors);
             NewFriendsPanel.Close();
         }
+
+        [Fact]
+        public void AnswerFriendRequests()
+        {
+            m_game.EnterWorld();
+            GS2U_Friend2ApplicantReset_Sync applicants = new GS2U_Friend2ApplicantReset_Sync();
+            applicants.m_listInfo.Add(Friend(70, "Asker").m_base);
+            applicants.m_listInfo.Add(Friend(71, "Seeker").m_base);
+            m_game.Server.Broadcast(applicants);
+            // The request bubble on the main screen opens the requests.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/NewApply"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ApplyFriendPanel/List/Grid/71/Name") == "Seeker", 5), m_game.GameErrors);
+            Assert.Equal("Asker", m_game.Label("ApplyFriendPanel/List/Grid/70/Name"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ApplyFriendPanel/List/Grid/70/BtnAgree"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUse_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=70", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ApplyFriendPanel/List/Grid/70") == null, 5));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ApplyFriendPanel/BtnRefuseAll"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUseOneKey_Request", mark), m_game.GameErrors);
+            ApplyFriendPanel.Close();
+        }
     }
 }
