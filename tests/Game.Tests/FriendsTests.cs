@@ -61,6 +61,7 @@ namespace Game.Tests
         public void BrowseTheFriendTempAndBlackLists()
         {
             int mark = OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
             GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
             friends.m_listInfo.Add(Friend(96, "Pal"));
@@ -160,6 +161,90 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("ApplyFriendPanel/BtnRefuseAll"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUseOneKey_Request", mark), m_game.GameErrors);
             ApplyFriendPanel.Close();
+        }
+
+        /// <summary>The friend list with Pal (96) and Buddy (97); returns the row showing the name.</summary>
+        private UnityEngine.Transform FriendRow(string name)
+        {
+            int mark = OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            m_game.Server.Broadcast(friends);
+            Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Pal|Buddy|", 5), Rows("Friend") + m_game.GameErrors);
+            foreach (UILabel l in m_game.Host.Find(Lists + "Friend/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.text == name) return l.transform.parent.parent;
+            return null;
+        }
+
+        /// <summary>A friend's card, from the head of their row.</summary>
+        private void OpenCard(string name)
+        {
+            UnityEngine.Transform row = FriendRow(name);
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(row) + "/headBg"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Info/Name") == name, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        private string Path(UnityEngine.Transform t)
+        {
+            string p = t.name;
+            for (t = t.parent; t != null && t.GetComponent<NewFriendsPanel>() == null && t.parent != null; t = t.parent) p = t.name + "/" + p;
+            return p;
+        }
+
+        [Fact]
+        public void DeleteAFriend()
+        {
+            OpenCard("Pal");
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Del_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=96", m_game.ServerLog.Substring(mark));
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            friends.m_listInfo.Add(Friend(93, "Mate"));
+            m_game.Server.Broadcast(friends);
+            Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Buddy|Mate|", 5), Rows("Friend") + m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void BlacklistAndForgiveAPlayer()
+        {
+            OpenCard("Buddy");
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/8Black"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=97", m_game.ServerLog.Substring(mark));
+            // A friend: the server asks to confirm dropping the friendship.
+            m_game.Server.Command("GS2U_Friend2BanFromFormal_Ask m_id=97 m_name=Buddy");
+            Assert.True(Shows("Buddy is your friend. Blacklisting removes them from your friends. Go on?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2BanWithDel_Reply", mark), m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/BlackList"));
+            GS2U_Friend2BlackReset_Sync black = new GS2U_Friend2BlackReset_Sync { m_count = 2 };
+            black.m_listInfo.Add(Friend(97, "Buddy").m_base);
+            black.m_listInfo.Add(Friend(90, "Troll").m_base);
+            m_game.Server.Broadcast(black);
+            Assert.True(m_game.Host.RunUntil(() => Rows("BlackList") == "Buddy|Troll|", 5), Rows("BlackList") + m_game.GameErrors);
+            UnityEngine.Transform troll = null;
+            foreach (UILabel l in m_game.Host.Find(Lists + "BlackList/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.text == "Troll") troll = l.transform.parent.parent;
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(troll) + "/deleteBtn"));
+            Assert.True(Shows("Take this player off the blacklist. Make them your friend again too?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button2"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Unban_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=90", m_game.ServerLog.Substring(mark));
+            NewFriendsPanel.Close();
         }
     }
 }

@@ -9,9 +9,9 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Friend2BanFromFormal_Ask;
 
-        public int m_id;
+        public ulong m_id;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -28,16 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_id);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_UInt64(writer, m_id);
+            MessageSerializer.Write_String(writer, m_name);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_id = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_id = MessageSerializer.Read_UInt64(reader);
+            m_name = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
