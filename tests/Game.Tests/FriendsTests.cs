@@ -246,5 +246,51 @@ namespace Game.Tests
             Assert.Contains("m_id=90", m_game.ServerLog.Substring(mark));
             NewFriendsPanel.Close();
         }
+
+        [Fact]
+        public void ChatPrivatelyWithAFriend()
+        {
+            // A friend's row opens the chat with them.
+            UnityEngine.Transform row = FriendRow("Pal");
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(row) + "/Background"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Panel + "friendPanel/chat/currentChat/name") == "Pal", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Type(Panel + "friendPanel/chat/Input/Input", "see you"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/chat/Input/Button-Send"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalChat_Request", mark), m_game.GameErrors);
+            Assert.Contains("see you", m_game.ServerLog.Substring(mark));
+            ulong me = PelnoTra.LPersistentData.lpRoleId;
+            m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = me, m_receiverID = 96, m_content = "<t=0>,,see you</t>", m_time = 100 });
+            m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = 96, m_receiverID = me, m_content = "<t=0>,,bye</t>", m_time = 101 });
+            Assert.True(Shows("bye"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("see you"));
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void LikeAFriendAndTakeTheirStamina()
+        {
+            OpenCard("Pal");
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Title/likeBtn"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=96 m_opType=0", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2u_Friend2Like_Ack m_id=96 m_like=5");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Title/likeBtn/bg/Label") == "5", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+
+            // A friend who gave stamina: the row's take button takes it.
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            Friend2InfoFormal giver = Friend(97, "Buddy");
+            giver.m_isBeGiveAP = true;
+            friends.m_listInfo.Add(giver);
+            m_game.Server.Broadcast(friends);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(Lists + "Friend/panel/97/getPowerBtn"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=97 m_opType=", m_game.ServerLog.Substring(mark));
+            NewFriendsPanel.Close();
+        }
     }
 }
