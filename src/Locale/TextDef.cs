@@ -1181,5 +1181,8 @@ namespace Locale
 		wolrd_ChangeLineError = 1172,
 		worldboss_leavemap = 1173,
 		zoo_no_food = 1174,
+		difficult2 = 1175,
+		difficult3 = 1176,
+		difficult4 = 1177,
 	}
 }
