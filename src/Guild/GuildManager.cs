@@ -107,6 +107,7 @@ namespace Guild
                 NetMessageReg.Bind<GS2U_GuildLoopTask_Give_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_Supplicate_Ack>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_SnowmanPlayer_Sync>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_Guild_SnowmanBegin_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_FairgroundRide_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_GuildBattleApply>(OnNetMessage));
         }
@@ -656,6 +657,12 @@ namespace Guild
         {
             guildSnowMaterialProcess = Math.Max(1, (int)msg.m_process);
             guildSnowmanResorceOnPlayer = msg.m_resources == null ? null : msg.m_resources.ToArray();
+        }
+
+        /// <summary>The guild's snowman copy opens: its notice offers to enter.</summary>
+        private void OnNetMessage(GS2U_Guild_SnowmanBegin_Sync msg)
+        {
+            GuildActivityEnterPanel.Open();
         }
 
         private void OnNetMessage(GS2U_Guild_FairgroundRide_Sync msg)

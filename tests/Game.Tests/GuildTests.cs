@@ -269,6 +269,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job72_EnterGuildCopy()
+        {
+            CloseStray();
+            m_game.Server.Broadcast(new GS2U_Guild_SnowmanBegin_Sync());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildActivityEnterPanel>() != null, 5), JobsB.Errors(m_game));
+            // The notice stays snowman_notice (30) seconds.
+            m_game.Host.Seconds(1);
+            Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
+            Assert.Contains("m_copyMapID=2201", m_game.ServerLog);
+            CloseStray();
+        }
+
+        [Fact]
+        public void Job73_LeaveFacility()
+        {
+            InGuild();
+            // The server seats the hero on a facility: the ride screen opens.
+            m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_usedTimes = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() != null, 5), JobsB.Errors(m_game));
+            Sends("U2GS_Guild_FairgroundRideDown_Request", () => Click("GuildFacilitiesPlayPanel/right/leave"));
+            m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_isDown = true });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() == null, 5), JobsB.Errors(m_game));
+            CloseStray();
+        }
+
+        [Fact]
         public void Job74_GiveMemberItems()
         {
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7401, m_itemID = 10001, m_number = 6, m_containerType = 1, m_index = 7 } });
