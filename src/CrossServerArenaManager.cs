@@ -9,7 +9,8 @@ using PelnoTra;
 /// <summary>
 /// Keeps the cross-server arena team the prepare screen shows: its members (leader, ready flags,
 /// force, arena value) and whether the team is matching, from the server's team updates and the
-/// echoed ready, match and leave messages.
+/// echoed ready, match and leave messages; a team update opens the prepare screen, and every
+/// update shows on it.
 /// </summary>
 public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
 {
@@ -155,6 +156,12 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
             }
         }
         isMatch = msg.m_isMatch;
+        ArenaPreparePanel panel = UIManager.Instance.FindUISceneByType<ArenaPreparePanel>(false);
+        if (panel != null)
+        {
+            panel.UpdatePlayerInfo(null, isMatch);
+        }
+        UpdateMainPanelShowInfo();
     }
 
     private void OnNetMessage(ArenaTeamMemberPrepare msg)
@@ -163,12 +170,22 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
         if (data != null)
         {
             data.isPrepare = Convert.ToBoolean(msg.m_isPrepare);
+            ArenaPreparePanel panel = UIManager.Instance.FindUISceneByType<ArenaPreparePanel>(false);
+            if (panel != null)
+            {
+                panel.UpdatePlayerInfo(data, isMatch);
+            }
         }
     }
 
     private void OnNetMessage(CrosArenaMatch msg)
     {
         isMatch = Convert.ToBoolean(msg.m_isMatch);
+        ArenaPreparePanel panel = UIManager.Instance.FindUISceneByType<ArenaPreparePanel>(false);
+        if (panel != null)
+        {
+            panel.UpdateIsMatch(isMatch);
+        }
     }
 
     private void OnNetMessage(DeleteArenaTeamMember msg)

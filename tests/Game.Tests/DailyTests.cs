@@ -332,6 +332,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job108_CrossArenaPrepare()
+        {
+            Home();
+            GS2U_UpdateArenaTeamMember team = new GS2U_UpdateArenaTeamMember();
+            team.m_members.Add(new ArenaTeamMemberInfo { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_name = "Hero", m_level = 1, m_career = 1, m_force = 100, m_arenaVal = 50, m_isLeader = true });
+            team.m_members.Add(new ArenaTeamMemberInfo { m_roleID = 77, m_name = "Ally", m_level = 12, m_career = 2, m_force = 90, m_arenaVal = 250, m_isPrepare = true });
+            m_game.Server.Broadcast(team); // the server's team update opens the prepare screen
+            const string prep = "ArenaPreparePanel/Anchor/TeamPrepare/";
+            See(prep + "StartButton/Name", "Start");
+            Tip("Ally");
+            Tip("Stage 3");
+            Sends("U2GS_StartArena", () => Click(prep + "StartButton"));
+            m_game.Server.Broadcast(new CrosArenaMatch { m_isMatch = true });
+            See(prep + "StartButton/Name", "Cancel");
+            Sends("CrosArenaMatch", () => Click(prep + "StartButton"));
+            Home();
+        }
+
+        [Fact]
         public void Job109_CrossArenaRank()
         {
             Sends("U2GS_RequestCrosArenaRanks", () => ArenaRankPanel.OpenCrossArenaRankPanel());
