@@ -28,7 +28,9 @@ public class PetActivityManager : Singleton<PetActivityManager>
             m_msgReg = new NetMessageReg(new[]
             {
                 NetMessageReg.Bind<GS2U_PVEBattleResult>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_PvpBattleResult>(OnNetMessage),
             });
+            Singleton<PetRoundBattleResultLogic>.Instance.EnterGameCreateMsg();
         }
     }
 
@@ -39,6 +41,7 @@ public class PetActivityManager : Singleton<PetActivityManager>
         {
             m_msgReg.Dispose();
             m_msgReg = null;
+            Singleton<PetRoundBattleResultLogic>.Instance.QuitGameDestoryMsg();
         }
     }
 
@@ -62,8 +65,16 @@ public class PetActivityManager : Singleton<PetActivityManager>
         return true;
     }
 
+    /// <summary>A battle's result: the result screen shows it (PetRoundBattleResultLogic).</summary>
     void OnNetMessage(GS2U_PVEBattleResult msg)
     {
         BattleType = 0;
+        Singleton<PetRoundBattleResultLogic>.Instance.OnRecv_PVEReslut(msg);
+    }
+
+    void OnNetMessage(GS2U_PvpBattleResult msg)
+    {
+        BattleType = 1;
+        Singleton<PetRoundBattleResultLogic>.Instance.OnRecv_PVPResult(msg);
     }
 }

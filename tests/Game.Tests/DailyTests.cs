@@ -352,6 +352,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job110_PetBattleResult()
+        {
+            Home();
+            m_game.Server.Command("GS2U_PvpBattleResult m_res=0 m_exp=120 m_coin=300");
+            const string win = "PetRoundBattleResultPanel/Anchor/Offset/Point/";
+            See(win + "WinPoint/WinTitlePoint/WinTitle", "Victory!");
+            See(win + "WinPoint/WinPrize/ExpPoint/Num", "120");
+            See(win + "BtnPoint/Quit_Button/Describel", "Leave");
+            Click(win + "BtnPoint/Quit_Button");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+        }
+
+        [Fact]
         public void Job109_CrossArenaRank()
         {
             Sends("U2GS_RequestCrosArenaRanks", () => ArenaRankPanel.OpenCrossArenaRankPanel());
