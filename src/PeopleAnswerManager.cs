@@ -10,7 +10,8 @@ using Network.Messages;
 /// downs (GS2U_SendAnswerData), the current question (GS2U_AnswerQuestion), the answers the
 /// players post (GS2U_PlayerAnswer, voice answers kept for replay) and the result of the local
 /// player's own (GS2U_PlayerAnswerResult), the ranking
-/// (GS2U_AnswerRank) and the local player's place (GS2U_MyAnswerRank). The screen registers
+/// (GS2U_AnswerRank) and the local player's place (GS2U_MyAnswerRank). The screen opens when
+/// the activity's state says it waits or runs; it registers
 /// playerAnswerHandle, updateQuestionHandle and updateRankListHandle to redraw.
 /// </summary>
 public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
@@ -115,6 +116,8 @@ public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
         m_waitTimeSecond = msg.m_waitTime;
         m_QuestionOpenSecond = msg.m_questionTime;
         m_roomID = msg.m_roomID;
+        if (m_activeState != AnswerState.Close)
+            AllPeopleAnswerPanel.Open();
     }
 
     void OnNetMessage(GS2U_AnswerQuestion msg)

@@ -241,6 +241,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job98_QuizAnswer()
+        {
+            Home();
+            m_game.Server.Command("GS2U_SendAnswerData m_state=2 m_questionTime=20 m_roomID=0 m_waitTime=0"); // the quiz runs: its screen opens
+            m_game.Server.Command("GS2U_AnswerQuestion m_questionID=1 m_index=1 m_second=20");
+            const string quiz = "AllPeopleAnswerPanel/PanelOffset/";
+            See(quiz + "center/Question", "Which town stands by the river?");
+            See(quiz + "center/Question/QuestionIndex", "Question 1");
+            See(quiz + "center/Award", "2");
+            m_game.Host.Type(quiz + "rightBottom/Input/Input", "Riverside Town");
+            int mark = m_game.Mark();
+            Click(quiz + "rightBottom/Input/ButtonSend");
+            Assert.True(m_game.WaitForClientMessage("U2GS_PlayerAnswer", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_isright=True", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_AnswerQuestion m_questionID=2 m_index=2 m_second=20");
+            See(quiz + "center/Question", "What hides in the Old Forest?");
+            Home();
+        }
+
+        [Fact]
         public void Job99_SquareDanceQuit()
         {
             Sends("U2GS_DanceArea", () => { TSDPanel.Open(new List<uint> { 1 }); Click("TSDPanel/Anchor/QuitBtn"); });
