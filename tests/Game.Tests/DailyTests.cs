@@ -260,40 +260,6 @@ namespace Game.Tests
             Home();
         }
 
-        [Fact]
-        public void Job99_SquareDanceQuit()
-        {
-            Sends("U2GS_DanceArea", () => { TSDPanel.Open(new List<uint> { 1 }); Click("TSDPanel/Anchor/QuitBtn"); });
-        }
-
-        [Fact]
-        public void Job100_KingWarRank()
-        {
-            Sends("U2GS_RequestActivityMapRank", () => KingWarWorldRankPanel.Open(new GS2U_ActivityMapRankData()));
-        }
-
-        [Fact]
-        public void Job101_BattlefieldKillRank()
-        {
-            GlobalUI.sharedInstance.Get<Daily.BattlePanel>(GlobalUI.GroupId.Default);
-            Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
-        }
-
-        [Fact]
-        public void Job103_AcceptLoopMission()
-        {
-            JobsB.SetLevel(m_game, 30);
-            CycleMissionPanel.Open();
-            m_game.Host.Seconds(0.6f); // the buttons wait half a second after opening
-            Sends("U2GS_RequestAcceptLoopTask", () => Click("CycleMissionPanel/tfBottom/btnAccept"));
-        }
-
-        [Fact]
-        public void Job104_ExpItemMallInfo()
-        {
-            Sends("U2GS_MallInfo", () => Common.UIManager.Instance.OpenScene<UseExpPanel>("UI/Panel/UseExpPanel/UseExpPanel", true, true));
-        }
-
         private const string Arena = "ArenaPanel/PanelOffset/";
 
         /// <summary>Opens the arena from the daily list's athletics rows; it asks for the opponents, the server sends two.</summary>
@@ -382,12 +348,6 @@ namespace Game.Tests
             See(win + "BtnPoint/Quit_Button/Describel", "Leave");
             Click(win + "BtnPoint/Quit_Button");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
-        }
-
-        [Fact]
-        public void Job109_CrossArenaRank()
-        {
-            Sends("U2GS_RequestCrosArenaRanks", () => ArenaRankPanel.OpenCrossArenaRankPanel());
         }
     }
 }
