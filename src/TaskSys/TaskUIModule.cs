@@ -127,7 +127,8 @@ namespace TaskSys
 
     /// <summary>
     /// The list of the player's tasks beside the main screen; mRootTP is the list's root (hidden
-    /// in copies). Each task shows its name and what is left to do.
+    /// in copies). Each task is a row (Item) with its name and what is left to do; a click on a
+    /// row goes to the task's target, the TaskBtn opens the task book (TaskManager.OpenTaskPanel).
     /// </summary>
     public class TaskTipsPanel : UIScene
     {
@@ -135,6 +136,7 @@ namespace TaskSys
 
         public Transform mRootTP;
         UIGrid mGrid;
+        GameObject mItem;
         readonly List<Task> mTasks = new List<Task>();
 
         public static TaskTipsPanel Open()
@@ -158,6 +160,9 @@ namespace TaskSys
             if (mRootTP == null)
                 mRootTP = rootTransform;
             mGrid = mRootTP.GetComponentInChildren<UIGrid>();
+            mItem = mRootTP.Find("Item").gameObject;
+            mItem.SetActive(false);
+            UIEventListener.Get(rootTransform.Find("Anchor/TaskBtn").gameObject).onClick = go => TaskManager.Instance.OpenTaskPanel();
             Refresh();
         }
 
@@ -182,22 +187,29 @@ namespace TaskSys
             Refresh();
         }
 
-        /// <summary>One label a task: its name.</summary>
+        /// <summary>A row a task (named by its id): its name and progress.</summary>
         void Refresh()
         {
-            if (mRootTP == null) return;
-            UILabel[] labels = mRootTP.GetComponentsInChildren<UILabel>(true);
-            for (int i = 0; i < labels.Length; ++i)
+            if (mItem == null) return;
+            for (int i = mGrid.transform.childCount - 1; i >= 0; --i)
             {
-                if (i < mTasks.Count)
+                Transform row = mGrid.transform.GetChild(i);
+                if (row != mItem.transform && mTasks.Find(t => t.ID.ToString() == row.name) == null)
+                    Destroy(row.gameObject);
+            }
+            foreach (Task task in mTasks)
+            {
+                Transform row = mGrid.transform.Find(task.ID.ToString());
+                if (row == null)
                 {
-                    labels[i].text = mTasks[i].Name;
-                    labels[i].gameObject.SetActive(true);
+                    row = NGUITools.AddChild(mGrid.gameObject, mItem).transform;
+                    row.name = task.ID.ToString();
+                    Task clicked = task;
+                    UIEventListener.Get(row.gameObject).onClick = go => clicked.Execute();
                 }
-                else
-                {
-                    labels[i].gameObject.SetActive(false);
-                }
+                row.gameObject.SetActive(true);
+                row.Find("Name").GetComponent<UILabel>().text = task.Name;
+                row.Find("Desc").GetComponent<UILabel>().text = task.ProcessInfo;
             }
             if (mGrid != null)
                 mGrid.Reposition();
