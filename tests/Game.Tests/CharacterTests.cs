@@ -14,7 +14,6 @@ namespace Game.Tests
         {
             m_game = game;
             m_game.EnterWorld();
-            JobsD.CloseScreens(game);
         }
 
         /// <summary>The bag button on MainPanel, then the character screen's tab.</summary>

@@ -38,14 +38,6 @@ namespace Game.Tests
             Assert.True(f.Host.Click(path), "no active " + path + "; screens:\n" + f.Host.DescribeScreens() + "errors:\n" + Errors(f));
         }
 
-        /// <summary>Closes the screens a test before may have left open (all but MainPanel).</summary>
-        public static void CloseScreens(GameFixture f)
-        {
-            foreach (UIScene scene in f.Host.OpenScreens())
-                if (scene.GetType().Name != "MainPanel") Common.UIManager.Instance.CloseScene(scene);
-            f.Host.Frames(3);
-        }
-
         /// <summary>Opens a screen and waits until it is shown.</summary>
         public static T Open<T>(GameFixture f, Action open) where T : UIScene
         {

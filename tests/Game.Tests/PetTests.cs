@@ -16,7 +16,6 @@ namespace Game.Tests
         {
             m_game = game;
             m_game.EnterWorld();
-            JobsD.CloseScreens(game);
         }
 
         private void Confirm()
