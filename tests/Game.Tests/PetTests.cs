@@ -85,22 +85,30 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_BuyPower", Confirm);
         }
 
-        /// <summary>The server switches the pet territory on (its function bit).</summary>
+        /// <summary>The server's territory answer that opens the screen (the first territory exploited).</summary>
         private void OpenTerritory()
         {
-            var on = new Network.Messages.Any_UpdateBitVariant();
-            on.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673616, m_bitValue = true });
+            var on = new Any_UpdateBitVariant(); // the server switches the pet territory on
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673616, m_bitValue = true });
             m_game.Server.Broadcast(on);
-            m_game.Host.RunUntil(() => Singleton<GameSettingData>.Instance.TryGetEnumIndexedServerDataFromDict_Bool(1673616), 5);
-            if (m_game.Host.Screen<PetTerritoryPanel>() != null) return;
-            JobsD.Open<PetTerritoryPanel>(m_game, () => m_game.Server.Broadcast(new Network.Messages.GS2U_QueryTerritoryInfo_Ack { m_isOpenPanel = true }));
+            var info = new GS2U_QueryTerritoryInfo_Ack { m_isOpenPanel = true };
+            info.m_listTerritory.Add(new TerritoryInfo { m_territoryID = 1, m_rewardCount1 = 7, m_rewardCount2 = 2, m_timeEnd = (uint)GameTime.GetCurTime + 600 });
+            info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 1, m_petForce = 100 });
+            info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 2, m_petForce = 80 });
+            m_game.Server.Broadcast(info);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryPanel"), 5), JobsD.Errors(m_game));
+            m_game.Host.Frames(5);
         }
 
         [Fact]
         public void OpenThePetTerritory()
         {
             OpenTerritory();
-            Assert.NotNull(Singleton<MAndPManager>.Instance.territoryDataList);
+            const string Cards = Territory + "main/territoryPanel/";
+            Assert.Equal("Territory 1", m_game.Label(Cards + "0/txt"));
+            Assert.Equal("7", m_game.Label(Cards + "0/items/grid/0/Num"));
+            Assert.Equal("2", m_game.Label(Cards + "0/items/grid/1/Num"));
+            Assert.Equal("Territory 2", m_game.Label(Cards + "1/txt"));
         }
 
         [Fact]
@@ -108,6 +116,8 @@ namespace Game.Tests
         {
             OpenTerritory();
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
+            m_game.Server.Command("GS2U_QueryTerritoryHistory_Ack");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryRecordPanel"), 5), JobsD.Errors(m_game));
         }
 
         [Fact]
