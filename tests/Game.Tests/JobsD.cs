@@ -38,6 +38,19 @@ namespace Game.Tests
             Assert.True(f.Host.Click(path), "no active " + path + "; screens:\n" + f.Host.DescribeScreens() + "errors:\n" + Errors(f));
         }
 
+        /// <summary>System on MainPanel, then a function of the menu; waits until the screen T is shown.</summary>
+        public static void Menu<T>(GameFixture f, string function) where T : UIScene
+        {
+            for (int i = 0; i < 3 && !f.IsOpen("MainMenuPanel"); i++)
+            {
+                f.Host.Click("MainPanel/BottomLeft/System");
+                f.Host.RunUntil(() => f.IsOpen("MainMenuPanel"), 2);
+            }
+            Click(f, "MainMenuPanel/Anchor/Grid/" + function);
+            Assert.True(f.Host.RunUntil(() => f.Host.Screen<T>() != null, 5), typeof(T).Name + " not shown; errors:\n" + Errors(f));
+            f.Host.Frames(3);
+        }
+
         /// <summary>Opens a screen and waits until it is shown.</summary>
         public static T Open<T>(GameFixture f, Action open) where T : UIScene
         {

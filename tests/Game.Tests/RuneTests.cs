@@ -15,18 +15,15 @@ namespace Game.Tests
         public RuneTests(GameFixture game)
         {
             m_game = game;
-            JobsD.EnterWorld(game);
+            m_game.EnterWorld();
         }
 
-        /// <summary>The rune screen opened afresh, with a bag of eight cells.</summary>
+        /// <summary>The rune screen from the System menu, with a bag of eight cells.</summary>
         private void OpenPanel()
         {
             m_game.Server.Broadcast(new GS2U_RuneGrid { m_playerGridCurr = 8, m_playerGridMax = 8, m_petGridCurr = 8, m_petGridMax = 8 });
-            m_game.Host.RunUntil(() => RuneManager.Instance.playerGridMax == 8, 5);
-            RunePanel old = m_game.Host.Screen<RunePanel>();
-            if (old != null) Common.UIManager.Instance.CloseScene(old);
-            m_game.Host.Frames(3);
-            JobsD.Open<RunePanel>(m_game, () => RunePanel.Open());
+            m_game.Host.Seconds(0.5f);
+            JobsD.Menu<RunePanel>(m_game, "Rune");
             m_game.Host.Frames(5);
         }
 
@@ -44,7 +41,11 @@ namespace Game.Tests
         {
             var list = new GS2U_RuneInfoList();
             var first = new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 };
-            if (tab == "Cast") first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo() });
+            if (tab == "Cast")
+            {
+                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 1, m_value = 120 } });
+                first.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 2, m_value = 30 } });
+            }
             list.m_runeList.Add(first);
             list.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 });
             m_game.Server.Broadcast(list);
@@ -70,6 +71,16 @@ namespace Game.Tests
             JobsD.Click(m_game, "RunePanel/Pages/Cast/LeftRuneItem2");
             ClickBagRune(1);
             JobsD.Sends(m_game, "U2GS_RuneCast", () => JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo"));
+            var ack = new GS2U_RuneCastAck();
+            var cast = new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 };
+            cast.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 6, m_value = 55, m_calcType = 1 } });
+            cast.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 2, m_value = 30, m_calcType = 1 } });
+            ack.m_runeList.Add(cast);
+            ack.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 });
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") == "Hit\nPhysical attack\n", 5),
+                m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") + JobsD.Errors(m_game));
+            Assert.Equal("55\n30\n", m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl3"));
         }
 
         [Fact]
@@ -79,6 +90,14 @@ namespace Game.Tests
             ClickBagRune(0);
             ClickBagRune(1);
             JobsD.Sends(m_game, "U2GS_RuneMelt", () => JobsD.Click(m_game, "RunePanel/Pages/Melt/BtnDo"));
+            var ack = new GS2U_RuneMeltAck(); // the second rune is eaten, the first grows
+            ack.m_deleteUIDs.Add(7002);
+            ack.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 2 });
+            int errors = m_game.GameErrors.Length;
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7002) == null, 5));
+            m_game.Host.Frames(5);
+            Assert.Equal("", m_game.GameErrors.Substring(errors));
         }
 
         [Fact]
@@ -88,8 +107,9 @@ namespace Game.Tests
             JobsD.Sends(m_game, "RuneEmbedOn", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnTJXQ"));
             var on = new GS2U_RuneEmbedOnAck();
             on.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = 1, m_level = 1 });
+            on.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = 1, m_level = 1 });
             m_game.Server.Broadcast(on);
-            Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneUIDs(1).Count == 1, 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneUIDs(1).Count == 2, 5), JobsD.Errors(m_game));
         }
 
         [Fact]
@@ -99,6 +119,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_RuneEmbedOff", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnQBXX"));
             var off = new GS2U_RuneEmbedOffAck();
             off.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = 0, m_level = 1 });
+            off.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = 0, m_level = 1 });
             m_game.Server.Broadcast(off);
             Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneUIDs(1).Count == 0, 5), JobsD.Errors(m_game));
         }
