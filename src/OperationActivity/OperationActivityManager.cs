@@ -673,6 +673,8 @@ namespace OperationActivity
                     m_businessDic.Add((OperationActivityType)lists[i].m_activityType, new List<OperationActivityInfo>());
                     m_businessDic[(OperationActivityType)lists[i].m_activityType].Add(new OperationActivityInfo(lists[i], FormatItemList(lists[i])));
                 }
+                // An activity the server lists is open; the hub makes its tab from this list.
+                AddOpenActivity((OperationActivityType)lists[i].m_activityType, true);
                 // The daily gift badge depends on business data, so it is recomputed whenever a
                 // DailyGift entry arrives, not only on player info.
                 if (lists[i].m_activityType == (byte)OperationActivityType.DailyGift)

@@ -1,27 +1,61 @@
+using System.Collections.Generic;
+using Network.Messages;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Operation activity jobs (JOBS.md 182-188).</summary>
+    /// <summary>Operation activity jobs (JOBS.md 182-188), from the main screen's top-right menu.</summary>
     [Collection("game")]
     public class ActivityTests
     {
+        private const string Menu = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuOne/";
         private readonly GameFixture m_game;
-        public ActivityTests(GameFixture game) { m_game = game; JobsF.EnterWorld(game); }
 
-        [Fact]
-        public void ActivityHubOpensOnItsFirstTab()
+        public ActivityTests(GameFixture game)
         {
-            int errors = m_game.GameErrors.Length;
-            JobsF.Open<OperationActivity.OperationActivityPanel>(m_game, () => OperationActivity.OperationActivityPanel.Open());
-            Assert.True(m_game.GameErrors.Length == errors, m_game.GameErrors.Substring(errors));
+            m_game = game;
+            m_game.EnterWorld();
+            JobsE.CloseAll(game);
+        }
+
+        /// <summary>An activity entry as the server lists it, running from now for a day.</summary>
+        private static Business Entry(OperationActivity.OperationActivityType type, byte id, string des)
+        {
+            return new Business { m_activityType = (byte)type, m_id = id, m_des = des, m_name = des, m_claimNum = 1, m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400, m_item1 = 10001, m_num1 = 2, m_pic = "Title_1|Title_0" };
         }
 
         [Fact]
-        public void FirstRechargeAsksTheBusinessInfo()
+        public void ClaimARechargeRebateFromTheHub()
         {
-            JobsF.Sends(m_game, "U2GS_RequestBusinessInfo", () => OperationActivity.FristRechargePanel.Open());
-            Assert.NotNull(m_game.Host.Screen<OperationActivity.FristRechargePanel>());
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            Business small = Entry(OperationActivity.OperationActivityType.RechargeRebate, 1, "Spend {0} diamonds {1}");
+            small.m_claimConsume = 100; small.m_claimConsumeType = 2;
+            Business big = Entry(OperationActivity.OperationActivityType.RechargeRebate, 2, "Spend {0} diamonds {1}");
+            big.m_claimConsume = 500; big.m_claimConsumeType = 2;
+            info.m_lists.Add(small);
+            info.m_lists.Add(big);
+            m_game.Server.Broadcast(info);
+            m_game.Host.Frames(5);
+            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, Menu + "9"));
+            Assert.Equal("Recharge rebate", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Name"));
+            GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeRebate };
+            mine.m_claimConsume.Add(new CoinConsume { m_coinType = 2, m_value = 150 });
+            mine.m_claimConsume.Add(new CoinConsume { m_coinType = 3, m_value = 0 });
+            mine.m_claimNum.Add(new ActivityNum { m_id = 1, m_claimNum = 0 });
+            mine.m_claimNum.Add(new ActivityNum { m_id = 2, m_claimNum = 0 });
+            m_game.Server.Broadcast(mine);
+            const string List = "OperationActivityPanel/PanelOffset/Content/RechargeRebate/Rewards/List";
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, List)).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Spend 100 diamonds (150/100)", rows[0].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
+            Assert.Equal("Spend 500 diamonds (150/500)", rows[1].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
+            Assert.False(rows[1].transform.Find("LeftInfo/NotGet").gameObject.activeSelf);
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
         }
     }
 }

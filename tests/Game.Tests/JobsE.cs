@@ -16,7 +16,7 @@ namespace Game.Tests
             string[] lines = f.GameErrors.Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
-                if (!lines[i].StartsWith("[Exception]")) continue;
+                if (!lines[i].StartsWith("[Exception]") && !lines[i].StartsWith("[Error] Networker")) continue;
                 for (int j = i; j < Math.Min(i + 4, lines.Length); j++) sb.AppendLine(lines[j]);
             }
             string s = sb.ToString();
