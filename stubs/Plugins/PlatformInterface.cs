@@ -4,7 +4,7 @@
 // - The server list (GetServerList) is fetched over HTTP from the setting `serverListUrl`; the
 //   text goes to callback_onGetServerListSuccess, a failure gives callback_onGetServerListFail "".
 // - Billing always answers unpaid: Pay answers through callback_onFail with no bill; the pay
-//   list is empty.
+//   list holds the offers of the file that the setting `payList` names (default paylist.json).
 // - Permissions are granted (as on a desktop); analytics, talk rooms and the rest only log.
 // Callbacks run on the main thread, from the player loop, as the SDK's messages do in Unity.
 using System;
@@ -174,11 +174,23 @@ public static class PlatformInterface
 
 	// ---- billing (always unpaid) ---------------------------------------------------------------
 
-	/// <summary>Asks for the offers of a category: there are none.</summary>
+	/// <summary>
+	/// Asks for the offers of a category ("" for all): those of the JSON file that the setting
+	/// `payList` names (under the assets folder, default paylist.json), none without the file.
+	/// </summary>
 	public static void GetPayList(bool refresh, string category)
 	{
 		Log("GetPayList " + category);
-		Post(() => Call(callback_onGetPayListSuccess ?? callback_GetPayList, "[]"));
+		string file = System.IO.Path.Combine(EngineLoop.AssetsRoot, EngineLoop.Setting("payList", "paylist.json"));
+		SimpleJSON.JSONArray offers = new SimpleJSON.JSONArray();
+		SimpleJSON.JSONNode all = System.IO.File.Exists(file) ? SimpleJSON.JSONNode.Parse(System.IO.File.ReadAllText(file)) : null;
+		for (int i = 0; all != null && i < all.Count; i++)
+		{
+			if (category.Length == 0 || string.Equals(all[i]["category"].Value, category, StringComparison.OrdinalIgnoreCase))
+				offers.Add(all[i]);
+		}
+		string json = offers.ToString();
+		Post(() => Call(callback_onGetPayListSuccess ?? callback_GetPayList, json));
 	}
 
 	/// <summary>Starts a payment: it always fails (no bill), through callback_onFail.</summary>
