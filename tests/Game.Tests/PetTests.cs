@@ -1,4 +1,5 @@
 using MountAndPet;
+using Network.Messages;
 using Xunit;
 
 namespace Game.Tests
@@ -8,18 +9,73 @@ namespace Game.Tests
     public class PetTests
     {
         private const string Territory = "PetTerritoryPanel/PanelOffset/PetTerritoryPanel/Anchor/Offset/";
+        private const string Info = "RidePetPanel/PanelOffset/RidePetPanel/Pages/RidePet/InfoPanel/";
         private readonly GameFixture m_game;
 
         public PetTests(GameFixture game)
         {
             m_game = game;
-            JobsD.EnterWorld(game);
+            m_game.EnterWorld();
+            JobsD.CloseScreens(game);
         }
 
         private void Confirm()
         {
             m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5);
             JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+        }
+
+        /// <summary>The server's pet list (two pets, the first out to battle), then the pet head on MainPanel.</summary>
+        private void OpenPets(bool both = true)
+        {
+            var pets = new GS2U_PetInfoList();
+            pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn });
+            if (both) pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 2, m_petName = "Blaze", m_petLevel = 5 });
+            m_game.Server.Broadcast(pets);
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, "MainPanel/TopLeft/PetHeadOffset/Head");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RidePetPanel"), 5), JobsD.Errors(m_game));
+            m_game.Host.Frames(5);
+        }
+
+        [Fact]
+        public void SummonAndRestAPet()
+        {
+            OpenPets();
+            Assert.Equal("Snowy", m_game.Label(Info + "Info/PetName"));
+            JobsD.Sends(m_game, "U2GS_HideMountPet", () => JobsD.Click(m_game, Info + "Info/BtnRest"));
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleOut);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Sends(m_game, "U2GS_ShowMountPet", () => JobsD.Click(m_game, Info + "Info/BtnFight"));
+        }
+
+        [Fact]
+        public void HatchAPetFromFragments()
+        {
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9101, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10001, m_itemUID = 9102, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            m_game.Server.Command("GS2U_DeletePet m_petID=2"); // the fox is not owned yet
+            OpenPets(false);
+            JobsD.Click(m_game, Info + "List/0"); // the pet whose fragments are in the bag comes first
+            Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
+            JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, Info + "Info/BtnBuy"));
+            m_game.Server.Command("GS2U_RawPetResult m_petID=2 m_curRaw=0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label") == "[33db33]Fire Fox[-] is reborn!", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+        }
+
+        [Fact]
+        public void SetAssistPets()
+        {
+            OpenPets();
+            JobsD.Click(m_game, "RidePetPanel/PublicUI/TogglesOffset/Toggles/Assist");
+            const string Slots = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Assist/RidePetAssistPanel(Clone)/Offset/Assist/AssistPetList/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Slots + "OneKeyButton") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True("3" == m_game.Label(Slots + "AssistPet/Assist_0/lv"), m_game.Host.DescribeScreens() + JobsD.Errors(m_game)); // the battle pet
+            JobsD.Sends(m_game, "U2GS_PetAssistBattle", () => JobsD.Click(m_game, Slots + "OneKeyButton"));
+            m_game.Server.Command("GS2U_PetAssistUpdateSlot m_slot=1 m_petID=2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]
