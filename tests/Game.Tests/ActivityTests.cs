@@ -57,5 +57,39 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
         }
+    
+        [Fact]
+        public void GrowthFundShowsItsTiersAndBuyingIsRefused()
+        {
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            Business fund = Entry(OperationActivity.OperationActivityType.GrowthFundActive, 1, "Growth fund");
+            fund.m_claimMoney = 98; fund.m_platformItemID = "pay/fund98";
+            info.m_lists.Add(fund);
+            Business tier1 = Entry(OperationActivity.OperationActivityType.GrowthFundGet, 1, "Reach level 1");
+            tier1.m_claimLevel = 1; tier1.m_rewardCoinType = (int)WealthType.BindDiamond; tier1.m_rewardCoinNum = 100;
+            Business tier2 = Entry(OperationActivity.OperationActivityType.GrowthFundGet, 2, "Reach level 20");
+            tier2.m_claimLevel = 20; tier2.m_rewardCoinType = (int)WealthType.BindDiamond; tier2.m_rewardCoinNum = 300;
+            info.m_lists.Add(tier1);
+            info.m_lists.Add(tier2);
+            m_game.Server.Broadcast(info);
+            m_game.Host.Frames(5);
+            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
+            JobsE.Click(m_game, Menu + "9");
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/GrowthFundActive"));
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GrowthFundActive });
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GrowthFundGet });
+            const string Page = "OperationActivityPanel/PanelOffset/Content/GrowMoney(Clone)/";
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Page + "panel/grid")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Reach level 1", rows[0].transform.Find("des").GetComponent<UILabel>().text);
+            Assert.Equal("Reach level 20", rows[1].transform.Find("des").GetComponent<UILabel>().text);
+            Assert.Equal("Buy for 98", m_game.Label(Page + "buybtn/money"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Page + "buybtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
+            Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
+        }
     }
 }
