@@ -45,5 +45,10 @@ public class CharacterAttributePLogic : Singleton<CharacterAttributePLogic>
     private void OnNetMessage(GS2U_ResponseChangePKMode msg)
     {
         pkMode = msg.m_mode;
+        // The main screen's mode button shows the mode the server granted the local player.
+        LocalPlayer player = GameUtil.GetLocalPlayer();
+        MainPanel mainPanel = UIManager.Instance.FindUISceneByType<MainPanel>(false);
+        if (player != null && player.code == msg.m_code && msg.m_pkMode != (int)TPkMode.Failed && mainPanel != null && mainPanel.m_roleAttribute != null)
+            mainPanel.m_roleAttribute.AdjustPKModeUIByFlag((PKFlag)msg.m_pkMode);
     }
 }

@@ -11,6 +11,7 @@ namespace PelnoTra
 {
     public enum TPkMode
     {
-            Failed,
+            /// <summary>The answer to a refused change (apart from every PKFlag mode).</summary>
+            Failed = -1,
     }
 }

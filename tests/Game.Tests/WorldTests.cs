@@ -73,11 +73,16 @@ namespace Game.Tests
         [Fact]
         public void Job14_ReviveAfterDeath()
         {
-            Assert.NotNull(RevivalPanel.Open(false));
-            Host.Frames(3);
+            m_game.Server.Command("GS2U_PlayerDead m_code=" + Player.code + " m_revivaType=1 m_normalReviveCDTime=5");
+            m_game.Server.Command("GS2U_Dead m_deadActorCode=" + Player.code + " m_killerCode=77 m_killerName=Wolf");
+            Assert.True(Host.RunUntil(() => m_game.IsOpen("RevivalPanel"), 8), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Player.IsDead());
             int mark = m_game.Mark();
             Assert.True(Host.Click("RevivalPanel/Anchor/BtnRevive"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRevive", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_PlayerRevive m_curHp=100 m_maxHp=100 m_x=20 m_y=20");
+            Assert.True(Host.RunUntil(() => !Player.IsDead(), 5), m_game.GameErrors);
+            Assert.False(m_game.IsOpen("RevivalPanel"));
         }
 
         [Fact]
@@ -88,8 +93,16 @@ namespace Game.Tests
             Host.Frames(3);
             Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/ModeChange/mode_button_2"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_ChangePKMode_Request", mark), m_game.GameErrors);
-            m_game.Server.Command("GS2U_ResponseChangePKMode m_code=1000 m_mode=" + (int)PKFlag.TeamMode + " m_pkMode=" + (int)PKFlag.TeamMode);
-            Assert.True(Host.RunUntil(() => Singleton<CharacterAttributePLogic>.Instance.pkMode == (int)PKFlag.TeamMode, 5), m_game.GameErrors);
+            Assert.Contains("m_mode=" + (int)PKFlag.TeamMode, m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_ResponseChangePKMode m_code=" + Player.code + " m_mode=" + (int)PKFlag.TeamMode + " m_pkMode=" + (int)PKFlag.TeamMode);
+            string label = "MainPanel/TopLeft/MyHeadOffset/SwitchNode/playermode_button/mode_label";
+            Assert.True(Host.RunUntil(() => m_game.Label(label) == "Slaughter mode", 5), m_game.Label(label) + m_game.GameErrors);
+            // Back to peace, as the player started.
+            Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/playermode_button");
+            Host.Frames(3);
+            Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/ModeChange/mode_button_1");
+            m_game.Server.Command("GS2U_ResponseChangePKMode m_code=" + Player.code + " m_mode=0 m_pkMode=0");
+            Assert.True(Host.RunUntil(() => m_game.Label(label) == "Peace mode", 5), m_game.Label(label));
         }
 
         [Fact]
@@ -104,7 +117,8 @@ namespace Game.Tests
         public void Job17_AcceptADuel()
         {
             int mark = m_game.Mark();
-            m_game.Server.Command("GS2U_BattleLearnRequest m_code=77 m_name=1");
+            m_game.Server.Command("GS2U_BattleLearnRequest m_code=77 m_name=Rival");
+            Assert.True(Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Rival"), 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_BattleLearnAck", mark), m_game.GameErrors);
             Assert.Contains("m_code=77", m_game.ServerLog.Substring(mark));
@@ -114,7 +128,8 @@ namespace Game.Tests
         public void Job18_AcceptADoubleMount()
         {
             int mark = m_game.Mark();
-            m_game.Server.Command("GS2U_DoublePetMountInvite m_srcRoleID=1001 m_srcName=1 m_petID=" + FirstPetId());
+            m_game.Server.Command("GS2U_DoublePetMountInvite m_srcRoleID=1001 m_srcName=Rival m_petID=" + FirstPetId());
+            Assert.True(Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Rival"), 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInviteAck", mark), m_game.GameErrors);
         }

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_code;
 
-        public int m_name;
+        public string m_name = string.Empty;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_code = MessageSerializer.Read_Int32(reader);
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

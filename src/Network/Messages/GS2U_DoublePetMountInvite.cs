@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_petID;
 
-        public int m_srcName;
+        public string m_srcName = string.Empty;
 
         public ulong m_srcRoleID;
 
@@ -31,7 +31,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_petID);
-            MessageSerializer.Write_Int32(writer, m_srcName);
+            MessageSerializer.Write_String(writer, m_srcName);
             MessageSerializer.Write_UInt64(writer, m_srcRoleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -40,7 +40,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_petID = MessageSerializer.Read_Int32(reader);
-            m_srcName = MessageSerializer.Read_Int32(reader);
+            m_srcName = MessageSerializer.Read_String(reader);
             m_srcRoleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
