@@ -60,7 +60,9 @@ public class CheckOtherPanel : UIScene
         SysPanelUtil.Close<CheckOtherFashionPanel>();
         if (type == PanelType.RoleAttribute)
         {
-            SysPanelUtil.Open<CheckOtherAttributePanel>("UI/Panel/CheckOtherAttributePanel");
+            CheckOtherAttributePanel page = SysPanelUtil.Open<CheckOtherAttributePanel>("UI/Panel/CheckOtherAttributePanel");
+            if (page != null)
+                page.ComponentStart();
         }
         else if (type == PanelType.Fashion)
         {

@@ -302,6 +302,12 @@ namespace PelnoTra
                 target.Select();
                 OnSelectTarget(target);
             }
+            // The local player's target shows in the main screen's target head and the HUD.
+            if (IsLocalPlayer())
+            {
+                MainPanel.SetTargetHead(target as Character);
+                Game.Sig.player.emit_PlayerTargetChanged(target != null ? target.code : 0);
+            }
         }
 
         /// <summary>Direction (x, 0, z) to the selected target, or the facing direction without one.</summary>

@@ -337,6 +337,7 @@ namespace PelnoTra
                 props.SetBaseProp(RolebaseAttribute.Level, info.m_level);
                 props.SetBaseProp(RolebaseAttribute.Race, info.m_race);
                 props.SetBaseProp(RolebaseAttribute.Sex, info.m_sex);
+                props.SetBaseProp(RolebaseAttribute.MyServerName, info.m_servername);
                 SyncVisualEquips(info);
             }
             return true;

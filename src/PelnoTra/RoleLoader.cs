@@ -81,6 +81,8 @@ namespace PelnoTra
             public int m_sex;
             public int m_level;
             public int m_head;
+            /// <summary>The name of the player's own server.</summary>
+            public string m_servername = string.Empty;
             /// <summary>Visible equipment: slot and equipment id.</summary>
             public Dictionary<EquipmentDefine.EquipmentType, int> m_equips = new Dictionary<EquipmentDefine.EquipmentType, int>();
             public PlayerInitInfo() { }

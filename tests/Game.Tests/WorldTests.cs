@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Common;
 using PelnoTra;
 using LauncherHost;
@@ -105,12 +106,59 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => m_game.Label(label) == "Peace mode", 5), m_game.Label(label));
         }
 
+        /// <summary>
+        /// Another player, Rival (code 2001, level 30, same server), stands beside the player; the
+        /// player touches Rival in the world and then Rival's head on the main screen, which opens
+        /// the player menu (RoleLookInfo).
+        /// </summary>
+        private void OpenRivalMenu()
+        {
+            m_game.Server.Broadcast(new Network.Messages.Any_UpdateBitVariant { m_updateVariantList = new List<Network.Messages.BitVariantInfo> { new Network.Messages.BitVariantInfo { m_bitIndex = (uint)GameSettingTagEnum.OpenInfo, m_bitValue = true } } });
+            UnityEngine.Vector2 at = Player.position2d + new UnityEngine.Vector2(1, 0);
+            m_game.Server.Command("GS2U_LookInfoPlayer m_code=2001 m_roleID=2001 m_name=Rival m_career=101 m_race=1 m_sex=1 m_level=30 m_servername=Local m_x=" + at.x + " m_y=" + at.y);
+            string rival = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/RemotePlayer_2001";
+            Assert.True(Host.RunUntil(() => Host.Find(rival) != null, 5), m_game.GameErrors);
+            Assert.True(Host.Click(rival));
+            Assert.True(Host.RunUntil(() => m_game.Label("MainPanel/TopLeft/OtherHeadOffset/Name") == "Rival", 5), m_game.GameErrors);
+            Assert.True(Host.Click("MainPanel/TopLeft/OtherHeadOffset/Head"));
+            Assert.True(Host.RunUntil(() => m_game.Label("RoleLookInfo/Offset/lab") == "Rival", 5), Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        /// <summary>The server moves the player to another map; returns once the player is in it.</summary>
+        private void ChangeMap(int mapId)
+        {
+            if (PelnoTra.WorldState.activeScene.mapId == mapId) return;
+            m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_x=20 m_y=20 m_lineID=1");
+            Assert.True(Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && Player != null, 15), m_game.GameErrors);
+        }
+
         [Fact]
         public void Job16_InspectAnotherPlayer()
         {
+            OpenRivalMenu();
             int mark = m_game.Mark();
-            Singleton<CheckOtherManager>.Instance.RequestOther(1000, CheckOtherType.RoleAttribute);
+            Assert.True(Host.Click("RoleLookInfo/Offset/BtnInfo/LookInfo"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_LookRPInfo_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_roleID=2001", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new Network.Messages.GS2U_LookRPInfo_Result { m_roleID = 2001, m_roleName = "Rival", m_career = 101, m_race = 1, m_sex = 1, m_level = 30, m_head = 1, m_playerKillValue = 7, m_propValues = new List<float> { 500, 60 } });
+            Assert.True(Host.RunUntil(() => m_game.Label("CheckOtherAttributePanel/Attribute_Content/RoleMessage/Role_Name/Label") == "Rival", 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("7", m_game.Label("CheckOtherAttributePanel/Attribute_Content/killValue/value"));
+            Host.Click("CheckOtherPanel/BtnClose");
+        }
+
+        [Fact]
+        public void Job17_ChallengeToADuel()
+        {
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + Player.code + " m_level=30");
+            Assert.True(Host.RunUntil(() => Player.GetProp_Level() == 30, 5));
+            // Duels are fought where players may fight (map 3), not in town.
+            ChangeMap(3);
+            OpenRivalMenu();
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("RoleLookInfo/Offset/BtnInfo/InviteDuel"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_BattleLearn", mark), m_game.GameErrors);
+            Assert.Contains("m_code=2001", m_game.ServerLog.Substring(mark));
+            ChangeMap(1);
         }
 
         [Fact]
