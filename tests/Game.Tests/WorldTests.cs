@@ -159,6 +159,8 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_BattleLearn", mark), m_game.GameErrors);
             Assert.Contains("m_code=2001", m_game.ServerLog.Substring(mark));
             ChangeMap(1);
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + Player.code + " m_level=1");
+            Assert.True(Host.RunUntil(() => Player.GetProp_Level() == 1, 5));
         }
 
         [Fact]
