@@ -171,5 +171,63 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy);
             m_game.EnterWorld();
         }
+        /// <summary>Clicks the map name on the main screen until the world map opens (the top-right part binds it a moment after the world starts).</summary>
+        private void OpenWorldMap()
+        {
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("WorldMap") || (m_game.Host.Click("MainPanel/TopRight/MapName") && false), 10), m_game.Host.DescribeScreens());
+        }
+
+        [Fact]
+        public void Job8_ChangeTheLineOnTheWorldMap()
+        {
+            Begin();
+            int mark = m_game.Mark();
+            OpenWorldMap();
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestMapLineList", mark), m_game.Host.DescribeScreens() + m_game.ServerLog.Substring(mark) + m_game.GameErrors);
+            Assert.Contains("U2GS_RequestMapLineList m_mapID=1", m_game.ServerLog.Substring(mark));
+            Network.Messages.GS2U_MapLineList lines = new Network.Messages.GS2U_MapLineList { m_mapID = 1 };
+            lines.m_lineList.Add(new Network.Messages.MapLineInfo { m_lineID = 2, m_number = 190, m_inStates = 0 });
+            lines.m_lineList.Add(new Network.Messages.MapLineInfo { m_lineID = 1, m_number = 10, m_inStates = 1 });
+            m_game.Server.Broadcast(lines);
+            UnityEngine.Transform grid = null;
+            Assert.True(m_game.Host.RunUntil(() => (grid = m_game.Host.Find("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/PopUpList_ChangeLine").transform).childCount == 2, 5), m_game.GameErrors);
+            Assert.Equal("Line 1", grid.GetChild(0).Find("Chatlabel").GetComponent<UILabel>().text);
+            Assert.True(grid.GetChild(0).Find("Select").gameObject.activeSelf);
+            Assert.Equal("Line 2", grid.GetChild(1).Find("Chatlabel").GetComponent<UILabel>().text);
+            mark = m_game.Mark();
+            UICamera.Notify(grid.GetChild(1).gameObject, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestEnterMapLine", mark));
+            Assert.Contains("U2GS_RequestEnterMapLine m_lineID=2 m_mapID=1", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.Click("WorldMap/CenterAnchor/Close_Btn"));
+        }
+
+        [Fact]
+        public void Job10_TeleportFromTheWorldMap()
+        {
+            Begin();
+            // The server's switch of world map teleports.
+            Network.Messages.Any_UpdateBitVariant bits = new Network.Messages.Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673611, m_bitValue = true });
+            bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673612, m_bitValue = false });
+            m_game.Server.Broadcast(bits);
+            m_game.Host.Frames(5);
+            OpenWorldMap();
+            string meadow = "WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_2";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(meadow + "/SceneName/NameInfo") == "Green Meadow", 5), m_game.Host.DescribeScreens());
+            Assert.Equal("Old Forest", m_game.Label("WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_3/SceneName/NameInfo"));
+            Assert.True(m_game.Host.Click(meadow));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("WorldMap/CenterAnchor/CurrentMapPanel/Offect/Sign") == "Green Meadow", 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/Teleport_Btn"), m_game.Host.DescribeScreens());
+            if (m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 2)) m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Contains("U2GS_TransferMap m_mapId=2", m_game.ServerLog.Substring(mark));
+            // The server moves the hero to the meadow; later the hero goes back to town the same way.
+            string mapName = "MainPanel/TopRight/MapName/BackPanel/Name";
+            m_game.Server.Command("Any_ChangeMap m_mapId=2 m_lineID=1 m_x=20 m_y=20");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(mapName) == "Green Meadow", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_lineID=1 m_x=20 m_y=20");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(mapName) == "Riverside Town", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
     }
 }

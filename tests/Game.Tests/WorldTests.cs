@@ -27,19 +27,6 @@ namespace Game.Tests
             return Host.Click("MessageBoxPanel/Anchor/Offset/Button");
         }
 
-        [Fact]
-        public void Job10_TeleportFromTheWorldMap()
-        {
-            WorldMap map = Singleton<SinglePanelMgr>.Instance.worldMapPanel;
-            Host.Frames(3);
-            map.TeleportFunc_ShowTargetMap(2);
-            Host.Frames(3);
-            int mark = m_game.Mark();
-            Assert.True(Host.Click("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/Teleport_Btn"), Host.DescribeScreens());
-            ConfirmMessageBox();
-            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), Host.DescribeScreens() + m_game.GameErrors);
-        }
-
         private PelnoTra.LocalPlayer Player { get { return PelnoTra.WorldState.activeScene.GetLocalPlayer(); } }
 
         /// <summary>The map's objects, as the scene shows them (from assets/MapInfo/map1_MapInfo.xml).</summary>
