@@ -292,5 +292,25 @@ namespace Game.Tests
             Assert.Contains("m_id=97 m_opType=", m_game.ServerLog.Substring(mark));
             NewFriendsPanel.Close();
         }
+
+        [Fact]
+        public void AddAllRecommendedFriends()
+        {
+            m_game.EnterWorld();
+            GS2U_Friend2Recommend_Ack push = new GS2U_Friend2Recommend_Ack { m_isPush = true };
+            push.m_listInfo.Add(Friend(87, "Newbie").m_base);
+            push.m_listInfo.Add(Friend(86, "Rookie").m_base);
+            m_game.Server.Broadcast(push);
+            // The bubble on the main screen opens the recommended players.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/PushFriend"), 5), m_game.Host.DescribeScreens());
+            Assert.True(Shows("Rookie"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("Newbie"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("PushFriendPanel/Anchor/Common/oneKeyAgreeCommonBtn"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=87", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_id=86", m_game.ServerLog.Substring(mark));
+            PushFriendPanel.Close();
+        }
     }
 }
