@@ -79,5 +79,33 @@ namespace Game.Tests
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
+
+        private static TeamSnapshot Snapshot(ulong teamID, ulong leader, string name)
+        {
+            TeamSnapshot team = new TeamSnapshot();
+            team.m_base = new TeamBaseInfo { m_teamID = teamID, m_leaderID = leader };
+            team.m_members.Add(new TeamMemberSnapshot { m_playerID = leader, m_playerName = name, m_level = 20, m_career = 101 });
+            return team;
+        }
+
+        [Fact]
+        public void BrowseTheTeamsOfThisLineAndJoinOne()
+        {
+            OpenHall();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "leftBottom/nearbyBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamListThisLine", mark), m_game.GameErrors);
+            GS2U_QueryTeamListThisLineAck ack = new GS2U_QueryTeamListThisLineAck();
+            ack.m_teamSnapshot.Add(Snapshot(7, 70, "Leader"));
+            ack.m_teamSnapshot.Add(Snapshot(8, 80, "Chief"));
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Hall + "nearbyPanel/panel/grid/1/Name") == "Chief's team", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Leader's team", m_game.Label(Hall + "nearbyPanel/panel/grid/0/Name"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "nearbyPanel/panel/grid/1/joinBtn"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operatedID=8 ", m_game.ServerLog.Substring(mark));
+            NewTeamHallPanel.Close();
+        }
     }
 }
