@@ -107,5 +107,27 @@ namespace Game.Tests
             Assert.Contains("m_operatedID=8 ", m_game.ServerLog.Substring(mark));
             NewTeamHallPanel.Close();
         }
+
+        [Fact]
+        public void AnswerATeamInvitation()
+        {
+            Begin();
+            m_game.Server.Command("GS2U_InviteUJoinTeam m_inviterName=Leader m_inviterPlayerID=88");
+            m_game.Server.Command("GS2U_InviteUJoinTeam m_inviterName=Chief m_inviterPlayerID=89");
+            // The invitation bubble on the main screen counts them and opens them.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MainPanel/Bottom/BottomNode/ShowGrid/teamInvite/value") == "2", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/teamInvite"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamInvitationPanel"), 5), m_game.GameErrors);
+            Assert.True(Shows("Chief"), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamInvitationPanel/Anchor/Grid/88/BtnAccept"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_AckInviteJoinTeam", mark), m_game.GameErrors);
+            Assert.Contains("m_inviterPlayerID=88", m_game.ServerLog.Substring(mark));
+            // The server puts the player in the leader's team: the team view opens with it.
+            m_game.Server.Broadcast(Team(88));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Members + "71/info/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            NewTeamPanel.Close();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+        }
     }
 }
