@@ -129,5 +129,51 @@ namespace Game.Tests
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
+
+        /// <summary>The team hall's create, then the server's team: the team view with the player leading Mate.</summary>
+        private void LeadATeam()
+        {
+            OpenHall();
+            Assert.True(m_game.Host.Click(Hall + "rightBottom/creatTeamBtn"));
+            m_game.Server.Broadcast(Team(Me));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Members + "71/info/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        /// <summary>A mate's card, from their figure in the team view (the server answers the look-up).</summary>
+        private void MateCard()
+        {
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Members + "71/info/click"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ForLook_Request", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_Friend2ForLook_Ack m_id=71 m_name=Mate m_level=12 m_relation=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Info/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        [Fact]
+        public void PromoteKickAndLeave()
+        {
+            LeadATeam();
+            MateCard();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=5 m_operatedID=71", m_game.ServerLog.Substring(mark));
+
+            MateCard();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/leave"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=4 m_operatedID=71", m_game.ServerLog.Substring(mark));
+
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/rightBottom/btnGrid/leaveBtn"), m_game.Host.DescribeScreens());
+            Assert.True(Shows("Leave the team?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=8 ", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NewTeamPanel"), 5), m_game.Host.DescribeScreens());
+        }
     }
 }
