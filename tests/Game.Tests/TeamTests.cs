@@ -175,5 +175,33 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NewTeamPanel"), 5), m_game.Host.DescribeScreens());
         }
+
+        [Fact]
+        public void InviteFriendsOrGuildMembers()
+        {
+            LeadATeam();
+            // An empty place of the team view opens the invite list on the friends page.
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Members + "2/add"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamRecommendPanel"), 5), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryRoleList", mark), m_game.GameErrors);
+            GS2U_QueryRoleListAck list = new GS2U_QueryRoleListAck { m_queryType = (int)DirectionType.Friend };
+            list.m_playerList.Add(new OnlineMemberSnapshot { m_playerID = 96, m_playerName = "Pal", m_level = 30, m_career = 101 });
+            list.m_playerList.Add(new OnlineMemberSnapshot { m_playerID = 97, m_playerName = "Buddy", m_level = 31, m_career = 101 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewTeamRecommendPanel/panel/grid/1/Name") == "Buddy", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Pal", m_game.Label("NewTeamRecommendPanel/panel/grid/0/Name"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamRecommendPanel/panel/grid/1/invitationBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operatedID=97", m_game.ServerLog.Substring(mark));
+            // The guild page asks for the guild's members.
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamRecommendPanel/SwitchButton/Guild"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryRoleList", mark), m_game.GameErrors);
+            NewTeamRecommendPanel.Close();
+            NewTeamPanel.Close();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+        }
     }
 }
