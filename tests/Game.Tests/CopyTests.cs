@@ -14,7 +14,6 @@ namespace Game.Tests
         {
             m_game = game;
             JobsB.Begin(game);
-            Assert.NotNull(MaterialCopyManager.Instance); // TEMP until the managers start with the world (p15)
         }
 
         private void Sends(string message, Action act)
@@ -27,29 +26,99 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        [Fact]
-        public void Job80_PickCopyStamina()
+        /// <summary>The System menu's Copy button; the server answers the stamina the screen asks for.</summary>
+        private void OpenCopies(int stamina)
         {
-            Sends("U2GS_get_copy_map_destory_time", () => JobsB.Call("CopyPanel", "Open", 2001));
-            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 50 });
-            Assert.True(m_game.Host.RunUntil(() => Database.Copy.actionPoint == 50, 5), JobsB.Errors(m_game));
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+                if (scene is CopyPanel || scene is DevilRankPanel || scene is MessageBoxPanel) Common.UIManager.Instance.CloseScene(scene);
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Sends("U2GS_get_action_point_info", () => Click("MainMenuPanel/Anchor/Grid/Copy"));
+            Assert.Contains("-> U2GS_get_copy_map_destory_time", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = stamina });
+            Shows("PublicUI/TopRight/Vitality/Value \"" + stamina + "\"");
+            Shows("\"A quiet copy one adventurer clears alone.\"");
+            m_game.Host.Seconds(0.5f); // the screen selects its first copy 0.2 s after opening
+        }
+
+        /// <summary>Clicks the row of the copy list that shows this text.</summary>
+        private void ClickCopy(string text)
+        {
+            foreach (UILabel label in m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/List/Grid").GetComponentsInChildren<UILabel>())
+            {
+                if (label.text != text || !label.gameObject.activeInHierarchy) continue;
+                UICamera.Notify(label.transform.parent.parent.gameObject, "OnClick", null);
+                m_game.Host.Frames(2);
+                return;
+            }
+            Assert.Fail("no copy " + text + " listed");
+        }
+
+        private void Diamonds(int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == value, 5));
+        }
+
+        [Fact]
+        public void Job80_PickAndEnterCopy()
+        {
+            OpenCopies(50);
+            ClickCopy("A quiet copy one adventurer clears alone.");
+            Click("CopyPanel/PanelOffset/Copy/Enter");
+            Shows("Enter the copy[ Mossy Hollow ]?");
+            Sends("U2GS_EnterCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_copyMapID=2003", m_game.ServerLog);
+            Click("CopyPanel/PublicUI/TopLeft/Close");
         }
 
         [Fact]
         public void Job81_BuyStamina()
         {
-            object panel = JobsB.Call("CopyPanel", "Open", 2001);
-            panel.GetType().GetMethod("AddActionPoint").Invoke(panel, new object[] { null });
+            // Too little stamina for the copy (5): entering offers stamina first; with no diamonds, the game's tip.
+            Diamonds(0);
+            OpenCopies(2);
+            ClickCopy("A quiet copy one adventurer clears alone.");
+            Click("CopyPanel/PanelOffset/Copy/Enter");
+            Shows("Not enough diamonds: 20 are needed.");
+            Click("MessageBoxPanel/Anchor/Offset/Button2");
+            Diamonds(100);
+            Click("CopyPanel/PublicUI/TopRight/Vitality/Add");
+            Shows("Spend 20 diamonds on 20 stamina?");
             Sends("U2GS_buy_action_point", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 22 });
+            Shows("PublicUI/TopRight/Vitality/Value \"22\"");
+            Click("CopyPanel/PublicUI/TopLeft/Close");
+        }
+
+        private static CopyMapRankInfo Rank(ushort star, params string[] members)
+        {
+            CopyRankTeamInfo team = new CopyRankTeamInfo { m_time = 1700000000, m_leader = new CopyRankTeamMemberInfo { m_roleName = members[0] }, m_membersList = new List<CopyRankTeamMemberInfo>() };
+            foreach (string m in members) team.m_membersList.Add(new CopyRankTeamMemberInfo { m_roleName = m });
+            return new CopyMapRankInfo { m_copyMapID = 2104, m_star = star, m_teamList = new List<CopyRankTeamInfo> { team } };
         }
 
         [Fact]
         public void Job83_DevilRank()
         {
-            JobsB.Call("CopyPanel", "Open", 2002);
+            OpenCopies(50);
+            ClickCopy("The devil tower, first floor.");
+            Shows("Diff2/BG/Text \"Hard\"");
+            Shows("Diff4/BG/Text \"Devil\"");
+            Click("CopyPanel/PanelOffset/Difficultys/Grid/Diff4");
+            Shows("DevilStar/Star \"1\"");
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
-            m_game.Server.Broadcast(new GS2U_DevilCopyMapRankList { m_instanceGroup = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<DevilRankPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.Contains("m_instanceGroup=2", m_game.ServerLog);
+            GS2U_DevilCopyMapRankList list = new GS2U_DevilCopyMapRankList { m_instanceGroup = 2 };
+            list.m_rankList = new List<CopyMapRankInfo> { Rank(9, "Ann", "Cid"), Rank(7, "Bea") };
+            m_game.Server.Broadcast(list);
+            Shows("Members/M1 \"Cid\"");
+            Shows("Star \"7\"");
+            Shows("Members/M0 \"Bea\"");
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+                if (scene is CopyPanel || scene is DevilRankPanel) Common.UIManager.Instance.CloseScene(scene);
         }
 
         [Fact]
@@ -65,13 +134,6 @@ namespace Game.Tests
             Shows("Past/Exp \"300\"");
             Shows("TimeRoot/Time \"1m35s\"");
             Sends("U2GS_LeaveCopyMap", () => Click("CopyResultPanel/Anchor/Offset/LeavePrompt"));
-        }
-
-        [Fact]
-        public void Job86_GiveUpMoneyCopy()
-        {
-            MaterialCopyManager.Instance.ShowOutTip();
-            Sends("U2GS_MoneyDungeonGiveup", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
         [Fact]

@@ -16,7 +16,6 @@ namespace Game.Tests
         {
             m_game = game;
             JobsB.Begin(game);
-            Assert.NotNull(GuildManager.Instance); // TEMP until the managers start with the world (p15)
         }
 
         private void Sends(string message, Action act)
