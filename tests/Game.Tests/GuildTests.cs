@@ -43,11 +43,18 @@ namespace Game.Tests
             m_game.Host.Frames(2);
         }
 
-        /// <summary>The server says the hero is in no guild and sends a page of two guilds, which opens the guild list.</summary>
+        /// <summary>The hero in no guild clicks System, Guild: the guild list opens; the server sends a page of two guilds.</summary>
         private void NoGuildAndList()
         {
             CloseStray();
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.GuildID, m_value = 0 });
+            m_game.Server.Broadcast(sync);
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Click("MainMenuPanel/Anchor/Grid/Guild");
+            Shows("Top/LblName \"None\"");
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
