@@ -405,7 +405,7 @@ public class DateUndergroundCity : MaximizeBasePanel
 		Cfgmapsetting mp = Cfgmapsetting.Get(info.mapid);
 		// Unlike the list, this uses the server time without the 4-hour shift, so near midnight
 		// the buttons can disagree with the mask.
-		int day = Convert.ToDateTime(GameTime.GetCurServeTime).DayOfWeek == DayOfWeek.Sunday ? 7 : (int) Convert.ToDateTime(GameTime.GetCurServeTime).DayOfWeek;
+		int day = GameTime.GetDataTimeBySerTime(GameTime.GetCurServeTime).DayOfWeek == DayOfWeek.Sunday ? 7 : (int) GameTime.GetDataTimeBySerTime(GameTime.GetCurServeTime).DayOfWeek;
 
 		bool ff = false;
 

@@ -241,6 +241,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job96_DateDungeon()
+        {
+            Home();
+            OpenDaily();
+            Click(Row("Date Dungeon") + "btn");
+            const string date = "DateUndergroundCity/PanelOffset/Anchor/Offset/";
+            See(date + "List/DragPanel/1/name", "Moonlit Maze");
+            See(date + "List/DragPanel/2/name", "Starlit Pool");
+            See(date + "List/DragPanel/1/neetLevel", "Level 1");
+            See(date + "rewardGr/txtdis_0", "Find the way out together.");
+            Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
+            Home();
+        }
+
+        [Fact]
         public void Job98_QuizAnswer()
         {
             Home();
