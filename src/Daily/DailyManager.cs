@@ -403,8 +403,8 @@ namespace Daily
         #region taking the player there
 
         /// <summary>
-        /// The button of an activity: an activity with an NPC sends the player to it; one with a
-        /// map enters it (after its resources are checked).
+        /// The button of an activity: the battle royale opens its sign-up screen; an activity with
+        /// an NPC sends the player to it; one with a map enters it (after its resources are checked).
         /// </summary>
         public void OnPanelButtonClick(DailyType type)
         {
@@ -417,6 +417,11 @@ namespace Daily
             {
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt,
                     string.Format(TextManager.GetText_S(TextDef.daily_open_level), cfg.level), null, null, 0, MsgPriority.Low, true, true);
+                return;
+            }
+            if (type == DailyType.BattleRoyale)
+            {
+                BattleRoyaleEnterPanel.Open();
                 return;
             }
             if (cfg.npcid > 0)

@@ -38,7 +38,7 @@ namespace Daily
         Qinchuan = 31,
         GuildSnowman = 28,
         GuildBoss = 29,
-        BattleRoyale = 39,
+        BattleRoyale = 38,
         ChatLabaSendCount = 40,
         GuildBattle = 32,
         BikeRace = 33,
@@ -46,7 +46,7 @@ namespace Daily
         DisorderedWorld = 35,
         PetTerritory = 36,
         WeaponMaterial = 37,
-        GuildFacilities = 38,
+        GuildFacilities = 41,
     }
 
     /// <summary>Activities whose state (phase) the server announces with GS2U_ActivityState.</summary>

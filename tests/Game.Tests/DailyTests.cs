@@ -257,6 +257,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job102_BattleRoyaleSignUp()
+        {
+            Home();
+            OpenDaily();
+            Click(Row("Battle Royale") + "btn");
+            Click("BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn"); // the sign-up is on another map
+            See("MessageBoxPanel/Anchor/Offset/Label", "The sign-up is in Old Forest. Travel to Old Forest now?");
+            Sends("U2GS_TransferMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+        }
+
+        [Fact]
         public void Job98_QuizAnswer()
         {
             Home();
