@@ -77,7 +77,8 @@ namespace Daily
                 NetMessageReg.Bind<GS2U_BossBattleRankResult>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_BossBattleState>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_InitWildBossInfo>(OnNetMessage),
-                NetMessageReg.Bind<GS2U_MapBossInfo>(OnNetMessage));
+                NetMessageReg.Bind<GS2U_MapBossInfo>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_KillPlayerNumber>(OnNetMessage));
         }
 
         public override void Uninitialize()
@@ -583,6 +584,12 @@ namespace Daily
         private void OnNetMessage(GS2U_InitWildBossInfo msg)
         {
             m_wildBossInfo = msg.m_bossInfoList ?? new List<WildBossInfo>();
+        }
+
+        /// <summary>The battlefield's kill and gather counts show on its battle panel.</summary>
+        private void OnNetMessage(GS2U_KillPlayerNumber msg)
+        {
+            Singleton<SinglePanelMgr>.Instance.battlePanel.SetData(msg);
         }
 
         private void OnNetMessage(GS2U_MapBossInfo msg)

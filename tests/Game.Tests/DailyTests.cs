@@ -269,6 +269,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job101_BattlefieldKills()
+        {
+            Home();
+            m_game.Server.Command("GS2U_KillPlayerNumber m_killNumber=3 m_needKill=10 m_gatherNumber=1 m_needGatherNumber=5 m_remainSecond=600");
+            See("BattlePanel/Anchor/Record/KillNum", "3/10");
+            See("BattlePanel/Anchor/Record_2/KillNum", "1/5");
+            Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
+            Home();
+        }
+
+        [Fact]
         public void Job98_QuizAnswer()
         {
             Home();
