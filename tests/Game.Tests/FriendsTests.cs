@@ -1,171 +1,296 @@
+using System;
+using Network.Messages;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Friends and social jobs (JOBS.md 31-44).</summary>
+    /// <summary>Friends and social jobs (JOBS.md 31-44), from the social button on the main screen.</summary>
     [Collection("game")]
     public class FriendsTests
     {
         private const string Panel = "NewFriendsPanel/PanelOffset/Anchor/";
+        private const string Lists = Panel + "friendPanel/LeftList/";
         private readonly GameFixture m_game;
 
         public FriendsTests(GameFixture game)
         {
             m_game = game;
-            m_game.EnterWorld();
         }
 
-        /// <summary>Answers any message box left open (cancel where it has one), so the next one is ours.</summary>
-        private void DismissBoxes()
+        /// <summary>The world, no stray message box, then the social button; returns the mark before it.</summary>
+        private int OpenFriends()
         {
+            m_game.EnterWorld();
+            NewFriendsPanel.Close();
             for (int i = 0; i < 5 && m_game.Host.Find("MessageBoxPanel") != null; i++)
             {
                 if (!m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button2")) m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
                 m_game.Host.Frames(3);
             }
-        }
-
-        private int OpenFriends()
-        {
-            NewFriendsPanel.Close();
             m_game.Host.Frames(2);
             int mark = m_game.Mark();
-            NewFriendsPanel.Open();
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<NewFriendsPanel>() != null, 5), m_game.GameErrors);
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat/Social"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewFriendsPanel"), 5), m_game.GameErrors);
+            m_game.Host.Frames(2);
             return mark;
+        }
+
+        private bool Shows(string text, float seconds = 5)
+        {
+            return m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), seconds);
+        }
+
+        private static Friend2InfoFormal Friend(ulong id, string name)
+        {
+            Friend2InfoFormal f = new Friend2InfoFormal();
+            f.m_base = new Friend2InfoBase();
+            f.m_base.m_simple = new Friend2InfoSimple { m_id = id, m_name = name, m_level = 30, m_career = 1 };
+            return f;
+        }
+
+        /// <summary>The names the rows of a list (Friend, TimeFriend, BlackList) show.</summary>
+        private string Rows(string list)
+        {
+            string names = "";
+            foreach (UILabel l in m_game.Host.Find(Lists + list + "/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.transform.parent.name == "detail") names += l.text + "|";
+            return names;
         }
 
         [Fact]
         public void BrowseTheFriendTempAndBlackLists()
         {
             int mark = OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Temp_Request", mark));
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            m_game.Server.Broadcast(friends);
+            Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Pal|Buddy|", 5), Rows("Friend") + m_game.GameErrors);
+
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/TimeFriend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Temp_Request", mark), m_game.GameErrors);
+            GS2U_Friend2TempReset_Sync temps = new GS2U_Friend2TempReset_Sync { m_count = 2 };
+            temps.m_listInfo.Add(Friend(98, "Passer").m_base);
+            temps.m_listInfo.Add(Friend(99, "Stranger").m_base);
+            m_game.Server.Broadcast(temps);
+            Assert.True(m_game.Host.RunUntil(() => Rows("TimeFriend") == "Passer|Stranger|", 5), Rows("TimeFriend") + m_game.GameErrors);
+
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/BlackList"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Black_Request", mark), m_game.GameErrors);
+            GS2U_Friend2BlackReset_Sync black = new GS2U_Friend2BlackReset_Sync { m_count = 2 };
+            black.m_listInfo.Add(Friend(90, "Troll").m_base);
+            black.m_listInfo.Add(Friend(89, "Spammer").m_base);
+            m_game.Server.Broadcast(black);
+            Assert.True(m_game.Host.RunUntil(() => Rows("BlackList") == "Troll|Spammer|", 5), Rows("BlackList") + m_game.GameErrors);
 
-            Network.Messages.GS2U_Friend2FormalReset_Sync list = new Network.Messages.GS2U_Friend2FormalReset_Sync();
-            list.m_count = 1;
-            list.m_listInfo.Add(Friend(96, "Pal"));
-            m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => FriendsManager.Instance.friendListInfo != null
-                && FriendsManager.Instance.friendListInfo.m_listInfo.Exists(f => f.m_base.m_simple.m_id == 96), 5), m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/ServerFriend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2CrossAll_Request", mark), m_game.GameErrors);
+            GS2U_Friend2CrossAll_Sync cross = new GS2U_Friend2CrossAll_Sync();
+            cross.m_listAll.Add(new Friend2InfoCross { m_id = 80, m_name = "Far", m_level = 20, m_server = "S2" });
+            cross.m_listAll.Add(new Friend2InfoCross { m_id = 81, m_name = "Away", m_level = 21, m_server = "S3" });
+            m_game.Server.Broadcast(cross);
+            Assert.True(m_game.Host.RunUntil(() => Rows("ServerFriend").Contains("Far|") && Rows("ServerFriend").Contains("Away|"), 5), Rows("ServerFriend") + m_game.GameErrors);
+            NewFriendsPanel.Close();
+        }
+
+        /// <summary>The add page: type a name, search; the answer lists two players.</summary>
+        private UnityEngine.Transform Search()
+        {
+            OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
+            Assert.True(m_game.Host.Type(Panel + "addPanel/up/Input", "Oth"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/up/Button"), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_name=Oth", m_game.ServerLog.Substring(mark));
+            GS2U_Friend2Search_Ack found = new GS2U_Friend2Search_Ack();
+            found.m_listInfo.Add(Friend(95, "Other").m_base);
+            found.m_listInfo.Add(Friend(94, "Otho").m_base);
+            m_game.Server.Broadcast(found);
+            UnityEngine.Transform grid = m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform;
+            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 2, 5), m_game.GameErrors);
+            return grid;
         }
 
         [Fact]
         public void SearchForAPlayerByName()
         {
-            OpenFriends();
-            Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
-            Assert.True(m_game.Host.Type(Panel + "addPanel/up/Input", "Other"));
-            int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click(Panel + "addPanel/up/Button"), m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark), m_game.GameErrors);
-            Assert.Contains("m_name=Other", m_game.ServerLog.Substring(mark));
+            UnityEngine.Transform grid = Search();
+            Assert.Equal("Other", grid.GetChild(0).Find("detail/name").GetComponent<UILabel>().text);
+            Assert.Equal("Otho", grid.GetChild(1).Find("detail/name").GetComponent<UILabel>().text);
+            NewFriendsPanel.Close();
+        }
 
-            // The answer lists the player; its add button asks them to be a friend.
-            Network.Messages.GS2U_Friend2Search_Ack found = new Network.Messages.GS2U_Friend2Search_Ack();
-            found.m_listInfo.Add(Friend(95, "Other").m_base);
-            m_game.Server.Broadcast(found);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform.childCount > 0, 5), m_game.GameErrors);
-            UnityEngine.Transform row = m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform.GetChild(0);
-            mark = m_game.Mark();
-            UICamera.Notify(row.Find("addBtn").gameObject, "OnClick", null);
+        [Fact]
+        public void AddAFriend()
+        {
+            UnityEngine.Transform grid = Search();
+            int mark = m_game.Mark();
+            UICamera.Notify(grid.Find("95/addBtn").gameObject, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
             Assert.Contains("m_id=95", m_game.ServerLog.Substring(mark));
+            // Once the player agrees, the server makes them friends: the row leaves the search list.
+            m_game.Server.Command("GS2U_Friend2MakeFormal_Sync m_id=95");
+            Assert.True(m_game.Host.RunUntil(() => grid.Find("95") == null && grid.childCount == 1, 5), m_game.GameErrors);
+            NewFriendsPanel.Close();
         }
-    
+
         [Fact]
-        public void AddAFriendFromThePlayerMenu()
+        public void AnswerFriendRequests()
         {
-            MutualPanel.Open("Other", 77, 0, (uint)(MutualPanel.TOption.AddFriend | MutualPanel.TOption.BlackList));
+            m_game.EnterWorld();
+            GS2U_Friend2ApplicantReset_Sync applicants = new GS2U_Friend2ApplicantReset_Sync();
+            applicants.m_listInfo.Add(Friend(70, "Asker").m_base);
+            applicants.m_listInfo.Add(Friend(71, "Seeker").m_base);
+            m_game.Server.Broadcast(applicants);
+            // The request bubble on the main screen opens the requests.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/NewApply"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ApplyFriendPanel/List/Grid/71/Name") == "Seeker", 5), m_game.GameErrors);
+            Assert.Equal("Asker", m_game.Label("ApplyFriendPanel/List/Grid/70/Name"));
             int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.True(m_game.Host.Click("ApplyFriendPanel/List/Grid/70/BtnAgree"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUse_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=70", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ApplyFriendPanel/List/Grid/70") == null, 5));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ApplyFriendPanel/BtnRefuseAll"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUseOneKey_Request", mark), m_game.GameErrors);
+            ApplyFriendPanel.Close();
         }
-    
-        [Fact]
-        public void BlacklistAPlayerFromThePlayerMenu()
+
+        /// <summary>The friend list with Pal (96) and Buddy (97); returns the row showing the name.</summary>
+        private UnityEngine.Transform FriendRow(string name)
         {
-            DismissBoxes();
-            MutualPanel.Open("Other", 78, 0, (uint)MutualPanel.TOption.BlackList);
-            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/BlackList"), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
-            int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);
-            Assert.Contains("m_id=78", m_game.ServerLog.Substring(mark));
+            int mark = OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            m_game.Server.Broadcast(friends);
+            Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Pal|Buddy|", 5), Rows("Friend") + m_game.GameErrors);
+            foreach (UILabel l in m_game.Host.Find(Lists + "Friend/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.text == name) return l.transform.parent.parent;
+            return null;
         }
-    
-        private static Network.Messages.Friend2InfoFormal Friend(ulong id, string name)
+
+        /// <summary>A friend's card, from the head of their row.</summary>
+        private void OpenCard(string name)
         {
-            Network.Messages.Friend2InfoFormal f = new Network.Messages.Friend2InfoFormal();
-            f.m_base = new Network.Messages.Friend2InfoBase();
-            f.m_base.m_simple = new Network.Messages.Friend2InfoSimple { m_id = id, m_name = name, m_level = 30, m_career = 1 };
-            return f;
+            UnityEngine.Transform row = FriendRow(name);
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(row) + "/headBg"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Info/Name") == name, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        private string Path(UnityEngine.Transform t)
+        {
+            string p = t.name;
+            for (t = t.parent; t != null && t.GetComponent<NewFriendsPanel>() == null && t.parent != null; t = t.parent) p = t.name + "/" + p;
+            return p;
         }
 
         [Fact]
         public void DeleteAFriend()
         {
-            DismissBoxes();
-            NewFriendInfoPanel.Open(Friend(91, "Pal"), TFriendType.EFriendType_Friend);
+            OpenCard("Pal");
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Del_Request", mark), m_game.GameErrors);
-            Assert.Contains("m_id=91", m_game.ServerLog.Substring(mark));
-        }
-
-        [Fact]
-        public void LikeAFriend()
-        {
-            NewFriendInfoPanel.Open(Friend(92, "Buddy"), TFriendType.EFriendType_Friend);
-            int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Title/likeBtn"), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
-            Assert.Contains("m_id=92", m_game.ServerLog.Substring(mark));
-        }
-
-        [Fact]
-        public void StartAPrivateChatWithAFriend()
-        {
+            Assert.Contains("m_id=96", m_game.ServerLog.Substring(mark));
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            friends.m_listInfo.Add(Friend(93, "Mate"));
+            m_game.Server.Broadcast(friends);
+            Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Buddy|Mate|", 5), Rows("Friend") + m_game.GameErrors);
+            NewFriendInfoPanel.Close();
             NewFriendsPanel.Close();
-            m_game.Host.Frames(2);
-            NewFriendInfoPanel.Open(Friend(93, "Mate"), TFriendType.EFriendType_Friend, false);
-            int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/Chat"), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2WantChat_Request", mark), m_game.GameErrors);
         }
-    
+
         [Fact]
-        public void OldFriendScreenSearchSendsNothing()
+        public void BlacklistAndForgiveAPlayer()
         {
-            // The old screen's search and list requests are empty in the program: nothing goes out.
-            FriendsPanel.Open();
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<FriendsPanel>() != null, 5), m_game.GameErrors);
-            Assert.True(m_game.Host.Type("FriendsPanel/Anchor/Content4/Anchor/Input", "Other"));
+            OpenCard("Buddy");
             int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click("FriendsPanel/Anchor/Content4/Anchor/Button"), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.False(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark, 1f));
-            FriendsPanel.Close();
-        }
-    
-        [Fact]
-        public void AddAllRecommendedFriends()
-        {
-            Network.Messages.GS2U_Friend2Recommend_Ack push = new Network.Messages.GS2U_Friend2Recommend_Ack();
-            push.m_isPush = true;
-            push.m_listInfo.Add(Friend(97, "Newbie").m_base);
-            m_game.Server.Broadcast(push);
-            Assert.True(m_game.Host.RunUntil(() => FriendsManager.Instance.pushListInfo != null, 5), m_game.GameErrors);
-            PushFriendPanel.Open();
-            int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click("PushFriendPanel/Anchor/Common/oneKeyAgreeCommonBtn"), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/8Black"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);
             Assert.Contains("m_id=97", m_game.ServerLog.Substring(mark));
+            // A friend: the server asks to confirm dropping the friendship.
+            m_game.Server.Command("GS2U_Friend2BanFromFormal_Ask m_id=97 m_name=Buddy");
+            Assert.True(Shows("Buddy is your friend. Blacklisting removes them from your friends. Go on?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2BanWithDel_Reply", mark), m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/BlackList"));
+            GS2U_Friend2BlackReset_Sync black = new GS2U_Friend2BlackReset_Sync { m_count = 2 };
+            black.m_listInfo.Add(Friend(97, "Buddy").m_base);
+            black.m_listInfo.Add(Friend(90, "Troll").m_base);
+            m_game.Server.Broadcast(black);
+            Assert.True(m_game.Host.RunUntil(() => Rows("BlackList") == "Buddy|Troll|", 5), Rows("BlackList") + m_game.GameErrors);
+            UnityEngine.Transform troll = null;
+            foreach (UILabel l in m_game.Host.Find(Lists + "BlackList/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.text == "Troll") troll = l.transform.parent.parent;
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(troll) + "/deleteBtn"));
+            Assert.True(Shows("Take this player off the blacklist. Make them your friend again too?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button2"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Unban_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=90", m_game.ServerLog.Substring(mark));
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void ChatPrivatelyWithAFriend()
+        {
+            // A friend's row opens the chat with them.
+            UnityEngine.Transform row = FriendRow("Pal");
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(row) + "/Background"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Panel + "friendPanel/chat/currentChat/name") == "Pal", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Type(Panel + "friendPanel/chat/Input/Input", "see you"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/chat/Input/Button-Send"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalChat_Request", mark), m_game.GameErrors);
+            Assert.Contains("see you", m_game.ServerLog.Substring(mark));
+            ulong me = PelnoTra.LPersistentData.lpRoleId;
+            m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = me, m_receiverID = 96, m_content = "<t=0>,,see you</t>", m_time = 100 });
+            m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = 96, m_receiverID = me, m_content = "<t=0>,,bye</t>", m_time = 101 });
+            Assert.True(Shows("bye"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("see you"));
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void LikeAFriendAndTakeTheirStamina()
+        {
+            OpenCard("Pal");
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Title/likeBtn"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=96 m_opType=0", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2u_Friend2Like_Ack m_id=96 m_like=5");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Title/likeBtn/bg/Label") == "5", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+
+            // A friend who gave stamina: the row's take button takes it.
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            Friend2InfoFormal giver = Friend(97, "Buddy");
+            giver.m_isBeGiveAP = true;
+            friends.m_listInfo.Add(giver);
+            m_game.Server.Broadcast(friends);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(Lists + "Friend/panel/97/getPowerBtn"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=97 m_opType=", m_game.ServerLog.Substring(mark));
+            NewFriendsPanel.Close();
         }
     }
 }

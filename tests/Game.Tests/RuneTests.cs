@@ -47,7 +47,9 @@ namespace Game.Tests
                 first.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 2, m_value = 30 } });
             }
             list.m_runeList.Add(first);
-            list.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 });
+            var second = new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 };
+            if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo() });
+            list.m_runeList.Add(second);
             m_game.Server.Broadcast(list);
             m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7002) != null, 5);
             OpenPanel();
