@@ -56,8 +56,7 @@ namespace Game.Tests
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
             m_game.Host.Seconds(1);
             const string Cells = Info + "Right/Package/ItemPackage/Panel/Sprite/";
-            // the bag page shown afresh, as the tab switch does once the view switches pages (UIToggledObjects)
-            var ip = m_game.Host.Find(Info + "Right/Package/ItemPackage"); ip.SetActive(false); ip.SetActive(true); m_game.Host.Seconds(1);
+            m_game.Host.Seconds(1);
             Assert.Equal("5", m_game.Label(Cells + "0/Item(Clone)/Num"));
             Assert.Equal("3", m_game.Label(Cells + "1/Item(Clone)/Num"));
             m_game.Host.RunUntil(() => UnityEngine.Time.time > 6f, 10); // a bag sorts at most once in 5 s
@@ -75,8 +74,7 @@ namespace Game.Tests
             FillBag();
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
-            // the bag page shown afresh, as the tab switch does once the view switches pages (UIToggledObjects)
-            var ip = m_game.Host.Find(Info + "Right/Package/ItemPackage"); ip.SetActive(false); ip.SetActive(true); m_game.Host.Seconds(1);
+            m_game.Host.Seconds(1);
             const string Cell = Info + "Right/Package/ItemPackage/Panel/Sprite/0";
             JobsD.Click(m_game, Cell);
             if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Cell);
