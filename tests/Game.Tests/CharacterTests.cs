@@ -103,5 +103,32 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_BuyItemAtShopIDRequest", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
         }
+    
+
+        [Fact]
+        public void RefineAWeapon()
+        {
+            var worn = new GS2U_InitEquip(); // a sword and an armour worn, both at refine level 0
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 1 });
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9302, m_itemID = 10201, m_containerType = 6, m_index = 2, m_quality = 1 });
+            m_game.Server.Broadcast(worn);
+            var levels = new GS2U_EquipRefineLevel();
+            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 0, m_level = 0 });
+            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 2, m_level = 0 });
+            m_game.Server.Broadcast(levels);
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9303, m_number = 5 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9304, m_number = 4 });
+            m_game.Server.Broadcast(bag);
+            m_game.Host.Seconds(0.5f);
+            OpenInfo("Intensify");
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            Assert.Equal("+0", m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel"));
+            JobsD.Sends(m_game, "U2GS_EquipRefine", () => JobsD.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne"));
+            m_game.Server.Broadcast(new GS2U_EquipRefineResult { m_code = GameUtil.GetLocalPlayer().code, m_type = 0, m_level = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") == "+1", 5),
+                m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") + JobsD.Errors(m_game));
+        }
     }
 }
