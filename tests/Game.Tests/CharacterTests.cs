@@ -105,21 +105,52 @@ namespace Game.Tests
         }
     
 
-        [Fact]
-        public void RefineAWeapon()
+        /// <summary>The server's worn equipment: a sword and an armour; the bag with the refining materials.</summary>
+        private void WearTwo()
         {
-            var worn = new GS2U_InitEquip(); // a sword and an armour worn, both at refine level 0
+            var worn = new GS2U_InitEquip();
             worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 1 });
             worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9302, m_itemID = 10201, m_containerType = 6, m_index = 2, m_quality = 1 });
             m_game.Server.Broadcast(worn);
-            var levels = new GS2U_EquipRefineLevel();
-            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 0, m_level = 0 });
-            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 2, m_level = 0 });
-            m_game.Server.Broadcast(levels);
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9303, m_number = 5 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9304, m_number = 4 });
             m_game.Server.Broadcast(bag);
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 5000 });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindGold, m_value = 5000 });
+            m_game.Server.Broadcast(sync);
+        }
+
+        [Fact]
+        public void UpgradeAWeaponsStars()
+        {
+            WearTwo();
+            var stars = new GS2U_EquipUpStarInfoList();
+            stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 0, m_level = 0 });
+            stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 2, m_level = 0 });
+            m_game.Server.Broadcast(stars);
+            m_game.Host.Seconds(0.5f);
+            OpenInfo("Intensify");
+            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/UpStar");
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            JobsD.Sends(m_game, "U2GS_EquipUpStar", () => JobsD.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne"));
+            const string Props = Info + "Center/Intensify/UpStar/Part/AttributeList/List/";
+            Assert.Equal("+0", m_game.Label(Props + "Item0/CurValue"));
+            m_game.Server.Broadcast(new GS2U_EquipUpStarRes { m_res = 0, m_type = 0, m_equipUpStarInfo = new EquipUpStarInfo { m_pos = 0, m_level = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Item0/CurValue") == "+10", 5), JobsD.Errors(m_game));
+            Assert.Equal("+2", m_game.Label(Props + "Item0(Clone)/CurValue"));
+        }
+
+        [Fact]
+        public void RefineAWeapon()
+        {
+            WearTwo();
+            var levels = new GS2U_EquipRefineLevel();
+            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 0, m_level = 0 });
+            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 2, m_level = 0 });
+            m_game.Server.Broadcast(levels);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Intensify");
             m_game.Host.Seconds(0.5f);
