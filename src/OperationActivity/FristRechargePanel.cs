@@ -251,7 +251,7 @@ namespace OperationActivity
                 }
                 else
                 {
-                    RechargeData.RequstBuy("", TRechargeType.cash);
+                    RechargeData.RequstBuy("", TRechargeType.cash, true);
                 }
             };
 

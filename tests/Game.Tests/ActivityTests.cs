@@ -91,5 +91,31 @@ namespace Game.Tests
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
         }
+    
+        [Fact]
+        public void ClaimTheFirstRechargeGift()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673704u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            Business first = Entry(OperationActivity.OperationActivityType.FirstRecharge, 1, "First recharge");
+            first.m_claimGold = 60; first.m_claimMoney = 6; first.m_pic = "T1|T2|T3|T4|T5|T6";
+            Business second = Entry(OperationActivity.OperationActivityType.FirstRecharge, 2, "Second recharge");
+            second.m_claimGold = 300; second.m_claimMoney = 30; second.m_pic = "T1|T2|T3|T4|T5|T6";
+            info.m_lists.Add(first);
+            info.m_lists.Add(second);
+            m_game.Server.Broadcast(info);
+            GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 };
+            m_game.Server.Broadcast(mine);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "8") != null && m_game.Host.Find(Menu + "8").activeInHierarchy, 5), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, Menu + "8"));
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("FristRechargePanel/Money/value") == "Recharged 10/6", 3), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "FristRechargePanel/Btn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+        }
     }
 }
