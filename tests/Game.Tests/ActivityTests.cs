@@ -117,5 +117,33 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
         }
+    
+        [Fact]
+        public void BuyingACashGiftIsRefused()
+        {
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.OnlinePromotion, 1, "Online gift"));
+            for (byte id = 1; id <= 2; id++)
+            {
+                Business gift = Entry(OperationActivity.OperationActivityType.CashGiftBag, id, "Gift bag " + id);
+                gift.m_claimMoney = 30 * id; gift.m_platformItemID = "pay/gift30"; gift.m_rewardPackageID = 10001;
+                info.m_lists.Add(gift);
+            }
+            m_game.Server.Broadcast(info);
+            m_game.Host.Frames(5);
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Menu(m_game, "CashGift"));
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.CashGiftBag });
+            const string List = "CashGiftPanel/ListPanel/ListPanel/List/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(List + "2/title/Des") == "Gift bag 2", 3), JobsE.Errors(m_game));
+            Assert.Equal("Gift bag 1", m_game.Label(List + "1/title/Des"));
+            Assert.Equal("Bought 0/1", m_game.Label(List + "1/Des"));
+            Assert.Equal("Price 60", m_game.Label(List + "2/Buy"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, List + "2/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.Contains("gift30", m_game.ServerLog.Substring(mark));
+            Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
+        }
     }
 }
