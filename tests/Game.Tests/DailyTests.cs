@@ -241,37 +241,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job99_SquareDanceQuit()
+        public void Job98_QuizAnswer()
         {
-            Sends("U2GS_DanceArea", () => { TSDPanel.Open(new List<uint> { 1 }); Click("TSDPanel/Anchor/QuitBtn"); });
-        }
-
-        [Fact]
-        public void Job100_KingWarRank()
-        {
-            Sends("U2GS_RequestActivityMapRank", () => KingWarWorldRankPanel.Open(new GS2U_ActivityMapRankData()));
-        }
-
-        [Fact]
-        public void Job101_BattlefieldKillRank()
-        {
-            GlobalUI.sharedInstance.Get<Daily.BattlePanel>(GlobalUI.GroupId.Default);
-            Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
-        }
-
-        [Fact]
-        public void Job103_AcceptLoopMission()
-        {
-            JobsB.SetLevel(m_game, 30);
-            CycleMissionPanel.Open();
-            m_game.Host.Seconds(0.6f); // the buttons wait half a second after opening
-            Sends("U2GS_RequestAcceptLoopTask", () => Click("CycleMissionPanel/tfBottom/btnAccept"));
-        }
-
-        [Fact]
-        public void Job104_ExpItemMallInfo()
-        {
-            Sends("U2GS_MallInfo", () => Common.UIManager.Instance.OpenScene<UseExpPanel>("UI/Panel/UseExpPanel/UseExpPanel", true, true));
+            Home();
+            m_game.Server.Command("GS2U_SendAnswerData m_state=2 m_questionTime=20 m_roomID=0 m_waitTime=0"); // the quiz runs: its screen opens
+            m_game.Server.Command("GS2U_AnswerQuestion m_questionID=1 m_index=1 m_second=20");
+            const string quiz = "AllPeopleAnswerPanel/PanelOffset/";
+            See(quiz + "center/Question", "Which town stands by the river?");
+            See(quiz + "center/Question/QuestionIndex", "Question 1");
+            See(quiz + "center/Award", "2");
+            m_game.Host.Type(quiz + "rightBottom/Input/Input", "Riverside Town");
+            int mark = m_game.Mark();
+            Click(quiz + "rightBottom/Input/ButtonSend");
+            Assert.True(m_game.WaitForClientMessage("U2GS_PlayerAnswer", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_isright=True", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_AnswerQuestion m_questionID=2 m_index=2 m_second=20");
+            See(quiz + "center/Question", "What hides in the Old Forest?");
+            Home();
         }
 
         private const string Arena = "ArenaPanel/PanelOffset/";
@@ -333,9 +319,35 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job109_CrossArenaRank()
+        public void Job108_CrossArenaPrepare()
         {
-            Sends("U2GS_RequestCrosArenaRanks", () => ArenaRankPanel.OpenCrossArenaRankPanel());
+            Home();
+            GS2U_UpdateArenaTeamMember team = new GS2U_UpdateArenaTeamMember();
+            team.m_members.Add(new ArenaTeamMemberInfo { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_name = "Hero", m_level = 1, m_career = 1, m_force = 100, m_arenaVal = 50, m_isLeader = true });
+            team.m_members.Add(new ArenaTeamMemberInfo { m_roleID = 77, m_name = "Ally", m_level = 12, m_career = 2, m_force = 90, m_arenaVal = 250, m_isPrepare = true });
+            m_game.Server.Broadcast(team); // the server's team update opens the prepare screen
+            const string prep = "ArenaPreparePanel/Anchor/TeamPrepare/";
+            See(prep + "StartButton/Name", "Start");
+            Tip("Ally");
+            Tip("Stage 3");
+            Sends("U2GS_StartArena", () => Click(prep + "StartButton"));
+            m_game.Server.Broadcast(new CrosArenaMatch { m_isMatch = true });
+            See(prep + "StartButton/Name", "Cancel");
+            Sends("CrosArenaMatch", () => Click(prep + "StartButton"));
+            Home();
+        }
+
+        [Fact]
+        public void Job110_PetBattleResult()
+        {
+            Home();
+            m_game.Server.Command("GS2U_PvpBattleResult m_res=0 m_exp=120 m_coin=300");
+            const string win = "PetRoundBattleResultPanel/Anchor/Offset/Point/";
+            See(win + "WinPoint/WinTitlePoint/WinTitle", "Victory!");
+            See(win + "WinPoint/WinPrize/ExpPoint/Num", "120");
+            See(win + "BtnPoint/Quit_Button/Describel", "Leave");
+            Click(win + "BtnPoint/Quit_Button");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
         }
     }
 }

@@ -61,6 +61,7 @@ namespace Game.Tests
         public void BrowseTheFriendTempAndBlackLists()
         {
             int mark = OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
             GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
             friends.m_listInfo.Add(Friend(96, "Pal"));
@@ -94,6 +95,201 @@ namespace Game.Tests
             cross.m_listAll.Add(new Friend2InfoCross { m_id = 81, m_name = "Away", m_level = 21, m_server = "S3" });
             m_game.Server.Broadcast(cross);
             Assert.True(m_game.Host.RunUntil(() => Rows("ServerFriend").Contains("Far|") && Rows("ServerFriend").Contains("Away|"), 5), Rows("ServerFriend") + m_game.GameErrors);
+            NewFriendsPanel.Close();
+        }
+
+        /// <summary>The add page: type a name, search; the answer lists two players.</summary>
+        private UnityEngine.Transform Search()
+        {
+            OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
+            Assert.True(m_game.Host.Type(Panel + "addPanel/up/Input", "Oth"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/up/Button"), m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Search_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_name=Oth", m_game.ServerLog.Substring(mark));
+            GS2U_Friend2Search_Ack found = new GS2U_Friend2Search_Ack();
+            found.m_listInfo.Add(Friend(95, "Other").m_base);
+            found.m_listInfo.Add(Friend(94, "Otho").m_base);
+            m_game.Server.Broadcast(found);
+            UnityEngine.Transform grid = m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform;
+            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 2, 5), m_game.GameErrors);
+            return grid;
+        }
+
+        [Fact]
+        public void SearchForAPlayerByName()
+        {
+            UnityEngine.Transform grid = Search();
+            Assert.Equal("Other", grid.GetChild(0).Find("detail/name").GetComponent<UILabel>().text);
+            Assert.Equal("Otho", grid.GetChild(1).Find("detail/name").GetComponent<UILabel>().text);
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void AddAFriend()
+        {
+            UnityEngine.Transform grid = Search();
+            int mark = m_game.Mark();
+            UICamera.Notify(grid.Find("95/addBtn").gameObject, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=95", m_game.ServerLog.Substring(mark));
+            // Once the player agrees, the server makes them friends: the row leaves the search list.
+            m_game.Server.Command("GS2U_Friend2MakeFormal_Sync m_id=95");
+            Assert.True(m_game.Host.RunUntil(() => grid.Find("95") == null && grid.childCount == 1, 5), m_game.GameErrors);
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void AnswerFriendRequests()
+        {
+            m_game.EnterWorld();
+            GS2U_Friend2ApplicantReset_Sync applicants = new GS2U_Friend2ApplicantReset_Sync();
+            applicants.m_listInfo.Add(Friend(70, "Asker").m_base);
+            applicants.m_listInfo.Add(Friend(71, "Seeker").m_base);
+            m_game.Server.Broadcast(applicants);
+            // The request bubble on the main screen opens the requests.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/NewApply"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ApplyFriendPanel/List/Grid/71/Name") == "Seeker", 5), m_game.GameErrors);
+            Assert.Equal("Asker", m_game.Label("ApplyFriendPanel/List/Grid/70/Name"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ApplyFriendPanel/List/Grid/70/BtnAgree"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUse_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=70", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ApplyFriendPanel/List/Grid/70") == null, 5));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ApplyFriendPanel/BtnRefuseAll"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUseOneKey_Request", mark), m_game.GameErrors);
+            ApplyFriendPanel.Close();
+        }
+
+        /// <summary>The friend list with Pal (96) and Buddy (97); returns the row showing the name.</summary>
+        private UnityEngine.Transform FriendRow(string name)
+        {
+            int mark = OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            m_game.Server.Broadcast(friends);
+            Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Pal|Buddy|", 5), Rows("Friend") + m_game.GameErrors);
+            foreach (UILabel l in m_game.Host.Find(Lists + "Friend/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.text == name) return l.transform.parent.parent;
+            return null;
+        }
+
+        /// <summary>A friend's card, from the head of their row.</summary>
+        private void OpenCard(string name)
+        {
+            UnityEngine.Transform row = FriendRow(name);
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(row) + "/headBg"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Info/Name") == name, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        private string Path(UnityEngine.Transform t)
+        {
+            string p = t.name;
+            for (t = t.parent; t != null && t.GetComponent<NewFriendsPanel>() == null && t.parent != null; t = t.parent) p = t.name + "/" + p;
+            return p;
+        }
+
+        [Fact]
+        public void DeleteAFriend()
+        {
+            OpenCard("Pal");
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Del_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=96", m_game.ServerLog.Substring(mark));
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            friends.m_listInfo.Add(Friend(93, "Mate"));
+            m_game.Server.Broadcast(friends);
+            Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Buddy|Mate|", 5), Rows("Friend") + m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void BlacklistAndForgiveAPlayer()
+        {
+            OpenCard("Buddy");
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/8Black"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=97", m_game.ServerLog.Substring(mark));
+            // A friend: the server asks to confirm dropping the friendship.
+            m_game.Server.Command("GS2U_Friend2BanFromFormal_Ask m_id=97 m_name=Buddy");
+            Assert.True(Shows("Buddy is your friend. Blacklisting removes them from your friends. Go on?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2BanWithDel_Reply", mark), m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/BlackList"));
+            GS2U_Friend2BlackReset_Sync black = new GS2U_Friend2BlackReset_Sync { m_count = 2 };
+            black.m_listInfo.Add(Friend(97, "Buddy").m_base);
+            black.m_listInfo.Add(Friend(90, "Troll").m_base);
+            m_game.Server.Broadcast(black);
+            Assert.True(m_game.Host.RunUntil(() => Rows("BlackList") == "Buddy|Troll|", 5), Rows("BlackList") + m_game.GameErrors);
+            UnityEngine.Transform troll = null;
+            foreach (UILabel l in m_game.Host.Find(Lists + "BlackList/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.text == "Troll") troll = l.transform.parent.parent;
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(troll) + "/deleteBtn"));
+            Assert.True(Shows("Take this player off the blacklist. Make them your friend again too?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button2"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Unban_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=90", m_game.ServerLog.Substring(mark));
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void ChatPrivatelyWithAFriend()
+        {
+            // A friend's row opens the chat with them.
+            UnityEngine.Transform row = FriendRow("Pal");
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(row) + "/Background"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Panel + "friendPanel/chat/currentChat/name") == "Pal", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Type(Panel + "friendPanel/chat/Input/Input", "see you"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/chat/Input/Button-Send"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalChat_Request", mark), m_game.GameErrors);
+            Assert.Contains("see you", m_game.ServerLog.Substring(mark));
+            ulong me = PelnoTra.LPersistentData.lpRoleId;
+            m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = me, m_receiverID = 96, m_content = "<t=0>,,see you</t>", m_time = 100 });
+            m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = 96, m_receiverID = me, m_content = "<t=0>,,bye</t>", m_time = 101 });
+            Assert.True(Shows("bye"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("see you"));
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void LikeAFriendAndTakeTheirStamina()
+        {
+            OpenCard("Pal");
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Title/likeBtn"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=96 m_opType=0", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2u_Friend2Like_Ack m_id=96 m_like=5");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Title/likeBtn/bg/Label") == "5", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            NewFriendInfoPanel.Close();
+
+            // A friend who gave stamina: the row's take button takes it.
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            Friend2InfoFormal giver = Friend(97, "Buddy");
+            giver.m_isBeGiveAP = true;
+            friends.m_listInfo.Add(giver);
+            m_game.Server.Broadcast(friends);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(Lists + "Friend/panel/97/getPowerBtn"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2FormalOP_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=97 m_opType=", m_game.ServerLog.Substring(mark));
             NewFriendsPanel.Close();
         }
     }
