@@ -80,5 +80,21 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Burrow", 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "Your home has a new name."), JobsE.Errors(m_game));
         }
+    
+        [Fact]
+        public void EnterUpgradeAndLeaveMyHome()
+        {
+            OpenHome(0x10007);
+            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
+            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = LPersistentData.lpRoleId });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelBtn");
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine").Count == 2, 3), JobsE.Errors(m_game));
+            GameObject plan = JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine")[0];
+            Assert.Equal("Upgrade plan 1", plan.transform.Find("Label").GetComponent<UILabel>().text);
+            Assert.Equal("[ff4f4f](0/50)[-]", plan.transform.Find("Num").GetComponent<UILabel>().text);
+            JobsE.Sends(m_game, "U2GS_UpgradeHome", () => JobsE.ClickObject(m_game, plan.transform.Find("Btn").gameObject));
+            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
+        }
     }
 }
