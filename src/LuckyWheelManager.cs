@@ -71,6 +71,12 @@ public class LuckyWheelManager : Singleton<LuckyWheelManager>
     private void OnNetMessage(GS2U_SelfDialInfo msg)
     {
         leftDrawCount = msg.m_leftCount;
+        // The hub's wheel tab asked for this state: its page opens with it (as the group buy's does).
+        OperationActivity.OperationActivityPanel panel = UIManager.Instance.FindUISceneByType<OperationActivity.OperationActivityPanel>(false);
+        if (panel != null)
+        {
+            panel.OpenPanel(OperationActivity.OperationActivityType.DialDiamond, null);
+        }
         RefreshPanel();
     }
 

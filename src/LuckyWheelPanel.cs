@@ -17,7 +17,8 @@ public class LuckyWheelPanel : MonoBehaviour
     {
         LuckyWheelManager mgr = LuckyWheelManager.Instance;
         SetLabel("Count", mgr.leftDrawCount.ToString());
-        SetLabel("Prize", mgr.lastPrizeItemID == 0 ? string.Empty : mgr.lastPrizeItemID.ToString());
+        Database.Cfgitem prize = mgr.lastPrizeItemID == 0 ? null : Database.Cfgitem.Get(mgr.lastPrizeItemID);
+        SetLabel("Prize", prize == null ? string.Empty : prize.name);
     }
 
     private void SetLabel(string path, string text)

@@ -145,5 +145,24 @@ namespace Game.Tests
             Assert.Contains("gift30", m_game.ServerLog.Substring(mark));
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
         }
+    
+        [Fact]
+        public void SpinTheLuckyWheel()
+        {
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DialDiamond, 1, "Diamond wheel"));
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DialBindDiamond, 1, "Bound diamond wheel"));
+            m_game.Server.Broadcast(info);
+            m_game.Host.Frames(5);
+            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
+            JobsE.Click(m_game, Menu + "9");
+            JobsE.Sends(m_game, "U2GS_SelfDialInfo_Request", () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond"));
+            m_game.Server.Broadcast(new GS2U_SelfDialInfo { m_leftCount = 2 });
+            const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_LuckyDraw_Request", () => JobsE.Click(m_game, Page + "BtnDraw"));
+            m_game.Server.Broadcast(new GS2U_LuckyDrawResult { m_itemID = 10001, m_leftCount = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
+        }
     }
 }
