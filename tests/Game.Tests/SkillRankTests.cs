@@ -1,0 +1,69 @@
+using Network.Messages;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Life skills, monster handbook, improve force and rank (JOBS.md 207-218), from the main screen.</summary>
+    [Collection("game")]
+    public class SkillRankTests
+    {
+        private const string System = "MainPanel/BottomLeft/System";
+        private const string Grid = "MainMenuPanel/Anchor/Grid/";
+        private readonly GameFixture m_game;
+
+        public SkillRankTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+        }
+
+        private void Click(string path)
+        {
+            m_game.Host.RunUntil(() => m_game.Host.Find(path) != null && m_game.Host.Find(path).activeInHierarchy, 3);
+            Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+        }
+
+        private void Sends(string message, string path)
+        {
+            int mark = m_game.Mark();
+            Click(path);
+            Assert.True(m_game.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+        }
+
+        private void Shows(string text)
+        {
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+        }
+
+        /// <summary>A function of the System menu.</summary>
+        private void Menu(string name)
+        {
+            Click(System);
+            Click(Grid + name);
+        }
+
+        [Fact]
+        public void Job218_Rank()
+        {
+            int mark = m_game.Mark();
+            Menu("Rank");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1, m_sex = 1 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1, m_sex = 0 });
+            mark = m_game.Mark();
+            m_game.Server.Broadcast(rank);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), JobsF.Errors(m_game));
+            Shows("Name \"Ann\"");
+            Shows("Name \"Bob\"");
+            Shows("Value \"40\"");
+            m_game.Server.Broadcast(new GS2U_SendPropList { m_roleID = 901, m_playerCode = 77, m_career = 1, m_race = 1, m_sex = 0 });
+            // The second ranked player's model is asked for when the player picks that row.
+            mark = m_game.Mark();
+            Click("RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), JobsF.Errors(m_game));
+            Assert.DoesNotContain("RankPanel", JobsF.Errors(m_game));
+            Click("RankPanel/PublicUI/TopLeft/Close");
+        }
+    }
+}
