@@ -65,5 +65,22 @@ namespace Game.Tests
             Assert.DoesNotContain("RankPanel", JobsF.Errors(m_game));
             Click("RankPanel/PublicUI/TopLeft/Close");
         }
+
+        [Fact]
+        public void Job216_ImproveForce()
+        {
+            const string content = "ImproveForcePanel/PanelOffset/ImprovForcePanel/Anchor/Offset/Content/";
+            Click("MainPanel/TopLeft/PowerUp");
+            Shows("BeStrong/List/Grid/Clone(Clone)/Prompt \"Reach level 10 in the copies.\"");
+            Shows("Clone(Clone)/Bar/Label \"1/10\"");
+            Shows("Clone(Clone)/Name \"Goddess\"");
+            Click("ImproveForcePanel/PublicUI/TogglesOffset/Toggles/GetMaterial");
+            Shows("GetMaterial/List/Grid/Clone(Clone)/Prompt \"Potions heal in fights.\"");
+            Shows("Clone(Clone)/GetWay \"From the copies\"");
+            // A row's button opens its system.
+            Click(content + "GetMaterial/List/Grid/Clone(Clone)/Btn");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CopyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.CloseScreens();
+        }
     }
 }
