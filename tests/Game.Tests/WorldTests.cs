@@ -185,6 +185,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job21_GatherAMissionObject()
+        {
+            UnityEngine.Vector2 at = Player.position2d;
+            m_game.Server.Broadcast(new Network.Messages.GS2U_MissionObjectList { m_missionObj_list = new List<Network.Messages.MissionObjInfo> {
+                new Network.Messages.MissionObjInfo { m_code = 3001, m_id = 1, m_x = at.x + 2, m_y = at.y + 4 },
+                new Network.Messages.MissionObjInfo { m_code = 3002, m_id = 2, m_x = at.x + 6, m_y = at.y + 4 } } });
+            string herb = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Collection_3001";
+            Assert.True(Host.RunUntil(() => Host.Find(herb) != null && Host.Find("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Collection_3002") != null, 5), m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(Host.Click(herb));
+            Assert.True(m_game.WaitForClientMessage("U2GS_CollectObj", mark), m_game.GameErrors);
+            Assert.Contains("m_code=3001", m_game.ServerLog.Substring(mark));
+            Assert.True((Player.position2d - new UnityEngine.Vector2(at.x + 2, at.y + 4)).magnitude <= 3f, "gathered from afar: " + Player.position2d);
+        }
+
+        [Fact]
         public void Job22_FlyToTheTreasureMap()
         {
             int mark = m_game.Mark();

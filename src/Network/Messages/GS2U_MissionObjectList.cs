@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MissionObjectList;
 
-        public List<int> m_missionObj_list = new List<int>();
+        public List<MissionObjInfo> m_missionObj_list = new List<MissionObjInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_missionObj_list);
+            MessageSerializer.WriteList_Struct(writer, m_missionObj_list);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_missionObj_list = MessageSerializer.ReadList_Int32(reader);
+            m_missionObj_list = MessageSerializer.ReadList_Struct<MissionObjInfo>(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -89,7 +89,7 @@ namespace PelnoTra.PlayerBT
 
         public Entity curClicked;
         public int selectionCount;
-        /// <summary>1 once the clicked object has been handled.</summary>
+        /// <summary>0: a click waits; 2: it was taken as a selection; 1: the selected object was handled.</summary>
         public int hasSelectObjectHandled;
         public Entity selectedEntity;
 
@@ -106,7 +106,8 @@ namespace PelnoTra.PlayerBT
             selectionCount = 0;
         }
 
-        public void Erase_SelectObjectHandleFlag() { hasSelectObjectHandled = 1; }
+        /// <summary>The click was taken as a selection: it is dropped next frame and the selected object's interaction may run (1 would mark that interaction as done).</summary>
+        public void Erase_SelectObjectHandleFlag() { hasSelectObjectHandled = 2; }
         public void Write_SelectedEntity(Entity e) { selectedEntity = e; }
         public void Erase_SelectedEntity() { selectedEntity = null; }
 
@@ -306,7 +307,7 @@ namespace PelnoTra.PlayerBT
         {
             moveTouched = false;
             isDragJustEnd = false;
-            if (hasSelectObjectHandled == 1)
+            if (hasSelectObjectHandled != 0)
                 curClicked = null;
         }
 
