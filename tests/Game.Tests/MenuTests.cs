@@ -34,6 +34,7 @@ namespace Game.Tests
                 if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel") Common.UIManager.Instance.CloseScene(s);
             }
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer() != null, 10));
             Network.Messages.GS2U_PropSync sync = new Network.Messages.GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             sync.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.GuildID, m_value = 0 });
             m_game.Server.Broadcast(sync);
@@ -198,7 +199,13 @@ namespace Game.Tests
             UICamera.Notify(grid.GetChild(1).gameObject, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestEnterMapLine", mark));
             Assert.Contains("U2GS_RequestEnterMapLine m_lineID=2 m_mapID=1", m_game.ServerLog.Substring(mark));
-            Assert.True(m_game.Host.Click("WorldMap/CenterAnchor/Close_Btn"));
+            // The server moves the hero onto line 2 of the town, which the main screen shows; then back.
+            string channel = "MainPanel/TopRight/MapName/BackPanel/Channel";
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_lineID=2 m_x=20 m_y=20");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(channel) == "[Line 2]", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_lineID=1 m_x=20 m_y=20");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(channel) == "[Line 1]", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            if (m_game.IsOpen("WorldMap")) m_game.Host.Click("WorldMap/CenterAnchor/Close_Btn");
         }
 
         [Fact]
