@@ -77,7 +77,8 @@ namespace Daily
                 NetMessageReg.Bind<GS2U_BossBattleRankResult>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_BossBattleState>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_InitWildBossInfo>(OnNetMessage),
-                NetMessageReg.Bind<GS2U_MapBossInfo>(OnNetMessage));
+                NetMessageReg.Bind<GS2U_MapBossInfo>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_KillPlayerNumber>(OnNetMessage));
         }
 
         public override void Uninitialize()
@@ -403,8 +404,8 @@ namespace Daily
         #region taking the player there
 
         /// <summary>
-        /// The button of an activity: an activity with an NPC sends the player to it; one with a
-        /// map enters it (after its resources are checked).
+        /// The button of an activity: the battle royale opens its sign-up screen; an activity with
+        /// an NPC sends the player to it; one with a map enters it (after its resources are checked).
         /// </summary>
         public void OnPanelButtonClick(DailyType type)
         {
@@ -417,6 +418,11 @@ namespace Daily
             {
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt,
                     string.Format(TextManager.GetText_S(TextDef.daily_open_level), cfg.level), null, null, 0, MsgPriority.Low, true, true);
+                return;
+            }
+            if (type == DailyType.BattleRoyale)
+            {
+                BattleRoyaleEnterPanel.Open();
                 return;
             }
             if (cfg.npcid > 0)
@@ -578,6 +584,12 @@ namespace Daily
         private void OnNetMessage(GS2U_InitWildBossInfo msg)
         {
             m_wildBossInfo = msg.m_bossInfoList ?? new List<WildBossInfo>();
+        }
+
+        /// <summary>The battlefield's kill and gather counts show on its battle panel.</summary>
+        private void OnNetMessage(GS2U_KillPlayerNumber msg)
+        {
+            Singleton<SinglePanelMgr>.Instance.battlePanel.SetData(msg);
         }
 
         private void OnNetMessage(GS2U_MapBossInfo msg)
