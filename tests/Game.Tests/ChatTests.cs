@@ -51,11 +51,17 @@ namespace Game.Tests
             ChatPanel.Close();
         }
 
+        /// <summary>The server sets the player's level.</summary>
+        private void Level(int level)
+        {
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + GameUtil.GetLocalPlayer().code + " m_level=" + level + " m_curExp=0 m_maxExp=1000");
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == level, 5));
+        }
+
         /// <summary>The server raises the player to level 30 (horns open at 10) and gives two horns.</summary>
         private void LevelAndHorns()
         {
-            ulong code = GameUtil.GetLocalPlayer().code;
-            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + code + " m_level=30 m_curExp=0 m_maxExp=1000");
+            Level(30);
             m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = new Network.Messages.NormalItemInfo
                 { m_itemUID = 9105, m_itemID = 10005, m_number = 2, m_containerType = 1, m_index = 5 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 2, 5), m_game.GameErrors);
@@ -86,6 +92,7 @@ namespace Game.Tests
             m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
             ChatPanel.Close();
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+            Level(1);
         }
 
         /// <summary>Runs until a screen shows this text (a tip); false after 5 s.</summary>
@@ -99,6 +106,7 @@ namespace Game.Tests
         {
             m_game.EnterWorld();
             LevelAndHorns();
+            Diamonds(0);
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 0, 5));
             OpenChat();
@@ -128,6 +136,7 @@ namespace Game.Tests
             ChatPanel.Close();
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
             Diamonds(0);
+            Level(1);
         }
 
         [Fact]
@@ -168,6 +177,12 @@ namespace Game.Tests
         [Fact]
         public void ActOnChatLinks()
         {
+            m_game.EnterWorld();
+            // A player in no guild (the server says so).
+            Network.Messages.GS2U_PropSync sync = new Network.Messages.GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.GuildID, m_value = 0 });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => Guild.GuildManager.Instance.guildID == 0, 5));
             OpenChat();
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=11>,Dragons,42</t>");
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("[Dragons]"), 5), Shown() + m_game.GameErrors);
