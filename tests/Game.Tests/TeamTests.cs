@@ -76,6 +76,9 @@ namespace Game.Tests
             Assert.Equal("12", m_game.Label(Members + "71/info/level"));
             Assert.Equal("Power 900", m_game.Label(Members + "71/info/Power"));
             Assert.Equal("Hero", m_game.Label(Members + Me + "/info/Name"));
+            // The team view asks for the mate's equipment to dress their figure (job 56).
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPlayerInfo", mark), m_game.GameErrors);
+            Assert.Contains("m_roleID=71", m_game.ServerLog.Substring(mark));
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
