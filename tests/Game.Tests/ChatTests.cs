@@ -202,6 +202,14 @@ namespace Game.Tests
             UICamera.Notify(name.transform.parent.Find("Sprite").gameObject, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyChat", mark), m_game.GameErrors);
             Assert.Equal("welcome", m_game.Host.Find(Input).GetComponent<UIInput>().value);
+            // A team link asks to join that leader's team.
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Cid m_senderID=70 m_senderLevel=20 m_content=<t=9>2001,70,</t>");
+            UILabel team = null;
+            Assert.True(m_game.Host.RunUntil(() => (team = System.Array.Find(text.GetComponentsInChildren<UILabel>(), l => l.text.Contains("[Join the team]"))) != null, 5), Shown());
+            mark = m_game.Mark();
+            UICamera.Notify(team.gameObject, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=3 m_operatedID=70", m_game.ServerLog.Substring(mark));
             m_game.Host.Type(Input, "");
             ChatPanel.Close();
         }
