@@ -179,9 +179,7 @@ namespace Game.Tests
         {
             m_game.EnterWorld();
             // A player in no guild (the server says so).
-            Network.Messages.GS2U_PropSync sync = new Network.Messages.GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
-            sync.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.GuildID, m_value = 0 });
-            m_game.Server.Broadcast(sync);
+            m_game.Server.Command("GS2U_JoinGuild_Sync m_guildID=0");
             Assert.True(m_game.Host.RunUntil(() => Guild.GuildManager.Instance.guildID == 0, 5));
             OpenChat();
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=11>,Dragons,42</t>");

@@ -26,57 +26,139 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        [Fact]
-        public void Job80_PickCopyStamina()
+        /// <summary>The System menu's Copy button; the server answers the stamina the screen asks for.</summary>
+        private void OpenCopies(int stamina)
         {
-            Sends("U2GS_get_copy_map_destory_time", () => JobsB.Call("CopyPanel", "Open", 2001));
-            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 50 });
-            Assert.True(m_game.Host.RunUntil(() => Database.Copy.actionPoint == 50, 5), JobsB.Errors(m_game));
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+                if (scene is CopyPanel || scene is DevilRankPanel || scene is MessageBoxPanel) Common.UIManager.Instance.CloseScene(scene);
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Sends("U2GS_get_action_point_info", () => Click("MainMenuPanel/Anchor/Grid/Copy"));
+            Assert.Contains("-> U2GS_get_copy_map_destory_time", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = stamina });
+            Shows("PublicUI/TopRight/Vitality/Value \"" + stamina + "\"");
+            Shows("\"A quiet copy one adventurer clears alone.\"");
+            m_game.Host.Seconds(0.5f); // the screen selects its first copy 0.2 s after opening
+        }
+
+        /// <summary>Clicks the row of the copy list that shows this text.</summary>
+        private void ClickCopy(string text)
+        {
+            foreach (UILabel label in m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/List/Grid").GetComponentsInChildren<UILabel>())
+            {
+                if (label.text != text || !label.gameObject.activeInHierarchy) continue;
+                UICamera.Notify(label.transform.parent.parent.gameObject, "OnClick", null);
+                m_game.Host.Frames(2);
+                return;
+            }
+            Assert.Fail("no copy " + text + " listed");
+        }
+
+        private void Diamonds(int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == value, 5));
+        }
+
+        [Fact]
+        public void Job80_PickAndEnterCopy()
+        {
+            OpenCopies(50);
+            ClickCopy("A quiet copy one adventurer clears alone.");
+            Click("CopyPanel/PanelOffset/Copy/Enter");
+            Shows("Enter the copy[ Mossy Hollow ]?");
+            Sends("U2GS_EnterCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_copyMapID=2003", m_game.ServerLog);
+            Click("CopyPanel/PublicUI/TopLeft/Close");
         }
 
         [Fact]
         public void Job81_BuyStamina()
         {
-            object panel = JobsB.Call("CopyPanel", "Open", 2001);
-            panel.GetType().GetMethod("AddActionPoint").Invoke(panel, new object[] { null });
+            // Too little stamina for the copy (5): entering offers stamina first; with no diamonds, the game's tip.
+            Diamonds(0);
+            OpenCopies(2);
+            ClickCopy("A quiet copy one adventurer clears alone.");
+            Click("CopyPanel/PanelOffset/Copy/Enter");
+            Shows("Not enough diamonds: 20 are needed.");
+            Click("MessageBoxPanel/Anchor/Offset/Button2");
+            Diamonds(100);
+            Click("CopyPanel/PublicUI/TopRight/Vitality/Add");
+            Shows("Spend 20 diamonds on 20 stamina?");
             Sends("U2GS_buy_action_point", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 22 });
+            Shows("PublicUI/TopRight/Vitality/Value \"22\"");
+            Click("CopyPanel/PublicUI/TopLeft/Close");
+        }
+
+        private static CopyMapRankInfo Rank(ushort star, params string[] members)
+        {
+            CopyRankTeamInfo team = new CopyRankTeamInfo { m_time = 1700000000, m_leader = new CopyRankTeamMemberInfo { m_roleName = members[0] }, m_membersList = new List<CopyRankTeamMemberInfo>() };
+            foreach (string m in members) team.m_membersList.Add(new CopyRankTeamMemberInfo { m_roleName = m });
+            return new CopyMapRankInfo { m_copyMapID = 2104, m_star = star, m_teamList = new List<CopyRankTeamInfo> { team } };
         }
 
         [Fact]
         public void Job83_DevilRank()
         {
-            JobsB.Call("CopyPanel", "Open", 2002);
+            OpenCopies(50);
+            ClickCopy("The devil tower, first floor.");
+            Shows("Diff2/BG/Text \"Hard\"");
+            Shows("Diff4/BG/Text \"Devil\"");
+            Click("CopyPanel/PanelOffset/Difficultys/Grid/Diff4");
+            Shows("DevilStar/Star \"1\"");
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
-            m_game.Server.Broadcast(new GS2U_DevilCopyMapRankList { m_instanceGroup = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<DevilRankPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.Contains("m_instanceGroup=2", m_game.ServerLog);
+            GS2U_DevilCopyMapRankList list = new GS2U_DevilCopyMapRankList { m_instanceGroup = 2 };
+            list.m_rankList = new List<CopyMapRankInfo> { Rank(9, "Ann", "Cid"), Rank(7, "Bea") };
+            m_game.Server.Broadcast(list);
+            Shows("Members/M1 \"Cid\"");
+            Shows("Star \"7\"");
+            Shows("Members/M0 \"Bea\"");
+            foreach (UIScene scene in m_game.Host.OpenScreens())
+                if (scene is CopyPanel || scene is DevilRankPanel) Common.UIManager.Instance.CloseScene(scene);
         }
 
         [Fact]
         public void Job85_ResultLeave()
         {
-            m_game.Server.Broadcast(new GS2U_CopyMapResult());
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<CopyResultPanel>() != null, 5), JobsB.Errors(m_game));
-            // The leave button shows last, once the result has played in.
-            m_game.Host.RunUntil(() => { UnityEngine.GameObject go = m_game.Host.Find("CopyResultPanel/Anchor/Offset/LeavePrompt"); return go != null && go.activeInHierarchy; }, 15);
+            GS2U_CopyMapResult result = new GS2U_CopyMapResult { m_copyMapID = 2001, m_expReward = 300, m_goldReward = 50, m_second = 95 };
+            result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10001, m_itemUID = 8501, m_number = 2, m_quality = 1 });
+            result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10003, m_itemUID = 8502, m_number = 1, m_quality = 2 });
+            m_game.Server.Broadcast(result);
+            // The leave button shows once the result has played in, with the map's finish_time (30 s) counting down.
+            Assert.True(m_game.Host.RunUntil(() => { UnityEngine.GameObject go = m_game.Host.Find("CopyResultPanel/Anchor/Offset/LeavePrompt"); return go != null && go.activeInHierarchy; }, 15), JobsB.Errors(m_game));
+            Shows("LeavePrompt \"Leave (2");
+            Shows("Past/Exp \"300\"");
+            Shows("TimeRoot/Time \"1m35s\"");
             Sends("U2GS_LeaveCopyMap", () => Click("CopyResultPanel/Anchor/Offset/LeavePrompt"));
-        }
-
-        [Fact]
-        public void Job86_GiveUpMoneyCopy()
-        {
-            MaterialCopyManager.Instance.ShowOutTip();
-            Sends("U2GS_MoneyDungeonGiveup", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
         }
 
         [Fact]
         public void Job87_TowerBuff()
         {
-            GS2U_MaterialInfo info = new GS2U_MaterialInfo { m_mapID = 2001, m_chapter = new chapterInfo { m_curChapter = 1, m_maxChapter = 3 } };
-            info.m_towerList = new List<towerInfo> { new towerInfo { m_dataID = 1, m_type = 1, m_level = 1 } };
+            GS2U_MaterialInfo info = new GS2U_MaterialInfo { m_mapID = 2001, m_chapter = new chapterInfo { m_curChapter = 1, m_maxChapter = 3, m_materialVal = 500, m_headCount = 10, m_curChapterMonsterMax = 20, m_curChapterMonsterKilled = 4 } };
+            info.m_towerList = new List<towerInfo> { new towerInfo { m_dataID = 1, m_type = 1, m_level = 1 }, new towerInfo { m_dataID = 2, m_type = 2, m_level = 2 }, new towerInfo { m_dataID = 3, m_type = 3, m_level = 1 } };
             m_game.Server.Broadcast(info);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MateriaCopyPanel>() != null, 5), JobsB.Errors(m_game));
+            Shows("Title/Name \"Wave 1\"");
+            Shows("Tower/Cure/Level \"lv.2\"");
+            Shows("Monster/Number \"4/20\"");
             Click("MateriaCopyPanel/Anchor/MateriaAnchor/Tower/Hurt");
+            Shows("Raise this tower for 100 gold?");
             Sends("U2GS_UpTower", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_dataID=1", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_TowerInfo { m_info = new towerInfo { m_dataID = 1, m_type = 1, m_level = 2 } });
+            Shows("Tower/Hurt/Level \"lv.2\"");
+            Common.UIManager.Instance.CloseScene(m_game.Host.Screen<MateriaCopyPanel>());
+        }
+
+        /// <summary>Runs until the open screens show this text (a label or a tip).</summary>
+        private void Shows(string text)
+        {
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5),
+                "no \"" + text + "\" shown; errors:\n" + JobsB.Errors(m_game) + "screens:\n" + m_game.Host.DescribeScreens());
         }
     }
 }

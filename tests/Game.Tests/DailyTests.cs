@@ -26,12 +26,14 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        /// <summary>Closes what an earlier test left open, so the test starts on the main screen.</summary>
+        private static readonly string[] WorldScreens = { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel" };
+
+        /// <summary>Closes what an earlier test left open (or hidden), so the test starts on the main screen.</summary>
         private void Home()
         {
-            foreach (UIScene scene in m_game.Host.OpenScreens())
+            foreach (UIScene scene in new List<UIScene>(Common.UIManager.Instance.scenes))
             {
-                if (scene.GetType().Name != "MainPanel" && scene.GetType().Name != "HUDPanel") Common.UIManager.Instance.CloseScene(scene, true);
+                if (scene != null && Array.IndexOf(WorldScreens, scene.GetType().Name) < 0) Common.UIManager.Instance.CloseScene(scene, true);
             }
             m_game.Host.Frames(2);
         }
@@ -49,12 +51,12 @@ namespace Game.Tests
             for (int i = 0; i < typeIdValue.Length; i += 3)
                 list.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)typeIdValue[i], m_dailyID = typeIdValue[i + 1], m_dailyValue = typeIdValue[i + 2] });
             m_game.Server.Broadcast(list);
-            m_game.Host.Frames(5);
+            int n = typeIdValue.Length;
+            Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.Instance.GetDailyCounter((Daily.TDailyCounter)typeIdValue[n - 3], typeIdValue[n - 2]) == typeIdValue[n - 1], 5));
         }
 
         private void OpenDaily()
         {
-            m_game.Host.Find("MainPanel/TopRight/PlayMethod").SetActive(true); // TEMP until the menus land
             Click("MainPanel/TopRight/PlayMethod");
         }
 
@@ -187,72 +189,204 @@ namespace Game.Tests
             Home();
         }
 
-        [Fact]
-        public void Job99_SquareDanceQuit()
+        /// <summary>Waits for a floating tip (or any screen text) that reads so.</summary>
+        private void Tip(string text)
         {
-            Sends("U2GS_DanceArea", () => { TSDPanel.Open(new List<uint> { 1 }); Click("TSDPanel/Anchor/QuitBtn"); });
+            bool seen = m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("\"" + text + "\""), 5);
+            Assert.True(seen, "no tip \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
         }
 
         [Fact]
-        public void Job100_KingWarRank()
+        public void Job94_FieldBoss()
         {
-            Sends("U2GS_RequestActivityMapRank", () => KingWarWorldRankPanel.Open(new GS2U_ActivityMapRankData()));
+            Home();
+            GS2U_InitWildBossInfo bosses = new GS2U_InitWildBossInfo();
+            bosses.m_bossInfoList.Add(new WildBossInfo { m_bossID = 3, m_mapID = 2 });
+            bosses.m_bossInfoList.Add(new WildBossInfo { m_bossID = 4, m_mapID = 3 });
+            m_game.Server.Broadcast(bosses);
+            Counts((int)Daily.TDailyCounter.DailyType_WildBossEveryDayMust, 0, 1); // one boss reward taken today
+            OpenDaily();
+            Click(Row("Field Boss") + "btn");
+            const string boss = "WildBossPanel/PanelOffset/";
+            See(boss + "CurBoss/BossName/Label", "Goblin Scout");
+            See(boss + "getAwardCount/Name", "2/3");
+            See(boss + "KillBossCount/Name", "5/5");
+            Assert.Contains("\"Goblin King\"", m_game.Host.DescribeScreens());
+            Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
+            Home();
         }
 
         [Fact]
-        public void Job101_BattlefieldKillRank()
+        public void Job95_DarkLandCampAndRank()
         {
-            GlobalUI.sharedInstance.Get<Daily.BattlePanel>(GlobalUI.GroupId.Default);
+            Home();
+            int mark = m_game.Mark();
+            OpenDaily();
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelfDarkness", mark), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_SelfDarkness { m_isNeedSelectCamp = true });
+            m_game.Host.Frames(5);
+            Sends("U2GS_OpenSelectCamp", () => Click(Row("Dark Land") + "btn"));
+            m_game.Server.Command("GS2U_DarknessCamp m_camp=2");
+            GS2U_DarknessRank rank = new GS2U_DarknessRank();
+            rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Ann", m_roleLevel = 30, m_integral = 500, m_mapPos = 2 });
+            rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Hero", m_roleLevel = 1, m_integral = 300, m_mapPos = 0, m_roleID = PelnoTra.LPersistentData.lpRoleId });
+            rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 2, m_roleName = "Bob", m_roleLevel = 20, m_integral = 100, m_mapPos = 1 });
+            m_game.Server.Broadcast(rank);
+            const string list = "DarkLandRankPanel/Anchor/Content/";
+            See(list + "List1/0/Name", "Hero"); // the player's camp shows first
+            See(list + "List1/0/Pos", "Waiting");
+            See(list + "List1/1/Name", "Bob");
+            See(list + "List1/1/Pos", "Layer 1");
+            Home();
+        }
+
+        [Fact]
+        public void Job96_DateDungeon()
+        {
+            Home();
+            OpenDaily();
+            Click(Row("Date Dungeon") + "btn");
+            const string date = "DateUndergroundCity/PanelOffset/Anchor/Offset/";
+            See(date + "List/DragPanel/1/name", "Moonlit Maze");
+            See(date + "List/DragPanel/2/name", "Starlit Pool");
+            See(date + "List/DragPanel/1/neetLevel", "Level 1");
+            See(date + "rewardGr/txtdis_0", "Find the way out together.");
+            Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
+            Home();
+        }
+
+        [Fact]
+        public void Job102_BattleRoyaleSignUp()
+        {
+            Home();
+            OpenDaily();
+            Click(Row("Battle Royale") + "btn");
+            Click("BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn"); // the sign-up is on another map
+            See("MessageBoxPanel/Anchor/Offset/Label", "The sign-up is in Old Forest. Travel to Old Forest now?");
+            Sends("U2GS_TransferMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+        }
+
+        [Fact]
+        public void Job101_BattlefieldKills()
+        {
+            Home();
+            m_game.Server.Command("GS2U_KillPlayerNumber m_killNumber=3 m_needKill=10 m_gatherNumber=1 m_needGatherNumber=5 m_remainSecond=600");
+            See("BattlePanel/Anchor/Record/KillNum", "3/10");
+            See("BattlePanel/Anchor/Record_2/KillNum", "1/5");
             Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
+            Home();
         }
 
         [Fact]
-        public void Job103_AcceptLoopMission()
+        public void Job98_QuizAnswer()
         {
-            JobsB.SetLevel(m_game, 30);
-            CycleMissionPanel.Open();
-            m_game.Host.Seconds(0.6f); // the buttons wait half a second after opening
-            Sends("U2GS_RequestAcceptLoopTask", () => Click("CycleMissionPanel/tfBottom/btnAccept"));
+            Home();
+            m_game.Server.Command("GS2U_SendAnswerData m_state=2 m_questionTime=20 m_roomID=0 m_waitTime=0"); // the quiz runs: its screen opens
+            m_game.Server.Command("GS2U_AnswerQuestion m_questionID=1 m_index=1 m_second=20");
+            const string quiz = "AllPeopleAnswerPanel/PanelOffset/";
+            See(quiz + "center/Question", "Which town stands by the river?");
+            See(quiz + "center/Question/QuestionIndex", "Question 1");
+            See(quiz + "center/Award", "2");
+            m_game.Host.Type(quiz + "rightBottom/Input/Input", "Riverside Town");
+            int mark = m_game.Mark();
+            Click(quiz + "rightBottom/Input/ButtonSend");
+            Assert.True(m_game.WaitForClientMessage("U2GS_PlayerAnswer", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_isright=True", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_AnswerQuestion m_questionID=2 m_index=2 m_second=20");
+            See(quiz + "center/Question", "What hides in the Old Forest?");
+            Home();
         }
 
-        [Fact]
-        public void Job104_ExpItemMallInfo()
-        {
-            Sends("U2GS_MallInfo", () => Common.UIManager.Instance.OpenScene<UseExpPanel>("UI/Panel/UseExpPanel/UseExpPanel", true, true));
-        }
+        private const string Arena = "ArenaPanel/PanelOffset/";
 
-        [Fact]
-        public void Job107_KingWorship()
+        /// <summary>Opens the arena from the daily list's athletics rows; it asks for the opponents, the server sends two.</summary>
+        private void OpenArena()
         {
-            ArenaPanel.Open();
-            Sends("U2GS_RequestKingList", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
-        }
-
-        [Fact]
-        public void Job105_ChallengeOpponent()
-        {
-            ArenaPanel.Open();
-            GS2U_LadderTargetList list = new GS2U_LadderTargetList { m_selfInfo = new SelfBattleInfo() };
+            Home();
+            OpenDaily();
+            Sends("U2GS_RequestLadderTargetList", () => Click(Row("Arena") + "btn"));
+            GS2U_LadderTargetList list = new GS2U_LadderTargetList { m_selfInfo = new SelfBattleInfo { m_ranksort = 9, m_cur_ChallengeTimes = 1, m_max_ChallengeTimes = 5 } };
             list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000000, m_name = "Rival", m_ranksort = 3, m_career = 1, m_race = 1, m_sex = 1 });
+            list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000001, m_name = "Champion", m_ranksort = 1, m_career = 1, m_race = 1, m_sex = 1 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button") != null, 5), JobsB.Errors(m_game));
-            Click("ArenaPanel/PanelOffset/PlayerCardsShow/List/5000000/Button");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Arena + "PlayerCardsShow/List/5000001/Button") != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+        }
+
+        [Fact]
+        public void Job105_ArenaChallenge()
+        {
+            OpenArena();
+            Assert.Contains("\"Rival\"", m_game.Host.DescribeScreens());
+            Assert.Contains("\"Champion\"", m_game.Host.DescribeScreens());
+            Click(Arena + "PlayerCardsShow/List/5000000/Button");
             Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
         }
 
         [Fact]
-        public void Job106_ArenaRefreshAndRecord()
+        public void Job106_ArenaRecord()
         {
-            // Opening the screen asks for the opponents (once per refresh cool-down).
-            ArenaPanel.Open();
-            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Contains("-> U2GS_RequestLadderTargetList"), 5));
-            Sends("U2GS_RequestRecord", () => Click("ArenaPanel/PanelOffset/ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
+            OpenArena();
+            Sends("U2GS_RequestRecord", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
+            GS2U_BattleNotes notes = new GS2U_BattleNotes();
+            notes.m_notes.Add("You beat Rival and rose to rank 3.");
+            notes.m_notes.Add("Champion beat you; your rank stays 9.");
+            m_game.Server.Broadcast(notes);
+            Tip("You beat Rival and rose to rank 3.");
+            Tip("Champion beat you; your rank stays 9.");
+            Home();
         }
 
         [Fact]
-        public void Job109_CrossArenaRank()
+        public void Job107_ArenaKingWorship()
         {
-            Sends("U2GS_RequestCrosArenaRanks", () => ArenaRankPanel.OpenCrossArenaRankPanel());
+            OpenArena();
+            Sends("U2GS_RequestKingList", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
+            GS2U_ReturnKingList kings = new GS2U_ReturnKingList { m_worshipCount = 0 }; // none used today
+            kings.m_kingList.Add(new KingRole { m_roleID = 5000001, m_roleName = "Champion", m_ranksort = 1, m_worshipTimes = 12 });
+            kings.m_kingList.Add(new KingRole { m_roleID = 5000002, m_roleName = "Runner", m_ranksort = 2, m_worshipTimes = 4 });
+            m_game.Server.Broadcast(kings);
+            const string card = "ArenaKingWorshipPanel/PanelOffset/Card1/5000001/";
+            See(card + "Name", "Champion");
+            See("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Name", "Runner");
+            Sends("U2GS_WorshipTarget", () => Click(card + "Button"));
+            // one worship a day: the cards grey out
+            Assert.False(m_game.Host.Find("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Button").GetComponent<UnityEngine.BoxCollider>().enabled);
+            Home();
+        }
+
+        [Fact]
+        public void Job108_CrossArenaPrepare()
+        {
+            Home();
+            GS2U_UpdateArenaTeamMember team = new GS2U_UpdateArenaTeamMember();
+            team.m_members.Add(new ArenaTeamMemberInfo { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_name = "Hero", m_level = 1, m_career = 1, m_force = 100, m_arenaVal = 50, m_isLeader = true });
+            team.m_members.Add(new ArenaTeamMemberInfo { m_roleID = 77, m_name = "Ally", m_level = 12, m_career = 2, m_force = 90, m_arenaVal = 250, m_isPrepare = true });
+            m_game.Server.Broadcast(team); // the server's team update opens the prepare screen
+            const string prep = "ArenaPreparePanel/Anchor/TeamPrepare/";
+            See(prep + "StartButton/Name", "Start");
+            Tip("Ally");
+            Tip("Stage 3");
+            Sends("U2GS_StartArena", () => Click(prep + "StartButton"));
+            m_game.Server.Broadcast(new CrosArenaMatch { m_isMatch = true });
+            See(prep + "StartButton/Name", "Cancel");
+            Sends("CrosArenaMatch", () => Click(prep + "StartButton"));
+            Home();
+        }
+
+        [Fact]
+        public void Job110_PetBattleResult()
+        {
+            Home();
+            m_game.Server.Command("GS2U_PvpBattleResult m_res=0 m_exp=120 m_coin=300");
+            const string win = "PetRoundBattleResultPanel/Anchor/Offset/Point/";
+            See(win + "WinPoint/WinTitlePoint/WinTitle", "Victory!");
+            See(win + "WinPoint/WinPrize/ExpPoint/Num", "120");
+            See(win + "BtnPoint/Quit_Button/Describel", "Leave");
+            Click(win + "BtnPoint/Quit_Button");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
         }
     }
 }

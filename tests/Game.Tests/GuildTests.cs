@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Guild;
 using Network.Messages;
+using PelnoTra;
 using Xunit;
 
 namespace Game.Tests
@@ -15,7 +16,6 @@ namespace Game.Tests
         {
             m_game = game;
             JobsB.Begin(game);
-            Assert.NotNull(GuildManager.Instance); // TEMP until the managers start with the world (p15)
         }
 
         private void Sends(string message, Action act)
@@ -39,15 +39,22 @@ namespace Game.Tests
         private void CloseStray()
         {
             foreach (UIScene scene in m_game.Host.OpenScreens())
-                if (scene.GetType().Namespace == "Guild" || scene is MessageBoxPanel) Common.UIManager.Instance.CloseScene(scene);
+                if (scene.GetType().Namespace == "Guild" || scene.GetType().Name.StartsWith("Guild") || scene is MessageBoxPanel) Common.UIManager.Instance.CloseScene(scene);
             m_game.Host.Frames(2);
         }
 
-        /// <summary>The server says the hero is in no guild and sends a page of two guilds, which opens the guild list.</summary>
+        /// <summary>The hero in no guild clicks System, Guild: the guild list opens; the server sends a page of two guilds.</summary>
         private void NoGuildAndList()
         {
             CloseStray();
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.GuildID, m_value = 0 });
+            m_game.Server.Broadcast(sync);
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Click("MainMenuPanel/Anchor/Grid/Guild");
+            Shows("Top/LblName \"None\"");
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
@@ -239,6 +246,7 @@ namespace Game.Tests
             Click("MyGuildPanel/BtnGH");
             Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             CloseStray();
+            JobsB.SetLevel(m_game, 1);
         }
 
         [Fact]
@@ -249,6 +257,90 @@ namespace Game.Tests
             Sends("U2GS_Guild_GodBless_Request", () => Click("GuildGodPanel/BtnBless"));
             m_game.Server.Command("GS2U_Guild_GodBless_Ack m_blessID=3");
             Shows("Result \"3\"");
+            CloseStray();
+        }
+
+        /// <summary>The guild screen's wish button opens the members' wishes; the server answers with two.</summary>
+        private void Wishes()
+        {
+            InGuild();
+            Sends("U2GS_GuildLoopTask_OpenUI_Request", () => Click("MyGuildPanel/BtnQY"));
+            GS2U_GuildLoopTask_OpenUI_Ack ack = new GS2U_GuildLoopTask_OpenUI_Ack();
+            ack.m_myInfo = new GuildLoopTask_Get { m_id = 3, m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_level = 30, m_itemID = 10002, m_itemM = 2, m_itemN = 4 };
+            ack.m_list.Add(new GuildLoopTask_Get { m_id = 1, m_roleID = 501, m_roleName = "Ann", m_level = 12, m_itemID = 10001, m_itemM = 1, m_itemN = 5 });
+            ack.m_list.Add(new GuildLoopTask_Get { m_id = 2, m_roleID = 502, m_roleName = "Bea", m_level = 14, m_itemID = 10003, m_itemM = 0, m_itemN = 2 });
+            m_game.Server.Broadcast(ack);
+            Shows("grid/1/name \"Bea\"");
+            Shows("myself/process/num \"2/4\"");
+        }
+
+        [Fact]
+        public void Job72_EnterGuildCopy()
+        {
+            CloseStray();
+            m_game.Server.Broadcast(new GS2U_Guild_SnowmanBegin_Sync());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildActivityEnterPanel>() != null, 5), JobsB.Errors(m_game));
+            // The notice stays snowman_notice (30) seconds.
+            m_game.Host.Seconds(1);
+            Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
+            Assert.Contains("m_copyMapID=2201", m_game.ServerLog);
+            CloseStray();
+        }
+
+        [Fact]
+        public void Job73_LeaveFacility()
+        {
+            InGuild();
+            // The server seats the hero on a facility: the ride screen opens.
+            m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_usedTimes = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() != null, 5), JobsB.Errors(m_game));
+            Sends("U2GS_Guild_FairgroundRideDown_Request", () => Click("GuildFacilitiesPlayPanel/right/leave"));
+            m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_isDown = true });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() == null, 5), JobsB.Errors(m_game));
+            CloseStray();
+        }
+
+        [Fact]
+        public void Job74_GiveMemberItems()
+        {
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7401, m_itemID = 10001, m_number = 6, m_containerType = 1, m_index = 7 } });
+            Wishes();
+            Shows("grid/0/process/num \"1/5\"");
+            Click("GuildDonatePanel/contributePanel/grid/0/contributeBtn");
+            Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
+            Assert.Contains("m_roleID=501", m_game.ServerLog);
+            // The gift went through: the wishes are asked for again.
+            Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_GuildLoopTask_Give_Ack()));
+            CloseStray();
+        }
+
+        [Fact]
+        public void Job76_DonationRecord()
+        {
+            Wishes();
+            Sends("U2GS_GuildLoopTask_History_Request", () => Click("GuildDonatePanel/recordBtn"));
+            GS2U_GuildLoopTask_History_Ack ack = new GS2U_GuildLoopTask_History_Ack();
+            ack.m_list.Add(new GuildLoopTaskGiveHistory2 { m_level = 12, m_history = new GuildLoopTaskGiveHistory { m_roleID = 501, m_roleName = "Ann", m_tarRoleID = LPersistentData.lpRoleId, m_tarRoleName = "Hero", m_itemID = 10001, m_itemNum = 2 } });
+            ack.m_list.Add(new GuildLoopTaskGiveHistory2 { m_level = 14, m_history = new GuildLoopTaskGiveHistory { m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_tarRoleID = 502, m_tarRoleName = "Bea", m_itemID = 10003, m_itemNum = 1 } });
+            m_game.Server.Broadcast(ack);
+            Shows("name \"Ann\"");
+            Shows("name \"Bea\"");
+            Shows("opType \"Received\"");
+            CloseStray();
+        }
+
+        [Fact]
+        public void Job77_WishForFragments()
+        {
+            Wishes();
+            Click("MyGuildMemberPanel/Anchor/WishPage/BtnWish");
+            Shows("Choose the pet whose fragments you wish for.");
+            Shows("grid/1/text \"0/50\"");
+            Click("GuildWishItemPanel/panel/grid/0");
+            Shows("Wish for 10 fragments of White Horse from the guild?");
+            Sends("U2GS_Guild_Supplicate_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_Guild_Supplicate_Ack()));
+            Assert.Null(m_game.Host.Screen<GuildWishItemPanel>());
             CloseStray();
         }
     }

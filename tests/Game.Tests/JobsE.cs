@@ -16,7 +16,7 @@ namespace Game.Tests
             string[] lines = f.GameErrors.Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
-                if (!lines[i].StartsWith("[Exception]")) continue;
+                if (!lines[i].StartsWith("[Exception]") && !lines[i].StartsWith("[Error] Networker")) continue;
                 for (int j = i; j < Math.Min(i + 4, lines.Length); j++) sb.AppendLine(lines[j]);
             }
             string s = sb.ToString();
@@ -56,6 +56,14 @@ namespace Game.Tests
             f.Host.Frames(2);
             Assert.True(f.Host.Click(path), "no active " + path + "; " + Errors(f));
             f.Host.Frames(2);
+        }
+
+        /// <summary>Clicks an object found on the screen (a row of a list).</summary>
+        public static void ClickObject(GameFixture f, UnityEngine.GameObject go)
+        {
+            Assert.True(go.activeInHierarchy, go.name + " not active; " + Errors(f));
+            UICamera.Notify(go, "OnClick", null);
+            f.Host.Frames(3);
         }
 
         /// <summary>The active children of the object at path (the rows of a list).</summary>
