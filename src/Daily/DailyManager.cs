@@ -78,7 +78,8 @@ namespace Daily
                 NetMessageReg.Bind<GS2U_BossBattleState>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_InitWildBossInfo>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_MapBossInfo>(OnNetMessage),
-                NetMessageReg.Bind<GS2U_KillPlayerNumber>(OnNetMessage));
+                NetMessageReg.Bind<GS2U_KillPlayerNumber>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_InitWarriorTrialMissionInfo>(OnNetMessage));
         }
 
         public override void Uninitialize()
@@ -590,6 +591,12 @@ namespace Daily
         private void OnNetMessage(GS2U_KillPlayerNumber msg)
         {
             Singleton<SinglePanelMgr>.Instance.battlePanel.SetData(msg);
+        }
+
+        /// <summary>A brave trial floor starts: its countdown panel shows the floor and time.</summary>
+        private void OnNetMessage(GS2U_InitWarriorTrialMissionInfo msg)
+        {
+            WarriorTrialCountdownPanel.Open().OnNetMessage(msg);
         }
 
         private void OnNetMessage(GS2U_MapBossInfo msg)

@@ -197,6 +197,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job93_BraveTrialsFloors()
+        {
+            Home();
+            m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=1 m_time=120"); // the first floor starts
+            const string count = "WarriorTrialCountdownPanel/Anchor/Score/";
+            See(count + "Schedule", "Floor 1");
+            m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
+            See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
+            Sends("U2GS_LeaveCopyMap", () => Click("ConfirmPanel/BtnNo"));
+            m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=2 m_time=150"); // the last floor
+            See(count + "Schedule", "Floor 2");
+            m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
+            See("ConfirmPanel/LblDesc", "The trial is complete!");
+            Sends("U2GS_CompleteWarriorTrail", () => Click("ConfirmPanel/BtnOk"));
+            Home();
+        }
+
+        [Fact]
         public void Job94_FieldBoss()
         {
             Home();
