@@ -230,6 +230,7 @@ namespace Game.Tests
             See(boss + "getAwardCount/Name", "2/3");
             See(boss + "KillBossCount/Name", "5/5");
             Assert.Contains("\"Goblin King\"", m_game.Host.DescribeScreens());
+            Assert.Equal(2, m_game.Host.Find(boss + "Reward/List").transform.childCount);
             Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
             Home();
         }
