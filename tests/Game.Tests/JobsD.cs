@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Xunit;
 
 namespace Game.Tests
@@ -7,8 +6,6 @@ namespace Game.Tests
     /// <summary>Small helpers of the character, rune and pet job tests.</summary>
     internal static class JobsD
     {
-        private static bool s_tried;
-
         /// <summary>The first lines of each exception the game logged.</summary>
         public static string Errors(GameFixture f)
         {
@@ -49,51 +46,6 @@ namespace Game.Tests
             Click(f, "MainMenuPanel/Anchor/Grid/" + function);
             Assert.True(f.Host.RunUntil(() => f.Host.Screen<T>() != null, 5), typeof(T).Name + " not shown; errors:\n" + Errors(f));
             f.Host.Frames(3);
-        }
-
-        /// <summary>Opens a screen and waits until it is shown.</summary>
-        public static T Open<T>(GameFixture f, Action open) where T : UIScene
-        {
-            EnterWorld(f);
-            open();
-            Assert.True(f.Host.RunUntil(() => f.Host.Screen<T>() != null, 5), typeof(T).Name + " not shown; errors:\n" + Errors(f));
-            f.Host.Frames(3);
-            return f.Host.Screen<T>();
-        }
-
-        /// <summary>Takes the game to the world with MainPanel shown (once per process).</summary>
-        public static void EnterWorld(GameFixture f)
-        {
-            var h = f.Host;
-            if (h.Find("MainPanel") != null || s_tried) return;
-            s_tried = true;
-            MethodInfo enter = typeof(GameFixture).GetMethod("EnterWorld");
-            if (enter != null)
-            {
-                enter.Invoke(f, null);
-                return;
-            }
-            h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30);
-            h.Seconds(1);
-            h.Click("ServerListPanel/Bottom/Offset/Agree");
-            h.Click("ServerListPanel/Bottom/Offset/EnterGame");
-            h.RunUntil(() => h.Find("CreatePlayerPanel") != null || h.Find("SelectPlayerPanel") != null, 20);
-            h.Seconds(2);
-            if (h.Find("CreatePlayerPanel") != null)
-            {
-                h.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-                h.Seconds(2);
-                h.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male");
-                h.Seconds(2);
-                h.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
-                h.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next");
-                h.RunUntil(() => h.Find("SelectPlayerPanel") != null, 20);
-                h.Seconds(1);
-            }
-            h.Click("SelectPlayerPanel/BottomRight/EnterButton");
-            h.RunUntil(() => h.Find("MainPanel") != null, 30);
-            h.RunUntil(() => h.Find("LoadingPanel") == null, 15);
-            h.Seconds(1);
         }
     }
 }

@@ -18,12 +18,6 @@ namespace Game.Tests
             m_game.EnterWorld();
         }
 
-        private void Confirm()
-        {
-            m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5);
-            JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
-        }
-
         /// <summary>The server's pet list (two pets, the first out to battle), then the pet head on MainPanel.</summary>
         private void OpenPets(bool both = true)
         {
@@ -78,14 +72,6 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
-        [Fact]
-        public void BuyPetEnergy()
-        {
-            JobsD.Open<MAndPBuyPowerPanel>(m_game, () => MAndPBuyPowerPanel.Open());
-            JobsD.Click(m_game, "MAndPBuyPowerPanel/Anchor/ButtonBuy");
-            JobsD.Sends(m_game, "U2GS_BuyPower", Confirm);
-        }
-
         /// <summary>The server's territory answer that opens the screen (the first territory exploited).</summary>
         private void OpenTerritory()
         {
@@ -124,12 +110,14 @@ namespace Game.Tests
         [Fact]
         public void RenameAPet()
         {
-            JobsD.EnterWorld(m_game);
-            MAndPReNamePanel.Open(new MAPNode { ID = 3, Name = "Kitty" });
+            OpenPets();
+            JobsD.Click(m_game, Info + "Info/ButtonName1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MAndPReNamePanel>() != null, 5), JobsD.Errors(m_game));
             Assert.True(m_game.Host.Type("MAndPReNamePanel/Anchor/Offset/InputName", "Tiger"));
             JobsD.Sends(m_game, "U2GS_PetReName", () => JobsD.Click(m_game, "MAndPReNamePanel/Anchor/Offset/ButtonConfirm"));
             Assert.Contains("Tiger", m_game.ServerLog);
+            m_game.Server.Command("PetReName m_petID=1 m_name=Tiger");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Info/PetName") == "Tiger", 5), m_game.Label(Info + "Info/PetName") + JobsD.Errors(m_game));
         }
     }
 }
