@@ -91,5 +91,78 @@ namespace Game.Tests
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
         }
+    
+        [Fact]
+        public void ClaimTheFirstRechargeGift()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673704u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            Business first = Entry(OperationActivity.OperationActivityType.FirstRecharge, 1, "First recharge");
+            first.m_claimGold = 60; first.m_claimMoney = 6; first.m_pic = "T1|T2|T3|T4|T5|T6";
+            Business second = Entry(OperationActivity.OperationActivityType.FirstRecharge, 2, "Second recharge");
+            second.m_claimGold = 300; second.m_claimMoney = 30; second.m_pic = "T1|T2|T3|T4|T5|T6";
+            info.m_lists.Add(first);
+            info.m_lists.Add(second);
+            m_game.Server.Broadcast(info);
+            GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 };
+            m_game.Server.Broadcast(mine);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "8") != null && m_game.Host.Find(Menu + "8").activeInHierarchy, 5), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, Menu + "8"));
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("FristRechargePanel/Money/value") == "Recharged 10/6", 3), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "FristRechargePanel/Btn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+        }
+    
+        [Fact]
+        public void BuyingACashGiftIsRefused()
+        {
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.OnlinePromotion, 1, "Online gift"));
+            for (byte id = 1; id <= 2; id++)
+            {
+                Business gift = Entry(OperationActivity.OperationActivityType.CashGiftBag, id, "Gift bag " + id);
+                gift.m_claimMoney = 30 * id; gift.m_platformItemID = "pay/gift30"; gift.m_rewardPackageID = 10001;
+                info.m_lists.Add(gift);
+            }
+            m_game.Server.Broadcast(info);
+            m_game.Host.Frames(5);
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Menu(m_game, "CashGift"));
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.CashGiftBag });
+            const string List = "CashGiftPanel/ListPanel/ListPanel/List/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(List + "2/title/Des") == "Gift bag 2", 3), JobsE.Errors(m_game));
+            Assert.Equal("Gift bag 1", m_game.Label(List + "1/title/Des"));
+            Assert.Equal("Bought 0/1", m_game.Label(List + "1/Des"));
+            Assert.Equal("Price 60", m_game.Label(List + "2/Buy"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, List + "2/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.Contains("gift30", m_game.ServerLog.Substring(mark));
+            Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
+        }
+    
+        [Fact]
+        public void SpinTheLuckyWheel()
+        {
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DialDiamond, 1, "Diamond wheel"));
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DialBindDiamond, 1, "Bound diamond wheel"));
+            m_game.Server.Broadcast(info);
+            m_game.Host.Frames(5);
+            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
+            JobsE.Click(m_game, Menu + "9");
+            JobsE.Sends(m_game, "U2GS_SelfDialInfo_Request", () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond"));
+            m_game.Server.Broadcast(new GS2U_SelfDialInfo { m_leftCount = 2 });
+            const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_LuckyDraw_Request", () => JobsE.Click(m_game, Page + "BtnDraw"));
+            m_game.Server.Broadcast(new GS2U_LuckyDrawResult { m_itemID = 10001, m_leftCount = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
+        }
     }
 }

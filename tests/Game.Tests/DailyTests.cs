@@ -241,6 +241,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job96_DateDungeon()
+        {
+            Home();
+            OpenDaily();
+            Click(Row("Date Dungeon") + "btn");
+            const string date = "DateUndergroundCity/PanelOffset/Anchor/Offset/";
+            See(date + "List/DragPanel/1/name", "Moonlit Maze");
+            See(date + "List/DragPanel/2/name", "Starlit Pool");
+            See(date + "List/DragPanel/1/neetLevel", "Level 1");
+            See(date + "rewardGr/txtdis_0", "Find the way out together.");
+            Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
+            Home();
+        }
+
+        [Fact]
+        public void Job102_BattleRoyaleSignUp()
+        {
+            Home();
+            OpenDaily();
+            Click(Row("Battle Royale") + "btn");
+            Click("BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn"); // the sign-up is on another map
+            See("MessageBoxPanel/Anchor/Offset/Label", "The sign-up is in Old Forest. Travel to Old Forest now?");
+            Sends("U2GS_TransferMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Home();
+        }
+
+        [Fact]
+        public void Job101_BattlefieldKills()
+        {
+            Home();
+            m_game.Server.Command("GS2U_KillPlayerNumber m_killNumber=3 m_needKill=10 m_gatherNumber=1 m_needGatherNumber=5 m_remainSecond=600");
+            See("BattlePanel/Anchor/Record/KillNum", "3/10");
+            See("BattlePanel/Anchor/Record_2/KillNum", "1/5");
+            Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
+            Home();
+        }
+
+        [Fact]
         public void Job98_QuizAnswer()
         {
             Home();
