@@ -45,6 +45,7 @@ namespace Game.Tests
             }
             Click(f, "MainMenuPanel/Anchor/Grid/" + function);
             Assert.True(f.Host.RunUntil(() => f.Host.Screen<T>() != null, 5), typeof(T).Name + " not shown; errors:\n" + Errors(f));
+            if (f.IsOpen("MainMenuPanel")) f.Host.Click("MainMenuPanel/Anchor/BtnClose"); // as a player leaves the menu
             f.Host.Frames(3);
         }
     }
