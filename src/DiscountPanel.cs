@@ -73,8 +73,15 @@ public class DiscountPanel : MonoBehaviour
             bool has = infos != null && i < infos.Count;
             row.gameObject.SetActive(has);
             if (!has) continue;
+            Database.Cfgitem item = Database.Cfgitem.Get(infos[i].goodsInfo.m_item1_id);
+            SetLabel(row, "Name", item == null ? string.Empty : item.name);
             SetLabel(row, "Buyers", infos[i].tottleBuyCount.ToString());
             SetLabel(row, "Left", infos[i].leftBuyCount.ToString());
+            // A row's buy button buys one of its goods (DiscountManager.RequestBuy).
+            int id = infos[i].id;
+            Transform buy = row.Find("BtnBuy");
+            if (buy != null)
+                UIEventListener.Get(buy.gameObject).onClick = go => Singleton<DiscountManager>.Instance.RequestBuy(id, 1);
         }
         SetLabel(transform, "Score", Singleton<DiscountManager>.Instance.tottalScore.ToString());
     }

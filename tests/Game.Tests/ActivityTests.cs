@@ -164,5 +164,36 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_LuckyDrawResult { m_itemID = 10001, m_leftCount = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
         }
+    
+        /// <summary>The group buy as the server states it: open an hour ago for a day, two goods.</summary>
+        private static GS2U_GroupBuyWhenOpen GroupBuy(int state)
+        {
+            GS2U_GroupBuyWhenOpen open = new GS2U_GroupBuyWhenOpen { m_state = state, m_open_time = GameTime.GetCurServeTime - 62167219200 - 3600, m_limit_time = 24, m_score_add_time = 24 };
+            open.m_goodsListInfo.Add(new GroupBuyGoodsInfo { m_id = 1, m_item1_id = 10001, m_item1_num = 5, m_collect_num = 3, m_buy_count = 40 });
+            open.m_goodsListInfo.Add(new GroupBuyGoodsInfo { m_id = 2, m_item1_id = 10002, m_item1_num = 5, m_collect_num = 2, m_buy_count = 12 });
+            return open;
+        }
+
+        [Fact]
+        public void BuyInTheGroupBuy()
+        {
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.GroupBuy, 1, "Group buy"));
+            m_game.Server.Broadcast(info);
+            m_game.Server.Broadcast(GroupBuy(1));
+            m_game.Host.Frames(5);
+            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
+            JobsE.Click(m_game, Menu + "9");
+            JobsE.Sends(m_game, "U2GS_GroupBuyWhenOpen", () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/GroupBuy"));
+            m_game.Server.Broadcast(GroupBuy(2));
+            const string Page = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            Assert.Equal("Small Health Potion", m_game.Label(Page + "0/Name"));
+            Assert.Equal("40", m_game.Label(Page + "0/Buyers"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Page + "1/BtnBuy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=2", m_game.ServerLog.Substring(mark));
+        }
     }
 }
