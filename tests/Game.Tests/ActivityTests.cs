@@ -25,6 +25,18 @@ namespace Game.Tests
             return new Business { m_activityType = (byte)type, m_id = id, m_des = des, m_name = des, m_claimNum = 1, m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400, m_item1 = 10001, m_num1 = 2, m_pic = "Title_1|Title_0" };
         }
 
+        /// <summary>Opens the hub from the top-right menu and its tab (the first tab opens by itself),
+        /// then waits for the request the tab sends.</summary>
+        private void OpenTab(string tab, string request)
+        {
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Menu + "9");
+            string path = "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/" + tab;
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(path) != null, 3), JobsE.Errors(m_game));
+            if (!m_game.Host.Find(path).GetComponent<UIToggle>().value) JobsE.Click(m_game, path);
+            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.IndexOf("-> " + request, mark, System.StringComparison.Ordinal) >= 0, 5), request + " not sent; " + JobsE.Errors(m_game));
+        }
+
         [Fact]
         public void ClaimARechargeRebateFromTheHub()
         {
@@ -38,7 +50,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
             m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, Menu + "9"));
+            OpenTab("RechargeRebate", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.RechargeRebate);
             Assert.Equal("Recharge rebate", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Name"));
             GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeRebate };
             mine.m_claimConsume.Add(new CoinConsume { m_coinType = 2, m_value = 150 });
@@ -74,8 +86,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
             m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
-            JobsE.Click(m_game, Menu + "9");
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/GrowthFundActive"));
+            OpenTab("GrowthFundActive", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.GrowthFundActive);
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GrowthFundActive });
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GrowthFundGet });
             const string Page = "OperationActivityPanel/PanelOffset/Content/GrowMoney(Clone)/";
@@ -155,8 +166,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
             m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
-            JobsE.Click(m_game, Menu + "9");
-            JobsE.Sends(m_game, "U2GS_SelfDialInfo_Request", () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond"));
+            OpenTab("DialDiamond", "U2GS_SelfDialInfo_Request");
             m_game.Server.Broadcast(new GS2U_SelfDialInfo { m_leftCount = 2 });
             const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), JobsE.Errors(m_game));
@@ -183,8 +193,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(GroupBuy(1));
             m_game.Host.Frames(5);
             m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
-            JobsE.Click(m_game, Menu + "9");
-            JobsE.Sends(m_game, "U2GS_GroupBuyWhenOpen", () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/GroupBuy"));
+            OpenTab("GroupBuy", "U2GS_GroupBuyWhenOpen");
             m_game.Server.Broadcast(GroupBuy(2));
             const string Page = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/Grid/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
