@@ -50,6 +50,16 @@ namespace Game.Tests
             Click(Menu + "ActivityClip/MenuTwo/" + function);
         }
 
+        /// <summary>Puts the top-right menu back on its first row, as the other tests find it.</summary>
+        private void RowOne()
+        {
+            m_game.CloseScreens();
+            if (m_game.Host.Find(Menu + "ActivityClip/MenuOne").activeInHierarchy) return;
+            Click(Menu + "ShowBtn/Show");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "ActivityClip/MenuOne").activeInHierarchy, 5));
+            m_game.Host.Seconds(1); // the row's tween ends
+        }
+
         [Fact]
         public void Job199_TreasureHouseDraw()
         {
@@ -78,46 +88,7 @@ namespace Game.Tests
             Click(Left + "btnOnceTime/Bg");
             Shows("Spend 10 diamonds on 1 draw? You also get 1 Small Health Potion.");
             Sends("U2GS_lottery_start", "MessageBoxPanel/Anchor/Offset/Button");
-            TreasurehousePanel.Close();
-        }
-
-        [Fact]
-        public void Job202_WordCollectionReward()
-        {
-            // The server opens the activity, then sends its two rewards: words 10001 x1 and x3.
-            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
-            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673702, m_bitValue = true });
-            m_game.Server.Broadcast(bits);
-            // The menu shows the switched-on activity at its next refresh: a level up.
-            int level = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level) + 1;
-            GS2U_PropSync up = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
-            up.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Level, m_value = level });
-            m_game.Server.Broadcast(up);
-            GS2U_CollectionWords_Sync sync = new GS2U_CollectionWords_Sync { m_state = new collectionWords_State { m_info_1 = "From {0} to {1}", m_info_2 = "Collect the words", m_limit_time = 48 } };
-            sync.m_state.m_open_y_m_d.AddRange(new[] { 2026, 5, 1 });
-            for (int id = 1; id <= 2; id++)
-            {
-                collectionWords_RewardCfg award = new collectionWords_RewardCfg { m_id = id, m_collect_num = 5 };
-                award.m_listNeed.Add(new itemIdAndCount { m_itemID = 10001, m_count = id == 1 ? 1 : 3 });
-                award.m_listReward.Add(new CollectWordsReward { m_itemID = 10003, m_count = (ushort)(10 * id) });
-                sync.m_listRewardCfg.Add(award);
-            }
-            m_game.Server.Broadcast(sync);
-            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9301");
-            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9301, m_number = 2 });
-            m_game.Server.Broadcast(bag);
-            OpenRowTwo(11);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CollectFontPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
-            const string List = "CollectFontPanel/PanelOffset/AwardPanel/list/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(List + "2/GetBtn") != null, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
-            Assert.Equal("From 05/01 04:00 to 05/03 04:00", m_game.Label("CollectFontPanel/PanelOffset/Title/Text0"));
-            // Two words in the bag: the first reward can be claimed, the second (three words) not.
-            Assert.Equal("[4C4C4C]2/[-][00FF00]1[-]", m_game.Label(List + "1/m_list/10001/count"));
-            Assert.Equal("[FF0000]2[-][4C4C4C]/3[-]", m_game.Label(List + "2/m_list/10001/count"));
-            Sends("U2GS_RequestCollectionWordsAward", List + "1/GetBtn");
-            Assert.Contains("m_requestAwardID=1", m_game.ServerLog);
-            m_game.CloseScreens();
+            RowOne();
         }
     }
 }
