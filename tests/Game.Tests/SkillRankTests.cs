@@ -38,6 +38,7 @@ namespace Game.Tests
         /// <summary>A function of the System menu.</summary>
         private void Menu(string name)
         {
+            m_game.Host.Seconds(1.6f);
             Click(System);
             Click(Grid + name);
         }
@@ -80,6 +81,32 @@ namespace Game.Tests
             // A row's button opens its system.
             Click(content + "GetMaterial/List/Grid/Clone(Clone)/Btn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CopyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void Job210_ComposeItems_217_ItemJump()
+        {
+            const string items = "ResourceMakePanel/PanelOffset/Content/Items/";
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21001, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 9 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) == 2, 5));
+            Menu("ResourceMake_Item");
+            Click(items + "ItemList/Panel/List/p_1");
+            Shows("List/1/Background/Name \"Experience Book\"");
+            Shows("List/2/Background/Name \"Small Mana Potion\"");
+            int mark = m_game.Mark();
+            Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
+            m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 1, m_success = true });
+            Shows("Made 1 Experience Book.");
+            // 217: a recipe whose material is missing sends the player to where it is got.
+            Click(items + "ItemList/Panel/List/2");
+            Click(items + "Detail/MakeButton");
+            Shows("Not enough materials.");
+            Shows("Anchor/Offset/ItemName \"Horn\"");
+            Shows("Tips/Clone(Clone)/Label \"Copy\"");
+            Click("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21001");
             m_game.CloseScreens();
         }
     }
