@@ -54,11 +54,11 @@ public enum Career
 public enum LifeSkillType
 {
     None = 0,
-    Cooking = 1,
-    Making = 2,
-    Hunting = 3,
-    Fishing = 4,
-    Mining = 5,
+    Fishing = 1,
+    Hunting = 2,
+    Mining = 3,
+    Cooking = 4,
+    Making = 5,
 }
 
 /// <summary>State of a welfare check-in or claim row.</summary>

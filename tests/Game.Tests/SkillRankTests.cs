@@ -109,5 +109,57 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21001");
             m_game.CloseScreens();
         }
+
+        private void SetProp(RolebaseAttribute prop, int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
+        }
+
+        [Fact]
+        public void Job207_209_LifeSkills()
+        {
+            const string page = "LifeSkillPanel/PanelOffset/Pages/Fishing/";
+            GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1, m_exp = 10 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
+            m_game.Server.Broadcast(skills);
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 3);
+            SetProp(RolebaseAttribute.Gold, 50);
+            Menu("Fishing");
+            Shows("Normal/Exp/Value \"10/100\"");
+            Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
+            Shows("Pages/Fishing/Num \":0\"");
+            // 209: buy uses of the skill.
+            Click(page + "Buy");
+            Shows("Offset/List/Item02/Num \"x10\"");
+            Sends("U2GS_LifeSkillBuyCount", "LifeSkillBuyPanel/Offset/List/Item0/Buy");
+            GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 3, m_count = 5 });
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 2, m_count = 1 });
+            m_game.Server.Broadcast(count);
+            Shows("Pages/Fishing/Num \":5\"");
+            // 209: too little spirit to fish: buy spirit while buys are left, then no more.
+            Click(page + "Go");
+            Shows("Anchor/Offset/StaticText \"Not enough spirit. Buy some?\"");
+            m_game.Host.Frames(2);
+            Sends("U2GS_BuySpirit", "LifeSkillBuySpiritPanel/Anchor/Offset/OK");
+            GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.DailyType_SpiritValue, m_dailyValue = 5 });
+            m_game.Server.Broadcast(counts);
+            m_game.Host.Frames(5);
+            Click(page + "Go");
+            Shows("Anchor/Offset/ResidueText \"0 buys left today.\"");
+            m_game.Host.Frames(2);
+            int mark = m_game.Mark();
+            Click("LifeSkillBuySpiritPanel/Anchor/Offset/OK");
+            Shows("No buys of spirit left today.");
+            Assert.DoesNotContain("U2GS_BuySpirit", m_game.ServerLog.Substring(mark));
+            counts.m_playerDailyCountList[0].m_dailyValue = 0;
+            m_game.Server.Broadcast(counts);
+            m_game.CloseScreens();
+        }
     }
 }
