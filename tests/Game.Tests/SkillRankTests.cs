@@ -38,6 +38,7 @@ namespace Game.Tests
         /// <summary>A function of the System menu.</summary>
         private void Menu(string name)
         {
+            m_game.Host.Seconds(1.6f);
             Click(System);
             Click(Grid + name);
         }
@@ -80,6 +81,84 @@ namespace Game.Tests
             // A row's button opens its system.
             Click(content + "GetMaterial/List/Grid/Clone(Clone)/Btn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CopyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void Job210_ComposeItems_217_ItemJump()
+        {
+            const string items = "ResourceMakePanel/PanelOffset/Content/Items/";
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21001, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 9 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) == 2, 5));
+            Menu("ResourceMake_Item");
+            Click(items + "ItemList/Panel/List/p_1");
+            Shows("List/1/Background/Name \"Experience Book\"");
+            Shows("List/2/Background/Name \"Small Mana Potion\"");
+            int mark = m_game.Mark();
+            Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
+            m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 1, m_success = true });
+            Shows("Made 1 Experience Book.");
+            // 217: a recipe whose material is missing sends the player to where it is got.
+            Click(items + "ItemList/Panel/List/2");
+            Click(items + "Detail/MakeButton");
+            Shows("Not enough materials.");
+            Shows("Anchor/Offset/ItemName \"Horn\"");
+            Shows("Tips/Clone(Clone)/Label \"Copy\"");
+            Click("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21001");
+            m_game.CloseScreens();
+        }
+
+        private void SetProp(RolebaseAttribute prop, int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
+        }
+
+        [Fact]
+        public void Job207_209_LifeSkills()
+        {
+            const string page = "LifeSkillPanel/PanelOffset/Pages/Fishing/";
+            GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1, m_exp = 10 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
+            m_game.Server.Broadcast(skills);
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 3);
+            SetProp(RolebaseAttribute.Gold, 50);
+            Menu("Fishing");
+            Shows("Normal/Exp/Value \"10/100\"");
+            Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
+            Shows("Pages/Fishing/Num \":0\"");
+            // 209: buy uses of the skill.
+            Click(page + "Buy");
+            Shows("Offset/List/Item02/Num \"x10\"");
+            Sends("U2GS_LifeSkillBuyCount", "LifeSkillBuyPanel/Offset/List/Item0/Buy");
+            GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 3, m_count = 5 });
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 2, m_count = 1 });
+            m_game.Server.Broadcast(count);
+            Shows("Pages/Fishing/Num \":5\"");
+            // 209: too little spirit to fish: buy spirit while buys are left, then no more.
+            Click(page + "Go");
+            Shows("Anchor/Offset/StaticText \"Not enough spirit. Buy some?\"");
+            m_game.Host.Frames(2);
+            Sends("U2GS_BuySpirit", "LifeSkillBuySpiritPanel/Anchor/Offset/OK");
+            GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.DailyType_SpiritValue, m_dailyValue = 5 });
+            m_game.Server.Broadcast(counts);
+            m_game.Host.Frames(5);
+            Click(page + "Go");
+            Shows("Anchor/Offset/ResidueText \"0 buys left today.\"");
+            m_game.Host.Frames(2);
+            int mark = m_game.Mark();
+            Click("LifeSkillBuySpiritPanel/Anchor/Offset/OK");
+            Shows("No buys of spirit left today.");
+            Assert.DoesNotContain("U2GS_BuySpirit", m_game.ServerLog.Substring(mark));
+            counts.m_playerDailyCountList[0].m_dailyValue = 0;
+            m_game.Server.Broadcast(counts);
             m_game.CloseScreens();
         }
     }
