@@ -58,8 +58,10 @@ namespace Game.Tests
         {
             GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = value });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindDiamond, m_value = 0 });
             m_game.Server.Broadcast(sync);
-            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == value, 5));
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == value
+                && PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond) == 0, 5));
         }
 
         [Fact]
@@ -79,7 +81,9 @@ namespace Game.Tests
         {
             // Too little stamina for the copy (5): entering offers stamina first; with no diamonds, the game's tip.
             Diamonds(0);
+            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 2 });
             OpenCopies(2);
+            Shows("PublicUI/TopRight/Vitality/Value \"2\"");
             ClickCopy("A quiet copy one adventurer clears alone.");
             Click("CopyPanel/PanelOffset/Copy/Enter");
             Shows("Not enough diamonds: 20 are needed.");

@@ -88,6 +88,7 @@ namespace Game.Tests
             Click(Left + "btnOnceTime/Bg");
             Shows("Spend 10 diamonds on 1 draw? You also get 1 Small Health Potion.");
             Sends("U2GS_lottery_start", "MessageBoxPanel/Anchor/Offset/Button");
+            BindDiamonds(0);
             RowOne();
         }
     }
