@@ -52,11 +52,16 @@ public class MainMenuPanel : UIScene
             grid.Reposition();
     }
 
-    /// <summary>Closes the menu and sets the main screen's System button back to closed.</summary>
+    /// <summary>Closes the menu.</summary>
     public void OnClose(GameObject go)
     {
         Game.GlobalUI.sharedInstance.Remove<MainMenuPanel>();
         UIManager.Instance.CloseScene(this, true);
+    }
+
+    /// <summary>However the menu closes, the main screen's System button goes back to closed.</summary>
+    protected override void OnPreDestroy()
+    {
         MainPanel main = UIManager.Instance.FindUISceneByType<MainPanel>(false);
         if (main != null && main.m_isShowSystem)
         {
