@@ -58,8 +58,10 @@ namespace Game.Tests
         {
             GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = value });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindDiamond, m_value = 0 });
             m_game.Server.Broadcast(sync);
-            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == value, 5));
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == value
+                && PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond) == 0, 5));
         }
 
         [Fact]
