@@ -25,11 +25,21 @@ namespace Game.Tests
             return new Business { m_activityType = (byte)type, m_id = id, m_des = des, m_name = des, m_claimNum = 1, m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400, m_item1 = 10001, m_num1 = 2, m_pic = "Title_1|Title_0" };
         }
 
+        /// <summary>Waits for a button of the top-right menu's first row, switching the menu back to
+        /// that row when an earlier test left the second one shown.</summary>
+        private void ShowMenu(string id)
+        {
+            for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Menu + id) != null && m_game.Host.Find(Menu + id).activeInHierarchy, 2); i++)
+                m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            Assert.True(m_game.Host.Find(Menu + id) != null && m_game.Host.Find(Menu + id).activeInHierarchy, JobsE.Errors(m_game));
+        }
+
         /// <summary>Opens the hub from the top-right menu and its tab (the first tab opens by itself),
         /// then waits for the request the tab sends.</summary>
         private void OpenTab(string tab, string request)
         {
             int mark = m_game.Mark();
+            ShowMenu("9");
             JobsE.Click(m_game, Menu + "9");
             string path = "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/" + tab;
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(path) != null, 3), JobsE.Errors(m_game));
@@ -49,7 +59,6 @@ namespace Game.Tests
             info.m_lists.Add(big);
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
-            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
             OpenTab("RechargeRebate", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.RechargeRebate);
             Assert.Equal("Recharge rebate", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Name"));
             GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeRebate };
@@ -85,7 +94,6 @@ namespace Game.Tests
             info.m_lists.Add(tier2);
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
-            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
             OpenTab("GrowthFundActive", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.GrowthFundActive);
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GrowthFundActive });
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GrowthFundGet });
@@ -119,7 +127,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(info);
             GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 };
             m_game.Server.Broadcast(mine);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "8") != null && m_game.Host.Find(Menu + "8").activeInHierarchy, 5), JobsE.Errors(m_game));
+            ShowMenu("8");
             JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, Menu + "8"));
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("FristRechargePanel/Money/value") == "Recharged 10/6", 3), JobsE.Errors(m_game));
@@ -165,7 +173,6 @@ namespace Game.Tests
             info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DialBindDiamond, 1, "Bound diamond wheel"));
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
-            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
             OpenTab("DialDiamond", "U2GS_SelfDialInfo_Request");
             m_game.Server.Broadcast(new GS2U_SelfDialInfo { m_leftCount = 2 });
             const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
@@ -192,7 +199,6 @@ namespace Game.Tests
             m_game.Server.Broadcast(info);
             m_game.Server.Broadcast(GroupBuy(1));
             m_game.Host.Frames(5);
-            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "9") != null && m_game.Host.Find(Menu + "9").activeInHierarchy, 5);
             OpenTab("GroupBuy", "U2GS_GroupBuyWhenOpen");
             m_game.Server.Broadcast(GroupBuy(2));
             const string Page = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/Grid/";
