@@ -51,11 +51,17 @@ namespace Game.Tests
             ChatPanel.Close();
         }
 
+        /// <summary>The server sets the player's level.</summary>
+        private void Level(int level)
+        {
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + GameUtil.GetLocalPlayer().code + " m_level=" + level + " m_curExp=0 m_maxExp=1000");
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == level, 5));
+        }
+
         /// <summary>The server raises the player to level 30 (horns open at 10) and gives two horns.</summary>
         private void LevelAndHorns()
         {
-            ulong code = GameUtil.GetLocalPlayer().code;
-            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + code + " m_level=30 m_curExp=0 m_maxExp=1000");
+            Level(30);
             m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = new Network.Messages.NormalItemInfo
                 { m_itemUID = 9105, m_itemID = 10005, m_number = 2, m_containerType = 1, m_index = 5 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10005) == 2, 5), m_game.GameErrors);
@@ -86,6 +92,7 @@ namespace Game.Tests
             m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
             ChatPanel.Close();
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
+            Level(1);
         }
 
         /// <summary>Runs until a screen shows this text (a tip); false after 5 s.</summary>
@@ -129,6 +136,7 @@ namespace Game.Tests
             ChatPanel.Close();
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9105");
             Diamonds(0);
+            Level(1);
         }
 
         [Fact]
@@ -169,6 +177,7 @@ namespace Game.Tests
         [Fact]
         public void ActOnChatLinks()
         {
+            m_game.EnterWorld();
             // A player in no guild (the server says so).
             m_game.Server.Command("GS2U_JoinGuild_Sync m_guildID=0");
             Assert.True(m_game.Host.RunUntil(() => Guild.GuildManager.Instance.guildID == 0, 5));
@@ -191,6 +200,14 @@ namespace Game.Tests
             UICamera.Notify(name.transform.parent.Find("Sprite").gameObject, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyChat", mark), m_game.GameErrors);
             Assert.Equal("welcome", m_game.Host.Find(Input).GetComponent<UIInput>().value);
+            // A team link asks to join that leader's team.
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Cid m_senderID=70 m_senderLevel=20 m_content=<t=9>2001,70,</t>");
+            UILabel team = null;
+            Assert.True(m_game.Host.RunUntil(() => (team = System.Array.Find(text.GetComponentsInChildren<UILabel>(), l => l.text.Contains("[Join the team]"))) != null, 5), Shown());
+            mark = m_game.Mark();
+            UICamera.Notify(team.gameObject, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=3 m_operatedID=70", m_game.ServerLog.Substring(mark));
             m_game.Host.Type(Input, "");
             ChatPanel.Close();
         }
