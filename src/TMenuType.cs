@@ -60,4 +60,5 @@ public enum TMenuType
     HangUp,
     Bussy,
     WeaponImprove,
+    MonsterHandbook,
 }

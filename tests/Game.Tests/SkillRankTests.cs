@@ -161,5 +161,25 @@ namespace Game.Tests
             m_game.Server.Broadcast(counts);
             m_game.CloseScreens();
         }
+
+        [Fact]
+        public void Job211_212_MonsterHandbook()
+        {
+            int mark = m_game.Mark();
+            Menu("MonsterHandbook");
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
+            book.m_listMapID.Add(1);
+            book.m_listMonster.Add(new MonsterBook { m_id = 1, m_kill = 3 });
+            book.m_listMonster.Add(new MonsterBook { m_id = 2, m_isSnap = true, m_isUnlock = true });
+            m_game.Server.Broadcast(book);
+            Shows("NodeHead/Label \"Riverside Town(0/2)\"");
+            Shows("Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/icon sprite m_wolf");
+            Shows("LeftUpward/head/Label \"Green Slime\"");
+            Shows("lockinfo/detail/Label \"A soft green blob.\"");
+            // 212: the slime is killed often enough: unlock its entry.
+            Sends("U2GS_MonsterBookUnlock_Request", "MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/add");
+            Click("MHBPanel/Back/Close");
+        }
     }
 }
