@@ -164,6 +164,7 @@ public partial class MailPanel : UIScene
     void ClickWriteBtn(GameObject obj)
     {
         pageLabel.text = Locale.TextManager.GetText_S(Locale.TextDef.mail_sendMail_show);
+        UnityUtils.RequireComponent<WriteMailComponent>(rootGameObject).InitComponent();
     }
 
     /// <summary>

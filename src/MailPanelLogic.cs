@@ -49,14 +49,63 @@ public partial class MailPanelLogic : Singleton<MailPanelLogic>
         get { return m_mailContent; }
     }
     //Method
+    private NetMessageReg m_msgReg;
+
     public override void Initialize()
     {
         base.Initialize();
+        m_msgReg = new NetMessageReg(
+            NetMessageReg.Bind<GS2U_MailInfo>(msg => { if (msg.m_mailInfo != null) GetMaiInfo(msg.m_mailInfo); }),
+            NetMessageReg.Bind<GS2U_Mail>(msg => GetMaiContent(msg.m_mailDetail)),
+            NetMessageReg.Bind<GS2U_DelMailItem>(msg => GetMailItem(msg.m_mailID, msg.m_itemUID)),
+            NetMessageReg.Bind<GS2U_DelMailCoin>(msg => GetMailIcon(msg.m_mailID)),
+            NetMessageReg.Bind<GS2U_GetMailItemAll>(OnGetMailItemAll),
+            NetMessageReg.Bind<GS2U_LockMail>(msg => ChangeMailLock(msg.m_mailID, true)),
+            NetMessageReg.Bind<GS2U_UnlockMail>(msg => ChangeMailLock(msg.m_mailID, false)),
+            NetMessageReg.Bind<GS2U_DeleteMail>(msg => { if (msg.m_mailIDs != null) msg.m_mailIDs.ForEach(DeleteMailAck); }),
+            NetMessageReg.Bind<GS2U_SendMailAck>(OnSendMailAck));
     }
 
     public override void Uninitialize()
     {
+        if (m_msgReg != null)
+        {
+            m_msgReg.Dispose();
+            m_msgReg = null;
+        }
         base.Uninitialize();
+    }
+
+    /// <summary>Every attachment of a mail was taken: its coins, then its items one by one.</summary>
+    void OnGetMailItemAll(GS2U_GetMailItemAll msg)
+    {
+        MailDetail md = SeekCacheMail(msg.m_mailID);
+        if (md == null)
+        {
+            return;
+        }
+        if (md.m_coinList != null && md.m_coinList.Count > 0)
+        {
+            GetMailIcon(msg.m_mailID);
+        }
+        if (md.m_itemList != null)
+        {
+            foreach (MailItem item in md.m_itemList.ToArray())
+            {
+                GetMailItem(msg.m_mailID, item.m_itemUID);
+            }
+        }
+    }
+
+    void OnSendMailAck(GS2U_SendMailAck msg)
+    {
+        AckForSendMail(msg.m_isSuccess, msg.m_toRoleName);
+        MailPanel mailP = FriendsManager.Instance.GetMail();
+        WriteMailComponent write = mailP == null ? null : mailP.GetComponent<WriteMailComponent>();
+        if (write != null)
+        {
+            write.SendMailTip(msg.m_isSuccess, msg.m_toRoleName);
+        }
     }
 
     public void BackToLoginClearData()

@@ -202,7 +202,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Mining:
             case TMenuType.Cooking:
             case TMenuType.Making: return typeof(LifeSkillPanel);
-            case TMenuType.Mail: return typeof(MailPanel);
+            case TMenuType.Mail: return typeof(NewFriendsPanel);
             case TMenuType.Friend: return typeof(NewFriendsPanel);
             case TMenuType.Home: return typeof(HomeInfoPanel);
             case TMenuType.CashGift: return typeof(CashGiftPanel);
@@ -276,7 +276,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Mining: LifeSkillPanel.Open(LifeSkillType.Mining); break;
             case TMenuType.Cooking: LifeSkillPanel.Open(LifeSkillType.Cooking); break;
             case TMenuType.Making: LifeSkillPanel.Open(LifeSkillType.Making); break;
-            case TMenuType.Mail: Singleton<SinglePanelMgr>.Instance.GetMailPanel(); break;
+            case TMenuType.Mail: NewFriendsPanel.Open().OpenPanel(NewFriendsPanel.PanelType.Email); break;
             case TMenuType.Friend: NewFriendsPanel.Open(); break;
             case TMenuType.Home: HomeInfoPanel.Open(); break;
             case TMenuType.CashGift: CashGiftPanel.OpenCashPanel(false); break;

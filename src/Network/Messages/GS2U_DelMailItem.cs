@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DelMailItem;
 
+        public ulong m_mailID;
+
+        public ulong m_itemUID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DelMailItem ret = new GS2U_DelMailItem();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_UInt64(writer, m_mailID);
+            MessageSerializer.Write_UInt64(writer, m_itemUID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mailID = MessageSerializer.Read_UInt64(reader);
+            m_itemUID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

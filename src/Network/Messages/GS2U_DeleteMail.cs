@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_DeleteMail;
 
+        public List<ulong> m_mailIDs = new List<ulong>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_DeleteMail ret = new GS2U_DeleteMail();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_UInt64(writer, m_mailIDs);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mailIDs = MessageSerializer.ReadList_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

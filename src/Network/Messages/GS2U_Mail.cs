@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_Mail;
 
+        public MailDetail m_mailDetail = new MailDetail();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_Mail ret = new GS2U_Mail();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_MailDetail(writer, m_mailDetail);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mailDetail = MessageSerializer.Read_MailDetail(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_MailInfo;
 
+        public List<MailInfo> m_mailInfo = new List<MailInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_MailInfo ret = new GS2U_MailInfo();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_MailInfo(writer, m_mailInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_mailInfo = MessageSerializer.ReadList_MailInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SendMailAck;
 
+        public bool m_isSuccess;
+
+        public string m_toRoleName = string.Empty;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_SendMailAck ret = new GS2U_SendMailAck();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_isSuccess);
+            MessageSerializer.Write_String(writer, m_toRoleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_isSuccess = MessageSerializer.Read_Boolean(reader);
+            m_toRoleName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using Network.Messages;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Mail jobs (JOBS.md 45-48): the mail page of the friends screen, from the social button.</summary>
+    [Collection("game")]
+    public class MailTests
+    {
+        private const string Mail = "NewFriendsPanel/PanelOffset/Anchor/eamilPanel/mail(Clone)/Anchor/Offset/";
+        private const string Box = Mail + "Get_Mail/Content/";
+        private const string Write = Mail + "Write_Mail/Content/Right_Content/";
+        private readonly GameFixture m_game;
+
+        public MailTests(GameFixture game)
+        {
+            m_game = game;
+        }
+
+        private static MailInfo Header(ulong id, string sender, string title, bool attach)
+        {
+            return new MailInfo { m_mailID = id, m_senderName = sender, m_mailTitle = title, m_mailSendTime = 1000 + (uint)id, m_ishaveAttach = attach };
+        }
+
+        /// <summary>The world with no stray screen or message box; the server sends two new mails,
+        /// and the social button opens the friends screen on its mail page.</summary>
+        private void OpenMailBox(ulong first, ulong second)
+        {
+            m_game.EnterWorld();
+            NewFriendsPanel.Close();
+            for (int i = 0; i < 5 && m_game.Host.Find("MessageBoxPanel") != null; i++)
+            {
+                if (!m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button2")) m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
+                m_game.Host.Frames(3);
+            }
+            GS2U_MailInfo mails = new GS2U_MailInfo();
+            mails.m_mailInfo.Add(Header(first, "", "Reward " + first, true));
+            mails.m_mailInfo.Add(Header(second, "Pal", "Hello " + second, false));
+            m_game.Server.Broadcast(mails);
+            m_game.Host.Frames(5);
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat/Social"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/" + second) != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Reward " + first, m_game.Label(Box + "Left_Content/Grid/" + first + "/Title"));
+            Assert.Equal("Pal", m_game.Label(Box + "Left_Content/Grid/" + second + "/Sender"));
+        }
+
+        /// <summary>Clicks a mail's row; the server answers with its content and two attachments.</summary>
+        private void Read(ulong id)
+        {
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Box + "Left_Content/Grid/" + id));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ReadMail_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_mailID=" + id, m_game.ServerLog.Substring(mark));
+            GS2U_Mail mail = new GS2U_Mail();
+            mail.m_mailDetail = new MailDetail { m_mailID = id, m_mailContent = "Thanks for playing", m_remainDay = 7 };
+            mail.m_mailDetail.m_itemList = new List<MailItem> { new MailItem { m_itemUID = 1, m_itemID = 1001, m_itemNumber = 2 }, new MailItem { m_itemUID = 2, m_itemID = 1002, m_itemNumber = 1 } };
+            mail.m_mailDetail.m_coinList = new List<MailCoin> { new MailCoin { m_coinType = 1, m_coinNum = 100 }, new MailCoin { m_coinType = 2, m_coinNum = 5 } };
+            m_game.Server.Broadcast(mail);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Thanks for playing", 5), m_game.GameErrors);
+        }
+
+        private bool Shows(string text)
+        {
+            return m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5);
+        }
+
+        private int Items()
+        {
+            return m_game.Host.Find(Box + "Right_Content/Items").transform.childCount;
+        }
+
+        [Fact]
+        public void ReadAMailAndClaimItsAttachments()
+        {
+            OpenMailBox(501, 502);
+            Read(501);
+            Assert.Equal(2, Items());
+            Assert.False(m_game.Host.Find(Box + "Left_Content/Grid/501/Unread").activeSelf);
+
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Box + "Right_Content/Get_Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_GetMailItem_Request", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_GetMailItemAll m_mailID=501");
+            Assert.True(m_game.Host.RunUntil(() => Items() == 0, 5), m_game.GameErrors);
+            Assert.Null(m_game.Host.Find("MessageBoxPanel"));
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void DeleteMails()
+        {
+            OpenMailBox(511, 512);
+            Read(511);
+            Assert.True(m_game.Host.Click(Box + "Right_Content/Delete_Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Delete this mail?", 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_GetDeleteMails", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_DeleteMail { m_mailIDs = new List<ulong> { 511, 512 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/511") == null && m_game.Host.Find(Box + "Left_Content/Grid/512") == null, 5), m_game.GameErrors);
+            NewFriendsPanel.Close();
+        }
+
+        [Fact]
+        public void WriteAndSendAMail()
+        {
+            OpenMailBox(521, 522);
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Mail + "MailButton/Write_Mail"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            Assert.True(m_game.Host.Type(Write + "Describel/Name/Value", "Scribe"));
+            Assert.True(m_game.Host.Type(Write + "Describel/Theme/Value", "Hi"));
+            Assert.True(m_game.Host.Click(Write + "Send_Button"));
+            Assert.True(Shows("Write something before sending."), m_game.Host.DescribeScreens());
+            m_game.Host.RunUntil(() => false, 5.1f);
+
+            Assert.True(m_game.Host.Type(Write + "Mail_Content/Input", "See you tonight"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Write + "Send_Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_SendMail", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            string sent = m_game.ServerLog.Substring(mark);
+            Assert.Contains("m_toRoleName=Scribe", sent);
+            Assert.Contains("m_mailContent=See you tonight", sent);
+            m_game.Server.Command("GS2U_SendMailAck m_isSuccess=true m_toRoleName=Scribe");
+            Assert.True(Shows("Your mail was sent."), m_game.Host.DescribeScreens());
+            Assert.Equal("", m_game.Host.Find(Write + "Describel/Name/Value").GetComponent<UIInput>().value);
+            NewFriendsPanel.Close();
+        }
+    }
+}
