@@ -312,5 +312,35 @@ namespace Game.Tests
             Assert.Contains("m_id=86", m_game.ServerLog.Substring(mark));
             PushFriendPanel.Close();
         }
+
+        [Fact]
+        public void PlayerMenuFromTheRank()
+        {
+            m_game.EnterWorld();
+            m_game.Host.Seconds(1.6f);
+            Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainMenuPanel/Anchor/Grid/Rank"), 3), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark), m_game.GameErrors);
+            GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1 });
+            m_game.Server.Broadcast(rank);
+            Assert.True(Shows("Name \"Bob\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // A second click on the picked row opens the player menu.
+            string row = "RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg";
+            Assert.True(m_game.Host.Click(row));
+            m_game.Host.Frames(2);
+            Assert.True(m_game.Host.Click(row));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MutualPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            string name = m_game.Label("MutualPanel/Anchor/Name");
+            Assert.True(Shows("Option/AddFriend"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=" + (name == "Ann" ? 901 : 902), m_game.ServerLog.Substring(mark));
+            Assert.False(m_game.IsOpen("MutualPanel"));
+            m_game.CloseScreens();
+        }
     }
 }
