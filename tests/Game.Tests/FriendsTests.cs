@@ -342,5 +342,38 @@ namespace Game.Tests
             Assert.False(m_game.IsOpen("MutualPanel"));
             m_game.CloseScreens();
         }
+
+        [Fact]
+        public void EditTheIDCard()
+        {
+            m_game.EnterWorld();
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = UserDataType.OpenIDCardPanel, m_bitValue = true });
+            m_game.Server.Broadcast(bits);
+            Assert.True(m_game.Host.RunUntil(() => GameSettingData.Instance.TryGetEnumIndexedServerDataFromDict_Bool(UserDataType.OpenIDCardPanel), 5));
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/BeibaoButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), m_game.GameErrors);
+            m_game.Host.Frames(2);
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/IDCard"));
+            const string card = "PlayerInfoPanel/PanelOffset/Center/IDCard/";
+            if (FriendsManager.Instance.playerCardInfo == null)
+                Assert.True(m_game.WaitForClientMessage("U2GS_Identity_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            GS2U_Identity_Ack ack = new GS2U_Identity_Ack { m_id = PelnoTra.LPersistentData.lpRoleId, m_career = 101, m_like = 12, m_idi_age = 20, m_idi_sign = "Hello" };
+            ack.m_idi_listTag.Add(1);
+            ack.m_idi_listTag.Add(2);
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(card + "sign/Input/Label") == "Hello", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("12", m_game.Label(card + "detail/like/count"));
+            Assert.Equal("20", m_game.Label(card + "info/age/value"));
+            Assert.Equal("Angler", m_game.Label(card + "right/tab/grid/1/value"));
+            Assert.Equal("Night owl", m_game.Label(card + "right/tab/grid/2/value"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Type(card + "sign/Input", "Out fishing"));
+            Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditSign", mark), m_game.GameErrors);
+            m_game.Server.Command("U2GS2U_IdentityEditSign m_idi_sign=Back_soon");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(card + "sign/Input/Label") == "Back_soon", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.CloseScreens();
+        }
     }
 }
