@@ -1,6 +1,7 @@
 // Does the engine's part and no more: sets the engine stand-in's folders, creates the first scene
-// (a GameObject holding Start), runs the player loop, and between frames takes typed commands in
-// place of a screen and a mouse:
+// (a GameObject holding Start, and the program root holding NotifyInteraction, which the
+// device's photo picker answers), runs the player loop, and between frames takes typed commands
+// in place of a screen and a mouse:
 //   screens            print each open screen with its active labels, inputs, toggles and sprites
 //   click PATH         click an object: "PanelType/child/path" inside an open screen, or touch a
 //                      scene object by its path from a scene root (select it or walk to it)
@@ -28,6 +29,7 @@ namespace LauncherHost
             EngineLoop.AssetsRoot = Path.GetFullPath(assetsRoot);
             EngineLoop.DataFolder = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(EngineLoop.DataFolder);
+            new GameObject("[ProgramRoot]").AddComponent<NotifyInteraction>();
             new GameObject("Start").AddComponent<Start>();
             EngineLoop.RunFrame();
         }

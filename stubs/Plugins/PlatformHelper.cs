@@ -1,6 +1,7 @@
 // Plain stand-in for the platform helper bridges (namespace PlatformHelper): device id, device
 // details, photo picker, battery, analytics (TalkingData). There is no mobile platform here:
-// calls log only (Debug.Log) and answer plainly.
+// calls log only (Debug.Log) and answer plainly; the photo picker answers with the file the
+// setting `photo` names.
 using UnityEngine;
 
 namespace PlatformHelper
@@ -60,12 +61,21 @@ namespace PlatformHelper
 		public static float GetBatteryRemain() { return 1f; }
 	}
 
-	/// <summary>The photo picker: there is none here, so no photo comes back.</summary>
+	/// <summary>The photo picker: the player "picks" the image file the setting `photo` names
+	/// (under the assets folder, default photo.png); at the next frame its path goes to the
+	/// scene's NotifyChoosedPhoto receiver, as the device's picker answers. No file, no answer.</summary>
 	public static class DevicesOperator
 	{
 		public static void ShowPhotoChooseDialog(int width, int height, int index, int quality, bool showCamera = true)
 		{
-			Debug.Log(string.Format("DevicesOperator (stand-in): photo picker {0}x{1} (none here)", width, height));
+			string path = System.IO.Path.Combine(EngineLoop.AssetsRoot, EngineLoop.Setting("photo", "photo.png"));
+			Debug.Log(string.Format("DevicesOperator (stand-in): photo picker {0}x{1} picks {2}", width, height, path));
+			if (!System.IO.File.Exists(path)) return;
+			PlatformInterface.Post(() =>
+			{
+				foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+					go.SendMessage("NotifyChoosedPhoto", path, SendMessageOptions.DontRequireReceiver);
+			});
 		}
 	}
 

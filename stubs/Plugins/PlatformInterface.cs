@@ -49,7 +49,7 @@ public static class PlatformInterface
 	static void Log(string what) { Debug.Log("PlatformInterface (stand-in): " + what); }
 
 	/// <summary>Runs the action on the main thread at the next frame, as an SDK message would arrive.</summary>
-	static void Post(Action action)
+	internal static void Post(Action action)
 	{
 		s_pending.Enqueue(action);
 		EnsurePump();

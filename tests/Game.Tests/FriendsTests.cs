@@ -343,8 +343,10 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
 
-        [Fact]
-        public void EditTheIDCard()
+        private const string Card = "PlayerInfoPanel/PanelOffset/Center/IDCard/";
+
+        /// <summary>The bag button, then the ID card tab (the server switches it on); the card arrives with two tags.</summary>
+        private void OpenIDCard()
         {
             m_game.EnterWorld();
             Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
@@ -356,23 +358,52 @@ namespace Game.Tests
             m_game.Host.Frames(2);
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/IDCard"));
-            const string card = "PlayerInfoPanel/PanelOffset/Center/IDCard/";
-            if (FriendsManager.Instance.playerCardInfo == null)
-                Assert.True(m_game.WaitForClientMessage("U2GS_Identity_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            GS2U_Identity_Ack ack = new GS2U_Identity_Ack { m_id = PelnoTra.LPersistentData.lpRoleId, m_career = 101, m_like = 12, m_idi_age = 20, m_idi_sign = "Hello" };
-            ack.m_idi_listTag.Add(1);
-            ack.m_idi_listTag.Add(2);
-            m_game.Server.Broadcast(ack);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(card + "sign/Input/Label") == "Hello", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.Equal("12", m_game.Label(card + "detail/like/count"));
-            Assert.Equal("20", m_game.Label(card + "info/age/value"));
-            Assert.Equal("Angler", m_game.Label(card + "right/tab/grid/1/value"));
-            Assert.Equal("Night owl", m_game.Label(card + "right/tab/grid/2/value"));
-            mark = m_game.Mark();
-            Assert.True(m_game.Host.Type(card + "sign/Input", "Out fishing"));
+            // The card is asked for once; later the one kept is shown.
+            if (m_game.WaitForClientMessage("U2GS_Identity_Request", mark, 1))
+            {
+                GS2U_Identity_Ack ack = new GS2U_Identity_Ack { m_id = PelnoTra.LPersistentData.lpRoleId, m_career = 101, m_like = 12, m_idi_age = 20, m_idi_sign = "Hello" };
+                ack.m_idi_listTag.Add(1);
+                ack.m_idi_listTag.Add(2);
+                m_game.Server.Broadcast(ack);
+            }
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Card + "detail/like/count") == "12", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        [Fact]
+        public void EditTheIDCard()
+        {
+            OpenIDCard();
+            Assert.Equal("12", m_game.Label(Card + "detail/like/count"));
+            Assert.Equal("20", m_game.Label(Card + "info/age/value"));
+            Assert.Equal("Angler", m_game.Label(Card + "right/tab/grid/1/value"));
+            Assert.Equal("Night owl", m_game.Label(Card + "right/tab/grid/2/value"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Type(Card + "sign/Input", "Out fishing"));
             Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditSign", mark), m_game.GameErrors);
             m_game.Server.Command("U2GS2U_IdentityEditSign m_idi_sign=Back_soon");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(card + "sign/Input/Label") == "Back_soon", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Card + "sign/Input/Label") == "Back_soon", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void UploadAPortraitPhoto()
+        {
+            OpenIDCard();
+            // The picker gives the file the `photo` setting names; its upload begins.
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Card + "head/add"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_IdentityPicUploadBegin_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_size=73", m_game.ServerLog.Substring(mark));
+            GS2U_IdentityPicUpload_Ack ack = new GS2U_IdentityPicUpload_Ack { m_isComplete = false };
+            ack.m_md5.Add(7);
+            ack.m_md5.Add(9);
+            mark = m_game.Mark();
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.WaitForClientMessage("U2GS_IdentityPicUploadData_Request", mark), m_game.GameErrors);
+            ack.m_isComplete = true;
+            mark = m_game.Mark();
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditFace", mark), m_game.GameErrors);
             m_game.CloseScreens();
         }
     }
