@@ -406,5 +406,44 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditFace", mark), m_game.GameErrors);
             m_game.CloseScreens();
         }
+
+        [Fact]
+        public void SendAFriendAGift()
+        {
+            // Gifts are given from level 20 (giveGiftLevel).
+            m_game.EnterWorld();
+            JobsB.SetLevel(m_game, 20);
+            try { GiveGift(); } finally { JobsB.SetLevel(m_game, 1); }
+        }
+
+        private void GiveGift()
+        {
+            OpenCard("Pal");
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/3gift"), m_game.Host.DescribeScreens());
+            Assert.True(Shows("Grid/Item(Clone)/Price \"20\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("Grid/Item(Clone)/Price \"10\""));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("FriendGiftPanel/Grid/Item(Clone)"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Small Health Potion", m_game.Label("PresentPanel/Anchor/Offset/Head/Name"));
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            m_game.Server.Broadcast(friends);
+            const string list = "PresentPanel/Anchor/Offset/friendList/panel/grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(list + "1/detail/name") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            string second = m_game.Label(list + "1/detail/name");
+            Assert.Equal(second == "Pal" ? "Buddy" : "Pal", m_game.Label(list + "0/detail/name"));
+            Assert.True(m_game.Host.Click(list + "1/Background"));
+            Assert.True(m_game.Host.Click("PresentPanel/Anchor/Offset/Buy/ButtonBuy"));
+            Assert.True(Shows("Give " + second + " 1 Small Health Potion?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), m_game.GameErrors);
+            Assert.Contains("m_tarRoleID=" + (second == "Pal" ? 96 : 97), m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_itemid=10001", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PresentPanel"), 5));
+            m_game.CloseScreens();
+        }
     }
 }
