@@ -1,5 +1,6 @@
-// Plain stand-in for the AMap (map and location) plugin: there is no map or GPS here. The map
-// "opens" at once, GPS is off, the location is (0, 0); marker calls log only.
+// Plain stand-in for the AMap (map and location) plugin: there is no map here. The map "opens"
+// at once; the GPS is on unless the setting `gps` is off, the location is (0, 0); marker calls
+// log only.
 using System;
 using UnityEngine;
 
@@ -21,7 +22,8 @@ public class AMapPlugin
 
 	public void Init() { Log("Init"); }
 
-	public bool GPSIsOpen() { return false; }
+	/// <summary>Whether the GPS is on: the setting `gps` (on unless "off").</summary>
+	public bool GPSIsOpen() { return EngineLoop.Setting("gps", "on") != "off"; }
 
 	public void OpenGPSSetting() { Log("OpenGPSSetting"); }
 

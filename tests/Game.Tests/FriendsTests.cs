@@ -445,5 +445,30 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PresentPanel"), 5));
             m_game.CloseScreens();
         }
+
+        [Fact]
+        public void FindNearbyPlayers()
+        {
+            m_game.EnterWorld();
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673663u, m_bitValue = true });
+            m_game.Server.Broadcast(bits);
+            Assert.True(m_game.Host.RunUntil(() => GameSettingData.Instance.TryGetEnumIndexedServerDataFromDict_Bool(1673663u), 5));
+            OpenFriends();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendsPanel/PublicUI/TogglesOffset/Toggles/F_LBS"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_LBS_BesideRole_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            GS2U_LBS_BesideRole_Ack near = new GS2U_LBS_BesideRole_Ack { m_dist = LBSFriendsPanel.m_ShowDis };
+            near.m_listRole.Add(new LBSRole { m_id = 75, m_name = "Walker", m_level = 12, m_career = 101, m_race = 1, m_sex = 0, m_dist = 40, m_server = "S1" });
+            near.m_listRole.Add(new LBSRole { m_id = 76, m_name = "Runner", m_level = 13, m_career = 201, m_race = 1, m_sex = 1, m_dist = 90, m_server = "S1" });
+            m_game.Server.Broadcast(near);
+            Assert.True(Shows("detail/name \"Walker\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("detail/name \"Runner\""), m_game.GameErrors);
+            Assert.True(Shows("detail/DistanceLabel \"90\""));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "LBS/Offect/Panel/tmp(Clone)/AddBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            NewFriendsPanel.Close();
+        }
     }
 }
