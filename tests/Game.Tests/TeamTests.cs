@@ -206,5 +206,44 @@ namespace Game.Tests
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
+
+        [Fact]
+        public void QuickMatchForTwoCopies()
+        {
+            OpenHall();
+            const string copies = Hall + "left/copy/panel/grid/";
+            Assert.Equal("Leisure activities", m_game.Label(copies + "6/Label"));
+            // The hall asks for the teams of the copy it picks; the server answers with two.
+            GS2U_QueryTeamListAck teams = new GS2U_QueryTeamListAck();
+            teams.m_teamSnapshot.Add(Snapshot(7, 70, "Leader"));
+            teams.m_teamSnapshot.Add(Snapshot(8, 80, "Chief"));
+            m_game.Server.Broadcast(teams);
+            Assert.True(Shows("Chief's team"), m_game.Host.DescribeScreens());
+            // Both copies picked: each pick asks for the teams of the picked copies.
+            foreach (string copy in new[] { "2003", "2004" })
+            {
+                if (m_game.Host.Find(copies + copy + "/select/flag").activeSelf) continue;
+                int picked = m_game.Mark();
+                Assert.True(m_game.Host.Click(copies + copy + "/select"));
+                Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamList", picked), m_game.GameErrors);
+                m_game.Server.Broadcast(teams);
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(copies + copy + "/select/flag").activeSelf, 5));
+            }
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "rightBottom/matchBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_QuickTeamMatch", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_QuickTeamMatchAck m_result=2 m_startTime=" + (GameTime.GetCurTime - 5));
+            Assert.True(m_game.Host.RunUntil(() => (m_game.Label(Hall + "rightBottom/matchBtn/Label") ?? "").StartsWith("Matching..."), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // While matching, the copies can't be changed.
+            Assert.True(m_game.Host.Click(Hall + "left/copy/maskPanel/mask"));
+            Assert.True(Shows("Cancel the matching first to change the copies."));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "rightBottom/matchBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_CancelQuickTeam + " ", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_QuickTeamMatchAck m_result=0 m_startTime=0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Hall + "rightBottom/matchBtn/Label") == "Start matching", 5), m_game.Host.DescribeScreens());
+            NewTeamHallPanel.Close();
+        }
     }
 }
