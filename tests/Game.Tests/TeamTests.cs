@@ -245,5 +245,53 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Hall + "rightBottom/matchBtn/Label") == "Start matching", 5), m_game.Host.DescribeScreens());
             NewTeamHallPanel.Close();
         }
+
+        [Fact]
+        public void LeaderStartsTheCopyAndMatesReadyUp()
+        {
+            LeadATeam();
+            // The team is set for the Goblin Cave, everyone able to enter it.
+            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 20 });
+            GS2U_MyTeamInfo team = Team(Me);
+            team.m_base.m_copyMapID = 2001;
+            foreach (TeamMemberInfo m in team.m_infos)
+            {
+                m.m_level = 20;
+                m.m_actionPoint = 20;
+                m.m_copyMapLeftCount = 3;
+            }
+            m_game.Server.Broadcast(team);
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo.m_base.m_copyMapID == 2001 && Database.Copy.actionPoint == 20, 5));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/rightBottom/btnGrid/quickStartBtn"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=7 ", m_game.ServerLog.Substring(mark));
+            // The server asks the team to get ready: the mate's head lights up once they are.
+            m_game.Server.Command("GS2U_TeamLeaderStartCopymap");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamQuickStartPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            UISprite mate = m_game.Host.Find("NewTeamQuickStartPanel/Players/71/icon").GetComponent<UISprite>();
+            Assert.Equal(UnityEngine.Color.grey, mate.color);
+            m_game.Server.Command("GS2U_TeammateStartCopymapAck m_playerID=71 m_isAgree=1");
+            Assert.True(m_game.Host.RunUntil(() => mate.color == UnityEngine.Color.white, 5), m_game.GameErrors);
+            // A mate who is not ready stops it.
+            m_game.Server.Command("GS2U_TeammateStartCopymapAck m_playerID=71 m_isAgree=0");
+            Assert.True(Shows("Mate is not ready to go."), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NewTeamQuickStartPanel"), 5));
+            NewTeamPanel.Close();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+
+            // In Mate's team the player gets ready when the leader starts.
+            Begin();
+            m_game.Server.Broadcast(Team(71));
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5));
+            m_game.Server.Command("GS2U_TeamLeaderStartCopymap");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamQuickStartPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamQuickStartPanel/ok"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operatedID=1", m_game.ServerLog.Substring(mark));
+            m_game.CloseScreens();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+        }
     }
 }
