@@ -183,7 +183,6 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
 
     private void OnNetMessage(GS2U_SendPropList msg)
     {
-        bool known = false;
         if (challengers != null)
         {
             foreach (ChallengerInfo c in challengers)
@@ -191,7 +190,6 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
                 if (c.battleInfo != null && c.battleInfo.m_roleID == msg.m_roleID)
                 {
                     c.modelInfo = msg;
-                    known = true;
                 }
             }
         }
@@ -202,11 +200,11 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
                 if (k.baseInfo != null && k.baseInfo.m_roleID == msg.m_roleID)
                 {
                     k.modelInfo = msg;
-                    known = true;
                 }
             }
         }
-        if (known && updatePlayerModel != null)
+        // Every screen that shows players' figures (arena, king worship, team) picks its own.
+        if (updatePlayerModel != null)
         {
             updatePlayerModel(msg);
         }

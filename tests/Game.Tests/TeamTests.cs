@@ -76,9 +76,6 @@ namespace Game.Tests
             Assert.Equal("12", m_game.Label(Members + "71/info/level"));
             Assert.Equal("Power 900", m_game.Label(Members + "71/info/Power"));
             Assert.Equal("Hero", m_game.Label(Members + Me + "/info/Name"));
-            // The team view asks for the mate's equipment to dress their figure (job 56).
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPlayerInfo", mark), m_game.GameErrors);
-            Assert.Contains("m_roleID=71", m_game.ServerLog.Substring(mark));
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
@@ -291,6 +288,25 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operatedID=1", m_game.ServerLog.Substring(mark));
             m_game.CloseScreens();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+        }
+
+        [Fact]
+        public void ViewATeammatesEquipment()
+        {
+            int mark = m_game.Mark();
+            LeadATeam();
+            // The team view asks for the mate's equipment and dresses their figure again with it.
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPlayerInfo", mark), m_game.GameErrors);
+            Assert.Contains("m_roleID=71", m_game.ServerLog.Substring(mark));
+            UnityEngine.GameObject figure = m_game.Host.Find(Members + "71/Model/Point/Skin_0");
+            Assert.NotNull(figure);
+            GS2U_SendPropList mate = new GS2U_SendPropList { m_roleID = 71, m_career = 101, m_race = 1, m_sex = 1 };
+            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 10101 });
+            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 10202 });
+            m_game.Server.Broadcast(mate);
+            Assert.True(m_game.Host.RunUntil(() => figure == null && m_game.Host.Find(Members + "71/Model/Point/Skin_0") != null, 5), m_game.GameErrors);
+            NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
     }
