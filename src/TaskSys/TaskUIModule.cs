@@ -144,6 +144,8 @@ namespace TaskSys
             TaskTipsPanel p = UIManager.Instance.FindUISceneByType<TaskTipsPanel>(true);
             if (p == null)
                 p = UIManager.Instance.OpenScene<TaskTipsPanel>(ResPath);
+            // The team list stands beside the task list (ShowTaskTipsAndTeamPanel).
+            TeamFasterPanel.Open();
             return p;
         }
 

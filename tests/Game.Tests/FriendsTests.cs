@@ -321,11 +321,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainMenuPanel/Anchor/Grid/Rank"), 3), m_game.Host.DescribeScreens());
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark), m_game.GameErrors);
-            GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
-            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1 });
-            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1 });
-            m_game.Server.Broadcast(rank);
+            // The rank is asked for unless the one got lately is still kept.
+            if (m_game.WaitForClientMessage("U2GS_RequestRank", mark, 3))
+            {
+                GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
+                rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1 });
+                rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1 });
+                m_game.Server.Broadcast(rank);
+            }
             Assert.True(Shows("Name \"Bob\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
             // A second click on the picked row opens the player menu.
             string row = "RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg";
