@@ -25,7 +25,7 @@ namespace Game.Tests
 
         /// <summary>The world with no stray screen or message box; the server sends two new mails,
         /// and the social button opens the friends screen on its mail page.</summary>
-        private void OpenMailBox(ulong first, ulong second)
+        private void OpenMailBox(ulong first, ulong second, bool fromMenu = false)
         {
             m_game.EnterWorld();
             NewFriendsPanel.Close();
@@ -39,7 +39,14 @@ namespace Game.Tests
             mails.m_mailInfo.Add(Header(second, "Pal", "Hello " + second, false));
             m_game.Server.Broadcast(mails);
             m_game.Host.Frames(5);
-            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat/Social"), m_game.Host.DescribeScreens());
+            if (fromMenu)
+            {
+                // The System menu's Mail opens the friends screen on its mail page too.
+                m_game.Host.Seconds(1.6f);
+                Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainMenuPanel/Anchor/Grid/Mail"), 3), m_game.Host.DescribeScreens());
+            }
+            else Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat/Social"), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/" + second) != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Reward " + first, m_game.Label(Box + "Left_Content/Grid/" + first + "/Title"));
             Assert.Equal("Pal", m_game.Label(Box + "Left_Content/Grid/" + second + "/Sender"));
@@ -90,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void DeleteMails()
         {
-            OpenMailBox(511, 512);
+            OpenMailBox(511, 512, true);
             Read(511);
             Assert.True(m_game.Host.Click(Box + "Right_Content/Delete_Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Delete this mail?", 5), m_game.Host.DescribeScreens());
