@@ -1,9 +1,10 @@
 // Plain stand-in for the game's servers, on 127.0.0.1 only: the server list (and any file under
 // its www folder, such as notices and version files) over HTTP, the login server and the game
 // server over TCP, speaking the framing of Network.Framing with the game assembly's message
-// classes. It answers the login, the role list, role creation and deletion, and entering the map,
-// from what the client sent; it keeps nothing else, logs every message it gets, and sends the
-// clients any message typed on its console (or read from a file with "file PATH"):
+// classes. It answers the login, the role list, role creation and deletion, and entering the map
+// (with the NPCs its MapInfo file places), from what the client sent; it keeps nothing else, logs
+// every message it gets, and sends the clients any message typed on its console (or read from a
+// file with "file PATH"):
 //     TypeName m_field=value m_other=value
 using System;
 using System.Collections.Generic;
@@ -313,7 +314,32 @@ namespace GameServer
                 // The server's clock (seconds since 1970): the client's day-bound activities count from it.
                 conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
                 conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
+                GS2U_NpcList npcs = MapNpcs(role.MapId);
+                if (npcs != null) conn.Send(npcs);
             }
+        }
+
+        /// <summary>The NPCs the map's editor file places (MapInfo/map{id}_MapInfo.xml beside the
+        /// settings), with codes 5001, 5002, ... in their order; null when there are none.</summary>
+        private GS2U_NpcList MapNpcs(int mapId)
+        {
+            string file = Settings.WwwFolder == null ? null : Path.Combine(Path.GetDirectoryName(Settings.WwwFolder), "MapInfo", "map" + mapId + "_MapInfo.xml");
+            if (file == null || !File.Exists(file)) return null;
+            GS2U_NpcList list = new GS2U_NpcList { m_npc_list = new List<LookInfoNpc>() };
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.Load(file);
+            foreach (System.Xml.XmlElement stub in doc.SelectNodes("//Object[component/@valueType='MapElement.NpcStub']"))
+            {
+                string[] pos = stub.SelectSingleNode("component[@type='Transform']/@value").Value.Split(',');
+                list.m_npc_list.Add(new LookInfoNpc
+                {
+                    m_code = (ulong)(5001 + list.m_npc_list.Count),
+                    m_id = int.Parse(stub.SelectSingleNode("component/m_id/@value").Value),
+                    m_x = float.Parse(pos[0], System.Globalization.CultureInfo.InvariantCulture),
+                    m_y = float.Parse(pos[2], System.Globalization.CultureInfo.InvariantCulture),
+                });
+            }
+            return list.m_npc_list.Count == 0 ? null : list;
         }
 
         /// <summary>The names of the roles created so far, in order.</summary>

@@ -47,6 +47,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TouchAnNpc_TalksOnceAndOpensItsDialogue()
+        {
+            UnityEngine.Vector2 at = Player.position2d;
+            m_game.Server.Broadcast(new Network.Messages.GS2U_NpcList { m_npc_list = new List<Network.Messages.LookInfoNpc> {
+                new Network.Messages.LookInfoNpc { m_code = 5101, m_id = 1, m_x = at.x + 10, m_y = at.y + 3 },
+                new Network.Messages.LookInfoNpc { m_code = 5102, m_id = 2, m_x = at.x + 3, m_y = at.y + 10 } } });
+            string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5101";
+            Assert.True(Host.RunUntil(() => Host.Find(npc) != null, 5), m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(Host.Click(npc));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc", mark), m_game.GameErrors);
+            Host.RunUntil(() => false, 1);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.ServerLog.Substring(mark), "U2GS_TalkToNpc m_code=5101"));
+            m_game.Server.Command("GS2U_TalkToNpcResult m_code=5101 m_result=1");
+            Assert.True(Host.RunUntil(() => m_game.Label("NpcDialoguePanel/Anchor/Name") == "Elder Rowan", 5), Host.DescribeScreens() + m_game.GameErrors);
+            Host.Click("NpcDialoguePanel/Anchor/BtnClose");
+        }
+
+        [Fact]
         public void Job13_Dismount()
         {
             m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=1000 m_guestCode=0 m_petCode=0 m_petId=1");

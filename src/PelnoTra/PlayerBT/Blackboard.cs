@@ -128,6 +128,7 @@ namespace PelnoTra.PlayerBT
         {
             m_autoMissTargetCode = code;
             IsAutoMiss = code != 0;
+            hasSelectObjectHandled = 0;
         }
 
         public Entity GetAutoMissTarget()
