@@ -5,8 +5,8 @@ using Database;
 
 /// <summary>
 /// The item buttons beside the skills: the potion button uses the first healing potion in the
-/// bag (showing how many are left), and the hang-up button is shown only where the map allows
-/// automatic fighting.
+/// bag (showing how many are left), and the hang-up button, shown only where the map allows
+/// automatic fighting, turns it on or off.
 /// </summary>
 public class ItemUse : MonoBehaviour
 {
@@ -23,6 +23,11 @@ public class ItemUse : MonoBehaviour
         if (m_potion != null)
         {
             UIEventListener.Get(m_potion.gameObject).onClick = delegate { UsePotion(); };
+        }
+        if (m_hangUp != null)
+        {
+            // The hang-up button turns automatic fighting on or off (the skill pad beside it).
+            UIEventListener.Get(m_hangUp.gameObject).onClick = delegate { transform.parent.GetComponent<ControlPadPanel>().BeginAutoAttack(); };
         }
         Game.Sig.goods.slot_GoodsUpdateOne += OnGoodsUpdateOne;
         UpdatePotion();

@@ -148,6 +148,7 @@ namespace PelnoTra
 				NetMessageReg.Bind<GS2U_BroadcastTeamRevive>(OnNetMessage),
 				NetMessageReg.Bind<GS2U_TeamInfo>(OnNetMessage),
 				NetMessageReg.Bind<GS2U_CopyMapResult>(OnNetMessage),
+				NetMessageReg.Bind<GS2U_SpecificEvent_Sync>(OnNetMessage),
 				NetMessageReg.Bind<GS2U_RequestAutoDealAck>(OnNetMessage),
 				NetMessageReg.Bind<GS2U_CopyMapStatHurtList>(OnNetMessage),
 				NetMessageReg.Bind<GS2U_BlockStatusChange>(OnNetMessage),

@@ -887,6 +887,15 @@ namespace PelnoTra
             SpecificEventPanel.Close();
         }
 
+        /// <summary>A copy's special event starts (its skill button shows) or is settled (the button goes).</summary>
+        private void OnNetMessage(Network.Messages.GS2U_SpecificEvent_Sync msg)
+        {
+            if (msg.m_initOrSettle)
+                SpecificEventPanel.Open(msg);
+            else
+                SpecificEventPanel.Close();
+        }
+
         private void OnNetMessage(Network.Messages.GS2U_RequestAutoDealAck msg)
         {
             var panel = GlobalUI.sharedInstance.TryGet<CopyClearPanel>(GlobalUI.GroupId.Default);

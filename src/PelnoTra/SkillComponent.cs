@@ -112,10 +112,10 @@ namespace PelnoTra
 
         public void SetSkillInfo(int skillId, bool isNew, int level) { SetSkillInfo((uint)skillId, isNew, level); }
 
-        /// <summary>Uses skill `skillId` from a button: it becomes the blackboard's skill to use.</summary>
+        /// <summary>Uses skill `skillId` from a button (a learned skill or an event's temporary one): it becomes the blackboard's skill to use.</summary>
         public bool UseSkill(uint skillId)
         {
-            if (!Contains(skillId) || IsSkillInCD((int)skillId) || !IsNotInGlobalCD())
+            if (IsSkillInCD((int)skillId) || !IsNotInGlobalCD())
                 return false;
             PlayerController ctr = m_owner != null ? m_owner.actionCmdController as PlayerController : null;
             if (ctr == null)

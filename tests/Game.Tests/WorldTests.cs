@@ -190,6 +190,43 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInviteAck", mark), m_game.GameErrors);
         }
 
+        /// <summary>Sets the weapon the player wears (0: none), as the server's property sync does.</summary>
+        private void WearWeapon(int equipId)
+        {
+            var sync = new Network.Messages.GS2U_PropSync { m_code = Player.code };
+            sync.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.__EquipmentIDBegin, m_value = equipId });
+            m_game.Server.Broadcast(sync);
+            Assert.True(Host.RunUntil(() => Player.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin) == equipId, 5));
+        }
+
+        [Fact]
+        public void Job20_UseASpecialEventSkill()
+        {
+            const string skill = "SpecificEventPanel/UIAchor/Skill_Goddess/Button";
+            WearWeapon(0);
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=true m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => Host.Find(skill) != null && Host.Find(skill).activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+            // Without a weapon the lock covers the button and tells why.
+            Assert.True(Host.Click(skill + "/Lock"));
+            Assert.True(Host.RunUntil(() => m_game.Label("SystemPromptPanel/Anchor/Label") == "Put on a weapon to use this skill.", 5), Host.DescribeScreens());
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=false m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("SpecificEventPanel"), 5));
+
+            WearWeapon(10101);
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=true m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => Host.Find(skill) != null && Host.Find(skill).activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(Host.Find(skill + "/Lock").activeSelf);
+            Assert.True(Host.Click(skill));
+            // The skill is spent (its mask full) and the goddess fights on by herself: auto-fight is on.
+            Assert.Equal(1f, Host.Find(skill + "/Foreground").GetComponent<UISprite>().fillAmount);
+            Assert.True(Host.RunUntil(() => Player.IsAutoFightOn(), 2));
+            Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp");
+            Assert.True(Host.RunUntil(() => !Player.IsAutoFightOn(), 2));
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=false m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("SpecificEventPanel"), 5));
+            WearWeapon(0);
+        }
+
         [Fact]
         public void Job21_GatherAMissionObject()
         {
