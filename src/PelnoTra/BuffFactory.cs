@@ -16,6 +16,8 @@ namespace PelnoTra
                     return new BuffCycle(info);
                 case BuffEffectType.BuffEffectInvisible:
                     return new BuffInvisible(info);
+                case BuffEffectType.BuffEffectScale:
+                    return new BuffScale(info);
                 default:
                     return new BuffCommon(info);
             }
@@ -47,6 +49,27 @@ namespace PelnoTra
         {
             if (Owner != null && Owner.skin != null)
                 Owner.skin.hideTransform = false;
+            base.OnEnd(isNormalOver);
+        }
+    }
+
+    /// <summary>A change of size (a giant form): while it lasts the owner is in the scale state,
+    /// which keeps it from fighting until the player gives the form up.</summary>
+    public class BuffScale : Buff
+    {
+        public BuffScale(BuffInfo info) : base(info) { }
+
+        public override void OnBegin()
+        {
+            base.OnBegin();
+            if (Owner != null && Owner.pfsm != null)
+                Owner.pfsm.TryTransTo(EntityFSMDefine.Entity_ST_Scale);
+        }
+
+        public override void OnEnd(bool isNormalOver)
+        {
+            if (Owner != null && Owner.pfsm != null)
+                Owner.pfsm.DeleteState(EntityFSMDefine.Entity_ST_Scale);
             base.OnEnd(isNormalOver);
         }
     }

@@ -78,6 +78,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job13_GiveUpAGiantForm()
+        {
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=0 m_level=1 m_endTime=60000");
+            const string icon = "MainPanel/TopLeft/MyHeadOffset/buff/Grid/0";
+            Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.one, 5), m_game.GameErrors);
+            // A touch on the icon lists the buffs by name.
+            Assert.True(Host.Click(icon));
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            Host.Click(icon);
+            // A changed form keeps the player from fighting: starting auto-fight offers to give it up.
+            Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp"));
+            Assert.True(Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "You are in a changed form. Give it up to fight?", 5), Host.DescribeScreens() + m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(ConfirmMessageBox());
+            Assert.True(m_game.WaitForClientMessage("U2GS_DelBuff", mark), m_game.GameErrors);
+            Assert.Contains("m_buffID=2", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=1");
+            Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.zero, 5), m_game.GameErrors);
+            Assert.True(Player.IsAutoFightOn());
+            Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp");
+            Assert.True(Host.RunUntil(() => !Player.IsAutoFightOn(), 2));
+        }
+
+        [Fact]
         public void Job14_ReviveAfterDeath()
         {
             m_game.Server.Command("GS2U_PlayerDead m_code=" + Player.code + " m_revivaType=1 m_normalReviveCDTime=5");
