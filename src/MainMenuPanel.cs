@@ -263,7 +263,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.EquipUpStar: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.UpStar); break;
             case TMenuType.EquipInlayGem: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.InlayGem); break;
             case TMenuType.EquipReplace: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Recast); break;
-            case TMenuType.EquipSmelt: Singleton<SinglePanelMgr>.Instance.GetResolvePanel(); break;
+            case TMenuType.EquipSmelt: _ = Singleton<SinglePanelMgr>.Instance.ResolvePanel; break;
             case TMenuType.Skill: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Skill); break;
             case TMenuType.Mount:
             case TMenuType.PetEquip: RidePetPanel.Open(); break;

@@ -58,6 +58,52 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("OtherGuildPanel/Static/ButtonClose"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("OtherGuildPanel"), 2));
         }
+        /// <summary>Every function of the System menu and of the top-right menu's rows opens its
+        /// screen (or the game's own tip) without an exception.</summary>
+        [Fact]
+        public void EveryMenuButtonOpensItsScreen()
+        {
+            // (Team, Guild, Notice, Rank, Rune, Shop, Bussy, Closet, Copy, ResourceMake_Item, Fishing,
+            // MonsterHandbook, CashGift have tests of their own.)
+            string[] system = { "Skill PlayerInfoPanel", "Friend NewFriendsPanel", "Wing WingPanel", "WeaponImprove WeaponImprovePanel",
+                "Achievement AchievementPanel", "Welfare NewWelfarePanel", "Mail MailPanel",
+                "EquipSmelt ResolvePanel", "PetTerritoryExploit SystemPromptPanel", "RedEnvelope RedEnvelopePanel",
+                "EquipRefining PlayerInfoPanel" };
+            string[] topRight = { "MenuOne/4 NewDailyPanel", "MenuOne/2 NewWelfarePanel", "MenuOne/3 ForServantsPanel",
+                "MenuTwo/1 AchievementPanel", "MenuTwo/5 TreasurehousePanel", "MenuTwo/14 NewShopPanel", "MenuTwo/12 NewShopPanel" };
+            Begin();
+            // The server keeps the pet territory switched off.
+            Network.Messages.Any_UpdateBitVariant bits = new Network.Messages.Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673616, m_bitValue = false });
+            bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673612, m_bitValue = false });
+            m_game.Server.Broadcast(bits);
+            m_game.Host.Frames(5);
+            int errors = m_game.GameErrors.Length;
+            foreach (string entry in system)
+            {
+                string[] f = entry.Split(' ');
+                Menu(f[0]);
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen(f[1]), 5), f[0] + ": " + m_game.Host.DescribeScreens());
+                if (f[1] == "SystemPromptPanel") Assert.Contains("This function is not open yet.", m_game.Host.DescribeScreens());
+                m_game.Host.Frames(10);
+                m_game.CloseScreens();
+            }
+            string menu = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/";
+            foreach (string entry in topRight)
+            {
+                string[] f = entry.Split(' ');
+                string button = menu + "ActivityClip/" + f[0];
+                for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(button) != null && m_game.Host.Find(button).activeInHierarchy, 2); i++)
+                    m_game.Host.Click(menu + "ShowBtn/Show");
+                Assert.True(m_game.Host.Click(button), f[0]);
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen(f[1]), 5), f[0] + ": " + m_game.Host.DescribeScreens());
+                m_game.Host.Frames(10);
+                m_game.CloseScreens();
+            }
+            Assert.False(m_game.GameErrors.Substring(errors).Contains("[Exception]"), m_game.GameErrors.Substring(errors));
+            for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(menu + "ActivityClip/MenuOne").activeInHierarchy, 2); i++)
+                m_game.Host.Click(menu + "ShowBtn/Show");
+        }
         [Fact]
         public void Job6_AnnouncementsFromTheMenu()
         {
