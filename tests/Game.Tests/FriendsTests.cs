@@ -312,5 +312,163 @@ namespace Game.Tests
             Assert.Contains("m_id=86", m_game.ServerLog.Substring(mark));
             PushFriendPanel.Close();
         }
+
+        [Fact]
+        public void PlayerMenuFromTheRank()
+        {
+            m_game.EnterWorld();
+            m_game.Host.Seconds(1.6f);
+            Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainMenuPanel/Anchor/Grid/Rank"), 3), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark), m_game.GameErrors);
+            GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1 });
+            m_game.Server.Broadcast(rank);
+            Assert.True(Shows("Name \"Bob\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // A second click on the picked row opens the player menu.
+            string row = "RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg";
+            Assert.True(m_game.Host.Click(row));
+            m_game.Host.Frames(2);
+            Assert.True(m_game.Host.Click(row));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MutualPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            string name = m_game.Label("MutualPanel/Anchor/Name");
+            Assert.True(Shows("Option/AddFriend"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=" + (name == "Ann" ? 901 : 902), m_game.ServerLog.Substring(mark));
+            Assert.False(m_game.IsOpen("MutualPanel"));
+            m_game.CloseScreens();
+        }
+
+        private const string Card = "PlayerInfoPanel/PanelOffset/Center/IDCard/";
+
+        /// <summary>The bag button, then the ID card tab (the server switches it on); the card arrives with two tags.</summary>
+        private void OpenIDCard()
+        {
+            m_game.EnterWorld();
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = UserDataType.OpenIDCardPanel, m_bitValue = true });
+            m_game.Server.Broadcast(bits);
+            Assert.True(m_game.Host.RunUntil(() => GameSettingData.Instance.TryGetEnumIndexedServerDataFromDict_Bool(UserDataType.OpenIDCardPanel), 5));
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/BeibaoButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), m_game.GameErrors);
+            m_game.Host.Frames(2);
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/IDCard"));
+            // The card is asked for once; later the one kept is shown.
+            if (m_game.WaitForClientMessage("U2GS_Identity_Request", mark, 1))
+            {
+                GS2U_Identity_Ack ack = new GS2U_Identity_Ack { m_id = PelnoTra.LPersistentData.lpRoleId, m_career = 101, m_like = 12, m_idi_age = 20, m_idi_sign = "Hello" };
+                ack.m_idi_listTag.Add(1);
+                ack.m_idi_listTag.Add(2);
+                m_game.Server.Broadcast(ack);
+            }
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Card + "detail/like/count") == "12", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        [Fact]
+        public void EditTheIDCard()
+        {
+            OpenIDCard();
+            Assert.Equal("12", m_game.Label(Card + "detail/like/count"));
+            Assert.Equal("20", m_game.Label(Card + "info/age/value"));
+            Assert.Equal("Angler", m_game.Label(Card + "right/tab/grid/1/value"));
+            Assert.Equal("Night owl", m_game.Label(Card + "right/tab/grid/2/value"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Type(Card + "sign/Input", "Out fishing"));
+            Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditSign", mark), m_game.GameErrors);
+            m_game.Server.Command("U2GS2U_IdentityEditSign m_idi_sign=Back_soon");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Card + "sign/Input/Label") == "Back_soon", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void UploadAPortraitPhoto()
+        {
+            OpenIDCard();
+            // The picker gives the file the `photo` setting names; its upload begins.
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Card + "head/add"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_IdentityPicUploadBegin_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_size=73", m_game.ServerLog.Substring(mark));
+            GS2U_IdentityPicUpload_Ack ack = new GS2U_IdentityPicUpload_Ack { m_isComplete = false };
+            ack.m_md5.Add(7);
+            ack.m_md5.Add(9);
+            mark = m_game.Mark();
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.WaitForClientMessage("U2GS_IdentityPicUploadData_Request", mark), m_game.GameErrors);
+            ack.m_isComplete = true;
+            mark = m_game.Mark();
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditFace", mark), m_game.GameErrors);
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void SendAFriendAGift()
+        {
+            // Gifts are given from level 20 (giveGiftLevel).
+            m_game.EnterWorld();
+            JobsB.SetLevel(m_game, 20);
+            try { GiveGift(); } finally { JobsB.SetLevel(m_game, 1); }
+        }
+
+        private void GiveGift()
+        {
+            OpenCard("Pal");
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/3gift"), m_game.Host.DescribeScreens());
+            Assert.True(Shows("Grid/Item(Clone)/Price \"20\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("Grid/Item(Clone)/Price \"10\""));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("FriendGiftPanel/Grid/Item(Clone)"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Small Health Potion", m_game.Label("PresentPanel/Anchor/Offset/Head/Name"));
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            friends.m_listInfo.Add(Friend(96, "Pal"));
+            friends.m_listInfo.Add(Friend(97, "Buddy"));
+            m_game.Server.Broadcast(friends);
+            const string list = "PresentPanel/Anchor/Offset/friendList/panel/grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(list + "1/detail/name") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            string second = m_game.Label(list + "1/detail/name");
+            Assert.Equal(second == "Pal" ? "Buddy" : "Pal", m_game.Label(list + "0/detail/name"));
+            Assert.True(m_game.Host.Click(list + "1/Background"));
+            Assert.True(m_game.Host.Click("PresentPanel/Anchor/Offset/Buy/ButtonBuy"));
+            Assert.True(Shows("Give " + second + " 1 Small Health Potion?"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), m_game.GameErrors);
+            Assert.Contains("m_tarRoleID=" + (second == "Pal" ? 96 : 97), m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_itemid=10001", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PresentPanel"), 5));
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void FindNearbyPlayers()
+        {
+            m_game.EnterWorld();
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673663u, m_bitValue = true });
+            m_game.Server.Broadcast(bits);
+            Assert.True(m_game.Host.RunUntil(() => GameSettingData.Instance.TryGetEnumIndexedServerDataFromDict_Bool(1673663u), 5));
+            OpenFriends();
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewFriendsPanel/PublicUI/TogglesOffset/Toggles/F_LBS"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_LBS_BesideRole_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            GS2U_LBS_BesideRole_Ack near = new GS2U_LBS_BesideRole_Ack { m_dist = LBSFriendsPanel.m_ShowDis };
+            near.m_listRole.Add(new LBSRole { m_id = 75, m_name = "Walker", m_level = 12, m_career = 101, m_race = 1, m_sex = 0, m_dist = 40, m_server = "S1" });
+            near.m_listRole.Add(new LBSRole { m_id = 76, m_name = "Runner", m_level = 13, m_career = 201, m_race = 1, m_sex = 1, m_dist = 90, m_server = "S1" });
+            m_game.Server.Broadcast(near);
+            Assert.True(Shows("detail/name \"Walker\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("detail/name \"Runner\""), m_game.GameErrors);
+            Assert.True(Shows("detail/DistanceLabel \"90\""));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "LBS/Offect/Panel/tmp(Clone)/AddBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            NewFriendsPanel.Close();
+        }
     }
 }
