@@ -53,13 +53,16 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
             m_game.Host.Seconds(1.6f);
             Click("MainPanel/BottomLeft/System");
-            Click("MainMenuPanel/Anchor/Grid/Guild");
+            int mark = m_game.Mark();
+            Sends("U2GS_GuildList", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
             Shows("Top/LblName \"None\"");
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
-            Sends("U2GS_RequestGuildInfo_Request", () => m_game.Server.Broadcast(list));
+            m_game.Server.Broadcast(list);
             Shows("List/List/8/Lbl1 \"Owls\"");
+            // The first guild listed is selected: its details are asked for.
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGuildInfo_Request", mark, 5f));
         }
 
         /// <summary>The server puts the hero in guild 7 and sends its form, which opens the guild screen.</summary>
@@ -147,7 +150,17 @@ namespace Game.Tests
         [Fact]
         public void Job64_UpgradeGuild()
         {
-            InGuild(3);
+            // In a guild, System, Guild asks for the guild's form; the answer opens the guild screen.
+            CloseStray();
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.GuildID, m_value = 7 });
+            m_game.Server.Broadcast(sync);
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Sends("U2GS_OpenGuildForm", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 3, m_guildTitle = 9 });
+            Shows("Top/LblLV \"3\"");
             // At the highest level (no row for level 4): the game's tip.
             Click("MyGuildPanel/BtnJTSJ");
             Shows("The guild is at its highest level.");
