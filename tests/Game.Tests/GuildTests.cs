@@ -237,6 +237,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job69_GuildBossBuff()
+        {
+            InGuild();
+            CloseStray();
+            // The server moves the hero to the guild boss map and sends the damage rank: the rank screen opens.
+            m_game.Server.Command("Any_ChangeMap m_mapId=2301 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            GS2U_GuildBossRank rank = new GS2U_GuildBossRank { m_buffLevel = 0 };
+            rank.m_listHurtList.Add(new GuildHurtList { m_name = "Ann", m_hurt = 900 });
+            rank.m_listHurtList.Add(new GuildHurtList { m_name = "Bea", m_hurt = 500 });
+            m_game.Server.Broadcast(rank);
+            Shows("Name \"Bea\"");
+            // The buff screen asks for the rank again; the answer shows the next level's price.
+            Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
+            m_game.Server.Broadcast(rank);
+            Shows("buyBtn/label \"Buy level 1\"");
+            Shows("buyBtn/diamond \"20\"");
+            Sends("U2GS_GuildBossBuyBuff", () => Click("GuildBossBuyBuffPanel/buyBtn"));
+            Assert.Contains("m_buffID=1", m_game.ServerLog);
+            rank.m_buffLevel = 1;
+            m_game.Server.Broadcast(rank);
+            Shows("Index/value \"1\"");
+            Shows("Des/value \"Damage against the guild boss raised by 5%\"");
+            Shows("buyBtn/diamond \"40\"");
+            CloseStray();
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+        }
+
+        [Fact]
         public void Job70_GuildBattleSignUp()
         {
             InGuild();
