@@ -125,6 +125,35 @@ namespace Game.Tests
                 if (scene is CopyPanel || scene is DevilRankPanel) Common.UIManager.Instance.CloseScene(scene);
         }
 
+        /// <summary>The server moves the hero to a map; returns once the hero is in it.</summary>
+        private void ChangeMap(int mapId)
+        {
+            m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+        }
+
+        [Fact]
+        public void Job84_CopyProgress()
+        {
+            // In a copy that shows its progress (checkpoint_information 1), the server's progress opens the progress screen.
+            ChangeMap(2001);
+            GS2U_CopyMapProcess process = new GS2U_CopyMapProcess { m_allSchedule = 2, m_curSchedule = 1 };
+            process.m_scheduleList.Add(new CopyObj { m_targetType = 1, m_targetID = 1, m_allNumber = 5, m_curNumber = 2 });
+            process.m_scheduleList.Add(new CopyObj { m_targetType = 1, m_targetID = 2, m_allNumber = 1, m_curNumber = 0 });
+            Sends("U2GS_RequestGoddessCode", () => m_game.Server.Broadcast(process));
+            Shows("Offset/Head \"Goblin Cave\"");
+            Shows("Grid/0/Target \"Kill Green Slime\"");
+            Shows("Grid/1/Process \"0/1\"");
+            Shows("Offset/process \"1/2\"");
+            // The stage's lines play one after another; then the client tells the server they are over.
+            GS2U_CopyMapSchedulePlayCharacter lines = new GS2U_CopyMapSchedulePlayCharacter { m_schedule = 1, m_characterIDs = new List<uint> { 1, 2 } };
+            m_game.Server.Broadcast(lines);
+            Shows("countdownLabel \"The goblins wake up!\"");
+            Shows("countdownLabel \"Defeat the goblin king.\"");
+            Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", m_game.Mark(), 5f), JobsB.Errors(m_game));
+            ChangeMap(1);
+        }
+
         [Fact]
         public void Job85_ResultLeave()
         {
