@@ -155,6 +155,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job86_MoneyCopyGiveUp()
+        {
+            // The server moves the hero into the money copy and sends its state: two kinds of goblins to kill.
+            ChangeMap(2401);
+            m_game.Server.Broadcast(new GS2U_MoneyDungeonInfo { m_leftSeconds = 300, m_maxChapter = 3, m_curChapter = 1, m_curLeftCount = 6,
+                m_listMonsterID = new List<ushort> { 3, 4 }, m_listMonsterCountMax = new List<byte> { 5, 1 }, m_listMonsterCountKill = new List<byte> { 2, 0 } });
+            Shows("Monsters/Row0/Name \"Goblin Scout\"");
+            Shows("Monsters/Row1/Count \"0/1\"");
+            Shows("Chapter \"1/3\"");
+            // The main screen's leave button (set up 3 s after the map's main screen loads) gives the copy up.
+            m_game.Host.Seconds(3);
+            Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
+            Shows("Leave this map?");
+            Sends("U2GS_MoneyDungeonGiveup", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Null(m_game.Host.Screen<GoldCopy>());
+            m_game.Server.Broadcast(new GS2U_MoneyDungeonCopyMapResult { m_money = 1200 });
+            Shows("Money \"1200\"");
+            Sends("U2GS_LeaveCopyMap", () => Click("GoldCopyResult/BtnLeave"));
+            Assert.Null(m_game.Host.Screen<GoldCopyResult>());
+            ChangeMap(1);
+        }
+
+        [Fact]
         public void Job85_ResultLeave()
         {
             GS2U_CopyMapResult result = new GS2U_CopyMapResult { m_copyMapID = 2001, m_expReward = 300, m_goldReward = 50, m_second = 95 };
