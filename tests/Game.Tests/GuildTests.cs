@@ -122,6 +122,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job61_ApplyFromRank()
+        {
+            CloseStray();
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Click("MainMenuPanel/Anchor/Grid/Rank");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<RankPanel>() != null, 5), JobsB.Errors(m_game));
+            // The Guild tab asks for the guild ranking; the server sends two guilds.
+            UnityEngine.GameObject tab = null;
+            Assert.True(m_game.Host.RunUntil(() =>
+            {
+                foreach (UILabel label in m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").GetComponentsInChildren<UILabel>())
+                    if (label.text == "Guild") tab = label.transform.parent.gameObject;
+                return tab != null;
+            }, 5), JobsB.Errors(m_game));
+            int mark = m_game.Mark();
+            UICamera.Notify(tab, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), JobsB.Errors(m_game));
+            Assert.Contains("m_type=8", m_game.ServerLog.Substring(mark));
+            GS2U_SendRank rank = new GS2U_SendRank { m_type = 8 };
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Knights", m_roleID = 901, m_rankValue1 = 3, m_rankValue3 = 7 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Owls", m_roleID = 902, m_rankValue1 = 2, m_rankValue3 = 8 });
+            m_game.Server.Broadcast(rank);
+            Shows("Name \"Owls\"");
+            // A click selects the Owls' row, a second one offers to apply.
+            Click("RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg");
+            Click("RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg");
+            Shows("Anchor/Name \"Owls\"");
+            Shows("Option/ApplyInGuild \"Apply to join\"");
+            Sends("U2GS_RequestJoinGuild", () => Click("MutualPanel/Anchor/Option/ApplyInGuild"));
+            Assert.Contains("m_guildID=8", m_game.ServerLog.Substring(mark));
+            Click("RankPanel/PublicUI/TopLeft/Close");
+            CloseStray();
+        }
+
+        [Fact]
         public void Job62_AcceptRecruitInvite()
         {
             CloseStray();
