@@ -48,7 +48,9 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
             NetMessageReg.Bind<GS2U_UpdateArenaTeamMember>(OnNetMessage),
             NetMessageReg.Bind<ArenaTeamMemberPrepare>(OnNetMessage),
             NetMessageReg.Bind<CrosArenaMatch>(OnNetMessage),
-            NetMessageReg.Bind<DeleteArenaTeamMember>(OnNetMessage));
+            NetMessageReg.Bind<DeleteArenaTeamMember>(OnNetMessage),
+            NetMessageReg.Bind<GS2U_CrosArenaBattleRanks>(OnNetMessage),
+            NetMessageReg.Bind<GS2U_CrosArenaBattleHighRanks>(OnNetMessage));
     }
 
     public override void Uninitialize()
@@ -186,6 +188,16 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
         {
             panel.UpdateIsMatch(isMatch);
         }
+    }
+
+    private void OnNetMessage(GS2U_CrosArenaBattleRanks msg)
+    {
+        ArenaRankPanel.Open(msg);
+    }
+
+    private void OnNetMessage(GS2U_CrosArenaBattleHighRanks msg)
+    {
+        ArenaRankPanel.Open(msg);
     }
 
     private void OnNetMessage(DeleteArenaTeamMember msg)

@@ -395,6 +395,37 @@ namespace Game.Tests
             Home();
         }
 
+        /// <summary>The rows a list shows (0 while its screen is not open).</summary>
+        private int Rows(string path)
+        {
+            UnityEngine.GameObject list = m_game.Host.Find(path);
+            return list == null ? 0 : list.transform.childCount;
+        }
+
+        [Fact]
+        public void Job109_CrossArenaRank()
+        {
+            Home();
+            GS2U_CrosArenaBattleRanks ranks = new GS2U_CrosArenaBattleRanks(); // the ranking the server answers opens its screen
+            ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 77, m_name = "Ally", m_servername = "North", m_arenaVal = 420 });
+            ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_name = "Hero", m_servername = "South", m_arenaVal = 300 });
+            m_game.Server.Broadcast(ranks);
+            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/CurArenaRank/Grid") == 2, 5), JobsB.Errors(m_game));
+            Tip("Ally");
+            Tip("South");
+            Tip("420");
+            Sends("U2GS_RequestCrosArenaRanks", () => Click("ArenaRankPanel/Anchor/SwitchButton/HistoryArenaRank"));
+            GS2U_CrosArenaBattleHighRanks high = new GS2U_CrosArenaBattleHighRanks();
+            high.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 77, m_name = "Ally", m_servername = "North", m_arenaVal = 500, m_force = 900, m_time = GameTime.daysFrom + 1765000000 });
+            high.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 78, m_name = "Bob", m_servername = "West", m_arenaVal = 450, m_force = 800, m_time = GameTime.daysFrom + 1765100000 });
+            m_game.Server.Broadcast(high);
+            See("ArenaRankPanel/Anchor/Content/HistoryArenaRank/Info/Value", "You are not on this ranking yet.");
+            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/HistoryArenaRank/List/Grid") == 2, 5), JobsB.Errors(m_game));
+            Tip("Bob");
+            Click("ArenaRankPanel/Anchor/ButtonClose");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaRankPanel"), 5));
+        }
+
         [Fact]
         public void Job110_PetBattleResult()
         {
