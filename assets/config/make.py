@@ -9,7 +9,8 @@ readable files beside this script:
                   lines starting with '#' are comments. A column left out (or an empty cell)
                   takes its default: 0, "", or an empty array. A table with no .tsv is empty.
   strings.tsv     the strings table (Cfgstrings): key <tab> text; the row id of a key is its
-                  value in the enum Locale.TextDef (src/Locale/TextDef.cs).
+                  value in the enum Locale.TextDef (src/Locale/TextDef.cs), or the key itself
+                  where the code asks for a plain number.
 
 Cell syntax: int/float/long as numbers; string/localize as text (\\t and \\n escapes allowed);
 int[]/float[] as [1,2,3]; int[][]/float[][] as [[1,2],[3,4]]; string[] as a|b|c.
@@ -226,9 +227,9 @@ def table_rows(t):
                 continue
             key, _, text = line.partition('\t')
             key = key.strip()
-            if key not in ids:
+            if key not in ids and not key.isdigit():
                 sys.exit('strings.tsv: %s is no TextDef key' % key)
-            rows.append({'id': str(ids[key]), 'id#text': key, 'text': text})
+            rows.append({'id': str(ids.get(key, key)), 'id#text': key, 'text': text})
         return rows
     path = os.path.join(HERE, 'tables', t['file'] + '.tsv')
     if not os.path.exists(path):

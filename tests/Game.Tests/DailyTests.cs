@@ -426,6 +426,47 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaRankPanel"), 5));
         }
 
+        /// <summary>The server moves the player to a map (a copy or back to town).</summary>
+        private void ToMap(int mapId)
+        {
+            m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_lineID=1 m_x=20 m_y=20");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            m_game.Host.Frames(5);
+        }
+
+        [Fact]
+        public void Job104_LeaveAndExpItem()
+        {
+            Home();
+            ToMap(2007); // in a boss copy
+            See("MainPanel/TopRight/ActivityOffset/LeaveCopyMap/Label", "Leave");
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 10401, m_itemID = 10031, m_number = 2, m_containerType = 1, m_index = 11 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10031) == 2, 5));
+            Sends("U2GS_MallInfo", () => Click("MainPanel/TopRight/ActivityOffset/Expbutton"));
+            GS2U_MallInfoList mall = new GS2U_MallInfoList { m_seed = 4 };
+            mall.m_mallinfolist.Add(new MallInfo { m_db_id = 31, m_itemid = 10031, m_gold = 10, m_rebate = 100, m_mainmenu = 1, m_sortNumber = 1 });
+            mall.m_mallinfolist.Add(new MallInfo { m_db_id = 32, m_itemid = 10032, m_bind_gold = 20, m_rebate = 100, m_mainmenu = 1, m_sortNumber = 2 });
+            m_game.Server.Broadcast(mall);
+            const string exp = "UseExpPanel/Anchor/Offset/Information/grid/";
+            See("UseExpPanel/Anchor/Offset/Background/Label", "Experience items");
+            See(exp + "10031/Buttonuse/Text", "Use"); // two in the bag
+            See(exp + "10031/Icon/Label", "2");
+            See(exp + "10032/Buttonuse/Text", "Buy");
+            See(exp + "10032/cost", "20");
+            See(exp + "10032/Exp", "100%");
+            int mark = m_game.Mark();
+            Click(exp + "10032/Buttonuse");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_db_id=32 m_itemid=10032 m_itemnum=1 m_moneytype=6", m_game.ServerLog.Substring(mark));
+            Click("UseExpPanel/Anchor/Offset/ButtonClose");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=10401");
+            Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Leave this copy?");
+            Sends("U2GS_LeaveCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            ToMap(1);
+            Home();
+        }
+
         [Fact]
         public void Job110_PetBattleResult()
         {
