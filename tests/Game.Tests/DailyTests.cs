@@ -468,6 +468,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job100_KingWarRankAndResult()
+        {
+            Home();
+            ToMap(4001); // the server takes the player into the throne war
+            GS2U_ActivityMapRankData rank = new GS2U_ActivityMapRankData();
+            rank.m_data.Add(new ActivityMapRankData { m_name = "Bob", m_value = 800 });
+            rank.m_data.Add(new ActivityMapRankData { m_name = "Ann", m_value = 1200 });
+            m_game.Server.Broadcast(rank);
+            const string list = "KingWarWorldRankPanel/Anchor/Offset/";
+            See(list + "List/0/Name", "Ann"); // the most damage first
+            See(list + "List/0/Value", "1.2K");
+            See(list + "List/1/Name", "Bob");
+            See(list + "MyRank/Rank", "Not ranked");
+            int mark = m_game.Mark();
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestActivityMapRank", mark), JobsB.Errors(m_game)); // asked again every second
+            m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=1");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("KingWarWorldRankPanel"), 5), JobsB.Errors(m_game));
+            See("KingWarResultPanel/ModelShow/Bottom/Offset/Name", "Ann");
+            See("KingWarResultPanel/ModelShow/Bottom/Offset/Hurt", "Total damage：1200");
+            m_game.Server.Broadcast(rank);
+            Tip("1.2K"); // the damage ranking fills
+            Assert.True(m_game.Host.RunUntil(() => Rows("KingWarResultPanel/HurtStatistics/Center/List") == 2, 5));
+            Sends("U2GS_LeaveCopyMap", () => Click("KingWarResultPanel/HurtStatistics/Center/Close"));
+            ToMap(1);
+            Home();
+        }
+
+        [Fact]
         public void Job110_PetBattleResult()
         {
             Home();
