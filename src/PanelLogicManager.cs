@@ -184,6 +184,8 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             {
                 Singleton<TaskManager>.Instance.Refrash();
             }
+            // The square dance follows the player in and out of its area once a frame.
+            TimelimitedSquareDancing.Update();
         }
     }
 

@@ -405,11 +405,17 @@ namespace Daily
         #region taking the player there
 
         /// <summary>
-        /// The button of an activity: the battle royale opens its sign-up screen; an activity with
-        /// an NPC sends the player to it; one with a map enters it (after its resources are checked).
+        /// The button of an activity: the square dance applies to dance (its own level check); the
+        /// battle royale opens its sign-up screen; an activity with an NPC sends the player to it;
+        /// one with a map enters it (after its resources are checked).
         /// </summary>
         public void OnPanelButtonClick(DailyType type)
         {
+            if (type == DailyType.SquareDance)
+            {
+                TimelimitedSquareDancing.Instance.ApllyForDance();
+                return;
+            }
             CfgDailyInterface cfg = CfgDailyInterface.Get((int)type);
             if (cfg == null)
             {

@@ -47,6 +47,7 @@ namespace Daily
         PetTerritory = 36,
         WeaponMaterial = 37,
         GuildFacilities = 41,
+        SquareDance = 103,
     }
 
     /// <summary>Activities whose state (phase) the server announces with GS2U_ActivityState.</summary>

@@ -496,6 +496,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job99_SquareDance()
+        {
+            Home();
+            JobsB.SetLevel(m_game, 10);
+            Sends("U2GS_BreakDance", () => m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=2")); // the dance begins on the meadow
+            OpenDaily();
+            Sends("U2GS_ApplyDance", () => Click(Row("Square Dance") + "btn"));
+            ToMap(2); // the server takes the dancer there
+            GS2U_ActionList dances = new GS2U_ActionList { m_correctID = 102 };
+            dances.m_danceIDs.AddRange(new uint[] { 101, 102, 103, 104 });
+            m_game.Server.Broadcast(dances);
+            const string tsd = "TSDPanel/Anchor/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TSDPanel"), 5), JobsB.Errors(m_game));
+            Assert.Contains("yellowBtn/dance sprite Dance_Bliss", m_game.Host.DescribeScreens());
+            See(tsd + "Bar/Label", "Dance experience today: 0/5K");
+            int mark = m_game.Mark();
+            Click(tsd + "yellowBtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelectDanceID", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_danceID=102", m_game.ServerLog.Substring(mark));
+            Sends("U2GS_ShowAction", () => m_game.Server.Command("GS2U_SelectDanceID m_danceID=102 m_correct=true"));
+            Sends("U2GS_DanceArea", () => Click(tsd + "QuitBtn"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TSDPanel"), 5));
+            m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=0");
+            ToMap(1);
+            JobsB.SetLevel(m_game, 1);
+            Home();
+        }
+
+        [Fact]
         public void Job110_PetBattleResult()
         {
             Home();
