@@ -267,11 +267,52 @@ namespace Game.Tests
             Click(Row("Date Dungeon") + "btn");
             const string date = "DateUndergroundCity/PanelOffset/Anchor/Offset/";
             See(date + "List/DragPanel/1/name", "Moonlit Maze");
-            See(date + "List/DragPanel/2/name", "Starlit Pool");
+            See(date + "List/DragPanel/2/name", "Crate Garden");
             See(date + "List/DragPanel/1/neetLevel", "Level 1");
             See(date + "rewardGr/txtdis_0", "Find the way out together.");
             Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
+            Home();
+        }
+
+        /// <summary>The server places the date game's two props (crates or targets) beside the player.</summary>
+        private void Props(int npcId)
+        {
+            GS2U_NpcList props = new GS2U_NpcList();
+            props.m_npc_list.Add(new LookInfoNpc { m_code = 9701, m_id = npcId, m_x = 21, m_y = 20 });
+            props.m_npc_list.Add(new LookInfoNpc { m_code = 9702, m_id = npcId, m_x = 30, m_y = 30 });
+            m_game.Server.Broadcast(props);
+        }
+
+        [Fact]
+        public void Job97_DateGames()
+        {
+            Home();
+            ToMap(2008); // the crate garden
+            Props(20);
+            m_game.Server.Command("GS2U_DatePushBox_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
+            const string box = "DatePushBoxPanel/Anchor/missTextInfo/Offset/0/";
+            See(box + "curIntegral", "0");
+            int mark = m_game.Mark();
+            Assert.True(m_game.WaitForClientMessage("U2GS_DatePushBox_Request", mark), JobsB.Errors(m_game)); // the player stands against a crate: it is pushed
+            Assert.Contains("m_code=9701", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_DatePushBox_Succeed_Sync m_code=9701 m_isDelete=true m_score=120");
+            See("EggRewardPanel/Text", "Crate delivered! +120 points");
+            See(box + "curIntegral", "120");
+            ToMap(2009); // the pool
+            Props(21);
+            m_game.Server.Command("GS2U_DatePoolShooting_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
+            GS2U_Date_ResetPoolShooting_Sync round = new GS2U_Date_ResetPoolShooting_Sync();
+            round.m_listPoolShootingPosIndex.AddRange(new byte[] { 1, 2 });
+            Sends("U2GS_DateShooting_Over", () => m_game.Server.Broadcast(round)); // the targets swim their lanes, then the round is over
+            m_game.Server.Command("GS2U_Date_RefreshSocre_Sync m_hitA=true m_hitB=true m_score=250");
+            See("EggRewardPanel/Text", "2 targets hit! +250 points");
+            See("DatePoolParty/Anchor/missTextInfo/Offset/0/curIntegral", "250");
+            m_game.Server.Command("GS2U_DateLink_GameEnd_Sync m_id=3 m_score=250 m_time=30");
+            See("DateRewardPanel/Anchor/Offset/txtName", "Starlit Pool");
+            Assert.True(m_game.Host.RunUntil(() => Rows("DateRewardPanel/Anchor/Offset/tfRewards") == 2, 5), JobsB.Errors(m_game)); // both score tiers reached
+            Sends("U2GS_LeaveCopyMap", () => Click("DateRewardPanel/Anchor/Offset/outBtn"));
+            ToMap(1);
             Home();
         }
 
