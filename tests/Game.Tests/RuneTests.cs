@@ -125,5 +125,20 @@ namespace Game.Tests
             m_game.Server.Broadcast(off);
             Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneUIDs(1).Count == 0, 5), JobsD.Errors(m_game));
         }
+
+        [Fact]
+        public void ComposeARune()
+        {
+            JobsD.Menu<ResourceMakePanel>(m_game, "ResourceMake_Item");
+            JobsD.Click(m_game, "ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Runes");
+            const string List = "ResourceMakePanel/PanelOffset/Content/Runes/ItemList/Panel/List/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(List + "p_2/Name") == "Rune stones", 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, List + "p_2"); // the header opens its recipes
+            Assert.Equal("Force Rune Stone", m_game.Label(List + "3/Name"));
+            Assert.Equal("Guard Rune Stone", m_game.Label(List + "4/Name"));
+            JobsD.Click(m_game, List + "4");
+            Assert.Equal("[ff0000]0[-]/3", m_game.Label("ResourceMakePanel/PanelOffset/Content/Runes/Detail/NeedMaterial/0/Item(Clone)/Num"));
+            JobsD.Click(m_game, "ResourceMakePanel/PublicUI/TopLeft/Close");
+        }
     }
 }
