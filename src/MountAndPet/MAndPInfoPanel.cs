@@ -70,6 +70,7 @@ namespace MountAndPet
             if (m_battle != null) m_battle.text = info.BattleValue.ToString();
             SetStartUpInfo(info.Star, m_stars);
             IsShowStarAnima = false;
+            if (m_attribute != null) m_attribute.OnUpdatePet(info);
         }
 
         /// <summary>Redraws the shown pet's attributes.</summary>
@@ -80,7 +81,7 @@ namespace MountAndPet
                 return;
             if (m_battle != null) m_battle.text = m_data.BattleValue.ToString();
             if (m_attribute != null)
-                m_attribute.SendMessage("UpdateUI", SendMessageOptions.DontRequireReceiver);
+                m_attribute.OnUpdatePet(m_data);
         }
 
         /// <summary>Shows the level-up effect of the page.</summary>

@@ -119,5 +119,43 @@ namespace Game.Tests
             m_game.Server.Command("PetReName m_petID=1 m_name=Tiger");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Info/PetName") == "Tiger", 5), m_game.Label(Info + "Info/PetName") + JobsD.Errors(m_game));
         }
+
+        /// <summary>Star stones and rebirth pills in the bag, the pets, then the first pet's detail screen.</summary>
+        private string OpenPetDetail()
+        {
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10012, m_itemUID = 9111, m_number = 5 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10013, m_itemUID = 9112, m_number = 3 });
+            m_game.Server.Broadcast(bag);
+            OpenPets();
+            JobsD.Click(m_game, Info + "Info/BtnInfo");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RidePetInfoPanel"), 5), JobsD.Errors(m_game));
+            m_game.Host.Frames(3);
+            return "RidePetInfoPanel/Anchor/InfoPanel/Attribute/Up/";
+        }
+
+        [Fact]
+        public void UpgradeAPetsStars()
+        {
+            string up = OpenPetDetail();
+            Assert.Equal("5/1", m_game.Label(up + "Stuff/Value"));
+            Assert.False(m_game.Host.Find(up + "Star/2").activeSelf);
+            JobsD.Sends(m_game, "U2GS_UpStartPet", () => JobsD.Click(m_game, up + "ButtonUpdate"));
+            m_game.Server.Command("GS2U_UpStartPetResult m_petID=1 m_curStar=1");
+            m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10012, m_itemUID = 9111, m_number = 4 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(up + "Stuff/Value") == "4/2", 5), m_game.Label(up + "Stuff/Value") + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.Find(up + "Star/2").activeSelf);
+        }
+
+        [Fact]
+        public void RebirthAPet()
+        {
+            string up = OpenPetDetail();
+            Assert.Equal("3/1", m_game.Label(up + "Stuff_0/Value"));
+            JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, up + "ButtonReborn"));
+            m_game.Server.Command("GS2U_RawPetResult m_petID=1 m_curRaw=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/rebornCount") == "(Rebirth 1)", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.EndsWith("Snowy[-] is reborn!", m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label"));
+        }
     }
 }
