@@ -157,5 +157,28 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/rebornCount") == "(Rebirth 1)", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.EndsWith("Snowy[-] is reborn!", m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label"));
         }
+
+        [Fact]
+        public void StrengthenPetEquipment()
+        {
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 5000 });
+            m_game.Server.Broadcast(sync);
+            var equips = new GS2U_PetEquipInfoList(); // a saddle and a bridle, not yet strengthened
+            equips.m_petEquipInfoList.Add(new PetEquipInfo { m_equipID = 1, m_equipLv = 0 });
+            equips.m_petEquipInfoList.Add(new PetEquipInfo { m_equipID = 2, m_equipLv = 0 });
+            m_game.Server.Broadcast(equips);
+            OpenPets();
+            const string Equip = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Equip/RidePetEquipPanel/Anchor/Offset/EquipPanel/";
+            Assert.Equal("Bridle", m_game.Label(Equip + "Equip/1/Right/Name/Label"));
+            JobsD.Click(m_game, Equip + "Equip/0");
+            Assert.Equal("Saddle", m_game.Label(Equip + "Content/Attribute/Title/Label"));
+            Assert.Equal("100/5K", m_game.Label(Equip + "Content/Attribute/Stuff/Value"));
+            JobsD.Sends(m_game, "U2GS_PetStr", () => JobsD.Click(m_game, Equip + "Content/Attribute/ButtonUpdate"));
+            Assert.Contains("m_equipID=1", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_PetStrAck { m_petEquipInfo = new PetEquipInfo { m_equipID = 1, m_equipLv = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Equip + "Equip/0/Level/Label") == "1", 5), JobsD.Errors(m_game));
+            Assert.Equal("200/5K", m_game.Label(Equip + "Content/Attribute/Stuff/Value"));
+        }
     }
 }
