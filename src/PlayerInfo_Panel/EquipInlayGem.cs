@@ -5,7 +5,8 @@ namespace PlayerInfo_Panel
 {
     /// <summary>
     /// The gem page of the equipment screen: the gems set in the selected slot's holes; clicking
-    /// a hole opens the gem screen for it.
+    /// a hole opens the gem screen for it. Hole i shows gem position i + 1, as the equipment
+    /// cells read them (ItemSet.SetGems).
     /// </summary>
     public class EquipInlayGem : MonoBehaviour
     {
@@ -34,15 +35,15 @@ namespace PlayerInfo_Panel
             {
                 Transform hole = transform.Find("Holes/Hole" + i);
                 if (hole == null) continue;
-                int gemId = gems != null && i < gems.Length && gems[i] != null ? (int)gems[i].m_info.m_gemID : 0;
+                int gemPos = i + 1;
+                int gemId = gems != null && gemPos < gems.Length && gems[gemPos] != null ? (int)gems[gemPos].m_info.m_gemID : 0;
                 Transform icon = hole.Find("Icon");
                 if (icon != null)
                 {
                     icon.gameObject.SetActive(gemId != 0);
                     if (gemId != 0) ItemSet.SetItem(icon.gameObject, gemId, 1u, false);
                 }
-                int index = i;
-                UIEventListener.Get(hole.gameObject).onClick = delegate { InlayGemUpPanel.Open(m_selectPart, index); };
+                UIEventListener.Get(hole.gameObject).onClick = delegate { InlayGemUpPanel.Open(m_selectPart, gemPos); };
             }
         }
     }

@@ -161,5 +161,40 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") == "+1", 5),
                 m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") + JobsD.Errors(m_game));
         }
+
+        [Fact]
+        public void UpgradeAnInlaidGem()
+        {
+            WearTwo();
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 }; // one ruby more in the bag
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10021, m_itemUID = 9305, m_number = 1 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9304, m_number = 4 });
+            m_game.Server.Broadcast(bag);
+            var gems = new GS2U_EquipGemInfos(); // two rubies set in the sword
+            var sword = new EquipGemInfo { m_equipPos = 0 };
+            sword.m_gemList.Add(new GemEmbedInfo { m_slot = 1, m_gemID = 10021 });
+            sword.m_gemList.Add(new GemEmbedInfo { m_slot = 2, m_gemID = 10021 });
+            gems.m_equipGemInfos.Add(sword);
+            m_game.Server.Broadcast(gems);
+            m_game.Host.Seconds(0.5f);
+            OpenInfo("Intensify");
+            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/InlayGem");
+            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("InlayGemUpPanel"), 5), JobsD.Errors(m_game));
+            Assert.Equal("Ruby", m_game.Label("InlayGemUpPanel/PreGem/Name"));
+            Assert.Equal("[00ff00]2[-]/2", m_game.Label("InlayGemUpPanel/PreGem/Num"));
+            Assert.Equal("Fine Ruby", m_game.Label("InlayGemUpPanel/NextGem/Name"));
+            Assert.Equal("+120", m_game.Label("InlayGemUpPanel/NextGem/Desc"));
+            JobsD.Sends(m_game, "U2GS_GemOperate", () => JobsD.Click(m_game, "InlayGemUpPanel/UpButton"));
+            Assert.Contains("m_gemPos=1", m_game.ServerLog);
+            var up = new GS2U_EquipGemInfoUpdate { m_equipGemInfo = new EquipGemInfo { m_equipPos = 0 } };
+            up.m_equipGemInfo.m_gemList.Add(new GemEmbedInfo { m_slot = 1, m_gemID = 10022 });
+            up.m_equipGemInfo.m_gemList.Add(new GemEmbedInfo { m_slot = 2, m_gemID = 10021 });
+            m_game.Server.Broadcast(up);
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Name") == "Fine Ruby", 5), JobsD.Errors(m_game));
+        }
     }
 }
