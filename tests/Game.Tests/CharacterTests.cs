@@ -196,5 +196,36 @@ namespace Game.Tests
             JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Name") == "Fine Ruby", 5), JobsD.Errors(m_game));
         }
+
+        /// <summary>The recast state of a slot: its health and attack properties.</summary>
+        private static RecastPosInfo Recast(int pos, int health)
+        {
+            var info = new RecastPosInfo { m_equipPos = pos, m_recastVal = 10 };
+            info.m_recastInfo.Add(new RecastPropInfo { m_pos = 1, m_propIndex = 1, m_propValue = health, m_propValMax = 100 });
+            info.m_recastInfo.Add(new RecastPropInfo { m_pos = 2, m_propIndex = 2, m_propValue = 5, m_propValMax = 50 });
+            return info;
+        }
+
+        [Fact]
+        public void RecastAWeapon()
+        {
+            WearTwo();
+            var init = new GS2U_EquipRecastInfoInit();
+            for (int pos = 1; pos <= 8; pos++) init.m_recastInfoList.Add(Recast(pos, 20)); // the server sends all eight slots
+            m_game.Server.Broadcast(init);
+            m_game.Host.Seconds(0.5f);
+            OpenInfo("Intensify");
+            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/Recast");
+            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            const string Props = Info + "Center/Intensify/Recast/Property/Down/";
+            Assert.Equal("Health", m_game.Label(Props + "Progress0"));
+            Assert.Equal("20/100", m_game.Label(Props + "Progress0/ProgressLabel"));
+            Assert.Equal("5/50", m_game.Label(Props + "Progress1/ProgressLabel"));
+            JobsD.Sends(m_game, "U2GS_EquipRecast", () => JobsD.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
+            Assert.Contains("m_equipPos=1", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35), m_recastType = 1, m_score = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Progress0/ProgressLabel") == "35/100", 5), JobsD.Errors(m_game));
+            Assert.Equal("+15", m_game.Label(Props + "Progress0/AddVal"));
+        }
     }
 }
