@@ -73,11 +73,12 @@ public enum SkillTypeMark
 }
 
 /// <summary>
-/// A mall list kind asked with QueryMallData (MallInfo.m_mainmenu).
+/// A mall list kind asked with QueryMallData (MallInfo.m_mainmenu). Show and Growth are the
+/// main menus 6 and 7 that ShopManager.BuyRequest buys with U2GS_ItemBuyRequest2.
 /// </summary>
 public enum TMallType : byte
 {
-    Show = 1,
+    Show = 6,
     Growth,
     Push,
 }

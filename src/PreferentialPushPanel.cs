@@ -639,7 +639,7 @@ public class PreferentialPushPanel : UIScene
             int dp = 0;
             if(player != null)
             {
-                dp = player.props.GetBaseProp<int>(wealthtype == WealthType.BindDiamond ? RolebaseAttribute.bindDiamond : RolebaseAttribute.diamond);
+                dp = player.props.GetBaseProp<int>(wealthtype == WealthType.BindDiamond ? RolebaseAttribute.BindDiamond : RolebaseAttribute.Diamond);
             }
             // With no local player the balance counts as 0, so the player is prompted to recharge
             // instead of buying.

@@ -43,5 +43,31 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 2 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "3/5", 3), JobsE.Errors(m_game));
         }
+        [Fact]
+        public void BuyAPushedOffer()
+        {
+            GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 500 });
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindDiamond, m_value = 0 });
+            m_game.Server.Broadcast(money);
+            GS2U_RequestForeverLimitIDAck bought = new GS2U_RequestForeverLimitIDAck { m_type = (byte)TRechargeType.props };
+            bought.m_iDList.Add(7);
+            bought.m_iDList.Add(8);
+            JobsE.Sends(m_game, "U2GS_MallInfo2", () => m_game.Server.Broadcast(bought));
+            GS2U_MallInfoList2 list = new GS2U_MallInfoList2 { m_seed = 4 };
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 31, m_itemid = 10001, m_gold = 10, m_rebate = 50, m_mainmenu = 6, m_buyNumDefalut = 2, m_sortNumber = 1 });
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 32, m_itemid = 10002, m_gold = 30, m_rebate = 50, m_mainmenu = 6, m_buyNumDefalut = 1, m_sortNumber = 2 });
+            m_game.Server.Broadcast(list);
+            System.Collections.Generic.List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "PreferentialPushPanel/Anchor/List/Grid")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("10", rows[0].transform.Find("Gold/Tex").GetComponent<UILabel>().text);
+            Assert.Equal("15", rows[1].transform.Find("Gold/Tex").GetComponent<UILabel>().text);
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, rows[1].transform.Find("Buy").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest2", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_db_id=32 m_itemid=10002 m_itemnum=1 m_moneytype=3", m_game.ServerLog.Substring(mark));
+            JobsE.Click(m_game, "PreferentialPushPanel/Anchor/Close");
+            Assert.False(m_game.IsOpen("PreferentialPushPanel"), JobsE.Errors(m_game));
+        }
     }
 }
