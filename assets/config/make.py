@@ -226,9 +226,9 @@ def table_rows(t):
                 continue
             key, _, text = line.partition('\t')
             key = key.strip()
-            if key not in ids:
+            if key not in ids and not key.isdigit():
                 sys.exit('strings.tsv: %s is no TextDef key' % key)
-            rows.append({'id': str(ids[key]), 'id#text': key, 'text': text})
+            rows.append({'id': str(ids.get(key, key)), 'id#text': key, 'text': text})
         return rows
     path = os.path.join(HERE, 'tables', t['file'] + '.tsv')
     if not os.path.exists(path):

@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in (not a Unity API): builds a prefab template from a .view file
-// (COMMON contract): one line per object, "<child path or .> [Component ...]", '#' comments.
+// (COMMON contract): one line per object, "<child path or .> [Component ...]", '#' comments, a path with spaces in double quotes.
 // "name=value" after a component sets that component's field (or property) as a prefab does:
 // an int, float, string, bool or enum, or a reference to another object of the view by its path
 // ("." the root; a comma list for a list or array); before any component, "active=false" saves
@@ -30,7 +30,10 @@ namespace UnityEngine
 					if (hash >= 0) line = line.Substring(0, hash);
 					line = line.Trim();
 					if (line.Length == 0) continue;
-					string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+					// A path whose names hold spaces is written in double quotes.
+					int quote = line.StartsWith("\"") ? line.IndexOf('"', 1) : -1;
+					string[] parts = (quote > 0 ? "_" + line.Substring(quote + 1) : line).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+					if (quote > 0) parts[0] = line.Substring(1, quote - 1);
 					GameObject go = parts[0] == "." ? root : Ensure(root, parts[0]);
 					object target = go;
 					for (int i = 1; i < parts.Length; i++)

@@ -100,5 +100,92 @@ namespace Game.Tests
             Shows("\"50\"");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
+
+        private void MealCounts(uint noon)
+        {
+            GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.DailyType_EveryDay_Get_PowerNoon, m_dailyValue = noon });
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.DailyType_EveryDay_Get_PowerNight, m_dailyValue = 0 });
+            m_game.Server.Broadcast(counts);
+            m_game.Host.Frames(3);
+        }
+
+        [Fact]
+        public void Job193_Meal()
+        {
+            // Today at 12:30, inside the noon window (12:00-14:00), nothing claimed yet.
+            System.DateTime now = System.DateTime.UtcNow;
+            long noon = new System.DateTimeOffset(now.Year, now.Month, now.Day, 12, 30, 0, System.TimeSpan.Zero).ToUnixTimeSeconds();
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)noon });
+            MealCounts(0);
+            OpenPage("FoodsGet");
+            See("FoodsGetPanel/noon/des", "Noon meal: stamina");
+            See("FoodsGetPanel/noon/count", "\u00d750");
+            See("FoodsGetPanel/night/des", "Night meal: stamina");
+            int mark = m_game.Mark();
+            Sends("U2GS_EveryDayGetPower", "FoodsGetPanel/noon/submit");
+            Assert.Contains("U2GS_EveryDayGetPower m_getPowerNoonOrNight=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_EveryDayGetPower_Sync m_isGetSuc=true");
+            MealCounts(1);
+            Click("NewWelfarePanel/Anchor/Tabs/OnlineReward");
+            Click("NewWelfarePanel/Anchor/Tabs/FoodsGet");
+            See("FoodsGetPanel/noon/submit/label", "Claimed");
+            Assert.False(m_game.Host.Find("FoodsGetPanel/noon/submit").GetComponent<UnityEngine.BoxCollider>().enabled);
+            MealCounts(0);
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            Click("NewWelfarePanel/Anchor/BtnClose");
+        }
+
+        [Fact]
+        public void Job195_RefindResources()
+        {
+            SetProp(RolebaseAttribute.Diamond, 100);
+            int asked = m_game.Mark();
+            OpenPage("GoddessRefindRes");
+            Assert.True(m_game.WaitForClientMessage("RefindResList", asked, 5f));
+            RefindResList list = new RefindResList();
+            list.m_resList.Add(new RefindResInfo { m_id = 1, m_number = 2 });
+            list.m_resList.Add(new RefindResInfo { m_id = 2, m_number = 1 });
+            m_game.Server.Broadcast(list);
+            See("GoddessRefindRespanel/ListRefindRes/0/Name", "Daily Quests");
+            See("GoddessRefindRespanel/ListRefindRes/1/Count", "Missed 1 times");
+            See("GoddessRefindRespanel/ListRefindRes/1/Cost", "30");
+            // Diamonds (the switch's first side): the game asks first.
+            Click("GoddessRefindRespanel/ListRefindRes/1/ButtonDiamond");
+            Shows("Spend 30 diamonds to refind it?");
+            int mark = m_game.Mark();
+            Sends("U2GS_RefindResOne", "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.Contains("U2GS_RefindResOne m_id=2 m_type=1", m_game.ServerLog.Substring(mark));
+            SetProp(RolebaseAttribute.Diamond, 0);
+            Click("NewWelfarePanel/Anchor/BtnClose");
+        }
+
+        [Fact]
+        public void Job196_ResourceUpdateReward()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673610u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            GS2U_GetRewardUpdateResource info = new GS2U_GetRewardUpdateResource();
+            RewardUpdateResource first = new RewardUpdateResource { m_count = 1 };
+            first.m_rewardList.Add(new UpdateResourceReward { m_itemid = 10001, m_number = 2 });
+            RewardUpdateResource second = new RewardUpdateResource { m_count = 2, m_flag = true };
+            second.m_rewardList.Add(new UpdateResourceReward { m_itemid = 10003, m_number = 1 });
+            info.m_resultList.Add(first);
+            info.m_resultList.Add(second);
+            m_game.Server.Broadcast(info);
+            OpenPage("ResUpdate");
+            const string grid = "WelfarePanel/Anchor/ResUpdate/List/Grid/";
+            See("WelfarePanel/Anchor/ResUpdate/Cur", "All resource updates done.");
+            See(grid + "Item0/Name", "Update One reward");
+            Shows("Update Two reward");
+            int mark = m_game.Mark();
+            Sends("U2GS_GetUpdateReward", grid + "Item0/Get");
+            Assert.Contains("U2GS_GetUpdateReward m_count=1", m_game.ServerLog.Substring(mark));
+            first.m_flag = true;
+            m_game.Server.Broadcast(info);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(grid + "Item0/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Click("NewWelfarePanel/Anchor/BtnClose");
+        }
     }
 }

@@ -7,7 +7,7 @@ namespace Network.Messages
 {
     public class RewardUpdateResource : SerializeAble
     {
-        public int m_count;
+        public byte m_count;
 
         public bool m_flag;
 
@@ -16,7 +16,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_count);
+            MessageSerializer.Write_Byte(writer, m_count);
             MessageSerializer.Write_Boolean(writer, m_flag);
             MessageSerializer.WriteList_UpdateResourceReward(writer, m_rewardList);
             return (int)(writer.BaseStream.Position - beginPos);
@@ -25,7 +25,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_count = MessageSerializer.Read_Int32(reader);
+            m_count = MessageSerializer.Read_Byte(reader);
             m_flag = MessageSerializer.Read_Boolean(reader);
             m_rewardList = MessageSerializer.ReadList_UpdateResourceReward(reader);
             return (int)(reader.BaseStream.Position - beginPos);
