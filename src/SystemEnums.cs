@@ -70,13 +70,14 @@ public enum CheckState
     Unbind = 3,
 }
 
-/// <summary>Kinds of welfare check-in (the sign type of the server's sign-in list).</summary>
+/// <summary>Kinds of welfare check-in (the sign type of the server's sign-in list, the slot of
+/// WelfareManager.m_checkInInfo: the daily one, the seven days, the phone binding).</summary>
 public enum CheckType
 {
     EveryDay = 0,
-    MobileBind = 1,
-    Day1 = 2,
-    Day7 = 3,
+    Day1 = 1,
+    Day7 = 7,
+    MobileBind = 8,
 }
 
 /// <summary>Direction of the last change of the friend list's sort.</summary>

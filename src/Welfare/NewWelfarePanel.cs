@@ -152,6 +152,9 @@ namespace Welfare
         {
             if (!hasLoaded || info == null)
                 return;
+            MobileBind bind = m_page as MobileBind;
+            if (bind != null && info.type == WelfareType.MobileBind)
+                bind.ChangeBtnState();
             bool shown = IsShown(info);
             GameObject tab;
             if (shown != m_tabs.ContainsKey(info.type))

@@ -110,6 +110,43 @@ namespace Game.Tests
             m_game.Host.Frames(3);
         }
 
+        private bool Enabled(string path)
+        {
+            return m_game.Host.Find(path).GetComponent<UnityEngine.BoxCollider>().enabled;
+        }
+
+        [Fact]
+        public void Job192_PhoneBinding()
+        {
+            GS2U_SignIn sign = new GS2U_SignIn();
+            SignInInfo bind = new SignInInfo { m_signType = (byte)CheckType.MobileBind, m_signState = (byte)CheckState.UnCheck };
+            bind.m_itemList.Add(new SignItem { m_itemID = 10001, m_itemNumber = 2 });
+            bind.m_itemList.Add(new SignItem { m_itemID = 10002, m_itemNumber = 3 });
+            sign.m_info_list.Add(bind);
+            m_game.Server.Broadcast(sign);
+            // The SDK's code service (the stand-in's HTTP folder) answers with a verify id.
+            System.IO.Directory.CreateDirectory(m_game.Server.Settings.WwwFolder);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(m_game.Server.Settings.WwwFolder, "send"), "{\"error_code\":\"0\",\"data\":{\"verify_id\":\"v7\"}}");
+            OpenPage("MobileBind");
+            Shows("Goods/10002/Num \"3\"");
+            m_game.Host.Type("MobileBind/InputMobileNum", "12345");
+            Click("MobileBind/InputMobileNum/Button");
+            Shows("Enter a valid mobile number.");
+            m_game.Host.Type("MobileBind/InputMobileNum", "13800138000");
+            Click("MobileBind/InputMobileNum/Button");
+            Assert.True(m_game.Host.RunUntil(() => Enabled("MobileBind/InputVerify/Button"), 5), m_game.ServerLog + JobsF.Errors(m_game));
+            m_game.Host.Type("MobileBind/InputVerify", "4321");
+            int mark = m_game.Mark();
+            Sends("U2GS_BindPhone", "MobileBind/InputVerify/Button");
+            Assert.Contains("m_phoneNum=13800138000", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_BindPhoneResult");
+            Assert.True(m_game.Host.RunUntil(() => Enabled("MobileBind/ReceiveButton"), 5));
+            Sends("BindPhoneAwardGet", "MobileBind/ReceiveButton");
+            m_game.Server.Command("BindPhoneAwardGet");
+            Assert.True(m_game.Host.RunUntil(() => !Enabled("MobileBind/ReceiveButton"), 5));
+            Click("NewWelfarePanel/Anchor/BtnClose");
+        }
+
         [Fact]
         public void Job193_Meal()
         {
