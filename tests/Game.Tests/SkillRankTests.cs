@@ -19,6 +19,7 @@ namespace Game.Tests
 
         private void Click(string path)
         {
+            m_game.Host.Frames(2); // a player's next click comes frames later
             m_game.Host.RunUntil(() => m_game.Host.Find(path) != null && m_game.Host.Find(path).activeInHierarchy, 3);
             Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
         }
@@ -116,6 +117,39 @@ namespace Game.Tests
             sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
             m_game.Server.Broadcast(sync);
             Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
+        }
+
+        [Fact]
+        public void Job207_CookAMeal()
+        {
+            const string panel = "LifeSkillPanel/PanelOffset/";
+            GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1, m_exp = 10 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
+            m_game.Server.Broadcast(skills);
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21002, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 9 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) == 2, 5));
+            Menu("Fishing");
+            Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Cooking");
+            Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
+            Shows("Pages/Cooking/List/Item0/Num \"2/1\"");
+            Click(panel + "Pages/Cooking/Make");
+            Shows("SubPage_Making/Desc \"Make [Soup]\"");
+            int mark = m_game.Mark();
+            Click(panel + "SubPage_Making/OK");
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), JobsF.Errors(m_game));
+            Assert.Contains("U2GS_UseLifeSkill m_npcCode=0 m_param=401 m_times=1 m_type=4", m_game.ServerLog.Substring(mark));
+            GS2U_GiveRewardAck ack = new GS2U_GiveRewardAck { m_type = (int)LifeSkillType.Cooking };
+            ack.m_infos.Add(new itemInfo { m_itemID = 10003, m_itemNum = 1 });
+            ack.m_infos.Add(new itemInfo { m_itemID = 10001, m_itemNum = 2 });
+            m_game.Server.Broadcast(ack);
+            Shows("SubPage_MakingResult/Name \"Experience Book\"");
+            Shows("SubPage_MakingResult/Title \"Cooking\"");
+            m_game.Server.Broadcast(new GS2U_UpdateLifeSkill { m_info = new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 30 } });
+            Shows("Normal/Exp/Value \"30/100\"");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21002");
+            m_game.CloseScreens();
         }
 
         [Fact]
