@@ -91,5 +91,52 @@ namespace Game.Tests
             BindDiamonds(0);
             RowOne();
         }
+        private void Bag(ulong uid, int item, int count)
+        {
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = uid, m_itemID = (uint)item, m_number = (uint)count, m_containerType = 1, m_index = (int)(uid % 100) } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(item) == count, 5));
+        }
+
+        [Fact]
+        public void Job202_CollectWords()
+        {
+            // The server switches the word collection on; the menu shows it on its next refresh.
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673702u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            GS2U_CollectionWords_Sync sync = new GS2U_CollectionWords_Sync();
+            sync.m_state = new collectionWords_State { m_image = "Textures/UI/CollectWords", m_info_1 = "From {0} to {1}", m_info_2 = "Collect the words.", m_limit_time = 48 };
+            sync.m_state.m_open_y_m_d.AddRange(new[] { 2026, 5, 1 });
+            collectionWords_RewardCfg first = new collectionWords_RewardCfg { m_id = 1, m_collect_num = 2 };
+            first.m_listNeed.Add(new itemIdAndCount { m_itemID = 10001, m_count = 1 });
+            first.m_listNeed.Add(new itemIdAndCount { m_itemID = 10002, m_count = 1 });
+            first.m_listReward.Add(new CollectWordsReward { m_itemID = 10003, m_count = 1 });
+            collectionWords_RewardCfg second = new collectionWords_RewardCfg { m_id = 2, m_collect_num = 1 };
+            second.m_listNeed.Add(new itemIdAndCount { m_itemID = 10001, m_count = 3 });
+            second.m_listReward.Add(new CollectWordsReward { m_itemID = 10002, m_count = 5 });
+            sync.m_listRewardCfg.Add(first);
+            sync.m_listRewardCfg.Add(second);
+            m_game.Server.Broadcast(sync);
+            Bag(21011, 10001, 2);
+            Bag(21012, 10002, 1);
+            GS2U_PropSync level = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            level.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Level, m_value = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level) });
+            m_game.Server.Broadcast(level);
+            m_game.Host.Seconds(1.6f);
+            OpenRowTwo(11);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CollectFontPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("Title/Text0 \"From 05/01 04:00 to 05/03 04:00\"");
+            Shows("list/1/count \"Claimed today: 0/2\"");
+            Shows("list/1/m_list/10002/count \"[4C4C4C]1/[-][00FF00]1[-]\"");
+            Shows("list/2/m_list/10001/count \"[FF0000]2[-][4C4C4C]/3[-]\"");
+            int mark = m_game.Mark();
+            Sends("U2GS_RequestCollectionWordsAward", "CollectFontPanel/PanelOffset/AwardPanel/list/1/GetBtn");
+            Assert.Contains("m_requestAwardID=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_RequestCollectionWordsAwardAck m_isSuccess=true m_requestAwardID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21011");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21012");
+            RowOne();
+        }
     }
 }
