@@ -55,6 +55,7 @@ namespace Game.Tests
         {
             m_game.CloseScreens();
             if (m_game.Host.Find(Menu + "ActivityClip/MenuOne").activeInHierarchy) return;
+            m_game.Host.Seconds(1.6f); // Show's click cooldown
             Click(Menu + "ShowBtn/Show");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "ActivityClip/MenuOne").activeInHierarchy, 5));
             m_game.Host.Seconds(1); // the row's tween ends
