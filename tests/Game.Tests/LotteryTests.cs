@@ -139,5 +139,38 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21012");
             RowOne();
         }
+        [Fact]
+        public void Job200_ServantLottery()
+        {
+            const string btns = "ForServantRewardPanel/Offset/Btns/";
+            GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.DailySubType_Lottery_GoldFreeNumber, m_dailyValue = 0 });
+            m_game.Server.Broadcast(counts);
+            GS2U_PropSync gold = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            gold.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 0 });
+            m_game.Server.Broadcast(gold);
+            Click(Menu + "ActivityClip/MenuOne/3");
+            int mark = m_game.Mark();
+            Click("ForServantsPanel/BtnGold");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestLotteryResetTime", mark, 5f), JobsF.Errors(m_game));
+            m_game.Server.Command("GS2U_LotteryResetTime m_goldFreeRstTime=0 m_diamondFreeRstTime=0");
+            Shows("Offset/title_labe \"Gold Draw\"");
+            Shows("Btns/needMoney_1 \"Free\"");
+            Shows("Btns/needMoney_0 \"90000\"");
+            // Ten draws cost gold the player lacks: the game's tip.
+            Click(btns + "tenLetteryBtn/Bg");
+            Shows("Not enough gold.");
+            m_game.Host.Seconds(1.1f); // the draw buttons' cooldown
+            mark = m_game.Mark();
+            Sends("U2GS_RequestLottery", btns + "onceLetteryBtn/Bg");
+            Assert.Contains("U2GS_RequestLottery m_isFree=True m_isGold=True m_number=1", m_game.ServerLog.Substring(mark));
+            GS2U_LotteryResult result = new GS2U_LotteryResult();
+            result.m_item.Add(new LotteryItem { m_itemId = 10003, m_itemNumber = 1 });
+            result.m_item.Add(new LotteryItem { m_itemId = 10001, m_itemNumber = 2 });
+            m_game.Server.Broadcast(result);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ForServantRewardPanel/Offset/Progressive/itemOneList/item_0/10003") != null, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Click(btns + "CloseBtn");
+            Click("ForServantsPanel/BtnClose");
+        }
     }
 }
