@@ -319,9 +319,9 @@ namespace Game.Tests
             m_game.EnterWorld();
             m_game.Host.Seconds(1.6f);
             Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
-            int mark = m_game.Mark();
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainMenuPanel/Anchor/Grid/Rank"), 3), m_game.Host.DescribeScreens());
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark), m_game.GameErrors);
+            // The rank screen asks for a list only once (RankPanel.GetDatas keeps it); the server's list refreshes it.
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RankPanel"), 5), m_game.GameErrors);
             GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
             rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1 });
             rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1 });
@@ -335,7 +335,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MutualPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             string name = m_game.Label("MutualPanel/Anchor/Name");
             Assert.True(Shows("Option/AddFriend"), m_game.Host.DescribeScreens());
-            mark = m_game.Mark();
+            int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
             Assert.Contains("m_id=" + (name == "Ann" ? 901 : 902), m_game.ServerLog.Substring(mark));

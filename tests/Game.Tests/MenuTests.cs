@@ -63,10 +63,10 @@ namespace Game.Tests
         [Fact]
         public void EveryMenuButtonOpensItsScreen()
         {
-            // (Team, Guild, Notice, Rank, Rune, Shop, Bussy, Closet, Copy, ResourceMake_Item, Fishing,
+            // (Team, Guild, Notice, Rank, Rune, Shop, Bussy, Closet, Copy, ResourceMake_Item, Fishing, Mail,
             // MonsterHandbook, CashGift have tests of their own.)
             string[] system = { "Skill PlayerInfoPanel", "Friend NewFriendsPanel", "Wing WingPanel", "WeaponImprove WeaponImprovePanel",
-                "Achievement AchievementPanel", "Welfare NewWelfarePanel", "Mail MailPanel",
+                "Achievement AchievementPanel", "Welfare NewWelfarePanel",
                 "EquipSmelt ResolvePanel", "PetTerritoryExploit SystemPromptPanel", "RedEnvelope RedEnvelopePanel",
                 "EquipRefining PlayerInfoPanel" };
             string[] topRight = { "MenuOne/4 NewDailyPanel", "MenuOne/2 NewWelfarePanel", "MenuOne/3 ForServantsPanel",

@@ -128,6 +128,9 @@ namespace Game.Tests
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
             m_game.Server.Broadcast(skills);
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
+            // Scrolls other tests leave in the bag (uids 502, 21001) are taken out first.
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=502");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21001");
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21002, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 9 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) == 2, 5));
             Menu("Fishing");
