@@ -217,7 +217,11 @@ namespace Game.Tests
             m_game.Server.Broadcast(teams);
             Assert.True(Shows("Chief's team"), m_game.Host.DescribeScreens());
             // Both copies picked: each pick asks for the teams of the picked copies.
-            foreach (string copy in new[] { "2003", "2004" })
+            System.Collections.Generic.List<string> two = new System.Collections.Generic.List<string>();
+            foreach (UnityEngine.Transform row in m_game.Host.Find(copies.TrimEnd('/')).transform)
+                if (row.Find("select") != null && row.gameObject.activeSelf && two.Count < 2) two.Add(row.name);
+            Assert.Equal(2, two.Count);
+            foreach (string copy in two)
             {
                 if (m_game.Host.Find(copies + copy + "/select/flag").activeSelf) continue;
                 int picked = m_game.Mark();
