@@ -203,16 +203,16 @@ namespace Guild
 
         #region loop tasks
 
-        /// <summary>A loop task the player may ask the guild's help for: a hand-in task, in a guild.</summary>
+        /// <summary>A loop task the player may ask the guild's help for: in a guild, with no request open (none, or the server's empty record, id 0).</summary>
         public bool CanLoopTaskGet(Cfgtask cfg)
         {
-            return cfg != null && guildID != 0 && myLoopTask_Get == null;
+            return cfg != null && guildID != 0 && (myLoopTask_Get == null || myLoopTask_Get.m_id == 0);
         }
 
-        /// <summary>Whether the player has asked for help as often as allowed today.</summary>
+        /// <summary>Whether the player may still ask for help today: the claims used (daily counter 6) are fewer than guild_claim_times.</summary>
         public bool LoopTaskGetCountEngouh()
         {
-            return Singleton<Daily.DailyManager>.Instance.GetDailyCounter(Daily.TDailyCounter.LoopTaskNum, 7) >= GoodsValue.GetInt("guild_looptask_get_max", 1);
+            return Singleton<Daily.DailyManager>.Instance.GetDailyCounter(Daily.TDailyCounter.LoopTaskNum, 6) < Cfgglobalsetup.GetInt("guild_claim_times");
         }
 
         public void GuildLoopTask_WantGet_Request(ushort taskID)

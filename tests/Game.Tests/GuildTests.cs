@@ -330,6 +330,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job75_AskForLoopTaskItem()
+        {
+            JobsB.SetLevel(m_game, 30);
+            InGuild();
+            // The hero has no request open with the guild.
+            m_game.Server.Broadcast(new GS2U_GuildLoopTask_MyGet_Sync { m_info = new GuildLoopTask_Get() });
+            Click("MyGuildPanel/BtnGH");
+            Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            GS2U_TaskList tasks = new GS2U_TaskList();
+            tasks.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            tasks.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });
+            m_game.Server.Broadcast(tasks);
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
+            GS2U_SyncStateLoopTask sync = new GS2U_SyncStateLoopTask { m_state = 2 };
+            sync.m_list.Add(new LoopTaskStateInfo { m_state = 0, m_task = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
+            sync.m_list.Add(new LoopTaskStateInfo { m_state = 1, m_task = new taskInfo { m_taskID = 102, m_curNumber = 3, m_maxNumber = 3 } });
+            // The accepted task opens on the guild task page, offering to ask the guild for its items.
+            m_game.Server.Broadcast(sync);
+            Shows("TaskContent/honor \"Guild Supplies\"");
+            Shows("TaskContent/Target \"Wood handed in(1/5)\"");
+            Shows("donateTips/count \"Left today: 3\"");
+            Sends("U2GS_GuildLoopTask_WantGet_Request", () => Click("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips/getBtn"));
+            Assert.Contains("m_taskID=101", m_game.ServerLog);
+            Assert.DoesNotContain("TaskPanel", JobsB.Errors(m_game));
+            Click("TaskPanel/PanelOffset/Bg/Close");
+            CloseStray();
+            JobsB.SetLevel(m_game, 1);
+        }
+
+        [Fact]
         public void Job79_GoddessBlessing()
         {
             InGuild();
