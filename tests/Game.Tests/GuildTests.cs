@@ -385,6 +385,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job71_SnowmanDonate()
+        {
+            InGuild();
+            CloseStray();
+            // In the snowman square the hero holds 3 snowballs of stage 1 and walks up to the first snowman.
+            m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 3, 0 } });
+            m_game.Server.Command("Any_ChangeMap m_mapId=2201 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2201 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.Click("[ProgramRoot]/[SceneRoot]/[SceneObjects]/[Trigger]/Snowman_1"), "no snowman in the square");
+            Shows("submitPanel/desc \"Give the snowman your 3 snowballs? You get gold300，bound gold150！\"");
+            Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
+            Assert.Contains("m_process=1 m_index=1", m_game.ServerLog);
+            CloseStray();
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+        }
+
+        [Fact]
         public void Job72_EnterGuildCopy()
         {
             CloseStray();
