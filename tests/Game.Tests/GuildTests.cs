@@ -416,6 +416,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job73_SetUpFacility()
+        {
+            CloseStray();
+            // The hero holds a swing set and talks to the fairground keeper.
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7302, m_itemID = 10901, m_number = 1, m_containerType = 1, m_index = 8 } });
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new List<LookInfoNpc> { new LookInfoNpc { m_code = 73010, m_id = 7301, m_x = at.x, m_y = at.y } } });
+            string keeper = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_73010";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(keeper) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.Click(keeper));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), JobsB.Errors(m_game));
+            Click("GuildFacilitiesPanel/InformationText/self/bg");
+            Assert.True(m_game.Host.Find("GuildFacilitiesPanel/InformationText/self/select").activeSelf);
+            Sends("U2GS_Guild_FairgroundRide_Request", () => Click("GuildFacilitiesPanel/ButtonOne"));
+            Assert.Contains("m_itemUID=7302", m_game.ServerLog);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() == null, 5));
+        }
+
+        [Fact]
         public void Job73_LeaveFacility()
         {
             InGuild();

@@ -220,8 +220,8 @@ namespace PelnoTra.PlayerBT
             o.controller.StopAction();
             o.owner.LookAtPosition(npc.position, false);
             Game.Sig.npc.emit_NPCTalk(npc.code, npc.id);
-            o.IsWaitForAnswer = true;
             o.Clean_AllAutoMissFlag();
+            o.IsWaitForAnswer = true;
         }
     }
 
