@@ -202,7 +202,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Mining:
             case TMenuType.Cooking:
             case TMenuType.Making: return typeof(LifeSkillPanel);
-            case TMenuType.Mail: return typeof(MailPanel);
+            case TMenuType.Mail: return typeof(NewFriendsPanel);
             case TMenuType.Friend: return typeof(NewFriendsPanel);
             case TMenuType.Home: return typeof(HomeInfoPanel);
             case TMenuType.CashGift: return typeof(CashGiftPanel);
@@ -263,7 +263,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.EquipUpStar: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.UpStar); break;
             case TMenuType.EquipInlayGem: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.InlayGem); break;
             case TMenuType.EquipReplace: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Recast); break;
-            case TMenuType.EquipSmelt: Singleton<SinglePanelMgr>.Instance.GetResolvePanel(); break;
+            case TMenuType.EquipSmelt: _ = Singleton<SinglePanelMgr>.Instance.ResolvePanel; break;
             case TMenuType.Skill: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Skill); break;
             case TMenuType.Mount:
             case TMenuType.PetEquip: RidePetPanel.Open(); break;
@@ -276,7 +276,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Mining: LifeSkillPanel.Open(LifeSkillType.Mining); break;
             case TMenuType.Cooking: LifeSkillPanel.Open(LifeSkillType.Cooking); break;
             case TMenuType.Making: LifeSkillPanel.Open(LifeSkillType.Making); break;
-            case TMenuType.Mail: Singleton<SinglePanelMgr>.Instance.GetMailPanel(); break;
+            case TMenuType.Mail: NewFriendsPanel.Open().OpenPanel(NewFriendsPanel.PanelType.Email); break;
             case TMenuType.Friend: NewFriendsPanel.Open(); break;
             case TMenuType.Home: HomeInfoPanel.Open(); break;
             case TMenuType.CashGift: CashGiftPanel.OpenCashPanel(false); break;

@@ -267,11 +267,52 @@ namespace Game.Tests
             Click(Row("Date Dungeon") + "btn");
             const string date = "DateUndergroundCity/PanelOffset/Anchor/Offset/";
             See(date + "List/DragPanel/1/name", "Moonlit Maze");
-            See(date + "List/DragPanel/2/name", "Starlit Pool");
+            See(date + "List/DragPanel/2/name", "Crate Garden");
             See(date + "List/DragPanel/1/neetLevel", "Level 1");
             See(date + "rewardGr/txtdis_0", "Find the way out together.");
             Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
+            Home();
+        }
+
+        /// <summary>The server places the date game's two props (crates or targets) beside the player.</summary>
+        private void Props(int npcId)
+        {
+            GS2U_NpcList props = new GS2U_NpcList();
+            props.m_npc_list.Add(new LookInfoNpc { m_code = 9701, m_id = npcId, m_x = 21, m_y = 20 });
+            props.m_npc_list.Add(new LookInfoNpc { m_code = 9702, m_id = npcId, m_x = 30, m_y = 30 });
+            m_game.Server.Broadcast(props);
+        }
+
+        [Fact]
+        public void Job97_DateGames()
+        {
+            Home();
+            ToMap(2008); // the crate garden
+            Props(20);
+            m_game.Server.Command("GS2U_DatePushBox_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
+            const string box = "DatePushBoxPanel/Anchor/missTextInfo/Offset/0/";
+            See(box + "curIntegral", "0");
+            int mark = m_game.Mark();
+            Assert.True(m_game.WaitForClientMessage("U2GS_DatePushBox_Request", mark), JobsB.Errors(m_game)); // the player stands against a crate: it is pushed
+            Assert.Contains("m_code=9701", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_DatePushBox_Succeed_Sync m_code=9701 m_isDelete=true m_score=120");
+            See("EggRewardPanel/Text", "Crate delivered! +120 points");
+            See(box + "curIntegral", "120");
+            ToMap(2009); // the pool
+            Props(21);
+            m_game.Server.Command("GS2U_DatePoolShooting_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
+            GS2U_Date_ResetPoolShooting_Sync round = new GS2U_Date_ResetPoolShooting_Sync();
+            round.m_listPoolShootingPosIndex.AddRange(new byte[] { 1, 2 });
+            Sends("U2GS_DateShooting_Over", () => m_game.Server.Broadcast(round)); // the targets swim their lanes, then the round is over
+            m_game.Server.Command("GS2U_Date_RefreshSocre_Sync m_hitA=true m_hitB=true m_score=250");
+            See("EggRewardPanel/Text", "2 targets hit! +250 points");
+            See("DatePoolParty/Anchor/missTextInfo/Offset/0/curIntegral", "250");
+            m_game.Server.Command("GS2U_DateLink_GameEnd_Sync m_id=3 m_score=250 m_time=30");
+            See("DateRewardPanel/Anchor/Offset/txtName", "Starlit Pool");
+            Assert.True(m_game.Host.RunUntil(() => Rows("DateRewardPanel/Anchor/Offset/tfRewards") == 2, 5), JobsB.Errors(m_game)); // both score tiers reached
+            Sends("U2GS_LeaveCopyMap", () => Click("DateRewardPanel/Anchor/Offset/outBtn"));
+            ToMap(1);
             Home();
         }
 
@@ -392,6 +433,135 @@ namespace Game.Tests
             m_game.Server.Broadcast(new CrosArenaMatch { m_isMatch = true });
             See(prep + "StartButton/Name", "Cancel");
             Sends("CrosArenaMatch", () => Click(prep + "StartButton"));
+            Home();
+        }
+
+        /// <summary>The rows a list shows (0 while its screen is not open).</summary>
+        private int Rows(string path)
+        {
+            UnityEngine.GameObject list = m_game.Host.Find(path);
+            return list == null ? 0 : list.transform.childCount;
+        }
+
+        [Fact]
+        public void Job109_CrossArenaRank()
+        {
+            Home();
+            GS2U_CrosArenaBattleRanks ranks = new GS2U_CrosArenaBattleRanks(); // the ranking the server answers opens its screen
+            ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 77, m_name = "Ally", m_servername = "North", m_arenaVal = 420 });
+            ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_name = "Hero", m_servername = "South", m_arenaVal = 300 });
+            m_game.Server.Broadcast(ranks);
+            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/CurArenaRank/Grid") == 2, 5), JobsB.Errors(m_game));
+            Tip("Ally");
+            Tip("South");
+            Tip("420");
+            Sends("U2GS_RequestCrosArenaRanks", () => Click("ArenaRankPanel/Anchor/SwitchButton/HistoryArenaRank"));
+            GS2U_CrosArenaBattleHighRanks high = new GS2U_CrosArenaBattleHighRanks();
+            high.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 77, m_name = "Ally", m_servername = "North", m_arenaVal = 500, m_force = 900, m_time = GameTime.daysFrom + 1765000000 });
+            high.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 78, m_name = "Bob", m_servername = "West", m_arenaVal = 450, m_force = 800, m_time = GameTime.daysFrom + 1765100000 });
+            m_game.Server.Broadcast(high);
+            See("ArenaRankPanel/Anchor/Content/HistoryArenaRank/Info/Value", "You are not on this ranking yet.");
+            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/HistoryArenaRank/List/Grid") == 2, 5), JobsB.Errors(m_game));
+            Tip("Bob");
+            Click("ArenaRankPanel/Anchor/ButtonClose");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaRankPanel"), 5));
+        }
+
+        /// <summary>The server moves the player to a map (a copy or back to town).</summary>
+        private void ToMap(int mapId)
+        {
+            m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_lineID=1 m_x=20 m_y=20");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            m_game.Host.Frames(5);
+        }
+
+        [Fact]
+        public void Job104_LeaveAndExpItem()
+        {
+            Home();
+            ToMap(2007); // in a boss copy
+            See("MainPanel/TopRight/ActivityOffset/LeaveCopyMap/Label", "Leave");
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 10401, m_itemID = 10031, m_number = 2, m_containerType = 1, m_index = 11 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10031) == 2, 5));
+            Sends("U2GS_MallInfo", () => Click("MainPanel/TopRight/ActivityOffset/Expbutton"));
+            GS2U_MallInfoList mall = new GS2U_MallInfoList { m_seed = 4 };
+            mall.m_mallinfolist.Add(new MallInfo { m_db_id = 31, m_itemid = 10031, m_gold = 10, m_rebate = 100, m_mainmenu = 1, m_sortNumber = 1 });
+            mall.m_mallinfolist.Add(new MallInfo { m_db_id = 32, m_itemid = 10032, m_bind_gold = 20, m_rebate = 100, m_mainmenu = 1, m_sortNumber = 2 });
+            m_game.Server.Broadcast(mall);
+            const string exp = "UseExpPanel/Anchor/Offset/Information/grid/";
+            See("UseExpPanel/Anchor/Offset/Background/Label", "Experience items");
+            See(exp + "10031/Buttonuse/Text", "Use"); // two in the bag
+            See(exp + "10031/Icon/Label", "2");
+            See(exp + "10032/Buttonuse/Text", "Buy");
+            See(exp + "10032/cost", "20");
+            See(exp + "10032/Exp", "100%");
+            int mark = m_game.Mark();
+            Click(exp + "10032/Buttonuse");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_db_id=32 m_itemid=10032 m_itemnum=1 m_moneytype=6", m_game.ServerLog.Substring(mark));
+            Click("UseExpPanel/Anchor/Offset/ButtonClose");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=10401");
+            Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Leave this copy?");
+            Sends("U2GS_LeaveCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            ToMap(1);
+            Home();
+        }
+
+        [Fact]
+        public void Job100_KingWarRankAndResult()
+        {
+            Home();
+            ToMap(4001); // the server takes the player into the throne war
+            GS2U_ActivityMapRankData rank = new GS2U_ActivityMapRankData();
+            rank.m_data.Add(new ActivityMapRankData { m_name = "Bob", m_value = 800 });
+            rank.m_data.Add(new ActivityMapRankData { m_name = "Ann", m_value = 1200 });
+            m_game.Server.Broadcast(rank);
+            const string list = "KingWarWorldRankPanel/Anchor/Offset/";
+            See(list + "List/0/Name", "Ann"); // the most damage first
+            See(list + "List/0/Value", "1.2K");
+            See(list + "List/1/Name", "Bob");
+            See(list + "MyRank/Rank", "Not ranked");
+            int mark = m_game.Mark();
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestActivityMapRank", mark), JobsB.Errors(m_game)); // asked again every second
+            m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=1");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("KingWarWorldRankPanel"), 5), JobsB.Errors(m_game));
+            See("KingWarResultPanel/ModelShow/Bottom/Offset/Name", "Ann");
+            See("KingWarResultPanel/ModelShow/Bottom/Offset/Hurt", "Total damage：1200");
+            m_game.Server.Broadcast(rank);
+            Tip("1.2K"); // the damage ranking fills
+            Assert.True(m_game.Host.RunUntil(() => Rows("KingWarResultPanel/HurtStatistics/Center/List") == 2, 5));
+            Sends("U2GS_LeaveCopyMap", () => Click("KingWarResultPanel/HurtStatistics/Center/Close"));
+            ToMap(1);
+            Home();
+        }
+
+        [Fact]
+        public void Job99_SquareDance()
+        {
+            Home();
+            JobsB.SetLevel(m_game, 10);
+            Sends("U2GS_BreakDance", () => m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=2")); // the dance begins on the meadow
+            OpenDaily();
+            Sends("U2GS_ApplyDance", () => Click(Row("Square Dance") + "btn"));
+            ToMap(2); // the server takes the dancer there
+            GS2U_ActionList dances = new GS2U_ActionList { m_correctID = 102 };
+            dances.m_danceIDs.AddRange(new uint[] { 101, 102, 103, 104 });
+            m_game.Server.Broadcast(dances);
+            const string tsd = "TSDPanel/Anchor/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TSDPanel"), 5), JobsB.Errors(m_game));
+            Assert.Contains("yellowBtn/dance sprite Dance_Bliss", m_game.Host.DescribeScreens());
+            See(tsd + "Bar/Label", "Dance experience today: 0/5K");
+            int mark = m_game.Mark();
+            Click(tsd + "yellowBtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelectDanceID", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_danceID=102", m_game.ServerLog.Substring(mark));
+            Sends("U2GS_ShowAction", () => m_game.Server.Command("GS2U_SelectDanceID m_danceID=102 m_correct=true"));
+            Sends("U2GS_DanceArea", () => Click(tsd + "QuitBtn"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TSDPanel"), 5));
+            m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=0");
+            ToMap(1);
+            JobsB.SetLevel(m_game, 1);
             Home();
         }
 

@@ -221,7 +221,7 @@ namespace PelnoTra.PlayerBT
             o.owner.LookAtPosition(npc.position, false);
             Game.Sig.npc.emit_NPCTalk(npc.code, npc.id);
             o.Clean_AllAutoMissFlag();
-            o.IsWaitForAnswer = true;
+            o.hasSelectObjectHandled = 1;
         }
     }
 
