@@ -330,6 +330,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job75_AskForLoopTaskItem()
+        {
+            JobsB.SetLevel(m_game, 30);
+            InGuild();
+            // The hero has no request open with the guild.
+            m_game.Server.Broadcast(new GS2U_GuildLoopTask_MyGet_Sync { m_info = new GuildLoopTask_Get() });
+            Click("MyGuildPanel/BtnGH");
+            Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            GS2U_TaskList tasks = new GS2U_TaskList();
+            tasks.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            tasks.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });
+            m_game.Server.Broadcast(tasks);
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
+            GS2U_SyncStateLoopTask sync = new GS2U_SyncStateLoopTask { m_state = 2 };
+            sync.m_list.Add(new LoopTaskStateInfo { m_state = 0, m_task = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
+            sync.m_list.Add(new LoopTaskStateInfo { m_state = 1, m_task = new taskInfo { m_taskID = 102, m_curNumber = 3, m_maxNumber = 3 } });
+            // The accepted task opens on the guild task page, offering to ask the guild for its items.
+            m_game.Server.Broadcast(sync);
+            Shows("TaskContent/honor \"Guild Supplies\"");
+            Shows("TaskContent/Target \"Wood handed in(1/5)\"");
+            Shows("donateTips/count \"Left today: 3\"");
+            Sends("U2GS_GuildLoopTask_WantGet_Request", () => Click("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips/getBtn"));
+            Assert.Contains("m_taskID=101", m_game.ServerLog);
+            Assert.DoesNotContain("TaskPanel", JobsB.Errors(m_game));
+            Click("TaskPanel/PanelOffset/Bg/Close");
+            CloseStray();
+            JobsB.SetLevel(m_game, 1);
+        }
+
+        [Fact]
         public void Job79_GoddessBlessing()
         {
             InGuild();
@@ -355,6 +385,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job71_SnowmanDonate()
+        {
+            InGuild();
+            CloseStray();
+            // In the snowman square the hero holds 3 snowballs of stage 1 and walks up to the first snowman.
+            m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 3, 0 } });
+            m_game.Server.Command("Any_ChangeMap m_mapId=2201 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2201 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.Click("[ProgramRoot]/[SceneRoot]/[SceneObjects]/[Trigger]/Snowman_1"), "no snowman in the square");
+            Shows("submitPanel/desc \"Give the snowman your 3 snowballs? You get gold300，bound gold150！\"");
+            Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
+            Assert.Contains("m_process=1 m_index=1", m_game.ServerLog);
+            CloseStray();
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+        }
+
+        [Fact]
         public void Job72_EnterGuildCopy()
         {
             CloseStray();
@@ -365,6 +413,25 @@ namespace Game.Tests
             Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
             Assert.Contains("m_copyMapID=2201", m_game.ServerLog);
             CloseStray();
+        }
+
+        [Fact]
+        public void Job73_SetUpFacility()
+        {
+            CloseStray();
+            // The hero holds a swing set and talks to the fairground keeper.
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7302, m_itemID = 10901, m_number = 1, m_containerType = 1, m_index = 8 } });
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new List<LookInfoNpc> { new LookInfoNpc { m_code = 73010, m_id = 7301, m_x = at.x, m_y = at.y } } });
+            string keeper = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_73010";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(keeper) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.Click(keeper));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), JobsB.Errors(m_game));
+            Click("GuildFacilitiesPanel/InformationText/self/bg");
+            Assert.True(m_game.Host.Find("GuildFacilitiesPanel/InformationText/self/select").activeSelf);
+            Sends("U2GS_Guild_FairgroundRide_Request", () => Click("GuildFacilitiesPanel/ButtonOne"));
+            Assert.Contains("m_itemUID=7302", m_game.ServerLog);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() == null, 5));
         }
 
         [Fact]
