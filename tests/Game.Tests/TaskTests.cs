@@ -43,5 +43,49 @@ namespace Game.Tests
             See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
         }
+
+        private void SetProp(RolebaseAttribute prop, int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
+        }
+
+        [Fact]
+        public void Job115_GiveUpAHunt()
+        {
+            GS2U_TaskList list = new GS2U_TaskList(); // the player is on the wolf hunt
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 4, m_curNumber = 1, m_maxNumber = 5 });
+            m_game.Server.Broadcast(list);
+            See("TaskTipsPanel/Anchor/TaskRoot/4/Name", "[29caffff][Hunt] [-]Wolf Hunt");
+            GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Hunting, m_level = 1 });
+            m_game.Server.Broadcast(skills);
+            GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 6, m_count = 3 }); // hunting: three uses, none used
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 4, m_count = 0 });
+            m_game.Server.Broadcast(count);
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 10);
+            m_game.Host.Seconds(1.6f);
+            JobsB.Click(m_game, "MainPanel/BottomLeft/System");
+            JobsB.Click(m_game, "MainMenuPanel/Anchor/Grid/Fishing");
+            JobsB.Click(m_game, "LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Hunting"); // the boar hunt page
+            See("LifeSkillPanel/PanelOffset/Pages/Hunting/Num", ":3");
+            JobsB.Click(m_game, "LifeSkillPanel/PanelOffset/Pages/Hunting/Go");
+            See("MessageBoxPanel/Anchor/Offset/Label", "You are on another hunt. Give it up and start this one?");
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_DropTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_DropTask m_taskID=4", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark), JobsB.Errors(m_game)); // and the boar hunt begins
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=4");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/4") == null, 5), JobsB.Errors(m_game));
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 0);
+            count.m_listNew[0].m_count = 0;
+            m_game.Server.Broadcast(count);
+        }
     }
 }
