@@ -9,7 +9,7 @@ namespace TaskSys
 {
     public enum eSortIndexType
     {
-            First,
+            First = 1,
             Second,
             Third,
             Fourth,

@@ -87,5 +87,29 @@ namespace Game.Tests
             count.m_listNew[0].m_count = 0;
             m_game.Server.Broadcast(count);
         }
+
+        [Fact]
+        public void Job113_SubmitATask()
+        {
+            GS2U_TaskList list = new GS2U_TaskList(); // the elder's call is done
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 1, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });
+            m_game.Server.Broadcast(list);
+            See("TaskTipsPanel/Anchor/TaskRoot/1/Name", "[a6ff7aff][Main] [-]The Elder's Call");
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn");
+            const string main = "TaskPanel/PanelOffset/Switch/Main/";
+            See(main + "TaskTitle", "The Elder's Call");
+            See(main + "TaskTarget", "Talk to the elder  (1/1)");
+            See(main + "GetBtn/Lab", "Hand in");
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, main + "GetBtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_SumbitTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_SumbitTask m_code=0 m_taskID=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_AddNewCompleteTask m_taskID=1");
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
+            See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
+            JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
+        }
     }
 }
