@@ -47,6 +47,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TouchAnNpc_TalksOnceAndOpensItsDialogue()
+        {
+            UnityEngine.Vector2 at = Player.position2d;
+            m_game.Server.Broadcast(new Network.Messages.GS2U_NpcList { m_npc_list = new List<Network.Messages.LookInfoNpc> {
+                new Network.Messages.LookInfoNpc { m_code = 5101, m_id = 1, m_x = at.x + 10, m_y = at.y + 3 },
+                new Network.Messages.LookInfoNpc { m_code = 5102, m_id = 2, m_x = at.x + 3, m_y = at.y + 10 } } });
+            string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5101";
+            Assert.True(Host.RunUntil(() => Host.Find(npc) != null, 5), m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(Host.Click(npc));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc", mark), m_game.GameErrors);
+            Host.RunUntil(() => false, 1);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.ServerLog.Substring(mark), "U2GS_TalkToNpc m_code=5101"));
+            m_game.Server.Command("GS2U_TalkToNpcResult m_code=5101 m_result=1");
+            Assert.True(Host.RunUntil(() => m_game.Label("NpcDialoguePanel/Anchor/Name") == "Elder Rowan", 5), Host.DescribeScreens() + m_game.GameErrors);
+            Host.Click("NpcDialoguePanel/Anchor/BtnClose");
+        }
+
+        [Fact]
         public void Job13_Dismount()
         {
             m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=1000 m_guestCode=0 m_petCode=0 m_petId=1");
@@ -56,6 +75,30 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_OffMountPet", mark), m_game.GameErrors);
             m_game.Server.Command("GS2U_OffMountPetAck m_code=1000 m_x=20 m_y=20");
             Assert.True(Host.RunUntil(() => !PelnoTra.WorldState.activeScene.GetLocalPlayer().mounted, 5), m_game.GameErrors);
+        }
+
+        [Fact]
+        public void Job13_GiveUpAGiantForm()
+        {
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=0 m_level=1 m_endTime=60000");
+            const string icon = "MainPanel/TopLeft/MyHeadOffset/buff/Grid/0";
+            Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.one, 5), m_game.GameErrors);
+            // A touch on the icon lists the buffs by name.
+            Assert.True(Host.Click(icon));
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            Host.Click(icon);
+            // A changed form keeps the player from fighting: starting auto-fight offers to give it up.
+            Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp"));
+            Assert.True(Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "You are in a changed form. Give it up to fight?", 5), Host.DescribeScreens() + m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(ConfirmMessageBox());
+            Assert.True(m_game.WaitForClientMessage("U2GS_DelBuff", mark), m_game.GameErrors);
+            Assert.Contains("m_buffID=2", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=1");
+            Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.zero, 5), m_game.GameErrors);
+            Assert.True(Player.IsAutoFightOn());
+            Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp");
+            Assert.True(Host.RunUntil(() => !Player.IsAutoFightOn(), 2));
         }
 
         [Fact]
@@ -169,6 +212,43 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Rival"), 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInviteAck", mark), m_game.GameErrors);
+        }
+
+        /// <summary>Sets the weapon the player wears (0: none), as the server's property sync does.</summary>
+        private void WearWeapon(int equipId)
+        {
+            var sync = new Network.Messages.GS2U_PropSync { m_code = Player.code };
+            sync.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.__EquipmentIDBegin, m_value = equipId });
+            m_game.Server.Broadcast(sync);
+            Assert.True(Host.RunUntil(() => Player.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin) == equipId, 5));
+        }
+
+        [Fact]
+        public void Job20_UseASpecialEventSkill()
+        {
+            const string skill = "SpecificEventPanel/UIAchor/Skill_Goddess/Button";
+            WearWeapon(0);
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=true m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => Host.Find(skill) != null && Host.Find(skill).activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+            // Without a weapon the lock covers the button and tells why.
+            Assert.True(Host.Click(skill + "/Lock"));
+            Assert.True(Host.RunUntil(() => m_game.Label("SystemPromptPanel/Anchor/Label") == "Put on a weapon to use this skill.", 5), Host.DescribeScreens());
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=false m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("SpecificEventPanel"), 5));
+
+            WearWeapon(10101);
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=true m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => Host.Find(skill) != null && Host.Find(skill).activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(Host.Find(skill + "/Lock").activeSelf);
+            Assert.True(Host.Click(skill));
+            // The skill is spent (its mask full) and the goddess fights on by herself: auto-fight is on.
+            Assert.Equal(1f, Host.Find(skill + "/Foreground").GetComponent<UISprite>().fillAmount);
+            Assert.True(Host.RunUntil(() => Player.IsAutoFightOn(), 2));
+            Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp");
+            Assert.True(Host.RunUntil(() => !Player.IsAutoFightOn(), 2));
+            m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=false m_scheduleID=1");
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("SpecificEventPanel"), 5));
+            WearWeapon(0);
         }
 
         [Fact]
