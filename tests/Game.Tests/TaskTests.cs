@@ -111,5 +111,30 @@ namespace Game.Tests
             See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
         }
+
+        [Fact]
+        public void Job112_TalkToAnNpc()
+        {
+            GS2U_TaskList list = new GS2U_TaskList(); // the elder has a word for the player
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 4, m_curNumber = 0, m_maxNumber = 5 });
+            m_game.Server.Broadcast(list);
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d; // the elder and the merchant stand nearby
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
+                new LookInfoNpc { m_code = 5001, m_id = 1, m_x = at.x + 4, m_y = at.y + 3 },
+                new LookInfoNpc { m_code = 5002, m_id = 2, m_x = at.x + 3, m_y = at.y + 8 } } });
+            string elder = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5001";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(elder) != null, 5), JobsB.Errors(m_game));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(elder));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_code=5001", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_TalkToNpcResult m_code=5001 m_result=1");
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 2, m_curNumber = 0, m_maxNumber = 3 } }); // the elder hands out his task
+            See("NpcDialoguePanel/Anchor/Name", "Elder Rowan");
+            See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
+            JobsB.Click(m_game, "NpcDialoguePanel/Anchor/BtnNext");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NpcDialoguePanel"), 5));
+        }
     }
 }
