@@ -163,5 +163,21 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=8"); // Mira takes the scrolls: the task is done
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/8") == null, 5), JobsB.Errors(m_game));
         }
+
+        [Fact]
+        public void Job117_UseATaskObject()
+        {
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d; // the server places two lanterns for the task
+            m_game.Server.Broadcast(new GS2U_TaskUseItemList { m_useItemlist = new System.Collections.Generic.List<MissionObjInfo> {
+                new MissionObjInfo { m_code = 11701, m_id = 3, m_x = at.x + 2, m_y = at.y + 3 },
+                new MissionObjInfo { m_code = 11702, m_id = 3, m_x = at.x + 7, m_y = at.y + 3 } } });
+            string lantern = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/UseableObject_11701";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(lantern) != null, 5), JobsB.Errors(m_game));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(lantern)); // walk there and light it: the bar fills first
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskActionUI"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseItemObj", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_UseItemObj m_code=11701", m_game.ServerLog.Substring(mark));
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TaskUseItemList;
 
-        public List<int> m_useItemlist = new List<int>();
+        public List<MissionObjInfo> m_useItemlist = new List<MissionObjInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.WriteList_Int32(writer, m_useItemlist);
+            MessageSerializer.WriteList_Struct(writer, m_useItemlist);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_useItemlist = MessageSerializer.ReadList_Int32(reader);
+            m_useItemlist = MessageSerializer.ReadList_Struct<MissionObjInfo>(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
