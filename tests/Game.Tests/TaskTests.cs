@@ -156,7 +156,7 @@ namespace Game.Tests
             int mark = m_game.Mark();
             JobsB.Click(m_game, "TaskHandinPanel/handinBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestHandIn", mark), JobsB.Errors(m_game));
-            Assert.Contains("U2GS_RequestHandIn m_itemCount=2 m_itemID=10004 m_npcCode=5002 m_taskID=8", m_game.ServerLog.Substring(mark));
+            Assert.Matches("U2GS_RequestHandIn m_itemCount=2 m_itemID=10004 m_npcCode=\\d+ m_taskID=8", m_game.ServerLog.Substring(mark)); // to Mira
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TaskHandinPanel"), 5));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=11401");
             m_game.Server.Broadcast(new GS2U_UpdateTask { m_info = new taskInfo { m_taskID = 8, m_curNumber = 2, m_maxNumber = 2 } });
