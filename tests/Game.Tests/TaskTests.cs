@@ -140,27 +140,27 @@ namespace Game.Tests
         [Fact]
         public void Job114_HandInItems()
         {
-            GS2U_TaskList list = new GS2U_TaskList(); // Mira wants two town scrolls
+            GS2U_TaskList list = new GS2U_TaskList(); // Mira wants two elixirs
             list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
             list.m_list.Add(new taskInfo { m_taskID = 8, m_curNumber = 0, m_maxNumber = 2 });
             m_game.Server.Broadcast(list);
-            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 11401, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 12 } });
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 11401, m_itemID = 10032, m_number = 2, m_containerType = 1, m_index = 12 } });
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
             m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
                 new LookInfoNpc { m_code = 5001, m_id = 1, m_x = at.x + 4, m_y = at.y + 3 },
                 new LookInfoNpc { m_code = 5002, m_id = 2, m_x = at.x + 3, m_y = at.y + 4 } } });
-            See("TaskTipsPanel/Anchor/TaskRoot/8/Name", "[29caffff][Other] [-]Scrolls for Mira");
+            See("TaskTipsPanel/Anchor/TaskRoot/8/Name", "[29caffff][Other] [-]Elixirs for Mira");
             JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/8"); // go and hand them in
-            See("TaskHandinPanel/ItemList/Item(Clone)/Name", "Town Scroll");
+            See("TaskHandinPanel/ItemList/Item(Clone)/Name", "Great Experience Elixir");
             See("TaskHandinPanel/ItemList/Item(Clone)/label", "[00ff00]2[-]/2");
             int mark = m_game.Mark();
             JobsB.Click(m_game, "TaskHandinPanel/handinBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestHandIn", mark), JobsB.Errors(m_game));
-            Assert.Matches("U2GS_RequestHandIn m_itemCount=2 m_itemID=10004 m_npcCode=\\d+ m_taskID=8", m_game.ServerLog.Substring(mark)); // to Mira
+            Assert.Matches("U2GS_RequestHandIn m_itemCount=2 m_itemID=10032 m_npcCode=\\d+ m_taskID=8", m_game.ServerLog.Substring(mark)); // to Mira
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TaskHandinPanel"), 5));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=11401");
             m_game.Server.Broadcast(new GS2U_UpdateTask { m_info = new taskInfo { m_taskID = 8, m_curNumber = 2, m_maxNumber = 2 } });
-            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=8"); // Mira takes the scrolls: the task is done
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=8"); // Mira takes the elixirs: the task is done
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/8") == null, 5), JobsB.Errors(m_game));
         }
 
