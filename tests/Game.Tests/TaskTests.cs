@@ -43,5 +43,141 @@ namespace Game.Tests
             See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
         }
+
+        private void SetProp(RolebaseAttribute prop, int value)
+        {
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = value });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == value, 5));
+        }
+
+        [Fact]
+        public void Job115_GiveUpAHunt()
+        {
+            GS2U_TaskList list = new GS2U_TaskList(); // the player is on the wolf hunt
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 4, m_curNumber = 1, m_maxNumber = 5 });
+            m_game.Server.Broadcast(list);
+            See("TaskTipsPanel/Anchor/TaskRoot/4/Name", "[29caffff][Hunt] [-]Wolf Hunt");
+            GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Hunting, m_level = 1 });
+            m_game.Server.Broadcast(skills);
+            GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 6, m_count = 3 }); // hunting: three uses, none used
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 4, m_count = 0 });
+            m_game.Server.Broadcast(count);
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 10);
+            m_game.Host.Seconds(1.6f);
+            JobsB.Click(m_game, "MainPanel/BottomLeft/System");
+            JobsB.Click(m_game, "MainMenuPanel/Anchor/Grid/Fishing");
+            JobsB.Click(m_game, "LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Hunting"); // the boar hunt page
+            See("LifeSkillPanel/PanelOffset/Pages/Hunting/Num", ":3");
+            JobsB.Click(m_game, "LifeSkillPanel/PanelOffset/Pages/Hunting/Go");
+            See("MessageBoxPanel/Anchor/Offset/Label", "You are on another hunt. Give it up and start this one?");
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_DropTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_DropTask m_taskID=4", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark), JobsB.Errors(m_game)); // and the boar hunt begins
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=4");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/4") == null, 5), JobsB.Errors(m_game));
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 0);
+            count.m_listNew[0].m_count = 0;
+            m_game.Server.Broadcast(count);
+        }
+
+        [Fact]
+        public void Job113_SubmitATask()
+        {
+            GS2U_TaskList list = new GS2U_TaskList(); // the elder's call is done
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 1, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });
+            m_game.Server.Broadcast(list);
+            See("TaskTipsPanel/Anchor/TaskRoot/1/Name", "[a6ff7aff][Main] [-]The Elder's Call");
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn");
+            const string main = "TaskPanel/PanelOffset/Switch/Main/";
+            See(main + "TaskTitle", "The Elder's Call");
+            See(main + "TaskTarget", "Talk to the elder  (1/1)");
+            See(main + "GetBtn/Lab", "Hand in");
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, main + "GetBtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_SumbitTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_SumbitTask m_code=0 m_taskID=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_AddNewCompleteTask m_taskID=1");
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
+            See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
+            JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
+        }
+
+        [Fact]
+        public void Job112_TalkToAnNpc()
+        {
+            GS2U_TaskList list = new GS2U_TaskList(); // the elder has a word for the player
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 4, m_curNumber = 0, m_maxNumber = 5 });
+            m_game.Server.Broadcast(list);
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d; // the elder and the merchant stand nearby
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
+                new LookInfoNpc { m_code = 5001, m_id = 1, m_x = at.x + 4, m_y = at.y + 3 },
+                new LookInfoNpc { m_code = 5002, m_id = 2, m_x = at.x + 3, m_y = at.y + 8 } } });
+            string elder = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5001";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(elder) != null, 5), JobsB.Errors(m_game));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(elder));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_code=5001", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_TalkToNpcResult m_code=5001 m_result=1");
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 2, m_curNumber = 0, m_maxNumber = 3 } }); // the elder hands out his task
+            See("NpcDialoguePanel/Anchor/Name", "Elder Rowan");
+            See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
+            JobsB.Click(m_game, "NpcDialoguePanel/Anchor/BtnNext");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NpcDialoguePanel"), 5));
+        }
+
+        [Fact]
+        public void Job114_HandInItems()
+        {
+            GS2U_TaskList list = new GS2U_TaskList(); // Mira wants two elixirs
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 8, m_curNumber = 0, m_maxNumber = 2 });
+            m_game.Server.Broadcast(list);
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 11401, m_itemID = 10032, m_number = 2, m_containerType = 1, m_index = 12 } });
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
+                new LookInfoNpc { m_code = 5001, m_id = 1, m_x = at.x + 4, m_y = at.y + 3 },
+                new LookInfoNpc { m_code = 5002, m_id = 2, m_x = at.x + 3, m_y = at.y + 4 } } });
+            See("TaskTipsPanel/Anchor/TaskRoot/8/Name", "[29caffff][Other] [-]Elixirs for Mira");
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/8"); // go and hand them in
+            See("TaskHandinPanel/ItemList/Item(Clone)/Name", "Great Experience Elixir");
+            See("TaskHandinPanel/ItemList/Item(Clone)/label", "[00ff00]2[-]/2");
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, "TaskHandinPanel/handinBtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestHandIn", mark), JobsB.Errors(m_game));
+            Assert.Matches("U2GS_RequestHandIn m_itemCount=2 m_itemID=10032 m_npcCode=\\d+ m_taskID=8", m_game.ServerLog.Substring(mark)); // to Mira
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TaskHandinPanel"), 5));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=11401");
+            m_game.Server.Broadcast(new GS2U_UpdateTask { m_info = new taskInfo { m_taskID = 8, m_curNumber = 2, m_maxNumber = 2 } });
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=8"); // Mira takes the elixirs: the task is done
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/8") == null, 5), JobsB.Errors(m_game));
+        }
+
+        [Fact]
+        public void Job117_UseATaskObject()
+        {
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d; // the server places two lanterns for the task
+            m_game.Server.Broadcast(new GS2U_TaskUseItemList { m_useItemlist = new System.Collections.Generic.List<MissionObjInfo> {
+                new MissionObjInfo { m_code = 11701, m_id = 3, m_x = at.x + 2, m_y = at.y + 3 },
+                new MissionObjInfo { m_code = 11702, m_id = 3, m_x = at.x + 7, m_y = at.y + 3 } } });
+            string lantern = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/UseableObject_11701";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(lantern) != null, 5), JobsB.Errors(m_game));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(lantern)); // walk there and light it: the bar fills first
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskActionUI"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseItemObj", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_UseItemObj m_code=11701", m_game.ServerLog.Substring(mark));
+        }
     }
 }
