@@ -9,7 +9,7 @@ using PelnoTra;
 
 /// <summary>
 /// The local player's wing: its level (Cfgwing row id), updated by the rise results
-/// (GS2U_WingRise), and the strength a wing level gives: the properties of its row weighted as
+/// (GS2U_WingRise), which the open wing screen then shows, and the strength a wing level gives: the properties of its row weighted as
 /// the player's career weighs them (CfgfightForce), as equipment strength is worked out.
 /// </summary>
 public class WingPanelLogic : Singleton<WingPanelLogic>
@@ -60,8 +60,20 @@ public class WingPanelLogic : Singleton<WingPanelLogic>
 
     void OnNetMessage(GS2U_WingRise msg)
     {
+        int oldLevel = nowLevel;
         nowLevel = msg.m_level;
         nowExp = msg.m_exp;
         Singleton<RedPointManager>.Instance.MarkRedPointChange(RedPointType.Wing);
+        WingPanel panel = Singleton<SinglePanelMgr>.Instance.TryGetWingPanel();
+        if (panel != null)
+        {
+            if (nowLevel != oldLevel)
+            {
+                panel.UpdateLevel(nowLevel);
+                panel.PlayVFX();
+            }
+            panel.UpdateExp(nowExp, nowLevel);
+            panel.UpdateSelectItemNum();
+        }
     }
 }

@@ -227,5 +227,40 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Progress0/ProgressLabel") == "35/100", 5), JobsD.Errors(m_game));
             Assert.Equal("+15", m_game.Label(Props + "Progress0/AddVal"));
         }
+
+        /// <summary>The role's wing level as the server syncs it (the wing screen reads PriProp_ClosetLevel).</summary>
+        private void WingLevel(int level)
+        {
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_ClosetLevel, m_value = level });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindGold, m_value = 5000 });
+            m_game.Server.Broadcast(sync);
+            m_game.Host.Seconds(0.3f);
+        }
+
+        [Fact]
+        public void FeedTheWing()
+        {
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10014, m_itemUID = 9401, m_number = 5 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9402, m_number = 2 });
+            m_game.Server.Broadcast(bag);
+            WingLevel(1);
+            try
+            {
+                JobsD.Menu<WingPanel>(m_game, "Wing");
+                const string Right = "WingPanel/Anchor/Offset/Right/";
+                Assert.Equal("Wing Feather", m_game.Label(Right + "ItemAdd/ListPoint1/0/Label"));
+                JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
+                JobsD.Sends(m_game, "U2GS_WingRise", () => JobsD.Click(m_game, Right + "ExpAdd/1"));
+                Assert.Contains("m_itemID=10014", m_game.ServerLog);
+                m_game.Server.Command("GS2U_WingRise m_level=1 m_exp=5");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "5/10", 5), JobsD.Errors(m_game));
+            }
+            finally
+            {
+                WingLevel(0);
+            }
+        }
     }
 }
