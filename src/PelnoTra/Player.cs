@@ -220,8 +220,17 @@ namespace PelnoTra
             RayCastToGroundXOZ(position2d);
         }
 
-        protected virtual void OnMountUp() { }
-        protected virtual void OnMountDown() { }
+        protected virtual void OnMountUp() { ShowMountOnPetHead(); }
+        protected virtual void OnMountDown() { ShowMountOnPetHead(); }
+
+        /// <summary>The local player's pet head shows the mount state, as MountAsPassenger does.</summary>
+        private void ShowMountOnPetHead()
+        {
+            if (!IsLocalPlayer()) return;
+            MainPanel mainpanel = Common.UIManager.Instance.FindUISceneByType<MainPanel>(false);
+            if (mainpanel != null)
+                mainpanel.m_rolePet.OnMountedChange();
+        }
 
         /// <summary>Removes the launch carrier a transfer trigger put the player on.</summary>
         public void UninstallLaunchCarrier()

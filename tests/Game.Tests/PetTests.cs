@@ -180,5 +180,25 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Equip + "Equip/0/Level/Label") == "1", 5), JobsD.Errors(m_game));
             Assert.Equal("200/5K", m_game.Label(Equip + "Content/Attribute/Stuff/Value"));
         }
+
+        [Fact]
+        public void MountAndDismount()
+        {
+            OpenPets();
+            JobsD.Click(m_game, "RidePetPanel/PanelOffset/RidePetPanel/ButtonClose");
+            var me = GameUtil.GetLocalPlayer();
+            var near = new GS2U_PetList(); // the server shows my pet beside me, and another player's
+            near.m_pet_list.Add(new LookInfoPet { m_code = 50001, m_host = me.code, m_id = 1, m_name = "Snowy", m_x = me.position.x, m_y = me.position.z });
+            near.m_pet_list.Add(new LookInfoPet { m_code = 50002, m_host = 777, m_id = 2, m_name = "Blaze", m_x = me.position.x + 3, m_y = me.position.z });
+            m_game.Server.Broadcast(near);
+            m_game.Host.Seconds(0.5f);
+            const string Mount = "MainPanel/TopLeft/PetHeadOffset/Mount";
+            JobsD.Sends(m_game, "U2GS_OnMountPet", () => JobsD.Click(m_game, Mount));
+            m_game.Server.Broadcast(new GS2U_OnMountPetAck { m_ownerCode = me.code, m_petCode = 50001, m_petId = 1 });
+            Assert.True(m_game.Host.RunUntil(() => me.mounted && m_game.Host.Find(Mount).GetComponent<UISprite>().spriteName == "Pet_Down", 5), JobsD.Errors(m_game));
+            JobsD.Sends(m_game, "U2GS_OffMountPet", () => JobsD.Click(m_game, Mount));
+            m_game.Server.Broadcast(new GS2U_OffMountPetAck { m_code = me.code, m_x = me.position.x, m_y = me.position.z });
+            Assert.True(m_game.Host.RunUntil(() => !me.mounted && m_game.Host.Find(Mount).GetComponent<UISprite>().spriteName == "Pet_Up", 5), JobsD.Errors(m_game));
+        }
     }
 }
