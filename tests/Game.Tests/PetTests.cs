@@ -200,5 +200,19 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_OffMountPetAck { m_code = me.code, m_x = me.position.x, m_y = me.position.z });
             Assert.True(m_game.Host.RunUntil(() => !me.mounted && m_game.Host.Find(Mount).GetComponent<UISprite>().spriteName == "Pet_Up", 5), JobsD.Errors(m_game));
         }
+
+        [Fact]
+        public void ViewPetSpirits()
+        {
+            OpenPets();
+            const string Spirit = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Spirit/";
+            JobsD.Sends(m_game, "U2GS_QueryPetFairyInfo", () => JobsD.Click(m_game, Spirit + "Option/Spirite"));
+            m_game.Server.Command("GS2U_PetFairyInfo m_level=1 m_point=30");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Spirit + "Page/Preview/Slider/Value") == "Spirit points 30/120", 5), JobsD.Errors(m_game));
+            Assert.Equal("1", m_game.Label(Spirit + "Page/Preview/Slider/Level/value"));
+            Assert.Equal("Health", m_game.Label(Spirit + "Page/Property/Proper/List/0/Label"));
+            Assert.Equal("Physical attack", m_game.Label(Spirit + "Page/Property/Proper/List/1/Label"));
+            Assert.Equal("20", m_game.Label(Spirit + "Page/Property/Proper/List/1/Value"));
+        }
     }
 }
