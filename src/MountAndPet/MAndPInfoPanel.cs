@@ -9,9 +9,9 @@ namespace MountAndPet
 {
     /// <summary>
     /// The information page of one pet inside RidePetInfoPanel: name, level, stars, rebirth and
-    /// battle value, and its recycle part. UpdataUI shows a pet; ReShowAttri redraws the
-    /// attribute page; ShowLevelUpVfx marks a level up. The static helpers are shared by the pet
-    /// lists.
+    /// battle value, its attribute and skill pages, and its recycle part. UpdataUI shows a pet;
+    /// ReShowAttri redraws the attribute page; ShowLevelUpVfx marks a level up. The static helpers
+    /// are shared by the pet lists.
     /// </summary>
     public class MAndPInfoPanel : MAndPInfoBasePanel
     {
@@ -33,6 +33,7 @@ namespace MountAndPet
         private Transform m_stars;
         private GameObject m_levelUpVfx;
         private MAndPAttributePanel m_attribute;
+        private MAndPSkillPanel m_skill;
 
         public MAPNode data { get { return m_data; } }
 
@@ -48,6 +49,7 @@ namespace MountAndPet
             Transform vfx = transform.Find("Info/LevelUpVfx");
             m_levelUpVfx = vfx == null ? null : vfx.gameObject;
             m_attribute = GetComponentInChildren<MAndPAttributePanel>(true);
+            m_skill = GetComponentInChildren<MAndPSkillPanel>(true);
         }
 
         private UILabel FindLabel(string path)
@@ -71,6 +73,7 @@ namespace MountAndPet
             SetStartUpInfo(info.Star, m_stars);
             IsShowStarAnima = false;
             if (m_attribute != null) m_attribute.OnUpdatePet(info);
+            if (m_skill != null) m_skill.OnUpdatePet(info);
         }
 
         /// <summary>Redraws the shown pet's attributes.</summary>

@@ -19,10 +19,10 @@ namespace Game.Tests
         }
 
         /// <summary>The server's pet list (two pets, the first out to battle), then the pet head on MainPanel.</summary>
-        private void OpenPets(bool both = true)
+        private void OpenPets(bool both = true, PetBaseInfo horse = null)
         {
             var pets = new GS2U_PetInfoList();
-            pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn });
+            pets.m_petInfoList.Add(horse ?? new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn });
             if (both) pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 2, m_petName = "Blaze", m_petLevel = 5 });
             m_game.Server.Broadcast(pets);
             m_game.Host.Seconds(0.5f);
@@ -121,13 +121,13 @@ namespace Game.Tests
         }
 
         /// <summary>Star stones and rebirth pills in the bag, the pets, then the first pet's detail screen.</summary>
-        private string OpenPetDetail()
+        private string OpenPetDetail(PetBaseInfo horse = null)
         {
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10012, m_itemUID = 9111, m_number = 5 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10013, m_itemUID = 9112, m_number = 3 });
             m_game.Server.Broadcast(bag);
-            OpenPets();
+            OpenPets(true, horse);
             JobsD.Click(m_game, Info + "Info/BtnInfo");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RidePetInfoPanel"), 5), JobsD.Errors(m_game));
             m_game.Host.Frames(3);
@@ -213,6 +213,26 @@ namespace Game.Tests
             Assert.Equal("Health", m_game.Label(Spirit + "Page/Property/Proper/List/0/Label"));
             Assert.Equal("Physical attack", m_game.Label(Spirit + "Page/Property/Proper/List/1/Label"));
             Assert.Equal("20", m_game.Label(Spirit + "Page/Property/Proper/List/1/Value"));
+        }
+
+        [Fact]
+        public void UpgradeAPetSkill()
+        {
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 5000 });
+            m_game.Server.Broadcast(sync);
+            var horse = new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn };
+            horse.m_skillList.Add(new PetSkillBaseInfo { m_petSkillId = 5001, m_petSkillLv = 1, m_petSkillIsUnlock = 1 });
+            horse.m_skillList.Add(new PetSkillBaseInfo { m_petSkillId = 5002, m_petSkillLv = 1, m_petSkillIsUnlock = 1, m_petSkillIndex = 1 });
+            string up = OpenPetDetail(horse); // the horse knows two skills
+            string skill = up.Replace("Attribute/Up/", "Skill/");
+            Assert.Equal("Hoof Stomp", m_game.Label(skill + "infos/name"));
+            Assert.Equal("Deals 180 damage.", m_game.Label(skill + "infos/next/nextDesc"));
+            Assert.Equal("5/2", m_game.Label(skill + "cost/item/count")); // five star stones held, two needed
+            JobsD.Sends(m_game, "U2GS_PetSkillOperate", () => JobsD.Click(m_game, skill + "upgradeBtn"));
+            Assert.Contains("m_petSkillId=5001", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_UpdatePetSkill { m_petID = 1, m_skillInfo = new PetSkillBaseInfo { m_petSkillId = 5001, m_petSkillLv = 2, m_petSkillIsUnlock = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(skill + "infos/currentDesc") == "Deals 180 damage.", 5), JobsD.Errors(m_game));
         }
     }
 }
