@@ -53,13 +53,16 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
             m_game.Host.Seconds(1.6f);
             Click("MainPanel/BottomLeft/System");
-            Click("MainMenuPanel/Anchor/Grid/Guild");
+            int mark = m_game.Mark();
+            Sends("U2GS_GuildList", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
             Shows("Top/LblName \"None\"");
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
-            Sends("U2GS_RequestGuildInfo_Request", () => m_game.Server.Broadcast(list));
+            m_game.Server.Broadcast(list);
             Shows("List/List/8/Lbl1 \"Owls\"");
+            // The first guild listed is selected: its details are asked for.
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGuildInfo_Request", mark, 5f));
         }
 
         /// <summary>The server puts the hero in guild 7 and sends its form, which opens the guild screen.</summary>
@@ -119,6 +122,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job61_ApplyFromRank()
+        {
+            CloseStray();
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Click("MainMenuPanel/Anchor/Grid/Rank");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<RankPanel>() != null, 5), JobsB.Errors(m_game));
+            // The Guild tab asks for the guild ranking; the server sends two guilds.
+            UnityEngine.GameObject tab = null;
+            Assert.True(m_game.Host.RunUntil(() =>
+            {
+                foreach (UILabel label in m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").GetComponentsInChildren<UILabel>())
+                    if (label.text == "Guild") tab = label.transform.parent.gameObject;
+                return tab != null;
+            }, 5), JobsB.Errors(m_game));
+            int mark = m_game.Mark();
+            UICamera.Notify(tab, "OnClick", null);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), JobsB.Errors(m_game));
+            Assert.Contains("m_type=8", m_game.ServerLog.Substring(mark));
+            GS2U_SendRank rank = new GS2U_SendRank { m_type = 8 };
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Knights", m_roleID = 901, m_rankValue1 = 3, m_rankValue3 = 7 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Owls", m_roleID = 902, m_rankValue1 = 2, m_rankValue3 = 8 });
+            m_game.Server.Broadcast(rank);
+            Shows("Name \"Owls\"");
+            // A click selects the Owls' row, a second one offers to apply.
+            Click("RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg");
+            Click("RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg");
+            Shows("Anchor/Name \"Owls\"");
+            Shows("Option/ApplyInGuild \"Apply to join\"");
+            Sends("U2GS_RequestJoinGuild", () => Click("MutualPanel/Anchor/Option/ApplyInGuild"));
+            Assert.Contains("m_guildID=8", m_game.ServerLog.Substring(mark));
+            Click("RankPanel/PublicUI/TopLeft/Close");
+            CloseStray();
+        }
+
+        [Fact]
         public void Job62_AcceptRecruitInvite()
         {
             CloseStray();
@@ -147,7 +187,17 @@ namespace Game.Tests
         [Fact]
         public void Job64_UpgradeGuild()
         {
-            InGuild(3);
+            // In a guild, System, Guild asks for the guild's form; the answer opens the guild screen.
+            CloseStray();
+            GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.GuildID, m_value = 7 });
+            m_game.Server.Broadcast(sync);
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Sends("U2GS_OpenGuildForm", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 3, m_guildTitle = 9 });
+            Shows("Top/LblLV \"3\"");
             // At the highest level (no row for level 4): the game's tip.
             Click("MyGuildPanel/BtnJTSJ");
             Shows("The guild is at its highest level.");
@@ -221,6 +271,36 @@ namespace Game.Tests
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             CloseStray();
+        }
+
+        [Fact]
+        public void Job69_GuildBossBuff()
+        {
+            InGuild();
+            CloseStray();
+            // The server moves the hero to the guild boss map and sends the damage rank: the rank screen opens.
+            m_game.Server.Command("Any_ChangeMap m_mapId=2301 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            GS2U_GuildBossRank rank = new GS2U_GuildBossRank { m_buffLevel = 0 };
+            rank.m_listHurtList.Add(new GuildHurtList { m_name = "Ann", m_hurt = 900 });
+            rank.m_listHurtList.Add(new GuildHurtList { m_name = "Bea", m_hurt = 500 });
+            m_game.Server.Broadcast(rank);
+            Shows("Name \"Bea\"");
+            // The buff screen asks for the rank again; the answer shows the next level's price.
+            Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
+            m_game.Server.Broadcast(rank);
+            Shows("buyBtn/label \"Buy level 1\"");
+            Shows("buyBtn/diamond \"20\"");
+            Sends("U2GS_GuildBossBuyBuff", () => Click("GuildBossBuyBuffPanel/buyBtn"));
+            Assert.Contains("m_buffID=1", m_game.ServerLog);
+            rank.m_buffLevel = 1;
+            m_game.Server.Broadcast(rank);
+            Shows("Index/value \"1\"");
+            Shows("Des/value \"Damage against the guild boss raised by 5%\"");
+            Shows("buyBtn/diamond \"40\"");
+            CloseStray();
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
         }
 
         [Fact]
