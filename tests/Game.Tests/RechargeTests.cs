@@ -52,5 +52,64 @@ namespace Game.Tests
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
         }
+        private const string Two = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuTwo/";
+        private const string Pages = "RechargeActivityPanel/Anchor/Pages/";
+
+        /// <summary>Opens the recharge activities from the top-right menu's second row (Recharge Return).</summary>
+        private void OpenRechargeActivities()
+        {
+            for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Two + "15") != null && m_game.Host.Find(Two + "15").activeInHierarchy, 2); i++)
+                m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            JobsE.Sends(m_game, "U2GS_QueryAngelInvestment", () => JobsE.Click(m_game, Two + "15"));
+        }
+
+        [Fact]
+        public void ClaimACumulativeRechargeReward()
+        {
+            Any_UpdateVariant recharged = new Any_UpdateVariant();
+            recharged.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccCharge, m_value = 300 });
+            recharged.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccChargePrizeLevel, m_value = 0 });
+            m_game.Server.Broadcast(recharged);
+            OpenRechargeActivities();
+            const string Rows = Pages + "CumulativeCharge/Rewards/List/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/Get/Text") == "Not reached", 3), JobsE.Errors(m_game));
+            Assert.Equal("Cumulative recharge", m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/0/Val"));
+            Assert.Equal("Recharge [ffff00]100[-] diamonds in total", m_game.Label(Rows + "Item0/Text"));
+            Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
+            Assert.Equal("[00ff00]300[-]", m_game.Label(Pages + "CumulativeCharge/panel/Total"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Rows + "Item0/Get");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GetVipReward", mark), JobsE.Errors(m_game));
+            Assert.Contains("U2GS_RechargeGettingEvent m_grade=1 m_type=0", m_game.ServerLog.Substring(mark));
+            Any_UpdateVariant claimed = new Any_UpdateVariant();
+            claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccChargePrizeLevel, m_value = 1 });
+            claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccCharge, m_value = 300 });
+            m_game.Server.Broadcast(claimed);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Rows + "Item0/Geted").activeSelf && !m_game.Host.Find(Rows + "Item0/Get").activeSelf, 3), JobsE.Errors(m_game));
+        }
+
+        [Fact]
+        public void BuyAnAngelInvestment()
+        {
+            OpenRechargeActivities();
+            GS2U_AngelInvestmentList list = new GS2U_AngelInvestmentList();
+            list.m_lists.Add(new AngelInvestmentData { m_id = 2, m_isCanGet = false, m_leftNumber = 4 });
+            list.m_lists.Add(new AngelInvestmentData { m_id = 3, m_isCanGet = false, m_leftNumber = 1 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/1/Val") == "Angel investment", 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_QueryAngelInvestment", () => JobsE.Click(m_game, "RechargeActivityPanel/Anchor/Activities/List/Grid/1/Bg"));
+            m_game.Server.Broadcast(list);
+            const string Rows = Pages + "AngelInvestment/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/LblGeted") == "4 returns left", 3), JobsE.Errors(m_game));
+            Assert.Equal("Small Health Potion", m_game.Label(Rows + "Item0/LblName"));
+            Assert.Equal("100", m_game.Label(Rows + "Item0/LblCost"));
+            Assert.Equal("Buy", m_game.Label(Rows + "Item0/BtnBuy/Lbl"));
+            JobsE.Click(m_game, Rows + "Item0/BtnBuy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 5 x Small Health Potion?", 3), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_AngelInvestment", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+        }
     }
 }
