@@ -130,6 +130,8 @@ namespace Welfare
                 case WelfareType.FoodsGet: return UIManager.Instance.OpenScene<FoodsGetPanel>("UI/Panel/FoodsGetPanel");
                 case WelfareType.GoddessRefindRes: return UIManager.Instance.OpenScene<GoddessRefindRespanel>("UI/Panel/GoddessRefindRespanel");
                 case WelfareType.ResUpdate: return WelfarePanel.Open(WelfareType.ResUpdate);
+                case WelfareType.MonthCard: return UIManager.Instance.OpenScene<RechargeMonthCard>("UI/Panel/RechargeMonthCard");
+                case WelfareType.VIPCard: return UIManager.Instance.OpenScene<VipCard>("UI/Panel/VipCard");
                 default: return null;
             }
         }

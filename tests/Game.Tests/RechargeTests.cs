@@ -111,5 +111,73 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_AngelInvestment", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
         }
+        /// <summary>Opens Welfare from the top-right menu's first row, then one of its tabs.</summary>
+        private void OpenWelfareTab(string tab)
+        {
+            const string Welfare = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuOne/2";
+            for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Welfare) != null && m_game.Host.Find(Welfare).activeInHierarchy, 2); i++)
+                m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            JobsE.Click(m_game, Welfare);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("NewWelfarePanel/Anchor/Tabs/" + tab) != null, 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "NewWelfarePanel/Anchor/Tabs/" + tab);
+        }
+
+        /// <summary>The server's month card state: begin and end times, level and claimed days.</summary>
+        private void MonthCardState(int begin, int end, int level)
+        {
+            Any_UpdateVariant card = new Any_UpdateVariant();
+            card.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardBeginTime, m_value = begin });
+            card.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardEndTime, m_value = end });
+            card.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardLevelAndGetPrizeDay, m_value = level << 16 });
+            m_game.Server.Broadcast(card);
+        }
+
+        [Fact]
+        public void BuyAMonthCardAndClaimItsDailyReward()
+        {
+            GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 500 });
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindDiamond, m_value = 0 });
+            m_game.Server.Broadcast(money);
+            MonthCardState(0, 0, 0);
+            OpenWelfareTab("MonthCard");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), JobsE.Errors(m_game));
+            Assert.Equal("A month card gives rewards every day for 30 days.", m_game.Label("RechargeMonthCard/Scroll/Desc"));
+            Assert.False(m_game.Host.Find("RechargeMonthCard/Rewards/Get").activeSelf);
+            JobsE.Click(m_game, "RechargeMonthCard/Buy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy a month card for 300 diamonds?", 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_Buy4System m_costID=1 m_number=1", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            int begin = (int)GameTime.GetCurTime - 86500;
+            MonthCardState(begin, begin + 30 * 86400, 1);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Time") == "28 days left", 3), JobsE.Errors(m_game));
+            Assert.Equal("1 level", m_game.Label("RechargeMonthCard/Level/LVFrom"));
+            JobsE.Sends(m_game, "U2GS_MonthCardGettingEvent m_type=3", () => JobsE.Click(m_game, "RechargeMonthCard/Rewards/Get"));
+        }
+
+        [Fact]
+        public void VipCardsShowAndBuyingIsRefused()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673669u, m_bitValue = true });
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673617u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            m_game.Server.Broadcast(new GS2U_SignIn());
+            GS2U_BusinessInfo cards = new GS2U_BusinessInfo();
+            for (uint id = 50001; id <= 50002; id++)
+                cards.m_lists.Add(new Business { m_activityType = (byte)OperationActivity.OperationActivityType.VipCard, m_id = id, m_name = "VIP card", m_des = "VIP card", m_platformItemID = id == 50002 ? "pay/vip68" : "pay/vip30", m_claimNum = 1, m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400 });
+            m_game.Server.Broadcast(cards);
+            OpenWelfareTab("VIPCard");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("VipCard/Vip2/Tips") == "Worth 680 diamonds", 3), JobsE.Errors(m_game));
+            Assert.Equal("[A6A6A6]Silver card[-][A6A6A6] (30 days)[-]", m_game.Label("VipCard/Vip2/Name"));
+            Assert.Equal("Worth 300 diamonds", m_game.Label("VipCard/Vip1/Tips"));
+            Assert.Equal("Buy for 68", m_game.Label("VipCard/Vip2/Buy/label"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "VipCard/Vip2/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.Contains("vip68", m_game.ServerLog.Substring(mark));
+            Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
+            Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace Network.Messages
 
         public double m_endTime;
 
-        public byte m_id;
+        public uint m_id;
 
         public int m_item1;
 
@@ -95,7 +95,7 @@ namespace Network.Messages
             MessageSerializer.Write_UInt32(writer, m_claimNum);
             MessageSerializer.Write_String(writer, m_des);
             MessageSerializer.Write_Double(writer, m_endTime);
-            MessageSerializer.Write_Byte(writer, m_id);
+            MessageSerializer.Write_UInt32(writer, m_id);
             MessageSerializer.Write_Int32(writer, m_item1);
             MessageSerializer.Write_Int32(writer, m_item10);
             MessageSerializer.Write_Int32(writer, m_item2);
@@ -139,7 +139,7 @@ namespace Network.Messages
             m_claimNum = MessageSerializer.Read_UInt32(reader);
             m_des = MessageSerializer.Read_String(reader);
             m_endTime = MessageSerializer.Read_Double(reader);
-            m_id = MessageSerializer.Read_Byte(reader);
+            m_id = MessageSerializer.Read_UInt32(reader);
             m_item1 = MessageSerializer.Read_Int32(reader);
             m_item10 = MessageSerializer.Read_Int32(reader);
             m_item2 = MessageSerializer.Read_Int32(reader);
