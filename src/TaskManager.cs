@@ -1069,6 +1069,8 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
             // These are stored for the TalkToNpcResult reply, which opens the dialogue for NpcId.
             NpcCode = code;
             NpcId = id;
+            // A store list the server answers the talk with opens for this NPC (ShopManager).
+            Singleton<NPCShop>.Instance.SetNpc((uint)id, code);
 
             Network.Messages.U2GS_TalkToNpc req = new Network.Messages.U2GS_TalkToNpc();
             req.m_code = code;

@@ -69,5 +69,37 @@ namespace Game.Tests
             JobsE.Click(m_game, "PreferentialPushPanel/Anchor/Close");
             Assert.False(m_game.IsOpen("PreferentialPushPanel"), JobsE.Errors(m_game));
         }
+        [Fact]
+        public void BuyFromAnNpcStore()
+        {
+            GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 500 });
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindGold, m_value = 0 });
+            m_game.Server.Broadcast(money);
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            GS2U_NpcList npcs = new GS2U_NpcList();
+            npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5301, m_id = 1, m_x = at.x + 2, m_y = at.y + 2 });
+            npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5302, m_id = 2, m_x = at.x + 3, m_y = at.y + 10 });
+            m_game.Server.Broadcast(npcs);
+            string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5301";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc) != null, 5), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_TalkToNpc m_code=5301", () => m_game.Host.Click(npc));
+            GS2U_LookInfoItemListAtNpcStore store = new GS2U_LookInfoItemListAtNpcStore { m_storeType = 0 };
+            store.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 100, m_value = 20, m_useLevel = 1 });
+            store.m_item_list.Add(new LookInfoItem { m_itemid = 10002, m_sortid = 2, m_type = 100, m_value = 30, m_useLevel = 1 });
+            m_game.Server.Broadcast(store);
+            const string Rows = "NPCShopPanel/Anchor/Offset/Package/Panel/Sprite/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Small Health Potion" && m_game.Label(Rows + "2/Price") == "30", 3), JobsE.Errors(m_game));
+            Assert.Equal("Small Mana Potion", m_game.Label(Rows + "2/Name"));
+            Assert.Equal("500", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
+            JobsE.Click(m_game, Rows + "2");
+            JobsE.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_BuyItemAtNpcStoreRequest", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_itemid=10002", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_npccode=5301", m_game.ServerLog.Substring(mark));
+        }
     }
 }
