@@ -132,6 +132,7 @@ namespace Welfare
                 case WelfareType.ResUpdate: return WelfarePanel.Open(WelfareType.ResUpdate);
                 case WelfareType.MonthCard: return UIManager.Instance.OpenScene<RechargeMonthCard>("UI/Panel/RechargeMonthCard");
                 case WelfareType.VIPCard: return UIManager.Instance.OpenScene<VipCard>("UI/Panel/VipCard");
+                case WelfareType.OperatorActivity: return WelfarePanel.Open(WelfareType.OperatorActivity);
                 default: return null;
             }
         }

@@ -20,6 +20,7 @@ namespace Welfare
         /// <summary>The resource-update reward page of the screen.</summary>
         public ResUpdateReward resUpdateReward;
         private MoneyTreePanel m_moneyTree;
+        private OperatorActivity m_operatorActivity;
 
         public static WelfarePanel Open(WelfareType type)
         {
@@ -45,6 +46,7 @@ namespace Welfare
             base.OnUIResLoaded();
             UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
             resUpdateReward = Common.UnityUtils.RequireComponent<ResUpdateReward>(rootTransform.Find("Anchor/ResUpdate").gameObject);
+            m_operatorActivity = Common.UnityUtils.RequireComponent<OperatorActivity>(rootTransform.Find("Anchor/OperatorActivity").gameObject);
             ShowPage(s_openType);
         }
 
@@ -60,6 +62,15 @@ namespace Welfare
             if (!hasLoaded)
                 return;
             resUpdateReward.gameObject.SetActive(type == WelfareType.ResUpdate);
+            // The exchange page shows the exchanges of the first listed exchange type and is named
+            // after it (GetScript).
+            WelfareInfo exchange = Singleton<WelfareManager>.Instance.m_dailyInfo.Find(o => o.type == WelfareType.OperatorActivity);
+            m_operatorActivity.gameObject.SetActive(type == WelfareType.OperatorActivity && exchange != null);
+            if (type == WelfareType.OperatorActivity && exchange != null)
+            {
+                m_operatorActivity.gameObject.name = exchange.param.ToString();
+                m_operatorActivity.type = exchange.param;
+            }
             if (type == WelfareType.MoneyTree && (m_moneyTree == null || m_moneyTree.hasClosed))
                 m_moneyTree = UIManager.Instance.OpenScene<MoneyTreePanel>("UI/Panel/Welfare/MoneyTreePanel");
         }

@@ -179,5 +179,26 @@ namespace Game.Tests
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
         }
+        [Fact]
+        public void ExchangeItemsInAnExchangeActivity()
+        {
+            for (byte id = 1; id <= 2; id++)
+            {
+                GS2U_OperateAct_Exchange exchange = new GS2U_OperateAct_Exchange { m_exchangeID = id, m_exchangeType = 1, m_exchangeArg = 10002, m_exchangeNum = id, m_title = "Potion exchange", m_name = "Trade potions", m_content = "potions for potions", m_roleMaxExchangeNum = 3, m_startTime = (uint)GameTime.GetCurTime - 60, m_endTime = (uint)GameTime.GetCurTime + 86400 };
+                exchange.m_requireList.Add(new ExchangeRequireInfo { m_itemID = 10001, m_itemNum = 2 * id });
+                exchange.m_requireList.Add(new ExchangeRequireInfo { m_itemID = 10002, m_itemNum = 1 });
+                m_game.Server.Broadcast(exchange);
+            }
+            OpenWelfareTab("OperatorActivity");
+            const string Page = "WelfarePanel/Anchor/1/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "0/3", 3), JobsE.Errors(m_game));
+            Assert.Equal("Potion exchange", m_game.Label("NewWelfarePanel/Anchor/Tabs/OperatorActivity/Label"));
+            Assert.Equal("Trade potions", m_game.Label(Page + "Title"));
+            Assert.Equal("Exchange: potions for potions", m_game.Label(Page + "Desc"));
+            Assert.Equal("4", m_game.Label(Page + "List/Grid/Item0(Clone)/List/Grid/10001/Num"));
+            JobsE.Sends(m_game, "U2GS_OperateExchange m_exchangeID=2", () => JobsE.Click(m_game, Page + "List/Grid/Item0(Clone)/Exchange"));
+            m_game.Server.Broadcast(new GS2U_OperateExchangeAck { m_exchangeID = 2 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "1/3", 3), JobsE.Errors(m_game));
+        }
     }
 }
