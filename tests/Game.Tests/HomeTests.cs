@@ -96,5 +96,36 @@ namespace Game.Tests
             JobsE.Sends(m_game, "U2GS_UpgradeHome", () => JobsE.ClickObject(m_game, plan.transform.Find("Btn").gameObject));
             JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
         }
+        [Fact]
+        public void GiveFurnitureToMyPartner()
+        {
+            m_game.Server.Broadcast(new GS2U_MarriageBaseInfo_Sync { m_id = 77, m_name = "Mia", m_closeness = 10 });
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 12, m_maxNum = 30, m_openNum = 30 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 0, m_itemID = 40001, m_itemUID = 9201, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 1, m_itemID = 40002, m_itemUID = 9202, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = 77 });
+            GS2U_HomeInfo partner = new GS2U_HomeInfo { m_ownerID = 77, m_ownerName = "Mia", m_homeID = 0x20001, m_homeLvl = 1, m_homeName = "Rose Court", m_popularity = 5 };
+            partner.m_areas.Add(new HomeAreaInfo { m_areaID = 1, m_areaLvl = 1 });
+            partner.m_areas.Add(new HomeAreaInfo { m_areaID = 2, m_areaLvl = 0 });
+            m_game.Server.Broadcast(partner);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("OtherRoomPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/PresentBtn");
+            const string Items = "PresentFurniPanel/Anchor/RightPanel/itemPanel/grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Items + "40002/num") == "1", 3), JobsE.Errors(m_game));
+            Assert.Equal("2", m_game.Label(Items + "40001/num"));
+            Assert.Equal("Oak Bed", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Name"));
+            Assert.Equal("Needs a level 1 home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Desc"));
+            JobsE.Click(m_game, Items + "40002");
+            Assert.Equal("Decorates the home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Info"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "PresentFurniPanel/Anchor/RightPanel/sureBtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GivingFurniTrueForPartner", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_itemID=40002", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_partherRoleID=77", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_GivingFurniTrueForPartnerResult { m_isSucc = true, m_itemID = 40002, m_num = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "40002") == null, 3), JobsE.Errors(m_game));
+            Assert.True(JobsE.Prompted(m_game, "The gift was given."), JobsE.Errors(m_game));
+        }
     }
 }
