@@ -79,6 +79,15 @@ namespace Game.Tests
             JobsE.Sends(m_game, "U2GS_FashionRoomLevelUp", () => JobsE.Click(m_game, "ClosetPanel/PanelOffset/LevelUp/levelup"));
             m_game.Server.Broadcast(new GS2U_FashionRoomLevelUp { m_roomLevel = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ClosetPanel/PanelOffset/LevelUp/level") == "1 level", 3), JobsE.Errors(m_game));
+            // Once the closet is closed, the popup no longer answers battle property changes.
+            JobsE.Click(m_game, "ClosetPanel/PanelOffset/Back/Close");
+            int errors = m_game.GameErrors.Length;
+            GS2U_BattlePropList props = new GS2U_BattlePropList { m_code = GameUtil.GetLocalPlayer().code };
+            props.m_battleProp.Add(new BattleProp { m_index = (int)AllBattleProp.PriProp_HP, m_value = 300 });
+            props.m_battleProp.Add(new BattleProp { m_index = (int)AllBattleProp.PriProp_PhysicalAttack, m_value = 30 });
+            m_game.Server.Broadcast(props);
+            m_game.Host.Frames(10);
+            Assert.Equal("", m_game.GameErrors.Substring(errors));
         }
     }
 }
