@@ -172,5 +172,46 @@ namespace Game.Tests
             Click(btns + "CloseBtn");
             Click("ForServantsPanel/BtnClose");
         }
+        [Fact]
+        public void Job204_GrabRedEnvelopes()
+        {
+            const string detail = "RedEnvelopeDetailHistoryPanel/DetailPage/";
+            // A world envelope is out: the main screen shows its button.
+            GS2U_PropSync world = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            world.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_WorldRedEnvelope, m_value = 1 });
+            m_game.Server.Broadcast(world);
+            int mark = m_game.Mark();
+            Click("MainPanel/RedEnvelope/More");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RedEnvelopeQuery", mark, 5f), JobsF.Errors(m_game));
+            // A friend's envelope waits for the player; the world one is grabbed at once.
+            GS2U_RedEnvelopeQuery query = new GS2U_RedEnvelopeQuery();
+            query.m_redEnvelopeList.Add(new redEnvelopeBaseInfo { m_redUID = 71, m_targetType = 5, m_creatorName = "Ann" });
+            query.m_redEnvelopeList.Add(new redEnvelopeBaseInfo { m_redUID = 72, m_targetType = 1, m_creatorName = "Bob" });
+            mark = m_game.Mark();
+            m_game.Server.Broadcast(query);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RobRedEnvelope", mark, 5f), JobsF.Errors(m_game));
+            Assert.Contains("U2GS_RobRedEnvelope m_redUID=72", m_game.ServerLog.Substring(mark));
+            GS2U_RobRedEnvelopeAck got = new GS2U_RobRedEnvelopeAck { m_red = new redEnvelopeInfo { m_baseInfo = new redEnvelopeBaseInfo { m_redUID = 72, m_targetType = 1, m_creatorName = "Bob", m_creatorLevel = 12, m_takenMoney = 30, m_allMoney = 100, m_takenNumber = 2, m_allNumber = 5, m_luckContent = "Good luck!" } } };
+            got.m_red.m_takenList.Add(new takeHistory { m_takeName = "Hero", m_takeMoney = 20 });
+            got.m_red.m_takenList.Add(new takeHistory { m_takeName = "Cat", m_takeMoney = 10 });
+            m_game.Server.Broadcast(got);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopeDetailHistoryPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Click("RedEnvelopeDetailHistoryPanel/ForePage/Background");
+            Shows("DetailPage/Head/Name \"Bob\"");
+            Shows("More/Info/Money \"30/100\"");
+            Shows("More/Info/Number \"Taken: 2/5\"");
+            Shows("More/LuckContent \"Good luck!\"");
+            Shows("More/List/Item0/Name \"Hero\"");
+            Shows("Name \"Cat\"");
+            Click(detail + "OKButton");
+            // The friend's envelope is grabbed from the main screen.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/RedEnvelope/Single").activeInHierarchy, 5));
+            Sends("U2GS_RobRedEnvelope", "MainPanel/RedEnvelope/Single");
+            Assert.Contains("m_redUID=71", m_game.ServerLog.Substring(mark));
+            Assert.False(m_game.Host.Find("MainPanel/RedEnvelope/Single").activeInHierarchy);
+            world.m_props[0].m_value = 0;
+            m_game.Server.Broadcast(world);
+            m_game.CloseScreens();
+        }
     }
 }
