@@ -9,7 +9,8 @@ readable files beside this script:
                   lines starting with '#' are comments. A column left out (or an empty cell)
                   takes its default: 0, "", or an empty array. A table with no .tsv is empty.
   strings.tsv     the strings table (Cfgstrings): key <tab> text; the row id of a key is its
-                  value in the enum Locale.TextDef (src/Locale/TextDef.cs).
+                  value in the enum Locale.TextDef (src/Locale/TextDef.cs); a number key is the
+                  row id itself (texts the code asks for by number).
 
 Cell syntax: int/float/long as numbers; string/localize as text (\\t and \\n escapes allowed);
 int[]/float[] as [1,2,3]; int[][]/float[][] as [[1,2],[3,4]]; string[] as a|b|c.
