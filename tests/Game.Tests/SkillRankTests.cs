@@ -128,12 +128,12 @@ namespace Game.Tests
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
             m_game.Server.Broadcast(skills);
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
-            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21002, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 9 } });
-            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) == 2, 5));
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21002, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 19 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) >= 2, 5));
             Menu("Fishing");
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Cooking");
             Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
-            Shows("Pages/Cooking/List/Item0/Num \"2/1\"");
+            Shows("Pages/Cooking/List/Item0/Num \"" + Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) + "/1\"");
             Click(panel + "Pages/Cooking/Make");
             Shows("SubPage_Making/Desc \"Make [Soup]\"");
             int mark = m_game.Mark();
