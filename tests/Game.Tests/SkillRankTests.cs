@@ -215,5 +215,32 @@ namespace Game.Tests
             Sends("U2GS_MonsterBookUnlock_Request", "MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/add");
             Click("MHBPanel/Back/Close");
         }
+        [Fact]
+        public void Job214_HandbookReward()
+        {
+            int mark = m_game.Mark();
+            Menu("MonsterHandbook");
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
+            book.m_listMapID.Add(1);
+            book.m_listMonster.Add(new MonsterBook { m_id = 1, m_kill = 12, m_isUnlock = true });
+            book.m_listMonster.Add(new MonsterBook { m_id = 2, m_isSnap = true, m_isUnlock = true });
+            m_game.Server.Broadcast(book);
+            Shows("lockinfo/reward/unlockinfo/Reward/Label \"Health+20\"");
+            // The server says the slime's extra reward waits: the game claims it.
+            GS2U_MonsterBookNeed_Sync need = new GS2U_MonsterBookNeed_Sync();
+            need.m_listRewardID.Add(1);
+            need.m_listUnlockID.Add(2);
+            mark = m_game.Mark();
+            m_game.Server.Broadcast(need);
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBookReward_Request", mark, 5f), JobsF.Errors(m_game));
+            Assert.Contains("U2GS_MonsterBookReward_Request m_id=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_MonsterBookReward_Ack m_id=1");
+            Shows("InformationText/Decribe \"Defeat 10 Slime for an extra reward.\"");
+            Shows("InformationText/Reward \"Health+20\"");
+            Click("MHBTipPanel/Anchor/Offset/ButtonOne");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MHBTipPanel"), 5));
+            Click("MHBPanel/Back/Close");
+        }
     }
 }
