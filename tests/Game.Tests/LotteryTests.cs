@@ -213,5 +213,27 @@ namespace Game.Tests
             m_game.Server.Broadcast(world);
             m_game.CloseScreens();
         }
+        [Fact]
+        public void Job206_Achievements()
+        {
+            GS2U_AchieveScheduleList list = new GS2U_AchieveScheduleList();
+            list.m_scheduleList.Add(new AchieveSchedule { m_achieveID = 1, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 12, m_scheduleRewardID = 0 });
+            list.m_scheduleList.Add(new AchieveSchedule { m_achieveID = 2, m_scheduleCompleteNum = 1, m_scheduleRewardID = 0 });
+            m_game.Server.Broadcast(list);
+            m_game.Host.Seconds(1.6f);
+            OpenRowTwo(1);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Click("AchievementPanel/Tabs/Achievement");
+            Shows("List/Grid/1/Progress \"12/10\"");
+            Shows("List/Grid/2/Progress \"1/3\"");
+            Assert.False(m_game.Host.Find("AchievementPanel/List/Grid/2/BtnGet").activeInHierarchy);
+            int mark = m_game.Mark();
+            Sends("U2GS_ReceiveAchieveValue", "AchievementPanel/List/Grid/1/BtnGet");
+            Assert.Contains("U2GS_ReceiveAchieveValue m_achieveID=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_AchieveSchedule m_achieveID=1 m_scheduleCompleteID=1 m_scheduleCompleteNum=12 m_scheduleRewardID=1");
+            Shows("List/Grid/1/Progress \"12/50\"");
+            Click("AchievementPanel/BtnClose");
+            RowOne();
+        }
     }
 }
