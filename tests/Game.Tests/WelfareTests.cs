@@ -224,5 +224,33 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(grid + "Item0/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
+        [Fact]
+        public void Job198_SevenDayAims()
+        {
+            const string rows = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Rewards/List/";
+            // The aims began an hour ago; the player has 4 kills (condition 5).
+            GS2U_SevenDayAimState_Sync state = new GS2U_SevenDayAimState_Sync { m_timeBegin = (uint)GameTime.GetCurTime - 3600 };
+            state.m_alreadyReward.Add(99);
+            SevenDayAimUpdate kills = new SevenDayAimUpdate { m_type = 5 };
+            kills.m_args.Add(4);
+            SevenDayAimUpdate other = new SevenDayAimUpdate { m_type = 6 };
+            other.m_args.Add(1);
+            state.m_conditions.Add(other);
+            state.m_conditions.Add(kills);
+            m_game.Server.Broadcast(state);
+            SetProp(RolebaseAttribute.Level, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level));
+            Click(Menu + "MenuOne/6");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            See("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1/Label", "Day 1");
+            See(rows + "1/tagert/tagetTitle", "Defeat 3 monsters");
+            See(rows + "2/tagert/tagetTitle", "Defeat 9 monsters");
+            Assert.True(m_game.Host.Find(rows + "2/LeftInfo/NotGet").activeInHierarchy);
+            int mark = m_game.Mark();
+            Sends("U2GS_SevenDayAimReward_Request", rows + "1/LeftInfo/CanGet");
+            Assert.Contains("U2GS_SevenDayAimReward_Request m_id=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_SevenDayAimReward_Ack m_id=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/LeftInfo/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.CloseScreens();
+        }
     }
 }
