@@ -7,6 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The framing and message encoding that every job's messages rest on.</summary>
+    [Collection("game")]
     public class ProtocolTests
     {
         [Fact]
