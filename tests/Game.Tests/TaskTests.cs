@@ -178,6 +178,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskActionUI"), 5), JobsB.Errors(m_game));
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItemObj", mark), JobsB.Errors(m_game));
             Assert.Contains("U2GS_UseItemObj m_code=11701", m_game.ServerLog.Substring(mark));
+            // The server takes the lanterns away once lit, and the player lets go of them.
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new System.Collections.Generic.List<ulong> { 11701, 11702 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(lantern) == null, 5), JobsB.Errors(m_game));
         }
     }
 }
