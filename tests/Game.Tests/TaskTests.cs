@@ -179,5 +179,50 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItemObj", mark), JobsB.Errors(m_game));
             Assert.Contains("U2GS_UseItemObj m_code=11701", m_game.ServerLog.Substring(mark));
         }
+
+        /// <summary>The server's loop-task state: (task id, state) pairs, 0 doing, 1 done.</summary>
+        private void LoopTasks(int state, params int[] idState)
+        {
+            GS2U_SyncStateLoopTask sync = new GS2U_SyncStateLoopTask { m_state = state };
+            for (int i = 0; i < idState.Length; i += 2)
+                sync.m_list.Add(new LoopTaskStateInfo { m_state = idState[i + 1], m_task = new taskInfo { m_taskID = idState[i], m_curNumber = 0, m_maxNumber = 3 } });
+            m_game.Server.Broadcast(sync);
+        }
+
+        [Fact]
+        public void Job116_GuildLoopTaskStars()
+        {
+            SendTasks();
+            JobsB.SetLevel(m_game, 30);
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
+            m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 1, m_guildTitle = 9, m_memberNumber = 3, m_maxMemberNumber = 20 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyGuildPanel"), 5), JobsB.Errors(m_game));
+            JobsB.Click(m_game, "MyGuildPanel/BtnGH");
+            JobsB.Sends(m_game, "U2GS_RequestAcceptLoopTask", () => JobsB.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 102, m_curNumber = 0, m_maxNumber = 3 } });
+            LoopTasks(2, 101, 1, 102, 0); // one errand done, the patrol taken: the task book opens on it
+            const string page = "TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/";
+            See(page + "honor", "Guild Patrol");
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, page + "refrashBtn"); // the day's free refresh
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestOperateLoopTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_opType=" + (int)eGuildTaskOperateType.FreeRefrash + " m_taskID=102", m_game.ServerLog.Substring(mark));
+            JobsB.Click(m_game, page + "levelUpBtn");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Raise the task one star for 20 diamonds?");
+            mark = m_game.Mark();
+            JobsB.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestOperateLoopTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_opType=" + (int)eGuildTaskOperateType.LevelUp + " m_taskID=102", m_game.ServerLog.Substring(mark));
+            Assert.Equal(2, m_game.Host.Find(page + "honor/itemList").transform.childCount - 1); // two stars
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=102"); // the server swaps in the three-star errand
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 0, m_maxNumber = 3 } });
+            LoopTasks(3, 101, 0);
+            See(page + "honor", "Guild Supplies");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(page + "honor/itemList").transform.childCount - 1 == 3, 5), JobsB.Errors(m_game));
+            JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=101");
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
+            JobsB.SetLevel(m_game, 1);
+        }
     }
 }
