@@ -178,6 +178,10 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskActionUI"), 5), JobsB.Errors(m_game));
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItemObj", mark), JobsB.Errors(m_game));
             Assert.Contains("U2GS_UseItemObj m_code=11701", m_game.ServerLog.Substring(mark));
+            GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear(); // the lit lantern and the other one are taken away
+            gone.m_code.AddRange(new ulong[] { 11701, 11702 });
+            m_game.Server.Broadcast(gone);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(lantern) == null, 5), JobsB.Errors(m_game));
         }
 
         /// <summary>The server's loop-task state: (task id, state) pairs, 0 doing, 1 done.</summary>
