@@ -179,10 +179,15 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         if (m_running)
         {
             CallAll("Tick", new object[] { deltaTime }, false);
-            // The task manager runs its action sequences and tasks once a frame (its Refrash).
+            // The task manager runs its action sequences and tasks once a frame (its Refrash),
+            // and the cinema manager loads and starts the cutscenes asked for.
             if (Singleton<TaskManager>.HasInstance)
             {
                 Singleton<TaskManager>.Instance.Refrash();
+            }
+            if (Singleton<CinemaManager>.HasInstance)
+            {
+                Singleton<CinemaManager>.Instance.Refrash();
             }
         }
     }

@@ -70,6 +70,7 @@ public class Start : MonoBehaviour {
             UIManager.Instance.Initialize();
             UIMask.Initialize();
             ExMethodForUI.Initialize();
+            ExMethodForCinema.Initialize();
         }
 		InitClientProxy();
     }

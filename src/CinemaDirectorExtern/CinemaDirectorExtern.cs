@@ -122,12 +122,21 @@ namespace CinemaDirectorExtern
             if (onDone != null) onDone();
         }
 
-        /// <summary>Makes the local player's role for the cutscene, under this container.</summary>
+        /// <summary>Makes the local player's role for the cutscene, under this container, and
+        /// readies the screen for it: the cutscene camera and its panel (skip button).</summary>
         public void LoadCutscene()
         {
             if (ExMethodRegForCinema.CreateCinemaLocalPlayer != null)
             {
                 ExMethodRegForCinema.CreateCinemaLocalPlayer();
+            }
+            if (ExMethodRegForCinema.ReadyPlayCutsceneCore != null)
+            {
+                ExMethodRegForCinema.ReadyPlayCutsceneCore();
+            }
+            if (ExMethodRegForCinema.OpenCinemaPanel != null)
+            {
+                ExMethodRegForCinema.OpenCinemaPanel();
             }
         }
 
@@ -139,8 +148,13 @@ namespace CinemaDirectorExtern
             }
         }
 
+        /// <summary>Ends the cutscene's screen (the game's cameras come back) and frees what it used.</summary>
         public void Release()
         {
+            if (ExMethodRegForCinema.DealStopCutscene != null)
+            {
+                ExMethodRegForCinema.DealStopCutscene();
+            }
             foreach (GameObject go in m_toDestroy)
             {
                 if (go != null) Destroy(go);

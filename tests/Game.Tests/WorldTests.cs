@@ -214,6 +214,20 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInviteAck", mark), m_game.GameErrors);
         }
 
+        [Fact]
+        public void Job19_SkipACutscene()
+        {
+            m_game.Server.Command("GS2U_CopyMapSchedulePlayAnimation m_animationID=1");
+            Assert.True(Host.RunUntil(() => m_game.IsOpen("CinemaPanel"), 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(Common.UIManager.Instance.camera.gameObject.activeSelf);
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("CinemaPanel/TopRight/Sprite"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayAnimationOver", mark), m_game.GameErrors);
+            Assert.Contains("m_animationID=1", m_game.ServerLog.Substring(mark));
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("CinemaPanel"), 5));
+            Assert.True(Common.UIManager.Instance.camera.gameObject.activeSelf);
+        }
+
         /// <summary>Sets the weapon the player wears (0: none), as the server's property sync does.</summary>
         private void WearWeapon(int equipId)
         {
