@@ -202,7 +202,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Mining:
             case TMenuType.Cooking:
             case TMenuType.Making: return typeof(LifeSkillPanel);
-            case TMenuType.Mail: return typeof(MailPanel);
+            case TMenuType.Mail: return typeof(NewFriendsPanel);
             case TMenuType.Friend: return typeof(NewFriendsPanel);
             case TMenuType.Home: return typeof(HomeInfoPanel);
             case TMenuType.CashGift: return typeof(CashGiftPanel);
@@ -263,7 +263,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.EquipUpStar: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.UpStar); break;
             case TMenuType.EquipInlayGem: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.InlayGem); break;
             case TMenuType.EquipReplace: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Intensify, RoleIntensify.IntensifyPage.Recast); break;
-            case TMenuType.EquipSmelt: Singleton<SinglePanelMgr>.Instance.GetResolvePanel(); break;
+            case TMenuType.EquipSmelt: _ = Singleton<SinglePanelMgr>.Instance.ResolvePanel; break;
             case TMenuType.Skill: PlayerInfoPanel.Open(PlayerInfoPanel.PageType.Skill); break;
             case TMenuType.Mount:
             case TMenuType.PetEquip: RidePetPanel.Open(); break;
@@ -276,7 +276,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Mining: LifeSkillPanel.Open(LifeSkillType.Mining); break;
             case TMenuType.Cooking: LifeSkillPanel.Open(LifeSkillType.Cooking); break;
             case TMenuType.Making: LifeSkillPanel.Open(LifeSkillType.Making); break;
-            case TMenuType.Mail: Singleton<SinglePanelMgr>.Instance.GetMailPanel(); break;
+            case TMenuType.Mail: NewFriendsPanel.Open().OpenPanel(NewFriendsPanel.PanelType.Email); break;
             case TMenuType.Friend: NewFriendsPanel.Open(); break;
             case TMenuType.Home: HomeInfoPanel.Open(); break;
             case TMenuType.CashGift: CashGiftPanel.OpenCashPanel(false); break;
@@ -285,8 +285,13 @@ public class MainMenuPanel : UIScene
             case TMenuType.Rune: Rune.RunePanel.Open(); break;
             case TMenuType.Notice: NoticePanel.OpenPanel(0); break;
             case TMenuType.Guild:
-                if (PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID) == 0) Guild.OtherGuildPanel.Open();
-                else Guild.MyGuildPanel.Open();
+                // As the guild task does, the list or the guild's form is asked for; the form's answer opens the guild screen.
+                if (PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID) == 0)
+                {
+                    Guild.OtherGuildPanel.Open();
+                    Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_GuildList { m_requestPageNumber = 1 });
+                }
+                else Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_OpenGuildForm());
                 break;
             case TMenuType.Closet: Closet.UI.ClosetPanel.Open(); break;
             case TMenuType.Bussy: Bussiness.BussyPanel.Open(); break;

@@ -189,6 +189,8 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             {
                 Singleton<CinemaManager>.Instance.Refrash();
             }
+            // The square dance follows the player in and out of its area once a frame.
+            TimelimitedSquareDancing.Update();
         }
     }
 
