@@ -135,6 +135,9 @@ namespace LauncherHost
             GameObject go = Find(path);
             if (go == null || !go.activeInHierarchy) return false;
             if (!InScreen(path) && PelnoTra.PlayerInput.Touch(go)) return true;
+            // A tap, as NGUI delivers it: press, release, then click.
+            UICamera.Notify(go, "OnPress", true);
+            UICamera.Notify(go, "OnPress", false);
             UICamera.Notify(go, "OnClick", null);
             return true;
         }

@@ -105,6 +105,9 @@ namespace PelnoTra
             if (level <= 0)
                 level = m_skills.TryGetValue(skillId, out cur) ? cur : 1;
             m_skills[skillId] = level;
+            Database.Cfgskill cfg = Database.Cfgskill.Get((int)skillId);
+            if (cfg != null && cfg.SkillType == 1)
+                generalSkill.m_id = skillId;
             SkillProtoClient proto = Singleton<SkillManager>.Instance.GetSkillProto(skillId);
             if (proto != null)
                 proto.m_level = level;
@@ -140,7 +143,16 @@ namespace PelnoTra
         /// <summary>The last slot change: change type, new skill, old index, skill type.</summary>
         public object[] lastSlotChange;
 
-        public void SetInitiativeInfos(object slotList) { initiativeInfos = slotList; }
+        /// <summary>The active slots as the server sent them, in slot order (slot 1 first): the skill bar reloads.</summary>
+        public void SetInitiativeInfos(List<SkillSlotInfo> slotList)
+        {
+            initiativeInfos = slotList;
+            initiative = new DataTable();
+            for (int i = 0; slotList != null && i < slotList.Count; ++i)
+                initiative.Set(i + 1, slotList[i]);
+            if (m_owner != null)
+                Game.Sig.skill.emit_InitInitiativeSkillSlotInfo(m_owner.code);
+        }
         public void SetPassiveInfos(object slotList) { passiveInfos = slotList; }
         public void SetTransformSkillInfo(object slotList) { transformInfos = slotList; }
 
@@ -166,12 +178,16 @@ namespace PelnoTra
             if (proto != null)
                 skillCD.Set((uint)skillId, proto.m_cd / 1000f);
             m_globalCD = GlobalCD;
+            if (m_owner != null)
+                Game.Sig.skill.emit_SetCD(m_owner.code, skillId);
         }
 
         /// <summary>The server sets skill `skillId`'s remaining cooldown (milliseconds).</summary>
         public void SetSkillNowCD(uint skillId, uint cdMs)
         {
             skillCD.Set(skillId, cdMs / 1000f);
+            if (m_owner != null)
+                Game.Sig.skill.emit_SetCD(m_owner.code, (int)skillId);
         }
 
         public void SetSkillNowCD(int skillId, int cdMs) { SetSkillNowCD((uint)skillId, (uint)Math.Max(0, cdMs)); }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Common;
+using Network.Messages;
 using PelnoTra;
 using LauncherHost;
 using Xunit;
@@ -63,6 +64,36 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_TalkToNpcResult m_code=5101 m_result=1");
             Assert.True(Host.RunUntil(() => m_game.Label("NpcDialoguePanel/Anchor/Name") == "Elder Rowan", 5), Host.DescribeScreens() + m_game.GameErrors);
             Host.Click("NpcDialoguePanel/Anchor/BtnClose");
+        }
+
+        [Fact]
+        public void Job12_AttackAndCastASkill()
+        {
+            const string bar = "MainPanel/BottomRight/SkillOffset/AllSkill/";
+            // The player's skills (a normal attack and two skills), two open active slots, and the skills in them.
+            foreach (int id in new[] { 10101, 10102, 20102 })
+                m_game.Server.Command("GS2U_OpenSkill m_skillId=" + id + " m_level=1");
+            GS2U_OpenSlotList open = new GS2U_OpenSlotList();
+            open.m_slotList.Add(new OpenSlotInfo { m_slot = 1, m_type = (int)ChangeSlotType.CS_ACTIVE });
+            open.m_slotList.Add(new OpenSlotInfo { m_slot = 2, m_type = (int)ChangeSlotType.CS_ACTIVE });
+            m_game.Server.Broadcast(open);
+            GS2U_InitiativeSkillSlotInfoList slots = new GS2U_InitiativeSkillSlotInfoList();
+            slots.m_skillSlotList.Add(new SkillSlotInfo { m_skillID = 10102 });
+            slots.m_skillSlotList.Add(new SkillSlotInfo { m_skillID = 20102 });
+            m_game.Server.Broadcast(slots);
+            Assert.True(Host.RunUntil(() => Host.Find(bar + "Skill_1/Button") != null && Host.Find(bar + "Skill_1/Button").activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Host.Find(bar + "Skill_0/Button").activeInHierarchy);
+            Assert.False(Host.Find(bar + "Skill_2/Button").activeInHierarchy);
+
+            // Attack uses the normal attack, a skill button its skill (pressed, as the buttons listen).
+            Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/AttackButton"));
+            Assert.Equal(10101u, PelnoTra.LPersistentData.backboard.skillID);
+            Assert.True(Host.Click(bar + "Skill_0/Button"));
+            Assert.Equal(10102u, PelnoTra.LPersistentData.backboard.skillID);
+            // The server's answer to the cast and its cooldown: the button shows the cooldown.
+            m_game.Server.Command("GS2U_UseSkillToObject m_userCode=" + Player.code + " m_skillId=10102");
+            m_game.Server.Command("GS2U_ReduceCD m_skillId=10102 m_cd=3000");
+            Assert.True(Host.RunUntil(() => Host.Find(bar + "Skill_0/Button/Foreground").GetComponent<UISprite>().fillAmount > 0, 3), m_game.GameErrors);
         }
 
         [Fact]

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_InitiativeSkillSlotInfoList;
 
-        public int m_skillSlotList;
+        public List<SkillSlotInfo> m_skillSlotList = new List<SkillSlotInfo>();
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -26,14 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_skillSlotList);
+            MessageSerializer.WriteList_SkillSlotInfo(writer, m_skillSlotList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_skillSlotList = MessageSerializer.Read_Int32(reader);
+            m_skillSlotList = MessageSerializer.ReadList_SkillSlotInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
