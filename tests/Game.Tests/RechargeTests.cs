@@ -52,5 +52,153 @@ namespace Game.Tests
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
         }
+        private const string Two = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuTwo/";
+        private const string Pages = "RechargeActivityPanel/Anchor/Pages/";
+
+        /// <summary>Opens the recharge activities from the top-right menu's second row (Recharge Return).</summary>
+        private void OpenRechargeActivities()
+        {
+            for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Two + "15") != null && m_game.Host.Find(Two + "15").activeInHierarchy, 2); i++)
+                m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            JobsE.Sends(m_game, "U2GS_QueryAngelInvestment", () => JobsE.Click(m_game, Two + "15"));
+        }
+
+        [Fact]
+        public void ClaimACumulativeRechargeReward()
+        {
+            Any_UpdateVariant recharged = new Any_UpdateVariant();
+            recharged.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccCharge, m_value = 300 });
+            recharged.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccChargePrizeLevel, m_value = 0 });
+            m_game.Server.Broadcast(recharged);
+            OpenRechargeActivities();
+            const string Rows = Pages + "CumulativeCharge/Rewards/List/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/Get/Text") == "Not reached", 3), JobsE.Errors(m_game));
+            Assert.Equal("Cumulative recharge", m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/0/Val"));
+            Assert.Equal("Recharge [ffff00]100[-] diamonds in total", m_game.Label(Rows + "Item0/Text"));
+            Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
+            Assert.Equal("[00ff00]300[-]", m_game.Label(Pages + "CumulativeCharge/panel/Total"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Rows + "Item0/Get");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GetVipReward", mark), JobsE.Errors(m_game));
+            Assert.Contains("U2GS_RechargeGettingEvent m_grade=1 m_type=0", m_game.ServerLog.Substring(mark));
+            Any_UpdateVariant claimed = new Any_UpdateVariant();
+            claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccChargePrizeLevel, m_value = 1 });
+            claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccCharge, m_value = 300 });
+            m_game.Server.Broadcast(claimed);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Rows + "Item0/Geted").activeSelf && !m_game.Host.Find(Rows + "Item0/Get").activeSelf, 3), JobsE.Errors(m_game));
+        }
+
+        [Fact]
+        public void BuyAnAngelInvestment()
+        {
+            OpenRechargeActivities();
+            GS2U_AngelInvestmentList list = new GS2U_AngelInvestmentList();
+            list.m_lists.Add(new AngelInvestmentData { m_id = 2, m_isCanGet = false, m_leftNumber = 4 });
+            list.m_lists.Add(new AngelInvestmentData { m_id = 3, m_isCanGet = false, m_leftNumber = 1 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/1/Val") == "Angel investment", 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_QueryAngelInvestment", () => JobsE.Click(m_game, "RechargeActivityPanel/Anchor/Activities/List/Grid/1/Bg"));
+            m_game.Server.Broadcast(list);
+            const string Rows = Pages + "AngelInvestment/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/LblGeted") == "4 returns left", 3), JobsE.Errors(m_game));
+            Assert.Equal("Small Health Potion", m_game.Label(Rows + "Item0/LblName"));
+            Assert.Equal("100", m_game.Label(Rows + "Item0/LblCost"));
+            Assert.Equal("Buy", m_game.Label(Rows + "Item0/BtnBuy/Lbl"));
+            JobsE.Click(m_game, Rows + "Item0/BtnBuy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 5 x Small Health Potion?", 3), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_AngelInvestment", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+        }
+        /// <summary>Opens Welfare from the top-right menu's first row, then one of its tabs.</summary>
+        private void OpenWelfareTab(string tab)
+        {
+            const string Welfare = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuOne/2";
+            for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Welfare) != null && m_game.Host.Find(Welfare).activeInHierarchy, 2); i++)
+                m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            JobsE.Click(m_game, Welfare);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("NewWelfarePanel/Anchor/Tabs/" + tab) != null, 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "NewWelfarePanel/Anchor/Tabs/" + tab);
+        }
+
+        /// <summary>The server's month card state: begin and end times, level and claimed days.</summary>
+        private void MonthCardState(int begin, int end, int level)
+        {
+            Any_UpdateVariant card = new Any_UpdateVariant();
+            card.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardBeginTime, m_value = begin });
+            card.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardEndTime, m_value = end });
+            card.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardLevelAndGetPrizeDay, m_value = level << 16 });
+            m_game.Server.Broadcast(card);
+        }
+
+        [Fact]
+        public void BuyAMonthCardAndClaimItsDailyReward()
+        {
+            GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 500 });
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindDiamond, m_value = 0 });
+            m_game.Server.Broadcast(money);
+            MonthCardState(0, 0, 0);
+            OpenWelfareTab("MonthCard");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), JobsE.Errors(m_game));
+            Assert.Equal("A month card gives rewards every day for 30 days.", m_game.Label("RechargeMonthCard/Scroll/Desc"));
+            Assert.False(m_game.Host.Find("RechargeMonthCard/Rewards/Get").activeSelf);
+            JobsE.Click(m_game, "RechargeMonthCard/Buy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy a month card for 300 diamonds?", 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_Buy4System m_costID=1 m_number=1", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            int begin = (int)GameTime.GetCurTime - 86500;
+            MonthCardState(begin, begin + 30 * 86400, 1);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Time") == "28 days left", 3), JobsE.Errors(m_game));
+            Assert.Equal("1 level", m_game.Label("RechargeMonthCard/Level/LVFrom"));
+            JobsE.Sends(m_game, "U2GS_MonthCardGettingEvent m_type=3", () => JobsE.Click(m_game, "RechargeMonthCard/Rewards/Get"));
+        }
+
+        [Fact]
+        public void VipCardsShowAndBuyingIsRefused()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673669u, m_bitValue = true });
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673617u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            m_game.Server.Broadcast(new GS2U_SignIn());
+            GS2U_BusinessInfo cards = new GS2U_BusinessInfo();
+            for (uint id = 50001; id <= 50002; id++)
+                cards.m_lists.Add(new Business { m_activityType = (byte)OperationActivity.OperationActivityType.VipCard, m_id = id, m_name = "VIP card", m_des = "VIP card", m_platformItemID = id == 50002 ? "pay/vip68" : "pay/vip30", m_claimNum = 1, m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400 });
+            m_game.Server.Broadcast(cards);
+            OpenWelfareTab("VIPCard");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("VipCard/Vip2/Tips") == "Worth 680 diamonds", 3), JobsE.Errors(m_game));
+            Assert.Equal("[A6A6A6]Silver card[-][A6A6A6] (30 days)[-]", m_game.Label("VipCard/Vip2/Name"));
+            Assert.Equal("Worth 300 diamonds", m_game.Label("VipCard/Vip1/Tips"));
+            Assert.Equal("Buy for 68", m_game.Label("VipCard/Vip2/Buy/label"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "VipCard/Vip2/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.Contains("vip68", m_game.ServerLog.Substring(mark));
+            Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
+            Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
+        }
+        [Fact]
+        public void ExchangeItemsInAnExchangeActivity()
+        {
+            for (byte id = 1; id <= 2; id++)
+            {
+                GS2U_OperateAct_Exchange exchange = new GS2U_OperateAct_Exchange { m_exchangeID = id, m_exchangeType = 1, m_exchangeArg = 10002, m_exchangeNum = id, m_title = "Potion exchange", m_name = "Trade potions", m_content = "potions for potions", m_roleMaxExchangeNum = 3, m_startTime = (uint)GameTime.GetCurTime - 60, m_endTime = (uint)GameTime.GetCurTime + 86400 };
+                exchange.m_requireList.Add(new ExchangeRequireInfo { m_itemID = 10001, m_itemNum = 2 * id });
+                exchange.m_requireList.Add(new ExchangeRequireInfo { m_itemID = 10002, m_itemNum = 1 });
+                m_game.Server.Broadcast(exchange);
+            }
+            OpenWelfareTab("OperatorActivity");
+            const string Page = "WelfarePanel/Anchor/1/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "0/3", 3), JobsE.Errors(m_game));
+            Assert.Equal("Potion exchange", m_game.Label("NewWelfarePanel/Anchor/Tabs/OperatorActivity/Label"));
+            Assert.Equal("Trade potions", m_game.Label(Page + "Title"));
+            Assert.Equal("Exchange: potions for potions", m_game.Label(Page + "Desc"));
+            Assert.Equal("4", m_game.Label(Page + "List/Grid/Item0(Clone)/List/Grid/10001/Num"));
+            JobsE.Sends(m_game, "U2GS_OperateExchange m_exchangeID=2", () => JobsE.Click(m_game, Page + "List/Grid/Item0(Clone)/Exchange"));
+            m_game.Server.Broadcast(new GS2U_OperateExchangeAck { m_exchangeID = 2 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "1/3", 3), JobsE.Errors(m_game));
+        }
     }
 }
