@@ -47,6 +47,8 @@ namespace Game.Tests
         [Fact]
         public void Job218_Rank()
         {
+            // The server says the ranking changed: the game drops the list it keeps.
+            m_game.Server.Command("GS2U_RefreshRank m_type=1");
             int mark = m_game.Mark();
             Menu("Rank");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
@@ -66,6 +68,8 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), JobsF.Errors(m_game));
             Assert.DoesNotContain("RankPanel", JobsF.Errors(m_game));
             Click("RankPanel/PublicUI/TopLeft/Close");
+            m_game.Server.Command("GS2U_RefreshRank m_type=1");
+            m_game.Host.Frames(3);
         }
 
         [Fact]
