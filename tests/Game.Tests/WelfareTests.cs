@@ -252,5 +252,31 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/LeftInfo/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             m_game.CloseScreens();
         }
+        [Fact]
+        public void Job197_ThirtyDayLogin()
+        {
+            const string rows = "ThirtyDaysLandingPanel/PanelOffset/Anchor/Offset/ChangeButton/";
+            // Nothing claimed yet (the server's 99): the button shows after the menu's refresh.
+            m_game.Server.Command("GS2U_ThirtyDayLoginGiftState_Sync m_alreadyReward=99 m_timeBegin=0");
+            SetProp(RolebaseAttribute.Level, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level));
+            m_game.Host.Seconds(1.6f);
+            if (!m_game.Host.Find(Menu + "MenuTwo").activeInHierarchy) Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            Click(Menu + "MenuTwo/7");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ThirtyDaysLandingPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            See(rows + "100/Label_1", "[805A40]Reach level [FF6A00]1[-]");
+            See(rows + "101/Label_1", "[805A40]Log in on [FF6A00]2[-] days");
+            Assert.True(m_game.Host.Find(rows + "101/RewardButton/noGet").activeInHierarchy);
+            int mark = m_game.Mark();
+            Sends("U2GS_ThirtyDayLoginGift_Request", rows + "100/RewardButton/Get");
+            Assert.Contains("U2GS_ThirtyDayLoginGift_Request m_id=100", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_ThirtyDayLoginGift_Ack m_id=100");
+            See(rows + "100/Label_1", "[805A40]Reach level 1");
+            Assert.True(m_game.Host.Find(rows + "100/RewardButton/Geted").activeInHierarchy);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SpicalShowPanel") || m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.Server.Command("GS2U_ThirtyDayLoginGiftState_Sync m_alreadyReward=99 m_timeBegin=0");
+            m_game.CloseScreens();
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+        }
     }
 }
