@@ -130,6 +130,9 @@ namespace Welfare
                 case WelfareType.FoodsGet: return UIManager.Instance.OpenScene<FoodsGetPanel>("UI/Panel/FoodsGetPanel");
                 case WelfareType.GoddessRefindRes: return UIManager.Instance.OpenScene<GoddessRefindRespanel>("UI/Panel/GoddessRefindRespanel");
                 case WelfareType.ResUpdate: return WelfarePanel.Open(WelfareType.ResUpdate);
+                case WelfareType.MonthCard: return UIManager.Instance.OpenScene<RechargeMonthCard>("UI/Panel/RechargeMonthCard");
+                case WelfareType.VIPCard: return UIManager.Instance.OpenScene<VipCard>("UI/Panel/VipCard");
+                case WelfareType.OperatorActivity: return WelfarePanel.Open(WelfareType.OperatorActivity);
                 default: return null;
             }
         }

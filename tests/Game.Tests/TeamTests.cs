@@ -76,9 +76,6 @@ namespace Game.Tests
             Assert.Equal("12", m_game.Label(Members + "71/info/level"));
             Assert.Equal("Power 900", m_game.Label(Members + "71/info/Power"));
             Assert.Equal("Hero", m_game.Label(Members + Me + "/info/Name"));
-            // The team view asks for the mate's equipment to dress their figure (job 56).
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPlayerInfo", mark), m_game.GameErrors);
-            Assert.Contains("m_roleID=71", m_game.ServerLog.Substring(mark));
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
@@ -203,6 +200,116 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("NewTeamRecommendPanel/SwitchButton/Guild"));
             Assert.True(m_game.WaitForClientMessage("U2GS_QueryRoleList", mark), m_game.GameErrors);
             NewTeamRecommendPanel.Close();
+            NewTeamPanel.Close();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+        }
+
+        [Fact]
+        public void QuickMatchForTwoCopies()
+        {
+            OpenHall();
+            const string copies = Hall + "left/copy/panel/grid/";
+            Assert.Equal("Leisure activities", m_game.Label(copies + "6/Label"));
+            // The hall asks for the teams of the copy it picks; the server answers with two.
+            GS2U_QueryTeamListAck teams = new GS2U_QueryTeamListAck();
+            teams.m_teamSnapshot.Add(Snapshot(7, 70, "Leader"));
+            teams.m_teamSnapshot.Add(Snapshot(8, 80, "Chief"));
+            m_game.Server.Broadcast(teams);
+            Assert.True(Shows("Chief's team"), m_game.Host.DescribeScreens());
+            // Both copies picked: each pick asks for the teams of the picked copies.
+            System.Collections.Generic.List<string> two = new System.Collections.Generic.List<string>();
+            foreach (UnityEngine.Transform row in m_game.Host.Find(copies.TrimEnd('/')).transform)
+                if (row.Find("select") != null && row.gameObject.activeSelf && two.Count < 2) two.Add(row.name);
+            Assert.Equal(2, two.Count);
+            foreach (string copy in two)
+            {
+                if (m_game.Host.Find(copies + copy + "/select/flag").activeSelf) continue;
+                int picked = m_game.Mark();
+                Assert.True(m_game.Host.Click(copies + copy + "/select"));
+                Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamList", picked), m_game.GameErrors);
+                m_game.Server.Broadcast(teams);
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(copies + copy + "/select/flag").activeSelf, 5));
+            }
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "rightBottom/matchBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_QuickTeamMatch", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_QuickTeamMatchAck m_result=2 m_startTime=" + (GameTime.GetCurTime - 5));
+            Assert.True(m_game.Host.RunUntil(() => (m_game.Label(Hall + "rightBottom/matchBtn/Label") ?? "").StartsWith("Matching..."), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // While matching, the copies can't be changed.
+            Assert.True(m_game.Host.Click(Hall + "left/copy/maskPanel/mask"));
+            Assert.True(Shows("Cancel the matching first to change the copies."));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Hall + "rightBottom/matchBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_CancelQuickTeam + " ", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_QuickTeamMatchAck m_result=0 m_startTime=0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Hall + "rightBottom/matchBtn/Label") == "Start matching", 5), m_game.Host.DescribeScreens());
+            NewTeamHallPanel.Close();
+        }
+
+        [Fact]
+        public void LeaderStartsTheCopyAndMatesReadyUp()
+        {
+            LeadATeam();
+            // The team is set for the Goblin Cave, everyone able to enter it.
+            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 20 });
+            GS2U_MyTeamInfo team = Team(Me);
+            team.m_base.m_copyMapID = 2001;
+            foreach (TeamMemberInfo m in team.m_infos)
+            {
+                m.m_level = 20;
+                m.m_actionPoint = 20;
+                m.m_copyMapLeftCount = 3;
+            }
+            m_game.Server.Broadcast(team);
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo.m_base.m_copyMapID == 2001 && Database.Copy.actionPoint == 20, 5));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/rightBottom/btnGrid/quickStartBtn"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=7 ", m_game.ServerLog.Substring(mark));
+            // The server asks the team to get ready: the mate's head lights up once they are.
+            m_game.Server.Command("GS2U_TeamLeaderStartCopymap");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamQuickStartPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            UISprite mate = m_game.Host.Find("NewTeamQuickStartPanel/Players/71/icon").GetComponent<UISprite>();
+            Assert.Equal(UnityEngine.Color.grey, mate.color);
+            m_game.Server.Command("GS2U_TeammateStartCopymapAck m_playerID=71 m_isAgree=1");
+            Assert.True(m_game.Host.RunUntil(() => mate.color == UnityEngine.Color.white, 5), m_game.GameErrors);
+            // A mate who is not ready stops it.
+            m_game.Server.Command("GS2U_TeammateStartCopymapAck m_playerID=71 m_isAgree=0");
+            Assert.True(Shows("Mate is not ready to go."), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NewTeamQuickStartPanel"), 5));
+            NewTeamPanel.Close();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+
+            // In Mate's team the player gets ready when the leader starts.
+            Begin();
+            m_game.Server.Broadcast(Team(71));
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5));
+            m_game.Server.Command("GS2U_TeamLeaderStartCopymap");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamQuickStartPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamQuickStartPanel/ok"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operatedID=1", m_game.ServerLog.Substring(mark));
+            m_game.CloseScreens();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+        }
+
+        [Fact]
+        public void ViewATeammatesEquipment()
+        {
+            int mark = m_game.Mark();
+            LeadATeam();
+            // The team view asks for the mate's equipment and dresses their figure again with it.
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPlayerInfo", mark), m_game.GameErrors);
+            Assert.Contains("m_roleID=71", m_game.ServerLog.Substring(mark));
+            UnityEngine.GameObject figure = m_game.Host.Find(Members + "71/Model/Point/Skin_0");
+            Assert.NotNull(figure);
+            GS2U_SendPropList mate = new GS2U_SendPropList { m_roleID = 71, m_career = 101, m_race = 1, m_sex = 1 };
+            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 10101 });
+            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 10202 });
+            m_game.Server.Broadcast(mate);
+            Assert.True(m_game.Host.RunUntil(() => figure == null && m_game.Host.Find(Members + "71/Model/Point/Skin_0") != null, 5), m_game.GameErrors);
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
