@@ -507,7 +507,20 @@ class SelectPlayerPanel : UIScene
         m_msgReg = new NetMessageReg(
                 NetMessageReg.MakePair(MessageType.MSG_GS2U_DeletePlayerResult, OnPS2U_DeletePlayerResult),
                 NetMessageReg.MakePair(MessageType.MSG_GS2U_ChangeNameResult, OnPS2U_ReceiveRenameMsg),
-                NetMessageReg.MakePair(MessageType.MSG_Any_ChangeMap, On_ChangeMap));
+                NetMessageReg.MakePair(MessageType.MSG_Any_ChangeMap, On_ChangeMap),
+                NetMessageReg.MakePair(MessageType.MSG_GS2U_UserPlayerList, OnPS2U_UserPlayerList));
+    }
+
+    /// <summary>
+    /// A role list sent while this screen is open replaces the login info's list (the login
+    /// module's handler is gone in this state) and rebuilds the rows as OnUIResLoaded does.
+    /// </summary>
+    void OnPS2U_UserPlayerList(BaseMessage msg)
+    {
+        Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList = msg as GS2U_UserPlayerList;
+        m_playerInfoList = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info ?? new List<UserPlayerData>();
+        m_playerInfoList.Sort((a, b) => a.m_roleID.CompareTo(b.m_roleID));
+        InitPlayerInfoList();
     }
 
     /// <summary>

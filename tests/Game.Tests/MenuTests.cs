@@ -218,6 +218,27 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy);
             m_game.EnterWorld();
         }
+
+        [Fact]
+        public void Job5_ARoleListFromTheServerShowsOnTheRoleScreen()
+        {
+            Begin();
+            BackToRoleScreen();
+            Network.Messages.UserPlayerData hero = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info[0];
+            Network.Messages.GS2U_UserPlayerList list = new Network.Messages.GS2U_UserPlayerList();
+            list.m_info.Add(new Network.Messages.UserPlayerData { m_roleID = hero.m_roleID, m_name = "Alpha", m_career = hero.m_career, m_sex = hero.m_sex, m_race = hero.m_race, m_head = hero.m_head, m_level = 3, m_mapID = hero.m_mapID });
+            list.m_info.Add(new Network.Messages.UserPlayerData { m_roleID = hero.m_roleID + 1, m_name = "Beta", m_career = hero.m_career, m_sex = hero.m_sex, m_race = hero.m_race, m_head = hero.m_head, m_level = 7, m_mapID = hero.m_mapID });
+            m_game.Server.Broadcast(list);
+            UnityEngine.Transform rows = m_game.Host.Find("SelectPlayerPanel/Left/PlayerList").transform;
+            Assert.True(m_game.Host.RunUntil(() => rows.GetChild(1).Find("Icon").gameObject.activeSelf && rows.GetChild(2).Find("Add").gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("7", rows.GetChild(1).Find("Level").GetComponent<UILabel>().text);
+            UICamera.Notify(rows.GetChild(0).Find("Icon").gameObject, "OnClick", null); // the rows share one name: clicked by place
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Alpha", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            UICamera.Notify(rows.GetChild(1).Find("Icon").gameObject, "OnClick", null);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Beta", 5), m_game.Host.DescribeScreens());
+            UICamera.Notify(rows.GetChild(0).Find("Icon").gameObject, "OnClick", null);
+            m_game.EnterWorld();
+        }
         /// <summary>Clicks the map name on the main screen until the world map opens (the top-right part binds it a moment after the world starts).</summary>
         private void OpenWorldMap()
         {
