@@ -151,7 +151,7 @@ namespace Game.Tests
             foreach (UIScene scene in Host.OpenScreens())
             {
                 string n = scene.GetType().Name;
-                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel") Common.UIManager.Instance.CloseScene(scene, true);
+                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel" && n != "TeamFasterPanel") Common.UIManager.Instance.CloseScene(scene, true);
             }
             Host.Frames(3);
         }
