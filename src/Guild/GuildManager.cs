@@ -57,6 +57,9 @@ namespace Guild
 
         public Dictionary<uint, GuildExchangeInfo> guildExchangeInfo = new Dictionary<uint, GuildExchangeInfo>();
 
+        /// <summary>The members of the player's guild, as the member page last asked for them.</summary>
+        public List<GuildMemberInfo> memberList = new List<GuildMemberInfo>();
+
         /// <summary>Loop-task wishes: the player's own and those of the other members; donation records.</summary>
         public GuildLoopTask_Get myLoopTask_Get;
         public List<GuildLoopTask_Get> loopTask_GetList = new List<GuildLoopTask_Get>();
@@ -109,7 +112,8 @@ namespace Guild
                 NetMessageReg.Bind<GS2U_Guild_SnowmanPlayer_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_SnowmanBegin_Sync>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_Guild_FairgroundRide_Sync>(OnNetMessage),
-                NetMessageReg.Bind<GS2U_GuildBattleApply>(OnNetMessage));
+                NetMessageReg.Bind<GS2U_GuildBattleApply>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_RequestLookMemberList>(OnNetMessage));
         }
 
         public override void Uninitialize()
@@ -685,6 +689,17 @@ namespace Guild
                     GuildFacilitiesPlayPanel.Open(msg.m_info);
                 }
             }
+        }
+
+        private void OnNetMessage(GS2U_RequestLookMemberList msg)
+        {
+            memberList.Clear();
+            if (msg.m_memberList != null)
+            {
+                memberList.AddRange(msg.m_memberList);
+            }
+            MyGuildMemberPanel panel = UIManager.Instance.FindUISceneByType<MyGuildMemberPanel>(false);
+            if (panel != null) panel.UpdateMembers();
         }
 
         private void OnNetMessage(GS2U_GuildBattleApply msg)

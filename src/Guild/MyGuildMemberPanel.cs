@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Common;
+using Network.Messages;
 
 namespace Guild
 {
     /// <summary>
     /// The guild member screen (UI/Panel/Guild/MyGuildMemberPanel), opened on its member page (1)
     /// or its wish page (2) from the guild screen or by talking to the guild steward NPC (NpcID).
+    /// The member page asks for the guild's members and lists them (a row a member).
     /// The wish page opens the donation screen (the members' wishes), kept in donatePanel while
     /// open; its Wish button opens the list of pet fragments to wish for.
     /// </summary>
@@ -76,11 +78,38 @@ namespace Guild
                 if (donatePanel != null && !donatePanel.hasClosed)
                     UIManager.Instance.CloseScene(donatePanel, false);
                 donatePanel = null;
+                U2GS_RequestLookMemberList request = new U2GS_RequestLookMemberList();
+                request.m_guildID = Singleton<GuildManager>.Instance.guildID;
+                Network.Networker.Instance.SendMessage(request);
                 return;
             }
             if (donatePanel == null)
                 donatePanel = UIManager.Instance.OpenScene<GuildDonatePanel>("UI/Panel/GuildDonatePanel", true, false);
             Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_GuildLoopTask_OpenUI_Request());
+        }
+
+        /// <summary>Shows the members the server sent: name, level and title, rows reused by index.</summary>
+        public void UpdateMembers()
+        {
+            Transform grid = rootTransform.Find("Anchor/MemberPage");
+            GameObject tmp = rootTransform.Find("Anchor/Tmp").gameObject;
+            List<GuildMemberInfo> members = Singleton<GuildManager>.Instance.memberList;
+            for (int i = 0; i < members.Count; i++)
+            {
+                Transform row = grid.Find(i.ToString());
+                if (row == null)
+                {
+                    row = NGUITools.AddChild(grid.gameObject, tmp).transform;
+                    row.name = i.ToString();
+                }
+                row.gameObject.SetActive(true);
+                row.Find("name").GetComponent<UILabel>().text = members[i].m_roleName;
+                row.Find("lv").GetComponent<UILabel>().text = members[i].m_level.ToString();
+                row.Find("title").GetComponent<UILabel>().text = GetGuildTitle(members[i].m_guildTitle);
+            }
+            for (int i = members.Count; i < grid.childCount; i++)
+                grid.GetChild(i).gameObject.SetActive(false);
+            grid.GetComponent<UIGrid>().repositionNow = true;
         }
 
         /// <summary>The pet fragments the player may wish for (a list that hides itself when closed).</summary>

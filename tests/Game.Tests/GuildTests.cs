@@ -370,6 +370,24 @@ namespace Game.Tests
             CloseStray();
         }
 
+        [Fact]
+        public void Job79_MemberList()
+        {
+            InGuild();
+            Sends("U2GS_RequestLookMemberList", () => Click("MyGuildPanel/BtnRYGL"));
+            Assert.Contains("m_guildID=7", m_game.ServerLog);
+            GS2U_RequestLookMemberList list = new GS2U_RequestLookMemberList();
+            list.m_memberList.Add(new GuildMemberInfo { m_roleID = 501, m_roleName = "Ann", m_level = 12, m_guildTitle = (int)TGuildTitle.tgPresident });
+            list.m_memberList.Add(new GuildMemberInfo { m_roleID = 502, m_roleName = "Bea", m_level = 14, m_guildTitle = 9 });
+            m_game.Server.Broadcast(list);
+            Shows("MemberPage/0/name \"Ann\"");
+            Shows("MemberPage/0/title \"President\"");
+            Shows("MemberPage/1/name \"Bea\"");
+            Shows("MemberPage/1/lv \"14\"");
+            Click("MyGuildMemberPanel/Anchor/BtnClose");
+            CloseStray();
+        }
+
         /// <summary>The guild screen's wish button opens the members' wishes; the server answers with two.</summary>
         private void Wishes()
         {

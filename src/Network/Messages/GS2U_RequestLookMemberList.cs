@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_RequestLookMemberList;
 
+        public List<GuildMemberInfo> m_memberList = new List<GuildMemberInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_RequestLookMemberList ret = new GS2U_RequestLookMemberList();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_GuildMemberInfo(writer, m_memberList);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_memberList = MessageSerializer.ReadList_GuildMemberInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -290,6 +290,8 @@ namespace Network.Messages
         public static void Write_GuildInfo(BinaryWriter writer, GuildInfo value) { Write_Struct(writer, value); }
         public static List<GuildInfo> ReadList_GuildInfo(BinaryReader reader) { return ReadList_Struct<GuildInfo>(reader); }
         public static void WriteList_GuildInfo(BinaryWriter writer, List<GuildInfo> list) { WriteList_Struct(writer, list); }
+        public static List<GuildMemberInfo> ReadList_GuildMemberInfo(BinaryReader reader) { return ReadList_Struct<GuildMemberInfo>(reader); }
+        public static void WriteList_GuildMemberInfo(BinaryWriter writer, List<GuildMemberInfo> list) { WriteList_Struct(writer, list); }
         public static GuildLoopTaskGiveHistory Read_GuildLoopTaskGiveHistory(BinaryReader reader) { return Read_Struct<GuildLoopTaskGiveHistory>(reader); }
         public static void Write_GuildLoopTaskGiveHistory(BinaryWriter writer, GuildLoopTaskGiveHistory value) { Write_Struct(writer, value); }
         public static List<GuildLoopTaskGiveHistory> ReadList_GuildLoopTaskGiveHistory(BinaryReader reader) { return ReadList_Struct<GuildLoopTaskGiveHistory>(reader); }

@@ -31,6 +31,7 @@ namespace Network.Messages
         public const MessageType U2GS_AliveMaxForce_Request = (MessageType)3021;
         public const MessageType U2GS_ChangePKMode_Request = (MessageType)3022;
         public const MessageType U2GS_GuildLoopTask_OpenUI_Request = (MessageType)3040;
+        public const MessageType U2GS_RequestLookMemberList = (MessageType)3170;
     }
 
     /// <summary>Base of the requests above: a message the client only sends.</summary>
@@ -109,6 +110,13 @@ namespace Network.Messages
     public class U2GS_GuildLoopTask_OpenUI_Request : SystemRequest
     {
         public override MessageType GetId() { return SystemRequestIds.U2GS_GuildLoopTask_OpenUI_Request; }
+    }
+
+    /// <summary>The members of guild m_guildID (answered by GS2U_RequestLookMemberList).</summary>
+    public class U2GS_RequestLookMemberList : SystemRequest
+    {
+        public ulong m_guildID;
+        public override MessageType GetId() { return SystemRequestIds.U2GS_RequestLookMemberList; }
     }
 
     /// <summary>Wish for fragments of item m_itemID from the guild.</summary>

@@ -87,6 +87,15 @@ namespace Network.Messages
         public byte m_isRequest;
     }
 
+    /// <summary>A member of the player's guild: name, level and guild title (TGuildTitle).</summary>
+    public class GuildMemberInfo : SerializeAble
+    {
+        public ulong m_roleID;
+        public string m_roleName;
+        public int m_level;
+        public int m_guildTitle;
+    }
+
 
 
     /// <summary>A guild member's wish for a loop-task item.</summary>
