@@ -21,6 +21,9 @@ namespace Database
 		
 		private int m_button_type;
 		public int button_type{ get{ return m_button_type; } }
+
+		private string m_dialogue;
+		public string dialogue{ get{ return m_dialogue; } }
 		
 		private int m_istalk;
 		public int istalk{ get{ return m_istalk; } }
@@ -231,6 +234,7 @@ namespace Database
 			// Column order must match the packed row layout (assets/config/schema.txt).
 			data.m_id = id;
 			data.m_button_type = ba.Read_int();
+			data.m_dialogue = ba.Read_localize();
 			data.m_istalk = ba.Read_int();
 			data.m_model_ba_pos = ba.Read_int();
 			data.m_modelPath_ba_pos = ba.Read_int();

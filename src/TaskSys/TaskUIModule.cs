@@ -111,7 +111,7 @@ namespace TaskSys
 
         public void OpenNewDialoguePanel(uint npcId, ulong npcCode)
         {
-            NpcDialoguePanel.Open((int)npcId, npcCode);
+            NewNpcDialoguePanel.Open(npcId, npcCode);
         }
 
         // ------------------------------------------------------------------ action bar

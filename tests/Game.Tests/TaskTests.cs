@@ -115,9 +115,9 @@ namespace Game.Tests
         [Fact]
         public void Job112_TalkToAnNpc()
         {
-            GS2U_TaskList list = new GS2U_TaskList(); // the elder has a word for the player
-            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
-            list.m_list.Add(new taskInfo { m_taskID = 4, m_curNumber = 0, m_maxNumber = 5 });
+            GS2U_TaskList list = new GS2U_TaskList(); // the elder's call, answered, and his slime errand
+            list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 1, m_maxNumber = 1 });
+            list.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 0, m_maxNumber = 3 });
             m_game.Server.Broadcast(list);
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d; // the elder and the merchant stand nearby
             m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
@@ -130,11 +130,20 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc", mark), JobsB.Errors(m_game));
             Assert.Contains("m_code=5001", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_TalkToNpcResult m_code=5001 m_result=1");
-            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 2, m_curNumber = 0, m_maxNumber = 3 } }); // the elder hands out his task
-            See("NpcDialoguePanel/Anchor/Name", "Elder Rowan");
-            See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
-            JobsB.Click(m_game, "NpcDialoguePanel/Anchor/BtnNext");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NpcDialoguePanel"), 5));
+            See("NewNpcDialoguePanel/Anchor/Name", "Elder Rowan");
+            See("NewNpcDialoguePanel/Anchor/Words", "Welcome to Riverside Town, traveller.");
+            See("NewNpcDialoguePanel/Anchor/Options/1/Name", "[a6ff7aff][Main] [-]The Elder's Call");
+            See("NewNpcDialoguePanel/Anchor/Options/2/Name", "[29caffff][Other] [-]Slime Trouble");
+            mark = m_game.Mark();
+            JobsB.Click(m_game, "NewNpcDialoguePanel/Anchor/Options/1"); // the call answered: hand it in
+            Assert.True(m_game.WaitForClientMessage("U2GS_SumbitTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_SumbitTask m_code=0 m_taskID=1", m_game.ServerLog.Substring(mark));
+            Assert.False(m_game.IsOpen("NewNpcDialoguePanel"));
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
+            GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
+            gone.m_code.AddRange(new ulong[] { 5001, 5002 });
+            m_game.Server.Broadcast(gone);
         }
 
         [Fact]

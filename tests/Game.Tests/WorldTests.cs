@@ -62,8 +62,8 @@ namespace Game.Tests
             Host.RunUntil(() => false, 1);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.ServerLog.Substring(mark), "U2GS_TalkToNpc m_code=5101"));
             m_game.Server.Command("GS2U_TalkToNpcResult m_code=5101 m_result=1");
-            Assert.True(Host.RunUntil(() => m_game.Label("NpcDialoguePanel/Anchor/Name") == "Elder Rowan", 5), Host.DescribeScreens() + m_game.GameErrors);
-            Host.Click("NpcDialoguePanel/Anchor/BtnClose");
+            Assert.True(Host.RunUntil(() => m_game.Label("NewNpcDialoguePanel/Anchor/Words") == "Welcome to Riverside Town, traveller.", 5), Host.DescribeScreens() + m_game.GameErrors);
+            Host.Click("NewNpcDialoguePanel/Anchor/BtnClose");
         }
 
         [Fact]
