@@ -11,7 +11,8 @@ using Network.Messages;
 /// The goddess transformation (wake) cards of the local player that TransformPanel shows: the
 /// progress of each card (GS2U_WakeInfoList, GS2U_WakeInfo), and the starting passive skills of
 /// the four goddesses (from Cfgtransform). After the player calls a goddess into battle
-/// (needFightTip), the first skill the server activates is announced.
+/// (needFightTip), the first skill the server activates is announced. An open TransformPanel
+/// shows each change of the cards.
 /// </summary>
 public class TransformManager : Singleton<TransformManager>
 {
@@ -121,5 +122,8 @@ public class TransformManager : Singleton<TransformManager>
     private void Changed()
     {
         Singleton<RedPointManager>.Instance.MarkRedPointChange(RedPointType.Goddess, RedPointType.GoddessRes);
+        TransformPanel panel = UIManager.Instance.FindUISceneByType<TransformPanel>(false);
+        if (panel != null && panel.hasLoaded)
+            panel.UpdateUI();
     }
 }

@@ -7,7 +7,10 @@ using UnityEngine;
 /// component to the view's root object (rootTransform, the same as transform) and then calls
 /// OnUIResLoaded. Update forwards to OnUpdate once the view is loaded. CloseScene calls
 /// OnPreDestroy, unloads the textures listed in m_dynaUsedTextures and destroys the holder.
+/// The screen starts (OnStart) before the parts of its view (their toggles' first onChange), as
+/// the screen's component is made before its view is loaded.
 /// </summary>
+[DefaultExecutionOrder(-1)]
 public partial class UIScene : MonoBehaviour
 {
     /// <summary>

@@ -215,14 +215,21 @@ namespace Database
 			ba.position = savedPosition;
 		}
 
-		/// <summary>The first-level cards of a career, in table order (wakeInfos: the cards the player woke; not needed to list them).</summary>
+		/// <summary>The cards of a career the server sent wake info for, each at its level (a level
+		/// below 1 as level 1), in table order.</summary>
 		public static List<Cfgtransform> GetCareerCard(int career, System.Collections.IEnumerable wakeInfos)
 		{
 			List<Cfgtransform> list = new List<Cfgtransform>();
 			Cfgtransform[] all = GetAll();
-			if (all != null)
+			if (all != null && wakeInfos != null)
 				for (int i = 0; i < all.Length; i++)
-					if (all[i] != null && all[i].career == career && all[i].Level <= 1) list.Add(all[i]);
+					if (all[i] != null && all[i].career == career && all[i].Level == 1)
+						foreach (Network.Messages.WakeInfo w in wakeInfos)
+							if (w.m_cardID == all[i].CardID)
+							{
+								list.Add(Get(career, w.m_cardID, Math.Max(1, w.m_level)) ?? all[i]);
+								break;
+							}
 			return list;
 		}
 

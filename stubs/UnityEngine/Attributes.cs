@@ -1,5 +1,6 @@
 // Stand-in for Unity's script attributes (Unity engine): they only mark fields and classes;
-// SerializeField is read by Instantiate's copy, RequireComponent by AddComponent.
+// SerializeField is read by Instantiate's copy, RequireComponent by AddComponent,
+// DefaultExecutionOrder by the player loop's Start.
 using System;
 
 namespace UnityEngine
@@ -18,6 +19,13 @@ namespace UnityEngine
 	{
 		public AddComponentMenu(string menuName) { }
 		public AddComponentMenu(string menuName, int order) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute
+	{
+		public int order { get; private set; }
+		public DefaultExecutionOrder(int order) { this.order = order; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -493,14 +494,21 @@ namespace UnityEngine
 			Physics.SimulateTriggers();
 			RunCoroutines(Coroutine.WaitKind.Fixed);
 
-			for (int i = 0; i < s_behaviours.Count; i++)
+			// Start in DefaultExecutionOrder, then in creation order; behaviours made by a Start
+			// start in the same frame.
+			for (int from = 0; from < s_behaviours.Count; )
 			{
-				MonoBehaviour mb = s_behaviours[i];
-				if (mb.m_started || mb.m_destroyed || !mb.m_awoken || !mb.isActiveAndEnabled || mb.m_gameObject.m_isAsset) continue;
-				mb.m_started = true;
-				object r = MessageCalls.Call(mb, "Start");
-				IEnumerator e = r as IEnumerator;
-				if (e != null && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) StartCoroutine(mb, e, "Start");
+				List<MonoBehaviour> due = new List<MonoBehaviour>();
+				for (; from < s_behaviours.Count; from++)
+					if (!s_behaviours[from].m_started) due.Add(s_behaviours[from]);
+				foreach (MonoBehaviour mb in due.OrderBy(b => ExecutionOrder(b.GetType())))
+				{
+					if (mb.m_started || mb.m_destroyed || !mb.m_awoken || !mb.isActiveAndEnabled || mb.m_gameObject.m_isAsset) continue;
+					mb.m_started = true;
+					object r = MessageCalls.Call(mb, "Start");
+					IEnumerator e = r as IEnumerator;
+					if (e != null && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy) StartCoroutine(mb, e, "Start");
+				}
 			}
 
 			CallAll("Update", true);
@@ -518,6 +526,19 @@ namespace UnityEngine
 				RunDestroyQueue();
 			}
 			Compact();
+		}
+
+		static readonly Dictionary<Type, int> s_executionOrder = new Dictionary<Type, int>();
+
+		static int ExecutionOrder(Type type)
+		{
+			int order;
+			if (!s_executionOrder.TryGetValue(type, out order))
+			{
+				DefaultExecutionOrder a = (DefaultExecutionOrder)Attribute.GetCustomAttribute(type, typeof(DefaultExecutionOrder), true);
+				s_executionOrder[type] = order = a != null ? a.order : 0;
+			}
+			return order;
 		}
 
 		static void CallAll(string message, bool startedOnly)

@@ -26,9 +26,11 @@ namespace Game.Tests
             if (both) pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 2, m_petName = "Blaze", m_petLevel = 5 });
             m_game.Server.Broadcast(pets);
             m_game.Host.Seconds(0.5f);
+            int errors = m_game.GameErrors.Length;
             JobsD.Click(m_game, "MainPanel/TopLeft/PetHeadOffset/Head");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RidePetPanel"), 5), JobsD.Errors(m_game));
             m_game.Host.Frames(5);
+            Assert.DoesNotContain("[Exception]", m_game.GameErrors.Substring(errors)); // the screen shows its pet before its tabs start
         }
 
         [Fact]

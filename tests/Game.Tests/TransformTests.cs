@@ -1,0 +1,52 @@
+using Network.Messages;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Goddess transform (JOBS.md row 132).</summary>
+    [Collection("game")]
+    public class TransformTests
+    {
+        private const string Page = "TransformPanel/PageGoddess/";
+        private readonly GameFixture m_game;
+
+        public TransformTests(GameFixture game)
+        {
+            m_game = game;
+            m_game.EnterWorld();
+        }
+
+        private void SetProps(int level, int energy)
+        {
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Level, m_value = level });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_Liveness, m_value = energy });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == level, 5));
+        }
+
+        [Fact]
+        public void UpgradeAGoddessCard()
+        {
+            int level = GameUtil.GetLocalPlayer().GetProp_Level();
+            SetProps(2, 50);
+            var cards = new GS2U_WakeInfoList(); // Luna awakened at level 1, Aurora not yet
+            cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 1, m_level = 1, m_activeProgress = 10000, m_unlockStateMax = 3 });
+            cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 2, m_level = 1, m_unlockStateMax = 3 });
+            m_game.Server.Broadcast(cards);
+            JobsD.Menu<TransformPanel>(m_game, "TransformP");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpTitle2/LblLv") == "Level 1", 5), JobsD.Errors(m_game));
+            Assert.Equal("Luna", m_game.Label(Page + "List/1/LblName"));
+            Assert.Equal("Aurora", m_game.Label(Page + "List/2/LblName"));
+            Assert.Equal("Health", m_game.Label(Page + "SpBg/SpProperty1/LblName"));
+            Assert.Equal("200", m_game.Label(Page + "SpBg/SpProperty1/SpNext/LblNextValue"));
+            Assert.Equal("50/[4DD621FF]10[-]", m_game.Label(Page + "SpBg/SpCostPower/LblValue"));
+            JobsD.Sends(m_game, "U2GS_OnKeyUpWakeInfo", () => JobsD.Click(m_game, Page + "SpBg/BtnLevelUp"));
+            m_game.Server.Broadcast(new GS2U_WakeInfo { m_wakeInfo = new WakeInfo { m_cardID = 1, m_level = 2, m_activeProgress = 10000, m_unlockStateMax = 3 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpTitle2/LblLv") == "Level 2(Max)", 5), m_game.Label(Page + "SpBg/SpTitle2/LblLv") + JobsD.Errors(m_game));
+            Assert.Equal("2", m_game.Label(Page + "List/1/LblLevel"));
+            JobsD.Click(m_game, "TransformPanel/ButtonClose");
+            SetProps(level, 0);
+        }
+    }
+}
