@@ -215,6 +215,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Bussy: return typeof(Bussiness.BussyPanel);
             case TMenuType.WeaponImprove: return typeof(WeaponImprovePanel);
             case TMenuType.MonsterHandbook: return typeof(MonsterHandbook.UI.MHBPanel);
+            case TMenuType.Marriage: return typeof(NewMarriagePanel);
             case TMenuType.RedEnvelope: return typeof(RedEnvelopePanel);
             case TMenuType.LotteryForm: return typeof(ForServantsPanel);
             default: return null;
@@ -297,6 +298,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.Bussy: Bussiness.BussyPanel.Open(); break;
             case TMenuType.WeaponImprove: Game.GlobalUI.sharedInstance.Get<WeaponImprovePanel>(); break;
             case TMenuType.MonsterHandbook: MonsterHandbook.UI.MHBPanel.OpenByNet(); break;
+            case TMenuType.Marriage: NewMarriagePanel.Open(); break;
             case TMenuType.LotteryForm: Game.GlobalUI.sharedInstance.Get<ForServantsPanel>(); break;
             case TMenuType.RedEnvelope: RedEnvelopePanel.Open(RedEnvelopePanel.TotalPageType.Send, RedEnvelopePanel.RedEnvelopePageType.Friend, 0); break;
             default:

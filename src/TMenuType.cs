@@ -61,4 +61,5 @@ public enum TMenuType
     Bussy,
     WeaponImprove,
     MonsterHandbook,
+    Marriage,
 }

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Goddess transform (JOBS.md row 132).</summary>
+    /// <summary>Goddess transform and marriage (JOBS.md rows 132-133).</summary>
     [Collection("game")]
     public class TransformTests
     {
@@ -47,6 +47,36 @@ namespace Game.Tests
             Assert.Equal("2", m_game.Label(Page + "List/1/LblLevel"));
             JobsD.Click(m_game, "TransformPanel/ButtonClose");
             SetProps(level, 0);
+        }
+
+        [Fact]
+        public void RaiseTheWeddingRingAndACoupleSkill()
+        {
+            m_game.Server.Broadcast(new GS2U_MarriageBaseInfo_Sync { m_id = 777, m_name = "Ann", m_closeness = 50, m_weddingDay = (uint)GameTime.GetCurTime });
+            var skills = new GS2U_MarriageSkill_Sync();
+            skills.m_skillList.Add(new SkillInfoForMarraige { m_id = 1 });
+            skills.m_skillList.Add(new SkillInfoForMarraige { m_id = 2 });
+            m_game.Server.Broadcast(skills);
+            m_game.Server.Command("GS2U_MarriageRingUp_Sync m_topNew=1 m_lvNew=1 m_expNew=0");
+            JobsD.Menu<NewMarriagePanel>(m_game, "Marriage");
+            const string P = "NewMarriagePanel/Anchor/";
+            Assert.Equal("Ann", m_game.Label(P + "couplePanel/right/couple/wife/name"));
+            JobsD.Click(m_game, P + "Option/ring");
+            Assert.Equal("1", m_game.Label(P + "ringPanel/left/stage/star/starValue"));
+            Assert.Equal("Health 100", m_game.Label(P + "ringPanel/right/props/panel/grid/0/label"));
+            Assert.Equal("Physical attack 10", m_game.Label(P + "ringPanel/right/props/panel/grid/1/label"));
+            JobsD.Sends(m_game, "U2GS_MarriageRingUp", () => JobsD.Click(m_game, P + "ringPanel/right/upStar/updateBtn"));
+            m_game.Server.Command("GS2U_MarriageRingUp_Sync m_topNew=1 m_lvNew=2 m_expNew=10");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(P + "ringPanel/left/stage/star/starValue") == "2", 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, P + "Option/skill");
+            Assert.Equal("Heart Link", m_game.Label(P + "skillPanel/left/panel/grid/1/name"));
+            Assert.Equal("Shared Strength", m_game.Label(P + "skillPanel/left/panel/grid/2/name"));
+            Assert.Equal("0/10", m_game.Label(P + "skillPanel/right/info/skill/progress/value"));
+            JobsD.Sends(m_game, "U2GS_MarriageSkillUp", () => JobsD.Click(m_game, P + "skillPanel/right/updateBtn"));
+            m_game.Server.Broadcast(new GS2U_MarriageSkillUp_Ack { m_closeness = 45, m_skill = new SkillInfoForMarraige { m_id = 1, m_exp = 10 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(P + "skillPanel/right/info/skill/currentLv") == "2 level", 5), m_game.Label(P + "skillPanel/right/info/skill/currentLv") + JobsD.Errors(m_game));
+            JobsD.Click(m_game, P + "skillPanel/ButtonClose");
+            m_game.Server.Command("GS2U_MarriageBreak_Ack");
         }
     }
 }
