@@ -718,6 +718,7 @@ namespace PelnoTra
 
 			//custom data
 			LPersistentData.buffCache = m_buffCache;
+            LPersistentData.skillCache = m_skillCache;
             LPersistentData.inAwaken = inAwaken;
             if (m_buffCache != null)
             {

@@ -107,6 +107,10 @@ namespace PelnoTra
             m_skill = data != null ? data.m_skill : null;
             if (data != null && data.m_cmd != null)
                 m_cmd = data.m_cmd;
+            // A cast (Prepare hands nothing on to Spell) plays the skill tied to the character's action.
+            Character ch = m_host as Character;
+            if (m_skill == null && ch != null && ch.skillCache != null)
+                m_skill = ch.skillCache.skills.FindLast(s => s.linkToAction && !s.isDeleted);
             return true;
         }
 

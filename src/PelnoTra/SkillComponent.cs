@@ -115,7 +115,10 @@ namespace PelnoTra
 
         public void SetSkillInfo(int skillId, bool isNew, int level) { SetSkillInfo((uint)skillId, isNew, level); }
 
-        /// <summary>Uses skill `skillId` from a button (a learned skill or an event's temporary one): it becomes the blackboard's skill to use.</summary>
+        /// <summary>
+        /// Uses skill `skillId` from a button (a learned skill or an event's temporary one): it becomes the
+        /// blackboard's skill to use, aimed at the attack target or the selected one, else the nearest foe.
+        /// </summary>
         public bool UseSkill(uint skillId)
         {
             if (IsSkillInCD((int)skillId) || !IsNotInGlobalCD())
@@ -124,6 +127,8 @@ namespace PelnoTra
             if (ctr == null)
                 return false;
             ctr.blackboard.Write_UseSkillProto(Singleton<SkillManager>.Instance.GetSkillProto(skillId));
+            ctr.blackboard.Erase_SkillTargets();
+            ctr.blackboard.Write_SkillTargets(CombatUtil.MatchSkillTarget(m_owner, skillId, ctr.blackboard.attackTarget ?? m_owner.GetCurSelectedTarget() as Character), true);
             ctr.blackboard.InsertInput(PlayerBT.Blackboard.InputPriorityType.UseSkill);
             return true;
         }

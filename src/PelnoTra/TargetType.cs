@@ -11,6 +11,8 @@ namespace PelnoTra
 {
     public enum TargetType
     {
+            /// <summary>Any character (the skill names no kind).</summary>
+            TargetTypeAll,
             TargetTypePlayer,
             TargetTypeMonster,
     }

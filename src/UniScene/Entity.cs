@@ -220,6 +220,10 @@ namespace UniScene
 
         protected virtual bool InitializeCustom(EntityInitInfo baseInfo)
         {
+            // The model the init info names (a monster's, an npc's, a pet's) is the skin's body.
+            PelnoTra.RoleLoader.EntityInfo info = baseInfo as PelnoTra.RoleLoader.EntityInfo;
+            if (m_skin != null && info != null && !string.IsNullOrEmpty(info.GetResourcePath()))
+                m_skin.SetSkinPath(SkinComponentsType.Body, info.GetResourcePath());
             return true;
         }
 

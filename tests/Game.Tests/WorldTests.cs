@@ -66,11 +66,11 @@ namespace Game.Tests
             Host.Click("NpcDialoguePanel/Anchor/BtnClose");
         }
 
-        [Fact]
-        public void Job12_AttackAndCastASkill()
+        private const string SkillBar = "MainPanel/BottomRight/SkillOffset/AllSkill/";
+
+        /// <summary>The player's skills (a normal attack and two skills in two open active slots), and two monsters beside it (codes 7001 near, 7002 farther).</summary>
+        private void SkillsAndMonsters()
         {
-            const string bar = "MainPanel/BottomRight/SkillOffset/AllSkill/";
-            // The player's skills (a normal attack and two skills), two open active slots, and the skills in them.
             foreach (int id in new[] { 10101, 10102, 20102 })
                 m_game.Server.Command("GS2U_OpenSkill m_skillId=" + id + " m_level=1");
             GS2U_OpenSlotList open = new GS2U_OpenSlotList();
@@ -81,19 +81,73 @@ namespace Game.Tests
             slots.m_skillSlotList.Add(new SkillSlotInfo { m_skillID = 10102 });
             slots.m_skillSlotList.Add(new SkillSlotInfo { m_skillID = 20102 });
             m_game.Server.Broadcast(slots);
-            Assert.True(Host.RunUntil(() => Host.Find(bar + "Skill_1/Button") != null && Host.Find(bar + "Skill_1/Button").activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
-            Assert.True(Host.Find(bar + "Skill_0/Button").activeInHierarchy);
-            Assert.False(Host.Find(bar + "Skill_2/Button").activeInHierarchy);
+            UnityEngine.Vector2 at = Player.position2d;
+            m_game.Server.Broadcast(new GS2U_MonsterList { m_monster_list = new List<LookInfoMonster> {
+                new LookInfoMonster { m_code = 7001, m_id = 1, m_x = at.x + 3, m_y = at.y + 2 },
+                new LookInfoMonster { m_code = 7002, m_id = 2, m_x = at.x + 8, m_y = at.y + 6 } } });
+            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(7002) != null && Host.Find(SkillBar + "Skill_1/Button").activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+        }
 
-            // Attack uses the normal attack, a skill button its skill (pressed, as the buttons listen).
-            Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/AttackButton"));
-            Assert.Equal(10101u, PelnoTra.LPersistentData.backboard.skillID);
-            Assert.True(Host.Click(bar + "Skill_0/Button"));
-            Assert.Equal(10102u, PelnoTra.LPersistentData.backboard.skillID);
-            // The server's answer to the cast and its cooldown: the button shows the cooldown.
-            m_game.Server.Command("GS2U_UseSkillToObject m_userCode=" + Player.code + " m_skillId=10102");
-            m_game.Server.Command("GS2U_ReduceCD m_skillId=10102 m_cd=3000");
-            Assert.True(Host.RunUntil(() => Host.Find(bar + "Skill_0/Button/Foreground").GetComponent<UISprite>().fillAmount > 0, 3), m_game.GameErrors);
+        /// <summary>The player uses a skill on the monster: it walks up to it and casts (Spell, then UseSkill).</summary>
+        private bool Casts(uint skillId, ulong target)
+        {
+            return Host.RunUntil(() => { PelnoTra.Skill s = Player.skillCache.skills.Find(k => k.skillId == skillId); return s != null && s.target != null && s.target.code == target
+                && (Player.IsXState(UniScene.EntityState.Spell) || Player.IsXState(UniScene.EntityState.UseSkill)); }, 5);
+        }
+
+        [Fact]
+        public void Job12_AttackAndCastASkill()
+        {
+            SkillsAndMonsters();
+            Assert.True(Host.Find(SkillBar + "Skill_0/Button").activeInHierarchy);
+            Assert.False(Host.Find(SkillBar + "Skill_2/Button").activeInHierarchy);
+            try
+            {
+                // Attack uses the normal attack on the nearest monster: the player walks up to it and casts
+                // (the client has no skill-use message; the server's answer follows below).
+                Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/AttackButton"));
+                Assert.True(Casts(10101, 7001), Player.fsm.GetCurrentState() + m_game.GameErrors);
+                // A skill button casts its skill once the attack is over.
+                Assert.True(Host.RunUntil(() => Player.IsXState(UniScene.EntityState.Idle) && Player.skills.IsNotInGlobalCD(), 5));
+                Assert.True(Host.Click(SkillBar + "Skill_0/Button"));
+                Assert.True(Casts(10102, 7001), Player.fsm.GetCurrentState() + m_game.GameErrors);
+                // The server's answer to the cast and its cooldown: the button shows the cooldown.
+                m_game.Server.Command("GS2U_UseSkillToObject m_userCode=" + Player.code + " m_skillId=10102");
+                m_game.Server.Command("GS2U_ReduceCD m_skillId=10102 m_cd=3000");
+                Assert.True(Host.RunUntil(() => Host.Find(SkillBar + "Skill_0/Button/Foreground").GetComponent<UISprite>().fillAmount > 0, 3), m_game.GameErrors);
+            }
+            finally
+            {
+                m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 7001, 7002 } });
+                Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(7001) == null, 3);
+            }
+        }
+
+        [Fact]
+        public void Job12_AutoFight()
+        {
+            SkillsAndMonsters();
+            const string hangUp = "MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp";
+            try
+            {
+                // Auto fight on: the main screen shows it and the player attacks the nearest monster by itself.
+                Assert.True(Host.Click(hangUp));
+                Assert.True(Host.RunUntil(() => Host.Find("MainPanel/Top/HangUpShow").activeInHierarchy, 3));
+                Assert.True(Casts(10101, 7001), Player.fsm.GetCurrentState() + m_game.GameErrors);
+                // Off again: the sign goes and the player stops fighting.
+                Assert.True(Host.Click(hangUp));
+                Assert.True(Host.RunUntil(() => !Host.Find("MainPanel/Top/HangUpShow").activeInHierarchy, 3));
+                Assert.True(Host.RunUntil(() => Player.IsXState(UniScene.EntityState.Idle), 5));
+                Host.RunUntil(() => false, 1);
+                Assert.True(Player.IsXState(UniScene.EntityState.Idle));
+            }
+            finally
+            {
+                if (Host.Find("MainPanel/Top/HangUpShow").activeInHierarchy)
+                    Host.Click(hangUp);
+                m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 7001, 7002 } });
+                Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(7001) == null, 3);
+            }
         }
 
         [Fact]

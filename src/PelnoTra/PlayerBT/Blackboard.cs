@@ -170,8 +170,9 @@ namespace PelnoTra.PlayerBT
         public float radiusDistance;
         public float radiusCombatDistance;
 
-        public void Write_AutoAttack() { autoAttack = true; }
-        public void Erase_AutoAttack() { autoAttack = false; EraseCombat(); }
+        /// <summary>Auto fight on (the main screen shows it, HangUpModelChange).</summary>
+        public void Write_AutoAttack() { autoAttack = true; if (owner != null) Game.Sig.scene.emit_HangUpModelChange(owner); }
+        public void Erase_AutoAttack() { autoAttack = false; EraseCombat(); if (owner != null) Game.Sig.scene.emit_HangUpModelChange(owner); }
         public void Write_CopyPathFinding(bool value) { copyPathFinding = value; }
         public void Write_CopyMapAutoMove(bool value = true) { copyMapAutoMove = value; }
         public void Write_BreakSkillFlag(bool value) { breakSkillFlag = value; }
@@ -301,6 +302,9 @@ namespace PelnoTra.PlayerBT
         {
             if (m_waitBegin)
                 m_waitTime += dt;
+            // Auto fight finds its own foe: the nearest one the player may attack, while none is targeted (or it fell).
+            if (autoAttack && owner != null && (attackTarget == null || attackTarget.transform == null || attackTarget.IsDeadOrSleep()))
+                Write_AttackTarget(CombatUtil.GetAttackableTarget(owner, 0), false);
         }
 
         /// <summary>Erases the values that only last one frame.</summary>

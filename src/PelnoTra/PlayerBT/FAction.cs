@@ -280,8 +280,9 @@ namespace PelnoTra.PlayerBT
                 if (t != null)
                     w.Write<ulong>(t.code);
             }
+            // Prepare reads the targets from the blackboard as it starts (after this frame's tree): only the skill is taken.
             if (o.owner.fsm.TryTransTo(EntityState.Prepare, cmd))
-                o.EraseCurrCombat();
+                o.Erase_UseSkillProto();
         }
     }
 
