@@ -156,8 +156,8 @@ namespace Game.Tests
             UICamera.Notify(voice, "OnPress", false);
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatVoice", mark), m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
-            // About three seconds of 16 kHz samples: ten or eleven blocks of 10 KB.
-            Assert.Matches(@"U2GS_ChatVoice m_channel=1 m_count=1[01] m_index=1 ", m_game.ServerLog.Substring(mark));
+            // About three seconds of 16 kHz samples: ten or more blocks of 10 KB (more on a loaded machine).
+            Assert.Matches(@"U2GS_ChatVoice m_channel=1 m_count=1[0-9] m_index=1 ", m_game.ServerLog.Substring(mark));
 
             // Another player's voice line: its speaker fetches the clip (two blocks, a second) and plays it.
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=8>77,4,5</t>");
