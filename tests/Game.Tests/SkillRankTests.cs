@@ -246,5 +246,28 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MHBTipPanel"), 5));
             Click("MHBPanel/Back/Close");
         }
+        [Fact]
+        public void Job215_NewMapHint()
+        {
+            const string badge = "MainPanel/BottomLeft/System/redPoint";
+            m_game.CloseScreens();
+            Assert.False(m_game.Host.Find(badge).activeSelf, JobsF.Errors(m_game));
+            // The player reaches a map with new monsters: the System button shows its badge.
+            m_game.Server.Command("GS2U_MonsterBookEnterNewMap_Sync");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
+            int mark = m_game.Mark();
+            Menu("MonsterHandbook");
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
+            book.m_listMapID.Add(1);
+            book.m_listMapID.Add(2);
+            book.m_listMonster.Add(new MonsterBook { m_id = 1, m_kill = 3 });
+            book.m_listMonster.Add(new MonsterBook { m_id = 2, m_isSnap = true, m_isUnlock = true });
+            m_game.Server.Broadcast(book);
+            Shows("NodeHead/Label \"Riverside Town(0/2)\"");
+            // The handbook has shown the new map: the badge goes.
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
+            Click("MHBPanel/Back/Close");
+        }
     }
 }

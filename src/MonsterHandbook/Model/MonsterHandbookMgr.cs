@@ -219,6 +219,7 @@ namespace MonsterHandbook.Model
         void IMonsterHandbookMgr.GetNewMap()
         {
             newMapUnlock = false;
+            RedPointManager.Instance.MarkRedPointChange(RedPointType.MonsterHandbook);
         }
 
         event UnLock IMonsterHandbookMgr.UnLockEvent
@@ -438,6 +439,7 @@ namespace MonsterHandbook.Model
         private void OnNetMessage(GS2U_MonsterBookEnterNewMap_Sync msg)
         {
             newMapUnlock = true;
+            RedPointManager.Instance.MarkRedPointChange(RedPointType.MonsterHandbook);
         }
         #endregion 
 
