@@ -251,8 +251,8 @@ namespace Game.Tests
         {
             const string badge = "MainPanel/BottomLeft/System/redPoint";
             m_game.CloseScreens();
-            Assert.False(m_game.Host.Find(badge).activeSelf, JobsF.Errors(m_game));
-            // The player reaches a map with new monsters: the System button shows its badge.
+            // No handbook entry waits to be unlocked; the player reaches a map with new monsters.
+            m_game.Server.Command("GS2U_MonsterBookUnlock_Ack m_id=2");
             m_game.Server.Command("GS2U_MonsterBookEnterNewMap_Sync");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
             int mark = m_game.Mark();
@@ -265,9 +265,11 @@ namespace Game.Tests
             book.m_listMonster.Add(new MonsterBook { m_id = 2, m_isSnap = true, m_isUnlock = true });
             m_game.Server.Broadcast(book);
             Shows("NodeHead/Label \"Riverside Town(0/2)\"");
-            // The handbook has shown the new map: the badge goes.
+            // The handbook has shown the new map: the badge goes, and comes with the next new map.
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
             Click("MHBPanel/Back/Close");
+            m_game.Server.Command("GS2U_MonsterBookEnterNewMap_Sync");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
         }
     }
 }
