@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 
-/// <summary>The photo screen shown while riding a facility or dancing: a button takes the shot, another closes.</summary>
+/// <summary>The photo screen shown while riding a facility or dancing: a button takes the shot (the monsters in view
+/// go into the handbook), another closes.</summary>
 public class CameraPanel : UIScene
 {
     public const string ResPath = "UI/Panel/CameraPanel";
@@ -21,5 +22,6 @@ public class CameraPanel : UIScene
     protected override void OnUIResLoaded()
     {
         SysPanelUtil.OnClick(this, "BtnClose", Close);
+        SysPanelUtil.OnClick(this, "BtnShot", MonsterHandbook.Model.MonsterHandbookMgr.GetInterface().Photograph);
     }
 }

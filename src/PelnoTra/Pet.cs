@@ -209,7 +209,10 @@ namespace PelnoTra
             base.InitializeCustom(baseInfo);
             RoleLoader.MonsterInitInfo info = baseInfo as RoleLoader.MonsterInitInfo;
             if (info != null)
+            {
                 m_usercode = info.m_usercode;
+                skin.SetSkinPath(UniScene.SkinComponentsType.Body, info.GetResourcePath());
+            }
             Database.Cfgmonster cfg = Database.Cfgmonster.Get(id);
             if (cfg != null)
             {

@@ -271,5 +271,37 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_MonsterBookEnterNewMap_Sync");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
         }
+        [Fact]
+        public void Job213_PhotographMonsters()
+        {
+            // Two monsters stand in front of the player; the handbook's camera photographs them.
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            GS2U_MonsterList monsters = new GS2U_MonsterList();
+            monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21301, m_id = 1, m_x = at.x + 2, m_y = at.y + 3 });
+            monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21302, m_id = 2, m_x = at.x + 3, m_y = at.y + 4 });
+            m_game.Server.Broadcast(monsters);
+            int mark = m_game.Mark();
+            Menu("MonsterHandbook");
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
+            book.m_listMapID.Add(1);
+            book.m_listMonster.Add(new MonsterBook { m_id = 1, m_kill = 3 });
+            book.m_listMonster.Add(new MonsterBook { m_id = 3, m_kill = 1 });
+            m_game.Server.Broadcast(book);
+            Shows("LeftUpward/head/Label \"Green Slime\"");
+            Click("MHBPanel/LeftBotton/camera");
+            mark = m_game.Mark();
+            Click("CameraPanel/BtnShot");
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBookSnap_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.Host.Frames(3);
+            Assert.Contains("U2GS_MonsterBookSnap_Request m_id=1", m_game.ServerLog.Substring(mark));
+            Assert.Contains("U2GS_MonsterBookSnap_Request m_id=2", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_MonsterBookSnap_Ack m_id=2");
+            Shows("Wolf is in the handbook now.");
+            GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
+            gone.m_code.AddRange(new ulong[] { 21301, 21302 });
+            m_game.Server.Broadcast(gone);
+            m_game.CloseScreens();
+        }
     }
 }
