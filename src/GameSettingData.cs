@@ -33,7 +33,7 @@ public class GameSettingData : Singleton<GameSettingData>
         PlayerBitVar_TeamChatMsg = 1673603,
         PlayerBitVar_PrivateChatMsg = 1673604,
         PlayerBitVar_SystemMsg = 1673605,
-        GlobalBitVarReadOnly_Floating = 1673650,
+        GlobalBitVarReadOnly_Floating = 1673670,
         GlobalBitVarReadOnly_Hide_BugReport = 1673651,
         GlobalBitVarReadOnly_Hide_MonWelfare = 1673652,
         /// <summary>
@@ -217,7 +217,7 @@ public class GameSettingData : Singleton<GameSettingData>
 
     #region server data
     /// <summary>
-    /// Stores the bits of a bit variable update.
+    /// Stores the bits of a bit variable update and tells each bit's listeners.
     /// </summary>
     public void InitServerSavedGameSettingData(List<BitVariantInfo> list)
     {
@@ -231,6 +231,7 @@ public class GameSettingData : Singleton<GameSettingData>
             if (info != null)
             {
                 m_bitData[(uint)info.m_bitIndex] = info.m_bitValue;
+                Game.Sig.Setting.emit_RecvSettingInfoEX((GameSettingType)info.m_bitIndex);
             }
         }
         Game.Sig.Setting.emit_RecvSettingInfo();

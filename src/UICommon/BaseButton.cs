@@ -4,7 +4,7 @@ namespace UICommon
 {
     /// <summary>
     /// Builds the buttons a tips panel shows for an item in a container slot: the caption of
-    /// each action, for Use the request to use the item, and with closeTips the closing of the
+    /// each action, for Use the request to use the item (the star-moon box's screen for that box), and with closeTips the closing of the
     /// tips after the click. The client's protocol has no request for the other slot actions,
     /// so their buttons only close the tips.
     /// </summary>
@@ -27,7 +27,12 @@ namespace UICommon
             int id = (int)goods.m_id;
             info.buttonFunc = delegate ()
             {
-                if (type == UIButtonType.Use)
+                if (type == UIButtonType.Use && id == 23000)
+                {
+                    // The star-moon box is opened on its own screen, with its keys.
+                    global::SecretboxPanel.Open(goods);
+                }
+                else if (type == UIButtonType.Use)
                 {
                     BackpackInfoManager.SendPlayerUseItem(uid, id, 1);
                 }

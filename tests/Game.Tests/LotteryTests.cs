@@ -214,6 +214,47 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
         [Fact]
+        public void Job201_StarMoonBox()
+        {
+            const string box = "SecretboxPanel/";
+            const string cells = "PlayerInfoPanel/PanelOffset/Right/Package/ItemPackage/Panel/Sprite/";
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 23000, m_itemUID = 20101, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 23001, m_itemUID = 20102, m_number = 3 });
+            m_game.Server.Broadcast(bag);
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(23001) == 3, 5));
+            // The bag, the box's tips, Use: the box's screen opens.
+            Click("MainPanel/Bottom/BottomNode/BeibaoButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsF.Errors(m_game));
+            m_game.Host.Frames(2);
+            Click("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Package");
+            m_game.Host.Frames(2);
+            Click("PlayerInfoPanel/PanelOffset/Right/Package/Toggles/Item");
+            m_game.Host.Seconds(1);
+            Click(cells + "0");
+            if (!m_game.IsOpen("ItemTips")) Click(cells + "0");
+            Shows("Top/Name \"Star-Moon Box\"");
+            Click("ItemTips/Anchor/Offset/btns/ButtonOne");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("rightTop/count/value \"2\"");
+            Shows("rightTop/count_0/value \"3\"");
+            Shows("members/0/bg/tips \"Rose Blade\"");
+            Shows("members/1/bg/tips \"Frost Blade\"");
+            Click(box + "rightBottom/btnGrid/openTens");
+            Shows("Open 2 Star-Moon Boxes with 2 keys?");
+            int mark = m_game.Mark();
+            Sends("U2GS_UseStarMoonBox", "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.Contains("U2GS_UseStarMoonBox m_itemUID=20101 m_useNum=2", m_game.ServerLog.Substring(mark));
+            // The rewards a box may hold.
+            Click(box + "rightBottom/btnGrid/showRewardBtn");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxShowRewardPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.NotNull(m_game.Host.Find("SecretboxShowRewardPanel/rewardDragRoot/RewardShow_0/rewardShow/10003"));
+            Assert.NotNull(m_game.Host.Find("SecretboxShowRewardPanel/rewardDragRoot/RewardShow_1/rewardShow/10001"));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=20101");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=20102");
+            m_game.CloseScreens();
+        }
+        [Fact]
         public void Job206_Achievements()
         {
             GS2U_AchieveScheduleList list = new GS2U_AchieveScheduleList();
