@@ -217,9 +217,9 @@ public enum DisplayType
 /// <summary>Kinds of a floating-stone reward.</summary>
 public enum ERewardType
 {
-    E_ERT_ITEM = 0,
-    E_ERT_MONEY = 1,
-    E_ERT_PROP = 2,
+    E_ERT_ITEM = 1,
+    E_ERT_MONEY = 2,
+    E_ERT_PROP = 3,
 }
 
 /// <summary>How a rune property is computed: as points, or as a percentage.</summary>

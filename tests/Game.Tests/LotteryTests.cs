@@ -254,6 +254,50 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=20102");
             m_game.CloseScreens();
         }
+        private void Bits(bool floating, bool story)
+        {
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673670u, m_bitValue = floating });
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = (uint)EnumIndexedPropInfo.matrixPersonalityStory, m_bitValue = story });
+            m_game.Server.Broadcast(bits);
+        }
+
+        [Fact]
+        public void Job203_FloatingStone()
+        {
+            const string stone = "FloatingStonePanel/Stone/";
+            const string button = "MainPanel/TopRight/FloatingStoneTips";
+            m_game.CloseScreens();
+            // The server switches the floating stone on: the main screen shows its button.
+            Bits(true, false);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(button).activeInHierarchy, 5), JobsF.Errors(m_game));
+            Click(button);
+            Shows("This function is not open yet.");
+            GS2U_FloatingSchedule schedule = new GS2U_FloatingSchedule { m_lastcluesID = 1, m_isInit = true };
+            schedule.m_condList.Add(new Conditions { m_cluesID = 1, m_condComplete = true });
+            schedule.m_condList.Add(new Conditions { m_cluesID = 2, m_condComplete = false });
+            m_game.Server.Broadcast(schedule);
+            GS2U_FloatingAward awards = new GS2U_FloatingAward();
+            awards.m_rewardList.Add(new FloatingAward { m_pieceID = 1, m_isGeted = false });
+            awards.m_rewardList.Add(new FloatingAward { m_pieceID = 2, m_isGeted = true });
+            m_game.Server.Broadcast(awards);
+            Bits(true, true);
+            m_game.Host.Frames(2);
+            Click(button);
+            Shows("Stone/Left/Stone/Name \"Moonstone\"");
+            Shows("Condition/101 \"[312725]Help the elder of Riverside Town.[-]\"");
+            Shows("Condition/102 \"[808080]Bring the merchant his goods.[-]\"");
+            Assert.NotNull(m_game.Host.Find(stone + "Left/List/2"));
+            int mark = m_game.Mark();
+            Sends("U2GS_RequestFloatingAward", stone + "Right/Rewards/GetReward");
+            Assert.Contains("U2GS_RequestFloatingAward m_pieceID=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_ReceiveFloatingAward { m_isSuccss = true, m_reward = new FloatingAward { m_pieceID = 1, m_isGeted = true } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(stone + "Right/Rewards/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Bits(false, false);
+            m_game.CloseScreens();
+        }
+
         [Fact]
         public void Job206_Achievements()
         {
