@@ -10,7 +10,7 @@ namespace Welfare
     /// The welfare screen (UI/Panel/Welfare/NewWelfarePanel): one tab per welfare entry shown now
     /// (WelfareManager.m_dailyInfo, in sort order), its effect mark while the entry wants the
     /// player's attention, and the page of the chosen entry opened beside the tabs (money tree,
-    /// sign-in, online reward, mobile binding). Opening with WelfareType.Undefine picks the first
+    /// sign-in, online reward, mobile binding, level rewards). Opening with WelfareType.Undefine picks the first
     /// tab.
     /// </summary>
     public class NewWelfarePanel : UIScene
@@ -128,6 +128,7 @@ namespace Welfare
                 case WelfareType.OnlineReward: return UIManager.Instance.OpenScene<OnlineRewardPanel>("UI/Panel/Welfare/OnlineRewardPanel");
                 case WelfareType.MobileBind: return UIManager.Instance.OpenScene<MobileBind>("UI/Panel/Welfare/MobileBind");
                 case WelfareType.FoodsGet: return UIManager.Instance.OpenScene<FoodsGetPanel>("UI/Panel/FoodsGetPanel");
+                case WelfareType.LevelReward: return UIManager.Instance.OpenScene<LevelRewardPanel>(LevelRewardPanel.ViewPath);
                 case WelfareType.GoddessRefindRes: return UIManager.Instance.OpenScene<GoddessRefindRespanel>("UI/Panel/GoddessRefindRespanel");
                 case WelfareType.ResUpdate: return WelfarePanel.Open(WelfareType.ResUpdate);
                 case WelfareType.MonthCard: return UIManager.Instance.OpenScene<RechargeMonthCard>("UI/Panel/RechargeMonthCard");

@@ -393,6 +393,7 @@ namespace Welfare
             AddDailyInfo(WelfareType.GoddessRefindRes, new CheckIsValid(CanRefindRes));
             AddDailyInfo(WelfareType.MoneyTree, new CheckIsValid(CanShowMoneyTreeTarget));
             AddDailyInfo(WelfareType.FoodsGet, new CheckIsValid(CanShowFoodsGets));
+            AddDailyInfo(WelfareType.LevelReward, new CheckIsValid(CanLevelReward));
             AddVipCard();
             AddGloryPraise();
         }
@@ -1007,6 +1008,7 @@ namespace Welfare
             m_levelRewardList = msg.m_receiveRewardLevel;
 
             Sig.player.emit_LevelReward(m_levelRewardList);
+            ChangeDailyInfo(WelfareType.LevelReward);
         }
         void OnNetMessage(GS2U_ReceivePlayerLevelRewardResult msg)
         {
@@ -1026,6 +1028,7 @@ namespace Welfare
             m_levelRewardList.Add(msg.m_level);
 
             Sig.player.emit_LevelReward(m_levelRewardList);
+            ChangeDailyInfo(WelfareType.LevelReward);
 
         }
         void OnNetMessage(GS2U_SevenMissionDataList msg)

@@ -23,5 +23,6 @@ namespace Welfare
         GrowGift,
         VIPCard,
         SevendayTarget,
+        LevelReward,
     }
 }

@@ -174,6 +174,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job194_LevelRewards()
+        {
+            const string rows = "LevelRewardPanel/List/Grid/";
+            SetProp(RolebaseAttribute.Level, 1);
+            // The server's list of the levels whose rewards were claimed (none of the two shown).
+            PlayerLevelReward claimed = new PlayerLevelReward();
+            claimed.m_receiveRewardLevel.AddRange(new byte[] { 30, 40 });
+            m_game.Server.Broadcast(claimed);
+            OpenPage("LevelReward");
+            See(rows + "1/Name", "Reach level 1");
+            See(rows + "10/Name", "Reach level 10");
+            Assert.False(m_game.Host.Find(rows + "10/Get").activeInHierarchy);
+            Sends("PlayerLevelReward", rows + "1/Get");
+            m_game.Server.Command("GS2U_ReceivePlayerLevelRewardResult m_level=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.False(m_game.Host.Find(rows + "1/Get").activeInHierarchy);
+            Click("NewWelfarePanel/Anchor/BtnClose");
+        }
+
+        [Fact]
         public void Job195_RefindResources()
         {
             SetProp(RolebaseAttribute.Diamond, 100);
