@@ -298,7 +298,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.WeaponImprove: Game.GlobalUI.sharedInstance.Get<WeaponImprovePanel>(); break;
             case TMenuType.MonsterHandbook: MonsterHandbook.UI.MHBPanel.OpenByNet(); break;
             case TMenuType.LotteryForm: Game.GlobalUI.sharedInstance.Get<ForServantsPanel>(); break;
-            case TMenuType.RedEnvelope: RedEnvelopePanel.Open(RedEnvelopePanel.TotalPageType.Send, RedEnvelopePanel.RedEnvelopePageType.Friend, 0); break;
+            case TMenuType.RedEnvelope: RedEnvelopePanel.Open(RedEnvelopePanel.TotalPageType.RedEnvelope, RedEnvelopePanel.RedEnvelopePageType.World, 0); break;
             default:
                 Debug.Log("MainMenuFunc: no screen for function " + type);
                 break;

@@ -4,10 +4,11 @@ using UnityEngine;
 using Common;
 
 /// <summary>
-/// The red envelope screen (UI/Panel/RedEnvelope/RedEnvelopePanel). Its send page sends a red
-/// envelope to a target kind (a friend, the guild, ...; a friend's role id when sent to one
-/// friend) with a count, an amount and a wish (RedEnvelopeManager.SendRedEnvelope); its list page
-/// shows the envelopes of the kind (RedEnvelopeQuery) and its history page the player's record
+/// The red envelope screen (UI/Panel/RedEnvelope/RedEnvelopePanel). Its red envelope page (the
+/// page the friend screen and the envelope detail open) sends a red envelope to a target kind
+/// (the world, the guild, ...; a friend's role id when sent to one friend) with a count, an
+/// amount and a wish (RedEnvelopeManager.SendRedEnvelope); its list page asks for the envelopes
+/// of the kind (RedEnvelopeQuery) and its history page for the player's record
 /// (RedEnvelopeHistory).
 /// </summary>
 public class RedEnvelopePanel : UIScene
@@ -18,7 +19,7 @@ public class RedEnvelopePanel : UIScene
     public enum TotalPageType
     {
         RedEnvelope = 0,
-        Send,
+        List,
         History,
     }
 
@@ -68,8 +69,8 @@ public class RedEnvelopePanel : UIScene
     {
         base.OnUIResLoaded();
         UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
-        UIEventListener.Get(rootTransform.Find("Anchor/Tabs/List").gameObject).onClick = go => { s_page = TotalPageType.RedEnvelope; ShowPage(); };
-        UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Send").gameObject).onClick = go => { s_page = TotalPageType.Send; ShowPage(); };
+        UIEventListener.Get(rootTransform.Find("Anchor/Tabs/List").gameObject).onClick = go => { s_page = TotalPageType.List; ShowPage(); };
+        UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Send").gameObject).onClick = go => { s_page = TotalPageType.RedEnvelope; ShowPage(); };
         UIEventListener.Get(rootTransform.Find("Anchor/Tabs/History").gameObject).onClick = go => { s_page = TotalPageType.History; ShowPage(); };
         m_num = rootTransform.Find("Anchor/SendPage/Num").GetComponent<UIInput>();
         m_money = rootTransform.Find("Anchor/SendPage/Money").GetComponent<UIInput>();
@@ -80,11 +81,11 @@ public class RedEnvelopePanel : UIScene
 
     private void ShowPage()
     {
-        rootTransform.Find("Anchor/SendPage").gameObject.SetActive(s_page == TotalPageType.Send);
-        rootTransform.Find("Anchor/ListPage").gameObject.SetActive(s_page == TotalPageType.RedEnvelope);
+        rootTransform.Find("Anchor/SendPage").gameObject.SetActive(s_page == TotalPageType.RedEnvelope);
+        rootTransform.Find("Anchor/ListPage").gameObject.SetActive(s_page == TotalPageType.List);
         rootTransform.Find("Anchor/HistoryPage").gameObject.SetActive(s_page == TotalPageType.History);
         RedEnvelopeManager mgr = Singleton<RedEnvelopeManager>.Instance;
-        if (s_page == TotalPageType.RedEnvelope)
+        if (s_page == TotalPageType.List)
             mgr.RedEnvelopeQuery((int)s_type);
         else if (s_page == TotalPageType.History)
             mgr.RedEnvelopeHistory();
@@ -95,7 +96,10 @@ public class RedEnvelopePanel : UIScene
         uint num;
         uint money;
         if (!uint.TryParse(m_num.value, out num) || num == 0 || !uint.TryParse(m_money.value, out money) || money < num)
+        {
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.redenvelope_input), null, null);
             return;
+        }
         Singleton<RedEnvelopeManager>.Instance.SendRedEnvelope(NormalEnvelope, (int)s_type, s_targetID, num, money, m_wish.value);
         Close();
     }

@@ -1184,5 +1184,6 @@ namespace Locale
 		difficult2 = 1175,
 		difficult3 = 1176,
 		difficult4 = 1177,
+		redenvelope_input = 1178,
 	}
 }

@@ -299,6 +299,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job205_SendRedEnvelope()
+        {
+            const string page = "RedEnvelopePanel/Anchor/SendPage/";
+            m_game.CloseScreens();
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Click("MainMenuPanel/Anchor/Grid/RedEnvelope");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopePanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            // No envelopes entered: the game's tip.
+            m_game.Host.Type(page + "Num", "0");
+            m_game.Host.Type(page + "Money", "100");
+            Click(page + "BtnSend");
+            Shows("Enter how many envelopes (at least 1) and an amount of at least 1 each.");
+            m_game.Host.Type(page + "Num", "5");
+            m_game.Host.Type(page + "Wish", "Good luck!");
+            int mark = m_game.Mark();
+            Sends("U2GS_SendRedEnvelope", page + "BtnSend");
+            Assert.Contains("U2GS_SendRedEnvelope m_allMoney=100 m_allNumber=5 m_luckContent=Good luck! m_targetType=1 m_targetUID=0 m_type=0", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RedEnvelopePanel"), 5));
+            m_game.CloseScreens();
+        }
+
+        [Fact]
         public void Job206_Achievements()
         {
             GS2U_AchieveScheduleList list = new GS2U_AchieveScheduleList();
