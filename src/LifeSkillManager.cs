@@ -142,6 +142,9 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
         // fresh on each update.
         m_resetMemory = (type != LifeSkillType.Fishing &&
             type != LifeSkillType.Mining);
+        // Fishing and mining go on at the spot until finished or broken off (UseLifeSkill state).
+        if (!m_resetMemory)
+            PelnoTra.LPersistentData.localPlayer.DoLifeSkill(type);
         return true;
     }
     public void GiveReward(LifeSkillType type, ulong npcCode = 0, long param = 0)

@@ -185,6 +185,9 @@ namespace PelnoTra
                 Database.Cfgnpc cfg = Database.Cfgnpc.Get((int)baseInfo.m_id);
                 if (cfg != null)
                     props.SetBaseProp(RolebaseAttribute.Name, cfg.refname);
+                RoleLoader.EntityInfo info = baseInfo as RoleLoader.EntityInfo;
+                if (info != null)
+                    skin.SetSkinPath(UniScene.SkinComponentsType.Body, info.GetResourcePath());
             }
             return true;
         }

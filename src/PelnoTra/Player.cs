@@ -283,6 +283,19 @@ namespace PelnoTra
             return Action_MoveTo(pos, radius, notify ? (ulong c, List<Vector2> p) => NetCmd.SendMessage_MoveTo(c, p) : (Action<ulong, List<Vector2>>)null);
         }
 
+        /// <summary>Fishes or mines (`type`) at the life-skill npc: the UseLifeSkill state reads the type.</summary>
+        public bool DoLifeSkill(LifeSkillType type)
+        {
+            if (fsm == null) return false;
+            CtrCmd cmd = Common.SimplePool<CtrCmd>.sharedInstance.Allocate();
+            cmd.id = (int)EntityState.UseLifeSkill;
+            using (DataWriter w = cmd.CreateWriter())
+            {
+                w.Write<int>((int)type);
+            }
+            return fsm.TryTransTo(EntityState.UseLifeSkill, cmd);
+        }
+
         /// <summary>Model of the launch pads' flying carrier.</summary>
         public const string LaunchCarrierPath = "Prefab/other/launch_carrier";
 

@@ -115,6 +115,70 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
 
+        [Fact]
+        public void Job208_Fishing()
+        {
+            const string get = "LifeSkillGetPanel/Anchor/Offset/";
+            GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1, m_exp = 10 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
+            m_game.Server.Broadcast(skills);
+            // No fishing uses left today (used 5 of 5).
+            GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 1, m_count = 5 });
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 3, m_count = 5 });
+            m_game.Server.Broadcast(count);
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
+            // A fishing spot by the player: touched, the life skill button shows.
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
+                new LookInfoNpc { m_code = 20801, m_id = 4, m_x = at.x + 1, m_y = at.y + 1 },
+                new LookInfoNpc { m_code = 20802, m_id = 5, m_x = at.x + 9, m_y = at.y + 9 } } });
+            string pond = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_20801";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(pond) != null, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.Click(pond));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Click("MainPanel/Bottom/BottomNode/LifeSkill");
+            Shows("Anchor/Offset/Label \"No fishing uses left today. Buy more?\"");
+            Click("MessageBoxPanel/Anchor/Offset/Button2");
+            count.m_listNew[0].m_count = 0;
+            m_game.Server.Broadcast(count);
+            int mark = m_game.Mark();
+            Sends("U2GS_UseLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
+            Assert.Contains("U2GS_UseLifeSkill m_npcCode=20801 m_param=0 m_times=1 m_type=1", m_game.ServerLog.Substring(mark));
+            Shows("Offset/Num \":5\"");
+            Shows("Offset/Title \"Fishing\"");
+            // A catch after each cast: the game asks for it, the server gives two fish.
+            Assert.True(m_game.WaitForClientMessage("U2GS_GiveReward", mark, 10f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.Contains("U2GS_GiveReward m_npcCode=20801 m_param=0 m_type=1", m_game.ServerLog.Substring(mark));
+            GS2U_GiveRewardAck ack = new GS2U_GiveRewardAck { m_type = (int)LifeSkillType.Fishing };
+            ack.m_infos.Add(new itemInfo { m_itemID = 10001, m_itemNum = 1 });
+            ack.m_infos.Add(new itemInfo { m_itemID = 10002, m_itemNum = 2 });
+            m_game.Server.Broadcast(ack);
+            Shows("You caught Small Mana Potion. Fishing experience +10.");
+            Shows("List/Item0/Num \"1\"");
+            Shows("List/Item02/Num \"2\"");
+            // Stop fishing: the server breaks the skill off, the catch screen goes.
+            mark = m_game.Mark();
+            Sends("U2GS_FinishLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
+            Assert.Contains("U2GS_FinishLifeSkill m_type=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_BreakLifeSkill m_type=1");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("LifeSkillGetPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("[LifeSkillResultPanel]\n  Type \"Fishing\"");
+            Assert.NotNull(m_game.Host.Find("LifeSkillResultPanel/Grid/Item10001"));
+            // The player leaves the spot (the button goes), the spots are taken away.
+            ulong player = GameUtil.GetLocalPlayer().code;
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
+            GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
+            gone.m_code.AddRange(new ulong[] { 20801, 20802 });
+            m_game.Server.Broadcast(gone);
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x, m_y = at.y } });
+            count.m_listNew[1].m_count = 0;
+            m_game.Server.Broadcast(count);
+            m_game.CloseScreens();
+        }
+
         private void SetProp(RolebaseAttribute prop, int value)
         {
             GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };

@@ -219,6 +219,9 @@ namespace PelnoTra.PlayerBT
             if (npc == null || o.IsWaitForAnswer) return;
             o.controller.StopAction();
             o.owner.LookAtPosition(npc.position, false);
+            // A fishing or mining spot is kept for the life skill button (CheckNearByNpc).
+            if (npc.IsLifeSkillNpc())
+                o.Write_LifeSkillNpc(npc);
             Game.Sig.npc.emit_NPCTalk(npc.code, npc.id);
             o.Clean_AllAutoMissFlag();
             o.hasSelectObjectHandled = 1;
