@@ -185,9 +185,6 @@ namespace PelnoTra
                 Database.Cfgnpc cfg = Database.Cfgnpc.Get((int)baseInfo.m_id);
                 if (cfg != null)
                     props.SetBaseProp(RolebaseAttribute.Name, cfg.refname);
-                RoleLoader.EntityInfo info = baseInfo as RoleLoader.EntityInfo;
-                if (info != null)
-                    skin.SetSkinPath(UniScene.SkinComponentsType.Body, info.GetResourcePath());
             }
             return true;
         }
@@ -212,10 +209,7 @@ namespace PelnoTra
             base.InitializeCustom(baseInfo);
             RoleLoader.MonsterInitInfo info = baseInfo as RoleLoader.MonsterInitInfo;
             if (info != null)
-            {
                 m_usercode = info.m_usercode;
-                skin.SetSkinPath(UniScene.SkinComponentsType.Body, info.GetResourcePath());
-            }
             Database.Cfgmonster cfg = Database.Cfgmonster.Get(id);
             if (cfg != null)
             {
