@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 
-/// <summary>The photo screen shown while riding a facility or dancing: a button takes the shot (the monsters in view
-/// go into the handbook), another closes.</summary>
+/// <summary>The photo screen shown while riding a facility or dancing, and from the monster
+/// handbook: a button takes the shot (the monsters in view go into the handbook), another closes.</summary>
 public class CameraPanel : UIScene
 {
     public const string ResPath = "UI/Panel/CameraPanel";

@@ -4,8 +4,8 @@ namespace UICommon
 {
     /// <summary>
     /// Builds the buttons a tips panel shows for an item in a container slot: the caption of
-    /// each action, for Use the request to use the item (the star-moon box's screen for that box), and with closeTips the closing of the
-    /// tips after the click. The client's protocol has no request for the other slot actions,
+    /// each action, for Use the request to use the item (for the star-moon box its screen), and
+    /// with closeTips the closing of the tips after the click. The client's protocol has no request for the other slot actions,
     /// so their buttons only close the tips.
     /// </summary>
     public class BaseButton : global::Singleton<BaseButton>

@@ -10,8 +10,8 @@ namespace Welfare
     /// The welfare screen (UI/Panel/Welfare/NewWelfarePanel): one tab per welfare entry shown now
     /// (WelfareManager.m_dailyInfo, in sort order), its effect mark while the entry wants the
     /// player's attention, and the page of the chosen entry opened beside the tabs (money tree,
-    /// sign-in, online reward, mobile binding, level rewards). Opening with WelfareType.Undefine picks the first
-    /// tab.
+    /// sign-in, online reward, mobile binding, level rewards). Opening with WelfareType.Undefine
+    /// picks the first tab.
     /// </summary>
     public class NewWelfarePanel : UIScene
     {
