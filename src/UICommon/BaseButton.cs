@@ -4,8 +4,8 @@ namespace UICommon
 {
     /// <summary>
     /// Builds the buttons a tips panel shows for an item in a container slot: the caption of
-    /// each action, for Use the request to use the item, and with closeTips the closing of the
-    /// tips after the click. The client's protocol has no request for the other slot actions,
+    /// each action, for Use the request to use the item (for the star-moon box its screen), and
+    /// with closeTips the closing of the tips after the click. The client's protocol has no request for the other slot actions,
     /// so their buttons only close the tips.
     /// </summary>
     public class BaseButton : global::Singleton<BaseButton>
@@ -27,7 +27,12 @@ namespace UICommon
             int id = (int)goods.m_id;
             info.buttonFunc = delegate ()
             {
-                if (type == UIButtonType.Use)
+                if (type == UIButtonType.Use && id == 23000)
+                {
+                    // The star-moon box is opened on its own screen, with its keys.
+                    global::SecretboxPanel.Open(goods);
+                }
+                else if (type == UIButtonType.Use)
                 {
                     BackpackInfoManager.SendPlayerUseItem(uid, id, 1);
                 }

@@ -214,6 +214,114 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
         [Fact]
+        public void Job201_StarMoonBox()
+        {
+            const string box = "SecretboxPanel/";
+            const string cells = "PlayerInfoPanel/PanelOffset/Right/Package/ItemPackage/Panel/Sprite/";
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 23000, m_itemUID = 20101, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 23001, m_itemUID = 20102, m_number = 3 });
+            m_game.Server.Broadcast(bag);
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(23001) == 3, 5));
+            // The bag, the box's tips, Use: the box's screen opens.
+            Click("MainPanel/Bottom/BottomNode/BeibaoButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsF.Errors(m_game));
+            m_game.Host.Frames(2);
+            Click("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Package");
+            m_game.Host.Frames(2);
+            Click("PlayerInfoPanel/PanelOffset/Right/Package/Toggles/Item");
+            m_game.Host.Seconds(1);
+            Click(cells + "0");
+            if (!m_game.IsOpen("ItemTips")) Click(cells + "0");
+            Shows("Top/Name \"Star-Moon Box\"");
+            Click("ItemTips/Anchor/Offset/btns/ButtonOne");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("rightTop/count/value \"2\"");
+            Shows("rightTop/count_0/value \"3\"");
+            Shows("members/0/bg/tips \"Rose Blade\"");
+            Shows("members/1/bg/tips \"Frost Blade\"");
+            Click(box + "rightBottom/btnGrid/openTens");
+            Shows("Open 2 Star-Moon Boxes with 2 keys?");
+            int mark = m_game.Mark();
+            Sends("U2GS_UseStarMoonBox", "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.Contains("U2GS_UseStarMoonBox m_itemUID=20101 m_useNum=2", m_game.ServerLog.Substring(mark));
+            // The rewards a box may hold.
+            Click(box + "rightBottom/btnGrid/showRewardBtn");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxShowRewardPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.NotNull(m_game.Host.Find("SecretboxShowRewardPanel/rewardDragRoot/RewardShow_0/rewardShow/10003"));
+            Assert.NotNull(m_game.Host.Find("SecretboxShowRewardPanel/rewardDragRoot/RewardShow_1/rewardShow/10001"));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=20101");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=20102");
+            m_game.CloseScreens();
+        }
+        private void Bits(bool floating, bool story)
+        {
+            Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673670u, m_bitValue = floating });
+            bits.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = (uint)EnumIndexedPropInfo.matrixPersonalityStory, m_bitValue = story });
+            m_game.Server.Broadcast(bits);
+        }
+
+        [Fact]
+        public void Job203_FloatingStone()
+        {
+            const string stone = "FloatingStonePanel/Stone/";
+            const string button = "MainPanel/TopRight/FloatingStoneTips";
+            m_game.CloseScreens();
+            // The server switches the floating stone on: the main screen shows its button.
+            Bits(true, false);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(button).activeInHierarchy, 5), JobsF.Errors(m_game));
+            Click(button);
+            Shows("This function is not open yet.");
+            GS2U_FloatingSchedule schedule = new GS2U_FloatingSchedule { m_lastcluesID = 1, m_isInit = true };
+            schedule.m_condList.Add(new Conditions { m_cluesID = 1, m_condComplete = true });
+            schedule.m_condList.Add(new Conditions { m_cluesID = 2, m_condComplete = false });
+            m_game.Server.Broadcast(schedule);
+            GS2U_FloatingAward awards = new GS2U_FloatingAward();
+            awards.m_rewardList.Add(new FloatingAward { m_pieceID = 1, m_isGeted = false });
+            awards.m_rewardList.Add(new FloatingAward { m_pieceID = 2, m_isGeted = true });
+            m_game.Server.Broadcast(awards);
+            Bits(true, true);
+            m_game.Host.Frames(2);
+            Click(button);
+            Shows("Stone/Left/Stone/Name \"Moonstone\"");
+            Shows("Condition/101 \"[312725]Help the elder of Riverside Town.[-]\"");
+            Shows("Condition/102 \"[808080]Bring the merchant his goods.[-]\"");
+            Assert.NotNull(m_game.Host.Find(stone + "Left/List/2"));
+            int mark = m_game.Mark();
+            Sends("U2GS_RequestFloatingAward", stone + "Right/Rewards/GetReward");
+            Assert.Contains("U2GS_RequestFloatingAward m_pieceID=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_ReceiveFloatingAward { m_isSuccss = true, m_reward = new FloatingAward { m_pieceID = 1, m_isGeted = true } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(stone + "Right/Rewards/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Bits(false, false);
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void Job205_SendRedEnvelope()
+        {
+            const string page = "RedEnvelopePanel/Anchor/SendPage/";
+            m_game.CloseScreens();
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Click("MainMenuPanel/Anchor/Grid/RedEnvelope");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopePanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            // No envelopes entered: the game's tip.
+            m_game.Host.Type(page + "Num", "0");
+            m_game.Host.Type(page + "Money", "100");
+            Click(page + "BtnSend");
+            Shows("Enter how many envelopes (at least 1) and an amount of at least 1 each.");
+            m_game.Host.Type(page + "Num", "5");
+            m_game.Host.Type(page + "Wish", "Good luck!");
+            int mark = m_game.Mark();
+            Sends("U2GS_SendRedEnvelope", page + "BtnSend");
+            Assert.Contains("U2GS_SendRedEnvelope m_allMoney=100 m_allNumber=5 m_luckContent=Good luck! m_targetType=1 m_targetUID=0 m_type=0", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RedEnvelopePanel"), 5));
+            m_game.CloseScreens();
+        }
+
+        [Fact]
         public void Job206_Achievements()
         {
             GS2U_AchieveScheduleList list = new GS2U_AchieveScheduleList();
