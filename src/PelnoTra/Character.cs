@@ -50,6 +50,7 @@ namespace PelnoTra
             fsm.AddState(new Move());
             fsm.AddState(new PlayerFSM.MoveStop());
             fsm.AddState(new SimpleMove());
+            fsm.AddState(new Dash());
             fsm.AddState(new Dead());
             fsm.AddState(new SimpleDead());
             fsm.AddState(new SimpleBeAttacked());

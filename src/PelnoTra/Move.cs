@@ -83,6 +83,42 @@ namespace PelnoTra
     }
 
     /// <summary>
+    /// Dashing: the host goes straight to its target position (Action_Dash sets it) at the dash
+    /// speed (global setup "rollspeed", as DashLogic times the dash), then stands idle.
+    /// </summary>
+    public class Dash : EntityFState
+    {
+        Vector2 m_dest;
+        float m_speed;
+
+        public Dash() : base(EntityState.Dash)
+        {
+        }
+
+        protected override bool OnEnable()
+        {
+            m_dest = new Vector2(m_host.targetPosition.x, m_host.targetPosition.z);
+            m_speed = FSM.Dash.DashLogic.GetDashData(Database.Cfgglobalsetup.Get("rollspeed"));
+            if (m_speed <= 0) m_speed = 5f;
+            return true;
+        }
+
+        protected override bool OnUpdate(float dt)
+        {
+            Vector2 pos = m_host.position2d;
+            Vector2 dir = m_dest - pos;
+            float dist = dir.magnitude;
+            m_host.RayCastToGroundXOZ(dist <= m_speed * dt ? m_dest : pos + dir / dist * m_speed * dt);
+            return true;
+        }
+
+        protected override uint CheckTransImp(float dt)
+        {
+            return m_host.position2d == m_dest ? (uint)EntityState.Idle : m_id;
+        }
+    }
+
+    /// <summary>
     /// Using a skill: the skill handed over by Prepare (SKillCmdData in the machine's user
     /// data) is played until its phases end, then the host goes back to idle.
     /// </summary>

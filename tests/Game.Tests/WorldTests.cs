@@ -151,6 +151,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job12_Dash()
+        {
+            // A Warrior dashes its career's range (globalsetup knightrange 6) along its facing, at the roll speed.
+            // Its 5 s cooldown counts from the last dash (the game's start at first).
+            Host.RunUntil(() => UnityEngine.Time.time - PelnoTra.FSM.Dash.DashLogic.lastDashTime >= 5, 6);
+            UnityEngine.Vector2 end = Player.position2d + Player.GetFacingDirection2d() * 6;
+            Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/Dash/Button"));
+            Assert.True(Host.RunUntil(() => Player.IsXState(UniScene.EntityState.Dash), 1), Player.fsm.GetCurrentState() + m_game.GameErrors);
+            Assert.True(Host.RunUntil(() => Player.IsXState(UniScene.EntityState.Idle), 2), Player.fsm.GetCurrentState() + m_game.GameErrors);
+            Assert.True((Player.position2d - end).magnitude < 0.01f, "at " + Player.position2d + ", not " + end);
+            Assert.True(Host.Find("MainPanel/BottomRight/SkillOffset/Dash/Button/Foreground").GetComponent<UISprite>().fillAmount > 0);
+            // Dashing again within the cooldown gets the game's tip.
+            Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/Dash/Button"));
+            Assert.True(Host.RunUntil(() => m_game.Label("SystemPromptPanel/Anchor/Label") == "Still cooling down, try again in a moment.", 2), Host.DescribeScreens());
+        }
+
+        [Fact]
         public void Job13_Dismount()
         {
             m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=1000 m_guestCode=0 m_petCode=0 m_petId=1");
