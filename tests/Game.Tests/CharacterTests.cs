@@ -262,5 +262,38 @@ namespace Game.Tests
                 WingLevel(0);
             }
         }
+
+        [Fact]
+        public void LevelUpTheGodWeapon()
+        {
+            var init = new GS2U_InitGodWeapon();
+            init.m_infos.Add(new GodWeaponInfo { m_weaponID = 1, m_weaponLevel = 1, m_skillLevel = 1 });
+            init.m_infos.Add(new GodWeaponInfo { m_weaponID = 2, m_weaponLevel = 0, m_skillLevel = 0 });
+            m_game.Server.Broadcast(init);
+            WearTwo(); // gold for the cost
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9501, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9502, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            JobsD.Menu<WeaponImprovePanel>(m_game, "WeaponImprove");
+            const string Info = "WeaponImprovePanel/Anchor/Offset/Content/BaseInfo/";
+            Assert.Equal("Sun Blade", m_game.Label(Info + "Skill/Title"));
+            Assert.Equal("Level  1", m_game.Label(Info + "Level"));
+            Assert.Equal("Level  2", m_game.Label(Info + "NextLevel"));
+            Assert.Equal("2/2", m_game.Label(Info + "LvUp/Cost2"));
+            JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, Info + "LvUp/Buttons/WeaponImpro"));
+            Assert.Contains("m_weaponID=1", m_game.ServerLog);
+            m_game.Server.Command("GS2U_LevelUpGodWeaponResult m_weaponID=1 m_weaponLevel=2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Got max level)[-]", 5), m_game.Label(Info + "Level") + JobsD.Errors(m_game));
+            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
+            Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
+            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn"); // not yet awakened
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+            Assert.StartsWith("Use 3 [", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+            Assert.EndsWith("]Divine Shard[-] to awaken this god weapon?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+            JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_weaponID=2", m_game.ServerLog);
+            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/CloseButton");
+        }
     }
 }
