@@ -17,6 +17,12 @@ public class ResolvePanel : UIScene
         {
             UIEventListener.Get(close.gameObject).onClick = delegate (GameObject go) { UIManager.Instance.CloseScene(this); };
         }
+        // The auto-resolve filter (which qualities are picked for resolving).
+        Transform setting = rootTransform.Find("Anchor/Setting");
+        if (setting != null)
+        {
+            UIEventListener.Get(setting.gameObject).onClick = delegate (GameObject go) { ResolveSettingPanel.Open(); };
+        }
     }
 
     protected override void OnStart()

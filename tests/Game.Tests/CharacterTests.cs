@@ -295,5 +295,30 @@ namespace Game.Tests
             Assert.Contains("m_weaponID=2", m_game.ServerLog);
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/CloseButton");
         }
+
+        [Fact]
+        public void SetTheAutoResolveFilter()
+        {
+            OpenInfo("Package");
+            JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            JobsD.Click(m_game, Info + "Right/Package/EquipPackage/decompose");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolvePanel"), 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, "ResolvePanel/Anchor/Setting");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            const string Blue = "ResolveSettingPanel/QualityList/3";
+            Assert.Equal("Blue", m_game.Label(Blue + "/Text"));
+            bool was = m_game.Host.Find(Blue).GetComponent<UIToggle>().value;
+            JobsD.Click(m_game, Blue);
+            JobsD.Click(m_game, "ResolveSettingPanel/OK");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, "ResolvePanel/Anchor/Setting"); // the filter is kept
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            Assert.Equal(!was, m_game.Host.Find(Blue).GetComponent<UIToggle>().value);
+            JobsD.Click(m_game, Blue);
+            JobsD.Click(m_game, "ResolveSettingPanel/OK");
+            JobsD.Click(m_game, "ResolvePanel/Anchor/BtnClose");
+            m_game.Host.Frames(3);
+            Assert.False(m_game.IsOpen("ResolveSettingPanel"));
+        }
     }
 }
