@@ -324,16 +324,18 @@ namespace Game.Tests
         [Fact]
         public void ChangeCareerAtTheEndOfTheTrial()
         {
-            var tasks = new GS2U_TaskList(); // the trial of arms: go and see the elder
-            tasks.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
+            var tasks = new GS2U_TaskList(); // the main thread is at the trial of arms: go and see the elder
             tasks.m_list.Add(new taskInfo { m_taskID = 9, m_curNumber = 0, m_maxNumber = 1 });
+            tasks.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });
             m_game.Server.Broadcast(tasks);
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
             m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
                 new LookInfoNpc { m_code = 5001, m_id = 1, m_x = at.x + 4, m_y = at.y + 3 },
                 new LookInfoNpc { m_code = 5002, m_id = 2, m_x = at.x + 3, m_y = at.y + 8 } } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/9") != null, 5), JobsD.Errors(m_game));
-            JobsD.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/9");
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn"); // the task book, on the main thread
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("TaskPanel/PanelOffset/Switch/Main/TaskTitle") == "The Trial of Arms", 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TransferPanel"), 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             const string Desc = "TransferPanel/Trans/CareerDesc/";
             Assert.Equal("Knight", m_game.Label(Desc + "Bottom/CareerName"));
