@@ -332,29 +332,35 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
                 new LookInfoNpc { m_code = 5001, m_id = 1, m_x = at.x + 4, m_y = at.y + 3 },
                 new LookInfoNpc { m_code = 5002, m_id = 2, m_x = at.x + 3, m_y = at.y + 8 } } });
-            m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn"); // the task book, on the main thread
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("TaskPanel/PanelOffset/Switch/Main/TaskTitle") == "The Trial of Arms", 5), JobsD.Errors(m_game));
-            JobsD.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TransferPanel"), 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
-            const string Desc = "TransferPanel/Trans/CareerDesc/";
-            Assert.Equal("Knight", m_game.Label(Desc + "Bottom/CareerName"));
-            Assert.Equal("Become a Knight", m_game.Label(Desc + "Right/Transfer/Text"));
-            Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
-            JobsD.Click(m_game, Desc + "Right/Transfer");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
-            Assert.Equal("Become a Knight? This cannot be undone.", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
-            JobsD.Sends(m_game, "U2GS_ChangeCarrer", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
-            Assert.Contains("m_newCareer=102", m_game.ServerLog);
-            m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=102");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TransferPanel/Succeed").activeInHierarchy, 5), JobsD.Errors(m_game));
-            Assert.Equal(102, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career));
-            JobsD.Click(m_game, "TransferPanel/Succeed/BottomRight/Button/BG");
-            m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=101"); // back to the first path for the other tests
-            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=9");
-            var gone = new GS2U_BroadcastDisapear();
-            gone.m_code.AddRange(new ulong[] { 5001, 5002 });
-            m_game.Server.Broadcast(gone);
+            try
+            {
+                m_game.Host.Seconds(0.5f);
+                JobsD.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn"); // the task book, on the main thread
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("TaskPanel/PanelOffset/Switch/Main/TaskTitle") == "The Trial of Arms", 5), JobsD.Errors(m_game));
+                JobsD.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TransferPanel"), 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                const string Desc = "TransferPanel/Trans/CareerDesc/";
+                Assert.Equal("Knight", m_game.Label(Desc + "Bottom/CareerName"));
+                Assert.Equal("Become a Knight", m_game.Label(Desc + "Right/Transfer/Text"));
+                Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
+                JobsD.Click(m_game, Desc + "Right/Transfer");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+                Assert.Equal("Become a Knight? This cannot be undone.", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+                JobsD.Sends(m_game, "U2GS_ChangeCarrer", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+                Assert.Contains("m_newCareer=102", m_game.ServerLog);
+                m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=102");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TransferPanel/Succeed").activeInHierarchy, 5), JobsD.Errors(m_game));
+                Assert.Equal(102, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career));
+                JobsD.Click(m_game, "TransferPanel/Succeed/BottomRight/Button/BG");
+            }
+            finally
+            {
+                m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=101"); // back to the first path for the other tests
+                m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=9");
+                var gone = new GS2U_BroadcastDisapear();
+                gone.m_code.AddRange(new ulong[] { 5001, 5002 });
+                m_game.Server.Broadcast(gone);
+            }
         }
     }
 }
