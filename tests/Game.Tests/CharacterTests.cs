@@ -262,5 +262,105 @@ namespace Game.Tests
                 WingLevel(0);
             }
         }
+
+        [Fact]
+        public void LevelUpTheGodWeapon()
+        {
+            var init = new GS2U_InitGodWeapon();
+            init.m_infos.Add(new GodWeaponInfo { m_weaponID = 1, m_weaponLevel = 1, m_skillLevel = 1 });
+            init.m_infos.Add(new GodWeaponInfo { m_weaponID = 2, m_weaponLevel = 0, m_skillLevel = 0 });
+            m_game.Server.Broadcast(init);
+            WearTwo(); // gold for the cost
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9501, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9502, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            JobsD.Menu<WeaponImprovePanel>(m_game, "WeaponImprove");
+            const string Info = "WeaponImprovePanel/Anchor/Offset/Content/BaseInfo/";
+            Assert.Equal("Sun Blade", m_game.Label(Info + "Skill/Title"));
+            Assert.Equal("Level  1", m_game.Label(Info + "Level"));
+            Assert.Equal("Level  2", m_game.Label(Info + "NextLevel"));
+            Assert.Equal("2/2", m_game.Label(Info + "LvUp/Cost2"));
+            JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, Info + "LvUp/Buttons/WeaponImpro"));
+            Assert.Contains("m_weaponID=1", m_game.ServerLog);
+            m_game.Server.Command("GS2U_LevelUpGodWeaponResult m_weaponID=1 m_weaponLevel=2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Got max level)[-]", 5), m_game.Label(Info + "Level") + JobsD.Errors(m_game));
+            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
+            Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
+            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn"); // not yet awakened
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+            Assert.StartsWith("Use 3 [", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+            Assert.EndsWith("]Divine Shard[-] to awaken this god weapon?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+            JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_weaponID=2", m_game.ServerLog);
+            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/CloseButton");
+        }
+
+        [Fact]
+        public void SetTheAutoResolveFilter()
+        {
+            OpenInfo("Package");
+            JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            JobsD.Click(m_game, Info + "Right/Package/EquipPackage/decompose");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolvePanel"), 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, "ResolvePanel/Anchor/Setting");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            const string Blue = "ResolveSettingPanel/QualityList/3";
+            Assert.Equal("Blue", m_game.Label(Blue + "/Text"));
+            bool was = m_game.Host.Find(Blue).GetComponent<UIToggle>().value;
+            JobsD.Click(m_game, Blue);
+            JobsD.Click(m_game, "ResolveSettingPanel/OK");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, "ResolvePanel/Anchor/Setting"); // the filter is kept
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            Assert.Equal(!was, m_game.Host.Find(Blue).GetComponent<UIToggle>().value);
+            JobsD.Click(m_game, Blue);
+            JobsD.Click(m_game, "ResolveSettingPanel/OK");
+            JobsD.Click(m_game, "ResolvePanel/Anchor/BtnClose");
+            m_game.Host.Frames(3);
+            Assert.False(m_game.IsOpen("ResolveSettingPanel"));
+        }
+
+        [Fact]
+        public void ChangeCareerAtTheEndOfTheTrial()
+        {
+            var tasks = new GS2U_TaskList(); // the main thread is at the trial of arms: go and see the elder
+            tasks.m_list.Add(new taskInfo { m_taskID = 9, m_curNumber = 0, m_maxNumber = 1 });
+            tasks.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });
+            m_game.Server.Broadcast(tasks);
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new System.Collections.Generic.List<LookInfoNpc> {
+                new LookInfoNpc { m_code = 5001, m_id = 1, m_x = at.x + 4, m_y = at.y + 3 },
+                new LookInfoNpc { m_code = 5002, m_id = 2, m_x = at.x + 3, m_y = at.y + 8 } } });
+            try
+            {
+                m_game.Host.Seconds(0.5f);
+                JobsD.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn"); // the task book, on the main thread
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("TaskPanel/PanelOffset/Switch/Main/TaskTitle") == "The Trial of Arms", 5), JobsD.Errors(m_game));
+                JobsD.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TransferPanel"), 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                const string Desc = "TransferPanel/Trans/CareerDesc/";
+                Assert.Equal("Knight", m_game.Label(Desc + "Bottom/CareerName"));
+                Assert.Equal("Become a Knight", m_game.Label(Desc + "Right/Transfer/Text"));
+                Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
+                JobsD.Click(m_game, Desc + "Right/Transfer");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+                Assert.Equal("Become a Knight? This cannot be undone.", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+                JobsD.Sends(m_game, "U2GS_ChangeCarrer", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+                Assert.Contains("m_newCareer=102", m_game.ServerLog);
+                m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=102");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TransferPanel/Succeed").activeInHierarchy, 5), JobsD.Errors(m_game));
+                Assert.Equal(102, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career));
+                JobsD.Click(m_game, "TransferPanel/Succeed/BottomRight/Button/BG");
+            }
+            finally
+            {
+                m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=101"); // back to the first path for the other tests
+                m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=9");
+                var gone = new GS2U_BroadcastDisapear();
+                gone.m_code.AddRange(new ulong[] { 5001, 5002 });
+                m_game.Server.Broadcast(gone);
+            }
+        }
     }
 }
