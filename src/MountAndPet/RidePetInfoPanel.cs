@@ -7,7 +7,8 @@ namespace MountAndPet
 {
     /// <summary>
     /// The detail screen of one pet (UI/Panel/MountAndPet/RidePetInfoPanel): its information page
-    /// (MAndPInfoPanel) with the attribute page, opened from the pet list and the reborn screen.
+    /// (MAndPInfoPanel) with the attribute page, opened from the pet list and the reborn screen;
+    /// the attribute page's ButtonChange opens the pet's training (PetUpProps).
     /// </summary>
     public class RidePetInfoPanel : UIScene
     {
@@ -45,6 +46,9 @@ namespace MountAndPet
             Transform close = rootTransform.Find("Anchor/BtnClose");
             if (close != null)
                 UIEventListener.Get(close.gameObject).onClick = go => Close();
+            Transform train = rootTransform.Find("Anchor/InfoPanel/Attribute/Up/ButtonChange");
+            if (train != null)
+                UIEventListener.Get(train.gameObject).onClick = go => PetUpProps.Open(m_infoPanel.data);
         }
     }
 }

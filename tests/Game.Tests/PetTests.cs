@@ -150,6 +150,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TrainAPetsProperties()
+        {
+            var horse = new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn };
+            horse.m_petProps.Add(new AddProp { m_prop = 1, m_value = 40 }); // health and physical attack trained before
+            horse.m_petProps.Add(new AddProp { m_prop = 2, m_value = 10 });
+            string up = OpenPetDetail(horse);
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9121, m_number = 5 });
+            m_game.Server.Broadcast(bag); // five training pills
+            JobsD.Click(m_game, up + "ButtonChange");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetUpProps"), 5), JobsD.Errors(m_game));
+            const string Train = "PetUpProps/Anchor/Offset/Up/";
+            m_game.Host.Frames(3);
+            Assert.Equal("5/1", m_game.Label(Train + "Stuff/Value"));
+            Assert.Equal("Health", m_game.Label(Train + "List/0/Label"));
+            Assert.Equal("40/200", m_game.Label(Train + "List/0/Slider/Value"));
+            Assert.Equal("Physical attack", m_game.Label(Train + "List/1/Label"));
+            JobsD.Sends(m_game, "U2GS_PetAddAtta", () => JobsD.Click(m_game, Train + "ButtonUpOne"));
+            Assert.Contains("m_num=1", m_game.ServerLog);
+            var res = new GS2U_PetAddAttaRes { m_petID = 1 };
+            res.m_propList.Add(new AddProp { m_prop = 1, m_value = 15 });
+            res.m_propList.Add(new AddProp { m_prop = 2, m_value = 5 });
+            int mark = m_game.Mark();
+            m_game.Server.Broadcast(res);
+            Assert.True(m_game.WaitForClientMessage("U2GS_PetAttaSave", mark, 5f), JobsD.Errors(m_game)); // the gain is kept
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Train + "List/0/Value") == "+15" && m_game.Label(Train + "List/1/Value") == "+5", 5), m_game.Label(Train + "List/0/Value") + JobsD.Errors(m_game));
+        }
+
+        [Fact]
         public void RebirthAPet()
         {
             string up = OpenPetDetail();
