@@ -157,7 +157,7 @@ namespace Game.Tests
             horse.m_petProps.Add(new AddProp { m_prop = 2, m_value = 10 });
             string up = OpenPetDetail(horse);
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9121, m_number = 5 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10016, m_itemUID = 9121, m_number = 5 });
             m_game.Server.Broadcast(bag); // five training pills
             JobsD.Click(m_game, up + "ButtonChange");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetUpProps"), 5), JobsD.Errors(m_game));
