@@ -23,7 +23,7 @@ namespace Game.Tests
             foreach (UIScene s in m_game.Host.OpenScreens())
             {
                 string n = s.GetType().Name;
-                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel") Common.UIManager.Instance.CloseScene(s);
+                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel" && n != "TeamFasterPanel") Common.UIManager.Instance.CloseScene(s);
             }
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
             m_game.Server.Command("GS2U_SyncServerTime m_time=" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
@@ -313,5 +313,34 @@ namespace Game.Tests
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
+
+        [Fact]
+        public void TheTeamListBesideTheTasks()
+        {
+            Begin();
+            const string list = "TeamFasterPanel/Anchor/Offset/TeamList/";
+            // The team tab beside the task list shows the team list: with no team, create or the hall.
+            Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(list + "noteam/creatTeam").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(list + "noteam/creatTeam"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_Create + " ", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(Team(Me));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(list + "team/Member1/Name") == "[FFFFFFFF]Mate[-]", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("[FFFFFFFF]Hero[-]", m_game.Label(list + "team/Member0/Name"));
+            Assert.Equal("[FFFFFFFF]12" + Locale.TextManager.GetText_S(Locale.TextDef.level) + "[-]", m_game.Label(list + "team/Member1/lv"));
+            Assert.True(m_game.Host.Find(list + "team/Member0/Leader").activeSelf);
+            Assert.False(m_game.Host.Find(list + "team/Member1/Leader").activeSelf);
+            Assert.Equal("2", m_game.Label("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team/countFlag/value"));
+            // A row opens the team view.
+            m_game.CloseScreens();
+            Assert.True(m_game.Host.Click(list + "team/Member1"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Members + "71/info/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.CloseScreens();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(list + "noteam").activeSelf, 5));
+        }
+
     }
 }
