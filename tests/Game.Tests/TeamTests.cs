@@ -327,20 +327,56 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_Create + " ", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(Team(Me));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(list + "team/Member1/Name") == "[FFFFFFFF]Mate[-]", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.Equal("[FFFFFFFF]Hero[-]", m_game.Label(list + "team/Member0/Name"));
-            Assert.Equal("[FFFFFFFF]12" + Locale.TextManager.GetText_S(Locale.TextDef.level) + "[-]", m_game.Label(list + "team/Member1/lv"));
-            Assert.True(m_game.Host.Find(list + "team/Member0/Leader").activeSelf);
-            Assert.False(m_game.Host.Find(list + "team/Member1/Leader").activeSelf);
+            // The rows in their order (a row's name is the old team list's index once it has shown one).
+            System.Collections.Generic.List<UnityEngine.Transform> rows = new System.Collections.Generic.List<UnityEngine.Transform>();
+            Assert.True(m_game.Host.RunUntil(() =>
+            {
+                rows.Clear();
+                foreach (UnityEngine.Transform row in m_game.Host.Find(list + "team").transform)
+                    if (row.gameObject.activeSelf && row.Find("Name") != null) rows.Add(row);
+                return rows.Count == 2 && rows[1].Find("Name").GetComponent<UILabel>().text == "[FFFFFFFF]Mate[-]";
+            }, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("[FFFFFFFF]Hero[-]", rows[0].Find("Name").GetComponent<UILabel>().text);
+            Assert.Equal("[FFFFFFFF]12" + Locale.TextManager.GetText_S(Locale.TextDef.level) + "[-]", rows[1].Find("lv").GetComponent<UILabel>().text);
+            Assert.True(rows[0].Find("Leader").gameObject.activeSelf);
+            Assert.False(rows[1].Find("Leader").gameObject.activeSelf);
             Assert.Equal("2", m_game.Label("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team/countFlag/value"));
             // A row opens the team view.
             m_game.CloseScreens();
-            Assert.True(m_game.Host.Click(list + "team/Member1"));
+            Assert.True(m_game.Host.Click(list + "team/" + rows[1].name));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Members + "71/info/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             m_game.CloseScreens();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(list + "noteam").activeSelf, 5));
         }
 
+        [Fact]
+        public void PlayerMenuFromTheTeamList()
+        {
+            Begin();
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + GameUtil.GetLocalPlayer().code + " m_level=30 m_curExp=0 m_maxExp=1000");
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == 30, 5));
+            // The team tab, then Find team: the team screen asks for the players and teams nearby.
+            Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team"));
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/TeamList/FindTeam"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            // The server's team of two: a click on the mate's row opens the player menu.
+            GS2U_TeamInfo team = new GS2U_TeamInfo { m_teamID = 5, m_leaderID = Me };
+            team.m_members.AddRange(Team(Me).m_infos);
+            m_game.Server.Broadcast(team);
+            const string rows = "TeamPanel/Anchor/Members/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(rows + "1/name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Hero", m_game.Label(rows + "0/name"));
+            Assert.True(m_game.Host.Click(rows + "1"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MutualPanel/Anchor/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=71", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_TeamInfo());
+            m_game.CloseScreens();
+        }
     }
 }
