@@ -350,18 +350,52 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(list + "noteam").activeSelf, 5));
         }
 
-        [Fact]
-        public void PlayerMenuFromTheTeamList()
+        /// <summary>At level 30, the team tab beside the task list, then Find team: the team screen.</summary>
+        private void OpenTeamScreen()
         {
             Begin();
             m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + GameUtil.GetLocalPlayer().code + " m_level=30 m_curExp=0 m_maxExp=1000");
             Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == 30, 5));
-            // The team tab, then Find team: the team screen asks for the players and teams nearby.
             Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team"));
-            int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/TeamList/FindTeam"), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        [Fact]
+        public void NearbyPlayersAndTeamsOnTheTeamScreen()
+        {
+            int mark = m_game.Mark();
+            OpenTeamScreen();
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_QUERY_NEARBY_PLAYER + " ", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_QUERY_NEARBY_TEAM + " ", m_game.ServerLog.Substring(mark));
+            GS2U_NearbyPlayer_Ack players = new GS2U_NearbyPlayer_Ack();
+            players.m_list.Add(new NotTeamMemberInfo { m_id = 96, m_name = "Pal", m_level = 30, m_career = 101 });
+            players.m_list.Add(new NotTeamMemberInfo { m_id = 97, m_name = "Buddy", m_level = 31, m_career = 101 });
+            m_game.Server.Broadcast(players);
+            GS2U_NearTeamInfo teams = new GS2U_NearTeamInfo();
+            teams.m_teamInfoList.Add(new NearTeamInfo { m_teamID = 7, m_leaderID = 70, m_leaderName = "Leader", m_leaderLevel = 20, m_numberOfTeam = 2 });
+            teams.m_teamInfoList.Add(new NearTeamInfo { m_teamID = 8, m_leaderID = 80, m_leaderName = "Chief", m_leaderLevel = 25, m_numberOfTeam = 3 });
+            m_game.Server.Broadcast(teams);
+            const string near = "TeamPanel/Anchor/nearbyplayerPanel/Grid/", nearTeams = "TeamPanel/Anchor/nearbyTeamPanel/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(near + "97/name") == "Buddy" && m_game.Label(nearTeams + "Chief/teamNum") == "3", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Pal", m_game.Label(near + "96/name"));
+            Assert.EndsWith("25", m_game.Label(nearTeams + "Chief/level"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(near + "97/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_INVITE + " m_operatedID=97 ", m_game.ServerLog.Substring(mark));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(nearTeams + "Chief/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_APPLY + " m_operatedID=8 ", m_game.ServerLog.Substring(mark));
+            m_game.CloseScreens();
+        }
+
+        [Fact]
+        public void PlayerMenuFromTheTeamList()
+        {
+            OpenTeamScreen();
             // The server's team of two: a click on the mate's row opens the player menu.
             GS2U_TeamInfo team = new GS2U_TeamInfo { m_teamID = 5, m_leaderID = Me };
             team.m_members.AddRange(Team(Me).m_infos);
@@ -371,7 +405,7 @@ namespace Game.Tests
             Assert.Equal("Hero", m_game.Label(rows + "0/name"));
             Assert.True(m_game.Host.Click(rows + "1"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MutualPanel/Anchor/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            mark = m_game.Mark();
+            int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
             Assert.Contains("m_id=71", m_game.ServerLog.Substring(mark));

@@ -23,7 +23,7 @@ namespace Network.Messages
 
         public int m_sex;
 
-        public int m_teamID;
+        public long m_teamID;
 
         public override int Serialize(BinaryWriter writer)
         {
@@ -36,7 +36,7 @@ namespace Network.Messages
             MessageSerializer.Write_Int32(writer, m_numberOfTeam);
             MessageSerializer.Write_Int32(writer, m_race);
             MessageSerializer.Write_Int32(writer, m_sex);
-            MessageSerializer.Write_Int32(writer, m_teamID);
+            MessageSerializer.Write_Int64(writer, m_teamID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -51,7 +51,7 @@ namespace Network.Messages
             m_numberOfTeam = MessageSerializer.Read_Int32(reader);
             m_race = MessageSerializer.Read_Int32(reader);
             m_sex = MessageSerializer.Read_Int32(reader);
-            m_teamID = MessageSerializer.Read_Int32(reader);
+            m_teamID = MessageSerializer.Read_Int64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
