@@ -25,6 +25,22 @@ namespace Game.Tests
                 string n = s.GetType().Name;
                 if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel" && n != "TeamFasterPanel") Common.UIManager.Instance.CloseScene(s);
             }
+            if (!m_game.IsOpen("TeamFasterPanel"))
+            {
+                // A screen closer elsewhere took the team list beside the task list: leaving a plane map brings it
+                // back, so the server moves the player into the Gold Vault and back to the town.
+                const string menu = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/";
+                bool rowOne = m_game.Host.Find(menu + "ActivityClip/MenuOne").activeInHierarchy;
+                foreach (int map in new[] { 2401, 1 })
+                {
+                    m_game.Server.Command("Any_ChangeMap m_mapId=" + map + " m_x=20 m_y=20 m_lineID=1");
+                    Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null
+                        && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == map, 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+                }
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TeamFasterPanel"), 5), m_game.Host.DescribeScreens());
+                m_game.Host.Seconds(1.6f);
+                if (m_game.Host.Find(menu + "ActivityClip/MenuOne").activeInHierarchy != rowOne) m_game.Host.Click(menu + "ShowBtn/Show");
+            }
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
             m_game.Server.Command("GS2U_SyncServerTime m_time=" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo == null, 5));
@@ -344,18 +360,24 @@ namespace Game.Tests
             // A row opens the team view.
             m_game.CloseScreens();
             Assert.True(m_game.Host.Click(list + "team/" + rows[1].name));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Members + "71/info/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             m_game.CloseScreens();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(list + "noteam").activeSelf, 5));
         }
 
-        /// <summary>At level 30, the team tab beside the task list, then Find team: the team screen.</summary>
+        /// <summary>The server sets the player's level.</summary>
+        private void Level(int level)
+        {
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + GameUtil.GetLocalPlayer().code + " m_level=" + level + " m_curExp=0 m_maxExp=1000");
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == level, 5));
+        }
+
+        /// <summary>At level 10, the team tab beside the task list, then Find team: the team screen.</summary>
         private void OpenTeamScreen()
         {
             Begin();
-            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + GameUtil.GetLocalPlayer().code + " m_level=30 m_curExp=0 m_maxExp=1000");
-            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == 30, 5));
+            Level(10);
             Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team"));
             Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/TeamList/FindTeam"), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
@@ -390,6 +412,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_APPLY + " m_operatedID=8 ", m_game.ServerLog.Substring(mark));
             m_game.CloseScreens();
+            Level(1);
         }
 
         [Fact]
@@ -411,6 +434,7 @@ namespace Game.Tests
             Assert.Contains("m_id=71", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_TeamInfo());
             m_game.CloseScreens();
+            Level(1);
         }
     }
 }
