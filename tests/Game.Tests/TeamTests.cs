@@ -23,7 +23,23 @@ namespace Game.Tests
             foreach (UIScene s in m_game.Host.OpenScreens())
             {
                 string n = s.GetType().Name;
-                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel") Common.UIManager.Instance.CloseScene(s);
+                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel" && n != "TeamFasterPanel") Common.UIManager.Instance.CloseScene(s);
+            }
+            if (!m_game.IsOpen("TeamFasterPanel"))
+            {
+                // A screen closer elsewhere took the team list beside the task list: leaving a plane map brings it
+                // back, so the server moves the player into the Gold Vault and back to the town.
+                const string menu = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/";
+                bool rowOne = m_game.Host.Find(menu + "ActivityClip/MenuOne").activeInHierarchy;
+                foreach (int map in new[] { 2401, 1 })
+                {
+                    m_game.Server.Command("Any_ChangeMap m_mapId=" + map + " m_x=20 m_y=20 m_lineID=1");
+                    Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null
+                        && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == map, 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+                }
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TeamFasterPanel"), 5), m_game.Host.DescribeScreens());
+                m_game.Host.Seconds(1.6f);
+                if (m_game.Host.Find(menu + "ActivityClip/MenuOne").activeInHierarchy != rowOne) m_game.Host.Click(menu + "ShowBtn/Show");
             }
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
             m_game.Server.Command("GS2U_SyncServerTime m_time=" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds());
@@ -312,6 +328,113 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => figure == null && m_game.Host.Find(Members + "71/Model/Point/Skin_0") != null, 5), m_game.GameErrors);
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
+        }
+
+        [Fact]
+        public void TheTeamListBesideTheTasks()
+        {
+            Begin();
+            const string list = "TeamFasterPanel/Anchor/Offset/TeamList/";
+            // The team tab beside the task list shows the team list: with no team, create or the hall.
+            Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(list + "noteam/creatTeam").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(list + "noteam/creatTeam"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_Create + " ", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(Team(Me));
+            // The rows in their order (a row's name is the old team list's index once it has shown one).
+            System.Collections.Generic.List<UnityEngine.Transform> rows = new System.Collections.Generic.List<UnityEngine.Transform>();
+            Assert.True(m_game.Host.RunUntil(() =>
+            {
+                rows.Clear();
+                foreach (UnityEngine.Transform row in m_game.Host.Find(list + "team").transform)
+                    if (row.gameObject.activeSelf && row.Find("Name") != null) rows.Add(row);
+                return rows.Count == 2 && rows[1].Find("Name").GetComponent<UILabel>().text == "[FFFFFFFF]Mate[-]";
+            }, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("[FFFFFFFF]Hero[-]", rows[0].Find("Name").GetComponent<UILabel>().text);
+            Assert.Equal("[FFFFFFFF]12" + Locale.TextManager.GetText_S(Locale.TextDef.level) + "[-]", rows[1].Find("lv").GetComponent<UILabel>().text);
+            Assert.True(rows[0].Find("Leader").gameObject.activeSelf);
+            Assert.False(rows[1].Find("Leader").gameObject.activeSelf);
+            Assert.Equal("2", m_game.Label("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team/countFlag/value"));
+            // A row opens the team view.
+            m_game.CloseScreens();
+            Assert.True(m_game.Host.Click(list + "team/" + rows[1].name));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.CloseScreens();
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(list + "noteam").activeSelf, 5));
+        }
+
+        /// <summary>The server sets the player's level.</summary>
+        private void Level(int level)
+        {
+            m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + GameUtil.GetLocalPlayer().code + " m_level=" + level + " m_curExp=0 m_maxExp=1000");
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().GetProp_Level() == level, 5));
+        }
+
+        /// <summary>At level 10, the team tab beside the task list, then Find team: the team screen.</summary>
+        private void OpenTeamScreen()
+        {
+            Begin();
+            Level(10);
+            Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/ToggleGroup/Team"));
+            Assert.True(m_game.Host.Click("TeamFasterPanel/Anchor/Offset/TeamList/FindTeam"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        [Fact]
+        public void NearbyPlayersAndTeamsOnTheTeamScreen()
+        {
+            int mark = m_game.Mark();
+            OpenTeamScreen();
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_QUERY_NEARBY_PLAYER + " ", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_QUERY_NEARBY_TEAM + " ", m_game.ServerLog.Substring(mark));
+            GS2U_NearbyPlayer_Ack players = new GS2U_NearbyPlayer_Ack();
+            players.m_list.Add(new NotTeamMemberInfo { m_id = 96, m_name = "Pal", m_level = 30, m_career = 101 });
+            players.m_list.Add(new NotTeamMemberInfo { m_id = 97, m_name = "Buddy", m_level = 31, m_career = 101 });
+            m_game.Server.Broadcast(players);
+            GS2U_NearTeamInfo teams = new GS2U_NearTeamInfo();
+            teams.m_teamInfoList.Add(new NearTeamInfo { m_teamID = 7, m_leaderID = 70, m_leaderName = "Leader", m_leaderLevel = 20, m_numberOfTeam = 2 });
+            teams.m_teamInfoList.Add(new NearTeamInfo { m_teamID = 8, m_leaderID = 80, m_leaderName = "Chief", m_leaderLevel = 25, m_numberOfTeam = 3 });
+            m_game.Server.Broadcast(teams);
+            const string near = "TeamPanel/Anchor/nearbyplayerPanel/Grid/", nearTeams = "TeamPanel/Anchor/nearbyTeamPanel/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(near + "97/name") == "Buddy" && m_game.Label(nearTeams + "Chief/teamNum") == "3", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Pal", m_game.Label(near + "96/name"));
+            Assert.EndsWith("25", m_game.Label(nearTeams + "Chief/level"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(near + "97/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_INVITE + " m_operatedID=97 ", m_game.ServerLog.Substring(mark));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(nearTeams + "Chief/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_APPLY + " m_operatedID=8 ", m_game.ServerLog.Substring(mark));
+            m_game.CloseScreens();
+            Level(1);
+        }
+
+        [Fact]
+        public void PlayerMenuFromTheTeamList()
+        {
+            OpenTeamScreen();
+            // The server's team of two: a click on the mate's row opens the player menu.
+            GS2U_TeamInfo team = new GS2U_TeamInfo { m_teamID = 5, m_leaderID = Me };
+            team.m_members.AddRange(Team(Me).m_infos);
+            m_game.Server.Broadcast(team);
+            const string rows = "TeamPanel/Anchor/Members/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(rows + "1/name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Hero", m_game.Label(rows + "0/name"));
+            Assert.True(m_game.Host.Click(rows + "1"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MutualPanel/Anchor/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=71", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_TeamInfo());
+            m_game.CloseScreens();
+            Level(1);
         }
     }
 }
