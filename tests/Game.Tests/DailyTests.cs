@@ -26,7 +26,7 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        private static readonly string[] WorldScreens = { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel" };
+        private static readonly string[] WorldScreens = { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel", "TeamFasterPanel" };
 
         /// <summary>Closes what an earlier test left open (or hidden), so the test starts on the main screen.</summary>
         private void Home()

@@ -7,7 +7,7 @@ namespace Game.Tests
     /// <summary>Small helpers of the home, closet, shop, trade, recharge and activity job tests.</summary>
     internal static class JobsE
     {
-        private static readonly HashSet<string> s_keep = new HashSet<string> { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel" };
+        private static readonly HashSet<string> s_keep = new HashSet<string> { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel", "TeamFasterPanel" };
 
         /// <summary>The first lines of each exception the game logged.</summary>
         public static string Errors(GameFixture f)

@@ -31,7 +31,7 @@ namespace Game.Tests
             foreach (UIScene s in m_game.Host.OpenScreens())
             {
                 string n = s.GetType().Name;
-                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel") Common.UIManager.Instance.CloseScene(s);
+                if (n != "MainPanel" && n != "HUDPanel" && n != "ForceChangePanel" && n != "TaskTipsPanel" && n != "TeamFasterPanel") Common.UIManager.Instance.CloseScene(s);
             }
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
             Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer() != null, 10));
