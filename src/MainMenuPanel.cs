@@ -243,7 +243,7 @@ public class MainMenuPanel : UIScene
             case TMenuType.SevenDayTarget: SevenDayTagertPanel.Open(); break;
             case TMenuType.ThirtyDayTarget: ThirtyDaysLandingPanel.Open(); break;
             case TMenuType.FirstCharge: FristRechargePanel.Open(); break;
-            case TMenuType.OperationActivity: OperationActivityPanel.Open(); break;
+            case TMenuType.OperationActivity: if (OperationActivityManager.Instance.IsFunctionOpen()) OperationActivityPanel.Open(); break;
             case TMenuType.Collectword: CollectFontPanel.Open(); break;
             case TMenuType.Shop:
             case TMenuType.SHOP: NewShopPanel.Open(NewShopPanel.ShopPanelType.ShopPanel); break;

@@ -417,9 +417,10 @@ namespace Common
         /// <summary>
         /// The first open screen of type T, or null. Screens UIManager itself keeps hidden (under
         /// a full-screen screen, or by HideAllExclude) count as open; a screen its own code
-        /// deactivated is found only with includeInactive.
+        /// deactivated is found unless includeInactive is false (the callers without an argument
+        /// show such a screen again, as the furniture build mode does with the HUD).
         /// </summary>
-        public T FindUISceneByType<T>(bool includeInactive = false) where T : UIScene
+        public T FindUISceneByType<T>(bool includeInactive = true) where T : UIScene
         {
             for (int i = 0; i < m_scenes.Count; i++)
             {

@@ -1184,5 +1184,7 @@ namespace Locale
 		difficult2 = 1175,
 		difficult3 = 1176,
 		difficult4 = 1177,
+		furniture_type_1 = 1178,
+		furniture_type_2 = 1179,
 	}
 }

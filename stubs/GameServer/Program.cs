@@ -314,6 +314,7 @@ namespace GameServer
                 // The server's clock (seconds since 1970): the client's day-bound activities count from it.
                 conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
                 conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
+                conn.Send(new GS2U_HomeInfo { m_ownerID = role.Id }); // the role's home: none yet
                 GS2U_NpcList npcs = MapNpcs(role.MapId);
                 if (npcs != null) conn.Send(npcs);
             }

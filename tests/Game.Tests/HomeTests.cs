@@ -127,5 +127,36 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "40002") == null, 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "The gift was given."), JobsE.Errors(m_game));
         }
+        [Fact]
+        public void DecorateMyHomeAndTheHudComesBack()
+        {
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 11, m_maxNum = 30, m_openNum = 30 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 40001, m_itemUID = 9301, m_number = 1 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 40002, m_itemUID = 9302, m_number = 2 });
+            m_game.Server.Broadcast(bag);
+            OpenHome(0x10007);
+            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
+            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = LPersistentData.lpRoleId });
+            GS2U_SendAllFurniInfo_Sync layout = new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new System.Collections.Generic.List<HomeLayoutInfo>() };
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 1, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 50, m_type = 1 });
+            m_game.Server.Broadcast(layout);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
+            JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("HUDPanel"), 3), JobsE.Errors(m_game));
+            const string Fur = "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/FurnPanel/";
+            Assert.Equal("1", m_game.Label(Fur + "40001/Count"));
+            JobsE.Click(m_game, Fur + "40001");
+            Assert.Equal("Oak Bed", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Name"));
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/1");
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
+            JobsE.Sends(m_game, "U2GS_SaveFurniTrueScheme", () => JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/1/LevelLine/SureBtn"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_SaveFurniTrueResult_Sync { m_isSucc = true, m_change_furnitrueData = layout.m_betweenExampleData });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HUDPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
+        }
     }
 }
