@@ -63,8 +63,15 @@ public class EquipResolveManager : Singleton<EquipResolveManager>
         return Math.Max(0, limit - used);
     }
 
+    /// <summary>Takes the offers (the list asked for, or the stock after an exchange) and shows them
+    /// on the open exchange page.</summary>
     private void OnNetMessage(GS2U_ResourceExchangeList msg)
     {
         m_exchange = msg.m_list ?? new List<ExchangeResource>();
+        NewShopPanel shop = UIManager.Instance.FindUISceneByType<NewShopPanel>(false);
+        if (shop != null && shop.m_ResExchange != null && shop.m_ResExchange.isActiveAndEnabled)
+        {
+            shop.m_ResExchange.UpdateAll();
+        }
     }
 }

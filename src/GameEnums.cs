@@ -78,6 +78,8 @@ public enum SkillTypeMark
 /// </summary>
 public enum TMallType : byte
 {
+    /// <summary>The mystery shop's goods (the main menu after the mall's tabs 1-4, ShopPanel.SubType).</summary>
+    Mysterious = 5,
     Show = 6,
     Growth,
     Push,

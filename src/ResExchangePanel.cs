@@ -8,9 +8,9 @@ using Network.Messages;
 /// <summary>
 /// The resource exchange page of the shop screen (its "ResExchangePanel" object): the offers of
 /// an exchange type (EquipResolveManager.GetExchangeResource, the normal ones split by child
-/// type) in a scrolling list (ResExchangeItem on "ScrollView/Grid"), and the detail of the offer
-/// chosen (ShowPropInfo). m_openSelectItemID asks the next refresh to select the offer of that
-/// item (set by the item source jumps).
+/// type) in a scrolling list of rows that exchange (EquipExchangeItem on "ScrollView/Grid"), and
+/// the detail of the offer chosen (ShowPropInfo). m_openSelectItemID asks the next refresh to
+/// select the offer of that item (set by the item source jumps).
 /// </summary>
 public class ResExchangePanel : MonoBehaviour
 {
@@ -21,7 +21,7 @@ public class ResExchangePanel : MonoBehaviour
 
     private ResExchangeType m_type;
     private ResExchangeNormalChildType m_childType = ResExchangeNormalChildType.None;
-    private ResExchangeItem m_items;
+    private EquipExchangeItem m_items;
 
     public ResExchangeType GetPanelType()
     {
@@ -53,33 +53,36 @@ public class ResExchangePanel : MonoBehaviour
             view.SetDragAmount(x, y, false);
     }
 
-    private ResExchangeItem Items
+    private EquipExchangeItem Items
     {
         get
         {
             if (m_items == null)
             {
                 Transform grid = transform.Find("ScrollView/Grid");
-                m_items = Common.UnityUtils.RequireComponent<ResExchangeItem>((grid == null ? transform : grid).gameObject);
-                m_items.SetNPCShopPanel = this;
+                m_items = Common.UnityUtils.RequireComponent<EquipExchangeItem>((grid == null ? transform : grid).gameObject);
             }
             return m_items;
         }
     }
 
-    /// <summary>Shows the offers of the current type.</summary>
+    /// <summary>Shows the offers of the current type: rows for offers not shown yet (the rows build
+    /// as the list is enabled), and the stock of those shown.</summary>
     public void UpdateAll()
     {
         hasClosed = false;
         List<ExchangeResource> offers = EquipResolveManager.Instance.GetExchangeResource;
-        Items.SetInfo(offers, (int)m_childType);
-        Items.Initialize();
+        Items.SetInfo(offers, (byte)m_childType);
+        Items.gameObject.SetActive(false);
+        Items.gameObject.SetActive(true);
+        for (int i = 0; i < offers.Count; i++)
+            Items.UpdateOne(offers[i]);
     }
 
     /// <summary>Empties the list and the detail before another exchange type is shown.</summary>
     public void ClearAll()
     {
-        Items.SetInfo(new List<ExchangeResource>(), (int)m_childType);
+        Items.SetInfo(new List<ExchangeResource>(), (byte)m_childType);
         ShowPropInfo(null);
     }
 
@@ -102,6 +105,6 @@ public class ResExchangePanel : MonoBehaviour
 
     void OnEnable()
     {
-        hasClosed = false;
+        UpdateAll();
     }
 }

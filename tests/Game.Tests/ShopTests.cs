@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Network.Messages;
 using UnityEngine;
 using Xunit;
@@ -100,6 +101,64 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_BuyItemAtNpcStoreRequest", mark), JobsE.Errors(m_game));
             Assert.Contains("m_itemid=10002", m_game.ServerLog.Substring(mark));
             Assert.Contains("m_npccode=5301", m_game.ServerLog.Substring(mark));
+        }
+        [Fact]
+        public void BuyInTheSecretShop()
+        {
+            GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 500 });
+            m_game.Server.Broadcast(money);
+            JobsE.Menu(m_game, "Shop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/SecretShop");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestMysteriousShop", mark), JobsE.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MallInfo", mark), JobsE.Errors(m_game));
+            m_game.Server.Command("GS2U_MysteriousShop m_residueTime=3600");
+            GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 4 };
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 51, m_itemid = 10001, m_gold = 8, m_rebate = 100, m_mainmenu = 5, m_leftcount = 1, m_leftcountMax = 1, m_sortNumber = 1 });
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 52, m_itemid = 10002, m_gold = 12, m_rebate = 50, m_mainmenu = 5, m_leftcount = 1, m_leftcountMax = 1, m_sortNumber = 2 });
+            m_game.Server.Broadcast(list);
+            const string Goods = "NewShopPanel/PanelOffset/SecretShop/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Goods + "10002/Price") == "6", 3), JobsE.Errors(m_game));
+            Assert.Equal("Small Health Potion", m_game.Label(Goods + "10001/Name"));
+            Assert.StartsWith("59:", m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time"));
+            JobsE.Click(m_game, Goods + "10002");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            mark = m_game.Mark();
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_db_id=52 m_itemid=10002 m_itemnum=1", m_game.ServerLog.Substring(mark));
+        }
+        /// <summary>The exchange offers as the server lists them, with what is left of each.</summary>
+        private static GS2U_ResourceExchangeList Offers(int leftOfSecond)
+        {
+            GS2U_ResourceExchangeList list = new GS2U_ResourceExchangeList();
+            list.m_list.Add(new ExchangeResource { m_id = 61, m_itemID = 10001, m_limit = 5, m_playerLevel = 1 });
+            list.m_list.Add(new ExchangeResource { m_id = 62, m_itemID = 10002, m_limit = leftOfSecond, m_playerLevel = 1 });
+            list.m_list[1].m_payItem.Add(new PayItemOfExchange { m_item = -2, m_number = 30 });
+            return list;
+        }
+
+        [Fact]
+        public void ExchangeResourcesForItems()
+        {
+            JobsE.Menu(m_game, "Shop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/ResExchangePanel");
+            m_game.Server.Broadcast(Offers(3));
+            const string Rows = "NewShopPanel/PanelOffset/ResExchangePanel/ScrollView/Grid";
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Rows)).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("[76EE00]Small Mana Potion:[-]Restores 50 mana.", rows[1].transform.Find("Desc").GetComponent<UILabel>().text);
+            Assert.Equal("30", rows[1].transform.Find("Gold/Price").GetComponent<UILabel>().text);
+            Assert.Equal("3", rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text);
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, rows[1].transform.Find("1").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ResourceExchange", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=62 m_itemCount=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(Offers(2));
+            Assert.True(m_game.Host.RunUntil(() => rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text == "2", 3), JobsE.Errors(m_game));
         }
     }
 }
