@@ -40,6 +40,16 @@ namespace Furniture
             get { return m_pet; }
         }
 
+        /// <summary>Touched in the home: the pet raised in it is fed (the pet food screen).</summary>
+        public override void OnFurnitureSelected()
+        {
+            base.OnFurnitureSelected();
+            if (HasBreed)
+            {
+                BuyFoodPanel.OpenWith(m_pet.m_petID);
+            }
+        }
+
         public void SetBreedInfo(FarmingPet pet)
         {
             m_pet = pet;

@@ -1186,5 +1186,6 @@ namespace Locale
 		difficult4 = 1177,
 		furniture_type_1 = 1178,
 		furniture_type_2 = 1179,
+		furniture_type_3 = 1180,
 	}
 }

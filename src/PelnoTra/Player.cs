@@ -345,6 +345,7 @@ namespace PelnoTra
             if (info != null)
             {
                 props.SetBaseProp(RolebaseAttribute.Code, info.m_code);
+                props.id = info.m_roleID;
                 props.SetBaseProp(RolebaseAttribute.RoleID, info.m_roleID);
                 props.SetBaseProp(RolebaseAttribute.Name, info.m_name);
                 props.SetBaseProp(RolebaseAttribute.Career, info.m_career);

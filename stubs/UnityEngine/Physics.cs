@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics (Unity engine): colliders keep their shape, rigid bodies their
-// settings; there is no physics world, so ray casts hit nothing. Each fixed step a character
+// settings; there is no physics world: RaycastAll hits the live colliders' bounds of the masked
+// layers, the other casts hit nothing. Each fixed step a character
 // controller inside a trigger collider sends OnTriggerEnter/Stay/Exit to both objects.
 using System;
 using System.Collections.Generic;
@@ -15,10 +16,32 @@ namespace UnityEngine
 
 		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
+		static Dictionary<int, string> s_project;
+
 		internal static string LayerToName(int layer)
 		{
 			if (layer >= 0 && layer < s_names.Length) return s_names[layer];
-			return EngineLoop.Setting("layer" + layer, "");
+			return EngineLoop.Setting("layer" + layer, ProjectLayer(layer));
+		}
+
+		/// <summary>The project's own layer names, as Unity's tag manager keeps them: assets/layers.txt,
+		/// "number name" a line.</summary>
+		static string ProjectLayer(int layer)
+		{
+			if (s_project == null)
+			{
+				s_project = new Dictionary<int, string>();
+				string file = System.IO.Path.Combine(EngineLoop.AssetsRoot, "layers.txt");
+				if (System.IO.File.Exists(file))
+					foreach (string line in System.IO.File.ReadAllLines(file))
+					{
+						string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+						int n;
+						if (parts.Length == 2 && int.TryParse(parts[0], out n)) s_project[n] = parts[1];
+					}
+			}
+			string name;
+			return s_project.TryGetValue(layer, out name) ? name : "";
 		}
 
 		public static int NameToLayer(string layerName)
@@ -187,10 +210,24 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, -1); }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return RaycastAll(ray, maxDistance, -1); }
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return RaycastAll(new Ray(origin, direction), maxDistance, layerMask); }
+
+		/// <summary>Every live, non-trigger collider of the mask's layers whose bounds the ray meets
+		/// within maxDistance (in no set order, as Unity's).</summary>
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+		{
+			List<RaycastHit> hits = new List<RaycastHit>();
+			Collider.s_all.RemoveAll(c => !c);
+			foreach (Collider c in Collider.s_all.ToArray())
+			{
+				RaycastHit hit;
+				if (Live(c) && !c.isTrigger && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out hit, maxDistance))
+					hits.Add(hit);
+			}
+			return hits.ToArray();
+		}
 		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = new RaycastHit(); return false; }

@@ -127,6 +127,23 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "40002") == null, 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "The gift was given."), JobsE.Errors(m_game));
         }
+        /// <summary>Enters my home from the home screen; the server sends its layout: two beds, a planter
+        /// and a pet pen.</summary>
+        private GS2U_SendAllFurniInfo_Sync EnterMyHome()
+        {
+            OpenHome(0x10007);
+            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
+            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = LPersistentData.lpRoleId });
+            GS2U_SendAllFurniInfo_Sync layout = new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new System.Collections.Generic.List<HomeLayoutInfo>() };
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 1, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 50, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 503, m_roleID = LPersistentData.lpRoleId, m_itemID = 40003, m_gridID = 25, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 504, m_roleID = LPersistentData.lpRoleId, m_itemID = 40004, m_gridID = 116, m_type = 1 });
+            m_game.Server.Broadcast(layout);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
+            return layout;
+        }
+
         [Fact]
         public void DecorateMyHomeAndTheHudComesBack()
         {
@@ -134,14 +151,7 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 40001, m_itemUID = 9301, m_number = 1 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 40002, m_itemUID = 9302, m_number = 2 });
             m_game.Server.Broadcast(bag);
-            OpenHome(0x10007);
-            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
-            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = LPersistentData.lpRoleId });
-            GS2U_SendAllFurniInfo_Sync layout = new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new System.Collections.Generic.List<HomeLayoutInfo>() };
-            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 1, m_type = 1 });
-            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 50, m_type = 1 });
-            m_game.Server.Broadcast(layout);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
+            GS2U_SendAllFurniInfo_Sync layout = EnterMyHome();
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
             JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
@@ -157,6 +167,111 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_SaveFurniTrueResult_Sync { m_isSucc = true, m_change_furnitrueData = layout.m_betweenExampleData });
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HUDPanel"), 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
+        }
+        /// <summary>Touches a furniture piece of my home (its model takes the touch).</summary>
+        private void Touch(int itemId)
+        {
+            string piece = "[FurnitureManager]/[Furniture]/Furniture_" + itemId;
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(piece) != null, 3), JobsE.Errors(m_game));
+            m_game.Host.Frames(3);
+            Assert.True(m_game.Host.Click(piece), JobsE.Errors(m_game));
+            m_game.Host.Frames(3);
+        }
+
+        /// <summary>Leaves my home; the server takes the hero back to where it was entered from.</summary>
+        private void LeaveHome(Vector2 at)
+        {
+            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
+            m_game.Server.Command("Any_ChangeMap m_mapId=" + PelnoTra.WorldState.activeScene.mapId + " m_x=" + at.x + " m_y=" + at.y + " m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null && (GameUtil.GetLocalPlayer().position2d - at).magnitude < 1, 15), JobsE.Errors(m_game));
+        }
+
+        [Fact]
+        public void PlantAndFertilizeInMyGarden()
+        {
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            EnterMyHome();
+            Touch(40003);
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "SeedPanel/List").Count == 2, 3), JobsE.Errors(m_game));
+            GameObject rose = JobsE.Rows(m_game, "SeedPanel/List")[1];
+            Assert.Equal("Rose Seed", rose.transform.Find("LblName").GetComponent<UILabel>().text);
+            Assert.Equal("20gold", rose.transform.Find("LblCost").GetComponent<UILabel>().text);
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, rose.transform.Find("Btn").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_itemID=60002 m_itemUid=503 m_operateType=1", m_game.ServerLog.Substring(mark));
+            GS2U_HomePlantOperate_Ack planted = new GS2U_HomePlantOperate_Ack();
+            planted.m_plant = new Plant { m_areaType = 1, m_homeID = 0x10007, m_itemUid = 503, m_id = 2, m_health = 80, m_time = (uint)GameTime.GetCurTime };
+            m_game.Server.Broadcast(planted);
+            m_game.Host.Frames(5);
+            Touch(40003);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/PlantInfo") == "Growing: Rose", 3), JobsE.Errors(m_game));
+            Assert.Equal("Planter", m_game.Label("PlantOpMenuPanel/FurnInfo"));
+            JobsE.Click(m_game, "PlantOpMenuPanel/Btn2");
+            Assert.Equal("Plant Food", m_game.Label("PlantOpMenuPanel/Fertilization/SpItem2/LblName"));
+            mark = m_game.Mark();
+            JobsE.Click(m_game, "PlantOpMenuPanel/Fertilization/SpItem2");
+            Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_itemID=61002 m_itemUid=503 m_operateType=3", m_game.ServerLog.Substring(mark));
+            LeaveHome(at);
+        }
+
+        [Fact]
+        public void FeedThePetInMyPen()
+        {
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 20, m_itemID = 62001, m_itemUID = 9401, m_number = 3 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 21, m_itemID = 62002, m_itemUID = 9402, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            EnterMyHome();
+            GS2U_HomeFarming_Sync pets = new GS2U_HomeFarming_Sync { m_petList = new System.Collections.Generic.List<FarmingPet>() };
+            pets.m_petList.Add(new FarmingPet { m_itemUid = 504, m_petID = 3, m_time = GameTime.GetCurTime });
+            pets.m_petList.Add(new FarmingPet { m_itemUid = 505, m_petID = 4, m_time = GameTime.GetCurTime });
+            m_game.Server.Broadcast(pets);
+            m_game.Host.Frames(5);
+            Touch(40004);
+            System.Collections.Generic.List<GameObject> foods = null;
+            Assert.True(m_game.Host.RunUntil(() => (foods = JobsE.Rows(m_game, "BuyFoodPanel/List")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Pet Kibble", foods[0].transform.Find("LblName").GetComponent<UILabel>().text);
+            Assert.Equal("3", foods[0].transform.Find("LblNum").GetComponent<UILabel>().text);
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, foods[0].transform.Find("Btn").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_GetPetFood", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_petID=3 m_itemID=62001", m_game.ServerLog.Substring(mark));
+            LeaveHome(at);
+        }
+
+        [Fact]
+        public void LieOnABedAtHomeAndInviteSomeone()
+        {
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            EnterMyHome();
+            Touch(40001);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("FurnitureInteractionPanel/Anchor/GeneralBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_UseFurnitrue", () => JobsE.Click(m_game, "FurnitureInteractionPanel/Anchor/GeneralBtn"));
+            m_game.Server.Broadcast(new GS2U_UseFurnitrueResult { m_isUp = true, m_roleID = LPersistentData.lpRoleId, m_itemUID = 501, m_seatID = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("FurnitureInteractionPanel/Anchor/EndBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
+            Vector2 here = GameUtil.GetLocalPlayer().position2d;
+            m_game.Server.Command("GS2U_LookInfoPlayer m_code=2101 m_roleID=2101 m_name=Mia m_career=101 m_race=1 m_sex=2 m_level=20 m_servername=Local m_x=" + (here.x + 1) + " m_y=" + here.y);
+            m_game.Server.Command("GS2U_LookInfoPlayer m_code=2102 m_roleID=2102 m_name=Leo m_career=101 m_race=1 m_sex=1 m_level=20 m_servername=Local m_x=" + here.x + " m_y=" + (here.y + 1));
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.WorldState.activeScene.entities.FindByID(2101) != null && PelnoTra.WorldState.activeScene.entities.FindByID(2102) != null, 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "FurnitureInteractionPanel/Anchor/InviteBtn");
+            System.Func<string, GameObject> row = name => JobsE.Rows(m_game, "NewTeamRecommendPanel/panel/grid").Find(r => r.transform.Find("Name").GetComponent<UILabel>().text == name);
+            Assert.True(m_game.Host.RunUntil(() => row("Mia") != null && row("Leo") != null, 3), JobsE.Errors(m_game));
+            GameObject mia = row("Mia");
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, mia.transform.Find("invitationBtn").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Invitefriendstobed", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_roleID=2101 m_homeID=65543 m_areaType=1 m_itemUID=501", m_game.ServerLog.Substring(mark));
+            GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
+            gone.m_code.Add(2101);
+            gone.m_code.Add(2102);
+            m_game.Server.Broadcast(gone);
+            JobsE.Sends(m_game, "U2GS_UseFurnitrue", () => JobsE.Click(m_game, "FurnitureInteractionPanel/Anchor/EndBtn"));
+            m_game.Server.Broadcast(new GS2U_UseFurnitrueResult { m_isUp = false, m_roleID = LPersistentData.lpRoleId, m_itemUID = 501, m_seatID = 1 });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("FurnitureInteractionPanel/Anchor/EndBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
+            LeaveHome(at);
         }
     }
 }
