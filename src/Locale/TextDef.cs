@@ -1185,5 +1185,8 @@ namespace Locale
 		difficult3 = 1176,
 		difficult4 = 1177,
 		redenvelope_input = 1178,
+		furniture_type_1 = 1179,
+		furniture_type_2 = 1180,
+		furniture_type_3 = 1181,
 	}
 }
