@@ -40,13 +40,13 @@ namespace Furniture
             get { return m_pet; }
         }
 
-        /// <summary>Touched in the home: the pet raised in it is fed (the pet food screen).</summary>
+        /// <summary>Touched in the home: the farm screen of the pet raised in it.</summary>
         public override void OnFurnitureSelected()
         {
             base.OnFurnitureSelected();
             if (HasBreed)
             {
-                BuyFoodPanel.OpenWith(m_pet.m_petID);
+                BreedPanel.Open(m_uid, m_pet.m_petID);
             }
         }
 

@@ -226,11 +226,14 @@ namespace Game.Tests
             m_game.Server.Broadcast(bag);
             EnterMyHome();
             GS2U_HomeFarming_Sync pets = new GS2U_HomeFarming_Sync { m_petList = new System.Collections.Generic.List<FarmingPet>() };
-            pets.m_petList.Add(new FarmingPet { m_itemUid = 504, m_petID = 3, m_time = GameTime.GetCurTime });
-            pets.m_petList.Add(new FarmingPet { m_itemUid = 505, m_petID = 4, m_time = GameTime.GetCurTime });
+            pets.m_petList.Add(new FarmingPet { m_itemUid = 504, m_petID = 1, m_time = GameTime.GetCurTime });
+            pets.m_petList.Add(new FarmingPet { m_itemUid = 505, m_petID = 2, m_time = GameTime.GetCurTime });
             m_game.Server.Broadcast(pets);
             m_game.Host.Frames(5);
             Touch(40004);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("BreedPanel/Pet") == "White Horse", 3), JobsE.Errors(m_game));
+            Assert.Equal("Feedings left: 4", m_game.Label("BreedPanel/Food"));
+            JobsE.Click(m_game, "BreedPanel/BtnFeed");
             System.Collections.Generic.List<GameObject> foods = null;
             Assert.True(m_game.Host.RunUntil(() => (foods = JobsE.Rows(m_game, "BuyFoodPanel/List")).Count == 2, 3), JobsE.Errors(m_game));
             Assert.Equal("Pet Kibble", foods[0].transform.Find("LblName").GetComponent<UILabel>().text);
@@ -238,7 +241,12 @@ namespace Game.Tests
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, foods[0].transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_GetPetFood", mark), JobsE.Errors(m_game));
-            Assert.Contains("m_petID=3 m_itemID=62001", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_petID=1 m_itemID=62001", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_GetPetFoodResults_Sync m_itemUid=504 m_result=1 m_petID=1 m_addTime=30");
+            Assert.True(JobsE.Prompted(m_game, "Feedings left: 3"), JobsE.Errors(m_game));
+            Assert.Equal("Feedings left: 3", m_game.Label("BreedPanel/Food"));
+            Assert.Equal("White Horse", m_game.Label("BreedPanel/Pet"));
+            JobsE.Click(m_game, "BreedPanel/BtnClose");
             LeaveHome(at);
         }
 
