@@ -5,7 +5,8 @@ using Network.Messages;
 
 /// <summary>
 /// The friends' homes list beside a room: a row (a VisitItem) per friend whose home can be
-/// visited, from HomeManager's friend visit pages; the home's owner (ownerID) is left out.
+/// visited, from HomeManager's friend visit pages; the home's owner (ownerID) is left out. Rows
+/// are copies of the template, placed under the panel holding this component.
 /// </summary>
 public class HomeFriendListPanel : MonoBehaviour
 {
@@ -44,7 +45,7 @@ public class HomeFriendListPanel : MonoBehaviour
         {
             return;
         }
-        Transform parent = m_template.transform.parent;
+        Transform parent = transform;
         for (int i = parent.childCount - 1; i >= 0; --i)
         {
             GameObject child = parent.GetChild(i).gameObject;

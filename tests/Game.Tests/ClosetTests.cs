@@ -39,6 +39,9 @@ namespace Game.Tests
             List<GameObject> rows = OpenCloset();
             Assert.Equal("Frost Blade", rows[0].transform.Find("Name").GetComponent<UILabel>().text);
             Assert.True(rows[0].transform.Find("Limit").gameObject.activeSelf);
+            JobsE.ClickObject(m_game, rows[0].transform.Find("Btn").gameObject);
+            JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[1]);
+            Assert.Equal("1d 0h 0m left", m_game.Label(Right + "Time"));
             Assert.Equal("Rose Blade", rows[1].transform.Find("Name").GetComponent<UILabel>().text);
             JobsE.ClickObject(m_game, rows[1].transform.Find("Btn").gameObject);
             JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[0]);
@@ -59,6 +62,9 @@ namespace Game.Tests
             List<GameObject> periods = null;
             Assert.True(m_game.Host.RunUntil(() => (periods = JobsE.Rows(m_game, Right + "TimeLimit/Grid")).Count == 2, 5), JobsE.Errors(m_game));
             Assert.Equal(2, JobsE.Rows(m_game, Right + "Panel/ItemGrid").Count);
+            Assert.Equal("Permanent", periods[0].transform.Find("Label").GetComponent<UILabel>().text);
+            Assert.Equal("Wardrobe score +10", periods[0].transform.Find("reward").GetComponent<UILabel>().text);
+            Assert.Equal("7 days", periods[1].transform.Find("Label").GetComponent<UILabel>().text);
             JobsE.ClickObject(m_game, periods[0]);
             Assert.True(m_game.Host.Find(Right + "UnLock").activeSelf, JobsE.Errors(m_game));
             int mark = m_game.Mark();
@@ -72,13 +78,22 @@ namespace Game.Tests
         [Fact]
         public void UpgradeTheWardrobe()
         {
+            GS2U_PropSync wardrobe = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            wardrobe.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_ClosetLevel, m_value = 0 });
+            wardrobe.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_ClosetScore, m_value = 60 });
+            m_game.Server.Broadcast(wardrobe);
             OpenCloset();
-            Assert.Equal("Wardrobe score 0", m_game.Label("ClosetPanel/PanelOffset/AnchorCenter/LevelUp/Label"));
+            Assert.Equal("Wardrobe score 60/50", m_game.Label("ClosetPanel/PanelOffset/AnchorCenter/LevelUp/Label"));
             JobsE.Click(m_game, "ClosetPanel/PanelOffset/AnchorCenter/LevelUp");
             Assert.Equal("0 level", m_game.Label("ClosetPanel/PanelOffset/LevelUp/level"));
+            Assert.Equal("60/50", m_game.Label("ClosetPanel/PanelOffset/LevelUp/score/score"));
             JobsE.Sends(m_game, "U2GS_FashionRoomLevelUp", () => JobsE.Click(m_game, "ClosetPanel/PanelOffset/LevelUp/levelup"));
             m_game.Server.Broadcast(new GS2U_FashionRoomLevelUp { m_roomLevel = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ClosetPanel/PanelOffset/LevelUp/level") == "1 level", 3), JobsE.Errors(m_game));
+            wardrobe.m_props.RemoveAt(1);
+            wardrobe.m_props[0].m_value = 1;
+            m_game.Server.Broadcast(wardrobe);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ClosetPanel/PanelOffset/LevelUp/score/score") == "60/100", 3), JobsE.Errors(m_game));
             // Once the closet is closed, the popup no longer answers battle property changes.
             JobsE.Click(m_game, "ClosetPanel/PanelOffset/Back/Close");
             int errors = m_game.GameErrors.Length;

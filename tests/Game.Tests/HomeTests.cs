@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Network.Messages;
 using PelnoTra;
 using UnityEngine;
@@ -54,17 +55,49 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ViewVisitRecords()
+        public void VisitAFriendsHomeAndSeeTheRecords()
         {
             OpenHome(0x10007);
             GS2U_VisitRecord records = new GS2U_VisitRecord();
             records.m_lists.Add(new VisitRecord { m_opType = 1, m_roleID = 11, m_roleName = "Ann", m_timestamp = 100 });
-            records.m_lists.Add(new VisitRecord { m_opType = 1, m_roleID = 12, m_roleName = "Bob", m_timestamp = 200 });
+            records.m_lists.Add(new VisitRecord { m_opType = 2, m_roleID = 12, m_roleName = "Bob", m_timestamp = 200, m_opParam3 = 2 });
             m_game.Server.Broadcast(records);
             JobsE.Click(m_game, "HomeInfoPanel/switchBtns/record");
-            Assert.True(m_game.Host.RunUntil(() => (m_game.Label("HomeInfoPanel/record/Page1/List/0/LblCost") ?? "").Contains("Bob visited"), 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (m_game.Label("HomeInfoPanel/record/Page1/List/0/LblCost") ?? "").Contains("Bob picked your Rose."), 3), JobsE.Errors(m_game));
             Assert.Contains("Ann visited", m_game.Label("HomeInfoPanel/record/Page1/List/1/LblCost"));
-            Assert.Contains("Bob visited", m_game.Label("HomeInfoPanel/info/NearMsg/panel/Grid/0/Value"));
+            Assert.Contains("Bob picked your Rose.", m_game.Label("HomeInfoPanel/info/NearMsg/panel/Grid/0/Value"));
+            JobsE.Click(m_game, "HomeInfoPanel/switchBtns/visit");
+            GS2U_Friend2SimpleList_Ack mine = new GS2U_Friend2SimpleList_Ack();
+            mine.m_listInfo.Add(new Friend2InfoSimple { m_id = 81, m_name = "Eva", m_career = 101, m_race = 1, m_sex = 2, m_level = 20 });
+            mine.m_listInfo.Add(new Friend2InfoSimple { m_id = 82, m_name = "Leo", m_career = 101, m_race = 1, m_sex = 1, m_level = 20 });
+            JobsE.Sends(m_game, "U2GS_HomeVisit", () => m_game.Server.Broadcast(mine));
+            GS2U_HomeVisitList friends = new GS2U_HomeVisitList { m_paga = 1, m_allnumber = 2 };
+            friends.m_visits.Add(new HomeVisit { m_roleID = 81, m_roleName = "Eva", m_closeness = 30, m_race = 1, m_sex = 2, m_career = 101 });
+            friends.m_visits.Add(new HomeVisit { m_roleID = 82, m_roleName = "Leo", m_closeness = 5, m_race = 1, m_sex = 1, m_career = 101, m_isdecorate = true });
+            m_game.Server.Broadcast(friends);
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "HomeInfoPanel/visit/Page1/List").FindAll(r => r.transform.Find("LblName") != null)).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Visits（2）", m_game.Label("HomeInfoPanel/visit/Page1/List/SpTitle2/Label"));
+            Assert.Equal("Eva", rows[0].transform.Find("LblName").GetComponent<UILabel>().text);
+            Assert.Equal("30", rows[0].transform.Find("LblCost").GetComponent<UILabel>().text);
+            Assert.Equal("Ship_Friend", rows[0].transform.Find("FriendShip").GetComponent<UISprite>().spriteName);
+            Assert.Equal("Decorating", rows[1].transform.Find("Btn/Label").GetComponent<UILabel>().text);
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, rows[0].transform.Find("Btn").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_EnterHome", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_roleID=81", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = 81 });
+            GS2U_HomeInfo home = new GS2U_HomeInfo { m_ownerID = 81, m_ownerName = "Eva", m_homeID = 0x20005, m_homeLvl = 2, m_homeName = "Fern Hall", m_stylish = 40 };
+            home.m_areas.Add(new HomeAreaInfo { m_areaID = 1, m_areaLvl = 1 });
+            home.m_areas.Add(new HomeAreaInfo { m_areaID = 2, m_areaLvl = 1 });
+            m_game.Server.Broadcast(home);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Eva", 3), JobsE.Errors(m_game));
+            Assert.Equal("2", m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/Level"));
+            Assert.Equal("40", m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
+            List<GameObject> others = JobsE.Rows(m_game, "OtherRoomPanel/Anchor/TopLeft/RoomInfo/Toggle/FriendsPanel/Panel");
+            Assert.Equal("Leo", Assert.Single(others).transform.Find("LblName").GetComponent<UILabel>().text);
+            JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/ReturnBtn");
+            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "OtherRoomPanel/Anchor/leavePanel/back"));
         }
 
         [Fact]
@@ -76,7 +109,7 @@ namespace Game.Tests
             Assert.Equal("100", m_game.Label("HomeEditNamePanel/cost/value"));
             m_game.Host.Type("HomeEditNamePanel/InputName", "Burrow");
             JobsE.Sends(m_game, "U2GS_ChangeHomeName", () => JobsE.Click(m_game, "HomeEditNamePanel/okBtn"));
-            m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 1, m_homeName = "Burrow" });
+            m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 1, m_homeName = "Burrow", m_popularity = 12 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Burrow", 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "Your home has a new name."), JobsE.Errors(m_game));
         }
@@ -87,13 +120,17 @@ namespace Game.Tests
             OpenHome(0x10007);
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
             m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = LPersistentData.lpRoleId });
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Nest", 3), JobsE.Errors(m_game));
+            Assert.Equal("1/2", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelProgress/Label"));
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelBtn");
             Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine").Count == 2, 3), JobsE.Errors(m_game));
             GameObject plan = JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine")[0];
             Assert.Equal("Upgrade plan 1", plan.transform.Find("Label").GetComponent<UILabel>().text);
             Assert.Equal("[ff4f4f](0/50)[-]", plan.transform.Find("Num").GetComponent<UILabel>().text);
             JobsE.Sends(m_game, "U2GS_UpgradeHome", () => JobsE.ClickObject(m_game, plan.transform.Find("Btn").gameObject));
+            m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Nest", m_popularity = 12 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Level") == "2", 3), JobsE.Errors(m_game));
+            Assert.Equal("2/2", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelProgress/Label"));
             JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
         }
         [Fact]
@@ -213,6 +250,15 @@ namespace Game.Tests
             JobsE.Click(m_game, "PlantOpMenuPanel/Fertilization/SpItem2");
             Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
             Assert.Contains("m_itemID=61002 m_itemUid=503 m_operateType=3", m_game.ServerLog.Substring(mark));
+            planted.m_operateType = 3;
+            planted.m_plant.m_health = 100;
+            planted.m_plant.m_time -= 3600;
+            m_game.Server.Broadcast(planted);
+            m_game.Host.Frames(5);
+            Touch(40003);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/LblStatus") == "100", 3), JobsE.Errors(m_game));
+            Assert.Equal("Ripe in 60 min", m_game.Label("PlantOpMenuPanel/StageInfo"));
+            JobsE.Click(m_game, "PlantOpMenuPanel/SpBg");
             LeaveHome(at);
         }
 
