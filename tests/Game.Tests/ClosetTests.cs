@@ -51,6 +51,14 @@ namespace Game.Tests
             Assert.Contains("m_fashionID=101 m_flag=True", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_FashionResult { m_fashionID = 101, m_type = 1, m_value = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Right + "Btn/Undress").activeSelf && !m_game.Host.Find(Right + "Btn/Dress").activeSelf, 3), JobsE.Errors(m_game));
+            // The collections preview lists the owned pieces of each collection.
+            JobsE.Click(m_game, "ClosetPanel/PublicUI/TopLeft/Switch");
+            const string Preview = "ClosetPanel/PanelOffset/PreView/";
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Preview + "ItemList").Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal(new[] { "Blade Pair", "Frost Set" }, JobsE.Rows(m_game, Preview + "CollectionList").ConvertAll(r => r.GetComponent<UILabel>().text));
+            Assert.Equal("[6fbf00]Collected[-]", JobsE.Rows(m_game, Preview + "ItemList")[0].transform.Find("label").GetComponent<UILabel>().text);
+            Assert.Equal("Physical attack +20", m_game.Label(Preview + "Label/C/content"));
+            JobsE.Click(m_game, Preview + "Return/ReturnBtn");
         }
 
         [Fact]
