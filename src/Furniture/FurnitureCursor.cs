@@ -28,6 +28,27 @@ namespace Furniture
             }
         }
 
+        /// <summary>
+        /// Moving the cursor tells the builder (FurnitureDataManager.CursorFindFurniture) the placed
+        /// piece on the cells it covers, or null when they are free.
+        /// </summary>
+        public override Vector3 Position
+        {
+            get { return base.Position; }
+            set
+            {
+                base.Position = value;
+                FurnitureDataManager data = Singleton<FurnitureDataManager>.Instance;
+                if (data.CursorFindFurniture == null) return;
+                FurnitureBase found = null;
+                for (int i = 0; i < m_cellList.Count && found == null; ++i)
+                {
+                    if (m_cellList[i].m_furnitureList.Count > 0) found = m_cellList[i].m_furnitureList[0];
+                }
+                data.CursorFindFurniture(found);
+            }
+        }
+
         /// <summary>Shows the cursor with its own skin on the given layer.</summary>
         public void SetFurnitureSkin(int layer)
         {

@@ -166,7 +166,7 @@ namespace Game.Tests
         }
         /// <summary>Enters my home from the home screen; the server sends its layout: two beds, a planter
         /// and a pet pen.</summary>
-        private GS2U_SendAllFurniInfo_Sync EnterMyHome()
+        private GS2U_SendAllFurniInfo_Sync EnterMyHome(params HomeLayoutInfo[] more)
         {
             OpenHome(0x10007);
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
@@ -176,6 +176,7 @@ namespace Game.Tests
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 50, m_type = 1 });
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 503, m_roleID = LPersistentData.lpRoleId, m_itemID = 40003, m_gridID = 25, m_type = 1 });
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 504, m_roleID = LPersistentData.lpRoleId, m_itemID = 40004, m_gridID = 116, m_type = 1 });
+            layout.m_betweenExampleData.AddRange(more);
             m_game.Server.Broadcast(layout);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
             return layout;
@@ -188,11 +189,20 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 40001, m_itemUID = 9301, m_number = 1 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 40002, m_itemUID = 9302, m_number = 2 });
             m_game.Server.Broadcast(bag);
-            GS2U_SendAllFurniInfo_Sync layout = EnterMyHome();
+            GS2U_SendAllFurniInfo_Sync layout = EnterMyHome(new HomeLayoutInfo { m_uid = 506, m_roleID = LPersistentData.lpRoleId, m_itemID = 40003, m_gridID = 119, m_type = 1 });
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
             JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("HUDPanel"), 3), JobsE.Errors(m_game));
+            // The builder's cursor starts on the middle cell, where a second planter stands: take it away.
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/4");
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/2");
+            Assert.True(m_game.WaitForClientMessage("U2GS_DelSenceTheFurniTrue", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_uid=506", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_DelSenceTheFurniTrueResult { m_isSucc = true, m_uid = 506 });
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "[FurnitureManager]/[Furniture]").FindAll(r => r.name == "Furniture_40003").Count == 1, 3), JobsE.Errors(m_game));
+            Assert.True(JobsE.Prompted(m_game, "The new layout is saved."), JobsE.Errors(m_game));
             const string Fur = "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/FurnPanel/";
             Assert.Equal("1", m_game.Label(Fur + "40001/Count"));
             JobsE.Click(m_game, Fur + "40001");
