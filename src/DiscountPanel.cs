@@ -1,6 +1,7 @@
 using UnityEngine;
 
-/// <summary>The group-buy page of the activity hub: each goods row shows its buyers and the player's purchases left.</summary>
+/// <summary>The group-buy page of the activity hub: each goods row shows its buyers and the player's purchases left;
+/// each score reward row its score and a claim button.</summary>
 public class DiscountPanel : MonoBehaviour
 {
     /// <summary>The score-reward view (the rewards for the group's total score).</summary>
@@ -46,7 +47,7 @@ public class DiscountPanel : MonoBehaviour
         {
             foreach (DiscountManager.ScoreAward award in mgr.scoreAwards)
             {
-                if (award.state == 1) waiting = true;
+                if (award.state == 0) waiting = true;
             }
         }
         red.gameObject.SetActive(waiting);
@@ -84,6 +85,24 @@ public class DiscountPanel : MonoBehaviour
                 UIEventListener.Get(buy.gameObject).onClick = go => Singleton<DiscountManager>.Instance.RequestBuy(id, 1);
         }
         SetLabel(transform, "Score", Singleton<DiscountManager>.Instance.tottalScore.ToString());
+        // The score rewards, a row each (named by its id): its score, and the claim button while
+        // the player's score reaches it (state 0) or the claimed mark (state 2).
+        Transform awards = ScrAwardPanel.transform.Find("Grid");
+        var scoreAwards = Singleton<DiscountManager>.Instance.scoreAwards;
+        for (int i = 0; awards != null && i < awards.childCount; ++i)
+        {
+            Transform row = awards.GetChild(i);
+            bool has = scoreAwards != null && i < scoreAwards.Count;
+            row.gameObject.SetActive(has);
+            if (!has) continue;
+            int id = scoreAwards[i].id;
+            row.name = id.ToString();
+            SetLabel(row, "Score", scoreAwards[i].score.ToString());
+            row.Find("BtnGet").gameObject.SetActive(scoreAwards[i].state == 0);
+            row.Find("Got").gameObject.SetActive(scoreAwards[i].state == 2);
+            UIEventListener.Get(row.Find("BtnGet").gameObject).onClick = go => Singleton<DiscountManager>.Instance.RequestGetAward(id);
+        }
+        UpdateAwardRedPoint();
     }
 
     private static void SetLabel(Transform parent, string path, string text)

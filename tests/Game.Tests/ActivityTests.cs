@@ -57,9 +57,11 @@ namespace Game.Tests
             big.m_claimConsume = 500; big.m_claimConsumeType = 2;
             info.m_lists.Add(small);
             info.m_lists.Add(big);
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DialDiamond, 1, "Diamond wheel"));
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
             OpenTab("RechargeRebate", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.RechargeRebate);
+            Assert.Equal("Lucky wheel", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond/Name"));
             Assert.Equal("Recharge rebate", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Name"));
             GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeRebate };
             mine.m_claimConsume.Add(new CoinConsume { m_coinType = 2, m_value = 150 });
@@ -102,6 +104,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Page + "panel/grid")).Count == 2, 3), JobsE.Errors(m_game));
             Assert.Equal("Reach level 1", rows[0].transform.Find("des").GetComponent<UILabel>().text);
             Assert.Equal("Reach level 20", rows[1].transform.Find("des").GetComponent<UILabel>().text);
+            Assert.Equal("Not bought", rows[1].transform.Find("noget").GetComponent<UILabel>().text);
             Assert.Equal("Buy for 98", m_game.Label(Page + "buybtn/money"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, Page + "buybtn");
@@ -188,6 +191,9 @@ namespace Game.Tests
             GS2U_GroupBuyWhenOpen open = new GS2U_GroupBuyWhenOpen { m_state = state, m_open_time = GameTime.GetCurServeTime - 62167219200 - 3600, m_limit_time = 24, m_score_add_time = 24 };
             open.m_goodsListInfo.Add(new GroupBuyGoodsInfo { m_id = 1, m_item1_id = 10001, m_item1_num = 5, m_collect_num = 3, m_buy_count = 40 });
             open.m_goodsListInfo.Add(new GroupBuyGoodsInfo { m_id = 2, m_item1_id = 10002, m_item1_num = 5, m_collect_num = 2, m_buy_count = 12 });
+            open.m_personalScore = 150;
+            open.m_rewardListInfo.Add(new GroupBuyRewardInfo { m_id = 1, m_score = 100, m_reward1_id = 10001, m_reward1_num = 2 });
+            open.m_rewardListInfo.Add(new GroupBuyRewardInfo { m_id = 2, m_score = 500, m_reward1_id = 10002, m_reward1_num = 2 });
             return open;
         }
 
@@ -209,6 +215,12 @@ namespace Game.Tests
             JobsE.Click(m_game, Page + "1/BtnBuy");
             Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=2", m_game.ServerLog.Substring(mark));
+            const string Awards = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/ScoreAward/Grid/";
+            Assert.Equal("500", m_game.Label(Awards + "2/Score"));
+            Assert.False(m_game.Host.Find(Awards + "2/BtnGet").activeSelf);
+            JobsE.Sends(m_game, "U2GS_GroupBuyRewardBuyRequest m_id=1", () => JobsE.Click(m_game, Awards + "1/BtnGet"));
+            m_game.Server.Broadcast(new GS2U_GroupBuyRewardBuyAck { m_id = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Awards + "1/Got").activeSelf && !m_game.Host.Find(Awards + "1/BtnGet").activeSelf, 3), JobsE.Errors(m_game));
         }
     }
 }

@@ -143,6 +143,8 @@ namespace Game.Tests
             OpenWelfareTab("MonthCard");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), JobsE.Errors(m_game));
             Assert.Equal("A month card gives rewards every day for 30 days.", m_game.Label("RechargeMonthCard/Scroll/Desc"));
+            Assert.Equal("300 diamonds", m_game.Label("RechargeMonthCard/Info/FirstDay/Desc"));
+            Assert.Equal("3200 diamonds in all", m_game.Label("RechargeMonthCard/Info/Total/Desc"));
             Assert.False(m_game.Host.Find("RechargeMonthCard/Rewards/Get").activeSelf);
             JobsE.Click(m_game, "RechargeMonthCard/Buy");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy a month card for 300 diamonds?", 3), JobsE.Errors(m_game));
@@ -170,6 +172,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("VipCard/Vip2/Tips") == "Worth 680 diamonds", 3), JobsE.Errors(m_game));
             Assert.Equal("[A6A6A6]Silver card[-][A6A6A6] (30 days)[-]", m_game.Label("VipCard/Vip2/Name"));
             Assert.Equal("Worth 300 diamonds", m_game.Label("VipCard/Vip1/Tips"));
+            Assert.Equal("Extra copy sweeps: 2", m_game.Label("VipCard/Vip2/Info/lab0"));
             Assert.Equal("Buy for 68", m_game.Label("VipCard/Vip2/Buy/label"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, "VipCard/Vip2/Buy");

@@ -136,6 +136,7 @@ namespace Game.Tests
             GS2U_ResourceExchangeList list = new GS2U_ResourceExchangeList();
             list.m_list.Add(new ExchangeResource { m_id = 61, m_itemID = 10001, m_limit = 5, m_playerLevel = 1 });
             list.m_list.Add(new ExchangeResource { m_id = 62, m_itemID = 10002, m_limit = leftOfSecond, m_playerLevel = 1 });
+            list.m_list[0].m_payItem.Add(new PayItemOfExchange { m_item = -2, m_number = 20 });
             list.m_list[1].m_payItem.Add(new PayItemOfExchange { m_item = -2, m_number = 30 });
             return list;
         }
@@ -151,7 +152,9 @@ namespace Game.Tests
             List<GameObject> rows = null;
             Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Rows)).Count == 2, 3), JobsE.Errors(m_game));
             Assert.Equal("[76EE00]Small Mana Potion:[-]Restores 50 mana.", rows[1].transform.Find("Desc").GetComponent<UILabel>().text);
+            Assert.Equal("20", rows[0].transform.Find("Gold/Price").GetComponent<UILabel>().text);
             Assert.Equal("30", rows[1].transform.Find("Gold/Price").GetComponent<UILabel>().text);
+            Assert.Equal("Price", rows[1].transform.Find("Gold/Name").GetComponent<UILabel>().text);
             Assert.Equal("3", rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[1].transform.Find("1").gameObject);
