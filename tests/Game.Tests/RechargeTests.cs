@@ -181,6 +181,10 @@ namespace Game.Tests
             Assert.Contains("vip68", m_game.ServerLog.Substring(mark));
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
+            JobsE.Click(m_game, "VipCard/Vip2/Detail");
+            List<GameObject> effects = null;
+            Assert.True(m_game.Host.RunUntil(() => (effects = JobsE.Rows(m_game, "VipDetailPanel/Anchor/Offset/List")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Sell on the market", effects[1].GetComponent<UILabel>().text);
         }
         [Fact]
         public void ExchangeItemsInAnExchangeActivity()
