@@ -29,8 +29,14 @@ namespace Game.Tests
             GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 3 };
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 1, m_itemid = 10001, m_gold = 10, m_rebate = 100, m_mainmenu = 1, m_limitType = 1, m_leftcount = 5, m_leftcountMax = 5, m_sortNumber = 1 });
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 2, m_itemid = 10002, m_gold = 20, m_rebate = 100, m_mainmenu = 1, m_limitType = 1, m_leftcount = 5, m_leftcountMax = 5, m_sortNumber = 2 });
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 3, m_itemid = 10003, m_gold = 50, m_rebate = 80, m_mainmenu = 2, m_sortNumber = 3 });
             m_game.Server.Broadcast(list);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, Shop + "Option/2");
+            Assert.Equal("Experience Book", m_game.Label(Shop + "List/0/Name"));
+            Assert.Equal("80% of the price", m_game.Label(Shop + "List/0/Type/Value"));
+            Assert.False(m_game.Host.Find(Shop + "Option/1").GetComponent<UIToggle>().value);
+            JobsE.Click(m_game, Shop + "Option/1");
             Assert.Equal("Small Health Potion", m_game.Label(Shop + "List2/0/Name"));
             Assert.Equal("VIP card: daily goods bonus 100%", m_game.Label(Shop + "Static2/Tips"));
             JobsE.Click(m_game, Shop + "List2/1");
