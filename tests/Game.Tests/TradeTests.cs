@@ -35,6 +35,13 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Buy + "Goods/List/1/Total") == "30", 3), JobsE.Errors(m_game));
             Assert.Equal("15", m_game.Label(Buy + "Goods/List/1/Price"));
             Assert.Equal("10", m_game.Label(Buy + "Goods/List/0/Price"));
+            const string Sort = Buy + "Goods/Titles/Total/Sort";
+            JobsE.Sends(m_game, "U2GS_ResultSort", () => JobsE.Click(m_game, Sort));
+            int sorted = m_game.Mark();
+            JobsE.Click(m_game, Sort);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ResultSort", sorted), JobsE.Errors(m_game));
+            Assert.Contains("m_sortIndex=5 m_sortType=1", m_game.ServerLog.Substring(sorted));
+            Assert.True(m_game.Host.Find(Sort + "/Up").GetComponent<UIToggle>().value && !m_game.Host.Find(Sort + "/Down").GetComponent<UIToggle>().value);
             JobsE.Click(m_game, Buy + "Goods/List/1");
             JobsE.Click(m_game, Buy + "Buy/BuyBtn");
             Assert.True(JobsE.Prompted(m_game, "Buy this listing?"), JobsE.Errors(m_game));
