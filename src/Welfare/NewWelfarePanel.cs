@@ -134,6 +134,7 @@ namespace Welfare
                 case WelfareType.MonthCard: return UIManager.Instance.OpenScene<RechargeMonthCard>("UI/Panel/RechargeMonthCard");
                 case WelfareType.VIPCard: return UIManager.Instance.OpenScene<VipCard>("UI/Panel/VipCard");
                 case WelfareType.OperatorActivity: return WelfarePanel.Open(WelfareType.OperatorActivity);
+                case WelfareType.GloryPraise: return WelfarePanel.Open(WelfareType.GloryPraise);
                 default: return null;
             }
         }

@@ -9,7 +9,8 @@ namespace Welfare
     /// <summary>
     /// The older welfare screen (UI/Panel/Welfare/WelfarePanel), still opened by the copy and
     /// daily screens for the money tree: it opens the page of a welfare entry (as NewWelfarePanel
-    /// does) and holds the resource-update reward page (ResUpdateReward).
+    /// does) and holds the resource-update reward page (ResUpdateReward), the exchange page and the
+    /// glory praise page.
     /// </summary>
     public class WelfarePanel : UIScene
     {
@@ -21,6 +22,7 @@ namespace Welfare
         public ResUpdateReward resUpdateReward;
         private MoneyTreePanel m_moneyTree;
         private OperatorActivity m_operatorActivity;
+        private GloryPraisePanel m_gloryPraise;
 
         public static WelfarePanel Open(WelfareType type)
         {
@@ -47,6 +49,7 @@ namespace Welfare
             UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
             resUpdateReward = Common.UnityUtils.RequireComponent<ResUpdateReward>(rootTransform.Find("Anchor/ResUpdate").gameObject);
             m_operatorActivity = Common.UnityUtils.RequireComponent<OperatorActivity>(rootTransform.Find("Anchor/OperatorActivity").gameObject);
+            m_gloryPraise = Common.UnityUtils.RequireComponent<GloryPraisePanel>(rootTransform.Find("Anchor/GloryPraise").gameObject);
             ShowPage(s_openType);
         }
 
@@ -62,6 +65,8 @@ namespace Welfare
             if (!hasLoaded)
                 return;
             resUpdateReward.gameObject.SetActive(type == WelfareType.ResUpdate);
+            // The glory praise page asks for its rewards when it is first shown.
+            m_gloryPraise.gameObject.SetActive(type == WelfareType.GloryPraise);
             // The exchange page shows the exchanges of the first listed exchange type and is named
             // after it (GetScript).
             WelfareInfo exchange = Singleton<WelfareManager>.Instance.m_dailyInfo.Find(o => o.type == WelfareType.OperatorActivity);

@@ -187,6 +187,29 @@ namespace Game.Tests
             Assert.Equal("Sell on the market", effects[1].GetComponent<UILabel>().text);
         }
         [Fact]
+        public void ClaimAGloryPraiseReward()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673674u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            GS2U_BusinessInfo rewards = new GS2U_BusinessInfo();
+            for (byte id = 1; id <= 2; id++)
+                rewards.m_lists.Add(new Business { m_activityType = (byte)OperationActivity.OperationActivityType.GloryPraise, m_id = id, m_des = "Recharge {0} diamonds {1}", m_claimGold = id == 1 ? 100 : 500, m_claimNum = 1, m_item1 = 10001, m_num1 = 2, m_pic = "Title_1|Title_0", m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400 });
+            m_game.Server.Broadcast(rewards);
+            m_game.Server.Broadcast(new GS2U_SignIn());
+            int mark = m_game.Mark();
+            OpenWelfareTab("GloryPraise");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestBusinessInfo", mark), JobsE.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GloryPraise, m_claimGold = 150 });
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "WelfarePanel/Anchor/GloryPraise/Rewards/List")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Recharge 100 diamonds (150/100)", rows[0].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
+            Assert.Equal("Recharge 500 diamonds (150/500)", rows[1].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
+            Assert.False(rows[1].transform.Find("LeftInfo/NotGet").gameObject.activeSelf);
+            JobsE.Sends(m_game, "U2GS_RequestGetGift m_id=1", () => JobsE.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject));
+        }
+
+        [Fact]
         public void ExchangeItemsInAnExchangeActivity()
         {
             for (byte id = 1; id <= 2; id++)
