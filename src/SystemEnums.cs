@@ -27,12 +27,12 @@ public enum ChatChannel
 public enum Career
 {
     None = 0,
-    Warrior = 1,
-    Magician = 2,
-    Bravo = 3,
-    SoulReaper = 4,
-    Mechanic = 5,
-    enc_Ace = 6,
+    Warrior = 101,
+    Magician = 201,
+    Bravo = 301,
+    SoulReaper = 401,
+    Mechanic = 501,
+    enc_Ace = 601,
     Mercenary = 11,
     Fighter = 12,
     Guardian = 13,

@@ -239,7 +239,7 @@ namespace Database
 			return row.base_career;
 		}
 
-		/// <summary>The class (GetBaseCareer) of the first-stage career a career grows from
+		/// <summary>The class number (GetBaseCareer / 100) of the first-stage career a career grows from
 		/// (following pre_career to its root): 1 for the first class, 2 for the second, ...</summary>
 		public static int CalculateFirstCareer(int career)
 		{
@@ -251,7 +251,7 @@ namespace Database
 					break;
 				cur = row.pre_career;
 			}
-			return GetBaseCareer(cur);
+			return GetBaseCareer(cur) / 100;
 		}
 
 		/// <summary>The careers whose previous stage is career, in table order.</summary>

@@ -281,6 +281,11 @@ namespace Game.Tests
             Assert.Equal("Level  1", m_game.Label(Info + "Level"));
             Assert.Equal("Level  2", m_game.Label(Info + "NextLevel"));
             Assert.Equal("2/2", m_game.Label(Info + "LvUp/Cost2"));
+            Assert.Equal("Health", m_game.Label(Info + "Props/0/Name")); // the warrior's stats, now and at the next level
+            Assert.Equal("100", m_game.Label(Info + "Props/0/Value1"));
+            Assert.Equal("200", m_game.Label(Info + "Props/0/Value2"));
+            Assert.Equal("Physical attack", m_game.Label(Info + "Props/1/Name"));
+            Assert.Equal("40", m_game.Label(Info + "Props/1/Value2"));
             JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, Info + "LvUp/Buttons/WeaponImpro"));
             Assert.Contains("m_weaponID=1", m_game.ServerLog);
             m_game.Server.Command("GS2U_LevelUpGodWeaponResult m_weaponID=1 m_weaponLevel=2");
