@@ -159,10 +159,9 @@ namespace Database
 			return sum;
 		}
 
-		/// <summary>How many levels a rune at level rises when it gets exp (exp[l] is what level l needs).</summary>
+		/// <summary>The level a rune at level reaches when it has exp in that level (exp[l] is what level l needs).</summary>
 		public static int GetAddedExpLevel(int groupId, int level, int exp)
 		{
-			int added = 0;
 			int l = level;
 			while (true)
 			{
@@ -171,16 +170,15 @@ namespace Database
 					break;
 				exp -= need;
 				l++;
-				added++;
 			}
-			return added;
+			return l;
 		}
 
-		/// <summary>A property value after addedLevel more levels: scaled by the att_rate of the levels.</summary>
-		public static float GetTargetAtt(int groupId, int level, int addedLevel, float value)
+		/// <summary>A property value at targetLevel: scaled by the att_rate of the levels.</summary>
+		public static float GetTargetAtt(int groupId, int level, int targetLevel, float value)
 		{
 			Cfgrune_level cur = GetByIdAndLevel(groupId, level);
-			Cfgrune_level target = GetByIdAndLevel(groupId, level + addedLevel);
+			Cfgrune_level target = GetByIdAndLevel(groupId, targetLevel);
 			if (cur == null || target == null || cur.att_rate == 0)
 				return value;
 			return value * target.att_rate / cur.att_rate;

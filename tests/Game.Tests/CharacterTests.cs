@@ -16,6 +16,7 @@ namespace Game.Tests
             m_game.EnterWorld();
         }
 
+
         /// <summary>The bag button on MainPanel, then the character screen's tab.</summary>
         private void OpenInfo(string tab)
         {
@@ -36,6 +37,7 @@ namespace Game.Tests
             Assert.Equal("Hit", m_game.Label(Info + "Right/AttributeInfo/List/6/Name"));
             Assert.Equal("250", m_game.Label(Info + "Right/AttributeInfo/List/6/Value"));
             Assert.Equal("34", m_game.Label(Info + "Right/AttributeInfo/List/7/Value"));
+            Assert.False(m_game.Host.Find(Info + "Right/AttributeInfo/KillDesc").activeSelf); // the kill tip shows only while its value is held
         }
 
         /// <summary>The server fills the item bag: 30 cells, 25 open, two potions.</summary>
@@ -80,6 +82,7 @@ namespace Game.Tests
             if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Cell);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips"), 5), JobsD.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label("ItemTips/Anchor/Offset/Top/Name"));
+            Assert.Equal("Restores 100 health.", m_game.Label("ItemTips/Anchor/Offset/BaseAttribute/Text"));
             JobsD.Sends(m_game, "U2GS_UseItem", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cell + "/Item(Clone)/Num") == "4", 5), JobsD.Errors(m_game));
@@ -138,6 +141,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_EquipUpStar", () => JobsD.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne"));
             const string Props = Info + "Center/Intensify/UpStar/Part/AttributeList/List/";
             Assert.Equal("+0", m_game.Label(Props + "Item0/CurValue"));
+            Assert.Equal("Weapon stars", m_game.Label(Info + "Center/Intensify/UpStar/Part/Title"));
             m_game.Server.Broadcast(new GS2U_EquipUpStarRes { m_res = 0, m_type = 0, m_equipUpStarInfo = new EquipUpStarInfo { m_pos = 0, m_level = 1 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Item0/CurValue") == "+10", 5), JobsD.Errors(m_game));
             Assert.Equal("+2", m_game.Label(Props + "Item0(Clone)/CurValue"));
@@ -156,10 +160,16 @@ namespace Game.Tests
             m_game.Host.Seconds(0.5f);
             JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
             Assert.Equal("+0", m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel"));
+            const string Rows = Info + "Center/Intensify/Refining/Part/AttributeList/";
+            Assert.Equal("Health", m_game.Label(Rows + "Item0/Name"));
+            Assert.Equal("+20", m_game.Label(Rows + "Item0/NextValue"));
+            Assert.Equal("Physical attack", m_game.Label(Rows + "Item0(Clone)/Name"));
             JobsD.Sends(m_game, "U2GS_EquipRefine", () => JobsD.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne"));
             m_game.Server.Broadcast(new GS2U_EquipRefineResult { m_code = GameUtil.GetLocalPlayer().code, m_type = 0, m_level = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") == "+1", 5),
                 m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") + JobsD.Errors(m_game));
+            Assert.Equal("+20", m_game.Label(Rows + "Item0/CurValue"));
+            Assert.Equal("+5", m_game.Label(Rows + "Item0(Clone)/CurValue"));
         }
 
         [Fact]
@@ -218,6 +228,7 @@ namespace Game.Tests
             JobsD.Click(m_game, Info + "Center/Intensify/Toggles/Recast");
             JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
             const string Props = Info + "Center/Intensify/Recast/Property/Down/";
+            Assert.Equal("Weapon bonus", m_game.Label(Info + "Center/Intensify/Recast/Property/Up/Title"));
             Assert.Equal("Health", m_game.Label(Props + "Progress0"));
             Assert.Equal("20/100", m_game.Label(Props + "Progress0/ProgressLabel"));
             Assert.Equal("5/50", m_game.Label(Props + "Progress1/ProgressLabel"));
@@ -251,6 +262,11 @@ namespace Game.Tests
                 JobsD.Menu<WingPanel>(m_game, "Wing");
                 const string Right = "WingPanel/Anchor/Offset/Right/";
                 Assert.Equal("Wing Feather", m_game.Label(Right + "ItemAdd/ListPoint1/0/Label"));
+                Assert.Equal("Golden Feather", m_game.Label(Right + "ItemAdd/ListPoint1/1/Label"));
+                Assert.Equal("Health", m_game.Label(Right + "PropList/Panel/0/Desc"));
+                Assert.Equal("+100", m_game.Label(Right + "PropList/Panel/0/Value"));
+                Assert.Equal("150", m_game.Label(Right + "PropList/Panel/0/Next/Value"));
+                Assert.Equal("+10", m_game.Label(Right + "PropList/Panel/1/Value"));
                 JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
                 JobsD.Sends(m_game, "U2GS_WingRise", () => JobsD.Click(m_game, Right + "ExpAdd/1"));
                 Assert.Contains("m_itemID=10014", m_game.ServerLog);
@@ -278,6 +294,7 @@ namespace Game.Tests
             JobsD.Menu<WeaponImprovePanel>(m_game, "WeaponImprove");
             const string Info = "WeaponImprovePanel/Anchor/Offset/Content/BaseInfo/";
             Assert.Equal("Sun Blade", m_game.Label(Info + "Skill/Title"));
+            Assert.Equal("Solar Flare", m_game.Label(Info + "Skill/SkillName"));
             Assert.Equal("Level  1", m_game.Label(Info + "Level"));
             Assert.Equal("Level  2", m_game.Label(Info + "NextLevel"));
             Assert.Equal("2/2", m_game.Label(Info + "LvUp/Cost2"));
@@ -289,7 +306,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, Info + "LvUp/Buttons/WeaponImpro"));
             Assert.Contains("m_weaponID=1", m_game.ServerLog);
             m_game.Server.Command("GS2U_LevelUpGodWeaponResult m_weaponID=1 m_weaponLevel=2");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Got max level)[-]", 5), m_game.Label(Info + "Level") + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Max level)[-]", 5), m_game.Label(Info + "Level") + JobsD.Errors(m_game));
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
             Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn"); // not yet awakened
@@ -347,6 +364,7 @@ namespace Game.Tests
                 const string Desc = "TransferPanel/Trans/CareerDesc/";
                 Assert.Equal("Knight", m_game.Label(Desc + "Bottom/CareerName"));
                 Assert.Equal("Become a Knight", m_game.Label(Desc + "Right/Transfer/Text"));
+                Assert.Equal("Sword and shield", m_game.Label(Desc + "Right/Title/Text"));
                 Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
                 JobsD.Click(m_game, Desc + "Right/Transfer");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));

@@ -18,6 +18,7 @@ namespace Game.Tests
             m_game.EnterWorld();
         }
 
+
         /// <summary>The rune screen from the System menu, with a bag of eight cells.</summary>
         private void OpenPanel()
         {
@@ -43,12 +44,13 @@ namespace Game.Tests
             var first = new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 };
             if (tab == "Cast")
             {
-                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 1, m_value = 120 } });
-                first.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 2, m_value = 30 } });
+                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 1, m_value = 120, m_calcType = 1 } });
+                first.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 2, m_value = 30, m_calcType = 1 } });
             }
             list.m_runeList.Add(first);
-            var second = new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 };
-            if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo() });
+            if (tab == "Melt") first.m_exp = 50;
+            var second = new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
+            if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 3, m_value = 10 } });
             list.m_runeList.Add(second);
             m_game.Server.Broadcast(list);
             m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7002) != null, 5);
@@ -91,14 +93,18 @@ namespace Game.Tests
             TwoBagRunes("Melt");
             ClickBagRune(0);
             ClickBagRune(1);
+            Assert.Equal("50[00ff00](+60)[-]/100", m_game.Label("RunePanel/Pages/Melt/SpProgress/Label")); // the eaten rune's exp lifts it to level 2
+            Assert.Equal("1", m_game.Label("RunePanel/Pages/Melt/LevelUp/Cur"));
+            Assert.Equal("2", m_game.Label("RunePanel/Pages/Melt/LevelUp/Next"));
             JobsD.Sends(m_game, "U2GS_RuneMelt", () => JobsD.Click(m_game, "RunePanel/Pages/Melt/BtnDo"));
             var ack = new GS2U_RuneMeltAck(); // the second rune is eaten, the first grows
             ack.m_deleteUIDs.Add(7002);
             ack.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 2 });
             int errors = m_game.GameErrors.Length;
             m_game.Server.Broadcast(ack);
-            Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7002) == null, 5));
-            m_game.Host.Frames(5);
+            Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
+            Assert.True(m_game.Host.RunUntil(() => grid.GetChild(0).Find("LblLv").GetComponent<UILabel>().text == "LV.2", 5), JobsD.Errors(m_game));
+            Assert.Equal("", grid.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // the eaten rune left the bag
             Assert.Equal("", m_game.GameErrors.Substring(errors));
         }
 
@@ -111,7 +117,8 @@ namespace Game.Tests
             on.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = 1, m_level = 1 });
             on.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = 1, m_level = 1 });
             m_game.Server.Broadcast(on);
-            Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneUIDs(1).Count == 2, 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem2/LblLv") == "LV.1", 5), JobsD.Errors(m_game));
+            Assert.Equal("LV.1", m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv"));
         }
 
         [Fact]
@@ -123,7 +130,8 @@ namespace Game.Tests
             off.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = 0, m_level = 1 });
             off.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = 0, m_level = 1 });
             m_game.Server.Broadcast(off);
-            Assert.True(m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneUIDs(1).Count == 0, 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv") == "", 5), JobsD.Errors(m_game));
+            Assert.Equal("LV.1", m_game.Host.Find("RunePanel/BgBag/Grid").transform.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // both back in the bag
         }
 
         [Fact]

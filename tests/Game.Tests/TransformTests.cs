@@ -16,6 +16,7 @@ namespace Game.Tests
             m_game.EnterWorld();
         }
 
+
         private void SetProps(int level, int energy)
         {
             var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -61,6 +62,7 @@ namespace Game.Tests
             JobsD.Menu<NewMarriagePanel>(m_game, "Marriage");
             const string P = "NewMarriagePanel/Anchor/";
             Assert.Equal("Ann", m_game.Label(P + "couplePanel/right/couple/wife/name"));
+            Assert.StartsWith("Raise your closeness", m_game.Label(P + "couplePanel/right/couple/tips/tip"));
             JobsD.Click(m_game, P + "Option/ring");
             Assert.Equal("1", m_game.Label(P + "ringPanel/left/stage/star/starValue"));
             Assert.Equal("Health 100", m_game.Label(P + "ringPanel/right/props/panel/grid/0/label"));
