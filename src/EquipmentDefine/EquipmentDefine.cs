@@ -7,7 +7,7 @@ namespace EquipmentDefine
     /// <summary>
     /// Equipment slot. The value is the Type column of the equipment table (Cfgequipment.Type)
     /// and the index of a slot in the worn-equipment container; Count is the number of slots
-    /// (and, in the star tables, the row of the whole-set bonus).
+    /// (and, in the star and refine screens, the key of the whole-set bonus); the wing is no slot.
     /// </summary>
     public enum EquipmentType
     {
@@ -19,8 +19,8 @@ namespace EquipmentDefine
         Necklace = 5,
         Ring = 6,
         Earrings = 7,
-        Wing = 8,
-        Count = 9,
+        Count = 8,
+        Wing = 9,
     }
 
     /// <summary>

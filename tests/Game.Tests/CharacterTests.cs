@@ -142,6 +142,7 @@ namespace Game.Tests
             const string Props = Info + "Center/Intensify/UpStar/Part/AttributeList/List/";
             Assert.Equal("+0", m_game.Label(Props + "Item0/CurValue"));
             Assert.Equal("Weapon stars", m_game.Label(Info + "Center/Intensify/UpStar/Part/Title"));
+            Assert.Equal("+5", m_game.Label(Info + "Center/Intensify/UpStar/All/AttributeList/Item0/NextValue")); // the all-parts bonus at the next step
             m_game.Server.Broadcast(new GS2U_EquipUpStarRes { m_res = 0, m_type = 0, m_equipUpStarInfo = new EquipUpStarInfo { m_pos = 0, m_level = 1 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Item0/CurValue") == "+10", 5), JobsD.Errors(m_game));
             Assert.Equal("+2", m_game.Label(Props + "Item0(Clone)/CurValue"));
@@ -207,12 +208,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Name") == "Fine Ruby", 5), JobsD.Errors(m_game));
         }
 
-        /// <summary>The recast state of a slot: its health and attack properties.</summary>
-        private static RecastPosInfo Recast(int pos, int health)
+        /// <summary>The recast state of a slot: its health and attack properties, and two special (mastery) ones.</summary>
+        private static RecastPosInfo Recast(int pos, int health, int hit = 12)
         {
-            var info = new RecastPosInfo { m_equipPos = pos, m_recastVal = 10 };
+            var info = new RecastPosInfo { m_equipPos = pos, m_recastVal = 60 };
             info.m_recastInfo.Add(new RecastPropInfo { m_pos = 1, m_propIndex = 1, m_propValue = health, m_propValMax = 100 });
             info.m_recastInfo.Add(new RecastPropInfo { m_pos = 2, m_propIndex = 2, m_propValue = 5, m_propValMax = 50 });
+            info.m_recastInfo_ext.Add(new RecastPropInfo { m_pos = 1, m_propIndex = 6, m_propValue = hit, m_propValMax = 100 });
+            info.m_recastInfo_ext.Add(new RecastPropInfo { m_pos = 2, m_propIndex = 7, m_propValue = 5, m_propValMax = 50 });
             return info;
         }
 
@@ -237,6 +240,17 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35), m_recastType = 1, m_score = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Progress0/ProgressLabel") == "35/100", 5), JobsD.Errors(m_game));
             Assert.Equal("+15", m_game.Label(Props + "Progress0/AddVal"));
+            const string Mastery = Info + "Center/Intensify/Recast/Mastery/";
+            JobsD.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Mastery");
+            Assert.Equal("Hit", m_game.Label(Mastery + "Property0/Property/Title"));
+            Assert.Equal("12", m_game.Label(Mastery + "Property0/Property/Val"));
+            Assert.Equal("Critical", m_game.Label(Mastery + "Property1/Property/Title"));
+            Assert.Equal("Unlocks at recast value 80", m_game.Label(Mastery + "Property2/LockLabel"));
+            JobsD.Sends(m_game, "U2GS_EquipRecastAdvance", () => JobsD.Click(m_game, Mastery + "Enchanting"));
+            m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35, 20), m_recastType = 2, m_score = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Mastery + "Property0/Property/Val") == "20", 5), JobsD.Errors(m_game));
+            Assert.Equal("+8", m_game.Label(Mastery + "Property0/Property/Change"));
+            JobsD.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Property");
         }
 
         /// <summary>The role's wing level as the server syncs it (the wing screen reads PriProp_ClosetLevel).</summary>
