@@ -32,8 +32,9 @@ namespace Game.Tests
         {
             var list = new GS2U_RuneInfoList();
             list.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = pos, m_level = 1 });
+            list.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = pos, m_level = 1 });
             m_game.Server.Broadcast(list);
-            m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7001) != null && RuneManager.Instance.GetRuneInfo(7001).m_pos == pos, 5);
+            m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7003) != null && RuneManager.Instance.GetRuneInfo(7003).m_pos == pos, 5);
             OpenPanel();
         }
 
