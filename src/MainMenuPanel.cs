@@ -270,7 +270,10 @@ public class MainMenuPanel : UIScene
             case TMenuType.PetEquip: RidePetPanel.Open(); break;
             case TMenuType.TransformP: TransformPanel.Open(); break;
             case TMenuType.Wing: Singleton<SinglePanelMgr>.Instance.GetWingPanel(); break;
-            case TMenuType.PetTerritoryExploit: PetTerritoryPanel.Open(0); break;
+            case TMenuType.PetTerritoryExploit: // the territories come with the server's answer, which opens the screen (Open tells when the switch is off)
+                if (Singleton<GameSettingData>.Instance.TryGetEnumIndexedServerDataFromDict_Bool(1673616)) Singleton<MAndPManager>.Instance.RequestQueryTerritoryInfo(true);
+                else PetTerritoryPanel.Open(0);
+                break;
             case TMenuType.PetTerritoryRob: PetTerritoryPanel.Open(1); break;
             case TMenuType.Fishing: LifeSkillPanel.Open(LifeSkillType.Fishing); break;
             case TMenuType.Hunting: LifeSkillPanel.Open(LifeSkillType.Hunting); break;

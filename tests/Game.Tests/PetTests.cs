@@ -57,8 +57,10 @@ namespace Game.Tests
             Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
             JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, Info + "Info/BtnBuy"));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9101"); // the fragments are spent
-            m_game.Server.Command("GS2U_RawPetResult m_petID=2 m_curRaw=0");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label") == "[33db33]Fire Fox[-] is reborn!", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_PetBaseInfo { m_info = new PetBaseInfo { m_petID = 2, m_petName = "Fire Fox", m_petLevel = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.False(m_game.Host.Find(Info + "Info/BtnBuy").activeSelf); // the fox is owned now
+            Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
         }
 
         [Fact]
@@ -74,12 +76,18 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
-        /// <summary>The server's territory answer that opens the screen (the first territory exploited).</summary>
+        /// <summary>System, Pet territory, then the server's territory answer that opens the screen (the first territory exploited).</summary>
         private void OpenTerritory()
         {
             var on = new Any_UpdateBitVariant(); // the server switches the pet territory on
             on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673616, m_bitValue = true });
             m_game.Server.Broadcast(on);
+            for (int i = 0; i < 3 && !m_game.IsOpen("MainMenuPanel"); i++)
+            {
+                m_game.Host.Click("MainPanel/BottomLeft/System");
+                m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel"), 2);
+            }
+            JobsD.Sends(m_game, "U2GS_QueryTerritoryInfo_Request", () => JobsD.Click(m_game, "MainMenuPanel/Anchor/Grid/PetTerritoryExploit"));
             var info = new GS2U_QueryTerritoryInfo_Ack { m_isOpenPanel = true };
             info.m_listTerritory.Add(new TerritoryInfo { m_territoryID = 1, m_rewardCount1 = 7, m_rewardCount2 = 2, m_timeEnd = (uint)GameTime.GetCurTime + 600 });
             info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 1, m_petForce = 100 });
@@ -132,7 +140,7 @@ namespace Game.Tests
             OpenPets(true, horse);
             JobsD.Click(m_game, Info + "Info/BtnInfo");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RidePetInfoPanel"), 5), JobsD.Errors(m_game));
-            m_game.Host.Frames(3);
+            m_game.Host.Seconds(1.5f); // the pet operations share a 1.5 s cooldown
             return "RidePetInfoPanel/Anchor/InfoPanel/Attribute/Up/";
         }
 
