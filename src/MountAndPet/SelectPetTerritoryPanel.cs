@@ -8,7 +8,7 @@ namespace MountAndPet
 {
     /// <summary>
     /// The exploit page of the pet territory screen: the territory chosen to exploit, the pets
-    /// sent (from the pet editing screen) and the star rows of the pets.
+    /// sent (from the pet editing screen), the exploit request and the star rows of the pets.
     /// </summary>
     public class SelectPetTerritoryPanel : MonoBehaviour
     {
@@ -35,6 +35,33 @@ namespace MountAndPet
                     if (m_model != null)
                         m_model.SetActive(true);
                 };
+            UIEventListener.Get(transform.Find("BtnEdit").gameObject).onClick = go => OpenEditPet();
+            UIEventListener.Get(transform.Find("BtnExploit").gameObject).onClick = go => Exploit();
+        }
+
+        /// <summary>The pet editing screen (on the screen's editePet object) picks the pets; its Save hands them here.</summary>
+        private void OpenEditPet()
+        {
+            PetTerritoryPanel panel = UIManager.Instance.FindUISceneByType<PetTerritoryPanel>();
+            if (panel.EditPetPanel == null)
+                panel.EditPetPanel = panel.EditePet.RequireComponent<EditPetPanel>();
+            else
+                panel.EditPetPanel.SetPet();
+            panel.EditPetPanel.Open(gameObject);
+        }
+
+        /// <summary>Sends the chosen pets to exploit the territory (the first time and level of pet_territory_time), then goes back to the territories.</summary>
+        private void Exploit()
+        {
+            List<uint> pets = new List<uint>();
+            foreach (PetTerritoryInfo pet in m_petInBattle.Values)
+                if (pet != null)
+                    pets.Add(pet.m_petID);
+            MAndPManager mgr = Singleton<MAndPManager>.Instance;
+            mgr.RequestTerritoryExploit(m_territoryID, pets, (uint)mgr.TimeInfos[0], (uint)mgr.LevelInfos[0]);
+            gameObject.SetActive(false);
+            if (m_model != null)
+                m_model.SetActive(true);
         }
 
         /// <summary>Takes the chosen pets and the count text the editing screen shows.</summary>

@@ -91,21 +91,42 @@ namespace Game.Tests
             var info = new GS2U_QueryTerritoryInfo_Ack { m_isOpenPanel = true };
             info.m_listTerritory.Add(new TerritoryInfo { m_territoryID = 1, m_rewardCount1 = 7, m_rewardCount2 = 2, m_timeEnd = (uint)GameTime.GetCurTime + 600 });
             info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 1, m_petForce = 100 });
-            info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 2, m_petForce = 80 });
+            info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 0, m_petID = 2, m_petForce = 80 }); // the fox is at home
             m_game.Server.Broadcast(info);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryPanel"), 5), JobsD.Errors(m_game));
             m_game.Host.Frames(5);
         }
 
         [Fact]
-        public void OpenThePetTerritory()
+        public void OpenAndExploitThePetTerritory()
         {
             OpenTerritory();
             const string Cards = Territory + "main/territoryPanel/";
             Assert.Equal("Territory 1", m_game.Label(Cards + "0/txt"));
             Assert.Equal("7", m_game.Label(Cards + "0/items/grid/0/Num"));
             Assert.Equal("2", m_game.Label(Cards + "0/items/grid/1/Num"));
+            Assert.Equal("1/2", m_game.Label(Territory + "main/petCount/value")); // one pet at home
+            JobsD.Click(m_game, Territory + "main/btns/rigthBtn");
             Assert.Equal("Territory 2", m_game.Label(Cards + "1/txt"));
+            JobsD.Click(m_game, Cards + "1/exploitBtn");
+            JobsD.Click(m_game, Territory + "exploitSelect/BtnEdit"); // choose the pets to send
+            const string Edit = Territory + "editePet/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Edit + "petCount/value") == "1/2", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, Edit + "oneKeyBtn");
+            Assert.Equal("80", m_game.Label(Edit + "fight/value")); // the fox, the one at home
+            JobsD.Click(m_game, Edit + "saveBtn");
+            Assert.Equal("0/2", m_game.Label(Territory + "exploitSelect/petCount/value"));
+            int mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_TerritoryExploit_Request", () => JobsD.Click(m_game, Territory + "exploitSelect/BtnExploit"));
+            Assert.Contains("m_territoryID=2", m_game.ServerLog.Substring(mark));
+            var ack = new GS2U_TerritoryExploit_Ack { m_info = new TerritoryInfo { m_territoryID = 2, m_rewardCount1 = 3, m_rewardCount2 = 1, m_timeEnd = (uint)GameTime.GetCurTime + 3600 } };
+            ack.m_listInfo.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 1, m_petForce = 100 });
+            ack.m_listInfo.Add(new PetTerritoryInfo { m_territoryID = 2, m_petID = 2, m_petForce = 80 });
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cards + "1/items/grid/0/Num") == "3", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("1", m_game.Label(Cards + "1/items/grid/1/Num"));
+            Assert.Equal("0/2", m_game.Label(Territory + "main/petCount/value"));
+            Assert.False(m_game.Host.Find(Cards + "1/exploitBtn").activeSelf);
         }
 
         [Fact]
