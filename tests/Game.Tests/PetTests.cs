@@ -130,9 +130,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ViewTheTerritoryRecord()
+        public void TerritoryVigorAndRecord()
         {
-            OpenTerritory();
+            OpenTerritory(); // the screen asks for the player's vigor as it opens
+            m_game.Server.Command("GS2U_TerritoryVigor_Ack m_vigor=3");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Territory + "main/energyCount/value") == "3/10", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
             m_game.Server.Command("GS2U_QueryTerritoryHistory_Ack");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryRecordPanel"), 5), JobsD.Errors(m_game));
@@ -216,6 +218,9 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_RawPetResult m_petID=1 m_curRaw=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/rebornCount") == "(Rebirth 1)", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.EndsWith("Snowy[-] is reborn!", m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label"));
+            const string Rows = "MAndPRebornPanel/Anchor/Offset/List/";
+            Assert.Equal("10.0 20.0", m_game.Label(Rows + "0/From") + " " + m_game.Label(Rows + "0/To")); // growth
+            Assert.Equal("Health +50", m_game.Label(Rows + "1/Label") + " " + m_game.Label(Rows + "1/Add"));
         }
 
         [Fact]
