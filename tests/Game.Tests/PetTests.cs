@@ -42,6 +42,8 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleOut);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_ShowMountPet", () => JobsD.Click(m_game, Info + "Info/BtnFight"));
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleIn);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnRest").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]
