@@ -129,6 +129,16 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Label(Cards + "1/items/grid/1/Num"));
             Assert.Equal("0/2", m_game.Label(Territory + "main/petCount/value"));
             Assert.False(m_game.Host.Find(Cards + "1/exploitBtn").activeSelf);
+            uint now = (uint)GameTime.GetCurTime;
+            var end = new GS2U_QueryTerritoryInfo_Ack(); // asked again, the server tells the exploit is over
+            end.m_listTerritory.Add(new TerritoryInfo { m_territoryID = 2, m_cfgReward = 1, m_rewardCount1 = 3, m_rewardCount2 = 1, m_timeEnd = now, m_timeFresh = now });
+            end.m_listPet.Add(new PetTerritoryInfo { m_petID = 1, m_petForce = 100 });
+            end.m_listPet.Add(new PetTerritoryInfo { m_petID = 2, m_petForce = 80 });
+            m_game.Server.Broadcast(end);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Territory + "resultPanel/desc") == "Territory 2 is exploited; your pets bring back:", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("x3 x1", m_game.Label(Territory + "resultPanel/grid/0/Num") + " " + m_game.Label(Territory + "resultPanel/grid/1/Num"));
+            JobsD.Click(m_game, Territory + "resultPanel/btn");
+            Assert.True(m_game.Host.Find(Cards + "1/exploitBtn").activeSelf); // free to exploit again
         }
 
         [Fact]
