@@ -290,6 +290,8 @@ namespace Game.Tests
             Assert.Equal("Health", m_game.Label(Spirit + "Page/Property/Proper/List/0/Label"));
             Assert.Equal("Physical attack", m_game.Label(Spirit + "Page/Property/Proper/List/1/Label"));
             Assert.Equal("20", m_game.Label(Spirit + "Page/Property/Proper/List/1/Value"));
+            Assert.False(m_game.Host.Find(Spirit + "Page/Property/Skill/List/0/Hide").activeSelf); // its skills: one owned, one locked
+            Assert.True(m_game.Host.Find(Spirit + "Page/Property/Skill/List/1/Hide").activeSelf);
         }
 
         [Fact]
