@@ -219,6 +219,11 @@ namespace Game.Tests
             m_game.Server.Broadcast(res);
             Assert.True(m_game.WaitForClientMessage("U2GS_PetAttaSave", mark, 5f), JobsD.Errors(m_game)); // the gain is kept
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Train + "List/0/Value") == "+15" && m_game.Label(Train + "List/1/Value") == "+5", 5), m_game.Label(Train + "List/0/Value") + JobsD.Errors(m_game));
+            var saved = new GS2U_PetAttaSaveRes { m_petID = 1 };
+            saved.m_propList.Add(new AddProp { m_prop = 1, m_value = 55 });
+            saved.m_propList.Add(new AddProp { m_prop = 2, m_value = 15 });
+            m_game.Server.Broadcast(saved);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Train + "List/0/Slider/Value") == "55/200" && m_game.Label(Train + "List/1/Slider/Value") == "15/50", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]
