@@ -42,6 +42,8 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleOut);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_ShowMountPet", () => JobsD.Click(m_game, Info + "Info/BtnFight"));
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleIn);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnRest").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]
@@ -57,8 +59,10 @@ namespace Game.Tests
             Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
             JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, Info + "Info/BtnBuy"));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9101"); // the fragments are spent
-            m_game.Server.Command("GS2U_RawPetResult m_petID=2 m_curRaw=0");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label") == "[33db33]Fire Fox[-] is reborn!", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_PetBaseInfo { m_info = new PetBaseInfo { m_petID = 2, m_petName = "Fire Fox", m_petLevel = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.False(m_game.Host.Find(Info + "Info/BtnBuy").activeSelf); // the fox is owned now
+            Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
         }
 
         [Fact]
@@ -74,36 +78,75 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
-        /// <summary>The server's territory answer that opens the screen (the first territory exploited).</summary>
+        /// <summary>System, Pet territory, then the server's territory answer that opens the screen (the first territory exploited).</summary>
         private void OpenTerritory()
         {
             var on = new Any_UpdateBitVariant(); // the server switches the pet territory on
             on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673616, m_bitValue = true });
             m_game.Server.Broadcast(on);
+            for (int i = 0; i < 3 && !m_game.IsOpen("MainMenuPanel"); i++)
+            {
+                m_game.Host.Click("MainPanel/BottomLeft/System");
+                m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel"), 2);
+            }
+            JobsD.Sends(m_game, "U2GS_QueryTerritoryInfo_Request", () => JobsD.Click(m_game, "MainMenuPanel/Anchor/Grid/PetTerritoryExploit"));
             var info = new GS2U_QueryTerritoryInfo_Ack { m_isOpenPanel = true };
             info.m_listTerritory.Add(new TerritoryInfo { m_territoryID = 1, m_rewardCount1 = 7, m_rewardCount2 = 2, m_timeEnd = (uint)GameTime.GetCurTime + 600 });
             info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 1, m_petForce = 100 });
-            info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 2, m_petForce = 80 });
+            info.m_listPet.Add(new PetTerritoryInfo { m_territoryID = 0, m_petID = 2, m_petForce = 80 }); // the fox is at home
             m_game.Server.Broadcast(info);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryPanel"), 5), JobsD.Errors(m_game));
             m_game.Host.Frames(5);
         }
 
         [Fact]
-        public void OpenThePetTerritory()
+        public void OpenAndExploitThePetTerritory()
         {
             OpenTerritory();
             const string Cards = Territory + "main/territoryPanel/";
             Assert.Equal("Territory 1", m_game.Label(Cards + "0/txt"));
             Assert.Equal("7", m_game.Label(Cards + "0/items/grid/0/Num"));
             Assert.Equal("2", m_game.Label(Cards + "0/items/grid/1/Num"));
+            Assert.Equal("1/2", m_game.Label(Territory + "main/petCount/value")); // one pet at home
+            JobsD.Click(m_game, Territory + "main/btns/rigthBtn");
             Assert.Equal("Territory 2", m_game.Label(Cards + "1/txt"));
+            JobsD.Click(m_game, Cards + "1/exploitBtn");
+            JobsD.Click(m_game, Territory + "exploitSelect/BtnEdit"); // choose the pets to send
+            const string Edit = Territory + "editePet/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Edit + "petCount/value") == "1/2", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, Edit + "oneKeyBtn");
+            Assert.Equal("80", m_game.Label(Edit + "fight/value")); // the fox, the one at home
+            JobsD.Click(m_game, Edit + "saveBtn");
+            Assert.Equal("0/2", m_game.Label(Territory + "exploitSelect/petCount/value"));
+            int mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_TerritoryExploit_Request", () => JobsD.Click(m_game, Territory + "exploitSelect/BtnExploit"));
+            Assert.Contains("m_territoryID=2", m_game.ServerLog.Substring(mark));
+            var ack = new GS2U_TerritoryExploit_Ack { m_info = new TerritoryInfo { m_territoryID = 2, m_rewardCount1 = 3, m_rewardCount2 = 1, m_timeEnd = (uint)GameTime.GetCurTime + 3600 } };
+            ack.m_listInfo.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 1, m_petForce = 100 });
+            ack.m_listInfo.Add(new PetTerritoryInfo { m_territoryID = 2, m_petID = 2, m_petForce = 80 });
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cards + "1/items/grid/0/Num") == "3", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("1", m_game.Label(Cards + "1/items/grid/1/Num"));
+            Assert.Equal("0/2", m_game.Label(Territory + "main/petCount/value"));
+            Assert.False(m_game.Host.Find(Cards + "1/exploitBtn").activeSelf);
+            uint now = (uint)GameTime.GetCurTime;
+            var end = new GS2U_QueryTerritoryInfo_Ack(); // asked again, the server tells the exploit is over
+            end.m_listTerritory.Add(new TerritoryInfo { m_territoryID = 2, m_cfgReward = 1, m_rewardCount1 = 3, m_rewardCount2 = 1, m_timeEnd = now, m_timeFresh = now });
+            end.m_listPet.Add(new PetTerritoryInfo { m_petID = 1, m_petForce = 100 });
+            end.m_listPet.Add(new PetTerritoryInfo { m_petID = 2, m_petForce = 80 });
+            m_game.Server.Broadcast(end);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Territory + "resultPanel/desc") == "Territory 2 is exploited; your pets bring back:", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("x3 x1", m_game.Label(Territory + "resultPanel/grid/0/Num") + " " + m_game.Label(Territory + "resultPanel/grid/1/Num"));
+            JobsD.Click(m_game, Territory + "resultPanel/btn");
+            Assert.True(m_game.Host.Find(Cards + "1/exploitBtn").activeSelf); // free to exploit again
         }
 
         [Fact]
-        public void ViewTheTerritoryRecord()
+        public void TerritoryVigorAndRecord()
         {
-            OpenTerritory();
+            OpenTerritory(); // the screen asks for the player's vigor as it opens
+            m_game.Server.Command("GS2U_TerritoryVigor_Ack m_vigor=3");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Territory + "main/energyCount/value") == "3/10", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
             m_game.Server.Command("GS2U_QueryTerritoryHistory_Ack");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryRecordPanel"), 5), JobsD.Errors(m_game));
@@ -132,7 +175,7 @@ namespace Game.Tests
             OpenPets(true, horse);
             JobsD.Click(m_game, Info + "Info/BtnInfo");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RidePetInfoPanel"), 5), JobsD.Errors(m_game));
-            m_game.Host.Frames(3);
+            m_game.Host.Seconds(1.5f); // the pet operations share a 1.5 s cooldown
             return "RidePetInfoPanel/Anchor/InfoPanel/Attribute/Up/";
         }
 
@@ -176,6 +219,11 @@ namespace Game.Tests
             m_game.Server.Broadcast(res);
             Assert.True(m_game.WaitForClientMessage("U2GS_PetAttaSave", mark, 5f), JobsD.Errors(m_game)); // the gain is kept
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Train + "List/0/Value") == "+15" && m_game.Label(Train + "List/1/Value") == "+5", 5), m_game.Label(Train + "List/0/Value") + JobsD.Errors(m_game));
+            var saved = new GS2U_PetAttaSaveRes { m_petID = 1 };
+            saved.m_propList.Add(new AddProp { m_prop = 1, m_value = 55 });
+            saved.m_propList.Add(new AddProp { m_prop = 2, m_value = 15 });
+            m_game.Server.Broadcast(saved);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Train + "List/0/Slider/Value") == "55/200" && m_game.Label(Train + "List/1/Slider/Value") == "15/50", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]
@@ -187,6 +235,9 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_RawPetResult m_petID=1 m_curRaw=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/rebornCount") == "(Rebirth 1)", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.EndsWith("Snowy[-] is reborn!", m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label"));
+            const string Rows = "MAndPRebornPanel/Anchor/Offset/List/";
+            Assert.Equal("10.0 20.0", m_game.Label(Rows + "0/From") + " " + m_game.Label(Rows + "0/To")); // growth
+            Assert.Equal("Health +50", m_game.Label(Rows + "1/Label") + " " + m_game.Label(Rows + "1/Add"));
         }
 
         [Fact]
@@ -244,6 +295,8 @@ namespace Game.Tests
             Assert.Equal("Health", m_game.Label(Spirit + "Page/Property/Proper/List/0/Label"));
             Assert.Equal("Physical attack", m_game.Label(Spirit + "Page/Property/Proper/List/1/Label"));
             Assert.Equal("20", m_game.Label(Spirit + "Page/Property/Proper/List/1/Value"));
+            Assert.False(m_game.Host.Find(Spirit + "Page/Property/Skill/List/0/Hide").activeSelf); // its skills: one owned, one locked
+            Assert.True(m_game.Host.Find(Spirit + "Page/Property/Skill/List/1/Hide").activeSelf);
         }
 
         [Fact]
