@@ -71,6 +71,7 @@ namespace Game.Tests
             m_game.Host.Frames(2);
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=0");
             Shows("Preview_0/free \"Free\n1/1\"");
+            Shows("Card/2 \"VIP card: more free draws\"");
             Sends("U2GS_lottery_start", Left + "btnOnceTime/Bg");
             GS2U_lottery_award_items awards = new GS2U_lottery_award_items();
             awards.m_award_item_list.Add(new LotteryAwardItem { m_itemID = 10001 });

@@ -80,6 +80,7 @@ namespace Game.Tests
             Shows("BeStrong/List/Grid/Clone(Clone)/Prompt \"Reach level 10 in the copies.\"");
             Shows("Clone(Clone)/Bar/Label \"1/10\"");
             Shows("Clone(Clone)/Name \"Goddess\"");
+            Shows("Toggles/GetMaterial/Name \"Materials\"");
             Click("ImproveForcePanel/PublicUI/TogglesOffset/Toggles/GetMaterial");
             Shows("GetMaterial/List/Grid/Clone(Clone)/Prompt \"Potions heal in fights.\"");
             Shows("Clone(Clone)/GetWay \"From the copies\"");
@@ -234,6 +235,7 @@ namespace Game.Tests
             Shows("Normal/Exp/Value \"10/100\"");
             Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
             Shows("Pages/Fishing/Num \":0\"");
+            Shows("TopLeft/PageName \"Fishing\"");
             // 209: buy uses of the skill.
             Click(page + "Buy");
             Shows("Offset/List/Item02/Num \"x10\"");

@@ -83,7 +83,7 @@ namespace Game.Tests
         public void Job190_OnlineReward()
         {
             OpenPage("OnlineReward");
-            Shows("Rewards/List/2/LeftInfo/Text");
+            Shows("Rewards/List/2/LeftInfo/Text \"Online for 30 minutes\"");
             Sends("GetPlayerOnlineReward", "OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
@@ -91,7 +91,9 @@ namespace Game.Tests
         [Fact]
         public void Job191_MoneyTree()
         {
+            SetProp(RolebaseAttribute.Level, 1);
             OpenPage("MoneyTree");
+            Shows("title \"Coins +5% at your level. Shaken ");
             m_game.Host.Seconds(1.5f);
             Sends("U2GS_MoneyTree", "MoneyTreePanel/Buttons/ButtonThree");
             m_game.Server.Command("GS2U_MoneyTreeAck m_totalMoney=500 m_rate=2 m_boxMoney=50");
@@ -264,6 +266,7 @@ namespace Game.Tests
             See("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1/Label", "Day 1");
             See(rows + "1/tagert/tagetTitle", "Defeat 3 monsters");
             See(rows + "2/tagert/tagetTitle", "Defeat 9 monsters");
+            See("SevenDayTagertPanel/Anchor/Offset/ChangeTabBtn/2/Label", "Hunting");
             Assert.True(m_game.Host.Find(rows + "2/LeftInfo/NotGet").activeInHierarchy);
             int mark = m_game.Mark();
             Sends("U2GS_SevenDayAimReward_Request", rows + "1/LeftInfo/CanGet");
