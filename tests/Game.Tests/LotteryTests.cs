@@ -289,6 +289,8 @@ namespace Game.Tests
             Shows("Condition/101 \"[312725]Help the elder of Riverside Town.[-]\"");
             Shows("Condition/102 \"[808080]Bring the merchant his goods.[-]\"");
             Assert.NotNull(m_game.Host.Find(stone + "Left/List/2"));
+            Assert.False(m_game.Host.Find(stone + "Right/Clue/Clone").activeInHierarchy);
+            Assert.False(m_game.Host.Find(stone + "Right/Clue/ClueList/1/Clone").activeInHierarchy);
             int mark = m_game.Mark();
             Sends("U2GS_RequestFloatingAward", stone + "Right/Rewards/GetReward");
             Assert.Contains("U2GS_RequestFloatingAward m_pieceID=1", m_game.ServerLog.Substring(mark));

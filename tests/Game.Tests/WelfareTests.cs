@@ -161,6 +161,7 @@ namespace Game.Tests
             See("FoodsGetPanel/noon/des", "Noon meal: stamina");
             See("FoodsGetPanel/noon/count", "\u00d750");
             See("FoodsGetPanel/night/des", "Night meal: stamina");
+            See("FoodsGetPanel/noon/submit/label", "Claim");
             int mark = m_game.Mark();
             Sends("U2GS_EveryDayGetPower", "FoodsGetPanel/noon/submit");
             Assert.Contains("U2GS_EveryDayGetPower m_getPowerNoonOrNight=1", m_game.ServerLog.Substring(mark));
