@@ -110,6 +110,8 @@ namespace Game.Tests
             Shows("Not enough materials.");
             Shows("Anchor/Offset/ItemName \"Horn\"");
             Shows("Tips/Clone(Clone)/Label \"Copy\"");
+            Shows("Offset/Title \"Sources\"");
+            Shows("Toggles/Items/Name \"Items\"");
             Click("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21001");
@@ -281,6 +283,7 @@ namespace Game.Tests
             Shows("Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/icon sprite m_wolf");
             Shows("LeftUpward/head/Label \"Green Slime\"");
             Shows("lockinfo/detail/Label \"A soft green blob.\"");
+            Shows("lockinfo/reward/Exp/Exp/Label \"+100\"");
             // 212: the slime is killed often enough: unlock its entry.
             Sends("U2GS_MonsterBookUnlock_Request", "MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/add");
             Click("MHBPanel/Back/Close");
@@ -308,6 +311,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_MonsterBookReward_Ack m_id=1");
             Shows("InformationText/Decribe \"Defeat 10 Slime for an extra reward.\"");
             Shows("InformationText/Reward \"Health+20\"");
+            Shows("ButtonOne/Text \"OK\"");
             Click("MHBTipPanel/Anchor/Offset/ButtonOne");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MHBTipPanel"), 5));
             Click("MHBPanel/Back/Close");
