@@ -129,6 +129,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CollectFontPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Shows("Title/Text0 \"From 05/01 04:00 to 05/03 04:00\"");
             Shows("list/1/count \"Claimed today: 0/2\"");
+            Shows("TopLeft/PageName \"Words\"");
             Shows("list/1/m_list/10002/count \"[4C4C4C]1/[-][00FF00]1[-]\"");
             Shows("list/2/m_list/10001/count \"[FF0000]2[-][4C4C4C]/3[-]\"");
             int mark = m_game.Mark();

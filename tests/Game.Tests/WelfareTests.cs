@@ -290,6 +290,8 @@ namespace Game.Tests
             See(rows + "100/Label_1", "[805A40]Reach level [FF6A00]1[-]");
             See(rows + "101/Label_1", "[805A40]Log in on [FF6A00]2[-] days");
             Assert.True(m_game.Host.Find(rows + "101/RewardButton/noGet").activeInHierarchy);
+            Assert.False(m_game.Host.Find("ThirtyDaysLandingPanel/PanelOffset/Anchor/Offset/clone").activeInHierarchy);
+            See("ThirtyDaysLandingPanel/PublicUI/TopLeft/PageName", "Gifts");
             int mark = m_game.Mark();
             Sends("U2GS_ThirtyDayLoginGift_Request", rows + "100/RewardButton/Get");
             Assert.Contains("U2GS_ThirtyDayLoginGift_Request m_id=100", m_game.ServerLog.Substring(mark));
