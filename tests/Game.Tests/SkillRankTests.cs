@@ -284,8 +284,11 @@ namespace Game.Tests
             Shows("LeftUpward/head/Label \"Green Slime\"");
             Shows("lockinfo/detail/Label \"A soft green blob.\"");
             Shows("lockinfo/reward/Exp/Exp/Label \"+100\"");
+            foreach (string popup in new[] { "AttNode", "Process", "RewordProcess", "UnlockTips" })
+                Assert.False(m_game.Host.Find("MHBPanel/" + popup).activeSelf, popup);
             // 212: the slime is killed often enough: unlock its entry.
             Sends("U2GS_MonsterBookUnlock_Request", "MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/add");
+            Shows("UnlockTips/reward/Exp/Label \"+100\"");
             Click("MHBPanel/Back/Close");
         }
         [Fact]
