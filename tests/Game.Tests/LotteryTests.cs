@@ -311,6 +311,9 @@ namespace Game.Tests
             Click("MainPanel/BottomLeft/System");
             Click("MainMenuPanel/Anchor/Grid/RedEnvelope");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopePanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("Tabs/History/Label \"History\"");
+            Shows("SendPage/Money/Label \"Amount\"");
+            Shows("BtnSend/Label \"Send\"");
             // No envelopes entered: the game's tip.
             m_game.Host.Type(page + "Num", "0");
             m_game.Host.Type(page + "Money", "100");
