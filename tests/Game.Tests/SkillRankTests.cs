@@ -238,6 +238,7 @@ namespace Game.Tests
             Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
             Shows("Pages/Fishing/Num \":0\"");
             Shows("TopLeft/PageName \"Fishing\"");
+            Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/MainItem").activeSelf);
             // 209: buy uses of the skill.
             Click(page + "Buy");
             Shows("Offset/List/Item02/Num \"x10\"");
