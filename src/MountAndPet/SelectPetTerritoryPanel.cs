@@ -50,7 +50,7 @@ namespace MountAndPet
             panel.EditPetPanel.Open(gameObject);
         }
 
-        /// <summary>Sends the chosen pets to exploit the territory (the first time and level of pet_territory_time), then goes back to the territories.</summary>
+        /// <summary>Sends the chosen pets to exploit the territory (the first time and level of pet_territory_time), clears the line-up and goes back to the territories.</summary>
         private void Exploit()
         {
             List<uint> pets = new List<uint>();
@@ -59,6 +59,10 @@ namespace MountAndPet
                     pets.Add(pet.m_petID);
             MAndPManager mgr = Singleton<MAndPManager>.Instance;
             mgr.RequestTerritoryExploit(m_territoryID, pets, (uint)mgr.TimeInfos[0], (uint)mgr.LevelInfos[0]);
+            m_petInBattle = new Dictionary<int, PetTerritoryInfo>(); // the next territory starts with empty slots
+            PetTerritoryPanel panel = UIManager.Instance.FindUISceneByType<PetTerritoryPanel>();
+            if (panel.EditPetPanel != null)
+                panel.EditPetPanel.ClearData();
             gameObject.SetActive(false);
             if (m_model != null)
                 m_model.SetActive(true);
