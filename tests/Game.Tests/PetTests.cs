@@ -44,6 +44,11 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_ShowMountPet", () => JobsD.Click(m_game, Info + "Info/BtnFight"));
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleIn);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnRest").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, Info + "List/1"); // another pet to battle in its place
+            JobsD.Sends(m_game, "PetSwitch", () => JobsD.Click(m_game, Info + "Info/BtnFight"));
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.Rest);
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=2 m_status=" + (int)TState.BattleIn);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MainPanel/TopLeft/PetHeadOffset/Name") == "Blaze" && m_game.Host.Find(Info + "Info/BtnRest").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]
