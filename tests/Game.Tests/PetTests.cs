@@ -49,6 +49,9 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.Rest);
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=2 m_status=" + (int)TState.BattleIn);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MainPanel/TopLeft/PetHeadOffset/Name") == "Blaze" && m_game.Host.Find(Info + "Info/BtnRest").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=2 m_status=" + (int)TState.Rest); // the first pet back in battle for the other tests
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleIn);
+            m_game.Host.Seconds(0.3f);
         }
 
         [Fact]
