@@ -29,8 +29,9 @@ namespace Furniture
         }
 
         /// <summary>
-        /// Moving the cursor tells the builder (FurnitureDataManager.CursorFindFurniture) the placed
-        /// piece on the cells it covers, or null when they are free.
+        /// Moving the cursor while no piece is carried tells the builder
+        /// (FurnitureDataManager.CursorFindFurniture) the placed piece on the cells it covers, or
+        /// null when they are free.
         /// </summary>
         public override Vector3 Position
         {
@@ -39,7 +40,7 @@ namespace Furniture
             {
                 base.Position = value;
                 FurnitureDataManager data = Singleton<FurnitureDataManager>.Instance;
-                if (data.CursorFindFurniture == null) return;
+                if (data.CursorFindFurniture == null || FurnitureManager.Instance.m_curContrlFurniture != null) return;
                 FurnitureBase found = null;
                 for (int i = 0; i < m_cellList.Count && found == null; ++i)
                 {
