@@ -128,7 +128,7 @@ namespace Game.Tests
             const string Goods = "NewShopPanel/PanelOffset/SecretShop/Grid/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Goods + "10002/Price") == "6", 3), JobsE.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Goods + "10001/Name"));
-            Assert.StartsWith("59:", m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time").StartsWith("59:"), 3), m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time"));
             JobsE.Click(m_game, Goods + "10002");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
             mark = m_game.Mark();
