@@ -98,6 +98,7 @@ namespace Game.Tests
             Sends("U2GS_MoneyTree", "MoneyTreePanel/Buttons/ButtonThree");
             m_game.Server.Command("GS2U_MoneyTreeAck m_totalMoney=500 m_rate=2 m_boxMoney=50");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("[ItemShowPanel]\n  Title \"Rewards\"");
             Shows("\"500\"");
             Shows("\"50\"");
             Click("NewWelfarePanel/Anchor/BtnClose");
