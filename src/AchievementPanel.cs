@@ -83,6 +83,8 @@ public class AchievementPanel : UIScene
             go.name = a.Id.ToString();
             UILabel progress = go.transform.Find("Progress") == null ? null : go.transform.Find("Progress").GetComponent<UILabel>();
             if (progress != null) progress.text = string.Format("{0}/{1}", a.CompleteNum, a.TargetNum);
+            go.transform.Find("Name").GetComponent<UILabel>().text = a.m_name;
+            go.transform.Find("Desc").GetComponent<UILabel>().text = a.m_description;
             Transform btn = go.transform.Find("BtnGet");
             bool complete = a.CompleteNum >= a.TargetNum;
             if (btn != null)
@@ -122,6 +124,7 @@ public class AchievementPanel : UIScene
             m_achieveList = Singleton<AchievementManager>.Instance.GetOrdedSchedulesByType(AchievementType.Badge);
             Reset();
         });
+        m_achieveList = Singleton<AchievementManager>.Instance.GetOrdedSchedulesByType(m_toggle == AchiToggleType.Badge ? AchievementType.Badge : AchievementType.Achievement);
         Reset();
     }
 }

@@ -152,6 +152,7 @@ namespace Game.Tests
             gold.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 0 });
             m_game.Server.Broadcast(gold);
             Click(Menu + "ActivityClip/MenuOne/3");
+            Shows("BtnGold/Label \"Gold\"");
             int mark = m_game.Mark();
             Click("ForServantsPanel/BtnGold");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestLotteryResetTime", mark, 5f), JobsF.Errors(m_game));
@@ -338,8 +339,10 @@ namespace Game.Tests
             m_game.Host.Seconds(1.6f);
             OpenRowTwo(1);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
-            Click("AchievementPanel/Tabs/Achievement");
+            Shows("List/Grid/1/Name \"Monster Hunter\"");
+            Shows("List/Grid/1/Desc \"Defeat monsters.\"");
             Shows("List/Grid/1/Progress \"12/10\"");
+            Shows("List/Grid/1/BtnGet/Label \"Claim\"");
             Shows("List/Grid/2/Progress \"1/3\"");
             Assert.False(m_game.Host.Find("AchievementPanel/List/Grid/2/BtnGet").activeInHierarchy);
             int mark = m_game.Mark();

@@ -209,7 +209,7 @@ namespace Game.Tests
             list.m_resList.Add(new RefindResInfo { m_id = 2, m_number = 1 });
             m_game.Server.Broadcast(list);
             See("GoddessRefindRespanel/ListRefindRes/0/Name", "Daily Quests");
-            See("GoddessRefindRespanel/ListRefindRes/1/Count", "Missed 1 times");
+            See("GoddessRefindRespanel/ListRefindRes/1/Count", "Times missed: 1");
             See("GoddessRefindRespanel/ListRefindRes/1/Cost", "30");
             // Diamonds (the switch's first side): the game asks first.
             Click("GoddessRefindRespanel/ListRefindRes/1/ButtonDiamond");
