@@ -70,6 +70,9 @@ namespace Game.Tests
             OpenDaily();
             string map = Row("Exp Map");
             See(map + "times/playCount/value", "3/4");
+            See("NewDailyPanel/PublicUI/TopLeft/PageName", "Daily");
+            See("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2/Name", "Limited");
+            Assert.False(m_game.Host.Find(DailyList + "tmp").activeSelf); // the row template stays hidden
             Assert.NotNull(Row("Exp Copy"));
             Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
             Home();
@@ -111,6 +114,8 @@ namespace Game.Tests
             See("DailyEnterPanel/PublicUI/TopLeft/PageName", "Exp Copy");
             See("DailyEnterPanel/PanelOffset/Bottom1/Count/Label", "2/2");
             See("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount", "2");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Des/Label", "Layer 1; next layer: none (top layer).");
+            Assert.False(m_game.Host.Find("DailyEnterPanel/PanelOffset/Bottom2").activeSelf); // the other kinds' pages stay hidden
             Click("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn");
             See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? 2 purchases left today.");
             Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
