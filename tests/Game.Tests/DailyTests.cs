@@ -298,12 +298,16 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DatePushBox_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
             const string box = "DatePushBoxPanel/Anchor/missTextInfo/Offset/0/";
             See(box + "curIntegral", "0");
+            See("TheTutorialPanel/tittle", "How to push crates"); // the first push box game explains itself
+            See("TheTutorialPanel/txtdescription", "Walk into a crate to push it. Push every crate into a circle before the time runs out; each one scores.");
             int mark = m_game.Mark();
             Assert.True(m_game.WaitForClientMessage("U2GS_DatePushBox_Request", mark), JobsB.Errors(m_game)); // the player stands against a crate: it is pushed
             Assert.Contains("m_code=9701", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_DatePushBox_Succeed_Sync m_code=9701 m_isDelete=true m_score=120");
             See("EggRewardPanel/Text", "Crate delivered! +120 points");
             See(box + "curIntegral", "120");
+            m_game.Server.Command("GS2U_DateLink_GameEnd_Sync m_id=2 m_score=120 m_time=30"); // the crate game ends
+            See("DateRewardPanel/Anchor/Offset/txtName", "Crate Garden");
             ToMap(2009); // the pool
             Props(21);
             m_game.Server.Command("GS2U_DatePoolShooting_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
@@ -359,6 +363,18 @@ namespace Game.Tests
             Click(quiz + "rightBottom/Input/ButtonSend");
             Assert.True(m_game.WaitForClientMessage("U2GS_PlayerAnswer", mark), JobsB.Errors(m_game));
             Assert.Contains("m_isright=True", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_PlayerAnswer { m_roleID = 5000003, m_roleName = "Ann", m_level = 12, m_answers = "Lakeside", m_career = 1, m_race = 1, m_sex = 1 });
+            m_game.Server.Broadcast(new GS2U_PlayerAnswer { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_roleName = "Hero", m_level = 1, m_answers = "Riverside Town", m_isright = true, m_isFirstAnser = 1, m_career = 1, m_race = 1, m_sex = 1 });
+            Tip("Lakeside"); // both answers show in the chat
+            Tip("Riverside Town");
+            See(quiz + "right/panel/grid/meTmp(Clone)/Award/Answer", "No. 1"); // the first right answer
+            GS2U_AnswerRank rank = new GS2U_AnswerRank();
+            rank.m_rankList.Add(new ActivityAnswerRankData { m_name = "Hero", m_value = 20, m_rank = 1 });
+            rank.m_rankList.Add(new ActivityAnswerRankData { m_name = "Ann", m_value = 10, m_rank = 2 });
+            m_game.Server.Broadcast(rank);
+            Assert.True(m_game.Host.RunUntil(() => Rows(quiz + "left/copy/panel/grid") == 2, 5), JobsB.Errors(m_game));
+            Tip("Ann");
+            Assert.False(m_game.Host.Find(quiz + "Award").activeSelf); // the reward list waits for the end
             m_game.Server.Command("GS2U_AnswerQuestion m_questionID=2 m_index=2 m_second=20");
             See(quiz + "center/Question", "What hides in the Old Forest?");
             Home();
@@ -394,6 +410,7 @@ namespace Game.Tests
         public void Job106_ArenaRecord()
         {
             OpenArena();
+            Assert.False(m_game.Host.Find(Arena + "SubPanel/BattleRecordPanel").activeSelf); // the record opens on its button
             Sends("U2GS_RequestRecord", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
             GS2U_BattleNotes notes = new GS2U_BattleNotes();
             notes.m_notes.Add("You beat Rival and rose to rank 3.");
