@@ -162,6 +162,8 @@ namespace Game.Tests
             JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/8"); // go and hand them in
             See("TaskHandinPanel/ItemList/Item(Clone)/Name", "Great Experience Elixir");
             See("TaskHandinPanel/ItemList/Item(Clone)/label", "[00ff00]2[-]/2");
+            See("TaskHandinPanel/handinBtn/Label", "Submit");
+            Assert.False(m_game.Host.Find("TaskHandinPanel/ItemList/Item").activeSelf); // the row template stays hidden
             int mark = m_game.Mark();
             JobsB.Click(m_game, "TaskHandinPanel/handinBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestHandIn", mark), JobsB.Errors(m_game));
@@ -186,6 +188,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(lantern)); // walk there and light it: the bar fills first
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskActionUI"), 5), JobsB.Errors(m_game));
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItemObj", mark), JobsB.Errors(m_game));
+            Assert.False(m_game.Host.Find("TaskActionUI/AnchorBottom/ProtectionTaskUI").activeSelf); // no escort: only the bar shows
             Assert.Contains("U2GS_UseItemObj m_code=11701", m_game.ServerLog.Substring(mark));
             GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear(); // the lit lantern and the other one are taken away
             gone.m_code.AddRange(new ulong[] { 11701, 11702 });
