@@ -164,6 +164,7 @@ namespace Game.Tests
             OpenTrials(2, 2, 0);
             See(Trials + "LeftPanel/Atrribute/List/0/Value", "2/2");
             See(Trials + "RightPanel/time/value", "02:30");
+            See("BraveTrialsPanel/PublicUI/TopLeft/PageName", "Trials");
             See(Trials + "LeftPanel/BOSSname", "Goblin King (first-kill award)");
             See(Trials + "LeftPanel/Hint/text0", "Your power is above the recommended power.");
             Assert.Equal(2, m_game.Host.Find(Trials + "RightPanel/Reward").transform.childCount);
@@ -401,6 +402,7 @@ namespace Game.Tests
             OpenArena();
             Assert.Contains("\"Rival\"", m_game.Host.DescribeScreens());
             Assert.Contains("\"Champion\"", m_game.Host.DescribeScreens());
+            See("ArenaPanel/PublicUI/TopLeft/PageName", "Arena");
             Click(Arena + "PlayerCardsShow/List/5000000/Button");
             Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             Home();
