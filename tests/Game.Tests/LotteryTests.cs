@@ -71,6 +71,7 @@ namespace Game.Tests
             m_game.Host.Frames(2);
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=0");
             Shows("Preview_0/free \"Free\n1/1\"");
+            Shows("Card/2 \"VIP card: more free draws\"");
             Sends("U2GS_lottery_start", Left + "btnOnceTime/Bg");
             GS2U_lottery_award_items awards = new GS2U_lottery_award_items();
             awards.m_award_item_list.Add(new LotteryAwardItem { m_itemID = 10001 });
@@ -128,6 +129,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CollectFontPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Shows("Title/Text0 \"From 05/01 04:00 to 05/03 04:00\"");
             Shows("list/1/count \"Claimed today: 0/2\"");
+            Shows("TopLeft/PageName \"Words\"");
             Shows("list/1/m_list/10002/count \"[4C4C4C]1/[-][00FF00]1[-]\"");
             Shows("list/2/m_list/10001/count \"[FF0000]2[-][4C4C4C]/3[-]\"");
             int mark = m_game.Mark();
@@ -288,6 +290,8 @@ namespace Game.Tests
             Shows("Condition/101 \"[312725]Help the elder of Riverside Town.[-]\"");
             Shows("Condition/102 \"[808080]Bring the merchant his goods.[-]\"");
             Assert.NotNull(m_game.Host.Find(stone + "Left/List/2"));
+            Assert.False(m_game.Host.Find(stone + "Right/Clue/Clone").activeInHierarchy);
+            Assert.False(m_game.Host.Find(stone + "Right/Clue/ClueList/1/Clone").activeInHierarchy);
             int mark = m_game.Mark();
             Sends("U2GS_RequestFloatingAward", stone + "Right/Rewards/GetReward");
             Assert.Contains("U2GS_RequestFloatingAward m_pieceID=1", m_game.ServerLog.Substring(mark));
@@ -307,6 +311,9 @@ namespace Game.Tests
             Click("MainPanel/BottomLeft/System");
             Click("MainMenuPanel/Anchor/Grid/RedEnvelope");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopePanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("Tabs/History/Label \"History\"");
+            Shows("SendPage/Money/Label \"Amount\"");
+            Shows("BtnSend/Label \"Send\"");
             // No envelopes entered: the game's tip.
             m_game.Host.Type(page + "Num", "0");
             m_game.Host.Type(page + "Money", "100");

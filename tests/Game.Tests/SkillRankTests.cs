@@ -80,6 +80,7 @@ namespace Game.Tests
             Shows("BeStrong/List/Grid/Clone(Clone)/Prompt \"Reach level 10 in the copies.\"");
             Shows("Clone(Clone)/Bar/Label \"1/10\"");
             Shows("Clone(Clone)/Name \"Goddess\"");
+            Shows("Toggles/GetMaterial/Name \"Materials\"");
             Click("ImproveForcePanel/PublicUI/TogglesOffset/Toggles/GetMaterial");
             Shows("GetMaterial/List/Grid/Clone(Clone)/Prompt \"Potions heal in fights.\"");
             Shows("Clone(Clone)/GetWay \"From the copies\"");
@@ -109,6 +110,8 @@ namespace Game.Tests
             Shows("Not enough materials.");
             Shows("Anchor/Offset/ItemName \"Horn\"");
             Shows("Tips/Clone(Clone)/Label \"Copy\"");
+            Shows("Offset/Title \"Sources\"");
+            Shows("Toggles/Items/Name \"Items\"");
             Click("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21001");
@@ -234,6 +237,8 @@ namespace Game.Tests
             Shows("Normal/Exp/Value \"10/100\"");
             Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
             Shows("Pages/Fishing/Num \":0\"");
+            Shows("TopLeft/PageName \"Fishing\"");
+            Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/MainItem").activeSelf);
             // 209: buy uses of the skill.
             Click(page + "Buy");
             Shows("Offset/List/Item02/Num \"x10\"");
@@ -279,8 +284,12 @@ namespace Game.Tests
             Shows("Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/icon sprite m_wolf");
             Shows("LeftUpward/head/Label \"Green Slime\"");
             Shows("lockinfo/detail/Label \"A soft green blob.\"");
+            Shows("lockinfo/reward/Exp/Exp/Label \"+100\"");
+            foreach (string popup in new[] { "AttNode", "Process", "RewordProcess", "UnlockTips" })
+                Assert.False(m_game.Host.Find("MHBPanel/" + popup).activeSelf, popup);
             // 212: the slime is killed often enough: unlock its entry.
             Sends("U2GS_MonsterBookUnlock_Request", "MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/add");
+            Shows("UnlockTips/reward/Exp/Label \"+100\"");
             Click("MHBPanel/Back/Close");
         }
         [Fact]
@@ -306,6 +315,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_MonsterBookReward_Ack m_id=1");
             Shows("InformationText/Decribe \"Defeat 10 Slime for an extra reward.\"");
             Shows("InformationText/Reward \"Health+20\"");
+            Shows("ButtonOne/Text \"OK\"");
             Click("MHBTipPanel/Anchor/Offset/ButtonOne");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MHBTipPanel"), 5));
             Click("MHBPanel/Back/Close");

@@ -83,7 +83,7 @@ namespace Game.Tests
         public void Job190_OnlineReward()
         {
             OpenPage("OnlineReward");
-            Shows("Rewards/List/2/LeftInfo/Text");
+            Shows("Rewards/List/2/LeftInfo/Text \"Online for 30 minutes\"");
             Sends("GetPlayerOnlineReward", "OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
@@ -91,11 +91,14 @@ namespace Game.Tests
         [Fact]
         public void Job191_MoneyTree()
         {
+            SetProp(RolebaseAttribute.Level, 1);
             OpenPage("MoneyTree");
+            Shows("title \"Coins +5% at your level. Shaken ");
             m_game.Host.Seconds(1.5f);
             Sends("U2GS_MoneyTree", "MoneyTreePanel/Buttons/ButtonThree");
             m_game.Server.Command("GS2U_MoneyTreeAck m_totalMoney=500 m_rate=2 m_boxMoney=50");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Shows("[ItemShowPanel]\n  Title \"Rewards\"");
             Shows("\"500\"");
             Shows("\"50\"");
             Click("NewWelfarePanel/Anchor/BtnClose");
@@ -159,6 +162,7 @@ namespace Game.Tests
             See("FoodsGetPanel/noon/des", "Noon meal: stamina");
             See("FoodsGetPanel/noon/count", "\u00d750");
             See("FoodsGetPanel/night/des", "Night meal: stamina");
+            See("FoodsGetPanel/noon/submit/label", "Claim");
             int mark = m_game.Mark();
             Sends("U2GS_EveryDayGetPower", "FoodsGetPanel/noon/submit");
             Assert.Contains("U2GS_EveryDayGetPower m_getPowerNoonOrNight=1", m_game.ServerLog.Substring(mark));
@@ -264,6 +268,7 @@ namespace Game.Tests
             See("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1/Label", "Day 1");
             See(rows + "1/tagert/tagetTitle", "Defeat 3 monsters");
             See(rows + "2/tagert/tagetTitle", "Defeat 9 monsters");
+            See("SevenDayTagertPanel/Anchor/Offset/ChangeTabBtn/2/Label", "Hunting");
             Assert.True(m_game.Host.Find(rows + "2/LeftInfo/NotGet").activeInHierarchy);
             int mark = m_game.Mark();
             Sends("U2GS_SevenDayAimReward_Request", rows + "1/LeftInfo/CanGet");
@@ -286,6 +291,8 @@ namespace Game.Tests
             See(rows + "100/Label_1", "[805A40]Reach level [FF6A00]1[-]");
             See(rows + "101/Label_1", "[805A40]Log in on [FF6A00]2[-] days");
             Assert.True(m_game.Host.Find(rows + "101/RewardButton/noGet").activeInHierarchy);
+            Assert.False(m_game.Host.Find("ThirtyDaysLandingPanel/PanelOffset/Anchor/Offset/clone").activeInHierarchy);
+            See("ThirtyDaysLandingPanel/PublicUI/TopLeft/PageName", "Gifts");
             int mark = m_game.Mark();
             Sends("U2GS_ThirtyDayLoginGift_Request", rows + "100/RewardButton/Get");
             Assert.Contains("U2GS_ThirtyDayLoginGift_Request m_id=100", m_game.ServerLog.Substring(mark));
