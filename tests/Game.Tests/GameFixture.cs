@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using GameServer;
 using LauncherHost;
 using Xunit;
+
+[assembly: Game.Tests.NoGameErrors]
 
 namespace Game.Tests
 {
@@ -22,8 +25,15 @@ namespace Game.Tests
         private readonly StringWriter m_serverLog = new StringWriter();
         private readonly StringBuilder m_gameLog = new StringBuilder();
 
+        /// <summary>The one game of this process (the engine is one per process).</summary>
+        public static GameFixture Current;
+
+        /// <summary>Where the game's error log stood when the running test began.</summary>
+        public int ErrorMark;
+
         public GameFixture()
         {
+            Current = this;
             Root = FindRoot();
             string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
@@ -50,6 +60,19 @@ namespace Game.Tests
         public string GameErrors
         {
             get { return m_gameLog.ToString(); }
+        }
+
+        /// <summary>The exceptions and failed message handlers the game logged after the mark, each with its stack.</summary>
+        public string ErrorsSince(int mark)
+        {
+            StringBuilder sb = new StringBuilder();
+            string[] lines = GameErrors.Substring(Math.Min(mark, GameErrors.Length)).Split('\n');
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (!lines[i].StartsWith("[Exception]") && !lines[i].StartsWith("[Error] Networker")) continue;
+                for (int j = i; j < Math.Min(i + 6, lines.Length); j++) sb.AppendLine(lines[j]);
+            }
+            return sb.ToString();
         }
 
         /// <summary>All the server logged so far (every message it got and sent).</summary>
@@ -184,6 +207,27 @@ namespace Game.Tests
         public void Dispose()
         {
             Server.Stop();
+        }
+    }
+
+    /// <summary>
+    /// The check every test ends with: it fails when the game logged an exception or a failed
+    /// message handler while the test ran (its class's start included).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Method)]
+    public sealed class NoGameErrorsAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(MethodInfo methodUnderTest)
+        {
+        }
+
+        public override void After(MethodInfo methodUnderTest)
+        {
+            GameFixture game = GameFixture.Current;
+            if (game == null) return;
+            string errors = game.ErrorsSince(game.ErrorMark);
+            game.ErrorMark = game.GameErrors.Length;
+            if (errors.Length > 0) throw new Xunit.Sdk.XunitException("The game logged errors during " + methodUnderTest.Name + ":\n" + errors);
         }
     }
 
