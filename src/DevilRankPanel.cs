@@ -164,7 +164,9 @@ public class DevilRankPanel : UIScene
                 Transform members = child.Find("Members");
                 UILabel member = null;
                 // Assumes the row has at least as many member labels as the team has members.
-                // Surplus labels keep their old text.
+                // Labels the team leaves unused are cleared, as a reused or cloned row holds names.
+                for(int z = 0; z < members.childCount;z++)
+                    members.GetChild(z).GetComponent<UILabel>().text = "";
                 for(int z = 0; z < teamInfo.m_membersList.Count;z++)
                 {
                     member = members.GetChild(z).GetComponent<UILabel>();

@@ -112,15 +112,24 @@ namespace Game.Tests
             Shows("Diff2/BG/Text \"Hard\"");
             Shows("Diff4/BG/Text \"Devil\"");
             Click("CopyPanel/PanelOffset/Difficultys/Grid/Diff4");
+            Shows("Difficultys/Grid/Diff1 toggle off");
             Shows("DevilStar/Star \"1\"");
+            Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Reward");
+            Shows("Rewards/Item0/Text \"1-star reward\"");
+            Click("DevilRewardPanel/Close");
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
             Assert.Contains("m_instanceGroup=2", m_game.ServerLog);
             GS2U_DevilCopyMapRankList list = new GS2U_DevilCopyMapRankList { m_instanceGroup = 2 };
             list.m_rankList = new List<CopyMapRankInfo> { Rank(9, "Ann", "Cid"), Rank(7, "Bea") };
             m_game.Server.Broadcast(list);
-            Shows("Members/M1 \"Cid\"");
-            Shows("Star \"7\"");
-            Shows("Members/M0 \"Bea\"");
+            // Each row shows its own team: the one-member team's row has no second name.
+            Shows("Ranks/Item0/Members/M0 \"Ann\"");
+            Shows("Ranks/Item0/Members/M1 \"Cid\"");
+            Shows("Ranks/Item0/Star \"9\"");
+            Shows("Ranks/Item0/TimeDay \"2023-11-14\"");
+            Shows("Ranks/Item0(Clone)/Members/M0 \"Bea\"");
+            Shows("Ranks/Item0(Clone)/Star \"7\"");
+            Assert.DoesNotContain("Item0(Clone)/Members/M1", m_game.Host.DescribeScreens());
             foreach (UIScene scene in m_game.Host.OpenScreens())
                 if (scene is CopyPanel || scene is DevilRankPanel) Common.UIManager.Instance.CloseScene(scene);
         }

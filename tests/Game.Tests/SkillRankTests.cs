@@ -87,6 +87,9 @@ namespace Game.Tests
             // A row's button opens its system.
             Click(content + "GetMaterial/List/Grid/Clone(Clone)/Btn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CopyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            // The copy screen selects its first copy (Goblin Cave, from level 10) at its lowest difficulty.
+            Shows("Difficultys/Grid/Diff1 toggle on");
+            Shows("ShowInfo/Level \"10\"");
             m_game.CloseScreens();
         }
 
