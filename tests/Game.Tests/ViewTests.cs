@@ -47,34 +47,33 @@ namespace Game.Tests
             Click("PlayerInfoPanel/PublicUI/TopLeft/Close");
         }
 
-        /// <summary>Job 27: from the chat screen the insert panel opens, and its history page lists the lines sent.</summary>
+        /// <summary>Job 27: from the chat screen the insert panel's item page lists the bag; a picked item goes
+        /// into the input as a link and is sent with the line.</summary>
         [Fact]
-        public void TheInsertPanelListsTheChatHistory()
+        public void AttachAnItemLinkInTheChat()
         {
             const string Chat = "ChatPanel/Anchor/Input-Panel/BtnNode/";
-            const string Insert = "InsertPanel/Anchor/";
+            const string Items = "InsertPanel/Anchor/RightItems/ItemsPanel/Mask/Child/";
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 10, m_openNum = 10 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 501, m_number = 3 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10004, m_itemUID = 502, m_number = 2 });
+            m_game.Server.Broadcast(bag);
             Click("MainPanel/Bottom/BottomNode/Chat");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
-            foreach (string line in new[] { "first line", "second line" })
-            {
-                if (line != "first line") m_game.Host.Seconds(10.5f); // one line in 10 s
-                Assert.True(m_game.Host.Type(Chat + "Input", line));
-                int mark = m_game.Mark();
-                Click(Chat + "Button-Send");
-                Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
-            }
+            m_game.Host.Seconds(10.5f); // one line in 10 s
+            Assert.True(m_game.Host.Type(Chat + "Input", "selling "));
             Click(Chat + "Button-Insert");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("InsertPanel"), 5), m_game.GameErrors);
-            Assert.False(m_game.Host.Find(Insert + "HistoryPanel").activeSelf);
-            Click(Insert + "TypeGrid/History");
-            m_game.Host.Frames(3);
-            Assert.False(m_game.Host.Find(Insert + "FacePanel").activeSelf);
-            System.Text.StringBuilder shown = new System.Text.StringBuilder();
-            foreach (UILabel l in m_game.Host.Find(Insert + "HistoryPanel/Mask/Child").GetComponentsInChildren<UILabel>())
-                shown.Append(l.text).Append('|');
-            Assert.Contains("first line|", shown.ToString());
-            Assert.Contains("second line|", shown.ToString());
-            Click(Insert + "Close");
+            Click("InsertPanel/Anchor/TypeGrid/Items");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "10004") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.NotNull(m_game.Host.Find(Items + "10001"));
+            Click(Items + "10004/BG");
+            Assert.Equal("selling [Town Scroll]", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
+            Click("InsertPanel/Anchor/Close");
+            int mark = m_game.Mark();
+            Click(Chat + "Button-Send");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
+            Assert.Matches(@"selling .*10004", m_game.ServerLog.Substring(mark));
             ChatPanel.Close();
         }
 
