@@ -443,9 +443,16 @@ namespace GameServer
             return msg;
         }
 
-        /// <summary>Sets a field from text, converting to its type; false when there is no such field.</summary>
+        /// <summary>Sets a field from text, converting to its type; false when there is no such field. A path
+        /// reaches into a struct (m_info.m_id) or a list's item (m_list[0].m_name; the next index adds one).</summary>
         public static bool Set(object target, string field, string value)
         {
+            int dot = field.IndexOf('.');
+            if (dot > 0)
+            {
+                object inner = Member(target, field.Substring(0, dot));
+                return inner != null && Set(inner, field.Substring(dot + 1), value);
+            }
             FieldInfo f = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (f == null) return false;
             Type t = f.FieldType;
@@ -456,6 +463,26 @@ namespace GameServer
             else v = Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
             f.SetValue(target, v);
             return true;
+        }
+
+        /// <summary>The object a path part names (m_info or m_list[2]), made when it is missing.</summary>
+        private static object Member(object target, string part)
+        {
+            int br = part.IndexOf('[');
+            FieldInfo f = target.GetType().GetField(br < 0 ? part : part.Substring(0, br), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (f == null) return null;
+            object v = f.GetValue(target);
+            if (v == null)
+            {
+                v = Activator.CreateInstance(f.FieldType);
+                f.SetValue(target, v);
+            }
+            if (br < 0) return v;
+            System.Collections.IList list = v as System.Collections.IList;
+            int i;
+            if (list == null || !int.TryParse(part.Substring(br + 1).TrimEnd(']'), out i) || i > list.Count) return null;
+            if (i == list.Count) list.Add(Activator.CreateInstance(f.FieldType.GetGenericArguments()[0]));
+            return list[i];
         }
 
         public static string Get(object target, string field)
