@@ -183,6 +183,16 @@ public class GetMailComponent : MonoBehaviour
             {
                 Destroy(items.GetChild(i).gameObject);
             }
+            if (detail.m_coinList != null)
+            {
+                foreach (MailCoin coin in detail.m_coinList)
+                {
+                    GameObject cell = new GameObject("Coin" + coin.m_coinType);
+                    cell.transform.parent = items;
+                    cell.transform.localScale = Vector3.one;
+                    ItemSet.SetWealthyItem(cell, (WealthType)coin.m_coinType, coin.m_coinNum);
+                }
+            }
             if (detail.m_itemList != null)
             {
                 foreach (MailItem item in detail.m_itemList)
@@ -254,9 +264,9 @@ public class GetMailComponent : MonoBehaviour
     public void DeleteMailIcon(ulong mailID)
     {
         MailInfoEx mail = m_mails.Find(m => m.m_mailInfo.m_mailID == mailID);
-        if (mail != null && mail.m_mailDetail != null && mail.m_mailDetail.m_coinList != null)
+        if (mail != null && mail.m_mailDetail != null)
         {
-            mail.m_mailDetail.m_coinList.Clear();
+            if (mail.m_mailDetail.m_coinList != null) mail.m_mailDetail.m_coinList.Clear();
             if (m_selected == mail) ShowContent(mail.m_mailDetail);
         }
     }

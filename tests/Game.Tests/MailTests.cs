@@ -62,7 +62,7 @@ namespace Game.Tests
             GS2U_Mail mail = new GS2U_Mail();
             mail.m_mailDetail = new MailDetail { m_mailID = id, m_mailContent = "Thanks for playing", m_remainDay = 7 };
             mail.m_mailDetail.m_itemList = new List<MailItem> { new MailItem { m_itemUID = 1, m_itemID = 1001, m_itemNumber = 2 }, new MailItem { m_itemUID = 2, m_itemID = 1002, m_itemNumber = 1 } };
-            mail.m_mailDetail.m_coinList = new List<MailCoin> { new MailCoin { m_coinType = 1, m_coinNum = 100 }, new MailCoin { m_coinType = 2, m_coinNum = 5 } };
+            mail.m_mailDetail.m_coinList = new List<MailCoin> { new MailCoin { m_coinType = 1, m_coinNum = 100 }, new MailCoin { m_coinType = 3, m_coinNum = 5 } };
             m_game.Server.Broadcast(mail);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Thanks for playing", 5), m_game.GameErrors);
         }
@@ -82,7 +82,12 @@ namespace Game.Tests
         {
             OpenMailBox(501, 502);
             Read(501);
-            Assert.Equal(2, Items());
+            // 100 gold and 5 diamonds, then the two items.
+            Assert.Equal(4, Items());
+            UnityEngine.Transform box = m_game.Host.Find(Box + "Right_Content/Items").transform;
+            System.Func<string, string> num = cell => System.Array.Find(box.Find(cell).GetComponentsInChildren<UILabel>(true), l => l.name == "Num").text;
+            Assert.Equal("100", num("Coin1"));
+            Assert.Equal("5", num("Coin3"));
             Assert.False(m_game.Host.Find(Box + "Left_Content/Grid/501/Unread").activeSelf);
 
             int mark = m_game.Mark();
