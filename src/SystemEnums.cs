@@ -256,8 +256,8 @@ public enum FormulaKey
 /// <summary>Team operations named by the player menu.</summary>
 public enum ETeamOpType
 {
-    InviteMember = 1,
-    NotExist_InviteStrangers = 11,
+    InviteMember = TEAM_OP.TEAM_OP_INVITE,
+    NotExist_InviteStrangers = TEAM_OP.TEAM_OP_INVITE_STRANGER,
 }
 
 /// <summary>Achievement kinds, as AchievementManager.GetOrdedSchedulesByType numbers them.</summary>

@@ -18,10 +18,10 @@ public enum TeamCopyType
 /// </summary>
 public enum TEAM_OP_C2S : byte
 {
-    CREATE_TEAM_C2S = 1,
-    INVITE_TO_TEAM_C2S,
-    INVITE_TEAM_WITH_MAP_C2S,
-    PLAYER_STATE_READY_C2S,
+    CREATE_TEAM_C2S = TEAM_OP.TEAM_OP_CREATE,
+    INVITE_TO_TEAM_C2S = TEAM_OP.TEAM_OP_INVITE,
+    INVITE_TEAM_WITH_MAP_C2S = TEAM_OP.TEAM_OP_INVITE_WITH_MAP,
+    PLAYER_STATE_READY_C2S = TEAM_OP.TEAM_OP_PLAYER_STATE_READY,
 }
 
 /// <summary>
@@ -29,8 +29,8 @@ public enum TEAM_OP_C2S : byte
 /// </summary>
 public enum TeamOp : byte
 {
-    TEAMOP_SET_CANNOT_BE_SEARCHED = 20,
-    TEAMOP_ACCEPT_ACCEPT_INVITE,
+    TEAMOP_SET_CANNOT_BE_SEARCHED = TEAM_OP.TEAM_OP_SET_CANNOT_BE_SEARCHED,
+    TEAMOP_ACCEPT_ACCEPT_INVITE = TEAM_OP.TEAM_OP_ACCEPT_INVITE,
 }
 
 /// <summary>
@@ -38,10 +38,10 @@ public enum TeamOp : byte
 /// </summary>
 public enum TeamOpCodes : uint
 {
-    Teamop_Create = 1,
-    Teamop_CancelQuickTeam,
-    Teamop_GetCopyMatchState,
-    Teamop_TransferToTarget,
+    Teamop_Create = TEAM_OP.TEAM_OP_CREATE,
+    Teamop_CancelQuickTeam = TEAM_OP.TEAM_OP_CANCEL_QUICK_TEAM,
+    Teamop_GetCopyMatchState = TEAM_OP.TEAM_OP_GET_COPY_MATCH_STATE,
+    Teamop_TransferToTarget = TEAM_OP.TEAM_OP_TRANSFER_TO_TARGET,
 }
 
 /// <summary>
@@ -62,8 +62,11 @@ public enum PacketCD
 }
 
 /// <summary>
-/// Team operation codes of U2GS_TeamOp (m_operateType) that the old team screens and the team
-/// managers send: invite, apply, kick, change leader, quit, and the nearby and position queries.
+/// The one numbering of U2GS_TeamOp's m_operateType; the other team op enums take their codes from
+/// it. 1-5, 8, 15 and 16 are the codes the team screens send as numbers (create, invite, join by a
+/// chat link, kick, change leader, leave, invite with no team, leave the team for a copy); they also
+/// send 6 (the team's copy), 7 (start the copy), 9 (can be found by search), 14 (recruit) and
+/// 17 (helper), so no name here takes those.
 /// </summary>
 public enum TEAM_OP : byte
 {
@@ -72,8 +75,16 @@ public enum TEAM_OP : byte
     TEAM_OP_APPLY = 3,
     TEAM_OP_KICK = 4,
     TEAM_OP_CHANGE_LEADER = 5,
-    TEAM_OP_QUIT = 10,
-    TEAM_OP_LEAVE_TEAM_TO_COPY = 11,
+    TEAM_OP_QUIT = 8,
+    TEAM_OP_CANCEL_QUICK_TEAM = 10,
+    TEAM_OP_GET_COPY_MATCH_STATE = 11,
+    TEAM_OP_TRANSFER_TO_TARGET = 12,
+    TEAM_OP_INVITE_WITH_MAP = 13,
+    TEAM_OP_INVITE_STRANGER = 15,
+    TEAM_OP_LEAVE_TEAM_TO_COPY = 16,
+    TEAM_OP_PLAYER_STATE_READY = 18,
+    TEAM_OP_SET_CANNOT_BE_SEARCHED = 20,
+    TEAM_OP_ACCEPT_INVITE = 21,
     TEAM_OP_QUERY_NEARBY_PLAYER = 30,
     TEAM_OP_QUERY_NEARBY_TEAM = 31,
     TEAM_OP_QUERY_TEAMMATE_FORCE = 32,

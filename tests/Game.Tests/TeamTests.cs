@@ -120,8 +120,21 @@ namespace Game.Tests
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "nearbyPanel/panel/grid/1/joinBtn"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
-            Assert.Contains("m_operatedID=8 ", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_TRANSFER_TO_TARGET + " m_operatedID=8 ", m_game.ServerLog.Substring(mark));
             NewTeamHallPanel.Close();
+        }
+
+        /// <summary>Jobs 50, 51: each named team operation has a code of its own, none of the codes the team
+        /// screens send as bare numbers (6 copy, 7 start, 9 search, 14 recruit, 17 helper).</summary>
+        [Fact]
+        public void EachTeamOperationHasItsOwnCode()
+        {
+            System.Collections.Generic.List<int> codes = new System.Collections.Generic.List<int> { 6, 7, 9, 14, 17 };
+            foreach (TEAM_OP op in System.Enum.GetValues(typeof(TEAM_OP))) codes.Add((int)op);
+            Assert.Equal(codes.Count, new System.Collections.Generic.HashSet<int>(codes).Count);
+            Assert.Equal((int)TEAM_OP.TEAM_OP_CANCEL_QUICK_TEAM, (int)TeamOpCodes.Teamop_CancelQuickTeam);
+            Assert.Equal((int)TEAM_OP.TEAM_OP_PLAYER_STATE_READY, (int)TEAM_OP_C2S.PLAYER_STATE_READY_C2S);
+            Assert.Equal((int)TEAM_OP.TEAM_OP_INVITE_STRANGER, (int)ETeamOpType.NotExist_InviteStrangers);
         }
 
         [Fact]
