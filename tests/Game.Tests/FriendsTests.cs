@@ -323,8 +323,8 @@ namespace Game.Tests
             // The rank screen asks for a list only once (RankPanel.GetDatas keeps it); the server's list refreshes it.
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RankPanel"), 5), m_game.GameErrors);
             GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
-            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1 });
-            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 931, m_rankValue1 = 40, m_career = 101, m_race = 1 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 932, m_rankValue1 = 30, m_career = 101, m_race = 1 });
             m_game.Server.Broadcast(rank);
             Assert.True(Shows("Name \"Bob\""), m_game.Host.DescribeScreens() + m_game.GameErrors);
             // A second click on the picked row opens the player menu.
@@ -334,11 +334,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(row));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MutualPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             string name = m_game.Label("MutualPanel/Anchor/Name");
-            Assert.True(Shows("Option/AddFriend"), m_game.Host.DescribeScreens());
+            Assert.True(Shows("Option/AddFriend \"Add friend\""), m_game.Host.DescribeScreens());
+            Assert.Equal("Chat", m_game.Label("MutualPanel/Anchor/Option/Chat"));
+            Assert.Equal("Invite to team", m_game.Label("MutualPanel/Anchor/Option/AddTeam"));
+            Assert.Equal("Send flowers", m_game.Label("MutualPanel/Anchor/Option/SendFlower"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
-            Assert.Contains("m_id=" + (name == "Ann" ? 901 : 902), m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_id=" + (name == "Ann" ? 931 : 932), m_game.ServerLog.Substring(mark));
             Assert.False(m_game.IsOpen("MutualPanel"));
             m_game.CloseScreens();
         }
