@@ -200,13 +200,13 @@ public enum NpcObjType
 }
 
 /// <summary>
-/// A guild member's title.
+/// A guild member's title, as the guild screens read it: 9 the president, 3 a vice chairman.
 /// </summary>
 public enum TGuildTitle
 {
     tgNormal = 0,
-    tgPresident,
-    tgViceChairman,
+    tgViceChairman = 3,
+    tgPresident = 9,
 }
 
 /// <summary>

@@ -8,7 +8,7 @@ namespace Guild
 {
     /// <summary>
     /// The guild goddess: a button asks for her blessing; the server's answer shows the blessing
-    /// received.
+    /// received (a buff: its name and description).
     /// </summary>
     public class GuildGodPanel : UIScene
     {
@@ -33,7 +33,10 @@ namespace Guild
 
         private void OnNetMessage(GS2U_Guild_GodBless_Ack msg)
         {
-            SysPanelUtil.SetText(this, "Result", msg.m_blessID.ToString());
+            // The blessing is a buff (Cfgbuff): its name and what it does.
+            Database.Cfgbuff buff = Database.Cfgbuff.Get(msg.m_blessID);
+            SysPanelUtil.SetText(this, "Result", buff == null ? string.Empty : buff.BuffName);
+            SysPanelUtil.SetText(this, "Desc", buff == null ? string.Empty : string.Format(buff.BuffDescribe, buff.BuffParam1));
         }
 
         protected override void OnUIResLoaded()

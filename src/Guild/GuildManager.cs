@@ -30,8 +30,8 @@ namespace Guild
         public ulong guildID;
         public string guildName = string.Empty;
         public int guildLevel;
-        /// <summary>The player's title in the guild (9: ordinary member).</summary>
-        public int guildTitle = 9;
+        /// <summary>The player's title in the guild (TGuildTitle).</summary>
+        public int guildTitle = (int)TGuildTitle.tgNormal;
         /// <summary>The level of the player's guild post, for guild features that need one.</summary>
         public int selfGuildLevel;
         public ulong selfContribute;
@@ -526,7 +526,7 @@ namespace Guild
             guildName = msg.m_guildName ?? string.Empty;
             if (guildID == 0)
             {
-                guildTitle = 9;
+                guildTitle = (int)TGuildTitle.tgNormal;
                 selfContribute = 0;
                 guildExchangeInfo.Clear();
                 MyGuildPanel.Close();

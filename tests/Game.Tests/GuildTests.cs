@@ -143,8 +143,8 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), JobsB.Errors(m_game));
             Assert.Contains("m_type=8", m_game.ServerLog.Substring(mark));
             GS2U_SendRank rank = new GS2U_SendRank { m_type = 8 };
-            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Knights", m_roleID = 901, m_rankValue1 = 3, m_rankValue3 = 7 });
-            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Owls", m_roleID = 902, m_rankValue1 = 2, m_rankValue3 = 8 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Knights", m_roleID = 941, m_rankValue1 = 3, m_rankValue3 = 7, m_career = 101, m_race = 1 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Owls", m_roleID = 942, m_rankValue1 = 2, m_rankValue3 = 8, m_career = 101, m_race = 1 });
             m_game.Server.Broadcast(rank);
             Shows("Name \"Owls\"");
             // A click selects the Owls' row, a second one offers to apply.
@@ -169,6 +169,24 @@ namespace Game.Tests
             Shows("Owls");
             Sends("U2GS_AgreeRecruit", () => Click("ConfirmPanel/BtnOk"));
             Assert.Contains("m_agree=1", m_game.ServerLog);
+        }
+
+        /// <summary>Job 62: the guild's president touches a player beside them; the player menu's recruit button asks the server.</summary>
+        [Fact]
+        public void Job62_RecruitAPlayer()
+        {
+            InGuild(1, 9);
+            CloseStray();
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
+            m_game.Server.Command("GS2U_LookInfoPlayer m_code=2051 m_roleID=2051 m_name=Cid m_career=101 m_race=1 m_sex=1 m_level=20 m_servername=Local m_x=" + at.x + " m_y=" + at.y);
+            string cid = "[Scene]" + WorldState.activeScene.name + "/[Entities]/RemotePlayer_2051";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(cid) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.Click(cid));
+            Shows("OtherHeadOffset/Name \"Cid\"");
+            Click("MainPanel/TopLeft/OtherHeadOffset/Head");
+            Shows("Offset/lab \"Cid\"");
+            Sends("U2GS_Recruit", () => Click("RoleLookInfo/Offset/BtnInfo/Invitelegion"));
+            Assert.Contains("m_targetCode=2051", m_game.ServerLog);
         }
 
         [Fact]
@@ -265,8 +283,17 @@ namespace Game.Tests
         {
             InGuild();
             Sends("U2GS_RequestGuildBossInfo", () => Click("MyGuildPanel/BtnFB"));
-            m_game.Server.Broadcast(new GS2U_RequestGuildBossInfo_Sync { m_guildBosslevel = 1 });
+            // The guild beat the level 1 boss; the level 2 boss's damage rank has two players, the hero third.
+            m_game.Server.Broadcast(new GS2U_MyGuildBossRank { m_rank = 3, m_myhurt = 200 });
+            GS2U_RequestGuildBossInfo_Sync info = new GS2U_RequestGuildBossInfo_Sync { m_guildBosslevel = 1, m_hurtBosslevel = 2 };
+            info.m_listHurtList.Add(new GuildHurtList { m_name = "Ann", m_hurt = 900 });
+            info.m_listHurtList.Add(new GuildHurtList { m_name = "Bea", m_hurt = 500 });
+            m_game.Server.Broadcast(info);
             Shows("Des/Name/Index \"Level 2 boss\"");
+            Shows("Des/des \"The goblin king himself.\"");
+            Shows("Name \"Bea\"");
+            Shows("Value \"900\"");
+            Shows("MyPlayerRank/Rank \"No. 3\"");
             Click("GuildBossPanel/PanelOffset/RightBottom/EnterBtn");
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
@@ -366,7 +393,8 @@ namespace Game.Tests
             Click("MyGuildPanel/BtnNSZF");
             Sends("U2GS_Guild_GodBless_Request", () => Click("GuildGodPanel/BtnBless"));
             m_game.Server.Command("GS2U_Guild_GodBless_Ack m_blessID=3");
-            Shows("Result \"3\"");
+            Shows("Result \"Goddess's Grace\"");
+            Shows("Desc \"Experience from monsters raised by 10%\"");
             CloseStray();
         }
 
@@ -377,13 +405,15 @@ namespace Game.Tests
             Sends("U2GS_RequestLookMemberList", () => Click("MyGuildPanel/BtnRYGL"));
             Assert.Contains("m_guildID=7", m_game.ServerLog);
             GS2U_RequestLookMemberList list = new GS2U_RequestLookMemberList();
-            list.m_memberList.Add(new GuildMemberInfo { m_roleID = 501, m_roleName = "Ann", m_level = 12, m_guildTitle = (int)TGuildTitle.tgPresident });
-            list.m_memberList.Add(new GuildMemberInfo { m_roleID = 502, m_roleName = "Bea", m_level = 14, m_guildTitle = 9 });
+            // Titles as the guild screens read them: 9 the president, 3 a vice chairman.
+            list.m_memberList.Add(new GuildMemberInfo { m_roleID = 501, m_roleName = "Ann", m_level = 12, m_guildTitle = 9 });
+            list.m_memberList.Add(new GuildMemberInfo { m_roleID = 502, m_roleName = "Bea", m_level = 14, m_guildTitle = 3 });
             m_game.Server.Broadcast(list);
             Shows("MemberPage/0/name \"Ann\"");
             Shows("MemberPage/0/title \"President\"");
             Shows("MemberPage/1/name \"Bea\"");
             Shows("MemberPage/1/lv \"14\"");
+            Shows("MemberPage/1/title \"Vice Chairman\"");
             Click("MyGuildMemberPanel/Anchor/BtnClose");
             CloseStray();
         }
