@@ -125,7 +125,7 @@ namespace Daily
                     continue;
                 }
                 DailyInfo info = new DailyInfo((DailyType)all[i].id);
-                info.isLimitActivity = Cfgactivity.Get(all[i].id) != null;
+                info.isLimitActivity = GetActivity((DailyType)all[i].id) != null;
                 info.btnType = all[i].ispvp;
                 m_dailyInfo.Add(info);
                 ChangeDailyInfo(info.type, -1);
@@ -226,11 +226,33 @@ namespace Daily
         /// <summary>Whether the activity runs now, as the activity table and the server's state say.</summary>
         public static bool DailyServerActive(DailyType type)
         {
-            if (Cfgactivity.Get((int)type) == null)
+            Cfgactivity activity = GetActivity(type);
+            if (activity == null)
             {
                 return true;
             }
-            return Cfgactivity.IsOpenActivity((int)type);
+            return Cfgactivity.IsOpenActivity(activity.id);
+        }
+
+        /// <summary>
+        /// The timed activity of a daily entry: the first activity row whose DailyInterfaceid is
+        /// the entry (activity ids are numbered apart from the entries); null when none is.
+        /// </summary>
+        public static Cfgactivity GetActivity(DailyType type)
+        {
+            Cfgactivity[] all = Cfgactivity.GetAll();
+            if (all == null)
+            {
+                return null;
+            }
+            for (int i = 0; i < all.Length; ++i)
+            {
+                if (all[i] != null && all[i].DailyInterfaceid == (int)type)
+                {
+                    return all[i];
+                }
+            }
+            return null;
         }
 
         public bool IsDailyActive(int type)
@@ -559,7 +581,8 @@ namespace Daily
         private void OnNetMessage(GS2U_ActivityState msg)
         {
             m_activityStates[(int)msg.m_activityID] = msg;
-            DailyInfo info = GetDailyInfo((DailyType)msg.m_activityID);
+            Cfgactivity activity = Cfgactivity.Get((int)msg.m_activityID);
+            DailyInfo info = activity == null ? null : GetDailyInfo((DailyType)activity.DailyInterfaceid);
             if (info != null)
             {
                 ChangeDailyInfo(info.type, msg.m_phase > 0 ? 1 : 0);

@@ -252,6 +252,11 @@ namespace Game.Tests
             m_game.Host.Frames(5);
             Sends("U2GS_OpenSelectCamp", () => Click(Row("Dark Land") + "btn"));
             m_game.Server.Command("GS2U_DarknessCamp m_camp=2");
+            m_game.Server.Broadcast(new GS2U_SelfDarkness { m_isNeedSelectCamp = false }); // the camp is chosen: Join enters the land
+            int join = m_game.Mark();
+            Click(Row("Dark Land") + "btn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", join), JobsB.Errors(m_game));
+            Assert.Contains("m_copyMapID=2501", m_game.ServerLog.Substring(join));
             GS2U_DarknessRank rank = new GS2U_DarknessRank();
             rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Ann", m_roleLevel = 30, m_integral = 500, m_mapPos = 2 });
             rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Hero", m_roleLevel = 1, m_integral = 300, m_mapPos = 0, m_roleID = PelnoTra.LPersistentData.lpRoleId });
@@ -327,11 +332,50 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job86_MaterialAndMoneyCopies()
+        {
+            Home();
+            OpenDaily();
+            int mark = m_game.Mark();
+            Click(Row("Money Copy") + "btn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", mark), JobsB.Errors(m_game));
+            Assert.Contains("m_copyMapID=2401", m_game.ServerLog.Substring(mark));
+            Click(Row("Material Copy") + "btn");
+            const string copies = "DailyEnterPanel/PanelOffset/MaterialCopy/CopyList/";
+            See(copies + "Item_0/Background/Name", "Lv.1 Herb Garden");
+            See(copies + "Item_1/Background/Name", "Lv.1 Ore Pit");
+            Assert.True(m_game.Host.Find(copies + "cloud_2").activeSelf); // the copies above the hero's level stay under their clouds
+            Click(copies + "Item_1");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Des/Label", "Keep the miners safe in the pit; every wave cleared yields ore.");
+            Click("DailyEnterPanel/PanelOffset/Bottom1/Team"); // no team yet: the team hall opens with this copy picked
+            const string hall = "NewTeamHallPanel/PanelOffset/NewTeamHallPanel/";
+            See(hall + "left/copy/panel/grid/529/select/flag/Label", "【1 level】Ore Pit");
+            mark = m_game.Mark();
+            Click(hall + "rightBottom/creatTeamBtn");
+            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Substring(mark).Contains("U2GS_TeamOp m_operateType=1 m_operatedID=529"), 5), JobsB.Errors(m_game)); // a team for the ore pit
+            m_game.Server.Broadcast(new GS2U_MaterialCopyMapResult { m_copyMapID = 528, m_finishChapter = 3 }); // three waves of the garden held
+            const string pass = "MaterialCopyResultPanel/Pass/";
+            See(pass + "Reword/passSuccess", "Challenge complete!");
+            See(pass + "dekaronLevel_0", "Waves cleared: 3");
+            See(pass + "Reword/RewordList/Grid/10021/Num", "2");
+            See(pass + "Reword/RewordList/Grid/10001/Num", "3");
+            Sends("U2GS_LeaveCopyMap", () => Click("MaterialCopyResultPanel/Background/out"));
+            Home();
+        }
+
+        [Fact]
         public void Job102_BattleRoyaleSignUp()
         {
             Home();
             OpenDaily();
-            Click(Row("Battle Royale") + "btn");
+            Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2"); // the timed activities: the battle royale runs, found by its activity row
+            const string limit = "NewDailyPanel/PanelOffset/limit/LimitList(Clone)/";
+            See(limit + "awards/desc/value", "The last one standing in the Old Forest wins.");
+            Assert.Null(m_game.Host.Find(limit + "dailys/grid/GCDarkLand")); // the Dark Land entry has no timed activity
+            Click(limit + "awards/btn");
+            Assert.True(m_game.Host.RunUntil(() => Rows("BattleRoyaleEnterPanel/Anchor/Offset/Content/award/panel/grid") == 2, 5), JobsB.Errors(m_game));
+            Tip("No. 1"); // the two ranks of the reward table
+            Tip("No. 2");
             Click("BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn"); // the sign-up is on another map
             See("MessageBoxPanel/Anchor/Offset/Label", "The sign-up is in Old Forest. Travel to Old Forest now?");
             Sends("U2GS_TransferMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
@@ -345,6 +389,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_KillPlayerNumber m_killNumber=3 m_needKill=10 m_gatherNumber=1 m_needGatherNumber=5 m_remainSecond=600");
             See("BattlePanel/Anchor/Record/KillNum", "3/10");
             See("BattlePanel/Anchor/Record_2/KillNum", "1/5");
+            See("BattlePanel/Anchor/Record_1/KillNum", "9:58"); // the time left ticks down each second
             Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
             Home();
         }
@@ -471,6 +516,11 @@ namespace Game.Tests
         public void Job109_CrossArenaRank()
         {
             Home();
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new List<LookInfoNpc> { new LookInfoNpc { m_code = 82010, m_id = 8201, m_x = at.x, m_y = at.y } } });
+            string herald = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_82010";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(herald) != null, 5), JobsB.Errors(m_game));
+            Sends("U2GS_RequestCrosArenaRanks", () => Assert.True(m_game.Host.Click(herald))); // the arena herald asks for the ranking
             GS2U_CrosArenaBattleRanks ranks = new GS2U_CrosArenaBattleRanks(); // the ranking the server answers opens its screen
             ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 77, m_name = "Ally", m_servername = "North", m_arenaVal = 420 });
             ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_name = "Hero", m_servername = "South", m_arenaVal = 300 });
@@ -503,6 +553,7 @@ namespace Game.Tests
         public void Job104_LeaveAndExpItem()
         {
             Home();
+            m_game.Host.Seconds(3); // a main screen opened again (by a full screen before) sets up its activity buttons 3 s later
             ToMap(2007); // in a boss copy
             See("MainPanel/TopRight/ActivityOffset/LeaveCopyMap/Label", "Leave");
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 10401, m_itemID = 10031, m_number = 2, m_containerType = 1, m_index = 11 } });
@@ -548,7 +599,7 @@ namespace Game.Tests
             See(list + "MyRank/Rank", "Not ranked");
             int mark = m_game.Mark();
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestActivityMapRank", mark), JobsB.Errors(m_game)); // asked again every second
-            m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=1");
+            m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=101");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("KingWarWorldRankPanel"), 5), JobsB.Errors(m_game));
             See("KingWarResultPanel/ModelShow/Bottom/Offset/Name", "Ann");
             See("KingWarResultPanel/ModelShow/Bottom/Offset/Hurt", "Total damage：1200");
@@ -597,6 +648,7 @@ namespace Game.Tests
             const string win = "PetRoundBattleResultPanel/Anchor/Offset/Point/";
             See(win + "WinPoint/WinTitlePoint/WinTitle", "Victory!");
             See(win + "WinPoint/WinPrize/ExpPoint/Num", "120");
+            See(win + "WinPoint/WinPrize/MoneyPoint/Num", "300");
             See(win + "BtnPoint/Quit_Button/Describel", "Leave");
             Click(win + "BtnPoint/Quit_Button");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));

@@ -53,15 +53,15 @@ namespace Game.Tests
             Menu("Rank");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
-            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 1, m_race = 1, m_sex = 1 });
-            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 1, m_race = 1, m_sex = 0 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 101, m_race = 1, m_sex = 1 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 101, m_race = 1, m_sex = 0 });
             mark = m_game.Mark();
             m_game.Server.Broadcast(rank);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), JobsF.Errors(m_game));
             Shows("Name \"Ann\"");
             Shows("Name \"Bob\"");
             Shows("Value \"40\"");
-            m_game.Server.Broadcast(new GS2U_SendPropList { m_roleID = 901, m_playerCode = 77, m_career = 1, m_race = 1, m_sex = 0 });
+            m_game.Server.Broadcast(new GS2U_SendPropList { m_roleID = 901, m_playerCode = 77, m_career = 101, m_race = 1, m_sex = 0 });
             // The second ranked player's model is asked for when the player picks that row.
             mark = m_game.Mark();
             Click("RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg");
