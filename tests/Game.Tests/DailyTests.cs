@@ -320,6 +320,7 @@ namespace Game.Tests
             GS2U_Date_ResetPoolShooting_Sync round = new GS2U_Date_ResetPoolShooting_Sync();
             round.m_listPoolShootingPosIndex.AddRange(new byte[] { 1, 2 });
             Sends("U2GS_DateShooting_Over", () => m_game.Server.Broadcast(round)); // the targets swim their lanes, then the round is over
+            m_game.Host.Seconds(2.5f); // 2 s after the round is over, the targets hide
             m_game.Server.Command("GS2U_Date_RefreshSocre_Sync m_hitA=true m_hitB=true m_score=250");
             See("EggRewardPanel/Text", "2 targets hit! +250 points");
             See("DatePoolParty/Anchor/missTextInfo/Offset/0/curIntegral", "250");
