@@ -230,7 +230,7 @@ namespace Game.Tests
             Shows("shopPanel/desc/name \"Small Health Potion\"");
             // 10 contribution, 50 a potion: the game's tip.
             Click("GuildShopPanel/shopPanel/btn");
-            Shows("Not Enough guild contribution");
+            Shows("Not enough guild contribution.");
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 300 });
             Click("GuildShopPanel/shopPanel/desc/addBtn");
             Shows("shopPanel/desc/cost \"100\"");
