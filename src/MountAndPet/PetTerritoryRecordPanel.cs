@@ -8,8 +8,10 @@ namespace MountAndPet
 {
     /// <summary>
     /// The pet territory history screen (UI/Panel/MountAndPet/PetTerritoryRecordPanel): the
-    /// exploit and plunder records the server sends (GS2U_QueryTerritoryHistory_Ack); a newer
-    /// answer while it is open replaces them.
+    /// records the server sends (GS2U_QueryTerritoryHistory_Ack), a row each with the other
+    /// player, the time, won or lost and the rewards. Its two tabs ask for the player's plunders
+    /// (m_attackOrDefense false) or the plunders of the player's territories (true); a newer answer
+    /// while it is open replaces the rows.
     /// </summary>
     public class PetTerritoryRecordPanel : UIScene
     {
@@ -36,16 +38,42 @@ namespace MountAndPet
         {
             base.OnUIResLoaded();
             UIEventListener.Get(rootTransform.Find("Anchor/BtnClose").gameObject).onClick = go => Close();
+            UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Attack").gameObject).onClick = go => Singleton<MAndPManager>.Instance.RequestQueryTerritoryHistoryRecord(false);
+            UIEventListener.Get(rootTransform.Find("Anchor/Tabs/Defense").gameObject).onClick = go => Singleton<MAndPManager>.Instance.RequestQueryTerritoryHistoryRecord(true);
             UpdatePanel(s_history);
         }
 
-        /// <summary>Shows a (newer) history.</summary>
+        /// <summary>Shows a (newer) history on the tab of its kind.</summary>
         public void UpdatePanel(GS2U_QueryTerritoryHistory_Ack msg)
         {
             s_history = msg;
             if (!hasLoaded)
                 return;
-            rootTransform.Find("Anchor/Empty").gameObject.SetActive(msg == null);
+            rootTransform.Find(msg.m_attackOrDefense ? "Anchor/Tabs/Defense" : "Anchor/Tabs/Attack").GetComponent<UIToggle>().value = true;
+            UIGrid grid = rootTransform.Find("Anchor/Grid").GetComponent<UIGrid>();
+            GameObject rowTmp = rootTransform.Find("Anchor/RowTmp").gameObject;
+            GameObject itemTmp = rootTransform.Find("Anchor/ItemTmp").gameObject;
+            // Rows are named by index and reused; rows past the list are hidden.
+            for (int i = 0; i < msg.m_listHistory.Count; ++i)
+            {
+                TerritoryHistoryInfo record = msg.m_listHistory[i];
+                Transform row = grid.transform.Find(i.ToString());
+                if (row == null)
+                {
+                    row = NGUITools.AddChild(grid.gameObject, rowTmp).transform;
+                    row.name = i.ToString();
+                }
+                row.gameObject.SetActive(true);
+                row.Find("Name").GetComponent<UILabel>().text = record.m_name;
+                row.Find("Time").GetComponent<UILabel>().text = GameTime.GetTimeMDHM(GameTime.beginAt.AddSeconds(record.m_time));
+                row.Find("Win").gameObject.SetActive(record.m_isWin);
+                row.Find("Lose").gameObject.SetActive(!record.m_isWin);
+                PetTerritoryResultPanel.ShowRewards(row.Find("Items").GetComponent<UIGrid>(), itemTmp, record.m_cfgReward, record.m_rewardCount1, record.m_rewardCount2);
+            }
+            for (int i = msg.m_listHistory.Count; i < grid.transform.childCount; ++i)
+                grid.transform.GetChild(i).gameObject.SetActive(false);
+            grid.repositionNow = true;
+            rootTransform.Find("Anchor/Empty").gameObject.SetActive(msg.m_listHistory.Count == 0);
         }
     }
 }

@@ -3,14 +3,16 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 using Database;
+using Locale;
 using Network.Messages;
 
 namespace MountAndPet
 {
     /// <summary>
     /// The search page of the pet territory screen (its "searchPanel" object): opening it hides
-    /// the main page and asks the server for a territory to plunder (U2GS_FindTerritory_Request);
-    /// the answer (GS2U_FindTerritory_Ack) is shown, and Back returns to the main page. A search
+    /// the main page and asks the server for a territory to plunder (U2GS_FindTerritory_Request).
+    /// The answer (GS2U_FindTerritory_Ack) shows the player found, the territory and its rewards,
+    /// with a way on to the plunder page and a new search; Back returns to the main page. A search
     /// costs what the search row of today's search count asks (Cfgpet_territory_search).
     /// </summary>
     public class PetTerritorySearchPanel : MonoBehaviour
@@ -28,11 +30,10 @@ namespace MountAndPet
             if (m_mainObj != null)
                 m_mainObj.SetActive(false);
             gameObject.SetActive(true);
-            Transform back = transform.Find("BtnBack");
-            if (back != null)
-                UIEventListener.Get(back.gameObject).onClick = Back;
-            m_found = null;
-            Singleton<MAndPManager>.Instance.RequestFindTerritory(0);
+            UIEventListener.Get(transform.Find("BtnBack").gameObject).onClick = Back;
+            UIEventListener.Get(transform.Find("found/BtnRob").gameObject).onClick = ClickRob;
+            UIEventListener.Get(transform.Find("found/BtnSearch").gameObject).onClick = ClickSearch;
+            Search();
         }
 
         /// <summary>Leaves the page for the main page.</summary>
@@ -43,22 +44,74 @@ namespace MountAndPet
                 m_mainObj.SetActive(true);
         }
 
-        /// <summary>Keeps and shows a found territory.</summary>
+        /// <summary>Shows the searching picture until the answer comes, and asks for the player's energy.</summary>
+        private void Search()
+        {
+            m_found = null;
+            transform.Find("searchingPanel").gameObject.SetActive(true);
+            transform.Find("found").gameObject.SetActive(false);
+            MAndPManager mgr = Singleton<MAndPManager>.Instance;
+            mgr.RequestFindTerritory(0);
+            mgr.RequestTerritoryVigor();
+        }
+
+        /// <summary>Keeps and shows a found territory: its owner, its number and the rewards it holds.</summary>
         public void UpdateSerchPanel(GS2U_FindTerritory_Ack msg)
         {
             m_found = msg;
-            Transform empty = transform.Find("Empty");
-            if (empty != null)
-                empty.gameObject.SetActive(msg == null);
+            transform.Find("searchingPanel").gameObject.SetActive(false);
+            Transform found = transform.Find("found");
+            found.gameObject.SetActive(true);
+            found.Find("name").GetComponent<UILabel>().text = msg.m_name;
+            found.Find("territory").GetComponent<UILabel>().text = TextManager.GetText_S(TextDef.orphans_strings_16) + msg.m_info.m_territoryID;
+            PetTerritoryResultPanel.ShowRewards(found.Find("items/grid").GetComponent<UIGrid>(), found.Find("itemTmp").gameObject,
+                msg.m_info.m_cfgReward, msg.m_info.m_rewardCount1, msg.m_info.m_rewardCount2);
         }
 
         /// <summary>Shows the player's plunder energy.</summary>
         public void UpdateEnergy(uint energy)
         {
-            Transform t = transform.Find("energy");
-            UILabel label = t == null ? null : t.GetComponent<UILabel>();
-            if (label != null)
-                label.text = energy + "/" + Cfgglobalsetup.GetIntArray("petTerritory_vigorMax")[0];
+            transform.Find("energy").GetComponent<UILabel>().text = energy + "/" + Cfgglobalsetup.GetIntArray("petTerritory_vigorMax")[0];
+        }
+
+        /// <summary>On to the plunder page with the territory found.</summary>
+        private void ClickRob(GameObject go)
+        {
+            PetTerritoryPanel panel = UIManager.Instance.FindUISceneByType<PetTerritoryPanel>();
+            if (panel.TerritoryRobPanel == null)
+                panel.TerritoryRobPanel = panel.RobPanel.RequireComponent<PetTerritoryRobPanel>();
+            panel.TerritoryRobPanel.Open(gameObject, m_found);
+        }
+
+        /// <summary>
+        /// A new search, at the cost of the next search row: asked to confirm unless it is free;
+        /// the confirm tells when the player lacks the money.
+        /// </summary>
+        private void ClickSearch(GameObject go)
+        {
+            int searchCount = Singleton<Daily.DailyManager>.Instance.GetDailyCounter(Daily.TDailyCounter.PetTerritoryRobCount);
+            Cfgpet_territory_search searchCfg = null;
+            bool costIsEnough = CostIsEnough((uint)searchCount, ref searchCfg);
+            if (searchCfg == null)
+                return;
+            if (searchCfg.coinUseCount == 0)
+            {
+                Search();
+                return;
+            }
+            string coinName = GetCoinName(searchCfg.coinUseType);
+            ButtonInformation btnSure = new ButtonInformation();
+            ButtonInformation btnCancle = new ButtonInformation();
+            btnSure.buttonName = TextManager.GetText_S(TextDef.C_4);
+            btnSure.buttonFunc = delegate()
+            {
+                if (!costIsEnough)
+                    SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(TextManager.GetText_S(TextDef.notEnough), coinName), null, null, 0, MsgPriority.Low, true, true);
+                else
+                    Search();
+            };
+            btnCancle.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.pet_territory_text_search), searchCfg.coinUseCount + coinName), btnSure, btnCancle, 0, MsgPriority.Low, true, true);
         }
 
         /// <summary>
@@ -76,7 +129,27 @@ namespace MountAndPet
             }
             if (cfg == null)
                 return false;
-            return RoleDefine.GetCoinNumByWealthyUseType(cfg.coinUseType) >= cfg.coinUseCount;
+            return RoleDefine.GetCoinNumByWealthyUseType((int)GetCoinWealth(cfg.coinUseType)) >= cfg.coinUseCount;
+        }
+
+        /// <summary>The wealth a search cost type names: 100 gold, 103 bound diamonds, 105 diamonds (the types GetCoinIcon draws).</summary>
+        private static WealthType GetCoinWealth(int coinType)
+        {
+            if (coinType == 103)
+                return WealthType.BindDiamond;
+            if (coinType == 105)
+                return WealthType.Diamond;
+            return WealthType.Gold;
+        }
+
+        /// <summary>The name of a search cost type, as the rob button's confirm names it.</summary>
+        private static string GetCoinName(int coinType)
+        {
+            if (coinType == 100)
+                return TextManager.GetText_S(TextDef.role_gold);
+            if (coinType == 103 || coinType == 105)
+                return TextManager.GetText_S(TextDef.role_diamond);
+            return "";
         }
     }
 }

@@ -43,11 +43,13 @@ namespace MountAndPet
         private void OpenEditPet()
         {
             PetTerritoryPanel panel = UIManager.Instance.FindUISceneByType<PetTerritoryPanel>();
-            if (panel.EditPetPanel == null)
+            bool loaded = panel.EditPetPanel != null;
+            if (!loaded)
                 panel.EditPetPanel = panel.EditePet.RequireComponent<EditPetPanel>();
-            else
-                panel.EditPetPanel.SetPet();
+            // Opened first, so that the list is rebuilt knowing that exploiting pets are taken (after a plunder's line-up).
             panel.EditPetPanel.Open(gameObject);
+            if (loaded)
+                panel.EditPetPanel.SetPet();
         }
 
         /// <summary>Sends the chosen pets to exploit the territory (the first time and level of pet_territory_time), clears the line-up and goes back to the territories.</summary>

@@ -155,9 +155,106 @@ namespace Game.Tests
             OpenTerritory(); // the screen asks for the player's vigor as it opens
             m_game.Server.Command("GS2U_TerritoryVigor_Ack m_vigor=3");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Territory + "main/energyCount/value") == "3/10", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            int mark = m_game.Mark();
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
-            m_game.Server.Command("GS2U_QueryTerritoryHistory_Ack");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryRecordPanel"), 5), JobsD.Errors(m_game));
+            Assert.Contains("m_attackOrDefense=False", m_game.ServerLog.Substring(mark)); // the player's own plunders first
+            uint now = (uint)GameTime.GetCurTime;
+            var history = new GS2U_QueryTerritoryHistory_Ack();
+            history.m_listHistory.Add(new TerritoryHistoryInfo { m_name = "Raider", m_isWin = true, m_cfgReward = 1, m_rewardCount1 = 6, m_rewardCount2 = 2, m_time = now });
+            history.m_listHistory.Add(new TerritoryHistoryInfo { m_name = "Guard", m_isWin = false, m_cfgReward = 1, m_time = now });
+            m_game.Server.Broadcast(history);
+            const string Rows = "PetTerritoryRecordPanel/Anchor/Grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Guard", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Raider", m_game.Label(Rows + "0/Name"));
+            Assert.True(m_game.Host.Find(Rows + "0/Win").activeSelf && m_game.Host.Find(Rows + "1/Lose").activeSelf);
+            Assert.Equal("x6 x2", m_game.Label(Rows + "0/Items/0/Num") + " " + m_game.Label(Rows + "0/Items/1/Num"));
+            Assert.False(m_game.Host.Find("PetTerritoryRecordPanel/Anchor/Empty").activeSelf);
+            mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, "PetTerritoryRecordPanel/Anchor/Tabs/Defense"));
+            Assert.Contains("m_attackOrDefense=True", m_game.ServerLog.Substring(mark)); // the plunders of the player's territories
+            JobsD.Click(m_game, "PetTerritoryRecordPanel/Anchor/BtnClose");
+        }
+
+        /// <summary>The server's money (gold) and today's territory searches.</summary>
+        private void Money(int gold, int searches)
+        {
+            var money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = gold });
+            m_game.Server.Broadcast(money);
+            var counts = new GS2U_SendPlayerDailyCountList();
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.PetTerritoryRobCount, m_dailyValue = searches });
+            m_game.Server.Broadcast(counts);
+            m_game.Host.Seconds(0.3f);
+        }
+
+        /// <summary>Runs until the open screens show this text (a label or a tip).</summary>
+        private void Shows(string text)
+        {
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+        }
+
+        [Fact]
+        public void SearchAndPlunderATerritory()
+        {
+            OpenTerritory();
+            Money(500, 0); // the first search of the day costs 100 gold
+            JobsD.Click(m_game, Territory + "main/btns/robBtn");
+            Shows("Search for a territory to plunder for 100gold?");
+            JobsD.Sends(m_game, "U2GS_FindTerritory_Request", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            const string Found = Territory + "searchPanel/found/";
+            Assert.True(m_game.Host.Find(Territory + "searchPanel/searchingPanel").activeInHierarchy);
+            m_game.Server.Broadcast(new GS2U_FindTerritory_Ack { m_roleID = 2002, m_name = "Raider", m_info = new TerritoryInfo { m_territoryID = 3, m_cfgReward = 1, m_rewardCount1 = 6, m_rewardCount2 = 2 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Found + "name") == "Raider", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Territory 3", m_game.Label(Found + "territory"));
+            Assert.Equal("x6 x2", m_game.Label(Found + "items/grid/0/Num") + " " + m_game.Label(Found + "items/grid/1/Num"));
+            JobsD.Click(m_game, Found + "BtnRob");
+            Assert.Equal("Raider", m_game.Label(Territory + "robPanel/name"));
+            JobsD.Click(m_game, Territory + "robPanel/BtnEdit"); // a plunder may take the pet that is exploiting too
+            const string Edit = Territory + "editePet/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Edit + "petCount/value") == "2/2", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, Edit + "oneKeyBtn");
+            Assert.Equal("180", m_game.Label(Edit + "fight/value")); // both pets
+            JobsD.Click(m_game, Edit + "saveBtn");
+            Assert.Equal("0/2", m_game.Label(Territory + "robPanel/petCount/value"));
+            int mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_TerritoryPlunder_Request", () => JobsD.Click(m_game, Territory + "robPanel/BtnPlunder"));
+            Assert.Contains("m_roleID=2002 m_territoryID=3", m_game.ServerLog.Substring(mark));
+            // The server takes the player to the battle; its ticks show the fight, then its result.
+            m_game.Server.Command("Any_ChangeMap m_mapId=2501 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2501 && GameUtil.GetLocalPlayer() != null, 15), JobsD.Errors(m_game));
+            m_game.Server.Command("GS2U_TerritoryBattle_Tick_Sync m_state=3 m_time=60");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("PetTerritoryBattlePanel/leave/fightCountDown") == "00:01:00", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, "PetTerritoryBattlePanel/leave/LeaveCopyMap");
+            Shows("Leave the battle?");
+            JobsD.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            m_game.Server.Broadcast(new GS2U_TerritoryPlunder_Ack { m_isWin = true, m_cfgReward = 1, m_rewardCount1 = 6, m_rewardCount2 = 2 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PetTerritoryResultPanel"), 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.Find("PetTerritoryResultPanel/Anchor/Win").activeSelf);
+            Assert.Equal("x6 x2", m_game.Label("PetTerritoryResultPanel/Anchor/Items/0/Num") + " " + m_game.Label("PetTerritoryResultPanel/Anchor/Items/1/Num"));
+            Assert.False(m_game.IsOpen("PetTerritoryBattlePanel"));
+            JobsD.Click(m_game, "PetTerritoryResultPanel/Anchor/BtnClose");
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsD.Errors(m_game));
+        }
+
+        [Fact]
+        public void TerritorySearchCostAndNoneFound()
+        {
+            OpenTerritory();
+            Money(50, 1); // the second search costs 200 gold
+            int mark = m_game.Mark();
+            JobsD.Click(m_game, Territory + "main/btns/robBtn");
+            Shows("Search for a territory to plunder for 200gold?");
+            JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Shows("Not Enough gold");
+            Assert.DoesNotContain("U2GS_FindTerritory_Request", m_game.ServerLog.Substring(mark));
+            Assert.False(m_game.Host.Find(Territory + "searchPanel").activeSelf);
+            Money(500, 1);
+            JobsD.Click(m_game, Territory + "main/btns/robBtn");
+            JobsD.Sends(m_game, "U2GS_FindTerritory_Request", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            m_game.Server.Command("GS2U_FindTerritoryFailed_Ack m_errorCode=1501"); // no territory to plunder: back to the territories
+            Shows("No territory to plunder was found; try again later.");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Territory + "main").activeSelf && !m_game.Host.Find(Territory + "searchPanel").activeSelf, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
         [Fact]

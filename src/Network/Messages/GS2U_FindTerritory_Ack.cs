@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_FindTerritory_Ack;
 
+        public TerritoryInfo m_info;
+
+        public string m_name = string.Empty;
+
+        public ulong m_roleID;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_FindTerritory_Ack ret = new GS2U_FindTerritory_Ack();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_TerritoryInfo(writer, m_info);
+            MessageSerializer.Write_String(writer, m_name);
+            MessageSerializer.Write_UInt64(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_info = MessageSerializer.Read_TerritoryInfo(reader);
+            m_name = MessageSerializer.Read_String(reader);
+            m_roleID = MessageSerializer.Read_UInt64(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,10 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryTerritoryHistory_Ack;
 
+        public bool m_attackOrDefense;
+
+        public List<TerritoryHistoryInfo> m_listHistory = new List<TerritoryHistoryInfo>();
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueryTerritoryHistory_Ack ret = new GS2U_QueryTerritoryHistory_Ack();
@@ -24,12 +28,16 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Boolean(writer, m_attackOrDefense);
+            MessageSerializer.WriteList_TerritoryHistoryInfo(writer, m_listHistory);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_attackOrDefense = MessageSerializer.Read_Boolean(reader);
+            m_listHistory = MessageSerializer.ReadList_TerritoryHistoryInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -9,6 +9,14 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_TerritoryPlunder_Ack;
 
+        public int m_cfgReward;
+
+        public bool m_isWin;
+
+        public uint m_rewardCount1;
+
+        public uint m_rewardCount2;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_TerritoryPlunder_Ack ret = new GS2U_TerritoryPlunder_Ack();
@@ -24,12 +32,20 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_Int32(writer, m_cfgReward);
+            MessageSerializer.Write_Boolean(writer, m_isWin);
+            MessageSerializer.Write_UInt32(writer, m_rewardCount1);
+            MessageSerializer.Write_UInt32(writer, m_rewardCount2);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_cfgReward = MessageSerializer.Read_Int32(reader);
+            m_isWin = MessageSerializer.Read_Boolean(reader);
+            m_rewardCount1 = MessageSerializer.Read_UInt32(reader);
+            m_rewardCount2 = MessageSerializer.Read_UInt32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }

@@ -632,6 +632,10 @@ namespace Network.Messages
         public static void Write_TeamSnapshot(BinaryWriter writer, TeamSnapshot value) { Write_Struct(writer, value); }
         public static List<TeamSnapshot> ReadList_TeamSnapshot(BinaryReader reader) { return ReadList_Struct<TeamSnapshot>(reader); }
         public static void WriteList_TeamSnapshot(BinaryWriter writer, List<TeamSnapshot> list) { WriteList_Struct(writer, list); }
+        public static TerritoryHistoryInfo Read_TerritoryHistoryInfo(BinaryReader reader) { return Read_Struct<TerritoryHistoryInfo>(reader); }
+        public static void Write_TerritoryHistoryInfo(BinaryWriter writer, TerritoryHistoryInfo value) { Write_Struct(writer, value); }
+        public static List<TerritoryHistoryInfo> ReadList_TerritoryHistoryInfo(BinaryReader reader) { return ReadList_Struct<TerritoryHistoryInfo>(reader); }
+        public static void WriteList_TerritoryHistoryInfo(BinaryWriter writer, List<TerritoryHistoryInfo> list) { WriteList_Struct(writer, list); }
         public static TerritoryInfo Read_TerritoryInfo(BinaryReader reader) { return Read_Struct<TerritoryInfo>(reader); }
         public static void Write_TerritoryInfo(BinaryWriter writer, TerritoryInfo value) { Write_Struct(writer, value); }
         public static List<TerritoryInfo> ReadList_TerritoryInfo(BinaryReader reader) { return ReadList_Struct<TerritoryInfo>(reader); }
