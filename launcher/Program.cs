@@ -113,7 +113,8 @@ namespace LauncherHost
             }
         }
 
-        /// <summary>"PanelType/child/path" inside an open screen, else a path from a scene root.</summary>
+        /// <summary>"PanelType/child/path" inside an open screen, else a path from a scene root. A
+        /// name that several siblings share takes "#N" for the Nth of them (from 0).</summary>
         public GameObject Find(string path)
         {
             int slash = path.IndexOf('/');
@@ -122,10 +123,25 @@ namespace LauncherHost
             {
                 if (scene.GetType().Name != head) continue;
                 if (slash < 0) return scene.rootGameObject;
-                Transform t = scene.rootTransform.Find(path.Substring(slash + 1));
+                Transform t = FindNth(scene.rootTransform, path.Substring(slash + 1));
                 if (t != null) return t.gameObject;
             }
             return GameObject.Find(path);
+        }
+
+        private static Transform FindNth(Transform t, string path)
+        {
+            foreach (string part in path.Split('/'))
+            {
+                int hash = part.LastIndexOf('#');
+                int nth;
+                if (hash < 0 || !int.TryParse(part.Substring(hash + 1), out nth)) { t = t == null ? null : t.Find(part); continue; }
+                Transform found = null;
+                for (int i = 0; t != null && i < t.childCount && found == null; i++)
+                    if (t.GetChild(i).name == part.Substring(0, hash) && nth-- == 0) found = t.GetChild(i);
+                t = found;
+            }
+            return t;
         }
 
         /// <summary>Clicks a widget inside an open screen; a scene path is a touch on the world

@@ -448,6 +448,7 @@ namespace GameServer
         {
             FieldInfo f = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (f == null) return false;
+            if (value.StartsWith("{") && value.EndsWith("}")) return SetStruct(target, f, value.Substring(1, value.Length - 2));
             Type t = f.FieldType;
             object v;
             if (t == typeof(string)) v = value;
@@ -455,6 +456,36 @@ namespace GameServer
             else if (t == typeof(bool)) v = value == "1" || value.ToLowerInvariant() == "true";
             else v = Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
             f.SetValue(target, v);
+            return true;
+        }
+
+        /// <summary>"{m_a=1,m_b={...}}": a new struct of the field's type with those fields; a list
+        /// field gets it added (so the field repeated adds one item each time).</summary>
+        private static bool SetStruct(object target, FieldInfo f, string inner)
+        {
+            bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+            object item = Activator.CreateInstance(isList ? f.FieldType.GetGenericArguments()[0] : f.FieldType);
+            int depth = 0, start = 0;
+            for (int i = 0; i <= inner.Length; i++)
+            {
+                if (i < inner.Length && inner[i] == '{') depth++;
+                else if (i < inner.Length && inner[i] == '}') depth--;
+                else if (i == inner.Length || (inner[i] == ',' && depth == 0))
+                {
+                    string pair = inner.Substring(start, i - start);
+                    int eq = pair.IndexOf('=');
+                    if (pair.Length > 0 && (eq <= 0 || !Set(item, pair.Substring(0, eq), pair.Substring(eq + 1)))) return false;
+                    start = i + 1;
+                }
+            }
+            if (!isList)
+            {
+                f.SetValue(target, item);
+                return true;
+            }
+            object list = f.GetValue(target) ?? Activator.CreateInstance(f.FieldType);
+            f.FieldType.GetMethod("Add").Invoke(list, new[] { item });
+            f.SetValue(target, list);
             return true;
         }
 
