@@ -122,7 +122,10 @@ public enum Friend2Type
     CrossType = 3,
 }
 
-/// <summary>What a furniture piece does when used (Cfgfurniture function type).</summary>
+/// <summary>What a furniture piece does when used (Cfgfurniture function type). A piece is placed
+/// through FurnitureFactory, which makes General to Plant; the kinds the decorating screens describe
+/// (HomeManager.GetFurnitureDesByFunction) name those same numbers, except Wallpaper, the floor and
+/// wall skins that cover the whole room and are not placed as pieces.</summary>
 public enum FurnitureFunctionType
 {
     General = 0,
@@ -130,10 +133,10 @@ public enum FurnitureFunctionType
     MultiplayerInteraction = 2,
     Feed = 3,
     Plant = 4,
-    Ornament = 5,
-    Wallpaper = 6,
-    Digital = 7,
-    Utilities = 8,
+    Ornament = General,
+    Digital = SingleInteraction,
+    Utilities = MultiplayerInteraction,
+    Wallpaper = 5,
 }
 
 /// <summary>Where a furniture piece is put (Cfgfurniture type); values from FurnitureConst.FURNITURE_TYPE_HOME on are whole rooms.</summary>

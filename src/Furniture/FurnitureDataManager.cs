@@ -603,12 +603,13 @@ namespace Furniture
         }
 
         /// <summary>
-        /// Does nothing when the level is unchanged. If the level has no config, only m_houseLevel
-        /// changes and the barrier is still refreshed.
+        /// Does nothing when the level is unchanged or no home is shown (no cells; entering the home
+        /// reads its level). If the level has no config, only m_houseLevel changes and the barrier
+        /// is still refreshed.
         /// </summary>
         public void UpgradeHomeSize(int newLevel)
         {
-            if (this.m_houseLevel == newLevel)
+            if (this.m_houseLevel == newLevel || this.m_homeCellList.Count == 0)
             {
                 return;
             }

@@ -42,9 +42,11 @@ namespace Game.Tests
             JobsE.ClickObject(m_game, rows[0].transform.Find("Btn").gameObject);
             JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[1]);
             Assert.Equal("1d 0h 0m left", m_game.Label(Right + "Time"));
+            // Another piece picked after the timed one: its time is no longer counted down, and
+            // Dress wears the piece picked.
             Assert.Equal("Rose Blade", rows[1].transform.Find("Name").GetComponent<UILabel>().text);
             JobsE.ClickObject(m_game, rows[1].transform.Find("Btn").gameObject);
-            JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[0]);
+            Assert.False(m_game.Host.Find(Right + "Time").activeInHierarchy);
             int mark = m_game.Mark();
             JobsE.Click(m_game, Right + "Btn/Dress");
             Assert.True(m_game.WaitForClientMessage("U2GS_OperateFashion", mark), JobsE.Errors(m_game));

@@ -20,18 +20,18 @@ namespace Game.Tests
         }
 
         /// <summary>The server's home info of the local player (home id 0: no home yet), with two areas.</summary>
-        private GS2U_HomeInfo MyHome(ulong homeId, string name)
+        private GS2U_HomeInfo MyHome(ulong homeId, string name, uint level = 1)
         {
-            GS2U_HomeInfo info = new GS2U_HomeInfo { m_ownerID = LPersistentData.lpRoleId, m_ownerName = "Hero", m_homeID = homeId, m_homeLvl = 1, m_homeName = name, m_popularity = 12 };
+            GS2U_HomeInfo info = new GS2U_HomeInfo { m_ownerID = LPersistentData.lpRoleId, m_ownerName = "Hero", m_homeID = homeId, m_homeLvl = level, m_homeName = name, m_popularity = 12 };
             info.m_areas.Add(new HomeAreaInfo { m_areaID = 1, m_areaLvl = 1 });
             info.m_areas.Add(new HomeAreaInfo { m_areaID = 2, m_areaLvl = 0 });
             return info;
         }
 
         /// <summary>Has the server tell the home state, then opens the home screen from the system menu.</summary>
-        private void OpenHome(ulong homeId)
+        private void OpenHome(ulong homeId, uint level = 1)
         {
-            m_game.Server.Broadcast(MyHome(homeId, homeId == 0 ? "" : "Nest"));
+            m_game.Server.Broadcast(MyHome(homeId, homeId == 0 ? "" : "Nest", level));
             m_game.Host.Frames(5);
             JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Menu(m_game, "Home"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), JobsE.Errors(m_game));
@@ -103,13 +103,14 @@ namespace Game.Tests
         [Fact]
         public void RenameTheHome()
         {
-            OpenHome(0x10007);
+            // Renamed from the home screen, outside the home (whose rooms the game has not laid out).
+            OpenHome(0x10007, 2);
             JobsE.Click(m_game, "HomeInfoPanel/info/grid/HomeName/edit");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeEditNamePanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("100", m_game.Label("HomeEditNamePanel/cost/value"));
             m_game.Host.Type("HomeEditNamePanel/InputName", "Burrow");
             JobsE.Sends(m_game, "U2GS_ChangeHomeName", () => JobsE.Click(m_game, "HomeEditNamePanel/okBtn"));
-            m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 1, m_homeName = "Burrow", m_popularity = 12 });
+            m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Burrow", m_popularity = 12 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Burrow", 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "Your home has a new name."), JobsE.Errors(m_game));
         }
@@ -205,9 +206,13 @@ namespace Game.Tests
             Assert.True(JobsE.Prompted(m_game, "The new layout is saved."), JobsE.Errors(m_game));
             const string Fur = "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/FurnPanel/";
             Assert.Equal("1", m_game.Label(Fur + "40001/Count"));
-            JobsE.Click(m_game, Fur + "40001");
-            Assert.Equal("Oak Bed", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Name"));
+            // An ornament from the bag is placed.
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2");
+            JobsE.Click(m_game, Fur + "40002");
+            Assert.Equal("Rose Vase", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Name"));
+            Assert.Equal("Decorates the home.", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Info/Info"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/1");
+            Assert.Equal("1", m_game.Label(Fur + "40002/Count"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
             JobsE.Sends(m_game, "U2GS_SaveFurniTrueScheme", () => JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/1/LevelLine/SureBtn"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));

@@ -212,6 +212,32 @@ namespace Game.Tests
             Sends("U2GS_RobRedEnvelope", "MainPanel/RedEnvelope/Single");
             Assert.Contains("m_redUID=71", m_game.ServerLog.Substring(mark));
             Assert.False(m_game.Host.Find("MainPanel/RedEnvelope/Single").activeInHierarchy);
+            got = new GS2U_RobRedEnvelopeAck { m_red = new redEnvelopeInfo { m_baseInfo = new redEnvelopeBaseInfo { m_redUID = 71, m_targetType = 5, m_creatorName = "Ann", m_takenMoney = 8, m_allMoney = 8, m_takenNumber = 1, m_allNumber = 1 } } };
+            m_game.Server.Broadcast(got);
+            Click("RedEnvelopeDetailHistoryPanel/ForePage/Background");
+            Click(detail + "OKButton");
+            // The red envelope screen lists the envelopes opened, and the record the server keeps.
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Click("MainMenuPanel/Anchor/Grid/RedEnvelope");
+            Sends("U2GS_RedEnvelopeQuery", "RedEnvelopePanel/Anchor/Tabs/List");
+            Shows("ListPage/0/Name \"Bob\"");
+            Shows("ListPage/0/Money \"30/100\"");
+            Shows("ListPage/1/Name \"Ann\"");
+            Sends("U2GS_RedEnvelopeHistory", "RedEnvelopePanel/Anchor/Tabs/History");
+            GS2U_RedEnvelopeHistoryAck history = new GS2U_RedEnvelopeHistoryAck();
+            history.m_historyList.Add(new redEnvelopeHistory { m_creatorName = "Bob", m_takeMoney = 20 });
+            history.m_historyList.Add(new redEnvelopeHistory { m_creatorName = "Ann", m_takeMoney = 8 });
+            m_game.Server.Broadcast(history);
+            Shows("HistoryPage/0/Name \"Bob\"");
+            Shows("HistoryPage/0/Money \"20\"");
+            Shows("HistoryPage/1/Name \"Ann\"");
+            // A listed envelope shows its detail.
+            Click("RedEnvelopePanel/Anchor/Tabs/List");
+            mark = m_game.Mark();
+            Sends("U2GS_RedEnvelopeInfo", "RedEnvelopePanel/Anchor/ListPage/0");
+            Assert.Contains("m_redUID=72", m_game.ServerLog.Substring(mark));
+            Shows("DetailPage/Head/Name \"Bob\"");
             world.m_props[0].m_value = 0;
             m_game.Server.Broadcast(world);
             m_game.CloseScreens();

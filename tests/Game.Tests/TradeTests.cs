@@ -72,6 +72,9 @@ namespace Game.Tests
         public void SellingNeedsTheVipCardThenListsAndWithdraws()
         {
             Sync(RolebaseAttribute.PriProp_Vip1, (long)GameTime.GetCurServeTime + 86400);
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9401, m_number = 5 });
+            m_game.Server.Broadcast(bag);
             JobsE.Menu(m_game, "Bussy");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_QuerySelfTrade", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell"));
@@ -82,11 +85,29 @@ namespace Game.Tests
             const string Sell = "BussyPanel/PanelOffset/Sell/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "OnShelf/Clone/Price") == "40", 3), JobsE.Errors(m_game));
             Assert.Equal("25", m_game.Label(Sell + "OnShelf/Item0/Price"));
+            // A bag item is listed: the market's prices for it, a price typed in, Sell.
+            JobsE.Sends(m_game, "U2GS_ReferenceItem", () => JobsE.Click(m_game, Sell + "CanSell/0"));
+            GS2U_ReferenceItem prices = new GS2U_ReferenceItem { m_referenceItem = new ReferenceItem { m_itemID = 10001, m_diamond = 30, m_sellNumber = 3 } };
+            prices.m_referenceItems.Add(new ReferenceItem { m_itemID = 10001, m_diamond = 12, m_sellNumber = 1 });
+            prices.m_referenceItems.Add(new ReferenceItem { m_itemID = 10001, m_diamond = 15, m_sellNumber = 1 });
+            m_game.Server.Broadcast(prices);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "Shelf/Other/Clone/Price") == "15", 3), JobsE.Errors(m_game));
+            Assert.Equal("12", m_game.Label(Sell + "Shelf/Other/Item0/Price"));
+            Assert.Equal("10", m_game.Label(Sell + "Shelf/NearestDeal/Price"));
+            JobsE.Click(m_game, Sell + "Shelf/Shelf/Total");
+            JobsE.Click(m_game, Sell + "NumberInput/List/5/BG");
+            JobsE.Click(m_game, Sell + "NumberInput/0/BG");
+            JobsE.Click(m_game, Sell + "NumberInput/OK/BG");
+            Assert.Equal("50", m_game.Label(Sell + "Shelf/Shelf/Total/Value"));
+            int mark = m_game.Mark();
+            JobsE.Click(m_game, Sell + "Shelf/Shelf/Sell");
+            Assert.True(m_game.WaitForClientMessage("U2GS_PutTrade", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_diamond=50 m_itemID=10001 m_itemUID=9401", m_game.ServerLog.Substring(mark));
             JobsE.Click(m_game, Sell + "OnShelf/Item0");
             Assert.Equal("Small Mana Potion", m_game.Label(Sell + "Shelf/Item/Name"));
             JobsE.Click(m_game, Sell + "Shelf/Reshelf/UnShelf");
             Assert.True(JobsE.Prompted(m_game, "Take this listing off the market?"), JobsE.Errors(m_game));
-            int mark = m_game.Mark();
+            mark = m_game.Mark();
             JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
             Assert.True(m_game.WaitForClientMessage("U2GS_DownTrade", mark), JobsE.Errors(m_game));
             Assert.Contains("m_orderID=82", m_game.ServerLog.Substring(mark));

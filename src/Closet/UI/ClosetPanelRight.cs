@@ -357,6 +357,9 @@ namespace Closet.UI {
 			if (this.mCurrentItem == null) {
 				return;
 			}
+			this.mRefrashTime = null;
+			this.mTimeLabel.gameObject.SetActive(false);
+			this.RefrashDressBtn(this.mCurrentItem);
 			int[] timelImitArr = this.mCurrentItem.timeLimit;
 			List<int> timelImit = timelImitArr != null ? new List<int>(timelImitArr) : null;
 			if (timelImit != null && timelImit.Count > 0) {

@@ -7,15 +7,23 @@ namespace Network.Messages
 {
     public class redEnvelopeHistory : SerializeAble
     {
+        public string m_creatorName = string.Empty;
+
+        public int m_takeMoney;
+
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_String(writer, m_creatorName);
+            MessageSerializer.Write_Int32(writer, m_takeMoney);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_creatorName = MessageSerializer.Read_String(reader);
+            m_takeMoney = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
