@@ -246,7 +246,7 @@ namespace Game.Tests
             JobsD.Click(m_game, Territory + "main/btns/robBtn");
             Shows("Search for a territory to plunder for 200gold?");
             JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
-            Shows("Not Enough gold");
+            Shows("Not enough gold.");
             Assert.DoesNotContain("U2GS_FindTerritory_Request", m_game.ServerLog.Substring(mark));
             Assert.False(m_game.Host.Find(Territory + "searchPanel").activeSelf);
             Money(500, 1);
