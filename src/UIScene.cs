@@ -195,6 +195,15 @@ public partial class UIScene : MonoBehaviour
     }
 
     /// <summary>
+    /// A screen destroyed without CloseScene (a screen part, destroyed with the screen it sits on)
+    /// closes too: its OnPreDestroy drops what it hooked.
+    /// </summary>
+    void OnDestroy()
+    {
+        DoClose();
+    }
+
+    /// <summary>
     /// Finds a component on the child at path under the view root; null if the child is missing.
     /// </summary>
     public T GetChildComponent<T>(string path) where T : Component

@@ -1188,5 +1188,8 @@ namespace Locale
 		furniture_type_1 = 1179,
 		furniture_type_2 = 1180,
 		furniture_type_3 = 1181,
+		tips_strengthen = 1182,
+		tips_takeOut = 1183,
+		tips_takeBack = 1184,
 	}
 }

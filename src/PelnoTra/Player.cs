@@ -163,12 +163,16 @@ namespace PelnoTra
         /// <summary>True while this player drives a mount (alone or with a passenger).</summary>
         public bool mountedAsDriver { get { return m_mounted; } }
 
-        /// <summary>Rides mount (pet) `mountId`; `guest` rides along as passenger, or null.</summary>
+        /// <summary>
+        /// Rides mount (pet) `mountId`; `guest` rides along as passenger, or null. doubleMounted
+        /// tells whether the mount seats two (its skin has a passenger's pose), so that another
+        /// player can be invited on.
+        /// </summary>
         public void MountUp(int mountId, Player guest = null)
         {
             m_mountId = mountId;
             m_mounted = true;
-            doubleMounted = guest != null;
+            doubleMounted = SeatsTwo(mountId);
             props.SetBaseProp(RolebaseAttribute.MountID, mountId);
             if (guest != null)
                 guest.HandleForMount(this, null);
@@ -179,6 +183,14 @@ namespace PelnoTra
                 skin.SetSkinPath(SkinComponentsType.Mount, EntitySkinUtils.GetSkinPath(SkinComponentsType.Mount, ps.equipDataForEntity));
             }
             OnMountUp();
+        }
+
+        /// <summary>Whether mount (pet) `mountId` has a passenger's seat (CfgMountSkin.passengerMountAnim).</summary>
+        private static bool SeatsTwo(int mountId)
+        {
+            Database.Cfgpet pet = Database.Cfgpet.Get(mountId);
+            Database.CfgMountSkin mountSkin = pet == null ? null : Database.CfgMountSkin.Get(pet.MountModelID);
+            return mountSkin != null && !string.IsNullOrEmpty(mountSkin.passengerMountAnim);
         }
 
         /// <summary>Gets on `driver`'s mount as passenger (driver null: gets off).</summary>
@@ -192,8 +204,14 @@ namespace PelnoTra
             m_mountAsPassenger = true;
             if (!driver.m_passengers.Contains(this))
                 driver.m_passengers.Add(this);
-            if (fsm != null)
-                fsm.TryTransTo(EntityState.MountAsPassenger);
+            if (fsm != null && fsm.TryTransTo(EntityState.MountAsPassenger))
+            {
+                // Entered now, so that the state keeps the parent it gives back on getting off;
+                // then the passenger sits on the driver's mount, which the state keeps it at.
+                fsm.Update(0);
+                if (skin != null && skin.root != null && driver.skin != null && driver.skin.root != null)
+                    skin.root.parent = SlotTool.FindSlotTransform(driver.skin.root, SlotTool.Slot.p_m_mount, driver.skin.root);
+            }
         }
 
         /// <summary>Gets off the mount, landing at (x, z).</summary>
@@ -204,6 +222,13 @@ namespace PelnoTra
             doubleMounted = false;
             m_mountId = 0;
             props.SetBaseProp(RolebaseAttribute.MountID, 0);
+            // The passengers get off with the driver.
+            foreach (Character passenger in m_passengers.ToArray())
+            {
+                Player p = passenger as Player;
+                if (p != null)
+                    p.MountDownSelf();
+            }
             RemoveAllPassenger();
             if (skin != null)
                 skin.SetSkinPath(SkinComponentsType.Mount, null);
@@ -214,10 +239,19 @@ namespace PelnoTra
         /// <summary>Leaves another player's mount (riding as passenger).</summary>
         public void MountDownSelf()
         {
+            // Lands where it sat. The passenger's state gives the old parent back and, with this
+            // update, turns to Idle (its last update puts the passenger at that parent's origin).
+            Vector2 seat = position2d;
+            MountAsPassenger riding = fsm == null ? null : fsm.GetCurrentState() as MountAsPassenger;
+            if (riding != null)
+            {
+                riding.SetOutCondition();
+                fsm.Update(0);
+            }
             m_mountAsPassenger = false;
             if (transform != null && scene != null && scene.entityRoot != null && !IsLocalPlayer())
                 transform.parent = scene.entityRoot;
-            RayCastToGroundXOZ(position2d);
+            RayCastToGroundXOZ(seat);
         }
 
         protected virtual void OnMountUp() { ShowMountOnPetHead(); }

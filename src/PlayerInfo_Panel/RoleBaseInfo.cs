@@ -8,7 +8,9 @@ namespace PlayerInfo_Panel
     /// <summary>
     /// The role base page of the player info screen (its "Left/RoleBaseInfo" object): name,
     /// level and strength of the local player and its model, which is hidden while a second-level
-    /// screen covers the page. Property changes of the player update the labels.
+    /// screen covers the page, and the worn equipment ("Equipment/List"), whose tips take a piece
+    /// off or open its intensify page. Property changes of the player update the labels, goods
+    /// changes of the worn equipment its grid.
     /// </summary>
     public class RoleBaseInfo : MonoBehaviour
     {
@@ -16,6 +18,39 @@ namespace PlayerInfo_Panel
         private UILabel m_level;
         private UILabel m_force;
         private GameObject m_model;
+        private ItemStorage m_equipList;
+
+        void Awake()
+        {
+            Transform list = transform.Find("Equipment/List");
+            if (list != null)
+            {
+                m_equipList = list.GetComponent<ItemStorage>();
+                if (m_equipList == null) m_equipList = list.gameObject.AddComponent<ItemStorage>();
+                m_equipList.Init(2, 100, 120, Goods.ContainerType.Item_Location_Dress, ItemSet.DressShowPageType.RoleBaseInfo, false);
+                m_equipList.UpdateAll(false);
+                Game.Sig.goods.slot_GoodsUpdateAll += OnDressEquipUpdateAll;
+                Game.Sig.goods.slot_GoodsUpdateOne += OnDressEquipUpdateOne;
+            }
+        }
+
+        void OnDestroy()
+        {
+            Game.Sig.goods.slot_GoodsUpdateAll -= OnDressEquipUpdateAll;
+            Game.Sig.goods.slot_GoodsUpdateOne -= OnDressEquipUpdateOne;
+        }
+
+        void OnDressEquipUpdateAll(byte bagType)
+        {
+            if (bagType == (byte)Goods.ContainerType.Item_Location_Dress)
+                m_equipList.UpdateAll(true);
+        }
+
+        void OnDressEquipUpdateOne(byte bagType, byte sortId)
+        {
+            if (bagType == (byte)Goods.ContainerType.Item_Location_Dress)
+                m_equipList.UpdateOne(sortId, false);
+        }
 
         void Start()
         {

@@ -1,12 +1,18 @@
 using Goods;
+using Locale;
+using Network;
+using Network.Messages;
 
 namespace UICommon
 {
     /// <summary>
     /// Builds the buttons a tips panel shows for an item in a container slot: the caption of
-    /// each action, for Use the request to use the item (for the star-moon box its screen), and
-    /// with closeTips the closing of the tips after the click. The client's protocol has no request for the other slot actions,
-    /// so their buttons only close the tips.
+    /// each action and what it does, and with closeTips the closing of the tips after the click.
+    /// Use asks to use the item (the star-moon box opens its screen); Dress and Discharge move a
+    /// piece between the equipment bag and the worn equipment, MoveIn and MoveOut between a bag
+    /// and its storage (MoveGoods, as a career change takes the weapon off); Strengthen opens the
+    /// equipment's intensify page. The client has no request for the other actions (TakeBack,
+    /// Remove, Recover, Compose...), so their buttons only close the tips.
     /// </summary>
     public class BaseButton : global::Singleton<BaseButton>
     {
@@ -22,11 +28,12 @@ namespace UICommon
             }
             ButtonInformation info = new ButtonInformation();
             info.type = type;
-            info.buttonName = type.ToString();
+            info.buttonName = Caption(type);
             ulong uid = goods.m_uid;
             int id = (int)goods.m_id;
             info.buttonFunc = delegate ()
             {
+                ContainerType target = MoveTarget(type, container);
                 if (type == UIButtonType.Use && id == 23000)
                 {
                     // The star-moon box is opened on its own screen, with its keys.
@@ -36,12 +43,74 @@ namespace UICommon
                 {
                     BackpackInfoManager.SendPlayerUseItem(uid, id, 1);
                 }
+                else if (type == UIButtonType.Strengthen)
+                {
+                    PlayerInfo_Panel.PlayerInfoPanel.Open(PlayerInfo_Panel.PlayerInfoPanel.PageType.Intensify, PlayerInfo_Panel.RoleIntensify.IntensifyPage.Refining);
+                }
+                else if (target != ContainerType.Item_Location_Package)
+                {
+                    MoveGoods msg = new MoveGoods();
+                    msg.m_itemUID = uid;
+                    msg.m_source = (int)container;
+                    msg.m_target = (int)target;
+                    Networker.Instance.SendMessage(msg);
+                }
                 if (closeTips)
                 {
                     global::Singleton<BaseTips>.Instance.CloseAllTips(ItemType.Count);
                 }
             };
             return info;
+        }
+
+        /// <summary>The caption of a button, in the game's words (the action's name when it has none).</summary>
+        private static string Caption(UIButtonType type)
+        {
+            switch (type)
+            {
+                case UIButtonType.Use: return TextManager.GetText_S(TextDef.goods_use);
+                case UIButtonType.Dress: return TextManager.GetText_S(TextDef.G_8);
+                case UIButtonType.Discharge: return TextManager.GetText_S(TextDef.fashion_down);
+                case UIButtonType.Strengthen: return TextManager.GetText_S(TextDef.tips_strengthen);
+                case UIButtonType.MoveIn: return TextManager.GetText_S(TextDef.put);
+                case UIButtonType.MoveOut: return TextManager.GetText_S(TextDef.tips_takeOut);
+                case UIButtonType.TakeBack: return TextManager.GetText_S(TextDef.tips_takeBack);
+                case UIButtonType.Lock: return TextManager.GetText_S(TextDef.tips_lock);
+                default: return type.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Where a move action takes goods from container: the worn equipment for Dress, the
+        /// equipment bag for Discharge, a bag's storage for MoveIn and back for MoveOut; Package
+        /// when the action moves nothing.
+        /// </summary>
+        private static ContainerType MoveTarget(UIButtonType type, ContainerType container)
+        {
+            switch (type)
+            {
+                case UIButtonType.Dress: return ContainerType.Item_Location_Dress;
+                case UIButtonType.Discharge: return ContainerType.Item_Location_Equip_Bag;
+                case UIButtonType.MoveIn:
+                    switch (container)
+                    {
+                        case ContainerType.Item_Location_Bag: return ContainerType.Item_Location_Storage;
+                        case ContainerType.Item_Location_Equip_Bag: return ContainerType.Item_Location_Equip_Storage;
+                        case ContainerType.Item_Location_Pet_Bag: return ContainerType.Item_Location_Pet_Storage;
+                        case ContainerType.Item_Location_Material_Bag: return ContainerType.Item_Location_Material_Storage;
+                    }
+                    break;
+                case UIButtonType.MoveOut:
+                    switch (container)
+                    {
+                        case ContainerType.Item_Location_Storage: return ContainerType.Item_Location_Bag;
+                        case ContainerType.Item_Location_Equip_Storage: return ContainerType.Item_Location_Equip_Bag;
+                        case ContainerType.Item_Location_Pet_Storage: return ContainerType.Item_Location_Pet_Bag;
+                        case ContainerType.Item_Location_Material_Storage: return ContainerType.Item_Location_Material_Bag;
+                    }
+                    break;
+            }
+            return ContainerType.Item_Location_Package;
         }
     }
 }

@@ -63,15 +63,21 @@ namespace GameServer
             Name = name;
         }
 
-        public void Send(BaseMessage msg)
+        /// <summary>Sends the messages in one write, so that they arrive together.</summary>
+        public void Send(params BaseMessage[] msgs)
         {
-            byte[] frame = Framing.Encode(msg);
+            MemoryStream frames = new MemoryStream();
+            foreach (BaseMessage msg in msgs)
+            {
+                byte[] frame = Framing.Encode(msg);
+                frames.Write(frame, 0, frame.Length);
+            }
             lock (m_writeLock)
             {
-                m_stream.Write(frame, 0, frame.Length);
+                m_stream.Write(frames.GetBuffer(), 0, (int)frames.Length);
                 m_stream.Flush();
             }
-            Server.Log(Name + " <- " + msg.GetType().Name);
+            foreach (BaseMessage msg in msgs) Server.Log(Name + " <- " + msg.GetType().Name);
         }
 
         /// <summary>Ends the connection, as a network drop does.</summary>
@@ -248,7 +254,8 @@ namespace GameServer
                 {
                     if (string.IsNullOrEmpty(name) || m_roles.Exists(r => r.Name == name))
                     {
-                        Set(result, "m_errorCode", "1");
+                        // No role id and code 0: the game's answer to a taken name.
+                        Set(result, "m_errorCode", "0");
                     }
                     else
                     {
@@ -289,16 +296,17 @@ namespace GameServer
                     conn.Send(result);
                     return;
                 }
-                // The map first (the role screens keep its id for the loading), then the result;
-                // the role itself follows once the client has loaded the map (U2GS_EnteredMap):
-                // the loaded scene makes it the local player and enters the world.
+                // The map first (the role screens keep its id for the loading), then the result,
+                // in one write: the client takes both before the loading starts, so the pause the
+                // result asks for ends when the loading resumes the messages. The role itself
+                // follows once the client has loaded the map (U2GS_EnteredMap): the loaded scene
+                // makes it the local player and enters the world.
                 Any_ChangeMap change = new Any_ChangeMap();
                 Set(change, "m_mapId", role.MapId.ToString());
                 Set(change, "m_lineID", "1");
                 change.m_x = role.X;
                 change.m_y = role.Y;
-                conn.Send(change);
-                conn.Send(result);
+                conn.Send(change, result);
                 lock (m_entering) m_entering[conn] = role;
             }
             else if (msg is U2GS_EnteredMap)
@@ -447,14 +455,43 @@ namespace GameServer
         public static bool Set(object target, string field, string value)
         {
             FieldInfo f = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (f == null) return false;
-            Type t = f.FieldType;
             object v;
-            if (t == typeof(string)) v = value;
+            if (f == null || !Make(f.FieldType, value, out v)) return false;
+            f.SetValue(target, v);
+            return true;
+        }
+
+        /// <summary>A value of type t from text: a list as [a,b,...], a structure as
+        /// {m_field=value,...}, anything else converted; false on a field the structure lacks.</summary>
+        private static bool Make(Type t, string value, out object v)
+        {
+            v = null;
+            bool list = value.StartsWith("[") && value.EndsWith("]") && typeof(System.Collections.IList).IsAssignableFrom(t);
+            if (list || (value.StartsWith("{") && value.EndsWith("}")))
+            {
+                v = Activator.CreateInstance(t);
+                int depth = 0, start = 1;
+                for (int i = 1; i < value.Length; i++)
+                {
+                    char c = value[i];
+                    if (c == '[' || c == '{') depth++;
+                    else if ((c == ']' || c == '}') && depth > 0) depth--;
+                    else if ((c == ',' && depth == 0) || i == value.Length - 1)
+                    {
+                        string part = value.Substring(start, i - start);
+                        start = i + 1;
+                        if (part.Length == 0) continue;
+                        object item = null;
+                        int eq = part.IndexOf('=');
+                        if (list ? !Make(t.GetGenericArguments()[0], part, out item) : (eq <= 0 || !Set(v, part.Substring(0, eq), part.Substring(eq + 1)))) return false;
+                        if (list) ((System.Collections.IList)v).Add(item);
+                    }
+                }
+            }
+            else if (t == typeof(string)) v = value;
             else if (t.IsEnum) v = Enum.Parse(t, value);
             else if (t == typeof(bool)) v = value == "1" || value.ToLowerInvariant() == "true";
             else v = Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
-            f.SetValue(target, v);
             return true;
         }
 

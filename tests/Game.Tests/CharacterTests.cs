@@ -108,6 +108,44 @@ namespace Game.Tests
         }
     
 
+        [Fact]
+        public void WearASwordFromItsTipsAndTakeItOff()
+        {
+            // Nothing worn; the equipment bag holds a sword and an armour.
+            m_game.Server.Broadcast(new GS2U_InitEquip());
+            var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 10201, m_containerType = 3, m_index = 1, m_quality = 1 });
+            m_game.Server.Broadcast(bag);
+            m_game.Host.Seconds(0.5f);
+            OpenInfo("Package");
+            JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            const string BagCell = Info + "Right/Package/EquipPackage/Panel/Sprite/0", WornCell = Info + "Left/RoleBaseInfo/Equipment/List/0";
+            const string Buttons = "EquipTips/Anchor/Offset/btnRight/";
+            OpenTips(BagCell);
+            Assert.Equal("Wear", m_game.Label(Buttons + "ButtonOne/Text"));
+            Assert.Equal("Refine", m_game.Label(Buttons + "ButtonTwo/Text"));
+            JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
+            Assert.Contains("MoveGoods m_itemUID=9401 m_source=3 m_target=6", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(WornCell + "/Item(Clone)") != null && m_game.Host.Find(BagCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
+
+            OpenTips(WornCell);
+            Assert.Equal("Take off", m_game.Label(Buttons + "ButtonOne/Text"));
+            JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
+            Assert.Contains("MoveGoods m_itemUID=9401 m_source=6 m_target=3", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(BagCell + "/Item(Clone)") != null && m_game.Host.Find(WornCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
+        }
+
+        /// <summary>Clicks a bag cell until its piece's tips open (the first click may only select it).</summary>
+        private void OpenTips(string cell)
+        {
+            JobsD.Click(m_game, cell);
+            if (!m_game.IsOpen("EquipTips")) JobsD.Click(m_game, cell);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+        }
+
         /// <summary>The server's worn equipment: a sword and an armour; the bag with the refining materials.</summary>
         private void WearTwo()
         {

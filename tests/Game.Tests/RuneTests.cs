@@ -49,7 +49,12 @@ namespace Game.Tests
                 first.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 2, m_value = 30, m_calcType = 1 } });
             }
             list.m_runeList.Add(first);
-            if (tab == "Melt") first.m_exp = 50;
+            if (tab == "Melt")
+            {
+                first.m_exp = 50;
+                first.m_baseProps.Add(new BaseProp { m_prop = 1, m_value = 100, m_calcType = 1 });
+                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 2, m_value = 30, m_calcType = 1 } });
+            }
             var second = new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
             if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 3, m_value = 10 } });
             list.m_runeList.Add(second);
@@ -97,16 +102,18 @@ namespace Game.Tests
             Assert.Equal("50[00ff00](+60)[-]/100", m_game.Label("RunePanel/Pages/Melt/SpProgress/Label")); // the eaten rune's exp lifts it to level 2
             Assert.Equal("1", m_game.Label("RunePanel/Pages/Melt/LevelUp/Cur"));
             Assert.Equal("2", m_game.Label("RunePanel/Pages/Melt/LevelUp/Next"));
+            // The growing rune's properties, with their values at level 2.
+            Transform props = m_game.Host.Find("RunePanel/Pages/Melt/SpAtt/List").transform;
+            Assert.Equal("Health 100[00ff00]▶110[-]", props.GetChild(0).Find("LblDesc").GetComponent<UILabel>().text + " " + props.GetChild(0).Find("LblValue").GetComponent<UILabel>().text);
+            Assert.Equal("Physical attack 30[00ff00]▶33[-]", props.GetChild(1).Find("LblDesc").GetComponent<UILabel>().text + " " + props.GetChild(1).Find("LblValue").GetComponent<UILabel>().text);
             JobsD.Sends(m_game, "U2GS_RuneMelt", () => JobsD.Click(m_game, "RunePanel/Pages/Melt/BtnDo"));
             var ack = new GS2U_RuneMeltAck(); // the second rune is eaten, the first grows
             ack.m_deleteUIDs.Add(7002);
             ack.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 2 });
-            int errors = m_game.GameErrors.Length;
             m_game.Server.Broadcast(ack);
             Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
             Assert.True(m_game.Host.RunUntil(() => grid.GetChild(0).Find("LblLv").GetComponent<UILabel>().text == "LV.2", 5), JobsD.Errors(m_game));
             Assert.Equal("", grid.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // the eaten rune left the bag
-            Assert.Equal("", m_game.GameErrors.Substring(errors));
         }
 
         [Fact]

@@ -275,6 +275,9 @@ namespace Game.Tests
             m_game.Server.Broadcast(new Network.Messages.GS2U_LookRPInfo_Result { m_roleID = 2001, m_roleName = "Rival", m_career = 101, m_race = 1, m_sex = 1, m_level = 30, m_head = 1, m_playerKillValue = 7, m_propValues = new List<float> { 500, 60 } });
             Assert.True(Host.RunUntil(() => m_game.Label("CheckOtherAttributePanel/Attribute_Content/RoleMessage/Role_Name/Label") == "Rival", 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("7", m_game.Label("CheckOtherAttributePanel/Attribute_Content/killValue/value"));
+            string rows = "CheckOtherAttributePanel/Attribute_Content/AttributeInfo/List/";
+            Assert.Equal("Health 500", m_game.Label(rows + "135/Name") + " " + m_game.Label(rows + "135/Value"));
+            Assert.Equal("Physical attack 60", m_game.Label(rows + "136/Name") + " " + m_game.Label(rows + "136/Value"));
             Host.Click("CheckOtherPanel/BtnClose");
         }
 
@@ -307,11 +310,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job18_InviteToADoubleMount()
+        {
+            // The player rides the White Horse, which seats two (the server's answer to mounting).
+            m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=" + Player.code + " m_guestCode=0 m_petCode=0 m_petId=1");
+            Assert.True(Host.RunUntil(() => Player.mounted, 5), m_game.GameErrors);
+            OpenRivalMenu();
+            int mark = m_game.Mark();
+            Assert.True(Host.Click("RoleLookInfo/Offset/BtnInfo/InviteMount"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInvite", mark), m_game.GameErrors);
+            Assert.Contains("m_tarRoleID=2001", m_game.ServerLog.Substring(mark));
+            // Rival accepts: the server seats Rival behind the player; then the player gets off.
+            m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=" + Player.code + " m_guestCode=2001 m_petCode=0 m_petId=1");
+            Player rival = PelnoTra.WorldState.activeScene.Find<Player>(2001);
+            Assert.True(Host.RunUntil(() => rival.mountedAsPassenger, 5), m_game.GameErrors);
+            m_game.Server.Command("GS2U_OffMountPetAck m_code=" + Player.code + " m_x=20 m_y=20");
+            Assert.True(Host.RunUntil(() => !Player.mounted && rival.IsXState(UniScene.EntityState.Idle), 5), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 2001 } }); // Rival leaves, no longer selected
+            Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(2001) == null, 3);
+        }
+
+        [Fact]
         public void Job18_AcceptADoubleMount()
         {
             int mark = m_game.Mark();
             m_game.Server.Command("GS2U_DoublePetMountInvite m_srcRoleID=1001 m_srcName=Rival m_petID=" + FirstPetId());
-            Assert.True(Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Rival"), 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Rival invites you to ride White Horse together.", 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_DoublePetMountInviteAck", mark), m_game.GameErrors);
         }
