@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_AddArenaTeamMemberRequest;
 
-        public int m_name;
+        public string m_name;
 
         public int m_roleID;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Int32(writer, m_name);
+            MessageSerializer.Write_String(writer, m_name);
             MessageSerializer.Write_Int32(writer, m_roleID);
             return (int)(writer.BaseStream.Position - beginPos);
         }
@@ -36,7 +36,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_name = MessageSerializer.Read_Int32(reader);
+            m_name = MessageSerializer.Read_String(reader);
             m_roleID = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
