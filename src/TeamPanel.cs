@@ -189,7 +189,7 @@ public class TeamPanel : UIScene
 
             string content = string.Format(TextManager.GetText_S(TextDef.team_Give_leader_Affirm), TeamManager.Instance.m_teamInfo.GetMember(m_members[idx]).m_playerName);
 
-            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, "", button_ok, button_cancel, 0);
+            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, content, button_ok, button_cancel, 0);
         }
     }
 
@@ -895,7 +895,7 @@ public class TeamPanel : UIScene
             };
 
             string content = string.Format(TextManager.GetText_S(TextDef.team_Give_leader_Affirm), TeamManager.Instance.m_teamInfo.GetMember(id).m_playerName);
-            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, "", button_ok, button_cancel, 0);
+            SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, content, button_ok, button_cancel, 0);
         }
     }
 

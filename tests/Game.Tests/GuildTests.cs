@@ -294,6 +294,15 @@ namespace Game.Tests
             Shows("Name \"Bea\"");
             Shows("Value \"900\"");
             Shows("MyPlayerRank/Rank \"No. 3\"");
+            // Two levels reached: the level 3 tab shows that boss with Enter off, the level 2 tab brings Enter back.
+            const string tabs = "GuildBossPanel/PanelOffset/LeftBottom/ChangeBtn/list/item(Clone)#";
+            UnityEngine.BoxCollider enter = m_game.Host.Find("GuildBossPanel/PanelOffset/RightBottom/EnterBtn").GetComponent<UnityEngine.BoxCollider>();
+            Click(tabs + "2");
+            Shows("Des/Name/Index \"Level 3 boss\"");
+            Assert.False(enter.enabled);
+            Click(tabs + "1");
+            Shows("Des/Name/Index \"Level 2 boss\"");
+            Assert.True(enter.enabled);
             Click("GuildBossPanel/PanelOffset/RightBottom/EnterBtn");
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));

@@ -439,9 +439,16 @@ namespace Game.Tests
             const string rows = "TeamPanel/Anchor/Members/Grid/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(rows + "1/name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Hero", m_game.Label(rows + "0/name"));
+            // The mate's give-leader button asks first, naming the mate.
+            Assert.True(m_game.Host.Click(rows + "1/giveTeam"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Make Mate the team leader?", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operatedID=71 ", m_game.ServerLog.Substring(mark));
             Assert.True(m_game.Host.Click(rows + "1"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MutualPanel/Anchor/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            int mark = m_game.Mark();
+            mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
             Assert.Contains("m_id=71", m_game.ServerLog.Substring(mark));

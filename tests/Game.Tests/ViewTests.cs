@@ -69,11 +69,17 @@ namespace Game.Tests
             Assert.NotNull(m_game.Host.Find(Items + "10001"));
             Click(Items + "10004/BG");
             Assert.Equal("selling [Town Scroll]", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
+            // Three links at most: a fourth gets the tip and stays out.
+            Click(Items + "10001/BG");
+            Click(Items + "10004/BG");
+            Click(Items + "10001/BG");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("A message may hold at most 3 item links."), 5), m_game.Host.DescribeScreens());
+            Assert.Equal("selling [Town Scroll][Small Health Potion][Town Scroll]", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
             Click("InsertPanel/Anchor/Close");
             int mark = m_game.Mark();
             Click(Chat + "Button-Send");
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
-            Assert.Matches(@"selling .*10004", m_game.ServerLog.Substring(mark));
+            Assert.Matches(@"selling .*10004.*10001.*10004", m_game.ServerLog.Substring(mark));
             ChatPanel.Close();
         }
 
