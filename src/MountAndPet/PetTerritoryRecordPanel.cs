@@ -46,6 +46,8 @@ namespace MountAndPet
         /// <summary>Shows a (newer) history on the tab of its kind.</summary>
         public void UpdatePanel(GS2U_QueryTerritoryHistory_Ack msg)
         {
+            if (msg.m_listHistory == null) // an answer with no rows reads as null
+                msg.m_listHistory = new List<TerritoryHistoryInfo>();
             s_history = msg;
             if (!hasLoaded)
                 return;

@@ -83,6 +83,11 @@ namespace Game.Tests
             Assert.Contains("m_fashionID=101 m_time=0", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_FashionResult { m_fashionID = 101, m_type = 0, m_value = 0 });
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Right + "UnLock").activeSelf, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.Find(Right + "Btn/Dress").activeInHierarchy); // the piece bought can be worn
+            // The other piece, not owned, picked next: no Dress for it.
+            GameObject frost = JobsE.Rows(m_game, Right + "Panel/ItemGrid").Find(r => r.transform.Find("Name").GetComponent<UILabel>().text == "Frost Blade");
+            JobsE.ClickObject(m_game, frost.transform.Find("Btn").gameObject);
+            Assert.False(m_game.Host.Find(Right + "Btn/Dress").activeInHierarchy, JobsE.Errors(m_game));
         }
 
         [Fact]

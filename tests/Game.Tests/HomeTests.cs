@@ -208,6 +208,8 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Label(Fur + "40001/Count"));
             // An ornament from the bag is placed.
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2");
+            Assert.False(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/1").GetComponent<UIToggle>().value); // only the class chosen stays lit
+            Assert.True(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2").GetComponent<UIToggle>().value);
             JobsE.Click(m_game, Fur + "40002");
             Assert.Equal("Rose Vase", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Name"));
             Assert.Equal("Decorates the home.", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Info/Info"));

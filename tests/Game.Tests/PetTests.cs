@@ -172,6 +172,17 @@ namespace Game.Tests
             mark = m_game.Mark();
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, "PetTerritoryRecordPanel/Anchor/Tabs/Defense"));
             Assert.Contains("m_attackOrDefense=True", m_game.ServerLog.Substring(mark)); // the plunders of the player's territories
+            var defences = new GS2U_QueryTerritoryHistory_Ack { m_attackOrDefense = true };
+            defences.m_listHistory.Add(new TerritoryHistoryInfo { m_name = "Thief", m_isWin = true, m_cfgReward = 1, m_time = now });
+            defences.m_listHistory.Add(new TerritoryHistoryInfo { m_name = "Robber", m_isWin = true, m_cfgReward = 1, m_time = now });
+            m_game.Server.Broadcast(defences);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Robber", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.Find("PetTerritoryRecordPanel/Anchor/Tabs/Defense").GetComponent<UIToggle>().value);
+            JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, "PetTerritoryRecordPanel/Anchor/Tabs/Attack"));
+            m_game.Server.Broadcast(new GS2U_QueryTerritoryHistory_Ack()); // no raids: the record is empty
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("PetTerritoryRecordPanel/Anchor/Empty").activeSelf, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.False(m_game.Host.Find(Rows + "0").activeSelf || m_game.Host.Find(Rows + "1").activeSelf);
+            Assert.True(m_game.Host.Find("PetTerritoryRecordPanel/Anchor/Tabs/Attack").GetComponent<UIToggle>().value);
             JobsD.Click(m_game, "PetTerritoryRecordPanel/Anchor/BtnClose");
         }
 

@@ -360,6 +360,7 @@ namespace Closet.UI {
 			this.mRefrashTime = null;
 			this.mTimeLabel.gameObject.SetActive(false);
 			this.RefrashDressBtn(this.mCurrentItem);
+			this.mBtnList.SetActive(this.mManager.MyFasionData.ContainsKey(this.mCurrentItem));
 			int[] timelImitArr = this.mCurrentItem.timeLimit;
 			List<int> timelImit = timelImitArr != null ? new List<int>(timelImitArr) : null;
 			if (timelImit != null && timelImit.Count > 0) {
