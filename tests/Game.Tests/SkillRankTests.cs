@@ -91,6 +91,14 @@ namespace Game.Tests
             Shows("Difficultys/Grid/Diff1 toggle on");
             Shows("ShowInfo/Level \"10\"");
             m_game.CloseScreens();
+            // The Experience page lists the ways to get experience; a row's button opens its system.
+            Click("MainPanel/TopLeft/PowerUp");
+            Click("ImproveForcePanel/PublicUI/TogglesOffset/Toggles/GetExp");
+            Shows("GetExp/List/Grid/0/name \"Copies\"");
+            Shows("GetExp/List/Grid/1/name \"Daily events\"");
+            Click(content + "GetExp/List/Grid/1/Btn");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewDailyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.CloseScreens();
         }
 
         [Fact]
@@ -128,6 +136,7 @@ namespace Game.Tests
             GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1, m_exp = 10 });
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Mining, m_level = 1 });
             m_game.Server.Broadcast(skills);
             // No fishing uses left today (used 5 of 5).
             GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
@@ -176,11 +185,30 @@ namespace Game.Tests
             ulong player = GameUtil.GetLocalPlayer().code;
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
+            // 207, 209: at the mining spot, no uses left gets the buy-more box; with uses, mining starts.
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x + 8, m_y = at.y + 8 } });
+            Assert.True(m_game.Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_20802"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Click("MainPanel/Bottom/BottomNode/LifeSkill");
+            Shows("Anchor/Offset/Label \"No mining uses left today. Buy more?\"");
+            Click("MessageBoxPanel/Anchor/Offset/Button2");
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 9, m_count = 5 });
+            m_game.Server.Broadcast(count);
+            mark = m_game.Mark();
+            Sends("U2GS_UseLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
+            Assert.Contains("U2GS_UseLifeSkill m_npcCode=20802 m_param=0 m_times=1 m_type=3", m_game.ServerLog.Substring(mark));
+            Shows("Offset/Title \"Mining\"");
+            Sends("U2GS_FinishLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
+            m_game.Server.Command("GS2U_BreakLifeSkill m_type=3");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("LifeSkillGetPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
             GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
             gone.m_code.AddRange(new ulong[] { 20801, 20802 });
             m_game.Server.Broadcast(gone);
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x, m_y = at.y } });
             count.m_listNew[1].m_count = 0;
+            count.m_listNew[2].m_count = 0;
             m_game.Server.Broadcast(count);
             m_game.CloseScreens();
         }
@@ -233,6 +261,8 @@ namespace Game.Tests
             GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1, m_exp = 10 });
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Mining, m_level = 1, m_exp = 30 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Making, m_level = 1, m_exp = 40 });
             m_game.Server.Broadcast(skills);
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 3);
             SetProp(RolebaseAttribute.Gold, 50);
@@ -267,6 +297,11 @@ namespace Game.Tests
             Click("LifeSkillBuySpiritPanel/Anchor/Offset/OK");
             Shows("No buys of spirit left today.");
             Assert.DoesNotContain("U2GS_BuySpirit", m_game.ServerLog.Substring(mark));
+            // 207: the Mining and Making tabs open with their levels.
+            Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Mining");
+            Shows("Normal/Exp/Value \"30/100\"");
+            Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Making");
+            Shows("Normal/Exp/Value \"40/100\"");
             counts.m_playerDailyCountList[0].m_dailyValue = 0;
             m_game.Server.Broadcast(counts);
             m_game.CloseScreens();

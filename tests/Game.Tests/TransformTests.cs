@@ -31,20 +31,21 @@ namespace Game.Tests
         {
             int level = GameUtil.GetLocalPlayer().GetProp_Level();
             SetProps(2, 50);
-            var cards = new GS2U_WakeInfoList(); // Luna awakened at level 1, Aurora not yet
-            cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 1, m_level = 1, m_activeProgress = 10000, m_unlockStateMax = 3 });
+            var cards = new GS2U_WakeInfoList(); // Luna awakened at level 1 (third passive locked), Aurora not yet
+            cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 1, m_level = 1, m_activeProgress = 10000, m_unlockStateMax = 2 });
             cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 2, m_level = 1, m_unlockStateMax = 3 });
             m_game.Server.Broadcast(cards);
             JobsD.Menu<TransformPanel>(m_game, "TransformP");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpTitle2/LblLv") == "Level 1", 5), JobsD.Errors(m_game));
             Assert.Equal("Luna", m_game.Label(Page + "List/1/LblName"));
             Assert.Equal("Aurora", m_game.Label(Page + "List/2/LblName"));
+            Assert.Equal("Unlocks at level 3", m_game.Label(Page + "SpBg/GoddessPassiveSkill_III/name"));
             Assert.Equal("Health", m_game.Label(Page + "SpBg/SpProperty1/LblName"));
             Assert.Equal("200", m_game.Label(Page + "SpBg/SpProperty1/SpNext/LblNextValue"));
             Assert.Equal("50/[4DD621FF]10[-]", m_game.Label(Page + "SpBg/SpCostPower/LblValue"));
             JobsD.Sends(m_game, "U2GS_OnKeyUpWakeInfo", () => JobsD.Click(m_game, Page + "SpBg/BtnLevelUp"));
             m_game.Server.Broadcast(new GS2U_WakeInfo { m_wakeInfo = new WakeInfo { m_cardID = 1, m_level = 2, m_activeProgress = 10000, m_unlockStateMax = 3 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpTitle2/LblLv") == "Level 2(Max)", 5), m_game.Label(Page + "SpBg/SpTitle2/LblLv") + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpTitle2/LblLv") == "Level 2", 5), m_game.Label(Page + "SpBg/SpTitle2/LblLv") + JobsD.Errors(m_game));
             Assert.Equal("2", m_game.Label(Page + "List/1/LblLevel"));
             JobsD.Click(m_game, "TransformPanel/ButtonClose");
             SetProps(level, 0);
