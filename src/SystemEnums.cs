@@ -239,21 +239,21 @@ public enum ECF_Type
     ECF_Wing = 9,
 }
 
-/// <summary>Pet attribute keys shown with their own text.</summary>
+/// <summary>Pet attribute keys (AllBattleProp) shown with their own text.</summary>
 public enum EA
 {
-    Life = 1,
+    Life = AllBattleProp.PriProp_HP,
 }
 
-/// <summary>Pet attribute keys of the formula table.</summary>
+/// <summary>Pet attribute keys (AllBattleProp) the pet's attribute page lists.</summary>
 public enum FormulaKey
 {
-    petlife = 1,
-    petphysicattack = 2,
-    petphysicdefense = 3,
-    petmagicattack = 4,
-    PetMagicDef = 5,
-    petspeed = 6,
+    petlife = AllBattleProp.PriProp_HP,
+    petphysicattack = AllBattleProp.PriProp_PhysicalAttack,
+    petphysicdefense = AllBattleProp.PriProp_PhysicalDefence,
+    petmagicattack = AllBattleProp.PriProp_MagicAttack,
+    PetMagicDef = AllBattleProp.PriProp_MagicDefence,
+    petspeed = AllBattleProp.PriProp_RunSpeed,
 }
 
 /// <summary>Team operations named by the player menu.</summary>

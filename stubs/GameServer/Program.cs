@@ -396,10 +396,10 @@ namespace GameServer
         private static GS2U_AllBattleProp BattleProps(Role role)
         {
             GS2U_AllBattleProp msg = new GS2U_AllBattleProp { m_code = role.Id };
-            int[] full = { 1, 17, 18, 19, 20, 21, 22 }; // HP, mana and the careers' max energies
+            int[] full = { 135, 151, 152, 153, 154, 155, 156 }; // HP, mana and the careers' max energies
             foreach (int type in full) msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = type, m_value = 100f });
-            msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = 9, m_value = 5f });  // move speed
-            msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = 10, m_value = 5f }); // run speed
+            msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = 143, m_value = 5f }); // move speed
+            msg.m_battlePropInfo.Add(new BattlePropInfo { m_type = 144, m_value = 5f }); // run speed
             return msg;
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Network.Messages;
 using Xunit;
 
@@ -25,19 +26,41 @@ namespace Game.Tests
             JobsD.Click(m_game, "PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/" + tab);
         }
 
+        /// <summary>The names of an attribute list's shown rows, in order.</summary>
+        private string Rows(string list)
+        {
+            var rows = new List<string>();
+            foreach (UnityEngine.Transform row in m_game.Host.Find(list).transform)
+                if (row.gameObject.activeSelf) rows.Add(row.Find("Name").GetComponent<UILabel>().text);
+            return string.Join(", ", rows);
+        }
+
         [Fact]
         public void ViewAttributes()
         {
             var props = new GS2U_BattlePropList { m_code = GameUtil.GetLocalPlayer().code };
-            props.m_battleProp.Add(new BattleProp { m_index = 6, m_value = 250 });
-            props.m_battleProp.Add(new BattleProp { m_index = 7, m_value = 34 });
+            props.m_battleProp.Add(new BattleProp { m_index = 140, m_value = 250 });
+            props.m_battleProp.Add(new BattleProp { m_index = 141, m_value = 34 });
             m_game.Server.Broadcast(props);
             m_game.Host.Seconds(0.5f);
-            OpenInfo("Attribute");
-            Assert.Equal("Hit", m_game.Label(Info + "Right/AttributeInfo/List/6/Name"));
-            Assert.Equal("250", m_game.Label(Info + "Right/AttributeInfo/List/6/Value"));
-            Assert.Equal("34", m_game.Label(Info + "Right/AttributeInfo/List/7/Value"));
+            JobsD.Click(m_game, "MainPanel/TopLeft/MyHeadOffset/Head"); // the role's head opens its attribute page
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsD.Errors(m_game));
+            m_game.Host.Frames(3);
+            const string Listed = "Health, Physical attack, Magic attack, Physical defence, Magic defence, Hit, Critical"; // each once
+            const string Own = Info + "Right/AttributeInfo/List";
+            Assert.Equal(Listed, Rows(Own));
+            Assert.Equal("Hit 250", m_game.Label(Own + "/140/Name") + " " + m_game.Label(Own + "/140/Value"));
+            Assert.Equal("Critical 34", m_game.Label(Own + "/141/Name") + " " + m_game.Label(Own + "/141/Value"));
             Assert.False(m_game.Host.Find(Info + "Right/AttributeInfo/KillDesc").activeSelf); // the kill tip shows only while its value is held
+            // A looked-at player's page lists the same properties, valued in order from its answer.
+            m_game.Server.Broadcast(new GS2U_LookRPInfo_Result { m_roleID = 2001, m_roleName = "Rival", m_career = 101, m_race = 1, m_sex = 1, m_level = 30, m_head = 1, m_propValues = new List<float> { 500, 60, 50, 40, 30, 20, 10 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CheckOtherAttributePanel"), 5), JobsD.Errors(m_game));
+            m_game.Host.Frames(3);
+            const string Other = "CheckOtherAttributePanel/Attribute_Content/AttributeInfo/List";
+            Assert.Equal(Listed, Rows(Other));
+            Assert.Equal("Health 500", m_game.Label(Other + "/135/Name") + " " + m_game.Label(Other + "/135/Value"));
+            Assert.Equal("Critical 10", m_game.Label(Other + "/141/Name") + " " + m_game.Label(Other + "/141/Value"));
+            m_game.CloseScreens();
         }
 
         /// <summary>The server fills the item bag: 30 cells, 25 open, two potions.</summary>
@@ -250,10 +273,10 @@ namespace Game.Tests
         private static RecastPosInfo Recast(int pos, int health, int hit = 12)
         {
             var info = new RecastPosInfo { m_equipPos = pos, m_recastVal = 60 };
-            info.m_recastInfo.Add(new RecastPropInfo { m_pos = 1, m_propIndex = 1, m_propValue = health, m_propValMax = 100 });
-            info.m_recastInfo.Add(new RecastPropInfo { m_pos = 2, m_propIndex = 2, m_propValue = 5, m_propValMax = 50 });
-            info.m_recastInfo_ext.Add(new RecastPropInfo { m_pos = 1, m_propIndex = 6, m_propValue = hit, m_propValMax = 100 });
-            info.m_recastInfo_ext.Add(new RecastPropInfo { m_pos = 2, m_propIndex = 7, m_propValue = 5, m_propValMax = 50 });
+            info.m_recastInfo.Add(new RecastPropInfo { m_pos = 1, m_propIndex = 135, m_propValue = health, m_propValMax = 100 });
+            info.m_recastInfo.Add(new RecastPropInfo { m_pos = 2, m_propIndex = 136, m_propValue = 5, m_propValMax = 50 });
+            info.m_recastInfo_ext.Add(new RecastPropInfo { m_pos = 1, m_propIndex = 140, m_propValue = hit, m_propValMax = 100 });
+            info.m_recastInfo_ext.Add(new RecastPropInfo { m_pos = 2, m_propIndex = 141, m_propValue = 5, m_propValMax = 50 });
             return info;
         }
 

@@ -301,8 +301,8 @@ namespace Game.Tests
         public void TrainAPetsProperties()
         {
             var horse = new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn };
-            horse.m_petProps.Add(new AddProp { m_prop = 1, m_value = 40 }); // health and physical attack trained before
-            horse.m_petProps.Add(new AddProp { m_prop = 2, m_value = 10 });
+            horse.m_petProps.Add(new AddProp { m_prop = 135, m_value = 40 }); // health and physical attack trained before
+            horse.m_petProps.Add(new AddProp { m_prop = 136, m_value = 10 });
             string up = OpenPetDetail(horse);
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10016, m_itemUID = 9121, m_number = 5 });
@@ -318,15 +318,15 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_PetAddAtta", () => JobsD.Click(m_game, Train + "ButtonUpOne"));
             Assert.Contains("m_num=1", m_game.ServerLog);
             var res = new GS2U_PetAddAttaRes { m_petID = 1 };
-            res.m_propList.Add(new AddProp { m_prop = 1, m_value = 15 });
-            res.m_propList.Add(new AddProp { m_prop = 2, m_value = 5 });
+            res.m_propList.Add(new AddProp { m_prop = 135, m_value = 15 });
+            res.m_propList.Add(new AddProp { m_prop = 136, m_value = 5 });
             int mark = m_game.Mark();
             m_game.Server.Broadcast(res);
             Assert.True(m_game.WaitForClientMessage("U2GS_PetAttaSave", mark, 5f), JobsD.Errors(m_game)); // the gain is kept
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Train + "List/0/Value") == "+15" && m_game.Label(Train + "List/1/Value") == "+5", 5), m_game.Label(Train + "List/0/Value") + JobsD.Errors(m_game));
             var saved = new GS2U_PetAttaSaveRes { m_petID = 1 };
-            saved.m_propList.Add(new AddProp { m_prop = 1, m_value = 55 });
-            saved.m_propList.Add(new AddProp { m_prop = 2, m_value = 15 });
+            saved.m_propList.Add(new AddProp { m_prop = 135, m_value = 55 });
+            saved.m_propList.Add(new AddProp { m_prop = 136, m_value = 15 });
             m_game.Server.Broadcast(saved);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Train + "List/0/Slider/Value") == "55/200" && m_game.Label(Train + "List/1/Slider/Value") == "15/50", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
