@@ -17,7 +17,13 @@ public class DarkLandLogic : Singleton<DarkLandLogic>
     public static bool IsTiming;
 
     public GS2U_SelfDarkness SelfDarkNess = new GS2U_SelfDarkness();
-    public GS2U_DarknessCamp MyDarkCamp;
+    /// <summary>The player's camp: kept for the session, as this logic is made anew on each map change.</summary>
+    private static GS2U_DarknessCamp s_myDarkCamp;
+    public GS2U_DarknessCamp MyDarkCamp
+    {
+        get { return s_myDarkCamp; }
+        set { s_myDarkCamp = value; }
+    }
 
     private NetMessageReg m_msgReg;
     private bool m_isInit;
@@ -49,6 +55,11 @@ public class DarkLandLogic : Singleton<DarkLandLogic>
             m_msgReg = null;
         }
         IsTiming = false;
+    }
+
+    /// <summary>A role entering the game starts without a camp (on logout this logic is already gone).</summary>
+    public void EnterToLoginInitData()
+    {
         MyDarkCamp = null;
     }
 

@@ -257,6 +257,7 @@ namespace Game.Tests
             Click(Row("Dark Land") + "btn");
             Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", join), JobsB.Errors(m_game));
             Assert.Contains("m_copyMapID=2501", m_game.ServerLog.Substring(join));
+            ToMap(2501); // the server takes the player into the land: the camp chosen before is kept
             GS2U_DarknessRank rank = new GS2U_DarknessRank();
             rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Ann", m_roleLevel = 30, m_integral = 500, m_mapPos = 2 });
             rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Hero", m_roleLevel = 1, m_integral = 300, m_mapPos = 0, m_roleID = PelnoTra.LPersistentData.lpRoleId });
@@ -267,6 +268,9 @@ namespace Game.Tests
             See(list + "List1/0/Pos", "Waiting");
             See(list + "List1/1/Name", "Bob");
             See(list + "List1/1/Pos", "Layer 1");
+            See(list + "My/Name", "Hero"); // the player's own row
+            Assert.True(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/1").GetComponent<UIToggle>().value); // on the own camp's tab
+            ToMap(1);
             Home();
         }
 
@@ -373,6 +377,7 @@ namespace Game.Tests
             const string limit = "NewDailyPanel/PanelOffset/limit/LimitList(Clone)/";
             See(limit + "awards/desc/value", "The last one standing in the Old Forest wins.");
             Assert.Null(m_game.Host.Find(limit + "dailys/grid/GCDarkLand")); // the Dark Land entry has no timed activity
+            Assert.Equal("ActiveName_BattleRoyale", m_game.Host.Find(limit + "dailys/grid/BattleRoyale/Name").GetComponent<UISprite>().spriteName); // its name
             Click(limit + "awards/btn");
             Assert.True(m_game.Host.RunUntil(() => Rows("BattleRoyaleEnterPanel/Anchor/Offset/Content/award/panel/grid") == 2, 5), JobsB.Errors(m_game));
             Tip("No. 1"); // the two ranks of the reward table
@@ -540,6 +545,10 @@ namespace Game.Tests
             Tip("Bob");
             Click("ArenaRankPanel/Anchor/ButtonClose");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaRankPanel"), 5));
+            Assert.True(m_game.Host.Click(herald)); // touched again at once: the ranking is asked for at most once in 10 s
+            Tip("Too fast; try again in a moment.");
+            m_game.Host.Seconds(10);
+            Sends("U2GS_RequestCrosArenaRanks", () => Assert.True(m_game.Host.Click(herald))); // a second touch of the same herald asks again
         }
 
         /// <summary>The server moves the player to a map (a copy or back to town).</summary>
