@@ -1,6 +1,7 @@
 using Common.GameManager;
 using Database;
 using Network;
+using Network.Messages;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +14,10 @@ public class CreatePlayerState : GameStateBase
     private bool m_login_state;
     private bool m_seletPlayer_state;
     private int m_enterMapID;
+    // Set by the select result (0): the loading starts once it has come and the map id is known, in
+    // whatever frames the two arrive, so that the loading ends the message pause the result asks for.
+    private bool m_selected;
+    private NetMessageReg m_msgReg;
 
     /// <summary>
     /// Set by the panel's Back button when the account has no role: returns to login.
@@ -51,6 +56,8 @@ public class CreatePlayerState : GameStateBase
         m_login_state = false;
         m_seletPlayer_state = false;
         m_enterMapID = 0;
+        m_selected = false;
+        m_msgReg = new NetMessageReg(NetMessageReg.Bind<GS2U_SelPlayerResult>(msg => m_selected |= msg.m_result == 0));
         SceneLoadingState.lastMapId = -1;
         CreatePlayerPanel.Open();
         OnAppResume(0);
@@ -74,6 +81,7 @@ public class CreatePlayerState : GameStateBase
 
     public override void Leave(StateCue cue)
     {
+        m_msgReg.Dispose();
         CreatePlayerPanel.Close();
     }
 
@@ -89,7 +97,7 @@ public class CreatePlayerState : GameStateBase
             m_seletPlayer_state = false;
             gameScene.ChangeToState(GameStateId.SelectPlayer, Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList, ReservedAction.PopAllForbidBack);
         }
-        else if (Networker.Instance.isConnected && m_enterMapID != 0)
+        else if (Networker.Instance.isConnected && m_enterMapID != 0 && m_selected)
         {
             ChangeStateToLoading();
         }

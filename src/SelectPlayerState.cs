@@ -16,6 +16,10 @@ public class SelectPlayerState : GameStateBase
 	private bool m_login_state;
 	private bool m_create_state;
 	private int m_enterMapID;
+	// Set by the select result (0): the loading starts once it has come and the map id is known, in
+	// whatever frames the two arrive, so that the loading ends the message pause the result asks for.
+	private bool m_selected;
+	private NetMessageReg m_msgReg;
 	public bool login_state
 	{
 		get{return m_login_state;}
@@ -41,6 +45,8 @@ public class SelectPlayerState : GameStateBase
     {
         // Resets the route tracking, so the next load counts as a first load.
         SceneLoadingState.lastMapId = -1;
+        m_selected = false;
+        m_msgReg = new NetMessageReg(NetMessageReg.Bind<GS2U_SelPlayerResult>(msg => m_selected |= msg.m_result == 0));
         SelectPlayerPanel panel = SelectPlayerPanel.Open();
 		SetPanelParameter(panel);
 
@@ -109,6 +115,7 @@ public class SelectPlayerState : GameStateBase
     public override void Leave(Common.GameManager.StateCue cue)
     {
         Game.Sig.scene.emit_ExitScene(0);
+        m_msgReg.Dispose();
         SelectPlayerPanel.Close();
     }
 
@@ -121,7 +128,7 @@ public class SelectPlayerState : GameStateBase
         }
         else if (Networker.Instance.isConnected) //判断网路连接 
         {
-            if (m_enterMapID != 0)
+            if (m_enterMapID != 0 && m_selected)
             {
                 ChangeStateToLoading();
             }

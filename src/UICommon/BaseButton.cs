@@ -11,8 +11,8 @@ namespace UICommon
     /// Use asks to use the item (the star-moon box opens its screen); Dress and Discharge move a
     /// piece between the equipment bag and the worn equipment, MoveIn and MoveOut between a bag
     /// and its storage (MoveGoods, as a career change takes the weapon off); Strengthen opens the
-    /// equipment's intensify page. The client has no request for the other actions (TakeBack,
-    /// Remove, Recover, Compose...), so their buttons only close the tips.
+    /// equipment's intensify page on the piece's slot. The client has no request for the other
+    /// actions (TakeBack, Remove, Recover, Compose...), so their buttons only close the tips.
     /// </summary>
     public class BaseButton : global::Singleton<BaseButton>
     {
@@ -45,7 +45,18 @@ namespace UICommon
                 }
                 else if (type == UIButtonType.Strengthen)
                 {
-                    PlayerInfo_Panel.PlayerInfoPanel.Open(PlayerInfo_Panel.PlayerInfoPanel.PageType.Intensify, PlayerInfo_Panel.RoleIntensify.IntensifyPage.Refining);
+                    // The page opens on the piece's slot: its cell in the page's equipment list is
+                    // tapped as the player picks a part there (a cell already picked is left so, as
+                    // a second tap opens its tips).
+                    PlayerInfo_Panel.PlayerInfoPanel panel = PlayerInfo_Panel.PlayerInfoPanel.Open(PlayerInfo_Panel.PlayerInfoPanel.PageType.Intensify, PlayerInfo_Panel.RoleIntensify.IntensifyPage.Refining);
+                    Database.Cfgequipment cfg = Database.Cfgequipment.GetFromDict(id);
+                    PlayerInfo_Panel.RoleIntensify page = panel == null || cfg == null ? null : panel.GetComponentInChildren<PlayerInfo_Panel.RoleIntensify>(true);
+                    global::ItemStorage list = page == null ? null : page.transform.Find("Equipment/List").GetComponent<global::ItemStorage>();
+                    UnityEngine.GameObject cell = list == null ? null : list.FindObjByIndex((byte)cfg.Type);
+                    if (cell != null && list.ClickObj != cell)
+                    {
+                        list.SetClickObj(cell);
+                    }
                 }
                 else if (target != ContainerType.Item_Location_Package)
                 {

@@ -137,6 +137,9 @@ namespace GameServer
         private readonly List<TcpListener> m_listeners = new List<TcpListener>();
         private HttpListener m_http;
         public int MapId = 1;
+        /// <summary>Milliseconds between the map change and the select result on entering the game
+        /// (0: one write), as a real server may send them apart.</summary>
+        public int EnterGap;
 
         public Server(Settings settings)
         {
@@ -306,7 +309,13 @@ namespace GameServer
                 Set(change, "m_lineID", "1");
                 change.m_x = role.X;
                 change.m_y = role.Y;
-                conn.Send(change, result);
+                if (EnterGap > 0)
+                {
+                    conn.Send(change);
+                    Thread.Sleep(EnterGap);
+                    conn.Send(result);
+                }
+                else conn.Send(change, result);
                 lock (m_entering) m_entering[conn] = role;
             }
             else if (msg is U2GS_EnteredMap)

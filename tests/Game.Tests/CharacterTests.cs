@@ -195,9 +195,13 @@ namespace Game.Tests
             levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 2, m_level = 0 });
             m_game.Server.Broadcast(levels);
             m_game.Host.Seconds(0.5f);
-            OpenInfo("Intensify");
+            // Refine in the worn sword's tips opens the refining page on the sword.
+            OpenInfo("Package");
+            OpenTips(Info + "Left/RoleBaseInfo/Equipment/List/0");
+            JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
             m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            Assert.True(m_game.Host.Find(Info + "Center/Intensify/Refining").activeInHierarchy, m_game.Host.DescribeScreens());
+            Assert.Equal("Weapon refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
             Assert.Equal("+0", m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel"));
             const string Rows = Info + "Center/Intensify/Refining/Part/AttributeList/";
             Assert.Equal("Health", m_game.Label(Rows + "Item0/Name"));

@@ -47,6 +47,7 @@ namespace Game.Tests
         {
             m_game.EnterWorld();
             BackToRoleScreen();
+            m_game.Server.EnterGap = 300; // the map change and the select result frames apart, map change first
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
             m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
@@ -75,6 +76,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero" && !rows.GetChild(1).Find("Icon").gameObject.activeSelf, 5), m_game.Host.DescribeScreens());
             Assert.DoesNotContain("Second", m_game.Server.RoleNames());
             m_game.EnterWorld();
+            m_game.Server.EnterGap = 0;
         }
     }
 }
