@@ -236,6 +236,28 @@ namespace Game.Tests
                 m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") + JobsD.Errors(m_game));
             Assert.Equal("+20", m_game.Label(Rows + "Item0/CurValue"));
             Assert.Equal("+5", m_game.Label(Rows + "Item0(Clone)/CurValue"));
+            AsCareer(201, () => // a mage's refining page lists the sword's properties too
+            {
+                OpenInfo("Intensify");
+                JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+                Assert.Equal("Physical attack +5", m_game.Label(Rows + "Item0(Clone)/Name") + " " + m_game.Label(Rows + "Item0(Clone)/CurValue"));
+            });
+        }
+
+        /// <summary>Runs act on fresh screens while the server syncs another class (201 a mage, 301 a ranger); the warrior again after.</summary>
+        private void AsCareer(int career, System.Action act)
+        {
+            void Sync(int c)
+            {
+                m_game.CloseScreens();
+                var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+                sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Career, m_value = c });
+                m_game.Server.Broadcast(sync);
+                m_game.Host.Seconds(0.3f);
+            }
+            Sync(career);
+            try { act(); }
+            finally { Sync(101); }
         }
 
         [Fact]
@@ -316,6 +338,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Mastery + "Property0/Property/Val") == "20", 5), JobsD.Errors(m_game));
             Assert.Equal("+8", m_game.Label(Mastery + "Property0/Property/Change"));
             JobsD.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Property");
+            AsCareer(301, () => // a ranger's recast page lists the slot's properties too, and recasts
+            {
+                OpenInfo("Intensify");
+                JobsD.Click(m_game, Info + "Center/Intensify/Toggles/Recast");
+                JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+                Assert.Equal("Health 35/100", m_game.Label(Props + "Progress0") + " " + m_game.Label(Props + "Progress0/ProgressLabel"));
+                JobsD.Sends(m_game, "U2GS_EquipRecast", () => JobsD.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
+            });
         }
 
         /// <summary>The role's wing level as the server syncs it (the wing screen reads PriProp_ClosetLevel).</summary>
