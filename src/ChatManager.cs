@@ -287,6 +287,7 @@ public class ChatManager : Singleton<ChatManager>
             chatMsg.m_channel = (sbyte)ChatChannel.SYSTEM;
             chatMsg.m_content = text.GetTransferText();
             text.Release();
+            Recv_ChatInfo(chatMsg);
         }
     }
 

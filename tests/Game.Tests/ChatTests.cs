@@ -41,6 +41,10 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-Send"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
             Assert.Contains("hello all", m_game.ServerLog.Substring(mark));
+            // A second line at once waits out the cooldown, with the game's tip.
+            Assert.True(m_game.Host.Type(Input, "again"));
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-Send"));
+            Assert.True(Shows("Too soon: wait a few seconds and try again."), m_game.Host.DescribeScreens());
 
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=hi");
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Bob m_senderID=78 m_senderLevel=13 m_content=yo");
@@ -48,6 +52,11 @@ namespace Game.Tests
             Assert.Matches(@"Ann\|[^|]*hi", Shown());
             Assert.Matches(@"Bob\|[^|]*yo", Shown());
             Assert.Matches(@"^\d{4}-\d\d-\d\d$", m_game.Label("ChatPanel/Anchor/Time/Day"));
+            // The server's refusal shows on the System page.
+            m_game.Server.Command("GS2U_ChatErrorResult m_reason=-7");
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/F_SYSTEM"));
+            Assert.True(m_game.Host.RunUntil(() => Shown().Contains("The player is not online."), 5), Shown() + m_game.GameErrors);
+            m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
             ChatPanel.Close();
         }
 

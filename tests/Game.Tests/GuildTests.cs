@@ -303,6 +303,7 @@ namespace Game.Tests
             Click(tabs + "1");
             Shows("Des/Name/Index \"Level 2 boss\"");
             Assert.True(enter.enabled);
+            Assert.False(m_game.Host.Find(tabs + "2").GetComponent<UIToggle>().value);
             Click("GuildBossPanel/PanelOffset/RightBottom/EnterBtn");
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
