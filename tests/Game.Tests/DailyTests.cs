@@ -260,6 +260,7 @@ namespace Game.Tests
             ToMap(2501); // the server takes the player into the land: the camp chosen before is kept
             GS2U_DarknessRank rank = new GS2U_DarknessRank();
             rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Ann", m_roleLevel = 30, m_integral = 500, m_mapPos = 2 });
+            rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 2, m_roleName = "Cid", m_roleLevel = 25, m_integral = 400, m_mapPos = 1 });
             rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Hero", m_roleLevel = 1, m_integral = 300, m_mapPos = 0, m_roleID = PelnoTra.LPersistentData.lpRoleId });
             rank.m_camp2.Add(new DarknessPlayerRank { m_rank = 2, m_roleName = "Bob", m_roleLevel = 20, m_integral = 100, m_mapPos = 1 });
             m_game.Server.Broadcast(rank);
@@ -270,6 +271,10 @@ namespace Game.Tests
             See(list + "List1/1/Pos", "Layer 1");
             See(list + "My/Name", "Hero"); // the player's own row
             Assert.True(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/1").GetComponent<UIToggle>().value); // on the own camp's tab
+            Click("DarkLandRankPanel/Anchor/Option/0"); // the other camp's tab shows its list alone
+            See(list + "List0/1/Name", "Cid");
+            Assert.False(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/1").GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find(list + "List1").activeSelf);
             ToMap(1);
             Home();
         }
