@@ -52,9 +52,10 @@ public class TransformManager : Singleton<TransformManager>
         listWakeInfo.Clear();
     }
 
+    /// <summary>The server's wake info of a card; a card it has sent none for is at level 1, not awakened yet.</summary>
     public WakeInfo GetWakeInfo(int cardID)
     {
-        return listWakeInfo.Find(w => w.m_cardID == cardID);
+        return listWakeInfo.Find(w => w.m_cardID == cardID) ?? new WakeInfo { m_cardID = cardID, m_level = 1 };
     }
 
     /// <summary>

@@ -215,21 +215,23 @@ namespace Database
 			ba.position = savedPosition;
 		}
 
-		/// <summary>The cards of a career the server sent wake info for, each at its level (a level
-		/// below 1 as level 1), in table order.</summary>
+		/// <summary>The cards of a career in table order, each at the level of the server's wake info
+		/// (a level below 1, or a card the server sent none for, as level 1).</summary>
 		public static List<Cfgtransform> GetCareerCard(int career, System.Collections.IEnumerable wakeInfos)
 		{
 			List<Cfgtransform> list = new List<Cfgtransform>();
 			Cfgtransform[] all = GetAll();
-			if (all != null && wakeInfos != null)
+			if (all != null)
 				for (int i = 0; i < all.Length; i++)
 					if (all[i] != null && all[i].career == career && all[i].Level == 1)
-						foreach (Network.Messages.WakeInfo w in wakeInfos)
-							if (w.m_cardID == all[i].CardID)
-							{
-								list.Add(Get(career, w.m_cardID, Math.Max(1, w.m_level)) ?? all[i]);
-								break;
-							}
+					{
+						int level = 1;
+						if (wakeInfos != null)
+							foreach (Network.Messages.WakeInfo w in wakeInfos)
+								if (w.m_cardID == all[i].CardID)
+									level = Math.Max(1, w.m_level);
+						list.Add(Get(career, all[i].CardID, level) ?? all[i]);
+					}
 			return list;
 		}
 

@@ -351,6 +351,9 @@ namespace Game.Tests
                 Assert.Contains("m_itemID=10014", m_game.ServerLog);
                 m_game.Server.Command("GS2U_WingRise m_level=1 m_exp=5");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "5/10", 5), JobsD.Errors(m_game));
+                m_game.Server.Command("GS2U_WingRise m_level=2 m_exp=0"); // the next level: its slot on the ring lights up
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "0/20", 5), JobsD.Errors(m_game));
+                Assert.Equal("+150", m_game.Label(Right + "PropList/Panel/0/Value"));
             }
             finally
             {

@@ -300,6 +300,7 @@ namespace Game.Tests
         {
             string up = OpenPetDetail();
             Assert.Equal("5/1", m_game.Label(up + "Stuff/Value"));
+            Assert.Equal("Speed 10", m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/5/Label") + " " + m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/5/Value"));
             Assert.False(m_game.Host.Find(up + "Star/2").activeSelf);
             JobsD.Sends(m_game, "U2GS_UpStartPet", () => JobsD.Click(m_game, up + "ButtonUpdate"));
             m_game.Server.Command("GS2U_UpStartPetResult m_petID=1 m_curStar=1");

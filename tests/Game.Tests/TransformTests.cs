@@ -31,12 +31,17 @@ namespace Game.Tests
         {
             int level = GameUtil.GetLocalPlayer().GetProp_Level();
             SetProps(2, 50);
+            m_game.Server.Broadcast(new GS2U_WakeInfoList()); // a new player: no card met yet
+            JobsD.Menu<TransformPanel>(m_game, "TransformP");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/2/LblName") == "Aurora", 5), JobsD.Errors(m_game));
+            Assert.Equal("Complete the task The Elder's Call to meet Luna.", m_game.Label(Page + "TipInfo/Value"));
+            JobsD.Click(m_game, Page + "SpBg/BtnLevelUp");
+            Assert.Equal("Awaken the goddess first.", m_game.Label("SystemPromptPanel/Anchor/Label"));
             var cards = new GS2U_WakeInfoList(); // Luna awakened at level 1 (third passive locked), Aurora not yet
             cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 1, m_level = 1, m_activeProgress = 10000, m_unlockStateMax = 2 });
             cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 2, m_level = 1, m_unlockStateMax = 3 });
             m_game.Server.Broadcast(cards);
-            JobsD.Menu<TransformPanel>(m_game, "TransformP");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpTitle2/LblLv") == "Level 1", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Page + "Btn/GoddessGoFight").activeSelf, 5), JobsD.Errors(m_game));
             Assert.Equal("Luna", m_game.Label(Page + "List/1/LblName"));
             Assert.Equal("Aurora", m_game.Label(Page + "List/2/LblName"));
             Assert.Equal("Unlocks at level 3", m_game.Label(Page + "SpBg/GoddessPassiveSkill_III/name"));
