@@ -34,7 +34,7 @@ namespace PelnoTra
             /// <summary>The wing model of a race: wings are per race under Prefab/role/wing/.</summary>
             public static string GetWingResourcePath(int wingModelId, int race) { return WingPath + "wing_" + wingModelId + "_" + race; }
 
-            public static string GetResourcePath(Cfgnpc cfg) { return cfg == null ? string.Empty : NpcPath + cfg.name; }
+            public static string GetResourcePath(Cfgnpc cfg) { return cfg == null ? string.Empty : NpcPath + cfg.model; }
             public static string GetResourcePath(Cfgobject cfg) { return cfg == null ? string.Empty : ObjectPath + cfg.id; }
         }
 

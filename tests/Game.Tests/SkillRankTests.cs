@@ -185,8 +185,8 @@ namespace Game.Tests
             ulong player = GameUtil.GetLocalPlayer().code;
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
-            // 207, 209: at the mining spot, no uses left gets the buy-more box; with uses, mining starts.
-            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x + 8, m_y = at.y + 8 } });
+            // 207, 209: the mining spot touched from afar: the player walks up to it (stopping at the
+            // talk distance) and the button shows; no uses left gets the buy-more box; with uses, mining starts.
             Assert.True(m_game.Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_20802"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Click("MainPanel/Bottom/BottomNode/LifeSkill");
