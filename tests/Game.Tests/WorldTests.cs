@@ -43,6 +43,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_Telesport", mark), m_game.GameErrors);
             // The flight lands beyond the arrival point; the server then places the player.
             Assert.True(Host.RunUntil(() => Player.fsm.GetCurrentState() is PelnoTra.Idle && Player.position2d.x > 60, 10), "the flight did not land");
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("TransferTriggerMaskPanel"), 5), "the portal's mask stays");
             m_game.Server.Broadcast(new Network.Messages.GS2U_TransferNewPos { m_code = Player.code, m_pos = new Network.Messages.TransferPosInfo { m_x = 58, m_y = 59 } });
             Assert.True(Host.RunUntil(() => Player.position2d == new UnityEngine.Vector2(58, 59), 5), "at " + Player.position2d);
         }
