@@ -137,6 +137,8 @@ namespace GameServer
         private readonly List<TcpListener> m_listeners = new List<TcpListener>();
         private HttpListener m_http;
         public int MapId = 1;
+        /// <summary>The map of the last map change sent from the console (its NPCs follow once the client has loaded it).</summary>
+        private int m_changedMap;
         /// <summary>Milliseconds between the map change and the select result on entering the game
         /// (0: one write), as a real server may send them apart.</summary>
         public int EnterGap;
@@ -323,8 +325,14 @@ namespace GameServer
                 Role role;
                 lock (m_entering)
                 {
-                    if (!m_entering.TryGetValue(conn, out role)) return;
-                    m_entering.Remove(conn);
+                    if (m_entering.TryGetValue(conn, out role)) m_entering.Remove(conn);
+                }
+                if (role == null)
+                {
+                    // After a map change sent from the console: the NPCs of that map.
+                    GS2U_NpcList placed = MapNpcs(m_changedMap);
+                    if (placed != null) conn.Send(placed);
+                    return;
                 }
                 conn.Send(BaseInfo(role));
                 conn.Send(BattleProps(role));
@@ -430,6 +438,7 @@ namespace GameServer
         /// <summary>Sends a message to every connected game client.</summary>
         public int Broadcast(BaseMessage msg)
         {
+            if (msg is Any_ChangeMap) m_changedMap = ((Any_ChangeMap)msg).m_mapId;
             List<Connection> clients;
             lock (m_gameClients) clients = new List<Connection>(m_gameClients);
             foreach (Connection c in clients) c.Send(msg);
