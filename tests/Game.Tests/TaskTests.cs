@@ -41,6 +41,7 @@ namespace Game.Tests
             JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskPanel"), 5), JobsB.Errors(m_game));
             See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
+            See("TaskPanel/PanelOffset/Switch/Main/GetBtn/Lab", "Go"); // the elder's call, under way: go to him
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
         }
 
