@@ -266,6 +266,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(skills);
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 3);
             SetProp(RolebaseAttribute.Gold, 50);
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21003, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 18 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) >= 2, 5));
             Menu("Fishing");
             Shows("Normal/Exp/Value \"10/100\"");
             Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
@@ -302,6 +304,21 @@ namespace Game.Tests
             Shows("Normal/Exp/Value \"30/100\"");
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Making");
             Shows("Normal/Exp/Value \"40/100\"");
+            // 207: make a bed of the materials in the bag.
+            SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
+            Shows("Pages/Making/List/Item0/Num \"" + Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) + "/1\"");
+            Click("LifeSkillPanel/PanelOffset/Pages/Making/Make");
+            Shows("SubPage_Making/Desc \"Make [Oak bed]\"");
+            mark = m_game.Mark();
+            Click("LifeSkillPanel/PanelOffset/SubPage_Making/OK");
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), JobsF.Errors(m_game));
+            Assert.Contains("U2GS_UseLifeSkill m_npcCode=0 m_param=501 m_times=1 m_type=5", m_game.ServerLog.Substring(mark));
+            GS2U_GiveRewardAck ack = new GS2U_GiveRewardAck { m_type = (int)LifeSkillType.Making };
+            ack.m_infos.Add(new itemInfo { m_itemID = 40001, m_itemNum = 1 });
+            ack.m_infos.Add(new itemInfo { m_itemID = 10001, m_itemNum = 2 });
+            m_game.Server.Broadcast(ack);
+            Shows("SubPage_MakingResult/Name \"Oak Bed\"");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21003");
             counts.m_playerDailyCountList[0].m_dailyValue = 0;
             m_game.Server.Broadcast(counts);
             m_game.CloseScreens();
