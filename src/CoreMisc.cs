@@ -79,8 +79,8 @@ public enum TenginDepth
 public enum RoleState
 {
     NORMAL = 0,
-    DAILY = 1,
-    COPY = 2,
+    COPY = 1,
+    DAILY = 3,
 }
 
 /// <summary>

@@ -4,10 +4,10 @@ namespace Database
 	public enum TMapType
 	{
 		Map = 0,
-		City = 1,
-		Copy = 2,
-		Planes = 3,
-		PlayMap = 4,
+		Copy = 1,
+		Planes = 2,
+		PlayMap = 3,
+		City = 4,
 	}
 
 	/// <summary>Kind of a copy map (Cfgmapsetting.subtype when type is Copy).</summary>

@@ -160,6 +160,21 @@ namespace Game.Tests
             Shows("countdownLabel \"The goblins wake up!\"");
             Shows("countdownLabel \"Defeat the goblin king.\"");
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", m_game.Mark(), 5f), JobsB.Errors(m_game));
+            // The main screen's Leave asks in the copy's own words; in a team it is the team's leave.
+            Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
+            Shows("\"Leave this copy?\"");
+            Click("MessageBoxPanel/Anchor/Offset/Button2");
+            GS2U_MyTeamInfo team = new GS2U_MyTeamInfo { m_base = new TeamBaseInfo { m_teamID = 5, m_leaderID = PelnoTra.LPersistentData.lpRoleId } };
+            team.m_infos.Add(new TeamMemberInfo { m_playerID = PelnoTra.LPersistentData.lpRoleId, m_playerName = "Hero", m_level = 1, m_career = 101, m_race = 1, m_code = 1 });
+            team.m_infos.Add(new TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 101, m_race = 1, m_code = 2 });
+            m_game.Server.Broadcast(team);
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5), JobsB.Errors(m_game));
+            Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
+            Shows("\"Leave the copy?\"");
+            int mark = m_game.Mark();
+            Sends("U2GS_LeaveCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("U2GS_LeaveCopyMap m_type=1", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
             ChangeMap(1);
         }
 
