@@ -137,7 +137,7 @@ public enum MapSubType
 /// </summary>
 public enum TileType
 {
-    Type_House = 40,
+    Type_House = 31,
 }
 
 /// <summary>

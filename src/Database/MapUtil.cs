@@ -15,7 +15,7 @@ namespace Database
 			Date = 2,
 			BattleRoyale = 3,
 			Race = 4,
-			Homestead = 5,
+			Homestead = 31,
 			Sokoban = 6,
 			PoolParty = 7,
 			FindTreasure = 8,

@@ -2,7 +2,8 @@
 // its www folder, such as notices and version files) over HTTP, the login server and the game
 // server over TCP, speaking the framing of Network.Framing with the game assembly's message
 // classes. It answers the login, the role list, role creation and deletion, and entering the map
-// (with the NPCs its MapInfo file places), from what the client sent; it keeps nothing else, logs
+// (with the NPCs its MapInfo file places), from what the client sent; EnterHome moves the player
+// onto the home's map and LeaveCopyMap there back to where it stood; it keeps nothing else, logs
 // every message it gets, and sends the clients any message typed on its console (or read from a
 // file with "file PATH"):
 //     TypeName m_field=value m_other=value
@@ -137,8 +138,13 @@ namespace GameServer
         private readonly List<TcpListener> m_listeners = new List<TcpListener>();
         private HttpListener m_http;
         public int MapId = 1;
-        /// <summary>The map of the last map change sent from the console (its NPCs follow once the client has loaded it).</summary>
+        /// <summary>The map of the last map change sent (its NPCs follow once the client has loaded it).</summary>
         private int m_changedMap;
+        /// <summary>The home, a map of its own (mapsetting type 3, subtype 31).</summary>
+        public const int HomeMap = 6001;
+        /// <summary>The player's map and the spot it last stood at; the same of the map it left for
+        /// a home (null outside a home), where LeaveCopyMap takes it back.</summary>
+        private Any_ChangeMap m_at = new Any_ChangeMap(), m_homeReturn;
         /// <summary>Milliseconds between the map change and the select result on entering the game
         /// (0: one write), as a real server may send them apart.</summary>
         public int EnterGap;
@@ -319,6 +325,26 @@ namespace GameServer
                 }
                 else conn.Send(change, result);
                 lock (m_entering) m_entering[conn] = role;
+                m_at = To(role.MapId, role.X, role.Y);
+                m_homeReturn = null;
+            }
+            else if (msg is U2GS_StopMove)
+            {
+                m_at.m_x = ((U2GS_StopMove)msg).m_x;
+                m_at.m_y = ((U2GS_StopMove)msg).m_y;
+            }
+            else if (msg is U2GS_EnterHome)
+            {
+                if (m_homeReturn == null) m_homeReturn = To(m_at.m_mapId, m_at.m_x, m_at.m_y);
+                Any_ChangeMap home = To(HomeMap, 20f, 20f);
+                Moved(home);
+                conn.Send(home);
+            }
+            else if (msg is U2GS_LeaveCopyMap && m_homeReturn != null)
+            {
+                Moved(m_homeReturn);
+                conn.Send(m_homeReturn);
+                m_homeReturn = null;
             }
             else if (msg is U2GS_EnteredMap)
             {
@@ -435,10 +461,22 @@ namespace GameServer
             Set(target, "m_mapId", role.MapId.ToString());
         }
 
+        private static Any_ChangeMap To(int mapId, float x, float y)
+        {
+            return new Any_ChangeMap { m_mapId = mapId, m_x = x, m_y = y, m_lineID = 1 };
+        }
+
+        /// <summary>Keeps the map and spot of a map change sent to the player.</summary>
+        private void Moved(Any_ChangeMap change)
+        {
+            m_changedMap = change.m_mapId;
+            m_at = To(change.m_mapId, change.m_x, change.m_y);
+        }
+
         /// <summary>Sends a message to every connected game client.</summary>
         public int Broadcast(BaseMessage msg)
         {
-            if (msg is Any_ChangeMap) m_changedMap = ((Any_ChangeMap)msg).m_mapId;
+            if (msg is Any_ChangeMap) Moved((Any_ChangeMap)msg);
             List<Connection> clients;
             lock (m_gameClients) clients = new List<Connection>(m_gameClients);
             foreach (Connection c in clients) c.Send(msg);

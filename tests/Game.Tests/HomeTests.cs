@@ -82,22 +82,26 @@ namespace Game.Tests
             Assert.Equal("30", rows[0].transform.Find("LblCost").GetComponent<UILabel>().text);
             Assert.Equal("Ship_Friend", rows[0].transform.Find("FriendShip").GetComponent<UISprite>().spriteName);
             Assert.Equal("Decorating", rows[1].transform.Find("Btn/Label").GetComponent<UILabel>().text);
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[0].transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_EnterHome", mark), JobsE.Errors(m_game));
             Assert.Contains("m_roleID=81", m_game.ServerLog.Substring(mark));
-            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = 81 });
+            InHome(81);
             GS2U_HomeInfo home = new GS2U_HomeInfo { m_ownerID = 81, m_ownerName = "Eva", m_homeID = 0x20005, m_homeLvl = 2, m_homeName = "Fern Hall", m_stylish = 40 };
             home.m_areas.Add(new HomeAreaInfo { m_areaID = 1, m_areaLvl = 1 });
             home.m_areas.Add(new HomeAreaInfo { m_areaID = 2, m_areaLvl = 1 });
-            m_game.Server.Broadcast(home);
+            JobsE.Sends(m_game, "U2GS_HomeVisit", () => m_game.Server.Broadcast(home)); // the room's list of friends' homes
+            m_game.Server.Broadcast(friends);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Eva", 3), JobsE.Errors(m_game));
             Assert.Equal("2", m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/Level"));
             Assert.Equal("40", m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
+            m_game.Host.Frames(5);
             List<GameObject> others = JobsE.Rows(m_game, "OtherRoomPanel/Anchor/TopLeft/RoomInfo/Toggle/FriendsPanel/Panel");
             Assert.Equal("Leo", Assert.Single(others).transform.Find("LblName").GetComponent<UILabel>().text);
             JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/ReturnBtn");
             JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "OtherRoomPanel/Anchor/leavePanel/back"));
+            Back(at);
         }
 
         [Fact]
@@ -118,9 +122,10 @@ namespace Game.Tests
         [Fact]
         public void EnterUpgradeAndLeaveMyHome()
         {
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
             OpenHome(0x10007);
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
-            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = LPersistentData.lpRoleId });
+            InHome(LPersistentData.lpRoleId);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Nest", 3), JobsE.Errors(m_game));
             Assert.Equal("1/2", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelProgress/Label"));
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelBtn");
@@ -132,7 +137,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Nest", m_popularity = 12 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Level") == "2", 3), JobsE.Errors(m_game));
             Assert.Equal("2/2", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelProgress/Label"));
-            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
+            LeaveHome(at);
         }
         [Fact]
         public void GiveFurnitureToMyPartner()
@@ -171,7 +176,7 @@ namespace Game.Tests
         {
             OpenHome(0x10007);
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
-            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = LPersistentData.lpRoleId });
+            InHome(LPersistentData.lpRoleId);
             GS2U_SendAllFurniInfo_Sync layout = new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new System.Collections.Generic.List<HomeLayoutInfo>() };
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 1, m_type = 1 });
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 50, m_type = 1 });
@@ -186,6 +191,7 @@ namespace Game.Tests
         [Fact]
         public void DecorateMyHomeAndTheHudComesBack()
         {
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 11, m_maxNum = 30, m_openNum = 30 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 40001, m_itemUID = 9301, m_number = 1 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 40002, m_itemUID = 9302, m_number = 2 });
@@ -220,7 +226,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_SaveFurniTrueResult_Sync { m_isSucc = true, m_change_furnitrueData = layout.m_betweenExampleData });
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HUDPanel"), 3), JobsE.Errors(m_game));
-            JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
+            LeaveHome(at);
         }
         /// <summary>Touches a furniture piece of my home (its model takes the touch).</summary>
         private void Touch(int itemId)
@@ -232,12 +238,27 @@ namespace Game.Tests
             m_game.Host.Frames(3);
         }
 
-        /// <summary>Leaves my home; the server takes the hero back to where it was entered from.</summary>
+        /// <summary>Waits until the server has moved the hero onto the home's map, then has it say whose home it is.</summary>
+        private void InHome(ulong owner)
+        {
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null && WorldState.activeScene.mapId == GameServer.Server.HomeMap, 15), JobsE.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = owner });
+        }
+
+        /// <summary>Leaves my home by its return button.</summary>
         private void LeaveHome(Vector2 at)
         {
             JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/ReturnBtn"));
-            m_game.Server.Command("Any_ChangeMap m_mapId=" + PelnoTra.WorldState.activeScene.mapId + " m_x=" + at.x + " m_y=" + at.y + " m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null && (GameUtil.GetLocalPlayer().position2d - at).magnitude < 1, 15), JobsE.Errors(m_game));
+            Back(at);
+        }
+
+        /// <summary>The server takes the hero back to where it entered the home: the home's screens close and its furniture goes.</summary>
+        private void Back(Vector2 at)
+        {
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null && WorldState.activeScene.mapId != GameServer.Server.HomeMap && (GameUtil.GetLocalPlayer().position2d - at).magnitude < 1, 15), JobsE.Errors(m_game));
+            foreach (string screen in new[] { "HomeInfoPanel", "HomesteadPanel", "FurnitureInteractionPanel", "MyRoomPanel", "OtherRoomPanel" })
+                Assert.False(m_game.IsOpen(screen), screen + " stays open");
+            Assert.Null(m_game.Host.Find("[FurnitureManager]/[Furniture]/Furniture_40003"));
         }
 
         [Fact]

@@ -185,11 +185,19 @@ namespace Common.GameManager
             }
         }
 
+        /// <summary>Leaves the current state, which stays current while it leaves (what its Leave
+        /// tells may look at the active scene), then removes it.</summary>
         private void LeaveTop(IGameState next, object arg, ReservedAction action)
         {
             IGameState top = m_stack[m_stack.Count - 1];
-            m_stack.RemoveAt(m_stack.Count - 1);
-            top.Leave(new StateCue(top, null, next, arg, action));
+            try
+            {
+                top.Leave(new StateCue(top, null, next, arg, action));
+            }
+            finally
+            {
+                m_stack.Remove(top);
+            }
         }
 
         /// <summary>
