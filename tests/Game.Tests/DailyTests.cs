@@ -387,9 +387,21 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => Rows("BattleRoyaleEnterPanel/Anchor/Offset/Content/award/panel/grid") == 2, 5), JobsB.Errors(m_game));
             Tip("No. 1"); // the two ranks of the reward table
             Tip("No. 2");
-            Click("BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn"); // the sign-up is on another map
-            See("MessageBoxPanel/Anchor/Offset/Label", "The sign-up is in Old Forest. Travel to Old Forest now?");
-            Sends("U2GS_TransferMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            const string match = "BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn";
+            m_game.Server.Broadcast(new GS2U_InitEquip()); // no weapon worn: the game's tip
+            m_game.Host.Frames(5);
+            Click(match);
+            Tip("Equip a weapon before signing up.");
+            GS2U_InitEquip worn = new GS2U_InitEquip();
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 1 });
+            m_game.Server.Broadcast(worn);
+            m_game.Host.Frames(5);
+            Sends("U2GS_AliveApply_Request", () => Click(match)); // signed up on the sign-up map, the town
+            m_game.Server.Broadcast(new GS2U_AliveApply_Ack());
+            m_game.Host.Frames(5);
+            Click(match);
+            Tip("You have already signed up.");
+            m_game.Server.Broadcast(new GS2U_InitEquip());
             Home();
         }
 
