@@ -13,12 +13,12 @@ namespace EquipmentDefine
     {
         Weapon = 0,
         Helmet = 1,
-        Breastplate = 2,
-        Trousers = 3,
-        Boot = 4,
-        Necklace = 5,
+        Earrings = 2,
+        Breastplate = 3,
+        Necklace = 4,
+        Trousers = 5,
         Ring = 6,
-        Earrings = 7,
+        Boot = 7,
         Count = 8,
         Wing = 9,
     }

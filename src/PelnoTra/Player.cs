@@ -91,7 +91,7 @@ namespace PelnoTra
         public void Equip(int equipId)
         {
             Database.Cfgequipment cfg = Database.Cfgequipment.GetFromDict(equipId);
-            EquipmentDefine.EquipmentType type = cfg != null ? (EquipmentDefine.EquipmentType)cfg.SubType : default(EquipmentDefine.EquipmentType);
+            EquipmentDefine.EquipmentType type = cfg != null ? (EquipmentDefine.EquipmentType)cfg.Type : default(EquipmentDefine.EquipmentType);
             Equip(type, equipId);
         }
 

@@ -169,12 +169,12 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
-        /// <summary>The server's worn equipment: a sword and an armour; the bag with the refining materials.</summary>
-        private void WearTwo()
+        /// <summary>The server's worn equipment: a sword and an armour (a wand and a robe); the bag with the refining materials.</summary>
+        private void WearTwo(uint weapon = 10101, uint body = 10201)
         {
             var worn = new GS2U_InitEquip();
-            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 1 });
-            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9302, m_itemID = 10201, m_containerType = 6, m_index = 2, m_quality = 1 });
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = weapon, m_containerType = 6, m_index = 0, m_quality = 1 });
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9302, m_itemID = body, m_containerType = 6, m_index = 3, m_quality = 1 });
             m_game.Server.Broadcast(worn);
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9303, m_number = 5 });
@@ -192,7 +192,7 @@ namespace Game.Tests
             WearTwo();
             var stars = new GS2U_EquipUpStarInfoList();
             stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 0, m_level = 0 });
-            stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 2, m_level = 0 });
+            stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 3, m_level = 0 });
             m_game.Server.Broadcast(stars);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Intensify");
@@ -215,7 +215,7 @@ namespace Game.Tests
             WearTwo();
             var levels = new GS2U_EquipRefineLevel();
             levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 0, m_level = 0 });
-            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 2, m_level = 0 });
+            levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 3, m_level = 0 });
             m_game.Server.Broadcast(levels);
             m_game.Host.Seconds(0.5f);
             // Refine in the worn sword's tips opens the refining page on the sword.
@@ -236,10 +236,32 @@ namespace Game.Tests
                 m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") + JobsD.Errors(m_game));
             Assert.Equal("+20", m_game.Label(Rows + "Item0/CurValue"));
             Assert.Equal("+5", m_game.Label(Rows + "Item0(Clone)/CurValue"));
-            AsCareer(201, () => // a mage's refining page lists the sword's properties too
+            // Refine in the worn armour's tips, with no refining material left: the where-to-get screen opens.
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9305, m_number = 5 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10004, m_itemUID = 9306, m_number = 4 });
+            m_game.Server.Broadcast(bag);
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, "PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Package");
+            OpenTips(Info + "Left/RoleBaseInfo/Equipment/List/3");
+            JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
+            m_game.Host.Seconds(0.5f);
+            Assert.Equal("Armour refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
+            JobsD.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Experience Book", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Copy", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
+            AsCareer(201, () => // Refine in a mage's worn wand's tips opens the refining page on the wand
             {
-                OpenInfo("Intensify");
-                JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+                WearTwo(20101, 20201);
+                var init = new GS2U_EquipRecastInfoInit();
+                for (int pos = 1; pos <= 8; pos++) init.m_recastInfoList.Add(Recast(pos, 20));
+                m_game.Server.Broadcast(init);
+                m_game.Host.Seconds(0.5f);
+                OpenInfo("Package");
+                OpenTips(Info + "Left/RoleBaseInfo/Equipment/List/0");
+                JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
+                m_game.Host.Seconds(0.5f);
+                Assert.Equal("Weapon refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
                 Assert.Equal("Physical attack +5", m_game.Label(Rows + "Item0(Clone)/Name") + " " + m_game.Label(Rows + "Item0(Clone)/CurValue"));
             });
         }
