@@ -75,9 +75,23 @@ namespace Game.Tests
             Assert.Equal("Permanent", periods[0].transform.Find("Label").GetComponent<UILabel>().text);
             Assert.Equal("Wardrobe score +10", periods[0].transform.Find("reward").GetComponent<UILabel>().text);
             Assert.Equal("7 days", periods[1].transform.Find("Label").GetComponent<UILabel>().text);
+            Assert.False(m_game.Host.Find(Right + "UnLock").activeSelf); // no period picked yet
             JobsE.ClickObject(m_game, periods[0]);
             Assert.True(m_game.Host.Find(Right + "UnLock").activeSelf, JobsE.Errors(m_game));
+            // Frost picked after Rose's Permanent: UnLock waits for Frost's own period, whose cost
+            // (50 of item 4, none held) shows red, and UnLock then sends nothing.
+            GameObject frost = JobsE.Rows(m_game, Right + "Panel/ItemGrid").Find(r => r.transform.Find("Name").GetComponent<UILabel>().text == "Frost Blade");
+            JobsE.ClickObject(m_game, frost.transform.Find("Btn").gameObject);
+            Assert.False(m_game.Host.Find(Right + "UnLock").activeSelf);
+            JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[0]);
+            Assert.Equal("[ff0000]0[-]/50", m_game.Label(Right + "Conditional/Consume/List/tmp/num"));
             int mark = m_game.Mark();
+            JobsE.Click(m_game, Right + "UnLock");
+            Assert.False(m_game.WaitForClientMessage("U2GS_BuyFashion", mark, 1f), JobsE.Errors(m_game));
+            GameObject rose = JobsE.Rows(m_game, Right + "Panel/ItemGrid").Find(r => r != frost);
+            JobsE.ClickObject(m_game, rose.transform.Find("Btn").gameObject);
+            JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[0]);
+            mark = m_game.Mark();
             JobsE.Click(m_game, Right + "UnLock");
             Assert.True(m_game.WaitForClientMessage("U2GS_BuyFashion", mark), JobsE.Errors(m_game));
             Assert.Contains("m_fashionID=101 m_time=0", m_game.ServerLog.Substring(mark));
@@ -85,7 +99,6 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Right + "UnLock").activeSelf, 3), JobsE.Errors(m_game));
             Assert.True(m_game.Host.Find(Right + "Btn/Dress").activeInHierarchy); // the piece bought can be worn
             // The other piece, not owned, picked next: no Dress for it.
-            GameObject frost = JobsE.Rows(m_game, Right + "Panel/ItemGrid").Find(r => r.transform.Find("Name").GetComponent<UILabel>().text == "Frost Blade");
             JobsE.ClickObject(m_game, frost.transform.Find("Btn").gameObject);
             Assert.False(m_game.Host.Find(Right + "Btn/Dress").activeInHierarchy, JobsE.Errors(m_game));
         }

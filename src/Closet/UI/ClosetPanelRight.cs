@@ -359,6 +359,7 @@ namespace Closet.UI {
 			}
 			this.mRefrashTime = null;
 			this.mTimeLabel.gameObject.SetActive(false);
+			this.mUnlockBtn.SetActive(false);
 			this.RefrashDressBtn(this.mCurrentItem);
 			this.mBtnList.SetActive(this.mManager.MyFasionData.ContainsKey(this.mCurrentItem));
 			int[] timelImitArr = this.mCurrentItem.timeLimit;
