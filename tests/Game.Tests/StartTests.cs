@@ -70,7 +70,14 @@ namespace Game.Tests
             BackToRoleScreen();
             UnityEngine.Transform rows = m_game.Host.Find("SelectPlayerPanel/Left/PlayerList").transform;
             Assert.Equal("Second", m_game.Label("SelectPlayerPanel/Anchor/Name"));
-            Assert.True(rows.GetChild(1).Find("Icon").gameObject.activeSelf && rows.GetChild(2).Find("Add").gameObject.activeSelf);
+            Assert.True(rows.GetChild(1).Find("Icon").gameObject.activeInHierarchy && rows.GetChild(2).Find("Add").gameObject.activeInHierarchy);
+            Assert.False(m_game.Host.Find("SelectPlayerPanel/Left/Clone").activeSelf); // the row template shows no extra icon
+            // Hero picked, then Second again: only the row picked stays lit.
+            UICamera.Notify(rows.GetChild(0).Find("Icon").gameObject, "OnClick", null);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero", 5), m_game.Host.DescribeScreens());
+            UICamera.Notify(rows.GetChild(1).Find("Icon").gameObject, "OnClick", null);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Second", 5), m_game.Host.DescribeScreens());
+            Assert.True(rows.GetChild(1).Find("Icon").GetComponent<UIToggle>().value && !rows.GetChild(0).Find("Icon").GetComponent<UIToggle>().value);
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Left/Delete"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("DeletePlayerPanel/Anchor/BtnOk"), 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero" && !rows.GetChild(1).Find("Icon").gameObject.activeSelf, 5), m_game.Host.DescribeScreens());
