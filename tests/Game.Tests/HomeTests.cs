@@ -210,6 +210,7 @@ namespace Game.Tests
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2");
             Assert.False(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/1").GetComponent<UIToggle>().value); // only the class chosen stays lit
             Assert.True(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2").GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassClone").activeSelf); // no blank tab beside the classes
             JobsE.Click(m_game, Fur + "40002");
             Assert.Equal("Rose Vase", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Name"));
             Assert.Equal("Decorates the home.", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Info/Info"));
