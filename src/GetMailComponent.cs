@@ -112,7 +112,8 @@ public class GetMailComponent : MonoBehaviour
             go.SetActive(true);
             go.name = m.m_mailInfo.m_mailID.ToString();
             SetLabel(go.transform, "Title", m.m_mailInfo.m_mailTitle);
-            SetLabel(go.transform, "Sender", m.m_mailInfo.m_senderName);
+            // An empty sender is the system, named as MailItemComponent.WriteTitle names it.
+            SetLabel(go.transform, "Sender", m.m_mailInfo.m_senderName == "" ? Locale.TextManager.GetText_S(Locale.TextDef.CnTextLuckyCoinSystem) : m.m_mailInfo.m_senderName);
             SetActive(go.transform, "Unread", m.m_mailInfo.m_mailReadTime == 0);
             SetActive(go.transform, "Attach", m.m_mailInfo.m_ishaveAttach);
             UIEventListener.Get(go).onClick = delegate { Select(m); };

@@ -56,6 +56,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_ChatErrorResult m_reason=-7");
             Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/F_SYSTEM"));
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("The player is not online."), 5), Shown() + m_game.GameErrors);
+            Assert.Equal("You cannot speak in System chat yet.", m_game.Label("ChatPanel/Anchor/Input-Panel/Notice"));
             m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
             ChatPanel.Close();
         }

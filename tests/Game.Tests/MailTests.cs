@@ -49,6 +49,7 @@ namespace Game.Tests
             else Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat/Social"), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/" + second) != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Reward " + first, m_game.Label(Box + "Left_Content/Grid/" + first + "/Title"));
+            Assert.Equal("System", m_game.Label(Box + "Left_Content/Grid/" + first + "/Sender"));
             Assert.Equal("Pal", m_game.Label(Box + "Left_Content/Grid/" + second + "/Sender"));
         }
 
