@@ -105,7 +105,7 @@ namespace LauncherHost
                 UIProgressBar bar = child.GetComponent<UIProgressBar>();
                 UISprite sprite = child.GetComponent<UISprite>();
                 if (input != null) sb.AppendLine("  " + p + " input \"" + input.value + "\"");
-                else if (label != null && !string.IsNullOrEmpty(label.text)) sb.AppendLine("  " + p + " \"" + label.text + "\"");
+                else if (label != null && label.enabled && !string.IsNullOrEmpty(label.text)) sb.AppendLine("  " + p + " \"" + label.text + "\"");
                 if (toggle != null) sb.AppendLine("  " + p + " toggle " + (toggle.value ? "on" : "off"));
                 if (bar != null) sb.AppendLine("  " + p + " value " + bar.value);
                 if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.AppendLine("  " + p + " sprite " + sprite.spriteName);

@@ -213,6 +213,9 @@ namespace Game.Tests
             Shows("LeavePrompt \"Leave (2");
             Shows("Past/Exp \"300\"");
             Shows("TimeRoot/Time \"1m35s\"");
+            // Each drop shows its own count: 2 potions; the one book shows none (a count shows above 1).
+            Shows("DropItem/Clone(Clone)/Item(Clone)/Num \"2\"");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.Host.DescribeScreens(), "DropItem/Clone\\(Clone\\)/Item\\(Clone\\)/Num "));
             Sends("U2GS_LeaveCopyMap", () => Click("CopyResultPanel/Anchor/Offset/LeavePrompt"));
         }
 
