@@ -58,6 +58,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("The player is not online."), 5), Shown() + m_game.GameErrors);
             Assert.Equal("You cannot speak in System chat yet.", m_game.Label("ChatPanel/Anchor/Input-Panel/Notice"));
             Assert.False(m_game.Host.Find("ChatPanel/Anchor/Channel-Grid/B_WORLD").GetComponent<UIToggle>().value); // one page lit
+            Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/A_ALL"));
+            Assert.Equal("You cannot speak in All chat yet.", m_game.Label("ChatPanel/Anchor/Input-Panel/Notice"));
             m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
             ChatPanel.Close();
         }
