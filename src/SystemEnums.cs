@@ -14,7 +14,7 @@ public enum ChatChannel
     LABA = 5,
     SYSTEM = 6,
     CHANNAL_COUNT = 7,
-    CHAT = 7,
+    CHAT = ALL,
     SYSTEMNOTICE = 8,
     AREALABA = 9,
     END = 10,

@@ -60,6 +60,7 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find("ChatPanel/Anchor/Channel-Grid/B_WORLD").GetComponent<UIToggle>().value); // one page lit
             Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/A_ALL"));
             Assert.Equal("You cannot speak in All chat yet.", m_game.Label("ChatPanel/Anchor/Input-Panel/Notice"));
+            Assert.True(m_game.Host.RunUntil(() => Shown().Contains("Bob"), 5), Shown()); // every channel's lines
             m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
             ChatPanel.Close();
         }
