@@ -114,14 +114,15 @@ namespace Goods
         }
 
         /// <summary>
-        /// The kind of a piece of equipment for its tips: a weapon names its weapon class,
-        /// anything else its slot.
+        /// The kind of a piece of equipment for its tips: a weapon names the weapon kind of its
+        /// career (equipClass, the career that wears it: Cfgplayer_desc.weapon), anything else its slot.
         /// </summary>
         public static string GetEquipType(int equipClass, int type)
         {
             if (type == (int)EquipmentDefine.EquipmentType.Weapon)
             {
-                return TextManager.Instance.GetWeaponTextByType(equipClass);
+                Cfgplayer_desc career = Cfgplayer_desc.Get(equipClass);
+                return TextManager.Instance.GetWeaponTextByType(career != null ? career.weapon : 0);
             }
             return GetEquipTypeName(type);
         }

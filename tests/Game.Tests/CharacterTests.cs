@@ -221,6 +221,7 @@ namespace Game.Tests
             // Refine in the worn sword's tips opens the refining page on the sword.
             OpenInfo("Package");
             OpenTips(Info + "Left/RoleBaseInfo/Equipment/List/0");
+            Assert.Equal("Light sword", m_game.Label("EquipTips/Anchor/Offset/Top/Type")); // the warrior's weapon kind
             JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
             m_game.Host.Seconds(0.5f);
             Assert.True(m_game.Host.Find(Info + "Center/Intensify/Refining").activeInHierarchy, m_game.Host.DescribeScreens());
@@ -259,6 +260,9 @@ namespace Game.Tests
                 m_game.Host.Seconds(0.5f);
                 OpenInfo("Package");
                 OpenTips(Info + "Left/RoleBaseInfo/Equipment/List/0");
+                var kind = m_game.Host.Find("EquipTips/Anchor/Offset/Top/Type").GetComponent<UILabel>(); // a mage's own: not red
+                Assert.Equal("Wand", kind.text);
+                Assert.NotEqual(UnityEngine.Color.red, kind.color);
                 JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
                 m_game.Host.Seconds(0.5f);
                 Assert.Equal("Weapon refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
