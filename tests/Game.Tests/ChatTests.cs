@@ -198,7 +198,7 @@ namespace Game.Tests
             OpenChat();
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=11>,Dragons,42</t>");
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("[Dragons]"), 5), Shown() + m_game.GameErrors);
-            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Bob m_senderID=78 m_senderLevel=13 m_content=welcome");
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Dee m_senderID=79 m_senderLevel=13 m_content=welcome");
             UnityEngine.Transform text = m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").transform;
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("welcome"), 5), Shown() + m_game.GameErrors);
             // The guild link asks to join that guild.
@@ -209,7 +209,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestJoinGuild", mark), m_game.GameErrors);
             Assert.Contains("m_guildID=42", m_game.ServerLog.Substring(mark));
             // A line's channel icon copies the line into the input.
-            UILabel name = System.Array.FindLast(text.GetComponentsInChildren<UILabel>(), l => l.text == "Bob");
+            UILabel name = System.Array.FindLast(text.GetComponentsInChildren<UILabel>(), l => l.text == "Dee");
             mark = m_game.Mark();
             UICamera.Notify(name.transform.parent.Find("Sprite").gameObject, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyChat", mark), m_game.GameErrors);
