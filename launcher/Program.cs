@@ -8,6 +8,7 @@
 //   type PATH TEXT     type TEXT into the UIInput at PATH (fires its change and submit events)
 //   wait N | wait Ns   run N frames, or N seconds of frames
 //   quit
+// "--mapinfo ASSETS" instead makes the maps' route files (the build runs it, see MapInfoFiles).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -213,6 +214,7 @@ namespace LauncherHost
     {
         public static int Main(string[] args)
         {
+            if (args.Length > 1 && args[0] == "--mapinfo") return MapInfoFiles(args[1]);
             string assets = args.Length > 0 ? args[0] : FindAssets();
             string data = args.Length > 1 ? args[1] : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(assets)), "run", "data");
             GameHost host = new GameHost();
@@ -236,6 +238,25 @@ namespace LauncherHost
                 {
                     EngineLoop.RunFrame();
                 }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Makes MapInfo/Minimap/&lt;scene&gt;_MapInfo.bytes (the placed objects the task routes, the
+        /// life skill Go and the world map read) from each MapInfo/&lt;scene&gt;_MapInfo.xml, with
+        /// the game's own MapInfoData.LoadScene and SaveScene.
+        /// </summary>
+        private static int MapInfoFiles(string assets)
+        {
+            EngineLoop.AssetsRoot = Path.GetFullPath(assets);
+            string folder = Path.Combine(EngineLoop.AssetsRoot, "MapInfo");
+            foreach (string xml in Directory.GetFiles(folder, "*" + MapElement.MapInfoData.XmlExtName))
+            {
+                string scene = Path.GetFileName(xml);
+                scene = scene.Substring(0, scene.Length - MapElement.MapInfoData.XmlExtName.Length);
+                GameObject root = MapElement.MapInfoData.LoadScene(scene);
+                if (!MapElement.MapInfoData.SaveScene(Path.Combine(folder, "Minimap"), scene, root)) return 1;
             }
             return 0;
         }

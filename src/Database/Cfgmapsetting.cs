@@ -546,11 +546,15 @@ namespace Database
 			}
 		}
 
-		/// <summary>The map a text names: its first number ("1001" or "[1001,1002]").</summary>
-		public static Cfgmapsetting Get(string id)
+		/// <summary>The first map of a scene name (the name column, as Scene.name and the tasks' maps hold it), or null.</summary>
+		public static Cfgmapsetting Get(string name)
 		{
-			int[] ids = DataConvert.Convert_int_array(id ?? "", fileName, 0);
-			return ids.Length == 0 ? null : Get(ids[0]);
+			for (int i = 0; i < _rowCount; i++)
+			{
+				Cfgmapsetting row = Get(arrID[i]);
+				if (row != null && row.name == name) return row;
+			}
+			return null;
 		}
 	}
 }

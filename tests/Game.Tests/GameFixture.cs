@@ -41,6 +41,10 @@ namespace Game.Tests
             string settings = Path.Combine(data, "settings.txt");
             File.WriteAllText(settings, "account=tester\nserverListUrl=http://127.0.0.1:" + http + "/serverlist\n"
                 + "httpPort=" + http + "\nloginPort=" + login + "\ngamePort=" + game + "\n");
+            // The server places the NPCs of the map files beside its settings, as beside assets/settings.txt.
+            Directory.CreateDirectory(Path.Combine(data, "MapInfo"));
+            foreach (string xml in Directory.GetFiles(Path.Combine(Root, "assets", "MapInfo"), "*.xml"))
+                File.Copy(xml, Path.Combine(data, "MapInfo", Path.GetFileName(xml)));
             Server.LogWriter = TextWriter.Synchronized(m_serverLog);
             Server = new Server(Settings.Load(settings));
             Server.Start();
