@@ -257,12 +257,12 @@ namespace UniScene
             return best;
         }
 
-        /// <summary>The placed objects of map `id` (its map info file, named by the map's res2), or null.</summary>
+        /// <summary>The placed objects of map `id` (the map info file of its scene), or null.</summary>
         public MapInfoData.MapBody GetMapBody(int id)
         {
             Database.Cfgmapsetting setting = Database.Cfgmapsetting.Get(id);
             if (setting == null) return null;
-            return MapInfoData.LoadSceneMsg(setting.res2, null, true);
+            return MapInfoData.LoadSceneMsg(setting.GetLevelName(), null, true);
         }
 
         public DynamicBlocker FindDynamicBlockerByName(string blockName)

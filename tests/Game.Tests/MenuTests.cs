@@ -286,11 +286,15 @@ namespace Game.Tests
             m_game.Server.Broadcast(bits);
             m_game.Host.Frames(5);
             OpenWorldMap();
+            // The town's map marks its NPCs (from the map file its res2 names), the meadow's its monsters.
+            const string marks = "WorldMap/CenterAnchor/CurrentMapPanel/Offect/Maps_Ossfet/Map_Panel/CurrentMap/CurrentMap_Mod/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(marks + "Component_Elder Rowan") != null, 5), m_game.Host.DescribeScreens());
             string meadow = "WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_2";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(meadow + "/SceneName/NameInfo") == "Green Meadow", 5), m_game.Host.DescribeScreens());
             Assert.Equal("Old Forest", m_game.Label("WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_3/SceneName/NameInfo"));
             Assert.True(m_game.Host.Click(meadow));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("WorldMap/CenterAnchor/CurrentMapPanel/Offect/Sign") == "Green Meadow", 5), m_game.Host.DescribeScreens());
+            Assert.Equal("Green Slime", m_game.Label(marks + "Component_Green Slime/Green Slime_Name"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/Teleport_Btn"), m_game.Host.DescribeScreens());
             if (m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 2)) m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
