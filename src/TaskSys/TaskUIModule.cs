@@ -197,7 +197,7 @@ namespace TaskSys
             {
                 Transform row = mGrid.transform.GetChild(i);
                 if (row != mItem.transform && mTasks.Find(t => t.ID.ToString() == row.name) == null)
-                    Destroy(row.gameObject);
+                    NGUITools.Destroy(row.gameObject); // out of the grid at once: a new list may bring the same task back
             }
             foreach (Task task in mTasks)
             {
