@@ -185,6 +185,12 @@ namespace Game.Tests
             ulong player = GameUtil.GetLocalPlayer().code;
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
+            // 207: with uses left, the fishing page's Go walks the player to the map's pond (map 1's Npc_4).
+            Menu("Fishing");
+            Click("LifeSkillPanel/PanelOffset/Pages/Fishing/Go");
+            Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(40, 10)).magnitude < 1.5f, 15), "at " + GameUtil.GetLocalPlayer().position2d + JobsF.Errors(m_game));
+            Assert.False(m_game.IsOpen("LifeSkillPanel"));
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
             // 207, 209: the mining spot touched from afar: the player walks up to it (stopping at the
             // talk distance) and the button shows; no uses left gets the buy-more box; with uses, mining starts.
             Assert.True(m_game.Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_20802"));

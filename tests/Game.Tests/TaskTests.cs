@@ -38,6 +38,23 @@ namespace Game.Tests
             SendTasks();
             See("TaskTipsPanel/Anchor/TaskRoot/1/Name", "[a6ff7aff][Main] [-]The Elder's Call");
             See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
+            PelnoTra.LocalPlayer hero = GameUtil.GetLocalPlayer(); // the tracked call walks the player to the elder (map 1's Npc_1)
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = hero.code, m_pos = new TransferPosInfo { m_x = 50, m_y = 40 } });
+            Assert.True(m_game.Host.RunUntil(() => hero.position2d == new UnityEngine.Vector2(50, 40), 5), JobsB.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/1");
+            Assert.True(m_game.WaitForClientMessage("U2GS_TriggerTaskBuff", mark, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
+            Assert.Contains("U2GS_TriggerTaskBuff m_taskID=1", m_game.ServerLog.Substring(mark));
+            Assert.True((hero.position2d - new UnityEngine.Vector2(24, 20)).magnitude < 4, "at " + hero.position2d);
+            m_game.Server.Command("Any_ChangeMap m_mapId=2 m_x=40 m_y=40 m_lineID=1"); // from map 2: to its trigger that leads to map 1
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            hero = GameUtil.GetLocalPlayer();
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/1");
+            Assert.True(m_game.Host.RunUntil(() => (hero.position2d - new UnityEngine.Vector2(8, 8)).magnitude < 1, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1"); // the call taken away ends its walk; back to town
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
             JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskPanel"), 5), JobsB.Errors(m_game));
             See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
