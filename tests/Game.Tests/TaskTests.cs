@@ -38,6 +38,11 @@ namespace Game.Tests
             SendTasks();
             See("TaskTipsPanel/Anchor/TaskRoot/1/Name", "[a6ff7aff][Main] [-]The Elder's Call");
             See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskPanel"), 5), JobsB.Errors(m_game));
+            See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
+            See("TaskPanel/PanelOffset/Switch/Main/GetBtn/Lab", "Go"); // the elder's call, under way: go to him
+            JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
             PelnoTra.LocalPlayer hero = GameUtil.GetLocalPlayer(); // the tracked call walks the player to the elder (map 1's Npc_1)
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = hero.code, m_pos = new TransferPosInfo { m_x = 50, m_y = 40 } });
             Assert.True(m_game.Host.RunUntil(() => hero.position2d == new UnityEngine.Vector2(50, 40), 5), JobsB.Errors(m_game));
@@ -55,11 +60,6 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
-            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskPanel"), 5), JobsB.Errors(m_game));
-            See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
-            See("TaskPanel/PanelOffset/Switch/Main/GetBtn/Lab", "Go"); // the elder's call, under way: go to him
-            JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
         }
 
         private void SetProp(RolebaseAttribute prop, int value)
