@@ -25,6 +25,7 @@ public class RedPointManager : Singleton<RedPointManager>
     private readonly Dictionary<RedPointType, bool> m_states = new Dictionary<RedPointType, bool>();
     private readonly Dictionary<RedPointType, Func<bool>> m_checks = new Dictionary<RedPointType, Func<bool>>();
     private readonly Dictionary<RedPointType, List<UpdateRedPointUI>> m_uis = new Dictionary<RedPointType, List<UpdateRedPointUI>>();
+    private readonly HashSet<RedPointType> m_toUpdate = new HashSet<RedPointType>();
 
     public override void Initialize()
     {
@@ -36,6 +37,7 @@ public class RedPointManager : Singleton<RedPointManager>
     {
         base.Uninitialize();
         m_states.Clear();
+        m_toUpdate.Clear();
         m_uis.Clear();
     }
 
@@ -113,21 +115,21 @@ public class RedPointManager : Singleton<RedPointManager>
                 SetAllRedPointIsUpdate();
                 continue;
             }
+            m_toUpdate.Remove(type);
             m_states[type] = Check(type);
             NotifyUI(type);
         }
     }
 
     /// <summary>
-    /// Works every badge state out again (after entering the world) and refreshes every screen.
+    /// Marks every badge state to be worked out again when it is next read (the world is entered
+    /// while the local player is still loading) and refreshes every screen.
     /// </summary>
     public void SetAllRedPointIsUpdate()
     {
-        if (m_checks.Count == 0)
-            RegisterChecks();
         for (int i = 0; i < (int)RedPointType.Count; i++)
         {
-            m_states[(RedPointType)i] = Check((RedPointType)i);
+            m_toUpdate.Add((RedPointType)i);
         }
         for (int i = 0; i < (int)RedPointType.Count; i++)
         {
@@ -145,6 +147,8 @@ public class RedPointManager : Singleton<RedPointManager>
         for (int i = 0; i < types.Length; i++)
         {
             bool state;
+            if (m_toUpdate.Remove(types[i]))
+                m_states[types[i]] = Check(types[i]);
             if (m_states.TryGetValue(types[i], out state) && state)
                 return true;
         }
@@ -242,8 +246,6 @@ public class RedPointManager : Singleton<RedPointManager>
             }
             catch (Exception ex)
             {
-                // A check can run before its manager has its data (e.g. before the local player
-                // exists); the badge is then off.
                 Debug.LogWarning("RedPointManager: check of " + type + " failed: " + ex.Message);
                 return false;
             }

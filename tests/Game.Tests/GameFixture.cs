@@ -56,11 +56,11 @@ namespace Game.Tests
 
         private void OnGameLog(string condition, string stackTrace, UnityEngine.LogType type)
         {
-            if (type == UnityEngine.LogType.Exception || type == UnityEngine.LogType.Error)
+            if (type == UnityEngine.LogType.Exception || type == UnityEngine.LogType.Error || type == UnityEngine.LogType.Warning)
                 m_gameLog.Append('[').Append(type).Append("] ").AppendLine(condition).AppendLine(stackTrace);
         }
 
-        /// <summary>The errors and exceptions the game logged so far (each with its stack).</summary>
+        /// <summary>The errors, exceptions and warnings the game logged so far (each with its stack).</summary>
         public string GameErrors
         {
             get { return m_gameLog.ToString(); }

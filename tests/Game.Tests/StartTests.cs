@@ -26,6 +26,7 @@ namespace Game.Tests
             Assert.Equal("Hero", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Name"));
             Assert.Equal("1", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Level"));
             Assert.DoesNotContain("[Exception]", m_game.GameErrors);
+            Assert.DoesNotContain("RedPointManager: check of", m_game.GameErrors);
         }
 
         /// <summary>From the world back to the role screen, as after a drop: back to login, then in again.</summary>
