@@ -31,6 +31,9 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         "CheckOtherManager", "DateUndergroundManager", "PetActivityManager", "TransferManager",
         "VoiceManager", "WingPanelLogic", "UICommon.BaseTips", "Shop.ShopManager",
         "Guild.GuildBossManganer", "Furniture.FurnitureDataManager", "Closet.Model.ClosetManager",
+        "AchievementManager", "CopyManager", "EquipRefiningManager", "EquipUpStarManager", "EquipRecastManager",
+        "ResourceMakeManager", "HomeManager", "FriendsManager", "WeaponImproveManager", "NewMarriageManager",
+        "MonsterHandbook.Model.MonsterHandbookMgr", "Rune.RuneManager", "OperationActivity.OperationActivityManager",
     };
 
     private List<Type> m_types;

@@ -19,13 +19,17 @@ namespace Game.Tests
         }
 
 
-        /// <summary>The rune screen from the System menu, with a bag of eight cells.</summary>
-        private void OpenPanel()
+        /// <summary>The bag of eight cells and the runes, as the server sends them right after
+        /// entering (before anything opens a rune screen), then the rune screen from the System menu.</summary>
+        private void OpenPanel(GS2U_RuneInfoList runes)
         {
             m_game.Server.Broadcast(new GS2U_RuneGrid { m_playerGridCurr = 8, m_playerGridMax = 8, m_petGridCurr = 8, m_petGridMax = 8 });
+            m_game.Server.Broadcast(runes);
             m_game.Host.Seconds(0.5f);
             JobsD.Menu<RunePanel>(m_game, "Rune");
-            m_game.Host.Frames(5);
+            Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
+            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 8, 3), "bag cells: " + grid.childCount + JobsD.Errors(m_game));
+            m_game.Host.Frames(2);
         }
 
         private void Runes(ushort pos)
@@ -33,9 +37,7 @@ namespace Game.Tests
             var list = new GS2U_RuneInfoList();
             list.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = pos, m_level = 1 });
             list.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = pos, m_level = 1 });
-            m_game.Server.Broadcast(list);
-            m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7003) != null && RuneManager.Instance.GetRuneInfo(7003).m_pos == pos, 5);
-            OpenPanel();
+            OpenPanel(list);
         }
 
         /// <summary>Two bag runes of one kind (for a forge the first with a random property); the given tab shown.</summary>
@@ -58,9 +60,7 @@ namespace Game.Tests
             var second = new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
             if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 137, m_value = 10 } });
             list.m_runeList.Add(second);
-            m_game.Server.Broadcast(list);
-            m_game.Host.RunUntil(() => RuneManager.Instance.GetRuneInfo(7002) != null, 5);
-            OpenPanel();
+            OpenPanel(list);
             JobsD.Click(m_game, "RunePanel/Tab/" + tab);
         }
 
