@@ -75,13 +75,8 @@ namespace PelnoTra
 
         public override void Equip(EquipmentDefine.EquipmentType type, int equipId)
         {
-            RolebaseAttribute attr;
-            string name = type.ToString();
-            if (name == "Weapon")
-                attr = RolebaseAttribute.__EquipmentIDBegin;
-            else if (!Enum.TryParse(name, out attr))
-                attr = (RolebaseAttribute)((int)RolebaseAttribute.__EquipmentIDBegin + (int)type);
-            props.SetBaseProp(attr, equipId);
+            if (type < EquipmentDefine.EquipmentType.Count) // a slot's field; the wing has none
+                base.Equip(type, equipId);
             PlayerSkin ps = skin as PlayerSkin;
             if (ps != null)
                 ps.equipDataForEntity.SetEquip(type, equipId);

@@ -1,6 +1,7 @@
 /// <summary>
 /// Role base attributes: the keys of RolePropertyComponent.GetBaseProp/SetBaseProp.
-/// __EquipmentIDBegin is the first equipment slot (the weapon); the refine level of refine type
+/// __EquipmentIDBegin is the first equipment slot (the weapon), the other slots follow it in
+/// EquipmentDefine.EquipmentType's order (__EquipmentIDBegin + slot); the refine level of refine type
 /// n is stored at EquipStrengthenLevel + n, so 32 values are kept free after it.
 /// </summary>
 public enum RolebaseAttribute
@@ -34,7 +35,11 @@ public enum RolebaseAttribute
     PriProp_PetForce,
     __EquipmentIDBegin,
     Helmet,
+    Earrings,
     Breastplate,
+    Necklace,
+    Trousers,
+    Ring,
     Boot,
     PriProp_Vip1,
     PriProp_Vip2,

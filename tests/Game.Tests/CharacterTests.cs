@@ -134,16 +134,18 @@ namespace Game.Tests
         [Fact]
         public void WearASwordFromItsTipsAndTakeItOff()
         {
-            // Nothing worn; the equipment bag holds a sword and an armour.
+            // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 });
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 10201, m_containerType = 3, m_index = 1, m_quality = 1 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 20101, m_containerType = 3, m_index = 1, m_quality = 1 });
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
             const string BagCell = Info + "Right/Package/EquipPackage/Panel/Sprite/0", WornCell = Info + "Left/RoleBaseInfo/Equipment/List/0";
+            Assert.False(m_game.Host.Find(BagCell + "/Item(Clone)/CanUse").activeSelf);
+            Assert.True(m_game.Host.Find(Info + "Right/Package/EquipPackage/Panel/Sprite/1/Item(Clone)/CanUse").activeSelf);
             const string Buttons = "EquipTips/Anchor/Offset/btnRight/";
             OpenTips(BagCell);
             Assert.Equal("Wear", m_game.Label(Buttons + "ButtonOne/Text"));
@@ -159,6 +161,20 @@ namespace Game.Tests
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=6 m_target=3", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(BagCell + "/Item(Clone)") != null && m_game.Host.Find(WornCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
+
+            // An armour worn, then earrings and a ring beside it: each in its own cell, the body still the armour.
+            var worn = new (uint id, byte slot)[] { (10201, 3), (10301, 2), (10401, 6) };
+            foreach (var (id, slot) in worn)
+                m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9400 + id, m_itemID = id, m_containerType = 6, m_index = slot, m_quality = 1 } });
+            const string Worn = Info + "Left/RoleBaseInfo/Equipment/List/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Worn + "6/Item(Clone)") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            var props = GameUtil.GetLocalPlayer().props;
+            foreach (var (id, slot) in worn)
+            {
+                Assert.NotNull(m_game.Host.Find(Worn + slot + "/Item(Clone)"));
+                Assert.Equal((int)id, props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin + slot));
+            }
+            Assert.Equal(10201, props.GetBaseProp<int>(RolebaseAttribute.Breastplate));
         }
 
         /// <summary>Clicks a bag cell until its piece's tips open (the first click may only select it).</summary>
@@ -217,11 +233,22 @@ namespace Game.Tests
             levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 0, m_level = 0 });
             levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 3, m_level = 0 });
             m_game.Server.Broadcast(levels);
+            var stars = new GS2U_EquipUpStarInfoList(); // the sword has a star
+            stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 0, m_level = 1 });
+            stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 3, m_level = 0 });
+            m_game.Server.Broadcast(stars);
             m_game.Host.Seconds(0.5f);
-            // Refine in the worn sword's tips opens the refining page on the sword.
+            // Refine in the worn sword's tips (which list its star properties) opens the refining page on the sword.
             OpenInfo("Package");
             OpenTips(Info + "Left/RoleBaseInfo/Equipment/List/0");
             Assert.Equal("Light sword", m_game.Label("EquipTips/Anchor/Offset/Top/Type")); // the warrior's weapon kind
+            var lines = new List<string>();
+            foreach (UnityEngine.Transform row in m_game.Host.Find("EquipTips/Anchor/Offset/Panel/Attribute").transform)
+                if (row.gameObject.activeSelf && row.name.EndsWith("(Clone)"))
+                    lines.Add(row.GetComponent<UILabel>().text + (row.Find("Value") == null ? "" : " " + row.Find("Value").GetComponent<UILabel>().text));
+            int star = lines.IndexOf("Star properties");
+            Assert.True(star >= 0, string.Join("; ", lines));
+            Assert.Contains("[6fbf00]Health[-] [6fbf00]+10[-]", lines.GetRange(star + 1, lines.Count - star - 1)); // the sword's one-star property
             JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
             m_game.Host.Seconds(0.5f);
             Assert.True(m_game.Host.Find(Info + "Center/Intensify/Refining").activeInHierarchy, m_game.Host.DescribeScreens());
