@@ -160,6 +160,16 @@ namespace Game.Tests
             Shows("countdownLabel \"The goblins wake up!\"");
             Shows("countdownLabel \"Defeat the goblin king.\"");
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", m_game.Mark(), 5f), JobsB.Errors(m_game));
+            // Auto-fight with no foe in sight walks the hero to the open step's point (Goblin Camp, 34,26).
+            const string hangUp = "MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp";
+            Click(hangUp);
+            try
+            {
+                Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(34, 26)).magnitude < 0.5f, 10),
+                    "at " + GameUtil.GetLocalPlayer().position2d + JobsB.Errors(m_game));
+            }
+            finally { Click(hangUp); }
+            Assert.Equal("", JobsB.Errors(m_game));
             // The main screen's Leave asks in the copy's own words; in a team it is the team's leave.
             Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
             Shows("\"Leave this copy?\"");

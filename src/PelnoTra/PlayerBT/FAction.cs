@@ -73,6 +73,10 @@ namespace PelnoTra.PlayerBT
             if (dist <= stopDistance) return;
             if (stopDistance > 0 && dist > 0)
                 to = from + d / dist * (dist - stopDistance);
+            // A walk already under way to this point goes on.
+            ActionCmdInstance cur = o.controller.imp.GetCurrent();
+            List<Vector2> walking = cur != null && !cur.isFinished && cur.m_cmd.m_id == (int)ActionCmdId.MoveNavTo ? cur.m_cmd.GetUserData() as List<Vector2> : null;
+            if (walking != null && walking.Count > 0 && (walking[walking.Count - 1] - to).sqrMagnitude < 0.01f) return;
             path.Add(to);
             NetCmd.SendMessage_MoveTo(o.owner.code, path);
         }
@@ -108,8 +112,9 @@ namespace PelnoTra.PlayerBT
         public Action_MoveTo(FPrecondition p, string name) : base(p, name) { }
         protected override void Execute(Blackboard o)
         {
-            if (o.moveTouched)
-                MoveTo(o, o.moveTarget, 0f);
+            // Until the point is reached, not only in the frame it was written (a walk the tree itself writes, as
+            // the copy's path-finding does, is no longer touched by the next frame).
+            MoveTo(o, o.moveTarget, 0f);
             if (o.owner != null && (o.owner.position2d - new Vector2(o.moveTarget.x, o.moveTarget.z)).sqrMagnitude < 0.01f)
                 o.isInMoveTo = false;
         }
