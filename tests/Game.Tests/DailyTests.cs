@@ -258,6 +258,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", join), JobsB.Errors(m_game));
             Assert.Contains("m_copyMapID=2501", m_game.ServerLog.Substring(join));
             ToMap(2501); // the server takes the player into the land: the camp chosen before is kept
+            Tip("Careful: players can attack you on this map."); // where two camps fight
             GS2U_DarknessRank rank = new GS2U_DarknessRank();
             rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 1, m_roleName = "Ann", m_roleLevel = 30, m_integral = 500, m_mapPos = 2 });
             rank.m_camp1.Add(new DarknessPlayerRank { m_rank = 2, m_roleName = "Cid", m_roleLevel = 25, m_integral = 400, m_mapPos = 1 });
