@@ -43,23 +43,36 @@ namespace Game.Tests
             See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
             See("TaskPanel/PanelOffset/Switch/Main/GetBtn/Lab", "Go"); // the elder's call, under way: go to him
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
-            PelnoTra.LocalPlayer hero = GameUtil.GetLocalPlayer(); // the tracked call walks the player to the elder (map 1's Npc_1)
-            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = hero.code, m_pos = new TransferPosInfo { m_x = 50, m_y = 40 } });
-            Assert.True(m_game.Host.RunUntil(() => hero.position2d == new UnityEngine.Vector2(50, 40), 5), JobsB.Errors(m_game));
+            ToMap(2, 40, 40); // the server moves the player to the meadow
             int mark = m_game.Mark();
-            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/1");
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/1"); // the elder is in town: the call teleports there
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_TransferMap m_mapId=1", m_game.ServerLog.Substring(mark));
+            PelnoTra.LocalPlayer hero = ToMap(1, 50, 40); // and walks on to the elder (map 1's Npc_1)
             Assert.True(m_game.WaitForClientMessage("U2GS_TriggerTaskBuff", mark, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
             Assert.Contains("U2GS_TriggerTaskBuff m_taskID=1", m_game.ServerLog.Substring(mark));
             Assert.True((hero.position2d - new UnityEngine.Vector2(24, 20)).magnitude < 4, "at " + hero.position2d);
-            m_game.Server.Command("Any_ChangeMap m_mapId=2 m_x=40 m_y=40 m_lineID=1"); // from map 2: to its trigger that leads to map 1
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
-            hero = GameUtil.GetLocalPlayer();
+            mark = m_game.Mark();
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/2"); // the slimes are in the meadow
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_TransferMap m_mapId=2", m_game.ServerLog.Substring(mark));
+            hero = ToMap(2, 20, 20);
+            Assert.True(m_game.Host.RunUntil(() => (hero.position2d - new UnityEngine.Vector2(40, 40)).magnitude < 4, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
+            hero = ToMap(1, 50, 40); // a move the route did not ask for: a later click walks to the elder
+            mark = m_game.Mark();
             JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/1");
-            Assert.True(m_game.Host.RunUntil(() => (hero.position2d - new UnityEngine.Vector2(8, 8)).magnitude < 1, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
-            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1"); // the call taken away ends its walk; back to town
+            Assert.True(m_game.WaitForClientMessage("U2GS_TriggerTaskBuff", mark, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
+            Assert.DoesNotContain("U2GS_TransferMap", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1"); // the call taken away ends its walk
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
-            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+        }
+
+        /// <summary>The server moves the player to a map and spot; the player once there.</summary>
+        private PelnoTra.LocalPlayer ToMap(int mapId, int x, int y)
+        {
+            m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_x=" + x + " m_y=" + y + " m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            return GameUtil.GetLocalPlayer();
         }
 
         private void SetProp(RolebaseAttribute prop, int value)
