@@ -3,9 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The game camera: follows its target (the local player, or a point the home builder moves)
 /// from a distance and pitch that depend on the view kind (2D, 3D, 3D plus, or the views of the
-/// home, date games and boss fights), turned by the map's yaw. The camera object is made on
-/// first use and kept across scenes. While frozen (isFreez) or during a transfer (IsTransform)
-/// it stays where it is.
+/// home, date games and boss fights), turned by the map's yaw. The camera object, the main camera
+/// (which the scene and the HUD read), is made on first use and kept across scenes. While frozen
+/// (isFreez) or during a transfer (IsTransform) it stays where it is.
 /// </summary>
 public class CameraControl : MonoBehaviour
 {
@@ -17,7 +17,8 @@ public class CameraControl : MonoBehaviour
         {
             if (s_instance == null)
             {
-                GameObject go = new GameObject("MainCamera");
+                GameObject go = new GameObject("Main Camera");
+                go.tag = "MainCamera";
                 Object.DontDestroyOnLoad(go);
                 Camera cam = go.AddComponent<Camera>();
                 s_instance = go.AddComponent<CameraControl>();

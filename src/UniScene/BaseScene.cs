@@ -24,7 +24,6 @@ namespace UniScene
         protected Transform m_root;
         protected Transform m_entityRoot;
         protected Navigator m_navigator;
-        protected Camera m_camera;
         protected SceneGfxController m_gfxController = new SceneGfxController();
         protected List<WayPointNode> m_wayPoints = new List<WayPointNode>();
         protected List<DynamicBlocker> m_blockers = new List<DynamicBlocker>();
@@ -46,24 +45,8 @@ namespace UniScene
         public Entity cameraTarget { get { return m_cameraTarget; } }
         public bool isLoaded { get { return m_loaded; } }
 
-        /// <summary>The scene camera: the main camera, made when the scene has none.</summary>
-        public Camera camera
-        {
-            get
-            {
-                if (m_camera == null)
-                {
-                    m_camera = Camera.main;
-                    if (m_camera == null)
-                    {
-                        GameObject go = new GameObject("Main Camera");
-                        go.tag = "MainCamera";
-                        m_camera = go.AddComponent<Camera>();
-                    }
-                }
-                return m_camera;
-            }
-        }
+        /// <summary>The scene camera: the main camera, CameraControl's, which follows the player.</summary>
+        public Camera camera { get { return global::CameraControl.Instance.mainCamera; } }
 
         // ------------------------------------------------------------------ life cycle
 
@@ -301,16 +284,10 @@ namespace UniScene
             return s_lodColddown.ContainsKey(code);
         }
 
-        /// <summary>Makes sure the main camera exists before a scene is shown.</summary>
+        /// <summary>Makes sure the main camera (CameraControl's) exists before a scene is shown.</summary>
         public static void PreLoadCamera()
         {
-            if (Camera.main == null)
-            {
-                GameObject go = new GameObject("Main Camera");
-                go.tag = "MainCamera";
-                go.AddComponent<Camera>();
-                UnityEngine.Object.DontDestroyOnLoad(go);
-            }
+            _ = global::CameraControl.Instance;
         }
     }
 

@@ -409,11 +409,15 @@ namespace Game.Tests
         [Fact]
         public void Job213_PhotographMonsters()
         {
-            // Two monsters stand in front of the player; the handbook's camera photographs them.
+            // The server puts the player at map 1's pond (40,10), far from the map's origin; a monster
+            // stands beside the player and one ahead: the camera that follows the player sees both.
+            ulong player = GameUtil.GetLocalPlayer().code;
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = 39, m_y = 10 } });
+            Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(39, 10)).magnitude < 0.5f, 5), JobsF.Errors(m_game));
             GS2U_MonsterList monsters = new GS2U_MonsterList();
-            monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21301, m_id = 1, m_x = at.x + 2, m_y = at.y + 3 });
-            monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21302, m_id = 2, m_x = at.x + 3, m_y = at.y + 4 });
+            monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21301, m_id = 1, m_x = 42, m_y = 10 });
+            monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21302, m_id = 2, m_x = 39, m_y = 14 });
             m_game.Server.Broadcast(monsters);
             int mark = m_game.Mark();
             Menu("MonsterHandbook");
@@ -436,6 +440,7 @@ namespace Game.Tests
             GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
             gone.m_code.AddRange(new ulong[] { 21301, 21302 });
             m_game.Server.Broadcast(gone);
+            m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x, m_y = at.y } });
             m_game.CloseScreens();
         }
     }
