@@ -1,16 +1,18 @@
 /// <summary>
-/// A team target copy kind (team hall and team screens group daily copies by it).
+/// A team target copy kind (team hall and team screens group daily copies by it). A section's
+/// title is NewTeamManager.CopyTypeStr of its kind, read as a DailyType: God is DailyType_GodCopy,
+/// SlimeSecret DailyType_Copy2, UndergroundDate DailyType_Date.
 /// </summary>
 public enum TeamCopyType
 {
     NormalDaily = 1,
     AthleticDaily,
-    God,
-    ElementalDefense,
-    SlimeSecret,
-    DateStage,
+    God = 8,
+    ElementalDefense = 4,
+    SlimeSecret = 3,
+    DateStage = 6,
     ChallengeCopy,
-    UndergroundDate,
+    UndergroundDate = 10,
 }
 
 /// <summary>

@@ -99,6 +99,15 @@ namespace Game.Tests
             m_game.Host.Frames(5);
             List<GameObject> others = JobsE.Rows(m_game, "OtherRoomPanel/Anchor/TopLeft/RoomInfo/Toggle/FriendsPanel/Panel");
             Assert.Equal("Leo", Assert.Single(others).transform.Find("LblName").GetComponent<UILabel>().text);
+            // The return button opens the leave box: leave the visit, go to the player's own home, or stay.
+            GameObject box = m_game.Host.Find("OtherRoomPanel/Anchor/leavePanel");
+            Assert.False(box.activeSelf);
+            JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/ReturnBtn");
+            Assert.Equal("Leave", m_game.Label("OtherRoomPanel/Anchor/leavePanel/back/Label"));
+            Assert.Equal("Home", m_game.Label("OtherRoomPanel/Anchor/leavePanel/backToMyHome/Label"));
+            Assert.Equal("Cancel", m_game.Label("OtherRoomPanel/Anchor/leavePanel/close/Label"));
+            JobsE.Click(m_game, "OtherRoomPanel/Anchor/leavePanel/close");
+            Assert.False(box.activeSelf);
             JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/ReturnBtn");
             JobsE.Sends(m_game, "U2GS_LeaveCopyMap", () => JobsE.Click(m_game, "OtherRoomPanel/Anchor/leavePanel/back"));
             Back(at);

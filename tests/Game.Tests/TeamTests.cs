@@ -239,25 +239,27 @@ namespace Game.Tests
             OpenHall();
             const string copies = Hall + "left/copy/panel/grid/";
             Assert.Equal("Leisure activities", m_game.Label(copies + "6/Label"));
+            // The God and Slime sections list their team copies (rows named by map id).
+            Assert.Equal("God copies", m_game.Label(copies + "8/Label"));
+            Assert.Equal("【1 level】Goddess Vigil", m_game.Label(copies + "2010/Label"));
+            Assert.Equal("Slime secret realm", m_game.Label(copies + "3/Label"));
+            Assert.Equal("【1 level】Slime Hollow", m_game.Label(copies + "2011/Label"));
             // The hall asks for the teams of the copy it picks; the server answers with two.
             GS2U_QueryTeamListAck teams = new GS2U_QueryTeamListAck();
             teams.m_teamSnapshot.Add(Snapshot(7, 70, "Leader"));
             teams.m_teamSnapshot.Add(Snapshot(8, 80, "Chief"));
             m_game.Server.Broadcast(teams);
             Assert.True(Shows("Chief's team"), m_game.Host.DescribeScreens());
-            // Both copies picked: each pick asks for the teams of the picked copies.
-            System.Collections.Generic.List<string> two = new System.Collections.Generic.List<string>();
-            foreach (UnityEngine.Transform row in m_game.Host.Find(copies.TrimEnd('/')).transform)
-                if (row.Find("select") != null && row.gameObject.activeSelf && two.Count < 2) two.Add(row.name);
-            Assert.Equal(2, two.Count);
-            foreach (string copy in two)
+            // The God and the Slime copy picked: each pick asks for the teams of the picked copies.
+            foreach (string copy in new[] { "2010", "2011" })
             {
                 if (m_game.Host.Find(copies + copy + "/select/flag").activeSelf) continue;
                 int picked = m_game.Mark();
                 Assert.True(m_game.Host.Click(copies + copy + "/select"));
                 Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamList", picked), m_game.GameErrors);
                 m_game.Server.Broadcast(teams);
-                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(copies + copy + "/select/flag").activeSelf, 5));
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(copies + copy + "/select/flag").activeSelf
+                    && !m_game.Host.Find(Hall + "center/loading").activeSelf, 5)); // the answer ends the loading, which takes no pick
             }
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "rightBottom/matchBtn"));
