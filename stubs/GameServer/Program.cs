@@ -508,25 +508,39 @@ namespace GameServer
         }
 
         /// <summary>Sets a field from text, converting to its type; false when there is no such field. A path
-        /// reaches into a struct (m_info.m_id) or a list's item (m_list[0].m_name; the next index adds one).</summary>
+        /// reaches into a struct (m_info.m_id) or a list's item (m_list[0].m_name, or m_list[0] for a list of
+        /// plain values; the next index adds one).</summary>
         public static bool Set(object target, string field, string value)
         {
-            int dot = field.IndexOf('.');
+            int dot = field.IndexOf('.'), br = field.IndexOf('[');
             if (dot > 0)
             {
                 object inner = Member(target, field.Substring(0, dot));
                 return inner != null && Set(inner, field.Substring(dot + 1), value);
             }
+            if (br > 0)
+            {
+                System.Collections.IList list = Member(target, field.Substring(0, br)) as System.Collections.IList;
+                int i;
+                if (list == null || !int.TryParse(field.Substring(br + 1).TrimEnd(']'), out i) || i > list.Count) return false;
+                object item = Value(list.GetType().GetGenericArguments()[0], value);
+                if (i == list.Count) list.Add(item);
+                else list[i] = item;
+                return true;
+            }
             FieldInfo f = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (f == null) return false;
-            Type t = f.FieldType;
-            object v;
-            if (t == typeof(string)) v = value;
-            else if (t.IsEnum) v = Enum.Parse(t, value);
-            else if (t == typeof(bool)) v = value == "1" || value.ToLowerInvariant() == "true";
-            else v = Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
-            f.SetValue(target, v);
+            f.SetValue(target, Value(f.FieldType, value));
             return true;
+        }
+
+        /// <summary>Text converted to a plain type.</summary>
+        private static object Value(Type t, string value)
+        {
+            if (t == typeof(string)) return value;
+            if (t.IsEnum) return Enum.Parse(t, value);
+            if (t == typeof(bool)) return value == "1" || value.ToLowerInvariant() == "true";
+            return Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>The object a path part names (m_info or m_list[2]), made when it is missing.</summary>
