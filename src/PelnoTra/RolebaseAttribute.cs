@@ -2,7 +2,7 @@
 /// Role base attributes: the keys of RolePropertyComponent.GetBaseProp/SetBaseProp.
 /// __EquipmentIDBegin is the first equipment slot (the weapon), the other slots follow it in
 /// EquipmentDefine.EquipmentType's order (__EquipmentIDBegin + slot); the refine level of refine type
-/// n is stored at EquipStrengthenLevel + n, so 32 values are kept free after it.
+/// n is stored at EquipStrengthenLevel + n (EquipRefineLevelWeaponType + n), so 32 values are kept free after it.
 /// </summary>
 public enum RolebaseAttribute
 {
@@ -65,7 +65,6 @@ public enum RolebaseAttribute
     Code,
     TeamID,
     PriProp_OnLineTime,
-    EquipRefineLevelWeaponType,
     PriProp_Achieve,
     PriProp_ClosetLevel,
     CurCourage,
@@ -115,5 +114,6 @@ public enum RolebaseAttribute
     GuildContribute,
     GroupBuyFreezeDiamond,
     EquipStrengthenLevel = 1000,
+    EquipRefineLevelWeaponType = EquipStrengthenLevel,
     Count = 1032,
 }

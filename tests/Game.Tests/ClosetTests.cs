@@ -110,6 +110,10 @@ namespace Game.Tests
             wardrobe.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_ClosetLevel, m_value = 0 });
             wardrobe.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_ClosetScore, m_value = 60 });
             m_game.Server.Broadcast(wardrobe);
+            var refines = new GS2U_EquipRefineLevel(); // the refine levels sent on entering: the earrings' (type 2) is no wardrobe level
+            refines.m_equipRefines.Add(new EquipRefineLevel { m_type = 1, m_level = 3 });
+            refines.m_equipRefines.Add(new EquipRefineLevel { m_type = 2, m_level = 1 });
+            m_game.Server.Broadcast(refines);
             OpenCloset();
             Assert.Equal("Wardrobe score 60/50", m_game.Label("ClosetPanel/PanelOffset/AnchorCenter/LevelUp/Label"));
             JobsE.Click(m_game, "ClosetPanel/PanelOffset/AnchorCenter/LevelUp");
