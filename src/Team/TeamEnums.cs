@@ -1,17 +1,18 @@
 /// <summary>
 /// A team target copy kind (team hall and team screens group daily copies by it). A section's
 /// title is NewTeamManager.CopyTypeStr of its kind, read as a DailyType: God is DailyType_GodCopy,
-/// SlimeSecret DailyType_Copy2, UndergroundDate DailyType_Date.
+/// ElementalDefense DailyType_Defence, SlimeSecret DailyType_Copy2, DateStage (the hall's) and
+/// UndergroundDate (the team screen's) DailyType_Date.
 /// </summary>
 public enum TeamCopyType
 {
     NormalDaily = 1,
     AthleticDaily,
     God = 8,
-    ElementalDefense = 4,
+    ElementalDefense = 9,
     SlimeSecret = 3,
-    DateStage = 6,
-    ChallengeCopy,
+    DateStage = 10,
+    ChallengeCopy = 7,
     UndergroundDate = 10,
 }
 

@@ -238,7 +238,10 @@ namespace Game.Tests
         {
             OpenHall();
             const string copies = Hall + "left/copy/panel/grid/";
-            Assert.Equal("Leisure activities", m_game.Label(copies + "6/Label"));
+            // Each section is titled by its kind: the dates, the defence copies (the material copies).
+            Assert.Equal("Dates", m_game.Label(copies + "10/Label"));
+            Assert.Equal("Defense copies", m_game.Label(copies + "9/Label"));
+            Assert.Equal("【1 level】Ore Pit", m_game.Label(copies + "529/Label"));
             // The God and Slime sections list their team copies (rows named by map id).
             Assert.Equal("God copies", m_game.Label(copies + "8/Label"));
             Assert.Equal("【1 level】Goddess Vigil", m_game.Label(copies + "2010/Label"));
