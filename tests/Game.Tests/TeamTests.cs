@@ -182,6 +182,20 @@ namespace Game.Tests
         public void PromoteKickAndLeave()
         {
             LeadATeam();
+            // The leader picks the team's copy: the list's sections, the God section's copy.
+            const string copy = "NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copy/";
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(copy + "panel/grid/8") != null && m_game.Host.Find(copy + "panel/grid/8").activeInHierarchy, 3), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("God copies", m_game.Label(copy + "panel/grid/8/Label"));
+            Assert.Equal("Slime secret realm", m_game.Label(copy + "panel/grid/3/Label"));
+            Assert.True(m_game.Host.Click(copy + "panel/grid/8"));
+            Assert.Equal("【1 level】Goddess Vigil", m_game.Label(copy + "rightpanel/grid/2010/Label"));
+            Assert.False(m_game.Host.Find(copy + "rightpanel/grid/2010/select").activeSelf); // no row marked before the pick
+            int picked = m_game.Mark();
+            Assert.True(m_game.Host.Click(copy + "rightpanel/grid/2010"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", picked), m_game.GameErrors);
+            Assert.Contains("m_operateType=6 m_operatedID=2010", m_game.ServerLog.Substring(picked));
+            Assert.False(m_game.Host.Find(copy.TrimEnd('/')).activeSelf); // the pick closes the list
             MateCard();
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader"), m_game.Host.DescribeScreens());
