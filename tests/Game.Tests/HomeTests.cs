@@ -102,6 +102,7 @@ namespace Game.Tests
             // The return button opens the leave box: leave the visit, go to the player's own home, or stay.
             GameObject box = m_game.Host.Find("OtherRoomPanel/Anchor/leavePanel");
             Assert.False(box.activeSelf);
+            Assert.False(m_game.Host.Find("OtherRoomPanel/Anchor/maskPanel").activeSelf); // the leave countdown waits for the owner's decorating
             JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/ReturnBtn");
             Assert.Equal("Leave", m_game.Label("OtherRoomPanel/Anchor/leavePanel/back/Label"));
             Assert.Equal("Home", m_game.Label("OtherRoomPanel/Anchor/leavePanel/backToMyHome/Label"));
