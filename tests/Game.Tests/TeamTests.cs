@@ -182,6 +182,20 @@ namespace Game.Tests
         public void PromoteKickAndLeave()
         {
             LeadATeam();
+            // The leader picks the team's copy: the list's sections, the God section's copy.
+            const string copy = "NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copy/";
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(copy + "panel/grid/8") != null && m_game.Host.Find(copy + "panel/grid/8").activeInHierarchy, 3), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("God copies", m_game.Label(copy + "panel/grid/8/Label"));
+            Assert.Equal("Slime secret realm", m_game.Label(copy + "panel/grid/3/Label"));
+            Assert.True(m_game.Host.Click(copy + "panel/grid/8"));
+            Assert.Equal("【1 level】Goddess Vigil", m_game.Label(copy + "rightpanel/grid/2010/Label"));
+            Assert.False(m_game.Host.Find(copy + "rightpanel/grid/2010/select").activeSelf); // no row marked before the pick
+            int picked = m_game.Mark();
+            Assert.True(m_game.Host.Click(copy + "rightpanel/grid/2010"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", picked), m_game.GameErrors);
+            Assert.Contains("m_operateType=6 m_operatedID=2010", m_game.ServerLog.Substring(picked));
+            Assert.False(m_game.Host.Find(copy.TrimEnd('/')).activeSelf); // the pick closes the list
             MateCard();
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader"), m_game.Host.DescribeScreens());
@@ -238,7 +252,10 @@ namespace Game.Tests
         {
             OpenHall();
             const string copies = Hall + "left/copy/panel/grid/";
-            Assert.Equal("Leisure activities", m_game.Label(copies + "6/Label"));
+            // Each section is titled by its kind: the dates, the defence copies (the material copies).
+            Assert.Equal("Dates", m_game.Label(copies + "10/Label"));
+            Assert.Equal("Defense copies", m_game.Label(copies + "9/Label"));
+            Assert.Equal("【1 level】Ore Pit", m_game.Label(copies + "529/Label"));
             // The God and Slime sections list their team copies (rows named by map id).
             Assert.Equal("God copies", m_game.Label(copies + "8/Label"));
             Assert.Equal("【1 level】Goddess Vigil", m_game.Label(copies + "2010/Label"));
