@@ -249,6 +249,7 @@ namespace Game.Tests
             int star = lines.IndexOf("Star properties");
             Assert.True(star >= 0, string.Join("; ", lines));
             Assert.Contains("[6fbf00]Health[-] [6fbf00]+10[-]", lines.GetRange(star + 1, lines.Count - star - 1)); // the sword's one-star property
+            Assert.Contains("[6fbf00]WeaponBase properties[-] [6fbf00]+5.0%[-]", lines.GetRange(star + 1, lines.Count - star - 1)); // one star raises the base by 5%
             JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
             m_game.Host.Seconds(0.5f);
             Assert.True(m_game.Host.Find(Info + "Center/Intensify/Refining").activeInHierarchy, m_game.Host.DescribeScreens());
@@ -453,11 +454,21 @@ namespace Game.Tests
             m_game.Server.Broadcast(init);
             WearTwo(); // gold for the cost
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9501, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9501, m_number = 1 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9502, m_number = 1 });
             m_game.Server.Broadcast(bag);
             JobsD.Menu<WeaponImprovePanel>(m_game, "WeaponImprove");
             const string Info = "WeaponImprovePanel/Anchor/Offset/Content/BaseInfo/";
+            // One shard of two: Level up opens where a shard is got.
+            JobsD.Click(m_game, Info + "LvUp/Buttons/WeaponImpro");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Divine Shard", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Copy", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
+            Assert.DoesNotContain("U2GS_LevelUpGodWeapon", m_game.ServerLog);
+            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
+            bag.m_itemList[0].m_number = 2;
+            m_game.Server.Broadcast(bag);
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone1");
             Assert.Equal("Sun Blade", m_game.Label(Info + "Skill/Title"));
             Assert.Equal("Solar Flare", m_game.Label(Info + "Skill/SkillName"));
             Assert.Equal("Level  1", m_game.Label(Info + "Level"));
