@@ -206,6 +206,7 @@ namespace Game.Tests
         public void UpgradeAWeaponsStars()
         {
             WearTwo();
+            m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 }); // no books: a star below a breakthrough costs gold only
             var stars = new GS2U_EquipUpStarInfoList();
             stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 0, m_level = 0 });
             stars.m_equipUpStars.Add(new EquipUpStarInfo { m_pos = 3, m_level = 0 });
