@@ -508,7 +508,7 @@ namespace GameServer
         }
 
         /// <summary>Sets a field from text, converting to its type; false when there is no such field. A path
-        /// reaches into a struct (m_info.m_id) or a list's item (m_list[0].m_name; the next index adds one).</summary>
+        /// reaches into a struct (m_info.m_id) or a list's item (m_list[0].m_name, m_ids[0]; the next index adds one).</summary>
         public static bool Set(object target, string field, string value)
         {
             int dot = field.IndexOf('.');
@@ -516,6 +516,16 @@ namespace GameServer
             {
                 object inner = Member(target, field.Substring(0, dot));
                 return inner != null && Set(inner, field.Substring(dot + 1), value);
+            }
+            int br = field.IndexOf('[');
+            if (br > 0) // a list of plain values: m_ids[0]=7
+            {
+                System.Collections.IList items = Member(target, field.Substring(0, br)) as System.Collections.IList;
+                int n;
+                if (items == null || !int.TryParse(field.Substring(br + 1).TrimEnd(']'), out n) || n > items.Count) return false;
+                object item = Convert.ChangeType(value, items.GetType().GetGenericArguments()[0], System.Globalization.CultureInfo.InvariantCulture);
+                if (n == items.Count) items.Add(item); else items[n] = item;
+                return true;
             }
             FieldInfo f = target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (f == null) return false;
