@@ -65,13 +65,28 @@ namespace Game.Tests
             Assert.DoesNotContain("U2GS_TransferMap", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=1"); // the call taken away ends its walk
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 5, m_curNumber = 0, m_maxNumber = 3 } });
+            See("TaskTipsPanel/Anchor/TaskRoot/5/Name", "[29caffff][Hunt] [-]Boar Hunt");
+            mark = m_game.Mark();
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/5"); // the boars are in the Old Forest (map 3)
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_TransferMap m_mapId=3", m_game.ServerLog.Substring(mark));
+            hero = ToMap(3, 10, 10);
+            Assert.True(m_game.Host.RunUntil(() => (hero.position2d - new UnityEngine.Vector2(40, 44)).magnitude < 4, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=5");
+            ToMap(1, 20, 20); // back where a new hero starts
         }
 
         /// <summary>The server moves the player to a map and spot; the player once there.</summary>
         private PelnoTra.LocalPlayer ToMap(int mapId, int x, int y)
         {
+            bool entered = false; // the scene's EnterScene, which ends a route's map change, comes after the player
+            Game.SigDef.EnterScene onEnter = id => entered = true;
+            Game.Sig.scene.slot_EnterScene += onEnter;
             m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_x=" + x + " m_y=" + y + " m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            bool there = m_game.Host.RunUntil(() => entered && m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15);
+            Game.Sig.scene.slot_EnterScene -= onEnter;
+            Assert.True(there, JobsB.Errors(m_game));
             return GameUtil.GetLocalPlayer();
         }
 
@@ -141,6 +156,19 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/1") == null, 5), JobsB.Errors(m_game));
             See("TaskTipsPanel/Anchor/TaskRoot/2/Name", "[29caffff][Other] [-]Slime Trouble");
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
+            m_game.Server.Broadcast(new GS2U_UpdateTask { m_info = new taskInfo { m_taskID = 2, m_curNumber = 3, m_maxNumber = 3 } });
+            ToMap(1, 50, 40); // the slimes driven out, the hero in town: the meadow's warden takes the errand
+            mark = m_game.Mark();
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/2");
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_TransferMap m_mapId=2", m_game.ServerLog.Substring(mark));
+            PelnoTra.LocalPlayer hero = ToMap(2, 20, 20);
+            Assert.True(m_game.WaitForClientMessage("U2GS_SumbitTask", mark, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
+            Assert.Matches("U2GS_SumbitTask m_code=[1-9]\\d* m_taskID=2", m_game.ServerLog.Substring(mark)); // to the warden there
+            Assert.True((hero.position2d - new UnityEngine.Vector2(34, 36)).magnitude < 4, "at " + hero.position2d);
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/2") == null, 5), JobsB.Errors(m_game));
+            ToMap(1, 20, 20); // back where a new hero starts
         }
 
         [Fact]
@@ -239,6 +267,7 @@ namespace Game.Tests
         [Fact]
         public void Job116_GuildLoopTaskStars()
         {
+            ToMap(1, 20, 20); // in town
             SendTasks();
             JobsB.SetLevel(m_game, 30);
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
@@ -247,10 +276,16 @@ namespace Game.Tests
             JobsB.Click(m_game, "MyGuildPanel/BtnGH");
             JobsB.Sends(m_game, "U2GS_RequestAcceptLoopTask", () => JobsB.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 102, m_curNumber = 0, m_maxNumber = 3 } });
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/102"); // the patrol's wolves are in the meadow
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_TransferMap m_mapId=2", m_game.ServerLog.Substring(mark));
+            PelnoTra.LocalPlayer hero = ToMap(2, 20, 20);
+            Assert.True(m_game.Host.RunUntil(() => (hero.position2d - new UnityEngine.Vector2(60, 30)).magnitude < 4, 20), JobsB.Errors(m_game) + " at " + hero.position2d);
             LoopTasks(2, 101, 1, 102, 0); // one errand done, the patrol taken: the task book opens on it
             const string page = "TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/";
             See(page + "honor", "Guild Patrol");
-            int mark = m_game.Mark();
+            mark = m_game.Mark();
             JobsB.Click(m_game, page + "refrashBtn"); // the day's free refresh
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestOperateLoopTask", mark), JobsB.Errors(m_game));
             Assert.Contains("m_opType=" + (int)eGuildTaskOperateType.FreeRefrash + " m_taskID=102", m_game.ServerLog.Substring(mark));
@@ -270,6 +305,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=101");
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
             JobsB.SetLevel(m_game, 1);
+            ToMap(1, 20, 20); // back where a new hero starts
         }
     }
 }
