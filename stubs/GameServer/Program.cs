@@ -498,7 +498,10 @@ namespace GameServer
             for (int i = 1; i < parts.Length; i++)
             {
                 int eq = parts[i].IndexOf('=');
-                if (eq <= 0 || !Set(msg, parts[i].Substring(0, eq), parts[i].Substring(eq + 1)))
+                bool set;
+                try { set = eq > 0 && Set(msg, parts[i].Substring(0, eq), parts[i].Substring(eq + 1)); }
+                catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException) { set = false; }
+                if (!set)
                 {
                     error = "bad field " + parts[i];
                     return null;
