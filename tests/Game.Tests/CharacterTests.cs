@@ -224,6 +224,12 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_EquipUpStarRes { m_res = 0, m_type = 0, m_equipUpStarInfo = new EquipUpStarInfo { m_pos = 0, m_level = 1 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Item0/CurValue") == "+10", 5), JobsD.Errors(m_game));
             Assert.Equal("+2", m_game.Label(Props + "Item0(Clone)/CurValue"));
+            const string Rows = Info + "Center/Intensify/UpStar/Part/AttributeList/"; // the rows of the part's base and random properties
+            Assert.Equal("WeaponBase properties", m_game.Label(Rows + "Base/Name"));
+            Assert.True(m_game.Host.Find(Rows + "Random").activeInHierarchy);
+            Assert.Equal("WeaponRandom properties", m_game.Label(Rows + "Random/Name"));
+            Assert.Equal("+5.0%", m_game.Label(Rows + "Base/CurValue")); // one star raises them by 5%
+            Assert.Equal("+10.0%", m_game.Label(Rows + "Random/NextValue"));
         }
 
         [Fact]

@@ -229,6 +229,10 @@ namespace Game.Tests
             Assert.Matches("U2GS_RequestHandIn m_itemCount=2 m_itemID=10032 m_npcCode=\\d+ m_taskID=8", m_game.ServerLog.Substring(mark)); // to Mira
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TaskHandinPanel"), 5));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=11401");
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10032) == 0, 5));
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskRoot/8"); // no elixirs left: the shop that sells them opens
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 5), m_game.Host.DescribeScreens() + JobsB.Errors(m_game));
+            Assert.False(m_game.IsOpen("TaskHandinPanel"));
             m_game.Server.Broadcast(new GS2U_UpdateTask { m_info = new taskInfo { m_taskID = 8, m_curNumber = 2, m_maxNumber = 2 } });
             m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=8"); // Mira takes the elixirs: the task is done
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/8") == null, 5), JobsB.Errors(m_game));
