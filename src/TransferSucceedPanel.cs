@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The success effect of a career transfer (the transfer screen's "succeed" object): shown for
-/// ShowSeconds when added, then hidden.
+/// The success effect of a career transfer (the transfer screen's "succeed" object, which holds
+/// its close button): shown for ShowSeconds when added, then the transfer screen closes.
 /// </summary>
 public class TransferSucceedPanel : MonoBehaviour
 {
@@ -19,6 +19,6 @@ public class TransferSucceedPanel : MonoBehaviour
     void Update()
     {
         if (Time.time >= m_hideAt)
-            gameObject.SetActive(false);
+            TransferPanel.Close();
     }
 }

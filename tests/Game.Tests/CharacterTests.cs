@@ -551,7 +551,8 @@ namespace Game.Tests
                 m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=102");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TransferPanel/Succeed").activeInHierarchy, 5), JobsD.Errors(m_game));
                 Assert.Equal(102, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career));
-                JobsD.Click(m_game, "TransferPanel/Succeed/BottomRight/Button/BG");
+                m_game.Host.Seconds(TransferSucceedPanel.ShowSeconds + 0.5f); // the effect over, the screen closes: the world's camera again
+                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TransferPanel") && CameraControl.Instance.gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             }
             finally
             {
