@@ -5,6 +5,7 @@
 //   screens            print each open screen with its active labels, inputs, toggles and sprites
 //   click PATH         click an object: "PanelType/child/path" inside an open screen, or touch a
 //                      scene object by its path from a scene root (select it or walk to it)
+//   click PATH X Y     the same tap at screen point (X, Y) (from the bottom-left, as NGUI's touch)
 //   type PATH TEXT     type TEXT into the UIInput at PATH (fires its change and submit events)
 //   wait N | wait Ns   run N frames, or N seconds of frames
 //   quit
@@ -145,17 +146,19 @@ namespace LauncherHost
             return t;
         }
 
-        /// <summary>Clicks a widget inside an open screen; a scene path is a touch on the world
-        /// (an entity's object selects it, any other object is a point to walk to).</summary>
-        public bool Click(string path)
+        /// <summary>Clicks a widget inside an open screen (at a screen point, when given); a scene
+        /// path is a touch on the world (an entity's object selects it, any other object is a point to walk to).</summary>
+        public bool Click(string path, Vector2? at = null)
         {
             GameObject go = Find(path);
             if (go == null || !go.activeInHierarchy) return false;
             if (!InScreen(path) && PelnoTra.PlayerInput.Touch(go)) return true;
             // A tap, as NGUI delivers it: press, release, then click.
+            if (at != null) UICamera.currentTouch = new UICamera.MouseOrTouch { pos = at.Value };
             UICamera.Notify(go, "OnPress", true);
             UICamera.Notify(go, "OnPress", false);
             UICamera.Notify(go, "OnClick", null);
+            UICamera.currentTouch = null;
             return true;
         }
 
@@ -192,7 +195,9 @@ namespace LauncherHost
                     Output.Write(DescribeScreens());
                     break;
                 case "click":
-                    if (parts.Length < 2 || !Click(parts[1])) Output.WriteLine("no active object " + (parts.Length < 2 ? "" : parts[1]));
+                    string[] xy = parts.Length > 2 ? parts[2].Split(' ') : null;
+                    Vector2? at = xy != null && xy.Length == 2 ? new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture)) : (Vector2?)null;
+                    if (parts.Length < 2 || !Click(parts[1], at)) Output.WriteLine("no active object " + (parts.Length < 2 ? "" : parts[1]));
                     break;
                 case "type":
                     if (parts.Length < 3 || !Type(parts[1], parts[2])) Output.WriteLine("no input at " + (parts.Length < 2 ? "" : parts[1]));
@@ -203,7 +208,7 @@ namespace LauncherHost
                     else Frames(int.Parse(n));
                     break;
                 default:
-                    Output.WriteLine("commands: screens | click PATH | type PATH TEXT | wait N | wait Ns | quit");
+                    Output.WriteLine("commands: screens | click PATH [X Y] | type PATH TEXT | wait N | wait Ns | quit");
                     break;
             }
             return true;

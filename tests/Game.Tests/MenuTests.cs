@@ -287,8 +287,12 @@ namespace Game.Tests
             m_game.Host.Frames(5);
             OpenWorldMap();
             // The town's map marks its NPCs (from the map file its res2 names), the meadow's its monsters.
-            const string marks = "WorldMap/CenterAnchor/CurrentMapPanel/Offect/Maps_Ossfet/Map_Panel/CurrentMap/CurrentMap_Mod/";
+            const string map = "WorldMap/CenterAnchor/CurrentMapPanel/Offect/Maps_Ossfet/Map_Panel/CurrentMap", marks = map + "/CurrentMap_Mod/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(marks + "Component_Elder Rowan") != null, 5), m_game.Host.DescribeScreens());
+            // A click on the town's map where it marks the Quiet Pond walks the hero there (40, 10 in the map file).
+            UnityEngine.Vector3 at = m_game.Host.Find(map).transform.parent.localPosition + m_game.Host.Find(marks + "Component_Quiet Pond").transform.localPosition;
+            Assert.True(m_game.Host.Click(map, new UnityEngine.Vector2(at.x + UnityEngine.Screen.width / 2, at.y + UnityEngine.Screen.height / 2)));
+            Assert.True(m_game.Host.RunUntil(() => UnityEngine.Vector2.Distance(GameUtil.GetLocalPlayer().position2d, new UnityEngine.Vector2(40, 10)) < 0.5f, 20), GameUtil.GetLocalPlayer().position2d + m_game.GameErrors);
             string meadow = "WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_2";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(meadow + "/SceneName/NameInfo") == "Green Meadow", 5), m_game.Host.DescribeScreens());
             Assert.Equal("Old Forest", m_game.Label("WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_3/SceneName/NameInfo"));
