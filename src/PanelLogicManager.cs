@@ -5,8 +5,9 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the data side of the screens together with the world. The panel logics proper (the
-/// *PanelLogic / *Logic classes) are created by Initialize when the world is entered and
-/// disposed by Uninitialize when it is left; Tick forwards the frame time to those that tick.
+/// *PanelLogic / *Logic classes) are created, with every listed manager, as a role goes in
+/// (EnterToLoginInitData) and when the world is entered (Initialize), and disposed by Uninitialize
+/// when it is left; Tick forwards the frame time to those that tick.
 /// For every listed manager (chat, tasks, welfare, ... as well), BackToLoginClearData and
 /// EnterToLoginInitData let it drop or prepare its data on the way back to login and into a new
 /// role, and RegisterUINetMsg and DisposeUINetMsg switch the screens' network handlers on and
@@ -128,8 +129,15 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             return;
         }
         m_running = true;
-        // Every listed manager exists from the world's start, so that the server messages it
-        // binds are kept even before its screen opens.
+        CreateAll();
+    }
+
+    /// <summary>
+    /// Every listed manager exists from the world's start, so that the server messages it
+    /// binds are kept even before its screen opens.
+    /// </summary>
+    private void CreateAll()
+    {
         List<Type> types = Types();
         for (int i = 0; i < types.Count; i++)
         {
@@ -204,6 +212,9 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
 
     public void EnterToLoginInitData()
     {
+        // The role's first map holds the server messages while it loads and hands them on
+        // before the world starts: the managers are there to take them.
+        CreateAll();
         CallAll("EnterToLoginInitData", new object[0], true);
     }
 

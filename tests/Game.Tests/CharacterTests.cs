@@ -458,7 +458,7 @@ namespace Game.Tests
             var init = new GS2U_InitGodWeapon();
             init.m_infos.Add(new GodWeaponInfo { m_weaponID = 1, m_weaponLevel = 1, m_skillLevel = 1 });
             init.m_infos.Add(new GodWeaponInfo { m_weaponID = 2, m_weaponLevel = 0, m_skillLevel = 0 });
-            m_game.Server.Broadcast(init);
+            m_game.EnterWorld(() => m_game.Server.Broadcast(init)); // sent while the role's first map loads
             WearTwo(); // gold for the cost
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9501, m_number = 1 });

@@ -132,13 +132,22 @@ namespace Game.Tests
         /// enter), then the create-role screen (a Warrior named "Hero") when the account has no
         /// role, or the role list (enter with the selected role); returns once MainPanel is up
         /// and the local player is in the map. Throws, with the screens, when a step doesn't come.
+        /// With whileLoading, the way goes through the role screens (back to login first, as after a
+        /// drop, when in the world) and whileLoading runs once the role's first map is loading.
         /// </summary>
-        public void EnterWorld()
+        public void EnterWorld(Action whileLoading = null)
         {
-            if (InWorld)
+            if (InWorld && whileLoading == null)
             {
                 CloseScreens();
                 return;
+            }
+            if (InWorld)
+            {
+                Server.Command("drop");
+                Expect(() => IsOpen("ReconnectTipsPanel"), 10, "the reconnect tips after a drop");
+                Host.Click("ReconnectTipsPanel/Btn1");
+                Expect(() => Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20, "the server list after going back to login");
             }
             Expect(() => InWorld || IsOpen("CreatePlayerPanel") || IsOpen("SelectPlayerPanel")
                 || Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30, "a start screen");
@@ -168,6 +177,11 @@ namespace Game.Tests
                 Host.Frames(2);
                 if (SeenSelectedRole == null) SeenSelectedRole = Label("SelectPlayerPanel/Anchor/Name");
                 Host.Click("SelectPlayerPanel/BottomRight/EnterButton");
+            }
+            if (whileLoading != null)
+            {
+                Expect(() => IsOpen("LoadingPanel"), 30, "the first map loading");
+                whileLoading();
             }
             Expect(() => InWorld, 60, "MainPanel in the world");
         }

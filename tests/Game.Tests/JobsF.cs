@@ -65,7 +65,7 @@ namespace Game.Tests
             MethodInfo enter = typeof(GameFixture).GetMethod("EnterWorld");
             if (enter != null)
             {
-                enter.Invoke(f, null);
+                enter.Invoke(f, new object[] { null });
                 return;
             }
             h.RunUntil(() => h.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 30);

@@ -15,16 +15,18 @@ namespace Game.Tests
         public RuneTests(GameFixture game)
         {
             m_game = game;
-            m_game.EnterWorld();
         }
 
 
-        /// <summary>The bag of eight cells and the runes, as the server sends them right after
-        /// entering (before anything opens a rune screen), then the rune screen from the System menu.</summary>
+        /// <summary>The bag of eight cells and the runes, as the server sends them while the role's
+        /// first map loads (from the role screen), then the rune screen from the System menu.</summary>
         private void OpenPanel(GS2U_RuneInfoList runes)
         {
-            m_game.Server.Broadcast(new GS2U_RuneGrid { m_playerGridCurr = 8, m_playerGridMax = 8, m_petGridCurr = 8, m_petGridMax = 8 });
-            m_game.Server.Broadcast(runes);
+            m_game.EnterWorld(() =>
+            {
+                m_game.Server.Broadcast(new GS2U_RuneGrid { m_playerGridCurr = 8, m_playerGridMax = 8, m_petGridCurr = 8, m_petGridMax = 8 });
+                m_game.Server.Broadcast(runes);
+            });
             m_game.Host.Seconds(0.5f);
             JobsD.Menu<RunePanel>(m_game, "Rune");
             Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
@@ -145,6 +147,7 @@ namespace Game.Tests
         [Fact]
         public void ComposeARune()
         {
+            m_game.EnterWorld();
             JobsD.Menu<ResourceMakePanel>(m_game, "ResourceMake_Item");
             JobsD.Click(m_game, "ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Runes");
             const string List = "ResourceMakePanel/PanelOffset/Content/Runes/ItemList/Panel/List/";
