@@ -43,6 +43,17 @@ public class NPCShopContainerPanel : UIScene
             UIEventListener.Get(close.gameObject).onClick = go => Close();
     }
 
+    /// <summary>
+    /// A page that closed itself (NPCShopPanel.OnClick_Close, as when the merchant is left behind)
+    /// takes the frame with it. The page may be destroyed already, so its reference is tested as a
+    /// plain object.
+    /// </summary>
+    public override void OnUpdate()
+    {
+        if ((object)m_shopPage != null && m_shopPage.hasClosed)
+            Close();
+    }
+
     /// <summary>Shows the goods of an NPC in the store page.</summary>
     public void SetNpcShopPanelParams(uint npcId, ulong npcCode, List<LookInfoItem> itemList)
     {

@@ -16,9 +16,10 @@ public class NPCShopPanel : UIScene
 {
     /// <summary>
     /// Distance in world units. ChangeDistance closes the panel once the merchant is farther than
-    /// this from the player.
+    /// this from the player; it allows the talk distance (PlayerBT: 7, 8 mounted, plus the NPC's
+    /// body radius) at which the player opens the shop.
     /// </summary>
-    private const float maxDis = 3f;
+    private const float maxDis = 10f;
     private Npc npc;
     private LocalPlayer localPlayer;
 

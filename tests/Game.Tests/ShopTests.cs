@@ -85,28 +85,45 @@ namespace Game.Tests
             m_game.Server.Broadcast(money);
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             GS2U_NpcList npcs = new GS2U_NpcList();
-            npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5301, m_id = 1, m_x = at.x + 2, m_y = at.y + 2 });
-            npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5302, m_id = 2, m_x = at.x + 3, m_y = at.y + 10 });
+            npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5301, m_id = 1, m_x = at.x, m_y = at.y + 16 });
+            npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5302, m_id = 2, m_x = at.x + 24, m_y = at.y + 16 });
             m_game.Server.Broadcast(npcs);
-            string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5301";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc) != null, 5), JobsE.Errors(m_game));
-            JobsE.Sends(m_game, "U2GS_TalkToNpc m_code=5301", () => m_game.Host.Click(npc));
-            GS2U_LookInfoItemListAtNpcStore store = new GS2U_LookInfoItemListAtNpcStore { m_storeType = 0 };
-            store.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 100, m_value = 20, m_useLevel = 1 });
-            store.m_item_list.Add(new LookInfoItem { m_itemid = 10002, m_sortid = 2, m_type = 100, m_value = 30, m_useLevel = 1 });
-            m_game.Server.Broadcast(store);
+            string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc + "5302") != null, 5), JobsE.Errors(m_game));
+            // Tapped from 16 units away, the hero walks to the talk distance and the shop stays open there.
+            int mark = m_game.Mark();
+            m_game.Host.Click(npc + "5301");
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5301", mark), JobsE.Errors(m_game));
             const string Rows = "NPCShopPanel/Anchor/Offset/Package/Panel/Sprite/";
+            Store(10001, 10002);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Small Health Potion" && m_game.Label(Rows + "2/Price") == "30", 3), JobsE.Errors(m_game));
+            m_game.Host.Seconds(3);
             Assert.Equal("Small Mana Potion", m_game.Label(Rows + "2/Name"));
             Assert.Equal("500", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
             JobsE.Click(m_game, Rows + "2");
             JobsE.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), JobsE.Errors(m_game));
-            int mark = m_game.Mark();
+            mark = m_game.Mark();
             JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
             Assert.True(m_game.WaitForClientMessage("U2GS_BuyItemAtNpcStoreRequest", mark), JobsE.Errors(m_game));
             Assert.Contains("m_itemid=10002", m_game.ServerLog.Substring(mark));
             Assert.Contains("m_npccode=5301", m_game.ServerLog.Substring(mark));
+            // Walking off to Mira, the town's merchant, closes the shop with its frame; she opens hers.
+            mark = m_game.Mark();
+            m_game.Host.Click(npc + "5302");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NPCShopPanel") && !m_game.IsOpen("NPCShopContainerPanel"), 5), JobsE.Errors(m_game));
+            Assert.DoesNotContain("U2GS_TalkToNpc", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5302", mark), JobsE.Errors(m_game));
+            Store(10003, 10001);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Experience Book" && m_game.Label(Rows + "2/Name") == "Small Health Potion", 3), JobsE.Errors(m_game));
+        }
+        /// <summary>The store list the server answers a talk with: two goods for 20 and 30 gold.</summary>
+        private void Store(int first, int second)
+        {
+            GS2U_LookInfoItemListAtNpcStore store = new GS2U_LookInfoItemListAtNpcStore { m_storeType = 0 };
+            store.m_item_list.Add(new LookInfoItem { m_itemid = first, m_sortid = 1, m_type = 100, m_value = 20, m_useLevel = 1 });
+            store.m_item_list.Add(new LookInfoItem { m_itemid = second, m_sortid = 2, m_type = 100, m_value = 30, m_useLevel = 1 });
+            m_game.Server.Broadcast(store);
         }
         [Fact]
         public void BuyInTheSecretShop()
