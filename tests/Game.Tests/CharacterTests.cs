@@ -230,6 +230,18 @@ namespace Game.Tests
             Assert.Equal("WeaponRandom properties", m_game.Label(Rows + "Random/Name"));
             Assert.Equal("+5.0%", m_game.Label(Rows + "Base/CurValue")); // one star raises them by 5%
             Assert.Equal("+10.0%", m_game.Label(Rows + "Random/NextValue"));
+            // Too little gold for the next star: the sources of gold show, not a star message.
+            var broke = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            broke.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 0 });
+            broke.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindGold, m_value = 0 });
+            m_game.Server.Broadcast(broke);
+            m_game.Host.Seconds(0.5f);
+            int mark = m_game.Mark();
+            JobsD.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Gold", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Copy", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
+            Assert.DoesNotContain("U2GS_EquipUpStar", m_game.ServerLog.Substring(mark));
+            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
         }
 
         [Fact]

@@ -109,6 +109,7 @@ namespace Game.Tests
         {
             OpenCopies(50);
             ClickCopy("The devil tower, first floor.");
+            Shows("Diff1/BG/Text \"Normal\"");
             Shows("Diff2/BG/Text \"Hard\"");
             Shows("Diff4/BG/Text \"Devil\"");
             Click("CopyPanel/PanelOffset/Difficultys/Grid/Diff4");

@@ -293,6 +293,8 @@ namespace Game.Tests
             JobsB.Click(m_game, page + "refrashBtn"); // the day's free refresh
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestOperateLoopTask", mark), JobsB.Errors(m_game));
             Assert.Contains("m_opType=" + (int)eGuildTaskOperateType.FreeRefrash + " m_taskID=102", m_game.ServerLog.Substring(mark));
+            JobsB.Click(m_game, page + "refrashBtn"); // again at once: the refresh cools down
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Refreshing too fast; try again in a moment."), 1), m_game.Host.DescribeScreens());
             JobsB.Click(m_game, page + "levelUpBtn");
             See("MessageBoxPanel/Anchor/Offset/Label", "Raise the task one star for 20 diamonds?");
             mark = m_game.Mark();
