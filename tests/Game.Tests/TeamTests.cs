@@ -196,6 +196,27 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", picked), m_game.GameErrors);
             Assert.Contains("m_operateType=6 m_operatedID=2010", m_game.ServerLog.Substring(picked));
             Assert.False(m_game.Host.Find(copy.TrimEnd('/')).activeSelf); // the pick closes the list
+            // Two sections picked (God, then Dates): only the last stays lit. The team of two takes the crate garden.
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
+            Assert.True(m_game.Host.Click(copy + "panel/grid/8"));
+            Assert.True(m_game.Host.Click(copy + "panel/grid/10"));
+            Assert.Equal("Dates", m_game.Label(copy + "panel/grid/10/Label"));
+            Assert.Equal("10", Assert.Single(m_game.Host.Find(copy + "panel/grid").GetComponentsInChildren<UIToggle>(), t => t.value).name);
+            picked = m_game.Mark();
+            Assert.True(m_game.Host.Click(copy + "rightpanel/grid/2008"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", picked), m_game.GameErrors);
+            Assert.Contains("m_operateType=6 m_operatedID=2008", m_game.ServerLog.Substring(picked));
+            Assert.False(m_game.IsOpen("MessageBoxPanel"), m_game.Host.DescribeScreens());
+            // A third member joins: the starlit pool (two players) is too small for the team, and the game says so.
+            GS2U_MyTeamInfo three = Team(Me);
+            three.m_infos.Add(new TeamMemberInfo { m_playerID = 72, m_playerName = "Pal", m_level = 5, m_career = 101, m_race = 1, m_code = 3 });
+            m_game.Server.Broadcast(three);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Members + "72/info/Name") == "Pal", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
+            Assert.True(m_game.Host.Click(copy + "panel/grid/10"));
+            Assert.True(m_game.Host.Click(copy + "rightpanel/grid/2009"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "This copy takes at most 2 players.", 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
             MateCard();
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader"), m_game.Host.DescribeScreens());
