@@ -60,6 +60,7 @@ public class AchievementPanel : UIScene
             UIToggle toggle = tab == null ? null : tab.GetComponent<UIToggle>();
             if (toggle != null) toggle.value = t == m_toggle;
         }
+        ResetBadges();
         Transform grid = rootTransform.Find("List/Grid");
         Transform tmp = rootTransform.Find("List/Item");
         if (grid == null || tmp == null)
@@ -92,6 +93,40 @@ public class AchievementPanel : UIScene
                 btn.gameObject.SetActive(complete);
                 UIEventListener.Get(btn.gameObject).onClick = delegate { Singleton<AchievementManager>.Instance.RequestAchieveValue(a.Id); };
             }
+        }
+        UIGrid uiGrid = grid.GetComponent<UIGrid>();
+        if (uiGrid != null) uiGrid.Reposition();
+    }
+
+    /// <summary>On the badge tab, each badge collection with its name and how many of its badges
+    /// are owned; a click shows the collection's badges (BadgeObjectPanel).</summary>
+    private void ResetBadges()
+    {
+        Transform badges = rootTransform.Find("Badges");
+        if (badges == null)
+        {
+            return;
+        }
+        badges.gameObject.SetActive(m_toggle == AchiToggleType.Badge);
+        Transform grid = badges.Find("Grid");
+        Transform tmp = badges.Find("Item");
+        tmp.gameObject.SetActive(false);
+        for (int i = grid.childCount - 1; i >= 0; --i)
+        {
+            GameObject.Destroy(grid.GetChild(i).gameObject);
+        }
+        AchievementManager mgr = Singleton<AchievementManager>.Instance;
+        foreach (AchievementManager.BadgeItem item in mgr.GetAllBadgeItems())
+        {
+            Database.Cfgachievecollection info = item.m_badgeInfo;
+            List<int> items = info.GetItems();
+            int owned = items.FindAll(id => mgr.IsOwnedBadgeItem(info.map, id)).Count;
+            GameObject go = NGUITools.AddChild(grid.gameObject, tmp.gameObject);
+            go.SetActive(true);
+            go.name = info.id.ToString();
+            go.transform.Find("Name").GetComponent<UILabel>().text = info.describe;
+            go.transform.Find("Count").GetComponent<UILabel>().text = string.Format("{0}/{1}", owned, items.Count);
+            UIEventListener.Get(go).onClick = delegate { BadgeObjectPanel.Open(info.id); };
         }
         UIGrid uiGrid = grid.GetComponent<UIGrid>();
         if (uiGrid != null) uiGrid.Reposition();

@@ -362,6 +362,10 @@ namespace Game.Tests
             list.m_scheduleList.Add(new AchieveSchedule { m_achieveID = 1, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 12, m_scheduleRewardID = 0 });
             list.m_scheduleList.Add(new AchieveSchedule { m_achieveID = 2, m_scheduleCompleteNum = 1, m_scheduleRewardID = 0 });
             m_game.Server.Broadcast(list);
+            // Riverside Town's collection has two badges; the player owns one.
+            GS2U_BadgeInfoList badges = new GS2U_BadgeInfoList();
+            badges.m_badgeInfoList.Add(new BadgeInfo { m_mapID = 1, m_itemList = { 50001 } });
+            m_game.Server.Broadcast(badges);
             m_game.Host.Seconds(1.6f);
             OpenRowTwo(1);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
@@ -376,6 +380,17 @@ namespace Game.Tests
             Assert.Contains("U2GS_ReceiveAchieveValue m_achieveID=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_AchieveSchedule m_achieveID=1 m_scheduleCompleteID=1 m_scheduleCompleteNum=12 m_scheduleRewardID=1");
             Shows("List/Grid/1/Progress \"12/50\"");
+            Click("AchievementPanel/Tabs/Badge");
+            Shows("List/Grid/3/Name \"Riverside Collector\"");
+            Shows("Badges/Grid/1/Name \"Riverside Town Badges\"");
+            Shows("Badges/Grid/1/Count \"1/2\"");
+            Click("AchievementPanel/Badges/Grid/1");
+            Shows("Labels/Proportion \"1/2\"");
+            Shows("InnerList/item_50002/ItemName \"Bridge Badge\"");
+            const string Items = "BadgeObjectPanel/Offset/InnerPanel/InnerList/";
+            Assert.Equal(1f, m_game.Host.Find(Items + "item_50001/ItemName").GetComponent<UILabel>().color.r);
+            Assert.True(m_game.Host.Find(Items + "item_50002/ItemName").GetComponent<UILabel>().color.r < 1f);
+            Click("BadgeObjectPanel/Offset/Btns/Close");
             Click("AchievementPanel/BtnClose");
             RowOne();
         }
