@@ -139,6 +139,8 @@ namespace Game.Tests
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 });
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 20101, m_containerType = 3, m_index = 1, m_quality = 1 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 10501, m_containerType = 3, m_index = 2, m_quality = 1 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 20201, m_itemID = 10801, m_containerType = 3, m_index = 3, m_quality = 1 });
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Package");
@@ -162,12 +164,19 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(BagCell + "/Item(Clone)") != null && m_game.Host.Find(WornCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
 
-            // An armour worn, then earrings and a ring beside it: each in its own cell, the body still the armour.
-            var worn = new (uint id, byte slot)[] { (10201, 3), (10301, 2), (10401, 6) };
+            // The boots' tips name their slot; the cap worn from its tips goes to the helmet slot.
+            OpenTips(Info + "Right/Package/EquipPackage/Panel/Sprite/3");
+            Assert.Equal("Boots", m_game.Label("EquipTips/Anchor/Offset/Top/Type"));
+            OpenTips(Info + "Right/Package/EquipPackage/Panel/Sprite/2");
+            Assert.Equal("Helmet", m_game.Label("EquipTips/Anchor/Offset/Top/Type"));
+            JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
+            Assert.Contains("MoveGoods m_itemUID=19901 m_source=3 m_target=6", m_game.ServerLog);
+            // The cap, an armour, then earrings, a ring and boots beside it: each in its own cell, the body still the armour.
+            var worn = new (uint id, byte slot)[] { (10501, 1), (10201, 3), (10301, 2), (10401, 6), (10801, 7) };
             foreach (var (id, slot) in worn)
                 m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9400 + id, m_itemID = id, m_containerType = 6, m_index = slot, m_quality = 1 } });
             const string Worn = Info + "Left/RoleBaseInfo/Equipment/List/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Worn + "6/Item(Clone)") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Worn + "7/Item(Clone)") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             var props = GameUtil.GetLocalPlayer().props;
             foreach (var (id, slot) in worn)
             {
@@ -325,19 +334,25 @@ namespace Game.Tests
         public void UpgradeAnInlaidGem()
         {
             WearTwo();
-            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 }; // one ruby more in the bag
+            int warnings = m_game.GameErrors.Length;
+            var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 }; // one ruby more in the bag, and a fine ruby
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10021, m_itemUID = 9305, m_number = 1 });
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9304, m_number = 4 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10022, m_itemUID = 9304, m_number = 1 });
             m_game.Server.Broadcast(bag);
-            var gems = new GS2U_EquipGemInfos(); // two rubies set in the sword
-            var sword = new EquipGemInfo { m_equipPos = 0 };
-            sword.m_gemList.Add(new GemEmbedInfo { m_slot = 1, m_gemID = 10021 });
-            sword.m_gemList.Add(new GemEmbedInfo { m_slot = 2, m_gemID = 10021 });
-            gems.m_equipGemInfos.Add(sword);
+            var gems = new GS2U_EquipGemInfos(); // rubies set in the sword's four open holes and the armour's
+            foreach (int part in new[] { 0, 3 })
+            {
+                var piece = new EquipGemInfo { m_equipPos = part };
+                for (byte hole = 1; hole <= 4; hole++) piece.m_gemList.Add(new GemEmbedInfo { m_slot = hole, m_gemID = 10021 });
+                gems.m_equipGemInfos.Add(piece);
+            }
             m_game.Server.Broadcast(gems);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Intensify");
             JobsD.Click(m_game, Info + "Center/Intensify/Toggles/InlayGem");
+            // The fine ruby is better than the rubies in the holes: the gem page's badge shows, and its check logged nothing.
+            Assert.True(m_game.Host.Find(Info + "Center/Intensify/Toggles/InlayGem/Prompt").activeInHierarchy, JobsD.Errors(m_game));
+            Assert.DoesNotContain("check of EquipInlay failed", m_game.GameErrors.Substring(warnings));
             JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
             JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("InlayGemUpPanel"), 5), JobsD.Errors(m_game));
