@@ -399,6 +399,9 @@ namespace Shop
 
         public void LookInfoItemListAtShopID(string key)
         {
+            // The list asked by shop id (the portable store's) belongs to no NPC: the NPC talked to
+            // last opens no store of its own with it.
+            Singleton<NPCShop>.Instance.Clear();
             // The shop id is read from the global config under the given key before it is sent.
             U2GS_LookInfoItemListAtShopID msg = new U2GS_LookInfoItemListAtShopID {
                 m_shopID = (ulong) Database.Cfgglobalsetup.GetInt(key)

@@ -115,6 +115,12 @@ namespace Game.Tests
         [Fact]
         public void BuyFromThePortableStore()
         {
+            // Talked to the elder first, who keeps no store: the portable store's list opens no NPC store.
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new List<LookInfoNpc> { new LookInfoNpc { m_code = 5311, m_id = 1, m_x = at.x + 2, m_y = at.y + 2 } } });
+            string elder = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5311";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(elder) != null, 5), JobsD.Errors(m_game));
+            JobsD.Sends(m_game, "U2GS_TalkToNpc m_code=5311", () => m_game.Host.Click(elder));
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
             JobsD.Sends(m_game, "U2GS_LookInfoItemListAtShopID", () => JobsD.Click(m_game, Info + "Right/Package/ItemPackage/carryStore"));
@@ -125,6 +131,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(list);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("CarryStorePanel/CommodityList/Item0/Name") == "Small Health Potion", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.Equal("Small Mana Potion", m_game.Host.Find("CarryStorePanel/CommodityList").transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
+            Assert.False(m_game.IsOpen("NPCShopContainerPanel"), m_game.Host.DescribeScreens());
             JobsD.Click(m_game, "CarryStorePanel/BuyInfo/Buy");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_BuyItemAtShopIDRequest", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));

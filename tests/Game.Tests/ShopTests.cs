@@ -101,6 +101,7 @@ namespace Game.Tests
             Assert.Equal("Small Mana Potion", m_game.Label(Rows + "2/Name"));
             Assert.Equal("500", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
             JobsE.Click(m_game, Rows + "2");
+            Assert.Equal("Restores 50 mana.", m_game.Label("NPCShopPanel/Anchor/Offset/ShowMessage/Describe"));
             JobsE.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), JobsE.Errors(m_game));
             mark = m_game.Mark();
