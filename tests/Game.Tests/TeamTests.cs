@@ -202,6 +202,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(copy + "panel/grid/10"));
             Assert.Equal("Dates", m_game.Label(copy + "panel/grid/10/Label"));
             Assert.Equal("10", Assert.Single(m_game.Host.Find(copy + "panel/grid").GetComponentsInChildren<UIToggle>(), t => t.value).name);
+            Assert.Equal("2", m_game.Label(copy + "rightpanel/grid/2012/Time")); // entries left today: the maze's two, the garden's one
+            Assert.Equal("1", m_game.Label(copy + "rightpanel/grid/2008/Time"));
             picked = m_game.Mark();
             Assert.True(m_game.Host.Click(copy + "rightpanel/grid/2008"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", picked), m_game.GameErrors);
@@ -347,6 +349,15 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_TeammateStartCopymapAck m_playerID=71 m_isAgree=0");
             Assert.True(Shows("Mate is not ready to go."), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NewTeamQuickStartPanel"), 5));
+            // The team set for the Moonlit Maze, a date: the start asks for the date (appointment 1).
+            team.m_base.m_copyMapID = 2012;
+            m_game.Server.Broadcast(team);
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo.m_base.m_copyMapID == 2012, 5));
+            m_game.Host.Seconds(3.1f); // the start's cooldown
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/rightBottom/btnGrid/quickStartBtn"), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_DateEnter_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
 
