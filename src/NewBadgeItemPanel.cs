@@ -45,6 +45,19 @@ public class NewBadgeItemPanel : UIScene
         }
     }
 
+    /// <summary>
+    /// Open fills the pop-up as soon as its view is made, before the screen starts (OnStart), so
+    /// its labels and sprites are found here as well.
+    /// </summary>
+    protected override void OnUIResLoaded()
+    {
+        Transform badgeItemT = this.rootTransform.FindChild("Offset/BadgeItem");
+        this.m_badgePercent = badgeItemT.FindChild("Percent").GetComponent<UILabel>();
+        this.m_badgeName = badgeItemT.FindChild("Name").GetComponent<UILabel>();
+        this.m_badgeSp = badgeItemT.FindChild("Badge").GetComponent<UISprite>();
+        this.m_badgeBgSp = badgeItemT.FindChild("BadgeBg").GetComponent<UISprite>();
+    }
+
     protected override void  OnStart()
     {
         Transform offset = this.rootTransform.FindChild("Offset");

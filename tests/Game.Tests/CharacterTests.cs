@@ -184,6 +184,14 @@ namespace Game.Tests
                 Assert.Equal((int)id, props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin + slot));
             }
             Assert.Equal(10201, props.GetBaseProp<int>(RolebaseAttribute.Breastplate));
+            // With the recast state of all eight slots, the worn cap's tips list its special properties.
+            var init = new GS2U_EquipRecastInfoInit();
+            for (int pos = 1; pos <= 8; pos++) init.m_recastInfoList.Add(Recast(pos, 20));
+            m_game.Server.Broadcast(init);
+            m_game.Host.Seconds(0.5f);
+            OpenTips(Worn + "1");
+            Assert.Contains("PageName(Clone) \"Special properties\"", m_game.Host.DescribeScreens());
+            Assert.Contains("Info(Clone)/Value \"+12\"", m_game.Host.DescribeScreens());
         }
 
         /// <summary>Clicks a bag cell until its piece's tips open (the first click may only select it).</summary>

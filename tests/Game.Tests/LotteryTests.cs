@@ -392,6 +392,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find(Items + "item_50002/ItemName").GetComponent<UILabel>().color.r < 1f);
             Click("BadgeObjectPanel/Offset/Btns/Close");
             Click("AchievementPanel/BtnClose");
+            // The second badge comes at the badge level (10): its pop-up opens the badge tab.
+            JobsB.SetLevel(m_game, 10);
+            try
+            {
+                m_game.Server.Broadcast(new GS2U_BadgeInfo { m_mapID = 1, m_itemID = 50002 });
+                Shows("BadgeItem/Percent \"Collected 100 %\"");
+                m_game.Host.Frames(2);
+                Click("NewBadgeItemPanel/Offset/BadgeItem");
+                Shows("Badges/Grid/1/Count \"2/2\"");
+            }
+            finally { JobsB.SetLevel(m_game, 1); }
             RowOne();
         }
     }
