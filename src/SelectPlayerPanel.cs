@@ -668,6 +668,8 @@ class SelectPlayerPanel : UIScene
                         curScene.enterMapID = (int)retData.m_mapId;
                 }
 
+                // The managers made now read the role's own settings (the chat colour under its id).
+                PelnoTra.LPersistentData.lpRoleId = m_playerInfoList[m_selectPlayerIndex].m_roleID;
                 Singleton<PanelLogicManager>.Instance.EnterToLoginInitData();
                 PlayerSetting.SavePlayerSettings(GamePlayerSettings.Occupation, (float)m_playerInfoList[m_selectPlayerIndex].m_career);
 

@@ -14,7 +14,6 @@ namespace Game.Tests
         public CharacterTests(GameFixture game)
         {
             m_game = game;
-            m_game.EnterWorld();
         }
 
 
@@ -38,6 +37,7 @@ namespace Game.Tests
         [Fact]
         public void ViewAttributes()
         {
+            m_game.EnterWorld();
             var props = new GS2U_BattlePropList { m_code = GameUtil.GetLocalPlayer().code };
             props.m_battleProp.Add(new BattleProp { m_index = 140, m_value = 250 });
             props.m_battleProp.Add(new BattleProp { m_index = 141, m_value = 34 });
@@ -76,6 +76,7 @@ namespace Game.Tests
         [Fact]
         public void SortTheBagAndUnlockACell()
         {
+            m_game.EnterWorld();
             FillBag();
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
@@ -96,6 +97,7 @@ namespace Game.Tests
         [Fact]
         public void UseAnItemFromItsTips()
         {
+            m_game.EnterWorld();
             FillBag();
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
@@ -115,6 +117,7 @@ namespace Game.Tests
         [Fact]
         public void BuyFromThePortableStore()
         {
+            m_game.EnterWorld();
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
             JobsD.Sends(m_game, "U2GS_LookInfoItemListAtShopID", () => JobsD.Click(m_game, Info + "Right/Package/ItemPackage/carryStore"));
@@ -134,6 +137,7 @@ namespace Game.Tests
         [Fact]
         public void WearASwordFromItsTipsAndTakeItOff()
         {
+            m_game.EnterWorld();
             // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
@@ -214,6 +218,7 @@ namespace Game.Tests
         [Fact]
         public void UpgradeAWeaponsStars()
         {
+            m_game.EnterWorld();
             WearTwo();
             m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 }); // no books: a star below a breakthrough costs gold only
             var stars = new GS2U_EquipUpStarInfoList();
@@ -256,6 +261,7 @@ namespace Game.Tests
         [Fact]
         public void RefineAWeapon()
         {
+            m_game.EnterWorld();
             WearTwo();
             var levels = new GS2U_EquipRefineLevel();
             levels.m_equipRefines.Add(new EquipRefineLevel { m_type = 0, m_level = 0 });
@@ -345,6 +351,7 @@ namespace Game.Tests
         [Fact]
         public void UpgradeAnInlaidGem()
         {
+            m_game.EnterWorld();
             WearTwo();
             int warnings = m_game.GameErrors.Length;
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 }; // one ruby more in the bag, and a fine ruby
@@ -397,6 +404,7 @@ namespace Game.Tests
         [Fact]
         public void RecastAWeapon()
         {
+            m_game.EnterWorld();
             WearTwo();
             var init = new GS2U_EquipRecastInfoInit();
             for (int pos = 1; pos <= 8; pos++) init.m_recastInfoList.Add(Recast(pos, 20)); // the server sends all eight slots
@@ -449,6 +457,7 @@ namespace Game.Tests
         [Fact]
         public void FeedTheWing()
         {
+            m_game.EnterWorld();
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10014, m_itemUID = 9401, m_number = 5 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9402, m_number = 2 });
@@ -531,6 +540,7 @@ namespace Game.Tests
         [Fact]
         public void SetTheAutoResolveFilter()
         {
+            m_game.EnterWorld();
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
             JobsD.Click(m_game, Info + "Right/Package/EquipPackage/decompose");
@@ -556,6 +566,7 @@ namespace Game.Tests
         [Fact]
         public void ChangeCareerAtTheEndOfTheTrial()
         {
+            m_game.EnterWorld();
             var tasks = new GS2U_TaskList(); // the main thread is at the trial of arms: go and see the elder
             tasks.m_list.Add(new taskInfo { m_taskID = 9, m_curNumber = 0, m_maxNumber = 1 });
             tasks.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });

@@ -301,7 +301,9 @@ namespace Game.Tests
             Assert.Equal("Green Slime", m_game.Label(marks + "Component_Green Slime/Green Slime_Name"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/Teleport_Btn"), m_game.Host.DescribeScreens());
-            if (m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 2)) m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 2), m_game.Host.DescribeScreens());
+            Assert.Equal("After a teleport, the next one waits 0.1 minutes. Teleport now?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+            m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
             Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Contains("U2GS_TransferMap m_mapId=2", m_game.ServerLog.Substring(mark));
             // The server moves the hero to the meadow; later the hero goes back to town the same way.
