@@ -118,7 +118,7 @@ public enum MapType
 {
     EctypeMap = 1,
     Instance = 1,
-    DATE_UNDERGROUND = 30,
+    DATE_UNDERGROUND = (int)Database.MapUtil.PlayMapKind.ForDate,
     DATE_UNDERGROUND_VIP,
     DATE_UNDERGROUND_NIGHT,
     DATE_UNDERGROUND_VIP_NIGHT,

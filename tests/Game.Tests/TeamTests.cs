@@ -358,6 +358,15 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/rightBottom/btnGrid/quickStartBtn"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_DateEnter_Request", mark), m_game.GameErrors);
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+            // Mate's notice for the Moonlit Maze names Mate; the leader's OK asks for the date too.
+            m_game.Server.Command("GS2U_ReceiveNotice m_mapID=2012 m_sendRoleName=Mate");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticeLeaderPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Mate invites you to Moonlit Maze.", m_game.Label("NoticeLeaderPanel/notice"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NoticeLeaderPanel/ok"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_DateEnter_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+            NoticeLeaderPanel.Close();
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
 

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public int m_mapID;
 
-        public int m_sendRoleName;
+        public string m_sendRoleName = string.Empty;
 
         public static BaseMessage Create(BinaryReader s)
         {
@@ -29,7 +29,7 @@ namespace Network.Messages
         {
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_mapID);
-            MessageSerializer.Write_Int32(writer, m_sendRoleName);
+            MessageSerializer.Write_String(writer, m_sendRoleName);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
@@ -37,7 +37,7 @@ namespace Network.Messages
         {
             long beginPos = reader.BaseStream.Position;
             m_mapID = MessageSerializer.Read_Int32(reader);
-            m_sendRoleName = MessageSerializer.Read_Int32(reader);
+            m_sendRoleName = MessageSerializer.Read_String(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
