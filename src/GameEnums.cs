@@ -119,7 +119,7 @@ public enum MapType
     EctypeMap = 1,
     Instance = 1,
     DATE_UNDERGROUND = (int)Database.MapUtil.PlayMapKind.ForDate,
-    DATE_UNDERGROUND_VIP,
+    DATE_UNDERGROUND_VIP = 23, // the kin take numbers no other map kind uses (18 is the arena)
     DATE_UNDERGROUND_NIGHT,
     DATE_UNDERGROUND_VIP_NIGHT,
 }
