@@ -83,11 +83,13 @@ public class AchievementPanel : UIScene
             go.SetActive(true);
             go.name = a.Id.ToString();
             UILabel progress = go.transform.Find("Progress") == null ? null : go.transform.Find("Progress").GetComponent<UILabel>();
-            if (progress != null) progress.text = string.Format("{0}/{1}", a.CompleteNum, a.TargetNum);
+            // TargetNum -1: every step is claimed (no further step), so the row reads done.
+            bool finished = a.TargetNum < 0;
+            if (progress != null) progress.text = finished ? TextManager.GetText_S(TextDef.common_CompletedStr) : string.Format("{0}/{1}", a.CompleteNum, a.TargetNum);
             go.transform.Find("Name").GetComponent<UILabel>().text = a.m_name;
             go.transform.Find("Desc").GetComponent<UILabel>().text = a.m_description;
             Transform btn = go.transform.Find("BtnGet");
-            bool complete = a.CompleteNum >= a.TargetNum;
+            bool complete = !finished && a.CompleteNum >= a.TargetNum;
             if (btn != null)
             {
                 btn.gameObject.SetActive(complete);

@@ -380,6 +380,16 @@ namespace Game.Tests
             Assert.Contains("U2GS_ReceiveAchieveValue m_achieveID=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_AchieveSchedule m_achieveID=1 m_scheduleCompleteID=1 m_scheduleCompleteNum=12 m_scheduleRewardID=1");
             Shows("List/Grid/1/Progress \"12/50\"");
+            // The last step: claimed, the server answers with no further step (TargetNum -1).
+            m_game.Server.Command("GS2U_AchieveSchedule m_achieveID=1 m_scheduleCompleteID=2 m_scheduleCompleteNum=60 m_scheduleRewardID=1");
+            Shows("List/Grid/1/Progress \"60/50\"");
+            Sends("U2GS_ReceiveAchieveValue", "AchievementPanel/List/Grid/1/BtnGet");
+            m_game.Server.Command("GS2U_AchieveSchedule m_achieveID=1 m_scheduleCompleteID=2 m_scheduleCompleteNum=60 m_scheduleRewardID=2");
+            Shows("List/Grid/1/Progress \"Completed\"");
+            mark = m_game.Mark();
+            Assert.False(m_game.Host.Click("AchievementPanel/List/Grid/1/BtnGet")); // no Claim to tap
+            m_game.Host.Frames(5);
+            Assert.DoesNotContain("U2GS_ReceiveAchieveValue", m_game.ServerLog.Substring(mark));
             Click("AchievementPanel/Tabs/Badge");
             Shows("List/Grid/3/Name \"Riverside Collector\"");
             Shows("Badges/Grid/1/Name \"Riverside Town Badges\"");
