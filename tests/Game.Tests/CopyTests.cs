@@ -101,12 +101,15 @@ namespace Game.Tests
         {
             CopyRankTeamInfo team = new CopyRankTeamInfo { m_time = 1700000000, m_leader = new CopyRankTeamMemberInfo { m_roleName = members[0] }, m_membersList = new List<CopyRankTeamMemberInfo>() };
             foreach (string m in members) team.m_membersList.Add(new CopyRankTeamMemberInfo { m_roleName = m });
-            return new CopyMapRankInfo { m_copyMapID = 2104, m_star = star, m_teamList = new List<CopyRankTeamInfo> { team } };
+            return new CopyMapRankInfo { m_copyMapID = 2103u + star, m_star = star, m_teamList = new List<CopyRankTeamInfo> { team } };
         }
 
         [Fact]
         public void Job83_DevilRank()
         {
+            // Two stars earned: the devil slot offers the third star's map, and the rewards list the stars to come first.
+            DevilCopyMapStarInfo earned = new DevilCopyMapStarInfo { m_instanceGroup = 2, m_star = 2 };
+            m_game.Server.Broadcast(new GS2U_DevilCopyMapStarList { m_starList = new List<DevilCopyMapStarInfo> { earned } });
             OpenCopies(50);
             ClickCopy("The devil tower, first floor.");
             Shows("Diff1/BG/Text \"Normal\"");
@@ -114,22 +117,29 @@ namespace Game.Tests
             Shows("Diff4/BG/Text \"Devil\"");
             Click("CopyPanel/PanelOffset/Difficultys/Grid/Diff4");
             Shows("Difficultys/Grid/Diff1 toggle off");
-            Shows("DevilStar/Star \"1\"");
+            Shows("DevilStar/Star \"3\"");
             Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Reward");
-            Shows("Rewards/Item0/Text \"1-star reward\"");
+            Shows("Rewards/Item0/Text \"3-star reward\"");
+            Shows("Rewards/Item0/List/Slot0/Item(Clone)/Num \"4\"");
+            Shows("Rewards/Item02/Text \"4-star reward\"");
+            Shows("Rewards/Item03/Text \"1-star reward\"");
+            Shows("Rewards/Item04/Text \"2-star reward\"");
+            Assert.False(m_game.Host.Find("DevilRewardPanel/Rewards/Item0/Get").activeSelf);
+            Assert.True(m_game.Host.Find("DevilRewardPanel/Rewards/Item04/Get").activeSelf);
             Click("DevilRewardPanel/Close");
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
             Assert.Contains("m_instanceGroup=2", m_game.ServerLog);
             GS2U_DevilCopyMapRankList list = new GS2U_DevilCopyMapRankList { m_instanceGroup = 2 };
-            list.m_rankList = new List<CopyMapRankInfo> { Rank(9, "Ann", "Cid"), Rank(7, "Bea") };
+            list.m_rankList = new List<CopyMapRankInfo> { Rank(4, "Ann", "Cid"), Rank(2, "Bea") };
             m_game.Server.Broadcast(list);
+            Shows("Title/Text \"Ranking: The devil himself; each clear earns a star.\"");
             // Each row shows its own team: the one-member team's row has no second name.
             Shows("Ranks/Item0/Members/M0 \"Ann\"");
             Shows("Ranks/Item0/Members/M1 \"Cid\"");
-            Shows("Ranks/Item0/Star \"9\"");
+            Shows("Ranks/Item0/Star \"4\"");
             Shows("Ranks/Item0/TimeDay \"2023-11-14\"");
             Shows("Ranks/Item0(Clone)/Members/M0 \"Bea\"");
-            Shows("Ranks/Item0(Clone)/Star \"7\"");
+            Shows("Ranks/Item0(Clone)/Star \"2\"");
             Assert.DoesNotContain("Item0(Clone)/Members/M1", m_game.Host.DescribeScreens());
             foreach (UIScene scene in m_game.Host.OpenScreens())
                 if (scene is CopyPanel || scene is DevilRankPanel) Common.UIManager.Instance.CloseScene(scene);
