@@ -364,12 +364,12 @@ namespace Game.Tests
             mark = m_game.Mark();
             Click(hall + "rightBottom/creatTeamBtn");
             Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Substring(mark).Contains("U2GS_TeamOp m_operateType=1 m_operatedID=529"), 5), JobsB.Errors(m_game)); // a team for the ore pit
-            m_game.Server.Broadcast(new GS2U_MaterialCopyMapResult { m_copyMapID = 528, m_finishChapter = 3 }); // three waves of the garden held
+            m_game.Server.Broadcast(new GS2U_MaterialCopyMapResult { m_copyMapID = 529, m_finishChapter = 3 }); // three waves of the ore pit held
             const string pass = "MaterialCopyResultPanel/Pass/";
             See(pass + "Reword/passSuccess", "Challenge complete!");
             See(pass + "dekaronLevel_0", "Waves cleared: 3");
-            See(pass + "Reword/RewordList/Grid/10021/Num", "2");
-            See(pass + "Reword/RewordList/Grid/10001/Num", "3");
+            See(pass + "Reword/RewordList/Grid/10010/Num", "2"); // its rune stones
+            See(pass + "Reword/RewordList/Grid/10011/Num", "3");
             Sends("U2GS_LeaveCopyMap", () => Click("MaterialCopyResultPanel/Background/out"));
             Home();
         }
