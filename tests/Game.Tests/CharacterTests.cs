@@ -135,6 +135,12 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("CarryStorePanel/CommodityList/Item0/Name") == "Small Health Potion", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.Equal("Small Mana Potion", m_game.Host.Find("CarryStorePanel/CommodityList").transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
             Assert.False(m_game.IsOpen("NPCShopContainerPanel"), m_game.Host.DescribeScreens());
+            // Tapping the second good, then the first, leaves the last tapped alone lit.
+            JobsD.Click(m_game, "CarryStorePanel/CommodityList/Item0(Clone)");
+            JobsD.Click(m_game, "CarryStorePanel/CommodityList/Item0");
+            Assert.True(m_game.Host.Find("CarryStorePanel/CommodityList/Item0").GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find("CarryStorePanel/CommodityList/Item0(Clone)").GetComponent<UIToggle>().value);
+            Assert.Equal("Small Health Potion", m_game.Label("CarryStorePanel/BuyInfo/Commodity/Name"));
             JobsD.Click(m_game, "CarryStorePanel/BuyInfo/Buy");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_BuyItemAtShopIDRequest", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
@@ -403,6 +409,18 @@ namespace Game.Tests
             m_game.Host.Seconds(0.5f);
             JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Name") == "Fine Ruby", 5), JobsD.Errors(m_game));
+            // The bag's ruby spent: the ruby left in hole 2 is one short, and Up opens the ruby's sources.
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9305");
+            m_game.Host.Seconds(0.3f);
+            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Num") == "[ff0000]1[-]/2", 5), JobsD.Errors(m_game));
+            JobsD.Sends(m_game, "U2GS_GemOperate", () => JobsD.Click(m_game, "InlayGemUpPanel/UpButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Ruby", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            var sources = new List<string>();
+            foreach (UnityEngine.Transform row in m_game.Host.Find("ItemJumpPanel/Anchor/Offset/Tips").transform)
+                sources.Add(row.Find("Label").GetComponent<UILabel>().text);
+            Assert.Equal("Daily List, Mining", string.Join(", ", sources));
+            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
         }
 
         /// <summary>The recast state of a slot: its health and attack properties, and two special (mastery) ones.</summary>

@@ -310,6 +310,7 @@ namespace Game.Tests
             Shows("Normal/Exp/Value \"30/100\"");
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Making");
             Shows("Normal/Exp/Value \"40/100\"");
+            Shows("SubList/List/1/Name \"Crafting level 1\""); // the list reads as the tab does
             // 207: make a bed of the materials in the bag.
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
             Shows("Pages/Making/List/Item0/Num \"" + Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) + "/1\"");
@@ -324,6 +325,7 @@ namespace Game.Tests
             ack.m_infos.Add(new itemInfo { m_itemID = 10001, m_itemNum = 2 });
             m_game.Server.Broadcast(ack);
             Shows("SubPage_MakingResult/Name \"Oak Bed\"");
+            Shows("SubPage_MakingResult/Title \"Crafting\"");
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21003");
             counts.m_playerDailyCountList[0].m_dailyValue = 0;
             m_game.Server.Broadcast(counts);
@@ -411,6 +413,8 @@ namespace Game.Tests
         {
             // The server puts the player at map 1's pond (40,10), far from the map's origin; a monster
             // stands beside the player and one ahead: the camera that follows the player sees both.
+            // The player stands first: a walk or a portal's flight that an earlier test started would go on after the server moves it.
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().IsXState(UniScene.EntityState.Idle), 10), JobsF.Errors(m_game));
             ulong player = GameUtil.GetLocalPlayer().code;
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = 39, m_y = 10 } });
