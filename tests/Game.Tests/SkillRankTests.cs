@@ -311,6 +311,10 @@ namespace Game.Tests
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Making");
             Shows("Normal/Exp/Value \"40/100\"");
             Shows("SubList/List/1/Name \"Crafting level 1\""); // the list reads as the tab does
+            // Tapping the vase, then the bed, leaves the bed alone lit.
+            Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1");
+            Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#0");
+            Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1").GetComponent<UIToggle>().value, m_game.Host.DescribeScreens());
             // 207: make a bed of the materials in the bag.
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
             Shows("Pages/Making/List/Item0/Num \"" + Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) + "/1\"");
