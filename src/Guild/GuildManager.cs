@@ -616,6 +616,7 @@ namespace Guild
         /// <summary>A gift or a wish went through: the wishes are asked for again.</summary>
         private void OnNetMessage(GS2U_GuildLoopTask_Give_Ack msg)
         {
+            DonateConfirmPanel.Close();
             if (UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false) != null)
                 Networker.Instance.SendMessage(new U2GS_GuildLoopTask_OpenUI_Request());
         }

@@ -516,6 +516,7 @@ namespace Game.Tests
             Assert.Contains("m_roleID=501", m_game.ServerLog);
             // The gift went through: the wishes are asked for again.
             Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_GuildLoopTask_Give_Ack()));
+            Assert.Null(m_game.Host.Screen<DonateConfirmPanel>());
             CloseStray();
         }
 
