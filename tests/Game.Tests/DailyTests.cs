@@ -481,6 +481,7 @@ namespace Game.Tests
         public void Job106_ArenaRecord()
         {
             OpenArena();
+            Assert.StartsWith("Refresh", m_game.Label(Arena + "ContentsFrame/PlayerArenaInteraction/RefreshOpponent_Btn/Label")); // its cooldown reads "Refresh(2.3)"
             Assert.False(m_game.Host.Find(Arena + "SubPanel/BattleRecordPanel").activeSelf); // the record opens on its button
             Sends("U2GS_RequestRecord", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
             GS2U_BattleNotes notes = new GS2U_BattleNotes();
