@@ -644,7 +644,7 @@ namespace Game.Tests
         public void Job99_SquareDance()
         {
             Home();
-            JobsB.SetLevel(m_game, 10);
+            JobsB.SetLevel(m_game, 30); // a level above the sample's first rows: its day's cap comes from the level's row
             Sends("U2GS_BreakDance", () => m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=2")); // the dance begins on the meadow
             OpenDaily();
             Sends("U2GS_ApplyDance", () => Click(Row("Square Dance") + "btn"));
@@ -655,7 +655,7 @@ namespace Game.Tests
             const string tsd = "TSDPanel/Anchor/";
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TSDPanel"), 5), JobsB.Errors(m_game));
             Assert.Contains("yellowBtn/dance sprite Dance_Bliss", m_game.Host.DescribeScreens());
-            See(tsd + "Bar/Label", "Dance experience today: 0/5K");
+            See(tsd + "Bar/Label", "Dance experience today: 0/25K");
             int mark = m_game.Mark();
             Click(tsd + "yellowBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_SelectDanceID", mark), JobsB.Errors(m_game));
