@@ -68,11 +68,6 @@ public class LifeSkillBuySpiritPanel : UIScene
 	protected override void OnStart()
 	{
 		base.OnStart();
-		int hasBuyTimes = Daily.DailyManager.Instance.GetDailyCounter(Daily.TDailyCounter.DailyType_SpiritValue);
-		int allLimitTimes = Database.Cfgglobalsetup.GetInt("energy_buytimes");
-		// Remaining buys = daily limit minus today's purchases, e.g. 5 - 2 = 3; this can go to
-		// zero or below, and then buying is refused.
-		m_residueTimes = allLimitTimes - hasBuyTimes;
 		UIEventListener.Get(m_okBtn).onClick = OnClick_Buy;
 		UIEventListener.Get(m_cancelBtn).onClick = OnClick_Close;
 	}
@@ -89,6 +84,11 @@ public class LifeSkillBuySpiritPanel : UIScene
 
 	private void Init( bool directBuy )
 	{
+		int hasBuyTimes = Daily.DailyManager.Instance.GetDailyCounter(Daily.TDailyCounter.DailyType_SpiritValue);
+		int allLimitTimes = Database.Cfgglobalsetup.GetInt("energy_buytimes");
+		// Remaining buys = daily limit minus today's purchases, e.g. 5 - 2 = 3; this can go to
+		// zero or below, and then buying is refused.
+		m_residueTimes = allLimitTimes - hasBuyTimes;
 		m_title.text = directBuy ? Locale.TextManager.GetText_S(Locale.TextDef.energy_tittle2) : Locale.TextManager.GetText_S(Locale.TextDef.energy_tittle1);
 		// The direct-buy text is formatted with Energy_limit2 from the growth row for the player's
 		// current level.

@@ -292,6 +292,7 @@ namespace Game.Tests
             // 209: too little spirit to fish: buy spirit while buys are left, then no more.
             Click(page + "Go");
             Shows("Anchor/Offset/StaticText \"Not enough spirit. Buy some?\"");
+            Shows("Anchor/Offset/ResidueText \"5 buys left today.\"");
             m_game.Host.Frames(2);
             Sends("U2GS_BuySpirit", "LifeSkillBuySpiritPanel/Anchor/Offset/OK");
             GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
