@@ -195,9 +195,14 @@ namespace LauncherHost
                     Output.Write(DescribeScreens());
                     break;
                 case "click":
-                    string[] xy = parts.Length > 2 ? parts[2].Split(' ') : null;
-                    Vector2? at = xy != null && xy.Length == 2 ? new Vector2(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture)) : (Vector2?)null;
-                    if (parts.Length < 2 || !Click(parts[1], at)) Output.WriteLine("no active object " + (parts.Length < 2 ? "" : parts[1]));
+                    // The last two words are a screen point when both are numbers; the rest is the path,
+                    // whose names may hold spaces (the rich text's "New Game Object").
+                    string[] words = line.Trim().Substring(5).Trim().Split(' ');
+                    float x = 0, y = 0;
+                    bool point = words.Length > 2 && float.TryParse(words[words.Length - 2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+                        && float.TryParse(words[words.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y);
+                    string path = string.Join(" ", words, 0, point ? words.Length - 2 : words.Length);
+                    if (path.Length == 0 || !Click(path, point ? new Vector2(x, y) : (Vector2?)null)) Output.WriteLine("no active object " + path);
                     break;
                 case "type":
                     if (parts.Length < 3 || !Type(parts[1], parts[2])) Output.WriteLine("no input at " + (parts.Length < 2 ? "" : parts[1]));

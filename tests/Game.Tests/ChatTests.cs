@@ -205,7 +205,10 @@ namespace Game.Tests
             UILabel link = System.Array.Find(text.GetComponentsInChildren<UILabel>(), l => l.text.Contains("[Dragons]"));
             Assert.NotNull(link);
             int mark = m_game.Mark();
-            UICamera.Notify(link.gameObject, "OnClick", null);
+            // Clicked as the launcher's player does, by its path (whose rich-text node is "New Game Object").
+            string path = "";
+            for (UnityEngine.Transform t = link.transform; t.gameObject != m_game.Host.Find("ChatPanel"); t = t.parent) path = "/" + t.name + path;
+            m_game.Host.Command("click ChatPanel" + path);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestJoinGuild", mark), m_game.GameErrors);
             Assert.Contains("m_guildID=42", m_game.ServerLog.Substring(mark));
             // A line's channel icon copies the line into the input (and reports it while the copy-chat achievement is open).
