@@ -80,6 +80,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Second", 5), m_game.Host.DescribeScreens());
             Assert.True(rows.GetChild(1).Find("Icon").GetComponent<UIToggle>().value && !rows.GetChild(0).Find("Icon").GetComponent<UIToggle>().value);
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Left/Delete"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("DeletePlayerPanel/Anchor/BtnOk/Label") == "Delete", 5), m_game.Host.DescribeScreens());
+            Assert.Equal("Cancel", m_game.Label("DeletePlayerPanel/Anchor/BtnCancel/Label"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("DeletePlayerPanel/Anchor/BtnOk"), 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero" && !rows.GetChild(1).Find("Icon").gameObject.activeSelf, 5), m_game.Host.DescribeScreens());
             Assert.DoesNotContain("Second", m_game.Server.RoleNames());
