@@ -211,6 +211,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_Dead m_deadActorCode=" + Player.code + " m_killerCode=77 m_killerName=Wolf");
             Assert.True(Host.RunUntil(() => m_game.IsOpen("RevivalPanel"), 8), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(Player.IsDead());
+            Assert.Equal("Revive", m_game.Label("RevivalPanel/Anchor/BtnRevive/Label"));
             int mark = m_game.Mark();
             Assert.True(Host.Click("RevivalPanel/Anchor/BtnRevive"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRevive", mark), m_game.GameErrors);
