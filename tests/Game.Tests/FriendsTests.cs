@@ -198,6 +198,7 @@ namespace Game.Tests
         public void DeleteAFriend()
         {
             OpenCard("Pal");
+            Assert.Equal("Lv.30", m_game.Label("NewFriendInfoPanel/Anchor/Info/Level"));
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
             int mark = m_game.Mark();
