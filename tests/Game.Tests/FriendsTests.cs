@@ -45,6 +45,7 @@ namespace Game.Tests
             Friend2InfoFormal f = new Friend2InfoFormal();
             f.m_base = new Friend2InfoBase();
             f.m_base.m_simple = new Friend2InfoSimple { m_id = id, m_name = name, m_level = 30, m_career = 1 };
+            f.m_base.m_familyName = "Knights";
             return f;
         }
 
@@ -199,6 +200,7 @@ namespace Game.Tests
         {
             OpenCard("Pal");
             Assert.Equal("Lv.30", m_game.Label("NewFriendInfoPanel/Anchor/Info/Level"));
+            Assert.Equal("Guild:Knights", m_game.Label("NewFriendInfoPanel/Anchor/Info/Guild"));
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
             int mark = m_game.Mark();

@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ulong m_code;
 
-        public int m_familyName;
+        public string m_familyName = string.Empty;
 
         public int m_force;
 
@@ -28,7 +28,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_Int32(writer, m_charm);
             MessageSerializer.Write_UInt64(writer, m_code);
-            MessageSerializer.Write_Int32(writer, m_familyName);
+            MessageSerializer.Write_String(writer, m_familyName);
             MessageSerializer.Write_Int32(writer, m_force);
             MessageSerializer.Write_Boolean(writer, m_isGiveLike);
             MessageSerializer.Write_UInt32(writer, m_like);
@@ -42,7 +42,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_charm = MessageSerializer.Read_Int32(reader);
             m_code = MessageSerializer.Read_UInt64(reader);
-            m_familyName = MessageSerializer.Read_Int32(reader);
+            m_familyName = MessageSerializer.Read_String(reader);
             m_force = MessageSerializer.Read_Int32(reader);
             m_isGiveLike = MessageSerializer.Read_Boolean(reader);
             m_like = MessageSerializer.Read_UInt32(reader);
