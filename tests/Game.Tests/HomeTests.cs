@@ -133,6 +133,9 @@ namespace Game.Tests
         public void EnterUpgradeAndLeaveMyHome()
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 }; // the timber plan 1 asks for
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10041, m_itemUID = 9501, m_number = 50 });
+            m_game.Server.Broadcast(bag);
             OpenHome(0x10007);
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
             InHome(LPersistentData.lpRoleId);
@@ -142,7 +145,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine").Count == 2, 3), JobsE.Errors(m_game));
             GameObject plan = JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine")[0];
             Assert.Equal("Upgrade plan 1", plan.transform.Find("Label").GetComponent<UILabel>().text);
-            Assert.Equal("[ff4f4f](0/50)[-]", plan.transform.Find("Num").GetComponent<UILabel>().text);
+            Assert.Equal("Timber [54cf60](50/50)[-]", plan.transform.Find("material").GetComponent<UILabel>().text + " " + plan.transform.Find("Num").GetComponent<UILabel>().text);
             JobsE.Sends(m_game, "U2GS_UpgradeHome", () => JobsE.ClickObject(m_game, plan.transform.Find("Btn").gameObject));
             m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Nest", m_popularity = 12 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Level") == "2", 3), JobsE.Errors(m_game));
