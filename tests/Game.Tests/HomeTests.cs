@@ -17,6 +17,8 @@ namespace Game.Tests
             m_game = game;
             m_game.EnterWorld();
             JobsE.CloseAll(game);
+            // The tests read the spot the player left; a walk an earlier test started ends first.
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().IsXState(UniScene.EntityState.Idle), 10), JobsE.Errors(m_game));
         }
 
         /// <summary>The server's home info of the local player (home id 0: no home yet), with two areas.</summary>
