@@ -498,6 +498,10 @@ namespace Game.Tests
             WingLevel(1);
             try
             {
+                JobsB.SetLevel(m_game, 11); // the material copy's level; the daily list sees it open
+                m_game.Host.Click("MainPanel/TopRight/PlayMethod");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewDailyPanel"), 5), JobsD.Errors(m_game));
+                m_game.CloseScreens();
                 JobsD.Menu<WingPanel>(m_game, "Wing");
                 const string Right = "WingPanel/Anchor/Offset/Right/";
                 Assert.Equal("Wing Feather", m_game.Label(Right + "ItemAdd/ListPoint1/0/Label"));
@@ -506,6 +510,16 @@ namespace Game.Tests
                 Assert.Equal("+100", m_game.Label(Right + "PropList/Panel/0/Value"));
                 Assert.Equal("150", m_game.Label(Right + "PropList/Panel/0/Next/Value"));
                 Assert.Equal("+10", m_game.Label(Right + "PropList/Panel/1/Value"));
+                JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/1"); // a feather not held: feeding it opens its sources
+                JobsD.Click(m_game, Right + "ExpAdd/1");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Golden Feather", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                var sources = new List<string>();
+                foreach (UnityEngine.Transform row in m_game.Host.Find("ItemJumpPanel/Anchor/Offset/Tips").transform)
+                    sources.Add(row.Find("Label").GetComponent<UILabel>().text);
+                Assert.Equal("Daily List", string.Join(", ", sources));
+                JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
+                m_game.CloseScreens(); // the page again, its feathers listed
+                JobsD.Menu<WingPanel>(m_game, "Wing");
                 JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
                 JobsD.Sends(m_game, "U2GS_WingRise", () => JobsD.Click(m_game, Right + "ExpAdd/1"));
                 Assert.Contains("m_itemID=10014", m_game.ServerLog);
@@ -518,6 +532,7 @@ namespace Game.Tests
             finally
             {
                 WingLevel(0);
+                JobsB.SetLevel(m_game, 1);
             }
         }
 
