@@ -257,6 +257,7 @@ namespace Daily
 
         public bool IsDailyActive(int type)
         {
+            ChangeDailyInfo((DailyType)type, -1); // the level and time as they are now, as CheckValid reads them
             DailyInfo info = GetDailyInfo((DailyType)type);
             return info != null && info.isValid && info.state >= 1;
         }

@@ -498,10 +498,6 @@ namespace Game.Tests
             WingLevel(1);
             try
             {
-                JobsB.SetLevel(m_game, 11); // the material copy's level; the daily list sees it open
-                m_game.Host.Click("MainPanel/TopRight/PlayMethod");
-                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewDailyPanel"), 5), JobsD.Errors(m_game));
-                m_game.CloseScreens();
                 JobsD.Menu<WingPanel>(m_game, "Wing");
                 const string Right = "WingPanel/Anchor/Offset/Right/";
                 Assert.Equal("Wing Feather", m_game.Label(Right + "ItemAdd/ListPoint1/0/Label"));
@@ -532,7 +528,6 @@ namespace Game.Tests
             finally
             {
                 WingLevel(0);
-                JobsB.SetLevel(m_game, 1);
             }
         }
 
