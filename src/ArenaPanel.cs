@@ -327,11 +327,9 @@ public class ArenaPanel : MaximizeBasePanel
                 }
                 m_playerSkins.Add(dummyPlayer);
 
-                // Handlers are added with += on every rebuild, so a card that is reused collects
-                // one more OnClick_Challenge subscription each time.
                 UIEventListener listener = UIEventListener.Get(m_challengers[i].Find("Button").gameObject);
                 listener.parameter = info;
-                listener.onClick += OnClick_Challenge;
+                listener.onClick = OnClick_Challenge;
 
 
             }

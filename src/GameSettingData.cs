@@ -19,7 +19,7 @@ public class GameSettingData : Singleton<GameSettingData>
     /// </summary>
     public enum GameSettingType
     {
-        GST_LOGIN_DAYS = 25001,
+        GST_LOGIN_DAYS = 25021,
         PlayerVarReadOnly_AccCharge = 25010,
         PlayerVarReadOnly_GetAccChargePrizeLevel = 25011,
         PlayerVarReadOnly_ChargeCardBeginTime = 25012,

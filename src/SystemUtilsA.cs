@@ -189,7 +189,7 @@ public enum GameSettingTagEnum : uint
 /// <summary>Server data slots read through GameSettingData.TryGetServerDataFromDict.</summary>
 public enum GameSettingType : ushort
 {
-    GST_LOGIN_DAYS = 30,
+    GST_LOGIN_DAYS = 25021,
 }
 
 /// <summary>Read-only player variables (accumulated recharge and its prize level).</summary>

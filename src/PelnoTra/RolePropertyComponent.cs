@@ -27,10 +27,12 @@ namespace PelnoTra
         public Character owner;
         public ulong id;
         public PetState petAttackState;
-        public bool IsInRequestDuelInterval;
+        /// <summary>Seconds after a duel invite before the next one may be sent.</summary>
+        public const float RequestDuelInterval = 3f;
 
         ulong m_duelCode;
         float m_combatTimer;
+        float m_requestDuelTimer;
 
         public RolePropertyComponent(Character owner)
         {
@@ -38,6 +40,12 @@ namespace PelnoTra
         }
 
         public ulong DuelCode { get { return m_duelCode; } }
+        /// <summary>Holds for RequestDuelInterval seconds after it is set.</summary>
+        public bool IsInRequestDuelInterval
+        {
+            get { return m_requestDuelTimer > 0; }
+            set { m_requestDuelTimer = value ? RequestDuelInterval : 0; }
+        }
         public List<ulong> hatelistProp { get { return m_hateList; } }
         public bool IsInGuildPVP { get { return GetBaseProp<int>(RolebaseAttribute.GroupID) != 0 && GetBaseProp<int>(RolebaseAttribute.GuildID) != 0; } }
 
@@ -296,6 +304,8 @@ namespace PelnoTra
         {
             if (m_combatTimer > 0)
                 m_combatTimer -= deltaTime;
+            if (m_requestDuelTimer > 0)
+                m_requestDuelTimer -= deltaTime;
         }
 
         public string Dump()

@@ -190,7 +190,12 @@ namespace Welfare
         public void FoodGetsCheckState(bool succeeded)
         {
             if (succeeded)
+            {
                 Singleton<WelfareManager>.Instance.ChangeDailyInfo(WelfareType.FoodsGet, 0);
+                FoodsGetPanel page = m_page as FoodsGetPanel;
+                if (page != null)
+                    page.CheckBtn();
+            }
         }
     }
 }

@@ -474,6 +474,14 @@ namespace Game.Tests
             See("ArenaPanel/PublicUI/TopLeft/PageName", "Arena");
             Click(Arena + "PlayerCardsShow/List/5000000/Button");
             Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            // The second open builds the kept opponents and then the server's list: one box, one challenge.
+            OpenArena();
+            Click(Arena + "PlayerCardsShow/List/5000000/Button");
+            int mark = m_game.Mark();
+            Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            m_game.Host.Seconds(0.5f);
+            Assert.False(m_game.IsOpen("MessageBoxPanel"), m_game.Host.DescribeScreens());
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.ServerLog.Substring(mark), "U2GS_ChallengeByRoleID"));
             Home();
         }
 

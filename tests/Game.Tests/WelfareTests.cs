@@ -166,12 +166,14 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_EveryDayGetPower", "FoodsGetPanel/noon/submit");
             Assert.Contains("U2GS_EveryDayGetPower m_getPowerNoonOrNight=1", m_game.ServerLog.Substring(mark));
-            m_game.Server.Command("GS2U_EveryDayGetPower_Sync m_isGetSuc=true");
+            // The server counts the claim, then answers it: the open page reads claimed, and a second tap sends nothing.
             MealCounts(1);
-            Click("NewWelfarePanel/Anchor/Tabs/OnlineReward");
-            Click("NewWelfarePanel/Anchor/Tabs/FoodsGet");
+            m_game.Server.Command("GS2U_EveryDayGetPower_Sync m_isGetSuc=true");
             See("FoodsGetPanel/noon/submit/label", "Claimed");
-            Assert.False(m_game.Host.Find("FoodsGetPanel/noon/submit").GetComponent<UnityEngine.BoxCollider>().enabled);
+            mark = m_game.Mark();
+            Click("FoodsGetPanel/noon/submit");
+            m_game.Host.Seconds(0.5f);
+            Assert.DoesNotContain("U2GS_EveryDayGetPower", m_game.ServerLog.Substring(mark));
             MealCounts(0);
             m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             Click("NewWelfarePanel/Anchor/BtnClose");
@@ -300,6 +302,17 @@ namespace Game.Tests
             See(rows + "100/Label_1", "[805A40]Reach level 1");
             Assert.True(m_game.Host.Find(rows + "100/RewardButton/Geted").activeInHierarchy);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SpicalShowPanel") || m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            // Two login days (server value 25021): reopened, the day gift is claimed.
+            m_game.Server.Broadcast(new Any_UpdateVariant { m_updateVariantList = { new VariantInfo { m_index = 25021, m_value = 2 } } });
+            m_game.CloseScreens();
+            m_game.Host.Seconds(1.6f);
+            if (!m_game.Host.Find(Menu + "MenuTwo").activeInHierarchy) Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            Click(Menu + "MenuTwo/7");
+            mark = m_game.Mark();
+            Sends("U2GS_ThirtyDayLoginGift_Request", rows + "101/RewardButton/Get");
+            Assert.Contains("U2GS_ThirtyDayLoginGift_Request m_id=101", m_game.ServerLog.Substring(mark));
+            m_game.Host.Frames(3); // the model's placing (two fixed frames) before the close
+            m_game.Server.Broadcast(new Any_UpdateVariant { m_updateVariantList = { new VariantInfo { m_index = 25021, m_value = 0 } } });
             m_game.Server.Command("GS2U_ThirtyDayLoginGiftState_Sync m_alreadyReward=99 m_timeBegin=0");
             m_game.CloseScreens();
             m_game.Host.Seconds(1.6f);

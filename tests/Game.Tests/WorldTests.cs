@@ -296,6 +296,12 @@ namespace Game.Tests
             Assert.True(Host.Click("RoleLookInfo/Offset/BtnInfo/InviteDuel"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_BattleLearn", mark), m_game.GameErrors);
             Assert.Contains("m_code=2001", m_game.ServerLog.Substring(mark));
+            // No answer comes; once the invite interval is over a second invite goes.
+            Host.Seconds(PelnoTra.RolePropertyComponent.RequestDuelInterval + 0.5f);
+            OpenRivalMenu();
+            mark = m_game.Mark();
+            Assert.True(Host.Click("RoleLookInfo/Offset/BtnInfo/InviteDuel"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_BattleLearn", mark), Host.DescribeScreens() + m_game.GameErrors);
             ChangeMap(1);
             m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + Player.code + " m_level=1");
             Assert.True(Host.RunUntil(() => Player.GetProp_Level() == 1, 5));
