@@ -9,7 +9,7 @@ namespace Furniture
     /// </summary>
     public class FurnitureCursor : FurnitureBase
     {
-        /// <summary>The marker on one covered cell.</summary>
+        /// <summary>The marker on one covered cell (or, first in the list, the cursor's own skin).</summary>
         public class CellSkin
         {
             public FurnitureSkin skin;
@@ -57,6 +57,8 @@ namespace Furniture
             if (m_skin == null)
             {
                 m_skin = FurnitureManager.Instance.NewFurnitureSkin<FurnitureSkin>(layer, this, null);
+                // It heads the list of markers, so FurnitureDataManager.UnloadCursor unloads it with them.
+                m_skinList.Add(new CellSkin { skin = m_skin });
             }
             m_skin.SetSkin(m_assetsPath);
             m_skin.Root.localPosition = m_position;
@@ -93,7 +95,8 @@ namespace Furniture
         /// <summary>Puts a marker on every covered cell (and takes them off the others).</summary>
         public void UpdateCellList()
         {
-            while (m_skinList.Count > m_cellList.Count)
+            int own = m_skin != null ? 1 : 0; // the cursor's own skin, first in the list
+            while (m_skinList.Count > own + m_cellList.Count)
             {
                 CellSkin last = m_skinList[m_skinList.Count - 1];
                 if (last.skin != null) last.skin.Unload();
@@ -101,14 +104,14 @@ namespace Furniture
             }
             for (int i = 0; i < m_cellList.Count; ++i)
             {
-                if (i >= m_skinList.Count)
+                if (own + i >= m_skinList.Count)
                 {
                     CellSkin cs = new CellSkin();
                     cs.skin = FurnitureManager.Instance.NewFurnitureSkin<FurnitureSkin>(m_layer, this, null);
                     cs.skin.SetSkin(m_assetsPath);
                     m_skinList.Add(cs);
                 }
-                CellSkin c = m_skinList[i];
+                CellSkin c = m_skinList[own + i];
                 c.cell = m_cellList[i];
                 if (c.skin != null && c.skin.Root != null)
                 {

@@ -82,7 +82,8 @@ namespace Goods
                 NetMessageReg.Bind<GS2U_UpdateEquipItem>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_DeleteGoods>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_LockGoods>(OnNetMessage),
-                NetMessageReg.Bind<OpenNewBagSlot>(OnNetMessage));
+                NetMessageReg.Bind<OpenNewBagSlot>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_UseItemResult>(OnNetMessage));
             Sig.scene.slot_QuitToLogin += ClearAll;
         }
 
@@ -817,6 +818,16 @@ namespace Goods
             {
                 goods.isLock = msg.m_isLock;
                 Sig.goods.emit_GoodsUpdateOne((byte)goods.m_container, (byte)goods.m_index);
+            }
+        }
+
+        /// <summary>The server's answer to a use: an open of star-moon boxes (23000) comes off the open box screen's counts.</summary>
+        private void OnNetMessage(GS2U_UseItemResult msg)
+        {
+            SecretboxPanel box = UIManager.Instance.FindUISceneByType<SecretboxPanel>(false);
+            if (box != null && msg.m_itemID == 23000)
+            {
+                box.updateBoxNum();
             }
         }
 

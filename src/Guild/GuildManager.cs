@@ -611,6 +611,10 @@ namespace Guild
             myLoopTask_Get = msg.m_info;
             GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
             if (donate != null) donate.SetMyself();
+            // The task screen draws its ask strip from this record: its page is drawn again, as the task manager's refresh does.
+            TaskSys.TaskPanel taskPanel = TaskSys.TaskPanel.GetExistingTaskPanel();
+            TaskSys.sGuildTaskState doing = TaskManager.GetInstance().GetGuildTaskHeap().Find(t => t.mTaskState == TaskSys.eGuildTaskState.Doing);
+            if (taskPanel != null && doing != null) taskPanel.SendMessage("Updatepanel", doing.mTask.ID);
         }
 
         /// <summary>A gift or a wish went through: the wishes are asked for again.</summary>
@@ -662,6 +666,13 @@ namespace Guild
         {
             guildSnowMaterialProcess = Math.Max(1, (int)msg.m_process);
             guildSnowmanResorceOnPlayer = msg.m_resources == null ? null : msg.m_resources.ToArray();
+            // The open snowman screen is opened again on the new count (the no-snowball view at 0).
+            GuildActivityPanel snowman = UIManager.Instance.FindUISceneByType<GuildActivityPanel>(false);
+            if (snowman != null)
+            {
+                GuildActivityPanel.Close();
+                GuildActivityPanel.Open(snowman.SnowID);
+            }
         }
 
         /// <summary>The guild's snowman copy opens: its notice offers to enter.</summary>

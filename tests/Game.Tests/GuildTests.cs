@@ -390,6 +390,10 @@ namespace Game.Tests
             Shows("donateTips/count \"Left today: 3\"");
             Sends("U2GS_GuildLoopTask_WantGet_Request", () => Click("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips/getBtn"));
             Assert.Contains("m_taskID=101", m_game.ServerLog);
+            // The server confirms the ask: the strip goes, so it can't be asked twice.
+            m_game.Server.Broadcast(new GS2U_GuildLoopTask_MyGet_Sync { m_info = new GuildLoopTask_Get { m_id = 4, m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_itemID = 10001, m_itemN = 5 } });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Shows("TaskContent/Target \"Wood handed in(1/5)\"");
             Assert.DoesNotContain("TaskPanel", JobsB.Errors(m_game));
             Click("TaskPanel/PanelOffset/Bg/Close");
             CloseStray();
@@ -455,6 +459,12 @@ namespace Game.Tests
             Shows("submitPanel/desc \"Give the snowman your 3 snowballs? You get gold300，bound gold150！\"");
             Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
             Assert.Contains("m_process=1 m_index=1", m_game.ServerLog);
+            // The server's new count shows; a second gift leaves none: the no-snowball view.
+            m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 1, 0 } });
+            Shows("submitPanel/desc \"Give the snowman your 1 snowballs? You get gold100，bound gold50！\"");
+            Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
+            m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 0, 0 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("GuildActivityPanel/noMaterialPanel").activeInHierarchy && !m_game.Host.Find("GuildActivityPanel/submitPanel").activeInHierarchy, 5), JobsB.Errors(m_game));
             CloseStray();
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));

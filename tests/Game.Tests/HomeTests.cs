@@ -242,6 +242,18 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_SaveFurniTrueResult_Sync { m_isSucc = true, m_change_furnitrueData = layout.m_betweenExampleData });
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HUDPanel"), 3), JobsE.Errors(m_game));
+            // A second decoration and save: the builder shows one cursor (its skin, its cell's marker) and takes it away.
+            JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
+            JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
+            System.Func<int> cursors = () => JobsE.Rows(m_game, "[FurnitureManager]/[Furniture]").FindAll(r => r.name == "Furniture_1000").Count;
+            Assert.True(m_game.Host.RunUntil(() => cursors() == 2, 3), cursors() + " cursor skins");
+            foreach (string button in new[] { "4", "3", "1" }) // the vase is taken up, turned and put down
+                JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/" + button);
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
+            JobsE.Sends(m_game, "U2GS_SaveFurniTrueScheme", () => JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/1/LevelLine/SureBtn"));
+            m_game.Server.Broadcast(new GS2U_SaveFurniTrueResult_Sync { m_isSucc = true, m_change_furnitrueData = layout.m_betweenExampleData });
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HUDPanel") && cursors() == 0, 3), cursors() + " cursor skins left; " + JobsE.Errors(m_game));
             LeaveHome(at);
         }
         /// <summary>Touches a furniture piece of my home (its model takes the touch).</summary>

@@ -248,10 +248,10 @@ namespace Game.Tests
             const string box = "SecretboxPanel/";
             const string cells = "PlayerInfoPanel/PanelOffset/Right/Package/ItemPackage/Panel/Sprite/";
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 23000, m_itemUID = 20101, m_number = 2 });
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 23001, m_itemUID = 20102, m_number = 3 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 23000, m_itemUID = 20101, m_number = 3 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 23001, m_itemUID = 20102, m_number = 2 });
             m_game.Server.Broadcast(bag);
-            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(23001) == 3, 5));
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(23001) == 2, 5));
             // The bag, the box's tips, Use: the box's screen opens.
             Click("MainPanel/Bottom/BottomNode/BeibaoButton");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsF.Errors(m_game));
@@ -265,8 +265,8 @@ namespace Game.Tests
             Shows("Top/Name \"Star-Moon Box\"");
             Click("ItemTips/Anchor/Offset/btns/ButtonOne");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
-            Shows("rightTop/count/value \"2\"");
-            Shows("rightTop/count_0/value \"3\"");
+            Shows("rightTop/count/value \"3\"");
+            Shows("rightTop/count_0/value \"2\"");
             Shows("members/0/bg/tips \"Rose Blade\"");
             Shows("members/1/bg/tips \"Frost Blade\"");
             Click(box + "rightBottom/btnGrid/openTens");
@@ -274,6 +274,15 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_UseStarMoonBox", "MessageBoxPanel/Anchor/Offset/Button");
             Assert.Contains("U2GS_UseStarMoonBox m_itemUID=20101 m_useNum=2", m_game.ServerLog.Substring(mark));
+            // The server confirms the open: the counts go down, and with the last key used the screen tips instead of sending.
+            m_game.Server.Broadcast(new GS2U_UseItemResult { m_itemID = 23000, m_itemNum = 2 });
+            Shows("rightTop/count/value \"1\"");
+            Shows("rightTop/count_0/value \"0\"");
+            m_game.Host.Seconds(1);
+            mark = m_game.Mark();
+            Click(box + "rightBottom/btnGrid/openOnce");
+            Shows("You have no Star-Moon Key.");
+            Assert.False(m_game.WaitForClientMessage("U2GS_UseStarMoonBox", mark, 1f));
             // The rewards a box may hold.
             Click(box + "rightBottom/btnGrid/showRewardBtn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxShowRewardPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
