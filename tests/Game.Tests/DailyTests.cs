@@ -644,6 +644,16 @@ namespace Game.Tests
         public void Job99_SquareDance()
         {
             Home();
+            const string dance = "NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid/SquareDance/Name";
+            for (int level = 1; level <= 12; level += 11) // the Limited tab lists the dance from its level 10
+            {
+                JobsB.SetLevel(m_game, level);
+                OpenDaily();
+                Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
+                m_game.Host.Frames(5);
+                Assert.Equal(level == 12 ? "ActiveName_SquareDance" : null, m_game.Host.Find(dance)?.GetComponent<UISprite>().spriteName);
+                Home();
+            }
             JobsB.SetLevel(m_game, 30); // a level above the sample's first rows: its day's cap comes from the level's row
             Sends("U2GS_BreakDance", () => m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=2")); // the dance begins on the meadow
             OpenDaily();

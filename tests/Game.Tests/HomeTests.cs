@@ -121,6 +121,8 @@ namespace Game.Tests
         {
             // Renamed from the home screen, outside the home (whose rooms the game has not laid out).
             OpenHome(0x10007, 2);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/buildInfo/grid/nextOpenArea/value") == "Top level reached", 3), JobsE.Errors(m_game));
+            Assert.Equal("", m_game.Label("HomeInfoPanel/info/buildInfo/grid/nextCost/gorgeousLevel/value")); // 158: no next cost at the top level
             JobsE.Click(m_game, "HomeInfoPanel/info/grid/HomeName/edit");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeEditNamePanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("100", m_game.Label("HomeEditNamePanel/cost/value"));

@@ -265,7 +265,7 @@ namespace Game.Tests
         {
             const string page = "LifeSkillPanel/PanelOffset/Pages/Fishing/";
             GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
-            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1, m_exp = 10 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 2 }); // the top level
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Mining, m_level = 1, m_exp = 30 });
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Making, m_level = 1, m_exp = 40 });
@@ -274,9 +274,14 @@ namespace Game.Tests
             SetProp(RolebaseAttribute.Gold, 50);
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21003, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 18 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) >= 2, 5));
+            JobsB.SetLevel(m_game, 12);
             Menu("Fishing");
-            Shows("Normal/Exp/Value \"10/100\"");
-            Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
+            Shows("Normal/Exp/Value \"MAX\"");
+            Shows("SubList/List/SubItem(Clone)/Name \"Fresh Fish\"");
+            Shows("TopRight/Spirit/Value \"3/210\""); // the most spirit at level 12
+            Click("LifeSkillPanel/PublicUI/TopRight/Spirit/Add");
+            Shows("Anchor/Offset/StaticText \"Buy spirit up to 420.\"");
+            Click("LifeSkillBuySpiritPanel/Anchor/Offset/Cancel");
             Shows("Pages/Fishing/Num \":0\"");
             Shows("TopLeft/PageName \"Fishing\"");
             Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/MainItem").activeSelf);
@@ -334,6 +339,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21003");
             counts.m_playerDailyCountList[0].m_dailyValue = 0;
             m_game.Server.Broadcast(counts);
+            JobsB.SetLevel(m_game, 1);
             m_game.CloseScreens();
         }
 
