@@ -75,6 +75,16 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
         }
     }
 
+    /// <summary>Back to login: the role's rank record, opponents and kings are dropped.</summary>
+    public void BackToLoginClearData()
+    {
+        localBattleInfo = null;
+        challengers = null;
+        kingList = null;
+        kingWorshipCount = 0;
+        m_worshipped.Clear();
+    }
+
     /// <summary>True while the player is on an arena map.</summary>
     public bool isArena
     {

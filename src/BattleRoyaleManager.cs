@@ -65,6 +65,15 @@ public class BattleRoyaleManager : Singleton<BattleRoyaleManager>
         }
     }
 
+    /// <summary>Back to login: the role's sign-up and battle gear are dropped.</summary>
+    public void BackToLoginClearData()
+    {
+        aliveApply = null;
+        maxForce = 0;
+        ResetEquip(null);
+        preEquipDic.Clear();
+    }
+
     public void AliveApply_Request()
     {
         Networker.Instance.SendMessage(new U2GS_AliveApply_Request());

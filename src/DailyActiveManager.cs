@@ -48,6 +48,14 @@ public class DailyActiveManager : Singleton<DailyActiveManager>
         haveNoGetedReward = false;
     }
 
+    /// <summary>Back to login: the role's reward mark and retrievable resources are dropped.</summary>
+    public void BackToLoginClearData()
+    {
+        RefindResList = null;
+        haveNoGetedReward = false;
+        NeverShopExp = 0;
+    }
+
     private void OnNetMessage(RefindResList msg)
     {
         RefindResList = msg.m_resList;

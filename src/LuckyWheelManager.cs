@@ -41,6 +41,13 @@ public class LuckyWheelManager : Singleton<LuckyWheelManager>
         }
     }
 
+    /// <summary>Back to login: the role's draws left and last prize are dropped.</summary>
+    public void BackToLoginClearData()
+    {
+        leftDrawCount = 0;
+        lastPrizeItemID = 0;
+    }
+
     public void RequestSelfDialInfo()
     {
         Networker.Instance.SendMessage(new U2GS_SelfDialInfo_Request());

@@ -71,6 +71,14 @@ public class NewMarriageManager : Singleton<NewMarriageManager>
         skillInfo.Clear();
     }
 
+    /// <summary>Back to login: the role's marriage, ring and couple skills are dropped.</summary>
+    public void BackToLoginClearData()
+    {
+        marrigaeInfo = null;
+        ringInfo = null;
+        skillInfo.Clear();
+    }
+
     public bool IsMarried()
     {
         return marrigaeInfo != null && marrigaeInfo.m_id != 0;

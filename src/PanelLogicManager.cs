@@ -208,6 +208,13 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
     public void BackToLoginClearData()
     {
         CallAll("BackToLoginClearData", new object[0], false);
+        // The managers that keep the role's data under another name drop it too (team, friends,
+        // copies, welfare, god weapons, ...), and so do the refining levels and the server's
+        // variables and bits.
+        CallAll("ClearData", new object[0], false);
+        CallAll("UninitializeData", new object[0], false);
+        Singleton<EquipRefiningManager>.Instance.Reset();
+        Singleton<GameSettingData>.Instance.Reset();
     }
 
     public void EnterToLoginInitData()

@@ -130,6 +130,28 @@ namespace Guild
             }
         }
 
+        /// <summary>Back to login: the role's guild, the lists and wishes kept of it and its sign-up are dropped.</summary>
+        public void BackToLoginClearData()
+        {
+            guildID = recruitRoleID = selfContribute = resource = 0;
+            guildName = notice = recruitRoleName = string.Empty;
+            guildLevel = selfGuildLevel = memberNumber = maxMemberNumber = denoter = 0;
+            guildTitle = (int)TGuildTitle.tgNormal;
+            liveness = fightForce = listGuildInfoCurrPage = listGuildInfoMaxPage = recruitCD = 0;
+            listGuildInfo.Clear();
+            recruitGuildInfo = null;
+            guildExchangeInfo.Clear();
+            memberList.Clear();
+            myLoopTask_Get = null;
+            loopTask_GetList.Clear();
+            loopTaskGetHistory.Clear();
+            loopTaskGetNameHistory.Clear();
+            guildSnowMaterialProcess = 1;
+            guildSnowmanResorceOnPlayer = null;
+            guildBattleInfo = null;
+            isBattleMatchOver = false;
+        }
+
         #region guild data
 
         /// <summary>Every guild skill by id and level (the guild exchange table).</summary>

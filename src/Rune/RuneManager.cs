@@ -71,6 +71,13 @@ namespace Rune
             listRuneInfo.Clear();
         }
 
+        /// <summary>Back to login: the role's runes and rune bags are dropped.</summary>
+        public void BackToLoginClearData()
+        {
+            listRuneInfo.Clear();
+            playerGridCurr = playerGridMax = petGridCurr = petGridMax = 0;
+        }
+
         #region queries
 
         public RuneInfo GetRuneInfo(ulong runeUID)

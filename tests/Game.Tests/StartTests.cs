@@ -43,6 +43,84 @@ namespace Game.Tests
             m_game.Host.Frames(2);
         }
 
+        /// <summary>Issue 66: Hero with a team, a guild, runes and a month card goes back to login;
+        /// a second role, Beta, sees none of them. Beta is deleted again and Hero goes in.</summary>
+        [Fact]
+        public void ASecondRoleKeepsNothingOfTheFirst()
+        {
+            m_game.EnterWorld();
+            ulong me = PelnoTra.LPersistentData.lpRoleId;
+            Network.Messages.GS2U_MyTeamInfo team = new Network.Messages.GS2U_MyTeamInfo { m_base = new Network.Messages.TeamBaseInfo { m_teamID = 5, m_leaderID = me } };
+            team.m_infos.Add(new Network.Messages.TeamMemberInfo { m_playerID = me, m_playerName = "Hero", m_level = 1, m_career = 101, m_race = 1, m_code = 1 });
+            team.m_infos.Add(new Network.Messages.TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 101, m_race = 1, m_code = 2 });
+            m_game.Server.Broadcast(team);
+            m_game.Server.Broadcast(new Network.Messages.GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
+            Network.Messages.GS2U_RuneInfoList runes = new Network.Messages.GS2U_RuneInfoList();
+            runes.m_runeList.Add(new Network.Messages.RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 });
+            runes.m_runeList.Add(new Network.Messages.RuneInfo { m_runeUID = 7002, m_runeID = 2, m_level = 1 });
+            m_game.Server.Broadcast(runes);
+            int begin = (int)GameTime.GetCurTime - 86500;
+            Network.Messages.Any_UpdateVariant card = new Network.Messages.Any_UpdateVariant();
+            card.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardBeginTime, m_value = begin });
+            card.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardEndTime, m_value = begin + 30 * 86400 });
+            card.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardLevelAndGetPrizeDay, m_value = 1 << 16 });
+            m_game.Server.Broadcast(card);
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null && Singleton<Guild.GuildManager>.Instance.guildID == 7
+                && Singleton<Rune.RuneManager>.Instance.listRuneInfo.Count == 2, 5), m_game.GameErrors);
+
+            BackToRoleScreen();
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
+            m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male"), 10));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10));
+            m_game.Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Beta");
+            Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens());
+            m_game.Host.Seconds(1.6f);
+
+            // Team: the team hall, not Hero's team.
+            JobsE.Menu(m_game, "Team");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsE.Errors(m_game));
+            JobsE.CloseAll(m_game);
+            // Guild: the list asked for, with Create.
+            m_game.Host.Seconds(1.6f);
+            JobsE.Sends(m_game, "U2GS_GuildList", () => JobsE.Menu(m_game, "Guild"));
+            Network.Messages.GS2U_GuildList list = new Network.Messages.GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
+            list.m_guildList.Add(new Network.Messages.GuildInfo { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
+            list.m_guildList.Add(new Network.Messages.GuildInfo { m_guildID = 8, m_guildName = "Owls", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/8/apply") != null && m_game.Host.Find("OtherGuildPanel/List/List/8/apply").activeSelf, 5), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.Find("OtherGuildPanel/BtnCreate").activeSelf);
+            JobsE.CloseAll(m_game);
+            // Runes: eight empty cells.
+            m_game.Server.Broadcast(new Network.Messages.GS2U_RuneGrid { m_playerGridCurr = 8, m_playerGridMax = 8, m_petGridCurr = 8, m_petGridMax = 8 });
+            m_game.Host.Seconds(1.6f);
+            JobsD.Menu<Rune.RunePanel>(m_game, "Rune");
+            UnityEngine.Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
+            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 8, 3), JobsE.Errors(m_game));
+            for (int i = 0; i < grid.childCount; i++) Assert.Equal(0UL, grid.GetChild(i).GetComponent<Rune.RuneBagItem>().runeUID);
+            JobsE.CloseAll(m_game);
+            // Welfare: no month card, no days left.
+            const string Welfare = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuOne/2";
+            for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Welfare) != null && m_game.Host.Find(Welfare).activeInHierarchy, 2); i++)
+                m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
+            JobsE.Click(m_game, Welfare);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("NewWelfarePanel/Anchor/Tabs/MonthCard") != null, 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "NewWelfarePanel/Anchor/Tabs/MonthCard");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), JobsE.Errors(m_game));
+            Assert.False(m_game.Host.Find("RechargeMonthCard/Time").activeSelf);
+            JobsE.CloseAll(m_game);
+
+            // Beta deleted, Hero goes in again.
+            BackToRoleScreen();
+            Assert.Equal("Beta", m_game.Label("SelectPlayerPanel/Anchor/Name"));
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/Left/Delete"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("DeletePlayerPanel/Anchor/BtnOk"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero", 5), m_game.Host.DescribeScreens());
+            m_game.EnterWorld();
+        }
+
         [Fact]
         public void Job2_CreateASecondRoleFromTheRoleScreen()
         {
