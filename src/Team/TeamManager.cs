@@ -32,7 +32,7 @@ public class TeamManager : Singleton<TeamManager>
         public int m_level;
         public byte m_race;
         public byte m_sex;
-        public byte m_career;
+        public int m_career;
         public byte m_head;
         public ulong m_force;
         /// <summary>Health in percent; 0 when dead.</summary>
@@ -337,7 +337,7 @@ public class TeamManager : Singleton<TeamManager>
         member.m_level = info.m_level;
         member.m_race = (byte)info.m_race;
         member.m_sex = (byte)info.m_sex;
-        member.m_career = (byte)info.m_career;
+        member.m_career = info.m_career;
         member.m_head = (byte)info.m_head;
         member.m_force = (ulong)info.m_force;
         member.m_hpPC = (int)info.m_hpPercent;

@@ -1,3 +1,4 @@
+using UniScene;
 using Xunit;
 
 namespace Game.Tests
@@ -52,7 +53,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
             m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male"), 10));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Magician/Female"), 10));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10));
             // A taken name: the server refuses it and the game says so.
             m_game.Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
@@ -65,6 +66,11 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestCreatePlayer", mark));
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens() + m_game.ServerLog.Substring(mark));
             Assert.Equal("Second", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Name"));
+            // A female Magician (sex 0, human) is drawn with the women's body and head.
+            EntitySkin skin = GameUtil.GetLocalPlayer().skin;
+            Assert.True(m_game.Host.RunUntil(() => skin.GetPath(SkinComponentsType.Body) != null && skin.GetPath(SkinComponentsType.Head) != null, 10), m_game.GameErrors);
+            Assert.Equal("Prefab/role/role_2_f", skin.GetPath(SkinComponentsType.Body));
+            Assert.Equal("Prefab/role/head_02_hf", skin.GetPath(SkinComponentsType.Head));
 
             // Back on the role screen both roles are listed, the new one selected; it is deleted
             // again and Hero, the first, goes in.

@@ -69,7 +69,7 @@ namespace Game.Tests
             GS2U_MyTeamInfo team = new GS2U_MyTeamInfo();
             team.m_base = new TeamBaseInfo { m_teamID = 5, m_leaderID = leader };
             team.m_infos.Add(new TeamMemberInfo { m_playerID = Me, m_playerName = "Hero", m_level = 1, m_career = 101, m_race = 1, m_code = 1, m_force = 500 });
-            team.m_infos.Add(new TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 101, m_race = 1, m_sex = 1, m_code = 2, m_force = 900 });
+            team.m_infos.Add(new TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 301, m_race = 1, m_sex = 1, m_code = 2, m_force = 900 });
             return team;
         }
 

@@ -9,7 +9,7 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_SendPropList;
 
-        public byte m_career;
+        public ushort m_career;
 
         public List<PlayerEquip> m_equipIDList = new List<PlayerEquip>();
 
@@ -44,7 +44,7 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
-            MessageSerializer.Write_Byte(writer, m_career);
+            MessageSerializer.Write_UInt16(writer, m_career);
             MessageSerializer.WriteList_PlayerEquip(writer, m_equipIDList);
             MessageSerializer.WriteList_PlayerEquipLevel(writer, m_equipLevelList);
             MessageSerializer.WriteList_Int32(writer, m_fashionIDs);
@@ -60,7 +60,7 @@ namespace Network.Messages
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
-            m_career = MessageSerializer.Read_Byte(reader);
+            m_career = MessageSerializer.Read_UInt16(reader);
             m_equipIDList = MessageSerializer.ReadList_PlayerEquip(reader);
             m_equipLevelList = MessageSerializer.ReadList_PlayerEquipLevel(reader);
             m_fashionIDs = MessageSerializer.ReadList_Int32(reader);

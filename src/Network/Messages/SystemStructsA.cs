@@ -50,7 +50,7 @@ namespace Network.Messages
         public ulong m_roleID;
         public string m_name;
         public int m_ranksort;
-        public byte m_career;
+        public int m_career;
         public byte m_race;
         public byte m_sex;
         public int m_head;
@@ -106,7 +106,7 @@ namespace Network.Messages
         public string m_roleName;
         public byte m_race;
         public byte m_sex;
-        public byte m_career;
+        public int m_career;
         public int m_head;
         public int m_level;
         public int m_roleGuildLevel;
@@ -134,7 +134,7 @@ namespace Network.Messages
         public GuildLoopTaskGiveHistory m_history = new GuildLoopTaskGiveHistory();
         public byte m_race;
         public byte m_sex;
-        public byte m_career;
+        public int m_career;
         public int m_head;
         public int m_level;
     }

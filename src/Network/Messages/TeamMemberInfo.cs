@@ -11,7 +11,7 @@ namespace Network.Messages
 
         public ushort m_assistMapID;
 
-        public byte m_career;
+        public ushort m_career;
 
         public ulong m_code;
 
@@ -54,7 +54,7 @@ namespace Network.Messages
             long beginPos = writer.BaseStream.Position;
             MessageSerializer.Write_UInt32(writer, m_actionPoint);
             MessageSerializer.Write_UInt16(writer, m_assistMapID);
-            MessageSerializer.Write_Byte(writer, m_career);
+            MessageSerializer.Write_UInt16(writer, m_career);
             MessageSerializer.Write_UInt64(writer, m_code);
             MessageSerializer.Write_Int32(writer, m_copyMapLeftCount);
             MessageSerializer.Write_Int32(writer, m_copyMapStar);
@@ -81,7 +81,7 @@ namespace Network.Messages
             long beginPos = reader.BaseStream.Position;
             m_actionPoint = MessageSerializer.Read_UInt32(reader);
             m_assistMapID = MessageSerializer.Read_UInt16(reader);
-            m_career = MessageSerializer.Read_Byte(reader);
+            m_career = MessageSerializer.Read_UInt16(reader);
             m_code = MessageSerializer.Read_UInt64(reader);
             m_copyMapLeftCount = MessageSerializer.Read_Int32(reader);
             m_copyMapStar = MessageSerializer.Read_Int32(reader);
