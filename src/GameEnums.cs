@@ -292,7 +292,7 @@ public enum OpFuncType
 /// </summary>
 public enum QualityType
 {
-    White = 1,
+    White = 0,
 }
 
 /// <summary>

@@ -318,12 +318,12 @@ public enum DailyBuyCounter
 /// <summary>Quality (colour) of an item frame.</summary>
 public static class GoodsMagic
 {
-    public const int Whiteness = 1;
-    public const int Green = 2;
-    public const int Blue = 3;
-    public const int Purple = 4;
-    public const int Orange = 5;
-    public const int Red = 6;
+    public const int Whiteness = 0;
+    public const int Green = 1;
+    public const int Blue = 2;
+    public const int Purple = 3;
+    public const int Orange = 4;
+    public const int Red = 5;
 }
 
 /// <summary>The two meals of the daily stamina claim.</summary>

@@ -10,24 +10,22 @@ namespace Goods
     /// Values the item screens share: the colours and names of item qualities, the names of item
     /// and equipment kinds, and tuning values read from the global setup table (Cfgglobalsetup)
     /// with the default the caller gives when the table lacks the key.
-    /// Qualities run from 1 (white) to 6 (red); 0 and unknown qualities show as white.
+    /// Qualities run from 0 (white) to 5 (red); unknown qualities show as white.
     /// </summary>
     public static class GoodsValue
     {
         static readonly Color[] s_qualityColors =
         {
-            new Color(1f, 1f, 1f),              // 0: none
-            new Color(1f, 1f, 1f),              // 1: white
-            new Color(0.2f, 0.86f, 0.2f),       // 2: green
-            new Color(0.2f, 0.6f, 1f),          // 3: blue
-            new Color(0.78f, 0.31f, 1f),        // 4: purple
-            new Color(1f, 0.55f, 0.1f),         // 5: orange
-            new Color(1f, 0.2f, 0.2f),          // 6: red
+            new Color(1f, 1f, 1f),              // 0: white
+            new Color(0.2f, 0.86f, 0.2f),       // 1: green
+            new Color(0.2f, 0.6f, 1f),          // 2: blue
+            new Color(0.78f, 0.31f, 1f),        // 3: purple
+            new Color(1f, 0.55f, 0.1f),         // 4: orange
+            new Color(1f, 0.2f, 0.2f),          // 5: red
         };
 
         static readonly Color[] s_effectColors =
         {
-            new Color(0.1f, 0.1f, 0.1f),
             new Color(0.1f, 0.1f, 0.1f),
             new Color(0.02f, 0.25f, 0.02f),
             new Color(0.02f, 0.12f, 0.3f),
@@ -70,11 +68,12 @@ namespace Goods
         {
             switch (quality)
             {
-                case 2: return TextManager.GetText_S(TextDef.color_green);
-                case 3: return TextManager.GetText_S(TextDef.color_blue);
-                case 4: return TextManager.GetText_S(TextDef.bussy_quality_purple);
-                case 5: return TextManager.GetText_S(TextDef.color_yellow);
-                case 6: return TextManager.GetText_S(TextDef.bussy_quality_red);
+                case 0: return TextManager.GetText_S(TextDef.color_white);
+                case 1: return TextManager.GetText_S(TextDef.color_green);
+                case 2: return TextManager.GetText_S(TextDef.color_blue);
+                case 3: return TextManager.GetText_S(TextDef.bussy_quality_purple);
+                case 4: return TextManager.GetText_S(TextDef.color_yellow);
+                case 5: return TextManager.GetText_S(TextDef.bussy_quality_red);
                 default: return string.Empty;
             }
         }
@@ -82,7 +81,7 @@ namespace Goods
         /// <summary>The name of a quality grade (pet star grades use the same names).</summary>
         public static string GetQualityName(int quality)
         {
-            return GetQualityColorName(quality + 1);
+            return GetQualityColorName(quality);
         }
 
         /// <summary>
@@ -91,7 +90,7 @@ namespace Goods
         /// </summary>
         public static float GetQualityImprove(int quality)
         {
-            float[] values = GetFloatArray("equip_quality_improve", new float[] { 0f, 0f, 0.1f, 0.2f, 0.3f, 0.4f, 0.5f });
+            float[] values = GetFloatArray("equip_quality_improve", new float[] { 0f, 0.1f, 0.2f, 0.3f, 0.4f, 0.5f });
             return quality >= 0 && quality < values.Length ? values[quality] : 0f;
         }
 

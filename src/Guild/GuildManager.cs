@@ -179,7 +179,7 @@ namespace Guild
         public int GetGuildWishValueN(int quality)
         {
             float[] values = GoodsValue.GetFloatArray("guild_wish_num", new float[] { 10 });
-            int index = quality - 1;
+            int index = quality;
             if (index < 0) index = 0;
             if (index >= values.Length) index = values.Length - 1;
             return (int)values[index];

@@ -1191,5 +1191,6 @@ namespace Locale
 		tips_strengthen = 1182,
 		tips_takeOut = 1183,
 		tips_takeBack = 1184,
+		color_white = 1185,
 	}
 }

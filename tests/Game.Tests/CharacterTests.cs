@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Network.Messages;
 using Xunit;
 
@@ -129,8 +130,8 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_LookInfoItemListAtShopID", () => JobsD.Click(m_game, Info + "Right/Package/ItemPackage/carryStore"));
             Assert.Contains("m_shopID=31", m_game.ServerLog);
             var list = new GS2U_LookInfoItemListAtNpcStore();
-            list.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 1, m_value = 5, m_quality = 1 });
-            list.m_item_list.Add(new LookInfoItem { m_itemid = 10002, m_sortid = 2, m_type = 1, m_value = 6, m_quality = 1 });
+            list.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 1, m_value = 5, m_quality = 0 });
+            list.m_item_list.Add(new LookInfoItem { m_itemid = 10002, m_sortid = 2, m_type = 1, m_value = 6, m_quality = 0 });
             m_game.Server.Broadcast(list);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("CarryStorePanel/CommodityList/Item0/Name") == "Small Health Potion", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.Equal("Small Mana Potion", m_game.Host.Find("CarryStorePanel/CommodityList").transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
@@ -154,10 +155,10 @@ namespace Game.Tests
             // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 });
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 20101, m_containerType = 3, m_index = 1, m_quality = 1 });
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 10501, m_containerType = 3, m_index = 2, m_quality = 1 });
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 20201, m_itemID = 10801, m_containerType = 3, m_index = 3, m_quality = 1 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 0 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 20101, m_containerType = 3, m_index = 1, m_quality = 0 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 10501, m_containerType = 3, m_index = 2, m_quality = 0 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 20201, m_itemID = 10801, m_containerType = 3, m_index = 3, m_quality = 0 });
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Package");
@@ -171,14 +172,14 @@ namespace Game.Tests
             Assert.Equal("Refine", m_game.Label(Buttons + "ButtonTwo/Text"));
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=3 m_target=6", m_game.ServerLog);
-            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 1 } });
+            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(WornCell + "/Item(Clone)") != null && m_game.Host.Find(BagCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
 
             OpenTips(WornCell);
             Assert.Equal("Take off", m_game.Label(Buttons + "ButtonOne/Text"));
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=6 m_target=3", m_game.ServerLog);
-            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 1 } });
+            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(BagCell + "/Item(Clone)") != null && m_game.Host.Find(WornCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
 
             // The boots' tips name their slot; the cap worn from its tips goes to the helmet slot.
@@ -191,7 +192,7 @@ namespace Game.Tests
             // The cap, an armour, then earrings, a ring and boots beside it: each in its own cell, the body still the armour.
             var worn = new (uint id, byte slot)[] { (10501, 1), (10201, 3), (10301, 2), (10401, 6), (10801, 7) };
             foreach (var (id, slot) in worn)
-                m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9400 + id, m_itemID = id, m_containerType = 6, m_index = slot, m_quality = 1 } });
+                m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9400 + id, m_itemID = id, m_containerType = 6, m_index = slot, m_quality = 0 } });
             const string Worn = Info + "Left/RoleBaseInfo/Equipment/List/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Worn + "7/Item(Clone)") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             var props = GameUtil.GetLocalPlayer().props;
@@ -223,8 +224,8 @@ namespace Game.Tests
         private void WearTwo(uint weapon = 10101, uint body = 10201)
         {
             var worn = new GS2U_InitEquip();
-            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = weapon, m_containerType = 6, m_index = 0, m_quality = 1 });
-            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9302, m_itemID = body, m_containerType = 6, m_index = 3, m_quality = 1 });
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = weapon, m_containerType = 6, m_index = 0, m_quality = 0 });
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9302, m_itemID = body, m_containerType = 6, m_index = 3, m_quality = 0 });
             m_game.Server.Broadcast(worn);
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10003, m_itemUID = 9303, m_number = 5 });
@@ -590,16 +591,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolvePanel"), 5), JobsD.Errors(m_game));
             JobsD.Click(m_game, "ResolvePanel/Anchor/Setting");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
-            const string Blue = "ResolveSettingPanel/QualityList/3";
-            Assert.Equal("Blue", m_game.Label(Blue + "/Text"));
-            bool was = m_game.Host.Find(Blue).GetComponent<UIToggle>().value;
-            JobsD.Click(m_game, Blue);
+            string[] rows = { "Item", "1", "2", "3", "4" }; // the rows, white to orange
+            Assert.Equal(new[] { "White", "Green", "Blue", "Purple", "Yellow" }, rows.Select(r => m_game.Label("ResolveSettingPanel/QualityList/" + r + "/Text")));
+            string[] two = { "ResolveSettingPanel/QualityList/2", "ResolveSettingPanel/QualityList/3" };
+            bool[] was = two.Select(r => m_game.Host.Find(r).GetComponent<UIToggle>().value).ToArray();
+            foreach (string r in two) JobsD.Click(m_game, r);
             JobsD.Click(m_game, "ResolveSettingPanel/OK");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
             JobsD.Click(m_game, "ResolvePanel/Anchor/Setting"); // the filter is kept
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
-            Assert.Equal(!was, m_game.Host.Find(Blue).GetComponent<UIToggle>().value);
-            JobsD.Click(m_game, Blue);
+            Assert.Equal(was.Select(w => !w), two.Select(r => m_game.Host.Find(r).GetComponent<UIToggle>().value));
+            foreach (string r in two) JobsD.Click(m_game, r);
             JobsD.Click(m_game, "ResolveSettingPanel/OK");
             JobsD.Click(m_game, "ResolvePanel/Anchor/BtnClose");
             m_game.Host.Frames(3);

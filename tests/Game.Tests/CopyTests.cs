@@ -226,8 +226,8 @@ namespace Game.Tests
         public void Job85_ResultLeave()
         {
             GS2U_CopyMapResult result = new GS2U_CopyMapResult { m_copyMapID = 2001, m_expReward = 300, m_goldReward = 50, m_second = 95 };
-            result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10001, m_itemUID = 8501, m_number = 2, m_quality = 1 });
-            result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10003, m_itemUID = 8502, m_number = 1, m_quality = 2 });
+            result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10001, m_itemUID = 8501, m_number = 2, m_quality = 0 });
+            result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10003, m_itemUID = 8502, m_number = 1, m_quality = 1 });
             m_game.Server.Broadcast(result);
             // The leave button shows once the result has played in, with the map's finish_time (30 s) counting down.
             Assert.True(m_game.Host.RunUntil(() => { UnityEngine.GameObject go = m_game.Host.Find("CopyResultPanel/Anchor/Offset/LeavePrompt"); return go != null && go.activeInHierarchy; }, 15), JobsB.Errors(m_game));

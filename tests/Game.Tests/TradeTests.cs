@@ -29,8 +29,8 @@ namespace Game.Tests
             JobsE.Sends(m_game, "U2GS_QueryTrade", () => JobsE.Click(m_game, Buy + "SubList/List/1"));
             m_game.Server.Broadcast(new GS2U_QueryTradeInfo { m_opCode = 1, m_allNumber = 2 });
             GS2U_QueryTrade listings = new GS2U_QueryTrade { m_opCode = 1, m_pageNumber = 1 };
-            listings.m_queryTradeList.Add(new QueryTradeList { m_orderID = 71, m_itemID = 10001, m_pileCount = 5, m_diamond = 50, m_sellType = 1, m_quality = 1 });
-            listings.m_queryTradeList.Add(new QueryTradeList { m_orderID = 72, m_itemID = 10002, m_pileCount = 2, m_diamond = 30, m_sellType = 1, m_quality = 1 });
+            listings.m_queryTradeList.Add(new QueryTradeList { m_orderID = 71, m_itemID = 10001, m_pileCount = 5, m_diamond = 50, m_sellType = 1, m_quality = 0 });
+            listings.m_queryTradeList.Add(new QueryTradeList { m_orderID = 72, m_itemID = 10002, m_pileCount = 2, m_diamond = 30, m_sellType = 1, m_quality = 0 });
             m_game.Server.Broadcast(listings);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Buy + "Goods/List/1/Total") == "30", 3), JobsE.Errors(m_game));
             Assert.Equal("15", m_game.Label(Buy + "Goods/List/1/Price"));
@@ -79,8 +79,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_QuerySelfTrade", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell"));
             GS2U_QueryTrade mine = new GS2U_QueryTrade { m_opCode = 1, m_pageNumber = 1 };
-            mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 81, m_itemID = 10001, m_pileCount = 5, m_diamond = 40, m_sellType = 2, m_quality = 1, m_putTime = 10 });
-            mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 82, m_itemID = 10002, m_pileCount = 2, m_diamond = 25, m_sellType = 2, m_quality = 1, m_putTime = 20 });
+            mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 81, m_itemID = 10001, m_pileCount = 5, m_diamond = 40, m_sellType = 2, m_quality = 0, m_putTime = 10 });
+            mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 82, m_itemID = 10002, m_pileCount = 2, m_diamond = 25, m_sellType = 2, m_quality = 0, m_putTime = 20 });
             m_game.Server.Broadcast(mine);
             const string Sell = "BussyPanel/PanelOffset/Sell/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "OnShelf/Clone/Price") == "40", 3), JobsE.Errors(m_game));
