@@ -335,6 +335,13 @@ namespace Game.Tests
             Shows("Index/value \"1\"");
             Shows("Des/value \"Damage against the guild boss raised by 5%\"");
             Shows("buyBtn/diamond \"40\"");
+            // The second buy: the answer at level 2 shows level 3's price.
+            Sends("U2GS_GuildBossBuyBuff", () => Click("GuildBossBuyBuffPanel/buyBtn"));
+            rank.m_buffLevel = 2;
+            m_game.Server.Broadcast(rank);
+            Shows("Index/value \"2\"");
+            Shows("buyBtn/label \"Buy level 3\"");
+            Shows("buyBtn/diamond \"60\"");
             CloseStray();
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));

@@ -30,7 +30,7 @@ namespace Game.Tests
         }
 
         /// <summary>From the world back to the role screen, as after a drop: back to login, then in again.</summary>
-        private void BackToRoleScreen()
+        internal static void BackToRoleScreen(GameFixture m_game)
         {
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
@@ -47,7 +47,7 @@ namespace Game.Tests
         public void Job2_CreateASecondRoleFromTheRoleScreen()
         {
             m_game.EnterWorld();
-            BackToRoleScreen();
+            BackToRoleScreen(m_game);
             m_game.Server.EnterGap = 300; // the map change and the select result frames apart, map change first
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
@@ -68,7 +68,7 @@ namespace Game.Tests
 
             // Back on the role screen both roles are listed, the new one selected; it is deleted
             // again and Hero, the first, goes in.
-            BackToRoleScreen();
+            BackToRoleScreen(m_game);
             UnityEngine.Transform rows = m_game.Host.Find("SelectPlayerPanel/Left/PlayerList").transform;
             Assert.Equal("Second", m_game.Label("SelectPlayerPanel/Anchor/Name"));
             Assert.True(rows.GetChild(1).Find("Icon").gameObject.activeInHierarchy && rows.GetChild(2).Find("Add").gameObject.activeInHierarchy);

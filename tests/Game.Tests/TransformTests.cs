@@ -54,6 +54,39 @@ namespace Game.Tests
             Assert.Equal("2", m_game.Label(Page + "List/1/LblLevel"));
             JobsD.Click(m_game, "TransformPanel/ButtonClose");
             SetProps(level, 0);
+
+            // A Magician (a role made on the role screen, deleted after) has cards of her own: 5 and 6.
+            StartTests.BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton"), 10), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Magician/Female"), 10));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10));
+            m_game.Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Mage");
+            Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens());
+            SetProps(2, 50);
+            cards = new GS2U_WakeInfoList();
+            cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 5, m_level = 1, m_activeProgress = 10000, m_unlockStateMax = 3 });
+            cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 6, m_level = 1, m_unlockStateMax = 3 });
+            m_game.Server.Broadcast(cards);
+            JobsD.Menu<TransformPanel>(m_game, "TransformP");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Page + "Btn/GoddessGoFight").activeSelf, 5), JobsD.Errors(m_game));
+            Assert.Equal("Aurora", m_game.Label(Page + "List/6/LblName"));
+            Assert.Equal("Magic attack", m_game.Label(Page + "SpBg/SpProperty2/LblName"));
+            int mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_OnKeyUpWakeInfo", () => JobsD.Click(m_game, Page + "SpBg/BtnLevelUp"));
+            Assert.Contains("U2GS_OnKeyUpWakeInfo m_cardID=5", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_WakeInfo { m_wakeInfo = new WakeInfo { m_cardID = 5, m_level = 2, m_activeProgress = 10000, m_unlockStateMax = 3 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpProperty2/LblValue") == "40", 5), m_game.Label(Page + "SpBg/SpProperty2/LblValue") + JobsD.Errors(m_game));
+            mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_CallGoddess", () => JobsD.Click(m_game, Page + "Btn/GoddessGoFight"));
+            Assert.Contains("U2GS_CallGoddess m_cardID=5", m_game.ServerLog.Substring(mark));
+            StartTests.BackToRoleScreen(m_game);
+            Assert.Equal("Mage", m_game.Label("SelectPlayerPanel/Anchor/Name"));
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/Left/Delete"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("DeletePlayerPanel/Anchor/BtnOk"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero", 5), m_game.Host.DescribeScreens());
+            m_game.EnterWorld();
         }
 
         [Fact]
