@@ -116,8 +116,8 @@ public class TransformManager : Singleton<TransformManager>
             return;
         needFightTip = false;
         Cfgskill skill = Cfgskill.Get(msg.m_skillID);
-        string text = TextManager.GetText_S(TextDef.goddess_skill_unlock);
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, skill == null ? text : text + " " + skill.SkillName, null, null);
+        string text = TextManager.GetText_S(TextDef.transform_skill);
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, skill == null ? text : text + ": " + skill.SkillName, null, null);
     }
 
     private void Changed()

@@ -81,6 +81,8 @@ namespace Game.Tests
             mark = m_game.Mark();
             JobsD.Sends(m_game, "U2GS_CallGoddess", () => JobsD.Click(m_game, Page + "Btn/GoddessGoFight"));
             Assert.Contains("U2GS_CallGoddess m_cardID=5", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_GoddessActiveSkill { m_skillID = 90001 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SystemPromptPanel/Anchor/Label") == "Active skill: Goddess Light", 5), JobsD.Errors(m_game));
             StartTests.BackToRoleScreen(m_game);
             Assert.Equal("Mage", m_game.Label("SelectPlayerPanel/Anchor/Name"));
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Left/Delete"));
