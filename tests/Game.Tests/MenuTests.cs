@@ -183,24 +183,12 @@ namespace Game.Tests
             Assert.DoesNotContain("[Exception]", m_game.GameErrors.Substring(errors));
             m_game.EnterWorld();
         }
-        /// <summary>From the world back to the role screen, as after a drop: back to login, then in again.</summary>
-        private void BackToRoleScreen()
-        {
-            m_game.Server.Command("drop");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
-            Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn1"));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20), m_game.Host.DescribeScreens());
-            m_game.Host.Frames(5);
-            if (!m_game.Host.Find("ServerListPanel/Bottom/Offset/Agree").GetComponent<UIToggle>().value) m_game.Host.Click("ServerListPanel/Bottom/Offset/Agree");
-            Assert.True(m_game.Host.Click("ServerListPanel/Bottom/Offset/EnterGame"));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("SelectPlayerPanel/BottomRight/EnterButton") != null, 20), m_game.Host.DescribeScreens());
-        }
 
         [Fact]
         public void Job5_RenameARole()
         {
             Begin();
-            BackToRoleScreen();
+            StartTests.BackToRoleScreen(m_game);
             UnityEngine.Transform hero = m_game.Host.Find("SelectPlayerPanel/Left/PlayerList").transform.GetChild(0);
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/RenameButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReNamePanel"), 5), m_game.Host.DescribeScreens());
@@ -223,7 +211,7 @@ namespace Game.Tests
         public void Job5_ARoleListFromTheServerShowsOnTheRoleScreen()
         {
             Begin();
-            BackToRoleScreen();
+            StartTests.BackToRoleScreen(m_game);
             Network.Messages.UserPlayerData hero = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info[0];
             Network.Messages.GS2U_UserPlayerList list = new Network.Messages.GS2U_UserPlayerList();
             list.m_info.Add(new Network.Messages.UserPlayerData { m_roleID = hero.m_roleID, m_name = "Alpha", m_career = hero.m_career, m_sex = hero.m_sex, m_race = hero.m_race, m_head = hero.m_head, m_level = 3, m_mapID = hero.m_mapID });

@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null && Singleton<Guild.GuildManager>.Instance.guildID == 7
                 && Singleton<Rune.RuneManager>.Instance.listRuneInfo.Count == 2, 5), m_game.GameErrors);
 
-            BackToRoleScreen();
+            BackToRoleScreen(m_game);
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
             m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
@@ -114,7 +114,7 @@ namespace Game.Tests
             JobsE.CloseAll(m_game);
 
             // Beta deleted, Hero goes in again.
-            BackToRoleScreen();
+            BackToRoleScreen(m_game);
             Assert.Equal("Beta", m_game.Label("SelectPlayerPanel/Anchor/Name"));
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Left/Delete"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("DeletePlayerPanel/Anchor/BtnOk"), 5), m_game.Host.DescribeScreens());
