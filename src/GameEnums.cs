@@ -309,7 +309,7 @@ public enum ResultCode
 /// </summary>
 public enum RoleAchievementDic
 {
-    CopyChat = 1,
+    CopyChat = 4,
 }
 
 /// <summary>

@@ -280,8 +280,9 @@ namespace PelnoTra
         // ------------------------------------------------------------------ actions
 
         /// <summary>
-        /// Finds a path to `pos` (stopping `radius` short of it) and moves along it; `onPath`
-        /// gets the player code and the path. Returns false when no path is found.
+        /// Finds a path to `pos`; `onPath` gets the player code and the path after this returns,
+        /// as a path search answers, and walks it (the callers check arrival within `radius` of
+        /// the path's end). Returns false when no path is found.
         /// </summary>
         public bool Action_MoveTo(Vector3 pos, float radius, Action<ulong, List<Vector2>> onMoveActionCallBack = null)
         {
@@ -289,16 +290,12 @@ namespace PelnoTra
             List<Vector2> path = new List<Vector2>();
             Vector2 from = position2d;
             Vector2 to = new Vector2(pos.x, pos.z);
-            Vector2 dir = to - from;
-            float dist = dir.magnitude;
-            if (dist > radius && dist > 0)
-                to = from + dir / dist * (dist - radius);
             if (scene.navigator != null && !scene.navigator.CanGoDirect(from, to))
                 return false;
             path.Add(to);
             SetTargetPosition(to);
             if (onMoveActionCallBack != null)
-                onMoveActionCallBack(code, path);
+                TimerUtil.AddFramesAction(() => onMoveActionCallBack(code, path));
             return true;
         }
 

@@ -212,8 +212,8 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestJoinGuild", mark), m_game.GameErrors);
             Assert.Contains("m_guildID=42", m_game.ServerLog.Substring(mark));
             // A line's channel icon copies the line into the input (and reports it while the copy-chat achievement is open).
-            m_game.Server.Command("GS2U_AchieveSchedule m_achieveID=1 m_scheduleCompleteID=0 m_scheduleCompleteNum=0 m_scheduleRewardID=0");
-            Assert.True(m_game.Host.RunUntil(() => !Singleton<AchievementManager>.Instance.AchieveIsComplete(1), 5));
+            m_game.Server.Command("GS2U_AchieveSchedule m_achieveID=4 m_scheduleCompleteID=0 m_scheduleCompleteNum=0 m_scheduleRewardID=0");
+            Assert.True(m_game.Host.RunUntil(() => !Singleton<AchievementManager>.Instance.AchieveIsComplete(4), 5));
             UILabel name = System.Array.FindLast(text.GetComponentsInChildren<UILabel>(), l => l.text == "Dee");
             mark = m_game.Mark();
             UICamera.Notify(name.transform.parent.Find("Sprite").gameObject, "OnClick", null);

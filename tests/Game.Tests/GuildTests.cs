@@ -512,8 +512,16 @@ namespace Game.Tests
             Wishes();
             Shows("grid/0/process/num \"1/5\"");
             Click("GuildDonatePanel/contributePanel/grid/0/contributeBtn");
+            // Ann still wants 4: + gives 2; Max then + past the 4 gets the game's tip.
+            Click("DonateConfirmPanel/info/AddButton");
+            Shows("info/Input/Label \"2\"");
+            int mark = m_game.Mark();
             Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
-            Assert.Contains("m_roleID=501", m_game.ServerLog);
+            Assert.Contains("m_roleID=501 m_id=10001 m_count=2", m_game.ServerLog.Substring(mark));
+            Click("DonateConfirmPanel/info/MaxButton");
+            Shows("info/Input/Label \"4\"");
+            Click("DonateConfirmPanel/info/AddButton");
+            Shows("You cannot add more.");
             // The gift went through: the wishes are asked for again.
             Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_GuildLoopTask_Give_Ack()));
             Assert.Null(m_game.Host.Screen<DonateConfirmPanel>());

@@ -312,6 +312,24 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(mapName) == "Green Meadow", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_lineID=1 m_x=20 m_y=20");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(mapName) == "Riverside Town", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // A chat line's position links: the first flies the hero to the meadow and walks it up, the second back to town.
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=7>,2,[40,30]</t><t=7>,1,[40,30]</t>");
+            foreach (int id in new[] { 2, 1 })
+            {
+                if (!m_game.IsOpen("ChatPanel")) Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat"), m_game.Host.DescribeScreens());
+                string place = id == 2 ? "[Green Meadow]" : "[Riverside Town]";
+                UILabel link = null;
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel") && (link = System.Array.Find(m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").GetComponentsInChildren<UILabel>(), l => l.text == place)) != null, 5), m_game.Host.DescribeScreens());
+                UICamera.Notify(link.gameObject, "OnClick", null);
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Go to: " + place.Trim('[', ']') + "?", 5), m_game.Host.DescribeScreens());
+                mark = m_game.Mark();
+                m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
+                Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
+                Assert.Contains("U2GS_DigTransferMap m_mapId=" + id, m_game.ServerLog.Substring(mark));
+                m_game.Server.Command("Any_ChangeMap m_mapId=" + id + " m_lineID=1 m_x=20 m_y=20");
+                Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == id && (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(40, 30)).magnitude <= 5.5f, 30), m_game.GameErrors);
+            }
+            if (m_game.IsOpen("ChatPanel")) ChatPanel.Close();
         }
     }
 }

@@ -413,9 +413,17 @@ namespace Game.Tests
         [Fact]
         public void Job22_FlyToTheTreasureMap()
         {
-            int mark = m_game.Mark();
-            m_game.Server.Command("GS2U_returnFriendPos m_mapID=2 m_x=30 m_y=30");
-            Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
+            // A friend on the other map, then one back here: each flight lands and walks the hero up to the friend.
+            int here = WorldState.activeScene.mapId;
+            foreach (int map in new[] { here == 2 ? 1 : 2, here })
+            {
+                int mark = m_game.Mark();
+                m_game.Server.Command("GS2U_returnFriendPos m_mapID=" + map + " m_x=40 m_y=30");
+                Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
+                Assert.Contains("U2GS_DigTransferMap m_mapId=" + map, m_game.ServerLog.Substring(mark));
+                m_game.Server.Command("Any_ChangeMap m_mapId=" + map + " m_lineID=1 m_x=20 m_y=20");
+                Assert.True(Host.RunUntil(() => m_game.InWorld && WorldState.activeScene.mapId == map && (Player.position2d - new UnityEngine.Vector2(40, 30)).magnitude <= 5.5f, 30), m_game.GameErrors);
+            }
         }
 
         [Fact]
