@@ -92,16 +92,36 @@ namespace Game.Tests
         public void Job191_MoneyTree()
         {
             SetProp(RolebaseAttribute.Level, 1);
+            SetProp(RolebaseAttribute.Diamond, 0);
+            Shakes(0);
             OpenPage("MoneyTree");
-            Shows("title \"Coins +5% at your level. Shaken ");
+            Shows("title \"Coins +5% at your level. Shaken 0/20 times today.\"");
             m_game.Host.Seconds(1.5f);
             Sends("U2GS_MoneyTree", "MoneyTreePanel/Buttons/ButtonThree");
+            Shakes(1);
             m_game.Server.Command("GS2U_MoneyTreeAck m_totalMoney=500 m_rate=2 m_boxMoney=50");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Shows("[ItemShowPanel]\n  Title \"Rewards\"");
             Shows("\"500\"");
             Shows("\"50\"");
+            // The second shake costs 10 diamonds (price row 2); with none it gets the tip, not a shake.
+            See("MoneyTreePanel/Buttons/ButtonThree/diamond/Num", "10");
+            m_game.Host.Seconds(1.5f);
+            int mark = m_game.Mark();
+            Click("MoneyTreePanel/Buttons/ButtonThree");
+            Shows("Not enough diamonds: 10 are needed.");
+            Assert.DoesNotContain("U2GS_MoneyTree", m_game.ServerLog.Substring(mark));
+            Shakes(0);
             Click("NewWelfarePanel/Anchor/BtnClose");
+        }
+
+        private void Shakes(int count)
+        {
+            GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.LuckyDrawItemNum, m_dailyID = 1, m_dailyValue = count });
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.LuckyDrawItemNum, m_dailyID = 2 });
+            m_game.Server.Broadcast(counts);
+            m_game.Host.Frames(3);
         }
 
         private void MealCounts(uint noon)
