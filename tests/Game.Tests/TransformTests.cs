@@ -70,8 +70,7 @@ namespace Game.Tests
             cards.m_wakeInfoList.Add(new WakeInfo { m_cardID = 6, m_level = 1, m_unlockStateMax = 3 });
             m_game.Server.Broadcast(cards);
             JobsD.Menu<TransformPanel>(m_game, "TransformP");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Page + "Btn/GoddessGoFight").activeSelf, 5), JobsD.Errors(m_game));
-            Assert.Equal("Aurora", m_game.Label(Page + "List/6/LblName"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/6/LblName") == "Aurora", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game)); // drawn 0.1 s after the cards come
             Assert.Equal("Magic attack", m_game.Label(Page + "SpBg/SpProperty2/LblName"));
             int mark = m_game.Mark();
             JobsD.Sends(m_game, "U2GS_OnKeyUpWakeInfo", () => JobsD.Click(m_game, Page + "SpBg/BtnLevelUp"));
