@@ -358,6 +358,7 @@ namespace Game.Tests
             GS2U_GuildBattleApply apply = new GS2U_GuildBattleApply();
             m_game.Server.Broadcast(apply);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
+            Shows("signUp/signUpBtn/tips \"guild funds 500\""); // the sign-up's cost
             Sends("U2GS_EnterGuildBattle", () => Click("GuildBattlePanel/signUp/signUpBtn"));
             CloseStray();
         }
