@@ -154,6 +154,7 @@ namespace Game.Tests
         {
             Home();
             OpenDaily();
+            SetProp(RolebaseAttribute.PriProp_PlayerForce, 1000); // above the floors' recommended power
             Sends("U2GS_WarriorTrialInit", () => Click(Row("Brave Trials") + "btn"));
             m_game.Server.Broadcast(new GS2U_InitWarriorTrialAck { m_cur = cur, m_record = record, m_max = 2, m_maxReward = maxReward, m_curCount = 1, m_coin = 30 });
         }
@@ -169,6 +170,9 @@ namespace Game.Tests
             See(Trials + "LeftPanel/Hint/text0", "Your power is above the recommended power.");
             Assert.Equal(2, m_game.Host.Find(Trials + "RightPanel/Reward").transform.childCount);
             Sends("U2GS_BeginWarriorTrial", () => Click(Trials + "RightPanel/Atrribute/btnCheckPoint"));
+            SetProp(RolebaseAttribute.PriProp_PlayerForce, 0); // a new role's power: below floor 2's 600
+            m_game.Server.Broadcast(new GS2U_InitWarriorTrialAck { m_cur = 2, m_record = 2, m_max = 2, m_curCount = 1, m_coin = 30 });
+            See(Trials + "LeftPanel/Hint/text0", "Your power is below the recommended power.");
             Home();
         }
 
