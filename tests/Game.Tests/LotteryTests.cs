@@ -34,12 +34,12 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
         }
 
-        private void BindDiamonds(int n)
+        private void BindDiamonds(int n, RolebaseAttribute prop = RolebaseAttribute.BindDiamond)
         {
             GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
-            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.BindDiamond, m_value = n });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)prop, m_value = n });
             m_game.Server.Broadcast(sync);
-            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond) == n, 5));
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(prop) == n, 5));
         }
 
         /// <summary>The second row of the top-right menu, then a function of it.</summary>
@@ -80,6 +80,14 @@ namespace Game.Tests
             m_game.Server.Broadcast(awards);
             Shows("Anchor/Grid/Item(Clone)/Name \"Small Health Potion\"");
             Shows("Anchor/Grid/Item(Clone)/Name \"Experience Book\"");
+            Click("TreasurehouseRewardPanel/Anchor/BtnClose");
+            // The diamond house's ten draws name its two gifts.
+            BindDiamonds(200, RolebaseAttribute.Diamond);
+            Click("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/btnTen/Bg");
+            Shows("You also get Small Mana Potion x10 and Experience Book x10.");
+            Sends("U2GS_lottery_start", "MessageBoxPanel/Anchor/Offset/Button");
+            BindDiamonds(0, RolebaseAttribute.Diamond);
+            m_game.Server.Broadcast(awards);
             Click("TreasurehouseRewardPanel/Anchor/BtnClose");
             // No free draw left and no bound diamonds: the game's tip.
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=0 m_goblin_lottery_free_cd=0");
