@@ -111,6 +111,7 @@ namespace Game.Tests
             Click(items + "ItemList/Panel/List/p_1");
             Shows("List/1/Background/Name \"Experience Book\"");
             Shows("List/2/Background/Name \"Small Mana Potion\"");
+            Shows("Detail/Input/Label \"1\""); // the count to make
             int mark = m_game.Mark();
             Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
             m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 1, m_success = true });
