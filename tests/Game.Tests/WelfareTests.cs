@@ -101,6 +101,22 @@ namespace Game.Tests
             Shows("[ItemShowPanel]\n  Title \"Rewards\"");
             Shows("\"500\"");
             Shows("\"50\"");
+            // The server counts the shake: the next one costs 10 diamonds, which the player lacks.
+            SetProp(RolebaseAttribute.Diamond, 0);
+            GS2U_SendPlayerDailyCountList shaken = new GS2U_SendPlayerDailyCountList();
+            shaken.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.LuckyDrawItemNum, m_dailyID = 1, m_dailyValue = 1 });
+            m_game.Server.Broadcast(shaken);
+            Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.Instance.GetDailyCounter(Daily.TDailyCounter.LuckyDrawItemNum, 1) == 1, 5));
+            Click("NewWelfarePanel/Anchor/Tabs/FoodsGet");
+            Click("NewWelfarePanel/Anchor/Tabs/MoneyTree");
+            Shows("ButtonThree/diamond/Num \"10\"");
+            m_game.Host.Seconds(1.5f);
+            int mark = m_game.Mark();
+            Click("MoneyTreePanel/Buttons/ButtonThree");
+            Shows("Not enough diamonds: 10 are needed.");
+            Assert.DoesNotContain("U2GS_MoneyTree", m_game.ServerLog.Substring(mark));
+            shaken.m_playerDailyCountList[0].m_dailyValue = 0;
+            m_game.Server.Broadcast(shaken);
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
 
