@@ -84,7 +84,7 @@ namespace Game.Tests
             // The diamond house's ten draws name its two gifts.
             BindDiamonds(200, RolebaseAttribute.Diamond);
             Click("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/btnTen/Bg");
-            Shows("You also get Small Mana Potion x10 and Experience Book x10.");
+            Shows("on 10 draw(s)? You also get Small Mana Potion x10 and Experience Book x10.");
             Sends("U2GS_lottery_start", "MessageBoxPanel/Anchor/Offset/Button");
             BindDiamonds(0, RolebaseAttribute.Diamond);
             m_game.Server.Broadcast(awards);
@@ -96,7 +96,7 @@ namespace Game.Tests
             Shows("Not enough bound diamonds.");
             BindDiamonds(100);
             Click(Left + "btnOnceTime/Bg");
-            Shows("Spend 10 diamonds on 1 draw? You also get 1 Small Health Potion.");
+            Shows("Spend 10 diamonds on 1 draw(s)? You also get 1 Small Health Potion.");
             Sends("U2GS_lottery_start", "MessageBoxPanel/Anchor/Offset/Button");
             BindDiamonds(0);
             RowOne();
