@@ -80,6 +80,12 @@ namespace Game.Tests
             Click(Chat + "Button-Send");
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
             Assert.Matches(@"selling .*10004.*10001.*10004", m_game.ServerLog.Substring(mark));
+            // The Useful page puts a quick phrase into the input.
+            Click(Chat + "Button-Insert");
+            Click("InsertPanel/Anchor/TypeGrid/Useful");
+            Click("InsertPanel/Anchor/CommonPanel/Mask/Child/000");
+            Assert.Equal("Looking for a team!", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
+            Click("InsertPanel/Anchor/Close");
             ChatPanel.Close();
         }
 
