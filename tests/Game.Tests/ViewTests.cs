@@ -58,6 +58,9 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 501, m_number = 3 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10004, m_itemUID = 502, m_number = 2 });
             m_game.Server.Broadcast(bag);
+            var equips = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
+            equips.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0 });
+            m_game.Server.Broadcast(equips);
             Click("MainPanel/Bottom/BottomNode/Chat");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
             m_game.Host.Seconds(10.5f); // one line in 10 s
@@ -80,8 +83,12 @@ namespace Game.Tests
             Click(Chat + "Button-Send");
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
             Assert.Matches(@"selling .*10004.*10001.*10004", m_game.ServerLog.Substring(mark));
-            // The Useful page puts a quick phrase into the input.
+            // The Equipment tab shows the bag's equipment; the Useful page puts a quick phrase into the input.
             Click(Chat + "Button-Insert");
+            Click("InsertPanel/Anchor/TypeGrid/Items");
+            Click("InsertPanel/Anchor/RightItems/RightItemsGrid/Equipment");
+            Assert.True(m_game.Host.Find("InsertPanel/Anchor/RightItems/EquipmentPanel/Mask/Child/9401").activeInHierarchy);
+            Assert.False(m_game.Host.Find(Items + "10004").activeInHierarchy);
             Click("InsertPanel/Anchor/TypeGrid/Useful");
             Click("InsertPanel/Anchor/CommonPanel/Mask/Child/000");
             Assert.Equal("Looking for a team!", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
