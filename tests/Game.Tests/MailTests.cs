@@ -128,6 +128,14 @@ namespace Game.Tests
             Assert.True(Shows("Write something before sending."), m_game.Host.DescribeScreens());
             m_game.Host.RunUntil(() => false, 5.1f);
 
+            // The Insert button's Useful page puts a quick phrase into the mail.
+            Assert.True(m_game.Host.Click(Write + "Insert_Button"));
+            m_game.Host.Frames(2);
+            const string Insert = Mail + "Write_Mail/Content/InsertPanel/Anchor/";
+            Assert.True(m_game.Host.Click(Insert + "TypeGrid/Useful"), m_game.GameErrors);
+            Assert.True(m_game.Host.Click(Insert + "CommonPanel/Mask/Child/001"));
+            Assert.Equal("Thank you!", m_game.Host.Find(Write + "Mail_Content/Input").GetComponent<UIInput>().value);
+            Assert.True(m_game.Host.Click(Insert + "Close"));
             Assert.True(m_game.Host.Type(Write + "Mail_Content/Input", "See you tonight"));
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Write + "Send_Button"));
