@@ -367,7 +367,7 @@ namespace Game.Tests
             // The card is asked for once; later the one kept is shown.
             if (m_game.WaitForClientMessage("U2GS_Identity_Request", mark, 1))
             {
-                GS2U_Identity_Ack ack = new GS2U_Identity_Ack { m_id = PelnoTra.LPersistentData.lpRoleId, m_career = 101, m_like = 12, m_idi_age = 20, m_idi_sign = "Hello" };
+                GS2U_Identity_Ack ack = new GS2U_Identity_Ack { m_id = PelnoTra.LPersistentData.lpRoleId, m_career = 101, m_like = 12, m_idi_age = 20, m_idi_sign = "Hello", m_idi_zodiac = 5 };
                 ack.m_idi_listTag.Add(1);
                 ack.m_idi_listTag.Add(2);
                 m_game.Server.Broadcast(ack);
@@ -383,6 +383,17 @@ namespace Game.Tests
             Assert.Equal("20", m_game.Label(Card + "info/age/value"));
             Assert.Equal("Angler", m_game.Label(Card + "right/tab/grid/1/value"));
             Assert.Equal("Night owl", m_game.Label(Card + "right/tab/grid/2/value"));
+            Assert.Equal("Leo", m_game.Label(Card + "info/constellation/value"));
+            // The home town: a province, then its second city.
+            Assert.True(m_game.Host.Click(Card + "info/hometown/Button"));
+            const string Pick = "CardSelectPanel/Anchor/two/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(Pick + "left/detailPanel/detail/panel/grid/2/bg"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click(Pick + "right/detailPanel/detail/panel/grid/2/bg"));
+            int picked = m_game.Mark();
+            Assert.True(m_game.Host.Click("CardSelectPanel/Anchor/buttons/sure"));
+            Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditHometown m_idi_hometown1=2 m_idi_hometown2=2", picked), m_game.GameErrors);
+            m_game.Server.Command("U2GS2U_IdentityEditHometown m_idi_hometown1=2 m_idi_hometown2=2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Card + "info/hometown/value") == "Eastreach Stonegate", 5), m_game.GameErrors);
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Type(Card + "sign/Input", "Out fishing"));
             Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditSign", mark), m_game.GameErrors);
