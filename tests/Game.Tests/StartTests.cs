@@ -28,6 +28,18 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Level"));
             Assert.DoesNotContain("[Exception]", m_game.GameErrors);
             Assert.DoesNotContain("RedPointManager: check of", m_game.GameErrors);
+            // Back at login, the server list's tabs light one at a time; picking the server closes the list.
+            m_game.Server.Command("drop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("ReconnectTipsPanel/Btn1"), 10), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("ServerListPanel/Bottom/Offset/Server"), 20), m_game.Host.DescribeScreens());
+            const string Tabs = "ServerListPanel/Anchor/Offset/Toggles/";
+            Assert.True(m_game.Host.Click(Tabs + "Recommend"));
+            Assert.True(m_game.Host.Click(Tabs + "00001"));
+            Assert.False(m_game.Host.Find(Tabs + "Recommend").GetComponent<UIToggle>().value);
+            UnityEngine.Transform local = m_game.Host.Find("ServerListPanel/Anchor/Offset/ServerList").transform.GetChild(0);
+            Assert.True(m_game.Host.Click("ServerListPanel/Anchor/Offset/ServerList/" + local.name));
+            Assert.Equal("Local", m_game.Label("ServerListPanel/Bottom/Offset/Server"));
+            m_game.EnterWorld();
         }
 
         /// <summary>From the world back to the role screen, as after a drop: back to login, then in again.</summary>
