@@ -21,6 +21,8 @@ namespace PelnoTra
 
         protected override bool OnEnable()
         {
+            if (m_cmd == null) // no walk asked (the freeze's reset, TransTo(1u)): nowhere to go, the host stands
+                m_host.SetTargetPosition(m_host.position2d);
             ReadCommand();
             m_host.Play(Anim_Run, WrapMode.Loop, true, 0.2f);
             OnSyncMoveSpeedAnim();

@@ -231,7 +231,9 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_TerritoryPlunder_Request", () => JobsD.Click(m_game, Territory + "robPanel/BtnPlunder"));
             Assert.Contains("m_roleID=2002 m_territoryID=3", m_game.ServerLog.Substring(mark));
             // The server takes the player to the battle; its ticks show the fight, then its result.
-            m_game.Server.Command("Any_ChangeMap m_mapId=2601 m_x=20 m_y=20 m_lineID=1");
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            string spot = " m_x=" + (int)at.x + " m_y=" + (int)at.y + " m_lineID=1"; // the battle is a plane: the player keeps its spot
+            m_game.Server.Command("Any_ChangeMap m_mapId=2601" + spot);
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2601 && GameUtil.GetLocalPlayer() != null, 15), JobsD.Errors(m_game));
             m_game.Server.Command("GS2U_TerritoryBattle_Tick_Sync m_state=3 m_time=60");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("PetTerritoryBattlePanel/leave/fightCountDown") == "00:01:00", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
@@ -244,8 +246,9 @@ namespace Game.Tests
             Assert.Equal("x6 x2", m_game.Label("PetTerritoryResultPanel/Anchor/Items/0/Num") + " " + m_game.Label("PetTerritoryResultPanel/Anchor/Items/1/Num"));
             Assert.False(m_game.IsOpen("PetTerritoryBattlePanel"));
             JobsD.Click(m_game, "PetTerritoryResultPanel/Anchor/BtnClose");
-            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            m_game.Server.Command("Any_ChangeMap m_mapId=1" + spot);
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsD.Errors(m_game));
+            Assert.True((GameUtil.GetLocalPlayer().position2d - at).magnitude < 1, "at " + GameUtil.GetLocalPlayer().position2d); // the battle's freeze left the player standing
         }
 
         [Fact]
