@@ -201,7 +201,17 @@ public class GetMailComponent : MonoBehaviour
                     GameObject cell = new GameObject("Item" + item.m_itemUID);
                     cell.transform.parent = items;
                     cell.transform.localScale = Vector3.one;
-                    ItemSet.SetItem(cell, item.m_itemID, item.m_itemCount, false);
+                    // Ids below 30000 are items; 30000 and up are equipment pieces. A tap shows
+                    // the attachment's tip.
+                    if (item.m_itemID < 30000)
+                    {
+                        ItemSet.SetTipsItem(cell, item.m_itemID, item.m_itemCount, false);
+                    }
+                    else
+                    {
+                        Database.Cfgequipment equip = Database.Cfgequipment.GetFromDict(item.m_itemID);
+                        ItemSet.SetEquip(cell, item.m_itemID, true, false, equip == null ? 0 : equip.QualityType, true);
+                    }
                 }
             }
             UIGrid grid = items.GetComponent<UIGrid>();

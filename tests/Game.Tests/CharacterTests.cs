@@ -155,10 +155,10 @@ namespace Game.Tests
             // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 0 });
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 20101, m_containerType = 3, m_index = 1, m_quality = 0 });
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 10501, m_containerType = 3, m_index = 2, m_quality = 0 });
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 20201, m_itemID = 10801, m_containerType = 3, m_index = 3, m_quality = 0 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 3, m_index = 0, m_quality = 0 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 50101, m_containerType = 3, m_index = 1, m_quality = 0 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 40501, m_containerType = 3, m_index = 2, m_quality = 0 });
+            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 20201, m_itemID = 40801, m_containerType = 3, m_index = 3, m_quality = 0 });
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Package");
@@ -172,14 +172,14 @@ namespace Game.Tests
             Assert.Equal("Refine", m_game.Label(Buttons + "ButtonTwo/Text"));
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=3 m_target=6", m_game.ServerLog);
-            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 0 } });
+            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 6, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(WornCell + "/Item(Clone)") != null && m_game.Host.Find(BagCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
 
             OpenTips(WornCell);
             Assert.Equal("Take off", m_game.Label(Buttons + "ButtonOne/Text"));
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=6 m_target=3", m_game.ServerLog);
-            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0, m_quality = 0 } });
+            m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 3, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(BagCell + "/Item(Clone)") != null && m_game.Host.Find(WornCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
 
             // The boots' tips name their slot; the cap worn from its tips goes to the helmet slot.
@@ -190,7 +190,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=19901 m_source=3 m_target=6", m_game.ServerLog);
             // The cap, an armour, then earrings, a ring and boots beside it: each in its own cell, the body still the armour.
-            var worn = new (uint id, byte slot)[] { (10501, 1), (10201, 3), (10301, 2), (10401, 6), (10801, 7) };
+            var worn = new (uint id, byte slot)[] { (40501, 1), (40201, 3), (40301, 2), (40401, 6), (40801, 7) };
             foreach (var (id, slot) in worn)
                 m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9400 + id, m_itemID = id, m_containerType = 6, m_index = slot, m_quality = 0 } });
             const string Worn = Info + "Left/RoleBaseInfo/Equipment/List/";
@@ -201,7 +201,7 @@ namespace Game.Tests
                 Assert.NotNull(m_game.Host.Find(Worn + slot + "/Item(Clone)"));
                 Assert.Equal((int)id, props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin + slot));
             }
-            Assert.Equal(10201, props.GetBaseProp<int>(RolebaseAttribute.Breastplate));
+            Assert.Equal(40201, props.GetBaseProp<int>(RolebaseAttribute.Breastplate));
             // With the recast state of all eight slots, the worn cap's tips list its special properties.
             var init = new GS2U_EquipRecastInfoInit();
             for (int pos = 1; pos <= 8; pos++) init.m_recastInfoList.Add(Recast(pos, 20));
@@ -221,7 +221,7 @@ namespace Game.Tests
         }
 
         /// <summary>The server's worn equipment: a sword and an armour (a wand and a robe); the bag with the refining materials.</summary>
-        private void WearTwo(uint weapon = 10101, uint body = 10201)
+        private void WearTwo(uint weapon = 40101, uint body = 40201)
         {
             var worn = new GS2U_InitEquip();
             worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = weapon, m_containerType = 6, m_index = 0, m_quality = 0 });
@@ -337,7 +337,7 @@ namespace Game.Tests
             Assert.Equal("Copy", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
             AsCareer(201, () => // Refine in a mage's worn wand's tips opens the refining page on the wand
             {
-                WearTwo(20101, 20201);
+                WearTwo(50101, 50201);
                 var init = new GS2U_EquipRecastInfoInit();
                 for (int pos = 1; pos <= 8; pos++) init.m_recastInfoList.Add(Recast(pos, 20));
                 m_game.Server.Broadcast(init);

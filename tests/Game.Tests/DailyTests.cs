@@ -398,7 +398,7 @@ namespace Game.Tests
             Click(match);
             Tip("Equip a weapon before signing up.");
             GS2U_InitEquip worn = new GS2U_InitEquip();
-            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = 10101, m_containerType = 6, m_index = 0, m_quality = 0 });
+            worn.m_equipList.Add(new EquipItemInfo { m_itemUID = 9301, m_itemID = 40101, m_containerType = 6, m_index = 0, m_quality = 0 });
             m_game.Server.Broadcast(worn);
             m_game.Host.Frames(5);
             Sends("U2GS_AliveApply_Request", () => Click(match)); // signed up on the sign-up map, the town

@@ -161,8 +161,8 @@ namespace Game.Tests
         {
             m_game.Server.Broadcast(new GS2U_MarriageBaseInfo_Sync { m_id = 77, m_name = "Mia", m_closeness = 10 });
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 12, m_maxNum = 30, m_openNum = 30 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 0, m_itemID = 40001, m_itemUID = 9201, m_number = 2 });
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 1, m_itemID = 40002, m_itemUID = 9202, m_number = 1 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 0, m_itemID = 24001, m_itemUID = 9201, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 1, m_itemID = 24002, m_itemUID = 9202, m_number = 1 });
             m_game.Server.Broadcast(bag);
             m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = 77 });
             GS2U_HomeInfo partner = new GS2U_HomeInfo { m_ownerID = 77, m_ownerName = "Mia", m_homeID = 0x20001, m_homeLvl = 1, m_homeName = "Rose Court", m_popularity = 5 };
@@ -172,19 +172,19 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("OtherRoomPanel"), 3), JobsE.Errors(m_game));
             JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/PresentBtn");
             const string Items = "PresentFurniPanel/Anchor/RightPanel/itemPanel/grid/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Items + "40002/num") == "1", 3), JobsE.Errors(m_game));
-            Assert.Equal("2", m_game.Label(Items + "40001/num"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Items + "24002/num") == "1", 3), JobsE.Errors(m_game));
+            Assert.Equal("2", m_game.Label(Items + "24001/num"));
             Assert.Equal("Oak Bed", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Name"));
             Assert.Equal("Needs a level 1 home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Desc"));
-            JobsE.Click(m_game, Items + "40002");
+            JobsE.Click(m_game, Items + "24002");
             Assert.Equal("Decorates the home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Info"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, "PresentFurniPanel/Anchor/RightPanel/sureBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_GivingFurniTrueForPartner", mark), JobsE.Errors(m_game));
-            Assert.Contains("m_itemID=40002", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_itemID=24002", m_game.ServerLog.Substring(mark));
             Assert.Contains("m_partherRoleID=77", m_game.ServerLog.Substring(mark));
-            m_game.Server.Broadcast(new GS2U_GivingFurniTrueForPartnerResult { m_isSucc = true, m_itemID = 40002, m_num = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "40002") == null, 3), JobsE.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_GivingFurniTrueForPartnerResult { m_isSucc = true, m_itemID = 24002, m_num = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "24002") == null, 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "The gift was given."), JobsE.Errors(m_game));
         }
         /// <summary>Enters my home from the home screen; the server sends its layout: two beds, a planter
@@ -195,10 +195,10 @@ namespace Game.Tests
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
             InHome(LPersistentData.lpRoleId);
             GS2U_SendAllFurniInfo_Sync layout = new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new System.Collections.Generic.List<HomeLayoutInfo>() };
-            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 1, m_type = 1 });
-            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 40001, m_gridID = 50, m_type = 1 });
-            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 503, m_roleID = LPersistentData.lpRoleId, m_itemID = 40003, m_gridID = 25, m_type = 1 });
-            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 504, m_roleID = LPersistentData.lpRoleId, m_itemID = 40004, m_gridID = 116, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 24001, m_gridID = 1, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 24001, m_gridID = 50, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 503, m_roleID = LPersistentData.lpRoleId, m_itemID = 24003, m_gridID = 25, m_type = 1 });
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 504, m_roleID = LPersistentData.lpRoleId, m_itemID = 24004, m_gridID = 116, m_type = 1 });
             layout.m_betweenExampleData.AddRange(more);
             m_game.Server.Broadcast(layout);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
@@ -210,10 +210,10 @@ namespace Game.Tests
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 11, m_maxNum = 30, m_openNum = 30 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 40001, m_itemUID = 9301, m_number = 1 });
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 40002, m_itemUID = 9302, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 24001, m_itemUID = 9301, m_number = 1 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 24002, m_itemUID = 9302, m_number = 2 });
             m_game.Server.Broadcast(bag);
-            GS2U_SendAllFurniInfo_Sync layout = EnterMyHome(new HomeLayoutInfo { m_uid = 506, m_roleID = LPersistentData.lpRoleId, m_itemID = 40003, m_gridID = 119, m_type = 1 });
+            GS2U_SendAllFurniInfo_Sync layout = EnterMyHome(new HomeLayoutInfo { m_uid = 506, m_roleID = LPersistentData.lpRoleId, m_itemID = 24003, m_gridID = 119, m_type = 1 });
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
             JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
@@ -225,20 +225,20 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_DelSenceTheFurniTrue", mark), JobsE.Errors(m_game));
             Assert.Contains("m_uid=506", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_DelSenceTheFurniTrueResult { m_isSucc = true, m_uid = 506 });
-            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "[FurnitureManager]/[Furniture]").FindAll(r => r.name == "Furniture_40003").Count == 1, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "[FurnitureManager]/[Furniture]").FindAll(r => r.name == "Furniture_24003").Count == 1, 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "The new layout is saved."), JobsE.Errors(m_game));
             const string Fur = "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/FurnPanel/";
-            Assert.Equal("1", m_game.Label(Fur + "40001/Count"));
+            Assert.Equal("1", m_game.Label(Fur + "24001/Count"));
             // An ornament from the bag is placed.
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2");
             Assert.False(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/1").GetComponent<UIToggle>().value); // only the class chosen stays lit
             Assert.True(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2").GetComponent<UIToggle>().value);
             Assert.False(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassClone").activeSelf); // no blank tab beside the classes
-            JobsE.Click(m_game, Fur + "40002");
+            JobsE.Click(m_game, Fur + "24002");
             Assert.Equal("Rose Vase", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Name"));
             Assert.Equal("Decorates the home.", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Info/Info"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/1");
-            Assert.Equal("1", m_game.Label(Fur + "40002/Count"));
+            Assert.Equal("1", m_game.Label(Fur + "24002/Count"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
             JobsE.Sends(m_game, "U2GS_SaveFurniTrueScheme", () => JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/1/LevelLine/SureBtn"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
@@ -288,7 +288,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null && WorldState.activeScene.mapId != GameServer.Server.HomeMap && (GameUtil.GetLocalPlayer().position2d - at).magnitude < 1, 15), JobsE.Errors(m_game));
             foreach (string screen in new[] { "HomeInfoPanel", "HomesteadPanel", "FurnitureInteractionPanel", "MyRoomPanel", "OtherRoomPanel" })
                 Assert.False(m_game.IsOpen(screen), screen + " stays open");
-            Assert.Null(m_game.Host.Find("[FurnitureManager]/[Furniture]/Furniture_40003"));
+            Assert.Null(m_game.Host.Find("[FurnitureManager]/[Furniture]/Furniture_24003"));
         }
 
         [Fact]
@@ -296,7 +296,7 @@ namespace Game.Tests
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             EnterMyHome();
-            Touch(40003);
+            Touch(24003);
             Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "SeedPanel/List").Count == 2, 3), JobsE.Errors(m_game));
             GameObject rose = JobsE.Rows(m_game, "SeedPanel/List")[1];
             Assert.Equal("Rose Seed", rose.transform.Find("LblName").GetComponent<UILabel>().text);
@@ -304,12 +304,12 @@ namespace Game.Tests
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rose.transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
-            Assert.Contains("m_itemID=60002 m_itemUid=503 m_operateType=1", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_itemID=26002 m_itemUid=503 m_operateType=1", m_game.ServerLog.Substring(mark));
             GS2U_HomePlantOperate_Ack planted = new GS2U_HomePlantOperate_Ack();
             planted.m_plant = new Plant { m_areaType = 1, m_homeID = 0x10007, m_itemUid = 503, m_id = 2, m_health = 80, m_time = (uint)GameTime.GetCurTime };
             m_game.Server.Broadcast(planted);
             m_game.Host.Frames(5);
-            Touch(40003);
+            Touch(24003);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/PlantInfo") == "Growing: Rose", 3), JobsE.Errors(m_game));
             Assert.Equal("Planter", m_game.Label("PlantOpMenuPanel/FurnInfo"));
             JobsE.Click(m_game, "PlantOpMenuPanel/Btn2");
@@ -317,13 +317,13 @@ namespace Game.Tests
             mark = m_game.Mark();
             JobsE.Click(m_game, "PlantOpMenuPanel/Fertilization/SpItem2");
             Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
-            Assert.Contains("m_itemID=61002 m_itemUid=503 m_operateType=3", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_itemID=26102 m_itemUid=503 m_operateType=3", m_game.ServerLog.Substring(mark));
             planted.m_operateType = 3;
             planted.m_plant.m_health = 100;
             planted.m_plant.m_time -= 3600;
             m_game.Server.Broadcast(planted);
             m_game.Host.Frames(5);
-            Touch(40003);
+            Touch(24003);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/LblStatus") == "100", 3), JobsE.Errors(m_game));
             Assert.Equal("Ripe in 60 min", m_game.Label("PlantOpMenuPanel/StageInfo"));
             JobsE.Click(m_game, "PlantOpMenuPanel/SpBg");
@@ -335,8 +335,8 @@ namespace Game.Tests
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 20, m_itemID = 62001, m_itemUID = 9401, m_number = 3 });
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 21, m_itemID = 62002, m_itemUID = 9402, m_number = 1 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 20, m_itemID = 26201, m_itemUID = 9401, m_number = 3 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 21, m_itemID = 26202, m_itemUID = 9402, m_number = 1 });
             m_game.Server.Broadcast(bag);
             EnterMyHome();
             GS2U_HomeFarming_Sync pets = new GS2U_HomeFarming_Sync { m_petList = new System.Collections.Generic.List<FarmingPet>() };
@@ -344,7 +344,7 @@ namespace Game.Tests
             pets.m_petList.Add(new FarmingPet { m_itemUid = 505, m_petID = 2, m_time = GameTime.GetCurTime });
             m_game.Server.Broadcast(pets);
             m_game.Host.Frames(5);
-            Touch(40004);
+            Touch(24004);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("BreedPanel/Pet") == "White Horse", 3), JobsE.Errors(m_game));
             Assert.Equal("Feedings left: 4", m_game.Label("BreedPanel/Food"));
             JobsE.Click(m_game, "BreedPanel/BtnFeed");
@@ -355,7 +355,7 @@ namespace Game.Tests
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, foods[0].transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_GetPetFood", mark), JobsE.Errors(m_game));
-            Assert.Contains("m_petID=1 m_itemID=62001", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_petID=1 m_itemID=26201", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_GetPetFoodResults_Sync m_itemUid=504 m_result=1 m_petID=1 m_addTime=30");
             Assert.True(JobsE.Prompted(m_game, "Feedings left: 3"), JobsE.Errors(m_game));
             Assert.Equal("Feedings left: 3", m_game.Label("BreedPanel/Food"));
@@ -369,7 +369,7 @@ namespace Game.Tests
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             EnterMyHome();
-            Touch(40001);
+            Touch(24001);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("FurnitureInteractionPanel/Anchor/GeneralBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_UseFurnitrue", () => JobsE.Click(m_game, "FurnitureInteractionPanel/Anchor/GeneralBtn"));
             m_game.Server.Broadcast(new GS2U_UseFurnitrueResult { m_isUp = true, m_roleID = LPersistentData.lpRoleId, m_itemUID = 501, m_seatID = 1 });

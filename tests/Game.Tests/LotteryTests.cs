@@ -381,7 +381,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(list);
             // Riverside Town's collection has two badges; the player owns one.
             GS2U_BadgeInfoList badges = new GS2U_BadgeInfoList();
-            badges.m_badgeInfoList.Add(new BadgeInfo { m_mapID = 1, m_itemList = { 50001 } });
+            badges.m_badgeInfoList.Add(new BadgeInfo { m_mapID = 1, m_itemList = { 25001 } });
             m_game.Server.Broadcast(badges);
             m_game.Host.Seconds(1.6f);
             OpenRowTwo(1);
@@ -413,17 +413,17 @@ namespace Game.Tests
             Shows("Badges/Grid/1/Count \"1/2\"");
             Click("AchievementPanel/Badges/Grid/1");
             Shows("Labels/Proportion \"1/2\"");
-            Shows("InnerList/item_50002/ItemName \"Bridge Badge\"");
+            Shows("InnerList/item_25002/ItemName \"Bridge Badge\"");
             const string Items = "BadgeObjectPanel/Offset/InnerPanel/InnerList/";
-            Assert.Equal(1f, m_game.Host.Find(Items + "item_50001/ItemName").GetComponent<UILabel>().color.r);
-            Assert.True(m_game.Host.Find(Items + "item_50002/ItemName").GetComponent<UILabel>().color.r < 1f);
+            Assert.Equal(1f, m_game.Host.Find(Items + "item_25001/ItemName").GetComponent<UILabel>().color.r);
+            Assert.True(m_game.Host.Find(Items + "item_25002/ItemName").GetComponent<UILabel>().color.r < 1f);
             Click("BadgeObjectPanel/Offset/Btns/Close");
             Click("AchievementPanel/BtnClose");
             // The second badge comes at the badge level (10): its pop-up opens the badge tab.
             JobsB.SetLevel(m_game, 10);
             try
             {
-                m_game.Server.Broadcast(new GS2U_BadgeInfo { m_mapID = 1, m_itemID = 50002 });
+                m_game.Server.Broadcast(new GS2U_BadgeInfo { m_mapID = 1, m_itemID = 25002 });
                 Shows("BadgeItem/Percent \"Collected 100 %\"");
                 m_game.Host.Frames(2);
                 Click("NewBadgeItemPanel/Offset/BadgeItem");

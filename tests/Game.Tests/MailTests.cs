@@ -53,7 +53,8 @@ namespace Game.Tests
             Assert.Equal("Pal", m_game.Label(Box + "Left_Content/Grid/" + second + "/Sender"));
         }
 
-        /// <summary>Clicks a mail's row; the server answers with its content and two attachments.</summary>
+        /// <summary>Clicks a mail's row; the server answers with its content, two coins and two attachments:
+        /// a piece of equipment (the Training Sword) and a piece of furniture (two Oak Beds).</summary>
         private void Read(ulong id)
         {
             int mark = m_game.Mark();
@@ -62,7 +63,7 @@ namespace Game.Tests
             Assert.Contains("m_mailID=" + id, m_game.ServerLog.Substring(mark));
             GS2U_Mail mail = new GS2U_Mail();
             mail.m_mailDetail = new MailDetail { m_mailID = id, m_mailContent = "Thanks for playing", m_remainDay = 7 };
-            mail.m_mailDetail.m_itemList = new List<MailItem> { new MailItem { m_itemUID = 1, m_itemID = 1001, m_itemNumber = 2 }, new MailItem { m_itemUID = 2, m_itemID = 1002, m_itemNumber = 1 } };
+            mail.m_mailDetail.m_itemList = new List<MailItem> { new MailItem { m_itemUID = 1, m_itemID = 40101, m_itemNumber = 1 }, new MailItem { m_itemUID = 2, m_itemID = 24001, m_itemNumber = 2 } };
             mail.m_mailDetail.m_coinList = new List<MailCoin> { new MailCoin { m_coinType = 1, m_coinNum = 100 }, new MailCoin { m_coinType = 3, m_coinNum = 5 } };
             m_game.Server.Broadcast(mail);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Thanks for playing", 5), m_game.GameErrors);
@@ -83,12 +84,24 @@ namespace Game.Tests
         {
             OpenMailBox(501, 502);
             Read(501);
-            // 100 gold and 5 diamonds, then the two items.
+            // 100 gold and 5 diamonds, then the sword and the beds.
             Assert.Equal(4, Items());
             UnityEngine.Transform box = m_game.Host.Find(Box + "Right_Content/Items").transform;
             System.Func<string, string> num = cell => System.Array.Find(box.Find(cell).GetComponentsInChildren<UILabel>(true), l => l.name == "Num").text;
             Assert.Equal("100", num("Coin1"));
             Assert.Equal("5", num("Coin3"));
+            Assert.Equal("2", num("Item2"));
+            // Each attachment is drawn by its kind and tells its name on a tap.
+            Assert.True(m_game.Host.Click(Box + "Right_Content/Items/Item1/" + box.Find("Item1").GetChild(0).name));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Training Sword", m_game.Label("EquipTips/Anchor/Offset/Top/Name"));
+            Assert.True(m_game.Host.Click("EquipTips/Anchor/Offset/ButtonClose"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click(Box + "Right_Content/Items/Item2/" + box.Find("Item2").GetChild(0).name));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Oak Bed", m_game.Label("ItemTips/Anchor/Offset/Top/Name"));
+            Assert.True(m_game.Host.Click("ItemTips/Anchor/Offset/ButtonClose"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5), m_game.Host.DescribeScreens());
             Assert.False(m_game.Host.Find(Box + "Left_Content/Grid/501/Unread").activeSelf);
 
             int mark = m_game.Mark();

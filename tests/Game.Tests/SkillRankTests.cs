@@ -332,7 +332,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), JobsF.Errors(m_game));
             Assert.Contains("U2GS_UseLifeSkill m_npcCode=0 m_param=501 m_times=1 m_type=5", m_game.ServerLog.Substring(mark));
             GS2U_GiveRewardAck ack = new GS2U_GiveRewardAck { m_type = (int)LifeSkillType.Making };
-            ack.m_infos.Add(new itemInfo { m_itemID = 40001, m_itemNum = 1 });
+            ack.m_infos.Add(new itemInfo { m_itemID = 24001, m_itemNum = 1 });
             ack.m_infos.Add(new itemInfo { m_itemID = 10001, m_itemNum = 2 });
             m_game.Server.Broadcast(ack);
             Shows("SubPage_MakingResult/Name \"Oak Bed\"");

@@ -395,8 +395,8 @@ namespace Game.Tests
             UnityEngine.GameObject figure = m_game.Host.Find(Members + "71/Model/Point/Skin_0");
             Assert.NotNull(figure);
             GS2U_SendPropList mate = new GS2U_SendPropList { m_roleID = 71, m_career = 101, m_race = 1, m_sex = 1 };
-            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 10101 });
-            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 10202 });
+            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 40101 });
+            mate.m_equipIDList.Add(new PlayerEquip { m_equipID = 40202 });
             m_game.Server.Broadcast(mate);
             Assert.True(m_game.Host.RunUntil(() => figure == null && m_game.Host.Find(Members + "71/Model/Point/Skin_0") != null, 5), m_game.GameErrors);
             NewTeamPanel.Close();

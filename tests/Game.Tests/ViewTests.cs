@@ -48,7 +48,8 @@ namespace Game.Tests
         }
 
         /// <summary>Job 27: from the chat screen the insert panel's item page lists the bag; a picked item goes
-        /// into the input as a link and is sent with the line.</summary>
+        /// into the input as a link and is sent with the line; a piece of furniture from the Furniture tab comes back in a
+        /// line by its name.</summary>
         [Fact]
         public void AttachAnItemLinkInTheChat()
         {
@@ -59,8 +60,12 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10004, m_itemUID = 502, m_number = 2 });
             m_game.Server.Broadcast(bag);
             var equips = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
-            equips.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 10101, m_containerType = 3, m_index = 0 });
+            equips.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 3, m_index = 0 });
             m_game.Server.Broadcast(equips);
+            var furniture = new GS2U_InitItem { m_bagType = 12, m_maxNum = 10, m_openNum = 10 };
+            furniture.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 0, m_itemID = 24001, m_itemUID = 503, m_number = 1 });
+            furniture.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 1, m_itemID = 24002, m_itemUID = 504, m_number = 2 });
+            m_game.Server.Broadcast(furniture);
             Click("MainPanel/Bottom/BottomNode/Chat");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
             m_game.Host.Seconds(10.5f); // one line in 10 s
@@ -92,7 +97,23 @@ namespace Game.Tests
             Click("InsertPanel/Anchor/TypeGrid/Useful");
             Click("InsertPanel/Anchor/CommonPanel/Mask/Child/000");
             Assert.Equal("Looking for a team!", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
+            // The Furniture tab links a piece of furniture; the line comes back with its name.
+            Click("InsertPanel/Anchor/TypeGrid/Items");
+            Click("InsertPanel/Anchor/RightItems/RightItemsGrid/Furniture");
+            const string Furniture = "InsertPanel/Anchor/RightItems/FurniturePanel/Mask/Child/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Furniture + "24002") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Click(Furniture + "24001/BG");
+            Assert.Equal("Looking for a team![Oak Bed]", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
             Click("InsertPanel/Anchor/Close");
+            m_game.Host.Seconds(10.5f);
+            mark = m_game.Mark();
+            Click(Chat + "Button-Send");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
+            string sent = System.Text.RegularExpressions.Regex.Match(m_game.ServerLog.Substring(mark), @"U2GS_ChatInfo m_channel=\d+ m_content=(.*?) m_receiverID=").Groups[1].Value;
+            Assert.Contains("24001", sent);
+            m_game.Server.Broadcast(new GS2U_Chatinfo { m_channel = 1, m_senderName = "Ann", m_senderID = 77, m_senderLevel = 12, m_content = sent });
+            UnityEngine.Transform text = m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").transform;
+            Assert.True(m_game.Host.RunUntil(() => System.Array.Exists(text.GetComponentsInChildren<UILabel>(), l => l.name == "Item" && l.text == "[Oak Bed]"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             ChatPanel.Close();
         }
 

@@ -385,7 +385,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=false m_scheduleID=1");
             Assert.True(Host.RunUntil(() => !m_game.IsOpen("SpecificEventPanel"), 5));
 
-            WearWeapon(10101);
+            WearWeapon(40101);
             m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=true m_scheduleID=1");
             Assert.True(Host.RunUntil(() => Host.Find(skill) != null && Host.Find(skill).activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.False(Host.Find(skill + "/Lock").activeSelf);
