@@ -37,8 +37,8 @@ namespace Game.Tests
         private void Runes(ushort pos)
         {
             var list = new GS2U_RuneInfoList();
-            list.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = pos, m_level = 1 });
-            list.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = pos, m_level = 1 });
+            list.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = pos, m_level = 1 });
+            list.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 100002, m_pos = pos, m_level = 1 });
             OpenPanel(list);
         }
 
@@ -46,7 +46,7 @@ namespace Game.Tests
         private void TwoBagRunes(string tab)
         {
             var list = new GS2U_RuneInfoList();
-            var first = new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 };
+            var first = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 };
             if (tab == "Cast")
             {
                 first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 135, m_value = 120, m_calcType = 1 } });
@@ -59,7 +59,7 @@ namespace Game.Tests
                 first.m_baseProps.Add(new BaseProp { m_prop = 135, m_value = 100, m_calcType = 1 });
                 first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 136, m_value = 30, m_calcType = 1 } });
             }
-            var second = new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
+            var second = new RuneInfo { m_runeUID = 7002, m_runeID = 100001, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
             if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 137, m_value = 10 } });
             list.m_runeList.Add(second);
             OpenPanel(list);
@@ -84,11 +84,11 @@ namespace Game.Tests
             ClickBagRune(1);
             JobsD.Sends(m_game, "U2GS_RuneCast", () => JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo"));
             var ack = new GS2U_RuneCastAck();
-            var cast = new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 };
+            var cast = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 };
             cast.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 140, m_value = 55, m_calcType = 1 } });
             cast.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 136, m_value = 30, m_calcType = 1 } });
             ack.m_runeList.Add(cast);
-            ack.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 1, m_level = 1 });
+            ack.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 100001, m_level = 1 });
             m_game.Server.Broadcast(ack);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") == "Hit\nPhysical attack\n", 5),
                 m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") + JobsD.Errors(m_game));
@@ -111,7 +111,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_RuneMelt", () => JobsD.Click(m_game, "RunePanel/Pages/Melt/BtnDo"));
             var ack = new GS2U_RuneMeltAck(); // the second rune is eaten, the first grows
             ack.m_deleteUIDs.Add(7002);
-            ack.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 2 });
+            ack.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 2 });
             m_game.Server.Broadcast(ack);
             Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
             Assert.True(m_game.Host.RunUntil(() => grid.GetChild(0).Find("LblLv").GetComponent<UILabel>().text == "LV.2", 5), JobsD.Errors(m_game));
@@ -124,8 +124,8 @@ namespace Game.Tests
             Runes(0);
             JobsD.Sends(m_game, "RuneEmbedOn", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnTJXQ"));
             var on = new GS2U_RuneEmbedOnAck();
-            on.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = 1, m_level = 1 });
-            on.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = 1, m_level = 1 });
+            on.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = 1, m_level = 1 });
+            on.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 100002, m_pos = 1, m_level = 1 });
             m_game.Server.Broadcast(on);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem2/LblLv") == "LV.1", 5), JobsD.Errors(m_game));
             Assert.Equal("LV.1", m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv"));
@@ -137,8 +137,8 @@ namespace Game.Tests
             Runes(1);
             JobsD.Sends(m_game, "U2GS_RuneEmbedOff", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnQBXX"));
             var off = new GS2U_RuneEmbedOffAck();
-            off.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 1, m_pos = 0, m_level = 1 });
-            off.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 2, m_pos = 0, m_level = 1 });
+            off.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = 0, m_level = 1 });
+            off.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 100002, m_pos = 0, m_level = 1 });
             m_game.Server.Broadcast(off);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv") == "", 5), JobsD.Errors(m_game));
             Assert.Equal("LV.1", m_game.Host.Find("RunePanel/BgBag/Grid").transform.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // both back in the bag

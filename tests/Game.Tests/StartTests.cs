@@ -69,8 +69,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(team);
             m_game.Server.Broadcast(new Network.Messages.GS2U_JoinGuild_Sync { m_guildID = 7, m_guildName = "Knights" });
             Network.Messages.GS2U_RuneInfoList runes = new Network.Messages.GS2U_RuneInfoList();
-            runes.m_runeList.Add(new Network.Messages.RuneInfo { m_runeUID = 7001, m_runeID = 1, m_level = 1 });
-            runes.m_runeList.Add(new Network.Messages.RuneInfo { m_runeUID = 7002, m_runeID = 2, m_level = 1 });
+            runes.m_runeList.Add(new Network.Messages.RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 });
+            runes.m_runeList.Add(new Network.Messages.RuneInfo { m_runeUID = 7002, m_runeID = 100002, m_level = 1 });
             m_game.Server.Broadcast(runes);
             int begin = (int)GameTime.GetCurTime - 86500;
             Network.Messages.Any_UpdateVariant card = new Network.Messages.Any_UpdateVariant();

@@ -75,6 +75,9 @@ namespace Game.Tests
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9401, m_number = 5 });
             m_game.Server.Broadcast(bag);
+            GS2U_RuneInfoList runes = new GS2U_RuneInfoList(); // an unbound Force rune in the rune bag
+            runes.m_runeList.Add(new RuneInfo { m_runeUID = 7101, m_runeID = 100001, m_level = 1 });
+            m_game.Server.Broadcast(runes);
             JobsE.Menu(m_game, "Bussy");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_QuerySelfTrade", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell"));
@@ -111,6 +114,29 @@ namespace Game.Tests
             JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
             Assert.True(m_game.WaitForClientMessage("U2GS_DownTrade", mark), JobsE.Errors(m_game));
             Assert.Contains("m_orderID=82", m_game.ServerLog.Substring(mark));
+            // The rune is listed too: its row among the sellable goods, the market's prices for it.
+            GameObject runeRow = JobsE.Rows(m_game, Sell + "CanSell").Find(row => UIEventListener.Get(row).parameter is Rune.RuneInfoX r && r.m_uid == 7101);
+            Assert.True(runeRow != null, "no rune among the goods to sell" + JobsE.Errors(m_game));
+            m_game.Host.Seconds(5.5f); // the market's price lookups are 5 s apart
+            mark = m_game.Mark();
+            JobsE.ClickObject(m_game, runeRow);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ReferenceItem", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_itemID=100001", m_game.ServerLog.Substring(mark));
+            GS2U_ReferenceItem runePrices = new GS2U_ReferenceItem { m_referenceItem = new ReferenceItem { m_itemID = 100001, m_diamond = 80, m_sellNumber = 1 } };
+            runePrices.m_referenceItems.Add(new ReferenceItem { m_itemID = 100001, m_diamond = 90, m_sellNumber = 1 });
+            runePrices.m_referenceItems.Add(new ReferenceItem { m_itemID = 100001, m_diamond = 95, m_sellNumber = 1 });
+            m_game.Server.Broadcast(runePrices);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "Shelf/Other/Clone/Price") == "95", 3), JobsE.Errors(m_game));
+            Assert.Equal("Force rune", m_game.Label(Sell + "Shelf/Other/Item0/BussyItem/Name"));
+            Assert.Equal("Force rune", m_game.Label(Sell + "Shelf/Other/Clone/BussyItem/Name"));
+            JobsE.Click(m_game, Sell + "Shelf/Shelf/Total");
+            JobsE.Click(m_game, Sell + "NumberInput/List/8/BG");
+            JobsE.Click(m_game, Sell + "NumberInput/0/BG");
+            JobsE.Click(m_game, Sell + "NumberInput/OK/BG");
+            mark = m_game.Mark();
+            JobsE.Click(m_game, Sell + "Shelf/Shelf/Sell");
+            Assert.True(m_game.WaitForClientMessage("U2GS_PutTrade", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_diamond=80 m_itemID=100001 m_itemUID=7101", m_game.ServerLog.Substring(mark));
             JobsE.CloseAll(m_game);
             Sync(RolebaseAttribute.PriProp_Vip1, 0);
             JobsE.Menu(m_game, "Bussy");
