@@ -79,6 +79,7 @@ namespace Daily
                 NetMessageReg.Bind<GS2U_InitWildBossInfo>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_MapBossInfo>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_KillPlayerNumber>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_KillRank>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_InitWarriorTrialMissionInfo>(OnNetMessage));
         }
 
@@ -621,6 +622,14 @@ namespace Daily
         private void OnNetMessage(GS2U_KillPlayerNumber msg)
         {
             Singleton<SinglePanelMgr>.Instance.battlePanel.SetData(msg);
+        }
+
+        /// <summary>The battlefield's kill rank (asked by a tap on its battle panel) shows the ranks and the player's own place and kills.</summary>
+        private void OnNetMessage(GS2U_KillRank msg)
+        {
+            BattleRankPanel panel = Singleton<SinglePanelMgr>.Instance.battleRankPanel;
+            panel.SetRankInfo(msg.m_rankList);
+            panel.UpdateBattleInfo(msg.m_rankPos, msg.m_killCount);
         }
 
         /// <summary>A brave trial floor starts: its countdown panel shows the floor and time.</summary>

@@ -419,6 +419,18 @@ namespace Game.Tests
             See("BattlePanel/Anchor/Record_2/KillNum", "1/5");
             See("BattlePanel/Anchor/Record_1/KillNum", "9:58"); // the time left ticks down each second
             Sends("U2GS_KillRank", () => Click("BattlePanel/Anchor/Bg"));
+            GS2U_KillRank rank = new GS2U_KillRank { m_rankPos = 2, m_killCount = 3 };
+            rank.m_rankList.Add(new BattleInfo { m_rankPos = 1, m_name = "Ann", m_killCount = 7 });
+            rank.m_rankList.Add(new BattleInfo { m_rankPos = 2, m_name = "Hero", m_killCount = 3 });
+            m_game.Server.Broadcast(rank);
+            const string Rows = "BattleRankPanel/Anchor/Rank/List/Grid/";
+            See(Rows + "1/Name", "Ann");
+            See(Rows + "1/Value", "7");
+            See(Rows + "2/Name", "Hero");
+            See(Rows + "2/Value", "3");
+            See("BattleRankPanel/Anchor/Info/Name", "2"); // the own place
+            See("BattleRankPanel/Anchor/Info/KillCount", "3");
+            Assert.False(m_game.Host.Find("BattleRankPanel/Anchor/Rank/RankItemClone").activeSelf); // the row template stays hidden
             Home();
         }
 

@@ -9,6 +9,12 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_KillRank;
 
+        public List<BattleInfo> m_rankList = new List<BattleInfo>();
+
+        public int m_rankPos;
+
+        public int m_killCount;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_KillRank ret = new GS2U_KillRank();
@@ -24,12 +30,18 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.WriteList_BattleInfo(writer, m_rankList);
+            MessageSerializer.Write_Int32(writer, m_rankPos);
+            MessageSerializer.Write_Int32(writer, m_killCount);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_rankList = MessageSerializer.ReadList_BattleInfo(reader);
+            m_rankPos = MessageSerializer.Read_Int32(reader);
+            m_killCount = MessageSerializer.Read_Int32(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
