@@ -32,7 +32,7 @@ public class BattleRoyaleManager : Singleton<BattleRoyaleManager>
     /// <summary>Each player's own gear (weapon, helmet, breastplate, boots) by role id.</summary>
     public Dictionary<ulong, List<int>> preEquipDic = new Dictionary<ulong, List<int>>();
 
-    /// <summary>The highest force of the players signed up, when the server reports it.</summary>
+    /// <summary>The highest force of the players signed up, as the server last reported it (GS2U_AliveMaxForce_Ack).</summary>
     public uint maxForce;
 
     private NetMessageReg m_msgReg;
@@ -48,6 +48,7 @@ public class BattleRoyaleManager : Singleton<BattleRoyaleManager>
         m_msgReg = new NetMessageReg(
             NetMessageReg.Bind<GS2U_AliveApply_Ack>(OnNetMessage),
             NetMessageReg.Bind<GS2U_AliveCancel_Ack>(OnNetMessage),
+            NetMessageReg.Bind<GS2U_AliveMaxForce_Ack>(OnNetMessage),
             NetMessageReg.Bind<GS2U_AliveRole_Sync>(OnNetMessage));
     }
 
@@ -152,6 +153,16 @@ public class BattleRoyaleManager : Singleton<BattleRoyaleManager>
     private void OnNetMessage(GS2U_AliveCancel_Ack msg)
     {
         aliveApply = null;
+    }
+
+    private void OnNetMessage(GS2U_AliveMaxForce_Ack msg)
+    {
+        maxForce = msg.m_maxForce;
+        BattleRoyaleEnterPanel scene = Common.UIManager.Instance.FindUISceneByType<BattleRoyaleEnterPanel>(false);
+        if (scene != null)
+        {
+            scene.SetMaxForce(maxForce);
+        }
     }
 
     private void OnNetMessage(GS2U_AliveRole_Sync msg)

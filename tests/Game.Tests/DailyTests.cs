@@ -388,8 +388,10 @@ namespace Game.Tests
             See(limit + "awards/desc/value", "The last one standing in the Old Forest wins.");
             Assert.Null(m_game.Host.Find(limit + "dailys/grid/GCDarkLand")); // the Dark Land entry has no timed activity
             Assert.Equal("ActiveName_BattleRoyale", m_game.Host.Find(limit + "dailys/grid/BattleRoyale/Name").GetComponent<UISprite>().spriteName); // its name
-            Click(limit + "awards/btn");
+            Sends("U2GS_AliveMaxForce_Request", () => Click(limit + "awards/btn")); // the entry screen asks for the top power
             Assert.True(m_game.Host.RunUntil(() => Rows("BattleRoyaleEnterPanel/Anchor/Offset/Content/award/panel/grid") == 2, 5), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_AliveMaxForce_Ack { m_maxForce = 48250 });
+            See("BattleRoyaleEnterPanel/Anchor/Offset/Content/maxForce/value", "48250");
             Tip("No. 1"); // the two ranks of the reward table
             Tip("No. 2");
             const string match = "BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn";

@@ -972,6 +972,7 @@ namespace Network.Messages
 			RegisterMessageId(MessageType.MSG_GS2U_WingRise, GS2U_WingRise.Create);
 			RegisterMessageId(MessageType.MSG_GS2U_MonthCardEndTips, GS2U_MonthCardEndTips.Create);
 			RegisterMessageId(MessageType.MSG_GS2U_AliveApply_Ack, GS2U_AliveApply_Ack.Create);
+			RegisterMessageId(MessageType.MSG_GS2U_AliveMaxForce_Ack, GS2U_AliveMaxForce_Ack.Create);
 			RegisterMessageId(MessageType.MSG_GS2U_ChangeGuildName, GS2U_ChangeGuildName.Create);
 			RegisterMessageId(MessageType.MSG_DeleteArenaTeamMember, DeleteArenaTeamMember.Create);
 			RegisterMessageId(MessageType.MSG_GS2U_HomePlant_Sync, GS2U_HomePlant_Sync.Create);

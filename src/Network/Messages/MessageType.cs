@@ -3,7 +3,8 @@ namespace Network.Messages
 {
     /// <summary>
     /// Ids of the protocol's messages, the UInt16 that heads each frame (see Network.Framing).
-    /// MSG_Undefined (0) is no message; the others are numbered in name order.
+    /// MSG_Undefined (0) is no message; the others are numbered in name order, save those added
+    /// later, which take the next free id beside their kin.
     /// </summary>
     public enum MessageType : ushort
     {
@@ -54,6 +55,7 @@ namespace Network.Messages
         MSG_GS2U_AliveCarrier_Sync = 44,
         MSG_GS2U_AliveEnterSafeArea_Ack = 45,
         MSG_GS2U_AliveMapState_Sync = 46,
+        MSG_GS2U_AliveMaxForce_Ack = 1053,
         MSG_GS2U_AliveRolePos_Sync = 47,
         MSG_GS2U_AliveRole_Sync = 48,
         MSG_GS2U_AllAnswerQuestion = 49,
