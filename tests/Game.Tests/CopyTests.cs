@@ -228,16 +228,31 @@ namespace Game.Tests
             GS2U_CopyMapResult result = new GS2U_CopyMapResult { m_copyMapID = 2001, m_expReward = 300, m_goldReward = 50, m_second = 95 };
             result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10001, m_itemUID = 8501, m_number = 2, m_quality = 0 });
             result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10003, m_itemUID = 8502, m_number = 1, m_quality = 1 });
+            // The hero is in a team with Mate; the damage list follows the result, and a row shows for each.
+            GS2U_MyTeamInfo team = new GS2U_MyTeamInfo { m_base = new TeamBaseInfo { m_teamID = 5, m_leaderID = PelnoTra.LPersistentData.lpRoleId } };
+            team.m_infos.Add(new TeamMemberInfo { m_playerID = PelnoTra.LPersistentData.lpRoleId, m_playerName = "Hero", m_level = 1, m_career = 101, m_race = 1, m_code = 1 });
+            team.m_infos.Add(new TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 101, m_race = 1, m_code = 2 });
+            m_game.Server.Broadcast(team);
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5), JobsB.Errors(m_game));
             m_game.Server.Broadcast(result);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<CopyResultPanel>() != null, 5), JobsB.Errors(m_game));
+            GS2U_CopyMapStatHurtList hurts = new GS2U_CopyMapStatHurtList();
+            hurts.m_statList.Add(new CopyMapStatHurt { m_roleID = 71, m_playerHurt = 900 });
+            hurts.m_statList.Add(new CopyMapStatHurt { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_playerHurt = 1500, m_petHurt = 200 });
+            m_game.Server.Broadcast(hurts);
             // The leave button shows once the result has played in, with the map's finish_time (30 s) counting down.
             Assert.True(m_game.Host.RunUntil(() => { UnityEngine.GameObject go = m_game.Host.Find("CopyResultPanel/Anchor/Offset/LeavePrompt"); return go != null && go.activeInHierarchy; }, 15), JobsB.Errors(m_game));
             Shows("LeavePrompt \"Leave (2");
+            Shows("List/Grid/0/playerName \"Hero\"");
+            Shows("List/Grid/1/playerName \"Mate\"");
+            Shows("List/Grid/1/Hurt/Value \"900\"");
             Shows("Past/Exp \"300\"");
             Shows("TimeRoot/Time \"1m35s\"");
             // Each drop shows its own count: 2 potions; the one book shows none (a count shows above 1).
             Shows("DropItem/Clone(Clone)/Item(Clone)/Num \"2\"");
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.Host.DescribeScreens(), "DropItem/Clone\\(Clone\\)/Item\\(Clone\\)/Num "));
             Sends("U2GS_LeaveCopyMap", () => Click("CopyResultPanel/Anchor/Offset/LeavePrompt"));
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
 
         [Fact]
