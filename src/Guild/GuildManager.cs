@@ -630,7 +630,8 @@ namespace Guild
 
         private void OnNetMessage(GS2U_GuildLoopTask_MyGet_Sync msg)
         {
-            myLoopTask_Get = msg.m_info;
+            // An empty record (m_id 0) is the server's way of saying she has no wish: kept as none.
+            myLoopTask_Get = msg.m_info != null && msg.m_info.m_id != 0 ? msg.m_info : null;
             GuildDonatePanel donate = UIManager.Instance.FindUISceneByType<GuildDonatePanel>(false);
             if (donate != null) donate.SetMyself();
             // The task screen draws its ask strip from this record: its page is drawn again, as the task manager's refresh does.
@@ -656,7 +657,8 @@ namespace Guild
 
         private void OnNetMessage(GS2U_GuildLoopTask_OpenUI_Ack msg)
         {
-            myLoopTask_Get = msg.m_myInfo;
+            // An empty own record (m_id 0) means no wish of her own: kept as none.
+            myLoopTask_Get = msg.m_myInfo != null && msg.m_myInfo.m_id != 0 ? msg.m_myInfo : null;
             loopTask_GetList.Clear();
             if (msg.m_list != null)
             {

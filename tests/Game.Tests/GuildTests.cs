@@ -440,18 +440,26 @@ namespace Game.Tests
             CloseStray();
         }
 
-        /// <summary>The guild screen's wish button opens the members' wishes; the server answers with two.</summary>
-        private void Wishes()
+        /// <summary>The guild screen's wish button opens the members' wishes; the server answers with two,
+        /// and with the hero's own wish, or her record empty (id 0) when she has none.</summary>
+        private void Wishes(bool ownWish = true)
         {
             InGuild();
             Sends("U2GS_GuildLoopTask_OpenUI_Request", () => Click("MyGuildPanel/BtnQY"));
             GS2U_GuildLoopTask_OpenUI_Ack ack = new GS2U_GuildLoopTask_OpenUI_Ack();
-            ack.m_myInfo = new GuildLoopTask_Get { m_id = 3, m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_level = 30, m_itemID = 10002, m_itemM = 2, m_itemN = 4 };
+            ack.m_myInfo = ownWish ? new GuildLoopTask_Get { m_id = 3, m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_level = 30, m_itemID = 10002, m_itemM = 2, m_itemN = 4 } : new GuildLoopTask_Get();
             ack.m_list.Add(new GuildLoopTask_Get { m_id = 1, m_roleID = 501, m_roleName = "Ann", m_level = 12, m_itemID = 10001, m_itemM = 1, m_itemN = 5 });
             ack.m_list.Add(new GuildLoopTask_Get { m_id = 2, m_roleID = 502, m_roleName = "Bea", m_level = 14, m_itemID = 10003, m_itemM = 0, m_itemN = 2 });
             m_game.Server.Broadcast(ack);
             Shows("grid/1/name \"Bea\"");
-            Shows("myself/process/num \"2/4\"");
+            if (ownWish)
+            {
+                Shows("myself/process/num \"2/4\"");
+                return;
+            }
+            Shows("grid/0/name \"Ann\"");
+            Assert.False(m_game.Host.Find("GuildDonatePanel/myself").activeInHierarchy);
+            Assert.Equal("", JobsB.Errors(m_game));
         }
 
         [Fact]
@@ -564,7 +572,8 @@ namespace Game.Tests
         [Fact]
         public void Job77_WishForFragments()
         {
-            Wishes();
+            // The hero has no wish of her own yet.
+            Wishes(false);
             Click("MyGuildMemberPanel/Anchor/WishPage/BtnWish");
             Shows("Choose the pet whose fragments you wish for.");
             Shows("grid/1/text \"0/50\"");
