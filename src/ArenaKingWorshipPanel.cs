@@ -163,13 +163,10 @@ public class ArenaKingWorshipPanel : MaximizeBasePanel
             // A null skin is still added so that each index keeps lining up with its card.
             m_playerSkins.Add(skin);
             UIEventListener listener = UIEventListener.Get(m_cards[i].Find("Button").gameObject);
-            // Click handlers are bound only while no worship has been used. InitData runs again on
-            // every list refresh, and each run adds another onClick, so a card refreshed twice
-            // with a zero count fires OnClick_Worship twice per click.
             if (Singleton<ArenaPanelManager>.Instance.kingWorshipCount == 0)
             {
                 listener.parameter = _kingRole;
-                listener.onClick += OnClick_Worship;
+                listener.onClick = OnClick_Worship;
             }
             else
             {

@@ -509,15 +509,25 @@ namespace Game.Tests
         public void Job107_ArenaKingWorship()
         {
             OpenArena();
-            Sends("U2GS_RequestKingList", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
-            GS2U_ReturnKingList kings = new GS2U_ReturnKingList { m_worshipCount = 0 }; // none used today
-            kings.m_kingList.Add(new KingRole { m_roleID = 5000001, m_roleName = "Champion", m_ranksort = 1, m_worshipTimes = 12 });
-            kings.m_kingList.Add(new KingRole { m_roleID = 5000002, m_roleName = "Runner", m_ranksort = 2, m_worshipTimes = 4 });
-            m_game.Server.Broadcast(kings);
             const string card = "ArenaKingWorshipPanel/PanelOffset/Card1/5000001/";
-            See(card + "Name", "Champion");
-            See("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Name", "Runner");
+            // The worship screen is opened, closed and opened again before the one worship of the day.
+            for (int open = 0; open < 2; open++)
+            {
+                if (open > 0) Click("ArenaKingWorshipPanel/PublicUI/TopLeft/Close");
+                Sends("U2GS_RequestKingList", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
+                GS2U_ReturnKingList kings = new GS2U_ReturnKingList { m_worshipCount = 0 }; // none used today
+                kings.m_kingList.Add(new KingRole { m_roleID = 5000001, m_roleName = "Champion", m_ranksort = 1, m_worshipTimes = 12 });
+                kings.m_kingList.Add(new KingRole { m_roleID = 5000002, m_roleName = "Runner", m_ranksort = 2, m_worshipTimes = 4 });
+                m_game.Server.Broadcast(kings);
+                See(card + "Name", "Champion");
+                See("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Name", "Runner");
+            }
+            int mark = m_game.Mark();
             Sends("U2GS_WorshipTarget", () => Click(card + "Button"));
+            // One tap worships once, with no tip that none is left.
+            m_game.Host.Seconds(0.5f);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.ServerLog.Substring(mark), "-> U2GS_WorshipTarget "));
+            Assert.DoesNotContain("No worship left today.", m_game.Host.DescribeScreens());
             // one worship a day: the cards grey out
             Assert.False(m_game.Host.Find("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Button").GetComponent<UnityEngine.BoxCollider>().enabled);
             Home();
