@@ -33,6 +33,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("ReconnectTipsPanel/Btn1"), 10), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("ServerListPanel/Bottom/Offset/Server"), 20), m_game.Host.DescribeScreens());
             const string Tabs = "ServerListPanel/Anchor/Offset/Toggles/";
+            Assert.Equal("Played", m_game.Label(Tabs + "HavePlayer/Text"));
+            Assert.Equal("Recommended", m_game.Label(Tabs + "Recommend/Text"));
             Assert.True(m_game.Host.Click(Tabs + "Recommend"));
             Assert.True(m_game.Host.Click(Tabs + "00001"));
             Assert.False(m_game.Host.Find(Tabs + "Recommend").GetComponent<UIToggle>().value);
