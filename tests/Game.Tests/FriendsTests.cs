@@ -387,7 +387,15 @@ namespace Game.Tests
             // The home town: a province, then its second city.
             Assert.True(m_game.Host.Click(Card + "info/hometown/Button"));
             const string Pick = "CardSelectPanel/Anchor/two/";
+            // Both lists start closed; a tap on an arrow opens its list.
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CardSelectPanel"), 5), m_game.Host.DescribeScreens());
+            m_game.Host.Frames(2);
+            Assert.False(m_game.Host.Find(Pick + "left/detailPanel/detail").activeInHierarchy);
+            Assert.False(m_game.Host.Find(Pick + "right/detailPanel/detail").activeInHierarchy);
+            Assert.True(m_game.Host.Click(Pick + "left/arrow"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(Pick + "left/detailPanel/detail/panel/grid/2/bg"), 5), m_game.Host.DescribeScreens());
+            Assert.False(m_game.Host.Find(Pick + "left/detailPanel/detail").activeInHierarchy);
+            Assert.True(m_game.Host.Click(Pick + "right/arrow"));
             Assert.True(m_game.Host.Click(Pick + "right/detailPanel/detail/panel/grid/2/bg"));
             int picked = m_game.Mark();
             Assert.True(m_game.Host.Click("CardSelectPanel/Anchor/buttons/sure"));
