@@ -141,18 +141,25 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_MysteriousShop m_residueTime=3600");
             GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 4 };
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 51, m_itemid = 10001, m_gold = 8, m_rebate = 100, m_mainmenu = 5, m_leftcount = 1, m_leftcountMax = 1, m_sortNumber = 1 });
-            list.m_mallinfolist.Add(new MallInfo { m_db_id = 52, m_itemid = 10002, m_gold = 12, m_rebate = 50, m_mainmenu = 5, m_leftcount = 1, m_leftcountMax = 1, m_sortNumber = 2 });
+            list.m_mallinfolist.Add(new MallInfo { m_db_id = 52, m_itemid = 10003, m_gold = 12, m_rebate = 50, m_mainmenu = 5, m_leftcount = 1, m_leftcountMax = 1, m_sortNumber = 2 });
             m_game.Server.Broadcast(list);
             const string Goods = "NewShopPanel/PanelOffset/SecretShop/Grid/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Goods + "10002/Price") == "6", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Goods + "10003/Price") == "6", 3), JobsE.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Goods + "10001/Name"));
+            // Names take their quality's colour: the potion white, the book green.
+            Assert.Equal(Color.white, m_game.Host.Find(Goods + "10001/Name").GetComponent<UILabel>().color);
+            Color green = global::Goods.GoodsValue.GetColor(1);
+            Assert.NotEqual(Color.white, green);
+            Assert.Equal("Experience Book", m_game.Label(Goods + "10003/Name"));
+            Assert.Equal(green, m_game.Host.Find(Goods + "10003/Name").GetComponent<UILabel>().color);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time").StartsWith("59:"), 3), m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time"));
-            JobsE.Click(m_game, Goods + "10002");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, Goods + "10003");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), JobsE.Errors(m_game));
+            Assert.Equal(green, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
             mark = m_game.Mark();
             JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
             Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsE.Errors(m_game));
-            Assert.Contains("m_db_id=52 m_itemid=10002 m_itemnum=1", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_db_id=52 m_itemid=10003 m_itemnum=1", m_game.ServerLog.Substring(mark));
         }
         /// <summary>The exchange offers as the server lists them, with what is left of each.</summary>
         private static GS2U_ResourceExchangeList Offers(int leftOfSecond)
