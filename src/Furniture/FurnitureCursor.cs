@@ -92,7 +92,36 @@ namespace Furniture
             UpdateCellList();
         }
 
-        /// <summary>Puts a marker on every covered cell (and takes them off the others).</summary>
+        /// <summary>Moves the cursor a cell (BuildRoomPanel.FurnSkinMove); its markers go with it.</summary>
+        public override void UpdatePos(MoveDir dir, bool needChange = true)
+        {
+            base.UpdatePos(dir, needChange);
+            UpdateCellList();
+        }
+
+        /// <summary>
+        /// The centre of a cell in its plane, where a piece of one cell stands on it
+        /// (SetFurnitureTRS: the footprint's centre from the main cell).
+        /// </summary>
+        private Vector3 CellCentre(CellData cell)
+        {
+            Vector3 half;
+            switch (cell.m_part)
+            {
+                case FurnitureConst.Part_Z:
+                    half = new Vector3(0.0f, 0.5f, 0.5f);
+                    break;
+                case FurnitureConst.Part_X:
+                    half = new Vector3(0.5f, 0.5f, 0.0f);
+                    break;
+                default:
+                    half = new Vector3(0.5f, 0.0f, 0.5f);
+                    break;
+            }
+            return (cell.m_pos + half) * m_uintLength;
+        }
+
+        /// <summary>Puts a marker on the centre of every covered cell (and takes them off the others).</summary>
         public void UpdateCellList()
         {
             int own = m_skin != null ? 1 : 0; // the cursor's own skin, first in the list
@@ -115,7 +144,7 @@ namespace Furniture
                 c.cell = m_cellList[i];
                 if (c.skin != null && c.skin.Root != null)
                 {
-                    c.skin.Root.localPosition = c.cell.m_pos * m_uintLength;
+                    c.skin.Root.localPosition = CellCentre(c.cell);
                 }
             }
         }

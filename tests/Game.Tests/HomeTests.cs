@@ -250,7 +250,15 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             System.Func<int> cursors = () => JobsE.Rows(m_game, "[FurnitureManager]/[Furniture]").FindAll(r => r.name == "Furniture_1000").Count;
             Assert.True(m_game.Host.RunUntil(() => cursors() == 2, 3), cursors() + " cursor skins");
-            foreach (string button in new[] { "4", "3", "1" }) // the vase is taken up, turned and put down
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/4"); // the vase is taken up
+            // Moved a cell, the vase takes the cursor with it: its skin and its cell's marker stand on the vase.
+            Transform vase = Furniture.FurnitureManager.Instance.m_curContrlFurniture.m_skin.Root;
+            Vector3 from = vase.localPosition;
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomLeft/ControlPanel/RBtn");
+            Assert.NotEqual(from, vase.localPosition);
+            foreach (GameObject marker in JobsE.Rows(m_game, "[FurnitureManager]/[Furniture]").FindAll(r => r.name == "Furniture_1000"))
+                Assert.Equal(vase.localPosition, marker.transform.localPosition);
+            foreach (string button in new[] { "3", "1" }) // it is turned and put down
                 JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/" + button);
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
             JobsE.Sends(m_game, "U2GS_SaveFurniTrueScheme", () => JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/1/LevelLine/SureBtn"));
