@@ -89,11 +89,15 @@ namespace Game.Tests
             BindDiamonds(0, RolebaseAttribute.Diamond);
             m_game.Server.Broadcast(awards);
             Click("TreasurehouseRewardPanel/Anchor/BtnClose");
-            // No free draw left and no bound diamonds: the game's tip.
+            // The diamond house's ten draws with no diamonds: the game's tip.
+            Click("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/btnTen/Bg");
+            Shows("Not enough diamonds.");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.DescribeScreens().Contains("Not enough diamonds."), 10), m_game.Host.DescribeScreens());
+            // No free draw left and no bound diamonds: the same tip.
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=0 m_goblin_lottery_free_cd=0");
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Left + "free").activeInHierarchy, 5));
             Click(Left + "btnOnceTime/Bg");
-            Shows("Not enough bound diamonds.");
+            Shows("Not enough diamonds.");
             BindDiamonds(100);
             Click(Left + "btnOnceTime/Bg");
             Shows("Spend 10 diamonds on 1 draw(s)? You also get 1 Small Health Potion.");
