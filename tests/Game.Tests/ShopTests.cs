@@ -49,6 +49,17 @@ namespace Game.Tests
             Assert.Contains("m_db_id=2 m_itemid=10002 m_itemnum=2 m_moneytype=3", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 2 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "3/5", 3), JobsE.Errors(m_game));
+            // A good dearer than the purse sends the player to the ways of getting diamonds: the recharge screen.
+            money.m_props[0].m_value = 5;
+            m_game.Server.Broadcast(money);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == 5, 3));
+            JobsE.Click(m_game, Shop + "List2/0");
+            const string Way = "ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Way + "/Label") == "Recharge Events", 3), m_game.Host.DescribeScreens() + JobsE.Errors(m_game));
+            Assert.Equal("Diamond", m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName"));
+            JobsE.Sends(m_game, "U2GS_RequestOPActivityConfList", () => JobsE.Click(m_game, Way));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RechargeActivityPanel"), 3), JobsE.Errors(m_game));
+            Assert.False(m_game.IsOpen("ItemJumpPanel"));
         }
         [Fact]
         public void BuyAPushedOffer()
