@@ -35,6 +35,7 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         "AchievementManager", "CopyManager", "EquipRefiningManager", "EquipUpStarManager", "EquipRecastManager",
         "ResourceMakeManager", "HomeManager", "FriendsManager", "WeaponImproveManager", "NewMarriageManager",
         "MonsterHandbook.Model.MonsterHandbookMgr", "Rune.RuneManager", "OperationActivity.OperationActivityManager",
+        "TransformManager",
     };
 
     private List<Type> m_types;
@@ -215,6 +216,13 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         CallAll("UninitializeData", new object[0], false);
         Singleton<EquipRefiningManager>.Instance.Reset();
         Singleton<GameSettingData>.Instance.Reset();
+        // The role's walks and flights still queued or waiting for their map are dropped, and so
+        // are its achievements and badges (Uninitialize only empties them).
+        ActionSequenceMaster.Instance.Clear("");
+        if (Singleton<AchievementManager>.HasInstance)
+        {
+            Singleton<AchievementManager>.Instance.Uninitialize();
+        }
     }
 
     public void EnterToLoginInitData()

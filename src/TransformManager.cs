@@ -52,6 +52,13 @@ public class TransformManager : Singleton<TransformManager>
         listWakeInfo.Clear();
     }
 
+    /// <summary>Back to login: the role's cards are dropped, and a call into battle is no longer announced.</summary>
+    public void BackToLoginClearData()
+    {
+        listWakeInfo.Clear();
+        needFightTip = false;
+    }
+
     /// <summary>The server's wake info of a card; a card it has sent none for is at level 1, not awakened yet.</summary>
     public WakeInfo GetWakeInfo(int cardID)
     {

@@ -56,8 +56,9 @@ namespace Game.Tests
             m_game.Host.Frames(2);
         }
 
-        /// <summary>Issue 66: Hero with a team, a guild, runes and a month card goes back to login;
-        /// a second role, Beta, sees none of them. Beta is deleted again and Hero goes in.</summary>
+        /// <summary>Issues 66 and 73: Hero with a team, a guild, runes, a month card, a goddess card, an
+        /// achievement's progress and an unanswered friend flight goes back to login; a second role,
+        /// Beta, sees none of them, and her chat link walks her. Beta is deleted again and Hero goes in.</summary>
         [Fact]
         public void ASecondRoleKeepsNothingOfTheFirst()
         {
@@ -78,8 +79,18 @@ namespace Game.Tests
             card.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardEndTime, m_value = begin + 30 * 86400 });
             card.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = (int)GameSettingData.GameSettingType.PlayerVarReadOnly_ChargeCardLevelAndGetPrizeDay, m_value = 1 << 16 });
             m_game.Server.Broadcast(card);
+            // Luna at level 2 and an achievement's progress; a friend's flight the server never answers.
+            Network.Messages.GS2U_WakeInfoList cards = new Network.Messages.GS2U_WakeInfoList();
+            cards.m_wakeInfoList.Add(new Network.Messages.WakeInfo { m_cardID = 1, m_level = 2, m_activeProgress = 10000, m_unlockStateMax = 3 });
+            m_game.Server.Broadcast(cards);
+            Network.Messages.GS2U_AchieveScheduleList achieved = new Network.Messages.GS2U_AchieveScheduleList();
+            achieved.m_scheduleList.Add(new Network.Messages.AchieveSchedule { m_achieveID = 1, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 12 });
+            m_game.Server.Broadcast(achieved);
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null && Singleton<Guild.GuildManager>.Instance.guildID == 7
-                && Singleton<Rune.RuneManager>.Instance.listRuneInfo.Count == 2, 5), m_game.GameErrors);
+                && Singleton<Rune.RuneManager>.Instance.listRuneInfo.Count == 2 && Singleton<TransformManager>.Instance.listWakeInfo.Count == 1, 5), m_game.GameErrors);
+            int mark = m_game.Mark();
+            m_game.Server.Command("GS2U_returnFriendPos m_mapID=" + (PelnoTra.WorldState.activeScene.mapId == 2 ? 1 : 2) + " m_x=40 m_y=30");
+            Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.GameErrors);
 
             BackToRoleScreen(m_game);
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
@@ -123,6 +134,27 @@ namespace Game.Tests
             JobsE.Click(m_game, "NewWelfarePanel/Anchor/Tabs/MonthCard");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), JobsE.Errors(m_game));
             Assert.False(m_game.Host.Find("RechargeMonthCard/Time").activeSelf);
+            JobsE.CloseAll(m_game);
+            // A chat line's position link here: Beta walks up to it.
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=7>," + PelnoTra.WorldState.activeScene.mapId + ",[40,30]</t>");
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat"), m_game.Host.DescribeScreens());
+            UILabel link = null;
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel") && (link = System.Array.Find(m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").GetComponentsInChildren<UILabel>(), l => l.text.StartsWith("["))) != null, 5), m_game.Host.DescribeScreens());
+            UICamera.Notify(link.gameObject, "OnClick", null);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(40, 30)).magnitude <= 5.5f, 30), GameUtil.GetLocalPlayer().position2d + m_game.GameErrors);
+            JobsE.CloseAll(m_game);
+            // Goddess: none met yet.
+            JobsD.Menu<TransformPanel>(m_game, "TransformP");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("TransformPanel/PageGoddess/List/2/LblName") == "Aurora", 5), JobsD.Errors(m_game));
+            Assert.Equal("Complete the task The Elder's Call to meet Luna.", m_game.Label("TransformPanel/PageGoddess/TipInfo/Value"));
+            Assert.False(m_game.Host.Find("TransformPanel/PageGoddess/Btn/GoddessGoFight").activeSelf);
+            JobsE.CloseAll(m_game);
+            // Achievements: none of Hero's progress (Beta's own list has not come).
+            JobsE.Menu(m_game, "Achievement");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), JobsE.Errors(m_game));
+            m_game.Host.Frames(10);
+            Assert.DoesNotContain("List/Grid/1/Progress \"12/10\"", m_game.Host.DescribeScreens());
             JobsE.CloseAll(m_game);
 
             // Beta deleted, Hero goes in again.
