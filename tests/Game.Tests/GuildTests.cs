@@ -551,6 +551,11 @@ namespace Game.Tests
             // The gift went through: the wishes are asked for again.
             Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_GuildLoopTask_Give_Ack()));
             Assert.Null(m_game.Host.Screen<DonateConfirmPanel>());
+            // The hero's own wish is over: the server syncs her record empty (id 0), and her row goes.
+            m_game.Server.Broadcast(new GS2U_GuildLoopTask_MyGet_Sync { m_info = new GuildLoopTask_Get() });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("GuildDonatePanel/myself").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Shows("grid/0/name \"Ann\"");
+            Assert.Equal("", JobsB.Errors(m_game));
             CloseStray();
         }
 

@@ -35,12 +35,19 @@ namespace Game.Tests
             JobsE.Click(m_game, Shop + "Option/2");
             Assert.Equal("Experience Book", m_game.Label(Shop + "List/0/Name"));
             Assert.Equal("80% of the price", m_game.Label(Shop + "List/0/Type/Value"));
+            // The buy box names the good in its quality's colour, as the mall's row does: the book green.
+            JobsE.Click(m_game, Shop + "List/0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), JobsE.Errors(m_game));
+            Assert.Equal(global::Goods.GoodsValue.GetColor(1), m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
+            Assert.Equal(m_game.Host.Find(Shop + "List/0/Name").GetComponent<UILabel>().color, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
             Assert.False(m_game.Host.Find(Shop + "Option/1").GetComponent<UIToggle>().value);
             JobsE.Click(m_game, Shop + "Option/1");
             Assert.Equal("Small Health Potion", m_game.Label(Shop + "List2/0/Name"));
             Assert.Equal("VIP card: daily goods bonus 100%", m_game.Label(Shop + "Static2/Tips"));
             JobsE.Click(m_game, Shop + "List2/1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            Assert.Equal(Color.white, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color); // a plain good, white
             JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd");
             Assert.Equal("40", m_game.Label("ShopDetailPanel/Anchor/Total"));
             int mark = m_game.Mark();
