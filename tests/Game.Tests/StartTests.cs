@@ -59,8 +59,10 @@ namespace Game.Tests
         }
 
         /// <summary>Issues 66 and 73: Hero with a team, a guild, runes, a month card, a goddess card, an
-        /// achievement's progress and an unanswered friend flight goes back to login; a second role,
-        /// Beta, sees none of them, and her chat link walks her. Beta is deleted again and Hero goes in.</summary>
+        /// achievement's progress, the copy-chat achievement done and an unanswered friend flight goes
+        /// back to login; a second role, Beta, sees none of them: her chat link walks her, her copied
+        /// line is reported, her friend flight goes and her level-up tap gets the tip. Beta is deleted
+        /// again and Hero goes in.</summary>
         [Fact]
         public void ASecondRoleKeepsNothingOfTheFirst()
         {
@@ -87,6 +89,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(cards);
             Network.Messages.GS2U_AchieveScheduleList achieved = new Network.Messages.GS2U_AchieveScheduleList();
             achieved.m_scheduleList.Add(new Network.Messages.AchieveSchedule { m_achieveID = 1, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 12 });
+            achieved.m_scheduleList.Add(new Network.Messages.AchieveSchedule { m_achieveID = 4, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 1, m_scheduleRewardID = 1 }); // Echo done: his copies go unreported
             m_game.Server.Broadcast(achieved);
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null && Singleton<Guild.GuildManager>.Instance.guildID == 7
                 && Singleton<Rune.RuneManager>.Instance.listRuneInfo.Count == 2 && Singleton<TransformManager>.Instance.listWakeInfo.Count == 1, 5), m_game.GameErrors);
@@ -145,18 +148,36 @@ namespace Game.Tests
             UICamera.Notify(link.gameObject, "OnClick", null);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"), 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(40, 30)).magnitude <= 5.5f, 30), GameUtil.GetLocalPlayer().position2d + m_game.GameErrors);
+            // A line copied from its channel icon is reported: Echo is not done for Beta.
+            m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Dee m_senderID=79 m_senderLevel=13 m_content=hello");
+            UILabel dee = null;
+            Assert.True(m_game.Host.RunUntil(() => (dee = System.Array.FindLast(m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").GetComponentsInChildren<UILabel>(), l => l.text == "Dee")) != null, 5), m_game.Host.DescribeScreens());
+            JobsE.Sends(m_game, "U2GS_CopyChat", () => UICamera.Notify(dee.transform.parent.Find("Sprite").gameObject, "OnClick", null));
+            Assert.Equal("hello", m_game.Host.Find("ChatPanel/Anchor/Input-Panel/BtnNode/Input").GetComponent<UIInput>().value);
+            m_game.Host.Type("ChatPanel/Anchor/Input-Panel/BtnNode/Input", "");
             JobsE.CloseAll(m_game);
+            // A friend's position: Beta's flight goes.
+            mark = m_game.Mark();
+            m_game.Server.Command("GS2U_returnFriendPos m_mapID=" + (PelnoTra.WorldState.activeScene.mapId == 2 ? 1 : 2) + " m_x=40 m_y=30");
+            Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.GameErrors);
             // Goddess: none met yet.
             JobsD.Menu<TransformPanel>(m_game, "TransformP");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("TransformPanel/PageGoddess/List/2/LblName") == "Aurora", 5), JobsD.Errors(m_game));
             Assert.Equal("Complete the task The Elder's Call to meet Luna.", m_game.Label("TransformPanel/PageGoddess/TipInfo/Value"));
             Assert.False(m_game.Host.Find("TransformPanel/PageGoddess/Btn/GoddessGoFight").activeSelf);
+            // Level up: Luna is not awakened for Beta, nothing is sent.
+            mark = m_game.Mark();
+            JobsD.Click(m_game, "TransformPanel/PageGoddess/SpBg/BtnLevelUp");
+            Assert.Equal("Awaken the goddess first.", m_game.Label("SystemPromptPanel/Anchor/Label"));
+            m_game.Host.Frames(5);
+            Assert.DoesNotContain("U2GS_OnKeyUpWakeInfo", m_game.ServerLog.Substring(mark));
             JobsE.CloseAll(m_game);
             // Achievements: none of Hero's progress (Beta's own list has not come).
             JobsE.Menu(m_game, "Achievement");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), JobsE.Errors(m_game));
             m_game.Host.Frames(10);
             Assert.DoesNotContain("List/Grid/1/Progress \"12/10\"", m_game.Host.DescribeScreens());
+            Assert.DoesNotContain("List/Grid/4/Progress \"Completed\"", m_game.Host.DescribeScreens());
             JobsE.CloseAll(m_game);
 
             // Beta deleted, Hero goes in again.
