@@ -116,6 +116,23 @@ namespace Game.Tests
             Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
             m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 1, m_success = true });
             Shows("Made 1 Experience Book.");
+            // The Equipment page lists the suit of pieces; a card's Make crafts its piece.
+            const string equips = "ResourceMakePanel/PanelOffset/Content/Equips/";
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21005, m_itemID = 10021, m_number = 1, m_containerType = 1, m_index = 10 } });
+            Click("ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Equips");
+            Shows("ItemList/Panel/List/p_3/Name \"Accessories\"");
+            Shows("ItemList/Panel/List/5/Background/Name \"Copper set\"");
+            Shows("ItemClone(Clone)/Name \"Copper Ring\"");
+            Shows("ItemClone(Clone)/Name \"Copper Earrings\"");
+            Click(equips + "ItemList/Panel/List/5"); // the suit's cards recount the bag
+            Shows("ItemClone(Clone)/Item/0/Label \"1/1\"");
+            mark = m_game.Mark();
+            Sends("U2GS_EqupmentCombin", equips + "Detail/Panel/List/ItemClone(Clone)/Make");
+            Assert.Contains("U2GS_EqupmentCombin m_combinID=5", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 5, m_success = true });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(equips + "MaskPanel/Item/name") == "Copper Ring", 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21005");
+            Click("ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Items");
             // 217: a recipe whose material is missing sends the player to where it is got.
             Click(items + "ItemList/Panel/List/2");
             Click(items + "Detail/MakeButton");
