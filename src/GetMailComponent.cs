@@ -201,11 +201,16 @@ public class GetMailComponent : MonoBehaviour
                     GameObject cell = new GameObject("Item" + item.m_itemUID);
                     cell.transform.parent = items;
                     cell.transform.localScale = Vector3.one;
-                    // Ids below 30000 are items; 30000 and up are equipment pieces. A tap shows
-                    // the attachment's tip.
+                    // Ids below 30000 are items; 30000 to 99999 are equipment pieces; 100000 and up
+                    // are runes. A tap shows the attachment's tip.
                     if (item.m_itemID < 30000)
                     {
                         ItemSet.SetTipsItem(cell, item.m_itemID, item.m_itemCount, false);
+                    }
+                    else if (item.m_itemID >= 100000)
+                    {
+                        Database.Cfgrune rune = Database.Cfgrune.Get(item.m_itemID);
+                        ItemSet.SetRune(cell, item.m_itemID, true, false, rune == null ? 0 : rune.quality);
                     }
                     else
                     {
