@@ -64,6 +64,10 @@ namespace Game.Tests
             int mark = OpenFriends();
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            // No friends yet: the list's hint, and no blacklist card in the chat pane.
+            m_game.Server.Broadcast(new GS2U_Friend2FormalReset_Sync { m_count = 0 });
+            Assert.True(Shows("You have no friends yet."), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.DoesNotContain("This player is on your blacklist.", m_game.Host.DescribeScreens());
             GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
             friends.m_listInfo.Add(Friend(96, "Pal"));
             friends.m_listInfo.Add(Friend(97, "Buddy"));
