@@ -268,12 +268,18 @@ namespace Game.Tests
             Click("MyGuildPanel/BtnSC");
             Click("GuildShopPanel/switchBtns/skillBtn");
             Shows("skillPanel/desc/name \"Toughness\"");
+            // The skill page takes the shop page's place.
+            Assert.False(m_game.Host.Find("GuildShopPanel/shopPanel").activeInHierarchy);
             Shows("skillPanel/List/List/grid/2/name \"Might\"");
             Shows("skillPanel/desc/nextDesc \"Health +50 \"");
             Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
             Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_Guild_Exchange_Ack { m_id = 1, m_learnLevel = 1, m_validLevel = 1 });
             Shows("skillPanel/desc/lv/label \"1/2\"");
+            Click("GuildShopPanel/switchBtns/shopBtn");
+            m_game.Host.Frames(2);
+            Assert.True(m_game.Host.Find("GuildShopPanel/shopPanel").activeInHierarchy);
+            Assert.False(m_game.Host.Find("GuildShopPanel/skillPanel").activeInHierarchy);
             Click("GuildShopPanel/Static/ButtonClose");
             Click("MyGuildPanel/Static/ButtonClose");
         }
