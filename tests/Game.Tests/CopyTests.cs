@@ -165,6 +165,8 @@ namespace Game.Tests
             Shows("Grid/0/Target \"Kill Green Slime\"");
             Shows("Grid/1/Process \"0/1\"");
             Shows("Offset/process \"1/2\"");
+            // The progress tab is on; the team page waits behind its tab.
+            Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/team").activeInHierarchy);
             // The stage's lines play one after another; then the client tells the server they are over.
             GS2U_CopyMapSchedulePlayCharacter lines = new GS2U_CopyMapSchedulePlayCharacter { m_schedule = 1, m_characterIDs = new List<uint> { 1, 2 } };
             m_game.Server.Broadcast(lines);
@@ -190,6 +192,13 @@ namespace Game.Tests
             team.m_infos.Add(new TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 101, m_race = 1, m_code = 2 });
             m_game.Server.Broadcast(team);
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5), JobsB.Errors(m_game));
+            // The Team tab shows the team in place of the progress; the progress tab brings it back.
+            Click("CopyProcessPanel/Anchor/ToggleGroup/Team");
+            Shows("team/Grid/Member1/Name \"[FFFFFFFF]Mate[-]\"");
+            Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/Offset").activeInHierarchy);
+            Click("CopyProcessPanel/Anchor/ToggleGroup/process");
+            Shows("Offset/process \"1/2\"");
+            Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/team").activeInHierarchy);
             Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
             Shows("\"Leave the copy?\"");
             int mark = m_game.Mark();
