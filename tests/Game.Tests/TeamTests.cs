@@ -476,10 +476,18 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(near + "97/name") == "Buddy" && m_game.Label(nearTeams + "Chief/teamNum") == "3", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Pal", m_game.Label(near + "96/name"));
             Assert.EndsWith("25", m_game.Label(nearTeams + "Chief/level"));
+            // The screen opens on the nearby teams; the players' tab shows the players in their place.
+            Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyplayerPanel").activeInHierarchy);
+            Assert.True(m_game.Host.Click("TeamPanel/Anchor/Toggle_player"));
+            m_game.Host.Frames(2);
+            Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyTeamPanel").activeInHierarchy);
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(near + "97/Button"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_INVITE + " m_operatedID=97 ", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.Click("TeamPanel/Anchor/Toggle_team"));
+            m_game.Host.Frames(2);
+            Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyplayerPanel").activeInHierarchy);
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(nearTeams + "Chief/Button"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
