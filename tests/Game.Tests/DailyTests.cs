@@ -590,7 +590,9 @@ namespace Game.Tests
             Tip("Ally");
             Tip("South");
             Tip("420");
+            Assert.False(m_game.Host.Find("ArenaRankPanel/Anchor/Content/HistoryArenaRank").activeInHierarchy); // the current ranking's tab is on
             Sends("U2GS_RequestCrosArenaRanks", () => Click("ArenaRankPanel/Anchor/SwitchButton/HistoryArenaRank"));
+            Assert.False(m_game.Host.Find("ArenaRankPanel/Anchor/Content/CurArenaRank").activeInHierarchy); // the history in its place
             GS2U_CrosArenaBattleHighRanks high = new GS2U_CrosArenaBattleHighRanks();
             high.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 77, m_name = "Ally", m_servername = "North", m_arenaVal = 500, m_force = 900, m_time = GameTime.daysFrom + 1765000000 });
             high.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 78, m_name = "Bob", m_servername = "West", m_arenaVal = 450, m_force = 800, m_time = GameTime.daysFrom + 1765100000 });
@@ -598,6 +600,9 @@ namespace Game.Tests
             See("ArenaRankPanel/Anchor/Content/HistoryArenaRank/Info/Value", "You are not on this ranking yet.");
             Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/HistoryArenaRank/List/Grid") == 2, 5), JobsB.Errors(m_game));
             Tip("Bob");
+            Click("ArenaRankPanel/Anchor/SwitchButton/CurArenaRank"); // back to the current ranking
+            Assert.True(m_game.Host.Find("ArenaRankPanel/Anchor/Content/CurArenaRank").activeInHierarchy);
+            Assert.False(m_game.Host.Find("ArenaRankPanel/Anchor/Content/HistoryArenaRank").activeInHierarchy);
             Click("ArenaRankPanel/Anchor/ButtonClose");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaRankPanel"), 5));
             Assert.True(m_game.Host.Click(herald)); // touched again at once: the ranking is asked for at most once in 10 s
