@@ -114,6 +114,15 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_Chatinfo { m_channel = 1, m_senderName = "Ann", m_senderID = 77, m_senderLevel = 12, m_content = sent });
             UnityEngine.Transform text = m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").transform;
             Assert.True(m_game.Host.RunUntil(() => System.Array.Exists(text.GetComponentsInChildren<UILabel>(), l => l.name == "Item" && l.text == "[Oak Bed]"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // A line whose furniture link carries its quality (as the server's line does) opens the piece's tips on a tap.
+            m_game.Server.Broadcast(new GS2U_Chatinfo { m_channel = 1, m_senderName = "Bob", m_senderID = 78, m_senderLevel = 12, m_content = "<t=4>1,24002,24002</t>" });
+            UILabel vase = null;
+            Assert.True(m_game.Host.RunUntil(() => (vase = System.Array.Find(text.GetComponentsInChildren<UILabel>(), l => l.name == "Item" && l.text == "[Rose Vase]")) != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            string path = "";
+            for (UnityEngine.Transform t = vase.transform; t.gameObject != m_game.Host.Find("ChatPanel"); t = t.parent) path = "/" + t.name + path;
+            m_game.Host.Command("click ChatPanel" + path);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Rose Vase", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Click("ItemTips/Anchor/Offset/ButtonClose"));
             ChatPanel.Close();
         }
 
