@@ -62,7 +62,7 @@ namespace Game.Tests
             OpenHome(0x10007);
             GS2U_VisitRecord records = new GS2U_VisitRecord();
             records.m_lists.Add(new VisitRecord { m_opType = 1, m_roleID = 11, m_roleName = "Ann", m_timestamp = 100 });
-            records.m_lists.Add(new VisitRecord { m_opType = 2, m_roleID = 12, m_roleName = "Bob", m_timestamp = 200, m_opParam3 = 2 });
+            records.m_lists.Add(new VisitRecord { m_opType = 2, m_roleID = 12, m_roleName = "Bob", m_timestamp = 200, m_opParam3 = 26002 });
             m_game.Server.Broadcast(records);
             JobsE.Click(m_game, "HomeInfoPanel/switchBtns/record");
             Assert.True(m_game.Host.RunUntil(() => (m_game.Label("HomeInfoPanel/record/Page1/List/0/LblCost") ?? "").Contains("Bob picked your Rose."), 3), JobsE.Errors(m_game));
@@ -303,18 +303,24 @@ namespace Game.Tests
         public void PlantAndFertilizeInMyGarden()
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 }; // three daisy seeds and a rose seed
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 22, m_itemID = 26001, m_itemUID = 9411, m_number = 3 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 23, m_itemID = 26002, m_itemUID = 9412, m_number = 1 });
+            m_game.Server.Broadcast(bag);
             EnterMyHome();
             Touch(24003);
             Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "SeedPanel/List").Count == 2, 3), JobsE.Errors(m_game));
-            GameObject rose = JobsE.Rows(m_game, "SeedPanel/List")[1];
+            GameObject daisy = JobsE.Rows(m_game, "SeedPanel/List")[0], rose = JobsE.Rows(m_game, "SeedPanel/List")[1];
+            Assert.Equal("3", daisy.transform.Find("LblCount").GetComponent<UILabel>().text);
             Assert.Equal("Rose Seed", rose.transform.Find("LblName").GetComponent<UILabel>().text);
+            Assert.Equal("1", rose.transform.Find("LblCount").GetComponent<UILabel>().text);
             Assert.Equal("20gold", rose.transform.Find("LblCost").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rose.transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
             Assert.Contains("m_itemID=26002 m_itemUid=503 m_operateType=1", m_game.ServerLog.Substring(mark));
             GS2U_HomePlantOperate_Ack planted = new GS2U_HomePlantOperate_Ack();
-            planted.m_plant = new Plant { m_areaType = 1, m_homeID = 0x10007, m_itemUid = 503, m_id = 2, m_health = 80, m_time = (uint)GameTime.GetCurTime };
+            planted.m_plant = new Plant { m_areaType = 1, m_homeID = 0x10007, m_itemUid = 503, m_id = 26002, m_health = 80, m_time = (uint)GameTime.GetCurTime };
             m_game.Server.Broadcast(planted);
             m_game.Host.Frames(5);
             Touch(24003);
