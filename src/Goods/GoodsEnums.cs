@@ -22,7 +22,8 @@ namespace Goods
         Item_Location_Material_Storage = 9,
         Item_Location_Material_Bag = 10,
         Item_Location_Furniture_Bag = 11,
-        Item_Location_Furniture = 12,
+        /// <summary>The furniture bag, as the gift, insert, market and tips code names it.</summary>
+        Item_Location_Furniture = Item_Location_Furniture_Bag,
         Item_Location_ForceSign_Position = 13,
 
         /// <summary>The worn equipment, as scene messages name it.</summary>

@@ -160,9 +160,9 @@ namespace Game.Tests
         public void GiveFurnitureToMyPartner()
         {
             m_game.Server.Broadcast(new GS2U_MarriageBaseInfo_Sync { m_id = 77, m_name = "Mia", m_closeness = 10 });
-            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 12, m_maxNum = 30, m_openNum = 30 };
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 0, m_itemID = 24001, m_itemUID = 9201, m_number = 2 });
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 1, m_itemID = 24002, m_itemUID = 9202, m_number = 1 });
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 11, m_maxNum = 30, m_openNum = 30 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 24001, m_itemUID = 9201, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 24002, m_itemUID = 9202, m_number = 1 });
             m_game.Server.Broadcast(bag);
             m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = 77 });
             GS2U_HomeInfo partner = new GS2U_HomeInfo { m_ownerID = 77, m_ownerName = "Mia", m_homeID = 0x20001, m_homeLvl = 1, m_homeName = "Rose Court", m_popularity = 5 };

@@ -62,9 +62,9 @@ namespace Game.Tests
             var equips = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
             equips.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 3, m_index = 0 });
             m_game.Server.Broadcast(equips);
-            var furniture = new GS2U_InitItem { m_bagType = 12, m_maxNum = 10, m_openNum = 10 };
-            furniture.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 0, m_itemID = 24001, m_itemUID = 503, m_number = 1 });
-            furniture.m_itemList.Add(new NormalItemInfo { m_containerType = 12, m_index = 1, m_itemID = 24002, m_itemUID = 504, m_number = 2 });
+            var furniture = new GS2U_InitItem { m_bagType = 11, m_maxNum = 10, m_openNum = 10 };
+            furniture.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 24001, m_itemUID = 503, m_number = 1 });
+            furniture.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 24002, m_itemUID = 504, m_number = 2 });
             m_game.Server.Broadcast(furniture);
             Click("MainPanel/Bottom/BottomNode/Chat");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ChatPanel"), 5), m_game.GameErrors);
