@@ -89,7 +89,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "OnShelf/Clone/Price") == "40", 3), JobsE.Errors(m_game));
             Assert.Equal("25", m_game.Label(Sell + "OnShelf/Item0/Price"));
             // A bag item is listed: the market's prices for it, a price typed in, Sell.
-            JobsE.Sends(m_game, "U2GS_ReferenceItem", () => JobsE.Click(m_game, Sell + "CanSell/0"));
+            GameObject potionRow = JobsE.Rows(m_game, Sell + "CanSell").Find(row => UIEventListener.Get(row).parameter is Goods.GoodsInfoBase g && g.m_id == 10001);
+            Assert.True(potionRow != null, "no potion among the goods to sell" + JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_ReferenceItem", () => JobsE.ClickObject(m_game, potionRow));
             GS2U_ReferenceItem prices = new GS2U_ReferenceItem { m_referenceItem = new ReferenceItem { m_itemID = 10001, m_diamond = 30, m_sellNumber = 3 } };
             prices.m_referenceItems.Add(new ReferenceItem { m_itemID = 10001, m_diamond = 12, m_sellNumber = 1 });
             prices.m_referenceItems.Add(new ReferenceItem { m_itemID = 10001, m_diamond = 15, m_sellNumber = 1 });
