@@ -11,7 +11,8 @@ using Network.Messages;
 /// players post (GS2U_PlayerAnswer, voice answers kept for replay) and the result of the local
 /// player's own (GS2U_PlayerAnswerResult), the ranking
 /// (GS2U_AnswerRank) and the local player's place (GS2U_MyAnswerRank). The screen opens when
-/// the activity's state says it waits or runs; it registers
+/// the activity's state says it waits or runs, follows each later state, and shows the reward
+/// list of the ranking when the state turns Close; it registers
 /// playerAnswerHandle, updateQuestionHandle and updateRankListHandle to redraw.
 /// </summary>
 public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
@@ -116,8 +117,16 @@ public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
         m_waitTimeSecond = msg.m_waitTime;
         m_QuestionOpenSecond = msg.m_questionTime;
         m_roomID = msg.m_roomID;
-        if (m_activeState != AnswerState.Close)
-            AllPeopleAnswerPanel.Open();
+        // The open screen follows the state; when the quiz closes it shows the rewards of the ranking.
+        AllPeopleAnswerPanel panel = m_activeState != AnswerState.Close
+            ? AllPeopleAnswerPanel.Open()
+            : UIManager.Instance.FindUISceneByType<AllPeopleAnswerPanel>(false);
+        if (panel != null && panel.hasLoaded)
+        {
+            panel.ChangeState();
+            if (m_activeState == AnswerState.Close)
+                panel.InitRewardPanel(m_playerRankList);
+        }
     }
 
     void OnNetMessage(GS2U_AnswerQuestion msg)

@@ -465,6 +465,20 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(quiz + "Award").activeSelf); // the reward list waits for the end
             m_game.Server.Command("GS2U_AnswerQuestion m_questionID=2 m_index=2 m_second=20");
             See(quiz + "center/Question", "What hides in the Old Forest?");
+            m_game.Server.Broadcast(new GS2U_MyAnswerRank { m_myRank = new ActivityAnswerRankData { m_name = "Hero", m_rank = 1, m_scroe = 20 } });
+            m_game.Server.Command("GS2U_SendAnswerData m_state=0 m_questionTime=0 m_roomID=0 m_waitTime=0"); // the quiz ends: the reward list of the ranking
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(quiz + "Award").activeSelf, 5), JobsB.Errors(m_game));
+            Assert.False(m_game.Host.Find(quiz + "center").activeSelf);
+            const string award = quiz + "Award/AwardList/copyTmp(Clone)";
+            See(award + "#0/Name", "Hero");
+            See(award + "#0/Score", "20");
+            See(award + "#0/Item", "Diamond Pouch"); // allplayerquestion_reward: rank 1
+            See(award + "#1/Name", "Ann");
+            See(award + "#1/Score", "10");
+            See(award + "#1/Item", "Experience Book"); // ranks 2 and 3
+            See(quiz + "Award/meTmp/Item", "Diamond Pouch");
+            Click(quiz + "Award/Close");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("AllPeopleAnswerPanel"), 5), m_game.Host.DescribeScreens());
             Home();
         }
 

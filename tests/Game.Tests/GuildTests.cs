@@ -107,6 +107,7 @@ namespace Game.Tests
         {
             NoGuildAndList();
             Click("OtherGuildPanel/BtnCreate");
+            Assert.EndsWith("]500", m_game.Label("CreateGuildPanel/BtnCreate/cost/value")); // the Diamond cost, guild_createCost's first entry
             // No name: the game's own tip.
             Click("CreateGuildPanel/BtnCreate");
             Shows(Locale.TextManager.GetText_S(Locale.TextDef.guild_entername));
