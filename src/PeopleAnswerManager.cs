@@ -10,7 +10,8 @@ using Network.Messages;
 /// downs (GS2U_SendAnswerData), the current question (GS2U_AnswerQuestion), the answers the
 /// players post (GS2U_PlayerAnswer, voice answers kept for replay) and the result of the local
 /// player's own (GS2U_PlayerAnswerResult), the ranking
-/// (GS2U_AnswerRank) and the local player's place (GS2U_MyAnswerRank). The screen opens when
+/// (GS2U_AnswerRank) and the local player's place (GS2U_MyAnswerRank, redrawn in the open
+/// screen's own-rank box). The screen opens when
 /// the activity's state says it waits or runs, follows each later state, and shows the reward
 /// list of the ranking when the state turns Close; it registers
 /// playerAnswerHandle, updateQuestionHandle and updateRankListHandle to redraw.
@@ -186,6 +187,10 @@ public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
             m_meRank = msg.m_myRank;
         if (updateRankListHandle != null)
             updateRankListHandle(m_playerRankList);
+        // The open screen's own-rank box shows the new place.
+        AllPeopleAnswerPanel panel = UIManager.Instance.FindUISceneByType<AllPeopleAnswerPanel>(false);
+        if (panel != null && panel.hasLoaded)
+            panel.UpdatemeRank();
     }
 
     #endregion

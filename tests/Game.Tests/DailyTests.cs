@@ -466,6 +466,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_AnswerQuestion m_questionID=2 m_index=2 m_second=20");
             See(quiz + "center/Question", "What hides in the Old Forest?");
             m_game.Server.Broadcast(new GS2U_MyAnswerRank { m_myRank = new ActivityAnswerRankData { m_name = "Hero", m_rank = 1, m_scroe = 20 } });
+            See(quiz + "left/meTmp/Score", "20"); // the own place
             m_game.Server.Command("GS2U_SendAnswerData m_state=0 m_questionTime=0 m_roomID=0 m_waitTime=0"); // the quiz ends: the reward list of the ranking
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(quiz + "Award").activeSelf, 5), JobsB.Errors(m_game));
             Assert.False(m_game.Host.Find(quiz + "center").activeSelf);
