@@ -64,6 +64,27 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
 
+        /// <summary>Job 127: the System menu's Skill opens the skill page with the career's skills
+        /// (the Warrior's two), on a second open too.</summary>
+        [Fact]
+        public void Job127_TheSkillPageListsTheCareersSkills()
+        {
+            m_game.EnterWorld();
+            m_game.CloseScreens();
+            for (int open = 0; open < 2; open++)
+            {
+                m_game.Host.Seconds(1.6f);
+                JobsD.Click(m_game, "MainPanel/BottomLeft/System");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel"), 5), JobsD.Errors(m_game));
+                JobsD.Click(m_game, "MainMenuPanel/Anchor/Grid/Skill");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsD.Errors(m_game));
+                m_game.Host.Frames(3);
+                Assert.Equal("Slash, Shield Bash", Rows(Info + "Center/Skill/Grid"));
+                Assert.Equal("LV.1", m_game.Label(Info + "Center/Skill/Grid/10102/Level"));
+                m_game.CloseScreens();
+            }
+        }
+
         /// <summary>The server fills the item bag: 30 cells, 25 open, two potions.</summary>
         private void FillBag()
         {
