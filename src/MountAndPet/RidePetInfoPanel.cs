@@ -25,7 +25,7 @@ namespace MountAndPet
             RidePetInfoPanel panel = UIManager.Instance.FindUISceneByType<RidePetInfoPanel>(false);
             if (panel == null)
                 panel = UIManager.Instance.OpenScene<RidePetInfoPanel>(ViewPath, true, false);
-            else if (panel.m_infoPanel != null)
+            else if (panel.m_infoPanel != null && data != null)
                 panel.m_infoPanel.UpdataUI(data);
             return panel;
         }
@@ -49,6 +49,23 @@ namespace MountAndPet
             Transform train = rootTransform.Find("Anchor/InfoPanel/Attribute/Up/ButtonChange");
             if (train != null)
                 UIEventListener.Get(train.gameObject).onClick = go => PetUpProps.Open(m_infoPanel.data);
+            Game.Sig.MountAndPet.slot_OnUpdateOne += OnUpdateOne;
+        }
+
+        /// <summary>A change of the shown pet (rebirth, name, stars) redraws the page.</summary>
+        private void OnUpdateOne(MAPNode info)
+        {
+            if (m_infoPanel != null && info != null && m_infoPanel.data != null && m_infoPanel.data.ID == info.ID)
+                m_infoPanel.UpdataUI(info);
+        }
+
+        /// <summary>The pet screen under it shows its pet's part and model again.</summary>
+        protected override void OnPreDestroy()
+        {
+            Game.Sig.MountAndPet.slot_OnUpdateOne -= OnUpdateOne;
+            RidePetPanel pets = UIManager.Instance.FindUISceneByType<RidePetPanel>(false);
+            if (pets != null)
+                pets.ShowModel(true);
         }
     }
 }

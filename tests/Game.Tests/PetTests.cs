@@ -358,6 +358,19 @@ namespace Game.Tests
             const string Rows = "MAndPRebornPanel/Anchor/Offset/List/";
             Assert.Equal("10.0 20.0", m_game.Label(Rows + "0/From") + " " + m_game.Label(Rows + "0/To")); // growth
             Assert.Equal("Health +50", m_game.Label(Rows + "1/Label") + " " + m_game.Label(Rows + "1/Add"));
+            m_game.Host.Seconds(1.5f);
+            JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, "MAndPRebornPanel/Anchor/Offset/buttons/ButtonUp")); // a second rebirth
+            m_game.Server.Command("GS2U_RawPetResult m_petID=1 m_curRaw=2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/rebornCount") == "(Rebirth 2)", 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, "MAndPRebornPanel/Anchor/Offset/ButtonClose"); // back to the pet's detail, which shows the rebirths
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MAndPRebornPanel"), 5), JobsD.Errors(m_game));
+            Assert.Equal("(Rebirth 2)", m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Info/born"));
+            Assert.Equal("Rebirth 2", m_game.Label(up + "reborn"));
+            JobsD.Click(m_game, "RidePetInfoPanel/Anchor/BtnClose"); // the pet screen shows its pet's part again
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RidePetInfoPanel"), 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.Find(Info + "Info/ButtonName1").activeInHierarchy, m_game.Host.DescribeScreens());
+            Assert.Equal("(Rebirth 2)", m_game.Label(Info + "Info/born"));
+            m_game.CloseScreens();
         }
 
         [Fact]
