@@ -288,6 +288,10 @@ namespace Game.Tests
             Click(Menu + "MenuOne/6");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             See("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1/Label", "Day 1");
+            // Only the day shown is lit: the other day tabs are off.
+            Assert.True(m_game.Host.Find("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1").GetComponent<UIToggle>().value);
+            for (int day = 2; day <= 7; day++)
+                Assert.False(m_game.Host.Find("SevenDayTagertPanel/Anchor/Offset/ChangeButton/" + day).GetComponent<UIToggle>().value, "day " + day + " lit");
             See(rows + "1/tagert/tagetTitle", "Defeat 3 monsters");
             See(rows + "2/tagert/tagetTitle", "Defeat 9 monsters");
             See("SevenDayTagertPanel/Anchor/Offset/ChangeTabBtn/2/Label", "Hunting");
