@@ -112,6 +112,7 @@ namespace Game.Tests
             Shows("List/1/Background/Name \"Experience Book\"");
             Shows("List/2/Background/Name \"Small Mana Potion\"");
             Shows("Detail/Input/Label \"1\""); // the count to make
+            Assert.False(m_game.Host.Find(items + "ItemList/Parent").activeSelf); // the header template stays hidden, its copies head the list
             int mark = m_game.Mark();
             Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
             m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 1, m_success = true });
@@ -124,6 +125,7 @@ namespace Game.Tests
             Shows("ItemList/Panel/List/5/Background/Name \"Copper set\"");
             Shows("ItemClone(Clone)/Name \"Copper Ring\"");
             Shows("ItemClone(Clone)/Name \"Copper Earrings\"");
+            Assert.False(m_game.Host.Find(equips + "ItemList/Item").activeSelf); // the suit template stays hidden, its copies are the rows
             Click(equips + "ItemList/Panel/List/5"); // the suit's cards recount the bag
             Shows("ItemClone(Clone)/Item/0/Label \"1/1\"");
             mark = m_game.Mark();
