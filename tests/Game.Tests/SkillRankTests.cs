@@ -384,6 +384,8 @@ namespace Game.Tests
             // 212: the slime is killed often enough: unlock its entry.
             Sends("U2GS_MonsterBookUnlock_Request", "MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)/add");
             Shows("UnlockTips/reward/Exp/Label \"+100\"");
+            m_game.Server.Command("GS2U_MonsterBookUnlock_Ack m_id=1");
+            Shows("unlockinfo/num \"Defeat Slime (3/10) for an extra reward.\""); // 3 kills of the 10 the extra reward needs
             Click("MHBPanel/Back/Close");
         }
         [Fact]
@@ -398,6 +400,7 @@ namespace Game.Tests
             book.m_listMonster.Add(new MonsterBook { m_id = 2, m_isSnap = true, m_isUnlock = true });
             m_game.Server.Broadcast(book);
             Shows("lockinfo/reward/unlockinfo/Reward/Label \"Health+20\"");
+            Shows("unlockinfo/num \"Defeated Slime (10/10): extra reward reached.\""); // 12 kills, the target shown on both sides
             // The server says the slime's extra reward waits: the game claims it.
             GS2U_MonsterBookNeed_Sync need = new GS2U_MonsterBookNeed_Sync();
             need.m_listRewardID.Add(1);
@@ -407,7 +410,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBookReward_Request", mark, 5f), JobsF.Errors(m_game));
             Assert.Contains("U2GS_MonsterBookReward_Request m_id=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_MonsterBookReward_Ack m_id=1");
-            Shows("InformationText/Decribe \"Defeat 10 Slime for an extra reward.\"");
+            Shows("InformationText/Decribe \"Defeat Slime (10/10) for an extra reward.\"");
             Shows("InformationText/Reward \"Health+20\"");
             Shows("ButtonOne/Text \"OK\"");
             Click("MHBTipPanel/Anchor/Offset/ButtonOne");
