@@ -14,6 +14,12 @@ namespace Game.Tests
             m_game = game;
         }
 
+        /// <summary>Whether the toggle at the path is on.</summary>
+        private bool Lit(string path)
+        {
+            return m_game.Host.Find(path).GetComponent<UIToggle>().value;
+        }
+
         [Fact]
         public void NewPlayerGoesFromServerListThroughRoleCreationIntoTheWorld()
         {
@@ -198,8 +204,27 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
             m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Magician/Female"), 10));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male"), 10));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10));
+            // A second career picked after going back: only that career stays lit.
+            const string careers = "CreatePlayerPanel/CareerPanel/Center/Careers/";
+            Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomLeft/Back"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(careers + "Magician/Female"), 5));
+            Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomLeft/Back"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(careers + "Magician") != null, 5));
+            Assert.True(Lit(careers + "Magician") && !Lit(careers + "Warrior"));
+            Assert.True(m_game.Host.Click(careers + "Magician/Female"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10));
+            // The sex, race and head pickers light one choice each: Male and back to Female, and so on.
+            const string diy = "CreatePlayerPanel/DIYPanel/TopRight/Offset/";
+            foreach (string[] pick in new[] { new[] { "SexGroup/Male", "SexGroup/Female" }, new[] { "RaceGroup/Spirit", "RaceGroup/Human" }, new[] { "HeadList/List/1", "HeadList/List/2" } })
+            {
+                Assert.True(m_game.Host.Click(diy + pick[0]));
+                m_game.Host.Frames(2);
+                Assert.True(m_game.Host.Click(diy + pick[1]));
+                m_game.Host.Frames(2);
+                Assert.True(Lit(diy + pick[1]) && !Lit(diy + pick[0]), pick[1] + "\n" + m_game.Host.DescribeScreens());
+            }
             // A taken name: the server refuses it and the game says so.
             m_game.Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
             Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
@@ -209,6 +234,7 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestCreatePlayer", mark));
+            Assert.Contains("m_career=201 m_head=2 m_name=Second m_race=1 m_sex=0", m_game.ServerLog.Substring(mark));
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens() + m_game.ServerLog.Substring(mark));
             Assert.Equal("Second", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Name"));
             // A female Magician (sex 0, human) is drawn with the women's body and head.
