@@ -100,6 +100,10 @@ namespace Game.Tests
             cross.m_listAll.Add(new Friend2InfoCross { m_id = 81, m_name = "Away", m_level = 21, m_server = "S3" });
             m_game.Server.Broadcast(cross);
             Assert.True(m_game.Host.RunUntil(() => Rows("ServerFriend").Contains("Far|") && Rows("ServerFriend").Contains("Away|"), 5), Rows("ServerFriend") + m_game.GameErrors);
+            // Only the tab shown is lit, also after going back to the friend list.
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
+            foreach (string tab in new[] { "BlackList", "Friend", "ServerFriend", "TimeFriend" })
+                Assert.True(m_game.Host.Find(Panel + "friendPanel/Tittle/" + tab).GetComponent<UIToggle>().value == (tab == "Friend"), tab + "\n" + m_game.Host.DescribeScreens());
             NewFriendsPanel.Close();
         }
 
