@@ -265,6 +265,9 @@ namespace Game.Tests
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewTeamRecommendPanel/SwitchButton/Guild"));
             Assert.True(m_game.WaitForClientMessage("U2GS_QueryRoleList", mark), m_game.GameErrors);
+            // Only the page shown is lit: Guild, not Friends any more.
+            Assert.True(m_game.Host.Find("NewTeamRecommendPanel/SwitchButton/Guild").GetComponent<UIToggle>().value, m_game.Host.DescribeScreens());
+            Assert.False(m_game.Host.Find("NewTeamRecommendPanel/SwitchButton/Friend").GetComponent<UIToggle>().value, m_game.Host.DescribeScreens());
             NewTeamRecommendPanel.Close();
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
