@@ -129,6 +129,19 @@ namespace Game.Tests
         [Fact]
         public void SearchForAPlayerByName()
         {
+            // The sex filter starts off: a first tap on Female asks for women, a second for everyone again.
+            int mark = OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Recommend_Request", mark), m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/up/female"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Recommend_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_sex=0", m_game.ServerLog.Substring(mark));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/up/female"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Recommend_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_sex=2", m_game.ServerLog.Substring(mark));
+            NewFriendsPanel.Close();
             UnityEngine.Transform grid = Search();
             Assert.Equal("Other", grid.GetChild(0).Find("detail/name").GetComponent<UILabel>().text);
             Assert.Equal("Otho", grid.GetChild(1).Find("detail/name").GetComponent<UILabel>().text);
