@@ -167,6 +167,14 @@ public class MessageBoxManager : Singleton<MessageBoxManager>
     }
 
     /// <summary>
+    /// Back to login: the role's boxes go with it, the one on screen and the queued ones.
+    /// </summary>
+    public void BackToLoginClearData()
+    {
+        ClosePanel();
+    }
+
+    /// <summary>
     /// On revival: drops the boxes that were opened while dead.
     /// </summary>
     public void CloseDeadBox()

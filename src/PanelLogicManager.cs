@@ -35,7 +35,7 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         "AchievementManager", "CopyManager", "EquipRefiningManager", "EquipUpStarManager", "EquipRecastManager",
         "ResourceMakeManager", "HomeManager", "FriendsManager", "WeaponImproveManager", "NewMarriageManager",
         "MonsterHandbook.Model.MonsterHandbookMgr", "Rune.RuneManager", "OperationActivity.OperationActivityManager",
-        "TransformManager",
+        "TransformManager", "MessageBoxManager", "PeopleAnswerManager",
     };
 
     private List<Type> m_types;

@@ -84,6 +84,16 @@ public class PeopleAnswerManager : Singleton<PeopleAnswerManager>
         m_voiceByKey.Clear();
     }
 
+    /// <summary>
+    /// Back to login: the ranking and the own place go with the role, until the server sends the
+    /// next role's.
+    /// </summary>
+    public void BackToLoginClearData()
+    {
+        m_playerRankList = new List<ActivityAnswerRankData>();
+        m_meRank = new ActivityAnswerRankData();
+    }
+
     private static string VoiceKey(string text, string roleId)
     {
         return roleId + "|" + text;

@@ -97,6 +97,15 @@ namespace Game.Tests
             achieved.m_scheduleList.Add(new Network.Messages.AchieveSchedule { m_achieveID = 1, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 12 });
             achieved.m_scheduleList.Add(new Network.Messages.AchieveSchedule { m_achieveID = 4, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 1, m_scheduleRewardID = 1 }); // Echo done: his copies go unreported
             m_game.Server.Broadcast(achieved);
+            // Rival's duel invite waits behind Ann's; the quiz ranks Hero third with 15.
+            m_game.Server.Command("GS2U_BattleLearnRequest m_code=71 m_name=Ann");
+            m_game.Server.Command("GS2U_BattleLearnRequest m_code=77 m_name=Rival");
+            Network.Messages.GS2U_AnswerRank quiz = new Network.Messages.GS2U_AnswerRank();
+            foreach (string who in new[] { "Ann 30", "Bob 25", "Hero 15" })
+                quiz.m_rankList.Add(new Network.Messages.ActivityAnswerRankData { m_name = who.Split(' ')[0], m_value = int.Parse(who.Split(' ')[1]), m_rank = quiz.m_rankList.Count + 1 });
+            m_game.Server.Broadcast(quiz);
+            m_game.Server.Broadcast(new Network.Messages.GS2U_MyAnswerRank { m_myRank = new Network.Messages.ActivityAnswerRankData { m_name = "Hero", m_rank = 3, m_scroe = 15 } });
+            Assert.True(m_game.Host.RunUntil(() => Singleton<PeopleAnswerManager>.Instance.m_meRank.m_scroe == 15 && (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Ann"), 5), m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null && Singleton<Guild.GuildManager>.Instance.guildID == 7
                 && Singleton<Rune.RuneManager>.Instance.listRuneInfo.Count == 2 && Singleton<TransformManager>.Instance.listWakeInfo.Count == 1, 5), m_game.GameErrors);
             int mark = m_game.Mark();
@@ -113,6 +122,20 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens());
             m_game.Host.Seconds(1.6f);
+
+            // Beta's second box is her own, not Hero's waiting duel invite.
+            m_game.Server.Command("GS2U_BattleLearnRequest m_code=72 m_name=Cat");
+            m_game.Server.Command("GS2U_BattleLearnRequest m_code=73 m_name=Dee");
+            Assert.True(m_game.Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Cat"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Dee"), 5), m_game.Host.DescribeScreens());
+            JobsE.Sends(m_game, "U2GS_BattleLearnAck m_code=73", () => m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            // The quiz: no ranking and no place of Hero's.
+            m_game.Server.Command("GS2U_SendAnswerData m_state=2 m_questionTime=20 m_roomID=0 m_waitTime=0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("AllPeopleAnswerPanel/PanelOffset/left/meTmp/Name") == "Beta", 5), m_game.Host.DescribeScreens());
+            Assert.Equal("0", m_game.Label("AllPeopleAnswerPanel/PanelOffset/left/meTmp/Score"));
+            Assert.Equal(0, m_game.Host.Find("AllPeopleAnswerPanel/PanelOffset/left/copy/panel/grid").transform.childCount);
+            JobsE.CloseAll(m_game);
 
             // Team: the team hall, not Hero's team.
             JobsE.Menu(m_game, "Team");
