@@ -167,8 +167,8 @@ public enum HomeAreaType
 public enum DirectionType
 {
     none = 0,
-    Near = 1,
-    Friend = 2,
+    Friend = 1,
+    Near = 2,
     Guild = 3,
     Recommend = 4,
 }

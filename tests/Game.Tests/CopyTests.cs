@@ -165,6 +165,9 @@ namespace Game.Tests
             Shows("Grid/0/Target \"Kill Green Slime\"");
             Shows("Grid/1/Process \"0/1\"");
             Shows("Offset/process \"1/2\"");
+            // The progress tab and title carry their captions in a copy too (a planes map gives its own).
+            Assert.Equal("Progress", m_game.Label("CopyProcessPanel/Anchor/ToggleGroup/process/Check/Label"));
+            Assert.Equal("Progress", m_game.Label("CopyProcessPanel/Anchor/Offset/Label"));
             // The progress tab is on; the team page waits behind its tab.
             Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/team").activeInHierarchy);
             // The stage's lines play one after another; then the client tells the server they are over.

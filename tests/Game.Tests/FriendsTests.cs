@@ -413,6 +413,8 @@ namespace Game.Tests
             m_game.Host.Frames(2);
             Assert.False(m_game.Host.Find(Pick + "left/detailPanel/detail").activeInHierarchy);
             Assert.False(m_game.Host.Find(Pick + "right/detailPanel/detail").activeInHierarchy);
+            // OK is offered only once something is picked.
+            Assert.False(m_game.Host.Find("CardSelectPanel/Anchor/buttons/sure").activeInHierarchy);
             Assert.True(m_game.Host.Click(Pick + "left/arrow"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(Pick + "left/detailPanel/detail/panel/grid/2/bg"), 5), m_game.Host.DescribeScreens());
             Assert.False(m_game.Host.Find(Pick + "left/detailPanel/detail").activeInHierarchy);

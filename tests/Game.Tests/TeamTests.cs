@@ -261,6 +261,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("NewTeamRecommendPanel/panel/grid/1/invitationBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operatedID=97", m_game.ServerLog.Substring(mark));
+            // The first tap on Near asks for the near players, whose rows take the friends' place.
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamRecommendPanel/SwitchButton/Near"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryRoleList", mark), m_game.GameErrors);
+            Assert.Contains("m_queryType=2", m_game.ServerLog.Substring(mark));
+            list = new GS2U_QueryRoleListAck { m_queryType = (int)DirectionType.Near };
+            list.m_playerList.Add(new OnlineMemberSnapshot { m_playerID = 98, m_playerName = "Stranger", m_level = 5, m_career = 101 });
+            list.m_playerList.Add(new OnlineMemberSnapshot { m_playerID = 99, m_playerName = "Walker", m_level = 6, m_career = 101 });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewTeamRecommendPanel/panel/grid/1/Name") == "Walker", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Stranger", m_game.Label("NewTeamRecommendPanel/panel/grid/0/Name"));
             // The guild page asks for the guild's members.
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewTeamRecommendPanel/SwitchButton/Guild"));
