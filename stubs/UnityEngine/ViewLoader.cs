@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in (not a Unity API): builds a prefab template from a .view file
-// (COMMON contract): one line per object, "<child path or .> [Component ...]", '#' comments, a path with spaces in double quotes.
+// (COMMON contract): one line per object, "<child path or .> [Component ...]", '#' comments, a path or value with spaces in double quotes.
 // "name=value" after a component sets that component's field (or property) as a prefab does:
 // an int, float, string, bool or enum, or a reference to another object of the view by its path
 // ("." the root; a comma list for a list or array); before any component, "active=false" saves
@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -30,10 +31,10 @@ namespace UnityEngine
 					if (hash >= 0) line = line.Substring(0, hash);
 					line = line.Trim();
 					if (line.Length == 0) continue;
-					// A path whose names hold spaces is written in double quotes.
-					int quote = line.StartsWith("\"") ? line.IndexOf('"', 1) : -1;
-					string[] parts = (quote > 0 ? "_" + line.Substring(quote + 1) : line).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-					if (quote > 0) parts[0] = line.Substring(1, quote - 1);
+					// A path or a value whose words hold spaces is written in double quotes.
+					MatchCollection words = Regex.Matches(line, "(?:[^\\s\"]|\"[^\"]*\")+");
+					string[] parts = new string[words.Count];
+					for (int w = 0; w < parts.Length; w++) parts[w] = words[w].Value.Replace("\"", "");
 					GameObject go = parts[0] == "." ? root : Ensure(root, parts[0]);
 					object target = go;
 					for (int i = 1; i < parts.Length; i++)

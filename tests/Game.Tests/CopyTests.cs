@@ -167,7 +167,7 @@ namespace Game.Tests
             Shows("Offset/process \"1/2\"");
             // The progress tab and title carry their captions in a copy too (a planes map gives its own).
             Assert.Equal("Progress", m_game.Label("CopyProcessPanel/Anchor/ToggleGroup/process/Check/Label"));
-            Assert.Equal("Progress", m_game.Label("CopyProcessPanel/Anchor/Offset/Label"));
+            Assert.Equal("Copy progress", m_game.Label("CopyProcessPanel/Anchor/Offset/Label"));
             // The progress tab is on; the team page waits behind its tab.
             Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/team").activeInHierarchy);
             // The stage's lines play one after another; then the client tells the server they are over.
