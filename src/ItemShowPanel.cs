@@ -47,7 +47,20 @@ public class ItemShowPanel : UIScene
             GameObject cell = new GameObject("Item" + info.id);
             cell.transform.parent = grid;
             cell.transform.localScale = Vector3.one;
-            ItemSet.SetItem(cell, (int)info.id, info.num, info.isBind != 0);
+            // Ids below 30000 are items; 30000 to 99999 are equipment pieces; 100000 and up are
+            // runes, each drawn in its own kind of cell with the quality the caller gave.
+            if (info.id < 30000)
+            {
+                ItemSet.SetItem(cell, (int)info.id, info.num, info.isBind != 0);
+            }
+            else if (info.id >= 100000)
+            {
+                ItemSet.SetRune(cell, (int)info.id, false, info.isBind != 0, info.quality);
+            }
+            else
+            {
+                ItemSet.SetEquip(cell, (int)info.id, false, info.isBind != 0, info.quality);
+            }
         }
         UIGrid uiGrid = grid.GetComponent<UIGrid>();
         if (uiGrid != null) uiGrid.Reposition();

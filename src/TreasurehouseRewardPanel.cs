@@ -51,7 +51,9 @@ public class TreasurehouseRewardPanel : UIScene
             GameObject row = NGUITools.AddChild(grid.gameObject, template);
             row.SetActive(true);
             Cfgitem cfg = Cfgitem.Get(itemID);
-            row.transform.Find("Name").GetComponent<UILabel>().text = cfg == null ? itemID.ToString() : cfg.name;
+            UILabel name = row.transform.Find("Name").GetComponent<UILabel>();
+            name.text = cfg == null ? itemID.ToString() : cfg.name;
+            name.color = Goods.GoodsValue.GetColor(cfg == null ? 0 : cfg.quality);
         }
         UIGrid uiGrid = grid.GetComponent<UIGrid>();
         if (uiGrid != null)

@@ -80,6 +80,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(awards);
             Shows("Anchor/Grid/Item(Clone)/Name \"Small Health Potion\"");
             Shows("Anchor/Grid/Item(Clone)/Name \"Experience Book\"");
+            // The book's name reads in its quality's colour (green).
+            Assert.Equal(global::Goods.GoodsValue.GetColor(1), m_game.Host.Find("TreasurehouseRewardPanel/Anchor/Grid/Item(Clone)#1/Name").GetComponent<UILabel>().color);
             Click("TreasurehouseRewardPanel/Anchor/BtnClose");
             // The diamond house's ten draws name its two gifts.
             BindDiamonds(200, RolebaseAttribute.Diamond);

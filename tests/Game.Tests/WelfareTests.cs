@@ -63,7 +63,7 @@ namespace Game.Tests
             SetProp(RolebaseAttribute.PriProp_DailySignIn, GameTime.GetCurDateTime.Day << 12);
             GS2U_SignIn sign = new GS2U_SignIn();
             SignInInfo every = new SignInInfo { m_signType = (byte)CheckType.EveryDay, m_signState = (byte)CheckState.Check };
-            every.m_itemList.Add(new SignItem { m_itemID = 10001, m_itemNumber = 2 });
+            every.m_itemList.Add(new SignItem { m_itemID = 40101, m_itemNumber = 1 }); // a piece
             every.m_itemList.Add(new SignItem { m_itemID = 10002, m_itemNumber = 3 });
             sign.m_info_list.Add(every);
             m_game.Server.Broadcast(sign);
@@ -71,6 +71,8 @@ namespace Game.Tests
             See("NewEveryDayPanel/TittleInfo/SignInfo", "Signed in 0 days this month, 0 days to make up.");
             Shows("SignReward/Goods/Item(Clone)/Num \"3\"");
             Sends("U2GS_SignIn", "NewEveryDayPanel/SignButton");
+            // The piece's cell in the reward popup holds an equipment box.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ItemShowPanel/Grid/Item40101/Item(Clone)") != null, 5), m_game.Host.DescribeScreens());
             m_game.Server.Command("EveryDaySignIn");
             Shows("Signed in.");
             SetProp(RolebaseAttribute.PriProp_DailySignIn, (GameTime.GetCurDateTime.Day << 12) | (1 << 6) | 1);
