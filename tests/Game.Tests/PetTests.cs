@@ -366,6 +366,12 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MAndPRebornPanel"), 5), JobsD.Errors(m_game));
             Assert.Equal("(Rebirth 2)", m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Info/born"));
             Assert.Equal("Rebirth 2", m_game.Label(up + "reborn"));
+            m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10013, m_itemUID = 9112, m_number = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(up + "Stuff_0/Value") == "[ff0000]1[-]/2", 5), m_game.Label(up + "Stuff_0/Value") + JobsD.Errors(m_game));
+            JobsD.Click(m_game, up + "ButtonReborn"); // a pill short: the pill's sources
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Rebirth Pill", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Daily List", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
+            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
             JobsD.Click(m_game, "RidePetInfoPanel/Anchor/BtnClose"); // the pet screen shows its pet's part again
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RidePetInfoPanel"), 5), JobsD.Errors(m_game));
             Assert.True(m_game.Host.Find(Info + "Info/ButtonName1").activeInHierarchy, m_game.Host.DescribeScreens());

@@ -42,6 +42,15 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskPanel"), 5), JobsB.Errors(m_game));
             See("TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Name", "Slime Trouble");
             See("TaskPanel/PanelOffset/Switch/Main/GetBtn/Lab", "Go"); // the elder's call, under way: go to him
+            const string Rewards = "TaskPanel/PanelOffset/Switch/Main/ItemGird/Item(Clone)#"; // two experience books, and a warrior's cap
+            Assert.Equal(2, m_game.Host.Find("TaskPanel/PanelOffset/Switch/Main/ItemGird").transform.childCount);
+            foreach (var (cell, name) in new[] { ("0", "Experience Book"), ("1", "Leather Cap") })
+            {
+                JobsB.Click(m_game, Rewards + cell);
+                See("ItemTips/Anchor/Offset/Top/Name", name);
+                JobsB.Click(m_game, "ItemTips/Anchor/Offset/ButtonClose");
+                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5));
+            }
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
             ToMap(2, 40, 40); // the server moves the player to the meadow
             int mark = m_game.Mark();

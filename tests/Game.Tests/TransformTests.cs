@@ -52,6 +52,11 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_WakeInfo { m_wakeInfo = new WakeInfo { m_cardID = 1, m_level = 2, m_activeProgress = 10000, m_unlockStateMax = 3 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "SpBg/SpTitle2/LblLv") == "Level 2", 5), m_game.Label(Page + "SpBg/SpTitle2/LblLv") + JobsD.Errors(m_game));
             Assert.Equal("2", m_game.Label(Page + "List/1/LblLevel"));
+            SetProps(20, 5); // level 3 costs 20 energy: from player level 20 the level-up shows the energy's sources
+            JobsD.Click(m_game, Page + "SpBg/BtnLevelUp");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Goddess Energy", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Daily List", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
+            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
             JobsD.Click(m_game, "TransformPanel/ButtonClose");
             SetProps(level, 0);
 
