@@ -230,12 +230,13 @@ public static class MusicId
 }
 
 /// <summary>
-/// A home plant care action.
+/// A home plant care action, numbered as the request's operate type (Network.PlantOperate) that the
+/// answer carries back.
 /// </summary>
 public enum PlantType
 {
-    PlantType_Water = 1,
-    PlantType_PestisKill,
+    PlantType_Water = Network.PlantOperate.Water,
+    PlantType_PestisKill = Network.PlantOperate.KillAgain,
 }
 
 /// <summary>

@@ -210,6 +210,8 @@ public class Homestead_plantation
 					VFXManager.Instance.Unload(plant.ripeEffect);
 				if(plant.pestisEffect != null)
 					VFXManager.Instance.Unload(plant.pestisEffect);
+				plant.ripeEffect = null;
+				plant.pestisEffect = null;
 
 				if(plant.model != null)
 					GameAssetsLoader.Unload(plant.model);

@@ -155,12 +155,13 @@ public enum FurnitureRotatePart
     Cupboard = 1,
 }
 
-/// <summary>Home areas (plant field, pet farm).</summary>
+/// <summary>Home areas (plant field, pet farm), as the requests' m_areaType numbers them: the room's
+/// furniture 1, the pet farm 3 (BuyFoodPanel), the planters 4 (FurniturePlant, Homestead_plantation).</summary>
 public enum HomeAreaType
 {
-    Area_House = 0,
-    Area_Plant = 1,
-    Area_Pet = 2,
+    Area_House = 1,
+    Area_Pet = 3,
+    Area_Plant = 4,
 }
 
 /// <summary>The player lists of the team invite screen, as the server's QueryRoleList numbers them.</summary>

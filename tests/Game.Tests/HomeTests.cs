@@ -300,7 +300,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlantAndFertilizeInMyGarden()
+        public void Job161_PlantWaterFertilizeAndPick()
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 }; // three daisy seeds and a rose seed
@@ -318,14 +318,25 @@ namespace Game.Tests
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rose.transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
-            Assert.Contains("m_itemID=26002 m_itemUid=503 m_operateType=1", m_game.ServerLog.Substring(mark));
-            GS2U_HomePlantOperate_Ack planted = new GS2U_HomePlantOperate_Ack();
-            planted.m_plant = new Plant { m_areaType = 1, m_homeID = 0x10007, m_itemUid = 503, m_id = 26002, m_health = 80, m_time = (uint)GameTime.GetCurTime };
+            Assert.Contains("m_areaType=4 m_homeID=65543 m_itemID=26002 m_itemUid=503 m_operateType=1", m_game.ServerLog.Substring(mark));
+            // The answers carry the request's own area and operate type.
+            GS2U_HomePlantOperate_Ack planted = new GS2U_HomePlantOperate_Ack { m_operateType = 1 };
+            planted.m_plant = new Plant { m_areaType = 4, m_homeID = 0x10007, m_itemUid = 503, m_id = 26002, m_health = 80, m_time = (uint)GameTime.GetCurTime };
             m_game.Server.Broadcast(planted);
             m_game.Host.Frames(5);
             Touch(24003);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/PlantInfo") == "Growing: Rose", 3), JobsE.Errors(m_game));
             Assert.Equal("Planter", m_game.Label("PlantOpMenuPanel/FurnInfo"));
+            Assert.DoesNotContain("The plant is watered.", m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            JobsE.Click(m_game, "PlantOpMenuPanel/Btn1");
+            Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_areaType=4 m_homeID=65543 m_itemID=0 m_itemUid=503 m_operateType=2", m_game.ServerLog.Substring(mark));
+            planted.m_operateType = 2;
+            m_game.Server.Broadcast(planted);
+            Assert.True(JobsE.Prompted(m_game, "The plant is watered."), JobsE.Errors(m_game));
+            Assert.DoesNotContain("The pests are gone.", m_game.Host.DescribeScreens());
+            Touch(24003);
             JobsE.Click(m_game, "PlantOpMenuPanel/Btn2");
             Assert.Equal("Plant Food", m_game.Label("PlantOpMenuPanel/Fertilization/SpItem2/LblName"));
             mark = m_game.Mark();
@@ -341,6 +352,26 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/LblStatus") == "100", 3), JobsE.Errors(m_game));
             Assert.Equal("Ripe in 60 min", m_game.Label("PlantOpMenuPanel/StageInfo"));
             JobsE.Click(m_game, "PlantOpMenuPanel/SpBg");
+            // An hour on the rose is ripe: its model changes and the ripe glow comes on.
+            planted.m_plant.m_time -= 3600;
+            GS2U_HomePlant_Sync ripe = new GS2U_HomePlant_Sync();
+            ripe.m_listPlant.Add(planted.m_plant);
+            m_game.Server.Broadcast(ripe);
+            System.Func<bool> glow = () => System.Array.Exists(Object.FindObjectsOfType<VFXffect>(), v => v.name.Contains("vfx_26_124") && v.gameObject.activeInHierarchy);
+            Assert.True(m_game.Host.RunUntil(glow, 8), JobsE.Errors(m_game));
+            Touch(24003);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/StageInfo") == "Rose is ripe.", 3), JobsE.Errors(m_game));
+            int errors = m_game.GameErrors.Length;
+            mark = m_game.Mark();
+            JobsE.Click(m_game, "PlantOpMenuPanel/Btn5");
+            Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_itemUid=503 m_operateType=4", m_game.ServerLog.Substring(mark));
+            planted.m_operateType = 4;
+            planted.m_plant.m_id = 0; // picked: the planter is empty
+            m_game.Server.Broadcast(planted);
+            Assert.True(m_game.Host.RunUntil(() => !glow(), 3), JobsE.Errors(m_game));
+            m_game.Host.Frames(5);
+            Assert.DoesNotContain("has not been spawned", m_game.GameErrors.Substring(errors));
             LeaveHome(at);
         }
 
