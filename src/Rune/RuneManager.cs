@@ -38,7 +38,7 @@ namespace Rune
         public int petGridCurr;
         public int petGridMax;
 
-        /// <summary>The object a rune tip was opened from (BaseTips).</summary>
+        /// <summary>The object tapped for a rune asked for by uid (BaseTips): the answer's tips open there.</summary>
         public GameObject goForTips;
 
         private NetMessageReg m_msgReg;
@@ -56,6 +56,7 @@ namespace Rune
                     NetMessageReg.Bind<GS2U_RuneEmbedOffAck>(OnNetMessage),
                     NetMessageReg.Bind<GS2U_RuneCastAck>(OnNetMessage),
                     NetMessageReg.Bind<GS2U_RuneMeltAck>(OnNetMessage),
+                    NetMessageReg.Bind<GS2U_QueryRuneTipsAck>(OnNetMessage),
                 });
             }
         }
@@ -414,6 +415,13 @@ namespace Rune
             if (msg.m_deleteUIDs != null)
                 listRuneInfo.RemoveAll(r => msg.m_deleteUIDs.Contains(r.m_runeUID));
             UpdateRunes(msg.m_runeList);
+        }
+
+        void OnNetMessage(GS2U_QueryRuneTipsAck msg)
+        {
+            // The rune asked for by its uid (a chat link): its tips open at the tapped object.
+            if (msg.m_runeInfo != null && goForTips != null)
+                Singleton<UICommon.BaseTips>.Instance.RuneTipsShow(goForTips, msg.m_runeInfo);
         }
 
         /// <summary>Puts changed runes in place of the ones kept (or adds new ones).</summary>

@@ -49,7 +49,7 @@ namespace Game.Tests
 
         /// <summary>Job 27: from the chat screen the insert panel's item page lists the bag; a picked item goes
         /// into the input as a link and is sent with the line; a piece of furniture from the Furniture tab comes back in a
-        /// line by its name.</summary>
+        /// line by its name; a rune's link opens the tips of the rune the server answers with.</summary>
         [Fact]
         public void AttachAnItemLinkInTheChat()
         {
@@ -123,6 +123,24 @@ namespace Game.Tests
             m_game.Host.Command("click ChatPanel" + path);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Rose Vase", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.Click("ItemTips/Anchor/Offset/ButtonClose"));
+            // A rune's link asks the server for the rune by its uid; the answer opens the rune's tips.
+            m_game.Server.Broadcast(new GS2U_Chatinfo { m_channel = 1, m_senderName = "Cid", m_senderID = 79, m_senderLevel = 12, m_content = "<t=6>,7001,100001</t>" });
+            UILabel rune = null;
+            Assert.True(m_game.Host.RunUntil(() => (rune = System.Array.Find(text.GetComponentsInChildren<UILabel>(), l => l.text == "[Force rune]")) != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            path = "";
+            for (UnityEngine.Transform t = rune.transform; t.gameObject != m_game.Host.Find("ChatPanel"); t = t.parent) path = "/" + t.name + path;
+            mark = m_game.Mark();
+            m_game.Host.Command("click ChatPanel" + path);
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryRuneTips", mark), m_game.GameErrors);
+            Assert.Contains("m_runeUID=7001", m_game.ServerLog.Substring(mark));
+            var ack = new GS2U_QueryRuneTipsAck { m_runeInfo = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 3 } };
+            ack.m_runeInfo.m_baseProps.Add(new BaseProp { m_prop = 136, m_value = 12 });
+            ack.m_runeInfo.m_baseProps.Add(new BaseProp { m_prop = 138, m_value = 8 });
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RuneTips/Top/Name") == "Force rune", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("3", m_game.Label("RuneTips/Top/Level"));
+            Assert.Contains(m_game.Host.Find("RuneTips/Attribute").GetComponentsInChildren<UILabel>(), l => l.text == "Physical defence");
+            Assert.True(m_game.Host.Click("RuneTips/ButtonClose"));
             ChatPanel.Close();
         }
 

@@ -9,6 +9,8 @@ namespace Network.Messages
     {
         public const MessageType ID = MessageType.MSG_GS2U_QueryRuneTipsAck;
 
+        public RuneInfo m_runeInfo;
+
         public static BaseMessage Create(BinaryReader s)
         {
             GS2U_QueryRuneTipsAck ret = new GS2U_QueryRuneTipsAck();
@@ -24,12 +26,14 @@ namespace Network.Messages
         public override int Serialize(BinaryWriter writer)
         {
             long beginPos = writer.BaseStream.Position;
+            MessageSerializer.Write_RuneInfo(writer, m_runeInfo);
             return (int)(writer.BaseStream.Position - beginPos);
         }
 
         public override int Deserialize(BinaryReader reader)
         {
             long beginPos = reader.BaseStream.Position;
+            m_runeInfo = MessageSerializer.Read_RuneInfo(reader);
             return (int)(reader.BaseStream.Position - beginPos);
         }
     }
