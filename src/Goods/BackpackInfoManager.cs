@@ -732,7 +732,33 @@ namespace Goods
                 }
             }
             UpdateEquipForce();
+            WearOnLocalPlayer(info);
             Sig.goods.emit_GoodsUpdateAll((byte)ContainerType.Item_Location_Dress);
+        }
+
+        /// <summary>
+        /// The local player wears the pieces of the worn container slot by slot (an empty slot's
+        /// piece comes off), as the scene does for one slot's change, so its model shows them.
+        /// </summary>
+        private static void WearOnLocalPlayer(BackpackInfo worn)
+        {
+            LocalPlayer lp = GameUtil.GetLocalPlayer();
+            if (lp == null)
+            {
+                return;
+            }
+            for (int slot = 0; slot < (int)EquipmentDefine.EquipmentType.Count; ++slot)
+            {
+                GoodsInfoBase goods;
+                if (worn.m_goodsOfIndex.TryGetValue((byte)slot, out goods))
+                {
+                    lp.Equip((EquipmentDefine.EquipmentType)slot, (int)goods.m_id);
+                }
+                else
+                {
+                    lp.UnEquip((EquipmentDefine.EquipmentType)slot);
+                }
+            }
         }
 
         private void AddGoods(GoodsInfoBase goods, bool isNew)

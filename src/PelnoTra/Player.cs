@@ -79,7 +79,11 @@ namespace PelnoTra
                 base.Equip(type, equipId);
             PlayerSkin ps = skin as PlayerSkin;
             if (ps != null)
+            {
                 ps.equipDataForEntity.SetEquip(type, equipId);
+                if (ps.available)
+                    ps.RefreshEquip(type);
+            }
         }
 
         /// <summary>Equips item `equipId`; its slot comes from the equipment table (weapon when unknown).</summary>

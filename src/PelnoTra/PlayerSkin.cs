@@ -51,12 +51,54 @@ namespace PelnoTra
             return ap != null && ap.Play(anim, mode, crossFade);
         }
 
-        /// <summary>Loads every part that the equipment data names.</summary>
+        /// <summary>The parts that the equipment data names (EntitySkinUtils.GetSkinPath's).</summary>
+        static readonly SkinComponentsType[] s_equipParts =
+        {
+            SkinComponentsType.Body, SkinComponentsType.Head, SkinComponentsType.Face,
+            SkinComponentsType.RightHand, SkinComponentsType.LeftHand, SkinComponentsType.Wing,
+        };
+
+        /// <summary>
+        /// Loads every part that the equipment data names; a part it names none for (the off-hand
+        /// of a weapon that has none) is taken off.
+        /// </summary>
         public void RefreshAll()
         {
             Dictionary<SkinComponentsType, string> paths = EntitySkinUtils.GetSkinPath(equipDataForEntity);
-            if (paths != null)
-                SetSkinPath(paths, false);
+            if (paths == null)
+                return;
+            SetSkinPath(paths, false);
+            foreach (SkinComponentsType type in s_equipParts)
+            {
+                if (!paths.ContainsKey(type))
+                    SetSkinPath(type, null);
+            }
+        }
+
+        /// <summary>
+        /// Loads the parts that the piece of slot `type` shows as: a weapon both hands (the
+        /// off-hand taken off when the weapon has none), a breastplate the body, a wing the wing.
+        /// </summary>
+        public void RefreshEquip(EquipmentDefine.EquipmentType type)
+        {
+            switch (type)
+            {
+                case EquipmentDefine.EquipmentType.Weapon:
+                    RefreshPart(SkinComponentsType.RightHand);
+                    RefreshPart(SkinComponentsType.LeftHand);
+                    break;
+                case EquipmentDefine.EquipmentType.Breastplate:
+                    RefreshPart(SkinComponentsType.Body);
+                    break;
+                case EquipmentDefine.EquipmentType.Wing:
+                    RefreshPart(SkinComponentsType.Wing);
+                    break;
+            }
+        }
+
+        void RefreshPart(SkinComponentsType type)
+        {
+            SetSkinPath(type, EntitySkinUtils.GetSkinPath(type, equipDataForEntity));
         }
     }
 }

@@ -195,6 +195,10 @@ namespace Game.Tests
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=3 m_target=6", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 6, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(WornCell + "/Item(Clone)") != null && m_game.Host.Find(BagCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
+            // The world model draws the sword in the main hand, the warrior's default off-hand gone.
+            var skin = GameUtil.GetLocalPlayer().skin;
+            Assert.Equal("Prefab/role/sword_01", skin.GetPath(UniScene.SkinComponentsType.RightHand));
+            Assert.Null(skin.GetPath(UniScene.SkinComponentsType.LeftHand));
 
             OpenTips(WornCell);
             Assert.Equal("Take off", m_game.Label(Buttons + "ButtonOne/Text"));
@@ -202,6 +206,7 @@ namespace Game.Tests
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=6 m_target=3", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 3, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(BagCell + "/Item(Clone)") != null && m_game.Host.Find(WornCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
+            Assert.Equal("Prefab/role/weapon_1_off", skin.GetPath(UniScene.SkinComponentsType.LeftHand)); // the default hands again
 
             // The boots' tips name their slot; the cap worn from its tips goes to the helmet slot.
             OpenTips(Info + "Right/Package/EquipPackage/Panel/Sprite/3");

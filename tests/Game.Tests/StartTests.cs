@@ -242,6 +242,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => skin.GetPath(SkinComponentsType.Body) != null && skin.GetPath(SkinComponentsType.Head) != null, 10), m_game.GameErrors);
             Assert.Equal("Prefab/role/role_2_f", skin.GetPath(SkinComponentsType.Body));
             Assert.Equal("Prefab/role/head_02_hf", skin.GetPath(SkinComponentsType.Head));
+            // The equipment list on entering: the wand (no off-hand) and the gown are drawn, the default off-hand gone.
+            var worn = new Network.Messages.GS2U_InitEquip();
+            worn.m_equipList.Add(new Network.Messages.EquipItemInfo { m_itemUID = 9301, m_itemID = 50101, m_containerType = 6, m_index = 0 });
+            worn.m_equipList.Add(new Network.Messages.EquipItemInfo { m_itemUID = 9302, m_itemID = 50202, m_containerType = 6, m_index = 3 });
+            m_game.Server.Broadcast(worn);
+            Assert.True(m_game.Host.RunUntil(() => skin.GetPath(SkinComponentsType.RightHand) == "Prefab/role/wand_01", 5), skin.GetPath(SkinComponentsType.RightHand) + m_game.GameErrors);
+            Assert.Null(skin.GetPath(SkinComponentsType.LeftHand));
+            Assert.Equal("Prefab/role/body_201_f", skin.GetPath(SkinComponentsType.Body));
 
             // Back on the role screen both roles are listed, the new one selected; it is deleted
             // again and Hero, the first, goes in.

@@ -271,6 +271,11 @@ namespace Game.Tests
         public void Job16_InspectAnotherPlayer()
         {
             OpenRivalMenu();
+            // Rival puts on a sword (it has no off-hand): Rival's model draws it, the warrior's default off-hand gone.
+            var rivalSkin = PelnoTra.WorldState.activeScene.Find<Player>(2001).skin;
+            m_game.Server.Command("GS2U_BroadcastVisibleEquipOn m_code=2001 m_equip.m_equipID=40101");
+            Assert.True(Host.RunUntil(() => rivalSkin.GetPath(UniScene.SkinComponentsType.RightHand) == "Prefab/role/sword_01", 5), rivalSkin.GetPath(UniScene.SkinComponentsType.RightHand) + m_game.GameErrors);
+            Assert.Null(rivalSkin.GetPath(UniScene.SkinComponentsType.LeftHand));
             int mark = m_game.Mark();
             Assert.True(Host.Click("RoleLookInfo/Offset/BtnInfo/LookInfo"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_LookRPInfo_Request", mark), m_game.GameErrors);
