@@ -365,6 +365,10 @@ namespace GameServer
                 // The server's clock (seconds since 1970): the client's day-bound activities count from it.
                 conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
                 conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
+                // The role's bags (items, equipment, materials, pets, furniture), empty: 30 cells,
+                // the first 25 open (the bag's default, bag_default_num).
+                foreach (int bag in new[] { 1, 3, 10, 8, 11 })
+                    conn.Send(new GS2U_InitItem { m_bagType = bag, m_maxNum = 30, m_openNum = 25 });
                 conn.Send(new GS2U_HomeInfo { m_ownerID = role.Id }); // the role's home: none yet
                 GS2U_NpcList npcs = MapNpcs(role.MapId);
                 if (npcs != null) conn.Send(npcs);

@@ -96,14 +96,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SortTheBagAndUnlockACell()
+        public void Job119_SortTheBagAndUnlockACell()
         {
-            m_game.EnterWorld();
-            FillBag();
+            m_game.EnterWorld(() => { }); // entered afresh: the bag is the one the server sends on entering
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
             m_game.Host.Seconds(1);
             const string Cells = Info + "Right/Package/ItemPackage/Panel/Sprite/";
+            Assert.Equal(25, m_game.Host.Find(Cells.TrimEnd('/')).transform.Cast<UnityEngine.Transform>().Count(c => !c.Find("LockBg").GetComponent<UISprite>().enabled)); // the open cells
+            FillBag();
             m_game.Host.Seconds(1);
             Assert.Equal("5", m_game.Label(Cells + "0/Item(Clone)/Num"));
             Assert.Equal("3", m_game.Label(Cells + "1/Item(Clone)/Num"));

@@ -274,8 +274,8 @@ namespace Game.Tests
         public void Job198_SevenDayAims()
         {
             const string rows = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Rewards/List/";
-            // The aims began an hour ago; the player has 4 kills (condition 5).
-            GS2U_SevenDayAimState_Sync state = new GS2U_SevenDayAimState_Sync { m_timeBegin = (uint)GameTime.GetCurTime - 3600 };
+            // The aims began a day and an hour ago (day 2 is open); the player has 4 kills (condition 5).
+            GS2U_SevenDayAimState_Sync state = new GS2U_SevenDayAimState_Sync { m_timeBegin = (uint)GameTime.GetCurTime - 90000 };
             state.m_alreadyReward.Add(99);
             SevenDayAimUpdate kills = new SevenDayAimUpdate { m_type = 5 };
             kills.m_args.Add(4);
@@ -288,10 +288,23 @@ namespace Game.Tests
             Click(Menu + "MenuOne/6");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             See("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1/Label", "Day 1");
-            // Only the day shown is lit: the other day tabs are off.
-            Assert.True(m_game.Host.Find("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1").GetComponent<UIToggle>().value);
-            for (int day = 2; day <= 7; day++)
-                Assert.False(m_game.Host.Find("SevenDayTagertPanel/Anchor/Offset/ChangeButton/" + day).GetComponent<UIToggle>().value, "day " + day + " lit");
+            // Only the day shown is lit, its highlight on: the other day tabs are off.
+            System.Action<int> lit = shown =>
+            {
+                for (int day = 1; day <= 7; day++)
+                {
+                    UnityEngine.GameObject tab = m_game.Host.Find("SevenDayTagertPanel/Anchor/Offset/ChangeButton/" + day);
+                    Assert.True(tab.GetComponent<UIToggle>().value == (day == shown), "day " + day + " lit");
+                    Assert.True(tab.transform.Find("HighSprite").GetComponent<UISprite>().alpha == (day == shown ? 1 : 0), "day " + day + " highlight");
+                }
+            };
+            lit(1);
+            m_game.Host.Frames(2); // the tabs' first frame
+            Click("SevenDayTagertPanel/Anchor/Offset/ChangeButton/2");
+            lit(2);
+            See(rows + "5/tagert/tagetTitle", "Defeat 20 monsters");
+            Click("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1");
+            lit(1);
             See(rows + "1/tagert/tagetTitle", "Defeat 3 monsters");
             See(rows + "2/tagert/tagetTitle", "Defeat 9 monsters");
             See("SevenDayTagertPanel/Anchor/Offset/ChangeTabBtn/2/Label", "Hunting");
