@@ -104,6 +104,7 @@ namespace Game.Tests
             skills.m_skillList.Add(new SkillInfoForMarraige { m_id = 2 });
             m_game.Server.Broadcast(skills);
             m_game.Server.Command("GS2U_MarriageRingUp_Sync m_topNew=1 m_lvNew=1 m_expNew=0");
+            Assert.True(m_game.Host.RunUntil(() => NewMarriageManager.Instance.skillInfo.Count == 2 && NewMarriageManager.Instance.ringInfo != null, 5), JobsD.Errors(m_game)); // the syncs of entering have come
             JobsD.Menu<NewMarriagePanel>(m_game, "Marriage");
             const string P = "NewMarriagePanel/Anchor/";
             Assert.Equal("Ann", m_game.Label(P + "couplePanel/right/couple/wife/name"));
