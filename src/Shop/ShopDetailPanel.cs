@@ -78,7 +78,8 @@ namespace Shop
 
         private void SetCount(int count)
         {
-            int max = s_info == null || s_info.m_leftcount <= 0 ? 1 : s_info.m_leftcount;
+            // A good of no limit (m_limitType 0) takes the stock of 999 the chat's horn entry is given.
+            int max = s_info == null ? 1 : s_info.m_leftcount > 0 ? s_info.m_leftcount : s_info.m_limitType == 0 ? 999 : 1;
             m_count = Mathf.Clamp(count, 1, max);
             m_countLabel.text = m_count.ToString();
             m_total.text = s_info == null ? "0" : (UnitPrice(s_info) * m_count).ToString();

@@ -40,6 +40,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), JobsE.Errors(m_game));
             Assert.Equal(global::Goods.GoodsValue.GetColor(1), m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
             Assert.Equal(m_game.Host.Find(Shop + "List/0/Name").GetComponent<UILabel>().color, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd"); // a good of no limit: more than one
+            Assert.Equal("2", m_game.Label("ShopDetailPanel/Anchor/Count"));
             JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
             Assert.False(m_game.Host.Find(Shop + "Option/1").GetComponent<UIToggle>().value);
             JobsE.Click(m_game, Shop + "Option/1");
