@@ -149,9 +149,9 @@ namespace Game.Tests
             bind.m_itemList.Add(new SignItem { m_itemID = 10002, m_itemNumber = 3 });
             sign.m_info_list.Add(bind);
             m_game.Server.Broadcast(sign);
-            // The SDK's code service (the stand-in's HTTP folder) answers with a verify id.
+            // The SDK's code service (the stand-in's HTTP folder, as assets/server holds it) answers with a verify id.
             System.IO.Directory.CreateDirectory(m_game.Server.Settings.WwwFolder);
-            System.IO.File.WriteAllText(System.IO.Path.Combine(m_game.Server.Settings.WwwFolder, "send"), "{\"error_code\":\"0\",\"data\":{\"verify_id\":\"v7\"}}");
+            System.IO.File.Copy(System.IO.Path.Combine(m_game.Root, "assets", "server", "send"), System.IO.Path.Combine(m_game.Server.Settings.WwwFolder, "send"), true);
             OpenPage("MobileBind");
             Shows("Goods/10002/Num \"3\"");
             m_game.Host.Type("MobileBind/InputMobileNum", "12345");
