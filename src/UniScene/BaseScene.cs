@@ -29,6 +29,8 @@ namespace UniScene
         protected List<DynamicBlocker> m_blockers = new List<DynamicBlocker>();
         protected Entity m_cameraTarget;
         bool m_loaded;
+        /// <summary>The level (engine scene) loaded: a reload in place stays within it.</summary>
+        string m_levelName;
 
         public BaseScene()
         {
@@ -56,6 +58,7 @@ namespace UniScene
             m_mapId = id;
             name = sceneName;
             levelName = levelName ?? sceneName;
+            m_levelName = levelName;
             GameObject rootGo = new GameObject("[Scene]" + sceneName);
             m_root = rootGo.transform;
             m_entityRoot = new GameObject("[Entities]").transform;
@@ -69,10 +72,14 @@ namespace UniScene
 
         /// <summary>
         /// Moves to another map without leaving the scene object (same resources): the old
-        /// map's entities, except the local player, are dropped and OnReCreate runs.
+        /// map's entities, except the local player, are dropped and OnReCreate runs. A map of
+        /// another level can't be reached in place: false, and the caller loads it in full.
         /// </summary>
         public bool Reload(uint id, string sceneName, string levelName, Action onLoadingStart, string pathSuffix, string mapInfoSuffix)
         {
+            levelName = levelName ?? sceneName;
+            if (levelName != m_levelName)
+                return false;
             if (onLoadingStart != null)
                 onLoadingStart();
             List<Entity> all = m_entities.GetAll(true);
@@ -83,8 +90,10 @@ namespace UniScene
             }
             m_mapId = (int)id;
             name = sceneName;
+            if (m_root != null)
+                m_root.name = "[Scene]" + sceneName;
             m_navigator = new Navigator((int)id, pathSuffix, mapInfoSuffix);
-            LoadSceneObjects(levelName ?? sceneName, mapInfoSuffix);
+            LoadSceneObjects(levelName, mapInfoSuffix);
             CollectMapElements();
             return OnReCreate();
         }
