@@ -29,8 +29,6 @@ namespace UniScene
         protected List<DynamicBlocker> m_blockers = new List<DynamicBlocker>();
         protected Entity m_cameraTarget;
         bool m_loaded;
-        /// <summary>The level (engine scene) loaded: a reload in place stays within it.</summary>
-        string m_levelName;
 
         public BaseScene()
         {
@@ -58,7 +56,6 @@ namespace UniScene
             m_mapId = id;
             name = sceneName;
             levelName = levelName ?? sceneName;
-            m_levelName = levelName;
             GameObject rootGo = new GameObject("[Scene]" + sceneName);
             m_root = rootGo.transform;
             m_entityRoot = new GameObject("[Entities]").transform;
@@ -72,14 +69,10 @@ namespace UniScene
 
         /// <summary>
         /// Moves to another map without leaving the scene object (same resources): the old
-        /// map's entities, except the local player, are dropped and OnReCreate runs. A map of
-        /// another level can't be reached in place: false, and the caller loads it in full.
+        /// map's entities, except the local player, are dropped and OnReCreate runs.
         /// </summary>
         public bool Reload(uint id, string sceneName, string levelName, Action onLoadingStart, string pathSuffix, string mapInfoSuffix)
         {
-            levelName = levelName ?? sceneName;
-            if (levelName != m_levelName)
-                return false;
             if (onLoadingStart != null)
                 onLoadingStart();
             List<Entity> all = m_entities.GetAll(true);
@@ -93,7 +86,7 @@ namespace UniScene
             if (m_root != null)
                 m_root.name = "[Scene]" + sceneName;
             m_navigator = new Navigator((int)id, pathSuffix, mapInfoSuffix);
-            LoadSceneObjects(levelName, mapInfoSuffix);
+            LoadSceneObjects(levelName ?? sceneName, mapInfoSuffix);
             CollectMapElements();
             return OnReCreate();
         }
@@ -108,8 +101,8 @@ namespace UniScene
             m_blockers.Clear();
             if (m_root != null)
                 UnityEngine.Object.Destroy(m_root.gameObject);
-            if (m_sceneObjects != null)
-                UnityEngine.Object.Destroy(m_sceneObjects.gameObject);
+            // The level's objects stay until the next map's load replaces them (LoadSceneObjects), as an
+            // engine level stays loaded through a same-resource change (the trial's platform, SceneRoot/pingtai).
             m_sceneObjects = null;
             m_root = null;
             m_entityRoot = null;

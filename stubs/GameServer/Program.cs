@@ -473,14 +473,36 @@ namespace GameServer
             m_at = To(change.m_mapId, change.m_x, change.m_y);
         }
 
-        /// <summary>Sends a message to every connected game client.</summary>
+        /// <summary>Sends a message to every connected game client. A map change to or from a planes map
+        /// is made in place (the client reports no U2GS_EnteredMap), so the new map's NPCs go with it.</summary>
         public int Broadcast(BaseMessage msg)
         {
-            if (msg is Any_ChangeMap) Moved((Any_ChangeMap)msg);
+            GS2U_NpcList npcs = null;
+            if (msg is Any_ChangeMap)
+            {
+                Any_ChangeMap change = (Any_ChangeMap)msg;
+                if (IsPlanes(m_at.m_mapId) || IsPlanes(change.m_mapId)) npcs = MapNpcs(change.m_mapId);
+                Moved(change);
+            }
             List<Connection> clients;
             lock (m_gameClients) clients = new List<Connection>(m_gameClients);
-            foreach (Connection c in clients) c.Send(msg);
+            foreach (Connection c in clients)
+            {
+                c.Send(msg);
+                if (npcs != null) c.Send(npcs);
+            }
             return clients.Count;
+        }
+
+        /// <summary>Whether the map is a planes map (mapsetting type 2), read from the config.bt beside the
+        /// settings unless the game in this process has loaded it.</summary>
+        private bool IsPlanes(int mapId)
+        {
+            Database.ConfigManager config = Database.ConfigManager.GetInstance();
+            string file = Settings.WwwFolder == null ? null : Path.Combine(Path.GetDirectoryName(Settings.WwwFolder), "config.bt");
+            if (!config.initialized && file != null && File.Exists(file)) config.Initialize(file);
+            Database.Cfgmapsetting map = config.initialized ? Database.Cfgmapsetting.Get(mapId) : null;
+            return map != null && map.GetMapType() == Database.TMapType.Planes;
         }
 
         /// <summary>Builds a message from "TypeName m_field=value ...": null with an error when it can't.</summary>

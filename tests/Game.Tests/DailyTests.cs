@@ -216,11 +216,24 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
             See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
             Sends("U2GS_LeaveCopyMap", () => Click("ConfirmPanel/BtnNo"));
+            // In the trial's copy (2003) OK lifts the floor's platform and asks for the next floor.
+            m_game.Server.Command("Any_ChangeMap m_mapId=2003 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2003 && GameUtil.GetLocalPlayer() != null, 15));
+            m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=1 m_time=120");
+            See(count + "Schedule", "Floor 1");
+            m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
+            See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
+            int mark = m_game.Mark();
+            Click("ConfirmPanel/BtnOk");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GoonCopyMap m_mapID=2003", mark, 5f), JobsB.Errors(m_game));
+            m_game.Server.Command("Any_ChangeMap m_mapId=2003 m_x=20 m_y=20 m_lineID=1");
             m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=2 m_time=150"); // the last floor
             See(count + "Schedule", "Floor 2");
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
             See("ConfirmPanel/LblDesc", "The trial is complete!");
             Sends("U2GS_CompleteWarriorTrail", () => Click("ConfirmPanel/BtnOk"));
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15));
             Home();
         }
 
