@@ -83,6 +83,8 @@ namespace UniScene
             }
             m_mapId = (int)id;
             name = sceneName;
+            if (m_root != null)
+                m_root.name = "[Scene]" + sceneName;
             m_navigator = new Navigator((int)id, pathSuffix, mapInfoSuffix);
             LoadSceneObjects(levelName ?? sceneName, mapInfoSuffix);
             CollectMapElements();
@@ -99,8 +101,8 @@ namespace UniScene
             m_blockers.Clear();
             if (m_root != null)
                 UnityEngine.Object.Destroy(m_root.gameObject);
-            if (m_sceneObjects != null)
-                UnityEngine.Object.Destroy(m_sceneObjects.gameObject);
+            // The level's objects stay until the next map's load replaces them (LoadSceneObjects), as an
+            // engine level stays loaded through a same-resource change (the trial's platform, SceneRoot/pingtai).
             m_sceneObjects = null;
             m_root = null;
             m_entityRoot = null;
