@@ -309,13 +309,33 @@ public class GetMailComponent : MonoBehaviour
         Singleton<MailPanelLogic>.Instance.DelMailLock(new List<ulong> { m_selected.m_mailInfo.m_mailID });
     }
 
-    /// <summary>A mail was deleted.</summary>
+    /// <summary>A mail was deleted; when it was the one shown, its content goes with it.</summary>
     public void DeleteMailInfo(ulong mailID)
     {
         m_mails.RemoveAll(m => m.m_mailInfo.m_mailID == mailID);
         if (m_selected != null && m_selected.m_mailInfo.m_mailID == mailID)
         {
             m_selected = null;
+            ClearContent();
+        }
+    }
+
+    /// <summary>Empties the content side, as it is before a mail is selected.</summary>
+    private void ClearContent()
+    {
+        if (m_content == null)
+        {
+            return;
+        }
+        SetLabel(m_content, "Text", string.Empty);
+        SetLabel(m_content, "RemainDay", string.Empty);
+        Transform items = m_content.Find("Items");
+        if (items != null)
+        {
+            for (int i = items.childCount - 1; i >= 0; --i)
+            {
+                Destroy(items.GetChild(i).gameObject);
+            }
         }
     }
 

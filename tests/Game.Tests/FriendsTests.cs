@@ -111,6 +111,7 @@ namespace Game.Tests
         private UnityEngine.Transform Search()
         {
             OpenFriends();
+            Assert.False(m_game.Host.Find(Panel + "addPanel").activeSelf); // the add page waits for its button
             Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
             Assert.True(m_game.Host.Type(Panel + "addPanel/up/Input", "Oth"));
             int mark = m_game.Mark();

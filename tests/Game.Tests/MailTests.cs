@@ -131,6 +131,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_GetDeleteMails", mark), m_game.GameErrors);
             m_game.Server.Broadcast(new GS2U_DeleteMail { m_mailIDs = new List<ulong> { 511, 512 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/511") == null && m_game.Host.Find(Box + "Left_Content/Grid/512") == null, 5), m_game.GameErrors);
+            Assert.Equal("", m_game.Label(Box + "Right_Content/Text")); // the deleted mail's content goes
             NewFriendsPanel.Close();
         }
 
