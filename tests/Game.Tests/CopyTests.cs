@@ -232,7 +232,7 @@ namespace Game.Tests
             Sends("U2GS_LeaveCopyMap", () => Click("GoldCopyResult/BtnLeave"));
             Assert.Null(m_game.Host.Screen<GoldCopyResult>());
             ChangeMap(1);
-            // The vault is a plane of another level: the town is loaded in full and its NPCs come back.
+            // Leaving the vault (a plane) reaches the town in place; the server's NPC list sent with the change brings its NPCs back.
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("[Scene]map1/[Entities]/Npc_5001") != null, 5), JobsB.Errors(m_game));
         }
 
