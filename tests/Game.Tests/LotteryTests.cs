@@ -348,6 +348,9 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_ReceiveFloatingAward { m_isSuccss = true, m_reward = new FloatingAward { m_pieceID = 1, m_isGeted = true } });
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(stone + "Right/Rewards/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Click(stone + "Left/List/2/Bg"); // a piece past the clues: locked, the pick stays on piece 1 alone
+            Shows("This piece is locked.");
+            Assert.Contains("Left/List/2/Bg toggle off", m_game.Host.DescribeScreens());
             Bits(false, false);
             m_game.CloseScreens();
         }
