@@ -134,6 +134,26 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_UseItem", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cell + "/Item(Clone)/Num") == "4", 5), JobsD.Errors(m_game));
+            // Jobs 120/140: two pet fragments come to the bag; a fragment's tips (its value read from
+            // the sourceshop table) show Use, which sends the use, and the server's count shows.
+            var add = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
+            add.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 });
+            add.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 2, m_itemID = 20001, m_itemUID = 9003, m_number = 30 });
+            add.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 3, m_itemID = 20002, m_itemUID = 9004, m_number = 50 });
+            m_game.Server.Broadcast(add);
+            const string Fox = Info + "Right/Package/ItemPackage/Panel/Sprite/3";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Fox + "/Item(Clone)/Num") == "50", 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, Fox);
+            if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Fox);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Fire Fox Fragment", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Fifty summon a Fire Fox.", m_game.Label("ItemTips/Anchor/Offset/BaseAttribute/Text").Replace("\n", " ")); // wrapped to the tips width
+            Assert.Equal("Use", m_game.Label("ItemTips/Anchor/Offset/btns/ButtonOne/Text"));
+            int mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_UseItem", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
+            Assert.Contains("m_itemUID=9004", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 3, m_itemID = 20002, m_itemUID = 9004, m_number = 49 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Fox + "/Item(Clone)/Num") == "49", 5), JobsD.Errors(m_game));
+            Assert.Equal("30", m_game.Label(Info + "Right/Package/ItemPackage/Panel/Sprite/2/Item(Clone)/Num"));
         }
     
 
