@@ -747,7 +747,7 @@ namespace Goods
             {
                 return;
             }
-            for (int slot = 0; slot < (int)EquipmentDefine.EquipmentType.Count; ++slot)
+            for (int slot = 0; slot <= (int)EquipmentDefine.EquipmentType.Wing; ++slot) // the slots and the wing (Count, 8, draws nothing)
             {
                 GoodsInfoBase goods;
                 if (worn.m_goodsOfIndex.TryGetValue((byte)slot, out goods))

@@ -273,6 +273,16 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => skin.GetPath(SkinComponentsType.RightHand) == "Prefab/role/wand_01", 5), skin.GetPath(SkinComponentsType.RightHand) + m_game.GameErrors);
             Assert.Null(skin.GetPath(SkinComponentsType.LeftHand));
             Assert.Equal("Prefab/role/body_201_f", skin.GetPath(SkinComponentsType.Body));
+            // A wing (slot 9, its stage as the id) in the list is drawn; a later list without it takes it off.
+            int errs = m_game.GameErrors.Length;
+            worn.m_equipList.Add(new Network.Messages.EquipItemInfo { m_itemUID = 9303, m_itemID = 1, m_containerType = 6, m_index = 9 });
+            m_game.Server.Broadcast(worn);
+            Assert.True(m_game.Host.RunUntil(() => skin.GetPath(SkinComponentsType.Wing) == "Prefab/role/wing/wing_1_1", 5), skin.GetPath(SkinComponentsType.Wing) + m_game.GameErrors);
+            worn.m_equipList.RemoveAt(2);
+            m_game.Server.Broadcast(worn);
+            Assert.True(m_game.Host.RunUntil(() => string.IsNullOrEmpty(skin.GetPath(SkinComponentsType.Wing)), 5), skin.GetPath(SkinComponentsType.Wing) + m_game.GameErrors);
+            Assert.Equal("Prefab/role/wand_01", skin.GetPath(SkinComponentsType.RightHand));
+            Assert.Equal("", m_game.ErrorsSince(errs));
 
             // Back on the role screen both roles are listed, the new one selected; it is deleted
             // again and Hero, the first, goes in.
