@@ -59,7 +59,10 @@ public class ItemShowPanel : UIScene
             }
             else
             {
-                ItemSet.SetEquip(cell, (int)info.id, false, info.isBind != 0, info.quality);
+                // A piece's cell shows its count as an item's does (above 1).
+                GameObject box = ItemSet.SetEquip(cell, (int)info.id, false, info.isBind != 0, info.quality);
+                UILabel num = box == null ? null : ItemManagement.GetItemNum(box.transform);
+                if (num != null && info.num > 1) { num.enabled = true; num.text = info.num.ToString(); }
             }
         }
         UIGrid uiGrid = grid.GetComponent<UIGrid>();
