@@ -208,6 +208,10 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
 
     public void BackToLoginClearData()
     {
+        // The screens still open over the world close first, while the role and its data are
+        // there for their close code (the home screen saves its record time under the role's id):
+        // a reconnect leaves the world with them open, and the player is dropped right after this.
+        Common.UIManager.Instance.CloseAllSceneButTypeOf(LoginLogic.SelectMaskPanel());
         CallAll("BackToLoginClearData", new object[0], false);
         // The managers that keep the role's data under another name drop it too (team, friends,
         // copies, welfare, god weapons, ...), and so do the refining levels and the server's

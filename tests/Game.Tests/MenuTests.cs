@@ -162,6 +162,10 @@ namespace Game.Tests
         public void Job9_ReconnectAfterADropOrGoBackToLogin()
         {
             Begin();
+            // The home info screen (System > Home) is open when the line drops; its close code runs on the way back.
+            JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Menu(m_game, "Home"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), m_game.Host.DescribeScreens());
+            int start = m_game.GameErrors.Length;
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
             Assert.Equal("Reconnect", m_game.Label("ReconnectTipsPanel/Btn2/Label"));
@@ -171,6 +175,8 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestLogin", mark, 20), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_SelPlayerEnterGame", mark, 20), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && !m_game.IsOpen("ReconnectTipsPanel"), 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(m_game.IsOpen("HomeInfoPanel"));
+            Assert.Equal("", m_game.ErrorsSince(start));
 
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
