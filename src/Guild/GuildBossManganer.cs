@@ -127,6 +127,15 @@ namespace Guild
             }
         }
 
+        /// <summary>Back to login: the boss screen's snapshots of the role (its own damage rank, its
+        /// guild's kill rank, the boss info) are dropped, so the next role's screen doesn't show them.</summary>
+        public void BackToLoginClearData()
+        {
+            GuildBossPanel.panelinfo = null;
+            GuildBossPanel.myrankinfo = null;
+            GuildBossPanel.guildrankinfo = null;
+        }
+
         public bool GetJurisdiction()
         {
             // Buying is allowed from clan rank level 3 upward.

@@ -315,6 +315,20 @@ namespace Game.Tests
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             CloseStray();
+
+            // Back to login and in again: the server has sent no damage rank this time, so the boss
+            // screen shows none (the last role's "No. 3" was kept before).
+            StartTests.BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/BottomRight/EnterButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null, 60), m_game.Host.DescribeScreens());
+            InGuild();
+            Sends("U2GS_RequestGuildBossInfo", () => Click("MyGuildPanel/BtnFB"));
+            m_game.Server.Broadcast(info);
+            Shows("Des/Name/Index \"Level 2 boss\"");
+            Shows("Name \"Bea\"");
+            Assert.DoesNotContain("No. 3", m_game.Label("GuildBossPanel/PanelOffset/Lefttop/ListPanel/MyPlayerRank/Rank"));
+            Assert.DoesNotContain("200", m_game.Label("GuildBossPanel/PanelOffset/Lefttop/ListPanel/MyPlayerRank/Value"));
+            CloseStray();
         }
 
         [Fact]
