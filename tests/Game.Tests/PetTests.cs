@@ -349,15 +349,21 @@ namespace Game.Tests
         [Fact]
         public void RebirthAPet()
         {
-            string up = OpenPetDetail();
+            var horse = new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn };
+            horse.m_petProps.Add(new AddProp { m_prop = 135, m_value = 0 }); // untrained
+            horse.m_petProps.Add(new AddProp { m_prop = 136, m_value = 0 });
+            string up = OpenPetDetail(horse);
             Assert.Equal("3/1", m_game.Label(up + "Stuff_0/Value"));
+            // The horse is sent to rest (its equipment adds nothing then): its level-3 properties still show.
+            m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.Rest);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/0/Value") == "600", 5), m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/0/Value") + JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, up + "ButtonReborn"));
             m_game.Server.Command("GS2U_RawPetResult m_petID=1 m_curRaw=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MAndPRebornPanel/Anchor/Offset/rebornCount") == "(Rebirth 1)", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.EndsWith("Snowy[-] is reborn!", m_game.Label("MAndPRebornPanel/Anchor/Offset/tips/label"));
             const string Rows = "MAndPRebornPanel/Anchor/Offset/List/";
             Assert.Equal("10.0 20.0", m_game.Label(Rows + "0/From") + " " + m_game.Label(Rows + "0/To")); // growth
-            Assert.Equal("Health +50", m_game.Label(Rows + "1/Label") + " " + m_game.Label(Rows + "1/Add"));
+            Assert.Equal("Health 600 650 +50", m_game.Label(Rows + "1/Label") + " " + m_game.Label(Rows + "1/From") + " " + m_game.Label(Rows + "1/To") + " " + m_game.Label(Rows + "1/Add"));
             m_game.Host.Seconds(1.5f);
             JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, "MAndPRebornPanel/Anchor/Offset/buttons/ButtonUp")); // a second rebirth
             m_game.Server.Command("GS2U_RawPetResult m_petID=1 m_curRaw=2");
