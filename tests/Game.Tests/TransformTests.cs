@@ -119,6 +119,9 @@ namespace Game.Tests
             JobsD.Click(m_game, P + "Option/skill");
             Assert.Equal("Heart Link", m_game.Label(P + "skillPanel/left/panel/grid/1/name"));
             Assert.Equal("Shared Strength", m_game.Label(P + "skillPanel/left/panel/grid/2/name"));
+            // The first skill is the one picked: it alone is lit.
+            Assert.True(m_game.Host.Find(P + "skillPanel/left/panel/grid/1/select").activeSelf);
+            Assert.False(m_game.Host.Find(P + "skillPanel/left/panel/grid/2/select").activeSelf);
             Assert.Equal("0/10", m_game.Label(P + "skillPanel/right/info/skill/progress/value"));
             JobsD.Sends(m_game, "U2GS_MarriageSkillUp", () => JobsD.Click(m_game, P + "skillPanel/right/updateBtn"));
             m_game.Server.Broadcast(new GS2U_MarriageSkillUp_Ack { m_closeness = 45, m_skill = new SkillInfoForMarraige { m_id = 1, m_exp = 10 } });
