@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Network.Messages;
 using Xunit;
 
@@ -308,6 +309,9 @@ namespace Game.Tests
             See(date + "List/DragPanel/2/name", "Crate Garden");
             See(date + "List/DragPanel/1/neetLevel", "Level 1");
             See(date + "rewardGr/txtdis_0", "Find the way out together.");
+            // The dungeon picked (the maze, whose reward shows) is the only one lit.
+            string[] lit = new[] { "1", "2", "3" }.Where(n => m_game.Host.Find(date + "List/DragPanel/" + n + "/Select").activeSelf).ToArray();
+            Assert.Equal("1", string.Join(",", lit));
             Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
             Home();
