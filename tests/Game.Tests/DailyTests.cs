@@ -75,8 +75,15 @@ namespace Game.Tests
             See("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2/Name", "Limited");
             Assert.False(m_game.Host.Find(DailyList + "tmp").activeSelf); // the row template stays hidden
             Assert.NotNull(Row("Exp Copy"));
+            Assert.Equal(1, Lit(DailyList + "dailys/grid") + Lit(DailyList + "athletics/grid")); // the activity shown alone is lit
             Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
             Home();
+        }
+
+        /// <summary>The rows of a list whose select mark is lit.</summary>
+        private int Lit(string grid)
+        {
+            return m_game.Host.Find(grid).transform.Cast<UnityEngine.Transform>().Count(r => r.gameObject.activeSelf && r.Find("select") != null && r.Find("select").gameObject.activeSelf);
         }
 
         /// <summary>The path of the daily list's row that shows this activity.</summary>
@@ -725,6 +732,7 @@ namespace Game.Tests
                 Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
                 m_game.Host.Frames(5);
                 Assert.Equal(level == 12 ? "ActiveName_SquareDance" : null, m_game.Host.Find(dance)?.GetComponent<UISprite>().spriteName);
+                if (level == 12) Assert.Equal(1, Lit("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid")); // the limited activity shown alone is lit
                 Home();
             }
             JobsB.SetLevel(m_game, 30); // a level above the sample's first rows: its day's cap comes from the level's row
