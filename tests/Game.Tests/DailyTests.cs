@@ -261,6 +261,8 @@ namespace Game.Tests
             See(boss + "getAwardCount/Name", "2/3");
             See(boss + "KillBossCount/Name", "5/5");
             Assert.Contains("\"Goblin King\"", m_game.Host.DescribeScreens());
+            // The boss shown (the scout) is the only one lit in the list.
+            Assert.Equal(1, m_game.Host.Find(boss + "BossList/List/Offset").transform.Cast<UnityEngine.Transform>().Count(r => r.gameObject.activeSelf && r.Find("Select").gameObject.activeSelf));
             Assert.Equal(2, m_game.Host.Find(boss + "Reward/List").transform.childCount);
             Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
             Home();
