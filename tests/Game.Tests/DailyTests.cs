@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Network.Messages;
 using Xunit;
 
@@ -74,8 +75,15 @@ namespace Game.Tests
             See("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2/Name", "Limited");
             Assert.False(m_game.Host.Find(DailyList + "tmp").activeSelf); // the row template stays hidden
             Assert.NotNull(Row("Exp Copy"));
+            Assert.Equal(1, Lit(DailyList + "dailys/grid") + Lit(DailyList + "athletics/grid")); // the activity shown alone is lit
             Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
             Home();
+        }
+
+        /// <summary>The rows of a list whose select mark is lit.</summary>
+        private int Lit(string grid)
+        {
+            return m_game.Host.Find(grid).transform.Cast<UnityEngine.Transform>().Count(r => r.gameObject.activeSelf && r.Find("select") != null && r.Find("select").gameObject.activeSelf);
         }
 
         /// <summary>The path of the daily list's row that shows this activity.</summary>
@@ -253,6 +261,8 @@ namespace Game.Tests
             See(boss + "getAwardCount/Name", "2/3");
             See(boss + "KillBossCount/Name", "5/5");
             Assert.Contains("\"Goblin King\"", m_game.Host.DescribeScreens());
+            // The boss shown (the scout) is the only one lit in the list.
+            Assert.Equal(1, m_game.Host.Find(boss + "BossList/List/Offset").transform.Cast<UnityEngine.Transform>().Count(r => r.gameObject.activeSelf && r.Find("Select").gameObject.activeSelf));
             Assert.Equal(2, m_game.Host.Find(boss + "Reward/List").transform.childCount);
             Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
             Home();
@@ -308,6 +318,9 @@ namespace Game.Tests
             See(date + "List/DragPanel/2/name", "Crate Garden");
             See(date + "List/DragPanel/1/neetLevel", "Level 1");
             See(date + "rewardGr/txtdis_0", "Find the way out together.");
+            // The dungeon picked (the maze, whose reward shows) is the only one lit.
+            string[] lit = new[] { "1", "2", "3" }.Where(n => m_game.Host.Find(date + "List/DragPanel/" + n + "/Select").activeSelf).ToArray();
+            Assert.Equal("1", string.Join(",", lit));
             Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
             Home();
@@ -721,6 +734,7 @@ namespace Game.Tests
                 Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
                 m_game.Host.Frames(5);
                 Assert.Equal(level == 12 ? "ActiveName_SquareDance" : null, m_game.Host.Find(dance)?.GetComponent<UISprite>().spriteName);
+                if (level == 12) Assert.Equal(1, Lit("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid")); // the limited activity shown alone is lit
                 Home();
             }
             JobsB.SetLevel(m_game, 30); // a level above the sample's first rows: its day's cap comes from the level's row
