@@ -2,8 +2,10 @@
 // its www folder, such as notices and version files) over HTTP, the login server and the game
 // server over TCP, speaking the framing of Network.Framing with the game assembly's message
 // classes. It answers the login, the role list, role creation and deletion, and entering the map
-// (with the NPCs its MapInfo file places), from what the client sent; EnterHome moves the player
-// onto the home's map and LeaveCopyMap there back to where it stood; it keeps nothing else, logs
+// (with the NPCs its MapInfo file places), from what the client sent; it keeps a role's home
+// (created, or typed on its console) and answers its home info, and EnterHome moves the player
+// onto the home's map (then says whose home it is and sends its layout) and LeaveCopyMap there
+// back to where it stood; it keeps nothing else, logs
 // every message it gets, and sends the clients any message typed on its console (or read from a
 // file with "file PATH"):
 //     TypeName m_field=value m_other=value
@@ -118,6 +120,14 @@ namespace GameServer
         public string Name;
         public int Career, Sex, Head, Race, Camp, Level = 1, MapId;
         public float X = 20f, Y = 20f;
+        /// <summary>The role's home (home id 0: none yet) and the furniture placed in it.</summary>
+        public GS2U_HomeInfo Home;
+        public List<HomeLayoutInfo> Furniture = new List<HomeLayoutInfo>();
+
+        public GS2U_HomeInfo HomeInfo()
+        {
+            return Home ?? new GS2U_HomeInfo { m_ownerID = Id };
+        }
     }
 
     public class Server
@@ -145,6 +155,8 @@ namespace GameServer
         /// <summary>The player's map and the spot it last stood at; the same of the map it left for
         /// a home (null outside a home), where LeaveCopyMap takes it back.</summary>
         private Any_ChangeMap m_at = new Any_ChangeMap(), m_homeReturn;
+        /// <summary>The role in the world, and the role whose home it is entering or in (null: none it keeps).</summary>
+        private Role m_player, m_homeOwner;
         /// <summary>Milliseconds between the map change and the select result on entering the game
         /// (0: one write), as a real server may send them apart.</summary>
         public int EnterGap;
@@ -327,6 +339,22 @@ namespace GameServer
                 lock (m_entering) m_entering[conn] = role;
                 m_at = To(role.MapId, role.X, role.Y);
                 m_homeReturn = null;
+                m_player = role;
+                m_homeOwner = null;
+            }
+            else if (msg is U2GS_RequestHomeInfo)
+            {
+                Role role = FindRole(((U2GS_RequestHomeInfo)msg).m_roleID);
+                if (role != null) conn.Send(role.HomeInfo());
+            }
+            else if (msg is U2GS_CreateHome && m_player != null && m_player.HomeInfo().m_homeID == 0)
+            {
+                // A home id packs the region (city) from bit 28, a street and a house number.
+                U2GS_CreateHome create = (U2GS_CreateHome)msg;
+                m_player.Home = new GS2U_HomeInfo { m_ownerID = m_player.Id, m_ownerName = m_player.Name, m_homeLvl = 1, m_homeName = create.m_homeName,
+                    m_homeID = ((ulong)create.m_adminAreaID << 28) | (1UL << 16) | (m_player.Id & 0xFFFF) };
+                m_player.Furniture = new List<HomeLayoutInfo>();
+                conn.Send(m_player.Home);
             }
             else if (msg is U2GS_StopMove)
             {
@@ -335,6 +363,14 @@ namespace GameServer
             }
             else if (msg is U2GS_EnterHome)
             {
+                // A role it keeps enters only a home that role has; any other role's home is let in.
+                Role owner = FindRole(((U2GS_EnterHome)msg).m_roleID);
+                if (owner != null && owner.HomeInfo().m_homeID == 0)
+                {
+                    Log("EnterHome refused: role " + owner.Id + " has no home");
+                    return;
+                }
+                m_homeOwner = owner;
                 if (m_homeReturn == null) m_homeReturn = To(m_at.m_mapId, m_at.m_x, m_at.m_y);
                 Any_ChangeMap home = To(HomeMap, 20f, 20f);
                 Moved(home);
@@ -345,6 +381,7 @@ namespace GameServer
                 Moved(m_homeReturn);
                 conn.Send(m_homeReturn);
                 m_homeReturn = null;
+                m_homeOwner = null;
             }
             else if (msg is U2GS_EnteredMap)
             {
@@ -352,6 +389,13 @@ namespace GameServer
                 lock (m_entering)
                 {
                     if (m_entering.TryGetValue(conn, out role)) m_entering.Remove(conn);
+                }
+                if (role == null && m_changedMap == HomeMap && m_homeOwner != null)
+                {
+                    // In a home it keeps: whose home, its info, then its layout.
+                    conn.Send(new GS2U_EnterHome { m_ownerID = m_homeOwner.Id }, m_homeOwner.HomeInfo(),
+                        new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new List<HomeLayoutInfo>(m_homeOwner.Furniture) });
+                    return;
                 }
                 if (role == null)
                 {
@@ -369,7 +413,7 @@ namespace GameServer
                 // the first 25 open (the bag's default, bag_default_num).
                 foreach (int bag in new[] { 1, 3, 10, 8, 11 })
                     conn.Send(new GS2U_InitItem { m_bagType = bag, m_maxNum = 30, m_openNum = 25 });
-                conn.Send(new GS2U_HomeInfo { m_ownerID = role.Id }); // the role's home: none yet
+                conn.Send(role.HomeInfo()); // the role's home (home id 0: none yet)
                 GS2U_NpcList npcs = MapNpcs(role.MapId);
                 if (npcs != null) conn.Send(npcs);
             }
@@ -396,6 +440,11 @@ namespace GameServer
                 });
             }
             return list.m_npc_list.Count == 0 ? null : list;
+        }
+
+        public Role FindRole(ulong id)
+        {
+            lock (m_roles) return m_roles.Find(r => r.Id == id);
         }
 
         /// <summary>The names of the roles created so far, in order.</summary>
@@ -488,6 +537,9 @@ namespace GameServer
                 if (IsPlanes(m_at.m_mapId) || IsPlanes(change.m_mapId)) npcs = MapNpcs(change.m_mapId);
                 Moved(change);
             }
+            // A home info about a role it keeps is that role's home from now on.
+            if (msg is GS2U_HomeInfo && FindRole(((GS2U_HomeInfo)msg).m_ownerID) != null)
+                FindRole(((GS2U_HomeInfo)msg).m_ownerID).Home = (GS2U_HomeInfo)msg;
             List<Connection> clients;
             lock (m_gameClients) clients = new List<Connection>(m_gameClients);
             foreach (Connection c in clients)

@@ -30,20 +30,29 @@ namespace Game.Tests
             return info;
         }
 
-        /// <summary>Has the server tell the home state, then opens the home screen from the system menu.</summary>
+        /// <summary>Has the server tell the home state (the stand-in keeps it as the role's home, with no
+        /// furniture), then opens the home screen from the system menu.</summary>
         private void OpenHome(ulong homeId, uint level = 1)
         {
             m_game.Server.Broadcast(MyHome(homeId, homeId == 0 ? "" : "Nest", level));
+            m_game.Server.FindRole(LPersistentData.lpRoleId).Furniture = new List<HomeLayoutInfo>();
             m_game.Host.Frames(5);
+            OpenHomeScreen();
+        }
+
+        private void OpenHomeScreen()
+        {
             JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Menu(m_game, "Home"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), JobsE.Errors(m_game));
         }
 
+        /// <summary>Jobs 154, 155, 159, 164 on the stand-in's answers: the home it says there is none of
+        /// is created, kept after going back to login, entered (its empty layout comes), decorated and left.</summary>
         [Fact]
         public void CreateAHome()
         {
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
             OpenHome(0);
-            m_game.Server.Broadcast(MyHome(0, ""));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CreateHomePanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("Maple Valley", m_game.Label("CreateHomePanel/PopupList/Text"));
             int mark = m_game.Mark();
@@ -51,9 +60,28 @@ namespace Game.Tests
             JobsE.Click(m_game, "CreateHomePanel/BtnCreate");
             Assert.True(m_game.WaitForClientMessage("U2GS_CreateHome", mark), JobsE.Errors(m_game));
             Assert.Contains("m_homeName=Nest", m_game.ServerLog.Substring(mark));
-            m_game.Server.Broadcast(MyHome(0x10007, "Nest"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Nest", 3), JobsE.Errors(m_game));
             Assert.Equal("Garden", m_game.Label("HomeInfoPanel/info/buildInfo/grid/openArea/value"));
+            // Back to login and in again: the server still has the home.
+            StartTests.BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/BottomRight/EnterButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null, 60), m_game.Host.DescribeScreens());
+            at = GameUtil.GetLocalPlayer().position2d;
+            OpenHomeScreen();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Nest", 3), JobsE.Errors(m_game));
+            Assert.False(m_game.IsOpen("CreateHomePanel"));
+            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
+            InHome(LPersistentData.lpRoleId);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Nest", 3), JobsE.Errors(m_game));
+            Assert.Equal("0/100", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
+            JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
+            JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
+            Assert.Equal("Nest", m_game.Label("BuildRoomPanel/Anchor/TopLeft/RoomInfo/Name"));
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/ReturnBtn");
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/2/LevelLine/ReplyBtn");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
+            LeaveHome(at);
         }
 
         [Fact]
@@ -192,15 +220,15 @@ namespace Game.Tests
         private GS2U_SendAllFurniInfo_Sync EnterMyHome(params HomeLayoutInfo[] more)
         {
             OpenHome(0x10007);
-            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
-            InHome(LPersistentData.lpRoleId);
             GS2U_SendAllFurniInfo_Sync layout = new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new System.Collections.Generic.List<HomeLayoutInfo>() };
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 24001, m_gridID = 1, m_type = 1 });
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 502, m_roleID = LPersistentData.lpRoleId, m_itemID = 24001, m_gridID = 50, m_type = 1 });
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 503, m_roleID = LPersistentData.lpRoleId, m_itemID = 24003, m_gridID = 25, m_type = 1 });
             layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 504, m_roleID = LPersistentData.lpRoleId, m_itemID = 24004, m_gridID = 116, m_type = 1 });
             layout.m_betweenExampleData.AddRange(more);
-            m_game.Server.Broadcast(layout);
+            m_game.Server.FindRole(LPersistentData.lpRoleId).Furniture = layout.m_betweenExampleData; // the server sends it on entering
+            JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
+            InHome(LPersistentData.lpRoleId);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MyRoomPanel"), 3), JobsE.Errors(m_game));
             return layout;
         }
@@ -276,11 +304,12 @@ namespace Game.Tests
             m_game.Host.Frames(3);
         }
 
-        /// <summary>Waits until the server has moved the hero onto the home's map, then has it say whose home it is.</summary>
+        /// <summary>Waits until the server has moved the hero onto the home's map; the stand-in says whose
+        /// home it is for a home it keeps (the hero's), the test for a friend's.</summary>
         private void InHome(ulong owner)
         {
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null && WorldState.activeScene.mapId == GameServer.Server.HomeMap, 15), JobsE.Errors(m_game));
-            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = owner });
+            if (owner != LPersistentData.lpRoleId) m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = owner });
         }
 
         /// <summary>Leaves my home by its return button.</summary>
