@@ -240,6 +240,15 @@ namespace Game.Tests
             Click("MyGuildPanel/Static/ButtonClose");
         }
 
+        /// <summary>The names of the rows of this list whose select mark is lit.</summary>
+        private string Lit(string grid)
+        {
+            List<string> lit = new List<string>();
+            foreach (UnityEngine.Transform row in m_game.Host.Find(grid).transform)
+                if (row.gameObject.activeSelf && row.Find("select").gameObject.activeSelf) lit.Add(row.Find("name").GetComponent<UILabel>().text);
+            return string.Join(",", lit);
+        }
+
         [Fact]
         public void Job66_GuildShopBuy()
         {
@@ -247,6 +256,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 10 });
             Click("MyGuildPanel/BtnSC");
             Shows("shopPanel/desc/name \"Small Health Potion\"");
+            // Of the two items the potion, shown, is alone lit.
+            Assert.Equal("Small Health Potion", Lit("GuildShopPanel/shopPanel/List/List/grid"));
             // 10 contribution, 50 a potion: the game's tip.
             Click("GuildShopPanel/shopPanel/btn");
             Shows("Not enough guild contribution.");
