@@ -283,6 +283,8 @@ namespace Game.Tests
             // The skill page takes the shop page's place.
             Assert.False(m_game.Host.Find("GuildShopPanel/shopPanel").activeInHierarchy);
             Shows("skillPanel/List/List/grid/2/name \"Might\"");
+            // Of the two skills Toughness, shown, is alone lit.
+            Assert.Equal("Toughness", Lit("GuildShopPanel/skillPanel/List/List/grid"));
             Shows("skillPanel/desc/nextDesc \"Health +50 \"");
             Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
             Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);
