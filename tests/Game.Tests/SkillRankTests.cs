@@ -337,6 +337,9 @@ namespace Game.Tests
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Making");
             Shows("Normal/Exp/Value \"40/100\"");
             Shows("SubList/List/1/Name \"Crafting level 1\""); // the list reads as the tab does
+            // Of the two levels the hero's, level 1, is alone lit.
+            Assert.True(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/1/Select").activeSelf);
+            Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/2/Select").activeSelf);
             // Tapping the vase, then the bed, leaves the bed alone lit.
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1");
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#0");
