@@ -175,9 +175,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Items + "24002/num") == "1", 3), JobsE.Errors(m_game));
             Assert.Equal("2", m_game.Label(Items + "24001/num"));
             Assert.Equal("Oak Bed", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Name"));
+            // The bed, shown, is alone lit; after tapping the vase, the vase alone.
+            Assert.True(m_game.Host.Find(Items + "24001/select").activeSelf);
+            Assert.False(m_game.Host.Find(Items + "24002/select").activeSelf);
             Assert.Equal("Needs a level 1 home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Desc"));
             JobsE.Click(m_game, Items + "24002");
             Assert.Equal("Decorates the home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Info"));
+            Assert.False(m_game.Host.Find(Items + "24001/select").activeSelf);
+            Assert.True(m_game.Host.Find(Items + "24002/select").activeSelf);
             int mark = m_game.Mark();
             JobsE.Click(m_game, "PresentFurniPanel/Anchor/RightPanel/sureBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_GivingFurniTrueForPartner", mark), JobsE.Errors(m_game));
