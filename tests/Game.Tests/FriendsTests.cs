@@ -73,6 +73,9 @@ namespace Game.Tests
             friends.m_listInfo.Add(Friend(97, "Buddy"));
             m_game.Server.Broadcast(friends);
             Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Pal|Buddy|", 5), Rows("Friend") + m_game.GameErrors);
+            // Pal, the first, is the friend picked: his row alone is lit.
+            Assert.True(m_game.Host.Find(Lists + "Friend/panel/96/select").activeSelf);
+            Assert.False(m_game.Host.Find(Lists + "Friend/panel/97/select").activeSelf);
 
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/TimeFriend"));
