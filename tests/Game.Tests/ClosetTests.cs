@@ -33,6 +33,12 @@ namespace Game.Tests
             return rows;
         }
 
+        /// <summary>Whether each row's Selected mark is lit.</summary>
+        private static string Lit(List<GameObject> rows)
+        {
+            return string.Join(" ", rows.ConvertAll(r => r.transform.Find("Selected").gameObject.activeSelf.ToString()));
+        }
+
         [Fact]
         public void WearAFashionPiece()
         {
@@ -40,6 +46,7 @@ namespace Game.Tests
             Assert.Equal("Frost Blade", rows[0].transform.Find("Name").GetComponent<UILabel>().text);
             Assert.True(rows[0].transform.Find("Limit").gameObject.activeSelf);
             JobsE.ClickObject(m_game, rows[0].transform.Find("Btn").gameObject);
+            Assert.Equal("True False", Lit(rows)); // the piece picked alone is lit
             JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[1]);
             Assert.Equal("1d 0h 0m left", m_game.Label(Right + "Time"));
             // Another piece picked after the timed one: its time is no longer counted down, and
@@ -47,6 +54,7 @@ namespace Game.Tests
             Assert.Equal("Rose Blade", rows[1].transform.Find("Name").GetComponent<UILabel>().text);
             JobsE.ClickObject(m_game, rows[1].transform.Find("Btn").gameObject);
             Assert.False(m_game.Host.Find(Right + "Time").activeInHierarchy);
+            Assert.Equal("False True", Lit(rows));
             int mark = m_game.Mark();
             JobsE.Click(m_game, Right + "Btn/Dress");
             Assert.True(m_game.WaitForClientMessage("U2GS_OperateFashion", mark), JobsE.Errors(m_game));
@@ -60,6 +68,9 @@ namespace Game.Tests
             Assert.Equal(new[] { "Blade Pair", "Frost Set" }, JobsE.Rows(m_game, Preview + "CollectionList").ConvertAll(r => r.GetComponent<UILabel>().text));
             Assert.Equal("[6fbf00]Collected[-]", JobsE.Rows(m_game, Preview + "ItemList")[0].transform.Find("label").GetComponent<UILabel>().text);
             Assert.Equal("Physical attack +20", m_game.Label(Preview + "Label/C/content"));
+            // The first collection and its first piece, shown, are alone lit.
+            Assert.Equal("True False", Lit(JobsE.Rows(m_game, Preview + "CollectionList")));
+            Assert.Equal("True False", Lit(JobsE.Rows(m_game, Preview + "ItemList")));
             JobsE.Click(m_game, Preview + "Return/ReturnBtn");
         }
 
