@@ -382,6 +382,9 @@ namespace Game.Tests
             Shows("LeftUpward/head/Label \"Green Slime\"");
             Shows("lockinfo/detail/Label \"A soft green blob.\"");
             Shows("lockinfo/reward/Exp/Exp/Label \"+100\"");
+            // The slime, shown, is alone lit of the two.
+            Assert.True(m_game.Host.Find("MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)#0/select").activeSelf);
+            Assert.False(m_game.Host.Find("MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)#1/select").activeSelf);
             foreach (string popup in new[] { "AttNode", "Process", "RewordProcess", "UnlockTips" })
                 Assert.False(m_game.Host.Find("MHBPanel/" + popup).activeSelf, popup);
             // 212: the slime is killed often enough: unlock its entry.
