@@ -240,6 +240,15 @@ namespace Game.Tests
             Click("MyGuildPanel/Static/ButtonClose");
         }
 
+        /// <summary>The names of the rows of this list whose select mark is lit.</summary>
+        private string Lit(string grid)
+        {
+            List<string> lit = new List<string>();
+            foreach (UnityEngine.Transform row in m_game.Host.Find(grid).transform)
+                if (row.gameObject.activeSelf && row.Find("select").gameObject.activeSelf) lit.Add(row.Find("name").GetComponent<UILabel>().text);
+            return string.Join(",", lit);
+        }
+
         [Fact]
         public void Job66_GuildShopBuy()
         {
@@ -247,6 +256,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 10 });
             Click("MyGuildPanel/BtnSC");
             Shows("shopPanel/desc/name \"Small Health Potion\"");
+            // Of the two items the potion, shown, is alone lit.
+            Assert.Equal("Small Health Potion", Lit("GuildShopPanel/shopPanel/List/List/grid"));
             // 10 contribution, 50 a potion: the game's tip.
             Click("GuildShopPanel/shopPanel/btn");
             Shows("Not enough guild contribution.");
@@ -272,6 +283,8 @@ namespace Game.Tests
             // The skill page takes the shop page's place.
             Assert.False(m_game.Host.Find("GuildShopPanel/shopPanel").activeInHierarchy);
             Shows("skillPanel/List/List/grid/2/name \"Might\"");
+            // Of the two skills Toughness, shown, is alone lit.
+            Assert.Equal("Toughness", Lit("GuildShopPanel/skillPanel/List/List/grid"));
             Shows("skillPanel/desc/nextDesc \"Health +50 \"");
             Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
             Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);

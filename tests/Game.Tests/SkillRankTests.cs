@@ -337,6 +337,9 @@ namespace Game.Tests
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Making");
             Shows("Normal/Exp/Value \"40/100\"");
             Shows("SubList/List/1/Name \"Crafting level 1\""); // the list reads as the tab does
+            // Of the two levels the hero's, level 1, is alone lit.
+            Assert.True(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/1/Select").activeSelf);
+            Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/2/Select").activeSelf);
             // Tapping the vase, then the bed, leaves the bed alone lit.
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1");
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#0");
@@ -379,6 +382,9 @@ namespace Game.Tests
             Shows("LeftUpward/head/Label \"Green Slime\"");
             Shows("lockinfo/detail/Label \"A soft green blob.\"");
             Shows("lockinfo/reward/Exp/Exp/Label \"+100\"");
+            // The slime, shown, is alone lit of the two.
+            Assert.True(m_game.Host.Find("MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)#0/select").activeSelf);
+            Assert.False(m_game.Host.Find("MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeBody/item(Clone)#1/select").activeSelf);
             foreach (string popup in new[] { "AttNode", "Process", "RewordProcess", "UnlockTips" })
                 Assert.False(m_game.Host.Find("MHBPanel/" + popup).activeSelf, popup);
             // 212: the slime is killed often enough: unlock its entry.
