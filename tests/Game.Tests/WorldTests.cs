@@ -419,6 +419,16 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_CollectObj", mark), m_game.GameErrors);
             Assert.Contains("m_code=3001", m_game.ServerLog.Substring(mark));
             Assert.True((Player.position2d - new UnityEngine.Vector2(at.x + 2, at.y + 4)).magnitude <= 3f, "gathered from afar: " + Player.position2d);
+            // Gathered: the herb goes (the player holds clicks until then), and a click on the other herb gathers that one.
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 3001 } });
+            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(3001) == null, 3));
+            mark = m_game.Mark();
+            Assert.True(Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Collection_3002"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_CollectObj", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
+            Assert.Contains("m_code=3002", m_game.ServerLog.Substring(mark));
+            Assert.DoesNotContain("m_code=3001", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 3002 } });
+            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(3002) == null, 3));
         }
 
         [Fact]
