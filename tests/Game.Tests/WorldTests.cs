@@ -419,16 +419,30 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_CollectObj", mark), m_game.GameErrors);
             Assert.Contains("m_code=3001", m_game.ServerLog.Substring(mark));
             Assert.True((Player.position2d - new UnityEngine.Vector2(at.x + 2, at.y + 4)).magnitude <= 3f, "gathered from afar: " + Player.position2d);
-            // Gathered: the herb goes (the player holds clicks until then), and a click on the other herb gathers that one.
-            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 3001 } });
-            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(3001) == null, 3));
+            // A click on the other herb waits while the first is gathered; someone else takes that herb meanwhile,
+            // then the first goes (gathered): the waiting click is dropped, not made on the herb that is gone.
+            int errors = m_game.GameErrors.Length;
+            string scene = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/";
             mark = m_game.Mark();
-            Assert.True(Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Collection_3002"));
-            Assert.True(m_game.WaitForClientMessage("U2GS_CollectObj", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
-            Assert.Contains("m_code=3002", m_game.ServerLog.Substring(mark));
-            Assert.DoesNotContain("m_code=3001", m_game.ServerLog.Substring(mark));
+            Assert.True(Host.Click(scene + "Collection_3002"));
+            Assert.False(m_game.WaitForClientMessage("U2GS_CollectObj", mark, 1));
             m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 3002 } });
             Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(3002) == null, 3));
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 3001 } });
+            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(3001) == null, 3));
+            Host.RunUntil(() => false, 1);
+            Assert.Equal("", m_game.ErrorsSince(errors));
+            // Clicks select again: a new herb is gathered.
+            m_game.Server.Broadcast(new Network.Messages.GS2U_MissionObjectList { m_missionObj_list = new List<Network.Messages.MissionObjInfo> {
+                new Network.Messages.MissionObjInfo { m_code = 3003, m_id = 1, m_x = at.x + 6, m_y = at.y + 4 } } });
+            Assert.True(Host.RunUntil(() => Host.Find(scene + "Collection_3003") != null, 5), m_game.GameErrors);
+            mark = m_game.Mark();
+            Assert.True(Host.Click(scene + "Collection_3003"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_CollectObj", mark), m_game.ServerLog.Substring(mark) + m_game.GameErrors);
+            Assert.Contains("m_code=3003", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 3003 } });
+            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(3003) == null, 3));
+            Assert.Equal("", m_game.ErrorsSince(errors));
         }
 
         [Fact]

@@ -314,6 +314,10 @@ namespace PelnoTra.PlayerBT
             isDragJustEnd = false;
             if (hasSelectObjectHandled != 0)
                 curClicked = null;
+            // A click that waits (while a gather is handled) on what is gone since (removed, or the map
+            // left) is dropped: selecting it would touch a destroyed entity.
+            if (curClicked != null && (owner == null || owner.scene == null || owner.scene.FindEntity(curClicked.code) != curClicked))
+                Erase_ObjectSelected();
         }
 
         /// <summary>Forgets all input, selection and combat.</summary>
