@@ -202,7 +202,9 @@ public class GetMailComponent : MonoBehaviour
                     cell.transform.parent = items;
                     cell.transform.localScale = Vector3.one;
                     // Ids below 30000 are items; 30000 to 99999 are equipment pieces; 100000 and up
-                    // are runes. A tap shows the attachment's tip.
+                    // are runes. A tap shows the attachment's tip; a rune's or a piece's cell shows its
+                    // count as an item's does (above 1).
+                    GameObject box = null;
                     if (item.m_itemID < 30000)
                     {
                         ItemSet.SetTipsItem(cell, item.m_itemID, item.m_itemCount, false);
@@ -210,13 +212,15 @@ public class GetMailComponent : MonoBehaviour
                     else if (item.m_itemID >= 100000)
                     {
                         Database.Cfgrune rune = Database.Cfgrune.Get(item.m_itemID);
-                        ItemSet.SetRune(cell, item.m_itemID, true, false, rune == null ? 0 : rune.quality);
+                        box = ItemSet.SetRune(cell, item.m_itemID, true, false, rune == null ? 0 : rune.quality);
                     }
                     else
                     {
                         Database.Cfgequipment equip = Database.Cfgequipment.GetFromDict(item.m_itemID);
-                        ItemSet.SetEquip(cell, item.m_itemID, true, false, equip == null ? 0 : equip.QualityType, true);
+                        box = ItemSet.SetEquip(cell, item.m_itemID, true, false, equip == null ? 0 : equip.QualityType, true);
                     }
+                    UILabel num = box == null ? null : ItemManagement.GetItemNum(box.transform);
+                    if (num != null && item.m_itemCount > 1) { num.enabled = true; num.text = item.m_itemCount.ToString(); }
                 }
             }
             UIGrid grid = items.GetComponent<UIGrid>();

@@ -53,14 +53,11 @@ public class ItemShowPanel : UIScene
             {
                 ItemSet.SetItem(cell, (int)info.id, info.num, info.isBind != 0);
             }
-            else if (info.id >= 100000)
-            {
-                ItemSet.SetRune(cell, (int)info.id, false, info.isBind != 0, info.quality);
-            }
             else
             {
-                // A piece's cell shows its count as an item's does (above 1).
-                GameObject box = ItemSet.SetEquip(cell, (int)info.id, false, info.isBind != 0, info.quality);
+                // A rune's or a piece's cell shows its count as an item's does (above 1).
+                GameObject box = info.id >= 100000 ? ItemSet.SetRune(cell, (int)info.id, false, info.isBind != 0, info.quality)
+                    : ItemSet.SetEquip(cell, (int)info.id, false, info.isBind != 0, info.quality);
                 UILabel num = box == null ? null : ItemManagement.GetItemNum(box.transform);
                 if (num != null && info.num > 1) { num.enabled = true; num.text = info.num.ToString(); }
             }

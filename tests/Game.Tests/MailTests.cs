@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         /// <summary>Clicks a mail's row; the server answers with its content, two coins and three attachments:
-        /// a piece of equipment (the Training Sword), a piece of furniture (two Oak Beds) and a rune (the Force rune).</summary>
+        /// a piece of equipment (the Training Sword), a piece of furniture (two Oak Beds) and two runes (Force runes).</summary>
         private void Read(ulong id)
         {
             int mark = m_game.Mark();
@@ -63,7 +63,7 @@ namespace Game.Tests
             Assert.Contains("m_mailID=" + id, m_game.ServerLog.Substring(mark));
             GS2U_Mail mail = new GS2U_Mail();
             mail.m_mailDetail = new MailDetail { m_mailID = id, m_mailContent = "Thanks for playing", m_remainDay = 7 };
-            mail.m_mailDetail.m_itemList = new List<MailItem> { new MailItem { m_itemUID = 1, m_itemID = 40101, m_itemNumber = 1 }, new MailItem { m_itemUID = 2, m_itemID = 24001, m_itemNumber = 2 }, new MailItem { m_itemUID = 3, m_itemID = 100001, m_itemNumber = 1 } };
+            mail.m_mailDetail.m_itemList = new List<MailItem> { new MailItem { m_itemUID = 1, m_itemID = 40101, m_itemNumber = 1 }, new MailItem { m_itemUID = 2, m_itemID = 24001, m_itemNumber = 2 }, new MailItem { m_itemUID = 3, m_itemID = 100001, m_itemNumber = 2 } };
             mail.m_mailDetail.m_coinList = new List<MailCoin> { new MailCoin { m_coinType = 1, m_coinNum = 100 }, new MailCoin { m_coinType = 3, m_coinNum = 5 } };
             m_game.Server.Broadcast(mail);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Thanks for playing", 5), m_game.GameErrors);
@@ -84,13 +84,14 @@ namespace Game.Tests
         {
             OpenMailBox(501, 502);
             Read(501);
-            // 100 gold and 5 diamonds, then the sword, the beds and the rune.
+            // 100 gold and 5 diamonds, then the sword, the beds and the runes.
             Assert.Equal(5, Items());
             UnityEngine.Transform box = m_game.Host.Find(Box + "Right_Content/Items").transform;
             System.Func<string, string> num = cell => System.Array.Find(box.Find(cell).GetComponentsInChildren<UILabel>(true), l => l.name == "Num").text;
             Assert.Equal("100", num("Coin1"));
             Assert.Equal("5", num("Coin3"));
             Assert.Equal("2", num("Item2"));
+            Assert.True(Shows("Item3/Item(Clone)/Num \"2\""), m_game.Host.DescribeScreens());
             // Each attachment is drawn by its kind and tells its name on a tap.
             Assert.True(m_game.Host.Click(Box + "Right_Content/Items/Item1/" + box.Find("Item1").GetChild(0).name));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);

@@ -241,13 +241,15 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_RefindResOne", "MessageBoxPanel/Anchor/Offset/Button");
             Assert.Contains("U2GS_RefindResOne m_id=2 m_type=1", m_game.ServerLog.Substring(mark));
-            // The refind's reward: two swords (a piece) and three potions, each cell with its count.
+            // The refind's reward: two swords (a piece), three potions and two force runes, each cell with its count.
             GS2U_ShowGainGoodsOrCoinsInfo gain = new GS2U_ShowGainGoodsOrCoinsInfo();
             gain.m_listGoods.Add(new GainGoodsInfo { m_itemID = 40101, m_itemNum = 2 });
             gain.m_listGoods.Add(new GainGoodsInfo { m_itemID = 10002, m_itemNum = 3 });
+            gain.m_listGoods.Add(new GainGoodsInfo { m_itemID = 100001, m_itemNum = 2 });
             m_game.Server.Broadcast(gain);
             Shows("Item40101/Item(Clone)/Num \"2\"");
             Shows("Item10002/Item(Clone)/Num \"3\"");
+            Shows("Item100001/Item(Clone)/Num \"2\"");
             Click("ItemShowPanel/Bg");
             SetProp(RolebaseAttribute.Diamond, 0);
             Click("NewWelfarePanel/Anchor/BtnClose");
