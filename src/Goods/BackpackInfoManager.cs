@@ -861,8 +861,10 @@ namespace Goods
         private void OnNetMessage(OpenNewBagSlot msg)
         {
             BackpackInfo info = GetOrCreate((ContainerType)msg.m_bagType);
-            info.m_openedCount = Math.Min(info.m_allCount > 0 ? info.m_allCount : int.MaxValue, info.m_openedCount + msg.m_openNum);
+            // The open bag screen unlocks its cells from the old count (ItemStorage.AddLable), so
+            // it hears of them before the count grows.
             Sig.goods.emit_AddBagSlot(msg.m_bagType, msg.m_openNum);
+            info.m_openedCount = Math.Min(info.m_allCount > 0 ? info.m_allCount : int.MaxValue, info.m_openedCount + msg.m_openNum);
         }
 
         #endregion

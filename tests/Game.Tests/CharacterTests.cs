@@ -113,7 +113,15 @@ namespace Game.Tests
             JobsD.Click(m_game, Cells + "26");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
             Assert.Equal("Unlock 2 bag cell(s) for 20 diamonds?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+            int mark = m_game.Mark();
             JobsD.Sends(m_game, "OpenNewBagSlot", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_openNum=2", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("OpenNewBagSlot m_bagType=1 m_openNum=2");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Cells + "26/LockBg").activeSelf, 5), JobsD.Errors(m_game)); // the two cells bought are open
+            Assert.True(m_game.Host.Find(Cells + "27/LockBg").activeSelf);
+            JobsD.Click(m_game, Cells + "27"); // the next cell is still for sale
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Unlock 1 bag cell(s) for 20 diamonds?", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button2");
         }
     
 
