@@ -461,7 +461,7 @@ namespace Guild
         {
             U2GS_Guild_FairgroundRide_Request msg = new U2GS_Guild_FairgroundRide_Request();
             msg.m_itemUID = uid;
-            msg.m_change = change != 0;
+            msg.m_change = change;
             Networker.Instance.SendMessage(msg);
         }
 

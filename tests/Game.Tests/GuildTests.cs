@@ -545,14 +545,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(keeper) != null, 5), JobsB.Errors(m_game));
             Assert.True(m_game.Host.Click(keeper));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), JobsB.Errors(m_game));
-            // Everyone is the choice at open, the one lit; the hero picks herself alone: only her choice is lit.
+            // Everyone is the choice at open, the one lit; the hero picks Others: only that choice is lit, and it is sent (2).
             foreach (string who in new[] { "all", "other", "self" })
                 Assert.Equal(who == "all", m_game.Host.Find("GuildFacilitiesPanel/InformationText/" + who + "/select").activeSelf);
-            Click("GuildFacilitiesPanel/InformationText/self/bg");
+            Click("GuildFacilitiesPanel/InformationText/other/bg");
             foreach (string who in new[] { "all", "other", "self" })
-                Assert.Equal(who == "self", m_game.Host.Find("GuildFacilitiesPanel/InformationText/" + who + "/select").activeSelf);
+                Assert.Equal(who == "other", m_game.Host.Find("GuildFacilitiesPanel/InformationText/" + who + "/select").activeSelf);
             Sends("U2GS_Guild_FairgroundRide_Request", () => Click("GuildFacilitiesPanel/ButtonOne"));
-            Assert.Contains("m_itemUID=7302", m_game.ServerLog);
+            Assert.Contains("m_itemUID=7302 m_change=2", m_game.ServerLog);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() == null, 5));
         }
 

@@ -70,11 +70,11 @@ namespace Network.Messages
         public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_SnowmanDonate_Request; }
     }
 
-    /// <summary>Use (build or ride) the facility item m_itemUID; m_change moves an already built one.</summary>
+    /// <summary>Use (build or ride) the facility item m_itemUID; m_change is who may ride it: 1 everyone, 2 others, 3 the player alone.</summary>
     public class U2GS_Guild_FairgroundRide_Request : SystemRequest
     {
         public ulong m_itemUID;
-        public bool m_change;
+        public byte m_change;
         public override MessageType GetId() { return SystemRequestIds.U2GS_Guild_FairgroundRide_Request; }
     }
 
