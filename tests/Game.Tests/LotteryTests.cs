@@ -334,7 +334,7 @@ namespace Game.Tests
             awards.m_rewardList.Add(new FloatingAward { m_pieceID = 2, m_isGeted = true });
             m_game.Server.Broadcast(awards);
             Bits(true, true);
-            m_game.Host.Frames(2);
+            m_game.Host.RunUntil(() => Singleton<GameSettingData>.Instance.TryGetEnumIndexedServerDataFromDict_Bool((int)EnumIndexedPropInfo.matrixPersonalityStory), 5);
             Click(button);
             Shows("Stone/Left/Stone/Name \"Moonstone\"");
             Shows("Condition/101 \"[312725]Help the elder of Riverside Town.[-]\"");
