@@ -6,7 +6,8 @@ using Common;
 /// <summary>
 /// The team invitations screen (UI/Panel/Team/NewTeamInvitationPanel): one row per pending
 /// invitation (NewTeamManager.invites, newest first) with accept and refuse buttons, which
-/// answer the inviter and drop the row. The list is reloaded when a new invitation arrives.
+/// answer the inviter and drop the row. The list is reloaded when a new invitation arrives, and
+/// the main screen's invitation bubble then shows the count left.
 /// </summary>
 public class NewTeamInvitationPanel : UIScene
 {
@@ -70,6 +71,10 @@ public class NewTeamInvitationPanel : UIScene
         if (grid != null)
             grid.Reposition();
         rootTransform.Find("Anchor/Empty").gameObject.SetActive(mgr.invites.Count == 0);
+        // The main screen's invitation bubble counts the invitations still unanswered.
+        MainPanel mainPanel = UIManager.Instance.FindUISceneByType<MainPanel>(false);
+        if (mainPanel)
+            mainPanel.ShowTeamInvite(mgr.invites.Count > 0, mgr.invites.Count);
     }
 
     private void Answer(ulong inviter, byte agree)

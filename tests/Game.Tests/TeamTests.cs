@@ -148,7 +148,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/teamInvite"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamInvitationPanel"), 5), m_game.GameErrors);
             Assert.True(Shows("Chief"), m_game.Host.DescribeScreens());
+            // Refusing Chief leaves one invitation, which the bubble counts once the screen is closed.
             int mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("NewTeamInvitationPanel/Anchor/Grid/89/BtnRefuse"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_AckInviteJoinTeam", mark), m_game.GameErrors);
+            Assert.Contains("m_inviterPlayerID=89 m_isAgree=0", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.Click("NewTeamInvitationPanel/Anchor/BtnClose"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NewTeamInvitationPanel"), 5));
+            Assert.Equal("1", m_game.Label("MainPanel/Bottom/BottomNode/ShowGrid/teamInvite/value"));
+            Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/teamInvite"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamInvitationPanel"), 5), m_game.GameErrors);
+            mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewTeamInvitationPanel/Anchor/Grid/88/BtnAccept"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_AckInviteJoinTeam", mark), m_game.GameErrors);
             Assert.Contains("m_inviterPlayerID=88", m_game.ServerLog.Substring(mark));
