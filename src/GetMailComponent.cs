@@ -9,7 +9,8 @@ using Network.Messages;
 /// The received-mail page of the mail screen: a row per mail (title, sender, read and attachment
 /// marks), and the selected mail's content with its attachments. Selecting a mail reads it
 /// (asking the server when its content is not cached); the take button takes its attachments,
-/// the lock button keeps it from deletion.
+/// the lock button keeps it from deletion, Delete deletes it and "Delete read" deletes every read
+/// mail with nothing left to take.
 /// </summary>
 public class GetMailComponent : MonoBehaviour
 {
@@ -49,8 +50,11 @@ public class GetMailComponent : MonoBehaviour
         {
             Transform take = m_content.Find("Get_Button");
             if (take != null) UIEventListener.Get(take.gameObject).onClick = delegate { TakeAll(); };
-            Transform del = m_content.Find("Delete_Button");
+            // The delete button is the one MailPanel labels, beside the mail's goods.
+            Transform del = m_content.Find("Mail_Content/Goods/Delete_Button");
             if (del != null) UIEventListener.Get(del.gameObject).onClick = delegate { ConfirmForDel(); };
+            Transform delRead = m_content.Find("DeleteAll_Button");
+            if (delRead != null) UIEventListener.Get(delRead.gameObject).onClick = delegate { ConfirmForDelRead(); };
             Transform lockBtn = m_content.Find("Lock_Button");
             if (lockBtn != null) UIEventListener.Get(lockBtn.gameObject).onClick = delegate { ToggleLock(); };
         }
@@ -307,6 +311,25 @@ public class GetMailComponent : MonoBehaviour
             return;
         }
         Singleton<MailPanelLogic>.Instance.DelMailLock(new List<ulong> { m_selected.m_mailInfo.m_mailID });
+    }
+
+    /// <summary>Offers to delete every read, unlocked mail whose attachments are taken.</summary>
+    private void ConfirmForDelRead()
+    {
+        List<ulong> ids = new List<ulong>();
+        foreach (MailInfoEx mail in m_mails)
+        {
+            bool read = mail.m_mailInfo.m_mailReadTime != 0 || mail.m_mailDetail != null;
+            bool locked = mail.m_mailDetail != null && mail.m_mailDetail.m_isLocked;
+            if (read && !locked && isMailGoodsClear(mail.m_mailInfo.m_mailID))
+            {
+                ids.Add(mail.m_mailInfo.m_mailID);
+            }
+        }
+        if (ids.Count > 0)
+        {
+            Singleton<MailPanelLogic>.Instance.DelMailLock(ids);
+        }
     }
 
     /// <summary>A mail was deleted; when it was the one shown, its content goes with it.</summary>

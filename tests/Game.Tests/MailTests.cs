@@ -124,13 +124,25 @@ namespace Game.Tests
         {
             OpenMailBox(511, 512, true);
             Read(511);
-            Assert.True(m_game.Host.Click(Box + "Right_Content/Delete_Button"));
+            // The Delete the screen labels, then "Delete read" once 512, with nothing to take, is read.
+            Assert.Equal("Delete", m_game.Label(Box + "Right_Content/Mail_Content/Goods/Delete_Button/Label"));
+            Assert.True(m_game.Host.Click(Box + "Right_Content/Mail_Content/Goods/Delete_Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Delete this mail?", 5), m_game.Host.DescribeScreens());
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.WaitForClientMessage("U2GS_GetDeleteMails", mark), m_game.GameErrors);
-            m_game.Server.Broadcast(new GS2U_DeleteMail { m_mailIDs = new List<ulong> { 511, 512 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/511") == null && m_game.Host.Find(Box + "Left_Content/Grid/512") == null, 5), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_DeleteMail { m_mailIDs = new List<ulong> { 511 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/511") == null, 5), m_game.GameErrors);
+            Assert.True(m_game.Host.Click(Box + "Left_Content/Grid/512"));
+            m_game.Server.Broadcast(new GS2U_Mail { m_mailDetail = new MailDetail { m_mailID = 512, m_mailContent = "Hi", m_remainDay = 7 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Hi", 5), m_game.GameErrors);
+            Assert.True(m_game.Host.Click(Box + "Right_Content/DeleteAll_Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Delete this mail?", 5), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_GetDeleteMails", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_DeleteMail { m_mailIDs = new List<ulong> { 512 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/512") == null, 5), m_game.GameErrors);
             Assert.Equal("", m_game.Label(Box + "Right_Content/Text")); // the deleted mail's content goes
             NewFriendsPanel.Close();
         }
