@@ -7,7 +7,7 @@ using Network.Messages;
 
 /// <summary>
 /// The received-mail page of the mail screen: a row per mail (title, sender, read and attachment
-/// marks), and the selected mail's content with its attachments. Selecting a mail reads it
+/// marks; the pop-up lists all mails, the system's or the players'), and the selected mail's content with its attachments. Selecting a mail reads it
 /// (asking the server when its content is not cached); the take button takes its attachments,
 /// the lock button keeps it from deletion, Delete deletes it and "Delete read" deletes every read
 /// mail with nothing left to take.
@@ -19,6 +19,8 @@ public class GetMailComponent : MonoBehaviour
     private Transform m_grid;
     private GameObject m_template;
     private Transform m_content;
+    /// <summary>The mails listed: 0 all, 1 the system's, 2 the players'.</summary>
+    private int m_filter;
 
     /// <summary>True while "take all" runs, so a mail emptied by it is not offered for deletion one by one.</summary>
     public bool revcieAll;
@@ -44,6 +46,31 @@ public class GetMailComponent : MonoBehaviour
         {
             m_template = tmp.gameObject;
             m_template.SetActive(false);
+        }
+        // The list's pop-up picks which mails it shows: all, the system's or the players'.
+        Transform pop = page.Find("Content/Left_List/Pop_Panel");
+        if (pop != null && pop.Find("Show_Select") != null)
+        {
+            GameObject select = pop.Find("Show_Select").gameObject;
+            select.SetActive(false);
+            Transform show = pop.Find("Show_Button");
+            if (show != null) UIEventListener.Get(show.gameObject).onClick = delegate { select.SetActive(!select.activeSelf); };
+            string[] choices = { "All", "System", "Player" };
+            for (int i = 0; i < choices.Length; ++i)
+            {
+                int filter = i;
+                Transform choice = select.transform.Find(choices[i]);
+                if (choice == null) continue;
+                UIEventListener.Get(choice.gameObject).onClick = delegate
+                {
+                    m_filter = filter;
+                    select.SetActive(false);
+                    UILabel value = pop.Find("Show_Button/Num/Value") == null ? null : pop.Find("Show_Button/Num/Value").GetComponent<UILabel>();
+                    UILabel label = choice.Find("Label") == null ? null : choice.Find("Label").GetComponent<UILabel>();
+                    if (value != null && label != null) value.text = label.text;
+                    ReArrangement();
+                };
+            }
         }
         m_content = page.Find("Content/Right_Content");
         if (m_content != null)
@@ -112,6 +139,8 @@ public class GetMailComponent : MonoBehaviour
         foreach (MailInfoEx mail in m_mails)
         {
             MailInfoEx m = mail;
+            bool fromSystem = string.IsNullOrEmpty(m.m_mailInfo.m_senderName);
+            if ((m_filter == 1 && !fromSystem) || (m_filter == 2 && fromSystem)) continue;
             GameObject go = NGUITools.AddChild(m_grid.gameObject, m_template);
             go.SetActive(true);
             go.name = m.m_mailInfo.m_mailID.ToString();

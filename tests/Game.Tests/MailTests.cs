@@ -83,6 +83,16 @@ namespace Game.Tests
         public void ReadAMailAndClaimItsAttachments()
         {
             OpenMailBox(501, 502);
+            // The list's pop-up shows the players' mails only, then all again.
+            const string Pop = Box + "Left_List/Pop_Panel/";
+            Assert.True(m_game.Host.Click(Pop + "Show_Button"));
+            Assert.True(m_game.Host.Click(Pop + "Show_Select/Player"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/501") == null, 5), m_game.Host.DescribeScreens());
+            Assert.NotNull(m_game.Host.Find(Box + "Left_Content/Grid/502"));
+            Assert.Equal("Player", m_game.Label(Pop + "Show_Button/Num/Value"));
+            Assert.True(m_game.Host.Click(Pop + "Show_Button"));
+            Assert.True(m_game.Host.Click(Pop + "Show_Select/All"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/501") != null, 5), m_game.Host.DescribeScreens());
             Read(501);
             // 100 gold and 5 diamonds, then the sword, the beds and the rune.
             Assert.Equal(5, Items());
