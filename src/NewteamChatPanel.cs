@@ -26,6 +26,7 @@ public class NewteamChatPanel : MonoBehaviour
         List<ChatManager.LocalMsg> msgs = Singleton<ChatManager>.Instance.GetChatMsgsByChannel(ChatChannel.TEAM, 0, 1, 0);
         if (msgs == null || msgs.Count == 0 || msgs[msgs.Count - 1]._info == null)
             return;
-        m_line.text = "" + msgs[msgs.Count - 1]._info.m_content;
+        // The line's content is chat markup (<t=0>,,text</t>); the strip shows its words.
+        m_line.text = Singleton<ChatManager>.Instance.GetDisplayContent(HTMLUtilities.ParseContent(msgs[msgs.Count - 1]._info.m_content ?? ""));
     }
 }

@@ -92,6 +92,10 @@ namespace Game.Tests
             Assert.Equal("12", m_game.Label(Members + "71/info/level"));
             Assert.Equal("Power 900", m_game.Label(Members + "71/info/Power"));
             Assert.Equal("Hero", m_game.Label(Members + Me + "/info/Name"));
+            // The chat strip shows the newest team line's words.
+            m_game.Server.Command("GS2U_Chatinfo m_channel=3 m_senderName=Mate m_senderID=71 m_senderLevel=12 m_content=<t=0>,,ready?</t>");
+            m_game.Server.Command("GS2U_Chatinfo m_channel=3 m_senderName=Mate m_senderID=71 m_senderLevel=12 m_content=<t=0>,,go</t>");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewTeamPanel/PanelOffset/NewTeamPanel/bottom/chat/Label") == "go", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             NewTeamPanel.Close();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }
