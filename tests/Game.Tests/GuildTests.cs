@@ -575,6 +575,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7401, m_itemID = 10001, m_number = 6, m_containerType = 1, m_index = 7 } });
             Wishes();
             Shows("grid/0/process/num \"1/5\"");
+            Assert.False(m_game.Host.Find("GuildDonatePanel/tmp").activeInHierarchy); // the row template stays hidden
             Click("GuildDonatePanel/contributePanel/grid/0/contributeBtn");
             // Ann still wants 4: + gives 2; Max then + past the 4 gets the game's tip.
             Click("DonateConfirmPanel/info/AddButton");
@@ -609,6 +610,7 @@ namespace Game.Tests
             Shows("name \"Ann\"");
             Shows("name \"Bea\"");
             Shows("opType \"Received\"");
+            Assert.False(m_game.Host.Find("GuildDonatePanel/recordPanel/tmp").activeInHierarchy); // the record's row template stays hidden
             CloseStray();
         }
 
