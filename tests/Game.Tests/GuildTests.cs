@@ -258,6 +258,7 @@ namespace Game.Tests
             Shows("shopPanel/desc/name \"Small Health Potion\"");
             // Of the two items the potion, shown, is alone lit.
             Assert.Equal("Small Health Potion", Lit("GuildShopPanel/shopPanel/List/List/grid"));
+            Assert.False(m_game.Host.Find("GuildShopPanel/shopPanel/List/Item").activeInHierarchy); // the row template stays hidden
             // 10 contribution, 50 a potion: the game's tip.
             Click("GuildShopPanel/shopPanel/btn");
             Shows("Not enough guild contribution.");
@@ -285,6 +286,7 @@ namespace Game.Tests
             Shows("skillPanel/List/List/grid/2/name \"Might\"");
             // Of the two skills Toughness, shown, is alone lit.
             Assert.Equal("Toughness", Lit("GuildShopPanel/skillPanel/List/List/grid"));
+            Assert.False(m_game.Host.Find("GuildShopPanel/skillPanel/List/Item").activeInHierarchy); // the row template stays hidden
             Shows("skillPanel/desc/nextDesc \"Health +50 \"");
             Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
             Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);
