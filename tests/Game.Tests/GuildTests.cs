@@ -316,6 +316,8 @@ namespace Game.Tests
             Shows("Name \"Bea\"");
             Shows("Value \"900\"");
             Shows("MyPlayerRank/Rank \"No. 3\"");
+            Assert.False(m_game.Host.Find("GuildBossPanel/PanelOffset/Lefttop/ListPanel/item").activeInHierarchy); // the row and card templates stay hidden
+            Assert.False(m_game.Host.Find("GuildBossPanel/PanelOffset/Righttop/Art/item").activeInHierarchy);
             // Two levels reached: the level 3 tab shows that boss with Enter off, the level 2 tab brings Enter back.
             const string tabs = "GuildBossPanel/PanelOffset/LeftBottom/ChangeBtn/list/item(Clone)#";
             UnityEngine.BoxCollider enter = m_game.Host.Find("GuildBossPanel/PanelOffset/RightBottom/EnterBtn").GetComponent<UnityEngine.BoxCollider>();
@@ -359,6 +361,7 @@ namespace Game.Tests
             rank.m_listHurtList.Add(new GuildHurtList { m_name = "Bea", m_hurt = 500 });
             m_game.Server.Broadcast(rank);
             Shows("Name \"Bea\"");
+            Assert.False(m_game.Host.Find("GuildBossRankPanel/Offset/Left/tmp").activeInHierarchy); // the row template stays hidden
             // The buff screen asks for the rank again; the answer shows the next level's price.
             Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
             m_game.Server.Broadcast(rank);
