@@ -398,6 +398,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(apply);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
             Shows("signUp/signUpBtn/tips \"guild funds 500\""); // the sign-up's cost
+            Assert.False(m_game.Host.Find("GuildBattlePanel/List/List/Item").activeInHierarchy); // no guild signed up: the row template stays hidden
             Sends("U2GS_EnterGuildBattle", () => Click("GuildBattlePanel/signUp/signUpBtn"));
             CloseStray();
         }
