@@ -628,6 +628,7 @@ namespace Game.Tests
             Click("MyGuildMemberPanel/Anchor/WishPage/BtnWish");
             Shows("Choose the pet whose fragments you wish for.");
             Shows("grid/1/text \"0/50\"");
+            Assert.False(m_game.Host.Find("GuildWishItemPanel/tmp").activeInHierarchy); // the row template stays hidden
             Click("GuildWishItemPanel/panel/grid/0");
             Shows("Wish for 10 fragments of White Horse from the guild?");
             Sends("U2GS_Guild_Supplicate_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
