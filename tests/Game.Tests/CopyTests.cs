@@ -68,6 +68,7 @@ namespace Game.Tests
         public void Job80_PickAndEnterCopy()
         {
             OpenCopies(50);
+            Assert.False(m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/CopyClone").activeInHierarchy); // the row template stays hidden
             ClickCopy("A quiet copy one adventurer clears alone.");
             Click("CopyPanel/PanelOffset/Copy/Enter");
             Shows("Enter the copy[ Mossy Hollow ]?");
