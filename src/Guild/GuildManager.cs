@@ -742,7 +742,9 @@ namespace Guild
         {
             guildBattleInfo = msg;
             isBattleMatchOver = msg.m_targetGuildID > 0;
-            GuildBattlePanel.Open(msg);
+            GuildBattlePanel panel = GuildBattlePanel.Open(msg);
+            // A screen already drawn (with the last answer, at the click, or before the sign-up) draws this one.
+            if (panel != null && panel.hasLoaded) panel.SignUpCallBack(msg);
         }
 
         #endregion

@@ -400,6 +400,13 @@ namespace Game.Tests
             Shows("signUp/signUpBtn/tips \"guild funds 500\""); // the sign-up's cost
             Assert.False(m_game.Host.Find("GuildBattlePanel/List/List/Item").activeInHierarchy); // no guild signed up: the row template stays hidden
             Sends("U2GS_EnterGuildBattle", () => Click("GuildBattlePanel/signUp/signUpBtn"));
+            // The answer lists the two guilds signed up, this one with its rival: the open screen shows them.
+            apply = new GS2U_GuildBattleApply { m_selfGuildID = 7, m_targetGuildID = 8 };
+            apply.m_list.Add(new GuildBattleInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_fightForce = 900, m_guildLevel = 1 });
+            apply.m_list.Add(new GuildBattleInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_fightForce = 700, m_guildLevel = 2 });
+            m_game.Server.Broadcast(apply);
+            Shows("List/List/8/Lbl1 \"Owls\"");
+            Shows("battle/enemy/name \"Owls\"");
             CloseStray();
         }
 
