@@ -205,8 +205,14 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
         if ((ulong)msg.m_id == LPersistentData.lpRoleId)
         {
             ClearData();
+            ArenaPreparePanel.Close(); // out of the team: its screen goes
             return;
         }
         m_members.RemoveAll(m => m.id == (ulong)msg.m_id);
+        ArenaPreparePanel panel = UIManager.Instance.FindUISceneByType<ArenaPreparePanel>(false);
+        if (panel != null)
+        {
+            panel.UpdatePlayerInfo(null, isMatch);
+        }
     }
 }

@@ -604,6 +604,16 @@ namespace Game.Tests
             m_game.Server.Broadcast(new CrosArenaMatch { m_isMatch = true });
             See(prep + "StartButton/Name", "Cancel");
             Sends("CrosArenaMatch", () => Click(prep + "StartButton"));
+            // The leader removes Ally; the server's answer takes her off the open screen.
+            Click(prep + "TeamList/TeamItem(Clone)#1/CloseButton");
+            int mark = m_game.Mark();
+            Sends("DeleteArenaTeamMember", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_id=77 ", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new DeleteArenaTeamMember { m_id = 77 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(prep + "TeamList/TeamItem(Clone)#1").transform.localScale == UnityEngine.Vector3.zero, 5), JobsB.Errors(m_game)); // her slot is hidden
+            Tip("Hero");
+            m_game.Server.Broadcast(new DeleteArenaTeamMember { m_id = PelnoTra.LPersistentData.lpRoleId }); // out of the team: its screen closes
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaPreparePanel"), 5), JobsB.Errors(m_game));
             Home();
         }
 
