@@ -258,6 +258,7 @@ namespace Game.Tests
             Shows("shopPanel/desc/name \"Small Health Potion\"");
             // Of the two items the potion, shown, is alone lit.
             Assert.Equal("Small Health Potion", Lit("GuildShopPanel/shopPanel/List/List/grid"));
+            Assert.False(m_game.Host.Find("GuildShopPanel/shopPanel/List/Item").activeInHierarchy); // the row template stays hidden
             // 10 contribution, 50 a potion: the game's tip.
             Click("GuildShopPanel/shopPanel/btn");
             Shows("Not enough guild contribution.");
@@ -285,6 +286,7 @@ namespace Game.Tests
             Shows("skillPanel/List/List/grid/2/name \"Might\"");
             // Of the two skills Toughness, shown, is alone lit.
             Assert.Equal("Toughness", Lit("GuildShopPanel/skillPanel/List/List/grid"));
+            Assert.False(m_game.Host.Find("GuildShopPanel/skillPanel/List/Item").activeInHierarchy); // the row template stays hidden
             Shows("skillPanel/desc/nextDesc \"Health +50 \"");
             Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
             Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);
@@ -314,6 +316,8 @@ namespace Game.Tests
             Shows("Name \"Bea\"");
             Shows("Value \"900\"");
             Shows("MyPlayerRank/Rank \"No. 3\"");
+            Assert.False(m_game.Host.Find("GuildBossPanel/PanelOffset/Lefttop/ListPanel/item").activeInHierarchy); // the row and card templates stay hidden
+            Assert.False(m_game.Host.Find("GuildBossPanel/PanelOffset/Righttop/Art/item").activeInHierarchy);
             // Two levels reached: the level 3 tab shows that boss with Enter off, the level 2 tab brings Enter back.
             const string tabs = "GuildBossPanel/PanelOffset/LeftBottom/ChangeBtn/list/item(Clone)#";
             UnityEngine.BoxCollider enter = m_game.Host.Find("GuildBossPanel/PanelOffset/RightBottom/EnterBtn").GetComponent<UnityEngine.BoxCollider>();
@@ -357,6 +361,7 @@ namespace Game.Tests
             rank.m_listHurtList.Add(new GuildHurtList { m_name = "Bea", m_hurt = 500 });
             m_game.Server.Broadcast(rank);
             Shows("Name \"Bea\"");
+            Assert.False(m_game.Host.Find("GuildBossRankPanel/Offset/Left/tmp").activeInHierarchy); // the row template stays hidden
             // The buff screen asks for the rank again; the answer shows the next level's price.
             Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
             m_game.Server.Broadcast(rank);
@@ -393,7 +398,15 @@ namespace Game.Tests
             m_game.Server.Broadcast(apply);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
             Shows("signUp/signUpBtn/tips \"guild funds 500\""); // the sign-up's cost
+            Assert.False(m_game.Host.Find("GuildBattlePanel/List/List/Item").activeInHierarchy); // no guild signed up: the row template stays hidden
             Sends("U2GS_EnterGuildBattle", () => Click("GuildBattlePanel/signUp/signUpBtn"));
+            // The answer lists the two guilds signed up, this one with its rival: the open screen shows them.
+            apply = new GS2U_GuildBattleApply { m_selfGuildID = 7, m_targetGuildID = 8 };
+            apply.m_list.Add(new GuildBattleInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_fightForce = 900, m_guildLevel = 1 });
+            apply.m_list.Add(new GuildBattleInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_fightForce = 700, m_guildLevel = 2 });
+            m_game.Server.Broadcast(apply);
+            Shows("List/List/8/Lbl1 \"Owls\"");
+            Shows("battle/enemy/name \"Owls\"");
             CloseStray();
         }
 
@@ -575,6 +588,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7401, m_itemID = 10001, m_number = 6, m_containerType = 1, m_index = 7 } });
             Wishes();
             Shows("grid/0/process/num \"1/5\"");
+            Assert.False(m_game.Host.Find("GuildDonatePanel/tmp").activeInHierarchy); // the row template stays hidden
             Click("GuildDonatePanel/contributePanel/grid/0/contributeBtn");
             // Ann still wants 4: + gives 2; Max then + past the 4 gets the game's tip.
             Click("DonateConfirmPanel/info/AddButton");
@@ -609,6 +623,7 @@ namespace Game.Tests
             Shows("name \"Ann\"");
             Shows("name \"Bea\"");
             Shows("opType \"Received\"");
+            Assert.False(m_game.Host.Find("GuildDonatePanel/recordPanel/tmp").activeInHierarchy); // the record's row template stays hidden
             CloseStray();
         }
 
@@ -620,6 +635,7 @@ namespace Game.Tests
             Click("MyGuildMemberPanel/Anchor/WishPage/BtnWish");
             Shows("Choose the pet whose fragments you wish for.");
             Shows("grid/1/text \"0/50\"");
+            Assert.False(m_game.Host.Find("GuildWishItemPanel/tmp").activeInHierarchy); // the row template stays hidden
             Click("GuildWishItemPanel/panel/grid/0");
             Shows("Wish for 10 fragments of White Horse from the guild?");
             Sends("U2GS_Guild_Supplicate_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
