@@ -13,7 +13,7 @@ namespace Shop
     /// U2GS_ItemBuyRequest for the mall's tabs and goes through ShopManager.BuyRequest for the
     /// pushed offers (main menu 6/7), or to the caller's own buy action when one is given (the chat horn).
     /// A total the player's diamonds (with bound diamonds, for a bound-diamond price) don't cover
-    /// gets the not-enough tip and buys nothing.
+    /// gets the not-enough tip and buys nothing, and so does a limited goods sold out (the sold-out tip).
     /// </summary>
     public class ShopDetailPanel : UIScene
     {
@@ -89,6 +89,12 @@ namespace Shop
         {
             if (s_info == null)
                 return;
+            // A limited good with none left (the list's sold-out mark) is not bought.
+            if (s_info.m_limitType > 0 && s_info.m_leftcount <= 0)
+            {
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.shop_soldOut), null, null, 0, MsgPriority.Low, true, true);
+                return;
+            }
             int have = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond)
                 + (s_info.m_gold > 0 ? 0 : PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond));
             if (UnitPrice(s_info) * m_count > have)

@@ -19,7 +19,7 @@ namespace Game.Tests
             JobsE.CloseAll(game);
         }
 
-        [Fact]
+        [Fact, NoGameErrors]
         public void BuyInTheMall()
         {
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -58,6 +58,15 @@ namespace Game.Tests
             Assert.Contains("m_db_id=2 m_itemid=10002 m_itemnum=2 m_moneytype=3", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 2 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "3/5", 3), JobsE.Errors(m_game));
+            // The last three bought elsewhere: the good sold out gets the tip and no request.
+            m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 3 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "0/5", 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, Shop + "List2/1");
+            mark = m_game.Mark();
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
+            Assert.True(JobsE.Prompted(m_game, "Sold out."), m_game.Host.DescribeScreens() + JobsE.Errors(m_game));
+            Assert.False(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark, 1f));
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
             // A good dearer than the purse sends the player to the ways of getting diamonds: the recharge screen.
             money.m_props[0].m_value = 5;
             m_game.Server.Broadcast(money);
