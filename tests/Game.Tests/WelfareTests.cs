@@ -90,7 +90,7 @@ namespace Game.Tests
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
 
-        [Fact]
+        [Fact, NoGameErrors]
         public void Job191_MoneyTree()
         {
             SetProp(RolebaseAttribute.Level, 1);
@@ -98,6 +98,7 @@ namespace Game.Tests
             Shakes(0);
             OpenPage("MoneyTree");
             Shows("title \"Coins +5% at your level. Shaken 0/20 times today.\"");
+            See("MoneyTreePanel/Buttons/ButtonThree/gold/Label", "Free shake"); // the first shake's caption
             m_game.Host.Seconds(1.5f);
             Sends("U2GS_MoneyTree", "MoneyTreePanel/Buttons/ButtonThree");
             Shakes(1);
