@@ -105,7 +105,7 @@ namespace Game.Tests
             JobsE.Click(m_game, "PreferentialPushPanel/Anchor/Close");
             Assert.False(m_game.IsOpen("PreferentialPushPanel"), JobsE.Errors(m_game));
         }
-        [Fact]
+        [Fact, NoGameErrors]
         public void BuyFromAnNpcStore()
         {
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -131,6 +131,7 @@ namespace Game.Tests
             Assert.Equal("500", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
             JobsE.Click(m_game, Rows + "2");
             Assert.Equal("Restores 50 mana.", m_game.Label("NPCShopPanel/Anchor/Offset/ShowMessage/Describe"));
+            Assert.Equal("Max", m_game.Label("NPCShopPanel/Anchor/Offset/BuyInfo/MaxButton/Label")); // the count box's Max caption
             JobsE.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), JobsE.Errors(m_game));
             mark = m_game.Mark();
