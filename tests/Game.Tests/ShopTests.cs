@@ -156,7 +156,7 @@ namespace Game.Tests
             store.m_item_list.Add(new LookInfoItem { m_itemid = second, m_sortid = 2, m_type = 100, m_value = 30, m_useLevel = 1 });
             m_game.Server.Broadcast(store);
         }
-        [Fact]
+        [Fact, NoGameErrors]
         public void BuyInTheSecretShop()
         {
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -165,8 +165,11 @@ namespace Game.Tests
             JobsE.Menu(m_game, "Shop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
             int mark = m_game.Mark();
+            Assert.Equal("Mall", m_game.Label("NewShopPanel/PublicUI/TogglesOffset/Toggles/ShopPanel/Name"));
+            Assert.Equal("Exchange", m_game.Label("NewShopPanel/PublicUI/TogglesOffset/Toggles/ResExchangePanel/Name"));
             JobsE.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/SecretShop");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestMysteriousShop", mark), JobsE.Errors(m_game));
+            Assert.Equal("Secret Shop", m_game.Label("NewShopPanel/PublicUI/TopLeft/PageName")); // the tab's name titles the page
             Assert.True(m_game.WaitForClientMessage("U2GS_MallInfo", mark), JobsE.Errors(m_game));
             m_game.Server.Command("GS2U_MysteriousShop m_residueTime=3600");
             GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 4 };
