@@ -18,11 +18,15 @@ namespace Game.Tests
             JobsE.CloseAll(game);
         }
 
-        [Fact]
+        [Fact, NoGameErrors]
         public void BrowseAndBuyListings()
         {
             JobsE.Menu(m_game, "Bussy");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
+            // The tabs are named, and the page opened on (the player's own listings) is titled.
+            Assert.Equal("Mine", m_game.Label("BussyPanel/PublicUI/TopLeft/PageName"));
+            Assert.Equal("Sell", m_game.Label("BussyPanel/PublicUI/TogglesOffset/Toggles/Sell/Name"));
+            Assert.Equal("History", m_game.Label("BussyPanel/PublicUI/TogglesOffset/Toggles/History/Name"));
             JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Buy/SubList/Materials");
             Assert.Equal("Potions", m_game.Label(Buy + "SubList/List/1/Name"));
             Assert.Equal("Scrolls", m_game.Label(Buy + "SubList/List/2/Name"));
