@@ -74,7 +74,7 @@ namespace Game.Tests
             JobsE.Click(m_game, Preview + "Return/ReturnBtn");
         }
 
-        [Fact]
+        [Fact, NoGameErrors]
         public void BuyAFashionPieceForEver()
         {
             m_game.Server.Broadcast(new GS2U_FashionList());
@@ -83,6 +83,9 @@ namespace Game.Tests
             List<GameObject> periods = null;
             Assert.True(m_game.Host.RunUntil(() => (periods = JobsE.Rows(m_game, Right + "TimeLimit/Grid")).Count == 2, 5), JobsE.Errors(m_game));
             Assert.Equal(2, JobsE.Rows(m_game, Right + "Panel/ItemGrid").Count);
+            // The page's title and the switch to the collections are named from the start.
+            Assert.Equal("Wardrobe", m_game.Label("ClosetPanel/PublicUI/TopLeft/PageName"));
+            Assert.Equal("Collections", m_game.Label("ClosetPanel/PublicUI/TopLeft/PageNameSmall"));
             Assert.Equal("Permanent", periods[0].transform.Find("Label").GetComponent<UILabel>().text);
             Assert.Equal("Wardrobe score +10", periods[0].transform.Find("reward").GetComponent<UILabel>().text);
             Assert.Equal("7 days", periods[1].transform.Find("Label").GetComponent<UILabel>().text);
