@@ -24,7 +24,7 @@ namespace Game.Tests
             return new Business { m_activityType = (byte)OperationActivity.OperationActivityType.RechargeMoney, m_id = id, m_name = name, m_des = name, m_platformItemID = platformId, m_pic = "Pay_0", m_claimNum = 1, m_rewardCoinNum = 10, m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400 };
         }
 
-        [Fact]
+        [Fact, NoGameErrors]
         public void TopUpShowsTheOffersAndPayingIsRefused()
         {
             Any_UpdateBitVariant on = new Any_UpdateBitVariant();
@@ -43,6 +43,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "RechargePanel/PanelOffset/List/Grid")).Count == 2
                 && rows[1].transform.Find("Title").GetComponent<UILabel>().text == "A chest of diamonds", 3), JobsE.Errors(m_game));
             Assert.Equal("A pouch of diamonds", rows[0].transform.Find("Title").GetComponent<UILabel>().text);
+            Assert.Equal("Recharge", m_game.Label("RechargePanel/PublicUI/TopLeft/PageName")); // the screen's title
             Assert.Equal("300", rows[1].transform.Find("Diammond").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[1].transform.Find("BuyBtn").gameObject);
