@@ -19,7 +19,7 @@ namespace Game.Tests
             JobsE.CloseAll(game);
         }
 
-        [Fact]
+        [Fact, NoGameErrors]
         public void BuyInTheMall()
         {
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -58,6 +58,15 @@ namespace Game.Tests
             Assert.Contains("m_db_id=2 m_itemid=10002 m_itemnum=2 m_moneytype=3", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 2 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "3/5", 3), JobsE.Errors(m_game));
+            // The last three bought elsewhere: the good sold out gets the tip and no request.
+            m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 3 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "0/5", 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, Shop + "List2/1");
+            mark = m_game.Mark();
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
+            Assert.True(JobsE.Prompted(m_game, "Sold out."), m_game.Host.DescribeScreens() + JobsE.Errors(m_game));
+            Assert.False(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark, 1f));
+            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
             // A good dearer than the purse sends the player to the ways of getting diamonds: the recharge screen.
             money.m_props[0].m_value = 5;
             m_game.Server.Broadcast(money);
@@ -96,7 +105,7 @@ namespace Game.Tests
             JobsE.Click(m_game, "PreferentialPushPanel/Anchor/Close");
             Assert.False(m_game.IsOpen("PreferentialPushPanel"), JobsE.Errors(m_game));
         }
-        [Fact]
+        [Fact, NoGameErrors]
         public void BuyFromAnNpcStore()
         {
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -122,6 +131,7 @@ namespace Game.Tests
             Assert.Equal("500", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
             JobsE.Click(m_game, Rows + "2");
             Assert.Equal("Restores 50 mana.", m_game.Label("NPCShopPanel/Anchor/Offset/ShowMessage/Describe"));
+            Assert.Equal("Max", m_game.Label("NPCShopPanel/Anchor/Offset/BuyInfo/MaxButton/Label")); // the count box's Max caption
             JobsE.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), JobsE.Errors(m_game));
             mark = m_game.Mark();
@@ -146,7 +156,7 @@ namespace Game.Tests
             store.m_item_list.Add(new LookInfoItem { m_itemid = second, m_sortid = 2, m_type = 100, m_value = 30, m_useLevel = 1 });
             m_game.Server.Broadcast(store);
         }
-        [Fact]
+        [Fact, NoGameErrors]
         public void BuyInTheSecretShop()
         {
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -155,8 +165,11 @@ namespace Game.Tests
             JobsE.Menu(m_game, "Shop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
             int mark = m_game.Mark();
+            Assert.Equal("Mall", m_game.Label("NewShopPanel/PublicUI/TogglesOffset/Toggles/ShopPanel/Name"));
+            Assert.Equal("Exchange", m_game.Label("NewShopPanel/PublicUI/TogglesOffset/Toggles/ResExchangePanel/Name"));
             JobsE.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/SecretShop");
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestMysteriousShop", mark), JobsE.Errors(m_game));
+            Assert.Equal("Secret Shop", m_game.Label("NewShopPanel/PublicUI/TopLeft/PageName")); // the tab's name titles the page
             Assert.True(m_game.WaitForClientMessage("U2GS_MallInfo", mark), JobsE.Errors(m_game));
             m_game.Server.Command("GS2U_MysteriousShop m_residueTime=3600");
             GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 4 };
