@@ -226,11 +226,12 @@ public enum ERewardType
     E_ERT_PROP = 3,
 }
 
-/// <summary>How a rune property is computed: as points, or as a percentage.</summary>
+/// <summary>How a rune property is computed (its m_calcType): 0 as points, 1 in basis points, a
+/// rate shown as a percentage (as RuneTips and BaseTips read 1).</summary>
 public enum E_PropType
 {
-    basePoint = 0,
-    percent = 1,
+    point = 0,
+    basePoint = 1,
 }
 
 /// <summary>Item Type values of equipment-like items (wings, one-hand weapons).</summary>

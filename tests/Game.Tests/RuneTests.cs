@@ -49,15 +49,15 @@ namespace Game.Tests
             var first = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 };
             if (tab == "Cast")
             {
-                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 135, m_value = 120, m_calcType = 1 } });
-                first.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 136, m_value = 30, m_calcType = 1 } });
+                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 135, m_value = 120 } });
+                first.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 136, m_value = 30 } });
             }
             list.m_runeList.Add(first);
             if (tab == "Melt")
             {
                 first.m_exp = 50;
-                first.m_baseProps.Add(new BaseProp { m_prop = 135, m_value = 100, m_calcType = 1 });
-                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 136, m_value = 30, m_calcType = 1 } });
+                first.m_baseProps.Add(new BaseProp { m_prop = 135, m_value = 100 });
+                first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 136, m_value = 30 } });
             }
             var second = new RuneInfo { m_runeUID = 7002, m_runeID = 100001, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
             if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 137, m_value = 10 } });
@@ -85,14 +85,14 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_RuneCast", () => JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo"));
             var ack = new GS2U_RuneCastAck();
             var cast = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 };
-            cast.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 140, m_value = 55, m_calcType = 1 } });
-            cast.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 136, m_value = 30, m_calcType = 1 } });
+            cast.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 140, m_value = 0.05f, m_calcType = 1 } }); // a rate
+            cast.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 136, m_value = 30 } }); // points
             ack.m_runeList.Add(cast);
             ack.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 100001, m_level = 1 });
             m_game.Server.Broadcast(ack);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") == "Hit\nPhysical attack\n", 5),
                 m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") + JobsD.Errors(m_game));
-            Assert.Equal("55\n30\n", m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl3"));
+            Assert.Equal("5%\n30\n", m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl3"));
         }
 
         [Fact]
