@@ -687,6 +687,9 @@ namespace Game.Tests
                 Assert.Equal("Become a Knight", m_game.Label(Desc + "Right/Transfer/Text"));
                 Assert.Equal("Sword and shield", m_game.Label(Desc + "Right/Title/Text"));
                 Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
+                JobsD.Click(m_game, Desc + "Right/ShowSkill"); // the Knight's own skills
+                Assert.Equal("Guard Strike", m_game.Label("TransferPanel/Trans/ShowSkill/SkillDesc/SkillName"));
+                JobsD.Click(m_game, "TransferPanel/Trans/TopLeft/Back");
                 JobsD.Click(m_game, Desc + "Right/Transfer");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
                 Assert.Equal("Become a Knight? This cannot be undone.", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
