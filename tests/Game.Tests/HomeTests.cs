@@ -359,7 +359,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(planted);
             m_game.Host.Frames(5);
             Touch(24003);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/PlantInfo") == "Growing: Rose", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/PlantInfo") == "Planted: Rose", 3), JobsE.Errors(m_game));
             Assert.Equal("Planter", m_game.Label("PlantOpMenuPanel/FurnInfo"));
             Assert.DoesNotContain("The plant is watered.", m_game.Host.DescribeScreens());
             mark = m_game.Mark();
@@ -395,6 +395,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(glow, 8), JobsE.Errors(m_game));
             Touch(24003);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/StageInfo") == "Rose is ripe.", 3), JobsE.Errors(m_game));
+            Assert.Equal("Planted: Rose", m_game.Label("PlantOpMenuPanel/PlantInfo")); // the plant's line, at every stage
             int errors = m_game.GameErrors.Length;
             mark = m_game.Mark();
             JobsE.Click(m_game, "PlantOpMenuPanel/Btn5");
