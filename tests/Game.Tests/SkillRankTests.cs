@@ -127,6 +127,7 @@ namespace Game.Tests
             Shows("ItemClone(Clone)/Name \"Copper Earrings\"");
             Assert.False(m_game.Host.Find(equips + "ItemList/Item").activeSelf); // the suit template stays hidden, its copies are the rows
             Click(equips + "ItemList/Panel/List/5"); // the suit's cards recount the bag
+            Assert.True(m_game.Host.Find(equips + "ItemList/Panel/List/5").GetComponent<UIToggle>().value); // a tap on the lit suit keeps it lit
             Shows("ItemClone(Clone)/Item/0/Label \"1/1\"");
             mark = m_game.Mark();
             Sends("U2GS_EqupmentCombin", equips + "Detail/Panel/List/ItemClone(Clone)/Make");
@@ -137,6 +138,9 @@ namespace Game.Tests
             Click("ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Items");
             // 217: a recipe whose material is missing sends the player to where it is got.
             Click(items + "ItemList/Panel/List/2");
+            // The pick moves: the recipe tapped is alone lit.
+            Assert.False(m_game.Host.Find(items + "ItemList/Panel/List/1").GetComponent<UIToggle>().value, m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find(items + "ItemList/Panel/List/2").GetComponent<UIToggle>().value);
             Click(items + "Detail/MakeButton");
             Shows("Not enough materials.");
             Shows("Anchor/Offset/ItemName \"Horn\"");
