@@ -271,6 +271,9 @@ namespace Game.Tests
         public void Job16_InspectAnotherPlayer()
         {
             OpenRivalMenu();
+            // The menu's buttons say what they do.
+            Assert.Equal("View info", m_game.Label("RoleLookInfo/Offset/BtnInfo/LookInfo/Label"));
+            Assert.Equal("Add friend", m_game.Label("RoleLookInfo/Offset/BtnInfo/InviteFriend/Label"));
             // Rival puts on a sword (it has no off-hand): Rival's model draws it, the warrior's default off-hand gone.
             var rivalSkin = PelnoTra.WorldState.activeScene.Find<Player>(2001).skin;
             m_game.Server.Command("GS2U_BroadcastVisibleEquipOn m_code=2001 m_equip.m_equipID=40101");
