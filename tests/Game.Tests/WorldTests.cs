@@ -184,11 +184,13 @@ namespace Game.Tests
         public void Job13_GiveUpAGiantForm()
         {
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=0 m_level=1 m_endTime=60000");
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=0 m_level=1 m_endTime=60000");
             const string icon = "MainPanel/TopLeft/MyHeadOffset/buff/Grid/0";
             Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.one, 5), m_game.GameErrors);
-            // A touch on the icon lists the buffs by name.
+            // A touch on the icon lists the buffs by name and effect.
             Assert.True(Host.Click(icon));
-            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\"") && Host.DescribeScreens().Contains("\"Experience from monsters raised by 10%\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=1");
             Host.Click(icon);
             // A changed form keeps the player from fighting: starting auto-fight offers to give it up.
             Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp"));
