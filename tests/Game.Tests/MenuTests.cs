@@ -198,6 +198,8 @@ namespace Game.Tests
             UnityEngine.Transform hero = m_game.Host.Find("SelectPlayerPanel/Left/PlayerList").transform.GetChild(0);
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/RenameButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReNamePanel"), 5), m_game.Host.DescribeScreens());
+            Assert.Equal("OK", m_game.Label("ReNamePanel/Anchor/BtnOk/Label"));
+            Assert.Equal("Cancel", m_game.Label("ReNamePanel/Anchor/BtnCancel/Label"));
             // No name: the game's own tip, nothing sent.
             m_game.Host.Type("ReNamePanel/Anchor/Input", "");
             Assert.True(m_game.Host.Click("ReNamePanel/Anchor/BtnOk"));
