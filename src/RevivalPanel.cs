@@ -7,9 +7,9 @@ using Network;
 using Network.Messages;
 
 /// <summary>
-/// The revive screen of copies and battle maps (UI/Panel/RevivalPanel), opened when the local
-/// player dies there: the revive button asks the server to revive (U2GS_RequestRevive) and the
-/// leave button leaves the copy (ActivityPanel's leave flow hides the screen meanwhile with
+/// The revive screen (UI/Panel/RevivalPanel), opened when the local player dies on a map that
+/// revives (also the field maps): the revive button asks the server to revive (U2GS_RequestRevive)
+/// and the leave button (hidden on a field map) leaves the copy (ActivityPanel's leave flow hides the screen meanwhile with
 /// SetPanelActive(false) and shows it again when the player stays). In battle mode the player
 /// revives only after a count down.
 /// </summary>
@@ -22,6 +22,7 @@ public class RevivalPanel : UIScene
     private static bool s_battleMode;
     private float m_waitUntil;
     private UILabel m_countDown;
+    private GameObject m_leave;
 
     public static RevivalPanel Open(bool battleMode)
     {
@@ -56,7 +57,8 @@ public class RevivalPanel : UIScene
         base.OnUIResLoaded();
         m_countDown = rootTransform.Find("Anchor/CountDown").GetComponent<UILabel>();
         UIEventListener.Get(rootTransform.Find("Anchor/BtnRevive").gameObject).onClick = OnClickRevive;
-        UIEventListener.Get(rootTransform.Find("Anchor/BtnLeave").gameObject).onClick = ActivityPanel.OnClickLeaveCopyMap;
+        m_leave = rootTransform.Find("Anchor/BtnLeave").gameObject;
+        UIEventListener.Get(m_leave).onClick = ActivityPanel.OnClickLeaveCopyMap;
         Reset();
     }
 
@@ -65,6 +67,12 @@ public class RevivalPanel : UIScene
         m_waitUntil = s_battleMode ? Time.time + BattleReviveWait : Time.time;
         if (m_countDown != null)
             m_countDown.text = string.Empty;
+        // Leave is offered where the main screen offers it (ActivityPanel.UpdateLeaveMapBtnState):
+        // not on a field map, where there is no copy to leave.
+        PelnoTra.Scene world = PelnoTra.WorldState.activeScene;
+        Database.Cfgmapsetting map = world == null ? null : Database.Cfgmapsetting.Get(world.mapId);
+        if (m_leave != null)
+            m_leave.SetActive(map != null && map.type != 0 && !Database.MapUtil.MapIsGuildGrab(map) && !Database.MapUtil.MapIsGuildPVPBattle(map));
     }
 
     public override void OnUpdate()

@@ -209,11 +209,14 @@ namespace Game.Tests
         [Fact]
         public void Job14_ReviveAfterDeath()
         {
+            ChangeMap(1);
             m_game.Server.Command("GS2U_PlayerDead m_code=" + Player.code + " m_revivaType=1 m_normalReviveCDTime=5");
             m_game.Server.Command("GS2U_Dead m_deadActorCode=" + Player.code + " m_killerCode=77 m_killerName=Wolf");
             Assert.True(Host.RunUntil(() => m_game.IsOpen("RevivalPanel"), 8), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(Player.IsDead());
             Assert.Equal("Revive", m_game.Label("RevivalPanel/Anchor/BtnRevive/Label"));
+            // In town there is no copy to leave: only Revive is offered.
+            Assert.False(Host.Find("RevivalPanel/Anchor/BtnLeave").activeInHierarchy);
             int mark = m_game.Mark();
             Assert.True(Host.Click("RevivalPanel/Anchor/BtnRevive"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRevive", mark), m_game.GameErrors);
