@@ -232,6 +232,7 @@ namespace Game.Tests
             // The mode switcher starts closed: the mode button opens it, and it stays open for the pick.
             Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/playermode_button"), Host.DescribeScreens());
             Host.Seconds(1.5f);
+            Assert.Equal("Slaughter mode", m_game.Label("MainPanel/TopLeft/MyHeadOffset/SwitchNode/ModeChange/mode_button_2/Label"));
             Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/ModeChange/mode_button_2"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_ChangePKMode_Request", mark), m_game.GameErrors);
             Assert.Contains("m_mode=" + (int)PKFlag.TeamMode, m_game.ServerLog.Substring(mark));
