@@ -184,11 +184,13 @@ namespace Game.Tests
         public void Job13_GiveUpAGiantForm()
         {
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=0 m_level=1 m_endTime=60000");
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=0 m_level=1 m_endTime=60000");
             const string icon = "MainPanel/TopLeft/MyHeadOffset/buff/Grid/0";
             Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.one, 5), m_game.GameErrors);
-            // A touch on the icon lists the buffs by name.
+            // A touch on the icon lists the buffs by name and effect.
             Assert.True(Host.Click(icon));
-            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\"") && Host.DescribeScreens().Contains("\"Experience from monsters raised by 10%\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=1");
             Host.Click(icon);
             // A changed form keeps the player from fighting: starting auto-fight offers to give it up.
             Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp"));
@@ -207,11 +209,14 @@ namespace Game.Tests
         [Fact]
         public void Job14_ReviveAfterDeath()
         {
+            ChangeMap(1);
             m_game.Server.Command("GS2U_PlayerDead m_code=" + Player.code + " m_revivaType=1 m_normalReviveCDTime=5");
             m_game.Server.Command("GS2U_Dead m_deadActorCode=" + Player.code + " m_killerCode=77 m_killerName=Wolf");
             Assert.True(Host.RunUntil(() => m_game.IsOpen("RevivalPanel"), 8), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(Player.IsDead());
             Assert.Equal("Revive", m_game.Label("RevivalPanel/Anchor/BtnRevive/Label"));
+            // In town there is no copy to leave: only Revive is offered.
+            Assert.False(Host.Find("RevivalPanel/Anchor/BtnLeave").activeInHierarchy);
             int mark = m_game.Mark();
             Assert.True(Host.Click("RevivalPanel/Anchor/BtnRevive"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRevive", mark), m_game.GameErrors);
@@ -227,6 +232,7 @@ namespace Game.Tests
             // The mode switcher starts closed: the mode button opens it, and it stays open for the pick.
             Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/playermode_button"), Host.DescribeScreens());
             Host.Seconds(1.5f);
+            Assert.Equal("Slaughter mode", m_game.Label("MainPanel/TopLeft/MyHeadOffset/SwitchNode/ModeChange/mode_button_2/Label"));
             Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/ModeChange/mode_button_2"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_ChangePKMode_Request", mark), m_game.GameErrors);
             Assert.Contains("m_mode=" + (int)PKFlag.TeamMode, m_game.ServerLog.Substring(mark));
@@ -271,6 +277,9 @@ namespace Game.Tests
         public void Job16_InspectAnotherPlayer()
         {
             OpenRivalMenu();
+            // The menu's buttons say what they do.
+            Assert.Equal("View info", m_game.Label("RoleLookInfo/Offset/BtnInfo/LookInfo/Label"));
+            Assert.Equal("Add friend", m_game.Label("RoleLookInfo/Offset/BtnInfo/InviteFriend/Label"));
             // Rival puts on a sword (it has no off-hand): Rival's model draws it, the warrior's default off-hand gone.
             var rivalSkin = PelnoTra.WorldState.activeScene.Find<Player>(2001).skin;
             m_game.Server.Command("GS2U_BroadcastVisibleEquipOn m_code=2001 m_equip.m_equipID=40101");
