@@ -216,6 +216,7 @@ namespace Game.Tests
             List<GameObject> rows = null;
             Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Rows)).Count == 2, 3), JobsE.Errors(m_game));
             Assert.Equal("[76EE00]Small Mana Potion:[-]Restores 50 mana.", rows[1].transform.Find("Desc").GetComponent<UILabel>().text);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.Host.DescribeScreens(), "Small Mana Potion")); // the row template stays hidden
             Assert.Equal("20", rows[0].transform.Find("Gold/Price").GetComponent<UILabel>().text);
             Assert.Equal("30", rows[1].transform.Find("Gold/Price").GetComponent<UILabel>().text);
             Assert.Equal("Price", rows[1].transform.Find("Gold/Name").GetComponent<UILabel>().text);
