@@ -362,7 +362,7 @@ namespace Game.Tests
             Sends("U2GS_DateShooting_Over", () => m_game.Server.Broadcast(round)); // the targets swim their lanes, then the round is over
             m_game.Host.Seconds(2.5f); // 2 s after the round is over, the targets hide
             m_game.Server.Command("GS2U_Date_RefreshSocre_Sync m_hitA=true m_hitB=true m_score=250");
-            See("EggRewardPanel/Text", "2 targets hit! +250 points");
+            See("EggRewardPanel/Text", "Targets hit: 2. +250 points"); // one wording for 0, 1 and 2 hits
             See("DatePoolParty/Anchor/missTextInfo/Offset/0/curIntegral", "250");
             m_game.Server.Command("GS2U_DateLink_GameEnd_Sync m_id=3 m_score=250 m_time=30");
             See("DateRewardPanel/Anchor/Offset/txtName", "Starlit Pool");
