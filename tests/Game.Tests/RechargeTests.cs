@@ -111,6 +111,9 @@ namespace Game.Tests
             JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
             Assert.True(m_game.WaitForClientMessage("U2GS_AngelInvestment", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+            JobsE.Click(m_game, Pages + "AngelInvestment/BtnBuyAll"); // buying every investment asks in the shop's words
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Confirm the purchase?", 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_AngelInvestment m_id=0", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
         }
         /// <summary>Opens Welfare from the top-right menu's first row, then one of its tabs.</summary>
         private void OpenWelfareTab(string tab)

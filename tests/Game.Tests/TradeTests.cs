@@ -48,7 +48,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find(Sort + "/Up").GetComponent<UIToggle>().value && !m_game.Host.Find(Sort + "/Down").GetComponent<UIToggle>().value);
             JobsE.Click(m_game, Buy + "Goods/List/1");
             JobsE.Click(m_game, Buy + "Buy/BuyBtn");
-            Assert.True(JobsE.Prompted(m_game, "Buy this listing?"), JobsE.Errors(m_game));
+            Assert.True(JobsE.Prompted(m_game, "Confirm the purchase?"), JobsE.Errors(m_game));
             int mark = m_game.Mark();
             JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
             Assert.True(m_game.WaitForClientMessage("U2GS_TradeBuy", mark), JobsE.Errors(m_game));
