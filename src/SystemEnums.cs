@@ -308,10 +308,10 @@ public enum AssignMap
     TeamPetPowerEnter = 1,
 }
 
-/// <summary>Counter kinds of a daily purchase.</summary>
+/// <summary>Counter kinds of a daily purchase: the daily one is the counter type 106 the copy screens read too.</summary>
 public enum DailyBuyCounter
 {
-    DailyCounter = 0,
+    DailyCounter = 106,
     WeeklyCounter = 1,
 }
 

@@ -67,7 +67,7 @@ namespace Game.Tests
         public void Job88_DailyListJoin()
         {
             Home();
-            Counts(1, 2003, 1, 0, 2003, 1); // one entry of the exp map used, one bought
+            Counts(1, 2003, 1, 106, 2003, 1); // one entry of the exp map used, one bought (counter 106, as the copy screens read it)
             OpenDaily();
             string map = Row("Exp Map");
             See(map + "times/playCount/value", "3/4");
