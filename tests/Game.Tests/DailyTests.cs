@@ -125,7 +125,7 @@ namespace Game.Tests
             See("DailyEnterPanel/PanelOffset/Bottom1/Des/Label", "Layer 1; next layer: none (top layer).");
             Assert.False(m_game.Host.Find("DailyEnterPanel/PanelOffset/Bottom2").activeSelf); // the other kinds' pages stay hidden
             Click("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn");
-            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry? It costs 10.");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
             Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             Sends("U2GS_EnterCopyMap", () => Click("DailyEnterPanel/PanelOffset/Bottom1/Single"));
             Home();
@@ -144,7 +144,7 @@ namespace Game.Tests
             Assert.Contains("\"Hard: Goddess Shrine\"", m_game.Host.DescribeScreens());
             See("GuardGoddessPanel/PanelOffset/ButtonOpen/Label", "Buy entries");
             Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
-            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry? It costs 10.");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
             Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             Home();
             Counts(1, 2005, 1, 106, 2005, 1); // the server counts the entry bought
