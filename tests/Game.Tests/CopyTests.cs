@@ -95,6 +95,24 @@ namespace Game.Tests
             Sends("U2GS_buy_action_point", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 22 });
             Shows("PublicUI/TopRight/Vitality/Value \"22\"");
+            // An entry of the Exp Copy bought: the server's count redraws the open screen's entries.
+            GS2U_PropSync gold = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            gold.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 100 });
+            m_game.Server.Broadcast(gold);
+            GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = 1, m_dailyID = 2004, m_dailyValue = 0 });
+            counts.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = 106, m_dailyID = 2004, m_dailyValue = 0 });
+            m_game.Server.Broadcast(counts);
+            m_game.Host.Frames(3);
+            ClickCopy("Waves of monsters for experience.");
+            Shows("ShowInfo/Count \"[FFFF00]2[-]/2\"");
+            Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/AddTimesButton");
+            Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.Contains("m_copyMapID=2004", m_game.ServerLog);
+            counts.m_playerDailyCountList[0].m_dailyValue = 1;
+            counts.m_playerDailyCountList[1].m_dailyValue = 1;
+            m_game.Server.Broadcast(counts);
+            Shows("ShowInfo/Count \"[FFFF00]2[-]/3\"");
             Click("CopyPanel/PublicUI/TopLeft/Close");
         }
 

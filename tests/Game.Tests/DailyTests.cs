@@ -127,6 +127,9 @@ namespace Game.Tests
             Click("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn");
             See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
             Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Counts(1, 2004, 0, 106, 2004, 1); // the server counts the entry bought: the open screen redraws
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/Label", "3/3");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount", "1");
             Sends("U2GS_EnterCopyMap", () => Click("DailyEnterPanel/PanelOffset/Bottom1/Single"));
             Home();
         }
@@ -146,8 +149,10 @@ namespace Game.Tests
             Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
             See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
             Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Counts(106, 2005, 1); // the server counts the entry bought: the open screen redraws
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 1/2");
             Home();
-            Counts(1, 2005, 1, 106, 2005, 1); // the server counts the entry bought
+            Counts(1, 2005, 1, 106, 2005, 1);
             OpenDaily();
             Click(Row("Guard Goddess") + "btn");
             See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 2/2");
