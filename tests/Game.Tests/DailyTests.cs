@@ -156,7 +156,14 @@ namespace Game.Tests
             OpenDaily();
             Click(Row("Guard Goddess") + "btn");
             See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 2/2");
+            // Picking the Hard row moves the pick there: one row lit, and Enter asks for its map.
+            UnityEngine.GameObject rows = m_game.Host.Find("GuardGoddessPanel/PanelOffset/List/Offset");
+            UICamera.Notify(rows.GetComponentsInChildren<UILabel>().First(l => l.text == "Hard: Goddess Shrine").transform.parent.gameObject, "OnClick", null);
+            m_game.Host.Frames(2);
+            Assert.Equal(1, rows.GetComponentsInChildren<UIToggle>().Count(t => t.value));
+            int mark = m_game.Mark();
             Sends("U2GS_EnterCopyMap", () => Click("GuardGoddessPanel/PanelOffset/ButtonOpen"));
+            Assert.Contains("m_copyMapID=2006", m_game.ServerLog.Substring(mark));
             Home();
         }
 
