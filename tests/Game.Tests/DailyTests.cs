@@ -131,6 +131,7 @@ namespace Game.Tests
             See("DailyEnterPanel/PanelOffset/Bottom1/Count/Label", "3/3");
             See("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount", "1");
             Sends("U2GS_EnterCopyMap", () => Click("DailyEnterPanel/PanelOffset/Bottom1/Single"));
+            See(Row("Exp Copy") + "times/playCount/value", "3/3"); // the daily list under it redrew too
             Home();
         }
 
