@@ -201,7 +201,12 @@ namespace Game.Tests
         public void Job92_BraveTrialsFirstKillAndSweep()
         {
             OpenTrials(1, 2, 0);
+            // The first-kill popup waits for its icon: a tap opens it with the floor's awards.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Trials + "RightPanel/time/value") == "02:05", 5));
+            Assert.False(m_game.Host.Find(Trials + "MAPInfoBasePanel/FirstAward").activeSelf);
+            Click(Trials + "LeftPanel/Frist/sprite");
             See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 1");
+            Assert.True(m_game.Host.Find(Trials + "MAPInfoBasePanel/FirstAward/Award").transform.childCount > 1);
             Sends("U2GS_WarriorFirstKillReward_Request", () => Click(Trials + "MAPInfoBasePanel/FirstAward/Get"));
             m_game.Server.Broadcast(new GS2U_WarriorFirstKillReward_Ack { m_isOK = true, m_maxReward = 1 });
             See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 2");
