@@ -218,8 +218,10 @@ namespace Game.Tests
             foreach (Goods.ContainerType bag in new[] { Goods.ContainerType.Item_Location_Bag, Goods.ContainerType.Item_Location_Equip_Bag })
                 m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = (int)bag, m_maxNum = 40, m_openNum = 40 }); // room for the sweep's loot
             Click(Trials + "RightPanel/Atrribute/btnSweepCheckPoint");
-            See("CopyClearPanel/Anchor/Offset/Title/Label", "Mossy Hollow");
+            See("CopyClearPanel/Anchor/Offset/Title/Label", "Trial Tower");
+            int sweep = m_game.Mark();
             Sends("U2GS_SweepWarriorTrial", () => Click("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep"));
+            Assert.Contains("m_mapID=210", m_game.ServerLog.Substring(sweep)); // the floor's map, as a byte carries it
             m_game.Server.Broadcast(new GS2U_SweepWarriorTrialSuccess { m_cur = 2, m_record = 2, m_coin = 40 });
             See(Trials + "RightPanel/time/value", "02:30");
             Home();
@@ -242,17 +244,17 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
             See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
             Sends("U2GS_LeaveCopyMap", () => Click("ConfirmPanel/BtnNo"));
-            // In the trial's copy (2003) OK lifts the floor's platform and asks for the next floor.
-            m_game.Server.Command("Any_ChangeMap m_mapId=2003 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2003 && GameUtil.GetLocalPlayer() != null, 15));
+            // In the trial's copy (210) OK lifts the floor's platform and asks for the next floor.
+            m_game.Server.Command("Any_ChangeMap m_mapId=210 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 210 && GameUtil.GetLocalPlayer() != null, 15));
             m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=1 m_time=120");
             See(count + "Schedule", "Floor 1");
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
             See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
             int mark = m_game.Mark();
             Click("ConfirmPanel/BtnOk");
-            Assert.True(m_game.WaitForClientMessage("U2GS_GoonCopyMap m_mapID=2003", mark, 5f), JobsB.Errors(m_game));
-            m_game.Server.Command("Any_ChangeMap m_mapId=2003 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GoonCopyMap m_mapID=210", mark, 5f), JobsB.Errors(m_game));
+            m_game.Server.Command("Any_ChangeMap m_mapId=210 m_x=20 m_y=20 m_lineID=1");
             m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=2 m_time=150"); // the last floor
             See(count + "Schedule", "Floor 2");
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
