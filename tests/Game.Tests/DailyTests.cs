@@ -67,7 +67,7 @@ namespace Game.Tests
         public void Job88_DailyListJoin()
         {
             Home();
-            Counts(1, 2003, 1, 0, 2003, 1); // one entry of the exp map used, one bought
+            Counts(1, 2003, 1, 106, 2003, 1); // one entry of the exp map used, one bought (counter 106, as the copy screens read it)
             OpenDaily();
             string map = Row("Exp Map");
             See(map + "times/playCount/value", "3/4");
@@ -125,9 +125,13 @@ namespace Game.Tests
             See("DailyEnterPanel/PanelOffset/Bottom1/Des/Label", "Layer 1; next layer: none (top layer).");
             Assert.False(m_game.Host.Find("DailyEnterPanel/PanelOffset/Bottom2").activeSelf); // the other kinds' pages stay hidden
             Click("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn");
-            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry? It costs 10.");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
             Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Counts(1, 2004, 0, 106, 2004, 1); // the server counts the entry bought: the open screen redraws
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/Label", "3/3");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount", "1");
             Sends("U2GS_EnterCopyMap", () => Click("DailyEnterPanel/PanelOffset/Bottom1/Single"));
+            See(Row("Exp Copy") + "times/playCount/value", "3/3"); // the daily list under it redrew too
             Home();
         }
 
@@ -144,14 +148,23 @@ namespace Game.Tests
             Assert.Contains("\"Hard: Goddess Shrine\"", m_game.Host.DescribeScreens());
             See("GuardGoddessPanel/PanelOffset/ButtonOpen/Label", "Buy entries");
             Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
-            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry? It costs 10.");
+            See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
             Sends("U2GS_buy_action_count", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Counts(106, 2005, 1); // the server counts the entry bought: the open screen redraws
+            See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 1/2");
             Home();
-            Counts(1, 2005, 1, 106, 2005, 1); // the server counts the entry bought
+            Counts(1, 2005, 1, 106, 2005, 1);
             OpenDaily();
             Click(Row("Guard Goddess") + "btn");
             See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 2/2");
+            // Picking the Hard row moves the pick there: one row lit, and Enter asks for its map.
+            UnityEngine.GameObject rows = m_game.Host.Find("GuardGoddessPanel/PanelOffset/List/Offset");
+            UICamera.Notify(rows.GetComponentsInChildren<UILabel>().First(l => l.text == "Hard: Goddess Shrine").transform.parent.gameObject, "OnClick", null);
+            m_game.Host.Frames(2);
+            Assert.Equal(1, rows.GetComponentsInChildren<UIToggle>().Count(t => t.value));
+            int mark = m_game.Mark();
             Sends("U2GS_EnterCopyMap", () => Click("GuardGoddessPanel/PanelOffset/ButtonOpen"));
+            Assert.Contains("m_copyMapID=2006", m_game.ServerLog.Substring(mark));
             Home();
         }
 
@@ -188,7 +201,12 @@ namespace Game.Tests
         public void Job92_BraveTrialsFirstKillAndSweep()
         {
             OpenTrials(1, 2, 0);
+            // The first-kill popup waits for its icon: a tap opens it with the floor's awards.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Trials + "RightPanel/time/value") == "02:05", 5));
+            Assert.False(m_game.Host.Find(Trials + "MAPInfoBasePanel/FirstAward").activeSelf);
+            Click(Trials + "LeftPanel/Frist/sprite");
             See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 1");
+            Assert.True(m_game.Host.Find(Trials + "MAPInfoBasePanel/FirstAward/Award").transform.childCount > 1);
             Sends("U2GS_WarriorFirstKillReward_Request", () => Click(Trials + "MAPInfoBasePanel/FirstAward/Get"));
             m_game.Server.Broadcast(new GS2U_WarriorFirstKillReward_Ack { m_isOK = true, m_maxReward = 1 });
             See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 2");
@@ -200,8 +218,10 @@ namespace Game.Tests
             foreach (Goods.ContainerType bag in new[] { Goods.ContainerType.Item_Location_Bag, Goods.ContainerType.Item_Location_Equip_Bag })
                 m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = (int)bag, m_maxNum = 40, m_openNum = 40 }); // room for the sweep's loot
             Click(Trials + "RightPanel/Atrribute/btnSweepCheckPoint");
-            See("CopyClearPanel/Anchor/Offset/Title/Label", "Mossy Hollow");
+            See("CopyClearPanel/Anchor/Offset/Title/Label", "Trial Tower");
+            int sweep = m_game.Mark();
             Sends("U2GS_SweepWarriorTrial", () => Click("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep"));
+            Assert.Contains("m_mapID=210", m_game.ServerLog.Substring(sweep)); // the floor's map, as a byte carries it
             m_game.Server.Broadcast(new GS2U_SweepWarriorTrialSuccess { m_cur = 2, m_record = 2, m_coin = 40 });
             See(Trials + "RightPanel/time/value", "02:30");
             Home();
@@ -224,17 +244,17 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
             See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
             Sends("U2GS_LeaveCopyMap", () => Click("ConfirmPanel/BtnNo"));
-            // In the trial's copy (2003) OK lifts the floor's platform and asks for the next floor.
-            m_game.Server.Command("Any_ChangeMap m_mapId=2003 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2003 && GameUtil.GetLocalPlayer() != null, 15));
+            // In the trial's copy (210) OK lifts the floor's platform and asks for the next floor.
+            m_game.Server.Command("Any_ChangeMap m_mapId=210 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 210 && GameUtil.GetLocalPlayer() != null, 15));
             m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=1 m_time=120");
             See(count + "Schedule", "Floor 1");
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
             See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
             int mark = m_game.Mark();
             Click("ConfirmPanel/BtnOk");
-            Assert.True(m_game.WaitForClientMessage("U2GS_GoonCopyMap m_mapID=2003", mark, 5f), JobsB.Errors(m_game));
-            m_game.Server.Command("Any_ChangeMap m_mapId=2003 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GoonCopyMap m_mapID=210", mark, 5f), JobsB.Errors(m_game));
+            m_game.Server.Command("Any_ChangeMap m_mapId=210 m_x=20 m_y=20 m_lineID=1");
             m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=2 m_time=150"); // the last floor
             See(count + "Schedule", "Floor 2");
             m_game.Server.Command("GS2U_WarriorTrialSuccess m_result=true");
