@@ -4,15 +4,14 @@ using Network.Messages;
 using UnityEngine;
 
 /// <summary>
-/// Renames a role on the role select screen: the name typed is checked for length and sent to
-/// the game server; input is blocked until the server answers (the role select screen handles
-/// the answer and lifts the block).
+/// Renames a role on the role select screen: the name typed is checked as the create screen checks
+/// it (CreatePlayerPanel.CheckPlayerName: length, letters and digits only, no word of
+/// offstringingame, each refused with its own tip) and sent to the game server; input is blocked
+/// until the server answers (the role select screen handles the answer and lifts the block).
 /// </summary>
 public class ReNamePanel : UIScene
 {
     public const string ResPath = "UI/Panel/ReNamePanel";
-    public const int MinNameLength = 1;
-    public const int MaxNameLength = 12;
 
     private ulong m_roleID;
     private UIInput m_input;
@@ -66,10 +65,9 @@ public class ReNamePanel : UIScene
 
     private void OnClick_Ok(GameObject go)
     {
-        string name = m_input != null ? m_input.value : string.Empty;
-        if (!StringUtils.ValidStringLength(ref name, MinNameLength, MaxNameLength))
+        string name;
+        if (!CreatePlayerPanel.CheckPlayerName(m_input != null ? m_input.value : string.Empty, out name))
         {
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.common_inputName_Message));
             return;
         }
         U2GS_ChangeName msg = new U2GS_ChangeName();

@@ -204,8 +204,15 @@ namespace Game.Tests
             m_game.Host.Type("ReNamePanel/Anchor/Input", "");
             Assert.True(m_game.Host.Click("ReNamePanel/Anchor/BtnOk"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Enter a name."), 3), m_game.Host.DescribeScreens());
-            m_game.Host.Type("ReNamePanel/Anchor/Input", "Hero2");
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            // Too long for the create screen's check: its tip, nothing sent.
             int mark = m_game.Mark();
+            m_game.Host.Type("ReNamePanel/Anchor/Input", "HeroHeroHeroHer");
+            Assert.True(m_game.Host.Click("ReNamePanel/Anchor/BtnOk"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("The name may have at most 14 characters."), 3), m_game.Host.DescribeScreens());
+            Assert.DoesNotContain("U2GS_ChangeName", m_game.ServerLog.Substring(mark));
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            m_game.Host.Type("ReNamePanel/Anchor/Input", "Hero2");
             Assert.True(m_game.Host.Click("ReNamePanel/Anchor/BtnOk"));
             Assert.True(m_game.WaitForClientMessage("U2GS_ChangeName", mark));
             Assert.Contains("U2GS_ChangeName m_name=Hero2 m_roleID=1000", m_game.ServerLog.Substring(mark));
