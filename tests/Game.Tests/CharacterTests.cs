@@ -663,8 +663,10 @@ namespace Game.Tests
             Assert.False(m_game.IsOpen("ResolveSettingPanel"));
         }
 
+        /// <summary>Job 129: the trial's end opens the career screen; its skill page names each skill's
+        /// kind in the Type row (skill.tsv SkillInfo_sp), and the change is sent and taken.</summary>
         [Fact]
-        public void ChangeCareerAtTheEndOfTheTrial()
+        public void Job129_ChangeCareerAtTheEndOfTheTrial()
         {
             m_game.EnterWorld();
             var tasks = new GS2U_TaskList(); // the main thread is at the trial of arms: go and see the elder
@@ -688,7 +690,13 @@ namespace Game.Tests
                 Assert.Equal("Sword and shield", m_game.Label(Desc + "Right/Title/Text"));
                 Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
                 JobsD.Click(m_game, Desc + "Right/ShowSkill"); // the Knight's own skills
-                Assert.Equal("Guard Strike", m_game.Label("TransferPanel/Trans/ShowSkill/SkillDesc/SkillName"));
+                const string Skill = "TransferPanel/Trans/ShowSkill/";
+                Assert.Equal("Guard Strike", m_game.Label(Skill + "SkillDesc/SkillName"));
+                Assert.Equal("Normal attack", m_game.Label(Skill + "SkillDesc/Type/Value"));
+                JobsD.Click(m_game, Skill + "SkillTurntable/SkillList/0(Clone)"); // the second skill
+                Assert.Equal("Shield Wall", m_game.Label(Skill + "SkillDesc/SkillName"));
+                Assert.Equal("Active skill", m_game.Label(Skill + "SkillDesc/Type/Value"));
+                Assert.False(m_game.Host.Find(Skill + "SkillTurntable/SkillList/0").GetComponent<UIToggle>().value); // one skill selected at a time
                 JobsD.Click(m_game, "TransferPanel/Trans/TopLeft/Back");
                 JobsD.Click(m_game, Desc + "Right/Transfer");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
