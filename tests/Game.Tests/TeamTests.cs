@@ -145,6 +145,8 @@ namespace Game.Tests
         public void AnswerATeamInvitation()
         {
             Begin();
+            // No bubble before the first invitation.
+            Assert.False(m_game.Host.Find("MainPanel/Bottom/BottomNode/ShowGrid/teamInvite").activeSelf);
             m_game.Server.Command("GS2U_InviteUJoinTeam m_inviterName=Leader m_inviterPlayerID=88");
             m_game.Server.Command("GS2U_InviteUJoinTeam m_inviterName=Chief m_inviterPlayerID=89");
             // The invitation bubble on the main screen counts them and opens them.
