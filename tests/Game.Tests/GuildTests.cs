@@ -558,6 +558,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(keeper) != null, 5), JobsB.Errors(m_game));
             Assert.True(m_game.Host.Click(keeper));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), JobsB.Errors(m_game));
+            // The choices and buttons say what they are.
+            foreach (string caption in new[] { "all/Label \"Everyone\"", "other/Label \"Others\"", "self/Label \"Only me\"", "ButtonOne/Label \"OK\"", "ButtonTwo/Label \"Cancel\"" })
+                Shows(caption);
             // Everyone is the choice at open, the one lit; the hero picks Others: only that choice is lit, and it is sent (2).
             foreach (string who in new[] { "all", "other", "self" })
                 Assert.Equal(who == "all", m_game.Host.Find("GuildFacilitiesPanel/InformationText/" + who + "/select").activeSelf);
@@ -576,6 +579,7 @@ namespace Game.Tests
             // The server seats the hero on a facility: the ride screen opens.
             m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_usedTimes = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() != null, 5), JobsB.Errors(m_game));
+            Shows("right/leave/Label \"Leave\"");
             Sends("U2GS_Guild_FairgroundRideDown_Request", () => Click("GuildFacilitiesPlayPanel/right/leave"));
             m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_isDown = true });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() == null, 5), JobsB.Errors(m_game));
