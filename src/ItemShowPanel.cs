@@ -5,7 +5,8 @@ using Common;
 using Goods;
 
 /// <summary>
-/// Shows a list of items just gained (a grid of item icons with counts); it closes on a click
+/// Shows a list of items just gained (a grid of item icons with counts, each with its describe
+/// under it when it has one); it closes on a click
 /// or, when asked, by itself after closeTime seconds.
 /// </summary>
 public class ItemShowPanel : UIScene
@@ -42,11 +43,18 @@ public class ItemShowPanel : UIScene
         {
             GameObject.Destroy(grid.GetChild(i).gameObject);
         }
+        // Each cell is a copy of the view's Cell, whose Describe is the line under the item.
+        GameObject template = rootTransform.Find("Cell").gameObject;
         foreach (ShowItemInfo info in m_items)
         {
-            GameObject cell = new GameObject("Item" + info.id);
-            cell.transform.parent = grid;
-            cell.transform.localScale = Vector3.one;
+            GameObject cell = NGUITools.AddChild(grid.gameObject, template);
+            cell.name = "Item" + info.id;
+            cell.SetActive(true);
+            // The describe (a critical's multiplier, a box); a cell without one shows none.
+            bool hasDescribe = !string.IsNullOrEmpty(info.describe);
+            UILabel describe = cell.transform.Find("Describe").GetComponent<UILabel>();
+            describe.gameObject.SetActive(hasDescribe);
+            describe.text = hasDescribe ? info.describe : string.Empty;
             // Ids below 30000 are items; 30000 to 99999 are equipment pieces; 100000 and up are
             // runes, each drawn in its own kind of cell with the quality the caller gave.
             if (info.id < 30000)

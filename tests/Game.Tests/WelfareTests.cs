@@ -107,6 +107,13 @@ namespace Game.Tests
             Shows("[ItemShowPanel]\n  Title \"Rewards\"");
             Shows("\"500\"");
             Shows("\"50\"");
+            // Each cell reads its describe under it: the critical on the coins, the box on the box's.
+            Shows("Describe \"Critical x2!\"");
+            Shows("Describe \"Treasure box\"");
+            // A plain shake redraws the popup: its one cell reads no describe.
+            m_game.Server.Command("GS2U_MoneyTreeAck m_totalMoney=400 m_rate=1 m_boxMoney=0");
+            Shows("\"400\"");
+            Assert.DoesNotContain("Describe", m_game.Host.DescribeScreens());
             // The second shake costs 10 diamonds (price row 2); with none it gets the tip, not a shake.
             See("MoneyTreePanel/Buttons/ButtonThree/diamond/Num", "10");
             m_game.Host.Seconds(1.5f);
