@@ -42,7 +42,7 @@ namespace Game.Tests
             OpenPanel(list);
         }
 
-        /// <summary>Two bag runes of one kind (for a forge the first with a random property); the given tab shown.</summary>
+        /// <summary>Two bag runes of one kind (for a forge the first with a random property, and a guard rune of another type); the given tab shown.</summary>
         private void TwoBagRunes(string tab)
         {
             var list = new GS2U_RuneInfoList();
@@ -62,6 +62,12 @@ namespace Game.Tests
             var second = new RuneInfo { m_runeUID = 7002, m_runeID = 100001, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
             if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 137, m_value = 10 } });
             list.m_runeList.Add(second);
+            if (tab == "Cast") // a guard rune, of another type
+            {
+                var guard = new RuneInfo { m_runeUID = 7003, m_runeID = 100002, m_level = 1 };
+                guard.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 137, m_value = 10 } });
+                list.m_runeList.Add(guard);
+            }
             OpenPanel(list);
             JobsD.Click(m_game, "RunePanel/Tab/" + tab);
         }
@@ -75,13 +81,24 @@ namespace Game.Tests
             m_game.Host.Frames(2);
         }
 
+        /// <summary>The bag cell holding a rune (the bag puts better runes first).</summary>
+        private int BagIndex(ulong uid)
+        {
+            Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
+            for (int i = 0; i < grid.childCount; i++)
+                if (grid.GetChild(i).GetComponent<RuneBagItem>().runeUID == uid) return i;
+            return -1;
+        }
+
         [Fact]
         public void ForgeARune()
         {
             TwoBagRunes("Cast");
-            ClickBagRune(0);
+            ClickBagRune(BagIndex(7001));
             JobsD.Click(m_game, "RunePanel/Pages/Cast/LeftRuneItem2");
-            ClickBagRune(1);
+            ClickBagRune(BagIndex(7003)); // the guard rune is refused with the tip, worded for the forge as for the smelt
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Only a rune of the same type as the chosen one can be put in."), 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            ClickBagRune(BagIndex(7002));
             JobsD.Sends(m_game, "U2GS_RuneCast", () => JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo"));
             var ack = new GS2U_RuneCastAck();
             var cast = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 };
