@@ -77,6 +77,8 @@ namespace Game.Tests
         public void SetAssistPets()
         {
             OpenPets();
+            Assert.Equal("Mounts Mounts Assist", m_game.Label("RidePetPanel/PublicUI/TopLeft/PageName") + " " // the page's title and its tabs
+                + m_game.Label("RidePetPanel/PublicUI/TogglesOffset/Toggles/RidePet/Name") + " " + m_game.Label("RidePetPanel/PublicUI/TogglesOffset/Toggles/Assist/Name"));
             JobsD.Click(m_game, "RidePetPanel/PublicUI/TogglesOffset/Toggles/Assist");
             const string Slots = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Assist/RidePetAssistPanel(Clone)/Offset/Assist/AssistPetList/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Slots + "OneKeyButton") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
@@ -112,6 +114,7 @@ namespace Game.Tests
         {
             OpenTerritory();
             const string Cards = Territory + "main/territoryPanel/";
+            Assert.Equal("Pet territory", m_game.Label("PetTerritoryPanel/PublicUI/TopLeft/PageName"));
             Assert.Equal("Territory 1", m_game.Label(Cards + "0/txt"));
             Assert.Equal("7", m_game.Label(Cards + "0/items/grid/0/Num"));
             Assert.Equal("2", m_game.Label(Cards + "0/items/grid/1/Num"));
