@@ -92,7 +92,10 @@ namespace Game.Tests
             records.m_lists.Add(new VisitRecord { m_opType = 1, m_roleID = 11, m_roleName = "Ann", m_timestamp = 100 });
             records.m_lists.Add(new VisitRecord { m_opType = 2, m_roleID = 12, m_roleName = "Bob", m_timestamp = 200, m_opParam3 = 26002 });
             m_game.Server.Broadcast(records);
+            Assert.Equal("Visits Records", m_game.Label("HomeInfoPanel/switchBtns/visit/Label") + " " + m_game.Label("HomeInfoPanel/switchBtns/record/Label"));
+            Assert.False(m_game.Host.Find("HomeInfoPanel/record").activeSelf); // one page at a time, the visits first
             JobsE.Click(m_game, "HomeInfoPanel/switchBtns/record");
+            Assert.False(m_game.Host.Find("HomeInfoPanel/visit").activeSelf);
             Assert.True(m_game.Host.RunUntil(() => (m_game.Label("HomeInfoPanel/record/Page1/List/0/LblCost") ?? "").Contains("Bob picked your Rose."), 3), JobsE.Errors(m_game));
             Assert.Contains("Ann visited", m_game.Label("HomeInfoPanel/record/Page1/List/1/LblCost"));
             Assert.Contains("Bob picked your Rose.", m_game.Label("HomeInfoPanel/info/NearMsg/panel/Grid/0/Value"));
