@@ -172,6 +172,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestLotteryResetTime", mark, 5f), JobsF.Errors(m_game));
             m_game.Server.Command("GS2U_LotteryResetTime m_goldFreeRstTime=0 m_diamondFreeRstTime=0");
             Shows("Offset/title_labe \"Gold Draw\"");
+            Shows("SkipAnimation/Label \"Skip the animation\""); // the skip box's words
             Shows("Btns/needMoney_1 \"Free\"");
             Shows("Btns/needMoney_0 \"90000\"");
             // Ten draws cost gold the player lacks: the game's tip.
