@@ -263,8 +263,11 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21002, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 19 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) >= 2, 5));
             Menu("Fishing");
+            Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Hunting");
+            Shows("Pages/Hunting/Switch/Label \"Auto hunt\""); // the auto-hunt box has words
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Cooking");
             Shows("SubList/List/SubItem(Clone)/Name \"Small Mana Potion\"");
+            Shows("Pages/Cooking/Make/Label \"Make\"");
             Shows("Pages/Cooking/List/Item0/Num \"" + Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) + "/1\"");
             Click(panel + "Pages/Cooking/Make");
             Shows("SubPage_Making/Desc \"Make [Soup]\"");
@@ -308,6 +311,8 @@ namespace Game.Tests
             Click("LifeSkillBuySpiritPanel/Anchor/Offset/Cancel");
             Shows("Pages/Fishing/Num \":0\"");
             Shows("TopLeft/PageName \"Fishing\"");
+            Shows("Pages/Fishing/Buy/Label \"Buy uses\""); // the page's buttons have words
+            Shows("Pages/Fishing/Go/Label \"Go\"");
             Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/MainItem").activeSelf);
             // 209: buy uses of the skill.
             Click(page + "Buy");
