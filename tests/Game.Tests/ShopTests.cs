@@ -187,6 +187,7 @@ namespace Game.Tests
             Assert.Equal("Experience Book", m_game.Label(Goods + "10003/Name"));
             Assert.Equal(green, m_game.Host.Find(Goods + "10003/Name").GetComponent<UILabel>().color);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time").StartsWith("59:"), 3), m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time"));
+            Assert.Equal("New goods in", m_game.Label("NewShopPanel/PanelOffset/SecretShop/TimeName")); // the countdown's words
             JobsE.Click(m_game, Goods + "10003");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), JobsE.Errors(m_game));
             Assert.Equal(green, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
