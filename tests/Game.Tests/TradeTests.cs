@@ -27,6 +27,8 @@ namespace Game.Tests
             Assert.Equal("Mine", m_game.Label("BussyPanel/PublicUI/TopLeft/PageName"));
             Assert.Equal("Sell", m_game.Label("BussyPanel/PublicUI/TogglesOffset/Toggles/Sell/Name"));
             Assert.Equal("History", m_game.Label("BussyPanel/PublicUI/TogglesOffset/Toggles/History/Name"));
+            Assert.False(m_game.Host.Find(Buy + "Goods/List/Item0").activeSelf || m_game.Host.Find(Buy + "Goods/List/Clone").activeSelf); // no empty row before the answer
+            Assert.False(m_game.Host.Find(Buy + "Search/Career/PopupList/Option").activeSelf); // nor an empty search choice
             JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Buy/SubList/Materials");
             Assert.Equal("Potions", m_game.Label(Buy + "SubList/List/1/Name"));
             Assert.Equal("Scrolls", m_game.Label(Buy + "SubList/List/2/Name"));
