@@ -150,6 +150,7 @@ namespace Game.Tests
             Assert.Equal("300 diamonds", m_game.Label("RechargeMonthCard/Info/FirstDay/Desc"));
             Assert.Equal("3200 diamonds in all", m_game.Label("RechargeMonthCard/Info/Total/Desc"));
             Assert.False(m_game.Host.Find("RechargeMonthCard/Rewards/Get").activeSelf);
+            Assert.Equal("Buy", m_game.Label("RechargeMonthCard/Buy/Text")); // the button's words
             JobsE.Click(m_game, "RechargeMonthCard/Buy");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy a month card for 300 diamonds?", 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_Buy4System m_costID=1 m_number=1", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
@@ -157,6 +158,7 @@ namespace Game.Tests
             MonthCardState(begin, begin + 30 * 86400, 1);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Time") == "28 days left", 3), JobsE.Errors(m_game));
             Assert.Equal("1 level", m_game.Label("RechargeMonthCard/Level/LVFrom"));
+            Assert.Equal("Claim", m_game.Label("RechargeMonthCard/Rewards/Get/Text"));
             JobsE.Sends(m_game, "U2GS_MonthCardGettingEvent m_type=3", () => JobsE.Click(m_game, "RechargeMonthCard/Rewards/Get"));
         }
 
