@@ -236,6 +236,7 @@ namespace Game.Tests
             See("GoddessRefindRespanel/ListRefindRes/0/Name", "Daily Quests");
             See("GoddessRefindRespanel/ListRefindRes/1/Count", "Times missed: 1");
             See("GoddessRefindRespanel/ListRefindRes/1/Cost", "30");
+            See("GoddessRefindRespanel/MoneyRefindSwitch/Label", "Refind with diamonds"); // the switch's words
             // Diamonds (the switch's first side): the game asks first.
             Click("GoddessRefindRespanel/ListRefindRes/1/ButtonDiamond");
             Shows("Spend 30 diamonds to refind it?");
