@@ -86,6 +86,7 @@ namespace Game.Tests
         {
             OpenPage("OnlineReward");
             Shows("Rewards/List/2/LeftInfo/Text \"Online for 30 minutes\"");
+            Shows("Rewards/List/1/LeftInfo/NotGet/Label \"Claim\""); // the button's words
             Sends("GetPlayerOnlineReward", "OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
@@ -215,10 +216,12 @@ namespace Game.Tests
             See(rows + "1/Name", "Reach level 1");
             See(rows + "10/Name", "Reach level 10");
             Assert.False(m_game.Host.Find(rows + "10/Get").activeInHierarchy);
+            See(rows + "1/Get/Label", "Claim"); // the buttons' words
             Sends("PlayerLevelReward", rows + "1/Get");
             m_game.Server.Command("GS2U_ReceivePlayerLevelRewardResult m_level=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Assert.False(m_game.Host.Find(rows + "1/Get").activeInHierarchy);
+            See(rows + "1/Geted/Label", "Claimed");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
 
