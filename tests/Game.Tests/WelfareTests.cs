@@ -86,6 +86,7 @@ namespace Game.Tests
         {
             OpenPage("OnlineReward");
             Shows("Rewards/List/2/LeftInfo/Text \"Online for 30 minutes\"");
+            Shows("Rewards/List/1/LeftInfo/NotGet/Label \"Claim\""); // the button's words
             Sends("GetPlayerOnlineReward", "OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
@@ -222,10 +223,12 @@ namespace Game.Tests
             See(rows + "1/Name", "Reach level 1");
             See(rows + "10/Name", "Reach level 10");
             Assert.False(m_game.Host.Find(rows + "10/Get").activeInHierarchy);
+            See(rows + "1/Get/Label", "Claim"); // the buttons' words
             Sends("PlayerLevelReward", rows + "1/Get");
             m_game.Server.Command("GS2U_ReceivePlayerLevelRewardResult m_level=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Assert.False(m_game.Host.Find(rows + "1/Get").activeInHierarchy);
+            See(rows + "1/Geted/Label", "Claimed");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
 
@@ -243,6 +246,7 @@ namespace Game.Tests
             See("GoddessRefindRespanel/ListRefindRes/0/Name", "Daily Quests");
             See("GoddessRefindRespanel/ListRefindRes/1/Count", "Times missed: 1");
             See("GoddessRefindRespanel/ListRefindRes/1/Cost", "30");
+            See("GoddessRefindRespanel/MoneyRefindSwitch/Label", "Refind with diamonds"); // the switch's words
             // Diamonds (the switch's first side): the game asks first.
             Click("GoddessRefindRespanel/ListRefindRes/1/ButtonDiamond");
             Shows("Spend 30 diamonds to refind it?");
