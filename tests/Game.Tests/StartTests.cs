@@ -41,6 +41,7 @@ namespace Game.Tests
             const string Tabs = "ServerListPanel/Anchor/Offset/Toggles/";
             Assert.Equal("Played", m_game.Label(Tabs + "HavePlayer/Text"));
             Assert.Equal("Recommended", m_game.Label(Tabs + "Recommend/Text"));
+            Assert.Equal("Enter game", m_game.Label("ServerListPanel/Bottom/Offset/EnterGame/Label"));
             Assert.True(m_game.Host.Click(Tabs + "Recommend"));
             Assert.True(m_game.Host.Click(Tabs + "00001"));
             Assert.False(m_game.Host.Find(Tabs + "Recommend").GetComponent<UIToggle>().value);
@@ -224,6 +225,9 @@ namespace Game.Tests
             m_game.EnterWorld();
             BackToRoleScreen(m_game);
             m_game.Server.EnterGap = 300; // the map change and the select result frames apart, map change first
+            // The role screen's buttons and the career picker's choices say what they are.
+            Assert.Equal("Enter game", m_game.Label("SelectPlayerPanel/BottomRight/EnterButton/Label"));
+            Assert.Equal("Create role", m_game.Label("SelectPlayerPanel/Bottom/CreateButton/Label"));
             Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
             m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
@@ -235,6 +239,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click(careers + "Magician/Female"), 5));
             Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomLeft/Back"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(careers + "Magician") != null, 5));
+            Assert.Equal("Mage", m_game.Label(careers + "Magician/Label"));
+            Assert.Equal("Female", m_game.Label(careers + "Magician/Female/Label"));
+            Assert.Equal("Ranger", m_game.Label(careers + "Bravo/Label"));
             Assert.True(Lit(careers + "Magician") && !Lit(careers + "Warrior"));
             Assert.True(m_game.Host.Click(careers + "Magician/Female"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10));
@@ -248,6 +255,8 @@ namespace Game.Tests
                 m_game.Host.Frames(2);
                 Assert.True(Lit(diy + pick[1]) && !Lit(diy + pick[0]), pick[1] + "\n" + m_game.Host.DescribeScreens());
             }
+            Assert.Equal("Spirit", m_game.Label(diy + "RaceGroup/Spirit/Label"));
+            Assert.Equal("Create", m_game.Label("CreatePlayerPanel/DIYPanel/BottomRight/Next/Label"));
             // A taken name: the server refuses it and the game says so.
             m_game.Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Hero");
             Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
