@@ -369,6 +369,7 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_CopyMapSchedulePlayAnimation m_animationID=1");
             Assert.True(Host.RunUntil(() => m_game.IsOpen("CinemaPanel"), 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.False(Common.UIManager.Instance.camera.gameObject.activeSelf);
+            Assert.Equal("Skip", m_game.Label("CinemaPanel/TopRight/SpriteLabel")); // the words beside the skip button
             int mark = m_game.Mark();
             Assert.True(Host.Click("CinemaPanel/TopRight/Sprite"));
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayAnimationOver", mark), m_game.GameErrors);
