@@ -36,6 +36,10 @@ namespace Game.Tests
         public void SendOnAChannelAndShowTheAnswer()
         {
             OpenChat();
+            // The channel tabs and the send button say what they are.
+            Assert.Equal("World", m_game.Label("ChatPanel/Anchor/Channel-Grid/B_WORLD/Label"));
+            Assert.Equal("System", m_game.Label("ChatPanel/Anchor/Channel-Grid/F_SYSTEM/Label"));
+            Assert.Equal("Send", m_game.Label("ChatPanel/Anchor/Input-Panel/BtnNode/Button-Send/Label"));
             Assert.True(m_game.Host.Type(Input, "hello all"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-Send"), m_game.Host.DescribeScreens() + m_game.GameErrors);
@@ -89,6 +93,7 @@ namespace Game.Tests
             OpenChat();
             Assert.True(m_game.Host.Click("ChatPanel/Anchor/Input-Panel/BtnNode/Button-LaBa"));
             Assert.Equal("X2", m_game.Label("ChatPanel/Center/LABA/LABACount"));
+            Assert.Equal("Send horn", m_game.Label("ChatPanel/Center/LABA/Send/Label"));
             Assert.True(m_game.Host.Type("ChatPanel/Center/LABA/InputLab", "sale today"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("ChatPanel/Center/LABA/Send"));

@@ -72,6 +72,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.Type(Chat + "Input", "selling "));
             Click(Chat + "Button-Insert");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("InsertPanel"), 5), m_game.GameErrors);
+            Assert.Equal("Phrases", m_game.Label("InsertPanel/Anchor/TypeGrid/Useful/Label"));
+            Assert.Equal("Runes", m_game.Label("InsertPanel/Anchor/RightItems/RightItemsGrid/Rune/Label"));
             Click("InsertPanel/Anchor/TypeGrid/Items");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "10004") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.NotNull(m_game.Host.Find(Items + "10001"));
