@@ -62,6 +62,12 @@ namespace Game.Tests
         public void BrowseTheFriendTempAndBlackLists()
         {
             int mark = OpenFriends();
+            // The pages and the lists' tabs say what they hold; the side list's templates stay hidden.
+            Assert.Equal("Friends", m_game.Label("NewFriendsPanel/PublicUI/TopLeft/PageName"));
+            Assert.Equal("Mail", m_game.Label("NewFriendsPanel/PublicUI/TogglesOffset/Toggles/D_Eamil/Name"));
+            Assert.Equal("Blacklist", m_game.Label(Panel + "friendPanel/Tittle/BlackList/Label"));
+            Assert.Equal("Add friend", m_game.Label(Panel + "friendPanel/addBtn/Label"));
+            Assert.False(m_game.Host.Find("NewFriendsPanel/PublicUI/MainToggle").activeSelf);
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/Friend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
             // No friends yet: the list's hint, and no blacklist card in the chat pane.
