@@ -82,6 +82,8 @@ namespace Game.Tests
         public void CreateATeam()
         {
             OpenHall();
+            Assert.Equal("Create team", m_game.Label(Hall + "rightBottom/creatTeamBtn/Label"));
+            Assert.False(m_game.Host.Find("NewTeamHallPanel/PublicUI/MainToggle").activeSelf);
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "rightBottom/creatTeamBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
@@ -92,6 +94,9 @@ namespace Game.Tests
             Assert.Equal("12", m_game.Label(Members + "71/info/level"));
             Assert.Equal("Power 900", m_game.Label(Members + "71/info/Power"));
             Assert.Equal("Hero", m_game.Label(Members + Me + "/info/Name"));
+            // The buttons say what they do; the friends' bonus stays dark with no friend in the team.
+            Assert.Equal("Leave team", m_game.Label("NewTeamPanel/PanelOffset/NewTeamPanel/rightBottom/btnGrid/leaveBtn/Label"));
+            Assert.False(m_game.Host.Find("NewTeamPanel/PanelOffset/NewTeamPanel/rightTop/friendBuff/friendBuff").activeInHierarchy);
             // The chat strip shows the newest team line's words.
             m_game.Server.Command("GS2U_Chatinfo m_channel=3 m_senderName=Mate m_senderID=71 m_senderLevel=12 m_content=<t=0>,,ready?</t>");
             m_game.Server.Command("GS2U_Chatinfo m_channel=3 m_senderName=Mate m_senderID=71 m_senderLevel=12 m_content=<t=0>,,go</t>");
@@ -270,6 +275,9 @@ namespace Game.Tests
             list.m_playerList.Add(new OnlineMemberSnapshot { m_playerID = 97, m_playerName = "Buddy", m_level = 31, m_career = 101 });
             m_game.Server.Broadcast(list);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewTeamRecommendPanel/panel/grid/1/Name") == "Buddy", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Friends", m_game.Label("NewTeamRecommendPanel/SwitchButton/Friend/Label"));
+            Assert.Equal("Invite", m_game.Label("NewTeamRecommendPanel/panel/grid/1/invitationBtn/Label"));
+            Assert.False(m_game.Host.Find("NewTeamRecommendPanel/tmp").activeSelf);
             Assert.Equal("Pal", m_game.Label("NewTeamRecommendPanel/panel/grid/0/Name"));
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewTeamRecommendPanel/panel/grid/1/invitationBtn"));
@@ -404,6 +412,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5));
             m_game.Server.Command("GS2U_TeamLeaderStartCopymap");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamQuickStartPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Ready", m_game.Label("NewTeamQuickStartPanel/ok/Label"));
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewTeamQuickStartPanel/ok"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
@@ -506,6 +515,7 @@ namespace Game.Tests
             Assert.EndsWith("25", m_game.Label(nearTeams + "Chief/level"));
             // The screen opens on the nearby teams; the players' tab shows the players in their place.
             Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyplayerPanel").activeInHierarchy);
+            Assert.Equal("Players nearby", m_game.Label("TeamPanel/Anchor/Toggle_player/Label"));
             Assert.True(m_game.Host.Click("TeamPanel/Anchor/Toggle_player"));
             m_game.Host.Frames(2);
             Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyTeamPanel").activeInHierarchy);
