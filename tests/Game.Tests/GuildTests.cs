@@ -61,6 +61,11 @@ namespace Game.Tests
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
             m_game.Server.Broadcast(list);
             Shows("List/List/8/Lbl1 \"Owls\"");
+            // The buttons say what they do; a row offers Apply alone.
+            Shows("List/List/8/apply/Label \"Apply\"");
+            Assert.False(m_game.Host.Find("OtherGuildPanel/List/List/8/applyed").activeSelf);
+            Assert.Equal("Quick join", m_game.Label("OtherGuildPanel/BtnJoin/Label"));
+            Assert.Equal("Create guild", m_game.Label("OtherGuildPanel/BtnCreate/Label"));
             // The first guild listed is selected: its details are asked for.
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestGuildInfo_Request", mark, 5f));
         }
@@ -108,6 +113,7 @@ namespace Game.Tests
             NoGuildAndList();
             Click("OtherGuildPanel/BtnCreate");
             Assert.EndsWith("]500", m_game.Label("CreateGuildPanel/BtnCreate/cost/value")); // the Diamond cost, guild_createCost's first entry
+            Assert.Equal("Create", m_game.Label("CreateGuildPanel/BtnCreate/Label"));
             // No name: the game's own tip.
             Click("CreateGuildPanel/BtnCreate");
             Shows(Locale.TextManager.GetText_S(Locale.TextDef.guild_entername));
@@ -131,6 +137,8 @@ namespace Game.Tests
             Click("MainPanel/BottomLeft/System");
             Click("MainMenuPanel/Anchor/Grid/Rank");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<RankPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.Equal("Rankings", m_game.Label("RankPanel/PublicUI/TopLeft/PageName"));
+            Assert.False(m_game.Host.Find("RankPanel/PublicUI/MainToggle").activeSelf);
             // The Guild tab asks for the guild ranking; the server sends two guilds.
             UnityEngine.GameObject tab = null;
             Assert.True(m_game.Host.RunUntil(() =>
@@ -196,6 +204,7 @@ namespace Game.Tests
             InGuild();
             Click("MyGuildPanel/Top/LblDesc");
             m_game.Host.Type("ChangeGuildNoticePanel/LblDesc", "Welcome");
+            Assert.Equal("OK", m_game.Label("ChangeGuildNoticePanel/BtnOk/Label"));
             Sends("U2GS_ChangeNotice", () => Click("ChangeGuildNoticePanel/BtnOk"));
             Assert.Contains("m_guildNotice=Welcome", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 1, m_guildTitle = 9, m_notice = "Welcome" });
@@ -217,6 +226,10 @@ namespace Game.Tests
             Sends("U2GS_OpenGuildForm", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
             m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 3, m_guildTitle = 9 });
             Shows("Top/LblLV \"3\"");
+            // The guild screen's buttons say what they open.
+            Assert.Equal("Upgrade", m_game.Label("MyGuildPanel/BtnJTSJ/Label"));
+            Assert.Equal("Guild shop", m_game.Label("MyGuildPanel/BtnSC/Label"));
+            Assert.Equal("Wishes", m_game.Label("MyGuildPanel/BtnQY/Label"));
             // At the highest level (no row for level 4): the game's tip.
             Click("MyGuildPanel/BtnJTSJ");
             Shows("The guild is at its highest level.");
@@ -259,6 +272,8 @@ namespace Game.Tests
             // Of the two items the potion, shown, is alone lit.
             Assert.Equal("Small Health Potion", Lit("GuildShopPanel/shopPanel/List/List/grid"));
             Assert.False(m_game.Host.Find("GuildShopPanel/shopPanel/List/Item").activeInHierarchy); // the row template stays hidden
+            Assert.Equal("Buy", m_game.Label("GuildShopPanel/shopPanel/btn/Label"));
+            Assert.Equal("Skills", m_game.Label("GuildShopPanel/switchBtns/skillBtn/Label"));
             // 10 contribution, 50 a potion: the game's tip.
             Click("GuildShopPanel/shopPanel/btn");
             Shows("Not enough guild contribution.");
@@ -288,6 +303,7 @@ namespace Game.Tests
             Assert.Equal("Toughness", Lit("GuildShopPanel/skillPanel/List/List/grid"));
             Assert.False(m_game.Host.Find("GuildShopPanel/skillPanel/List/Item").activeInHierarchy); // the row template stays hidden
             Shows("skillPanel/desc/nextDesc \"Health +50 \"");
+            Assert.Equal("Learn", m_game.Label("GuildShopPanel/skillPanel/btn/Label"));
             Sends("U2GS_Guild_Exchange_Request", () => Click("GuildShopPanel/skillPanel/btn"));
             Assert.Contains("m_id=1 m_level=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_Guild_Exchange_Ack { m_id = 1, m_learnLevel = 1, m_validLevel = 1 });
@@ -328,6 +344,9 @@ namespace Game.Tests
             Shows("Des/Name/Index \"Level 2 boss\"");
             Assert.True(enter.enabled);
             Assert.False(m_game.Host.Find(tabs + "2").GetComponent<UIToggle>().value);
+            Assert.Equal("Enter", m_game.Label("GuildBossPanel/PanelOffset/RightBottom/EnterBtn/Label"));
+            Assert.Equal("Guild boss", m_game.Label("GuildBossPanel/PublicUI/TopLeft/PageName"));
+            Assert.False(m_game.Host.Find("GuildBossPanel/PublicUI/MainToggle").activeSelf);
             Click("GuildBossPanel/PanelOffset/RightBottom/EnterBtn");
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
@@ -399,6 +418,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
             Shows("signUp/signUpBtn/tips \"guild funds 500\""); // the sign-up's cost
             Assert.False(m_game.Host.Find("GuildBattlePanel/List/List/Item").activeInHierarchy); // no guild signed up: the row template stays hidden
+            Assert.Equal("Sign up", m_game.Label("GuildBattlePanel/signUp/signUpBtn/Label"));
             Sends("U2GS_EnterGuildBattle", () => Click("GuildBattlePanel/signUp/signUpBtn"));
             // The answer lists the two guilds signed up, this one with its rival: the open screen shows them.
             apply = new GS2U_GuildBattleApply { m_selfGuildID = 7, m_targetGuildID = 8 };
@@ -520,6 +540,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2201 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
             Assert.True(m_game.Host.Click("[ProgramRoot]/[SceneRoot]/[SceneObjects]/[Trigger]/Snowman_1"), "no snowman in the square");
             Shows("submitPanel/desc \"Give the snowman your 3 snowballs? You get gold300，bound gold150！\"");
+            Assert.Equal("Donate", m_game.Label("GuildActivityPanel/submitPanel/submitBtn/Label"));
             Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
             Assert.Contains("m_process=1 m_index=1", m_game.ServerLog);
             // The server's new count shows; a second gift leaves none: the no-snowball view.
@@ -541,6 +562,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildActivityEnterPanel>() != null, 5), JobsB.Errors(m_game));
             // The notice stays snowman_notice (30) seconds.
             m_game.Host.Seconds(1);
+            Assert.Equal("Enter", m_game.Label("GuildActivityEnterPanel/Anchor/Offest/okBtn/Label"));
             Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
             Assert.Contains("m_copyMapID=2201", m_game.ServerLog);
             CloseStray();
