@@ -339,6 +339,10 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/PushFriend"), 5), m_game.Host.DescribeScreens());
             Assert.True(Shows("Rookie"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(Shows("Newbie"));
+            // Add all says so; no row shows Added before its player is asked.
+            Assert.Equal("Add all", m_game.Label("PushFriendPanel/Anchor/Common/oneKeyAgreeCommonBtn/Label"));
+            foreach (UnityEngine.Transform row in m_game.Host.Find("PushFriendPanel/Anchor/Common/Commonpanel").transform)
+                Assert.False(row.Find("Added").gameObject.activeSelf, row.name);
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("PushFriendPanel/Anchor/Common/oneKeyAgreeCommonBtn"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
@@ -484,6 +488,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("FriendGiftPanel/Grid/Item(Clone)"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Small Health Potion", m_game.Label("PresentPanel/Anchor/Offset/Head/Name"));
+            Assert.Equal("Give", m_game.Label("PresentPanel/Anchor/Offset/Buy/ButtonBuy/Label"));
             GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
             friends.m_listInfo.Add(Friend(96, "Pal"));
             friends.m_listInfo.Add(Friend(97, "Buddy"));
