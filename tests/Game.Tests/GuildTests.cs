@@ -443,6 +443,7 @@ namespace Game.Tests
             Shows("TaskContent/honor \"Guild Supplies\"");
             Shows("TaskContent/Target \"Wood handed in(1/5)\"");
             Shows("donateTips/count \"Left today: 3\"");
+            Shows("donateTips/getBtn/Label \"Ask the guild\"");
             Sends("U2GS_GuildLoopTask_WantGet_Request", () => Click("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips/getBtn"));
             Assert.Contains("m_taskID=101", m_game.ServerLog);
             // The server confirms the ask: the strip goes, so it can't be asked twice.
@@ -460,6 +461,7 @@ namespace Game.Tests
         {
             InGuild();
             Click("MyGuildPanel/BtnNSZF");
+            Shows("BtnBless/Label \"Bless\"");
             Sends("U2GS_Guild_GodBless_Request", () => Click("GuildGodPanel/BtnBless"));
             m_game.Server.Command("GS2U_Guild_GodBless_Ack m_blessID=3");
             Shows("Result \"Goddess's Grace\"");
@@ -483,6 +485,7 @@ namespace Game.Tests
             Shows("MemberPage/1/name \"Bea\"");
             Shows("MemberPage/1/lv \"14\"");
             Shows("MemberPage/1/title \"Vice Chairman\"");
+            Shows("Tabs/Member/Label \"Members\"");
             Click("MyGuildMemberPanel/Anchor/BtnClose");
             CloseStray();
         }
@@ -632,6 +635,8 @@ namespace Game.Tests
         {
             // The hero has no wish of her own yet.
             Wishes(false);
+            Shows("Tabs/Wish/Label \"Wishes\"");
+            Shows("WishPage/BtnWish/Label \"Wish\"");
             Click("MyGuildMemberPanel/Anchor/WishPage/BtnWish");
             Shows("Choose the pet whose fragments you wish for.");
             Shows("grid/1/text \"0/50\"");

@@ -298,6 +298,8 @@ namespace Game.Tests
             LoopTasks(2, 101, 1, 102, 0); // one errand done, the patrol taken: the task book opens on it
             const string page = "TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/";
             See(page + "honor", "Guild Patrol");
+            See(page + "levelUpBtn/Label", "Add a star");
+            See("TaskPanel/PanelOffset/Switch/Guild/Below/giveUpbtn/Label", "Give up");
             mark = m_game.Mark();
             JobsB.Click(m_game, page + "refrashBtn"); // the day's free refresh
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestOperateLoopTask", mark), JobsB.Errors(m_game));
