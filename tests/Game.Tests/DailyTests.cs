@@ -662,6 +662,7 @@ namespace Game.Tests
             Tip("South");
             Tip("420");
             Assert.False(m_game.Host.Find("ArenaRankPanel/Anchor/Content/HistoryArenaRank").activeInHierarchy); // the current ranking's tab is on
+            Assert.Equal("Best ever", m_game.Label("ArenaRankPanel/Anchor/SwitchButton/HistoryArenaRank/Label"));
             Sends("U2GS_RequestCrosArenaRanks", () => Click("ArenaRankPanel/Anchor/SwitchButton/HistoryArenaRank"));
             Assert.False(m_game.Host.Find("ArenaRankPanel/Anchor/Content/CurArenaRank").activeInHierarchy); // the history in its place
             GS2U_CrosArenaBattleHighRanks high = new GS2U_CrosArenaBattleHighRanks();
