@@ -100,6 +100,7 @@ namespace Game.Tests
         {
             m_game.EnterWorld(() => { }); // entered afresh: the bag is the one the server sends on entering
             OpenInfo("Package");
+            Assert.Equal(new[] { "Equipment", "Items", "Materials", "Pets" }, new[] { "Equipment", "Item", "Material", "Pet" }.Select(t => m_game.Label(Info + "Right/Package/Toggles/" + t + "/Name"))); // the bag's tabs
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
             m_game.Host.Seconds(1);
             const string Cells = Info + "Right/Package/ItemPackage/Panel/Sprite/";
@@ -365,6 +366,7 @@ namespace Game.Tests
             m_game.Host.Seconds(0.5f);
             Assert.True(m_game.Host.Find(Info + "Center/Intensify/Refining").activeInHierarchy, m_game.Host.DescribeScreens());
             Assert.Equal("Weapon refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
+            Assert.Equal(new[] { "Refine", "Stars", "Gems", "Recast", "Smelt" }, new[] { "Refining", "UpStar", "InlayGem", "Recast", "Smelt" }.Select(t => m_game.Label(Info + "Center/Intensify/Toggles/" + t + "/Name"))); // the equipment page's tabs
             Assert.Equal("+0", m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel"));
             const string Rows = Info + "Center/Intensify/Refining/Part/AttributeList/";
             Assert.Equal("Health", m_game.Label(Rows + "Item0/Name"));
@@ -507,6 +509,8 @@ namespace Game.Tests
             Assert.Equal("Health", m_game.Label(Props + "Progress0"));
             Assert.Equal("20/100", m_game.Label(Props + "Progress0/ProgressLabel"));
             Assert.Equal("5/50", m_game.Label(Props + "Progress1/ProgressLabel"));
+            Assert.Equal("Recast", m_game.Label(Info + "Center/Intensify/Recast/Property/Enchanting/Label"));
+            Assert.Equal("Mastery", m_game.Label(Info + "Center/Intensify/Recast/Toggles/Mastery/Name"));
             JobsD.Sends(m_game, "U2GS_EquipRecast", () => JobsD.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
             Assert.Contains("m_equipPos=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35), m_recastType = 1, m_score = 1 });
@@ -648,6 +652,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
             string[] rows = { "Item", "1", "2", "3", "4" }; // the rows, white to orange
             Assert.Equal(new[] { "White", "Green", "Blue", "Purple", "Yellow" }, rows.Select(r => m_game.Label("ResolveSettingPanel/QualityList/" + r + "/Text")));
+            Assert.Equal("OK", m_game.Label("ResolveSettingPanel/OK/Label"));
+            Assert.Equal("Include gear stronger than worn", m_game.Label("ResolveSettingPanel/HightPower/Label"));
             string[] two = { "ResolveSettingPanel/QualityList/2", "ResolveSettingPanel/QualityList/3" };
             bool[] was = two.Select(r => m_game.Host.Find(r).GetComponent<UIToggle>().value).ToArray();
             foreach (string r in two) JobsD.Click(m_game, r);
