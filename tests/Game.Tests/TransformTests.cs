@@ -108,11 +108,13 @@ namespace Game.Tests
             JobsD.Menu<NewMarriagePanel>(m_game, "Marriage");
             const string P = "NewMarriagePanel/Anchor/";
             Assert.Equal("Ann", m_game.Label(P + "couplePanel/right/couple/wife/name"));
+            Assert.Equal("Ring", m_game.Label(P + "Option/ring/Name"));
             Assert.StartsWith("Raise your closeness", m_game.Label(P + "couplePanel/right/couple/tips/tip"));
             JobsD.Click(m_game, P + "Option/ring");
             Assert.Equal("1", m_game.Label(P + "ringPanel/left/stage/star/starValue"));
             Assert.Equal("Health 100", m_game.Label(P + "ringPanel/right/props/panel/grid/0/label"));
             Assert.Equal("Physical attack 10", m_game.Label(P + "ringPanel/right/props/panel/grid/1/label"));
+            Assert.Equal("Upgrade", m_game.Label(P + "ringPanel/right/upStar/updateBtn/Label"));
             JobsD.Sends(m_game, "U2GS_MarriageRingUp", () => JobsD.Click(m_game, P + "ringPanel/right/upStar/updateBtn"));
             m_game.Server.Command("GS2U_MarriageRingUp_Sync m_topNew=1 m_lvNew=2 m_expNew=10");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(P + "ringPanel/left/stage/star/starValue") == "2", 5), JobsD.Errors(m_game));
