@@ -70,6 +70,7 @@ namespace Game.Tests
             OpenCopies(50);
             Assert.False(m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/CopyClone").activeInHierarchy); // the row template stays hidden
             ClickCopy("A quiet copy one adventurer clears alone.");
+            Assert.Equal("Normal", m_game.Label("CopyPanel/PanelOffset/Difficultys/Grid/Diff1/Sel/Text")); // its one difficulty, picked
             Click("CopyPanel/PanelOffset/Copy/Enter");
             Shows("Enter the copy[ Mossy Hollow ]?");
             Sends("U2GS_EnterCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
