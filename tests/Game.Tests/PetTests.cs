@@ -38,6 +38,8 @@ namespace Game.Tests
         {
             OpenPets();
             Assert.Equal("Snowy", m_game.Label(Info + "Info/PetName"));
+            Assert.Equal("Pets", m_game.Label("RidePetPanel/PublicUI/TogglesOffset/Toggles/RidePet/Name"));
+            Assert.Equal("Rest", m_game.Label(Info + "Info/BtnRest/Label"));
             JobsD.Sends(m_game, "U2GS_HideMountPet", () => JobsD.Click(m_game, Info + "Info/BtnRest"));
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleOut);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
@@ -65,6 +67,7 @@ namespace Game.Tests
             OpenPets(false);
             JobsD.Click(m_game, Info + "List/0"); // the pet whose fragments are in the bag comes first
             Assert.Equal("Fire Fox", m_game.Label(Info + "Info/PetName"));
+            Assert.Equal("Hatch", m_game.Label(Info + "Info/BtnBuy/Label"));
             JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, Info + "Info/BtnBuy"));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9101"); // the fragments are spent
             m_game.Server.Broadcast(new GS2U_PetBaseInfo { m_info = new PetBaseInfo { m_petID = 2, m_petName = "Fire Fox", m_petLevel = 1 } });
@@ -275,6 +278,7 @@ namespace Game.Tests
         public void RenameAPet()
         {
             OpenPets();
+            Assert.Equal("Rename", m_game.Label(Info + "Info/ButtonName1/Label"));
             JobsD.Click(m_game, Info + "Info/ButtonName1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MAndPReNamePanel>() != null, 5), JobsD.Errors(m_game));
             Assert.True(m_game.Host.Type("MAndPReNamePanel/Anchor/Offset/InputName", "Tiger"));
@@ -303,6 +307,7 @@ namespace Game.Tests
         {
             string up = OpenPetDetail();
             Assert.Equal("5/1", m_game.Label(up + "Stuff/Value"));
+            Assert.Equal("Raise stars", m_game.Label(up + "ButtonUpdate/Name"));
             Assert.Equal("Speed 10", m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/5/Label") + " " + m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/5/Value"));
             Assert.False(m_game.Host.Find(up + "Star/2").activeSelf);
             JobsD.Sends(m_game, "U2GS_UpStartPet", () => JobsD.Click(m_game, up + "ButtonUpdate"));
@@ -327,6 +332,7 @@ namespace Game.Tests
             const string Train = "PetUpProps/Anchor/Offset/Up/";
             m_game.Host.Frames(3);
             Assert.Equal("5/1", m_game.Label(Train + "Stuff/Value"));
+            Assert.Equal("Train", m_game.Label(Train + "ButtonUpOne/Label"));
             Assert.Equal("Health", m_game.Label(Train + "List/0/Label"));
             Assert.Equal("40/200", m_game.Label(Train + "List/0/Slider/Value"));
             Assert.Equal("Physical attack", m_game.Label(Train + "List/1/Label"));
@@ -354,6 +360,7 @@ namespace Game.Tests
             horse.m_petProps.Add(new AddProp { m_prop = 136, m_value = 0 });
             string up = OpenPetDetail(horse);
             Assert.Equal("3/1", m_game.Label(up + "Stuff_0/Value"));
+            Assert.Equal("Rebirth", m_game.Label(up + "ButtonReborn/Name"));
             // The horse is sent to rest (its equipment adds nothing then): its level-3 properties still show.
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.Rest);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/0/Value") == "600", 5), m_game.Label("RidePetInfoPanel/Anchor/InfoPanel/Attribute/List/0/Value") + JobsD.Errors(m_game));
@@ -458,6 +465,7 @@ namespace Game.Tests
             Assert.Equal("Hoof Stomp", m_game.Label(skill + "infos/name"));
             Assert.Equal("Deals 180 damage.", m_game.Label(skill + "infos/next/nextDesc"));
             Assert.Equal("5/2", m_game.Label(skill + "cost/item/count")); // five star stones held, two needed
+            Assert.Equal("Upgrade", m_game.Label(skill + "upgradeBtn/Label"));
             JobsD.Sends(m_game, "U2GS_PetSkillOperate", () => JobsD.Click(m_game, skill + "upgradeBtn"));
             Assert.Contains("m_petSkillId=5001", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_UpdatePetSkill { m_petID = 1, m_skillInfo = new PetSkillBaseInfo { m_petSkillId = 5001, m_petSkillLv = 2, m_petSkillIsUnlock = 1 } });
