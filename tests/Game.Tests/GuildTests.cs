@@ -597,6 +597,7 @@ namespace Game.Tests
             Click("DonateConfirmPanel/info/AddButton");
             Shows("info/Input/Label \"2\"");
             int mark = m_game.Mark();
+            Shows("ButtonOne/Label \"Give\"");
             Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
             Assert.Contains("m_roleID=501 m_id=10001 m_count=2", m_game.ServerLog.Substring(mark));
             Click("DonateConfirmPanel/info/MaxButton");
@@ -618,6 +619,7 @@ namespace Game.Tests
         public void Job76_DonationRecord()
         {
             Wishes();
+            Shows("recordBtn/Label \"Record\"");
             Sends("U2GS_GuildLoopTask_History_Request", () => Click("GuildDonatePanel/recordBtn"));
             GS2U_GuildLoopTask_History_Ack ack = new GS2U_GuildLoopTask_History_Ack();
             ack.m_list.Add(new GuildLoopTaskGiveHistory2 { m_level = 12, m_history = new GuildLoopTaskGiveHistory { m_roleID = 501, m_roleName = "Ann", m_tarRoleID = LPersistentData.lpRoleId, m_tarRoleName = "Hero", m_itemID = 10001, m_itemNum = 2 } });
