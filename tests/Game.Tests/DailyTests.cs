@@ -190,6 +190,7 @@ namespace Game.Tests
             See(Trials + "LeftPanel/BOSSname", "Goblin King (first-kill award)");
             See(Trials + "LeftPanel/Hint/text0", "Your power is above the recommended power.");
             Assert.Equal(2, m_game.Host.Find(Trials + "RightPanel/Reward").transform.childCount);
+            Assert.Equal("Challenge", m_game.Label(Trials + "RightPanel/Atrribute/btnCheckPoint/Label"));
             Sends("U2GS_BeginWarriorTrial", () => Click(Trials + "RightPanel/Atrribute/btnCheckPoint"));
             SetProp(RolebaseAttribute.PriProp_PlayerForce, 0); // a new role's power: below floor 2's 600
             m_game.Server.Broadcast(new GS2U_InitWarriorTrialAck { m_cur = 2, m_record = 2, m_max = 2, m_curCount = 1, m_coin = 30 });
@@ -217,6 +218,7 @@ namespace Game.Tests
             Click("ItemShowPanel/Bg");
             foreach (Goods.ContainerType bag in new[] { Goods.ContainerType.Item_Location_Bag, Goods.ContainerType.Item_Location_Equip_Bag })
                 m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = (int)bag, m_maxNum = 40, m_openNum = 40 }); // room for the sweep's loot
+            Assert.Equal("Sweep", m_game.Label(Trials + "RightPanel/Atrribute/btnSweepCheckPoint/Label"));
             Click(Trials + "RightPanel/Atrribute/btnSweepCheckPoint");
             See("CopyClearPanel/Anchor/Offset/Title/Label", "Trial Tower");
             int sweep = m_game.Mark();
@@ -284,6 +286,7 @@ namespace Game.Tests
             // The boss shown (the scout) is the only one lit in the list.
             Assert.Equal(1, m_game.Host.Find(boss + "BossList/List/Offset").transform.Cast<UnityEngine.Transform>().Count(r => r.gameObject.activeSelf && r.Find("Select").gameObject.activeSelf));
             Assert.Equal(2, m_game.Host.Find(boss + "Reward/List").transform.childCount);
+            Assert.Equal("Challenge", m_game.Label(boss + "ButtonChallenge/Label"));
             Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
             Home();
         }
@@ -341,6 +344,7 @@ namespace Game.Tests
             // The dungeon picked (the maze, whose reward shows) is the only one lit.
             string[] lit = new[] { "1", "2", "3" }.Where(n => m_game.Host.Find(date + "List/DragPanel/" + n + "/Select").activeSelf).ToArray();
             Assert.Equal("1", string.Join(",", lit));
+            Assert.Equal("Enter", m_game.Label(date + "enterBtn/Label"));
             Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
             Home();
@@ -441,6 +445,7 @@ namespace Game.Tests
             Tip("No. 1"); // the two ranks of the reward table
             Tip("No. 2");
             const string match = "BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn";
+            Assert.Equal("Match", m_game.Label(match + "/Label"));
             m_game.Server.Broadcast(new GS2U_InitEquip()); // no weapon worn: the game's tip
             m_game.Host.Frames(5);
             Click(match);
@@ -494,6 +499,7 @@ namespace Game.Tests
             See(quiz + "center/Award", "2");
             m_game.Host.Type(quiz + "rightBottom/Input/Input", "Riverside Town");
             int mark = m_game.Mark();
+            Assert.Equal("Send", m_game.Label(quiz + "rightBottom/Input/ButtonSend/Label"));
             Click(quiz + "rightBottom/Input/ButtonSend");
             Assert.True(m_game.WaitForClientMessage("U2GS_PlayerAnswer", mark), JobsB.Errors(m_game));
             Assert.Contains("m_isright=True", m_game.ServerLog.Substring(mark));
@@ -551,6 +557,7 @@ namespace Game.Tests
             Assert.Contains("\"Rival\"", m_game.Host.DescribeScreens());
             Assert.Contains("\"Champion\"", m_game.Host.DescribeScreens());
             See("ArenaPanel/PublicUI/TopLeft/PageName", "Arena");
+            Assert.Equal("Challenge", m_game.Label(Arena + "PlayerCardsShow/List/5000000/Button/Label"));
             Click(Arena + "PlayerCardsShow/List/5000000/Button");
             Sends("U2GS_ChallengeByRoleID", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             // The second open builds the kept opponents and then the server's list: one box, one challenge.
@@ -570,6 +577,7 @@ namespace Game.Tests
             OpenArena();
             Assert.StartsWith("Refresh", m_game.Label(Arena + "ContentsFrame/PlayerArenaInteraction/RefreshOpponent_Btn/Label")); // its cooldown reads "Refresh(2.3)"
             Assert.False(m_game.Host.Find(Arena + "SubPanel/BattleRecordPanel").activeSelf); // the record opens on its button
+            Assert.Equal("Record", m_game.Label(Arena + "ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn/Label"));
             Sends("U2GS_RequestRecord", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/BattleRecord_Btn"));
             GS2U_BattleNotes notes = new GS2U_BattleNotes();
             notes.m_notes.Add("You beat Rival and rose to rank 3.");
@@ -589,6 +597,7 @@ namespace Game.Tests
             for (int open = 0; open < 2; open++)
             {
                 if (open > 0) Click("ArenaKingWorshipPanel/PublicUI/TopLeft/Close");
+                Assert.Equal("Worship", m_game.Label(Arena + "ContentsFrame/PlayerArenaInteraction/KingWorship_Btn/Label"));
                 Sends("U2GS_RequestKingList", () => Click(Arena + "ContentsFrame/PlayerArenaInteraction/KingWorship_Btn"));
                 GS2U_ReturnKingList kings = new GS2U_ReturnKingList { m_worshipCount = 0 }; // none used today
                 kings.m_kingList.Add(new KingRole { m_roleID = 5000001, m_roleName = "Champion", m_ranksort = 1, m_worshipTimes = 12 });
@@ -598,6 +607,7 @@ namespace Game.Tests
                 See("ArenaKingWorshipPanel/PanelOffset/Card2/5000002/Name", "Runner");
             }
             int mark = m_game.Mark();
+            Assert.Equal("Worship", m_game.Label(card + "Button/Label"));
             Sends("U2GS_WorshipTarget", () => Click(card + "Button"));
             // One tap worships once, with no tip that none is left.
             m_game.Host.Seconds(0.5f);
