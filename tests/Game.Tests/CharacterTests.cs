@@ -458,6 +458,7 @@ namespace Game.Tests
             Assert.Equal("[00ff00]2[-]/2", m_game.Label("InlayGemUpPanel/PreGem/Num"));
             Assert.Equal("Fine Ruby", m_game.Label("InlayGemUpPanel/NextGem/Name"));
             Assert.Equal("+120", m_game.Label("InlayGemUpPanel/NextGem/Desc"));
+            Assert.Equal("Upgrade", m_game.Label("InlayGemUpPanel/UpButton/Label"));
             JobsD.Sends(m_game, "U2GS_GemOperate", () => JobsD.Click(m_game, "InlayGemUpPanel/UpButton"));
             Assert.Contains("m_gemPos=1", m_game.ServerLog);
             var up = new GS2U_EquipGemInfoUpdate { m_equipGemInfo = new EquipGemInfo { m_equipPos = 0 } };
@@ -631,6 +632,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Max level)[-]", 5), m_game.Label(Info + "Level") + JobsD.Errors(m_game));
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
             Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
+            Assert.Equal("Awaken", m_game.Label("WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn/Label"));
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn"); // not yet awakened
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
             Assert.StartsWith("Use 3 [", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));

@@ -249,6 +249,7 @@ namespace Game.Tests
             Assert.Null(m_game.Host.Screen<GoldCopy>());
             m_game.Server.Broadcast(new GS2U_MoneyDungeonCopyMapResult { m_money = 1200 });
             Shows("Money \"1200\"");
+            Assert.Equal("Leave", m_game.Label("GoldCopyResult/BtnLeave/Label"));
             Sends("U2GS_LeaveCopyMap", () => Click("GoldCopyResult/BtnLeave"));
             Assert.Null(m_game.Host.Screen<GoldCopyResult>());
             ChangeMap(1);
