@@ -51,6 +51,8 @@ namespace Game.Tests
                 JobsB.Click(m_game, "ItemTips/Anchor/Offset/ButtonClose");
                 Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5));
             }
+            JobsB.Click(m_game, "TaskPanel/PublicUI/TogglesOffset/Toggles/3"); // the Other tab opens its first task
+            See("TaskPanel/PanelOffset/Switch/Main/TaskTitle", "Slime Trouble");
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
             ToMap(2, 40, 40); // the server moves the player to the meadow
             int mark = m_game.Mark();
