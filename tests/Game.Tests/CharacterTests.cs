@@ -578,6 +578,7 @@ namespace Game.Tests
                 m_game.CloseScreens(); // the page again, its feathers listed
                 JobsD.Menu<WingPanel>(m_game, "Wing");
                 JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
+                Assert.Equal("Feed", m_game.Label(Right + "ExpAdd/1/Label"));
                 JobsD.Sends(m_game, "U2GS_WingRise", () => JobsD.Click(m_game, Right + "ExpAdd/1"));
                 Assert.Contains("m_itemID=10014", m_game.ServerLog);
                 m_game.Server.Command("GS2U_WingRise m_level=1 m_exp=5");
