@@ -579,6 +579,7 @@ namespace Game.Tests
                 JobsD.Menu<WingPanel>(m_game, "Wing");
                 JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
                 Assert.Equal("Feed", m_game.Label(Right + "ExpAdd/1/Label"));
+                Assert.False(m_game.Host.Find(Right + "ExpAdd/Auto/Stop").activeSelf); // not feeding: Auto feed only
                 JobsD.Sends(m_game, "U2GS_WingRise", () => JobsD.Click(m_game, Right + "ExpAdd/1"));
                 Assert.Contains("m_itemID=10014", m_game.ServerLog);
                 m_game.Server.Command("GS2U_WingRise m_level=1 m_exp=5");
