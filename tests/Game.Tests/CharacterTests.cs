@@ -100,6 +100,7 @@ namespace Game.Tests
         {
             m_game.EnterWorld(() => { }); // entered afresh: the bag is the one the server sends on entering
             OpenInfo("Package");
+            Assert.Equal(new[] { "Equipment", "Items", "Materials", "Pets" }, new[] { "Equipment", "Item", "Material", "Pet" }.Select(t => m_game.Label(Info + "Right/Package/Toggles/" + t + "/Name"))); // the bag's tabs
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
             m_game.Host.Seconds(1);
             const string Cells = Info + "Right/Package/ItemPackage/Panel/Sprite/";
@@ -365,6 +366,7 @@ namespace Game.Tests
             m_game.Host.Seconds(0.5f);
             Assert.True(m_game.Host.Find(Info + "Center/Intensify/Refining").activeInHierarchy, m_game.Host.DescribeScreens());
             Assert.Equal("Weapon refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
+            Assert.Equal(new[] { "Refine", "Stars", "Gems", "Recast", "Smelt" }, new[] { "Refining", "UpStar", "InlayGem", "Recast", "Smelt" }.Select(t => m_game.Label(Info + "Center/Intensify/Toggles/" + t + "/Name"))); // the equipment page's tabs
             Assert.Equal("+0", m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel"));
             const string Rows = Info + "Center/Intensify/Refining/Part/AttributeList/";
             Assert.Equal("Health", m_game.Label(Rows + "Item0/Name"));
@@ -456,6 +458,7 @@ namespace Game.Tests
             Assert.Equal("[00ff00]2[-]/2", m_game.Label("InlayGemUpPanel/PreGem/Num"));
             Assert.Equal("Fine Ruby", m_game.Label("InlayGemUpPanel/NextGem/Name"));
             Assert.Equal("+120", m_game.Label("InlayGemUpPanel/NextGem/Desc"));
+            Assert.Equal("Upgrade", m_game.Label("InlayGemUpPanel/UpButton/Label"));
             JobsD.Sends(m_game, "U2GS_GemOperate", () => JobsD.Click(m_game, "InlayGemUpPanel/UpButton"));
             Assert.Contains("m_gemPos=1", m_game.ServerLog);
             var up = new GS2U_EquipGemInfoUpdate { m_equipGemInfo = new EquipGemInfo { m_equipPos = 0 } };
@@ -507,6 +510,8 @@ namespace Game.Tests
             Assert.Equal("Health", m_game.Label(Props + "Progress0"));
             Assert.Equal("20/100", m_game.Label(Props + "Progress0/ProgressLabel"));
             Assert.Equal("5/50", m_game.Label(Props + "Progress1/ProgressLabel"));
+            Assert.Equal("Recast", m_game.Label(Info + "Center/Intensify/Recast/Property/Enchanting/Label"));
+            Assert.Equal("Mastery", m_game.Label(Info + "Center/Intensify/Recast/Toggles/Mastery/Name"));
             JobsD.Sends(m_game, "U2GS_EquipRecast", () => JobsD.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
             Assert.Contains("m_equipPos=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35), m_recastType = 1, m_score = 1 });
@@ -573,6 +578,8 @@ namespace Game.Tests
                 m_game.CloseScreens(); // the page again, its feathers listed
                 JobsD.Menu<WingPanel>(m_game, "Wing");
                 JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
+                Assert.Equal("Feed", m_game.Label(Right + "ExpAdd/1/Label"));
+                Assert.False(m_game.Host.Find(Right + "ExpAdd/Auto/Stop").activeSelf); // not feeding: Auto feed only
                 JobsD.Sends(m_game, "U2GS_WingRise", () => JobsD.Click(m_game, Right + "ExpAdd/1"));
                 Assert.Contains("m_itemID=10014", m_game.ServerLog);
                 m_game.Server.Command("GS2U_WingRise m_level=1 m_exp=5");
@@ -627,6 +634,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Max level)[-]", 5), m_game.Label(Info + "Level") + JobsD.Errors(m_game));
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
             Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
+            Assert.Equal("Awaken", m_game.Label("WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn/Label"));
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn"); // not yet awakened
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
             Assert.StartsWith("Use 3 [", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
@@ -648,6 +656,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
             string[] rows = { "Item", "1", "2", "3", "4" }; // the rows, white to orange
             Assert.Equal(new[] { "White", "Green", "Blue", "Purple", "Yellow" }, rows.Select(r => m_game.Label("ResolveSettingPanel/QualityList/" + r + "/Text")));
+            Assert.Equal("OK", m_game.Label("ResolveSettingPanel/OK/Label"));
+            Assert.Equal("Include gear stronger than worn", m_game.Label("ResolveSettingPanel/HightPower/Label"));
             string[] two = { "ResolveSettingPanel/QualityList/2", "ResolveSettingPanel/QualityList/3" };
             bool[] was = two.Select(r => m_game.Host.Find(r).GetComponent<UIToggle>().value).ToArray();
             foreach (string r in two) JobsD.Click(m_game, r);

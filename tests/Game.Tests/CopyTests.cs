@@ -70,6 +70,7 @@ namespace Game.Tests
             OpenCopies(50);
             Assert.False(m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/CopyClone").activeInHierarchy); // the row template stays hidden
             ClickCopy("A quiet copy one adventurer clears alone.");
+            Assert.Equal("Normal", m_game.Label("CopyPanel/PanelOffset/Difficultys/Grid/Diff1/Sel/Text")); // its one difficulty, picked
             Click("CopyPanel/PanelOffset/Copy/Enter");
             Shows("Enter the copy[ Mossy Hollow ]?");
             Sends("U2GS_EnterCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
@@ -248,6 +249,7 @@ namespace Game.Tests
             Assert.Null(m_game.Host.Screen<GoldCopy>());
             m_game.Server.Broadcast(new GS2U_MoneyDungeonCopyMapResult { m_money = 1200 });
             Shows("Money \"1200\"");
+            Assert.Equal("Leave", m_game.Label("GoldCopyResult/BtnLeave/Label"));
             Sends("U2GS_LeaveCopyMap", () => Click("GoldCopyResult/BtnLeave"));
             Assert.Null(m_game.Host.Screen<GoldCopyResult>());
             ChangeMap(1);

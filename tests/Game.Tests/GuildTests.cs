@@ -463,6 +463,7 @@ namespace Game.Tests
             Shows("TaskContent/honor \"Guild Supplies\"");
             Shows("TaskContent/Target \"Wood handed in(1/5)\"");
             Shows("donateTips/count \"Left today: 3\"");
+            Shows("donateTips/getBtn/Label \"Ask the guild\"");
             Sends("U2GS_GuildLoopTask_WantGet_Request", () => Click("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips/getBtn"));
             Assert.Contains("m_taskID=101", m_game.ServerLog);
             // The server confirms the ask: the strip goes, so it can't be asked twice.
@@ -480,6 +481,7 @@ namespace Game.Tests
         {
             InGuild();
             Click("MyGuildPanel/BtnNSZF");
+            Shows("BtnBless/Label \"Bless\"");
             Sends("U2GS_Guild_GodBless_Request", () => Click("GuildGodPanel/BtnBless"));
             m_game.Server.Command("GS2U_Guild_GodBless_Ack m_blessID=3");
             Shows("Result \"Goddess's Grace\"");
@@ -503,6 +505,7 @@ namespace Game.Tests
             Shows("MemberPage/1/name \"Bea\"");
             Shows("MemberPage/1/lv \"14\"");
             Shows("MemberPage/1/title \"Vice Chairman\"");
+            Shows("Tabs/Member/Label \"Members\"");
             Click("MyGuildMemberPanel/Anchor/BtnClose");
             CloseStray();
         }
@@ -620,6 +623,7 @@ namespace Game.Tests
             Click("DonateConfirmPanel/info/AddButton");
             Shows("info/Input/Label \"2\"");
             int mark = m_game.Mark();
+            Shows("ButtonOne/Label \"Give\"");
             Sends("U2GS_GuildLoopTask_Give_Request", () => Click("DonateConfirmPanel/ButtonOne"));
             Assert.Contains("m_roleID=501 m_id=10001 m_count=2", m_game.ServerLog.Substring(mark));
             Click("DonateConfirmPanel/info/MaxButton");
@@ -641,6 +645,7 @@ namespace Game.Tests
         public void Job76_DonationRecord()
         {
             Wishes();
+            Shows("recordBtn/Label \"Record\"");
             Sends("U2GS_GuildLoopTask_History_Request", () => Click("GuildDonatePanel/recordBtn"));
             GS2U_GuildLoopTask_History_Ack ack = new GS2U_GuildLoopTask_History_Ack();
             ack.m_list.Add(new GuildLoopTaskGiveHistory2 { m_level = 12, m_history = new GuildLoopTaskGiveHistory { m_roleID = 501, m_roleName = "Ann", m_tarRoleID = LPersistentData.lpRoleId, m_tarRoleName = "Hero", m_itemID = 10001, m_itemNum = 2 } });
@@ -658,6 +663,8 @@ namespace Game.Tests
         {
             // The hero has no wish of her own yet.
             Wishes(false);
+            Shows("Tabs/Wish/Label \"Wishes\"");
+            Shows("WishPage/BtnWish/Label \"Wish\"");
             Click("MyGuildMemberPanel/Anchor/WishPage/BtnWish");
             Shows("Choose the pet whose fragments you wish for.");
             Shows("grid/1/text \"0/50\"");

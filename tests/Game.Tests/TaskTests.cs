@@ -51,6 +51,8 @@ namespace Game.Tests
                 JobsB.Click(m_game, "ItemTips/Anchor/Offset/ButtonClose");
                 Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5));
             }
+            JobsB.Click(m_game, "TaskPanel/PublicUI/TogglesOffset/Toggles/3"); // the Other tab opens its first task
+            See("TaskPanel/PanelOffset/Switch/Main/TaskTitle", "Slime Trouble");
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
             ToMap(2, 40, 40); // the server moves the player to the meadow
             int mark = m_game.Mark();
@@ -298,6 +300,8 @@ namespace Game.Tests
             LoopTasks(2, 101, 1, 102, 0); // one errand done, the patrol taken: the task book opens on it
             const string page = "TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/";
             See(page + "honor", "Guild Patrol");
+            See(page + "levelUpBtn/Label", "Add a star");
+            See("TaskPanel/PanelOffset/Switch/Guild/Below/giveUpbtn/Label", "Give up");
             mark = m_game.Mark();
             JobsB.Click(m_game, page + "refrashBtn"); // the day's free refresh
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestOperateLoopTask", mark), JobsB.Errors(m_game));
