@@ -202,6 +202,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(copy + "panel/grid/8") != null && m_game.Host.Find(copy + "panel/grid/8").activeInHierarchy, 3), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("God copies", m_game.Label(copy + "panel/grid/8/Label"));
             Assert.Equal("Slime secret realm", m_game.Label(copy + "panel/grid/3/Label"));
+            Assert.False(m_game.Host.Find(copy + "tittleTmp").activeSelf || m_game.Host.Find(copy + "copyTmp").activeSelf); // the row templates stay hidden
             Assert.True(m_game.Host.Click(copy + "panel/grid/8"));
             Assert.Equal("【1 level】Goddess Vigil", m_game.Label(copy + "rightpanel/grid/2010/Label"));
             Assert.False(m_game.Host.Find(copy + "rightpanel/grid/2010/select").activeSelf); // no row marked before the pick
