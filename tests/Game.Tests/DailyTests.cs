@@ -374,6 +374,7 @@ namespace Game.Tests
             See(box + "curIntegral", "120");
             m_game.Server.Command("GS2U_DateLink_GameEnd_Sync m_id=2 m_score=120 m_time=30"); // the crate game ends
             See("DateRewardPanel/Anchor/Offset/txtName", "Crate Garden");
+            See("DateRewardPanel/Anchor/Offset/txtTitle", "Date rewards");
             ToMap(2009); // the pool
             Props(21);
             m_game.Server.Command("GS2U_DatePoolShooting_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
