@@ -15,6 +15,8 @@ namespace Game.Tests
         {
             m_game = game;
             JobsB.Begin(game);
+            // After another test's map change the world is entered before the hero is placed on it.
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer() != null, 10), m_game.Host.DescribeScreens());
         }
 
         private void Sends(string message, Action act)
