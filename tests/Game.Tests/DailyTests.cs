@@ -148,6 +148,9 @@ namespace Game.Tests
             See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 0/2");
             Assert.Contains("\"Normal: Goddess Shrine\"", m_game.Host.DescribeScreens());
             Assert.Contains("\"Hard: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            // The row template, filled with the last row's words, is not seen; the rows the carousel lays out are.
+            Assert.Equal(0f, m_game.Host.Find("GuardGoddessPanel/PanelOffset/Item").GetComponent<UIWidget>()?.alpha ?? 1f);
+            Assert.Equal(2, m_game.Host.Find("GuardGoddessPanel/PanelOffset/List/Offset").GetComponentsInChildren<UIToggle>().Count(r => r.GetComponent<UIWidget>().alpha > 0));
             See("GuardGoddessPanel/PanelOffset/ButtonOpen/Label", "Buy entries");
             Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
             See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
