@@ -178,6 +178,10 @@ namespace Game.Tests
             Assert.False(m_game.IsOpen("HomeInfoPanel"));
             Assert.Equal("", m_game.ErrorsSince(start));
 
+            // Back to login with the home info screen open again: its close code runs on the way out.
+            m_game.Host.Seconds(1.6f);
+            JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Menu(m_game, "Home"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), m_game.Host.DescribeScreens());
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
             Assert.Equal("Back to login", m_game.Label("ReconnectTipsPanel/Btn1/Label"));
@@ -186,7 +190,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20), m_game.Host.DescribeScreens());
             m_game.Host.Frames(10);
             Assert.False(m_game.IsOpen("MainPanel"));
-            Assert.DoesNotContain("[Exception]", m_game.GameErrors.Substring(errors));
+            Assert.Equal("", m_game.ErrorsSince(errors));
             m_game.EnterWorld();
         }
 
