@@ -1001,7 +1001,7 @@ public class TransferPanel : UIScene
     #region UI
     GameObject m_modelParent;
     PlayerSkinUI m_showModel = null;
-    List<uint> m_curShowSkillVFXIDs;
+    List<uint> m_curShowSkillVFXIDs = new List<uint>();
     Transform m_careerDesc;
     Transform m_skillDesc;
     Transform m_Transfer;

@@ -700,6 +700,13 @@ namespace Game.Tests
                 Assert.Equal(102, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career));
                 m_game.Host.Seconds(TransferSucceedPanel.ShowSeconds + 0.5f); // the effect over, the screen closes: the world's camera again
                 Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TransferPanel") && CameraControl.Instance.gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                // At the top stage the trial's Go gets the game's tip, and the career screen stays shut.
+                int errors = m_game.GameErrors.Length;
+                JobsD.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SystemPromptPanel"), 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                m_game.Host.Frames(10);
+                Assert.False(m_game.IsOpen("TransferPanel"));
+                Assert.Equal("", m_game.ErrorsSince(errors));
             }
             finally
             {
