@@ -15,6 +15,8 @@ namespace Game.Tests
         {
             m_game = game;
             JobsB.Begin(game);
+            // After another test's map change the world is entered before the hero is placed on it.
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer() != null, 10), m_game.Host.DescribeScreens());
         }
 
         private void Sends(string message, Action act)
@@ -146,6 +148,9 @@ namespace Game.Tests
             See("GuardGoddessPanel/PanelOffset/Time", "Entries left today: 0/2");
             Assert.Contains("\"Normal: Goddess Shrine\"", m_game.Host.DescribeScreens());
             Assert.Contains("\"Hard: Goddess Shrine\"", m_game.Host.DescribeScreens());
+            // The row template, filled with the last row's words, is not seen; the rows the carousel lays out are.
+            Assert.Equal(0f, m_game.Host.Find("GuardGoddessPanel/PanelOffset/Item").GetComponent<UIWidget>()?.alpha ?? 1f);
+            Assert.Equal(2, m_game.Host.Find("GuardGoddessPanel/PanelOffset/List/Offset").GetComponentsInChildren<UIToggle>().Count(r => r.GetComponent<UIWidget>().alpha > 0));
             See("GuardGoddessPanel/PanelOffset/ButtonOpen/Label", "Buy entries");
             Click("GuardGoddessPanel/PanelOffset/ButtonOpen");
             See("MessageBoxPanel/Anchor/Offset/Label", "Buy one more entry for 10 gold? Purchases left today: 2.");
@@ -378,6 +383,7 @@ namespace Game.Tests
             See(box + "curIntegral", "120");
             m_game.Server.Command("GS2U_DateLink_GameEnd_Sync m_id=2 m_score=120 m_time=30"); // the crate game ends
             See("DateRewardPanel/Anchor/Offset/txtName", "Crate Garden");
+            See("DateRewardPanel/Anchor/Offset/txtTitle", "Date rewards");
             ToMap(2009); // the pool
             Props(21);
             m_game.Server.Command("GS2U_DatePoolShooting_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
