@@ -165,6 +165,10 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_EnterCopyMap", () => Click("GuardGoddessPanel/PanelOffset/ButtonOpen"));
             Assert.Contains("m_copyMapID=2006", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_CopymapFailed()); // the goddess falls: the result says so and leaves
+            See("GoddessCopyResultPanel/Anchor/Title", "Copy failed");
+            See("GoddessCopyResultPanel/Anchor/BtnQuit/Label", "Leave");
+            Sends("U2GS_LeaveCopyMap", () => Click("GoddessCopyResultPanel/Anchor/BtnQuit"));
             Home();
         }
 
@@ -628,6 +632,16 @@ namespace Game.Tests
             m_game.Server.Broadcast(team); // the server's team update opens the prepare screen
             const string prep = "ArenaPreparePanel/Anchor/TeamPrepare/";
             See(prep + "StartButton/Name", "Start");
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 }; // the friends it asked for, to invite
+            foreach (var f in new[] { (id: 96ul, name: "Pal"), (id: 97ul, name: "Buddy") })
+                friends.m_listInfo.Add(new Friend2InfoFormal { m_base = new Friend2InfoBase { m_code = f.id * 100, m_simple = new Friend2InfoSimple { m_id = f.id, m_name = f.name, m_level = 50, m_career = 1 } } });
+            m_game.Server.Broadcast(friends);
+            const string row = "ArenaPreparePanel/Anchor/Friends/List/FriendItem(Clone)#1/";
+            See(row + "Name", "Buddy");
+            See(row + "Button/Label", "Invite");
+            int asked = m_game.Mark();
+            Sends("U2GS_AddArenaTeamMember", () => Click(row + "Button"));
+            Assert.Contains("m_id=97", m_game.ServerLog.Substring(asked));
             Tip("Ally");
             Tip("Stage 3");
             Sends("U2GS_StartArena", () => Click(prep + "StartButton"));

@@ -455,6 +455,14 @@ namespace Game.Tests
             tasks.m_list.Add(new taskInfo { m_taskID = 2, m_curNumber = 1, m_maxNumber = 3 });
             m_game.Server.Broadcast(tasks);
             m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
+            // Tracked with no wood in the bag: at the elder a box offers to ask the guild for it.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("TaskTipsPanel/Anchor/TaskRoot/101"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("GuildDonateMsgPanel"), 30), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Shows("Timber[-]: you have 0, 5 wanted");
+            Shows("panel/ButtonOne/Label \"Ask the guild\"");
+            Shows("panel/ButtonTwo/Label \"Where to get\"");
+            Sends("U2GS_GuildLoopTask_WantGet_Request", () => Click("GuildDonateMsgPanel/panel/ButtonOne"));
+            Click("GuildDonateMsgPanel/panel/Close");
             GS2U_SyncStateLoopTask sync = new GS2U_SyncStateLoopTask { m_state = 2 };
             sync.m_list.Add(new LoopTaskStateInfo { m_state = 0, m_task = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
             sync.m_list.Add(new LoopTaskStateInfo { m_state = 1, m_task = new taskInfo { m_taskID = 102, m_curNumber = 3, m_maxNumber = 3 } });

@@ -94,7 +94,11 @@ namespace Game.Tests
         public void ForgeARune()
         {
             TwoBagRunes("Cast");
+            JobsD.Click(m_game, "RunePanel/Tab/Player"); // a bag rune's tips offer to forge it
             ClickBagRune(BagIndex(7001));
+            Assert.Equal("Forge", m_game.Label("RuneTips/BtnCast/Label"));
+            JobsD.Click(m_game, "RuneTips/BtnCast");
+            Assert.True(m_game.Host.Find("RunePanel/Tab/Cast").GetComponent<UIToggle>().value);
             JobsD.Click(m_game, "RunePanel/Pages/Cast/LeftRuneItem2");
             ClickBagRune(BagIndex(7003)); // the guard rune is refused with the tip, worded for the forge as for the smelt
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Only a rune of the same type as the chosen one can be put in."), 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
@@ -116,7 +120,11 @@ namespace Game.Tests
         public void SmeltRunes()
         {
             TwoBagRunes("Melt");
+            JobsD.Click(m_game, "RunePanel/Tab/Player"); // a bag rune's tips offer to smelt into it
             ClickBagRune(0);
+            Assert.Equal("Smelt", m_game.Label("RuneTips/BtnMelt/Label"));
+            JobsD.Click(m_game, "RuneTips/BtnMelt");
+            Assert.True(m_game.Host.Find("RunePanel/Tab/Melt").GetComponent<UIToggle>().value);
             ClickBagRune(1);
             Assert.Equal("50[00ff00](+60)[-]/100", m_game.Label("RunePanel/Pages/Melt/SpProgress/Label")); // the eaten rune's exp lifts it to level 2
             Assert.Equal("1", m_game.Label("RunePanel/Pages/Melt/LevelUp/Cur"));
@@ -139,6 +147,9 @@ namespace Game.Tests
         public void EquipTheRecommendedRunes()
         {
             Runes(0);
+            ClickBagRune(0); // one rune, from its tips
+            Assert.Equal("Inlay", m_game.Label("RuneTips/BtnXQ/Label"));
+            JobsD.Sends(m_game, "RuneEmbedOn", () => JobsD.Click(m_game, "RuneTips/BtnXQ"));
             JobsD.Sends(m_game, "RuneEmbedOn", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnTJXQ"));
             var on = new GS2U_RuneEmbedOnAck();
             on.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = 1, m_level = 1 });
@@ -152,6 +163,9 @@ namespace Game.Tests
         public void RemoveAllRunes()
         {
             Runes(1);
+            JobsD.Click(m_game, "RunePanel/Pages/Player/LeftRuneItem1"); // one rune, from its tips
+            Assert.Equal("Take off", m_game.Label("RuneTips/BtnXX/Label"));
+            JobsD.Sends(m_game, "U2GS_RuneEmbedOff", () => JobsD.Click(m_game, "RuneTips/BtnXX"));
             JobsD.Sends(m_game, "U2GS_RuneEmbedOff", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnQBXX"));
             var off = new GS2U_RuneEmbedOffAck();
             off.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = 0, m_level = 1 });
