@@ -112,6 +112,8 @@ public class ShopPropItem : MonoBehaviour
 		ItemManagement.GetSelectObj(go.transform).SetActive(true);
         LookInfoItem _item = GetClickItem();
         shopPanel.ShowPropInfo(_item);
+        // The goods' info panel, hidden while the list is built, shows the goods picked.
+        shopPanel.SetActiveShowMessage(true);
 	}
 	/// <summary>
 	/// 赋值

@@ -99,6 +99,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "PreferentialPushPanel/Anchor/List/Grid")).Count == 2, 3), JobsE.Errors(m_game));
             Assert.Equal("10", rows[0].transform.Find("Gold/Tex").GetComponent<UILabel>().text);
             Assert.Equal("15", rows[1].transform.Find("Gold/Tex").GetComponent<UILabel>().text);
+            Assert.Equal("Buy", rows[1].transform.Find("Buy/Label").GetComponent<UILabel>().text);
+            Assert.Equal("Don't show again today", m_game.Label("PreferentialPushPanel/Anchor/Choose/Label"));
+            Assert.False(m_game.Host.Find("PreferentialPushPanel/Anchor/Choose/Select").activeSelf); // not ticked before a tap
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[1].transform.Find("Buy").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest2", mark), JobsE.Errors(m_game));
@@ -132,6 +135,7 @@ namespace Game.Tests
             Assert.Equal("500", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
             JobsE.Click(m_game, Rows + "2");
             Assert.Equal("Restores 50 mana.", m_game.Label("NPCShopPanel/Anchor/Offset/ShowMessage/Describe"));
+            Assert.True(m_game.Host.Find("NPCShopPanel/Anchor/Offset/ShowMessage").activeInHierarchy); // the picked goods' info is shown
             Assert.Equal("Max", m_game.Label("NPCShopPanel/Anchor/Offset/BuyInfo/MaxButton/Label")); // the count box's Max caption
             JobsE.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), JobsE.Errors(m_game));
