@@ -286,6 +286,7 @@ namespace Game.Tests
             See("WelfarePanel/Anchor/ResUpdate/Cur", "All resource updates done.");
             See(grid + "Item0/Name", "Update One reward");
             Shows("Update Two reward");
+            See(grid + "Item0/Get/Label", "Claim");
             int mark = m_game.Mark();
             Sends("U2GS_GetUpdateReward", grid + "Item0/Get");
             Assert.Contains("U2GS_GetUpdateReward m_count=1", m_game.ServerLog.Substring(mark));
