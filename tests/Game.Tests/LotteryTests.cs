@@ -285,6 +285,9 @@ namespace Game.Tests
             Shows("rightTop/count_0/value \"2\"");
             Shows("members/0/bg/tips \"Rose Blade\"");
             Shows("members/1/bg/tips \"Frost Blade\"");
+            Shows("btnGrid/openOnce/Label \"Open once\"");
+            Shows("btnGrid/openTens/Label \"Open ten\"");
+            Shows("btnGrid/showRewardBtn/Label \"Rewards\"");
             Click(box + "rightBottom/btnGrid/openTens");
             Shows("Open 2 Star-Moon Boxes with 2 keys?");
             int mark = m_game.Mark();
