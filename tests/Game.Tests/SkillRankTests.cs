@@ -80,6 +80,7 @@ namespace Game.Tests
             Shows("BeStrong/List/Grid/Clone(Clone)/Prompt \"Reach level 10 in the copies.\"");
             Shows("Clone(Clone)/Bar/Label \"1/10\"");
             Shows("Clone(Clone)/Name \"Goddess\"");
+            Shows("BeStrong/List/Grid/Clone(Clone)/Btn/Label \"Go\"");
             Shows("Toggles/GetMaterial/Name \"Materials\"");
             Click("ImproveForcePanel/PublicUI/TogglesOffset/Toggles/GetMaterial");
             Shows("GetMaterial/List/Grid/Clone(Clone)/Prompt \"Potions heal in fights.\"");
@@ -96,6 +97,7 @@ namespace Game.Tests
             Click("ImproveForcePanel/PublicUI/TogglesOffset/Toggles/GetExp");
             Shows("GetExp/List/Grid/0/name \"Copies\"");
             Shows("GetExp/List/Grid/1/name \"Daily events\"");
+            Shows("GetExp/List/Grid/1/Btn/Label \"Go\"");
             Click(content + "GetExp/List/Grid/1/Btn");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewDailyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             m_game.CloseScreens();
@@ -416,6 +418,9 @@ namespace Game.Tests
             m_game.Server.Broadcast(book);
             Shows("lockinfo/reward/unlockinfo/Reward/Label \"Health+20\"");
             Shows("unlockinfo/num \"Defeated Slime (10/10): extra reward reached.\""); // 12 kills, the target shown on both sides
+            Shows("LeftBotton/btn/Label \"Monster properties\""); // the button showing the unlocked monster's properties
+            Click("MHBPanel/LeftBotton/btn");
+            Assert.True(m_game.Host.Find("MHBPanel/AttNode").activeSelf, JobsF.Errors(m_game));
             // The server says the slime's extra reward waits: the game claims it.
             GS2U_MonsterBookNeed_Sync need = new GS2U_MonsterBookNeed_Sync();
             need.m_listRewardID.Add(1);
