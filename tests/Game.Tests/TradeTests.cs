@@ -151,6 +151,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
             JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell");
             Assert.True(JobsE.Prompted(m_game, "Selling on the market needs the Bronze card."), JobsE.Errors(m_game));
+            Assert.Equal("Get the card", m_game.Label("BussyPanel/PanelOffset/VipTips/Button/Label")); // the tip's button to the cards
         }
 
         private void Sync(RolebaseAttribute prop, long value)
