@@ -403,6 +403,11 @@ namespace Game.Tests
             Shows("UnlockTips/reward/Exp/Label \"+100\"");
             m_game.Server.Command("GS2U_MonsterBookUnlock_Ack m_id=1");
             Shows("unlockinfo/num \"Defeat Slime (3/10) for an extra reward.\""); // 3 kills of the 10 the extra reward needs
+            // The map's milestones: the head's button lists them.
+            Shows("NodeHead/btn/Label \"Milestones\"");
+            Click("MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeHead/btn");
+            Shows("0/2 Not reached Physical attack+20 Not reached"); // none of the two milestones reached
+            Click("MHBPanel/RewordProcess/Close");
             Click("MHBPanel/Back/Close");
         }
         [Fact]
