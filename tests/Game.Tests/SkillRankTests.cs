@@ -76,6 +76,7 @@ namespace Game.Tests
         public void Job216_ImproveForce()
         {
             const string content = "ImproveForcePanel/PanelOffset/ImprovForcePanel/Anchor/Offset/Content/";
+            JobsB.SetLevel(m_game, 1); // the level 10 goal reads "1/10"
             Click("MainPanel/TopLeft/PowerUp");
             Shows("BeStrong/List/Grid/Clone(Clone)/Prompt \"Reach level 10 in the copies.\"");
             Shows("Clone(Clone)/Bar/Label \"1/10\"");
@@ -162,10 +163,12 @@ namespace Game.Tests
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 20 });
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Mining, m_level = 1 });
             m_game.Server.Broadcast(skills);
-            // No fishing uses left today (used 5 of 5).
+            // No fishing uses left today (used 5 of 5), no mining uses (used 0 of 0).
             GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
             count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 1, m_count = 5 });
             count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 3, m_count = 5 });
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 7, m_count = 0 });
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 9, m_count = 0 });
             m_game.Server.Broadcast(count);
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
             // A fishing spot by the player: touched, the life skill button shows.
@@ -182,6 +185,7 @@ namespace Game.Tests
             Click("MessageBoxPanel/Anchor/Offset/Button2");
             count.m_listNew[0].m_count = 0;
             m_game.Server.Broadcast(count);
+            Assert.True(m_game.Host.RunUntil(() => LifeSkillManager.Instance.GetCount(LifeSkillType.Fishing) == 5, 5)); // the uses reach the game before the tap
             int mark = m_game.Mark();
             Sends("U2GS_UseLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
             Assert.Contains("U2GS_UseLifeSkill m_npcCode=20801 m_param=0 m_times=1 m_type=1", m_game.ServerLog.Substring(mark));
@@ -222,8 +226,9 @@ namespace Game.Tests
             Click("MainPanel/Bottom/BottomNode/LifeSkill");
             Shows("Anchor/Offset/Label \"No mining uses left today. Buy more?\"");
             Click("MessageBoxPanel/Anchor/Offset/Button2");
-            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 9, m_count = 5 });
+            count.m_listNew[3].m_count = 5;
             m_game.Server.Broadcast(count);
+            Assert.True(m_game.Host.RunUntil(() => LifeSkillManager.Instance.GetCount(LifeSkillType.Mining) == 5, 5));
             mark = m_game.Mark();
             Sends("U2GS_UseLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
             Assert.Contains("U2GS_UseLifeSkill m_npcCode=20802 m_param=0 m_times=1 m_type=3", m_game.ServerLog.Substring(mark));
@@ -238,7 +243,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(gone);
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x, m_y = at.y } });
             count.m_listNew[1].m_count = 0;
-            count.m_listNew[2].m_count = 0;
+            count.m_listNew[3].m_count = 0;
             m_game.Server.Broadcast(count);
             m_game.CloseScreens();
         }
@@ -302,6 +307,12 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21003, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 18 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) >= 2, 5));
             JobsB.SetLevel(m_game, 12);
+            // No fishing uses today (none bought, none used).
+            GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 1, m_count = 0 });
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 2, m_count = 0 });
+            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 3, m_count = 0 });
+            m_game.Server.Broadcast(count);
             Menu("Fishing");
             Shows("Normal/Exp/Value \"MAX\"");
             Shows("SubList/List/SubItem(Clone)/Name \"Fresh Fish\"");
@@ -318,9 +329,8 @@ namespace Game.Tests
             Click(page + "Buy");
             Shows("Offset/List/Item02/Num \"x10\"");
             Sends("U2GS_LifeSkillBuyCount", "LifeSkillBuyPanel/Offset/List/Item0/Buy");
-            GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
-            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 3, m_count = 5 });
-            count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 2, m_count = 1 });
+            count.m_listNew[1].m_count = 1;
+            count.m_listNew[2].m_count = 5;
             m_game.Server.Broadcast(count);
             Shows("Pages/Fishing/Num \":5\"");
             // 209: too little spirit to fish: buy spirit while buys are left, then no more.
@@ -371,6 +381,9 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21003");
             counts.m_playerDailyCountList[0].m_dailyValue = 0;
             m_game.Server.Broadcast(counts);
+            count.m_listNew[1].m_count = 0;
+            count.m_listNew[2].m_count = 0;
+            m_game.Server.Broadcast(count);
             JobsB.SetLevel(m_game, 1);
             m_game.CloseScreens();
         }
