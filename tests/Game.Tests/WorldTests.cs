@@ -292,6 +292,9 @@ namespace Game.Tests
             m_game.Server.Broadcast(new Network.Messages.GS2U_LookRPInfo_Result { m_roleID = 2001, m_roleName = "Rival", m_career = 101, m_race = 1, m_sex = 1, m_level = 30, m_head = 1, m_playerKillValue = 7, m_propValues = new List<float> { 500, 60 } });
             Assert.True(Host.RunUntil(() => m_game.Label("CheckOtherAttributePanel/Attribute_Content/RoleMessage/Role_Name/Label") == "Rival", 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("7", m_game.Label("CheckOtherAttributePanel/Attribute_Content/killValue/value"));
+            // The window's tabs say which page they open.
+            Assert.Equal("Attributes", m_game.Label("CheckOtherPanel/Tabs/RoleAttribute/Label"));
+            Assert.Equal("Fashion", m_game.Label("CheckOtherPanel/Tabs/Fashion/Label"));
             string rows = "CheckOtherAttributePanel/Attribute_Content/AttributeInfo/List/";
             Assert.Equal("Health 500", m_game.Label(rows + "135/Name") + " " + m_game.Label(rows + "135/Value"));
             Assert.Equal("Physical attack 60", m_game.Label(rows + "136/Name") + " " + m_game.Label(rows + "136/Value"));
@@ -481,6 +484,19 @@ namespace Game.Tests
             Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), m_game.GameErrors);
             Assert.Contains("m_itemUID=9001", m_game.ServerLog.Substring(mark));
+            // A mana potion too: the server's answer to its use keeps the player in the world (no log-out, as a rename card's).
+            item = new Network.Messages.NormalItemInfo { m_itemUID = 9002, m_itemID = 10002, m_number = 2, m_containerType = 1, m_index = 1 };
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("TopRight/itemQuickUse/name \"Small Mana Potion\""), 5), Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), m_game.GameErrors);
+            Assert.Contains("m_itemUID=9002", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_UseItemResult m_itemID=10001 m_itemNum=3 m_result=300");
+            m_game.Server.Command("GS2U_UseItemResult m_itemID=10002 m_itemNum=2 m_result=0");
+            Host.Seconds(1);
+            Assert.True(m_game.IsOpen("MainPanel") && !m_game.IsOpen("ServerListPanel"), Host.DescribeScreens());
+            Assert.True(m_game.InWorld);
         }
 
         private static int FirstPetId()
