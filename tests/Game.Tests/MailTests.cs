@@ -121,6 +121,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RuneTips"), 5), m_game.Host.DescribeScreens());
             Assert.False(m_game.Host.Find(Box + "Left_Content/Grid/501/Unread").activeSelf);
 
+            Assert.Equal("Take all", m_game.Label(Box + "Right_Content/Get_Button/Label"));
+            Assert.Equal("Days left", m_game.Label(Box + "Right_Content/RemainDayName"));
+            Assert.Equal("7", m_game.Label(Box + "Right_Content/RemainDay"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Box + "Right_Content/Get_Button"));
             Assert.True(m_game.WaitForClientMessage("U2GS_GetMailItem_Request", mark), m_game.GameErrors);
@@ -165,6 +168,8 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Mail + "MailButton/Write_Mail"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            Assert.Equal("To", m_game.Label(Write + "Describel/Name/Label"));
+            Assert.Equal("Subject", m_game.Label(Write + "Describel/Theme/Label"));
             Assert.True(m_game.Host.Type(Write + "Describel/Name/Value", "Scribe"));
             Assert.True(m_game.Host.Type(Write + "Describel/Theme/Value", "Hi"));
             Assert.True(m_game.Host.Click(Write + "Send_Button"));
