@@ -618,6 +618,7 @@ namespace Game.Tests
             Wishes();
             Shows("grid/0/process/num \"1/5\"");
             Assert.False(m_game.Host.Find("GuildDonatePanel/tmp").activeInHierarchy); // the row template stays hidden
+            Shows("grid/0/contributeBtn/Label \"Give\"");
             Click("GuildDonatePanel/contributePanel/grid/0/contributeBtn");
             // Ann still wants 4: + gives 2; Max then + past the 4 gets the game's tip.
             Click("DonateConfirmPanel/info/AddButton");
