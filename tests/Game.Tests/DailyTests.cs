@@ -412,6 +412,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find(copies + "cloud_2").activeSelf); // the copies above the hero's level stay under their clouds
             Click(copies + "Item_1");
             See("DailyEnterPanel/PanelOffset/Bottom1/Des/Label", "Keep the miners safe in the pit; every wave cleared yields ore.");
+            See("DailyEnterPanel/PanelOffset/Bottom1/Team/Label", "Find team");
             Click("DailyEnterPanel/PanelOffset/Bottom1/Team"); // no team yet: the team hall opens with this copy picked
             const string hall = "NewTeamHallPanel/PanelOffset/NewTeamHallPanel/";
             See(hall + "left/copy/panel/grid/529/select/flag/Label", "【1 level】Ore Pit");
