@@ -193,6 +193,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find("CarryStorePanel/CommodityList/Item0").GetComponent<UIToggle>().value);
             Assert.False(m_game.Host.Find("CarryStorePanel/CommodityList/Item0(Clone)").GetComponent<UIToggle>().value);
             Assert.Equal("Small Health Potion", m_game.Label("CarryStorePanel/BuyInfo/Commodity/Name"));
+            Assert.Equal("Buy", m_game.Label("CarryStorePanel/BuyInfo/Buy/Label"));
+            Assert.Equal("Max", m_game.Label("CarryStorePanel/BuyInfo/Max/Label"));
             JobsD.Click(m_game, "CarryStorePanel/BuyInfo/Buy");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_BuyItemAtShopIDRequest", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
@@ -308,6 +310,8 @@ namespace Game.Tests
             JobsD.Click(m_game, Info + "Center/Intensify/Toggles/UpStar");
             m_game.Host.Seconds(0.5f);
             JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            Assert.Equal("Upgrade", m_game.Label(Info + "Center/Intensify/UpStar/UpStarOne/Label"));
+            Assert.Equal("Upgrade all", m_game.Label(Info + "Center/Intensify/UpStar/UpStarAll/Label"));
             JobsD.Sends(m_game, "U2GS_EquipUpStar", () => JobsD.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne"));
             const string Props = Info + "Center/Intensify/UpStar/Part/AttributeList/List/";
             Assert.Equal("+0", m_game.Label(Props + "Item0/CurValue"));
@@ -372,6 +376,8 @@ namespace Game.Tests
             Assert.Equal("Health", m_game.Label(Rows + "Item0/Name"));
             Assert.Equal("+20", m_game.Label(Rows + "Item0/NextValue"));
             Assert.Equal("Physical attack", m_game.Label(Rows + "Item0(Clone)/Name"));
+            Assert.Equal("Refine", m_game.Label(Info + "Center/Intensify/Refining/RefiningOne/Label"));
+            Assert.Equal("Refine all", m_game.Label(Info + "Center/Intensify/Refining/RefiningAll/Label"));
             JobsD.Sends(m_game, "U2GS_EquipRefine", () => JobsD.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne"));
             m_game.Server.Broadcast(new GS2U_EquipRefineResult { m_code = GameUtil.GetLocalPlayer().code, m_type = 0, m_level = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") == "+1", 5),
@@ -512,6 +518,7 @@ namespace Game.Tests
             Assert.Equal("5/50", m_game.Label(Props + "Progress1/ProgressLabel"));
             Assert.Equal("Recast", m_game.Label(Info + "Center/Intensify/Recast/Property/Enchanting/Label"));
             Assert.Equal("Mastery", m_game.Label(Info + "Center/Intensify/Recast/Toggles/Mastery/Name"));
+            Assert.True(m_game.Host.Find(Info + "Center/Intensify/Recast/Toggles/Property").GetComponent<UIToggle>().value); // the page open is the tab lit
             JobsD.Sends(m_game, "U2GS_EquipRecast", () => JobsD.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
             Assert.Contains("m_equipPos=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35), m_recastType = 1, m_score = 1 });
@@ -519,6 +526,7 @@ namespace Game.Tests
             Assert.Equal("+15", m_game.Label(Props + "Progress0/AddVal"));
             const string Mastery = Info + "Center/Intensify/Recast/Mastery/";
             JobsD.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Mastery");
+            Assert.False(m_game.Host.Find(Info + "Center/Intensify/Recast/Toggles/Property").GetComponent<UIToggle>().value); // one tab lit
             Assert.Equal("Hit", m_game.Label(Mastery + "Property0/Property/Title"));
             Assert.Equal("12", m_game.Label(Mastery + "Property0/Property/Val"));
             Assert.Equal("Critical", m_game.Label(Mastery + "Property1/Property/Title"));
