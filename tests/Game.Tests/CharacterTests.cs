@@ -101,6 +101,7 @@ namespace Game.Tests
             m_game.EnterWorld(() => { }); // entered afresh: the bag is the one the server sends on entering
             OpenInfo("Package");
             Assert.Equal(new[] { "Equipment", "Items", "Materials", "Pets" }, new[] { "Equipment", "Item", "Material", "Pet" }.Select(t => m_game.Label(Info + "Right/Package/Toggles/" + t + "/Name"))); // the bag's tabs
+            Assert.False(m_game.Host.Find(Info + "Right/Package/Toggles/Material/Check").activeInHierarchy); // no second Materials label under the tab
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
             m_game.Host.Seconds(1);
             const string Cells = Info + "Right/Package/ItemPackage/Panel/Sprite/";
