@@ -122,6 +122,7 @@ namespace Game.Tests
             OpenFriends();
             Assert.False(m_game.Host.Find(Panel + "addPanel").activeSelf); // the add page waits for its button
             Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
+            Assert.Equal("Change", m_game.Label(Panel + "addPanel/down/changeBtn/Label"));
             Assert.True(m_game.Host.Type(Panel + "addPanel/up/Input", "Oth"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Panel + "addPanel/up/Button"), m_game.GameErrors);
@@ -184,6 +185,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/NewApply"), 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ApplyFriendPanel/List/Grid/71/Name") == "Seeker", 5), m_game.GameErrors);
             Assert.Equal("Asker", m_game.Label("ApplyFriendPanel/List/Grid/70/Name"));
+            Assert.Equal("Agree Refuse Agree all Refuse all", m_game.Label("ApplyFriendPanel/List/Grid/71/BtnAgree/Label") + " " + m_game.Label("ApplyFriendPanel/List/Grid/70/BtnRefuse/Label") + " " + m_game.Label("ApplyFriendPanel/BtnAgreeAll/Label") + " " + m_game.Label("ApplyFriendPanel/BtnRefuseAll/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("ApplyFriendPanel/List/Grid/70/BtnAgree"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2ApplicantUse_Request", mark), m_game.GameErrors);

@@ -462,7 +462,17 @@ namespace Game.Tests
             Shows("panel/ButtonOne/Label \"Ask the guild\"");
             Shows("panel/ButtonTwo/Label \"Where to get\"");
             Sends("U2GS_GuildLoopTask_WantGet_Request", () => Click("GuildDonateMsgPanel/panel/ButtonOne"));
-            Click("GuildDonateMsgPanel/panel/Close");
+            // Where to get: Timber is sold in the mall, which opens and asks for its goods.
+            Sends("U2GS_MallInfo", () => Click("GuildDonateMsgPanel/panel/ButtonTwo"));
+            Assert.False(m_game.IsOpen("GuildDonateMsgPanel"));
+            GS2U_MallInfoList mall = new GS2U_MallInfoList { m_seed = 5 };
+            mall.m_mallinfolist.Add(new MallInfo { m_db_id = 61, m_itemid = 10041, m_gold = 5, m_rebate = 100, m_mainmenu = 2, m_sortNumber = 1 });
+            mall.m_mallinfolist.Add(new MallInfo { m_db_id = 62, m_itemid = 10003, m_gold = 50, m_rebate = 100, m_mainmenu = 2, m_sortNumber = 2 });
+            m_game.Server.Broadcast(mall);
+            Shows("Option/2/Label \"Materials\"");
+            Click("NewShopPanel/PanelOffset/ShopPanel/Option/2");
+            Shows("List/0/Name \"Timber\"");
+            Click("NewShopPanel/PublicUI/TopLeft/Close");
             GS2U_SyncStateLoopTask sync = new GS2U_SyncStateLoopTask { m_state = 2 };
             sync.m_list.Add(new LoopTaskStateInfo { m_state = 0, m_task = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
             sync.m_list.Add(new LoopTaskStateInfo { m_state = 1, m_task = new taskInfo { m_taskID = 102, m_curNumber = 3, m_maxNumber = 3 } });

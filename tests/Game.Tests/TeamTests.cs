@@ -159,6 +159,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/ShowGrid/teamInvite"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamInvitationPanel"), 5), m_game.GameErrors);
             Assert.True(Shows("Chief"), m_game.Host.DescribeScreens());
+            Assert.Equal("Accept Refuse Refuse all", m_game.Label("NewTeamInvitationPanel/Anchor/Grid/88/BtnAccept/Label") + " " + m_game.Label("NewTeamInvitationPanel/Anchor/Grid/89/BtnRefuse/Label") + " " + m_game.Label("NewTeamInvitationPanel/Anchor/BtnRefuseAll/Label"));
             // Refusing Chief leaves one invitation, which the bubble counts once the screen is closed.
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewTeamInvitationPanel/Anchor/Grid/89/BtnRefuse"));
