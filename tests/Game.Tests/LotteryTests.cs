@@ -147,6 +147,7 @@ namespace Game.Tests
             Shows("list/1/m_list/10002/count \"[4C4C4C]1/[-][00FF00]1[-]\"");
             Shows("list/2/m_list/10001/count \"[FF0000]2[-][4C4C4C]/3[-]\"");
             Shows("list/1/GetBtn/Label \"Claim\""); // the button's words
+            Assert.False(m_game.Host.Find("CollectFontPanel/PanelOffset/AwardPanel/item").activeSelf); // only the two real rows
             int mark = m_game.Mark();
             Sends("U2GS_RequestCollectionWordsAward", "CollectFontPanel/PanelOffset/AwardPanel/list/1/GetBtn");
             Assert.Contains("m_requestAwardID=1", m_game.ServerLog.Substring(mark));

@@ -420,6 +420,7 @@ namespace Game.Tests
             Shows("NodeHead/btn/Label \"Milestones\"");
             Click("MHBPanel/Right/AllMonsterBook/Node(Clone)/NodeHead/btn");
             Shows("0/2 Not reached Physical attack+20 Not reached"); // none of the two milestones reached
+            Assert.False(m_game.Host.Find("MHBPanel/RewordProcess/Node/Grid/item").activeSelf); // no blank row above them
             Click("MHBPanel/RewordProcess/Close");
             Click("MHBPanel/Back/Close");
         }

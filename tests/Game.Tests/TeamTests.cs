@@ -83,6 +83,11 @@ namespace Game.Tests
         {
             OpenHall();
             Assert.Equal("Create team", m_game.Label(Hall + "rightBottom/creatTeamBtn/Label"));
+            // The other buttons say what they do before any answer, and the copy list's templates stay hidden.
+            Assert.Equal("Start matching", m_game.Label(Hall + "rightBottom/matchBtn/Label"));
+            Assert.Equal("Update", m_game.Label(Hall + "leftBottom/updateBtn/Label"));
+            Assert.False(m_game.Host.Find(Hall + "left/copy/copyTmp").activeSelf);
+            Assert.False(m_game.Host.Find(Hall + "left/copy/tittleTmp").activeSelf);
             Assert.False(m_game.Host.Find("NewTeamHallPanel/PublicUI/MainToggle").activeSelf);
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "rightBottom/creatTeamBtn"));
@@ -279,6 +284,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(list);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewTeamRecommendPanel/panel/grid/1/Name") == "Buddy", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Friends", m_game.Label("NewTeamRecommendPanel/SwitchButton/Friend/Label"));
+            Assert.Equal("Invite to team", m_game.Label("NewTeamRecommendPanel/tittle"));
             Assert.Equal("Invite", m_game.Label("NewTeamRecommendPanel/panel/grid/1/invitationBtn/Label"));
             Assert.False(m_game.Host.Find("NewTeamRecommendPanel/tmp").activeSelf);
             Assert.Equal("Pal", m_game.Label("NewTeamRecommendPanel/panel/grid/0/Name"));
