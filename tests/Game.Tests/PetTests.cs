@@ -122,12 +122,16 @@ namespace Game.Tests
             Assert.Equal("7", m_game.Label(Cards + "0/items/grid/0/Num"));
             Assert.Equal("2", m_game.Label(Cards + "0/items/grid/1/Num"));
             Assert.Equal("1/2", m_game.Label(Territory + "main/petCount/value")); // one pet at home
+            Assert.Equal("Records Plunder", m_game.Label(Territory + "main/btns/recordBtn/Label") + " " + m_game.Label(Territory + "main/btns/robBtn/Label"));
             JobsD.Click(m_game, Territory + "main/btns/rigthBtn");
             Assert.Equal("Territory 2", m_game.Label(Cards + "1/txt"));
+            Assert.Equal("Exploit", m_game.Label(Cards + "1/exploitBtn/Label"));
             JobsD.Click(m_game, Cards + "1/exploitBtn");
+            Assert.Equal("Pets Exploit", m_game.Label(Territory + "exploitSelect/BtnEdit/Label") + " " + m_game.Label(Territory + "exploitSelect/BtnExploit/Label"));
             JobsD.Click(m_game, Territory + "exploitSelect/BtnEdit"); // choose the pets to send
             const string Edit = Territory + "editePet/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Edit + "petCount/value") == "1/2", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Add all Save", m_game.Label(Edit + "oneKeyBtn/Label") + " " + m_game.Label(Edit + "saveBtn/Label"));
             JobsD.Click(m_game, Edit + "oneKeyBtn");
             Assert.Equal("80", m_game.Label(Edit + "fight/value")); // the fox, the one at home
             JobsD.Click(m_game, Edit + "saveBtn");
