@@ -62,7 +62,7 @@ namespace Database
 	public enum EnumUseItemType
 	{
 		None = 0,
-		ExpBook = 1,
+		ExpBook = 3,
 	}
 
 	/// <summary>Which count of bought map entries is asked for.</summary>

@@ -179,6 +179,21 @@ namespace Game.Tests
             Assert.True((hero.position2d - new UnityEngine.Vector2(34, 36)).magnitude < 4, "at " + hero.position2d);
             m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=2");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/2") == null, 5), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 4, m_curNumber = 5, m_maxNumber = 5 } });
+            JobsB.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn"); // the wolves hunted: hand the hunt in from its tab
+            JobsB.Click(m_game, "TaskPanel/PublicUI/TogglesOffset/Toggles/1");
+            See(main + "TaskTitle", "Wolf Hunt");
+            See(main + "GetBtn/Lab", "Hand in");
+            mark = m_game.Mark();
+            JobsB.Click(m_game, main + "GetBtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_SumbitTask", mark), JobsB.Errors(m_game));
+            Assert.Contains("U2GS_SumbitTask m_code=0 m_taskID=4", m_game.ServerLog.Substring(mark));
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=4");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/4") == null, 5), JobsB.Errors(m_game));
+            See("LifeSkillResultPanel/Type", "Hunting"); // the catch: a wolf pelt
+            Assert.NotNull(m_game.Host.Find("LifeSkillResultPanel/Grid/Item10052"));
+            JobsB.Click(m_game, "LifeSkillResultPanel/BtnClose");
+            JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
             ToMap(1, 20, 20); // back where a new hero starts
         }
 

@@ -477,6 +477,9 @@ namespace Game.Tests
         [Fact]
         public void Job23_QuickUseANewItem()
         {
+            var props = PelnoTra.LPersistentData.props; // at the level cap, 50 exp short of the most
+            int[] was = { props.GetBaseProp<int>(RolebaseAttribute.Level), props.GetBaseProp<int>(RolebaseAttribute.Exp), props.GetBaseProp<int>(RolebaseAttribute.MaxExp) };
+            SetLevelAndExp(100, 950, 1000);
             var item = new Network.Messages.NormalItemInfo { m_itemUID = 9001, m_itemID = 10001, m_number = 3, m_containerType = 1, m_index = 0 };
             m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
             Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("TopRight/itemQuickUse/name \"Small Health Potion\""), 5), Host.DescribeScreens());
@@ -497,6 +500,26 @@ namespace Game.Tests
             Host.Seconds(1);
             Assert.True(m_game.IsOpen("MainPanel") && !m_game.IsOpen("ServerListPanel"), Host.DescribeScreens());
             Assert.True(m_game.InWorld);
+            // An experience book would take the hero past the cap: the game refuses it with its tip.
+            item = new Network.Messages.NormalItemInfo { m_itemUID = 9003, m_itemID = 10003, m_number = 1, m_containerType = 1, m_index = 2 };
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("TopRight/itemQuickUse/name \"Experience Book\""), 5), Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
+            Assert.True(Host.RunUntil(() => m_game.Label("SystemPromptPanel/Anchor/Label") == "You are at the level cap; this exp book would take you past the maximum exp.", 5), Host.DescribeScreens());
+            Assert.False(m_game.WaitForClientMessage("U2GS_UseItem", mark, 1));
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9003");
+            SetLevelAndExp(was[0], was[1], was[2]);
+        }
+
+        private void SetLevelAndExp(int level, int exp, int maxExp)
+        {
+            var sync = new GS2U_PropSync { m_code = Player.code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Level, m_value = level });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Exp, m_value = exp });
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.MaxExp, m_value = maxExp });
+            m_game.Server.Broadcast(sync);
+            Assert.True(Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.MaxExp) == maxExp, 5));
         }
 
         private static int FirstPetId()
