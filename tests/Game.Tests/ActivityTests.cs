@@ -75,6 +75,8 @@ namespace Game.Tests
             Assert.Equal("Spend 100 diamonds (150/100)", rows[0].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.Equal("Spend 500 diamonds (150/500)", rows[1].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.False(rows[1].transform.Find("LeftInfo/NotGet").gameObject.activeSelf);
+            Assert.Equal("Claim", rows[0].transform.Find("LeftInfo/NotGet/Label").GetComponent<UILabel>().text); // the rows' words
+            Assert.Equal("Not reached", rows[1].transform.Find("LeftInfo/CanGet/Label").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
@@ -180,6 +182,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_SelfDialInfo { m_leftCount = 2 });
             const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), JobsE.Errors(m_game));
+            Assert.Equal("Spin", m_game.Label(Page + "BtnDraw/Label"));
             JobsE.Sends(m_game, "U2GS_LuckyDraw_Request", () => JobsE.Click(m_game, Page + "BtnDraw"));
             m_game.Server.Broadcast(new GS2U_LuckyDrawResult { m_itemID = 10001, m_leftCount = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
@@ -211,6 +214,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Page + "0/Name"));
             Assert.Equal("40", m_game.Label(Page + "0/Buyers"));
+            Assert.Equal("Buy", m_game.Label(Page + "1/BtnBuy/Label"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, Page + "1/BtnBuy");
             Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
@@ -218,9 +222,12 @@ namespace Game.Tests
             const string Awards = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/ScoreAward/Grid/";
             Assert.Equal("500", m_game.Label(Awards + "2/Score"));
             Assert.False(m_game.Host.Find(Awards + "2/BtnGet").activeSelf);
+            Assert.Equal("Claim", m_game.Label(Awards + "1/BtnGet/Label"));
             JobsE.Sends(m_game, "U2GS_GroupBuyRewardBuyRequest m_id=1", () => JobsE.Click(m_game, Awards + "1/BtnGet"));
             m_game.Server.Broadcast(new GS2U_GroupBuyRewardBuyAck { m_id = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Awards + "1/Got").activeSelf && !m_game.Host.Find(Awards + "1/BtnGet").activeSelf, 3), JobsE.Errors(m_game));
+            Assert.Equal("Claimed", m_game.Label(Awards + "1/Got/Label"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("AwardPanel/BtnOk/Label") == "OK", 3), m_game.Host.DescribeScreens()); // the reward popup's button
         }
     }
 }

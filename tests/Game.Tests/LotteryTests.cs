@@ -72,6 +72,8 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=0");
             Shows("Preview_0/free \"Free\n1/1\"");
             Shows("Card/2 \"VIP card: more free draws\"");
+            Shows("Preview_0/btnOnceTime/Label \"Draw x1\""); // the draw buttons' words
+            Shows("Preview_1/btnTen/Label \"Draw x10\"");
             Sends("U2GS_lottery_start", Left + "btnOnceTime/Bg");
             GS2U_lottery_award_items awards = new GS2U_lottery_award_items();
             awards.m_award_item_list.Add(new LotteryAwardItem { m_itemID = 10001 });
@@ -80,6 +82,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(awards);
             Shows("Anchor/Grid/Item(Clone)/Name \"Small Health Potion\"");
             Shows("Anchor/Grid/Item(Clone)/Name \"Experience Book\"");
+            Shows("Anchor/BtnAgain/Label \"Again\"");
             // The book's name reads in its quality's colour (green).
             Assert.Equal(global::Goods.GoodsValue.GetColor(1), m_game.Host.Find("TreasurehouseRewardPanel/Anchor/Grid/Item(Clone)#1/Name").GetComponent<UILabel>().color);
             Click("TreasurehouseRewardPanel/Anchor/BtnClose");
@@ -177,6 +180,8 @@ namespace Game.Tests
             Shows("SkipAnimation/Label \"Skip the animation\""); // the skip box's words
             Shows("Btns/needMoney_1 \"Free\"");
             Shows("Btns/needMoney_0 \"90000\"");
+            Shows("Btns/onceLetteryBtn/Label \"Draw x1\""); // the draw buttons' words
+            Shows("Btns/tenLetteryBtn/Label \"Draw x10\"");
             // Ten draws cost gold the player lacks: the game's tip.
             Click(btns + "tenLetteryBtn/Bg");
             Shows("Not enough gold.");
@@ -223,6 +228,7 @@ namespace Game.Tests
             Shows("More/LuckContent \"Good luck!\"");
             Shows("More/List/Item0/Name \"Hero\"");
             Shows("Name \"Cat\"");
+            Shows("DetailPage/OKButton/Label \"OK\"");
             Click(detail + "OKButton");
             // The friend's envelope is grabbed from the main screen.
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/RedEnvelope/Single").activeInHierarchy, 5));
@@ -348,15 +354,21 @@ namespace Game.Tests
             Assert.NotNull(m_game.Host.Find(stone + "Left/List/2"));
             Assert.False(m_game.Host.Find(stone + "Right/Clue/Clone").activeInHierarchy);
             Assert.False(m_game.Host.Find(stone + "Right/Clue/ClueList/1/Clone").activeInHierarchy);
+            Shows("Rewards/GetReward/Label \"Claim\"");
             int mark = m_game.Mark();
             Sends("U2GS_RequestFloatingAward", stone + "Right/Rewards/GetReward");
             Assert.Contains("U2GS_RequestFloatingAward m_pieceID=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_ReceiveFloatingAward { m_isSuccss = true, m_reward = new FloatingAward { m_pieceID = 1, m_isGeted = true } });
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(stone + "Right/Rewards/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Shows("Rewards/Geted/Label \"Claimed\"");
             Click(stone + "Left/List/2/Bg"); // a piece past the clues: locked, the pick stays on piece 1 alone
             Shows("This piece is locked.");
             Assert.Contains("Left/List/2/Bg toggle off", m_game.Host.DescribeScreens());
+            // The next piece's clue comes: piece 1's combine box offers its reward.
+            m_game.Server.Command("GS2U_FloatingSchedule m_lastcluesID=3 m_isInit=false m_condList[0].m_cluesID=3 m_condList[0].m_condComplete=false m_condList[1].m_cluesID=1 m_condList[1].m_condComplete=true");
+            Shows("Anchor/BtnAward/Label \"Claim\"");
+            Click("StoneCombinePanel/Anchor/BtnClose");
             Bits(false, false);
             m_game.CloseScreens();
         }

@@ -212,6 +212,8 @@ namespace Game.Tests
             Assert.Equal("Recharge 100 diamonds (150/100)", rows[0].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.Equal("Recharge 500 diamonds (150/500)", rows[1].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.False(rows[1].transform.Find("LeftInfo/NotGet").gameObject.activeSelf);
+            Assert.Equal("Claim", rows[0].transform.Find("LeftInfo/NotGet/Label").GetComponent<UILabel>().text); // the rows' words
+            Assert.Equal("Not reached", rows[1].transform.Find("LeftInfo/CanGet/Label").GetComponent<UILabel>().text);
             JobsE.Sends(m_game, "U2GS_RequestGetGift m_id=1", () => JobsE.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject));
         }
 

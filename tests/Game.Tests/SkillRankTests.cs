@@ -115,6 +115,8 @@ namespace Game.Tests
             Shows("List/1/Background/Name \"Experience Book\"");
             Shows("List/2/Background/Name \"Small Mana Potion\"");
             Shows("Detail/Input/Label \"1\""); // the count to make
+            Shows("Detail/MakeButton/Label \"Make\""); // the buttons' words
+            Shows("Detail/Maxbutton/Label \"Max\"");
             Assert.False(m_game.Host.Find(items + "ItemList/Parent").activeSelf); // the header template stays hidden, its copies head the list
             int mark = m_game.Mark();
             Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
@@ -132,6 +134,7 @@ namespace Game.Tests
             Click(equips + "ItemList/Panel/List/5"); // the suit's cards recount the bag
             Assert.True(m_game.Host.Find(equips + "ItemList/Panel/List/5").GetComponent<UIToggle>().value); // a tap on the lit suit keeps it lit
             Shows("ItemClone(Clone)/Item/0/Label \"1/1\"");
+            Shows("ItemClone(Clone)/Make/Label \"Make\"");
             mark = m_game.Mark();
             Sends("U2GS_EqupmentCombin", equips + "Detail/Panel/List/ItemClone(Clone)/Make");
             Assert.Contains("U2GS_EqupmentCombin m_combinID=5", m_game.ServerLog.Substring(mark));
@@ -278,6 +281,7 @@ namespace Game.Tests
             Shows("Pages/Cooking/List/Item0/Num \"" + Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) + "/1\"");
             Click(panel + "Pages/Cooking/Make");
             Shows("SubPage_Making/Desc \"Make [Soup]\"");
+            Shows("SubPage_Making/OK/Label \"Make\""); // the making box's words
             int mark = m_game.Mark();
             Click(panel + "SubPage_Making/OK");
             Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), JobsF.Errors(m_game));
@@ -288,6 +292,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(ack);
             Shows("SubPage_MakingResult/Name \"Experience Book\"");
             Shows("SubPage_MakingResult/Title \"Cooking\"");
+            Shows("SubPage_MakingResult/OK/Label \"OK\"");
             m_game.Server.Broadcast(new GS2U_UpdateLifeSkill { m_info = new LifeSkillInfo { m_type = (int)LifeSkillType.Cooking, m_level = 1, m_exp = 30 } });
             Shows("Normal/Exp/Value \"30/100\"");
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21002");
@@ -321,6 +326,7 @@ namespace Game.Tests
             Shows("TopRight/Spirit/Value \"3/210\""); // the most spirit at level 12
             Click("LifeSkillPanel/PublicUI/TopRight/Spirit/Add");
             Shows("Anchor/Offset/StaticText \"Buy spirit up to 420.\"");
+            Shows("Anchor/Offset/OK/Label \"OK\""); // the spirit box's words
             Click("LifeSkillBuySpiritPanel/Anchor/Offset/Cancel");
             Shows("Pages/Fishing/Num \":0\"");
             Shows("TopLeft/PageName \"Fishing\"");
@@ -330,6 +336,7 @@ namespace Game.Tests
             // 209: buy uses of the skill.
             Click(page + "Buy");
             Shows("Offset/List/Item02/Num \"x10\"");
+            Shows("Offset/List/Item02/Buy/Label \"Buy\"");
             Sends("U2GS_LifeSkillBuyCount", "LifeSkillBuyPanel/Offset/List/Item0/Buy");
             count.m_listNew[1].m_count = 1;
             count.m_listNew[2].m_count = 5;

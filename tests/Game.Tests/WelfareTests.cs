@@ -70,6 +70,7 @@ namespace Game.Tests
             OpenPage("EveryDay");
             See("NewEveryDayPanel/TittleInfo/SignInfo", "Signed in 0 days this month, 0 days to make up.");
             Shows("SignReward/Goods/Item(Clone)/Num \"3\"");
+            Shows("SignOtherReward/Reward(Clone)/Get/Label \"Claim\""); // the streak rows' words
             Sends("U2GS_SignIn", "NewEveryDayPanel/SignButton");
             // The piece's cell in the reward popup holds an equipment box.
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ItemShowPanel/Grid/Item40101/Item(Clone)") != null, 5), m_game.Host.DescribeScreens());
@@ -78,6 +79,7 @@ namespace Game.Tests
             SetProp(RolebaseAttribute.PriProp_DailySignIn, (GameTime.GetCurDateTime.Day << 12) | (1 << 6) | 1);
             See("NewEveryDayPanel/TittleInfo/SignInfo", "Signed in 1 days this month, 0 days to make up.");
             Assert.True(m_game.Host.Find("NewEveryDayPanel/SignEd").activeInHierarchy);
+            See("NewEveryDayPanel/SignEd", "Signed in");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
 
@@ -247,6 +249,7 @@ namespace Game.Tests
             See("GoddessRefindRespanel/ListRefindRes/1/Count", "Times missed: 1");
             See("GoddessRefindRespanel/ListRefindRes/1/Cost", "30");
             See("GoddessRefindRespanel/MoneyRefindSwitch/Label", "Refind with diamonds"); // the switch's words
+            See("GoddessRefindRespanel/ListRefindRes/1/ButtonDiamond/Label", "Refind");
             // Diamonds (the switch's first side): the game asks first.
             Click("GoddessRefindRespanel/ListRefindRes/1/ButtonDiamond");
             Shows("Spend 30 diamonds to refind it?");
@@ -293,6 +296,7 @@ namespace Game.Tests
             first.m_flag = true;
             m_game.Server.Broadcast(info);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(grid + "Item0/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            See(grid + "Item0/Geted/Label", "Claimed");
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
         [Fact]
@@ -334,11 +338,14 @@ namespace Game.Tests
             See(rows + "2/tagert/tagetTitle", "Defeat 9 monsters");
             See("SevenDayTagertPanel/Anchor/Offset/ChangeTabBtn/2/Label", "Hunting");
             Assert.True(m_game.Host.Find(rows + "2/LeftInfo/NotGet").activeInHierarchy);
+            See(rows + "2/LeftInfo/NotGet/Label", "Not reached");
+            See(rows + "1/LeftInfo/CanGet/Label", "Claim");
             int mark = m_game.Mark();
             Sends("U2GS_SevenDayAimReward_Request", rows + "1/LeftInfo/CanGet");
             Assert.Contains("U2GS_SevenDayAimReward_Request m_id=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_SevenDayAimReward_Ack m_id=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/LeftInfo/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            See(rows + "1/LeftInfo/Geted/Label", "Claimed");
             m_game.CloseScreens();
         }
         [Fact]
@@ -355,6 +362,8 @@ namespace Game.Tests
             See(rows + "100/Label_1", "[805A40]Reach level [FF6A00]1[-]");
             See(rows + "101/Label_1", "[805A40]Log in on [FF6A00]2[-] days");
             Assert.True(m_game.Host.Find(rows + "101/RewardButton/noGet").activeInHierarchy);
+            See(rows + "101/RewardButton/noGet/Label", "Not reached");
+            See(rows + "100/RewardButton/Get/Label", "Claim");
             Assert.False(m_game.Host.Find("ThirtyDaysLandingPanel/PanelOffset/Anchor/Offset/clone").activeInHierarchy);
             See("ThirtyDaysLandingPanel/PublicUI/TopLeft/PageName", "Gifts");
             int mark = m_game.Mark();
@@ -363,7 +372,9 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_ThirtyDayLoginGift_Ack m_id=100");
             See(rows + "100/Label_1", "[805A40]Reach level 1");
             Assert.True(m_game.Host.Find(rows + "100/RewardButton/Geted").activeInHierarchy);
+            See(rows + "100/RewardButton/Geted/Label", "Claimed");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SpicalShowPanel") || m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            See("SpicalShowPanel/Anchor/BtnNext/Label", "OK"); // the reward show's button
             // Two login days (server value 25021): reopened, the day gift is claimed.
             m_game.Server.Broadcast(new Any_UpdateVariant { m_updateVariantList = { new VariantInfo { m_index = 25021, m_value = 2 } } });
             m_game.CloseScreens();
