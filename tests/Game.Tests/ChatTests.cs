@@ -55,6 +55,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("Bob"), 5), Shown() + m_game.GameErrors);
             Assert.Matches(@"Ann\|[^|]*hi", Shown());
             Assert.Matches(@"Bob\|[^|]*yo", Shown());
+            Assert.False(m_game.Host.Find("ChatPanel/Anchor/ItemClone").activeInHierarchy); // no blank line from the line template
             Assert.Matches(@"^\d{4}-\d\d-\d\d$", m_game.Label("ChatPanel/Anchor/Time/Day"));
             // The server's refusal shows on the System page.
             m_game.Server.Command("GS2U_ChatErrorResult m_reason=-7");

@@ -298,6 +298,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = 96, m_receiverID = me, m_content = "<t=0>,,bye</t>", m_time = 101 });
             Assert.True(Shows("bye"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(Shows("see you"));
+            Assert.False(m_game.Host.Find(Panel + "friendPanel/chat/meTmp").activeInHierarchy); // no blank line from the template
             NewFriendsPanel.Close();
         }
 

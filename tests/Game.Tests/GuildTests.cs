@@ -56,6 +56,7 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_GuildList", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
             Shows("Top/LblName \"None\"");
+            Assert.False(m_game.Host.Find("OtherGuildPanel/List/List/Item0").activeInHierarchy); // no blank row before the list
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
@@ -344,6 +345,7 @@ namespace Game.Tests
             Shows("Des/Name/Index \"Level 2 boss\"");
             Assert.True(enter.enabled);
             Assert.False(m_game.Host.Find(tabs + "2").GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find(tabs + "2/selected").activeInHierarchy); // its lit label only while picked
             Assert.Equal("Enter", m_game.Label("GuildBossPanel/PanelOffset/RightBottom/EnterBtn/Label"));
             Assert.Equal("Guild boss", m_game.Label("GuildBossPanel/PublicUI/TopLeft/PageName"));
             Assert.False(m_game.Host.Find("GuildBossPanel/PublicUI/MainToggle").activeSelf);

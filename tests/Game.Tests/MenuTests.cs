@@ -304,6 +304,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(meadow + "/SceneName/NameInfo") == "Green Meadow", 5), m_game.Host.DescribeScreens());
             Assert.Equal("Old Forest", m_game.Label("WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_3/SceneName/NameInfo"));
             Assert.Equal("10", m_game.Label("WorldMap/CenterAnchor/Maps_Ossfet/Map_Panel/WorldMap/MapComponent/SceneComponent/Scene_3/SceneLevel/LevelInfo")); // the level its teleport asks
+            Assert.False(m_game.Host.Find("WorldMap/CenterAnchor/TemplatePrefab/SceneComponent").activeInHierarchy); // no blank place from the templates
             Assert.True(m_game.Host.Click(meadow));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("WorldMap/CenterAnchor/CurrentMapPanel/Offect/Sign") == "Green Meadow", 5), m_game.Host.DescribeScreens());
             Assert.Equal("Green Slime", m_game.Label(marks + "Component_Green Slime/Green Slime_Name"));

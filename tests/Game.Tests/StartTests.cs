@@ -45,6 +45,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Tabs + "Recommend"));
             Assert.True(m_game.Host.Click(Tabs + "00001"));
             Assert.False(m_game.Host.Find(Tabs + "Recommend").GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find(Tabs + "Recommend/Check").activeInHierarchy); // its lit label only while picked
+            Assert.True(m_game.Host.Find(Tabs + "00001/Check").activeInHierarchy);
             UnityEngine.Transform local = m_game.Host.Find("ServerListPanel/Anchor/Offset/ServerList").transform.GetChild(0);
             Assert.True(m_game.Host.Click("ServerListPanel/Anchor/Offset/ServerList/" + local.name));
             Assert.Equal("Local", m_game.Label("ServerListPanel/Bottom/Offset/Server"));

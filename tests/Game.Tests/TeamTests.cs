@@ -117,6 +117,7 @@ namespace Game.Tests
         public void BrowseTheTeamsOfThisLineAndJoinOne()
         {
             OpenHall();
+            Assert.False(m_game.Host.Find(Hall + "center/panel/tmp").activeInHierarchy); // no blank team row from the template
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "leftBottom/nearbyBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamListThisLine", mark), m_game.GameErrors);
@@ -203,6 +204,7 @@ namespace Game.Tests
         public void PromoteKickAndLeave()
         {
             LeadATeam();
+            Assert.False(m_game.Host.Find("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/matchTips").activeSelf); // the recruit tip waits for Auto match
             // The leader picks the team's copy: the list's sections, the God section's copy.
             const string copy = "NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copy/";
             Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
