@@ -232,6 +232,8 @@ namespace Game.Tests
             OpenCard("Pal");
             Assert.Equal("Lv.30", m_game.Label("NewFriendInfoPanel/Anchor/Info/Level"));
             Assert.Equal("Guild:Knights", m_game.Label("NewFriendInfoPanel/Anchor/Info/Guild"));
+            Assert.Equal("Remove friend", m_game.Label("NewFriendInfoPanel/Anchor/Button/btns/7Del/Label"));
+            Assert.False(m_game.Host.Find("NewFriendInfoPanel/Anchor/Button/btns/leave").activeSelf); // team buttons only from the team screen
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
             int mark = m_game.Mark();
@@ -251,6 +253,7 @@ namespace Game.Tests
         public void BlacklistAndForgiveAPlayer()
         {
             OpenCard("Buddy");
+            Assert.Equal("Blacklist", m_game.Label("NewFriendInfoPanel/Anchor/Button/btns/8Black/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/8Black"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);

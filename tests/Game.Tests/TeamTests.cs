@@ -244,6 +244,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "This copy takes at most 2 players.", 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
             MateCard();
+            Assert.Equal("Make leader", m_game.Label("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader/Label"));
+            Assert.Equal("Remove from team", m_game.Label("NewFriendInfoPanel/Anchor/notFriend/btns/leave/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
