@@ -380,6 +380,7 @@ namespace Game.Tests
             Assert.Equal("Chat", m_game.Label("MutualPanel/Anchor/Option/Chat"));
             Assert.Equal("Invite to team", m_game.Label("MutualPanel/Anchor/Option/AddTeam"));
             Assert.Equal("Send flowers", m_game.Label("MutualPanel/Anchor/Option/SendFlower"));
+            Assert.False(m_game.Host.Find("MutualPanel/Anchor/ItemTem").activeSelf); // no blank option from the template
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);

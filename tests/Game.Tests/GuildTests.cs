@@ -151,6 +151,11 @@ namespace Game.Tests
             int mark = m_game.Mark();
             UICamera.Notify(tab, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), JobsB.Errors(m_game));
+            int lit = 0; // only the picked tab shows its lit name
+            foreach (UnityEngine.Transform t in m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").transform)
+                if (t.Find("NameSelected") != null && t.Find("NameSelected").gameObject.activeSelf) lit++;
+            Assert.Equal(1, lit);
+            Assert.True(tab.transform.Find("NameSelected").gameObject.activeSelf);
             Assert.Contains("m_type=8", m_game.ServerLog.Substring(mark));
             GS2U_SendRank rank = new GS2U_SendRank { m_type = 8 };
             rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Knights", m_roleID = 941, m_rankValue1 = 3, m_rankValue3 = 7, m_career = 101, m_race = 1 });
@@ -279,6 +284,8 @@ namespace Game.Tests
             Click("GuildShopPanel/shopPanel/btn");
             Shows("Not enough guild contribution.");
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 300 });
+            Assert.Equal("+", m_game.Label("GuildShopPanel/shopPanel/desc/addBtn/Label"));
+            Assert.Equal("-", m_game.Label("GuildShopPanel/shopPanel/desc/reduceBtn/Label"));
             Click("GuildShopPanel/shopPanel/desc/addBtn");
             Shows("shopPanel/desc/cost \"100\"");
             Sends("U2GS_Guild_ShopBuy_Request", () => Click("GuildShopPanel/shopPanel/btn"));
