@@ -423,6 +423,7 @@ namespace Game.Tests
             Assert.Equal("20", m_game.Label(Card + "info/age/value"));
             Assert.Equal("Angler", m_game.Label(Card + "right/tab/grid/1/value"));
             Assert.Equal("Night owl", m_game.Label(Card + "right/tab/grid/2/value"));
+            Assert.False(m_game.Host.Find(Card + "right/tab/tmp").activeInHierarchy); // no blank tag from the template
             Assert.Equal("Leo", m_game.Label(Card + "info/constellation/value"));
             // The home town: a province, then its second city.
             Assert.True(m_game.Host.Click(Card + "info/hometown/Button"));
