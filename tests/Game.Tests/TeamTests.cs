@@ -520,6 +520,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(near + "97/name") == "Buddy" && m_game.Label(nearTeams + "Chief/teamNum") == "3", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Pal", m_game.Label(near + "96/name"));
             Assert.EndsWith("25", m_game.Label(nearTeams + "Chief/level"));
+            Assert.Equal("Invite to team", m_game.Label(near + "97/Button/Label"));
+            Assert.Equal("Join the team", m_game.Label(nearTeams + "Chief/Button/Label"));
             // The screen opens on the nearby teams; the players' tab shows the players in their place.
             Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyplayerPanel").activeInHierarchy);
             Assert.Equal("Players nearby", m_game.Label("TeamPanel/Anchor/Toggle_player/Label"));
