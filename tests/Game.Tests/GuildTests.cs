@@ -56,7 +56,8 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_GuildList", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
             Shows("Top/LblName \"None\"");
-            Assert.False(m_game.Host.Find("OtherGuildPanel/List/List/Item0").activeInHierarchy); // no blank row before the list
+            foreach (UnityEngine.Transform row in m_game.Host.Find("OtherGuildPanel/List/List").transform) // no blank row before the list
+                Assert.False(row.gameObject.activeSelf && row.Find("Lbl1").GetComponent<UILabel>().text == "", row.name);
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
