@@ -234,6 +234,8 @@ namespace Game.Tests
             OpenCard("Pal");
             Assert.Equal("Lv.30", m_game.Label("NewFriendInfoPanel/Anchor/Info/Level"));
             Assert.Equal("Guild:Knights", m_game.Label("NewFriendInfoPanel/Anchor/Info/Guild"));
+            Assert.Equal("Remove friend", m_game.Label("NewFriendInfoPanel/Anchor/Button/btns/7Del/Label"));
+            Assert.False(m_game.Host.Find("NewFriendInfoPanel/Anchor/Button/btns/leave").activeSelf); // team buttons only from the team screen
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/7Del"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
             int mark = m_game.Mark();
@@ -253,6 +255,7 @@ namespace Game.Tests
         public void BlacklistAndForgiveAPlayer()
         {
             OpenCard("Buddy");
+            Assert.Equal("Blacklist", m_game.Label("NewFriendInfoPanel/Anchor/Button/btns/8Black/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Button/btns/8Black"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Ban_Request", mark), m_game.GameErrors);
@@ -300,6 +303,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_Friend2FormalChat_Ack { m_senderID = 96, m_receiverID = me, m_content = "<t=0>,,bye</t>", m_time = 101 });
             Assert.True(Shows("bye"), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(Shows("see you"));
+            Assert.False(m_game.Host.Find(Panel + "friendPanel/chat/meTmp").activeInHierarchy); // no blank line from the template
             NewFriendsPanel.Close();
         }
 
@@ -378,6 +382,7 @@ namespace Game.Tests
             Assert.Equal("Chat", m_game.Label("MutualPanel/Anchor/Option/Chat"));
             Assert.Equal("Invite to team", m_game.Label("MutualPanel/Anchor/Option/AddTeam"));
             Assert.Equal("Send flowers", m_game.Label("MutualPanel/Anchor/Option/SendFlower"));
+            Assert.False(m_game.Host.Find("MutualPanel/Anchor/ItemTem").activeSelf); // no blank option from the template
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("MutualPanel/Anchor/Option/AddFriend"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Add_Request", mark), m_game.GameErrors);
@@ -420,6 +425,7 @@ namespace Game.Tests
             Assert.Equal("20", m_game.Label(Card + "info/age/value"));
             Assert.Equal("Angler", m_game.Label(Card + "right/tab/grid/1/value"));
             Assert.Equal("Night owl", m_game.Label(Card + "right/tab/grid/2/value"));
+            Assert.False(m_game.Host.Find(Card + "right/tab/tmp").activeInHierarchy); // no blank tag from the template
             Assert.Equal("Leo", m_game.Label(Card + "info/constellation/value"));
             // The home town: a province, then its second city.
             Assert.True(m_game.Host.Click(Card + "info/hometown/Button"));

@@ -56,6 +56,8 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_GuildList", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
             Shows("Top/LblName \"None\"");
+            foreach (UnityEngine.Transform row in m_game.Host.Find("OtherGuildPanel/List/List").transform) // no blank row before the list
+                Assert.False(row.gameObject.activeSelf && row.Find("Lbl1").GetComponent<UILabel>().text == "", row.name);
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
@@ -150,6 +152,11 @@ namespace Game.Tests
             int mark = m_game.Mark();
             UICamera.Notify(tab, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), JobsB.Errors(m_game));
+            int lit = 0; // only the picked tab shows its lit name
+            foreach (UnityEngine.Transform t in m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").transform)
+                if (t.Find("NameSelected") != null && t.Find("NameSelected").gameObject.activeSelf) lit++;
+            Assert.Equal(1, lit);
+            Assert.True(tab.transform.Find("NameSelected").gameObject.activeSelf);
             Assert.Contains("m_type=8", m_game.ServerLog.Substring(mark));
             GS2U_SendRank rank = new GS2U_SendRank { m_type = 8 };
             rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Knights", m_roleID = 941, m_rankValue1 = 3, m_rankValue3 = 7, m_career = 101, m_race = 1 });
@@ -278,6 +285,8 @@ namespace Game.Tests
             Click("GuildShopPanel/shopPanel/btn");
             Shows("Not enough guild contribution.");
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 300 });
+            Assert.Equal("+", m_game.Label("GuildShopPanel/shopPanel/desc/addBtn/Label"));
+            Assert.Equal("-", m_game.Label("GuildShopPanel/shopPanel/desc/reduceBtn/Label"));
             Click("GuildShopPanel/shopPanel/desc/addBtn");
             Shows("shopPanel/desc/cost \"100\"");
             Sends("U2GS_Guild_ShopBuy_Request", () => Click("GuildShopPanel/shopPanel/btn"));
@@ -344,6 +353,7 @@ namespace Game.Tests
             Shows("Des/Name/Index \"Level 2 boss\"");
             Assert.True(enter.enabled);
             Assert.False(m_game.Host.Find(tabs + "2").GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find(tabs + "2/selected").activeInHierarchy); // its lit label only while picked
             Assert.Equal("Enter", m_game.Label("GuildBossPanel/PanelOffset/RightBottom/EnterBtn/Label"));
             Assert.Equal("Guild boss", m_game.Label("GuildBossPanel/PublicUI/TopLeft/PageName"));
             Assert.False(m_game.Host.Find("GuildBossPanel/PublicUI/MainToggle").activeSelf);

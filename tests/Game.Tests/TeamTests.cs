@@ -122,6 +122,7 @@ namespace Game.Tests
         public void BrowseTheTeamsOfThisLineAndJoinOne()
         {
             OpenHall();
+            Assert.False(m_game.Host.Find(Hall + "center/panel/tmp").activeInHierarchy); // no blank team row from the template
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "leftBottom/nearbyBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_QueryTeamListThisLine", mark), m_game.GameErrors);
@@ -209,6 +210,7 @@ namespace Game.Tests
         public void PromoteKickAndLeave()
         {
             LeadATeam();
+            Assert.False(m_game.Host.Find("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/matchTips").activeSelf); // the recruit tip waits for Auto match
             // The leader picks the team's copy: the list's sections, the God section's copy.
             const string copy = "NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copy/";
             Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
@@ -248,6 +250,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "This copy takes at most 2 players.", 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
             MateCard();
+            Assert.Equal("Make leader", m_game.Label("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader/Label"));
+            Assert.Equal("Remove from team", m_game.Label("NewFriendInfoPanel/Anchor/notFriend/btns/leave/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
@@ -523,6 +527,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(near + "97/name") == "Buddy" && m_game.Label(nearTeams + "Chief/teamNum") == "3", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Pal", m_game.Label(near + "96/name"));
             Assert.EndsWith("25", m_game.Label(nearTeams + "Chief/level"));
+            Assert.Equal("Invite to team", m_game.Label(near + "97/Button/Label"));
+            Assert.Equal("Join the team", m_game.Label(nearTeams + "Chief/Button/Label"));
             // The screen opens on the nearby teams; the players' tab shows the players in their place.
             Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyplayerPanel").activeInHierarchy);
             Assert.Equal("Players nearby", m_game.Label("TeamPanel/Anchor/Toggle_player/Label"));
