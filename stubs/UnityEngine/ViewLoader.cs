@@ -1,9 +1,10 @@
 // Part of the Unity engine stand-in (not a Unity API): builds a prefab template from a .view file
 // (COMMON contract): one line per object, "<child path or .> [Component ...]", '#' comments, a path or value with spaces in double quotes.
 // "name=value" after a component sets that component's field (or property) as a prefab does:
-// an int, float, string, bool or enum, or a reference to another object of the view by its path
-// ("." the root; a comma list for a list or array); before any component, "active=false" saves
-// the object inactive.
+// an int, float, string, bool or enum, a plain record with a name (an atlas's sprite) by that
+// name, or a reference to another object of the view by its path ("." the root; a comma list for
+// a list or array); before any component, "active=false" saves the object inactive. A '#' inside
+// double quotes is part of the value.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,8 +28,7 @@ namespace UnityEngine
 				{
 					lineNo++;
 					string line = raw;
-					int hash = line.IndexOf('#');
-					if (hash >= 0) line = line.Substring(0, hash);
+					line = Regex.Match(line, "^(?:[^#\"]|\"[^\"]*\")*").Value;
 					line = line.Trim();
 					if (line.Length == 0) continue;
 					// A path or a value whose words hold spaces is written in double quotes.
@@ -88,6 +88,8 @@ namespace UnityEngine
 			if (type == typeof(string)) return text;
 			if (type.IsEnum) return Enum.Parse(type, text);
 			if (type.IsPrimitive) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+			FieldInfo named = typeof(Object).IsAssignableFrom(type) ? null : type.GetField("name");
+			if (named != null && named.FieldType == typeof(string)) { object o = Activator.CreateInstance(type); named.SetValue(o, text); return o; }
 			Type item = type.IsArray ? type.GetElementType()
 				: type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 			if (item == null) return Reference(root, type, text, where);

@@ -49,7 +49,7 @@ namespace Game.Tests
 
         /// <summary>Job 27: from the chat screen the insert panel's item page lists the bag; a picked item goes
         /// into the input as a link and is sent with the line; a piece of furniture from the Furniture tab comes back in a
-        /// line by its name; a rune's link opens the tips of the rune the server answers with.</summary>
+        /// line by its name, after a face from the Faces page drawn; a rune's link opens the tips of the rune the server answers with.</summary>
         [Fact]
         public void AttachAnItemLinkInTheChat()
         {
@@ -99,23 +99,29 @@ namespace Game.Tests
             Click("InsertPanel/Anchor/TypeGrid/Useful");
             Click("InsertPanel/Anchor/CommonPanel/Mask/Child/000");
             Assert.Equal("Looking for a team!", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
-            // The Furniture tab links a piece of furniture; the line comes back with its name.
+            // The Faces page lists the atlas's faces (a still one and an animated one); a picked face goes into the line.
+            Click("InsertPanel/Anchor/TypeGrid/Face");
+            Assert.NotNull(m_game.Host.Find("InsertPanel/Anchor/FacePanel/Mask/Child/&01"));
+            Click("InsertPanel/Anchor/FacePanel/Mask/Child/#01#0");
+            // The Furniture tab links a piece of furniture; the line comes back with the face and the piece's name.
             Click("InsertPanel/Anchor/TypeGrid/Items");
             Click("InsertPanel/Anchor/RightItems/RightItemsGrid/Furniture");
             const string Furniture = "InsertPanel/Anchor/RightItems/FurniturePanel/Mask/Child/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Furniture + "24002") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Click(Furniture + "24001/BG");
-            Assert.Equal("Looking for a team![Oak Bed]", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
+            Assert.Equal("Looking for a team!#01[Oak Bed]", m_game.Host.Find(Chat + "Input").GetComponent<UIInput>().value);
             Click("InsertPanel/Anchor/Close");
             m_game.Host.Seconds(10.5f);
             mark = m_game.Mark();
             Click(Chat + "Button-Send");
             Assert.True(m_game.WaitForClientMessage("U2GS_ChatInfo", mark), m_game.GameErrors);
             string sent = System.Text.RegularExpressions.Regex.Match(m_game.ServerLog.Substring(mark), @"U2GS_ChatInfo m_channel=\d+ m_content=(.*?) m_receiverID=").Groups[1].Value;
-            Assert.Contains("24001", sent);
+            Assert.Matches("#01.*24001", sent);
             m_game.Server.Broadcast(new GS2U_Chatinfo { m_channel = 1, m_senderName = "Ann", m_senderID = 77, m_senderLevel = 12, m_content = sent });
             UnityEngine.Transform text = m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").transform;
             Assert.True(m_game.Host.RunUntil(() => System.Array.Exists(text.GetComponentsInChildren<UILabel>(), l => l.name == "Item" && l.text == "[Oak Bed]"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Contains(text.GetComponentsInChildren<UISprite>(), s => s.spriteName == "#01"); // the face, not its code as text
+            Assert.DoesNotContain(text.GetComponentsInChildren<UILabel>(), l => l.text.Contains("#01"));
             // A line whose furniture link carries its quality (as the server's line does) opens the piece's tips on a tap.
             m_game.Server.Broadcast(new GS2U_Chatinfo { m_channel = 1, m_senderName = "Bob", m_senderID = 78, m_senderLevel = 12, m_content = "<t=4>1,24002,24002</t>" });
             UILabel vase = null;
