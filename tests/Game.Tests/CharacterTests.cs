@@ -111,6 +111,7 @@ namespace Game.Tests
             Assert.Equal("5", m_game.Label(Cells + "0/Item(Clone)/Num"));
             Assert.Equal("3", m_game.Label(Cells + "1/Item(Clone)/Num"));
             m_game.Host.RunUntil(() => UnityEngine.Time.time > 6f, 10); // a bag sorts at most once in 5 s
+            Assert.Equal("Sort", m_game.Label(Info + "Right/Package/Sort/Label"));
             JobsD.Sends(m_game, "U2GS_SortItem", () => JobsD.Click(m_game, Info + "Right/Package/Sort"));
             JobsD.Click(m_game, Cells + "26");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
@@ -179,6 +180,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_TalkToNpc m_code=5311", () => m_game.Host.Click(elder));
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
+            Assert.Equal("Store", m_game.Label(Info + "Right/Package/ItemPackage/carryStore/Label"));
             JobsD.Sends(m_game, "U2GS_LookInfoItemListAtShopID", () => JobsD.Click(m_game, Info + "Right/Package/ItemPackage/carryStore"));
             Assert.Contains("m_shopID=31", m_game.ServerLog);
             var list = new GS2U_LookInfoItemListAtNpcStore();
@@ -632,6 +634,7 @@ namespace Game.Tests
             Assert.Equal("Level  1", m_game.Label(Info + "Level"));
             Assert.Equal("Level  2", m_game.Label(Info + "NextLevel"));
             Assert.Equal("2/2", m_game.Label(Info + "LvUp/Cost2"));
+            Assert.Equal("Level up", m_game.Label(Info + "LvUp/Buttons/WeaponImpro/Label"));
             Assert.Equal("Health", m_game.Label(Info + "Props/0/Name")); // the warrior's stats, now and at the next level
             Assert.Equal("100", m_game.Label(Info + "Props/0/Value1"));
             Assert.Equal("200", m_game.Label(Info + "Props/0/Value2"));
@@ -659,8 +662,10 @@ namespace Game.Tests
             m_game.EnterWorld();
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            Assert.Equal("Smelt", m_game.Label(Info + "Right/Package/EquipPackage/decompose/Label"));
             JobsD.Click(m_game, Info + "Right/Package/EquipPackage/decompose");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolvePanel"), 5), JobsD.Errors(m_game));
+            Assert.Equal("Settings", m_game.Label("ResolvePanel/Anchor/Setting/Label"));
             JobsD.Click(m_game, "ResolvePanel/Anchor/Setting");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
             string[] rows = { "Item", "1", "2", "3", "4" }; // the rows, white to orange

@@ -188,6 +188,9 @@ namespace Game.Tests
             // The progress tab and title carry their captions in a copy too (a planes map gives its own).
             Assert.Equal("Progress", m_game.Label("CopyProcessPanel/Anchor/ToggleGroup/process/Check/Label"));
             Assert.Equal("Copy progress", m_game.Label("CopyProcessPanel/Anchor/Offset/Label"));
+            Assert.Equal("Team", m_game.Label("CopyProcessPanel/Anchor/ToggleGroup/Team/Check/Label"));
+            Assert.Equal("Create team", m_game.Label("CopyProcessPanel/Anchor/team/noteam/creatTeam/Label"));
+            Assert.Equal("Team hall", m_game.Label("CopyProcessPanel/Anchor/team/noteam/teamHall/Label"));
             // The progress tab is on; the team page waits behind its tab.
             Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/team").activeInHierarchy);
             // The stage's lines play one after another; then the client tells the server they are over.

@@ -216,6 +216,7 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(Trials + "MAPInfoBasePanel/FirstAward").activeSelf);
             Click(Trials + "LeftPanel/Frist/sprite");
             See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 1");
+            Assert.Equal("Claim", m_game.Label(Trials + "MAPInfoBasePanel/FirstAward/Get/Label"));
             Assert.True(m_game.Host.Find(Trials + "MAPInfoBasePanel/FirstAward/Award").transform.childCount > 1);
             Sends("U2GS_WarriorFirstKillReward_Request", () => Click(Trials + "MAPInfoBasePanel/FirstAward/Get"));
             m_game.Server.Broadcast(new GS2U_WarriorFirstKillReward_Ack { m_isOK = true, m_maxReward = 1 });
@@ -230,6 +231,7 @@ namespace Game.Tests
             Assert.Equal("Sweep", m_game.Label(Trials + "RightPanel/Atrribute/btnSweepCheckPoint/Label"));
             Click(Trials + "RightPanel/Atrribute/btnSweepCheckPoint");
             See("CopyClearPanel/Anchor/Offset/Title/Label", "Trial Tower");
+            Assert.Equal("Sweep", m_game.Label("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep/Label"));
             int sweep = m_game.Mark();
             Sends("U2GS_SweepWarriorTrial", () => Click("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep"));
             Assert.Contains("m_mapID=210", m_game.ServerLog.Substring(sweep)); // the floor's map, as a byte carries it
@@ -447,6 +449,7 @@ namespace Game.Tests
             Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2"); // the timed activities: the battle royale runs, found by its activity row
             const string limit = "NewDailyPanel/PanelOffset/limit/LimitList(Clone)/";
             See(limit + "awards/desc/value", "The last one standing in the Old Forest wins.");
+            Assert.Equal("Join", m_game.Label(limit + "awards/btn/label"));
             Assert.Null(m_game.Host.Find(limit + "dailys/grid/GCDarkLand")); // the Dark Land entry has no timed activity
             Assert.Equal("ActiveName_BattleRoyale", m_game.Host.Find(limit + "dailys/grid/BattleRoyale/Name").GetComponent<UISprite>().spriteName); // its name
             Sends("U2GS_AliveMaxForce_Request", () => Click(limit + "awards/btn")); // the entry screen asks for the top power
@@ -770,6 +773,7 @@ namespace Game.Tests
             See(list + "List/0/Value", "1.2K");
             See(list + "List/1/Name", "Bob");
             See(list + "MyRank/Rank", "Not ranked");
+            Assert.Equal("Player", m_game.Label(list + "Toggles/Personal/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestActivityMapRank", mark), JobsB.Errors(m_game)); // asked again every second
             m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=101");

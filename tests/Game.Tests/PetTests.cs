@@ -285,6 +285,7 @@ namespace Game.Tests
             JobsD.Click(m_game, Info + "Info/ButtonName1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MAndPReNamePanel>() != null, 5), JobsD.Errors(m_game));
             Assert.True(m_game.Host.Type("MAndPReNamePanel/Anchor/Offset/InputName", "Tiger"));
+            Assert.Equal("OK", m_game.Label("MAndPReNamePanel/Anchor/Offset/ButtonConfirm/Label"));
             JobsD.Sends(m_game, "U2GS_PetReName", () => JobsD.Click(m_game, "MAndPReNamePanel/Anchor/Offset/ButtonConfirm"));
             Assert.Contains("Tiger", m_game.ServerLog);
             m_game.Server.Command("PetReName m_petID=1 m_name=Tiger");
@@ -411,6 +412,7 @@ namespace Game.Tests
             JobsD.Click(m_game, Equip + "Equip/0");
             Assert.Equal("Saddle", m_game.Label(Equip + "Content/Attribute/Title/Label"));
             Assert.Equal("100/5K", m_game.Label(Equip + "Content/Attribute/Stuff/Value"));
+            Assert.Equal("Upgrade", m_game.Label(Equip + "Content/Attribute/ButtonUpdate/Name"));
             JobsD.Sends(m_game, "U2GS_PetStr", () => JobsD.Click(m_game, Equip + "Content/Attribute/ButtonUpdate"));
             Assert.Contains("m_equipID=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_PetStrAck { m_petEquipInfo = new PetEquipInfo { m_equipID = 1, m_equipLv = 1 } });
@@ -443,6 +445,7 @@ namespace Game.Tests
         {
             OpenPets();
             const string Spirit = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Spirit/";
+            Assert.Equal("Spirits", m_game.Label(Spirit + "Option/Spirite/Label"));
             JobsD.Sends(m_game, "U2GS_QueryPetFairyInfo", () => JobsD.Click(m_game, Spirit + "Option/Spirite"));
             m_game.Server.Command("GS2U_PetFairyInfo m_level=1 m_point=30");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Spirit + "Page/Preview/Slider/Value") == "Spirit points 30/120", 5), JobsD.Errors(m_game));

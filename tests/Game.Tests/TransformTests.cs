@@ -35,6 +35,7 @@ namespace Game.Tests
             JobsD.Menu<TransformPanel>(m_game, "TransformP");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/2/LblName") == "Aurora", 5), JobsD.Errors(m_game));
             Assert.Equal("Complete the task The Elder's Call to meet Luna.", m_game.Label(Page + "TipInfo/Value"));
+            Assert.Equal("Level up", m_game.Label(Page + "SpBg/BtnLevelUp/Label"));
             JobsD.Click(m_game, Page + "SpBg/BtnLevelUp");
             Assert.Equal("Awaken the goddess first.", m_game.Label("SystemPromptPanel/Anchor/Label"));
             var cards = new GS2U_WakeInfoList(); // Luna awakened at level 1 (third passive locked), Aurora not yet
