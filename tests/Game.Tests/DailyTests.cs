@@ -820,6 +820,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_SelectDanceID", mark), JobsB.Errors(m_game));
             Assert.Contains("m_danceID=102", m_game.ServerLog.Substring(mark));
             Sends("U2GS_ShowAction", () => m_game.Server.Command("GS2U_SelectDanceID m_danceID=102 m_correct=true"));
+            Assert.Equal("Leave", m_game.Label(tsd + "QuitBtn/Label"));
             Sends("U2GS_DanceArea", () => Click(tsd + "QuitBtn"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TSDPanel"), 5));
             m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=0");
