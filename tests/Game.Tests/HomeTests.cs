@@ -70,15 +70,19 @@ namespace Game.Tests
             OpenHomeScreen();
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("HomeInfoPanel/info/grid/HomeName/value") == "Nest", 3), JobsE.Errors(m_game));
             Assert.False(m_game.IsOpen("CreateHomePanel"));
+            Assert.Equal("Enter", m_game.Label("HomeInfoPanel/info/BtnEnter/Label"));
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
             InHome(LPersistentData.lpRoleId);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Nest", 3), JobsE.Errors(m_game));
             Assert.Equal("0/100", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
+            Assert.Equal("Decorate Leave", m_game.Label("MyRoomPanel/Anchor/TopRight/DecorationBtn/Label") + " " + m_game.Label("MyRoomPanel/Anchor/TopRight/ReturnBtn/Label"));
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
             JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("Nest", m_game.Label("BuildRoomPanel/Anchor/TopLeft/RoomInfo/Name"));
+            Assert.Equal("Save Leave", m_game.Label("BuildRoomPanel/Anchor/TopRight/SaveBtn/Label") + " " + m_game.Label("BuildRoomPanel/Anchor/TopRight/ReturnBtn/Label"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/ReturnBtn");
+            Assert.Equal("Save Don't save", m_game.Label("BuildRoomPanel/Anchor/Center/2/LevelLine/SureBtn/Label") + " " + m_game.Label("BuildRoomPanel/Anchor/Center/2/LevelLine/ReplyBtn/Label"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/2/LevelLine/ReplyBtn");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             LeaveHome(at);
@@ -157,6 +161,7 @@ namespace Game.Tests
             JobsE.Click(m_game, "HomeInfoPanel/info/grid/HomeName/edit");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeEditNamePanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("100", m_game.Label("HomeEditNamePanel/cost/value"));
+            Assert.Equal("OK Cancel", m_game.Label("HomeEditNamePanel/okBtn/Label") + " " + m_game.Label("HomeEditNamePanel/cancelBtn/Label"));
             m_game.Host.Type("HomeEditNamePanel/InputName", "Burrow");
             JobsE.Sends(m_game, "U2GS_ChangeHomeName", () => JobsE.Click(m_game, "HomeEditNamePanel/okBtn"));
             m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Burrow", m_popularity = 12 });
@@ -180,6 +185,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine").Count == 2, 3), JobsE.Errors(m_game));
             GameObject plan = JobsE.Rows(m_game, "LevelHomePanel/Anchor/LevelLine")[0];
             Assert.Equal("Upgrade plan 1", plan.transform.Find("Label").GetComponent<UILabel>().text);
+            Assert.Equal("Upgrade", plan.transform.Find("Btn/Label").GetComponent<UILabel>().text);
             Assert.Equal("Timber [54cf60](50/50)[-]", plan.transform.Find("material").GetComponent<UILabel>().text + " " + plan.transform.Find("Num").GetComponent<UILabel>().text);
             JobsE.Sends(m_game, "U2GS_UpgradeHome", () => JobsE.ClickObject(m_game, plan.transform.Find("Btn").gameObject));
             m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Nest", m_popularity = 12 });
@@ -201,6 +207,7 @@ namespace Game.Tests
             partner.m_areas.Add(new HomeAreaInfo { m_areaID = 2, m_areaLvl = 0 });
             m_game.Server.Broadcast(partner);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("OtherRoomPanel"), 3), JobsE.Errors(m_game));
+            Assert.Equal("Give Leave", m_game.Label("OtherRoomPanel/Anchor/TopRight/PresentBtn/Label") + " " + m_game.Label("OtherRoomPanel/Anchor/TopRight/ReturnBtn/Label"));
             JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/PresentBtn");
             const string Items = "PresentFurniPanel/Anchor/RightPanel/itemPanel/grid/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Items + "24002/num") == "1", 3), JobsE.Errors(m_game));
@@ -215,6 +222,7 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(Items + "24001/select").activeSelf);
             Assert.True(m_game.Host.Find(Items + "24002/select").activeSelf);
             int mark = m_game.Mark();
+            Assert.Equal("Give", m_game.Label("PresentFurniPanel/Anchor/RightPanel/sureBtn/Label"));
             JobsE.Click(m_game, "PresentFurniPanel/Anchor/RightPanel/sureBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_GivingFurniTrueForPartner", mark), JobsE.Errors(m_game));
             Assert.Contains("m_itemID=24002", m_game.ServerLog.Substring(mark));
@@ -276,6 +284,8 @@ namespace Game.Tests
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/1");
             Assert.Equal("1", m_game.Label(Fur + "24002/Count"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
+            const string Ask = "BuildRoomPanel/Anchor/Center/1/LevelLine/";
+            Assert.Equal("Save Discard Keep editing", m_game.Label(Ask + "SureBtn/Label") + " " + m_game.Label(Ask + "ReplyBtn/Label") + " " + m_game.Label(Ask + "ConsiderBtn/Label"));
             JobsE.Sends(m_game, "U2GS_SaveFurniTrueScheme", () => JobsE.Click(m_game, "BuildRoomPanel/Anchor/Center/1/LevelLine/SureBtn"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_SaveFurniTrueResult_Sync { m_isSucc = true, m_change_furnitrueData = layout.m_betweenExampleData });
@@ -352,6 +362,7 @@ namespace Game.Tests
             Assert.Equal("Rose Seed", rose.transform.Find("LblName").GetComponent<UILabel>().text);
             Assert.Equal("1", rose.transform.Find("LblCount").GetComponent<UILabel>().text);
             Assert.Equal("20gold", rose.transform.Find("LblCost").GetComponent<UILabel>().text);
+            Assert.Equal("Plant", rose.transform.Find("Btn/Label").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rose.transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_HomePlantOperate_Request", mark), JobsE.Errors(m_game));
@@ -435,6 +446,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => (foods = JobsE.Rows(m_game, "BuyFoodPanel/List")).Count == 2, 3), JobsE.Errors(m_game));
             Assert.Equal("Pet Kibble", foods[0].transform.Find("LblName").GetComponent<UILabel>().text);
             Assert.Equal("3", foods[0].transform.Find("LblNum").GetComponent<UILabel>().text);
+            Assert.Equal("Feed", foods[0].transform.Find("Btn/Label").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, foods[0].transform.Find("Btn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_GetPetFood", mark), JobsE.Errors(m_game));
@@ -452,11 +464,15 @@ namespace Game.Tests
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             EnterMyHome();
+            foreach (string idle in new[] { "Bar", "GeneralBtn", "EndBtn", "InviteBtn" }) // nothing used yet: no bar, no buttons
+                Assert.False(m_game.Host.Find("FurnitureInteractionPanel/Anchor/" + idle).activeSelf, idle);
             Touch(24001);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("FurnitureInteractionPanel/Anchor/GeneralBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
+            Assert.Equal("Use", m_game.Label("FurnitureInteractionPanel/Anchor/GeneralBtn/Label"));
             JobsE.Sends(m_game, "U2GS_UseFurnitrue", () => JobsE.Click(m_game, "FurnitureInteractionPanel/Anchor/GeneralBtn"));
             m_game.Server.Broadcast(new GS2U_UseFurnitrueResult { m_isUp = true, m_roleID = LPersistentData.lpRoleId, m_itemUID = 501, m_seatID = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("FurnitureInteractionPanel/Anchor/EndBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
+            Assert.Equal("Stop Invite", m_game.Label("FurnitureInteractionPanel/Anchor/EndBtn/Label") + " " + m_game.Label("FurnitureInteractionPanel/Anchor/InviteBtn/Label"));
             Vector2 here = GameUtil.GetLocalPlayer().position2d;
             m_game.Server.Command("GS2U_LookInfoPlayer m_code=2101 m_roleID=2101 m_name=Mia m_career=101 m_race=1 m_sex=2 m_level=20 m_servername=Local m_x=" + (here.x + 1) + " m_y=" + here.y);
             m_game.Server.Command("GS2U_LookInfoPlayer m_code=2102 m_roleID=2102 m_name=Leo m_career=101 m_race=1 m_sex=1 m_level=20 m_servername=Local m_x=" + here.x + " m_y=" + (here.y + 1));
