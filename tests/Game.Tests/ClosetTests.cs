@@ -56,11 +56,13 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(Right + "Time").activeInHierarchy);
             Assert.Equal("False True", Lit(rows));
             int mark = m_game.Mark();
+            Assert.Equal("Wear", m_game.Label(Right + "Btn/Dress/Label"));
             JobsE.Click(m_game, Right + "Btn/Dress");
             Assert.True(m_game.WaitForClientMessage("U2GS_OperateFashion", mark), JobsE.Errors(m_game));
             Assert.Contains("m_fashionID=101 m_flag=True", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_FashionResult { m_fashionID = 101, m_type = 1, m_value = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Right + "Btn/Undress").activeSelf && !m_game.Host.Find(Right + "Btn/Dress").activeSelf, 3), JobsE.Errors(m_game));
+            Assert.Equal("Take off", m_game.Label(Right + "Btn/Undress/Label"));
             // The collections preview lists the owned pieces of each collection.
             JobsE.Click(m_game, "ClosetPanel/PublicUI/TopLeft/Switch");
             const string Preview = "ClosetPanel/PanelOffset/PreView/";
@@ -100,6 +102,7 @@ namespace Game.Tests
             JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[0]);
             Assert.Equal("[ff0000]0[-]/50", m_game.Label(Right + "Conditional/Consume/List/tmp/num"));
             int mark = m_game.Mark();
+            Assert.Equal("Buy", m_game.Label(Right + "UnLock/Label"));
             JobsE.Click(m_game, Right + "UnLock");
             Assert.False(m_game.WaitForClientMessage("U2GS_BuyFashion", mark, 1f), JobsE.Errors(m_game));
             GameObject rose = JobsE.Rows(m_game, Right + "Panel/ItemGrid").Find(r => r != frost);
@@ -133,6 +136,7 @@ namespace Game.Tests
             JobsE.Click(m_game, "ClosetPanel/PanelOffset/AnchorCenter/LevelUp");
             Assert.Equal("0 level", m_game.Label("ClosetPanel/PanelOffset/LevelUp/level"));
             Assert.Equal("60/50", m_game.Label("ClosetPanel/PanelOffset/LevelUp/score/score"));
+            Assert.Equal("Upgrade", m_game.Label("ClosetPanel/PanelOffset/LevelUp/levelup/Label"));
             JobsE.Sends(m_game, "U2GS_FashionRoomLevelUp", () => JobsE.Click(m_game, "ClosetPanel/PanelOffset/LevelUp/levelup"));
             m_game.Server.Broadcast(new GS2U_FashionRoomLevelUp { m_roomLevel = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ClosetPanel/PanelOffset/LevelUp/level") == "1 level", 3), JobsE.Errors(m_game));

@@ -33,6 +33,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(on);
             JobsE.Menu(m_game, "Shop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            Assert.Equal("Top up", m_game.Label("NewShopPanel/PanelOffset/ShopPanel/RechargeBtn/Label"));
             JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PanelOffset/ShopPanel/RechargeBtn"));
             GS2U_BusinessInfo offers = new GS2U_BusinessInfo();
             offers.m_lists.Add(Offer(1, "A pouch of diamonds", "pay/diamond60"));
@@ -78,6 +79,7 @@ namespace Game.Tests
             Assert.Equal("Recharge [ffff00]100[-] diamonds in total", m_game.Label(Rows + "Item0/Text"));
             Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
             Assert.Equal("[00ff00]300[-]", m_game.Label(Pages + "CumulativeCharge/panel/Total"));
+            Assert.Equal("Top up", m_game.Label(Pages + "CumulativeCharge/Recharge/Label"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, Rows + "Item0/Get");
             Assert.True(m_game.WaitForClientMessage("U2GS_GetVipReward", mark), JobsE.Errors(m_game));

@@ -227,6 +227,7 @@ namespace Game.Tests
             Assert.Equal("30", rows[1].transform.Find("Gold/Price").GetComponent<UILabel>().text);
             Assert.Equal("Price", rows[1].transform.Find("Gold/Name").GetComponent<UILabel>().text);
             Assert.Equal("3", rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text);
+            Assert.Equal("Exchange", rows[1].transform.Find("1/Label").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[1].transform.Find("1").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_ResourceExchange", mark), JobsE.Errors(m_game));

@@ -49,6 +49,7 @@ namespace Game.Tests
             Assert.Contains("m_sortIndex=5 m_sortType=1", m_game.ServerLog.Substring(sorted));
             Assert.True(m_game.Host.Find(Sort + "/Up").GetComponent<UIToggle>().value && !m_game.Host.Find(Sort + "/Down").GetComponent<UIToggle>().value);
             JobsE.Click(m_game, Buy + "Goods/List/1");
+            Assert.Equal("Buy", m_game.Label(Buy + "Buy/BuyBtn/Label"));
             JobsE.Click(m_game, Buy + "Buy/BuyBtn");
             Assert.True(JobsE.Prompted(m_game, "Confirm the purchase?"), JobsE.Errors(m_game));
             int mark = m_game.Mark();
@@ -111,11 +112,13 @@ namespace Game.Tests
             JobsE.Click(m_game, Sell + "NumberInput/OK/BG");
             Assert.Equal("50", m_game.Label(Sell + "Shelf/Shelf/Total/Value"));
             int mark = m_game.Mark();
+            Assert.Equal("Sell Sell to a player", m_game.Label(Sell + "Shelf/Shelf/Sell/Label") + " " + m_game.Label(Sell + "Shelf/Shelf/SellSpecified/Label"));
             JobsE.Click(m_game, Sell + "Shelf/Shelf/Sell");
             Assert.True(m_game.WaitForClientMessage("U2GS_PutTrade", mark), JobsE.Errors(m_game));
             Assert.Contains("m_diamond=50 m_itemID=10001 m_itemUID=9401", m_game.ServerLog.Substring(mark));
             JobsE.Click(m_game, Sell + "OnShelf/Item0");
             Assert.Equal("Small Mana Potion", m_game.Label(Sell + "Shelf/Item/Name"));
+            Assert.Equal("Re-list Take off", m_game.Label(Sell + "Shelf/Reshelf/ReShelf/Label") + " " + m_game.Label(Sell + "Shelf/Reshelf/UnShelf/Label"));
             JobsE.Click(m_game, Sell + "Shelf/Reshelf/UnShelf");
             Assert.True(JobsE.Prompted(m_game, "Take this listing off the market?"), JobsE.Errors(m_game));
             mark = m_game.Mark();
