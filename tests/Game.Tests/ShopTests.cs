@@ -53,6 +53,7 @@ namespace Game.Tests
             Assert.Equal(Color.white, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color); // a plain good, white
             JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd");
             Assert.Equal("40", m_game.Label("ShopDetailPanel/Anchor/Total"));
+            Assert.Equal("Buy", m_game.Label("ShopDetailPanel/Anchor/BtnBuy/Label"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
             Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsE.Errors(m_game));
