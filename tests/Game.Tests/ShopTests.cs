@@ -53,6 +53,7 @@ namespace Game.Tests
             Assert.Equal(Color.white, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color); // a plain good, white
             JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd");
             Assert.Equal("40", m_game.Label("ShopDetailPanel/Anchor/Total"));
+            Assert.Equal("Buy", m_game.Label("ShopDetailPanel/Anchor/BtnBuy/Label"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
             Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsE.Errors(m_game));
@@ -227,6 +228,7 @@ namespace Game.Tests
             Assert.Equal("30", rows[1].transform.Find("Gold/Price").GetComponent<UILabel>().text);
             Assert.Equal("Price", rows[1].transform.Find("Gold/Name").GetComponent<UILabel>().text);
             Assert.Equal("3", rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text);
+            Assert.Equal("Exchange", rows[1].transform.Find("1/Label").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[1].transform.Find("1").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_ResourceExchange", mark), JobsE.Errors(m_game));
