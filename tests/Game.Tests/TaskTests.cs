@@ -119,7 +119,7 @@ namespace Game.Tests
             See("TaskTipsPanel/Anchor/TaskRoot/4/Name", "[29caffff][Hunt] [-]Wolf Hunt");
             GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
             skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Fishing, m_level = 1 });
-            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Hunting, m_level = 1 });
+            skills.m_infos.Add(new LifeSkillInfo { m_type = (int)LifeSkillType.Hunting, m_level = 2 });
             m_game.Server.Broadcast(skills);
             GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
             count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 6, m_count = 3 }); // hunting: three uses, none used
@@ -129,11 +129,23 @@ namespace Game.Tests
             m_game.Host.Seconds(1.6f);
             JobsB.Click(m_game, "MainPanel/BottomLeft/System");
             JobsB.Click(m_game, "MainMenuPanel/Anchor/Grid/Fishing");
-            JobsB.Click(m_game, "LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Hunting"); // the boar hunt page
+            JobsB.Click(m_game, "LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Hunting"); // the wolf hunt page: Go carries the hunt on
+            See("LifeSkillPanel/PanelOffset/Normal/Info/Name", "Wolf Pelt");
+            int mark = m_game.Mark();
+            JobsB.Click(m_game, "LifeSkillPanel/PanelOffset/Pages/Hunting/Go");
+            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.Contains("m_mapId=2", m_game.ServerLog.Substring(mark)); // off to the wolves' meadow, no box
+            Assert.False(m_game.IsOpen("MessageBoxPanel") || m_game.IsOpen("LifeSkillPanel"));
+            ToMap(1, 20, 20);
+            m_game.Host.Seconds(1.6f);
+            JobsB.Click(m_game, "MainPanel/BottomLeft/System");
+            JobsB.Click(m_game, "MainMenuPanel/Anchor/Grid/Fishing");
+            JobsB.Click(m_game, "LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Hunting");
+            JobsB.Click(m_game, "LifeSkillPanel/PanelOffset/SubList/List/1"); // the boar hunt page
             See("LifeSkillPanel/PanelOffset/Pages/Hunting/Num", ":3");
             JobsB.Click(m_game, "LifeSkillPanel/PanelOffset/Pages/Hunting/Go");
             See("MessageBoxPanel/Anchor/Offset/Label", "You are on another hunt. Give it up and start this one?");
-            int mark = m_game.Mark();
+            mark = m_game.Mark();
             JobsB.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
             Assert.True(m_game.WaitForClientMessage("U2GS_DropTask", mark), JobsB.Errors(m_game));
             Assert.Contains("U2GS_DropTask m_taskID=4", m_game.ServerLog.Substring(mark));
@@ -143,6 +155,8 @@ namespace Game.Tests
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 0);
             count.m_listNew[0].m_count = 0;
             m_game.Server.Broadcast(count);
+            skills.m_infos[1].m_level = 1;
+            m_game.Server.Broadcast(skills);
         }
 
         [Fact]
