@@ -28,6 +28,7 @@ public class WingPanelLogic : Singleton<WingPanelLogic>
             {
                 NetMessageReg.Bind<GS2U_WingRise>(OnNetMessage),
             });
+            Game.Sig.property.slot_AttributeChange_int += OnWingWorn;
         }
     }
 
@@ -38,6 +39,7 @@ public class WingPanelLogic : Singleton<WingPanelLogic>
         {
             m_msgReg.Dispose();
             m_msgReg = null;
+            Game.Sig.property.slot_AttributeChange_int -= OnWingWorn;
         }
     }
 
@@ -56,6 +58,16 @@ public class WingPanelLogic : Singleton<WingPanelLogic>
             force += prop[1] * (cfg == null ? 1f : cfg.GetAddProps(prop[0]));
         }
         return (int)force;
+    }
+
+    /// <summary>The look worn changed (the server's answer to U2GS_ChangeWingLevel): the open screen marks it and swaps Wear and Take off.</summary>
+    void OnWingWorn(Character character, RolebaseAttribute type, int value, bool relativeValue)
+    {
+        if (type != RolebaseAttribute.WingLevel || character == null || !character.IsLocal())
+            return;
+        WingPanel panel = Singleton<SinglePanelMgr>.Instance.TryGetWingPanel();
+        if (panel != null)
+            panel.ResetModelList(value);
     }
 
     void OnNetMessage(GS2U_WingRise msg)

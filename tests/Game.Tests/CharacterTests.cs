@@ -559,6 +559,14 @@ namespace Game.Tests
             m_game.Host.Seconds(0.3f);
         }
 
+        /// <summary>The server's word of the wing look worn (0 none).</summary>
+        private void Worn(int level)
+        {
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.WingLevel, m_value = level });
+            m_game.Server.Broadcast(sync);
+        }
+
         [Fact]
         public void FeedTheWing()
         {
@@ -598,9 +606,16 @@ namespace Game.Tests
                 m_game.Server.Command("GS2U_WingRise m_level=2 m_exp=0"); // the next level: its slot on the ring lights up
                 Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "0/20", 5), JobsD.Errors(m_game));
                 Assert.Equal("+150", m_game.Label(Right + "PropList/Panel/0/Value"));
+                // Wear the first look: the server's answer turns Wear into Take off, which takes it off.
+                JobsD.Sends(m_game, "U2GS_ChangeWingLevel m_level=1", () => JobsD.Click(m_game, "WingPanel/Anchor/Offset/Dress"));
+                Worn(1);
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Down").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                Assert.False(m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Up").activeSelf);
+                JobsD.Sends(m_game, "U2GS_ChangeWingLevel m_level=0", () => JobsD.Click(m_game, "WingPanel/Anchor/Offset/Dress"));
             }
             finally
             {
+                Worn(0);
                 WingLevel(0);
             }
         }
