@@ -95,6 +95,7 @@ public class GetMailComponent : MonoBehaviour
         List<MailInfo> infos = Singleton<MailPanelLogic>.Instance.mailInfo;
         if (infos != null)
         {
+            Singleton<MailPanelLogic>.Instance.SortMailInfo(); // unread and newest first, as MailPanel orders them
             AddMail(infos, true);
         }
         else

@@ -514,6 +514,10 @@ namespace Game.Tests
             Assert.Contains("m_tarRoleID=" + (second == "Pal" ? 96 : 97), m_game.ServerLog.Substring(mark));
             Assert.Contains("m_itemid=10001", m_game.ServerLog.Substring(mark));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PresentPanel"), 5));
+            // The server records the gift and one received (the history it synced on entering was empty).
+            foreach (ulong to in new[] { second == "Pal" ? 96UL : 97UL, PelnoTra.LPersistentData.lpRoleId })
+                m_game.Server.Broadcast(new GS2U_Gift_Ack { m_history = new GiftHistory { m_itemCount = 1, m_itemID = 10001, m_tarRoleID = to, m_time = 5 }, m_nameTables = { new NameTable(), new NameTable() } });
+            Assert.True(m_game.Host.RunUntil(() => Singleton<FriendsManager>.Instance.m_gifthistory?.m_listHistory?.Count == 2, 5), m_game.GameErrors);
             m_game.CloseScreens();
         }
 

@@ -51,6 +51,7 @@ namespace Game.Tests
             Assert.Equal("Reward " + first, m_game.Label(Box + "Left_Content/Grid/" + first + "/Title"));
             Assert.Equal("System", m_game.Label(Box + "Left_Content/Grid/" + first + "/Sender"));
             Assert.Equal("Pal", m_game.Label(Box + "Left_Content/Grid/" + second + "/Sender"));
+            Assert.Equal(second.ToString(), m_game.Host.Find(Box + "Left_Content/Grid").transform.GetChild(0).name); // the newer mail first
         }
 
         /// <summary>Clicks a mail's row; the server answers with its content, two coins and three attachments:
