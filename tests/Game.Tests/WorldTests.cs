@@ -190,6 +190,8 @@ namespace Game.Tests
             // A touch on the icon lists the buffs by name and effect.
             Assert.True(Host.Click(icon));
             Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\"") && Host.DescribeScreens().Contains("\"Experience from monsters raised by 10%\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            // Each shows the time it has left (a minute, an hour).
+            Assert.True(Host.RunUntil(() => System.Text.RegularExpressions.Regex.Matches(Host.DescribeScreens(), "Buff\\(Clone\\)/time \"[0-9][^\"]*s\"").Count == 2, 3), Host.DescribeScreens());
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=1");
             Host.Click(icon);
             // A changed form keeps the player from fighting: starting auto-fight offers to give it up.
