@@ -452,6 +452,13 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditSign", mark), m_game.GameErrors);
             m_game.Server.Command("U2GS2U_IdentityEditSign m_idi_sign=Back_soon");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Card + "sign/Input/Label") == "Back_soon", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // The tag picker's OK says so and adds the tag picked.
+            Assert.True(m_game.Host.Click(Card + "edit"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("TabSelectPanel/Anchor/BtnOk/Label") == "OK", 5), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("TabSelectPanel/Anchor/Grid/2"));
+            Assert.True(m_game.Host.Click("TabSelectPanel/Anchor/BtnOk"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_IdentityEditTagAdd_Request", mark), m_game.GameErrors);
             m_game.CloseScreens();
         }
 
