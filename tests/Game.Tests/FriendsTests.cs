@@ -452,6 +452,13 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS2U_IdentityEditSign", mark), m_game.GameErrors);
             m_game.Server.Command("U2GS2U_IdentityEditSign m_idi_sign=Back_soon");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Card + "sign/Input/Label") == "Back_soon", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // The tag picker's OK says so and adds the tag picked.
+            Assert.True(m_game.Host.Click(Card + "edit"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("TabSelectPanel/Anchor/BtnOk/Label") == "OK", 5), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("TabSelectPanel/Anchor/Grid/2"));
+            Assert.True(m_game.Host.Click("TabSelectPanel/Anchor/BtnOk"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_IdentityEditTagAdd_Request", mark), m_game.GameErrors);
             m_game.CloseScreens();
         }
 
@@ -514,6 +521,10 @@ namespace Game.Tests
             Assert.Contains("m_tarRoleID=" + (second == "Pal" ? 96 : 97), m_game.ServerLog.Substring(mark));
             Assert.Contains("m_itemid=10001", m_game.ServerLog.Substring(mark));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PresentPanel"), 5));
+            // The server records the gift and one received (the history it synced on entering was empty).
+            foreach (ulong to in new[] { second == "Pal" ? 96UL : 97UL, PelnoTra.LPersistentData.lpRoleId })
+                m_game.Server.Broadcast(new GS2U_Gift_Ack { m_history = new GiftHistory { m_itemCount = 1, m_itemID = 10001, m_tarRoleID = to, m_time = 5 }, m_nameTables = { new NameTable(), new NameTable() } });
+            Assert.True(m_game.Host.RunUntil(() => Singleton<FriendsManager>.Instance.m_gifthistory?.m_listHistory?.Count == 2, 5), m_game.GameErrors);
             m_game.CloseScreens();
         }
 
