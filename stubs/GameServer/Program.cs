@@ -415,6 +415,7 @@ namespace GameServer
                     conn.Send(new GS2U_InitItem { m_bagType = bag, m_maxNum = 30, m_openNum = 25 });
                 conn.Send(role.HomeInfo()); // the role's home (home id 0: none yet)
                 conn.Send(new GS2U_GiftHistory_Sync()); // the gifts given and received: none yet
+                conn.Send(new GS2U_AchieveScheduleList()); // the achievements' progress: none yet
                 GS2U_NpcList npcs = MapNpcs(role.MapId);
                 if (npcs != null) conn.Send(npcs);
             }

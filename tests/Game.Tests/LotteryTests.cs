@@ -402,6 +402,14 @@ namespace Game.Tests
         [Fact]
         public void Job206_Achievements()
         {
+            // Entered again after Back to login, before any progress is typed: the book lists the achievements at 0.
+            StartTests.BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/BottomRight/EnterButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && GameUtil.GetLocalPlayer() != null, 60), m_game.Host.DescribeScreens());
+            m_game.Host.Seconds(1.6f);
+            OpenRowTwo(1);
+            Shows("List/Grid/1/Progress \"0/10\"");
+            Click("AchievementPanel/BtnClose");
             GS2U_AchieveScheduleList list = new GS2U_AchieveScheduleList();
             list.m_scheduleList.Add(new AchieveSchedule { m_achieveID = 1, m_scheduleCompleteID = 1, m_scheduleCompleteNum = 12, m_scheduleRewardID = 0 });
             list.m_scheduleList.Add(new AchieveSchedule { m_achieveID = 2, m_scheduleCompleteNum = 1, m_scheduleRewardID = 0 });
