@@ -31,8 +31,29 @@ namespace Database
 		private int m_powerid;
 		public int powerid{ get{ return m_powerid; } }
 		
-		private int m_txt;
-		public int txt{ get{ return m_txt; } }
+		private string m_txt;
+		private int m_txt_ba_pos;
+		public string txt
+		{
+			get
+			{
+				// -2: already decoded, -1: empty, else an offset into the string block.
+				if( m_txt_ba_pos != -2 )
+				{
+					if( m_txt_ba_pos == -1 ) m_txt = "";
+					else
+					{
+						var ba = ConfigManager.baAll;
+						int pos = ba.position;
+						ba.position = stringDataOffset + m_txt_ba_pos;
+						m_txt = ba.Read_string();
+						ba.position = pos;
+					}
+					m_txt_ba_pos = -2;
+				}
+				return m_txt;
+			}
+		}
 		
 		// on demand load properties
 		public static Cfgvip_power Get( int v )
@@ -129,7 +150,7 @@ namespace Database
 			data.m_param1 = ba.Read_int();
 			data.m_param2 = ba.Read_int();
 			data.m_powerid = ba.Read_int();
-			data.m_txt = ba.Read_int();
+			data.m_txt_ba_pos = ba.Read_int();
 			ba.position = savedPosition;
 		}
 

@@ -80,6 +80,13 @@ namespace Game.Tests
             Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
             Assert.Equal("[00ff00]300[-]", m_game.Label(Pages + "CumulativeCharge/panel/Total"));
             Assert.Equal("Top up", m_game.Label(Pages + "CumulativeCharge/Recharge/Label"));
+            // The tier's knight cell opens its knight reward: the title, the perks' words and two items.
+            JobsE.Click(m_game, Rows + "Item0/List/Grid/knight");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("KnightRewardPanel/Anchor/Name") == "Knight", 3), JobsE.Errors(m_game));
+            Assert.Equal("1.Monster gold +5%", m_game.Label("KnightRewardPanel/Anchor/Power/List/Grid/Item/Desc"));
+            Assert.Equal(2, JobsE.Rows(m_game, "KnightRewardPanel/Anchor/Power/List/Grid").Count);
+            Assert.Equal(2, JobsE.Rows(m_game, "KnightRewardPanel/Anchor/Reward/List/Grid").Count);
+            JobsE.Click(m_game, "KnightRewardPanel/Anchor/Close");
             int mark = m_game.Mark();
             JobsE.Click(m_game, Rows + "Item0/Get");
             Assert.True(m_game.WaitForClientMessage("U2GS_GetVipReward", mark), JobsE.Errors(m_game));
