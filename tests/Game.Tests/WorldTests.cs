@@ -230,6 +230,8 @@ namespace Game.Tests
         [Fact]
         public void Job15_ChangePkMode()
         {
+            // A non-VIP's head shows the badge of knight level -1.
+            Assert.Equal("vip0", Host.Find("MainPanel/TopLeft/MyHeadOffset/VIPIcon").GetComponent<UISprite>().spriteName);
             int mark = m_game.Mark();
             // The mode switcher starts closed: the mode button opens it, and it stays open for the pick.
             Assert.True(Host.Click("MainPanel/TopLeft/MyHeadOffset/SwitchNode/playermode_button"), Host.DescribeScreens());
