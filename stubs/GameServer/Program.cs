@@ -120,6 +120,8 @@ namespace GameServer
         public string Name;
         public int Career, Sex, Head, Race, Camp, Level = 1, MapId;
         public float X = 20f, Y = 20f;
+        /// <summary>When the role was made (seconds since 1970).</summary>
+        public long Created;
         /// <summary>The role's home (home id 0: none yet) and the furniture placed in it.</summary>
         public GS2U_HomeInfo Home;
         public List<HomeLayoutInfo> Furniture = new List<HomeLayoutInfo>();
@@ -282,7 +284,7 @@ namespace GameServer
                     }
                     else
                     {
-                        role = new Role { Id = m_nextRoleId++, Name = name, MapId = MapId };
+                        role = new Role { Id = m_nextRoleId++, Name = name, MapId = MapId, Created = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
                         int.TryParse(Get(msg, "m_career"), out role.Career);
                         int.TryParse(Get(msg, "m_sex"), out role.Sex);
                         int.TryParse(Get(msg, "m_head"), out role.Head);
@@ -405,6 +407,10 @@ namespace GameServer
                     return;
                 }
                 conn.Send(BaseInfo(role));
+                // The role's creation time: the recharge screen's first-week pages count from it.
+                GS2U_PropSync created = new GS2U_PropSync { m_code = role.Id };
+                created.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_RoleCreateTime, m_value = role.Created });
+                conn.Send(created);
                 conn.Send(BattleProps(role));
                 // The server's clock (seconds since 1970): the client's day-bound activities count from it.
                 conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });

@@ -74,7 +74,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(recharged);
             OpenRechargeActivities();
             const string Rows = Pages + "CumulativeCharge/Rewards/List/Grid/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/Get/Text") == "Not reached", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/Get/Text") == "Not reached"
+                && m_game.Host.Find(Rows + "Item0/Get").activeInHierarchy, 3), JobsE.Errors(m_game)); // the list shows once all its tiers are made
             Assert.Equal("Cumulative recharge", m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/0/Val"));
             Assert.Equal("Recharge [ffff00]100[-] diamonds in total", m_game.Label(Rows + "Item0/Text"));
             Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
@@ -89,6 +90,104 @@ namespace Game.Tests
             claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccCharge, m_value = 300 });
             m_game.Server.Broadcast(claimed);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Rows + "Item0/Geted").activeSelf && !m_game.Host.Find(Rows + "Item0/Get").activeSelf, 3), JobsE.Errors(m_game));
+        }
+
+        private const string Tabs = "RechargeActivityPanel/Anchor/Activities/List/Grid";
+
+        /// <summary>The recharge screen's tab with these words, or null.</summary>
+        private GameObject Tab(string name)
+        {
+            return JobsE.Rows(m_game, Tabs).Find(t => t.transform.Find("Val").GetComponent<UILabel>().text == name);
+        }
+
+        private void ClickTab(string name)
+        {
+            Assert.True(m_game.Host.RunUntil(() => Tab(name) != null, 3), name + "; " + JobsE.Errors(m_game));
+            JobsE.ClickObject(m_game, Tab(name).transform.Find("Bg").gameObject);
+        }
+
+        private static string Text(GameObject row, string path)
+        {
+            Transform t = row.transform.Find(path);
+            return t == null || t.GetComponent<UILabel>() == null ? null : t.GetComponent<UILabel>().text;
+        }
+
+        /// <summary>The server's recharge in the role's first week (25008) and the seven-day tier claimed (25009's high half).</summary>
+        private void FirstWeekState(int total, int claimed)
+        {
+            Any_UpdateVariant state = new Any_UpdateVariant();
+            state.m_updateVariantList.Add(new VariantInfo { m_index = 25008, m_value = total });
+            state.m_updateVariantList.Add(new VariantInfo { m_index = 25009, m_value = claimed << 16 });
+            m_game.Server.Broadcast(state);
+        }
+
+        /// <summary>A new role (made less than a day ago, as the server says) sees the first-week pages.</summary>
+        [Fact]
+        public void FirstWeekRechargePagesShowAndClaim()
+        {
+            FirstWeekState(60, 0);
+            OpenRechargeActivities();
+            ClickTab("Recharge suggestions");
+            const string Suggest = Pages + "Suggest/";
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Suggest + "Reward2/List/Grid").Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Recharge [ffff00]300[-] diamonds for the first time to get:", m_game.Label(Suggest + "Reward1/Text"));
+            Assert.Equal("Recharge [ffff00]1700[-] more diamonds within seven days to get:", m_game.Label(Suggest + "Reward2/Text"));
+            List<GameObject> firsts = JobsE.Rows(m_game, Suggest + "Reward1/List/Grid");
+            Assert.Equal(3, firsts.Count);
+            Assert.Equal("Diamond Pouch", Text(firsts[0], "Desc"));
+            Assert.Equal("Small Health Potion", Text(firsts[1], "Desc"));
+            Assert.Equal("10003", firsts[2].transform.Find("Icon").GetChild(0).name);
+            Assert.Equal("10006", JobsE.Rows(m_game, Suggest + "Reward2/List/Grid")[1].name);
+            Assert.True(m_game.Host.RunUntil(() => (m_game.Label(Suggest + "Time") ?? "").StartsWith("[ff0000]6[-] days"), 3), m_game.Label(Suggest + "Time"));
+
+            ClickTab("Seven-day recharge");
+            const string Seven = Pages + "FirstCharge/";
+            List<GameObject> tiers = null;
+            Assert.True(m_game.Host.RunUntil(() => (tiers = JobsE.Rows(m_game, Seven + "Rewards/List/Grid")).Count == 3
+                && tiers[2].transform.Find("Get").gameObject.activeSelf, 3), JobsE.Errors(m_game));
+            Assert.Equal("Recharge 1700 more diamonds within seven days for an extra reward.", m_game.Label(Seven + "Desc"));
+            Assert.Equal("[00ff00]60[-]", m_game.Label(Seven + "Recharged"));
+            Assert.Equal("Recharge [ffff00]6[-] diamonds", Text(tiers[0], "Text"));
+            Assert.Equal("Claim", Text(tiers[0], "Get/Text"));
+            Assert.Equal("Not enough recharged", Text(tiers[2], "Get/Text"));
+            Assert.Equal(2, JobsE.Rows(m_game, Seven + "Rewards/List/Grid/Item0/List/Grid").Count);
+            int mark = m_game.Mark();
+            JobsE.ClickObject(m_game, tiers[0].transform.Find("Get").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RechargeGettingEvent", mark), JobsE.Errors(m_game));
+            Assert.Contains("U2GS_RechargeGettingEvent m_grade=1 m_type=1", m_game.ServerLog.Substring(mark));
+            FirstWeekState(60, 1);
+            Assert.True(m_game.Host.RunUntil(() => tiers[0].transform.Find("Geted").gameObject.activeSelf && !tiers[0].transform.Find("Get").gameObject.activeSelf, 3), JobsE.Errors(m_game));
+            Assert.Equal("Claim", Text(tiers[1], "Get/Text"));
+
+            ClickTab("First recharge gift"); // its tier (the first) is claimed: the gift reads Claimed
+            const string Gift = Pages + "RechargeFirstPanel/";
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Gift + "Reward/List/Grid").Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("10001", JobsE.Rows(m_game, Gift + "Reward/List/Grid")[1].name);
+            Assert.Equal("Recharge any amount to get the first-recharge gift.", m_game.Label(Gift + "txtDescription"));
+            Assert.True(m_game.Host.Find(Gift + "Buy/Geted").activeSelf && !m_game.Host.Find(Gift + "GetAll").activeSelf);
+
+            ClickTab("Daily recharge");
+            List<GameObject> days = null;
+            Assert.True(m_game.Host.RunUntil(() => (days = JobsE.Rows(m_game, Pages + "RechargeDay/Rewards/List/Grid")).Count == 1, 3), JobsE.Errors(m_game));
+            Assert.Equal("0/60", Text(days[0], "LeftInfo/Text"));
+            Assert.Equal("Recharge 60 diamonds in total", Text(days[0], "Prompt"));
+            Assert.Equal("Not reached", Text(days[0], "LeftInfo/NotGet/Label"));
+            Assert.Equal(2, days[0].transform.Find("List").childCount);
+
+            // Past the role's first week the three first-week tabs are gone.
+            JobsE.CloseAll(m_game);
+            PropSyncItem created = new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_RoleCreateTime, m_value = (long)GameTime.GetCurTime - 8 * 86400 };
+            GS2U_PropSync old = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            old.m_props.Add(created);
+            m_game.Server.Broadcast(old);
+            OpenRechargeActivities();
+            Assert.True(m_game.Host.RunUntil(() => Tab("Daily recharge") != null, 3), JobsE.Errors(m_game));
+            Assert.Null(Tab("Recharge suggestions"));
+            Assert.Null(Tab("Seven-day recharge"));
+            Assert.Null(Tab("First recharge gift"));
+            created.m_value = (long)GameTime.GetCurTime;
+            m_game.Server.Broadcast(old);
+            JobsE.CloseAll(m_game);
         }
 
         [Fact]
