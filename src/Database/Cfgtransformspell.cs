@@ -234,7 +234,7 @@ namespace Database
 				if (r == null || r.m_career != career || r.m_level != level)
 					continue;
 				info.ASP.s = r.m_ASP;
-				info.mainWeapon = r.m_mainWeapon;
+				info.mainWeapon = r.mainWeapon;
 				info.startLevel = r.m_startLevel;
 				info.transformId = r.m_transformId;
 				info.vfx = r.vfx;

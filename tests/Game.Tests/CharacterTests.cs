@@ -668,6 +668,14 @@ namespace Game.Tests
             Assert.EndsWith("]Divine Shard[-] to awaken this god weapon?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
             JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.Contains("m_weaponID=2", m_game.ServerLog);
+            // The awakening page: the warrior's god weapon model, its skill's name and words.
+            const string Wake = "WeaponImprovePanel/Anchor/Offset/Content2/";
+            JobsD.Click(m_game, Wake + "Top/WeaponBtn");
+            Assert.Equal("Titan Form", m_game.Label(Wake + "BaseInfo/Skill/Name"));
+            Assert.StartsWith("Takes the god weapon's shape", m_game.Label(Wake + "BaseInfo/Skill/Desc"));
+            Assert.Equal("Unlocks at level 1", m_game.Label(Wake + "Name"));
+            UnityEngine.Transform model = m_game.Host.Find(Wake + "Model/Model").transform;
+            Assert.True(model.childCount == 1 && model.GetChild(0).name.StartsWith("Prefab/role/weapon/godweapon_1"), "no god weapon model");
             JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/CloseButton");
         }
 
