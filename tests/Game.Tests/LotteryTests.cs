@@ -34,6 +34,14 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
         }
 
+        /// <summary>The item ids of a prize list's boxes, in its order.</summary>
+        private string[] Prizes(string grid)
+        {
+            var ids = new System.Collections.Generic.List<string>();
+            foreach (UnityEngine.Transform t in m_game.Host.Find(grid).transform) ids.Add(t.name);
+            return ids.ToArray();
+        }
+
         private void BindDiamonds(int n, RolebaseAttribute prop = RolebaseAttribute.BindDiamond)
         {
             GS2U_PropSync sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
@@ -69,6 +77,11 @@ namespace Game.Tests
             OpenRowTwo(5);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<TreasurehousePanel>() != null && m_game.Host.Screen<TreasurehousePanel>().hasLoaded, 5));
             m_game.Host.Frames(2);
+            // Each machine's prize list slides out with its items, the best first.
+            Click(Left + "List1/Static/BG0");
+            Assert.Equal(new[] { "10013", "10003", "10001" }, Prizes(Left + "List1/list/grid"));
+            Click("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/List2/Static/BG0");
+            Assert.Equal(new[] { "10018", "10015", "10014" }, Prizes("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/List2/list/grid"));
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=0");
             Shows("Preview_0/free \"Free\n1/1\"");
             Shows("Card/2 \"VIP card: more free draws\"");
