@@ -108,6 +108,8 @@ namespace LauncherHost
                 UISprite sprite = child.GetComponent<UISprite>();
                 if (input != null) sb.AppendLine("  " + p + " input \"" + input.value + "\"");
                 else if (label != null && label.enabled && !string.IsNullOrEmpty(label.text)) sb.AppendLine("  " + p + " \"" + label.text + "\"");
+                UIArrayTexture digits = child.GetComponent<UIArrayTexture>();
+                if (digits != null && !string.IsNullOrEmpty(digits.text)) sb.AppendLine("  " + p + " \"" + digits.text + "\"");
                 if (toggle != null) sb.AppendLine("  " + p + " toggle " + (toggle.value ? "on" : "off"));
                 if (bar != null) sb.AppendLine("  " + p + " value " + bar.value);
                 if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.AppendLine("  " + p + " sprite " + sprite.spriteName);

@@ -125,6 +125,31 @@ namespace Game.Tests
             JobsD.Click(m_game, Cells + "27"); // the next cell is still for sale
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Unlock 1 bag cell(s) for 20 diamonds?", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button2");
+            // A worn sword of power 2 (health 10); in the equipment bag one of power 9 is marked better, one of power 1 worse.
+            var worn = new GS2U_InitEquip();
+            worn.m_equipList.Add(Sword(9501, 6, 0, 10, 0));
+            m_game.Server.Broadcast(worn);
+            var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
+            bag.m_equipList.Add(Sword(9502, 3, 0, 10, 7));
+            bag.m_equipList.Add(Sword(9503, 3, 1, 5, 0));
+            m_game.Server.Broadcast(bag);
+            m_game.Host.Seconds(0.5f);
+            JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            m_game.Host.Frames(3);
+            foreach (var (cell, arrow) in new[] { (0, "Arrow_LevelUp"), (1, "Arrow_RankDown") })
+            {
+                UISprite sign = m_game.Host.Find(Info + "Right/Package/EquipPackage/Panel/Sprite/" + cell + "/Item(Clone)/ForceSign").GetComponent<UISprite>();
+                Assert.True(sign.enabled && sign.spriteName == arrow, cell + ": " + sign.enabled + " " + sign.spriteName + JobsD.Errors(m_game));
+            }
+        }
+
+        /// <summary>A training sword with a base health and a random hit roll (0 none).</summary>
+        private static EquipItemInfo Sword(ulong uid, byte container, byte index, float health, float hit)
+        {
+            var sword = new EquipItemInfo { m_itemUID = uid, m_itemID = 40101, m_containerType = container, m_index = index, m_quality = 0 };
+            sword.m_equipProps.Add(new EquipProp { m_propType = 1, m_propKey = 135, m_propValue = health });
+            if (hit > 0) sword.m_equipProps.Add(new EquipProp { m_propType = 3, m_propKey = 140, m_propValue = hit });
+            return sword;
         }
     
 
@@ -211,7 +236,7 @@ namespace Game.Tests
             // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
-            bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 3, m_index = 0, m_quality = 0 });
+            bag.m_equipList.Add(Sword(9401, 3, 0, 10, 7)); // health 10, hit 7 rolled
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 50101, m_containerType = 3, m_index = 1, m_quality = 0 });
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 40501, m_containerType = 3, m_index = 2, m_quality = 0 });
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 20201, m_itemID = 40801, m_containerType = 3, m_index = 3, m_quality = 0 });
@@ -224,6 +249,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find(Info + "Right/Package/EquipPackage/Panel/Sprite/1/Item(Clone)/CanUse").activeSelf);
             const string Buttons = "EquipTips/Anchor/Offset/btnRight/";
             OpenTips(BagCell);
+            // Its power, weighted for the warrior (fightForce: health 0.2, hit 1 a point), and the random roll's range.
+            Assert.Equal("9", m_game.Host.Find("EquipTips/Anchor/Offset/EquipForce/Force").GetComponent<UIArrayTexture>().text);
+            Assert.Contains("Info(Clone)/Value \"7  [2～8]\"", m_game.Host.DescribeScreens());
             Assert.Equal("Wear", m_game.Label(Buttons + "ButtonOne/Text"));
             Assert.Equal("Refine", m_game.Label(Buttons + "ButtonTwo/Text"));
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));

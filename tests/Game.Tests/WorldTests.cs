@@ -291,7 +291,14 @@ namespace Game.Tests
             Assert.True(Host.Click("RoleLookInfo/Offset/BtnInfo/LookInfo"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_LookRPInfo_Request", mark), m_game.GameErrors);
             Assert.Contains("m_roleID=2001", m_game.ServerLog.Substring(mark));
-            m_game.Server.Broadcast(new Network.Messages.GS2U_LookRPInfo_Result { m_roleID = 2001, m_roleName = "Rival", m_career = 101, m_race = 1, m_sex = 1, m_level = 30, m_head = 1, m_playerKillValue = 7, m_propValues = new List<float> { 500, 60 } });
+            var look = new Network.Messages.GS2U_LookRPInfo_Result { m_roleID = 2001, m_roleName = "Rival", m_career = 101, m_race = 1, m_sex = 1, m_level = 30, m_head = 1, m_playerKillValue = 7, m_propValues = new List<float> { 500, 60 } };
+            foreach (var (uid, id, slot, key, value) in new[] { (9601UL, 40101u, (byte)0, 136, 20f), (9602UL, 40201u, (byte)3, 138, 10f) }) // a sword and an armour
+            {
+                var piece = new Network.Messages.EquipItemInfo { m_itemUID = uid, m_itemID = id, m_containerType = 6, m_index = slot };
+                piece.m_equipProps.Add(new Network.Messages.EquipProp { m_propType = 1, m_propKey = key, m_propValue = value });
+                look.m_equips.Add(piece);
+            }
+            m_game.Server.Broadcast(look);
             Assert.True(Host.RunUntil(() => m_game.Label("CheckOtherAttributePanel/Attribute_Content/RoleMessage/Role_Name/Label") == "Rival", 5), Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("7", m_game.Label("CheckOtherAttributePanel/Attribute_Content/killValue/value"));
             // The window's tabs say which page they open.
@@ -300,6 +307,10 @@ namespace Game.Tests
             string rows = "CheckOtherAttributePanel/Attribute_Content/AttributeInfo/List/";
             Assert.Equal("Health 500", m_game.Label(rows + "135/Name") + " " + m_game.Label(rows + "135/Value"));
             Assert.Equal("Physical attack 60", m_game.Label(rows + "136/Name") + " " + m_game.Label(rows + "136/Value"));
+            // Rival's sword's tips give its power, weighted for the viewer's career (physical attack 20, 2 a point).
+            Assert.True(Host.Click("CheckOtherAttributePanel/Attribute_Content/RoleEquipment/Equipment/0"), Host.DescribeScreens());
+            Assert.True(Host.RunUntil(() => m_game.Label("EquipTips/Anchor/Offset/Top/Name") == "Training Sword", 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("40", Host.Find("EquipTips/Anchor/Offset/EquipForce/Force").GetComponent<UIArrayTexture>().text);
             Host.Click("CheckOtherPanel/BtnClose");
         }
 
