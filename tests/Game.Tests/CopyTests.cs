@@ -67,8 +67,14 @@ namespace Game.Tests
         [Fact]
         public void Job80_PickAndEnterCopy()
         {
+            m_game.Server.Broadcast(new GS2U_DevilCopyMapStarList { m_starList = new List<DevilCopyMapStarInfo> { new DevilCopyMapStarInfo { m_instanceGroup = 2, m_star = 0 } } });
             OpenCopies(50);
             Assert.False(m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/CopyClone").activeInHierarchy); // the row template stays hidden
+            // The devil copy's ranked difficulty (no star yet: its first map) asks for the best clear; the server's 100 s is graded rank 2 (dungeonschallenge: 60/120/180/300 s).
+            ClickCopy("The devil tower, first floor.");
+            Click("CopyPanel/PanelOffset/Difficultys/Grid/Diff4");
+            m_game.Server.Broadcast(new GS2U_RequestTargetCopyMapScore { m_targetCopyMapID = 2104, m_highestScore = 100 });
+            Shows("PrevBG/gradeSprite sprite rank_2");
             ClickCopy("A quiet copy one adventurer clears alone.");
             Assert.Equal("Normal", m_game.Label("CopyPanel/PanelOffset/Difficultys/Grid/Diff1/Sel/Text")); // its one difficulty, picked
             Click("CopyPanel/PanelOffset/Copy/Enter");
@@ -286,6 +292,8 @@ namespace Game.Tests
             Shows("List/Grid/1/Hurt/Value \"900\"");
             Shows("Past/Exp \"300\"");
             Shows("TimeRoot/Time \"1m35s\"");
+            Shows("ScoreRoot/Score sprite rank_2"); // 95 s: the copy's second grade
+            Shows("ScoreRoot/Score/BG sprite BaseFrame_RankGold");
             // Each drop shows its own count: 2 potions; the one book shows none (a count shows above 1).
             Shows("DropItem/Clone(Clone)/Item(Clone)/Num \"2\"");
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.Host.DescribeScreens(), "DropItem/Clone\\(Clone\\)/Item\\(Clone\\)/Num "));
