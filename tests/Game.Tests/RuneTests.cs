@@ -103,6 +103,16 @@ namespace Game.Tests
             ClickBagRune(BagIndex(7003)); // the guard rune is refused with the tip, worded for the forge as for the smelt
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Only a rune of the same type as the chosen one can be put in."), 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             ClickBagRune(BagIndex(7002));
+            // The forge costs 200 gold (rune_smeltcost, the material's quality 0), red while the hero has none; a forge is refused with the tip.
+            Assert.Equal("[ff0000]200[-]", m_game.Label("RunePanel/Pages/Cast/LblCost"));
+            int mark = m_game.Mark();
+            JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Not enough gold."), 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.DoesNotContain("U2GS_RuneCast", m_game.ServerLog.Substring(mark));
+            var gold = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            gold.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 500 });
+            m_game.Server.Broadcast(gold);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Gold) == 500, 5), JobsD.Errors(m_game));
             JobsD.Sends(m_game, "U2GS_RuneCast", () => JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo"));
             var ack = new GS2U_RuneCastAck();
             var cast = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 };
