@@ -586,6 +586,15 @@ namespace Game.Tests
                 Assert.Equal("+100", m_game.Label(Right + "PropList/Panel/0/Value"));
                 Assert.Equal("150", m_game.Label(Right + "PropList/Panel/0/Next/Value"));
                 Assert.Equal("+10", m_game.Label(Right + "PropList/Panel/1/Value"));
+                // A look's row and the Up arrow pick the look shown: its row lights.
+                const string Looks = "WingPanel/Anchor/Offset/ShowList/";
+                JobsD.Click(m_game, Looks + "List/0");
+                JobsD.Click(m_game, Looks + "Up");
+                JobsD.Click(m_game, Looks + "List/0");
+                m_game.Host.Frames(2);
+                Assert.True(m_game.Host.Find(Looks + "List/0").GetComponent<UIToggle>().value, JobsD.Errors(m_game));
+                Assert.Equal(1f, m_game.Host.Find(Looks + "List/0/Select").GetComponent<UISprite>().alpha);
+                Assert.True(m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Up").activeInHierarchy); // look 1: Wear
                 JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/1"); // a feather not held: feeding it opens its sources
                 JobsD.Click(m_game, Right + "ExpAdd/1");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Golden Feather", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
