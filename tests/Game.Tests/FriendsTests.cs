@@ -512,6 +512,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(list + "1/detail/name") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             string second = m_game.Label(list + "1/detail/name");
             Assert.Equal(second == "Pal" ? "Buddy" : "Pal", m_game.Label(list + "0/detail/name"));
+            Assert.False(m_game.Host.Find("PresentPanel/Anchor/Offset/friendList/friendTmp").activeInHierarchy); // no blank row
             Assert.True(m_game.Host.Click(list + "1/Background"));
             Assert.True(m_game.Host.Click("PresentPanel/Anchor/Offset/Buy/ButtonBuy"));
             Assert.True(Shows("Give " + second + " 1 Small Health Potion?"), m_game.Host.DescribeScreens());
