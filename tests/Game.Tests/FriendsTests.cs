@@ -248,7 +248,45 @@ namespace Game.Tests
             m_game.Server.Broadcast(friends);
             Assert.True(m_game.Host.RunUntil(() => Rows("Friend") == "Buddy|Mate|", 5), Rows("Friend") + m_game.GameErrors);
             NewFriendInfoPanel.Close();
+            // A stranger's card (the recent list) offers no Remove friend; a cross-server friend's does, and it asks the server.
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/TimeFriend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Temp_Request", mark), m_game.GameErrors);
+            GS2U_Friend2TempReset_Sync temps = new GS2U_Friend2TempReset_Sync { m_count = 2 };
+            temps.m_listInfo.Add(Friend(98, "Passer").m_base);
+            temps.m_listInfo.Add(Friend(99, "Stranger").m_base);
+            m_game.Server.Broadcast(temps);
+            Assert.True(m_game.Host.RunUntil(() => Rows("TimeFriend") == "Passer|Stranger|", 5), Rows("TimeFriend") + m_game.GameErrors);
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(Row("TimeFriend", "Stranger")) + "/headBg"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Info/Name") == "Stranger", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Find("NewFriendInfoPanel/Anchor/notFriend/btns/8Add").activeInHierarchy);
+            Assert.False(m_game.Host.Find("NewFriendInfoPanel/Anchor/notFriend/btns/Del").activeInHierarchy);
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/Title/Close"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/ServerFriend"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2CrossAll_Request", mark), m_game.GameErrors);
+            GS2U_Friend2CrossAll_Sync cross = new GS2U_Friend2CrossAll_Sync();
+            cross.m_listAll.Add(new Friend2InfoCross { m_id = 80, m_name = "Far", m_level = 20, m_server = "S2" });
+            cross.m_listAll.Add(new Friend2InfoCross { m_id = 81, m_name = "Away", m_level = 21, m_server = "S3" });
+            m_game.Server.Broadcast(cross);
+            Assert.True(m_game.Host.RunUntil(() => Row("ServerFriend", "Far") != null && Row("ServerFriend", "Away") != null, 5), Rows("ServerFriend") + m_game.GameErrors);
+            Assert.True(m_game.Host.Click("NewFriendsPanel/" + Path(Row("ServerFriend", "Far")) + "/headBg"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewFriendInfoPanel/Anchor/Info/Name") == "Far", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Remove friend", m_game.Label("NewFriendInfoPanel/Anchor/notFriend/btns/Del/Label"));
+            Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/Del"), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2CrossDel_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_id=80", m_game.ServerLog.Substring(mark));
             NewFriendsPanel.Close();
+        }
+
+        /// <summary>The row of a list showing the name, or null.</summary>
+        private UnityEngine.Transform Row(string list, string name)
+        {
+            foreach (UILabel l in m_game.Host.Find(Lists + list + "/panel").GetComponentsInChildren<UILabel>())
+                if (l.name == "name" && l.text == name) return l.transform.parent.parent;
+            return null;
         }
 
         [Fact]

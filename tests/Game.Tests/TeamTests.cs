@@ -252,6 +252,7 @@ namespace Game.Tests
             MateCard();
             Assert.Equal("Make leader", m_game.Label("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader/Label"));
             Assert.Equal("Remove from team", m_game.Label("NewFriendInfoPanel/Anchor/notFriend/btns/leave/Label"));
+            Assert.False(m_game.Host.Find("NewFriendInfoPanel/Anchor/notFriend/btns/Del").activeInHierarchy); // a mate, not a friend: no Remove friend
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewFriendInfoPanel/Anchor/notFriend/btns/changeLeader"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
