@@ -208,11 +208,20 @@ namespace GameServer
             }) { IsBackground = true }.Start();
         }
 
+        /// <summary>The names of the servers the list shows (ids 1, 2, ...), all this login server;
+        /// "servers NAME,NAME" on the console sets them.</summary>
+        public List<string> ServerNames = new List<string> { "Local" };
+
         /// <summary>The server list the client's launcher parses (error_code, data.list[], announcement).</summary>
         public string ServerListJson()
         {
-            return "{\"error_code\":\"P1111\",\"data\":{\"list\":[{\"serverid\":\"1\",\"name\":\"Local\",\"status\":\"open\",\"label\":\"0\",\"ip\":\""
-                + Settings.Host + "\",\"port\":\"" + Settings.LoginPort + "\",\"version\":\"1\",\"open_time\":\"2020-01-01 00:00:00\",\"white_key\":\"\"}]},"
+            List<string> rows = new List<string>();
+            string[] names;
+            lock (ServerNames) names = ServerNames.ToArray();
+            for (int i = 0; i < names.Length; i++)
+                rows.Add("{\"serverid\":\"" + (i + 1) + "\",\"name\":\"" + names[i] + "\",\"status\":\"open\",\"label\":\"0\",\"ip\":\""
+                    + Settings.Host + "\",\"port\":\"" + Settings.LoginPort + "\",\"version\":\"1\",\"open_time\":\"2020-01-01 00:00:00\",\"white_key\":\"\"}");
+            return "{\"error_code\":\"P1111\",\"data\":{\"list\":[" + string.Join(",", rows) + "]},"
                 + "\"announcement\":{\"content\":\"\"}}";
         }
 
@@ -666,7 +675,8 @@ namespace GameServer
         }
 
         /// <summary>A console line: "file PATH" sends each line of a file, "drop" ends the game
-        /// connections (a network drop), anything else is one message.</summary>
+        /// connections (a network drop), "servers NAME,NAME" names the listed servers, anything
+        /// else is one message.</summary>
         public void Command(string line)
         {
             if (string.IsNullOrWhiteSpace(line) || line.TrimStart().StartsWith("#")) return;
@@ -676,6 +686,16 @@ namespace GameServer
                 lock (m_gameClients) clients = new List<Connection>(m_gameClients);
                 foreach (Connection c in clients) c.Drop();
                 Log("dropped " + clients.Count + " client(s)");
+                return;
+            }
+            if (line.StartsWith("servers "))
+            {
+                lock (ServerNames)
+                {
+                    ServerNames.Clear();
+                    foreach (string n in line.Substring(8).Split(',')) if (n.Trim().Length > 0) ServerNames.Add(n.Trim());
+                }
+                Log("server list: " + string.Join(", ", ServerNames));
                 return;
             }
             if (line.StartsWith("file "))

@@ -34,7 +34,23 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Level"));
             Assert.DoesNotContain("[Exception]", m_game.GameErrors);
             Assert.DoesNotContain("RedPointManager: check of", m_game.GameErrors);
-            // Back at login, the server list's tabs light one at a time; picking the server closes the list.
+            // Back at login with two servers listed: the list's tabs light one at a time, and so do its
+            // rows (the picked server's); picking a server closes the list.
+            m_game.Server.Command("servers Local,Second");
+            try { TwoServers(); } finally { m_game.Server.Command("servers Local"); }
+            m_game.EnterWorld();
+        }
+
+        /// <summary>The row of the server list showing the name (its plain name label).</summary>
+        private UnityEngine.Transform ServerRow(string name)
+        {
+            foreach (UnityEngine.Transform row in m_game.Host.Find("ServerListPanel/Anchor/Offset/ServerList").transform)
+                if (row.gameObject.activeSelf && row.Find("Name").GetComponent<UILabel>().text == name) return row;
+            return null;
+        }
+
+        private void TwoServers()
+        {
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("ReconnectTipsPanel/Btn1"), 10), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("ServerListPanel/Bottom/Offset/Server"), 20), m_game.Host.DescribeScreens());
@@ -47,10 +63,19 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(Tabs + "Recommend").GetComponent<UIToggle>().value);
             Assert.False(m_game.Host.Find(Tabs + "Recommend/Check").activeInHierarchy); // its lit label only while picked
             Assert.True(m_game.Host.Find(Tabs + "00001/Check").activeInHierarchy);
-            UnityEngine.Transform local = m_game.Host.Find("ServerListPanel/Anchor/Offset/ServerList").transform.GetChild(0);
-            Assert.True(m_game.Host.Click("ServerListPanel/Anchor/Offset/ServerList/" + local.name));
+            const string List = "ServerListPanel/Anchor/Offset/ServerList/";
+            Assert.True(m_game.Host.RunUntil(() => ServerRow("Second") != null, 5), m_game.Host.DescribeScreens());
+            m_game.Host.Frames(3);
+            Assert.True(ServerRow("Local").Find("SelectBG").gameObject.activeInHierarchy, m_game.Host.DescribeScreens()); // the server played last, picked
+            Assert.False(ServerRow("Second").Find("SelectBG").gameObject.activeInHierarchy);
+            Assert.Equal("Second", ServerRow("Second").Find("SelectBG/Name").GetComponent<UILabel>().text);
+            Assert.True(m_game.Host.Click(List + ServerRow("Second").name));
+            Assert.Equal("Second", m_game.Label("ServerListPanel/Bottom/Offset/Server"));
+            Assert.True(m_game.Host.Click("ServerListPanel/Bottom/Offset/Server"));
+            Assert.True(ServerRow("Second").Find("SelectBG").gameObject.activeInHierarchy);
+            Assert.False(ServerRow("Local").Find("SelectBG").gameObject.activeInHierarchy);
+            Assert.True(m_game.Host.Click(List + ServerRow("Local").name));
             Assert.Equal("Local", m_game.Label("ServerListPanel/Bottom/Offset/Server"));
-            m_game.EnterWorld();
         }
 
         /// <summary>From the world back to the role screen, as after a drop: back to login, then in again.</summary>
