@@ -331,6 +331,18 @@ namespace Game.Tests
             See(page + "honor", "Guild Patrol");
             See(page + "levelUpBtn/Label", "Add a star");
             See("TaskPanel/PanelOffset/Switch/Guild/Below/giveUpbtn/Label", "Give up");
+            // The ten-loop strip shows the level's two reward items, each opening its tips.
+            const string ten = "TaskPanel/PanelOffset/Switch/Guild/RightHead/RewardTen/Rewards/";
+            Assert.True(m_game.Host.Find(ten.TrimEnd('/')).activeInHierarchy, JobsB.Errors(m_game));
+            string[] names = { "Experience Book", "Small Health Potion" };
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(1, m_game.Host.Find(ten + "Item" + i).transform.childCount);
+                JobsB.Click(m_game, ten + "Item" + i + "/" + m_game.Host.Find(ten + "Item" + i).transform.GetChild(0).name);
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == names[i], 5), m_game.Host.DescribeScreens() + JobsB.Errors(m_game));
+                JobsB.Click(m_game, "ItemTips/Anchor/Offset/ButtonClose");
+            }
+            Assert.Equal(0, m_game.Host.Find(ten + "Item2").transform.childCount);
             mark = m_game.Mark();
             JobsB.Click(m_game, page + "refrashBtn"); // the day's free refresh
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestOperateLoopTask", mark), JobsB.Errors(m_game));
