@@ -273,6 +273,13 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21002, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 19 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) >= 2, 5));
             Menu("Fishing");
+            // The daily exp's words close on a tap and its "?" opens them again.
+            Shows("Normal/DailyExp/HelpText \"Life skills give experience up to a daily limit.\"");
+            Click(panel + "Normal/DailyExp/HelpText/BG");
+            Assert.False(m_game.Host.Find(panel + "Normal/DailyExp/HelpText").activeSelf);
+            Click(panel + "Normal/DailyExp/Help");
+            Assert.True(m_game.Host.Find(panel + "Normal/DailyExp/HelpText").activeInHierarchy);
+            Assert.Equal("Life skills give experience up to a daily limit.", m_game.Label(panel + "Normal/DailyExp/HelpText"));
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Hunting");
             Shows("Pages/Hunting/Switch/Label \"Auto hunt\""); // the auto-hunt box has words
             Click("LifeSkillPanel/PublicUI/TogglesOffset/Toggles/Cooking");
