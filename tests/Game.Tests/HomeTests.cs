@@ -486,6 +486,20 @@ namespace Game.Tests
             JobsE.ClickObject(m_game, mia.transform.Find("invitationBtn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_Invitefriendstobed", mark), JobsE.Errors(m_game));
             Assert.Contains("m_roleID=2101 m_homeID=65543 m_areaType=1 m_itemUID=501", m_game.ServerLog.Substring(mark));
+            // Mia lies down beside me: the closeness bar counts from the day's sleep, 2 a minute up to 120.
+            GS2U_SendPlayerDailyCountList slept = new GS2U_SendPlayerDailyCountList();
+            slept.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.DailyType_HomeSleep_AllTime, m_dailyValue = 50 });
+            slept.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = (uint)Daily.TDailyCounter.DailyType_SpiritValue, m_dailyValue = 1 });
+            m_game.Server.Broadcast(slept);
+            m_game.Server.Broadcast(new GS2U_UseFurnitrueResult { m_isUp = true, m_roleID = 2101, m_itemUID = 501, m_seatID = 2, m_isdoubleSleep = true });
+            const string bar = "FurnitureInteractionPanel/Anchor/Bar";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(bar).activeInHierarchy, 3), JobsE.Errors(m_game));
+            Assert.Equal("Closeness 100/120", m_game.Label(bar + "/Label"));
+            m_game.Host.Seconds(5.2f);
+            Assert.Equal("Closeness 110/120", m_game.Label(bar + "/Label"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(bar + "/Label") == "Closeness from sleeping is full today.", 6), m_game.Label(bar + "/Label"));
+            m_game.Server.Broadcast(new GS2U_UseFurnitrueResult { m_isUp = false, m_roleID = 2101, m_itemUID = 501, m_seatID = 2 });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(bar).activeInHierarchy, 3), JobsE.Errors(m_game)); // she got up: no bar
             GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
             gone.m_code.Add(2101);
             gone.m_code.Add(2102);
