@@ -300,14 +300,19 @@ public class GameSettingData : Singleton<GameSettingData>
     }
 
     /// <summary>
-    /// Sets a server variable for this session. saveToServer asks for it to be kept on the
-    /// server; the client's protocol has no message for that, so the value lives until the
-    /// server sends the variable again or the role logs out.
+    /// Sets a server variable. saveToServer asks the server to keep it (Any_UpdateVariant, the
+    /// message that goes both ways), so it comes back with the role's variables on entering.
     /// </summary>
     public void SwitchServerData(ushort key, uint value, bool saveToServer)
     {
         m_serverData[key] = value;
         Game.Sig.Setting.emit_RecvSettingInfoEX((GameSettingType)key);
+        if (saveToServer)
+        {
+            Any_UpdateVariant msg = new Any_UpdateVariant();
+            msg.m_updateVariantList.Add(new VariantInfo { m_index = key, m_value = (int)value });
+            Networker.Instance.SendMessage(msg);
+        }
     }
 
     /// <summary>

@@ -26,6 +26,9 @@ public class MainMenuPanel : UIScene
         if (close != null)
             UIEventListener.Get(close.gameObject).onClick = OnClose;
         RefreshButtons();
+        // The System click paused the guide while the menu opens; the menu is up, so the guide
+        // goes on (a step may point at one of its functions).
+        GuideSys.GuideSysManager.GetInstance().ReStart(this);
     }
 
     /// <summary>Shows the buttons of the open functions and binds their clicks.</summary>

@@ -201,6 +201,11 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             {
                 Singleton<CinemaManager>.Instance.Refrash();
             }
+            // The beginner guide starts its queued steps and follows the one shown.
+            if (Singleton<GuideSys.GuideSysManager>.HasInstance)
+            {
+                Singleton<GuideSys.GuideSysManager>.Instance.Refrash();
+            }
             // The square dance follows the player in and out of its area once a frame.
             TimelimitedSquareDancing.Update();
         }

@@ -17,7 +17,10 @@ namespace GuideSys
     /// One guide step (a row of the guide table): it points at a UI target and shows the step's
     /// actions (mask, dialogue, arrow...). The target is the object at the path triggerParam_UI;
     /// the actions are the GUIDEACTION names listed in resControl ("Mask;DialogBox;ArrowTip").
-    /// The step finishes when the player clicks the target (or at once without a target).
+    /// A step set off by a screen (whose triggerParam_UI names that screen) points at the path
+    /// of "Target=..." in resControl. The step waits for its target to show (the main screen comes
+    /// a moment after the map) and finishes when the player clicks it (or at once without a
+    /// target); a step the player was shown is then saved as done (GuideSysManager.SaveCurrentGuideID).
     /// </summary>
     public class GuideAction
     {
@@ -27,6 +30,11 @@ namespace GuideSys
         bool mStarted;
         bool mFinished;
         UIEventListener.VoidDelegate mOldClick;
+        string mTargetPath;
+        float mWaitUntil = -1f;
+
+        /// <summary>Seconds a step waits for its target to show before it is left out.</summary>
+        public const float TargetWaitSeconds = 10f;
 
         /// <summary>Seconds the overlay waits before it can be skipped.</summary>
         public float waitingTime = 0f;
@@ -42,6 +50,8 @@ namespace GuideSys
                     string name = part;
                     int eq = name.IndexOf('=');
                     if (eq >= 0) name = name.Substring(0, eq);
+                    if (eq >= 0 && name.Trim().Equals("Target", StringComparison.OrdinalIgnoreCase))
+                        mTargetPath = part.Substring(eq + 1).Trim();
                     GUIDEACTION t;
                     if (Enum.TryParse(name.Trim(), true, out t) && !mTypes.Contains(t))
                         mTypes.Add(t);
@@ -66,22 +76,33 @@ namespace GuideSys
 
         string TargetPath()
         {
+            if (!string.IsNullOrEmpty(mTargetPath)) return mTargetPath;
             return mCfg != null ? mCfg.triggerParam_UI : null;
         }
 
-        /// <summary>Starts the step: finds the target and shows the overlay on it.</summary>
+        /// <summary>Starts the step: finds the target and shows the overlay on it. While the
+        /// target is not there the step waits (Refrash tries again), and after TargetWaitSeconds
+        /// it ends unshown.</summary>
         public void DoAction()
         {
-            if (mStarted || mCfg == null) return;
-            mStarted = true;
+            if (mStarted || mFinished || mCfg == null) return;
             string path = TargetPath();
             mTarget = string.IsNullOrEmpty(path) ? null : GameObject.Find(path);
+            if (mTarget == null && !string.IsNullOrEmpty(path))
+            {
+                if (mWaitUntil < 0f)
+                    mWaitUntil = Time.time + TargetWaitSeconds;
+                else if (Time.time > mWaitUntil)
+                    OnFinished();
+                return;
+            }
+            mStarted = true;
             BoxCollider box = mTarget != null ? mTarget.GetComponent<BoxCollider>() : null;
             IGuideUILayer layer = GuideSysPanel.Instance();
             if (layer != null)
             {
                 layer.Show(true);
-                layer.GuideUIAction(box, mTypes, mCfg, waitingTime, OnFinished,
+                layer.GuideUIAction(box, mTypes, mCfg, waitingTime, () => OnFinished(true),
                     mCfg.is_Speacial != 0 ? eGuideSpecialLocation.Center : eGuideSpecialLocation.None);
             }
             if (mTarget != null)
@@ -91,20 +112,18 @@ namespace GuideSys
                 l.onClick = go =>
                 {
                     if (mOldClick != null) mOldClick(go);
-                    OnFinished();
+                    OnFinished(true);
                 };
-            }
-            else if (!string.IsNullOrEmpty(path))
-            {
-                // The target is not open: the step cannot be shown.
-                OnFinished();
             }
         }
 
-        void OnFinished()
+        /// <summary>Ends the step; done (the player followed it) saves it as the last step done.</summary>
+        void OnFinished(bool done = false)
         {
             if (mFinished) return;
             mFinished = true;
+            if (done && mStarted)
+                ((GuideSysManager)GuideSysManager.GetInstance()).SaveCurrentGuideID(mCfg.id);
             if (mTarget != null)
             {
                 UIEventListener l = mTarget.GetComponent<UIEventListener>();
@@ -115,15 +134,19 @@ namespace GuideSys
                 layer.GuideUIActionFinished();
         }
 
+        /// <summary>Ends the step for the next one (a step shown counts as done).</summary>
         public void ForceFinishCurAction()
         {
-            OnFinished();
+            OnFinished(true);
         }
 
-        /// <summary>Per frame: a step whose target went away ends.</summary>
+        /// <summary>Per frame: a step waiting for its target tries again; a step whose target went
+        /// away ends (not done).</summary>
         public void Refrash()
         {
-            if (mStarted && !mFinished && !CheckTargetValidity())
+            if (!mStarted && !mFinished)
+                DoAction();
+            else if (mStarted && !mFinished && !CheckTargetValidity())
                 OnFinished();
         }
 

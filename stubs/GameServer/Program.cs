@@ -5,7 +5,8 @@
 // (with the NPCs its MapInfo file places), from what the client sent; it keeps a role's home
 // (created, or typed on its console) and answers its home info, and EnterHome moves the player
 // onto the home's map (then says whose home it is and sends its layout) and LeaveCopyMap there
-// back to where it stood; it keeps nothing else, logs
+// back to where it stood; it keeps a role's variables as the client saves them and sends them
+// on entering; it keeps nothing else, logs
 // every message it gets, and sends the clients any message typed on its console (or read from a
 // file with "file PATH"):
 //     TypeName m_field=value m_other=value
@@ -123,6 +124,10 @@ namespace GameServer
         /// <summary>The role's home (home id 0: none yet) and the furniture placed in it.</summary>
         public GS2U_HomeInfo Home;
         public List<HomeLayoutInfo> Furniture = new List<HomeLayoutInfo>();
+        /// <summary>The role's server variables (number to value), as the client saves them
+        /// (Any_UpdateVariant); a new role's are the guide's progress, 35007 (the last step done)
+        /// and 35008 (the step under way), at 0.</summary>
+        public Dictionary<int, int> Variables = new Dictionary<int, int> { { 35007, 0 }, { 35008, 0 } };
 
         public GS2U_HomeInfo HomeInfo()
         {
@@ -329,13 +334,17 @@ namespace GameServer
                 Set(change, "m_lineID", "1");
                 change.m_x = role.X;
                 change.m_y = role.Y;
+                // The role's variables come with the result, so the client has them as it enters the map.
+                GS2U_VariantInfo variants = new GS2U_VariantInfo();
+                lock (role.Variables)
+                    foreach (KeyValuePair<int, int> v in role.Variables) variants.m_variantList.Add(new VariantInfo { m_index = v.Key, m_value = v.Value });
                 if (EnterGap > 0)
                 {
                     conn.Send(change);
                     Thread.Sleep(EnterGap);
-                    conn.Send(result);
+                    conn.Send(result, variants);
                 }
-                else conn.Send(change, result);
+                else conn.Send(change, result, variants);
                 lock (m_entering) m_entering[conn] = role;
                 m_at = To(role.MapId, role.X, role.Y);
                 m_homeReturn = null;
@@ -355,6 +364,11 @@ namespace GameServer
                     m_homeID = ((ulong)create.m_adminAreaID << 28) | (1UL << 16) | (m_player.Id & 0xFFFF) };
                 m_player.Furniture = new List<HomeLayoutInfo>();
                 conn.Send(m_player.Home);
+            }
+            else if (msg is Any_UpdateVariant && m_player != null)
+            {
+                lock (m_player.Variables)
+                    foreach (VariantInfo v in ((Any_UpdateVariant)msg).m_updateVariantList) m_player.Variables[v.m_index] = v.m_value;
             }
             else if (msg is U2GS_StopMove)
             {

@@ -317,5 +317,64 @@ namespace Game.Tests
             m_game.EnterWorld();
             m_game.Server.EnterGap = 0;
         }
+
+        /// <summary>The beginner guide (GuideSys): a new role is led by its two steps, System on the
+        /// main screen as it enters, then Skill once the System menu opens; the server keeps its
+        /// progress, so back at login and in again the role is not led again.</summary>
+        [Fact]
+        public void TheGuideLeadsANewRoleOnce()
+        {
+            const string Box = "GuideSysPanel/Anchor/UIAction/DialogBox";
+            const string Arrow = "GuideSysPanel/Anchor/UIAction/ArrowTip";
+            m_game.EnterWorld();
+            BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/Bottom/CreateButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/CGBG/TopRight/SkipButton") != null, 10), m_game.Host.DescribeScreens());
+            m_game.Host.Click("CreatePlayerPanel/CGBG/TopRight/SkipButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("CreatePlayerPanel/CareerPanel/Center/Careers/Warrior/Male"), 10));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("CreatePlayerPanel/DIYPanel/BottomRight/Next") != null, 10));
+            m_game.Host.Type("CreatePlayerPanel/DIYPanel/Bottom/Player_Name/Input", "Pupil");
+            Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens());
+            int errs = m_game.GameErrors.Length;
+
+            // Entering: step 1001's words, with its arrow, on the System button.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box) != null && m_game.Host.Find(Box).activeInHierarchy, 10), m_game.Host.DescribeScreens());
+            Assert.Equal("Tap System to open the menu of all your functions.", m_game.Label(Box + "/Label"));
+            Assert.True(m_game.Host.Find(Arrow).activeInHierarchy);
+            Assert.Equal(1001, GuideSys.GuideSysManager.GetInstance().IsDoingGuideAction());
+            // System opens the menu and the second step points at its Skill.
+            m_game.Host.Seconds(1.6f);
+            Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel") && m_game.Label(Box + "/Label") == "Tap Skill to see your skills and learn new ones."
+                && m_game.Host.Find(Box).activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find(Arrow).activeInHierarchy);
+            Assert.True(m_game.Host.Click("MainMenuPanel/Anchor/Grid/Skill"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel") && !m_game.Host.Find(Box).activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            // Both steps done: the server keeps the role's progress as the game saved it.
+            GameServer.Role pupil = m_game.Server.FindRole(PelnoTra.LPersistentData.lpRoleId);
+            Assert.True(m_game.Host.RunUntil(() => { lock (pupil.Variables) return pupil.Variables[35007] == 1002; }, 5), m_game.ServerLog);
+            Assert.Equal("", m_game.ErrorsSince(errs));
+
+            // Back at login and in again: no step leads the role now.
+            BackToRoleScreen(m_game);
+            Assert.Equal("Pupil", m_game.Label("SelectPlayerPanel/Anchor/Name"));
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/BottomRight/EnterButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens());
+            m_game.Host.Seconds(4f);
+            Assert.False(m_game.Host.Find(Box) != null && m_game.Host.Find(Box).activeInHierarchy, m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel"), 5));
+            m_game.Host.Seconds(1f);
+            Assert.False(m_game.Host.Find(Box) != null && m_game.Host.Find(Box).activeInHierarchy, m_game.Host.DescribeScreens());
+            Assert.Equal(-1, GuideSys.GuideSysManager.GetInstance().IsDoingGuideAction());
+
+            // Pupil deleted, Hero goes in again.
+            BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/Left/Delete"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("DeletePlayerPanel/Anchor/BtnOk"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero", 5), m_game.Host.DescribeScreens());
+            m_game.EnterWorld();
+        }
     }
 }
