@@ -73,6 +73,8 @@ namespace Game.Tests
             Assert.True(" [00ff00]30[-]" == m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Money"), JobsE.Errors(m_game));
             Assert.Equal(" 3", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Revenue"));
             Assert.Equal("Bought", m_game.Label("BussyPanel/PanelOffset/History/List/Item1/Type"));
+            Assert.Equal("Small Mana Potion", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/BussyItem/Name"));
+            Assert.False(m_game.Host.Find("BussyPanel/PanelOffset/History/List/Item0/BussyItem/Selected").activeInHierarchy); // the name once, no pick highlight
         }
     
         [Fact]
