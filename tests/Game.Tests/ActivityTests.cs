@@ -63,6 +63,8 @@ namespace Game.Tests
             OpenTab("RechargeRebate", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.RechargeRebate);
             Assert.Equal("Lucky wheel", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond/Name"));
             Assert.Equal("Recharge rebate", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Name"));
+            Assert.True(m_game.Host.Find("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Check").activeInHierarchy); // only the picked tab is lit
+            Assert.False(m_game.Host.Find("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond/Check").activeInHierarchy);
             GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeRebate };
             mine.m_claimConsume.Add(new CoinConsume { m_coinType = 2, m_value = 150 });
             mine.m_claimConsume.Add(new CoinConsume { m_coinType = 3, m_value = 0 });
