@@ -133,6 +133,7 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(equips + "ItemList/Item").activeSelf); // the suit template stays hidden, its copies are the rows
             Click(equips + "ItemList/Panel/List/5"); // the suit's cards recount the bag
             Assert.True(m_game.Host.Find(equips + "ItemList/Panel/List/5").GetComponent<UIToggle>().value); // a tap on the lit suit keeps it lit
+            Assert.True(m_game.Host.Find(equips + "ItemList/Panel/List/5/Checkmark").activeInHierarchy);
             Shows("ItemClone(Clone)/Item/0/Label \"1/1\"");
             Shows("ItemClone(Clone)/Make/Label \"Make\"");
             mark = m_game.Mark();
@@ -147,6 +148,8 @@ namespace Game.Tests
             // The pick moves: the recipe tapped is alone lit.
             Assert.False(m_game.Host.Find(items + "ItemList/Panel/List/1").GetComponent<UIToggle>().value, m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.Find(items + "ItemList/Panel/List/2").GetComponent<UIToggle>().value);
+            Assert.True(m_game.Host.Find(items + "ItemList/Panel/List/2/Checkmark").activeInHierarchy); // its lit name alone shows
+            Assert.False(m_game.Host.Find(items + "ItemList/Panel/List/1/Checkmark").activeInHierarchy);
             Click(items + "Detail/MakeButton");
             Shows("Not enough materials.");
             Shows("Anchor/Offset/ItemName \"Horn\"");
