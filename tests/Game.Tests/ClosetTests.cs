@@ -137,6 +137,8 @@ namespace Game.Tests
             Assert.Equal("0 level", m_game.Label("ClosetPanel/PanelOffset/LevelUp/level"));
             Assert.Equal("60/50", m_game.Label("ClosetPanel/PanelOffset/LevelUp/score/score"));
             Assert.Equal("Upgrade", m_game.Label("ClosetPanel/PanelOffset/LevelUp/levelup/Label"));
+            Assert.Equal("Health", m_game.Label("ClosetPanel/PanelOffset/LevelUp/backB/ItemA/Name")); // each stat row names its stat
+            Assert.Equal("Magic defense", m_game.Label("ClosetPanel/PanelOffset/LevelUp/backB/ItemE/Name"));
             JobsE.Sends(m_game, "U2GS_FashionRoomLevelUp", () => JobsE.Click(m_game, "ClosetPanel/PanelOffset/LevelUp/levelup"));
             m_game.Server.Broadcast(new GS2U_FashionRoomLevelUp { m_roomLevel = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ClosetPanel/PanelOffset/LevelUp/level") == "1 level", 3), JobsE.Errors(m_game));
