@@ -218,6 +218,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find(Items + "24001/select").activeSelf);
             Assert.False(m_game.Host.Find(Items + "24002/select").activeSelf);
             Assert.Equal("Needs a level 1 home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Desc"));
+            Assert.Equal("Style points 20", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/StylishName") + " " + m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/stylish")); // the bed's style points, named
             JobsE.Click(m_game, Items + "24002");
             Assert.Equal("Decorates the home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Info"));
             Assert.False(m_game.Host.Find(Items + "24001/select").activeSelf);
