@@ -290,6 +290,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Shows("rightTop/count/value \"3\"");
             Shows("rightTop/count_0/value \"2\"");
+            Shows("rightTop/count/Name \"Star-Moon Box\""); // which count is the boxes', which the keys'
+            Shows("rightTop/count_0/Name \"Star-Moon Key\"");
             Shows("members/0/bg/tips \"Rose Blade\"");
             Shows("members/1/bg/tips \"Frost Blade\"");
             Shows("btnGrid/openOnce/Label \"Open once\"");
