@@ -185,6 +185,7 @@ namespace Game.Tests
             const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), JobsE.Errors(m_game));
             Assert.Equal("Spin", m_game.Label(Page + "BtnDraw/Label"));
+            Assert.Equal("Spins left", m_game.Label(Page + "CountName")); // the count says what it counts
             JobsE.Sends(m_game, "U2GS_LuckyDraw_Request", () => JobsE.Click(m_game, Page + "BtnDraw"));
             m_game.Server.Broadcast(new GS2U_LuckyDrawResult { m_itemID = 10001, m_leftCount = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
