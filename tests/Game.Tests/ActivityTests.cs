@@ -217,6 +217,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Page + "0/Name"));
             Assert.Equal("40", m_game.Label(Page + "0/Buyers"));
+            Assert.Equal("Buyers Left to buy", m_game.Label(Page + "0/BuyersName") + " " + m_game.Label(Page + "0/LeftName")); // the row's counts say what they count
+            Assert.Equal("My score 150", m_game.Label("OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/ScoreName") + " " + m_game.Label("OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/Score"));
             Assert.Equal("Buy", m_game.Label(Page + "1/BtnBuy/Label"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, Page + "1/BtnBuy");
