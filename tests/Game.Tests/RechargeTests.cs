@@ -46,6 +46,8 @@ namespace Game.Tests
             Assert.Equal("A pouch of diamonds", rows[0].transform.Find("Title").GetComponent<UILabel>().text);
             Assert.Equal("Recharge", m_game.Label("RechargePanel/PublicUI/TopLeft/PageName")); // the screen's title
             Assert.Equal("300", rows[1].transform.Find("Diammond").GetComponent<UILabel>().text);
+            Assert.Equal("Diamonds", rows[1].transform.Find("DiammondName").GetComponent<UILabel>().text); // the offer's numbers say what they are
+            Assert.Equal("Bonus 10", rows[1].transform.Find("Give/Name").GetComponent<UILabel>().text + " " + rows[1].transform.Find("Give/Give").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[1].transform.Find("BuyBtn").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
