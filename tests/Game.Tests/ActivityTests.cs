@@ -63,6 +63,8 @@ namespace Game.Tests
             OpenTab("RechargeRebate", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.RechargeRebate);
             Assert.Equal("Lucky wheel", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond/Name"));
             Assert.Equal("Recharge rebate", m_game.Label("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Name"));
+            Assert.True(m_game.Host.Find("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/RechargeRebate/Check").activeInHierarchy); // only the picked tab is lit
+            Assert.False(m_game.Host.Find("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DialDiamond/Check").activeInHierarchy);
             GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeRebate };
             mine.m_claimConsume.Add(new CoinConsume { m_coinType = 2, m_value = 150 });
             mine.m_claimConsume.Add(new CoinConsume { m_coinType = 3, m_value = 0 });
@@ -183,6 +185,7 @@ namespace Game.Tests
             const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), JobsE.Errors(m_game));
             Assert.Equal("Spin", m_game.Label(Page + "BtnDraw/Label"));
+            Assert.Equal("Spins left", m_game.Label(Page + "CountName")); // the count says what it counts
             JobsE.Sends(m_game, "U2GS_LuckyDraw_Request", () => JobsE.Click(m_game, Page + "BtnDraw"));
             m_game.Server.Broadcast(new GS2U_LuckyDrawResult { m_itemID = 10001, m_leftCount = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
@@ -214,6 +217,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Page + "0/Name"));
             Assert.Equal("40", m_game.Label(Page + "0/Buyers"));
+            Assert.Equal("Buyers Left to buy", m_game.Label(Page + "0/BuyersName") + " " + m_game.Label(Page + "0/LeftName")); // the row's counts say what they count
+            Assert.Equal("My score 150", m_game.Label("OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/ScoreName") + " " + m_game.Label("OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/Score"));
             Assert.Equal("Buy", m_game.Label(Page + "1/BtnBuy/Label"));
             int mark = m_game.Mark();
             JobsE.Click(m_game, Page + "1/BtnBuy");
