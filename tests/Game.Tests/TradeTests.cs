@@ -29,7 +29,12 @@ namespace Game.Tests
             Assert.Equal("History", m_game.Label("BussyPanel/PublicUI/TogglesOffset/Toggles/History/Name"));
             Assert.False(m_game.Host.Find(Buy + "Goods/List/Item0").activeSelf || m_game.Host.Find(Buy + "Goods/List/Clone").activeSelf); // no empty row before the answer
             Assert.False(m_game.Host.Find(Buy + "Search/Career/PopupList/Option").activeSelf); // nor an empty search choice
+            const string Tabs = "BussyPanel/PublicUI/TogglesOffset/Toggles/Buy/SubList/";
+            Assert.True(m_game.Host.Find(Tabs + "Self/Check").activeInHierarchy); // only the picked tab is lit
+            Assert.False(m_game.Host.Find(Tabs + "Materials/Check").activeInHierarchy);
             JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Buy/SubList/Materials");
+            Assert.True(m_game.Host.Find(Tabs + "Materials/Check").activeInHierarchy);
+            Assert.False(m_game.Host.Find(Tabs + "Self/Check").activeInHierarchy);
             Assert.Equal("Potions", m_game.Label(Buy + "SubList/List/1/Name"));
             Assert.Equal("Scrolls", m_game.Label(Buy + "SubList/List/2/Name"));
             JobsE.Sends(m_game, "U2GS_QueryTrade", () => JobsE.Click(m_game, Buy + "SubList/List/1"));
@@ -48,7 +53,10 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_ResultSort", sorted), JobsE.Errors(m_game));
             Assert.Contains("m_sortIndex=5 m_sortType=1", m_game.ServerLog.Substring(sorted));
             Assert.True(m_game.Host.Find(Sort + "/Up").GetComponent<UIToggle>().value && !m_game.Host.Find(Sort + "/Down").GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find(Buy + "Goods/List/0/BussyItem/Selected").activeInHierarchy || m_game.Host.Find(Buy + "Goods/List/1/BussyItem/Selected").activeInHierarchy); // no row lit before a tap
             JobsE.Click(m_game, Buy + "Goods/List/1");
+            Assert.True(m_game.Host.Find(Buy + "Goods/List/1/BussyItem/Selected").activeInHierarchy); // the tapped row alone
+            Assert.False(m_game.Host.Find(Buy + "Goods/List/0/BussyItem/Selected").activeInHierarchy);
             Assert.Equal("Buy", m_game.Label(Buy + "Buy/BuyBtn/Label"));
             JobsE.Click(m_game, Buy + "Buy/BuyBtn");
             Assert.True(JobsE.Prompted(m_game, "Confirm the purchase?"), JobsE.Errors(m_game));
