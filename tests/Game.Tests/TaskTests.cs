@@ -51,8 +51,13 @@ namespace Game.Tests
                 JobsB.Click(m_game, "ItemTips/Anchor/Offset/ButtonClose");
                 Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5));
             }
+            const string Main = "TaskPanel/PublicUI/TogglesOffset/Toggles/2/SubList/SubToggle(Clone)/Check", Other = "TaskPanel/PublicUI/TogglesOffset/Toggles/3/SubList/SubToggle(Clone)/Check";
+            Assert.True(m_game.Host.Find(Main).activeInHierarchy); // only the task shown is lit
+            Assert.False(m_game.Host.Find(Other).activeInHierarchy);
             JobsB.Click(m_game, "TaskPanel/PublicUI/TogglesOffset/Toggles/3"); // the Other tab opens its first task
             See("TaskPanel/PanelOffset/Switch/Main/TaskTitle", "Slime Trouble");
+            Assert.True(m_game.Host.Find(Other).activeInHierarchy);
+            Assert.False(m_game.Host.Find(Main).activeInHierarchy);
             JobsB.Click(m_game, "TaskPanel/PanelOffset/Bg/Close");
             ToMap(2, 40, 40); // the server moves the player to the meadow
             int mark = m_game.Mark();
