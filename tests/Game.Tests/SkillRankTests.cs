@@ -382,6 +382,8 @@ namespace Game.Tests
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1");
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#0");
             Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1").GetComponent<UIToggle>().value, m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#0/Select").activeInHierarchy); // its lit name alone shows
+            Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1/Select").activeInHierarchy);
             // 207: make a bed of the materials in the bag.
             SetProp(RolebaseAttribute.PriProp_SpiritValue, 20);
             Shows("Pages/Making/List/Item0/Num \"" + Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) + "/1\"");
