@@ -199,6 +199,9 @@ namespace Game.Tests
             Assert.Equal("Team hall", m_game.Label("CopyProcessPanel/Anchor/team/noteam/teamHall/Label"));
             // The progress tab is on; the team page waits behind its tab.
             Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/team").activeInHierarchy);
+            Assert.Equal("Team", m_game.Label("CopyProcessPanel/Anchor/ToggleGroup/Team/Label")); // the tab not picked shows its plain name, not lit
+            Assert.True(m_game.Host.Find("CopyProcessPanel/Anchor/ToggleGroup/process/Check").activeInHierarchy);
+            Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/ToggleGroup/Team/Check").activeInHierarchy);
             // The stage's lines play one after another; then the client tells the server they are over.
             GS2U_CopyMapSchedulePlayCharacter lines = new GS2U_CopyMapSchedulePlayCharacter { m_schedule = 1, m_characterIDs = new List<uint> { 1, 2 } };
             m_game.Server.Broadcast(lines);
@@ -228,6 +231,9 @@ namespace Game.Tests
             Click("CopyProcessPanel/Anchor/ToggleGroup/Team");
             Shows("team/Grid/Member1/Name \"[FFFFFFFF]Mate[-]\"");
             Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/Offset").activeInHierarchy);
+            Assert.True(m_game.Host.Find("CopyProcessPanel/Anchor/ToggleGroup/Team/Check").activeInHierarchy);
+            Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/ToggleGroup/process/Check").activeInHierarchy);
+            Assert.Equal("Progress", m_game.Label("CopyProcessPanel/Anchor/ToggleGroup/process/Label"));
             Click("CopyProcessPanel/Anchor/ToggleGroup/process");
             Shows("Offset/process \"1/2\"");
             Assert.False(m_game.Host.Find("CopyProcessPanel/Anchor/team").activeInHierarchy);
