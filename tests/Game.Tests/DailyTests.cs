@@ -333,9 +333,13 @@ namespace Game.Tests
             See(list + "List1/1/Pos", "Layer 1");
             See(list + "My/Name", "Hero"); // the player's own row
             Assert.True(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/1").GetComponent<UIToggle>().value); // on the own camp's tab
+            Assert.True(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/1/Checkmark").activeInHierarchy); // it alone is lit
+            Assert.False(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/0/Checkmark").activeInHierarchy || m_game.Host.Find("DarkLandRankPanel/Anchor/Option/2/Checkmark").activeInHierarchy);
             Click("DarkLandRankPanel/Anchor/Option/0"); // the other camp's tab shows its list alone
             See(list + "List0/1/Name", "Cid");
             Assert.False(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/1").GetComponent<UIToggle>().value);
+            Assert.True(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/0/Checkmark").activeInHierarchy);
+            Assert.False(m_game.Host.Find("DarkLandRankPanel/Anchor/Option/1/Checkmark").activeInHierarchy);
             Assert.False(m_game.Host.Find(list + "List1").activeSelf);
             ToMap(1);
             Home();
