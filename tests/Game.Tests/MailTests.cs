@@ -166,9 +166,15 @@ namespace Game.Tests
         public void WriteAndSendAMail()
         {
             OpenMailBox(521, 522);
+            // The tabs read Inbox and Write; only the picked one is lit.
+            Assert.Equal("Inbox Write", m_game.Label(Mail + "MailButton/Get_Mail/Label") + " " + m_game.Label(Mail + "MailButton/Write_Mail/Label"));
+            Assert.True(m_game.Host.Find(Mail + "MailButton/Get_Mail/Checkmark").activeInHierarchy);
+            Assert.False(m_game.Host.Find(Mail + "MailButton/Write_Mail/Checkmark").activeInHierarchy);
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Mail + "MailButton/Write_Mail"));
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            Assert.True(m_game.Host.Find(Mail + "MailButton/Write_Mail/Checkmark").activeInHierarchy);
+            Assert.False(m_game.Host.Find(Mail + "MailButton/Get_Mail/Checkmark").activeInHierarchy);
             Assert.Equal("To", m_game.Label(Write + "Describel/Name/Label"));
             Assert.Equal("Subject", m_game.Label(Write + "Describel/Theme/Label"));
             Assert.True(m_game.Host.Type(Write + "Describel/Name/Value", "Scribe"));
