@@ -74,12 +74,13 @@ namespace Game.Tests
             JobsE.Sends(m_game, "U2GS_EnterHome", () => JobsE.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
             InHome(LPersistentData.lpRoleId);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Nest", 3), JobsE.Errors(m_game));
-            Assert.Equal("0/100", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
+            Assert.Equal("Style points 0/100", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/StylishName") + " " + m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/stylish")); // the home's style points, named
             Assert.Equal("Decorate Leave", m_game.Label("MyRoomPanel/Anchor/TopRight/DecorationBtn/Label") + " " + m_game.Label("MyRoomPanel/Anchor/TopRight/ReturnBtn/Label"));
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
             JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("Nest", m_game.Label("BuildRoomPanel/Anchor/TopLeft/RoomInfo/Name"));
+            Assert.Equal("Style points 0/100", m_game.Label("BuildRoomPanel/Anchor/TopLeft/RoomInfo/StylishName") + " " + m_game.Label("BuildRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
             Assert.Equal("Save Leave", m_game.Label("BuildRoomPanel/Anchor/TopRight/SaveBtn/Label") + " " + m_game.Label("BuildRoomPanel/Anchor/TopRight/ReturnBtn/Label"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/ReturnBtn");
             Assert.Equal("Save Don't save", m_game.Label("BuildRoomPanel/Anchor/Center/2/LevelLine/SureBtn/Label") + " " + m_game.Label("BuildRoomPanel/Anchor/Center/2/LevelLine/ReplyBtn/Label"));
@@ -133,7 +134,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(friends);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/Name") == "Eva", 3), JobsE.Errors(m_game));
             Assert.Equal("2", m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/Level"));
-            Assert.Equal("40", m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
+            Assert.Equal("Style points 40", m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/StylishName") + " " + m_game.Label("OtherRoomPanel/Anchor/TopLeft/RoomInfo/stylish")); // Eva's home's style points, named
             m_game.Host.Frames(5);
             List<GameObject> others = JobsE.Rows(m_game, "OtherRoomPanel/Anchor/TopLeft/RoomInfo/Toggle/FriendsPanel/Panel");
             Assert.Equal("Leo", Assert.Single(others).transform.Find("LblName").GetComponent<UILabel>().text);
@@ -283,6 +284,9 @@ namespace Game.Tests
             JobsE.Click(m_game, Fur + "24002");
             Assert.Equal("Rose Vase", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Name"));
             Assert.Equal("Decorates the home.", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Info/Info"));
+            Assert.Equal("Style points +10", m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Info/StylishName") + " " + m_game.Label("BuildRoomPanel/Anchor/BottomRight/InfoPanel/Info/stylish")); // the vase's style points, named
+            Assert.True(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2/Clone").activeInHierarchy); // the chosen class alone shows its lit name
+            Assert.False(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/1/Clone").activeInHierarchy);
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/1");
             Assert.Equal("1", m_game.Label(Fur + "24002/Count"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
