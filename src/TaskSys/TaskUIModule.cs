@@ -117,8 +117,21 @@ namespace TaskSys
         // ------------------------------------------------------------------ action bar
 
         public void ResetActionUI() { ActionUI().Reset(); }
-        public void ReadBar(float value, string name) { ActionUI().ReadBar(value, name); }
-        public void CloseReadbar() { TaskActionUI ui = UIManager.Instance.FindUISceneByType<TaskActionUI>(true); if (ui != null) ui.CloseReadbar(); }
+        public void ReadBar(float value, string name) { TaskActionUI ui = ActionUI(); ui.ReadBar(value, name); ShowBar(ui, value); }
+        public void CloseReadbar() { TaskActionUI ui = UIManager.Instance.FindUISceneByType<TaskActionUI>(true); if (ui != null) { ui.CloseReadbar(); ShowBar(ui, -1f); } }
+
+        /// <summary>
+        /// The screen's ReadBar, which TaskActionUI looks up and never fills, shows the read's
+        /// progress while it runs and hides when it closes (a value below 0).
+        /// </summary>
+        static void ShowBar(TaskActionUI ui, float value)
+        {
+            Transform bar = ui.hasLoaded ? ui.rootTransform.Find("Anchor/Offset/ReadBar") : null;
+            if (bar == null) return;
+            bar.gameObject.SetActive(value >= 0f);
+            UIProgressBar progress = bar.GetComponent<UIProgressBar>();
+            if (progress != null && value >= 0f) progress.value = Mathf.Clamp01(value);
+        }
         public void CountDown(float value) { ActionUI().CountDown(value); }
         public void InitClikBtn(string name, Action action) { ActionUI().InitClikBtn(name, action); }
         public void ClikBtn() { ActionUI().ClikBtn(); }

@@ -290,7 +290,10 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(lantern)); // walk there and light it: the bar fills first
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TaskActionUI"), 5), JobsB.Errors(m_game));
+            const string bar = "TaskActionUI/Anchor/Offset/ReadBar";
+            Assert.True(m_game.Host.RunUntil(() => { UnityEngine.GameObject b = m_game.Host.Find(bar); return b != null && b.activeInHierarchy && b.GetComponent<UIProgressBar>().value < 1f; }, 5), "the bar does not fill; " + JobsB.Errors(m_game));
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItemObj", mark), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(bar).activeInHierarchy, 5), "the full bar stays shown"); // the read over, the bar goes
             Assert.False(m_game.Host.Find("TaskActionUI/AnchorBottom/ProtectionTaskUI").activeSelf); // no escort: only the bar shows
             Assert.Contains("U2GS_UseItemObj m_code=11701", m_game.ServerLog.Substring(mark));
             GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear(); // the lit lantern and the other one are taken away
