@@ -88,6 +88,16 @@ namespace Game.Tests
             Assert.Equal(2, JobsE.Rows(m_game, "KnightRewardPanel/Anchor/Power/List/Grid").Count);
             Assert.Equal(2, JobsE.Rows(m_game, "KnightRewardPanel/Anchor/Reward/List/Grid").Count);
             JobsE.Click(m_game, "KnightRewardPanel/Anchor/Close");
+            // The last tier lists its own two items and knight, whose reward is its own.
+            GameObject last = JobsE.Rows(m_game, Pages + "CumulativeCharge/Rewards/List/Grid").Find(t => Text(t, "Text") == "Recharge [ffff00]2000[-] diamonds in total");
+            List<string> cells = new List<string>();
+            Transform grid = last.transform.Find("List/Grid");
+            for (int i = 0; i < grid.childCount; i++)
+                if (grid.GetChild(i).gameObject.activeSelf) cells.Add(grid.GetChild(i).name);
+            Assert.Equal("10003 10006 knight", string.Join(" ", cells));
+            JobsE.ClickObject(m_game, last.transform.Find("List/Grid/knight").gameObject);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("KnightRewardPanel/Anchor/Name") == "Count", 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "KnightRewardPanel/Anchor/Close");
             int mark = m_game.Mark();
             JobsE.Click(m_game, Rows + "Item0/Get");
             Assert.True(m_game.WaitForClientMessage("U2GS_GetVipReward", mark), JobsE.Errors(m_game));
