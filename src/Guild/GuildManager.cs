@@ -32,7 +32,8 @@ namespace Guild
         public int guildLevel;
         /// <summary>The player's title in the guild (TGuildTitle).</summary>
         public int guildTitle = (int)TGuildTitle.tgNormal;
-        /// <summary>The level of the player's guild post, for guild features that need one.</summary>
+        /// <summary>The level of the player's guild post, for guild features that need one: its title's number
+        /// (TGuildTitle), so the vice chairman (3) and the president (9) pass GuildBossManganer's "3 upward".</summary>
         public int selfGuildLevel;
         public ulong selfContribute;
         public string notice = string.Empty;
@@ -513,6 +514,7 @@ namespace Guild
             guildName = msg.m_guildName ?? string.Empty;
             guildLevel = msg.m_guildLevel;
             guildTitle = msg.m_guildTitle;
+            selfGuildLevel = msg.m_guildTitle;
             notice = msg.m_notice ?? string.Empty;
             memberNumber = msg.m_memberNumber;
             maxMemberNumber = msg.m_maxMemberNumber;
@@ -549,6 +551,7 @@ namespace Guild
             if (guildID == 0)
             {
                 guildTitle = (int)TGuildTitle.tgNormal;
+                selfGuildLevel = 0;
                 selfContribute = 0;
                 guildExchangeInfo.Clear();
                 MyGuildPanel.Close();

@@ -391,6 +391,10 @@ namespace Game.Tests
             m_game.Server.Broadcast(rank);
             Shows("Name \"Bea\"");
             Assert.False(m_game.Host.Find("GuildBossRankPanel/Offset/Left/tmp").activeInHierarchy); // the row template stays hidden
+            // The president may buy: on entering, the buff screen opens by itself once.
+            Shows("buyBtn/label \"Buy level 1\"");
+            Common.UIManager.Instance.CloseScene(m_game.Host.Screen<GuildBossBuyBuffPanel>());
+            m_game.Host.Frames(2);
             // The buff screen asks for the rank again; the answer shows the next level's price.
             Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
             m_game.Server.Broadcast(rank);
