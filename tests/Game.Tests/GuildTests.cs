@@ -451,7 +451,12 @@ namespace Game.Tests
             InGuild();
             Click("MyGuildPanel/BtnGH");
             Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            // The server gives the guild task: the task list beside the main screen shows it.
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/101") != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Shows("Guild Supplies");
             CloseStray();
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=101");
             JobsB.SetLevel(m_game, 1);
         }
 
