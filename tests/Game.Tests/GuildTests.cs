@@ -589,6 +589,7 @@ namespace Game.Tests
             Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
             m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 0, 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("GuildActivityPanel/noMaterialPanel").activeInHierarchy && !m_game.Host.Find("GuildActivityPanel/submitPanel").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Shows("noMaterialPanel/desc \"You have no snowballs to give this snowman.\"");
             CloseStray();
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
