@@ -604,6 +604,7 @@ namespace Game.Tests
             // The notice stays snowman_notice (30) seconds.
             m_game.Host.Seconds(1);
             Assert.Equal("Enter", m_game.Label("GuildActivityEnterPanel/Anchor/Offest/okBtn/Label"));
+            Shows("Offest/desc \"The guild snowman has begun: enter the Snowman Square and build it with your guild.\"");
             Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
             Assert.Contains("m_copyMapID=2201", m_game.ServerLog);
             CloseStray();
