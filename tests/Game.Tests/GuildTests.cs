@@ -623,7 +623,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(keeper));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), JobsB.Errors(m_game));
             // The choices and buttons say what they are.
-            foreach (string caption in new[] { "all/Label \"Everyone\"", "other/Label \"Others\"", "self/Label \"Only me\"", "ButtonOne/Label \"OK\"", "ButtonTwo/Label \"Cancel\"" })
+            foreach (string caption in new[] { "InformationText/title \"Who may ride this facility?\"", "all/Label \"Everyone\"", "other/Label \"Others\"", "self/Label \"Only me\"", "ButtonOne/Label \"OK\"", "ButtonTwo/Label \"Cancel\"" })
                 Shows(caption);
             // Everyone is the choice at open, the one lit; the hero picks Others: only that choice is lit, and it is sent (2).
             foreach (string who in new[] { "all", "other", "self" })
