@@ -211,6 +211,15 @@ namespace Game.Tests
         {
             LeadATeam();
             Assert.False(m_game.Host.Find("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/matchTips").activeSelf); // the recruit tip waits for Auto match
+            // The help boxes and the assist tip wait for their taps; the friend bonus's tap shows its words.
+            const string view = "NewTeamPanel/PanelOffset/NewTeamPanel/";
+            foreach (string box in new[] { "leftTop/assistSwitch/helpPanel", "leftTop/assitTips", "rightBottom/btnGrid/matchBtn/helpPanel", "rightTop/friendBuff/helpPanel", "rightTop/guildBuff/guildBuff" })
+                Assert.False(m_game.Host.Find(view + box).activeSelf, box);
+            Assert.True(m_game.Host.Click(view + "rightTop/friendBuff/bg"));
+            Assert.True(Shows("friendBuff/helpPanel/Label \"Friends in your team raise the experience you earn.\""), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click(view + "rightBottom/btnGrid/matchBtn/help"));
+            Assert.True(Shows("matchBtn/helpPanel/Label \"Auto match fills the team's empty places with players who want the same copy.\""), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click(view + "rightBottom/btnGrid/matchBtn/helpPanel/mask"));
             // The leader picks the team's copy: the list's sections, the God section's copy.
             const string copy = "NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copy/";
             Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
