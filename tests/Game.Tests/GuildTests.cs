@@ -391,6 +391,10 @@ namespace Game.Tests
             m_game.Server.Broadcast(rank);
             Shows("Name \"Bea\"");
             Assert.False(m_game.Host.Find("GuildBossRankPanel/Offset/Left/tmp").activeInHierarchy); // the row template stays hidden
+            // The president may buy: on entering, the buff screen opens by itself once.
+            Shows("buyBtn/label \"Buy level 1\"");
+            Common.UIManager.Instance.CloseScene(m_game.Host.Screen<GuildBossBuyBuffPanel>());
+            m_game.Host.Frames(2);
             // The buff screen asks for the rank again; the answer shows the next level's price.
             Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
             m_game.Server.Broadcast(rank);
@@ -447,7 +451,12 @@ namespace Game.Tests
             InGuild();
             Click("MyGuildPanel/BtnGH");
             Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
+            // The server gives the guild task: the task list beside the main screen shows it.
+            m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/101") != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Shows("Guild Supplies");
             CloseStray();
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=101");
             JobsB.SetLevel(m_game, 1);
         }
 
@@ -580,6 +589,7 @@ namespace Game.Tests
             Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
             m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 0, 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("GuildActivityPanel/noMaterialPanel").activeInHierarchy && !m_game.Host.Find("GuildActivityPanel/submitPanel").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Shows("noMaterialPanel/desc \"You have no snowballs to give this snowman.\"");
             CloseStray();
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
@@ -594,6 +604,7 @@ namespace Game.Tests
             // The notice stays snowman_notice (30) seconds.
             m_game.Host.Seconds(1);
             Assert.Equal("Enter", m_game.Label("GuildActivityEnterPanel/Anchor/Offest/okBtn/Label"));
+            Shows("Offest/desc \"The guild snowman has begun: enter the Snowman Square and build it with your guild.\"");
             Sends("U2GS_EnterCopyMap", () => Click("GuildActivityEnterPanel/Anchor/Offest/okBtn"));
             Assert.Contains("m_copyMapID=2201", m_game.ServerLog);
             CloseStray();
@@ -612,7 +623,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(keeper));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), JobsB.Errors(m_game));
             // The choices and buttons say what they are.
-            foreach (string caption in new[] { "all/Label \"Everyone\"", "other/Label \"Others\"", "self/Label \"Only me\"", "ButtonOne/Label \"OK\"", "ButtonTwo/Label \"Cancel\"" })
+            foreach (string caption in new[] { "InformationText/title \"Who may ride this facility?\"", "all/Label \"Everyone\"", "other/Label \"Others\"", "self/Label \"Only me\"", "ButtonOne/Label \"OK\"", "ButtonTwo/Label \"Cancel\"" })
                 Shows(caption);
             // Everyone is the choice at open, the one lit; the hero picks Others: only that choice is lit, and it is sent (2).
             foreach (string who in new[] { "all", "other", "self" })
