@@ -237,8 +237,8 @@ namespace Game.Tests
             list.m_info.Add(new Network.Messages.UserPlayerData { m_roleID = hero.m_roleID + 1, m_name = "Beta", m_career = hero.m_career, m_sex = hero.m_sex, m_race = hero.m_race, m_head = hero.m_head, m_level = 7, m_mapID = hero.m_mapID });
             m_game.Server.Broadcast(list);
             UnityEngine.Transform rows = m_game.Host.Find("SelectPlayerPanel/Left/PlayerList").transform;
-            Assert.True(m_game.Host.RunUntil(() => rows.GetChild(1).Find("Icon").gameObject.activeSelf && rows.GetChild(2).Find("Add").gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.Equal("7", rows.GetChild(1).Find("Level").GetComponent<UILabel>().text);
+            Assert.True(m_game.Host.RunUntil(() => rows.GetChild(1).Find("Icon").gameObject.activeSelf && rows.GetChild(2).Find("Add").gameObject.activeSelf
+                && rows.GetChild(1).Find("Level").GetComponent<UILabel>().text == "7", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             UICamera.Notify(rows.GetChild(0).Find("Icon").gameObject, "OnClick", null); // the rows share one name: clicked by place
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Alpha", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             UICamera.Notify(rows.GetChild(1).Find("Icon").gameObject, "OnClick", null);

@@ -294,8 +294,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("CreatePlayerPanel/DIYPanel/BottomRight/Next"));
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestCreatePlayer", mark));
             Assert.Contains("m_career=201 m_head=2 m_name=Second m_race=1 m_sex=0", m_game.ServerLog.Substring(mark));
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens() + m_game.ServerLog.Substring(mark));
-            Assert.Equal("Second", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Name"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label("MainPanel/TopLeft/MyHeadOffset/Name") == "Second", 60), m_game.Host.DescribeScreens() + m_game.ServerLog.Substring(mark));
             // A female Magician (sex 0, human) is drawn with the women's body and head.
             EntitySkin skin = GameUtil.GetLocalPlayer().skin;
             Assert.True(m_game.Host.RunUntil(() => skin.GetPath(SkinComponentsType.Body) != null && skin.GetPath(SkinComponentsType.Head) != null, 10), m_game.GameErrors);
