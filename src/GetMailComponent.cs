@@ -119,7 +119,21 @@ public class GetMailComponent : MonoBehaviour
             ex.m_mailDetail = Singleton<MailPanelLogic>.Instance.SeekCacheMail(info.m_mailID);
             m_mails.Add(ex);
         }
+        if (!replace)
+        {
+            m_mails.Sort(NewerFirst); // a mail come while the box is open takes its place, as a new opening lists it
+        }
         ReArrangement();
+    }
+
+    /// <summary>MailPanelLogic's order: unread first and newest first; among read, with attachments first.</summary>
+    private static int NewerFirst(MailInfoEx x, MailInfoEx y)
+    {
+        MailInfo a = x.m_mailInfo, b = y.m_mailInfo;
+        bool ra = a.m_mailReadTime != 0, rb = b.m_mailReadTime != 0;
+        if (ra != rb) return ra ? 1 : -1;
+        if (ra && a.m_ishaveAttach != b.m_ishaveAttach) return a.m_ishaveAttach ? -1 : 1;
+        return b.m_mailSendTime.CompareTo(a.m_mailSendTime);
     }
 
     public void UpdateComponent()

@@ -131,6 +131,17 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_GetMailItemAll m_mailID=501");
             Assert.True(m_game.Host.RunUntil(() => Items() == 0, 5), m_game.GameErrors);
             Assert.Null(m_game.Host.Find("MessageBoxPanel"));
+            // Two mails come while the box is open: the newer first, both above the mails held.
+            GS2U_MailInfo more = new GS2U_MailInfo();
+            more.m_mailInfo.Add(Header(503, "Pal", "Later 503", false));
+            more.m_mailInfo.Add(Header(504, "", "Latest 504", true));
+            m_game.Server.Broadcast(more);
+            UnityEngine.Transform grid = m_game.Host.Find(Box + "Left_Content/Grid").transform;
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/504") != null, 5), m_game.GameErrors);
+            m_game.Host.Frames(2);
+            Assert.Equal("504", grid.GetChild(0).name);
+            Assert.Equal("503", grid.GetChild(1).name);
+            Assert.Equal("Latest 504", m_game.Label(Box + "Left_Content/Grid/504/Title"));
             NewFriendsPanel.Close();
         }
 
