@@ -93,8 +93,11 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Hall + "rightBottom/creatTeamBtn"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operateType=" + (uint)TeamOpCodes.Teamop_Create + " ", m_game.ServerLog.Substring(mark));
-            m_game.Server.Broadcast(Team(Me));
+            // The team screen opens at once; the guild mates' bonus stays dark before any answer.
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Host.Frames(2);
+            Assert.False(m_game.Host.Find("NewTeamPanel/PanelOffset/NewTeamPanel/rightTop/guildBuff/guildBuff").activeInHierarchy);
+            m_game.Server.Broadcast(Team(Me));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Members + "71/info/Name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("12", m_game.Label(Members + "71/info/level"));
             Assert.Equal("Power 900", m_game.Label(Members + "71/info/Power"));
