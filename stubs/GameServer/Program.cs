@@ -543,6 +543,7 @@ namespace GameServer
             Set(target, "m_level", role.Level.ToString());
             Set(target, "m_mapID", role.MapId.ToString());
             Set(target, "m_mapId", role.MapId.ToString());
+            Set(target, "m_canRename", "True"); // the role screen's Rename shows for a role that may rename
         }
 
         private static Any_ChangeMap To(int mapId, float x, float y)

@@ -330,6 +330,7 @@ namespace Game.Tests
             // Hero picked, then Second again: only the row picked stays lit.
             UICamera.Notify(rows.GetChild(0).Find("Icon").gameObject, "OnClick", null);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero", 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy); // Hero may still rename (job 5)
             UICamera.Notify(rows.GetChild(1).Find("Icon").gameObject, "OnClick", null);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Second", 5), m_game.Host.DescribeScreens());
             Assert.True(rows.GetChild(1).Find("Icon").GetComponent<UIToggle>().value && !rows.GetChild(0).Find("Icon").GetComponent<UIToggle>().value);
