@@ -21,6 +21,8 @@ namespace GuideSys
     /// of "Target=..." in resControl. The step waits for its target to show (the main screen comes
     /// a moment after the map) and finishes when the player clicks it (or at once without a
     /// target); a step the player was shown is then saved as done (GuideSysManager.SaveCurrentGuideID).
+    /// A step shown is saved as the step under way (SaveCurrentDoingID), which the next entry queues
+    /// again; a step left unfollowed (or unshown) lets its screen's next opening queue it again.
     /// </summary>
     public class GuideAction
     {
@@ -82,10 +84,15 @@ namespace GuideSys
 
         /// <summary>Starts the step: finds the target and shows the overlay on it. While the
         /// target is not there the step waits (Refrash tries again), and after TargetWaitSeconds
-        /// it ends unshown.</summary>
+        /// it ends unshown, as does a step saved as done since it was queued.</summary>
         public void DoAction()
         {
             if (mStarted || mFinished || mCfg == null) return;
+            if (IsSavedAsDone())
+            {
+                OnFinished();
+                return;
+            }
             string path = TargetPath();
             mTarget = string.IsNullOrEmpty(path) ? null : GameObject.Find(path);
             if (mTarget == null && !string.IsNullOrEmpty(path))
@@ -97,6 +104,7 @@ namespace GuideSys
                 return;
             }
             mStarted = true;
+            ((GuideSysManager)GuideSysManager.GetInstance()).SaveCurrentDoingID(mCfg.id);
             BoxCollider box = mTarget != null ? mTarget.GetComponent<BoxCollider>() : null;
             IGuideUILayer layer = GuideSysPanel.Instance();
             if (layer != null)
@@ -117,13 +125,17 @@ namespace GuideSys
             }
         }
 
-        /// <summary>Ends the step; done (the player followed it) saves it as the last step done.</summary>
+        /// <summary>Ends the step; done (the player followed it) saves it as the last step done. A step
+        /// of a screen's first opening that ends not done frees that opening (GuideSysManager
+        /// UI_slot_OpenUI's key), so the screen's next opening queues it again.</summary>
         void OnFinished(bool done = false)
         {
             if (mFinished) return;
             mFinished = true;
             if (done && mStarted)
                 ((GuideSysManager)GuideSysManager.GetInstance()).SaveCurrentGuideID(mCfg.id);
+            else if (!done && !IsSavedAsDone() && mCfg.trigger == (int)eGuideTriggerType.FirstOpenUI && GameUtil.GetLocalPlayer() != null)
+                PlayerPrefs.DeleteKey(GameUtil.GetLocalPlayer().GetProp_RoleID() + "_GuideType_FirstOpenUI_" + mCfg.triggerParam_UI);
             if (mTarget != null)
             {
                 UIEventListener l = mTarget.GetComponent<UIEventListener>();
@@ -132,6 +144,15 @@ namespace GuideSys
             IGuideUILayer layer = GuideSysPanel.Instance();
             if (layer != null)
                 layer.GuideUIActionFinished();
+        }
+
+        /// <summary>Whether the step is saved as done (the last step done, 35007, is not below it), as
+        /// GuideSysManager.GuideMainRule reads it; a special step never is.</summary>
+        bool IsSavedAsDone()
+        {
+            uint last;
+            return mCfg.is_Speacial == 0 && Singleton<GameSettingData>.Instance.TryGetServerDataFromDict((ushort)35007, out last)
+                && (int)last >= mCfg.id;
         }
 
         /// <summary>Ends the step for the next one (a step shown counts as done).</summary>

@@ -344,8 +344,9 @@ namespace Game.Tests
         }
 
         /// <summary>The beginner guide (GuideSys): a new role is led by its two steps, System on the
-        /// main screen as it enters, then Skill once the System menu opens; the server keeps its
-        /// progress, so back at login and in again the role is not led again.</summary>
+        /// main screen as it enters (once, though it went to a copy and back first), then Skill once
+        /// the System menu opens, met again while not followed (the menu closed, the link dropped);
+        /// the server keeps its progress, so back at login and in again the role is not led again.</summary>
         [Fact]
         public void TheGuideLeadsANewRoleOnce()
         {
@@ -368,16 +369,39 @@ namespace Game.Tests
             Assert.Equal("Tap System to open the menu of all your functions.", m_game.Label(Box + "/Label"));
             Assert.True(m_game.Host.Find(Arrow).activeInHierarchy);
             Assert.Equal(1001, GuideSys.GuideSysManager.GetInstance().IsDoingGuideAction());
-            // System opens the menu and the second step points at its Skill.
+            // Into a copy and back to map 1 before System: one tap of System leads on to the second
+            // step, which points at the menu's Skill (1001 shows no second time).
+            foreach (int map in new[] { 2001, 1 })
+            {
+                m_game.Server.Command("Any_ChangeMap m_mapId=" + map + " m_x=20 m_y=20 m_lineID=1");
+                Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == map, 15), m_game.Host.DescribeScreens());
+            }
+            System.Func<bool> skillStep = () => m_game.IsOpen("MainMenuPanel") && m_game.Label(Box + "/Label") == "Tap Skill to see your skills and learn new ones."
+                && m_game.Host.Find(Box).activeInHierarchy && m_game.Host.Find(Arrow).activeInHierarchy;
+            GameServer.Role pupil = m_game.Server.FindRole(PelnoTra.LPersistentData.lpRoleId);
             m_game.Host.Seconds(1.6f);
             Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel") && m_game.Label(Box + "/Label") == "Tap Skill to see your skills and learn new ones."
-                && m_game.Host.Find(Box).activeInHierarchy, 5), m_game.Host.DescribeScreens());
-            Assert.True(m_game.Host.Find(Arrow).activeInHierarchy);
+            Assert.True(m_game.Host.RunUntil(skillStep, 5), m_game.Host.DescribeScreens());
+            m_game.Host.Seconds(2f);
+            Assert.True(skillStep(), m_game.Host.DescribeScreens());
+            // The menu closed with Skill not tapped: the step is met on the menu's next opening.
+            Assert.True(m_game.Host.Click("MainMenuPanel/Anchor/BtnClose"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MainMenuPanel") && !m_game.Host.Find(Box).activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            m_game.Host.Seconds(1.6f);
+            Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
+            Assert.True(m_game.Host.RunUntil(skillStep, 5), m_game.Host.DescribeScreens());
+            // The link drops while it shows: the server keeps it as the step under way, and after
+            // Back to login and Enter the menu's opening shows it again.
+            Assert.True(m_game.Host.RunUntil(() => { lock (pupil.Variables) return pupil.Variables[35008] == 1002; }, 5), m_game.ServerLog);
+            BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.Click("SelectPlayerPanel/BottomRight/EnterButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld, 60), m_game.Host.DescribeScreens());
+            m_game.Host.Seconds(1.6f);
+            Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"));
+            Assert.True(m_game.Host.RunUntil(skillStep, 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.Click("MainMenuPanel/Anchor/Grid/Skill"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel") && !m_game.Host.Find(Box).activeInHierarchy, 5), m_game.Host.DescribeScreens());
             // Both steps done: the server keeps the role's progress as the game saved it.
-            GameServer.Role pupil = m_game.Server.FindRole(PelnoTra.LPersistentData.lpRoleId);
             Assert.True(m_game.Host.RunUntil(() => { lock (pupil.Variables) return pupil.Variables[35007] == 1002; }, 5), m_game.ServerLog);
             Assert.Equal("", m_game.ErrorsSince(errs));
 
