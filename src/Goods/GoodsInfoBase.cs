@@ -107,10 +107,6 @@ namespace Goods
                     line.m_propType = p.m_propType;
                     line.m_propValue = p.m_propValue;
                     info.Add(line);
-                    if (p.m_propType != (byte)EquipmentDefine.EquipAttribute.BaseAttribute)
-                    {
-                        m_randomPropsCount++;
-                    }
                 }
             }
             equipForce = (int)ForceCalculator.GetEquipForce(this);

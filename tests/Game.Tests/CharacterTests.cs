@@ -236,7 +236,9 @@ namespace Game.Tests
             // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
-            bag.m_equipList.Add(Sword(9401, 3, 0, 10, 7)); // health 10, hit 7 rolled
+            var sword = Sword(9401, 3, 0, 10, 7); // health 10, hit 7 and attack 1 rolled
+            sword.m_equipProps.Add(new EquipProp { m_propType = 3, m_propKey = 136, m_propValue = 1 });
+            bag.m_equipList.Add(sword);
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 50101, m_containerType = 3, m_index = 1, m_quality = 0 });
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 40501, m_containerType = 3, m_index = 2, m_quality = 0 });
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 20201, m_itemID = 40801, m_containerType = 3, m_index = 3, m_quality = 0 });
@@ -250,8 +252,9 @@ namespace Game.Tests
             const string Buttons = "EquipTips/Anchor/Offset/btnRight/";
             OpenTips(BagCell);
             // Its power, weighted for the warrior (fightForce: health 0.2, hit 1 a point), and the random roll's range.
-            Assert.Equal("9", m_game.Host.Find("EquipTips/Anchor/Offset/EquipForce/Force").GetComponent<UIArrayTexture>().text);
+            Assert.Equal("11", m_game.Host.Find("EquipTips/Anchor/Offset/EquipForce/Force").GetComponent<UIArrayTexture>().text);
             Assert.Contains("Info(Clone)/Value \"7  [2～8]\"", m_game.Host.DescribeScreens());
+            Assert.DoesNotContain("Random property", m_game.Host.DescribeScreens()); // both rolls listed, none shown as still to come
             Assert.Equal("Wear", m_game.Label(Buttons + "ButtonOne/Text"));
             Assert.Equal("Refine", m_game.Label(Buttons + "ButtonTwo/Text"));
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
@@ -623,6 +626,10 @@ namespace Game.Tests
                 Assert.True(m_game.Host.Find(Looks + "List/0").GetComponent<UIToggle>().value, JobsD.Errors(m_game));
                 Assert.Equal(1f, m_game.Host.Find(Looks + "List/0/Select").GetComponent<UISprite>().alpha);
                 Assert.True(m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Up").activeInHierarchy); // look 1: Wear
+                // The look shows its wing's model (wing row 1's) beside the ring.
+                var left = m_game.Host.Find("WingPanel/Anchor/Offset/Left").transform;
+                var shown = Enumerable.Range(0, left.childCount).Select(i => left.GetChild(i)).Where(t => t.gameObject.activeSelf).Select(t => t.name);
+                Assert.True(m_game.Host.RunUntil(() => shown.Any(n => n.StartsWith("Prefab/role/wing/wing_1_")), 5), string.Join(", ", shown) + JobsD.Errors(m_game));
                 JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/1"); // a feather not held: feeding it opens its sources
                 JobsD.Click(m_game, Right + "ExpAdd/1");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Golden Feather", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));

@@ -109,6 +109,7 @@ namespace Game.Tests
             claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccCharge, m_value = 300 });
             m_game.Server.Broadcast(claimed);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Rows + "Item0/Geted").activeSelf && !m_game.Host.Find(Rows + "Item0/Get").activeSelf, 3), JobsE.Errors(m_game));
+            Assert.Equal("Claimed", m_game.Label(Rows + "Item0/Geted"));
         }
 
         private const string Tabs = "RechargeActivityPanel/Anchor/Activities/List/Grid";
