@@ -236,8 +236,8 @@ namespace Game.Tests
             // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
-            var sword = Sword(9401, 3, 0, 10, 7); // health 10, hit 7 and attack 1 rolled
-            sword.m_equipProps.Add(new EquipProp { m_propType = 3, m_propKey = 136, m_propValue = 1 });
+            var sword = Sword(9401, 3, 0, 10, 7); // health 10, hit 7 and attack 3 rolled
+            sword.m_equipProps.Add(new EquipProp { m_propType = 3, m_propKey = 136, m_propValue = 3 });
             bag.m_equipList.Add(sword);
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 9402, m_itemID = 50101, m_containerType = 3, m_index = 1, m_quality = 0 });
             bag.m_equipList.Add(new EquipItemInfo { m_itemUID = 19901, m_itemID = 40501, m_containerType = 3, m_index = 2, m_quality = 0 });
@@ -252,7 +252,7 @@ namespace Game.Tests
             const string Buttons = "EquipTips/Anchor/Offset/btnRight/";
             OpenTips(BagCell);
             // Its power, weighted for the warrior (fightForce: health 0.2, hit 1 a point), and the random roll's range.
-            Assert.Equal("11", m_game.Host.Find("EquipTips/Anchor/Offset/EquipForce/Force").GetComponent<UIArrayTexture>().text);
+            Assert.Equal("15", m_game.Host.Find("EquipTips/Anchor/Offset/EquipForce/Force").GetComponent<UIArrayTexture>().text);
             Assert.Contains("Info(Clone)/Value \"7  [2～8]\"", m_game.Host.DescribeScreens());
             Assert.DoesNotContain("Random property", m_game.Host.DescribeScreens()); // both rolls listed, none shown as still to come
             Assert.Equal("Wear", m_game.Label(Buttons + "ButtonOne/Text"));
