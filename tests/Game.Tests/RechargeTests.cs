@@ -307,6 +307,11 @@ namespace Game.Tests
             Assert.Contains("vip68", m_game.ServerLog.Substring(mark));
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
+            mark = m_game.Mark(); // the bronze card goes to payment too
+            JobsE.Click(m_game, "VipCard/Vip1/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.Contains("vip30", m_game.ServerLog.Substring(mark));
             JobsE.Click(m_game, "VipCard/Vip2/Detail");
             List<GameObject> effects = null;
             Assert.True(m_game.Host.RunUntil(() => (effects = JobsE.Rows(m_game, "VipDetailPanel/Anchor/Offset/List")).Count == 2, 3), JobsE.Errors(m_game));
@@ -354,6 +359,7 @@ namespace Game.Tests
             Assert.Equal("Trade potions", m_game.Label(Page + "Title"));
             Assert.Equal("Exchange: potions for potions", m_game.Label(Page + "Desc"));
             Assert.Equal("4", m_game.Label(Page + "List/Grid/Item0(Clone)/List/Grid/10001/Num"));
+            Assert.Equal("Exchange", m_game.Label(Page + "List/Grid/Item0(Clone)/Exchange/Cur")); // the button's words
             JobsE.Sends(m_game, "U2GS_OperateExchange m_exchangeID=2", () => JobsE.Click(m_game, Page + "List/Grid/Item0(Clone)/Exchange"));
             m_game.Server.Broadcast(new GS2U_OperateExchangeAck { m_exchangeID = 2 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "1/3", 3), JobsE.Errors(m_game));

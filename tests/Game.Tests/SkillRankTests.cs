@@ -117,6 +117,7 @@ namespace Game.Tests
             Shows("Detail/Input/Label \"1\""); // the count to make
             Shows("Detail/MakeButton/Label \"Make\""); // the buttons' words
             Shows("Detail/Maxbutton/Label \"Max\"");
+            Shows("Detail/DailyCount \"Makes left today\""); // the count of makes says what it counts
             Assert.False(m_game.Host.Find(items + "ItemList/Parent").activeSelf); // the header template stays hidden, its copies head the list
             int mark = m_game.Mark();
             Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
