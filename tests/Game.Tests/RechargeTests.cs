@@ -82,6 +82,7 @@ namespace Game.Tests
             Assert.Equal("Recharge [ffff00]100[-] diamonds in total", m_game.Label(Rows + "Item0/Text"));
             Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
             Assert.Equal("[00ff00]300[-]", m_game.Label(Pages + "CumulativeCharge/panel/Total"));
+            Assert.Equal("Recharged in total", m_game.Label(Pages + "CumulativeCharge/panel/TotalName")); // the sum says what it counts
             Assert.Equal("Top up", m_game.Label(Pages + "CumulativeCharge/Recharge/Label"));
             // The tier's knight cell opens its knight reward: the title, the perks' words and two items.
             JobsE.Click(m_game, Rows + "Item0/List/Grid/knight");
@@ -166,6 +167,7 @@ namespace Game.Tests
                 && tiers[2].transform.Find("Get").gameObject.activeSelf, 3), JobsE.Errors(m_game));
             Assert.Equal("Recharge 1700 more diamonds within seven days for an extra reward.", m_game.Label(Seven + "Desc"));
             Assert.Equal("[00ff00]60[-]", m_game.Label(Seven + "Recharged"));
+            Assert.Equal("Recharged within seven days", m_game.Label(Seven + "RechargedName"));
             Assert.Equal("Recharge [ffff00]6[-] diamonds", Text(tiers[0], "Text"));
             Assert.Equal("Claim", Text(tiers[0], "Get/Text"));
             Assert.Equal("Not enough recharged", Text(tiers[2], "Get/Text"));
