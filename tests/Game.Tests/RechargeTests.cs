@@ -82,6 +82,7 @@ namespace Game.Tests
             Assert.Equal("Recharge [ffff00]100[-] diamonds in total", m_game.Label(Rows + "Item0/Text"));
             Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
             Assert.Equal("[00ff00]300[-]", m_game.Label(Pages + "CumulativeCharge/panel/Total"));
+            Assert.Equal("Recharged in total", m_game.Label(Pages + "CumulativeCharge/panel/TotalName")); // the sum says what it counts
             Assert.Equal("Top up", m_game.Label(Pages + "CumulativeCharge/Recharge/Label"));
             // The tier's knight cell opens its knight reward: the title, the perks' words and two items.
             JobsE.Click(m_game, Rows + "Item0/List/Grid/knight");
@@ -167,6 +168,7 @@ namespace Game.Tests
                 && tiers[2].transform.Find("Get").gameObject.activeSelf, 3), JobsE.Errors(m_game));
             Assert.Equal("Recharge 1700 more diamonds within seven days for an extra reward.", m_game.Label(Seven + "Desc"));
             Assert.Equal("[00ff00]60[-]", m_game.Label(Seven + "Recharged"));
+            Assert.Equal("Recharged within seven days", m_game.Label(Seven + "RechargedName"));
             Assert.Equal("Recharge [ffff00]6[-] diamonds", Text(tiers[0], "Text"));
             Assert.Equal("Claim", Text(tiers[0], "Get/Text"));
             Assert.Equal("Not enough recharged", Text(tiers[2], "Get/Text"));
@@ -308,6 +310,11 @@ namespace Game.Tests
             Assert.Contains("vip68", m_game.ServerLog.Substring(mark));
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
+            mark = m_game.Mark(); // the bronze card goes to payment too
+            JobsE.Click(m_game, "VipCard/Vip1/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.Contains("vip30", m_game.ServerLog.Substring(mark));
             JobsE.Click(m_game, "VipCard/Vip2/Detail");
             List<GameObject> effects = null;
             Assert.True(m_game.Host.RunUntil(() => (effects = JobsE.Rows(m_game, "VipDetailPanel/Anchor/Offset/List")).Count == 2, 3), JobsE.Errors(m_game));
@@ -355,6 +362,7 @@ namespace Game.Tests
             Assert.Equal("Trade potions", m_game.Label(Page + "Title"));
             Assert.Equal("Exchange: potions for potions", m_game.Label(Page + "Desc"));
             Assert.Equal("4", m_game.Label(Page + "List/Grid/Item0(Clone)/List/Grid/10001/Num"));
+            Assert.Equal("Exchange", m_game.Label(Page + "List/Grid/Item0(Clone)/Exchange/Cur")); // the button's words
             JobsE.Sends(m_game, "U2GS_OperateExchange m_exchangeID=2", () => JobsE.Click(m_game, Page + "List/Grid/Item0(Clone)/Exchange"));
             m_game.Server.Broadcast(new GS2U_OperateExchangeAck { m_exchangeID = 2 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "1/3", 3), JobsE.Errors(m_game));
