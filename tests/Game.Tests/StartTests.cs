@@ -34,6 +34,13 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Level"));
             Assert.DoesNotContain("[Exception]", m_game.GameErrors);
             Assert.DoesNotContain("RedPointManager: check of", m_game.GameErrors);
+            // The main screen's clock reads the server's time, and follows it on its 10-second refresh.
+            const string clock = "MainPanel/BottomLeft/MiniSystemInfo/ServerTmeInfo/TimeInfo_Label";
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            m_game.Server.Broadcast(new Network.Messages.GS2U_SyncServerTime { m_time = (uint)(now + 3 * 3600) });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(clock).StartsWith(GameTime.GetCurDateTime.ToString("HH:mm")) && GameTime.GetCurTime >= (ulong)(now + 3 * 3600), 15), m_game.Label(clock));
+            m_game.Server.Broadcast(new Network.Messages.GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            Assert.True(m_game.Host.RunUntil(() => GameTime.GetCurTime < (ulong)(now + 3600), 5));
             // Back at login with two servers listed: the list's tabs light one at a time, and so do its
             // rows (the picked server's); picking a server closes the list.
             m_game.Server.Command("servers Local,Second");

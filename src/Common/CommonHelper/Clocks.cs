@@ -7,7 +7,8 @@ namespace Common.CommonHelper
     /// An alarm clock over a duration in seconds, running from its creation. SetAlarm restarts it
     /// and calls onStart. TimesUp advances it by a frame's time: when the duration is reached it
     /// calls onEnd and returns true, then stops if the clock is once, or starts the next round.
-    /// OverTime and Interval read the game time since the last start.
+    /// OverTime and Interval read the game time since the last start; OverTime too rings a round
+    /// once, for the callers that poll it in place of TimesUp.
     /// </summary>
     public class Clocks
     {
@@ -35,7 +36,7 @@ namespace Common.CommonHelper
         }
 
         /// <summary>
-        /// False once a once-clock has rung, or after StopAlarm.
+        /// False once a once-clock has rung in TimesUp, any clock in OverTime, or after StopAlarm.
         /// </summary>
         public bool isRunning
         {
@@ -101,11 +102,24 @@ namespace Common.CommonHelper
         }
 
         /// <summary>
-        /// True when the duration has passed since the clock was started.
+        /// True when the duration has passed since the clock was started. The first such call of a
+        /// round rings it: the clock stops and onEnd runs (SetAlarm starts the next round).
         /// </summary>
         public bool OverTime()
         {
-            return Interval >= m_duration;
+            if (Interval < m_duration)
+            {
+                return false;
+            }
+            if (m_running)
+            {
+                m_running = false;
+                if (m_onEnd != null)
+                {
+                    m_onEnd();
+                }
+            }
+            return true;
         }
     }
 }
