@@ -177,6 +177,15 @@ namespace Game.Tests
         public void WriteAndSendAMail()
         {
             OpenMailBox(521, 522);
+            // Reply on the player's mail shows the write page, whose Send answers.
+            Read(522);
+            Assert.True(m_game.Host.Click(Box + "Right_Content/Reply_Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Write + "Send_Button").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Type(Write + "Describel/Name/Value", "Pal"));
+            Assert.True(m_game.Host.Click(Write + "Send_Button"));
+            Assert.True(Shows("Write something before sending."), m_game.Host.DescribeScreens());
+            m_game.Host.RunUntil(() => false, 5.1f);
+            Assert.True(m_game.Host.Click(Mail + "MailButton/Get_Mail"));
             // The tabs read Inbox and Write; only the picked one is lit.
             Assert.Equal("Inbox Write", m_game.Label(Mail + "MailButton/Get_Mail/Label") + " " + m_game.Label(Mail + "MailButton/Write_Mail/Label"));
             Assert.True(m_game.Host.Find(Mail + "MailButton/Get_Mail/Checkmark").activeInHierarchy);
@@ -190,9 +199,6 @@ namespace Game.Tests
             Assert.Equal("Subject", m_game.Label(Write + "Describel/Theme/Label"));
             Assert.True(m_game.Host.Type(Write + "Describel/Name/Value", "Scribe"));
             Assert.True(m_game.Host.Type(Write + "Describel/Theme/Value", "Hi"));
-            Assert.True(m_game.Host.Click(Write + "Send_Button"));
-            Assert.True(Shows("Write something before sending."), m_game.Host.DescribeScreens());
-            m_game.Host.RunUntil(() => false, 5.1f);
 
             // The Insert button's Useful page puts a quick phrase into the mail.
             Assert.True(m_game.Host.Click(Write + "Insert_Button"));
