@@ -75,7 +75,14 @@ namespace Game.Tests
             Click("CopyPanel/PanelOffset/Difficultys/Grid/Diff4");
             m_game.Server.Broadcast(new GS2U_RequestTargetCopyMapScore { m_targetCopyMapID = 2104, m_highestScore = 100 });
             Shows("PrevBG/gradeSprite sprite rank_2");
+            // Only the picked difficulty and the picked copy show their lit face (Sel).
+            Assert.True(m_game.Host.Find("CopyPanel/PanelOffset/Difficultys/Grid/Diff4/Sel").activeInHierarchy);
+            Assert.False(m_game.Host.Find("CopyPanel/PanelOffset/Difficultys/Grid/Diff1/Sel").activeInHierarchy);
             ClickCopy("A quiet copy one adventurer clears alone.");
+            int lit = 0;
+            foreach (UnityEngine.Transform row in m_game.Host.Find("CopyPanel/PanelOffset/Copy/Copys/List/Grid").transform)
+                if (row.gameObject.activeSelf && row.Find("Sel").gameObject.activeSelf) lit++;
+            Assert.Equal(1, lit);
             Assert.Equal("Normal", m_game.Label("CopyPanel/PanelOffset/Difficultys/Grid/Diff1/Sel/Text")); // its one difficulty, picked
             Click("CopyPanel/PanelOffset/Copy/Enter");
             Shows("Enter the copy[ Mossy Hollow ]?");

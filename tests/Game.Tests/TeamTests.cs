@@ -369,7 +369,8 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_QuickTeamMatch", mark), m_game.GameErrors);
             m_game.Server.Command("GS2U_QuickTeamMatchAck m_result=2 m_startTime=" + (GameTime.GetCurTime - 5));
             Assert.True(m_game.Host.RunUntil(() => (m_game.Label(Hall + "rightBottom/matchBtn/Label") ?? "").StartsWith("Matching..."), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            // While matching, the copies can't be changed.
+            // While matching, the copies can't be changed; the mask over them says why.
+            Assert.Equal("Matching copies", m_game.Label(Hall + "left/copy/maskPanel/tips"));
             Assert.True(m_game.Host.Click(Hall + "left/copy/maskPanel/mask"));
             Assert.True(Shows("Cancel the matching first to change the copies."));
             mark = m_game.Mark();
