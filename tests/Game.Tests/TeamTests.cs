@@ -337,6 +337,7 @@ namespace Game.Tests
         public void QuickMatchForTwoCopies()
         {
             OpenHall();
+            Assert.False(m_game.Host.Find(Hall + "left/copy/maskPanel").activeInHierarchy); // no matching mask before a match
             const string copies = Hall + "left/copy/panel/grid/";
             // Each section is titled by its kind: the dates, the defence copies (the material copies).
             Assert.Equal("Dates", m_game.Label(copies + "10/Label"));
