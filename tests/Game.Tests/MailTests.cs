@@ -162,6 +162,19 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Box + "Left_Content/Grid/512"));
             m_game.Server.Broadcast(new GS2U_Mail { m_mailDetail = new MailDetail { m_mailID = 512, m_mailContent = "Hi", m_remainDay = 7 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Hi", 5), m_game.GameErrors);
+            // Locked, the mail says so; unlocked, "Delete read" offers it.
+            const string Lock = Box + "Right_Content/Lock_Button";
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Lock));
+            Assert.True(m_game.WaitForClientMessage("U2GS_LockMail_Request m_mailID=512 m_isLock=True", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_LockMail { m_mailID = 512 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Lock + "/Locked").activeInHierarchy, 5), m_game.GameErrors);
+            Assert.Equal("Locked", m_game.Label(Lock + "/Locked/Label"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Lock));
+            Assert.True(m_game.WaitForClientMessage("U2GS_LockMail_Request m_mailID=512 m_isLock=False", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_UnlockMail { m_mailID = 512 });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Lock + "/Locked").activeInHierarchy, 5), m_game.GameErrors);
             Assert.True(m_game.Host.Click(Box + "Right_Content/DeleteAll_Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Delete this mail?", 5), m_game.Host.DescribeScreens());
             mark = m_game.Mark();
