@@ -162,6 +162,19 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Box + "Left_Content/Grid/512"));
             m_game.Server.Broadcast(new GS2U_Mail { m_mailDetail = new MailDetail { m_mailID = 512, m_mailContent = "Hi", m_remainDay = 7 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Hi", 5), m_game.GameErrors);
+            // Locked, the mail says so; unlocked, "Delete read" offers it.
+            const string Lock = Box + "Right_Content/Lock_Button";
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Lock));
+            Assert.True(m_game.WaitForClientMessage("U2GS_LockMail_Request m_mailID=512 m_isLock=True", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_LockMail { m_mailID = 512 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Lock + "/Locked").activeInHierarchy, 5), m_game.GameErrors);
+            Assert.Equal("Locked", m_game.Label(Lock + "/Locked/Label"));
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Lock));
+            Assert.True(m_game.WaitForClientMessage("U2GS_LockMail_Request m_mailID=512 m_isLock=False", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_UnlockMail { m_mailID = 512 });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Lock + "/Locked").activeInHierarchy, 5), m_game.GameErrors);
             Assert.True(m_game.Host.Click(Box + "Right_Content/DeleteAll_Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Delete this mail?", 5), m_game.Host.DescribeScreens());
             mark = m_game.Mark();
@@ -177,6 +190,15 @@ namespace Game.Tests
         public void WriteAndSendAMail()
         {
             OpenMailBox(521, 522);
+            // Reply on the player's mail shows the write page, whose Send answers.
+            Read(522);
+            Assert.True(m_game.Host.Click(Box + "Right_Content/Reply_Button"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Write + "Send_Button").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Type(Write + "Describel/Name/Value", "Pal"));
+            Assert.True(m_game.Host.Click(Write + "Send_Button"));
+            Assert.True(Shows("Write something before sending."), m_game.Host.DescribeScreens());
+            m_game.Host.RunUntil(() => false, 5.1f);
+            Assert.True(m_game.Host.Click(Mail + "MailButton/Get_Mail"));
             // The tabs read Inbox and Write; only the picked one is lit.
             Assert.Equal("Inbox Write", m_game.Label(Mail + "MailButton/Get_Mail/Label") + " " + m_game.Label(Mail + "MailButton/Write_Mail/Label"));
             Assert.True(m_game.Host.Find(Mail + "MailButton/Get_Mail/Checkmark").activeInHierarchy);
@@ -190,9 +212,6 @@ namespace Game.Tests
             Assert.Equal("Subject", m_game.Label(Write + "Describel/Theme/Label"));
             Assert.True(m_game.Host.Type(Write + "Describel/Name/Value", "Scribe"));
             Assert.True(m_game.Host.Type(Write + "Describel/Theme/Value", "Hi"));
-            Assert.True(m_game.Host.Click(Write + "Send_Button"));
-            Assert.True(Shows("Write something before sending."), m_game.Host.DescribeScreens());
-            m_game.Host.RunUntil(() => false, 5.1f);
 
             // The Insert button's Useful page puts a quick phrase into the mail.
             Assert.True(m_game.Host.Click(Write + "Insert_Button"));
