@@ -462,6 +462,13 @@ namespace Game.Tests
             See("BattleRoyaleEnterPanel/Anchor/Offset/Content/maxForce/value", "48250");
             Tip("No. 1"); // the two ranks of the reward table
             Tip("No. 2");
+            const string help = "BattleRoyaleEnterPanel/Anchor/Offset/Content/itemHelpPanel";
+            Assert.False(m_game.Host.Find(help).activeSelf); // the rules wait for their button
+            Click("BattleRoyaleEnterPanel/Anchor/Offset/Content/ruleBtn");
+            Assert.True(m_game.Host.Find(help).activeSelf);
+            Assert.StartsWith("Sign up on the sign-up map", m_game.Label(help + "/Content/Label"));
+            Click(help + "/Content/CloseButton");
+            Assert.False(m_game.Host.Find(help).activeSelf);
             const string match = "BattleRoyaleEnterPanel/Anchor/Offset/Content/matchBtn";
             Assert.Equal("Match", m_game.Label(match + "/Label"));
             m_game.Server.Broadcast(new GS2U_InitEquip()); // no weapon worn: the game's tip
