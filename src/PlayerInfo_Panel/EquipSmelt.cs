@@ -47,7 +47,9 @@ namespace PlayerInfo_Panel
                     UILabel label = row.GetComponent<UILabel>();
                     if (label != null)
                     {
-                        label.text = wash == null ? info.m_propValue.ToString() : string.Format("{0} ({1}-{2})", info.m_propValue, wash.valueDown, wash.valueUp);
+                        Database.CfgbattlePropInfo prop = Database.CfgbattlePropInfo.Get(info.m_propKey);
+                        string value = wash == null ? info.m_propValue.ToString() : string.Format("{0} ({1}-{2})", info.m_propValue, wash.valueDown, wash.valueUp);
+                        label.text = prop == null ? value : prop.desc + " " + value;
                     }
                 }
             }

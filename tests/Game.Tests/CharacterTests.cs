@@ -720,6 +720,23 @@ namespace Game.Tests
         public void SetTheAutoResolveFilter()
         {
             m_game.EnterWorld();
+            // The equipment page's Smelt tab lists the worn sword's rolled properties, each with the range it can roll.
+            var worn = new GS2U_InitEquip();
+            var sword = new EquipItemInfo { m_itemUID = 9301, m_itemID = 40101, m_containerType = 6, m_index = 0 };
+            sword.m_equipProps.Add(new EquipProp { m_propType = 1, m_propKey = 135, m_propValue = 10 });
+            sword.m_equipProps.Add(new EquipProp { m_propType = 2, m_propKey = 135, m_propValue = 30 });
+            sword.m_equipProps.Add(new EquipProp { m_propType = 2, m_propKey = 136, m_propValue = 5 });
+            worn.m_equipList.Add(sword);
+            m_game.Server.Broadcast(worn);
+            m_game.Host.Seconds(0.5f);
+            OpenInfo("Intensify");
+            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/Smelt");
+            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            const string Lines = Info + "Center/Intensify/Smelt/Lines/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Lines + "Line0") == "Health 30 (10-50)" && m_game.Host.Find(Lines + "Line0").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("Physical attack 5 (2-8)", m_game.Label(Lines + "Line1"));
+            Assert.False(m_game.Host.Find(Lines + "Line2").activeSelf);
+            m_game.Server.Broadcast(new GS2U_InitEquip());
             OpenInfo("Package");
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
             Assert.Equal("Smelt", m_game.Label(Info + "Right/Package/EquipPackage/decompose/Label"));
