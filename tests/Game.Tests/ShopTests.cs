@@ -32,7 +32,8 @@ namespace Game.Tests
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 3, m_itemid = 10003, m_gold = 50, m_rebate = 80, m_mainmenu = 2, m_sortNumber = 3 });
             m_game.Server.Broadcast(list);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
-            Assert.Equal("Daily offers Materials", m_game.Label(Shop + "Option/1/Label") + " " + m_game.Label(Shop + "Option/2/Label")); // the tabs' words
+            Assert.Equal("Shop Daily offers Materials", m_game.Label("NewShopPanel/PublicUI/TopLeft/PageName") + " " // the title and the tabs' words
+                + m_game.Label(Shop + "Option/1/Label") + " " + m_game.Label(Shop + "Option/2/Label"));
             JobsE.Click(m_game, Shop + "Option/2");
             Assert.Equal("Experience Book", m_game.Label(Shop + "List/0/Name"));
             Assert.Equal("80% of the price", m_game.Label(Shop + "List/0/Type/Value"));
