@@ -39,6 +39,7 @@ namespace Game.Tests
             var list = new GS2U_RuneInfoList();
             list.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = pos, m_level = 1 });
             list.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 100002, m_pos = pos, m_level = 1 });
+            list.m_runeList[0].m_baseProps.Add(new BaseProp { m_prop = 135, m_value = 100 });
             OpenPanel(list);
         }
 
@@ -173,6 +174,8 @@ namespace Game.Tests
         public void RemoveAllRunes()
         {
             Runes(1);
+            const string NoRune = "RunePanel/Pages/Player/LblNoRuneTips";
+            Assert.False(m_game.Host.Find(NoRune).activeInHierarchy); // the worn runes' properties in its place
             JobsD.Click(m_game, "RunePanel/Pages/Player/LeftRuneItem1"); // one rune, from its tips
             Assert.Equal("Take off", m_game.Label("RuneTips/BtnXX/Label"));
             JobsD.Sends(m_game, "U2GS_RuneEmbedOff", () => JobsD.Click(m_game, "RuneTips/BtnXX"));
@@ -183,6 +186,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(off);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv") == "", 5), JobsD.Errors(m_game));
             Assert.Equal("LV.1", m_game.Host.Find("RunePanel/BgBag/Grid").transform.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // both back in the bag
+            Assert.True(m_game.Host.Find(NoRune).activeInHierarchy);
+            Assert.Equal("No runes put in yet.", m_game.Label(NoRune));
         }
 
         [Fact]
