@@ -28,6 +28,7 @@ namespace Game.Tests
             Assert.Equal("Sell", m_game.Label("BussyPanel/PublicUI/TogglesOffset/Toggles/Sell/Name"));
             Assert.Equal("History", m_game.Label("BussyPanel/PublicUI/TogglesOffset/Toggles/History/Name"));
             Assert.False(m_game.Host.Find(Buy + "Goods/List/Item0").activeSelf || m_game.Host.Find(Buy + "Goods/List/Clone").activeSelf); // no empty row before the answer
+            Assert.Equal("No goods found.", m_game.Host.Find(Buy + "Goods/Tip").activeInHierarchy ? m_game.Label(Buy + "Goods/Tip") : "(hidden)"); // but the tip
             Assert.False(m_game.Host.Find(Buy + "Search/Career/PopupList/Option").activeSelf); // nor an empty search choice
             const string Tabs = "BussyPanel/PublicUI/TogglesOffset/Toggles/Buy/SubList/";
             Assert.True(m_game.Host.Find(Tabs + "Self/Check").activeInHierarchy); // only the picked tab is lit
@@ -46,6 +47,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Buy + "Goods/List/1/Total") == "30", 3), JobsE.Errors(m_game));
             Assert.Equal("15", m_game.Label(Buy + "Goods/List/1/Price"));
             Assert.Equal("10", m_game.Label(Buy + "Goods/List/0/Price"));
+            Assert.False(m_game.Host.Find(Buy + "Goods/Tip").activeInHierarchy);
             const string Sort = Buy + "Goods/Titles/Total/Sort";
             JobsE.Sends(m_game, "U2GS_ResultSort", () => JobsE.Click(m_game, Sort));
             int sorted = m_game.Mark();
@@ -72,6 +74,8 @@ namespace Game.Tests
             JobsE.Menu(m_game, "Bussy");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_RequestDealRecord", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/History"));
+            const string None = "BussyPanel/PanelOffset/History/Desc";
+            Assert.Equal("No trades yet.", m_game.Host.Find(None).activeInHierarchy ? m_game.Label(None) : "(hidden)"); // before the answer
             GS2U_DealRecord records = new GS2U_DealRecord();
             records.m_dealRecord.Add(new DealRecord { m_buyorsell = 1, m_itemID = 10001, m_diamond = 50, m_tax = 0, m_dealTime = GameTime.GetCurServeTime - 60 });
             records.m_dealRecord.Add(new DealRecord { m_buyorsell = 2, m_itemID = 10002, m_diamond = 30, m_tax = 3, m_dealTime = GameTime.GetCurServeTime });
@@ -81,6 +85,7 @@ namespace Game.Tests
             Assert.True(" [00ff00]30[-]" == m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Money"), JobsE.Errors(m_game));
             Assert.Equal(" 3", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Revenue"));
             Assert.Equal("Bought", m_game.Label("BussyPanel/PanelOffset/History/List/Item1/Type"));
+            Assert.False(m_game.Host.Find(None).activeInHierarchy);
             Assert.Equal("Small Mana Potion", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/BussyItem/Name"));
             Assert.False(m_game.Host.Find("BussyPanel/PanelOffset/History/List/Item0/BussyItem/Selected").activeInHierarchy); // the name once, no pick highlight
         }
