@@ -165,6 +165,11 @@ namespace Game.Tests
             OpenTerritory(); // the screen asks for the player's vigor as it opens
             m_game.Server.Command("GS2U_TerritoryVigor_Ack m_vigor=3");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Territory + "main/energyCount/value") == "3/10", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.False(m_game.Host.Find(Territory + "main/Desc").activeSelf); // the vigor's help, on a tap of its bar
+            JobsD.Click(m_game, Territory + "main/energyCount/bg");
+            Assert.Equal("Vigor", m_game.Host.Find(Territory + "main/Desc").activeInHierarchy ? m_game.Label(Territory + "main/Desc/Title") : "(hidden)");
+            JobsD.Click(m_game, Territory + "main/Desc");
+            Assert.False(m_game.Host.Find(Territory + "main/Desc").activeSelf);
             int mark = m_game.Mark();
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
             Assert.Contains("m_attackOrDefense=False", m_game.ServerLog.Substring(mark)); // the player's own plunders first
