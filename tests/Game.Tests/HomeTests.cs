@@ -55,6 +55,7 @@ namespace Game.Tests
             OpenHome(0);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CreateHomePanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("Maple Valley", m_game.Label("CreateHomePanel/PopupList/Text"));
+            Assert.Equal("Create", m_game.Label("CreateHomePanel/BtnCreate/Label"));
             int mark = m_game.Mark();
             m_game.Host.Type("CreateHomePanel/LblName", "Nest");
             JobsE.Click(m_game, "CreateHomePanel/BtnCreate");

@@ -86,6 +86,7 @@ namespace Game.Tests
             const string Slots = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Assist/RidePetAssistPanel(Clone)/Offset/Assist/AssistPetList/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Slots + "OneKeyButton") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.True("3" == m_game.Label(Slots + "AssistPet/Assist_0/lv"), m_game.Host.DescribeScreens() + JobsD.Errors(m_game)); // the battle pet
+            Assert.Equal("Fill all", m_game.Label(Slots + "OneKeyButton/Label"));
             JobsD.Sends(m_game, "U2GS_PetAssistBattle", () => JobsD.Click(m_game, Slots + "OneKeyButton"));
             m_game.Server.Command("GS2U_PetAssistUpdateSlot m_slot=1 m_petID=2");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
