@@ -55,6 +55,7 @@ namespace Game.Tests
             OpenHome(0);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CreateHomePanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("Maple Valley", m_game.Label("CreateHomePanel/PopupList/Text"));
+            Assert.Equal("Create", m_game.Label("CreateHomePanel/BtnCreate/Label"));
             int mark = m_game.Mark();
             m_game.Host.Type("CreateHomePanel/LblName", "Nest");
             JobsE.Click(m_game, "CreateHomePanel/BtnCreate");
@@ -103,6 +104,7 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find("HomeInfoPanel/visit").activeSelf);
             Assert.True(m_game.Host.RunUntil(() => (m_game.Label("HomeInfoPanel/record/Page1/List/0/LblCost") ?? "").Contains("Bob picked your Rose."), 3), JobsE.Errors(m_game));
             Assert.Contains("Ann visited", m_game.Label("HomeInfoPanel/record/Page1/List/1/LblCost"));
+            Assert.Equal("Visit", m_game.Host.Find("HomeInfoPanel/record/Page1/List/1/Btn").activeInHierarchy ? m_game.Label("HomeInfoPanel/record/Page1/List/1/Btn/Label") : "(hidden)"); // a visitor's home, a tap away
             Assert.Single(System.Array.FindAll(m_game.Host.Find("HomeInfoPanel/record").GetComponentsInChildren<UILabel>(), l => l.text.Contains("Ann visited"))); // each record shown once
             Assert.Contains("Bob picked your Rose.", m_game.Label("HomeInfoPanel/info/NearMsg/panel/Grid/0/Value"));
             JobsE.Click(m_game, "HomeInfoPanel/switchBtns/visit");

@@ -19,6 +19,8 @@ namespace Game.Tests
             m_game.Host.Seconds(1.6f);
             Assert.True(m_game.Host.Click("MainPanel/BottomLeft/System"), "no System button");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel"), 5), "the System click opened no menu");
+            // A guide step the menu's opening queues starts a frame later (closing the notice board).
+            m_game.Host.Frames(3);
             Assert.True(m_game.Host.Click("MainMenuPanel/Anchor/Grid/" + function), "no menu button " + function);
         }
 

@@ -86,6 +86,7 @@ namespace Game.Tests
             const string Slots = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Assist/RidePetAssistPanel(Clone)/Offset/Assist/AssistPetList/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Slots + "OneKeyButton") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.True("3" == m_game.Label(Slots + "AssistPet/Assist_0/lv"), m_game.Host.DescribeScreens() + JobsD.Errors(m_game)); // the battle pet
+            Assert.Equal("Fill all", m_game.Label(Slots + "OneKeyButton/Label"));
             JobsD.Sends(m_game, "U2GS_PetAssistBattle", () => JobsD.Click(m_game, Slots + "OneKeyButton"));
             m_game.Server.Command("GS2U_PetAssistUpdateSlot m_slot=1 m_petID=2");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
@@ -165,6 +166,11 @@ namespace Game.Tests
             OpenTerritory(); // the screen asks for the player's vigor as it opens
             m_game.Server.Command("GS2U_TerritoryVigor_Ack m_vigor=3");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Territory + "main/energyCount/value") == "3/10", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.False(m_game.Host.Find(Territory + "main/Desc").activeSelf); // the vigor's help, on a tap of its bar
+            JobsD.Click(m_game, Territory + "main/energyCount/bg");
+            Assert.Equal("Vigor", m_game.Host.Find(Territory + "main/Desc").activeInHierarchy ? m_game.Label(Territory + "main/Desc/Title") : "(hidden)");
+            JobsD.Click(m_game, Territory + "main/Desc");
+            Assert.False(m_game.Host.Find(Territory + "main/Desc").activeSelf);
             int mark = m_game.Mark();
             JobsD.Sends(m_game, "U2GS_QueryTerritoryHistory_Request", () => JobsD.Click(m_game, Territory + "main/btns/recordBtn"));
             Assert.Contains("m_attackOrDefense=False", m_game.ServerLog.Substring(mark)); // the player's own plunders first
