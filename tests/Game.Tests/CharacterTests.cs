@@ -233,8 +233,9 @@ namespace Game.Tests
         public void WearASwordFromItsTipsAndTakeItOff()
         {
             m_game.EnterWorld();
-            // Nothing worn; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
+            // Nothing worn, the item bag empty; the equipment bag holds a sword and a mage's wand, which the warrior's bag marks.
             m_game.Server.Broadcast(new GS2U_InitEquip());
+            m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 });
             var bag = new GS2U_InitItem { m_bagType = 3, m_maxNum = 30, m_openNum = 25 };
             var sword = Sword(9401, 3, 0, 10, 7); // health 10, hit 7 and attack 3 rolled
             sword.m_equipProps.Add(new EquipProp { m_propType = 3, m_propKey = 136, m_propValue = 3 });
