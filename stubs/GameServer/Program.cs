@@ -381,6 +381,12 @@ namespace GameServer
                 lock (m_player.Variables)
                     foreach (VariantInfo v in ((Any_UpdateVariant)msg).m_updateVariantList) m_player.Variables[v.m_index] = v.m_value;
             }
+            else if (msg is U2GS_get_action_point_info)
+            {
+                // The stamina (action points) a new role has: full, the client's max (setup
+                // player_action_point_max, which the config leaves at the client's default, 120).
+                conn.Send(new GS2U_action_point_info { m_value = 120, m_lastUpdateUtcTime = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            }
             else if (msg is U2GS_StopMove)
             {
                 m_at.m_x = ((U2GS_StopMove)msg).m_x;

@@ -26,7 +26,8 @@ namespace Game.Tests
             JobsB.Click(m_game, path);
         }
 
-        /// <summary>The System menu's Copy button; the server answers the stamina the screen asks for.</summary>
+        /// <summary>The System menu's Copy button; the server answers the stamina the screen asks for
+        /// (a new role's full 120), then tells it another.</summary>
         private void OpenCopies(int stamina)
         {
             foreach (UIScene scene in m_game.Host.OpenScreens())
@@ -35,6 +36,8 @@ namespace Game.Tests
             Click("MainPanel/BottomLeft/System");
             Sends("U2GS_get_action_point_info", () => Click("MainMenuPanel/Anchor/Grid/Copy"));
             Assert.Contains("-> U2GS_get_copy_map_destory_time", m_game.ServerLog);
+            Shows("PublicUI/TopRight/Vitality/Value \"120\"");
+            m_game.Host.Frames(3); // the screen asks twice as it opens: both answers in
             m_game.Server.Broadcast(new GS2U_action_point_info { m_value = stamina });
             Shows("PublicUI/TopRight/Vitality/Value \"" + stamina + "\"");
             Shows("\"A quiet copy one adventurer clears alone.\"");
@@ -96,7 +99,6 @@ namespace Game.Tests
         {
             // Too little stamina for the copy (5): entering offers stamina first; with no diamonds, the game's tip.
             Diamonds(0);
-            m_game.Server.Broadcast(new GS2U_action_point_info { m_value = 2 });
             OpenCopies(2);
             Shows("PublicUI/TopRight/Vitality/Value \"2\"");
             ClickCopy("A quiet copy one adventurer clears alone.");

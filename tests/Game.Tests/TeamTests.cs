@@ -337,6 +337,8 @@ namespace Game.Tests
         public void QuickMatchForTwoCopies()
         {
             OpenHall();
+            // The hall asks for the stamina it shows: the server's answer, a new role's full 120.
+            Assert.True(Shows("PublicUI/TopRight/Vitality/Value \"120\""), m_game.Host.DescribeScreens());
             Assert.False(m_game.Host.Find(Hall + "left/copy/maskPanel").activeInHierarchy); // no matching mask before a match
             const string copies = Hall + "left/copy/panel/grid/";
             // Each section is titled by its kind: the dates, the defence copies (the material copies).
