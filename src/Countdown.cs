@@ -1,19 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// Counts down on its label: SetTime(t) sets the seconds left (t is a duration; a server time in
-/// the future is taken as the end time) and the label shows mm:ss until zero.
+/// Counts down the scene's running time on its label: SetTime(t) sets the seconds left (t is a
+/// duration; a server time in the future is taken as the end time), and every Countdown's label
+/// (the main screen's and those a copy's screen adds to its own time label) shows mm:ss until zero.
 /// </summary>
 public class Countdown : MonoBehaviour
 {
+    private static float s_endTime;
     private UILabel m_label;
-    private float m_endTime;
 
     public void SetTime(uint time)
     {
         ulong now = GameTime.GetCurServeTime;
         float seconds = time > now && now > 0 ? (float)(time - now) : time;
-        m_endTime = Time.time + seconds;
+        s_endTime = Time.time + seconds;
         Show();
     }
 
@@ -27,7 +28,7 @@ public class Countdown : MonoBehaviour
         {
             return;
         }
-        int left = Mathf.Max(0, Mathf.CeilToInt(m_endTime - Time.time));
+        int left = Mathf.Max(0, Mathf.CeilToInt(s_endTime - Time.time));
         m_label.text = string.Format("{0:D2}:{1:D2}", left / 60, left - left / 60 * 60);
     }
 

@@ -168,6 +168,26 @@ public class GetMailComponent : MonoBehaviour
         }
         UIGrid grid = m_grid.GetComponent<UIGrid>();
         if (grid != null) grid.Reposition();
+        ShowButtons();
+    }
+
+    /// <summary>
+    /// The content side's buttons show what they can act on: a mail's (take, lock, delete, reply)
+    /// while a mail is shown, "Delete read" while the box holds mails.
+    /// </summary>
+    private void ShowButtons()
+    {
+        if (m_content == null)
+        {
+            return;
+        }
+        bool shown = m_selected != null && m_selected.m_mailDetail != null;
+        string[] mailParts = { "Get_Button", "Lock_Button", "Mail_Content", "Reply_Button", "RemainDayName" };
+        foreach (string part in mailParts)
+        {
+            SetActive(m_content, part, shown);
+        }
+        SetActive(m_content, "DeleteAll_Button", m_mails.Count > 0);
     }
 
     public void ReSetGridPanelToStarPos()
@@ -275,6 +295,7 @@ public class GetMailComponent : MonoBehaviour
             if (grid != null) grid.Reposition();
         }
         ChangeLockButton(detail.m_mailID, detail.m_isLocked);
+        ShowButtons();
     }
 
     private void TakeAll()
@@ -408,6 +429,7 @@ public class GetMailComponent : MonoBehaviour
                 Destroy(items.GetChild(i).gameObject);
             }
         }
+        ShowButtons();
     }
 
     private static void SetLabel(Transform parent, string path, string text)

@@ -126,14 +126,22 @@ namespace Goods
             return GetEquipTypeName(type);
         }
 
-        /// <summary>The kind of an item (Cfgitem.itemType) for its tips.</summary>
+        /// <summary>
+        /// The kind of an item (Cfgitem.itemType) for its tips: a gem (4, the kind the inlay screen
+        /// takes), furniture (ItemType.Furniture), a fragment (28, the kind whose cell shows the
+        /// piece mark), fashion, or else an item.
+        /// </summary>
         public static string GetItemType(int itemType)
         {
-            if (itemType == (int)ItemType.Fashion || itemType == (int)ItemType.Fashion_Special)
+            switch (itemType)
             {
-                return TextManager.GetText_S(TextDef.fashion_string_1);
+                case 4: return TextManager.GetText_S(TextDef.goods_gem);
+                case 28: return TextManager.GetText_S(TextDef.goods_piece);
+                case (int)ItemType.Furniture: return TextManager.GetText_S(TextDef.goods_furniture);
+                case (int)ItemType.Fashion:
+                case (int)ItemType.Fashion_Special: return TextManager.GetText_S(TextDef.goods_fashion);
+                default: return TextManager.GetText_S(TextDef.goods_item);
             }
-            return TextManager.GetText_S(TextDef.goods_use);
         }
 
         /// <summary>The name of the career an equipment rank row belongs to.</summary>

@@ -1192,5 +1192,10 @@ namespace Locale
 		tips_takeOut = 1183,
 		tips_takeBack = 1184,
 		color_white = 1185,
+		goods_item = 1186,
+		goods_gem = 1187,
+		goods_furniture = 1188,
+		goods_piece = 1189,
+		goods_fashion = 1190,
 	}
 }

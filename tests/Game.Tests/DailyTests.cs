@@ -383,6 +383,8 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_DatePushBox_Welcome_Sync m_score=0 m_timeForBegin=0 m_timeForEnd=120");
             const string box = "DatePushBoxPanel/Anchor/missTextInfo/Offset/0/";
             See(box + "curIntegral", "0");
+            const string left = "DatePushBoxPanel/Anchor/Time/countDown/txt"; // the game's own time label counts down the game's two minutes
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(left) == "02:00" || m_game.Label(left) == "01:59", 3), m_game.Label(left));
             See("TheTutorialPanel/tittle", "How to push crates"); // the first push box game explains itself
             See("TheTutorialPanel/txtdescription", "Walk into a crate to push it. Push every crate into a circle before the time runs out; each one scores.");
             int mark = m_game.Mark();

@@ -299,6 +299,7 @@ namespace Game.Tests
             Click(cells + "0");
             if (!m_game.IsOpen("ItemTips")) Click(cells + "0");
             Shows("Top/Name \"Star-Moon Box\"");
+            Shows("Top/Type \"Item\""); // its kind
             Click("ItemTips/Anchor/Offset/btns/ButtonOne");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             Shows("rightTop/count/value \"3\"");

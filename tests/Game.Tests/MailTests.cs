@@ -159,6 +159,7 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_GetDeleteMails", mark), m_game.GameErrors);
             m_game.Server.Broadcast(new GS2U_DeleteMail { m_mailIDs = new List<ulong> { 511 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/511") == null, 5), m_game.GameErrors);
+            Assert.False(m_game.Host.Find(Box + "Right_Content/Get_Button").activeInHierarchy); // the mail shown is gone, and its buttons
             Assert.True(m_game.Host.Click(Box + "Left_Content/Grid/512"));
             m_game.Server.Broadcast(new GS2U_Mail { m_mailDetail = new MailDetail { m_mailID = 512, m_mailContent = "Hi", m_remainDay = 7 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Hi", 5), m_game.GameErrors);
@@ -183,6 +184,14 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_DeleteMail { m_mailIDs = new List<ulong> { 512 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Left_Content/Grid/512") == null, 5), m_game.GameErrors);
             Assert.Equal("", m_game.Label(Box + "Right_Content/Text")); // the deleted mail's content goes
+            foreach (string button in new[] { "Get_Button", "Lock_Button", "Reply_Button", "Mail_Content/Goods/Delete_Button" })
+                Assert.False(m_game.Host.Find(Box + "Right_Content/" + button).activeInHierarchy, button); // with no mail shown, no mail's buttons
+            // The server deletes any mail left: the empty box offers no "Delete read".
+            GS2U_DeleteMail rest = new GS2U_DeleteMail { m_mailIDs = new List<ulong>() };
+            foreach (UnityEngine.GameObject row in JobsE.Rows(m_game, Box + "Left_Content/Grid")) rest.m_mailIDs.Add(ulong.Parse(row.name));
+            m_game.Server.Broadcast(rest);
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Box + "Left_Content/Grid").Count == 0, 5), m_game.GameErrors);
+            Assert.False(m_game.Host.Find(Box + "Right_Content/DeleteAll_Button").activeInHierarchy);
             NewFriendsPanel.Close();
         }
 
