@@ -78,6 +78,7 @@ namespace Daily
                 NetMessageReg.Bind<GS2U_BossBattleState>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_InitWildBossInfo>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_MapBossInfo>(OnNetMessage),
+                NetMessageReg.Bind<GS2U_NoticeWildBossTarget>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_KillPlayerNumber>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_KillRank>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_InitWarriorTrialMissionInfo>(OnNetMessage));
@@ -612,14 +613,20 @@ namespace Daily
             if (currentTmp != null) currentTmp.UpdateCount();
         }
 
+        /// <summary>The boss battle's ranks: an open rank panel shows them.</summary>
         private void OnNetMessage(GS2U_BossBattleRankResult msg)
         {
             m_bossBattleRank = msg;
+            BossBattleRankPanel panel = UIManager.Instance.FindUISceneByType<BossBattleRankPanel>(false);
+            if (panel != null && panel.hasLoaded) panel.SetData();
         }
 
+        /// <summary>The boss battle starts or ends: on its map (TBattleType.WildBoss) the rank panel opens or closes.</summary>
         private void OnNetMessage(GS2U_BossBattleState msg)
         {
             m_bossBattleInfo = msg;
+            MainPanel main = UIManager.Instance.FindUISceneByType<MainPanel>(false);
+            if (main != null && main.activityPanel != null) main.activityPanel.UpdateBossBattleState();
         }
 
         private void OnNetMessage(GS2U_InitWildBossInfo msg)
@@ -653,6 +660,12 @@ namespace Daily
             {
                 WildBossBelongToPanel.Open(msg);
             }
+        }
+
+        /// <summary>The field boss's target shows on its panel (a tap selects it) while the player is in the fight.</summary>
+        private void OnNetMessage(GS2U_NoticeWildBossTarget msg)
+        {
+            WildBossTarget.OPen(msg);
         }
 
         #endregion

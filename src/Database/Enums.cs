@@ -36,7 +36,7 @@ namespace Database
 		TestPlanes = 1,
 	}
 
-	/// <summary>Kind of battle a map hosts.</summary>
+	/// <summary>Kind of battle a play map hosts (Cfgmapsetting.subtype when type is PlayMap): a boss battle's map, where its rank shows.</summary>
 	public enum TBattleType
 	{
 		None = 0,

@@ -7,11 +7,11 @@ namespace Database
 	/// </summary>
 	public static class MapUtil
 	{
-		/// <summary>Subtypes of the play maps.</summary>
+		/// <summary>Subtypes of the play maps (DialogueManager.IsArena reads the arena's, 18; 1 is a boss battle's map, TBattleType.WildBoss).</summary>
 		public enum PlayMapKind
 		{
 			None = 0,
-			Arena = 1,
+			Arena = 18,
 			Date = 2,
 			BattleRoyale = 3,
 			Race = 4,

@@ -300,6 +300,24 @@ namespace Game.Tests
             Assert.Equal("Challenge", m_game.Label(boss + "ButtonChallenge/Label"));
             Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
             Home();
+            // In the fight (the scout beside the player, on its hatred list) the server names the boss's
+            // target: its panel shows it, and a tap on it selects the target.
+            ulong me = GameUtil.GetLocalPlayer().code;
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            m_game.Server.Broadcast(new GS2U_MonsterList { m_monster_list = new List<LookInfoMonster> { new LookInfoMonster { m_code = 61301, m_id = 3, m_x = at.x + 2, m_y = at.y + 1 } } });
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(61301) != null, 5), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_HateInfo { m_code = me, m_hateCode = 61301, m_opreate = 0 });
+            int errs = m_game.GameErrors.Length;
+            m_game.Server.Command("GS2U_NoticeWildBossTarget m_isTeam=true m_name=Goblin_Scout m_targetCode=61301");
+            See("WildBossTarget/Offset/Name", "Goblin_Scout");
+            Assert.Equal(UnityEngine.Vector3.one, m_game.Host.Find("WildBossTarget/Offset/Icon").transform.localScale); // fought by a team
+            Click("WildBossTarget/Offset/BG");
+            See("MainPanel/TopLeft/OtherHeadOffset/Name", "Goblin Scout");
+            m_game.Server.Broadcast(new GS2U_HateInfo { m_code = me, m_opreate = 2 }); // out of the fight: the panel closes itself
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WildBossTarget"), 8), JobsB.Errors(m_game));
+            Assert.Equal("", m_game.ErrorsSince(errs));
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 61301 } });
+            Home();
         }
 
         [Fact]
@@ -509,6 +527,33 @@ namespace Game.Tests
             See("BattleRankPanel/Anchor/Info/Name", "2"); // the own place
             See("BattleRankPanel/Anchor/Info/KillCount", "3");
             Assert.False(m_game.Host.Find("BattleRankPanel/Anchor/Rank/RankItemClone").activeSelf); // the row template stays hidden
+            Home();
+            // On the boss ground, when the boss battle starts, its rank panel opens and fills from the server's ranks.
+            ToMap(2701);
+            int errs = m_game.GameErrors.Length;
+            m_game.Server.Command("GS2U_BossBattleState m_flag=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BossBattleRankPanel"), 5), JobsB.Errors(m_game));
+            GS2U_BossBattleRankResult ranks = new GS2U_BossBattleRankResult();
+            ranks.m_rankList.Add(new BossRankInfo { m_name = "Ann", m_hurt = 900 });
+            ranks.m_rankList.Add(new BossRankInfo { m_name = "Bob", m_hurt = 400 });
+            ranks.m_guildrankList.Add(new BossRankInfo { m_name = "Lions", m_hurt = 1300 });
+            ranks.m_guildrankList.Add(new BossRankInfo { m_name = "Wolves", m_hurt = 500 });
+            m_game.Server.Broadcast(ranks);
+            const string Boss = "BossBattleRankPanel/Anchor/Offset/";
+            See(Boss + "List/0/Name", "Ann");
+            See(Boss + "List/1/Name", "Bob");
+            See(Boss + "List/1/Value", "400");
+            See(Boss + "MyRank/Name", "Hero");
+            See(Boss + "MyRank/Rank", "Not ranked");
+            Click(Boss + "Toggles/Family");
+            See(Boss + "List/0/Name", "Lions");
+            See(Boss + "List/1/Name", "Wolves");
+            See(Boss + "MyRank/Name", "No guild");
+            Assert.True(m_game.Host.Find("MainPanel/BottomLeft/System").activeInHierarchy); // no arena
+            m_game.Server.Command("GS2U_BossBattleState m_flag=0"); // the battle is over
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BossBattleRankPanel"), 5), JobsB.Errors(m_game));
+            Assert.Equal("", m_game.ErrorsSince(errs));
+            ToMap(1);
             Home();
         }
 
