@@ -6,9 +6,10 @@ using UnityEngine;
 /// <summary>
 /// The component Start adds under the program root to run the client: on Awake it registers the
 /// network message types and initializes GameSceneManager (which launches GameScene and enters
-/// its first state); every frame it processes the network's received messages and ticks the game
-/// scene; when the application returns from the background it tells the current state how long
-/// it was away.
+/// its first state); every frame it processes the network's received messages, ticks the game
+/// scene and GameTime (which runs its timed actions and interval counters once the server time has
+/// come, every waitTickTime seconds); when the application returns from the background it tells
+/// the current state how long it was away.
 /// </summary>
 public class ClientProxy : MonoBehaviour
 {
@@ -42,6 +43,7 @@ public class ClientProxy : MonoBehaviour
         float deltaTime = Time.deltaTime;
         Networker.Instance.Update(deltaTime);
         GameSceneManager.sharedInstance.Update(deltaTime);
+        GameTime.Tick();
     }
 
     void OnApplicationPause(bool pause)

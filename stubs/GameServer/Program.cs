@@ -349,13 +349,17 @@ namespace GameServer
                 GS2U_VariantInfo variants = new GS2U_VariantInfo();
                 lock (role.Variables)
                     foreach (KeyValuePair<int, int> v in role.Variables) variants.m_variantList.Add(new VariantInfo { m_index = v.Key, m_value = v.Value });
+                // The server's clock comes with the map change, as the role goes in: the map it
+                // loads (its day and night clock) counts from it, and the second time, once the map
+                // is entered, lets the timed actions asked for before it start (GameTime.SetCurTime).
+                GS2U_SyncServerTime time = new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
                 if (EnterGap > 0)
                 {
-                    conn.Send(change);
+                    conn.Send(change, time);
                     Thread.Sleep(EnterGap);
                     conn.Send(result, variants);
                 }
-                else conn.Send(change, result, variants);
+                else conn.Send(change, time, result, variants);
                 lock (m_entering) m_entering[conn] = role;
                 m_at = To(role.MapId, role.X, role.Y);
                 m_homeReturn = null;

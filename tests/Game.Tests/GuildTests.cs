@@ -714,6 +714,14 @@ namespace Game.Tests
             Sends("U2GS_Guild_Supplicate_Request", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             Sends("U2GS_GuildLoopTask_OpenUI_Request", () => m_game.Server.Broadcast(new GS2U_Guild_Supplicate_Ack()));
             Assert.Null(m_game.Host.Screen<GuildWishItemPanel>());
+            // The server's day turns at 4:00: the day's wishes are gone from the list, which says so.
+            ulong now = GameTime.GetCurTime, turn = now - now % 86400 + 4 * 3600 + 5;
+            if (turn <= now) turn += 86400;
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)turn });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("GuildDonatePanel/contributePanel/grid/0").activeSelf && m_game.Host.Find("GuildDonatePanel/tips").activeSelf, 8), JobsB.Errors(m_game));
+            Assert.Equal("No wishes yet.", m_game.Label("GuildDonatePanel/tips"));
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            Assert.True(m_game.Host.RunUntil(() => GameTime.GetCurTime <= (ulong)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 1, 3));
             CloseStray();
         }
     }

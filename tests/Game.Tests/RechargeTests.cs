@@ -195,6 +195,17 @@ namespace Game.Tests
             Assert.Equal("Recharge 60 diamonds in total", Text(days[0], "Prompt"));
             Assert.Equal("Not reached", Text(days[0], "LeftInfo/NotGet/Label"));
             Assert.Equal(2, days[0].transform.Find("List").childCount);
+            // The server's day turns at 4:00 (to a weekday other than today's): the page shows that day's tier.
+            ulong now = GameTime.GetCurTime, turn = now - now % 86400 + 4 * 3600 + 5;
+            while (turn <= now || GameTime.beginAt.AddSeconds(turn).DayOfWeek == GameTime.GetCurDateTime.AddHours(-4).DayOfWeek
+                || GameTime.beginAt.AddSeconds(turn).DayOfWeek == System.DayOfWeek.Wednesday) turn += 86400;
+            System.DayOfWeek day = GameTime.beginAt.AddSeconds(turn).DayOfWeek;
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)turn });
+            Assert.True(m_game.Host.RunUntil(() => (days = JobsE.Rows(m_game, Pages + "RechargeDay/Rewards/List/Grid")).Count == 1
+                && days[0].name == (day == System.DayOfWeek.Sunday ? 7 : (int)day).ToString(), 8), day + " " + days[0].name + JobsE.Errors(m_game));
+            Assert.Equal("0/60", Text(days[0], "LeftInfo/Text"));
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            Assert.True(m_game.Host.RunUntil(() => GameTime.GetCurTime <= (ulong)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 1, 3));
 
             // Past the role's first week the three first-week tabs are gone.
             JobsE.CloseAll(m_game);

@@ -34,6 +34,14 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Label("MainPanel/TopLeft/MyHeadOffset/Level"));
             Assert.DoesNotContain("[Exception]", m_game.GameErrors);
             Assert.DoesNotContain("RedPointManager: check of", m_game.GameErrors);
+            // The map's clock counts its turns (day_night_interval, 600 s) from the server's time, and at
+            // its next turn shows that time as the day and night's hour (a game day is 8 hours).
+            TimeIntervalConter turn = GameTime.lstInterCounter[0];
+            Assert.True(turn.m_beginTime + 600 > GameTime.GetCurTime, turn.m_beginTime + " " + GameTime.GetCurTime);
+            ulong at = System.Math.Max(turn.m_beginTime, GameTime.GetCurTime);
+            string hour = System.TimeSpan.FromSeconds((int)(turn.m_beginTime % 28800 * 1.5)).ToString().Substring(0, 5);
+            m_game.Server.Broadcast(new Network.Messages.GS2U_SyncServerTime { m_time = (uint)at });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MainPanel/TopRight/MapName/BackPanel/Time") == hour, 8), m_game.Label("MainPanel/TopRight/MapName/BackPanel/Time") + " " + hour);
             // The main screen's clock reads the server's time, and follows it on its 10-second refresh.
             const string clock = "MainPanel/BottomLeft/MiniSystemInfo/ServerTmeInfo/TimeInfo_Label";
             long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
