@@ -21,12 +21,12 @@ namespace Database
 		Boss = 5,
 	}
 
-	/// <summary>Kind of a planes map (Cfgmapsetting.subtype when type is Planes).</summary>
+	/// <summary>Kind of a planes map (Cfgmapsetting.subtype when type is Planes); a guild's, 4, shows the battle tip (CountDownPanel reads 4).</summary>
 	public enum TPlanesType
 	{
 		None = 0,
 		Space = 1,
-		Guild = 2,
+		Guild = 4,
 	}
 
 	/// <summary>Sub kind of a planes map.</summary>

@@ -385,6 +385,11 @@ namespace Game.Tests
             // The server moves the hero to the guild boss map and sends the damage rank: the rank screen opens.
             m_game.Server.Command("Any_ChangeMap m_mapId=2301 m_x=20 m_y=20 m_lineID=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            // The guild's planes (subtype 4): the main screen's countdown, then its battle tip.
+            const string tips = "MainPanel/Center/PlanesTips/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(tips + "battleTips").activeSelf, 8), m_game.Host.DescribeScreens());
+            Assert.False(m_game.Host.Find(tips + "tips").activeSelf);
+            Assert.StartsWith("29:", m_game.Label("MainPanel/TopRight/ActivityOffset/countDown/value")); // the lair's 30 minutes run
             GS2U_GuildBossRank rank = new GS2U_GuildBossRank { m_buffLevel = 0 };
             rank.m_listHurtList.Add(new GuildHurtList { m_name = "Ann", m_hurt = 900 });
             rank.m_listHurtList.Add(new GuildHurtList { m_name = "Bea", m_hurt = 500 });
