@@ -183,6 +183,7 @@ namespace Game.Tests
             GS2U_PropSync gold = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             gold.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 0 });
             m_game.Server.Broadcast(gold);
+            RowOne(); // another job's test may have left row two up
             Click(Menu + "ActivityClip/MenuOne/3");
             Shows("BtnGold/Label \"Gold\"");
             int mark = m_game.Mark();
