@@ -48,7 +48,7 @@ namespace Game.Tests
             JobsE.ClickObject(m_game, rows[0].transform.Find("Btn").gameObject);
             Assert.Equal("True False", Lit(rows)); // the piece picked alone is lit
             JobsE.ClickObject(m_game, JobsE.Rows(m_game, Right + "TimeLimit/Grid")[1]);
-            Assert.Equal("1d 0h 0m left", m_game.Label(Right + "Time"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Right + "Time") == "0d 23h 59m left", 3), m_game.Label(Right + "Time")); // a day, counting down
             // Another piece picked after the timed one: its time is no longer counted down, and
             // Dress wears the piece picked.
             Assert.Equal("Rose Blade", rows[1].transform.Find("Name").GetComponent<UILabel>().text);
