@@ -208,6 +208,11 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             }
             // The square dance follows the player in and out of its area once a frame.
             TimelimitedSquareDancing.Update();
+            // The pet manager marks an exploit of the pet territory over (the main screen's button).
+            if (Singleton<MountAndPet.MAndPManager>.HasInstance)
+            {
+                Singleton<MountAndPet.MAndPManager>.Instance.Update(deltaTime);
+            }
             // The closet counts its timed pieces' time down and takes an expired piece off.
             if (Singleton<Closet.Model.ClosetManager>.HasInstance)
             {

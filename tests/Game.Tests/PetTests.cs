@@ -140,7 +140,7 @@ namespace Game.Tests
             int mark = m_game.Mark();
             JobsD.Sends(m_game, "U2GS_TerritoryExploit_Request", () => JobsD.Click(m_game, Territory + "exploitSelect/BtnExploit"));
             Assert.Contains("m_territoryID=2", m_game.ServerLog.Substring(mark));
-            var ack = new GS2U_TerritoryExploit_Ack { m_info = new TerritoryInfo { m_territoryID = 2, m_rewardCount1 = 3, m_rewardCount2 = 1, m_timeEnd = (uint)GameTime.GetCurTime + 3600 } };
+            var ack = new GS2U_TerritoryExploit_Ack { m_info = new TerritoryInfo { m_territoryID = 2, m_rewardCount1 = 3, m_rewardCount2 = 1, m_timeEnd = (uint)GameTime.GetCurTime + 3 } };
             ack.m_listInfo.Add(new PetTerritoryInfo { m_territoryID = 1, m_petID = 1, m_petForce = 100 });
             ack.m_listInfo.Add(new PetTerritoryInfo { m_territoryID = 2, m_petID = 2, m_petForce = 80 });
             m_game.Server.Broadcast(ack);
@@ -148,6 +148,9 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Label(Cards + "1/items/grid/1/Num"));
             Assert.Equal("0/2", m_game.Label(Territory + "main/petCount/value"));
             Assert.False(m_game.Host.Find(Cards + "1/exploitBtn").activeSelf);
+            const string Land = "MainPanel/Bottom/BottomNode/ShowGrid/PetLand";
+            Assert.False(m_game.Host.Find(Land).activeSelf);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Land).activeSelf, 6), JobsD.Errors(m_game)); // the exploit's time over: the main screen tells
             uint now = (uint)GameTime.GetCurTime;
             var end = new GS2U_QueryTerritoryInfo_Ack(); // asked again, the server tells the exploit is over
             end.m_listTerritory.Add(new TerritoryInfo { m_territoryID = 2, m_cfgReward = 1, m_rewardCount1 = 3, m_rewardCount2 = 1, m_timeEnd = now, m_timeFresh = now });
