@@ -213,6 +213,11 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             {
                 Singleton<MountAndPet.MAndPManager>.Instance.Update(deltaTime);
             }
+            // The home's furniture manager runs the home screen's refresh (name, level, style points).
+            if (Singleton<Furniture.FurnitureDataManager>.HasInstance)
+            {
+                Singleton<Furniture.FurnitureDataManager>.Instance.Update(deltaTime);
+            }
             // The closet counts its timed pieces' time down and takes an expired piece off.
             if (Singleton<Closet.Model.ClosetManager>.HasInstance)
             {

@@ -195,6 +195,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Nest", m_popularity = 12 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/Level") == "2", 3), JobsE.Errors(m_game));
             Assert.Equal("2/2", m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/LevelProgress/Label"));
+            m_game.Server.Broadcast(new GS2U_FreshHomeInfo { m_homeID = 0x10007, m_homeLvl = 2, m_homeName = "Nest", m_popularity = 12, m_stylish = 40 }); // furniture placed
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/stylish").StartsWith("40/"), 3), m_game.Label("MyRoomPanel/Anchor/TopLeft/RoomInfo/stylish"));
             LeaveHome(at);
         }
         [Fact]
