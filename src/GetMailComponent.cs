@@ -173,7 +173,8 @@ public class GetMailComponent : MonoBehaviour
 
     /// <summary>
     /// The content side's buttons show what they can act on: a mail's (take, lock, delete, reply)
-    /// while a mail is shown, "Delete read" while the box holds mails.
+    /// while a mail is shown, Reply only on a mail with a sender (MailPanel's Reply takes no other),
+    /// "Delete read" while the box holds mails.
     /// </summary>
     private void ShowButtons()
     {
@@ -187,6 +188,7 @@ public class GetMailComponent : MonoBehaviour
         {
             SetActive(m_content, part, shown);
         }
+        SetActive(m_content, "Reply_Button", shown && !string.IsNullOrEmpty(m_selected.m_mailInfo.m_senderName));
         SetActive(m_content, "DeleteAll_Button", m_mails.Count > 0);
     }
 

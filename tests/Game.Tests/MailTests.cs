@@ -122,6 +122,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RuneTips"), 5), m_game.Host.DescribeScreens());
             Assert.False(m_game.Host.Find(Box + "Left_Content/Grid/501/Unread").activeSelf);
 
+            Assert.False(m_game.Host.Find(Box + "Right_Content/Reply_Button").activeInHierarchy); // a system mail has no one to reply to
             Assert.Equal("Take all", m_game.Label(Box + "Right_Content/Get_Button/Label"));
             Assert.Equal("Days left", m_game.Label(Box + "Right_Content/RemainDayName"));
             Assert.Equal("7", m_game.Label(Box + "Right_Content/RemainDay"));
