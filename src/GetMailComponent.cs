@@ -123,6 +123,13 @@ public class GetMailComponent : MonoBehaviour
         {
             m_mails.Sort(NewerFirst); // a mail come while the box is open takes its place, as a new opening lists it
         }
+        // The mail shown is the list's new entry of its id, so the answers about it (lock, taken goods) reach the screen.
+        MailInfoEx shown = m_selected == null ? null : m_mails.Find(m => m.m_mailInfo.m_mailID == m_selected.m_mailInfo.m_mailID);
+        if (shown != null)
+        {
+            if (shown.m_mailDetail == null) shown.m_mailDetail = m_selected.m_mailDetail;
+            m_selected = shown;
+        }
         ReArrangement();
     }
 

@@ -70,6 +70,16 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Thanks for playing", 5), m_game.GameErrors);
         }
 
+        /// <summary>Goes to the Write tab and back to the Inbox, the mail read still shown (issue 102: the list is built anew).</summary>
+        private void WriteAndBack(string text)
+        {
+            Assert.True(m_game.Host.Click(Mail + "MailButton/Write_Mail"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Write + "Send_Button").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click(Mail + "MailButton/Get_Mail"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Box + "Right_Content/Lock_Button").activeInHierarchy, 5), m_game.Host.DescribeScreens());
+            Assert.Equal(text, m_game.Label(Box + "Right_Content/Text"));
+        }
+
         private bool Shows(string text)
         {
             return m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5);
@@ -126,6 +136,8 @@ namespace Game.Tests
             Assert.Equal("Take all", m_game.Label(Box + "Right_Content/Get_Button/Label"));
             Assert.Equal("Days left", m_game.Label(Box + "Right_Content/RemainDayName"));
             Assert.Equal("7", m_game.Label(Box + "Right_Content/RemainDay"));
+            WriteAndBack("Thanks for playing");
+            Assert.Equal(5, Items());
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Box + "Right_Content/Get_Button"));
             Assert.True(m_game.WaitForClientMessage("U2GS_GetMailItem_Request", mark), m_game.GameErrors);
@@ -166,6 +178,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Hi", 5), m_game.GameErrors);
             // Locked, the mail says so; unlocked, "Delete read" offers it.
             const string Lock = Box + "Right_Content/Lock_Button";
+            WriteAndBack("Hi");
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Lock));
             Assert.True(m_game.WaitForClientMessage("U2GS_LockMail_Request m_mailID=512 m_isLock=True", mark), m_game.GameErrors);
