@@ -32,6 +32,7 @@ public class WildBossTarget : UIScene
         else
         {
             panel.rootGameObject.SetActive(true);
+            panel.SetInfos(info);
         }
         return panel;
     }

@@ -313,10 +313,18 @@ namespace Game.Tests
             Assert.Equal(UnityEngine.Vector3.one, m_game.Host.Find("WildBossTarget/Offset/Icon").transform.localScale); // fought by a team
             Click("WildBossTarget/Offset/BG");
             See("MainPanel/TopLeft/OtherHeadOffset/Name", "Goblin Scout");
+            // The boss turns on another player, alone, beside the player: the open panel shows her, and a tap selects her.
+            m_game.Server.Command("GS2U_LookInfoPlayer m_code=2111 m_roleID=2111 m_name=Ann m_career=101 m_race=1 m_sex=2 m_level=20 m_servername=Local m_x=" + (at.x + 1) + " m_y=" + at.y);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(2111) != null, 5), JobsB.Errors(m_game));
+            m_game.Server.Command("GS2U_NoticeWildBossTarget m_isTeam=false m_name=Ann m_targetCode=2111");
+            See("WildBossTarget/Offset/Name", "Ann");
+            Assert.Equal(UnityEngine.Vector3.zero, m_game.Host.Find("WildBossTarget/Offset/Icon").transform.localScale);
+            Click("WildBossTarget/Offset/BG");
+            See("MainPanel/TopLeft/OtherHeadOffset/Name", "Ann");
             m_game.Server.Broadcast(new GS2U_HateInfo { m_code = me, m_opreate = 2 }); // out of the fight: the panel closes itself
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WildBossTarget"), 8), JobsB.Errors(m_game));
             Assert.Equal("", m_game.ErrorsSince(errs));
-            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 61301 } });
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 61301, 2111 } });
             Home();
         }
 
