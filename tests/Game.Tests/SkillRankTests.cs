@@ -334,6 +334,13 @@ namespace Game.Tests
             Menu("Fishing");
             Shows("Normal/Exp/Value \"MAX\"");
             Shows("SubList/List/SubItem(Clone)/Name \"Fresh Fish\"");
+            // The catch's tips name its kind: pet food is an item, not furniture.
+            Assert.Equal("Fresh Fish", m_game.Label("LifeSkillPanel/PanelOffset/Normal/Info/Name"));
+            Click("LifeSkillPanel/PanelOffset/Normal/Info/Icon");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Fresh Fish", 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.Equal("Item", m_game.Label("ItemTips/Anchor/Offset/Top/Type"));
+            Click("ItemTips/Anchor/Offset/ButtonClose");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5), JobsF.Errors(m_game));
             Shows("TopRight/Spirit/Value \"3/210\""); // the most spirit at level 12
             Click("LifeSkillPanel/PublicUI/TopRight/Spirit/Add");
             Shows("Anchor/Offset/StaticText \"Buy spirit up to 420.\"");
