@@ -21,6 +21,19 @@ namespace PelnoTra
         readonly List<ulong> m_hateList = new List<ulong>();
         readonly List<ulong> m_counterAttackList = new List<ulong>();
 
+        /// <summary>
+        /// The base attributes the game reads as UInt64: ids, the claimed online reward mask,
+        /// the player's and pets' power and the VIP cards' end times, among others.
+        /// </summary>
+        static readonly HashSet<RolebaseAttribute> s_uint64Props = new HashSet<RolebaseAttribute>
+        {
+            RolebaseAttribute.RoleID, RolebaseAttribute.Code, RolebaseAttribute.GuildID, RolebaseAttribute.TeamID,
+            RolebaseAttribute.PriProp_PlayerForce, RolebaseAttribute.PriProp_PetForce,
+            RolebaseAttribute.PriProp_MaterialValue, RolebaseAttribute.PriProp_Liveness,
+            RolebaseAttribute.PriProp_OnLineReward,
+            RolebaseAttribute.PriProp_Vip1, RolebaseAttribute.PriProp_Vip2, RolebaseAttribute.PriProp_Vip3,
+        };
+
         /// <summary>Seconds a character stays "in combat" after its last hatred change.</summary>
         public const float CombatKeepTime = 5f;
 
@@ -149,9 +162,9 @@ namespace PelnoTra
             if (list == null) return;
             foreach (object item in list)
             {
-                int key; double val;
+                int key; object val;
                 if (ReadPair(item, out key, out val))
-                    SetBattleProp((AllBattleProp)key, (float)val);
+                    SetBattleProp((AllBattleProp)key, (float)Convert.ToDouble(val));
             }
             // the whole set has arrived: the panels that show the character read it afresh
             Game.Sig.property.emit_AllBattlePropInit(owner);
@@ -170,29 +183,38 @@ namespace PelnoTra
                 if (list == null || list is string) continue;
                 foreach (object item in list)
                 {
-                    int key; double val;
-                    if (ReadPair(item, out key, out val))
+                    int key; object raw;
+                    if (ReadPair(item, out key, out raw))
                     {
-                        // Times (a VIP card's end, in server seconds) do not fit an int.
+                        RolebaseAttribute type = (RolebaseAttribute)key;
+                        // The game reads these as UInt64 (a mask's bits, a power, a card's end
+                        // time): they are kept whole as ulong, so their listeners hear them too.
+                        if (s_uint64Props.Contains(type))
+                        {
+                            SetBaseProp(type, unchecked((ulong)Convert.ToInt64(raw)));
+                            continue;
+                        }
+                        // The others are kept as int, or as long where they do not fit one.
+                        double val = Convert.ToDouble(raw);
                         if (val >= int.MinValue && val <= int.MaxValue)
-                            SetBaseProp((RolebaseAttribute)key, (int)val);
+                            SetBaseProp(type, (int)val);
                         else
-                            SetBaseProp((RolebaseAttribute)key, (long)val);
+                            SetBaseProp(type, (long)val);
                     }
                 }
             }
         }
 
-        static bool ReadPair(object item, out int key, out double val)
+        static bool ReadPair(object item, out int key, out object val)
         {
-            key = 0; val = 0;
+            key = 0; val = null;
             if (item == null) return false;
             Type t = item.GetType();
             FieldInfo k = t.GetField("m_type") ?? t.GetField("m_id") ?? t.GetField("m_key") ?? t.GetField("m_propId");
             FieldInfo v = t.GetField("m_value") ?? t.GetField("m_val");
             if (k == null || v == null) return false;
             key = Convert.ToInt32(k.GetValue(item));
-            val = Convert.ToDouble(v.GetValue(item));
+            val = v.GetValue(item);
             return true;
         }
 

@@ -86,10 +86,18 @@ namespace Game.Tests
         [Fact]
         public void Job190_OnlineReward()
         {
+            SetProp(RolebaseAttribute.PriProp_OnLineReward, 0); // nothing claimed yet
             OpenPage("OnlineReward");
             Shows("Rewards/List/2/LeftInfo/Text \"Online for 30 minutes\"");
             Shows("Rewards/List/1/LeftInfo/NotGet/Label \"Claim\""); // the button's words
             Sends("GetPlayerOnlineReward", "OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet");
+            // The server's claimed mask (bit 0: row 1) comes in a property sync; the row reads
+            // Claimed at once, not at the next online-time refresh.
+            SetProp(RolebaseAttribute.PriProp_OnLineReward, 1);
+            Assert.True(m_game.Host.Find("OnlineRewardPanel/Rewards/List/1/LeftInfo/Geted").activeInHierarchy, m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.Equal("Claimed", m_game.Label("OnlineRewardPanel/Rewards/List/1/LeftInfo/Geted/Label"));
+            Assert.False(m_game.Host.Find("OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet").activeInHierarchy);
+            Assert.True(m_game.Host.Find("OnlineRewardPanel/Rewards/List/2/LeftInfo/NotGet").activeInHierarchy); // row 2 not claimed
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
 
