@@ -6,7 +6,8 @@ using UnityEngine;
 /// Shows the messages of SinglePanelMgr.MessagePanel. A system prompt floats for a moment
 /// (SystemPromptPanel); any other message is a modal box (MessageBoxPanel). One box shows at a
 /// time: a new box of higher priority takes the screen and puts the shown one back in the
-/// queue, others wait in the queue by priority, then in arrival order.
+/// queue, others wait in the queue by priority, then in arrival order. At login each step's box
+/// takes the place of the last one of its priority.
 /// </summary>
 public class MessageBoxManager : Singleton<MessageBoxManager>
 {
@@ -28,6 +29,10 @@ public class MessageBoxManager : Singleton<MessageBoxManager>
         /// Shown while the local player was dead; CloseDeadBox closes it on revival.
         /// </summary>
         public bool isDeadBox;
+        /// <summary>
+        /// Shown at login: the next login box of the same priority takes its place.
+        /// </summary>
+        public bool isLoginBox;
         internal int order;
     }
 
@@ -66,6 +71,7 @@ public class MessageBoxManager : Singleton<MessageBoxManager>
         info.isMask = isMask;
         PelnoTra.LocalPlayer lp = GameUtil.GetLocalPlayer();
         info.isDeadBox = lp != null && lp.IsDead();
+        info.isLoginBox = AtLogin();
         info.order = m_order++;
 
         if (m_current != null && FindPanel() != null)
@@ -73,6 +79,10 @@ public class MessageBoxManager : Singleton<MessageBoxManager>
             if (priority > m_current.priority)
             {
                 Enqueue(m_current);
+                Show(info);
+            }
+            else if (priority == m_current.priority && m_current.isLoginBox && info.isLoginBox)
+            {
                 Show(info);
             }
             else
@@ -96,6 +106,15 @@ public class MessageBoxManager : Singleton<MessageBoxManager>
             }
         }
         m_queue.Insert(index, info);
+    }
+
+    private static bool AtLogin()
+    {
+        if (GameSceneManager.sharedInstanceUnsafe == null || GameSceneManager.curScene == null)
+        {
+            return false;
+        }
+        return GameSceneManager.curScene.GetCurrentState() is LoginState;
     }
 
     private static MessageBoxPanel FindPanel()

@@ -204,7 +204,7 @@ namespace Game.Tests
                     + Host.DescribeScreens() + "Game errors:\n" + GameErrors);
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             l.Start();

@@ -50,10 +50,33 @@ namespace Game.Tests
             m_game.Server.Broadcast(new Network.Messages.GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             Assert.True(m_game.Host.RunUntil(() => GameTime.GetCurTime < (ulong)(now + 3600), 5));
             // Back at login with two servers listed: the list's tabs light one at a time, and so do its
-            // rows (the picked server's); picking a server closes the list.
+            // rows (the picked server's); picking a server closes the list. Their login server's port
+            // has nothing listening, so the login is refused.
+            int loginPort = m_game.Server.Settings.LoginPort;
+            m_game.Server.Settings.LoginPort = GameFixture.FreePort();
             m_game.Server.Command("servers Local,Second");
-            try { TwoServers(); } finally { m_game.Server.Command("servers Local"); }
+            try { TwoServers(); RefusedLogin(); }
+            finally { m_game.Server.Command("servers Local"); m_game.Server.Settings.LoginPort = loginPort; }
             m_game.EnterWorld();
+        }
+
+        /// <summary>Issue 102: the login server refuses the connection: the box counts each attempt
+        /// in place of the last, and after the fifth the game gives up and says so.</summary>
+        private void RefusedLogin()
+        {
+            const string Box = "MessageBoxPanel/Anchor/Offset/Label";
+            if (!Lit("ServerListPanel/Bottom/Offset/Agree")) m_game.Host.Click("ServerListPanel/Bottom/Offset/Agree");
+            Assert.True(m_game.Host.Click("ServerListPanel/Bottom/Offset/EnterGame"));
+            for (int n = 1; n <= 5; n++)
+            {
+                string attempt = "Connecting to the server...\nConnection attempt[" + n + "]";
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box) == attempt, 10), m_game.Label(Box) + " " + n);
+                Assert.Equal("Cancel", m_game.Label("MessageBoxPanel/Anchor/Offset/Button/Label"));
+            }
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box) == "Could not connect to the server.", 10), m_game.Label(Box));
+            Assert.Equal("OK", m_game.Label("MessageBoxPanel/Anchor/Offset/Button/Label"));
+            Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MessageBoxPanel"), 5), m_game.Host.DescribeScreens());
         }
 
         /// <summary>The row of the server list showing the name (its plain name label).</summary>
