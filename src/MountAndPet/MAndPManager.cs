@@ -835,6 +835,7 @@ namespace MountAndPet
 #endregion
                     temp.level = 1;
                     temp.exp = 0;
+                    temp.UpPropsList.Clear();
 
                     if (cfg.stronger != null)
                     {

@@ -340,6 +340,7 @@ namespace Game.Tests
             var horse = new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn };
             horse.m_petProps.Add(new AddProp { m_prop = 135, m_value = 40 }); // health and physical attack trained before
             horse.m_petProps.Add(new AddProp { m_prop = 136, m_value = 10 });
+            m_game.Server.Command("GS2U_DeletePet m_petID=1"); // released, then owned again: its training rows start anew
             string up = OpenPetDetail(horse);
             var bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10016, m_itemUID = 9121, m_number = 5 });
@@ -353,6 +354,7 @@ namespace Game.Tests
             Assert.Equal("Health", m_game.Label(Train + "List/0/Label"));
             Assert.Equal("40/200", m_game.Label(Train + "List/0/Slider/Value"));
             Assert.Equal("Physical attack", m_game.Label(Train + "List/1/Label"));
+            Assert.Null(m_game.Host.Find(Train + "List/2"));
             JobsD.Sends(m_game, "U2GS_PetAddAtta", () => JobsD.Click(m_game, Train + "ButtonUpOne"));
             Assert.Contains("m_num=1", m_game.ServerLog);
             var res = new GS2U_PetAddAttaRes { m_petID = 1 };
