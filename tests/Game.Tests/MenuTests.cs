@@ -133,14 +133,15 @@ namespace Game.Tests
             string entry = "NoticePanel/Anchor/Offset/Contents/AboutGame/DragPanel/ActivationCode_Btn";
             // The entry is hidden until the server switches it on.
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(entry).activeInHierarchy, 5));
-            Network.Messages.Any_UpdateVariant on = new Network.Messages.Any_UpdateVariant();
-            on.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = 25020, m_value = 1 });
-            on.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = 25001, m_value = 3 });
-            m_game.Server.Broadcast(on);
+            // The switches first: the entry shows on the variant, and a click before the switch comes is refused.
             Network.Messages.Any_UpdateBitVariant bits = new Network.Messages.Any_UpdateBitVariant();
             bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673602, m_bitValue = true });
             bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673601, m_bitValue = true });
             m_game.Server.Broadcast(bits);
+            Network.Messages.Any_UpdateVariant on = new Network.Messages.Any_UpdateVariant();
+            on.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = 25020, m_value = 1 });
+            on.m_updateVariantList.Add(new Network.Messages.VariantInfo { m_index = 25001, m_value = 3 });
+            m_game.Server.Broadcast(on);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(entry) != null && m_game.Host.Find(entry).activeInHierarchy, 5), m_game.GameErrors);
             Assert.Equal("Activation code", m_game.Label(entry + "/Label"));
             Assert.True(m_game.Host.Click(entry));
