@@ -195,6 +195,14 @@ namespace PelnoTra
             Database.Cfgnpc cfg = Database.Cfgnpc.Get(id);
             return cfg != null && (cfg.type == 16 || cfg.type == 17);
         }
+
+        public override void Uninitialize()
+        {
+            // A map change unloads the spot the blackboard still holds (EraseAll runs only for plane maps): it is forgotten.
+            if (LPersistentData.backboard != null && LPersistentData.backboard.lifeSkillNpc == this)
+                LPersistentData.backboard.Erase_LifeSkillNpc();
+            base.Uninitialize();
+        }
     }
 
     public class Monster : Character

@@ -247,6 +247,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("LifeSkillGetPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.Click(pond));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            // The server moves the player off the map by the pond: the new map runs without errors, the button gone.
+            int errors = m_game.GameErrors.Length;
+            m_game.Server.Command("Any_ChangeMap m_mapId=2 m_x=10 m_y=10 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2 && GameUtil.GetLocalPlayer() != null, 15), JobsF.Errors(m_game));
+            m_game.Host.Frames(30);
+            Assert.Equal("", m_game.ErrorsSince(errors));
+            Assert.False(m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy);
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=" + at.x + " m_y=" + at.y + " m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsF.Errors(m_game));
             GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
             gone.m_code.AddRange(new ulong[] { 20801, 20802 });
             m_game.Server.Broadcast(gone);
