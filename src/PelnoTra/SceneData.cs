@@ -17,9 +17,9 @@ namespace PelnoTra
     /// <summary>Which duel result screen to show.</summary>
     public enum eDuelResultShow
     {
-        eDuelResult_Null,
-        eDuelResult_localWin,
         eDuelResult_localLost,
+        eDuelResult_localWin,
+        eDuelResult_Null,
     }
 
     /// <summary>Constants of entities from the config.</summary>

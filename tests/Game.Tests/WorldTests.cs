@@ -348,6 +348,21 @@ namespace Game.Tests
             Assert.True(ConfirmMessageBox(), Host.DescribeScreens() + m_game.GameErrors);
             Assert.True(m_game.WaitForClientMessage("U2GS_BattleLearnAck", mark), m_game.GameErrors);
             Assert.Contains("m_code=77", m_game.ServerLog.Substring(mark));
+            // The server starts the duel's countdown, then tells its outcome: result 1 with the
+            // player as m_code means Rival (the target) won, a loss for the player.
+            const string result = "CountDownPanel/Anchor/Offset/Result";
+            m_game.Server.Command("GS2U_IsTriggerCountDown m_isTrigger=1 m_flag=1");
+            Assert.True(Host.RunUntil(() => m_game.IsOpen("CountDownPanel"), 5), Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Server.Command("GS2U_BattleLearnResult m_code=" + Player.code + " m_targetCode=77 m_result=1");
+            Assert.True(Host.RunUntil(() => Host.Find(result) != null && Host.Find(result).activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("Defeat", m_game.Label(result));
+            // Result 0 is a draw.
+            m_game.Server.Command("GS2U_BattleLearnResult m_code=" + Player.code + " m_targetCode=77 m_result=0");
+            Assert.True(Host.RunUntil(() => m_game.Label(result) == "Draw", 5), "result reads " + m_game.Label(result) + m_game.GameErrors);
+            // The result shows for five seconds, then the panel closes; the duel is over.
+            Host.Seconds(6);
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("CountDownPanel"), 5), Host.DescribeScreens());
+            Player.props.CanelDuelCode();
         }
 
         [Fact]
