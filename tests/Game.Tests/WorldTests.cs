@@ -184,14 +184,16 @@ namespace Game.Tests
         public void Job13_GiveUpAGiantForm()
         {
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=0 m_level=1 m_endTime=60000");
-            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=0 m_level=1 m_endTime=60000");
+            m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=0 m_level=1 m_endTime=3900000");
             const string icon = "MainPanel/TopLeft/MyHeadOffset/buff/Grid/0";
             Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.one, 5), m_game.GameErrors);
             // A touch on the icon lists the buffs by name and effect.
             Assert.True(Host.Click(icon));
             Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\"") && Host.DescribeScreens().Contains("\"Experience from monsters raised by 10%\""), 5), Host.DescribeScreens() + m_game.GameErrors);
             // Each shows the time it has left (a minute, an hour).
-            Assert.True(Host.RunUntil(() => System.Text.RegularExpressions.Regex.Matches(Host.DescribeScreens(), "Buff\\(Clone\\)/time \"[0-9][^\"]*s\"").Count == 2, 3), Host.DescribeScreens());
+            Assert.True(Host.RunUntil(() => System.Text.RegularExpressions.Regex.Matches(Host.DescribeScreens(), "Buff\\(Clone\\)/time \"[0-9][^\"]*s\"").Count == 1, 3), Host.DescribeScreens());
+            // Over an hour reads in hours and minutes, as the other times read.
+            Assert.True(System.Text.RegularExpressions.Regex.IsMatch(Host.DescribeScreens(), "Buff\\(Clone\\)/time \"1h [0-9]+m\""), Host.DescribeScreens());
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=1");
             Host.Click(icon);
             // A changed form keeps the player from fighting: starting auto-fight offers to give it up.
