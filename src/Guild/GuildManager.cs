@@ -554,7 +554,17 @@ namespace Guild
                 selfGuildLevel = 0;
                 selfContribute = 0;
                 guildExchangeInfo.Clear();
+                guildBattleInfo = null;
+                isBattleMatchOver = false;
                 MyGuildPanel.Close();
+                MyGuildMemberPanel.Close();
+                DonateConfirmPanel.Close();
+                GuildGodPanel.Close();
+                UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildWishItemPanel>());
+                UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildShopPanel>());
+                UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildBattlePanel>());
+                UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<ChangeGuildNoticePanel>());
+                UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildBossPanel>());
             }
             OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
             if (other != null) other.UpdateUI();

@@ -446,6 +446,12 @@ namespace Game.Tests
             m_game.Server.Broadcast(apply);
             Shows("List/List/8/Lbl1 \"Owls\"");
             Shows("battle/enemy/name \"Owls\"");
+            // Out of the guild and into one again: Guild battle waits for the new sign-up list.
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
+            InGuild();
+            Sends("U2GS_GuildBattleApply_Request", () => Click("MyGuildPanel/BtnZC"));
+            m_game.Host.Frames(2);
+            Assert.Null(m_game.Host.Screen<GuildBattlePanel>());
             CloseStray();
         }
 
@@ -548,7 +554,12 @@ namespace Game.Tests
             Shows("MemberPage/1/lv \"14\"");
             Shows("MemberPage/1/title \"Vice Chairman\"");
             Shows("Tabs/Member/Label \"Members\"");
-            Click("MyGuildMemberPanel/Anchor/BtnClose");
+            Sends("U2GS_GuildLoopTask_OpenUI_Request", () => Click("MyGuildMemberPanel/Anchor/Tabs/Wish"));
+            Assert.NotNull(m_game.Host.Screen<GuildDonatePanel>());
+            // The hero is put out of the guild: its member and donate pages close.
+            m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MyGuildMemberPanel>() == null && m_game.Host.Screen<GuildDonatePanel>() == null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.Equal("", JobsB.Errors(m_game));
             CloseStray();
         }
 
