@@ -218,6 +218,16 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             {
                 Singleton<Furniture.FurnitureDataManager>.Instance.Update(deltaTime);
             }
+            // The friends manager counts the applied players' cooldowns down and asks for pushed
+            // friends and reports the position on its timers; the effects play, finish and unload.
+            if (Singleton<FriendsManager>.HasInstance)
+            {
+                Singleton<FriendsManager>.Instance.Update(deltaTime);
+            }
+            if (Singleton<UniScene.VFXManager>.HasInstance)
+            {
+                Singleton<UniScene.VFXManager>.Instance.Update(deltaTime);
+            }
             // The closet counts its timed pieces' time down and takes an expired piece off.
             if (Singleton<Closet.Model.ClosetManager>.HasInstance)
             {

@@ -393,6 +393,29 @@ namespace Game.Tests
             Assert.Contains("m_id=87", m_game.ServerLog.Substring(mark));
             Assert.Contains("m_id=86", m_game.ServerLog.Substring(mark));
             PushFriendPanel.Close();
+            // The add page's recommend list marks both as applied to, and shows their add buttons
+            // again on the list it gets once the cooldown (friend2_add_cd, 5 s) is over.
+            OpenFriends();
+            Assert.True(m_game.Host.Click(Panel + "friendPanel/addBtn"));
+            UnityEngine.Transform grid = m_game.Host.Find(Panel + "addPanel/down/panel/grid").transform;
+            GS2U_Friend2Recommend_Ack list = new GS2U_Friend2Recommend_Ack();
+            list.m_listInfo.Add(Friend(87, "Newbie").m_base);
+            list.m_listInfo.Add(Friend(86, "Rookie").m_base);
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/down/changeBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Recommend_Request", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => grid.Find("86/applyed") != null && grid.Find("86/applyed").gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(grid.Find("87/applyed").gameObject.activeSelf);
+            Assert.False(grid.Find("87/addBtn").gameObject.activeSelf);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Panel + "addPanel/down/changeBtn/Label") == "Change", 8), m_game.Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click(Panel + "addPanel/down/changeBtn"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Recommend_Request", mark), m_game.GameErrors);
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => grid.Find("86/addBtn") != null && grid.Find("86/addBtn").gameObject.activeSelf && grid.Find("87/addBtn").gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(grid.Find("86/applyed").gameObject.activeSelf);
+            NewFriendsPanel.Close();
         }
 
         [Fact]
