@@ -29,7 +29,7 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         "ArenaPanelManager", "CrossServerArenaManager", "DarkLandLogic", "BattleRoyaleManager",
         "EquipResolveManager", "LuckyWheelManager", "CharacterAttributePLogic",
         "NewTeamManager", "MaterialCopyManager", "TimelimitedSquareDancing", "DiscountManager",
-        "CheckOtherManager", "DateUndergroundManager", "PetActivityManager", "TransferManager",
+        "CheckOtherManager", "DateUndergroundManager", "PetActivityManager", "PetRoundBattlePanelManager", "TransferManager",
         "VoiceManager", "WingPanelLogic", "UICommon.BaseTips", "Shop.ShopManager",
         "Guild.GuildBossManganer", "Furniture.FurnitureDataManager", "Closet.Model.ClosetManager",
         "AchievementManager", "CopyManager", "EquipRefiningManager", "EquipUpStarManager", "EquipRecastManager",
@@ -116,7 +116,8 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
     }
 
     /// <summary>
-    /// The world is entered: every panel logic and listed manager is created (and so set up).
+    /// The world is entered: every panel logic and listed manager is created (and so set up), and
+    /// those that bind signals for the world's time bind them (EnterGameCreateMsg).
     /// </summary>
     public override void Initialize()
     {
@@ -131,6 +132,7 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
         }
         m_running = true;
         CreateAll();
+        CallAll("EnterGameCreateMsg", new object[0], false);
     }
 
     /// <summary>
@@ -162,7 +164,8 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
     }
 
     /// <summary>
-    /// The world is left: the panel logics are disposed, to be made anew next time.
+    /// The world is left: the signals bound on entering are dropped (QuitGameDestoryMsg) and the
+    /// panel logics are disposed, to be made anew next time.
     /// </summary>
     public override void Uninitialize()
     {
@@ -171,6 +174,7 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             return;
         }
         m_running = false;
+        CallAll("QuitGameDestoryMsg", new object[0], false);
         List<Type> types = Types();
         for (int i = 0; i < types.Count; i++)
         {

@@ -30,7 +30,6 @@ public class PetActivityManager : Singleton<PetActivityManager>
                 NetMessageReg.Bind<GS2U_PVEBattleResult>(OnNetMessage),
                 NetMessageReg.Bind<GS2U_PvpBattleResult>(OnNetMessage),
             });
-            Singleton<PetRoundBattleResultLogic>.Instance.EnterGameCreateMsg();
         }
     }
 
@@ -41,7 +40,6 @@ public class PetActivityManager : Singleton<PetActivityManager>
         {
             m_msgReg.Dispose();
             m_msgReg = null;
-            Singleton<PetRoundBattleResultLogic>.Instance.QuitGameDestoryMsg();
         }
     }
 
@@ -65,16 +63,28 @@ public class PetActivityManager : Singleton<PetActivityManager>
         return true;
     }
 
-    /// <summary>A battle's result: the result screen shows it (PetRoundBattleResultLogic).</summary>
+    /// <summary>
+    /// A battle's result: the result screen shows it (PetRoundBattleResultLogic) once the scene's
+    /// battle, if one was set up, has played its rounds and signals its end.
+    /// </summary>
     void OnNetMessage(GS2U_PVEBattleResult msg)
     {
         BattleType = 0;
         Singleton<PetRoundBattleResultLogic>.Instance.OnRecv_PVEReslut(msg);
+        BattleOver();
     }
 
     void OnNetMessage(GS2U_PvpBattleResult msg)
     {
         BattleType = 1;
         Singleton<PetRoundBattleResultLogic>.Instance.OnRecv_PVPResult(msg);
+        BattleOver();
+    }
+
+    static void BattleOver()
+    {
+        PelnoTra.Scene scene = PelnoTra.WorldState.activeScene;
+        if (scene != null && scene.turnbasedMultiController.initialized)
+            scene.turnbasedMultiController.BattleOver();
     }
 }

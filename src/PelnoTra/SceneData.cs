@@ -119,6 +119,7 @@ namespace PelnoTra
         bool m_initialized;
         readonly List<Character> m_actors = new List<Character>();
         readonly Queue<int> m_results = new Queue<int>();
+        bool m_over;
         ulong m_nextCode = 0xF000000000000000UL;
 
         public bool initialized { get { return m_initialized; } }
@@ -166,10 +167,21 @@ namespace PelnoTra
 
         public int pendingResults { get { return m_results.Count; } }
 
+        /// <summary>The battle's result came: the battle is over once the round results before it are played.</summary>
+        public void BattleOver()
+        {
+            m_over = true;
+        }
+
         public void Tick(float dt)
         {
             if (m_results.Count > 0)
                 m_results.Dequeue();
+            else if (m_over)
+            {
+                m_over = false;
+                Game.Sig.PetRoundBattle.emit_PetBattleOver();
+            }
         }
 
         /// <summary>Ends the battle: its fighters leave the scene.</summary>

@@ -907,6 +907,35 @@ namespace Game.Tests
             See(win + "BtnPoint/Quit_Button/Describel", "Leave");
             Click(win + "BtnPoint/Quit_Button");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+
+            // On another map (the world left and entered again), a battle: the server sets up a pet (camp 0)
+            // and a monster (camp 1), the battle screen opens, then the PvE result comes and the result
+            // screen shows it in place of the battle screen.
+            ToMap(2);
+            const string battle = "GS2U_TrunBattleInitList m_il[0].m_camp=0 m_il[0].m_hp=500 m_il[0].m_id=2 m_il[0].m_pos=0 m_il[0].m_type=1"
+                + " m_il[1].m_camp=1 m_il[1].m_hp=120 m_il[1].m_id=1 m_il[1].m_pos=0 m_il[1].m_type=2";
+            m_game.Server.Command(battle);
+            See("PetRoundBattlePanel/Anchor/Turn", "1");
+            See("PetRoundBattlePanel/Anchor/Action", "sequence 2");
+            m_game.Server.Command("GS2U_PVEBattleResult m_res=1 m_exp=40 m_coin=50 m_score=1");
+            See(win + "FailPoint/FailTitle", "Failed");
+            See(win + "FailPoint/Describel", "Raise your pets' levels and stars, then try again.");
+            See(win + "BtnPoint/Again_Button/Describel", "Try again");
+            Assert.False(m_game.IsOpen("PetRoundBattlePanel"));
+            Click(win + "BtnPoint/Quit_Button");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+
+            // A PvP battle: its result waits for the battle's end too.
+            m_game.Server.Command(battle);
+            See("PetRoundBattlePanel/Anchor/Action", "sequence 2");
+            m_game.Server.Command("GS2U_PvpBattleResult m_res=0 m_exp=60 m_coin=70");
+            See(win + "WinPoint/WinTitlePoint/WinTitle", "Victory!");
+            See(win + "WinPoint/WinPrize/ExpPoint/Num", "60");
+            Assert.False(m_game.IsOpen("PetRoundBattlePanel"));
+            Click(win + "BtnPoint/Quit_Button");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+            Assert.Equal("", JobsB.Errors(m_game));
+            ToMap(1);
         }
     }
 }
