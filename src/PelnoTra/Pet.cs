@@ -48,6 +48,7 @@ namespace PelnoTra
             RoleLoader.PetInitInfo info = baseInfo as RoleLoader.PetInitInfo;
             if (info != null)
             {
+                props.id = info.m_id;
                 hostCode = info.m_host;
                 petType = (PetType)info.m_petType;
                 props.SetBaseProp(RolebaseAttribute.Name, info.m_name);
@@ -182,9 +183,8 @@ namespace PelnoTra
             base.InitializeCustom(baseInfo);
             if (baseInfo != null)
             {
-                Database.Cfgnpc cfg = Database.Cfgnpc.Get((int)baseInfo.m_id);
-                if (cfg != null)
-                    props.SetBaseProp(RolebaseAttribute.Name, cfg.refname);
+                props.id = baseInfo.m_id;
+                props.SetBaseProp(RolebaseAttribute.Name, baseInfo.m_name);
             }
             return true;
         }
@@ -217,7 +217,10 @@ namespace PelnoTra
             base.InitializeCustom(baseInfo);
             RoleLoader.MonsterInitInfo info = baseInfo as RoleLoader.MonsterInitInfo;
             if (info != null)
+            {
+                props.id = info.m_id;
                 m_usercode = info.m_usercode;
+            }
             Database.Cfgmonster cfg = Database.Cfgmonster.Get(id);
             if (cfg != null)
             {

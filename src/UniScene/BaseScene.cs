@@ -377,7 +377,7 @@ namespace UniScene
             for (int i = 0; i < m_order.Count; ++i)
             {
                 Entity e = m_order[i];
-                if (e.props != null && e.props.id == roleId)
+                if (e is Player && e.props != null && e.props.id == roleId)
                     return e;
             }
             return Find(roleId);

@@ -282,6 +282,20 @@ namespace Game.Tests
         [Fact]
         public void Job16_InspectAnotherPlayer()
         {
+            // A touched NPC's head reads its name and its level (NPC 1, Elder Rowan, npc_level 50), a touched pet's its kind.
+            ChangeMap(1);
+            const string head = "MainPanel/TopLeft/OtherHeadOffset/";
+            Assert.True(Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5001"));
+            Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == "Elder Rowan" && m_game.Label(head + "Level") == "50", 5), m_game.Label(head + "Name") + " " + m_game.Label(head + "Level") + m_game.GameErrors);
+            UnityEngine.Vector2 at = Player.position2d;
+            m_game.Server.Broadcast(new GS2U_PetList { m_pet_list = new List<LookInfoPet> {
+                new LookInfoPet { m_code = 50101, m_host = 2001, m_id = 2, m_name = "Blaze", m_x = at.x + 2, m_y = at.y },
+                new LookInfoPet { m_code = 50102, m_host = 2001, m_id = 1, m_name = "Snowy", m_x = at.x, m_y = at.y + 2 } } });
+            string pet = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Pet_50101";
+            Assert.True(Host.RunUntil(() => Host.Find(pet) != null, 5), m_game.GameErrors);
+            Assert.True(Host.Click(pet));
+            Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == "Fire Fox", 5), m_game.Label(head + "Name") + m_game.GameErrors);
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 50101, 50102 } });
             OpenRivalMenu();
             // The menu's buttons say what they do.
             Assert.Equal("View info", m_game.Label("RoleLookInfo/Offset/BtnInfo/LookInfo/Label"));
