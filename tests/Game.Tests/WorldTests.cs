@@ -295,7 +295,19 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => Host.Find(pet) != null, 5), m_game.GameErrors);
             Assert.True(Host.Click(pet));
             Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == "Fire Fox", 5), m_game.Label(head + "Name") + m_game.GameErrors);
-            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 50101, 50102 } });
+            // A boss monster's (the Goblin King's) takes the boss layout, a plain one's (the slime's) not.
+            m_game.Server.Broadcast(new GS2U_MonsterList { m_monster_list = new List<LookInfoMonster> {
+                new LookInfoMonster { m_code = 7004, m_id = 4, m_x = at.x - 2, m_y = at.y },
+                new LookInfoMonster { m_code = 7001, m_id = 1, m_x = at.x, m_y = at.y - 2 } } });
+            foreach (var (code, name, bg) in new[] { (7004, "Goblin King", "HeadBg_WorldBos"), (7001, "Green Slime", "HeadBg_Player") })
+            {
+                string monster = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Monster_" + code;
+                Assert.True(Host.RunUntil(() => Host.Find(monster) != null, 5), m_game.GameErrors);
+                Assert.True(Host.Click(monster));
+                Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == name, 5), m_game.Label(head + "Name") + m_game.GameErrors);
+                Assert.Equal(bg, Host.Find(head + "BG").GetComponent<UISprite>().spriteName);
+            }
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 50101, 50102, 7004, 7001 } });
             OpenRivalMenu();
             // The menu's buttons say what they do.
             Assert.Equal("View info", m_game.Label("RoleLookInfo/Offset/BtnInfo/LookInfo/Label"));
