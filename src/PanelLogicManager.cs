@@ -208,6 +208,8 @@ public class PanelLogicManager : Singleton<PanelLogicManager>
             }
             // The square dance follows the player in and out of its area once a frame.
             TimelimitedSquareDancing.Update();
+            // The show effects (task done, level up, a power change) play their queue in turn by the game time.
+            ShowEffectUIController.Instance.Update(Time.time);
             // The pet manager marks an exploit of the pet territory over (the main screen's button).
             if (Singleton<MountAndPet.MAndPManager>.HasInstance)
             {

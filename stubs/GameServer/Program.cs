@@ -458,6 +458,7 @@ namespace GameServer
                 conn.Send(new GS2U_TaskList()); // the role's tasks: none yet (the client takes a task accepted later only after its list)
                 GS2U_NpcList npcs = MapNpcs(role.MapId);
                 if (npcs != null) conn.Send(npcs);
+                conn.Send(new GS2U_PlayerInitEnd()); // the role's entering data is all sent
             }
         }
 

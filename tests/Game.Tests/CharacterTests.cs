@@ -62,6 +62,28 @@ namespace Game.Tests
             Assert.Equal("Health 500", m_game.Label(Other + "/135/Name") + " " + m_game.Label(Other + "/135/Value"));
             Assert.Equal("Critical 10", m_game.Label(Other + "/141/Name") + " " + m_game.Label(Other + "/141/Value"));
             m_game.CloseScreens();
+            // Job 118: after GS2U_PlayerInitEnd (the server's last entering message) a power the
+            // server raises shows on ForceChangePanel: the new total with the rise, then it goes.
+            Assert.Contains("game <- GS2U_PlayerInitEnd", m_game.ServerLog);
+            UnityEngine.GameObject total = m_game.Host.Find("ForceChangePanel/New/RoleNew/OriginalForce");
+            long first = (long)GameUtil.GetLocalPlayer().GetForce() + 1000;
+            foreach (long force in new[] { first, first + 250 })
+            {
+                var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+                sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_PlayerForce, m_value = force });
+                m_game.Server.Broadcast(sync);
+                Assert.True(m_game.Host.RunUntil(() => total.activeSelf && total.GetComponent<UIArrayTexture>().text == force.ToString(), 5), JobsD.Errors(m_game));
+            }
+            var shown = new List<string>(); // the rise labels in place (the others wait out of sight)
+            foreach (UnityEngine.Transform rise in total.transform.Find("Value"))
+                if (rise.localPosition == UnityEngine.Vector3.zero) shown.Add(rise.GetComponent<UILabel>().text);
+            Assert.Equal("250", string.Join(", ", shown));
+            Assert.Equal("Arrow_LevelUp", total.transform.Find("arrow").GetComponent<UISprite>().spriteName);
+            Assert.True(m_game.Host.RunUntil(() => !total.activeSelf, 6), JobsD.Errors(m_game)); // it fades and goes
+            var back = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code }; // the role's power as it was, for the other tests
+            back.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_PlayerForce, m_value = first - 1000 });
+            m_game.Server.Broadcast(back);
+            Assert.True(m_game.Host.RunUntil(() => (long)GameUtil.GetLocalPlayer().GetForce() == first - 1000, 5), JobsD.Errors(m_game));
         }
 
         /// <summary>Job 127: the System menu's Skill opens the skill page with the career's skills
