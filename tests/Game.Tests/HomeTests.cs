@@ -476,7 +476,11 @@ namespace Game.Tests
             EnterMyHome();
             foreach (string idle in new[] { "Bar", "GeneralBtn", "EndBtn", "InviteBtn" }) // nothing used yet: no bar, no buttons
                 Assert.False(m_game.Host.Find("FurnitureInteractionPanel/Anchor/" + idle).activeSelf, idle);
+            int errors = m_game.GameErrors.Length;
             Touch(24001);
+            // The touched bed shows the selection marker until it is left.
+            System.Func<bool> marker = () => System.Array.Exists(Object.FindObjectsOfType<VFXffect>(), v => v.name.Contains("vfx_26_144") && v.gameObject.activeInHierarchy);
+            Assert.True(marker(), JobsE.Errors(m_game));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("FurnitureInteractionPanel/Anchor/GeneralBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
             Assert.Equal("Use", m_game.Label("FurnitureInteractionPanel/Anchor/GeneralBtn/Label"));
             JobsE.Sends(m_game, "U2GS_UseFurnitrue", () => JobsE.Click(m_game, "FurnitureInteractionPanel/Anchor/GeneralBtn"));
@@ -513,9 +517,13 @@ namespace Game.Tests
             gone.m_code.Add(2101);
             gone.m_code.Add(2102);
             m_game.Server.Broadcast(gone);
+            Assert.True(marker(), "the bed's selection marker went before the bed was left");
             JobsE.Sends(m_game, "U2GS_UseFurnitrue", () => JobsE.Click(m_game, "FurnitureInteractionPanel/Anchor/EndBtn"));
             m_game.Server.Broadcast(new GS2U_UseFurnitrueResult { m_isUp = false, m_roleID = LPersistentData.lpRoleId, m_itemUID = 501, m_seatID = 1 });
             Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("FurnitureInteractionPanel/Anchor/EndBtn").activeInHierarchy, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !marker(), 3), JobsE.Errors(m_game)); // left: the marker goes, despawned once
+            m_game.Host.Frames(5);
+            Assert.DoesNotContain("has not been spawned", m_game.GameErrors.Substring(errors));
             LeaveHome(at);
         }
     }

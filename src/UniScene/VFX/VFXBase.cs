@@ -20,8 +20,8 @@ public interface IVFXStateListener
 
 /// <summary>
 /// An effect instance (a pooled prefab with this component). VFXManager gives it an id,
-/// ticks it and unloads it once finished. It plays for `duration` seconds (looping effects
-/// until Finish), at a speed and size scale.
+/// ticks it and unloads it once finished. It plays for `duration` seconds (looping effects, and
+/// those whose prefab saves a duration of 0 or less, until Finish), at a speed and size scale.
 /// </summary>
 public class VFXBase : MonoBehaviour
 {
@@ -35,7 +35,10 @@ public class VFXBase : MonoBehaviour
     float m_scaleSize = 1f;
     Vector3 m_baseScale = Vector3.one;
 
-    /// <summary>Seconds a non-looping effect plays.</summary>
+    /// <summary>
+    /// Seconds a non-looping effect plays; 0 or less (as its prefab's view saves it) plays until
+    /// its owner finishes or unloads it.
+    /// </summary>
     public float duration = 2f;
     public IVFXStateListener listener;
     public Action<VFXBase> onFinish;
@@ -102,7 +105,7 @@ public class VFXBase : MonoBehaviour
         if (m_state != VFXState.Playing)
             return;
         m_time += deltaTime * m_speedScale;
-        if (!m_loop && m_time >= duration)
+        if (!m_loop && duration > 0f && m_time >= duration)
             Finish(false);
     }
 
