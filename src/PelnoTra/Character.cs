@@ -224,11 +224,12 @@ namespace PelnoTra
         public virtual void OnHandleBuffResult(BuffHurtData info)
         {
             if (info == null) return;
-            // m_value is the signed change (negative hurts); m_disHpPer the hp percent left.
+            // m_value is the signed change (negative hurts); m_disHpPer the change of the hp percent,
+            // which the percent shown (PerformanceHpPer) takes now the hurt shows.
             int hp = props.GetBaseProp<int>(RolebaseAttribute.Hp) + (int)info.m_value;
             props.SetBaseProp(RolebaseAttribute.Hp, hp < 0 ? 0 : hp);
             if (info.m_hpPerent != 0xff)
-                props.SetBaseProp(RolebaseAttribute.HpPerecnt, info.m_disHpPer);
+                props.SetBaseProp(RolebaseAttribute.PerformanceHpPer, info.m_disHpPer, true);
         }
 
         public void UpdateLatestServerStandPosition(Vector2 pos)
@@ -358,7 +359,7 @@ namespace PelnoTra
                 for (int i = 0; i < r.m_realDamageHp.Count; ++i) damage += r.m_realDamageHp[i];
             int hp = target.props.GetBaseProp<int>(RolebaseAttribute.Hp) - damage;
             target.props.SetBaseProp(RolebaseAttribute.Hp, hp < 0 ? 0 : hp);
-            target.props.SetBaseProp(RolebaseAttribute.HpPerecnt, (int)r.m_bhp_disPer);
+            target.props.SetBaseProp(RolebaseAttribute.PerformanceHpPer, (int)r.m_bhp_disPer, true);
             if (r.m_attackHpChange != 0)
                 props.SetBaseProp(RolebaseAttribute.Hp, props.GetBaseProp<int>(RolebaseAttribute.Hp) + r.m_attackHpChange);
         }

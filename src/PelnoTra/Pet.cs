@@ -52,6 +52,9 @@ namespace PelnoTra
                 hostCode = info.m_host;
                 petType = (PetType)info.m_petType;
                 props.SetBaseProp(RolebaseAttribute.Name, info.m_name);
+                // Its look info carries no hp: it shows whole until the server tells its hp.
+                props.SetBaseProp(RolebaseAttribute.HpPerecnt, 100);
+                props.EmitHpPerMesg(200);
             }
             m_isLocal = hostCode != 0 && hostCode == LPersistentData.playerCode;
             if (m_isLocal)
@@ -226,6 +229,12 @@ namespace PelnoTra
             {
                 m_monsterType = (global::MonsterType)cfg.MonsterType;
                 props.SetBaseProp(RolebaseAttribute.Name, cfg.ShowName);
+                props.SetBaseProp(RolebaseAttribute.Level, cfg.Level);
+                // The monster list carries no hp: a monster comes in whole, at its table's max hp.
+                props.SetBattleProp(AllBattleProp.PriProp_HP, cfg.MaxHP);
+                props.SetBaseProp(RolebaseAttribute.Hp, cfg.MaxHP);
+                props.SetBaseProp(RolebaseAttribute.HpPerecnt, 100);
+                props.EmitHpPerMesg(200);
             }
             return true;
         }

@@ -396,6 +396,9 @@ namespace PelnoTra
                 props.SetBaseProp(RolebaseAttribute.Race, info.m_race);
                 props.SetBaseProp(RolebaseAttribute.Sex, info.m_sex);
                 props.SetBaseProp(RolebaseAttribute.MyServerName, info.m_servername);
+                // Its look info carries no hp: it shows whole until the server tells its hp.
+                props.SetBaseProp(RolebaseAttribute.HpPerecnt, 100);
+                props.EmitHpPerMesg(200);
                 SyncVisualEquips(info);
             }
             return true;

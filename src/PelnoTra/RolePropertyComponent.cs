@@ -226,10 +226,17 @@ namespace PelnoTra
             SetBaseProp(RolebaseAttribute.Hp, GetBaseProp<int>(RolebaseAttribute.Hp));
         }
 
-        /// <summary>Announces an hp percentage change of `delta` (200 or more: refresh).</summary>
+        /// <summary>
+        /// Announces an hp percentage change of `delta` (200 or more: refresh). The percent shown
+        /// (PerformanceHpPer, which the target head reads) moves by delta, or takes the stored one.
+        /// </summary>
         public void EmitHpPerMesg(int delta)
         {
             SetBaseProp(RolebaseAttribute.HpPerecnt, GetBaseProp<int>(RolebaseAttribute.HpPerecnt));
+            if (delta >= 200)
+                SetBaseProp(RolebaseAttribute.PerformanceHpPer, GetBaseProp<int>(RolebaseAttribute.HpPerecnt));
+            else
+                SetBaseProp(RolebaseAttribute.PerformanceHpPer, delta, true);
         }
 
         /// <summary>

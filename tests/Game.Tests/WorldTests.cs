@@ -295,20 +295,48 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => Host.Find(pet) != null, 5), m_game.GameErrors);
             Assert.True(Host.Click(pet));
             Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == "Fire Fox", 5), m_game.Label(head + "Name") + m_game.GameErrors);
+            const string bar = head + "BloodChange/";
+            Assert.Equal(1f, Host.Find(bar + "Change").GetComponent<UIProgressBar>().value); // it came whole
             // A boss monster's (the Goblin King's) takes the boss layout, a plain one's (the slime's) not.
+            // Each reads its level and a full hp bar; the king's stacks its hp over 5 bars (multiblood), the count shown.
             m_game.Server.Broadcast(new GS2U_MonsterList { m_monster_list = new List<LookInfoMonster> {
                 new LookInfoMonster { m_code = 7004, m_id = 4, m_x = at.x - 2, m_y = at.y },
                 new LookInfoMonster { m_code = 7001, m_id = 1, m_x = at.x, m_y = at.y - 2 } } });
-            foreach (var (code, name, bg) in new[] { (7004, "Goblin King", "HeadBg_WorldBos"), (7001, "Green Slime", "HeadBg_Player") })
+            foreach (var (code, name, bg, level, bars) in new[] { (7004, "Goblin King", "HeadBg_WorldBos", "15", "5"), (7001, "Green Slime", "HeadBg_Player", "1", null), (7004, "Goblin King", "HeadBg_WorldBos", "15", "3") })
             {
                 string monster = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Monster_" + code;
                 Assert.True(Host.RunUntil(() => Host.Find(monster) != null, 5), m_game.GameErrors);
                 Assert.True(Host.Click(monster));
                 Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == name, 5), m_game.Label(head + "Name") + m_game.GameErrors);
                 Assert.Equal(bg, Host.Find(head + "BG").GetComponent<UISprite>().spriteName);
+                Assert.Equal(level, m_game.Label(head + "Level"));
+                Assert.Equal(bars != null, Host.Find(bar + "Num").activeSelf);
+                if (bars != null)
+                    Assert.Equal(bars, Host.Find(bar + "Num").GetComponent<UIArrayTexture>().text);
+                if (code == 7004 && bars == "5")
+                {
+                    // Five bars: the top one full, in the fifth bar's colour (blood_colour [1,2,3], the second).
+                    Assert.Equal(1f, Host.Find(bar + "Change").GetComponent<UIProgressBar>().value);
+                    Assert.Equal("HP_Boss_2", Host.Find(bar + "Change").GetComponent<UISprite>().spriteName);
+                }
+                else if (code == 7001)
+                {
+                    Assert.Equal(1f, Host.Find(bar + "Change").GetComponent<UIProgressBar>().value);
+                    // A bleeding hurt takes the king to 50% (two and a half bars of five), then the slime to 40%:
+                    // the shown bar follows, and reads so again when each is tapped anew.
+                    m_game.Server.Command("GS2U_BuffHurt m_code=7004 m_buffID=1 m_buffUID=2 m_damageHp=-4000 m_hp_per=50");
+                    m_game.Server.Command("GS2U_BuffHurt m_code=7001 m_buffID=1 m_buffUID=1 m_damageHp=-72 m_hp_per=40");
+                    Assert.True(Host.RunUntil(() => System.Math.Abs(Host.Find(bar + "Change").GetComponent<UIProgressBar>().value - 0.4f) < 0.001f, 3), Host.Find(bar + "Change").GetComponent<UIProgressBar>().value + m_game.GameErrors);
+                }
+                else
+                    Assert.True(System.Math.Abs(Host.Find(bar + "Change").GetComponent<UIProgressBar>().value - 0.5f) < 0.001f, "" + Host.Find(bar + "Change").GetComponent<UIProgressBar>().value);
             }
+            Assert.True(Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Monster_7001"));
+            Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == "Green Slime", 5), m_game.Label(head + "Name") + m_game.GameErrors);
+            Assert.True(System.Math.Abs(Host.Find(bar + "Change").GetComponent<UIProgressBar>().value - 0.4f) < 0.001f, "" + Host.Find(bar + "Change").GetComponent<UIProgressBar>().value);
             m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 50101, 50102, 7004, 7001 } });
             OpenRivalMenu();
+            Assert.Equal(1f, Host.Find(bar + "Change").GetComponent<UIProgressBar>().value); // Rival's head: whole
             // The menu's buttons say what they do.
             Assert.Equal("View info", m_game.Label("RoleLookInfo/Offset/BtnInfo/LookInfo/Label"));
             Assert.Equal("Add friend", m_game.Label("RoleLookInfo/Offset/BtnInfo/InviteFriend/Label"));
