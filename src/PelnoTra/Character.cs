@@ -220,14 +220,12 @@ namespace PelnoTra
             return val;
         }
 
-        /// <summary>Applies the hp change a buff tick caused.</summary>
+        /// <summary>Shows the hp change a buff tick caused.</summary>
         public virtual void OnHandleBuffResult(BuffHurtData info)
         {
             if (info == null) return;
-            // m_value is the signed change (negative hurts); m_disHpPer the change of the hp percent,
-            // which the percent shown (PerformanceHpPer) takes now the hurt shows.
-            int hp = props.GetBaseProp<int>(RolebaseAttribute.Hp) + (int)info.m_value;
-            props.SetBaseProp(RolebaseAttribute.Hp, hp < 0 ? 0 : hp);
+            // The GS2U_BuffHurt handler has stored the hp and its percent; m_disHpPer is the change
+            // of the percent, which the percent shown (PerformanceHpPer) takes now the hurt shows.
             if (info.m_hpPerent != 0xff)
                 props.SetBaseProp(RolebaseAttribute.PerformanceHpPer, info.m_disHpPer, true);
         }
@@ -345,8 +343,9 @@ namespace PelnoTra
         }
 
         /// <summary>
-        /// Applies an attack result of one of this character's skills to its target: the
-        /// target's hp drops by the damage (unless already applied, `excuted`).
+        /// Shows an attack result of one of this character's skills on its target (unless already
+        /// shown, `excuted`): the target's shown hp percent moves by the change. The GS2U_AttackResult
+        /// handler (Scene.ProcessAttackResult) has stored both sides' hp.
         /// </summary>
         public void OnHandleAttackResult(GS2U_AttackResultEx ret, bool excuted)
         {
@@ -354,14 +353,7 @@ namespace PelnoTra
             GS2U_AttackResultHandled r = ret.result;
             Character target = scene.Find<Character>(r.m_targetCode);
             if (target == null || target.lifeIndex != r.m_targetLifeIndex) return;
-            int damage = 0;
-            if (r.m_realDamageHp != null)
-                for (int i = 0; i < r.m_realDamageHp.Count; ++i) damage += r.m_realDamageHp[i];
-            int hp = target.props.GetBaseProp<int>(RolebaseAttribute.Hp) - damage;
-            target.props.SetBaseProp(RolebaseAttribute.Hp, hp < 0 ? 0 : hp);
             target.props.SetBaseProp(RolebaseAttribute.PerformanceHpPer, (int)r.m_bhp_disPer, true);
-            if (r.m_attackHpChange != 0)
-                props.SetBaseProp(RolebaseAttribute.Hp, props.GetBaseProp<int>(RolebaseAttribute.Hp) + r.m_attackHpChange);
         }
 
         public void OnHandleAttackResult(GS2U_AttackResultEx ret, int excuted)

@@ -187,6 +187,19 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=0 m_level=1 m_endTime=3900000");
             const string icon = "MainPanel/TopLeft/MyHeadOffset/buff/Grid/0";
             Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.one, 5), m_game.GameErrors);
+            // Bleeding hurts take the hero's 100 hp to 80 (the server's 80%), then to 70%, then heal it whole: it keeps
+            // each hp, and its head bar reads so live and again once the next battle props redraw it from the stored hp.
+            const string hpBar = "MainPanel/TopLeft/MyHeadOffset/BloodChange/Change";
+            foreach (var (change, left) in new[] { (-20, 80), (-10, 70), (30, 100) })
+            {
+                m_game.Server.Command("GS2U_BuffHurt m_code=" + Player.code + " m_buffID=1 m_buffUID=57 m_damageHp=" + change + " m_hp_per=" + left);
+                Assert.True(Host.RunUntil(() => Player.props.GetBaseProp<int>(RolebaseAttribute.HpPerecnt) == left, 3), m_game.GameErrors);
+                Assert.Equal(left, Player.props.GetBaseProp<int>(RolebaseAttribute.Hp));
+                Assert.Equal(left / 100f, Host.Find(hpBar).GetComponent<UIProgressBar>().value, 3);
+                m_game.Server.Broadcast(new GS2U_AllBattleProp { m_code = Player.code, m_battlePropInfo = { new BattlePropInfo { m_type = (int)AllBattleProp.PriProp_HP, m_value = 100 } } });
+                Host.Frames(10);
+                Assert.Equal(left / 100f, Host.Find(hpBar).GetComponent<UIProgressBar>().value, 3);
+            }
             // A touch on the icon lists the buffs by name and effect.
             Assert.True(Host.Click(icon));
             Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("\"Giant Form\"") && Host.DescribeScreens().Contains("\"Experience from monsters raised by 10%\""), 5), Host.DescribeScreens() + m_game.GameErrors);
@@ -327,6 +340,9 @@ namespace Game.Tests
                     m_game.Server.Command("GS2U_BuffHurt m_code=7004 m_buffID=1 m_buffUID=2 m_damageHp=-4000 m_hp_per=50");
                     m_game.Server.Command("GS2U_BuffHurt m_code=7001 m_buffID=1 m_buffUID=1 m_damageHp=-72 m_hp_per=40");
                     Assert.True(Host.RunUntil(() => System.Math.Abs(Host.Find(bar + "Change").GetComponent<UIProgressBar>().value - 0.4f) < 0.001f, 3), Host.Find(bar + "Change").GetComponent<UIProgressBar>().value + m_game.GameErrors);
+                    // Each keeps the hp the hurt left it (8000 - 4000, 120 - 72).
+                    Assert.Equal(4000, PelnoTra.WorldState.activeScene.Find<Character>(7004).props.GetBaseProp<int>(RolebaseAttribute.Hp));
+                    Assert.Equal(48, PelnoTra.WorldState.activeScene.Find<Character>(7001).props.GetBaseProp<int>(RolebaseAttribute.Hp));
                 }
                 else
                     Assert.True(System.Math.Abs(Host.Find(bar + "Change").GetComponent<UIProgressBar>().value - 0.5f) < 0.001f, "" + Host.Find(bar + "Change").GetComponent<UIProgressBar>().value);
