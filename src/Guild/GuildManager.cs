@@ -565,6 +565,10 @@ namespace Guild
                 UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildBattlePanel>());
                 UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<ChangeGuildNoticePanel>());
                 UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildBossPanel>());
+                UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildBossRankPanel>());
+                UIManager.Instance.CloseScene(UIManager.Instance.FindUISceneByType<GuildBossBuyBuffPanel>());
+                GuildActivityEnterPanel.Close();
+                GuildDonateMsgPanel.Close();
             }
             OtherGuildPanel other = UIManager.Instance.FindUISceneByType<OtherGuildPanel>(false);
             if (other != null) other.UpdateUI();

@@ -556,9 +556,12 @@ namespace Game.Tests
             Shows("Tabs/Member/Label \"Members\"");
             Sends("U2GS_GuildLoopTask_OpenUI_Request", () => Click("MyGuildMemberPanel/Anchor/Tabs/Wish"));
             Assert.NotNull(m_game.Host.Screen<GuildDonatePanel>());
-            // The hero is put out of the guild: its member and donate pages close.
+            // The guild copy opens: its invitation offers to enter.
+            m_game.Server.Broadcast(new GS2U_Guild_SnowmanBegin_Sync());
+            Shows("Offest/okBtn/Label \"Enter\"");
+            // The hero is put out of the guild: its member and donate pages and the invitation close.
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MyGuildMemberPanel>() == null && m_game.Host.Screen<GuildDonatePanel>() == null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MyGuildMemberPanel>() == null && m_game.Host.Screen<GuildDonatePanel>() == null && m_game.Host.Screen<GuildActivityEnterPanel>() == null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
             Assert.Equal("", JobsB.Errors(m_game));
             CloseStray();
         }
