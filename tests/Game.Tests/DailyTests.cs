@@ -925,6 +925,21 @@ namespace Game.Tests
             Click(win + "BtnPoint/Quit_Button");
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
 
+            // A won PvE battle with two reward items: each shows in its slot under ItemPoint (the box named by the item id).
+            m_game.Server.Command(battle);
+            See("PetRoundBattlePanel/Anchor/Action", "sequence 2");
+            m_game.Server.Command("GS2U_PVEBattleResult m_res=0 m_exp=40 m_coin=50 m_score=2"
+                + " m_itemList[0].m_id=10031 m_itemList[0].m_num=2 m_itemList[1].m_id=10041 m_itemList[1].m_num=5");
+            See(win + "WinPoint/WinPrize/ExpPoint/Num", "40");
+            const string items = win + "WinPoint/WinPrize/ItemPoint/";
+            See(items + "0/10031/Num", "2");
+            See(items + "1/10041/Num", "5");
+            Assert.True(m_game.Host.Find(items + "0/10031/Num").GetComponent<UILabel>().enabled && m_game.Host.Find(items + "1/10041/Num").GetComponent<UILabel>().enabled);
+            Click(items + "0/10031");
+            See("ItemTips/Anchor/Offset/Top/Name", "Experience Elixir"); // the box is the item's: its tip
+            Click(win + "BtnPoint/Quit_Button");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+
             // A PvP battle: its result waits for the battle's end too.
             m_game.Server.Command(battle);
             See("PetRoundBattlePanel/Anchor/Action", "sequence 2");
