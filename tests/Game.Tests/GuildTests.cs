@@ -325,7 +325,7 @@ namespace Game.Tests
             Click("MyGuildPanel/Static/ButtonClose");
         }
 
-        [Fact]
+        [Fact, NoGameErrors]
         public void Job68_GuildBoss()
         {
             InGuild();
@@ -361,6 +361,15 @@ namespace Game.Tests
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             CloseStray();
+            // In the lair, the server sends the guild's result: the result screen reads its rank and damage.
+            m_game.Server.Command("Any_ChangeMap m_mapId=2301 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(new GS2U_GuildBossResoult { m_rank = 2, m_hurt = 700 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBossResultPanel>() != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Shows("[GuildBossResultPanel]\n  Rank \"2\"\n  Hurt \"700\"");
+            Click("GuildBossResultPanel/BtnClose");
+            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
 
             // Back to login and in again: the server has sent no damage rank this time, so the boss
             // screen shows none (the last role's "No. 3" was kept before).

@@ -104,7 +104,7 @@ namespace Game.Tests
         [Fact, NoGameErrors]
         public void Job191_MoneyTree()
         {
-            SetProp(RolebaseAttribute.Level, 1);
+            SetProp(RolebaseAttribute.Level, 5); // a level between the sample's rows 1-2 and 10-30
             SetProp(RolebaseAttribute.Diamond, 0);
             Shakes(0);
             OpenPage("MoneyTree");
