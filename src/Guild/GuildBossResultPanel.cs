@@ -10,7 +10,7 @@ namespace Guild
     {
         public const string ResPath = "UI/Panel/GuildBossResultPanel";
 
-        /// <summary>The result to show and the boss index it belongs to, set before Open.</summary>
+        /// <summary>The result to show and the boss level (from 1) it belongs to, set before Open.</summary>
         public static GS2U_GuildBossResoult m_resultinfo;
         public static int index;
 
@@ -34,7 +34,7 @@ namespace Guild
             }
             SysPanelUtil.SetText(this, "Rank", m_resultinfo.m_rank.ToString());
             SysPanelUtil.SetText(this, "Hurt", m_resultinfo.m_hurt.ToString());
-            SysPanelUtil.SetText(this, "Boss", (index + 1).ToString());
+            SysPanelUtil.SetText(this, "Boss", index.ToString());
         }
 
         protected override void OnUIResLoaded()

@@ -366,7 +366,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_GuildBossResoult { m_rank = 2, m_hurt = 700 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBossResultPanel>() != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
-            Shows("[GuildBossResultPanel]\n  Rank \"2\"\n  Hurt \"700\"");
+            Shows("[GuildBossResultPanel]\n  Rank \"2\"\n  Hurt \"700\"\n  Boss \"2\""); // the level 2 boss
             Click("GuildBossResultPanel/BtnClose");
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
