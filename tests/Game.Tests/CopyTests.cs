@@ -92,6 +92,14 @@ namespace Game.Tests
             Sends("U2GS_EnterCopyMap", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             Assert.Contains("m_copyMapID=2003", m_game.ServerLog);
             Click("CopyPanel/PublicUI/TopLeft/Close");
+            // The server moves the hero into the copy; its world map (the map name) marks the hero.
+            ChangeMap(2003);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("WorldMap") || (m_game.Host.Click("MainPanel/TopRight/MapName") && false), 10), JobsB.Errors(m_game));
+            Shows("CurrentMap_Mod/Component_Hero/Hero_Name \"Hero\"");
+            Assert.DoesNotContain("Could not read the map", m_game.Host.DescribeScreens()); // its size is listed
+            Assert.Equal("", JobsB.Errors(m_game));
+            Click("WorldMap/CenterAnchor/Close_Btn");
+            ChangeMap(1);
         }
 
         [Fact]
