@@ -24,6 +24,14 @@ public class DailySuperGift : MonoBehaviour
         {
             return;
         }
+        // A row per daily gift the server lists (cloned from the first, named by its id): the gift's description.
+        List<OperationActivity.OperationActivityInfo> gifts = OperationActivity.OperationActivityManager.Instance.GetDataByType(OperationActivity.OperationActivityType.DailyGift);
+        UIScene.CloneItemsForList(grid, gifts == null ? 0 : gifts.Count, (row, i) =>
+        {
+            row.name = gifts[i].business.m_id.ToString();
+            Transform name = row.Find("Name");
+            if (name != null && name.GetComponent<UILabel>() != null) name.GetComponent<UILabel>().text = gifts[i].business.m_des;
+        });
         for (int i = 0; i < grid.childCount; ++i)
         {
             Transform row = grid.GetChild(i);

@@ -68,12 +68,9 @@ public class DiscountPanel : MonoBehaviour
             return;
         }
         var infos = Singleton<DiscountManager>.Instance.groupBuyInfos;
-        for (int i = 0; i < grid.childCount; ++i)
+        // A row per goods, cloned from the first (UIScene.CloneItemsForList hides the rest and repositions the grid).
+        UIScene.CloneItemsForList(grid, infos == null ? 0 : infos.Count, (row, i) =>
         {
-            Transform row = grid.GetChild(i);
-            bool has = infos != null && i < infos.Count;
-            row.gameObject.SetActive(has);
-            if (!has) continue;
             Database.Cfgitem item = Database.Cfgitem.Get(infos[i].goodsInfo.m_item1_id);
             SetLabel(row, "Name", item == null ? string.Empty : item.name);
             SetLabel(row, "Buyers", infos[i].tottleBuyCount.ToString());
@@ -83,25 +80,21 @@ public class DiscountPanel : MonoBehaviour
             Transform buy = row.Find("BtnBuy");
             if (buy != null)
                 UIEventListener.Get(buy.gameObject).onClick = go => Singleton<DiscountManager>.Instance.RequestBuy(id, 1);
-        }
+        });
         SetLabel(transform, "Score", Singleton<DiscountManager>.Instance.tottalScore.ToString());
         // The score rewards, a row each (named by its id): its score, and the claim button while
         // the player's score reaches it (state 0) or the claimed mark (state 2).
         Transform awards = ScrAwardPanel.transform.Find("Grid");
         var scoreAwards = Singleton<DiscountManager>.Instance.scoreAwards;
-        for (int i = 0; awards != null && i < awards.childCount; ++i)
+        UIScene.CloneItemsForList(awards, scoreAwards == null ? 0 : scoreAwards.Count, (row, i) =>
         {
-            Transform row = awards.GetChild(i);
-            bool has = scoreAwards != null && i < scoreAwards.Count;
-            row.gameObject.SetActive(has);
-            if (!has) continue;
             int id = scoreAwards[i].id;
             row.name = id.ToString();
             SetLabel(row, "Score", scoreAwards[i].score.ToString());
             row.Find("BtnGet").gameObject.SetActive(scoreAwards[i].state == 0);
             row.Find("Got").gameObject.SetActive(scoreAwards[i].state == 2);
             UIEventListener.Get(row.Find("BtnGet").gameObject).onClick = go => Singleton<DiscountManager>.Instance.RequestGetAward(id);
-        }
+        });
         UpdateAwardRedPoint();
     }
 

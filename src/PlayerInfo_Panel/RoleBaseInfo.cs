@@ -64,6 +64,7 @@ namespace PlayerInfo_Panel
                 return;
             if (m_name != null) m_name.text = props.GetBaseProp<string>(RolebaseAttribute.Name);
             if (m_level != null) m_level.text = props.GetBaseProp<int>(RolebaseAttribute.Level).ToString();
+            if (m_force != null) m_force.text = props.GetBaseProp<ulong>(RolebaseAttribute.PriProp_PlayerForce).ToString();
         }
 
         private UILabel FindLabel(string path)

@@ -58,6 +58,8 @@ namespace Game.Tests
             info.m_lists.Add(small);
             info.m_lists.Add(big);
             info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DialDiamond, 1, "Diamond wheel"));
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DailyGift, 1, "Potion pack"));
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DailyGift, 2, "Scroll pack"));
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
             OpenTab("RechargeRebate", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.RechargeRebate);
@@ -83,6 +85,14 @@ namespace Game.Tests
             JobsE.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
+            // The daily gift tab: a row per gift, with how many times it was claimed today.
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.DailyGift, () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DailyGift"));
+            GS2U_BusinessPlayerInfo claimed = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.DailyGift };
+            claimed.m_claimNum.Add(new ActivityNum { m_id = 2, m_claimNum = 1 });
+            m_game.Server.Broadcast(claimed);
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "OperationActivityPanel/PanelOffset/Content/DailySuperGift(Clone)/Grid")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.Equal("Potion pack: Claimed today 0", rows[0].transform.Find("Name").GetComponent<UILabel>().text + ": " + rows[0].transform.Find("CountName").GetComponent<UILabel>().text + " " + rows[0].transform.Find("Count").GetComponent<UILabel>().text);
+            Assert.Equal("Scroll pack: 1", rows[1].transform.Find("Name").GetComponent<UILabel>().text + ": " + rows[1].transform.Find("Count").GetComponent<UILabel>().text);
         }
     
         [Fact]
@@ -191,15 +201,17 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
         }
     
-        /// <summary>The group buy as the server states it: open an hour ago for a day, two goods.</summary>
+        /// <summary>The group buy as the server states it: open an hour ago for a day, three goods and three score rewards.</summary>
         private static GS2U_GroupBuyWhenOpen GroupBuy(int state)
         {
             GS2U_GroupBuyWhenOpen open = new GS2U_GroupBuyWhenOpen { m_state = state, m_open_time = GameTime.GetCurServeTime - 62167219200 - 3600, m_limit_time = 24, m_score_add_time = 24 };
             open.m_goodsListInfo.Add(new GroupBuyGoodsInfo { m_id = 1, m_item1_id = 10001, m_item1_num = 5, m_collect_num = 3, m_buy_count = 40 });
             open.m_goodsListInfo.Add(new GroupBuyGoodsInfo { m_id = 2, m_item1_id = 10002, m_item1_num = 5, m_collect_num = 2, m_buy_count = 12 });
+            open.m_goodsListInfo.Add(new GroupBuyGoodsInfo { m_id = 3, m_item1_id = 10003, m_item1_num = 1, m_collect_num = 1, m_buy_count = 7 });
             open.m_personalScore = 150;
             open.m_rewardListInfo.Add(new GroupBuyRewardInfo { m_id = 1, m_score = 100, m_reward1_id = 10001, m_reward1_num = 2 });
             open.m_rewardListInfo.Add(new GroupBuyRewardInfo { m_id = 2, m_score = 500, m_reward1_id = 10002, m_reward1_num = 2 });
+            open.m_rewardListInfo.Add(new GroupBuyRewardInfo { m_id = 3, m_score = 900, m_reward1_id = 10003, m_reward1_num = 1 });
             return open;
         }
 
@@ -224,8 +236,17 @@ namespace Game.Tests
             JobsE.Click(m_game, Page + "1/BtnBuy");
             Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=2", m_game.ServerLog.Substring(mark));
+            List<GameObject> goods = JobsE.Rows(m_game, Page.TrimEnd('/')); // a row for each of the three goods
+            Assert.Equal(3, goods.Count);
+            Assert.Equal("Experience Book", goods[2].transform.Find("Name").GetComponent<UILabel>().text);
+            Assert.NotEqual(goods[0].transform.localPosition, goods[2].transform.localPosition); // laid out in the grid
+            mark = m_game.Mark();
+            JobsE.ClickObject(m_game, goods[2].transform.Find("BtnBuy").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_id=3", m_game.ServerLog.Substring(mark));
             const string Awards = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/ScoreAward/Grid/";
             Assert.Equal("500", m_game.Label(Awards + "2/Score"));
+            Assert.Equal("900", m_game.Label(Awards + "3/Score"));
             Assert.False(m_game.Host.Find(Awards + "2/BtnGet").activeSelf);
             Assert.Equal("Claim", m_game.Label(Awards + "1/BtnGet/Label"));
             JobsE.Sends(m_game, "U2GS_GroupBuyRewardBuyRequest m_id=1", () => JobsE.Click(m_game, Awards + "1/BtnGet"));

@@ -47,6 +47,8 @@ namespace Game.Tests
             JobsD.Click(m_game, "MainPanel/TopLeft/MyHeadOffset/Head"); // the role's head opens its attribute page
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsD.Errors(m_game));
             m_game.Host.Frames(3);
+            Assert.Equal("Hero", m_game.Label(Info + "Left/RoleBaseInfo/Name")); // the role's name and power beside its model
+            Assert.Equal(GameUtil.GetLocalPlayer().GetForce().ToString(), m_game.Label(Info + "Left/RoleBaseInfo/Force"));
             const string Listed = "Health, Physical attack, Magic attack, Physical defence, Magic defence, Hit, Critical"; // each once
             const string Own = Info + "Right/AttributeInfo/List";
             Assert.Equal(Listed, Rows(Own));
