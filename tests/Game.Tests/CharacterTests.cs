@@ -352,6 +352,9 @@ namespace Game.Tests
             m_game.Server.Broadcast(sync);
         }
 
+        /// <summary>The sprites of a row of star gems, in order.</summary>
+        private string Gems(string row) => string.Join(",", m_game.Host.Find(row).transform.Cast<UnityEngine.Transform>().Select(t => t.GetComponent<UISprite>().spriteName));
+
         [Fact]
         public void UpgradeAWeaponsStars()
         {
@@ -377,6 +380,12 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_EquipUpStarRes { m_res = 0, m_type = 0, m_equipUpStarInfo = new EquipUpStarInfo { m_pos = 0, m_level = 1 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Item0/CurValue") == "+10", 5), JobsD.Errors(m_game));
             Assert.Equal("+2", m_game.Label(Props + "Item0(Clone)/CurValue"));
+            const string Up = Info + "Center/Intensify/UpStar/"; // the gems of one star, of two, and the set's none and one
+            Assert.Equal("Gem_0_1,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg", Gems(Up + "Part/CurLevel"));
+            Assert.Equal("Gem_0_1,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg", Gems(Up + "Part/EquipItem/Level"));
+            Assert.Equal("Gem_0_1,Gem_0_1,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg", Gems(Up + "Part/NextLevel"));
+            Assert.Equal("Gem_0_Bg,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg", Gems(Up + "All/CurLevel"));
+            Assert.Equal("Gem_0_1,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg", Gems(Up + "All/NextLevel"));
             const string Rows = Info + "Center/Intensify/UpStar/Part/AttributeList/"; // the rows of the part's base and random properties
             Assert.Equal("WeaponBase properties", m_game.Label(Rows + "Base/Name"));
             Assert.True(m_game.Host.Find(Rows + "Random").activeInHierarchy);

@@ -165,12 +165,14 @@ namespace Game.Tests
             Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
             Assert.Contains("m_instanceGroup=2", m_game.ServerLog);
             GS2U_DevilCopyMapRankList list = new GS2U_DevilCopyMapRankList { m_instanceGroup = 2 };
-            list.m_rankList = new List<CopyMapRankInfo> { Rank(4, "Ann", "Cid"), Rank(2, "Bea") };
+            list.m_rankList = new List<CopyMapRankInfo> { Rank(4, "Ann", "Cid", "Dan", "Eve"), Rank(2, "Bea") };
             m_game.Server.Broadcast(list);
             Shows("Title/Text \"Ranking: The devil himself; each clear earns a star.\"");
-            // Each row shows its own team: the one-member team's row has no second name.
+            // Each row shows its own team: a full team's four names; the one-member team's row has no second name.
             Shows("Ranks/Item0/Members/M0 \"Ann\"");
             Shows("Ranks/Item0/Members/M1 \"Cid\"");
+            Shows("Ranks/Item0/Members/M2 \"Dan\"");
+            Shows("Ranks/Item0/Members/M3 \"Eve\"");
             Shows("Ranks/Item0/Star \"4\"");
             Shows("Ranks/Item0/TimeDay \"2023-11-14\"");
             Shows("Ranks/Item0(Clone)/Members/M0 \"Bea\"");

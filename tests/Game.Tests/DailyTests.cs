@@ -80,6 +80,19 @@ namespace Game.Tests
             Assert.Equal(1, Lit(DailyList + "dailys/grid") + Lit(DailyList + "athletics/grid")); // the activity shown alone is lit
             Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
             Home();
+            int level = GameUtil.GetLocalPlayer().GetProp_Level();
+            JobsB.SetLevel(m_game, 12); // the timed activities that run, each with its "open" badge
+            OpenDaily();
+            Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
+            Assert.True(m_game.Host.RunUntil(() => Badges() == "BattleRoyale 1; SquareDance 1", 5), Badges() + JobsB.Errors(m_game));
+            Home();
+            JobsB.SetLevel(m_game, level);
+        }
+
+        /// <summary>Each timed activity's row with the state badge it shows.</summary>
+        private string Badges()
+        {
+            return string.Join("; ", m_game.Host.Find("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid").transform.Cast<UnityEngine.Transform>().Where(r => r.gameObject.activeSelf).Select(r => r.name + " " + string.Join(",", (r.Find("Type")?.Cast<UnityEngine.Transform>() ?? Enumerable.Empty<UnityEngine.Transform>()).Where(b => b.gameObject.activeSelf).Select(b => b.name))));
         }
 
         /// <summary>The rows of a list whose select mark is lit.</summary>

@@ -79,7 +79,7 @@ namespace Game.Tests
         [Fact]
         public void SetAssistPets()
         {
-            OpenPets();
+            OpenPets(true, new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_petStar = 2, m_status = (byte)TState.BattleIn }); // a three-star horse
             Assert.Equal("Pets Pets Assist", m_game.Label("RidePetPanel/PublicUI/TopLeft/PageName") + " " // the page's title and its tabs
                 + m_game.Label("RidePetPanel/PublicUI/TogglesOffset/Toggles/RidePet/Name") + " " + m_game.Label("RidePetPanel/PublicUI/TogglesOffset/Toggles/Assist/Name"));
             JobsD.Click(m_game, "RidePetPanel/PublicUI/TogglesOffset/Toggles/Assist");
@@ -90,6 +90,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_PetAssistBattle", () => JobsD.Click(m_game, Slots + "OneKeyButton"));
             m_game.Server.Command("GS2U_PetAssistUpdateSlot m_slot=1 m_petID=2");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.Equal("3 1", Lit(Slots + "AssistPet/Assist_0/Star") + " " + Lit(Slots + "AssistPet/Assist_1/Star"));
         }
 
         /// <summary>System, Pet territory, then the server's territory answer that opens the screen (the first territory exploited).</summary>
@@ -116,6 +117,10 @@ namespace Game.Tests
         [Fact]
         public void OpenAndExploitThePetTerritory()
         {
+            var pets = new GS2U_PetInfoList(); // a three-star horse and a one-star fox
+            pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_petStar = 2, m_status = (byte)TState.BattleIn });
+            pets.m_petInfoList.Add(new PetBaseInfo { m_petID = 2, m_petName = "Blaze", m_petLevel = 5 });
+            m_game.Server.Broadcast(pets);
             OpenTerritory();
             const string Cards = Territory + "main/territoryPanel/";
             Assert.Equal("Pet territory", m_game.Label("PetTerritoryPanel/PublicUI/TopLeft/PageName"));
@@ -133,8 +138,10 @@ namespace Game.Tests
             const string Edit = Territory + "editePet/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Edit + "petCount/value") == "1/2", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.Equal("Add all Save", m_game.Label(Edit + "oneKeyBtn/Label") + " " + m_game.Label(Edit + "saveBtn/Label"));
+            Assert.Equal("3 1", Lit(Edit + "info/panel/grid/0/stars") + " " + Lit(Edit + "info/panel/grid/1/stars"));
             JobsD.Click(m_game, Edit + "oneKeyBtn");
             Assert.Equal("80", m_game.Label(Edit + "fight/value")); // the fox, the one at home
+            Assert.Equal(1, Lit(Edit + "pets/1/stars"));
             JobsD.Click(m_game, Edit + "saveBtn");
             Assert.Equal("0/2", m_game.Label(Territory + "exploitSelect/petCount/value"));
             int mark = m_game.Mark();
@@ -305,6 +312,15 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Info/PetName") == "Tiger", 5), m_game.Label(Info + "Info/PetName") + JobsD.Errors(m_game));
         }
 
+        /// <summary>How many stars of a star row are lit.</summary>
+        private int Lit(string stars)
+        {
+            int lit = 0;
+            foreach (UnityEngine.Transform star in m_game.Host.Find(stars).transform)
+                if (star.gameObject.activeSelf) lit++;
+            return lit;
+        }
+
         /// <summary>Star stones and rebirth pills in the bag, the pets, then the first pet's detail screen.</summary>
         private string OpenPetDetail(PetBaseInfo horse = null)
         {
@@ -332,6 +348,10 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10012, m_itemUID = 9111, m_number = 4 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(up + "Stuff/Value") == "4/2", 5), m_game.Label(up + "Stuff/Value") + JobsD.Errors(m_game));
             Assert.True(m_game.Host.Find(up + "Star/2").activeSelf);
+            Assert.Equal("2 2 1", Lit(Info + "Info/Star") + " " + Lit(Info + "List/0/Star") + " " + Lit(Info + "List/1/Star")); // the pet screen's star, Snowy's row and Blaze's
+            m_game.Server.Broadcast(new GS2U_PetBaseInfo { m_info = new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_petStar = 7, m_status = (byte)TState.BattleIn } });
+            Assert.True(m_game.Host.RunUntil(() => Lit(up + "Star") == 8, 5), Lit(up + "Star") + JobsD.Errors(m_game)); // an eight-star pet shows eight
+            Assert.Equal("8 8 8", Lit("RidePetInfoPanel/Anchor/InfoPanel/Info/Star") + " " + Lit(Info + "Info/Star") + " " + Lit(Info + "List/0/Star"));
         }
 
         [Fact]
