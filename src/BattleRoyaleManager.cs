@@ -109,17 +109,13 @@ public class BattleRoyaleManager : Singleton<BattleRoyaleManager>
         }
     }
 
-    /// <summary>A buff arrived; on the battle royale map its sign-up is kept (the debuff of the shrinking area).</summary>
+    /// <summary>
+    /// A buff was added to a character (the scene's buff handler calls this for each). Nothing is
+    /// done with it here; a buff leaves the sign-up as it is (only the cancel answer and going
+    /// back to login drop it).
+    /// </summary>
     public void CheckDeBuff(GS2U_BuffInfo msg)
     {
-        if (msg == null || WorldState.activeScene == null)
-        {
-            return;
-        }
-        if (!MapUtil.MapIsBattleRoyale(Cfgmapsetting.Get(WorldState.activeScene.mapId)))
-        {
-            aliveApply = null;
-        }
     }
 
     /// <summary>The background sprite of a gear slot.</summary>

@@ -117,9 +117,9 @@ namespace Guild {
 			if(currGuildId == 0 && guildInfo.listGuildInfo.Count > 0)
 				currGuildId = guildInfo.listGuildInfo[0].m_guildID;
 
-			// On page 1 rows are placed from index 0; on later pages new rows go after those
-			// already shown, so a page of 10 arriving when 10 rows exist fills rows 10 to 19.
-			int start = guildInfo.listGuildInfoCurrPage <= 1 ? 0 : transListRoot.childCount;	//不是第一页 就从当前列表的childcount开始
+			// The list holds every page received, so a guild's row is its place in the list: a page
+			// of 10 arriving after 10 rows fills rows 10 to 19.
+			int start = 0;
 			GuildInfo listInfo = null;
 			for(int i = 0; i < guildInfo.listGuildInfo.Count; ++i) {
 				listInfo = guildInfo.listGuildInfo[i];

@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UIScrollView: moves its content (this transform, with the panel's clip
 // offset moving the other way) within the bounds of its widgets. Drags come from
-// UIDragScrollView (Press/Drag); there is no momentum or spring here: moves are immediate.
+// UIDragScrollView (Press/Drag); there is no momentum or spring here: moves are immediate (a
+// spring's pull back comes right after the drag's end is told).
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -333,9 +334,13 @@ public class UIScrollView : MonoBehaviour
 		else if (mPressed)
 		{
 			mPressed = false;
-			if (restrictWithinPanel && mPanel != null && mPanel.clipping != UIDrawCall.Clipping.None)
-				RestrictWithinBounds(dragEffect == DragEffect.None, canMoveHorizontally, canMoveVertically);
+			bool restrict = restrictWithinPanel && mPanel != null && mPanel.clipping != UIDrawCall.Clipping.None;
+			// NGUI springs the content back over the next frames, so the drag's end is told while the
+			// content is still past its edge; without a spring it is put back first.
+			bool spring = dragEffect == DragEffect.MomentumAndSpring;
+			if (restrict && !spring) RestrictWithinBounds(true, canMoveHorizontally, canMoveVertically);
 			if (mDragStarted && onDragFinished != null) onDragFinished();
+			if (restrict && spring) RestrictWithinBounds(false, canMoveHorizontally, canMoveVertically);
 			mDragStarted = false;
 			if (onStoppedMoving != null) onStoppedMoving();
 		}

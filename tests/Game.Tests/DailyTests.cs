@@ -509,9 +509,12 @@ namespace Game.Tests
             m_game.Host.Frames(5);
             Sends("U2GS_AliveApply_Request", () => Click(match)); // signed up on the sign-up map, the town
             m_game.Server.Broadcast(new GS2U_AliveApply_Ack());
+            ulong me = GameUtil.GetLocalPlayer().code;
+            m_game.Server.Broadcast(new GS2U_BuffInfo { m_code = me, m_buffID = 2, m_buffUID = 57, m_flag = 0, m_level = 1, m_endTime = 60000 }); // a buff in town keeps the sign-up
             m_game.Host.Frames(5);
             Click(match);
             Tip("You have already signed up.");
+            m_game.Server.Broadcast(new GS2U_BuffInfo { m_code = me, m_buffID = 2, m_buffUID = 57, m_flag = 1 });
             m_game.Server.Broadcast(new GS2U_InitEquip());
             Home();
         }

@@ -43,7 +43,7 @@ namespace Game.Tests
             m_game.Host.Frames(2);
         }
 
-        /// <summary>The hero in no guild clicks System, Guild: the guild list opens; the server sends a page of two guilds.</summary>
+        /// <summary>The hero in no guild clicks System, Guild: the guild list opens; the server sends the first of two pages, two guilds.</summary>
         private void NoGuildAndList()
         {
             CloseStray();
@@ -58,7 +58,7 @@ namespace Game.Tests
             Shows("Top/LblName \"None\"");
             foreach (UnityEngine.Transform row in m_game.Host.Find("OtherGuildPanel/List/List").transform) // no blank row before the list
                 Assert.False(row.gameObject.activeSelf && row.Find("Lbl1").GetComponent<UILabel>().text == "", row.name);
-            GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
+            GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 2 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
             m_game.Server.Broadcast(list);
@@ -93,6 +93,29 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/8/applyed").activeSelf, 5), JobsB.Errors(m_game));
             Assert.False(m_game.Host.Find("OtherGuildPanel/List/List/8/apply").activeSelf);
             Assert.Null(m_game.Host.Screen<MyGuildPanel>());
+            // Dragging the list up past its end asks for page 2; its rows follow the first two.
+            UnityEngine.GameObject row = m_game.Host.Find("OtherGuildPanel/List/List/8");
+            Sends("U2GS_GuildList", () =>
+            {
+                UICamera.Notify(row, "OnPress", true);
+                UICamera.Notify(row, "OnDrag", new UnityEngine.Vector2(0, 600));
+                UICamera.Notify(row, "OnPress", false);
+            });
+            Assert.Contains("m_requestPageNumber=2", m_game.ServerLog);
+            GS2U_GuildList page = new GS2U_GuildList { m_pageNumber = 2, m_maxPageNumber = 2 };
+            page.m_guildList.Add(new GuildInfo { m_guildID = 11, m_guildName = "Wolves", m_leaderName = "Cid", m_guildLevel = 1, m_memberNumber = 4, m_maxMemberNumber = 20 });
+            page.m_guildList.Add(new GuildInfo { m_guildID = 12, m_guildName = "Bears", m_leaderName = "Dan", m_guildLevel = 1, m_memberNumber = 2, m_maxMemberNumber = 20 });
+            m_game.Server.Broadcast(page);
+            Shows("List/List/12/Lbl1 \"Bears\"");
+            Shows("List/List/11/Lbl1 \"Wolves\"");
+            Func<string, float> y = id => m_game.Host.Find("OtherGuildPanel/List/List/" + id).transform.localPosition.y;
+            float height = y("7") - y("8");
+            Assert.Equal(y("7") - 2 * height, y("11")); // no blank rows between the pages
+            Assert.Equal(y("7") - 3 * height, y("12"));
+            Sends("U2GS_RequestJoinGuild", () => Click("OtherGuildPanel/List/List/12/apply"));
+            Assert.Contains("m_guildID=12", m_game.ServerLog);
+            m_game.Server.Broadcast(new GS2U_RequestJoinGuild_Ack { m_guildID = 12 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/12/applyed").activeSelf, 5), JobsB.Errors(m_game));
             Click("OtherGuildPanel/Static/ButtonClose");
         }
 
