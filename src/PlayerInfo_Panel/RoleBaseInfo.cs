@@ -82,13 +82,13 @@ namespace PlayerInfo_Panel
 
         public void CharacterAttributeChanged(Character owner, RolebaseAttribute type, int value, bool relativeValue)
         {
-            if (type == RolebaseAttribute.Level && m_level != null)
+            if (owner != null && owner.IsLocalPlayer() && type == RolebaseAttribute.Level && m_level != null)
                 m_level.text = value.ToString();
         }
 
         public void CharacterAttributeChanged(Character owner, RolebaseAttribute type, ulong value)
         {
-            if (type == RolebaseAttribute.PriProp_PlayerForce && m_force != null)
+            if (owner != null && owner.IsLocalPlayer() && type == RolebaseAttribute.PriProp_PlayerForce && m_force != null)
                 m_force.text = value.ToString();
         }
     }

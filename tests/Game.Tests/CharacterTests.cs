@@ -49,6 +49,11 @@ namespace Game.Tests
             m_game.Host.Frames(3);
             Assert.Equal("Hero", m_game.Label(Info + "Left/RoleBaseInfo/Name")); // the role's name and power beside its model
             Assert.Equal(GameUtil.GetLocalPlayer().GetForce().ToString(), m_game.Label(Info + "Left/RoleBaseInfo/Force"));
+            // A level 77 player coming into view leaves the role's own level on the page.
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
+            m_game.Server.Command("GS2U_LookInfoPlayer m_code=2051 m_roleID=2051 m_name=Cid m_career=101 m_race=1 m_sex=1 m_level=77 m_servername=Local m_x=" + at.x + " m_y=" + at.y);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/RemotePlayer_2051") != null, 5), JobsD.Errors(m_game));
+            Assert.Equal("1", m_game.Label(Info + "Left/RoleBaseInfo/Level"));
             const string Listed = "Health, Physical attack, Magic attack, Physical defence, Magic defence, Hit, Critical"; // each once
             const string Own = Info + "Right/AttributeInfo/List";
             Assert.Equal(Listed, Rows(Own));
