@@ -41,5 +41,7 @@ public class AddPointCountDownPanel : UIScene
     protected override void OnUIResLoaded()
     {
         SysPanelUtil.OnClick(this, "BtnClose", Close);
+        // The server's answer (Scene's GS2U_action_point_info reader) fills the count and starts the countdown.
+        Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_get_action_point_info());
     }
 }

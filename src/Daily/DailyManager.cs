@@ -204,7 +204,8 @@ namespace Daily
 
         /// <summary>
         /// Works the state of an activity out again: valid once the player has its level, open
-        /// while the activity table says it runs (activities without times are always open).
+        /// while the server's last phase (else the activity table) says it runs (activities
+        /// without times are always open).
         /// A state other than -1 is set as given.
         /// </summary>
         public void ChangeDailyInfo(DailyType type, int state)
@@ -225,13 +226,18 @@ namespace Daily
             info.state = DailyServerActive(type) ? 1 : 0;
         }
 
-        /// <summary>Whether the activity runs now, as the activity table and the server's state say.</summary>
+        /// <summary>Whether the activity runs now: the server's last phase for it, else the activity table.</summary>
         public static bool DailyServerActive(DailyType type)
         {
             Cfgactivity activity = GetActivity(type);
             if (activity == null)
             {
                 return true;
+            }
+            GS2U_ActivityState last;
+            if (Instance.m_activityStates.TryGetValue(activity.id, out last))
+            {
+                return last.m_phase > 0; // the server's last phase outweighs the table's open column
             }
             return Cfgactivity.IsOpenActivity(activity.id);
         }

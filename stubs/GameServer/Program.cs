@@ -388,8 +388,9 @@ namespace GameServer
             else if (msg is U2GS_get_action_point_info)
             {
                 // The stamina (action points) a new role has: full, the client's max (setup
-                // player_action_point_max, which the config leaves at the client's default, 120).
-                conn.Send(new GS2U_action_point_info { m_value = 120, m_lastUpdateUtcTime = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+                // player_action_point_max, which the config leaves at the client's default, 120); its
+                // time counted from year 0, as the client's GameTime.GetCurServeTime reads server times.
+                conn.Send(new GS2U_action_point_info { m_value = 120, m_lastUpdateUtcTime = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 62167219200UL });
             }
             else if (msg is U2GS_StopMove)
             {

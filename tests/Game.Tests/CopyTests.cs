@@ -137,6 +137,14 @@ namespace Game.Tests
             counts.m_playerDailyCountList[1].m_dailyValue = 1;
             m_game.Server.Broadcast(counts);
             Shows("ShowInfo/Count \"[FFFF00]2[-]/3\"");
+            // The stamina value tapped: the server's stamina and the countdown to the next point, running.
+            Sends("U2GS_get_action_point_info", () => Click("CopyPanel/PublicUI/TopRight/Vitality/Value"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("AddPointCountDownPanel/Point") == "120", 5), m_game.Host.DescribeScreens());
+            string time = m_game.Label("AddPointCountDownPanel/Time");
+            Assert.NotEqual("00:00", time);
+            m_game.Host.Seconds(2);
+            Assert.True(string.CompareOrdinal(m_game.Label("AddPointCountDownPanel/Time"), time) < 0, time + " then " + m_game.Label("AddPointCountDownPanel/Time"));
+            Click("AddPointCountDownPanel/BtnClose");
             Click("CopyPanel/PublicUI/TopLeft/Close");
         }
 

@@ -82,10 +82,16 @@ namespace Game.Tests
             Home();
             int level = GameUtil.GetLocalPlayer().GetProp_Level();
             JobsB.SetLevel(m_game, 12); // the timed activities that run, each with its "open" badge
-            OpenDaily();
-            Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
-            Assert.True(m_game.Host.RunUntil(() => Badges() == "BattleRoyale 1; SquareDance 1", 5), Badges() + JobsB.Errors(m_game));
-            Home();
+            for (int phase = 1; phase >= 0; phase--) // the server opens the dance, then ends it: its row goes
+            {
+                m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=" + phase);
+                Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.Instance.GetActivityState((Daily.ActivityType)22).m_phase == phase, 5));
+                OpenDaily();
+                Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
+                Assert.True(m_game.Host.RunUntil(() => Badges() == (phase == 1 ? "BattleRoyale 1; SquareDance 1" : "BattleRoyale 1"), 5), Badges() + JobsB.Errors(m_game));
+                Home();
+            }
+            m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=1"); // the dance open again, as the table has it
             JobsB.SetLevel(m_game, level);
         }
 
