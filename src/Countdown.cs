@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Counts down the scene's running time on its label: SetTime(t) sets the seconds left (t is a
 /// duration; a server time in the future is taken as the end time), and every Countdown's label
-/// (the main screen's and those a copy's screen adds to its own time label) shows mm:ss until zero.
+/// (the main screen's and those a copy's screen adds to its own time label) shows h:mm:ss (mm:ss under
+/// an hour, as WeaponMaterialManager.TransTimeFormat) until zero.
 /// </summary>
 public class Countdown : MonoBehaviour
 {
@@ -29,7 +30,7 @@ public class Countdown : MonoBehaviour
             return;
         }
         int left = Mathf.Max(0, Mathf.CeilToInt(s_endTime - Time.time));
-        m_label.text = string.Format("{0:D2}:{1:D2}", left / 60, left - left / 60 * 60);
+        m_label.text = Singleton<WeaponMaterialManager>.Instance.TransTimeFormat((uint)left);
     }
 
     private void Update()

@@ -22,7 +22,7 @@ namespace PelnoTra
             public int Count { get { return m_left.Count; } }
 
             internal float Get(uint id) { float v; return m_left.TryGetValue(id, out v) ? v : 0f; }
-            internal void Set(uint id, float seconds) { if (seconds > 0) m_left[id] = seconds; else m_left.Remove(id); }
+            internal void Set(uint id, float ms) { if (ms > 0) m_left[id] = ms; else m_left.Remove(id); }
             internal void Clear() { m_left.Clear(); }
 
             internal void Tick(float dt)
@@ -79,7 +79,7 @@ namespace PelnoTra
 
         public void Tick(float dt)
         {
-            skillCD.Tick(dt);
+            skillCD.Tick(dt * 1000f);
             if (m_globalCD > 0) m_globalCD -= dt;
             if (m_comboTime > 0)
             {
@@ -172,7 +172,7 @@ namespace PelnoTra
 
         public bool IsSkillInCD(int skillId) { return skillCD.Contains(skillId); }
 
-        /// <summary>Seconds left of skill `skillId`'s cooldown.</summary>
+        /// <summary>Milliseconds left of skill `skillId`'s cooldown.</summary>
         public double GetSkillCD(int skillId) { return skillId < 0 ? 0 : skillCD.Get((uint)skillId); }
         public double GetSkillCD(uint skillId) { return skillCD.Get(skillId); }
 
@@ -181,7 +181,7 @@ namespace PelnoTra
         {
             SkillProtoClient proto = Singleton<SkillManager>.Instance.GetSkillProto(skillId);
             if (proto != null)
-                skillCD.Set((uint)skillId, proto.m_cd / 1000f);
+                skillCD.Set((uint)skillId, proto.m_cd);
             m_globalCD = GlobalCD;
             if (m_owner != null)
                 Game.Sig.skill.emit_SetCD(m_owner.code, skillId);
@@ -190,7 +190,7 @@ namespace PelnoTra
         /// <summary>The server sets skill `skillId`'s remaining cooldown (milliseconds).</summary>
         public void SetSkillNowCD(uint skillId, uint cdMs)
         {
-            skillCD.Set(skillId, cdMs / 1000f);
+            skillCD.Set(skillId, cdMs);
             if (m_owner != null)
                 Game.Sig.skill.emit_SetCD(m_owner.code, (int)skillId);
         }

@@ -887,6 +887,9 @@ namespace Game.Tests
             OpenDaily();
             Sends("U2GS_ApplyDance", () => Click(Row("Square Dance") + "btn"));
             ToMap(2); // the server takes the dancer there
+            ulong now = GameTime.GetCurTime, noon = now - now % 86400 + 12 * 3600; // the dance runs all day: 12 h left at noon
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)noon });
+            Assert.True(m_game.Host.RunUntil(() => GameTime.GetCurTime >= noon && GameTime.GetCurTime < noon + 5, 3));
             GS2U_ActionList dances = new GS2U_ActionList { m_correctID = 102 };
             dances.m_danceIDs.AddRange(new uint[] { 101, 102, 103, 104 });
             m_game.Server.Broadcast(dances);
@@ -894,6 +897,8 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TSDPanel"), 5), JobsB.Errors(m_game));
             Assert.Contains("yellowBtn/dance sprite Dance_Bliss", m_game.Host.DescribeScreens());
             See(tsd + "Bar/Label", "Dance experience today: 0/25K");
+            Assert.StartsWith("11:59:", m_game.Label("MainPanel/TopRight/ActivityOffset/countDown/value")); // the main screen counts down the hours
+            m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             int mark = m_game.Mark();
             Click(tsd + "yellowBtn");
             Assert.True(m_game.WaitForClientMessage("U2GS_SelectDanceID", mark), JobsB.Errors(m_game));

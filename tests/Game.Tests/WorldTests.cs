@@ -112,10 +112,13 @@ namespace Game.Tests
                 Assert.True(Host.RunUntil(() => Player.IsXState(UniScene.EntityState.Idle) && Player.skills.IsNotInGlobalCD(), 5));
                 Assert.True(Host.Click(SkillBar + "Skill_0/Button"));
                 Assert.True(Casts(10102, 7001), Player.fsm.GetCurrentState() + m_game.GameErrors);
-                // The server's answer to the cast and its cooldown: the button shows the cooldown.
+                // The server's answer to the cast and its cooldown: the button shows the cooldown, its cover
+                // taking the time left in milliseconds as the server sent it.
                 m_game.Server.Command("GS2U_UseSkillToObject m_userCode=" + Player.code + " m_skillId=10102");
                 m_game.Server.Command("GS2U_ReduceCD m_skillId=10102 m_cd=3000");
                 Assert.True(Host.RunUntil(() => Host.Find(SkillBar + "Skill_0/Button/Foreground").GetComponent<UISprite>().fillAmount > 0, 3), m_game.GameErrors);
+                Func<SkillCDShow> cover = () => Host.Find(SkillBar + "Skill_0/Button").GetComponent<SkillCDShow>();
+                Assert.True(Host.RunUntil(() => cover() != null && cover().skillCDRemainTime > 2000, 3), cover()?.skillCDRemainTime + m_game.GameErrors);
             }
             finally
             {
