@@ -292,12 +292,9 @@ public class MainMenuPanel : UIScene
             case TMenuType.Rune: Rune.RunePanel.Open(); break;
             case TMenuType.Notice: NoticePanel.OpenPanel(0); break;
             case TMenuType.Guild:
-                // As the guild task does, the list or the guild's form is asked for; the form's answer opens the guild screen.
+                // As the guild task does, the list or the guild's form is asked for; the answer opens the guild list or the guild screen.
                 if (PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID) == 0)
-                {
-                    Guild.OtherGuildPanel.Open();
                     Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_GuildList { m_requestPageNumber = 1 });
-                }
                 else Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_OpenGuildForm());
                 break;
             case TMenuType.Closet: Closet.UI.ClosetPanel.Open(); break;

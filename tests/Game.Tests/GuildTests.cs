@@ -43,7 +43,7 @@ namespace Game.Tests
             m_game.Host.Frames(2);
         }
 
-        /// <summary>The hero in no guild clicks System, Guild: the guild list opens; the server sends the first of two pages, two guilds.</summary>
+        /// <summary>The hero in no guild clicks System, Guild: the server sends the first of two pages, two guilds, which opens the guild list.</summary>
         private void NoGuildAndList()
         {
             CloseStray();
@@ -55,14 +55,14 @@ namespace Game.Tests
             Click("MainPanel/BottomLeft/System");
             int mark = m_game.Mark();
             Sends("U2GS_GuildList", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
-            Shows("Top/LblName \"None\"");
-            foreach (UnityEngine.Transform row in m_game.Host.Find("OtherGuildPanel/List/List").transform) // no blank row before the list
-                Assert.False(row.gameObject.activeSelf && row.Find("Lbl1").GetComponent<UILabel>().text == "", row.name);
             GS2U_GuildList list = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 2 };
             list.m_guildList.Add(new GuildInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new GuildInfo { m_guildID = 8, m_guildName = "Owls", m_leaderName = "Bea", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
             m_game.Server.Broadcast(list);
             Shows("List/List/8/Lbl1 \"Owls\"");
+            Shows("Top/LblName \"None\"");
+            foreach (UnityEngine.Transform row in m_game.Host.Find("OtherGuildPanel/List/List").transform) // no blank row
+                Assert.False(row.gameObject.activeSelf && row.Find("Lbl1").GetComponent<UILabel>().text == "", row.name);
             // The buttons say what they do; a row offers Apply alone.
             Shows("List/List/8/apply/Label \"Apply\"");
             Assert.False(m_game.Host.Find("OtherGuildPanel/List/List/8/applyed").activeSelf);
@@ -116,6 +116,22 @@ namespace Game.Tests
             Assert.Contains("m_guildID=12", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_RequestJoinGuild_Ack { m_guildID = 12 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/12/applyed").activeSelf, 5), JobsB.Errors(m_game));
+            Click("OtherGuildPanel/Static/ButtonClose");
+            // A second visit, the server now listing two other guilds: only their rows show.
+            m_game.Host.Seconds(1.6f);
+            Click("MainPanel/BottomLeft/System");
+            Sends("U2GS_GuildList", () => Click("MainMenuPanel/Anchor/Grid/Guild"));
+            GS2U_GuildList again = new GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
+            again.m_guildList.Add(new GuildInfo { m_guildID = 21, m_guildName = "Hawks", m_leaderName = "Eve", m_guildLevel = 1, m_memberNumber = 4, m_maxMemberNumber = 20 });
+            again.m_guildList.Add(new GuildInfo { m_guildID = 22, m_guildName = "Foxes", m_leaderName = "Fay", m_guildLevel = 1, m_memberNumber = 2, m_maxMemberNumber = 20 });
+            m_game.Server.Broadcast(again);
+            Shows("List/List/22/Lbl1 \"Foxes\"");
+            List<string> rows = new List<string>();
+            foreach (UnityEngine.Transform r in m_game.Host.Find("OtherGuildPanel/List/List").transform)
+                if (r.gameObject.activeSelf) rows.Add(r.name + " " + r.Find("Lbl1").GetComponent<UILabel>().text);
+            Assert.Equal(new[] { "21 Hawks", "22 Foxes" }, rows);
+            Sends("U2GS_RequestJoinGuild", () => Click("OtherGuildPanel/List/List/22/apply"));
+            Assert.Contains("m_guildID=22", m_game.ServerLog);
             Click("OtherGuildPanel/Static/ButtonClose");
         }
 

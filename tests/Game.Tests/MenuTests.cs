@@ -54,7 +54,13 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2SimpleList_Requets", mark));
             Assert.True(m_game.Host.Click("NewTeamHallPanel/PublicUI/TopLeft/Close"));
 
+            mark = m_game.Mark();
             Menu("Guild");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GuildList", mark));
+            Network.Messages.GS2U_GuildList list = new Network.Messages.GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
+            list.m_guildList.Add(new Network.Messages.GuildInfo { m_guildID = 7, m_guildName = "Knights", m_memberNumber = 3, m_maxMemberNumber = 20 });
+            list.m_guildList.Add(new Network.Messages.GuildInfo { m_guildID = 8, m_guildName = "Owls", m_memberNumber = 5, m_maxMemberNumber = 20 });
+            m_game.Server.Broadcast(list);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("OtherGuildPanel"), 5), m_game.Host.DescribeScreens());
             Assert.Equal("None", m_game.Label("OtherGuildPanel/Top/LblName"));
             Assert.True(m_game.Host.Click("OtherGuildPanel/Static/ButtonClose"));
