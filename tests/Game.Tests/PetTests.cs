@@ -40,6 +40,8 @@ namespace Game.Tests
             Assert.Equal("Snowy", m_game.Label(Info + "Info/PetName"));
             Assert.Equal("Pets", m_game.Label("RidePetPanel/PublicUI/TogglesOffset/Toggles/RidePet/Name"));
             Assert.Equal("Rest", m_game.Label(Info + "Info/BtnRest/Label"));
+            Assert.Equal("1 1", Lit(Info + "List/0/Star") + " " + Lit(Info + "List/1/Star")); // each pet's row shows its star
+            Assert.False(m_game.Host.Find(Info + "List/SpSelect/Star").activeInHierarchy || m_game.Host.Find(Info + "List/back/Star").activeInHierarchy); // the selection mark has no star row of its own
             JobsD.Sends(m_game, "U2GS_HideMountPet", () => JobsD.Click(m_game, Info + "Info/BtnRest"));
             m_game.Server.Command("GS2U_UpdatePetStatus m_petID=1 m_status=" + (int)TState.BattleOut);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Info + "Info/BtnFight").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
@@ -139,8 +141,10 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Edit + "petCount/value") == "1/2", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             Assert.Equal("Add all Save", m_game.Label(Edit + "oneKeyBtn/Label") + " " + m_game.Label(Edit + "saveBtn/Label"));
             Assert.Equal("3 1", Lit(Edit + "info/panel/grid/0/stars") + " " + Lit(Edit + "info/panel/grid/1/stars"));
+            Assert.False(m_game.Host.Find(Edit + "pets/1/stars").activeSelf || m_game.Host.Find(Edit + "pets/3/stars").activeSelf); // empty slots show no stars
             JobsD.Click(m_game, Edit + "oneKeyBtn");
             Assert.Equal("80", m_game.Label(Edit + "fight/value")); // the fox, the one at home
+            Assert.True(m_game.Host.Find(Edit + "pets/1/stars").activeSelf && !m_game.Host.Find(Edit + "pets/2/stars").activeSelf); // the fox's slot shows its star, the next slot still none
             Assert.Equal(1, Lit(Edit + "pets/1/stars"));
             JobsD.Click(m_game, Edit + "saveBtn");
             Assert.Equal("0/2", m_game.Label(Territory + "exploitSelect/petCount/value"));
