@@ -92,7 +92,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_PetAssistBattle", () => JobsD.Click(m_game, Slots + "OneKeyButton"));
             m_game.Server.Command("GS2U_PetAssistUpdateSlot m_slot=1 m_petID=2");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "AssistPet/Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
-            Assert.Equal("3 1", Lit(Slots + "AssistPet/Assist_0/Star") + " " + Lit(Slots + "AssistPet/Assist_1/Star"));
+            Assert.Equal("3 1 0", Lit(Slots + "AssistPet/Assist_0/Star") + " " + Lit(Slots + "AssistPet/Assist_1/Star") + " " + Lit(Slots + "AssistPet/Assist_2/Star")); // an empty slot shows none
         }
 
         /// <summary>System, Pet territory, then the server's territory answer that opens the screen (the first territory exploited).</summary>
