@@ -11,6 +11,7 @@ namespace PelnoTra
 {
     public enum DamageType
     {
+            Damage,
             AddSelfHp,
             AddSelfHpRate,
     }

@@ -49,7 +49,7 @@ namespace PelnoTra
                 m_skillId = msg.m_skillId;
                 m_damageHp = msg.m_damageHp;
             }
-            m_realDamageHp = m_damageHp;
+            m_realDamageHp = new List<int>();
         }
 
         public override MessageType GetId()

@@ -119,9 +119,21 @@ namespace Game.Tests
                 Assert.True(Host.RunUntil(() => Host.Find(SkillBar + "Skill_0/Button/Foreground").GetComponent<UISprite>().fillAmount > 0, 3), m_game.GameErrors);
                 Func<SkillCDShow> cover = () => Host.Find(SkillBar + "Skill_0/Button").GetComponent<SkillCDShow>();
                 Assert.True(Host.RunUntil(() => cover() != null && cover().skillCDRemainTime > 2000, 3), cover()?.skillCDRemainTime + m_game.GameErrors);
+                // The results: the slime hits the hero for 15 (85%), two hits fell the wolf, the bash takes 20 of the slime's 120
+                // and steals 10 back. Each keeps the hp left, and the hero's head bar reads it again once the next battle props redraw it.
+                m_game.Server.Command("GS2U_AttackResult m_userCode=7001 m_targetCode=" + Player.code + " m_skillId=10101 m_damageHp[0]=-15 m_bhp_per=85 m_ahp_per=100");
+                m_game.Server.Command("GS2U_AttackResult m_userCode=" + Player.code + " m_targetCode=7002 m_skillId=10102 m_damageHp[0]=-200 m_damageHp[1]=-200 m_bhp_per=0 m_ahp_per=85");
+                m_game.Server.Command("GS2U_AttackResult m_userCode=" + Player.code + " m_targetCode=7001 m_skillId=10102 m_damageHp[0]=-20 m_bhp_per=83 m_ahp_per=95 m_arList[0].m_type=1 m_arList[0].m_value=10");
+                Assert.True(Host.RunUntil(() => Player.props.GetBaseProp<int>(RolebaseAttribute.HpPerecnt) == 95, 3), m_game.GameErrors);
+                m_game.Server.Broadcast(new GS2U_AllBattleProp { m_code = Player.code, m_battlePropInfo = { new BattlePropInfo { m_type = (int)AllBattleProp.PriProp_HP, m_value = 100 } } });
+                Host.Frames(10);
+                Assert.Equal(0.95f, Host.Find("MainPanel/TopLeft/MyHeadOffset/BloodChange/Change").GetComponent<UIProgressBar>().value, 3);
+                Assert.Equal(95, Player.props.GetBaseProp<int>(RolebaseAttribute.Hp));
+                Assert.Equal(100, PelnoTra.WorldState.activeScene.Find<Character>(7001).props.GetBaseProp<int>(RolebaseAttribute.Hp));
             }
             finally
             {
+                m_game.Server.Command("GS2U_BuffHurt m_code=" + Player.code + " m_buffID=1 m_buffUID=57 m_damageHp=5 m_hp_per=100");
                 m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 7001, 7002 } });
                 Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(7001) == null, 3);
             }
