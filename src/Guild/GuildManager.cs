@@ -485,10 +485,6 @@ namespace Guild
         /// <summary>Asks for the sign-up list; its answer opens the guild battle screen.</summary>
         public void OpenGuildBattleSignUpPanel()
         {
-            if (guildBattleInfo != null)
-            {
-                GuildBattlePanel.Open(guildBattleInfo);
-            }
             Networker.Instance.SendMessage(new U2GS_GuildBattleApply_Request());
         }
 
@@ -760,7 +756,7 @@ namespace Guild
             guildBattleInfo = msg;
             isBattleMatchOver = msg.m_targetGuildID > 0;
             GuildBattlePanel panel = GuildBattlePanel.Open(msg);
-            // A screen already drawn (with the last answer, at the click, or before the sign-up) draws this one.
+            // A screen already drawn (before the sign-up) draws this one.
             if (panel != null && panel.hasLoaded) panel.SignUpCallBack(msg);
         }
 

@@ -478,6 +478,17 @@ namespace Game.Tests
             m_game.Server.Broadcast(apply);
             Shows("List/List/8/Lbl1 \"Owls\"");
             Shows("battle/enemy/name \"Owls\"");
+            // Closed and asked again: the screen waits for the answer, which has no rival: Owls shows nowhere.
+            Click("GuildBattlePanel/Static/ButtonClose");
+            Sends("U2GS_GuildBattleApply_Request", () => Click("MyGuildPanel/BtnZC"));
+            m_game.Host.Frames(2);
+            Assert.Null(m_game.Host.Screen<GuildBattlePanel>());
+            apply = new GS2U_GuildBattleApply { m_selfGuildID = 7 };
+            apply.m_list.Add(new GuildBattleInfo { m_guildID = 7, m_guildName = "Knights", m_leaderName = "Ann", m_fightForce = 900, m_guildLevel = 1 });
+            apply.m_list.Add(new GuildBattleInfo { m_guildID = 9, m_guildName = "Foxes", m_leaderName = "Cid", m_fightForce = 800, m_guildLevel = 3 });
+            m_game.Server.Broadcast(apply);
+            Shows("List/List/9/Lbl1 \"Foxes\"");
+            Assert.DoesNotContain("Owls", m_game.Host.DescribeScreens());
             // Out of the guild and into one again: Guild battle waits for the new sign-up list.
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
             InGuild();
