@@ -86,10 +86,15 @@ public class RedEnvelopePanel : UIScene
         m_historyPage = rootTransform.Find("Anchor/HistoryPage");
         Singleton<RedEnvelopeManager>.Instance.m_historyChanged += ShowHistory;
         // A grabbed envelope, or a fresh detail of one, joins the manager's records after its
-        // handler has run (it was bound first).
+        // handler has run (it was bound first); the detail a row asked for opens on the fresh one.
         m_msgReg = new NetMessageReg(
             NetMessageReg.Bind<GS2U_RobRedEnvelopeAck>(msg => ShowList()),
-            NetMessageReg.Bind<GS2U_RedEnvelopeInfoAck>(msg => ShowList()));
+            NetMessageReg.Bind<GS2U_RedEnvelopeInfoAck>(msg =>
+            {
+                ShowList();
+                if (msg.m_red.m_baseInfo.m_redUID == Singleton<RedEnvelopeManager>.Instance.curSelectRedID)
+                    RedEnvelopeDetailHistoryPanel.Open();
+            }));
         ShowPage();
     }
 
@@ -124,8 +129,8 @@ public class RedEnvelopePanel : UIScene
     }
 
     /// <summary>The list page: one row per envelope the player has opened (the manager's latest
-    /// record of it), with its sender and the money taken of all; a row asks for its detail and
-    /// shows it.</summary>
+    /// record of it), with its sender and the money taken of all; a row asks for its detail, shown
+    /// when it comes.</summary>
     private void ShowList()
     {
         RedEnvelopeManager mgr = Singleton<RedEnvelopeManager>.Instance;
@@ -140,11 +145,7 @@ public class RedEnvelopePanel : UIScene
             redEnvelopeBaseInfo red = mgr.GetDetailHistoryByRedID(ids[i]).m_baseInfo;
             Transform row = Row(m_listPage, i, red.m_creatorName, red.m_takenMoney + "/" + red.m_allMoney);
             ulong id = ids[i];
-            UIEventListener.Get(row.gameObject).onClick = go =>
-            {
-                mgr.RedEnvelopeInfo(id);
-                RedEnvelopeDetailHistoryPanel.Open();
-            };
+            UIEventListener.Get(row.gameObject).onClick = go => mgr.RedEnvelopeInfo(id);
         }
         HideRows(m_listPage, ids.Count);
     }

@@ -269,12 +269,18 @@ namespace Game.Tests
             Shows("HistoryPage/0/Name \"Bob\"");
             Shows("HistoryPage/0/Money \"20\"");
             Shows("HistoryPage/1/Name \"Ann\"");
-            // A listed envelope shows its detail.
+            // A listed envelope shows its detail as the server tells it now (one more taker).
             Click("RedEnvelopePanel/Anchor/Tabs/List");
             mark = m_game.Mark();
             Sends("U2GS_RedEnvelopeInfo", "RedEnvelopePanel/Anchor/ListPage/0");
             Assert.Contains("m_redUID=72", m_game.ServerLog.Substring(mark));
+            GS2U_RedEnvelopeInfoAck info = new GS2U_RedEnvelopeInfoAck { m_red = new redEnvelopeInfo { m_baseInfo = new redEnvelopeBaseInfo { m_redUID = 72, m_targetType = 1, m_creatorName = "Bob", m_takenMoney = 45, m_allMoney = 100, m_takenNumber = 3, m_allNumber = 5 } } };
+            info.m_red.m_takenList.Add(new takeHistory { m_takeName = "Hero", m_takeMoney = 20 });
+            info.m_red.m_takenList.Add(new takeHistory { m_takeName = "Dan", m_takeMoney = 15 });
+            m_game.Server.Broadcast(info);
             Shows("DetailPage/Head/Name \"Bob\"");
+            Shows("More/Info/Money \"45/100\"");
+            Shows("More/Info/Number \"Taken: 3/5\"");
             world.m_props[0].m_value = 0;
             m_game.Server.Broadcast(world);
             m_game.CloseScreens();
