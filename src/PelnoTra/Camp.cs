@@ -11,10 +11,10 @@ namespace PelnoTra
 {
     public enum Camp
     {
-            CampBlueBattle,
-            CampRedBattle,
-            CampPlayer,
-            CampMonsterFriendly,
             CampMonsterEnemies,
+            CampPlayer,
+            CampRedBattle,
+            CampBlueBattle,
+            CampMonsterFriendly,
     }
 }

@@ -119,11 +119,18 @@ namespace Game.Tests
                 Assert.True(Host.RunUntil(() => Host.Find(SkillBar + "Skill_0/Button/Foreground").GetComponent<UISprite>().fillAmount > 0, 3), m_game.GameErrors);
                 Func<SkillCDShow> cover = () => Host.Find(SkillBar + "Skill_0/Button").GetComponent<SkillCDShow>();
                 Assert.True(Host.RunUntil(() => cover() != null && cover().skillCDRemainTime > 2000, 3), cover()?.skillCDRemainTime + m_game.GameErrors);
+                // With the monsters gone, another player beside the player in town (a peace map) is no target.
+                m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 7001, 7002 } });
+                UnityEngine.Vector2 at = Player.position2d + new UnityEngine.Vector2(1, 0);
+                m_game.Server.Command("GS2U_LookInfoPlayer m_code=2009 m_roleID=2009 m_name=Ann m_career=101 m_race=1 m_sex=2 m_level=30 m_servername=Local m_x=" + at.x + " m_y=" + at.y);
+                Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(2009) != null && PelnoTra.WorldState.activeScene.FindEntity(7001) == null && Player.IsXState(UniScene.EntityState.Idle) && Player.skills.IsNotInGlobalCD(), 5), m_game.GameErrors);
+                Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/AttackButton"));
+                Assert.False(Casts(10101, 2009), "attacked the other player" + m_game.GameErrors);
             }
             finally
             {
-                m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 7001, 7002 } });
-                Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(7001) == null, 3);
+                m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 7001, 7002, 2009 } });
+                Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(7001) == null && PelnoTra.WorldState.activeScene.FindEntity(2009) == null, 3);
             }
         }
 
