@@ -103,13 +103,18 @@ namespace Game.Tests
             JobsE.Menu(m_game, "Bussy");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_QuerySelfTrade", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell"));
-            GS2U_QueryTrade mine = new GS2U_QueryTrade { m_opCode = 1, m_pageNumber = 1 };
+            GS2U_QueryTrade mine = new GS2U_QueryTrade { m_opCode = 3, m_pageNumber = 1 }; // the own-listings query's code
             mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 81, m_itemID = 10001, m_pileCount = 5, m_diamond = 40, m_sellType = 2, m_quality = 0, m_putTime = 10 });
             mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 82, m_itemID = 10002, m_pileCount = 2, m_diamond = 25, m_sellType = 2, m_quality = 0, m_putTime = 20 });
             m_game.Server.Broadcast(mine);
             const string Sell = "BussyPanel/PanelOffset/Sell/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "OnShelf/Clone/Price") == "40", 3), JobsE.Errors(m_game));
             Assert.Equal("25", m_game.Label(Sell + "OnShelf/Item0/Price"));
+            GS2U_QueryTrade search = new GS2U_QueryTrade { m_opCode = 1, m_pageNumber = 1 }; // a market search's answer is not the shelf's
+            search.m_queryTradeList.Add(new QueryTradeList { m_orderID = 91, m_itemID = 10002, m_pileCount = 1, m_diamond = 99, m_sellType = 1, m_quality = 0, m_putTime = 30 });
+            m_game.Server.Broadcast(search);
+            m_game.Host.Frames(5);
+            Assert.Equal("25 40", m_game.Label(Sell + "OnShelf/Item0/Price") + " " + m_game.Label(Sell + "OnShelf/Clone/Price"));
             // A bag item is listed: the market's prices for it, a price typed in, Sell.
             GameObject potionRow = JobsE.Rows(m_game, Sell + "CanSell").Find(row => UIEventListener.Get(row).parameter is Goods.GoodsInfoBase g && g.m_id == 10001);
             Assert.True(potionRow != null, "no potion among the goods to sell" + JobsE.Errors(m_game));

@@ -33,7 +33,7 @@ namespace Network.Messages
         public enum E_OpCode
         {
             Query_All = 0,
-            Query_Selfs = 1,
+            Query_Selfs = 3,
         }
 
         public override int Serialize(BinaryWriter writer)
