@@ -285,6 +285,7 @@ namespace Game.Tests
             Assert.Equal("15", m_game.Host.Find("EquipTips/Anchor/Offset/EquipForce/Force").GetComponent<UIArrayTexture>().text);
             Assert.Contains("Info(Clone)/Value \"7  [2～8]\"", m_game.Host.DescribeScreens());
             Assert.DoesNotContain("Random property", m_game.Host.DescribeScreens()); // both rolls listed, none shown as still to come
+            Assert.False(m_game.Host.Find("EquipTips/Anchor/Offset/Panel/Attribute").transform.Cast<UnityEngine.Transform>().First(r => r.gameObject.activeSelf && r.name == "PageName(Clone)" && r.GetComponent<UILabel>().text == "Base properties").Find("Line").gameObject.activeSelf); // the base header has no line
             Assert.Equal("Wear", m_game.Label(Buttons + "ButtonOne/Text"));
             Assert.Equal("Refine", m_game.Label(Buttons + "ButtonTwo/Text"));
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));

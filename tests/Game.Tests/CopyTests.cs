@@ -330,6 +330,7 @@ namespace Game.Tests
             // Each drop shows its own count: 2 potions; the one book shows none (a count shows above 1).
             Shows("DropItem/Clone(Clone)/Item(Clone)/Num \"2\"");
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.Host.DescribeScreens(), "DropItem/Clone\\(Clone\\)/Item\\(Clone\\)/Num "));
+            Assert.False(m_game.Host.Find("CopyResultPanel/Anchor/Offset/Items/noAwardTips").activeSelf); // not an assist run: no "no award" tip
             Sends("U2GS_LeaveCopyMap", () => Click("CopyResultPanel/Anchor/Offset/LeavePrompt"));
             m_game.Server.Command("GS2U_TeamReset m_reason=0");
         }

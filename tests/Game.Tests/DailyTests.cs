@@ -475,6 +475,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find(copies + "cloud_2").activeSelf); // the copies above the hero's level stay under their clouds
             Click(copies + "Item_1");
             See("DailyEnterPanel/PanelOffset/Bottom1/Des/Label", "Keep the miners safe in the pit; every wave cleared yields ore.");
+            Assert.False(m_game.Host.Find("DailyEnterPanel/PanelOffset/Bottom1/Count/AddBtn").activeSelf || m_game.Host.Find("DailyEnterPanel/PanelOffset/Bottom1/Count/BuyCount").activeSelf); // no entries to buy here
             See("DailyEnterPanel/PanelOffset/Bottom1/Team/Label", "Find team");
             Click("DailyEnterPanel/PanelOffset/Bottom1/Team"); // no team yet: the team hall opens with this copy picked
             const string hall = "NewTeamHallPanel/PanelOffset/NewTeamHallPanel/";

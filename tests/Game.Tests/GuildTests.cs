@@ -708,6 +708,7 @@ namespace Game.Tests
             Wishes();
             Shows("grid/0/process/num \"1/5\"");
             Assert.False(m_game.Host.Find("GuildDonatePanel/tmp").activeInHierarchy); // the row template stays hidden
+            Assert.False(m_game.Host.Find("GuildDonatePanel/recordPanel").activeSelf); // the record waits for its button
             Shows("grid/0/contributeBtn/Label \"Give\"");
             Click("GuildDonatePanel/contributePanel/grid/0/contributeBtn");
             // Ann still wants 4: + gives 2; Max then + past the 4 gets the game's tip.
@@ -737,6 +738,7 @@ namespace Game.Tests
         {
             Wishes();
             Shows("recordBtn/Label \"Record\"");
+            Assert.False(m_game.Host.Find("GuildDonatePanel/recordPanel").activeSelf); // the record waits for its button
             Sends("U2GS_GuildLoopTask_History_Request", () => Click("GuildDonatePanel/recordBtn"));
             GS2U_GuildLoopTask_History_Ack ack = new GS2U_GuildLoopTask_History_Ack();
             ack.m_list.Add(new GuildLoopTaskGiveHistory2 { m_level = 12, m_history = new GuildLoopTaskGiveHistory { m_roleID = 501, m_roleName = "Ann", m_tarRoleID = LPersistentData.lpRoleId, m_tarRoleName = "Hero", m_itemID = 10001, m_itemNum = 2 } });
@@ -745,6 +747,7 @@ namespace Game.Tests
             Shows("name \"Ann\"");
             Shows("name \"Bea\"");
             Shows("opType \"Received\"");
+            Assert.True(m_game.Host.Find("GuildDonatePanel/recordPanel").activeSelf);
             Assert.False(m_game.Host.Find("GuildDonatePanel/recordPanel/tmp").activeInHierarchy); // the record's row template stays hidden
             CloseStray();
         }

@@ -121,6 +121,7 @@ namespace Game.Tests
                 m_content = "{\"text\":\"Version 1.1: pets and homes\"}" });
             string label = "NoticePanel/Anchor/Offset/Contents/New_Substance/DragableLabel_Component/Label";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(label) == "Version 1.1: pets and homes", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.Host.Find("NoticePanel/Anchor/Offset/Contents/Texture_Notice/Texture/NoNotice").activeSelf); // no picture notices
             Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NoticePanel"), 2));
         }

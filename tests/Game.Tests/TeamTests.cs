@@ -444,9 +444,11 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_TeamLeaderStartCopymap");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamQuickStartPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Ready", m_game.Label("NewTeamQuickStartPanel/ok/Label"));
+            Assert.False(m_game.Host.Find("NewTeamQuickStartPanel/enterTips").activeSelf); // the entering tip waits for Ready
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click("NewTeamQuickStartPanel/ok"));
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.True(m_game.Host.Find("NewTeamQuickStartPanel/enterTips").activeSelf);
             Assert.Contains("m_operatedID=1", m_game.ServerLog.Substring(mark));
             m_game.CloseScreens();
             m_game.Server.Command("GS2U_TeamReset m_reason=0");

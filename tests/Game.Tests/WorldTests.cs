@@ -502,6 +502,7 @@ namespace Game.Tests
             WearWeapon(0);
             m_game.Server.Command("GS2U_SpecificEvent_Sync m_eventID=2 m_initOrSettle=true m_scheduleID=1");
             Assert.True(Host.RunUntil(() => Host.Find(skill) != null && Host.Find(skill).activeInHierarchy, 5), Host.DescribeScreens() + m_game.GameErrors);
+            Assert.False(Host.Find("SpecificEventPanel/UIAchor/WeaponSkill").activeSelf); // the weapon event's button stays hidden
             // Without a weapon the lock covers the button and tells why.
             Assert.True(Host.Click(skill + "/Lock"));
             Assert.True(Host.RunUntil(() => m_game.Label("SystemPromptPanel/Anchor/Label") == "Put on a weapon to use this skill.", 5), Host.DescribeScreens());
