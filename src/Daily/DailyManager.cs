@@ -454,8 +454,10 @@ namespace Daily
             }
             if (!CheckValid(type))
             {
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt,
-                    string.Format(TextManager.GetText_S(TextDef.daily_open_level), cfg.level), null, null, 0, MsgPriority.Low, true, true);
+                DailyInfo info = GetDailyInfo(type); // with the level reached, a timed activity that isn't running: its times
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, info != null && info.isValid
+                    ? string.Format(TextManager.GetText_S(TextDef.daily_open_time), cfg.time)
+                    : string.Format(TextManager.GetText_S(TextDef.daily_open_level), cfg.level), null, null, 0, MsgPriority.Low, true, true);
                 return;
             }
             if (type == DailyType.BattleRoyale)

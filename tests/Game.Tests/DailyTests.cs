@@ -93,6 +93,20 @@ namespace Game.Tests
             }
             m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=1"); // the dance open again, as the table has it
             JobsB.SetLevel(m_game, level);
+
+            // The server ends the battle royale while its row is picked: Join tells its times, not a level, and sends nothing.
+            OpenDaily();
+            Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
+            Click("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid/BattleRoyale/BG");
+            m_game.Server.Command("GS2U_ActivityState m_activityID=25 m_phase=0");
+            Assert.True(m_game.Host.RunUntil(() => !Daily.DailyManager.DailyServerActive(Daily.DailyType.BattleRoyale), 5));
+            int closed = m_game.Mark();
+            Click("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/awards/btn");
+            Tip("Open: Daily 00:00-23:59. "); // its sessions (the text leaves a space for a next line)
+            Assert.False(m_game.ServerLog.Substring(closed).Contains("-> U2GS_AliveMaxForce") || m_game.ServerLog.Substring(closed).Contains("-> U2GS_EnterCopyMap"));
+            m_game.Server.Command("GS2U_ActivityState m_activityID=25 m_phase=1"); // open again, as the table has it
+            Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.DailyServerActive(Daily.DailyType.BattleRoyale), 5));
+            Home();
         }
 
         /// <summary>Each timed activity's row with the state badge it shows.</summary>
