@@ -687,6 +687,7 @@ namespace Goods
             }
             if (updateItemQuickUse != null)
             {
+                MainPanel.m_mainPanel.itemQuickUse.rootTransform.localScale = Vector3.one; // hidden (scale zero) when its list ran out
                 updateItemQuickUse(itemQuickUseList[0]);
             }
         }

@@ -48,13 +48,27 @@ namespace MountAndPet
             m_grid = rootTransform.Find("Anchor/Grid");
             m_template = rootTransform.Find("Anchor/Item").gameObject;
             m_template.SetActive(false);
+            MAndPManager.Instance.OnUpdatePetSkill += OnUpdatePetSkill;
             UpdateSkills();
+        }
+
+        protected override void OnPreDestroy()
+        {
+            base.OnPreDestroy();
+            if (null != MAndPManager.Instance)
+                MAndPManager.Instance.OnUpdatePetSkill -= OnUpdatePetSkill;
+        }
+
+        private void OnUpdatePetSkill(MAPNode info)
+        {
+            if (info == s_pet)
+                UpdateSkills();
         }
 
         public override void OnUpdate()
         {
             base.OnUpdate();
-            // The pet's skill list is replaced when the server answers a level-up.
+            // The pet's skill list is replaced when the server sends the pet anew.
             if (s_pet != null && m_grid != null && m_grid.childCount != s_pet.SkillList.Count)
                 UpdateSkills();
         }

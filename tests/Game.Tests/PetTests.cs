@@ -511,6 +511,14 @@ namespace Game.Tests
             Assert.Contains("m_petSkillId=5001", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_UpdatePetSkill { m_petID = 1, m_skillInfo = new PetSkillBaseInfo { m_petSkillId = 5001, m_petSkillLv = 2, m_petSkillIsUnlock = 1 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(skill + "infos/currentDesc") == "Deals 180 damage.", 5), JobsD.Errors(m_game));
+            JobsD.Click(m_game, skill + "Update"); // the level-up screen: Upgrade on the second row
+            const string Row = "RideablePetSkillUpPanel/Anchor/Grid/5002/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Row + "Level") == "LV.1", 5), JobsD.Errors(m_game));
+            int mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_PetSkillOperate", () => JobsD.Click(m_game, Row + "BtnUp"));
+            Assert.Contains("m_operationType=2 m_petID=1 m_petSkillId=5002", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_UpdatePetSkill { m_petID = 1, m_skillInfo = new PetSkillBaseInfo { m_petSkillId = 5002, m_petSkillLv = 2, m_petSkillIsUnlock = 1, m_petSkillIndex = 1 } });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Row + "Level") == "LV.2", 5), m_game.Label(Row + "Level") + JobsD.Errors(m_game));
         }
     }
 }

@@ -596,6 +596,7 @@ namespace Game.Tests
             item = new Network.Messages.NormalItemInfo { m_itemUID = 9002, m_itemID = 10002, m_number = 2, m_containerType = 1, m_index = 1 };
             m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
             Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("TopRight/itemQuickUse/name \"Small Mana Potion\""), 5), Host.DescribeScreens());
+            Assert.Equal(UnityEngine.Vector3.one, Host.Find("MainPanel/TopRight/itemQuickUse").transform.localScale); // shown again after the first ran out
             mark = m_game.Mark();
             Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), m_game.GameErrors);
