@@ -155,6 +155,9 @@ namespace LauncherHost
             GameObject go = Find(path);
             if (go == null || !go.activeInHierarchy) return false;
             if (!InScreen(path) && PelnoTra.PlayerInput.Touch(go)) return true;
+            // NGUI's raycast misses an object whose collider is off.
+            Collider collider = go.GetComponent<Collider>();
+            if (collider != null && !collider.enabled) return false;
             // A tap, as NGUI delivers it: press, release, then click.
             if (at != null) UICamera.currentTouch = new UICamera.MouseOrTouch { pos = at.Value };
             UICamera.Notify(go, "OnPress", true);

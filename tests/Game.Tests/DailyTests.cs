@@ -91,6 +91,18 @@ namespace Game.Tests
                 Assert.True(m_game.Host.RunUntil(() => Badges() == (phase == 1 ? "BattleRoyale 1; SquareDance 1" : "BattleRoyale 1"), 5), Badges() + JobsB.Errors(m_game));
                 Home();
             }
+            m_game.Server.Command("GS2U_ActivityState m_activityID=25 m_phase=0"); // the battle royale ends too: the tab is empty, Join does nothing
+            Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.Instance.GetActivityState((Daily.ActivityType)25).m_phase == 0, 5));
+            OpenDaily();
+            Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
+            Assert.True(m_game.Host.RunUntil(() => Badges() == "", 5), Badges());
+            int errors = m_game.GameErrors.Length, mark = m_game.Mark();
+            m_game.Host.Click("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/awards/btn");
+            m_game.Host.Frames(10);
+            Assert.Equal("", m_game.ErrorsSince(errors));
+            Assert.Empty(m_game.ServerLog.Substring(mark).Split('\n').Where(l => l.Contains("-> ") && !l.Contains("-> U2GS_HeartBeat ")));
+            Home();
+            m_game.Server.Command("GS2U_ActivityState m_activityID=25 m_phase=1");
             m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=1"); // the dance open again, as the table has it
             JobsB.SetLevel(m_game, level);
         }

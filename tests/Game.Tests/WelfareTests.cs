@@ -207,12 +207,12 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Sends("U2GS_EveryDayGetPower", "FoodsGetPanel/noon/submit");
             Assert.Contains("U2GS_EveryDayGetPower m_getPowerNoonOrNight=1", m_game.ServerLog.Substring(mark));
-            // The server counts the claim, then answers it: the open page reads claimed, and a second tap sends nothing.
+            // The server counts the claim, then answers it: the open page reads claimed, its button off (a tap misses it), and nothing is sent.
             MealCounts(1);
             m_game.Server.Command("GS2U_EveryDayGetPower_Sync m_isGetSuc=true");
             See("FoodsGetPanel/noon/submit/label", "Claimed");
             mark = m_game.Mark();
-            Click("FoodsGetPanel/noon/submit");
+            Assert.False(m_game.Host.Click("FoodsGetPanel/noon/submit"));
             m_game.Host.Seconds(0.5f);
             Assert.DoesNotContain("U2GS_EveryDayGetPower", m_game.ServerLog.Substring(mark));
             MealCounts(0);
