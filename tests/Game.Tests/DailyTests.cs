@@ -100,7 +100,7 @@ namespace Game.Tests
             m_game.Host.Click("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/awards/btn");
             m_game.Host.Frames(10);
             Assert.Equal("", m_game.ErrorsSince(errors));
-            Assert.Empty(m_game.ServerLog.Substring(mark).Split('\n').Where(l => l.Contains("-> ") && !l.Contains("-> U2GS_HeartBeat ")));
+            Assert.DoesNotContain(m_game.ServerLog.Substring(mark).Split('\n'), l => l.Contains("-> ") && !l.Contains("-> U2GS_HeartBeat "));
             Home();
             m_game.Server.Command("GS2U_ActivityState m_activityID=25 m_phase=1");
             m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=1"); // the dance open again, as the table has it

@@ -103,6 +103,7 @@ namespace Game.Tests
             JobsE.Menu(m_game, "Bussy");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BussyPanel"), 3), JobsE.Errors(m_game));
             JobsE.Sends(m_game, "U2GS_QuerySelfTrade", () => JobsE.Click(m_game, "BussyPanel/PublicUI/TogglesOffset/Toggles/Sell"));
+            Assert.False(m_game.Host.Find("BussyPanel/PanelOffset/Sell/OnShelf/Item0").activeSelf || m_game.Host.Find("BussyPanel/PanelOffset/Sell/OnShelf/Clone").activeSelf); // no rows before the answer
             GS2U_QueryTrade mine = new GS2U_QueryTrade { m_opCode = 3, m_pageNumber = 1 }; // the own-listings query's code
             mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 81, m_itemID = 10001, m_pileCount = 5, m_diamond = 40, m_sellType = 2, m_quality = 0, m_putTime = 10 });
             mine.m_queryTradeList.Add(new QueryTradeList { m_orderID = 82, m_itemID = 10002, m_pileCount = 2, m_diamond = 25, m_sellType = 2, m_quality = 0, m_putTime = 20 });
