@@ -786,9 +786,8 @@ public class TransferPanel : UIScene
 
     void OnClick_ChangeCareer(GameObject go)
     {
-        // The clicked entry's name is parsed as a number, and the wheel is turned to that index's
-        // resting angle without a drag or reset pass.
-        int index = int.Parse(go.name) - 1;
+        // The wheel is turned to the clicked entry's resting angle without a drag or reset pass.
+        int index = m_careers.IndexOf(go.transform);
         m_careerList.localEulerAngles = new Vector3(0, 0, m_careerTableOffsetAngle_Z - m_angel * index);
     }
 

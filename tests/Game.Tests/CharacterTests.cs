@@ -837,6 +837,11 @@ namespace Game.Tests
                 Assert.Equal("Become a Knight", m_game.Label(Desc + "Right/Transfer/Text"));
                 Assert.Equal("Sword and shield", m_game.Label(Desc + "Right/Title/Text"));
                 Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
+                foreach (string career in new[] { "103 Berserker", "102 Knight" }) // a tap on a path turns the wheel to it
+                {
+                    JobsD.Click(m_game, "TransferPanel/Trans/CareerTurntable/offset/CareerList/" + career.Split(' ')[0]);
+                    Assert.True(m_game.Host.RunUntil(() => m_game.Label(Desc + "Bottom/CareerName") == career.Split(' ')[1], 3), m_game.Label(Desc + "Bottom/CareerName") + JobsD.Errors(m_game));
+                }
                 JobsD.Click(m_game, Desc + "Right/ShowSkill"); // the Knight's own skills
                 const string Skill = "TransferPanel/Trans/ShowSkill/";
                 Assert.Equal("Guard Strike", m_game.Label(Skill + "SkillDesc/SkillName"));
