@@ -194,6 +194,7 @@ namespace Game.Tests
             Shows("Ranks/Item0(Clone)/Members/M0 \"Bea\"");
             Shows("Ranks/Item0(Clone)/Star \"2\"");
             Assert.DoesNotContain("Item0(Clone)/Members/M1", m_game.Host.DescribeScreens());
+            Assert.NotEqual(m_game.Host.Find("DevilRankPanel/Ranks/Item0").transform.localPosition.y, m_game.Host.Find("DevilRankPanel/Ranks/Item0(Clone)").transform.localPosition.y); // the rows lie apart
             foreach (UIScene scene in m_game.Host.OpenScreens())
                 if (scene is CopyPanel || scene is DevilRankPanel) Common.UIManager.Instance.CloseScene(scene);
         }

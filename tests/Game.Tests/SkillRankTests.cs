@@ -366,6 +366,7 @@ namespace Game.Tests
             Click(page + "Buy");
             Shows("Offset/List/Item02/Num \"x10\"");
             Shows("Offset/List/Item02/Buy/Label \"Buy\"");
+            Assert.NotEqual(m_game.Host.Find("LifeSkillBuyPanel/Offset/List/Item0").transform.localPosition.y, m_game.Host.Find("LifeSkillBuyPanel/Offset/List/Item02").transform.localPosition.y); // the rows lie apart
             Sends("U2GS_LifeSkillBuyCount", "LifeSkillBuyPanel/Offset/List/Item0/Buy");
             count.m_listNew[1].m_count = 1;
             count.m_listNew[2].m_count = 5;
@@ -397,6 +398,9 @@ namespace Game.Tests
             // Of the two levels the hero's, level 1, is alone lit.
             Assert.True(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/1/Select").activeSelf);
             Assert.False(m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/2/Select").activeSelf);
+            // The list reads top down: level 1, its two recipes, then level 2.
+            float Y(string row) { return m_game.Host.Find("LifeSkillPanel/PanelOffset/SubList/List/" + row).transform.localPosition.y; }
+            Assert.True(Y("1") > Y("SubItem(Clone)#0") && Y("SubItem(Clone)#0") > Y("SubItem(Clone)#1") && Y("SubItem(Clone)#1") > Y("2"));
             // Tapping the vase, then the bed, leaves the bed alone lit.
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#1");
             Click("LifeSkillPanel/PanelOffset/SubList/List/SubItem(Clone)#0");
