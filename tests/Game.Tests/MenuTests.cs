@@ -130,6 +130,40 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find("NoticePanel/Anchor/Offset/Contents/Texture_Notice/Texture/NoNotice").activeSelf); // no picture notices
             Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NoticePanel"), 2));
+
+            // Logged in again, the server sends two picture notices (served over its http) with the login's answer.
+            System.IO.Directory.CreateDirectory(m_game.Server.Settings.WwwFolder);
+            Network.Messages.GS2U_RequestPictureNoticeAck pictures = new Network.Messages.GS2U_RequestPictureNoticeAck();
+            for (int i = 1; i <= 2; i++)
+            {
+                System.IO.File.WriteAllBytes(System.IO.Path.Combine(m_game.Server.Settings.WwwFolder, "notice" + i + ".png"), new UnityEngine.Texture2D(4, 2).EncodeToPNG());
+                pictures.m_data.Add(new Network.Messages.Picture_notice { m_site = i, m_ver = 1,
+                    m_source = "http://127.0.0.1:" + m_game.Server.Settings.HttpPort + "/notice" + i + ".png" });
+            }
+            int start = m_game.GameErrors.Length;
+            m_game.Server.Command("drop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn1"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20), m_game.Host.DescribeScreens());
+            if (!m_game.Host.Find("ServerListPanel/Bottom/Offset/Agree").GetComponent<UIToggle>().value) m_game.Host.Click("ServerListPanel/Bottom/Offset/Agree");
+            mark = m_game.Mark();
+            Assert.True(m_game.Host.Click("ServerListPanel/Bottom/Offset/EnterGame"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestLogin", mark, 20), m_game.Host.DescribeScreens());
+            m_game.Server.Broadcast(pictures);
+            Begin();
+            mark = m_game.Mark();
+            Menu("Notice");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticePanel"), 5), m_game.Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_XmlNoticeRequest", mark), m_game.GameErrors);
+            UnityEngine.Transform page = m_game.Host.Find("NoticePanel/Anchor/Offset/Contents/Texture_Notice/Page").transform;
+            Assert.True(page.gameObject.activeInHierarchy);
+            Assert.Equal(2, page.childCount);
+            Assert.True(page.GetChild(0).gameObject.activeSelf && page.GetChild(1).gameObject.activeSelf);
+            Assert.True(page.GetChild(0).GetComponent<UIToggle>().value);
+            Assert.False(page.GetChild(1).GetComponent<UIToggle>().value);
+            Assert.False(m_game.Host.Find("NoticePanel/Anchor/Offset/Contents/Texture_Notice/Texture/NoNotice").activeSelf);
+            Assert.Equal("", m_game.ErrorsSince(start));
+            Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
         }
         [Fact]
         public void Job7_RedeemAnActivationCode()
