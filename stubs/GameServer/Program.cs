@@ -449,6 +449,7 @@ namespace GameServer
                 // The server's clock (seconds since 1970): the client's day-bound activities count from it.
                 conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
                 conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
+                conn.Send(new GS2U_PetAssistInit()); // the pet assist slots: none yet
                 // The role's bags (items, equipment, materials, pets, furniture), empty: 30 cells,
                 // the first 25 open (the bag's default, bag_default_num).
                 foreach (int bag in new[] { 1, 3, 10, 8, 11 })
