@@ -456,6 +456,7 @@ namespace GameServer
                 conn.Send(role.HomeInfo()); // the role's home (home id 0: none yet)
                 conn.Send(new GS2U_GiftHistory_Sync()); // the gifts given and received: none yet
                 conn.Send(new GS2U_AchieveScheduleList()); // the achievements' progress: none yet
+                conn.Send(new GS2U_FashionList()); // the fashion pieces owned: none yet
                 conn.Send(new GS2U_TaskList()); // the role's tasks: none yet (the client takes a task accepted later only after its list)
                 GS2U_NpcList npcs = MapNpcs(role.MapId);
                 if (npcs != null) conn.Send(npcs);
