@@ -127,6 +127,9 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "Shelf/Other/Clone/Price") == "15", 3), JobsE.Errors(m_game));
             Assert.Equal("12", m_game.Label(Sell + "Shelf/Other/Item0/Price"));
             Assert.Equal("10", m_game.Label(Sell + "Shelf/NearestDeal/Price"));
+            // The stack of 5 starts at 2; the slider's thumb dragged 40 pixels right raises the count.
+            UICamera.Notify(m_game.Host.Find(Sell + "Shelf/Shelf/Num/ProgressBar/Thumb"), "OnDrag", new Vector2(40, 0));
+            Assert.True("4" == m_game.Label(Sell + "Shelf/Shelf/Num/ProgressBar/Thumb/Num"), JobsE.Errors(m_game));
             JobsE.Click(m_game, Sell + "Shelf/Shelf/Total");
             JobsE.Click(m_game, Sell + "NumberInput/List/5/BG");
             JobsE.Click(m_game, Sell + "NumberInput/0/BG");
@@ -137,6 +140,7 @@ namespace Game.Tests
             JobsE.Click(m_game, Sell + "Shelf/Shelf/Sell");
             Assert.True(m_game.WaitForClientMessage("U2GS_PutTrade", mark), JobsE.Errors(m_game));
             Assert.Contains("m_diamond=50 m_itemID=10001 m_itemUID=9401", m_game.ServerLog.Substring(mark));
+            Assert.Contains("m_sellNumber=4 ", m_game.ServerLog.Substring(mark));
             JobsE.Click(m_game, Sell + "OnShelf/Item0");
             Assert.Equal("Small Mana Potion", m_game.Label(Sell + "Shelf/Item/Name"));
             Assert.Equal("Re-list Take off", m_game.Label(Sell + "Shelf/Reshelf/ReShelf/Label") + " " + m_game.Label(Sell + "Shelf/Reshelf/UnShelf/Label"));
