@@ -23,6 +23,8 @@ public class ReusingItemScroll
     private SetItem m_setItem;
     private readonly List<Transform> m_rows = new List<Transform>();
     private int m_firstIndex;
+    private int m_rowHeight;
+    private float m_dragged;
 
     public int firstIndex
     {
@@ -34,6 +36,7 @@ public class ReusingItemScroll
         m_list = list;
         m_clone = clone;
         m_drag = drag;
+        UIEventListener.Get(m_drag.gameObject).onDrag += OnDrag;
         m_checkData = checkData;
         m_setItem = setItem;
         m_rows.Clear();
@@ -73,6 +76,20 @@ public class ReusingItemScroll
         ResetData(true);
     }
 
+    /// <summary>
+    /// Dragging up (delta.y > 0) moves on one record for every row height dragged.
+    /// </summary>
+    private void OnDrag(GameObject go, Vector2 delta)
+    {
+        m_dragged += delta.y;
+        int step = m_rowHeight > 0 ? (int) (m_dragged / m_rowHeight) : 0;
+        if (step != 0)
+        {
+            m_dragged -= step * m_rowHeight;
+            ScrollTo(Mathf.Clamp(m_firstIndex + step, 0, Mathf.Max(0, maxDataCount - m_rows.Count)));
+        }
+    }
+
     private void Fill()
     {
         float y = 0f;
@@ -88,6 +105,7 @@ public class ReusingItemScroll
             }
             row.localPosition = new Vector3(0f, -y, 0f);
             int height = m_setItem != null ? m_setItem(index, row) : 0;
+            m_rowHeight = height;
             y += height;
         }
     }

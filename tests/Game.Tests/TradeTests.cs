@@ -79,6 +79,8 @@ namespace Game.Tests
             GS2U_DealRecord records = new GS2U_DealRecord();
             records.m_dealRecord.Add(new DealRecord { m_buyorsell = 1, m_itemID = 10001, m_diamond = 50, m_tax = 0, m_dealTime = GameTime.GetCurServeTime - 60 });
             records.m_dealRecord.Add(new DealRecord { m_buyorsell = 2, m_itemID = 10002, m_diamond = 30, m_tax = 3, m_dealTime = GameTime.GetCurServeTime });
+            for (int i = 0; i < 7; i++) // older deals: more than the 6 rows
+                records.m_dealRecord.Add(new DealRecord { m_buyorsell = 2, m_itemID = 10002, m_diamond = 100 + i, m_tax = 1, m_dealTime = GameTime.GetCurServeTime - (ulong) (120 + 60 * i) });
             m_game.Server.Broadcast(records);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Type") == "Sold", 3), JobsE.Errors(m_game));
             Assert.Equal("Sold", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Type"));
@@ -88,6 +90,14 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(None).activeInHierarchy);
             Assert.Equal("Small Mana Potion", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/BussyItem/Name"));
             Assert.False(m_game.Host.Find("BussyPanel/PanelOffset/History/List/Item0/BussyItem/Selected").activeInHierarchy); // the name once, no pick highlight
+            const string Last = "BussyPanel/PanelOffset/History/List/Item5/Money";
+            Assert.Equal(" [00ff00]103[-]", m_game.Label(Last));
+            // Dragging up by a row's height shows the next older deal; far up stops at the oldest.
+            UICamera.Notify(m_game.Host.Find("BussyPanel/PanelOffset/History/Drag"), "OnDrag", new Vector2(0, 100));
+            Assert.True(" [00ff00]104[-]" == m_game.Label(Last), JobsE.Errors(m_game));
+            Assert.Equal("Bought", m_game.Label("BussyPanel/PanelOffset/History/List/Item0/Type"));
+            UICamera.Notify(m_game.Host.Find("BussyPanel/PanelOffset/History/Drag"), "OnDrag", new Vector2(0, 600));
+            Assert.True(" [00ff00]106[-]" == m_game.Label(Last), JobsE.Errors(m_game));
         }
     
         [Fact]
