@@ -881,9 +881,8 @@ public class TreasurehousePanel : MaximizeBasePanel
 
     /// <summary>
     /// Ticks the split hours, minutes and seconds down by one second and mirrors the change in the
-    /// total. When all three reach zero before the total does, it resends the last lottery request
-    /// instead of showing the countdown. The label only ever shows minutes and seconds, so hours
-    /// are not displayed.
+    /// total. If all three are already zero, it resends the last lottery request instead of showing
+    /// the countdown. The label only ever shows minutes and seconds, so hours are not displayed.
     /// </summary>
     private void CountDown(ref int time, ref UInt64 hours, ref UInt64 minutes, ref UInt64 seconds,UILabel textCountdown)
     {
@@ -901,6 +900,7 @@ public class TreasurehousePanel : MaximizeBasePanel
                 {
                     hours--;
                     minutes = 59;
+                    seconds = 59;
                 }
             }
             else
@@ -927,6 +927,7 @@ public class TreasurehousePanel : MaximizeBasePanel
             {
                 m_leftfree.GetComponent<UILabel>().text = TextManager.Instance.GetText(TextDef.lottery_button2) + "\n" + string.Format("{0}/{1}",m_lottery_sys_info.m_goblin_lottery_last_free_times,m_goblin_free_counts);
             }
+            m_leftfree.SetActive(true);
             textCountdown.gameObject.SetActive(false);
         }
         else

@@ -84,6 +84,15 @@ namespace Game.Tests
             Assert.Equal(new[] { "10018", "10015", "10014" }, Prizes("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/List2/list/grid"));
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=0");
             Shows("Preview_0/free \"Free\n1/1\"");
+            // A cooldown past an hour counts on from 59:59; a short one runs out into the free draw, with nothing sent.
+            m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=3601");
+            m_game.Host.Seconds(3.5f);
+            Shows("Preview_0/txtCoundown \"Free in 59:5");
+            int sent = m_game.Mark();
+            m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=3");
+            m_game.Host.Seconds(4);
+            Shows("Preview_0/free \"Free\n1/1\"");
+            Assert.DoesNotContain("U2GS_lottery_start", m_game.ServerLog.Substring(sent));
             Shows("Card/2 \"VIP card: more free draws\"");
             Shows("Preview_0/btnOnceTime/Label \"Draw x1\""); // the draw buttons' words
             Shows("Preview_1/btnTen/Label \"Draw x10\"");
