@@ -1373,10 +1373,10 @@ public class SevenDayTagertPanel : UIScene
                     if (days <= 0)
                     { return; }
                     else
-                    { days--; hours = 23; }
+                    { days--; hours = 23; minutes = 59; seconds = 59; }
                 }
                 else
-                { hours--; minutes = 59; }
+                { hours--; minutes = 59; seconds = 59; }
             }
             else
             { minutes--; seconds = 59; }

@@ -311,8 +311,8 @@ namespace Game.Tests
         public void Job198_SevenDayAims()
         {
             const string rows = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Rewards/List/";
-            // The aims began a day and an hour ago (day 2 is open); the player has 4 kills (condition 5).
-            GS2U_SevenDayAimState_Sync state = new GS2U_SevenDayAimState_Sync { m_timeBegin = (uint)GameTime.GetCurTime - 90000 };
+            // The aims end in an hour and 5 s (day 2 is open); the player has 4 kills (condition 5).
+            GS2U_SevenDayAimState_Sync state = new GS2U_SevenDayAimState_Sync { m_timeBegin = (uint)GameTime.GetCurTime + 3605 - 604800 };
             state.m_alreadyReward.Add(99);
             SevenDayAimUpdate kills = new SevenDayAimUpdate { m_type = 5 };
             kills.m_args.Add(4);
@@ -324,6 +324,10 @@ namespace Game.Tests
             SetProp(RolebaseAttribute.Level, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level));
             Click(Menu + "MenuOne/6");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            const string left = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Residualtime";
+            See(left, "Ends in 0 days 00:59"); // past the hour
+            m_game.Host.Seconds(2);
+            See(left, "Ends in 0 days 00:59"); // still 59 min, not 58
             See("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1/Label", "Day 1");
             // Only the day shown is lit, its highlight on: the other day tabs are off.
             System.Action<int> lit = shown =>
