@@ -164,7 +164,7 @@ public class PresentPanel : UIScene {
         // info, the order is by closeness alone.
         infos.Sort((a, b) => {
             if (Singleton<NewMarriageManager>.Instance.marrigaeInfo == null) {
-                return a.m_closeness >= b.m_closeness ? -1 : 1;
+                return b.m_closeness.CompareTo(a.m_closeness);
             }
             if (a.m_base.m_simple.m_id == Singleton<NewMarriageManager>.Instance.marrigaeInfo.m_id) {
                 return -1;
@@ -172,7 +172,7 @@ public class PresentPanel : UIScene {
             if (b.m_base.m_simple.m_id == Singleton<NewMarriageManager>.Instance.marrigaeInfo.m_id) {
                 return 1;
             }
-            return a.m_closeness >= b.m_closeness ? -1 : 1;
+            return b.m_closeness.CompareTo(a.m_closeness);
         });
         //排序
         bool selected = false;

@@ -58,6 +58,19 @@ namespace Game.Tests
             return names;
         }
 
+        /// <summary>A page of 50 friends of 60 in a list: a row dragged up past the list's end asks for page 2.</summary>
+        private void DragsToPage2(string list, string request)
+        {
+            UnityEngine.GameObject row = null;
+            Assert.True(m_game.Host.RunUntil(() => (row = m_game.Host.Find(Lists + list + "/panel/1049/Background")) != null, 5), Rows(list) + m_game.GameErrors);
+            int mark = m_game.Mark();
+            UICamera.Notify(row, "OnPress", true);
+            UICamera.Notify(row, "OnDrag", new UnityEngine.Vector2(0, 6000));
+            UICamera.Notify(row, "OnPress", false);
+            Assert.True(m_game.WaitForClientMessage(request, mark), m_game.GameErrors);
+            Assert.Contains("m_page=1", m_game.ServerLog.Substring(mark));
+        }
+
         [Fact]
         public void BrowseTheFriendTempAndBlackLists()
         {
@@ -82,6 +95,10 @@ namespace Game.Tests
             // Pal, the first, is the friend picked: his row alone is lit.
             Assert.True(m_game.Host.Find(Lists + "Friend/panel/96/select").activeSelf);
             Assert.False(m_game.Host.Find(Lists + "Friend/panel/97/select").activeSelf);
+            friends = new GS2U_Friend2FormalReset_Sync { m_count = 60 };
+            for (ulong i = 1000; i < 1050; i++) friends.m_listInfo.Add(Friend(i, "F" + i));
+            m_game.Server.Broadcast(friends);
+            DragsToPage2("Friend", "U2GS_Friend2Formal_Request");
 
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/TimeFriend"));
@@ -91,6 +108,10 @@ namespace Game.Tests
             temps.m_listInfo.Add(Friend(99, "Stranger").m_base);
             m_game.Server.Broadcast(temps);
             Assert.True(m_game.Host.RunUntil(() => Rows("TimeFriend") == "Passer|Stranger|", 5), Rows("TimeFriend") + m_game.GameErrors);
+            temps = new GS2U_Friend2TempReset_Sync { m_count = 60 };
+            for (ulong i = 1000; i < 1050; i++) temps.m_listInfo.Add(Friend(i, "T" + i).m_base);
+            m_game.Server.Broadcast(temps);
+            DragsToPage2("TimeFriend", "U2GS_Friend2Temp_Request");
 
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/BlackList"));
@@ -100,6 +121,10 @@ namespace Game.Tests
             black.m_listInfo.Add(Friend(89, "Spammer").m_base);
             m_game.Server.Broadcast(black);
             Assert.True(m_game.Host.RunUntil(() => Rows("BlackList") == "Troll|Spammer|", 5), Rows("BlackList") + m_game.GameErrors);
+            black = new GS2U_Friend2BlackReset_Sync { m_count = 60 };
+            for (ulong i = 1000; i < 1050; i++) black.m_listInfo.Add(Friend(i, "B" + i).m_base);
+            m_game.Server.Broadcast(black);
+            DragsToPage2("BlackList", "U2GS_Friend2Black_Request");
 
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Panel + "friendPanel/Tittle/ServerFriend"));
@@ -565,15 +590,28 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Small Health Potion", m_game.Label("PresentPanel/Anchor/Offset/Head/Name"));
             Assert.Equal("Give", m_game.Label("PresentPanel/Anchor/Offset/Buy/ButtonBuy/Label"));
-            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 2 };
+            // A page of 20 friends of 60; all but Pal and Buddy are equally close.
+            GS2U_Friend2FormalReset_Sync friends = new GS2U_Friend2FormalReset_Sync { m_count = 60 };
             friends.m_listInfo.Add(Friend(96, "Pal"));
             friends.m_listInfo.Add(Friend(97, "Buddy"));
+            friends.m_listInfo[0].m_closeness = 2;
+            friends.m_listInfo[1].m_closeness = 1;
+            for (ulong i = 1000; i < 1018; i++) friends.m_listInfo.Add(Friend(i, "F" + i));
             m_game.Server.Broadcast(friends);
             const string list = "PresentPanel/Anchor/Offset/friendList/panel/grid/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(list + "1/detail/name") != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             string second = m_game.Label(list + "1/detail/name");
             Assert.Equal(second == "Pal" ? "Buddy" : "Pal", m_game.Label(list + "0/detail/name"));
             Assert.False(m_game.Host.Find("PresentPanel/Anchor/Offset/friendList/friendTmp").activeInHierarchy); // no blank row
+            Assert.StartsWith("F10", m_game.Label(list + "19/detail/name"));
+            // Dragging a row up past the list's end asks for page 2.
+            UnityEngine.GameObject row = m_game.Host.Find(list + "19/Background");
+            mark = m_game.Mark();
+            UICamera.Notify(row, "OnPress", true);
+            UICamera.Notify(row, "OnDrag", new UnityEngine.Vector2(0, 3000));
+            UICamera.Notify(row, "OnPress", false);
+            Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
+            Assert.Contains("m_page=1", m_game.ServerLog.Substring(mark));
             Assert.True(m_game.Host.Click(list + "1/Background"));
             Assert.True(m_game.Host.Click("PresentPanel/Anchor/Offset/Buy/ButtonBuy"));
             Assert.True(Shows("Give " + second + " 1 Small Health Potion?"), m_game.Host.DescribeScreens());
