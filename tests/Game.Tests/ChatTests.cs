@@ -66,7 +66,18 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/A_ALL"));
             Assert.Equal("You cannot speak in All chat yet.", m_game.Label("ChatPanel/Anchor/Input-Panel/Notice"));
             Assert.True(m_game.Host.RunUntil(() => Shown().Contains("Bob"), 5), Shown()); // every channel's lines
+            // More World lines than the 20 shown: dragging the lines brings back older ones.
+            for (int i = 0; i < 30; i++)
+                m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Cy m_senderID=79 m_senderLevel=14 m_content=line" + i);
+            m_game.Host.RunUntil(() => false, 1); // the lines come in
             m_game.Host.Click("ChatPanel/Anchor/Channel-Grid/B_WORLD");
+            Assert.True(m_game.Host.RunUntil(() => Shown().Contains("line29"), 5), Shown() + m_game.GameErrors);
+            Assert.DoesNotMatch(@"line\d\[", Shown()); // the newest 20, line10 to line29
+            UnityEngine.GameObject drag = m_game.Host.Find("ChatPanel/Anchor/Bg/Boder");
+            UICamera.Notify(drag, "OnPress", true);
+            UICamera.Notify(drag, "OnDrag", new UnityEngine.Vector2(0, -600));
+            UICamera.Notify(drag, "OnPress", false);
+            Assert.True(m_game.Host.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(Shown(), @"line\d\["), 5), Shown() + m_game.GameErrors);
             ChatPanel.Close();
         }
 

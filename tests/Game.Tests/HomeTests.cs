@@ -123,6 +123,23 @@ namespace Game.Tests
             Assert.Equal("30", rows[0].transform.Find("LblCost").GetComponent<UILabel>().text);
             Assert.Equal("Ship_Friend", rows[0].transform.Find("FriendShip").GetComponent<UISprite>().spriteName);
             Assert.Equal("Decorating", rows[1].transform.Find("Btn/Label").GetComponent<UILabel>().text);
+            // A first page of 10 of 15 homes: dragging a row up past the list's end asks for page 2.
+            GS2U_HomeVisitList full = new GS2U_HomeVisitList { m_paga = 1, m_allnumber = 15 };
+            full.m_visits.AddRange(friends.m_visits);
+            for (int i = 0; full.m_visits.Count < 10; i++)
+                full.m_visits.Add(new HomeVisit { m_roleID = 90 + (ulong)i, m_roleName = "Pal" + i, m_closeness = 1, m_race = 1, m_sex = 1, m_career = 101 });
+            m_game.Server.Broadcast(full);
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "HomeInfoPanel/visit/Page1/List").FindAll(r => r.transform.Find("LblName") != null)).Count == 10, 3), JobsE.Errors(m_game));
+            Assert.Equal("Visits（15）", m_game.Label("HomeInfoPanel/visit/Page1/List/SpTitle2/Label"));
+            m_game.Host.Frames(2); // the new rows find their scroll view on their first frame
+            int dragMark = m_game.Mark();
+            JobsE.Sends(m_game, "U2GS_HomeVisit", () =>
+            {
+                UICamera.Notify(rows[9], "OnPress", true);
+                UICamera.Notify(rows[9], "OnDrag", new Vector2(0, 600));
+                UICamera.Notify(rows[9], "OnPress", false);
+            });
+            Assert.Contains("m_paga=2", m_game.ServerLog.Substring(dragMark));
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             int mark = m_game.Mark();
             JobsE.ClickObject(m_game, rows[0].transform.Find("Btn").gameObject);
