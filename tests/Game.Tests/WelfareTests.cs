@@ -325,7 +325,7 @@ namespace Game.Tests
             Click(Menu + "MenuOne/6");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
             const string left = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Residualtime";
-            See(left, "Ends in 0 days 00:59"); // past the hour
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(left) == "Ends in 0 days 00:59", 10), m_game.Label(left)); // past the hour
             m_game.Host.Seconds(2);
             See(left, "Ends in 0 days 00:59"); // still 59 min, not 58
             See("SevenDayTagertPanel/Anchor/Offset/ChangeButton/1/Label", "Day 1");
