@@ -225,7 +225,7 @@ public class PresentPanel : UIScene {
             if (Singleton<NewMarriageManager>.Instance.marrigaeInfo != null && a.m_base.m_simple.m_id == Singleton<NewMarriageManager>.Instance.marrigaeInfo.m_id) {
                 return 1;
             }
-            return a.m_closeness <= b.m_closeness ? -1 : 1;
+            return a.m_closeness.CompareTo(b.m_closeness);
         }); //排序
 
         //请求下一页

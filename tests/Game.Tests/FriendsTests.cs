@@ -612,6 +612,12 @@ namespace Game.Tests
             UICamera.Notify(row, "OnPress", false);
             Assert.True(m_game.WaitForClientMessage("U2GS_Friend2Formal_Request", mark), m_game.GameErrors);
             Assert.Contains("m_page=1", m_game.ServerLog.Substring(mark));
+            // Page 2: 20 equally close friends, appended below the first page's rows.
+            GS2U_Friend2FormalReset_Sync more = new GS2U_Friend2FormalReset_Sync { m_count = 60, m_page = 1 };
+            for (ulong i = 2000; i < 2020; i++) more.m_listInfo.Add(Friend(i, "G" + i));
+            m_game.Server.Broadcast(more);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(list + "39/detail/name") != null, 5), m_game.GameErrors);
+            Assert.StartsWith("G20", m_game.Label(list + "20/detail/name"));
             Assert.True(m_game.Host.Click(list + "1/Background"));
             Assert.True(m_game.Host.Click("PresentPanel/Anchor/Offset/Buy/ButtonBuy"));
             Assert.True(Shows("Give " + second + " 1 Small Health Potion?"), m_game.Host.DescribeScreens());
