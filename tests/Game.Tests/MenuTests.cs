@@ -213,6 +213,12 @@ namespace Game.Tests
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
             Assert.Equal("Reconnect", m_game.Label("ReconnectTipsPanel/Btn2/Label"));
+            // The box counts down to the reconnect it starts on its own.
+            string counting = m_game.Label("ReconnectTipsPanel/Contents/Label");
+            Assert.Matches(@"Reconnecting in \d+ s\.", counting);
+            m_game.Host.Seconds(2);
+            Assert.Matches(@"Reconnecting in \d+ s\.", m_game.Label("ReconnectTipsPanel/Contents/Label"));
+            Assert.NotEqual(counting, m_game.Label("ReconnectTipsPanel/Contents/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn2"));
             // The saved server is logged in to again and the role enters the world once more.
