@@ -326,8 +326,12 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 300 });
             Assert.Equal("+", m_game.Label("GuildShopPanel/shopPanel/desc/addBtn/Label"));
             Assert.Equal("-", m_game.Label("GuildShopPanel/shopPanel/desc/reduceBtn/Label"));
+            // The count takes digits alone: a typed letter is refused, so + and Buy read a number.
+            m_game.Host.Type("GuildShopPanel/shopPanel/desc/count/bg", "a1");
+            Assert.Equal("1", m_game.Host.Find("GuildShopPanel/shopPanel/desc/count/bg").GetComponent<UIInput>().value);
             Click("GuildShopPanel/shopPanel/desc/addBtn");
             Shows("shopPanel/desc/cost \"100\"");
+            Assert.Equal("", JobsB.Errors(m_game));
             Sends("U2GS_Guild_ShopBuy_Request", () => Click("GuildShopPanel/shopPanel/btn"));
             Assert.Contains("m_count=2", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 1, m_contribute = 200 });
