@@ -151,6 +151,8 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestLogin", mark, 20), m_game.Host.DescribeScreens());
             m_game.Server.Broadcast(pictures);
             Begin();
+            // The game fetches the pictures in the background; the screen shows those already saved.
+            Assert.True(m_game.Host.RunUntil(() => pictures.m_data.TrueForAll(p => System.IO.File.Exists(Singleton<LoginLogic>.Instance.GetFullPath(p))), 20), m_game.GameErrors);
             mark = m_game.Mark();
             Menu("Notice");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticePanel"), 5), m_game.Host.DescribeScreens());
