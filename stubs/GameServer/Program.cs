@@ -397,6 +397,25 @@ namespace GameServer
                 m_at.m_x = ((U2GS_StopMove)msg).m_x;
                 m_at.m_y = ((U2GS_StopMove)msg).m_y;
             }
+            else if (msg is U2GS_RequestMapLineList)
+            {
+                // Every map has two lines, 1 and 2; the player's own is marked, with the player on it.
+                GS2U_MapLineList lines = new GS2U_MapLineList { m_mapID = ((U2GS_RequestMapLineList)msg).m_mapID };
+                foreach (uint line in new uint[] { 1, 2 })
+                {
+                    int here = lines.m_mapID == m_at.m_mapId && line == m_at.m_lineID ? 1 : 0;
+                    lines.m_lineList.Add(new MapLineInfo { m_lineID = line, m_inStates = here, m_number = here });
+                }
+                conn.Send(lines);
+            }
+            else if (msg is U2GS_RequestEnterMapLine)
+            {
+                U2GS_RequestEnterMapLine enter = (U2GS_RequestEnterMapLine)msg;
+                Any_ChangeMap change = To(enter.m_mapID, m_at.m_x, m_at.m_y);
+                change.m_lineID = enter.m_lineID;
+                Moved(change);
+                conn.Send(change);
+            }
             else if (msg is U2GS_EnterHome)
             {
                 // A role it keeps enters only a home that role has; any other role's home is let in.
@@ -566,11 +585,12 @@ namespace GameServer
             return new Any_ChangeMap { m_mapId = mapId, m_x = x, m_y = y, m_lineID = 1 };
         }
 
-        /// <summary>Keeps the map and spot of a map change sent to the player.</summary>
+        /// <summary>Keeps the map, line and spot of a map change sent to the player.</summary>
         private void Moved(Any_ChangeMap change)
         {
             m_changedMap = change.m_mapId;
             m_at = To(change.m_mapId, change.m_x, change.m_y);
+            m_at.m_lineID = change.m_lineID;
         }
 
         /// <summary>Sends a message to every connected game client. A map change to or from a planes map

@@ -308,26 +308,25 @@ namespace Game.Tests
         public void Job8_ChangeTheLineOnTheWorldMap()
         {
             Begin();
+            // The main screen asks for the map's lines as it opens: the hero is on line 1.
+            string channel = "MainPanel/TopRight/MapName/BackPanel/Channel";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(channel) == "[Line 1]", 5), m_game.Label(channel) + m_game.GameErrors);
             int mark = m_game.Mark();
             OpenWorldMap();
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestMapLineList", mark), m_game.Host.DescribeScreens() + m_game.ServerLog.Substring(mark) + m_game.GameErrors);
             Assert.Contains("U2GS_RequestMapLineList m_mapID=1", m_game.ServerLog.Substring(mark));
-            Network.Messages.GS2U_MapLineList lines = new Network.Messages.GS2U_MapLineList { m_mapID = 1 };
-            lines.m_lineList.Add(new Network.Messages.MapLineInfo { m_lineID = 2, m_number = 190, m_inStates = 0 });
-            lines.m_lineList.Add(new Network.Messages.MapLineInfo { m_lineID = 1, m_number = 10, m_inStates = 1 });
-            m_game.Server.Broadcast(lines);
+            // The server answers with the town's two lines, the hero's marked.
             UnityEngine.Transform grid = null;
             Assert.True(m_game.Host.RunUntil(() => (grid = m_game.Host.Find("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/PopUpList_ChangeLine").transform).childCount == 2, 5), m_game.GameErrors);
             Assert.Equal("Line 1", grid.GetChild(0).Find("Chatlabel").GetComponent<UILabel>().text);
             Assert.True(grid.GetChild(0).Find("Select").gameObject.activeSelf);
             Assert.Equal("Line 2", grid.GetChild(1).Find("Chatlabel").GetComponent<UILabel>().text);
+            Assert.False(grid.GetChild(1).Find("Select").gameObject.activeSelf);
             mark = m_game.Mark();
             UICamera.Notify(grid.GetChild(1).gameObject, "OnClick", null);
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestEnterMapLine", mark));
             Assert.Contains("U2GS_RequestEnterMapLine m_lineID=2 m_mapID=1", m_game.ServerLog.Substring(mark));
             // The server moves the hero onto line 2 of the town, which the main screen shows; then back.
-            string channel = "MainPanel/TopRight/MapName/BackPanel/Channel";
-            m_game.Server.Command("Any_ChangeMap m_mapId=1 m_lineID=2 m_x=20 m_y=20");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(channel) == "[Line 2]", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_lineID=1 m_x=20 m_y=20");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(channel) == "[Line 1]", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
