@@ -201,7 +201,11 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("ActivationCodeInputPanel/Commit_Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Please wait a moment before trying again."), 3), m_game.Host.DescribeScreens());
             Assert.False(m_game.WaitForClientMessage("U2GS_ActiveCodeRequest", mark, 1));
-            Assert.True(m_game.Host.Click("ActivationCodeInputPanel/Close_Button"));
+            // The server refuses the code (14001): the input box closes and the tip says why.
+            int errors = m_game.GameErrors.Length;
+            m_game.Server.Command("GS2U_Error m_errorCode=14001");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ActivationCodeInputPanel") && m_game.Host.DescribeScreens().Contains("This activation code cannot be used."), 10), m_game.Host.DescribeScreens());
+            Assert.Equal("", m_game.ErrorsSince(errors));
             Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
         }
         [Fact]
@@ -360,13 +364,23 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(meadow));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("WorldMap/CenterAnchor/CurrentMapPanel/Offect/Sign") == "Green Meadow", 5), m_game.Host.DescribeScreens());
             Assert.Equal("Green Slime", m_game.Label(marks + "Component_Green Slime/Green Slime_Name"));
-            int mark = m_game.Mark();
-            Assert.True(m_game.Host.Click("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/Teleport_Btn"), m_game.Host.DescribeScreens());
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 2), m_game.Host.DescribeScreens());
-            Assert.Equal("After a teleport, the next one waits 0.1 minutes. Teleport now?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
-            m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
-            Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.Contains("U2GS_TransferMap m_mapId=2", m_game.ServerLog.Substring(mark));
+            // The server refuses the first teleport (8) and the tip says so; the second goes through.
+            int mark = 0;
+            for (int i = 0; i < 2; i++)
+            {
+                int errors = m_game.GameErrors.Length;
+                mark = m_game.Mark();
+                Assert.True(m_game.Host.Click("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/Teleport_Btn"), m_game.Host.DescribeScreens());
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), m_game.Host.DescribeScreens());
+                Assert.Equal("After a teleport, the next one waits 0.1 minutes. Teleport now?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
+                m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button");
+                Assert.True(m_game.WaitForClientMessage("U2GS_TransferMap", mark), m_game.Host.DescribeScreens() + m_game.GameErrors);
+                Assert.Contains("U2GS_TransferMap m_mapId=2", m_game.ServerLog.Substring(mark));
+                if (i > 0) break;
+                m_game.Server.Command("GS2U_Error m_errorCode=8");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("You cannot teleport there right now."), 10), m_game.Host.DescribeScreens());
+                Assert.Equal("", m_game.ErrorsSince(errors));
+            }
             // The server moves the hero to the meadow; later the hero goes back to town the same way.
             string mapName = "MainPanel/TopRight/MapName/BackPanel/Name";
             m_game.Server.Command("Any_ChangeMap m_mapId=2 m_lineID=1 m_x=20 m_y=20");
