@@ -311,7 +311,8 @@ namespace Common
 
         /// <summary>
         /// Closes the screen: OnPreDestroy runs, its run-time textures are unloaded and its object
-        /// is destroyed. A null or already closed screen is ignored.
+        /// goes on the Destroyed layer (which frees its slot in a UIGroup at once) and is destroyed.
+        /// A null or already closed screen is ignored.
         /// </summary>
         public void CloseScene(UIScene scene, bool playAnime = false)
         {
@@ -328,6 +329,7 @@ namespace Common
             m_scenes.Remove(scene);
             RemoveMaximize(scene);
             scene.DoClose();
+            scene.gameObject.layer = UniScene.LayerUtils.Destroyed;
             UnityEngine.Object.Destroy(scene.gameObject);
 
             if (ExMethodRegForUI.EmitClosePanel != null)

@@ -236,6 +236,16 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), m_game.Host.DescribeScreens());
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
+            // A reconnect to a game port that refuses: its attempt shows in the one reconnect box open.
+            int port = m_game.Server.Settings.GamePort;
+            m_game.Server.Settings.GamePort = 1;
+            Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn2"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("(attempt 1)"), 30), m_game.Host.DescribeScreens());
+            m_game.Server.Settings.GamePort = port;
+            Assert.Single(m_game.Host.OpenScreens(), s => s is ReconnectTipsPanel);
+            Assert.Contains("(attempt 1)", m_game.Label("ReconnectTipsPanel/Contents/Label"));
+            // Back to login a while after the attempt, once its connect has failed.
+            m_game.Host.Seconds(2);
             Assert.Equal("Back to login", m_game.Label("ReconnectTipsPanel/Btn1/Label"));
             int errors = m_game.GameErrors.Length;
             Assert.True(m_game.Host.Click("ReconnectTipsPanel/Btn1"));
