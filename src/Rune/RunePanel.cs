@@ -66,7 +66,7 @@ namespace Rune
        
         //------------数字类的所有变量前缀都为cast_--------------
 
-        private string m_perPageName = "";
+        private string m_perPageName = "Player";
 
         /// <summary>
         /// 初始化铸造UI

@@ -95,7 +95,8 @@ namespace Game.Tests
         public void ForgeARune()
         {
             TwoBagRunes("Cast");
-            JobsD.Click(m_game, "RunePanel/Tab/Player"); // a bag rune's tips offer to forge it
+            JobsD.Click(m_game, "RunePanel/Pages/Cast/BackBtn"); // the Forge tab tapped directly: Back shows the Role tab, whose bag rune's tips offer to forge it
+            Assert.True(m_game.Host.Find("RunePanel/Tab/Player").GetComponent<UIToggle>().value, JobsD.Errors(m_game));
             ClickBagRune(BagIndex(7001));
             Assert.Equal("Forge", m_game.Label("RuneTips/BtnCast/Label"));
             JobsD.Click(m_game, "RuneTips/BtnCast");
