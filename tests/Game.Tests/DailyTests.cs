@@ -224,6 +224,23 @@ namespace Game.Tests
 
         private const string Trials = "BraveTrialsPanel/PanelOffset/Offset/";
 
+        /// <summary>A rankings button: the rankings open on the activity's tab, ask for its list and show the server's two entries.</summary>
+        private void Ranks(string button, int type, string tab, string shown)
+        {
+            Sends("U2GS_RequestRank m_type=" + type, () => Click(button));
+            UIToggle lit = m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").GetComponentsInChildren<UIToggle>().SingleOrDefault(t => t.value);
+            Assert.True(lit != null && lit.transform.Find("Name").GetComponent<UILabel>().text == tab, "no " + tab + " tab lit; errors:\n" + JobsB.Errors(m_game));
+            GS2U_SendRank rank = new GS2U_SendRank { m_type = (byte)type };
+            rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 3, m_rankValue2 = 45, m_career = 101, m_race = 1, m_sex = 0 });
+            rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 2, m_rankValue2 = 80, m_career = 101, m_race = 1, m_sex = 1 });
+            m_game.Server.Broadcast(rank);
+            UnityEngine.Transform grid = m_game.Host.Find("RankPanel/PanelOffset/Rank/List/Grid").transform;
+            Func<string> rows = () => string.Join("; ", Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i)).Where(r => r.gameObject.activeSelf)
+                .Select(r => r.Find("Name").GetComponent<UILabel>().text + " " + r.Find("Bg/Power").GetComponent<UILabel>().text + " " + r.Find("Value").GetComponent<UILabel>().text));
+            Assert.True(m_game.Host.RunUntil(() => rows() == shown, 15), "rows: " + rows() + "; errors:\n" + JobsB.Errors(m_game));
+            Assert.DoesNotContain("RankPanel", JobsB.Errors(m_game));
+        }
+
         /// <summary>Opens the brave trials from the daily list; the server answers the floors.</summary>
         private void OpenTrials(int cur, int record, int maxReward)
         {
@@ -249,6 +266,7 @@ namespace Game.Tests
             SetProp(RolebaseAttribute.PriProp_PlayerForce, 0); // a new role's power: below floor 2's 600
             m_game.Server.Broadcast(new GS2U_InitWarriorTrialAck { m_cur = 2, m_record = 2, m_max = 2, m_curCount = 1, m_coin = 30 });
             See(Trials + "LeftPanel/Hint/text0", "Your power is below the recommended power.");
+            Ranks(Trials + "RightPanel/btnTheCharts", 10, "Trials", "Ann Record Floor 3, 45 s; Bob Record Floor 2, 80 s");
             Home();
         }
 
@@ -562,6 +580,7 @@ namespace Game.Tests
             Tip("You have already signed up.");
             m_game.Server.Broadcast(new GS2U_BuffInfo { m_code = me, m_buffID = 2, m_buffUID = 57, m_flag = 1 });
             m_game.Server.Broadcast(new GS2U_InitEquip());
+            Ranks("BattleRoyaleEnterPanel/Anchor/Offset/Content/rank", 15, "Battle Royale", "Ann Score 3; Bob Score 2");
             Home();
         }
 
