@@ -79,6 +79,7 @@ namespace Guild
             descItemType = rootTransform.Find("shopPanel/desc/type/label").GetComponent<UILabel>();
             descItemDesc = rootTransform.Find("shopPanel/desc/desc").GetComponent<UILabel>();
             descItemCount = rootTransform.Find("shopPanel/desc/count/bg").GetComponent<UIInput>();
+            EventDelegate.Add(descItemCount.onChange, InputChanged);
             descItemCost = rootTransform.Find("shopPanel/desc/cost").GetComponent<UILabel>();
             addBtn = rootTransform.Find("shopPanel/desc/addBtn").gameObject;
             UIEventListener.Get(addBtn).onClick = Add;

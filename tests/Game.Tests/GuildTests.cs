@@ -331,9 +331,12 @@ namespace Game.Tests
             Assert.Equal("1", m_game.Host.Find("GuildShopPanel/shopPanel/desc/count/bg").GetComponent<UIInput>().value);
             Click("GuildShopPanel/shopPanel/desc/addBtn");
             Shows("shopPanel/desc/cost \"100\"");
+            // 300 affords 6 potions: a typed 9 reads 6, and Buy asks for 6.
+            m_game.Host.Type("GuildShopPanel/shopPanel/desc/count/bg", "9");
+            Assert.Equal("6", m_game.Host.Find("GuildShopPanel/shopPanel/desc/count/bg").GetComponent<UIInput>().value);
             Assert.Equal("", JobsB.Errors(m_game));
             Sends("U2GS_Guild_ShopBuy_Request", () => Click("GuildShopPanel/shopPanel/btn"));
-            Assert.Contains("m_count=2", m_game.ServerLog);
+            Assert.Contains("m_count=6", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 1, m_contribute = 200 });
             Shows("contribution/value \"200\"");
             Shows("shopPanel/desc/cost \"50\"");
