@@ -73,7 +73,16 @@ namespace Game.Tests
             // The first collection and its first piece, shown, are alone lit.
             Assert.Equal("True False", Lit(JobsE.Rows(m_game, Preview + "CollectionList")));
             Assert.Equal("True False", Lit(JobsE.Rows(m_game, Preview + "ItemList")));
+            int errors = m_game.GameErrors.Length;
             JobsE.Click(m_game, Preview + "Return/ReturnBtn");
+            Assert.Equal("Wardrobe", m_game.Label("ClosetPanel/PublicUI/TopLeft/PageName"));
+            // Left by Return, the collections open again at the first tap on the switch.
+            JobsE.Click(m_game, "ClosetPanel/PublicUI/TopLeft/Switch");
+            Assert.Equal("Collections", m_game.Label("ClosetPanel/PublicUI/TopLeft/PageName"));
+            Assert.True(m_game.Host.Find("ClosetPanel/PanelOffset/PreView").activeSelf);
+            JobsE.Click(m_game, "ClosetPanel/PublicUI/TopLeft/Switch"); // a further tap closes them
+            Assert.Equal("Wardrobe", m_game.Label("ClosetPanel/PublicUI/TopLeft/PageName"));
+            Assert.Equal("", m_game.GameErrors.Substring(errors));
         }
 
         [Fact, NoGameErrors]

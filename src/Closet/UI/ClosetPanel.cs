@@ -124,6 +124,7 @@ namespace Closet.UI
 				GameUtil.GetComponent<UILabel>(m_publicUI, "TopLeft/PageNameSmall").text = (isSwitch ? ClostName : ClostPreviewName);
                 mClosetPanelRight.Show(isShow);
                 mClosetPanelLeft.Show(isShow);
+                if (isShow) mClosetPreview = null;
             };
             // The switch button toggles preview; opening it switches the page, and the preview
             // calls switchAction back through CloseAction.
