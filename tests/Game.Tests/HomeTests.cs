@@ -282,10 +282,28 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 24002, m_itemUID = 9302, m_number = 2 });
             m_game.Server.Broadcast(bag);
             GS2U_SendAllFurniInfo_Sync layout = EnterMyHome(new HomeLayoutInfo { m_uid = 506, m_roleID = LPersistentData.lpRoleId, m_itemID = 24003, m_gridID = 119, m_type = 1 });
+            // The room's list box opens on a tap and shows one list: the bag's furniture or the friends' homes.
+            const string Lists = "MyRoomPanel/Anchor/TopLeft/RoomInfo/Toggle/";
+            Assert.False(m_game.Host.Find(Lists + "Trans").activeSelf);
+            GS2U_HomeVisitList friends = new GS2U_HomeVisitList { m_paga = 1, m_allnumber = 2 };
+            friends.m_visits.Add(new HomeVisit { m_roleID = 81, m_roleName = "Eva", m_closeness = 30, m_race = 1, m_sex = 2, m_career = 101 });
+            friends.m_visits.Add(new HomeVisit { m_roleID = 82, m_roleName = "Leo", m_closeness = 5, m_race = 1, m_sex = 1, m_career = 101 });
+            m_game.Server.Broadcast(friends);
+            JobsE.Click(m_game, Lists + "FurnitureBtn");
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Lists + "Trans/FurniturePanel/Grid").Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.Find(Lists + "Trans/FurniturePanel/Grid").activeInHierarchy);
+            Assert.False(m_game.Host.Find(Lists + "Trans/FriendsPanel").activeInHierarchy);
+            JobsE.Click(m_game, Lists + "FriendsBtn");
+            Assert.Equal("Eva Leo", string.Join(" ", JobsE.Rows(m_game, Lists + "Trans/FriendsPanel/Panel").ConvertAll(r => r.transform.Find("LblName").GetComponent<UILabel>().text)));
+            Assert.True(m_game.Host.Find(Lists + "Trans/FriendsPanel/Panel").activeInHierarchy);
+            Assert.False(m_game.Host.Find(Lists + "Trans/FurniturePanel").activeInHierarchy);
+            JobsE.Click(m_game, Lists + "Trans/CloseBtn");
+            Assert.False(m_game.Host.Find(Lists + "Trans").activeSelf);
             JobsE.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
             JobsE.Sends(m_game, "U2GS_ChangedecorateModel", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), JobsE.Errors(m_game));
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("HUDPanel"), 3), JobsE.Errors(m_game));
+            Assert.Equal("All", m_game.Label("BuildRoomPanel/Anchor/BottomRight/FurnPanel/BuildClass/ClassBtn/Label")); // the filter it starts on
             // The builder's cursor starts on the middle cell, where a second planter stands: take it away.
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/4");
             int mark = m_game.Mark();
