@@ -89,6 +89,7 @@ public class RedPointManager : Singleton<RedPointManager>
         m_checks[RedPointType.MarriageSkillUpgrade] = () => Singleton<NewMarriageManager>.Instance.CanSkillUpgrade();
         m_checks[RedPointType.RunePlayer] = () => Singleton<Rune.RuneManager>.Instance.HasRuneCanEmbed(false);
         m_checks[RedPointType.RunePet] = () => Singleton<Rune.RuneManager>.Instance.HasRuneCanEmbed(true);
+        m_checks[RedPointType.Package] = () => Singleton<Goods.BackpackInfoManager>.Instance.HaveNewGoods(Goods.ContainerType.Item_Location_Bag) || Singleton<Goods.BackpackInfoManager>.Instance.HaveNewGoods(Goods.ContainerType.Item_Location_Equip_Bag) || Singleton<Goods.BackpackInfoManager>.Instance.HaveNewGoods(Goods.ContainerType.Item_Location_Pet_Bag) || Singleton<Goods.BackpackInfoManager>.Instance.HaveNewGoods(Goods.ContainerType.Item_Location_Material_Bag);
     }
 
     /// <summary>

@@ -781,6 +781,7 @@ namespace Goods
             {
                 MarkNew(type, goods.m_uid);
                 Sig.goods.emit_BagPrompt((byte)type, true);
+                RedPointManager.Instance.MarkRedPointChange(RedPointType.Package);
             }
             if (type == ContainerType.Item_Location_Dress)
             {

@@ -128,6 +128,15 @@ namespace Game.Tests
         public void Job119_SortTheBagAndUnlockACell()
         {
             m_game.EnterWorld(() => { }); // entered afresh: the bag is the one the server sends on entering
+            // Two items come to the bag: the bag button's hint and the head's dot show until the bag is opened and closed.
+            UISprite hint = m_game.Host.Find("MainPanel/Bottom/BottomNode/BeibaoButton/NewMsg").GetComponent<UISprite>();
+            UnityEngine.GameObject head = m_game.Host.Find("MainPanel/TopLeft/MyHeadOffset/redPoint");
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 9011, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 2 } });
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 9012, m_itemID = 10021, m_number = 1, m_containerType = 1, m_index = 3 } });
+            Assert.True(m_game.Host.RunUntil(() => hint.alpha == 1 && head.activeSelf, 5), hint.alpha + " " + head.activeSelf + JobsD.Errors(m_game));
+            OpenInfo("Package");
+            JobsD.Click(m_game, "PlayerInfoPanel/PublicUI/TopLeft/Close");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PlayerInfoPanel") && hint.alpha == 0 && !head.activeSelf, 5), hint.alpha + " " + head.activeSelf + JobsD.Errors(m_game));
             OpenInfo("Package");
             Assert.Equal(new[] { "Equipment", "Items", "Materials", "Pets" }, new[] { "Equipment", "Item", "Material", "Pet" }.Select(t => m_game.Label(Info + "Right/Package/Toggles/" + t + "/Name"))); // the bag's tabs
             Assert.False(m_game.Host.Find(Info + "Right/Package/Toggles/Material/Check").activeInHierarchy); // no second Materials label under the tab
