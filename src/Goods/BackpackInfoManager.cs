@@ -538,6 +538,7 @@ namespace Goods
             if (prompt)
             {
                 Sig.goods.emit_BagPrompt((byte)ContainerType.Item_Location_Equip_Bag, true);
+                RedPointManager.Instance.MarkRedPointChange(RedPointType.Package);
             }
         }
 
