@@ -80,6 +80,7 @@ namespace Game.Tests
             string[] topRight = { "MenuOne/4 NewDailyPanel", "MenuOne/2 NewWelfarePanel", "MenuOne/3 ForServantsPanel",
                 "MenuTwo/1 AchievementPanel", "MenuTwo/5 TreasurehousePanel", "MenuTwo/14 NewShopPanel", "MenuTwo/12 NewShopPanel" };
             Begin();
+            Assert.False(m_game.Host.Find("MainPanel/Bottom/BottomNode/ShowGrid/MuseIcon").activeInHierarchy); // no meditation icon for a new player
             // The server keeps the pet territory switched off.
             Network.Messages.Any_UpdateBitVariant bits = new Network.Messages.Any_UpdateBitVariant();
             bits.m_updateVariantList.Add(new Network.Messages.BitVariantInfo { m_bitIndex = 1673616, m_bitValue = false });

@@ -626,6 +626,20 @@ namespace Game.Tests
             Host.Seconds(1);
             Assert.True(m_game.IsOpen("MainPanel") && !m_game.IsOpen("ServerListPanel"), Host.DescribeScreens());
             Assert.True(m_game.InWorld);
+            // An experience elixir: after the server's result its buff shows by the head, and a touch lists it.
+            item = new Network.Messages.NormalItemInfo { m_itemUID = 9004, m_itemID = 10031, m_number = 1, m_containerType = 1, m_index = 3 };
+            m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("TopRight/itemQuickUse/name \"Experience Elixir\""), 5), Host.DescribeScreens());
+            mark = m_game.Mark();
+            Assert.True(Host.Click("MainPanel/TopRight/itemQuickUse/useBtn"), Host.DescribeScreens());
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseItem", mark), m_game.GameErrors);
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9004");
+            m_game.Server.Command("GS2U_UseItemExpInDanResult m_remainTime=3600 m_expInDanType=150");
+            const string icon = "MainPanel/TopLeft/MyHeadOffset/buff/Grid/0";
+            Assert.True(Host.RunUntil(() => Host.Find(icon).transform.localScale == UnityEngine.Vector3.one, 5), m_game.GameErrors);
+            Assert.True(Host.Click(icon));
+            Assert.True(Host.RunUntil(() => Host.DescribeScreens().Contains("Buff(Clone)/describe \"Experience raised by 50%\""), 5), Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Server.Command("GS2U_UseItemExpInDanResult m_remainTime=0 m_expInDanType=150");
             // An experience book would take the hero past the cap: the game refuses it with its tip.
             item = new Network.Messages.NormalItemInfo { m_itemUID = 9003, m_itemID = 10003, m_number = 1, m_containerType = 1, m_index = 2 };
             m_game.Server.Broadcast(new Network.Messages.GS2U_AddNormalItemToBag { m_itemInfo = item });
