@@ -310,7 +310,7 @@ public abstract class MaximizeBasePanel : UIScene
             btn0.buttonName = Locale.TextManager.GetText_S(Locale.TextDef.recharge);
             btn0.buttonDelegate = delegate(GameObject o)
             {
-                RechargeData.RequstBuy("", TRechargeType.cash);
+                RechargeData.RequstBuy("", TRechargeType.cash, true);
             };
 
             szText = Locale.TextManager.GetText_S(Locale.TextDef.recharge_monthcard_buy_diamond_not_enought);
@@ -337,7 +337,7 @@ public abstract class MaximizeBasePanel : UIScene
     /// <summary> 点击上部加钻石按钮 </summary>
     void OnClick_AddDiamond(GameObject go)
     {
-        RechargeData.RequstBuy("", TRechargeType.cash);
+        RechargeData.RequstBuy("", TRechargeType.cash, true);
     }
 
     /// <summary> 点击下部主开关 </summary>

@@ -655,7 +655,7 @@ public class PreferentialPushPanel : UIScene
                 noinfo.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
                 okinfo.buttonDelegate = (GameObject o) =>
                 {
-                    RechargeData.RequstBuy("", TRechargeType.cash);
+                    RechargeData.RequstBuy("", TRechargeType.cash, true);
                 };
                 // Bound diamonds cannot be recharged, so only a notice is shown; ordinary diamonds
                 // also get a recharge button.

@@ -34,10 +34,17 @@ namespace Game.Tests
             JobsE.Menu(m_game, "Shop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
             Assert.Equal("Top up", m_game.Label("NewShopPanel/PanelOffset/ShopPanel/RechargeBtn/Label"));
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PanelOffset/ShopPanel/RechargeBtn"));
             GS2U_BusinessInfo offers = new GS2U_BusinessInfo();
             offers.m_lists.Add(Offer(1, "A pouch of diamonds", "pay/diamond60"));
             offers.m_lists.Add(Offer(2, "A chest of diamonds", "pay/diamond300"));
+            // The diamond "+" at the top opens the same screen; closing it returns to the shop.
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PublicUI/TopRight/Diamond/Add"));
+            m_game.Server.Broadcast(offers);
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeMoney });
+            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "RechargePanel/PanelOffset/List/Grid").Count == 2, 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "RechargePanel/PublicUI/TopLeft/Close");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RechargePanel") && m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PanelOffset/ShopPanel/RechargeBtn"));
             m_game.Server.Broadcast(offers);
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeMoney });
             List<GameObject> rows = null;
