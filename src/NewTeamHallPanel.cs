@@ -307,7 +307,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
             Transform tran = null;
             for (int i = 0, j = nearbyGrid.transform.childCount; i < j; i++)
             {
-                tran = nearbyGrid.transform.Find(i.ToString());
+                tran = nearbyGrid.transform.GetChild(0);
                 if (tran != null)
                 {
                     DestroyImmediate(tran.gameObject);

@@ -132,13 +132,23 @@ namespace Game.Tests
             GS2U_QueryTeamListThisLineAck ack = new GS2U_QueryTeamListThisLineAck();
             ack.m_teamSnapshot.Add(Snapshot(7, 70, "Leader"));
             ack.m_teamSnapshot.Add(Snapshot(8, 80, "Chief"));
+            ack.m_teamSnapshot[0].m_base.m_copyMapID = 2001; // above the player's level: hidden
+            ack.m_teamSnapshot[1].m_base.m_copyMapID = 2003;
             m_game.Server.Broadcast(ack);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Hall + "nearbyPanel/panel/grid/1/Name") == "Chief's team", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
-            Assert.Equal("Leader's team", m_game.Label(Hall + "nearbyPanel/panel/grid/0/Name"));
+            Assert.Null(m_game.Host.Find(Hall + "nearbyPanel/panel/grid/0"));
             mark = m_game.Mark();
             Assert.True(m_game.Host.Click(Hall + "nearbyPanel/panel/grid/1/joinBtn"), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
             Assert.Contains("m_operateType=" + (byte)TEAM_OP.TEAM_OP_TRANSFER_TO_TARGET + " m_operatedID=8 ", m_game.ServerLog.Substring(mark));
+            // Closed and asked again, the list shows only the teams of the new answer.
+            Assert.True(m_game.Host.Click(Hall + "nearbyPanel/close"));
+            Assert.True(m_game.Host.Click(Hall + "leftBottom/nearbyBtn"));
+            ack = new GS2U_QueryTeamListThisLineAck();
+            ack.m_teamSnapshot.Add(Snapshot(9, 90, "Ann"));
+            m_game.Server.Broadcast(ack);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Hall + "nearbyPanel/panel/grid/0/Name") == "Ann's team", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal(1, m_game.Host.Find(Hall + "nearbyPanel/panel/grid").transform.childCount);
             NewTeamHallPanel.Close();
         }
 
