@@ -157,6 +157,18 @@ namespace Game.Tests
             m_game.Host.Frames(5);
             List<GameObject> others = JobsE.Rows(m_game, "OtherRoomPanel/Anchor/TopLeft/RoomInfo/Toggle/FriendsPanel/Panel");
             Assert.Equal("Leo", Assert.Single(others).transform.Find("LblName").GetComponent<UILabel>().text);
+            // Job 161 as a visitor: Eva's planter holds a rose; touching it opens the plant's menu and Water tends Eva's home.
+            GS2U_HomePlant_Sync plants = new GS2U_HomePlant_Sync();
+            plants.m_listPlant.Add(new Plant { m_areaType = 4, m_homeID = 0x20005, m_itemUid = 601, m_id = 26002, m_health = 80, m_time = (uint)GameTime.GetCurTime });
+            m_game.Server.Broadcast(plants);
+            GS2U_SendAllFurniInfo_Sync layout = new GS2U_SendAllFurniInfo_Sync { m_betweenExampleData = new List<HomeLayoutInfo>() };
+            layout.m_betweenExampleData.Add(new HomeLayoutInfo { m_uid = 601, m_roleID = 81, m_itemID = 24003, m_gridID = 25, m_type = 1 });
+            m_game.Server.Broadcast(layout);
+            Touch(24003);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("PlantOpMenuPanel/PlantInfo") == "Planted: Rose", 3), JobsE.Errors(m_game));
+            mark = m_game.Mark();
+            JobsE.Sends(m_game, "U2GS_HomePlantOperate_Request", () => JobsE.Click(m_game, "PlantOpMenuPanel/Btn1"));
+            Assert.Contains("m_homeID=131077 m_itemID=0 m_itemUid=601 m_operateType=2", m_game.ServerLog.Substring(mark));
             // The return button opens the leave box: leave the visit, go to the player's own home, or stay.
             GameObject box = m_game.Host.Find("OtherRoomPanel/Anchor/leavePanel");
             Assert.False(box.activeSelf);
@@ -339,7 +351,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HUDPanel") && cursors() == 0, 3), cursors() + " cursor skins left; " + JobsE.Errors(m_game));
             LeaveHome(at);
         }
-        /// <summary>Touches a furniture piece of my home (its model takes the touch).</summary>
+        /// <summary>Touches a furniture piece of the home (its model takes the touch).</summary>
         private void Touch(int itemId)
         {
             string piece = "[FurnitureManager]/[Furniture]/Furniture_" + itemId;
