@@ -640,6 +640,7 @@ namespace Daily
         private void OnNetMessage(GS2U_InitWildBossInfo msg)
         {
             m_wildBossInfo = msg.m_bossInfoList ?? new List<WildBossInfo>();
+            foreach (WildBossInfo info in m_wildBossInfo) WildBossPanel.UpdateBossInfo(info);
         }
 
         /// <summary>The battlefield's kill and gather counts show on its battle panel.</summary>

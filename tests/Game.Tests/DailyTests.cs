@@ -343,6 +343,14 @@ namespace Game.Tests
             Assert.Equal(1, m_game.Host.Find(boss + "BossList/List/Offset").transform.Cast<UnityEngine.Transform>().Count(r => r.gameObject.activeSelf && r.Find("Select").gameObject.activeSelf));
             Assert.Equal(2, m_game.Host.Find(boss + "Reward/List").transform.childCount);
             Assert.Equal("Challenge", m_game.Label(boss + "ButtonChallenge/Label"));
+            // The server sends the info again, the king's next appearance an hour away: the open screen counts down to it.
+            int sent = m_game.GameErrors.Length;
+            bosses.m_bossInfoList[1] = new WildBossInfo { m_bossID = 4, m_mapID = 3, m_refreshTime = GameTime.GetCurServeTime + 3600 };
+            m_game.Server.Broadcast(bosses);
+            UnityEngine.Transform king = m_game.Host.Find(boss + "BossList/List/Offset").transform.Cast<UnityEngine.Transform>().First(r => r.gameObject.activeSelf && r.Find("Name").GetComponent<UILabel>().text == "Goblin King");
+            Assert.True(m_game.Host.RunUntil(() => king.Find("State").GetComponent<UILabel>().text.StartsWith("00:59:"), 5), king.Find("State").GetComponent<UILabel>().text);
+            Assert.True(king.Find("Dead").gameObject.activeSelf);
+            Assert.Equal("", m_game.ErrorsSince(sent));
             Sends("U2GS_DigTransferMap", () => Click(boss + "ButtonChallenge")); // flying to the scout's meadow
             Home();
             // In the fight (the scout beside the player, on its hatred list) the server names the boss's
