@@ -243,6 +243,7 @@ namespace Game.Tests
             Assert.Equal("Style points 20", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/StylishName") + " " + m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/stylish")); // the bed's style points, named
             JobsE.Click(m_game, Items + "24002");
             Assert.Equal("Decorates the home.", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Info/Info"));
+            Assert.Equal("1", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Level")); // the level its recipe needs
             Assert.False(m_game.Host.Find(Items + "24001/select").activeSelf);
             Assert.True(m_game.Host.Find(Items + "24002/select").activeSelf);
             int mark = m_game.Mark();
@@ -279,7 +280,7 @@ namespace Game.Tests
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 11, m_maxNum = 30, m_openNum = 30 };
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 24001, m_itemUID = 9301, m_number = 1 });
-            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 24002, m_itemUID = 9302, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 24002, m_itemUID = 9302, m_number = 1 });
             m_game.Server.Broadcast(bag);
             GS2U_SendAllFurniInfo_Sync layout = EnterMyHome(new HomeLayoutInfo { m_uid = 506, m_roleID = LPersistentData.lpRoleId, m_itemID = 24003, m_gridID = 119, m_type = 1 });
             // The room's list box opens on a tap and shows one list: the bag's furniture or the friends' homes.
@@ -327,7 +328,16 @@ namespace Game.Tests
             Assert.True(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2/Clone").activeInHierarchy); // the chosen class alone shows its lit name
             Assert.False(m_game.Host.Find("BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/1/Clone").activeInHierarchy);
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/1");
-            Assert.Equal("1", m_game.Label(Fur + "24002/Count"));
+            Assert.Equal("0", m_game.Label(Fur + "24002/Count"));
+            // None left: a second vase is not put down; its tips offer its recipe and the market.
+            JobsE.Click(m_game, Fur + "24002");
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomLeft/ControlPanel/RBtn"); // beside the first
+            JobsE.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/EditorPanel/1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("FurnitureTips"), 3), JobsE.Errors(m_game));
+            Assert.Equal("Rose Vase", m_game.Label("FurnitureTips/Name"));
+            Assert.True(m_game.Host.Find("FurnitureTips/Btn1").activeSelf, "no Make it button");
+            Assert.Equal("Make it Buy at the market", m_game.Label("FurnitureTips/Btn1/Label") + " " + m_game.Label("FurnitureTips/Btn2/Label"));
+            Assert.Equal("0", m_game.Label(Fur + "24002/Count"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
             const string Ask = "BuildRoomPanel/Anchor/Center/1/LevelLine/";
             Assert.Equal("Save Discard Keep editing", m_game.Label(Ask + "SureBtn/Label") + " " + m_game.Label(Ask + "ReplyBtn/Label") + " " + m_game.Label(Ask + "ConsiderBtn/Label"));
