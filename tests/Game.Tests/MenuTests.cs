@@ -148,9 +148,11 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ServerListPanel/Bottom/Offset/EnterGame") != null, 20), m_game.Host.DescribeScreens());
             if (!m_game.Host.Find("ServerListPanel/Bottom/Offset/Agree").GetComponent<UIToggle>().value) m_game.Host.Click("ServerListPanel/Bottom/Offset/Agree");
             mark = m_game.Mark();
+            int connected = m_game.Server.Broadcast(pictures);
             Assert.True(m_game.Host.Click("ServerListPanel/Bottom/Offset/EnterGame"));
+            // Sent as soon as the game's line is connected, ahead of the login's answer, while LoginLogic listens.
+            Assert.True(m_game.Host.RunUntil(() => m_game.Server.Broadcast(pictures) > connected, 20), m_game.Host.DescribeScreens());
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestLogin", mark, 20), m_game.Host.DescribeScreens());
-            m_game.Server.Broadcast(pictures);
             Begin();
             // The game fetches the pictures in the background; the screen shows those already saved.
             Assert.True(m_game.Host.RunUntil(() => pictures.m_data.TrueForAll(p => System.IO.File.Exists(Singleton<LoginLogic>.Instance.GetFullPath(p))), 20), m_game.GameErrors);
