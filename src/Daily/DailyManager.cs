@@ -587,13 +587,15 @@ namespace Daily
             if (currentTmp != null) currentTmp.UpdateCount();
             if (currentMaterialCopy != null) currentMaterialCopy.UpdateCount();
             if (currentDateUndergroundCity != null) currentDateUndergroundCity.UpdateCount();
-            // The open copy, entry, goddess and daily list screens redraw their entries left and bought.
+            // The open copy, entry, goddess, team and daily list screens redraw their entries left and bought.
             CopyPanel copy = UIManager.Instance.FindUISceneByType<CopyPanel>(false);
             if (copy != null) copy.UpdateRemainCount();
             DailyEnterPanel enter = UIManager.Instance.FindUISceneByType<DailyEnterPanel>(false);
             if (enter != null && DailyEnterPanel.ActivityInfo != null && CfgDailyInterface.Get(DailyEnterPanel.ActivityInfo.id) != null) enter.SetCount();
             GuardGoddessPanel goddess = UIManager.Instance.FindUISceneByType<GuardGoddessPanel>(false);
             if (goddess != null) goddess.UpdateTimeCount();
+            NewTeamPanel team = UIManager.Instance.FindUISceneByType<NewTeamPanel>(false);
+            if (team != null && Singleton<NewTeamManager>.Instance.myTeamInfo != null) team.UpdateEnterCount();
             NewDailyPanel daily = UIManager.Instance.FindUISceneByType<NewDailyPanel>(false);
             if (daily != null && daily.dailyListPanel != null) daily.dailyListPanel.UpdateList();
         }

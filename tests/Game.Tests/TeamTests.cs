@@ -238,6 +238,17 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", picked), m_game.GameErrors);
             Assert.Contains("m_operateType=6 m_operatedID=2010", m_game.ServerLog.Substring(picked));
             Assert.False(m_game.Host.Find(copy.TrimEnd('/')).activeSelf); // the pick closes the list
+            // The server takes the pick and counts one entry of it used: the open count drops from 2 to 1.
+            const string count = "NewTeamPanel/PanelOffset/NewTeamPanel/rightTop/count/value";
+            Assert.Equal("2", m_game.Label(count));
+            GS2U_MyTeamInfo vigil = Team(Me);
+            vigil.m_base.m_copyMapID = 2010;
+            m_game.Server.Broadcast(vigil);
+            GS2U_SendPlayerDailyCountList used = new GS2U_SendPlayerDailyCountList();
+            used.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = 1, m_dailyID = 2010, m_dailyValue = 1 });
+            used.m_playerDailyCountList.Add(new PlayerDailyCount { m_dailyType = 1, m_dailyID = 2012, m_dailyValue = 0 });
+            m_game.Server.Broadcast(used);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(count) == "1", 5), m_game.Label(count) + m_game.GameErrors);
             // Two sections picked (God, then Dates): only the last stays lit. The team of two takes the crate garden.
             Assert.True(m_game.Host.Click("NewTeamPanel/PanelOffset/NewTeamPanel/leftTop/copyTittleBtn"));
             Assert.True(m_game.Host.Click(copy + "panel/grid/8"));
