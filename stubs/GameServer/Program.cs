@@ -469,6 +469,10 @@ namespace GameServer
                 conn.Send(new GS2U_SyncServerTime { m_time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
                 conn.Send(new GS2U_InitEquip()); // the worn equipment: none yet
                 conn.Send(new GS2U_PetAssistInit()); // the pet assist slots: none yet
+                // The life skills (fishing, hunting, mining, cooking, making): a new role's, level 1 (lifeskill.tsv's first), exp 0.
+                GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
+                for (int type = 1; type <= 5; type++) skills.m_infos.Add(new LifeSkillInfo { m_type = type, m_level = 1 });
+                conn.Send(skills);
                 // The role's bags (items, equipment, materials, pets, furniture), empty: 30 cells,
                 // the first 25 open (the bag's default, bag_default_num).
                 foreach (int bag in new[] { 1, 3, 10, 8, 11 })

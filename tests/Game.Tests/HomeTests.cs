@@ -349,6 +349,16 @@ namespace Game.Tests
             Assert.Equal("Rose Vase", m_game.Label("FurnitureTips/Name"));
             Assert.True(m_game.Host.Find("FurnitureTips/Btn1").activeSelf, "no Make it button");
             Assert.Equal("Make it Buy at the market", m_game.Label("FurnitureTips/Btn1/Label") + " " + m_game.Label("FurnitureTips/Btn2/Label"));
+            // Make it asks to make the vase by its recipe (502): the making skill the server sent on entering (level 1)
+            // is enough, and the server gives the hero spirit for it.
+            GS2U_PropSync spirit = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            spirit.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_SpiritValue, m_value = 20 });
+            m_game.Server.Broadcast(spirit);
+            Assert.True(m_game.Host.RunUntil(() => LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.PriProp_SpiritValue) == 20, 3), JobsE.Errors(m_game));
+            int make = m_game.Mark();
+            JobsE.Click(m_game, "FurnitureTips/Btn1");
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", make), JobsE.Errors(m_game));
+            Assert.Contains("m_param=502", m_game.ServerLog.Substring(make));
             Assert.Equal("0", m_game.Label(Fur + "24002/Count"));
             JobsE.Click(m_game, "BuildRoomPanel/Anchor/TopRight/SaveBtn");
             const string Ask = "BuildRoomPanel/Anchor/Center/1/LevelLine/";
