@@ -446,8 +446,9 @@ namespace Rune
             RunePanel panel = UIManager.Instance.FindUISceneByType<RunePanel>(false);
             if (panel != null)
             {
-                // runes gone (eaten by a melt) leave the melt list before the panel redraws
+                // runes gone (eaten by a melt) leave the melt list and the forge slots before the panel redraws
                 panel.CheckMeltList();
+                panel.CheckSelectRune();
                 panel.UpdateUI();
             }
             Singleton<RedPointManager>.Instance.MarkRedPointChange(RedPointType.RunePlayer, RedPointType.RunePet);

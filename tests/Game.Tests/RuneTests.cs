@@ -61,7 +61,7 @@ namespace Game.Tests
                 first.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 136, m_value = 30 } });
             }
             var second = new RuneInfo { m_runeUID = 7002, m_runeID = 100001, m_level = 1, m_exp = tab == "Melt" ? 60u : 0u };
-            if (tab == "Cast") second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 137, m_value = 10 } });
+            second.m_randProps.Add(new RandProp { m_indexNumber = 4, m_prop = new PropInfo { m_prop = 137, m_value = 10 } }); // it can go on the Forge page
             list.m_runeList.Add(second);
             if (tab == "Cast") // a guard rune, of another type
             {
@@ -132,7 +132,11 @@ namespace Game.Tests
         public void SmeltRunes()
         {
             TwoBagRunes("Melt");
-            JobsD.Click(m_game, "RunePanel/Tab/Player"); // a bag rune's tips offer to smelt into it
+            JobsD.Click(m_game, "RunePanel/Tab/Player");
+            ClickBagRune(BagIndex(7002)); // the rune smelted away below is first put on the Forge page, then Back
+            JobsD.Click(m_game, "RuneTips/BtnCast");
+            JobsD.Click(m_game, "RunePanel/Pages/Cast/BackBtn");
+            Assert.True(m_game.Host.Find("RunePanel/Tab/Player").GetComponent<UIToggle>().value); // a bag rune's tips offer to smelt into it
             ClickBagRune(0);
             Assert.Equal("Smelt", m_game.Label("RuneTips/BtnMelt/Label"));
             JobsD.Click(m_game, "RuneTips/BtnMelt");
@@ -153,6 +157,11 @@ namespace Game.Tests
             Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
             Assert.True(m_game.Host.RunUntil(() => grid.GetChild(0).Find("LblLv").GetComponent<UILabel>().text == "LV.2", 5), JobsD.Errors(m_game));
             Assert.Equal("", grid.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // the eaten rune left the bag
+            int errors = m_game.GameErrors.Length; // Back forgets the eaten rune put on the Forge page
+            JobsD.Click(m_game, "RunePanel/Pages/Melt/BackBtn");
+            Assert.True(m_game.Host.Find("RunePanel/Tab/Player").GetComponent<UIToggle>().value);
+            Assert.Equal("", m_game.ErrorsSince(errors));
+            Assert.Equal("", m_game.Label("RunePanel/Pages/Cast/LeftRuneItem1/LblLv")); // the Forge page's slot is empty
         }
 
         [Fact]
