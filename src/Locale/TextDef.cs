@@ -1197,5 +1197,6 @@ namespace Locale
 		goods_furniture = 1188,
 		goods_piece = 1189,
 		goods_fashion = 1190,
+		tips_hatch = 1191,
 	}
 }

@@ -11,8 +11,9 @@ namespace UICommon
     /// Use asks to use the item (the star-moon box opens its screen); Dress and Discharge move a
     /// piece between the equipment bag and the worn equipment, MoveIn and MoveOut between a bag
     /// and its storage (MoveGoods, as a career change takes the weapon off); Strengthen opens the
-    /// equipment's intensify page on the piece's slot. The client has no request for the other
-    /// actions (TakeBack, Remove, Recover, Compose...), so their buttons only close the tips.
+    /// equipment's intensify page on the piece's slot; PetCompose hatches the fragment's pet
+    /// (U2GS_RawPet). The client has no request for the other actions (TakeBack, Remove,
+    /// Recover, Compose...), so their buttons only close the tips.
     /// </summary>
     public class BaseButton : global::Singleton<BaseButton>
     {
@@ -58,6 +59,13 @@ namespace UICommon
                         list.SetClickObj(cell);
                     }
                 }
+                else if (type == UIButtonType.PetCompose)
+                {
+                    // The fragment's pet is hatched as the pet screen's Hatch does.
+                    U2GS_RawPet msg = new U2GS_RawPet();
+                    msg.m_petID = (ushort)Database.Cfgpet.GetPet(id).PetID;
+                    Networker.Instance.SendMessage(msg);
+                }
                 else if (target != ContainerType.Item_Location_Package)
                 {
                     MoveGoods msg = new MoveGoods();
@@ -87,6 +95,7 @@ namespace UICommon
                 case UIButtonType.MoveOut: return TextManager.GetText_S(TextDef.tips_takeOut);
                 case UIButtonType.TakeBack: return TextManager.GetText_S(TextDef.tips_takeBack);
                 case UIButtonType.Lock: return TextManager.GetText_S(TextDef.tips_lock);
+                case UIButtonType.PetCompose: return TextManager.GetText_S(TextDef.tips_hatch);
                 default: return type.ToString();
             }
         }

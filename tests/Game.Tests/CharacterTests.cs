@@ -228,9 +228,9 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 3, m_itemID = 20002, m_itemUID = 9004, m_number = 49 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Fox + "/Item(Clone)/Num") == "49", 5), JobsD.Errors(m_game));
             Assert.Equal("30", m_game.Label(Info + "Right/Package/ItemPackage/Panel/Sprite/2/Item(Clone)/Num"));
-            // The pet bag holds a fragment and kibble; the fragment's tips (its pet found by item_id) open from the Pets tab.
+            // The pet bag holds 30 fragments and kibble; the fragment's tips (its pet found by item_id) open from the Pets tab.
             var pets = new GS2U_InitItem { m_bagType = 8, m_maxNum = 30, m_openNum = 25 };
-            pets.m_itemList.Add(new NormalItemInfo { m_containerType = 8, m_index = 0, m_itemID = 20001, m_itemUID = 9005, m_number = 5 });
+            pets.m_itemList.Add(new NormalItemInfo { m_containerType = 8, m_index = 0, m_itemID = 20001, m_itemUID = 9005, m_number = 30 });
             pets.m_itemList.Add(new NormalItemInfo { m_containerType = 8, m_index = 1, m_itemID = 26201, m_itemUID = 9006, m_number = 7 });
             m_game.Server.Broadcast(pets);
             JobsD.Click(m_game, Info + "Right/Package/Toggles/Pet");
@@ -239,6 +239,13 @@ namespace Game.Tests
             JobsD.Click(m_game, Pets + "0");
             if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Pets + "0");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "White Horse Fragment", 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            // Enough to hatch the White Horse (pet 1, 30 fragments): the second button hatches it as the pet screen's Hatch does.
+            Assert.Equal("Hatch", m_game.Label("ItemTips/Anchor/Offset/btns/ButtonTwo/Text"));
+            int errors = m_game.GameErrors.Length;
+            mark = m_game.Mark();
+            JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonTwo"));
+            Assert.Contains("-> U2GS_RawPet m_petID=1" + System.Environment.NewLine, m_game.ServerLog.Substring(mark));
+            Assert.Equal("", m_game.ErrorsSince(errors));
         }
     
 
