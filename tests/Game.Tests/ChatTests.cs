@@ -180,7 +180,7 @@ namespace Game.Tests
             UICamera.Notify(voice, "OnPress", true);
             m_game.Host.Seconds(1.5f);
             UICamera.Notify(voice, "OnPress", false);
-            Assert.True(Shows("The recording is too short: hold for more than 2 s."), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(Shows("The recording is too short: it must last more than 2 s."), m_game.Host.DescribeScreens() + m_game.GameErrors);
             // A hold of three seconds sends the clip and announces it on the channel.
             UICamera.Notify(voice, "OnPress", true);
             m_game.Host.Seconds(3.6f);

@@ -347,6 +347,24 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(channel) == "[Line 2]", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_lineID=1 m_x=20 m_y=20");
             Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && m_game.Label(channel) == "[Line 1]", 30), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            // The server sets the change-line cooldown ten minutes (and half a minute) ahead: a tap on line 2 sends
+            // nothing and the tip counts the wait in whole minutes.
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer() != null, 10));
+            Network.Messages.GS2U_PropSync cd = new Network.Messages.GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            cd.m_props.Add(new Network.Messages.PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_ChangeLineCD, m_value = (int)GameTime.GetCurTime + 630 });
+            m_game.Server.Broadcast(cd);
+            if (m_game.IsOpen("WorldMap")) m_game.Host.Click("WorldMap/CenterAnchor/Close_Btn");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WorldMap") && !m_game.IsOpen("SameResLoadingPanel"), 10), m_game.Host.DescribeScreens());
+            OpenWorldMap();
+            Assert.True(m_game.Host.RunUntil(() => (grid = m_game.Host.Find("WorldMap/CenterAnchor/CurrentMapPanel/Offect/PopList_Offset/PopUpList_ChangeLine").transform).childCount == 2, 5), m_game.GameErrors);
+            mark = m_game.Mark();
+            UICamera.Notify(grid.GetChild(1).gameObject, "OnClick", null);
+            string tip = null;
+            Assert.True(m_game.Host.RunUntil(() => (tip = m_game.Label("SystemPromptPanel/Anchor/Label")) != null, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.Equal("You can change the line again in 10 min.", tip);
+            Assert.False(m_game.WaitForClientMessage("U2GS_RequestEnterMapLine", mark, 2), m_game.ServerLog.Substring(mark));
+            cd.m_props[0].m_value = 0;
+            m_game.Server.Broadcast(cd);
             if (m_game.IsOpen("WorldMap")) m_game.Host.Click("WorldMap/CenterAnchor/Close_Btn");
         }
 
