@@ -18,8 +18,8 @@ namespace ActionSequence
         public AUMoveToPosition(Vector3 position, float radiusDis = 5.0f)
         {
             mPosition = position;
-            // The radiusDis argument is not applied; the stop radius is always 5.
-            this.mRadiusDis = 5.0f;
+            // The radiusDis argument sets the stop radius.
+            this.mRadiusDis = radiusDis;
         }
 
         public override bool OnBegin()
