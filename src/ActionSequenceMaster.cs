@@ -105,17 +105,32 @@ class ActionSequenceMaster : IActionSequenceMaster
             {
                 v.Value.Clear();
             }
+            for (int i = mASRunningHeap.Count - 1; i >= 0; i--)
+            {
+                ActionUnit running = mASRunningHeap[i];
+                mASRunningHeap.RemoveAt(i);
+                running.OnEnd();
+            }
             mASRunningHeap.Clear();
             return;
         }
         if (!mActionSequenceHeap.ContainsKey(actionSequenceName)) { return; }
         Queue<ActionUnit> q = mActionSequenceHeap[actionSequenceName];
         if (q == null) { return; }
-        // Only the queued steps are removed from the running list, and the running step has
-        // already been dequeued, so it keeps running and OnEnd is not called.
+        // The running step has already been dequeued, so it is found by its queue name and
+        // ended here.
         foreach (var v in q)
         {
             mASRunningHeap.Remove(v);
+        }
+        for (int i = mASRunningHeap.Count - 1; i >= 0; i--)
+        {
+            if (mASRunningHeap[i].actionQueue == actionSequenceName)
+            {
+                ActionUnit running = mASRunningHeap[i];
+                mASRunningHeap.RemoveAt(i);
+                running.OnEnd();
+            }
         }
         q.Clear();
     }
