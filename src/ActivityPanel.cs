@@ -130,7 +130,7 @@ public class ActivityPanel : UIScene
         base.OnPreDestroy();
         if (Singleton<RedPointManager>.Instance != null)
         {
-            Singleton<RedPointManager>.Instance.RemoveRedPointUpdateUI(UpdateRedPoint, RedPointType.Welfare, RedPointType.Daily, RedPointType.Treasurehouse, RedPointType.Copy, RedPointType.SevenDayTarget, RedPointType.Achievement, RedPointType.ThirtyDayTarget,RedPointType.CollectFont);
+            Singleton<RedPointManager>.Instance.RemoveRedPointUpdateUI(UpdateRedPoint, RedPointType.Welfare, RedPointType.Daily, RedPointType.Treasurehouse, RedPointType.Copy, RedPointType.SevenDayTarget, RedPointType.Achievement, RedPointType.ThirtyDayTarget, RedPointType.FirstRecharge, RedPointType.OperationAction, RedPointType.CollectFont);
         }
 
     }
@@ -679,7 +679,7 @@ public class ActivityPanel : UIScene
                 }
                 else
                 {
-                    ulabel.text = WorldMap.GetMapNameByID(0);
+                    ulabel.text = WorldMap.GetMapNameByID(mapId);
                 }
 
             }
@@ -979,7 +979,7 @@ public class ActivityPanel : UIScene
     {
         Game.Sig.scene.slot_EnterScene -= this.SceneChanged;
         Game.Sig.scene.slot_ChangeMap -= OnChangeMap;
-        Game.Sig.mission.slot_AddNewCompleteTask -= ResetUIVisible;
+        Game.Sig.task.slot_CompleteTask -= ResetUIVisible;
         Game.Sig.mission.slot_AddNewAcceptTask -= ResetUIVisible;
         Game.Sig.mission.slot_SyncTaskWithServer -= ResetUIVisible;
         Game.Sig.property.slot_AttributeChange_int -= ResetUIVisible;
