@@ -197,7 +197,8 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
     private void CountDown(ref ulong time, ref ulong hours, ref ulong minutes, ref ulong seconds, UILabel textCountdown,
         string titleName = "")
     {
-        time -= 1;
+        if (time > 0)
+            time -= 1;
 
         if (seconds <= 0)
         {
