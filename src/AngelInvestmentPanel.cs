@@ -63,8 +63,8 @@ public class AngelInvestmentPanel : UIScene
             }
         });
 
-        // Unlike the first loader, this one keeps the texture in m_dynaUsedTextures whether or not
-        // the page was found.
+        // Unlike the first loader, this one keeps the texture in the found page's m_dynaUsedTextures;
+        // an unused texture is unloaded.
         TextureLoader.AsyncLoadTexture("Textures/UI/QianDao_bak", (UnityEngine.Object retObject) =>
         {
             RechargeActivityPanel rechargeActivityPanel = Common.UIManager.Instance.FindUISceneByType<RechargeActivityPanel>();
@@ -79,9 +79,12 @@ public class AngelInvestmentPanel : UIScene
                 // Fixed size is set after ResizeUIByObj, so the resize is overridden by 732x526.
                 tmpUITexture.width = 732;
                 tmpUITexture.height = 526;
+                angelInvestmentPanel.m_dynaUsedTextures.Add(tmpTexture2D);
             }
-
-            m_dynaUsedTextures.Add(tmpTexture2D);
+            else
+            {
+                TextureLoader.UnloadTexture(ref tmpTexture2D);
+            }
         });
     }
 
