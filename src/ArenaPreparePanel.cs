@@ -249,6 +249,7 @@ public class ArenaPreparePanel : UIScene {
 		if (friendInfo == null || friendInfo.m_base.m_code == 0) {
 			DeleteFriendItem (id);
 		} else {
+			DeleteFriendItem (id);
 			AddFriendItem (friendInfo);
 		}
 	}
@@ -524,8 +525,8 @@ public class ArenaPreparePanel : UIScene {
 	}
 
 	/// <summary>
-	/// Does not check for an existing row, so a change event for a friend already listed adds a
-	/// second row.
+	/// Does not check for an existing row; a change event removes any row for that friend before
+	/// calling this.
 	/// </summary>
 	private void AddFriendItem (Friend2InfoFormal friendInfo) {
 		SetFriendItemInfo (friendInfo);
