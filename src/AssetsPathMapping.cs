@@ -40,6 +40,7 @@ public class AssetsPathMapping : Singleton<AssetsPathMapping>
                     line = sr.ReadLine();
                 }
                 sr.Close();
+                ret = true;
             }
         }
         return ret;
