@@ -151,6 +151,17 @@ public class BadgeObjectPanel : UIScene
     {
         m_acquiredItemsCount = 0;
 
+        Transform listT = this.m_itemsList.transform;
+        for (int c = listT.childCount - 1; c >= 0; c--)
+        {
+            Transform child = listT.GetChild(c);
+            if (child.name.StartsWith(ItemStr))
+            {
+                child.parent = null;
+                GameObject.Destroy(child.gameObject);
+            }
+        }
+
         if(m_badgeInfo != null)
         {
             List<int> itemsId = this.m_badgeInfo.GetItems();
@@ -174,7 +185,7 @@ public class BadgeObjectPanel : UIScene
                 UIEventListener.Get(newObj).onClick += OnClickItem;
                 // The name "item_<id>" is what OnClickItem splits on "_" to recover the item id,
                 // so the prefix and the separator must stay in step.
-                newObj.name = Common.StringUtils.CombineString(ItemStr, cfgitem.id.ToString());
+                newObj.name = Common.StringUtils.CombineString(ItemStr, itemsId[i].ToString());
                 newObj.transform.localScale = Vector3.one;
 
                 bright = Singleton<AchievementManager>.Instance.IsOwnedBadgeItem(this.m_mapId, itemsId[i]);
