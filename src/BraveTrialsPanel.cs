@@ -131,8 +131,8 @@ public class BraveTrialsPanel : MaximizeBasePanel
             msg.m_id = (ushort)curawardid;
             Networker.Instance.SendMessage(msg);
         };
-        // The popup's Award container is emptied only by the Close handler. Opening it again
-        // without closing adds a second set of icons.
+        // The popup's Award container is emptied before icons are added and by the Close
+        // handler, so opening it again shows a single set of icons.
         UIEventListener.Get(FirstBtn).onClick += delegate (GameObject _go)
         {
             FirstAward.gameObject.SetActive(true);
@@ -144,6 +144,8 @@ public class BraveTrialsPanel : MaximizeBasePanel
                 return;
 
             GameObject parentObj = FirstAward.transform.FindChild("Award").gameObject;
+            while (parentObj.transform.childCount > 0)
+                DestroyImmediate(parentObj.transform.GetChild(0).gameObject);
             for (int i = 0; i < rd.arrFirstkillaward.Length; i++)
             {
                 int id = rd.arrFirstkillaward[i].m_id;
