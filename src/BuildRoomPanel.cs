@@ -644,7 +644,7 @@ public class BuildRoomPanel : UIScene
             {
                 cur++;
             }
-            if (itema.id == m_dataManager.m_houseFloor && m_CurfloorId != m_dataManager.m_houseFloor || itema.id == m_dataManager.m_houseWall && m_CurwallId != m_dataManager.m_houseWall)
+            if (itema.id == m_dataManager.m_houseFloor && m_CurfloorId != 0 && m_CurfloorId != m_dataManager.m_houseFloor || itema.id == m_dataManager.m_houseWall && m_CurwallId != 0 && m_CurwallId != m_dataManager.m_houseWall)
             {
                 cur--;
             }
@@ -701,6 +701,7 @@ public class BuildRoomPanel : UIScene
         // The level requirement line shows only for a home_level above 0.
         if (_furCell.home_level > 0)
         {
+            desc.gameObject.SetActive(true);
             desc.text = (_furCell.home_level == 0 ? "" : string.Format(Locale.TextManager.GetText_S(Locale.TextDef.furniture_function_desc4), _furCell.home_level));
         }
         else
@@ -1257,6 +1258,7 @@ public class BuildRoomPanel : UIScene
             else
             {
                 m_dataManager.UnloadFurniture(m_controlFurn);
+                m_controlFurn = null;
             }
         }
 
