@@ -429,10 +429,7 @@ namespace Bussiness
                         child.transform.Find("Name").GetComponent<UILabel>().text = subItems[i].text;
                         UIResourPath.SetAllIcon(subItems[i].mainType == 1 ? ResourceType.Equip : ResourceType.Item, child.transform.Find("Icon").GetComponent<UISprite>(), subItems[i].icon.ToString());
                         UISprite component = child.Find("Color").GetComponent<UISprite>();
-                        if (num == 3)
-                        {
-                            component.gameObject.SetActive(false);
-                        }
+                        component.gameObject.SetActive(num != 3);
                         UIEventListener listener = UIEventListener.Get(child.gameObject);
                         listener.onClick = new UIEventListener.VoidDelegate(this.OnClick_Type);
                         listener.parameter = subItems[i];
