@@ -81,10 +81,10 @@ namespace Bussiness
             UIEventListener.Get(node.transform.Find("BussyItem").GetComponent<BussyItem>().gameObject).parameter = record;
             UIEventListener.Get(node.FindChild("BussyItem/Back").gameObject).parameter = record;
             node.transform.Find("BussyItem").GetComponent<BussyItem>().UpdateData();
-            // The handler is added on top of any earlier one without clearing, so a recycled row
-            // can open a tip once per earlier fill. The clicked object's parameter is read, so the
+            // The handler replaces any earlier one, so a recycled row opens a single tip per
+            // click. The clicked object's parameter is read, so the
             // tip shows the current record.
-            UIEventListener.Get(node.FindChild("BussyItem/Back").gameObject).onClick = (UIEventListener.VoidDelegate) Delegate.Combine(UIEventListener.Get(node.FindChild("BussyItem/Back").gameObject).onClick, new UIEventListener.VoidDelegate(delegate (GameObject _go) {
+            UIEventListener.Get(node.FindChild("BussyItem/Back").gameObject).onClick = new UIEventListener.VoidDelegate(delegate (GameObject _go) {
                 DealRecord parameter = UIEventListener.Get(_go).parameter as DealRecord;
                 Cfgitem itemfromdict = Cfgitem.Get((int) parameter.m_itemID);
                 if (itemfromdict != null)
@@ -96,7 +96,7 @@ namespace Bussiness
                 {
                     Singleton<BaseTips>.Instance.TipsPanelShow((int) parameter.m_itemID, equipmentConfig.QualityType, false, node.FindChild("BussyItem/Back").gameObject);
                 }
-            }));
+            });
             // 1 means a purchase (cost) and 2 a sale (income); any other value uses the mall
             // purchase text.
             node.transform.Find("Type").GetComponent<UILabel>().text = TextManager.GetText_S(record.m_buyorsell == 1 ? TextDef.trade_costType : ((record.m_buyorsell == 2) ? TextDef.trade_incomeType : TextDef.mall_buy));
