@@ -131,6 +131,10 @@ namespace Bussiness
             List<GoodsInfoBase> temp = new List<GoodsInfoBase>();
             // StartCoroutine runs CreateList at once up to its first yield. So when the loop below
             // starts, m_index already holds the number of rows placed in that first pass.
+            if (m_createList != null)
+            {
+                StopCoroutine(m_createList);
+            }
             m_index = 0;
             temp.AddRange(equipBag);
             temp.AddRange(bag);
@@ -139,7 +143,7 @@ namespace Bussiness
             temp.AddRange(furBag);
             temp.AddRange(runeBag);
 
-            StartCoroutine(CreateList(temp));
+            m_createList = StartCoroutine(CreateList(temp));
 
             Transform go = null;
             // Rows from m_index up to the fixed total of 42 are filled as empty slots with no
@@ -160,6 +164,7 @@ namespace Bussiness
                 go.gameObject.SetActive(true);
                 GoodsNodeInfo goods = go.GetComponent<GoodsNodeInfo>();
                 UIEventListener listener = UIEventListener.Get(go.gameObject);
+                listener.onClick -= OnClick_CanSellGoods;
                 listener.onClick += OnClick_CanSellGoods;
                 listener.parameter = null;
 
@@ -179,6 +184,7 @@ namespace Bussiness
         }
 
         int m_index;
+        Coroutine m_createList;
         /// <summary>
         /// Lays out the sellable rows over several frames. Rows from an earlier build are hidden
         /// first and reused by position. Extra rows are cloned from child 0 as needed.
@@ -232,6 +238,7 @@ namespace Bussiness
                     GoodsNodeInfo goods = go.GetComponent<GoodsNodeInfo>();
                     UIEventListener listener = UIEventListener.Get(goods.gameObject);
                     listener.parameter = data;
+                    listener.onClick -= OnClick_CanSellGoods;
                     listener.onClick += OnClick_CanSellGoods;
                     goods.UpdateData(null, null);
                     // m_index has already been incremented here, so the coroutine waits a frame
@@ -303,7 +310,7 @@ namespace Bussiness
             }
 
             // An empty or missing list shows the description text and leaves all rows hidden. The
-            // count label is not updated in that case.
+            // count label shows zero in that case.
             bool isNull = m_data == null || m_data.m_queryTradeList == null || m_data.m_queryTradeList.Count == 0;
             m_desc.SetActive(isNull);
             if (!isNull)
@@ -313,6 +320,7 @@ namespace Bussiness
             }
             else
             {
+                m_onShelfNum.text = "0/" + m_maxTrandeNum;
                 return;
             }
             int n = 0;
@@ -335,6 +343,7 @@ namespace Bussiness
                 // OnClick_OnShelfGoods reads it back from that child.
                 UIEventListener.Get(item.gameObject).parameter = selfTrader;
                 item.UpdateData();
+                UIEventListener.Get(go.gameObject).onClick -= OnClick_OnShelfGoods;
                 UIEventListener.Get(go.gameObject).onClick += OnClick_OnShelfGoods;
 
                 UILabel price = go.Find("Price").GetComponent<UILabel>();
