@@ -120,6 +120,7 @@ namespace Bussiness
             m_total = m_reshelfNode.Find("Total/Value").GetComponent<UILabel>();
 
             m_maxNum = info.m_pileCount;
+            m_curSellNum = m_maxNum;
             m_destRoleName = info.m_destRoleName;
 
             // The click handler is cleared first so tip delegates from an earlier item don't pile
@@ -170,6 +171,7 @@ namespace Bussiness
         {
             m_curPage = type;
             m_seletItem = info;
+            m_destRoleName = "";
 
             m_shelfNode.gameObject.SetActive(true);
             m_reshelfNode.gameObject.SetActive(false);
@@ -191,8 +193,8 @@ namespace Bussiness
                 m_numNode.gameObject.SetActive(true);
                 m_progress.value = 0.5f;
                 m_curSellNum = (int)(0.5f * m_maxNum);
-                // A new EventDelegate is added on every call and nothing here removes it.
-                m_progress.onChange.Add(new EventDelegate(OnPregressBarValueChanged));
+                // The callback is added only if it is not already in the list.
+                EventDelegate.Add(m_progress.onChange, OnPregressBarValueChanged);
             }
             else
             {
@@ -255,9 +257,9 @@ namespace Bussiness
 
         bool SellCondition()
         {
-            // Only an empty total blocks the sale. The senders later run uint.Parse on this text,
+            // An empty or zero total blocks the sale. The senders later run uint.Parse on this text,
             // so anything other than digits there throws.
-            if (m_total.text.Length == 0)
+            if (m_total.text.Length == 0 || m_total.text == "0")
             {
                 var sinprt = Singleton<SinglePanelMgr>.Instance;
                 sinprt.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.trade_inputPrice));
