@@ -112,8 +112,9 @@ namespace Bussiness
 
                 var evt = UIEventListener.Get(item.gameObject);
                 evt.parameter = list[i];
-                // Handlers are added with += each time the list is rebuilt, so a reused row gains
-                // another OnClick_Friend on every open.
+                // The handler is removed before it is added each time the list is rebuilt, so a
+                // reused row keeps a single OnClick_Friend.
+                evt.onClick -= OnClick_Friend;
                 UIEventListener.Get(item.gameObject).onClick += OnClick_Friend;                
             }
 
