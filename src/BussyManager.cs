@@ -117,6 +117,7 @@ public class BussyManager : Singleton<BussyManager>
             return;
         }
 
+        m_lastReferenceItem = msg;
         if (OnReferenceItemBack != null)
         {
             OnReferenceItemBack(msg);
