@@ -149,9 +149,8 @@ public class CardSelectPanel : UIScene
         }
         else if(mInfoType == InfoType.BirthDay)
         {
-            // BirthDay mode sends the month already stored on the player card, not
-            // currentBirthMonth.
-            Singleton<FriendsManager>.Instance.EditBirth(Singleton<FriendsManager>.Instance.playerCardInfo.m_idi_birthmonth, (byte)currentBirthDay);
+            // BirthDay mode sends currentBirthMonth, which starts from the player card in Init.
+            Singleton<FriendsManager>.Instance.EditBirth((byte)currentBirthMonth, (byte)currentBirthDay);
         }
         else if(mInfoType == InfoType.Constellation)
         {
