@@ -245,6 +245,13 @@ public class CarryStorePanel : UIScene
                     uiEvent.parameter = itemInfo;
                     uiEvent.onClick += OnClick_Commodity;
                 }
+                else
+                {
+                    commodityName.text = "";
+                    commodityPrice.text = "";
+                    uiEvent.parameter = null;
+                    uiEvent.onClick -= OnClick_Commodity;
+                }
             }
 
             // The first entry is auto-selected so the buy block always shows something after
@@ -339,12 +346,12 @@ public class CarryStorePanel : UIScene
         }
 
         string sMy = "";
-        // Amounts of 10^9 or more are shown with one decimal plus a localized unit, and amounts of
+        // Amounts of 10^8 or more are shown with one decimal plus a localized unit, and amounts of
         // 10^4 or more likewise with another unit; for example 25000 becomes "2.5" followed by the
         // ten-thousand text.
-        if (tMy >= Mathf.Pow(10, 9))
+        if (tMy >= Mathf.Pow(10, 8))
         {
-            float num = (float)tMy / Mathf.Pow(10, 9);
+            float num = (float)tMy / Mathf.Pow(10, 8);
             sMy = num.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
         }
         else if (tMy >= Mathf.Pow(10, 4))
@@ -358,9 +365,9 @@ public class CarryStorePanel : UIScene
         }
 
         string sCost = "";
-        if (tCost >= Mathf.Pow(10, 9))
+        if (tCost >= Mathf.Pow(10, 8))
         {
-            float num = (float)tCost / Mathf.Pow(10, 9);
+            float num = (float)tCost / Mathf.Pow(10, 8);
             sCost = num.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
         }
         else if (tCost >= Mathf.Pow(10, 4))
