@@ -298,6 +298,7 @@ public class ChatManager : Singleton<ChatManager>
         Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
         chatMsg.m_channel = (sbyte)ChatChannel.SYSTEM;
         chatMsg.m_content = text.GetTransferText();
+        text.Release();
         chatMsg.m_senderName = "";
         chatMsg.m_senderVip = 0;
         Recv_ChatInfo(chatMsg);
@@ -312,6 +313,7 @@ public class ChatManager : Singleton<ChatManager>
         Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
         chatMsg.m_channel = (sbyte)channel;
         chatMsg.m_content = text.GetTransferText();
+        text.Release();
         chatMsg.m_senderName = "";
         chatMsg.m_senderVip = 0;
         Recv_ChatInfo(chatMsg);
@@ -340,8 +342,8 @@ public class ChatManager : Singleton<ChatManager>
                     return;
                 }
             }
-            // When the list is full, the oldest entry's list object is reused; its nodes are only
-            // cleared from the list here, not Released.
+            // When the list is full, the oldest entry's list object is reused; its nodes are
+            // Released and then cleared from the list here.
             List<ChatNode> history = null;
             if (count < MaxHistoryCount)
             {
@@ -350,6 +352,10 @@ public class ChatManager : Singleton<ChatManager>
             else
             {
                 history = m_historyList[0];
+                for (int i = 0; i < history.Count; i++)
+                {
+                    history[i].Release();
+                }
                 history.Clear();
                 m_historyList.RemoveAt(0);
             }
@@ -827,7 +833,7 @@ public class ChatManager : Singleton<ChatManager>
                 tipsInfo += (minLevel.ToString());
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tipsInfo, null, null, 0, MsgPriority.Low);
             }
-            else if (maxLevel <= content_level)
+            else if (maxLevel < content_level)
             {
                 tipsInfo = TextManager.GetText_S(TextDef.map_copy_level_limit_max);
                 tipsInfo += (maxLevel.ToString());
@@ -1038,7 +1044,7 @@ public class ChatManager : Singleton<ChatManager>
             ChatNode node = CreateNode();
             node.m_type = (int)TNodeType.Rune;
             node.m_param1 = rune.ID.ToString();
-            node.m_param2 = rune.Name;
+            node.m_param2 = uuid.ToString();
             return node;
         }
         return null;
