@@ -120,6 +120,11 @@ class ChatMessagePanel : UIScene
 
     protected override void OnPreDestroy()
     {
+        for (int i = 0; i < m_htmlCache.Count; i++)
+        {
+            m_htmlCache[i].Release();
+        }
+        m_htmlCache.Clear();
         base.OnPreDestroy();
     }
 
