@@ -170,11 +170,10 @@ public class ChatNode
             case TNodeType.Audio:
                 return "[Audio]" + m_param2 + "'";
             case TNodeType.ChannelEx:
-                // An unparsable or out-of-range channel falls back to index 6; TryParse writes 0
-                // on failure, so the fallback only covers the range check.
+                // An unparsable or out-of-range channel falls back to index 6; a failed parse is
+                // checked together with the range.
                 int chatType = 6;
-                int.TryParse(m_param1, out chatType);
-                if (chatType < 0 || chatType >= s_channelText.Length)
+                if (!int.TryParse(m_param1, out chatType) || chatType < 0 || chatType >= s_channelText.Length)
                 {
                     chatType = 6;
                 }
