@@ -66,7 +66,7 @@ public class ChatPanel : UIScene
     }
     private float m_chat_CD2
     {
-        get { return Goods.GoodsValue.GetFloatArray("chat_cd1", new float[] { 10 })[0]; }
+        get { return Goods.GoodsValue.GetFloatArray("chat_cd2", new float[] { 10 })[0]; }
     }
 
     #endregion
@@ -1084,7 +1084,7 @@ public class ChatPanel : UIScene
             {
                 var evt = UIEventListener.Get(header.Find("BG").gameObject);
                 evt.parameter = pch;
-                evt.onClick += ChatManager.Instance.OnClickContent;
+                evt.onClick = ChatManager.Instance.OnClickContent;
             }
 
             UILabel nameLabel = useNode.Find("Name").GetComponent<UILabel>();
@@ -1903,7 +1903,12 @@ public class ChatPanel : UIScene
             }
             if (param1)
             {
-                ResetInputValue();
+                string labaValue = "";
+                for (int i = 0; i < m_chatContent_Laba.Count; ++i)
+                {
+                    labaValue += m_chatContent_Laba[i].GetDisplayText();
+                }
+                m_Laba_Input.value = labaValue;
             }
         }
         catch (Exception ex)
