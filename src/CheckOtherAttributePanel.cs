@@ -384,10 +384,10 @@ public class CheckOtherAttributePanel : UIScene
     private string CalculationLifeRecovery(Dictionary<int, float> props)
     {
         // Property 147 is shown as the sum of 147, 20 and 135. Because only IDs 135 and up are
-        // loaded into roleProps, key 20 must also be present, or the result is empty.
-        if (props != null && props.ContainsKey(147) && props.ContainsKey(20) && props.ContainsKey(135))
+        // loaded into roleProps, key 20 counts as 0 when it is not present.
+        if (props != null && props.ContainsKey(147) && props.ContainsKey(135))
         {
-            return UIData.GetAttributrInfo(0, (props[147] + props[20]) + props[135]);
+            return UIData.GetAttributrInfo(0, (props[147] + (props.ContainsKey(20) ? props[20] : 0f)) + props[135]);
         }
         else
         {
