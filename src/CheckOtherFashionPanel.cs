@@ -144,8 +144,8 @@ public class CheckOtherFashionPanel : UIScene
     //初始化时装收集进度
     void InitFashionProcess()
     {
-        // allNum counts every head, cloth and weapon piece across all sets. haveNum counts pieces
-        // the player holds, but counts at most one weapon per set.
+        // allNum counts every head, cloth and weapon piece across all sets. haveNum counts every
+        // piece the player holds across all sets.
         int ownedNum = 0;
         int allNum = 0;
 
@@ -169,11 +169,11 @@ public class CheckOtherFashionPanel : UIScene
 
         SuitFashion suitfashion = null;
 
-        if (m_gainFashionList != null)
+        if (m_storeFashionList != null)
         {
-            for (int i = 0; i < m_gainFashionList.Count; i++)
+            for (int i = 0; i < m_storeFashionList.Count; i++)
             {
-                suitfashion = m_gainFashionList[i];
+                suitfashion = m_storeFashionList[i];
 
                 if (suitfashion.m_clothFashion != null && suitfashion.m_clothFashion.Time > 0) haveNum += 1;
                 if (suitfashion.m_headFashion != null && suitfashion.m_headFashion.Time > 0) haveNum += 1;
@@ -185,9 +185,6 @@ public class CheckOtherFashionPanel : UIScene
                         if (suitfashion.m_weapionFashionList[j] != null && suitfashion.m_weapionFashionList[j].Time > 0)
                         {
                             haveNum += 1;
-                            // Only one owned weapon counts per set. A set with an owned head, an
-                            // owned cloth and two owned weapons adds 3, not 4.
-                            break;
                         }
                     }  
                 }
@@ -320,6 +317,12 @@ public class CheckOtherFashionPanel : UIScene
                     default:
                         break;
                 }
+
+                if (i == fashionList.Count - 1)
+                {
+                    AddList(tFashion, m_storeFashionList);
+                    tFashion = new SuitFashion();
+                }
             }
             set = tConfig.set;
         }
@@ -328,8 +331,8 @@ public class CheckOtherFashionPanel : UIScene
         {
             SuitFashion suitfashion = m_storeFashionList[i];
 
-            // A set is listed as owned when its head or its cloth is held. Both pieces are read
-            // here without a null check.
+            // A set is listed as owned when its head or its cloth is held and, if it has weapons,
+            // its first weapon too. Both pieces are read here without a null check.
             if (suitfashion.m_headFashion.Time > 0 || suitfashion.m_clothFashion.Time > 0)
             {
                 SuitFashion gain = new SuitFashion();
@@ -342,7 +345,7 @@ public class CheckOtherFashionPanel : UIScene
                 {
                     AddList(gain, m_gainFashionList);
                 }
-                else if (suitfashion.m_weapionFashionList.Count > 0 || suitfashion.m_weapionFashionList[0].Time > 0)
+                else if (suitfashion.m_weapionFashionList.Count > 0 && suitfashion.m_weapionFashionList[0].Time > 0)
                 {
                     AddList(gain, m_gainFashionList);
                 }
@@ -581,8 +584,8 @@ public class CheckOtherFashionPanel : UIScene
 
     void OnDrag_whirl(GameObject go, Vector2 m)
     {
-        // Reads skin.root directly, so skin must be non-null whenever m_roleSkinUi exists.
-        if (m_roleSkinUi != null && m_roleSkinUi.skin.root != null)
+        // Drags only when a skin with a root was created.
+        if (m_roleSkinUi != null && m_roleSkinUi.skin != null && m_roleSkinUi.skin.root != null)
         {
             m_roleSkinUi.OnDrag_Role(null, m);
         }
