@@ -70,6 +70,7 @@ public class CinemaManager : Singleton<CinemaManager>
     public bool IsPlayingNow { get { return mIsbeginPlay; } }
 
     private List<GameObject> mHideBodyLists = new List<GameObject>();
+    private List<Pet> mHiddenPets = new List<Pet>();
     private List<System.Action> mLoadActionHeap = new List<System.Action>();
     private Queue<CinemaData> mCinemaQueue = new Queue<CinemaData>();
     private NetMessageReg mMsgReger;
@@ -172,13 +173,15 @@ public class CinemaManager : Singleton<CinemaManager>
 
         if (mLoadActionHeap.Count > 0)
         {
-            // Walks backwards so RemoveAt does not shift entries not yet visited. Every entry is
-            // removed after one call, even if its local-player check failed, so a request made
-            // before the local player exists is dropped.
+            // Walks backwards so RemoveAt does not shift entries not yet visited. Entries wait
+            // while a cutscene is active or before the local player exists; others are removed
+            // after one call.
             for (int i = mLoadActionHeap.Count-1 ; i >= 0; i--)
             {
                 if (mLoadActionHeap[i] != null)
                 {
+                    if (GameUtil.GetLocalPlayer() == null || mIsbeginPlay)
+                        continue;
                     mLoadActionHeap[i]();
                     mLoadActionHeap[i] = null;
                     mLoadActionHeap.RemoveAt(i);
@@ -260,6 +263,7 @@ public class CinemaManager : Singleton<CinemaManager>
         {
 
             pet.skin.hideTransform = true;// 角色皮肤
+            mHiddenPets.Add(pet);
         }
     }
 
@@ -280,6 +284,7 @@ public class CinemaManager : Singleton<CinemaManager>
         if (mIsbeginPlay && pet != null)
         {
             pet.skin.hideTransform = true;// 角色皮肤
+            mHiddenPets.Add(pet);
         }
     }
 
@@ -385,6 +390,8 @@ public class CinemaManager : Singleton<CinemaManager>
     {
         if (IsPlayedThis(data))
         {
+            if (data.finishCallback != null)
+                data.finishCallback();
             return;
         }
         bool isHasCinemaplayed = false;
@@ -545,8 +552,8 @@ public class CinemaManager : Singleton<CinemaManager>
         }
 
 
-        // Ensures a callback still fires when the cutscene is seen, missing from config or has no
-        // playable trigger.
+        // Ensures a callback still fires when the cutscene is missing from config or has no
+        // playable trigger (a seen one fires it above).
         if (data.finishCallback != null && isHasCinemaplayed == false)
         {
             data.finishCallback();
@@ -554,8 +561,8 @@ public class CinemaManager : Singleton<CinemaManager>
     }
 
     /// <summary>
-    /// Only NPCs, monsters and players are covered; pets are hidden only through their spawn and
-    /// sleep signals.
+    /// NPCs, monsters, players and pets are covered; pets spawned or woken later are hidden through
+    /// their spawn and sleep signals.
     /// </summary>
     private void ShowOrHideCharacter( bool value)
     {
@@ -586,6 +593,22 @@ public class CinemaManager : Singleton<CinemaManager>
             if (player != null)
                 characterList.Add(player);
         });
+
+        // Only pets the cutscene hid are shown again; a pet hidden for another reason (ridden)
+        // stays hidden.
+        List<Pet> pets = GameUtil.GetEntitiesFromWorldState<Pet>();
+        if (pets != null)
+            pets.ForEach(delegate(Pet pet)
+        {
+            if (pet != null && (value ? !pet.skin.hideTransform : mHiddenPets.Contains(pet)))
+            {
+                pet.skin.hideTransform = value;
+                if (value)
+                    mHiddenPets.Add(pet);
+            }
+        });
+        if (!value)
+            mHiddenPets.Clear();
 
         if (characterList != null && characterList.Count > 0)
         {
