@@ -111,7 +111,7 @@ public class CinemaPanel : UIScene, ICinemaPanel
             return false;
         }
 
-        UnityEngine.Object.Destroy(mBubbleDic[actor]);
+        UnityEngine.Object.Destroy(mBubbleDic[actor].gameObject);
 
         mBubbleDic.Remove(actor);
 
@@ -155,7 +155,7 @@ public class CinemaPanel : UIScene, ICinemaPanel
             return false;
         }
 
-        UnityEngine.Object.Destroy(mExpressionDic[actor]);
+        UnityEngine.Object.Destroy(mExpressionDic[actor].gameObject);
 
         mExpressionDic.Remove(actor);
 
