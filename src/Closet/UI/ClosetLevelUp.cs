@@ -176,15 +176,15 @@ namespace Closet.UI
             if (cfg != null)
             {
                 GameUtil.GetComponent<UILabel>(mRoot, "backB/ItemA/after").text = (int)(mLP.props.GetBattleProp(AllBattleProp.PriProp_HP) - 
-                    GetCfgAtt(cfgbegin.Attribute , 135) + GetCfgAtt(cfg.Attribute , 135)) + "";
+                    GetCfgAtt(cfgbegin != null ? cfgbegin.Attribute : null , 135) + GetCfgAtt(cfg.Attribute , 135)) + "";
                 GameUtil.GetComponent<UILabel>(mRoot, "backB/ItemB/after").text = (int)(mLP.props.GetBattleProp(AllBattleProp.PriProp_PhysicalAttack) - 
-                    GetCfgAtt(cfgbegin.Attribute , 136) + GetCfgAtt(cfg.Attribute , 136)) + "";
+                    GetCfgAtt(cfgbegin != null ? cfgbegin.Attribute : null , 136) + GetCfgAtt(cfg.Attribute , 136)) + "";
                 GameUtil.GetComponent<UILabel>(mRoot, "backB/ItemC/after").text = (int)(mLP.props.GetBattleProp(AllBattleProp.PriProp_MagicAttack) -
-                    GetCfgAtt(cfgbegin.Attribute, 137) + GetCfgAtt(cfg.Attribute, 137)) + "";
+                    GetCfgAtt(cfgbegin != null ? cfgbegin.Attribute : null, 137) + GetCfgAtt(cfg.Attribute, 137)) + "";
                 GameUtil.GetComponent<UILabel>(mRoot, "backB/ItemD/after").text = (int)(mLP.props.GetBattleProp(AllBattleProp.PriProp_PhysicalDefence) - 
-                    GetCfgAtt(cfgbegin.Attribute, 138) + GetCfgAtt(cfg.Attribute, 138)) + "";
+                    GetCfgAtt(cfgbegin != null ? cfgbegin.Attribute : null, 138) + GetCfgAtt(cfg.Attribute, 138)) + "";
                 GameUtil.GetComponent<UILabel>(mRoot, "backB/ItemE/after").text = (int)(mLP.props.GetBattleProp(AllBattleProp.PriProp_MagicDefence) - 
-                    GetCfgAtt(cfgbegin.Attribute, 139) + GetCfgAtt(cfg.Attribute, 139)) + "";
+                    GetCfgAtt(cfgbegin != null ? cfgbegin.Attribute : null, 139) + GetCfgAtt(cfg.Attribute, 139)) + "";
             }
         }
         private void ShowNow()
