@@ -672,7 +672,7 @@ namespace Closet.UI {
             if (itemId == 0) {
                 return;
             }
-            // Before the list is built, the id is kept. The build coroutine selects it, scrolls to
+            // Until its tile is built, the id is kept. The build coroutine selects it, scrolls to
             // it and resets it to 0.
             if (mItemDic.Count == 0) {
                 m_opneItemId = itemId;
@@ -684,6 +684,7 @@ namespace Closet.UI {
                     return;
                 }
             }
+            m_opneItemId = itemId;
         }
     }
 }
