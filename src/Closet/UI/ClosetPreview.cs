@@ -88,6 +88,10 @@ namespace Closet.UI
             mNode.gameObject.SetActive(false);
             if (CloseAction != null)
                 CloseAction(false);
+            if (mCoroutine != null)
+                Common.Root.coro.StopCoroutine(mCoroutine);
+            if (mCoroutineItem != null)
+                Common.Root.coro.StopCoroutine(mCoroutineItem);
             // Both item lists are destroyed and cleared here, so reopening means building a new
             // ClosetPreview.
             foreach (GameObject item in mItemList)
