@@ -143,16 +143,18 @@ public class CollectFontManager : Singleton<CollectFontManager>
             int count = (int)Singleton<DailyManager>.Instance.GetDailyCounter(TDailyCounter.DailyType_EveryDay_Get_CollectWordsAward, award.m_id);
             if(count < award.m_collect_num)
             {
+                bool enough = true;
                 for (int j = 0; j < award.m_listNeed.Count;j++ )
                 {
                     itemIdAndCount item = award.m_listNeed[j];
                     int m_count = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag((int)item.m_itemID);
                     if(m_count < item.m_count)
                     {
-                        return false;
+                        enough = false;
+                        break;
                     }
                 }
-                return !isPanelOpened;
+                if (enough) return !isPanelOpened;
             }
         }
         return false;
