@@ -308,6 +308,7 @@ public class UIHelps
 
                 float radio = (float)(UIManager.Instance.root.GetComponent<UIRoot>().activeHeight) / ScreenTool.height;
                 box.size = new Vector3(ScreenTool.width * radio * 2, ScreenTool.height * radio * 2, 0);
+                return box;
             }
         }
         return null;
@@ -1045,7 +1046,7 @@ public class UIHelps
         float tagAngle = Mathf.Tan(Mathf.Deg2Rad * fieldViewHalf);
         //计算使目标3DCamera的XY轴向显示能大幅饱满的视图局部需要的ZN值
         zSet = targetHeight / tagAngle;
-        mainCamera.farClipPlane = Math.Max(mainCamera.farClipPlane + objSize, zSet) + 500;
+        mainCamera.farClipPlane = Math.Max(mainCamera.farClipPlane, zSet + objSize + 500);
 
         Vector3? viewportObjPoint = GetObjViewPortPosFromUICamera(uiAnchorPos, uiCamera);
         if (viewportObjPoint.HasValue)
@@ -1209,6 +1210,10 @@ public class UIHelps
         else
         {
             goodGrid = GoodGrid.Create(tmpEuqipmentData, count);
+        }
+        if (goodGrid == null)
+        {
+            return null;
         }
         goodGrid.gameObject.name = id.ToString();
         if (goodGrid != null)
