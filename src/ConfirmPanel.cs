@@ -128,12 +128,13 @@ public class ConfirmPanel : UIScene
     {
         // Clearing the callback before closing stops a second click or the countdown from
         // reporting twice.
-        if (callback != null)
-        {
-            callback(true);
-            callback = null;
-        }
+        CallbackDelegate cb = callback;
+        callback = null;
         UIManager.Instance.CloseScene(this);
+        if (cb != null)
+        {
+            cb(true);
+        }
     }
 
     private void BtnCancelHandler(GameObject go)
