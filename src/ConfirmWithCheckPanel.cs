@@ -33,6 +33,11 @@ public class ConfirmWithCheckPanel : UIScene
 
 	bool m_setData = false;
 
+	string m_defaultTitle = "";
+	string m_defaultOkBtn = "";
+	string m_defaultCancelBtn = "";
+	string m_defaultTip = "";
+
 	/// <summary>
 	/// 全静态方法 打开本界面面板
 	/// okFun：确定按钮委托 
@@ -91,6 +96,11 @@ public class ConfirmWithCheckPanel : UIScene
 		m_okBtnObj = m_offset.Find ("OK").gameObject;
 		m_cancelBtnObj = m_offset.Find ("Cancel").gameObject;
 
+		m_defaultTitle = m_title.text;
+		m_defaultOkBtn = m_okBtnText.text;
+		m_defaultCancelBtn = m_cancelBtnText.text;
+		m_defaultTip = m_tip.text;
+
 		// Applies the arguments stored by an earlier Open call made before loading finished.
 		Init (m_okFun,m_cancelFun,m_switchFun,m_contentText,m_titleText,m_okBtn,m_cancelBtn,m_tipText);
     }
@@ -133,17 +143,13 @@ public class ConfirmWithCheckPanel : UIScene
 
 		m_content.text = m_contentText;
 		
-		if (!string.IsNullOrEmpty (m_titleText))
-			m_title.text = m_titleText;
+		m_title.text = string.IsNullOrEmpty (m_titleText) ? m_defaultTitle : m_titleText;
 
-		if (!string.IsNullOrEmpty(m_okBtn))
-			m_okBtnText.text = m_okBtn;
+		m_okBtnText.text = string.IsNullOrEmpty(m_okBtn) ? m_defaultOkBtn : m_okBtn;
 
-		if (!string.IsNullOrEmpty(m_cancelBtn))
-			m_cancelBtnText.text = m_cancelBtn;
+		m_cancelBtnText.text = string.IsNullOrEmpty(m_cancelBtn) ? m_defaultCancelBtn : m_cancelBtn;
 		
-		if (!string.IsNullOrEmpty (m_tipText))
-			m_tip.text = m_tipText;
+		m_tip.text = string.IsNullOrEmpty (m_tipText) ? m_defaultTip : m_tipText;
 	}
 
     /// <summary>
@@ -159,11 +165,14 @@ public class ConfirmWithCheckPanel : UIScene
     /// </summary>
     void OnClick_OK(GameObject go)
     {
-		// The callback runs before Close, while the toggle state is still readable.
-		if(m_okFun != null)
-			m_okFun(m_toggle.value);
+		// The toggle state is read before Close; the callback runs after Close so it may reopen the panel.
+		Func okFun = m_okFun;
+		bool check = m_toggle.value;
 
 		Close();
+
+		if(okFun != null)
+			okFun(check);
     }
 
     /// <summary>
