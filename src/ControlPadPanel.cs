@@ -1893,6 +1893,7 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                 }
 
                 SetContinueUseSkillId(0, isPress);
+                m_durationTime = 0;
             }
         }
     }
@@ -1924,6 +1925,7 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                     blackboard.CancelInput(PelnoTra.PlayerBT.Blackboard.InputPriorityType.UseSkill);
                 }
                 SetContinueUseSkillId(0, isPress);
+                m_durationTime = 0;
             }
         }
     }
