@@ -144,7 +144,8 @@ public class CopyClearPanel : UIScene
 
     /// <summary>
     /// Runs at most m_historyMaxFloor steps, 0.1 s apart. A step runs the action only if the
-    /// previous result has come back. If no result has come back, or any check fails, the coroutine
+    /// previous result has come back. If no result has come back, the step is tried again 0.1 s
+    /// later without being counted. If any check fails, the coroutine
     /// ends. Once every floor is cleared, each step shows the prompt again and the loop keeps
     /// going.
     /// </summary>
@@ -165,7 +166,7 @@ public class CopyClearPanel : UIScene
                         }
                         else
                         {
-                            yield break;
+                            i--;
                         }
                     }
                     else
@@ -282,6 +283,7 @@ public class CopyClearPanel : UIScene
             m_ClearAll.SetActive(true);
         }
         mapId = mapInfo.id;
+        costMoney = 0;
         // Daily limit is the map's base count plus entries bought today. allTimes of 9999 is
         // treated as unlimited in RefreshRestTimes.
         allTimes = mapInfo.daily_effectivecount + Daily.DailyManager.Instance.GetBuyMapEnterTimesCount(mapId, (int)Daily.DailyType.DailyType_Copyastrict);
