@@ -244,11 +244,11 @@ public class CopyHintPanel : UIScene
 					angle = 360 - angle;
 					if (angle > 180 && angle < angle3)
 					{
-						imgPos = new Vector3(-m_screenHalfWidth, (m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * vector1.y) / vector1.x);
 					}
 					else if (angle > angle3 && angle < angle4)
 					{
-						imgPos = new Vector3((-m_screenHalfHeight * vector1.x) / vector1.y, m_screenHalfHeight);
+						imgPos = new Vector3((-m_screenHalfHeight * vector1.x) / vector1.y, -m_screenHalfHeight);
 					}
 					else if (angle > angle4 && angle < 360)
 					{
@@ -257,7 +257,7 @@ public class CopyHintPanel : UIScene
 				}
 				else
 				{
-					imgPos = new Vector3(m_screenHalfWidth * vector1.x > 0 ? 1 : -1, 0);
+					imgPos = new Vector3(m_screenHalfWidth * (vector1.x > 0 ? 1 : -1), 0);
 				}
 			}
 			else
@@ -303,7 +303,7 @@ public class CopyHintPanel : UIScene
 				}
 				else
 				{
-					imgPos = new Vector3(m_screenHalfWidth * vector1.x > 0 ? 1 : -1, 0);
+					imgPos = new Vector3(m_screenHalfWidth * (vector1.x > 0 ? 1 : -1), 0);
 				}
 			}
 			else
