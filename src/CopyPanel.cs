@@ -142,6 +142,7 @@ class CopyPanel : MaximizeBasePanel
     UILabel enterLabel;
     List<Action> m_detailSteps = new List<Action>();
 	List<Material> m_dynaUsedMaterials = new List<Material>();
+    Texture2D m_previewTexture;
 
     protected override void OnPreDestroy()
     {
@@ -164,6 +165,9 @@ class CopyPanel : MaximizeBasePanel
 		}
 	
         m_dynaUsedMaterials.Clear();
+
+        if (m_previewTexture != null)
+            TextureLoader.UnloadTexture(ref m_previewTexture);
     }
 
     void Init()
@@ -700,7 +704,7 @@ class CopyPanel : MaximizeBasePanel
                 }
                 for (int j = count; j < grid.transform.childCount; ++j)
                 {
-                    GoodGrid good = grid.transform.GetChild(count).GetComponent<GoodGrid>();
+                    GoodGrid good = grid.transform.GetChild(j).GetComponent<GoodGrid>();
                     good.SetEmpty();
                 }
 
@@ -735,6 +739,9 @@ class CopyPanel : MaximizeBasePanel
                     Texture2D t = texture as Texture2D;
                     if (preview != null)
                     {
+                        if (m_previewTexture != null)
+                            TextureLoader.UnloadTexture(ref m_previewTexture);
+                        m_previewTexture = t;
                         preview.mainTexture = t;
                     }
                     else
@@ -836,7 +843,7 @@ class CopyPanel : MaximizeBasePanel
                     int itemCount = BackpackInfoManager.Instance.GetItemCountInBag(cond.m_param);
                     param = cfg == null ? null : cfg.name;
 
-                    isUnlock = itemCount >= cond.m_param;
+                    isUnlock = itemCount > 0;
                     break;
                 default:
                     return;
