@@ -259,6 +259,7 @@ public class CopyProcessPanel : UIScene
 			// the line before it.
 			m_initTime = Time.time + 2.0f;
 			m_waitTime = 0;
+			m_showIndex = 0;
 			m_Character = value;
 
 			if (m_Character != null && m_Character.m_characterIDs != null)
@@ -330,6 +331,7 @@ public class CopyProcessPanel : UIScene
 			// Polled from OnUpdate until a scene exists, then cleared so it runs only once.
 			m_refrashAction = ()=>{
 				if(WorldState.activeScene != null){
+					InitRvAniAndChar();
 					RefrashInfo();
 					m_refrashAction = null;
 				}
@@ -447,10 +449,11 @@ public class CopyProcessPanel : UIScene
 	
 	/// <summary>
 	/// Counts every configured stage that has an animation or scripted lines. It runs before any
-	/// other setup and reads the active scene directly, so a scene must already exist when the UI
-	/// loads.
+	/// other setup when a scene already exists; otherwise the deferred refresh runs it once a
+	/// scene is active.
 	/// </summary>
 	private void InitRvAniAndChar(){
+		if (WorldState.activeScene == null) return;
 		Database.Cfgmapsetting mapConfig = Database.Cfgmapsetting.Get(WorldState.activeScene.mapId);
 		if (mapConfig != null) {
 			for (int i = 0; i < mapConfig.scheduleConf.Length; i++) {
