@@ -281,9 +281,9 @@ public class CopyResultPanel : UIScene
                             {
                                 LoadVFX(perfectVfxRoot, vfxPath_Perfect, 50, 0);
                                 // Sets the exp bar speed so the full reward fills in about five
-                                // seconds; for example, 1000 exp gives 200 per second. Integer
-                                // division happens before the value is stored as a float.
-                                speed = addExpValue/5;
+                                // seconds; for example, 1000 exp gives 200 per second. The
+                                // division is done in floating point so small rewards still fill.
+                                speed = addExpValue/5f;
                              }));
                         }
 
@@ -421,6 +421,8 @@ public class CopyResultPanel : UIScene
         // change type 4, so a late skin rebuild still ends on the victory pose.
         TimerUtil.SetTimeOut(2.6f, () =>
         {
+            if (roleSkinUi == null)
+                return;
             roleSkinUi.Play("victory", WrapMode.Loop);
         });
         
