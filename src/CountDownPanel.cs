@@ -21,7 +21,7 @@ public class CountDownPanel : UIScene
     }
 
     /// <summary>
-    /// A value of 0 keeps the previous text. Values 1–5 play Countdown_5 offset by 1 - num, so 5
+    /// A value of 0 keeps the previous text. Values 1–5 play Countdown_5 offset by 5 - num, so 5
     /// plays Countdown_5 itself, and each lower number steps one event further along.
     /// </summary>
     public void ChangeCountDownShow()
@@ -33,7 +33,7 @@ public class CountDownPanel : UIScene
         HiddenResult();
         if (num > 0 && num <= 5)
         {
-            EventSound.play((EventSound.TEvent)((int)EventSound.TEvent.Countdown_5 - num + 1), false);
+            EventSound.play((EventSound.TEvent)((int)EventSound.TEvent.Countdown_5 + 5 - num), false);
         }
     }
 

@@ -89,7 +89,7 @@ public static partial class EventSound {
 
         ui_message,
 
-        // First of the countdown numbers (five to one), for playing Countdown_5 - n + 1.
+        // First of the countdown numbers (five to one), for playing Countdown_5 + 5 - n.
         Countdown_5 = Five,
     }
 
