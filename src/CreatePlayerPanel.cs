@@ -1353,9 +1353,8 @@ public partial class CreatePlayerPanel : UIScene
                     // A 20-second mask blocks further taps while the request is pending. It is
                     // removed on a failed result or in PanelDestroy.
                     PanelTool.Mask_Panel(20f);
-                    // This assigns the parameter, not newName, so the caller receives the
-                    // untrimmed input.
-                    name = tmpName;
+                    // The caller receives the trimmed name through newName.
+                    newName = tmpName;
                     rtn = true;
                 }
             }
