@@ -77,8 +77,7 @@ namespace Daily{
         }
 
         /// <summary>
-        /// Steps h/m/s down by one second, but shows only minutes and seconds, so whole hours are
-        /// not displayed.
+        /// Steps h/m/s down by one second and shows hours (when any remain), minutes and seconds.
         /// </summary>
         void CountDown()
         {
@@ -110,8 +109,8 @@ namespace Daily{
                 m_seconds--;
             }
 
-            string time = "{0}:{1}";
-            m_countDown.text = string.Format(time, m_minutes, m_seconds);
+            string time = m_hours > 0 ? "{0}:{1:D2}:{2:D2}" : "{1}:{2:D2}";
+            m_countDown.text = string.Format(time, m_hours, m_minutes, m_seconds);
         }
 
         /// <summary>
