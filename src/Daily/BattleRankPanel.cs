@@ -39,15 +39,32 @@ namespace Daily
         public void SetRankInfo(List<BattleInfo> list)
         {
             //如果已经被创建过，那么在之后的时间里也就不需要进行创建了
-            if (m_rank.GetChildList().Count > 0)
+            int childCount = m_rank.transform.childCount;
+            if (childCount > 0)
             {
-                // The refill path assumes the grid already has at least list.Count children; a
-                // longer list than the first one makes GetChild throw, and a shorter one leaves
-                // extra rows showing old data.
-                for (int i = 0; i < list.Count; i++)
+                // The refill path reuses existing rows, adds rows for a longer list and hides rows
+                // beyond a shorter one.
+                for (int i = 0; i < childCount || i < list.Count; i++)
                 {
-                    FillRankItem(m_rank.transform.GetChild(i), list[i]);
+                    if (i >= list.Count)
+                    {
+                        m_rank.transform.GetChild(i).gameObject.SetActive(false);
+                    }
+                    else if (i < childCount)
+                    {
+                        Transform item = m_rank.transform.GetChild(i);
+                        FillRankItem(item, list[i]);
+                        item.gameObject.SetActive(true);
+                    }
+                    else
+                    {
+                        FillRankItem(m_rankItemClone.transform, list[i]);
+                        GameObject clone = NGUITools.AddChild(m_rank.gameObject, m_rankItemClone);
+                        clone.name = list[i].m_rankPos.ToString();
+                        clone.SetActive(true);
+                    }
                 }
+                m_rank.repositionNow = true;
             }
             else
             {
