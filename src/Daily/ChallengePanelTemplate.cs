@@ -380,6 +380,10 @@ namespace Daily
                     builder.Append(data.txt);
                     this.m_content.text = builder.ToString();
                 }
+                if (this.m_isIMApplyStr == null) {
+                    this.m_isIMApplyStr = this.m_isIMApply.text;
+                    this.m_queueNumberStr = this.m_queueNumber.text;
+                }
                 if (num == (int)DailyType.KingCity && Singleton<DailyManager>.Instance.m_QueueNumber != null) {
                     // Keeps the label text from the prefab as a format template before it is
                     // overwritten. SetKingworldNumer formats these stored templates again later.
@@ -526,8 +530,9 @@ namespace Daily
                         UIEventListener.Get(t.gameObject).onClick = this.OnSelected;
 
                         GoodsNodeInfo screen = t.GetComponent<GoodsNodeInfo>();
+                        UIEventListener.Get(t.gameObject).parameter = item;
                         if (screen != null)
-                            screen.UpdateData(null);
+                            screen.UpdateData();
                     }
 
                     
