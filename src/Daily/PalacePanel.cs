@@ -102,9 +102,9 @@ namespace Daily
                 m_battleing.SetActive(false);
             }
             m_time.text = m_curCount.ToString();
-            // m_allCount is 0 until the first schedule message arrives, so the division yields NaN
-            // or infinity.
-            m_slider.value = (float)m_curCount / m_allCount;
+            // m_allCount is 0 until the first schedule message arrives, so the bar stays empty
+            // until then.
+            m_slider.value = m_allCount > 0 ? (float)m_curCount / m_allCount : 0f;
         }
 
         /// <summary>
