@@ -62,8 +62,8 @@ public class HistoryArenaRank : MonoBehaviour
     List<CrosArenaBattleHighRank> infoList;
     void OnEnable()
     {
-        // Restarts row creation each time the object is enabled. This may race with the coroutine
-        // started by UpdateRankInfo on the same list, because both read and advance loadNum.
+        // Restarts row creation each time the object is enabled. UpdateRankInfo stops this
+        // coroutine before starting its own on a new list, so only one advances loadNum.
         StartCoroutine(UpdateRank());
     }
 
@@ -72,9 +72,8 @@ public class HistoryArenaRank : MonoBehaviour
         CrosArenaBattleHighRank temp;
         if (infoList != null)
         {
-            // loadNum is never reset, so enabling the object again only adds records past the last
-            // one already shown. A new list given to UpdateRankInfo also resumes from the old
-            // count.
+            // OnEnable does not reset loadNum, so enabling the object again only adds records past
+            // the last one already shown. A new list given to UpdateRankInfo starts again from zero.
             while (loadNum < infoList.Count)
             {
                 temp = infoList[loadNum];
@@ -123,7 +122,9 @@ public class HistoryArenaRank : MonoBehaviour
         }
 
         ClearItemInfo();
+        loadNum = 0;
         SetLpRankDesc(info);
+        StopAllCoroutines();
         StartCoroutine(UpdateRank());
     }
 
