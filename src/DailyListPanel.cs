@@ -116,9 +116,8 @@ public class DailyListPanel : UIScene
 
         ClickDaily(BgObjTransDic[Guideid]);
         TweenScale TS = BgObjTransDic[Guideid].transform.parent.FindChild("select").GetComponent<TweenScale>();
-        // This new GameObject is replaced on the next line and is left empty in the scene.
-        GameObject temp = new GameObject();
-        temp = TS.transform.parent.gameObject;
+        // The row that owns the select highlight, so it can be put back later.
+        GameObject temp = TS.transform.parent.gameObject;
         // The select highlight is reparented under selectpanel while it tweens, and both scroll
         // views are disabled so the row cannot move away from it.
         TS.transform.parent = rootTransform.FindChild("selectpanel");
@@ -179,14 +178,12 @@ public class DailyListPanel : UIScene
         for (int j = 0; j < cfgList.Count; j++)
         {
             cfg = cfgList[j];
-            // A config whose level is reached but is also the earliest not-yet-open entry is
-            // skipped; since that entry's level exceeds the player's, the two conditions never
-            // overlap, so flag 1 is never set here and rows only get flag 0 or 2.
-            if (cfg.level <= lv && (nextOpenDaily == null || nextOpenDaily.id != cfg.id)
+            // Configs whose level is reached are listed, plus the earliest not-yet-open entry,
+            // which gets flag 1 and shows its unlock level.
+            if ((cfg.level <= lv || (nextOpenDaily != null && nextOpenDaily.id == cfg.id))
                 && DailyManager.DailyServerActive((DailyType)cfg.id))
             {
-                // isnextOpen is always false inside this branch because of the exclusion above;
-                // the flag-1 path below is kept only for that case.
+                // isnextOpen marks the not-yet-open entry admitted above.
                 isnextOpen = (nextOpenDaily != null && nextOpenDaily.id == cfg.id);
                 info = new DailyInfo();
                 info.cfg = cfg;
@@ -299,8 +296,11 @@ public class DailyListPanel : UIScene
 
             Transform rewardType = obj.Find("rewardType");
 
-            // Reward-type children are only ever activated here, never deactivated, so a reused
-            // row can keep an icon from the activity that previously occupied that index.
+            // Reward-type children are first hidden, then only this activity's types are shown.
+            for (int i = 0; i < rewardType.childCount; i++)
+            {
+                rewardType.GetChild(i).gameObject.SetActive(false);
+            }
             for (int i = 0; i < info.cfg.rewardtype.Length; i++)
             {
                 Transform sub = rewardType.Find(info.cfg.rewardtype[i].ToString());
@@ -408,8 +408,8 @@ public class DailyListPanel : UIScene
             isCan = mapTimes > 0 || buyTime > 0 || mapenterLib.daily_entercount == 0 || mapenterLib.daily_entercount == 9999;
         }
 
-        // mapLib is dereferenced here even when the null check above failed.
-        isCan &= DailyManager.Instance.CheckValid((DailyType)mapLib.id);
+        // isCan is already false when mapLib is null, so mapLib is only read when it exists.
+        isCan = isCan && DailyManager.Instance.CheckValid((DailyType)mapLib.id);
         return isCan;
     }
 
