@@ -36,6 +36,7 @@ namespace DarkLand
             // RankInfo must be set before the toggle changes, because OnChoiceType returns early
             // while it is null.
             uiScene.RankInfo = rankInfo;
+            uiScene.m_rankListAll.Clear();
             // Defaults to faction 1 when the player's faction is not known yet; any faction value
             // other than 1 selects the second tab.
             byte camp = 1;
@@ -47,7 +48,14 @@ namespace DarkLand
 
             // Setting the toggle fires onChange, which draws the chosen faction's list through
             // OnChoiceType.
-            uiScene.toggleAry[camp == 1 ? 0:1].value = true;
+            if (uiScene.toggleAry[camp == 1 ? 0:1].value)
+            {
+                uiScene.DisplayList(uiScene.m_listAry[camp == 1 ? 0:1], camp == 1 ? rankInfo.m_camp1 : rankInfo.m_camp2);
+            }
+            else
+            {
+                uiScene.toggleAry[camp == 1 ? 0:1].value = true;
+            }
 
             return uiScene;
 
@@ -121,8 +129,7 @@ namespace DarkLand
                 }
                 else if (toggle == toggleAry[2])
                 {
-                    // The merged list is built once per panel and cached. A later Open with new
-                    // RankInfo still shows the old merged list while it is non-empty.
+                    // The merged list is built once per Open and cached until the next Open.
                     if (m_rankListAll.Count == 0)
                     {
                         if (RankInfo.m_camp1 != null)
@@ -142,7 +149,7 @@ namespace DarkLand
 
         /// <summary>
         /// Rows are reused by name ("0", "1", ...), so a redraw overwrites existing rows instead of
-        /// creating new ones. Rows left over from a longer earlier list stay active.
+        /// creating new ones. Rows left over from a longer earlier list are hidden.
         /// </summary>
         private void DisplayList(Transform list, List<Network.Messages.DarknessPlayerRank> ary)
         {
@@ -180,6 +187,10 @@ namespace DarkLand
                 }
                 ++index;
             }
+            for (Transform extra = list.Find(index.ToString()); extra != null; extra = list.Find((++index).ToString()))
+            {
+                extra.gameObject.SetActive(false);
+            }
             list.GetComponent<UIGrid>().Reposition();
             // The pinned "My" row always uses the highlight colour. In the overall list, if the
             // player is at index 4, it shows rank 5.
@@ -208,11 +219,19 @@ namespace DarkLand
             {
                 Rank.color = color;
             }
+            else
+            {
+                Rank.color = m_node.Find("Rank").GetComponent<UILabel>().color;
+            }
             var Name = node.Find("Name").GetComponent<UILabel>();
             Name.text = info != null ? info.m_roleName : DefaultValue;
             if (changeColor)
             {
                 Name.color = color;
+            }
+            else
+            {
+                Name.color = m_node.Find("Name").GetComponent<UILabel>().color;
             }
             var Level = node.Find("Level").GetComponent<UILabel>();
             Level.text = info != null ? info.m_roleLevel.ToString() : DefaultValue;
@@ -220,17 +239,29 @@ namespace DarkLand
             {
                 Level.color = color;
             }
+            else
+            {
+                Level.color = m_node.Find("Level").GetComponent<UILabel>().color;
+            }
             var Value = node.Find("Value").GetComponent<UILabel>();
             Value.text = info != null ? info.m_integral.ToString() : DefaultValue;
             if (changeColor)
             {
                 Value.color = color;
             }
+            else
+            {
+                Value.color = m_node.Find("Value").GetComponent<UILabel>().color;
+            }
             var Pos = node.Find("Pos").GetComponent<UILabel>();
 
             if (changeColor)
             {
                 Pos.color = color;
+            }
+            else
+            {
+                Pos.color = m_node.Find("Pos").GetComponent<UILabel>().color;
             }
             // A map position of 255 shows a placeholder, 0 shows the ready text, and any other
             // value is shown as a level number.
