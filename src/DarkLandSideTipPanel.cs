@@ -120,7 +120,7 @@ public class DarkLandSideTipPanel : UIScene
         }
         else
         {
-            points.gameObject.SetActive(false);
+            points.gameObject.SetActive(true);
             time.gameObject.SetActive(false);
             bg.height = m_timeUnVisualHeight;
         }
