@@ -95,6 +95,7 @@ namespace Database
 			arrRowDataPosition = new int[_rowCount];
 			
 			arrData = new CfgDailyrecharge[_rowCount];
+			m_dayCacheData.Clear();
 			
 			int i; for (i = 0; i < _rowCount; i++)
 			{
@@ -134,7 +135,7 @@ namespace Database
         static Dictionary<int, List<CfgDailyrecharge>> m_dayCacheData = new Dictionary<int, List<CfgDailyrecharge>>(); 
         /// <summary>
         /// Maps DayOfWeek to 1 for Monday through 7 for Sunday, then caches the matching rows per
-        /// day. The cache is never cleared, so it keeps lists built before a reload.
+        /// day. The cache is cleared whenever the table is refilled.
         /// </summary>
         public static List<CfgDailyrecharge> GetDailyItemByGay(DayOfWeek dayofWeek)
         {
