@@ -124,6 +124,9 @@ namespace Database
 		{
 			arrData = null;
 			readedRowCount = 0;
+			dailyList.Clear();
+			limitList.Clear();
+			athleticsList.Clear();
 		}
 
 		private static int tableDataOffset = -1;
@@ -208,7 +211,7 @@ namespace Database
 
         /// <summary>
         /// Type 1 goes to the daily list, 2 to the limited list, 4 to the athletics list; other
-        /// types join no list. Clear does not empty these lists.
+        /// types join no list. Clear empties these lists.
         /// </summary>
         private static void ParseEx(Cfgdailyinterface_index data)
         {
