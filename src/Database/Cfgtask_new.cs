@@ -627,6 +627,7 @@ namespace Database {
                     {
                         strBuf.Append(lstPath[i].ToString() + "-> ");
                     }
+                    UnityEngine.Debug.LogError("task_new main chain repeats a task id in group " + task.groupid + ": " + strBuf.ToString());
 
                     return;
                 }
