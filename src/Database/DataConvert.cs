@@ -22,7 +22,7 @@ namespace Database
 		public static float Convert_float(string strValue,string strTable, int cloumnIndex)
 		{
 			float value = 0;
-			if(float.TryParse(strValue,out value)){
+			if(float.TryParse(strValue,System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,System.Globalization.CultureInfo.InvariantCulture,out value)){
 				return value;
 			}
 			return 0;
@@ -57,9 +57,9 @@ namespace Database
 			}
 			Vector3 result = new Vector3();
 			bool isTrue = true;
-			isTrue &= float.TryParse(strVectors[0],out result.x);
-			isTrue &= float.TryParse(strVectors[1],out result.y);
-			isTrue &= float.TryParse(strVectors[2],out result.z);
+			isTrue &= float.TryParse(strVectors[0],System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,System.Globalization.CultureInfo.InvariantCulture,out result.x);
+			isTrue &= float.TryParse(strVectors[1],System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,System.Globalization.CultureInfo.InvariantCulture,out result.y);
+			isTrue &= float.TryParse(strVectors[2],System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,System.Globalization.CultureInfo.InvariantCulture,out result.z);
 			return result;
 		}
 		
@@ -102,7 +102,7 @@ namespace Database
 			float[] result = new float[count];
 			bool isTrue = true;
 			for(int i=0;i<count;i++){
-				isTrue &= float.TryParse(sarray[i],out result[i]);
+				isTrue &= float.TryParse(sarray[i],System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,System.Globalization.CultureInfo.InvariantCulture,out result[i]);
 			}
 			return result;
 		}
