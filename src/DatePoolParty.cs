@@ -234,6 +234,11 @@ public class DatePoolParty : UIScene
         //开启前倒计时
         m_beginCountDown = m_welcome.m_timeForBegin;   
         m_beginTime.gameObject.SetActive(m_beginCountDown > 0);
+        m_beginInitTime = Time.time + m_beginWaitTime;
+        if (m_beginCountDown > 0)
+        {
+            FloatCountdown.FloatCountdown.Instance.SetStartCountdown((byte)m_beginCountDown);
+        }
         m_isBegin = m_beginCountDown > 0 ? false : true;
         // 进行中倒计时
         m_endCountDown = m_welcome.m_timeForEnd + m_welcome.m_timeForBegin;
@@ -308,6 +313,15 @@ public class DatePoolParty : UIScene
 
             Transform scoreItem = m_ItemVrlist.Find("Item");
             scoreItem.gameObject.SetActive(false);
+            for (int c = m_ItemVrlist.childCount - 1; c >= 0; c--)
+            {
+                Transform child = m_ItemVrlist.GetChild(c);
+                if (child != scoreItem)
+                {
+                    UnityEngine.Object.Destroy(child.gameObject);
+                }
+            }
+            m_DicSocreItem.Clear();
 
             // Each reward entry is {score threshold, item id}. A threshold of 0 marks an unused
             // slot.
@@ -397,6 +411,7 @@ public class DatePoolParty : UIScene
 
                 hours -= 1;
                 minutes = 59;
+                seconds = 59;
             }
             else
             {
@@ -525,8 +540,8 @@ public class DatePoolParty : UIScene
     private void MoveOver(UniScene.Entity go, Vector3 lookatPos)
     {
         uint EffectID = 0;
-        // The effect id is recorded only when the effect actually started. The HideNpc thresholds
-        // count only these.
+        // The effect id is recorded only when the effect actually started. The HideNpc hide
+        // threshold counts only these; the round-over threshold counts the NPCs.
         if (VFXHelper.PlayEntitySlotVFX(go, VFX_Shooting, ChargeEffectSlot, out EffectID, true))
         {
             m_EffectIDlist.Add(EffectID);
@@ -548,7 +563,7 @@ public class DatePoolParty : UIScene
     {
        yield return new WaitForSeconds(1.5f);
        m_IndexCount++;
-       if (m_IndexCount >= m_EffectIDlist.Count)
+       if (m_IndexCount == m_NpcIndexList.Count)
        {
            U2GS_DateShooting_Over msg = new U2GS_DateShooting_Over();
            Networker.Instance.SendMessage(msg);
