@@ -523,6 +523,11 @@ public class DatePushBoxPanel : UIScene
 
         m_beginCountDown = m_welcome.m_timeForBegin;
         m_beginTime.gameObject.SetActive(m_beginCountDown > 0);
+        m_beginInitTime = Time.time + m_beginWaitTime;
+        if (m_beginCountDown > 0)
+        {
+            FloatCountdown.FloatCountdown.Instance.SetStartCountdown((byte)m_beginCountDown);
+        }
         // With no begin countdown the game starts at once and the start overlay stays hidden.
         m_isBegin = m_beginCountDown > 0 ? false : true;
 
@@ -590,6 +595,14 @@ public class DatePushBoxPanel : UIScene
 
             Transform socreItem = m_ItemVrlist.Find("Item");
             socreItem.gameObject.SetActive(false);
+            foreach (Transform child in m_ItemVrlist)
+            {
+                if (child != socreItem && child.name == socreItem.name + "(Clone)")
+                {
+                    GameObject.Destroy(child.gameObject);
+                }
+            }
+            m_DicSocreItem.Clear();
             for (int i = 0; i < apoint_tmp.reward.Length;i++ )
             {
                 // Each reward row is score threshold then item ID; a threshold of 0 marks an
@@ -734,8 +747,8 @@ public class DatePushBoxPanel : UIScene
         }
 
         m_arrowDic.Clear();
-        // Clearing this list also empties the scene's NPC list, since it is the same object.
-        m_lstNpcs.Clear();
+        // The scene owns this NPC list, so only the reference is dropped here.
+        m_lstNpcs = null;
 		VFXManager.Instance.Unload(m_curMyEffectIndex);
 
         CameraControl cameraControl = Scene.GetCameraControl();
