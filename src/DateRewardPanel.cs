@@ -65,8 +65,8 @@ public class DateRewardPanel : UIScene
 
         UIEventListener.Get(panel.Find("outBtn").gameObject).onClick += OnClose;
 
-        // The countdown starts when the UI resources load, not when InitPanel runs; a panel
-        // reopened later keeps its first start time.
+        // The countdown starts when the UI resources load and starts again each time InitPanel
+        // runs for a new message.
         curTime = Time.time;
 
     }
@@ -90,6 +90,7 @@ public class DateRewardPanel : UIScene
         }
         // The server time replaces the default of 5 seconds.
         leaveTime = m_msg.m_time;
+        curTime = Time.time;
 
         LocalPlayer player = scene.GetLocalPlayer();
 
@@ -111,6 +112,10 @@ public class DateRewardPanel : UIScene
                 }
                 
             }
+        }
+        for (int c = m_tfRewards.childCount - 1; c >= 0; c--)
+        {
+            NGUITools.Destroy(m_tfRewards.GetChild(c).gameObject);
         }
         if (reward != null)
         {
