@@ -329,7 +329,7 @@ namespace DayNightSwitch
                 // memory.
                 if (!isMerged)
                 {
-                    for (int i = 0; i < lightMaps.Count; i++)
+                    for (int i = lightMaps.Count / 2; i < lightMaps.Count; i++)
                     {
                         Texture2D texture = lightMaps[i];
                         lightMaps[i] = null;
@@ -522,12 +522,14 @@ namespace DayNightSwitch
                 m_isFirstIn = false;
             }
 
-            // Lightmaps cached while the camera was missing are dropped, not applied, when a new
+            // Lightmaps cached while the camera was missing are applied, or unloaded, when a new
             // scene is entered.
             if (m_needDelay)
             {
+                List<Texture2D> cachedLightMaps = m_lstCachedLightMap;
                 m_lstCachedLightMap = null;
                 m_needDelay = false;
+                RequireDayNightSwitch(cachedLightMaps);
             }
 
             // Refreshes the clock once at the map open time, without waiting for the first tick.
