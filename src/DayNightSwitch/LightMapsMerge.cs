@@ -277,8 +277,8 @@ namespace DayNightSwitch
             finally
             {
                 // The finally block runs on normal completion, on break, and when the coroutine is
-                // stopped or disposed. The final maps are skipped during a map change, because
-                // OnChangeMap sets them itself.
+                // disposed, not when it is stopped. The final maps are skipped during a map change,
+                // because OnChangeMap sets them itself.
                 if (!Singleton<DayNightManager>.Instance.IsChangeMap)
                 {
                     SetToRealLightMap(m_lightMaps);
@@ -308,8 +308,8 @@ namespace DayNightSwitch
 
         private void OnChangeMap(Database.Cfgmapsetting map)
         {
-            // Stopping the coroutine runs its finally block, which also calls Destroy. Calling
-            // Destroy twice on the same frame is harmless.
+            // Stopping the coroutine does not run its finally block, so the final maps are set
+            // and the component destroyed here.
             StopAllCoroutines();
             SetToRealLightMap(m_lightMaps);
             Destroy(this);
@@ -318,6 +318,7 @@ namespace DayNightSwitch
         public void EndMerge()
         {
             StopAllCoroutines();
+            SetToRealLightMap(m_lightMaps);
             Destroy(this);
         }
     }
