@@ -121,12 +121,9 @@ public class DevilRewardPanel : UIScene
             UILabel star = child.Find("Star/Value").GetComponent<UILabel>();
             star.text = map.rank.ToString();
 
-            // The "Get" marker is only switched on. Reused rows are not switched off here.
-            if(map.rank <= curStar)
-            {
-                GameObject get = child.Find("Get").gameObject;
-                get.SetActive(true);
-            }
+            // The "Get" marker is shown only for earned ranks, so reused rows are reset too.
+            GameObject get = child.Find("Get").gameObject;
+            get.SetActive(map.rank <= curStar);
 
             UILabel des = child.Find("Text").GetComponent<UILabel>();
             des.text = GoodsValue.GetStringByNumber(map.rank) + TextManager.GetText_S(TextDef.ChallengeCopy_rewardshow);
@@ -135,9 +132,10 @@ public class DevilRewardPanel : UIScene
 
             GameObject prefab = items.GetChild(0).gameObject;
 
-            // Rows without a drop list keep whatever items they showed before.
+            // Rows without a drop list show no items.
             if(map.drop_show == null)
             {
+                PanelTool.HideAllChild(items);
                 return;
             }            
            
@@ -163,9 +161,9 @@ public class DevilRewardPanel : UIScene
             }
 
             ItemSet.SetItem(subChild.gameObject, tableItem, (uint)itemList[subIndex][1]);
-            // The handler is added with +=, so each refill of a reused slot adds one more tip
+            // The handler is assigned, so each refill of a reused slot replaces the previous tip
             // handler.
-            UIEventListener.Get(subChild.gameObject).onClick += (GameObject _go) =>
+            UIEventListener.Get(subChild.gameObject).onClick = (GameObject _go) =>
             {
                 Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(itemList[subIndex][0], subChild.gameObject, false, null, null, null, true);
             };
