@@ -86,6 +86,7 @@ public class DialogueManager : Singleton<DialogueManager>
             // removed instead of refreshed.
             if (mDialogueObjects[i].mMonster.code == 0)
             {
+                mDialogueObjects[i].ClearInfo();
                 mDialogueObjects.RemoveAt(i);
                 continue;
             }
@@ -705,6 +706,11 @@ public class DialogueManager : Singleton<DialogueManager>
 
         public void ClearInfo()
         {
+            if (mIsShowing && mShowType == 1)
+            {
+                mAllOpenDia--;
+            }
+            mIsShowing = false;
             HUDSys.HUDManager.GetInstance.SetPliz(mMonster, 0, 0);
             HUDSys.HUDManager.GetInstance.SetDialogueBox(mMonster, "", 0);
         }
@@ -881,9 +887,9 @@ public class DialogueManager : Singleton<DialogueManager>
             mRandomTool += 10;
             //概率
             UnityEngine.Random.InitState((int)UnityEngine.Time.realtimeSinceStartup + mRandomTool);
-            // Range(1,10) excludes 10, so poss is 2..10. A chance of 1 therefore never passes, and
+            // Range(1,11) excludes 11, so poss is 1..10. A chance of 1 passes one time in ten, and
             // only a chance of 10 always passes.
-            int poss = 11 - UnityEngine.Random.Range(1,10);
+            int poss = 11 - UnityEngine.Random.Range(1,11);
 
             //提供表情
             if(poss <= mChanceToolPliz)
@@ -897,7 +903,7 @@ public class DialogueManager : Singleton<DialogueManager>
                 //提供对白
                 mRandomTool += 1000;
                 UnityEngine.Random.InitState((int)UnityEngine.Time.realtimeSinceStartup + mRandomTool);
-                poss = 11 - UnityEngine.Random.Range(1, 10);
+                poss = 11 - UnityEngine.Random.Range(1, 11);
 
                 if (poss <= mChanceToolDia)
                 {
