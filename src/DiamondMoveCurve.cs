@@ -42,7 +42,7 @@ public class DiamondMoveCurve : MonoBehaviour
         m_dia = transform.FindChild("DiamdFrame/DiamdSp").gameObject;
         m_startPos = m_dia.transform.position;
         m_endPos = m_endObj.transform.position;
-        Vector2 up = (Vector2)(m_startPos + new Vector3(dirVec.x * Radius * Radius_up, dirVec.y * Radius * Radius_up));
+        Vector3 up = m_startPos + new Vector3(dirVec.x * Radius * Radius_up, dirVec.y * Radius * Radius_up);
 
         allCurves.Add(new ComplexCurve(0.5f, m_startPos, (UnityEngine.Vector3)up, ComplexCurve.iTweenType.easeOutCubic, ComplexCurve.iTweenType.easeInCubic));
         allCurves.Add(new ComplexCurve(0.5f, (Vector3)up, m_endPos, ComplexCurve.iTweenType.easeOutCubic, ComplexCurve.iTweenType.easeInCubic));
@@ -115,9 +115,13 @@ public class DiamondMoveCurve : MonoBehaviour
             }
 
 
-            if (UpdatePos(Time.deltaTime) && m_curCurveIndex == 2)
+            if (UpdatePos(Time.deltaTime))
             {
-                break;
+                if (m_curCurveIndex == 2)
+                {
+                    break;
+                }
+                beiginTime -= Time.deltaTime;
             }
 
             yield return new WaitForEndOfFrame();
