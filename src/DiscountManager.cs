@@ -410,7 +410,7 @@ public class DiscountManager : Singleton<DiscountManager> {
 
         List<AwardPanel.Award> awardList = new List<AwardPanel.Award>();
         AwardPanel.Award award = null;
-        if (groupBuyInfos != null)
+        if (groupBuyInfos != null && msg.m_buyCode != 0)
         {
             for (int i = 0; i < groupBuyInfos.Count; i++)
             {
@@ -430,7 +430,7 @@ public class DiscountManager : Singleton<DiscountManager> {
 
         OperationActivityPanel panel = null;
         // buyCode 0 shows the failure prompt. Any other value counts as success, closes the notice
-        // panel and shows the bought items below. The item popup still opens in both cases.
+        // panel and shows the bought items below. The item popup opens only on success.
         if(msg.m_buyCode == 0)
         {
             EventSound.play(22);
