@@ -278,6 +278,8 @@ public class DisorderedWorldRevivalPanel : UIScene
             }
         }
 
+        SetLabel(m_activeCountDown, m_curCount.ToString(), Color.white);
+
         if (m_autoReviveCounter != null)
         {
             // Seconds shown to the player, counted from the fixed 30 s window and clamped at zero;
@@ -296,11 +298,13 @@ public class DisorderedWorldRevivalPanel : UIScene
             }
 
             m_autoReviveText.text = "";
-            // m_deadInfo is used without a null check, so death info must exist once the alarm is
-            // running.
-            string killerName = UIHelps.GetUILabelColorStr(Cfgserverstrings.Localize(m_deadInfo.m_killerName), Color.red);
-            string tips = string.Format(TextManager.GetText_S(TextDef.oneking_skill_alive), killerName, curSec.ToString());
-            SetLabel(m_staticLabel, tips, Color.white);
+            // The killer line is shown only once death info is available.
+            if (m_deadInfo != null)
+            {
+                string killerName = UIHelps.GetUILabelColorStr(Cfgserverstrings.Localize(m_deadInfo.m_killerName), Color.red);
+                string tips = string.Format(TextManager.GetText_S(TextDef.oneking_skill_alive), killerName, curSec.ToString());
+                SetLabel(m_staticLabel, tips, Color.white);
+            }
         }
     }
 
