@@ -73,6 +73,8 @@ public class DonateConfirmPanel : UIScene
         else
         {
             scene.gameObject.SetActive(true);
+            scene.confirm_input.value = currentInfo.donateCount.ToString();
+            scene.OpenConfirmPanel();
         }
 
         return scene;
