@@ -115,11 +115,11 @@ public class DragableObject : UIWidget
 			return;
 		}
 
-		// A horizontal panel drops a swipe that has any vertical component; a vertical panel drops
+		// A horizontal panel drops a swipe where Y is larger than X; a vertical panel drops
 		// one where X is larger than Y, e.g. delta (5,2).
 		if (mDragablePanel.DirectionOfDrag == DragablePanel.DirOfDrag.Horizonal)
 		{
-			if (Mathf.Abs(mDelta.y) > 0f)
+			if (Mathf.Abs(mDelta.x) - Mathf.Abs(mDelta.y) < 0f)
 			{
 				return;
 			}
