@@ -112,9 +112,8 @@ public class EquipExchangeItem : MonoBehaviour
     {
         if (targetItem != null && resourceItem != null)
         {
-            // Row index restarts at 0 on each pass, so it matches resourceList positions only when
-            // the first pass built every row.
-            int curIndex = 0;
+            // Row index continues from the rows already built, so it matches resourceList positions.
+            int curIndex = resourceList.Count;
             for (int i = index; i < resourceItem.Count; i++)
             {
                 AddItem(resourceItem[i], ref curIndex);
@@ -182,6 +181,8 @@ public class EquipExchangeItem : MonoBehaviour
                 string str = $"[76EE00]{cfgitem.name}:[-]{cfgitem.desc}";
                 WordwrapUtil.WrappedUILabel(describe, str);
                 List<PayItemOfExchange> list = info.m_payItem;
+                purple.text = string.Empty;
+                gold.text = string.Empty;
                 if (list != null)
                 {
                     for (int j = 0; j < list.Count; j++)
@@ -252,10 +253,12 @@ public class EquipExchangeItem : MonoBehaviour
         SetCurInfo(go);
         if (curInfo != null)
         {
-            curTime = Time.time;
+            if (isPressed)
+            {
+                curTime = Time.time;
+            }
             addIsPress = isPressed;
-            // curTime was just set, so a release always counts as a tap and changes the quantity
-            // by one.
+            // A release within 0.5 s of the press counts as a tap and changes the quantity by one.
             if (!isPressed && Time.time - curTime <= 0.5f)
             {
                 curInfo.curNum++;
@@ -269,7 +272,10 @@ public class EquipExchangeItem : MonoBehaviour
         SetCurInfo(go);
         if (curInfo != null)
         {
-            curTime = Time.time;
+            if (isPressed)
+            {
+                curTime = Time.time;
+            }
             minusIsPress = isPressed;
             if (!isPressed && Time.time - curTime <= 0.5f)
             {
