@@ -269,7 +269,7 @@ public class EquipRecast : MonoBehaviour
 													cfgInfo.desc : "";
 			
 			UISprite icon = propItem.Find("Icon").GetComponent<UISprite>();
-			icon.spriteName = string.Format("Attribute_{0}", cfgInfo.propertyId);
+			icon.spriteName = cfgInfo != null ? string.Format("Attribute_{0}", cfgInfo.propertyId) : "";
 			if( icon.GetAtlasSprite() != null )
 			{
 				icon.width = icon.GetAtlasSprite().width;
@@ -366,7 +366,7 @@ public class EquipRecast : MonoBehaviour
 			titleLabel.text = cfgInfo != null ? 
 							  cfgInfo.desc : "";
 			UISprite icon = titleLabel.transform.Find("Icon").GetComponent<UISprite>();
-			icon.spriteName = string.Format("Attribute_{0}", cfgInfo.propertyId);
+			icon.spriteName = cfgInfo != null ? string.Format("Attribute_{0}", cfgInfo.propertyId) : "";
 			if( icon.GetAtlasSprite() != null )
 			{
 				icon.width = icon.GetAtlasSprite().width;
