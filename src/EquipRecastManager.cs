@@ -263,7 +263,7 @@ public class EquipRecastManager :Singleton<EquipRecastManager>{
             // is only marked when some property is still below its maximum.
             if (UILabelTool.SetMaterial(null, costs[0], costs[1]) == false)
             {
-                List<RecastPropInfo> attrs = equipRecastInfo[i].m_recastInfo;
+                List<RecastPropInfo> attrs = equipRecastInfo[i].m_recastInfo ?? new List<RecastPropInfo>();
 
                 for (int j = 0; j < attrs.Count; j++)
                 {
