@@ -473,9 +473,9 @@ public class EquipRefiningManager : Singleton<EquipRefiningManager>
                 {
                     eqipLevel = currentlevel + 1;
                     // The next level must exist in the config. Its cost comes from the current
-                    // level's row.
+                    // level's row, so a part without that row is skipped here.
                     CfgequipIntenLevel ncfg = CfgequipIntenLevel.GetDataByLevelAndPart(eqipLevel, i);
-                    if (ncfg != null)
+                    if (ncfg != null && cfg != null)
                     {
                         goodsID = cfg.arrMaterialcost.id;
                         goodsNum = cfg.arrMaterialcost.needNum;
