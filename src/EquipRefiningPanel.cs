@@ -270,6 +270,11 @@ public class EquipRefiningPanel : UIScene
                     this.materialId = cfgequipIntenLevel.arrMaterialcost.id;
                     this.materialCost = cfgequipIntenLevel.arrMaterialcost.needNum;
                 }
+                else
+                {
+                    this.materialId = 0;
+                    this.materialCost = 0;
+                }
                 this.goldCost = 0;
             }
         }
