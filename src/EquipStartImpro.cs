@@ -289,6 +289,7 @@ public class EquipStartImpro : UIScene
                 {
                 }
             }
+            curPartInfo.progress = info.m_equipUpStarInfo.m_prog;
         }
     }
 
@@ -392,7 +393,7 @@ public class EquipStartImpro : UIScene
         int propsIndex = 0;
         if (equipInfo != null && curInfo != null)
         {
-            for (int i = 0; i < equipInfo.info.Count; i++)
+            for (int i = 0; i < equipInfo.info.Count && propsIndex < propsInfo.Length; i++)
             {
                 Goods.Info val = equipInfo.info[i];
                 if (val != null && val.m_propKey != 0 && val.m_propValue != 0 && val.m_propType == (int)Goods.InfoType.Prop)
@@ -406,9 +407,9 @@ public class EquipStartImpro : UIScene
                         if (p == null)
                         {
                             propsInfo[propsIndex] = p = new PropsInfo(NGUITools.AddChild(propsParent, propsCloneObj));
-                            // The y offset uses the property's source index i, not propsIndex, so
-                            // skipped properties leave gaps in the layout.
-                            p.obj.transform.localPosition = new UnityEngine.Vector3(0, -50 * i, 0);
+                            // The y offset uses the row index propsIndex, so rows stack without
+                            // gaps in the layout.
+                            p.obj.transform.localPosition = new UnityEngine.Vector3(0, -50 * propsIndex, 0);
                         }
                         p.obj.SetActive(true);
                         p.nameLab.text = propCfg.desc;
@@ -667,6 +668,7 @@ public class EquipStartImpro : UIScene
     {
         if (!string.IsNullOrEmpty(str))
         {
+            recordParent.SetActive(true);
             RecordInfo info = GetRecordInfo();
             info.lab.text = str;
             info.trs.localPosition = recordPos;
