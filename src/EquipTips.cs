@@ -46,6 +46,8 @@ public class EquipTips : UIScene
     UILabel m_type;
     UILabel m_level;
     UILabel m_timeDesc;
+    Color m_typeColor;
+    Color m_levelColor;
 
     Transform m_improve;
     UILabel m_curImproLv;
@@ -126,6 +128,8 @@ public class EquipTips : UIScene
         m_name = topTrans.FindChild("Name").GetComponent<UILabel>();
         m_type = topTrans.FindChild("Type").GetComponent<UILabel>();
         m_level = topTrans.FindChild("Level").GetComponent<UILabel>();
+        m_typeColor = m_type.color;
+        m_levelColor = m_level.color;
         m_timeDesc = topTrans.FindChild("Time").GetComponent<UILabel>();
 
         m_improve = m_offset.FindChild("ImproveLv");
@@ -345,11 +349,15 @@ public class EquipTips : UIScene
         { m_type.text = m.itemType; }
         if (!career)
         { m_type.color = Color.red; }
+        else
+        { m_type.color = m_typeColor; }
 
         m_level.text = m.itemLevel.ToString();
         m_timeDesc.text = m.timeDesc;
         if (!level)
         { m_level.color = Color.red; }
+        else
+        { m_level.color = m_levelColor; }
 
         //*** 装备简介 ***
         Transform m_decs = m_offset.FindChild("Desc");
@@ -445,8 +453,8 @@ public class EquipTips : UIScene
             if (count > 0)
             {
                 panelY += 20;
-                name = TextManager.GetText_S(TextDef.randomattribute);
-                SetPageName(name, false);
+                string pageName = TextManager.GetText_S(TextDef.randomattribute);
+                SetPageName(pageName, false);
             }
             for (int i = 0; i < count; i++)
             {
@@ -954,6 +962,7 @@ public class EquipTips : UIScene
         // The scroll panel always starts 275 units below the card origin.
         m_panel.localPosition = new Vector3(0, -275, 0f);
         UIPanel panel = m_panel.GetComponent<UIPanel>();
+        m_dragPanel.gameObject.SetActive(false);
 
         if (btnOne == null && btnTwo == null)
         {
@@ -1142,10 +1151,10 @@ public class EquipTips : UIScene
     {
         UIEventListener.VoidDelegate func = null;
 
-        // This adds the caller's handlers. For non-lock buttons the listener is then replaced by
+        // This sets the caller's handlers. For non-lock buttons the listener is then replaced by
         // the close action below, so the action has to run through UIButton.onClick.
-        UIEventListener.Get(btnTrs.gameObject).onClick += btnInfo.buttonDelegate;
-        EventDelegate.Add(btnTrs.GetComponent<UIButton>().onClick, btnInfo.buttonFunc);
+        UIEventListener.Get(btnTrs.gameObject).onClick = btnInfo.buttonDelegate;
+        EventDelegate.Set(btnTrs.GetComponent<UIButton>().onClick, btnInfo.buttonFunc);
         if (btnInfo.type == UICommon.UIButtonType.Lock)
         {
             // The lock button keeps its label so SetLock can switch its text between lock and
