@@ -188,6 +188,7 @@ public class EquipUpStarManager : Singleton<EquipUpStarManager>
         {
             if (starinfos[i].type == 0)
             {
+                isup = starinfos[i].isup == 1;
                 if (isup && starinfos[i].level > lowLv)
                 {
                     nextLevel = starinfos[i].level;
