@@ -167,7 +167,7 @@ public static partial class EventSound {
             var sb = StringUtils.newStringBuilder;
             sb.Append(cfg.sound);
             sb.Append(career.ToString());
-            sb.Append(UnityEngine.Random.Range(1, AttackSoundNum));
+            sb.Append(UnityEngine.Random.Range(1, AttackSoundNum + 1));
             return sb.ToString();
         }
         // An empty string means the config row is missing; callers must handle this.
@@ -180,7 +180,7 @@ public static partial class EventSound {
             var sb = StringUtils.newStringBuilder;
             sb.Append(cfg.sound);
             sb.Append(career.ToString());
-            sb.Append(UnityEngine.Random.Range(1, BeAttackSoundNum));
+            sb.Append(UnityEngine.Random.Range(1, BeAttackSoundNum + 1));
             return sb.ToString();
         }
         return string.Empty;
