@@ -198,7 +198,7 @@ public class FloatingStoneManager : Singleton<FloatingStoneManager>
             else
             {
                 // Find returns null when the server did not send this clue; the null is stored and
-                // the sort comparers below return 0 for it.
+                // the sort comparers below place it last.
                 cons = m_curConditions.Find(_a =>
                 {
                     if (_a.m_cluesID == allClue[i].id)
@@ -242,7 +242,7 @@ public class FloatingStoneManager : Singleton<FloatingStoneManager>
            item.Value.Sort((_a, _b)=>{
                if (_a == null || _b == null)
                {
-                   return 0;
+                   return _a == _b ? 0 : (_a == null ? 1 : -1);
                }
               
                var levelInfo_a = Database.CfgFloatingClue.Get((int)_a.m_cluesID);
@@ -255,7 +255,7 @@ public class FloatingStoneManager : Singleton<FloatingStoneManager>
                    }
                    else
                    {
-                       return 1;
+                       return levelInfo_a.id == levelInfo_b.id ? 0 : 1;
                    }
                }
                else
@@ -586,7 +586,7 @@ public class FloatingStoneManager : Singleton<FloatingStoneManager>
         pieceList.Sort((_a, _b) => {
             if (_a == null || _b == null)
             {
-                return 0;
+                return _a == _b ? 0 : (_a == null ? 1 : -1);
             }
             var levelInfo_a = Database.CfgFloatingClue.Get((int)_a.m_cluesID);
             var levelInfo_b = Database.CfgFloatingClue.Get((int)_b.m_cluesID);
@@ -598,7 +598,7 @@ public class FloatingStoneManager : Singleton<FloatingStoneManager>
                 }
                 else
                 {
-                    return -1;
+                    return levelInfo_a.id == levelInfo_b.id ? 0 : -1;
                 }
             }
             else
