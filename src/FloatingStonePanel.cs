@@ -221,9 +221,9 @@ public class FloatingStonePanel : UIScene
 			return false;
 		});
 		UIManager.Instance.OpenCamera(CameraType.GuildBGCamera);
-		// Count / 8 is integer division before CeilToInt, so the result is rounded down: 7 stones
-		// give 0 pages, 8 to 15 give 1, 17 give 2.
-		m_stonePageCount = Mathf.CeilToInt(m_CfgAllstones.Count / 8);
+		// Count / 8 is rounded up by CeilToInt, so a partial last page counts: 7 stones give 1
+		// page, 9 to 16 give 2, 17 give 3.
+		m_stonePageCount = Mathf.CeilToInt(m_CfgAllstones.Count / 8f);
 
 		InitEvent();
 
@@ -569,9 +569,10 @@ public class FloatingStonePanel : UIScene
 		// Each catalog page holds 8 stones (4 per side); page 1 starts at index 8.
 		temp = m_curStonesPage * m_SingPageStonesCount * 2;
 
-		// max is capped at 8 in absolute terms, not relative to temp, so for any page above 0 the
-		// loop body never runs and old entries stay shown.
-		int max = Mathf.Min(CfgStones.Count, 8);
+		// max is capped at 8 stones past temp; slots from an earlier page are hidden first.
+		int max = Mathf.Min(CfgStones.Count, temp + 8);
+		for (int k = 0; k < m_leftStones.childCount; k++) m_leftStones.GetChild(k).gameObject.SetActive(false);
+		for (int k = 0; k < m_rightStones.childCount; k++) m_rightStones.GetChild(k).gameObject.SetActive(false);
 		int count = 0;
 		int index = 0;
 		Transform t = null;
@@ -1013,8 +1014,9 @@ public class FloatingStonePanel : UIScene
 				case 1:
 				m_getRewardBtn.gameObject.SetActive(true);
 				m_geted.gameObject.SetActive(false);
-				// The handler is added on every draw with reward 1 and never removed, so it can be
-				// attached several times; isclick keeps a single request per claim.
+				// The handler is removed before being added so it is attached once; isclick keeps
+				// a single request per claim.
+				UIEventListener.Get(m_getRewardBtn.gameObject).onClick -= OnClick_GetReward;
 				UIEventListener.Get(m_getRewardBtn.gameObject).onClick += OnClick_GetReward;
 				break;
 				
@@ -1283,11 +1285,10 @@ public class FloatingStonePanel : UIScene
 			break;
 		case PageType.Stones:
 			m_curStonesPage++;
-			// Stones page is clamped to m_stonePageCount, not m_stonePageCount - 1, so one page
-			// past the last can be reached from an earlier page.
+			// Stones page is clamped to m_stonePageCount - 1, the last page.
 			if (m_curStonesPage + 1 > m_stonePageCount)
 			{
-				m_curStonesPage = m_stonePageCount;
+				m_curStonesPage = m_stonePageCount - 1;
 				Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.floating_noturnright), null, null, 0, MsgPriority.Low, true, true);
 				return;
 			}
