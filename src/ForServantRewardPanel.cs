@@ -459,6 +459,10 @@ public class ForServantRewardPanel : UIScene {
             goodGrid = GoodGrid.Create(cfg, (int)lotteryItem.m_itemNumber);
         }
         
+        if (goodGrid == null)
+        {
+            return;
+        }
         goodGrid.gameObject.name = lotteryItem.m_itemId.ToString();
         goodGrid.gameObject.SetActive(true);
         // Depths keep the background and quality frame (11) under the icon (12) and the flash
