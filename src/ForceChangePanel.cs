@@ -23,6 +23,11 @@ class ForceChangePanel : UIScene {
 	/// yet, so forceOfLogin is used as the starting value.
 	/// </summary>
 	long[] m_forceArr = new long[2];
+	/// <summary>
+	/// Role total last shown without a change (on load and before m_init); the baseline of the
+	/// first change of a reopened panel, once forceOfLogin is -1.
+	/// </summary>
+	long m_forceShown = 0;
 	ForceChange[] m_script = new ForceChange[2]; //0:人物面板, 1:宠物坐骑
 	static public bool m_init = false;
     Vector3 improssiblePos = new Vector3(0, 10000, 0);
@@ -102,6 +107,7 @@ class ForceChangePanel : UIScene {
             PelnoTra.LocalPlayer lp = scene.GetLocalPlayer();
             long force = (long)((lp == null) ? 0 : lp.GetForce());
             AddShowInfo(force, 0); //新的战力展示界面，当前战力
+            m_forceShown = force;
             //角色切换的时候，此处还是以前的信息，更新不了。
             m_script[0].Init(force, Locale.TextManager.GetText_S(Locale.TextDef.force_total));
         }
@@ -224,10 +230,15 @@ class ForceChangePanel : UIScene {
             long newForce = (long)lp.GetForce();
             long original = m_forceArr[(int)TValueType.Role];
             // Before any change is recorded the login force is the baseline; once a baseline
-            // exists forceOfLogin is set to -1.
+            // exists forceOfLogin is set to -1, and a reopened panel starts from the total it
+            // last showed.
             if (original == 0)
             {
                 original = ForceChangePanel.forceOfLogin;
+                if (original < 0)
+                {
+                    original = m_forceShown > 0 ? m_forceShown : newForce;
+                }
             }
             else
             {
@@ -254,6 +265,7 @@ class ForceChangePanel : UIScene {
                 if (lp != null)
                 {
                     AddShowInfo((long)lp.GetForce(), 0);
+                    m_forceShown = (long)lp.GetForce();
                 }
                 return;
             }
@@ -396,7 +408,7 @@ class ForceChangePanel : UIScene {
                     // Counts linearly from original to original+change over about 0.5s. The (int)
                     // casts truncate, so totals above int range show wrapped values during the
                     // count.
-                    m_originalLab.SetStrContent(((int)((int)info.original + info.change * tempValue)).ToString(), Color.white, '!');
+                    m_originalLab.SetStrContent(((int)((int)info.original + info.change * (tempValue / 0.5f))).ToString(), Color.white, '!');
                     yield return new WaitForEndOfFrame();
                 }
                 // Snap to the exact final value, since the frame-stepped count can stop short of
