@@ -48,6 +48,9 @@ namespace Friends
                 dictRolePicInfo.Clear();
                 TimerUtil.RemoveTimeOut(timerId);
                 timerId = 0;
+                isDownloading = false;
+                listWaitReq.Clear();
+                listWaitDownloadReq.Clear();
             }
         }
 
@@ -122,7 +125,9 @@ namespace Friends
                 if (isSmall && texture != null && texture.width > 64)
                 {
                     File.Delete(filePath);
+                    Texture2D loadedTexture = texture;
                     texture = ScaleTexture(texture, 64, 64);
+                    UnityEngine.Object.Destroy(loadedTexture);
                     SaveHeadPicFile(filePath, texture.EncodeToJPG(50));
                 }
                 return texture;
@@ -451,9 +456,12 @@ namespace Friends
 
                 Texture2D texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
                 texture.LoadImage(headPicData);
+                Texture2D sourceTexture = texture;
                 texture = ScaleTexture(texture, 64, 64);
+                UnityEngine.Object.Destroy(sourceTexture);
                 filePath = GetHeadPicFilePath(info.roleId, true);
                 SaveHeadPicFile(filePath, texture.EncodeToJPG(50));
+                UnityEngine.Object.Destroy(texture);
                 if (onPicDownload != null)
                 {
                     onPicDownload(info.roleId);
@@ -502,9 +510,12 @@ namespace Friends
 
                 Texture2D texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
                 texture.LoadImage(headPicData);
+                Texture2D sourceTexture = texture;
                 texture = ScaleTexture(texture, 64, 64);
+                UnityEngine.Object.Destroy(sourceTexture);
                 filePath = GetHeadPicFilePath(info.roleId, true);
                 SaveHeadPicFile(filePath, texture.EncodeToJPG(50));
+                UnityEngine.Object.Destroy(texture);
                 if (onPicDownload != null)
                 {
                     onPicDownload(info.roleId);
@@ -533,6 +544,17 @@ namespace Friends
         void OnNetMessage(GS2U_IdentityPicDownloadError_Ack msg)
         {
             isDownloading = false;
+            foreach (RoleHeadPicInfo info in dictRolePicInfo.Values)
+            {
+                if (info.IsDownloading)
+                {
+                    info.totalCount = 0;
+                    if (info.picData != null)
+                    {
+                        info.picData.Clear();
+                    }
+                }
+            }
             SendDownloadReq();
         }
 
