@@ -188,7 +188,8 @@ public class FriendsManager : Singleton<FriendsManager>
 		if (m_isInit)
 		{
 			// Clear caching data
-			m_nearbyDict.Clear();
+			if (m_nearbyDict != null)
+				m_nearbyDict.Clear();
 			m_nearbyDict = null;
 			m_onAddSomeone = null;
 			m_onDelSomeone = null;
@@ -1220,6 +1221,9 @@ public class FriendsManager : Singleton<FriendsManager>
 		// in either direction are matched by trying both orders.
 		string key1 = msg.m_senderID.ToString() + msg.m_receiverID.ToString();
 		string key2 = msg.m_receiverID.ToString() + msg.m_senderID.ToString();
+		bool isShowTime = false;
+		bool showMonth = false;
+		CompareTime(msg.m_time,msg.m_senderID,msg.m_receiverID,ref isShowTime,ref showMonth);
 		NewChatInfo chatInfo = new NewChatInfo();
 		chatInfo.strChat = msg;
 		if (cashAllChats.ContainsKey(key1))
@@ -1240,9 +1244,6 @@ public class FriendsManager : Singleton<FriendsManager>
 		}
 		if(onUpdateChat!=null)
 		{
-			bool isShowTime = false;
-			bool showMonth = false;
-			CompareTime(msg.m_time,msg.m_senderID,msg.m_receiverID,ref isShowTime,ref showMonth);
 			onUpdateChat.Invoke(msg,isShowTime,showMonth);
 		}
 	}
