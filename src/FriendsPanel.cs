@@ -48,7 +48,8 @@ public class FriendsPanel : UIScene
 
     /// <summary>
     /// Reuses the existing scene if one is found, otherwise opens a new one. Every call runs
-    /// OnOpen, which adds event handlers; these are removed only in OnPreDestroy.
+    /// OnOpen, which removes and re-adds its event handlers, so each is held once until
+    /// OnPreDestroy.
     /// </summary>
     public static FriendsPanel Open()
     {
@@ -181,13 +182,20 @@ public class FriendsPanel : UIScene
     {
         if (m_isLoad)
         {
+            Game.Sig.Friend.slot_OnFriendOffline -= OnFriendOnOffLine;
+            Game.Sig.Friend.slot_OnFriendOnline -= OnFriendOnOffLine;
             Game.Sig.Friend.slot_OnFriendOffline += OnFriendOnOffLine;
             Game.Sig.Friend.slot_OnFriendOnline += OnFriendOnOffLine;
 
+            Singleton<FriendsManager>.Instance.m_onAddSomeone -= OnAdd;
+            Singleton<FriendsManager>.Instance.m_onDelSomeone -= OnRemove;
+            Singleton<FriendsManager>.Instance.m_onNearbyChanged -= OnNearbyChanged;
             Singleton<FriendsManager>.Instance.m_onAddSomeone += OnAdd;
             Singleton<FriendsManager>.Instance.m_onDelSomeone += OnRemove;
             Singleton<FriendsManager>.Instance.m_onNearbyChanged += OnNearbyChanged;
 
+            Singleton<FriendsManager>.Instance.m_onAPChanged -= OnAPChange;
+            Singleton<FriendsManager>.Instance.m_onLvChanged -= OnLvChange;
             Singleton<FriendsManager>.Instance.m_onAPChanged += OnAPChange;
             Singleton<FriendsManager>.Instance.m_onLvChanged += OnLvChange;
 
