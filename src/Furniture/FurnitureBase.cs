@@ -545,10 +545,11 @@ namespace Furniture
 
             // The layer follows the function type: general furniture gets SceneObject, interactive
             // types get MissionObjection. Any other type keeps layer 0.
-            if (string.IsNullOrEmpty(furniture.m_assetsPath) && m_skin != null)
+            if (!string.IsNullOrEmpty(furniture.m_assetsPath) && m_skin != null)
             {
                 if (furniture.m_assetsPath == m_assetsPath) return;
-                m_skin.Unload();
+                // The root is kept: SetSkin below unloads the old model, so only its effects go here.
+                m_skin.UnloadEffect();
             }
             int layer = 0;
             switch (furniture.m_functionType)
@@ -580,7 +581,11 @@ namespace Furniture
             // Position and rotation set earlier without a skin are applied to the root here.
             m_skin.Root.localPosition = m_position;
             m_skin.Root.eulerAngles = m_rotation;
-            FurnitureComponent fc = m_skin.Root.gameObject.AddComponent<FurnitureComponent>();
+            FurnitureComponent fc = m_skin.Root.gameObject.GetComponent<FurnitureComponent>();
+            if (fc == null)
+            {
+                fc = m_skin.Root.gameObject.AddComponent<FurnitureComponent>();
+            }
             fc.SetFurniture(furniture);
         }
 
@@ -600,6 +605,11 @@ namespace Furniture
             if (!SetFurnitureTRS(cell))
             {
                 CellData newMainCell = GetNewOffsetCell(cell);
+                if (newMainCell == null || newMainCell.m_pos == cell.m_pos)
+                {
+                    m_furnitureCreateSuccess = false;
+                    return;
+                }
                 SetFurnitureToCell(newMainCell);
             }
         }
