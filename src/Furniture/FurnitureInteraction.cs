@@ -238,7 +238,7 @@ namespace Furniture
 			// The seat is cleared before the player lookup, so it is freed even when the player is
 			// no longer in the scene.
 			m_slotInfoList[slotId].ClearEntity();
-			Player player = WorldState.activeScene.entities.FindByID(roleId) as Player;
+			Player player = (WorldState.activeScene != null) ? (WorldState.activeScene.entities.FindByID(roleId) as Player) : null;
 			if (!(player == null) && player.fsm != null)
 			{
 				// Setting hideTransform true then false in sequence is kept as a pair.
