@@ -104,6 +104,9 @@ namespace Furniture
             if (m_modelTrans != null)
             {
                 GameAssetsLoader.Unload(m_modelTrans);
+                m_modelTrans = null;
+                m_interactionPoints = null;
+                m_animation = null;
             }
 
             SpawnPool pool = GameObjectPool.rolePool;
@@ -113,6 +116,17 @@ namespace Furniture
                     {
                         Debug.LogError("The Load Feild!");
                         return;
+                    }
+
+                    if (m_roots == null || path != assetPath)
+                    {
+                        GameAssetsLoader.Unload(trans);
+                        return;
+                    }
+
+                    if (m_modelTrans != null)
+                    {
+                        GameAssetsLoader.Unload(m_modelTrans);
                     }
 
                     // Pooled instances may keep old transform values, so they are reset and then
@@ -195,7 +209,7 @@ namespace Furniture
             {
                 if (vfx != null)
                 {
-                    if (this == null)//当前正销毁时加载未及时卸载--走此处销毁
+                    if (m_roots == null || slotPoint == null)//当前正销毁时加载未及时卸载--走此处销毁
                     {
                         VFXManager.Instance.Unload(vfx);
                     }
