@@ -178,9 +178,10 @@ public class FurnitureInteractionPanel : UIScene
         FurnitureInteraction furn = furniture as FurnitureInteraction;
         if (furn != null)
         {            
-            // Furniture with no free seat returns early and leaves the button state as it was.
+            // Furniture with no free seat hides the use button and returns early.
             if(furn.NullSeatCount<1)
             {
+                m_generalBtn.gameObject.SetActive(false);
                 return;
             }
             m_curInteractionFurn = furn;            
