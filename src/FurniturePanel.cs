@@ -299,7 +299,7 @@ public class FurniturePanel : UIScene
 
         // A piece that was picked but not yet put is unloaded before a new one is created, so only
         // one unplaced piece exists at a time.
-        if (m_controlFurn != null && m_controlFurn.m_skin != null)
+        if (m_controlFurn != null && m_controlFurn.m_skin != null && !m_dataManager.m_houseFurnitureList.Contains(m_controlFurn))
         {
             m_dataManager.UnloadFurniture(m_controlFurn);
             m_curSelectFurn = null;
@@ -317,8 +317,8 @@ public class FurniturePanel : UIScene
 
         CellData cell = null;
         var bol = true;
-        // m_cursor is used here before the null check below, so a null cursor fails on this line.
-        cell = m_cursor.m_mainCell;//cursor current mainCell
+        // Without a cursor there is no cell, so nothing is created.
+        cell = m_cursor != null ? m_cursor.m_mainCell : null;//cursor current mainCell
 
         if (m_cursor != null)
         {
@@ -478,6 +478,7 @@ public class FurniturePanel : UIScene
             m_curSelectFurn = null;
             m_cursor.ResetCursorToCell(m_cursor.MainCell);
             m_controlFurn = null;
+            m_setBtn.gameObject.SetActive(true);//显示布置/保存按钮
         }
     }
 
@@ -517,6 +518,9 @@ public class FurniturePanel : UIScene
             m_dataManager.UnloadCursor(m_cursor);
             m_cursor = null;
             m_controlFurn = null;
+            m_curSelectFurn = null;
+            m_deleteBtn.gameObject.SetActive(false);
+            m_choiceBtn.gameObject.SetActive(false);
 
             if (!noChange)
             {
