@@ -1012,13 +1012,27 @@ public class ServerInfo
                 l.status == r.status &&
                 l.ip == r.ip &&
                 l.port == r.port &&
-                l.white_key == r.white_key
+                SameWhiteKeys(l.white_key, r.white_key)
                 )
             {
                 return true;
             }
         }
         return false;
+    }
+
+    private static bool SameWhiteKeys(List<string> a, List<string> b)
+    {
+        if (a == b)
+            return true;
+        if (a == null || b == null || a.Count != b.Count)
+            return false;
+        for (int i = 0; i < a.Count; i++)
+        {
+            if (a[i] != b[i])
+                return false;
+        }
+        return true;
     }
 
     public bool CheckLable(TServerLabel label)
