@@ -139,7 +139,10 @@ public class GameLoginModule : LoginModule
 
     private void LoadUISkin()
 	{
-		UIScene.uiSkin = AssetBundle.LoadFromFile(Application.persistentDataPath + "/StreamingAssets/ab/resources/ui/uiskin.upg");
+		if (UIScene.uiSkin == null)
+		{
+			UIScene.uiSkin = AssetBundle.LoadFromFile(Application.persistentDataPath + "/StreamingAssets/ab/resources/ui/uiskin.upg");
+		}
 
 		StartShowStartGamePanel();
 	}
