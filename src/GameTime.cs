@@ -123,13 +123,13 @@ public static class GameTime
 			// other; unsigned subtraction makes a backward jump look huge, so they wait.
 			if (0 < actionList.Count && value - lastCheckTime < 60)
 			{
-				// Runs from the back and removes each entry; a deferred call that finds time
+				// Runs in the order queued and removes each entry; a deferred call that finds time
 				// synced adds nothing new here.
-				for (int i = actionList.Count - 1; i >= 0; i--)
+				while (actionList.Count > 0)
 				{
-					if (null != actionList[i])
-						actionList[i]();
-					actionList.RemoveAt(i);
+					if (null != actionList[0])
+						actionList[0]();
+					actionList.RemoveAt(0);
 				}
 			}
 			lastCheckTime = value;
@@ -264,7 +264,8 @@ public static class GameTime
     }
 
     /// <summary>
-    /// Weekly variant: first run on the given weekday of the current Monday-based week, yet addTime
+    /// Weekly variant: first run on the given weekday of the current Monday-based week (the next one
+    /// if already passed), yet addTime
     /// stays one day so later runs repeat daily.
     /// </summary>
     public static void AddFunc(ActionType type, ulong setTime, System.Action action, string time,DayOfWeek day)
@@ -281,11 +282,10 @@ public static class GameTime
 
             //计算每周对应星期的时间间隔
             DateTime curDate = GetCurDateTime;
-            // Moves to Monday; on Sunday (0) this lands on the following Monday.
-            DateTime firstDay = curDate.AddDays(1 - Convert.ToInt32(curDate.DayOfWeek.ToString("d")));
-            // Sunday maps to +6 from Monday, other days to their number; Monday gives +1, so a
-            // Monday target falls on Tuesday.
-            DateTime day_ = firstDay.AddDays(day == 0 ? 6 : (int)day);
+            // Moves to Monday; on Sunday (0) this goes back six days to the week's Monday.
+            DateTime firstDay = curDate.AddDays(curDate.DayOfWeek == DayOfWeek.Sunday ? -6 : 1 - Convert.ToInt32(curDate.DayOfWeek.ToString("d")));
+            // Sunday maps to +6 from Monday, other days to their number minus one; Monday gives +0.
+            DateTime day_ = firstDay.AddDays(day == 0 ? 6 : (int)day - 1);
 
             DateTime bgnTime = Convert.ToDateTime(time);
             DateTime endTime = Convert.ToDateTime("0:00");
@@ -297,8 +297,8 @@ public static class GameTime
             ta.action = action;
             ta.timeStr = time;
             ta.type = type;
-            // A target already passed gives a negative span and the ulong cast wraps.
-            ta.time = (ulong)(resultTime - curDate).TotalSeconds + GetCurTime;
+            // A target already passed wraps to the same weekday of the next week.
+            ta.time = CheckTime((resultTime - curDate).TotalSeconds, oneDaySecond * 7) + GetCurTime;
             actions.Add(ta);
         }
     }
