@@ -66,12 +66,12 @@ public class GloryPraisePanel : MonoBehaviour
 
     void OnPlayerBusinessInfoHandle(OperationActivity.OperationActivityType type, GS2U_BusinessPlayerInfo info)
     {
-        // The first response builds the panel and later ones refresh it. m_isOpen is set even when
+        // The first response builds the panel and later ones refresh it. m_isOpen stays false when
         // Initialize returns early because there is no data.
         if (m_isOpen == false)
         {
             Initialize(type, info);
-            m_isOpen = true;
+            m_isOpen = m_curInfoList != null;
         }
         else
         {
