@@ -138,6 +138,7 @@ public class GoddessRefindRespanel : UIScene
         {
             UnityEngine.GameObject.Destroy(m_list.GetChild(i).gameObject);
         }
+        if (idx == 0 && m_list.childCount > 0) m_list.GetChild(0).gameObject.SetActive(false);
     }
 
     /// <summary>
