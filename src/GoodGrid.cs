@@ -441,7 +441,7 @@ internal class GoodGrid : MonoBehaviour
         }
         if (m_sprBind)
         {
-            m_sprBind.gameObject.SetActive(!isEmpty);
+            m_sprBind.gameObject.SetActive(false);
         }
     }
     /// <summary>
