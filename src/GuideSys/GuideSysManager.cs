@@ -130,6 +130,11 @@ namespace GuideSys
 
         public void BackToLoginClearData()
         {
+            if (mGuideAction != null)
+            {
+                RestartGameSomeFunc();
+            }
+
             mGuideActionHeap.Clear();
 
             mIsPause = false;
@@ -494,10 +499,8 @@ namespace GuideSys
 
             mCurrentDoingGuideID = AnalyzeDoingGuideID(mCurrentDoingGuideID);
             Database.CfgguideAction cfg = Database.CfgguideAction.Get(mCurrentDoingGuideID);
-            if (cfg == null)
-                return;
-
-            this.PushGuideAction((eGuideTriggerType)cfg.trigger, cfg.triggerParam);
+            if (cfg != null)
+                this.PushGuideAction((eGuideTriggerType)cfg.trigger, cfg.triggerParam);
 
             // One-shot hook run by Refrash. The first call only bumps mEnterSceneCount, which
             // blocks any re-entry of the restore path; the next call refreshes the current step's
