@@ -197,6 +197,10 @@ namespace GuideSys
                     action = new GuideFunctionOpenAction(rootTransform.FindChild("Anchor/UIAction/MenuOpen").gameObject, this, finishcallBack, resControl);
                     this.mGuideUIActionList.Add(action);
                 }
+                else if (action != null)
+                {
+                    action.AnalyzeRes(resControl);
+                }
             }
             if (HavedType(GUIDEACTION.TipAnim, type))
             {
