@@ -131,11 +131,11 @@ namespace GuideSys
                     {
                         case "scale":
                             //动画缩放值
-                            mScaleValue = float.Parse(Regex.Replace(str, "^4&scale&", ""));
+                            mScaleValue = float.Parse(Regex.Replace(str, "^4&scale&", ""), System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "offset":
                             //动画偏移值
-                            mOffsetValue = float.Parse(Regex.Replace(str, "^4&offset&", ""));
+                            mOffsetValue = float.Parse(Regex.Replace(str, "^4&offset&", ""), System.Globalization.CultureInfo.InvariantCulture);
                             break;
                     }
                     break;
