@@ -35,6 +35,7 @@ namespace Guild
             else
             {
                 dialog.gameObject.SetActive(true);
+                dialog.mTime = Time.time;
             }
 
             return dialog;
@@ -74,7 +75,7 @@ namespace Guild
         }
 
         /// <summary>
-        /// This compares elapsed time since loading with the configured lifetime. The panel closes
+        /// This compares elapsed time since opening with the configured lifetime. The panel closes
         /// even if it was never clicked.
         /// </summary>
         public override void OnUpdate()
