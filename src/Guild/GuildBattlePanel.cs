@@ -131,8 +131,10 @@ namespace Guild
                 else
                 {
                     // Our club is entered but has no matched rival yet, so the rival icon is
-                    // blanked. Its name and power labels keep whatever they showed before.
+                    // blanked, along with its name and power labels.
                     enemyGuildIcon.spriteName = "";
+                    enemyGuildName.text = "";
+                    enemyGuildFight.text = "";
                 }
                 signUpObj.SetActive(false);
                 battleObj.SetActive(true);
