@@ -288,7 +288,7 @@ namespace Guild
                 }
                 GameObject c = NGUITools.AddChild(RightTop.FindChild("Art/List").gameObject, artprefab);
                 c.transform.localPosition = new Vector3(-1001, 0, 0);
-                InitOneArt(index, c);
+                InitOneArt(index - 1, c);
                 c.gameObject.SetActive(true);
             }
             else
@@ -300,7 +300,7 @@ namespace Guild
                 }
                 GameObject c = NGUITools.AddChild(RightTop.FindChild("Art/List").gameObject, artprefab);
                 c.transform.localPosition = new Vector3(1001, 0, 0);
-                InitOneArt(index, c);
+                InitOneArt(index + 1, c);
                 c.gameObject.SetActive(true);
             }
             RightTop.FindChild("Art/List").GetComponent<UIGrid>().Reposition();
