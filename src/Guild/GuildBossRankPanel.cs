@@ -65,6 +65,7 @@ public class GuildBossRankPanel : UIScene
             if (i < RankList.childCount)
             {
                 SetRankItem(RankList.GetChild(i), info.m_listHurtList[i], i);
+                RankList.GetChild(i).gameObject.SetActive(true);
             }
             else
             {
