@@ -283,9 +283,8 @@ namespace Guild
 			{
 				var go = trans.Find("bg").gameObject;
 				UICustomDataHolder.Get(go).data = nextSkillInfo;
-				// currentItem is overwritten too, on the assumption that the upgraded skill is the
-				// selected one.
-				UICustomDataHolder.Get(currentItem).data = nextSkillInfo;
+				// currentItem is overwritten too when the upgraded skill is the selected one.
+				if (currentItem == go) UICustomDataHolder.Get(currentItem).data = nextSkillInfo;
 				trans.Find("cost").GetComponent<UILabel>().text = nextSkillInfo.cost.ToString();
 				trans.Find("name").GetComponent<UILabel>().text = nextSkillInfo.name;
 				UISprite icon = trans.Find("item/icon").GetComponent<UISprite>();
@@ -294,7 +293,7 @@ namespace Guild
 				SetSkillBtnState(trans, nextSkillInfo, isMax);
 				int maxLevel = allExchanges[id].Count - 1;
 
-				ShowDetail(curSkillInfo, maxLevel, nextSkillInfo);
+				if (currentItem == go) ShowDetail(curSkillInfo, maxLevel, nextSkillInfo);
 			}
 			// The shop panel's contribution display is refreshed because an upgrade can change it.
 			GuildShopPanel panel = Common.UIManager.Instance.FindUISceneByType<GuildShopPanel>();
