@@ -238,8 +238,13 @@ namespace Guild
                 return;
             }
 
-            // uint.Parse throws on empty or non-numeric text in the count field.
-            uint count = uint.Parse(descItemCount.value);
+            // Empty or non-numeric text in the count field is rejected.
+            uint count;
+            if (!uint.TryParse(descItemCount.value, out count))
+            {
+                EventSound.play(22);
+                return;
+            }
 
             // The product is taken before the widening cast, so it is computed at the operands'
             // own width; with count capped at 9999 by Add and the max buttons, it is meant to stay
@@ -313,7 +318,8 @@ namespace Guild
             if (currentClickItem == null) return;
             Cfgguildshop shop = UICustomDataHolder.Get(currentClickItem).data as Cfgguildshop;
             if (shop == null) return;
-            int count = int.Parse(descItemCount.value);
+            int count;
+            int.TryParse(descItemCount.value, out count);
             // Quantity never goes above MaxCount (9999) through this button.
             if (count >= MaxCount) return;
             count++;
@@ -368,7 +374,8 @@ namespace Guild
             if (currentClickItem == null) return;
             Cfgguildshop shop = UICustomDataHolder.Get(currentClickItem).data as Cfgguildshop;
             if (shop == null) return;
-            int count = int.Parse(descItemCount.value);
+            int count;
+            int.TryParse(descItemCount.value, out count);
             // Quantity never drops below 1 through this button.
             if (count <= 1) return;
             count--;
