@@ -121,6 +121,10 @@ namespace Guild {
 			// of 10 arriving after 10 rows fills rows 10 to 19.
 			int start = 0;
 			GuildInfo listInfo = null;
+			if(start == 0) {
+				for(int j = 0; j < transListRoot.childCount; ++j)
+					transListRoot.GetChild(j).gameObject.SetActive(false);
+			}
 			for(int i = 0; i < guildInfo.listGuildInfo.Count; ++i) {
 				listInfo = guildInfo.listGuildInfo[i];
 				// A row is reused when a child is already named after this guild id, so a club
@@ -174,9 +178,10 @@ namespace Guild {
 						return;
 					}
 				}
-				// Rows are taken by list index here, which assumes row i still matches
-				// listGuildInfo[i].
-				Transform l = GetListChild(i);
+				// Rows are found by the guild id they are named after.
+				Transform l = transListRoot.Find(guildInfo.listGuildInfo[i].m_guildID.ToString());
+				if(l == null)
+					continue;
 				var uiEventListener = UIEventListener.Get(l.gameObject);
 				if(guildInfo.listGuildInfo[i].m_guildID == id) {
 					// The cached entry is updated too, so a later UpdateUI redraws the row as
