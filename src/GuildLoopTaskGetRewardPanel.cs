@@ -29,6 +29,8 @@ public class GuildLoopTaskGetRewardPanel : UIScene
 			_panel = Common.UIManager.Instance.OpenScene<GuildLoopTaskGetRewardPanel>("UI/Panel/Guild/GuildLoopTaskGetRewardPanel");
 		} else {
 			_panel.gameObject.SetActive(true);
+			if (_panel.rewardGrid != null && rewards != null && task != null)
+				_panel.ShowReward(rewards, task);
 		}
 
 		return _panel;
