@@ -22,7 +22,7 @@ namespace HUDSys
     {
         /// <summary>
         /// Default kill-value threshold; Initialize overwrites it from the "evil_threshold" setup
-        /// entry, and a failed TryParse leaves it at 0, so every player would count as a killer.
+        /// entry when that entry parses as an integer, and otherwise keeps this default.
         /// </summary>
         int mPlayerkillvalue = 1000;//配置杀气值
         public bool mIsTriggerCheckFT = false;
@@ -47,7 +47,11 @@ namespace HUDSys
             Cfgglobalsetup cfg = Cfgglobalsetup.Get("evil_threshold");
             if (cfg != null)
             {
-                int.TryParse(cfg.setpara, out mPlayerkillvalue);
+                int killValue;
+                if (int.TryParse(cfg.setpara, out killValue))
+                {
+                    mPlayerkillvalue = killValue;
+                }
             }
         }
         public override void Uninitialize()
