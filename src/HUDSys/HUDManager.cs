@@ -600,9 +600,10 @@ namespace HUDSys
         }
 
         /// <summary>
-        /// A non-null damageHp shows one number, the one at index, with its matching attack result
-        /// if one exists. An empty damageHp shows nothing. When damageHp is null, each attack
-        /// result produces its own message with zero damage.
+        /// A non-null damageHp shows one number, the one at index (the first when index is
+        /// negative), with its matching attack result if one exists. An empty damageHp shows
+        /// nothing. When damageHp is null, each attack result produces its own message with zero
+        /// damage.
         /// </summary>
         public void CombatMsg(Entity user, Entity target, List<uint> attackResult, List<int> damageHp, int damageBack = 0, int index = -1)
         {
@@ -633,6 +634,11 @@ namespace HUDSys
                 if (damageHp.Count == 0)
                 {
                     return;
+                }
+                // The default index of -1 shows the first number.
+                if (index < 0)
+                {
+                    index = 0;
                 }
                 if (index < damageHp.Count)
                 {
