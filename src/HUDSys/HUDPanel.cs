@@ -89,6 +89,7 @@ namespace HUDSys
         }
         protected override void OnPreDestroy()
         {
+            ModuleUnLoad();
            
         }
         public override void OnUpdate()
