@@ -154,7 +154,7 @@ namespace HUDSys
             }
             // Reflows layout after parenting; the composer component is added on first use.
             nguiRelation.Composing();
-            mChildrenUnits.AddRange(hudUnits);
+            mChildrenUnits.AddRange(hudUnits.FindAll(unit => unit != null));
         }
         public void AddChild(HUDUnit hudUnit, HUDObjectScheme scheme)
         {
