@@ -57,12 +57,12 @@ namespace HUDSys
 		public override bool SetSprite(string spriteName)
 		{
 			mSpriteName = spriteName;
-			// An empty name hides only the icon and re-composes; it does not call ResetSize, so
-			// the width is not recomputed.
+			// An empty name hides only the icon and recomputes the size for the remaining text,
+			// which also re-composes.
 			if(string.IsNullOrEmpty(spriteName))
 			{
 				mSprite.gameObject.SetActive(false);
-				mUnitObjectRoot.Composing();
+				ResetSize();
 				return false;
 			}
 			mSprite.gameObject.SetActive(true);
