@@ -95,8 +95,8 @@ namespace HUDSys
 		}
 
 		/// <summary>
-		/// Loads the effect named mEffectStr and attaches it at the root's top offset. The current
-		/// mEffect is not unloaded first, and a load that finishes later overwrites mEffect.
+		/// Loads the effect named mEffectStr and attaches it at the root's top offset. When a load
+		/// finishes, the effect already held in mEffect is unloaded before mEffect is replaced.
 		/// </summary>
 		void RefrashEffect()
 		{
@@ -112,6 +112,10 @@ namespace HUDSys
 					return;
 				}
 
+				if(mEffect != null && mEffect != vfx)
+				{
+					Singleton<UniScene.VFXManager>.Instance.Unload(mEffect);
+				}
 				mEffect = vfx;
 				Common.UnityUtils.SetLayerRecursively(vfx.transform, 
 				                                      (int)(UniScene.LayerUtils.UI), true);
