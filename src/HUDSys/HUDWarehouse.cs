@@ -27,7 +27,7 @@ namespace HUDSys
 			if(mHUDObjWrapHeapUnUsed.Count != 0)
 			{
 				// Loops run backwards so RemoveAt does not skip entries. Release destroys the
-				// object only after its timer has expired, but the wrapper is removed either way.
+				// object and the wrapper is removed.
 				for(int i = mHUDObjWrapHeapUnUsed.Count - 1; i >= 0; i --)
 				{
 					if(mHUDObjWrapHeapUnUsed[i] != null)
@@ -187,8 +187,8 @@ namespace HUDSys
 			
 			public void Release()
 			{
-				// Objects not yet marked for deletion are kept.
-				if(!mIsNeedDeleted) {return;}
+				// Destroys the object whether or not its idle timer has expired.
+				mIsNeedDeleted = true;
 				mClock = null;
 				Object.Destroy(mHUDObj);
 			}
