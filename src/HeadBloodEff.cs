@@ -33,7 +33,7 @@ public class HeadBloodEff : MonoBehaviour
 			// 0.8 to 0.5 takes 6 s after the wait.
 			if (runTime > showEffWaitTime)
 			{
-				float value = from - (runTime - showEffWaitTime) / 20;
+				float value = from - Time.deltaTime / 20;
 				setFormValue = value < to ? to : value;
 				// Drops to within 0.001 of the target end the drain and reset the timer.
 				if ((from - to) < 0.001)
