@@ -73,11 +73,18 @@ public class HomeConfirmPanel : UIScene {
                 tsItem.localScale = Vector3.one;
                 // Rows sit 32 units apart from y = -20, e.g. the third condition is at y = -84.
                 tsItem.localPosition = new Vector3(-139, -32 * i - 20, 0);
+            } else {
+                tsItem = transItemRoot.GetChild(i);
             }
+            tsItem.gameObject.SetActive(true);
             UILabel lblName = tsItem.FindChild("Lbl").GetComponent<UILabel>();
             lblName.text = listCondition[i];                                                      //设置需求描述
             tsItem.FindChild("SpOK").gameObject.SetActive(listConditionOk[i]);                      //设置是否满足需求
             tsItem.FindChild("SpNO").gameObject.SetActive(!listConditionOk[i]);                     //设置是否满足需求            
+        }
+
+        for (int i = listCondition.Count; i < transItemRoot.childCount; i++) {
+            transItemRoot.GetChild(i).gameObject.SetActive(false);
         }
 
         // The background grows 32 per condition on top of a 160 base, e.g. 3 conditions give a
