@@ -377,8 +377,8 @@ public class HomeInfoPanel : UIScene {
 			tempData = Singleton<HomeManager>.Instance.listVisitRecord[i];
 
             DateTime goodDt = GameTime.beginAt.AddSeconds(tempData.m_timestamp);
-            // Minutes are not zero-padded, so 9:05 shows as "9:5".
-            string strDt = goodDt.Hour + ":" + goodDt.Minute;
+            // Minutes are zero-padded to two digits, so 9:05 shows as "9:05".
+            string strDt = goodDt.Hour + ":" + goodDt.Minute.ToString("00");
             //显示item
             child.gameObject.SetActive(true);
             time = child.FindChild("time").GetComponent<UILabel>();
@@ -494,8 +494,9 @@ public class HomeInfoPanel : UIScene {
     #region 记录
     void InitRecordUI() {
         UILabel lbl_info = rootTransform.Find("record/LblInfo").GetComponent<UILabel>();
-        // GetMyHomeInfo is dereferenced directly, so this expects home info to be loaded already.
-        lbl_info.text = Locale.TextManager.GetText_S(Locale.TextDef.home_hotvalue) + Singleton<HomeManager>.Instance.GetMyHomeInfo().m_popularity;
+        // The hot value is only filled in once home info has been loaded.
+        if (Singleton<HomeManager>.Instance.GetMyHomeInfo() != null)
+            lbl_info.text = Locale.TextManager.GetText_S(Locale.TextDef.home_hotvalue) + Singleton<HomeManager>.Instance.GetMyHomeInfo().m_popularity;
         m_itemClone = rootTransform.FindChild("record/ItemClone");
         m_panelTrans_1 = rootTransform.FindChild("record/Page1/List");
         m_panelTrans_2 = rootTransform.FindChild("record/Page2/List");
@@ -587,7 +588,7 @@ public class HomeInfoPanel : UIScene {
     {
         var showString = "";
         var dt = GameTime.beginAt.AddSeconds(visitRecord.m_timestamp);
-        var dtString = dt.Month + "/" + dt.Day + " " + dt.Hour + ":" + dt.Minute;
+        var dtString = dt.Month + "/" + dt.Day + " " + dt.Hour + ":" + dt.Minute.ToString("00");
         Database.Cfghome_plants plantsData;
         Database.Cfgpet petData;
         isShowBtn = false;
@@ -723,7 +724,8 @@ public class HomeInfoPanel : UIScene {
         }
         hasInitVisit = true;
         UILabel lbl_info = rootTransform.Find("visit/LblInfo").GetComponent<UILabel>();
-        lbl_info.text = Locale.TextManager.GetText_S(Locale.TextDef.home_hotvalue) + Singleton<HomeManager>.Instance.GetMyHomeInfo().m_popularity;
+        if (Singleton<HomeManager>.Instance.GetMyHomeInfo() != null)
+            lbl_info.text = Locale.TextManager.GetText_S(Locale.TextDef.home_hotvalue) + Singleton<HomeManager>.Instance.GetMyHomeInfo().m_popularity;
         lblVisitTitle1 = rootTransform.FindChild("visit/Page1/List/SpTitle1/Label").GetComponent<UILabel>();
         lblVisitTitle2 = rootTransform.FindChild("visit/Page1/List/SpTitle2/Label").GetComponent<UILabel>();
         transVisitSpTitle2 = rootTransform.Find("visit/Page1/List/SpTitle2");
