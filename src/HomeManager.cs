@@ -562,9 +562,9 @@ public class HomeManager : Singleton<HomeManager>
             FurnitureDataManager.Instance.UpgradeHomeSize((int)msg.m_homeLvl);
         }
 
-        if (isLvlUp)
+        if (isLvlUp && homeUpLevelHandle != null)
         {
-            // Raised after every field and panel is updated; throws if nothing is subscribed.
+            // Raised after every field and panel is updated; skipped if nothing is subscribed.
             homeUpLevelHandle((int)msg.m_homeLvl);
         }
     }
@@ -774,7 +774,7 @@ public class HomeManager : Singleton<HomeManager>
     {
         listVisitRecord = msg.m_lists;
         if(listVisitRecord != null)
-            listVisitRecord.Sort((_a,_b) => { return (_a.m_timestamp <= _b.m_timestamp) ? 1 : -1; });//排序。
+            listVisitRecord.Sort((_a,_b) => { return _b.m_timestamp.CompareTo(_a.m_timestamp); });//排序。
         HomeInfoPanel homeInfopanel = Common.UIManager.Instance.FindUISceneByType<HomeInfoPanel>(false);
         
         if (homeInfopanel != null)
