@@ -136,7 +136,7 @@ public class HomesteadPanel : UIScene {
 						FurnitureComponent fur2 = trans.parent.GetComponent<FurnitureComponent>();
 						if( fur2 != null )
 						{
-							if( !FurnitureManager.Instance.Building && fur.furniture.GetCanUse() )
+							if( !FurnitureManager.Instance.Building && fur2.furniture.GetCanUse() )
 							{
 								fur2.furniture.OnFurnitureSelected();
 								return true;
