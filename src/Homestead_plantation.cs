@@ -26,7 +26,7 @@ public class PlantTrans
 	public Vector3 rootPosition
 	{
 		get{
-			if( furniture.m_skin.InteractionPoint != null )
+			if( furniture.m_skin.InteractionPoint != null && furniture.m_skin.InteractionPoint.Length > 0 )
 				return furniture.m_skin.InteractionPoint[0].position;
 			
 			return Vector3.zero;
@@ -120,6 +120,8 @@ public class Homestead_plantation
 			return;
 
 		PlantTrans plant = GetPlantTrans (p.m_itemUid);
+		if (plant == null)
+			return;
 
 		string resUrl = GetBlockResUrl (plant);
 
@@ -199,7 +201,7 @@ public class Homestead_plantation
 		Res.ResManager.Instance.LoadAssetsFromPool(pt.resUrl, GameObjectPool.rolePool, delegate(Transform obj, string path, System.Object [] parms) {
 			if(obj != null )
 			{
-				PlantTrans plant = GetPlantTrans((ulong)parms[1]);
+				PlantTrans plant = listPlantTrans == null ? null : GetPlantTrans((ulong)parms[1]);
 				if(plant == null || plant.resUrl != path)
 				{
 					GameAssetsLoader.Unload(obj);
@@ -219,7 +221,9 @@ public class Homestead_plantation
 				FurniturePlant fp = plant.furniture as FurniturePlant;
 				if(fp == null)
 				{
-					GameAssetsLoader.Unload(plant.model);
+					GameAssetsLoader.Unload(obj);
+					plant.model = null;
+					return;
 				}
 
 				plant.model = obj;
@@ -229,6 +233,7 @@ public class Homestead_plantation
 				obj.gameObject.layer = LayerUtils.MissionObjection;
 
 				fp.SetPlant( plant );
+				LoadPlantEffect(plant);
 
 			}
 		}, 0, 4, pt.furnitureUid);
@@ -301,7 +306,7 @@ public class Homestead_plantation
 						
 						if( vfx != null )
 						{
-							if(this == null)
+							if(listPlantTrans == null || !listPlantTrans.Contains(pt) || pt.model == null || pt.ripeEffect != null)
 							{
 								VFXManager.Instance.Unload(vfx);
 								return;
@@ -339,7 +344,7 @@ public class Homestead_plantation
 						
 						if( vfx != null )
 						{
-							if(this == null)
+							if(listPlantTrans == null || !listPlantTrans.Contains(pt) || pt.model == null || pt.pestisEffect != null)
 							{
 								VFXManager.Instance.Unload(vfx);
 								return;
