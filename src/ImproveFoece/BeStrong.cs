@@ -412,10 +412,9 @@ namespace ImproveFoece
                     nextValue = curStar + interval;
                     nextValue = (nextValue >= maxStar) ? maxStar : nextValue;
                     colorLabel = this.GetColorLabel(nextValue);
-                    // Stars within the colour band are nextValue % 5, so a multiple of five shows
-                    // 0 unless the current star already equals the cap, which shows 5. Example:
-                    // target 12 gives 2.
-                    starCount = (curStar == maxStar) ? 5 : (nextValue % 5);
+                    // Stars within the colour band run 1 to 5, so a multiple of five shows 5
+                    // and the cap also shows 5. Example: target 12 gives 2.
+                    starCount = (curStar == maxStar) ? 5 : (((nextValue - 1) % 5) + 1);
                 }
             }
             this.SetPageInfo(dbInfo, string.Format(dbInfo.Description, colorLabel, starCount), curStar, nextValue);
@@ -487,7 +486,7 @@ namespace ImproveFoece
 
         /// <summary>
         /// Weapons whose config id is 5 or 6 are removed before counting. After removal the list
-        /// can be empty, and weaponInfos[0] then throws.
+        /// can be empty, and the search then starts from allParameter[0].
         /// </summary>
         private void SetSuperWeapon(Database.CfgImprovePower dbInfo)
         {
@@ -506,7 +505,7 @@ namespace ImproveFoece
                 weaponInfos.Sort(delegate (WeaponImproveManager.WeaponInfo a, WeaponImproveManager.WeaponInfo b) {
                     return (a.weaponLv <= b.weaponLv) ? -1 : 1;
                 });
-                curLv = weaponInfos[0].weaponLv;
+                curLv = (weaponInfos.Count > 0) ? weaponInfos[0].weaponLv : dbInfo.allParameter[0];
                 curLv = (int) Mathf.Clamp((float) curLv, (float) dbInfo.allParameter[0], (float) dbInfo.allParameter[2]);
                 bool isBreak = false;
                 while (!isBreak)
@@ -744,6 +743,7 @@ namespace ImproveFoece
         /// </summary>
         public void UpdateAll()
         {
+            base.StopAllCoroutines();
             this.loadNum = 0;
             if (base.gameObject.activeInHierarchy)
             {
