@@ -40,6 +40,7 @@ namespace ImproveFoece
 
         public void UpdateAll()
         {
+            StopAllCoroutines();
             loadNum = 0;
             // StartCoroutine cannot run on an inactive object; OnEnable repeats the pass when it
             // becomes active.
@@ -87,11 +88,17 @@ namespace ImproveFoece
             Transform trans = null;
             if (addClone.TryGetValue(dbInfo.ID, out trans))
             {
-                // Existing row: only the owned count is refreshed, formatted by GetStrNum with 4;
-                // the prompt, icon and "-" display setting are left as first built.
-                trans.FindChild("Info/Value").GetComponent<UILabel>().text = UIData.GetStrNum((uint)BackpackInfoManager.GetItemNum(dbInfo.Type,
-                                                                                                                                   dbInfo.Type_id),
-                                                                                              4);
+                // Existing row: only the owned count is refreshed, formatted as when first built;
+                // the prompt and icon are left as first built.
+                var existingLab = trans.FindChild("Info/Value").GetComponent<UILabel>();
+                if (dbInfo.Type_id == 84)
+                {
+                    existingLab.text = dbInfo.Number_display == 1 ? Singleton<BackpackInfoManager>.Instance.GetContainerTypeItemNum(ContainerType.Item_Location_Pet_Bag).ToString() : "-";
+                }
+                else
+                {
+                    existingLab.text = dbInfo.Number_display == 1 ? UIData.GetStrNum((uint)BackpackInfoManager.GetItemNum(dbInfo.Type, dbInfo.Type_id), 4) : "-";
+                }
                 return;
             }
             //get数据
