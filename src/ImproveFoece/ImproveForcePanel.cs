@@ -49,9 +49,13 @@ namespace ImproveFoece
             }
             else
             {
-                // A panel that already exists is just shown again; m_openType is only applied on
-                // resource load.
+                // A panel that already exists is shown again and switched to m_openType once its
+                // resources are loaded.
                 tp.gameObject.SetActive(true);
+                if (tp.contentTrs != null)
+                {
+                    tp.SetOpenType();
+                }
             }
             return tp;
         }
