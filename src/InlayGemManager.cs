@@ -468,9 +468,14 @@ public class InlayGemManager : Singleton<InlayGemManager>
         GemInfo[] gemInfoTemp;
         if (!m_gemInfos.ContainsKey(msg.m_equipGemInfo.m_equipPos))
         {
-            // A new entry holds four null holes, so an update into one of them would throw when
-            // its fields are read.
+            // A new entry holds four holes, each pre-filled with an empty gem so its fields can be
+            // read.
             gemInfoTemp = new GemInfo[4];            
+            for (int k = 0; k < gemInfoTemp.Length; k++)
+            {
+                gemInfoTemp[k] = new GemInfo();
+                gemInfoTemp[k].m_info.m_gemID = 0;
+            }
             m_gemInfos[msg.m_equipGemInfo.m_equipPos] = gemInfoTemp;
         }
 
