@@ -41,8 +41,7 @@ public class InlayGemUpPanel : UIScene
     /// </summary>
     public static InlayGemUpPanel Open(int id)
     {
-        // Mode 4 opens from an item id alone, so equip and gem positions keep whatever the last
-        // opening set.
+        // Mode 4 opens from an item id alone; InitData resets the equip and gem positions to 0.
         InlayGemUpPanel p = Open();
         p.InitData(id);
         return p;
@@ -109,7 +108,10 @@ public class InlayGemUpPanel : UIScene
     private void InitData(int id)
     {
         m_upGemType = 4;
+        m_equipPos = 0;
+        m_gemPos = 0;
         m_itemID = id;
+        m_career = Cfgplayer_desc.GetBaseCareer(LPersistentData.localPlayer.props.GetBaseProp<int>(RolebaseAttribute.Career));
         InitData();
     }
 
@@ -150,12 +152,12 @@ public class InlayGemUpPanel : UIScene
                     ++count;		// 镶嵌界面点击时，原宝石已从背包P出，应加回
                 }
                 string color = "[00ff00]";
+                m_lackGem = false;
                 // An upgrade consumes 2 gems of the same kind; below that the count shows red.
                 if (count < 2)		// 合成所需数量为2
                 {
-                    // This toggles rather than sets, so the flag depends on how many earlier
-                    // openings were short; a fresh instance starts at false.
-                    m_lackGem = !m_lackGem;
+                    // The flag reflects whether this opening is short of gems.
+                    m_lackGem = true;
                     color = "[ff0000]";
                 }
                 UILabel num = m_preGemNode.Find("Num").GetComponent<UILabel>();
