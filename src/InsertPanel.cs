@@ -283,6 +283,17 @@ public class InsertPanel : UIScene
         {
             split.gameObject.SetActive(false);
         }
+        if (root != null)
+        {
+            for (int k = root.childCount - 1; k >= 0; --k)
+            {
+                Transform old = root.GetChild(k);
+                if (old != split)
+                {
+                    NGUITools.Destroy(old.gameObject);
+                }
+            }
+        }
 
         int vipLevel = Singleton<VipManager>.Instance.VipLevel;
         for (int i = 0; i < pairs.Count; i++)
@@ -421,6 +432,7 @@ public class InsertPanel : UIScene
             // Zero-padded names, such as "007", keep the children sorted in their index order when
             // the grid sorts by name.
             obj.name = i.ToString("000");
+            UIEventListener.Get(obj).onClick -= OnSendCommond;
             UIEventListener.Get(obj).onClick += OnSendCommond;
 
             UILabel label = obj.transform.Find("Text").GetComponent<UILabel>();
@@ -440,6 +452,10 @@ public class InsertPanel : UIScene
     {
         Transform root = rootTransform.Find("Anchor/HistoryPanel/Mask/Child");
         UIGrid grid = root == null ? null : root.GetComponent<UIGrid>();
+        for (int k = root.childCount - 1; k >= 0; --k)
+        {
+            NGUITools.Destroy(root.GetChild(k).gameObject);
+        }
         
         for (int i = 0; i < m_historyChat.Count; i++)
         {
