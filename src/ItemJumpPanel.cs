@@ -143,6 +143,8 @@ public class ItemJumpPanel : UIScene
                     else
                     {
                         // Panel already loaded and open: rebuild its entries directly.
+                        panel.m_showTitle = showTitle;
+                        panel.m_title.gameObject.SetActive(showTitle);
                         result = panel.SetJumpInfo(itemDb, panelNames);
                     }
                 }
@@ -190,6 +192,8 @@ public class ItemJumpPanel : UIScene
                     }
                     else
                     {
+                        panel.m_showTitle = showTitle;
+                        panel.m_title.gameObject.SetActive(showTitle);
                         result = panel.SetEquipInfo(itemDb, panelNames);
                     }
                 }
@@ -208,13 +212,14 @@ public class ItemJumpPanel : UIScene
         offsetTrs = rootTransform.FindChild("Anchor/Offset");
         itemName = offsetTrs.FindChild("ItemName").GetComponent<UILabel>();
         parent = offsetTrs.FindChild("Tips").gameObject;
+        m_parentPos = parent.transform.localPosition;
         clone = offsetTrs.FindChild("Clone").gameObject;
         iconSpr = clone.GetComponent<UISprite>();
         iconName = clone.transform.FindChild("Label").GetComponent<UILabel>();
         bgSpr = offsetTrs.FindChild("Bg").GetComponent<UISprite>();
         m_title = offsetTrs.FindChild("Title").GetComponent<UILabel>();
-        // Title visibility is applied only here, so m_showTitle must be set before loading
-        // finishes.
+        // Title visibility is applied here on load, and by Jump when the panel is already
+        // open.
         m_title.gameObject.SetActive(m_showTitle);
         UIEventListener.Get(offsetTrs.FindChild("CloseBtn").gameObject).onClick = _go =>
         {
@@ -366,7 +371,7 @@ public class ItemJumpPanel : UIScene
         bgSpr.width = (n > 300 ? n : 300);
         // 居中显示
         v.x -= 130;
-        parent.transform.localPosition -= v / 2f;
+        parent.transform.localPosition = m_parentPos - v / 2f;
         return result;
     }
 
@@ -409,6 +414,7 @@ public class ItemJumpPanel : UIScene
     private Transform offsetTrs = null;
     private UILabel itemName = null;
     private GameObject parent = null;
+    private Vector3 m_parentPos = Vector3.zero;
     private GameObject clone = null;
     private UISprite iconSpr = null;
     private UILabel iconName = null;
