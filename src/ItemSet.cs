@@ -284,7 +284,7 @@ public class ItemSet
     {
         Cfgitem tmpitem = (itemId < 30000) ? Cfgitem.GetFromDict(itemId) : null;
 
-        GameObject itemObj = SetItem(parent, tmpitem, num, isBind, false, false, true);
+        GameObject itemObj = SetItem(parent, tmpitem, num, isBind, false, false, canUse);
 
         if (needTips && itemObj != null)
         {
@@ -723,11 +723,14 @@ public class ItemSet
             // The "can use" marker is shown when the item is not usable.
             m_boxPrefab.m_canUse.SetActive(!canUse);
 
-            // The upgrade arrow is only touched for usable items, so the arrow sprite keeps
-            // whatever an earlier call set on the template.
+            // The upgrade arrow is shown only for usable items, and it is hidden for the others.
             if (canUse)
             {
                 SetForceSign(m_boxPrefab.m_forceSign, forceSign);
+            }
+            else
+            {
+                SetForceSign(m_boxPrefab.m_forceSign, 0);
             }
 
             UIResourPath.SetQualityBgGrid(m_boxPrefab.m_qualityBg, quality);
