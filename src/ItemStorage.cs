@@ -468,6 +468,7 @@ public class ItemStorage : ItemManagement
         go1.SetActive(true);
         // Dress pages other than the base info page do not keep a selection here; clickObj is
         // still overwritten at the end of this method.
+        bool wasSelected = clickObj == go;
         if (m_type != ContainerType.Item_Location_Dress || m_showPage == ItemSet.DressShowPageType.RoleBaseInfo) {
             clickObj = go;
         }
@@ -480,7 +481,7 @@ public class ItemStorage : ItemManagement
                 newObj.SetActive(false);
             }
             // Returns when the slot was already selected, skipping the final assignment.
-            if (clickObj == go) {
+            if (wasSelected) {
                 return;
             }
         }
@@ -492,7 +493,7 @@ public class ItemStorage : ItemManagement
                 GameObject newObj = GetNewObj(parent);
                 newObj.SetActive(false);
             }
-            if (clickObj == go)
+            if (wasSelected)
             {
                 ShowMessage(sortId, go);
             }
@@ -502,7 +503,7 @@ public class ItemStorage : ItemManagement
                 // was clicked.
                 bool hasOnSelectChanged =
                     m_type == ContainerType.Item_Location_Dress &&
-                    (m_showPage != ItemSet.DressShowPageType.RoleBaseInfo || m_showPage != ItemSet.DressShowPageType.UnDefine);
+                    (m_showPage != ItemSet.DressShowPageType.RoleBaseInfo && m_showPage != ItemSet.DressShowPageType.UnDefine);
                 if (hasOnSelectChanged && OnSelectChanged != null)
                 {
                     OnSelectChanged(sortId);

@@ -365,8 +365,10 @@ namespace Game.Tests
         /// <summary>Clicks a bag cell until its piece's tips open (the first click may only select it).</summary>
         private void OpenTips(string cell)
         {
+            // A first click on a cell not yet selected only selects it; the next opens its tips.
+            bool open = m_game.IsOpen("EquipTips");
             JobsD.Click(m_game, cell);
-            if (!m_game.IsOpen("EquipTips")) JobsD.Click(m_game, cell);
+            if (open || !m_game.IsOpen("EquipTips")) JobsD.Click(m_game, cell);
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
         }
 
