@@ -380,12 +380,12 @@ public class ItemTips : UIScene
 	}
 
 	/// <summary>
-	/// curTime is stamped before the check, so on release the elapsed time is always about 0 and
-	/// each release adds one. Holding is handled separately by ChangeBuyNum.
+	/// curTime is stamped on press, so a release within 0.5 s counts as a tap and adds one.
+	/// Holding is handled separately by ChangeBuyNum.
 	/// </summary>
 	private void OnClick_Add(UnityEngine.GameObject go, bool isPressed)
 	{
-		this.curTime = UnityEngine.Time.time;
+		if (isPressed) this.curTime = UnityEngine.Time.time;
 		this.addIsPress = isPressed;
 		if (!isPressed && UnityEngine.Time.time - this.curTime <= 0.5f)
 		{
@@ -400,7 +400,7 @@ public class ItemTips : UIScene
 
 	private void OnClick_Minus(UnityEngine.GameObject go, bool isPressed)
 	{
-		this.curTime = UnityEngine.Time.time;
+		if (isPressed) this.curTime = UnityEngine.Time.time;
 		this.minusIsPress = isPressed;
 		if (!isPressed && UnityEngine.Time.time - this.curTime <= 0.5f)
 		{
