@@ -2,6 +2,7 @@ using Common;
 using Locale;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -283,10 +284,9 @@ public class KingWarResultPanel : UIScene
         //单位百万
         if (killOrHart > 1000000)
         {
-            // ToString("0.00") uses the current culture. Where the decimal separator is not '.',
-            // numStrs has only one element.
+            // ToString("0.00") uses the invariant culture, so the decimal separator is always '.'.
             var bigNum = killOrHart / 1000000d;
-            string numStr = bigNum.ToString("0.00");
+            string numStr = bigNum.ToString("0.00", CultureInfo.InvariantCulture);
             string[] numStrs = numStr.Split(new char[1] { '.' });
             m_hurtValue.SetStrContent(Color.white, new UIArrayTexture.StrAndChar[]
                 {
@@ -300,7 +300,7 @@ public class KingWarResultPanel : UIScene
         else if (killOrHart > 1000)
         {
             var bigNum = killOrHart / 1000d;
-            string numStr = bigNum.ToString("0.00");
+            string numStr = bigNum.ToString("0.00", CultureInfo.InvariantCulture);
             string[] numStrs = numStr.Split(new char[1] { '.' });
             m_hurtValue.SetStrContent(Color.white, new UIArrayTexture.StrAndChar[]
                 {
