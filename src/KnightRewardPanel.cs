@@ -81,7 +81,7 @@ class KnightRewardPanel : UIScene
                 }
                 tPower = null;
                 // Existing rows are reused by index and new ones cloned from the "Item" prototype;
-                // rows beyond this level's count are left with old text.
+                // rows beyond this level's count are hidden.
                 if (indexPower < anchor_power.childCount)
                 {
                     tPower = anchor_power.GetChild(indexPower);
@@ -92,11 +92,17 @@ class KnightRewardPanel : UIScene
                     tPower = goPower.transform;
                 }
 
+                tPower.gameObject.SetActive(true);
                 lb_power = tPower.FindChild("Desc").GetComponent<UILabel>();
                 // Numbering counts only shown powers, so a skipped missing config does not leave a
                 // gap.
                 lb_power.text = (indexPower + 1) + "." + cfg_power.txt;
                 ++indexPower;
+            }
+
+            for (int i = indexPower; i < anchor_power.childCount; ++i)
+            {
+                anchor_power.GetChild(i).gameObject.SetActive(false);
             }
 
             UIGrid grid = anchor_power.GetComponent<UIGrid>();
@@ -112,14 +118,15 @@ class KnightRewardPanel : UIScene
 
             Transform anchor_reword = rootTransform.FindChild("Anchor/Reward/List/Grid");
             int countReword = null != cfg.Rewards ? cfg.Rewards.Length : 0;
-            // Reward cells follow the same reuse pattern; extra cells from a previous level stay
-            // as they were.
+            // Reward cells follow the same reuse pattern; extra cells from a previous level are
+            // hidden.
             for (int i = 0; i < countReword; ++i)
             {
                 Database.Cfgitem cfg_item = Database.Cfgitem.GetFromDict(cfg.Rewards[i].id);
                 if (i < anchor_reword.childCount)
                 {
                     Transform tGrid = anchor_reword.GetChild(i);
+                    tGrid.gameObject.SetActive(true);
                     GoodGrid goGrid = tGrid.GetComponent<GoodGrid>();
                     goGrid.Set(cfg_item, cfg.Rewards[i].number);
                 }
@@ -131,6 +138,10 @@ class KnightRewardPanel : UIScene
                     goGrid.transform.localScale = Vector3.one;
                     goGrid.transform.localRotation = Quaternion.identity;
                 }
+            }
+            for (int i = countReword; i < anchor_reword.childCount; ++i)
+            {
+                anchor_reword.GetChild(i).gameObject.SetActive(false);
             }
             // Grid repositioning is flagged before the scroll view resets so the list starts at
             // the top.
