@@ -414,6 +414,7 @@ public class LBSFriendsPanel : UIScene
                     if (ShowLBSMapFriendsList[i].m_name.Equals(list[y].m_name))
                     {
                         isFind = true;
+                        ShowLBSMapFriendsList[i] = list[y];
                         list.RemoveAt(y);
                     }
                 }
@@ -448,8 +449,8 @@ public class LBSFriendsPanel : UIScene
             }
         }
         // When both the shown markers and the fetched data are empty, markers are created from the
-        // panel's list instead. This throws if m_LBSFriendsList is null.
-        if (ShowLBSMapFriendsList == null || ShowLBSMapFriendsList.Count == 0)
+        // panel's list instead. Nothing is created if m_LBSFriendsList is null.
+        if ((ShowLBSMapFriendsList == null || ShowLBSMapFriendsList.Count == 0) && m_LBSFriendsList != null)
         {
             Log("ShowLBSMapFriendsList数据为空！");
             for (int i = m_LBSFriendsList.Count - 1; i >= 0; i--)
@@ -475,14 +476,13 @@ public class LBSFriendsPanel : UIScene
         if (roleHead == null)
         {
             // Without a cached picture, the role's own face bytes are decoded into the shared
-            // tex2d. If m_face is empty, the previous role's image stays in tex2d and is reused.
+            // tex2d. If m_face is empty, the default head is used instead.
             if (data.m_face != null && data.m_face.Count > 0)
             {
                 tex2d.LoadImage(data.m_face.ToArray());
+                roleHead = tex2d;
             }
-            roleHead = tex2d;
-            // tex2d is assigned in OnUIResLoaded, so this branch is reached only if that texture
-            // has been destroyed.
+            // This branch is reached when the role has neither a cached picture nor face bytes.
             if (roleHead == null)
             {
                 Log("对象" + data.m_name + "头像为空啦！此处在回调中使用！");
@@ -579,6 +579,8 @@ public class LBSFriendsPanel : UIScene
         if (AMapPlugin.Interface != null)
         {
             AMapPlugin.Interface.ClearAll();
+            AMapPlugin.Interface.MarkerClickEvent -= OnLBSMarkerClick;
+            AMapPlugin.Interface.ScaleChangeEvent -= OnScaleChangeDeletgate;
         }
         if (Singleton<Friends.RoleHeadPicManager>.Instance != null)
         {
@@ -586,6 +588,18 @@ public class LBSFriendsPanel : UIScene
         }
         Singleton<FriendsManager>.Instance.onUpdateFriendList -= UpdateListDelegate;
         PlatformInterface.callback_onResume -= onResume;
+        if (tex2d != null)
+        {
+            Destroy(tex2d);
+        }
+        if (mDefaulHead != null)
+        {
+            Destroy(mDefaulHead);
+        }
+        if (mTemRT != null)
+        {
+            Destroy(mTemRT);
+        }
     }
     #endregion
 
