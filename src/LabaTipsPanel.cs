@@ -85,9 +85,9 @@ public class LabaTipsPanel : UIScene
         m_tweenPos_1.to = new Vector3(0, 30, 0f);
         m_tweenPos_1.duration = speed;
         m_tweenPos_1.PlayForward();
-        // EventDelegate.Add appends, so each call adds another finished handler; the counters are
+        // EventDelegate.Set replaces any earlier finished handler; the counters are
         // reset per message in SetPlayLabel.
-        EventDelegate.Add(m_tweenPos_1.onFinished, () =>
+        EventDelegate.Set(m_tweenPos_1.onFinished, () =>
         {
             if (actionCount1 % 2 == 0)
             {
@@ -115,7 +115,7 @@ public class LabaTipsPanel : UIScene
         m_tweenPos_2.to = new Vector3(0f, 0f, 0f);
         m_tweenPos_2.duration = speed;
         m_tweenPos_2.PlayForward();
-        EventDelegate.Add(m_tweenPos_2.onFinished, () =>
+        EventDelegate.Set(m_tweenPos_2.onFinished, () =>
         {
             if (actionCount2 % 2 == 1)
             {
@@ -280,7 +280,7 @@ public class LabaTipsPanel : UIScene
             listNode.Clear();
             g.GetComponent<UILabel>().text = s;
 
-            // A name without "[" leaves both labels unchanged from the previous message.
+            // A name without "[" is shown whole in the first label and the second is cleared.
             string[] strArray = m_label[0].name.Split('[');
             m_Lab_1.text = "";
             // 当玩家名称中包含有"["时
@@ -294,6 +294,11 @@ public class LabaTipsPanel : UIScene
                 }
 
                 m_Lab_2.text = "[" + strArray[strArray.Length - 1];
+            }
+            else
+            {
+                m_Lab_1.text = m_label[0].name;
+                m_Lab_2.text = "";
             }
 
             m_Lab_1.transform.localPosition = Vector3.zero;
