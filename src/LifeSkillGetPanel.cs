@@ -223,8 +223,8 @@ public class LifeSkillGetPanel : UIScene
 			return;
 		if( type == RolebaseAttribute.PriProp_SpiritValue )
 		{
-			// This refresh leaves out the ":" prefix that SetOpen adds.
-			m_spiritVal.text = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.PriProp_SpiritValue).ToString(); ;
+			// This refresh keeps the ":" prefix that SetOpen adds.
+			m_spiritVal.text = ":" + PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.PriProp_SpiritValue).ToString(); ;
 		}
 	}
 }
