@@ -217,11 +217,12 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
         bool isFirst = m_lifeSkills[type] == null;
         int oldLevel = isFirst ? 0 : m_lifeSkills[type].m_level;
         // |= keeps a level-up already seen earlier in the same session.
-        m_isLeveUp |= oldLevel != msg.m_info.m_level;
+        bool levelChanged = oldLevel != msg.m_info.m_level;
+        m_isLeveUp |= levelChanged;
         // On a level change, the gain is the rest of the old level plus the new exp. Example: old
         // level needs 100, old exp 80, new exp 30: gain = 100 - 80 + 30 = 50. This covers one
         // level only; a jump over several levels adds no exp for the levels in between.
-        if (m_isLeveUp && !isFirst)
+        if (levelChanged && !isFirst)
         {
             int maxExp = Database.Cfglifeskill.GetSkillDataByTypeAndLevel(type, oldLevel).skill_exp;
             // Assumes the config row for the old level exists; a missing row throws here.
