@@ -549,8 +549,11 @@ public class LifeSkillPanel : MaximizeBasePanel
 
                     // The child directly after a main item is its first product entry. It is
                     // selected so the info area has a recipe to show.
-                    m_subList.GetChild(i + 1).GetComponent<UIToggle>().value = true;
-                    OnClick_SubItem(m_subList.GetChild(i + 1).gameObject);
+                    if (i + 1 < m_subList.childCount && UIEventListener.Get(m_subList.GetChild(i + 1).gameObject).parameter is Cfglifeskill_info)
+                    {
+                        m_subList.GetChild(i + 1).GetComponent<UIToggle>().value = true;
+                        OnClick_SubItem(m_subList.GetChild(i + 1).gameObject);
+                    }
                 }
             }
         }
