@@ -151,16 +151,16 @@ public class LimitDailyPanel : UIScene {
 
                 AddTextrue("Textures/DailyPanelImage/Daily_"+el.activity_icon, trans.FindChild("Texture"));
 
-                // The default selection happens only when no guided daily is requested; otherwise
-                // only the requested type gets selected.
-                if (i == 0 && m_SelectDaily == DailyType.Undefine)
+                // The first shown entry is selected by default; a requested guided type then
+                // takes the selection.
+                if (currentClickDaily == null)
                 {
                     ClickDaily(itemBg);
                 }
-                else if (m_SelectDaily == ld.daily.type)
+                if (m_SelectDaily == ld.daily.type)
                 {
                     ClickDaily(itemBg);
-                    guideindex = i;
+                    guideindex = parent.transform.childCount - 1;
                 }
             }
         }
@@ -177,6 +177,13 @@ public class LimitDailyPanel : UIScene {
         if (m_SelectDaily == DailyType.Undefine)
             return;
 
+        Transform guideItem = grid.transform.Find(m_SelectDaily.ToString());
+        if (guideItem == null)
+        {
+            m_SelectDaily = DailyType.Undefine;
+            return;
+        }
+
         // Items past index 3 scroll 500 units left per extra index, capped at -1329; for example
         // index 5 gives -1000.
         if (guideindex > 3)
@@ -187,15 +194,12 @@ public class LimitDailyPanel : UIScene {
 
             gridScroll.MoveRelative(rePos);
         }
-        // guideindex is a list index used here as a child index, so it matches only when no entry
-        // was skipped.
-        Transform selectobj = grid.GetChild(guideindex).FindChild("select");
+        // The guided item is found by its name, which InitList sets to the daily type.
+        Transform selectobj = guideItem.FindChild("select");
         gridScroll.enabled = false;
         selectobj.GetComponent<TweenScale>().enabled = true;
-        // The new GameObject is replaced at once; temp only keeps the marker's original parent so
-        // the timeout can restore it.
-        GameObject temp = new GameObject();
-        temp = selectobj.parent.gameObject;
+        // temp keeps the marker's original parent so the timeout can restore it.
+        GameObject temp = selectobj.parent.gameObject;
         selectobj.parent = rootTransform.FindChild("selectpanel");
 
         guideTimeriD = TimerUtil.SetTimeOut(2.4f, () =>
@@ -312,6 +316,11 @@ public class LimitDailyPanel : UIScene {
             item = Cfgitem.Get((int)cIndex.main_output[i]);
             if (item == null)
             {
+                trans = awardGrid.transform.Find(i.ToString());
+                if (trans != null)
+                {
+                    trans.gameObject.SetActive(false);
+                }
                 continue;
             }
             // Reward slots are reused by child name "0", "1", ...; new ones are created only when
@@ -333,9 +342,14 @@ public class LimitDailyPanel : UIScene {
             UIEventListener.Get(spite.gameObject).onClick = ClickItem;
         }
         // Hides leftover slots from a previous daily that had more rewards.
-        for (int i = cIndex.main_output.Length; i < awardGrid.transform.childCount; i++)
+        for (int i = 0; i < awardGrid.transform.childCount; i++)
         {
-            awardGrid.transform.Find(i.ToString()).gameObject.SetActive(false);
+            Transform slot = awardGrid.transform.GetChild(i);
+            int slotIndex;
+            if (int.TryParse(slot.name, out slotIndex) && slotIndex >= cIndex.main_output.Length)
+            {
+                slot.gameObject.SetActive(false);
+            }
         }
         awardGrid.Reposition();
 
