@@ -54,7 +54,7 @@ public class LoginFuncMobile : LoginFunc
                 System.Security.Cryptography.MD5 md5Reader = new MD5CryptoServiceProvider();
                 var s = platformUserInfo.m_token + loginMsg.m_time + loginMsg.m_deviceId;
                 byte[] bb = Encoding.Default.GetBytes(s ?? string.Empty);
-                loginMsg.m_sign = md5Reader.ComputeHash(bb).ToString();
+                loginMsg.m_sign = BitConverter.ToString(md5Reader.ComputeHash(bb)).Replace("-", "").ToLowerInvariant();
 
                 Networker.Instance.SendMessage(loginMsg);
                 requestSucessed = true;
