@@ -572,6 +572,10 @@ public class LoginLogic : Singleton<LoginLogic>
             loginInfo.m_LineIndex = new List<int>();
 
             List<GameServerInfo> gsList = loginInfo.gameServerList.m_gameServers;
+            if ((gsList == null || gsList.Count == 0) && Singleton<LoginLogic>.Instance.loginInfo.isReConnToGS)
+            {
+                m_gsTryConnCount++;
+            }
             if (gsList != null && gsList.Count > 0)
             {
                 bool accessible = false;
@@ -674,8 +678,8 @@ public class LoginLogic : Singleton<LoginLogic>
             string TitleMsg = TextManager.GetText_S(TextDef.login_serverListGSDownLoadFailedMsg);
             string contentMsg = TextManager.GetText_S(TextDef.login_getLSOnlineFailedMsg);
 
-            TwoWaySelectBox(TitleMsg,
-                            contentMsg,
+            TwoWaySelectBox(string.Format("{0}\r\n{1}", TitleMsg, contentMsg),
+                            TextManager.GetText_S(TextDef.lifeskill_hunt_continue),
                             delegate(GameObject _btn1)
                             {
                                 U2LS_RequestGSLine request = new U2LS_RequestGSLine();
@@ -857,8 +861,14 @@ public class LoginLogic : Singleton<LoginLogic>
     {
         WWW picData = new WWW(data.m_source);  
         yield return picData; 
+        if (!string.IsNullOrEmpty(picData.error))
+        {
+            picData.Dispose();
+            yield break;
+        }
         Texture2D newTexture = picData.texture; 
         byte[] bt = newTexture.EncodeToPNG(); 
+        picData.Dispose();
         string path = GetFullPath(data);
 
         SavePicFile(path, bt);
