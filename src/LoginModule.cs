@@ -35,8 +35,10 @@ public class LoginModule
                 if (tmp != null && tmp.request != null)
                 {
                     var request = tmp.request;
-                    // EndGetResponse throws on HTTP or network errors, and nothing in this
-                    // callback catches it.
+                    // EndGetResponse throws on HTTP or network errors; this callback catches and
+                    // logs it.
+                    try
+                    {
                     using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar))
                     {
                         if (tmp.func != null)
@@ -50,6 +52,11 @@ public class LoginModule
                             }
                         }
                         response.Close();
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        Debug.LogWarning("Http async no response : " + ex);
                     }
                 }
             }
@@ -157,7 +164,7 @@ public class LoginModule
         }
 
         /// <summary>
-        /// Builds "k1=v1&amp;k2=v2" in iteration order, with keys and values not URL-encoded. The
+        /// Builds "k1=v1&amp;k2=v2" in iteration order, with keys and values URL-encoded. The
         /// static builder and counter are shared, so concurrent calls can mix their output.
         /// </summary>
         public static string CreateInfo(CommonHelper.ContainerUtils.DictionaryOptimised_NormalType<string, string> paramStr)
@@ -186,11 +193,11 @@ public class LoginModule
                     // before each build.
                     if (indexer > 0)
                     {
-                        sb.AppendFormat("&{0}={1}", key, value);
+                        sb.AppendFormat("&{0}={1}", Uri.EscapeDataString(key ?? string.Empty), Uri.EscapeDataString(value ?? string.Empty));
                     }
                     else
                     {
-                        sb.AppendFormat("{0}={1}", key, value);
+                        sb.AppendFormat("{0}={1}", Uri.EscapeDataString(key ?? string.Empty), Uri.EscapeDataString(value ?? string.Empty));
                     }
 
                     indexer++;
