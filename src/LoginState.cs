@@ -172,6 +172,8 @@ public class SameResSceneLoadingState : GameStateBase
     /// </summary>
     private IEnumerator LoadWorldAsync(int id, string name, string levelName, string pathSuffix, string mapInfoSuffix)
     {
+        LoadingArgs loadingArgs = m_loadingArgs;
+        Scene scene = null;
         WorldState.m_isEnterdMap = false;
         SameResLoadingPanel.OpenWith(0f, 1f, 1f);
         yield return new WaitForSeconds(1f);
@@ -179,7 +181,11 @@ public class SameResSceneLoadingState : GameStateBase
         bool changeMap = false, changeState = false;
         try
         {
-            m_scene = new Scene();
+            if (m_loadingArgs != loadingArgs)
+            {
+                yield break;
+            }
+            m_scene = scene = new Scene();
             Singleton<DayNightManager>.Instance.CurrMapName = levelName;
             m_scene.Load(id, name, levelName, pathSuffix, mapInfoSuffix);
 
@@ -217,7 +223,7 @@ public class SameResSceneLoadingState : GameStateBase
 
             SameResLoadingPanel.Close();
 
-            if (changeMap)
+            if (changeMap && m_loadingArgs == loadingArgs)
             {
                 gameScene.ChangeToState(GameStateId.World, m_scene);
                 changeState = true;
@@ -233,12 +239,12 @@ public class SameResSceneLoadingState : GameStateBase
             {
                 // Queued messages are processed right away with this flag set, and it is cleared
                 // even if processing throws.
-                m_scene.markToHackLocalPlayerMove = true;
+                if (scene != null) scene.markToHackLocalPlayerMove = true;
                 Networker.Instance.Update(0);
             }
             finally
             {
-                m_scene.markToHackLocalPlayerMove = false;
+                if (scene != null) scene.markToHackLocalPlayerMove = false;
                 if (changeState)
                 {
                     // After handing the scene to World this state drops its own reference so
