@@ -188,8 +188,7 @@ public partial class MailPanelLogic : Singleton<MailPanelLogic>
 
     /// <summary>
     /// Orders unread before read; among unread, newest send time first. Among read, mails with
-    /// attachments come first, then newest first. Equal send times never return 0, so the
-    /// comparison is not symmetric for ties.
+    /// attachments come first, then newest first. Equal send times return 0.
     /// </summary>
     int SortMail(MailInfo x, MailInfo y)
     {
@@ -202,7 +201,7 @@ public partial class MailPanelLogic : Singleton<MailPanelLogic>
                 {
                     k = -1;
                 }
-                else
+                else if (x.m_mailSendTime < y.m_mailSendTime)
                 {
                     k = 1;
                 }
@@ -221,7 +220,7 @@ public partial class MailPanelLogic : Singleton<MailPanelLogic>
                 {
                     k = -1;
                 }
-                else
+                else if (x.m_mailSendTime < y.m_mailSendTime)
                 {
                     k = 1;
                 }
@@ -240,7 +239,7 @@ public partial class MailPanelLogic : Singleton<MailPanelLogic>
                 {
                     k = -1;
                 }
-                else
+                else if (x.m_mailSendTime < y.m_mailSendTime)
                 {
                     k = 1;
                 }
