@@ -1199,7 +1199,7 @@ public class MainPanel : UIScene, IGuideActionLayer
         float animationTime = tweenAlpha.delay + tweenAlpha.duration + tweenPos.delay + tweenPos.duration;
         timer2 = TimerUtil.SetTimeOut(animationTime + 0.2f, delegate()
         {
-            if(hasLoaded) 
+            if(hasClosed) 
             {
                 return;
             }
@@ -1930,14 +1930,14 @@ public class MainPanel : UIScene, IGuideActionLayer
         if (npcData.type == 16)
         {
             Singleton<LifeSkillManager>.Instance.FinishLifeSkill(LifeSkillType.Fishing);
-            m_lifeSkillBtn.GetComponent<UISprite>().spriteName = "Fishing_1";
+            m_lifeSkillBtn.GetComponent<UISprite>().spriteName = "Fishing_0";
             SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.fish_stop), null, null, 0,
                 MsgPriority.High, true, true);
         }
         else if (npcData.type == 17)
         {
             Singleton<LifeSkillManager>.Instance.FinishLifeSkill(LifeSkillType.Mining);
-            m_lifeSkillBtn.GetComponent<UISprite>().spriteName = "Mine_1";
+            m_lifeSkillBtn.GetComponent<UISprite>().spriteName = "Mine_0";
             SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.dig_stop), null, null, 0,
                 MsgPriority.High, true, true);
         }
