@@ -138,6 +138,7 @@ public class Main_YMTalkFunction : MonoBehaviour
                     if (guildId > 0)
                     {
                         curAnchorLbl.text = "";
+                        curChannelSpr.spriteName = Singleton<YMTalkManager>.Instance.GetChannelStrByChannel(Singleton<YMTalkManager>.Instance.CurChannel);
                     }
                     break;
                 }
