@@ -513,11 +513,6 @@ public class MakeEquipsPanel:UIScene
 		m_materialList = go.transform.FindChild("Item");
 		m_makeBtn = go.transform.FindChild("Make").gameObject;
 
-        UIEventListener.Get(go).onClick += (_go) =>
-        {
-            m_equpmentUIDList.Clear();
-        };
-
 		Goods.EquipInfo equip = null;
 
 
