@@ -301,8 +301,8 @@ public class MakeItemsPanel : MakeResTemp
             }
             else
             {
-                // When the value is in range, m_curNum is not assigned here. Only the text is
-                // rewritten.
+                // When the value is in range, m_curNum takes it and the text is rewritten.
+                m_curNum = num;
                 m_numInput.value = num.ToString();
             }
         }
