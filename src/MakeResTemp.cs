@@ -281,7 +281,7 @@ public class MakeResTemp : UIScene
                 else//物品
                 {
                     //先将材料锁隐藏
-                    if (materialShowInfo[itemIndex].obj != null)
+                    if (itemIndex < materialShowInfo.Length && materialShowInfo[itemIndex].obj != null)
                     {
                         materialShowInfo[itemIndex].obj.transform.Find("lock").gameObject.SetActive(false);
                     }
