@@ -218,6 +218,7 @@ public class ManualSelectionPanel : UIScene
 	{
 		if ( m_btns != null )
 		{
+			ClearBtnObj();
 			m_btns = null;
 		}
 
