@@ -64,6 +64,7 @@ namespace MapElement
 
 		void Start( )
 		{
+			this.InitParams();
 		}
 
         public string GetMessageId(int index)
