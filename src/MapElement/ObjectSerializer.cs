@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Security;
 using System.Security.Permissions;
@@ -176,7 +177,7 @@ namespace MapElement
             {
                 SecurityElementEx.SetAttribute(aCurNode, "type", DataType.DateTime.ToString());
                 DateTime dt = (DateTime)aObj;
-                SecurityElementEx.SetAttribute(aCurNode, "value", dt.ToString());
+                SecurityElementEx.SetAttribute(aCurNode, "value", dt.ToString("o", CultureInfo.InvariantCulture));
             }
             else
             {
@@ -273,8 +274,8 @@ namespace MapElement
 
             // World position then world rotation, seven values in all. The loader accepts exactly
             // seven and otherwise ignores the node.
-            string value = aTrans.position.x + "," + aTrans.position.y + "," + aTrans.position.z + ",";
-            value += aTrans.rotation.x + "," + aTrans.rotation.y + "," + aTrans.rotation.z + "," + aTrans.rotation.w;
+            string value = aTrans.position.x.ToString(CultureInfo.InvariantCulture) + "," + aTrans.position.y.ToString(CultureInfo.InvariantCulture) + "," + aTrans.position.z.ToString(CultureInfo.InvariantCulture) + ",";
+            value += aTrans.rotation.x.ToString(CultureInfo.InvariantCulture) + "," + aTrans.rotation.y.ToString(CultureInfo.InvariantCulture) + "," + aTrans.rotation.z.ToString(CultureInfo.InvariantCulture) + "," + aTrans.rotation.w.ToString(CultureInfo.InvariantCulture);
 
             SecurityElementEx.SetAttribute(se, "value", value);
 
@@ -291,8 +292,8 @@ namespace MapElement
             // Order is isTrigger, center xyz, size xyz, seven values in all, matching
             // DeserializeBoxCollider.
             string value = aCollider.isTrigger.ToString() + ",";
-            value += aCollider.center.x + "," + aCollider.center.y + "," + aCollider.center.z + ",";
-            value += aCollider.size.x + "," + aCollider.size.y + "," + aCollider.size.z;
+            value += aCollider.center.x.ToString(CultureInfo.InvariantCulture) + "," + aCollider.center.y.ToString(CultureInfo.InvariantCulture) + "," + aCollider.center.z.ToString(CultureInfo.InvariantCulture) + ",";
+            value += aCollider.size.x.ToString(CultureInfo.InvariantCulture) + "," + aCollider.size.y.ToString(CultureInfo.InvariantCulture) + "," + aCollider.size.z.ToString(CultureInfo.InvariantCulture);
             SecurityElementEx.SetAttribute(se, "value", value);
 
             return se;
@@ -373,10 +374,12 @@ namespace MapElement
         /// <summary>
         /// Hand-rolled parser for the plain decimal text written above. It handles digits, one '.',
         /// and a '-' anywhere. Example: "-1.25" gives 1, then 0.2 and 0.05, so 1.25, which is
-        /// negated to -1.25. Exponent forms such as "1E-05" are not handled.
+        /// negated to -1.25. Exponent forms such as "1E-05" are handed to float.Parse.
         /// </summary>
         static float ToSingle_Unsafe(string str)
         {
+            if (str.IndexOf('E') >= 0 || str.IndexOf('e') >= 0)
+                return float.Parse(str, NumberStyles.Float, CultureInfo.InvariantCulture);
             float num = 0;
             float num2 = 0;
             bool isNegNumber = false;
@@ -463,7 +466,7 @@ namespace MapElement
                 case DataType.String:
                     return se.Attribute("value");
                 case DataType.DateTime:
-                    return DateTime.Parse(se.Attribute("value"));
+                    return DateTime.Parse(se.Attribute("value"), null, DateTimeStyles.RoundtripKind);
                 case DataType.NonAton:
                     object nonAtonObj = Activator.CreateInstance(Type.GetType(se.Attribute("valueType")));
                     for (int i = 0; se.Children != null && i < se.Children.Count; i++)
