@@ -338,12 +338,11 @@ namespace MapElement
             if (ui != null) {
                 GameObject.DestroyImmediate(ui);
             }
-            if (effect == null)
+            if (effect != null)
             {
-                return;
+                VFXManager.Instance.Unload(effect);
+                effect = null;
             }
-            VFXManager.Instance.Unload(effect);
-            effect = null;
 
             if (hideEffect != null) {
                 VFXManager.Instance.Unload(hideEffect);
@@ -517,18 +516,22 @@ namespace MapElement
 
                                 this.unHideEffect = _vfx_halo as VFXffect;
                                 _vfx_halo.transform.position = (Vector3)_arrObj[0];
-                                vfx_halo.transform.localScale = Vector3.one;
+                                _vfx_halo.transform.localScale = Vector3.one;
 
                             }, new object[] { _player.transform.localPosition });
                         }, new object[] { _player.transform.localPosition });
 
-                        // Runs on the next timer tick. It returns unless the second effect has
-                        // already loaded, so on a slow load the launch animation does not play.
-                        timeID3 = TimerUtil.SetTimeOut(0f, () => {   /// 特效延迟0秒显示
+                        // Runs on the next timer tick. Until the second effect has loaded it waits
+                        // another tick, so the launch animation plays once the effect is there.
+                        Action launchAfterLoad = null;
+                        launchAfterLoad = () => {   /// 特效延迟0秒显示
                             if (this == null)
                                 return;
                             if (unHideEffect == null)
+                            {
+                                timeID3 = TimerUtil.SetTimeOut(0f, () => launchAfterLoad());
                                 return;
+                            }
 
                             if (_player == null)
                                 return;
@@ -570,7 +573,8 @@ namespace MapElement
                                     _localFsm.Update(0);
                                 }, new object[] { _player.transform.localPosition });
                             });
-                        });
+                        };
+                        timeID3 = TimerUtil.SetTimeOut(0f, () => launchAfterLoad());
                         return;
                     }
                     _localFsm.TryTransTo((uint)EntityState.Transfer, cmd);
@@ -830,6 +834,12 @@ namespace MapElement
             //将颜色重新还原 和矩阵一样
             Gizmos.color = defaultColor;
             Gizmos.matrix = defaultMatrix;
+        }
+
+        protected override void OnDestroy()
+        {
+            OnDestory();
+            base.OnDestroy();
         }
 
         void OnDestory()
