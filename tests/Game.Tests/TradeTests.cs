@@ -154,6 +154,11 @@ namespace Game.Tests
             JobsE.Click(m_game, Sell + "OnShelf/Item0");
             Assert.Equal("Small Mana Potion", m_game.Label(Sell + "Shelf/Item/Name"));
             Assert.Equal("Re-list Take off", m_game.Label(Sell + "Shelf/Reshelf/ReShelf/Label") + " " + m_game.Label(Sell + "Shelf/Reshelf/UnShelf/Label"));
+            mark = m_game.Mark();
+            JobsE.Click(m_game, Sell + "Shelf/Reshelf/ReShelf"); // a relist sends the listing's whole pile
+            Assert.True(m_game.WaitForClientMessage("U2GS_PutTrade", mark), JobsE.Errors(m_game));
+            Assert.Contains("m_sellNumber=2 ", m_game.ServerLog.Substring(mark));
+            JobsE.Click(m_game, Sell + "OnShelf/Item0");
             JobsE.Click(m_game, Sell + "Shelf/Reshelf/UnShelf");
             Assert.True(JobsE.Prompted(m_game, "Take this listing off the market?"), JobsE.Errors(m_game));
             mark = m_game.Mark();
