@@ -180,6 +180,10 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Sell + "Shelf/Other/Clone/Price") == "95", 3), JobsE.Errors(m_game));
             Assert.Equal("Force rune", m_game.Label(Sell + "Shelf/Other/Item0/BussyItem/Name"));
             Assert.Equal("Force rune", m_game.Label(Sell + "Shelf/Other/Clone/BussyItem/Name"));
+            mark = m_game.Mark();
+            JobsE.Click(m_game, Sell + "Shelf/Shelf/Sell"); // no price typed in: asked for one, nothing listed
+            Assert.True(JobsE.Prompted(m_game, "Enter a price."), JobsE.Errors(m_game));
+            Assert.DoesNotContain("U2GS_PutTrade", m_game.ServerLog.Substring(mark));
             JobsE.Click(m_game, Sell + "Shelf/Shelf/Total");
             JobsE.Click(m_game, Sell + "NumberInput/List/8/BG");
             JobsE.Click(m_game, Sell + "NumberInput/0/BG");
