@@ -298,6 +298,9 @@ namespace Game.Tests
             int sweep = m_game.Mark();
             Sends("U2GS_SweepWarriorTrial", () => Click("CopyClearPanel/Anchor/Offset/warriortrialBtn/btnSweep"));
             Assert.Contains("m_mapID=210", m_game.ServerLog.Substring(sweep)); // the floor's map, as a byte carries it
+            // A result that comes back later than the loop's 0.1 s step still leads on to the next floor.
+            m_game.Host.Seconds(0.5f);
+            Sends("U2GS_SweepWarriorTrial", () => m_game.Server.Broadcast(new GS2U_RequestAutoDealAck { m_copyMapID = 210, m_isSuccess = true }));
             m_game.Server.Broadcast(new GS2U_SweepWarriorTrialSuccess { m_cur = 2, m_record = 2, m_coin = 40 });
             See(Trials + "RightPanel/time/value", "02:30");
             Home();
