@@ -236,6 +236,12 @@ namespace Game.Tests
             Shows("countdownLabel \"The goblins wake up!\"");
             Shows("countdownLabel \"Defeat the goblin king.\"");
             Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", m_game.Mark(), 5f), JobsB.Errors(m_game));
+            // A later stage's lines on the same screen play from their first line again.
+            int again = m_game.Mark();
+            m_game.Server.Broadcast(lines);
+            Shows("countdownLabel \"The goblins wake up!\"");
+            Assert.False(m_game.ServerLog.Substring(again).Contains("-> U2GS_CopyMapSchedulePlayCharacterOver"));
+            Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", again, 5f), JobsB.Errors(m_game));
             // Auto-fight with no foe in sight walks the hero to the open step's point (Goblin Camp, 34,26).
             const string hangUp = "MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp";
             Click(hangUp);
