@@ -615,6 +615,10 @@ namespace Game.Tests
             See(Rows + "2/Value", "3");
             See("BattleRankPanel/Anchor/Info/Name", "2"); // the own place
             See("BattleRankPanel/Anchor/Info/KillCount", "3");
+            rank.m_rankList.Add(new BattleInfo { m_rankPos = 3, m_name = "Cid", m_killCount = 1 });
+            m_game.Server.Broadcast(rank); // a longer list later adds its row
+            See(Rows + "3/Name", "Cid");
+            See(Rows + "1/Name", "Ann");
             Assert.False(m_game.Host.Find("BattleRankPanel/Anchor/Rank/RankItemClone").activeSelf); // the row template stays hidden
             Home();
             // On the boss ground, when the boss battle starts, its rank panel opens and fills from the server's ranks.
