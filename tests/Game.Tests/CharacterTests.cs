@@ -337,8 +337,11 @@ namespace Game.Tests
             Assert.Equal("Boots", m_game.Label("EquipTips/Anchor/Offset/Top/Type"));
             OpenTips(Info + "Right/Package/EquipPackage/Panel/Sprite/2");
             Assert.Equal("Helmet", m_game.Label("EquipTips/Anchor/Offset/Top/Type"));
+            int wearCap = m_game.Mark();
             JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=19901 m_source=3 m_target=6", m_game.ServerLog);
+            m_game.Host.Frames(5);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.ServerLog.Substring(wearCap), "MoveGoods")); // not the boots too, shown before in the same tips
             // The cap, an armour, then earrings, a ring and boots beside it: each in its own cell, the body still the armour.
             var worn = new (uint id, byte slot)[] { (40501, 1), (40201, 3), (40301, 2), (40401, 6), (40801, 7) };
             foreach (var (id, slot) in worn)
