@@ -236,6 +236,9 @@ namespace Game.Tests
             JobsE.Click(m_game, Page + "1/BtnBuy");
             Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
             Assert.Contains("m_id=2", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_GroupBuyGoodsBuyAck { m_buyCode = 0, m_id = 2, m_goodsNum = 1, m_scoreNew = 150 }); // the purchase failed
+            m_game.Host.Seconds(0.5f);
+            Assert.False(m_game.IsOpen("AwardPanel")); // no items shown as received
             List<GameObject> goods = JobsE.Rows(m_game, Page.TrimEnd('/')); // a row for each of the three goods
             Assert.Equal(3, goods.Count);
             Assert.Equal("Experience Book", goods[2].transform.Find("Name").GetComponent<UILabel>().text);
