@@ -217,6 +217,15 @@ namespace Game.Tests
             result.m_item.Add(new LotteryItem { m_itemId = 10001, m_itemNumber = 2 });
             m_game.Server.Broadcast(result);
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ForServantRewardPanel/Offset/Progressive/itemOneList/item_0/10003") != null, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            // A drawn material (id 30000 and up, no item row) is shown without an error.
+            m_game.Host.Seconds(1.1f);
+            int errors = m_game.GameErrors.Length;
+            Sends("U2GS_RequestLottery", btns + "onceLetteryBtn/Bg");
+            GS2U_LotteryResult material = new GS2U_LotteryResult();
+            material.m_item.Add(new LotteryItem { m_itemId = 30001, m_itemNumber = 1 });
+            m_game.Server.Broadcast(material);
+            m_game.Host.Seconds(1.5f);
+            Assert.Equal("", m_game.ErrorsSince(errors));
             Click(btns + "CloseBtn");
             Click("ForServantsPanel/BtnClose");
         }
