@@ -389,6 +389,23 @@ namespace Game.Tests
             Shows("MyPlayerRank/Rank \"No. 3\"");
             Assert.False(m_game.Host.Find("GuildBossPanel/PanelOffset/Lefttop/ListPanel/item").activeInHierarchy); // the row and card templates stay hidden
             Assert.False(m_game.Host.Find("GuildBossPanel/PanelOffset/Righttop/Art/item").activeInHierarchy);
+            // A swipe left moves to level 3: the cards then read 2, 3 and 4, and a swipe right brings back 1, 2 and 3.
+            UnityEngine.GameObject art = m_game.Host.Find("GuildBossPanel/PanelOffset/Righttop/Art");
+            Func<string> cards = () =>
+            {
+                List<UnityEngine.Transform> l = new List<UnityEngine.Transform>();
+                foreach (UnityEngine.Transform c in art.transform.Find("List")) l.Add(c);
+                l.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
+                return string.Join(" ", l.ConvertAll(c => c.Find("GameObject").GetComponent<UILabel>().text));
+            };
+            UICamera.Notify(art, "OnDragOver", null);
+            UICamera.Notify(art, "OnDrag", new UnityEngine.Vector2(-10, 0));
+            Shows("Des/Name/Index \"Level 3 boss\"");
+            Assert.Equal("2 3 4", cards());
+            UICamera.Notify(art, "OnDragOver", null);
+            UICamera.Notify(art, "OnDrag", new UnityEngine.Vector2(10, 0));
+            Shows("Des/Name/Index \"Level 2 boss\"");
+            Assert.Equal("1 2 3", cards());
             // Two levels reached: the level 3 tab shows that boss with Enter off, the level 2 tab brings Enter back.
             const string tabs = "GuildBossPanel/PanelOffset/LeftBottom/ChangeBtn/list/item(Clone)#";
             UnityEngine.BoxCollider enter = m_game.Host.Find("GuildBossPanel/PanelOffset/RightBottom/EnterBtn").GetComponent<UnityEngine.BoxCollider>();
@@ -455,6 +472,15 @@ namespace Game.Tests
             Shows("buyBtn/label \"Buy level 1\"");
             Common.UIManager.Instance.CloseScene(m_game.Host.Screen<GuildBossBuyBuffPanel>());
             m_game.Host.Frames(2);
+            // A shorter rank hides the second row; the longer one after it shows that row again.
+            GS2U_GuildBossRank one = new GS2U_GuildBossRank { m_buffLevel = 0 };
+            one.m_listHurtList.Add(new GuildHurtList { m_name = "Cy", m_hurt = 800 });
+            m_game.Server.Broadcast(one);
+            UnityEngine.Transform rankRows = m_game.Host.Find("GuildBossRankPanel/Offset/Left/list").transform;
+            Assert.True(m_game.Host.RunUntil(() => !rankRows.GetChild(1).gameObject.activeSelf, 5), JobsB.Errors(m_game));
+            m_game.Server.Broadcast(rank);
+            Assert.True(m_game.Host.RunUntil(() => rankRows.GetChild(1).gameObject.activeSelf, 5), JobsB.Errors(m_game));
+            Assert.Equal("Bea", rankRows.GetChild(1).Find("Name").GetComponent<UILabel>().text);
             // The buff screen asks for the rank again; the answer shows the next level's price.
             Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
             m_game.Server.Broadcast(rank);
