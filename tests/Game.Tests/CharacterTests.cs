@@ -585,6 +585,10 @@ namespace Game.Tests
             m_game.Host.Seconds(0.3f);
             JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole1");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Num") == "[ff0000]1[-]/2", 5), JobsD.Errors(m_game));
+            // The same hole picked again on the open panel: still one short, so Up still opens the sources.
+            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole1");
+            m_game.Host.Seconds(0.3f);
+            Assert.Equal("[ff0000]1[-]/2", m_game.Label("InlayGemUpPanel/PreGem/Num"));
             JobsD.Sends(m_game, "U2GS_GemOperate", () => JobsD.Click(m_game, "InlayGemUpPanel/UpButton"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Ruby", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
             var sources = new List<string>();
