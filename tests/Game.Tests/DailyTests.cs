@@ -925,10 +925,19 @@ namespace Game.Tests
             Assert.Equal("Player", m_game.Label(list + "Toggles/Personal/Label"));
             int mark = m_game.Mark();
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestActivityMapRank", mark), JobsB.Errors(m_game)); // asked again every second
-            m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=101");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("KingWarWorldRankPanel"), 5), JobsB.Errors(m_game));
-            See("KingWarResultPanel/ModelShow/Bottom/Offset/Name", "Ann");
-            See("KingWarResultPanel/ModelShow/Bottom/Offset/Hurt", "Total damage：1200");
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ","; // a client whose decimal mark is a comma still gets the whole result
+            System.Globalization.CultureInfo.CurrentCulture = comma;
+            try
+            {
+                m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=101");
+                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("KingWarWorldRankPanel"), 5), JobsB.Errors(m_game));
+                See("KingWarResultPanel/ModelShow/Bottom/Offset/Name", "Ann");
+                See("KingWarResultPanel/ModelShow/Bottom/Offset/Hurt", "Total damage：1200");
+                See("KingWarResultPanel/HurtStatistics/Center/SelfHurt/Rank", "--");
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             m_game.Server.Broadcast(rank);
             Tip("1.2K"); // the damage ranking fills
             Assert.True(m_game.Host.RunUntil(() => Rows("KingWarResultPanel/HurtStatistics/Center/List") == 2, 5));
