@@ -123,6 +123,17 @@ namespace Game.Tests
             Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
             m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 1, m_success = true });
             Shows("Made 1 Experience Book.");
+            // A count typed in range (4 books in the bag make 2) is the count made.
+            m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21002, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 11 } });
+            Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) == 4, 5));
+            m_game.Host.Frames(2);
+            Assert.True(m_game.Host.Type(items + "Detail/Input", "2"));
+            mark = m_game.Mark();
+            Sends("U2GS_EqupmentCombin", items + "Detail/MakeButton");
+            Assert.Contains("U2GS_EqupmentCombin m_combinID=1 m_combinNum=2", m_game.ServerLog.Substring(mark));
+            m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 1, m_success = true });
+            Shows("Made 2 Experience Book.");
+            m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21002");
             // The Equipment page lists the suit of pieces; a card's Make crafts its piece.
             const string equips = "ResourceMakePanel/PanelOffset/Content/Equips/";
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21005, m_itemID = 10021, m_number = 1, m_containerType = 1, m_index = 10 } });
