@@ -141,6 +141,9 @@ namespace Game.Tests
                 pictures.m_data.Add(new Network.Messages.Picture_notice { m_site = i, m_ver = 1,
                     m_source = "http://127.0.0.1:" + m_game.Server.Settings.HttpPort + "/notice" + i + ".png" });
             }
+            // A third whose address fails (no such file on the server) is not saved as a notice.
+            pictures.m_data.Add(new Network.Messages.Picture_notice { m_site = 3, m_ver = 1,
+                m_source = "http://127.0.0.1:" + m_game.Server.Settings.HttpPort + "/missing.png" });
             int start = m_game.GameErrors.Length;
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());
@@ -155,7 +158,10 @@ namespace Game.Tests
             Assert.True(m_game.WaitForClientMessage("U2GS_RequestLogin", mark, 20), m_game.Host.DescribeScreens());
             Begin();
             // The game fetches the pictures in the background; the screen shows those already saved.
-            Assert.True(m_game.Host.RunUntil(() => pictures.m_data.TrueForAll(p => System.IO.File.Exists(Singleton<LoginLogic>.Instance.GetFullPath(p))), 20), m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => pictures.m_data.TrueForAll(p => p.m_site == 3 || System.IO.File.Exists(Singleton<LoginLogic>.Instance.GetFullPath(p))), 20), m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Contains("/missing.png 404"), 20));
+            m_game.Host.Seconds(1);
+            Assert.False(System.IO.File.Exists(Singleton<LoginLogic>.Instance.GetFullPath(pictures.m_data[2])));
             mark = m_game.Mark();
             Menu("Notice");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticePanel"), 5), m_game.Host.DescribeScreens());
