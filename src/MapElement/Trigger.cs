@@ -382,8 +382,9 @@ namespace MapElement
 
         void OnTriggerEnter(Collider collider)
         {
-            // Only the first enter per frame is handled, even if it is not the local player's
-            // body.
+            // Only the local player's first enter per frame is handled.
+            if (m_scene == null || m_scene.GetLocalPlayer() == null ||
+                m_scene.entities.localPlayer.body != collider) { return; }
             if (m_lastTriggerInFrame == Time.frameCount) { return; }
             m_lastTriggerInFrame = Time.frameCount;
 
@@ -429,11 +430,13 @@ namespace MapElement
         }
 
         /// <summary>
-        /// Unlike enter, exit does not check the collider, so any collider leaving counts toward
-        /// the use limit.
+        /// Like enter, exit only reacts to the local player's body collider, so only its leaving
+        /// counts toward the use limit.
         /// </summary>
         void OnTriggerExit(Collider collider)
         {
+            if (m_scene == null || m_scene.GetLocalPlayer() == null ||
+                m_scene.entities.localPlayer.body != collider) { return; }
             if (m_lastTriggerOutFrame == Time.frameCount) { return; }
             m_lastTriggerOutFrame = Time.frameCount;
 
@@ -640,9 +643,9 @@ namespace MapElement
 
                 case TriggerVolume.VolumeType.Box:
                     {
-                        // Adds a new collider without reusing an existing one or setting
-                        // isTrigger.
+                        // Adds a new trigger collider without reusing an existing one.
                         BoxCollider box = gameObject.AddComponent<BoxCollider>();
+                        box.isTrigger = true;
                         m_triggerVolume = new TriggerBox(box);
                         box.center = MessageSerializer.Read_Vector3(r);
                         box.size = MessageSerializer.Read_Vector3(r);
@@ -652,6 +655,7 @@ namespace MapElement
                 case TriggerVolume.VolumeType.Sphere:
                     {
                         SphereCollider sphere = gameObject.AddComponent<SphereCollider>();
+                        sphere.isTrigger = true;
                         m_triggerVolume = new TriggerSphere(sphere);
                         sphere.center = MessageSerializer.Read_Vector3(r);
                         sphere.radius = MessageSerializer.Read_Single(r);
