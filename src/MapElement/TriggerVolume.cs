@@ -88,8 +88,8 @@ namespace MapElement
     {
         SphereCollider m_collider = null;
 
-        public Vector3 center { get { return m_collider.center; } }
-        public float radius { get { return m_collider.radius; } }
+        public Vector3 center { get { return m_collider.transform.TransformPoint(m_collider.center); } }
+        public float radius { get { Vector3 s = m_collider.transform.lossyScale; return m_collider.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); } }
 
         public override Collider GetCollider()
         {
@@ -97,34 +97,36 @@ namespace MapElement
         }
         public override bool Intersect(Vector3 point)
         {
-            // center is the collider's local center and is not moved by the transform, unlike the
-            // gizmo drawing below.
+            // center and radius are the collider's world-space center and scaled radius, matching
+            // the world-space bounds used by TriggerBox.
             float distancesqr = (point - center).sqrMagnitude;
             return distancesqr <= (radius * radius);
         }
         public override bool Intersect(Bounds bounds)
         {
-            // Approximate sphere-box test. The direction is scaled so its largest component is 1,
-            // then multiplied by half the box extents, which is added to the radius as the box's
+            // Approximate sphere-box test. The direction is scaled so its largest absolute component is 1,
+            // then multiplied by the box extents, which is added to the radius as the box's
             // reach toward the sphere.
             Vector3 dir = center - bounds.center;
             float dirLen = dir.magnitude;
+            if (dirLen <= Vector3.kEpsilon) return true;
             dir.Normalize();
+            float ax = Mathf.Abs(dir.x), ay = Mathf.Abs(dir.y), az = Mathf.Abs(dir.z);
 
-            if (dir.x >= dir.y && dir.x >= dir.z)
+            if (ax >= ay && ax >= az)
             {
-                dir /= dir.x;
+                dir /= ax;
             }
-            else if (dir.y >= dir.x && dir.y >= dir.z)
+            else if (ay >= ax && ay >= az)
             {
-                dir /= dir.y;
+                dir /= ay;
             }
             else
             {
-                dir /= dir.z;
+                dir /= az;
             }
 
-            Vector3 extent = bounds.extents * 0.5f;
+            Vector3 extent = bounds.extents;
 
             dir.x = dir.x * extent.x;
             dir.y = dir.y * extent.y;

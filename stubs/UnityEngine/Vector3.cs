@@ -6,7 +6,7 @@ namespace UnityEngine
 	[Serializable]
 	public struct Vector3 : IEquatable<Vector3>
 	{
-		internal const float kEpsilon = 1E-05f;
+		public const float kEpsilon = 1E-05f;
 		public float x, y, z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
