@@ -148,6 +148,15 @@ public class MateriaCopyPanel : UIScene
         // Parses the just-written money value; a value past int range throws.
         int t = int.Parse(m_Money.text);
         int UpGold = 0;
+        int spIdx = -1;
+        for (int j = 0; j < m_spList.Length; j++)
+        {
+            if (m_spList[j].id == m_materialInfo.m_mapID)
+            {
+                spIdx = j;
+                break;
+            }
+        }
         for (int i = 0; i < m_materialInfo.m_towerList.Count; i++)
         {
             var tmsg = m_materialInfo.m_towerList[i];
@@ -155,23 +164,23 @@ public class MateriaCopyPanel : UIScene
             {
                 if (tmsg.m_type == 1)
                 {
-                    // Costs here index m_spList by tower position i, not by map id as in the click
+                    // Costs come from the first config entry for the map, as in the click
                     // handler.
-                    UpGold = m_spList[i].levelup_1[tmsg.m_level - 1][1];
+                    UpGold = spIdx < 0 ? 0 : m_spList[spIdx].levelup_1[tmsg.m_level - 1][1];
                     m_Hurt.Find("Level").GetComponent<UILabel>().text = "lv." + tmsg.m_level;
                     m_Hurt.GetComponent<UIEventListener>().parameter = tmsg;
                     m_Hurt.Find("Up").gameObject.SetActive(t >= UpGold);
                 }
                 else if (tmsg.m_type == 2)
                 {
-                    UpGold = m_spList[i].levelup_2[tmsg.m_level - 1][1];
+                    UpGold = spIdx < 0 ? 0 : m_spList[spIdx].levelup_2[tmsg.m_level - 1][1];
                     m_Cure.Find("Level").GetComponent<UILabel>().text = "lv." + tmsg.m_level;
                     m_Cure.GetComponent<UIEventListener>().parameter = tmsg;
                     m_Cure.Find("Up").gameObject.SetActive(t >= UpGold);
                 }
                 else if (tmsg.m_type == 3)
                 {
-                    UpGold = m_spList[i].levelup_3[tmsg.m_level - 1][1];
+                    UpGold = spIdx < 0 ? 0 : m_spList[spIdx].levelup_3[tmsg.m_level - 1][1];
                     m_Gather.Find("Level").GetComponent<UILabel>().text = "lv." + tmsg.m_level;
                     m_Gather.GetComponent<UIEventListener>().parameter = tmsg;
                     m_Gather.Find("Up").gameObject.SetActive(t >= UpGold);
