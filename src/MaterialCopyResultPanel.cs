@@ -32,9 +32,9 @@ public class MaterialCopyResultPanel : UIScene
         }
         else
         {
-            // Reusing an open panel keeps its curTime, which is set only on load, so the countdown
-            // is not restarted.
+            // Reusing an open panel restarts the countdown from now.
             emp.rootGameObject.SetActive(true);
+            emp.curTime = Time.time;
         }
         emp.m_result = msg;
         emp.InitRewardPanel();
@@ -95,6 +95,12 @@ public class MaterialCopyResultPanel : UIScene
 
             Database.Cfgspecialinstance[] prortys = Database.Cfgspecialinstance.GetAll();
             Transform Grid = m_Pass.Find("Reword/RewordList/Grid");
+            for (int k = Grid.childCount - 1; k >= 0; k--)
+            {
+                Transform old = Grid.GetChild(k);
+                old.parent = null;
+                UnityEngine.Object.Destroy(old.gameObject);
+            }
             for (int i = 0; i < prortys.Length; i++)
             {
                 var c = prortys[i];
