@@ -354,9 +354,9 @@ public abstract class MaximizeBasePanel : UIScene
             for (int i = 0; i < m_mainToggleList.childCount; i++)
             {
                 mainToggle = m_mainToggleList.GetChild(i);
-                // Every main toggle is repositioned on each click, including ones hidden at zero
-                // scale, so hidden entries still take a 65-unit slot here even though SetTogglePos
-                // skipped them.
+                // Visible main toggles are repositioned on each click; ones hidden at zero scale
+                // take no slot, matching SetTogglePos.
+                if (mainToggle.localScale == Vector3.zero) continue;
                 mainToggle.localPosition = new Vector3(0, yPos, 0);
                 sl = mainToggle.Find("SubList");
                 if (mainToggle == go.transform)
@@ -372,9 +372,14 @@ public abstract class MaximizeBasePanel : UIScene
                         m_curOpenMainToggle = mainToggle;
                         sl.localScale = Vector3.one;
                         // The open sub list pushes every later main toggle down by one
-                        // SubToggleSpace per child minus the "BG" child, e.g. 4 children give 3 *
+                        // SubToggleSpace per visible sub toggle, e.g. 3 visible sub toggles give 3 *
                         // 57 = 171 extra units before the usual 65.
-                        yPos -= SubToggleSpace * (sl.childCount-1);
+                        for (int j = 0; j < sl.childCount; j++)
+                        {
+                            Transform st = sl.GetChild(j);
+                            if (!st.name.Equals("BG") && st.localScale != Vector3.zero)
+                                yPos -= SubToggleSpace;
+                        }
                         mainToggle.Find("SubClick").localEulerAngles = new Vector3(0, 0, -90);
                     }
                 }
