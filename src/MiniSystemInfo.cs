@@ -171,7 +171,7 @@ public class MiniSystemInfo : UIScene
     /// <summary>
     /// Ping值颜色黄
     /// </summary>
-    private static Color Ping_Color_Yellow = new Color(0, 255/255f, 107/255f, 255/255f);
+    private static Color Ping_Color_Yellow = Color.yellow;
     /// <summary>
     /// Ping值颜色红
     /// </summary>
