@@ -182,10 +182,8 @@ namespace MonsterHandbook.Model
                 // entry is missing or not an integer, this throws.
                 if (Vector3.Distance(lp.position, monster.position) > int.Parse(Cfgglobalsetup.Get("mons_photo_camera_distance").setpara))
                     return;
-                // The two lists keep a monster id from being tested or snapped more than once.
+                // The two lists keep a monster id from being snapped or listed more than once.
                 if (inCameraList.Contains(monster.id))
-                    return;
-                if (outCameraList.Contains(monster.id))
                     return;
                 // The frustum is taken from the active scene camera, and a monster counts as in
                 // view when its body bounds touch it.
@@ -194,7 +192,7 @@ namespace MonsterHandbook.Model
                 {
                     inCameraList.Add(monster.id);
                 }
-                else 
+                else if (!outCameraList.Contains(monster.id))
                 {
                     outCameraList.Add(monster.id);
                 }
