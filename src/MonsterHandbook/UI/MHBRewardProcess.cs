@@ -50,6 +50,7 @@ namespace MonsterHandbook.UI
             // Rows from the previous open are destroyed before rebuilding, so reopening never
             // duplicates them.
             mItemList.ForEach(delegate(UnityEngine.GameObject go) {
+                go.transform.parent = null;
                 UnityEngine.GameObject.Destroy(go);
             });
             mItemList.Clear();
