@@ -115,9 +115,10 @@ namespace MonsterHandbook.UI
                 {
                     // The previous grid's item positions change whenever it repositions, so the
                     // same placement runs now and again on each of its onReposition calls.
+                    var prevItem = lastLocationItem;
                     Action act = () =>
                     {
-                        var pos = mNodeParent.transform.worldToLocalMatrix.MultiplyPoint(lastLocationItem.parent.TransformPoint(lastLocationItem.localPosition));
+                        var pos = mNodeParent.transform.worldToLocalMatrix.MultiplyPoint(prevItem.parent.TransformPoint(prevItem.localPosition));
                         node.transform.localPosition = new Vector3(mNodeTem.transform.localPosition.x, pos.y - 100f, 0);
                     };
                     act();
@@ -223,16 +224,14 @@ namespace MonsterHandbook.UI
             {
                 return;
             }
-            // Throws KeyNotFoundException if this monster's item is not in the current, possibly
-            // filtered, list.
-            var item = mNodeDic[cfg];
-            if (item == null)
+            // This monster's item may be missing from the current, possibly filtered, list.
+            GameObject item;
+            if (mNodeDic.TryGetValue(cfg, out item) && item != null)
             {
-                return;
+                OnSelectItem(cfg, item);
+                var add = GameUtil.GetComponent<UISprite>(item, "add");
+                add.gameObject.SetActive(false);
             }
-            OnSelectItem(cfg, item);
-            var add = GameUtil.GetComponent<UISprite>(item, "add");
-            add.gameObject.SetActive(false);
 
             // Every shown header is refreshed, because the unlocked count of the map holding this
             // monster has changed.
