@@ -172,7 +172,7 @@ namespace MountAndPet
 				// no territory (m_territoryID 0) can be picked.
 				if(isRob || mgr.petTerritoryList[i].m_territoryID==0)
 				{
-					if(!IsPetInBattle(mgr.petTerritoryList[i].m_petID))
+					if(!IsPetInBattle(mgr.petTerritoryList[i].m_petID) && mgr.GetInfoByID(mgr.petTerritoryList[i].m_petID) != null)
 					{
 						canUp.Add(mgr.petTerritoryList[i]);
 					}
