@@ -600,7 +600,6 @@ namespace MountAndPet
                 UILabel lv = item.Find("lv").GetComponent<UILabel>();
                 lv.text = pet.level.ToString();
 
-                item.Find("Battle").gameObject.SetActive(true);
                 lv.gameObject.SetActive(true);
             }
             else
