@@ -179,6 +179,7 @@ namespace MountAndPet
         /// </summary>
         void UpdateItem(byte bagType = 0, byte sortId = 0)
         {
+            if (null == m_data) return;
             InitPet(m_data);
         }
 
