@@ -543,9 +543,6 @@ namespace MountAndPet
                 item.Time = 0;
                 item.IsSpecial = cfg.time > 0;
                 item.ConvertRate = (float)cfg.PetToMaster;
-#region 计算战力
-                item.BattleValue = GetCalcPetBattle((ushort)cfg.PetID, (byte)cfg.Petquality, item.Star, item.reBorn);
-#endregion
                 item.level = 1;
                 item.exp = 0;
 
@@ -567,6 +564,9 @@ namespace MountAndPet
                     }
                 }
                 m_mapetList.Add(item);
+#region 计算战力
+                item.BattleValue = GetCalcPetBattle((ushort)cfg.PetID, (byte)cfg.Petquality, item.Star, item.reBorn);
+#endregion
 			}
 			}
 
@@ -738,10 +738,10 @@ namespace MountAndPet
                         temp.IsLight = temp.Time > 0 ? true : false;
                     }
                     temp.SetUpProps(msg.m_info.m_petProps);
-                    // Attributes are recomputed locally only when another pet is the current one
-                    // and that pet is not in battle; the in-battle pet's attributes come from
+                    // Attributes are recomputed locally unless this pet is the current one and is
+                    // in battle; the in-battle pet's attributes come from
                     // GS2U_BattlePropList instead.
-                    if (CurBattleInfo != null && CurBattleInfo.ID != temp.ID && CurBattleInfo.Status != TState.BattleIn)
+                    if (CurBattleInfo == null || CurBattleInfo.ID != temp.ID || CurBattleInfo.Status != TState.BattleIn)
                     {
                         temp.AttributeList.Clear();
                         CalcBaseProps(temp.AttributeList, temp.ID, temp.Quality, temp.Star, temp.reBorn);
