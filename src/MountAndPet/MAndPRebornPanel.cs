@@ -276,6 +276,7 @@ namespace MountAndPet
             if (m_data.reBorn >= Singleton<MAndPManager>.Instance.MaxRebornLevel)
             {
                 OnClose(null);
+                return;
             }
             Cfgpet tDBData = Cfgpet.Get(m_data.ID);
             Cfgpetreborn tCond = null;
@@ -523,9 +524,9 @@ namespace MountAndPet
             string strGrow = "";
             float growRate = 0.0f;
             float quality_Multi = 0.0f;
-            // At reborn level 0 the growth bonus is 0. Any other level needs a config row, and
-            // that row is used without a null check.
-            if (rebirth != 0)
+            // At reborn level 0 or below the growth bonus is 0. Any higher level needs a config
+            // row, and that row is used without a null check.
+            if (rebirth > 0)
             {
                 Cfgpet_rebirth reBirthInfo = Cfgpet_rebirth.GetRebirthByRebirthAndQuality(rebirth, quality);
                 growRate = reBirthInfo.RebirthGrow;
@@ -546,10 +547,9 @@ namespace MountAndPet
         {
             List<PropsDefine> itemAry = battlePet.AttributeList;
             itemAry.Sort(SortPros);
-            // This starts at row 0, which is the growth row, while DisplayAttribute starts the
-            // attribute rows at 1. Here the attribute labels are written starting from the growth
-            // row.
-            int j = 0;
+            // This starts at row 1, after the growth row at 0, just as DisplayAttribute starts the
+            // attribute rows at 1.
+            int j = 1;
             for (int i = 0; i < mCurAry.Count; ++i)
             {
                 PropsDefine ip1 = mCurAry[i];
