@@ -72,11 +72,12 @@ namespace MountAndPet
         #region 公有方法
         /// <summary>
         /// Entry point for new data. The first call subscribes to skill updates and builds the
-        /// buttons. Later calls only refresh the selected skill, so a different pet with a
-        /// different skill count keeps the old buttons.
+        /// buttons. Later calls rebuild the buttons when the pet changes, and otherwise only
+        /// refresh the selected skill.
         /// </summary>
         public void OnUpdatePet(MAPNode info)
         {
+            bool samePet = m_data != null && m_data.ID == info.ID;
             m_data = info;
             if (!isAddUpdateSkill)
             {
@@ -84,6 +85,10 @@ namespace MountAndPet
                 // twice; OnDestroy removes the single subscription.
                 isAddUpdateSkill = true;
                 MAndPManager.Instance.OnUpdatePetSkill += UpdateSkill;
+                InitSkillBtns(m_data);
+            }
+            else if (!samePet)
+            {
                 InitSkillBtns(m_data);
             }
             else
@@ -160,8 +165,7 @@ namespace MountAndPet
         }
         /// <summary>
         /// On release, a right swipe selects the previous skill and a left swipe the next. A
-        /// release with no swipe leaves index at 0, so a plain press on the drag area selects the
-        /// first button.
+        /// release with no swipe changes nothing.
         /// </summary>
         private void BtnOnPress(GameObject obj, bool isPressed)
         {
@@ -193,6 +197,10 @@ namespace MountAndPet
                     {
                         return;
                     }
+                }
+                else
+                {
+                    return;
                 }
                 // Buttons are found by name, not child order, because skipped skills leave gaps in
                 // the index sequence.
@@ -441,9 +449,8 @@ namespace MountAndPet
                         if (cost)
                         {
                             SetBtnState(unlockBtn, true, limit);
-                            // When requirements and cost are both met, the unlock request is sent
-                            // right away, without waiting for a click.
-                            MAndPManager.Instance.RequestPetSkill(1, m_data.ID, skill.m_petSkillId);
+                            // When requirements and cost are both met, the unlock request waits
+                            // for a click on the unlock button.
                         }
                         else
                         {
@@ -693,8 +700,7 @@ namespace MountAndPet
             if (currentSelectSkill == null) return;
             Network.Messages.PetSkillBaseInfo skill = Common.UICustomDataHolder.Get(currentSelectSkill).data as Network.Messages.PetSkillBaseInfo;
             if (skill == null) return;
-            // Request type 2 is used for upgrade and 1 for unlock; ShowSkill's automatic unlock
-            // sends 1 as well.
+            // Request type 2 is used for upgrade and 1 for unlock; ClickUnlockSkill sends 1.
             MAndPManager.Instance.RequestPetSkill(2, m_data.ID, skill.m_petSkillId);
         }
 
