@@ -348,6 +348,10 @@ namespace MountAndPet
                     animation.Play("move");
                 }
             }
+            else if (tran)
+            {
+                GameAssetsLoader.Unload(ref tran);
+            }
         }
 
         private void OnSelected(GameObject go)
