@@ -94,11 +94,11 @@ namespace MountAndPet {
                 // rows throws here.
                 counts[0] = data.info.m_rewardCount1;
                 counts[1] = data.info.m_rewardCount2;
-                // This is unsigned arithmetic, so an end time already in the past wraps to a very
-                // large value instead of going negative.
-                expoitTime = data.info.m_timeEnd - (uint)GameTime.GetCurTime;
+                // This is unsigned arithmetic, so an end time already in the past gives zero
+                // instead of going negative.
+                expoitTime = data.info.m_timeEnd > (uint)GameTime.GetCurTime ? data.info.m_timeEnd - (uint)GameTime.GetCurTime : 0;
                 // A zero m_timeSafe means there is no protection, so the countdown stays off.
-                safeTime = data.info.m_timeSafe == 0 ? 0 : (data.info.m_timeSafe - (uint)GameTime.GetCurTime);
+                safeTime = data.info.m_timeSafe > (uint)GameTime.GetCurTime ? (data.info.m_timeSafe - (uint)GameTime.GetCurTime) : 0;
                 // The check prevents a second repeating invoke when UpdateTerritory runs again
                 // during exploitation.
                 if (!IsInvoking("CountDown")) {
