@@ -57,9 +57,19 @@ namespace MountAndPet
             }
             else 
             {
-                // A panel that is already open is only reactivated. It is not rebuilt, so its
-                // cards keep their earlier state.
+                // A panel that is already open is only reactivated. It is not rebuilt, but the
+                // card at the requested index is shown.
                 panel.rootGameObject.SetActive(true);
+                if (panel.currentTerritory != null)
+                {
+                    panel.currentTerritory.localScale = Vector3.zero;
+                }
+                panel.currentTerritory = panel.territoryPanel.Find(currentIndex.ToString());
+                if (panel.currentTerritory != null)
+                {
+                    panel.currentTerritory.localScale = Vector3.one;
+                }
+                panel.UpdatePointSelectState();
             }
 
             return panel;
@@ -679,7 +689,7 @@ namespace MountAndPet
                 resultCount--;
                 return;
             }
-            else
+            else if (result.activeSelf)
             {
                 ClickResultBtn(null);
             }
