@@ -91,7 +91,6 @@ namespace MountAndPet
 			UIEventListener.Get(m_buttonUpTen.gameObject).onClick += OnButtonUpTen;
 			UIEventListener.Get(m_buttonSave.gameObject).onClick += OnButtonSave;
 			UIEventListener.Get(trans.Find("Stuff").gameObject).onClick += OnButtonStuff;
-			UIEventListener.Get(trans.Find("Stuff").gameObject).onClick += OnButtonStuff;
             UIEventListener.Get(trans.Find("ButtonClose").gameObject).onClick += btnClose;
             UIEventListener.Get(trans.Find("Mask").gameObject).onClick += btnClose;
             arrow = trans.Find("arrow").gameObject;
@@ -139,10 +138,16 @@ namespace MountAndPet
             }
 
 
+            Game.Sig.goods.slot_GoodsUpdateOne -= UpdateItem;
+            Game.Sig.MountAndPet.slot_NoticeUpProps -= Reflush;
+            Game.Sig.MountAndPet.slot_NoticeSaveUpProps -= Reflush;
+            Game.Sig.goods.slot_GoodsUpdateOne += UpdateItem;
+            Game.Sig.MountAndPet.slot_NoticeUpProps += Reflush;
+            Game.Sig.MountAndPet.slot_NoticeSaveUpProps += Reflush;
+
             if (m_data != null)
             {
-                UpdateStuffUI(m_data);
-                Reflush(m_data);
+                Init(m_data);
             }
         }
 
