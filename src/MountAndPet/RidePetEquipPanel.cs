@@ -547,7 +547,6 @@ namespace MountAndPet
 							// The first press sets isOnekeyUpdate only after the player confirms
 							// the cost dialog; later steps in the same chain skip the dialog and
 							// send at once.
-							isOnekeyUpdate = true;
 							
 							ButtonInformation No = new ButtonInformation();
 							No.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
@@ -564,6 +563,7 @@ namespace MountAndPet
 									
 								U2GS_PetStr newdata = new U2GS_PetStr();
 									
+								isOnekeyUpdate = true;
 								newdata.m_equipID = (byte)ID;
 								newdata.m_type = 0;
 								Networker.Instance.SendMessage(newdata);
@@ -808,8 +808,9 @@ namespace MountAndPet
 			
 			bool material = DisplayStuffUI();
 			
-			SetUpBtnState(data.m_equipLv >= LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level) 
-					|| data.m_equipLv >= Database.CfgpetEquipmentLevel.maxLevel ? false : material);
+			PetEquipInfo sel = m_curEquip != null ? m_curEquip : data;
+			SetUpBtnState(sel.m_equipLv >= LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level) 
+					|| sel.m_equipLv >= Database.CfgpetEquipmentLevel.maxLevel ? false : material);
 			
 			CheckLevelUp();
 			
@@ -817,7 +818,7 @@ namespace MountAndPet
 			
 			PlayVFX(m_listEquip.GetChild(index));
 			
-			Database.CfgpetEquipment tdata = Database.CfgpetEquipment.Get(data.m_equipID);
+			Database.CfgpetEquipment tdata = Database.CfgpetEquipment.Get(sel.m_equipID);
 			equipName.text = tdata!=null?tdata.Name:"";
 			equipName.color = Goods.GoodsValue.GetColor(tdata!=null?tdata.quality:0);
 		}
