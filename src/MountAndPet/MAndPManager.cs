@@ -2012,7 +2012,7 @@ namespace MountAndPet
                     }
                     else
                     {
-                        curNum = Goods.BackpackInfoManager.Instance.GetItemCountInBag((int)cfg.need_fragment[0]);
+                        curNum = cfg.need_fragment[0] < 0 ? Goods.BackpackInfoManager.GetItemNum(1, -cfg.need_fragment[0]) : Goods.BackpackInfoManager.Instance.GetItemCountInBag((int)cfg.need_fragment[0]);
                         needNum = (int)cfg.need_fragment[1];
                         if (curNum >= needNum && needNum != 0 && curNum != 0)
                         {

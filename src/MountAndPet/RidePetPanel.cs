@@ -607,9 +607,8 @@ namespace MountAndPet
                             point.gameObject.SetActive(false);//背包中碎片数据小于合成碎片
                         }
                     }
-                    // The bar re-reads the count as a regular item using the mapped id, so for
-                    // wealth-type fragments it can differ from the label above.
-                    uint current = (uint)BackpackInfoManager.GetItemNum(0, id, false);
+                    // The bar uses the same count as the label above.
+                    uint current = (uint)data;
                     // Clamped to full once enough is held. For example, 30 of 50 gives 0.6.
                     progressbar.fillAmount = current >= num2 ? 1 : (float)current / (float)num2;
                 }
@@ -649,9 +648,13 @@ namespace MountAndPet
             }
             else
             {
-                backpackCount = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(cfgInfo.need_fragment[0]);
-                rebornCountNeed = cfgInfo.need_fragment[1];
-                redpointActive = backpackCount >= rebornCountNeed && backpackCount != 0 && rebornCountNeed != 0;
+                int[] needFrag = cfgInfo.need_fragment;
+                if (needFrag != null && needFrag.Length >= 2)
+                {
+                    long fragCount = needFrag[0] < 0 ? (long)(uint)BackpackInfoManager.GetItemNum(1, -needFrag[0]) : Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(needFrag[0]);
+                    rebornCountNeed = needFrag[1];
+                    redpointActive = fragCount >= rebornCountNeed && fragCount != 0 && rebornCountNeed != 0;
+                }
             }
             if ((bool)(redpoint))
                 redpoint.localScale = redpointActive || info.isNewGetPet ? Vector3.one : Vector3.zero;
