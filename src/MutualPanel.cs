@@ -267,13 +267,16 @@ class MutualPanel : UIScene
         grid.repositionNow = true;
     }
 
+    int m_bgBaseHeight = -1;
     void Resize(float height, float width)
     {
         if (m_bg)
         {
-            // Height is added to the current background height, not assigned, so the background
+            // Height is added to the background's base height, not assigned, so the background
             // keeps its base size plus the rows.
-            m_bg.height += (int)height;
+            if (m_bgBaseHeight < 0)
+                m_bgBaseHeight = m_bg.height;
+            m_bg.height = m_bgBaseHeight + (int)height;
             m_bg.width = (int)width;
         }
     }
@@ -294,7 +297,7 @@ class MutualPanel : UIScene
             // to its right; the steps after it pull the position back inside the screen edges.
             if (referenceTransform.x > ScreenTool.width / 2)
             {
-                referenceTransform.x = referenceTransform.x - width / scale * 0.5f;
+                referenceTransform.x = referenceTransform.x - width * 0.5f;
             }
             else
             {
@@ -410,8 +413,8 @@ class MutualPanel : UIScene
                 }
             case TOption.Chat:
                 {
-                    // Checks the scene's name member rather than the selected player's name.
-                    if (string.IsNullOrEmpty(name))
+                    // Nothing is sent when the selected name is empty.
+                    if (string.IsNullOrEmpty(m_selectName))
                         return;
                     Singleton<FriendsManager>.Instance.RequestChatWithOther(m_selectID);
                 }
