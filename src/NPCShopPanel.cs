@@ -68,6 +68,7 @@ public class NPCShopPanel : UIScene
     /// </summary>
     protected LookInfoItem m_curItem = null;
     private int itemMaxCount;
+    private bool m_diamondPair;
 
     private ulong m_npcCode;
 
@@ -169,9 +170,8 @@ public class NPCShopPanel : UIScene
     {
         short inputNum;
         // short.TryParse rejects values above 32767, and any value over m_maxNum is ignored, so
-        // the label keeps the last valid number. Values of zero or below are accepted here because
-        // there is no lower bound check.
-        if (short.TryParse(m_buyNuminput.value, out inputNum) && inputNum <= m_maxNum)
+        // the label keeps the last valid number. Values of zero or below are ignored the same way.
+        if (short.TryParse(m_buyNuminput.value, out inputNum) && inputNum >= 1 && inputNum <= m_maxNum)
         {
             m_curNum = inputNum;
             ShowMoneyNum();
@@ -258,6 +258,7 @@ public class NPCShopPanel : UIScene
                     m_diamond.text = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.BindGold).ToString();
                     moneySprite1.spriteName = "Money";
                     moneySprite2.spriteName = "GoldLock";
+                    m_diamondPair = false;
                     break;
                 case 103:
                 case 105:
@@ -265,11 +266,13 @@ public class NPCShopPanel : UIScene
                     m_diamond.text = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond).ToString();
                     moneySprite1.spriteName = "Diamond";
                     moneySprite2.spriteName = "Diamond_lock";
+                    m_diamondPair = true;
                     break;
             }
         }
         else
         {
+            m_diamondPair = false;
             InitializeWealth();
         }
     }
@@ -358,12 +361,12 @@ public class NPCShopPanel : UIScene
         m_buyNumLabl.text = Convert.ToString(m_curNum);
         // This text is overwritten a few lines down.
         m_needMoney.text = Convert.ToString(m_curNum * m_price);
-        int coinNum = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Gold);
+        int coinNum = LPersistentData.props.GetBaseProp<int>(m_curItem != null && (m_curItem.m_type == 103 || m_curItem.m_type == 105) ? RolebaseAttribute.Diamond : RolebaseAttribute.Gold);
         // Multiplying as a long keeps uint overflow out of the product, but the cast to int can
         // still wrap when the cost is above int.MaxValue.
         int costNum = (int)(m_curNum * (long)m_price);
         string str = "";
-        // Affordability is always checked against Gold, whatever currency the item is priced in.
+        // Affordability is checked against Diamond for items of type 103 or 105, otherwise Gold.
         // Green means the player can afford it, red means they cannot.
         if (coinNum >= costNum)
             str = "{0}/[00ff00]{1}[-]";
@@ -403,6 +406,7 @@ public class NPCShopPanel : UIScene
             m_itemName.text = equip.Name;
             m_itemDescribe.text = TextManager.GetText_S(TextDef.shop_content); 
             m_maxNum = 1;
+            itemMaxCount = 1;
             m_type.text = Goods.GoodsValue.GetEquipType(equip.Class, equip.Type);
         }
         else
@@ -561,14 +565,13 @@ public class NPCShopPanel : UIScene
         {
             if (character.IsLocalPlayer())
             {
-                // Gold and Diamond both update the first label, and the bound currencies update
-                // the second, no matter which pair InitMoney chose.
-                if (type == RolebaseAttribute.Gold || type == RolebaseAttribute.Diamond)
+                // Each balance updates its label only when it belongs to the pair InitMoney chose.
+                if ((type == RolebaseAttribute.Gold && !m_diamondPair) || (type == RolebaseAttribute.Diamond && m_diamondPair))
                 {
                     m_coin.text = ((uint)value).ToString();
                     ShowMoneyNum();
                 }
-                else if (type == RolebaseAttribute.BindGold || type == RolebaseAttribute.BindDiamond)
+                else if ((type == RolebaseAttribute.BindGold && !m_diamondPair) || (type == RolebaseAttribute.BindDiamond && m_diamondPair))
                 {
                     m_diamond.text = ((uint)value).ToString();
                 }
