@@ -10,6 +10,8 @@ public class NewAchievementPanel : UIScene
 
     float m_time;
 
+    bool m_closeScheduled;
+
     public AchievementManager.AchieveItem m_achi;
 
     private UnityEngine.GameObject m_sunOne;
@@ -108,10 +110,10 @@ public class NewAchievementPanel : UIScene
 
         m_time += UnityEngine.Time.deltaTime;
 
-        // From this point on, every frame replays the reverse fade and schedules another close,
-        // since nothing stops it once m_time passes 3s.
-        if (m_time > DelayCloseTime)
+        // Once m_time passes 3s, the reverse fade is played and the close is scheduled a single time.
+        if (m_time > DelayCloseTime && !m_closeScheduled)
         {
+            m_closeScheduled = true;
             tweenalpha.PlayReverse();
             float duration = tweenalpha.duration;
             if (tc == null)
