@@ -16,6 +16,7 @@ public class NewBadgeItemPanel : UIScene
     private UILabel m_badgeName;
     private UISprite m_badgeSp;
     private UISprite m_badgeBgSp;
+    private Coroutine m_closeCoroutine;
 
     /// <summary>
     /// Opens or reuses the single instance and starts its five-second auto-close timer each time it
@@ -105,7 +106,23 @@ public class NewBadgeItemPanel : UIScene
         // The background sprite fills the missing share, so it is empty once the collection is
         // complete.
         this.m_badgeBgSp.fillAmount = Mathf.Clamp01(1f - percent);
-        Common.Root.coro.StartCoroutine(DelayCloseNoClick());
+        if (m_closeCoroutine != null)
+        {
+            Common.Root.coro.StopCoroutine(m_closeCoroutine);
+        }
+        TweenPosition oldTw = rootGameObject.GetComponent<TweenPosition>();
+        if (oldTw != null)
+        {
+            oldTw.ResetToBeginning();
+            oldTw.enabled = false;
+        }
+        TweenScale oldTwScale = rootGameObject.GetComponent<TweenScale>();
+        if (oldTwScale != null)
+        {
+            oldTwScale.ResetToBeginning();
+            oldTwScale.enabled = false;
+        }
+        m_closeCoroutine = Common.Root.coro.StartCoroutine(DelayCloseNoClick());
     }
 
     /// <summary>
@@ -114,22 +131,32 @@ public class NewBadgeItemPanel : UIScene
     /// </summary>
     private void PlayTween()
     {
-        TweenPosition tw = rootGameObject.AddComponent<TweenPosition>();
-        tw.from = rootTransform.position;
+        TweenPosition tw = rootGameObject.GetComponent<TweenPosition>();
+        if (tw == null)
+        {
+            tw = rootGameObject.AddComponent<TweenPosition>();
+        }
+        tw.from = rootTransform.localPosition;
 
         MainPanel mainPanel = Common.UIManager.Instance.FindUISceneByType<MainPanel>(false);
         Transform badgeTr = mainPanel.TopRight.FindChild("ActivityOffset/Achievement");
         if (badgeTr != null && rootTransform != null)
         {
-            // The target is turned into the root's local space before it is given to the tween.
-            tw.to = rootTransform.InverseTransformPoint(badgeTr.position);
+            // The target is turned into the parent's space, where the root's local position lives, before it is given to the tween.
+            tw.to = rootTransform.parent != null ? rootTransform.parent.InverseTransformPoint(badgeTr.position) : badgeTr.position;
 
             tw.duration = TweenDuration;
+            tw.ResetToBeginning();
             tw.PlayForward();
 
-            TweenScale twScale = rootGameObject.AddComponent<TweenScale>();
+            TweenScale twScale = rootGameObject.GetComponent<TweenScale>();
+            if (twScale == null)
+            {
+                twScale = rootGameObject.AddComponent<TweenScale>();
+            }
             twScale.to = new Vector3((float)0.1, (float)0.1, (float)0.1);
             twScale.duration = TweenDuration;
+            twScale.ResetToBeginning();
             twScale.PlayForward();
         }
     }
@@ -143,7 +170,7 @@ public class NewBadgeItemPanel : UIScene
         if (this != null)
         {
             PlayTween();
-            Common.Root.coro.StartCoroutine(DelayCloseAfterTween());
+            m_closeCoroutine = Common.Root.coro.StartCoroutine(DelayCloseAfterTween());
         }
         yield break;
     }
