@@ -201,6 +201,13 @@ public class NewFriendChatPanel : UIScene
 
 		// 停止语音录制
 		TimerUtil.RemoveTimeOut(timerIdStartRecord);
+		if (m_isRecording)
+		{
+			Microphone.End("");
+			m_isRecording = false;
+		}
+		if (m_soundPaused)
+			PauseSound(false);
 	}
 
 	int timerIdStartRecord;
@@ -529,9 +536,11 @@ public class NewFriendChatPanel : UIScene
 
 	void SetHeadAndLV(Transform tran, ulong id, bool isMe)
 	{
-		ChatInfoTrans m_ChatInfoTran = new ChatInfoTrans (id, tran);
-		if (!m_ChatInfoList.Contains (m_ChatInfoTran)) {
-			m_ChatInfoList.Add (m_ChatInfoTran);
+		ChatInfoTrans m_ChatInfoTran = m_ChatInfoList.Find (x => x.trans == tran);
+		if (m_ChatInfoTran == null) {
+			m_ChatInfoList.Add (new ChatInfoTrans (id, tran));
+		} else {
+			m_ChatInfoTran.sendId = id;
 		}
 		SetHeadPic (id, tran.FindChild ("headBg/headIcon").GetComponent<UISprite> (), tran.FindChild ("headBg/HeadTexture").GetComponent<UITexture> ());
 		if (isMe)
@@ -753,8 +762,10 @@ public class NewFriendChatPanel : UIScene
 	
 	float oldBgMusicVolume = 0;
 	float oldOtherMusicVolume = 0;
+	bool m_soundPaused = false;
 	void PauseSound(bool pause)
 	{
+		m_soundPaused = pause;
 		if (pause)
 		{
 			// The volumes are saved only when pausing; a second pause before resuming would
@@ -1185,7 +1196,7 @@ public class NewFriendChatPanel : UIScene
 		StartCoroutine (SetScrollAmount (m_dragScrollView.scrollView));
 
 		// The content nodes are released only after drawing and history checks, so neither step
-		// may keep a reference that outlives this call; CheckHistory stores the same list in
+		// may keep a reference that outlives this call; CheckHistory stores its own copy in
 		// historyChat.
 		for(int i = 0; i < content.Count; i++)
 		{
@@ -1201,9 +1212,9 @@ public class NewFriendChatPanel : UIScene
 		// it whenever the user has scrolled below 0.8.
 		if (m_needUpdateScroll && scroll != null) {
 			if(scroll.isVerticallyFits)
-				scroll.SetDragAmount (0f, 1f, false);
-			else
 				scroll.SetDragAmount (0f, 0f, false);
+			else
+				scroll.SetDragAmount (0f, 1f, false);
 		}
 	}
 
@@ -1470,14 +1481,26 @@ public class NewFriendChatPanel : UIScene
 				if (FriendsManager.Instance.historyChat.Count == 5)
 				{
 					FriendsManager.Instance.historyChat.RemoveAt(0);
-					FriendsManager.Instance.historyChat.Add(content);
+					FriendsManager.Instance.historyChat.Add(CopyNodes(content));
 				}
 				else if (FriendsManager.Instance.historyChat.Count < 5)
 				{
-					FriendsManager.Instance.historyChat.Add(content);
+					FriendsManager.Instance.historyChat.Add(CopyNodes(content));
 				}
 			}
 		}
+	}
+
+	private List<ChatNode> CopyNodes(List<ChatNode> src)
+	{
+		List<ChatNode> copy = new List<ChatNode>(src.Count);
+		for (int i = 0; i < src.Count; ++i)
+		{
+			ChatNode node = ChatManager.Instance.GetEmptyNode();
+			node.Set(src[i]);
+			copy.Add(node);
+		}
+		return copy;
 	}
 
 	float s_lastMaxWorldTipsTime = 0;
