@@ -405,6 +405,13 @@ class NewFriendInfoPanel : UIScene
 			else
 				btn.SetActive(false);
 		}
+		else
+		{
+			rootTransform.FindChild ("Anchor/Button/btns/changeLeader").gameObject.SetActive(false);
+			rootTransform.FindChild ("Anchor/notFriend/btns/changeLeader").gameObject.SetActive(false);
+			rootTransform.FindChild ("Anchor/Button/btns/leave").gameObject.SetActive(false);
+			rootTransform.FindChild ("Anchor/notFriend/btns/leave").gameObject.SetActive(false);
+		}
 
 		//前往家园按钮
 		btn = rootTransform.FindChild ("Anchor/Button/btns/EnterHome").gameObject;
@@ -459,9 +466,9 @@ class NewFriendInfoPanel : UIScene
 			OnClose();
 		};
 
-		// EFriendType_Friend_cross is not in this list, unlike in Init. A cross friend opened here
-		// gets neither button group.
-		rootTransform.Find ("Anchor/notFriend").gameObject.SetActive (m_type == TFriendType.EFriendType_Temp || m_type == TFriendType.EFriendType_None || m_type == TFriendType.EFriendType_Server);
+		// EFriendType_Friend_cross is in this list, as in Init. A cross friend opened here
+		// gets the notFriend group.
+		rootTransform.Find ("Anchor/notFriend").gameObject.SetActive (m_type == TFriendType.EFriendType_Temp || m_type == TFriendType.EFriendType_None || m_type == TFriendType.EFriendType_Server || m_type == TFriendType.EFriendType_Friend_cross);
 		UIEventListener.Get (rootTransform.Find ("Anchor/notFriend/BackSprite").gameObject).onClick = delegate(GameObject o) {
 			OnClose ();
 		};
@@ -472,7 +479,7 @@ class NewFriendInfoPanel : UIScene
 		}
 		// 赞按钮
 		GameObject likeBtn = rootTransform.FindChild("Anchor/Title/likeBtn").gameObject;
-		likeBtn.SetActive(m_type != TFriendType.EFriendType_Server);
+		likeBtn.SetActive(false);
 
 		// 关闭按钮
 		GameObject closeObj = rootTransform.FindChild ("Anchor/Title/Close").gameObject;
@@ -534,6 +541,8 @@ class NewFriendInfoPanel : UIScene
 		//送礼
 		btn = rootTransform.FindChild ("Anchor/notFriend/btns/3gift").gameObject;
 		btn.SetActive(false);
+		rootTransform.FindChild ("Anchor/notFriend/btns/changeLeader").gameObject.SetActive(false);
+		rootTransform.FindChild ("Anchor/notFriend/btns/leave").gameObject.SetActive(false);
 
 		//背板自适应
 		UISprite backSprite = rootTransform.FindChild ("Anchor/notFriend/BackSprite").GetComponent<UISprite>();
