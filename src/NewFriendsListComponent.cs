@@ -42,6 +42,7 @@ public class NewFriendsListComponent : MonoBehaviour
 	public void SetData(Network.Messages.Friend2InfoFormal info, TFriendType type, UIScrollView scrollView)
 	{
 		this.m_data = info;
+		this.m_dataCross = null;
 		this.m_type = type;
 		// Naming the row after the friend id lets other code find a row by id in the hierarchy.
 		base.gameObject.name = info.m_base.m_simple.m_id.ToString();
