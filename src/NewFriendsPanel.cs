@@ -298,6 +298,8 @@ public class NewFriendsPanel : MaximizeBasePanel
                 this.friendToggle.startsActive = true;
                 this.emailToggle.startsActive = false;
                 this.LBSToggle.startsActive = false;
+                this.friendToggle.SetValue(true);
+                this.OnClick_MainToggle(this.friendToggle.gameObject);
                 break;
             case PanelType.Email:
                 this.friendToggle.startsActive = false;
@@ -562,7 +564,9 @@ public class NewFriendsPanel : MaximizeBasePanel
         this.currentChatFriendshipValue.text = info.m_closeness.ToString();
         // Gift and like are offered only for same-server, non-blocked players.
         this.currentChatGift.SetActive(type != TFriendType.EFriendType_Server && type != TFriendType.EFriendType_Black);
+        this.currentChatFriendCharmValue.gameObject.SetActive(true);
         this.currentChatFriendCharmValue.text = info.m_base.m_charm.ToString();
+        this.currentChatLikeCount.gameObject.SetActive(true);
         this.currentChatLikeCount.text = info.m_base.m_like.ToString();
         this.currentChatLike.gameObject.SetActive(type != TFriendType.EFriendType_Server && type != TFriendType.EFriendType_Black);
         // Both handlers capture this info object, so a click always targets the player chosen at
@@ -808,6 +812,7 @@ public class NewFriendsPanel : MaximizeBasePanel
             return;
         }
         System.Collections.Generic.List<Friend2InfoFormal> m_listInfo = msg.m_listInfo;
+        int savedIndex = -1;
         if (NewFriendsPanel.currentChatID != 0uL && Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Friend)
         {
             for (int j = 0; j < m_listInfo.Count; j++)
@@ -815,6 +820,7 @@ public class NewFriendsPanel : MaximizeBasePanel
                 Friend2InfoFormal friend2InfoFormal = m_listInfo[j];
                 if (friend2InfoFormal.m_base.m_simple.m_id == NewFriendsPanel.currentChatID)
                 {
+                    savedIndex = j;
                     break;
                 }
             }
@@ -845,15 +851,14 @@ public class NewFriendsPanel : MaximizeBasePanel
             NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
             newFriendsListComponent.SetData(friendInfo, TFriendType.EFriendType_Friend, component);
             // With no player chosen yet, row 0 becomes the selection on the friend tab. Otherwise
-            // the row whose ID matches currentChatID is selected; row 0 is selected first and a
-            // later match replaces it.
+            // the row whose ID matches currentChatID is selected, or row 0 when no row matches.
             if (NewFriendsPanel.currentChatID == 0uL)
             {
                 if (Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Friend && k == 0)
                 {
                     this.SetCurrentChatObj(friendInfo, gameObject, TFriendType.EFriendType_Friend);
+                    this.chat.InitChatGrid2((friendInfo == null) ? 0uL : friendInfo.m_base.m_simple.m_id);
                 }
-                this.chat.InitChatGrid2((friendInfo == null) ? 0uL : friendInfo.m_base.m_simple.m_id);
             }
             else if (Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Friend)
             {
@@ -862,7 +867,7 @@ public class NewFriendsPanel : MaximizeBasePanel
                     this.SetCurrentChatObj(friendInfo, gameObject, TFriendType.EFriendType_Friend);
                     this.chat.InitChatGrid2((friendInfo == null) ? 0uL : friendInfo.m_base.m_simple.m_id);
                 }
-                else if (k == 0)
+                else if (k == 0 && savedIndex < 0)
                 {
                     this.SetCurrentChatObj(friendInfo, gameObject, TFriendType.EFriendType_Friend);
                     this.chat.InitChatGrid2((friendInfo == null) ? 0uL : friendInfo.m_base.m_simple.m_id);
@@ -985,6 +990,7 @@ public class NewFriendsPanel : MaximizeBasePanel
         if (msg != null && msg.m_listInfo != null)
         {
             System.Collections.Generic.List<Friend2InfoBase> m_listInfo = msg.m_listInfo;
+            int savedIndex = -1;
             if (NewFriendsPanel.currentChatID != 0uL && Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Temp)
             {
                 for (int j = 0; j < m_listInfo.Count; j++)
@@ -992,6 +998,7 @@ public class NewFriendsPanel : MaximizeBasePanel
                     Friend2InfoBase friend2InfoBase = m_listInfo[j];
                     if (friend2InfoBase.m_simple.m_id == NewFriendsPanel.currentChatID)
                     {
+                        savedIndex = j;
                         break;
                     }
                 }
@@ -1036,7 +1043,7 @@ public class NewFriendsPanel : MaximizeBasePanel
                         this.SetCurrentChatObj(friend, gameObject, TFriendType.EFriendType_Temp);
                         this.chat.InitChatGrid2((friend == null) ? 0uL : friend.m_base.m_simple.m_id);
                     }
-                    else if (k == 0)
+                    else if (k == 0 && savedIndex < 0)
                     {
                         this.SetCurrentChatObj(friend, gameObject, TFriendType.EFriendType_Temp);
                         this.chat.InitChatGrid2((friend == null) ? 0uL : friend.m_base.m_simple.m_id);
@@ -1098,6 +1105,7 @@ public class NewFriendsPanel : MaximizeBasePanel
             }
             return;
         }
+        int savedIndex = -1;
         if (NewFriendsPanel.currentChatID != 0uL && Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Server)
         {
             for (int j = 0; j < list.Count; j++)
@@ -1105,6 +1113,7 @@ public class NewFriendsPanel : MaximizeBasePanel
                 Friend2InfoCross friend2InfoCross = list[j];
                 if (friend2InfoCross.m_id == NewFriendsPanel.currentChatID)
                 {
+                    savedIndex = j;
                     break;
                 }
             }
@@ -1138,7 +1147,7 @@ public class NewFriendsPanel : MaximizeBasePanel
                     this.SetCurrentChatObj(crossInfo, gameObject, TFriendType.EFriendType_Server);
                     this.chat.InitChatGrid2((crossInfo == null) ? 0uL : crossInfo.m_id);
                 }
-                else if (k == 0)
+                else if (k == 0 && savedIndex < 0)
                 {
                     this.SetCurrentChatObj(crossInfo, gameObject, TFriendType.EFriendType_Server);
                     this.chat.InitChatGrid2((crossInfo == null) ? 0uL : crossInfo.m_id);

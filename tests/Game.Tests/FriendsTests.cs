@@ -74,6 +74,7 @@ namespace Game.Tests
         [Fact]
         public void BrowseTheFriendTempAndBlackLists()
         {
+            NewFriendsPanel.currentChatID = 0; // no chat player kept from an earlier test: the first friend is picked
             int mark = OpenFriends();
             // The pages and the lists' tabs say what they hold; the side list's templates stay hidden.
             Assert.Equal("Friends", m_game.Label("NewFriendsPanel/PublicUI/TopLeft/PageName"));
