@@ -740,6 +740,16 @@ public class NewMarriagePanel : UIScene
                     // The load is async; a null result leaves no model in place.
                     if (trans != null)
                     {
+                        if (this == null)
+                        {
+                            GameAssetsLoader.Unload(ref trans);
+                            return;
+                        }
+                        if (ringModel != null)
+                        {
+                            ringModel.parent = null;
+                            GameAssetsLoader.Unload(ref ringModel);
+                        }
                         trans.parent = ringPoint.parent;
                         trans.localScale = new Vector3(100, 100, 100);
                         trans.position = ringPos;
@@ -894,6 +904,10 @@ public class NewMarriagePanel : UIScene
                 // The next value is read by the same index i, so it relies on the next row listing
                 // its shared properties in the same order as the current row.
                 nextTrans.Find("label").GetComponent<UILabel>().text = (nextConfig.Property[i][1] - value).ToString();
+            }
+            else
+            {
+                nextTrans.gameObject.SetActive(false);
             }
         }
 
