@@ -620,7 +620,12 @@ public class NewTeamHallPanel : MaximizeBasePanel
 
                 if (!isFriend)
                 {
+                    bool guildShown = i > 0 && guildFlag.activeSelf;
                     isFriend = SetFriendAndGuildFlag(info, friendFlag, guildFlag);
+                    if (!isFriend && guildShown)
+                    {
+                        guildFlag.SetActive(true);
+                    }
                 }
             }
             else
@@ -666,7 +671,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
         tittles.Add(tittle);
 
         flag++;
-        CreatDailyForDate(level, requestMapID, level, out tittle);
+        CreatDailyForDate(level, requestMapID, flag, out tittle);
         tittles.Add(tittle);
 
         flag++;
@@ -892,6 +897,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
         int  type = (int)TeamCopyType.DateStage;
 
         List<DateUndergroundManager.AppointmentDataInfo> appoInfos = Singleton<DateUndergroundManager>.Instance.AppointmentDateInfos;
+        bool hasTittle = false;
         for (int i = 0; i < appoInfos.Count; i++)
         {
             int mapid = appoInfos[i].cfg.mapid;
@@ -901,9 +907,10 @@ public class NewTeamHallPanel : MaximizeBasePanel
             if (level >= map.playerEnter_MinLevel)
             {
 
-                if (i == 0)
+                if (!hasTittle)
                 {
                     CreatCopyTittle(type.ToString(), mgr.CopyTypeStr(type), type);
+                    hasTittle = true;
                 }
                 GameObject selObj = null;
                 GameObject newCopy = CreatCopy(map.id.ToString(), level, map, type, out selObj);
