@@ -984,11 +984,21 @@ public class NewTeamPanel : MaximizeBasePanel
                     models[i] = null;
                 }
 
-                // teamList entries are removed by slot index, which assumes entries stay in slot
-                // order.
+                // teamList entries are removed by player id, dropping any player no longer in the
+                // team.
                 if (teamList.Count > i)
                 {
-                    teamList.RemoveAt(i);
+                    teamList.RemoveAll(t =>
+                    {
+                        for (int k = 0; k < mgr.myTeamInfo.m_infos.Count; k++)
+                        {
+                            if (mgr.myTeamInfo.m_infos[k].m_playerID == t.sendId)
+                            {
+                                return false;
+                            }
+                        }
+                        return true;
+                    });
                 }
 
                 info.SetActive(false);
