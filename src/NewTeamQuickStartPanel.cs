@@ -81,8 +81,25 @@ public class NewTeamQuickStartPanel : UIScene
         else
         {
             s.gameObject.SetActive(true);
+            s.ResetReadyCheck();
         }
         return s;
+    }
+
+    private void ResetReadyCheck()
+    {
+        count = Time.time;
+        updateFlag = true;
+        updateOverTimeFlag = false;
+        enterTips.SetActive(false);
+        cancelBtn.SetActive(true);
+        okBtn.SetActive(true);
+        process.gameObject.SetActive(true);
+        bool canAnswer = !mgr.IsLeader();
+        cancelBtn.GetComponent<UISprite>().color = canAnswer ? Color.white : Color.grey;
+        cancelBtn.GetComponent<BoxCollider>().enabled = canAnswer;
+        okBtn.GetComponent<UISprite>().color = canAnswer ? Color.white : Color.grey;
+        okBtn.GetComponent<BoxCollider>().enabled = canAnswer;
     }
 
 
