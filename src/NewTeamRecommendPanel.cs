@@ -53,11 +53,17 @@ public class NewTeamRecommendPanel : UIScene
     /// </summary>
     public static NewTeamRecommendPanel Open(ulong furnitureId = 0, int mID = 0)
     {
+        bool modeChanged = isFurnitureInvite != (furnitureId != 0);
         isFurnitureInvite = (furnitureId != 0);
         furnitureUid = furnitureId;
         mapID = mID;
 
         NewTeamRecommendPanel s = UIManager.Instance.FindUISceneByType<NewTeamRecommendPanel>(false);
+        if (s != null && modeChanged)
+        {
+            s.OnClosed();
+            s = null;
+        }
         if (s == null)
         {
             if (mapID == 0)
@@ -71,8 +77,8 @@ public class NewTeamRecommendPanel : UIScene
         }
         else
         {
-            // Reactivating an existing instance skips OnUIResLoaded, so a mode change in this call
-            // only affects ClickInvite.
+            // Reactivating an existing instance skips OnUIResLoaded; a mode change reopens the
+            // panel above instead.
             s._rootGameObject.SetActive(true);
         }
         return s;
@@ -286,6 +292,11 @@ public class NewTeamRecommendPanel : UIScene
                 inviteBtn.GetComponent<BoxCollider>().enabled = true;
                 UICustomDataHolder.Get(inviteBtn).data = player;
                 UIEventListener.Get(inviteBtn).onClick = ClickInvite;
+                NewFriendChatPanel.ChatInfoTrans info1 = new NewFriendChatPanel.ChatInfoTrans(player.props.id, t);
+                if (!m_teamList.Contains(info1))
+                {
+                    m_teamList.Add(info1);
+                }
                 OnPicDownloadHandler(player.props.id);
                 index++;
             }
