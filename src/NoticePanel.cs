@@ -191,6 +191,7 @@ public class NoticePanel : UIScene
     [SerializeField]
     private UITexture m_noticeTexture;
     Int32 m_curShowTextureSite = 0;
+    Texture2D m_loadedPicTexture = null;
 
 
     #region 活动页面
@@ -371,6 +372,12 @@ public class NoticePanel : UIScene
                 TextureLoader.UnloadTexture(ref texture); // 场景销毁 释放内存
                 m_npcBGTexture.mainTexture = null;
             }
+        }
+
+        if(m_loadedPicTexture != null)
+        {
+            Destroy(m_loadedPicTexture);
+            m_loadedPicTexture = null;
         }
 
         if(m_cacheEventComponent != null)
@@ -631,8 +638,8 @@ public class NoticePanel : UIScene
                 if(!string.IsNullOrEmpty(newContent))
                 {
                     m_updateGameLabel.text = Cfgserverstrings.ParseNotice(newContent);
-                    // Color takes 0..1 components, so values of 95, 62 and 33 all clamp to white.
-                    m_updateGameLabel.color = new Color(95, 62, 33);
+                    // Color takes 0..1 components, so each channel is divided by 255.
+                    m_updateGameLabel.color = new Color(95f / 255f, 62f / 255f, 33f / 255f);
                     m_updateGameLabel.ResizeCollider();
                 }
             }
@@ -708,10 +715,8 @@ public class NoticePanel : UIScene
                                             }
 
                                             // This runs once per reward entry with the same key,
-                                            // so whether a notice with several rewards works
-                                            // depends on how DictionaryOptimised_NormalType.Add
-                                            // handles a duplicate key.
-                                            newEventItem.items.Add((byte)ItemType.ITEMTYPE_PROPERTY, rewardsItems);
+                                            // so the indexer sets it rather than adding it again.
+                                            newEventItem.items[(byte)ItemType.ITEMTYPE_PROPERTY] = rewardsItems;
                                         }
                                     }
 
@@ -763,6 +768,9 @@ public class NoticePanel : UIScene
             aTexture.LoadImage(buffer);
         }
 
+        if(m_loadedPicTexture != null)
+            Destroy(m_loadedPicTexture);
+        m_loadedPicTexture = aTexture;
         trans.mainTexture = aTexture;
     }
 
@@ -1009,8 +1017,8 @@ public class NoticePanel : UIScene
         if(m_aboutGameLabel != null)
         {
             m_aboutGameLabel.enabled = showByCommand_qq;
-            // Color components are clamped to 0..1, so these values give white.
-            m_aboutGameLabel.color = new Color(95, 62, 33);
+            // Color components are clamped to 0..1, so each channel is divided by 255.
+            m_aboutGameLabel.color = new Color(95f / 255f, 62f / 255f, 33f / 255f);
             if(showByCommand_qq)
                 m_aboutGameLabel.ResizeCollider();
         }
