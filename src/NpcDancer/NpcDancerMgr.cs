@@ -203,7 +203,7 @@ namespace NpcDancer
             if (arrDancers.Count == 0) return;
             UnityEngine.Random.InitState((int)Time.realtimeSinceStartup * 1000);
             //随机一个说话内容
-            Cfgnpcdancer data = arrDancers[UnityEngine.Random.Range(0, arrDancers.Count - 1)];
+            Cfgnpcdancer data = arrDancers[UnityEngine.Random.Range(0, arrDancers.Count)];
             if (data == null) return;
 
             // A leading "!" marks dialogue that every dancer says at once. The marker is stripped
@@ -215,7 +215,7 @@ namespace NpcDancer
         private void TriggerTalkOnFlying()
         {
             if (mTalk != null && mTalk.BeginTalk) return;
-            UnityEngine.Random.InitState((int)Time.realtimeSinceStartup * 1000);
+            UnityEngine.Random.InitState((int)(Time.realtimeSinceStartup * 1000));
             // Checked every frame while no talk is running, so a roughly 1 in 7 chance per frame
             // starts new chatter almost right away.
             if( UnityEngine.Random.Range(1,100)%7==0)TriggerTalk(mState);
