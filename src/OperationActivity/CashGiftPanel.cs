@@ -173,8 +173,9 @@ namespace OperationActivity
             {//请求当前玩家买了什么
                 Singleton<OperationActivityManager>.Instance.RequestBusinessInfo(OperationActivityType.CashGiftBag);
             }
-            // The handler is removed again in OnPreDestroy. Each call here adds one more
-            // subscription.
+            // The handler is removed again in OnPreDestroy. Any earlier subscription is removed
+            // first, so at most one is held.
+            Singleton<OperationActivityManager>.Instance.OnPlayerBusinessInfoBack -= ReceivePlayerData;
             Singleton<OperationActivityManager>.Instance.OnPlayerBusinessInfoBack += ReceivePlayerData;
         }
 
@@ -236,8 +237,9 @@ namespace OperationActivity
                 case OperationActivityType.CashGiftBag:
                 case OperationActivityType.OnlinePromotion:
                     // The limit is read from the first online promotion entry for both message
-                    // types, so that list must be non-empty whenever either reply arrives.
-                    OnePanelNum = Singleton<OperationActivityManager>.Instance.GetDataByType(OperationActivityType.OnlinePromotion)[0].business.m_claimNum;
+                    // types, when that list has an entry.
+                    var promotions = Singleton<OperationActivityManager>.Instance.GetDataByType(OperationActivityType.OnlinePromotion);
+                    if (promotions != null && promotions.Count > 0) OnePanelNum = promotions[0].business.m_claimNum;
                     if (type == OperationActivityType.OnlinePromotion)
                     {
                         // A "don't show today" choice also stops an opened-by-reply promotion.
@@ -384,7 +386,7 @@ namespace OperationActivity
             GameObject cloneObj = ListPanel.FindChild("Clone").gameObject;
             // Rows are ordered by ascending pack id. The sale period below is taken from the first
             // pack after this sort.
-            ListPanelInfo.Sort(delegate(OperationActivityInfo a, OperationActivityInfo b) { return a.business.m_id <= b.business.m_id ? -1 : 1; });
+            ListPanelInfo.Sort(delegate(OperationActivityInfo a, OperationActivityInfo b) { return a.business.m_id < b.business.m_id ? -1 : (a.business.m_id > b.business.m_id ? 1 : 0); });
 
 
             // Start and end times are seconds counted from GameTime.beginAt. For example, 3600
