@@ -138,8 +138,8 @@ namespace OperationActivity
             {
                 return;
             }
-            // Rebuilds the tier list and selection; it may close the panel and leave CurPanelInfo
-            // unchanged when every tier is claimed, so only a non-null CurPanelInfo leads to
+            // Rebuilds the tier list and selection; it may close the panel and clear CurPanelInfo
+            // when every tier is claimed, so only a non-null CurPanelInfo leads to
             // drawing.
             GetCurPlayerIndex();
 
@@ -297,7 +297,11 @@ namespace OperationActivity
             {
                 return;
             }
-            UIManager.Instance.FindUISceneByType<FristRechargePanel>(false).Clear();
+            FristRechargePanel pb = UIManager.Instance.FindUISceneByType<FristRechargePanel>(false);
+            if (pb != null)
+            {
+                pb.Clear();
+            }
             Singleton<OperationActivityManager>.Instance.RequestBusinessInfo(OperationActivityType.FirstRecharge);
         }
 
@@ -435,6 +439,7 @@ namespace OperationActivity
             if (_infolist.Count <= 0)
             {
                 //已经领取完毕
+                CurPanelInfo = null;
                 Close();
                 return;
             }
