@@ -30,9 +30,13 @@ namespace OperationActivity
             }
             else
             {
-                // When the panel already exists it is only reactivated. The new mType is not
-                // applied to it here.
+                // When the panel already exists it is reactivated and switched to the requested
+                // tab, if one was given.
                 panel.gameObject.SetActive(true);
+                if (type != OperationActivityType.Undefine)
+                {
+                    panel.SetOpenPage(type);
+                }
             }
             return panel;
         }
@@ -225,7 +229,7 @@ namespace OperationActivity
                     continue;
                 }
                 info = infoList[0];
-                if (!info.isValid)
+                if (!info.isValid && !(type == OperationActivityType.GrowthFundActive && IsValidToggle(OperationActivityType.GrowthFundGet)))
                 {
                     DestroyToggle(type);
                 }
@@ -368,8 +372,11 @@ namespace OperationActivity
                     return;
                 }
             }
-            // Falls back to the first tab. This assumes at least one toggle is left, because
-            // GetChild(0) throws on an empty list.
+            // Falls back to the first tab when at least one toggle is left.
+            if (togglelist.childCount == 0)
+            {
+                return;
+            }
             togglelist.GetChild(0).GetComponent<UIToggle>().SetValue(true);
             OnClick_MainToggle(togglelist.GetChild(0).gameObject);  // 点击开启页面
         }
@@ -444,6 +451,10 @@ namespace OperationActivity
                     }
                     if (tagetTran != null)
                         UIVFXRenderQueue.SetUIVFXRenderQueue(vfx, tagetTran.GetComponent<UIWidget>(), isFront);
+                }
+                else if (vfx != null)
+                {
+                    VFXManager.Instance.Unload(vfx);
                 }
             }, new object[0]);
         }
