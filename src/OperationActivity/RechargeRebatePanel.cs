@@ -38,6 +38,9 @@ namespace OperationActivity
         List<OperationActivityInfo> m_curGettedList;
 
         string[] textureName = { "Tittle_1", "Tittle_2" };
+
+        Dictionary<UITexture, string> m_texturePath = new Dictionary<UITexture, string>();
+        HashSet<Texture> m_localTextures = new HashSet<Texture>();
         
         public enum ActivityState
         {
@@ -95,7 +98,7 @@ namespace OperationActivity
             string[] textures = m_curInfoList[0].business.m_pic.Split('|');
             // When m_picType is 1 the two parts are file paths read from local disk. Otherwise
             // they are names under Textures/Recharge. In both cases these requests are started
-            // after the default title loads, so whichever finishes last sets the texture.
+            // after the default title's, so the later request wins whichever finishes last.
             if (m_curInfoList[0].business.m_picType == 1)
             {
                 StartCoroutine(LoadLocalTexture(m_title, textures[0]));
@@ -127,26 +130,44 @@ namespace OperationActivity
         
         public IEnumerator LoadLocalTexture(UITexture mTexture, string filePath)
         {
-            WWW www = new WWW("file://" + filePath);
+            string url = "file://" + filePath;
+            m_texturePath[mTexture] = url;
+            WWW www = new WWW(url);
             yield return www;
-            // The texture is applied only if the target still exists. Otherwise the downloaded
-            // texture is destroyed so it does not leak.
-            if (mTexture != null)
-                mTexture.mainTexture = (Texture2D)www.texture;
+            Texture2D tex = www.texture;
+            www.Dispose();
+            string latest;
+            // The texture is applied only if the target still exists and this is its latest
+            // request. Otherwise the downloaded texture is destroyed so it does not leak.
+            if (mTexture != null && m_texturePath.TryGetValue(mTexture, out latest) && latest == url)
+            {
+                m_localTextures.Add(tex);
+                ApplyTexture(mTexture, tex);
+            }
             else
-                UnityEngine.Object.Destroy(www.texture);
+                UnityEngine.Object.Destroy(tex);
+        }
+
+        private void ApplyTexture(UITexture target, Texture2D tex)
+        {
+            Texture old = target.mainTexture;
+            target.mainTexture = tex;
+            if (old != null && old != tex && m_localTextures.Remove(old))
+                UnityEngine.Object.Destroy(old);
         }
 
         private void LoadTexture(UITexture bgTexture, string path)
         {
+            m_texturePath[bgTexture] = path;
             TextureLoader.AsyncLoadTexture(path, delegate (UnityEngine.Object retObject)
             {
                 Texture2D tmpTex = retObject as Texture2D;
+                string latest;
                 // A loaded texture that cannot be applied, because the target is gone or the asset
-                // is not a Texture2D, is unloaded rather than kept.
-                if (bgTexture != null && tmpTex != null)
+                // is not a Texture2D, or a newer request replaced it, is unloaded rather than kept.
+                if (bgTexture != null && tmpTex != null && m_texturePath.TryGetValue(bgTexture, out latest) && latest == path)
                 {
-                    bgTexture.mainTexture = tmpTex;
+                    ApplyTexture(bgTexture, tmpTex);
                 }
                 else
                 {
@@ -458,7 +479,7 @@ namespace OperationActivity
         {
             // Updates for other event types are ignored, so a panel showing top-up tiers is not
             // redrawn with spending data.
-            if (type == m_curType)
+            if (type == m_curType && m_curInfoList != null)
             {
                 m_curPlayerInfo = info;
                 DivideInfo();
