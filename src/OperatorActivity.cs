@@ -258,6 +258,7 @@ public class OperatorActivity : MonoBehaviour
       }
       if (_goodsContainer != null)
       {
+        _goodsContainer.gameObject.SetActive(true);
         SetupGrid(_goodsContainer, 0, data.m_exchangeArg, data.m_exchangeNum, false, false);
         UIGrid _gridObj = _goodsContainer.GetComponent<UIGrid>();
         if (_gridObj)
@@ -279,6 +280,7 @@ public class OperatorActivity : MonoBehaviour
       }
       if (_money != null)
       {
+        _money.gameObject.SetActive(true);
         Transform _sprite = _money.FindChild("Item");
         // For Gold, m_exchangeArg holds a WealthType, not an item ID; it is mapped to the item ID
         // used for the icon and tip.
@@ -379,7 +381,7 @@ public class OperatorActivity : MonoBehaviour
     {
       Res.ResManager.Instance.LoadAsset(KEffectPrefab, (go, retPath, arr) =>
       {
-        if (go != null)
+        if (go != null && m_effect == null)
         {
           m_effect = (Instantiate(go) as GameObject).transform;
           m_effect.name = "effect";
