@@ -412,6 +412,10 @@ public class OtherHeadPanel : UIScene {
             level = character.props.GetBaseProp<int>(RolebaseAttribute.Level);
             curRole = TargetDefine.Atcion;
         }
+        // A target that is not a player has no portrait, so a late download for the previous
+        // player must not match.
+        if (!(character is Player))
+            m_roleId = 0;
         ResetComponentPosition();
         SetHeadMes(name, level, percent, curRole, character);
 
@@ -441,6 +445,7 @@ public class OtherHeadPanel : UIScene {
         // Binds the widgets now if SetRole arrives before the delayed init timer has fired.
         if (m_headbg == null)
         {
+            TimerUtil.RemoveTimeOut(m_timeindex);
             DelayInit();
         }
         m_headbg.spriteName = curRole == TargetDefine.Boss ? boss_headBg_Spr : unBoss_headBg_Spr;
@@ -877,6 +882,8 @@ public class OtherHeadPanel : UIScene {
                 UIResourPath.SetAllIcon(ResourceType.Skill, bg, buff.BuffICON.ToString());
                 UIResourPath.SetAllIcon(ResourceType.Skill, icon, buff.BuffICON.ToString());
                 Buff NowBuff = m_character.buffCache.FindBuffByID(node.m_id);
+                if (NowBuff == null)
+                    continue;
                 double TotalTime = (buff.BuffDuration[0] + (double)buff.BuffDuration[1] * (double)(NowBuff.m_level - 1)) / 1000.0;
                 float fRemainTime = (float)(node.m_remainTime / 1000.0);
                 if (node.m_remainTime > 0)
