@@ -73,7 +73,7 @@ public class PathHintMgr : MonoBehaviour
 			//鼠标控制走一段距离后停止时
 			Vector2 curPos = player.position2d;
 			//删除VFX
-			if (Vector2.Distance(curPos, m_pathNodeList[m_pathNodeList.Count - 1].pos) < m_disCondition)
+			if (m_pathNodeList.Count > 0 && Vector2.Distance(curPos, m_pathNodeList[m_pathNodeList.Count - 1].pos) < m_disCondition)
 			{
 				ClearPathList(false);
 			}
@@ -179,16 +179,23 @@ public class PathHintMgr : MonoBehaviour
 				lastNode = true;
 			}
 
-			// The load callback may run later. lastNode and lastRotation are captured by
-			// reference, so the values the callback sees depend on when it runs, and list order
+			// The load callback may run later. lastRotation is captured by
+			// reference, so the value the callback sees depends on when it runs, and list order
 			// follows callback order.
+			bool isLastNode = lastNode;
+			System.Collections.Generic.List<PathNode> nodeList = m_pathNodeList;
 			UniScene.VFXManager.Instance.LoadVFX<VFXffect>(m_vfxPath, false, (vfx, arrobj) =>
 			{
 				if (vfx != null)
 				{
+					if (nodeList != m_pathNodeList)
+					{
+						UniScene.VFXManager.Instance.Unload(vfx);
+						return;
+					}
 					vfx.gameObject.layer = 18;
 					vfx.transform.position = vfxPos;
-					if (!lastNode)
+					if (!isLastNode)
 					{
 						vfx.transform.LookAt(nextPos);
 						lastRotation = vfx.transform.rotation;
@@ -196,6 +203,7 @@ public class PathHintMgr : MonoBehaviour
 					{
 						vfx.transform.rotation = lastRotation;
 					}
+					vfx.gameObject.SetActive(!m_isCinemaPlaying);
 					PathNode pathNode = new PathNode(new Vector2(vfxPos.x, vfxPos.z), vfx);
 					m_pathNodeList.Add(pathNode);
 				}
@@ -217,7 +225,8 @@ public class PathHintMgr : MonoBehaviour
 			UniScene.VFXManager.Instance.Unload(m_pathNodeList[i].indicator);
 			m_pathNodeList.RemoveAt(i);
 		}
-		m_pathNodeList.Clear();
+		// A new list, so markers of the cleared path that are still loading see it changed.
+		m_pathNodeList = new System.Collections.Generic.List<PathNode>();
 		m_showPath = false;
 		if (need)
 		{
@@ -335,13 +344,20 @@ public class PathHintMgr : MonoBehaviour
 				lastNode = true;
 			}
 
+			bool isLastNode = lastNode;
+			System.Collections.Generic.List<PathNode> nodeList = m_pathNodeList;
 			UniScene.VFXManager.Instance.LoadVFX<VFXffect>(m_vfxPath, false, (vfx, arrobj) =>
 			{
 				if (vfx != null)
 				{
+					if (nodeList != m_pathNodeList)
+					{
+						UniScene.VFXManager.Instance.Unload(vfx);
+						return;
+					}
 					vfx.gameObject.layer = 18;
 					vfx.transform.position = vfxPos;
-					if (!lastNode)
+					if (!isLastNode)
 					{
 						vfx.transform.LookAt(nextPos);
 						lastRotation = vfx.transform.rotation;
