@@ -96,8 +96,8 @@ namespace PelnoTra
 					m_announceCfg = Database.CfgBuffAnnounce.Get(cfg.Announce);
 				}
 
-				// Integer division before conversion: a delay of 1500 gives 1, not 1.5.
-				m_delayTime = buffCfg.BuffDelay / 1000;
+				// Milliseconds to seconds: a delay of 1500 gives 1.5.
+				m_delayTime = buffCfg.BuffDelay / 1000f;
 			}
 		}
 
@@ -224,6 +224,7 @@ namespace PelnoTra
 		public UniScene.SlotTool.Slot m_slot;
         public UInt32        m_vfxId;
         private UInt32       m_vfxAsyncGUID;
+        private static UInt32 s_vfxAsyncSeq;
         public BuffCache     OwnerCache;
         public Character     Owner
         {
@@ -311,6 +312,8 @@ namespace PelnoTra
                         {
                             // The dummy asset is loaded first, then released, and only then is the
                             // real effect played from the callback.
+                            m_vfxAsyncGUID = ++s_vfxAsyncSeq;
+                            UInt32 asyncGuid = m_vfxAsyncGUID;
                             Singleton<VFXManager>.Instance.LoadVFX<VFXffect>(dummyAssetPath, false, delegate(VFXffect vfx, object[] arr)
                             {
                                 if (vfx != null)
@@ -318,6 +321,11 @@ namespace PelnoTra
                                     // 释放Dummy特效
                                     vfx.Finish(false);
                                 }
+                                if (m_vfxAsyncGUID != asyncGuid)
+                                {
+                                    return;
+                                }
+                                m_vfxAsyncGUID = 0;
 								buffVfxTemperature += 0.5f;
 								UniScene.VFX.VFXHelper.PlayEntitySlotVFX(this.Owner, m_sfx, m_slot, out m_vfxId, true, default(UnityEngine.Vector3?), 1f, m_scale, UniScene.ModelLODLevel.None);
 
