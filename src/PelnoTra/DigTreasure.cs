@@ -33,7 +33,7 @@ namespace PelnoTra
         protected override uint CheckTransImp(float _dt)
         {
             // Once reading finishes, one item is used and the state goes to Idle; while still
-            // reading it stays in Interact.
+            // reading it stays in DigTreasure.
             if (m_readTime >= m_maxReadTime)
             {
                 Network.Messages.U2GS_UseItem FormRequestUseItem = new Network.Messages.U2GS_UseItem();
@@ -43,7 +43,7 @@ namespace PelnoTra
                 return (uint)EntityState.Idle;
 
             }
-            return (uint)EntityState.Interact;
+            return (uint)EntityState.DigTreasure;
         }
 
     }
