@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using PelnoTra;
 using UniScene;
 using Database;
@@ -128,16 +129,16 @@ namespace PelnoTra.FSM.Dash
                         // to 6 units at speed 5 gives 1.2 seconds.
                         dashGCD = (endPoint - host.position2d).magnitude / dashSpeed;
                         //使用位移接口，让玩家位移
-                        if (host.Action_Dash(endPoint))
+                        bool dashStarted = host.Action_Dash(endPoint);
+                        if (dashStarted)
                         {
                             // Energy is charged and lastDashTime is moved forward only when the
                             // character really starts the dash.
                             SaveDashStatus(host, dashCost, dashCD, dashGCD);
                         }
-                        // The icon cooldown starts even if Action_Dash refused, as long as a
-                        // facing direction existed.
+                        // The icon cooldown starts only when Action_Dash accepted the dash.
                         var skillCDShower = UnityUtils.RequireComponent<SkillCDShow>(dashSkillIcon);
-                        if (skillCDShower != null)
+                        if (dashStarted && skillCDShower != null)
                         {
                             // SkillCDShow works in milliseconds, so a 5 second CD becomes 5000.
                             var CD = dashCD * 1000;
@@ -234,8 +235,8 @@ namespace PelnoTra.FSM.Dash
 
             var setUp = Cfgglobalsetup.Get("rollspeed");
             // float.Parse throws if setpara is null or not a number, and it parses using the
-            // current culture.
-            if (setUp != null) dashSpeed = float.Parse(setUp.setpara);
+            // invariant culture.
+            if (setUp != null) dashSpeed = float.Parse(setUp.setpara, CultureInfo.InvariantCulture);
             switch ((Career)career)
             {
                 case Career.Warrior:
@@ -318,7 +319,7 @@ namespace PelnoTra.FSM.Dash
         {
             if (setUp != null && setUp.setpara != null)
             {
-	            return float.Parse(setUp.setpara);
+	            return float.Parse(setUp.setpara, CultureInfo.InvariantCulture);
             }
             return 0;
         }
