@@ -87,9 +87,8 @@ namespace PelnoTra
             // distance, clamped to 35, and easing to 0 as the player arrives.
             float factor = Mathf.Min(1.0f, Vector3.Distance(_localPlayer.position, destinationPos) / distance) * 45f;
             _localPlayer.rotation = _localPlayer.rotation * Quaternion.Euler(Mathf.Clamp(-factor, -35f, 35f), 0, 0);
-            // Uses the fixed timestep instead of the frame delta, so speed depends on the frame
-            // rate.
-            tmpV = Vector3.forward * Time.fixedDeltaTime * rememberSpeed;
+            // Scales movement by the frame delta, so speed does not depend on the frame rate.
+            tmpV = Vector3.forward * _dt * rememberSpeed;
             tmpV.y = Vector3.forward.y * Time.fixedDeltaTime * verticalSpeed;
             tmpV.x = Vector3.forward.x * Time.fixedDeltaTime * horizontalSpeed;
             _localPlayer.Translate(tmpV);
@@ -120,7 +119,7 @@ namespace PelnoTra
             // Snaps the player to the exact destination, since movement stops within 15 units of
             // it.
             _localPlayer.position = destinationPos;
-            _localPlayer.rotation = Quaternion.Euler(0, _localPlayer.rotation.y, 0);
+            _localPlayer.rotation = Quaternion.Euler(0, _localPlayer.rotation.eulerAngles.y, 0);
             PlayerController playerController = (m_host as LocalPlayer).actionCmdController as PlayerController;
             // A pending move-to target, if any, replaces the destination for the next move.
             if (playerController.blackboard.ContinueMoveToTarget != Vector3.zero)
