@@ -95,7 +95,7 @@ namespace PelnoTra
                 }
                 // Falls back to idle when no animation was chosen or when playing the chosen one
                 // failed.
-                if (string.IsNullOrEmpty(anim) || anim != AnimName_Idle && anim != (string.Empty))
+                if (anim == null || anim != AnimName_Idle && anim != (string.Empty))
                 {
                     if (m_host.Play(AnimName_Idle, WrapMode.Loop, (anim != null), 0.2f))
                     {
