@@ -56,8 +56,8 @@ namespace PelnoTra
 		}
 
 		/// <summary>
-		/// Clears persistent player data before destroying the node; _root is left to Unity's null
-		/// check.
+		/// Clears persistent player data before destroying the node; the cached _root is dropped with
+		/// it.
 		/// </summary>
 		public static void Destroy()
 		{
@@ -67,6 +67,7 @@ namespace PelnoTra
 			{
 				GameObject.Destroy(_node);
 				_node = null;
+				_root = null;
 			}
 		}
 
