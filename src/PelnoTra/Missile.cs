@@ -220,6 +220,8 @@ namespace PelnoTra
 					// Without action linking, everything arrives at once: excuted jumps to the
 					// last damage entry, so one call applies the final value. Example: 3 entries
 					// gives index 2, then excuted becomes 3.
+					if (ret.excuted > (result.m_damageHp.Count > 1 ? (result.m_damageHp.Count - 1) : 0))
+						continue;
 					ret.excuted = result.m_damageHp.Count > 1 ? (result.m_damageHp.Count - 1) : 0;
 					PlayOnHitWithResult(result);
 					owner.OnHandleAttackResult(ret, ret.excuted);
