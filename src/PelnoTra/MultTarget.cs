@@ -226,6 +226,8 @@ namespace PelnoTra
 							{
 								// Without action linking, excuted jumps to the final damage entry,
 								// so one call applies it.
+								if (ret.excuted > (ret.result.m_damageHp.Count > 1 ? (ret.result.m_damageHp.Count - 1) : 0))
+									continue;
 								ret.excuted = ret.result.m_damageHp.Count > 1 ? (ret.result.m_damageHp.Count - 1) : 0;
 								PlayOnHitWithResult(ret.result);
 								owner.OnHandleAttackResult(ret, ret.excuted);
