@@ -205,6 +205,9 @@ namespace PelnoTra.PFSM
             {
                 StateBase state = m_states[i];
                 state.Update(_dt);
+                int idx = m_states.IndexOf(state);
+                if (idx >= 0)
+                    i = idx;
             }
 			return true;
 		}
