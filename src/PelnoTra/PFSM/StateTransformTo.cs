@@ -275,6 +275,10 @@ namespace PelnoTra.PFSM
                     {
                         m_player.fsm.TransTo((uint)EntityState.Idle, null);
                     }
+                    if (m_player != null)
+                    {
+                        HUDManager.Add(m_player);
+                    }
                 }
                 if (m_player.IsLocalPlayer())
                 {
