@@ -51,12 +51,12 @@ namespace PelnoTra.PlayerFSM
                 return 1f;
             }
 
-            // Larger bodies play slower, so a bodyScale of 2 halves the transition time. With no
+            // Larger bodies play slower, so a bodyScale of 2 doubles the transition time. With no
             // animation player the transition uses 1 second.
             float timeScale = m_host.animation.baseSpeed;
             if (m_character != null)
             {
-                timeScale /= m_character.bodyScale;
+                timeScale *= m_character.bodyScale;
             }
 			return (m_host.skin.GetClipLength(AnimationName) - 0.1f) * timeScale;
 		}
