@@ -14,6 +14,7 @@ namespace PelnoTra
 	public class Rest : TransitionState
 	{
 		float transitionTime = 0;
+		bool isActive = false;
 		protected Dictionary<uint, string> vfxName = new Dictionary<uint, string>();
 
 		/// <summary>
@@ -29,6 +30,7 @@ namespace PelnoTra
 		protected override bool OnEnable()
 		{
 			transitionTime = 0;
+			isActive = true;
 			int retryTime = 5;
 			// Random.Range with ints excludes the upper bound, so this picks idle_rest1 to
 			// idle_rest4.
@@ -40,13 +42,13 @@ namespace PelnoTra
 			// idle_rest clip is tried.
 			while (retryTime > 0)
 			{
-				retryTime--;
 				if (m_host.skin.CheckAnimation(clipName,SkinComponentsType.Count))
 				{
 					break;
 				}
 				else
 				{
+					retryTime--;
 					clipName = "idle_rest" + Random.Range(1, 5);
 				}
 			}
@@ -128,7 +130,7 @@ namespace PelnoTra
 					
 					// The load finishes later, so the host or skin may be gone or hidden by then;
 					// the effect is not played in that case.
-					if (this == null || m_host == null || m_host.skin == null || m_host.skin.hideTransform)
+					if (this == null || !isActive || m_host == null || m_host.skin == null || m_host.skin.hideTransform)
 					{
 						return;
 					}
@@ -143,6 +145,7 @@ namespace PelnoTra
 		}
 		protected override void OnDisable()
 		{
+			isActive = false;
 			m_host.skin.ResetHudSlot(SkinComponentsType.Body, (SlotTool.Slot)Anim_Event.Slot.Head);
 			base.OnDisable();
 			// Every effect started by this state is unloaded on exit.
