@@ -718,7 +718,8 @@ namespace PelnoTra
             }
 
             //没有petDatas下也要释放缓存
-            LPersistentData.petsData.Clear();
+            if (LPersistentData.petsData != null)
+                LPersistentData.petsData.Clear();
 
             return true;
         }
@@ -763,7 +764,8 @@ namespace PelnoTra
                         localPlayer.ResetDirection(setting.role_direction);
                 }
                 
-                PlatformInterface.getOrderList(Singleton<LoginLogic>.Instance.loginInfo.selectedLSInfo.serverid, localPlayer.GetProp_RoleID());
+                if (localPlayer != null)
+                    PlatformInterface.getOrderList(Singleton<LoginLogic>.Instance.loginInfo.selectedLSInfo.serverid, localPlayer.GetProp_RoleID());
 
                 RechargeData.dealPayCallback = true;
             }
