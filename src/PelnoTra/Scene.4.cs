@@ -42,11 +42,10 @@ namespace PelnoTra
 						target.props.SetBaseProp(RolebaseAttribute.Hp, (int)msg.m_hp);
 
 						target.props.EmitHpMesg(deltaWilder);
-						// The percent scales HP by _lodRangeSq rather than by 100, so its range
-						// depends on that field; with a value of 100, 450 of 900 HP stores 50. A
+						// The percent scales HP by 100, so 450 of 900 HP stores 50. A
 						// max HP of zero makes the float division give infinity or NaN before the
 						// int cast.
-						target.props.SetBaseProp(RolebaseAttribute.HpPerecnt, (int)((msg.m_hp / (float)target.props.GetBattleProp(AllBattleProp.PriProp_HP)) * _lodRangeSq));
+						target.props.SetBaseProp(RolebaseAttribute.HpPerecnt, (int)((msg.m_hp / (float)target.props.GetBattleProp(AllBattleProp.PriProp_HP)) * 100));
 						target.props.EmitHpPerMesg(200);
 					}
 
@@ -819,7 +818,7 @@ namespace PelnoTra
 					player.props.EmitHpMesg(int.MaxValue);
 					// Same scaling as in the HP handler; a max HP of zero gives an undefined
 					// percent.
-					player.props.SetBaseProp(RolebaseAttribute.HpPerecnt, (int)((msg.m_curHp / (float)msg.m_maxHp) * _lodRangeSq));
+					player.props.SetBaseProp(RolebaseAttribute.HpPerecnt, (int)((msg.m_curHp / (float)msg.m_maxHp) * 100));
 					player.props.EmitHpPerMesg(200);
 					player.props.SetBaseProp(RolebaseAttribute.Sp, (int)msg.m_curPower);
 
