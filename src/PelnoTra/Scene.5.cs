@@ -772,7 +772,7 @@ namespace PelnoTra
 
         private void OnNetMessage(Network.Messages.GS2U_UseItemResult msg)
         {
-            // Any exception while handling an item result is swallowed, so no prompt is shown for
+            // Any exception while handling an item result is logged, and no prompt is shown for
             // it.
             try
             {
@@ -815,8 +815,9 @@ namespace PelnoTra
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                UnityEngine.Debug.LogException(ex);
             }
         }
 
