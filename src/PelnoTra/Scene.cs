@@ -501,6 +501,7 @@ namespace PelnoTra {
                             // Map 506 has its own death handling: it starts the timer that Update
                             // checks against the map's finish time.
                             if (source.id == 506) {
+                                m_deadthtime = 0;
                                 m_deadthmaxtime = source.finish_time;
                                 m_Isdeadedgoddess = true;
                                 GoddessCopyResultPanel.Open();
@@ -744,14 +745,13 @@ namespace PelnoTra {
                     }
                 }
 
-                // Deadly messages have no age check: every entry is processed on each pass,
-                // including entries marked deleted, and the finally clause empties the list even
-                // if the loop throws.
+                // Deadly messages have no age check: every entry not marked deleted is processed on
+                // each pass, and the finally clause empties the list even if the loop throws.
                 try {
                     var next = deadlyMsgCaches.First;
                     while (next != null) {
                         Character character = entities.Find(next.Value.m_deadCode) as Character;
-                        if (character != null) {
+                        if (character != null && !next.Value.deleted) {
                             try {
                                 if (next.Value.m_lifeIndex == character.lifeIndex) {
                                     character.OnDeadResponse();
