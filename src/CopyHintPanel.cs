@@ -155,7 +155,7 @@ public class CopyHintPanel : UIScene
 		if (cfgglobalsetup != null && cfgglobalsetup.setpara != null)
 		{
 			// float.Parse throws if the configured text is not a number.
-			m_distance = float.Parse(cfgglobalsetup.setpara);
+			m_distance = float.Parse(cfgglobalsetup.setpara, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 

@@ -51,7 +51,7 @@ public class PathHintMgr : MonoBehaviour
 		Database.Cfgglobalsetup cfgglobalsetup = Database.Cfgglobalsetup.Get("copyMapGroundposition_range");
 		if (cfgglobalsetup != null && cfgglobalsetup.setpara != null)
 		{
-			m_disCondition = float.Parse(cfgglobalsetup.setpara);
+			m_disCondition = float.Parse(cfgglobalsetup.setpara, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		int timeInterval = Database.Cfgglobalsetup.GetInt("guide_time");
 		// Integer division: a guide_time of 1500 ms gives 1 s, and anything under 1000 gives 0,

@@ -95,7 +95,7 @@ namespace PelnoTra
             if (cfgSetup != null && cfgSetup.setpara != null)
             {
                 // Dashes shorter than this distance play no charge sound.
-                m_playSprintSoundDistance = float.Parse(cfgSetup.setpara);
+                m_playSprintSoundDistance = float.Parse(cfgSetup.setpara, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -187,9 +187,8 @@ namespace PelnoTra
             {
                 m_plistPos = path;
 
-                // Uses the straight length found in SprintToPosition rather than the path length,
-                // and that is 0 when sprinting forward without a target.
-                float distance = targetLength;
+                // Uses the length of the navigation path to the destination.
+                float distance = CalcDistance();
                 if (SprintSpeed != 0.0f)
                     m_durationTime = distance / SprintSpeed;
                 else
@@ -204,8 +203,8 @@ namespace PelnoTra
 
                 CalcTimeInterval(distance, m_durationTime);
 
-                // Facing changes only when both coordinates differ from the owner's position.
-                if (p.x != owner.position2d.x && p.y != owner.position2d.y)
+                // Facing changes when either coordinate differs from the owner's position.
+                if (p.x != owner.position2d.x || p.y != owner.position2d.y)
                     owner.SetDirection2d(p - owner.position2d, false, false);
                 // The timer restarts so path times count from the start of the dash.
                 runtime = 0;
