@@ -278,7 +278,9 @@ namespace PelnoTra
                                     // Without action linking, the last damage entry is applied
                                     // once: with 3 entries excuted becomes 2, so index 2 is used,
                                     // then 3.
-                                    msg.excuted = msg.result.m_damageHp.Count > 1 ? msg.result.m_damageHp.Count - 1 : 0;
+                                    int lastIndex = msg.result.m_damageHp.Count > 1 ? msg.result.m_damageHp.Count - 1 : 0;
+                                    if (msg.excuted > lastIndex) continue;
+                                    msg.excuted = lastIndex;
                                     PlayOnHitWithResult(msg.result);
                                     owner.OnHandleAttackResult(msg, msg.excuted);
                                     msg.excuted++;
