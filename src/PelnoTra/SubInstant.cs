@@ -149,7 +149,7 @@ namespace PelnoTra
                                     uint vfxId = 0;
                                     VFXHelper.PlayEntitySlotVFX(target, skillDef.m_baseData.SkillBeAtkSfx, skillDef.m_baseData.SkillBeAtkSlots, out vfxId, true, null, 1f, skillDef.m_baseData.BeAtkSfxScal);
                                     skill.m_vfxIds.Add(vfxId);
-                                    skill.PlayHitVFX(skill.target, 0);
+                                    skill.PlayHitVFX(target as Character, 0);
                                     skill.PlayBeAtkSound(1f);
                                 }
                             }
