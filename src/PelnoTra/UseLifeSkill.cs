@@ -54,9 +54,9 @@ namespace PelnoTra
 			if(m_player.IsLocalPlayer()&&m_player.mounted)
 				(m_player as LocalPlayer).RequestMountDownImediately();
 			// The local player takes the NPC from the blackboard, remote players the nearest
-			// life-skill NPC; npc.code then assumes one was found.
+			// life-skill NPC; with none, the code is 0 and the player keeps its facing.
 			Npc npc = m_player.IsLocalPlayer()? (m_player.actionCmdController as PlayerController).blackboard.lifeSkillNpc:GetRemotePlayerNearestNPC(m_player);
-			m_seletNpcCode = npc.code;
+			m_seletNpcCode = npc != null ? npc.code : 0;
 			m_outState = false;
 			switch (m_useSkillType)
 			{
@@ -64,7 +64,8 @@ namespace PelnoTra
 					m_beginActionName = "fishing_1";
 					m_loopActionName = "fishing_2";
 					m_endActionName = "fishing_3";
-					this.m_player.SetDirection2d(npc.position2d - m_player.position2d, true, false);
+					if (npc != null)
+						this.m_player.SetDirection2d(npc.position2d - m_player.position2d, true, false);
 					m_player.skin.SetSkinPath(SkinComponentsType.RightHand, m_modelRoot + "w_yugan");
 					// The right hand gets the tool and the left hand is cleared; OnDisable puts
 					// the weapon back.
@@ -83,7 +84,8 @@ namespace PelnoTra
 					m_beginActionName = "dig_1";
 					m_loopActionName = "dig_2";
 					m_endActionName = "dig_3";
-					this.m_player.SetDirection2d(npc.position2d - m_player.position2d, true, false);
+					if (npc != null)
+						this.m_player.SetDirection2d(npc.position2d - m_player.position2d, true, false);
 					m_player.skin.SetSkinPath(SkinComponentsType.RightHand, m_modelRoot + "w_chutou");
 					m_player.skin.SetSkinPath(SkinComponentsType.LeftHand, "");
                     m_player.Play(m_beginActionName, WrapMode.Once, true, 0.2f);
