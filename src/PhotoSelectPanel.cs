@@ -409,12 +409,15 @@ public class PhotoSelectPanel:UIScene
         yield return www;
         if (mTexture != null)
         {
-            mTexture.mainTexture = www.texture;
+            Texture2D tex = www.texture;
+            mTexture.mainTexture = tex;
+            AddDynaUsedTextures(tex);
         }
         else
         {
             Destroy(www.texture);
         }
+        www.Dispose();
 
     }
     public IEnumerator LoadTexture(string filePath,UITexture mTexture,int index)
@@ -444,6 +447,7 @@ public class PhotoSelectPanel:UIScene
         {
             Destroy(www.texture);
         }
+        www.Dispose();
     }
 
     protected override void OnPreDestroy()
