@@ -117,6 +117,7 @@ public class PlantOpMenuPanel : UIScene {
         plantInfo.text = "";
         furnInfo.text = "";
         stageInfo.text = "";
+        updateDelta = 0;
 
         // The first two values are health thresholds. Health below levels[0] shows State_2, below
         // levels[1] shows State_1, and anything else shows State_0.
