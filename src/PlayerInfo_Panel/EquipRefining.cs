@@ -484,6 +484,7 @@ namespace PlayerInfo_Panel
         }
         void OnDestroy()
         {
+            m_hasLoaded = false;
             CleanVFX();
             if (Singleton<EquipRefiningManager>.Instance != null)
             {
@@ -680,9 +681,9 @@ namespace PlayerInfo_Panel
                 string oldOdd = (int)(curdata.odd * 100f) + "%";
                 m_equipUpOdds.text = oldOdd;
                 // The extra-chance text and the fail hint exclude each other: the bonus shows only
-                // when a charm is given and owned, else the hint.
-                m_equipUpOddsEx.text = info == null || BackpackInfoManager.GetItemNum(0, info.itemId) <= 0 ? "" : "+" + (int)(info.value * 100f) + "%";
-                m_failAdd.text = info == null || BackpackInfoManager.GetItemNum(0, info.itemId) <= 0 ? TextManager.GetText_S(Locale.TextDef.equip_inten_oddtext) : "";
+                // when a charm is given and owned in the cost amount, else the hint.
+                m_equipUpOddsEx.text = info == null || BackpackInfoManager.GetItemNum(0, info.itemId) < info.costNum ? "" : "+" + (int)(info.value * 100f) + "%";
+                m_failAdd.text = info == null || BackpackInfoManager.GetItemNum(0, info.itemId) < info.costNum ? TextManager.GetText_S(Locale.TextDef.equip_inten_oddtext) : "";
                 m_reachStandard = curdata.odd >= curdata.standard_odd ? true : false;
                 if (info == null)
                 {
@@ -704,6 +705,7 @@ namespace PlayerInfo_Panel
                     // add button again.
                     if (BackpackInfoManager.GetItemNum(0, info.itemId) < info.costNum)
                     {
+                        m_reachStandard = curdata.odd >= curdata.standard_odd;
                         m_isLuckyCharmEnough = true;
                         m_curSelectLuckyCharm = 0;
                         m_luckyCharmInfo = null;
@@ -746,6 +748,7 @@ namespace PlayerInfo_Panel
                 m_equipUpOdds.gameObject.SetActive(false);
                 m_limitLevel.gameObject.SetActive(true);
                 m_equipUpOddsEx.gameObject.SetActive(false);
+                m_luckyCharm.gameObject.SetActive(false);
                 m_limitLevel.text = string.Format(TextManager.GetText_S(Locale.TextDef.equip_inten_level), curdata.limit_level);
             }
         }
@@ -1142,9 +1145,9 @@ namespace PlayerInfo_Panel
                 ts.to = islast ? item_last_scale : item_scale;
                 ts.duration = islast ? item_last_scale_time[0] : item_scale_time[0];
                 ts.PlayForward();
-                // A new handler is added to the same TweenScale on every wave, so handlers from
-                // earlier waves also fire and each reverses with the duration of the wave that
-                // added it.
+                // The handler on the TweenScale is replaced on every wave, so only the latest
+                // wave's reverse runs, with that wave's duration.
+                ts.onFinished.Clear();
                 ts.onFinished.Add(new EventDelegate(() =>
                 {
                     ts.duration = islast ? item_last_scale_time[1] : item_scale_time[1];
@@ -1316,7 +1319,10 @@ namespace PlayerInfo_Panel
             {
                 return;
             }
-            SetOddsInfo(m_luckyCharmInfo);
+            if (Singleton<EquipRefiningManager>.Instance.maxLevel != Singleton<EquipRefiningManager>.Instance.GetLevelByType(m_selectPart))
+            {
+                SetOddsInfo(m_luckyCharmInfo);
+            }
             SetCost();
         }
     }
