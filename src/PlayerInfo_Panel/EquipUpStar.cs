@@ -196,6 +196,10 @@ namespace PlayerInfo_Panel
             EquipUpStarInfo info = Singleton<EquipUpStarManager>.Instance.GetInfoByType(m_selectPart);
             Cfgequipstar curLevel = Cfgequipstar.GetStarByLvAndPart(info.m_level, info.m_pos);
 
+            if (curLevel == null)
+            {
+                return;
+            }
             //设置升级所需资源
             bool isMaxLevel = CheckPartMaxLevel(info.m_pos);
             // A breakthrough level (isup == 1) is paid in materials and every other level in gold.
@@ -865,7 +869,7 @@ namespace PlayerInfo_Panel
                 {
                     return;
                 }
-                if(!m_hasLoaded)
+                if(!m_hasLoaded || this == null)
                 {
                     Singleton<VFXManager>.Instance.Unload(_vfx);
                     return;
