@@ -209,7 +209,7 @@ namespace PlayerInfo_Panel
                 }
                 if (MainMenuPanel.IsMenuActive(menuType))
                 {
-                    if (m_curPage == curPage)
+                    if (tempPage == curPage)
                     {
                         isActive = true;
                     }
