@@ -162,14 +162,24 @@ public class PresentFurniPanel : UIScene
     }
 
     /// <summary>
-    /// Server reply to a gift. The count is taken from the label text of the selected entry, not
+    /// Server reply to a gift. The count is taken from the label text of the gifted item's entry, not
     /// from the backpack, and the reply's m_num is subtracted from it.
     /// </summary>
     public void UpdatePanel(Network.Messages.GS2U_GivingFurniTrueForPartnerResult msg)
     {
-        if (currentItem == null)
+        Transform tran = null;
+        for (int i = 0; i < grid.transform.childCount; i++)
+        {
+            var child = grid.transform.GetChild(i);
+            var g = Common.UICustomDataHolder.Get(child.gameObject).data as Goods.GoodsInfoBase;
+            if (g != null && (ushort)g.m_id == msg.m_itemID)
+            {
+                tran = child;
+                break;
+            }
+        }
+        if (tran == null)
             return;
-        var tran = currentItem.transform;
         var numLabel = tran.Find("num").GetComponent<UILabel>();
 
         int num = 0;
@@ -180,7 +190,8 @@ public class PresentFurniPanel : UIScene
 
         if (num <= 0)
         {
-            currentItem = null;
+            if (currentItem == tran.gameObject)
+                currentItem = null;
             // DestroyImmediate is used instead of Destroy so that childCount and Reposition no
             // longer see the entry in this same frame. When the list becomes empty, the panel
             // closes.
@@ -189,7 +200,8 @@ public class PresentFurniPanel : UIScene
             grid.Reposition();
             if (grid.transform.childCount > 0)
             {
-                ClickItem(grid.transform.GetChild(0).gameObject);
+                if (currentItem == null)
+                    ClickItem(grid.transform.GetChild(0).gameObject);
             }
             else
                 Close();
