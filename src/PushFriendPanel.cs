@@ -183,16 +183,18 @@ public class PushFriendPanel : UIScene
         m_NearFriendsList = Singleton<FriendsManager>.Instance.GetLBSList(m_ShowDis);
         m_Nearesc.gameObject.SetActive(false);
         m_ChatInfoNearList.Clear();
+        int j;
+        //隐藏gridpanel下的Item
+        for (j = m_NearGridPanel.transform.childCount - 1; j >= 0; j--)
+        {
+            GameObject oldRow = m_NearGridPanel.transform.GetChild(j).gameObject;
+            oldRow.SetActive(false);
+            UnityEngine.Object.Destroy(oldRow);
+        }
         if (m_NearFriendsList == null || m_NearFriendsList.Count == 0)
         {
             m_Nearesc.gameObject.SetActive(true);
             return;
-        }
-        int j;
-        //隐藏gridpanel下的Item
-        for (j = 0; j < m_NearGridPanel.transform.childCount; j++)
-        {
-            m_NearGridPanel.transform.GetChild(j).gameObject.SetActive(false);
         }
         int num = 0;       
         LBSRole lbsFriend;
@@ -208,7 +210,7 @@ public class PushFriendPanel : UIScene
                 UnityEngine.Transform trans = obj.transform;
                 trans.localPosition = new UnityEngine.Vector3(0, -96 * num);
                 PlayerCareer.SetHeadIcon(lbsFriend.m_race, lbsFriend.m_sex, (int)lbsFriend.m_career, lbsFriend.m_head, trans.Find("headIcon").GetComponent<UISprite>());
-                trans.Find("Background").gameObject.SetActive((i % 2) == 0);
+                trans.Find("Background").gameObject.SetActive((num % 2) == 0);
                 trans.Find("lv").GetComponent<UILabel>().text = lbsFriend.m_level.ToString();
                 trans.Find("detail/name").GetComponent<UILabel>().text = lbsFriend.m_name;
                 trans.Find("detail/career").GetComponent<UISprite>().spriteName = PlayerCareer.GetCareerIcon((int)lbsFriend.m_career, true);
@@ -260,8 +262,8 @@ public class PushFriendPanel : UIScene
         obj.transform.parent.FindChild("Added").gameObject.SetActive(true); //加关注图片
     }
     /// <summary>
-    /// Sends a request for every child row under the common panel. A row already sent is requested
-    /// again, because ClickAdd does not check the button's state.
+    /// Sends a request for every child row under the common panel. A row already sent, whose add
+    /// button is hidden, is skipped.
     /// </summary>
     void ClickOneKeym_oneKeyCommonBtn(GameObject obj)
     {
@@ -270,7 +272,7 @@ public class PushFriendPanel : UIScene
         for (var i = 0; i < m_CommongridPanel.transform.childCount; ++i)
         {
             child = m_CommongridPanel.transform.GetChild(i);
-            if (child != null)
+            if (child != null && child.FindChild("agreeBtn").gameObject.activeSelf)
             {
                 ClickAdd(child.FindChild("agreeBtn").gameObject);
             }
@@ -278,8 +280,8 @@ public class PushFriendPanel : UIScene
     }
 
     /// <summary>
-    /// Walks every child of the near panel, including rows hidden by earlier refreshes, so those
-    /// players are requested too.
+    /// Walks every active child of the near panel, so rows hidden by earlier refreshes are not
+    /// requested.
     /// </summary>
     void ClickOneKeym_oneKeyNearBtn(GameObject obj)
     {
@@ -288,7 +290,7 @@ public class PushFriendPanel : UIScene
         for (var i = 0; i < m_NearGridPanel.transform.childCount; ++i)
         {
             child = m_NearGridPanel.transform.GetChild(i);
-            if (child != null)
+            if (child != null && child.gameObject.activeSelf)
             {
                 ClickAdd(child.FindChild("agreeBtn").gameObject);
             }
