@@ -96,17 +96,14 @@ public class QueueDataSystem<TKey, TValue> where TValue:QueueDelegateSystem , ne
 
 
     /// <summary>
-    /// This also makes the looked-up queue current, and it clears curQueue when the key is missing.
+    /// This ends the looked-up queue and leaves curQueue as it is, also when the key is missing.
     /// </summary>
     public void EndTickQueueDelegateSystem(TKey step)
     {
-        if (allQueue.TryGetValue(step, out curQueue))
+        TValue target;
+        if (allQueue.TryGetValue(step, out target))
         {
-            curQueue.EndTickQueueDelegateSystem();
-        }
-        else
-        {
-            curQueue = null;
+            target.EndTickQueueDelegateSystem();
         }
     }
     public TValue GetTargetQueue(TKey step)
