@@ -73,7 +73,7 @@ public class QueueDelegateSystem
     {
         // Cleared so the next tick runs the finish check before moving on.
         goNext = false;
-        if (m_mainQueue != null && m_mainQueue.Count > m_curLoopExecutedPosition)
+        if (m_mainQueue != null && m_curLoopExecutedPosition >= 0 && m_mainQueue.Count > m_curLoopExecutedPosition)
         {
             curTickState = TickState.TICKING;
             m_mainQueue[m_curLoopExecutedPosition]();
