@@ -284,6 +284,14 @@ class RankPanel : MaximizeBasePanel
             {
                 return a.show_id.CompareTo(b.show_id);
             });
+            if (m_seleckRankType != TRankType.None)
+            {
+                Cfgrank expect = Cfgrank.Get((int)m_seleckRankType);
+                if (expect == null || !filterArray.Exists(delegate(Cfgrank r) { return r.show_id == expect.show_id; }))
+                {
+                    m_seleckRankType = TRankType.None;
+                }
+            }
             for (int i = 0; i < filterArray.Count; ++i)
             {
                 Cfgrank rank = filterArray[i];
@@ -336,7 +344,10 @@ class RankPanel : MaximizeBasePanel
         base.InitEvent();
         // This runs after the toggles are built, so that the default tab's click path also loads
         // its list.
-        OnSelectType(goDefaultSelect);
+        if (goDefaultSelect != null)
+        {
+            OnSelectType(goDefaultSelect);
+        }
     }
 
     private void SetupTypeItem(Transform item, Cfgrank rank)
@@ -660,7 +671,7 @@ class RankPanel : MaximizeBasePanel
                     Object prefab = Res.ResManager.Instance.LoadAsset(effect.param);
                     if (prefab != null)
                     {
-                        NGUITools.AddChild(parentTran.gameObject, Object.Instantiate(prefab) as GameObject);
+                        NGUITools.AddChild(parentTran.gameObject, prefab as GameObject);
                     }
                 }
                 break;
@@ -720,9 +731,9 @@ class RankPanel : MaximizeBasePanel
         GameObject prefab = Res.ResManager.Instance.SyncLoadUIAsset<GameObject>("UI/Panel/Rank/RankItem", null);
         if (datas != null)
         {
-            // guildID stays 0 here. On the Guild list, any entry whose m_rankValue3 is 0 therefore
-            // matches.
-            ulong guildID = 0;
+            // guildID is the local player's guild, or 0 when not in one. A 0 never matches a Guild
+            // entry.
+            ulong guildID = Singleton<Guild.GuildManager>.Instance.guildID;
             PelnoTra.LocalPlayer lp = WorldState.activeScene == null ? null : WorldState.activeScene.GetLocalPlayer();
             ulong lpId = lp == null ? 0 : lp.props.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
             for (int i = 0; i < datas.Count; ++i)
@@ -731,7 +742,7 @@ class RankPanel : MaximizeBasePanel
                 // This entry is the local player's own (or their guild's, on the Guild list). When
                 // several entries match, the last one wins.
                 if (m_curType == (int)TRankType.Guild
-                    && info.m_rankValue3 == (long)guildID)
+                    && guildID != 0 && info.m_rankValue3 == (long)guildID)
                 {
                     m_lpRank[m_curType] = (int)info.m_rankSort;
                 }else if (info.m_roleID == lpId)
@@ -888,10 +899,16 @@ class RankPanel : MaximizeBasePanel
         if (pet != null)
         {
             string path = PelnoTra.RoleLoader.EntityInfo.GetMountResourcePath(pet.PetModelID);
+            RankInfo requested = m_curRank;
             Res.ResManager.Instance.LoadAssetsFromPool(path, GameObjectPool.rolePool, delegate(Transform trans, string repath, object[] arr)
             {
                 if (trans != null)
                 {
+                    if (m_curRank != requested || m_curType != (int)TRankType.Pet)
+                    {
+                        UniScene.GameAssetsLoader.Unload(ref trans);
+                        return;
+                    }
                     // Loading is asynchronous, so a model that appeared meanwhile is unloaded
                     // first. This keeps only one preview at a time.
                     if (m_model != null)
