@@ -107,6 +107,7 @@ public class Recharge7Day : MonoBehaviour
 				// Each row is built to completion before the next one starts, because SetupReward1
 				// may wait until the scene and local player exist.
 				yield return Common.Root.coro.StartCoroutine( SetupReward1(node, list[i]) );
+				if (this == null) yield break;
 				
 				UIScrollView scroll = trans_reward.parent.GetComponent<UIScrollView>() as UIScrollView;
 				grid.repositionNow = true;
@@ -150,6 +151,7 @@ public class Recharge7Day : MonoBehaviour
 			while (null == scene)
 			{
 				yield return new WaitForSeconds(1f);
+				if (this == null) yield break;
 				scene = WorldState.activeScene;
 			}
 			
@@ -157,6 +159,7 @@ public class Recharge7Day : MonoBehaviour
 			while (null == p)
 			{
 				yield return new WaitForSeconds(2f);
+				if (this == null) yield break;
 				p = scene.GetLocalPlayer();
 			}
 			
