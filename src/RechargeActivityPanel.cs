@@ -487,6 +487,9 @@ public class RechargeActivityPanel : UIScene
                         m_defaultType = TPageType.CamulativeCharge;
                     // The cached page for that activity is dropped, so it is built again from the
                     // prefab if the activity comes back.
+                    Transform expiredPage;
+                    if (m_pages.TryGetValue(GetID(TPageType.OperatorActivity, s_optActivity[i].m_info.m_type), out expiredPage) && expiredPage)
+                        UnityEngine.Object.Destroy(expiredPage.gameObject);
                     m_pages.Remove(GetID(TPageType.OperatorActivity, s_optActivity[i].m_info.m_type));
                     s_optActivity.RemoveAt(i);
                     shouldRefresh = true;
@@ -590,8 +593,9 @@ public class RechargeActivityPanel : UIScene
                     m_selects.Add(currentBg, child.transform.FindChild("Bg/Sel").gameObject);
                     // Operator activities share dictCanGet with page types, keyed by their server
                     // type cast to TPageType. An activity type that equals a config ID already
-                    // added makes Add throw.
-                    dictCanGet.Add((TPageType)s_optActivity[i].m_id, false);
+                    // added keeps the config entry.
+                    if (!dictCanGet.ContainsKey((TPageType)s_optActivity[i].m_id))
+                        dictCanGet.Add((TPageType)s_optActivity[i].m_id, false);
                     child.name = count.ToString();
                 }
             }
@@ -800,7 +804,8 @@ public class RechargeActivityPanel : UIScene
             if(trans)
             {
                 trans.gameObject.SetActive(activity.IsLight());
-                dictCanGetLight.Add((TPageType)activity.m_id, trans.gameObject);
+                if (!dictCanGetLight.ContainsKey((TPageType)activity.m_id))
+                    dictCanGetLight.Add((TPageType)activity.m_id, trans.gameObject);
             }
         }
         return bg;
