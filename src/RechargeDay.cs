@@ -294,7 +294,8 @@ public class RechargeDay : MonoBehaviour
         // Hide the template again so it doesn't show as an extra row among the copies.
         clone.SetActive(false);
         // Fallback row spacing, used when the list has no UIGrid.
-        cellHeight = 100f;
+        if (cellHeight <= 0f)
+            cellHeight = 100f;
         UIGrid grid = listObj.GetComponent<UIGrid>();
         if (grid != null)
         {
