@@ -102,7 +102,7 @@ public class RechargeFirstPanel : UIScene
                     texture.mainTexture = tex;
                 } 
                 // Textures added here are tracked as dynamically used by this panel.
-                m_dynaUsedTextures.Add(tex);
+                page.m_dynaUsedTextures.Add(tex);
             }
             else
             {
@@ -121,7 +121,7 @@ public class RechargeFirstPanel : UIScene
                 {
                     texture.mainTexture = tex;
                 }
-                m_dynaUsedTextures.Add(tex);
+                page.m_dynaUsedTextures.Add(tex);
             }
             else
             {
