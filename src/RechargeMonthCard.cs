@@ -144,14 +144,14 @@ public class RechargeMonthCard : UIScene
             Texture2D tex = retObject as Texture2D;
             if (_this != null)
             {
-                UITexture n = rootTransform.FindChild("TextureBg").GetComponent<UITexture>();
+                UITexture n = _this.rootTransform.FindChild("TextureBg").GetComponent<UITexture>();
                 if (n != null && tex != null)
                 {
                     n.mainTexture = (Texture)tex;
                 }
 
                 // 由外层统一卸载
-                m_dynaUsedTextures.Add(tex);
+                _this.m_dynaUsedTextures.Add(tex);
             }
             else
             {
@@ -476,6 +476,7 @@ public class RechargeMonthCard : UIScene
                     if (t1.childCount > index)
                     {
                         grid = t1.GetChild(index).GetComponent<GoodGrid>();
+                        grid.gameObject.SetActive(true);
                         if (isitem)
                             grid.Set(config,gift[i].param);
                         else
@@ -499,6 +500,14 @@ public class RechargeMonthCard : UIScene
 
                     grid.SetEffect("VFX/ui/g_37");
                     index++;                    
+                }
+            }
+
+            if (t1 != null)
+            {
+                for (int j = index; j < t1.childCount; j++)
+                {
+                    t1.GetChild(j).gameObject.SetActive(false);
                 }
             }
 
