@@ -51,8 +51,10 @@ internal class RechargePanel : MaximizeBasePanel
 		}
 		else
 		{
-			// An existing panel is reactivated; its items are not rebuilt here.
+			// An existing panel is reactivated; its items are rebuilt when new pay data is given.
 			pscene.rootGameObject.SetActive(true);
+			if (payData != null)
+				pscene.ShowRechargeItems(mRechargeType, mData);
 		}
 		return pscene;
 	}
@@ -208,8 +210,8 @@ internal class RechargePanel : MaximizeBasePanel
 					string[] temparray = list[i].business.m_platformItemID.Split('/');
 					string GooglePayItemName = list[i].business.m_platformItemID;
 					GooglePayItemName = temparray[1];
-					// Match uses Contains, and a later matching entry overwrites an earlier one.
-					if(GooglePayItemName.Contains(data.item))
+					// Match requires an equal item name, and a later matching entry overwrites an earlier one.
+					if(GooglePayItemName.Equals(data.item))
 					{
 						m_BuinessInfo = list[i];
 					}
@@ -333,9 +335,9 @@ internal class RechargePanel : MaximizeBasePanel
 						if (vfx_halo == null)
 							return;
 
-						// Unloads the loaded effect when vfxEffect is still null, which is always
-						// the case for a request started under the check above.
-						if (vfxEffect == null)
+						// Unloads the loaded effect when this item was destroyed before the load
+						// finished.
+						if (this == null)
 						{
 							Singleton<VFXManager>.Instance.Unload(vfx_halo);
 							return;
