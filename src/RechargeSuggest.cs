@@ -144,7 +144,7 @@ public class RechargeSuggest : MonoBehaviour
                 var rewards = data.reward;
 
                 CfgRechargeFirstAD.Reward reward = null;
-                for (int k = 0; k < rewards.Length; ++k)
+                for (int k = 0; rewards != null && k < rewards.Length; ++k)
                 {
                     // Career 0 marks a reward for every class; the first matching entry wins, so
                     // table order decides between a class-specific and a generic reward.
