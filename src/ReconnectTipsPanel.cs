@@ -194,9 +194,11 @@ public class ReconnectTipsPanel : UIScene
     //--------------INNER-FUNC-------------
     void StopAllClocks(GameObject go)
     {
-        // Only the tick timer is stopped. The life timer is not stopped here, so with countdown
-        // still on, OnUpdate may reconnect again when it expires.
+        // Both timers are stopped and the countdown is turned off, so OnUpdate does not reconnect
+        // again when the life timer would expire.
         if (m_loopTimer != null) m_loopTimer.StopAlarm();
+        if (m_lifeTimer != null) m_lifeTimer.StopAlarm();
+        m_toCountDown = false;
     }
     void Quit(GameObject go)
     {
