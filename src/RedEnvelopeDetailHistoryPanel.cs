@@ -207,16 +207,23 @@ public class RedEnvelopeDetailHistoryPanel : UIScene
             SetList(data.m_takenList);
         }
 
-        // An empty luck text keeps whatever the label already showed.
+        // An empty luck text clears whatever the label already showed.
         if (!string.IsNullOrEmpty(data.m_baseInfo.m_luckContent))
         {
             m_luckContent.text = data.m_baseInfo.m_luckContent;
         }
+        else
+        {
+            m_luckContent.text = string.Empty;
+        }
 
-        // Uses += and InitPanel runs on every Open, so a reopened panel adds the handlers again
-        // and a single click can fire more than once.
+        // InitPanel runs on every Open, so each handler is removed before it is added to keep a
+        // single subscription.
+        UIEventListener.Get(m_forePage.Find("Background").gameObject).onClick -= OnClick_ShowDetail;
         UIEventListener.Get(m_forePage.Find("Background").gameObject).onClick += OnClick_ShowDetail;
+        UIEventListener.Get(m_detailPage.Find("OKButton").gameObject).onClick -= OnClick_Close;
         UIEventListener.Get(m_detailPage.Find("OKButton").gameObject).onClick += OnClick_Close;
+        UIEventListener.Get(m_detailPage.Find("OpenRed").gameObject).onClick -= OnClick_OpenRedEnvelopePanel;
         UIEventListener.Get(m_detailPage.Find("OpenRed").gameObject).onClick += OnClick_OpenRedEnvelopePanel;
 
         if (m_isShowOpen)
