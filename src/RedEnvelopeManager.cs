@@ -296,7 +296,7 @@ public class RedEnvelopeManager : Singleton<RedEnvelopeManager>
             redEnvelopeBaseInfo baseInfo = null;
             takeHistory takeInfo = null;
             List<takeHistory> takelist = null;
-            int itemnum = rec.Length / (m_baseInfoMemberNum - 1);
+            int itemnum = rec.Length / m_baseInfoMemberNum;
             int m = 0;
             for (int i = 0; i < itemnum; i++)
             {
@@ -352,6 +352,7 @@ public class RedEnvelopeManager : Singleton<RedEnvelopeManager>
             strDetialHistory += baseInfo.m_allNumber.ToString() + "/";
             strDetialHistory += baseInfo.m_takenMoney.ToString() + "/";
             strDetialHistory += baseInfo.m_takenNumber.ToString() + "/";
+            strDetialHistory += redInfo.m_takenList.Count.ToString() + "/";
         }
         PlayerPrefs.SetString(RedLocalDataTitle + PelnoTra.LPersistentData.lpRoleId, strDetialHistory);
     }
