@@ -385,7 +385,12 @@ namespace Res
                         bundle.Unload(false);
                         if (arr.Length > 0)
                         {
-                            return arr[0] as T;
+                            t = arr[0] as T;
+                            if (t == null && arr[0] is GameObject)
+                            {
+                                t = (arr[0] as GameObject).GetComponent<T>();
+                            }
+                            return t;
                         }
                         return null;
                     }
