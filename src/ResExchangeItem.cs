@@ -93,10 +93,13 @@ public class ResExchangeItem : MonoBehaviour
             {
                 if (ResExchangePanel.m_openSelectItemID == (long)props[i].m_itemID)
                 {
-                    Transform targetItemID = transform.GetChild(i);
+                    // Cells are named by item id in the loop above; offers without a cell are skipped.
+                    Transform targetItemID = transform.Find(System.Convert.ToString(props[i].m_itemID));
+                    if (targetItemID == null)
+                        break;
                     // Scroll fraction from the offer's position; e.g. i = 2 with 10 offers gives
                     // (1 + 1) / 5 = 0.4.
-                    float percent = (float)((i + 1) / 2 + ((i + 1) % 2 == 0 ? 0 : 1)) / (float)(props.Count / 2);
+                    float percent = (float)((i + 1) / 2 + ((i + 1) % 2 == 0 ? 0 : 1)) / (float)((props.Count + 1) / 2);
                     resExchangePanel.SetPanelDrgAmount(0, percent);
                     clickObj = targetItemID.gameObject;
                     GameObject selected = clickObj.transform.Find("Selected").gameObject;
