@@ -149,7 +149,11 @@ public class ResUpdateReward : MonoBehaviour
 	{
 		if (a.m_flag == b.m_flag)
 		{
-			if (a.m_count >= b.m_count)
+			if (a.m_count > b.m_count)
+			{
+				return 1;
+			}
+			if (a.m_count == b.m_count)
 			{
 				return 0;
 			}
@@ -163,7 +167,7 @@ public class ResUpdateReward : MonoBehaviour
 			}
 			else
 			{
-				return 0;
+				return 1;
 			}
 		}
 	}
@@ -290,6 +294,10 @@ public class ResUpdateReward : MonoBehaviour
 				{
 					SetupGrid(_name, i, config.m_rewardList[i].m_itemid, config.m_rewardList[i].m_number, false);
 				}
+				for (int i = config.m_rewardList.Count; i < _name.childCount; i++)
+				{
+					_name.GetChild(i).gameObject.SetActive(false);
+				}
 
 				UIGrid _grid = _name.GetComponent<UIGrid>();
 				UIScrollView _scroll = _name.parent.GetComponent<UIScrollView>();
@@ -316,6 +324,7 @@ public class ResUpdateReward : MonoBehaviour
 		if (parent.childCount > idx)
 		{
 			_grid = parent.GetChild(idx).GetComponent<GoodGrid>();
+			_grid.gameObject.SetActive(true);
 			_grid.Set(_config, param);
 			_grid.gameObject.name = id.ToString();
 		}
