@@ -58,7 +58,7 @@ public class ResourceMakeManager : Singleton<ResourceMakeManager>
         ResourceMakePanel panel = UIManager.Instance.FindUISceneByType<ResourceMakePanel>(false);
         if (msg != null && msg.m_success)
         {
-            if (isr == false)
+            if (isr == false && panel != null)
             {
                 panel.m_makeItemsPanel.ItemMessagePanel();
                 // Any previous success effect is unloaded before a new one plays, so only one is
@@ -69,7 +69,7 @@ public class ResourceMakeManager : Singleton<ResourceMakeManager>
                 }
                 vfxID = VFXManager.Instance.PlayAt("ui/vfx_25_69", panel.m_makeItemsPanel.targetPos, LayerUtils.UITop);
             }
-            else
+            else if (isr && panel != null)
                 panel.m_makeEquipsPanel.OpenMask();
             EventSound.play("ui_diput");
             if (panel != null)
@@ -78,7 +78,8 @@ public class ResourceMakeManager : Singleton<ResourceMakeManager>
             }
         }
         // Red points refresh whether the craft succeeded or not.
-        panel.UpdateRedPoint();
+        if (panel != null)
+            panel.UpdateRedPoint();
         Singleton<RedPointManager>.Instance.MarkRedPointChange(RedPointType.ResourceMake);
     }
     void ClearInfo()
