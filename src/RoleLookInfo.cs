@@ -249,7 +249,8 @@ public class RoleLookInfo : UIScene
 
         // Profile lookup is only kept for a player whose server name matches the local player's;
         // otherwise it is hidden and counted off.
-        if (self.props.GetBaseProp<string>(RolebaseAttribute.MyServerName) !=
+        if (!m_lookInfo.activeSelf ||
+            self.props.GetBaseProp<string>(RolebaseAttribute.MyServerName) !=
             remotePlayer.props.GetBaseProp<string>(RolebaseAttribute.MyServerName))
         {
             m_lookInfo.SetActive(false);
