@@ -517,9 +517,9 @@ public class RolePetHead : UIScene
                 PelnoTra.Pet pet = pContainer.FindSystemPet();
                 if (pet != null)
                 {
-                    // Current HP divided by max HP. If the battle prop is 0, the float division
-                    // gives Infinity or NaN.
-                    m_bloodChange.value = pet.props.GetBaseProp<int>(RolebaseAttribute.Hp) / pet.props.GetBattleProp(AllBattleProp.PriProp_HP);
+                    // Current HP divided by max HP. If the battle prop is 0, the bar is emptied.
+                    float maxHp = pet.props.GetBattleProp(AllBattleProp.PriProp_HP);
+                    m_bloodChange.value = maxHp > 0 ? pet.props.GetBaseProp<int>(RolebaseAttribute.Hp) / maxHp : 0f;
                 }
             }
         }
@@ -724,8 +724,11 @@ public class RolePetHead : UIScene
             return;
         }
         PelnoTra.LocalPlayer player = scene.GetLocalPlayer();
-        // player is not null-checked. The pet lookup happens before the mounted branch so the
-        // checks below can use it.
+        if (player == null)
+        {
+            return;
+        }
+        // The pet lookup happens before the mounted branch so the checks below can use it.
         PelnoTra.Pet mountPet = player.FindSystemPet();
         
         if (player.mounted)
