@@ -73,7 +73,7 @@ public class RollingNumEffect: MonoBehaviour
         float curDeltaData = speed * Time.deltaTime;
         // Snaps to the full difference on the frame that would reach or pass it, so the
         // exact-equality check below can end the roll.
-        if (tempData < allDeltaData - curDeltaData)
+        if (Mathf.Abs(tempData + curDeltaData) < Mathf.Abs(allDeltaData))
             tempData = tempData + curDeltaData;
         else
             tempData = allDeltaData;
