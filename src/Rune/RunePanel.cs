@@ -157,7 +157,7 @@ namespace Rune
                 // m_indexNumber. cast_currCBIndex is a row position in this order, and
                 // cast_BtnDoHandler reads the same list position to get the m_indexNumber it
                 // sends.
-                ri.m_randProps.Sort((a, b) => { return a.m_indexNumber < b.m_indexNumber ? -1 : 0; });
+                ri.m_randProps.Sort((a, b) => { return a.m_indexNumber.CompareTo(b.m_indexNumber); });
                 string lblAtt1 = "";
                 string lblAtt2 = "";
                 for (int i = 0; i < ri.m_randProps.Count; i++)
@@ -550,6 +550,10 @@ namespace Rune
                 melt_currBagUID = melt_listSelectedUID[ind];
                 UpdateBag();
             }
+            if (currMainTabIndex != 1)
+            {
+                return;
+            }
             RuneInfo xInfo = RuneManager.Instance.GetRuneInfo((uint)pet_currSelectedPetId, (int)le.parameter);
             if (xInfo != null && xInfo.m_runeUID != pet_currSelectedRuneUID)
             {
@@ -903,7 +907,10 @@ namespace Rune
             {
                 quailtyUI.spriteName = "";
             }
-            UIResourPath.SetQualityBgGrid(quailtyUI, r.quality);
+            else
+            {
+                UIResourPath.SetQualityBgGrid(quailtyUI, r.quality);
+            }
         }
         /// <summary>
         /// 熔炼放入
@@ -1871,11 +1878,11 @@ namespace Rune
                 {//没激活的往后排，如果都没激活或都激活了，则按战斗力从高到低排列
                     // Entries with Status 2 or higher sort first. The rest follow by BattleValue,
                     // from high to low.
-                    if ((int)(x.Status) >= 2)
+                    if ((int)(x.Status) >= 2 && (int)(y.Status) < 2)
                     {
                         return -1;
                     }
-                    else if ((int)(y.Status) >= 2)
+                    else if ((int)(y.Status) >= 2 && (int)(x.Status) < 2)
                     {
                         return 1;
                     }
