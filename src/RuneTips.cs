@@ -50,6 +50,7 @@ public class RuneTips : UIScene
 
     float panelY;
     ulong runeUID;
+    Vector3 equipForcePos;
 
     protected override void OnUIResLoaded()
     {
@@ -74,6 +75,7 @@ public class RuneTips : UIScene
         transTxtSuitePage = rootTrans.FindChild("Attribute/TxtSuitePage");
         transTxtSuitePage.GetComponent<UILabel>().text = Locale.TextManager.GetText_S(Locale.TextDef.tips_suitAttribute);
         transEquipForce = rootTrans.FindChild("EquipForce");
+        equipForcePos = transEquipForce.localPosition;
         // The Info row is a hidden template. SetInfoValue fills its labels and then clones it, so
         // each clone copies the text set just before.
         goInfoPrefab = rootTrans.FindChild("Attribute/Info").gameObject;
@@ -127,7 +129,8 @@ public class RuneTips : UIScene
         goIsDress.SetActive(ri.m_pos != 0);
         lblDesc.text = tableRune.Description;
         // The description height is added to panelY before panelY is reset below. Only this value
-        // and any carried over from the previous call affect where EquipForce is placed.
+        // affects where EquipForce is placed.
+        panelY = 0;
         if (!string.IsNullOrEmpty(lblDesc.text))
         {
             panelY += lblDesc.height;
@@ -136,7 +139,7 @@ public class RuneTips : UIScene
 
         lblForce.text = RuneManager.Instance.GetRuneInfoPower(ri).ToString();
 
-        Vector3 v3Tmp = transEquipForce.localPosition;
+        Vector3 v3Tmp = equipForcePos;
         transEquipForce.localPosition = new Vector3(v3Tmp.x, v3Tmp.y - panelY, v3Tmp.z);
 
         for (int i = 0; i < listGoAttInfoClone.Count; i++)
