@@ -248,6 +248,8 @@ public class SceneLoadingState : GameStateBase
             {
                 if (localplayer.props.GetBaseProp<int>(RolebaseAttribute.Level) > 15)
                 {
+                    lastMapId = m_loadingArgs.mapSetting.id;
+                    m_loadingArgs = null;
                     return;
                 }
             }
@@ -319,6 +321,11 @@ public class SceneLoadingState : GameStateBase
 
                     if (!m_loadingCtrl)
                     {
+                        if (currSceneBundle != null)
+                        {
+                            currSceneBundle.Unload(false);
+                            currSceneBundle = null;
+                        }
                         return;
                     }
 
@@ -616,7 +623,10 @@ public class SceneLoadingState : GameStateBase
             m_loadingState = LoadingState.EndLoading;
             // Runs even when the load did not complete, so EnteredMap is sent and the camera comes
             // back after any exit.
-            m_loadingPanel.SetProgressStepToPercentage(0.99f);
+            if (m_loadingPanel != null)
+            {
+                m_loadingPanel.SetProgressStepToPercentage(0.99f);
+            }
             Cfgmapsetting mapSetting = Cfgmapsetting.Get(id);
 
             U2GS_EnteredMap msg = new U2GS_EnteredMap();
