@@ -261,10 +261,10 @@ public class ScriptManager : MonoBehaviour
         }
       }
 
-      // When the cursor sits on the newest entry, the oldest entry is dropped before appending, so
-      // the list does not grow in that case. Example: with 5 records and the cursor at index 4,
-      // the count stays at 5 after the push.
-      if (m_cmdRecord.Count > 0 && (m_curCmdIndex == m_cmdRecord.Count - 1)) {
+      // When the history is full and the cursor sits on the newest entry, the oldest entry is
+      // dropped before appending, so the list does not grow past MaxCmdRecord in that case.
+      // Example: with 32 records and the cursor at index 31, the count stays at 32 after the push.
+      if (m_cmdRecord.Count >= MaxCmdRecord && (m_curCmdIndex == m_cmdRecord.Count - 1)) {
         m_cmdRecord.RemoveFirst ();
       }
 
