@@ -144,6 +144,15 @@ public class SecretboxPanel : UIScene
         // shared fashion ids from column 4 on.
         int[][] model = Cfgglobalsetup.GetIntArray_2d("starmoonbox_model");
 
+        for (int k = 0; k < m_allPlayerSkin.Count; k++)
+        {
+            if (m_allPlayerSkin[k] != null)
+            {
+                m_allPlayerSkin[k].Destroy();
+            }
+        }
+        m_allPlayerSkin.Clear();
+
         List<ushort> fashionName = null;
 
         Cfgfashion fashion = null;
@@ -215,13 +224,17 @@ public class SecretboxPanel : UIScene
 
         if (playerSkin != null)
         {
-            // A skin whose root failed to load is not added, so list indices can fall behind slot
-            // indices when an earlier slot fails.
+            // A skin whose root failed to load is stored as null, so list indices stay equal to
+            // slot indices.
             if (playerSkin.skin.root != null)
             {
                 playerSkin.Play("idle", WrapMode.Loop);
                 playerSkin.SetModelParent(parent, m_drag, new Vector3(10f, 180f, 0f), 330);
                 playerSkinList.Add(playerSkin);
+            }
+            else
+            {
+                playerSkinList.Add(null);
             }
         }
     }
