@@ -226,9 +226,9 @@ class SelectPlayerPanel : UIScene
 
                 UIEventListener eventListener = UIEventListener.Get(roleIcon.gameObject);
                 eventListener.parameter = i;
-                // Handlers are added with += on reused items, so each rebuild adds another
-                // subscription to the same icon; repeated clicks then fire the handler more than
-                // once.
+                // The handler is removed before it is added, so a reused icon keeps a single
+                // subscription across rebuilds.
+                eventListener.onClick -= this.OnClick_SelectPlayer;
                 eventListener.onClick += this.OnClick_SelectPlayer;
             }
             else
@@ -274,6 +274,7 @@ class SelectPlayerPanel : UIScene
         }
 
         LoadModel();
+        m_reNameBtn.gameObject.SetActive(m_selectPlayerIndex >= 0 && m_playerInfoList[m_selectPlayerIndex].m_canRename);
         #endregion
     }
 
@@ -454,8 +455,9 @@ class SelectPlayerPanel : UIScene
         {
             Transform role = m_playerInfoListTrans.GetChild(index);
             
-            if (null != role)
-                role.transform.parent.gameObject.SetActive(true);
+            if (null == role)
+                return;
+            role.transform.parent.gameObject.SetActive(true);
 
             UISprite sp = role.FindChild("CareerIcon").GetComponent<UISprite>();
             if (null != sp)
