@@ -82,7 +82,7 @@ class SelectPlayerPanel : UIScene
 
         // The list is the login info's own list, sorted in place, so the sort and later removals
         // also change the login data.
-        m_playerInfoList = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info;
+        m_playerInfoList = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList != null ? Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info : null;
         if (null == m_playerInfoList)
             m_playerInfoList = new List<UserPlayerData>();
 

@@ -82,8 +82,8 @@ public class SelectPlayerState : GameStateBase
 		if (selectPanel != null)
         {
 			//用户选人列表
-			System.Collections.Generic.List<UserPlayerData> tmpPlayerInfoList = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info;
-            // Reads tempUserPlayerList without a null check on the list itself.
+			System.Collections.Generic.List<UserPlayerData> tmpPlayerInfoList = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList != null ? Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info : null;
+            // Treats a missing tempUserPlayerList as an empty selection list.
             if (tmpPlayerInfoList != null && tmpPlayerInfoList.Count > 0)
             {
 				selectPanel.m_playerInfoList = tmpPlayerInfoList;
