@@ -50,9 +50,8 @@ namespace Shadow {
             layerMask = (int)UniScene.LayerUtils.TerrainPath_Mask;
         }
         public static ShadowManager Instance() {
-            // The lookup runs only once. If the found manager is later destroyed, this keeps
-            // returning that destroyed object rather than searching again.
-            if (hasInit == false) {
+            // The lookup runs once, and again whenever the found manager has since been destroyed.
+            if (hasInit == false || _manager == null) {
                 hasInit = true;
                 ShadowManager mgr = (ShadowManager)FindObjectOfType(typeof(ShadowManager));
                 if (mgr == null) {
@@ -168,7 +167,7 @@ namespace Shadow {
             }
             // Within a frame only the largest requested radius is kept, capped at 4. The
             // recalculation then resets the radius to 1, so requests must repeat every frame.
-            if (node.radius < radius) {
+            if (node.requested == false || node.radius < radius) {
                 node.radius = (radius > 4) ? 4 : radius;
             }
             node.pos = pos;
