@@ -39,9 +39,17 @@ public class ShowPetPanel : UIScene
         }
         else
         {
-            // An existing panel is only re-shown; OnUIResLoaded does not run again, so the stored
-            // ids are not re-read here.
+            // An existing panel is re-shown; OnUIResLoaded does not run again, so the stored
+            // ids are re-read here.
             panel.rootGameObject.SetActive(true);
+            panel.cfgTask = Cfgtask.Get(taskID[0]);
+            panel.cfgPet = Cfgpet.Get(petID);
+            panel.cfgFinishTask = Cfgtask.Get(taskID[1]);
+            if (panel.m_hightPetLab != null && panel.cfgPet != null && panel.cfgTask != null && panel.cfgFinishTask != null)
+            {
+                panel.ShowLabel();
+                panel.ShowPetModel();
+            }
         }
         return panel;
     }
@@ -131,6 +139,11 @@ public class ShowPetPanel : UIScene
             // Closes the talk camera opened in OnUIResLoaded; UIManager may already be gone during
             // shutdown.
             UIManager.Instance.CloseCamera(Common.CameraType.TalkCamera);
+        }
+        if (m_roleSkinUi != null)
+        {
+            EntitySkinManager.Instance.UnLoad(m_roleSkinUi);
+            m_roleSkinUi = null;
         }
         if (TaskManager.GetInstance().CurMainTask!=null)
         {
