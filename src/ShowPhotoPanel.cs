@@ -260,7 +260,9 @@ public class ShowPhotoPanel : UIScene
         yield return www;
         if (mTexture != null)
         {
-            mTexture.mainTexture = www.texture;
+            Texture2D loadedTexture = www.texture;
+            AddDynaUsedTextures(loadedTexture);
+            mTexture.mainTexture = loadedTexture;
         }
         else
         {
@@ -281,6 +283,10 @@ public class ShowPhotoPanel : UIScene
         UnityEngine.Debug.LogError(strb.ToString());
         WWW www = new WWW(strb.ToString());
         yield return www;
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            yield break;
+        }
         if (mTexture != null)
         {
             //上传图片，显示图片
