@@ -103,6 +103,7 @@ public class SimpleNetDelay : Singleton<SimpleNetDelay>
     private void ResetData()
     {
         m_delayPool = new int[poolSize] { 100, 100, 100, 100, 100 };
+        averageDelayMillisecond = GetAverageDelayMillisecond();
         // The start mark is reset to now, so a reply that arrives before the next send is measured
         // from the moment of the reset.
         m_startTimeTick = DateTime.Now.Ticks;
