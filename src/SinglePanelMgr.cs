@@ -225,7 +225,7 @@ public class SinglePanelMgr : Singleton<SinglePanelMgr>
                 shopPanel.m_ResExchange.UpdateAll();
             }
         }
-        return shopPanel.m_ResExchange;
+        return shopPanel != null ? shopPanel.m_ResExchange : null;
     }
     /// <summary>
     /// Returns null when no shop panel is open, when it has no exchange panel, or when that panel
