@@ -102,7 +102,7 @@ class SkillDetailPanel : UIScene
         }
         else
         {
-            Vector3 radioOffset = new Vector3(0.5f, 0.5f, 0.0f);
+            Vector3 radioOffset = new Vector3(ScreenTool.width * 0.5f, ScreenTool.height * 0.5f, 0.0f);
             rootTransform.position = UICamera.currentCamera.ScreenToWorldPoint(radioOffset);
         }
 
