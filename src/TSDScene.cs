@@ -244,7 +244,7 @@ public class TSDScene
 
             // A cinematic may have started while the load was pending, so the effect is dropped
             // instead of shown.
-            if (IsAtcinema)
+            if (IsAtcinema || !mIsOpen)
             {
                 VFXManager.Instance.Unload(_vfx);
                 return;
