@@ -486,7 +486,12 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
 
         // A new list replaces all held tasks. mIsFirstCreated stays true only while these tasks
         // are built, so Task can tell list creation apart from later accepts.
+        for (int i = 0; i < mTaskHeap.Count; i++)
+        {
+            mTaskHeap[i].Release();
+        }
         mTaskHeap.Clear();
+        mCurMainThreadTask = null;
         mBranchTaskHeap.Clear();
         TaskSys.Task.mIsFirstCreated = true;
         for (int i = 0; i < taskList.Count; ++i)
@@ -623,6 +628,8 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
             task.Release();
 
             mTaskHeap.Remove(task);
+            if (mCurMainThreadTask == task)
+                mCurMainThreadTask = null;
             task = null;
             if (mRefrashTaskDelegate != null)
             {
