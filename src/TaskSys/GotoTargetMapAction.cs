@@ -30,8 +30,7 @@ namespace TaskSys
         }
 
         /// <summary>
-        /// Handlers are removed only when the finalizer runs, so an unreachable instance can still
-        /// react to scene signals until it is collected.
+        /// Handlers are removed by Clear and added again by SetPath; the finalizer also removes them.
         /// </summary>
         ~GotoTargetMapAction()
         {
@@ -87,6 +86,10 @@ namespace TaskSys
             }
             // The list is kept by reference, and later calls remove entries from it.
             mPath = path;
+            Game.Sig.scene.slot_EnterScene -= Scene_slot_EnterScene;
+            Game.Sig.scene.slot_RequestChangeMap -= Scene_slot_RequestChangeMap;
+            Game.Sig.scene.slot_EnterScene += Scene_slot_EnterScene;
+            Game.Sig.scene.slot_RequestChangeMap += Scene_slot_RequestChangeMap;
             if (0 != mChangeMapWay)
             {
                 mTargetMapCfg = Cfgmapsetting.Get(cfg.maps);
@@ -194,6 +197,8 @@ namespace TaskSys
 
         public void Clear()
         {
+            Game.Sig.scene.slot_EnterScene -= Scene_slot_EnterScene;
+            Game.Sig.scene.slot_RequestChangeMap -= Scene_slot_RequestChangeMap;
             mPath.Clear();
         }
     }

@@ -228,6 +228,9 @@ namespace TaskSys
 			mIsRelease = true;
 			
 			ClearRunningData();
+			// Whatever the map, the executer's map walks stop listening to scene signals.
+			if (mTaskExecuter != null)
+				mTaskExecuter.ClearRunningData();
 		}
 
 		public void Update()
