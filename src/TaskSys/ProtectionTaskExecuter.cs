@@ -69,6 +69,10 @@ namespace TaskSys
                 this.AddAction_DelayTime(1f);
                 this.AddAction_AutoAttack();
                 this.mRootActuator.NextActuator = new Actuator(delegate {
+                    if (WorldState.activeScene == null)
+                    {
+                        return false;
+                    }
                     bool inTaskMap = WorldState.activeScene.mapId == this.mCfg.target_conf[0];
                     bool leftTaskMap = !inTaskMap;
                     // The chain waits until the task is completed and the player is outside the
