@@ -33,6 +33,7 @@ namespace TaskSys
         public bool? IsOpen(string name)
         {
             mValue = 0;
+            mStartTime = 0;
             mName = name;
             return true;
         }
