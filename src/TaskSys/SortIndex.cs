@@ -49,8 +49,8 @@ namespace TaskSys
                     sortIndex = eSortIndexType.Five;
                     break;
                 case eTaskType.SpecialTask:
-                    // SpecialTask gets slot Seven here, but SetSortID gives it Eighth.
-                    sortIndex = eSortIndexType.Seven;
+                    // SpecialTask gets slot Eighth, as in SetSortID.
+                    sortIndex = eSortIndexType.Eighth;
                     break;
                 case eTaskType.HuntingTask:
                     sortIndex = eSortIndexType.Six;
@@ -67,7 +67,7 @@ namespace TaskSys
             }
         }
         /// <summary>
-        /// Same mapping as the constructor except SpecialTask, which sorts into Eighth.
+        /// Same mapping as the constructor; SpecialTask sorts into Eighth.
         /// </summary>
         public void SetSortID(eTaskType taskType)
         {
