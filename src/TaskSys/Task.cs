@@ -593,7 +593,7 @@ namespace TaskSys
 					if (k.attach != 0)
 					{
 						Cfgtask_obj attachObj = Cfgtask_obj.Get(k.attach);
-						if (attachObj != null)
+						if (attachObj != null && attachObj.rotate != null && attachObj.rotate.Length == 3 && attachObj.scale != null && attachObj.scale.Length == 3)
 						{
 							Vector3 attachOffset = Vector3.zero;
 							if (k.attachOffset != null && k.attachOffset.Length == 3)
