@@ -147,10 +147,10 @@ namespace TaskSys
 
             ItemSet.SetItem(mCollectItemNode.gameObject, itemID, 1, false, false);
             mCollectLabel.text = Database.Cfgitem.Get(itemID).desc;
-            // Uses += on the listener; the handler then replaces onClick with an empty delegate,
-            // so each showing responds to one click only. Handlers added by repeated calls before
-            // a click all fire on that click.
-            mCollectBtn.onClick += (GameObject go) =>
+            // Assigns onClick on the listener; the handler then replaces onClick with an empty delegate,
+            // so each showing responds to one click only. A repeated call before a click replaces
+            // the handler of the earlier call.
+            mCollectBtn.onClick = (GameObject go) =>
             {
                 EventSound.play((uint)EventSound.Type.UI_Close);
                 if (null != doSth)
@@ -167,6 +167,11 @@ namespace TaskSys
                 {
                     if (null == _vfx)
                         return;
+                    if (null != mCollectRTVfx)
+                    {
+                        VFXManager.Instance.Unload(_vfx.transform);
+                        return;
+                    }
                     mCollectRTVfx = _vfx;
                     mCollectRTVfx.transform.parent = mCollectRT.transform;
                     mCollectRTVfx.gameObject.SetActive(true);
