@@ -45,10 +45,10 @@ namespace TaskSys
                         result = result.Replace("{2}", item.name);
                     break;
                 case eTaskSubType.Gather:
-                    Cfgitem item2 = Cfgitem.Get(cfg.target_conf[1]);//收集道具名称
+                    Cfgitem item2 = Cfgitem.Get(cfg.target_conf[0]);//收集道具名称
                     if (item2 != null)
                         result = result.Replace("{2}", item2.name);
-                    // {1} takes target_conf[1], the same value used above for the item lookup.
+                    // {1} takes the required quantity, target_conf[1].
                     result = result.Replace("{1}", cfg.target_conf[1].ToString());
                     break;
                 case eTaskSubType.UseItem:
