@@ -736,6 +736,8 @@ namespace TaskSys
             mRootActuator.NextActuator = new Actuator(() => 
             {
                 LocalPlayer localPlayer = GameUtil.GetLocalPlayer();
+                if (localPlayer == null)
+                    return false;
 
                 if (mPos != GameUtil.Impossible_2DPosition)
                 {
@@ -769,6 +771,9 @@ namespace TaskSys
             mSubmitActuator.NextActuator = new Actuator(() => { return IsStartMove(); });
             mSubmitActuator.NextActuator = new Actuator(() =>
             {
+                if (GameUtil.GetLocalPlayer() == null)
+                    return false;
+
                 if (mSubmitNpcPos != GameUtil.Impossible_2DPosition)
                 {
                     float dis = (GameUtil.GetLocalPlayer().position2d - mSubmitNpcPos).magnitude;
