@@ -220,8 +220,8 @@ namespace TaskSys
                     m_mapInfos.Add(new MapInfo(mapInfo[0]));
                 }
             }
-            // Each row is filled only when that map's scene data loads, so a failed map leaves its
-            // row all zero.
+            // Each row is filled from that map's scene data; a map whose data fails to load gets a
+            // row with no outgoing links.
             m_mapAdjacentMatrix = new int[m_mapInfos.Count, m_mapInfos.Count];
 
             for (int i = 0; i < m_mapInfos.Count; i++)
@@ -268,6 +268,8 @@ namespace TaskSys
                 }
                 else
                 {
+                    for (int j = 0; j < m_mapInfos.Count; j++)
+                        m_mapAdjacentMatrix[i, j] = (i == j) ? 0 : INF;
                     ULogFile.sharedInstance.LogError("Mapinfo is null " + i.ToString());
                 }
             }
@@ -327,13 +329,9 @@ namespace TaskSys
             else
             {
 
-                for (int i = 0; i < value.Count; i++)
+                if (!value.Contains(mapName))
                 {
-                    if (value[i] != mapName)
-                    {
-                        value.Add(mapName);
-                        break;
-                    }
+                    value.Add(mapName);
                 }
             }
             return false;
