@@ -21,9 +21,9 @@ namespace TaskSys
                 // Career is read once when Execute runs; the closure below uses this value even if
                 // the career changes before it runs.
                 Career career = (Career) Cfgplayer_desc.GetBaseCareer((int) GameUtil.GetLocalPlayer().GetProp_Career());
-                // Default target is slot 0, used for the arrival check below before the closure
-                // picks a career-specific slot.
-                int npcid = this.mCfg.target_conf_params[0];
+                // Target is the career-specific slot, used for the arrival check below before the
+                // closure runs.
+                int npcid = this.mCfg.target_conf_params[(career == Career.Magician) ? 1 : ((career == Career.Bravo) ? 2 : 0)];
                 this.mRootActuator.NextActuator = new Actuator(delegate {
                     MapInfoData.MapBody briefMapInfo;
                     // Slots 0, 1 and 2 map to Warrior, Magician and Bravo; any other career keeps
@@ -60,8 +60,7 @@ namespace TaskSys
                     return true;
                 }
                 );
-                // The arrival check uses slot 0, not the career's slot, because the closure has
-                // not run yet at this point.
+                // The arrival check uses the career's slot, chosen before the closure was built.
                 if (base.JudgeHaveTarget(eTaskItemType.Npc, npcid))
                 {
                     this.AddAction_SetArriveTargetAction(true);
