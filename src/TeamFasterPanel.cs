@@ -387,6 +387,7 @@ public class TeamFasterPanel : UIScene
     /// </summary>
     public void SetTeamMember(TeamManager.TeamInfo data)
     {
+        TeamList.Clear();
         bool isLeader = false;
         if (data != null && m_members != null && m_members[0] != null)
         {
@@ -526,9 +527,10 @@ public class TeamFasterPanel : UIScene
 			
 			// The member index comes from the slot name written in SetTeamMember.
 			int memomberListIdx = int.Parse(m_curSubUIOwner.name);
-			// The member list is read again when Confirm is pressed, not when the dialog opens.
+			// The member's ID is read when the dialog opens, so Confirm targets the same player.
+			var kickId = Singleton<TeamManager>.Instance.m_teamInfo.m_members[memomberListIdx].m_playerID;
 			confirmInfo.buttonFunc = delegate() { 
-				Singleton<TeamManager>.Instance.Send_TeamOperate(TeamManager.TTeamOpType.ETeamOpType_RemoveMember, Singleton<TeamManager>.Instance.m_teamInfo.m_members[memomberListIdx].m_playerID);   
+				Singleton<TeamManager>.Instance.Send_TeamOperate(TeamManager.TTeamOpType.ETeamOpType_RemoveMember, kickId);   
 			};
 			
 			string mention = string.Format(Locale.TextManager.GetText_S(TextDef.team_kick_Affirm), Singleton<TeamManager>.Instance.m_teamInfo.m_members[memomberListIdx].m_playerName);
@@ -549,8 +551,9 @@ public class TeamFasterPanel : UIScene
 			cancelInfo.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
 			
 			int memomberListIdx = int.Parse(m_curSubUIOwner.name);
+			var leaderId = Singleton<TeamManager>.Instance.m_teamInfo.m_members[memomberListIdx].m_playerID;
 			confirmInfo.buttonFunc = delegate() {
-                    Singleton<TeamManager>.Instance.Send_TeamOperate(TeamManager.TTeamOpType.ETeamOpType_AwardLeader, Singleton<TeamManager>.Instance.m_teamInfo.m_members[memomberListIdx].m_playerID);   
+                    Singleton<TeamManager>.Instance.Send_TeamOperate(TeamManager.TTeamOpType.ETeamOpType_AwardLeader, leaderId);   
 			};
 			string mention = string.Format(Locale.TextManager.GetText_S(TextDef.team_Give_leader_Affirm), Singleton<TeamManager>.Instance.m_teamInfo.m_members[memomberListIdx].m_playerName);
 			Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, mention, confirmInfo, cancelInfo);
