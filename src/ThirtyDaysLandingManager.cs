@@ -38,6 +38,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
         }
         m_sevenlist = Database.Cfgseven_day_aim.GetAll();
         m_thirty_day_list = Database.Cfgthirty_day_login_gift.GetAll();
+        Game.Sig.property.slot_LevelUpTo -= new Game.SigDef.LevelUpTo(OnLevelUp);
         Game.Sig.property.slot_LevelUpTo += new Game.SigDef.LevelUpTo(OnLevelUp);
         return;
     }
@@ -213,6 +214,8 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
             for (i = 0; i < cfg.extra_rewards.Length; i++)
             {
                 Database.Cfgitem item = Database.Cfgitem.Get(cfg.extra_rewards[i][0]);
+                if (item == null)
+                    continue;
                 info = new Goods.ShowItemInfo();
                 info.id = (uint)item.id;
 				info.num = (uint)cfg.extra_rewards[i][1];
