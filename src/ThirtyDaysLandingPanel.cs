@@ -196,6 +196,8 @@ public class ThirtyDaysLandingPanel:MaximizeBasePanel
 
         // Pet, NPC and monster previews use only the first chosen id. Equip and fashion previews
         // take the whole list.
+        if (fmids.Count == 0 && tdl.modelType != (int)DisplayType.EQUIP && tdl.modelType != (int)DisplayType.FASHION)
+            return;
         if (tdl.modelType == (int)DisplayType.EQUIP)
         {
             DisplayEquipModel(fmids);
@@ -710,7 +712,7 @@ public class ThirtyDaysLandingPanel:MaximizeBasePanel
 
 	void OnSkinMonsterChange(int type, object param)
 	{
-		if (m_skinUi != null)
+		if (m_skinUi != null && m_skinUi.body != null)
 		{
 			m_skinUi.root.parent = m_Model;
 			m_skinUi.root.localScale = new Vector3(260f, 260f, 260f);
@@ -764,7 +766,7 @@ public class ThirtyDaysLandingPanel:MaximizeBasePanel
     {
         if (cfgNPC != null)
         {
-            if (m_skinUi != null)
+            if (m_skinUi != null && m_skinUi.body != null)
             {
                 Transform ttT = m_skinUi.root;
                 ttT.parent = m_Model;
