@@ -258,7 +258,7 @@ public class TimelimitedSquareDancing : ITsd
             return;
         }
         // TSDallExp is the daily experience cap for this level, the divisor in Refrash. If it is
-        // zero, the rate becomes infinite or NaN.
+        // zero, the rate is reported as zero.
         TSDallExp = CfgindexFunction.Get(curLv).squaredance_exp[1];
         mTVTrigger = new ThresholdValueTrigger(0, TSDScene.Instance.IsInArea() ? 1 : -1);
         this.SendMsg_U2GS_ApplyDance();
@@ -354,7 +354,7 @@ public class TimelimitedSquareDancing : ITsd
 
         // Example: 30000 exp earned against a cap of 120000 gives TSDrate 0.25.
         TSDcurEXP = Singleton<DailyManager>.Instance.GetDailyCounter(TDailyCounter.TSD_EXPslot, 1);
-        TSDrate = TSDcurEXP / TSDallExp;
+        TSDrate = TSDallExp > 0 ? TSDcurEXP / TSDallExp : 0;
 
         if (mTVTrigger != null)
         {
