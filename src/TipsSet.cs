@@ -62,7 +62,7 @@ public class TipsSet
         }
         float y = widget.height / 2;
         setTrs.position = cameraUiTop.ScreenToWorldPoint(screenPos);
-        setTrs.localPosition = new Vector3(15f, y, -800f);
+        setTrs.localPosition = new Vector3(setTrs.localPosition.x, setTrs.localPosition.y, -800f);
         // With changePosObj, this tip and the EquipTips offset are moved to fixed local positions.
         if (changePosObj != null)
         {
