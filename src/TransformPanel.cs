@@ -14,6 +14,12 @@ public class TransformPanel : UIScene
 			panel = Common.UIManager.Instance.OpenScene<TransformPanel>("UI/Panel/Transform/TransformPanel",true,true);
 		} else {
 			panel.gameObject.SetActive(true);
+			if(_openWithGodess)
+				panel.currCardId = -1;
+			panel.openWithGoddess = _openWithGodess;
+			panel.openWithGoddessId = _goddessId;
+			panel.UpdateUI();
+			return panel;
 		}
 		// These flags are read when UpdateUI first picks a card. UpdateUI runs from a 0.1 second
 		// timeout set in OnUIResLoaded, so values set here after OpenScene returns are still seen.
@@ -178,9 +184,6 @@ public class TransformPanel : UIScene
 				lastPlayVfxTime =  Time.time;
 				UniScene.VFXManager.Instance.PlayAt("ui/vfx_25_82", new Vector3(-0.25f, -0.05f, 0), UniScene.LayerUtils.UITop);
 			}
-			// Registers UpdateRedPoint for both red point types. OnPreDestroy removes the
-			// registration.
-			RedPointManager.Instance.AddRedPointUpdateUI(UpdateRedPoint, RedPointType.Goddess, RedPointType.GoddessRes);
 		};
 
 		//拖拽model
@@ -199,6 +202,10 @@ public class TransformPanel : UIScene
 		{
 			Common.UIManager.Instance.CloseScene(this);
 		};
+
+		// Registers UpdateRedPoint for both red point types. OnPreDestroy removes the
+		// registration.
+		RedPointManager.Instance.AddRedPointUpdateUI(UpdateRedPoint, RedPointType.Goddess, RedPointType.GoddessRes);
 
 		// The first UpdateUI is delayed by 0.1 seconds. The timer id is kept so OnPreDestroy can
 		// cancel it.
@@ -605,6 +612,7 @@ public class TransformPanel : UIScene
 	/// </summary>
 	void ShowShapeModel(string path)
 	{
+		int loadId = ++shapeModelLoadId;
 		path = path.Replace("\\\\","/");
 		if (transModel != null)
 		{
@@ -617,7 +625,7 @@ public class TransformPanel : UIScene
 				return;
 			}
 			TransformPanel panel = Common.UIManager.Instance.FindUISceneByType<TransformPanel>(false);
-			if (panel != null)
+			if (panel != null && loadId == shapeModelLoadId)
 			{
 				transModel  = objHandler;
 				transModel.parent = transModelRoot;
@@ -977,6 +985,7 @@ public class TransformPanel : UIScene
 	private bool openWithGoddess;
 	private int openWithGoddessId;
 	private int timeID;
+	private int shapeModelLoadId;
 
 	/// <summary>
 	/// -1 marks "no card chosen yet" for UpdateUI.
