@@ -127,10 +127,9 @@ public class UIData
 
             case NumShowType.Thousand:
                 //十亿
-                if (num > 1000000000)
+                if (num >= 1000000000)
                 {
-                    // Strictly greater than, so exactly 1000000000 falls through to the million
-                    // branch and shows as 1000 million.
+                    // Greater than or equal, so exactly 1000000000 shows as 1 billion.
                     double tempT = (int)(num / 1000000000.0f * 10) / 10.0;
                     str = AdjustStr(tempT.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_billion);
                 }
