@@ -75,7 +75,7 @@ public class UIEffect : UIWidget {
                         for (int j = 0; j < matLength; ++j) {
                             // This changes shared material assets, so other objects using the same
                             // materials get this queue too.
-                            mats[j].renderQueue = m_renderQueue;
+                            if (mats[j] != null) mats[j].renderQueue = m_renderQueue;
                         }
                     }
                 }
