@@ -15,6 +15,7 @@ public class UIVFXRenderQueue : MonoBehaviour
     }
 
     List<Renderer> m_renderers = new List<Renderer>();
+    Dictionary<Renderer, Material> m_materials = new Dictionary<Renderer, Material>();
     int m_lastTargetRenderQueue = 0;
 
     UIWidget m_targetUI = null;
@@ -72,10 +73,12 @@ public class UIVFXRenderQueue : MonoBehaviour
                     if (m_renderers[i] != null && m_renderers[i].enabled && m_renderers[i].material != null)
                     {
                         m_renderers[i].material.renderQueue = m_lastTargetRenderQueue;
+                        m_materials[m_renderers[i]] = m_renderers[i].material;
                         ++i;
                     }
                     else
                     {
+                        ReleaseMaterial(m_renderers[i]);
                         m_renderers.RemoveAt(i);
                     }
                 }
@@ -112,15 +115,28 @@ public class UIVFXRenderQueue : MonoBehaviour
                 if (m_renderers[i] != null && m_renderers[i].enabled && m_renderers[i].material != null)
                 {
                     m_renderers[i].material.renderQueue = m_lastTargetRenderQueue;
+                    m_materials[m_renderers[i]] = m_renderers[i].material;
                     ++i;
                 }
                 else
                 {
                     // Disabled, destroyed or material-less renderers are dropped for good, even if
                     // they are later enabled again.
+                    ReleaseMaterial(m_renderers[i]);
                     m_renderers.RemoveAt(i);
                 }
             }
+        }
+    }
+
+    private void ReleaseMaterial(Renderer r)
+    {
+        Material mat;
+        if (!ReferenceEquals(r, null) && r == null && m_materials.TryGetValue(r, out mat))
+        {
+            m_materials.Remove(r);
+            if (mat != null)
+                Destroy(mat);
         }
     }
 
@@ -130,6 +146,13 @@ public class UIVFXRenderQueue : MonoBehaviour
         {
             m_targetUI = null;
         }
+
+        foreach (KeyValuePair<Renderer, Material> pair in m_materials)
+        {
+            if (pair.Key == null && pair.Value != null)
+                Destroy(pair.Value);
+        }
+        m_materials.Clear();
 
         if (m_renderers != null)
         {
