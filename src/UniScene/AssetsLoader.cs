@@ -26,8 +26,9 @@ public static class AssetsLoader
                     ppool.cullDespawned = true;
                 }
             }
-            catch(System.Exception)
+            catch(System.Exception e)
             {
+                Debug.LogException(e);
 
             }
             if (prefab != null)
