@@ -93,6 +93,7 @@ namespace UniScene
 
         #region 材质
         protected Material _faceMaterial;
+        Texture2D _faceTexture;
         #endregion
 
         internal List<EntitySkin> subSkin = new List<EntitySkin>();
@@ -403,7 +404,16 @@ namespace UniScene
                     }
                     if (_faceMaterial != null && texture2D != null)
                     {
+                        if (_faceTexture != null)
+                        {
+                            TextureLoader.UnloadTexture(ref _faceTexture);
+                        }
+                        _faceTexture = texture2D;
                         _faceMaterial.mainTexture = texture2D;
+                    }
+                    else
+                    {
+                        TextureLoader.UnloadTexture(ref texture2D);
                     }
                 });
             }
@@ -491,11 +501,13 @@ namespace UniScene
 
         protected virtual void OnComponentsLoad(SkinComponentsType type)
         {
-            // A new Body, Mount or GoddessShape restarts idle on the main player. The Body
-            // dispatcher is refreshed here because the load path does not do it itself.
+            // A new Body, Mount or GoddessShape restarts idle on the main player. The Body and
+            // Mount dispatchers are refreshed here because the load path does not do it itself.
             if (type == SkinComponentsType.Body || type == SkinComponentsType.Mount || type == SkinComponentsType.GoddessShape)
             {
                 Play("idle", WrapMode.Loop, true, 0.2f, 1.0f, 0);
+                Transform mount = arrSkinTrans[(int)SkinComponentsType.Mount];
+                ResetAnimEventDispatcher(SkinComponentsType.Mount, mount != null ? mount.gameObject : null);
                 if (arrSkinTrans[(int)SkinComponentsType.Body] != null)
                 {
                     Transform body = arrSkinTrans[(int)SkinComponentsType.Body];
