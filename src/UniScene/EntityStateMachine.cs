@@ -74,7 +74,7 @@ namespace UniScene
             // Leaving Riding for Prepare is refused unless the command yields a reader.
             if (curState.GetId() == (uint)EntityState.Riding&&id==EntityState.Prepare)//骑乘
             {
-                var _command = arg.CreateReader();
+                var _command = arg != null ? arg.CreateReader() : null;
                 if (_command == null)
                 {
                     return false;
