@@ -31,6 +31,7 @@ namespace UniScene.VFX
         Vector3 m_worldToLocalDirRight = Vector3.right;
 
         Vector3 m_oriLocalPosition = Vector3.zero;
+        Vector3 m_shakenLocalPosition = Vector3.zero;
         Vector3 m_oriLocalScale = Vector3.one;
         Quaternion m_oriLocalRotation = Quaternion.identity;
 
@@ -197,8 +198,11 @@ namespace UniScene.VFX
                         pos += curPos;
                     }
                 }
-                // Offsets from all active tasks are summed and added to the current position.
-                m_transform.localPosition = transform.localPosition + pos;
+                // Offsets from all active tasks are summed and added to the saved original position,
+                // taken again when something else (the camera follow) moved the camera this frame.
+                if (m_transform.localPosition != m_shakenLocalPosition)
+                    m_oriLocalPosition = m_transform.localPosition;
+                m_transform.localPosition = m_shakenLocalPosition = m_oriLocalPosition + pos;
 
                 int removeCount = m_shakeTaskList.Count - size;
                 if (removeCount > 0)
