@@ -188,9 +188,8 @@ namespace UniScene.VFX
                 for (int i = 0; i < slots.Length; i++)
                 {
                     uint vfxId = 0;
-                    // The direction argument is not passed on in this overload; null is used
-                    // instead.
-                    successNum += PlayEntitySlotVFX(entity, prefabPath, slots[i], out vfxId, bind, null, speedScale, scaleSize, lodOverride) ? 1 : 0;
+                    // The direction argument is passed on to each slot.
+                    successNum += PlayEntitySlotVFX(entity, prefabPath, slots[i], out vfxId, bind, direction, speedScale, scaleSize, lodOverride) ? 1 : 0;
                     vfxIds.Add(vfxId);
                 }
             }
