@@ -187,11 +187,12 @@ namespace UniScene
                         listVFX.RemoveAt(i);
                         i--;
                     }
-                    // Unload removes vfx from listVFX without adjusting i, so the element that
-                    // slides into slot i is not ticked until the next Update.
+                    // Unload removes vfx from listVFX, so i is stepped back and the element that
+                    // slides into slot i is still ticked this Update.
                     if (vfx != null && vfx.state == VFXState.Finished)
                     {
                         Unload(vfx);
+                        i--;
                     }
                 }
             }
