@@ -54,6 +54,7 @@ public class UseExpPanel : UIScene
     }
     void OnClose(GameObject obj)
     {
+        Game.Sig.goods.slot_GoodsUpdateOne -= OnGoodsUpdateOne;
         UseExpPanel panel = UIManager.Instance.FindUISceneByType<UseExpPanel>();
         if (panel != null)
         {
