@@ -195,6 +195,11 @@ public class VipCard : UIScene
             {
                 LoadTitleVFX("VFX/ui/vfx_25_210", go.transform.Find("VFXTrans"), go.transform.Find("BG").GetComponent<UITexture>(), i);
             }
+            else if (m_vipvTitleVfx[i] != null)
+            {
+                VFXManager.Instance.Unload(m_vipvTitleVfx[i]);
+                m_vipvTitleVfx[i] = null;
+            }
         }
     }
 
@@ -221,6 +226,10 @@ public class VipCard : UIScene
                 // the NGUI widgets.
                 UIVFXRenderQueue.SetUIVFXRenderQueue(vfx, arrobj[1] as UISprite);
             }
+            else if (vfx != null)
+            {
+                VFXManager.Instance.Unload(vfx);
+            }
         }, trans, spri, index);
     }
 
@@ -243,6 +252,10 @@ public class VipCard : UIScene
                 m_vipvTitleVfx[(int)arrobj[2]] = vfx;
 
                 UIVFXRenderQueue.SetUIVFXRenderQueue(vfx, arrobj[1] as UITexture);
+            }
+            else if (vfx != null)
+            {
+                VFXManager.Instance.Unload(vfx);
             }
         }, trans, spri, index);
     }
