@@ -134,7 +134,15 @@ public class VipDetailPanel : UIScene
         _LoadTexture(m_offset.Find("BG").GetComponent<UITexture>(), BgName[index]);
         _LoadTexture(m_icon, iconName[index]);
 
-        // Each call adds new rows under the list without removing earlier ones.
+        // Each call removes earlier rows under the list before adding new ones.
+        for (int c = m_list.childCount - 1; c >= 0; c--)
+        {
+            Transform child = m_list.GetChild(c);
+            if (child.gameObject != m_clone)
+            {
+                NGUITools.Destroy(child.gameObject);
+            }
+        }
         for (int i = 0; i < info.vip_card_des.Length; i++)
         {
             int Did = info.vip_card_des[i];
