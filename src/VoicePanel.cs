@@ -71,6 +71,7 @@ public class VoicePanel : MonoBehaviour
 
     private float oldBgMusicVolume;
     private float oldOtherMusicVolume;
+    private bool m_soundPaused = false;
 
     void Start()
     {
@@ -81,7 +82,7 @@ public class VoicePanel : MonoBehaviour
         Transform cdTransform = transform.FindChild("CD");
         m_voiceCD = ReferenceEquals(cdTransform, null) ? null : cdTransform.GetComponent<UISprite>();
 
-        UISprite voiceIcon = cdTransform.GetComponent<UISprite>();
+        UISprite voiceIcon = ReferenceEquals(cdTransform, null) ? null : cdTransform.GetComponent<UISprite>();
         m_voiceIconWidth = ReferenceEquals(voiceIcon, null) ? m_voiceIconWidth : voiceIcon.width * 0.8f;
 
         if (m_voiceCD != null)
@@ -102,6 +103,13 @@ public class VoicePanel : MonoBehaviour
     public void OnDestroy()
     {
         PlatformInterface.RemoveRequestPermissionEvent(OnPressVoiceCore);
+        TimerUtil.RemoveTimeOut(timerIdStartRecord);
+        if (m_isRecording)
+        {
+            m_isRecording = false;
+            Microphone.End("");
+        }
+        PauseSound(false);
     }
 
     void Update()
@@ -231,11 +239,13 @@ public class VoicePanel : MonoBehaviour
 
             SoundSystem.bgMusicVolume = 0;
             SoundSystem.otherMusicVolume = 0;
+            m_soundPaused = true;
         }
-        else
+        else if (m_soundPaused)
         {
             SoundSystem.bgMusicVolume = oldBgMusicVolume;
             SoundSystem.otherMusicVolume = oldOtherMusicVolume;
+            m_soundPaused = false;
         }
     }
 
@@ -352,8 +362,8 @@ public class VoicePanel : MonoBehaviour
     private void EndAudio()
     {
 
-        // The pending start timer is removed and sound is restored even when no recording is in
-        // progress.
+        // The pending start timer is removed and sound is restored if it was muted, even when no
+        // recording is in progress.
         TimerUtil.RemoveTimeOut(timerIdStartRecord);
         PauseSound(false);
         if (m_audioClip != null && m_isRecording)
@@ -382,6 +392,7 @@ public class VoicePanel : MonoBehaviour
                     // queued for sending.
                     byte[] data = USpeakAudioClipCompressor.CompressAudioClip(m_audioClip, ref compareSize, BandMode.Wide, 1.00F);
                     Singleton<VoiceManager>.Instance.SendAudio(ref data, time);
+                    s_voiceCD = m_KVoiceInternal;
                 }
                 AudioRecordPanel.Close();
             }
