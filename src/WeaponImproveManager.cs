@@ -130,7 +130,7 @@ public class WeaponImproveManager : Singleton<WeaponImproveManager>
 
             //更新最新的武器信息
             m_lastUpdateWeaponInfo.id = (int)msg.m_weaponID;
-            m_lastUpdateWeaponInfo.wakeSkillID = msg.m_weaponLevel;
+            m_lastUpdateWeaponInfo.weaponLv = msg.m_weaponLevel;
             m_lastUpdateWeaponInfo.skillLv = msg.m_weaponLevel;
 
             AddSkill(info, true);
