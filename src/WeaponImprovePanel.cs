@@ -347,9 +347,9 @@ public class WeaponImprovePanel : UIScene
                 m_skillDescLab.text = string.Empty;
             }
 
-            // This uses += and runs on every refresh, so the handler stacks. One click then opens
-            // the tips once per stacked subscription.
-            UIEventListener.Get(m_skillNameIcon.gameObject).onClick += OpenSkilltips;
+            // This runs on every refresh, so the handler is assigned rather than added. One click
+            // opens the tips once.
+            UIEventListener.Get(m_skillNameIcon.gameObject).onClick = OpenSkilltips;
             if (db != null) {
                 string currinfo = SkillPanelLogic.NewReplaceString(db.SkillInfo, db.SkillData, skillLv, 0, true);
                 string nextinfo = null;
@@ -556,12 +556,16 @@ public class WeaponImprovePanel : UIScene
 		}
 		if(ResourcesUtils.ExistAsset(modelPath,  AssetsUtils.m_extPrefab))
 		{
-			// Loading is asynchronous. The callback stores the result, so a load that finishes
-			// after a newer UpdateModel2 call replaces the field without unloading the older
-			// instance.
+			// Loading is asynchronous. The callback unloads any instance already stored before
+			// storing the result.
 			Res.ResManager.Instance.LoadAssetsFromPool(modelPath, GameObjectPool.rolePool, (trans, retPath, arr) => {
 				if (trans != null)
 				{
+					if (m_model2 != null)
+					{
+						m_model2.parent = null;
+						GameAssetsLoader.Unload(ref m_model2);
+					}
 					m_model2 = trans;
 					OnModelLoaded2(m_model2);
 				}
@@ -579,6 +583,11 @@ public class WeaponImprovePanel : UIScene
 			Res.ResManager.Instance.LoadAssetsFromPool(effectpath, GameObjectPool.rolePool, (trans, retPath, arr) => {
 				if (trans != null)
 				{
+					if (m_modelFX2 != null)
+					{
+						m_modelFX2.parent = null;
+						GameAssetsLoader.Unload(ref m_modelFX2);
+					}
 					m_modelFX2 = trans;
 					OnModelLoaded2(m_modelFX2);
 				}
@@ -747,6 +756,7 @@ public class WeaponImprovePanel : UIScene
 	UILabel m_tittleshowinfo;
 	Transform m_jxProps;
 	string m_jxPropsFormat;
+	string[] m_jxWantPropFormats = new string[5];
 
 	GameObject m_whenOpen;
 
@@ -857,7 +867,7 @@ public class WeaponImprovePanel : UIScene
             skilldata = new SkillTipsInfo(sDb, sDb.SkillInfo, null, null, true);
         }
 		UIResourPath.SetAllIcon(ResourceType.Skill, m_jxSkillIcon, sDb.SkillIcon.ToString ());
-        UIEventListener.Get(m_jxSkillIcon.gameObject).onClick += OpenSkilltips;
+        UIEventListener.Get(m_jxSkillIcon.gameObject).onClick = OpenSkilltips;
         UIEventListener.Get(m_jxSkillIcon.gameObject).parameter = skilldata;
 
         List<int> ids1 = new List<int>();
@@ -894,9 +904,11 @@ public class WeaponImprovePanel : UIScene
             var wantprop = tr.FindChild("wantprop").GetComponent<UILabel>();
             var bg = tr.FindChild("bg").GetComponent<UISprite>();
             var tri = tr.FindChild("Sprite").GetComponent<UISprite>();
-            // The wantprop label's own text is used as the format, so each call reads whatever the
-            // previous refresh wrote there.
-            string defaultformat = wantprop.text;
+            // The wantprop label's original text is kept as the format on the first refresh and
+            // reused afterwards.
+            if (m_jxWantPropFormats[i] == null)
+                m_jxWantPropFormats[i] = wantprop.text;
+            string defaultformat = m_jxWantPropFormats[i];
 
             name.gameObject.SetActive(false);
             prop.gameObject.SetActive(false);
