@@ -139,13 +139,14 @@ namespace Welfare
         }
 
         /// <summary>
-        /// OnEnable can run before OnUIResLoaded assigns m_checkInAni, and this line would then
-        /// dereference null.
+        /// OnEnable can run before OnUIResLoaded assigns m_checkInAni, so the animation is only
+        /// touched once it has been assigned.
         /// </summary>
         void OnEnable()
         {
           
-            m_checkInAni.enabled = false;
+            if (m_checkInAni != null)
+                m_checkInAni.enabled = false;
         }
 
         /// <summary>
