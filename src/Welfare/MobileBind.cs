@@ -136,6 +136,7 @@ namespace Welfare
                     // Clear the previous verify id so a stale one cannot be sent with the new
                     // number.
                     verifyid = null;
+                    SetButtonState(m_inputVerifyInfo, false);
                     WelfareManager.lastGetTime = Time.time;
                     SetButtonState(m_inputMobileNumInfo, !getNumIsCd);
 
@@ -157,7 +158,7 @@ namespace Welfare
 
                                     // A verify id means the code was sent. Without one, the error
                                     // code is mapped to a message, and any code not listed shows
-                                    // the success text.
+                                    // no message.
                                     if (!string.IsNullOrEmpty(verifyid))
                                     {
                                         // 获取验证码返回成功 可以进行验证码绑定
@@ -178,7 +179,7 @@ namespace Welfare
                                                 outMsg = Locale.TextManager.GetText_S(Locale.TextDef.mobilebind_isdifferent);
                                                 break;
                                             default:
-                                                outMsg = Locale.TextManager.GetText_S(Locale.TextDef.mobilebind_success);
+                                                outMsg = null;
                                                 break;
                                         }
                                         if (!string.IsNullOrEmpty(outMsg))
@@ -228,9 +229,9 @@ namespace Welfare
             UIEventListener.Get(m_inputVerifyInfo.button).onClick = _go =>
             {
                 string content = m_verifyLab.text;
-                // NGUI label text is normally an empty string rather than null, so an empty code
-                // still gets past this check.
-                if (content != null)
+                // NGUI label text is normally an empty string rather than null, so both count as
+                // no code entered.
+                if (!string.IsNullOrEmpty(content))
                 {
                     ulong mobilenum = 0;
                     if (MobileNumCheck(ref mobilenum))
@@ -382,6 +383,7 @@ namespace Welfare
                     m_inputMobileNumInfo.buttonLabel.text = buttonStr;
                     getNumIsCd = false;
                     SetButtonState(m_inputMobileNumInfo, !getNumIsCd);
+                    ChangeBtnState();
                 }
                 else
                 {
