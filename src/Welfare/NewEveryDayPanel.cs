@@ -203,7 +203,7 @@ namespace Welfare
 		}
 
 		/// <summary>
-		/// Returns only -1 or 0, never 1: a is put first when b is claimed and a is not, or when
+		/// Returns -1, 0 or 1: a is put first when b is claimed and a is not, or when
 		/// both match and a has the smaller day.
 		/// </summary>
 		private int CompareInfo(NewEveryDayPanel.RewardInfo a, NewEveryDayPanel.RewardInfo b)
@@ -213,7 +213,7 @@ namespace Welfare
 			{
 				if (a.day >= b.day)
 				{
-					result = 0;
+					result = (a.day > b.day) ? 1 : 0;
 				}
 				else
 				{
@@ -226,7 +226,7 @@ namespace Welfare
 			}
 			else
 			{
-				result = 0;
+				result = 1;
 			}
 			return result;
 		}
