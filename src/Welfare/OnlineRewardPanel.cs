@@ -417,7 +417,7 @@ namespace Welfare
         {
             bool ok = false;
             Cfgonline_reward reward = Cfgonline_reward.Get(id);
-            if (reward != null)
+            if (reward != null && PelnoTra.LPersistentData.props != null)
             {
                 //判断是否领取了
                 ulong value = PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.PriProp_OnLineReward);
