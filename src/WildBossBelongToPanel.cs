@@ -34,6 +34,10 @@ public class WildBossBelongToPanel : UIScene
         else
         {
             panel.rootGameObject.SetActive(true);
+            if (panel.nameLabel != null)
+            {
+                panel.UpdateInfo(info);
+            }
         }
         return panel;
     }
