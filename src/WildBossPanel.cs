@@ -542,8 +542,19 @@ public class WildBossPanel : MaximizeBasePanel
         }
     }
 
+    protected override void OnPreDestroy()
+    {
+        base.OnPreDestroy();
+        Destroy();
+    }
+
     void Destroy()
     {
+        if (m_monsterSkinUI != null)
+        {
+            EntitySkinManager.Instance.UnLoad(m_monsterSkinUI);
+            m_monsterSkinUI = null;
+        }
         if (Common.UIManager.Instance != null)
         {
             Common.UIManager.Instance.CloseCamera(Common.CameraType.UICamera);
