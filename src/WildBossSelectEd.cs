@@ -47,12 +47,6 @@ public class WildBossSelectEd : MonoBehaviour
         {
             return;
         }
-        if (Index >= curTransCount)
-        {
-            Debug.LogError("Index超出了列表长度");
-            return;
-        }
-
         StripList = new List<GameObject>();
         for (int i = 0; i < curTransCount; i++)
         {
@@ -61,6 +55,11 @@ public class WildBossSelectEd : MonoBehaviour
                 StripList.Add(transform.GetChild(i).gameObject);
                 FindChildLayer(transform.GetChild(i));
             }
+        }
+        if (Index >= StripList.Count)
+        {
+            Debug.LogError("Index超出了列表长度");
+            return;
         }
 
         if (spaceW == 0)
@@ -94,7 +93,7 @@ public class WildBossSelectEd : MonoBehaviour
             StripList[j].transform.localPosition = new Vector3(StripVecAndScale[id].x * (j - Index > 0 ? 1 : -1), StripVecAndScale[id].y, 0f);
             StripList[j].transform.localScale = Vector3.one * StripVecAndScale[id].z;
             StripList[j].RequireComponent<UIWidget>().alpha = StripVecAndScale[id].z;
-            StripList[0].RequireComponent<BoxCollider>();
+            StripList[j].RequireComponent<BoxCollider>();
 
             //点击事件
             UIEventListener.Get(StripList[j]).onDrag += OnDragSelect;
@@ -282,6 +281,10 @@ public class WildBossSelectEd : MonoBehaviour
     }
     private void OnDragSelect(GameObject go, Vector2 vc)
     {
+        if (isOnClick)
+        {
+            return;
+        }
         // A change of direction resets progress that was built the opposite way.
         if (vc.x > 0)
         {
