@@ -136,6 +136,8 @@ public class WingPanel : UIScene
 
     private int preStage;
 
+    private Color[] m_ringIconColors;
+
     #endregion
     /// <summary>
     /// 界面打开后执行加载时间
@@ -452,7 +454,7 @@ public class WingPanel : UIScene
                 NGUITools.FindChildComponent<UILabel>(tran, "Item/Num").text = num.ToString();
 
                 //添加到批量操作里面
-                if (m_batchOp[i] != null)
+                if (i < m_batchOp.Length && m_batchOp[i] != null)
                 {
                     Cfgitem itemInfo = Cfgitem.Get(itemId);
                 }
@@ -511,7 +513,7 @@ public class WingPanel : UIScene
                         uint itemNum = (uint)BackpackInfoManager.Instance.GetItemCountInBag(itemId);
 
                         //统计批量使用的经验
-                        if (m_batchOp[i] != null)
+                        if (i < m_batchOp.Length && m_batchOp[i] != null)
                         {
                             Cfgitem itemInfo = Cfgitem.Get(itemId);
                             m_batchOp[i].Find("Label").GetComponent<UILabel>().text = itemInfo.name;
@@ -702,9 +704,13 @@ public class WingPanel : UIScene
 
     private void OnClick_AddExp(GameObject go)
     {
-        if (!AddExp(1))
+        if (!AddExp(1) && !m_isMax && m_selectItemId != 0)
         {
-            ItemJumpPanel.ItemJump(m_selectItemId, new UIPanelName[] { UIPanelName.WingPanel });
+            Cfgitem itemInfo = Cfgitem.GetFromDict(m_selectItemId);
+            if (itemInfo != null && itemInfo.level <= PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level))
+            {
+                ItemJumpPanel.ItemJump(m_selectItemId, new UIPanelName[] { UIPanelName.WingPanel });
+            }
         }
     }
     /// <summary>
@@ -925,6 +931,11 @@ public class WingPanel : UIScene
     private void InitFillWingRing(int nowLevel)
     {
         int disLevel = GetDisLevel(nowLevel);
+        bool firstFill = m_ringIconColors == null;
+        if (firstFill)
+        {
+            m_ringIconColors = new Color[m_ringLevelMax + 1];
+        }
 
         //填满当前层
         for (int i = 1; i <= m_ringLevelMax; i++)
@@ -935,8 +946,12 @@ public class WingPanel : UIScene
             UISprite connecting = NGUITools.FindChildComponent<UISprite>(m_wingRing, string.Format(connctingStr, i, expPath));
             if (fillLevel != null && connecting != null && icon != null)
             {
+                if (firstFill)
+                {
+                    m_ringIconColors[i] = icon.color;
+                }
                 // Slots before the current position are drawn complete; the current slot gets the
-                // glow effect and its fill is set later from experience.
+                // glow effect and its fill is set later from experience; later slots are cleared.
                 if (i < disLevel)
                 {
                     icon.color = Color.white;
@@ -946,6 +961,12 @@ public class WingPanel : UIScene
                 else if (disLevel == i)
                 {
                     PlayLevelVFX(icon.transform);
+                }
+                else
+                {
+                    icon.color = m_ringIconColors[i];
+                    fillLevel.fillAmount = 0;
+                    connecting.fillAmount = 0;
                 }
             }
         }
@@ -1102,6 +1123,7 @@ public class WingPanel : UIScene
             if (m_curVfxID != 0)
             {
                 VFXManager.Instance.Unload(m_curVfxID);
+                m_curVfxID = 0;
             }
             VFXManager.Instance.LoadVFX<VFXffect>("ui/vfx_25_68", true, (vfx, arr) =>
             {
@@ -1113,6 +1135,10 @@ public class WingPanel : UIScene
                 // another.
                 if (this != null)
                 {
+                    if (m_curVfxID != 0)
+                    {
+                        VFXManager.Instance.Unload(m_curVfxID);
+                    }
                     m_curVfxID = VFXManager.Instance.PlayAt("ui/vfx_25_68", trans.position, LayerUtils.UITop, null, 1f, trans.lossyScale.x * 16f);
                 }
             });
@@ -1246,6 +1272,16 @@ public class WingPanel : UIScene
                         {
                             GameAssetsLoader.Unload(trans);
                             return;
+                        }
+                        if (this == null || m_wingModelIndex != wing.GetWingModelIDByRace(race))
+                        {
+                            GameAssetsLoader.Unload(trans);
+                            return;
+                        }
+                        if (m_wingModel != null)
+                        {
+                            m_wingModel.parent = null;
+                            GameAssetsLoader.Unload(ref m_wingModel);
                         }
                         m_wingModel = trans;
 
@@ -1552,8 +1588,8 @@ public class WingPanel : UIScene
         ts.duration = m_pressUseIntervalConst;
         ts.PlayForward();
 
-        // Adds another finish handler on every call.
-        ts.onFinished.Add(new EventDelegate(ShowExpChangeFinish));
+        // Adds the finish handler once; repeat calls keep a single entry.
+        EventDelegate.Add(ts.onFinished, ShowExpChangeFinish);
     }
 
     private void ShowExpChangeFinish()
