@@ -763,7 +763,7 @@ public class WorldMap : UIScene
                         if (curMonster != null)
                         {
                             Database.Cfgmonster sig = Database.Cfgmonster.GetFromDict(curMonster.id);
-                            if(sig.MonsterType == (int)MonsterType.NPC_Null)
+                            if(sig == null || sig.MonsterType == (int)MonsterType.NPC_Null)
                             {
                                 continue;
                             }
@@ -1733,7 +1733,7 @@ public class WorldMap : UIScene
                 {
                     // When the target is farther than the mount threshold, a mount-up request is
                     // sent before the move command.
-                    float disApart = Vector2.Distance(mBase.transform.localPosition, posOnMap);
+                    float disApart = Vector2.Distance(new Vector2(mBase.transform.localPosition.x, mBase.transform.localPosition.z), new Vector2(posOnMap.x, posOnMap.z));
                     if (disApart > MountDatas.datas.GetMinDistanceForMountUp())
                     {
                         mBase.RequsetMountUpEquiped();
@@ -3170,7 +3170,7 @@ public class WorldMap : UIScene
         if (_curMonster != null)
         {
             Database.Cfgmonster sig = Database.Cfgmonster.GetFromDict(_curMonster.id);
-            if (sig.MonsterType == (int)MonsterType.NPC_Null)
+            if (sig == null || sig.MonsterType == (int)MonsterType.NPC_Null)
             {
                 return;
             }
