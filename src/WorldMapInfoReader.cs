@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Security;
 using UnityEngine;
 using System.Xml;
@@ -161,9 +162,10 @@ public class WorldMapInfoReader : Singleton<WorldMapInfoReader>
         }
 
         SecurityParser sp = Mono.Xml.MonoXmlUtils.LoadXml(fullFilePath);
+        dom = null;
         if (sp != null)
         {
-            // dom is only replaced on a successful parse, so a failed parse falls through to the
+            // dom is reset and only set again on a successful parse, so a failed parse falls through to the
             // empty root below with no children.
             dom = sp.ToXml();
         }
@@ -267,10 +269,10 @@ public class WorldMapInfoReader : Singleton<WorldMapInfoReader>
             {
                 // TryParse writes 0 on failure, but the whole chain then returns null, so no
                 // half-parsed values escape.
-                if (float.TryParse(tagNode.Attribute(attrSizeXName), out mapSizeX) &&
-                    float.TryParse(tagNode.Attribute(attrSizeZName), out mapSizeZ) &&
-                    float.TryParse(tagNode.Attribute(attrCameraXName), out mapCameraPosX) &&
-                    float.TryParse(tagNode.Attribute(attrCameraZName), out mapCameraPosZ)
+                if (TryParseInvariant(tagNode.Attribute(attrSizeXName), out mapSizeX) &&
+                    TryParseInvariant(tagNode.Attribute(attrSizeZName), out mapSizeZ) &&
+                    TryParseInvariant(tagNode.Attribute(attrCameraXName), out mapCameraPosX) &&
+                    TryParseInvariant(tagNode.Attribute(attrCameraZName), out mapCameraPosZ)
                 )
                 {
                     return new MapInfoPassData(mapName, mapSizeX, mapSizeZ, mapCameraPosX, mapCameraPosZ);
@@ -280,11 +282,11 @@ public class WorldMapInfoReader : Singleton<WorldMapInfoReader>
             {
                 float scaleValue = 0f;
 
-                if (float.TryParse(tagNode.Attribute(attrSizeXName), out mapSizeX) &&
-                    float.TryParse(tagNode.Attribute(attrSizeZName), out mapSizeZ))
+                if (TryParseInvariant(tagNode.Attribute(attrSizeXName), out mapSizeX) &&
+                    TryParseInvariant(tagNode.Attribute(attrSizeZName), out mapSizeZ))
                 {
                     return new MapInfoPassData(mapName, mapSizeX, mapSizeZ, 0, 0,
-                        float.TryParse(tagNode.Attribute(attrWorldMapScaleName), out scaleValue) ? scaleValue : 1);
+                        TryParseInvariant(tagNode.Attribute(attrWorldMapScaleName), out scaleValue) ? scaleValue : 1);
                 }
             }
         }
@@ -337,6 +339,11 @@ public class WorldMapInfoReader : Singleton<WorldMapInfoReader>
         return false;
     }
 
+    private static bool TryParseInvariant(string s, out float result)
+    {
+        return float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result);
+    }
+
     /// <summary>
     /// 从 MiniMapPassData 文件中拿地图的信息
     /// </summary>
@@ -364,7 +371,7 @@ public class WorldMapInfoReader : Singleton<WorldMapInfoReader>
         mapCameraPosZ = 50;
 
         // 尝试读取json
-        SimpleJSON.JSONNode jsonFile = ReadJsonFile(mapInfoFilePath);
+        SimpleJSON.JSONNode jsonFile = File.Exists(mapInfoFilePath) ? ReadJsonFile(mapInfoFilePath) : null;
 
         if (jsonFile != null)
         {
