@@ -95,6 +95,19 @@ namespace Game.Tests
             Assert.Equal("3 1 0", Lit(Slots + "AssistPet/Assist_0/Star") + " " + Lit(Slots + "AssistPet/Assist_1/Star") + " " + Lit(Slots + "AssistPet/Assist_2/Star")); // an empty slot shows none
         }
 
+        [Fact]
+        public void AnAssistPetIsNotMarkedAsTheBattlePet()
+        {
+            OpenPets();
+            JobsD.Click(m_game, "RidePetPanel/PublicUI/TogglesOffset/Toggles/Assist");
+            const string Slots = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Assist/RidePetAssistPanel(Clone)/Offset/Assist/AssistPetList/AssistPet/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "Assist_0/lv") == "3", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            m_game.Server.Command("GS2U_PetAssistUpdateSlot m_slot=1 m_petID=2"); // the resting fox helps
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Slots + "Assist_1/lv") == "5", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.Find(Slots + "Assist_0/Battle").activeSelf); // the horse in battle
+            Assert.False(m_game.Host.Find(Slots + "Assist_1/Battle").activeSelf);
+        }
+
         /// <summary>System, Pet territory, then the server's territory answer that opens the screen (the first territory exploited).</summary>
         private void OpenTerritory()
         {
