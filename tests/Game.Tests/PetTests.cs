@@ -510,6 +510,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALockedSkillIsUnlockedOnlyByItsButton()
+        {
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 5000 });
+            m_game.Server.Broadcast(sync);
+            var horse = new PetBaseInfo { m_petID = 1, m_petName = "Snowy", m_petLevel = 3, m_status = (byte)TState.BattleIn };
+            horse.m_skillList.Add(new PetSkillBaseInfo { m_petSkillId = 5001, m_petSkillLv = 1, m_petSkillIsUnlock = 1 });
+            horse.m_skillList.Add(new PetSkillBaseInfo { m_petSkillId = 5002, m_petSkillIndex = 1 }); // locked, its stone and gold at hand
+            string skill = OpenPetDetail(horse).Replace("Attribute/Up/", "Skill/");
+            int mark = m_game.Mark();
+            JobsD.Click(m_game, skill + "skillBtns/1"); // only a look at the locked skill
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(skill + "infos/name") == "Swift Gallop", 5), JobsD.Errors(m_game));
+            m_game.Host.Seconds(0.5f);
+            Assert.DoesNotContain("U2GS_PetSkillOperate", m_game.ServerLog.Substring(mark));
+            JobsD.Sends(m_game, "U2GS_PetSkillOperate", () => JobsD.Click(m_game, skill + "unlockBtn"));
+            Assert.Contains("m_operationType=1 m_petID=1 m_petSkillId=5002", m_game.ServerLog.Substring(mark));
+        }
+
+        [Fact]
         public void UpgradeAPetSkill()
         {
             var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
