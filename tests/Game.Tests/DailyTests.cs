@@ -549,6 +549,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondCopyResultRestartsItsCountdownAndShowsOnlyItsRewards()
+        {
+            Home();
+            const string pass = "MaterialCopyResultPanel/Pass/";
+            m_game.Server.Broadcast(new GS2U_MaterialCopyMapResult { m_copyMapID = 529, m_finishChapter = 3 });
+            See(pass + "Reword/RewordList/Grid/10011/Num", "3");
+            m_game.Host.Seconds(6);
+            m_game.Server.Broadcast(new GS2U_MaterialCopyMapResult { m_copyMapID = 529, m_finishChapter = 1 }); // the open result screen shows the next one
+            See(pass + "dekaronLevel_0", "Waves cleared: 1");
+            m_game.Host.Seconds(5);
+            Assert.True(m_game.IsOpen("MaterialCopyResultPanel")); // its ten seconds count from the second result
+            Assert.Equal("1", m_game.Label(pass + "Reword/RewordList/Grid/10010/Num"));
+            Assert.Null(m_game.Host.Find(pass + "Reword/RewordList/Grid/10011")); // the first result's rewards are gone
+            Sends("U2GS_LeaveCopyMap", () => Click("MaterialCopyResultPanel/Background/out"));
+            Home();
+        }
+
+        [Fact]
         public void Job102_BattleRoyaleSignUp()
         {
             Home();
