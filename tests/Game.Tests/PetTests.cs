@@ -473,6 +473,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OneKeyStrengthenAsksAgainAfterACancel()
+        {
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 5000 });
+            m_game.Server.Broadcast(sync);
+            var equips = new GS2U_PetEquipInfoList();
+            equips.m_petEquipInfoList.Add(new PetEquipInfo { m_equipID = 1, m_equipLv = 0 });
+            equips.m_petEquipInfoList.Add(new PetEquipInfo { m_equipID = 2, m_equipLv = 0 });
+            m_game.Server.Broadcast(equips);
+            OpenPets();
+            const string Equip = "RidePetPanel/PanelOffset/RidePetPanel/Pages/Equip/RidePetEquipPanel/Anchor/Offset/EquipPanel/";
+            const string Ask = "Strengthen all pet equipment as far as your gold goes?";
+            JobsD.Click(m_game, Equip + "Equip/0");
+            JobsD.Click(m_game, Equip + "Content/Attribute/ButtonUpdateAKey");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == Ask, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button2"); // the player declines the cost
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("MessageBoxPanel"), 5), m_game.Host.DescribeScreens());
+            m_game.Host.Seconds(1);
+            // Pressed again, the cost is asked again and nothing is strengthened unasked.
+            int mark = m_game.Mark();
+            JobsD.Click(m_game, Equip + "Content/Attribute/ButtonUpdateAKey");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == Ask, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            m_game.Host.Seconds(1);
+            Assert.DoesNotContain("U2GS_PetStr", m_game.ServerLog.Substring(mark));
+            JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button2");
+        }
+
+        [Fact]
         public void MountAndDismount()
         {
             OpenPets();
