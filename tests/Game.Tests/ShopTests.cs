@@ -155,6 +155,32 @@ namespace Game.Tests
             Store(10003, 10001);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Experience Book" && m_game.Label(Rows + "2/Name") == "Small Health Potion", 3), JobsE.Errors(m_game));
         }
+        [Fact, NoGameErrors]
+        public void AnNpcStoreSellingForDiamondsCountsDiamonds()
+        {
+            GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 500 });
+            money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 20 });
+            m_game.Server.Broadcast(money);
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            GS2U_NpcList npcs = new GS2U_NpcList();
+            npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5311, m_id = 1, m_x = at.x, m_y = at.y + 16 });
+            m_game.Server.Broadcast(npcs);
+            string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc + "5311") != null, 5), JobsE.Errors(m_game));
+            int mark = m_game.Mark();
+            m_game.Host.Click(npc + "5311");
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5311", mark), JobsE.Errors(m_game));
+            GS2U_LookInfoItemListAtNpcStore store = new GS2U_LookInfoItemListAtNpcStore { m_storeType = 0 };
+            store.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 103, m_value = 30, m_useLevel = 1 });
+            m_game.Server.Broadcast(store);
+            const string Rows = "NPCShopPanel/Anchor/Offset/Package/Panel/Sprite/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Small Health Potion", 3), JobsE.Errors(m_game));
+            Assert.Equal("20", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
+            JobsE.Click(m_game, Rows + "1");
+            // 20 diamonds held do not pay for 30: the diamonds are shown, in red.
+            Assert.Equal("20/[ff0000]30[-]", m_game.Label("NPCShopPanel/Anchor/Offset/BuyInfo/NeedMoney"));
+        }
         /// <summary>The store list the server answers a talk with: two goods for 20 and 30 gold.</summary>
         private void Store(int first, int second)
         {
