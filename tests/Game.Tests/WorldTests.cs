@@ -49,6 +49,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job11_ThePortalFlightLandsFacingItsWay()
+        {
+            Assert.True(Host.Click(SceneObjects + "[TransferTrigger]/Portal_1"), "no portal in the scene");
+            Assert.True(Host.RunUntil(() => Player.fsm.GetCurrentState() is PelnoTra.FlyTo, 10), "no flight");
+            UnityEngine.Vector3 from = Player.skin.root.position;
+            Assert.True(Host.RunUntil(() => Player.fsm.GetCurrentState() is PelnoTra.Idle && Player.position2d.x > 60, 10), "the flight did not land");
+            UnityEngine.Vector3 way = Player.skin.root.position - from;
+            double expected = System.Math.Atan2(way.x, way.z) * 180 / System.Math.PI;
+            double turn = (Player.skin.root.eulerAngles.y - expected) % 360;
+            if (turn > 180) turn -= 360;
+            if (turn < -180) turn += 360;
+            Assert.True(System.Math.Abs(turn) < 10, "lands facing " + Player.skin.root.eulerAngles.y + ", flew toward " + expected);
+            Assert.True(Host.RunUntil(() => !m_game.IsOpen("TransferTriggerMaskPanel"), 5), "the portal's mask stays");
+            m_game.Server.Broadcast(new Network.Messages.GS2U_TransferNewPos { m_code = Player.code, m_pos = new Network.Messages.TransferPosInfo { m_x = 58, m_y = 59 } });
+            Assert.True(Host.RunUntil(() => Player.position2d == new UnityEngine.Vector2(58, 59), 5), "at " + Player.position2d);
+        }
+
+        [Fact]
         public void TouchAnNpc_TalksOnceAndOpensItsDialogue()
         {
             UnityEngine.Vector2 at = Player.position2d;
