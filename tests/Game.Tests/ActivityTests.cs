@@ -129,6 +129,25 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void GrowthFundTabStaysWhileItsTiersCanBeClaimed()
+        {
+            // The fund can no longer be bought, but its tiers can still be claimed.
+            GS2U_BusinessInfo info = new GS2U_BusinessInfo();
+            Business fund = Entry(OperationActivity.OperationActivityType.GrowthFundActive, 1, "Growth fund");
+            fund.m_claimMoney = 98; fund.m_platformItemID = "pay/fund98"; fund.m_endTime = GameTime.GetCurTime - 60;
+            info.m_lists.Add(fund);
+            Business tier = Entry(OperationActivity.OperationActivityType.GrowthFundGet, 1, "Reach level 1");
+            tier.m_claimLevel = 1; tier.m_rewardCoinType = (int)WealthType.BindDiamond; tier.m_rewardCoinNum = 100;
+            info.m_lists.Add(tier);
+            info.m_lists.Add(Entry(OperationActivity.OperationActivityType.DailyGift, 1, "Potion pack"));
+            m_game.Server.Broadcast(info);
+            m_game.Host.Seconds(2);
+            OpenTab("GrowthFundActive", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.GrowthFundActive);
+            m_game.Host.Seconds(2);
+            Assert.True(m_game.Host.Find("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/GrowthFundActive") != null, JobsE.Errors(m_game));
+        }
+
+        [Fact]
         public void ClaimTheFirstRechargeGift()
         {
             Any_UpdateBitVariant on = new Any_UpdateBitVariant();
