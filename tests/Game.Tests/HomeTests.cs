@@ -268,6 +268,35 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "24002") == null, 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "The gift was given."), JobsE.Errors(m_game));
         }
+        /// <summary>Job 163: a gift's reply that comes after the player picked another piece takes the
+        /// gifted piece off the list, not the picked one.</summary>
+        [Fact]
+        public void GiveFurnitureThenPickAnotherBeforeTheReply()
+        {
+            m_game.Server.Broadcast(new GS2U_MarriageBaseInfo_Sync { m_id = 77, m_name = "Mia", m_closeness = 10 });
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 11, m_maxNum = 30, m_openNum = 30 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 24001, m_itemUID = 9201, m_number = 2 });
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 1, m_itemID = 24002, m_itemUID = 9202, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            m_game.Server.Broadcast(new GS2U_EnterHome { m_ownerID = 77 });
+            GS2U_HomeInfo partner = new GS2U_HomeInfo { m_ownerID = 77, m_ownerName = "Mia", m_homeID = 0x20001, m_homeLvl = 1, m_homeName = "Rose Court", m_popularity = 5 };
+            partner.m_areas.Add(new HomeAreaInfo { m_areaID = 1, m_areaLvl = 1 });
+            partner.m_areas.Add(new HomeAreaInfo { m_areaID = 2, m_areaLvl = 0 });
+            m_game.Server.Broadcast(partner);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("OtherRoomPanel"), 3), JobsE.Errors(m_game));
+            JobsE.Click(m_game, "OtherRoomPanel/Anchor/TopRight/PresentBtn");
+            const string Items = "PresentFurniPanel/Anchor/RightPanel/itemPanel/grid/";
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Items + "24002/num") == "1", 3), JobsE.Errors(m_game));
+            // The vase is given; the bed is tapped before the server answers.
+            JobsE.Click(m_game, Items + "24002");
+            JobsE.Sends(m_game, "U2GS_GivingFurniTrueForPartner", () => JobsE.Click(m_game, "PresentFurniPanel/Anchor/RightPanel/sureBtn"));
+            JobsE.Click(m_game, Items + "24001");
+            m_game.Server.Broadcast(new GS2U_GivingFurniTrueForPartnerResult { m_isSucc = true, m_itemID = 24002, m_num = 1 });
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "24002") == null, 3), JobsE.Errors(m_game));
+            Assert.Equal("2", m_game.Label(Items + "24001/num"));
+            Assert.True(m_game.Host.Find(Items + "24001/select").activeSelf);
+            Assert.Equal("Oak Bed", m_game.Label("PresentFurniPanel/Anchor/InfoPanel/Name"));
+        }
         /// <summary>Enters my home from the home screen; the server sends its layout: two beds, a planter
         /// and a pet pen.</summary>
         private GS2U_SendAllFurniInfo_Sync EnterMyHome(params HomeLayoutInfo[] more)
