@@ -230,6 +230,27 @@ namespace Game.Tests
             JobsE.CloseAll(m_game);
         }
 
+        /// <summary>The server's operator activity of this type, running until `end`.</summary>
+        private static GS2U_RequestChargeOrUseListAck Operator(int type, string name, ulong end)
+        {
+            return new GS2U_RequestChargeOrUseListAck { m_type = type, m_activityName = name, m_activityDesc = name, m_beginTime = (uint)GameTime.GetCurTime - 60, m_endTime = (uint)end };
+        }
+
+        /// <summary>The operator activities the screen asks for get tabs of their own beside the pages
+        /// of the same numbers.</summary>
+        [Fact]
+        public void OperatorActivitiesGetTabs()
+        {
+            OpenRechargeActivities();
+            m_game.Server.Broadcast(Operator(1, "Spring recharge", GameTime.GetCurTime + 3));
+            m_game.Server.Broadcast(Operator(4, "Daily spending", GameTime.GetCurTime + 3));
+            Assert.True(m_game.Host.RunUntil(() => Tab("Spring recharge") != null && Tab("Daily spending") != null, 2), JobsE.Errors(m_game));
+            Assert.NotNull(Tab("Cumulative recharge"));
+            Assert.NotNull(Tab("Recharge suggestions"));
+            // Both end: their tabs go.
+            Assert.True(m_game.Host.RunUntil(() => Tab("Spring recharge") == null && Tab("Daily spending") == null, 8), JobsE.Errors(m_game));
+        }
+
         [Fact]
         public void BuyAnAngelInvestment()
         {
