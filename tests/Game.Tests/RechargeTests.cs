@@ -251,6 +251,23 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => Tab("Spring recharge") == null && Tab("Daily spending") == null, 8), JobsE.Errors(m_game));
         }
 
+        /// <summary>The operator activity on show ends: its page goes and the cumulative page shows.</summary>
+        [Fact]
+        public void AnOperatorActivityOnShowEnds()
+        {
+            OpenRechargeActivities();
+            m_game.Server.Broadcast(Operator(4, "Daily spending", GameTime.GetCurTime + 3));
+            ClickTab("Daily spending");
+            Transform pages = m_game.Host.Find("RechargeActivityPanel/Anchor/Pages").transform;
+            RechargeOpteratorActivity page = null;
+            Assert.True(m_game.Host.RunUntil(() => (page = pages.GetComponentInChildren<RechargeOpteratorActivity>()) != null, 3), JobsE.Errors(m_game));
+            Assert.Equal(4, page.type);
+            Assert.False(m_game.Host.Find(Pages + "CumulativeCharge").activeSelf);
+            Assert.True(m_game.Host.RunUntil(() => pages.GetComponentInChildren<RechargeOpteratorActivity>() == null
+                && m_game.Host.Find(Pages + "CumulativeCharge").activeSelf, 8), JobsE.Errors(m_game));
+            Assert.Null(Tab("Daily spending"));
+        }
+
         [Fact]
         public void BuyAnAngelInvestment()
         {
