@@ -308,6 +308,28 @@ namespace Game.Tests
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
         [Fact]
+        public void ResourceUpdateRewardListsTheUnclaimedFirst()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673610u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            // The first update's reward is claimed, the second's is not: the one to claim comes first.
+            GS2U_GetRewardUpdateResource info = new GS2U_GetRewardUpdateResource();
+            RewardUpdateResource first = new RewardUpdateResource { m_count = 1, m_flag = true };
+            first.m_rewardList.Add(new UpdateResourceReward { m_itemid = 10001, m_number = 2 });
+            RewardUpdateResource second = new RewardUpdateResource { m_count = 2 };
+            second.m_rewardList.Add(new UpdateResourceReward { m_itemid = 10003, m_number = 1 });
+            info.m_resultList.Add(first);
+            info.m_resultList.Add(second);
+            m_game.Server.Broadcast(info);
+            OpenPage("ResUpdate");
+            const string grid = "WelfarePanel/Anchor/ResUpdate/List/Grid/";
+            See(grid + "Item0/Name", "Update Two reward");
+            See(grid + "Item0/Get/Label", "Claim");
+            Assert.False(m_game.Host.Find(grid + "Item0/Geted").activeSelf);
+            Click("NewWelfarePanel/Anchor/BtnClose");
+        }
+        [Fact]
         public void Job198_SevenDayAims()
         {
             const string rows = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Rewards/List/";
