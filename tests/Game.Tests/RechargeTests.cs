@@ -63,6 +63,27 @@ namespace Game.Tests
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
         }
+        [Fact, NoGameErrors]
+        public void TopUpOffersShowTheirEffects()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673665u, m_bitValue = true });
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673656u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            JobsE.Menu(m_game, "Shop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            GS2U_BusinessInfo offers = new GS2U_BusinessInfo();
+            offers.m_lists.Add(Offer(1, "A pouch of diamonds", "pay/diamond60"));
+            offers.m_lists.Add(Offer(2, "A chest of diamonds", "pay/diamond300"));
+            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PublicUI/TopRight/Diamond/Add"));
+            m_game.Server.Broadcast(offers);
+            m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeMoney });
+            // Each offer shows its own glow effect under its vfx node.
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "RechargePanel/PanelOffset/List/Grid")).Count == 2
+                && rows[0].transform.Find("vfx").childCount == 1 && rows[1].transform.Find("vfx").childCount == 1, 3), m_game.Host.DescribeScreens() + JobsE.Errors(m_game));
+            JobsE.Click(m_game, "RechargePanel/PublicUI/TopLeft/Close");
+        }
         private const string Two = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuTwo/";
         private const string Pages = "RechargeActivityPanel/Anchor/Pages/";
 
