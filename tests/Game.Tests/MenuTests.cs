@@ -321,6 +321,21 @@ namespace Game.Tests
             UICamera.Notify(rows.GetChild(0).Find("Icon").gameObject, "OnClick", null);
             m_game.EnterWorld();
         }
+        /// <summary>A role list from the server in which the selected role may not rename hides
+        /// Rename at once, with no click on a row.</summary>
+        [Fact]
+        public void Job5_ARoleListThatForbidsARenameHidesRename()
+        {
+            Begin();
+            StartTests.BackToRoleScreen(m_game);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy, 5), m_game.Host.DescribeScreens()); // Hero may rename
+            Network.Messages.UserPlayerData hero = Singleton<LoginLogic>.Instance.loginInfo.tempUserPlayerList.m_info[0];
+            Network.Messages.GS2U_UserPlayerList list = new Network.Messages.GS2U_UserPlayerList();
+            list.m_info.Add(new Network.Messages.UserPlayerData { m_roleID = hero.m_roleID, m_name = hero.m_name, m_career = hero.m_career, m_sex = hero.m_sex, m_race = hero.m_race, m_head = hero.m_head, m_level = hero.m_level, m_mapID = hero.m_mapID, m_canRename = false });
+            m_game.Server.Broadcast(list);
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy, 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.EnterWorld();
+        }
         /// <summary>Clicks the map name on the main screen until the world map opens (the top-right part binds it a moment after the world starts).</summary>
         private void OpenWorldMap()
         {
