@@ -192,6 +192,24 @@ namespace Game.Tests
     
 
         [Fact]
+        public void ABillionCoinsShowAsOneBillion()
+        {
+            m_game.EnterWorld();
+            int gold = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Gold);
+            var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 1000000000 });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Gold) == 1000000000, 5));
+            OpenInfo("Package");
+            Assert.Equal("1B", m_game.Label("PlayerInfoPanel/PublicUI/TopRight/Gold/Value")); // the bag's top bar: not 1000M
+            m_game.CloseScreens();
+            sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
+            sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = gold });
+            m_game.Server.Broadcast(sync);
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Gold) == gold, 5));
+        }
+
+        [Fact]
         public void UseAnItemFromItsTips()
         {
             m_game.EnterWorld();
