@@ -403,6 +403,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FieldBossOwnerFollowsTheServer()
+        {
+            Home();
+            // The scout comes into view: the game asks who owns it, and the server names Ann.
+            UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            int mark = m_game.Mark();
+            m_game.Server.Broadcast(new GS2U_MonsterList { m_monster_list = new List<LookInfoMonster> { new LookInfoMonster { m_code = 61302, m_id = 3, m_x = at.x + 2, m_y = at.y + 1 } } });
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryMapBossInfo", mark), JobsB.Errors(m_game));
+            m_game.Server.Command("GS2U_MapBossInfo m_code=61302 m_isTeam=false m_name=Ann");
+            See("WildBossBelongToPanel/Offset/Name", "Ann");
+            // The owner changes to a team: the open panel shows the new owner.
+            m_game.Server.Command("GS2U_MapBossInfo m_code=61302 m_isTeam=true m_name=Bob");
+            See("WildBossBelongToPanel/Offset/Name", "Bob");
+            Assert.Equal(UnityEngine.Vector3.one, m_game.Host.Find("WildBossBelongToPanel/Offset/Icon").transform.localScale);
+            m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 61302 } });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WildBossBelongToPanel"), 5), JobsB.Errors(m_game));
+            Home();
+        }
+
+        [Fact]
         public void Job95_DarkLandCampAndRank()
         {
             Home();
