@@ -206,6 +206,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void VoiceWaitsOutItsCooldown()
+        {
+            OpenChat();
+            UnityEngine.GameObject voice = m_game.Host.Find("ChatPanel/Anchor/Input-Panel/BtnNode/Voice");
+            m_game.Host.Seconds(11f); // an earlier clip's wait is over
+            int mark = m_game.Mark();
+            UICamera.Notify(voice, "OnPress", true);
+            m_game.Host.Seconds(3.6f);
+            UICamera.Notify(voice, "OnPress", false);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ChatVoice", mark), m_game.GameErrors);
+            m_game.Host.Seconds(2f); // its blocks go out
+            // A second clip at once: the game asks the player to wait and sends nothing.
+            mark = m_game.Mark();
+            UICamera.Notify(voice, "OnPress", true);
+            Assert.True(Shows("You can send voice again in 10s"), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Host.Seconds(3.6f);
+            UICamera.Notify(voice, "OnPress", false);
+            m_game.Host.Seconds(1f);
+            Assert.DoesNotContain("U2GS_ChatVoice", m_game.ServerLog.Substring(mark));
+            m_game.Host.Seconds(6f); // the wait ends for the next test
+            ChatPanel.Close();
+        }
+
+        [Fact]
         public void ActOnChatLinks()
         {
             m_game.EnterWorld();
