@@ -84,6 +84,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ClaimedStreakRowsGoLast()
+        {
+            // Two days signed this month, the two-day streak reward already claimed.
+            SetProp(RolebaseAttribute.PriProp_DailySignIn, (GameTime.GetCurDateTime.Day << 12) | (2 << 6) | 1);
+            SetProp(RolebaseAttribute.PriProp_DailySignInReward, 1 << 1); // bit (days - 1)
+            // Today's sign-in as Job189_DailySignIn has it, so the page's tab shows.
+            GS2U_SignIn sign = new GS2U_SignIn();
+            SignInInfo every = new SignInInfo { m_signType = (byte)CheckType.EveryDay, m_signState = (byte)CheckState.Check };
+            every.m_itemList.Add(new SignItem { m_itemID = 40101, m_itemNumber = 1 });
+            every.m_itemList.Add(new SignItem { m_itemID = 10002, m_itemNumber = 3 });
+            sign.m_info_list.Add(every);
+            m_game.Server.Broadcast(sign);
+            try
+            {
+                OpenPage("EveryDay");
+                Shows("SignOtherReward/Reward(Clone)/Amount \"5 days\"");
+                UnityEngine.Transform two = null, five = null;
+                foreach (UnityEngine.Transform row in m_game.Host.Find("NewEveryDayPanel/SignOtherReward").transform)
+                {
+                    UnityEngine.Transform amount = row.Find("Amount");
+                    if (row.name == "Reward" || amount == null) continue;
+                    if (amount.GetComponent<UILabel>().text == "2 days") two = row;
+                    if (amount.GetComponent<UILabel>().text == "5 days") five = row;
+                }
+                Assert.True(two != null && five != null, m_game.Host.DescribeScreens());
+                Assert.True(two.Find("Geted").gameObject.activeSelf);
+                // The claimed row is listed below the one still to claim.
+                Assert.True(two.localPosition.y < five.localPosition.y, "2 days at " + two.localPosition.y + ", 5 days at " + five.localPosition.y);
+                Click("NewWelfarePanel/Anchor/BtnClose");
+            }
+            finally
+            {
+                SetProp(RolebaseAttribute.PriProp_DailySignInReward, 0);
+            }
+        }
+
+        [Fact]
         public void Job190_OnlineReward()
         {
             SetProp(RolebaseAttribute.PriProp_OnLineReward, 0); // nothing claimed yet
