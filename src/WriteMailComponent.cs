@@ -383,19 +383,18 @@ public class WriteMailComponent : MonoBehaviour
     //插入表情处理
     private void InsertFace(GameObject go)
     {
-        UISprite instJson = NGUITools.GetComponent<UISprite>(go);
+        List<ChatNode> lstChat = new List<ChatNode>();
+        UIEventListener lisener = go.GetComponent<UIEventListener>();
+        HTMLUtilities.TFace faceAlias = (HTMLUtilities.TFace)lisener.parameter;
+        ChatNode imageNode = Singleton<ChatManager>.Instance.GetFramesImage(faceAlias);
+        lstChat.Add(imageNode);
+        string transferText = GetTransferContent(lstChat);
 
-        // The limit is checked against the sprite name's length, yet the text appended is the
-        // face's transfer text, so the two lengths can differ.
-        if (IsCanInsertToContent(instJson.spriteName.Length))
+        // The limit is checked against the length of the face's transfer text, which is the text
+        // appended.
+        if (IsCanInsertToContent(transferText.Length))
         {
-            List<ChatNode> lstChat = new List<ChatNode>();
-            UIEventListener lisener = go.GetComponent<UIEventListener>();
-            HTMLUtilities.TFace faceAlias = (HTMLUtilities.TFace)lisener.parameter;
-            ChatNode imageNode = Singleton<ChatManager>.Instance.GetFramesImage(faceAlias);
-            lstChat.Add(imageNode);
-                        
-            m_writeMailContent.value += GetTransferContent(lstChat);
+            m_writeMailContent.value += transferText;
         }
     }
 
