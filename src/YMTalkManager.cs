@@ -317,7 +317,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
         {
             Debug.LogError("主播时间结束，退出主播房间");
             MainPanel panel = Singleton<SinglePanelMgr>.Instance.TryGetMainPanel();
-            if (panel != null && this.CurChannel != TalkChannel.Mute_Channel)
+            if (panel != null && this.CurChannel == TalkChannel.Anchor_Channel)
             {
                 panel.main_YMTalkFunc.UpdateChannel(YMTalkManager.TalkChannel.Mute_Channel);
             }
