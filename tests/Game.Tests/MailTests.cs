@@ -243,6 +243,12 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(Insert + "TypeGrid/Useful"), m_game.GameErrors);
             Assert.True(m_game.Host.Click(Insert + "CommonPanel/Mask/Child/001"));
             Assert.Equal("Thank you!", m_game.Host.Find(Write + "Mail_Content/Input").GetComponent<UIInput>().value);
+            // Faces go in while their text fits the 80 characters a mail may hold, and no further.
+            Assert.True(m_game.Host.Type(Write + "Mail_Content/Input", ""));
+            Assert.True(m_game.Host.Click(Insert + "TypeGrid/Face"));
+            for (int i = 0; i < 8; i++) Assert.True(m_game.Host.Click(Insert + "FacePanel/Mask/Child/#01#0"), m_game.GameErrors);
+            string body = m_game.Host.Find(Write + "Mail_Content/Input").GetComponent<UIInput>().value;
+            Assert.True(body.Length < 80 && body.Length > 60, body);
             Assert.True(m_game.Host.Click(Insert + "Close"));
             Assert.True(m_game.Host.Type(Write + "Mail_Content/Input", "See you tonight"));
             mark = m_game.Mark();
