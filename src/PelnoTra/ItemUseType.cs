@@ -10,7 +10,7 @@ using Network.Messages;
 namespace PelnoTra
 {
     /// <summary>
-    /// The item table's useType values GS2U_UseItemResult's handler (Scene.5.cs) tells apart. A
+    /// The item table's useType values GS2U_UseItemResult's handler (Scene.MapChange.cs) tells apart. A
     /// potion is useType 1 (BackpackInfoManager.HealPotionUseType; 0 is an item that isn't used),
     /// so the other two take numbers no other use has: numbered from 0, a mana potion (2) was read
     /// as a rename card and logged the player out.
