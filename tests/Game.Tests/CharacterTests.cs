@@ -96,7 +96,7 @@ namespace Game.Tests
         /// <summary>Job 127: the System menu's Skill opens the skill page with the career's skills
         /// (the Warrior's two), on a second open too.</summary>
         [Fact]
-        public void Job127_TheSkillPageListsTheCareersSkills()
+        public void TheSkillPageListsTheCareersSkills()
         {
             m_game.EnterWorld();
             m_game.CloseScreens();
@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job119_SortTheBagAndUnlockACell()
+        public void SortTheBagAndUnlockACell()
         {
             m_game.EnterWorld(() => { }); // entered afresh: the bag is the one the server sends on entering
             // Two items come to the bag: the bag button's hint and the head's dot show until the bag is opened and closed.
@@ -868,7 +868,7 @@ namespace Game.Tests
         /// <summary>Job 129: the trial's end opens the career screen; its skill page names each skill's
         /// kind in the Type row (skill.tsv SkillInfo_sp), and the change is sent and taken.</summary>
         [Fact]
-        public void Job129_ChangeCareerAtTheEndOfTheTrial()
+        public void ChangeCareerAtTheEndOfTheTrial()
         {
             m_game.EnterWorld();
             var tasks = new GS2U_TaskList(); // the main thread is at the trial of arms: go and see the elder

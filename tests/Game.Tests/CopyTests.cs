@@ -68,7 +68,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job80_PickAndEnterCopy()
+        public void PickAndEnterCopy()
         {
             m_game.Server.Broadcast(new GS2U_DevilCopyMapStarList { m_starList = new List<DevilCopyMapStarInfo> { new DevilCopyMapStarInfo { m_instanceGroup = 2, m_star = 0 } } });
             OpenCopies(50);
@@ -103,7 +103,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job81_BuyStamina()
+        public void BuyStamina()
         {
             // Too little stamina for the copy (5): entering offers stamina first; with no diamonds, the game's tip.
             Diamonds(0);
@@ -156,7 +156,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job83_DevilRank()
+        public void DevilRank()
         {
             // Two stars earned: the devil slot offers the third star's map, and the rewards list the stars to come first.
             DevilCopyMapStarInfo earned = new DevilCopyMapStarInfo { m_instanceGroup = 2, m_star = 2 };
@@ -207,7 +207,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job84_CopyProgress()
+        public void CopyProgress()
         {
             // In a copy that shows its progress (checkpoint_information 1), the server's progress opens the progress screen.
             ChangeMap(2001);
@@ -281,7 +281,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job86_MoneyCopyGiveUp()
+        public void MoneyCopyGiveUp()
         {
             // The server moves the hero into the money copy and sends its state: two kinds of goblins to kill.
             ChangeMap(2401);
@@ -307,7 +307,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job85_ResultLeave()
+        public void ResultLeave()
         {
             GS2U_CopyMapResult result = new GS2U_CopyMapResult { m_copyMapID = 2001, m_expReward = 300, m_goldReward = 50, m_second = 95 };
             result.m_dropItems.Add(new CopyMapDropItem { m_itemID = 10001, m_itemUID = 8501, m_number = 2, m_quality = 0 });
@@ -343,7 +343,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job87_TowerBuff()
+        public void TowerBuff()
         {
             GS2U_MaterialInfo info = new GS2U_MaterialInfo { m_mapID = 2001, m_chapter = new chapterInfo { m_curChapter = 1, m_maxChapter = 3, m_materialVal = 500, m_headCount = 10, m_curChapterMonsterMax = 20, m_curChapterMonsterKilled = 4 } };
             info.m_towerList = new List<towerInfo> { new towerInfo { m_dataID = 1, m_type = 1, m_level = 1 }, new towerInfo { m_dataID = 2, m_type = 2, m_level = 2 }, new towerInfo { m_dataID = 3, m_type = 3, m_level = 1 } };

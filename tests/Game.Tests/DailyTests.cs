@@ -66,7 +66,7 @@ namespace Game.Tests
         private const string DailyList = "NewDailyPanel/PanelOffset/daily/DailyList(Clone)/";
 
         [Fact]
-        public void Job88_DailyListJoin()
+        public void DailyListJoin()
         {
             Home();
             Counts(1, 2003, 1, 106, 2003, 1); // one entry of the exp map used, one bought (counter 106, as the copy screens read it)
@@ -160,7 +160,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job89_DailyCopyEnterAndBuy()
+        public void DailyCopyEnterAndBuy()
         {
             Home();
             SetProp(RolebaseAttribute.Gold, 100);
@@ -183,7 +183,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job90_GuardGoddessEnterAndBuy()
+        public void GuardGoddessEnterAndBuy()
         {
             Home();
             SetProp(RolebaseAttribute.Gold, 100);
@@ -252,7 +252,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job91_BraveTrialsChallenge()
+        public void BraveTrialsChallenge()
         {
             OpenTrials(2, 2, 0);
             See(Trials + "LeftPanel/Atrribute/List/0/Value", "2/2");
@@ -271,7 +271,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job92_BraveTrialsFirstKillAndSweep()
+        public void BraveTrialsFirstKillAndSweep()
         {
             OpenTrials(1, 2, 0);
             // The first-kill popup waits for its icon: a tap opens it with the floor's awards.
@@ -314,7 +314,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job93_BraveTrialsFloors()
+        public void BraveTrialsFloors()
         {
             Home();
             m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=1 m_time=120"); // the first floor starts
@@ -345,7 +345,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job94_FieldBoss()
+        public void FieldBoss()
         {
             Home();
             GS2U_InitWildBossInfo bosses = new GS2U_InitWildBossInfo();
@@ -423,7 +423,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job95_DarkLandCampAndRank()
+        public void DarkLandCampAndRank()
         {
             Home();
             int mark = m_game.Mark();
@@ -466,7 +466,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job96_DateDungeon()
+        public void DateDungeon()
         {
             Home();
             OpenDaily();
@@ -495,7 +495,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job97_DateGames()
+        public void DateGames()
         {
             Home();
             ToMap(2008); // the crate garden
@@ -535,7 +535,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job86_MaterialAndMoneyCopies()
+        public void MaterialAndMoneyCopies()
         {
             Home();
             OpenDaily();
@@ -587,7 +587,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job102_BattleRoyaleSignUp()
+        public void BattleRoyaleSignUp()
         {
             Home();
             OpenDaily();
@@ -634,7 +634,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job101_BattlefieldKills()
+        public void BattlefieldKills()
         {
             Home();
             m_game.Server.Command("GS2U_KillPlayerNumber m_killNumber=3 m_needKill=10 m_gatherNumber=1 m_needGatherNumber=5 m_remainSecond=600");
@@ -689,7 +689,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job98_QuizAnswer()
+        public void QuizAnswer()
         {
             Home();
             m_game.Server.Command("GS2U_SendAnswerData m_state=2 m_questionTime=20 m_roomID=0 m_waitTime=0"); // the quiz runs: its screen opens
@@ -752,7 +752,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job105_ArenaChallenge()
+        public void ArenaChallenge()
         {
             OpenArena();
             Assert.Contains("\"Rival\"", m_game.Host.DescribeScreens());
@@ -773,7 +773,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job106_ArenaRecord()
+        public void ArenaRecord()
         {
             OpenArena();
             Assert.StartsWith("Refresh", m_game.Label(Arena + "ContentsFrame/PlayerArenaInteraction/RefreshOpponent_Btn/Label")); // its cooldown reads "Refresh(2.3)"
@@ -790,7 +790,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job107_ArenaKingWorship()
+        public void ArenaKingWorship()
         {
             OpenArena();
             const string card = "ArenaKingWorshipPanel/PanelOffset/Card1/5000001/";
@@ -820,7 +820,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job108_CrossArenaPrepare()
+        public void CrossArenaPrepare()
         {
             Home();
             GS2U_UpdateArenaTeamMember team = new GS2U_UpdateArenaTeamMember();
@@ -866,7 +866,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job109_CrossArenaRank()
+        public void CrossArenaRank()
         {
             Home();
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
@@ -913,7 +913,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job104_LeaveAndExpItem()
+        public void LeaveAndExpItem()
         {
             Home();
             m_game.Host.Seconds(3); // a main screen opened again (by a full screen before) sets up its activity buttons 3 s later
@@ -947,7 +947,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job100_KingWarRankAndResult()
+        public void KingWarRankAndResult()
         {
             Home();
             ToMap(4001); // the server takes the player into the throne war
@@ -985,7 +985,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job99_SquareDance()
+        public void SquareDance()
         {
             Home();
             const string dance = "NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid/SquareDance/Name";
@@ -1031,7 +1031,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job110_PetBattleResult()
+        public void PetBattleResult()
         {
             Home();
             m_game.Server.Command("GS2U_PvpBattleResult m_res=0 m_exp=120 m_coin=300");

@@ -453,7 +453,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job161_PlantWaterFertilizeAndPick()
+        public void PlantWaterFertilizeAndPick()
         {
             Vector2 at = GameUtil.GetLocalPlayer().position2d;
             GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 30 }; // three daisy seeds and a rose seed

@@ -70,7 +70,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job199_TreasureHouseDraw()
+        public void TreasureHouseDraw()
         {
             const string Left = "TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_0/";
             BindDiamonds(0);
@@ -139,7 +139,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job202_CollectWords()
+        public void CollectWords()
         {
             // The server switches the word collection on; the menu shows it on its next refresh.
             Any_UpdateBitVariant on = new Any_UpdateBitVariant();
@@ -183,7 +183,7 @@ namespace Game.Tests
             RowOne();
         }
         [Fact]
-        public void Job200_ServantLottery()
+        public void ServantLottery()
         {
             const string btns = "ForServantRewardPanel/Offset/Btns/";
             GS2U_SendPlayerDailyCountList counts = new GS2U_SendPlayerDailyCountList();
@@ -230,7 +230,7 @@ namespace Game.Tests
             Click("ForServantsPanel/BtnClose");
         }
         [Fact]
-        public void Job204_GrabRedEnvelopes()
+        public void GrabRedEnvelopes()
         {
             const string detail = "RedEnvelopeDetailHistoryPanel/DetailPage/";
             // A world envelope is out: the main screen shows its button.
@@ -304,7 +304,7 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
         [Fact]
-        public void Job201_StarMoonBox()
+        public void StarMoonBox()
         {
             const string box = "SecretboxPanel/";
             const string cells = "PlayerInfoPanel/PanelOffset/Right/Package/ItemPackage/Panel/Sprite/";
@@ -368,7 +368,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job203_FloatingStone()
+        public void FloatingStone()
         {
             const string stone = "FloatingStonePanel/Stone/";
             const string button = "MainPanel/TopRight/FloatingStoneTips";
@@ -415,7 +415,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job205_SendRedEnvelope()
+        public void SendRedEnvelope()
         {
             const string page = "RedEnvelopePanel/Anchor/SendPage/";
             m_game.CloseScreens();
@@ -441,7 +441,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job206_Achievements()
+        public void Achievements()
         {
             // Entered again after Back to login, before any progress is typed: the book lists the achievements at 0.
             StartTests.BackToRoleScreen(m_game);

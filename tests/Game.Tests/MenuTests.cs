@@ -114,7 +114,7 @@ namespace Game.Tests
                 m_game.Host.Click(menu + "ShowBtn/Show");
         }
         [Fact]
-        public void Job6_AnnouncementsFromTheMenu()
+        public void AnnouncementsFromTheMenu()
         {
             Begin();
             int mark = m_game.Mark();
@@ -177,7 +177,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
         }
         [Fact]
-        public void Job7_RedeemAnActivationCode()
+        public void RedeemAnActivationCode()
         {
             Begin();
             Menu("Notice");
@@ -218,7 +218,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click("NoticePanel/Anchor/Offset/Other_Btn/Close_Button"));
         }
         [Fact]
-        public void Job9_ReconnectAfterADropOrGoBackToLogin()
+        public void ReconnectAfterADropOrGoBackToLogin()
         {
             Begin();
             // The home info screen (System > Home) is open when the line drops; its close code runs on the way back.
@@ -270,7 +270,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job5_RenameARole()
+        public void RenameARole()
         {
             Begin();
             StartTests.BackToRoleScreen(m_game);
@@ -302,7 +302,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job5_ARoleListFromTheServerShowsOnTheRoleScreen()
+        public void ARoleListFromTheServerShowsOnTheRoleScreen()
         {
             Begin();
             StartTests.BackToRoleScreen(m_game);
@@ -324,7 +324,7 @@ namespace Game.Tests
         /// <summary>A role list from the server in which the selected role may not rename hides
         /// Rename at once, with no click on a row.</summary>
         [Fact]
-        public void Job5_ARoleListThatForbidsARenameHidesRename()
+        public void ARoleListThatForbidsARenameHidesRename()
         {
             Begin();
             StartTests.BackToRoleScreen(m_game);
@@ -343,7 +343,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job8_ChangeTheLineOnTheWorldMap()
+        public void ChangeTheLineOnTheWorldMap()
         {
             Begin();
             // The main screen asks for the map's lines as it opens: the hero is on line 1.
@@ -390,7 +390,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job10_TeleportFromTheWorldMap()
+        public void TeleportFromTheWorldMap()
         {
             Begin();
             // The server's switch of world map teleports.

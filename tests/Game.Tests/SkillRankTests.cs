@@ -45,7 +45,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job218_Rank()
+        public void Rank()
         {
             // The server says the ranking changed: the game drops the list it keeps.
             m_game.Server.Command("GS2U_RefreshRank m_type=1");
@@ -73,7 +73,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job216_ImproveForce()
+        public void ImproveForce()
         {
             const string content = "ImproveForcePanel/PanelOffset/ImprovForcePanel/Anchor/Offset/Content/";
             JobsB.SetLevel(m_game, 1); // the level 10 goal reads "1/10"
@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job210_ComposeItems_217_ItemJump()
+        public void ComposeItemsAndItemJump()
         {
             const string items = "ResourceMakePanel/PanelOffset/Content/Items/";
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21001, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 9 } });
@@ -175,7 +175,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job208_Fishing()
+        public void Fishing()
         {
             const string get = "LifeSkillGetPanel/Anchor/Offset/";
             GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
@@ -288,7 +288,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job207_CookAMeal()
+        public void CookAMeal()
         {
             const string panel = "LifeSkillPanel/PanelOffset/";
             GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
@@ -333,7 +333,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job207_209_LifeSkills()
+        public void LifeSkills()
         {
             const string page = "LifeSkillPanel/PanelOffset/Pages/Fishing/";
             GS2U_InitLifeSkillList skills = new GS2U_InitLifeSkillList();
@@ -444,7 +444,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job211_212_MonsterHandbook()
+        public void MonsterHandbook()
         {
             int mark = m_game.Mark();
             Menu("MonsterHandbook");
@@ -478,7 +478,7 @@ namespace Game.Tests
             Click("MHBPanel/Back/Close");
         }
         [Fact]
-        public void Job214_HandbookReward()
+        public void HandbookReward()
         {
             int mark = m_game.Mark();
             Menu("MonsterHandbook");
@@ -510,7 +510,7 @@ namespace Game.Tests
             Click("MHBPanel/Back/Close");
         }
         [Fact]
-        public void Job215_NewMapHint()
+        public void NewMapHint()
         {
             const string badge = "MainPanel/BottomLeft/System/redPoint";
             m_game.CloseScreens();
@@ -535,7 +535,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
         }
         [Fact]
-        public void Job213_PhotographMonsters()
+        public void PhotographMonsters()
         {
             // The server puts the player at map 1's pond (40,10), far from the map's origin; a monster
             // stands beside the player and one ahead: the camera that follows the player sees both.

@@ -285,7 +285,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job2_CreateASecondRoleFromTheRoleScreen()
+        public void CreateASecondRoleFromTheRoleScreen()
         {
             m_game.EnterWorld();
             BackToRoleScreen(m_game);

@@ -33,7 +33,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job111_TaskListAndBook()
+        public void TaskListAndBook()
         {
             SendTasks();
             See("TaskTipsPanel/Anchor/TaskRoot/1/Name", "[a6ff7aff][Main] [-]The Elder's Call");
@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job115_GiveUpAHunt()
+        public void GiveUpAHunt()
         {
             GS2U_TaskList list = new GS2U_TaskList(); // the player is on the wolf hunt
             list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
@@ -165,7 +165,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job113_SubmitATask()
+        public void SubmitATask()
         {
             GS2U_TaskList list = new GS2U_TaskList(); // the elder's call is done
             list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 1, m_maxNumber = 1 });
@@ -217,7 +217,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job112_TalkToAnNpc()
+        public void TalkToAnNpc()
         {
             GS2U_TaskList list = new GS2U_TaskList(); // the elder's call, answered, and his slime errand
             list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 1, m_maxNumber = 1 });
@@ -251,7 +251,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job114_HandInItems()
+        public void HandInItems()
         {
             GS2U_TaskList list = new GS2U_TaskList(); // Mira wants two elixirs
             list.m_list.Add(new taskInfo { m_taskID = 1, m_curNumber = 0, m_maxNumber = 1 });
@@ -284,7 +284,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job117_UseATaskObject()
+        public void UseATaskObject()
         {
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d; // the server places two lanterns for the task
             m_game.Server.Broadcast(new GS2U_TaskUseItemList { m_useItemlist = new System.Collections.Generic.List<MissionObjInfo> {
@@ -317,7 +317,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job116_GuildLoopTaskStars()
+        public void GuildLoopTaskStars()
         {
             ToMap(1, 20, 20); // in town
             SendTasks();

@@ -57,7 +57,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job189_DailySignIn()
+        public void DailySignIn()
         {
             // Today's sign-in is open (bits 12-17 the first open day, today; none signed yet).
             SetProp(RolebaseAttribute.PriProp_DailySignIn, GameTime.GetCurDateTime.Day << 12);
@@ -89,7 +89,7 @@ namespace Game.Tests
             // Two days signed this month, the two-day streak reward already claimed.
             SetProp(RolebaseAttribute.PriProp_DailySignIn, (GameTime.GetCurDateTime.Day << 12) | (2 << 6) | 1);
             SetProp(RolebaseAttribute.PriProp_DailySignInReward, 1 << 1); // bit (days - 1)
-            // Today's sign-in as Job189_DailySignIn has it, so the page's tab shows.
+            // Today's sign-in as DailySignIn has it, so the page's tab shows.
             GS2U_SignIn sign = new GS2U_SignIn();
             SignInInfo every = new SignInInfo { m_signType = (byte)CheckType.EveryDay, m_signState = (byte)CheckState.Check };
             every.m_itemList.Add(new SignItem { m_itemID = 40101, m_itemNumber = 1 });
@@ -121,7 +121,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job190_OnlineReward()
+        public void OnlineReward()
         {
             SetProp(RolebaseAttribute.PriProp_OnLineReward, 0); // nothing claimed yet
             OpenPage("OnlineReward");
@@ -139,7 +139,7 @@ namespace Game.Tests
         }
 
         [Fact, NoGameErrors]
-        public void Job191_MoneyTree()
+        public void MoneyTree()
         {
             SetProp(RolebaseAttribute.Level, 5); // a level between the sample's rows 1-2 and 10-30
             SetProp(RolebaseAttribute.Diamond, 0);
@@ -197,7 +197,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job192_PhoneBinding()
+        public void PhoneBinding()
         {
             GS2U_SignIn sign = new GS2U_SignIn();
             SignInInfo bind = new SignInInfo { m_signType = (byte)CheckType.MobileBind, m_signState = (byte)CheckState.UnCheck };
@@ -229,7 +229,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job193_Meal()
+        public void Meal()
         {
             // Today at 12:30, inside the noon window (12:00-14:00), nothing claimed yet.
             System.DateTime now = System.DateTime.UtcNow;
@@ -258,7 +258,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job194_LevelRewards()
+        public void LevelRewards()
         {
             const string rows = "LevelRewardPanel/List/Grid/";
             SetProp(RolebaseAttribute.Level, 1);
@@ -280,7 +280,7 @@ namespace Game.Tests
         }
 
         [Fact, NoGameErrors]
-        public void Job195_RefindResources()
+        public void RefindResources()
         {
             SetProp(RolebaseAttribute.Diamond, 100);
             int asked = m_game.Mark();
@@ -316,7 +316,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job196_ResourceUpdateReward()
+        public void ResourceUpdateReward()
         {
             Any_UpdateBitVariant on = new Any_UpdateBitVariant();
             on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673610u, m_bitValue = true });
@@ -367,7 +367,7 @@ namespace Game.Tests
             Click("NewWelfarePanel/Anchor/BtnClose");
         }
         [Fact]
-        public void Job198_SevenDayAims()
+        public void SevenDayAims()
         {
             const string rows = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Rewards/List/";
             // The aims end in an hour and 5 s (day 2 is open); the player has 4 kills (condition 5).
@@ -420,7 +420,7 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
         [Fact]
-        public void Job197_ThirtyDayLogin()
+        public void ThirtyDayLogin()
         {
             const string rows = "ThirtyDaysLandingPanel/PanelOffset/Anchor/Offset/ChangeButton/";
             // Nothing claimed yet (the server's 99): the button shows after the menu's refresh.
