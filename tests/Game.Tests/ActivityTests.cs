@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Operation activity jobs (JOBS.md 182-188), from the main screen's top-right menu.</summary>
+    /// <summary>Operation activity jobs, from the main screen's top-right menu.</summary>
     [Collection("game")]
     public class ActivityTests
     {

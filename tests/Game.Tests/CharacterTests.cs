@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Character and equipment jobs (JOBS.md rows 118-133), from MainPanel's buttons.</summary>
+    /// <summary>Character and equipment jobs, from MainPanel's buttons.</summary>
     [Collection("game")]
     public class CharacterTests
     {
@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.Equal("Health 500", m_game.Label(Other + "/135/Name") + " " + m_game.Label(Other + "/135/Value"));
             Assert.Equal("Critical 10", m_game.Label(Other + "/141/Name") + " " + m_game.Label(Other + "/141/Value"));
             m_game.CloseScreens();
-            // Job 118: after GS2U_PlayerInitEnd (the server's last entering message) a power the
+            // After GS2U_PlayerInitEnd (the server's last entering message) a power the
             // server raises shows on ForceChangePanel: the new total with the rise, then it goes.
             Assert.Contains("game <- GS2U_PlayerInitEnd", m_game.ServerLog);
             UnityEngine.GameObject total = m_game.Host.Find("ForceChangePanel/New/RoleNew/OriginalForce");
@@ -93,7 +93,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => (long)GameUtil.GetLocalPlayer().GetForce() == first - 1000, 5), JobsD.Errors(m_game));
         }
 
-        /// <summary>Job 127: the System menu's Skill opens the skill page with the career's skills
+        /// <summary>The System menu's Skill opens the skill page with the career's skills
         /// (the Warrior's two), on a second open too.</summary>
         [Fact]
         public void TheSkillPageListsTheCareersSkills()
@@ -226,7 +226,7 @@ namespace Game.Tests
             JobsD.Sends(m_game, "U2GS_UseItem", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cell + "/Item(Clone)/Num") == "4", 5), JobsD.Errors(m_game));
-            // Jobs 120/140: two pet fragments come to the bag; a fragment's tips (its value read from
+            // Two pet fragments come to the bag; a fragment's tips (its value read from
             // the sourceshop table) show Use, which sends the use, and the server's count shows.
             var add = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
             add.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 });
@@ -865,7 +865,7 @@ namespace Game.Tests
             Assert.False(m_game.IsOpen("ResolveSettingPanel"));
         }
 
-        /// <summary>Job 129: the trial's end opens the career screen; its skill page names each skill's
+        /// <summary>The trial's end opens the career screen; its skill page names each skill's
         /// kind in the Type row (skill.tsv SkillInfo_sp), and the change is sent and taken.</summary>
         [Fact]
         public void ChangeCareerAtTheEndOfTheTrial()

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Chat jobs (JOBS.md 24-30): the chat screen, its horn box, voice and links.</summary>
+    /// <summary>Chat jobs: the chat screen, its horn box, voice and links.</summary>
     [Collection("game")]
     public class ChatTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Closet jobs (JOBS.md rows 165-167), from the main screen's system menu.</summary>
+    /// <summary>Closet jobs, from the main screen's system menu.</summary>
     [Collection("game")]
     public class ClosetTests
     {

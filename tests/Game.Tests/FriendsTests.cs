@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Friends and social jobs (JOBS.md 31-44), from the social button on the main screen.</summary>
+    /// <summary>Friends and social jobs, from the social button on the main screen.</summary>
     [Collection("game")]
     public class FriendsTests
     {

@@ -226,7 +226,7 @@ namespace Game.Tests
             Assert.Contains("m_agree=1", m_game.ServerLog);
         }
 
-        /// <summary>Job 62: the guild's president touches a player beside them; the player menu's recruit button asks the server.</summary>
+        /// <summary>The guild's president touches a player beside them; the player menu's recruit button asks the server.</summary>
         [Fact]
         public void RecruitAPlayer()
         {

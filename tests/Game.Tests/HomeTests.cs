@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Home and furniture jobs (JOBS.md rows 154-164), from the main screen's system menu.</summary>
+    /// <summary>Home and furniture jobs, from the main screen's system menu.</summary>
     [Collection("game")]
     public class HomeTests
     {
@@ -46,7 +46,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), JobsE.Errors(m_game));
         }
 
-        /// <summary>Jobs 154, 155, 159, 164 on the stand-in's answers: the home it says there is none of
+        /// <summary>On the stand-in's answers: the home it says there is none of
         /// is created, kept after going back to login, entered (its empty layout comes), decorated and left.</summary>
         [Fact]
         public void CreateAHome()
@@ -157,7 +157,7 @@ namespace Game.Tests
             m_game.Host.Frames(5);
             List<GameObject> others = JobsE.Rows(m_game, "OtherRoomPanel/Anchor/TopLeft/RoomInfo/Toggle/FriendsPanel/Panel");
             Assert.Equal("Leo", Assert.Single(others).transform.Find("LblName").GetComponent<UILabel>().text);
-            // Job 161 as a visitor: Eva's planter holds a rose; touching it opens the plant's menu and Water tends Eva's home.
+            // As a visitor: Eva's planter holds a rose; touching it opens the plant's menu and Water tends Eva's home.
             GS2U_HomePlant_Sync plants = new GS2U_HomePlant_Sync();
             plants.m_listPlant.Add(new Plant { m_areaType = 4, m_homeID = 0x20005, m_itemUid = 601, m_id = 26002, m_health = 80, m_time = (uint)GameTime.GetCurTime });
             m_game.Server.Broadcast(plants);
@@ -268,7 +268,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Items + "24002") == null, 3), JobsE.Errors(m_game));
             Assert.True(JobsE.Prompted(m_game, "The gift was given."), JobsE.Errors(m_game));
         }
-        /// <summary>Job 163: a gift's reply that comes after the player picked another piece takes the
+        /// <summary>A gift's reply that comes after the player picked another piece takes the
         /// gifted piece off the list, not the picked one.</summary>
         [Fact]
         public void GiveFurnitureThenPickAnotherBeforeTheReply()

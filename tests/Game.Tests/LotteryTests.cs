@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Lottery, box and collection jobs (JOBS.md 199-206), from the top-right activity menu.</summary>
+    /// <summary>Lottery, box and collection jobs, from the top-right activity menu.</summary>
     [Collection("game")]
     public class LotteryTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Mail jobs (JOBS.md 45-48): the mail page of the friends screen, from the social button.</summary>
+    /// <summary>Mail jobs: the mail page of the friends screen, from the social button.</summary>
     [Collection("game")]
     public class MailTests
     {
@@ -70,7 +70,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Box + "Right_Content/Text") == "Thanks for playing", 5), m_game.GameErrors);
         }
 
-        /// <summary>Goes to the Write tab and back to the Inbox, the mail read still shown (issue 102: the list is built anew).</summary>
+        /// <summary>Goes to the Write tab and back to the Inbox, the mail read still shown (the list is built anew).</summary>
         private void WriteAndBack(string text)
         {
             Assert.True(m_game.Host.Click(Mail + "MailButton/Write_Mail"));

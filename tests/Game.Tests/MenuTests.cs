@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 15: the System menu of the main screen, its functions and the jobs 5-10.</summary>
+    /// <summary>The System menu of the main screen and its functions.</summary>
     [Collection("game")]
     public class MenuTests
     {

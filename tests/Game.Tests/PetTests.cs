@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Mount and pet jobs (JOBS.md rows 139-153).</summary>
+    /// <summary>Mount and pet jobs.</summary>
     [Collection("game")]
     public class PetTests
     {

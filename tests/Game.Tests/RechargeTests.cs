@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Recharge and VIP jobs (JOBS.md 176-181). The billing stand-in lists the offers of
+    /// <summary>Recharge and VIP jobs. The billing stand-in lists the offers of
     /// assets/paylist.json and refuses every payment.</summary>
     [Collection("game")]
     public class RechargeTests

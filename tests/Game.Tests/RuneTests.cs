@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Rune jobs (JOBS.md rows 134-138).</summary>
+    /// <summary>Rune jobs.</summary>
     [Collection("game")]
     public class RuneTests
     {

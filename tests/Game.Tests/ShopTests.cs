@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Shop jobs (JOBS.md rows 168-172), from the main screen's system menu.</summary>
+    /// <summary>Shop jobs, from the main screen's system menu.</summary>
     [Collection("game")]
     public class ShopTests
     {

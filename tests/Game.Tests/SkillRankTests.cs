@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Life skills, monster handbook, improve force and rank (JOBS.md 207-218), from the main screen.</summary>
+    /// <summary>Life skills, monster handbook, improve force and rank, from the main screen.</summary>
     [Collection("game")]
     public class SkillRankTests
     {

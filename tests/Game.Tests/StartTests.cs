@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 8: a new player starts the program on this machine and gets into the game.</summary>
+    /// <summary>A new player starts the program on this machine and gets into the game.</summary>
     [Collection("game")]
     public class StartTests
     {
@@ -60,7 +60,7 @@ namespace Game.Tests
             m_game.EnterWorld();
         }
 
-        /// <summary>Issue 102: the login server refuses the connection: the box counts each attempt
+        /// <summary>The login server refuses the connection: the box counts each attempt
         /// in place of the last, and after the fifth the game gives up and says so.</summary>
         private void RefusedLogin()
         {
@@ -130,7 +130,7 @@ namespace Game.Tests
             m_game.Host.Frames(2);
         }
 
-        /// <summary>Issues 66 and 73: Hero with a team, a guild, runes, a month card, a goddess card, an
+        /// <summary>Hero with a team, a guild, runes, a month card, a goddess card, an
         /// achievement's progress, the copy-chat achievement done and an unanswered friend flight goes
         /// back to login; a second role, Beta, sees none of them: her chat link walks her, her copied
         /// line is reported, her friend flight goes and her level-up tap gets the tip. Beta is deleted
@@ -367,7 +367,7 @@ namespace Game.Tests
             // Hero picked, then Second again: only the row picked stays lit.
             UICamera.Notify(rows.GetChild(0).Find("Icon").gameObject, "OnClick", null);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Hero", 5), m_game.Host.DescribeScreens());
-            Assert.True(m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy); // Hero may still rename (job 5)
+            Assert.True(m_game.Host.Find("SelectPlayerPanel/Bottom/RenameButton").activeInHierarchy); // Hero may still rename
             UICamera.Notify(rows.GetChild(1).Find("Icon").gameObject, "OnClick", null);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("SelectPlayerPanel/Anchor/Name") == "Second", 5), m_game.Host.DescribeScreens());
             Assert.True(rows.GetChild(1).Find("Icon").GetComponent<UIToggle>().value && !rows.GetChild(0).Find("Icon").GetComponent<UIToggle>().value);

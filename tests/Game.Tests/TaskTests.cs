@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Task jobs (JOBS.md rows 111-117): tasks 1 (main thread) and 2 (branch) of the config.</summary>
+    /// <summary>Task jobs: tasks 1 (main thread) and 2 (branch) of the config.</summary>
     [Collection("game")]
     public class TaskTests
     {

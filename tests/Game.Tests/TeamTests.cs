@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Team jobs (JOBS.md 49-57), from the System menu's Team button.</summary>
+    /// <summary>Team jobs, from the System menu's Team button.</summary>
     [Collection("game")]
     public class TeamTests
     {
@@ -152,7 +152,7 @@ namespace Game.Tests
             NewTeamHallPanel.Close();
         }
 
-        /// <summary>Jobs 50, 51: each named team operation has a code of its own, none of the codes the team
+        /// <summary>Each named team operation has a code of its own, none of the codes the team
         /// screens send as bare numbers (6 copy, 7 start, 9 search, 14 recruit, 17 helper).</summary>
         [Fact]
         public void EachTeamOperationHasItsOwnCode()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Trading market jobs (JOBS.md rows 173-175), from the main screen's system menu.</summary>
+    /// <summary>Trading market jobs, from the main screen's system menu.</summary>
     [Collection("game")]
     public class TradeTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Goddess transform and marriage (JOBS.md rows 132-133).</summary>
+    /// <summary>Goddess transform and marriage.</summary>
     [Collection("game")]
     public class TransformTests
     {

@@ -22,7 +22,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.Click(path), "no active " + path + "\n" + m_game.Host.DescribeScreens() + m_game.GameErrors);
         }
 
-        /// <summary>Job 119: the bag the server sent shows on the item page alone, and sorting it asks the server.</summary>
+        /// <summary>The bag the server sent shows on the item page alone, and sorting it asks the server.</summary>
         [Fact]
         public void TheBagShowsItsItemsOnTheItemPage()
         {
@@ -47,7 +47,7 @@ namespace Game.Tests
             Click("PlayerInfoPanel/PublicUI/TopLeft/Close");
         }
 
-        /// <summary>Job 27: from the chat screen the insert panel's item page lists the bag; a picked item goes
+        /// <summary>From the chat screen the insert panel's item page lists the bag; a picked item goes
         /// into the input as a link and is sent with the line; a piece of furniture from the Furniture tab comes back in a
         /// line by its name, after a face from the Faces page drawn; a rune's link opens the tips of the rune the server answers with.</summary>
         [Fact]
@@ -152,7 +152,7 @@ namespace Game.Tests
             ChatPanel.Close();
         }
 
-        /// <summary>Job 63: the guild notice takes at most 100 characters; at the limit the game's tip shows.</summary>
+        /// <summary>The guild notice takes at most 100 characters; at the limit the game's tip shows.</summary>
         [Fact]
         public void TheGuildNoticeKeepsToItsLimit()
         {

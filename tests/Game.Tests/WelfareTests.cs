@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Welfare jobs (JOBS.md 189-198), from the top-right activity menu's Welfare.</summary>
+    /// <summary>Welfare jobs, from the top-right activity menu's Welfare.</summary>
     [Collection("game")]
     public class WelfareTests
     {

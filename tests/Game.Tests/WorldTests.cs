@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>World, combat and interaction jobs (JOBS.md rows 10-23).</summary>
+    /// <summary>World, combat and interaction jobs.</summary>
     [Collection("game")]
     public class WorldTests
     {
