@@ -16,7 +16,7 @@ namespace Game.Tests
         {
             m_game = game;
             m_game.EnterWorld();
-            JobsE.CloseAll(game);
+            HomeTestHelpers.CloseAll(game);
         }
 
         /// <summary>An activity entry as the server lists it, running from now for a day.</summary>
@@ -31,7 +31,7 @@ namespace Game.Tests
         {
             for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Menu + id) != null && m_game.Host.Find(Menu + id).activeInHierarchy, 2); i++)
                 m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
-            Assert.True(m_game.Host.Find(Menu + id) != null && m_game.Host.Find(Menu + id).activeInHierarchy, JobsE.Errors(m_game));
+            Assert.True(m_game.Host.Find(Menu + id) != null && m_game.Host.Find(Menu + id).activeInHierarchy, HomeTestHelpers.Errors(m_game));
         }
 
         /// <summary>Opens the hub from the top-right menu and its tab (the first tab opens by itself),
@@ -40,11 +40,11 @@ namespace Game.Tests
         {
             int mark = m_game.Mark();
             ShowMenu("9");
-            JobsE.Click(m_game, Menu + "9");
+            HomeTestHelpers.Click(m_game, Menu + "9");
             string path = "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/" + tab;
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(path) != null, 3), JobsE.Errors(m_game));
-            if (!m_game.Host.Find(path).GetComponent<UIToggle>().value) JobsE.Click(m_game, path);
-            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.IndexOf("-> " + request, mark, System.StringComparison.Ordinal) >= 0, 5), request + " not sent; " + JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(path) != null, 3), HomeTestHelpers.Errors(m_game));
+            if (!m_game.Host.Find(path).GetComponent<UIToggle>().value) HomeTestHelpers.Click(m_game, path);
+            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.IndexOf("-> " + request, mark, System.StringComparison.Ordinal) >= 0, 5), request + " not sent; " + HomeTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -75,22 +75,22 @@ namespace Game.Tests
             m_game.Server.Broadcast(mine);
             const string List = "OperationActivityPanel/PanelOffset/Content/RechargeRebate/Rewards/List";
             List<GameObject> rows = null;
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, List)).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, List)).Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Spend 100 diamonds (150/100)", rows[0].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.Equal("Spend 500 diamonds (150/500)", rows[1].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.False(rows[1].transform.Find("LeftInfo/NotGet").gameObject.activeSelf);
             Assert.Equal("Claim", rows[0].transform.Find("LeftInfo/NotGet/Label").GetComponent<UILabel>().text); // the rows' words
             Assert.Equal("Not reached", rows[1].transform.Find("LeftInfo/CanGet/Label").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
-            JobsE.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject);
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
             // The daily gift tab: a row per gift, with how many times it was claimed today.
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.DailyGift, () => JobsE.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DailyGift"));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.DailyGift, () => HomeTestHelpers.Click(m_game, "OperationActivityPanel/PublicUI/TogglesOffset/Toggles/DailyGift"));
             GS2U_BusinessPlayerInfo claimed = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.DailyGift };
             claimed.m_claimNum.Add(new ActivityNum { m_id = 2, m_claimNum = 1 });
             m_game.Server.Broadcast(claimed);
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "OperationActivityPanel/PanelOffset/Content/DailySuperGift(Clone)/Grid")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, "OperationActivityPanel/PanelOffset/Content/DailySuperGift(Clone)/Grid")).Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Potion pack: Claimed today 0", rows[0].transform.Find("Name").GetComponent<UILabel>().text + ": " + rows[0].transform.Find("CountName").GetComponent<UILabel>().text + " " + rows[0].transform.Find("Count").GetComponent<UILabel>().text);
             Assert.Equal("Scroll pack: 1", rows[1].transform.Find("Name").GetComponent<UILabel>().text + ": " + rows[1].transform.Find("Count").GetComponent<UILabel>().text);
         }
@@ -115,14 +115,14 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GrowthFundGet });
             const string Page = "OperationActivityPanel/PanelOffset/Content/GrowMoney(Clone)/";
             List<GameObject> rows = null;
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Page + "panel/grid")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, Page + "panel/grid")).Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Reach level 1", rows[0].transform.Find("des").GetComponent<UILabel>().text);
             Assert.Equal("Reach level 20", rows[1].transform.Find("des").GetComponent<UILabel>().text);
             Assert.Equal("Not bought", rows[1].transform.Find("noget").GetComponent<UILabel>().text);
             Assert.Equal("Buy for 98", m_game.Label(Page + "buybtn/money"));
             int mark = m_game.Mark();
-            JobsE.Click(m_game, Page + "buybtn");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Page + "buybtn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), HomeTestHelpers.Errors(m_game));
             m_game.Host.Seconds(1);
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
@@ -144,7 +144,7 @@ namespace Game.Tests
             m_game.Host.Seconds(2);
             OpenTab("GrowthFundActive", "U2GS_RequestBusinessInfo m_activityType=" + (int)OperationActivity.OperationActivityType.GrowthFundActive);
             m_game.Host.Seconds(2);
-            Assert.True(m_game.Host.Find("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/GrowthFundActive") != null, JobsE.Errors(m_game));
+            Assert.True(m_game.Host.Find("OperationActivityPanel/PublicUI/TogglesOffset/Toggles/GrowthFundActive") != null, HomeTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -164,12 +164,12 @@ namespace Game.Tests
             GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 };
             m_game.Server.Broadcast(mine);
             ShowMenu("8");
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, Menu + "8"));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestBusinessInfo", () => HomeTestHelpers.Click(m_game, Menu + "8"));
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.FirstRecharge, m_claimGold = 100, m_claimMoney = 10 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("FristRechargePanel/Money/value") == "Recharged 10/6", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("FristRechargePanel/Money/value") == "Recharged 10/6", 3), HomeTestHelpers.Errors(m_game));
             int mark = m_game.Mark();
-            JobsE.Click(m_game, "FristRechargePanel/Btn");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "FristRechargePanel/Btn");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestGetGift", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
         }
     
@@ -186,16 +186,16 @@ namespace Game.Tests
             }
             m_game.Server.Broadcast(info);
             m_game.Host.Frames(5);
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Menu(m_game, "CashGift"));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestBusinessInfo", () => HomeTestHelpers.Menu(m_game, "CashGift"));
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.CashGiftBag });
             const string List = "CashGiftPanel/ListPanel/ListPanel/List/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(List + "2/title/Des") == "Gift bag 2", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(List + "2/title/Des") == "Gift bag 2", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Gift bag 1", m_game.Label(List + "1/title/Des"));
             Assert.Equal("Bought 0/1", m_game.Label(List + "1/Des"));
             Assert.Equal("Price 60", m_game.Label(List + "2/Buy"));
             int mark = m_game.Mark();
-            JobsE.Click(m_game, List + "2/Buy");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, List + "2/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), HomeTestHelpers.Errors(m_game));
             m_game.Host.Seconds(1);
             Assert.Contains("gift30", m_game.ServerLog.Substring(mark));
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
@@ -212,12 +212,12 @@ namespace Game.Tests
             OpenTab("DialDiamond", "U2GS_SelfDialInfo_Request");
             m_game.Server.Broadcast(new GS2U_SelfDialInfo { m_leftCount = 2 });
             const string Page = "OperationActivityPanel/PanelOffset/Content/LuckyWheelPanel(Clone)/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Count") == "2", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Spin", m_game.Label(Page + "BtnDraw/Label"));
             Assert.Equal("Spins left", m_game.Label(Page + "CountName")); // the count says what it counts
-            JobsE.Sends(m_game, "U2GS_LuckyDraw_Request", () => JobsE.Click(m_game, Page + "BtnDraw"));
+            HomeTestHelpers.Sends(m_game, "U2GS_LuckyDraw_Request", () => HomeTestHelpers.Click(m_game, Page + "BtnDraw"));
             m_game.Server.Broadcast(new GS2U_LuckyDrawResult { m_itemID = 10001, m_leftCount = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "Prize") == "Small Health Potion" && m_game.Label(Page + "Count") == "1", 3), HomeTestHelpers.Errors(m_game));
         }
     
         /// <summary>The group buy as the server states it: open an hour ago for a day, three goods and three score rewards.</summary>
@@ -245,35 +245,35 @@ namespace Game.Tests
             OpenTab("GroupBuy", "U2GS_GroupBuyWhenOpen");
             m_game.Server.Broadcast(GroupBuy(2));
             const string Page = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/Grid/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "1/Name") == "Small Mana Potion", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Page + "0/Name"));
             Assert.Equal("40", m_game.Label(Page + "0/Buyers"));
             Assert.Equal("Buyers Left to buy", m_game.Label(Page + "0/BuyersName") + " " + m_game.Label(Page + "0/LeftName")); // the row's counts say what they count
             Assert.Equal("My score 150", m_game.Label("OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/ScoreName") + " " + m_game.Label("OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/Score"));
             Assert.Equal("Buy", m_game.Label(Page + "1/BtnBuy/Label"));
             int mark = m_game.Mark();
-            JobsE.Click(m_game, Page + "1/BtnBuy");
-            Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Page + "1/BtnBuy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_id=2", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_GroupBuyGoodsBuyAck { m_buyCode = 0, m_id = 2, m_goodsNum = 1, m_scoreNew = 150 }); // the purchase failed
             m_game.Host.Seconds(0.5f);
             Assert.False(m_game.IsOpen("AwardPanel")); // no items shown as received
-            List<GameObject> goods = JobsE.Rows(m_game, Page.TrimEnd('/')); // a row for each of the three goods
+            List<GameObject> goods = HomeTestHelpers.Rows(m_game, Page.TrimEnd('/')); // a row for each of the three goods
             Assert.Equal(3, goods.Count);
             Assert.Equal("Experience Book", goods[2].transform.Find("Name").GetComponent<UILabel>().text);
             Assert.NotEqual(goods[0].transform.localPosition, goods[2].transform.localPosition); // laid out in the grid
             mark = m_game.Mark();
-            JobsE.ClickObject(m_game, goods[2].transform.Find("BtnBuy").gameObject);
-            Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.ClickObject(m_game, goods[2].transform.Find("BtnBuy").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_GroupBuyGoodsBuyRequest", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_id=3", m_game.ServerLog.Substring(mark));
             const string Awards = "OperationActivityPanel/PanelOffset/Content/DiscountPanel(Clone)/ScoreAward/Grid/";
             Assert.Equal("500", m_game.Label(Awards + "2/Score"));
             Assert.Equal("900", m_game.Label(Awards + "3/Score"));
             Assert.False(m_game.Host.Find(Awards + "2/BtnGet").activeSelf);
             Assert.Equal("Claim", m_game.Label(Awards + "1/BtnGet/Label"));
-            JobsE.Sends(m_game, "U2GS_GroupBuyRewardBuyRequest m_id=1", () => JobsE.Click(m_game, Awards + "1/BtnGet"));
+            HomeTestHelpers.Sends(m_game, "U2GS_GroupBuyRewardBuyRequest m_id=1", () => HomeTestHelpers.Click(m_game, Awards + "1/BtnGet"));
             m_game.Server.Broadcast(new GS2U_GroupBuyRewardBuyAck { m_id = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Awards + "1/Got").activeSelf && !m_game.Host.Find(Awards + "1/BtnGet").activeSelf, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Awards + "1/Got").activeSelf && !m_game.Host.Find(Awards + "1/BtnGet").activeSelf, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Claimed", m_game.Label(Awards + "1/Got/Label"));
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("AwardPanel/BtnOk/Label") == "OK", 3), m_game.Host.DescribeScreens()); // the reward popup's button
         }

@@ -21,9 +21,9 @@ namespace Game.Tests
         /// <summary>The bag button on MainPanel, then the character screen's tab.</summary>
         private void OpenInfo(string tab)
         {
-            JobsD.Click(m_game, "MainPanel/Bottom/BottomNode/BeibaoButton");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsD.Errors(m_game));
-            JobsD.Click(m_game, "PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/" + tab);
+            CharacterTestHelpers.Click(m_game, "MainPanel/Bottom/BottomNode/BeibaoButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/" + tab);
         }
 
         /// <summary>The names of an attribute list's shown rows, in order.</summary>
@@ -44,15 +44,15 @@ namespace Game.Tests
             props.m_battleProp.Add(new BattleProp { m_index = 141, m_value = 34 });
             m_game.Server.Broadcast(props);
             m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, "MainPanel/TopLeft/MyHeadOffset/Head"); // the role's head opens its attribute page
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "MainPanel/TopLeft/MyHeadOffset/Head"); // the role's head opens its attribute page
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), CharacterTestHelpers.Errors(m_game));
             m_game.Host.Frames(3);
             Assert.Equal("Hero", m_game.Label(Info + "Left/RoleBaseInfo/Name")); // the role's name and power beside its model
             Assert.Equal(GameUtil.GetLocalPlayer().GetForce().ToString(), m_game.Label(Info + "Left/RoleBaseInfo/Force"));
             // A level 77 player coming into view leaves the role's own level on the page.
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
             m_game.Server.Command("GS2U_LookInfoPlayer m_code=2051 m_roleID=2051 m_name=Cid m_career=101 m_race=1 m_sex=1 m_level=77 m_servername=Local m_x=" + at.x + " m_y=" + at.y);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/RemotePlayer_2051") != null, 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/RemotePlayer_2051") != null, 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("1", m_game.Label(Info + "Left/RoleBaseInfo/Level"));
             const string Listed = "Health, Physical attack, Magic attack, Physical defence, Magic defence, Hit, Critical"; // each once
             const string Own = Info + "Right/AttributeInfo/List";
@@ -62,7 +62,7 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find(Info + "Right/AttributeInfo/KillDesc").activeSelf); // the kill tip shows only while its value is held
             // A looked-at player's page lists the same properties, valued in order from its answer.
             m_game.Server.Broadcast(new GS2U_LookRPInfo_Result { m_roleID = 2001, m_roleName = "Rival", m_career = 101, m_race = 1, m_sex = 1, m_level = 30, m_head = 1, m_propValues = new List<float> { 500, 60, 50, 40, 30, 20, 10 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CheckOtherAttributePanel"), 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CheckOtherAttributePanel"), 5), CharacterTestHelpers.Errors(m_game));
             m_game.Host.Frames(3);
             const string Other = "CheckOtherAttributePanel/Attribute_Content/AttributeInfo/List";
             Assert.Equal(Listed, Rows(Other));
@@ -79,18 +79,18 @@ namespace Game.Tests
                 var sync = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
                 sync.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_PlayerForce, m_value = force });
                 m_game.Server.Broadcast(sync);
-                Assert.True(m_game.Host.RunUntil(() => total.activeSelf && total.GetComponent<UIArrayTexture>().text == force.ToString(), 5), JobsD.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => total.activeSelf && total.GetComponent<UIArrayTexture>().text == force.ToString(), 5), CharacterTestHelpers.Errors(m_game));
             }
             var shown = new List<string>(); // the rise labels in place (the others wait out of sight)
             foreach (UnityEngine.Transform rise in total.transform.Find("Value"))
                 if (rise.localPosition == UnityEngine.Vector3.zero) shown.Add(rise.GetComponent<UILabel>().text);
             Assert.Equal("250", string.Join(", ", shown));
             Assert.Equal("Arrow_LevelUp", total.transform.Find("arrow").GetComponent<UISprite>().spriteName);
-            Assert.True(m_game.Host.RunUntil(() => !total.activeSelf, 6), JobsD.Errors(m_game)); // it fades and goes
+            Assert.True(m_game.Host.RunUntil(() => !total.activeSelf, 6), CharacterTestHelpers.Errors(m_game)); // it fades and goes
             var back = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code }; // the role's power as it was, for the other tests
             back.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_PlayerForce, m_value = first - 1000 });
             m_game.Server.Broadcast(back);
-            Assert.True(m_game.Host.RunUntil(() => (long)GameUtil.GetLocalPlayer().GetForce() == first - 1000, 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (long)GameUtil.GetLocalPlayer().GetForce() == first - 1000, 5), CharacterTestHelpers.Errors(m_game));
         }
 
         /// <summary>The System menu's Skill opens the skill page with the career's skills
@@ -103,10 +103,10 @@ namespace Game.Tests
             for (int open = 0; open < 2; open++)
             {
                 m_game.Host.Seconds(1.6f);
-                JobsD.Click(m_game, "MainPanel/BottomLeft/System");
-                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel"), 5), JobsD.Errors(m_game));
-                JobsD.Click(m_game, "MainMenuPanel/Anchor/Grid/Skill");
-                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsD.Errors(m_game));
+                CharacterTestHelpers.Click(m_game, "MainPanel/BottomLeft/System");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("MainMenuPanel"), 5), CharacterTestHelpers.Errors(m_game));
+                CharacterTestHelpers.Click(m_game, "MainMenuPanel/Anchor/Grid/Skill");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), CharacterTestHelpers.Errors(m_game));
                 m_game.Host.Frames(3);
                 Assert.Equal("Slash, Shield Bash", Rows(Info + "Center/Skill/Grid"));
                 Assert.Equal("LV.1", m_game.Label(Info + "Center/Skill/Grid/10102/Level"));
@@ -133,14 +133,14 @@ namespace Game.Tests
             UnityEngine.GameObject head = m_game.Host.Find("MainPanel/TopLeft/MyHeadOffset/redPoint");
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 9011, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 2 } });
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 9012, m_itemID = 10021, m_number = 1, m_containerType = 1, m_index = 3 } });
-            Assert.True(m_game.Host.RunUntil(() => hint.alpha == 1 && head.activeSelf, 5), hint.alpha + " " + head.activeSelf + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => hint.alpha == 1 && head.activeSelf, 5), hint.alpha + " " + head.activeSelf + CharacterTestHelpers.Errors(m_game));
             OpenInfo("Package");
-            JobsD.Click(m_game, "PlayerInfoPanel/PublicUI/TopLeft/Close");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PlayerInfoPanel") && hint.alpha == 0 && !head.activeSelf, 5), hint.alpha + " " + head.activeSelf + JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "PlayerInfoPanel/PublicUI/TopLeft/Close");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PlayerInfoPanel") && hint.alpha == 0 && !head.activeSelf, 5), hint.alpha + " " + head.activeSelf + CharacterTestHelpers.Errors(m_game));
             OpenInfo("Package");
             Assert.Equal(new[] { "Equipment", "Items", "Materials", "Pets" }, new[] { "Equipment", "Item", "Material", "Pet" }.Select(t => m_game.Label(Info + "Right/Package/Toggles/" + t + "/Name"))); // the bag's tabs
             Assert.False(m_game.Host.Find(Info + "Right/Package/Toggles/Material/Check").activeInHierarchy); // no second Materials label under the tab
-            JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/Toggles/Item");
             m_game.Host.Seconds(1);
             const string Cells = Info + "Right/Package/ItemPackage/Panel/Sprite/";
             Assert.Equal(25, m_game.Host.Find(Cells.TrimEnd('/')).transform.Cast<UnityEngine.Transform>().Count(c => !c.Find("LockBg").GetComponent<UISprite>().enabled)); // the open cells
@@ -150,19 +150,19 @@ namespace Game.Tests
             Assert.Equal("3", m_game.Label(Cells + "1/Item(Clone)/Num"));
             m_game.Host.RunUntil(() => UnityEngine.Time.time > 6f, 10); // a bag sorts at most once in 5 s
             Assert.Equal("Sort", m_game.Label(Info + "Right/Package/Sort/Label"));
-            JobsD.Sends(m_game, "U2GS_SortItem", () => JobsD.Click(m_game, Info + "Right/Package/Sort"));
-            JobsD.Click(m_game, Cells + "26");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Sends(m_game, "U2GS_SortItem", () => CharacterTestHelpers.Click(m_game, Info + "Right/Package/Sort"));
+            CharacterTestHelpers.Click(m_game, Cells + "26");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Unlock 2 bag cell(s) for 20 diamonds?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
             int mark = m_game.Mark();
-            JobsD.Sends(m_game, "OpenNewBagSlot", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            CharacterTestHelpers.Sends(m_game, "OpenNewBagSlot", () => CharacterTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.Contains("m_openNum=2", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("OpenNewBagSlot m_bagType=1 m_openNum=2");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Cells + "26/LockBg").activeSelf, 5), JobsD.Errors(m_game)); // the two cells bought are open
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(Cells + "26/LockBg").activeSelf, 5), CharacterTestHelpers.Errors(m_game)); // the two cells bought are open
             Assert.True(m_game.Host.Find(Cells + "27/LockBg").activeSelf);
-            JobsD.Click(m_game, Cells + "27"); // the next cell is still for sale
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Unlock 1 bag cell(s) for 20 diamonds?", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
-            JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button2");
+            CharacterTestHelpers.Click(m_game, Cells + "27"); // the next cell is still for sale
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Unlock 1 bag cell(s) for 20 diamonds?", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button2");
             // A worn sword of power 2 (health 10); in the equipment bag one of power 9 is marked better, one of power 1 worse.
             var worn = new GS2U_InitEquip();
             worn.m_equipList.Add(Sword(9501, 6, 0, 10, 0));
@@ -172,12 +172,12 @@ namespace Game.Tests
             bag.m_equipList.Add(Sword(9503, 3, 1, 5, 0));
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/Toggles/Equipment");
             m_game.Host.Frames(3);
             foreach (var (cell, arrow) in new[] { (0, "Arrow_LevelUp"), (1, "Arrow_RankDown") })
             {
                 UISprite sign = m_game.Host.Find(Info + "Right/Package/EquipPackage/Panel/Sprite/" + cell + "/Item(Clone)/ForceSign").GetComponent<UISprite>();
-                Assert.True(sign.enabled && sign.spriteName == arrow, cell + ": " + sign.enabled + " " + sign.spriteName + JobsD.Errors(m_game));
+                Assert.True(sign.enabled && sign.spriteName == arrow, cell + ": " + sign.enabled + " " + sign.spriteName + CharacterTestHelpers.Errors(m_game));
             }
         }
 
@@ -215,17 +215,17 @@ namespace Game.Tests
             m_game.EnterWorld();
             FillBag();
             OpenInfo("Package");
-            JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/Toggles/Item");
             m_game.Host.Seconds(1);
             const string Cell = Info + "Right/Package/ItemPackage/Panel/Sprite/0";
-            JobsD.Click(m_game, Cell);
-            if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Cell);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips"), 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Cell);
+            if (!m_game.IsOpen("ItemTips")) CharacterTestHelpers.Click(m_game, Cell);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips"), 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label("ItemTips/Anchor/Offset/Top/Name"));
             Assert.Equal("Restores 100 health.", m_game.Label("ItemTips/Anchor/Offset/BaseAttribute/Text"));
-            JobsD.Sends(m_game, "U2GS_UseItem", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_UseItem", () => CharacterTestHelpers.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10001, m_itemUID = 9001, m_number = 4 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cell + "/Item(Clone)/Num") == "4", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Cell + "/Item(Clone)/Num") == "4", 5), CharacterTestHelpers.Errors(m_game));
             // Two pet fragments come to the bag; a fragment's tips (its value read from
             // the sourceshop table) show Use, which sends the use, and the server's count shows.
             var add = new GS2U_InitItem { m_bagType = 1, m_maxNum = 30, m_openNum = 25 };
@@ -234,34 +234,34 @@ namespace Game.Tests
             add.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 3, m_itemID = 20002, m_itemUID = 9004, m_number = 50 });
             m_game.Server.Broadcast(add);
             const string Fox = Info + "Right/Package/ItemPackage/Panel/Sprite/3";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Fox + "/Item(Clone)/Num") == "50", 5), JobsD.Errors(m_game));
-            JobsD.Click(m_game, Fox);
-            if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Fox);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Fire Fox Fragment", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Fox + "/Item(Clone)/Num") == "50", 5), CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Fox);
+            if (!m_game.IsOpen("ItemTips")) CharacterTestHelpers.Click(m_game, Fox);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Fire Fox Fragment", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Fifty summon a Fire Fox.", m_game.Label("ItemTips/Anchor/Offset/BaseAttribute/Text").Replace("\n", " ")); // wrapped to the tips width
             Assert.Equal("Use", m_game.Label("ItemTips/Anchor/Offset/btns/ButtonOne/Text"));
             int mark = m_game.Mark();
-            JobsD.Sends(m_game, "U2GS_UseItem", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_UseItem", () => CharacterTestHelpers.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonOne"));
             Assert.Contains("m_itemUID=9004", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_UpdateNormalItem { m_itemInfo = new NormalItemInfo { m_containerType = 1, m_index = 3, m_itemID = 20002, m_itemUID = 9004, m_number = 49 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Fox + "/Item(Clone)/Num") == "49", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Fox + "/Item(Clone)/Num") == "49", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("30", m_game.Label(Info + "Right/Package/ItemPackage/Panel/Sprite/2/Item(Clone)/Num"));
             // The pet bag holds 30 fragments and kibble; the fragment's tips (its pet found by item_id) open from the Pets tab.
             var pets = new GS2U_InitItem { m_bagType = 8, m_maxNum = 30, m_openNum = 25 };
             pets.m_itemList.Add(new NormalItemInfo { m_containerType = 8, m_index = 0, m_itemID = 20001, m_itemUID = 9005, m_number = 30 });
             pets.m_itemList.Add(new NormalItemInfo { m_containerType = 8, m_index = 1, m_itemID = 26201, m_itemUID = 9006, m_number = 7 });
             m_game.Server.Broadcast(pets);
-            JobsD.Click(m_game, Info + "Right/Package/Toggles/Pet");
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/Toggles/Pet");
             const string Pets = Info + "Right/Package/PetPackage/Panel/Sprite/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Pets + "1/Item(Clone)/Num") == "7", 10), JobsD.Errors(m_game));
-            JobsD.Click(m_game, Pets + "0");
-            if (!m_game.IsOpen("ItemTips")) JobsD.Click(m_game, Pets + "0");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "White Horse Fragment", 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Pets + "1/Item(Clone)/Num") == "7", 10), CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Pets + "0");
+            if (!m_game.IsOpen("ItemTips")) CharacterTestHelpers.Click(m_game, Pets + "0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "White Horse Fragment", 10), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             // Enough to hatch the White Horse (pet 1, 30 fragments): the second button hatches it as the pet screen's Hatch does.
             Assert.Equal("Hatch", m_game.Label("ItemTips/Anchor/Offset/btns/ButtonTwo/Text"));
             int errors = m_game.GameErrors.Length;
             mark = m_game.Mark();
-            JobsD.Sends(m_game, "U2GS_RawPet", () => JobsD.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonTwo"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_RawPet", () => CharacterTestHelpers.Click(m_game, "ItemTips/Anchor/Offset/btns/ButtonTwo"));
             Assert.Contains("-> U2GS_RawPet m_petID=1" + System.Environment.NewLine, m_game.ServerLog.Substring(mark));
             Assert.Equal("", m_game.ErrorsSince(errors));
         }
@@ -275,31 +275,31 @@ namespace Game.Tests
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
             m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new List<LookInfoNpc> { new LookInfoNpc { m_code = 5311, m_id = 1, m_x = at.x + 2, m_y = at.y + 2 } } });
             string elder = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_5311";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(elder) != null, 5), JobsD.Errors(m_game));
-            JobsD.Sends(m_game, "U2GS_TalkToNpc m_code=5311", () => m_game.Host.Click(elder));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(elder) != null, 5), CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Sends(m_game, "U2GS_TalkToNpc m_code=5311", () => m_game.Host.Click(elder));
             OpenInfo("Package");
-            JobsD.Click(m_game, Info + "Right/Package/Toggles/Item");
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/Toggles/Item");
             Assert.Equal("Store", m_game.Label(Info + "Right/Package/ItemPackage/carryStore/Label"));
-            JobsD.Sends(m_game, "U2GS_LookInfoItemListAtShopID", () => JobsD.Click(m_game, Info + "Right/Package/ItemPackage/carryStore"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_LookInfoItemListAtShopID", () => CharacterTestHelpers.Click(m_game, Info + "Right/Package/ItemPackage/carryStore"));
             Assert.Contains("m_shopID=31", m_game.ServerLog);
             var list = new GS2U_LookInfoItemListAtNpcStore();
             list.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 1, m_value = 5, m_quality = 0 });
             list.m_item_list.Add(new LookInfoItem { m_itemid = 10002, m_sortid = 2, m_type = 1, m_value = 6, m_quality = 0 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("CarryStorePanel/CommodityList/Item0/Name") == "Small Health Potion", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("CarryStorePanel/CommodityList/Item0/Name") == "Small Health Potion", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Small Mana Potion", m_game.Host.Find("CarryStorePanel/CommodityList").transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
             Assert.False(m_game.IsOpen("NPCShopContainerPanel"), m_game.Host.DescribeScreens());
             // Tapping the second good, then the first, leaves the last tapped alone lit.
-            JobsD.Click(m_game, "CarryStorePanel/CommodityList/Item0(Clone)");
-            JobsD.Click(m_game, "CarryStorePanel/CommodityList/Item0");
+            CharacterTestHelpers.Click(m_game, "CarryStorePanel/CommodityList/Item0(Clone)");
+            CharacterTestHelpers.Click(m_game, "CarryStorePanel/CommodityList/Item0");
             Assert.True(m_game.Host.Find("CarryStorePanel/CommodityList/Item0").GetComponent<UIToggle>().value);
             Assert.False(m_game.Host.Find("CarryStorePanel/CommodityList/Item0(Clone)").GetComponent<UIToggle>().value);
             Assert.Equal("Small Health Potion", m_game.Label("CarryStorePanel/BuyInfo/Commodity/Name"));
             Assert.Equal("Buy", m_game.Label("CarryStorePanel/BuyInfo/Buy/Label"));
             Assert.Equal("Max", m_game.Label("CarryStorePanel/BuyInfo/Max/Label"));
-            JobsD.Click(m_game, "CarryStorePanel/BuyInfo/Buy");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
-            JobsD.Sends(m_game, "U2GS_BuyItemAtShopIDRequest", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            CharacterTestHelpers.Click(m_game, "CarryStorePanel/BuyInfo/Buy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Sends(m_game, "U2GS_BuyItemAtShopIDRequest", () => CharacterTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
         }
     
 
@@ -320,7 +320,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Package");
-            JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/Toggles/Equipment");
             const string BagCell = Info + "Right/Package/EquipPackage/Panel/Sprite/0", WornCell = Info + "Left/RoleBaseInfo/Equipment/List/0";
             Assert.False(m_game.Host.Find(BagCell + "/Item(Clone)/CanUse").activeSelf);
             Assert.True(m_game.Host.Find(Info + "Right/Package/EquipPackage/Panel/Sprite/1/Item(Clone)/CanUse").activeSelf);
@@ -333,7 +333,7 @@ namespace Game.Tests
             Assert.False(m_game.Host.Find("EquipTips/Anchor/Offset/Panel/Attribute").transform.Cast<UnityEngine.Transform>().First(r => r.gameObject.activeSelf && r.name == "PageName(Clone)" && r.GetComponent<UILabel>().text == "Base properties").Find("Line").gameObject.activeSelf); // the base header has no line
             Assert.Equal("Wear", m_game.Label(Buttons + "ButtonOne/Text"));
             Assert.Equal("Refine", m_game.Label(Buttons + "ButtonTwo/Text"));
-            JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
+            CharacterTestHelpers.Sends(m_game, "MoveGoods", () => CharacterTestHelpers.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=3 m_target=6", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 6, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(WornCell + "/Item(Clone)") != null && m_game.Host.Find(BagCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
@@ -344,7 +344,7 @@ namespace Game.Tests
 
             OpenTips(WornCell);
             Assert.Equal("Take off", m_game.Label(Buttons + "ButtonOne/Text"));
-            JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
+            CharacterTestHelpers.Sends(m_game, "MoveGoods", () => CharacterTestHelpers.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=9401 m_source=6 m_target=3", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9401, m_itemID = 40101, m_containerType = 3, m_index = 0, m_quality = 0 } });
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(BagCell + "/Item(Clone)") != null && m_game.Host.Find(WornCell + "/Item(Clone)") == null, 5), m_game.Host.DescribeScreens());
@@ -356,7 +356,7 @@ namespace Game.Tests
             OpenTips(Info + "Right/Package/EquipPackage/Panel/Sprite/2");
             Assert.Equal("Helmet", m_game.Label("EquipTips/Anchor/Offset/Top/Type"));
             int wearCap = m_game.Mark();
-            JobsD.Sends(m_game, "MoveGoods", () => JobsD.Click(m_game, Buttons + "ButtonOne"));
+            CharacterTestHelpers.Sends(m_game, "MoveGoods", () => CharacterTestHelpers.Click(m_game, Buttons + "ButtonOne"));
             Assert.Contains("MoveGoods m_itemUID=19901 m_source=3 m_target=6", m_game.ServerLog);
             m_game.Host.Frames(5);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.ServerLog.Substring(wearCap), "MoveGoods")); // not the boots too, shown before in the same tips
@@ -365,7 +365,7 @@ namespace Game.Tests
             foreach (var (id, slot) in worn)
                 m_game.Server.Broadcast(new GS2U_UpdateEquipItem { m_equipInfo = new EquipItemInfo { m_itemUID = 9400 + id, m_itemID = id, m_containerType = 6, m_index = slot, m_quality = 0 } });
             const string Worn = Info + "Left/RoleBaseInfo/Equipment/List/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Worn + "7/Item(Clone)") != null, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Worn + "7/Item(Clone)") != null, 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             var props = GameUtil.GetLocalPlayer().props;
             foreach (var (id, slot) in worn)
             {
@@ -388,9 +388,9 @@ namespace Game.Tests
         {
             // A first click on a cell not yet selected only selects it; the next opens its tips.
             bool open = m_game.IsOpen("EquipTips");
-            JobsD.Click(m_game, cell);
-            if (open || !m_game.IsOpen("EquipTips")) JobsD.Click(m_game, cell);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, cell);
+            if (open || !m_game.IsOpen("EquipTips")) CharacterTestHelpers.Click(m_game, cell);
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("EquipTips"), 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
         }
 
         /// <summary>The server's worn equipment: a sword and an armour (a wand and a robe); the bag with the refining materials.</summary>
@@ -425,18 +425,18 @@ namespace Game.Tests
             m_game.Server.Broadcast(stars);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Intensify");
-            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/UpStar");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Toggles/UpStar");
             m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
             Assert.Equal("Upgrade", m_game.Label(Info + "Center/Intensify/UpStar/UpStarOne/Label"));
             Assert.Equal("Upgrade all", m_game.Label(Info + "Center/Intensify/UpStar/UpStarAll/Label"));
-            JobsD.Sends(m_game, "U2GS_EquipUpStar", () => JobsD.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_EquipUpStar", () => CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne"));
             const string Props = Info + "Center/Intensify/UpStar/Part/AttributeList/List/";
             Assert.Equal("+0", m_game.Label(Props + "Item0/CurValue"));
             Assert.Equal("Weapon stars", m_game.Label(Info + "Center/Intensify/UpStar/Part/Title"));
             Assert.Equal("+5", m_game.Label(Info + "Center/Intensify/UpStar/All/AttributeList/Item0/NextValue")); // the all-parts bonus at the next step
             m_game.Server.Broadcast(new GS2U_EquipUpStarRes { m_res = 0, m_type = 0, m_equipUpStarInfo = new EquipUpStarInfo { m_pos = 0, m_level = 1 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Item0/CurValue") == "+10", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Item0/CurValue") == "+10", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("+2", m_game.Label(Props + "Item0(Clone)/CurValue"));
             const string Up = Info + "Center/Intensify/UpStar/"; // the gems of one star, of two, and the set's none and one
             Assert.Equal("Gem_0_1,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg,Gem_0_Bg", Gems(Up + "Part/CurLevel"));
@@ -457,11 +457,11 @@ namespace Game.Tests
             m_game.Server.Broadcast(broke);
             m_game.Host.Seconds(0.5f);
             int mark = m_game.Mark();
-            JobsD.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Gold", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/UpStar/UpStarOne");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Gold", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Copy", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
             Assert.DoesNotContain("U2GS_EquipUpStar", m_game.ServerLog.Substring(mark));
-            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
+            CharacterTestHelpers.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
         }
 
         [Fact]
@@ -490,7 +490,7 @@ namespace Game.Tests
             Assert.True(star >= 0, string.Join("; ", lines));
             Assert.Contains("[6fbf00]Health[-] [6fbf00]+10[-]", lines.GetRange(star + 1, lines.Count - star - 1)); // the sword's one-star property
             Assert.Contains("[6fbf00]WeaponBase properties[-] [6fbf00]+5.0%[-]", lines.GetRange(star + 1, lines.Count - star - 1)); // one star raises the base by 5%
-            JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
+            CharacterTestHelpers.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
             m_game.Host.Seconds(0.5f);
             Assert.True(m_game.Host.Find(Info + "Center/Intensify/Refining").activeInHierarchy, m_game.Host.DescribeScreens());
             Assert.Equal("Weapon refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
@@ -502,10 +502,10 @@ namespace Game.Tests
             Assert.Equal("Physical attack", m_game.Label(Rows + "Item0(Clone)/Name"));
             Assert.Equal("Refine", m_game.Label(Info + "Center/Intensify/Refining/RefiningOne/Label"));
             Assert.Equal("Refine all", m_game.Label(Info + "Center/Intensify/Refining/RefiningAll/Label"));
-            JobsD.Sends(m_game, "U2GS_EquipRefine", () => JobsD.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_EquipRefine", () => CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne"));
             m_game.Server.Broadcast(new GS2U_EquipRefineResult { m_code = GameUtil.GetLocalPlayer().code, m_type = 0, m_level = 1 });
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") == "+1", 5),
-                m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") + JobsD.Errors(m_game));
+                m_game.Label(Info + "Center/Intensify/Refining/Part/CurLevel") + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("+20", m_game.Label(Rows + "Item0/CurValue"));
             Assert.Equal("+5", m_game.Label(Rows + "Item0(Clone)/CurValue"));
             // Refine in the worn armour's tips, with no refining material left: the where-to-get screen opens.
@@ -514,13 +514,13 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10004, m_itemUID = 9306, m_number = 4 });
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, "PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Package");
+            CharacterTestHelpers.Click(m_game, "PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Package");
             OpenTips(Info + "Left/RoleBaseInfo/Equipment/List/3");
-            JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
+            CharacterTestHelpers.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
             m_game.Host.Seconds(0.5f);
             Assert.Equal("Armour refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
-            JobsD.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Experience Book", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Refining/RefiningOne");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Experience Book", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Copy", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
             AsCareer(201, () => // Refine in a mage's worn wand's tips opens the refining page on the wand
             {
@@ -534,7 +534,7 @@ namespace Game.Tests
                 var kind = m_game.Host.Find("EquipTips/Anchor/Offset/Top/Type").GetComponent<UILabel>(); // a mage's own: not red
                 Assert.Equal("Wand", kind.text);
                 Assert.NotEqual(UnityEngine.Color.red, kind.color);
-                JobsD.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
+                CharacterTestHelpers.Click(m_game, "EquipTips/Anchor/Offset/btnRight/ButtonTwo");
                 m_game.Host.Seconds(0.5f);
                 Assert.Equal("Weapon refining", m_game.Label(Info + "Center/Intensify/Refining/Part/Title"));
                 Assert.Equal("Physical attack +5", m_game.Label(Rows + "Item0(Clone)/Name") + " " + m_game.Label(Rows + "Item0(Clone)/CurValue"));
@@ -577,43 +577,43 @@ namespace Game.Tests
             m_game.Server.Broadcast(gems);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Intensify");
-            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/InlayGem");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Toggles/InlayGem");
             // The fine ruby is better than the rubies in the holes: the gem page's badge shows, and its check logged nothing.
-            Assert.True(m_game.Host.Find(Info + "Center/Intensify/Toggles/InlayGem/Prompt").activeInHierarchy, JobsD.Errors(m_game));
+            Assert.True(m_game.Host.Find(Info + "Center/Intensify/Toggles/InlayGem/Prompt").activeInHierarchy, CharacterTestHelpers.Errors(m_game));
             Assert.DoesNotContain("check of EquipInlay failed", m_game.GameErrors.Substring(warnings));
-            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
-            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("InlayGemUpPanel"), 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("InlayGemUpPanel"), 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Ruby", m_game.Label("InlayGemUpPanel/PreGem/Name"));
             Assert.Equal("[00ff00]2[-]/2", m_game.Label("InlayGemUpPanel/PreGem/Num"));
             Assert.Equal("Fine Ruby", m_game.Label("InlayGemUpPanel/NextGem/Name"));
             Assert.Equal("+120", m_game.Label("InlayGemUpPanel/NextGem/Desc"));
             Assert.Equal("Upgrade", m_game.Label("InlayGemUpPanel/UpButton/Label"));
-            JobsD.Sends(m_game, "U2GS_GemOperate", () => JobsD.Click(m_game, "InlayGemUpPanel/UpButton"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_GemOperate", () => CharacterTestHelpers.Click(m_game, "InlayGemUpPanel/UpButton"));
             Assert.Contains("m_gemPos=1", m_game.ServerLog);
             var up = new GS2U_EquipGemInfoUpdate { m_equipGemInfo = new EquipGemInfo { m_equipPos = 0 } };
             up.m_equipGemInfo.m_gemList.Add(new GemEmbedInfo { m_slot = 1, m_gemID = 10022 });
             up.m_equipGemInfo.m_gemList.Add(new GemEmbedInfo { m_slot = 2, m_gemID = 10021 });
             m_game.Server.Broadcast(up);
             m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Name") == "Fine Ruby", 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Name") == "Fine Ruby", 5), CharacterTestHelpers.Errors(m_game));
             // The bag's ruby spent: the ruby left in hole 2 is one short, and Up opens the ruby's sources.
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=9305");
             m_game.Host.Seconds(0.3f);
-            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Num") == "[ff0000]1[-]/2", 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("InlayGemUpPanel/PreGem/Num") == "[ff0000]1[-]/2", 5), CharacterTestHelpers.Errors(m_game));
             // The same hole picked again on the open panel: still one short, so Up still opens the sources.
-            JobsD.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole1");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/InlayGem/Holes/Hole1");
             m_game.Host.Seconds(0.3f);
             Assert.Equal("[ff0000]1[-]/2", m_game.Label("InlayGemUpPanel/PreGem/Num"));
-            JobsD.Sends(m_game, "U2GS_GemOperate", () => JobsD.Click(m_game, "InlayGemUpPanel/UpButton"));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Ruby", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            CharacterTestHelpers.Sends(m_game, "U2GS_GemOperate", () => CharacterTestHelpers.Click(m_game, "InlayGemUpPanel/UpButton"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Ruby", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             var sources = new List<string>();
             foreach (UnityEngine.Transform row in m_game.Host.Find("ItemJumpPanel/Anchor/Offset/Tips").transform)
                 sources.Add(row.Find("Label").GetComponent<UILabel>().text);
             Assert.Equal("Daily List, Mining", string.Join(", ", sources));
-            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
+            CharacterTestHelpers.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
         }
 
         /// <summary>The recast state of a slot: its health and attack properties, and two special (mastery) ones.</summary>
@@ -637,8 +637,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(init);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Intensify");
-            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/Recast");
-            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Toggles/Recast");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
             const string Props = Info + "Center/Intensify/Recast/Property/Down/";
             Assert.Equal("Weapon bonus", m_game.Label(Info + "Center/Intensify/Recast/Property/Up/Title"));
             Assert.Equal("Health", m_game.Label(Props + "Progress0"));
@@ -647,30 +647,30 @@ namespace Game.Tests
             Assert.Equal("Recast", m_game.Label(Info + "Center/Intensify/Recast/Property/Enchanting/Label"));
             Assert.Equal("Mastery", m_game.Label(Info + "Center/Intensify/Recast/Toggles/Mastery/Name"));
             Assert.True(m_game.Host.Find(Info + "Center/Intensify/Recast/Toggles/Property").GetComponent<UIToggle>().value); // the page open is the tab lit
-            JobsD.Sends(m_game, "U2GS_EquipRecast", () => JobsD.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_EquipRecast", () => CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
             Assert.Contains("m_equipPos=1", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35), m_recastType = 1, m_score = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Progress0/ProgressLabel") == "35/100", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Props + "Progress0/ProgressLabel") == "35/100", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("+15", m_game.Label(Props + "Progress0/AddVal"));
             const string Mastery = Info + "Center/Intensify/Recast/Mastery/";
-            JobsD.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Mastery");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Mastery");
             Assert.False(m_game.Host.Find(Info + "Center/Intensify/Recast/Toggles/Property").GetComponent<UIToggle>().value); // one tab lit
             Assert.Equal("Hit", m_game.Label(Mastery + "Property0/Property/Title"));
             Assert.Equal("12", m_game.Label(Mastery + "Property0/Property/Val"));
             Assert.Equal("Critical", m_game.Label(Mastery + "Property1/Property/Title"));
             Assert.Equal("Unlocks at recast value 80", m_game.Label(Mastery + "Property2/LockLabel"));
-            JobsD.Sends(m_game, "U2GS_EquipRecastAdvance", () => JobsD.Click(m_game, Mastery + "Enchanting"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_EquipRecastAdvance", () => CharacterTestHelpers.Click(m_game, Mastery + "Enchanting"));
             m_game.Server.Broadcast(new GS2U_EquipRecastInfo { m_recastInfo = Recast(1, 35, 20), m_recastType = 2, m_score = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Mastery + "Property0/Property/Val") == "20", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Mastery + "Property0/Property/Val") == "20", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("+8", m_game.Label(Mastery + "Property0/Property/Change"));
-            JobsD.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Property");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Recast/Toggles/Property");
             AsCareer(301, () => // a ranger's recast page lists the slot's properties too, and recasts
             {
                 OpenInfo("Intensify");
-                JobsD.Click(m_game, Info + "Center/Intensify/Toggles/Recast");
-                JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+                CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Toggles/Recast");
+                CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
                 Assert.Equal("Health 35/100", m_game.Label(Props + "Progress0") + " " + m_game.Label(Props + "Progress0/ProgressLabel"));
-                JobsD.Sends(m_game, "U2GS_EquipRecast", () => JobsD.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
+                CharacterTestHelpers.Sends(m_game, "U2GS_EquipRecast", () => CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Recast/Property/Enchanting"));
             });
         }
 
@@ -703,7 +703,7 @@ namespace Game.Tests
             WingLevel(1);
             try
             {
-                JobsD.Menu<WingPanel>(m_game, "Wing");
+                CharacterTestHelpers.Menu<WingPanel>(m_game, "Wing");
                 const string Right = "WingPanel/Anchor/Offset/Right/";
                 Assert.Equal("Wing Feather", m_game.Label(Right + "ItemAdd/ListPoint1/0/Label"));
                 Assert.Equal("Golden Feather", m_game.Label(Right + "ItemAdd/ListPoint1/1/Label"));
@@ -713,43 +713,43 @@ namespace Game.Tests
                 Assert.Equal("+10", m_game.Label(Right + "PropList/Panel/1/Value"));
                 // A look's row and the Up arrow pick the look shown: its row lights.
                 const string Looks = "WingPanel/Anchor/Offset/ShowList/";
-                JobsD.Click(m_game, Looks + "List/0");
-                JobsD.Click(m_game, Looks + "Up");
-                JobsD.Click(m_game, Looks + "List/0");
+                CharacterTestHelpers.Click(m_game, Looks + "List/0");
+                CharacterTestHelpers.Click(m_game, Looks + "Up");
+                CharacterTestHelpers.Click(m_game, Looks + "List/0");
                 m_game.Host.Frames(2);
-                Assert.True(m_game.Host.Find(Looks + "List/0").GetComponent<UIToggle>().value, JobsD.Errors(m_game));
+                Assert.True(m_game.Host.Find(Looks + "List/0").GetComponent<UIToggle>().value, CharacterTestHelpers.Errors(m_game));
                 Assert.Equal(1f, m_game.Host.Find(Looks + "List/0/Select").GetComponent<UISprite>().alpha);
                 Assert.True(m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Up").activeInHierarchy); // look 1: Wear
                 // The look shows its wing's model (wing row 1's) beside the ring.
                 var left = m_game.Host.Find("WingPanel/Anchor/Offset/Left").transform;
                 var shown = Enumerable.Range(0, left.childCount).Select(i => left.GetChild(i)).Where(t => t.gameObject.activeSelf).Select(t => t.name);
-                Assert.True(m_game.Host.RunUntil(() => shown.Any(n => n.StartsWith("Prefab/role/wing/wing_1_")), 5), string.Join(", ", shown) + JobsD.Errors(m_game));
-                JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/1"); // a feather not held: feeding it opens its sources
-                JobsD.Click(m_game, Right + "ExpAdd/1");
-                Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Golden Feather", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => shown.Any(n => n.StartsWith("Prefab/role/wing/wing_1_")), 5), string.Join(", ", shown) + CharacterTestHelpers.Errors(m_game));
+                CharacterTestHelpers.Click(m_game, Right + "ItemAdd/ListPoint1/1"); // a feather not held: feeding it opens its sources
+                CharacterTestHelpers.Click(m_game, Right + "ExpAdd/1");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Golden Feather", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
                 var sources = new List<string>();
                 foreach (UnityEngine.Transform row in m_game.Host.Find("ItemJumpPanel/Anchor/Offset/Tips").transform)
                     sources.Add(row.Find("Label").GetComponent<UILabel>().text);
                 Assert.Equal("Daily List", string.Join(", ", sources));
-                JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
+                CharacterTestHelpers.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
                 m_game.CloseScreens(); // the page again, its feathers listed
-                JobsD.Menu<WingPanel>(m_game, "Wing");
-                JobsD.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
+                CharacterTestHelpers.Menu<WingPanel>(m_game, "Wing");
+                CharacterTestHelpers.Click(m_game, Right + "ItemAdd/ListPoint1/0"); // the feed item
                 Assert.Equal("Feed", m_game.Label(Right + "ExpAdd/1/Label"));
                 Assert.False(m_game.Host.Find(Right + "ExpAdd/Auto/Stop").activeSelf); // not feeding: Auto feed only
-                JobsD.Sends(m_game, "U2GS_WingRise", () => JobsD.Click(m_game, Right + "ExpAdd/1"));
+                CharacterTestHelpers.Sends(m_game, "U2GS_WingRise", () => CharacterTestHelpers.Click(m_game, Right + "ExpAdd/1"));
                 Assert.Contains("m_itemID=10014", m_game.ServerLog);
                 m_game.Server.Command("GS2U_WingRise m_level=1 m_exp=5");
-                Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "5/10", 5), JobsD.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "5/10", 5), CharacterTestHelpers.Errors(m_game));
                 m_game.Server.Command("GS2U_WingRise m_level=2 m_exp=0"); // the next level: its slot on the ring lights up
-                Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "0/20", 5), JobsD.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("WingPanel/Anchor/Offset/Left/Exp/ExpDislay/ExpDesc") == "0/20", 5), CharacterTestHelpers.Errors(m_game));
                 Assert.Equal("+150", m_game.Label(Right + "PropList/Panel/0/Value"));
                 // Wear the first look: the server's answer turns Wear into Take off, which takes it off.
-                JobsD.Sends(m_game, "U2GS_ChangeWingLevel m_level=1", () => JobsD.Click(m_game, "WingPanel/Anchor/Offset/Dress"));
+                CharacterTestHelpers.Sends(m_game, "U2GS_ChangeWingLevel m_level=1", () => CharacterTestHelpers.Click(m_game, "WingPanel/Anchor/Offset/Dress"));
                 Worn(1);
-                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Down").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Down").activeInHierarchy, 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
                 Assert.False(m_game.Host.Find("WingPanel/Anchor/Offset/Dress/Up").activeSelf);
-                JobsD.Sends(m_game, "U2GS_ChangeWingLevel m_level=0", () => JobsD.Click(m_game, "WingPanel/Anchor/Offset/Dress"));
+                CharacterTestHelpers.Sends(m_game, "U2GS_ChangeWingLevel m_level=0", () => CharacterTestHelpers.Click(m_game, "WingPanel/Anchor/Offset/Dress"));
             }
             finally
             {
@@ -770,18 +770,18 @@ namespace Game.Tests
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 0, m_itemID = 10015, m_itemUID = 9501, m_number = 1 });
             bag.m_itemList.Add(new NormalItemInfo { m_containerType = 1, m_index = 1, m_itemID = 10002, m_itemUID = 9502, m_number = 1 });
             m_game.Server.Broadcast(bag);
-            JobsD.Menu<WeaponImprovePanel>(m_game, "WeaponImprove");
+            CharacterTestHelpers.Menu<WeaponImprovePanel>(m_game, "WeaponImprove");
             const string Info = "WeaponImprovePanel/Anchor/Offset/Content/BaseInfo/";
             // One shard of two: Level up opens where a shard is got.
-            JobsD.Click(m_game, Info + "LvUp/Buttons/WeaponImpro");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Divine Shard", 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Info + "LvUp/Buttons/WeaponImpro");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName") == "Divine Shard", 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Copy", m_game.Label("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)/Label"));
             Assert.DoesNotContain("U2GS_LevelUpGodWeapon", m_game.ServerLog);
-            JobsD.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
+            CharacterTestHelpers.Click(m_game, "ItemJumpPanel/Anchor/Offset/CloseBtn");
             bag.m_itemList[0].m_number = 2;
             m_game.Server.Broadcast(bag);
             m_game.Host.Seconds(0.5f);
-            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone1");
+            CharacterTestHelpers.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone1");
             Assert.Equal("Sun Blade", m_game.Label(Info + "Skill/Title"));
             Assert.Equal("Solar Flare", m_game.Label(Info + "Skill/SkillName"));
             Assert.Equal("Level  1", m_game.Label(Info + "Level"));
@@ -793,28 +793,28 @@ namespace Game.Tests
             Assert.Equal("200", m_game.Label(Info + "Props/0/Value2"));
             Assert.Equal("Physical attack", m_game.Label(Info + "Props/1/Name"));
             Assert.Equal("40", m_game.Label(Info + "Props/1/Value2"));
-            JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, Info + "LvUp/Buttons/WeaponImpro"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_LevelUpGodWeapon", () => CharacterTestHelpers.Click(m_game, Info + "LvUp/Buttons/WeaponImpro"));
             Assert.Contains("m_weaponID=1", m_game.ServerLog);
             m_game.Server.Command("GS2U_LevelUpGodWeaponResult m_weaponID=1 m_weaponLevel=2");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Max level)[-]", 5), m_game.Label(Info + "Level") + JobsD.Errors(m_game));
-            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Max level)[-]", 5), m_game.Label(Info + "Level") + CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
             Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
             Assert.Equal("Awaken", m_game.Label("WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn/Label"));
-            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn"); // not yet awakened
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn"); // not yet awakened
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), CharacterTestHelpers.Errors(m_game));
             Assert.StartsWith("Use 3 [", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
             Assert.EndsWith("]Divine Shard[-] to awaken this god weapon?", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
-            JobsD.Sends(m_game, "U2GS_LevelUpGodWeapon", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_LevelUpGodWeapon", () => CharacterTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             Assert.Contains("m_weaponID=2", m_game.ServerLog);
             // The awakening page: the warrior's god weapon model, its skill's name and words.
             const string Wake = "WeaponImprovePanel/Anchor/Offset/Content2/";
-            JobsD.Click(m_game, Wake + "Top/WeaponBtn");
+            CharacterTestHelpers.Click(m_game, Wake + "Top/WeaponBtn");
             Assert.Equal("Titan Form", m_game.Label(Wake + "BaseInfo/Skill/Name"));
             Assert.StartsWith("Takes the god weapon's shape", m_game.Label(Wake + "BaseInfo/Skill/Desc"));
             Assert.Equal("Unlocks at level 1", m_game.Label(Wake + "Name"));
             UnityEngine.Transform model = m_game.Host.Find(Wake + "Model/Model").transform;
             Assert.True(model.childCount == 1 && model.GetChild(0).name.StartsWith("Prefab/role/weapon/godweapon_1"), "no god weapon model");
-            JobsD.Click(m_game, "WeaponImprovePanel/Anchor/Offset/CloseButton");
+            CharacterTestHelpers.Click(m_game, "WeaponImprovePanel/Anchor/Offset/CloseButton");
         }
 
         [Fact]
@@ -831,36 +831,36 @@ namespace Game.Tests
             m_game.Server.Broadcast(worn);
             m_game.Host.Seconds(0.5f);
             OpenInfo("Intensify");
-            JobsD.Click(m_game, Info + "Center/Intensify/Toggles/Smelt");
-            JobsD.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Toggles/Smelt");
+            CharacterTestHelpers.Click(m_game, Info + "Center/Intensify/Equipment/List/0");
             const string Lines = Info + "Center/Intensify/Smelt/Lines/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Lines + "Line0") == "Health 30 (10-50)" && m_game.Host.Find(Lines + "Line0").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Lines + "Line0") == "Health 30 (10-50)" && m_game.Host.Find(Lines + "Line0").activeInHierarchy, 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Physical attack 5 (2-8)", m_game.Label(Lines + "Line1"));
             Assert.False(m_game.Host.Find(Lines + "Line2").activeSelf);
             m_game.Server.Broadcast(new GS2U_InitEquip());
             OpenInfo("Package");
-            JobsD.Click(m_game, Info + "Right/Package/Toggles/Equipment");
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/Toggles/Equipment");
             Assert.Equal("Smelt", m_game.Label(Info + "Right/Package/EquipPackage/decompose/Label"));
-            JobsD.Click(m_game, Info + "Right/Package/EquipPackage/decompose");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolvePanel"), 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, Info + "Right/Package/EquipPackage/decompose");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolvePanel"), 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Settings", m_game.Label("ResolvePanel/Anchor/Setting/Label"));
-            JobsD.Click(m_game, "ResolvePanel/Anchor/Setting");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "ResolvePanel/Anchor/Setting");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), CharacterTestHelpers.Errors(m_game));
             string[] rows = { "Item", "1", "2", "3", "4" }; // the rows, white to orange
             Assert.Equal(new[] { "White", "Green", "Blue", "Purple", "Yellow" }, rows.Select(r => m_game.Label("ResolveSettingPanel/QualityList/" + r + "/Text")));
             Assert.Equal("OK", m_game.Label("ResolveSettingPanel/OK/Label"));
             Assert.Equal("Include gear stronger than worn", m_game.Label("ResolveSettingPanel/HightPower/Label"));
             string[] two = { "ResolveSettingPanel/QualityList/2", "ResolveSettingPanel/QualityList/3" };
             bool[] was = two.Select(r => m_game.Host.Find(r).GetComponent<UIToggle>().value).ToArray();
-            foreach (string r in two) JobsD.Click(m_game, r);
-            JobsD.Click(m_game, "ResolveSettingPanel/OK");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
-            JobsD.Click(m_game, "ResolvePanel/Anchor/Setting"); // the filter is kept
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), JobsD.Errors(m_game));
+            foreach (string r in two) CharacterTestHelpers.Click(m_game, r);
+            CharacterTestHelpers.Click(m_game, "ResolveSettingPanel/OK");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ResolveSettingPanel"), 5), CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "ResolvePanel/Anchor/Setting"); // the filter is kept
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ResolveSettingPanel"), 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal(was.Select(w => !w), two.Select(r => m_game.Host.Find(r).GetComponent<UIToggle>().value));
-            foreach (string r in two) JobsD.Click(m_game, r);
-            JobsD.Click(m_game, "ResolveSettingPanel/OK");
-            JobsD.Click(m_game, "ResolvePanel/Anchor/BtnClose");
+            foreach (string r in two) CharacterTestHelpers.Click(m_game, r);
+            CharacterTestHelpers.Click(m_game, "ResolveSettingPanel/OK");
+            CharacterTestHelpers.Click(m_game, "ResolvePanel/Anchor/BtnClose");
             m_game.Host.Frames(3);
             Assert.False(m_game.IsOpen("ResolveSettingPanel"));
         }
@@ -882,10 +882,10 @@ namespace Game.Tests
             try
             {
                 m_game.Host.Seconds(0.5f);
-                JobsD.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn"); // the task book, on the main thread
-                Assert.True(m_game.Host.RunUntil(() => m_game.Label("TaskPanel/PanelOffset/Switch/Main/TaskTitle") == "The Trial of Arms", 5), JobsD.Errors(m_game));
-                JobsD.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
-                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TransferPanel"), 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                CharacterTestHelpers.Click(m_game, "TaskTipsPanel/Anchor/TaskBtn"); // the task book, on the main thread
+                Assert.True(m_game.Host.RunUntil(() => m_game.Label("TaskPanel/PanelOffset/Switch/Main/TaskTitle") == "The Trial of Arms", 5), CharacterTestHelpers.Errors(m_game));
+                CharacterTestHelpers.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TransferPanel"), 10), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
                 const string Desc = "TransferPanel/Trans/CareerDesc/";
                 Assert.Equal("Knight", m_game.Label(Desc + "Bottom/CareerName"));
                 Assert.Equal("Become a Knight", m_game.Label(Desc + "Right/Transfer/Text"));
@@ -893,32 +893,32 @@ namespace Game.Tests
                 Assert.NotNull(m_game.Host.Find("TransferPanel/Trans/CareerTurntable/offset/CareerList/103")); // the other path
                 foreach (string career in new[] { "103 Berserker", "102 Knight" }) // a tap on a path turns the wheel to it
                 {
-                    JobsD.Click(m_game, "TransferPanel/Trans/CareerTurntable/offset/CareerList/" + career.Split(' ')[0]);
-                    Assert.True(m_game.Host.RunUntil(() => m_game.Label(Desc + "Bottom/CareerName") == career.Split(' ')[1], 3), m_game.Label(Desc + "Bottom/CareerName") + JobsD.Errors(m_game));
+                    CharacterTestHelpers.Click(m_game, "TransferPanel/Trans/CareerTurntable/offset/CareerList/" + career.Split(' ')[0]);
+                    Assert.True(m_game.Host.RunUntil(() => m_game.Label(Desc + "Bottom/CareerName") == career.Split(' ')[1], 3), m_game.Label(Desc + "Bottom/CareerName") + CharacterTestHelpers.Errors(m_game));
                 }
-                JobsD.Click(m_game, Desc + "Right/ShowSkill"); // the Knight's own skills
+                CharacterTestHelpers.Click(m_game, Desc + "Right/ShowSkill"); // the Knight's own skills
                 const string Skill = "TransferPanel/Trans/ShowSkill/";
                 Assert.Equal("Guard Strike", m_game.Label(Skill + "SkillDesc/SkillName"));
                 Assert.Equal("Normal attack", m_game.Label(Skill + "SkillDesc/Type/Value"));
-                JobsD.Click(m_game, Skill + "SkillTurntable/SkillList/0(Clone)"); // the second skill
+                CharacterTestHelpers.Click(m_game, Skill + "SkillTurntable/SkillList/0(Clone)"); // the second skill
                 Assert.Equal("Shield Wall", m_game.Label(Skill + "SkillDesc/SkillName"));
                 Assert.Equal("Active skill", m_game.Label(Skill + "SkillDesc/Type/Value"));
                 Assert.False(m_game.Host.Find(Skill + "SkillTurntable/SkillList/0").GetComponent<UIToggle>().value); // one skill selected at a time
-                JobsD.Click(m_game, "TransferPanel/Trans/TopLeft/Back");
-                JobsD.Click(m_game, Desc + "Right/Transfer");
-                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), JobsD.Errors(m_game));
+                CharacterTestHelpers.Click(m_game, "TransferPanel/Trans/TopLeft/Back");
+                CharacterTestHelpers.Click(m_game, Desc + "Right/Transfer");
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), CharacterTestHelpers.Errors(m_game));
                 Assert.Equal("Become a Knight? This cannot be undone.", m_game.Label("MessageBoxPanel/Anchor/Offset/Label"));
-                JobsD.Sends(m_game, "U2GS_ChangeCarrer", () => JobsD.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+                CharacterTestHelpers.Sends(m_game, "U2GS_ChangeCarrer", () => CharacterTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
                 Assert.Contains("m_newCareer=102", m_game.ServerLog);
                 m_game.Server.Command("GS2U_ChangeCarrer m_result=1 m_newCareer=102");
-                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TransferPanel/Succeed").activeInHierarchy, 5), JobsD.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TransferPanel/Succeed").activeInHierarchy, 5), CharacterTestHelpers.Errors(m_game));
                 Assert.Equal(102, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career));
                 m_game.Host.Seconds(TransferSucceedPanel.ShowSeconds + 0.5f); // the effect over, the screen closes: the world's camera again
-                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TransferPanel") && CameraControl.Instance.gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TransferPanel") && CameraControl.Instance.gameObject.activeSelf, 5), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
                 // At the top stage the trial's Go gets the game's tip, and the career screen stays shut.
                 int errors = m_game.GameErrors.Length;
-                JobsD.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
-                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SystemPromptPanel"), 10), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+                CharacterTestHelpers.Click(m_game, "TaskPanel/PanelOffset/Switch/Main/GetBtn");
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SystemPromptPanel"), 10), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
                 m_game.Host.Frames(10);
                 Assert.False(m_game.IsOpen("TransferPanel"));
                 Assert.Equal("", m_game.ErrorsSince(errors));

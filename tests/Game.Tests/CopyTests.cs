@@ -13,17 +13,17 @@ namespace Game.Tests
         public CopyTests(GameFixture game)
         {
             m_game = game;
-            JobsB.Begin(game);
+            GuildTestHelpers.Begin(game);
         }
 
         private void Sends(string message, Action act)
         {
-            JobsB.Sends(m_game, message, act);
+            GuildTestHelpers.Sends(m_game, message, act);
         }
 
         private void Click(string path)
         {
-            JobsB.Click(m_game, path);
+            GuildTestHelpers.Click(m_game, path);
         }
 
         /// <summary>The System menu's Copy button; the server answers the stamina the screen asks for
@@ -94,10 +94,10 @@ namespace Game.Tests
             Click("CopyPanel/PublicUI/TopLeft/Close");
             // The server moves the hero into the copy; its world map (the map name) marks the hero.
             ChangeMap(2003);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("WorldMap") || (m_game.Host.Click("MainPanel/TopRight/MapName") && false), 10), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("WorldMap") || (m_game.Host.Click("MainPanel/TopRight/MapName") && false), 10), GuildTestHelpers.Errors(m_game));
             Shows("CurrentMap_Mod/Component_Hero/Hero_Name \"Hero\"");
             Assert.DoesNotContain("Could not read the map", m_game.Host.DescribeScreens()); // its size is listed
-            Assert.Equal("", JobsB.Errors(m_game));
+            Assert.Equal("", GuildTestHelpers.Errors(m_game));
             Click("WorldMap/CenterAnchor/Close_Btn");
             ChangeMap(1);
         }
@@ -203,7 +203,7 @@ namespace Game.Tests
         private void ChangeMap(int mapId)
         {
             m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -235,23 +235,23 @@ namespace Game.Tests
             m_game.Server.Broadcast(lines);
             Shows("countdownLabel \"The goblins wake up!\"");
             Shows("countdownLabel \"Defeat the goblin king.\"");
-            Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", m_game.Mark(), 5f), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", m_game.Mark(), 5f), GuildTestHelpers.Errors(m_game));
             // A later stage's lines on the same screen play from their first line again.
             int again = m_game.Mark();
             m_game.Server.Broadcast(lines);
             Shows("countdownLabel \"The goblins wake up!\"");
             Assert.False(m_game.ServerLog.Substring(again).Contains("-> U2GS_CopyMapSchedulePlayCharacterOver"));
-            Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", again, 5f), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_CopyMapSchedulePlayCharacterOver", again, 5f), GuildTestHelpers.Errors(m_game));
             // Auto-fight with no foe in sight walks the hero to the open step's point (Goblin Camp, 34,26).
             const string hangUp = "MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp";
             Click(hangUp);
             try
             {
                 Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(34, 26)).magnitude < 0.5f, 10),
-                    "at " + GameUtil.GetLocalPlayer().position2d + JobsB.Errors(m_game));
+                    "at " + GameUtil.GetLocalPlayer().position2d + GuildTestHelpers.Errors(m_game));
             }
             finally { Click(hangUp); }
-            Assert.Equal("", JobsB.Errors(m_game));
+            Assert.Equal("", GuildTestHelpers.Errors(m_game));
             // The main screen's Leave asks in the copy's own words; in a team it is the team's leave.
             Click("MainPanel/TopRight/ActivityOffset/LeaveCopyMap");
             Shows("\"Leave this copy?\"");
@@ -260,7 +260,7 @@ namespace Game.Tests
             team.m_infos.Add(new TeamMemberInfo { m_playerID = PelnoTra.LPersistentData.lpRoleId, m_playerName = "Hero", m_level = 1, m_career = 101, m_race = 1, m_code = 1 });
             team.m_infos.Add(new TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 101, m_race = 1, m_code = 2 });
             m_game.Server.Broadcast(team);
-            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5), GuildTestHelpers.Errors(m_game));
             // The Team tab shows the team in place of the progress; the progress tab brings it back.
             Click("CopyProcessPanel/Anchor/ToggleGroup/Team");
             Shows("team/Grid/Member1/Name \"[FFFFFFFF]Mate[-]\"");
@@ -303,7 +303,7 @@ namespace Game.Tests
             Assert.Null(m_game.Host.Screen<GoldCopyResult>());
             ChangeMap(1);
             // Leaving the vault (a plane) reaches the town in place; the server's NPC list sent with the change brings its NPCs back.
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("[Scene]map1/[Entities]/Npc_5001") != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("[Scene]map1/[Entities]/Npc_5001") != null, 5), GuildTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -317,15 +317,15 @@ namespace Game.Tests
             team.m_infos.Add(new TeamMemberInfo { m_playerID = PelnoTra.LPersistentData.lpRoleId, m_playerName = "Hero", m_level = 1, m_career = 101, m_race = 1, m_code = 1 });
             team.m_infos.Add(new TeamMemberInfo { m_playerID = 71, m_playerName = "Mate", m_level = 12, m_career = 101, m_race = 1, m_code = 2 });
             m_game.Server.Broadcast(team);
-            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5), GuildTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(result);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<CopyResultPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<CopyResultPanel>() != null, 5), GuildTestHelpers.Errors(m_game));
             GS2U_CopyMapStatHurtList hurts = new GS2U_CopyMapStatHurtList();
             hurts.m_statList.Add(new CopyMapStatHurt { m_roleID = 71, m_playerHurt = 900 });
             hurts.m_statList.Add(new CopyMapStatHurt { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_playerHurt = 1500, m_petHurt = 200 });
             m_game.Server.Broadcast(hurts);
             // The leave button shows once the result has played in, with the map's finish_time (30 s) counting down.
-            Assert.True(m_game.Host.RunUntil(() => { UnityEngine.GameObject go = m_game.Host.Find("CopyResultPanel/Anchor/Offset/LeavePrompt"); return go != null && go.activeInHierarchy; }, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => { UnityEngine.GameObject go = m_game.Host.Find("CopyResultPanel/Anchor/Offset/LeavePrompt"); return go != null && go.activeInHierarchy; }, 15), GuildTestHelpers.Errors(m_game));
             Shows("LeavePrompt \"Leave (2");
             Shows("List/Grid/0/playerName \"Hero\"");
             Shows("List/Grid/1/playerName \"Mate\"");
@@ -364,7 +364,7 @@ namespace Game.Tests
         private void Shows(string text)
         {
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5),
-                "no \"" + text + "\" shown; errors:\n" + JobsB.Errors(m_game) + "screens:\n" + m_game.Host.DescribeScreens());
+                "no \"" + text + "\" shown; errors:\n" + GuildTestHelpers.Errors(m_game) + "screens:\n" + m_game.Host.DescribeScreens());
         }
     }
 }

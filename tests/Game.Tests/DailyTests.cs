@@ -14,19 +14,19 @@ namespace Game.Tests
         public DailyTests(GameFixture game)
         {
             m_game = game;
-            JobsB.Begin(game);
+            GuildTestHelpers.Begin(game);
             // After another test's map change the world is entered before the hero is placed on it.
             Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer() != null, 10), m_game.Host.DescribeScreens());
         }
 
         private void Sends(string message, Action act)
         {
-            JobsB.Sends(m_game, message, act);
+            GuildTestHelpers.Sends(m_game, message, act);
         }
 
         private void Click(string path)
         {
-            JobsB.Click(m_game, path);
+            GuildTestHelpers.Click(m_game, path);
         }
 
         private static readonly string[] WorldScreens = { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel", "TeamFasterPanel" };
@@ -44,8 +44,8 @@ namespace Game.Tests
         private void See(string path, string text)
         {
             bool seen = m_game.Host.RunUntil(() => m_game.Label(path) == text, 5);
-            if (!seen) JobsB.Dump(m_game, path);
-            Assert.True(seen, path + " shows \"" + m_game.Label(path) + "\", not \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
+            if (!seen) GuildTestHelpers.Dump(m_game, path);
+            Assert.True(seen, path + " shows \"" + m_game.Label(path) + "\", not \"" + text + "\"; errors:\n" + GuildTestHelpers.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
         }
 
         private void Counts(params int[] typeIdValue)
@@ -81,14 +81,14 @@ namespace Game.Tests
             Sends("U2GS_EnterCopyMap", () => Click(map + "btn"));
             Home();
             int level = GameUtil.GetLocalPlayer().GetProp_Level();
-            JobsB.SetLevel(m_game, 12); // the timed activities that run, each with its "open" badge
+            GuildTestHelpers.SetLevel(m_game, 12); // the timed activities that run, each with its "open" badge
             for (int phase = 1; phase >= 0; phase--) // the server opens the dance, then ends it: its row goes
             {
                 m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=" + phase);
                 Assert.True(m_game.Host.RunUntil(() => Daily.DailyManager.Instance.GetActivityState((Daily.ActivityType)22).m_phase == phase, 5));
                 OpenDaily();
                 Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
-                Assert.True(m_game.Host.RunUntil(() => Badges() == (phase == 1 ? "BattleRoyale 1; SquareDance 1" : "BattleRoyale 1"), 5), Badges() + JobsB.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => Badges() == (phase == 1 ? "BattleRoyale 1; SquareDance 1" : "BattleRoyale 1"), 5), Badges() + GuildTestHelpers.Errors(m_game));
                 Home();
             }
             m_game.Server.Command("GS2U_ActivityState m_activityID=25 m_phase=0"); // the battle royale ends too: the tab is empty, Join does nothing
@@ -104,7 +104,7 @@ namespace Game.Tests
             Home();
             m_game.Server.Command("GS2U_ActivityState m_activityID=25 m_phase=1");
             m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=1"); // the dance open again, as the table has it
-            JobsB.SetLevel(m_game, level);
+            GuildTestHelpers.SetLevel(m_game, level);
 
             // The server ends the battle royale while its row is picked: Join tells its times, not a level, and sends nothing.
             OpenDaily();
@@ -147,7 +147,7 @@ namespace Game.Tests
                 return row != null;
             }, 5);
             if (row != null) return row;
-            Assert.Fail("no row " + name + "; screens:\n" + m_game.Host.DescribeScreens() + JobsB.Errors(m_game));
+            Assert.Fail("no row " + name + "; screens:\n" + m_game.Host.DescribeScreens() + GuildTestHelpers.Errors(m_game));
             return null;
         }
 
@@ -229,7 +229,7 @@ namespace Game.Tests
         {
             Sends("U2GS_RequestRank m_type=" + type, () => Click(button));
             UIToggle lit = m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").GetComponentsInChildren<UIToggle>().SingleOrDefault(t => t.value);
-            Assert.True(lit != null && lit.transform.Find("Name").GetComponent<UILabel>().text == tab, "no " + tab + " tab lit; errors:\n" + JobsB.Errors(m_game));
+            Assert.True(lit != null && lit.transform.Find("Name").GetComponent<UILabel>().text == tab, "no " + tab + " tab lit; errors:\n" + GuildTestHelpers.Errors(m_game));
             GS2U_SendRank rank = new GS2U_SendRank { m_type = (byte)type };
             rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 3, m_rankValue2 = 45, m_career = 101, m_race = 1, m_sex = 0 });
             rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 2, m_rankValue2 = 80, m_career = 101, m_race = 1, m_sex = 1 });
@@ -237,8 +237,8 @@ namespace Game.Tests
             UnityEngine.Transform grid = m_game.Host.Find("RankPanel/PanelOffset/Rank/List/Grid").transform;
             Func<string> rows = () => string.Join("; ", Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i)).Where(r => r.gameObject.activeSelf)
                 .Select(r => r.Find("Name").GetComponent<UILabel>().text + " " + r.Find("Bg/Power").GetComponent<UILabel>().text + " " + r.Find("Value").GetComponent<UILabel>().text));
-            Assert.True(m_game.Host.RunUntil(() => rows() == shown, 15), "rows: " + rows() + "; errors:\n" + JobsB.Errors(m_game));
-            Assert.DoesNotContain("RankPanel", JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => rows() == shown, 15), "rows: " + rows() + "; errors:\n" + GuildTestHelpers.Errors(m_game));
+            Assert.DoesNotContain("RankPanel", GuildTestHelpers.Errors(m_game));
         }
 
         /// <summary>Opens the brave trials from the daily list; the server answers the floors.</summary>
@@ -284,10 +284,10 @@ namespace Game.Tests
             Sends("U2GS_WarriorFirstKillReward_Request", () => Click(Trials + "MAPInfoBasePanel/FirstAward/Get"));
             m_game.Server.Broadcast(new GS2U_WarriorFirstKillReward_Ack { m_isOK = true, m_maxReward = 1 });
             See(Trials + "MAPInfoBasePanel/FirstAward/Label", "First kill of floor 2");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), GuildTestHelpers.Errors(m_game));
             m_game.Host.Frames(3);
             Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10001") != null, m_game.Host.DescribeScreens());
-            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10002") != null, JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.Find("ItemShowPanel/Grid/Item10002") != null, GuildTestHelpers.Errors(m_game) + m_game.Host.DescribeScreens());
             Click("ItemShowPanel/Bg");
             foreach (Goods.ContainerType bag in new[] { Goods.ContainerType.Item_Location_Bag, Goods.ContainerType.Item_Location_Equip_Bag })
                 m_game.Server.Broadcast(new GS2U_InitItem { m_bagType = (int)bag, m_maxNum = 40, m_openNum = 40 }); // room for the sweep's loot
@@ -310,7 +310,7 @@ namespace Game.Tests
         private void Tip(string text)
         {
             bool seen = m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("\"" + text + "\""), 5);
-            Assert.True(seen, "no tip \"" + text + "\"; errors:\n" + JobsB.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
+            Assert.True(seen, "no tip \"" + text + "\"; errors:\n" + GuildTestHelpers.Errors(m_game) + "\nscreens:\n" + m_game.Host.DescribeScreens());
         }
 
         [Fact]
@@ -332,7 +332,7 @@ namespace Game.Tests
             See("ConfirmPanel/LblDesc", "Floor cleared! Go on to the next floor?");
             int mark = m_game.Mark();
             Click("ConfirmPanel/BtnOk");
-            Assert.True(m_game.WaitForClientMessage("U2GS_GoonCopyMap m_mapID=210", mark, 5f), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_GoonCopyMap m_mapID=210", mark, 5f), GuildTestHelpers.Errors(m_game));
             m_game.Server.Command("Any_ChangeMap m_mapId=210 m_x=20 m_y=20 m_lineID=1");
             m_game.Server.Command("GS2U_InitWarriorTrialMissionInfo m_missionID=2 m_time=150"); // the last floor
             See(count + "Schedule", "Floor 2");
@@ -379,7 +379,7 @@ namespace Game.Tests
             ulong me = GameUtil.GetLocalPlayer().code;
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
             m_game.Server.Broadcast(new GS2U_MonsterList { m_monster_list = new List<LookInfoMonster> { new LookInfoMonster { m_code = 61301, m_id = 3, m_x = at.x + 2, m_y = at.y + 1 } } });
-            Assert.True(m_game.Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(61301) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(61301) != null, 5), GuildTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_HateInfo { m_code = me, m_hateCode = 61301, m_opreate = 0 });
             int errs = m_game.GameErrors.Length;
             m_game.Server.Command("GS2U_NoticeWildBossTarget m_isTeam=true m_name=Goblin_Scout m_targetCode=61301");
@@ -389,14 +389,14 @@ namespace Game.Tests
             See("MainPanel/TopLeft/OtherHeadOffset/Name", "Goblin Scout");
             // The boss turns on another player, alone, beside the player: the open panel shows her, and a tap selects her.
             m_game.Server.Command("GS2U_LookInfoPlayer m_code=2111 m_roleID=2111 m_name=Ann m_career=101 m_race=1 m_sex=2 m_level=20 m_servername=Local m_x=" + (at.x + 1) + " m_y=" + at.y);
-            Assert.True(m_game.Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(2111) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(2111) != null, 5), GuildTestHelpers.Errors(m_game));
             m_game.Server.Command("GS2U_NoticeWildBossTarget m_isTeam=false m_name=Ann m_targetCode=2111");
             See("WildBossTarget/Offset/Name", "Ann");
             Assert.Equal(UnityEngine.Vector3.zero, m_game.Host.Find("WildBossTarget/Offset/Icon").transform.localScale);
             Click("WildBossTarget/Offset/BG");
             See("MainPanel/TopLeft/OtherHeadOffset/Name", "Ann");
             m_game.Server.Broadcast(new GS2U_HateInfo { m_code = me, m_opreate = 2 }); // out of the fight: the panel closes itself
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WildBossTarget"), 8), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WildBossTarget"), 8), GuildTestHelpers.Errors(m_game));
             Assert.Equal("", m_game.ErrorsSince(errs));
             m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 61301, 2111 } });
             Home();
@@ -410,7 +410,7 @@ namespace Game.Tests
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
             int mark = m_game.Mark();
             m_game.Server.Broadcast(new GS2U_MonsterList { m_monster_list = new List<LookInfoMonster> { new LookInfoMonster { m_code = 61302, m_id = 3, m_x = at.x + 2, m_y = at.y + 1 } } });
-            Assert.True(m_game.WaitForClientMessage("U2GS_QueryMapBossInfo", mark), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_QueryMapBossInfo", mark), GuildTestHelpers.Errors(m_game));
             m_game.Server.Command("GS2U_MapBossInfo m_code=61302 m_isTeam=false m_name=Ann");
             See("WildBossBelongToPanel/Offset/Name", "Ann");
             // The owner changes to a team: the open panel shows the new owner.
@@ -418,7 +418,7 @@ namespace Game.Tests
             See("WildBossBelongToPanel/Offset/Name", "Bob");
             Assert.Equal(UnityEngine.Vector3.one, m_game.Host.Find("WildBossBelongToPanel/Offset/Icon").transform.localScale);
             m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 61302 } });
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WildBossBelongToPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("WildBossBelongToPanel"), 5), GuildTestHelpers.Errors(m_game));
             Home();
         }
 
@@ -428,7 +428,7 @@ namespace Game.Tests
             Home();
             int mark = m_game.Mark();
             OpenDaily();
-            Assert.True(m_game.WaitForClientMessage("U2GS_SelfDarkness", mark), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelfDarkness", mark), GuildTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_SelfDarkness { m_isNeedSelectCamp = true });
             m_game.Host.Frames(5);
             Sends("U2GS_OpenSelectCamp", () => Click(Row("Dark Land") + "btn"));
@@ -436,7 +436,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_SelfDarkness { m_isNeedSelectCamp = false }); // the camp is chosen: Join enters the land
             int join = m_game.Mark();
             Click(Row("Dark Land") + "btn");
-            Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", join), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", join), GuildTestHelpers.Errors(m_game));
             Assert.Contains("m_copyMapID=2501", m_game.ServerLog.Substring(join));
             ToMap(2501); // the server takes the player into the land: the camp chosen before is kept
             Tip("Careful: players can attack you on this map."); // where two camps fight
@@ -481,7 +481,7 @@ namespace Game.Tests
             Assert.Equal("1", string.Join(",", lit));
             Assert.Equal("Enter", m_game.Label(date + "enterBtn/Label"));
             Click(date + "enterBtn"); // no team yet: the team hall opens for this dungeon
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), GuildTestHelpers.Errors(m_game));
             Home();
         }
 
@@ -508,7 +508,7 @@ namespace Game.Tests
             See("TheTutorialPanel/tittle", "How to push crates"); // the first push box game explains itself
             See("TheTutorialPanel/txtdescription", "Walk into a crate to push it. Push every crate into a circle before the time runs out; each one scores.");
             int mark = m_game.Mark();
-            Assert.True(m_game.WaitForClientMessage("U2GS_DatePushBox_Request", mark), JobsB.Errors(m_game)); // the player stands against a crate: it is pushed
+            Assert.True(m_game.WaitForClientMessage("U2GS_DatePushBox_Request", mark), GuildTestHelpers.Errors(m_game)); // the player stands against a crate: it is pushed
             Assert.Contains("m_code=9701", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_DatePushBox_Succeed_Sync m_code=9701 m_isDelete=true m_score=120");
             See("EggRewardPanel/Text", "Crate delivered! +120 points");
@@ -528,7 +528,7 @@ namespace Game.Tests
             See("DatePoolParty/Anchor/missTextInfo/Offset/0/curIntegral", "250");
             m_game.Server.Command("GS2U_DateLink_GameEnd_Sync m_id=3 m_score=250 m_time=30");
             See("DateRewardPanel/Anchor/Offset/txtName", "Starlit Pool");
-            Assert.True(m_game.Host.RunUntil(() => Rows("DateRewardPanel/Anchor/Offset/tfRewards") == 2, 5), JobsB.Errors(m_game)); // both score tiers reached
+            Assert.True(m_game.Host.RunUntil(() => Rows("DateRewardPanel/Anchor/Offset/tfRewards") == 2, 5), GuildTestHelpers.Errors(m_game)); // both score tiers reached
             Sends("U2GS_LeaveCopyMap", () => Click("DateRewardPanel/Anchor/Offset/outBtn"));
             ToMap(1);
             Home();
@@ -541,7 +541,7 @@ namespace Game.Tests
             OpenDaily();
             int mark = m_game.Mark();
             Click(Row("Money Copy") + "btn");
-            Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", mark), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_EnterCopyMap", mark), GuildTestHelpers.Errors(m_game));
             Assert.Contains("m_copyMapID=2401", m_game.ServerLog.Substring(mark));
             Click(Row("Material Copy") + "btn");
             const string copies = "DailyEnterPanel/PanelOffset/MaterialCopy/CopyList/";
@@ -557,7 +557,7 @@ namespace Game.Tests
             See(hall + "left/copy/panel/grid/529/select/flag/Label", "【1 level】Ore Pit");
             mark = m_game.Mark();
             Click(hall + "rightBottom/creatTeamBtn");
-            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Substring(mark).Contains("U2GS_TeamOp m_operateType=1 m_operatedID=529"), 5), JobsB.Errors(m_game)); // a team for the ore pit
+            Assert.True(m_game.Host.RunUntil(() => m_game.ServerLog.Substring(mark).Contains("U2GS_TeamOp m_operateType=1 m_operatedID=529"), 5), GuildTestHelpers.Errors(m_game)); // a team for the ore pit
             m_game.Server.Broadcast(new GS2U_MaterialCopyMapResult { m_copyMapID = 529, m_finishChapter = 3 }); // three waves of the ore pit held
             const string pass = "MaterialCopyResultPanel/Pass/";
             See(pass + "Reword/passSuccess", "Challenge complete!");
@@ -598,7 +598,7 @@ namespace Game.Tests
             Assert.Null(m_game.Host.Find(limit + "dailys/grid/GCDarkLand")); // the Dark Land entry has no timed activity
             Assert.Equal("ActiveName_BattleRoyale", m_game.Host.Find(limit + "dailys/grid/BattleRoyale/Name").GetComponent<UISprite>().spriteName); // its name
             Sends("U2GS_AliveMaxForce_Request", () => Click(limit + "awards/btn")); // the entry screen asks for the top power
-            Assert.True(m_game.Host.RunUntil(() => Rows("BattleRoyaleEnterPanel/Anchor/Offset/Content/award/panel/grid") == 2, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Rows("BattleRoyaleEnterPanel/Anchor/Offset/Content/award/panel/grid") == 2, 5), GuildTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_AliveMaxForce_Ack { m_maxForce = 48250 });
             See("BattleRoyaleEnterPanel/Anchor/Offset/Content/maxForce/value", "48250");
             Tip("No. 1"); // the two ranks of the reward table
@@ -663,7 +663,7 @@ namespace Game.Tests
             ToMap(2701);
             int errs = m_game.GameErrors.Length;
             m_game.Server.Command("GS2U_BossBattleState m_flag=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BossBattleRankPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BossBattleRankPanel"), 5), GuildTestHelpers.Errors(m_game));
             GS2U_BossBattleRankResult ranks = new GS2U_BossBattleRankResult();
             ranks.m_rankList.Add(new BossRankInfo { m_name = "Ann", m_hurt = 900 });
             ranks.m_rankList.Add(new BossRankInfo { m_name = "Bob", m_hurt = 400 });
@@ -682,7 +682,7 @@ namespace Game.Tests
             See(Boss + "MyRank/Name", "No guild");
             Assert.True(m_game.Host.Find("MainPanel/BottomLeft/System").activeInHierarchy); // no arena
             m_game.Server.Command("GS2U_BossBattleState m_flag=0"); // the battle is over
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BossBattleRankPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BossBattleRankPanel"), 5), GuildTestHelpers.Errors(m_game));
             Assert.Equal("", m_game.ErrorsSince(errs));
             ToMap(1);
             Home();
@@ -702,7 +702,7 @@ namespace Game.Tests
             int mark = m_game.Mark();
             Assert.Equal("Send", m_game.Label(quiz + "rightBottom/Input/ButtonSend/Label"));
             Click(quiz + "rightBottom/Input/ButtonSend");
-            Assert.True(m_game.WaitForClientMessage("U2GS_PlayerAnswer", mark), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_PlayerAnswer", mark), GuildTestHelpers.Errors(m_game));
             Assert.Contains("m_isright=True", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_PlayerAnswer { m_roleID = 5000003, m_roleName = "Ann", m_level = 12, m_answers = "Lakeside", m_career = 1, m_race = 1, m_sex = 1 });
             m_game.Server.Broadcast(new GS2U_PlayerAnswer { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_roleName = "Hero", m_level = 1, m_answers = "Riverside Town", m_isright = true, m_isFirstAnser = 1, m_career = 1, m_race = 1, m_sex = 1 });
@@ -713,7 +713,7 @@ namespace Game.Tests
             rank.m_rankList.Add(new ActivityAnswerRankData { m_name = "Hero", m_value = 20, m_rank = 1 });
             rank.m_rankList.Add(new ActivityAnswerRankData { m_name = "Ann", m_value = 10, m_rank = 2 });
             m_game.Server.Broadcast(rank);
-            Assert.True(m_game.Host.RunUntil(() => Rows(quiz + "left/copy/panel/grid") == 2, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Rows(quiz + "left/copy/panel/grid") == 2, 5), GuildTestHelpers.Errors(m_game));
             Tip("Ann");
             Assert.False(m_game.Host.Find(quiz + "Award").activeSelf); // the reward list waits for the end
             m_game.Server.Command("GS2U_AnswerQuestion m_questionID=2 m_index=2 m_second=20");
@@ -721,7 +721,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_MyAnswerRank { m_myRank = new ActivityAnswerRankData { m_name = "Hero", m_rank = 1, m_scroe = 20 } });
             See(quiz + "left/meTmp/Score", "20"); // the own place
             m_game.Server.Command("GS2U_SendAnswerData m_state=0 m_questionTime=0 m_roomID=0 m_waitTime=0"); // the quiz ends: the reward list of the ranking
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(quiz + "Award").activeSelf, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(quiz + "Award").activeSelf, 5), GuildTestHelpers.Errors(m_game));
             Assert.False(m_game.Host.Find(quiz + "center").activeSelf);
             const string award = quiz + "Award/AwardList/copyTmp(Clone)";
             See(award + "#0/Name", "Hero");
@@ -748,7 +748,7 @@ namespace Game.Tests
             list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000000, m_name = "Rival", m_ranksort = 3, m_career = 1, m_race = 1, m_sex = 1 });
             list.m_targetList.Add(new LadderTargetInfo { m_roleID = 5000001, m_name = "Champion", m_ranksort = 1, m_career = 1, m_race = 1, m_sex = 1 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Arena + "PlayerCardsShow/List/5000001/Button") != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Arena + "PlayerCardsShow/List/5000001/Button") != null, 5), GuildTestHelpers.Errors(m_game) + m_game.Host.DescribeScreens());
         }
 
         [Fact]
@@ -851,10 +851,10 @@ namespace Game.Tests
             Sends("DeleteArenaTeamMember", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             Assert.Contains("m_id=77 ", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new DeleteArenaTeamMember { m_id = 77 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(prep + "TeamList/TeamItem(Clone)#1").transform.localScale == UnityEngine.Vector3.zero, 5), JobsB.Errors(m_game)); // her slot is hidden
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(prep + "TeamList/TeamItem(Clone)#1").transform.localScale == UnityEngine.Vector3.zero, 5), GuildTestHelpers.Errors(m_game)); // her slot is hidden
             Tip("Hero");
             m_game.Server.Broadcast(new DeleteArenaTeamMember { m_id = PelnoTra.LPersistentData.lpRoleId }); // out of the team: its screen closes
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaPreparePanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ArenaPreparePanel"), 5), GuildTestHelpers.Errors(m_game));
             Home();
         }
 
@@ -872,13 +872,13 @@ namespace Game.Tests
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
             m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new List<LookInfoNpc> { new LookInfoNpc { m_code = 82010, m_id = 8201, m_x = at.x, m_y = at.y } } });
             string herald = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_82010";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(herald) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(herald) != null, 5), GuildTestHelpers.Errors(m_game));
             Sends("U2GS_RequestCrosArenaRanks", () => Assert.True(m_game.Host.Click(herald))); // the arena herald asks for the ranking
             GS2U_CrosArenaBattleRanks ranks = new GS2U_CrosArenaBattleRanks(); // the ranking the server answers opens its screen
             ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 77, m_name = "Ally", m_servername = "North", m_arenaVal = 420 });
             ranks.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = PelnoTra.LPersistentData.lpRoleId, m_name = "Hero", m_servername = "South", m_arenaVal = 300 });
             m_game.Server.Broadcast(ranks);
-            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/CurArenaRank/Grid") == 2, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/CurArenaRank/Grid") == 2, 5), GuildTestHelpers.Errors(m_game));
             Tip("Ally");
             Tip("South");
             Tip("420");
@@ -891,7 +891,7 @@ namespace Game.Tests
             high.m_ranks.Add(new CrosArenaBattleHighRank { m_roleID = 78, m_name = "Bob", m_servername = "West", m_arenaVal = 450, m_force = 800, m_time = GameTime.daysFrom + 1765100000 });
             m_game.Server.Broadcast(high);
             See("ArenaRankPanel/Anchor/Content/HistoryArenaRank/Info/Value", "You are not on this ranking yet.");
-            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/HistoryArenaRank/List/Grid") == 2, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Rows("ArenaRankPanel/Anchor/Content/HistoryArenaRank/List/Grid") == 2, 5), GuildTestHelpers.Errors(m_game));
             Tip("Bob");
             Click("ArenaRankPanel/Anchor/SwitchButton/CurArenaRank"); // back to the current ranking
             Assert.True(m_game.Host.Find("ArenaRankPanel/Anchor/Content/CurArenaRank").activeInHierarchy);
@@ -908,7 +908,7 @@ namespace Game.Tests
         private void ToMap(int mapId)
         {
             m_game.Server.Command("Any_ChangeMap m_mapId=" + mapId + " m_lineID=1 m_x=20 m_y=20");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == mapId && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
             m_game.Host.Frames(5);
         }
 
@@ -935,7 +935,7 @@ namespace Game.Tests
             See(exp + "10032/Exp", "100%");
             int mark = m_game.Mark();
             Click(exp + "10032/Buttonuse");
-            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), GuildTestHelpers.Errors(m_game));
             Assert.Contains("m_db_id=32 m_itemid=10032 m_itemnum=1 m_moneytype=6", m_game.ServerLog.Substring(mark));
             Click("UseExpPanel/Anchor/Offset/ButtonClose");
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=10401");
@@ -962,7 +962,7 @@ namespace Game.Tests
             See(list + "MyRank/Rank", "Not ranked");
             Assert.Equal("Player", m_game.Label(list + "Toggles/Personal/Label"));
             int mark = m_game.Mark();
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestActivityMapRank", mark), JobsB.Errors(m_game)); // asked again every second
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestActivityMapRank", mark), GuildTestHelpers.Errors(m_game)); // asked again every second
             var culture = System.Globalization.CultureInfo.CurrentCulture;
             var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
             comma.NumberFormat.NumberDecimalSeparator = ","; // a client whose decimal mark is a comma still gets the whole result
@@ -970,7 +970,7 @@ namespace Game.Tests
             try
             {
                 m_game.Server.Command("GS2U_KingBattleResult m_name=Ann m_days=3 m_isNewKing=true m_killNumOrHurt=1200 m_race=1 m_sex=1 m_career=101");
-                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("KingWarWorldRankPanel"), 5), JobsB.Errors(m_game));
+                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("KingWarWorldRankPanel"), 5), GuildTestHelpers.Errors(m_game));
                 See("KingWarResultPanel/ModelShow/Bottom/Offset/Name", "Ann");
                 See("KingWarResultPanel/ModelShow/Bottom/Offset/Hurt", "Total damage：1200");
                 See("KingWarResultPanel/HurtStatistics/Center/SelfHurt/Rank", "--");
@@ -991,7 +991,7 @@ namespace Game.Tests
             const string dance = "NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid/SquareDance/Name";
             for (int level = 1; level <= 12; level += 11) // the Limited tab lists the dance from its level 10
             {
-                JobsB.SetLevel(m_game, level);
+                GuildTestHelpers.SetLevel(m_game, level);
                 OpenDaily();
                 Click("NewDailyPanel/PublicUI/TogglesOffset/Toggles/2");
                 m_game.Host.Frames(5);
@@ -999,7 +999,7 @@ namespace Game.Tests
                 if (level == 12) Assert.Equal(1, Lit("NewDailyPanel/PanelOffset/limit/LimitList(Clone)/dailys/grid")); // the limited activity shown alone is lit
                 Home();
             }
-            JobsB.SetLevel(m_game, 30); // a level above the sample's first rows: its day's cap comes from the level's row
+            GuildTestHelpers.SetLevel(m_game, 30); // a level above the sample's first rows: its day's cap comes from the level's row
             Sends("U2GS_BreakDance", () => m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=2")); // the dance begins on the meadow
             OpenDaily();
             Sends("U2GS_ApplyDance", () => Click(Row("Square Dance") + "btn"));
@@ -1011,14 +1011,14 @@ namespace Game.Tests
             dances.m_danceIDs.AddRange(new uint[] { 101, 102, 103, 104 });
             m_game.Server.Broadcast(dances);
             const string tsd = "TSDPanel/Anchor/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TSDPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("TSDPanel"), 5), GuildTestHelpers.Errors(m_game));
             Assert.Contains("yellowBtn/dance sprite Dance_Bliss", m_game.Host.DescribeScreens());
             See(tsd + "Bar/Label", "Dance experience today: 0/25K");
             Assert.StartsWith("11:59:", m_game.Label("MainPanel/TopRight/ActivityOffset/countDown/value")); // the main screen counts down the hours
             m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             int mark = m_game.Mark();
             Click(tsd + "yellowBtn");
-            Assert.True(m_game.WaitForClientMessage("U2GS_SelectDanceID", mark), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_SelectDanceID", mark), GuildTestHelpers.Errors(m_game));
             Assert.Contains("m_danceID=102", m_game.ServerLog.Substring(mark));
             Sends("U2GS_ShowAction", () => m_game.Server.Command("GS2U_SelectDanceID m_danceID=102 m_correct=true"));
             Assert.Equal("Leave", m_game.Label(tsd + "QuitBtn/Label"));
@@ -1026,7 +1026,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("TSDPanel"), 5));
             m_game.Server.Command("GS2U_ActivityState m_activityID=22 m_phase=0");
             ToMap(1);
-            JobsB.SetLevel(m_game, 1);
+            GuildTestHelpers.SetLevel(m_game, 1);
             Home();
         }
 
@@ -1041,7 +1041,7 @@ namespace Game.Tests
             See(win + "WinPoint/WinPrize/MoneyPoint/Num", "300");
             See(win + "BtnPoint/Quit_Button/Describel", "Leave");
             Click(win + "BtnPoint/Quit_Button");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), GuildTestHelpers.Errors(m_game));
 
             // On another map (the world left and entered again), a battle: the server sets up a pet (camp 0)
             // and a monster (camp 1), the battle screen opens, then the PvE result comes and the result
@@ -1058,7 +1058,7 @@ namespace Game.Tests
             See(win + "BtnPoint/Again_Button/Describel", "Try again");
             Assert.False(m_game.IsOpen("PetRoundBattlePanel"));
             Click(win + "BtnPoint/Quit_Button");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), GuildTestHelpers.Errors(m_game));
 
             // A won PvE battle with two reward items: each shows in its slot under ItemPoint (the box named by the item id).
             m_game.Server.Command(battle);
@@ -1073,7 +1073,7 @@ namespace Game.Tests
             Click(items + "0/10031");
             See("ItemTips/Anchor/Offset/Top/Name", "Experience Elixir"); // the box is the item's: its tip
             Click(win + "BtnPoint/Quit_Button");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), GuildTestHelpers.Errors(m_game));
 
             // A PvP battle: its result waits for the battle's end too.
             m_game.Server.Command(battle);
@@ -1083,8 +1083,8 @@ namespace Game.Tests
             See(win + "WinPoint/WinPrize/ExpPoint/Num", "60");
             Assert.False(m_game.IsOpen("PetRoundBattlePanel"));
             Click(win + "BtnPoint/Quit_Button");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), JobsB.Errors(m_game));
-            Assert.Equal("", JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("PetRoundBattleResultPanel"), 5), GuildTestHelpers.Errors(m_game));
+            Assert.Equal("", GuildTestHelpers.Errors(m_game));
             ToMap(1);
         }
     }

@@ -576,8 +576,8 @@ namespace Game.Tests
         {
             // Gifts are given from level 20 (giveGiftLevel).
             m_game.EnterWorld();
-            JobsB.SetLevel(m_game, 20);
-            try { GiveGift(); } finally { JobsB.SetLevel(m_game, 1); }
+            GuildTestHelpers.SetLevel(m_game, 20);
+            try { GiveGift(); } finally { GuildTestHelpers.SetLevel(m_game, 1); }
         }
 
         private void GiveGift()

@@ -15,24 +15,24 @@ namespace Game.Tests
         public GuildTests(GameFixture game)
         {
             m_game = game;
-            JobsB.Begin(game);
+            GuildTestHelpers.Begin(game);
         }
 
         private void Sends(string message, Action act)
         {
-            JobsB.Sends(m_game, message, act);
+            GuildTestHelpers.Sends(m_game, message, act);
         }
 
         private void Click(string path)
         {
-            JobsB.Click(m_game, path);
+            GuildTestHelpers.Click(m_game, path);
         }
 
         /// <summary>Runs until the open screens show this text (a label or a tip).</summary>
         private void Shows(string text)
         {
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5),
-                "no \"" + text + "\" shown; errors:\n" + JobsB.Errors(m_game) + "screens:\n" + m_game.Host.DescribeScreens());
+                "no \"" + text + "\" shown; errors:\n" + GuildTestHelpers.Errors(m_game) + "screens:\n" + m_game.Host.DescribeScreens());
         }
 
         /// <summary>Closes the screens earlier tests left open, as the player would.</summary>
@@ -90,7 +90,7 @@ namespace Game.Tests
             Sends("U2GS_RequestJoinGuild", () => Click("OtherGuildPanel/List/List/8/apply"));
             Assert.Contains("m_guildID=8", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_RequestJoinGuild_Ack { m_guildID = 8 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/8/applyed").activeSelf, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/8/applyed").activeSelf, 5), GuildTestHelpers.Errors(m_game));
             Assert.False(m_game.Host.Find("OtherGuildPanel/List/List/8/apply").activeSelf);
             Assert.Null(m_game.Host.Screen<MyGuildPanel>());
             // Dragging the list up past its end asks for page 2; its rows follow the first two.
@@ -115,7 +115,7 @@ namespace Game.Tests
             Sends("U2GS_RequestJoinGuild", () => Click("OtherGuildPanel/List/List/12/apply"));
             Assert.Contains("m_guildID=12", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_RequestJoinGuild_Ack { m_guildID = 12 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/12/applyed").activeSelf, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/12/applyed").activeSelf, 5), GuildTestHelpers.Errors(m_game));
             Click("OtherGuildPanel/Static/ButtonClose");
             // A second visit, the server now listing two other guilds: only their rows show.
             m_game.Host.Seconds(1.6f);
@@ -177,7 +177,7 @@ namespace Game.Tests
             m_game.Host.Seconds(1.6f);
             Click("MainPanel/BottomLeft/System");
             Click("MainMenuPanel/Anchor/Grid/Rank");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<RankPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<RankPanel>() != null, 5), GuildTestHelpers.Errors(m_game));
             Assert.Equal("Rankings", m_game.Label("RankPanel/PublicUI/TopLeft/PageName"));
             Assert.False(m_game.Host.Find("RankPanel/PublicUI/MainToggle").activeSelf);
             // The Guild tab asks for the guild ranking; the server sends two guilds.
@@ -187,10 +187,10 @@ namespace Game.Tests
                 foreach (UILabel label in m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").GetComponentsInChildren<UILabel>())
                     if (label.text == "Guild") tab = label.transform.parent.gameObject;
                 return tab != null;
-            }, 5), JobsB.Errors(m_game));
+            }, 5), GuildTestHelpers.Errors(m_game));
             int mark = m_game.Mark();
             UICamera.Notify(tab, "OnClick", null);
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), JobsB.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), GuildTestHelpers.Errors(m_game));
             int lit = 0; // only the picked tab shows its lit name
             foreach (UnityEngine.Transform t in m_game.Host.Find("RankPanel/PublicUI/TogglesOffset/Toggles").transform)
                 if (t.Find("NameSelected") != null && t.Find("NameSelected").gameObject.activeSelf) lit++;
@@ -219,7 +219,7 @@ namespace Game.Tests
             CloseStray();
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
             m_game.Server.Broadcast(new GS2U_Recruit { m_guildInfo = new GuildInfo { m_guildID = 8, m_guildName = "Owls" }, m_roleID = 77, m_roleName = "Bea" });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/GuildRecruited").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/GuildRecruited").activeInHierarchy, 5), GuildTestHelpers.Errors(m_game));
             Click("MainPanel/Bottom/BottomNode/GuildRecruited");
             Shows("Owls");
             Sends("U2GS_AgreeRecruit", () => Click("ConfirmPanel/BtnOk"));
@@ -235,7 +235,7 @@ namespace Game.Tests
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
             m_game.Server.Command("GS2U_LookInfoPlayer m_code=2051 m_roleID=2051 m_name=Cid m_career=101 m_race=1 m_sex=1 m_level=20 m_servername=Local m_x=" + at.x + " m_y=" + at.y);
             string cid = "[Scene]" + WorldState.activeScene.name + "/[Entities]/RemotePlayer_2051";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(cid) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(cid) != null, 5), GuildTestHelpers.Errors(m_game));
             Assert.True(m_game.Host.Click(cid));
             Shows("OtherHeadOffset/Name \"Cid\"");
             Click("MainPanel/TopLeft/OtherHeadOffset/Head");
@@ -334,7 +334,7 @@ namespace Game.Tests
             // 300 affords 6 potions: a typed 9 reads 6, and Buy asks for 6.
             m_game.Host.Type("GuildShopPanel/shopPanel/desc/count/bg", "9");
             Assert.Equal("6", m_game.Host.Find("GuildShopPanel/shopPanel/desc/count/bg").GetComponent<UIInput>().value);
-            Assert.Equal("", JobsB.Errors(m_game));
+            Assert.Equal("", GuildTestHelpers.Errors(m_game));
             Sends("U2GS_Guild_ShopBuy_Request", () => Click("GuildShopPanel/shopPanel/btn"));
             Assert.Contains("m_count=6", m_game.ServerLog);
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 1, m_contribute = 200 });
@@ -426,13 +426,13 @@ namespace Game.Tests
             CloseStray();
             // In the lair, the server sends the guild's result: the result screen reads its rank and damage.
             m_game.Server.Command("Any_ChangeMap m_mapId=2301 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_GuildBossResoult { m_rank = 2, m_hurt = 700 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBossResultPanel>() != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBossResultPanel>() != null, 5), GuildTestHelpers.Errors(m_game) + m_game.Host.DescribeScreens());
             Shows("[GuildBossResultPanel]\n  Rank \"2\"\n  Hurt \"700\"\n  Boss \"2\""); // the level 2 boss
             Click("GuildBossResultPanel/BtnClose");
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
 
             // Back to login and in again: the server has sent no damage rank this time, so the boss
             // screen shows none (the last role's "No. 3" was kept before).
@@ -456,7 +456,7 @@ namespace Game.Tests
             CloseStray();
             // The server moves the hero to the guild boss map and sends the damage rank: the rank screen opens.
             m_game.Server.Command("Any_ChangeMap m_mapId=2301 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2301 && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
             // The guild's planes (subtype 4): the main screen's countdown, then its battle tip.
             const string tips = "MainPanel/Center/PlanesTips/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(tips + "battleTips").activeSelf, 8), m_game.Host.DescribeScreens());
@@ -477,9 +477,9 @@ namespace Game.Tests
             one.m_listHurtList.Add(new GuildHurtList { m_name = "Cy", m_hurt = 800 });
             m_game.Server.Broadcast(one);
             UnityEngine.Transform rankRows = m_game.Host.Find("GuildBossRankPanel/Offset/Left/list").transform;
-            Assert.True(m_game.Host.RunUntil(() => !rankRows.GetChild(1).gameObject.activeSelf, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !rankRows.GetChild(1).gameObject.activeSelf, 5), GuildTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(rank);
-            Assert.True(m_game.Host.RunUntil(() => rankRows.GetChild(1).gameObject.activeSelf, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => rankRows.GetChild(1).gameObject.activeSelf, 5), GuildTestHelpers.Errors(m_game));
             Assert.Equal("Bea", rankRows.GetChild(1).Find("Name").GetComponent<UILabel>().text);
             // The buff screen asks for the rank again; the answer shows the next level's price.
             Sends("U2GS_RequestGuildRank", () => Click("GuildBossRankPanel/Offset/Right/sprite"));
@@ -502,7 +502,7 @@ namespace Game.Tests
             Shows("buyBtn/diamond \"60\"");
             CloseStray();
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -515,7 +515,7 @@ namespace Game.Tests
             Sends("U2GS_GuildBattleApply_Request", () => Click("MyGuildPanel/BtnZC"));
             GS2U_GuildBattleApply apply = new GS2U_GuildBattleApply();
             m_game.Server.Broadcast(apply);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildBattlePanel>() != null, 5), GuildTestHelpers.Errors(m_game));
             Shows("signUp/signUpBtn/tips \"guild funds 500\""); // the sign-up's cost
             Assert.False(m_game.Host.Find("GuildBattlePanel/List/List/Item").activeInHierarchy); // no guild signed up: the row template stays hidden
             Assert.Equal("Sign up", m_game.Label("GuildBattlePanel/signUp/signUpBtn/Label"));
@@ -550,23 +550,23 @@ namespace Game.Tests
         [Fact]
         public void AcceptGuildTask()
         {
-            JobsB.SetLevel(m_game, 30);
+            GuildTestHelpers.SetLevel(m_game, 30);
             InGuild();
             Click("MyGuildPanel/BtnGH");
             Sends("U2GS_RequestAcceptLoopTask", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
             // The server gives the guild task: the task list beside the main screen shows it.
             m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/101") != null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("TaskTipsPanel/Anchor/TaskRoot/101") != null, 5), GuildTestHelpers.Errors(m_game) + m_game.Host.DescribeScreens());
             Shows("Guild Supplies");
             CloseStray();
             m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=101");
-            JobsB.SetLevel(m_game, 1);
+            GuildTestHelpers.SetLevel(m_game, 1);
         }
 
         [Fact]
         public void AskForLoopTaskItem()
         {
-            JobsB.SetLevel(m_game, 30);
+            GuildTestHelpers.SetLevel(m_game, 30);
             InGuild();
             // The hero has no request open with the guild.
             m_game.Server.Broadcast(new GS2U_GuildLoopTask_MyGet_Sync { m_info = new GuildLoopTask_Get() });
@@ -578,8 +578,8 @@ namespace Game.Tests
             m_game.Server.Broadcast(tasks);
             m_game.Server.Broadcast(new GS2U_AcceptTask { m_info = new taskInfo { m_taskID = 101, m_curNumber = 1, m_maxNumber = 5 } });
             // Tracked with no wood in the bag: at the elder a box offers to ask the guild for it.
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("TaskTipsPanel/Anchor/TaskRoot/101"), 5), JobsB.Errors(m_game));
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("GuildDonateMsgPanel"), 30), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Click("TaskTipsPanel/Anchor/TaskRoot/101"), 5), GuildTestHelpers.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("GuildDonateMsgPanel"), 30), GuildTestHelpers.Errors(m_game) + m_game.Host.DescribeScreens());
             Shows("Timber[-]: you have 0, 5 wanted");
             Shows("panel/ButtonOne/Label \"Ask the guild\"");
             Shows("panel/ButtonTwo/Label \"Where to get\"");
@@ -608,12 +608,12 @@ namespace Game.Tests
             Assert.Contains("m_taskID=101", m_game.ServerLog);
             // The server confirms the ask: the strip goes, so it can't be asked twice.
             m_game.Server.Broadcast(new GS2U_GuildLoopTask_MyGet_Sync { m_info = new GuildLoopTask_Get { m_id = 4, m_roleID = LPersistentData.lpRoleId, m_roleName = "Hero", m_itemID = 10001, m_itemN = 5 } });
-            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("TaskPanel/PanelOffset/Switch/Guild/RightBottom/TaskContent/donateTips").activeInHierarchy, 5), GuildTestHelpers.Errors(m_game));
             Shows("TaskContent/Target \"Wood handed in(1/5)\"");
-            Assert.DoesNotContain("TaskPanel", JobsB.Errors(m_game));
+            Assert.DoesNotContain("TaskPanel", GuildTestHelpers.Errors(m_game));
             Click("TaskPanel/PanelOffset/Bg/Close");
             CloseStray();
-            JobsB.SetLevel(m_game, 1);
+            GuildTestHelpers.SetLevel(m_game, 1);
         }
 
         [Fact]
@@ -653,8 +653,8 @@ namespace Game.Tests
             Shows("Offest/okBtn/Label \"Enter\"");
             // The hero is put out of the guild: its member and donate pages and the invitation close.
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MyGuildMemberPanel>() == null && m_game.Host.Screen<GuildDonatePanel>() == null && m_game.Host.Screen<GuildActivityEnterPanel>() == null, 5), JobsB.Errors(m_game) + m_game.Host.DescribeScreens());
-            Assert.Equal("", JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<MyGuildMemberPanel>() == null && m_game.Host.Screen<GuildDonatePanel>() == null && m_game.Host.Screen<GuildActivityEnterPanel>() == null, 5), GuildTestHelpers.Errors(m_game) + m_game.Host.DescribeScreens());
+            Assert.Equal("", GuildTestHelpers.Errors(m_game));
             CloseStray();
         }
 
@@ -677,7 +677,7 @@ namespace Game.Tests
             }
             Shows("grid/0/name \"Ann\"");
             Assert.False(m_game.Host.Find("GuildDonatePanel/myself").activeInHierarchy);
-            Assert.Equal("", JobsB.Errors(m_game));
+            Assert.Equal("", GuildTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -688,7 +688,7 @@ namespace Game.Tests
             // In the snowman square the hero holds 3 snowballs of stage 1 and walks up to the first snowman.
             m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 3, 0 } });
             m_game.Server.Command("Any_ChangeMap m_mapId=2201 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2201 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 2201 && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
             Assert.True(m_game.Host.Click("[ProgramRoot]/[SceneRoot]/[SceneObjects]/[Trigger]/Snowman_1"), "no snowman in the square");
             Shows("submitPanel/desc \"Give the snowman your 3 snowballs? You get gold300，bound gold150！\"");
             Assert.Equal("Donate", m_game.Label("GuildActivityPanel/submitPanel/submitBtn/Label"));
@@ -699,11 +699,11 @@ namespace Game.Tests
             Shows("submitPanel/desc \"Give the snowman your 1 snowballs? You get gold100，bound gold50！\"");
             Sends("U2GS_Guild_SnowmanDonate_Request", () => Click("GuildActivityPanel/submitPanel/submitBtn"));
             m_game.Server.Broadcast(new GS2U_Guild_SnowmanPlayer_Sync { m_process = 1, m_resources = new List<uint> { 0, 0 } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("GuildActivityPanel/noMaterialPanel").activeInHierarchy && !m_game.Host.Find("GuildActivityPanel/submitPanel").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("GuildActivityPanel/noMaterialPanel").activeInHierarchy && !m_game.Host.Find("GuildActivityPanel/submitPanel").activeInHierarchy, 5), GuildTestHelpers.Errors(m_game));
             Shows("noMaterialPanel/desc \"You have no snowballs to give this snowman.\"");
             CloseStray();
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=20 m_y=20 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene != null && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), GuildTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -711,7 +711,7 @@ namespace Game.Tests
         {
             CloseStray();
             m_game.Server.Broadcast(new GS2U_Guild_SnowmanBegin_Sync());
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildActivityEnterPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildActivityEnterPanel>() != null, 5), GuildTestHelpers.Errors(m_game));
             // The notice stays snowman_notice (30) seconds.
             m_game.Host.Seconds(1);
             Assert.Equal("Enter", m_game.Label("GuildActivityEnterPanel/Anchor/Offest/okBtn/Label"));
@@ -730,9 +730,9 @@ namespace Game.Tests
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d + new UnityEngine.Vector2(1, 0);
             m_game.Server.Broadcast(new GS2U_NpcList { m_npc_list = new List<LookInfoNpc> { new LookInfoNpc { m_code = 73010, m_id = 7301, m_x = at.x, m_y = at.y } } });
             string keeper = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_73010";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(keeper) != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(keeper) != null, 5), GuildTestHelpers.Errors(m_game));
             Assert.True(m_game.Host.Click(keeper));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPanel>() != null, 5), GuildTestHelpers.Errors(m_game));
             // The choices and buttons say what they are.
             foreach (string caption in new[] { "InformationText/title \"Who may ride this facility?\"", "all/Label \"Everyone\"", "other/Label \"Others\"", "self/Label \"Only me\"", "ButtonOne/Label \"OK\"", "ButtonTwo/Label \"Cancel\"" })
                 Shows(caption);
@@ -753,11 +753,11 @@ namespace Game.Tests
             InGuild();
             // The server seats the hero on a facility: the ride screen opens.
             m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_usedTimes = 1 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() != null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() != null, 5), GuildTestHelpers.Errors(m_game));
             Shows("right/leave/Label \"Leave\"");
             Sends("U2GS_Guild_FairgroundRideDown_Request", () => Click("GuildFacilitiesPlayPanel/right/leave"));
             m_game.Server.Broadcast(new GS2U_Guild_FairgroundRide_Sync { m_info = new RidePlayerInfo { m_roleID = LPersistentData.lpRoleId, m_itemUID = 7301 }, m_isDown = true });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() == null, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Screen<GuildFacilitiesPlayPanel>() == null, 5), GuildTestHelpers.Errors(m_game));
             CloseStray();
         }
 
@@ -787,9 +787,9 @@ namespace Game.Tests
             Assert.Null(m_game.Host.Screen<DonateConfirmPanel>());
             // The hero's own wish is over: the server syncs her record empty (id 0), and her row goes.
             m_game.Server.Broadcast(new GS2U_GuildLoopTask_MyGet_Sync { m_info = new GuildLoopTask_Get() });
-            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("GuildDonatePanel/myself").activeInHierarchy, 5), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("GuildDonatePanel/myself").activeInHierarchy, 5), GuildTestHelpers.Errors(m_game));
             Shows("grid/0/name \"Ann\"");
-            Assert.Equal("", JobsB.Errors(m_game));
+            Assert.Equal("", GuildTestHelpers.Errors(m_game));
             CloseStray();
         }
 
@@ -832,7 +832,7 @@ namespace Game.Tests
             ulong now = GameTime.GetCurTime, turn = now - now % 86400 + 4 * 3600 + 5;
             if (turn <= now) turn += 86400;
             m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)turn });
-            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("GuildDonatePanel/contributePanel/grid/0").activeSelf && m_game.Host.Find("GuildDonatePanel/tips").activeSelf, 8), JobsB.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("GuildDonatePanel/contributePanel/grid/0").activeSelf && m_game.Host.Find("GuildDonatePanel/tips").activeSelf, 8), GuildTestHelpers.Errors(m_game));
             Assert.Equal("No wishes yet.", m_game.Label("GuildDonatePanel/tips"));
             m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             Assert.True(m_game.Host.RunUntil(() => GameTime.GetCurTime <= (ulong)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 1, 3));

@@ -19,19 +19,19 @@ namespace Game.Tests
         private void Click(string path)
         {
             m_game.Host.RunUntil(() => m_game.Host.Find(path) != null && m_game.Host.Find(path).activeInHierarchy, 3);
-            Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         private void Sends(string message, string path)
         {
             int mark = m_game.Mark();
             Click(path);
-            Assert.True(m_game.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         private void Shows(string text)
         {
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         /// <summary>The item ids of a prize list's boxes, in its order.</summary>
@@ -165,7 +165,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(level);
             m_game.Host.Seconds(1.6f);
             OpenRowTwo(11);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CollectFontPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CollectFontPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Shows("Title/Text0 \"From 05/01 04:00 to 05/03 04:00\"");
             Shows("list/1/count \"Claimed today: 0/2\"");
             Shows("TopLeft/PageName \"Words\"");
@@ -177,7 +177,7 @@ namespace Game.Tests
             Sends("U2GS_RequestCollectionWordsAward", "CollectFontPanel/PanelOffset/AwardPanel/list/1/GetBtn");
             Assert.Contains("m_requestAwardID=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_RequestCollectionWordsAwardAck m_isSuccess=true m_requestAwardID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21011");
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21012");
             RowOne();
@@ -197,7 +197,7 @@ namespace Game.Tests
             Shows("BtnGold/Label \"Gold\"");
             int mark = m_game.Mark();
             Click("ForServantsPanel/BtnGold");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestLotteryResetTime", mark, 5f), JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestLotteryResetTime", mark, 5f), WelfareTestHelpers.Errors(m_game));
             m_game.Server.Command("GS2U_LotteryResetTime m_goldFreeRstTime=0 m_diamondFreeRstTime=0");
             Shows("Offset/title_labe \"Gold Draw\"");
             Shows("SkipAnimation/Label \"Skip the animation\""); // the skip box's words
@@ -216,7 +216,7 @@ namespace Game.Tests
             result.m_item.Add(new LotteryItem { m_itemId = 10003, m_itemNumber = 1 });
             result.m_item.Add(new LotteryItem { m_itemId = 10001, m_itemNumber = 2 });
             m_game.Server.Broadcast(result);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ForServantRewardPanel/Offset/Progressive/itemOneList/item_0/10003") != null, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("ForServantRewardPanel/Offset/Progressive/itemOneList/item_0/10003") != null, 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             // A drawn material (id 30000 and up, no item row) is shown without an error.
             m_game.Host.Seconds(1.1f);
             int errors = m_game.GameErrors.Length;
@@ -239,20 +239,20 @@ namespace Game.Tests
             m_game.Server.Broadcast(world);
             int mark = m_game.Mark();
             Click("MainPanel/RedEnvelope/More");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RedEnvelopeQuery", mark, 5f), JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RedEnvelopeQuery", mark, 5f), WelfareTestHelpers.Errors(m_game));
             // A friend's envelope waits for the player; the world one is grabbed at once.
             GS2U_RedEnvelopeQuery query = new GS2U_RedEnvelopeQuery();
             query.m_redEnvelopeList.Add(new redEnvelopeBaseInfo { m_redUID = 71, m_targetType = 5, m_creatorName = "Ann" });
             query.m_redEnvelopeList.Add(new redEnvelopeBaseInfo { m_redUID = 72, m_targetType = 1, m_creatorName = "Bob" });
             mark = m_game.Mark();
             m_game.Server.Broadcast(query);
-            Assert.True(m_game.WaitForClientMessage("U2GS_RobRedEnvelope", mark, 5f), JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RobRedEnvelope", mark, 5f), WelfareTestHelpers.Errors(m_game));
             Assert.Contains("U2GS_RobRedEnvelope m_redUID=72", m_game.ServerLog.Substring(mark));
             GS2U_RobRedEnvelopeAck got = new GS2U_RobRedEnvelopeAck { m_red = new redEnvelopeInfo { m_baseInfo = new redEnvelopeBaseInfo { m_redUID = 72, m_targetType = 1, m_creatorName = "Bob", m_creatorLevel = 12, m_takenMoney = 30, m_allMoney = 100, m_takenNumber = 2, m_allNumber = 5, m_luckContent = "Good luck!" } } };
             got.m_red.m_takenList.Add(new takeHistory { m_takeName = "Hero", m_takeMoney = 20 });
             got.m_red.m_takenList.Add(new takeHistory { m_takeName = "Cat", m_takeMoney = 10 });
             m_game.Server.Broadcast(got);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopeDetailHistoryPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopeDetailHistoryPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Click("RedEnvelopeDetailHistoryPanel/ForePage/Background");
             Shows("DetailPage/Head/Name \"Bob\"");
             Shows("More/Info/Money \"30/100\"");
@@ -315,7 +315,7 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(23001) == 2, 5));
             // The bag, the box's tips, Use: the box's screen opens.
             Click("MainPanel/Bottom/BottomNode/BeibaoButton");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("PlayerInfoPanel"), 5), WelfareTestHelpers.Errors(m_game));
             m_game.Host.Frames(2);
             Click("PlayerInfoPanel/PublicUI/TogglesOffset/Toggles/Package");
             m_game.Host.Frames(2);
@@ -326,7 +326,7 @@ namespace Game.Tests
             Shows("Top/Name \"Star-Moon Box\"");
             Shows("Top/Type \"Item\""); // its kind
             Click("ItemTips/Anchor/Offset/btns/ButtonOne");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Shows("rightTop/count/value \"3\"");
             Shows("rightTop/count_0/value \"2\"");
             Shows("rightTop/count/Name \"Star-Moon Box\""); // which count is the boxes', which the keys'
@@ -352,7 +352,7 @@ namespace Game.Tests
             Assert.False(m_game.WaitForClientMessage("U2GS_UseStarMoonBox", mark, 1f));
             // The rewards a box may hold.
             Click(box + "rightBottom/btnGrid/showRewardBtn");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxShowRewardPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SecretboxShowRewardPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Assert.NotNull(m_game.Host.Find("SecretboxShowRewardPanel/rewardDragRoot/RewardShow_0/rewardShow/10003"));
             Assert.NotNull(m_game.Host.Find("SecretboxShowRewardPanel/rewardDragRoot/RewardShow_1/rewardShow/10001"));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=20101");
@@ -375,7 +375,7 @@ namespace Game.Tests
             m_game.CloseScreens();
             // The server switches the floating stone on: the main screen shows its button.
             Bits(true, false);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(button).activeInHierarchy, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(button).activeInHierarchy, 5), WelfareTestHelpers.Errors(m_game));
             Click(button);
             Shows("This function is not open yet.");
             GS2U_FloatingSchedule schedule = new GS2U_FloatingSchedule { m_lastcluesID = 1, m_isInit = true };
@@ -400,7 +400,7 @@ namespace Game.Tests
             Sends("U2GS_RequestFloatingAward", stone + "Right/Rewards/GetReward");
             Assert.Contains("U2GS_RequestFloatingAward m_pieceID=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_ReceiveFloatingAward { m_isSuccss = true, m_reward = new FloatingAward { m_pieceID = 1, m_isGeted = true } });
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(stone + "Right/Rewards/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens());
             Shows("Rewards/Geted/Label \"Claimed\"");
             Click(stone + "Left/List/2/Bg"); // a piece past the clues: locked, the pick stays on piece 1 alone
@@ -422,7 +422,7 @@ namespace Game.Tests
             m_game.Host.Seconds(1.6f);
             Click("MainPanel/BottomLeft/System");
             Click("MainMenuPanel/Anchor/Grid/RedEnvelope");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopePanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RedEnvelopePanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Shows("Tabs/History/Label \"History\"");
             Shows("SendPage/Money/Label \"Amount\"");
             Shows("BtnSend/Label \"Send\"");
@@ -461,7 +461,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(badges);
             m_game.Host.Seconds(1.6f);
             OpenRowTwo(1);
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Shows("List/Grid/1/Name \"Monster Hunter\"");
             Shows("List/Grid/1/Desc \"Defeat monsters.\"");
             Shows("List/Grid/1/Progress \"12/10\"");
@@ -496,7 +496,7 @@ namespace Game.Tests
             Click("BadgeObjectPanel/Offset/Btns/Close");
             Click("AchievementPanel/BtnClose");
             // The second badge comes at the badge level (10): its pop-up opens the badge tab.
-            JobsB.SetLevel(m_game, 10);
+            GuildTestHelpers.SetLevel(m_game, 10);
             try
             {
                 m_game.Server.Broadcast(new GS2U_BadgeInfo { m_mapID = 1, m_itemID = 25002 });
@@ -505,7 +505,7 @@ namespace Game.Tests
                 Click("NewBadgeItemPanel/Offset/BadgeItem");
                 Shows("Badges/Grid/1/Count \"2/2\"");
             }
-            finally { JobsB.SetLevel(m_game, 1); }
+            finally { GuildTestHelpers.SetLevel(m_game, 1); }
             RowOne();
         }
     }

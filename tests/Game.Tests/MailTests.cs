@@ -202,9 +202,9 @@ namespace Game.Tests
                 Assert.False(m_game.Host.Find(Box + "Right_Content/" + button).activeInHierarchy, button); // with no mail shown, no mail's buttons
             // The server deletes any mail left: the empty box offers no "Delete read".
             GS2U_DeleteMail rest = new GS2U_DeleteMail { m_mailIDs = new List<ulong>() };
-            foreach (UnityEngine.GameObject row in JobsE.Rows(m_game, Box + "Left_Content/Grid")) rest.m_mailIDs.Add(ulong.Parse(row.name));
+            foreach (UnityEngine.GameObject row in HomeTestHelpers.Rows(m_game, Box + "Left_Content/Grid")) rest.m_mailIDs.Add(ulong.Parse(row.name));
             m_game.Server.Broadcast(rest);
-            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Box + "Left_Content/Grid").Count == 0, 5), m_game.GameErrors);
+            Assert.True(m_game.Host.RunUntil(() => HomeTestHelpers.Rows(m_game, Box + "Left_Content/Grid").Count == 0, 5), m_game.GameErrors);
             Assert.False(m_game.Host.Find(Box + "Right_Content/DeleteAll_Button").activeInHierarchy);
             NewFriendsPanel.Close();
         }

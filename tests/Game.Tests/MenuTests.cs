@@ -222,7 +222,7 @@ namespace Game.Tests
         {
             Begin();
             // The home info screen (System > Home) is open when the line drops; its close code runs on the way back.
-            JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Menu(m_game, "Home"));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestHomeInfo", () => HomeTestHelpers.Menu(m_game, "Home"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), m_game.Host.DescribeScreens());
             int start = m_game.GameErrors.Length;
             m_game.Server.Command("drop");
@@ -245,7 +245,7 @@ namespace Game.Tests
 
             // Back to login with the home info screen open again: its close code runs on the way out.
             m_game.Host.Seconds(1.6f);
-            JobsE.Sends(m_game, "U2GS_RequestHomeInfo", () => JobsE.Menu(m_game, "Home"));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestHomeInfo", () => HomeTestHelpers.Menu(m_game, "Home"));
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("HomeInfoPanel"), 3), m_game.Host.DescribeScreens());
             m_game.Server.Command("drop");
             Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ReconnectTipsPanel"), 10), m_game.Host.DescribeScreens());

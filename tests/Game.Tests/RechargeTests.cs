@@ -16,7 +16,7 @@ namespace Game.Tests
         {
             m_game = game;
             m_game.EnterWorld();
-            JobsE.CloseAll(game);
+            HomeTestHelpers.CloseAll(game);
         }
 
         private static Business Offer(byte id, string name, string platformId)
@@ -31,33 +31,33 @@ namespace Game.Tests
             on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673665u, m_bitValue = true });
             on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673656u, m_bitValue = true });
             m_game.Server.Broadcast(on);
-            JobsE.Menu(m_game, "Shop");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Menu(m_game, "Shop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Top up", m_game.Label("NewShopPanel/PanelOffset/ShopPanel/RechargeBtn/Label"));
             GS2U_BusinessInfo offers = new GS2U_BusinessInfo();
             offers.m_lists.Add(Offer(1, "A pouch of diamonds", "pay/diamond60"));
             offers.m_lists.Add(Offer(2, "A chest of diamonds", "pay/diamond300"));
             // The diamond "+" at the top opens the same screen; closing it returns to the shop.
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PublicUI/TopRight/Diamond/Add"));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestBusinessInfo", () => HomeTestHelpers.Click(m_game, "NewShopPanel/PublicUI/TopRight/Diamond/Add"));
             m_game.Server.Broadcast(offers);
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeMoney });
-            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, "RechargePanel/PanelOffset/List/Grid").Count == 2, 3), JobsE.Errors(m_game));
-            JobsE.Click(m_game, "RechargePanel/PublicUI/TopLeft/Close");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RechargePanel") && m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PanelOffset/ShopPanel/RechargeBtn"));
+            Assert.True(m_game.Host.RunUntil(() => HomeTestHelpers.Rows(m_game, "RechargePanel/PanelOffset/List/Grid").Count == 2, 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "RechargePanel/PublicUI/TopLeft/Close");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("RechargePanel") && m_game.IsOpen("NewShopPanel"), 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestBusinessInfo", () => HomeTestHelpers.Click(m_game, "NewShopPanel/PanelOffset/ShopPanel/RechargeBtn"));
             m_game.Server.Broadcast(offers);
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeMoney });
             List<GameObject> rows = null;
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "RechargePanel/PanelOffset/List/Grid")).Count == 2
-                && rows[1].transform.Find("Title").GetComponent<UILabel>().text == "A chest of diamonds", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, "RechargePanel/PanelOffset/List/Grid")).Count == 2
+                && rows[1].transform.Find("Title").GetComponent<UILabel>().text == "A chest of diamonds", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("A pouch of diamonds", rows[0].transform.Find("Title").GetComponent<UILabel>().text);
             Assert.Equal("Recharge", m_game.Label("RechargePanel/PublicUI/TopLeft/PageName")); // the screen's title
             Assert.Equal("300", rows[1].transform.Find("Diammond").GetComponent<UILabel>().text);
             Assert.Equal("Diamonds", rows[1].transform.Find("DiammondName").GetComponent<UILabel>().text); // the offer's numbers say what they are
             Assert.Equal("Bonus 10", rows[1].transform.Find("Give/Name").GetComponent<UILabel>().text + " " + rows[1].transform.Find("Give/Give").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
-            JobsE.ClickObject(m_game, rows[1].transform.Find("BuyBtn").gameObject);
-            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.ClickObject(m_game, rows[1].transform.Find("BuyBtn").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), HomeTestHelpers.Errors(m_game));
             m_game.Host.Seconds(1);
             Assert.Contains("diamond300", m_game.ServerLog.Substring(mark));
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
@@ -70,19 +70,19 @@ namespace Game.Tests
             on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673665u, m_bitValue = true });
             on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673656u, m_bitValue = true });
             m_game.Server.Broadcast(on);
-            JobsE.Menu(m_game, "Shop");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Menu(m_game, "Shop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), HomeTestHelpers.Errors(m_game));
             GS2U_BusinessInfo offers = new GS2U_BusinessInfo();
             offers.m_lists.Add(Offer(1, "A pouch of diamonds", "pay/diamond60"));
             offers.m_lists.Add(Offer(2, "A chest of diamonds", "pay/diamond300"));
-            JobsE.Sends(m_game, "U2GS_RequestBusinessInfo", () => JobsE.Click(m_game, "NewShopPanel/PublicUI/TopRight/Diamond/Add"));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestBusinessInfo", () => HomeTestHelpers.Click(m_game, "NewShopPanel/PublicUI/TopRight/Diamond/Add"));
             m_game.Server.Broadcast(offers);
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeMoney });
             // Each offer shows its own glow effect under its vfx node.
             List<GameObject> rows = null;
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "RechargePanel/PanelOffset/List/Grid")).Count == 2
-                && rows[0].transform.Find("vfx").childCount == 1 && rows[1].transform.Find("vfx").childCount == 1, 3), m_game.Host.DescribeScreens() + JobsE.Errors(m_game));
-            JobsE.Click(m_game, "RechargePanel/PublicUI/TopLeft/Close");
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, "RechargePanel/PanelOffset/List/Grid")).Count == 2
+                && rows[0].transform.Find("vfx").childCount == 1 && rows[1].transform.Find("vfx").childCount == 1, 3), m_game.Host.DescribeScreens() + HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "RechargePanel/PublicUI/TopLeft/Close");
         }
         private const string Two = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuTwo/";
         private const string Pages = "RechargeActivityPanel/Anchor/Pages/";
@@ -92,7 +92,7 @@ namespace Game.Tests
         {
             for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Two + "15") != null && m_game.Host.Find(Two + "15").activeInHierarchy, 2); i++)
                 m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
-            JobsE.Sends(m_game, "U2GS_QueryAngelInvestment", () => JobsE.Click(m_game, Two + "15"));
+            HomeTestHelpers.Sends(m_game, "U2GS_QueryAngelInvestment", () => HomeTestHelpers.Click(m_game, Two + "15"));
         }
 
         [Fact]
@@ -105,7 +105,7 @@ namespace Game.Tests
             OpenRechargeActivities();
             const string Rows = Pages + "CumulativeCharge/Rewards/List/Grid/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/Get/Text") == "Not reached"
-                && m_game.Host.Find(Rows + "Item0/Get").activeInHierarchy, 3), JobsE.Errors(m_game)); // the list shows once all its tiers are made
+                && m_game.Host.Find(Rows + "Item0/Get").activeInHierarchy, 3), HomeTestHelpers.Errors(m_game)); // the list shows once all its tiers are made
             Assert.Equal("Cumulative recharge", m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/0/Val"));
             Assert.Equal("Recharge [ffff00]100[-] diamonds in total", m_game.Label(Rows + "Item0/Text"));
             Assert.Equal("Claim", m_game.Label(Rows + "Item0/Get/Text"));
@@ -113,31 +113,31 @@ namespace Game.Tests
             Assert.Equal("Recharged in total", m_game.Label(Pages + "CumulativeCharge/panel/TotalName")); // the sum says what it counts
             Assert.Equal("Top up", m_game.Label(Pages + "CumulativeCharge/Recharge/Label"));
             // The tier's knight cell opens its knight reward: the title, the perks' words and two items.
-            JobsE.Click(m_game, Rows + "Item0/List/Grid/knight");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("KnightRewardPanel/Anchor/Name") == "Knight", 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Rows + "Item0/List/Grid/knight");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("KnightRewardPanel/Anchor/Name") == "Knight", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("1.Monster gold +5%", m_game.Label("KnightRewardPanel/Anchor/Power/List/Grid/Item/Desc"));
-            Assert.Equal(2, JobsE.Rows(m_game, "KnightRewardPanel/Anchor/Power/List/Grid").Count);
-            Assert.Equal(2, JobsE.Rows(m_game, "KnightRewardPanel/Anchor/Reward/List/Grid").Count);
-            JobsE.Click(m_game, "KnightRewardPanel/Anchor/Close");
+            Assert.Equal(2, HomeTestHelpers.Rows(m_game, "KnightRewardPanel/Anchor/Power/List/Grid").Count);
+            Assert.Equal(2, HomeTestHelpers.Rows(m_game, "KnightRewardPanel/Anchor/Reward/List/Grid").Count);
+            HomeTestHelpers.Click(m_game, "KnightRewardPanel/Anchor/Close");
             // The last tier lists its own two items and knight, whose reward is its own.
-            GameObject last = JobsE.Rows(m_game, Pages + "CumulativeCharge/Rewards/List/Grid").Find(t => Text(t, "Text") == "Recharge [ffff00]2000[-] diamonds in total");
+            GameObject last = HomeTestHelpers.Rows(m_game, Pages + "CumulativeCharge/Rewards/List/Grid").Find(t => Text(t, "Text") == "Recharge [ffff00]2000[-] diamonds in total");
             List<string> cells = new List<string>();
             Transform grid = last.transform.Find("List/Grid");
             for (int i = 0; i < grid.childCount; i++)
                 if (grid.GetChild(i).gameObject.activeSelf) cells.Add(grid.GetChild(i).name);
             Assert.Equal("10003 10006 knight", string.Join(" ", cells));
-            JobsE.ClickObject(m_game, last.transform.Find("List/Grid/knight").gameObject);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("KnightRewardPanel/Anchor/Name") == "Count", 3), JobsE.Errors(m_game));
-            JobsE.Click(m_game, "KnightRewardPanel/Anchor/Close");
+            HomeTestHelpers.ClickObject(m_game, last.transform.Find("List/Grid/knight").gameObject);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("KnightRewardPanel/Anchor/Name") == "Count", 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "KnightRewardPanel/Anchor/Close");
             int mark = m_game.Mark();
-            JobsE.Click(m_game, Rows + "Item0/Get");
-            Assert.True(m_game.WaitForClientMessage("U2GS_GetVipReward", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Rows + "Item0/Get");
+            Assert.True(m_game.WaitForClientMessage("U2GS_GetVipReward", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("U2GS_RechargeGettingEvent m_grade=1 m_type=0", m_game.ServerLog.Substring(mark));
             Any_UpdateVariant claimed = new Any_UpdateVariant();
             claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccChargePrizeLevel, m_value = 1 });
             claimed.m_updateVariantList.Add(new VariantInfo { m_index = (int)GameSetting_PlayerVarReadOnly.Player_AccCharge, m_value = 300 });
             m_game.Server.Broadcast(claimed);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Rows + "Item0/Geted").activeSelf && !m_game.Host.Find(Rows + "Item0/Get").activeSelf, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(Rows + "Item0/Geted").activeSelf && !m_game.Host.Find(Rows + "Item0/Get").activeSelf, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Claimed", m_game.Label(Rows + "Item0/Geted"));
         }
 
@@ -146,13 +146,13 @@ namespace Game.Tests
         /// <summary>The recharge screen's tab with these words, or null.</summary>
         private GameObject Tab(string name)
         {
-            return JobsE.Rows(m_game, Tabs).Find(t => t.transform.Find("Val").GetComponent<UILabel>().text == name);
+            return HomeTestHelpers.Rows(m_game, Tabs).Find(t => t.transform.Find("Val").GetComponent<UILabel>().text == name);
         }
 
         private void ClickTab(string name)
         {
-            Assert.True(m_game.Host.RunUntil(() => Tab(name) != null, 3), name + "; " + JobsE.Errors(m_game));
-            JobsE.ClickObject(m_game, Tab(name).transform.Find("Bg").gameObject);
+            Assert.True(m_game.Host.RunUntil(() => Tab(name) != null, 3), name + "; " + HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.ClickObject(m_game, Tab(name).transform.Find("Bg").gameObject);
         }
 
         private static string Text(GameObject row, string path)
@@ -178,47 +178,47 @@ namespace Game.Tests
             OpenRechargeActivities();
             ClickTab("Recharge suggestions");
             const string Suggest = Pages + "Suggest/";
-            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Suggest + "Reward2/List/Grid").Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => HomeTestHelpers.Rows(m_game, Suggest + "Reward2/List/Grid").Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Recharge [ffff00]300[-] diamonds for the first time to get:", m_game.Label(Suggest + "Reward1/Text"));
             Assert.Equal("Recharge [ffff00]1700[-] more diamonds within seven days to get:", m_game.Label(Suggest + "Reward2/Text"));
-            List<GameObject> firsts = JobsE.Rows(m_game, Suggest + "Reward1/List/Grid");
+            List<GameObject> firsts = HomeTestHelpers.Rows(m_game, Suggest + "Reward1/List/Grid");
             Assert.Equal(3, firsts.Count);
             Assert.Equal("Diamond Pouch", Text(firsts[0], "Desc"));
             Assert.Equal("Small Health Potion", Text(firsts[1], "Desc"));
             Assert.Equal("10003", firsts[2].transform.Find("Icon").GetChild(0).name);
-            Assert.Equal("10006", JobsE.Rows(m_game, Suggest + "Reward2/List/Grid")[1].name);
+            Assert.Equal("10006", HomeTestHelpers.Rows(m_game, Suggest + "Reward2/List/Grid")[1].name);
             Assert.True(m_game.Host.RunUntil(() => (m_game.Label(Suggest + "Time") ?? "").StartsWith("[ff0000]6[-] days"), 3), m_game.Label(Suggest + "Time"));
 
             ClickTab("Seven-day recharge");
             const string Seven = Pages + "FirstCharge/";
             List<GameObject> tiers = null;
-            Assert.True(m_game.Host.RunUntil(() => (tiers = JobsE.Rows(m_game, Seven + "Rewards/List/Grid")).Count == 3
-                && tiers[2].transform.Find("Get").gameObject.activeSelf, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (tiers = HomeTestHelpers.Rows(m_game, Seven + "Rewards/List/Grid")).Count == 3
+                && tiers[2].transform.Find("Get").gameObject.activeSelf, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Recharge 1700 more diamonds within seven days for an extra reward.", m_game.Label(Seven + "Desc"));
             Assert.Equal("[00ff00]60[-]", m_game.Label(Seven + "Recharged"));
             Assert.Equal("Recharged within seven days", m_game.Label(Seven + "RechargedName"));
             Assert.Equal("Recharge [ffff00]6[-] diamonds", Text(tiers[0], "Text"));
             Assert.Equal("Claim", Text(tiers[0], "Get/Text"));
             Assert.Equal("Not enough recharged", Text(tiers[2], "Get/Text"));
-            Assert.Equal(2, JobsE.Rows(m_game, Seven + "Rewards/List/Grid/Item0/List/Grid").Count);
+            Assert.Equal(2, HomeTestHelpers.Rows(m_game, Seven + "Rewards/List/Grid/Item0/List/Grid").Count);
             int mark = m_game.Mark();
-            JobsE.ClickObject(m_game, tiers[0].transform.Find("Get").gameObject);
-            Assert.True(m_game.WaitForClientMessage("U2GS_RechargeGettingEvent", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.ClickObject(m_game, tiers[0].transform.Find("Get").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_RechargeGettingEvent", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("U2GS_RechargeGettingEvent m_grade=1 m_type=1", m_game.ServerLog.Substring(mark));
             FirstWeekState(60, 1);
-            Assert.True(m_game.Host.RunUntil(() => tiers[0].transform.Find("Geted").gameObject.activeSelf && !tiers[0].transform.Find("Get").gameObject.activeSelf, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => tiers[0].transform.Find("Geted").gameObject.activeSelf && !tiers[0].transform.Find("Get").gameObject.activeSelf, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Claim", Text(tiers[1], "Get/Text"));
 
             ClickTab("First recharge gift"); // its tier (the first) is claimed: the gift reads Claimed
             const string Gift = Pages + "RechargeFirstPanel/";
-            Assert.True(m_game.Host.RunUntil(() => JobsE.Rows(m_game, Gift + "Reward/List/Grid").Count == 2, 3), JobsE.Errors(m_game));
-            Assert.Equal("10001", JobsE.Rows(m_game, Gift + "Reward/List/Grid")[1].name);
+            Assert.True(m_game.Host.RunUntil(() => HomeTestHelpers.Rows(m_game, Gift + "Reward/List/Grid").Count == 2, 3), HomeTestHelpers.Errors(m_game));
+            Assert.Equal("10001", HomeTestHelpers.Rows(m_game, Gift + "Reward/List/Grid")[1].name);
             Assert.Equal("Recharge any amount to get the first-recharge gift.", m_game.Label(Gift + "txtDescription"));
             Assert.True(m_game.Host.Find(Gift + "Buy/Geted").activeSelf && !m_game.Host.Find(Gift + "GetAll").activeSelf);
 
             ClickTab("Daily recharge");
             List<GameObject> days = null;
-            Assert.True(m_game.Host.RunUntil(() => (days = JobsE.Rows(m_game, Pages + "RechargeDay/Rewards/List/Grid")).Count == 1, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (days = HomeTestHelpers.Rows(m_game, Pages + "RechargeDay/Rewards/List/Grid")).Count == 1, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("0/60", Text(days[0], "LeftInfo/Text"));
             Assert.Equal("Recharge 60 diamonds in total", Text(days[0], "Prompt"));
             Assert.Equal("Not reached", Text(days[0], "LeftInfo/NotGet/Label"));
@@ -229,26 +229,26 @@ namespace Game.Tests
                 || GameTime.beginAt.AddSeconds(turn).DayOfWeek == System.DayOfWeek.Wednesday) turn += 86400;
             System.DayOfWeek day = GameTime.beginAt.AddSeconds(turn).DayOfWeek;
             m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)turn });
-            Assert.True(m_game.Host.RunUntil(() => (days = JobsE.Rows(m_game, Pages + "RechargeDay/Rewards/List/Grid")).Count == 1
-                && days[0].name == (day == System.DayOfWeek.Sunday ? 7 : (int)day).ToString(), 8), day + " " + days[0].name + JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (days = HomeTestHelpers.Rows(m_game, Pages + "RechargeDay/Rewards/List/Grid")).Count == 1
+                && days[0].name == (day == System.DayOfWeek.Sunday ? 7 : (int)day).ToString(), 8), day + " " + days[0].name + HomeTestHelpers.Errors(m_game));
             Assert.Equal("0/60", Text(days[0], "LeftInfo/Text"));
             m_game.Server.Broadcast(new GS2U_SyncServerTime { m_time = (uint)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             Assert.True(m_game.Host.RunUntil(() => GameTime.GetCurTime <= (ulong)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 1, 3));
 
             // Past the role's first week the three first-week tabs are gone.
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
             PropSyncItem created = new PropSyncItem { m_type = (int)RolebaseAttribute.PriProp_RoleCreateTime, m_value = (long)GameTime.GetCurTime - 8 * 86400 };
             GS2U_PropSync old = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             old.m_props.Add(created);
             m_game.Server.Broadcast(old);
             OpenRechargeActivities();
-            Assert.True(m_game.Host.RunUntil(() => Tab("Daily recharge") != null, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Tab("Daily recharge") != null, 3), HomeTestHelpers.Errors(m_game));
             Assert.Null(Tab("Recharge suggestions"));
             Assert.Null(Tab("Seven-day recharge"));
             Assert.Null(Tab("First recharge gift"));
             created.m_value = (long)GameTime.GetCurTime;
             m_game.Server.Broadcast(old);
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
         }
 
         /// <summary>The server's operator activity of this type, running until `end`.</summary>
@@ -265,11 +265,11 @@ namespace Game.Tests
             OpenRechargeActivities();
             m_game.Server.Broadcast(Operator(1, "Spring recharge", GameTime.GetCurTime + 3));
             m_game.Server.Broadcast(Operator(4, "Daily spending", GameTime.GetCurTime + 3));
-            Assert.True(m_game.Host.RunUntil(() => Tab("Spring recharge") != null && Tab("Daily spending") != null, 2), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Tab("Spring recharge") != null && Tab("Daily spending") != null, 2), HomeTestHelpers.Errors(m_game));
             Assert.NotNull(Tab("Cumulative recharge"));
             Assert.NotNull(Tab("Recharge suggestions"));
             // Both end: their tabs go.
-            Assert.True(m_game.Host.RunUntil(() => Tab("Spring recharge") == null && Tab("Daily spending") == null, 8), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Tab("Spring recharge") == null && Tab("Daily spending") == null, 8), HomeTestHelpers.Errors(m_game));
         }
 
         /// <summary>The operator activity on show ends: its page goes and the cumulative page shows.</summary>
@@ -281,11 +281,11 @@ namespace Game.Tests
             ClickTab("Daily spending");
             Transform pages = m_game.Host.Find("RechargeActivityPanel/Anchor/Pages").transform;
             RechargeOpteratorActivity page = null;
-            Assert.True(m_game.Host.RunUntil(() => (page = pages.GetComponentInChildren<RechargeOpteratorActivity>()) != null, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (page = pages.GetComponentInChildren<RechargeOpteratorActivity>()) != null, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal(4, page.type);
             Assert.False(m_game.Host.Find(Pages + "CumulativeCharge").activeSelf);
             Assert.True(m_game.Host.RunUntil(() => pages.GetComponentInChildren<RechargeOpteratorActivity>() == null
-                && m_game.Host.Find(Pages + "CumulativeCharge").activeSelf, 8), JobsE.Errors(m_game));
+                && m_game.Host.Find(Pages + "CumulativeCharge").activeSelf, 8), HomeTestHelpers.Errors(m_game));
             Assert.Null(Tab("Daily spending"));
         }
 
@@ -297,23 +297,23 @@ namespace Game.Tests
             list.m_lists.Add(new AngelInvestmentData { m_id = 2, m_isCanGet = false, m_leftNumber = 4 });
             list.m_lists.Add(new AngelInvestmentData { m_id = 3, m_isCanGet = false, m_leftNumber = 1 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/1/Val") == "Angel investment", 3), JobsE.Errors(m_game));
-            JobsE.Sends(m_game, "U2GS_QueryAngelInvestment", () => JobsE.Click(m_game, "RechargeActivityPanel/Anchor/Activities/List/Grid/1/Bg"));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeActivityPanel/Anchor/Activities/List/Grid/1/Val") == "Angel investment", 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Sends(m_game, "U2GS_QueryAngelInvestment", () => HomeTestHelpers.Click(m_game, "RechargeActivityPanel/Anchor/Activities/List/Grid/1/Bg"));
             m_game.Server.Broadcast(list);
             const string Rows = Pages + "AngelInvestment/Grid/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/LblGeted") == "4 returns left", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "Item0(Clone)/LblGeted") == "4 returns left", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Rows + "Item0/LblName"));
             Assert.Equal("100", m_game.Label(Rows + "Item0/LblCost"));
             Assert.Equal("Buy", m_game.Label(Rows + "Item0/BtnBuy/Lbl"));
-            JobsE.Click(m_game, Rows + "Item0/BtnBuy");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 5 x Small Health Potion?", 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Rows + "Item0/BtnBuy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 5 x Small Health Potion?", 3), HomeTestHelpers.Errors(m_game));
             int mark = m_game.Mark();
-            JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
-            Assert.True(m_game.WaitForClientMessage("U2GS_AngelInvestment", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_AngelInvestment", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_id=1", m_game.ServerLog.Substring(mark));
-            JobsE.Click(m_game, Pages + "AngelInvestment/BtnBuyAll"); // buying every investment asks in the shop's words
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Confirm the purchase?", 3), JobsE.Errors(m_game));
-            JobsE.Sends(m_game, "U2GS_AngelInvestment m_id=0", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            HomeTestHelpers.Click(m_game, Pages + "AngelInvestment/BtnBuyAll"); // buying every investment asks in the shop's words
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Confirm the purchase?", 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Sends(m_game, "U2GS_AngelInvestment m_id=0", () => HomeTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
         }
         /// <summary>Opens Welfare from the top-right menu's first row, then one of its tabs.</summary>
         private void OpenWelfareTab(string tab)
@@ -321,9 +321,9 @@ namespace Game.Tests
             const string Welfare = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuOne/2";
             for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Welfare) != null && m_game.Host.Find(Welfare).activeInHierarchy, 2); i++)
                 m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
-            JobsE.Click(m_game, Welfare);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("NewWelfarePanel/Anchor/Tabs/" + tab) != null, 3), JobsE.Errors(m_game));
-            JobsE.Click(m_game, "NewWelfarePanel/Anchor/Tabs/" + tab);
+            HomeTestHelpers.Click(m_game, Welfare);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("NewWelfarePanel/Anchor/Tabs/" + tab) != null, 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "NewWelfarePanel/Anchor/Tabs/" + tab);
         }
 
         /// <summary>The server's month card state: begin and end times, level and claimed days.</summary>
@@ -345,21 +345,21 @@ namespace Game.Tests
             m_game.Server.Broadcast(money);
             MonthCardState(0, 0, 0);
             OpenWelfareTab("MonthCard");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("A month card gives rewards every day for 30 days.", m_game.Label("RechargeMonthCard/Scroll/Desc"));
             Assert.Equal("300 diamonds", m_game.Label("RechargeMonthCard/Info/FirstDay/Desc"));
             Assert.Equal("3200 diamonds in all", m_game.Label("RechargeMonthCard/Info/Total/Desc"));
             Assert.False(m_game.Host.Find("RechargeMonthCard/Rewards/Get").activeSelf);
             Assert.Equal("Buy", m_game.Label("RechargeMonthCard/Buy/Text")); // the button's words
-            JobsE.Click(m_game, "RechargeMonthCard/Buy");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy a month card for 300 diamonds?", 3), JobsE.Errors(m_game));
-            JobsE.Sends(m_game, "U2GS_Buy4System m_costID=1 m_number=1", () => JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+            HomeTestHelpers.Click(m_game, "RechargeMonthCard/Buy");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy a month card for 300 diamonds?", 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Sends(m_game, "U2GS_Buy4System m_costID=1 m_number=1", () => HomeTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
             int begin = (int)GameTime.GetCurTime - 86500;
             MonthCardState(begin, begin + 30 * 86400, 1);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Time") == "28 days left", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Time") == "28 days left", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("1 level", m_game.Label("RechargeMonthCard/Level/LVFrom"));
             Assert.Equal("Claim", m_game.Label("RechargeMonthCard/Rewards/Get/Text"));
-            JobsE.Sends(m_game, "U2GS_MonthCardGettingEvent m_type=3", () => JobsE.Click(m_game, "RechargeMonthCard/Rewards/Get"));
+            HomeTestHelpers.Sends(m_game, "U2GS_MonthCardGettingEvent m_type=3", () => HomeTestHelpers.Click(m_game, "RechargeMonthCard/Rewards/Get"));
         }
 
         [Fact]
@@ -375,26 +375,26 @@ namespace Game.Tests
                 cards.m_lists.Add(new Business { m_activityType = (byte)OperationActivity.OperationActivityType.VipCard, m_id = id, m_name = "VIP card", m_des = "VIP card", m_platformItemID = id == 50002 ? "pay/vip68" : "pay/vip30", m_claimNum = 1, m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400 });
             m_game.Server.Broadcast(cards);
             OpenWelfareTab("VIPCard");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("VipCard/Vip2/Tips") == "Worth 680 diamonds", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("VipCard/Vip2/Tips") == "Worth 680 diamonds", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("[A6A6A6]Silver card[-][A6A6A6] (30 days)[-]", m_game.Label("VipCard/Vip2/Name"));
             Assert.Equal("Worth 300 diamonds", m_game.Label("VipCard/Vip1/Tips"));
             Assert.Equal("Extra copy sweeps: 2", m_game.Label("VipCard/Vip2/Info/lab0"));
             Assert.Equal("Buy for 68", m_game.Label("VipCard/Vip2/Buy/label"));
             int mark = m_game.Mark();
-            JobsE.Click(m_game, "VipCard/Vip2/Buy");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "VipCard/Vip2/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), HomeTestHelpers.Errors(m_game));
             m_game.Host.Seconds(1);
             Assert.Contains("vip68", m_game.ServerLog.Substring(mark));
             Assert.Contains("billing not available", m_game.ServerLog.Substring(mark));
             Assert.DoesNotContain("U2GS_RequestRecharge ", m_game.ServerLog.Substring(mark));
             mark = m_game.Mark(); // the bronze card goes to payment too
-            JobsE.Click(m_game, "VipCard/Vip1/Buy");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "VipCard/Vip1/Buy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RecClientEvent", mark), HomeTestHelpers.Errors(m_game));
             m_game.Host.Seconds(1);
             Assert.Contains("vip30", m_game.ServerLog.Substring(mark));
-            JobsE.Click(m_game, "VipCard/Vip2/Detail");
+            HomeTestHelpers.Click(m_game, "VipCard/Vip2/Detail");
             List<GameObject> effects = null;
-            Assert.True(m_game.Host.RunUntil(() => (effects = JobsE.Rows(m_game, "VipDetailPanel/Anchor/Offset/List")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (effects = HomeTestHelpers.Rows(m_game, "VipDetailPanel/Anchor/Offset/List")).Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Sell on the market", effects[1].GetComponent<UILabel>().text);
         }
         [Fact]
@@ -410,16 +410,16 @@ namespace Game.Tests
             m_game.Server.Broadcast(new GS2U_SignIn());
             int mark = m_game.Mark();
             OpenWelfareTab("GloryPraise");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestBusinessInfo", mark), JobsE.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestBusinessInfo", mark), HomeTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.GloryPraise, m_claimGold = 150 });
             List<GameObject> rows = null;
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "WelfarePanel/Anchor/GloryPraise/Rewards/List")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, "WelfarePanel/Anchor/GloryPraise/Rewards/List")).Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Recharge 100 diamonds (150/100)", rows[0].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.Equal("Recharge 500 diamonds (150/500)", rows[1].transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text);
             Assert.False(rows[1].transform.Find("LeftInfo/NotGet").gameObject.activeSelf);
             Assert.Equal("Claim", rows[0].transform.Find("LeftInfo/NotGet/Label").GetComponent<UILabel>().text); // the rows' words
             Assert.Equal("Not reached", rows[1].transform.Find("LeftInfo/CanGet/Label").GetComponent<UILabel>().text);
-            JobsE.Sends(m_game, "U2GS_RequestGetGift m_id=1", () => JobsE.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestGetGift m_id=1", () => HomeTestHelpers.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject));
         }
 
         [Fact]
@@ -434,15 +434,15 @@ namespace Game.Tests
             }
             OpenWelfareTab("OperatorActivity");
             const string Page = "WelfarePanel/Anchor/1/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "0/3", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "0/3", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Potion exchange", m_game.Label("NewWelfarePanel/Anchor/Tabs/OperatorActivity/Label"));
             Assert.Equal("Trade potions", m_game.Label(Page + "Title"));
             Assert.Equal("Exchange: potions for potions", m_game.Label(Page + "Desc"));
             Assert.Equal("4", m_game.Label(Page + "List/Grid/Item0(Clone)/List/Grid/10001/Num"));
             Assert.Equal("Exchange", m_game.Label(Page + "List/Grid/Item0(Clone)/Exchange/Cur")); // the button's words
-            JobsE.Sends(m_game, "U2GS_OperateExchange m_exchangeID=2", () => JobsE.Click(m_game, Page + "List/Grid/Item0(Clone)/Exchange"));
+            HomeTestHelpers.Sends(m_game, "U2GS_OperateExchange m_exchangeID=2", () => HomeTestHelpers.Click(m_game, Page + "List/Grid/Item0(Clone)/Exchange"));
             m_game.Server.Broadcast(new GS2U_OperateExchangeAck { m_exchangeID = 2 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "1/3", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Page + "List/Grid/Item0(Clone)/Cur") == "1/3", 3), HomeTestHelpers.Errors(m_game));
         }
     }
 }

@@ -28,9 +28,9 @@ namespace Game.Tests
                 m_game.Server.Broadcast(runes);
             });
             m_game.Host.Seconds(0.5f);
-            JobsD.Menu<RunePanel>(m_game, "Rune");
+            CharacterTestHelpers.Menu<RunePanel>(m_game, "Rune");
             Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
-            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 8, 3), "bag cells: " + grid.childCount + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 8, 3), "bag cells: " + grid.childCount + CharacterTestHelpers.Errors(m_game));
             m_game.Host.Frames(2);
         }
 
@@ -70,7 +70,7 @@ namespace Game.Tests
                 list.m_runeList.Add(guard);
             }
             OpenPanel(list);
-            JobsD.Click(m_game, "RunePanel/Tab/" + tab);
+            CharacterTestHelpers.Click(m_game, "RunePanel/Tab/" + tab);
         }
 
         private void ClickBagRune(int index)
@@ -95,27 +95,27 @@ namespace Game.Tests
         public void ForgeARune()
         {
             TwoBagRunes("Cast");
-            JobsD.Click(m_game, "RunePanel/Pages/Cast/BackBtn"); // the Forge tab tapped directly: Back shows the Role tab, whose bag rune's tips offer to forge it
-            Assert.True(m_game.Host.Find("RunePanel/Tab/Player").GetComponent<UIToggle>().value, JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Cast/BackBtn"); // the Forge tab tapped directly: Back shows the Role tab, whose bag rune's tips offer to forge it
+            Assert.True(m_game.Host.Find("RunePanel/Tab/Player").GetComponent<UIToggle>().value, CharacterTestHelpers.Errors(m_game));
             ClickBagRune(BagIndex(7001));
             Assert.Equal("Forge", m_game.Label("RuneTips/BtnCast/Label"));
-            JobsD.Click(m_game, "RuneTips/BtnCast");
+            CharacterTestHelpers.Click(m_game, "RuneTips/BtnCast");
             Assert.True(m_game.Host.Find("RunePanel/Tab/Cast").GetComponent<UIToggle>().value);
-            JobsD.Click(m_game, "RunePanel/Pages/Cast/LeftRuneItem2");
+            CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Cast/LeftRuneItem2");
             ClickBagRune(BagIndex(7003)); // the guard rune is refused with the tip, worded for the forge as for the smelt
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Only a rune of the same type as the chosen one can be put in."), 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Only a rune of the same type as the chosen one can be put in."), 3), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             ClickBagRune(BagIndex(7002));
             // The forge costs 200 gold (rune_smeltcost, the material's quality 0), red while the hero has none; a forge is refused with the tip.
             Assert.Equal("[ff0000]200[-]", m_game.Label("RunePanel/Pages/Cast/LblCost"));
             int mark = m_game.Mark();
-            JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Not enough gold."), 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Cast/BtnDo");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains("Not enough gold."), 3), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
             Assert.DoesNotContain("U2GS_RuneCast", m_game.ServerLog.Substring(mark));
             var gold = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             gold.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Gold, m_value = 500 });
             m_game.Server.Broadcast(gold);
-            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Gold) == 500, 5), JobsD.Errors(m_game));
-            JobsD.Sends(m_game, "U2GS_RuneCast", () => JobsD.Click(m_game, "RunePanel/Pages/Cast/BtnDo"));
+            Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Gold) == 500, 5), CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Sends(m_game, "U2GS_RuneCast", () => CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Cast/BtnDo"));
             var ack = new GS2U_RuneCastAck();
             var cast = new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 1 };
             cast.m_randProps.Add(new RandProp { m_indexNumber = 3, m_prop = new PropInfo { m_prop = 140, m_value = 0.05f, m_calcType = 1 } }); // a rate
@@ -124,7 +124,7 @@ namespace Game.Tests
             ack.m_runeList.Add(new RuneInfo { m_runeUID = 7002, m_runeID = 100001, m_level = 1 });
             m_game.Server.Broadcast(ack);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") == "Hit\nPhysical attack\n", 5),
-                m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") + JobsD.Errors(m_game));
+                m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl2") + CharacterTestHelpers.Errors(m_game));
             Assert.Equal("5%\n30\n", m_game.Label("RunePanel/Pages/Cast/SpAtt1/Lbl3"));
         }
 
@@ -132,14 +132,14 @@ namespace Game.Tests
         public void SmeltRunes()
         {
             TwoBagRunes("Melt");
-            JobsD.Click(m_game, "RunePanel/Tab/Player");
+            CharacterTestHelpers.Click(m_game, "RunePanel/Tab/Player");
             ClickBagRune(BagIndex(7002)); // the rune smelted away below is first put on the Forge page, then Back
-            JobsD.Click(m_game, "RuneTips/BtnCast");
-            JobsD.Click(m_game, "RunePanel/Pages/Cast/BackBtn");
+            CharacterTestHelpers.Click(m_game, "RuneTips/BtnCast");
+            CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Cast/BackBtn");
             Assert.True(m_game.Host.Find("RunePanel/Tab/Player").GetComponent<UIToggle>().value); // a bag rune's tips offer to smelt into it
             ClickBagRune(0);
             Assert.Equal("Smelt", m_game.Label("RuneTips/BtnMelt/Label"));
-            JobsD.Click(m_game, "RuneTips/BtnMelt");
+            CharacterTestHelpers.Click(m_game, "RuneTips/BtnMelt");
             Assert.True(m_game.Host.Find("RunePanel/Tab/Melt").GetComponent<UIToggle>().value);
             ClickBagRune(1);
             Assert.Equal("50[00ff00](+60)[-]/100", m_game.Label("RunePanel/Pages/Melt/SpProgress/Label")); // the eaten rune's exp lifts it to level 2
@@ -149,16 +149,16 @@ namespace Game.Tests
             Transform props = m_game.Host.Find("RunePanel/Pages/Melt/SpAtt/List").transform;
             Assert.Equal("Health 100[00ff00]▶110[-]", props.GetChild(0).Find("LblDesc").GetComponent<UILabel>().text + " " + props.GetChild(0).Find("LblValue").GetComponent<UILabel>().text);
             Assert.Equal("Physical attack 30[00ff00]▶33[-]", props.GetChild(1).Find("LblDesc").GetComponent<UILabel>().text + " " + props.GetChild(1).Find("LblValue").GetComponent<UILabel>().text);
-            JobsD.Sends(m_game, "U2GS_RuneMelt", () => JobsD.Click(m_game, "RunePanel/Pages/Melt/BtnDo"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_RuneMelt", () => CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Melt/BtnDo"));
             var ack = new GS2U_RuneMeltAck(); // the second rune is eaten, the first grows
             ack.m_deleteUIDs.Add(7002);
             ack.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_level = 2 });
             m_game.Server.Broadcast(ack);
             Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
-            Assert.True(m_game.Host.RunUntil(() => grid.GetChild(0).Find("LblLv").GetComponent<UILabel>().text == "LV.2", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => grid.GetChild(0).Find("LblLv").GetComponent<UILabel>().text == "LV.2", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("", grid.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // the eaten rune left the bag
             int errors = m_game.GameErrors.Length; // Back forgets the eaten rune put on the Forge page
-            JobsD.Click(m_game, "RunePanel/Pages/Melt/BackBtn");
+            CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Melt/BackBtn");
             Assert.True(m_game.Host.Find("RunePanel/Tab/Player").GetComponent<UIToggle>().value);
             Assert.Equal("", m_game.ErrorsSince(errors));
             Assert.Equal("", m_game.Label("RunePanel/Pages/Cast/LeftRuneItem1/LblLv")); // the Forge page's slot is empty
@@ -170,13 +170,13 @@ namespace Game.Tests
             Runes(0);
             ClickBagRune(0); // one rune, from its tips
             Assert.Equal("Inlay", m_game.Label("RuneTips/BtnXQ/Label"));
-            JobsD.Sends(m_game, "RuneEmbedOn", () => JobsD.Click(m_game, "RuneTips/BtnXQ"));
-            JobsD.Sends(m_game, "RuneEmbedOn", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnTJXQ"));
+            CharacterTestHelpers.Sends(m_game, "RuneEmbedOn", () => CharacterTestHelpers.Click(m_game, "RuneTips/BtnXQ"));
+            CharacterTestHelpers.Sends(m_game, "RuneEmbedOn", () => CharacterTestHelpers.Click(m_game, "RunePanel/BgBag/BtnTJXQ"));
             var on = new GS2U_RuneEmbedOnAck();
             on.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = 1, m_level = 1 });
             on.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 100002, m_pos = 1, m_level = 1 });
             m_game.Server.Broadcast(on);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem2/LblLv") == "LV.1", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem2/LblLv") == "LV.1", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("LV.1", m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv"));
         }
 
@@ -186,15 +186,15 @@ namespace Game.Tests
             Runes(1);
             const string NoRune = "RunePanel/Pages/Player/LblNoRuneTips";
             Assert.False(m_game.Host.Find(NoRune).activeInHierarchy); // the worn runes' properties in its place
-            JobsD.Click(m_game, "RunePanel/Pages/Player/LeftRuneItem1"); // one rune, from its tips
+            CharacterTestHelpers.Click(m_game, "RunePanel/Pages/Player/LeftRuneItem1"); // one rune, from its tips
             Assert.Equal("Take off", m_game.Label("RuneTips/BtnXX/Label"));
-            JobsD.Sends(m_game, "U2GS_RuneEmbedOff", () => JobsD.Click(m_game, "RuneTips/BtnXX"));
-            JobsD.Sends(m_game, "U2GS_RuneEmbedOff", () => JobsD.Click(m_game, "RunePanel/BgBag/BtnQBXX"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_RuneEmbedOff", () => CharacterTestHelpers.Click(m_game, "RuneTips/BtnXX"));
+            CharacterTestHelpers.Sends(m_game, "U2GS_RuneEmbedOff", () => CharacterTestHelpers.Click(m_game, "RunePanel/BgBag/BtnQBXX"));
             var off = new GS2U_RuneEmbedOffAck();
             off.m_runeList.Add(new RuneInfo { m_runeUID = 7001, m_runeID = 100001, m_pos = 0, m_level = 1 });
             off.m_runeList.Add(new RuneInfo { m_runeUID = 7003, m_runeID = 100002, m_pos = 0, m_level = 1 });
             m_game.Server.Broadcast(off);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv") == "", 5), JobsD.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RunePanel/Pages/Player/LeftRuneItem1/LblLv") == "", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("LV.1", m_game.Host.Find("RunePanel/BgBag/Grid").transform.GetChild(1).Find("LblLv").GetComponent<UILabel>().text); // both back in the bag
             Assert.True(m_game.Host.Find(NoRune).activeInHierarchy);
             Assert.Equal("No runes put in yet.", m_game.Label(NoRune));
@@ -204,16 +204,16 @@ namespace Game.Tests
         public void ComposeARune()
         {
             m_game.EnterWorld();
-            JobsD.Menu<ResourceMakePanel>(m_game, "ResourceMake_Item");
-            JobsD.Click(m_game, "ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Runes");
+            CharacterTestHelpers.Menu<ResourceMakePanel>(m_game, "ResourceMake_Item");
+            CharacterTestHelpers.Click(m_game, "ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Runes");
             const string List = "ResourceMakePanel/PanelOffset/Content/Runes/ItemList/Panel/List/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(List + "p_2/Name") == "Rune stones", 3), m_game.Host.DescribeScreens() + JobsD.Errors(m_game));
-            JobsD.Click(m_game, List + "p_2"); // the header opens its recipes
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(List + "p_2/Name") == "Rune stones", 3), m_game.Host.DescribeScreens() + CharacterTestHelpers.Errors(m_game));
+            CharacterTestHelpers.Click(m_game, List + "p_2"); // the header opens its recipes
             Assert.Equal("Force Rune Stone", m_game.Label(List + "3/Name"));
             Assert.Equal("Guard Rune Stone", m_game.Label(List + "4/Name"));
-            JobsD.Click(m_game, List + "4");
+            CharacterTestHelpers.Click(m_game, List + "4");
             Assert.Equal("[ff0000]0[-]/3", m_game.Label("ResourceMakePanel/PanelOffset/Content/Runes/Detail/NeedMaterial/0/Item(Clone)/Num"));
-            JobsD.Click(m_game, "ResourceMakePanel/PublicUI/TopLeft/Close");
+            CharacterTestHelpers.Click(m_game, "ResourceMakePanel/PublicUI/TopLeft/Close");
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Game.Tests
         {
             m_game = game;
             m_game.EnterWorld();
-            JobsE.CloseAll(game);
+            HomeTestHelpers.CloseAll(game);
         }
 
         [Fact, NoGameErrors]
@@ -25,61 +25,61 @@ namespace Game.Tests
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 500 });
             m_game.Server.Broadcast(money);
-            JobsE.Sends(m_game, "U2GS_MallInfo", () => JobsE.Menu(m_game, "Shop"));
+            HomeTestHelpers.Sends(m_game, "U2GS_MallInfo", () => HomeTestHelpers.Menu(m_game, "Shop"));
             GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 3 };
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 1, m_itemid = 10001, m_gold = 10, m_rebate = 100, m_mainmenu = 1, m_limitType = 1, m_leftcount = 5, m_leftcountMax = 5, m_sortNumber = 1 });
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 2, m_itemid = 10002, m_gold = 20, m_rebate = 100, m_mainmenu = 1, m_limitType = 1, m_leftcount = 5, m_leftcountMax = 5, m_sortNumber = 2 });
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 3, m_itemid = 10003, m_gold = 50, m_rebate = 80, m_mainmenu = 2, m_sortNumber = 3 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/Name") == "Small Mana Potion", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Shop Daily offers Materials", m_game.Label("NewShopPanel/PublicUI/TopLeft/PageName") + " " // the title and the tabs' words
                 + m_game.Label(Shop + "Option/1/Label") + " " + m_game.Label(Shop + "Option/2/Label"));
-            JobsE.Click(m_game, Shop + "Option/2");
+            HomeTestHelpers.Click(m_game, Shop + "Option/2");
             Assert.Equal("Experience Book", m_game.Label(Shop + "List/0/Name"));
             Assert.Equal("80% of the price", m_game.Label(Shop + "List/0/Type/Value"));
             // The buy box names the good in its quality's colour, as the mall's row does: the book green.
-            JobsE.Click(m_game, Shop + "List/0");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Shop + "List/0");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal(global::Goods.GoodsValue.GetColor(1), m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
             Assert.Equal(m_game.Host.Find(Shop + "List/0/Name").GetComponent<UILabel>().color, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
-            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd"); // a good of no limit: more than one
+            HomeTestHelpers.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd"); // a good of no limit: more than one
             Assert.Equal("2", m_game.Label("ShopDetailPanel/Anchor/Count"));
-            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
+            HomeTestHelpers.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
             Assert.False(m_game.Host.Find(Shop + "Option/1").GetComponent<UIToggle>().value);
-            JobsE.Click(m_game, Shop + "Option/1");
+            HomeTestHelpers.Click(m_game, Shop + "Option/1");
             Assert.Equal("Small Health Potion", m_game.Label(Shop + "List2/0/Name"));
             Assert.Equal("VIP card: daily goods bonus 100%", m_game.Label(Shop + "Static2/Tips"));
-            JobsE.Click(m_game, Shop + "List2/1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Small Mana Potion", 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Shop + "List2/1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Small Mana Potion", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal(Color.white, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color); // a plain good, white
-            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd");
+            HomeTestHelpers.Click(m_game, "ShopDetailPanel/Anchor/BtnAdd");
             Assert.Equal("40", m_game.Label("ShopDetailPanel/Anchor/Total"));
             Assert.Equal("Buy", m_game.Label("ShopDetailPanel/Anchor/BtnBuy/Label"));
             int mark = m_game.Mark();
-            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
-            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_db_id=2 m_itemid=10002 m_itemnum=2 m_moneytype=3", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 2 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "3/5", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "3/5", 3), HomeTestHelpers.Errors(m_game));
             // The last three bought elsewhere: the good sold out gets the tip and no request.
             m_game.Server.Broadcast(new GS2U_MallBuyResult { m_db_id = 2, m_buyCount = 3 });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "0/5", 3), JobsE.Errors(m_game));
-            JobsE.Click(m_game, Shop + "List2/1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Shop + "List2/1/limitCount") == "0/5", 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Shop + "List2/1");
             mark = m_game.Mark();
-            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
-            Assert.True(JobsE.Prompted(m_game, "Sold out."), m_game.Host.DescribeScreens() + JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
+            Assert.True(HomeTestHelpers.Prompted(m_game, "Sold out."), m_game.Host.DescribeScreens() + HomeTestHelpers.Errors(m_game));
             Assert.False(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark, 1f));
-            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
+            HomeTestHelpers.Click(m_game, "ShopDetailPanel/Anchor/BtnClose");
             // A good dearer than the purse sends the player to the ways of getting diamonds: the recharge screen.
             money.m_props[0].m_value = 5;
             m_game.Server.Broadcast(money);
             Assert.True(m_game.Host.RunUntil(() => PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Diamond) == 5, 3));
-            JobsE.Click(m_game, Shop + "List2/0");
+            HomeTestHelpers.Click(m_game, Shop + "List2/0");
             const string Way = "ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Way + "/Label") == "Recharge Events", 3), m_game.Host.DescribeScreens() + JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Way + "/Label") == "Recharge Events", 3), m_game.Host.DescribeScreens() + HomeTestHelpers.Errors(m_game));
             Assert.Equal("Diamond", m_game.Label("ItemJumpPanel/Anchor/Offset/ItemName"));
-            JobsE.Sends(m_game, "U2GS_RequestOPActivityConfList", () => JobsE.Click(m_game, Way));
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RechargeActivityPanel"), 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestOPActivityConfList", () => HomeTestHelpers.Click(m_game, Way));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("RechargeActivityPanel"), 3), HomeTestHelpers.Errors(m_game));
             Assert.False(m_game.IsOpen("ItemJumpPanel"));
         }
         [Fact]
@@ -92,24 +92,24 @@ namespace Game.Tests
             GS2U_RequestForeverLimitIDAck bought = new GS2U_RequestForeverLimitIDAck { m_type = (byte)TRechargeType.props };
             bought.m_iDList.Add(7);
             bought.m_iDList.Add(8);
-            JobsE.Sends(m_game, "U2GS_MallInfo2", () => m_game.Server.Broadcast(bought));
+            HomeTestHelpers.Sends(m_game, "U2GS_MallInfo2", () => m_game.Server.Broadcast(bought));
             GS2U_MallInfoList2 list = new GS2U_MallInfoList2 { m_seed = 4 };
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 31, m_itemid = 10001, m_gold = 10, m_rebate = 50, m_mainmenu = 6, m_buyNumDefalut = 2, m_sortNumber = 1 });
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 32, m_itemid = 10002, m_gold = 30, m_rebate = 50, m_mainmenu = 6, m_buyNumDefalut = 1, m_sortNumber = 2 });
             m_game.Server.Broadcast(list);
             System.Collections.Generic.List<GameObject> rows = null;
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, "PreferentialPushPanel/Anchor/List/Grid")).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, "PreferentialPushPanel/Anchor/List/Grid")).Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("10", rows[0].transform.Find("Gold/Tex").GetComponent<UILabel>().text);
             Assert.Equal("15", rows[1].transform.Find("Gold/Tex").GetComponent<UILabel>().text);
             Assert.Equal("Buy", rows[1].transform.Find("Buy/Label").GetComponent<UILabel>().text);
             Assert.Equal("Don't show again today", m_game.Label("PreferentialPushPanel/Anchor/Choose/Label"));
             Assert.False(m_game.Host.Find("PreferentialPushPanel/Anchor/Choose/Select").activeSelf); // not ticked before a tap
             int mark = m_game.Mark();
-            JobsE.ClickObject(m_game, rows[1].transform.Find("Buy").gameObject);
-            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest2", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.ClickObject(m_game, rows[1].transform.Find("Buy").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest2", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_db_id=32 m_itemid=10002 m_itemnum=1 m_moneytype=3", m_game.ServerLog.Substring(mark));
-            JobsE.Click(m_game, "PreferentialPushPanel/Anchor/Close");
-            Assert.False(m_game.IsOpen("PreferentialPushPanel"), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "PreferentialPushPanel/Anchor/Close");
+            Assert.False(m_game.IsOpen("PreferentialPushPanel"), HomeTestHelpers.Errors(m_game));
         }
         [Fact, NoGameErrors]
         public void BuyFromAnNpcStore()
@@ -124,36 +124,36 @@ namespace Game.Tests
             npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5302, m_id = 2, m_x = at.x + 24, m_y = at.y + 16 });
             m_game.Server.Broadcast(npcs);
             string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc + "5302") != null, 5), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc + "5302") != null, 5), HomeTestHelpers.Errors(m_game));
             // Tapped from 16 units away, the hero walks to the talk distance and the shop stays open there.
             int mark = m_game.Mark();
             m_game.Host.Click(npc + "5301");
-            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5301", mark), JobsE.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5301", mark), HomeTestHelpers.Errors(m_game));
             const string Rows = "NPCShopPanel/Anchor/Offset/Package/Panel/Sprite/";
             Store(10001, 10002);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Small Health Potion" && m_game.Label(Rows + "2/Price") == "30", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Small Health Potion" && m_game.Label(Rows + "2/Price") == "30", 3), HomeTestHelpers.Errors(m_game));
             m_game.Host.Seconds(3);
             Assert.Equal("Small Mana Potion", m_game.Label(Rows + "2/Name"));
             Assert.Equal("500", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
-            JobsE.Click(m_game, Rows + "2");
+            HomeTestHelpers.Click(m_game, Rows + "2");
             Assert.Equal("Restores 50 mana.", m_game.Label("NPCShopPanel/Anchor/Offset/ShowMessage/Describe"));
             Assert.True(m_game.Host.Find("NPCShopPanel/Anchor/Offset/ShowMessage").activeInHierarchy); // the picked goods' info is shown
             Assert.Equal("Max", m_game.Label("NPCShopPanel/Anchor/Offset/BuyInfo/MaxButton/Label")); // the count box's Max caption
-            JobsE.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "NPCShopPanel/Anchor/Offset/BuyInfo/BuyButton");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Buy 1 x Small Mana Potion for 30 gold?", 3), HomeTestHelpers.Errors(m_game));
             mark = m_game.Mark();
-            JobsE.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
-            Assert.True(m_game.WaitForClientMessage("U2GS_BuyItemAtNpcStoreRequest", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button");
+            Assert.True(m_game.WaitForClientMessage("U2GS_BuyItemAtNpcStoreRequest", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_itemid=10002", m_game.ServerLog.Substring(mark));
             Assert.Contains("m_npccode=5301", m_game.ServerLog.Substring(mark));
             // Walking off to Mira, the town's merchant, closes the shop with its frame; she opens hers.
             mark = m_game.Mark();
             m_game.Host.Click(npc + "5302");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NPCShopPanel") && !m_game.IsOpen("NPCShopContainerPanel"), 5), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NPCShopPanel") && !m_game.IsOpen("NPCShopContainerPanel"), 5), HomeTestHelpers.Errors(m_game));
             Assert.DoesNotContain("U2GS_TalkToNpc", m_game.ServerLog.Substring(mark));
-            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5302", mark), JobsE.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5302", mark), HomeTestHelpers.Errors(m_game));
             Store(10003, 10001);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Experience Book" && m_game.Label(Rows + "2/Name") == "Small Health Potion", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Experience Book" && m_game.Label(Rows + "2/Name") == "Small Health Potion", 3), HomeTestHelpers.Errors(m_game));
         }
         [Fact, NoGameErrors]
         public void AnNpcStoreSellingForDiamondsCountsDiamonds()
@@ -167,17 +167,17 @@ namespace Game.Tests
             npcs.m_npc_list.Add(new LookInfoNpc { m_code = 5311, m_id = 1, m_x = at.x, m_y = at.y + 16 });
             m_game.Server.Broadcast(npcs);
             string npc = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc + "5311") != null, 5), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(npc + "5311") != null, 5), HomeTestHelpers.Errors(m_game));
             int mark = m_game.Mark();
             m_game.Host.Click(npc + "5311");
-            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5311", mark), JobsE.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_TalkToNpc m_code=5311", mark), HomeTestHelpers.Errors(m_game));
             GS2U_LookInfoItemListAtNpcStore store = new GS2U_LookInfoItemListAtNpcStore { m_storeType = 0 };
             store.m_item_list.Add(new LookInfoItem { m_itemid = 10001, m_sortid = 1, m_type = 103, m_value = 30, m_useLevel = 1 });
             m_game.Server.Broadcast(store);
             const string Rows = "NPCShopPanel/Anchor/Offset/Package/Panel/Sprite/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Small Health Potion", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Rows + "1/Name") == "Small Health Potion", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("20", m_game.Label("NPCShopPanel/Anchor/Offset/Money/Coin"));
-            JobsE.Click(m_game, Rows + "1");
+            HomeTestHelpers.Click(m_game, Rows + "1");
             // 20 diamonds held do not pay for 30: the diamonds are shown, in red.
             Assert.Equal("20/[ff0000]30[-]", m_game.Label("NPCShopPanel/Anchor/Offset/BuyInfo/NeedMoney"));
         }
@@ -195,22 +195,22 @@ namespace Game.Tests
             GS2U_PropSync money = new GS2U_PropSync { m_code = GameUtil.GetLocalPlayer().code };
             money.m_props.Add(new PropSyncItem { m_type = (int)RolebaseAttribute.Diamond, m_value = 500 });
             m_game.Server.Broadcast(money);
-            JobsE.Menu(m_game, "Shop");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Menu(m_game, "Shop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), HomeTestHelpers.Errors(m_game));
             int mark = m_game.Mark();
             Assert.Equal("Mall", m_game.Label("NewShopPanel/PublicUI/TogglesOffset/Toggles/ShopPanel/Name"));
             Assert.Equal("Exchange", m_game.Label("NewShopPanel/PublicUI/TogglesOffset/Toggles/ResExchangePanel/Name"));
-            JobsE.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/SecretShop");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestMysteriousShop", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/SecretShop");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestMysteriousShop", mark), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Secret Shop", m_game.Label("NewShopPanel/PublicUI/TopLeft/PageName")); // the tab's name titles the page
-            Assert.True(m_game.WaitForClientMessage("U2GS_MallInfo", mark), JobsE.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MallInfo", mark), HomeTestHelpers.Errors(m_game));
             m_game.Server.Command("GS2U_MysteriousShop m_residueTime=3600");
             GS2U_MallInfoList list = new GS2U_MallInfoList { m_seed = 4 };
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 51, m_itemid = 10001, m_gold = 8, m_rebate = 100, m_mainmenu = 5, m_leftcount = 1, m_leftcountMax = 1, m_sortNumber = 1 });
             list.m_mallinfolist.Add(new MallInfo { m_db_id = 52, m_itemid = 10003, m_gold = 12, m_rebate = 50, m_mainmenu = 5, m_leftcount = 1, m_leftcountMax = 1, m_sortNumber = 2 });
             m_game.Server.Broadcast(list);
             const string Goods = "NewShopPanel/PanelOffset/SecretShop/Grid/";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Goods + "10003/Price") == "6", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(Goods + "10003/Price") == "6", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("Small Health Potion", m_game.Label(Goods + "10001/Name"));
             // Names take their quality's colour: the potion white, the book green.
             Assert.Equal(Color.white, m_game.Host.Find(Goods + "10001/Name").GetComponent<UILabel>().color);
@@ -220,12 +220,12 @@ namespace Game.Tests
             Assert.Equal(green, m_game.Host.Find(Goods + "10003/Name").GetComponent<UILabel>().color);
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time").StartsWith("59:"), 3), m_game.Label("NewShopPanel/PanelOffset/SecretShop/Time"));
             Assert.Equal("New goods in", m_game.Label("NewShopPanel/PanelOffset/SecretShop/TimeName")); // the countdown's words
-            JobsE.Click(m_game, Goods + "10003");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Goods + "10003");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("ShopDetailPanel/Anchor/Name") == "Experience Book", 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal(green, m_game.Host.Find("ShopDetailPanel/Anchor/Name").GetComponent<UILabel>().color);
             mark = m_game.Mark();
-            JobsE.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
-            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "ShopDetailPanel/Anchor/BtnBuy");
+            Assert.True(m_game.WaitForClientMessage("U2GS_ItemBuyRequest", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_db_id=52 m_itemid=10003 m_itemnum=1", m_game.ServerLog.Substring(mark));
         }
         /// <summary>The exchange offers as the server lists them, with what is left of each.</summary>
@@ -242,13 +242,13 @@ namespace Game.Tests
         [Fact]
         public void ExchangeResourcesForItems()
         {
-            JobsE.Menu(m_game, "Shop");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), JobsE.Errors(m_game));
-            JobsE.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/ResExchangePanel");
+            HomeTestHelpers.Menu(m_game, "Shop");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "NewShopPanel/PublicUI/TogglesOffset/Toggles/ResExchangePanel");
             m_game.Server.Broadcast(Offers(3));
             const string Rows = "NewShopPanel/PanelOffset/ResExchangePanel/ScrollView/Grid";
             List<GameObject> rows = null;
-            Assert.True(m_game.Host.RunUntil(() => (rows = JobsE.Rows(m_game, Rows)).Count == 2, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, Rows)).Count == 2, 3), HomeTestHelpers.Errors(m_game));
             Assert.Equal("[76EE00]Small Mana Potion:[-]Restores 50 mana.", rows[1].transform.Find("Desc").GetComponent<UILabel>().text);
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(m_game.Host.DescribeScreens(), "Small Mana Potion")); // the row template stays hidden
             Assert.Equal("20", rows[0].transform.Find("Gold/Price").GetComponent<UILabel>().text);
@@ -257,11 +257,11 @@ namespace Game.Tests
             Assert.Equal("3", rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text);
             Assert.Equal("Exchange", rows[1].transform.Find("1/Label").GetComponent<UILabel>().text);
             int mark = m_game.Mark();
-            JobsE.ClickObject(m_game, rows[1].transform.Find("1").gameObject);
-            Assert.True(m_game.WaitForClientMessage("U2GS_ResourceExchange", mark), JobsE.Errors(m_game));
+            HomeTestHelpers.ClickObject(m_game, rows[1].transform.Find("1").gameObject);
+            Assert.True(m_game.WaitForClientMessage("U2GS_ResourceExchange", mark), HomeTestHelpers.Errors(m_game));
             Assert.Contains("m_id=62 m_itemCount=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(Offers(2));
-            Assert.True(m_game.Host.RunUntil(() => rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text == "2", 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => rows[1].transform.Find("Rest/Value").GetComponent<UILabel>().text == "2", 3), HomeTestHelpers.Errors(m_game));
         }
     }
 }

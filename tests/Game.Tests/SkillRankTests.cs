@@ -21,19 +21,19 @@ namespace Game.Tests
         {
             m_game.Host.Frames(2); // a player's next click comes frames later
             m_game.Host.RunUntil(() => m_game.Host.Find(path) != null && m_game.Host.Find(path).activeInHierarchy, 3);
-            Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         private void Sends(string message, string path)
         {
             int mark = m_game.Mark();
             Click(path);
-            Assert.True(m_game.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         private void Shows(string text)
         {
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         /// <summary>A function of the System menu.</summary>
@@ -51,13 +51,13 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_RefreshRank m_type=1");
             int mark = m_game.Mark();
             Menu("Rank");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestRank", mark, 5f), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             GS2U_SendRank rank = new GS2U_SendRank { m_type = 1 };
             rank.m_datas.Add(new RankInfo { m_rankSort = 2, m_name = "Bob", m_roleID = 902, m_rankValue1 = 30, m_career = 101, m_race = 1, m_sex = 1 });
             rank.m_datas.Add(new RankInfo { m_rankSort = 1, m_name = "Ann", m_roleID = 901, m_rankValue1 = 40, m_career = 101, m_race = 1, m_sex = 0 });
             mark = m_game.Mark();
             m_game.Server.Broadcast(rank);
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), WelfareTestHelpers.Errors(m_game));
             Shows("Name \"Ann\"");
             Shows("Name \"Bob\"");
             Shows("Value \"40\"");
@@ -65,8 +65,8 @@ namespace Game.Tests
             // The second ranked player's model is asked for when the player picks that row.
             mark = m_game.Mark();
             Click("RankPanel/PanelOffset/Rank/List/Grid/RankItem(Clone)/Bg");
-            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), JobsF.Errors(m_game));
-            Assert.DoesNotContain("RankPanel", JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestPropList", mark, 5f), WelfareTestHelpers.Errors(m_game));
+            Assert.DoesNotContain("RankPanel", WelfareTestHelpers.Errors(m_game));
             Click("RankPanel/PublicUI/TopLeft/Close");
             m_game.Server.Command("GS2U_RefreshRank m_type=1");
             m_game.Host.Frames(3);
@@ -76,7 +76,7 @@ namespace Game.Tests
         public void ImproveForce()
         {
             const string content = "ImproveForcePanel/PanelOffset/ImprovForcePanel/Anchor/Offset/Content/";
-            JobsB.SetLevel(m_game, 1); // the level 10 goal reads "1/10"
+            GuildTestHelpers.SetLevel(m_game, 1); // the level 10 goal reads "1/10"
             Click("MainPanel/TopLeft/PowerUp");
             Shows("BeStrong/List/Grid/Clone(Clone)/Prompt \"Reach level 10 in the copies.\"");
             Shows("Clone(Clone)/Bar/Label \"1/10\"");
@@ -88,7 +88,7 @@ namespace Game.Tests
             Shows("Clone(Clone)/GetWay \"From the copies\"");
             // A row's button opens its system.
             Click(content + "GetMaterial/List/Grid/Clone(Clone)/Btn");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CopyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("CopyPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             // The copy screen selects its first copy (Goblin Cave, from level 10) at its lowest difficulty.
             Shows("Difficultys/Grid/Diff1 toggle on");
             Shows("ShowInfo/Level \"10\"");
@@ -100,7 +100,7 @@ namespace Game.Tests
             Shows("GetExp/List/Grid/1/name \"Daily events\"");
             Shows("GetExp/List/Grid/1/Btn/Label \"Go\"");
             Click(content + "GetExp/List/Grid/1/Btn");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewDailyPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewDailyPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             m_game.CloseScreens();
         }
 
@@ -152,7 +152,7 @@ namespace Game.Tests
             Sends("U2GS_EqupmentCombin", equips + "Detail/Panel/List/ItemClone(Clone)/Make");
             Assert.Contains("U2GS_EqupmentCombin m_combinID=5", m_game.ServerLog.Substring(mark));
             m_game.Server.Broadcast(new GS2U_EqupmentCombinAck { m_combinID = 5, m_success = true });
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label(equips + "MaskPanel/Item/name") == "Copper Ring", 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label(equips + "MaskPanel/Item/name") == "Copper Ring", 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21005");
             Click("ResourceMakePanel/PublicUI/TogglesOffset/Toggles/Items");
             // 217: a recipe whose material is missing sends the player to where it is got.
@@ -169,7 +169,7 @@ namespace Game.Tests
             Shows("Offset/Title \"Sources\"");
             Shows("Toggles/Items/Name \"Items\"");
             Click("ItemJumpPanel/Anchor/Offset/Tips/Clone(Clone)");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewShopPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             m_game.Server.Command("GS2U_DeleteGoods m_itemUID=21001");
             m_game.CloseScreens();
         }
@@ -197,9 +197,9 @@ namespace Game.Tests
                 new LookInfoNpc { m_code = 20801, m_id = 4, m_x = at.x + 1, m_y = at.y + 1 },
                 new LookInfoNpc { m_code = 20802, m_id = 5, m_x = at.x + 9, m_y = at.y + 9 } } });
             string pond = "[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_20801";
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(pond) != null, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(pond) != null, 5), WelfareTestHelpers.Errors(m_game));
             Assert.True(m_game.Host.Click(pond));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Click("MainPanel/Bottom/BottomNode/LifeSkill");
             Shows("Anchor/Offset/Label \"No fishing uses left today. Buy more?\"");
             Click("MessageBoxPanel/Anchor/Offset/Button2");
@@ -212,7 +212,7 @@ namespace Game.Tests
             Shows("Offset/Num \":5\"");
             Shows("Offset/Title \"Fishing\"");
             // A catch after each cast: the game asks for it, the server gives two fish.
-            Assert.True(m_game.WaitForClientMessage("U2GS_GiveReward", mark, 10f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_GiveReward", mark, 10f), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Assert.Contains("U2GS_GiveReward m_npcCode=20801 m_param=0 m_type=1", m_game.ServerLog.Substring(mark));
             GS2U_GiveRewardAck ack = new GS2U_GiveRewardAck { m_type = (int)LifeSkillType.Fishing };
             ack.m_infos.Add(new itemInfo { m_itemID = 10001, m_itemNum = 1 });
@@ -226,23 +226,23 @@ namespace Game.Tests
             Sends("U2GS_FinishLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
             Assert.Contains("U2GS_FinishLifeSkill m_type=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_BreakLifeSkill m_type=1");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("LifeSkillGetPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("LifeSkillGetPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Shows("[LifeSkillResultPanel]\n  Type \"Fishing\"");
             Assert.NotNull(m_game.Host.Find("LifeSkillResultPanel/Grid/Item10001"));
             // The player leaves the spot (the button goes), the spots are taken away.
             ulong player = GameUtil.GetLocalPlayer().code;
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
-            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), WelfareTestHelpers.Errors(m_game));
             // 207: with uses left, the fishing page's Go walks the player to the map's pond (map 1's Npc_4).
             Menu("Fishing");
             Click("LifeSkillPanel/PanelOffset/Pages/Fishing/Go");
-            Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(40, 10)).magnitude < 1.5f, 15), "at " + GameUtil.GetLocalPlayer().position2d + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(40, 10)).magnitude < 1.5f, 15), "at " + GameUtil.GetLocalPlayer().position2d + WelfareTestHelpers.Errors(m_game));
             Assert.False(m_game.IsOpen("LifeSkillPanel"));
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
             // 207, 209: the mining spot touched from afar: the player walks up to it (stopping at the
             // talk distance) and the button shows; no uses left gets the buy-more box; with uses, mining starts.
             Assert.True(m_game.Host.Click("[Scene]" + PelnoTra.WorldState.activeScene.name + "/[Entities]/Npc_20802"));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Click("MainPanel/Bottom/BottomNode/LifeSkill");
             Shows("Anchor/Offset/Label \"No mining uses left today. Buy more?\"");
             Click("MessageBoxPanel/Anchor/Offset/Button2");
@@ -255,20 +255,20 @@ namespace Game.Tests
             Shows("Offset/Title \"Mining\"");
             Sends("U2GS_FinishLifeSkill", "MainPanel/Bottom/BottomNode/LifeSkill");
             m_game.Server.Command("GS2U_BreakLifeSkill m_type=3");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("LifeSkillGetPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("LifeSkillGetPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = at.x - 8, m_y = at.y - 8 } });
-            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 5), WelfareTestHelpers.Errors(m_game));
             Assert.True(m_game.Host.Click(pond));
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy, 10), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             // The server moves the player off the map by the pond: the new map runs without errors, the button gone.
             int errors = m_game.GameErrors.Length;
             m_game.Server.Command("Any_ChangeMap m_mapId=2 m_x=10 m_y=10 m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2 && GameUtil.GetLocalPlayer() != null, 15), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 2 && GameUtil.GetLocalPlayer() != null, 15), WelfareTestHelpers.Errors(m_game));
             m_game.Host.Frames(30);
             Assert.Equal("", m_game.ErrorsSince(errors));
             Assert.False(m_game.Host.Find("MainPanel/Bottom/BottomNode/LifeSkill").activeInHierarchy);
             m_game.Server.Command("Any_ChangeMap m_mapId=1 m_x=" + at.x + " m_y=" + at.y + " m_lineID=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.InWorld && PelnoTra.WorldState.activeScene.mapId == 1 && GameUtil.GetLocalPlayer() != null, 15), WelfareTestHelpers.Errors(m_game));
             GS2U_BroadcastDisapear gone = new GS2U_BroadcastDisapear();
             gone.m_code.AddRange(new ulong[] { 20801, 20802 });
             m_game.Server.Broadcast(gone);
@@ -317,7 +317,7 @@ namespace Game.Tests
             Shows("SubPage_Making/OK/Label \"Make\""); // the making box's words
             int mark = m_game.Mark();
             Click(panel + "SubPage_Making/OK");
-            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), WelfareTestHelpers.Errors(m_game));
             Assert.Contains("U2GS_UseLifeSkill m_npcCode=0 m_param=401 m_times=1 m_type=4", m_game.ServerLog.Substring(mark));
             GS2U_GiveRewardAck ack = new GS2U_GiveRewardAck { m_type = (int)LifeSkillType.Cooking };
             ack.m_infos.Add(new itemInfo { m_itemID = 10003, m_itemNum = 1 });
@@ -346,7 +346,7 @@ namespace Game.Tests
             SetProp(RolebaseAttribute.Gold, 50);
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 21003, m_itemID = 10004, m_number = 2, m_containerType = 1, m_index = 18 } });
             Assert.True(m_game.Host.RunUntil(() => Goods.BackpackInfoManager.Instance.GetItemCountInBag(10004) >= 2, 5));
-            JobsB.SetLevel(m_game, 12);
+            GuildTestHelpers.SetLevel(m_game, 12);
             // No fishing uses today (none bought, none used).
             GS2U_LifeSkillCanUseCount count = new GS2U_LifeSkillCanUseCount();
             count.m_listNew.Add(new lifeSkillCanUseCount { m_type = 1, m_count = 0 });
@@ -359,10 +359,10 @@ namespace Game.Tests
             // The catch's tips name its kind: pet food is an item, not furniture.
             Assert.Equal("Fresh Fish", m_game.Label("LifeSkillPanel/PanelOffset/Normal/Info/Name"));
             Click("LifeSkillPanel/PanelOffset/Normal/Info/Icon");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Fresh Fish", 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemTips") && m_game.Label("ItemTips/Anchor/Offset/Top/Name") == "Fresh Fish", 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Assert.Equal("Item", m_game.Label("ItemTips/Anchor/Offset/Top/Type"));
             Click("ItemTips/Anchor/Offset/ButtonClose");
-            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("ItemTips"), 5), WelfareTestHelpers.Errors(m_game));
             Shows("TopRight/Spirit/Value \"3/210\""); // the most spirit at level 12
             Click("LifeSkillPanel/PublicUI/TopRight/Spirit/Add");
             Shows("Anchor/Offset/StaticText \"Buy spirit up to 420.\"");
@@ -425,7 +425,7 @@ namespace Game.Tests
             Shows("SubPage_Making/Desc \"Make [Oak bed]\"");
             mark = m_game.Mark();
             Click("LifeSkillPanel/PanelOffset/SubPage_Making/OK");
-            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_UseLifeSkill", mark, 5f), WelfareTestHelpers.Errors(m_game));
             Assert.Contains("U2GS_UseLifeSkill m_npcCode=0 m_param=501 m_times=1 m_type=5", m_game.ServerLog.Substring(mark));
             GS2U_GiveRewardAck ack = new GS2U_GiveRewardAck { m_type = (int)LifeSkillType.Making };
             ack.m_infos.Add(new itemInfo { m_itemID = 24001, m_itemNum = 1 });
@@ -439,7 +439,7 @@ namespace Game.Tests
             count.m_listNew[1].m_count = 0;
             count.m_listNew[2].m_count = 0;
             m_game.Server.Broadcast(count);
-            JobsB.SetLevel(m_game, 1);
+            GuildTestHelpers.SetLevel(m_game, 1);
             m_game.CloseScreens();
         }
 
@@ -448,7 +448,7 @@ namespace Game.Tests
         {
             int mark = m_game.Mark();
             Menu("MonsterHandbook");
-            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
             book.m_listMapID.Add(1);
             book.m_listMonster.Add(new MonsterBook { m_id = 1, m_kill = 3 });
@@ -482,7 +482,7 @@ namespace Game.Tests
         {
             int mark = m_game.Mark();
             Menu("MonsterHandbook");
-            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
             book.m_listMapID.Add(1);
             book.m_listMonster.Add(new MonsterBook { m_id = 1, m_kill = 12, m_isUnlock = true });
@@ -492,14 +492,14 @@ namespace Game.Tests
             Shows("unlockinfo/num \"Defeated Slime (10/10): extra reward reached.\""); // 12 kills, the target shown on both sides
             Shows("LeftBotton/btn/Label \"Monster properties\""); // the button showing the unlocked monster's properties
             Click("MHBPanel/LeftBotton/btn");
-            Assert.True(m_game.Host.Find("MHBPanel/AttNode").activeSelf, JobsF.Errors(m_game));
+            Assert.True(m_game.Host.Find("MHBPanel/AttNode").activeSelf, WelfareTestHelpers.Errors(m_game));
             // The server says the slime's extra reward waits: the game claims it.
             GS2U_MonsterBookNeed_Sync need = new GS2U_MonsterBookNeed_Sync();
             need.m_listRewardID.Add(1);
             need.m_listUnlockID.Add(2);
             mark = m_game.Mark();
             m_game.Server.Broadcast(need);
-            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBookReward_Request", mark, 5f), JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBookReward_Request", mark, 5f), WelfareTestHelpers.Errors(m_game));
             Assert.Contains("U2GS_MonsterBookReward_Request m_id=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_MonsterBookReward_Ack m_id=1");
             Shows("InformationText/Decribe \"Defeat Slime (10/10) for an extra reward.\"");
@@ -517,10 +517,10 @@ namespace Game.Tests
             // No handbook entry waits to be unlocked; the player reaches a map with new monsters.
             m_game.Server.Command("GS2U_MonsterBookUnlock_Ack m_id=2");
             m_game.Server.Command("GS2U_MonsterBookEnterNewMap_Sync");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), WelfareTestHelpers.Errors(m_game));
             int mark = m_game.Mark();
             Menu("MonsterHandbook");
-            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
             book.m_listMapID.Add(1);
             book.m_listMapID.Add(2);
@@ -529,10 +529,10 @@ namespace Game.Tests
             m_game.Server.Broadcast(book);
             Shows("NodeHead/Label \"Riverside Town(0/2)\"");
             // The handbook has shown the new map: the badge goes, and comes with the next new map.
-            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.Find(badge).activeSelf, 5), WelfareTestHelpers.Errors(m_game));
             Click("MHBPanel/Back/Close");
             m_game.Server.Command("GS2U_MonsterBookEnterNewMap_Sync");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(badge).activeSelf, 5), WelfareTestHelpers.Errors(m_game));
         }
         [Fact]
         public void PhotographMonsters()
@@ -540,18 +540,18 @@ namespace Game.Tests
             // The server puts the player at map 1's pond (40,10), far from the map's origin; a monster
             // stands beside the player and one ahead: the camera that follows the player sees both.
             // The player stands first: a walk or a portal's flight that an earlier test started would go on after the server moves it.
-            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().IsXState(UniScene.EntityState.Idle), 10), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => GameUtil.GetLocalPlayer().IsXState(UniScene.EntityState.Idle), 10), WelfareTestHelpers.Errors(m_game));
             ulong player = GameUtil.GetLocalPlayer().code;
             UnityEngine.Vector2 at = GameUtil.GetLocalPlayer().position2d;
             m_game.Server.Broadcast(new GS2U_TransferNewPos { m_code = player, m_pos = new TransferPosInfo { m_x = 39, m_y = 10 } });
-            Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(39, 10)).magnitude < 0.5f, 5), JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => (GameUtil.GetLocalPlayer().position2d - new UnityEngine.Vector2(39, 10)).magnitude < 0.5f, 5), WelfareTestHelpers.Errors(m_game));
             GS2U_MonsterList monsters = new GS2U_MonsterList();
             monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21301, m_id = 1, m_x = 42, m_y = 10 });
             monsters.m_monster_list.Add(new LookInfoMonster { m_code = 21302, m_id = 2, m_x = 39, m_y = 14 });
             m_game.Server.Broadcast(monsters);
             int mark = m_game.Mark();
             Menu("MonsterHandbook");
-            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBook_Request", mark, 5f), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             GS2U_MonsterBook_Ack book = new GS2U_MonsterBook_Ack();
             book.m_listMapID.Add(1);
             book.m_listMonster.Add(new MonsterBook { m_id = 1, m_kill = 3 });
@@ -561,7 +561,7 @@ namespace Game.Tests
             Click("MHBPanel/LeftBotton/camera");
             mark = m_game.Mark();
             Click("CameraPanel/BtnShot");
-            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBookSnap_Request", mark, 5f), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage("U2GS_MonsterBookSnap_Request", mark, 5f), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             m_game.Host.Frames(3);
             Assert.Contains("U2GS_MonsterBookSnap_Request m_id=1", m_game.ServerLog.Substring(mark));
             Assert.Contains("U2GS_MonsterBookSnap_Request m_id=2", m_game.ServerLog.Substring(mark));

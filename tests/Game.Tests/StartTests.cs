@@ -195,46 +195,46 @@ namespace Game.Tests
             Assert.True(m_game.Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Cat"), 5), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
             Assert.True(m_game.Host.RunUntil(() => (m_game.Label("MessageBoxPanel/Anchor/Offset/Label") ?? "").Contains("Dee"), 5), m_game.Host.DescribeScreens());
-            JobsE.Sends(m_game, "U2GS_BattleLearnAck m_code=73", () => m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
+            HomeTestHelpers.Sends(m_game, "U2GS_BattleLearnAck m_code=73", () => m_game.Host.Click("MessageBoxPanel/Anchor/Offset/Button"));
             // The quiz: no ranking and no place of Hero's.
             m_game.Server.Command("GS2U_SendAnswerData m_state=2 m_questionTime=20 m_roomID=0 m_waitTime=0");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("AllPeopleAnswerPanel/PanelOffset/left/meTmp/Name") == "Beta", 5), m_game.Host.DescribeScreens());
             Assert.Equal("0", m_game.Label("AllPeopleAnswerPanel/PanelOffset/left/meTmp/Score"));
             Assert.Equal(0, m_game.Host.Find("AllPeopleAnswerPanel/PanelOffset/left/copy/panel/grid").transform.childCount);
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
 
             // Team: the team hall, not Hero's team.
-            JobsE.Menu(m_game, "Team");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), JobsE.Errors(m_game));
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.Menu(m_game, "Team");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewTeamHallPanel"), 5), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.CloseAll(m_game);
             // Guild: the list asked for, with Create.
             m_game.Host.Seconds(1.6f);
-            JobsE.Sends(m_game, "U2GS_GuildList", () => JobsE.Menu(m_game, "Guild"));
+            HomeTestHelpers.Sends(m_game, "U2GS_GuildList", () => HomeTestHelpers.Menu(m_game, "Guild"));
             Network.Messages.GS2U_GuildList list = new Network.Messages.GS2U_GuildList { m_pageNumber = 1, m_maxPageNumber = 1 };
             list.m_guildList.Add(new Network.Messages.GuildInfo { m_guildID = 7, m_guildName = "Knights", m_guildLevel = 2, m_memberNumber = 3, m_maxMemberNumber = 20 });
             list.m_guildList.Add(new Network.Messages.GuildInfo { m_guildID = 8, m_guildName = "Owls", m_guildLevel = 1, m_memberNumber = 5, m_maxMemberNumber = 20 });
             m_game.Server.Broadcast(list);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/8/apply") != null && m_game.Host.Find("OtherGuildPanel/List/List/8/apply").activeSelf, 5), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("OtherGuildPanel/List/List/8/apply") != null && m_game.Host.Find("OtherGuildPanel/List/List/8/apply").activeSelf, 5), HomeTestHelpers.Errors(m_game));
             Assert.True(m_game.Host.Find("OtherGuildPanel/BtnCreate").activeSelf);
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
             // Runes: eight empty cells.
             m_game.Server.Broadcast(new Network.Messages.GS2U_RuneGrid { m_playerGridCurr = 8, m_playerGridMax = 8, m_petGridCurr = 8, m_petGridMax = 8 });
             m_game.Host.Seconds(1.6f);
-            JobsD.Menu<Rune.RunePanel>(m_game, "Rune");
+            CharacterTestHelpers.Menu<Rune.RunePanel>(m_game, "Rune");
             UnityEngine.Transform grid = m_game.Host.Find("RunePanel/BgBag/Grid").transform;
-            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 8, 3), JobsE.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => grid.childCount == 8, 3), HomeTestHelpers.Errors(m_game));
             for (int i = 0; i < grid.childCount; i++) Assert.Equal(0UL, grid.GetChild(i).GetComponent<Rune.RuneBagItem>().runeUID);
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
             // Welfare: no month card, no days left.
             const string Welfare = "MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ActivityClip/MenuOne/2";
             for (int i = 0; i < 4 && !m_game.Host.RunUntil(() => m_game.Host.Find(Welfare) != null && m_game.Host.Find(Welfare).activeInHierarchy, 2); i++)
                 m_game.Host.Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
-            JobsE.Click(m_game, Welfare);
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("NewWelfarePanel/Anchor/Tabs/MonthCard") != null, 3), JobsE.Errors(m_game));
-            JobsE.Click(m_game, "NewWelfarePanel/Anchor/Tabs/MonthCard");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), JobsE.Errors(m_game));
+            HomeTestHelpers.Click(m_game, Welfare);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("NewWelfarePanel/Anchor/Tabs/MonthCard") != null, 3), HomeTestHelpers.Errors(m_game));
+            HomeTestHelpers.Click(m_game, "NewWelfarePanel/Anchor/Tabs/MonthCard");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("RechargeMonthCard/Level/Progress/Val") == "0/30", 3), HomeTestHelpers.Errors(m_game));
             Assert.False(m_game.Host.Find("RechargeMonthCard/Time").activeSelf);
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
             // A chat line's position link here: Beta walks up to it.
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Ann m_senderID=77 m_senderLevel=12 m_content=<t=7>," + PelnoTra.WorldState.activeScene.mapId + ",[40,30]</t>");
             Assert.True(m_game.Host.Click("MainPanel/Bottom/BottomNode/Chat"), m_game.Host.DescribeScreens());
@@ -247,33 +247,33 @@ namespace Game.Tests
             m_game.Server.Command("GS2U_Chatinfo m_channel=1 m_senderName=Dee m_senderID=79 m_senderLevel=13 m_content=hello");
             UILabel dee = null;
             Assert.True(m_game.Host.RunUntil(() => (dee = System.Array.FindLast(m_game.Host.Find("ChatPanel/Anchor/Chat-Panel/Text").GetComponentsInChildren<UILabel>(), l => l.text == "Dee")) != null, 5), m_game.Host.DescribeScreens());
-            JobsE.Sends(m_game, "U2GS_CopyChat", () => UICamera.Notify(dee.transform.parent.Find("Sprite").gameObject, "OnClick", null));
+            HomeTestHelpers.Sends(m_game, "U2GS_CopyChat", () => UICamera.Notify(dee.transform.parent.Find("Sprite").gameObject, "OnClick", null));
             Assert.Equal("hello", m_game.Host.Find("ChatPanel/Anchor/Input-Panel/BtnNode/Input").GetComponent<UIInput>().value);
             m_game.Host.Type("ChatPanel/Anchor/Input-Panel/BtnNode/Input", "");
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
             // A friend's position: Beta's flight goes.
             mark = m_game.Mark();
             m_game.Server.Command("GS2U_returnFriendPos m_mapID=" + (PelnoTra.WorldState.activeScene.mapId == 2 ? 1 : 2) + " m_x=40 m_y=30");
             Assert.True(m_game.WaitForClientMessage("U2GS_DigTransferMap", mark), m_game.GameErrors);
             // Goddess: none met yet.
-            JobsD.Menu<TransformPanel>(m_game, "TransformP");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Label("TransformPanel/PageGoddess/List/2/LblName") == "Aurora", 5), JobsD.Errors(m_game));
+            CharacterTestHelpers.Menu<TransformPanel>(m_game, "TransformP");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Label("TransformPanel/PageGoddess/List/2/LblName") == "Aurora", 5), CharacterTestHelpers.Errors(m_game));
             Assert.Equal("Complete the task The Elder's Call to meet Luna.", m_game.Label("TransformPanel/PageGoddess/TipInfo/Value"));
             Assert.False(m_game.Host.Find("TransformPanel/PageGoddess/Btn/GoddessGoFight").activeSelf);
             // Level up: Luna is not awakened for Beta, nothing is sent.
             mark = m_game.Mark();
-            JobsD.Click(m_game, "TransformPanel/PageGoddess/SpBg/BtnLevelUp");
+            CharacterTestHelpers.Click(m_game, "TransformPanel/PageGoddess/SpBg/BtnLevelUp");
             Assert.Equal("Awaken the goddess first.", m_game.Label("SystemPromptPanel/Anchor/Label"));
             m_game.Host.Frames(5);
             Assert.DoesNotContain("U2GS_OnKeyUpWakeInfo", m_game.ServerLog.Substring(mark));
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
             // Achievements: none of Hero's progress (Beta's own list has not come).
-            JobsE.Menu(m_game, "Achievement");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), JobsE.Errors(m_game));
+            HomeTestHelpers.Menu(m_game, "Achievement");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AchievementPanel"), 5), HomeTestHelpers.Errors(m_game));
             m_game.Host.Frames(10);
             Assert.DoesNotContain("List/Grid/1/Progress \"12/10\"", m_game.Host.DescribeScreens());
             Assert.DoesNotContain("List/Grid/4/Progress \"Completed\"", m_game.Host.DescribeScreens());
-            JobsE.CloseAll(m_game);
+            HomeTestHelpers.CloseAll(m_game);
 
             // Beta deleted, Hero goes in again.
             BackToRoleScreen(m_game);

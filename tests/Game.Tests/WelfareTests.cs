@@ -19,27 +19,27 @@ namespace Game.Tests
         private void Click(string path)
         {
             m_game.Host.RunUntil(() => m_game.Host.Find(path) != null && m_game.Host.Find(path).activeInHierarchy, 3);
-            Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.Click(path), "no active " + path + "; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         private void Sends(string message, string path)
         {
             int mark = m_game.Mark();
             Click(path);
-            Assert.True(m_game.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.WaitForClientMessage(message, mark, 5f), message + " not sent; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         private void See(string path, string text)
         {
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(path) == text, 5),
-                path + " shows \"" + m_game.Label(path) + "\", not \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+                path + " shows \"" + m_game.Label(path) + "\", not \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         /// <summary>Welfare from the top-right menu, then the tab of a page.</summary>
         private void OpenPage(string tab)
         {
             Click(Menu + "MenuOne/2");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewWelfarePanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NewWelfarePanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Click("NewWelfarePanel/Anchor/Tabs/" + tab);
         }
 
@@ -53,7 +53,7 @@ namespace Game.Tests
 
         private void Shows(string text)
         {
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.DescribeScreens().Contains(text), 5), "no \"" + text + "\"; screens:\n" + m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
         }
 
         [Fact]
@@ -131,7 +131,7 @@ namespace Game.Tests
             // The server's claimed mask (bit 0: row 1) comes in a property sync; the row reads
             // Claimed at once, not at the next online-time refresh.
             SetProp(RolebaseAttribute.PriProp_OnLineReward, 1);
-            Assert.True(m_game.Host.Find("OnlineRewardPanel/Rewards/List/1/LeftInfo/Geted").activeInHierarchy, m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.Find("OnlineRewardPanel/Rewards/List/1/LeftInfo/Geted").activeInHierarchy, m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Assert.Equal("Claimed", m_game.Label("OnlineRewardPanel/Rewards/List/1/LeftInfo/Geted/Label"));
             Assert.False(m_game.Host.Find("OnlineRewardPanel/Rewards/List/1/LeftInfo/NotGet").activeInHierarchy);
             Assert.True(m_game.Host.Find("OnlineRewardPanel/Rewards/List/2/LeftInfo/NotGet").activeInHierarchy); // row 2 not claimed
@@ -151,7 +151,7 @@ namespace Game.Tests
             Sends("U2GS_MoneyTree", "MoneyTreePanel/Buttons/ButtonThree");
             Shakes(1);
             m_game.Server.Command("GS2U_MoneyTreeAck m_totalMoney=500 m_rate=2 m_boxMoney=50");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Shows("[ItemShowPanel]\n  Title \"Rewards\"");
             Shows("\"500\"");
             Shows("\"50\"");
@@ -215,7 +215,7 @@ namespace Game.Tests
             Shows("Enter a valid mobile number.");
             m_game.Host.Type("MobileBind/InputMobileNum", "13800138000");
             Click("MobileBind/InputMobileNum/Button");
-            Assert.True(m_game.Host.RunUntil(() => Enabled("MobileBind/InputVerify/Button"), 5), m_game.ServerLog + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => Enabled("MobileBind/InputVerify/Button"), 5), m_game.ServerLog + WelfareTestHelpers.Errors(m_game));
             m_game.Host.Type("MobileBind/InputVerify", "4321");
             int mark = m_game.Mark();
             Sends("U2GS_BindPhone", "MobileBind/InputVerify/Button");
@@ -273,7 +273,7 @@ namespace Game.Tests
             See(rows + "1/Get/Label", "Claim"); // the buttons' words
             Sends("PlayerLevelReward", rows + "1/Get");
             m_game.Server.Command("GS2U_ReceivePlayerLevelRewardResult m_level=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             Assert.False(m_game.Host.Find(rows + "1/Get").activeInHierarchy);
             See(rows + "1/Geted/Label", "Claimed");
             Click("NewWelfarePanel/Anchor/BtnClose");
@@ -382,7 +382,7 @@ namespace Game.Tests
             m_game.Server.Broadcast(state);
             SetProp(RolebaseAttribute.Level, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level));
             Click(Menu + "MenuOne/6");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             const string left = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Residualtime";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(left) == "Ends in 0 days 00:59", 10), m_game.Label(left)); // past the hour
             m_game.Host.Seconds(2);
@@ -415,7 +415,7 @@ namespace Game.Tests
             Sends("U2GS_SevenDayAimReward_Request", rows + "1/LeftInfo/CanGet");
             Assert.Contains("U2GS_SevenDayAimReward_Request m_id=1", m_game.ServerLog.Substring(mark));
             m_game.Server.Command("GS2U_SevenDayAimReward_Ack m_id=1");
-            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/LeftInfo/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/LeftInfo/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             See(rows + "1/LeftInfo/Geted/Label", "Claimed");
             m_game.CloseScreens();
         }
@@ -429,7 +429,7 @@ namespace Game.Tests
             m_game.Host.Seconds(1.6f);
             if (!m_game.Host.Find(Menu + "MenuTwo").activeInHierarchy) Click("MainPanel/TopRight/ActivityOffset/TopRightFUNCUI/ShowBtn/Show");
             Click(Menu + "MenuTwo/7");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ThirtyDaysLandingPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("ThirtyDaysLandingPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             See(rows + "100/Label_1", "[805A40]Reach level [FF6A00]1[-]");
             See(rows + "101/Label_1", "[805A40]Log in on [FF6A00]2[-] days");
             Assert.True(m_game.Host.Find(rows + "101/RewardButton/noGet").activeInHierarchy);
@@ -444,7 +444,7 @@ namespace Game.Tests
             See(rows + "100/Label_1", "[805A40]Reach level 1");
             Assert.True(m_game.Host.Find(rows + "100/RewardButton/Geted").activeInHierarchy);
             See(rows + "100/RewardButton/Geted/Label", "Claimed");
-            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SpicalShowPanel") || m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + JobsF.Errors(m_game));
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SpicalShowPanel") || m_game.IsOpen("ItemShowPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
             See("SpicalShowPanel/Anchor/BtnNext/Label", "OK"); // the reward show's button
             // Two login days (server value 25021): reopened, the day gift is claimed.
             m_game.Server.Broadcast(new Any_UpdateVariant { m_updateVariantList = { new VariantInfo { m_index = 25021, m_value = 2 } } });

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Small helpers of the home, closet, shop, trade, recharge and activity job tests.</summary>
-    internal static class JobsE
+    internal static class HomeTestHelpers
     {
         private static readonly HashSet<string> s_keep = new HashSet<string> { "MainPanel", "HUDPanel", "ForceChangePanel", "TaskTipsPanel", "TeamFasterPanel" };
 

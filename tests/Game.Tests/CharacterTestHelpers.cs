@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Small helpers of the character, rune and pet job tests.</summary>
-    internal static class JobsD
+    internal static class CharacterTestHelpers
     {
         /// <summary>The first lines of each exception the game logged.</summary>
         public static string Errors(GameFixture f)

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Small helpers of the recharge, activity, welfare and lottery job tests.</summary>
-    internal static class JobsF
+    internal static class WelfareTestHelpers
     {
         private static bool s_tried;
 

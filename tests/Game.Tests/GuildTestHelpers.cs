@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Small helpers of the guild, copy and daily job tests.</summary>
-    internal static class JobsB
+    internal static class GuildTestHelpers
     {
         private static int s_errors;
 
