@@ -227,9 +227,9 @@ public class AchievementManager : Singleton<AchievementManager>
             return false;
         if (m_typeNames != null)
         {
-            for (int num = 0; num < m_typeNames.Length; num++)
+            for (int typeIndex = 0; typeIndex < m_typeNames.Length; typeIndex++)
             {
-                if (CheckCanRequest(num))
+                if (CheckCanRequest(typeIndex))
                     return true;
             }
         }

@@ -341,16 +341,16 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
         }
     }
 
-    private void CheckMsg(string text, bool isVoice)
+    private void CheckMsg(string answerText, bool isVoice)
     {
         bool isRight = false;
         m_cfgQuestion = Cfgallplayerquestion.Get((int)Singleton<PeopleAnswerManager>.Instance.m_questionID);
         if (m_cfgQuestion != null)
         {
-            if ((!string.IsNullOrEmpty(m_cfgQuestion.answer1) && text.Contains(m_cfgQuestion.answer1)) ||
-                (!string.IsNullOrEmpty(m_cfgQuestion.answer2) && text.Contains(m_cfgQuestion.answer2)) ||
-                (!string.IsNullOrEmpty(m_cfgQuestion.answer3) && text.Contains(m_cfgQuestion.answer3)) ||
-                (!string.IsNullOrEmpty(m_cfgQuestion.answer4) && text.Contains(m_cfgQuestion.answer4)))
+            if ((!string.IsNullOrEmpty(m_cfgQuestion.answer1) && answerText.Contains(m_cfgQuestion.answer1)) ||
+                (!string.IsNullOrEmpty(m_cfgQuestion.answer2) && answerText.Contains(m_cfgQuestion.answer2)) ||
+                (!string.IsNullOrEmpty(m_cfgQuestion.answer3) && answerText.Contains(m_cfgQuestion.answer3)) ||
+                (!string.IsNullOrEmpty(m_cfgQuestion.answer4) && answerText.Contains(m_cfgQuestion.answer4)))
             {
                 isRight = true;
             }
@@ -361,7 +361,7 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
         }
 
         U2GS_PlayerAnswer msg = new U2GS_PlayerAnswer();
-        msg.m_answers = text;
+        msg.m_answers = answerText;
         msg.m_isright = isRight;
         msg.m_isVoice = isVoice;
         msg.m_questionID = Singleton<PeopleAnswerManager>.Instance.m_questionID;
@@ -442,12 +442,12 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
     {
         if (m_audioRecordPanel.state == AudioRecordPanel.TState.Playing)
         {
-            VoicePlugin.Interface.EndSpeak_ChatChannel((audio, str, time, bol) =>
+            VoicePlugin.Interface.EndSpeak_ChatChannel((audio, spokenText, time, succeeded) =>
             {
-                if (bol == true)
+                if (succeeded == true)
                 {
-                    CheckMsg(str, true);
-                    Singleton<PeopleAnswerManager>.Instance.AddMeVocieAnstwer(audio, str, time,
+                    CheckMsg(spokenText, true);
+                    Singleton<PeopleAnswerManager>.Instance.AddMeVocieAnstwer(audio, spokenText, time,
                         PelnoTra.LPersistentData.lpRoleId.ToString());
                 }
                 else
@@ -908,24 +908,24 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
     {
         TextureLoader.AsyncLoadTexture(path, (retObject) =>
         {
-            Texture2D text = retObject as Texture2D;
-            if (text != null)
+            Texture2D texture = retObject as Texture2D;
+            if (texture != null)
             {
                 if (m_dynaUsedTextures != null && this != null && (rootTransform != null))
                 {
-                    m_dynaUsedTextures.Add(text);
+                    m_dynaUsedTextures.Add(texture);
                     if (trans != null)
                     {
                         UITexture sprite = trans.GetComponent<UITexture>();
                         if (sprite != null)
                         {
-                            sprite.mainTexture = text;
+                            sprite.mainTexture = texture;
                         }
                     }
                 }
                 else
                 {
-                    TextureLoader.UnloadTexture(ref text);
+                    TextureLoader.UnloadTexture(ref texture);
                 }
             }
         });

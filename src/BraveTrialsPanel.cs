@@ -149,7 +149,7 @@ public class BraveTrialsPanel : MaximizeBasePanel
             for (int i = 0; i < rd.arrFirstkillaward.Length; i++)
             {
                 int id = rd.arrFirstkillaward[i].m_id;
-                int num = rd.arrFirstkillaward[i].m_num;
+                int itemCount = rd.arrFirstkillaward[i].m_num;
                 GoodGrid goodGrid = null;
                 Cfgitem item = null;
                 Cfgequipment equip = null;
@@ -166,11 +166,11 @@ public class BraveTrialsPanel : MaximizeBasePanel
                 }
                 if (isItem)
                 {
-                    goodGrid = GoodGrid.Create(item, num);
+                    goodGrid = GoodGrid.Create(item, itemCount);
                 }
                 else
                 {
-                    goodGrid = GoodGrid.Create(equip, num);
+                    goodGrid = GoodGrid.Create(equip, itemCount);
                 }
                 // The popup icons get higher depths than those in CreateReward, so they draw above
                 // the panel's own reward row.
@@ -382,7 +382,7 @@ public class BraveTrialsPanel : MaximizeBasePanel
         PreviewModel();
     }
 
-    private GameObject CreateReward(int itemid, int num)
+    private GameObject CreateReward(int itemid, int itemCount)
     {
         GoodGrid goodGrid = null;
         Cfgitem item = null;
@@ -398,11 +398,11 @@ public class BraveTrialsPanel : MaximizeBasePanel
         }
         if (isItem)
         {
-            goodGrid = GoodGrid.Create(item, num);
+            goodGrid = GoodGrid.Create(item, itemCount);
         }
         else
         {
-            goodGrid = GoodGrid.Create(equip, num);
+            goodGrid = GoodGrid.Create(equip, itemCount);
         }
         goodGrid.transform.Find("Icon").GetComponent<UISprite>().depth = 10;
         goodGrid.transform.Find("BG").GetComponent<UISprite>().depth = 9;

@@ -68,13 +68,13 @@ public class BussyItem : MonoBehaviour
         }
         UISprite icon = transform.Find("Icon").GetComponent<UISprite>();
         UISprite quality = transform.Find("Quality").GetComponent<UISprite>();
-        UILabel num = transform.Find("Num").GetComponent<UILabel>();
+        UILabel numLabel = transform.Find("Num").GetComponent<UILabel>();
         UILabel name = ((transform.Find("Name") == null) ? null : transform.Find("Name").GetComponent<UILabel>());//自身
         UILabel selected = (transform.Find("Selected/Name") == null) ? null : transform.Find("Selected/Name").GetComponent<UILabel>();//查询后
 
         // A count of 0 or 1 shows no number; for example 5 shows "5" and 1 shows nothing.
-        num.text = mItemNum <= 1 ? "" : mItemNum.ToString();
-        num.gameObject.SetActive(mItemNum > 1);
+        numLabel.text = mItemNum <= 1 ? "" : mItemNum.ToString();
+        numLabel.gameObject.SetActive(mItemNum > 1);
 
         // This sets the frame from the message quality first; a config entry that is found then
         // overrides it with its own quality.

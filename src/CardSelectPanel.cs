@@ -262,12 +262,12 @@ public class CardSelectPanel : UIScene
     /// an age). It returns the clone's "bg" child, so click handlers read the value from
     /// obj.transform.parent.name. Renaming that hierarchy breaks every handler that parses it.
     /// </summary>
-    GameObject GetClickObj(UIGrid parent, GameObject tmp, string name,string text, UIScrollView scrollView)
+    GameObject GetClickObj(UIGrid parent, GameObject tmp, string name,string labelText, UIScrollView scrollView)
     {
         GameObject click = NGUITools.AddChild(parent.gameObject, tmp);
         click.SetActive(true);
         click.name = name;
-        click.transform.Find("value").GetComponent<UILabel>().text = text;
+        click.transform.Find("value").GetComponent<UILabel>().text = labelText;
         UIDragScrollView com = click.transform.Find("bg").GetComponent<UIDragScrollView>();
         com.scrollView = scrollView;
         // Makes the grid lay out the new child on its next update. It is set for each clone, so a

@@ -351,13 +351,13 @@ public class CarryStorePanel : UIScene
         // ten-thousand text.
         if (tMy >= Mathf.Pow(10, 8))
         {
-            float num = (float)tMy / Mathf.Pow(10, 8);
-            sMy = num.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
+            float scaledAmount = (float)tMy / Mathf.Pow(10, 8);
+            sMy = scaledAmount.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
         }
         else if (tMy >= Mathf.Pow(10, 4))
         {
-            float num = (float)tMy / Mathf.Pow(10, 4);
-            sMy = num.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_ten_thousand);
+            float scaledAmount = (float)tMy / Mathf.Pow(10, 4);
+            sMy = scaledAmount.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_ten_thousand);
         }
         else
         {
@@ -367,8 +367,8 @@ public class CarryStorePanel : UIScene
         string sCost = "";
         if (tCost >= Mathf.Pow(10, 8))
         {
-            float num = (float)tCost / Mathf.Pow(10, 8);
-            sCost = num.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
+            float scaledAmount = (float)tCost / Mathf.Pow(10, 8);
+            sCost = scaledAmount.ToString("0.0") + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
         }
         else if (tCost >= Mathf.Pow(10, 4))
         {

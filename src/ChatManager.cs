@@ -282,23 +282,23 @@ public class ChatManager : Singleton<ChatManager>
         // Error reasons with no text, such as 0 and 1, produce no message.
         if (chNotFount.Length > 0)
         {
-            ChatNode text = GetTextNode(chNotFount);
+            ChatNode textNode = GetTextNode(chNotFount);
             Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
             chatMsg.m_channel = (sbyte)ChatChannel.SYSTEM;
-            chatMsg.m_content = text.GetTransferText();
-            text.Release();
+            chatMsg.m_content = textNode.GetTransferText();
+            textNode.Release();
             Recv_ChatInfo(chatMsg);
         }
     }
 
     public void SystemMsg(string msg)
     {
-        ChatNode text = GetTextNode(msg);
+        ChatNode textNode = GetTextNode(msg);
 
         Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
         chatMsg.m_channel = (sbyte)ChatChannel.SYSTEM;
-        chatMsg.m_content = text.GetTransferText();
-        text.Release();
+        chatMsg.m_content = textNode.GetTransferText();
+        textNode.Release();
         chatMsg.m_senderName = "";
         chatMsg.m_senderVip = 0;
         Recv_ChatInfo(chatMsg);
@@ -306,14 +306,14 @@ public class ChatManager : Singleton<ChatManager>
 
     public void Message(ChatChannel channel, string msg)
     {
-        ChatNode text = CreateNode();
-        text.m_type = (int)TNodeType.Text;
-        text.m_param1 = msg;
+        ChatNode textNode = CreateNode();
+        textNode.m_type = (int)TNodeType.Text;
+        textNode.m_param1 = msg;
 
         Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
         chatMsg.m_channel = (sbyte)channel;
-        chatMsg.m_content = text.GetTransferText();
-        text.Release();
+        chatMsg.m_content = textNode.GetTransferText();
+        textNode.Release();
         chatMsg.m_senderName = "";
         chatMsg.m_senderVip = 0;
         Recv_ChatInfo(chatMsg);
@@ -557,10 +557,10 @@ public class ChatManager : Singleton<ChatManager>
                     // Anything before the first '[' is cut off so the split keeps only the two
                     // numbers of a "[x,y]" pair; any other count leaves the position at (0,0). The
                     // cut is written back into the node.
-                    int num = node.m_param1.IndexOf("[", 0);
-                    if (num >= 0)
+                    int bracket = node.m_param1.IndexOf("[", 0);
+                    if (bracket >= 0)
                     {
-                        node.m_param1 = node.m_param1.Substring(num, node.m_param1.Length - num);
+                        node.m_param1 = node.m_param1.Substring(bracket, node.m_param1.Length - bracket);
                     }
                     char[] seperators = { '[', ',', ']' };
                     string[] posVec = node.m_param1.Split(seperators, System.StringSplitOptions.RemoveEmptyEntries);
@@ -1151,12 +1151,12 @@ public class ChatManager : Singleton<ChatManager>
                     string black = "";
                     // m_param1 has the form "roleid_rest"; a '_' at position 0 or none at all
                     // leaves roleid 0 and the rest empty.
-                    int num = msg[0].m_param1.IndexOf('_');
-                    if (num > 0)
+                    int underscore = msg[0].m_param1.IndexOf('_');
+                    if (underscore > 0)
                     {
-                        string str = msg[0].m_param1.Substring(0, num);
-                        UInt64.TryParse(str, out roleid);
-                        black = msg[0].m_param1.Substring(num + 1);
+                        string roleIdText = msg[0].m_param1.Substring(0, underscore);
+                        UInt64.TryParse(roleIdText, out roleid);
+                        black = msg[0].m_param1.Substring(underscore + 1);
                     }
 
                     ChatNode extra = CreateNode();
@@ -1205,12 +1205,12 @@ public class ChatManager : Singleton<ChatManager>
                     uint.TryParse(levelStr1.Substring(m + 1), out max);
                     UInt64 roleid = 0;
                     string black = "";
-                    int num = msg[0].m_param1.IndexOf('_');
-                    if (num > 0)
+                    int underscore = msg[0].m_param1.IndexOf('_');
+                    if (underscore > 0)
                     {
-                        string str = msg[0].m_param1.Substring(0, num);
-                        UInt64.TryParse(str, out roleid);
-                        black = msg[0].m_param1.Substring(num + 1);
+                        string roleIdText = msg[0].m_param1.Substring(0, underscore);
+                        UInt64.TryParse(roleIdText, out roleid);
+                        black = msg[0].m_param1.Substring(underscore + 1);
                     }
 
                     ChatNode extra = CreateNode();

@@ -649,11 +649,11 @@ public class ChatPanel : UIScene
         }
     }
 
-    private void OnBuyLaba(int itemid, int num)
+    private void OnBuyLaba(int itemid, int buyCount)
     {
         U2GS_ConvenientBuyItem req = new U2GS_ConvenientBuyItem();
         req.m_itemid = (uint)itemid;
-        req.m_buynumber = (uint)num;
+        req.m_buynumber = (uint)buyCount;
         Networker.Instance.SendMessage(req);
     }
 
@@ -1473,8 +1473,8 @@ public class ChatPanel : UIScene
     /// </summary>
     private void OnClick_OpenLaba(GameObject go)
     {
-        int num = BackpackInfoManager.GetItemNum(0, m_labaItemID);
-        if (num <= 0)
+        int labaCount = BackpackInfoManager.GetItemNum(0, m_labaItemID);
+        if (labaCount <= 0)
         {
             var scene = WorldState.activeScene;
             var mapset = scene == null ? null : Cfgmapsetting.Get(scene.mapId);
@@ -1733,12 +1733,12 @@ public class ChatPanel : UIScene
 
     void UpdateLabaCount()
     {
-        int num = BackpackInfoManager.GetItemNum(0, m_labaItemID);
-        m_Laba_Count.text = "X" + num;
+        int labaCount = BackpackInfoManager.GetItemNum(0, m_labaItemID);
+        m_Laba_Count.text = "X" + labaCount;
         var mainCount = rootTransform.FindChild("Anchor/Input-Panel/BtnNode/Button-LaBa/Count");
         if (mainCount != null)
         {
-            mainCount.GetComponent<UILabel>().text = num.ToString();
+            mainCount.GetComponent<UILabel>().text = labaCount.ToString();
         }
     }
 

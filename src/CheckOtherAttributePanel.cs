@@ -324,10 +324,10 @@ public class CheckOtherAttributePanel : UIScene
             if (battleData != null && IsBattleShow(battleData, career))
             {
                 battlePropList.Add(battleData);
-                int num = i - 135;
-                if (roleInfo.m_propValues.Count > num)
+                int valueIndex = i - 135;
+                if (roleInfo.m_propValues.Count > valueIndex)
                 {
-                    roleProps.Add(i, roleInfo.m_propValues[num]);
+                    roleProps.Add(i, roleInfo.m_propValues[valueIndex]);
                 }
             }
         }

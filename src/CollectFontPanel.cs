@@ -91,13 +91,13 @@ public class CollectFontPanel : MaximizeBasePanel
             for (int j = 0; j < award.m_listNeed.Count; j++)
             {
                 GameObject go = item.transform.FindChild("m_list/" + award.m_listNeed[j].m_itemID).gameObject;
-                int num = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
+                int heldCount = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
                 // The count shows red while the bag holds fewer than needed, and green on the
                 // needed value once it holds enough.
-                go.transform.FindChild("item/Item(Clone)/Num").GetComponent<UILabel>().text = num.ToString();
-                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(num < award.m_listNeed[j].m_count
+                go.transform.FindChild("item/Item(Clone)/Num").GetComponent<UILabel>().text = heldCount.ToString();
+                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(heldCount < award.m_listNeed[j].m_count
                         ? "[FF0000]{0}[-][4C4C4C]/{1}[-]"
-                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)num, (uint)award.m_listNeed[j].m_count);
+                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)heldCount, (uint)award.m_listNeed[j].m_count);
             }
             // A reward at its daily limit gets a grey button with its collider off; a button is
             // never turned back on here.
@@ -147,14 +147,14 @@ public class CollectFontPanel : MaximizeBasePanel
                 GameObject go = NGUITools.AddChild(item.transform.FindChild("m_list").gameObject, item.transform.FindChild("m_list/0").gameObject);
                 // Slots take the item id as their name so UpdatePanel can find them.
                 go.name = award.m_listNeed[j].m_itemID.ToString();
-                int num = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
-                GameObject itemGo = ItemSet.SetTipsItem(go.transform.FindChild("item").gameObject, award.m_listNeed[j].m_itemID, (uint)num, false, true, false);
+                int heldCount = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
+                GameObject itemGo = ItemSet.SetTipsItem(go.transform.FindChild("item").gameObject, award.m_listNeed[j].m_itemID, (uint)heldCount, false, true, false);
                 // The item icon's own count is hidden; the "count" label shows held and needed
                 // instead.
                 itemGo.transform.FindChild("Num").gameObject.SetActive(false);
-                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(num < award.m_listNeed[j].m_count
+                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(heldCount < award.m_listNeed[j].m_count
                         ? "[FF0000]{0}[-][4C4C4C]/{1}[-]"
-                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)num, (uint)award.m_listNeed[j].m_count);
+                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)heldCount, (uint)award.m_listNeed[j].m_count);
             }
 
             item.transform.FindChild("m_list").GetComponent<UIGrid>().repositionNow = true;

@@ -1526,16 +1526,16 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
     /// </summary>
     bool UpdateSkillOpenCondition(PelnoTra.LocalPlayer localPlayer)
     {
-        bool flag = false;
+        bool canShowSkills = false;
         if (localPlayer != null && localPlayer.skills != null && localPlayer.props != null)
         {
-            flag = localPlayer.skills.getShowSkillIcon && localPlayer.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin) != 0;
+            canShowSkills = localPlayer.skills.getShowSkillIcon && localPlayer.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin) != 0;
             if (localPlayer.pfsm.IsExistState(5u))
             {
-                flag &= true;
+                canShowSkills &= true;
             }
         }
-        return flag;
+        return canShowSkills;
     }
 
     /// 其实切换技能的锁状态如果屏蔽到了【技能交换】这个消息里面会方便很多。
@@ -2041,9 +2041,9 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                             temButton2.buttonFunc = () =>
                             {
                             };
-                            string text = "";
-                            text = Locale.TextManager.GetText_S(Locale.TextDef.mount_futali_text1);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, temButton1, temButton2);
+                            string confirmText = "";
+                            confirmText = Locale.TextManager.GetText_S(Locale.TextDef.mount_futali_text1);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, temButton1, temButton2);
                         }
                         else if (lp.mountState == PelnoTra.TMountState.Mounted)            // 如果不是战斗状态下 而且 还骑着宠物 就把宠物waitdown
                         {
@@ -2101,9 +2101,9 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
             temButton2.buttonFunc = () =>
             {
             };
-            string text = "";
-            text = Locale.TextManager.GetText_S(Locale.TextDef.distortion_skill_text);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, temButton1, temButton2);
+            string confirmText = "";
+            confirmText = Locale.TextManager.GetText_S(Locale.TextDef.distortion_skill_text);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, temButton1, temButton2);
         }
         else
         {

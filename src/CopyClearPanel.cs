@@ -171,10 +171,10 @@ public class CopyClearPanel : UIScene
                     }
                     else
                     {
-                        string text;
-                        int ret;
-                        ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out text, out ret);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, text, null, null, 0, MsgPriority.Low, true, true);
+                        string codeDesc;
+                        int promptMode;
+                        ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out codeDesc, out promptMode);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, codeDesc, null, null, 0, MsgPriority.Low, true, true);
                     }
                 }
             }
@@ -502,10 +502,10 @@ public class CopyClearPanel : UIScene
                 }
                 else
                 {
-                    string text;
-                    int ret1;
-                    ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out text, out ret1);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, text, null, null, 0, MsgPriority.Low, true, true);
+                    string codeDesc;
+                    int promptMode;
+                    ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out codeDesc, out promptMode);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, codeDesc, null, null, 0, MsgPriority.Low, true, true);
                 }
             }
             else

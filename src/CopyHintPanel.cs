@@ -203,24 +203,24 @@ public class CopyHintPanel : UIScene
 	/// </summary>
 	private void SetImgPosition(Transform img, Vector3 monsterPos, bool isInScreen = false)
 	{
-		Vector2 vector1 = Vector2.zero;
+		Vector2 fromCenter = Vector2.zero;
 		Vector3 imgPos = Vector2.zero;
 		if (monsterPos.z >= 0)
 		{
-			vector1 = new Vector2(monsterPos.x - ScreenTool.width / 2, monsterPos.y - ScreenTool.height / 2);
+			fromCenter = new Vector2(monsterPos.x - ScreenTool.width / 2, monsterPos.y - ScreenTool.height / 2);
 		}
 		else
 		{
-			vector1 = new Vector2(-(monsterPos.x - ScreenTool.width / 2), -(monsterPos.y - ScreenTool.height / 2));
+			fromCenter = new Vector2(-(monsterPos.x - ScreenTool.width / 2), -(monsterPos.y - ScreenTool.height / 2));
 		}
 		// Acos of the dot with the right axis gives 0 to 180 only; the lower half is remapped to
 		// 180 to 360 below.
-		float angle = Mathf.Acos(Vector2.Dot(vector1.normalized, Vector2.right)) * 57.29578f;
+		float angle = Mathf.Acos(Vector2.Dot(fromCenter.normalized, Vector2.right)) * 57.29578f;
 		if (isInScreen)
 		{
-			if (vector1.x != 0)
+			if (fromCenter.x != 0)
 			{
-				if (vector1.y > 0)
+				if (fromCenter.y > 0)
 				{
 					// The strict comparisons mean an angle exactly equal to a corner angle matches
 					// no sector and leaves imgPos at the origin.
@@ -228,36 +228,36 @@ public class CopyHintPanel : UIScene
 					{
 						// Right edge: x is fixed at the half-width and y follows the slope. For
 						// example, vector (100, 20) with half-width 610 gives y = 122.
-						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 					else if (angle > angle1 && angle < angle2)
 					{
-						imgPos = new Vector3((m_screenHalfHeight * vector1.x) / vector1.y, m_screenHalfHeight);
+						imgPos = new Vector3((m_screenHalfHeight * fromCenter.x) / fromCenter.y, m_screenHalfHeight);
 					}
 					else if (angle > angle2 && angle < 180)
 					{
-						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 				}
-				else if (vector1.y < 0)
+				else if (fromCenter.y < 0)
 				{
 					angle = 360 - angle;
 					if (angle > 180 && angle < angle3)
 					{
-						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 					else if (angle > angle3 && angle < angle4)
 					{
-						imgPos = new Vector3((-m_screenHalfHeight * vector1.x) / vector1.y, -m_screenHalfHeight);
+						imgPos = new Vector3((-m_screenHalfHeight * fromCenter.x) / fromCenter.y, -m_screenHalfHeight);
 					}
 					else if (angle > angle4 && angle < 360)
 					{
-						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 				}
 				else
 				{
-					imgPos = new Vector3(m_screenHalfWidth * (vector1.x > 0 ? 1 : -1), 0);
+					imgPos = new Vector3(m_screenHalfWidth * (fromCenter.x > 0 ? 1 : -1), 0);
 				}
 			}
 			else
@@ -268,47 +268,47 @@ public class CopyHintPanel : UIScene
 		}
 		else
 		{
-			if (vector1.x != 0)
+			if (fromCenter.x != 0)
 			{
-				if (vector1.y > 0)
+				if (fromCenter.y > 0)
 				{
 					if (angle < angle1 && angle > 0)
 					{
-						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 					else if (angle > angle1 && angle < angle2)
 					{
-						imgPos = new Vector3((m_screenHalfHeight * vector1.x) / vector1.y, m_screenHalfHeight);
+						imgPos = new Vector3((m_screenHalfHeight * fromCenter.x) / fromCenter.y, m_screenHalfHeight);
 					}
 					else if (angle > angle2 && angle < 180)
 					{
-						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 				}
-				else if (vector1.y < 0)
+				else if (fromCenter.y < 0)
 				{
 					angle = 360 - angle;
 					if (angle > 180 && angle < angle3)
 					{
-						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(-m_screenHalfWidth, (-m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 					else if (angle > angle3 && angle < angle4)
 					{
-						imgPos = new Vector3((-m_screenHalfHeight * vector1.x) / vector1.y, -m_screenHalfHeight);
+						imgPos = new Vector3((-m_screenHalfHeight * fromCenter.x) / fromCenter.y, -m_screenHalfHeight);
 					}
 					else if (angle > angle4 && angle < 360)
 					{
-						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * vector1.y) / vector1.x);
+						imgPos = new Vector3(m_screenHalfWidth, (m_screenHalfWidth * fromCenter.y) / fromCenter.x);
 					}
 				}
 				else
 				{
-					imgPos = new Vector3(m_screenHalfWidth * (vector1.x > 0 ? 1 : -1), 0);
+					imgPos = new Vector3(m_screenHalfWidth * (fromCenter.x > 0 ? 1 : -1), 0);
 				}
 			}
 			else
 			{
-				imgPos = new Vector3(0, m_screenHalfHeight * vector1.y > 0 ? 1 : -1);
+				imgPos = new Vector3(0, m_screenHalfHeight * fromCenter.y > 0 ? 1 : -1);
 			}
 			img.localPosition = imgPos * m_pixelSizeAdjustmen;
 		}

@@ -226,7 +226,7 @@ class CopyPanel : MaximizeBasePanel
         // reach the loop.
         diffs.Sort((a, b) => { return a.m_map.subtype < b.m_map.subtype ? 1 : a.m_map.subtype != b.m_map.subtype ? -1 : a.m_map.difficulty < b.m_map.difficulty ? 1 : -1; });
         Transform sel = null;
-        string text = "";
+        string difficultyName = "";
 
         diffs.Sort((a, b) => { return a.m_map.difficulty - b.m_map.difficulty; });
         for (int i = 0; i < KMaxDifficulty; i++)
@@ -252,9 +252,9 @@ class CopyPanel : MaximizeBasePanel
                         diff.FindChild("BG").GetComponent<UISprite>().spriteName = "Diff_" + (iMapID - 1) + "_0";
                         diff.FindChild("Sel").GetComponent<UISprite>().spriteName = "Diff_" + (iMapID - 1) + "_1";
                         Locale.TextDef nameDef = (Locale.TextDef)Enum.Parse(typeof(Locale.TextDef), "difficult" + iMapID);
-                        text = Singleton<Locale.TextManager>.Instance.GetText(nameDef);
-                        diff.FindChild("BG/Text").GetComponent<UILabel>().text = text;
-                        diff.FindChild("Sel/Text").GetComponent<UILabel>().text = text;
+                        difficultyName = Singleton<Locale.TextManager>.Instance.GetText(nameDef);
+                        diff.FindChild("BG/Text").GetComponent<UILabel>().text = difficultyName;
+                        diff.FindChild("Sel/Text").GetComponent<UILabel>().text = difficultyName;
 
                         // Difficulty 4 in subtype 9 binds the rank config for the next star when
                         // one exists, otherwise the current star's. The slot then opens that
@@ -575,18 +575,18 @@ class CopyPanel : MaximizeBasePanel
         curMapMaxBuyTimes = m_selectCopy.m_map.buytime;
         curMapBuyTimesCostMap.Clear();
         // Each buycost row is {from purchase number, wealth use type, amount}.
-        int[][] array = m_selectCopy.m_map.buycost;
+        int[][] buyCostRows = m_selectCopy.m_map.buycost;
         // A single row starting with 0 means the map has no purchase price table, and the cost map
         // stays empty.
-        if (array.Length == 1 && array[0][0] == 0)
+        if (buyCostRows.Length == 1 && buyCostRows[0][0] == 0)
             return;
 
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < buyCostRows.Length; i++)
         {
             // Rows with fewer than three values are ignored. A repeated first value would make Add
             // throw.
-            if (array[i].Length >= 3)
-                curMapBuyTimesCostMap.Add(array[i][0], new int[] { array[i][1], array[i][2] });
+            if (buyCostRows[i].Length >= 3)
+                curMapBuyTimesCostMap.Add(buyCostRows[i][0], new int[] { buyCostRows[i][1], buyCostRows[i][2] });
         }
     }
 

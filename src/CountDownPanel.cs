@@ -21,19 +21,19 @@ public class CountDownPanel : UIScene
     }
 
     /// <summary>
-    /// A value of 0 keeps the previous text. Values 1–5 play Countdown_5 offset by 5 - num, so 5
+    /// A value of 0 keeps the previous text. Values 1–5 play Countdown_5 offset by 5 - shownNumber, so 5
     /// plays Countdown_5 itself, and each lower number steps one event further along.
     /// </summary>
     public void ChangeCountDownShow()
     {
         m_numLabel.gameObject.SetActive(true);
-        int num = Singleton<CountDownPanelLogic>.Instance.CountDownNumShow;
-        if (num != 0)
-            m_numLabel.text = num.ToString();
+        int shownNumber = Singleton<CountDownPanelLogic>.Instance.CountDownNumShow;
+        if (shownNumber != 0)
+            m_numLabel.text = shownNumber.ToString();
         HiddenResult();
-        if (num > 0 && num <= 5)
+        if (shownNumber > 0 && shownNumber <= 5)
         {
-            EventSound.play((EventSound.TEvent)((int)EventSound.TEvent.Countdown_5 + 5 - num), false);
+            EventSound.play((EventSound.TEvent)((int)EventSound.TEvent.Countdown_5 + 5 - shownNumber), false);
         }
     }
 

@@ -554,11 +554,11 @@ public class CycleMissionPanel : UIScene
             btnCancel.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
             // Quick-finishing all is charged for the whole chain: cost per mission times the
             // missions counted here, for example 5 times 10 gives 50.
-            int num = c_iCycleMissionLen - count;
+            int missionCount = c_iCycleMissionLen - count;
             int costNum = Cfgglobalsetup.GetInt("datask_dianumber");
             // The format gets the total cost as {0} and the mission count as {1}, so the localized
             // text must use those placeholders in that order.
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, string.Format(message, costNum * num, num),
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, string.Format(message, costNum * missionCount, missionCount),
                 btnConfirm, btnCancel);
             TaskManager.GetInstance().ClearTaskRunningData();
         }
