@@ -156,7 +156,7 @@ public class AchievementManager : Singleton<AchievementManager>
     {
         GS2U_AchieveSchedule resp = msg as GS2U_AchieveSchedule;
         AchieveSchedule sche = null;
-        m_dicSchedule.TryGetValue((int)resp.m_achieveID, out sche);
+        m_dicSchedule.TryGetValue(resp.m_achieveID, out sche);
         if (sche != null)
         {
             // Only a new completed step with an unchanged reward step counts as a fresh completion
@@ -675,7 +675,7 @@ public class AchievementManager : Singleton<AchievementManager>
         {
             get
             {
-                return (int)m_schedule.m_scheduleCompleteID;
+                return m_schedule.m_scheduleCompleteID;
             }
         }
         public uint CompleteNum
@@ -698,7 +698,7 @@ public class AchievementManager : Singleton<AchievementManager>
         {
             get
             {
-                return (int)m_schedule.m_scheduleRewardID;
+                return m_schedule.m_scheduleRewardID;
             }
         }
 
@@ -725,7 +725,7 @@ public class AchievementManager : Singleton<AchievementManager>
                 // Once every step is claimed the reward id equals the step count, so the last step
                 // is shown instead of reading past the end. For example, with 5 steps and reward
                 // id 5, step index 4 is used.
-                int stepInd = (int)((ach.GetStepCount() == m_schedule.m_scheduleRewardID) ? (m_schedule.m_scheduleRewardID - 1) : m_schedule.m_scheduleRewardID);
+                int stepInd = (ach.GetStepCount() == m_schedule.m_scheduleRewardID) ? (m_schedule.m_scheduleRewardID - 1) : m_schedule.m_scheduleRewardID;
                 var reward = ach.GetReward(stepInd);
 
                 if(reward != null)

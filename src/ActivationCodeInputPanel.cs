@@ -37,7 +37,7 @@ public class ActivationCodeInputPanel : UIScene
         // This converts screen pixels to UI units. For example, activeHeight 720 on a 1080-high
         // screen gives 0.667, so a 1920-wide screen yields a collider 1280 wide covering the whole
         // view behind the panel.
-        float scaleBgFitFullScreen = (float)UIManager.Instance.root.GetComponent<UIRoot>().activeHeight / (float)ScreenTool.height;
+        float scaleBgFitFullScreen = (float)UIManager.Instance.root.GetComponent<UIRoot>().activeHeight / ScreenTool.height;
 
         BoxCollider bgBoxCollider = rootGameObject.transform.FindChild("BG").gameObject.AddComponent<BoxCollider>();
         if (bgBoxCollider != null)

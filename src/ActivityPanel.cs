@@ -563,7 +563,7 @@ public class ActivityPanel : UIScene
                 {
                     // The hundreds digit of sort picks the row: 1xx goes to row one and any other
                     // value to row two, so sort 105 lands in row one and 210 in row two.
-                    int line = (int)(m_topMenuInfo[i].menu.sort / 100);
+                    int line = m_topMenuInfo[i].menu.sort / 100;
                     switch (line)
                     {
                         case 1:

@@ -665,7 +665,7 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
             chatTmp = NGUITools.AddChild(m_talkGrid.gameObject, m_otherTmp).transform;
         }
 
-        PlayerCareer.SetHeadIcon(answer.m_answer.m_race, answer.m_answer.m_sex, (int)answer.m_answer.m_career, answer.m_answer.m_head,
+        PlayerCareer.SetHeadIcon(answer.m_answer.m_race, answer.m_answer.m_sex, answer.m_answer.m_career, answer.m_answer.m_head,
             chatTmp.Find("headIcon").GetComponent<UISprite>());
         chatTmp.Find("lv").GetComponent<UILabel>().text = answer.m_answer.m_level.ToString();
         var chatLab = chatTmp.Find("chat").GetComponent<UILabel>();

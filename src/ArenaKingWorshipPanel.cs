@@ -245,7 +245,7 @@ public class ArenaKingWorshipPanel : MaximizeBasePanel
                 var tmp_equip = equipList[i];
                 if (tmp_equip == null)
                     continue;
-                Database.Cfgequipment itemconfig = Database.Cfgequipment.GetFromDict((int)tmp_equip.m_equipID);
+                Database.Cfgequipment itemconfig = Database.Cfgequipment.GetFromDict(tmp_equip.m_equipID);
                 if (itemconfig == null)
                     continue;
                 if (itemconfig.Type == (int)ECF_Type.ECF_Wing)

@@ -370,7 +370,7 @@ public class ArenaPanel : MaximizeBasePanel
                 PlayerEquip peq = pe[i];
                 if (peq != null)
                 {
-                    Database.Cfgequipment dbequip = Database.Cfgequipment.GetFromDict((int)peq.m_equipID);
+                    Database.Cfgequipment dbequip = Database.Cfgequipment.GetFromDict(peq.m_equipID);
                     if (dbequip != null)
                     {
                         // Equipment type 3 sets the wing and type 0 sets the weapon. If several

@@ -568,7 +568,7 @@ public class ArenaPreparePanel : UIScene {
 			buttonObj = trs.FindChild("Button").gameObject;
 			
 			nameLab.text = info.m_base.m_simple.m_name;
-			UIResourPath.SetAllSprite(ResourceType.Public, careerSpr, PlayerCareer.GetCareerIcon((int)info.m_base.m_simple.m_career, true));
+			UIResourPath.SetAllSprite(ResourceType.Public, careerSpr, PlayerCareer.GetCareerIcon(info.m_base.m_simple.m_career, true));
 			
 			this.info = info;
 			

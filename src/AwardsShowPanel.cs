@@ -51,7 +51,7 @@ public class AwardsShowPanel : UIScene
         foreach (int[] r in rewards)
         {
             if (r == null || r.Length < 2) continue;
-            int id = coins ? (int)ItemSet.GetWealthyItemId((WealthType)r[0]) : r[0];
+            int id = coins ? ItemSet.GetWealthyItemId((WealthType)r[0]) : r[0];
             GameObject cell = new GameObject("Reward" + id);
             cell.transform.parent = grid;
             cell.transform.localScale = Vector3.one;

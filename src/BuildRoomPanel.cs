@@ -214,7 +214,7 @@ public class BuildRoomPanel : UIScene
         var furPanel = _rootTransform.FindChild("Anchor/BottomRight/FurnPanel");
         m_Allbtn = furPanel.FindChild("BuildClass/ClassBtn");
         m_ALlClassClone = furPanel.FindChild("BuildClass/ClassPanel/Clone");
-        m_AllClassPanel = (UIPanel)furPanel.FindChild("BuildClass/ClassPanel/Panel").GetComponent<UIPanel>();
+        m_AllClassPanel = furPanel.FindChild("BuildClass/ClassPanel/Panel").GetComponent<UIPanel>();
         m_AllClassTrans = furPanel.FindChild("BuildClass/ClassPanel");
         m_ClassClone = furPanel.FindChild("Class/ClassClone");
         m_ClassPanel = furPanel.FindChild("Class/ClassPanel").GetComponent<UIPanel>();

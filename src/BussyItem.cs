@@ -33,7 +33,7 @@ public class BussyItem : MonoBehaviour
         int mQuality = 0;//品质         
         if (queryTrade != null)
         {
-            mItemNum = (int)queryTrade.m_pileCount;
+            mItemNum = queryTrade.m_pileCount;
             mItemID = queryTrade.m_itemID;
             mQuality = queryTrade.m_quality;
         }

@@ -43,7 +43,7 @@ public class BuyFoodPanel:UIScene {
             Database.Cfgitem item = Database.Cfgitem.Get(zoofoods[i].give_item_id);
             UIResourPath.SetAllIcon(ResourceType.Item, spIcon, item.iconPath.ToString());
             lblName.text = item.name;
-            int backpackCount = ((BackpackInfoManager)Singleton<BackpackInfoManager>.Instance).GetItemCountInBag(zoofoods[i].give_item_id);
+            int backpackCount = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(zoofoods[i].give_item_id);
             lblNum.text = backpackCount.ToString();
             lblLike.text = "";
 

@@ -255,10 +255,10 @@ public class CheckOtherAttributePanel : UIScene
         CheckOtherPanel panel = Common.UIManager.Instance.FindUISceneByType<CheckOtherPanel>();
         if (panel == null)
             return;
-        int career = (int)roleInfo.m_career;
+        int career = roleInfo.m_career;
         int race = roleInfo.m_race;
         int sex = roleInfo.m_sex;
-        int head = (int)roleInfo.m_head;
+        int head = roleInfo.m_head;
 
         int wComponent = Singleton<CheckOtherManager>.Instance.GetEquipIDByPart(EquipmentType.Weapon, roleInfo.m_equips);
         int cComponent = Singleton<CheckOtherManager>.Instance.GetEquipIDByPart(EquipmentType.Breastplate, roleInfo.m_equips);
@@ -291,7 +291,7 @@ public class CheckOtherAttributePanel : UIScene
     private void InitData()
     {
         LoadExtendAttributes();
-        int career = (int)roleInfo.m_career;
+        int career = roleInfo.m_career;
         m_roleName.text = roleInfo.m_roleName;
         m_roleID.text = FriendsManager.getShortUID((long)roleInfo.m_roleID).ToString();
 
@@ -310,7 +310,7 @@ public class CheckOtherAttributePanel : UIScene
         Database.CfgbattlePropInfo battleData = null;
         roleProps.Clear();
         List<Database.CfgbattlePropInfo> battlePropList = new List<Database.CfgbattlePropInfo>();
-        int career = (int)roleInfo.m_career;
+        int career = roleInfo.m_career;
         if (roleInfo.m_propValues == null)
         {
             return;
@@ -373,7 +373,7 @@ public class CheckOtherAttributePanel : UIScene
             // If a property has no value, its label keeps the template text.
             if (props.ContainsKey(infoItem.propertyId))
             {
-                valueName.text = CalculationBattleValue(infoItem, props[(System.Int32)infoItem.propertyId], props);
+                valueName.text = CalculationBattleValue(infoItem, props[infoItem.propertyId], props);
             }
             UILabel attName = NGUITools.FindChildComponent<UILabel>(itemTran, "Name");
             attName.text = infoItem.desc;

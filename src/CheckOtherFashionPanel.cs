@@ -194,7 +194,7 @@ public class CheckOtherFashionPanel : UIScene
 
         processLabel.text = haveNum + "/" + allNum;
         // If allNum is zero, this float division gives NaN rather than throwing.
-        process.value = (float)haveNum / (float)allNum;
+        process.value = (float)haveNum / allNum;
     }
 
     //构建时装列表
@@ -217,7 +217,7 @@ public class CheckOtherFashionPanel : UIScene
             fashion.sortNum = config.sort;
             fashion.exchangeResID = config.sourceshop_id;
             fashion.battlePower = config.Battlepower2;
-            fashion.limitDays = (int)config.GetLimitDays();
+            fashion.limitDays = config.GetLimitDays();
             fashion.fashionName = config.name;
             fashion.race = config.race;
 
@@ -227,7 +227,7 @@ public class CheckOtherFashionPanel : UIScene
                 {
                     if (fashion.ID == fashionInfo.m_datas[i].m_fashionID)
                     {
-                        fashion.Time = (int)fashionInfo.m_datas[i].m_time;
+                        fashion.Time = fashionInfo.m_datas[i].m_time;
                         break;
                     }
                 }

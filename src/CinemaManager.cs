@@ -322,7 +322,7 @@ public class CinemaManager : Singleton<CinemaManager>
 
     private void OnNetMessage(GS2U_SelPlayerResult msg)
     {
-        if ((int)msg.m_result == 0)
+        if (msg.m_result == 0)
         {
             LoginLogic.StopHandleNetMsg();
             LoginLogic.StopHeartBeater();
@@ -515,7 +515,7 @@ public class CinemaManager : Singleton<CinemaManager>
                                 SoundSystem.masterVolumeScale = 0;
                                 // Current limit is saved before being set to 0, so the finish
                                 // handler can restore it.
-                                mCountOfRemotePlayer = (uint)GameSettingData.Instance.GetPlayerShowMaximum();
+                                mCountOfRemotePlayer = GameSettingData.Instance.GetPlayerShowMaximum();
                                 GameSettingData.Instance.SetPlayerShowMaximum(0);
 
                                 if (null != cutscene)

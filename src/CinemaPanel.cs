@@ -86,7 +86,7 @@ public class CinemaPanel : UIScene, ICinemaPanel
             return mBubbleDic[actor];
         }
 
-        UILabel _singel = (UILabel)UnityEngine.Object.Instantiate(mBubble);
+        UILabel _singel = UnityEngine.Object.Instantiate(mBubble);
         _singel.transform.parent = mBubble.transform.parent;
         _singel.gameObject.SetActive(false);
 
@@ -133,7 +133,7 @@ public class CinemaPanel : UIScene, ICinemaPanel
             return mExpressionDic[actor];
         }
 
-        UISpriteAnimation _singel = (UISpriteAnimation)UnityEngine.Object.Instantiate(mExpression);
+        UISpriteAnimation _singel = UnityEngine.Object.Instantiate(mExpression);
         _singel.transform.parent = mExpression.transform.parent;
         _singel.gameObject.SetActive(false);
 

@@ -140,14 +140,14 @@ public class CollectFontManager : Singleton<CollectFontManager>
         for(int i = 0;i<ListReward.Count;i++)
         {
             collectionWords_RewardCfg award = ListReward[i];
-            int count = (int)Singleton<DailyManager>.Instance.GetDailyCounter(TDailyCounter.DailyType_EveryDay_Get_CollectWordsAward, award.m_id);
+            int count = Singleton<DailyManager>.Instance.GetDailyCounter(TDailyCounter.DailyType_EveryDay_Get_CollectWordsAward, award.m_id);
             if(count < award.m_collect_num)
             {
                 bool enough = true;
                 for (int j = 0; j < award.m_listNeed.Count;j++ )
                 {
                     itemIdAndCount item = award.m_listNeed[j];
-                    int m_count = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag((int)item.m_itemID);
+                    int m_count = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(item.m_itemID);
                     if(m_count < item.m_count)
                     {
                         enough = false;

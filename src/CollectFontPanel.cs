@@ -122,8 +122,8 @@ public class CollectFontPanel : MaximizeBasePanel
         // 05/03 04:00.
         if (data.m_open_y_m_d.Count == 3)
         {
-            System.DateTime start = new System.DateTime((int)data.m_open_y_m_d[0], (int)data.m_open_y_m_d[1], (int)data.m_open_y_m_d[2], 4, 0, 0);
-            System.DateTime end = start.AddHours((int)data.m_limit_time);
+            System.DateTime start = new System.DateTime(data.m_open_y_m_d[0], data.m_open_y_m_d[1], data.m_open_y_m_d[2], 4, 0, 0);
+            System.DateTime end = start.AddHours(data.m_limit_time);
             string end_time = string.Format(data.m_info_1, start.ToString("MM/dd HH:mm"), end.ToString("MM/dd HH:mm"));
             Title.FindChild("Text0").GetComponent<UILabel>().text = end_time;
         }
@@ -179,7 +179,7 @@ public class CollectFontPanel : MaximizeBasePanel
                 UIEventListener listener = UIEventListener.Get(item.transform.FindChild("GetBtn").gameObject);
                 // The reward id rides on the listener's parameter and is read back on click, not
                 // captured by the closure.
-                listener.parameter = (int)award.m_id;
+                listener.parameter = award.m_id;
                 listener.onClick += delegate(GameObject _go)
                 {
                     Singleton<CollectFontManager>.Instance.RequstGetReward((int)UIEventListener.Get(_go).parameter);

@@ -23,7 +23,7 @@ public class ControlPadInput : UIScene {
 
 		// Converts screen pixels to UI units. For example, an activeHeight of 720 on a 1440-pixel
 		// screen gives 0.5.
-		uiScale = (float)Common.UIManager.Instance.root.GetComponent<UIRoot>().activeHeight / (float)ScreenTool.height;
+		uiScale = (float)Common.UIManager.Instance.root.GetComponent<UIRoot>().activeHeight / ScreenTool.height;
 		transBg.localPosition = new Vector3(145, 145, 0);
 		transPoint.gameObject.SetActive(false);
 	}
@@ -36,7 +36,7 @@ public class ControlPadInput : UIScene {
 		{
 			// Reports angle 0 on disable, so listeners can stop movement even if no drag had
 			// started.
-			onJoystickDragEnd((int)0);
+			onJoystickDragEnd(0);
 		}
 	}
 

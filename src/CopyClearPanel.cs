@@ -330,7 +330,7 @@ public class CopyClearPanel : UIScene
                 m_sweepTimes.text = string.Format(TextManager.GetText_S(TextDef.common_wipe_titleInfo), sweepTimes);
             }
 
-            if (MapUtil.MapIsBraveTrials((int)msg.m_copyMapID) == true)
+            if (MapUtil.MapIsBraveTrials(msg.m_copyMapID) == true)
             {
                 m_dropExp.gameObject.SetActive(false);
             }
@@ -384,9 +384,9 @@ public class CopyClearPanel : UIScene
                         GameObject item = null;
 
                         //道具表里找不到Item再去道具表里找装备。
-                        if ((item = ItemSet.SetItem(items, (int)dropItem.m_itemID, (uint)dropItem.m_number, dropItem.m_isBind, false)) == null)
+                        if ((item = ItemSet.SetItem(items, dropItem.m_itemID, (uint)dropItem.m_number, dropItem.m_isBind, false)) == null)
                         {
-                            item = ItemSet.SetEquip(items, (int)dropItem.m_itemID, false, dropItem.m_isBind, (int)dropItem.m_quality);
+                            item = ItemSet.SetEquip(items, dropItem.m_itemID, false, dropItem.m_isBind, dropItem.m_quality);
                         }
                         
                         if (item != null)

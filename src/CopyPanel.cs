@@ -824,8 +824,8 @@ class CopyPanel : MaximizeBasePanel
                             (int)TextDef.UI_copy_cond_name_3 
                         };
             // A condition name is set only for difficulties 0 to 3, the range of the texts table.
-            if ((int)texts.Length > (int)cond.m_difficulty && (int)cond.m_difficulty >= 0)
-                name = Singleton<Locale.TextManager>.Instance.GetText(texts[(int)cond.m_difficulty]);
+            if (texts.Length > cond.m_difficulty && cond.m_difficulty >= 0)
+                name = Singleton<Locale.TextManager>.Instance.GetText(texts[cond.m_difficulty]);
 
             switch (cond.m_cond)
             {
@@ -871,8 +871,8 @@ class CopyPanel : MaximizeBasePanel
             // level, and the player's level minus the sweep level offset is at least the map's
             // minimum level.
             m_clearCopyLock.localScale = m_selectCopy.m_map.subtype != 9 && 
-                                                       ((int)ItemCheck.GetLevel >= CopyClearPanel.getSweepOpenMinLv &&
-                                                       (int)ItemCheck.GetLevel - (int)CopyClearPanel.getSweepLv >= m_selectCopy.m_map.playerEnter_MinLevel) ? 
+                                                       (ItemCheck.GetLevel >= CopyClearPanel.getSweepOpenMinLv &&
+                                                       ItemCheck.GetLevel - CopyClearPanel.getSweepLv >= m_selectCopy.m_map.playerEnter_MinLevel) ? 
                                                        Vector3.zero : Vector3.one;
 
 
@@ -1266,7 +1266,7 @@ class CopyPanel : MaximizeBasePanel
     {
         UIButtonDefine define = go.GetComponent<UIButtonDefine>();
         if (define != null)
-            EventSound.play((int)define.type);
+            EventSound.play(define.type);
 
         UIEventListener lst = go == null ? null : go.GetComponent<UIEventListener>();
         if (lst)

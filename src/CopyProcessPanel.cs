@@ -157,7 +157,7 @@ public class CopyProcessPanel : UIScene
 			{
 				// Stages before the current one count as fully done. Example: stage 3 of 5 gives
 				// (3-1)/5 = 0.4 before sub-goals are added.
-				float rate = (float)(m_process.m_curSchedule - 1) / (float)m_process.m_allSchedule;
+				float rate = (float)(m_process.m_curSchedule - 1) / m_process.m_allSchedule;
 
 				int curNum = 0;
 				int allNum = 0;
@@ -173,7 +173,7 @@ public class CopyProcessPanel : UIScene
 				// The current stage adds its share of one stage, scaled by the summed tallies.
 				// Example: 5 stages with 6 of 12 kills gives 1/5 * 0.5 = 0.1, so the emitted total
 				// is 0.4 + 0.1 = 0.5.
-				float rate2 = 1.0f / m_process.m_allSchedule * ((float)curNum / (float)allNum);
+				float rate2 = 1.0f / m_process.m_allSchedule * ((float)curNum / allNum);
 
 				//exe event
 				var val = rate + rate2;
@@ -377,7 +377,7 @@ public class CopyProcessPanel : UIScene
 	private void OnNetMessage(Network.Messages.GS2U_AttackResult iMsg){
 		if (iMsg.m_targetCode == m_targetCode) {
 			// m_bhp_per is a percentage; the bar takes 0..1, so 75 becomes 0.75.
-			targetHp.value = (float)(iMsg.m_bhp_per/100.0f);
+			targetHp.value = iMsg.m_bhp_per/100.0f;
 		}
 
 	}
@@ -391,7 +391,7 @@ public class CopyProcessPanel : UIScene
 		if (m_countdown && m_Character != null && m_initTime < Time.time) {
 			
 			if (m_showIndex < m_Character.m_characterIDs.Count) {
-				uint characterId = (uint)(m_Character.m_characterIDs[m_showIndex]);
+				uint characterId = m_Character.m_characterIDs[m_showIndex];
 
 				Database.CfgcopymapScheduleCharacters character = Database.CfgcopymapScheduleCharacters.Get((int)characterId);
 				// An id with no config entry is skipped without resetting the timer, so the next

@@ -524,7 +524,7 @@ public class CopyResultPanel : UIScene
 		curMapId = result.m_copyMapID;
 		// leaveTime keeps its default of 10 seconds when the map has no config row.
 		if( config_map != null )
-			leaveTime = (int)config_map.finish_time;
+			leaveTime = config_map.finish_time;
 
 		SetResultInfo( result );
 		m_dropItems.Clear();
@@ -1059,14 +1059,14 @@ public class CopyResultPanel : UIScene
 			    if (temp != null)
 			    {
 			        // If SetItem returns null, the id is treated as equipment instead.
-			        if (null == ItemSet.SetItem(m_items[i], (int)temp.m_itemID, (uint)temp.m_number, temp.m_isBind))
+			        if (null == ItemSet.SetItem(m_items[i], temp.m_itemID, (uint)temp.m_number, temp.m_isBind))
 			        {
-			            ItemSet.SetEquip(m_items[i], (int) temp.m_itemID, false, temp.m_isBind, (int) temp.m_quality);
+			            ItemSet.SetEquip(m_items[i], temp.m_itemID, false, temp.m_isBind, temp.m_quality);
 			        }
 
 			        UIEventListener.Get(m_items[i].gameObject).onClick +=(oj)=>
                             {
-			            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)temp.m_itemID, oj, false, null, null, null, true);
+			            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(temp.m_itemID, oj, false, null, null, null, true);
 			        };
 			    }
 			}

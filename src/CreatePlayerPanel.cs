@@ -308,7 +308,7 @@ public partial class CreatePlayerPanel : UIScene
         m_mobileMovieTexture = m_CGPage.gameObject.AddComponent<MobileMovieTexture>();
 
         Shader shader = Shader.Find("Ares/UI/YCbCrtoRGB");
-        MeshRenderer renderTo = (MeshRenderer) m_mobileMovieTexture.transform.Find("Plane").GetComponent<MeshRenderer>();
+        MeshRenderer renderTo = m_mobileMovieTexture.transform.Find("Plane").GetComponent<MeshRenderer>();
         Material[] materials = new Material[] { new Material(shader) };
         renderTo.materials = materials;
         m_mobileMovieTexture.MovieMaterial = materials;
@@ -1472,7 +1472,7 @@ public partial class CreatePlayerPanel : UIScene
         Any_ChangeMap recvmsg = msg as Any_ChangeMap;
         if (recvmsg != null)
         {
-            Cfgmapsetting mapData = Cfgmapsetting.Get((int)recvmsg.m_mapId);
+            Cfgmapsetting mapData = Cfgmapsetting.Get(recvmsg.m_mapId);
             if (mapData != null)
             {
                 // The target map is handed to the create-player state only when the map exists in
@@ -1480,7 +1480,7 @@ public partial class CreatePlayerPanel : UIScene
                 var curState = GameSceneManager.curScene.GetCurrentState() as CreatePlayerState;
                 if (curState != null)
                 {
-                    curState.enterMapID = (int)recvmsg.m_mapId;
+                    curState.enterMapID = recvmsg.m_mapId;
                 }
             }
             //兼容旧界面（确保进入新场景过程中，读取的是正确界面配置数据）
@@ -1489,7 +1489,7 @@ public partial class CreatePlayerPanel : UIScene
             // The career is saved under ResurrectTime before loading the first map.
             PlayerSetting.SavePlayerSettings(GamePlayerSettings.ResurrectTime, m_selectCareer);
             //进入游戏
-            SceneLoadingState.SetfirstTimeToMap(true, 0, (int)recvmsg.m_mapId);
+            SceneLoadingState.SetfirstTimeToMap(true, 0, recvmsg.m_mapId);
         }
     }
     #endregion

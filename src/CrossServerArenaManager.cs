@@ -168,7 +168,7 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
 
     private void OnNetMessage(ArenaTeamMemberPrepare msg)
     {
-        ArenaPlayerData data = GetArenaPlayerDataById((ulong)msg.m_id);
+        ArenaPlayerData data = GetArenaPlayerDataById(msg.m_id);
         if (data != null)
         {
             data.isPrepare = Convert.ToBoolean(msg.m_isPrepare);
@@ -202,13 +202,13 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
 
     private void OnNetMessage(DeleteArenaTeamMember msg)
     {
-        if ((ulong)msg.m_id == LPersistentData.lpRoleId)
+        if (msg.m_id == LPersistentData.lpRoleId)
         {
             ClearData();
             ArenaPreparePanel.Close(); // out of the team: its screen goes
             return;
         }
-        m_members.RemoveAll(m => m.id == (ulong)msg.m_id);
+        m_members.RemoveAll(m => m.id == msg.m_id);
         ArenaPreparePanel panel = UIManager.Instance.FindUISceneByType<ArenaPreparePanel>(false);
         if (panel != null)
         {
