@@ -26,30 +26,30 @@ public class ChatPanel : UIScene
     /// </summary>
     public static ChatPanel Open(bool openLba = false)
     {
-        var temp = UIManager.Instance.FindUISceneByType<ChatPanel>();
-        if (temp == null)
+        var chatPanel = UIManager.Instance.FindUISceneByType<ChatPanel>();
+        if (chatPanel == null)
         {
-            temp = UIManager.Instance.OpenScene<ChatPanel>("UI/Panel/ChatPanel/ChatPanel");
+            chatPanel = UIManager.Instance.OpenScene<ChatPanel>("UI/Panel/ChatPanel/ChatPanel");
         }
         else              //重新打开已打开的聊天界面
         {
-            temp.gameObject.SetActive(true);
+            chatPanel.gameObject.SetActive(true);
         }
 
         if (openLba == true)
         {
-            temp.OnClick_OpenLaba(null);
+            chatPanel.OnClick_OpenLaba(null);
         }
 
-        return temp;
+        return chatPanel;
     }
 
     public static void Close()
     {
-        var temp = UIManager.Instance.FindUISceneByType<ChatPanel>();
-        if (temp != null)
+        var chatPanel = UIManager.Instance.FindUISceneByType<ChatPanel>();
+        if (chatPanel != null)
         {
-            UIManager.Instance.CloseScene(temp);
+            UIManager.Instance.CloseScene(chatPanel);
         }
     }
     #endregion
@@ -573,9 +573,9 @@ public class ChatPanel : UIScene
 
     private void InputItemsCountError()
     {
-        string temp = Singleton<TextManager>.Instance.GetText(TextDef.C_11);
-        temp = string.Format(temp, KMaxInsertItems);
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+        string prompt = Singleton<TextManager>.Instance.GetText(TextDef.C_11);
+        prompt = string.Format(prompt, KMaxInsertItems);
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
     }
 
     /// <summary>
@@ -683,9 +683,9 @@ public class ChatPanel : UIScene
                 {
                     if (localPlayer.GetProp_Level() < m_labaMinLv)
                     {
-                        var temp = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
-                        temp = string.Format(temp, m_labaMinLv);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                        var prompt = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
+                        prompt = string.Format(prompt, m_labaMinLv);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
                         return false;
                     }
 
@@ -694,9 +694,9 @@ public class ChatPanel : UIScene
                     // Only players without VIP are held to the daily broadcast count.
                     if (vip == 0 && hasUseSendCount >= m_labaUseTimeLimit)
                     {
-                        var temp = TextManager.GetText_S(TextDef.chat_laba_time_limit);
-                        temp = string.Format(temp, m_labaUseTimeLimit);
-                        ShowMessage(GenerateMsg(temp, ChatChannel.SYSTEM));
+                        var prompt = TextManager.GetText_S(TextDef.chat_laba_time_limit);
+                        prompt = string.Format(prompt, m_labaUseTimeLimit);
+                        ShowMessage(GenerateMsg(prompt, ChatChannel.SYSTEM));
                         return false;
                     }
                     else
@@ -731,8 +731,8 @@ public class ChatPanel : UIScene
                             }
                             else
                             {
-                                string temp = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
-                                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                                string prompt = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
+                                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
                             }
 
                             return false;
@@ -741,9 +741,9 @@ public class ChatPanel : UIScene
                 }
                 else if (localPlayer.GetProp_Level() < m_worldChnLevelLimit)
                 {
-                    var temp = TextManager.GetText_S(TextDef.chat_min_level_limit);
-                    temp = string.Format(temp, m_worldChnLevelLimit);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                    var prompt = TextManager.GetText_S(TextDef.chat_min_level_limit);
+                    prompt = string.Format(prompt, m_worldChnLevelLimit);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
                     return false;
                 }
 
@@ -1414,9 +1414,9 @@ public class ChatPanel : UIScene
         if (UnityEngine.Time.time - m_lastMaxWorldTipsTime > 3f)
         {
             m_lastMaxWorldTipsTime = UnityEngine.Time.time;
-            string temp = Singleton<TextManager>.Instance.GetText(TextDef.B_11);
-            temp = string.Format(temp, max);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+            string prompt = Singleton<TextManager>.Instance.GetText(TextDef.B_11);
+            prompt = string.Format(prompt, max);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
         }
     }
 
@@ -1484,8 +1484,8 @@ public class ChatPanel : UIScene
             }
             else
             {
-                string temp = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                string prompt = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             }
 
             return;
@@ -1959,9 +1959,9 @@ public class ChatPanel : UIScene
 
         if (localPlayer.GetProp_Level() < m_labaMinLv)
         {
-            var temp = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
-            temp = string.Format(temp, m_labaMinLv);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+            var prompt = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
+            prompt = string.Format(prompt, m_labaMinLv);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             return false;
         }
 
@@ -1972,9 +1972,9 @@ public class ChatPanel : UIScene
         // As in IsValid, the daily broadcast count applies only to players without VIP.
         if (vip == 0 && hasUseSendCount >= m_labaUseTimeLimit)
         {
-            var temp = TextManager.GetText_S(TextDef.chat_laba_time_limit);
-            temp = string.Format(temp, m_labaUseTimeLimit);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+            var prompt = TextManager.GetText_S(TextDef.chat_laba_time_limit);
+            prompt = string.Format(prompt, m_labaUseTimeLimit);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             return false;
         }
 
@@ -1989,8 +1989,8 @@ public class ChatPanel : UIScene
             }
             else
             {
-                string temp = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                string prompt = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             }
 
             return false;
