@@ -244,8 +244,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(0);
-            if (flag)
+            if (CheckCanRequest(0))
                 return true;
             return false;
         }
@@ -259,8 +258,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(1);
-            if (flag)
+            if (CheckCanRequest(1))
                 return true;
             return false;
         }
@@ -274,8 +272,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(2);
-            if (flag)
+            if (CheckCanRequest(2))
                 return true;
             return false;
         }
@@ -289,8 +286,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(3);
-            if (flag)
+            if (CheckCanRequest(3))
                 return true;
             return false;
         }

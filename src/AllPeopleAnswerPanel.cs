@@ -229,8 +229,7 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
         string tempHours = hours < 10 ? "0" + hours : hours + "";
         string tempMinutes = minutes < 10 ? "0" + minutes : minutes + "";
         string tempSeconds = seconds < 10 ? "0" + seconds : seconds + "";
-        string text = "{0}:{1}:{2}";
-        textCountdown.text = titleName + string.Format(text, tempHours, tempMinutes, tempSeconds);
+        textCountdown.text = titleName + string.Format("{0}:{1}:{2}", tempHours, tempMinutes, tempSeconds);
 
         if (time <= 0)
         {

@@ -560,8 +560,7 @@ public class BraveTrialsPanel : MaximizeBasePanel
                 
             }
         };
-        string text =  TextManager.GetText_S(TextDef.team_string_09);
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, comfirm, cancel, 0, MsgPriority.Low, true, true);
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.team_string_09), comfirm, cancel, 0, MsgPriority.Low, true, true);
     }
     private void OnDragModel(GameObject go, Vector2 delta)
     {

@@ -331,8 +331,7 @@ public class ChatPanel : UIScene
     #region Input
     public char OnValidateInput(string text, int charIndex, char addedChar)
     {
-        char charToReturn = addedChar;
-        return charToReturn;
+        return addedChar;
     }
 
     public void OnEditSubmit()
@@ -1787,8 +1786,7 @@ public class ChatPanel : UIScene
 
     private char OnValidateInput_Laba(string text, int charIndex, char addedChar)
     {
-        char charToReturn = addedChar;
-        return charToReturn;
+        return addedChar;
     }
 
     private void OnEditSubmit_Laba()

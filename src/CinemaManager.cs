@@ -637,8 +637,7 @@ public class CinemaManager : Singleton<CinemaManager>
     /// </summary>
     private string GetPlayerPrefKey()
     {
-        string key = GameUtil.GetLocalPlayer().GetProp_RoleID().ToString() + "CinemaManager";
-        return key;
+        return GameUtil.GetLocalPlayer().GetProp_RoleID().ToString() + "CinemaManager";
     }
 
     /// <summary>

@@ -711,8 +711,7 @@ public class CopyResultPanel : UIScene
         hurtList.Sort( ( CopyMapStatHurt a, CopyMapStatHurt b) => {
             uint aHurt = a.m_playerHurt + a.m_petHurt;
             uint bHurt = b.m_playerHurt + b.m_petHurt;
-            int ret = bHurt.CompareTo(aHurt);
-            return ret;
+            return bHurt.CompareTo(aHurt);
         } );
     }
 

@@ -27,8 +27,7 @@ public class CycleMissionPanel : UIScene
 
     public static CycleMissionPanel GetPanel()
     {
-        CycleMissionPanel panel = UIManager.Instance.FindUISceneByType<CycleMissionPanel>(false);
-        return panel;
+        return UIManager.Instance.FindUISceneByType<CycleMissionPanel>(false);
     }
 
     public static void Close()
