@@ -413,12 +413,12 @@ public class AchievementManager : Singleton<AchievementManager>
             list = new List<AchieveSchedule>();
             for (int i = 0; i < achievements.Count; i++)
             {
-                AchieveSchedule tmp = null;
+                AchieveSchedule schedule = null;
                 // Achievements with no cached schedule are skipped, so the result may be shorter
                 // than the config list; null means the type has no configured achievements.
-                m_dicSchedule.TryGetValue(achievements[i].id, out tmp);
-                if (tmp != null)
-                    list.Add(tmp);
+                m_dicSchedule.TryGetValue(achievements[i].id, out schedule);
+                if (schedule != null)
+                    list.Add(schedule);
             }
         }
         return list;
@@ -544,8 +544,8 @@ public class AchievementManager : Singleton<AchievementManager>
                 }
                 else
                 {
-                    AchieveSchedule tmp = NewAchieveSchedule(dataList[i]);
-                    CommonHelper.ContainerUtils.DictionaryAdd(m_dicSchedule, tmp.m_achieveID, tmp);
+                    AchieveSchedule schedule = NewAchieveSchedule(dataList[i]);
+                    CommonHelper.ContainerUtils.DictionaryAdd(m_dicSchedule, schedule.m_achieveID, schedule);
                 }
             }
             #endregion
@@ -603,8 +603,8 @@ public class AchievementManager : Singleton<AchievementManager>
             list = new List<BadgeItem>();
             for (int i = 0; i < BadgeIds.Count; i++)
             {
-                var tmp = Cfgachievecollection.Get(BadgeIds[i]);
-                list.Add(new BadgeItem(tmp));
+                var badgeConfig = Cfgachievecollection.Get(BadgeIds[i]);
+                list.Add(new BadgeItem(badgeConfig));
             }
         }
 

@@ -62,12 +62,12 @@ public class AchievementPanel : UIScene
         }
         ResetBadges();
         Transform grid = rootTransform.Find("List/Grid");
-        Transform tmp = rootTransform.Find("List/Item");
-        if (grid == null || tmp == null)
+        Transform itemTemplate = rootTransform.Find("List/Item");
+        if (grid == null || itemTemplate == null)
         {
             return;
         }
-        tmp.gameObject.SetActive(false);
+        itemTemplate.gameObject.SetActive(false);
         for (int i = grid.childCount - 1; i >= 0; --i)
         {
             GameObject.Destroy(grid.GetChild(i).gameObject);
@@ -79,7 +79,7 @@ public class AchievementPanel : UIScene
         foreach (AchievementManager.AchieveItem item in m_achieveList)
         {
             AchievementManager.AchieveItem a = item;
-            GameObject go = NGUITools.AddChild(grid.gameObject, tmp.gameObject);
+            GameObject go = NGUITools.AddChild(grid.gameObject, itemTemplate.gameObject);
             go.SetActive(true);
             go.name = a.Id.ToString();
             UILabel progress = go.transform.Find("Progress") == null ? null : go.transform.Find("Progress").GetComponent<UILabel>();
@@ -111,8 +111,8 @@ public class AchievementPanel : UIScene
         }
         badges.gameObject.SetActive(m_toggle == AchiToggleType.Badge);
         Transform grid = badges.Find("Grid");
-        Transform tmp = badges.Find("Item");
-        tmp.gameObject.SetActive(false);
+        Transform itemTemplate = badges.Find("Item");
+        itemTemplate.gameObject.SetActive(false);
         for (int i = grid.childCount - 1; i >= 0; --i)
         {
             GameObject.Destroy(grid.GetChild(i).gameObject);
@@ -123,7 +123,7 @@ public class AchievementPanel : UIScene
             Database.Cfgachievecollection info = item.m_badgeInfo;
             List<int> items = info.GetItems();
             int owned = items.FindAll(id => mgr.IsOwnedBadgeItem(info.map, id)).Count;
-            GameObject go = NGUITools.AddChild(grid.gameObject, tmp.gameObject);
+            GameObject go = NGUITools.AddChild(grid.gameObject, itemTemplate.gameObject);
             go.SetActive(true);
             go.name = info.id.ToString();
             go.transform.Find("Name").GetComponent<UILabel>().text = info.describe;

@@ -308,21 +308,21 @@ public class ActivityPanel : UIScene
 
     void InitTweenPos()
     {
-        Vector3 v11 = new Vector3(-218f, 0, 0);
+        Vector3 rowOneFrom = new Vector3(-218f, 0, 0);
         // Row one slides from x=-218 to -218 - lineOneCount*spacing + 30; spacing is -80, so three
         // visible buttons give -218 + 240 + 30 = 52, moving the row right by the width of its
         // buttons plus 30.
-        Vector3 v12 = new Vector3(-218 - lineOneCount * spacing + 30, 0, 0);
-        m_activeOneAmin.from = v11;
-        m_activeOneAmin.to = v12;
+        Vector3 rowOneTo = new Vector3(-218 - lineOneCount * spacing + 30, 0, 0);
+        m_activeOneAmin.from = rowOneFrom;
+        m_activeOneAmin.to = rowOneTo;
         m_activeOneAmin.duration = 0.4f;
 
         // Row two runs the other way, from its shifted-out position back to -218, so playing row
         // one forward and row two forward together swaps which row sits in view.
-        Vector3 v21 = new Vector3(-218 - lineTwoCount * spacing + 30, 0, 0);
-        Vector3 v22 = new Vector3(-218, 0, 0);
-        m_activeTwoAmin.from = v21;
-        m_activeTwoAmin.to = v22;
+        Vector3 rowTwoFrom = new Vector3(-218 - lineTwoCount * spacing + 30, 0, 0);
+        Vector3 rowTwoTo = new Vector3(-218, 0, 0);
+        m_activeTwoAmin.from = rowTwoFrom;
+        m_activeTwoAmin.to = rowTwoTo;
         m_activeTwoAmin.duration = 0.4f;
 
         //防止由于更改行数导致的偏移问题。
@@ -333,13 +333,13 @@ public class ActivityPanel : UIScene
             // out from the old count.
             if (m_activeOneAmin.direction == AnimationOrTween.Direction.Forward)
             {
-                m_topMenuOneParent.transform.localPosition = v12;
-                m_topMenuTwoParent.transform.localPosition = v22;
+                m_topMenuOneParent.transform.localPosition = rowOneTo;
+                m_topMenuTwoParent.transform.localPosition = rowTwoTo;
             }
             else
             {
-                m_topMenuOneParent.transform.localPosition = v11;
-                m_topMenuTwoParent.transform.localPosition = v21;
+                m_topMenuOneParent.transform.localPosition = rowOneFrom;
+                m_topMenuTwoParent.transform.localPosition = rowTwoFrom;
             }
         }
 
@@ -411,15 +411,15 @@ public class ActivityPanel : UIScene
             }
         };
 
-        TMenuType type1 = (TMenuType)cfg.id;
-        if (type1 == TMenuType.RechargeActivity ||
-            type1 == TMenuType.SecretShop ||
-            type1 == TMenuType.LotteryForm)
+        TMenuType menuType = (TMenuType)cfg.id;
+        if (menuType == TMenuType.RechargeActivity ||
+            menuType == TMenuType.SecretShop ||
+            menuType == TMenuType.LotteryForm)
         {
             AddBtnVfx(go, SkillEffectDepth);
         }
 
-        if (type1 == TMenuType.FirstCharge)
+        if (menuType == TMenuType.FirstCharge)
         {
             Transform iconTran = go.transform.Find("Icon");
             go.transform.Find("Name").gameObject.SetActive(false);
@@ -1208,7 +1208,7 @@ public class ActivityPanel : UIScene
     #region 野外BOSS
     public void UpdateBossBattleState(Database.Cfgmapsetting map = null)
     {
-        bool ret = false;
+        bool showBossRank = false;
         // The wild-boss rank panel opens only while the boss flag is 1 and the current map, or the
         // map it belongs to, is a wild-boss play map; in every other case it is closed.
         if (WorldState.activeScene != null && Singleton<Daily.DailyManager>.Instance.m_bossBattleInfo != null && Singleton<Daily.DailyManager>.Instance.m_bossBattleInfo.m_flag == 1)
@@ -1221,11 +1221,11 @@ public class ActivityPanel : UIScene
             }
             if (map != null && map.type == (int)Database.TMapType.PlayMap && map.subtype == (int)Database.TBattleType.WildBoss)
             {
-                ret = true;
+                showBossRank = true;
             }
         }
         {
-            if (ret)
+            if (showBossRank)
                 Daily.BossBattleRankPanel.Open();
             else
                 Daily.BossBattleRankPanel.Close();

@@ -8,19 +8,19 @@ public class ArenaBattleRecordSubPanel : MonoBehaviour
     public void SetBattleNotes(GS2U_BattleNotes info)
     {
         Transform grid = transform.Find("Grid");
-        Transform tmp = transform.Find("Item");
-        if (grid == null || tmp == null || info == null || info.m_notes == null)
+        Transform itemTemplate = transform.Find("Item");
+        if (grid == null || itemTemplate == null || info == null || info.m_notes == null)
         {
             return;
         }
-        tmp.gameObject.SetActive(false);
+        itemTemplate.gameObject.SetActive(false);
         for (int i = grid.childCount - 1; i >= 0; --i)
         {
             Destroy(grid.GetChild(i).gameObject);
         }
         for (int i = info.m_notes.Count - 1; i >= 0; --i)
         {
-            GameObject go = NGUITools.AddChild(grid.gameObject, tmp.gameObject);
+            GameObject go = NGUITools.AddChild(grid.gameObject, itemTemplate.gameObject);
             go.SetActive(true);
             UILabel label = go.GetComponent<UILabel>();
             if (label != null) label.text = Database.Cfgserverstrings.ParseNotice(info.m_notes[i]);

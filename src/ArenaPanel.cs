@@ -53,7 +53,7 @@ public class ArenaPanel : MaximizeBasePanel
 
         // The name of the first card is taken before the loop, because each card is renamed to
         // this base plus its index, and later to a role ID.
-        string str = challengers.GetChild(0).name;
+        string cardBaseName = challengers.GetChild(0).name;
         // The prefab may hold fewer than three cards, so missing ones are cloned from the first
         // child. This needs at least one child to exist, or GetChild(0) throws.
         for (int i = 0; i < 3; i++)
@@ -70,7 +70,7 @@ public class ArenaPanel : MaximizeBasePanel
             }
 
             m_challengers[i] = challengers.GetChild(i);
-            m_challengers[i].name = str + i;
+            m_challengers[i].name = cardBaseName + i;
         }
 
         // Clones are added at runtime, so the grid must lay them out again.
@@ -229,13 +229,13 @@ public class ArenaPanel : MaximizeBasePanel
     /// </summary>
     string GetNumberStr(char s, string addstr, ulong value)
     {
-        string str = value.ToString();
-        string temp = addstr ?? "";
-        for (int i = 0; i < str.Length; ++i)
+        string digits = value.ToString();
+        string result = addstr ?? "";
+        for (int i = 0; i < digits.Length; ++i)
         {
-            temp += (char)(s + (str[i] - '1'));
+            result += (char)(s + (digits[i] - '1'));
         }
-        return temp;
+        return result;
     }
 
     /// <summary>
@@ -554,16 +554,16 @@ public class ArenaPanel : MaximizeBasePanel
             moneyColorStr = info.m_money.ToString();
             message = string.Format(TextManager.GetText_S(TextDef.common_Arena_ChallengeCostConfirm), UIHelps.GetUILabelColorStr(moneyColorStr, Color.green), moneyType);
         }
-        ButtonInformation bi1 = new ButtonInformation();
-        bi1.buttonDelegate = delegate(GameObject _go)
+        ButtonInformation confirmButton = new ButtonInformation();
+        confirmButton.buttonDelegate = delegate(GameObject _go)
        {
            func();
        };
-        ButtonInformation bi2 = new ButtonInformation();
+        ButtonInformation cancelButton = new ButtonInformation();
 
-        bi1.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-        bi2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, bi1, bi2, 40);
+        confirmButton.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
+        cancelButton.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, confirmButton, cancelButton, 40);
     }
 
     /// <summary>

@@ -204,7 +204,7 @@ public class ChatManager : Singleton<ChatManager>
             //聚合信息的处理
             msg.m_content = Database.Cfgserverstrings.Localize(msg.m_content);
         }
-        LocalMsg obj = new LocalMsg();
+        LocalMsg localMsg = new LocalMsg();
         // Loudspeaker messages also show a floating tip, besides being stored like every other
         // channel.
         if (msg.m_channel == (int)ChatChannel.LABA)
@@ -221,25 +221,25 @@ public class ChatManager : Singleton<ChatManager>
             // brackets is kept whole, since Split then yields one element.
             vec = html_name.Split(new char[] { '[', ']' });
             msg.m_senderName = vec[0];
-            obj._channel = (ChatChannel)msg.m_channel;
-            obj._info = msg;
-            obj._time = GameTime.GetCurDateTime;
+            localMsg._channel = (ChatChannel)msg.m_channel;
+            localMsg._info = msg;
+            localMsg._time = GameTime.GetCurDateTime;
             // The key is game time in hundredths of a second, e.g. Time.time 12.345 gives 1234;
             // two messages inside the same hundredth share a key, and CopyMessage would then hand
             // out both.
-            obj._key = (uint)(Time.time * 100);
+            localMsg._key = (uint)(Time.time * 100);
         }
         else
         {
-            obj._channel = (ChatChannel)msg.m_channel;
-            obj._info = msg;
-            obj._time = GameTime.GetCurDateTime;
-            obj._key = (uint)(Time.time * 100);
+            localMsg._channel = (ChatChannel)msg.m_channel;
+            localMsg._info = msg;
+            localMsg._time = GameTime.GetCurDateTime;
+            localMsg._key = (uint)(Time.time * 100);
         }
 
         // Newest message goes to index 0, so index order is newest to oldest and the trim below
         // drops the oldest entries.
-        m_allMsgList.Insert(0, obj);
+        m_allMsgList.Insert(0, localMsg);
         if (m_allMsgList.Count > MaxMsgCount)
         {
             // The loop has no increment on purpose: RemoveAt(i) shifts the next entry into slot i,
@@ -492,8 +492,8 @@ public class ChatManager : Singleton<ChatManager>
     #region 获取节点
     public void OnClickContent(GameObject go)
     {
-        UIEventListener obj = go.GetComponent<UIEventListener>();
-        ChatNode node = obj.parameter as ChatNode;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        ChatNode node = listener.parameter as ChatNode;
         if (null == node) { return; }
         switch ((TNodeType)node.m_type)
         {
@@ -1092,7 +1092,7 @@ public class ChatManager : Singleton<ChatManager>
 
     private static string GetQuickTeamDesc(int mapid, uint minLevel = uint.MaxValue, uint maxLevel = uint.MaxValue)
     {
-        string str = "";
+        string teamDesc = "";
         Database.Cfgmapsetting copy = Database.Cfgmapsetting.Get(mapid);
         if (copy != null)
         {
@@ -1113,21 +1113,21 @@ public class ChatManager : Singleton<ChatManager>
                 if (minLevel == uint.MaxValue && maxLevel == uint.MaxValue)
                 {
                     string extra = TextManager.GetText_S(TextDef.team_quick_team_message);
-                    str = string.Format(extra, difStr, copy.show_name, copy.playerEnter_MinLevel);
+                    teamDesc = string.Format(extra, difStr, copy.show_name, copy.playerEnter_MinLevel);
                 }
                 else if (maxLevel >= 100)
                 {
                     string extra = TextManager.GetText_S(TextDef.team_quick_team_message);
-                    str = string.Format(extra, difStr, copy.show_name, minLevel);
+                    teamDesc = string.Format(extra, difStr, copy.show_name, minLevel);
                 }
                 else
                 {
                     string extra = TextManager.GetText_S(TextDef.team_quick_teamS_message);
-                    str = string.Format(extra, difStr, copy.show_name, minLevel, maxLevel);
+                    teamDesc = string.Format(extra, difStr, copy.show_name, minLevel, maxLevel);
                 }
             }
         }
-        return str;
+        return teamDesc;
     }
     /// <summary>
     /// A lone QuickTeam or QuickTeamS node on the system or guild channel gets a Team link, a

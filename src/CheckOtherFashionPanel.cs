@@ -430,15 +430,15 @@ public class CheckOtherFashionPanel : UIScene
             {
                 item = this.m_gainFashionList[index].Obj.gameObject;
             }
-            Transform obj = item.transform;
-            obj.parent = parent.transform;
-            obj.localScale = Vector3.one;
+            Transform itemTrans = item.transform;
+            itemTrans.parent = parent.transform;
+            itemTrans.localScale = Vector3.one;
             item.SetActive(true);
 
             item.name = index.ToString();
-            UICustomDataHolder.Get(obj.gameObject).data = index;
+            UICustomDataHolder.Get(itemTrans.gameObject).data = index;
             // Rows stack downward m_itemHeight apart. Row 2 sits at y = -290.
-            obj.localPosition = new Vector3(0, -m_itemHeight * index, 0);
+            itemTrans.localPosition = new Vector3(0, -m_itemHeight * index, 0);
             UpdateSuitItem(this.m_gainFashionList[index], item.transform);
             this.m_gainFashionList[index].Obj = item.transform;
             this.m_gainFashionList[index].Obj.localPosition = new Vector3(0, -m_itemHeight * index, 0);

@@ -2164,13 +2164,13 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                 GameObject sceneGo = null;
                 if(m_controlPadSlotPrefabs.TryGetValue(slotIndex, out sceneGo)==false)
                 {
-                    var go2 = Singleton<CommonTools.UIBtnEffectTool>.Instance.AddSkillRingAsChild(scenceParentGo.gameObject, SkillEffectDepth, new Vector2(90, 90));
+                    var skillRing = Singleton<CommonTools.UIBtnEffectTool>.Instance.AddSkillRingAsChild(scenceParentGo.gameObject, SkillEffectDepth, new Vector2(90, 90));
 
-                    if (go2 != null)
+                    if (skillRing != null)
                     {
                         // m_controlPadSlotIndex mirrors the dictionary keys so that both clean-up
                         // paths can walk and remove them together.
-                        m_controlPadSlotPrefabs.Add(slotIndex, go2);
+                        m_controlPadSlotPrefabs.Add(slotIndex, skillRing);
                         m_controlPadSlotIndex.Add(slotIndex);
                     }
                 }

@@ -1317,29 +1317,29 @@ class CopyPanel : MaximizeBasePanel
         m_curSelectCopyPerfectPass = false;
         if (gradeSprite)
         {
-            string str = "";
+            string gradeSpriteName = "";
             Copy.CopyData data = Database.Copy.GetCopy(id);
             Cfgdungeonschallenge availableTimeCfg = Cfgdungeonschallenge.Get(id);
             if (availableTimeCfg != null && data != null)
             {
                 if (data.m_highestScore == 0)
-                    str = "";
+                    gradeSpriteName = "";
                 else if (data.m_highestScore <= availableTimeCfg.time_1)//评级一
                 {
-                    str = "rank_1";
+                    gradeSpriteName = "rank_1";
                     m_curSelectCopyPerfectPass = true;
                 }
                 else if (data.m_highestScore <= availableTimeCfg.time_2)//评级二
-                    str = "rank_2";
+                    gradeSpriteName = "rank_2";
                 else if (data.m_highestScore <= availableTimeCfg.time_3)//评级三
-                    str = "rank_3";
+                    gradeSpriteName = "rank_3";
                 else if (data.m_highestScore <= availableTimeCfg.time_4)//评级四
-                    str = "rank_4";
+                    gradeSpriteName = "rank_4";
                 else//评级五
-                    str = "rank_5";
+                    gradeSpriteName = "rank_5";
             }
-            gradeSprite.spriteName = str;
-            gradeSprite.transform.gameObject.SetActive(str.Length > 0);
+            gradeSprite.spriteName = gradeSpriteName;
+            gradeSprite.transform.gameObject.SetActive(gradeSpriteName.Length > 0);
 
             (clearBtn.GetComponent<UISprite>()).color = (m_curSelectCopyPerfectPass) ? unHide : hide;
         }
@@ -1351,26 +1351,26 @@ class CopyPanel : MaximizeBasePanel
     /// </summary>
     string CopyGradeStr(int id)
     {
-        string str = "";
+        string gradeSpriteName = "";
        
         Copy.CopyData data = Database.Copy.GetCopy(id);
         Cfgdungeonschallenge availableTimeCfg = Cfgdungeonschallenge.Get(id);
         if (availableTimeCfg != null && data != null)
         {
             if (data.m_highestScore == 0)
-                str = "";
+                gradeSpriteName = "";
             else if (data.m_highestScore <= availableTimeCfg.time_1)//评级一
-                str = "rank_1";
+                gradeSpriteName = "rank_1";
             else if (data.m_highestScore <= availableTimeCfg.time_2)//评级二
-                str = "rank_2";
+                gradeSpriteName = "rank_2";
             else if (data.m_highestScore <= availableTimeCfg.time_3)//评级三
-                str = "rank_3";
+                gradeSpriteName = "rank_3";
             else if (data.m_highestScore <= availableTimeCfg.time_4)//评级四
-                str = "rank_4";
+                gradeSpriteName = "rank_4";
             else//评级五
-                str = "rank_5";
+                gradeSpriteName = "rank_5";
         }
-        return str;
+        return gradeSpriteName;
     }
 
     void OnClick_DevilReward(GameObject go)

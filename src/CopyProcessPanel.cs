@@ -211,8 +211,8 @@ public class CopyProcessPanel : UIScene
 							Database.CfgcopymapScheduleSettle cachedule = Database.CfgcopymapScheduleSettle.Get(key);
 							if(cachedule != null){
 								for(int i = 0;i < cachedule.m_lstCopyScheduleCollection.Count;++i){
-									var obj = cachedule.m_lstCopyScheduleCollection[i];
-									SetExistingMissObj(obj.Key);
+									var collectEntry = cachedule.m_lstCopyScheduleCollection[i];
+									SetExistingMissObj(collectEntry.Key);
 								}
 							}
 						}

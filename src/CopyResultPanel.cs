@@ -464,9 +464,9 @@ public class CopyResultPanel : UIScene
 				return;
 			// The load is asynchronous. The model is attached only if a CopyResultPanel is still
 			// open; otherwise the loaded object is unloaded so it is not left orphaned.
-			CopyResultPanel temp = UIManager.Instance.FindUISceneByType<CopyResultPanel>();
+			CopyResultPanel openPanel = UIManager.Instance.FindUISceneByType<CopyResultPanel>();
 
-			if (null != temp)
+			if (null != openPanel)
 			{
                 transModel = objHandler;
                 transModel.parent = m_goddessRole;
