@@ -73,14 +73,14 @@ class ActionSequenceMaster : IActionSequenceMaster
         }
         foreach (var v in mActionSequenceHeap)
         {
-            bool b = false;
-            foreach (var v2 in mASRunningHeap)
+            bool queueBusy = false;
+            foreach (var runningUnit in mASRunningHeap)
             {
-                b |= (v2.actionQueue == v.Key);
+                queueBusy |= (runningUnit.actionQueue == v.Key);
             }
             // Each queue runs at most one step at a time and starts at most one new step per
             // refresh.
-            if (b == false && v.Value.Count > 0)
+            if (queueBusy == false && v.Value.Count > 0)
             {
                 ActionUnit au = v.Value.Dequeue();
                 bool result = au.OnBegin();

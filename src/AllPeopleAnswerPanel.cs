@@ -748,9 +748,9 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
 
         if (m_addFriendsList.Count > 50)
         {
-            var t = m_addFriendsList[0];
-            GameObject.DestroyImmediate(t.trans.gameObject);
-            m_addFriendsList.Remove(t);
+            var oldest = m_addFriendsList[0];
+            GameObject.DestroyImmediate(oldest.trans.gameObject);
+            m_addFriendsList.Remove(oldest);
         }
 
         for (int i = 0; i < m_addFriendsList.Count; i++)

@@ -1023,12 +1023,12 @@ public class ChatManager : Singleton<ChatManager>
 
     public ChatNode GetItemNode(int id)
     {
-        Database.Cfgitem obj = Database.Cfgitem.GetFromDict(id);
-        if (null != obj)
+        Database.Cfgitem itemConfig = Database.Cfgitem.GetFromDict(id);
+        if (null != itemConfig)
         {
             ChatNode node = CreateNode();
             node.m_type = (int)TNodeType.Item;
-            node.m_param1 = obj.id.ToString();
+            node.m_param1 = itemConfig.id.ToString();
             node.m_param2 = id.ToString();
             return node;
         }

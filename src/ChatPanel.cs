@@ -179,22 +179,22 @@ public class ChatPanel : UIScene
         m_ShowList = new Transform[20];
         for (int i = 0; i < 20; ++i)
         {
-            GameObject temp = GameObject.Instantiate(m_itemClone) as GameObject;
-            temp.transform.parent = m_html.transform;
-            temp.name = "Node->" + i;
-            temp.SetActive(false);
-            UnityUtils.Reset(temp.transform);
-            m_ShowList[i] = temp.transform;
+            GameObject itemNode = GameObject.Instantiate(m_itemClone) as GameObject;
+            itemNode.transform.parent = m_html.transform;
+            itemNode.name = "Node->" + i;
+            itemNode.SetActive(false);
+            UnityUtils.Reset(itemNode.transform);
+            m_ShowList[i] = itemNode.transform;
         }
 
         for (int i = 0; i < 20; ++i)
         {
-            GameObject temp = GameObject.Instantiate(m_systemClone) as GameObject;
-            temp.name = "Sys->" + i;
-            temp.transform.parent = target.transform;
-            temp.SetActive(false);
-            UnityUtils.Reset(temp.transform);
-            m_SysList.Add(temp.transform);
+            GameObject sysNode = GameObject.Instantiate(m_systemClone) as GameObject;
+            sysNode.name = "Sys->" + i;
+            sysNode.transform.parent = target.transform;
+            sysNode.SetActive(false);
+            UnityUtils.Reset(sysNode.transform);
+            m_SysList.Add(sysNode.transform);
         }
 
         m_curShowIndex = 0;
@@ -216,8 +216,8 @@ public class ChatPanel : UIScene
     {
         for (int i = 0; i < 20; ++i)
         {
-            GameObject temp = m_ShowList[i].gameObject;
-            temp.SetActive(false);
+            GameObject shownNode = m_ShowList[i].gameObject;
+            shownNode.SetActive(false);
         }
 
         m_curShowIndex = 0;

@@ -452,17 +452,17 @@ public class CheckOtherAttributePanel : UIScene
     //属性在战斗界面不显示返回true
     private bool IsBattleShow(Database.CfgbattlePropInfo value, int career)
     {
-        bool ret = false;
+        bool isShown = false;
         // Returns true only when RolePanelShow is 0 and Propclass is either 0 (all careers) or
         // equal to the given career.
         if (value != null && value.RolePanelShow == 0)
         {
             if (value.Propclass == 0 || value.Propclass == career)
             {
-                ret = true;
+                isShown = true;
             }
         }
-        return ret;
+        return isShown;
     }
 
     /// <summary>
@@ -473,20 +473,20 @@ public class CheckOtherAttributePanel : UIScene
     /// <returns></returns>
     private string CalculationBattleValue(Database.CfgbattlePropInfo info, float value, Dictionary<int, float> props)
     {
-        string ret = string.Empty;
+        string valueText = string.Empty;
         if (info != null)
         {
             // ID 147 has a combined value, so it is not formatted from its own entry.
             if (info.propertyId == 147)
             {
-                ret = CalculationLifeRecovery(props);
+                valueText = CalculationLifeRecovery(props);
             }
             else
             {
-                ret = UIData.GetAttributrInfo(info.display, value);
+                valueText = UIData.GetAttributrInfo(info.display, value);
             }
         }
-        return ret;
+        return valueText;
     }
 
     /// <summary>

@@ -45,10 +45,10 @@ public class CheckOtherFashionPanel : UIScene
         {
             get
             {
-                bool res = false;
+                bool haveDress = false;
                 if (this.m_headFashion != null || this.m_clothFashion != null || this.m_weapionFashion != null)
-                    res = true;
-                return res;
+                    haveDress = true;
+                return haveDress;
             }
         }
         public void ClearAllFashion()

@@ -398,10 +398,10 @@ public class CinemaManager : Singleton<CinemaManager>
         Database.Cfganimation cinemaDB = Database.Cfganimation.Get(data.id);
         if (cinemaDB != null)
         {
-            UnityEngine.Object obj = Res.ResManager.Instance.SyncLoadAsset("Cinema/" + cinemaDB.name);
-            if (obj != null)
+            UnityEngine.Object cinemaAsset = Res.ResManager.Instance.SyncLoadAsset("Cinema/" + cinemaDB.name);
+            if (cinemaAsset != null)
             {
-                GameObject go = (GameObject)Object.Instantiate(obj);
+                GameObject go = (GameObject)Object.Instantiate(cinemaAsset);
                 go.SetActive(true);
                 go.transform.position = Vector3.zero;
                 go.transform.eulerAngles = Vector3.zero;

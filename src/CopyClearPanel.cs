@@ -491,7 +491,7 @@ public class CopyClearPanel : UIScene
     /// </summary>
     private bool SendSweepCopyMsg()
     {
-        bool ret = false;
+        bool sent = false;
         if (CheckTimes() && CheckMoney() && CheckBag())
         {
             if (null != tempAction)
@@ -526,11 +526,11 @@ public class CopyClearPanel : UIScene
                     Networker.Instance.SendMessage(msg);
                 }
             }
-            ret = true;
+            sent = true;
         }
 
         loopSweepRet = false;
-        return ret;
+        return sent;
     }
 
     protected override void OnPreDestroy()

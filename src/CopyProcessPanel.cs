@@ -86,8 +86,8 @@ public class CopyProcessPanel : UIScene
 			panel.rootGameObject.SetActive(UIManager.Instance.FindUISceneByType<NpcShowOnePanel>() == null);
 		}
 		
-		TaskSys.TaskTipsPanel tmp = TaskSys.TaskTipsPanel.Open();
-		tmp.mRootTP.gameObject.SetActive(false);
+		TaskSys.TaskTipsPanel taskTips = TaskSys.TaskTipsPanel.Open();
+		taskTips.mRootTP.gameObject.SetActive(false);
 		
 		{
 			var panel2 = TeamFasterPanel.Open();
@@ -431,12 +431,12 @@ public class CopyProcessPanel : UIScene
 		// Same count as rvAniAndChar, but it is redone each time the scene info is refreshed.
 		if (mapConfig != null && mapConfig.scheduleConf != null && mapConfig.scheduleConf.Length>0) {
 			int scheduleinitid = 0;
-			Database.CfgcopymapScheduleInit tmp = null;
+			Database.CfgcopymapScheduleInit scheduleInit = null;
 			for (int i = 0; i < mapConfig.scheduleConf.Length; i++) {
 				scheduleinitid = mapConfig.scheduleConf[i][0];
-				tmp = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
-				if (tmp!= null) {
-					if (tmp.animation > 0 || (tmp.characters != null && tmp.characters.Length>0) ){
+				scheduleInit = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
+				if (scheduleInit!= null) {
+					if (scheduleInit.animation > 0 || (scheduleInit.characters != null && scheduleInit.characters.Length>0) ){
 						m_needRemoveOne ++;
 					}
 				}
@@ -458,9 +458,9 @@ public class CopyProcessPanel : UIScene
 		if (mapConfig != null) {
 			for (int i = 0; i < mapConfig.scheduleConf.Length; i++) {
 				int scheduleinitid = mapConfig.scheduleConf[i][0];
-				Database.CfgcopymapScheduleInit tmp = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
-				if (tmp!= null) {
-					if (tmp.animation > 0 || (tmp.characters != null && tmp.characters.Length>0) ){
+				Database.CfgcopymapScheduleInit scheduleInit = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
+				if (scheduleInit!= null) {
+					if (scheduleInit.animation > 0 || (scheduleInit.characters != null && scheduleInit.characters.Length>0) ){
 						rvAniAndChar ++;
 					}
 				}
@@ -479,9 +479,9 @@ public class CopyProcessPanel : UIScene
 			if (mapConfig != null) {
 				for (int i = 0; i < m_process.m_curSchedule && i < mapConfig.scheduleConf.Length; i++) {
 					int scheduleinitid = mapConfig.scheduleConf[i][0];
-					Database.CfgcopymapScheduleInit tmp = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
-					if (tmp!= null) {
-						if (tmp.animation > 0 || (tmp.characters != null && tmp.characters.Length>0) ){
+					Database.CfgcopymapScheduleInit scheduleInit = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
+					if (scheduleInit!= null) {
+						if (scheduleInit.animation > 0 || (scheduleInit.characters != null && scheduleInit.characters.Length>0) ){
 							rvAniAndCharTmp ++;
 						}
 					}

@@ -627,11 +627,11 @@ public class CopyResultPanel : UIScene
 	{
 		if(isStart)
 		{
-			float tmp = speed * timeDelta;
+			float expStep = speed * timeDelta;
 
 			if(addCount < addExpValue)
 			{
-				addCount += tmp;
+				addCount += expStep;
 				float ratio = MathLib.CalculateRatio(oldExp + (int)addCount,fullNum);
 				expBar.value = ratio;
 			}
@@ -668,11 +668,11 @@ public class CopyResultPanel : UIScene
 
 		for(int i = 0;i < nowTrsArray.Length;i++)
 		{
-			Vector3 tmp = nowTrsArray[i].localPosition;
-			Vector3 dis = tmp;
+			Vector3 targetPos = nowTrsArray[i].localPosition;
+			Vector3 dis = targetPos;
 			dis.x += offsetArray[i];
 			nowTrsArray[i].localPosition = dis;
-			TweenPosition tp = TweenPosition.Begin(nowTrsArray[i].gameObject,timeCtrl,tmp);
+			TweenPosition tp = TweenPosition.Begin(nowTrsArray[i].gameObject,timeCtrl,targetPos);
 			tp.PlayForward();
 
 			if(i == 0 && score != null)
@@ -754,32 +754,32 @@ public class CopyResultPanel : UIScene
 
 			for (int i = 0; i < hurtList.Count; i++)
 			{
-				var temp = hurtList[i];
-				TeamMemberInfo data = Singleton<NewTeamManager>.Instance.GetMemberInfo(temp.m_roleID);
+				var hurtStat = hurtList[i];
+				TeamMemberInfo data = Singleton<NewTeamManager>.Instance.GetMemberInfo(hurtStat.m_roleID);
 
 				// A row with no team-member info, or the local player's own row, uses the local
 				// player's name and head. It also drives the large myHurt number.
-				if (data == null || temp.m_roleID == PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.RoleID))
+				if (data == null || hurtStat.m_roleID == PelnoTra.LPersistentData.props.GetBaseProp<ulong>(RolebaseAttribute.RoleID))
 				{
-					uint res = temp.m_petHurt + temp.m_playerHurt;
+					uint totalHurt = hurtStat.m_petHurt + hurtStat.m_playerHurt;
 					// The format string is "0.00", so two decimals are always shown.
-					string str = "0.";
+					string decimalFormat = "0.";
 
 					for(int j = 0;j < 2;j++)
 					{
-						str += "0";
+						decimalFormat += "0";
 					}
 
-					string ss = "";
+					string scaledText = "";
 
 					// Large totals are scaled into a texture-font string with four parts: the
 					// integer part, a separator glyph, two decimals and a tier glyph. For example,
 					// 2,500,000 becomes "2.50", split into "2" and "50". Each tier (1e9, 1e6, 1e3)
 					// uses its own final glyph.
-					if(res >= Mathf.Pow(10,9))
+					if(totalHurt >= Mathf.Pow(10,9))
 					{
-						ss = (res / Mathf.Pow(10,9)).ToString(str, System.Globalization.CultureInfo.InvariantCulture);
-						string[] tmpArr = ss.Split('.');
+						scaledText = (totalHurt / Mathf.Pow(10,9)).ToString(decimalFormat, System.Globalization.CultureInfo.InvariantCulture);
+						string[] tmpArr = scaledText.Split('.');
 						UIArrayTexture.StrAndChar[] arr = new UIArrayTexture.StrAndChar[0];
 						arr = new UIArrayTexture.StrAndChar[4] {
 							new UIArrayTexture.StrAndChar(tmpArr[0],'1'),
@@ -789,10 +789,10 @@ public class CopyResultPanel : UIScene
 						};
 						myHurt.SetStrContent(Color.white, arr);
 					}
-					else if(res >= Mathf.Pow(10,6))
+					else if(totalHurt >= Mathf.Pow(10,6))
 					{
-						ss = (res / Mathf.Pow(10,6)).ToString(str, System.Globalization.CultureInfo.InvariantCulture);
-						string[] tmpArr = ss.Split('.');
+						scaledText = (totalHurt / Mathf.Pow(10,6)).ToString(decimalFormat, System.Globalization.CultureInfo.InvariantCulture);
+						string[] tmpArr = scaledText.Split('.');
 						UIArrayTexture.StrAndChar[] arr = new UIArrayTexture.StrAndChar[0];
 						arr = new UIArrayTexture.StrAndChar[4] {
 							new UIArrayTexture.StrAndChar(tmpArr[0],'1'),
@@ -802,10 +802,10 @@ public class CopyResultPanel : UIScene
 						};
 						myHurt.SetStrContent(Color.white, arr);
 					}
-					else if(res >= Mathf.Pow(10,3))
+					else if(totalHurt >= Mathf.Pow(10,3))
 					{
-						ss = (res / Mathf.Pow(10,3)).ToString(str, System.Globalization.CultureInfo.InvariantCulture);
-						string[] tmpArr = ss.Split('.');
+						scaledText = (totalHurt / Mathf.Pow(10,3)).ToString(decimalFormat, System.Globalization.CultureInfo.InvariantCulture);
+						string[] tmpArr = scaledText.Split('.');
 						UIArrayTexture.StrAndChar[] arr = new UIArrayTexture.StrAndChar[0];
 						arr = new UIArrayTexture.StrAndChar[4] {
 							new UIArrayTexture.StrAndChar(tmpArr[0],'1'),
@@ -817,15 +817,15 @@ public class CopyResultPanel : UIScene
 					}
 					else
 					{
-						ss = res.ToString();
-						myHurt.SetStrContent(Color.white, new UIArrayTexture.StrAndChar[] { new UIArrayTexture.StrAndChar(ss, '!') });
+						scaledText = totalHurt.ToString();
+						myHurt.SetStrContent(Color.white, new UIArrayTexture.StrAndChar[] { new UIArrayTexture.StrAndChar(scaledText, '!') });
 					}
-					SetHurtInfo(PelnoTra.LPersistentData.props.GetBaseProp<string>(RolebaseAttribute.Name),temp.m_playerHurt, res, i);
+					SetHurtInfo(PelnoTra.LPersistentData.props.GetBaseProp<string>(RolebaseAttribute.Name),hurtStat.m_playerHurt, totalHurt, i);
 				}
 				else if(data != null)
 				{
-					uint res = temp.m_petHurt + temp.m_playerHurt;
-					SetHurtInfo(data.m_playerName, temp.m_playerHurt, res, i, data);
+					uint totalHurt = hurtStat.m_petHurt + hurtStat.m_playerHurt;
+					SetHurtInfo(data.m_playerName, hurtStat.m_playerHurt, totalHurt, i, data);
 				}
 			}
 
@@ -1012,14 +1012,14 @@ public class CopyResultPanel : UIScene
 	string GetFormatTimeStr(int time)
 	{
 		string min = Locale.TextManager.GetText_S(Locale.TextDef.minute);
-		string s = Locale.TextManager.GetText_S(Locale.TextDef.B_4);
+		string sec = Locale.TextManager.GetText_S(Locale.TextDef.B_4);
 
 		if(time / 60 != 0)
 		{
-			return (time / 60).ToString() + min + (time % 60).ToString() + s;
+			return (time / 60).ToString() + min + (time % 60).ToString() + sec;
 		}
 
-		return time.ToString() + s;
+		return time.ToString() + sec;
 	}
 
 	/// <summary>
@@ -1053,19 +1053,19 @@ public class CopyResultPanel : UIScene
 			
 			if(dropItems != null && i < dropItems.Count)
 			{
-			    var temp = dropItems[i];
+			    var dropItem = dropItems[i];
 
-			    if (temp != null)
+			    if (dropItem != null)
 			    {
 			        // If SetItem returns null, the id is treated as equipment instead.
-			        if (null == ItemSet.SetItem(m_items[i], temp.m_itemID, (uint)temp.m_number, temp.m_isBind))
+			        if (null == ItemSet.SetItem(m_items[i], dropItem.m_itemID, (uint)dropItem.m_number, dropItem.m_isBind))
 			        {
-			            ItemSet.SetEquip(m_items[i], temp.m_itemID, false, temp.m_isBind, temp.m_quality);
+			            ItemSet.SetEquip(m_items[i], dropItem.m_itemID, false, dropItem.m_isBind, dropItem.m_quality);
 			        }
 
 			        UIEventListener.Get(m_items[i].gameObject).onClick +=(oj)=>
                             {
-			            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(temp.m_itemID, oj, false, null, null, null, true);
+			            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(dropItem.m_itemID, oj, false, null, null, null, true);
 			        };
 			    }
 			}

@@ -9,12 +9,12 @@ public class CurArenaRank : MonoBehaviour
     public void ComponentStart(List<CrosArenaBattleHighRank> ranks)
     {
         Transform grid = transform.Find("Grid");
-        Transform tmp = transform.Find("Item");
-        if (grid == null || tmp == null)
+        Transform itemTemplate = transform.Find("Item");
+        if (grid == null || itemTemplate == null)
         {
             return;
         }
-        tmp.gameObject.SetActive(false);
+        itemTemplate.gameObject.SetActive(false);
         for (int i = grid.childCount - 1; i >= 0; --i)
         {
             Destroy(grid.GetChild(i).gameObject);
@@ -27,7 +27,7 @@ public class CurArenaRank : MonoBehaviour
         for (int i = 0; i < ranks.Count; ++i)
         {
             CrosArenaBattleHighRank r = ranks[i];
-            GameObject go = NGUITools.AddChild(grid.gameObject, tmp.gameObject);
+            GameObject go = NGUITools.AddChild(grid.gameObject, itemTemplate.gameObject);
             go.SetActive(true);
             SetLabel(go.transform, "Rank", (i + 1).ToString());
             SetLabel(go.transform, "Name", r.m_name);
