@@ -268,8 +268,8 @@ public class ActivityPanel : UIScene
             }
         }
         GameObject cloneObj = offsettrans.FindChild("TopRightFUNCUI/ActivityClip/Clone").gameObject;
-        UISprite spr = cloneObj.transform.FindChild("Icon").GetComponent<UISprite>();
-        UILabel lab = cloneObj.transform.FindChild("Name").GetComponent<UILabel>();
+        UISprite iconSprite = cloneObj.transform.FindChild("Icon").GetComponent<UISprite>();
+        UILabel nameLabel = cloneObj.transform.FindChild("Name").GetComponent<UILabel>();
         //排序
         menu.Sort((a, b) => a.sort - b.sort);
         m_topMenuInfo = new MenuBtnInfo[menu.Count];
@@ -279,11 +279,11 @@ public class ActivityPanel : UIScene
             GameObject go;
             if (menu[i].sort / 100 == 1)
             {
-                go = OnAddMenu(menu[i], m_topMenuOneParent, cloneObj, spr, lab);
+                go = OnAddMenu(menu[i], m_topMenuOneParent, cloneObj, iconSprite, nameLabel);
             }
             else
             {
-                go = OnAddMenu(menu[i], m_topMenuTwoParent, cloneObj, spr, lab);
+                go = OnAddMenu(menu[i], m_topMenuTwoParent, cloneObj, iconSprite, nameLabel);
             }
             m_topMenuInfo[i] = new MenuBtnInfo(menu[i], go, false, go.transform.FindChild("NewMsg").gameObject);
             if (m_topMenuInfo[i].menu.id == (int)TMenuType.SevenDayTarget)
@@ -390,10 +390,10 @@ public class ActivityPanel : UIScene
     }
 
 	private float beginOffset = 25f;
-    GameObject OnAddMenu(Database.CfgmainMenu cfg, GameObject parent, GameObject clone, UISprite spr, UILabel lab)
+    GameObject OnAddMenu(Database.CfgmainMenu cfg, GameObject parent, GameObject clone, UISprite iconSprite, UILabel nameLabel)
     {
-        lab.text = cfg.Name;
-        UIResourPath.SetAllSprite(ResourceType.MainMenu, spr, "MenuIcon_" + cfg.icon);
+        nameLabel.text = cfg.Name;
+        UIResourPath.SetAllSprite(ResourceType.MainMenu, iconSprite, "MenuIcon_" + cfg.icon);
         GameObject go = NGUITools.AddChild(parent, clone);
         // The clone is named after the menu id; the click handler parses that name back, and the
         // first-charge lookups find the button by it, so the name must stay the numeric id.

@@ -405,32 +405,32 @@ public class ArenaPanel : MaximizeBasePanel
     /// </summary>
     string RandName(Sex sex, string localString)
     {
-        string s = "";
+        string randomName = "";
         int id = UnityEngine.Random.Range(1, Database.Cfgrndname.rowCount);
         Database.Cfgrndname first = Database.Cfgrndname.Get(id);
         id = UnityEngine.Random.Range(1, Database.Cfgrndname.rowCount);
         Database.Cfgrndname surename = Database.Cfgrndname.Get(id);
         if (first != null && surename != null)
         {
-            s = first.firstname + ((sex == Sex.Male) ? surename.boyname : surename.girlname);
+            randomName = first.firstname + ((sex == Sex.Male) ? surename.boyname : surename.girlname);
         }
         if (ArenaPanelManager.Instance.challengers != null)
         {
             for (int i = 0; i < ArenaPanelManager.Instance.challengers.Count; i++)
             {
-                if (ArenaPanelManager.Instance.challengers[i].battleInfo.m_name == s)
+                if (ArenaPanelManager.Instance.challengers[i].battleInfo.m_name == randomName)
                 {
                     return RandName(sex, localString);
                 }
             }
         }
-        if (LPersistentData.props.GetBaseProp<string>(RolebaseAttribute.Name) == s)
+        if (LPersistentData.props.GetBaseProp<string>(RolebaseAttribute.Name) == randomName)
         {
             return RandName(sex, localString);
         }
 
-        PlayerPrefs.SetString(localString, s);
-        return s;
+        PlayerPrefs.SetString(localString, randomName);
+        return randomName;
 
     }
 
@@ -482,8 +482,8 @@ public class ArenaPanel : MaximizeBasePanel
 
         for (int i = 0; i < m_bgTextures.Count; i++)
         {
-            UITexture t = m_bgTextures[i];
-            CommonHelper.UIHelps.UnloadTexture(ref t);
+            UITexture bgTexture = m_bgTextures[i];
+            CommonHelper.UIHelps.UnloadTexture(ref bgTexture);
         }
 
         for (int i = 0; i < m_playerSkins.Count; i++)

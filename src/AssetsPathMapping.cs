@@ -19,7 +19,7 @@ public class AssetsPathMapping : Singleton<AssetsPathMapping>
         // 清空索引列表
         m_mappingsAssetsIndex.Clear();
         m_mappingsIndexAssets.Clear();
-        bool ret = false;
+        bool loaded = false;
         // 读取配置文本
         if (File.Exists(path))
         {
@@ -40,10 +40,10 @@ public class AssetsPathMapping : Singleton<AssetsPathMapping>
                     line = sr.ReadLine();
                 }
                 sr.Close();
-                ret = true;
+                loaded = true;
             }
         }
-        return ret;
+        return loaded;
     }
 
     /// <summary>
@@ -63,10 +63,10 @@ public class AssetsPathMapping : Singleton<AssetsPathMapping>
         {
             for (int i = 0; i < vec.Length; ++i)
             {
-                string s = vec[i];
+                string segment = vec[i];
                 
                 string orgDir = string.Empty;
-                if (m_mappingsIndexAssets.TryGetValue(s, out orgDir))
+                if (m_mappingsIndexAssets.TryGetValue(segment, out orgDir))
                 {
                     // A mapped segment always adds a trailing "/", so a mapped last segment ends
                     // the result with "/".
@@ -75,7 +75,7 @@ public class AssetsPathMapping : Singleton<AssetsPathMapping>
                 }
                 else
                 {
-                    p += s;
+                    p += segment;
                     if (i + 1 != vec.Length)
                     {
                         ULogFile.sharedInstance.LogEx("AssetsLog", "Convert Assets Path Failed! File:{0}, Curr:{1}, index:{2}", path, p, i);

@@ -65,8 +65,8 @@ public class AudioRecordPanel : UIScene
         }
         foreach (TState s in Enum.GetValues(typeof(TState)))
         {
-            Transform t = rootTransform.Find(s.ToString());
-            if (t != null) t.gameObject.SetActive(s == m_state);
+            Transform stateNode = rootTransform.Find(s.ToString());
+            if (stateNode != null) stateNode.gameObject.SetActive(s == m_state);
         }
     }
 

@@ -169,30 +169,30 @@ public class BuffAnnouncePanel : UIScene
 
         // Wraps to 0 after the third label, reusing the oldest copy.
         index = index >= maxCount ? 0 : index;
-        var lab = infos[index];
-        if (lab == null)
+        var labelInfo = infos[index];
+        if (labelInfo == null)
         {
-            lab = new Info(NGUITools.AddChild(m_panel.gameObject, m_describe.gameObject).transform);
-            infos[index] = lab;
+            labelInfo = new Info(NGUITools.AddChild(m_panel.gameObject, m_describe.gameObject).transform);
+            infos[index] = labelInfo;
         }
         ++index;
 
-        lab.lab.gameObject.SetActive(true);
-        lab.lab.text = info.str;
+        labelInfo.lab.gameObject.SetActive(true);
+        labelInfo.lab.text = info.str;
 
-        var tween = lab.labTween;
+        var tween = labelInfo.labTween;
         tween.fromAlp = 0;
         tween.toAlp = 1;
         tween.duringTime = 0.5F;
         // Starts fully left of the background so the label slides in to the centre.
-        tween.fromPos = new Vector3(-1 * (m_background.width / 2 + lab.lab.width / 2), 0, 0);
+        tween.fromPos = new Vector3(-1 * (m_background.width / 2 + labelInfo.lab.width / 2), 0, 0);
         tween.toPos = Vector3.zero;
 
         // The display timer starts only after the slide-in finishes.
         var fun = new BuffInfoTween.Fucn(TipIn);
         tween.Play(fun);
 
-        this.m_curInfo = lab;
+        this.m_curInfo = labelInfo;
 
         m_isShowing = true;
     }

@@ -282,8 +282,8 @@ public class BuildRoomPanel : UIScene
         MainPanel mainPanel = UIManager.Instance.FindUISceneByType<MainPanel>();
         if (mainPanel != null && mainPanel.m_controlInput != null)
         {
-            Vector3 t = mainPanel.m_controlInput.transform.localPosition;
-            mainPanel.m_controlInput.transform.localPosition = new Vector3(t.x, t.y, 0);
+            Vector3 inputPos = mainPanel.m_controlInput.transform.localPosition;
+            mainPanel.m_controlInput.transform.localPosition = new Vector3(inputPos.x, inputPos.y, 0);
         }
 
         if (m_dataManager != null)
@@ -391,10 +391,10 @@ public class BuildRoomPanel : UIScene
         MainPanel mainPanel = UIManager.Instance.FindUISceneByType<MainPanel>();
         if (mainPanel != null && mainPanel.m_controlInput != null)
         {
-            Vector3 t = mainPanel.m_controlInput.transform.localPosition;
+            Vector3 inputPos = mainPanel.m_controlInput.transform.localPosition;
             // Pushes the main panel's control input to z 999999 while this panel is open.
             // OnPreDestroy puts z back to 0, so the two must stay paired.
-            mainPanel.m_controlInput.transform.localPosition = new Vector3(t.x, t.y, 999999);
+            mainPanel.m_controlInput.transform.localPosition = new Vector3(inputPos.x, inputPos.y, 999999);
         }
 
         m_AllClassTrans.gameObject.SetActive(false);
@@ -1264,14 +1264,14 @@ public class BuildRoomPanel : UIScene
 
         // Every cell of every pending add and change must pass. One failing cell sends the player
         // to a confirm dialog instead of saving.
-        bool tmp = true;
+        bool allCellsFit = true;
         for (int i = 0; i < m_dataManager.m_tmpAddList.Count; i++)
         {
             for (int j = 0; j < m_dataManager.m_tmpAddList[i].m_cellList.Count; j++)
             {
                 if (!m_dataManager.m_tmpAddList[i].m_cellList[j].CheckCanPutInCurCell(m_dataManager.m_tmpAddList[i]))
                 {
-                    tmp = false;
+                    allCellsFit = false;
                 }
             }
         }
@@ -1281,11 +1281,11 @@ public class BuildRoomPanel : UIScene
             {
                 if (!m_dataManager.m_tmpChangeList[i].m_cellList[j].CheckCanPutInCurCell(m_dataManager.m_tmpChangeList[i]))
                 {
-                    tmp = false;
+                    allCellsFit = false;
                 }
             }
         }
-        if (tmp)
+        if (allCellsFit)
         {
             CloseEvent(true);
         }

@@ -35,9 +35,9 @@ public class CollectFontPanel : MaximizeBasePanel
     {
         base.OnUIResLoaded();
         Title = rootTransform.FindChild("PanelOffset/Title");
-        Transform t = rootTransform.FindChild("PanelOffset/AwardPanel");
-        AwardList = t.FindChild("list");
-        Prefab = t.FindChild("item");
+        Transform awardPanel = rootTransform.FindChild("PanelOffset/AwardPanel");
+        AwardList = awardPanel.FindChild("list");
+        Prefab = awardPanel.FindChild("item");
 
         SetPanel();
         // SetPanel is also the refresh hook after a claim; OnPreDestroy takes it off again.

@@ -417,8 +417,8 @@ class CopyPanel : MaximizeBasePanel
                     // Hide all child objects
                     for (int i = 0; i < copyGrid.transform.childCount; i++)
                     {
-                        GameObject o = copyGrid.transform.GetChild(i).gameObject;
-                        o.SetActive(false);
+                        GameObject child = copyGrid.transform.GetChild(i).gameObject;
+                        child.SetActive(false);
                     }
                     int valuecount = 0;
                     for (int j = 0; j < aSortedList.Count; ++j)
@@ -727,7 +727,7 @@ class CopyPanel : MaximizeBasePanel
                 string path = m_selectCopy.m_map.name.Substring(3);
                 string texfile = "Textures/Image_instance/Image_instance_" + path;
 
-                Action<UnityEngine.Object> tmp = texture =>
+                Action<UnityEngine.Object> onTextureLoaded = texture =>
                 {
                     // The load is asynchronous, so the callback checks that the panel and its
                     // selection still exist before using the texture.
@@ -736,22 +736,22 @@ class CopyPanel : MaximizeBasePanel
                         return;
 
                     UITexture preview = trans.GetComponent<UITexture>();
-                    Texture2D t = texture as Texture2D;
+                    Texture2D loadedTexture = texture as Texture2D;
                     if (preview != null)
                     {
                         if (m_previewTexture != null)
                             TextureLoader.UnloadTexture(ref m_previewTexture);
-                        m_previewTexture = t;
-                        preview.mainTexture = t;
+                        m_previewTexture = loadedTexture;
+                        preview.mainTexture = loadedTexture;
                     }
                     else
                     {
                         // Without a UITexture, the loaded texture is released instead of being
                         // kept.
-                        TextureLoader.UnloadTexture(ref t);
+                        TextureLoader.UnloadTexture(ref loadedTexture);
                     }
                 };
-                TextureLoader.AsyncLoadTexture(texfile, tmp, 0);
+                TextureLoader.AsyncLoadTexture(texfile, onTextureLoaded, 0);
             }
         }
     }

@@ -90,9 +90,9 @@ public class CopyProcessPanel : UIScene
 		taskTips.mRootTP.gameObject.SetActive(false);
 		
 		{
-			var panel2 = TeamFasterPanel.Open();
-			if(panel2 != null){
-				panel2.IsShow(false);
+			var teamFasterPanel = TeamFasterPanel.Open();
+			if(teamFasterPanel != null){
+				teamFasterPanel.IsShow(false);
 			}
 		}
 		

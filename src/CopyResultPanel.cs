@@ -727,15 +727,15 @@ public class CopyResultPanel : UIScene
 			}
 
 			grid.Reposition();
-			Vector3 v3;
+			Vector3 gridPos;
 
 			if(hurtList.Count == 1)
 			{
-				v3 = hurtGridPosForOne;
+				gridPos = hurtGridPosForOne;
 			}
 			else
 			{
-				v3 = hurtGridPosForMore;
+				gridPos = hurtGridPosForMore;
 			}
 
 			// Up to two damage rows fit on one line; more rows push the items and the exp bar down
@@ -830,7 +830,7 @@ public class CopyResultPanel : UIScene
 			}
 
 			// The exp bar shows and starts filling only after the damage grid has slid into place.
-			TweenPosition tpp = TweenPosition.Begin(grid.gameObject,0.4f,v3);
+			TweenPosition tpp = TweenPosition.Begin(grid.gameObject,0.4f,gridPos);
 
 			tpp.onFinished.Add(new EventDelegate(()=>
 				{

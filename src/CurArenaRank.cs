@@ -42,8 +42,8 @@ public class CurArenaRank : MonoBehaviour
 
     private static void SetLabel(Transform row, string path, string text)
     {
-        Transform t = row.Find(path);
-        UILabel label = t == null ? null : t.GetComponent<UILabel>();
+        Transform labelTrans = row.Find(path);
+        UILabel label = labelTrans == null ? null : labelTrans.GetComponent<UILabel>();
         if (label != null) label.text = text;
     }
 }
