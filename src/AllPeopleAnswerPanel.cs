@@ -575,46 +575,46 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
             m_localPlayer.props.GetBaseProp<string>(RolebaseAttribute.Name);
         m_rewardMeTmp.transform.FindChild("Score").GetComponent<UILabel>().text =
             Singleton<PeopleAnswerManager>.Instance.m_meRank.m_scroe.ToString();
-        var rankLab1 = m_rewardMeTmp.transform.FindChild("Rank").GetComponent<UILabel>();
-        var awardLab1 = m_rewardMeTmp.transform.FindChild("Item").GetComponent<UILabel>();
-        var rankSprite1 = m_rewardMeTmp.transform.FindChild("RankSprite").GetComponent<UISprite>();
+        var myRankLabel = m_rewardMeTmp.transform.FindChild("Rank").GetComponent<UILabel>();
+        var myAwardLabel = m_rewardMeTmp.transform.FindChild("Item").GetComponent<UILabel>();
+        var myRankSprite = m_rewardMeTmp.transform.FindChild("RankSprite").GetComponent<UISprite>();
         if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank <= 3)
         {
-            rankSprite1.gameObject.SetActive(true);
-            rankLab1.gameObject.SetActive(false);
-            rankSprite1.spriteName = "Rank_0_" + (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank - 1);
+            myRankSprite.gameObject.SetActive(true);
+            myRankLabel.gameObject.SetActive(false);
+            myRankSprite.spriteName = "Rank_0_" + (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank - 1);
         }
         else
         {
-            rankSprite1.gameObject.SetActive(false);
-            rankLab1.gameObject.SetActive(true);
-            rankLab1.text = Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank.ToString();
+            myRankSprite.gameObject.SetActive(false);
+            myRankLabel.gameObject.SetActive(true);
+            myRankLabel.text = Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank.ToString();
         }
 
         if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank >= m_cfgGlobalAward[0][0] &&
             Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank < m_cfgGlobalAward[0][1])
         {
             cfgitem = Cfgitem.Get(m_cfgGlobalAward[0][2]);
-            awardLab1.text = cfgitem.name;
-            awardLab1.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
+            myAwardLabel.text = cfgitem.name;
+            myAwardLabel.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
         }
         else if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank >= m_cfgGlobalAward[1][0] &&
                  Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank < m_cfgGlobalAward[1][1])
         {
             cfgitem = Cfgitem.Get(m_cfgGlobalAward[1][2]);
-            awardLab1.text = cfgitem.name;
-            awardLab1.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
+            myAwardLabel.text = cfgitem.name;
+            myAwardLabel.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
         }
         else if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank >= m_cfgGlobalAward[2][0] &&
                  Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank < m_cfgGlobalAward[2][1])
         {
             cfgitem = Cfgitem.Get(m_cfgGlobalAward[2][2]);
-            awardLab1.text = cfgitem.name;
-            awardLab1.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
+            myAwardLabel.text = cfgitem.name;
+            myAwardLabel.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
         }
         else
         {
-            awardLab1.gameObject.SetActive(false);
+            myAwardLabel.gameObject.SetActive(false);
         }
     }
 

@@ -766,10 +766,10 @@ public class ChatManager : Singleton<ChatManager>
         Database.Cfgmapsetting map = Database.Cfgmapsetting.Get(mapid);
         if (map != null)
         {
-            ButtonInformation button1 = new ButtonInformation();
-            ButtonInformation button0 = new ButtonInformation();
-            button1.buttonName = TextManager.GetText_S(TextDef.luckDraw_btnGotoLuckDraw);
-            button1.buttonDelegate = (GameObject _go) =>
+            ButtonInformation gotoButton = new ButtonInformation();
+            ButtonInformation cancelButton = new ButtonInformation();
+            gotoButton.buttonName = TextManager.GetText_S(TextDef.luckDraw_btnGotoLuckDraw);
+            gotoButton.buttonDelegate = (GameObject _go) =>
             {
                 LocalPlayer lp = WorldState.activeScene.GetLocalPlayer();
                 var playerController = lp.actionCmdController as PlayerController;
@@ -786,10 +786,10 @@ public class ChatManager : Singleton<ChatManager>
                 Scene.Transfer2Pos((uint)map.id, pos.x, pos.y);
             };
 
-            button0.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.D_4);
+            cancelButton.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.D_4);
 
             string message = TextManager.GetText_S(TextDef.map_transfer_to_confirm) + ": " + map.show_name + "?";
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, button1, button0, 0, MsgPriority.Low);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, gotoButton, cancelButton, 0, MsgPriority.Low);
         }
     }
 

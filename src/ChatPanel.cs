@@ -706,8 +706,8 @@ public class ChatPanel : UIScene
                         // a notice is shown.
                         if (itemCount <= 0)
                         {
-                            var scene1 = WorldState.activeScene;
-                            var mapset = scene1 == null ? null : Cfgmapsetting.Get(scene1.mapId);
+                            var curScene = WorldState.activeScene;
+                            var mapset = curScene == null ? null : Cfgmapsetting.Get(curScene.mapId);
                             if (!MapUtil.MapIsInCross(mapset))
                             {
                                 ButtonInformation _btn0 = new ButtonInformation();
@@ -1979,8 +1979,8 @@ public class ChatPanel : UIScene
         var itemCount = BackpackInfoManager.GetItemNum(0, m_labaItemID);
         if (itemCount <= 0)
         {
-            var scene1 = WorldState.activeScene;
-            var mapset = scene1 == null ? null : Cfgmapsetting.Get(scene1.mapId);
+            var curScene = WorldState.activeScene;
+            var mapset = curScene == null ? null : Cfgmapsetting.Get(curScene.mapId);
             if (!MapUtil.MapIsInCross(mapset))
             {
                 ItemJumpPanel.ItemJump(m_labaItemID);

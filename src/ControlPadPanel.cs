@@ -1313,28 +1313,28 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
     {
         List<UISprite> sprites = new List<UISprite>();
         UISprite sprite = skillButton.transform.FindChild("Background").GetComponent<UISprite>();
-        UISprite sprite1 = skillButton.transform.FindChild("Foreground").GetComponent<UISprite>();
+        UISprite foreSprite = skillButton.transform.FindChild("Foreground").GetComponent<UISprite>();
         UISprite spriteLock = skillButton.transform.parent.FindChild("Bg/Node" + "/Background").GetComponent<UISprite>();
-        UISprite spriteLock1 = null;
+        UISprite lockForeSprite = null;
         if (skillButton.transform.parent.FindChild("Bg/Node" + "/Foreground") != null)
         {
-            spriteLock1 = skillButton.transform.parent.FindChild("Bg/Node" + "/Foreground").GetComponent<UISprite>();
+            lockForeSprite = skillButton.transform.parent.FindChild("Bg/Node" + "/Foreground").GetComponent<UISprite>();
         }
         if (sprite != null)
         {
             sprites.Add(sprite);
         }
-        if (sprite1 != null)
+        if (foreSprite != null)
         {
-            sprites.Add(sprite1);
+            sprites.Add(foreSprite);
         }
         if (spriteLock != null)
         {
             sprites.Add(spriteLock);
         }
-        if (spriteLock1 != null)
+        if (lockForeSprite != null)
         {
-            sprites.Add(spriteLock1);
+            sprites.Add(lockForeSprite);
         }
         SkillProtoClient skill = Singleton<SkillManager>.Instance.GetSkillProto(id);
         UICustomDataHolder.Get(skillButton).data = id.ToString();
@@ -1373,25 +1373,25 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                 double cdTime = SetRemainTime(local.skills.GetSkillCD((int)id), skillCD.skillCDRemainTime, (int)id);
                 if (cdTime >= 0)
                 {
-                    SkillCDShow skillCD1 = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
-                    if (skillCD1 != null)
+                    SkillCDShow cdShow = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
+                    if (cdShow != null)
                     {
-                        skillCD1.isCD = true;
+                        cdShow.isCD = true;
                         if (IsSpecialWeaponSkill((int)id) == false)
                         {
-                            skillCD1.skillCDRemainTime = (int)cdTime;
+                            cdShow.skillCDRemainTime = (int)cdTime;
                         }
                     }
                 }
                 else
                 {
-                    SkillCDShow skill12 = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
-                    if (skill12 != null)
+                    SkillCDShow cdShow = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
+                    if (cdShow != null)
                     {
                         if (IsSpecialWeaponSkill((int)id) == false)
                         {
-                            skill12.isCD = false;
-                            skill12.skillCDRemainTime = 0;
+                            cdShow.isCD = false;
+                            cdShow.skillCDRemainTime = 0;
                         }
                     }
                 }
@@ -1587,8 +1587,8 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
         UIResourPath.SetAllIcon(ResourceType.Skill, sprite, skillPeoto.m_baseData.SkillIcon.ToString());
 
 
-        UISprite sprite1 = skillTrans.Find("Foreground").GetComponent<UISprite>();
-        UIResourPath.SetAllIcon(ResourceType.Skill, sprite1, skillPeoto.m_baseData.SkillIcon.ToString());
+        UISprite foreSprite = skillTrans.Find("Foreground").GetComponent<UISprite>();
+        UIResourPath.SetAllIcon(ResourceType.Skill, foreSprite, skillPeoto.m_baseData.SkillIcon.ToString());
 
         GameObject lock_Go = skillTrans.Find("Lock").gameObject;
 
@@ -1596,15 +1596,15 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
 
         if (asLock)
         {
-            UIEventListener event2 = UIEventListener.Get(lock_Go);
-            event2.onClick = OnClick_SkillLock;
-            event2.parameter = skillPeoto;
+            UIEventListener lockListener = UIEventListener.Get(lock_Go);
+            lockListener.onClick = OnClick_SkillLock;
+            lockListener.parameter = skillPeoto;
         }
         else
         {
-            UIEventListener event1 = UIEventListener.Get(skillTrans.gameObject);
+            UIEventListener skillListener = UIEventListener.Get(skillTrans.gameObject);
             UICustomDataHolder.Get(skillTrans.gameObject).data = id.ToString();
-            event1.onPress = OnClick_Skill;
+            skillListener.onPress = OnClick_Skill;
         }
     }
 

@@ -547,11 +547,11 @@ public class CopyProcessPanel : UIScene
 				}
 			}
 			
-			UIGrid grid0 = grid.GetComponent<UIGrid>();
-			if(grid0){
-				m_width = (int)(grid0.cellWidth);
-				m_cellHeight = (int)(grid0.cellHeight);
-				grid0.repositionNow = true;
+			UIGrid uiGrid = grid.GetComponent<UIGrid>();
+			if(uiGrid){
+				m_width = (int)(uiGrid.cellWidth);
+				m_cellHeight = (int)(uiGrid.cellHeight);
+				uiGrid.repositionNow = true;
 			}
 		}
 		
@@ -822,18 +822,18 @@ public class CopyProcessPanel : UIScene
 					Texture2D curTexture = Singleton<Friends.RoleHeadPicManager>.Instance.GetRoleHeadPic(
 						TeamList[i].sendId,
 						true,true);
-					UITexture headIcon0 = TeamList[i].trans.FindChild("Texture").GetComponent<UITexture>();
+					UITexture headTexture = TeamList[i].trans.FindChild("Texture").GetComponent<UITexture>();
 					GameObject iconDefault = TeamList[i].trans.FindChild("Icon").gameObject;
-					if(curTexture != null && headIcon0 != null)
+					if(curTexture != null && headTexture != null)
 					{
 						iconDefault.SetActive(false);
-						headIcon0.gameObject.SetActive(true);
-						headIcon0.mainTexture = curTexture;
+						headTexture.gameObject.SetActive(true);
+						headTexture.mainTexture = curTexture;
 					}
 					else
 					{
 						iconDefault.SetActive(true);
-						headIcon0.gameObject.SetActive(false);
+						headTexture.gameObject.SetActive(false);
 					}
 				}
 			}

@@ -272,12 +272,12 @@ public class CopyResultPanel : UIScene
                         this.offsetTrs.transform.localPosition = Vector3.zero;
                     });
 
-                    TweenScale sca1=m_scorePic.GetComponent<TweenScale>();
+                    TweenScale scoreScale=m_scorePic.GetComponent<TweenScale>();
 
-                        if(sca1)
+                        if(scoreScale)
                         {
-                            sca1.PlayForward();
-                            sca1.onFinished.Add(new EventDelegate(() => 
+                            scoreScale.PlayForward();
+                            scoreScale.onFinished.Add(new EventDelegate(() => 
                             {
                                 LoadVFX(perfectVfxRoot, vfxPath_Perfect, 50, 0);
                                 // Sets the exp bar speed so the full reward fills in about five
