@@ -41,9 +41,9 @@ class ActionSequenceMaster : IActionSequenceMaster
         }
         else
         {
-            Queue<ActionUnit> q = new Queue<ActionUnit>();
-            q.Enqueue(actionUnit);
-            mActionSequenceHeap.Add(actionSequenceName, q);
+            Queue<ActionUnit> queue = new Queue<ActionUnit>();
+            queue.Enqueue(actionUnit);
+            mActionSequenceHeap.Add(actionSequenceName, queue);
         }
         foreach(var v in mActionSequenceHeap)
         {
@@ -115,11 +115,11 @@ class ActionSequenceMaster : IActionSequenceMaster
             return;
         }
         if (!mActionSequenceHeap.ContainsKey(actionSequenceName)) { return; }
-        Queue<ActionUnit> q = mActionSequenceHeap[actionSequenceName];
-        if (q == null) { return; }
+        Queue<ActionUnit> queue = mActionSequenceHeap[actionSequenceName];
+        if (queue == null) { return; }
         // The running step has already been dequeued, so it is found by its queue name and
         // ended here.
-        foreach (var v in q)
+        foreach (var v in queue)
         {
             mASRunningHeap.Remove(v);
         }
@@ -132,7 +132,7 @@ class ActionSequenceMaster : IActionSequenceMaster
                 running.OnEnd();
             }
         }
-        q.Clear();
+        queue.Clear();
     }
 
     //事件

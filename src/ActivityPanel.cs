@@ -141,18 +141,18 @@ public class ActivityPanel : UIScene
         // ChangeDailyInfo with -1. If several entries share a type, the last one wins.
         for (int i = (int)Daily.DailyType.Daily_1; i < 108; i++)
         {
-            Daily.DailyInfo d = null;
+            Daily.DailyInfo dailyInfo = null;
             Daily.DailyType daily = (Daily.DailyType)i;
             for (int j = 0; j < Singleton<Daily.DailyManager>.Instance.m_dailyInfo.Count; j++)
             {
                 if (Singleton<Daily.DailyManager>.Instance.m_dailyInfo[j].type == daily)
                 {
-                    d = Singleton<Daily.DailyManager>.Instance.m_dailyInfo[j];
+                    dailyInfo = Singleton<Daily.DailyManager>.Instance.m_dailyInfo[j];
                 }
             }
-            if (d != null)
+            if (dailyInfo != null)
             {
-                Singleton<Daily.DailyManager>.Instance.ChangeDailyInfo(d.type, -1);
+                Singleton<Daily.DailyManager>.Instance.ChangeDailyInfo(dailyInfo.type, -1);
             }
         }
     }
@@ -254,16 +254,16 @@ public class ActivityPanel : UIScene
         int gridtype = 20;
         for (int i = 0; i < cfgmainMenu.Length; i++)
         {
-            Database.CfgmainMenu c = cfgmainMenu[i];
-            if (c != null)
+            Database.CfgmainMenu menuCfg = cfgmainMenu[i];
+            if (menuCfg != null)
             {
-                if (c.effect == ntype || c.effect == gridtype)
+                if (menuCfg.effect == ntype || menuCfg.effect == gridtype)
                 {
-                    menu.Add(c);
+                    menu.Add(menuCfg);
                 }
-                else if (c.effect == btntype)
+                else if (menuCfg.effect == btntype)
                 {
-                    menu.Add(c);
+                    menu.Add(menuCfg);
                 }
             }
         }

@@ -269,9 +269,9 @@ public class AngelInvestmentPanel : UIScene
 
     private void BtnBuyHandler(GameObject go)
     {
-        UIEventListener e = UIEventListener.Get(go);
+        UIEventListener listener = UIEventListener.Get(go);
         // Kept in a field because the confirm dialog calls ComfirmBuy later without arguments.
-        currBuyItemId = (int)e.parameter;
+        currBuyItemId = (int)listener.parameter;
         AngelInvestmentData tmpAngelInvestmentData = GetAngelInvestmentData(currBuyItemId);
         // No server entry means unbought, so a confirm dialog comes first; a bought row sends the
         // claim request straight away.

@@ -175,10 +175,10 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
         {
             for (int i = 0; i < msg.m_targetList.Count; ++i)
             {
-                ChallengerInfo c = new ChallengerInfo();
-                c.battleInfo = msg.m_targetList[i];
-                challengers.Add(c);
-                RequestModel(c.battleInfo.m_roleID);
+                ChallengerInfo challenger = new ChallengerInfo();
+                challenger.battleInfo = msg.m_targetList[i];
+                challengers.Add(challenger);
+                RequestModel(challenger.battleInfo.m_roleID);
             }
         }
         if (selfBattleInfoCallBack != null && localBattleInfo != null)
@@ -235,10 +235,10 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
         {
             for (int i = 0; i < msg.m_kingList.Count; ++i)
             {
-                KingInfo k = new KingInfo();
-                k.baseInfo = msg.m_kingList[i];
-                kingList.Add(k);
-                RequestModel(k.baseInfo.m_roleID);
+                KingInfo king = new KingInfo();
+                king.baseInfo = msg.m_kingList[i];
+                kingList.Add(king);
+                RequestModel(king.baseInfo.m_roleID);
             }
         }
         kingWorshipCount = msg.m_worshipCount;

@@ -139,30 +139,30 @@ public class BossBattleResultPanel : UIScene
             return;
         }
 
-        Transform id = null;
-        BossRankInfo tempInfo = null;
+        Transform row = null;
+        BossRankInfo rankInfo = null;
         for (int i = 0; i < info.Count; i++)
         {
-            tempInfo = info[i];
+            rankInfo = info[i];
             if (i < transList.childCount)
             {
-                id = transList.GetChild(i);
+                row = transList.GetChild(i);
             }
             else
             {
                 // Extra rows are copied from child 0, so the list needs at least one child when
                 // the data has more entries than rows.
-                id = Instantiate(transList.GetChild(0).gameObject, transList).transform;
+                row = Instantiate(transList.GetChild(0).gameObject, transList).transform;
             }
-            id.gameObject.SetActive(true);
-            UnityUtils.Reset(id);
+            row.gameObject.SetActive(true);
+            UnityUtils.Reset(row);
 
-            UILabel label = id.Find("Rank").GetComponent<UILabel>();
+            UILabel label = row.Find("Rank").GetComponent<UILabel>();
             label.text = (i+1).ToString();
-            label = id.Find("Name").GetComponent<UILabel>();
-            label.text = tempInfo.m_name;
-            label = id.Find("Value").GetComponent<UILabel>();
-            label.text = UIData.FormatNum(tempInfo.m_hurt, 2);
+            label = row.Find("Name").GetComponent<UILabel>();
+            label.text = rankInfo.m_name;
+            label = row.Find("Value").GetComponent<UILabel>();
+            label.text = UIData.FormatNum(rankInfo.m_hurt, 2);
         }
 
         UIGrid grid = transList.GetComponent<UIGrid>();

@@ -55,15 +55,15 @@ public class BuyFoodPanel:UIScene {
             go.transform.localPosition = new Vector3(i * 160 - 207, 0, 0);
             go.transform.localScale = Vector3.one;
 
-            UIEventListener l = UIEventListener.Get(go.transform.Find("Icon").gameObject);
+            UIEventListener iconListener = UIEventListener.Get(go.transform.Find("Icon").gameObject);
             // The icon keeps the id as an int for the tips lookup, while the button stores a
             // ushort because the buy handler unboxes it as ushort; changing either type breaks the
             // cast.
-            l.parameter = zoofoods[i].give_item_id;
-            l.onClick = ClickIconHandler;
-            l = UIEventListener.Get(go.transform.Find("Btn").gameObject);
-            l.parameter = (ushort)zoofoods[i].give_item_id;
-            l.onClick = ClickBtnBuyHandler;
+            iconListener.parameter = zoofoods[i].give_item_id;
+            iconListener.onClick = ClickIconHandler;
+            iconListener = UIEventListener.Get(go.transform.Find("Btn").gameObject);
+            iconListener.parameter = (ushort)zoofoods[i].give_item_id;
+            iconListener.onClick = ClickBtnBuyHandler;
         }
     }
 

@@ -180,9 +180,9 @@ public class CardSelectPanel : UIScene
                 Cfgidentity_area firstArea = ares[0];
                 // Hometown and Location use the two-column layout. The province rows go in the
                 // left list, and cities fill the right list only after a province is clicked.
-                GameObject obj = GetClickObj(leftGrid, twoTmp, firstArea.id1.ToString(),firstArea.area1, leftScrollView);
-                Common.UICustomDataHolder.Get(obj).data = ares;
-                UIEventListener.Get(obj).onClick = ClickProvince;
+                GameObject option = GetClickObj(leftGrid, twoTmp, firstArea.id1.ToString(),firstArea.area1, leftScrollView);
+                Common.UICustomDataHolder.Get(option).data = ares;
+                UIEventListener.Get(option).onClick = ClickProvince;
             }
             return;
         }
@@ -196,8 +196,8 @@ public class CardSelectPanel : UIScene
             {
                 for (int i = age[0]; i <= age[1]; i++)
                 {
-                    GameObject obj = GetClickObj(oneGrid, one_tmp, i.ToString(),i.ToString(), oneScView);
-                    UIEventListener.Get(obj).onClick = ClicAge;
+                    GameObject option = GetClickObj(oneGrid, one_tmp, i.ToString(),i.ToString(), oneScView);
+                    UIEventListener.Get(option).onClick = ClicAge;
                 }
             }
         }
@@ -215,8 +215,8 @@ public class CardSelectPanel : UIScene
             rightLabel.text = (month == 0 || day == 0) ? TextManager.GetText_S(TextDef.friend_10) : day.ToString();
             for (int i = 1; i <= 12; i++)
             {
-                GameObject obj = GetClickObj(leftGrid, twoTmp, i.ToString(), i.ToString(), leftScrollView);
-                UIEventListener.Get(obj).onClick = ClicMonth;
+                GameObject option = GetClickObj(leftGrid, twoTmp, i.ToString(), i.ToString(), leftScrollView);
+                UIEventListener.Get(option).onClick = ClicMonth;
             }
             // The day list is built only when a month is known, because its length depends on the
             // month.
@@ -225,8 +225,8 @@ public class CardSelectPanel : UIScene
                 int _day = GetDayByMonth(month);
                 for (int i = 1; i <= _day; i++)
                 {
-                    GameObject obj = GetClickObj(rightGrid, twoTmp, i.ToString(), i.ToString(), rightScrollview);
-                    UIEventListener.Get(obj).onClick = ClickDay;
+                    GameObject option = GetClickObj(rightGrid, twoTmp, i.ToString(), i.ToString(), rightScrollview);
+                    UIEventListener.Get(option).onClick = ClickDay;
                 }
             }
         }
@@ -237,22 +237,22 @@ public class CardSelectPanel : UIScene
             // text comes from FriendsManager.
             for (int i = 1; i <= 4; i++)
             {
-                GameObject obj = GetClickObj(oneGrid, one_tmp, i.ToString(), Singleton<FriendsManager>.Instance.GetBloodName(i),oneScView);
-                UIEventListener.Get(obj).onClick = ClickBlood;
+                GameObject option = GetClickObj(oneGrid, one_tmp, i.ToString(), Singleton<FriendsManager>.Instance.GetBloodName(i),oneScView);
+                UIEventListener.Get(option).onClick = ClickBlood;
             }
         }
         else if(mInfoType == InfoType.Constellation)
         {
             one_label.text = TextManager.GetText_S(TextDef.friend_12);
             Cfgidentity_zodiac[] Infos = Cfgidentity_zodiac.GetAll();
-            foreach (Cfgidentity_zodiac obj in Infos)
+            foreach (Cfgidentity_zodiac zodiac in Infos)
             {
                 // Null config entries are skipped so one missing zodiac does not stop the rest of
                 // the list from being built.
-                if(obj == null)continue;
-                GameObject o = GetClickObj(oneGrid, one_tmp,obj.id.ToString(),obj.name, oneScView);
-                Common.UICustomDataHolder.Get(o).data = obj;
-                UIEventListener.Get(o).onClick = ClicZodiac;
+                if(zodiac == null)continue;
+                GameObject option = GetClickObj(oneGrid, one_tmp,zodiac.id.ToString(),zodiac.name, oneScView);
+                Common.UICustomDataHolder.Get(option).data = zodiac;
+                UIEventListener.Get(option).onClick = ClicZodiac;
             }
         }
     }
@@ -312,8 +312,8 @@ public class CardSelectPanel : UIScene
         int day = GetDayByMonth(currentBirthMonth);
         for (int i = 1; i <= day; i++)
         {
-            GameObject d = GetClickObj(rightGrid, twoTmp, i.ToString(), i.ToString(), rightScrollview);
-            UIEventListener.Get(d).onClick = ClickDay;
+            GameObject option = GetClickObj(rightGrid, twoTmp, i.ToString(), i.ToString(), rightScrollview);
+            UIEventListener.Get(option).onClick = ClickDay;
         }
         ShowInfo(leftTp, false);
     }
@@ -356,9 +356,9 @@ public class CardSelectPanel : UIScene
         for (int i = 0; i < areas.Length; i++)
         {
             Cfgidentity_area _area = areas[i];
-            GameObject o = GetClickObj(rightGrid, twoTmp, _area.id2.ToString(), _area.area2, rightScrollview);
-            UIEventListener.Get(o).onClick = ClickCity;
-            Common.UICustomDataHolder.Get(o).data = _area;
+            GameObject option = GetClickObj(rightGrid, twoTmp, _area.id2.ToString(), _area.area2, rightScrollview);
+            UIEventListener.Get(option).onClick = ClickCity;
+            Common.UICustomDataHolder.Get(option).data = _area;
             // The first city is preselected, so confirming right after picking a province always
             // sends a city that belongs to it.
             if(i == 0)
