@@ -348,7 +348,7 @@ public class ChatPanel : UIScene
     {
         try
         {
-            bool param1 = false;
+            bool structureChanged = false;
             if (m_chatContent.Count == 0)
             {
                 if (m_input.value.Length > 0)
@@ -367,104 +367,104 @@ public class ChatPanel : UIScene
                 {
                     string inputValue = m_input.value;
                     int inde = 0;
-                    int inde2 = 0;
-                    int in1 = 0;
+                    int displayPos = 0;
+                    int spanEnd = 0;
                     for (int index = 0; index < m_chatContent.Count; ++index)
                     {
-                        ChatNode temp = m_chatContent[index];
-                        ChatNode temp2 = index + 1 < m_chatContent.Count ? m_chatContent[index + 1] : null;
-                        string str = temp.GetDisplayText();
+                        ChatNode curNode = m_chatContent[index];
+                        ChatNode nextNode = index + 1 < m_chatContent.Count ? m_chatContent[index + 1] : null;
+                        string displayText = curNode.GetDisplayText();
                         // A non-text node that still appears whole at the current offset is left
-                        // unchanged; its end becomes in1.
-                        if (temp.m_type != 0 && inde + str.Length <= inputValue.Length
-                            && inputValue.Substring(inde, str.Length) == str)
+                        // unchanged; its end becomes spanEnd.
+                        if (curNode.m_type != 0 && inde + displayText.Length <= inputValue.Length
+                            && inputValue.Substring(inde, displayText.Length) == displayText)
                         {
-                            in1 = inde + str.Length;
+                            spanEnd = inde + displayText.Length;
                         }
-                        else if (temp2 == null || inde + 1 >= inputValue.Length)
+                        else if (nextNode == null || inde + 1 >= inputValue.Length)
                         {
-                            in1 = inputValue.Length;
+                            spanEnd = inputValue.Length;
                         }
                         else
                         {
-                            in1 = inputValue.IndexOf(temp2.GetDisplayText(), inde + 1);
+                            spanEnd = inputValue.IndexOf(nextNode.GetDisplayText(), inde + 1);
                         }
 
-                        if (in1 >= 0)
+                        if (spanEnd >= 0)
                         {
                             // The span length differs from the node's display text, so the edit
                             // happened inside this node.
-                            if (in1 - inde != str.Length)
+                            if (spanEnd - inde != displayText.Length)
                             {
                                 // A text node takes the new span; an emptied text node is dropped.
-                                if (temp.m_type == (int)TNodeType.Text)
+                                if (curNode.m_type == (int)TNodeType.Text)
                                 {
-                                    temp.m_param1 = inputValue.Substring(inde, in1 - inde);
-                                    if (temp.m_param1.Length == 0)
+                                    curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
+                                    if (curNode.m_param1.Length == 0)
                                     {
-                                        m_chatContent.Remove(temp);
+                                        m_chatContent.Remove(curNode);
                                     }
-                                    inde = in1;
-                                    param1 = true;
+                                    inde = spanEnd;
+                                    structureChanged = true;
                                     break;
                                 }
                                 // A special node was typed into. If its text no longer appears at
                                 // all, the whole node is removed. A removed person node also
                                 // clears the private-message receiver.
-                                inde2 = inputValue.IndexOf(str, inde);
-                                if (inde2 < 0)
+                                displayPos = inputValue.IndexOf(displayText, inde);
+                                if (displayPos < 0)
                                 {
-                                    if (temp.m_type == (int)TNodeType.Person)
+                                    if (curNode.m_type == (int)TNodeType.Person)
                                     {
                                         m_receiverID = 0;
                                         m_receiverName = "";
                                     }
-                                    m_chatContent.Remove(temp);
-                                    param1 = true;
+                                    m_chatContent.Remove(curNode);
+                                    structureChanged = true;
                                     break;
                                 }
                                 // The special text still exists but has extra characters before or
                                 // after it. Those characters become a new text node placed on the
                                 // matching side.
-                                ChatNode temp3 = ChatManager.Instance.GetTextNode("");
-                                if (inde2 > inde)
+                                ChatNode extraNode = ChatManager.Instance.GetTextNode("");
+                                if (displayPos > inde)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde, inde2 - inde);
-                                    m_chatContent.Insert(index, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(inde, displayPos - inde);
+                                    m_chatContent.Insert(index, extraNode);
                                 }
-                                else if (in1 - inde2 - str.Length > 0)
+                                else if (spanEnd - displayPos - displayText.Length > 0)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde2 + str.Length, in1 - inde2 - str.Length);
-                                    m_chatContent.Insert(index + 1, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(displayPos + displayText.Length, spanEnd - displayPos - displayText.Length);
+                                    m_chatContent.Insert(index + 1, extraNode);
                                 }
-                                param1 = true;
+                                structureChanged = true;
                                 break;
                             }
-                            if (temp.m_type == (int)TNodeType.Text)
+                            if (curNode.m_type == (int)TNodeType.Text)
                             {
-                                temp.m_param1 = inputValue.Substring(inde, in1 - inde);
+                                curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
                             }
                         }
-                        inde += str.Length;
+                        inde += displayText.Length;
                     }
 
                     // Characters typed after the last node become a new text node, unless the last
                     // node is already text; in that case it was already extended in the loop.
-                    if (!param1 && inde < inputValue.Length)    //新增文本
+                    if (!structureChanged && inde < inputValue.Length)    //新增文本
                     {
 
                         int index = m_chatContent.Count - 1;
                         if (m_chatContent[index].m_type != (int)TNodeType.Text)
                         {
-                            ChatNode temp = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
-                            m_chatContent.Add(temp);
+                            ChatNode curNode = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
+                            m_chatContent.Add(curNode);
                         }
                     }
                 }
             }
             // After a structural change, the input is rebuilt from the nodes so that partially
             // deleted links disappear as a whole.
-            if (param1)
+            if (structureChanged)
             {
                 ResetInputValue();
             }
@@ -1798,7 +1798,7 @@ public class ChatPanel : UIScene
     {
         try
         {
-            bool param1 = false;
+            bool structureChanged = false;
             if (m_chatContent_Laba.Count == 0)
             {
                 if (m_Laba_Input.value.Length > 0)
@@ -1817,89 +1817,89 @@ public class ChatPanel : UIScene
                 {
                     string inputValue = m_Laba_Input.value;
                     int inde = 0;
-                    int inde2 = 0;
-                    int in1 = 0;
+                    int displayPos = 0;
+                    int spanEnd = 0;
                     for (int index = 0; index < m_chatContent_Laba.Count; ++index)
                     {
-                        ChatNode temp = m_chatContent_Laba[index];
-                        ChatNode temp2 = index + 1 < m_chatContent_Laba.Count ? m_chatContent_Laba[index + 1] : null;
-                        string str = temp.GetDisplayText();
-                        if (temp.m_type != 0 && inde + str.Length <= inputValue.Length
-                            && inputValue.Substring(inde, str.Length) == str)
+                        ChatNode curNode = m_chatContent_Laba[index];
+                        ChatNode nextNode = index + 1 < m_chatContent_Laba.Count ? m_chatContent_Laba[index + 1] : null;
+                        string displayText = curNode.GetDisplayText();
+                        if (curNode.m_type != 0 && inde + displayText.Length <= inputValue.Length
+                            && inputValue.Substring(inde, displayText.Length) == displayText)
                         {
-                            in1 = inde + str.Length;
+                            spanEnd = inde + displayText.Length;
                         }
-                        else if (temp2 == null || inde + 1 >= inputValue.Length)
+                        else if (nextNode == null || inde + 1 >= inputValue.Length)
                         {
-                            in1 = inputValue.Length;
+                            spanEnd = inputValue.Length;
                         }
                         else
                         {
-                            in1 = inputValue.IndexOf(temp2.GetDisplayText(), inde + 1);
+                            spanEnd = inputValue.IndexOf(nextNode.GetDisplayText(), inde + 1);
                         }
 
-                        if (in1 >= 0)
+                        if (spanEnd >= 0)
                         {
-                            if (in1 - inde != str.Length)
+                            if (spanEnd - inde != displayText.Length)
                             {
-                                if (temp.m_type == (int)TNodeType.Text)
+                                if (curNode.m_type == (int)TNodeType.Text)
                                 {
-                                    temp.m_param1 = inputValue.Substring(inde, in1 - inde);
-                                    if (temp.m_param1.Length == 0)
+                                    curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
+                                    if (curNode.m_param1.Length == 0)
                                     {
-                                        m_chatContent_Laba.Remove(temp);
+                                        m_chatContent_Laba.Remove(curNode);
                                     }
-                                    inde = in1;
-                                    param1 = true;
+                                    inde = spanEnd;
+                                    structureChanged = true;
                                     break;
                                 }
-                                inde2 = inputValue.IndexOf(str, inde);
-                                if (inde2 < 0)
+                                displayPos = inputValue.IndexOf(displayText, inde);
+                                if (displayPos < 0)
                                 {
-                                    if (temp.m_type == (int)TNodeType.Person)
+                                    if (curNode.m_type == (int)TNodeType.Person)
                                     {
                                         m_receiverID = 0;
                                         m_receiverName = "";
                                     }
-                                    m_chatContent_Laba.Remove(temp);
-                                    param1 = true;
+                                    m_chatContent_Laba.Remove(curNode);
+                                    structureChanged = true;
                                     break;
                                 }
-                                ChatNode temp3 = ChatManager.Instance.GetTextNode("");
-                                if (inde2 > inde)
+                                ChatNode extraNode = ChatManager.Instance.GetTextNode("");
+                                if (displayPos > inde)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde, inde2 - inde);
-                                    m_chatContent_Laba.Insert(index, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(inde, displayPos - inde);
+                                    m_chatContent_Laba.Insert(index, extraNode);
                                 }
-                                else if (in1 - inde2 - str.Length > 0)
+                                else if (spanEnd - displayPos - displayText.Length > 0)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde2 + str.Length, in1 - inde2 - str.Length);
-                                    m_chatContent_Laba.Insert(index + 1, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(displayPos + displayText.Length, spanEnd - displayPos - displayText.Length);
+                                    m_chatContent_Laba.Insert(index + 1, extraNode);
                                 }
-                                param1 = true;
+                                structureChanged = true;
                                 break;
                             }
-                            if (temp.m_type == (int)TNodeType.Text)
+                            if (curNode.m_type == (int)TNodeType.Text)
                             {
-                                temp.m_param1 = inputValue.Substring(inde, in1 - inde);
+                                curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
                             }
                         }
-                        inde += str.Length;
+                        inde += displayText.Length;
                     }
 
-                    if (!param1 && inde < inputValue.Length)    //新增文本
+                    if (!structureChanged && inde < inputValue.Length)    //新增文本
                     {
 
                         int index = m_chatContent_Laba.Count - 1;
                         if (m_chatContent_Laba[index].m_type != (int)TNodeType.Text)
                         {
-                            ChatNode temp = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
-                            m_chatContent_Laba.Add(temp);
+                            ChatNode curNode = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
+                            m_chatContent_Laba.Add(curNode);
                         }
                     }
                 }
             }
-            if (param1)
+            if (structureChanged)
             {
                 string labaValue = "";
                 for (int i = 0; i < m_chatContent_Laba.Count; ++i)
