@@ -54,11 +54,11 @@ public class AchievementPanel : UIScene
         {
             return;
         }
-        foreach (AchiToggleType t in Enum.GetValues(typeof(AchiToggleType)))
+        foreach (AchiToggleType toggleType in Enum.GetValues(typeof(AchiToggleType)))
         {
-            Transform tab = rootTransform.Find("Tabs/" + t);
+            Transform tab = rootTransform.Find("Tabs/" + toggleType);
             UIToggle toggle = tab == null ? null : tab.GetComponent<UIToggle>();
-            if (toggle != null) toggle.value = t == m_toggle;
+            if (toggle != null) toggle.value = toggleType == m_toggle;
         }
         ResetBadges();
         Transform grid = rootTransform.Find("List/Grid");

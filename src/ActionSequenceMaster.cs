@@ -45,13 +45,13 @@ class ActionSequenceMaster : IActionSequenceMaster
             queue.Enqueue(actionUnit);
             mActionSequenceHeap.Add(actionSequenceName, queue);
         }
-        foreach(var v in mActionSequenceHeap)
+        foreach(var entry in mActionSequenceHeap)
         {
-            if(v.Key != actionSequenceName && v.Value.Count >0)
+            if(entry.Key != actionSequenceName && entry.Value.Count >0)
             {
                  // Calls Clear through Instance, which only empties queues, so the dictionary
                  // being iterated here is not modified.
-                 Instance.Clear(v.Key);
+                 Instance.Clear(entry.Key);
             }
         }
     }
@@ -71,18 +71,18 @@ class ActionSequenceMaster : IActionSequenceMaster
                 }
             }
         }
-        foreach (var v in mActionSequenceHeap)
+        foreach (var entry in mActionSequenceHeap)
         {
             bool queueBusy = false;
             foreach (var runningUnit in mASRunningHeap)
             {
-                queueBusy |= (runningUnit.actionQueue == v.Key);
+                queueBusy |= (runningUnit.actionQueue == entry.Key);
             }
             // Each queue runs at most one step at a time and starts at most one new step per
             // refresh.
-            if (queueBusy == false && v.Value.Count > 0)
+            if (queueBusy == false && entry.Value.Count > 0)
             {
-                ActionUnit au = v.Value.Dequeue();
+                ActionUnit au = entry.Value.Dequeue();
                 bool result = au.OnBegin();
                 if (result)
                 {
@@ -101,9 +101,9 @@ class ActionSequenceMaster : IActionSequenceMaster
     {
         if (String.IsNullOrEmpty(actionSequenceName))
         {
-            foreach (var v in mActionSequenceHeap)
+            foreach (var entry in mActionSequenceHeap)
             {
-                v.Value.Clear();
+                entry.Value.Clear();
             }
             for (int i = mASRunningHeap.Count - 1; i >= 0; i--)
             {
@@ -119,9 +119,9 @@ class ActionSequenceMaster : IActionSequenceMaster
         if (queue == null) { return; }
         // The running step has already been dequeued, so it is found by its queue name and
         // ended here.
-        foreach (var v in queue)
+        foreach (var unit in queue)
         {
-            mASRunningHeap.Remove(v);
+            mASRunningHeap.Remove(unit);
         }
         for (int i = mASRunningHeap.Count - 1; i >= 0; i--)
         {

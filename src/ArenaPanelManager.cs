@@ -195,21 +195,21 @@ public class ArenaPanelManager : Singleton<ArenaPanelManager>
     {
         if (challengers != null)
         {
-            foreach (ChallengerInfo c in challengers)
+            foreach (ChallengerInfo challenger in challengers)
             {
-                if (c.battleInfo != null && c.battleInfo.m_roleID == msg.m_roleID)
+                if (challenger.battleInfo != null && challenger.battleInfo.m_roleID == msg.m_roleID)
                 {
-                    c.modelInfo = msg;
+                    challenger.modelInfo = msg;
                 }
             }
         }
         if (kingList != null)
         {
-            foreach (KingInfo k in kingList)
+            foreach (KingInfo king in kingList)
             {
-                if (k.baseInfo != null && k.baseInfo.m_roleID == msg.m_roleID)
+                if (king.baseInfo != null && king.baseInfo.m_roleID == msg.m_roleID)
                 {
-                    k.modelInfo = msg;
+                    king.modelInfo = msg;
                 }
             }
         }

@@ -48,14 +48,14 @@ public class AwardsShowPanel : UIScene
     private static void AddRewards(Transform grid, int[][] rewards, bool coins)
     {
         if (rewards == null) return;
-        foreach (int[] r in rewards)
+        foreach (int[] reward in rewards)
         {
-            if (r == null || r.Length < 2) continue;
-            int id = coins ? ItemSet.GetWealthyItemId((WealthType)r[0]) : r[0];
+            if (reward == null || reward.Length < 2) continue;
+            int id = coins ? ItemSet.GetWealthyItemId((WealthType)reward[0]) : reward[0];
             GameObject cell = new GameObject("Reward" + id);
             cell.transform.parent = grid;
             cell.transform.localScale = Vector3.one;
-            ItemSet.SetItem(cell, id, (uint)Math.Max(0, r[1]), false);
+            ItemSet.SetItem(cell, id, (uint)Math.Max(0, reward[1]), false);
         }
     }
 

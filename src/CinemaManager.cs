@@ -408,9 +408,9 @@ public class CinemaManager : Singleton<CinemaManager>
                 go.transform.localScale = Vector3.one;
 
                 // Only direct children are activated; deeper objects keep their prefab state.
-                foreach (Transform p in go.transform)
+                foreach (Transform child in go.transform)
                 {
-                    p.gameObject.SetActive(true);
+                    child.gameObject.SetActive(true);
                 }
 
                 CutsceneTrigger trigger = go.GetComponentInChildren<CutsceneTrigger>();

@@ -108,9 +108,9 @@ public class CrossServerArenaManager : Singleton<CrossServerArenaManager>
     /// <summary>Every member other than the leader is ready.</summary>
     public bool AllPlayerIsPrepare()
     {
-        foreach (ArenaPlayerData m in m_members)
+        foreach (ArenaPlayerData member in m_members)
         {
-            if (!m.isLeader && !m.isPrepare)
+            if (!member.isLeader && !member.isPrepare)
             {
                 return false;
             }
