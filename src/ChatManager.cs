@@ -610,24 +610,24 @@ public class ChatManager : Singleton<ChatManager>
                         }
                         // m_param3 has the form "mapid_minlevel=maxlevel", for example
                         // "1001_30=40" gives map 1001 and levels 30 to 40.
-                        int k = param3.IndexOf('_');
-                        if (k < 0)
+                        int mapIdEnd = param3.IndexOf('_');
+                        if (mapIdEnd < 0)
                         {
                             return;
                         }
                         //下面3个是mapid, minlevel, maxlevel
                         int mapid = 0;
-                        int.TryParse(param3.Substring(0, k), out mapid);
-                        string param4 = param3.Substring(k + 1);
-                        int m = param4.IndexOf('=');
-                        if (m < 0)
+                        int.TryParse(param3.Substring(0, mapIdEnd), out mapid);
+                        string levelRange = param3.Substring(mapIdEnd + 1);
+                        int equalsSign = levelRange.IndexOf('=');
+                        if (equalsSign < 0)
                         {
                             return;
                         }
                         UInt32 minlevel = 0;
                         UInt32 maxlevel = 0;
-                        UInt32.TryParse(param4.Substring(0, m), out minlevel);
-                        UInt32.TryParse(param4.Substring(m + 1), out maxlevel);
+                        UInt32.TryParse(levelRange.Substring(0, equalsSign), out minlevel);
+                        UInt32.TryParse(levelRange.Substring(equalsSign + 1), out maxlevel);
 
                         ulong roleid = 0;
                         ulong.TryParse(node.m_param2, out roleid);
@@ -1186,23 +1186,23 @@ public class ChatManager : Singleton<ChatManager>
                     }
                     // m_param3 uses the same "mapid_minlevel=maxlevel" form the Team link click
                     // reads; if it is missing or malformed the list is left unchanged.
-                    int kk = levelStr.IndexOf('_');
-                    if (kk < 0)
+                    int mapIdEnd = levelStr.IndexOf('_');
+                    if (mapIdEnd < 0)
                     {
                         return true;
                     }
                     int mapID = 0;
-                    int.TryParse(levelStr.Substring(0, kk), out mapID);
-                    string levelStr1 = levelStr.Substring(kk + 1);
-                    int m = levelStr1.IndexOf('=');
-                    if (m < 0)
+                    int.TryParse(levelStr.Substring(0, mapIdEnd), out mapID);
+                    string levelRange = levelStr.Substring(mapIdEnd + 1);
+                    int equalsSign = levelRange.IndexOf('=');
+                    if (equalsSign < 0)
                     {
                         return true;
                     }
                     uint min = 0;
                     uint max = 0;
-                    uint.TryParse(levelStr1.Substring(0, m), out min);
-                    uint.TryParse(levelStr1.Substring(m + 1), out max);
+                    uint.TryParse(levelRange.Substring(0, equalsSign), out min);
+                    uint.TryParse(levelRange.Substring(equalsSign + 1), out max);
                     UInt64 roleid = 0;
                     string black = "";
                     int underscore = msg[0].m_param1.IndexOf('_');
