@@ -1156,10 +1156,10 @@ public class ActivityPanel : UIScene
                 }
 
                 PelnoTra.PlayerController controller = lp.actionCmdController as PelnoTra.PlayerController;
-                PelnoTra.PlayerBT.Blackboard cfg1 = controller == null ? null : controller.blackboard;
-                if (cfg1 != null)
+                PelnoTra.PlayerBT.Blackboard blackboard = controller == null ? null : controller.blackboard;
+                if (blackboard != null)
                 {
-                    cfg1.EraseAll();
+                    blackboard.EraseAll();
                 }
 
 

@@ -131,9 +131,9 @@ public class ArenaPreparePanel : UIScene {
 	private void OnClick_Close (GameObject go) {
 		if(Singleton<CrossServerArenaManager>.Instance.GetArenaPlayerData(false).Count > 1)
 		{
-			ButtonInformation btInfo1 = new ButtonInformation();
-			btInfo1.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-			btInfo1.buttonDelegate = (_go) =>
+			ButtonInformation confirmButton = new ButtonInformation();
+			confirmButton.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
+			confirmButton.buttonDelegate = (_go) =>
 			{
 				Common.UIManager.Instance.CloseScene(this);
 
@@ -145,11 +145,11 @@ public class ArenaPreparePanel : UIScene {
 				Networker.Instance.SendMessage(delArenaMember);
 			};
 			
-			ButtonInformation btInfo2 = new ButtonInformation();
-			btInfo2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+			ButtonInformation cancelButton = new ButtonInformation();
+			cancelButton.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
 			
 			Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.crossServer_Arena_LeavePrompt),
-			                                                btInfo1, btInfo2, 0, MsgPriority.Low, true, true);
+			                                                confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
 		}
 		else
 		{
@@ -424,23 +424,23 @@ public class ArenaPreparePanel : UIScene {
 				{
 					if (playerId != 0) {
 						if (isLeader) {
-						    ButtonInformation btInfo1 = new ButtonInformation();
-						    btInfo1.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-						    btInfo1.buttonFunc = delegate{
+						    ButtonInformation confirmButton = new ButtonInformation();
+						    confirmButton.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
+						    confirmButton.buttonFunc = delegate{
 						        DeleteArenaTeamMember delArenaMember = new DeleteArenaTeamMember();
 						        delArenaMember.m_id = playerId;
 						        delArenaMember.m_isMyself = playerId == PelnoTra.LPersistentData.lpRoleId;
 						        Networker.Instance.SendMessage(delArenaMember);
 						    };
 						    
-						    ButtonInformation btInfo2 = new ButtonInformation();
-						    btInfo2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-						    btInfo2.buttonFunc = null;
+						    ButtonInformation cancelButton = new ButtonInformation();
+						    cancelButton.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+						    cancelButton.buttonFunc = null;
 						    
 						    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, 
 						                                                    playerId == PelnoTra.LPersistentData.lpRoleId ? TextManager.GetText_S(TextDef.crossServer_Arena_deleteSelf) :
 						                                                    TextManager.GetText_S(TextDef.crossServer_Arena_deleteSomeOne),
-						                                                    btInfo1, btInfo2, 0, MsgPriority.Low, true, true);
+						                                                    confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
 						}	
 					}
 				};

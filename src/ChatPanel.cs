@@ -910,17 +910,17 @@ public class ChatPanel : UIScene
             var node = msgs[i];
             if (node.m_type == (int)TNodeType.Voice)
             {
-                ulong param3 = 0;
-                uint param1 = 0;
-                float param2 = 0;
-                if (uint.TryParse(node.m_param1, out param1) &&
+                ulong voiceCode = 0;
+                uint voiceKey = 0;
+                float voiceLength = 0;
+                if (uint.TryParse(node.m_param1, out voiceKey) &&
 
-                    ulong.TryParse(node.m_param3, out param3) &&
+                    ulong.TryParse(node.m_param3, out voiceCode) &&
 
-                    float.TryParse(node.m_param2, out param2))
+                    float.TryParse(node.m_param2, out voiceLength))
                 {
-                    string vKey = string.Format("{0}_{1}", param3, param1);
-                    VoiceManager.Instance.AddRecvsLen(vKey, param2);
+                    string vKey = string.Format("{0}_{1}", voiceCode, voiceKey);
+                    VoiceManager.Instance.AddRecvsLen(vKey, voiceLength);
                 }
             }
         }
@@ -1117,17 +1117,17 @@ public class ChatPanel : UIScene
                 var node = msgs[i];
                 if (node.m_type == (int)TNodeType.Voice)
                 {
-                    ulong param3 = 0;
-                    uint param1 = 0;
-                    float param2 = 0;
-                    if (uint.TryParse(node.m_param1, out param1) &&
+                    ulong voiceCode = 0;
+                    uint voiceKey = 0;
+                    float voiceLength = 0;
+                    if (uint.TryParse(node.m_param1, out voiceKey) &&
 
-                        ulong.TryParse(node.m_param3, out param3) &&
+                        ulong.TryParse(node.m_param3, out voiceCode) &&
 
-                        float.TryParse(node.m_param2, out param2))
+                        float.TryParse(node.m_param2, out voiceLength))
                     {
-                        string vKey = string.Format("{0}_{1}", param3, param1);
-                        VoiceManager.Instance.AddRecvsLen(vKey, param2);
+                        string vKey = string.Format("{0}_{1}", voiceCode, voiceKey);
+                        VoiceManager.Instance.AddRecvsLen(vKey, voiceLength);
                     }
                 }
             }
@@ -1142,12 +1142,12 @@ public class ChatPanel : UIScene
             // Old rich-text children from the node's previous use are detached before destruction.
             // Destroy only takes effect at the end of the frame, and detaching first keeps them
             // out of the new layout and out of childCount.
-            Transform node1 = null;
+            Transform oldChild = null;
             while (textNode.childCount > 0)
             {
-                node1 = textNode.GetChild(0);
-                node1.parent = null;
-                UnityEngine.Object.Destroy(node1.gameObject);
+                oldChild = textNode.GetChild(0);
+                oldChild.parent = null;
+                UnityEngine.Object.Destroy(oldChild.gameObject);
             }
             offsetY = AddMsg(msgs, (uint)msg._key, textNode, curTextColor, 0);
 

@@ -2020,9 +2020,9 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                         if (lp.fsm.GetCurrentState().GetId() == 23u)
                         {
                             // 二次确认
-                            var temButton1 = new ButtonInformation();
-                            temButton1.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
-                            temButton1.buttonFunc = () =>
+                            var confirmButton = new ButtonInformation();
+                            confirmButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
+                            confirmButton.buttonFunc = () =>
                             {
                                 // Checked again when the confirm runs, because the controller may
                                 // have frozen while the dialog was open.
@@ -2036,14 +2036,14 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                                 }
                             };
 
-                            var temButton2 = new ButtonInformation();
-                            temButton2.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
-                            temButton2.buttonFunc = () =>
+                            var cancelButton = new ButtonInformation();
+                            cancelButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
+                            cancelButton.buttonFunc = () =>
                             {
                             };
                             string confirmText = "";
                             confirmText = Locale.TextManager.GetText_S(Locale.TextDef.mount_futali_text1);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, temButton1, temButton2);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, confirmButton, cancelButton);
                         }
                         else if (lp.mountState == PelnoTra.TMountState.Mounted)            // 如果不是战斗状态下 而且 还骑着宠物 就把宠物waitdown
                         {
@@ -2083,9 +2083,9 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
 
         if (lp.pfsm.IsExistState(21u) == true)
         {
-            var temButton1 = new ButtonInformation();
-            temButton1.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
-            temButton1.buttonFunc = () =>
+            var confirmButton = new ButtonInformation();
+            confirmButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
+            confirmButton.buttonFunc = () =>
             {
                 var buffMsg = new Network.Messages.U2GS_DelBuff();
                 buffMsg.m_code = lp.code;
@@ -2096,14 +2096,14 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                 bd.Write_AutoAttack();
             };
 
-            var temButton2 = new ButtonInformation();
-            temButton2.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
-            temButton2.buttonFunc = () =>
+            var cancelButton = new ButtonInformation();
+            cancelButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
+            cancelButton.buttonFunc = () =>
             {
             };
             string confirmText = "";
             confirmText = Locale.TextManager.GetText_S(Locale.TextDef.distortion_skill_text);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, temButton1, temButton2);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, confirmButton, cancelButton);
         }
         else
         {

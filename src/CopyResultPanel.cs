@@ -655,15 +655,15 @@ public class CopyResultPanel : UIScene
 	{
 		float timeCtrl = 0.3f;
 		float offsetPos = 500;
-		Transform nowTrs1 = rootTransform.FindChild("Anchor/Offset/TotalHurt");
-		Transform nowTrs2 = rootTransform.FindChild("Anchor/Offset/Items");
-		Transform nowTrs3 = rootTransform.FindChild("Anchor/Offset/Title");
-		Transform nowTrs4 = rootTransform.FindChild("Anchor/Offset/Past/TimeRoot/Time");
-		Transform nowTrs5 = rootTransform.FindChild("Anchor/Offset/Past/Exp");
-		Transform nowTrs6 = rootTransform.FindChild("Anchor/Offset/Past/Gold");
+		Transform totalHurtTrans = rootTransform.FindChild("Anchor/Offset/TotalHurt");
+		Transform itemsTrans = rootTransform.FindChild("Anchor/Offset/Items");
+		Transform titleTrans = rootTransform.FindChild("Anchor/Offset/Title");
+		Transform timeTrans = rootTransform.FindChild("Anchor/Offset/Past/TimeRoot/Time");
+		Transform expTrans = rootTransform.FindChild("Anchor/Offset/Past/Exp");
+		Transform goldTrans = rootTransform.FindChild("Anchor/Offset/Past/Gold");
 		Transform score = rootTransform.FindChild("Anchor/Offset/Past/ScoreRoot/Score");
 
-		Transform[] nowTrsArray = new Transform[6] { nowTrs1, nowTrs2, nowTrs3, nowTrs4, nowTrs5, nowTrs6 };
+		Transform[] nowTrsArray = new Transform[6] { totalHurtTrans, itemsTrans, titleTrans, timeTrans, expTrans, goldTrans };
 		float[] offsetArray = new float[6] { -offsetPos, offsetPos, offsetPos, offsetPos, offsetPos, offsetPos };
 
 		for(int i = 0;i < nowTrsArray.Length;i++)

@@ -1264,17 +1264,17 @@ public partial class CreatePlayerPanel : UIScene
 
         // Two rows are drawn independently: the surname comes from the first and the given name
         // from the second. If either row is missing, the input is set to an empty string.
-        Cfgrndname rndName = GetName();
-        Cfgrndname rndName2 = GetName();
-        if (rndName != null && rndName2 != null)
+        Cfgrndname surnameRow = GetName();
+        Cfgrndname givenNameRow = GetName();
+        if (surnameRow != null && givenNameRow != null)
         {
             //取倒数第二个字为姓
-            allName.Append(rndName.firstname.Replace(" ", ""));
+            allName.Append(surnameRow.firstname.Replace(" ", ""));
             //取倒数第一个字为名
             if (m_selectSex == 1)
-                allName.Append(rndName2.boyname.Replace(" ", ""));
+                allName.Append(givenNameRow.boyname.Replace(" ", ""));
             else
-                allName.Append(rndName2.girlname.Replace(" ", ""));
+                allName.Append(givenNameRow.girlname.Replace(" ", ""));
         }
         if (m_playerName != null)
         {
