@@ -169,7 +169,7 @@ public class AngelInvestmentPanel : UIScene
     {
         Database.Cfgangel_investment[] tmpDatas = Database.Cfgangel_investment.GetAll();
         int comfirmCost = 0;
-        int comfirmCost2 = 0;
+        int saleTotal = 0;
         bool isAllGeted = true;
         for (int i = 0; i < tmpDatas.Length; i++)
         {
@@ -199,7 +199,7 @@ public class AngelInvestmentPanel : UIScene
             // Totals add only unbought rows, e.g. two unbought rows at 100 and 50 give comfirmCost
             // 150.
             comfirmCost += (tmpAngelInvestmentData == null ? tmpData.buy : 0);
-            comfirmCost2 += (tmpAngelInvestmentData == null ? tmpData.sale : 0);
+            saleTotal += (tmpAngelInvestmentData == null ? tmpData.sale : 0);
 
             // Stays true only while every row is bought and has nothing to claim; one unbought or
             // claimable row makes it false for the rest of the loop.
@@ -207,9 +207,9 @@ public class AngelInvestmentPanel : UIScene
         }
 
         lblCost1.gameObject.SetActive(comfirmCost > 0);
-        lblCost2.gameObject.SetActive(comfirmCost2 > 0);
+        lblCost2.gameObject.SetActive(saleTotal > 0);
         lblCost1.text = "[s]" + comfirmCost + "[-]";
-        lblCost2.text = comfirmCost2.ToString();
+        lblCost2.text = saleTotal.ToString();
 
         lblBtnBuyAll.text = comfirmCost > 0 ? Locale.TextManager.GetText_S(Locale.TextDef.buy_all) : Locale.TextManager.GetText_S(Locale.TextDef.get_all);
         // With nothing left to pay the cost labels are hidden, so the button moves up from y -245

@@ -120,7 +120,7 @@ public class BattleRoyaleEnterPanel : UIScene
         // The second limitGroup value of activity 25 sets how many ranks are listed; ranks with no
         // reward row are skipped, not shown empty.
         int rankCount = Database.Cfgactivity.Get(25).limitGroup[1];
-        Transform tmpTrans;
+        Transform rankRow;
         Transform grid;
         UIGrid _grid = null;
         UISprite icon;
@@ -132,10 +132,10 @@ public class BattleRoyaleEnterPanel : UIScene
             cfgReward = Database.Cfgalive_reward.GetCfgalive_reward(i);
             if (cfgReward != null)
             {
-                tmpTrans = NGUITools.AddChild(rankGrid.gameObject, rankTmp).transform;
-                tmpTrans.gameObject.SetActive(true);
-                tmpTrans.Find("rank").GetComponent<UILabel>().text = string.Format(rankText, i);
-                _grid = tmpTrans.Find("grid").GetComponent<UIGrid>();
+                rankRow = NGUITools.AddChild(rankGrid.gameObject, rankTmp).transform;
+                rankRow.gameObject.SetActive(true);
+                rankRow.Find("rank").GetComponent<UILabel>().text = string.Format(rankText, i);
+                _grid = rankRow.Find("grid").GetComponent<UIGrid>();
                 for (int j = 0; j < cfgReward.Rewards.Count; j++)
                 {
                     item = Database.Cfgitem.Get(cfgReward.Rewards[j].id);

@@ -528,8 +528,8 @@ public class CarryStorePanel : UIScene
 		if (m_selectCommodity == null)
 			return;
 		
-		LookInfoItem tmpInfo = UIEventListener.Get(m_selectCommodity).parameter as LookInfoItem;
-		if(tmpInfo == null)
+		LookInfoItem commodityInfo = UIEventListener.Get(m_selectCommodity).parameter as LookInfoItem;
+		if(commodityInfo == null)
 			return;
 		
         ButtonInformation buyBtn = new ButtonInformation();
@@ -540,7 +540,7 @@ public class CarryStorePanel : UIScene
 			// The request reads m_buyNum when the confirm button is pressed, not when the dialog
 			// opened.
 			U2GS_BuyItemAtShopIDRequest msg = new U2GS_BuyItemAtShopIDRequest();
-			msg.m_itemid = tmpInfo.m_itemid;
+			msg.m_itemid = commodityInfo.m_itemid;
 			msg.m_shopID = (ulong)Database.Cfgglobalsetup.GetInt("nPC_Shop_ID");
 			// The quantity is cast to ushort, so values above 65535 wrap.
 			msg.m_number = (ushort)m_buyNum;
@@ -555,9 +555,9 @@ public class CarryStorePanel : UIScene
         string typeText = TextManager.GetText_S(TextDef.shop_buyTip);
         // The prompt text depends on the currency type; the format arguments are quantity, name
         // and total cost.
-        if (tmpInfo.m_type == (int)RolebaseAttribute.Item)
+        if (commodityInfo.m_type == (int)RolebaseAttribute.Item)
             typeText = TextManager.GetText_S(TextDef.needforspeedtext7);
-        else if (tmpInfo.m_type == (int)RolebaseAttribute.Diamond)
+        else if (commodityInfo.m_type == (int)RolebaseAttribute.Diamond)
             typeText = TextManager.GetText_S(TextDef.needforspeedtext8);
 
         string content = string.Format(typeText, m_buyNum, m_commodityName.text, m_buyNum * m_price);
