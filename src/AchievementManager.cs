@@ -156,7 +156,7 @@ public class AchievementManager : Singleton<AchievementManager>
     {
         GS2U_AchieveSchedule resp = msg as GS2U_AchieveSchedule;
         AchieveSchedule sche = null;
-        m_dicSchedule.TryGetValue((int)resp.m_achieveID, out sche);
+        m_dicSchedule.TryGetValue(resp.m_achieveID, out sche);
         if (sche != null)
         {
             // Only a new completed step with an unchanged reward step counts as a fresh completion
@@ -227,9 +227,9 @@ public class AchievementManager : Singleton<AchievementManager>
             return false;
         if (m_typeNames != null)
         {
-            for (int num = 0; num < m_typeNames.Length; num++)
+            for (int typeIndex = 0; typeIndex < m_typeNames.Length; typeIndex++)
             {
-                if (CheckCanRequest(num))
+                if (CheckCanRequest(typeIndex))
                     return true;
             }
         }
@@ -244,8 +244,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(0);
-            if (flag)
+            if (CheckCanRequest(0))
                 return true;
             return false;
         }
@@ -259,8 +258,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(1);
-            if (flag)
+            if (CheckCanRequest(1))
                 return true;
             return false;
         }
@@ -274,8 +272,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(2);
-            if (flag)
+            if (CheckCanRequest(2))
                 return true;
             return false;
         }
@@ -289,8 +286,7 @@ public class AchievementManager : Singleton<AchievementManager>
         }
         else
         {
-            bool flag = CheckCanRequest(3);
-            if (flag)
+            if (CheckCanRequest(3))
                 return true;
             return false;
         }
@@ -417,12 +413,12 @@ public class AchievementManager : Singleton<AchievementManager>
             list = new List<AchieveSchedule>();
             for (int i = 0; i < achievements.Count; i++)
             {
-                AchieveSchedule tmp = null;
+                AchieveSchedule schedule = null;
                 // Achievements with no cached schedule are skipped, so the result may be shorter
                 // than the config list; null means the type has no configured achievements.
-                m_dicSchedule.TryGetValue(achievements[i].id, out tmp);
-                if (tmp != null)
-                    list.Add(tmp);
+                m_dicSchedule.TryGetValue(achievements[i].id, out schedule);
+                if (schedule != null)
+                    list.Add(schedule);
             }
         }
         return list;
@@ -548,8 +544,8 @@ public class AchievementManager : Singleton<AchievementManager>
                 }
                 else
                 {
-                    AchieveSchedule tmp = NewAchieveSchedule(dataList[i]);
-                    CommonHelper.ContainerUtils.DictionaryAdd(m_dicSchedule, tmp.m_achieveID, tmp);
+                    AchieveSchedule schedule = NewAchieveSchedule(dataList[i]);
+                    CommonHelper.ContainerUtils.DictionaryAdd(m_dicSchedule, schedule.m_achieveID, schedule);
                 }
             }
             #endregion
@@ -607,8 +603,8 @@ public class AchievementManager : Singleton<AchievementManager>
             list = new List<BadgeItem>();
             for (int i = 0; i < BadgeIds.Count; i++)
             {
-                var tmp = Cfgachievecollection.Get(BadgeIds[i]);
-                list.Add(new BadgeItem(tmp));
+                var badgeConfig = Cfgachievecollection.Get(BadgeIds[i]);
+                list.Add(new BadgeItem(badgeConfig));
             }
         }
 
@@ -675,7 +671,7 @@ public class AchievementManager : Singleton<AchievementManager>
         {
             get
             {
-                return (int)m_schedule.m_scheduleCompleteID;
+                return m_schedule.m_scheduleCompleteID;
             }
         }
         public uint CompleteNum
@@ -698,7 +694,7 @@ public class AchievementManager : Singleton<AchievementManager>
         {
             get
             {
-                return (int)m_schedule.m_scheduleRewardID;
+                return m_schedule.m_scheduleRewardID;
             }
         }
 
@@ -725,7 +721,7 @@ public class AchievementManager : Singleton<AchievementManager>
                 // Once every step is claimed the reward id equals the step count, so the last step
                 // is shown instead of reading past the end. For example, with 5 steps and reward
                 // id 5, step index 4 is used.
-                int stepInd = (int)((ach.GetStepCount() == m_schedule.m_scheduleRewardID) ? (m_schedule.m_scheduleRewardID - 1) : m_schedule.m_scheduleRewardID);
+                int stepInd = (ach.GetStepCount() == m_schedule.m_scheduleRewardID) ? (m_schedule.m_scheduleRewardID - 1) : m_schedule.m_scheduleRewardID;
                 var reward = ach.GetReward(stepInd);
 
                 if(reward != null)

@@ -141,18 +141,18 @@ public class ActivityPanel : UIScene
         // ChangeDailyInfo with -1. If several entries share a type, the last one wins.
         for (int i = (int)Daily.DailyType.Daily_1; i < 108; i++)
         {
-            Daily.DailyInfo d = null;
+            Daily.DailyInfo dailyInfo = null;
             Daily.DailyType daily = (Daily.DailyType)i;
             for (int j = 0; j < Singleton<Daily.DailyManager>.Instance.m_dailyInfo.Count; j++)
             {
                 if (Singleton<Daily.DailyManager>.Instance.m_dailyInfo[j].type == daily)
                 {
-                    d = Singleton<Daily.DailyManager>.Instance.m_dailyInfo[j];
+                    dailyInfo = Singleton<Daily.DailyManager>.Instance.m_dailyInfo[j];
                 }
             }
-            if (d != null)
+            if (dailyInfo != null)
             {
-                Singleton<Daily.DailyManager>.Instance.ChangeDailyInfo(d.type, -1);
+                Singleton<Daily.DailyManager>.Instance.ChangeDailyInfo(dailyInfo.type, -1);
             }
         }
     }
@@ -254,22 +254,22 @@ public class ActivityPanel : UIScene
         int gridtype = 20;
         for (int i = 0; i < cfgmainMenu.Length; i++)
         {
-            Database.CfgmainMenu c = cfgmainMenu[i];
-            if (c != null)
+            Database.CfgmainMenu menuCfg = cfgmainMenu[i];
+            if (menuCfg != null)
             {
-                if (c.effect == ntype || c.effect == gridtype)
+                if (menuCfg.effect == ntype || menuCfg.effect == gridtype)
                 {
-                    menu.Add(c);
+                    menu.Add(menuCfg);
                 }
-                else if (c.effect == btntype)
+                else if (menuCfg.effect == btntype)
                 {
-                    menu.Add(c);
+                    menu.Add(menuCfg);
                 }
             }
         }
         GameObject cloneObj = offsettrans.FindChild("TopRightFUNCUI/ActivityClip/Clone").gameObject;
-        UISprite spr = cloneObj.transform.FindChild("Icon").GetComponent<UISprite>();
-        UILabel lab = cloneObj.transform.FindChild("Name").GetComponent<UILabel>();
+        UISprite iconSprite = cloneObj.transform.FindChild("Icon").GetComponent<UISprite>();
+        UILabel nameLabel = cloneObj.transform.FindChild("Name").GetComponent<UILabel>();
         //排序
         menu.Sort((a, b) => a.sort - b.sort);
         m_topMenuInfo = new MenuBtnInfo[menu.Count];
@@ -279,11 +279,11 @@ public class ActivityPanel : UIScene
             GameObject go;
             if (menu[i].sort / 100 == 1)
             {
-                go = OnAddMenu(menu[i], m_topMenuOneParent, cloneObj, spr, lab);
+                go = OnAddMenu(menu[i], m_topMenuOneParent, cloneObj, iconSprite, nameLabel);
             }
             else
             {
-                go = OnAddMenu(menu[i], m_topMenuTwoParent, cloneObj, spr, lab);
+                go = OnAddMenu(menu[i], m_topMenuTwoParent, cloneObj, iconSprite, nameLabel);
             }
             m_topMenuInfo[i] = new MenuBtnInfo(menu[i], go, false, go.transform.FindChild("NewMsg").gameObject);
             if (m_topMenuInfo[i].menu.id == (int)TMenuType.SevenDayTarget)
@@ -308,21 +308,21 @@ public class ActivityPanel : UIScene
 
     void InitTweenPos()
     {
-        Vector3 v11 = new Vector3(-218f, 0, 0);
+        Vector3 rowOneFrom = new Vector3(-218f, 0, 0);
         // Row one slides from x=-218 to -218 - lineOneCount*spacing + 30; spacing is -80, so three
         // visible buttons give -218 + 240 + 30 = 52, moving the row right by the width of its
         // buttons plus 30.
-        Vector3 v12 = new Vector3(-218 - lineOneCount * spacing + 30, 0, 0);
-        m_activeOneAmin.from = v11;
-        m_activeOneAmin.to = v12;
+        Vector3 rowOneTo = new Vector3(-218 - lineOneCount * spacing + 30, 0, 0);
+        m_activeOneAmin.from = rowOneFrom;
+        m_activeOneAmin.to = rowOneTo;
         m_activeOneAmin.duration = 0.4f;
 
         // Row two runs the other way, from its shifted-out position back to -218, so playing row
         // one forward and row two forward together swaps which row sits in view.
-        Vector3 v21 = new Vector3(-218 - lineTwoCount * spacing + 30, 0, 0);
-        Vector3 v22 = new Vector3(-218, 0, 0);
-        m_activeTwoAmin.from = v21;
-        m_activeTwoAmin.to = v22;
+        Vector3 rowTwoFrom = new Vector3(-218 - lineTwoCount * spacing + 30, 0, 0);
+        Vector3 rowTwoTo = new Vector3(-218, 0, 0);
+        m_activeTwoAmin.from = rowTwoFrom;
+        m_activeTwoAmin.to = rowTwoTo;
         m_activeTwoAmin.duration = 0.4f;
 
         //防止由于更改行数导致的偏移问题。
@@ -333,13 +333,13 @@ public class ActivityPanel : UIScene
             // out from the old count.
             if (m_activeOneAmin.direction == AnimationOrTween.Direction.Forward)
             {
-                m_topMenuOneParent.transform.localPosition = v12;
-                m_topMenuTwoParent.transform.localPosition = v22;
+                m_topMenuOneParent.transform.localPosition = rowOneTo;
+                m_topMenuTwoParent.transform.localPosition = rowTwoTo;
             }
             else
             {
-                m_topMenuOneParent.transform.localPosition = v11;
-                m_topMenuTwoParent.transform.localPosition = v21;
+                m_topMenuOneParent.transform.localPosition = rowOneFrom;
+                m_topMenuTwoParent.transform.localPosition = rowTwoFrom;
             }
         }
 
@@ -390,10 +390,10 @@ public class ActivityPanel : UIScene
     }
 
 	private float beginOffset = 25f;
-    GameObject OnAddMenu(Database.CfgmainMenu cfg, GameObject parent, GameObject clone, UISprite spr, UILabel lab)
+    GameObject OnAddMenu(Database.CfgmainMenu cfg, GameObject parent, GameObject clone, UISprite iconSprite, UILabel nameLabel)
     {
-        lab.text = cfg.Name;
-        UIResourPath.SetAllSprite(ResourceType.MainMenu, spr, "MenuIcon_" + cfg.icon);
+        nameLabel.text = cfg.Name;
+        UIResourPath.SetAllSprite(ResourceType.MainMenu, iconSprite, "MenuIcon_" + cfg.icon);
         GameObject go = NGUITools.AddChild(parent, clone);
         // The clone is named after the menu id; the click handler parses that name back, and the
         // first-charge lookups find the button by it, so the name must stay the numeric id.
@@ -411,15 +411,15 @@ public class ActivityPanel : UIScene
             }
         };
 
-        TMenuType type1 = (TMenuType)cfg.id;
-        if (type1 == TMenuType.RechargeActivity ||
-            type1 == TMenuType.SecretShop ||
-            type1 == TMenuType.LotteryForm)
+        TMenuType menuType = (TMenuType)cfg.id;
+        if (menuType == TMenuType.RechargeActivity ||
+            menuType == TMenuType.SecretShop ||
+            menuType == TMenuType.LotteryForm)
         {
             AddBtnVfx(go, SkillEffectDepth);
         }
 
-        if (type1 == TMenuType.FirstCharge)
+        if (menuType == TMenuType.FirstCharge)
         {
             Transform iconTran = go.transform.Find("Icon");
             go.transform.Find("Name").gameObject.SetActive(false);
@@ -563,7 +563,7 @@ public class ActivityPanel : UIScene
                 {
                     // The hundreds digit of sort picks the row: 1xx goes to row one and any other
                     // value to row two, so sort 105 lands in row one and 210 in row two.
-                    int line = (int)(m_topMenuInfo[i].menu.sort / 100);
+                    int line = m_topMenuInfo[i].menu.sort / 100;
                     switch (line)
                     {
                         case 1:
@@ -1156,10 +1156,10 @@ public class ActivityPanel : UIScene
                 }
 
                 PelnoTra.PlayerController controller = lp.actionCmdController as PelnoTra.PlayerController;
-                PelnoTra.PlayerBT.Blackboard cfg1 = controller == null ? null : controller.blackboard;
-                if (cfg1 != null)
+                PelnoTra.PlayerBT.Blackboard blackboard = controller == null ? null : controller.blackboard;
+                if (blackboard != null)
                 {
-                    cfg1.EraseAll();
+                    blackboard.EraseAll();
                 }
 
 
@@ -1208,7 +1208,7 @@ public class ActivityPanel : UIScene
     #region 野外BOSS
     public void UpdateBossBattleState(Database.Cfgmapsetting map = null)
     {
-        bool ret = false;
+        bool showBossRank = false;
         // The wild-boss rank panel opens only while the boss flag is 1 and the current map, or the
         // map it belongs to, is a wild-boss play map; in every other case it is closed.
         if (WorldState.activeScene != null && Singleton<Daily.DailyManager>.Instance.m_bossBattleInfo != null && Singleton<Daily.DailyManager>.Instance.m_bossBattleInfo.m_flag == 1)
@@ -1221,11 +1221,11 @@ public class ActivityPanel : UIScene
             }
             if (map != null && map.type == (int)Database.TMapType.PlayMap && map.subtype == (int)Database.TBattleType.WildBoss)
             {
-                ret = true;
+                showBossRank = true;
             }
         }
         {
-            if (ret)
+            if (showBossRank)
                 Daily.BossBattleRankPanel.Open();
             else
                 Daily.BossBattleRankPanel.Close();

@@ -229,8 +229,7 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
         string tempHours = hours < 10 ? "0" + hours : hours + "";
         string tempMinutes = minutes < 10 ? "0" + minutes : minutes + "";
         string tempSeconds = seconds < 10 ? "0" + seconds : seconds + "";
-        string text = "{0}:{1}:{2}";
-        textCountdown.text = titleName + string.Format(text, tempHours, tempMinutes, tempSeconds);
+        textCountdown.text = titleName + string.Format("{0}:{1}:{2}", tempHours, tempMinutes, tempSeconds);
 
         if (time <= 0)
         {
@@ -341,16 +340,16 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
         }
     }
 
-    private void CheckMsg(string text, bool isVoice)
+    private void CheckMsg(string answerText, bool isVoice)
     {
         bool isRight = false;
         m_cfgQuestion = Cfgallplayerquestion.Get((int)Singleton<PeopleAnswerManager>.Instance.m_questionID);
         if (m_cfgQuestion != null)
         {
-            if ((!string.IsNullOrEmpty(m_cfgQuestion.answer1) && text.Contains(m_cfgQuestion.answer1)) ||
-                (!string.IsNullOrEmpty(m_cfgQuestion.answer2) && text.Contains(m_cfgQuestion.answer2)) ||
-                (!string.IsNullOrEmpty(m_cfgQuestion.answer3) && text.Contains(m_cfgQuestion.answer3)) ||
-                (!string.IsNullOrEmpty(m_cfgQuestion.answer4) && text.Contains(m_cfgQuestion.answer4)))
+            if ((!string.IsNullOrEmpty(m_cfgQuestion.answer1) && answerText.Contains(m_cfgQuestion.answer1)) ||
+                (!string.IsNullOrEmpty(m_cfgQuestion.answer2) && answerText.Contains(m_cfgQuestion.answer2)) ||
+                (!string.IsNullOrEmpty(m_cfgQuestion.answer3) && answerText.Contains(m_cfgQuestion.answer3)) ||
+                (!string.IsNullOrEmpty(m_cfgQuestion.answer4) && answerText.Contains(m_cfgQuestion.answer4)))
             {
                 isRight = true;
             }
@@ -361,7 +360,7 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
         }
 
         U2GS_PlayerAnswer msg = new U2GS_PlayerAnswer();
-        msg.m_answers = text;
+        msg.m_answers = answerText;
         msg.m_isright = isRight;
         msg.m_isVoice = isVoice;
         msg.m_questionID = Singleton<PeopleAnswerManager>.Instance.m_questionID;
@@ -442,12 +441,12 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
     {
         if (m_audioRecordPanel.state == AudioRecordPanel.TState.Playing)
         {
-            VoicePlugin.Interface.EndSpeak_ChatChannel((audio, str, time, bol) =>
+            VoicePlugin.Interface.EndSpeak_ChatChannel((audio, spokenText, time, succeeded) =>
             {
-                if (bol == true)
+                if (succeeded == true)
                 {
-                    CheckMsg(str, true);
-                    Singleton<PeopleAnswerManager>.Instance.AddMeVocieAnstwer(audio, str, time,
+                    CheckMsg(spokenText, true);
+                    Singleton<PeopleAnswerManager>.Instance.AddMeVocieAnstwer(audio, spokenText, time,
                         PelnoTra.LPersistentData.lpRoleId.ToString());
                 }
                 else
@@ -576,46 +575,46 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
             m_localPlayer.props.GetBaseProp<string>(RolebaseAttribute.Name);
         m_rewardMeTmp.transform.FindChild("Score").GetComponent<UILabel>().text =
             Singleton<PeopleAnswerManager>.Instance.m_meRank.m_scroe.ToString();
-        var rankLab1 = m_rewardMeTmp.transform.FindChild("Rank").GetComponent<UILabel>();
-        var awardLab1 = m_rewardMeTmp.transform.FindChild("Item").GetComponent<UILabel>();
-        var rankSprite1 = m_rewardMeTmp.transform.FindChild("RankSprite").GetComponent<UISprite>();
+        var myRankLabel = m_rewardMeTmp.transform.FindChild("Rank").GetComponent<UILabel>();
+        var myAwardLabel = m_rewardMeTmp.transform.FindChild("Item").GetComponent<UILabel>();
+        var myRankSprite = m_rewardMeTmp.transform.FindChild("RankSprite").GetComponent<UISprite>();
         if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank <= 3)
         {
-            rankSprite1.gameObject.SetActive(true);
-            rankLab1.gameObject.SetActive(false);
-            rankSprite1.spriteName = "Rank_0_" + (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank - 1);
+            myRankSprite.gameObject.SetActive(true);
+            myRankLabel.gameObject.SetActive(false);
+            myRankSprite.spriteName = "Rank_0_" + (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank - 1);
         }
         else
         {
-            rankSprite1.gameObject.SetActive(false);
-            rankLab1.gameObject.SetActive(true);
-            rankLab1.text = Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank.ToString();
+            myRankSprite.gameObject.SetActive(false);
+            myRankLabel.gameObject.SetActive(true);
+            myRankLabel.text = Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank.ToString();
         }
 
         if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank >= m_cfgGlobalAward[0][0] &&
             Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank < m_cfgGlobalAward[0][1])
         {
             cfgitem = Cfgitem.Get(m_cfgGlobalAward[0][2]);
-            awardLab1.text = cfgitem.name;
-            awardLab1.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
+            myAwardLabel.text = cfgitem.name;
+            myAwardLabel.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
         }
         else if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank >= m_cfgGlobalAward[1][0] &&
                  Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank < m_cfgGlobalAward[1][1])
         {
             cfgitem = Cfgitem.Get(m_cfgGlobalAward[1][2]);
-            awardLab1.text = cfgitem.name;
-            awardLab1.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
+            myAwardLabel.text = cfgitem.name;
+            myAwardLabel.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
         }
         else if (Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank >= m_cfgGlobalAward[2][0] &&
                  Singleton<PeopleAnswerManager>.Instance.m_meRank.m_rank < m_cfgGlobalAward[2][1])
         {
             cfgitem = Cfgitem.Get(m_cfgGlobalAward[2][2]);
-            awardLab1.text = cfgitem.name;
-            awardLab1.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
+            myAwardLabel.text = cfgitem.name;
+            myAwardLabel.color = GoodsValue.GetTipsNameColor(cfgitem.quality);
         }
         else
         {
-            awardLab1.gameObject.SetActive(false);
+            myAwardLabel.gameObject.SetActive(false);
         }
     }
 
@@ -665,7 +664,7 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
             chatTmp = NGUITools.AddChild(m_talkGrid.gameObject, m_otherTmp).transform;
         }
 
-        PlayerCareer.SetHeadIcon(answer.m_answer.m_race, answer.m_answer.m_sex, (int)answer.m_answer.m_career, answer.m_answer.m_head,
+        PlayerCareer.SetHeadIcon(answer.m_answer.m_race, answer.m_answer.m_sex, answer.m_answer.m_career, answer.m_answer.m_head,
             chatTmp.Find("headIcon").GetComponent<UISprite>());
         chatTmp.Find("lv").GetComponent<UILabel>().text = answer.m_answer.m_level.ToString();
         var chatLab = chatTmp.Find("chat").GetComponent<UILabel>();
@@ -749,9 +748,9 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
 
         if (m_addFriendsList.Count > 50)
         {
-            var t = m_addFriendsList[0];
-            GameObject.DestroyImmediate(t.trans.gameObject);
-            m_addFriendsList.Remove(t);
+            var oldest = m_addFriendsList[0];
+            GameObject.DestroyImmediate(oldest.trans.gameObject);
+            m_addFriendsList.Remove(oldest);
         }
 
         for (int i = 0; i < m_addFriendsList.Count; i++)
@@ -908,24 +907,24 @@ public class AllPeopleAnswerPanel : MaximizeBasePanel
     {
         TextureLoader.AsyncLoadTexture(path, (retObject) =>
         {
-            Texture2D text = retObject as Texture2D;
-            if (text != null)
+            Texture2D texture = retObject as Texture2D;
+            if (texture != null)
             {
                 if (m_dynaUsedTextures != null && this != null && (rootTransform != null))
                 {
-                    m_dynaUsedTextures.Add(text);
+                    m_dynaUsedTextures.Add(texture);
                     if (trans != null)
                     {
                         UITexture sprite = trans.GetComponent<UITexture>();
                         if (sprite != null)
                         {
-                            sprite.mainTexture = text;
+                            sprite.mainTexture = texture;
                         }
                     }
                 }
                 else
                 {
-                    TextureLoader.UnloadTexture(ref text);
+                    TextureLoader.UnloadTexture(ref texture);
                 }
             }
         });

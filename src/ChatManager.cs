@@ -204,7 +204,7 @@ public class ChatManager : Singleton<ChatManager>
             //聚合信息的处理
             msg.m_content = Database.Cfgserverstrings.Localize(msg.m_content);
         }
-        LocalMsg obj = new LocalMsg();
+        LocalMsg localMsg = new LocalMsg();
         // Loudspeaker messages also show a floating tip, besides being stored like every other
         // channel.
         if (msg.m_channel == (int)ChatChannel.LABA)
@@ -221,25 +221,25 @@ public class ChatManager : Singleton<ChatManager>
             // brackets is kept whole, since Split then yields one element.
             vec = html_name.Split(new char[] { '[', ']' });
             msg.m_senderName = vec[0];
-            obj._channel = (ChatChannel)msg.m_channel;
-            obj._info = msg;
-            obj._time = GameTime.GetCurDateTime;
+            localMsg._channel = (ChatChannel)msg.m_channel;
+            localMsg._info = msg;
+            localMsg._time = GameTime.GetCurDateTime;
             // The key is game time in hundredths of a second, e.g. Time.time 12.345 gives 1234;
             // two messages inside the same hundredth share a key, and CopyMessage would then hand
             // out both.
-            obj._key = (uint)(Time.time * 100);
+            localMsg._key = (uint)(Time.time * 100);
         }
         else
         {
-            obj._channel = (ChatChannel)msg.m_channel;
-            obj._info = msg;
-            obj._time = GameTime.GetCurDateTime;
-            obj._key = (uint)(Time.time * 100);
+            localMsg._channel = (ChatChannel)msg.m_channel;
+            localMsg._info = msg;
+            localMsg._time = GameTime.GetCurDateTime;
+            localMsg._key = (uint)(Time.time * 100);
         }
 
         // Newest message goes to index 0, so index order is newest to oldest and the trim below
         // drops the oldest entries.
-        m_allMsgList.Insert(0, obj);
+        m_allMsgList.Insert(0, localMsg);
         if (m_allMsgList.Count > MaxMsgCount)
         {
             // The loop has no increment on purpose: RemoveAt(i) shifts the next entry into slot i,
@@ -282,23 +282,23 @@ public class ChatManager : Singleton<ChatManager>
         // Error reasons with no text, such as 0 and 1, produce no message.
         if (chNotFount.Length > 0)
         {
-            ChatNode text = GetTextNode(chNotFount);
+            ChatNode textNode = GetTextNode(chNotFount);
             Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
             chatMsg.m_channel = (sbyte)ChatChannel.SYSTEM;
-            chatMsg.m_content = text.GetTransferText();
-            text.Release();
+            chatMsg.m_content = textNode.GetTransferText();
+            textNode.Release();
             Recv_ChatInfo(chatMsg);
         }
     }
 
     public void SystemMsg(string msg)
     {
-        ChatNode text = GetTextNode(msg);
+        ChatNode textNode = GetTextNode(msg);
 
         Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
         chatMsg.m_channel = (sbyte)ChatChannel.SYSTEM;
-        chatMsg.m_content = text.GetTransferText();
-        text.Release();
+        chatMsg.m_content = textNode.GetTransferText();
+        textNode.Release();
         chatMsg.m_senderName = "";
         chatMsg.m_senderVip = 0;
         Recv_ChatInfo(chatMsg);
@@ -306,14 +306,14 @@ public class ChatManager : Singleton<ChatManager>
 
     public void Message(ChatChannel channel, string msg)
     {
-        ChatNode text = CreateNode();
-        text.m_type = (int)TNodeType.Text;
-        text.m_param1 = msg;
+        ChatNode textNode = CreateNode();
+        textNode.m_type = (int)TNodeType.Text;
+        textNode.m_param1 = msg;
 
         Network.Messages.GS2U_Chatinfo chatMsg = new Network.Messages.GS2U_Chatinfo();
         chatMsg.m_channel = (sbyte)channel;
-        chatMsg.m_content = text.GetTransferText();
-        text.Release();
+        chatMsg.m_content = textNode.GetTransferText();
+        textNode.Release();
         chatMsg.m_senderName = "";
         chatMsg.m_senderVip = 0;
         Recv_ChatInfo(chatMsg);
@@ -492,8 +492,8 @@ public class ChatManager : Singleton<ChatManager>
     #region 获取节点
     public void OnClickContent(GameObject go)
     {
-        UIEventListener obj = go.GetComponent<UIEventListener>();
-        ChatNode node = obj.parameter as ChatNode;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        ChatNode node = listener.parameter as ChatNode;
         if (null == node) { return; }
         switch ((TNodeType)node.m_type)
         {
@@ -557,10 +557,10 @@ public class ChatManager : Singleton<ChatManager>
                     // Anything before the first '[' is cut off so the split keeps only the two
                     // numbers of a "[x,y]" pair; any other count leaves the position at (0,0). The
                     // cut is written back into the node.
-                    int num = node.m_param1.IndexOf("[", 0);
-                    if (num >= 0)
+                    int bracket = node.m_param1.IndexOf("[", 0);
+                    if (bracket >= 0)
                     {
-                        node.m_param1 = node.m_param1.Substring(num, node.m_param1.Length - num);
+                        node.m_param1 = node.m_param1.Substring(bracket, node.m_param1.Length - bracket);
                     }
                     char[] seperators = { '[', ',', ']' };
                     string[] posVec = node.m_param1.Split(seperators, System.StringSplitOptions.RemoveEmptyEntries);
@@ -610,24 +610,24 @@ public class ChatManager : Singleton<ChatManager>
                         }
                         // m_param3 has the form "mapid_minlevel=maxlevel", for example
                         // "1001_30=40" gives map 1001 and levels 30 to 40.
-                        int k = param3.IndexOf('_');
-                        if (k < 0)
+                        int mapIdEnd = param3.IndexOf('_');
+                        if (mapIdEnd < 0)
                         {
                             return;
                         }
                         //下面3个是mapid, minlevel, maxlevel
                         int mapid = 0;
-                        int.TryParse(param3.Substring(0, k), out mapid);
-                        string param4 = param3.Substring(k + 1);
-                        int m = param4.IndexOf('=');
-                        if (m < 0)
+                        int.TryParse(param3.Substring(0, mapIdEnd), out mapid);
+                        string levelRange = param3.Substring(mapIdEnd + 1);
+                        int equalsSign = levelRange.IndexOf('=');
+                        if (equalsSign < 0)
                         {
                             return;
                         }
                         UInt32 minlevel = 0;
                         UInt32 maxlevel = 0;
-                        UInt32.TryParse(param4.Substring(0, m), out minlevel);
-                        UInt32.TryParse(param4.Substring(m + 1), out maxlevel);
+                        UInt32.TryParse(levelRange.Substring(0, equalsSign), out minlevel);
+                        UInt32.TryParse(levelRange.Substring(equalsSign + 1), out maxlevel);
 
                         ulong roleid = 0;
                         ulong.TryParse(node.m_param2, out roleid);
@@ -766,10 +766,10 @@ public class ChatManager : Singleton<ChatManager>
         Database.Cfgmapsetting map = Database.Cfgmapsetting.Get(mapid);
         if (map != null)
         {
-            ButtonInformation button1 = new ButtonInformation();
-            ButtonInformation button0 = new ButtonInformation();
-            button1.buttonName = TextManager.GetText_S(TextDef.luckDraw_btnGotoLuckDraw);
-            button1.buttonDelegate = (GameObject _go) =>
+            ButtonInformation gotoButton = new ButtonInformation();
+            ButtonInformation cancelButton = new ButtonInformation();
+            gotoButton.buttonName = TextManager.GetText_S(TextDef.luckDraw_btnGotoLuckDraw);
+            gotoButton.buttonDelegate = (GameObject _go) =>
             {
                 LocalPlayer lp = WorldState.activeScene.GetLocalPlayer();
                 var playerController = lp.actionCmdController as PlayerController;
@@ -786,10 +786,10 @@ public class ChatManager : Singleton<ChatManager>
                 Scene.Transfer2Pos((uint)map.id, pos.x, pos.y);
             };
 
-            button0.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.D_4);
+            cancelButton.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.D_4);
 
             string message = TextManager.GetText_S(TextDef.map_transfer_to_confirm) + ": " + map.show_name + "?";
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, button1, button0, 0, MsgPriority.Low);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, gotoButton, cancelButton, 0, MsgPriority.Low);
         }
     }
 
@@ -1023,12 +1023,12 @@ public class ChatManager : Singleton<ChatManager>
 
     public ChatNode GetItemNode(int id)
     {
-        Database.Cfgitem obj = Database.Cfgitem.GetFromDict(id);
-        if (null != obj)
+        Database.Cfgitem itemConfig = Database.Cfgitem.GetFromDict(id);
+        if (null != itemConfig)
         {
             ChatNode node = CreateNode();
             node.m_type = (int)TNodeType.Item;
-            node.m_param1 = obj.id.ToString();
+            node.m_param1 = itemConfig.id.ToString();
             node.m_param2 = id.ToString();
             return node;
         }
@@ -1092,7 +1092,7 @@ public class ChatManager : Singleton<ChatManager>
 
     private static string GetQuickTeamDesc(int mapid, uint minLevel = uint.MaxValue, uint maxLevel = uint.MaxValue)
     {
-        string str = "";
+        string teamDesc = "";
         Database.Cfgmapsetting copy = Database.Cfgmapsetting.Get(mapid);
         if (copy != null)
         {
@@ -1113,21 +1113,21 @@ public class ChatManager : Singleton<ChatManager>
                 if (minLevel == uint.MaxValue && maxLevel == uint.MaxValue)
                 {
                     string extra = TextManager.GetText_S(TextDef.team_quick_team_message);
-                    str = string.Format(extra, difStr, copy.show_name, copy.playerEnter_MinLevel);
+                    teamDesc = string.Format(extra, difStr, copy.show_name, copy.playerEnter_MinLevel);
                 }
                 else if (maxLevel >= 100)
                 {
                     string extra = TextManager.GetText_S(TextDef.team_quick_team_message);
-                    str = string.Format(extra, difStr, copy.show_name, minLevel);
+                    teamDesc = string.Format(extra, difStr, copy.show_name, minLevel);
                 }
                 else
                 {
                     string extra = TextManager.GetText_S(TextDef.team_quick_teamS_message);
-                    str = string.Format(extra, difStr, copy.show_name, minLevel, maxLevel);
+                    teamDesc = string.Format(extra, difStr, copy.show_name, minLevel, maxLevel);
                 }
             }
         }
-        return str;
+        return teamDesc;
     }
     /// <summary>
     /// A lone QuickTeam or QuickTeamS node on the system or guild channel gets a Team link, a
@@ -1151,12 +1151,12 @@ public class ChatManager : Singleton<ChatManager>
                     string black = "";
                     // m_param1 has the form "roleid_rest"; a '_' at position 0 or none at all
                     // leaves roleid 0 and the rest empty.
-                    int num = msg[0].m_param1.IndexOf('_');
-                    if (num > 0)
+                    int underscore = msg[0].m_param1.IndexOf('_');
+                    if (underscore > 0)
                     {
-                        string str = msg[0].m_param1.Substring(0, num);
-                        UInt64.TryParse(str, out roleid);
-                        black = msg[0].m_param1.Substring(num + 1);
+                        string roleIdText = msg[0].m_param1.Substring(0, underscore);
+                        UInt64.TryParse(roleIdText, out roleid);
+                        black = msg[0].m_param1.Substring(underscore + 1);
                     }
 
                     ChatNode extra = CreateNode();
@@ -1186,31 +1186,31 @@ public class ChatManager : Singleton<ChatManager>
                     }
                     // m_param3 uses the same "mapid_minlevel=maxlevel" form the Team link click
                     // reads; if it is missing or malformed the list is left unchanged.
-                    int kk = levelStr.IndexOf('_');
-                    if (kk < 0)
+                    int mapIdEnd = levelStr.IndexOf('_');
+                    if (mapIdEnd < 0)
                     {
                         return true;
                     }
                     int mapID = 0;
-                    int.TryParse(levelStr.Substring(0, kk), out mapID);
-                    string levelStr1 = levelStr.Substring(kk + 1);
-                    int m = levelStr1.IndexOf('=');
-                    if (m < 0)
+                    int.TryParse(levelStr.Substring(0, mapIdEnd), out mapID);
+                    string levelRange = levelStr.Substring(mapIdEnd + 1);
+                    int equalsSign = levelRange.IndexOf('=');
+                    if (equalsSign < 0)
                     {
                         return true;
                     }
                     uint min = 0;
                     uint max = 0;
-                    uint.TryParse(levelStr1.Substring(0, m), out min);
-                    uint.TryParse(levelStr1.Substring(m + 1), out max);
+                    uint.TryParse(levelRange.Substring(0, equalsSign), out min);
+                    uint.TryParse(levelRange.Substring(equalsSign + 1), out max);
                     UInt64 roleid = 0;
                     string black = "";
-                    int num = msg[0].m_param1.IndexOf('_');
-                    if (num > 0)
+                    int underscore = msg[0].m_param1.IndexOf('_');
+                    if (underscore > 0)
                     {
-                        string str = msg[0].m_param1.Substring(0, num);
-                        UInt64.TryParse(str, out roleid);
-                        black = msg[0].m_param1.Substring(num + 1);
+                        string roleIdText = msg[0].m_param1.Substring(0, underscore);
+                        UInt64.TryParse(roleIdText, out roleid);
+                        black = msg[0].m_param1.Substring(underscore + 1);
                     }
 
                     ChatNode extra = CreateNode();

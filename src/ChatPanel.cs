@@ -26,30 +26,30 @@ public class ChatPanel : UIScene
     /// </summary>
     public static ChatPanel Open(bool openLba = false)
     {
-        var temp = UIManager.Instance.FindUISceneByType<ChatPanel>();
-        if (temp == null)
+        var chatPanel = UIManager.Instance.FindUISceneByType<ChatPanel>();
+        if (chatPanel == null)
         {
-            temp = UIManager.Instance.OpenScene<ChatPanel>("UI/Panel/ChatPanel/ChatPanel");
+            chatPanel = UIManager.Instance.OpenScene<ChatPanel>("UI/Panel/ChatPanel/ChatPanel");
         }
         else              //重新打开已打开的聊天界面
         {
-            temp.gameObject.SetActive(true);
+            chatPanel.gameObject.SetActive(true);
         }
 
         if (openLba == true)
         {
-            temp.OnClick_OpenLaba(null);
+            chatPanel.OnClick_OpenLaba(null);
         }
 
-        return temp;
+        return chatPanel;
     }
 
     public static void Close()
     {
-        var temp = UIManager.Instance.FindUISceneByType<ChatPanel>();
-        if (temp != null)
+        var chatPanel = UIManager.Instance.FindUISceneByType<ChatPanel>();
+        if (chatPanel != null)
         {
-            UIManager.Instance.CloseScene(temp);
+            UIManager.Instance.CloseScene(chatPanel);
         }
     }
     #endregion
@@ -179,22 +179,22 @@ public class ChatPanel : UIScene
         m_ShowList = new Transform[20];
         for (int i = 0; i < 20; ++i)
         {
-            GameObject temp = GameObject.Instantiate(m_itemClone) as GameObject;
-            temp.transform.parent = m_html.transform;
-            temp.name = "Node->" + i;
-            temp.SetActive(false);
-            UnityUtils.Reset(temp.transform);
-            m_ShowList[i] = temp.transform;
+            GameObject itemNode = GameObject.Instantiate(m_itemClone) as GameObject;
+            itemNode.transform.parent = m_html.transform;
+            itemNode.name = "Node->" + i;
+            itemNode.SetActive(false);
+            UnityUtils.Reset(itemNode.transform);
+            m_ShowList[i] = itemNode.transform;
         }
 
         for (int i = 0; i < 20; ++i)
         {
-            GameObject temp = GameObject.Instantiate(m_systemClone) as GameObject;
-            temp.name = "Sys->" + i;
-            temp.transform.parent = target.transform;
-            temp.SetActive(false);
-            UnityUtils.Reset(temp.transform);
-            m_SysList.Add(temp.transform);
+            GameObject sysNode = GameObject.Instantiate(m_systemClone) as GameObject;
+            sysNode.name = "Sys->" + i;
+            sysNode.transform.parent = target.transform;
+            sysNode.SetActive(false);
+            UnityUtils.Reset(sysNode.transform);
+            m_SysList.Add(sysNode.transform);
         }
 
         m_curShowIndex = 0;
@@ -216,8 +216,8 @@ public class ChatPanel : UIScene
     {
         for (int i = 0; i < 20; ++i)
         {
-            GameObject temp = m_ShowList[i].gameObject;
-            temp.SetActive(false);
+            GameObject shownNode = m_ShowList[i].gameObject;
+            shownNode.SetActive(false);
         }
 
         m_curShowIndex = 0;
@@ -331,8 +331,7 @@ public class ChatPanel : UIScene
     #region Input
     public char OnValidateInput(string text, int charIndex, char addedChar)
     {
-        char charToReturn = addedChar;
-        return charToReturn;
+        return addedChar;
     }
 
     public void OnEditSubmit()
@@ -349,7 +348,7 @@ public class ChatPanel : UIScene
     {
         try
         {
-            bool param1 = false;
+            bool structureChanged = false;
             if (m_chatContent.Count == 0)
             {
                 if (m_input.value.Length > 0)
@@ -368,104 +367,104 @@ public class ChatPanel : UIScene
                 {
                     string inputValue = m_input.value;
                     int inde = 0;
-                    int inde2 = 0;
-                    int in1 = 0;
+                    int displayPos = 0;
+                    int spanEnd = 0;
                     for (int index = 0; index < m_chatContent.Count; ++index)
                     {
-                        ChatNode temp = m_chatContent[index];
-                        ChatNode temp2 = index + 1 < m_chatContent.Count ? m_chatContent[index + 1] : null;
-                        string str = temp.GetDisplayText();
+                        ChatNode curNode = m_chatContent[index];
+                        ChatNode nextNode = index + 1 < m_chatContent.Count ? m_chatContent[index + 1] : null;
+                        string displayText = curNode.GetDisplayText();
                         // A non-text node that still appears whole at the current offset is left
-                        // unchanged; its end becomes in1.
-                        if (temp.m_type != 0 && inde + str.Length <= inputValue.Length
-                            && inputValue.Substring(inde, str.Length) == str)
+                        // unchanged; its end becomes spanEnd.
+                        if (curNode.m_type != 0 && inde + displayText.Length <= inputValue.Length
+                            && inputValue.Substring(inde, displayText.Length) == displayText)
                         {
-                            in1 = inde + str.Length;
+                            spanEnd = inde + displayText.Length;
                         }
-                        else if (temp2 == null || inde + 1 >= inputValue.Length)
+                        else if (nextNode == null || inde + 1 >= inputValue.Length)
                         {
-                            in1 = inputValue.Length;
+                            spanEnd = inputValue.Length;
                         }
                         else
                         {
-                            in1 = inputValue.IndexOf(temp2.GetDisplayText(), inde + 1);
+                            spanEnd = inputValue.IndexOf(nextNode.GetDisplayText(), inde + 1);
                         }
 
-                        if (in1 >= 0)
+                        if (spanEnd >= 0)
                         {
                             // The span length differs from the node's display text, so the edit
                             // happened inside this node.
-                            if (in1 - inde != str.Length)
+                            if (spanEnd - inde != displayText.Length)
                             {
                                 // A text node takes the new span; an emptied text node is dropped.
-                                if (temp.m_type == (int)TNodeType.Text)
+                                if (curNode.m_type == (int)TNodeType.Text)
                                 {
-                                    temp.m_param1 = inputValue.Substring(inde, in1 - inde);
-                                    if (temp.m_param1.Length == 0)
+                                    curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
+                                    if (curNode.m_param1.Length == 0)
                                     {
-                                        m_chatContent.Remove(temp);
+                                        m_chatContent.Remove(curNode);
                                     }
-                                    inde = in1;
-                                    param1 = true;
+                                    inde = spanEnd;
+                                    structureChanged = true;
                                     break;
                                 }
                                 // A special node was typed into. If its text no longer appears at
                                 // all, the whole node is removed. A removed person node also
                                 // clears the private-message receiver.
-                                inde2 = inputValue.IndexOf(str, inde);
-                                if (inde2 < 0)
+                                displayPos = inputValue.IndexOf(displayText, inde);
+                                if (displayPos < 0)
                                 {
-                                    if (temp.m_type == (int)TNodeType.Person)
+                                    if (curNode.m_type == (int)TNodeType.Person)
                                     {
                                         m_receiverID = 0;
                                         m_receiverName = "";
                                     }
-                                    m_chatContent.Remove(temp);
-                                    param1 = true;
+                                    m_chatContent.Remove(curNode);
+                                    structureChanged = true;
                                     break;
                                 }
                                 // The special text still exists but has extra characters before or
                                 // after it. Those characters become a new text node placed on the
                                 // matching side.
-                                ChatNode temp3 = ChatManager.Instance.GetTextNode("");
-                                if (inde2 > inde)
+                                ChatNode extraNode = ChatManager.Instance.GetTextNode("");
+                                if (displayPos > inde)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde, inde2 - inde);
-                                    m_chatContent.Insert(index, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(inde, displayPos - inde);
+                                    m_chatContent.Insert(index, extraNode);
                                 }
-                                else if (in1 - inde2 - str.Length > 0)
+                                else if (spanEnd - displayPos - displayText.Length > 0)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde2 + str.Length, in1 - inde2 - str.Length);
-                                    m_chatContent.Insert(index + 1, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(displayPos + displayText.Length, spanEnd - displayPos - displayText.Length);
+                                    m_chatContent.Insert(index + 1, extraNode);
                                 }
-                                param1 = true;
+                                structureChanged = true;
                                 break;
                             }
-                            if (temp.m_type == (int)TNodeType.Text)
+                            if (curNode.m_type == (int)TNodeType.Text)
                             {
-                                temp.m_param1 = inputValue.Substring(inde, in1 - inde);
+                                curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
                             }
                         }
-                        inde += str.Length;
+                        inde += displayText.Length;
                     }
 
                     // Characters typed after the last node become a new text node, unless the last
                     // node is already text; in that case it was already extended in the loop.
-                    if (!param1 && inde < inputValue.Length)    //新增文本
+                    if (!structureChanged && inde < inputValue.Length)    //新增文本
                     {
 
                         int index = m_chatContent.Count - 1;
                         if (m_chatContent[index].m_type != (int)TNodeType.Text)
                         {
-                            ChatNode temp = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
-                            m_chatContent.Add(temp);
+                            ChatNode curNode = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
+                            m_chatContent.Add(curNode);
                         }
                     }
                 }
             }
             // After a structural change, the input is rebuilt from the nodes so that partially
             // deleted links disappear as a whole.
-            if (param1)
+            if (structureChanged)
             {
                 ResetInputValue();
             }
@@ -573,9 +572,9 @@ public class ChatPanel : UIScene
 
     private void InputItemsCountError()
     {
-        string temp = Singleton<TextManager>.Instance.GetText(TextDef.C_11);
-        temp = string.Format(temp, KMaxInsertItems);
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+        string prompt = Singleton<TextManager>.Instance.GetText(TextDef.C_11);
+        prompt = string.Format(prompt, KMaxInsertItems);
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
     }
 
     /// <summary>
@@ -649,11 +648,11 @@ public class ChatPanel : UIScene
         }
     }
 
-    private void OnBuyLaba(int itemid, int num)
+    private void OnBuyLaba(int itemid, int buyCount)
     {
         U2GS_ConvenientBuyItem req = new U2GS_ConvenientBuyItem();
         req.m_itemid = (uint)itemid;
-        req.m_buynumber = (uint)num;
+        req.m_buynumber = (uint)buyCount;
         Networker.Instance.SendMessage(req);
     }
 
@@ -683,9 +682,9 @@ public class ChatPanel : UIScene
                 {
                     if (localPlayer.GetProp_Level() < m_labaMinLv)
                     {
-                        var temp = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
-                        temp = string.Format(temp, m_labaMinLv);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                        var prompt = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
+                        prompt = string.Format(prompt, m_labaMinLv);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
                         return false;
                     }
 
@@ -694,9 +693,9 @@ public class ChatPanel : UIScene
                     // Only players without VIP are held to the daily broadcast count.
                     if (vip == 0 && hasUseSendCount >= m_labaUseTimeLimit)
                     {
-                        var temp = TextManager.GetText_S(TextDef.chat_laba_time_limit);
-                        temp = string.Format(temp, m_labaUseTimeLimit);
-                        ShowMessage(GenerateMsg(temp, ChatChannel.SYSTEM));
+                        var prompt = TextManager.GetText_S(TextDef.chat_laba_time_limit);
+                        prompt = string.Format(prompt, m_labaUseTimeLimit);
+                        ShowMessage(GenerateMsg(prompt, ChatChannel.SYSTEM));
                         return false;
                     }
                     else
@@ -707,8 +706,8 @@ public class ChatPanel : UIScene
                         // a notice is shown.
                         if (itemCount <= 0)
                         {
-                            var scene1 = WorldState.activeScene;
-                            var mapset = scene1 == null ? null : Cfgmapsetting.Get(scene1.mapId);
+                            var curScene = WorldState.activeScene;
+                            var mapset = curScene == null ? null : Cfgmapsetting.Get(curScene.mapId);
                             if (!MapUtil.MapIsInCross(mapset))
                             {
                                 ButtonInformation _btn0 = new ButtonInformation();
@@ -731,8 +730,8 @@ public class ChatPanel : UIScene
                             }
                             else
                             {
-                                string temp = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
-                                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                                string prompt = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
+                                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
                             }
 
                             return false;
@@ -741,9 +740,9 @@ public class ChatPanel : UIScene
                 }
                 else if (localPlayer.GetProp_Level() < m_worldChnLevelLimit)
                 {
-                    var temp = TextManager.GetText_S(TextDef.chat_min_level_limit);
-                    temp = string.Format(temp, m_worldChnLevelLimit);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                    var prompt = TextManager.GetText_S(TextDef.chat_min_level_limit);
+                    prompt = string.Format(prompt, m_worldChnLevelLimit);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
                     return false;
                 }
 
@@ -911,17 +910,17 @@ public class ChatPanel : UIScene
             var node = msgs[i];
             if (node.m_type == (int)TNodeType.Voice)
             {
-                ulong param3 = 0;
-                uint param1 = 0;
-                float param2 = 0;
-                if (uint.TryParse(node.m_param1, out param1) &&
+                ulong voiceCode = 0;
+                uint voiceKey = 0;
+                float voiceLength = 0;
+                if (uint.TryParse(node.m_param1, out voiceKey) &&
 
-                    ulong.TryParse(node.m_param3, out param3) &&
+                    ulong.TryParse(node.m_param3, out voiceCode) &&
 
-                    float.TryParse(node.m_param2, out param2))
+                    float.TryParse(node.m_param2, out voiceLength))
                 {
-                    string vKey = string.Format("{0}_{1}", param3, param1);
-                    VoiceManager.Instance.AddRecvsLen(vKey, param2);
+                    string vKey = string.Format("{0}_{1}", voiceCode, voiceKey);
+                    VoiceManager.Instance.AddRecvsLen(vKey, voiceLength);
                 }
             }
         }
@@ -1118,17 +1117,17 @@ public class ChatPanel : UIScene
                 var node = msgs[i];
                 if (node.m_type == (int)TNodeType.Voice)
                 {
-                    ulong param3 = 0;
-                    uint param1 = 0;
-                    float param2 = 0;
-                    if (uint.TryParse(node.m_param1, out param1) &&
+                    ulong voiceCode = 0;
+                    uint voiceKey = 0;
+                    float voiceLength = 0;
+                    if (uint.TryParse(node.m_param1, out voiceKey) &&
 
-                        ulong.TryParse(node.m_param3, out param3) &&
+                        ulong.TryParse(node.m_param3, out voiceCode) &&
 
-                        float.TryParse(node.m_param2, out param2))
+                        float.TryParse(node.m_param2, out voiceLength))
                     {
-                        string vKey = string.Format("{0}_{1}", param3, param1);
-                        VoiceManager.Instance.AddRecvsLen(vKey, param2);
+                        string vKey = string.Format("{0}_{1}", voiceCode, voiceKey);
+                        VoiceManager.Instance.AddRecvsLen(vKey, voiceLength);
                     }
                 }
             }
@@ -1143,12 +1142,12 @@ public class ChatPanel : UIScene
             // Old rich-text children from the node's previous use are detached before destruction.
             // Destroy only takes effect at the end of the frame, and detaching first keeps them
             // out of the new layout and out of childCount.
-            Transform node1 = null;
+            Transform oldChild = null;
             while (textNode.childCount > 0)
             {
-                node1 = textNode.GetChild(0);
-                node1.parent = null;
-                UnityEngine.Object.Destroy(node1.gameObject);
+                oldChild = textNode.GetChild(0);
+                oldChild.parent = null;
+                UnityEngine.Object.Destroy(oldChild.gameObject);
             }
             offsetY = AddMsg(msgs, (uint)msg._key, textNode, curTextColor, 0);
 
@@ -1414,9 +1413,9 @@ public class ChatPanel : UIScene
         if (UnityEngine.Time.time - m_lastMaxWorldTipsTime > 3f)
         {
             m_lastMaxWorldTipsTime = UnityEngine.Time.time;
-            string temp = Singleton<TextManager>.Instance.GetText(TextDef.B_11);
-            temp = string.Format(temp, max);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+            string prompt = Singleton<TextManager>.Instance.GetText(TextDef.B_11);
+            prompt = string.Format(prompt, max);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
         }
     }
 
@@ -1473,8 +1472,8 @@ public class ChatPanel : UIScene
     /// </summary>
     private void OnClick_OpenLaba(GameObject go)
     {
-        int num = BackpackInfoManager.GetItemNum(0, m_labaItemID);
-        if (num <= 0)
+        int labaCount = BackpackInfoManager.GetItemNum(0, m_labaItemID);
+        if (labaCount <= 0)
         {
             var scene = WorldState.activeScene;
             var mapset = scene == null ? null : Cfgmapsetting.Get(scene.mapId);
@@ -1484,8 +1483,8 @@ public class ChatPanel : UIScene
             }
             else
             {
-                string temp = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                string prompt = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             }
 
             return;
@@ -1733,12 +1732,12 @@ public class ChatPanel : UIScene
 
     void UpdateLabaCount()
     {
-        int num = BackpackInfoManager.GetItemNum(0, m_labaItemID);
-        m_Laba_Count.text = "X" + num;
+        int labaCount = BackpackInfoManager.GetItemNum(0, m_labaItemID);
+        m_Laba_Count.text = "X" + labaCount;
         var mainCount = rootTransform.FindChild("Anchor/Input-Panel/BtnNode/Button-LaBa/Count");
         if (mainCount != null)
         {
-            mainCount.GetComponent<UILabel>().text = num.ToString();
+            mainCount.GetComponent<UILabel>().text = labaCount.ToString();
         }
     }
 
@@ -1787,8 +1786,7 @@ public class ChatPanel : UIScene
 
     private char OnValidateInput_Laba(string text, int charIndex, char addedChar)
     {
-        char charToReturn = addedChar;
-        return charToReturn;
+        return addedChar;
     }
 
     private void OnEditSubmit_Laba()
@@ -1800,7 +1798,7 @@ public class ChatPanel : UIScene
     {
         try
         {
-            bool param1 = false;
+            bool structureChanged = false;
             if (m_chatContent_Laba.Count == 0)
             {
                 if (m_Laba_Input.value.Length > 0)
@@ -1819,89 +1817,89 @@ public class ChatPanel : UIScene
                 {
                     string inputValue = m_Laba_Input.value;
                     int inde = 0;
-                    int inde2 = 0;
-                    int in1 = 0;
+                    int displayPos = 0;
+                    int spanEnd = 0;
                     for (int index = 0; index < m_chatContent_Laba.Count; ++index)
                     {
-                        ChatNode temp = m_chatContent_Laba[index];
-                        ChatNode temp2 = index + 1 < m_chatContent_Laba.Count ? m_chatContent_Laba[index + 1] : null;
-                        string str = temp.GetDisplayText();
-                        if (temp.m_type != 0 && inde + str.Length <= inputValue.Length
-                            && inputValue.Substring(inde, str.Length) == str)
+                        ChatNode curNode = m_chatContent_Laba[index];
+                        ChatNode nextNode = index + 1 < m_chatContent_Laba.Count ? m_chatContent_Laba[index + 1] : null;
+                        string displayText = curNode.GetDisplayText();
+                        if (curNode.m_type != 0 && inde + displayText.Length <= inputValue.Length
+                            && inputValue.Substring(inde, displayText.Length) == displayText)
                         {
-                            in1 = inde + str.Length;
+                            spanEnd = inde + displayText.Length;
                         }
-                        else if (temp2 == null || inde + 1 >= inputValue.Length)
+                        else if (nextNode == null || inde + 1 >= inputValue.Length)
                         {
-                            in1 = inputValue.Length;
+                            spanEnd = inputValue.Length;
                         }
                         else
                         {
-                            in1 = inputValue.IndexOf(temp2.GetDisplayText(), inde + 1);
+                            spanEnd = inputValue.IndexOf(nextNode.GetDisplayText(), inde + 1);
                         }
 
-                        if (in1 >= 0)
+                        if (spanEnd >= 0)
                         {
-                            if (in1 - inde != str.Length)
+                            if (spanEnd - inde != displayText.Length)
                             {
-                                if (temp.m_type == (int)TNodeType.Text)
+                                if (curNode.m_type == (int)TNodeType.Text)
                                 {
-                                    temp.m_param1 = inputValue.Substring(inde, in1 - inde);
-                                    if (temp.m_param1.Length == 0)
+                                    curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
+                                    if (curNode.m_param1.Length == 0)
                                     {
-                                        m_chatContent_Laba.Remove(temp);
+                                        m_chatContent_Laba.Remove(curNode);
                                     }
-                                    inde = in1;
-                                    param1 = true;
+                                    inde = spanEnd;
+                                    structureChanged = true;
                                     break;
                                 }
-                                inde2 = inputValue.IndexOf(str, inde);
-                                if (inde2 < 0)
+                                displayPos = inputValue.IndexOf(displayText, inde);
+                                if (displayPos < 0)
                                 {
-                                    if (temp.m_type == (int)TNodeType.Person)
+                                    if (curNode.m_type == (int)TNodeType.Person)
                                     {
                                         m_receiverID = 0;
                                         m_receiverName = "";
                                     }
-                                    m_chatContent_Laba.Remove(temp);
-                                    param1 = true;
+                                    m_chatContent_Laba.Remove(curNode);
+                                    structureChanged = true;
                                     break;
                                 }
-                                ChatNode temp3 = ChatManager.Instance.GetTextNode("");
-                                if (inde2 > inde)
+                                ChatNode extraNode = ChatManager.Instance.GetTextNode("");
+                                if (displayPos > inde)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde, inde2 - inde);
-                                    m_chatContent_Laba.Insert(index, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(inde, displayPos - inde);
+                                    m_chatContent_Laba.Insert(index, extraNode);
                                 }
-                                else if (in1 - inde2 - str.Length > 0)
+                                else if (spanEnd - displayPos - displayText.Length > 0)
                                 {
-                                    temp3.m_param1 = inputValue.Substring(inde2 + str.Length, in1 - inde2 - str.Length);
-                                    m_chatContent_Laba.Insert(index + 1, temp3);
+                                    extraNode.m_param1 = inputValue.Substring(displayPos + displayText.Length, spanEnd - displayPos - displayText.Length);
+                                    m_chatContent_Laba.Insert(index + 1, extraNode);
                                 }
-                                param1 = true;
+                                structureChanged = true;
                                 break;
                             }
-                            if (temp.m_type == (int)TNodeType.Text)
+                            if (curNode.m_type == (int)TNodeType.Text)
                             {
-                                temp.m_param1 = inputValue.Substring(inde, in1 - inde);
+                                curNode.m_param1 = inputValue.Substring(inde, spanEnd - inde);
                             }
                         }
-                        inde += str.Length;
+                        inde += displayText.Length;
                     }
 
-                    if (!param1 && inde < inputValue.Length)    //新增文本
+                    if (!structureChanged && inde < inputValue.Length)    //新增文本
                     {
 
                         int index = m_chatContent_Laba.Count - 1;
                         if (m_chatContent_Laba[index].m_type != (int)TNodeType.Text)
                         {
-                            ChatNode temp = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
-                            m_chatContent_Laba.Add(temp);
+                            ChatNode curNode = ChatManager.Instance.GetTextNode(inputValue.Substring(inde));
+                            m_chatContent_Laba.Add(curNode);
                         }
                     }
                 }
             }
-            if (param1)
+            if (structureChanged)
             {
                 string labaValue = "";
                 for (int i = 0; i < m_chatContent_Laba.Count; ++i)
@@ -1959,9 +1957,9 @@ public class ChatPanel : UIScene
 
         if (localPlayer.GetProp_Level() < m_labaMinLv)
         {
-            var temp = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
-            temp = string.Format(temp, m_labaMinLv);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+            var prompt = TextManager.GetText_S(TextDef.chat_laba_min_level_limit);
+            prompt = string.Format(prompt, m_labaMinLv);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             return false;
         }
 
@@ -1972,25 +1970,25 @@ public class ChatPanel : UIScene
         // As in IsValid, the daily broadcast count applies only to players without VIP.
         if (vip == 0 && hasUseSendCount >= m_labaUseTimeLimit)
         {
-            var temp = TextManager.GetText_S(TextDef.chat_laba_time_limit);
-            temp = string.Format(temp, m_labaUseTimeLimit);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+            var prompt = TextManager.GetText_S(TextDef.chat_laba_time_limit);
+            prompt = string.Format(prompt, m_labaUseTimeLimit);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             return false;
         }
 
         var itemCount = BackpackInfoManager.GetItemNum(0, m_labaItemID);
         if (itemCount <= 0)
         {
-            var scene1 = WorldState.activeScene;
-            var mapset = scene1 == null ? null : Cfgmapsetting.Get(scene1.mapId);
+            var curScene = WorldState.activeScene;
+            var mapset = curScene == null ? null : Cfgmapsetting.Get(curScene.mapId);
             if (!MapUtil.MapIsInCross(mapset))
             {
                 ItemJumpPanel.ItemJump(m_labaItemID);
             }
             else
             {
-                string temp = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, temp, null, null, 0, MsgPriority.Low, true);
+                string prompt = Locale.TextManager.GetText_S(TextDef.chat_laba_item_not_enought);
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true);
             }
 
             return false;

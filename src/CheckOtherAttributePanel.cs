@@ -255,10 +255,10 @@ public class CheckOtherAttributePanel : UIScene
         CheckOtherPanel panel = Common.UIManager.Instance.FindUISceneByType<CheckOtherPanel>();
         if (panel == null)
             return;
-        int career = (int)roleInfo.m_career;
+        int career = roleInfo.m_career;
         int race = roleInfo.m_race;
         int sex = roleInfo.m_sex;
-        int head = (int)roleInfo.m_head;
+        int head = roleInfo.m_head;
 
         int wComponent = Singleton<CheckOtherManager>.Instance.GetEquipIDByPart(EquipmentType.Weapon, roleInfo.m_equips);
         int cComponent = Singleton<CheckOtherManager>.Instance.GetEquipIDByPart(EquipmentType.Breastplate, roleInfo.m_equips);
@@ -291,7 +291,7 @@ public class CheckOtherAttributePanel : UIScene
     private void InitData()
     {
         LoadExtendAttributes();
-        int career = (int)roleInfo.m_career;
+        int career = roleInfo.m_career;
         m_roleName.text = roleInfo.m_roleName;
         m_roleID.text = FriendsManager.getShortUID((long)roleInfo.m_roleID).ToString();
 
@@ -310,7 +310,7 @@ public class CheckOtherAttributePanel : UIScene
         Database.CfgbattlePropInfo battleData = null;
         roleProps.Clear();
         List<Database.CfgbattlePropInfo> battlePropList = new List<Database.CfgbattlePropInfo>();
-        int career = (int)roleInfo.m_career;
+        int career = roleInfo.m_career;
         if (roleInfo.m_propValues == null)
         {
             return;
@@ -324,10 +324,10 @@ public class CheckOtherAttributePanel : UIScene
             if (battleData != null && IsBattleShow(battleData, career))
             {
                 battlePropList.Add(battleData);
-                int num = i - 135;
-                if (roleInfo.m_propValues.Count > num)
+                int valueIndex = i - 135;
+                if (roleInfo.m_propValues.Count > valueIndex)
                 {
-                    roleProps.Add(i, roleInfo.m_propValues[num]);
+                    roleProps.Add(i, roleInfo.m_propValues[valueIndex]);
                 }
             }
         }
@@ -373,7 +373,7 @@ public class CheckOtherAttributePanel : UIScene
             // If a property has no value, its label keeps the template text.
             if (props.ContainsKey(infoItem.propertyId))
             {
-                valueName.text = CalculationBattleValue(infoItem, props[(System.Int32)infoItem.propertyId], props);
+                valueName.text = CalculationBattleValue(infoItem, props[infoItem.propertyId], props);
             }
             UILabel attName = NGUITools.FindChildComponent<UILabel>(itemTran, "Name");
             attName.text = infoItem.desc;
@@ -452,17 +452,17 @@ public class CheckOtherAttributePanel : UIScene
     //属性在战斗界面不显示返回true
     private bool IsBattleShow(Database.CfgbattlePropInfo value, int career)
     {
-        bool ret = false;
+        bool isShown = false;
         // Returns true only when RolePanelShow is 0 and Propclass is either 0 (all careers) or
         // equal to the given career.
         if (value != null && value.RolePanelShow == 0)
         {
             if (value.Propclass == 0 || value.Propclass == career)
             {
-                ret = true;
+                isShown = true;
             }
         }
-        return ret;
+        return isShown;
     }
 
     /// <summary>
@@ -473,20 +473,20 @@ public class CheckOtherAttributePanel : UIScene
     /// <returns></returns>
     private string CalculationBattleValue(Database.CfgbattlePropInfo info, float value, Dictionary<int, float> props)
     {
-        string ret = string.Empty;
+        string valueText = string.Empty;
         if (info != null)
         {
             // ID 147 has a combined value, so it is not formatted from its own entry.
             if (info.propertyId == 147)
             {
-                ret = CalculationLifeRecovery(props);
+                valueText = CalculationLifeRecovery(props);
             }
             else
             {
-                ret = UIData.GetAttributrInfo(info.display, value);
+                valueText = UIData.GetAttributrInfo(info.display, value);
             }
         }
-        return ret;
+        return valueText;
     }
 
     /// <summary>

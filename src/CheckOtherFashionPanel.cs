@@ -45,10 +45,10 @@ public class CheckOtherFashionPanel : UIScene
         {
             get
             {
-                bool res = false;
+                bool haveDress = false;
                 if (this.m_headFashion != null || this.m_clothFashion != null || this.m_weapionFashion != null)
-                    res = true;
-                return res;
+                    haveDress = true;
+                return haveDress;
             }
         }
         public void ClearAllFashion()
@@ -194,7 +194,7 @@ public class CheckOtherFashionPanel : UIScene
 
         processLabel.text = haveNum + "/" + allNum;
         // If allNum is zero, this float division gives NaN rather than throwing.
-        process.value = (float)haveNum / (float)allNum;
+        process.value = (float)haveNum / allNum;
     }
 
     //构建时装列表
@@ -217,7 +217,7 @@ public class CheckOtherFashionPanel : UIScene
             fashion.sortNum = config.sort;
             fashion.exchangeResID = config.sourceshop_id;
             fashion.battlePower = config.Battlepower2;
-            fashion.limitDays = (int)config.GetLimitDays();
+            fashion.limitDays = config.GetLimitDays();
             fashion.fashionName = config.name;
             fashion.race = config.race;
 
@@ -227,7 +227,7 @@ public class CheckOtherFashionPanel : UIScene
                 {
                     if (fashion.ID == fashionInfo.m_datas[i].m_fashionID)
                     {
-                        fashion.Time = (int)fashionInfo.m_datas[i].m_time;
+                        fashion.Time = fashionInfo.m_datas[i].m_time;
                         break;
                     }
                 }
@@ -430,15 +430,15 @@ public class CheckOtherFashionPanel : UIScene
             {
                 item = this.m_gainFashionList[index].Obj.gameObject;
             }
-            Transform obj = item.transform;
-            obj.parent = parent.transform;
-            obj.localScale = Vector3.one;
+            Transform itemTrans = item.transform;
+            itemTrans.parent = parent.transform;
+            itemTrans.localScale = Vector3.one;
             item.SetActive(true);
 
             item.name = index.ToString();
-            UICustomDataHolder.Get(obj.gameObject).data = index;
+            UICustomDataHolder.Get(itemTrans.gameObject).data = index;
             // Rows stack downward m_itemHeight apart. Row 2 sits at y = -290.
-            obj.localPosition = new Vector3(0, -m_itemHeight * index, 0);
+            itemTrans.localPosition = new Vector3(0, -m_itemHeight * index, 0);
             UpdateSuitItem(this.m_gainFashionList[index], item.transform);
             this.m_gainFashionList[index].Obj = item.transform;
             this.m_gainFashionList[index].Obj.localPosition = new Vector3(0, -m_itemHeight * index, 0);

@@ -322,7 +322,7 @@ public class CinemaManager : Singleton<CinemaManager>
 
     private void OnNetMessage(GS2U_SelPlayerResult msg)
     {
-        if ((int)msg.m_result == 0)
+        if (msg.m_result == 0)
         {
             LoginLogic.StopHandleNetMsg();
             LoginLogic.StopHeartBeater();
@@ -398,19 +398,19 @@ public class CinemaManager : Singleton<CinemaManager>
         Database.Cfganimation cinemaDB = Database.Cfganimation.Get(data.id);
         if (cinemaDB != null)
         {
-            UnityEngine.Object obj = Res.ResManager.Instance.SyncLoadAsset("Cinema/" + cinemaDB.name);
-            if (obj != null)
+            UnityEngine.Object cinemaAsset = Res.ResManager.Instance.SyncLoadAsset("Cinema/" + cinemaDB.name);
+            if (cinemaAsset != null)
             {
-                GameObject go = (GameObject)Object.Instantiate(obj);
+                GameObject go = (GameObject)Object.Instantiate(cinemaAsset);
                 go.SetActive(true);
                 go.transform.position = Vector3.zero;
                 go.transform.eulerAngles = Vector3.zero;
                 go.transform.localScale = Vector3.one;
 
                 // Only direct children are activated; deeper objects keep their prefab state.
-                foreach (Transform p in go.transform)
+                foreach (Transform child in go.transform)
                 {
-                    p.gameObject.SetActive(true);
+                    child.gameObject.SetActive(true);
                 }
 
                 CutsceneTrigger trigger = go.GetComponentInChildren<CutsceneTrigger>();
@@ -515,7 +515,7 @@ public class CinemaManager : Singleton<CinemaManager>
                                 SoundSystem.masterVolumeScale = 0;
                                 // Current limit is saved before being set to 0, so the finish
                                 // handler can restore it.
-                                mCountOfRemotePlayer = (uint)GameSettingData.Instance.GetPlayerShowMaximum();
+                                mCountOfRemotePlayer = GameSettingData.Instance.GetPlayerShowMaximum();
                                 GameSettingData.Instance.SetPlayerShowMaximum(0);
 
                                 if (null != cutscene)
@@ -637,8 +637,7 @@ public class CinemaManager : Singleton<CinemaManager>
     /// </summary>
     private string GetPlayerPrefKey()
     {
-        string key = GameUtil.GetLocalPlayer().GetProp_RoleID().ToString() + "CinemaManager";
-        return key;
+        return GameUtil.GetLocalPlayer().GetProp_RoleID().ToString() + "CinemaManager";
     }
 
     /// <summary>

@@ -35,9 +35,9 @@ public class CollectFontPanel : MaximizeBasePanel
     {
         base.OnUIResLoaded();
         Title = rootTransform.FindChild("PanelOffset/Title");
-        Transform t = rootTransform.FindChild("PanelOffset/AwardPanel");
-        AwardList = t.FindChild("list");
-        Prefab = t.FindChild("item");
+        Transform awardPanel = rootTransform.FindChild("PanelOffset/AwardPanel");
+        AwardList = awardPanel.FindChild("list");
+        Prefab = awardPanel.FindChild("item");
 
         SetPanel();
         // SetPanel is also the refresh hook after a claim; OnPreDestroy takes it off again.
@@ -91,13 +91,13 @@ public class CollectFontPanel : MaximizeBasePanel
             for (int j = 0; j < award.m_listNeed.Count; j++)
             {
                 GameObject go = item.transform.FindChild("m_list/" + award.m_listNeed[j].m_itemID).gameObject;
-                int num = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
+                int heldCount = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
                 // The count shows red while the bag holds fewer than needed, and green on the
                 // needed value once it holds enough.
-                go.transform.FindChild("item/Item(Clone)/Num").GetComponent<UILabel>().text = num.ToString();
-                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(num < award.m_listNeed[j].m_count
+                go.transform.FindChild("item/Item(Clone)/Num").GetComponent<UILabel>().text = heldCount.ToString();
+                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(heldCount < award.m_listNeed[j].m_count
                         ? "[FF0000]{0}[-][4C4C4C]/{1}[-]"
-                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)num, (uint)award.m_listNeed[j].m_count);
+                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)heldCount, (uint)award.m_listNeed[j].m_count);
             }
             // A reward at its daily limit gets a grey button with its collider off; a button is
             // never turned back on here.
@@ -122,8 +122,8 @@ public class CollectFontPanel : MaximizeBasePanel
         // 05/03 04:00.
         if (data.m_open_y_m_d.Count == 3)
         {
-            System.DateTime start = new System.DateTime((int)data.m_open_y_m_d[0], (int)data.m_open_y_m_d[1], (int)data.m_open_y_m_d[2], 4, 0, 0);
-            System.DateTime end = start.AddHours((int)data.m_limit_time);
+            System.DateTime start = new System.DateTime(data.m_open_y_m_d[0], data.m_open_y_m_d[1], data.m_open_y_m_d[2], 4, 0, 0);
+            System.DateTime end = start.AddHours(data.m_limit_time);
             string end_time = string.Format(data.m_info_1, start.ToString("MM/dd HH:mm"), end.ToString("MM/dd HH:mm"));
             Title.FindChild("Text0").GetComponent<UILabel>().text = end_time;
         }
@@ -147,14 +147,14 @@ public class CollectFontPanel : MaximizeBasePanel
                 GameObject go = NGUITools.AddChild(item.transform.FindChild("m_list").gameObject, item.transform.FindChild("m_list/0").gameObject);
                 // Slots take the item id as their name so UpdatePanel can find them.
                 go.name = award.m_listNeed[j].m_itemID.ToString();
-                int num = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
-                GameObject itemGo = ItemSet.SetTipsItem(go.transform.FindChild("item").gameObject, award.m_listNeed[j].m_itemID, (uint)num, false, true, false);
+                int heldCount = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag((int)award.m_listNeed[j].m_itemID);
+                GameObject itemGo = ItemSet.SetTipsItem(go.transform.FindChild("item").gameObject, award.m_listNeed[j].m_itemID, (uint)heldCount, false, true, false);
                 // The item icon's own count is hidden; the "count" label shows held and needed
                 // instead.
                 itemGo.transform.FindChild("Num").gameObject.SetActive(false);
-                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(num < award.m_listNeed[j].m_count
+                go.transform.FindChild("count").GetComponent<UILabel>().text = string.Format(heldCount < award.m_listNeed[j].m_count
                         ? "[FF0000]{0}[-][4C4C4C]/{1}[-]"
-                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)num, (uint)award.m_listNeed[j].m_count);
+                        : "[4C4C4C]{0}/[-][00FF00]{1}[-]", (uint)heldCount, (uint)award.m_listNeed[j].m_count);
             }
 
             item.transform.FindChild("m_list").GetComponent<UIGrid>().repositionNow = true;
@@ -179,7 +179,7 @@ public class CollectFontPanel : MaximizeBasePanel
                 UIEventListener listener = UIEventListener.Get(item.transform.FindChild("GetBtn").gameObject);
                 // The reward id rides on the listener's parameter and is read back on click, not
                 // captured by the closure.
-                listener.parameter = (int)award.m_id;
+                listener.parameter = award.m_id;
                 listener.onClick += delegate(GameObject _go)
                 {
                     Singleton<CollectFontManager>.Instance.RequstGetReward((int)UIEventListener.Get(_go).parameter);

@@ -1313,28 +1313,28 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
     {
         List<UISprite> sprites = new List<UISprite>();
         UISprite sprite = skillButton.transform.FindChild("Background").GetComponent<UISprite>();
-        UISprite sprite1 = skillButton.transform.FindChild("Foreground").GetComponent<UISprite>();
+        UISprite foreSprite = skillButton.transform.FindChild("Foreground").GetComponent<UISprite>();
         UISprite spriteLock = skillButton.transform.parent.FindChild("Bg/Node" + "/Background").GetComponent<UISprite>();
-        UISprite spriteLock1 = null;
+        UISprite lockForeSprite = null;
         if (skillButton.transform.parent.FindChild("Bg/Node" + "/Foreground") != null)
         {
-            spriteLock1 = skillButton.transform.parent.FindChild("Bg/Node" + "/Foreground").GetComponent<UISprite>();
+            lockForeSprite = skillButton.transform.parent.FindChild("Bg/Node" + "/Foreground").GetComponent<UISprite>();
         }
         if (sprite != null)
         {
             sprites.Add(sprite);
         }
-        if (sprite1 != null)
+        if (foreSprite != null)
         {
-            sprites.Add(sprite1);
+            sprites.Add(foreSprite);
         }
         if (spriteLock != null)
         {
             sprites.Add(spriteLock);
         }
-        if (spriteLock1 != null)
+        if (lockForeSprite != null)
         {
-            sprites.Add(spriteLock1);
+            sprites.Add(lockForeSprite);
         }
         SkillProtoClient skill = Singleton<SkillManager>.Instance.GetSkillProto(id);
         UICustomDataHolder.Get(skillButton).data = id.ToString();
@@ -1373,25 +1373,25 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                 double cdTime = SetRemainTime(local.skills.GetSkillCD((int)id), skillCD.skillCDRemainTime, (int)id);
                 if (cdTime >= 0)
                 {
-                    SkillCDShow skillCD1 = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
-                    if (skillCD1 != null)
+                    SkillCDShow cdShow = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
+                    if (cdShow != null)
                     {
-                        skillCD1.isCD = true;
+                        cdShow.isCD = true;
                         if (IsSpecialWeaponSkill((int)id) == false)
                         {
-                            skillCD1.skillCDRemainTime = (int)cdTime;
+                            cdShow.skillCDRemainTime = (int)cdTime;
                         }
                     }
                 }
                 else
                 {
-                    SkillCDShow skill12 = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
-                    if (skill12 != null)
+                    SkillCDShow cdShow = UnityUtils.RequireComponent<SkillCDShow>(skillButton);
+                    if (cdShow != null)
                     {
                         if (IsSpecialWeaponSkill((int)id) == false)
                         {
-                            skill12.isCD = false;
-                            skill12.skillCDRemainTime = 0;
+                            cdShow.isCD = false;
+                            cdShow.skillCDRemainTime = 0;
                         }
                     }
                 }
@@ -1526,16 +1526,16 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
     /// </summary>
     bool UpdateSkillOpenCondition(PelnoTra.LocalPlayer localPlayer)
     {
-        bool flag = false;
+        bool canShowSkills = false;
         if (localPlayer != null && localPlayer.skills != null && localPlayer.props != null)
         {
-            flag = localPlayer.skills.getShowSkillIcon && localPlayer.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin) != 0;
+            canShowSkills = localPlayer.skills.getShowSkillIcon && localPlayer.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin) != 0;
             if (localPlayer.pfsm.IsExistState(5u))
             {
-                flag &= true;
+                canShowSkills &= true;
             }
         }
-        return flag;
+        return canShowSkills;
     }
 
     /// 其实切换技能的锁状态如果屏蔽到了【技能交换】这个消息里面会方便很多。
@@ -1587,8 +1587,8 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
         UIResourPath.SetAllIcon(ResourceType.Skill, sprite, skillPeoto.m_baseData.SkillIcon.ToString());
 
 
-        UISprite sprite1 = skillTrans.Find("Foreground").GetComponent<UISprite>();
-        UIResourPath.SetAllIcon(ResourceType.Skill, sprite1, skillPeoto.m_baseData.SkillIcon.ToString());
+        UISprite foreSprite = skillTrans.Find("Foreground").GetComponent<UISprite>();
+        UIResourPath.SetAllIcon(ResourceType.Skill, foreSprite, skillPeoto.m_baseData.SkillIcon.ToString());
 
         GameObject lock_Go = skillTrans.Find("Lock").gameObject;
 
@@ -1596,15 +1596,15 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
 
         if (asLock)
         {
-            UIEventListener event2 = UIEventListener.Get(lock_Go);
-            event2.onClick = OnClick_SkillLock;
-            event2.parameter = skillPeoto;
+            UIEventListener lockListener = UIEventListener.Get(lock_Go);
+            lockListener.onClick = OnClick_SkillLock;
+            lockListener.parameter = skillPeoto;
         }
         else
         {
-            UIEventListener event1 = UIEventListener.Get(skillTrans.gameObject);
+            UIEventListener skillListener = UIEventListener.Get(skillTrans.gameObject);
             UICustomDataHolder.Get(skillTrans.gameObject).data = id.ToString();
-            event1.onPress = OnClick_Skill;
+            skillListener.onPress = OnClick_Skill;
         }
     }
 
@@ -2020,9 +2020,9 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                         if (lp.fsm.GetCurrentState().GetId() == 23u)
                         {
                             // 二次确认
-                            var temButton1 = new ButtonInformation();
-                            temButton1.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
-                            temButton1.buttonFunc = () =>
+                            var confirmButton = new ButtonInformation();
+                            confirmButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
+                            confirmButton.buttonFunc = () =>
                             {
                                 // Checked again when the confirm runs, because the controller may
                                 // have frozen while the dialog was open.
@@ -2036,14 +2036,14 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                                 }
                             };
 
-                            var temButton2 = new ButtonInformation();
-                            temButton2.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
-                            temButton2.buttonFunc = () =>
+                            var cancelButton = new ButtonInformation();
+                            cancelButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
+                            cancelButton.buttonFunc = () =>
                             {
                             };
-                            string text = "";
-                            text = Locale.TextManager.GetText_S(Locale.TextDef.mount_futali_text1);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, temButton1, temButton2);
+                            string confirmText = "";
+                            confirmText = Locale.TextManager.GetText_S(Locale.TextDef.mount_futali_text1);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, confirmButton, cancelButton);
                         }
                         else if (lp.mountState == PelnoTra.TMountState.Mounted)            // 如果不是战斗状态下 而且 还骑着宠物 就把宠物waitdown
                         {
@@ -2083,9 +2083,9 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
 
         if (lp.pfsm.IsExistState(21u) == true)
         {
-            var temButton1 = new ButtonInformation();
-            temButton1.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
-            temButton1.buttonFunc = () =>
+            var confirmButton = new ButtonInformation();
+            confirmButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
+            confirmButton.buttonFunc = () =>
             {
                 var buffMsg = new Network.Messages.U2GS_DelBuff();
                 buffMsg.m_code = lp.code;
@@ -2096,14 +2096,14 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                 bd.Write_AutoAttack();
             };
 
-            var temButton2 = new ButtonInformation();
-            temButton2.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
-            temButton2.buttonFunc = () =>
+            var cancelButton = new ButtonInformation();
+            cancelButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
+            cancelButton.buttonFunc = () =>
             {
             };
-            string text = "";
-            text = Locale.TextManager.GetText_S(Locale.TextDef.distortion_skill_text);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, temButton1, temButton2);
+            string confirmText = "";
+            confirmText = Locale.TextManager.GetText_S(Locale.TextDef.distortion_skill_text);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, confirmButton, cancelButton);
         }
         else
         {
@@ -2164,13 +2164,13 @@ public class ControlPadPanel : UIScene, GuideSys.IGuideActionLayer
                 GameObject sceneGo = null;
                 if(m_controlPadSlotPrefabs.TryGetValue(slotIndex, out sceneGo)==false)
                 {
-                    var go2 = Singleton<CommonTools.UIBtnEffectTool>.Instance.AddSkillRingAsChild(scenceParentGo.gameObject, SkillEffectDepth, new Vector2(90, 90));
+                    var skillRing = Singleton<CommonTools.UIBtnEffectTool>.Instance.AddSkillRingAsChild(scenceParentGo.gameObject, SkillEffectDepth, new Vector2(90, 90));
 
-                    if (go2 != null)
+                    if (skillRing != null)
                     {
                         // m_controlPadSlotIndex mirrors the dictionary keys so that both clean-up
                         // paths can walk and remove them together.
-                        m_controlPadSlotPrefabs.Add(slotIndex, go2);
+                        m_controlPadSlotPrefabs.Add(slotIndex, skillRing);
                         m_controlPadSlotIndex.Add(slotIndex);
                     }
                 }

@@ -171,10 +171,10 @@ public class CopyClearPanel : UIScene
                     }
                     else
                     {
-                        string text;
-                        int ret;
-                        ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out text, out ret);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, text, null, null, 0, MsgPriority.Low, true, true);
+                        string codeDesc;
+                        int promptMode;
+                        ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out codeDesc, out promptMode);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, codeDesc, null, null, 0, MsgPriority.Low, true, true);
                     }
                 }
             }
@@ -330,7 +330,7 @@ public class CopyClearPanel : UIScene
                 m_sweepTimes.text = string.Format(TextManager.GetText_S(TextDef.common_wipe_titleInfo), sweepTimes);
             }
 
-            if (MapUtil.MapIsBraveTrials((int)msg.m_copyMapID) == true)
+            if (MapUtil.MapIsBraveTrials(msg.m_copyMapID) == true)
             {
                 m_dropExp.gameObject.SetActive(false);
             }
@@ -384,9 +384,9 @@ public class CopyClearPanel : UIScene
                         GameObject item = null;
 
                         //道具表里找不到Item再去道具表里找装备。
-                        if ((item = ItemSet.SetItem(items, (int)dropItem.m_itemID, (uint)dropItem.m_number, dropItem.m_isBind, false)) == null)
+                        if ((item = ItemSet.SetItem(items, dropItem.m_itemID, (uint)dropItem.m_number, dropItem.m_isBind, false)) == null)
                         {
-                            item = ItemSet.SetEquip(items, (int)dropItem.m_itemID, false, dropItem.m_isBind, (int)dropItem.m_quality);
+                            item = ItemSet.SetEquip(items, dropItem.m_itemID, false, dropItem.m_isBind, dropItem.m_quality);
                         }
                         
                         if (item != null)
@@ -491,7 +491,7 @@ public class CopyClearPanel : UIScene
     /// </summary>
     private bool SendSweepCopyMsg()
     {
-        bool ret = false;
+        bool sent = false;
         if (CheckTimes() && CheckMoney() && CheckBag())
         {
             if (null != tempAction)
@@ -502,10 +502,10 @@ public class CopyClearPanel : UIScene
                 }
                 else
                 {
-                    string text;
-                    int ret1;
-                    ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out text, out ret1);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, text, null, null, 0, MsgPriority.Low, true, true);
+                    string codeDesc;
+                    int promptMode;
+                    ErrorCode.GetCodeDesc((int)ErrorCode.ClientErrorCode.SkyLand_Info, out codeDesc, out promptMode);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, codeDesc, null, null, 0, MsgPriority.Low, true, true);
                 }
             }
             else
@@ -526,11 +526,11 @@ public class CopyClearPanel : UIScene
                     Networker.Instance.SendMessage(msg);
                 }
             }
-            ret = true;
+            sent = true;
         }
 
         loopSweepRet = false;
-        return ret;
+        return sent;
     }
 
     protected override void OnPreDestroy()

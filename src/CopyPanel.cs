@@ -226,7 +226,7 @@ class CopyPanel : MaximizeBasePanel
         // reach the loop.
         diffs.Sort((a, b) => { return a.m_map.subtype < b.m_map.subtype ? 1 : a.m_map.subtype != b.m_map.subtype ? -1 : a.m_map.difficulty < b.m_map.difficulty ? 1 : -1; });
         Transform sel = null;
-        string text = "";
+        string difficultyName = "";
 
         diffs.Sort((a, b) => { return a.m_map.difficulty - b.m_map.difficulty; });
         for (int i = 0; i < KMaxDifficulty; i++)
@@ -252,9 +252,9 @@ class CopyPanel : MaximizeBasePanel
                         diff.FindChild("BG").GetComponent<UISprite>().spriteName = "Diff_" + (iMapID - 1) + "_0";
                         diff.FindChild("Sel").GetComponent<UISprite>().spriteName = "Diff_" + (iMapID - 1) + "_1";
                         Locale.TextDef nameDef = (Locale.TextDef)Enum.Parse(typeof(Locale.TextDef), "difficult" + iMapID);
-                        text = Singleton<Locale.TextManager>.Instance.GetText(nameDef);
-                        diff.FindChild("BG/Text").GetComponent<UILabel>().text = text;
-                        diff.FindChild("Sel/Text").GetComponent<UILabel>().text = text;
+                        difficultyName = Singleton<Locale.TextManager>.Instance.GetText(nameDef);
+                        diff.FindChild("BG/Text").GetComponent<UILabel>().text = difficultyName;
+                        diff.FindChild("Sel/Text").GetComponent<UILabel>().text = difficultyName;
 
                         // Difficulty 4 in subtype 9 binds the rank config for the next star when
                         // one exists, otherwise the current star's. The slot then opens that
@@ -417,8 +417,8 @@ class CopyPanel : MaximizeBasePanel
                     // Hide all child objects
                     for (int i = 0; i < copyGrid.transform.childCount; i++)
                     {
-                        GameObject o = copyGrid.transform.GetChild(i).gameObject;
-                        o.SetActive(false);
+                        GameObject child = copyGrid.transform.GetChild(i).gameObject;
+                        child.SetActive(false);
                     }
                     int valuecount = 0;
                     for (int j = 0; j < aSortedList.Count; ++j)
@@ -575,18 +575,18 @@ class CopyPanel : MaximizeBasePanel
         curMapMaxBuyTimes = m_selectCopy.m_map.buytime;
         curMapBuyTimesCostMap.Clear();
         // Each buycost row is {from purchase number, wealth use type, amount}.
-        int[][] array = m_selectCopy.m_map.buycost;
+        int[][] buyCostRows = m_selectCopy.m_map.buycost;
         // A single row starting with 0 means the map has no purchase price table, and the cost map
         // stays empty.
-        if (array.Length == 1 && array[0][0] == 0)
+        if (buyCostRows.Length == 1 && buyCostRows[0][0] == 0)
             return;
 
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < buyCostRows.Length; i++)
         {
             // Rows with fewer than three values are ignored. A repeated first value would make Add
             // throw.
-            if (array[i].Length >= 3)
-                curMapBuyTimesCostMap.Add(array[i][0], new int[] { array[i][1], array[i][2] });
+            if (buyCostRows[i].Length >= 3)
+                curMapBuyTimesCostMap.Add(buyCostRows[i][0], new int[] { buyCostRows[i][1], buyCostRows[i][2] });
         }
     }
 
@@ -727,7 +727,7 @@ class CopyPanel : MaximizeBasePanel
                 string path = m_selectCopy.m_map.name.Substring(3);
                 string texfile = "Textures/Image_instance/Image_instance_" + path;
 
-                Action<UnityEngine.Object> tmp = texture =>
+                Action<UnityEngine.Object> onTextureLoaded = texture =>
                 {
                     // The load is asynchronous, so the callback checks that the panel and its
                     // selection still exist before using the texture.
@@ -736,22 +736,22 @@ class CopyPanel : MaximizeBasePanel
                         return;
 
                     UITexture preview = trans.GetComponent<UITexture>();
-                    Texture2D t = texture as Texture2D;
+                    Texture2D loadedTexture = texture as Texture2D;
                     if (preview != null)
                     {
                         if (m_previewTexture != null)
                             TextureLoader.UnloadTexture(ref m_previewTexture);
-                        m_previewTexture = t;
-                        preview.mainTexture = t;
+                        m_previewTexture = loadedTexture;
+                        preview.mainTexture = loadedTexture;
                     }
                     else
                     {
                         // Without a UITexture, the loaded texture is released instead of being
                         // kept.
-                        TextureLoader.UnloadTexture(ref t);
+                        TextureLoader.UnloadTexture(ref loadedTexture);
                     }
                 };
-                TextureLoader.AsyncLoadTexture(texfile, tmp, 0);
+                TextureLoader.AsyncLoadTexture(texfile, onTextureLoaded, 0);
             }
         }
     }
@@ -824,8 +824,8 @@ class CopyPanel : MaximizeBasePanel
                             (int)TextDef.UI_copy_cond_name_3 
                         };
             // A condition name is set only for difficulties 0 to 3, the range of the texts table.
-            if ((int)texts.Length > (int)cond.m_difficulty && (int)cond.m_difficulty >= 0)
-                name = Singleton<Locale.TextManager>.Instance.GetText(texts[(int)cond.m_difficulty]);
+            if (texts.Length > cond.m_difficulty && cond.m_difficulty >= 0)
+                name = Singleton<Locale.TextManager>.Instance.GetText(texts[cond.m_difficulty]);
 
             switch (cond.m_cond)
             {
@@ -871,8 +871,8 @@ class CopyPanel : MaximizeBasePanel
             // level, and the player's level minus the sweep level offset is at least the map's
             // minimum level.
             m_clearCopyLock.localScale = m_selectCopy.m_map.subtype != 9 && 
-                                                       ((int)ItemCheck.GetLevel >= CopyClearPanel.getSweepOpenMinLv &&
-                                                       (int)ItemCheck.GetLevel - (int)CopyClearPanel.getSweepLv >= m_selectCopy.m_map.playerEnter_MinLevel) ? 
+                                                       (ItemCheck.GetLevel >= CopyClearPanel.getSweepOpenMinLv &&
+                                                       ItemCheck.GetLevel - CopyClearPanel.getSweepLv >= m_selectCopy.m_map.playerEnter_MinLevel) ? 
                                                        Vector3.zero : Vector3.one;
 
 
@@ -1266,7 +1266,7 @@ class CopyPanel : MaximizeBasePanel
     {
         UIButtonDefine define = go.GetComponent<UIButtonDefine>();
         if (define != null)
-            EventSound.play((int)define.type);
+            EventSound.play(define.type);
 
         UIEventListener lst = go == null ? null : go.GetComponent<UIEventListener>();
         if (lst)
@@ -1317,29 +1317,29 @@ class CopyPanel : MaximizeBasePanel
         m_curSelectCopyPerfectPass = false;
         if (gradeSprite)
         {
-            string str = "";
+            string gradeSpriteName = "";
             Copy.CopyData data = Database.Copy.GetCopy(id);
             Cfgdungeonschallenge availableTimeCfg = Cfgdungeonschallenge.Get(id);
             if (availableTimeCfg != null && data != null)
             {
                 if (data.m_highestScore == 0)
-                    str = "";
+                    gradeSpriteName = "";
                 else if (data.m_highestScore <= availableTimeCfg.time_1)//评级一
                 {
-                    str = "rank_1";
+                    gradeSpriteName = "rank_1";
                     m_curSelectCopyPerfectPass = true;
                 }
                 else if (data.m_highestScore <= availableTimeCfg.time_2)//评级二
-                    str = "rank_2";
+                    gradeSpriteName = "rank_2";
                 else if (data.m_highestScore <= availableTimeCfg.time_3)//评级三
-                    str = "rank_3";
+                    gradeSpriteName = "rank_3";
                 else if (data.m_highestScore <= availableTimeCfg.time_4)//评级四
-                    str = "rank_4";
+                    gradeSpriteName = "rank_4";
                 else//评级五
-                    str = "rank_5";
+                    gradeSpriteName = "rank_5";
             }
-            gradeSprite.spriteName = str;
-            gradeSprite.transform.gameObject.SetActive(str.Length > 0);
+            gradeSprite.spriteName = gradeSpriteName;
+            gradeSprite.transform.gameObject.SetActive(gradeSpriteName.Length > 0);
 
             (clearBtn.GetComponent<UISprite>()).color = (m_curSelectCopyPerfectPass) ? unHide : hide;
         }
@@ -1351,26 +1351,26 @@ class CopyPanel : MaximizeBasePanel
     /// </summary>
     string CopyGradeStr(int id)
     {
-        string str = "";
+        string gradeSpriteName = "";
        
         Copy.CopyData data = Database.Copy.GetCopy(id);
         Cfgdungeonschallenge availableTimeCfg = Cfgdungeonschallenge.Get(id);
         if (availableTimeCfg != null && data != null)
         {
             if (data.m_highestScore == 0)
-                str = "";
+                gradeSpriteName = "";
             else if (data.m_highestScore <= availableTimeCfg.time_1)//评级一
-                str = "rank_1";
+                gradeSpriteName = "rank_1";
             else if (data.m_highestScore <= availableTimeCfg.time_2)//评级二
-                str = "rank_2";
+                gradeSpriteName = "rank_2";
             else if (data.m_highestScore <= availableTimeCfg.time_3)//评级三
-                str = "rank_3";
+                gradeSpriteName = "rank_3";
             else if (data.m_highestScore <= availableTimeCfg.time_4)//评级四
-                str = "rank_4";
+                gradeSpriteName = "rank_4";
             else//评级五
-                str = "rank_5";
+                gradeSpriteName = "rank_5";
         }
-        return str;
+        return gradeSpriteName;
     }
 
     void OnClick_DevilReward(GameObject go)

@@ -86,13 +86,13 @@ public class CopyProcessPanel : UIScene
 			panel.rootGameObject.SetActive(UIManager.Instance.FindUISceneByType<NpcShowOnePanel>() == null);
 		}
 		
-		TaskSys.TaskTipsPanel tmp = TaskSys.TaskTipsPanel.Open();
-		tmp.mRootTP.gameObject.SetActive(false);
+		TaskSys.TaskTipsPanel taskTips = TaskSys.TaskTipsPanel.Open();
+		taskTips.mRootTP.gameObject.SetActive(false);
 		
 		{
-			var panel2 = TeamFasterPanel.Open();
-			if(panel2 != null){
-				panel2.IsShow(false);
+			var teamFasterPanel = TeamFasterPanel.Open();
+			if(teamFasterPanel != null){
+				teamFasterPanel.IsShow(false);
 			}
 		}
 		
@@ -157,7 +157,7 @@ public class CopyProcessPanel : UIScene
 			{
 				// Stages before the current one count as fully done. Example: stage 3 of 5 gives
 				// (3-1)/5 = 0.4 before sub-goals are added.
-				float rate = (float)(m_process.m_curSchedule - 1) / (float)m_process.m_allSchedule;
+				float rate = (float)(m_process.m_curSchedule - 1) / m_process.m_allSchedule;
 
 				int curNum = 0;
 				int allNum = 0;
@@ -173,7 +173,7 @@ public class CopyProcessPanel : UIScene
 				// The current stage adds its share of one stage, scaled by the summed tallies.
 				// Example: 5 stages with 6 of 12 kills gives 1/5 * 0.5 = 0.1, so the emitted total
 				// is 0.4 + 0.1 = 0.5.
-				float rate2 = 1.0f / m_process.m_allSchedule * ((float)curNum / (float)allNum);
+				float rate2 = 1.0f / m_process.m_allSchedule * ((float)curNum / allNum);
 
 				//exe event
 				var val = rate + rate2;
@@ -211,8 +211,8 @@ public class CopyProcessPanel : UIScene
 							Database.CfgcopymapScheduleSettle cachedule = Database.CfgcopymapScheduleSettle.Get(key);
 							if(cachedule != null){
 								for(int i = 0;i < cachedule.m_lstCopyScheduleCollection.Count;++i){
-									var obj = cachedule.m_lstCopyScheduleCollection[i];
-									SetExistingMissObj(obj.Key);
+									var collectEntry = cachedule.m_lstCopyScheduleCollection[i];
+									SetExistingMissObj(collectEntry.Key);
 								}
 							}
 						}
@@ -377,7 +377,7 @@ public class CopyProcessPanel : UIScene
 	private void OnNetMessage(Network.Messages.GS2U_AttackResult iMsg){
 		if (iMsg.m_targetCode == m_targetCode) {
 			// m_bhp_per is a percentage; the bar takes 0..1, so 75 becomes 0.75.
-			targetHp.value = (float)(iMsg.m_bhp_per/100.0f);
+			targetHp.value = iMsg.m_bhp_per/100.0f;
 		}
 
 	}
@@ -391,7 +391,7 @@ public class CopyProcessPanel : UIScene
 		if (m_countdown && m_Character != null && m_initTime < Time.time) {
 			
 			if (m_showIndex < m_Character.m_characterIDs.Count) {
-				uint characterId = (uint)(m_Character.m_characterIDs[m_showIndex]);
+				uint characterId = m_Character.m_characterIDs[m_showIndex];
 
 				Database.CfgcopymapScheduleCharacters character = Database.CfgcopymapScheduleCharacters.Get((int)characterId);
 				// An id with no config entry is skipped without resetting the timer, so the next
@@ -431,12 +431,12 @@ public class CopyProcessPanel : UIScene
 		// Same count as rvAniAndChar, but it is redone each time the scene info is refreshed.
 		if (mapConfig != null && mapConfig.scheduleConf != null && mapConfig.scheduleConf.Length>0) {
 			int scheduleinitid = 0;
-			Database.CfgcopymapScheduleInit tmp = null;
+			Database.CfgcopymapScheduleInit scheduleInit = null;
 			for (int i = 0; i < mapConfig.scheduleConf.Length; i++) {
 				scheduleinitid = mapConfig.scheduleConf[i][0];
-				tmp = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
-				if (tmp!= null) {
-					if (tmp.animation > 0 || (tmp.characters != null && tmp.characters.Length>0) ){
+				scheduleInit = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
+				if (scheduleInit!= null) {
+					if (scheduleInit.animation > 0 || (scheduleInit.characters != null && scheduleInit.characters.Length>0) ){
 						m_needRemoveOne ++;
 					}
 				}
@@ -458,9 +458,9 @@ public class CopyProcessPanel : UIScene
 		if (mapConfig != null) {
 			for (int i = 0; i < mapConfig.scheduleConf.Length; i++) {
 				int scheduleinitid = mapConfig.scheduleConf[i][0];
-				Database.CfgcopymapScheduleInit tmp = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
-				if (tmp!= null) {
-					if (tmp.animation > 0 || (tmp.characters != null && tmp.characters.Length>0) ){
+				Database.CfgcopymapScheduleInit scheduleInit = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
+				if (scheduleInit!= null) {
+					if (scheduleInit.animation > 0 || (scheduleInit.characters != null && scheduleInit.characters.Length>0) ){
 						rvAniAndChar ++;
 					}
 				}
@@ -479,9 +479,9 @@ public class CopyProcessPanel : UIScene
 			if (mapConfig != null) {
 				for (int i = 0; i < m_process.m_curSchedule && i < mapConfig.scheduleConf.Length; i++) {
 					int scheduleinitid = mapConfig.scheduleConf[i][0];
-					Database.CfgcopymapScheduleInit tmp = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
-					if (tmp!= null) {
-						if (tmp.animation > 0 || (tmp.characters != null && tmp.characters.Length>0) ){
+					Database.CfgcopymapScheduleInit scheduleInit = Database.CfgcopymapScheduleInit.Get (scheduleinitid);
+					if (scheduleInit!= null) {
+						if (scheduleInit.animation > 0 || (scheduleInit.characters != null && scheduleInit.characters.Length>0) ){
 							rvAniAndCharTmp ++;
 						}
 					}
@@ -547,11 +547,11 @@ public class CopyProcessPanel : UIScene
 				}
 			}
 			
-			UIGrid grid0 = grid.GetComponent<UIGrid>();
-			if(grid0){
-				m_width = (int)(grid0.cellWidth);
-				m_cellHeight = (int)(grid0.cellHeight);
-				grid0.repositionNow = true;
+			UIGrid uiGrid = grid.GetComponent<UIGrid>();
+			if(uiGrid){
+				m_width = (int)(uiGrid.cellWidth);
+				m_cellHeight = (int)(uiGrid.cellHeight);
+				uiGrid.repositionNow = true;
 			}
 		}
 		
@@ -822,18 +822,18 @@ public class CopyProcessPanel : UIScene
 					Texture2D curTexture = Singleton<Friends.RoleHeadPicManager>.Instance.GetRoleHeadPic(
 						TeamList[i].sendId,
 						true,true);
-					UITexture headIcon0 = TeamList[i].trans.FindChild("Texture").GetComponent<UITexture>();
+					UITexture headTexture = TeamList[i].trans.FindChild("Texture").GetComponent<UITexture>();
 					GameObject iconDefault = TeamList[i].trans.FindChild("Icon").gameObject;
-					if(curTexture != null && headIcon0 != null)
+					if(curTexture != null && headTexture != null)
 					{
 						iconDefault.SetActive(false);
-						headIcon0.gameObject.SetActive(true);
-						headIcon0.mainTexture = curTexture;
+						headTexture.gameObject.SetActive(true);
+						headTexture.mainTexture = curTexture;
 					}
 					else
 					{
 						iconDefault.SetActive(true);
-						headIcon0.gameObject.SetActive(false);
+						headTexture.gameObject.SetActive(false);
 					}
 				}
 			}
