@@ -117,11 +117,11 @@ public class EquipRefiningPanel : UIScene
         this.m_gold = this.equipImprove.FindChild("Money/Gold/Label").GetComponent<UILabel>();
         this.m_bindGold = this.equipImprove.FindChild("Money/BindGold/Label").GetComponent<UILabel>();
         this.m_scrollView = this.equipImprove.FindChild("Parts/ScrollView").GetComponent<UIScrollView>();
-        Transform transform = this.equipImprove.FindChild("Cost");
-        this.m_goldCost = transform.FindChild("Money/Num").GetComponent<UILabel>();
-        this.m_materialOneObj = transform.FindChild("MaterialOne").gameObject;
-        this.m_materialOneIcon = transform.FindChild("MaterialOne/Icon").GetComponent<UISprite>();
-        this.m_materialOneNum = transform.FindChild("MaterialOne/Num").GetComponent<UILabel>();
+        Transform cost = this.equipImprove.FindChild("Cost");
+        this.m_goldCost = cost.FindChild("Money/Num").GetComponent<UILabel>();
+        this.m_materialOneObj = cost.FindChild("MaterialOne").gameObject;
+        this.m_materialOneIcon = cost.FindChild("MaterialOne/Icon").GetComponent<UISprite>();
+        this.m_materialOneNum = cost.FindChild("MaterialOne/Num").GetComponent<UILabel>();
         this.m_currentIcon = this.equipImprove.FindChild("ImproveInfo/Top/Icon").GetComponent<UISprite>();
         this.m_currentName = this.equipImprove.FindChild("ImproveInfo/Top/Name").GetComponent<UILabel>();
         this.m_currentLevel = this.equipImprove.FindChild("ImproveInfo/Top/CurrentLevel").GetComponent<UILabel>();
@@ -203,8 +203,7 @@ public class EquipRefiningPanel : UIScene
         int partIndex = -1;
         // Names that are not numbers and re-clicks on the slot already selected are ignored, so
         // the panel is only rebuilt on a real change.
-        bool flag = int.TryParse(go.name, out partIndex) && this.currentType != partIndex;
-        if (flag)
+        if (int.TryParse(go.name, out partIndex) && this.currentType != partIndex)
         {
             this.currentType = partIndex;
             this.UpdatePanel();
@@ -215,8 +214,7 @@ public class EquipRefiningPanel : UIScene
     {
         // A zero value means the material is sufficient. Any other value is the missing item's id,
         // and the player is sent to the place where it can be obtained.
-        bool flag = this.materialNoEnoughId == 0;
-        if (flag)
+        if (this.materialNoEnoughId == 0)
         {
             U2GS_EquipRefine u2GS_EquipRefine = new U2GS_EquipRefine();
             u2GS_EquipRefine.m_type = (byte)this.currentType;
@@ -240,8 +238,7 @@ public class EquipRefiningPanel : UIScene
     {
         // The previous equip icon is destroyed immediately so it is gone before ItemSet.SetEquip
         // attaches a new one under the same icon object.
-        bool flag = this.itemObj != null;
-        if (flag)
+        if (this.itemObj != null)
         {
             UnityEngine.Object.DestroyImmediate(this.itemObj);
         }
@@ -250,8 +247,7 @@ public class EquipRefiningPanel : UIScene
         this.bMaxLevel = (Singleton<EquipRefiningManager>.Instance.maxLevel == this.currentLevel);
         // The cost for going from level N to N+1 is read from the config row of level N+1.
         int nextLevel = this.currentLevel + 1;
-        bool flag2 = this.bMaxLevel;
-        if (flag2)
+        if (this.bMaxLevel)
         {
             this.materialId = 0;
             this.materialCost = 0;
@@ -260,12 +256,10 @@ public class EquipRefiningPanel : UIScene
         else
         {
             Database.CfgequipIntenLevel cfgequipIntenLevel = Database.CfgequipIntenLevel.Get(nextLevel);
-            bool flag3 = cfgequipIntenLevel != null;
-            if (flag3)
+            if (cfgequipIntenLevel != null)
             {
                 PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
-                bool flag4 = cfgequipIntenLevel.arrMaterialcost != null;
-                if (flag4)
+                if (cfgequipIntenLevel.arrMaterialcost != null)
                 {
                     this.materialId = cfgequipIntenLevel.arrMaterialcost.id;
                     this.materialCost = cfgequipIntenLevel.arrMaterialcost.needNum;
@@ -295,21 +289,18 @@ public class EquipRefiningPanel : UIScene
         this.m_currentName.text = Singleton<EquipRefiningManager>.Instance.GetImproveNamebyType(this.currentType);
         // At the maximum level materialId was cleared above. The icon therefore falls back to the
         // material listed for the current level, so the slot is not left blank.
-        bool flag5 = this.materialId == 0;
-        if (flag5)
+        if (this.materialId == 0)
         {
-            Database.CfgequipIntenLevel cfgequipIntenLevel2 = Database.CfgequipIntenLevel.Get(this.currentLevel);
-            bool flag6 = cfgequipIntenLevel2 != null;
-            if (flag6)
+            Database.CfgequipIntenLevel currentLevelCfg = Database.CfgequipIntenLevel.Get(this.currentLevel);
+            if (currentLevelCfg != null)
             {
-                this.materialId = cfgequipIntenLevel2.arrMaterialcost.id;
+                this.materialId = currentLevelCfg.arrMaterialcost.id;
             }
         }
-        Database.Cfgitem fromDict = Database.Cfgitem.GetFromDict(this.materialId);
-        bool flag7 = fromDict != null;
-        if (flag7)
+        Database.Cfgitem materialItem = Database.Cfgitem.GetFromDict(this.materialId);
+        if (materialItem != null)
         {
-            UIResourPath.SetAllIcon(ResourceType.Item, this.m_materialOneIcon, fromDict.iconPath.ToString());
+            UIResourPath.SetAllIcon(ResourceType.Item, this.m_materialOneIcon, materialItem.iconPath.ToString());
         }
         this.UpdateProperty();
         this.RefreshPartsLevel();
@@ -339,16 +330,14 @@ public class EquipRefiningPanel : UIScene
 
     private void AddExtraPropertyItems()
     {
-        int baseProp = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
-        Database.TProperty[] bonusInfoByType = Singleton<EquipRefiningManager>.Instance.GetBonusInfoByType(this.currentLevel, baseProp, this.currentType);
+        int career = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
+        Database.TProperty[] bonusInfoByType = Singleton<EquipRefiningManager>.Instance.GetBonusInfoByType(this.currentLevel, career, this.currentType);
         // The next-level bonus is read even at the maximum level, but it is only used in the
         // branch for levels below the maximum.
-        Database.TProperty[] nextBonusInfo = Singleton<EquipRefiningManager>.Instance.GetBonusInfoByType(this.currentLevel + 1, baseProp, this.currentType);
-        bool flag = this.bMaxLevel;
-        if (flag)
+        Database.TProperty[] nextBonusInfo = Singleton<EquipRefiningManager>.Instance.GetBonusInfoByType(this.currentLevel + 1, career, this.currentType);
+        if (this.bMaxLevel)
         {
-            bool flag2 = bonusInfoByType == null;
-            if (flag2)
+            if (bonusInfoByType == null)
             {
                 return;
             }
@@ -360,53 +349,48 @@ public class EquipRefiningPanel : UIScene
                 this.SetLabel(this.m_propertyBeforeValue, bonusInfoByType[i].value, cfgbattlePropInfo.display);
                 // At the maximum level the "after" column just shows MAX.
                 this.m_propertyAfterValue.text = "MAX";
-                bool flag3 = cfgbattlePropInfo != null;
-                if (flag3)
+                if (cfgbattlePropInfo != null)
                 {
                     this.m_propertyName.text = cfgbattlePropInfo.desc + TextManager.GetText_S(TextDef.equip_refining_increase);
                 }
-                GameObject gameObject = NGUITools.AddChild(this.m_property.gameObject, this.m_propertyItem);
-                gameObject.SetActive(true);
+                GameObject row = NGUITools.AddChild(this.m_property.gameObject, this.m_propertyItem);
+                row.SetActive(true);
             }
         }
         else
         {
-            bool flag4 = nextBonusInfo == null;
-            if (!flag4)
+            if (nextBonusInfo != null)
             {
                 for (int j = 0; j < nextBonusInfo.Length; j++)
                 {
-                    Database.CfgbattlePropInfo cfgbattlePropInfo2 = Database.CfgbattlePropInfo.Get(nextBonusInfo[j].id);
+                    Database.CfgbattlePropInfo nextPropInfo = Database.CfgbattlePropInfo.Get(nextBonusInfo[j].id);
                     float value = 0f;
-                    bool flag5 = bonusInfoByType != null;
-                    if (flag5)
+                    if (bonusInfoByType != null)
                     {
                         for (int k = 0; k < bonusInfoByType.Length; k++)
                         {
-                            bool flag6 = bonusInfoByType[k].id == nextBonusInfo[j].id;
-                            if (flag6)
+                            if (bonusInfoByType[k].id == nextBonusInfo[j].id)
                             {
                                 value = bonusInfoByType[k].value;
-                                this.SetLabel(this.m_propertyBeforeValue, value, cfgbattlePropInfo2.display);
+                                this.SetLabel(this.m_propertyBeforeValue, value, nextPropInfo.display);
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        this.SetLabel(this.m_propertyBeforeValue, 0f, cfgbattlePropInfo2.display);
+                        this.SetLabel(this.m_propertyBeforeValue, 0f, nextPropInfo.display);
                     }
                     // The "after" column always shows the full next-level value, not the
                     // difference from the current level.
                     value = nextBonusInfo[j].value;
-                    this.SetLabel(this.m_propertyAfterValue, value, cfgbattlePropInfo2.display);
-                    bool flag7 = cfgbattlePropInfo2 != null;
-                    if (flag7)
+                    this.SetLabel(this.m_propertyAfterValue, value, nextPropInfo.display);
+                    if (nextPropInfo != null)
                     {
-                        this.m_propertyName.text = cfgbattlePropInfo2.desc + TextManager.GetText_S(TextDef.equip_refining_increase);
+                        this.m_propertyName.text = nextPropInfo.desc + TextManager.GetText_S(TextDef.equip_refining_increase);
                     }
-                    GameObject gameObject2 = NGUITools.AddChild(this.m_property.gameObject, this.m_propertyItem);
-                    gameObject2.SetActive(true);
+                    GameObject row = NGUITools.AddChild(this.m_property.gameObject, this.m_propertyItem);
+                    row.SetActive(true);
                 }
             }
         }
@@ -419,8 +403,7 @@ public class EquipRefiningPanel : UIScene
     private string SetLabel(UILabel label, float value, int type)
     {
         string attributrInfo = UIData.GetAttributrInfo(type, value, false);
-        bool flag = label != null;
-        if (flag)
+        if (label != null)
         {
             label.text = attributrInfo;
         }
@@ -431,11 +414,11 @@ public class EquipRefiningPanel : UIScene
     {
         for (int i = 0; i < 8; i++)
         {
-            GameObject gameObject = this.m_partsGrid.transform.FindChild(string.Format("{0}", i)).gameObject;
-            UILabel component = gameObject.transform.FindChild("Level").gameObject.GetComponent<UILabel>();
-            bool flag = Singleton<EquipRefiningManager>.Instance.maxLevel == Singleton<EquipRefiningManager>.Instance.GetLevelByType(i);
-            component.text = (flag ? "MAX" : string.Format(TextManager.GetText_S(TextDef.equip_refining_level), Singleton<EquipRefiningManager>.Instance.GetLevelByType(i)));
-            gameObject.transform.FindChild("SelectFlag").gameObject.SetActive(i == this.currentType);
+            GameObject part = this.m_partsGrid.transform.FindChild(string.Format("{0}", i)).gameObject;
+            UILabel levelLabel = part.transform.FindChild("Level").gameObject.GetComponent<UILabel>();
+            bool atMaxLevel = Singleton<EquipRefiningManager>.Instance.maxLevel == Singleton<EquipRefiningManager>.Instance.GetLevelByType(i);
+            levelLabel.text = (atMaxLevel ? "MAX" : string.Format(TextManager.GetText_S(TextDef.equip_refining_level), Singleton<EquipRefiningManager>.Instance.GetLevelByType(i)));
+            part.transform.FindChild("SelectFlag").gameObject.SetActive(i == this.currentType);
         }
     }
 
@@ -451,20 +434,17 @@ public class EquipRefiningPanel : UIScene
         // lowest slot level decides it.
         int lowestLevel = Singleton<EquipRefiningManager>.Instance.GetLowestLevel();
         float posy = 0f;
-        List<Database.TProperty> list = new List<Database.TProperty>();
+        List<Database.TProperty> totals = new List<Database.TProperty>();
         Database.CfgequipIntenLevel[] all = Database.CfgequipIntenLevel.GetAll();
-        bool flag = all != null;
-        if (flag)
+        if (all != null)
         {
             for (int i = 0; i < all.Length; i++)
             {
                 int level = all[i].Level;
-                string bonusProperty = this.GetBonusProperty(level, career, list, lowestLevel);
-                bool flag2 = !string.IsNullOrEmpty(bonusProperty);
-                if (flag2)
+                string bonusProperty = this.GetBonusProperty(level, career, totals, lowestLevel);
+                if (!string.IsNullOrEmpty(bonusProperty))
                 {
-                    bool flag3 = isNew;
-                    if (flag3)
+                    if (isNew)
                     {
                         // Green marks levels the lowest slot has already reached, and grey marks
                         // levels not yet reached.
@@ -472,8 +452,8 @@ public class EquipRefiningPanel : UIScene
                     }
                     else
                     {
-                        Transform transform = this.m_allBonusGrid.transform.FindChild(level.ToString());
-                        this.UpdateBonusProperty(transform.gameObject, level, bonusProperty, (level <= lowestLevel) ? Color.green : Color.grey, false, ref posy);
+                        Transform row = this.m_allBonusGrid.transform.FindChild(level.ToString());
+                        this.UpdateBonusProperty(row.gameObject, level, bonusProperty, (level <= lowestLevel) ? Color.green : Color.grey, false, ref posy);
                     }
                 }
             }
@@ -482,30 +462,28 @@ public class EquipRefiningPanel : UIScene
         // zero.
         posy = 0f;
         StringBuilder newStringBuilder = StringUtils.newStringBuilder;
-        for (int j = 0; j < list.Count; j++)
+        for (int j = 0; j < totals.Count; j++)
         {
-            Database.CfgbattlePropInfo cfgbattlePropInfo = Database.CfgbattlePropInfo.Get(list[j].id);
-            bool flag4 = cfgbattlePropInfo != null;
-            if (flag4)
+            Database.CfgbattlePropInfo cfgbattlePropInfo = Database.CfgbattlePropInfo.Get(totals[j].id);
+            if (cfgbattlePropInfo != null)
             {
                 newStringBuilder.Append(cfgbattlePropInfo.desc);
-                newStringBuilder.AppendLine(this.SetLabel(null, list[j].value, cfgbattlePropInfo.display));
+                newStringBuilder.AppendLine(this.SetLabel(null, totals[j].value, cfgbattlePropInfo.display));
             }
         }
-        GameObject gameObject = null;
-        bool flag5 = this.m_allBonusGridTotal.transform.childCount > 0;
-        if (flag5)
+        GameObject totalRow = null;
+        if (this.m_allBonusGridTotal.transform.childCount > 0)
         {
-            gameObject = this.m_allBonusGridTotal.transform.GetChild(0).gameObject;
+            totalRow = this.m_allBonusGridTotal.transform.GetChild(0).gameObject;
         }
         else
         {
             // The index label is set on the template before cloning, so the single total row shows
             // no number.
             this.m_allBonusItemIndex.text = string.Empty;
-            gameObject = NGUITools.AddChild(this.m_allBonusGridTotal, this.m_allBonusTemplate);
+            totalRow = NGUITools.AddChild(this.m_allBonusGridTotal, this.m_allBonusTemplate);
         }
-        this.UpdateBonusProperty(gameObject, lowestLevel, newStringBuilder.ToString(), Color.green, true, ref posy);
+        this.UpdateBonusProperty(totalRow, lowestLevel, newStringBuilder.ToString(), Color.green, true, ref posy);
     }
 
     private string GetBonusProperty(int level, int career, List<Database.TProperty> property, int lowesLevel)
@@ -513,37 +491,33 @@ public class EquipRefiningPanel : UIScene
         StringBuilder builder = StringUtils.newStringBuilder;
         // Type 8 is passed instead of a slot index 0 to 7, which selects the bonus that applies to
         // all slots.
-        Database.TProperty[] list = Singleton<EquipRefiningManager>.Instance.GetBonusInfoByType(level, career, 8);
-        bool flag = list != null;
-        if (flag)
+        Database.TProperty[] bonuses = Singleton<EquipRefiningManager>.Instance.GetBonusInfoByType(level, career, 8);
+        if (bonuses != null)
         {
-            for (int i = 0; i < list.Length; i++)
+            for (int i = 0; i < bonuses.Length; i++)
             {
-                Database.CfgbattlePropInfo cfgbattlePropInfo = Database.CfgbattlePropInfo.Get(list[i].id);
-                bool flag2 = cfgbattlePropInfo != null;
-                if (flag2)
+                Database.CfgbattlePropInfo cfgbattlePropInfo = Database.CfgbattlePropInfo.Get(bonuses[i].id);
+                if (cfgbattlePropInfo != null)
                 {
                     builder.Append(cfgbattlePropInfo.desc);
-                    builder.AppendLine(this.SetLabel(null, list[i].value, cfgbattlePropInfo.display));
+                    builder.AppendLine(this.SetLabel(null, bonuses[i].value, cfgbattlePropInfo.display));
                 }
                 // Only reached levels go into the running totals, which are summed by stat id. For
                 // example, if level 5 gives stat A +20 and level 10 gives stat A +30, a lowest
                 // level of 12 totals A at 50, while a lowest level of 7 totals it at 20.
-                bool flag3 = level <= lowesLevel;
-                if (flag3)
+                if (level <= lowesLevel)
                 {
-                    Database.TProperty tProperty = property.Find((Database.TProperty t) => t.id == list[i].id);
-                    bool flag4 = tProperty == null;
-                    if (flag4)
+                    Database.TProperty tProperty = property.Find((Database.TProperty t) => t.id == bonuses[i].id);
+                    if (tProperty == null)
                     {
                         tProperty = new Database.TProperty();
-                        tProperty.id = list[i].id;
-                        tProperty.value = list[i].value;
+                        tProperty.id = bonuses[i].id;
+                        tProperty.value = bonuses[i].value;
                         property.Add(tProperty);
                     }
                     else
                     {
-                        tProperty.value += list[i].value;
+                        tProperty.value += bonuses[i].value;
                     }
                 }
             }
@@ -556,23 +530,22 @@ public class EquipRefiningPanel : UIScene
         // posy holds the total height of the rows above this one, so the rows stack downward
         // without relying on the grid.
         go.transform.localPosition = new Vector3(0f, -posy, 0f);
-        UILabel component = go.transform.FindChild("Level").GetComponent<UILabel>();
-        bool flag = isAll;
-        if (flag)
+        UILabel label = go.transform.FindChild("Level").GetComponent<UILabel>();
+        if (isAll)
         {
-            component.transform.localPosition = new Vector3(-20f, 0f, 0f);
+            label.transform.localPosition = new Vector3(-20f, 0f, 0f);
         }
-        component.text = (isAll ? string.Format(TextManager.GetText_S(TextDef.equip_refining_allproperty_activate), level) : string.Format(TextManager.GetText_S(TextDef.equip_refining_all_level_activate), level));
+        label.text = (isAll ? string.Format(TextManager.GetText_S(TextDef.equip_refining_allproperty_activate), level) : string.Format(TextManager.GetText_S(TextDef.equip_refining_all_level_activate), level));
         // The height of both the level label and the property label is added, so the next row
         // starts below this one's text.
-        posy += (float)component.height;
-        Transform transform = go.transform.FindChild("Property");
+        posy += (float)label.height;
+        Transform property = go.transform.FindChild("Property");
         // The property text sits 3 units below the level label.
-        transform.localPosition = new Vector3(transform.localPosition.x, (float)(-(float)component.height - 3f), 0f);
-        component = transform.GetComponent<UILabel>();
-        component.text = text;
-        posy += (float)component.height;
-        component.color = color;
+        property.localPosition = new Vector3(property.localPosition.x, -(float)label.height - 3f, 0f);
+        label = property.GetComponent<UILabel>();
+        label.text = text;
+        posy += (float)label.height;
+        label.color = color;
         // The row is named after its level so UpdateAllBonusInfo can find it again on later
         // refreshes.
         go.name = level.ToString();
@@ -585,8 +558,7 @@ public class EquipRefiningPanel : UIScene
         // The index text is written into the template before cloning, so rows are numbered 1., 2.,
         // and so on in the order they are created.
         this.m_allBonusItemIndex.text = string.Format("{0}.", childCount + 1);
-        GameObject gameObject = NGUITools.AddChild(this.m_allBonusGrid, this.m_allBonusTemplate);
-        return gameObject;
+        return NGUITools.AddChild(this.m_allBonusGrid, this.m_allBonusTemplate);
     }
 
     /// <summary>
