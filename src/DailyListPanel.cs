@@ -33,12 +33,12 @@ public class DailyListPanel : UIScene
     {
         tmp = rootTransform.Find("tmp").gameObject;
         grid = rootTransform.Find("dailys/grid").GetComponent<UIGrid>();
-        gridScroll = rootTransform.Find("dailys").GetComponent<UIScrollView>() as UIScrollView;
+        gridScroll = rootTransform.Find("dailys").GetComponent<UIScrollView>();
         awardTmp = rootTransform.Find("awards/awards/tmp").gameObject;
         awardGrid = rootTransform.Find("awards/awards/grid").GetComponent<UIGrid>();
         desc = rootTransform.Find("awards/desc/value").GetComponent<UILabel>();
         athleticsGrid = rootTransform.Find("athletics/grid").GetComponent<UIGrid>();
-        athleticsScroll = rootTransform.Find("athletics").GetComponent<UIScrollView>() as UIScrollView;
+        athleticsScroll = rootTransform.Find("athletics").GetComponent<UIScrollView>();
 
         vipButton = rootTransform.Find("awards/btn").gameObject;
         vipBtnLabel = rootTransform.Find("awards/btn/label").GetComponent<UILabel>();
@@ -206,7 +206,7 @@ public class DailyListPanel : UIScene
         }
         #region  sort
         info = null;
-        Transform obj = null;
+        Transform row = null;
         // Sort key is flag first, then the configured position, so within each group the config
         // order decides.
         dailyList.Sort(SortDaily);
@@ -217,25 +217,25 @@ public class DailyListPanel : UIScene
             info = dailyList[j];
             // Rows are named by their index and reused across refreshes; only missing indices are
             // instantiated from the template.
-            obj = parent.transform.Find(j.ToString());
-            if (obj == null)
+            row = parent.transform.Find(j.ToString());
+            if (row == null)
             {
-                obj = NGUITools.AddChild(parent, mTmp).transform;
-                obj.name = j.ToString();
+                row = NGUITools.AddChild(parent, mTmp).transform;
+                row.name = j.ToString();
             }
 
-            obj.gameObject.SetActive(true);
-            GameObject bg = obj.Find("BG").gameObject;
+            row.gameObject.SetActive(true);
+            GameObject bg = row.Find("BG").gameObject;
             UICustomDataHolder.Get(bg).data = info.cfg;
             // Assigned with = rather than += so that reused rows do not stack click handlers on
             // every UpdateList call.
             UIEventListener.Get(bg).onClick = ClickDaily;
             bg.GetComponent<UIDragScrollView>().scrollView = scroll;
-            obj.Find("name").GetComponent<UILabel>().text = info.cfg.name;
-            obj.Find("btn/label").GetComponent<UILabel>().text = info.cfg.button_string;
-            obj.Find("icon").GetComponent<UISprite>().spriteName = info.cfg.activity_icon;
+            row.Find("name").GetComponent<UILabel>().text = info.cfg.name;
+            row.Find("btn/label").GetComponent<UILabel>().text = info.cfg.button_string;
+            row.Find("icon").GetComponent<UISprite>().spriteName = info.cfg.activity_icon;
 
-            GameObject btn = obj.Find("btn").gameObject;
+            GameObject btn = row.Find("btn").gameObject;
             UICustomDataHolder.Get(btn).data = info.cfg;
 
             UIEventListener.Get(btn).onClick = (GameObject _go) =>
@@ -245,15 +245,15 @@ public class DailyListPanel : UIScene
 
             };
 
-            GameObject timesObj = obj.Find("times").gameObject;
-            UILabel playCountLabel = obj.Find("times/playCount/value").GetComponent<UILabel>();
-            UILabel buyCountLabel = obj.Find("times/buyCount/value").GetComponent<UILabel>();
+            GameObject timesObj = row.Find("times").gameObject;
+            UILabel playCountLabel = row.Find("times/playCount/value").GetComponent<UILabel>();
+            UILabel buyCountLabel = row.Find("times/buyCount/value").GetComponent<UILabel>();
 
-            GameObject vipCountObj = obj.Find("vipCount").gameObject;
-            UILabel vipCountLabel = obj.Find("vipCount/value").GetComponent<UILabel>();
-            UISprite categoryVipSprite = obj.Find("vipCount/vipIcon").GetComponent<UISprite>();
+            GameObject vipCountObj = row.Find("vipCount").gameObject;
+            UILabel vipCountLabel = row.Find("vipCount/value").GetComponent<UILabel>();
+            UISprite categoryVipSprite = row.Find("vipCount/vipIcon").GetComponent<UISprite>();
 
-            UILabel nextOpenLabel = obj.Find("nextTips").GetComponent<UILabel>();
+            UILabel nextOpenLabel = row.Find("nextTips").GetComponent<UILabel>();
 
             int vipCount = 0;
             int effectId = info.cfg.vipShow;
@@ -294,7 +294,7 @@ public class DailyListPanel : UIScene
                 }
             }
 
-            Transform rewardType = obj.Find("rewardType");
+            Transform rewardType = row.Find("rewardType");
 
             // Reward-type children are first hidden, then only this activity's types are shown.
             for (int i = 0; i < rewardType.childCount; i++)
@@ -334,10 +334,10 @@ public class DailyListPanel : UIScene
         // reused later.
         for (int i = dailyList.Count; i < parent.transform.childCount; ++i)
         {
-            obj = parent.transform.Find(i.ToString());
-            if (obj != null)
+            row = parent.transform.Find(i.ToString());
+            if (row != null)
             {
-                obj.gameObject.SetActive(false);
+                row.gameObject.SetActive(false);
             }
         }
         parent.GetComponent<UIGrid>().Reposition();
@@ -440,7 +440,7 @@ public class DailyListPanel : UIScene
         }
     }
 
-    private void ClickDaily(GameObject obj)
+    private void ClickDaily(GameObject bg)
     {
         if (currentClickDaily != null)
         {
@@ -452,9 +452,9 @@ public class DailyListPanel : UIScene
             }
             currentClickDaily.transform.parent.Find("select").gameObject.SetActive(false);
         }
-        currentClickDaily = obj;
-        obj.transform.parent.Find("select").gameObject.SetActive(true);
-        Cfgdailyinterface_index daily = UICustomDataHolder.Get(obj).data as Cfgdailyinterface_index;
+        currentClickDaily = bg;
+        bg.transform.parent.Find("select").gameObject.SetActive(true);
+        Cfgdailyinterface_index daily = UICustomDataHolder.Get(bg).data as Cfgdailyinterface_index;
         if (daily == null)
         {
             return;
@@ -494,7 +494,7 @@ public class DailyListPanel : UIScene
             desc.text = daily.describe_all;
         }
 
-        Transform obj1 = null;
+        Transform slot = null;
         Cfgitem itemData = null;
         for (int i = 0; i < daily.main_output.Length; i++)
         {
@@ -503,24 +503,24 @@ public class DailyListPanel : UIScene
             {
                 // Award slots are indexed by position in main_output, so an unknown item leaves a
                 // gap and its slot keeps its previous state.
-                obj1 = awardGrid.transform.Find(i.ToString());
-                if (obj1 == null)
+                slot = awardGrid.transform.Find(i.ToString());
+                if (slot == null)
                 {
-                    obj1 = NGUITools.AddChild(awardGrid.gameObject, awardTmp).transform;
-                    obj1.name = i.ToString();
+                    slot = NGUITools.AddChild(awardGrid.gameObject, awardTmp).transform;
+                    slot.name = i.ToString();
                 }
-                obj1.gameObject.SetActive(true);
+                slot.gameObject.SetActive(true);
 
-                UISprite spr = obj1.Find("icon").GetComponent<UISprite>();
-                UIResourPath.SetAllIcon(ResourceType.Item, spr, itemData.iconPath.ToString());
+                UISprite icon = slot.Find("icon").GetComponent<UISprite>();
+                UIResourPath.SetAllIcon(ResourceType.Item, icon, itemData.iconPath.ToString());
 
-                UISprite spr3 = obj1.Find("iconBg").GetComponent<UISprite>();
-                UIResourPath.SetQualityBgGrid(spr3, itemData.quality);
+                UISprite iconBg = slot.Find("iconBg").GetComponent<UISprite>();
+                UIResourPath.SetQualityBgGrid(iconBg, itemData.quality);
 
                 ItemInfo info = new ItemInfo();
                 info.m_id = (uint)itemData.id;
-                UICustomDataHolder.Get(spr.gameObject).data = info;
-                UIEventListener.Get(spr.gameObject).onClick = ClickItem;
+                UICustomDataHolder.Get(icon.gameObject).data = info;
+                UIEventListener.Get(icon.gameObject).onClick = ClickItem;
             }
         }
 
@@ -549,12 +549,12 @@ public class DailyListPanel : UIScene
         }
     }
 
-    private void ClickItem(GameObject obj)
+    private void ClickItem(GameObject icon)
     {
-        Goods.GoodsInfoBase info = UICustomDataHolder.Get(obj).data as Goods.GoodsInfoBase;
+        Goods.GoodsInfoBase info = UICustomDataHolder.Get(icon).data as Goods.GoodsInfoBase;
         if (info != null)
         {
-            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, obj);
+            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, icon);
         }
     }
 

@@ -121,9 +121,9 @@ public class DialogueManager : Singleton<DialogueManager>
         {
             return;
         }
-        DialogueObject obj = new DialogueObject(monster);
+        DialogueObject dialogue = new DialogueObject(monster);
 
-        mDialogueObjects.Add(obj);
+        mDialogueObjects.Add(dialogue);
     }
 
     private void OnAttribHChange_int(PelnoTra.Character character, RolebaseAttribute type, int value, bool relativeValue)
@@ -140,8 +140,8 @@ public class DialogueManager : Singleton<DialogueManager>
 
         // Hp changes are filtered and matched but set no flag, so being hit only triggers speech
         // through OnValidBeAttackAction.
-        DialogueObject obj = JudgeIsLegal(character);
-        if (obj == null)
+        DialogueObject dialogue = JudgeIsLegal(character);
+        if (dialogue == null)
         {
             return;
         }
@@ -159,8 +159,8 @@ public class DialogueManager : Singleton<DialogueManager>
             return;
         }
 
-        DialogueObject obj = JudgeIsLegal(character);
-        if (obj == null)
+        DialogueObject dialogue = JudgeIsLegal(character);
+        if (dialogue == null)
         {
             return;
         }
@@ -168,7 +168,7 @@ public class DialogueManager : Singleton<DialogueManager>
         {
             // Any M_x or M_y change marks the monster as moving; the flag stays set until Reset
             // clears it after a line is shown or the cooldown ends.
-            obj.mSelfBRunning = true;
+            dialogue.mSelfBRunning = true;
         }
     }
 
@@ -181,18 +181,18 @@ public class DialogueManager : Singleton<DialogueManager>
 
         // Both the victim and the killer are looked up, so one death can set "self died" on one
         // monster and "target died" on another.
-        DialogueObject obj = JudgeIsLegal(character);
-        if (obj != null)
+        DialogueObject dialogue = JudgeIsLegal(character);
+        if (dialogue != null)
         {
-            obj.mSelfBeDie = true;
+            dialogue.mSelfBeDie = true;
         }
 
         // The killer is matched by code rather than by reference; a killer code of 0 finds
         // nothing.
-        obj = JudgeIsLegal(deadInfo.m_killerCode);
-        if (obj != null)
+        dialogue = JudgeIsLegal(deadInfo.m_killerCode);
+        if (dialogue != null)
         {
-            obj.mTargetBeDie = true;
+            dialogue.mTargetBeDie = true;
         }
     }
 
@@ -203,13 +203,13 @@ public class DialogueManager : Singleton<DialogueManager>
             return;
         }
 
-        DialogueObject obj = JudgeIsLegal(character);
-        if (obj == null)
+        DialogueObject dialogue = JudgeIsLegal(character);
+        if (dialogue == null)
         {
             return;
         }
 
-        obj.mTargetBeAttacked = true;
+        dialogue.mTargetBeAttacked = true;
     }
 
     public void OnValidBeAttackAction(PelnoTra.Character character)
@@ -219,13 +219,13 @@ public class DialogueManager : Singleton<DialogueManager>
             return;
         }
 
-        DialogueObject obj = JudgeIsLegal(character);
-        if (obj == null)
+        DialogueObject dialogue = JudgeIsLegal(character);
+        if (dialogue == null)
         {
             return;
         }
 
-        obj.mSelfBeAttacked = true;
+        dialogue.mSelfBeAttacked = true;
     }
 
     private void OnExitScene(int id)
@@ -263,17 +263,17 @@ public class DialogueManager : Singleton<DialogueManager>
 
         for (int i = 0; i < mDialogueObjects.Count; i++)
         {
-            DialogueObject obj = mDialogueObjects[i];
-            if (obj == null || obj.mMonster == null)
+            DialogueObject dialogue = mDialogueObjects[i];
+            if (dialogue == null || dialogue.mMonster == null)
             {
                 continue;
             }
 
             // Reference comparison through object, so any equality operator on the character types
             // is bypassed.
-            if ((object)obj.mMonster == (object)character)
+            if ((object)dialogue.mMonster == (object)character)
             {
-                return obj;
+                return dialogue;
             }
 
         }
@@ -290,7 +290,7 @@ public class DialogueManager : Singleton<DialogueManager>
 
         // Returns the first entry whose monster has this code; if codes repeat, later entries are
         // never found.
-        DialogueObject obj = mDialogueObjects.Find((item) =>
+        return mDialogueObjects.Find((item) =>
         {
             if (item == null)
             {
@@ -308,8 +308,6 @@ public class DialogueManager : Singleton<DialogueManager>
             }
             return false;
         });
-
-        return obj;
     }
 
     /// <summary>
