@@ -145,14 +145,14 @@ public class DateRewardPanel : UIScene
         string texture = "Textures/UI/BaseFrame_Date";
         TextureLoader.AsyncLoadTexture(texture, (UnityEngine.Object retObject) =>
         {
-            UnityEngine.Texture2D obj = retObject as UnityEngine.Texture2D;
-            if (obj != null)
+            UnityEngine.Texture2D loadedTexture = retObject as UnityEngine.Texture2D;
+            if (loadedTexture != null)
             {
                 // The load is asynchronous, so the panel may already be destroyed; the texture is
                 // then unloaded instead of kept.
                 if (m_dynaUsedTextures != null && this != null && base.rootTransform != null)
                 {
-                    m_dynaUsedTextures.Add(obj);
+                    m_dynaUsedTextures.Add(loadedTexture);
 
                     Transform tran = base.rootTransform.Find("Anchor/Offset/Sprite/spBackground/TextureR");
                     if (tran != null)
@@ -160,13 +160,13 @@ public class DateRewardPanel : UIScene
                         UITexture textur = tran.GetComponent<UITexture>();
                         if (textur != null)
                         {
-                            textur.mainTexture = obj;
+                            textur.mainTexture = loadedTexture;
                         }
                     }
                 }
                 else
                 {
-                    TextureLoader.UnloadTexture(ref obj);
+                    TextureLoader.UnloadTexture(ref loadedTexture);
                 }
             }
         }
@@ -174,12 +174,12 @@ public class DateRewardPanel : UIScene
         string textureBG = "Textures/UI/BaseFrame_Date";
         TextureLoader.AsyncLoadTexture(textureBG, (UnityEngine.Object retObject) =>
         {
-            UnityEngine.Texture2D obj = retObject as UnityEngine.Texture2D;
-            if (obj != null)
+            UnityEngine.Texture2D loadedTexture = retObject as UnityEngine.Texture2D;
+            if (loadedTexture != null)
             {
                 if (m_dynaUsedTextures != null && this != null && base.rootTransform != null)
                 {
-                    m_dynaUsedTextures.Add(obj);
+                    m_dynaUsedTextures.Add(loadedTexture);
 
                     Transform tran = base.rootTransform.Find("Anchor/Offset/Sprite/spBackground/TextureL");
                     if (tran != null)
@@ -187,13 +187,13 @@ public class DateRewardPanel : UIScene
                         UITexture textur = tran.GetComponent<UITexture>();
                         if (textur != null)
                         {
-                            textur.mainTexture = obj;
+                            textur.mainTexture = loadedTexture;
                         }
                     }
                 }
                 else
                 {
-                    TextureLoader.UnloadTexture(ref obj);
+                    TextureLoader.UnloadTexture(ref loadedTexture);
                 }
             }
         }
@@ -221,12 +221,12 @@ public class DateRewardPanel : UIScene
         Cfgitem item = null;
         GoodGrid node = null;
         // Only IDs below 30000 are looked up as items; any other ID shows nothing.
-        bool flag = itemID < 30000;
-        if (flag)
+        bool isItemId = itemID < 30000;
+        if (isItemId)
         {
             item = Cfgitem.GetFromDict(itemID);
         }
-        if (flag && item != null)
+        if (isItemId && item != null)
         {
             node = GoodGrid.Create(item, 0);
         }
@@ -245,8 +245,8 @@ public class DateRewardPanel : UIScene
         node.transform.Find("QualityBG").GetComponent<UISprite>().depth = 21;
         node.transform.Find("Bind").gameObject.SetActive(true);
         node.transform.Find("Num").GetComponent<UILabel>().depth = 21;
-        Transform node2 = node.transform.Find("BG");
-        node2.GetComponent<UISprite>().depth = 21;
+        Transform bg = node.transform.Find("BG");
+        bg.GetComponent<UISprite>().depth = 21;
     }
 
     void OnClose(GameObject go)

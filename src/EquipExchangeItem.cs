@@ -214,31 +214,31 @@ public class EquipExchangeItem : MonoBehaviour
 
     private void AddButton(GameObject go, ExchangeResource info, int i)
     {
-        Transform transform = go.transform;
-        GameObject gameObject = transform.FindChild("BuyButton").gameObject;
-        GameObject gameObject2 = transform.FindChild("Num/Add").gameObject;
-        GameObject gameObject3 = transform.FindChild("Num/Minus").gameObject;
-        GameObject gameObject4 = transform.FindChild("Num/Num").gameObject;
+        Transform row = go.transform;
+        GameObject buyButton = row.FindChild("BuyButton").gameObject;
+        GameObject addButton = row.FindChild("Num/Add").gameObject;
+        GameObject minusButton = row.FindChild("Num/Minus").gameObject;
+        GameObject numField = row.FindChild("Num/Num").gameObject;
         // Widgets are renamed to the row index; SetCurInfo parses the name back to find the row in
         // resourceList.
-        gameObject2.name = i.ToString();
-        gameObject3.name = i.ToString();
-        gameObject4.name = i.ToString();
-        UIEventListener.Get(gameObject2).onPress += OnClick_Add;
-        UIEventListener.Get(gameObject3).onPress += OnClick_Minus;
-        UIEventListener.Get(gameObject4).onDrag += OnDrag_Num;
-        UIEventListener.Get(gameObject).onClick += OnClick_Buy;
-        gameObject.name = i.ToString();
+        addButton.name = i.ToString();
+        minusButton.name = i.ToString();
+        numField.name = i.ToString();
+        UIEventListener.Get(addButton).onPress += OnClick_Add;
+        UIEventListener.Get(minusButton).onPress += OnClick_Minus;
+        UIEventListener.Get(numField).onDrag += OnDrag_Num;
+        UIEventListener.Get(buyButton).onClick += OnClick_Buy;
+        buyButton.name = i.ToString();
         if (info.m_limit == 0 || (int)info.m_playerLevel > ItemCheck.GetLevel)
         {
-            gameObject.GetComponent<UISprite>().color = buyBtnColor;
+            buyButton.GetComponent<UISprite>().color = buyBtnColor;
         }
 
         // Rows stack downward; e.g. spacing 100 puts row 2 at y = -200.
-        transform.localPosition = new Vector3(0f, (float)(-spacing * i), 0f);
+        row.localPosition = new Vector3(0f, (float)(-spacing * i), 0f);
         ResourceInfo resourceInfo = new ResourceInfo();
-        resourceInfo.curLabel = gameObject4.GetComponent<UILabel>();
-        resourceInfo.restLabel = transform.FindChild("Rest/Value").GetComponent<UILabel>();
+        resourceInfo.curLabel = numField.GetComponent<UILabel>();
+        resourceInfo.restLabel = row.FindChild("Rest/Value").GetComponent<UILabel>();
         resourceInfo.uid = info.m_id;
         resourceInfo.uitemId = info.m_itemID;
         resourceInfo.limitLevel = (int)info.m_playerLevel;

@@ -460,21 +460,21 @@ public class EquipStartImpro : UIScene
                 int lv = starCfg[i].level;
                 // Levels at or below the lowest part level add their bonuses into bonusInfo,
                 // building the totals shown in the current-bonus view.
-                string str = GetBonusProperty(lv, bonusInfo, lowestLevel);
-                if (!string.IsNullOrEmpty(str))
+                string bonusText = GetBonusProperty(lv, bonusInfo, lowestLevel);
+                if (!string.IsNullOrEmpty(bonusText))
                 {
                     if (isInit)
                     {
                         // Levels above the lowest level of all parts are grey as not yet earned;
                         // reached ones are green.
-                        UpdateBonusProperty(AddBonusProperty(), lv, str, lv > lowestLevel ? UnityEngine.Color.grey : UnityEngine.Color.green, false, ref posy);
+                        UpdateBonusProperty(AddBonusProperty(), lv, bonusText, lv > lowestLevel ? UnityEngine.Color.grey : UnityEngine.Color.green, false, ref posy);
                     }
                     else
                     {
                         // Rows are named by level in UpdateBonusProperty, so this lookup depends
                         // on the init pass having created a row for every level with bonus text.
                         UnityEngine.Transform trs = allBonusParent.transform.FindChild(lv.ToString());
-                        UpdateBonusProperty(trs.gameObject, lv, str, lv > lowestLevel ? UnityEngine.Color.grey : UnityEngine.Color.green, false, ref posy);
+                        UpdateBonusProperty(trs.gameObject, lv, bonusText, lv > lowestLevel ? UnityEngine.Color.grey : UnityEngine.Color.green, false, ref posy);
                     }
                 }
             }
@@ -520,7 +520,7 @@ public class EquipStartImpro : UIScene
 
     string GetBonusProperty(int level, System.Collections.Generic.List<Database.TProperty> property, int lowesLevel)
     {
-        System.Text.StringBuilder str = Common.StringUtils.newStringBuilder;
+        System.Text.StringBuilder builder = Common.StringUtils.newStringBuilder;
         Database.Cfgequipstar cfg = Database.Cfgequipstar.Get(level);
         Database.TProperty[] bonusList = cfg == null ? null : cfg.improInfo;
         if (bonusList != null)
@@ -530,8 +530,8 @@ public class EquipStartImpro : UIScene
                 Database.CfgbattlePropInfo propCfg = Database.CfgbattlePropInfo.Get(bonusList[i].id);
                 if (propCfg != null)
                 {
-                    str.Append(propCfg.desc);
-                    str.AppendLine(SetLabel(null, bonusList[i].value, propCfg.display));
+                    builder.Append(propCfg.desc);
+                    builder.AppendLine(SetLabel(null, bonusList[i].value, propCfg.display));
                 }
                 // Bonuses stack per property id: the first match adds a new entry, later ones add
                 // to its value; e.g. 10 and 15 of one id give 25.
@@ -553,17 +553,17 @@ public class EquipStartImpro : UIScene
                 }
             }
         }
-        return str.ToString();
+        return builder.ToString();
     }
 
     string SetLabel(UILabel label, float value, int type)
     {
-        string str = UIData.GetAttributrInfo(type, value, false);
+        string attributeText = UIData.GetAttributrInfo(type, value, false);
         if (label != null)
         {
-            label.text = str;
+            label.text = attributeText;
         }
-        return str;
+        return attributeText;
     }
 
     void UpdateBonusProperty(UnityEngine.GameObject go, int level, string text, UnityEngine.Color color, bool isAll, ref float posy)
@@ -642,35 +642,35 @@ public class EquipStartImpro : UIScene
 
     string GetMaterialStr(uint coinNum, int itemId, int itemNum)
     {
-        System.Text.StringBuilder str = Common.StringUtils.newStringBuilder;
+        System.Text.StringBuilder builder = Common.StringUtils.newStringBuilder;
         if (coinNum >= 0)
         {
-            str.Append(Locale.TextManager.GetText_S(Locale.TextDef.role_gold));
-            str.Append(":");
-            str.Append(coinNum);
-            str.Append(",");
+            builder.Append(Locale.TextManager.GetText_S(Locale.TextDef.role_gold));
+            builder.Append(":");
+            builder.Append(coinNum);
+            builder.Append(",");
         }
         if (itemNum >= 0)
         {
             Database.Cfgitem cfg = Database.Cfgitem.GetFromDict(itemId);
             if (cfg != null)
             {
-                str.Append(cfg.name);
-                str.Append(":");
-                str.Append(itemNum);
+                builder.Append(cfg.name);
+                builder.Append(":");
+                builder.Append(itemNum);
             }
         }
 
-        return str.ToString();
+        return builder.ToString();
     }
 
-    void AddRecord(string str)
+    void AddRecord(string record)
     {
-        if (!string.IsNullOrEmpty(str))
+        if (!string.IsNullOrEmpty(record))
         {
             recordParent.SetActive(true);
             RecordInfo info = GetRecordInfo();
-            info.lab.text = str;
+            info.lab.text = record;
             info.trs.localPosition = recordPos;
             // Each new record goes 10 units below the previous one's label height.
             recordPos.y -= info.lab.height + 10;

@@ -227,7 +227,7 @@ public class FloatingStonePanel : UIScene
 
 		InitEvent();
 
-        Res.ResManager.Instance.LoadAssetsFromPool(m_bookPath, GameObjectPool.rolePool, (transform, url, param) =>
+        Res.ResManager.Instance.LoadAssetsFromPool(m_bookPath, GameObjectPool.rolePool, (book, url, param) =>
         {
 
 
@@ -235,16 +235,16 @@ public class FloatingStonePanel : UIScene
             // unloaded straight away instead of being parented under a destroyed scene.
             if (base.hasClosed)
             {
-                if (transform != null)
+                if (book != null)
                 {
-                    GameAssetsLoader.Unload(transform);
+                    GameAssetsLoader.Unload(book);
                 }
                 return;
             }
-            if (transform != null)
+            if (book != null)
             {
-                m_bookObj = transform.gameObject;
-                transform.parent = BgTex.transform;
+                m_bookObj = book.gameObject;
+                book.parent = BgTex.transform;
 
                 Transform ObjTrans= m_bookObj.transform.FindChild("Object01");
                 GameObject Obj = ObjTrans.gameObject;
@@ -758,7 +758,7 @@ public class FloatingStonePanel : UIScene
 	{
 		List<Conditions> getConditions = Singleton<FloatingStoneManager>.Instance.GetStonePieceAllData(cfgStorePiece.id);
 
-		GameObject obj = null;
+		GameObject clueGroup = null;
 		Transform child = null;
 		Transform cluesTransform = null;
 		Transform lastTrans = null;
@@ -785,17 +785,17 @@ public class FloatingStonePanel : UIScene
 			clueTypeName = cfgFloatingClue.type == 1 ? "1" : "2";
 			if (m_clueList.FindChild(clueTypeName) != null)
 			{  
-				obj = m_clueList.FindChild(clueTypeName).gameObject;
+				clueGroup = m_clueList.FindChild(clueTypeName).gameObject;
 			}
-            if (obj == null)
+            if (clueGroup == null)
             {
-                obj = NGUITools.AddChild(m_clueList.gameObject, (m_clueClone.gameObject));
+                clueGroup = NGUITools.AddChild(m_clueList.gameObject, (m_clueClone.gameObject));
             }
-			obj.SetActive(true);
-			obj.name = clueTypeName;
-			obj.transform.FindChild("Name").GetComponent<UILabel>().text = cfgFloatingClue.type == 1 ? TextManager.GetText_S(TextDef.floating_mainclue) : TextManager.GetText_S(TextDef.floating_secondclue);
-			child = obj.transform.FindChild("Clone");
-			cluesTransform = obj.transform.FindChild("Condition");
+			clueGroup.SetActive(true);
+			clueGroup.name = clueTypeName;
+			clueGroup.transform.FindChild("Name").GetComponent<UILabel>().text = cfgFloatingClue.type == 1 ? TextManager.GetText_S(TextDef.floating_mainclue) : TextManager.GetText_S(TextDef.floating_secondclue);
+			child = clueGroup.transform.FindChild("Clone");
+			cluesTransform = clueGroup.transform.FindChild("Condition");
 			for (int j  = 0; j < cluesTransform.childCount;j++) {
 				if (!cluesTransform.GetChild(j).gameObject.activeSelf) {
 					lastTrans = cluesTransform.GetChild(j);
@@ -881,7 +881,7 @@ public class FloatingStonePanel : UIScene
 				}
 			}
 			lastTrans = null;
-			obj = null;
+			clueGroup = null;
 
 		}
 		// height runs across all groups for the group offsets while tempheight restarts inside
@@ -915,7 +915,7 @@ public class FloatingStonePanel : UIScene
 	/// </summary>
 	void UpdateGetRward(CfgFloatingPiece cfgStorePiece)
 	{
-		GameObject obj = null;
+		GameObject rowTemplate = null;
 		Transform child = null;
 
 		List<ItemInfo> rewardList = new List<ItemInfo>();
@@ -941,10 +941,10 @@ public class FloatingStonePanel : UIScene
 						rewardList.Add(item);
                         break;
                         case (int)ERewardType.E_ERT_MONEY:  					    
-  					    ItemInfo item1 = new ItemInfo();
-						item1.m_id = (uint)temp[1];
-						item1.m_count = (uint)temp[2];
-						rewardList.Add(item1);
+  					    ItemInfo money = new ItemInfo();
+						money.m_id = (uint)temp[1];
+						money.m_count = (uint)temp[2];
+						rewardList.Add(money);
                         break;
                         case (int)ERewardType.E_ERT_PROP:
   					    pair = new Info();
@@ -965,7 +965,7 @@ public class FloatingStonePanel : UIScene
 			int max = Mathf.Max(rewardList.Count, m_ItemsList.transform.childCount);
 			// Child 0 of each list is the template for extra rows, so the list must never be empty
 			// in the prefab.
-			obj = m_ItemsList.transform.GetChild(0).gameObject;
+			rowTemplate = m_ItemsList.transform.GetChild(0).gameObject;
 			for (int i = 0; i < max; i++)
 			{
 				if (i < rewardList.Count)
@@ -976,7 +976,7 @@ public class FloatingStonePanel : UIScene
 					}
 					else
 					{
-						child = NGUITools.AddChild(m_ItemsList, obj).transform;
+						child = NGUITools.AddChild(m_ItemsList, rowTemplate).transform;
 					}
 					
 				}
@@ -1045,7 +1045,7 @@ public class FloatingStonePanel : UIScene
 		{
             m_Attribute.SetActive(true);
             int max = Mathf.Max(attributeList.Count, m_AttributeList.transform.childCount);
-            obj = m_AttributeList.transform.GetChild(0).gameObject;
+            rowTemplate = m_AttributeList.transform.GetChild(0).gameObject;
             for (int i = 0; i < max; i++)
 			{
                 if (i < attributeList.Count)
@@ -1056,7 +1056,7 @@ public class FloatingStonePanel : UIScene
                     }
                     else
                     {
-                        child = NGUITools.AddChild(m_AttributeList, obj).transform;
+                        child = NGUITools.AddChild(m_AttributeList, rowTemplate).transform;
                     }
 				}
 				else  if (i >= attributeList.Count && i < m_AttributeList.transform.childCount)

@@ -189,9 +189,9 @@ public class GuildDonatePanel : UIScene
         SetMyself();
     }
 
-    void ClickContribute(GameObject obj)
+    void ClickContribute(GameObject btn)
     {
-        GuildLoopTask_Get data = UICustomDataHolder.Get(obj).data as GuildLoopTask_Get;
+        GuildLoopTask_Get data = UICustomDataHolder.Get(btn).data as GuildLoopTask_Get;
         if (data == null) return;
         // The donation offer is the amount still missing. For example, 10 wanted with 3 given
         // offers 7.
@@ -254,21 +254,21 @@ public class GuildDonatePanel : UIScene
         mySelf.SetActive(true);
     }
 
-    void ClickItem(GameObject obj)
+    void ClickItem(GameObject slot)
     {
-        GoodsInfoBase info = Common.UICustomDataHolder.Get(obj).data as GoodsInfoBase;
+        GoodsInfoBase info = Common.UICustomDataHolder.Get(slot).data as GoodsInfoBase;
         if (info != null)
         {
             if (info.m_id < 30000)
             {
-                Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, obj, true, null, null, null, true);
+                Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, slot, true, null, null, null, true);
             }
             else
             {
                 Cfgequipment equip = Cfgequipment.Get((int)info.m_id);
                 if (equip != null)
                 {
-                    Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(equip.ID, equip.QualityType, false, obj);
+                    Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(equip.ID, equip.QualityType, false, slot);
                 }
             }
         }
@@ -328,9 +328,9 @@ public class GuildDonatePanel : UIScene
         }
     }
 
-    void ClickRecordBtn(GameObject obj)
+    void ClickRecordBtn(GameObject btn)
     {
-        UIButtonDefine defin = obj.GetComponent<UIButtonDefine>();
+        UIButtonDefine defin = btn.GetComponent<UIButtonDefine>();
         if(defin != null)
         {
             EventSound.play((int)defin.type);
