@@ -481,7 +481,7 @@ public class DailyEnterPanel : MaximizeBasePanel
             if (costArr[1] <= ownNum)
             {
                 // Number of purchases left, including this one; it is shown in the confirm text.
-                int num = maxBuyTimes  - curBoughtTimes;
+                int timesLeft = maxBuyTimes  - curBoughtTimes;
                 btn1.buttonName = TextManager.Instance.GetTextConfirm();
                 btn1.buttonFunc = () =>
                 {
@@ -489,7 +489,7 @@ public class DailyEnterPanel : MaximizeBasePanel
                     buyMessage.m_copyMapID = (ushort)mapID;
                     Networker.Instance.SendMessage(buyMessage);
                 };
-                des = string.Format(TextManager.GetText_S(TextDef.daily_timesbuy), costArr[1], wealthName, num);
+                des = string.Format(TextManager.GetText_S(TextDef.daily_timesbuy), costArr[1], wealthName, timesLeft);
             }
             else
             {

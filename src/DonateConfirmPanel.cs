@@ -172,9 +172,9 @@ public class DonateConfirmPanel : UIScene
 
             UIResourPath.SetQualityBgGrid(confirm_item.GetComponent<UISprite>(), takeQuality);
         }
-        ItemInfo item1 = new ItemInfo();
-        item1.m_id = (uint)currentInfo.id;
-        UICustomDataHolder.Get(confirm_item).data = item1;
+        ItemInfo tipItem = new ItemInfo();
+        tipItem.m_id = (uint)currentInfo.id;
+        UICustomDataHolder.Get(confirm_item).data = tipItem;
         UIEventListener.Get(confirm_item).onClick = ClickItem;
 
         int totalCount = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(currentInfo.id);
@@ -333,22 +333,22 @@ public class DonateConfirmPanel : UIScene
         UpdateConfirmPanel(0);
     }
 
-    private void ClickItem(GameObject obj)
+    private void ClickItem(GameObject icon)
     {
         EventSound.play(5);
-        GoodsInfoBase itembase = UICustomDataHolder.Get(obj).data as GoodsInfoBase;
+        GoodsInfoBase itembase = UICustomDataHolder.Get(icon).data as GoodsInfoBase;
         if (itembase != null)
         {
             if (itembase.m_id < 30000)
             {
-                UICommon.Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)itembase.m_id, obj);
+                UICommon.Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)itembase.m_id, icon);
             }
             else
             {
                 Database.Cfgequipment data = Database.Cfgequipment.Get((int)itembase.m_id);
                 if (data != null)
                 {
-                    UICommon.Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(data.ID, data.QualityType, false, obj);
+                    UICommon.Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(data.ID, data.QualityType, false, icon);
                 }
             }
         }

@@ -188,11 +188,11 @@ public class ForServantRewardPanel : UIScene {
             {
                 text=  TextManager.GetText_S(TextDef.role_diamond);
             }
-            string text2 = "{0}{1}";
+            string costText = "{0}{1}";
             // With a cost of 98 and the gold label, this gives "98" followed by the label, which
             // is inserted into the localized confirm text.
-            text2 = string.Format(text2, m_needMoney, text);
-            text = string.Format(TextManager.GetText_S(TextDef.isLetteryOnece), text2);
+            costText = string.Format(costText, m_needMoney, text);
+            text = string.Format(TextManager.GetText_S(TextDef.isLetteryOnece), costText);
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, bInfo, bInfo2, 0, MsgPriority.Low, true, true);
             return;
             
@@ -247,9 +247,9 @@ public class ForServantRewardPanel : UIScene {
         {
             text = TextManager.GetText_S(TextDef.role_diamond);
         }
-        string text2 = "{0}{1}";
-        text2 = string.Format(text2, m_needTensMoney, text);
-        text = string.Format(TextManager.GetText_S(TextDef.isLetteryTens), text2);
+        string costText = "{0}{1}";
+        costText = string.Format(costText, m_needTensMoney, text);
+        text = string.Format(TextManager.GetText_S(TextDef.isLetteryTens), costText);
         Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, bInfo, bInfo2, 0, MsgPriority.Low, true, true);
     }
     #endregion
@@ -607,8 +607,7 @@ public class ForServantRewardPanel : UIScene {
         string hoursStr = hours < 10 ? '0' + hours.ToString() : hours.ToString();
         string minutesStr = minutes < 10 ? '0' + minutes.ToString() : minutes.ToString();
         string secondsStr = seconds < 10 ? '0' + seconds.ToString() : seconds.ToString();
-        string str = "{0}:{1}:{2}{3}";
-        textCountdown.text = string.Format(str, hoursStr, minutesStr, secondsStr, TextManager.GetText_S(TextDef.lottery_Free));
+        textCountdown.text = string.Format("{0}:{1}:{2}{3}", hoursStr, minutesStr, secondsStr, TextManager.GetText_S(TextDef.lottery_Free));
 
         // Reaching zero enables the free draw and replaces the clock with the free text.
         if (time <= 0)

@@ -22,22 +22,22 @@ public class FriendsListComponent : MonoBehaviour
 
 	private void OnAPGive(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if ((bool)component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if ((bool)listener)
 		{
 			// The cast throws if parameter is null or holds another type, so each row button must
 			// be given a boxed ulong.
-			ulong num = (ulong)component.parameter;
-			Singleton<FriendsManager>.Instance.ActionPointChange(num, FriendAPOT.EFAPOT_Give);
+			ulong friendId = (ulong)listener.parameter;
+			Singleton<FriendsManager>.Instance.ActionPointChange(friendId, FriendAPOT.EFAPOT_Give);
 		}
 	}
 
 	private void OnChat(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if ((bool)component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if ((bool)listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			FriendsPanel friendsPanel = Common.UIManager.Instance.FindUISceneByType<FriendsPanel>(false);
 			if ((bool)friendsPanel)
 			{
@@ -48,10 +48,10 @@ public class FriendsListComponent : MonoBehaviour
 
 	private void OnInfo(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if ((bool)component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if ((bool)listener)
 		{
-			ulong friendid = (ulong)component.parameter;
+			ulong friendid = (ulong)listener.parameter;
 		}
 	}
 

@@ -367,12 +367,12 @@ public class GloryPraisePanel : MonoBehaviour
         }
     }
 
-    private void ClickItem(GameObject obj)
+    private void ClickItem(GameObject icon)
     {
-        Goods.GoodsInfoBase info = Common.UICustomDataHolder.Get(obj).data as Goods.GoodsInfoBase;
+        Goods.GoodsInfoBase info = Common.UICustomDataHolder.Get(icon).data as Goods.GoodsInfoBase;
         if (info != null)
         {
-            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, obj, true);
+            Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, icon, true);
         }
     }
 
@@ -381,11 +381,11 @@ public class GloryPraisePanel : MonoBehaviour
         RechargeData.RequstBuy("", TRechargeType.cash, true);
     }
 
-    private void ClickGet(GameObject obj)
+    private void ClickGet(GameObject btn)
     {
-        if (UIEventListener.Get(obj) == null)
+        if (UIEventListener.Get(btn) == null)
             return;
-        Singleton<OperationActivity.OperationActivityManager>.Instance.RequestGetGift((uint)UIEventListener.Get(obj).parameter);
+        Singleton<OperationActivity.OperationActivityManager>.Instance.RequestGetGift((uint)UIEventListener.Get(btn).parameter);
     }
 
     private void OnClick_GoRecharge(GameObject go)

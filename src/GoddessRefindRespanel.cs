@@ -475,13 +475,13 @@ public class GoddessRefindRespanel : UIScene
     {
         if (go != null)
         {
-            var obj = go.transform.FindChild("Switch").gameObject;
+            var switchObj = go.transform.FindChild("Switch").gameObject;
 
-            if (obj != null)
+            if (switchObj != null)
             {
-                UIEventListener.Get(obj).onClick = null;
+                UIEventListener.Get(switchObj).onClick = null;
                 if (func != null)
-                    UIEventListener.Get(obj).onClick += func;
+                    UIEventListener.Get(switchObj).onClick += func;
             }
         }
     }
@@ -494,11 +494,11 @@ public class GoddessRefindRespanel : UIScene
     {
         if (go != null)
         {
-            var obj = go.transform.FindChild("Switch").gameObject;
+            var switchObj = go.transform.FindChild("Switch").gameObject;
 
-            if (obj != null)
+            if (switchObj != null)
             {
-                var uitoggle = obj.GetComponent<UIToggle>();
+                var uitoggle = switchObj.GetComponent<UIToggle>();
                 if (uitoggle != null)
                 {
                     if (uitoggle.value == true)

@@ -72,11 +72,11 @@ public class GuildWishItemPanel:UIScene
             // need_fragment holds the fragment item id at index 0 and the required count at index
             // 1.
             int numMax = petInfo.need_fragment[1];
-            int num = Goods.BackpackInfoManager.Instance.GetItemCountInBag(petInfo.need_fragment[0]);
-            trans.Find("text").GetComponent<UILabel>().text = num + "/" + numMax;
+            int ownedCount = Goods.BackpackInfoManager.Instance.GetItemCountInBag(petInfo.need_fragment[0]);
+            trans.Find("text").GetComponent<UILabel>().text = ownedCount + "/" + numMax;
             // Progress is owned/required; a required count of 0 makes the division infinite or
             // NaN.
-            trans.Find("progress").GetComponent<UIProgressBar>().value = (float)num / (float)numMax;
+            trans.Find("progress").GetComponent<UIProgressBar>().value = (float)ownedCount / numMax;
             UIResourPath.SetAllIcon(ResourceType.Item, trans.Find("Item/Icon").GetComponent<UISprite>(), petResInfo.Icon.ToString());
             trans.Find("Item/qulality").GetComponent<UISprite>().spriteName = "PetFrame" + petInfo.Petquality;
 
@@ -88,16 +88,16 @@ public class GuildWishItemPanel:UIScene
         grid.Reposition();
     }
 
-    private void ClickPet(GameObject obj)
+    private void ClickPet(GameObject row)
     {
-        UIButtonDefine butn = obj.GetComponent<UIButtonDefine>();
+        UIButtonDefine butn = row.GetComponent<UIButtonDefine>();
         if (null != butn)
         {
             // Plays the button's sound type when the row carries a UIButtonDefine.
             EventSound.play((int)butn.type);
         }
 
-        Database.Cfgpet cfg = Common.UICustomDataHolder.Get(obj).data as Database.Cfgpet;
+        Database.Cfgpet cfg = Common.UICustomDataHolder.Get(row).data as Database.Cfgpet;
         if (cfg == null) return;
         ButtonInformation leftBtn = new ButtonInformation();
         ButtonInformation rightBtn = new ButtonInformation();
