@@ -470,9 +470,9 @@ public class DatePushBoxPanel : UIScene
             VFXBase vfxBase = null;
             // Even and odd crates alternate between the vfx_26_51 and vfx_26_52 beam prefabs,
             // which OnUIResLoaded preloads.
-            int num = i % 2 == 0 ? 1 : 2;
+            int beamVariant = i % 2 == 0 ? 1 : 2;
             
-            vfxIndex = VFXManager.Instance.PlayAt("other/vfx_26_5" + num, playerTran.position, LayerUtils.SceneObject);
+            vfxIndex = VFXManager.Instance.PlayAt("other/vfx_26_5" + beamVariant, playerTran.position, LayerUtils.SceneObject);
             vfxBase = VFXManager.Instance.Get(vfxIndex);
             // Each crate maps to exactly one beam; Add throws if the same NPC shows up twice.
             m_arrowDic.Add(m_lstNpcs[i], vfxBase.transform);
@@ -490,9 +490,9 @@ public class DatePushBoxPanel : UIScene
         {
             uint vfxIndex = 0;
             VFXBase vfxBase = null;
-            int num = i % 2 == 0 ? 1 : 2;
+            int beamVariant = i % 2 == 0 ? 1 : 2;
 
-            vfxIndex = VFXManager.Instance.PlayAt("other/vfx_26_5" + num, playerTran.position, LayerUtils.SceneObject);
+            vfxIndex = VFXManager.Instance.PlayAt("other/vfx_26_5" + beamVariant, playerTran.position, LayerUtils.SceneObject);
             vfxBase = VFXManager.Instance.Get(vfxIndex);
             m_arrowDic.Add(m_lstNpcs[i], vfxBase.transform);
 
@@ -722,8 +722,7 @@ public class DatePushBoxPanel : UIScene
 		string hoursStr = hours < 10 ? "0"+ hours : hours.ToString();
 		string minutesStr = minutes < 10 ? "0"+ minutes : minutes.ToString();
 		string secondsStr = seconds < 10 ? "0" + seconds : seconds.ToString();
-        string str = "{0}:{1}:{2}";
-        textCountdown.text = titleName + string.Format(str, hoursStr, minutesStr, secondsStr);
+        textCountdown.text = titleName + string.Format("{0}:{1}:{2}", hoursStr, minutesStr, secondsStr);
 		if(time <= 0 )
 		{
 			textCountdown.text = "";//00:00:00

@@ -232,15 +232,15 @@ public class DateUndergroundCity : MaximizeBasePanel
 				continue;
 			}
 
-			GameObject item = Instantiate(this.m_Example.gameObject) as GameObject;
-			item.transform.parent = this.m_parentList;
-			item.SetActive(true);
-			item.name = appointments[i].id.ToString();
-			item.transform.localScale = Vector3.one;
+			GameObject row = Instantiate(this.m_Example.gameObject) as GameObject;
+			row.transform.parent = this.m_parentList;
+			row.SetActive(true);
+			row.name = appointments[i].id.ToString();
+			row.transform.localScale = Vector3.one;
 			Cfgappointment info = appointments[i];
-			UICustomDataHolder.Get(item).data = info;
+			UICustomDataHolder.Get(row).data = info;
 
-			GameObject addButton = item.transform.Find("dailycount/add").gameObject;
+			GameObject addButton = row.transform.Find("dailycount/add").gameObject;
 			Cfgmapsetting mp = Cfgmapsetting.Get(info.mapid);
 			if (mp != null)
 			{
@@ -253,7 +253,7 @@ public class DateUndergroundCity : MaximizeBasePanel
 			}
 			UIEventListener.Get(addButton).onClick = this.ClickAdd;
 
-			UILabel show = item.transform.Find("dailycount").GetComponent<UILabel>();
+			UILabel show = row.transform.Find("dailycount").GetComponent<UILabel>();
 			uint todayCount = Singleton<DailyManager>.Instance.GetValue((DailyType) info.daily_type);
 			int buyCounts = Singleton<DailyManager>.Instance.GetBuyMapEnterTimesCount(info.mapid, 106);
 			// The red zero only checks the daily allowance against today's use and ignores bought
@@ -262,16 +262,16 @@ public class DateUndergroundCity : MaximizeBasePanel
 			string number = info.daily_count - todayCount <= 0 ? "[ff0000]" + 0 + "[-]" : "[6cd9d0]" + (int)(info.daily_count + buyCounts - todayCount) + "[-]";
 			show.text = string.Format(TextManager.GetText_S(TextDef.date_link_dailycount), number, "[6cd9d0]" + info.daily_count);
 
-			show = item.transform.Find("name").GetComponent<UILabel>();
+			show = row.transform.Find("name").GetComponent<UILabel>();
 			show.text = info.name;
 
-			show = item.transform.Find("neetLevel").GetComponent<UILabel>();
+			show = row.transform.Find("neetLevel").GetComponent<UILabel>();
 			show.text = string.Format(TextManager.GetText_S(TextDef.date_link_level), info.level);
 
-			this.addTextrue(info.picture, item.transform.Find("bgTextrue"));
-			this.addTextrue(info.picture, item.transform.Find("Select/Select"));
-			show = item.transform.Find("startDay").GetComponent<UILabel>();
-			UISprite mask = item.transform.Find("mask").GetComponent<UISprite>();
+			this.addTextrue(info.picture, row.transform.Find("bgTextrue"));
+			this.addTextrue(info.picture, row.transform.Find("Select/Select"));
+			show = row.transform.Find("startDay").GetComponent<UILabel>();
+			UISprite mask = row.transform.Find("mask").GetComponent<UISprite>();
 			if (info.type == 1)
 			{
 				show.text = "";
@@ -514,8 +514,8 @@ public class DateUndergroundCity : MaximizeBasePanel
 	{
 		Cfgitem item = null;
 		GoodGrid node = null;
-		bool flag = itemID < 30000;
-		if (flag)
+		bool isItemId = itemID < 30000;
+		if (isItemId)
 		{
 			item = Cfgitem.GetFromDict(itemID);
 		}
@@ -525,7 +525,7 @@ public class DateUndergroundCity : MaximizeBasePanel
 			return;
 		}
 
-		if (flag && item != null)
+		if (isItemId && item != null)
 		{
 			node = GoodGrid.Create(item, 0);
 		}
@@ -537,8 +537,8 @@ public class DateUndergroundCity : MaximizeBasePanel
 		node.transform.Find("QualityBG").GetComponent<UISprite>().depth = 21;
 		node.transform.Find("Bind").gameObject.SetActive(true);
 		node.transform.Find("Num").GetComponent<UILabel>().depth = 21;
-		Transform node2 = node.transform.Find("BG");
-		node2.GetComponent<UISprite>().depth = 21;
+		Transform bg = node.transform.Find("BG");
+		bg.GetComponent<UISprite>().depth = 21;
 	}
 
 	private void OnClose(GameObject go)

@@ -46,11 +46,11 @@ public class ExMethodForUI
 	{
 		if (sync)
 		{
-			UnityEngine.Object @object = Res.ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(path, AssetsUtils.m_extPrefab);
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(@object);
+			UnityEngine.Object prefab = Res.ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(path, AssetsUtils.m_extPrefab);
+			GameObject instance = (GameObject)UnityEngine.Object.Instantiate(prefab);
 			if (callback != null)
 			{
-				callback(gameObject.transform, path, arr);
+				callback(instance.transform, path, arr);
 			}
 		}
 		else

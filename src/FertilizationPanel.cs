@@ -70,9 +70,9 @@ public class FertilizationPanel:UIScene {
 
 
 
-    void ClickIconHandler(GameObject obj) {
-        UIEventListener cur = UIEventListener.Get(obj);
-        BaseTips.Instance.TipsPanelShow((int)cur.parameter, obj);
+    void ClickIconHandler(GameObject icon) {
+        UIEventListener cur = UIEventListener.Get(icon);
+        BaseTips.Instance.TipsPanelShow((int)cur.parameter, icon);
     }
 
     void ClickBtnSeedHandler(GameObject obj) {

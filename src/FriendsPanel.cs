@@ -403,7 +403,7 @@ public class FriendsPanel : UIScene
         Transform childs = grid == null ? null : grid.transform;
         if (childs && childs.childCount > 0)
         {
-            int num = 0;
+            int activeCount = 0;
 
             // 附近的人
             if (m_type == TFriendType.EFriendType_Nearby)
@@ -420,7 +420,7 @@ public class FriendsPanel : UIScene
                                 viewSize.y / 2f - cellSize.y * ((float)(i / 2) + 0.5f),
                                 0);
 
-                        num++;
+                        activeCount++;
                     }
                 }
             }
@@ -437,7 +437,7 @@ public class FriendsPanel : UIScene
                                            viewSize.y / 2f - cellSize.y * ((float)(i / 2) + 0.5f),
                                            0);
 
-                        num++;
+                        activeCount++;
                     } 
                 }
             }

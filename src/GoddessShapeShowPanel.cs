@@ -74,25 +74,25 @@ public class GoddessShapeShowPanel:UIScene {
     }
     string GetNumStr(int num)
     {
-        string str = "";
+        string roman = "";
         switch (num)
         {
             case 1:
-                str = "I";
+                roman = "I";
                 break;
             case 2:
-                str = "II";
+                roman = "II";
                 break;
             case 3:
-                str = "III";
+                roman = "III";
                 break;
             default: break;
         }
-        return str;
+        return roman;
     }
-    void ClickChangeBtn(GameObject obj)
+    void ClickChangeBtn(GameObject btn)
     {
-        var cfg = Common.UICustomDataHolder.Get(obj).data as Database.Cfgtransform;
+        var cfg = Common.UICustomDataHolder.Get(btn).data as Database.Cfgtransform;
         if (cfg == null) return;
         // Nothing is sent when the chosen form is already the current one.
         if (mInfo.m_curState == cfg.stateMax) return;
@@ -101,9 +101,9 @@ public class GoddessShapeShowPanel:UIScene {
         msg.m_state = (byte)cfg.stateMax;
         Network.Networker.Instance.SendMessage(msg);
     }
-    void ClickActiveBtn(GameObject obj)
+    void ClickActiveBtn(GameObject btn)
     {
-        var cfg = Common.UICustomDataHolder.Get(obj).data as Database.Cfgtransform;
+        var cfg = Common.UICustomDataHolder.Get(btn).data as Database.Cfgtransform;
         if (cfg == null) return;
         if (mInfo.m_curState == cfg.stateMax) return;
         Network.Messages.U2GS_UnlockState msg = new Network.Messages.U2GS_UnlockState();

@@ -305,31 +305,31 @@ public class GuardGoddessPanel : MaximizeBasePanel
     private string GetTexName(int i)
     {
         // Difficulties outside 1 to 4 fall back to the first texture.
-        string str = "Luna_Kind1";
+        string texName = "Luna_Kind1";
         switch (i)
         {
             case 1:
                 {
-                    str = "Luna_Kind1";
+                    texName = "Luna_Kind1";
                     break;
                 }
             case 2:
                 {
-                    str = "Luna_Night1";
+                    texName = "Luna_Night1";
                     break;
                 }
             case 3:
                 {
-                    str = "Luna_War1";
+                    texName = "Luna_War1";
                     break;
                 }
             case 4:
                 {
-                    str = "Luna_Wisdom1";
+                    texName = "Luna_Wisdom1";
                     break;
                 }
         }
-        return str;
+        return texName;
     }
     /// <summary>
     /// 难度文字
@@ -338,41 +338,41 @@ public class GuardGoddessPanel : MaximizeBasePanel
     /// <returns></returns>
     private string GetDiffStr(int i)
     {
-        string str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
+        string diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
         switch (i)
         {
             case 1:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
                     break;
                 }
             case 2:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_2);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_2);
                     break;
                 }
             case 3:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_3);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_3);
                     break;
                 }
             case 4:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_4);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_4);
                     break;
                 }
             case 5:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_5);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_5);
                     break;
                 }
             case 6:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_6);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_6);
                     break;
                 }
         }
-        return str;
+        return diffText;
     }
     /// <summary>
     /// Instantiates one item per configured difficulty from the template m_item, filling the shared

@@ -61,7 +61,7 @@ public class GuildDonateRecordPanel : UIScene
 
 	public void UpdateUI()
 	{
-		Transform item = null;
+		Transform row = null;
 
 		Transform parent = grid.transform;
 
@@ -80,14 +80,14 @@ public class GuildDonateRecordPanel : UIScene
 		for (int i = 0; i < mgr.loopTaskGetHistory.Count; i++)
 		{
 			info = mgr.loopTaskGetHistory[i];
-			item = parent.Find(i.ToString());
-			if (item == null)
+			row = parent.Find(i.ToString());
+			if (row == null)
 			{
-				item = NGUITools.AddChild(parent.gameObject,tmp).transform;
-				item.name = i.ToString();
+				row = NGUITools.AddChild(parent.gameObject,tmp).transform;
+				row.name = i.ToString();
 			}
 
-			item.gameObject.SetActive(true);
+			row.gameObject.SetActive(true);
 
 			// An entry whose sender is the local role counts as sent, and the row then shows the
 			// receiver; otherwise it shows the sender.
@@ -97,14 +97,14 @@ public class GuildDonateRecordPanel : UIScene
 			
 			// The row stores the other party's role ID so that a later avatar download can find it
 			// in OnPicDownloadHandler.
-			Common.UICustomDataHolder.Get(item.gameObject).data = roleID;
+			Common.UICustomDataHolder.Get(row.gameObject).data = roleID;
 			
-			InitHead(info.m_race, info.m_sex, (int)info.m_career, info.m_head, roleID, item.Find("head/icon").GetComponent<UISprite>(), item.Find("head/Texture").GetComponent<UITexture>());
+			InitHead(info.m_race, info.m_sex, (int)info.m_career, info.m_head, roleID, row.Find("head/icon").GetComponent<UISprite>(), row.Find("head/Texture").GetComponent<UITexture>());
 			
-			item.Find("lv/value").GetComponent<UILabel>().text = info.m_level.ToString();
-			item.Find("name").GetComponent<UILabel>().text = mgr.GetLoopTaskGetNameByID(roleID);
+			row.Find("lv/value").GetComponent<UILabel>().text = info.m_level.ToString();
+			row.Find("name").GetComponent<UILabel>().text = mgr.GetLoopTaskGetNameByID(roleID);
 
-			isPiece = item.Find("item/piece").gameObject;
+			isPiece = row.Find("item/piece").gameObject;
 
 			quality = 0;
 			iconName = "";
@@ -132,21 +132,21 @@ public class GuildDonateRecordPanel : UIScene
 			Goods.ItemInfo itemData = new Goods.ItemInfo();
 			itemData.m_id = (uint)info.m_history.m_itemID;
 			
-			GameObject itemBtn = item.Find("item").gameObject;
+			GameObject itemBtn = row.Find("item").gameObject;
 			UICustomDataHolder.Get(itemBtn).data = itemData;
 			
 			UIEventListener.Get(itemBtn).onClick = ClickItem;
 			itemBtn.GetComponent<UISprite>().spriteName = "Gridbak_"+quality;
 			
-			UIResourPath.SetAllIcon(resType, item.Find("item/icon").GetComponent<UISprite>(), iconName.ToString());
+			UIResourPath.SetAllIcon(resType, row.Find("item/icon").GetComponent<UISprite>(), iconName.ToString());
 			
-			item.Find("opType").GetComponent<UILabel>().text = isSend ? sendTip : getTip;
-			item.Find("opType/arrow").GetComponent<UISprite>().spriteName = isSend ? sendSprite : getSprite;
+			row.Find("opType").GetComponent<UILabel>().text = isSend ? sendTip : getTip;
+			row.Find("opType/arrow").GetComponent<UISprite>().spriteName = isSend ? sendSprite : getSprite;
 			
 			// The stored time is an offset in seconds from GameTime.beginAt; for example 3600
 			// gives beginAt plus one hour.
 			DateTime beginTime = GameTime.beginAt.AddSeconds(info.m_history.m_time);
-			item.Find("time").GetComponent<UILabel>().text = FriendsManager.GetLastOnlineTip(beginTime);
+			row.Find("time").GetComponent<UILabel>().text = FriendsManager.GetLastOnlineTip(beginTime);
 			
 		}
 
@@ -169,21 +169,21 @@ public class GuildDonateRecordPanel : UIScene
 		grid.Reposition();
 	}
 
-	void ClickItem(GameObject obj)
+	void ClickItem(GameObject icon)
 	{
-		Goods.GoodsInfoBase goodsInfo = UICustomDataHolder.Get(obj).data as Goods.GoodsInfoBase;
+		Goods.GoodsInfoBase goodsInfo = UICustomDataHolder.Get(icon).data as Goods.GoodsInfoBase;
 		if (goodsInfo != null)
 		{
 			if (goodsInfo.m_id < 30000)
 			{
-				Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)goodsInfo.m_id, obj);
+				Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)goodsInfo.m_id, icon);
 			}
 			else
 			{
 				Cfgequipment equipInfo = Cfgequipment.Get((int)goodsInfo.m_id);
 				if (equipInfo != null)
 				{
-					Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(equipInfo.ID, equipInfo.QualityType, false, obj);
+					Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(equipInfo.ID, equipInfo.QualityType, false, icon);
 				}
 			}
 		}
@@ -197,16 +197,16 @@ public class GuildDonateRecordPanel : UIScene
 	{
 		string uid = "";
 		ulong piID = 0;
-		Transform item = null;
+		Transform row = null;
 		for (int i = 0; i < grid.transform.childCount; i++)
 		{
-			item = grid.transform.Find(i.ToString());
+			row = grid.transform.Find(i.ToString());
 
-			if (item == null) continue;
+			if (row == null) continue;
 
 			// Rows without stored data give an empty string and are skipped before ulong.Parse is
 			// called.
-			uid = Convert.ToString(UICustomDataHolder.Get(item.gameObject).data);
+			uid = Convert.ToString(UICustomDataHolder.Get(row.gameObject).data);
 			if (string.IsNullOrEmpty(uid)) continue;
 
 			piID = ulong.Parse(uid);
@@ -214,8 +214,8 @@ public class GuildDonateRecordPanel : UIScene
 			if (id == piID)
 			{
 				Texture2D tex = RoleHeadPicManager.Instance.GetRoleHeadPic(piID);
-				UITexture headTex = item.Find("head/Texture").GetComponent<UITexture>();
-				GameObject icon = item.FindChild("head/icon").gameObject;
+				UITexture headTex = row.Find("head/Texture").GetComponent<UITexture>();
+				GameObject icon = row.FindChild("head/icon").gameObject;
 				if (tex != null && headTex != null)
 				{
 					icon.SetActive(false);

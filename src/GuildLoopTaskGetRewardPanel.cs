@@ -115,13 +115,13 @@ public class GuildLoopTaskGetRewardPanel : UIScene
 		rewardGrid.Reposition();
 	}
 
-	void ClickItem(GameObject obj)
+	void ClickItem(GameObject icon)
 	{
-		GoodsInfoBase _goodsInfo = Common.UICustomDataHolder.Get(obj).data as GoodsInfoBase;
+		GoodsInfoBase _goodsInfo = Common.UICustomDataHolder.Get(icon).data as GoodsInfoBase;
 		if (_goodsInfo != null)
 		{	
 			Singleton<BaseTips>.Instance.TipsPanelShow((int)_goodsInfo.m_id, 
-				obj, 
+				icon, 
 				true, 
 				null, 
 				null, 
