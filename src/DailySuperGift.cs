@@ -37,10 +37,10 @@ public class DailySuperGift : MonoBehaviour
             Transform row = grid.GetChild(i);
             int id;
             if (!int.TryParse(row.name, out id)) continue;
-            ActivityNum num = m_claims.Find(a => a.m_id == id);
+            ActivityNum claim = m_claims.Find(a => a.m_id == id);
             Transform label = row.Find("Count");
             UILabel l = label == null ? null : label.GetComponent<UILabel>();
-            if (l != null) l.text = (num == null ? 0 : (int)num.m_claimNum).ToString();
+            if (l != null) l.text = (claim == null ? 0 : (int)claim.m_claimNum).ToString();
         }
     }
 }

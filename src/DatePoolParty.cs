@@ -165,8 +165,8 @@ public class DatePoolParty : UIScene
             roleID = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.RoleID);
         }
         // Per-role key so the tutorial opens automatically only the first time each role enters.
-        int flag = UnityEngine.PlayerPrefs.GetInt(roleID + "DatePoolParty");
-        if (flag == 0)
+        int tutorialShown = UnityEngine.PlayerPrefs.GetInt(roleID + "DatePoolParty");
+        if (tutorialShown == 0)
         {
             UnityEngine.PlayerPrefs.SetInt(roleID + "DatePoolParty", 1);
             TheTutorialPanel.Open(_data);

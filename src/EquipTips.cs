@@ -731,14 +731,14 @@ public class EquipTips : UIScene
                     dispalyMode = recast.displaymode_3;
                     break;
             }
-            string str = "";
+            string valueText = "";
             // Mode 1 shows a percentage capped at the maximum; for example, 0.1234 becomes
             // "12.34%". Other modes show a rounded integer.
             if (dispalyMode == 1)
-                str = value >= recastInfoExt[i].m_propValMax ? recastInfoExt[i].m_propValMax.ToString("0.00%") : value.ToString("0.00%");
+                valueText = value >= recastInfoExt[i].m_propValMax ? recastInfoExt[i].m_propValMax.ToString("0.00%") : value.ToString("0.00%");
             else
-                str = value >= recastInfoExt[i].m_propValMax ? recastInfoExt[i].m_propValMax.ToString("0") : value.ToString("0");
-            attrItemObj.transform.FindChild("Value").GetComponent<UILabel>().text = "+" + str;
+                valueText = value >= recastInfoExt[i].m_propValMax ? recastInfoExt[i].m_propValMax.ToString("0") : value.ToString("0");
+            attrItemObj.transform.FindChild("Value").GetComponent<UILabel>().text = "+" + valueText;
             attrItemObj.transform.FindChild("Value").GetComponent<UILabel>().color = Color.white;
             attrItemObj.transform.FindChild("Value2").GetComponent<UILabel>().text = "MAX";
             attrItemObj.transform.FindChild("Value2").GetComponent<UILabel>().color = Color.white;
@@ -752,8 +752,8 @@ public class EquipTips : UIScene
         // Stars change sprite every 5 levels, and the remainder counts the lit stars. For example,
         // level 7 is tier 1 with 2 stars lit, and level 10 is tier 1 with all 5 lit. For level 0,
         // integer division gives tier 0 with no stars lit, so stars must hold at least 5 sprites.
-        int num = (lv - 1) / 5;
-        string str = "SmallStar_" + num;
+        int tier = (lv - 1) / 5;
+        string starSprite = "SmallStar_" + tier;
         for (int i = 0; i < stars.Length; i++)
         {
             stars[i].spriteName = "PetStar_Base";
@@ -770,7 +770,7 @@ public class EquipTips : UIScene
         }
         for (int i = 0; i < max; i++)
         {
-            stars[i].spriteName = str;
+            stars[i].spriteName = starSprite;
         }
     }
 
@@ -796,7 +796,7 @@ public class EquipTips : UIScene
         CfgbattlePropInfo info = CfgbattlePropInfo.Get(key);
         if (info != null)
         {
-            string str = info.desc;
+            string propName = info.desc;
             // Propclass 0 applies to every class. A stat meant for another class is greyed out.
             if (info.Propclass != 0 && info.Propclass != ItemCheck.GetCareer)
             {
@@ -846,7 +846,7 @@ public class EquipTips : UIScene
                     }
                     break;
             }
-            SetInfoValue(str, description, color, type == 4);
+            SetInfoValue(propName, description, color, type == 4);
         }
     }
 
@@ -905,8 +905,8 @@ public class EquipTips : UIScene
         for(int i = 0; i < propertyCount[0]; i++)
         {
 
-            string str = TextManager.GetText_S(TextDef.common_random_prompt);
-            SetInfoValue(string.Format(str, i + 1), string.Empty, Color.green, false);
+            string format = TextManager.GetText_S(TextDef.common_random_prompt);
+            SetInfoValue(string.Format(format, i + 1), string.Empty, Color.green, false);
         }
     }
 

@@ -120,10 +120,10 @@ public class ExMethodForCinema
 			}
 
 			//fashion
-			var flag = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.FashionFlag);
+			var fashionFlag = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.FashionFlag);
 			// Bit 0 of FashionFlag set means the fashion outfit is skipped and the base equipment
 			// look is kept.
-			if ((flag & 0x01) == 0)
+			if ((fashionFlag & 0x01) == 0)
 				sk.SetFashion(PelnoTra.LPersistentData.localPlayer.GetProp_FashionList());
 		}
         

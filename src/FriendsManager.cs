@@ -2559,15 +2559,15 @@ public class FriendsManager : Singleton<FriendsManager>
 
 		Texture2D _headTex = Friends.RoleHeadPicManager.Instance.GetRoleHeadPic (PelnoTra.LPersistentData.lpRoleId, needReq: true);
 		if (_headTex == null) {
-			UISprite item = UISpriteEx.CreateTemUISprite ();
+			UISprite headSprite = UISpriteEx.CreateTemUISprite ();
 			Texture2D tex = new Texture2D (100, 100);
 			RenderTexture tempRT = null;
-			PlayerCareer.SetHeadIcon((int)(player.GetProp_Race()), (int)(player.GetProp_Sex()), (int)(player.GetProp_Career()), player.GetProp_BaseHead(), item);
-			tempRT = UISpriteEx.CreateRTfromSpriteSize (item);
-			UISpriteEx.Convert2Texture (item, tempRT);
+			PlayerCareer.SetHeadIcon((int)(player.GetProp_Race()), (int)(player.GetProp_Sex()), (int)(player.GetProp_Career()), player.GetProp_BaseHead(), headSprite);
+			tempRT = UISpriteEx.CreateRTfromSpriteSize (headSprite);
+			UISpriteEx.Convert2Texture (headSprite, tempRT);
 			UITextureEx.CopyRT2Tex2D (tempRT, tex);
 			_headTex = tex;
-			UnityEngine.Object.Destroy(item.gameObject);
+			UnityEngine.Object.Destroy(headSprite.gameObject);
 		}
 		Debug.LogError ("自己GetSelfLocation" + AMapPlugin.Interface.GetSelfLocation ());
 		AMapPlugin.Interface.CreateMarker(player.code,player.GetProp_Name(), true, true, player.GetProp_Sex() == (int)Sex.Male, player.GetProp_Level(), 0, AMapPlugin.Interface.GetSelfLocation(), _headTex);

@@ -99,8 +99,8 @@ public class GuildDonateMsgPanel : UIScene
         }
         // Counts the bag as items when an item config was found, and as equipment otherwise.
         int haveCount = cfgItem != null ? BackpackInfoManager.Instance.GetItemCountInBag(itemID) : BackpackInfoManager.Instance.GetEquipCountInBag(itemID);
-        string str = "[A6A6A6FF]" + TextManager.GetText_S(TextDef.guild_claim_string4) + "[-]";
-        text.text = string.Format(str, itemName, haveCount, needCount);
+        string format = "[A6A6A6FF]" + TextManager.GetText_S(TextDef.guild_claim_string4) + "[-]";
+        text.text = string.Format(format, itemName, haveCount, needCount);
     }
 
     private void ClickGetBtn(GameObject obj)
