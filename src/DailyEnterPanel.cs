@@ -82,7 +82,7 @@ public class HistoryArenaRank : MonoBehaviour
                     m_rankInfoLab[0].text = GameTime.GetTimeYMD(GameTime.GetDataTimeBySerTime(temp.m_time));
                     m_rankInfoLab[1].text = temp.m_name;
                     m_rankInfoLab[2].text = Database.Cfgserverstrings.ParseNotice(temp.m_servername);
-                    m_rankInfoLab[3].text = Goods.GoodsValue.GetEquipCareer((int)temp.m_career);
+                    m_rankInfoLab[3].text = Goods.GoodsValue.GetEquipCareer(temp.m_career);
                     m_rankInfoLab[4].text = temp.m_force.ToString();
                     m_rankInfoLab[5].text = temp.m_arenaVal.ToString();
 
@@ -710,7 +710,7 @@ public class DailyEnterPanel : MaximizeBasePanel
         // captured by the click handler.
         CfgindexFunction indexFunctionCfg = CfgindexFunction.Get(GameUtil.GetLocalPlayer().GetProp_Level());
         // Progress fraction of today's experience toward its upper limit.
-        Bottom2.FindChild("Exp/Slider").GetComponent<UISlider>().value = (float)Singleton<DailyManager>.Instance.GotExpValue / (float)Singleton<DailyManager>.Instance.GotExpUpperLimit;
+        Bottom2.FindChild("Exp/Slider").GetComponent<UISlider>().value = (float)Singleton<DailyManager>.Instance.GotExpValue / Singleton<DailyManager>.Instance.GotExpUpperLimit;
         Bottom2.FindChild("Exp/Slider/value").GetComponent<UILabel>().text = string.Format("{0}/{1}", Singleton<DailyManager>.Instance.GotExpValue, Singleton<DailyManager>.Instance.GotExpUpperLimit);
         Bottom2.FindChild("Map/Mapname").GetComponent<UILabel>().text = indexFunctionCfg.map_name;
         Bottom2.FindChild("Hint").GetComponent<UILabel>().text = Locale.TextManager.GetText_S(Locale.TextDef.field_reminder);

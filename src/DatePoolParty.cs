@@ -121,7 +121,7 @@ public class DatePoolParty : UIScene
 
         m_beginTime = rootTransform.Find("Anchor/beginTime");
         m_beginTime.gameObject.SetActive(false);
-        m_beginCountdownSp = (UISprite)m_beginTime.Find("beginCountdown").GetComponent<UISprite>();
+        m_beginCountdownSp = m_beginTime.Find("beginCountdown").GetComponent<UISprite>();
         BoxCollider bc = CommonHelper.UIHelps.CreateMaskCollider(CommonHelper.UIHelps.GetGameObject(m_beginTime, "Bg"));
         if (bc != null)
             bc.enabled = true;
@@ -135,7 +135,7 @@ public class DatePoolParty : UIScene
 
 
         m_comboGr = rootTransform.Find("Anchor/BattleInfo/comboGr/");
-        m_combofilled = (UISprite)m_comboGr.FindChild("combofilled").GetComponent<UISprite>();
+        m_combofilled = m_comboGr.FindChild("combofilled").GetComponent<UISprite>();
         m_comboGr.gameObject.SetActive(false);
 
         m_txtNoReward = rootTransform.Find("Anchor/missTextInfo/Offset/txtNoReward").GetComponent<UILabel>();

@@ -670,7 +670,7 @@ public class DatePushBoxPanel : UIScene
         m_curScore = score;
         m_curIntegral.text = score.ToString();
         // A score above m_scoreMax gives a value over 1; a zero m_scoreMax gives infinity or NaN.
-        m_pressbar.value = (float)score / (float)m_scoreMax;
+        m_pressbar.value = (float)score / m_scoreMax;
 
         if(m_EnterCount > m_MaxNum)
         {

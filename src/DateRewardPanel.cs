@@ -31,7 +31,7 @@ public class DateRewardPanel : UIScene
         DateRewardPanel session = UIManager.Instance.FindUISceneByType<DateRewardPanel>();
         if (session == null)
         {
-            session = UIManager.Instance.OpenScene<DateRewardPanel>("UI/Panel/DateUndergroundCity/DateRewardPanel") as DateRewardPanel;
+            session = UIManager.Instance.OpenScene<DateRewardPanel>("UI/Panel/DateUndergroundCity/DateRewardPanel");
 
 
         }

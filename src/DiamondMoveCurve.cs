@@ -44,8 +44,8 @@ public class DiamondMoveCurve : MonoBehaviour
         m_endPos = m_endObj.transform.position;
         Vector3 up = m_startPos + new Vector3(dirVec.x * Radius * Radius_up, dirVec.y * Radius * Radius_up);
 
-        allCurves.Add(new ComplexCurve(0.5f, m_startPos, (UnityEngine.Vector3)up, ComplexCurve.iTweenType.easeOutCubic, ComplexCurve.iTweenType.easeInCubic));
-        allCurves.Add(new ComplexCurve(0.5f, (Vector3)up, m_endPos, ComplexCurve.iTweenType.easeOutCubic, ComplexCurve.iTweenType.easeInCubic));
+        allCurves.Add(new ComplexCurve(0.5f, m_startPos, up, ComplexCurve.iTweenType.easeOutCubic, ComplexCurve.iTweenType.easeInCubic));
+        allCurves.Add(new ComplexCurve(0.5f, up, m_endPos, ComplexCurve.iTweenType.easeOutCubic, ComplexCurve.iTweenType.easeInCubic));
 
         // The moving object is a copy made by AchievementPanel; Begin assumes that panel is open.
         this.m_newDia = achiPanel.CopyDiamondGameObject(m_startPos);

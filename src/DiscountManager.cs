@@ -190,22 +190,22 @@ public class DiscountManager : Singleton<DiscountManager> {
                 goodsInfo.items = new List<ItemInfo>();
                 // Always five slots per goods, copied as sent, so award popups built from this
                 // list show every slot.
-                goodsInfo.items.Add(new ItemInfo((int)msg.m_goodsListInfo[i].m_item1_id, (int)msg.m_goodsListInfo[i].m_item1_num));
-                goodsInfo.items.Add(new ItemInfo((int)msg.m_goodsListInfo[i].m_item2_id, (int)msg.m_goodsListInfo[i].m_item2_num));
-                goodsInfo.items.Add(new ItemInfo((int)msg.m_goodsListInfo[i].m_item3_id, (int)msg.m_goodsListInfo[i].m_item3_num));
-                goodsInfo.items.Add(new ItemInfo((int)msg.m_goodsListInfo[i].m_item4_id, (int)msg.m_goodsListInfo[i].m_item4_num));
-                goodsInfo.items.Add(new ItemInfo((int)msg.m_goodsListInfo[i].m_item5_id, (int)msg.m_goodsListInfo[i].m_item5_num));
+                goodsInfo.items.Add(new ItemInfo(msg.m_goodsListInfo[i].m_item1_id, msg.m_goodsListInfo[i].m_item1_num));
+                goodsInfo.items.Add(new ItemInfo(msg.m_goodsListInfo[i].m_item2_id, msg.m_goodsListInfo[i].m_item2_num));
+                goodsInfo.items.Add(new ItemInfo(msg.m_goodsListInfo[i].m_item3_id, msg.m_goodsListInfo[i].m_item3_num));
+                goodsInfo.items.Add(new ItemInfo(msg.m_goodsListInfo[i].m_item4_id, msg.m_goodsListInfo[i].m_item4_num));
+                goodsInfo.items.Add(new ItemInfo(msg.m_goodsListInfo[i].m_item5_id, msg.m_goodsListInfo[i].m_item5_num));
 
                 goodsInfo.discounts = new List<DiscountInfo>();
-                goodsInfo.discounts.Add(new DiscountInfo((int)msg.m_goodsListInfo[i].m_rebate1_price, 
+                goodsInfo.discounts.Add(new DiscountInfo(msg.m_goodsListInfo[i].m_rebate1_price, 
                     (ulong)msg.m_goodsListInfo[i].m_rebate1_num));
-                goodsInfo.discounts.Add(new DiscountInfo((int)msg.m_goodsListInfo[i].m_rebate2_price, 
+                goodsInfo.discounts.Add(new DiscountInfo(msg.m_goodsListInfo[i].m_rebate2_price, 
                     (ulong)msg.m_goodsListInfo[i].m_rebate2_num));
-                goodsInfo.discounts.Add(new DiscountInfo((int)msg.m_goodsListInfo[i].m_rebate3_price, 
+                goodsInfo.discounts.Add(new DiscountInfo(msg.m_goodsListInfo[i].m_rebate3_price, 
                     (ulong)msg.m_goodsListInfo[i].m_rebate3_num));
-                goodsInfo.discounts.Add(new DiscountInfo((int)msg.m_goodsListInfo[i].m_rebate4_price, 
+                goodsInfo.discounts.Add(new DiscountInfo(msg.m_goodsListInfo[i].m_rebate4_price, 
                     (ulong)msg.m_goodsListInfo[i].m_rebate4_num));
-                goodsInfo.discounts.Add(new DiscountInfo((int)msg.m_goodsListInfo[i].m_rebate5_price, 
+                goodsInfo.discounts.Add(new DiscountInfo(msg.m_goodsListInfo[i].m_rebate5_price, 
                     (ulong)msg.m_goodsListInfo[i].m_rebate5_num));
 
                 goodsInfo.tottleBuyCount = msg.m_goodsListInfo[i].m_buy_count;
@@ -229,16 +229,16 @@ public class DiscountManager : Singleton<DiscountManager> {
                 info.id = msg.m_rewardListInfo[i].m_id;
                 info.score = msg.m_rewardListInfo[i].m_score;
                 info.awards = new List<ItemInfo>();
-                info.awards.Add(new ItemInfo((int)msg.m_rewardListInfo[i].m_reward1_id,
-                    (int)msg.m_rewardListInfo[i].m_reward1_num));
-                info.awards.Add(new ItemInfo((int)msg.m_rewardListInfo[i].m_reward2_id,
-                    (int)msg.m_rewardListInfo[i].m_reward2_num));
-                info.awards.Add(new ItemInfo((int)msg.m_rewardListInfo[i].m_reward3_id,
-                    (int)msg.m_rewardListInfo[i].m_reward3_num));
-                info.awards.Add(new ItemInfo((int)msg.m_rewardListInfo[i].m_reward4_id,
-                    (int)msg.m_rewardListInfo[i].m_reward4_num));
-                info.awards.Add(new ItemInfo((int)msg.m_rewardListInfo[i].m_reward5_id,
-                    (int)msg.m_rewardListInfo[i].m_reward5_num));
+                info.awards.Add(new ItemInfo(msg.m_rewardListInfo[i].m_reward1_id,
+                    msg.m_rewardListInfo[i].m_reward1_num));
+                info.awards.Add(new ItemInfo(msg.m_rewardListInfo[i].m_reward2_id,
+                    msg.m_rewardListInfo[i].m_reward2_num));
+                info.awards.Add(new ItemInfo(msg.m_rewardListInfo[i].m_reward3_id,
+                    msg.m_rewardListInfo[i].m_reward3_num));
+                info.awards.Add(new ItemInfo(msg.m_rewardListInfo[i].m_reward4_id,
+                    msg.m_rewardListInfo[i].m_reward4_num));
+                info.awards.Add(new ItemInfo(msg.m_rewardListInfo[i].m_reward5_id,
+                    msg.m_rewardListInfo[i].m_reward5_num));
                 scoreAwards.Add(info);
             }
         }
@@ -285,7 +285,7 @@ public class DiscountManager : Singleton<DiscountManager> {
                     {
                         // Remaining purchases equal the limit minus the player's bought count,
                         // floored at 0 so an over-count never goes negative.
-                        groupBuyInfos[j].leftBuyCount = groupBuyInfos[j].goodsInfo.m_collect_num > msg.m_goodsPersonalListInfo[i].m_count ? (int)(groupBuyInfos[j].goodsInfo.m_collect_num - msg.m_goodsPersonalListInfo[i].m_count) : 0;
+                        groupBuyInfos[j].leftBuyCount = groupBuyInfos[j].goodsInfo.m_collect_num > msg.m_goodsPersonalListInfo[i].m_count ? groupBuyInfos[j].goodsInfo.m_collect_num - msg.m_goodsPersonalListInfo[i].m_count : 0;
                     }
                 }
             }
@@ -380,7 +380,7 @@ public class DiscountManager : Singleton<DiscountManager> {
         RolePropertyComponent dataComp = LPersistentData.props;
         // Locked diamonds are taken off the local balance right away, and the balance is floored
         // at 0.
-        int diamond = dataComp.GetBaseProp<int>(RolebaseAttribute.Diamond) - (int)msg.m_lockDiamond;
+        int diamond = dataComp.GetBaseProp<int>(RolebaseAttribute.Diamond) - msg.m_lockDiamond;
         dataComp.SetBaseProp(RolebaseAttribute.Diamond, diamond < 0 ? 0 : diamond);
 
         tottalScore = msg.m_scoreNew;
@@ -417,7 +417,7 @@ public class DiscountManager : Singleton<DiscountManager> {
                 if (groupBuyInfos[i].id == msg.m_id)
                 {
                     // Purchased quantity is subtracted from the remaining count, floored at 0.
-                    groupBuyInfos[i].leftBuyCount = groupBuyInfos[i].leftBuyCount >= msg.m_goodsNum ? groupBuyInfos[i].leftBuyCount - (int)msg.m_goodsNum : 0;
+                    groupBuyInfos[i].leftBuyCount = groupBuyInfos[i].leftBuyCount >= msg.m_goodsNum ? groupBuyInfos[i].leftBuyCount - msg.m_goodsNum : 0;
                     for (int j = 0; j < groupBuyInfos[i].items.Count; j++)
                     {
                         award = new AwardPanel.Award(groupBuyInfos[i].items[j].id, groupBuyInfos[i].items[j].num);

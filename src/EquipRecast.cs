@@ -247,7 +247,7 @@ public class EquipRecast : MonoBehaviour
 		}
 		// The value was clamped to the last (highest) threshold above, so the bar never goes past
 		// 1.
-		m_equipRecastProgress.value = (float)m_curRecastVal / (float)(uint)maxRecastVal;
+		m_equipRecastProgress.value = (float)m_curRecastVal / (uint)maxRecastVal;
 		m_equipRecastProgressLabel.text = m_curRecastVal >= maxRecastVal ? 
 										  maxRecastVal + " (" + Locale.TextManager.GetText_S(Locale.TextDef.godWeapon_upmax) + ")" :
 										  m_curRecastVal + "/" + maxRecastVal;
@@ -277,7 +277,7 @@ public class EquipRecast : MonoBehaviour
 			}
 			
 			UIProgressBar propTimers = propItem.Find("Change").GetComponent<UIProgressBar>();
-			propTimers.value = (float)(curPropVal) / (float)curPropInfo[i].m_propValMax;  
+			propTimers.value = (float)(curPropVal) / curPropInfo[i].m_propValMax;  
 			
 			propItem.Find("ProgressLabel").GetComponent<UILabel>().text = curPropVal >= curPropInfo[i].m_propValMax ? 
 																		  curPropInfo[i].m_propValMax + " (" + Locale.TextManager.GetText_S(Locale.TextDef.godWeapon_upmax) + ")" :

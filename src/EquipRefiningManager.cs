@@ -94,7 +94,7 @@ public class EquipRefiningManager : Singleton<EquipRefiningManager>
                     // EquipRefineLevelWeaponType. For example, type 3 maps to
                     // EquipRefineLevelWeaponType + 3.
                     RolebaseAttribute roleProp = RolebaseAttribute.EquipRefineLevelWeaponType + m_equipRefines[i].m_type;
-                    LPersistentData.props.SetBaseProp(roleProp, (int)m_equipRefines[i].m_level);
+                    LPersistentData.props.SetBaseProp(roleProp, m_equipRefines[i].m_level);
                 }
             }
             else

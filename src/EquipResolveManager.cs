@@ -54,7 +54,7 @@ public class EquipResolveManager : Singleton<EquipResolveManager>
             return 0;
         }
         ExchangeResource offer = m_exchange.Find(e => e.m_id == info.id);
-        int limit = offer == null ? 0 : (int)offer.m_limit;
+        int limit = offer == null ? 0 : offer.m_limit;
         if (limit <= 0)
         {
             return 1;

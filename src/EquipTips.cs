@@ -616,11 +616,11 @@ public class EquipTips : UIScene
         List<Cfgitem> cfgItemList = new List<Cfgitem>();
         for (int j = 0; j < gemInfoList.Count; j++)
         {
-            Cfgitem cfgItem = Cfgitem.GetFromDict((int)gemInfoList[j].m_info.m_gemID);
+            Cfgitem cfgItem = Cfgitem.GetFromDict(gemInfoList[j].m_info.m_gemID);
             if (cfgItem != null)
             {
                 cfgItemList.Add(cfgItem);
-                Singleton<InlayGemManager>.Instance.Getproperty((int)(gemInfoList[j].m_info.m_gemID), out gemName, out gemValue, out colorIndex);
+                Singleton<InlayGemManager>.Instance.Getproperty(gemInfoList[j].m_info.m_gemID, out gemName, out gemValue, out colorIndex);
 
                 GameObject attrItem = NGUITools.AddChild(m_baseAttribute, m_baseInfo);
                 cloneObj.Add(attrItem);

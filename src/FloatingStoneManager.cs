@@ -141,7 +141,7 @@ public class FloatingStoneManager : Singleton<FloatingStoneManager>
         {
             return;
         }
-        m_curClue= (int)msg.m_lastcluesID;
+        m_curClue= msg.m_lastcluesID;
         // The first condition in the message decides the current piece and stone, so an empty
         // condition list cannot be handled here.
         if (Database.CfgFloatingClue.Get((int)msg.m_condList[0].m_cluesID) == null)
@@ -380,7 +380,7 @@ public class FloatingStoneManager : Singleton<FloatingStoneManager>
                 if (msg.m_reward.m_pieceID == m_rewardList[i].m_pieceID)
                 {
                     m_rewardList[i] = msg.m_reward;
-                    var piece = Database.CfgFloatingPiece.Get((int)msg.m_reward.m_pieceID);
+                    var piece = Database.CfgFloatingPiece.Get(msg.m_reward.m_pieceID);
                     if (piece == null || piece.piecereward == null || piece.piecereward.Length <= 0)
                     {
                         break;

@@ -452,11 +452,11 @@ public class ForServantRewardPanel : UIScene {
         bool ret = lotteryItem.m_itemId < 30000;
         if (ret)
         {
-           cfg = Database.Cfgitem.GetFromDict((int)lotteryItem.m_itemId);
+           cfg = Database.Cfgitem.GetFromDict(lotteryItem.m_itemId);
         }
         if (ret && cfg != null)
         {
-            goodGrid = GoodGrid.Create(cfg, (int)lotteryItem.m_itemNumber);
+            goodGrid = GoodGrid.Create(cfg, lotteryItem.m_itemNumber);
         }
         
         if (goodGrid == null)
@@ -482,7 +482,7 @@ public class ForServantRewardPanel : UIScene {
         goodGrid.gameObject.layer = itemTran.gameObject.layer;
 
         //如果物品是servant，那么取到战姬配置表，做字段判断。 如果Is_flash大于0 做相关表现
-        Database.Cfgdivine cfgdivine = Database.Cfgdivine.GetEx((int)lotteryItem.m_pondID, (int)lotteryItem.m_onlyID);
+        Database.Cfgdivine cfgdivine = Database.Cfgdivine.GetEx(lotteryItem.m_pondID, lotteryItem.m_onlyID);
         // This branch runs only for non-reward display. Owned servants get a copied Num label
         // offset 32 to the right and a greyed icon.
         if ((lotteryItem.m_roleID > 0) && isReward == false)
@@ -528,7 +528,7 @@ public class ForServantRewardPanel : UIScene {
                     prefab.transform.localScale = Vector3.one;
                     prefab.transform.localRotation = Quaternion.identity;
                     UITexture[] tex = prefab.transform.GetComponentsInChildren<UITexture>(true);
-                    for (int i = 0; i < (int)tex.Length; i++)
+                    for (int i = 0; i < tex.Length; i++)
                     {
                         tex[i].depth = 13;
                     }

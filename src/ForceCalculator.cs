@@ -23,7 +23,7 @@ public class ForceCalculator {
                 var infos = equip.info;
                 for (int i = 0; i < infos.Count; ++i)
                 {
-                    force += (float)infos[i].m_propValue * cfg.GetAddProps(infos[i].m_propKey);
+                    force += infos[i].m_propValue * cfg.GetAddProps(infos[i].m_propKey);
                 }
             }
         }

@@ -2562,7 +2562,7 @@ public class FriendsManager : Singleton<FriendsManager>
 			UISprite headSprite = UISpriteEx.CreateTemUISprite ();
 			Texture2D tex = new Texture2D (100, 100);
 			RenderTexture tempRT = null;
-			PlayerCareer.SetHeadIcon((int)(player.GetProp_Race()), (int)(player.GetProp_Sex()), (int)(player.GetProp_Career()), player.GetProp_BaseHead(), headSprite);
+			PlayerCareer.SetHeadIcon(player.GetProp_Race(), player.GetProp_Sex(), (int)(player.GetProp_Career()), player.GetProp_BaseHead(), headSprite);
 			tempRT = UISpriteEx.CreateRTfromSpriteSize (headSprite);
 			UISpriteEx.Convert2Texture (headSprite, tempRT);
 			UITextureEx.CopyRT2Tex2D (tempRT, tex);

@@ -131,7 +131,7 @@ public class FurnitureInteractionPanel : UIScene
             m_fakeTime = isInit ? Singleton<Daily.DailyManager>.Instance.GetDailyCounter(Daily.TDailyCounter.DailyType_HomeSleep_AllTime) : m_fakeTime + 5;
             int maxNum = cfgSleep.maxmin * cfgSleep.rate;
             int currNum = m_fakeTime * cfgSleep.rate;
-            float value = ((float)currNum) / ((float)maxNum);
+            float value = ((float)currNum) / maxNum;
             if (currNum < maxNum)
             {
                 m_progressBar.value = value;

@@ -337,7 +337,7 @@ public class GameScene : IGameScene
     {
         string strTipsError;
         int promptPos;
-        if (GameLogic.ErrorCode.GetCodeDesc((int)msg.m_errorCode, out strTipsError, out promptPos))
+        if (GameLogic.ErrorCode.GetCodeDesc(msg.m_errorCode, out strTipsError, out promptPos))
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, strTipsError);
     }
     /// <summary>

@@ -230,7 +230,7 @@ public class GameSettingData : Singleton<GameSettingData>
             BitVariantInfo info = list[i];
             if (info != null)
             {
-                m_bitData[(uint)info.m_bitIndex] = info.m_bitValue;
+                m_bitData[info.m_bitIndex] = info.m_bitValue;
                 Game.Sig.Setting.emit_RecvSettingInfoEX((GameSettingType)info.m_bitIndex);
             }
         }

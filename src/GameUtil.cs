@@ -198,7 +198,7 @@ public static class GameUtil
         int body = lp.props.GetBaseProp<int>(RolebaseAttribute.Breastplate);
         int wing = lp.props.GetBaseProp<int>(RolebaseAttribute.WingLevel);
         int head = lp.props.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
-        role = new PlayerSkinUI((int)lp.GetProp_Race(), (int)lp.GetProp_Sex(), (int)lp.GetProp_Career(), head, weapon, body, wing,
+        role = new PlayerSkinUI(lp.GetProp_Race(), lp.GetProp_Sex(), (int)lp.GetProp_Career(), head, weapon, body, wing,
             isUI ? UniScene.LayerUtils.UIRole : 0);
     }
 
@@ -217,7 +217,7 @@ public static class GameUtil
         {
             return;
         }
-        role = new PlayerSkinUI((int)lp.GetProp_Race(), (int)lp.GetProp_Sex(), (int)lp.GetProp_Career(), head, equips,
+        role = new PlayerSkinUI(lp.GetProp_Race(), lp.GetProp_Sex(), (int)lp.GetProp_Career(), head, equips,
             new List<ushort>(), new List<Network.Messages.refineLevel>(), wingStage, UniScene.LayerUtils.UIRole);
     }
     #endregion

@@ -290,7 +290,7 @@ public class GoddessRefindRespanel : UIScene
             {
                 // For ac_id 12 the cost scales with the remaining count and is rounded up: 3 of 4
                 // times at 10 diamonds gives ceil(7.5) = 8.
-                _cost.text = ((int)Math.Ceiling((float)info.m_number / (float)res.max_times * res.use_diamond)).ToString();
+                _cost.text = ((int)Math.Ceiling((float)info.m_number / res.max_times * res.use_diamond)).ToString();
             }
             else
             {
@@ -404,7 +404,7 @@ public class GoddessRefindRespanel : UIScene
                 {
                     // Same cost rule as the row label, so the confirm text matches the price
                     // shown.
-                    consumeValue = (int)Math.Ceiling((float)info1.m_number / (float)data.max_times * data.use_diamond);
+                    consumeValue = (int)Math.Ceiling((float)info1.m_number / data.max_times * data.use_diamond);
                 }
                 else
                 {

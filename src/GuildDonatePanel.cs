@@ -136,7 +136,7 @@ public class GuildDonatePanel : UIScene
             tmpTf.Find("process/num").GetComponent<UILabel>().text = string.Concat(data.m_itemM, "/", data.m_itemN);
             // Shows the fraction donated, so 3 of 10 gives 0.3. A target of zero gives a
             // non-finite value.
-            tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)data.m_itemM / (float)data.m_itemN;
+            tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)data.m_itemM / data.m_itemN;
             GameObject btn = tmpTf.Find("contributeBtn").gameObject;
             UILabel tips = tmpTf.Find("tips").GetComponent<UILabel>();
             // With or without the give flag, the donate button appears only when the player holds
@@ -244,7 +244,7 @@ public class GuildDonatePanel : UIScene
         int _haveCount = BackpackInfoManager.Instance.GetItemCountInBag((int)mgr.myLoopTask_Get.m_itemID);
         tmpTf.Find("haveCount/value").GetComponent<UILabel>().text = _haveCount.ToString();
         tmpTf.Find("process/num").GetComponent<UILabel>().text = string.Concat(mgr.myLoopTask_Get.m_itemM, "/", mgr.myLoopTask_Get.m_itemN);
-        tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)mgr.myLoopTask_Get.m_itemM / (float)mgr.myLoopTask_Get.m_itemN;
+        tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)mgr.myLoopTask_Get.m_itemM / mgr.myLoopTask_Get.m_itemN;
         UILabel tips = tmpTf.Find("tips").GetComponent<UILabel>();
         tips.text = "";
         if (mgr.myLoopTask_Get.m_itemM >= mgr.myLoopTask_Get.m_itemN)
@@ -313,7 +313,7 @@ public class GuildDonatePanel : UIScene
     {
         // Always sets the class icon first, so it serves as the fallback when no downloaded
         // picture is cached.
-        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, icon);
+        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, icon);
         var headPic = RoleHeadPicManager.Instance.GetRoleHeadPic(info.m_roleID, true, true);
         if (headPic != null)
         {

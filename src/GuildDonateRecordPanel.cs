@@ -99,7 +99,7 @@ public class GuildDonateRecordPanel : UIScene
 			// in OnPicDownloadHandler.
 			Common.UICustomDataHolder.Get(row.gameObject).data = roleID;
 			
-			InitHead(info.m_race, info.m_sex, (int)info.m_career, info.m_head, roleID, row.Find("head/icon").GetComponent<UISprite>(), row.Find("head/Texture").GetComponent<UITexture>());
+			InitHead(info.m_race, info.m_sex, info.m_career, info.m_head, roleID, row.Find("head/icon").GetComponent<UISprite>(), row.Find("head/Texture").GetComponent<UITexture>());
 			
 			row.Find("lv/value").GetComponent<UILabel>().text = info.m_level.ToString();
 			row.Find("name").GetComponent<UILabel>().text = mgr.GetLoopTaskGetNameByID(roleID);
