@@ -147,9 +147,9 @@ public class DateUndergroundCity : MaximizeBasePanel
 				// Registers this panel with DailyManager before sending the purchase request;
 				// OnDisable clears it again.
 				Singleton<DailyManager>.Instance.currentDateUndergroundCity = this;
-				var u2GS_buy_action_count = new U2GS_buy_action_count();
-				u2GS_buy_action_count.m_copyMapID = (ushort) mp.id;
-				Networker.Instance.SendMessage(u2GS_buy_action_count);
+				var request = new U2GS_buy_action_count();
+				request.m_copyMapID = (ushort) mp.id;
+				Networker.Instance.SendMessage(request);
 			};
 			message = string.Format(TextManager.GetText_S(TextDef.daily_timesbuy), mCost, left);
 		}

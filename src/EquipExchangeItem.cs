@@ -363,11 +363,11 @@ public class EquipExchangeItem : MonoBehaviour
         // Requires stock left and the player's level, matching the grey tint set in AddButton.
         if (curInfo != null && curInfo.maxNum > 0 && ItemCheck.GetLevel >= curInfo.limitLevel)
         {
-            U2GS_ResourceExchange uS2GS_ResourceExchange = new U2GS_ResourceExchange();
+            U2GS_ResourceExchange request = new U2GS_ResourceExchange();
             // Quantity is narrowed to ushort; it is at most maxNum after ShowNum.
-            uS2GS_ResourceExchange.m_itemCount = (ushort)curInfo.curNum;
-            uS2GS_ResourceExchange.m_id = curInfo.uid;
-            Networker.Instance.SendMessage(uS2GS_ResourceExchange);
+            request.m_itemCount = (ushort)curInfo.curNum;
+            request.m_id = curInfo.uid;
+            Networker.Instance.SendMessage(request);
         }
         else
         {

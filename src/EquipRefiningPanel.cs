@@ -216,9 +216,9 @@ public class EquipRefiningPanel : UIScene
         // and the player is sent to the place where it can be obtained.
         if (this.materialNoEnoughId == 0)
         {
-            U2GS_EquipRefine u2GS_EquipRefine = new U2GS_EquipRefine();
-            u2GS_EquipRefine.m_type = (byte)this.currentType;
-            Networker.Instance.SendMessage(u2GS_EquipRefine);
+            U2GS_EquipRefine request = new U2GS_EquipRefine();
+            request.m_type = (byte)this.currentType;
+            Networker.Instance.SendMessage(request);
         }
         else
         {

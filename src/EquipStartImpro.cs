@@ -514,8 +514,7 @@ public class EquipStartImpro : UIScene
         // The template is numbered before cloning so the copy carries its own index; e.g. with 3
         // rows already, the new row shows "4.".
         allBonusItemIndex.text = string.Format("{0}.", index + 1);
-        UnityEngine.GameObject newObj = NGUITools.AddChild(allBonusParent, propertyItem);
-        return newObj;
+        return NGUITools.AddChild(allBonusParent, propertyItem);
     }
 
     string GetBonusProperty(int level, System.Collections.Generic.List<Database.TProperty> property, int lowesLevel)

@@ -411,8 +411,7 @@ public static class GameTime
         DateTime dateTime = GameTime.GetCurDateTime;
         string ymd = dateTime.ToString("yyyy/MM/dd");
         string hm = dateTime.ToString("HH/mm/ss");
-        string time = string.Format("GS Time --> Data {0} Time {1}", ymd, hm);
-        return time;
+        return string.Format("GS Time --> Data {0} Time {1}", ymd, hm);
     }
 
     /// <summary>
