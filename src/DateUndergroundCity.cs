@@ -322,12 +322,12 @@ public class DateUndergroundCity : MaximizeBasePanel
 		this.m_editor.OnAction = this.SelectBoss;
 	}
 
-	private void SelectBoss(int Index, GameObject Obj)
+	private void SelectBoss(int Index, GameObject entry)
 	{
-		UIEventListener mIt = Obj.GetComponent<UIEventListener>();
-		if (mIt != null)
+		UIEventListener listener = entry.GetComponent<UIEventListener>();
+		if (listener != null)
 		{
-			this.btnSelectMap(Obj);
+			this.btnSelectMap(entry);
 		}
 	}
 
@@ -407,11 +407,11 @@ public class DateUndergroundCity : MaximizeBasePanel
 		// the buttons can disagree with the mask.
 		int day = GameTime.GetDataTimeBySerTime(GameTime.GetCurServeTime).DayOfWeek == DayOfWeek.Sunday ? 7 : (int) GameTime.GetDataTimeBySerTime(GameTime.GetCurServeTime).DayOfWeek;
 
-		bool ff = false;
+		bool dayMatched = false;
 
 		for (int i = 0; i < info.param.Length; i++)
 		{
-			// Once a day has matched, ff stops later non-matching entries from switching the
+			// Once a day has matched, dayMatched stops later non-matching entries from switching the
 			// buttons back to the prompt.
 			if (day == info.param[i])
 			{
@@ -419,9 +419,9 @@ public class DateUndergroundCity : MaximizeBasePanel
 				this.m_enterBtn.gameObject.SetActive(true);
 				this.m_promptBtn.gameObject.SetActive(false);
 
-				ff = true;
+				dayMatched = true;
 			}
-			else if (!ff)
+			else if (!dayMatched)
 			{
 				this.m_InvitationBtn.gameObject.SetActive(false);
 				this.m_enterBtn.gameObject.SetActive(false);

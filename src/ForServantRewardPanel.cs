@@ -449,12 +449,12 @@ public class ForServantRewardPanel : UIScene {
         GoodGrid goodGrid = null;
 
         //大于30000表示是奇门材料。 表现上跟物品一样
-        bool ret = lotteryItem.m_itemId < 30000;
-        if (ret)
+        bool isItem = lotteryItem.m_itemId < 30000;
+        if (isItem)
         {
            cfg = Database.Cfgitem.GetFromDict(lotteryItem.m_itemId);
         }
-        if (ret && cfg != null)
+        if (isItem && cfg != null)
         {
             goodGrid = GoodGrid.Create(cfg, lotteryItem.m_itemNumber);
         }
