@@ -1087,12 +1087,12 @@ public class FloatingStonePanel : UIScene
 		if (cfgStorePiece.openfunction != 0)
 		{
 			m_openMenu.SetActive(true);
-            var o = m_openMenuList.transform.GetChild(0).gameObject;
+            var menuEntry = m_openMenuList.transform.GetChild(0).gameObject;
 			CfgmainMenu mainData = CfgmainMenu.Get(cfgStorePiece.openfunction);
             if (mainData != null)
             {
-				UIResourPath.SetAllIcon(ResourceType.MainMenu,o.transform.Find("Sprite").GetComponent<UISprite>(), mainData.icon.ToString());
-				o.transform.Find("Label").GetComponent<UILabel>().text = mainData.Name;
+				UIResourPath.SetAllIcon(ResourceType.MainMenu,menuEntry.transform.Find("Sprite").GetComponent<UISprite>(), mainData.icon.ToString());
+				menuEntry.transform.Find("Label").GetComponent<UILabel>().text = mainData.Name;
 
             }
             else

@@ -328,11 +328,11 @@ internal class GoodGrid : MonoBehaviour
                 break;
             case TDataType.EDType_GoodBaseInfo:
                 {
-                    ItemInfo item = m_good as ItemInfo;
+                    ItemInfo itemInfo = m_good as ItemInfo;
                     EquipInfo equip = m_good as EquipInfo;
-                    if (item != null)
+                    if (itemInfo != null)
                     {
-                        Database.Cfgitem tmpItem = item == null ? null : Database.Cfgitem.GetFromDict((int)item.m_id);
+                        Database.Cfgitem tmpItem = itemInfo == null ? null : Database.Cfgitem.GetFromDict((int)itemInfo.m_id);
                         SetupItem(tmpItem);
                         quality = tmpItem == null ? 0 : tmpItem.quality;
                     }
