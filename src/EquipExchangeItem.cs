@@ -178,24 +178,24 @@ public class EquipExchangeItem : MonoBehaviour
             {
                 UIResourPath.SetAllIcon(ResourceType.Item, picIcon, cfgitem.iconPath.ToString());
                 // [76EE00]…[-] is NGUI colour markup for the item name.
-                string str = $"[76EE00]{cfgitem.name}:[-]{cfgitem.desc}";
-                WordwrapUtil.WrappedUILabel(describe, str);
-                List<PayItemOfExchange> list = info.m_payItem;
+                string description = $"[76EE00]{cfgitem.name}:[-]{cfgitem.desc}";
+                WordwrapUtil.WrappedUILabel(describe, description);
+                List<PayItemOfExchange> payItems = info.m_payItem;
                 purple.text = string.Empty;
                 gold.text = string.Empty;
-                if (list != null)
+                if (payItems != null)
                 {
-                    for (int j = 0; j < list.Count; j++)
+                    for (int j = 0; j < payItems.Count; j++)
                     {
                         // Payment id -1 fills the purple price and -2 the gold price; other ids
                         // are ignored.
-                        switch (list[j].m_item)
+                        switch (payItems[j].m_item)
                         {
                             case -1:
-                                purple.text = list[j].m_number.ToString();
+                                purple.text = payItems[j].m_number.ToString();
                                 break;
                             case -2:
-                                gold.text = list[j].m_number.ToString();
+                                gold.text = payItems[j].m_number.ToString();
                                 break;
                         }
                     }

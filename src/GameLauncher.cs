@@ -1062,23 +1062,23 @@ public class LoginServerRecord
 	
 	public static string ToString(LoginServerRecord rd)
 	{
-		string str = "";
+		string serialized = "";
 		if (rd != null && rd.m_serverid != 0)
 		{
-			str += rd.m_serverid + "&";
-			str += rd.m_latestRoleID + "&";
-			str += rd.m_latestRoleLevel + "&";
-			str += rd.m_latestRoleRace + "&";
-			str += rd.m_latestRoleSex + "&";
-			str += rd.m_latestRoleCarrer + "&";
-			str += rd.m_latestRoleHead + "&";
-			str += rd.m_rolesID.Count.ToString() + "&";
+			serialized += rd.m_serverid + "&";
+			serialized += rd.m_latestRoleID + "&";
+			serialized += rd.m_latestRoleLevel + "&";
+			serialized += rd.m_latestRoleRace + "&";
+			serialized += rd.m_latestRoleSex + "&";
+			serialized += rd.m_latestRoleCarrer + "&";
+			serialized += rd.m_latestRoleHead + "&";
+			serialized += rd.m_rolesID.Count.ToString() + "&";
 			for (int i = 0; i < rd.m_rolesID.Count; i++)
 			{
-				str += rd.m_rolesID[i] + "&";
+				serialized += rd.m_rolesID[i] + "&";
 			}
 		}		
-		return str;
+		return serialized;
 	}
 	
 	public static LoginServerRecord FromString(string str)

@@ -121,11 +121,11 @@ public class GameNoticeData : Singleton<GameNoticeData>
     /// </summary>
     public string NoticeIDListMD5_Normal()
     {
-        string list = GetIDList_Normal();
+        string idList = GetIDList_Normal();
         // An empty ID list yields an empty string, not the hash of an empty string.
-        if (!string.IsNullOrEmpty(list))
+        if (!string.IsNullOrEmpty(idList))
         {
-            return Common.StringUtils.ConvertToMd5(list).ToLower();
+            return Common.StringUtils.ConvertToMd5(idList).ToLower();
         }
 
         return string.Empty;
@@ -136,7 +136,7 @@ public class GameNoticeData : Singleton<GameNoticeData>
     /// <returns></returns>
     public string GetIDList_Normal(string comma = "")
     {
-        string str = string.Empty;
+        string idList = string.Empty;
         List<long> list = GetCombinedList_Normal();
         if (list != null)
         {
@@ -144,10 +144,10 @@ public class GameNoticeData : Singleton<GameNoticeData>
             {
                 // The separator follows every ID, trailing one included. IDs 3 and 12 give "3,12,"
                 // with ",", or "312" with the default.
-                str += (list[i] + comma);
+                idList += (list[i] + comma);
             }
         }
-        return str;
+        return idList;
     }
 
     public enum NoticeResponseType
@@ -161,7 +161,7 @@ public class GameNoticeData : Singleton<GameNoticeData>
     /// </summary>
     public string NoticeIDListMD5_Panel(NoticeResponseType type)
     {
-        string list = string.Empty;
+        string sign = string.Empty;
         GS2U_XmlNoticeResponse responseData = null;
         if
         (
@@ -174,10 +174,10 @@ public class GameNoticeData : Singleton<GameNoticeData>
         {
             // This returns the server-supplied m_sign as is. It is empty when no response of that
             // type is stored.
-            list = responseData.m_sign;
+            sign = responseData.m_sign;
         }
 
-        return list;
+        return sign;
     }
     /// <summary>
     /// 存储数据包装
