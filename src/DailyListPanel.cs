@@ -117,7 +117,7 @@ public class DailyListPanel : UIScene
         ClickDaily(BgObjTransDic[Guideid]);
         TweenScale TS = BgObjTransDic[Guideid].transform.parent.FindChild("select").GetComponent<TweenScale>();
         // The row that owns the select highlight, so it can be put back later.
-        GameObject temp = TS.transform.parent.gameObject;
+        GameObject ownerRow = TS.transform.parent.gameObject;
         // The select highlight is reparented under selectpanel while it tweens, and both scroll
         // views are disabled so the row cannot move away from it.
         TS.transform.parent = rootTransform.FindChild("selectpanel");
@@ -136,7 +136,7 @@ public class DailyListPanel : UIScene
             TS.enabled = false;
             gridScroll.enabled = true;
             athleticsScroll.enabled = true;
-            TS.transform.parent = temp.transform;
+            TS.transform.parent = ownerRow.transform;
             TS.transform.localScale = new Vector3(1, 1, 1);
             TS.gameObject.SetActive(false);
             TS.gameObject.SetActive(true);

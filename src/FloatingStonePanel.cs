@@ -812,7 +812,7 @@ public class FloatingStonePanel : UIScene
 			lastTrans.name = cfgFloatingClue.condid.ToString();
 			// Completed conditions use the dark colour and the rest gray; task and achievement
 			// state below can override this.
-			var temp = getConditions[i].m_condComplete ? "[312725]{0}[-]" : ("[808080]{0}[-]");
+			var clueFormat = getConditions[i].m_condComplete ? "[312725]{0}[-]" : ("[808080]{0}[-]");
 
 			if ((cfgFloatingClue.type == 1) || (cfgFloatingClue.type == 7))
 			{
@@ -823,14 +823,14 @@ public class FloatingStonePanel : UIScene
 				if (TaskManager.GetInstance().QueryTaskState(cfgFloatingClue.condid) == TaskSys.eTaskState.InProgress)
 				{
 					lastTrans.GetComponent<TweenAlpha>().from = 0.5f;
-					temp = "[312725]{0}[-]";
+					clueFormat = "[312725]{0}[-]";
 				}
 				else if (TaskManager.GetInstance().QueryTaskState(cfgFloatingClue.condid) == TaskSys.eTaskState.NotInTheQuene)
 				{
 					string locktext = TextManager.GetText_S(TextDef.floating_cluelocked);
 
      			}
-				lastTrans.GetComponent<UILabel>().text = string.Format(temp, cfgFloatingClue.desc);
+				lastTrans.GetComponent<UILabel>().text = string.Format(clueFormat, cfgFloatingClue.desc);
 
 			}
 			else if (cfgFloatingClue.type == 3)
@@ -862,18 +862,18 @@ public class FloatingStonePanel : UIScene
 					}
 					if (scheduleNum <= 0)
 					{
-						temp = "[808080]{0}[-]";
+						clueFormat = "[808080]{0}[-]";
 					}
 					else if ((scheduleNum > 0) && (scheduleNum < 1))
 					{
 						lastTrans.GetComponent<TweenAlpha>().from = 0.5f;
-						temp = "[312725]{0}[-]";
+						clueFormat = "[312725]{0}[-]";
 					}
 					else
 					{
-						temp = "[312725]{0}[-]";
+						clueFormat = "[312725]{0}[-]";
 					}
-					lastTrans.GetComponent<UILabel>().text = string.Format(temp, cfgFloatingClue.desc);
+					lastTrans.GetComponent<UILabel>().text = string.Format(clueFormat, cfgFloatingClue.desc);
 				}
 				else
 				{
@@ -1145,18 +1145,18 @@ public class FloatingStonePanel : UIScene
 	/// </summary>
 	void UpdateStoneStory()
 	{
-		var temp = m_CfgAllStonePiece[m_curStoryPage];
+		var piece = m_CfgAllStonePiece[m_curStoryPage];
 		
-		if (temp == null)
+		if (piece == null)
 		{
 			return;
 		}
 
-		_LoadTexture(m_storyPic.GetComponent<UITextureEx>(), PiecePath + temp.texturepath ,0);
+		_LoadTexture(m_storyPic.GetComponent<UITextureEx>(), PiecePath + piece.texturepath ,0);
 		// The title is the stone name followed by the 1-based page number, e.g. page index 2 shows
 		// "#3".
-		m_storyTitle.text = temp.stonename + "#" + (m_curStoryPage + 1).ToString();
-		m_storyText.text = temp.story;
+		m_storyTitle.text = piece.stonename + "#" + (m_curStoryPage + 1).ToString();
+		m_storyText.text = piece.story;
 		GameObject go = m_storyText.gameObject;
 		if (!go.GetComponent<TypeWriter>()) {			
 			go.AddComponent<TypeWriter>();
