@@ -588,16 +588,16 @@ public class DailyEnterPanel : MaximizeBasePanel
         // player's level are hidden behind their cloud cover.
         for (int i = 0; i < 9; i++)
         {
-            Transform temp = parent.FindChild("Item_" + i);
+            Transform copyItem = parent.FindChild("Item_" + i);
             Cfgmapsetting co = Cfgmapsetting.Get(528 + i);
-            temp.FindChild("Background/Name").GetComponent<UILabel>().text = string.Format(TextManager.GetText_S(TextDef.element_protect_level), co.playerEnter_MinLevel) + co.show_name;
-            UIEventListener.Get(temp.gameObject).parameter = 528 + i;
-            UIEventListener.Get(temp.gameObject).onClick = SelectCopy;
+            copyItem.FindChild("Background/Name").GetComponent<UILabel>().text = string.Format(TextManager.GetText_S(TextDef.element_protect_level), co.playerEnter_MinLevel) + co.show_name;
+            UIEventListener.Get(copyItem.gameObject).parameter = 528 + i;
+            UIEventListener.Get(copyItem.gameObject).onClick = SelectCopy;
             parent.FindChild("cloud_" + i).gameObject.SetActive(false);
             int level = WorldState.activeScene.GetLocalPlayer().GetProp_Level();
             if(co.playerEnter_MinLevel > level)
             {
-                temp.gameObject.SetActive(false);
+                copyItem.gameObject.SetActive(false);
                 parent.FindChild("cloud_" + i).gameObject.SetActive(true);
             }
         }

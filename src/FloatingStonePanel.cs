@@ -564,20 +564,20 @@ public class FloatingStonePanel : UIScene
 	{
 
 		var CfgStones = Singleton<FloatingStoneManager>.Instance.GetStonesData();
-		int temp = 0;
+		int firstIndex = 0;
 
 		// Each catalog page holds 8 stones (4 per side); page 1 starts at index 8.
-		temp = m_curStonesPage * m_SingPageStonesCount * 2;
+		firstIndex = m_curStonesPage * m_SingPageStonesCount * 2;
 
-		// max is capped at 8 stones past temp; slots from an earlier page are hidden first.
-		int max = Mathf.Min(CfgStones.Count, temp + 8);
+		// max is capped at 8 stones past firstIndex; slots from an earlier page are hidden first.
+		int max = Mathf.Min(CfgStones.Count, firstIndex + 8);
 		for (int k = 0; k < m_leftStones.childCount; k++) m_leftStones.GetChild(k).gameObject.SetActive(false);
 		for (int k = 0; k < m_rightStones.childCount; k++) m_rightStones.GetChild(k).gameObject.SetActive(false);
 		int count = 0;
 		int index = 0;
 		Transform t = null;
 		Transform stone = null;
-		for (int i = temp; i < max; i++)
+		for (int i = firstIndex; i < max; i++)
 		{
 			// The first four stones go to the left list and the rest to the right, reusing
 			// existing children before cloning new ones.

@@ -299,11 +299,11 @@ class ForceChangePanel : UIScene {
         m_originalObj = trs.FindChild("OriginalForce").gameObject;//原始战力
         m_originalLab = m_originalObj.GetComponent<UIArrayTexture>();
         m_originalObj.SetActive(false);
-        Transform temp = trs.FindChild("OriginalForce/Value");
+        Transform valueParent = trs.FindChild("OriginalForce/Value");
         // Children are looked up by the names "0" to "3"; a missing child just shrinks the pool.
         for (int j = 0; j < maxShowNum; j++)
         {
-            Transform value = temp.FindChild(j.ToString());
+            Transform value = valueParent.FindChild(j.ToString());
             if (value != null)
             {
                 value.localPosition = improssiblePos;

@@ -281,18 +281,18 @@ public class GuildDonatePanel : UIScene
     void OnPicDownloadHandler(ulong id)
     {
         GuildLoopTask_Get info = null;
-        Transform tmp = null;
+        Transform row = null;
         for (int i = 0; i < grid.transform.childCount; i++)
         {
-            tmp = grid.transform.Find(i.ToString());
-            if (tmp == null) continue;
-            info = UICustomDataHolder.Get(tmp.gameObject).data as GuildLoopTask_Get;
+            row = grid.transform.Find(i.ToString());
+            if (row == null) continue;
+            info = UICustomDataHolder.Get(row.gameObject).data as GuildLoopTask_Get;
             if (info == null) continue;
             if (id == info.m_roleID)
             {               
                 var headPic = RoleHeadPicManager.Instance.GetRoleHeadPic(info.m_roleID, true, true);
-                UITexture _headTexture = tmp.Find("head/Texture").GetComponent<UITexture>();
-                GameObject icon = tmp.FindChild("head/icon").gameObject;
+                UITexture _headTexture = row.Find("head/Texture").GetComponent<UITexture>();
+                GameObject icon = row.FindChild("head/icon").gameObject;
                 if (headPic != null && _headTexture != null)
                 {
                     icon.SetActive(false);
