@@ -194,8 +194,8 @@ public class EquipRefiningPanel : UIScene
     {
         // The dress container is indexed by slot, so the selected slot number picks the worn item.
         // The slot may be empty.
-        GoodsInfoBase goodsByIndex = Singleton<BackpackInfoManager>.Instance.GetGoodsByIndex(ContainerType.Item_Location_Dress, (byte)this.currentType);
-        Singleton<BaseTips>.Instance.TipsPanelShow(goodsByIndex as EquipInfo, base.rootGameObject, null, null, null, true, true);
+        GoodsInfoBase wornItem = Singleton<BackpackInfoManager>.Instance.GetGoodsByIndex(ContainerType.Item_Location_Dress, (byte)this.currentType);
+        Singleton<BaseTips>.Instance.TipsPanelShow(wornItem as EquipInfo, base.rootGameObject, null, null, null, true, true);
     }
 
     private void OnClick_Part(GameObject go)
@@ -255,14 +255,14 @@ public class EquipRefiningPanel : UIScene
         }
         else
         {
-            Database.CfgequipIntenLevel cfgequipIntenLevel = Database.CfgequipIntenLevel.Get(nextLevel);
-            if (cfgequipIntenLevel != null)
+            Database.CfgequipIntenLevel nextLevelCfg = Database.CfgequipIntenLevel.Get(nextLevel);
+            if (nextLevelCfg != null)
             {
                 PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
-                if (cfgequipIntenLevel.arrMaterialcost != null)
+                if (nextLevelCfg.arrMaterialcost != null)
                 {
-                    this.materialId = cfgequipIntenLevel.arrMaterialcost.id;
-                    this.materialCost = cfgequipIntenLevel.arrMaterialcost.needNum;
+                    this.materialId = nextLevelCfg.arrMaterialcost.id;
+                    this.materialCost = nextLevelCfg.arrMaterialcost.needNum;
                 }
                 else
                 {
@@ -402,12 +402,12 @@ public class EquipRefiningPanel : UIScene
     /// </summary>
     private string SetLabel(UILabel label, float value, int type)
     {
-        string attributrInfo = UIData.GetAttributrInfo(type, value, false);
+        string attributeText = UIData.GetAttributrInfo(type, value, false);
         if (label != null)
         {
-            label.text = attributrInfo;
+            label.text = attributeText;
         }
-        return attributrInfo;
+        return attributeText;
     }
 
     private void RefreshPartsLevel()
@@ -461,14 +461,14 @@ public class EquipRefiningPanel : UIScene
         // The total panel is laid out from its own top, so the vertical offset starts again at
         // zero.
         posy = 0f;
-        StringBuilder newStringBuilder = StringUtils.newStringBuilder;
+        StringBuilder totalText = StringUtils.newStringBuilder;
         for (int j = 0; j < totals.Count; j++)
         {
             Database.CfgbattlePropInfo cfgbattlePropInfo = Database.CfgbattlePropInfo.Get(totals[j].id);
             if (cfgbattlePropInfo != null)
             {
-                newStringBuilder.Append(cfgbattlePropInfo.desc);
-                newStringBuilder.AppendLine(this.SetLabel(null, totals[j].value, cfgbattlePropInfo.display));
+                totalText.Append(cfgbattlePropInfo.desc);
+                totalText.AppendLine(this.SetLabel(null, totals[j].value, cfgbattlePropInfo.display));
             }
         }
         GameObject totalRow = null;
@@ -483,7 +483,7 @@ public class EquipRefiningPanel : UIScene
             this.m_allBonusItemIndex.text = string.Empty;
             totalRow = NGUITools.AddChild(this.m_allBonusGridTotal, this.m_allBonusTemplate);
         }
-        this.UpdateBonusProperty(totalRow, lowestLevel, newStringBuilder.ToString(), Color.green, true, ref posy);
+        this.UpdateBonusProperty(totalRow, lowestLevel, totalText.ToString(), Color.green, true, ref posy);
     }
 
     private string GetBonusProperty(int level, int career, List<Database.TProperty> property, int lowesLevel)
