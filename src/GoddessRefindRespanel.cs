@@ -498,14 +498,14 @@ public class GoddessRefindRespanel : UIScene
 
             if (switchObj != null)
             {
-                var uitoggle = switchObj.GetComponent<UIToggle>();
-                if (uitoggle != null)
+                var toggle = switchObj.GetComponent<UIToggle>();
+                if (toggle != null)
                 {
-                    if (uitoggle.value == true)
+                    if (toggle.value == true)
                     {
                         return 1;
                     }
-                    if (uitoggle.value == false)
+                    if (toggle.value == false)
                     {
                         return 0;
                     }

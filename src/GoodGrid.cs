@@ -332,14 +332,14 @@ internal class GoodGrid : MonoBehaviour
                     EquipInfo equip = m_good as EquipInfo;
                     if (itemInfo != null)
                     {
-                        Database.Cfgitem tmpItem = itemInfo == null ? null : Database.Cfgitem.GetFromDict((int)itemInfo.m_id);
-                        SetupItem(tmpItem);
-                        quality = tmpItem == null ? 0 : tmpItem.quality;
+                        Database.Cfgitem cfgItem = itemInfo == null ? null : Database.Cfgitem.GetFromDict((int)itemInfo.m_id);
+                        SetupItem(cfgItem);
+                        quality = cfgItem == null ? 0 : cfgItem.quality;
                     }
                     else if (equip != null)
                     {
-                        Database.Cfgequipment tmpequip = equip == null ? null : Database.Cfgequipment.GetFromDict((int)equip.m_id);
-                        SetupEquip(tmpequip);
+                        Database.Cfgequipment cfgEquip = equip == null ? null : Database.Cfgequipment.GetFromDict((int)equip.m_id);
+                        SetupEquip(cfgEquip);
                         // For a bag equipment item, quality comes from the item instance, not from
                         // the table.
                         quality = equip.m_quality;
