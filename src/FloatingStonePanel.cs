@@ -1406,9 +1406,9 @@ public class FloatingStonePanel : UIScene
 		EventSound.play(30);
 		// The piece comes from the currently selected slot button, whose parameter was set in
 		// UpdateOneStone.
-		CfgFloatingPiece temp = UIEventListener.Get(m_currentPieceObj).parameter as CfgFloatingPiece;
+		CfgFloatingPiece piece = UIEventListener.Get(m_currentPieceObj).parameter as CfgFloatingPiece;
 		U2GS_RequestFloatingAward info = new U2GS_RequestFloatingAward();
-		info.m_pieceID = (uint)temp.id;
+		info.m_pieceID = (uint)piece.id;
         Networker.sharedInstance.SendMessage(info);
 			isclick = true;
 		}
@@ -1417,17 +1417,17 @@ public class FloatingStonePanel : UIScene
 	private void OnClick_Stone(GameObject go)
 	{
 		EventSound.play(13);
-		CfgFloatingPiece temp = UIEventListener.Get(go).parameter as CfgFloatingPiece;
-		if (temp == null) return;
+		CfgFloatingPiece stone = UIEventListener.Get(go).parameter as CfgFloatingPiece;
+		if (stone == null) return;
 
-		if (temp.stoneid > Singleton<FloatingStoneManager>.Instance.curStone)
+		if (stone.stoneid > Singleton<FloatingStoneManager>.Instance.curStone)
 		{
 			Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.floating_stonelocked), null, null, 0, MsgPriority.Low, true, true);
 			return;
 		}
 		// IndexOf finds the same config instance in m_CfgAllstones, since both lists come from
 		// GetStonesData.
-		m_curPiecePage = m_CfgAllstones.IndexOf(temp);
+		m_curPiecePage = m_CfgAllstones.IndexOf(stone);
 		//Update piece
 
 		ShowPage(PageType.Piece, true, true);
@@ -1437,11 +1437,11 @@ public class FloatingStonePanel : UIScene
 	private void OnClick_StonePiece(GameObject go)
 	{
 		EventSound.play(13);
-		CfgFloatingPiece temp = UIEventListener.Get(go).parameter as CfgFloatingPiece;
-		if (temp == null) return;
+		CfgFloatingPiece piece = UIEventListener.Get(go).parameter as CfgFloatingPiece;
+		if (piece == null) return;
 
 		// Pieces after curPiece cannot be chosen; the previous selection is toggled back on.
-		if (temp.id > Singleton<FloatingStoneManager>.Instance.curPiece)
+		if (piece.id > Singleton<FloatingStoneManager>.Instance.curPiece)
 		{
 			Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.floating_piecelocked), null, null, 0, MsgPriority.Low, true, true);
 			if (m_currentPieceObj != null) m_currentPieceObj.GetComponent<UIToggle>().value = true;
@@ -1450,13 +1450,13 @@ public class FloatingStonePanel : UIScene
 
 		// Moves the pulse highlight from the old slot to the clicked one; the tween and UITexture
 		// live on the button's parent slot.
-		if (temp.id < Singleton<FloatingStoneManager>.Instance.curPiece && m_currentPieceObj != null && m_currentPieceObj != go)
+		if (piece.id < Singleton<FloatingStoneManager>.Instance.curPiece && m_currentPieceObj != null && m_currentPieceObj != go)
 		{
 			m_currentPieceObj.transform.parent.GetComponent<TweenAlpha>().enabled = false;
 			m_currentPieceObj.transform.parent.GetComponent<UITexture>().color = UnityEngine.Color.white;
 			go.transform.parent.GetComponent<TweenAlpha>().enabled = true;
 		}
-		else if (temp.id == Singleton<FloatingStoneManager>.Instance.curPiece && Singleton<FloatingStoneManager>.Instance.getAll && m_currentPieceObj != null)
+		else if (piece.id == Singleton<FloatingStoneManager>.Instance.curPiece && Singleton<FloatingStoneManager>.Instance.getAll && m_currentPieceObj != null)
 		{
 			m_currentPieceObj.transform.parent.GetComponent<TweenAlpha>().enabled = false;
 			m_currentPieceObj.transform.parent.GetComponent<UITexture>().color = UnityEngine.Color.white;
@@ -1474,12 +1474,12 @@ public class FloatingStonePanel : UIScene
 		// unlocked.
 		if (m_currentPieceObj == go)
 		{
-			if ((temp.id >= Singleton<FloatingStoneManager>.Instance.curPiece) && (Singleton<FloatingStoneManager>.Instance.getAll == false))
+			if ((piece.id >= Singleton<FloatingStoneManager>.Instance.curPiece) && (Singleton<FloatingStoneManager>.Instance.getAll == false))
 			{
 				Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.floating_storylocked), null, null, 0, MsgPriority.Low, true, true);
 				return;
 			}
-			m_curStoryPage = m_CfgAllStonePiece.IndexOf(temp);
+			m_curStoryPage = m_CfgAllStonePiece.IndexOf(piece);
 			//Update piece
 
 			ShowPage(PageType.StoneStory, true, true);
@@ -1487,7 +1487,7 @@ public class FloatingStonePanel : UIScene
 		}
 		else
 		{
-			UpdateStoneClue(temp);
+			UpdateStoneClue(piece);
 		}
 
 
