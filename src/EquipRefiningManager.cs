@@ -363,14 +363,14 @@ public class EquipRefiningManager : Singleton<EquipRefiningManager>
             int count = dt.GetArrayCount();
             for (int i = 0; i < count; i++)
             {
-                AllBonusInfo tmp = new AllBonusInfo();
+                AllBonusInfo bonus = new AllBonusInfo();
                 DataTable tableProps = dt.Get<DataTable>(i);
 
-                tmp.id = tableProps.Get<int>(0);
-                tmp.value = tableProps.Get<float>(1);
-                tmp.func = tableProps.Get<int>(2);
+                bonus.id = tableProps.Get<int>(0);
+                bonus.value = tableProps.Get<float>(1);
+                bonus.func = tableProps.Get<int>(2);
 
-                infos.Add(tmp);
+                infos.Add(bonus);
             }
         }
         return infos;

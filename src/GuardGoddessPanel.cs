@@ -388,9 +388,9 @@ public class GuardGoddessPanel : MaximizeBasePanel
         int curPlayerLv = WorldState.activeScene.GetLocalPlayer().GetProp_Level();
         for (int i = 0; i < m_copyList.Length; i++)
         {
-            int[] tmp = m_copyList[i];
-            m_copyLevel.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.equip_refining_level), tmp[0].ToString());
-            var MapSet = Database.Cfgmapsetting.Get(tmp[1]);
+            int[] copyRow = m_copyList[i];
+            m_copyLevel.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.equip_refining_level), copyRow[0].ToString());
+            var MapSet = Database.Cfgmapsetting.Get(copyRow[1]);
             m_copyName.text = GetDiffStr(MapSet.difficulty) + MapSet.show_name;//副本名
             string textureUrl = string.Format(texload, GetTexName(MapSet.difficulty));
             GameObject copyItem = GameObject.Instantiate(m_item.gameObject) as GameObject;
@@ -400,12 +400,12 @@ public class GuardGoddessPanel : MaximizeBasePanel
             AddTextureBg(textureUrl, selectTex);
             copyItem.transform.parent = m_listOffect;
             Common.UnityUtils.Reset(copyItem.transform);
-            UIEventListener tmpListener = UIEventListener.Get(copyItem);
-            tmpListener.parameter = tmp[1];
-            tmpListener.onClick = CopyItemOnClick;
+            UIEventListener listener = UIEventListener.Get(copyItem);
+            listener.parameter = copyRow[1];
+            listener.onClick = CopyItemOnClick;
             // Rows are assumed ascending by level, so the last row the player qualifies for
             // becomes the initial selection.
-            if (curPlayerLv >= tmp[0])
+            if (curPlayerLv >= copyRow[0])
             {
                 m_selectItem = copyItem;
                 curLvIndex = i;
