@@ -554,10 +554,10 @@ public class DialogueManager : Singleton<DialogueManager>
             List<Cfgmonsterbox> cfg = Cfgmonsterbox.GetByMonsterId(id);
             foreach (Cfgmonsterbox item in cfg)
             {
-                int[] temp = triggerType == 1 ? item.trigger1 : item.trigger2;
-                if (temp != null && temp.Length > 0)
+                int[] itemTriggers = triggerType == 1 ? item.trigger1 : item.trigger2;
+                if (itemTriggers != null && itemTriggers.Length > 0)
                 {
-                    foreach (var element in temp)
+                    foreach (var element in itemTriggers)
                     {
                         // Duplicate trigger ids are skipped, because dataDic.Add in
                         // InitTriggerData throws on a repeated key.
@@ -610,16 +610,16 @@ public class DialogueManager : Singleton<DialogueManager>
                     // entry at all.
                     if (copyData.Count % 2 == 0)
                     {
-                        List<T> temp = new List<T>();
+                        List<T> triggerValues = new List<T>();
                         for (int k = 0; k < copyData.Count; k += 2)
                         {
                             int key = Convert.ToInt32(copyData[k]);
                             if (key == triggerAry[j])
                             {
-                                temp.Add(copyData[k + 1]);
+                                triggerValues.Add(copyData[k + 1]);
                             }
                         }
-                        dataDic.Add(triggerAry[j], temp);
+                        dataDic.Add(triggerAry[j], triggerValues);
                     }
                 }
 
