@@ -82,27 +82,27 @@ public class GuildDonatePanel : UIScene
         noDataTips.SetActive(mgr.loopTask_GetList.Count <= 0);
         scro.ResetPosition();
         GuildLoopTask_Get data = null;
-        Transform tmpTf = null;
+        Transform row = null;
         Transform parent = grid.transform;
         GameObject go = null;
         for (int i = 0; i < mgr.loopTask_GetList.Count; i++)
         {
             data = mgr.loopTask_GetList[i];
-            tmpTf = parent.Find(i.ToString());
-            if (tmpTf == null)
+            row = parent.Find(i.ToString());
+            if (row == null)
             {
-                tmpTf = NGUITools.AddChild(parent.gameObject, tmp).transform;
-                tmpTf.name = i.ToString();
+                row = NGUITools.AddChild(parent.gameObject, tmp).transform;
+                row.name = i.ToString();
             }
-            tmpTf.gameObject.SetActive(true);
+            row.gameObject.SetActive(true);
             // Stores the wish on the row so that a later head-picture download can find the row by
             // role ID.
-            UICustomDataHolder.Get(tmpTf.gameObject).data = data;
-            InitHead(data, tmpTf.Find("head/icon").GetComponent<UISprite>(), tmpTf.Find("head/Texture").GetComponent<UITexture>());      
-            tmpTf.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(data.m_roleGuildLevel);
-            tmpTf.Find("lv/value").GetComponent<UILabel>().text = data.m_level.ToString();
-            tmpTf.Find("name").GetComponent<UILabel>().text = data.m_roleName;
-            go = tmpTf.Find("item/piece").gameObject;
+            UICustomDataHolder.Get(row.gameObject).data = data;
+            InitHead(data, row.Find("head/icon").GetComponent<UISprite>(), row.Find("head/Texture").GetComponent<UITexture>());      
+            row.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(data.m_roleGuildLevel);
+            row.Find("lv/value").GetComponent<UILabel>().text = data.m_level.ToString();
+            row.Find("name").GetComponent<UILabel>().text = data.m_roleName;
+            go = row.Find("item/piece").gameObject;
             int quality = 0;
             string iconName = "";
             ResourceType type = ResourceType.Item;
@@ -124,21 +124,21 @@ public class GuildDonatePanel : UIScene
             }
             ItemInfo tInfo = new ItemInfo();
             tInfo.m_id = (uint)data.m_itemID;
-            GameObject item = tmpTf.Find("item").gameObject;
+            GameObject item = row.Find("item").gameObject;
             UICustomDataHolder.Get(item).data = tInfo;
             UIEventListener.Get(item).onClick = ClickItem;
             item.GetComponent<UISprite>().spriteName = "Gridbak_" + quality;     
-            UIResourPath.SetAllIcon(type, tmpTf.Find("item/icon").GetComponent<UISprite>(), iconName);
+            UIResourPath.SetAllIcon(type, row.Find("item/icon").GetComponent<UISprite>(), iconName);
 
             // Counts the bag through the item lookup for both items and equipment.
             int haveCount = BackpackInfoManager.Instance.GetItemCountInBag((int)data.m_itemID);
-            tmpTf.Find("haveCount/value").GetComponent<UILabel>().text = haveCount.ToString();
-            tmpTf.Find("process/num").GetComponent<UILabel>().text = string.Concat(data.m_itemM, "/", data.m_itemN);
+            row.Find("haveCount/value").GetComponent<UILabel>().text = haveCount.ToString();
+            row.Find("process/num").GetComponent<UILabel>().text = string.Concat(data.m_itemM, "/", data.m_itemN);
             // Shows the fraction donated, so 3 of 10 gives 0.3. A target of zero gives a
             // non-finite value.
-            tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)data.m_itemM / data.m_itemN;
-            GameObject btn = tmpTf.Find("contributeBtn").gameObject;
-            UILabel tips = tmpTf.Find("tips").GetComponent<UILabel>();
+            row.Find("process").GetComponent<UIProgressBar>().value = (float)data.m_itemM / data.m_itemN;
+            GameObject btn = row.Find("contributeBtn").gameObject;
+            UILabel tips = row.Find("tips").GetComponent<UILabel>();
             // With or without the give flag, the donate button appears only when the player holds
             // at least one. Only the tip text differs when they hold none.
             if (data.m_isGive)
@@ -175,13 +175,13 @@ public class GuildDonatePanel : UIScene
         }
         if (mgr.loopTask_GetList.Count < parent.childCount)
         {
-            Transform tmpT = null;
+            Transform unusedRow = null;
             for (int i = mgr.loopTask_GetList.Count; i < parent.childCount; i++)
             {
-                tmpT = parent.Find(i.ToString());
-                if (tmpT)
+                unusedRow = parent.Find(i.ToString());
+                if (unusedRow)
                 {
-                    tmpT.gameObject.SetActive(false);
+                    unusedRow.gameObject.SetActive(false);
                 }
             }
         }
@@ -210,12 +210,12 @@ public class GuildDonatePanel : UIScene
             mySelf.SetActive(false);
             return;
         }
-        Transform tmpTf = mySelf.transform;
-        InitHead(mgr.myLoopTask_Get, tmpTf.Find("head/icon").GetComponent<UISprite>(), tmpTf.Find("head/Texture").GetComponent<UITexture>());
-        tmpTf.Find("lv/value").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_level.ToString();
-        tmpTf.Find("name").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_roleName;
-        tmpTf.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(mgr.myLoopTask_Get.m_roleGuildLevel);
-        GameObject go = tmpTf.Find("item/piece").gameObject;
+        Transform myRow = mySelf.transform;
+        InitHead(mgr.myLoopTask_Get, myRow.Find("head/icon").GetComponent<UISprite>(), myRow.Find("head/Texture").GetComponent<UITexture>());
+        myRow.Find("lv/value").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_level.ToString();
+        myRow.Find("name").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_roleName;
+        myRow.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(mgr.myLoopTask_Get.m_roleGuildLevel);
+        GameObject go = myRow.Find("item/piece").gameObject;
         int quality = 0;
         string iconName = "";
         ResourceType type = ResourceType.Item;
@@ -236,16 +236,16 @@ public class GuildDonatePanel : UIScene
         }
         ItemInfo tInfo = new ItemInfo();
         tInfo.m_id = (uint)mgr.myLoopTask_Get.m_itemID;
-        GameObject item = tmpTf.Find("item").gameObject;
+        GameObject item = myRow.Find("item").gameObject;
         Common.UICustomDataHolder.Get(item).data = tInfo;
         UIEventListener.Get(item).onClick = ClickItem;
         item.GetComponent<UISprite>().spriteName = "Gridbak_" + quality;
-        UIResourPath.SetAllIcon(type, tmpTf.Find("item/icon").GetComponent<UISprite>(), iconName);
+        UIResourPath.SetAllIcon(type, myRow.Find("item/icon").GetComponent<UISprite>(), iconName);
         int _haveCount = BackpackInfoManager.Instance.GetItemCountInBag((int)mgr.myLoopTask_Get.m_itemID);
-        tmpTf.Find("haveCount/value").GetComponent<UILabel>().text = _haveCount.ToString();
-        tmpTf.Find("process/num").GetComponent<UILabel>().text = string.Concat(mgr.myLoopTask_Get.m_itemM, "/", mgr.myLoopTask_Get.m_itemN);
-        tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)mgr.myLoopTask_Get.m_itemM / mgr.myLoopTask_Get.m_itemN;
-        UILabel tips = tmpTf.Find("tips").GetComponent<UILabel>();
+        myRow.Find("haveCount/value").GetComponent<UILabel>().text = _haveCount.ToString();
+        myRow.Find("process/num").GetComponent<UILabel>().text = string.Concat(mgr.myLoopTask_Get.m_itemM, "/", mgr.myLoopTask_Get.m_itemN);
+        myRow.Find("process").GetComponent<UIProgressBar>().value = (float)mgr.myLoopTask_Get.m_itemM / mgr.myLoopTask_Get.m_itemN;
+        UILabel tips = myRow.Find("tips").GetComponent<UILabel>();
         tips.text = "";
         if (mgr.myLoopTask_Get.m_itemM >= mgr.myLoopTask_Get.m_itemN)
         {
