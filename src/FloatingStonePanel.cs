@@ -639,32 +639,32 @@ public class FloatingStonePanel : UIScene
 
 		pieceClone.GetComponent<UITextureEx>().SetNormal();
 
-		Transform temp = null;
+		Transform pieceSlot = null;
 		for (int i = 0; i < max; i++)
 		{
 			if (i < CfgStones.Count)
 			{
 				if (i < m_pieceList.childCount)
 				{
-					temp = m_pieceList.GetChild(i);
+					pieceSlot = m_pieceList.GetChild(i);
 				}
 				else
 				{
-					temp = ((GameObject)NGUITools.AddChild(m_pieceList.gameObject, pieceClone)).transform;
+					pieceSlot = ((GameObject)NGUITools.AddChild(m_pieceList.gameObject, pieceClone)).transform;
 				}
 			}
 			else if (i >= CfgStones.Count && i < m_pieceList.childCount)
 			{
-				temp = m_pieceList.GetChild(i);
-				temp.gameObject.SetActive(false);
+				pieceSlot = m_pieceList.GetChild(i);
+				pieceSlot.gameObject.SetActive(false);
 				continue;
 			}
 
-      		temp.gameObject.SetActive(true);
-			temp.name = (i + 1).ToString();
+      		pieceSlot.gameObject.SetActive(true);
+			pieceSlot.name = (i + 1).ToString();
             //texture  gray Alpha
-			TweenAlpha tweens = Common.UnityUtils.RequireComponent<TweenAlpha>(temp.gameObject);
-			UITextureEx textureEx = temp.GetComponent<UITextureEx>();
+			TweenAlpha tweens = Common.UnityUtils.RequireComponent<TweenAlpha>(pieceSlot.gameObject);
+			UITextureEx textureEx = pieceSlot.GetComponent<UITextureEx>();
 			// Slots are reset to a plain white state before the texture loads, because a reused
 			// slot may carry gray, blur or pulse from a previous stone.
 			tweens.from = 0.8f;
@@ -700,8 +700,8 @@ public class FloatingStonePanel : UIScene
 				}
             });
 
-			temp.Find("redPoint").gameObject.SetActive(Singleton<FloatingStoneManager>.Instance.CheckReward(CfgStones[i].id) == 1);
-			var btn = temp.Find("Bg").gameObject;
+			pieceSlot.Find("redPoint").gameObject.SetActive(Singleton<FloatingStoneManager>.Instance.CheckReward(CfgStones[i].id) == 1);
+			var btn = pieceSlot.Find("Bg").gameObject;
 			UIEventListener.Get(btn).ClearAll();
 
 			UIEventListener.Get(btn).parameter = CfgStones[i];
@@ -737,8 +737,8 @@ public class FloatingStonePanel : UIScene
 						{
 							UpdateStoneClue(CfgStones[i],needwriter);
 							btn.GetComponent<UIToggle>().value = true;
-							temp.GetComponent<TweenAlpha>().enabled = true;
-							temp.GetComponent<TweenAlpha>().PlayForward();
+							pieceSlot.GetComponent<TweenAlpha>().enabled = true;
+							pieceSlot.GetComponent<TweenAlpha>().PlayForward();
 							m_currentPieceObj = btn;
 						}
 					}
@@ -930,26 +930,26 @@ public class FloatingStonePanel : UIScene
 				{
                     // Each reward entry is read as [type, id, amount]; an entry shorter than 3
                     // throws.
-                    int[] temp = cfgStorePiece.piecereward[i];
+                    int[] reward = cfgStorePiece.piecereward[i];
                     Info pair;
-					switch (temp[0])
+					switch (reward[0])
 					{                           
                         case (int)ERewardType.E_ERT_ITEM:
   					    ItemInfo item = new ItemInfo();
-						item.m_id = (uint)temp[1];
-						item.m_count = (uint)temp[2];
+						item.m_id = (uint)reward[1];
+						item.m_count = (uint)reward[2];
 						rewardList.Add(item);
                         break;
                         case (int)ERewardType.E_ERT_MONEY:  					    
   					    ItemInfo money = new ItemInfo();
-						money.m_id = (uint)temp[1];
-						money.m_count = (uint)temp[2];
+						money.m_id = (uint)reward[1];
+						money.m_count = (uint)reward[2];
 						rewardList.Add(money);
                         break;
                         case (int)ERewardType.E_ERT_PROP:
   					    pair = new Info();
-						pair.m_propKey = temp[1];
-						pair.m_propValue = (float)((uint)temp[2]);
+						pair.m_propKey = reward[1];
+						pair.m_propValue = (float)((uint)reward[2]);
 						attributeList.Add(pair);                           
 						break;
 					default:
