@@ -31,12 +31,12 @@ public class FriendGiftPanel : UIScene
     private void Fill()
     {
         Transform grid = rootTransform == null ? null : rootTransform.Find("Grid");
-        Transform tmp = rootTransform == null ? null : rootTransform.Find("Item");
-        if (grid == null || tmp == null)
+        Transform template = rootTransform == null ? null : rootTransform.Find("Item");
+        if (grid == null || template == null)
         {
             return;
         }
-        tmp.gameObject.SetActive(false);
+        template.gameObject.SetActive(false);
         for (int i = grid.childCount - 1; i >= 0; --i)
         {
             GameObject.Destroy(grid.GetChild(i).gameObject);
@@ -52,7 +52,7 @@ public class FriendGiftPanel : UIScene
             int itemId = gift[0];
             int price = gift[1];
             byte moneyType = (byte)gift[2];
-            GameObject go = NGUITools.AddChild(grid.gameObject, tmp.gameObject);
+            GameObject go = NGUITools.AddChild(grid.gameObject, template.gameObject);
             go.SetActive(true);
             Transform icon = go.transform.Find("Icon");
             if (icon != null) ItemSet.SetItem(icon.gameObject, itemId, 1u, false);

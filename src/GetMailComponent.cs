@@ -41,10 +41,10 @@ public class GetMailComponent : MonoBehaviour
         Transform page = transform.Find("Anchor/Offset/Get_Mail");
         if (page == null) page = transform;
         m_grid = page.Find("Content/Left_Content/Grid");
-        Transform tmp = page.Find("Content/Left_Content/Item");
-        if (tmp != null)
+        Transform template = page.Find("Content/Left_Content/Item");
+        if (template != null)
         {
-            m_template = tmp.gameObject;
+            m_template = template.gameObject;
             m_template.SetActive(false);
         }
         // The list's pop-up picks which mails it shows: all, the system's or the players'.

@@ -252,11 +252,11 @@ public class GloryPraisePanel : MonoBehaviour
         // Alternating background: odd rows show BG.
         listItem.transform.Find("BG").gameObject.SetActive(listId % 2 == 1);
 
-        string tmp;
+        string progress;
         if (m_curType == OperationActivity.OperationActivityType.GloryPraise)
         {
-            tmp = "(" + m_curPlayerInfo.m_claimGold + "/" + curBusiness.m_claimGold + ")";
-            listItem.transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text = string.Format(curBusiness.m_des, curBusiness.m_claimGold, tmp);
+            progress = "(" + m_curPlayerInfo.m_claimGold + "/" + curBusiness.m_claimGold + ")";
+            listItem.transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text = string.Format(curBusiness.m_des, curBusiness.m_claimGold, progress);
         }
         GameObject goods = listItem.transform.Find("List").gameObject;
         // Item slots also skip child 0, the "tmp" template. Surplus slots left from a longer
