@@ -69,22 +69,22 @@ public class HistoryArenaRank : MonoBehaviour
 
     IEnumerator UpdateRank()
     {
-        CrosArenaBattleHighRank temp;
+        CrosArenaBattleHighRank record;
         if (infoList != null)
         {
             // OnEnable does not reset loadNum, so enabling the object again only adds records past
             // the last one already shown. A new list given to UpdateRankInfo starts again from zero.
             while (loadNum < infoList.Count)
             {
-                temp = infoList[loadNum];
-                if (temp != null)
+                record = infoList[loadNum];
+                if (record != null)
                 {
-                    m_rankInfoLab[0].text = GameTime.GetTimeYMD(GameTime.GetDataTimeBySerTime(temp.m_time));
-                    m_rankInfoLab[1].text = temp.m_name;
-                    m_rankInfoLab[2].text = Database.Cfgserverstrings.ParseNotice(temp.m_servername);
-                    m_rankInfoLab[3].text = Goods.GoodsValue.GetEquipCareer(temp.m_career);
-                    m_rankInfoLab[4].text = temp.m_force.ToString();
-                    m_rankInfoLab[5].text = temp.m_arenaVal.ToString();
+                    m_rankInfoLab[0].text = GameTime.GetTimeYMD(GameTime.GetDataTimeBySerTime(record.m_time));
+                    m_rankInfoLab[1].text = record.m_name;
+                    m_rankInfoLab[2].text = Database.Cfgserverstrings.ParseNotice(record.m_servername);
+                    m_rankInfoLab[3].text = Goods.GoodsValue.GetEquipCareer(record.m_career);
+                    m_rankInfoLab[4].text = record.m_force.ToString();
+                    m_rankInfoLab[5].text = record.m_arenaVal.ToString();
 
                     GameObject rankItemGameObject = NGUITools.AddChild(m_rankListParent, m_rankCloneItem);
                     
