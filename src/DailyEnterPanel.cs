@@ -69,22 +69,22 @@ public class HistoryArenaRank : MonoBehaviour
 
     IEnumerator UpdateRank()
     {
-        CrosArenaBattleHighRank temp;
+        CrosArenaBattleHighRank record;
         if (infoList != null)
         {
             // OnEnable does not reset loadNum, so enabling the object again only adds records past
             // the last one already shown. A new list given to UpdateRankInfo starts again from zero.
             while (loadNum < infoList.Count)
             {
-                temp = infoList[loadNum];
-                if (temp != null)
+                record = infoList[loadNum];
+                if (record != null)
                 {
-                    m_rankInfoLab[0].text = GameTime.GetTimeYMD(GameTime.GetDataTimeBySerTime(temp.m_time));
-                    m_rankInfoLab[1].text = temp.m_name;
-                    m_rankInfoLab[2].text = Database.Cfgserverstrings.ParseNotice(temp.m_servername);
-                    m_rankInfoLab[3].text = Goods.GoodsValue.GetEquipCareer((int)temp.m_career);
-                    m_rankInfoLab[4].text = temp.m_force.ToString();
-                    m_rankInfoLab[5].text = temp.m_arenaVal.ToString();
+                    m_rankInfoLab[0].text = GameTime.GetTimeYMD(GameTime.GetDataTimeBySerTime(record.m_time));
+                    m_rankInfoLab[1].text = record.m_name;
+                    m_rankInfoLab[2].text = Database.Cfgserverstrings.ParseNotice(record.m_servername);
+                    m_rankInfoLab[3].text = Goods.GoodsValue.GetEquipCareer(record.m_career);
+                    m_rankInfoLab[4].text = record.m_force.ToString();
+                    m_rankInfoLab[5].text = record.m_arenaVal.ToString();
 
                     GameObject rankItemGameObject = NGUITools.AddChild(m_rankListParent, m_rankCloneItem);
                     
@@ -481,7 +481,7 @@ public class DailyEnterPanel : MaximizeBasePanel
             if (costArr[1] <= ownNum)
             {
                 // Number of purchases left, including this one; it is shown in the confirm text.
-                int num = maxBuyTimes  - curBoughtTimes;
+                int timesLeft = maxBuyTimes  - curBoughtTimes;
                 btn1.buttonName = TextManager.Instance.GetTextConfirm();
                 btn1.buttonFunc = () =>
                 {
@@ -489,7 +489,7 @@ public class DailyEnterPanel : MaximizeBasePanel
                     buyMessage.m_copyMapID = (ushort)mapID;
                     Networker.Instance.SendMessage(buyMessage);
                 };
-                des = string.Format(TextManager.GetText_S(TextDef.daily_timesbuy), costArr[1], wealthName, num);
+                des = string.Format(TextManager.GetText_S(TextDef.daily_timesbuy), costArr[1], wealthName, timesLeft);
             }
             else
             {
@@ -588,16 +588,16 @@ public class DailyEnterPanel : MaximizeBasePanel
         // player's level are hidden behind their cloud cover.
         for (int i = 0; i < 9; i++)
         {
-            Transform temp = parent.FindChild("Item_" + i);
+            Transform copyItem = parent.FindChild("Item_" + i);
             Cfgmapsetting co = Cfgmapsetting.Get(528 + i);
-            temp.FindChild("Background/Name").GetComponent<UILabel>().text = string.Format(TextManager.GetText_S(TextDef.element_protect_level), co.playerEnter_MinLevel) + co.show_name;
-            UIEventListener.Get(temp.gameObject).parameter = 528 + i;
-            UIEventListener.Get(temp.gameObject).onClick = SelectCopy;
+            copyItem.FindChild("Background/Name").GetComponent<UILabel>().text = string.Format(TextManager.GetText_S(TextDef.element_protect_level), co.playerEnter_MinLevel) + co.show_name;
+            UIEventListener.Get(copyItem.gameObject).parameter = 528 + i;
+            UIEventListener.Get(copyItem.gameObject).onClick = SelectCopy;
             parent.FindChild("cloud_" + i).gameObject.SetActive(false);
             int level = WorldState.activeScene.GetLocalPlayer().GetProp_Level();
             if(co.playerEnter_MinLevel > level)
             {
-                temp.gameObject.SetActive(false);
+                copyItem.gameObject.SetActive(false);
                 parent.FindChild("cloud_" + i).gameObject.SetActive(true);
             }
         }
@@ -710,7 +710,7 @@ public class DailyEnterPanel : MaximizeBasePanel
         // captured by the click handler.
         CfgindexFunction indexFunctionCfg = CfgindexFunction.Get(GameUtil.GetLocalPlayer().GetProp_Level());
         // Progress fraction of today's experience toward its upper limit.
-        Bottom2.FindChild("Exp/Slider").GetComponent<UISlider>().value = (float)Singleton<DailyManager>.Instance.GotExpValue / (float)Singleton<DailyManager>.Instance.GotExpUpperLimit;
+        Bottom2.FindChild("Exp/Slider").GetComponent<UISlider>().value = (float)Singleton<DailyManager>.Instance.GotExpValue / Singleton<DailyManager>.Instance.GotExpUpperLimit;
         Bottom2.FindChild("Exp/Slider/value").GetComponent<UILabel>().text = string.Format("{0}/{1}", Singleton<DailyManager>.Instance.GotExpValue, Singleton<DailyManager>.Instance.GotExpUpperLimit);
         Bottom2.FindChild("Map/Mapname").GetComponent<UILabel>().text = indexFunctionCfg.map_name;
         Bottom2.FindChild("Hint").GetComponent<UILabel>().text = Locale.TextManager.GetText_S(Locale.TextDef.field_reminder);

@@ -121,7 +121,7 @@ public class DatePoolParty : UIScene
 
         m_beginTime = rootTransform.Find("Anchor/beginTime");
         m_beginTime.gameObject.SetActive(false);
-        m_beginCountdownSp = (UISprite)m_beginTime.Find("beginCountdown").GetComponent<UISprite>();
+        m_beginCountdownSp = m_beginTime.Find("beginCountdown").GetComponent<UISprite>();
         BoxCollider bc = CommonHelper.UIHelps.CreateMaskCollider(CommonHelper.UIHelps.GetGameObject(m_beginTime, "Bg"));
         if (bc != null)
             bc.enabled = true;
@@ -135,7 +135,7 @@ public class DatePoolParty : UIScene
 
 
         m_comboGr = rootTransform.Find("Anchor/BattleInfo/comboGr/");
-        m_combofilled = (UISprite)m_comboGr.FindChild("combofilled").GetComponent<UISprite>();
+        m_combofilled = m_comboGr.FindChild("combofilled").GetComponent<UISprite>();
         m_comboGr.gameObject.SetActive(false);
 
         m_txtNoReward = rootTransform.Find("Anchor/missTextInfo/Offset/txtNoReward").GetComponent<UILabel>();
@@ -165,8 +165,8 @@ public class DatePoolParty : UIScene
             roleID = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.RoleID);
         }
         // Per-role key so the tutorial opens automatically only the first time each role enters.
-        int flag = UnityEngine.PlayerPrefs.GetInt(roleID + "DatePoolParty");
-        if (flag == 0)
+        int tutorialShown = UnityEngine.PlayerPrefs.GetInt(roleID + "DatePoolParty");
+        if (tutorialShown == 0)
         {
             UnityEngine.PlayerPrefs.SetInt(roleID + "DatePoolParty", 1);
             TheTutorialPanel.Open(_data);

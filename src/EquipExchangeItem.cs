@@ -178,24 +178,24 @@ public class EquipExchangeItem : MonoBehaviour
             {
                 UIResourPath.SetAllIcon(ResourceType.Item, picIcon, cfgitem.iconPath.ToString());
                 // [76EE00]…[-] is NGUI colour markup for the item name.
-                string str = $"[76EE00]{cfgitem.name}:[-]{cfgitem.desc}";
-                WordwrapUtil.WrappedUILabel(describe, str);
-                List<PayItemOfExchange> list = info.m_payItem;
+                string description = $"[76EE00]{cfgitem.name}:[-]{cfgitem.desc}";
+                WordwrapUtil.WrappedUILabel(describe, description);
+                List<PayItemOfExchange> payItems = info.m_payItem;
                 purple.text = string.Empty;
                 gold.text = string.Empty;
-                if (list != null)
+                if (payItems != null)
                 {
-                    for (int j = 0; j < list.Count; j++)
+                    for (int j = 0; j < payItems.Count; j++)
                     {
                         // Payment id -1 fills the purple price and -2 the gold price; other ids
                         // are ignored.
-                        switch (list[j].m_item)
+                        switch (payItems[j].m_item)
                         {
                             case -1:
-                                purple.text = list[j].m_number.ToString();
+                                purple.text = payItems[j].m_number.ToString();
                                 break;
                             case -2:
-                                gold.text = list[j].m_number.ToString();
+                                gold.text = payItems[j].m_number.ToString();
                                 break;
                         }
                     }
@@ -214,31 +214,31 @@ public class EquipExchangeItem : MonoBehaviour
 
     private void AddButton(GameObject go, ExchangeResource info, int i)
     {
-        Transform transform = go.transform;
-        GameObject gameObject = transform.FindChild("BuyButton").gameObject;
-        GameObject gameObject2 = transform.FindChild("Num/Add").gameObject;
-        GameObject gameObject3 = transform.FindChild("Num/Minus").gameObject;
-        GameObject gameObject4 = transform.FindChild("Num/Num").gameObject;
+        Transform row = go.transform;
+        GameObject buyButton = row.FindChild("BuyButton").gameObject;
+        GameObject addButton = row.FindChild("Num/Add").gameObject;
+        GameObject minusButton = row.FindChild("Num/Minus").gameObject;
+        GameObject numField = row.FindChild("Num/Num").gameObject;
         // Widgets are renamed to the row index; SetCurInfo parses the name back to find the row in
         // resourceList.
-        gameObject2.name = i.ToString();
-        gameObject3.name = i.ToString();
-        gameObject4.name = i.ToString();
-        UIEventListener.Get(gameObject2).onPress += OnClick_Add;
-        UIEventListener.Get(gameObject3).onPress += OnClick_Minus;
-        UIEventListener.Get(gameObject4).onDrag += OnDrag_Num;
-        UIEventListener.Get(gameObject).onClick += OnClick_Buy;
-        gameObject.name = i.ToString();
+        addButton.name = i.ToString();
+        minusButton.name = i.ToString();
+        numField.name = i.ToString();
+        UIEventListener.Get(addButton).onPress += OnClick_Add;
+        UIEventListener.Get(minusButton).onPress += OnClick_Minus;
+        UIEventListener.Get(numField).onDrag += OnDrag_Num;
+        UIEventListener.Get(buyButton).onClick += OnClick_Buy;
+        buyButton.name = i.ToString();
         if (info.m_limit == 0 || (int)info.m_playerLevel > ItemCheck.GetLevel)
         {
-            gameObject.GetComponent<UISprite>().color = buyBtnColor;
+            buyButton.GetComponent<UISprite>().color = buyBtnColor;
         }
 
         // Rows stack downward; e.g. spacing 100 puts row 2 at y = -200.
-        transform.localPosition = new Vector3(0f, (float)(-spacing * i), 0f);
+        row.localPosition = new Vector3(0f, (float)(-spacing * i), 0f);
         ResourceInfo resourceInfo = new ResourceInfo();
-        resourceInfo.curLabel = gameObject4.GetComponent<UILabel>();
-        resourceInfo.restLabel = transform.FindChild("Rest/Value").GetComponent<UILabel>();
+        resourceInfo.curLabel = numField.GetComponent<UILabel>();
+        resourceInfo.restLabel = row.FindChild("Rest/Value").GetComponent<UILabel>();
         resourceInfo.uid = info.m_id;
         resourceInfo.uitemId = info.m_itemID;
         resourceInfo.limitLevel = (int)info.m_playerLevel;
@@ -363,11 +363,11 @@ public class EquipExchangeItem : MonoBehaviour
         // Requires stock left and the player's level, matching the grey tint set in AddButton.
         if (curInfo != null && curInfo.maxNum > 0 && ItemCheck.GetLevel >= curInfo.limitLevel)
         {
-            U2GS_ResourceExchange uS2GS_ResourceExchange = new U2GS_ResourceExchange();
+            U2GS_ResourceExchange request = new U2GS_ResourceExchange();
             // Quantity is narrowed to ushort; it is at most maxNum after ShowNum.
-            uS2GS_ResourceExchange.m_itemCount = (ushort)curInfo.curNum;
-            uS2GS_ResourceExchange.m_id = curInfo.uid;
-            Networker.Instance.SendMessage(uS2GS_ResourceExchange);
+            request.m_itemCount = (ushort)curInfo.curNum;
+            request.m_id = curInfo.uid;
+            Networker.Instance.SendMessage(request);
         }
         else
         {

@@ -227,7 +227,7 @@ public class FloatingStonePanel : UIScene
 
 		InitEvent();
 
-        Res.ResManager.Instance.LoadAssetsFromPool(m_bookPath, GameObjectPool.rolePool, (transform, url, param) =>
+        Res.ResManager.Instance.LoadAssetsFromPool(m_bookPath, GameObjectPool.rolePool, (book, url, param) =>
         {
 
 
@@ -235,16 +235,16 @@ public class FloatingStonePanel : UIScene
             // unloaded straight away instead of being parented under a destroyed scene.
             if (base.hasClosed)
             {
-                if (transform != null)
+                if (book != null)
                 {
-                    GameAssetsLoader.Unload(transform);
+                    GameAssetsLoader.Unload(book);
                 }
                 return;
             }
-            if (transform != null)
+            if (book != null)
             {
-                m_bookObj = transform.gameObject;
-                transform.parent = BgTex.transform;
+                m_bookObj = book.gameObject;
+                book.parent = BgTex.transform;
 
                 Transform ObjTrans= m_bookObj.transform.FindChild("Object01");
                 GameObject Obj = ObjTrans.gameObject;
@@ -564,20 +564,20 @@ public class FloatingStonePanel : UIScene
 	{
 
 		var CfgStones = Singleton<FloatingStoneManager>.Instance.GetStonesData();
-		int temp = 0;
+		int firstIndex = 0;
 
 		// Each catalog page holds 8 stones (4 per side); page 1 starts at index 8.
-		temp = m_curStonesPage * m_SingPageStonesCount * 2;
+		firstIndex = m_curStonesPage * m_SingPageStonesCount * 2;
 
-		// max is capped at 8 stones past temp; slots from an earlier page are hidden first.
-		int max = Mathf.Min(CfgStones.Count, temp + 8);
+		// max is capped at 8 stones past firstIndex; slots from an earlier page are hidden first.
+		int max = Mathf.Min(CfgStones.Count, firstIndex + 8);
 		for (int k = 0; k < m_leftStones.childCount; k++) m_leftStones.GetChild(k).gameObject.SetActive(false);
 		for (int k = 0; k < m_rightStones.childCount; k++) m_rightStones.GetChild(k).gameObject.SetActive(false);
 		int count = 0;
 		int index = 0;
 		Transform t = null;
 		Transform stone = null;
-		for (int i = temp; i < max; i++)
+		for (int i = firstIndex; i < max; i++)
 		{
 			// The first four stones go to the left list and the rest to the right, reusing
 			// existing children before cloning new ones.
@@ -639,32 +639,32 @@ public class FloatingStonePanel : UIScene
 
 		pieceClone.GetComponent<UITextureEx>().SetNormal();
 
-		Transform temp = null;
+		Transform pieceSlot = null;
 		for (int i = 0; i < max; i++)
 		{
 			if (i < CfgStones.Count)
 			{
 				if (i < m_pieceList.childCount)
 				{
-					temp = m_pieceList.GetChild(i);
+					pieceSlot = m_pieceList.GetChild(i);
 				}
 				else
 				{
-					temp = ((GameObject)NGUITools.AddChild(m_pieceList.gameObject, pieceClone)).transform;
+					pieceSlot = ((GameObject)NGUITools.AddChild(m_pieceList.gameObject, pieceClone)).transform;
 				}
 			}
 			else if (i >= CfgStones.Count && i < m_pieceList.childCount)
 			{
-				temp = m_pieceList.GetChild(i);
-				temp.gameObject.SetActive(false);
+				pieceSlot = m_pieceList.GetChild(i);
+				pieceSlot.gameObject.SetActive(false);
 				continue;
 			}
 
-      		temp.gameObject.SetActive(true);
-			temp.name = (i + 1).ToString();
+      		pieceSlot.gameObject.SetActive(true);
+			pieceSlot.name = (i + 1).ToString();
             //texture  gray Alpha
-			TweenAlpha tweens = Common.UnityUtils.RequireComponent<TweenAlpha>(temp.gameObject);
-			UITextureEx textureEx = temp.GetComponent<UITextureEx>();
+			TweenAlpha tweens = Common.UnityUtils.RequireComponent<TweenAlpha>(pieceSlot.gameObject);
+			UITextureEx textureEx = pieceSlot.GetComponent<UITextureEx>();
 			// Slots are reset to a plain white state before the texture loads, because a reused
 			// slot may carry gray, blur or pulse from a previous stone.
 			tweens.from = 0.8f;
@@ -700,8 +700,8 @@ public class FloatingStonePanel : UIScene
 				}
             });
 
-			temp.Find("redPoint").gameObject.SetActive(Singleton<FloatingStoneManager>.Instance.CheckReward(CfgStones[i].id) == 1);
-			var btn = temp.Find("Bg").gameObject;
+			pieceSlot.Find("redPoint").gameObject.SetActive(Singleton<FloatingStoneManager>.Instance.CheckReward(CfgStones[i].id) == 1);
+			var btn = pieceSlot.Find("Bg").gameObject;
 			UIEventListener.Get(btn).ClearAll();
 
 			UIEventListener.Get(btn).parameter = CfgStones[i];
@@ -737,8 +737,8 @@ public class FloatingStonePanel : UIScene
 						{
 							UpdateStoneClue(CfgStones[i],needwriter);
 							btn.GetComponent<UIToggle>().value = true;
-							temp.GetComponent<TweenAlpha>().enabled = true;
-							temp.GetComponent<TweenAlpha>().PlayForward();
+							pieceSlot.GetComponent<TweenAlpha>().enabled = true;
+							pieceSlot.GetComponent<TweenAlpha>().PlayForward();
 							m_currentPieceObj = btn;
 						}
 					}
@@ -758,7 +758,7 @@ public class FloatingStonePanel : UIScene
 	{
 		List<Conditions> getConditions = Singleton<FloatingStoneManager>.Instance.GetStonePieceAllData(cfgStorePiece.id);
 
-		GameObject obj = null;
+		GameObject clueGroup = null;
 		Transform child = null;
 		Transform cluesTransform = null;
 		Transform lastTrans = null;
@@ -785,17 +785,17 @@ public class FloatingStonePanel : UIScene
 			clueTypeName = cfgFloatingClue.type == 1 ? "1" : "2";
 			if (m_clueList.FindChild(clueTypeName) != null)
 			{  
-				obj = m_clueList.FindChild(clueTypeName).gameObject;
+				clueGroup = m_clueList.FindChild(clueTypeName).gameObject;
 			}
-            if (obj == null)
+            if (clueGroup == null)
             {
-                obj = NGUITools.AddChild(m_clueList.gameObject, (m_clueClone.gameObject));
+                clueGroup = NGUITools.AddChild(m_clueList.gameObject, (m_clueClone.gameObject));
             }
-			obj.SetActive(true);
-			obj.name = clueTypeName;
-			obj.transform.FindChild("Name").GetComponent<UILabel>().text = cfgFloatingClue.type == 1 ? TextManager.GetText_S(TextDef.floating_mainclue) : TextManager.GetText_S(TextDef.floating_secondclue);
-			child = obj.transform.FindChild("Clone");
-			cluesTransform = obj.transform.FindChild("Condition");
+			clueGroup.SetActive(true);
+			clueGroup.name = clueTypeName;
+			clueGroup.transform.FindChild("Name").GetComponent<UILabel>().text = cfgFloatingClue.type == 1 ? TextManager.GetText_S(TextDef.floating_mainclue) : TextManager.GetText_S(TextDef.floating_secondclue);
+			child = clueGroup.transform.FindChild("Clone");
+			cluesTransform = clueGroup.transform.FindChild("Condition");
 			for (int j  = 0; j < cluesTransform.childCount;j++) {
 				if (!cluesTransform.GetChild(j).gameObject.activeSelf) {
 					lastTrans = cluesTransform.GetChild(j);
@@ -812,7 +812,7 @@ public class FloatingStonePanel : UIScene
 			lastTrans.name = cfgFloatingClue.condid.ToString();
 			// Completed conditions use the dark colour and the rest gray; task and achievement
 			// state below can override this.
-			var temp = getConditions[i].m_condComplete ? "[312725]{0}[-]" : ("[808080]{0}[-]");
+			var clueFormat = getConditions[i].m_condComplete ? "[312725]{0}[-]" : ("[808080]{0}[-]");
 
 			if ((cfgFloatingClue.type == 1) || (cfgFloatingClue.type == 7))
 			{
@@ -823,14 +823,14 @@ public class FloatingStonePanel : UIScene
 				if (TaskManager.GetInstance().QueryTaskState(cfgFloatingClue.condid) == TaskSys.eTaskState.InProgress)
 				{
 					lastTrans.GetComponent<TweenAlpha>().from = 0.5f;
-					temp = "[312725]{0}[-]";
+					clueFormat = "[312725]{0}[-]";
 				}
 				else if (TaskManager.GetInstance().QueryTaskState(cfgFloatingClue.condid) == TaskSys.eTaskState.NotInTheQuene)
 				{
 					string locktext = TextManager.GetText_S(TextDef.floating_cluelocked);
 
      			}
-				lastTrans.GetComponent<UILabel>().text = string.Format(temp, cfgFloatingClue.desc);
+				lastTrans.GetComponent<UILabel>().text = string.Format(clueFormat, cfgFloatingClue.desc);
 
 			}
 			else if (cfgFloatingClue.type == 3)
@@ -862,18 +862,18 @@ public class FloatingStonePanel : UIScene
 					}
 					if (scheduleNum <= 0)
 					{
-						temp = "[808080]{0}[-]";
+						clueFormat = "[808080]{0}[-]";
 					}
 					else if ((scheduleNum > 0) && (scheduleNum < 1))
 					{
 						lastTrans.GetComponent<TweenAlpha>().from = 0.5f;
-						temp = "[312725]{0}[-]";
+						clueFormat = "[312725]{0}[-]";
 					}
 					else
 					{
-						temp = "[312725]{0}[-]";
+						clueFormat = "[312725]{0}[-]";
 					}
-					lastTrans.GetComponent<UILabel>().text = string.Format(temp, cfgFloatingClue.desc);
+					lastTrans.GetComponent<UILabel>().text = string.Format(clueFormat, cfgFloatingClue.desc);
 				}
 				else
 				{
@@ -881,7 +881,7 @@ public class FloatingStonePanel : UIScene
 				}
 			}
 			lastTrans = null;
-			obj = null;
+			clueGroup = null;
 
 		}
 		// height runs across all groups for the group offsets while tempheight restarts inside
@@ -915,7 +915,7 @@ public class FloatingStonePanel : UIScene
 	/// </summary>
 	void UpdateGetRward(CfgFloatingPiece cfgStorePiece)
 	{
-		GameObject obj = null;
+		GameObject rowTemplate = null;
 		Transform child = null;
 
 		List<ItemInfo> rewardList = new List<ItemInfo>();
@@ -930,26 +930,26 @@ public class FloatingStonePanel : UIScene
 				{
                     // Each reward entry is read as [type, id, amount]; an entry shorter than 3
                     // throws.
-                    int[] temp = cfgStorePiece.piecereward[i];
+                    int[] reward = cfgStorePiece.piecereward[i];
                     Info pair;
-					switch (temp[0])
+					switch (reward[0])
 					{                           
                         case (int)ERewardType.E_ERT_ITEM:
   					    ItemInfo item = new ItemInfo();
-						item.m_id = (uint)temp[1];
-						item.m_count = (uint)temp[2];
+						item.m_id = (uint)reward[1];
+						item.m_count = (uint)reward[2];
 						rewardList.Add(item);
                         break;
                         case (int)ERewardType.E_ERT_MONEY:  					    
-  					    ItemInfo item1 = new ItemInfo();
-						item1.m_id = (uint)temp[1];
-						item1.m_count = (uint)temp[2];
-						rewardList.Add(item1);
+  					    ItemInfo money = new ItemInfo();
+						money.m_id = (uint)reward[1];
+						money.m_count = (uint)reward[2];
+						rewardList.Add(money);
                         break;
                         case (int)ERewardType.E_ERT_PROP:
   					    pair = new Info();
-						pair.m_propKey = temp[1];
-						pair.m_propValue = (float)((uint)temp[2]);
+						pair.m_propKey = reward[1];
+						pair.m_propValue = (float)((uint)reward[2]);
 						attributeList.Add(pair);                           
 						break;
 					default:
@@ -965,7 +965,7 @@ public class FloatingStonePanel : UIScene
 			int max = Mathf.Max(rewardList.Count, m_ItemsList.transform.childCount);
 			// Child 0 of each list is the template for extra rows, so the list must never be empty
 			// in the prefab.
-			obj = m_ItemsList.transform.GetChild(0).gameObject;
+			rowTemplate = m_ItemsList.transform.GetChild(0).gameObject;
 			for (int i = 0; i < max; i++)
 			{
 				if (i < rewardList.Count)
@@ -976,7 +976,7 @@ public class FloatingStonePanel : UIScene
 					}
 					else
 					{
-						child = NGUITools.AddChild(m_ItemsList, obj).transform;
+						child = NGUITools.AddChild(m_ItemsList, rowTemplate).transform;
 					}
 					
 				}
@@ -1045,7 +1045,7 @@ public class FloatingStonePanel : UIScene
 		{
             m_Attribute.SetActive(true);
             int max = Mathf.Max(attributeList.Count, m_AttributeList.transform.childCount);
-            obj = m_AttributeList.transform.GetChild(0).gameObject;
+            rowTemplate = m_AttributeList.transform.GetChild(0).gameObject;
             for (int i = 0; i < max; i++)
 			{
                 if (i < attributeList.Count)
@@ -1056,7 +1056,7 @@ public class FloatingStonePanel : UIScene
                     }
                     else
                     {
-                        child = NGUITools.AddChild(m_AttributeList, obj).transform;
+                        child = NGUITools.AddChild(m_AttributeList, rowTemplate).transform;
                     }
 				}
 				else  if (i >= attributeList.Count && i < m_AttributeList.transform.childCount)
@@ -1087,12 +1087,12 @@ public class FloatingStonePanel : UIScene
 		if (cfgStorePiece.openfunction != 0)
 		{
 			m_openMenu.SetActive(true);
-            var o = m_openMenuList.transform.GetChild(0).gameObject;
+            var menuEntry = m_openMenuList.transform.GetChild(0).gameObject;
 			CfgmainMenu mainData = CfgmainMenu.Get(cfgStorePiece.openfunction);
             if (mainData != null)
             {
-				UIResourPath.SetAllIcon(ResourceType.MainMenu,o.transform.Find("Sprite").GetComponent<UISprite>(), mainData.icon.ToString());
-				o.transform.Find("Label").GetComponent<UILabel>().text = mainData.Name;
+				UIResourPath.SetAllIcon(ResourceType.MainMenu,menuEntry.transform.Find("Sprite").GetComponent<UISprite>(), mainData.icon.ToString());
+				menuEntry.transform.Find("Label").GetComponent<UILabel>().text = mainData.Name;
 
             }
             else
@@ -1145,18 +1145,18 @@ public class FloatingStonePanel : UIScene
 	/// </summary>
 	void UpdateStoneStory()
 	{
-		var temp = m_CfgAllStonePiece[m_curStoryPage];
+		var piece = m_CfgAllStonePiece[m_curStoryPage];
 		
-		if (temp == null)
+		if (piece == null)
 		{
 			return;
 		}
 
-		_LoadTexture(m_storyPic.GetComponent<UITextureEx>(), PiecePath + temp.texturepath ,0);
+		_LoadTexture(m_storyPic.GetComponent<UITextureEx>(), PiecePath + piece.texturepath ,0);
 		// The title is the stone name followed by the 1-based page number, e.g. page index 2 shows
 		// "#3".
-		m_storyTitle.text = temp.stonename + "#" + (m_curStoryPage + 1).ToString();
-		m_storyText.text = temp.story;
+		m_storyTitle.text = piece.stonename + "#" + (m_curStoryPage + 1).ToString();
+		m_storyText.text = piece.story;
 		GameObject go = m_storyText.gameObject;
 		if (!go.GetComponent<TypeWriter>()) {			
 			go.AddComponent<TypeWriter>();
@@ -1406,9 +1406,9 @@ public class FloatingStonePanel : UIScene
 		EventSound.play(30);
 		// The piece comes from the currently selected slot button, whose parameter was set in
 		// UpdateOneStone.
-		CfgFloatingPiece temp = UIEventListener.Get(m_currentPieceObj).parameter as CfgFloatingPiece;
+		CfgFloatingPiece piece = UIEventListener.Get(m_currentPieceObj).parameter as CfgFloatingPiece;
 		U2GS_RequestFloatingAward info = new U2GS_RequestFloatingAward();
-		info.m_pieceID = (uint)temp.id;
+		info.m_pieceID = (uint)piece.id;
         Networker.sharedInstance.SendMessage(info);
 			isclick = true;
 		}
@@ -1417,17 +1417,17 @@ public class FloatingStonePanel : UIScene
 	private void OnClick_Stone(GameObject go)
 	{
 		EventSound.play(13);
-		CfgFloatingPiece temp = UIEventListener.Get(go).parameter as CfgFloatingPiece;
-		if (temp == null) return;
+		CfgFloatingPiece stone = UIEventListener.Get(go).parameter as CfgFloatingPiece;
+		if (stone == null) return;
 
-		if (temp.stoneid > Singleton<FloatingStoneManager>.Instance.curStone)
+		if (stone.stoneid > Singleton<FloatingStoneManager>.Instance.curStone)
 		{
 			Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.floating_stonelocked), null, null, 0, MsgPriority.Low, true, true);
 			return;
 		}
 		// IndexOf finds the same config instance in m_CfgAllstones, since both lists come from
 		// GetStonesData.
-		m_curPiecePage = m_CfgAllstones.IndexOf(temp);
+		m_curPiecePage = m_CfgAllstones.IndexOf(stone);
 		//Update piece
 
 		ShowPage(PageType.Piece, true, true);
@@ -1437,11 +1437,11 @@ public class FloatingStonePanel : UIScene
 	private void OnClick_StonePiece(GameObject go)
 	{
 		EventSound.play(13);
-		CfgFloatingPiece temp = UIEventListener.Get(go).parameter as CfgFloatingPiece;
-		if (temp == null) return;
+		CfgFloatingPiece piece = UIEventListener.Get(go).parameter as CfgFloatingPiece;
+		if (piece == null) return;
 
 		// Pieces after curPiece cannot be chosen; the previous selection is toggled back on.
-		if (temp.id > Singleton<FloatingStoneManager>.Instance.curPiece)
+		if (piece.id > Singleton<FloatingStoneManager>.Instance.curPiece)
 		{
 			Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.floating_piecelocked), null, null, 0, MsgPriority.Low, true, true);
 			if (m_currentPieceObj != null) m_currentPieceObj.GetComponent<UIToggle>().value = true;
@@ -1450,13 +1450,13 @@ public class FloatingStonePanel : UIScene
 
 		// Moves the pulse highlight from the old slot to the clicked one; the tween and UITexture
 		// live on the button's parent slot.
-		if (temp.id < Singleton<FloatingStoneManager>.Instance.curPiece && m_currentPieceObj != null && m_currentPieceObj != go)
+		if (piece.id < Singleton<FloatingStoneManager>.Instance.curPiece && m_currentPieceObj != null && m_currentPieceObj != go)
 		{
 			m_currentPieceObj.transform.parent.GetComponent<TweenAlpha>().enabled = false;
 			m_currentPieceObj.transform.parent.GetComponent<UITexture>().color = UnityEngine.Color.white;
 			go.transform.parent.GetComponent<TweenAlpha>().enabled = true;
 		}
-		else if (temp.id == Singleton<FloatingStoneManager>.Instance.curPiece && Singleton<FloatingStoneManager>.Instance.getAll && m_currentPieceObj != null)
+		else if (piece.id == Singleton<FloatingStoneManager>.Instance.curPiece && Singleton<FloatingStoneManager>.Instance.getAll && m_currentPieceObj != null)
 		{
 			m_currentPieceObj.transform.parent.GetComponent<TweenAlpha>().enabled = false;
 			m_currentPieceObj.transform.parent.GetComponent<UITexture>().color = UnityEngine.Color.white;
@@ -1474,12 +1474,12 @@ public class FloatingStonePanel : UIScene
 		// unlocked.
 		if (m_currentPieceObj == go)
 		{
-			if ((temp.id >= Singleton<FloatingStoneManager>.Instance.curPiece) && (Singleton<FloatingStoneManager>.Instance.getAll == false))
+			if ((piece.id >= Singleton<FloatingStoneManager>.Instance.curPiece) && (Singleton<FloatingStoneManager>.Instance.getAll == false))
 			{
 				Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.floating_storylocked), null, null, 0, MsgPriority.Low, true, true);
 				return;
 			}
-			m_curStoryPage = m_CfgAllStonePiece.IndexOf(temp);
+			m_curStoryPage = m_CfgAllStonePiece.IndexOf(piece);
 			//Update piece
 
 			ShowPage(PageType.StoneStory, true, true);
@@ -1487,7 +1487,7 @@ public class FloatingStonePanel : UIScene
 		}
 		else
 		{
-			UpdateStoneClue(temp);
+			UpdateStoneClue(piece);
 		}
 
 

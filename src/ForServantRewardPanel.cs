@@ -188,11 +188,11 @@ public class ForServantRewardPanel : UIScene {
             {
                 text=  TextManager.GetText_S(TextDef.role_diamond);
             }
-            string text2 = "{0}{1}";
+            string costText = "{0}{1}";
             // With a cost of 98 and the gold label, this gives "98" followed by the label, which
             // is inserted into the localized confirm text.
-            text2 = string.Format(text2, m_needMoney, text);
-            text = string.Format(TextManager.GetText_S(TextDef.isLetteryOnece), text2);
+            costText = string.Format(costText, m_needMoney, text);
+            text = string.Format(TextManager.GetText_S(TextDef.isLetteryOnece), costText);
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, bInfo, bInfo2, 0, MsgPriority.Low, true, true);
             return;
             
@@ -247,9 +247,9 @@ public class ForServantRewardPanel : UIScene {
         {
             text = TextManager.GetText_S(TextDef.role_diamond);
         }
-        string text2 = "{0}{1}";
-        text2 = string.Format(text2, m_needTensMoney, text);
-        text = string.Format(TextManager.GetText_S(TextDef.isLetteryTens), text2);
+        string costText = "{0}{1}";
+        costText = string.Format(costText, m_needTensMoney, text);
+        text = string.Format(TextManager.GetText_S(TextDef.isLetteryTens), costText);
         Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, bInfo, bInfo2, 0, MsgPriority.Low, true, true);
     }
     #endregion
@@ -449,14 +449,14 @@ public class ForServantRewardPanel : UIScene {
         GoodGrid goodGrid = null;
 
         //大于30000表示是奇门材料。 表现上跟物品一样
-        bool ret = lotteryItem.m_itemId < 30000;
-        if (ret)
+        bool isItem = lotteryItem.m_itemId < 30000;
+        if (isItem)
         {
-           cfg = Database.Cfgitem.GetFromDict((int)lotteryItem.m_itemId);
+           cfg = Database.Cfgitem.GetFromDict(lotteryItem.m_itemId);
         }
-        if (ret && cfg != null)
+        if (isItem && cfg != null)
         {
-            goodGrid = GoodGrid.Create(cfg, (int)lotteryItem.m_itemNumber);
+            goodGrid = GoodGrid.Create(cfg, lotteryItem.m_itemNumber);
         }
         
         if (goodGrid == null)
@@ -482,7 +482,7 @@ public class ForServantRewardPanel : UIScene {
         goodGrid.gameObject.layer = itemTran.gameObject.layer;
 
         //如果物品是servant，那么取到战姬配置表，做字段判断。 如果Is_flash大于0 做相关表现
-        Database.Cfgdivine cfgdivine = Database.Cfgdivine.GetEx((int)lotteryItem.m_pondID, (int)lotteryItem.m_onlyID);
+        Database.Cfgdivine cfgdivine = Database.Cfgdivine.GetEx(lotteryItem.m_pondID, lotteryItem.m_onlyID);
         // This branch runs only for non-reward display. Owned servants get a copied Num label
         // offset 32 to the right and a greyed icon.
         if ((lotteryItem.m_roleID > 0) && isReward == false)
@@ -528,7 +528,7 @@ public class ForServantRewardPanel : UIScene {
                     prefab.transform.localScale = Vector3.one;
                     prefab.transform.localRotation = Quaternion.identity;
                     UITexture[] tex = prefab.transform.GetComponentsInChildren<UITexture>(true);
-                    for (int i = 0; i < (int)tex.Length; i++)
+                    for (int i = 0; i < tex.Length; i++)
                     {
                         tex[i].depth = 13;
                     }
@@ -607,8 +607,7 @@ public class ForServantRewardPanel : UIScene {
         string hoursStr = hours < 10 ? '0' + hours.ToString() : hours.ToString();
         string minutesStr = minutes < 10 ? '0' + minutes.ToString() : minutes.ToString();
         string secondsStr = seconds < 10 ? '0' + seconds.ToString() : seconds.ToString();
-        string str = "{0}:{1}:{2}{3}";
-        textCountdown.text = string.Format(str, hoursStr, minutesStr, secondsStr, TextManager.GetText_S(TextDef.lottery_Free));
+        textCountdown.text = string.Format("{0}:{1}:{2}{3}", hoursStr, minutesStr, secondsStr, TextManager.GetText_S(TextDef.lottery_Free));
 
         // Reaching zero enables the free draw and replaces the clock with the free text.
         if (time <= 0)

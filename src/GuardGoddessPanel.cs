@@ -305,31 +305,31 @@ public class GuardGoddessPanel : MaximizeBasePanel
     private string GetTexName(int i)
     {
         // Difficulties outside 1 to 4 fall back to the first texture.
-        string str = "Luna_Kind1";
+        string texName = "Luna_Kind1";
         switch (i)
         {
             case 1:
                 {
-                    str = "Luna_Kind1";
+                    texName = "Luna_Kind1";
                     break;
                 }
             case 2:
                 {
-                    str = "Luna_Night1";
+                    texName = "Luna_Night1";
                     break;
                 }
             case 3:
                 {
-                    str = "Luna_War1";
+                    texName = "Luna_War1";
                     break;
                 }
             case 4:
                 {
-                    str = "Luna_Wisdom1";
+                    texName = "Luna_Wisdom1";
                     break;
                 }
         }
-        return str;
+        return texName;
     }
     /// <summary>
     /// 难度文字
@@ -338,41 +338,41 @@ public class GuardGoddessPanel : MaximizeBasePanel
     /// <returns></returns>
     private string GetDiffStr(int i)
     {
-        string str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
+        string diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
         switch (i)
         {
             case 1:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_1);
                     break;
                 }
             case 2:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_2);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_2);
                     break;
                 }
             case 3:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_3);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_3);
                     break;
                 }
             case 4:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_4);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_4);
                     break;
                 }
             case 5:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_5);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_5);
                     break;
                 }
             case 6:
                 {
-                    str = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_6);
+                    diffText = Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_6);
                     break;
                 }
         }
-        return str;
+        return diffText;
     }
     /// <summary>
     /// Instantiates one item per configured difficulty from the template m_item, filling the shared
@@ -388,9 +388,9 @@ public class GuardGoddessPanel : MaximizeBasePanel
         int curPlayerLv = WorldState.activeScene.GetLocalPlayer().GetProp_Level();
         for (int i = 0; i < m_copyList.Length; i++)
         {
-            int[] tmp = m_copyList[i];
-            m_copyLevel.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.equip_refining_level), tmp[0].ToString());
-            var MapSet = Database.Cfgmapsetting.Get(tmp[1]);
+            int[] copyRow = m_copyList[i];
+            m_copyLevel.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.equip_refining_level), copyRow[0].ToString());
+            var MapSet = Database.Cfgmapsetting.Get(copyRow[1]);
             m_copyName.text = GetDiffStr(MapSet.difficulty) + MapSet.show_name;//副本名
             string textureUrl = string.Format(texload, GetTexName(MapSet.difficulty));
             GameObject copyItem = GameObject.Instantiate(m_item.gameObject) as GameObject;
@@ -400,12 +400,12 @@ public class GuardGoddessPanel : MaximizeBasePanel
             AddTextureBg(textureUrl, selectTex);
             copyItem.transform.parent = m_listOffect;
             Common.UnityUtils.Reset(copyItem.transform);
-            UIEventListener tmpListener = UIEventListener.Get(copyItem);
-            tmpListener.parameter = tmp[1];
-            tmpListener.onClick = CopyItemOnClick;
+            UIEventListener listener = UIEventListener.Get(copyItem);
+            listener.parameter = copyRow[1];
+            listener.onClick = CopyItemOnClick;
             // Rows are assumed ascending by level, so the last row the player qualifies for
             // becomes the initial selection.
-            if (curPlayerLv >= tmp[0])
+            if (curPlayerLv >= copyRow[0])
             {
                 m_selectItem = copyItem;
                 curLvIndex = i;

@@ -82,27 +82,27 @@ public class GuildDonatePanel : UIScene
         noDataTips.SetActive(mgr.loopTask_GetList.Count <= 0);
         scro.ResetPosition();
         GuildLoopTask_Get data = null;
-        Transform tmpTf = null;
+        Transform row = null;
         Transform parent = grid.transform;
         GameObject go = null;
         for (int i = 0; i < mgr.loopTask_GetList.Count; i++)
         {
             data = mgr.loopTask_GetList[i];
-            tmpTf = parent.Find(i.ToString());
-            if (tmpTf == null)
+            row = parent.Find(i.ToString());
+            if (row == null)
             {
-                tmpTf = NGUITools.AddChild(parent.gameObject, tmp).transform;
-                tmpTf.name = i.ToString();
+                row = NGUITools.AddChild(parent.gameObject, tmp).transform;
+                row.name = i.ToString();
             }
-            tmpTf.gameObject.SetActive(true);
+            row.gameObject.SetActive(true);
             // Stores the wish on the row so that a later head-picture download can find the row by
             // role ID.
-            UICustomDataHolder.Get(tmpTf.gameObject).data = data;
-            InitHead(data, tmpTf.Find("head/icon").GetComponent<UISprite>(), tmpTf.Find("head/Texture").GetComponent<UITexture>());      
-            tmpTf.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(data.m_roleGuildLevel);
-            tmpTf.Find("lv/value").GetComponent<UILabel>().text = data.m_level.ToString();
-            tmpTf.Find("name").GetComponent<UILabel>().text = data.m_roleName;
-            go = tmpTf.Find("item/piece").gameObject;
+            UICustomDataHolder.Get(row.gameObject).data = data;
+            InitHead(data, row.Find("head/icon").GetComponent<UISprite>(), row.Find("head/Texture").GetComponent<UITexture>());      
+            row.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(data.m_roleGuildLevel);
+            row.Find("lv/value").GetComponent<UILabel>().text = data.m_level.ToString();
+            row.Find("name").GetComponent<UILabel>().text = data.m_roleName;
+            go = row.Find("item/piece").gameObject;
             int quality = 0;
             string iconName = "";
             ResourceType type = ResourceType.Item;
@@ -124,21 +124,21 @@ public class GuildDonatePanel : UIScene
             }
             ItemInfo tInfo = new ItemInfo();
             tInfo.m_id = (uint)data.m_itemID;
-            GameObject item = tmpTf.Find("item").gameObject;
+            GameObject item = row.Find("item").gameObject;
             UICustomDataHolder.Get(item).data = tInfo;
             UIEventListener.Get(item).onClick = ClickItem;
             item.GetComponent<UISprite>().spriteName = "Gridbak_" + quality;     
-            UIResourPath.SetAllIcon(type, tmpTf.Find("item/icon").GetComponent<UISprite>(), iconName);
+            UIResourPath.SetAllIcon(type, row.Find("item/icon").GetComponent<UISprite>(), iconName);
 
             // Counts the bag through the item lookup for both items and equipment.
             int haveCount = BackpackInfoManager.Instance.GetItemCountInBag((int)data.m_itemID);
-            tmpTf.Find("haveCount/value").GetComponent<UILabel>().text = haveCount.ToString();
-            tmpTf.Find("process/num").GetComponent<UILabel>().text = string.Concat(data.m_itemM, "/", data.m_itemN);
+            row.Find("haveCount/value").GetComponent<UILabel>().text = haveCount.ToString();
+            row.Find("process/num").GetComponent<UILabel>().text = string.Concat(data.m_itemM, "/", data.m_itemN);
             // Shows the fraction donated, so 3 of 10 gives 0.3. A target of zero gives a
             // non-finite value.
-            tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)data.m_itemM / (float)data.m_itemN;
-            GameObject btn = tmpTf.Find("contributeBtn").gameObject;
-            UILabel tips = tmpTf.Find("tips").GetComponent<UILabel>();
+            row.Find("process").GetComponent<UIProgressBar>().value = (float)data.m_itemM / data.m_itemN;
+            GameObject btn = row.Find("contributeBtn").gameObject;
+            UILabel tips = row.Find("tips").GetComponent<UILabel>();
             // With or without the give flag, the donate button appears only when the player holds
             // at least one. Only the tip text differs when they hold none.
             if (data.m_isGive)
@@ -175,13 +175,13 @@ public class GuildDonatePanel : UIScene
         }
         if (mgr.loopTask_GetList.Count < parent.childCount)
         {
-            Transform tmpT = null;
+            Transform unusedRow = null;
             for (int i = mgr.loopTask_GetList.Count; i < parent.childCount; i++)
             {
-                tmpT = parent.Find(i.ToString());
-                if (tmpT)
+                unusedRow = parent.Find(i.ToString());
+                if (unusedRow)
                 {
-                    tmpT.gameObject.SetActive(false);
+                    unusedRow.gameObject.SetActive(false);
                 }
             }
         }
@@ -189,9 +189,9 @@ public class GuildDonatePanel : UIScene
         SetMyself();
     }
 
-    void ClickContribute(GameObject obj)
+    void ClickContribute(GameObject btn)
     {
-        GuildLoopTask_Get data = UICustomDataHolder.Get(obj).data as GuildLoopTask_Get;
+        GuildLoopTask_Get data = UICustomDataHolder.Get(btn).data as GuildLoopTask_Get;
         if (data == null) return;
         // The donation offer is the amount still missing. For example, 10 wanted with 3 given
         // offers 7.
@@ -210,12 +210,12 @@ public class GuildDonatePanel : UIScene
             mySelf.SetActive(false);
             return;
         }
-        Transform tmpTf = mySelf.transform;
-        InitHead(mgr.myLoopTask_Get, tmpTf.Find("head/icon").GetComponent<UISprite>(), tmpTf.Find("head/Texture").GetComponent<UITexture>());
-        tmpTf.Find("lv/value").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_level.ToString();
-        tmpTf.Find("name").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_roleName;
-        tmpTf.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(mgr.myLoopTask_Get.m_roleGuildLevel);
-        GameObject go = tmpTf.Find("item/piece").gameObject;
+        Transform myRow = mySelf.transform;
+        InitHead(mgr.myLoopTask_Get, myRow.Find("head/icon").GetComponent<UISprite>(), myRow.Find("head/Texture").GetComponent<UITexture>());
+        myRow.Find("lv/value").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_level.ToString();
+        myRow.Find("name").GetComponent<UILabel>().text = mgr.myLoopTask_Get.m_roleName;
+        myRow.Find("guildLevel").GetComponent<UILabel>().text = Guild.MyGuildMemberPanel.GetGuildTitle(mgr.myLoopTask_Get.m_roleGuildLevel);
+        GameObject go = myRow.Find("item/piece").gameObject;
         int quality = 0;
         string iconName = "";
         ResourceType type = ResourceType.Item;
@@ -236,16 +236,16 @@ public class GuildDonatePanel : UIScene
         }
         ItemInfo tInfo = new ItemInfo();
         tInfo.m_id = (uint)mgr.myLoopTask_Get.m_itemID;
-        GameObject item = tmpTf.Find("item").gameObject;
+        GameObject item = myRow.Find("item").gameObject;
         Common.UICustomDataHolder.Get(item).data = tInfo;
         UIEventListener.Get(item).onClick = ClickItem;
         item.GetComponent<UISprite>().spriteName = "Gridbak_" + quality;
-        UIResourPath.SetAllIcon(type, tmpTf.Find("item/icon").GetComponent<UISprite>(), iconName);
+        UIResourPath.SetAllIcon(type, myRow.Find("item/icon").GetComponent<UISprite>(), iconName);
         int _haveCount = BackpackInfoManager.Instance.GetItemCountInBag((int)mgr.myLoopTask_Get.m_itemID);
-        tmpTf.Find("haveCount/value").GetComponent<UILabel>().text = _haveCount.ToString();
-        tmpTf.Find("process/num").GetComponent<UILabel>().text = string.Concat(mgr.myLoopTask_Get.m_itemM, "/", mgr.myLoopTask_Get.m_itemN);
-        tmpTf.Find("process").GetComponent<UIProgressBar>().value = (float)mgr.myLoopTask_Get.m_itemM / (float)mgr.myLoopTask_Get.m_itemN;
-        UILabel tips = tmpTf.Find("tips").GetComponent<UILabel>();
+        myRow.Find("haveCount/value").GetComponent<UILabel>().text = _haveCount.ToString();
+        myRow.Find("process/num").GetComponent<UILabel>().text = string.Concat(mgr.myLoopTask_Get.m_itemM, "/", mgr.myLoopTask_Get.m_itemN);
+        myRow.Find("process").GetComponent<UIProgressBar>().value = (float)mgr.myLoopTask_Get.m_itemM / mgr.myLoopTask_Get.m_itemN;
+        UILabel tips = myRow.Find("tips").GetComponent<UILabel>();
         tips.text = "";
         if (mgr.myLoopTask_Get.m_itemM >= mgr.myLoopTask_Get.m_itemN)
         {
@@ -254,21 +254,21 @@ public class GuildDonatePanel : UIScene
         mySelf.SetActive(true);
     }
 
-    void ClickItem(GameObject obj)
+    void ClickItem(GameObject slot)
     {
-        GoodsInfoBase info = Common.UICustomDataHolder.Get(obj).data as GoodsInfoBase;
+        GoodsInfoBase info = Common.UICustomDataHolder.Get(slot).data as GoodsInfoBase;
         if (info != null)
         {
             if (info.m_id < 30000)
             {
-                Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, obj, true, null, null, null, true);
+                Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, slot, true, null, null, null, true);
             }
             else
             {
                 Cfgequipment equip = Cfgequipment.Get((int)info.m_id);
                 if (equip != null)
                 {
-                    Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(equip.ID, equip.QualityType, false, obj);
+                    Singleton<UICommon.BaseTips>.Instance.TipsPanelShow(equip.ID, equip.QualityType, false, slot);
                 }
             }
         }
@@ -281,18 +281,18 @@ public class GuildDonatePanel : UIScene
     void OnPicDownloadHandler(ulong id)
     {
         GuildLoopTask_Get info = null;
-        Transform tmp = null;
+        Transform row = null;
         for (int i = 0; i < grid.transform.childCount; i++)
         {
-            tmp = grid.transform.Find(i.ToString());
-            if (tmp == null) continue;
-            info = UICustomDataHolder.Get(tmp.gameObject).data as GuildLoopTask_Get;
+            row = grid.transform.Find(i.ToString());
+            if (row == null) continue;
+            info = UICustomDataHolder.Get(row.gameObject).data as GuildLoopTask_Get;
             if (info == null) continue;
             if (id == info.m_roleID)
             {               
                 var headPic = RoleHeadPicManager.Instance.GetRoleHeadPic(info.m_roleID, true, true);
-                UITexture _headTexture = tmp.Find("head/Texture").GetComponent<UITexture>();
-                GameObject icon = tmp.FindChild("head/icon").gameObject;
+                UITexture _headTexture = row.Find("head/Texture").GetComponent<UITexture>();
+                GameObject icon = row.FindChild("head/icon").gameObject;
                 if (headPic != null && _headTexture != null)
                 {
                     icon.SetActive(false);
@@ -313,7 +313,7 @@ public class GuildDonatePanel : UIScene
     {
         // Always sets the class icon first, so it serves as the fallback when no downloaded
         // picture is cached.
-        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, icon);
+        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, icon);
         var headPic = RoleHeadPicManager.Instance.GetRoleHeadPic(info.m_roleID, true, true);
         if (headPic != null)
         {
@@ -328,9 +328,9 @@ public class GuildDonatePanel : UIScene
         }
     }
 
-    void ClickRecordBtn(GameObject obj)
+    void ClickRecordBtn(GameObject btn)
     {
-        UIButtonDefine defin = obj.GetComponent<UIButtonDefine>();
+        UIButtonDefine defin = btn.GetComponent<UIButtonDefine>();
         if(defin != null)
         {
             EventSound.play((int)defin.type);
