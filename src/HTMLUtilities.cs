@@ -221,12 +221,12 @@ public class HTMLUtilities
             {
                 string temp = list[i].name;
                 string prefix = Prefix(ref temp);
-                char flag = temp[0];
+                char faceFlag = temp[0];
 
                 TFaceType ft = TFaceType.End;
-                s_prefixFlag.TryGetValue(flag, out ft);
+                s_prefixFlag.TryGetValue(faceFlag, out ft);
 
-                switch (flag)
+                switch (faceFlag)
                 {
                     // '#' faces get fps 0, which DrawImgae draws as one static sprite. '&' and '^'
                     // faces get 5 fps and are animated. The first sprite seen for a prefix fixes
@@ -251,7 +251,7 @@ public class HTMLUtilities
                         break;
                 }
 
-                if (flag == '&' || flag == '^')
+                if (faceFlag == '&' || faceFlag == '^')
                 {
                     List<string> spriteNames = null;
                     if (!s_prefixSprs.TryGetValue(prefix, out spriteNames))
@@ -484,15 +484,15 @@ public class HTMLUtilities
                 ChatNode node = msg[i];
                 if (node.m_type == (int)TNodeType.Text || node.m_type == (int)TNodeType.TextEx)
                 {
-                    string[] array = node.m_param1.Split(new char[] { ' ' });
-                    if (array.Length > 0)
+                    string[] words = node.m_param1.Split(new char[] { ' ' });
+                    if (words.Length > 0)
                     {
-                        node.m_param1 = array[0] + ' ';
+                        node.m_param1 = words[0] + ' ';
                         node.m_type = IsWord(ref node.m_param1) ? (int)TNodeType.Word : (int)TNodeType.Text;
-                        for (int j = 1; j < array.Length; j++)
+                        for (int j = 1; j < words.Length; j++)
                         {
                             var nodeNew = Singleton<ChatManager>.Instance.GetEmptyNode();
-                            nodeNew.m_param1 = array[j] + ' ';
+                            nodeNew.m_param1 = words[j] + ' ';
                             nodeNew.m_type = IsWord(ref nodeNew.m_param1) ? (int)TNodeType.Word : (int)TNodeType.Text;
                             msg.Insert(i + 1, nodeNew);
                             ++i;
@@ -552,9 +552,9 @@ public class HTMLUtilities
                 boxCollider.enabled = true;
                 boxCollider.center = new Vector3(0, 0, 0);
                 boxCollider.size = new Vector3(curNode.displayWidth, curNode.displayHeight, 1);
-                UIEventListener uieventlieten = UIEventListener.Get(trunk);
-                uieventlieten.parameter = curNode;
-                uieventlieten.onClick = event_call;
+                UIEventListener listener = UIEventListener.Get(trunk);
+                listener.parameter = curNode;
+                listener.onClick = event_call;
                 // Retain is called because the listener keeps a reference to the node as its
                 // parameter.
                 curNode.Retain();
@@ -575,8 +575,8 @@ public class HTMLUtilities
             boxCollider.enabled = true;
             boxCollider.center = new Vector3(0, 0, 0);
             boxCollider.size = new Vector3(curNode.displayWidth, curNode.displayHeight, 1);
-            UIEventListener uieventlieten = UIEventListener.Get(trunk);
-            uieventlieten.parameter = curNode;
+            UIEventListener listener = UIEventListener.Get(trunk);
+            listener.parameter = curNode;
             curNode.Retain();
 
             UIButtonColor btnColor = NGUITools.AddMissingComponent<UIButtonColor>(trunk);
@@ -680,16 +680,16 @@ public class HTMLUtilities
             // The collider sits slightly in front of the label, on the z axis.
             boxCollider.center = new Vector3(0, 0, -0.25f);//前后去交叉区
             boxCollider.size = new Vector3(label.width, label.height, 1);
-            UIButtonColor uibutton = NGUITools.AddMissingComponent<UIButtonColor>(trunk);
-            uibutton.enabled = true;
-            uibutton.tweenTarget = trunk;
-            uibutton.hover = Color.red;
-            uibutton.pressed = new Color(label.color.r * 0.6f, label.color.g * 0.6f, label.color.b * 0.6f, label.color.a);
-            uibutton.defaultColor = label.color;
-            uibutton.duration = 0;
-            UIEventListener uieventlieten = UIEventListener.Get(trunk);
-            uieventlieten.parameter = curNode;
-            uieventlieten.onClick = event_call;
+            UIButtonColor btnColor = NGUITools.AddMissingComponent<UIButtonColor>(trunk);
+            btnColor.enabled = true;
+            btnColor.tweenTarget = trunk;
+            btnColor.hover = Color.red;
+            btnColor.pressed = new Color(label.color.r * 0.6f, label.color.g * 0.6f, label.color.b * 0.6f, label.color.a);
+            btnColor.defaultColor = label.color;
+            btnColor.duration = 0;
+            UIEventListener listener = UIEventListener.Get(trunk);
+            listener.parameter = curNode;
+            listener.onClick = event_call;
             curNode.Retain();
         }
 

@@ -414,28 +414,28 @@ public class InsertPanel : UIScene
 
         for (int i = 0; i < configs.Length; ++i)
         {
-            GameObject obj = null;
+            GameObject rowGo = null;
             // Existing rows are reused by index. New rows are cloned from m_commonItem only when
             // there are more configs than children.
             if (i < root.childCount)
             {
-                obj = root.GetChild(i).gameObject;
+                rowGo = root.GetChild(i).gameObject;
             }
             else
             {
-                obj = GameObject.Instantiate(m_commonItem) as GameObject;
-                obj.transform.parent = root;
-                obj.transform.localPosition = Vector3.zero;
-                obj.transform.localRotation = Quaternion.Euler(0, 0, 0);
-                obj.transform.localScale = Vector3.one;
+                rowGo = GameObject.Instantiate(m_commonItem) as GameObject;
+                rowGo.transform.parent = root;
+                rowGo.transform.localPosition = Vector3.zero;
+                rowGo.transform.localRotation = Quaternion.Euler(0, 0, 0);
+                rowGo.transform.localScale = Vector3.one;
             }
             // Zero-padded names, such as "007", keep the children sorted in their index order when
             // the grid sorts by name.
-            obj.name = i.ToString("000");
-            UIEventListener.Get(obj).onClick -= OnSendCommond;
-            UIEventListener.Get(obj).onClick += OnSendCommond;
+            rowGo.name = i.ToString("000");
+            UIEventListener.Get(rowGo).onClick -= OnSendCommond;
+            UIEventListener.Get(rowGo).onClick += OnSendCommond;
 
-            UILabel label = obj.transform.Find("Text").GetComponent<UILabel>();
+            UILabel label = rowGo.transform.Find("Text").GetComponent<UILabel>();
             UIResourPath.SetNormalFont(label);
             label.text = configs[i].sentence;
         }
@@ -530,17 +530,17 @@ public class InsertPanel : UIScene
             // The grid always shows at least KMinGridNr cells, rounded up to a full row. With 30
             // goods and maxPerLine 8, 30 % 8 = 6, so 2 cells are added to make 32. With 10 goods
             // and maxPerLine 5, 24 % 5 = 4, so the count becomes 25.
-            int num = goods.Count < KMinGridNr ? KMinGridNr : goods.Count;
-            int remainNr = num % grid.maxPerLine;
+            int cellCount = goods.Count < KMinGridNr ? KMinGridNr : goods.Count;
+            int remainNr = cellCount % grid.maxPerLine;
             if (remainNr > 0)
             {
-                num += (grid.maxPerLine - remainNr);
+                cellCount += (grid.maxPerLine - remainNr);
             }
             // Cells are never removed. If earlier refreshes created more children than this page
             // needs, the extra ones are cleared to empty slots rather than left showing stale
             // goods.
-            num = num < parentTrans.childCount ? parentTrans.childCount : num;  // 是表格数和当前孩子数量取大的 表格数?每一格? (实际就是表格数和当前格子取大)
-            for (int i = 0; i < num; ++i)
+            cellCount = cellCount < parentTrans.childCount ? parentTrans.childCount : cellCount;  // 是表格数和当前孩子数量取大的 表格数?每一格? (实际就是表格数和当前格子取大)
+            for (int i = 0; i < cellCount; ++i)
             {
                 GoodGrid goodGrid = null;
                 // Existing children are reused by index. New cells are only created past the

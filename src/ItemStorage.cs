@@ -386,9 +386,9 @@ public class ItemStorage : ItemManagement
             if (equip != null) {
                 ItemSet.SetEquip(mLable[sortId], equip, isnew, true);
             } else if (item != null) {
-                uint num = ((ItemInfo)goods).m_count;
+                uint itemCount = ((ItemInfo)goods).m_count;
                 Cfgitem cfg = Cfgitem.GetFromDict((int)goods.m_id);
-                ItemSet.SetItem(mLable[sortId], cfg, num, goods.isBind, isnew, true, false);
+                ItemSet.SetItem(mLable[sortId], cfg, itemCount, goods.isBind, isnew, true, false);
                 // Cooldown overlays are shown only in the plain bag, and only when the item has a
                 // non-zero cooldown group.
                 if (cfg != null && m_type == ContainerType.Item_Location_Bag)
@@ -677,9 +677,9 @@ public class ItemStorage : ItemManagement
                         MountAndPet.MAPNode petNode = MountAndPet.MAndPManager.Instance.GetInfoByID((ushort)cfgpet.PetID);
                         int starLv = cfgpet.need_fragment[0];
                         int need_num = cfgpet.need_fragment[1];                       
-                        long num = 0;      
-                        num = (long)BackpackInfoManager.GetItemNum(0, (int)goods.m_id);
-                        if (num >= need_num && need_num > 0 && !petNode.IsLight) {
+                        long heldNum = 0;      
+                        heldNum = (long)BackpackInfoManager.GetItemNum(0, (int)goods.m_id);
+                        if (heldNum >= need_num && need_num > 0 && !petNode.IsLight) {
                             BaseTips.Instance.TipsPanelShow(ContainerType.Item_Location_Pet_Bag, sortId, go, 
                                 UIButtonType.Recover, UIButtonType.PetCompose);
                         } else {

@@ -211,16 +211,16 @@ public class ItemTips : UIScene
 		// 0 if there is no row. With an instance, the guild manager reports the remaining uses.
 		if (item.itemType == 58)
 		{
-			int num = 0;
+			int maxUses = 0;
 			if (m.itemInfo == null && item != null)
 			{
 				Cfgride rideid = Cfgride.Get(item.id);
 				if (rideid != null)
 				{
-					num = rideid.maxTimes;
+					maxUses = rideid.maxTimes;
 				}
 			}
-			str = str + "\n" + string.Format(TextManager.GetText_S(TextDef.using_number), (m.itemInfo == null) ? num : GuildManager.Instance.GetRideItemLeftTime(m.itemInfo.m_uid, (int)m.itemInfo.m_id));
+			str = str + "\n" + string.Format(TextManager.GetText_S(TextDef.using_number), (m.itemInfo == null) ? maxUses : GuildManager.Instance.GetRideItemLeftTime(m.itemInfo.m_uid, (int)m.itemInfo.m_id));
 		}
 		SetAttribute(str, this.m_baseText, this.m_baseAttribute);
 	}
@@ -232,7 +232,7 @@ public class ItemTips : UIScene
 	/// </summary>
 	private void SetAttribute(string str, UILabel text, UnityEngine.GameObject spriteObj)
 	{
-		UISprite component = spriteObj.transform.GetComponent<UISprite>();
+		UISprite bgSprite = spriteObj.transform.GetComponent<UISprite>();
 		if (str == null)
 		{
 			spriteObj.SetActive(false);
@@ -240,32 +240,32 @@ public class ItemTips : UIScene
 		}
 		spriteObj.transform.localPosition = new UnityEngine.Vector3(0f, this.y, 0f);
 		WordwrapUtil.WrappedUILabel(text, str);
-		component.height = (text.height - 2 * (int)text.transform.localPosition.y);
-		this.y -= component.height + 10f;
+		bgSprite.height = (text.height - 2 * (int)text.transform.localPosition.y);
+		this.y -= bgSprite.height + 10f;
 	}
 
-	private void SetMoneyNum(Cfgitem item, int num, ButtonInformation buttonOne, ButtonInformation buttonTwo)
+	private void SetMoneyNum(Cfgitem item, int itemNum, ButtonInformation buttonOne, ButtonInformation buttonTwo)
 	{
-		UISprite component = m_money.FindChild("Icon").GetComponent<UISprite>();
+		UISprite moneyIcon = m_money.FindChild("Icon").GetComponent<UISprite>();
         Database.Cfgitem tableItem;
         if (28 == item.itemType)
         {
             tableItem = Database.Cfgitem.Get(this.petCoinItemID);
             if (tableItem != null)
             {
-                UIResourPath.SetAllIcon(ResourceType.Item, component, tableItem.iconPath.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Item, moneyIcon, tableItem.iconPath.ToString());
             }
             else
             {
-                UIResourPath.SetAllIcon(ResourceType.Item, component, "");
+                UIResourPath.SetAllIcon(ResourceType.Item, moneyIcon, "");
             }
         }
         else
         {
-            this.SetMoneyIcon(WealthType.Gold, component);
+            this.SetMoneyIcon(WealthType.Gold, moneyIcon);
         }
 		float height = m_money.FindChild("Bg").GetComponent<UISprite>().height;
-		float num2 = this.m_addBtn.GetComponent<UISprite>().height;
+		float buttonHeight = this.m_addBtn.GetComponent<UISprite>().height;
 		this.m_money.localPosition = new UnityEngine.Vector3(0f, this.y - height / 2f, 0f);
 		// Reserves the money row and a gap below it. With Bg height 30, y drops by 30 + 10 + 20 =
 		// 60.
@@ -281,7 +281,7 @@ public class ItemTips : UIScene
         }
         // maxNum is the smaller of the per-use cap and the owned count, so the picker never
         // exceeds what is held.
-        this.maxNum = ((item.useMaxCount <= num) ? item.useMaxCount : num);
+        this.maxNum = ((item.useMaxCount <= itemNum) ? item.useMaxCount : itemNum);
 		this.m_money.gameObject.SetActive(item.price > 0);
 		// When the price is not positive, the money row is hidden and its reserved height, minus
 		// the 10 spacing, is handed back.
@@ -293,10 +293,10 @@ public class ItemTips : UIScene
 			this.m_useNum.gameObject.SetActive(false);
 			return;
 		}
-		this.m_useNum.localPosition = new UnityEngine.Vector3(10f, this.y + num2 / 4f - 15f, 0f);
+		this.m_useNum.localPosition = new UnityEngine.Vector3(10f, this.y + buttonHeight / 4f - 15f, 0f);
 		this.m_numLabel.text = "1";
 		this.m_useNum.gameObject.SetActive(true);
-		this.y -= num2 + 10f;
+		this.y -= buttonHeight + 10f;
 	}
 
 	private void SetMoneyIcon(WealthType type, UISprite sprite)
@@ -374,9 +374,9 @@ public class ItemTips : UIScene
 		// halfway down so it covers the whole panel.
 		this.m_background.height = -(int)this.y;
 		this.m_picBackground.height = -(int)this.y;
-		UnityEngine.BoxCollider component = this.m_picBackground.transform.GetComponent<UnityEngine.BoxCollider>();
-		component.center = new UnityEngine.Vector3(0f, this.y / 2f, 0f);
-		component.size = new UnityEngine.Vector3((float)this.m_picBackground.width, (float)this.m_picBackground.height, 0f);
+		UnityEngine.BoxCollider bgCollider = this.m_picBackground.transform.GetComponent<UnityEngine.BoxCollider>();
+		bgCollider.center = new UnityEngine.Vector3(0f, this.y / 2f, 0f);
+		bgCollider.size = new UnityEngine.Vector3((float)this.m_picBackground.width, (float)this.m_picBackground.height, 0f);
 	}
 
 	/// <summary>
@@ -422,9 +422,9 @@ public class ItemTips : UIScene
 	/// <summary>
 	/// A drag moves the count by whole pixels of horizontal delta, clamped to 1..maxNum.
 	/// </summary>
-	private void OnDrag_Num(UnityEngine.GameObject go, UnityEngine.Vector2 num)
+	private void OnDrag_Num(UnityEngine.GameObject go, UnityEngine.Vector2 delta)
 	{
-		ItemTips.curNum += (int)num.x;
+		ItemTips.curNum += (int)delta.x;
 		if (ItemTips.curNum > this.maxNum)
 		{
 			ItemTips.curNum = this.maxNum;

@@ -89,12 +89,12 @@ public class LBSFriendsPanel : UIScene
         PlatformInterface.callback_onResume += onResume;
 
         //显示的图片要有一个锚点在原始图片
-        GameObject obj = new GameObject("temUsedSpriteByAMap");
-        obj.transform.parent = transform.FindChild("Offect");
+        GameObject scratchGo = new GameObject("temUsedSpriteByAMap");
+        scratchGo.transform.parent = transform.FindChild("Offect");
         // Placed far off screen so the scratch sprite used to render default map heads is never
         // visible in the panel.
-        obj.transform.position = new Vector3(100000, 10000, 0);
-        mTemUsedSpriteByAMap = obj.AddComponent<UISprite>();//临时图片只用一次，保证最好不是中心锚点
+        scratchGo.transform.position = new Vector3(100000, 10000, 0);
+        mTemUsedSpriteByAMap = scratchGo.AddComponent<UISprite>();//临时图片只用一次，保证最好不是中心锚点
         mDefaulHead = new Texture2D(100, 100);
         tex2d = new Texture2D(200, 200);
     }
@@ -165,48 +165,48 @@ public class LBSFriendsPanel : UIScene
         for (int i = 0; i < showList.Count; i++)
         {
             LBSRole data = showList[i];
-            GameObject obj = NGUITools.AddChild(m_panel.gameObject, m_clone.gameObject);
+            GameObject rowGo = NGUITools.AddChild(m_panel.gameObject, m_clone.gameObject);
             // Stripe background on every even row: rows 0, 2 and 4 show BgSpr.
-            obj.transform.FindChild("BgSpr").gameObject.SetActive(i % 2 == 0);
-            UISprite headIcon = obj.transform.FindChild("headBg/headIcon").GetComponent<UISprite>();
+            rowGo.transform.FindChild("BgSpr").gameObject.SetActive(i % 2 == 0);
+            UISprite headIcon = rowGo.transform.FindChild("headBg/headIcon").GetComponent<UISprite>();
             PlayerCareer.SetHeadIcon(data.m_race, data.m_sex, (int)data.m_career, data.m_head, headIcon);
-            obj.transform.FindChild("headBg/lv").GetComponent<UILabel>().text = data.m_level.ToString();
-            UISprite careerSpr = obj.transform.Find("detail/career").GetComponent<UISprite>();
+            rowGo.transform.FindChild("headBg/lv").GetComponent<UILabel>().text = data.m_level.ToString();
+            UISprite careerSpr = rowGo.transform.Find("detail/career").GetComponent<UISprite>();
             if (careerSpr != null)
             {
                 careerSpr.spriteName = PlayerCareer.GetCareerIcon((int)data.m_career, true);
             }
-            UISprite sexSpr = obj.transform.Find("detail/sex").GetComponent<UISprite>();
+            UISprite sexSpr = rowGo.transform.Find("detail/sex").GetComponent<UISprite>();
             if (sexSpr)
             {
                 sexSpr.spriteName = PlayerCareer.GetSexIcon(data.m_sex);
             }
-            UILabel nameLabel = obj.transform.FindChild("detail/name").GetComponent<UILabel>();
+            UILabel nameLabel = rowGo.transform.FindChild("detail/name").GetComponent<UILabel>();
             if (nameLabel != null)
             {
                 nameLabel.text = data.m_name;
             }
-            UILabel ServerLabel = obj.transform.Find("detail/ServerLabel").GetComponent<UILabel>();
+            UILabel ServerLabel = rowGo.transform.Find("detail/ServerLabel").GetComponent<UILabel>();
             if (ServerLabel != null)
             {
                 ServerLabel.text = data.m_server;
             }
-            UILabel DistanceLabel = obj.transform.Find("detail/DistanceLabel").GetComponent<UILabel>();
+            UILabel DistanceLabel = rowGo.transform.Find("detail/DistanceLabel").GetComponent<UILabel>();
             if (DistanceLabel != null)
             {
                 DistanceLabel.text = data.m_dist.ToString();
             }
-            UILabel PowerLabel = obj.transform.Find("detail/PowerLabel").GetComponent<UILabel>();
+            UILabel PowerLabel = rowGo.transform.Find("detail/PowerLabel").GetComponent<UILabel>();
             if (PowerLabel != null)
             {
                 PowerLabel.text = data.m_maxForceAll.ToString();
             }
-            GameObject gvbtngo = obj.transform.Find("VisitBtn").gameObject;
+            GameObject gvbtngo = rowGo.transform.Find("VisitBtn").gameObject;
             UIEventListener.Get(gvbtngo).parameter = data.m_id;
             UIEventListener.Get(gvbtngo).onClick += OnClickVisitBtn;
 
             //显示应该出现在预制中
-            GameObject btngo = obj.transform.Find("AddBtn").gameObject;
+            GameObject btngo = rowGo.transform.Find("AddBtn").gameObject;
             UIEventListener.Get(btngo).parameter = data.m_id;
             UIEventListener.Get(btngo).onClick += OnClickAddFriendBtn;
             btngo.SetActive(!Singleton<FriendsManager>.Instance.IsMyFriendByRoleId(data.m_id));
@@ -216,7 +216,7 @@ public class LBSFriendsPanel : UIScene
             gvbtngo.gameObject.SetActive(false);
             //创建完对象就要把头像下载出来
 
-            NewFriendChatPanel.ChatInfoTrans createTrans = new NewFriendChatPanel.ChatInfoTrans(data.m_id, obj.transform.FindChild("headBg"));
+            NewFriendChatPanel.ChatInfoTrans createTrans = new NewFriendChatPanel.ChatInfoTrans(data.m_id, rowGo.transform.FindChild("headBg"));
             if (!m_teamList.Contains(createTrans))
             {
                 m_teamList.Add(createTrans);
