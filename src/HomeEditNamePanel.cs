@@ -87,7 +87,7 @@ public class HomeEditNamePanel:UIScene {
 		
 		return true;
 	}
-	void ClickOk(GameObject obj)
+	void ClickOk(GameObject go)
 	{
 		if(CheckLabel())
 		{
@@ -103,7 +103,7 @@ public class HomeEditNamePanel:UIScene {
 		}
     }
 	
-	void ClickCancel(GameObject obj)
+	void ClickCancel(GameObject go)
 	{
 		UIManager.Instance.CloseScene(this);
 	}

@@ -351,13 +351,13 @@ public class HomeInfoPanel : UIScene {
 
         // Loops over the larger of record count and existing rows, capped at 4, so at most four
         // recent visits show on the info page.
-        int num = Singleton<HomeManager>.Instance.listVisitRecord.Count > m_netMsggrid.transform.childCount ? Singleton<HomeManager>.Instance.listVisitRecord.Count : m_netMsggrid.transform.childCount;
-        num = num > 4 ? 4 : num;
+        int rowCount = Singleton<HomeManager>.Instance.listVisitRecord.Count > m_netMsggrid.transform.childCount ? Singleton<HomeManager>.Instance.listVisitRecord.Count : m_netMsggrid.transform.childCount;
+        rowCount = rowCount > 4 ? 4 : rowCount;
 
         Transform child = null;
         UILabel time, value;
         VisitRecord tempData = null;
-        for (int i = 0; i < num; i++) {
+        for (int i = 0; i < rowCount; i++) {
             // Same create, reuse, hide scheme as UpdatePanel; rows are named by index for later
             // FindChild lookups.
             if (i >= m_netMsggrid.transform.childCount && i < Singleton<HomeManager>.Instance.listVisitRecord.Count) {
@@ -444,7 +444,7 @@ public class HomeInfoPanel : UIScene {
              ButtonInformation confimation, cancel;
              confimation = new ButtonInformation();
              cancel = new ButtonInformation();
-             string str = Locale.TextManager.GetText_S(Locale.TextDef.home_quitteam);
+             string quitTeamMsg = Locale.TextManager.GetText_S(Locale.TextDef.home_quitteam);
              confimation.buttonFunc = () =>
              {
                  TaskManager.GetInstance().StopFindTaskTarget();
@@ -459,7 +459,7 @@ public class HomeInfoPanel : UIScene {
              };
              confimation.buttonName = Locale.TextManager.Instance.GetTextConfirm();
              cancel.buttonName = Locale.TextManager.Instance.GetTextCancel();
-             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, str, confimation, cancel);
+             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, quitTeamMsg, confimation, cancel);
          }
          else
          {
@@ -482,7 +482,7 @@ public class HomeInfoPanel : UIScene {
 
     }
 
-    private void OpenEditName(GameObject obj)
+    private void OpenEditName(GameObject go)
     {
         HomeManager hm = Singleton<HomeManager>.Instance;
         if (hm == null || hm.GetMyHomeInfo() == null)
@@ -520,7 +520,7 @@ public class HomeInfoPanel : UIScene {
         // The first two children of each page list are not record rows (a title strip such as
         // SpTitle2 sits among them), so rows use childCount - 2 as the row capacity; grows the
         // loop to the larger of record count and existing rows so stale rows get hidden.
-        int num = count > trans.childCount - 2 ? count : trans.childCount;
+        int rowCount = count > trans.childCount - 2 ? count : trans.childCount;
         Transform child = null;
         UILabel label_cost;
         GameObject btn;
@@ -529,7 +529,7 @@ public class HomeInfoPanel : UIScene {
         var childSp_2 = trans.FindChild("SpTitle2");
         //每一个item的实例化对象都应该往上退一格,计数器只用于控制退后了几格
         int backLInenum = 0;
-        for (; i < num; i++) {
+        for (; i < rowCount; i++) {
             // Creates a row only when a record exists beyond the rows already cloned; rows are
             // named by index so later refreshes find them by FindChild(i.ToString()).
             if (i >= trans.childCount - 2 && i < count) {
@@ -674,7 +674,7 @@ public class HomeInfoPanel : UIScene {
             ButtonInformation confimation, cancel;
             confimation = new ButtonInformation();
             cancel = new ButtonInformation();
-            string str = Locale.TextManager.GetText_S(Locale.TextDef.home_quitteam);
+            string quitTeamMsg = Locale.TextManager.GetText_S(Locale.TextDef.home_quitteam);
             confimation.buttonFunc = () =>
             {
                 TaskManager.GetInstance().StopFindTaskTarget();
@@ -689,7 +689,7 @@ public class HomeInfoPanel : UIScene {
             };
             confimation.buttonName = Locale.TextManager.Instance.GetTextConfirm();
             cancel.buttonName = Locale.TextManager.Instance.GetTextCancel();
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, str, confimation, cancel);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, quitTeamMsg, confimation, cancel);
         }
         else
         {

@@ -55,19 +55,19 @@ public class HomePanel : UIScene {
 		Common.UIManager.Instance.CloseScene(this);
 	}
 
-	void ClickInfoBtn(GameObject obj)
+	void ClickInfoBtn(GameObject go)
 	{
 		HomeInfoPanel.Open( HomeInfoPanel.PanelType.Info );
 	}
-	void ClickLevelBtn(GameObject obj)
+	void ClickLevelBtn(GameObject go)
 	{
 
 	}
-	void ClickFriendBtn(GameObject obj)
+	void ClickFriendBtn(GameObject go)
 	{
 		HomeFriendsPanel.Open();
 	}
-	void ClickHangBtn(GameObject obj)
+	void ClickHangBtn(GameObject go)
 	{
 		// Same role-id fallback as the home info request: with no props the server receives 0.
 		Network.Messages.U2GS_EnterHome msg = new Network.Messages.U2GS_EnterHome();

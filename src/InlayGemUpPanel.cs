@@ -160,10 +160,10 @@ public class InlayGemUpPanel : UIScene
                     m_lackGem = true;
                     color = "[ff0000]";
                 }
-                UILabel num = m_preGemNode.Find("Num").GetComponent<UILabel>();
+                UILabel numLabel = m_preGemNode.Find("Num").GetComponent<UILabel>();
                 // NGUI colour markup: "[ff0000]1[-]/2" shows the held count in red followed by the
                 // required 2.
-                num.text = color + count + "[-]/" + 2;
+                numLabel.text = color + count + "[-]/" + 2;
 
                 Cfggemproperty gemInfo = Cfggemproperty.GetFromDict(cfg.useParam4, (int)cfg.useParam3);
                 if (gemInfo != null)

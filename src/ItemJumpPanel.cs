@@ -40,22 +40,22 @@ public class ItemJumpPanel : UIScene
     /// <returns></returns>
     public static bool CheckItemAndJump(int itemId, int needNum, params UIPanelName[] panelName)
     {
-        uint num = 0;
+        uint heldNum = 0;
         // A positive id is a backpack item; a non-positive id is the negated WealthType of a
         // currency, counted through the other lookup and then mapped to its item id so the route
         // table can be found.
         if (itemId > 0)
         {
-            num = (uint)BackpackInfoManager.GetItemNum(0, itemId, false);
+            heldNum = (uint)BackpackInfoManager.GetItemNum(0, itemId, false);
         }
         else
         {
-            num = (uint)BackpackInfoManager.GetItemNum(1, -itemId, true);
+            heldNum = (uint)BackpackInfoManager.GetItemNum(1, -itemId, true);
             itemId = ItemSet.GetWealthyItemId((WealthType)(-itemId));
         }
         // Comparison is unsigned against needNum; a negative count cast to uint becomes very large
         // and reads as enough.
-        if (num < needNum)
+        if (heldNum < needNum)
         {
             if (ItemJump(itemId, panelName) == false)
             {

@@ -66,8 +66,8 @@ public class ItemShowPanel : UIScene
                 // A rune's or a piece's cell shows its count as an item's does (above 1).
                 GameObject box = info.id >= 100000 ? ItemSet.SetRune(cell, (int)info.id, false, info.isBind != 0, info.quality)
                     : ItemSet.SetEquip(cell, (int)info.id, false, info.isBind != 0, info.quality);
-                UILabel num = box == null ? null : ItemManagement.GetItemNum(box.transform);
-                if (num != null && info.num > 1) { num.enabled = true; num.text = info.num.ToString(); }
+                UILabel numLabel = box == null ? null : ItemManagement.GetItemNum(box.transform);
+                if (numLabel != null && info.num > 1) { numLabel.enabled = true; numLabel.text = info.num.ToString(); }
             }
         }
         UIGrid uiGrid = grid.GetComponent<UIGrid>();

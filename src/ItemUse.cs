@@ -72,8 +72,8 @@ public class ItemUse : MonoBehaviour
             return;
         }
         ItemInfo potion = FindPotion();
-        Transform num = m_potion.Find("Num");
-        UILabel label = num == null ? null : num.GetComponent<UILabel>();
+        Transform numTrans = m_potion.Find("Num");
+        UILabel label = numTrans == null ? null : numTrans.GetComponent<UILabel>();
         if (label != null)
         {
             label.text = potion == null ? "0" : BackpackInfoManager.GetItemNum(0, (int)potion.m_id).ToString();

@@ -285,7 +285,7 @@ public class LimitDailyPanel : UIScene {
     /// Moves the highlight to obj's item and refreshes the description, the reward icons and the
     /// join button for that daily.
     /// </summary>
-    void ClickDaily(GameObject obj)
+    void ClickDaily(GameObject go)
     {
         if (currentClickDaily != null)
         {
@@ -297,9 +297,9 @@ public class LimitDailyPanel : UIScene {
             }
             currentClickDaily.transform.parent.Find("select").gameObject.SetActive(false);
         }
-        currentClickDaily = obj;
-        obj.transform.parent.Find("select").gameObject.SetActive(true);
-        DailyInfo daily = UICustomDataHolder.Get(obj).data as DailyInfo;
+        currentClickDaily = go;
+        go.transform.parent.Find("select").gameObject.SetActive(true);
+        DailyInfo daily = UICustomDataHolder.Get(go).data as DailyInfo;
 
         Cfgdailyinterface_index cIndex = Cfgdailyinterface_index.Get((int)daily.type);
         if (cIndex == null)
@@ -366,12 +366,12 @@ public class LimitDailyPanel : UIScene {
         TimerUtil.RemoveTimeOut(guideTimeriD);
     }
 
-    void ClickItem(GameObject obj)
+    void ClickItem(GameObject go)
     {
-        Goods.GoodsInfoBase item = UICustomDataHolder.Get(obj).data as Goods.GoodsInfoBase;
+        Goods.GoodsInfoBase item = UICustomDataHolder.Get(go).data as Goods.GoodsInfoBase;
         if (item != null)
         {
-            UICommon.BaseTips.Instance.TipsPanelShow((int)item.m_id, obj);
+            UICommon.BaseTips.Instance.TipsPanelShow((int)item.m_id, go);
         }
     }
 

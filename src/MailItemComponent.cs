@@ -12,10 +12,10 @@ class MailItemComponent : MonoBehaviour
     public GameObject CreatMailItem(string prefabPath, MailInfoEx mailInfoEx, int i, Transform parent, UIEventListener.VoidDelegate OnClick_MailItem)
     {
 
-        UnityEngine.Object gameObject = Res.ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(prefabPath);
-        if (gameObject != null)
+        UnityEngine.Object prefab = Res.ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(prefabPath);
+        if (prefab != null)
         {
-            GameObject Windows = UnityEngine.GameObject.Instantiate(gameObject) as GameObject;
+            GameObject Windows = UnityEngine.GameObject.Instantiate(prefab) as GameObject;
             Windows.name = i.ToString();
             Windows.transform.parent = parent.gameObject.transform;
             Windows.transform.localPosition = new Vector3(0, 0, 0);

@@ -161,7 +161,7 @@ public partial class MailPanel : UIScene
         getMailComponent.FromGet();
     }
 
-    void ClickWriteBtn(GameObject obj)
+    void ClickWriteBtn(GameObject go)
     {
         pageLabel.text = Locale.TextManager.GetText_S(Locale.TextDef.mail_sendMail_show);
         UnityUtils.RequireComponent<WriteMailComponent>(rootGameObject).InitComponent();

@@ -841,15 +841,15 @@ public class MainPanel : UIScene, IGuideActionLayer
 
     void OnActivityClick(GameObject go)
     {
-        bool flag = true;
+        bool canJump = true;
         var si = WorldState.activeScene;
         if (si != null)
         {
             var mapConf = Cfgmapsetting.Get(si.mapId);
             if (mapConf != null && MapUtil.MapIsGuildGrab(mapConf))
-                flag = false;
+                canJump = false;
         }
-        if (flag)
+        if (canJump)
         {
             var nextPanel = NewDailyPanel.OpenByConfId(1);
             if (nextPanel != null)
@@ -863,7 +863,7 @@ public class MainPanel : UIScene, IGuideActionLayer
         }
     }
 
-    void OpenhintFunc(GameObject obj)
+    void OpenhintFunc(GameObject go)
     {
         HintFunctionPanel hintpanel = Common.UIManager.Instance.FindUISceneByType<HintFunctionPanel>(false);
         if (hintpanel == null)
@@ -1886,12 +1886,12 @@ public class MainPanel : UIScene, IGuideActionLayer
             return;
         }
 
-        bool flag = false;
+        bool started = false;
         Npc lifeSkillNpc = (LPersistentData.localPlayer.actionCmdController as PlayerController).blackboard.lifeSkillNpc;
         Cfgnpc npcData = Cfgnpc.Get(lifeSkillNpc.id);
         if (npcData.type == 16)
         {
-            flag = Singleton<LifeSkillManager>.Instance.UseLifeSkill(LifeSkillType.Fishing, lifeSkillNpc.code);
+            started = Singleton<LifeSkillManager>.Instance.UseLifeSkill(LifeSkillType.Fishing, lifeSkillNpc.code);
         }
         else if (npcData.type == 17)
         {
@@ -1899,7 +1899,7 @@ public class MainPanel : UIScene, IGuideActionLayer
             // starts.
             if (Singleton<LifeSkillManager>.Instance.CheckCanMining(npcData.id))
             {
-                flag = Singleton<LifeSkillManager>.Instance.UseLifeSkill(LifeSkillType.Mining, lifeSkillNpc.code);
+                started = Singleton<LifeSkillManager>.Instance.UseLifeSkill(LifeSkillType.Mining, lifeSkillNpc.code);
             }
             else
             {
@@ -1907,7 +1907,7 @@ public class MainPanel : UIScene, IGuideActionLayer
                     MsgPriority.Low, true, true);
             }
         }
-        if (flag)
+        if (started)
         {
             // A successful start turns the same button into a stop button. OnClick_FinishLifeSkill
             // switches it back.

@@ -60,7 +60,7 @@ public class MaterialCopy : MonoBehaviour
         // found above.
         initPanel();
     }
-    private void ClickAdd(GameObject obj)
+    private void ClickAdd(GameObject go)
     {
         if (m_curSelectItem == null)
         {
