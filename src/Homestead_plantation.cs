@@ -198,13 +198,13 @@ public class Homestead_plantation
 
 		// Loading is asynchronous, so the callback finds the plot again by uid and drops the
 		// object if the plot is gone or has moved on to another stage path.
-		Res.ResManager.Instance.LoadAssetsFromPool(pt.resUrl, GameObjectPool.rolePool, delegate(Transform obj, string path, System.Object [] parms) {
-			if(obj != null )
+		Res.ResManager.Instance.LoadAssetsFromPool(pt.resUrl, GameObjectPool.rolePool, delegate(Transform model, string path, System.Object [] parms) {
+			if(model != null )
 			{
 				PlantTrans plant = listPlantTrans == null ? null : GetPlantTrans((ulong)parms[1]);
 				if(plant == null || plant.resUrl != path)
 				{
-					GameAssetsLoader.Unload(obj);
+					GameAssetsLoader.Unload(model);
 					return;
 				}
 
@@ -221,16 +221,16 @@ public class Homestead_plantation
 				FurniturePlant fp = plant.furniture as FurniturePlant;
 				if(fp == null)
 				{
-					GameAssetsLoader.Unload(obj);
+					GameAssetsLoader.Unload(model);
 					plant.model = null;
 					return;
 				}
 
-				plant.model = obj;
+				plant.model = model;
 				
-				obj.gameObject.SetActive(true);
+				model.gameObject.SetActive(true);
 				
-				obj.gameObject.layer = LayerUtils.MissionObjection;
+				model.gameObject.layer = LayerUtils.MissionObjection;
 
 				fp.SetPlant( plant );
 				LoadPlantEffect(plant);

@@ -628,14 +628,14 @@ public class LifeSkillPanel : MaximizeBasePanel
 
             AddTipsData(icon.gameObject, m_selectInfo.item_id);
 
-            UILabel text = m_infoNode.Find("Name").GetComponent<UILabel>();
-            text.text = itemData.name;
+            UILabel label = m_infoNode.Find("Name").GetComponent<UILabel>();
+            label.text = itemData.name;
 
-            text = m_infoNode.Find("Level").GetComponent<UILabel>();
-            text.text = m_selectInfo.level.ToString();
+            label = m_infoNode.Find("Level").GetComponent<UILabel>();
+            label.text = m_selectInfo.level.ToString();
 
-            text = m_infoNode.Find("Desc/Desc").GetComponent<UILabel>();
-            text.text = itemData.desc;
+            label = m_infoNode.Find("Desc/Desc").GetComponent<UILabel>();
+            label.text = itemData.desc;
 
             SetStuffs();
         }
@@ -705,9 +705,9 @@ public class LifeSkillPanel : MaximizeBasePanel
             UISprite iconBg = child.Find("BG").GetComponent<UISprite>();
             UIResourPath.SetQualityBgGrid(iconBg, itemData.quality);
 
-            UILabel text = child.Find("Num").GetComponent<UILabel>();
+            UILabel label = child.Find("Num").GetComponent<UILabel>();
             int count = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(itemData.id);
-            text.text = count + "/" + m_selectInfo.stuff[index][1];
+            label.text = count + "/" + m_selectInfo.stuff[index][1];
 
             // canMakingNum ends as the smallest of three limits: what each material row allows and
             // what the stamina allows. For example, 7 in the bag with 2 needed per item gives 3,
@@ -728,42 +728,42 @@ public class LifeSkillPanel : MaximizeBasePanel
         m_curNum = 1;
         m_makingNum.value = m_curNum.ToString();
 
-        int[] num = m_selectInfo.get_num;
+        int[] getNum = m_selectInfo.get_num;
         // The group-size suffix is added only when one make yields more than one item.
-        m_makingDesc.text = string.Format(TextManager.GetText_S(Locale.TextDef.lifeskill_mix), "[" + m_selectInfo.name + "]") + (num[0] > 1 ? "(" + string.Format(TextManager.GetText_S(Locale.TextDef.cook_group_num), num[0]) + ")" : "");
+        m_makingDesc.text = string.Format(TextManager.GetText_S(Locale.TextDef.lifeskill_mix), "[" + m_selectInfo.name + "]") + (getNum[0] > 1 ? "(" + string.Format(TextManager.GetText_S(Locale.TextDef.cook_group_num), getNum[0]) + ")" : "");
     }
 
     private void SetMakingResultPage(GS2U_GiveRewardAck msg)
     {
-        UILabel text = m_subPageMakingResult.Find("Title").GetComponent<UILabel>();
-        text.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
+        UILabel label = m_subPageMakingResult.Find("Title").GetComponent<UILabel>();
+        label.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
 
-        text = m_subPageMakingResult.Find("Level").GetComponent<UILabel>();
-        text.text = Singleton<LifeSkillManager>.Instance.GetSkillLevel(m_curPage).ToString();
+        label = m_subPageMakingResult.Find("Level").GetComponent<UILabel>();
+        label.text = Singleton<LifeSkillManager>.Instance.GetSkillLevel(m_curPage).ToString();
 
-        text = m_subPageMakingResult.Find("Exp/Value").GetComponent<UILabel>();
-        text.text = "Exp+ " + Singleton<LifeSkillManager>.Instance.addExp;
+        label = m_subPageMakingResult.Find("Exp/Value").GetComponent<UILabel>();
+        label.text = "Exp+ " + Singleton<LifeSkillManager>.Instance.addExp;
 
         UIProgressBar progress = m_subPageMakingResult.Find("Exp").GetComponent<UIProgressBar>();
         progress.value = m_expBar.value;
 
         m_subPageMakingResult.Find("LevelUp").gameObject.SetActive(Singleton<LifeSkillManager>.Instance.isLevelUp);
 
-        text = m_subPageMakingResult.Find("Result").GetComponent<UILabel>();
-        text.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
+        label = m_subPageMakingResult.Find("Result").GetComponent<UILabel>();
+        label.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
 
         Cfgitem itemData;
         if (msg.m_infos != null)
         {
             //设置结果材料
             itemData = Cfgitem.GetFromDict(msg.m_infos[0].m_itemID);
-            text = m_subPageMakingResult.Find("Name").GetComponent<UILabel>();
-            text.text = itemData.name;
+            label = m_subPageMakingResult.Find("Name").GetComponent<UILabel>();
+            label.text = itemData.name;
             UISprite icon = m_subPageMakingResult.Find("Icon").GetComponent<UISprite>();
             UIResourPath.SetAllIcon(ResourceType.Item, icon, itemData.iconPath.ToString());
             AddTipsData(icon.gameObject, itemData.id);
-            text = m_subPageMakingResult.Find("Num").GetComponent<UILabel>();
-            text.text = "x" + msg.m_infos[0].m_itemNum;
+            label = m_subPageMakingResult.Find("Num").GetComponent<UILabel>();
+            label.text = "x" + msg.m_infos[0].m_itemNum;
         }
         else
         {

@@ -479,7 +479,7 @@ public partial class MailPanelLogic : Singleton<MailPanelLogic>
 	/// </summary>
 	public bool CheckMailItem(MailDetail mailDetail)
     {
-        bool flag = false;
+        bool isValid = false;
         if(mailDetail != null)
         {
 			if( mailDetail.m_itemList != null && mailDetail.m_itemList.Count >0 )
@@ -488,14 +488,14 @@ public partial class MailPanelLogic : Singleton<MailPanelLogic>
 				{
 					if (mailDetail.m_itemList[i].m_itemNumber <= 0)
 					{
-						return flag;
+						return isValid;
 					}
 				}
 			}
 			
-			flag = true;
+			isValid = true;
         }
-		return flag;
+		return isValid;
     }
 	
     /// <summary>

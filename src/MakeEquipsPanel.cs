@@ -425,8 +425,8 @@ public class MakeEquipsPanel:UIScene
 	{
 		Transform parent  = go.transform.parent;
 		int parenttype = (int)UIEventListener.Get(go).parameter;
-		UIToggle uitoggle = go.transform.GetComponent<UIToggle>();
-		bool curstate = uitoggle.value;
+		UIToggle toggle = go.transform.GetComponent<UIToggle>();
+		bool curstate = toggle.value;
 		for(int i = parenttype + 1; i < parent.childCount; i++)
 		{
 			Transform child = parent.GetChild(i);
@@ -634,11 +634,11 @@ public class MakeEquipsPanel:UIScene
 		{
 			info = GetEquipInBag(itemMaterial.id);
 		}
-		var flag = true;
+		var inBag = true;
 		if(info == null)
 		{
 			info = UICommon.EquipProduced.ProduceEquip(itemMaterial.id, -1, true);
-			flag = false;
+			inBag = false;
 		}
 		else 
 		{
@@ -673,7 +673,7 @@ public class MakeEquipsPanel:UIScene
 						Singleton<BaseTips>.Instance.TipsPanelShow(itemequip, itemicon);
 				};
 			}
-			if(flag == true)
+			if(inBag == true)
 			{
 				ready_to_set_equipment_obj.transform.FindChild("Label").GetComponent<UILabel>().text 
 				= TextManager.GetText_S(TextDef.common_Prompt_Replace);

@@ -286,15 +286,15 @@ public class MakeItemsPanel : MakeResTemp
     /// </summary>
     void OnInput_Changed()
     {
-        int num = 0;
-        if (int.TryParse(m_numInput.value, out num))
+        int inputNum = 0;
+        if (int.TryParse(m_numInput.value, out inputNum))
         {
-            if (num < 1 || m_maxNum == 0)
+            if (inputNum < 1 || m_maxNum == 0)
             {
                 m_curNum = 1;
                 m_numInput.value = m_curNum.ToString();
             }
-            else if (num > m_maxNum)
+            else if (inputNum > m_maxNum)
             {
                 m_curNum = m_maxNum;
                 m_numInput.value = m_curNum.ToString();
@@ -302,8 +302,8 @@ public class MakeItemsPanel : MakeResTemp
             else
             {
                 // When the value is in range, m_curNum takes it and the text is rewritten.
-                m_curNum = num;
-                m_numInput.value = num.ToString();
+                m_curNum = inputNum;
+                m_numInput.value = inputNum.ToString();
             }
         }
         else

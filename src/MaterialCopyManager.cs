@@ -94,7 +94,7 @@ public class MaterialCopyManager : Singleton<MaterialCopyManager>
         ButtonInformation rightButton = new ButtonInformation();
 
         leftButton.buttonName = Singleton<TextManager>.Instance.GetText(TextDef.C_4);
-        leftButton.buttonDelegate = delegate(GameObject param0)
+        leftButton.buttonDelegate = delegate(GameObject go)
         {
             var ctrl = lp.actionCmdController as PelnoTra.PlayerController;
             var pbbl = ctrl == null ? null : ctrl.blackboard;
