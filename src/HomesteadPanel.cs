@@ -133,12 +133,12 @@ public class HomesteadPanel : UIScene {
 					}
 					else if( trans.parent != null )
 					{
-						FurnitureComponent fur2 = trans.parent.GetComponent<FurnitureComponent>();
-						if( fur2 != null )
+						FurnitureComponent parentFur = trans.parent.GetComponent<FurnitureComponent>();
+						if( parentFur != null )
 						{
-							if( !FurnitureManager.Instance.Building && fur2.furniture.GetCanUse() )
+							if( !FurnitureManager.Instance.Building && parentFur.furniture.GetCanUse() )
 							{
-								fur2.furniture.OnFurnitureSelected();
+								parentFur.furniture.OnFurnitureSelected();
 								return true;
 							}
 						}

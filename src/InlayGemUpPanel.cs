@@ -205,16 +205,16 @@ public class InlayGemUpPanel : UIScene
                 }
 
                 // 升级后面板
-                Cfgitem cfg2 = Cfgitem.GetFromDict(cfg.useParam2);
+                Cfgitem nextCfg = Cfgitem.GetFromDict(cfg.useParam2);
                 icon = m_nextGemNode.Find("Icon").GetComponent<UISprite>();
-                UIResourPath.SetAllIcon(ResourceType.Item, icon, cfg2.iconPath.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Item, icon, nextCfg.iconPath.ToString());
                 icon = m_nextGemNode.Find("BG").GetComponent<UISprite>();
-                UIResourPath.SetQualityBgGrid(icon, cfg2.quality);
+                UIResourPath.SetQualityBgGrid(icon, nextCfg.quality);
                 label = m_nextGemNode.Find("Name").GetComponent<UILabel>();
-                label.text = cfg2.name;
-                label.color = GoodsValue.GetColor(cfg2.quality);
-                label.effectColor = GoodsValue.GetEffectColor(cfg2.quality);
-                gemInfo = Cfggemproperty.GetFromDict(cfg2.useParam4, (int)cfg2.useParam3);
+                label.text = nextCfg.name;
+                label.color = GoodsValue.GetColor(nextCfg.quality);
+                label.effectColor = GoodsValue.GetEffectColor(nextCfg.quality);
+                gemInfo = Cfggemproperty.GetFromDict(nextCfg.useParam4, (int)nextCfg.useParam3);
                 infoType = CfgbattlePropInfo.Get(gemInfo.pro[0][0]);
                 desc = m_nextGemNode.Find("Desc").GetComponent<UILabel>();
                 desc.text = "+" + gemInfo.pro[0][1];

@@ -464,8 +464,8 @@ public class ItemStorage : ItemManagement
             GameObject temp = GetSelectObj(clickObj.transform);
             temp.SetActive(false);
         }
-        GameObject go1 = GetSelectObj(parent);
-        go1.SetActive(true);
+        GameObject selectObj = GetSelectObj(parent);
+        selectObj.SetActive(true);
         // Dress pages other than the base info page do not keep a selection here; clickObj is
         // still overwritten at the end of this method.
         bool wasSelected = clickObj == go;

@@ -633,17 +633,17 @@ public class LoginLogic : Singleton<LoginLogic>
                     }
                 }
 
-                for (int i1 = 0; i1 < gsList.Count; i1++)
+                for (int lineIndex = 0; lineIndex < gsList.Count; lineIndex++)
                 {
-                    if (LoginModule.GSAccessible(gsList[i1].m_state))
+                    if (LoginModule.GSAccessible(gsList[lineIndex].m_state))
                     {
                         loginInfo.m_ChangeType = ChangeLineType.CHANGELOGIN;
-                        loginInfo.m_CurLineIndex = i1;
+                        loginInfo.m_CurLineIndex = lineIndex;
                         validResultGet = true;
                         PanelTool.UN_MaskPanel();
-                        PlayerSetting.SavePlayerSettings(GamePlayerSettings.GameServer, gsList[i1].m_lineid.ToString());
-                        PlayerSetting.SavePlayerSettings_CN(GamePlayerSettings.GameServer_CN, gsList[i1].m_lineid.ToString());
-                        AccessGameServer(gsList[i1]);
+                        PlayerSetting.SavePlayerSettings(GamePlayerSettings.GameServer, gsList[lineIndex].m_lineid.ToString());
+                        PlayerSetting.SavePlayerSettings_CN(GamePlayerSettings.GameServer_CN, gsList[lineIndex].m_lineid.ToString());
+                        AccessGameServer(gsList[lineIndex]);
                         return;
                     }
                 }
@@ -834,20 +834,20 @@ public class LoginLogic : Singleton<LoginLogic>
                 return a.m_site - b.m_site;
             });
             string resStr = "";
-            for (int i2 = 0; i2 < m_loginInfo.m_picNotice.Count; ++i2)
+            for (int noticeIndex = 0; noticeIndex < m_loginInfo.m_picNotice.Count; ++noticeIndex)
             {
-                int siteVersion = GetVersionBySite(m_loginInfo.m_picNotice[i2].m_site);
-                string fullPath = GetFullPath(m_loginInfo.m_picNotice[i2]);
+                int siteVersion = GetVersionBySite(m_loginInfo.m_picNotice[noticeIndex].m_site);
+                string fullPath = GetFullPath(m_loginInfo.m_picNotice[noticeIndex]);
                 // -1 from GetVersionBySite means no cached entry for this site. The old file for
                 // the site is deleted, using the version still held in the list loaded at init.
-                if( -1 == siteVersion || siteVersion != m_loginInfo.m_picNotice[i2].m_ver || !System.IO.File.Exists(fullPath))
+                if( -1 == siteVersion || siteVersion != m_loginInfo.m_picNotice[noticeIndex].m_ver || !System.IO.File.Exists(fullPath))
                 {
-                    Common.Root.coro.StartCoroutine(LoadPic(m_loginInfo.m_picNotice[i2]));
-                    DeletOldPicBySite(m_loginInfo.m_picNotice[i2].m_site);
+                    Common.Root.coro.StartCoroutine(LoadPic(m_loginInfo.m_picNotice[noticeIndex]));
+                    DeletOldPicBySite(m_loginInfo.m_picNotice[noticeIndex].m_site);
                 }
                 // Example: sites 1 and 3 at versions 2 and 5 are stored as "1|2;3|5;". The
                 // trailing ';' gives an empty last entry, which the loader skips.
-                resStr += m_loginInfo.m_picNotice[i2].m_site + "|" + m_loginInfo.m_picNotice[i2].m_ver + ";";
+                resStr += m_loginInfo.m_picNotice[noticeIndex].m_site + "|" + m_loginInfo.m_picNotice[noticeIndex].m_ver + ";";
             }
             // save local
             PlayerPrefs.SetString("GS2U_RequestPictureNotice", resStr);

@@ -84,7 +84,7 @@ public class MHBTipPanel : UIScene
     {
         m_informationTitle.text = Locale.TextManager.GetText_S(Locale.TextDef.monster_extra_reach);
         Cfgmonster_file cfg = Cfgmonster_file.Get(monsterId);
-        Cfgmonster cfg1 = Cfgmonster.Get(monsterId);
+        Cfgmonster monsterCfg = Cfgmonster.Get(monsterId);
         // extra_target is passed twice, filling both the {0} and {1} placeholders of the localized
         // text.
         m_informationDescribe.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.monster_extra), cfg.extra_target, cfg.extra_target, cfg.monster_name);
@@ -102,7 +102,7 @@ public class MHBTipPanel : UIScene
         }
 
         // MonsterType is used directly as an index into the type sprite table.
-        m_MosnterLevel.spriteName = WorldMap.ms_monsterType_picName[cfg1.MonsterType];
+        m_MosnterLevel.spriteName = WorldMap.ms_monsterType_picName[monsterCfg.MonsterType];
         m_informationReward.text = describeReward;
         m_head.spriteName = "m_" + Cfgmonster.Get(monsterId).Icon;
     }

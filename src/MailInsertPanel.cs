@@ -422,16 +422,16 @@ public class MailInsertPanel : MonoBehaviour
 
         GameObject goSel = NGUITools.AddChild(go);
         goSel.name = "Select";
-        UISprite sprite1 = goSel.AddComponent<UISprite>();
-        UIResourPath.SetAllSprite(ResourceType.Public, sprite1, "Select");
-        sprite1.width = selw;
-        sprite1.height = selh;
-        sprite1.depth = sprite.depth + 1;
+        UISprite selSprite = goSel.AddComponent<UISprite>();
+        UIResourPath.SetAllSprite(ResourceType.Public, selSprite, "Select");
+        selSprite.width = selw;
+        selSprite.height = selh;
+        selSprite.depth = sprite.depth + 1;
 
         UIToggle toggle = go.AddComponent<UIToggle>();
         // All faces share toggle group 23, so selecting one clears the others' Select highlight.
         toggle.group = 23;
-        toggle.activeSprite = sprite1;
+        toggle.activeSprite = selSprite;
         UIEventListener listen = UIEventListener.Get(go);
         listen.onClick += OnFaceIconClick;
         // The TFace is carried in the parameter so OnFaceIconClick can check its VIP requirement.
@@ -510,21 +510,21 @@ public class MailInsertPanel : MonoBehaviour
             totalNum = totalNum < parentTrans.childCount ? parentTrans.childCount : totalNum;
             for (int i = 0; i < totalNum; i++)
             {
-                GoodGrid grid2 = null;
+                GoodGrid goodGrid = null;
                 Transform tr = i < parentTrans.childCount ? parentTrans.GetChild(i) : null;
                 if (tr == null)
                 {
-                    grid2 = GoodGrid.CreateEmpty();
-                    Transform trans = grid2.transform;
+                    goodGrid = GoodGrid.CreateEmpty();
+                    Transform trans = goodGrid.transform;
                     trans.parent = grid.transform;
                     trans.localPosition = Vector3.zero;
                     trans.localRotation = Quaternion.identity;
                     trans.localScale = Vector3.one;
-                    grid2.gameObject.layer = grid.gameObject.layer;
+                    goodGrid.gameObject.layer = grid.gameObject.layer;
                 }
                 else
                 {
-                    grid2 = tr.GetComponent<GoodGrid>();
+                    goodGrid = tr.GetComponent<GoodGrid>();
 
                 }
                 if (i < goods.Count)
@@ -534,19 +534,19 @@ public class MailInsertPanel : MonoBehaviour
                     // m_id.
                     if (goods[i].GetType() != typeof(EquipInfo))
                     {
-                        grid2.gameObject.name = goods[i].m_id.ToString();
+                        goodGrid.gameObject.name = goods[i].m_id.ToString();
                     }
                     else
                     {
-                        grid2.gameObject.name = goods[i].m_uid.ToString();
+                        goodGrid.gameObject.name = goods[i].m_uid.ToString();
                     }
-                    grid2.Set(goods[i], 0);
-                    grid2.OnClick = eventDelegate;
+                    goodGrid.Set(goods[i], 0);
+                    goodGrid.OnClick = eventDelegate;
                 }
                 else
                 {
-                    grid2.SetEmpty();
-                    grid2.gameObject.name = "Empty_" + i;
+                    goodGrid.SetEmpty();
+                    goodGrid.gameObject.name = "Empty_" + i;
                 }
             }
             grid.repositionNow = true;
@@ -580,34 +580,34 @@ public class MailInsertPanel : MonoBehaviour
             totalNum = totalNum < parentTrans.childCount ? parentTrans.childCount : totalNum;
             for (int i = 0; i < totalNum; i++)
             {
-                GoodGrid grid2 = null;
+                GoodGrid goodGrid = null;
                 Transform tr = i < parentTrans.childCount ? parentTrans.GetChild(i) : null;
                 if (tr == null)
                 {
-                    grid2 = GoodGrid.CreateEmpty();
-                    Transform trans = grid2.transform;
+                    goodGrid = GoodGrid.CreateEmpty();
+                    Transform trans = goodGrid.transform;
                     trans.parent = grid.transform;
                     trans.localPosition = Vector3.zero;
                     trans.localRotation = Quaternion.identity;
                     trans.localScale = Vector3.one;
-                    grid2.gameObject.layer = grid.gameObject.layer;
+                    goodGrid.gameObject.layer = grid.gameObject.layer;
                 }
                 else
                 {
-                    grid2 = tr.GetComponent<GoodGrid>();
+                    goodGrid = tr.GetComponent<GoodGrid>();
                 }
                 if (runs != null && i < runs.Count)
                 {
-                    grid2.gameObject.name = runs[i].m_runeUID.ToString();
+                    goodGrid.gameObject.name = runs[i].m_runeUID.ToString();
                     Cfgrune rune = Cfgrune.Get((int)runs[i].m_runeID);
-                    grid2.Set(rune, (int)runs[i].m_level);
-                    grid2.SetBind(runs[i].m_isBind);
-                    grid2.OnClick = eventDelegate;
+                    goodGrid.Set(rune, (int)runs[i].m_level);
+                    goodGrid.SetBind(runs[i].m_isBind);
+                    goodGrid.OnClick = eventDelegate;
                 }
                 else
                 {
-                    grid2.SetEmpty();
-                    grid2.gameObject.name = "Empty_" + i;
+                    goodGrid.SetEmpty();
+                    goodGrid.gameObject.name = "Empty_" + i;
                 }
             }
             grid.repositionNow = true;

@@ -442,8 +442,8 @@ public class MakeResTemp : UIScene
 
                 listener.onClick = (_go) => { ItemJumpPanel.ItemJump(material.id, new UIPanelName[] { UIPanelName.ResourceMakePanel }); };
                 itemObj.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
-                UIEventListener listener2 = UIEventListener.Get(itemObj);
-                listener2.onClick = (_go) =>
+                UIEventListener itemListener = UIEventListener.Get(itemObj);
+                itemListener.onClick = (_go) =>
                 {
                     Singleton<BaseTips>.Instance.TipsPanelShow(material.id, itemObj, true, null, null, null, true);
                 };
@@ -522,8 +522,8 @@ public class MakeResTemp : UIScene
                 }
 
                 itemObj.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
-                UIEventListener listener2 = UIEventListener.Get(itemObj);
-                listener2.onClick = (_go) =>
+                UIEventListener itemListener = UIEventListener.Get(itemObj);
+                itemListener.onClick = (_go) =>
                 {
                     Singleton<BaseTips>.Instance.TipsPanelShow(equip, itemObj, null, null, null, true, true);
                 };
