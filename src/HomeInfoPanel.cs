@@ -600,21 +600,21 @@ public class HomeInfoPanel : UIScene {
                 }
                 break;
             case ShowRecordType.Harvest: {
-                    plantsData = Database.Cfghome_plants.Get((int)visitRecord.m_opParam3);
+                    plantsData = Database.Cfghome_plants.Get(visitRecord.m_opParam3);
                     if (plantsData != null) {
                         showString = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_log2), dtString, visitRecord.m_roleName, plantsData.name);
                     }
                 }
                 break;
             case ShowRecordType.Cooked: {
-                    plantsData = Database.Cfghome_plants.Get((int)visitRecord.m_opParam3);
+                    plantsData = Database.Cfghome_plants.Get(visitRecord.m_opParam3);
                     if (plantsData != null) {
                         showString = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_log3), dtString, plantsData.name);
                     }
                 }
                 break;
             case ShowRecordType.Pests: {
-                    plantsData = Database.Cfghome_plants.Get((int)visitRecord.m_opParam3);
+                    plantsData = Database.Cfghome_plants.Get(visitRecord.m_opParam3);
                     if (plantsData != null) {
                         showString = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_log4), dtString, plantsData.name);
                     }
@@ -622,7 +622,7 @@ public class HomeInfoPanel : UIScene {
                 break;
             case ShowRecordType.UnHealthy:
                 {
-                    plantsData = Database.Cfghome_plants.Get((int)visitRecord.m_opParam3);
+                    plantsData = Database.Cfghome_plants.Get(visitRecord.m_opParam3);
                     if (plantsData != null)
                     {
                         showString = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_log5), dtString, plantsData.name);
@@ -630,14 +630,14 @@ public class HomeInfoPanel : UIScene {
                 }
                 break;
             case ShowRecordType.PetExpFull: {
-                    petData = Database.Cfgpet.Get((int)visitRecord.m_opParam3);
+                    petData = Database.Cfgpet.Get(visitRecord.m_opParam3);
                     if (petData != null) {
                         showString = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_log6), dtString, petData.PetName);
                     }
                 }
                 break;
             case ShowRecordType.PetHungry: {
-                    petData = Database.Cfgpet.Get((int)visitRecord.m_opParam3);
+                    petData = Database.Cfgpet.Get(visitRecord.m_opParam3);
                     if (petData != null) {
                         showString = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_log7), dtString, petData.PetName);
                     }

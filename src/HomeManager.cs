@@ -133,7 +133,7 @@ public class HomeManager : Singleton<HomeManager>
         {
             if (curHomeInfo.m_areas[i].m_areaID == id)
             {
-                return (int)curHomeInfo.m_areas[i].m_areaLvl;
+                return curHomeInfo.m_areas[i].m_areaLvl;
             }
         }
         return -1;

@@ -135,7 +135,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
                             Cfgitem item = Cfgitem.GetFromDict((int)m_gemInfos[i][j].m_info.m_gemID);
                             if(item != null)
                             {
-                                TotalLevel += (int)item.useParam3;
+                                TotalLevel += item.useParam3;
                             }                            
                         }
                     }
@@ -195,9 +195,9 @@ public class InlayGemManager : Singleton<InlayGemManager>
                 {
                     if (_item.itemType == 4)
                     {
-                        if (gems[_item.useParam4] < (int)_item.useParam3)//记录背包中最高级的宝石
+                        if (gems[_item.useParam4] < _item.useParam3)//记录背包中最高级的宝石
                         {
-                            gems[_item.useParam4] = (int)_item.useParam3;
+                            gems[_item.useParam4] = _item.useParam3;
                             haveGem = true;
                         }
                     }
@@ -361,7 +361,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
             int itemNum = BackpackInfoManager.Instance.GetItemCountInBag(itemCfg.id) + (haveNumNeedAdd ? 1 : 0);
             if (itemNum >= UpGemCostNum)
             {
-                Cfggemproperty cfg = Cfggemproperty.GetFromDict(itemCfg.useParam4, (int)itemCfg.useParam3);
+                Cfggemproperty cfg = Cfggemproperty.GetFromDict(itemCfg.useParam4, itemCfg.useParam3);
                 if (cfg != null)
                 {
                     int coin = cfg.cost[0][1];
@@ -391,7 +391,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
         {
             return;
         }
-        Cfggemproperty cfgproperty = Cfggemproperty.GetFromDict(itemCfgChoosed.useParam4, (int)itemCfgChoosed.useParam3);
+        Cfggemproperty cfgproperty = Cfggemproperty.GetFromDict(itemCfgChoosed.useParam4, itemCfgChoosed.useParam3);
         if (cfgproperty == null)
         {
             return;

@@ -165,7 +165,7 @@ public class InlayGemUpPanel : UIScene
                 // required 2.
                 numLabel.text = color + count + "[-]/" + 2;
 
-                Cfggemproperty gemInfo = Cfggemproperty.GetFromDict(cfg.useParam4, (int)cfg.useParam3);
+                Cfggemproperty gemInfo = Cfggemproperty.GetFromDict(cfg.useParam4, cfg.useParam3);
                 if (gemInfo != null)
                 {
                     // Only the first cost entry's second field is shown as the gold price.
@@ -214,7 +214,7 @@ public class InlayGemUpPanel : UIScene
                 label.text = nextCfg.name;
                 label.color = GoodsValue.GetColor(nextCfg.quality);
                 label.effectColor = GoodsValue.GetEffectColor(nextCfg.quality);
-                gemInfo = Cfggemproperty.GetFromDict(nextCfg.useParam4, (int)nextCfg.useParam3);
+                gemInfo = Cfggemproperty.GetFromDict(nextCfg.useParam4, nextCfg.useParam3);
                 infoType = CfgbattlePropInfo.Get(gemInfo.pro[0][0]);
                 desc = m_nextGemNode.Find("Desc").GetComponent<UILabel>();
                 desc.text = "+" + gemInfo.pro[0][1];

@@ -444,13 +444,13 @@ public class KingWarResultPanel : UIScene
             // Ranks 1 to 3 map to icon indices 0 to 2.
             if (msg.m_ranking <= 3)
             {
-                icon.spriteName = m_rankIconName[(int)msg.m_ranking - 1];
+                icon.spriteName = m_rankIconName[msg.m_ranking - 1];
             }
             else
             {
                 icon.spriteName = m_rankIconName[3];
             }
-            m_selfHurt.text = UIData.FormatNum((int)msg.m_damage);
+            m_selfHurt.text = UIData.FormatNum(msg.m_damage);
         }
     }
 

@@ -194,7 +194,7 @@ public class KingWarWorldPanelLogic : Singleton<KingWarWorldPanelLogic>
                 // Whole hours since the ban wait began, in server seconds. A negative result from
                 // clock skew is clamped to 0. Example: with 3 configured hours and 3700 seconds
                 // elapsed, 1 hour has passed, so 2 remain.
-                int oreWaitingHour =  (int)System.Math.Floor((float)(GameTime.GetCurServeTime - m_beginWaitingTime)/(float)Common.UIData.HOUR_SECONDS);
+                int oreWaitingHour =  (int)System.Math.Floor((float)(GameTime.GetCurServeTime - m_beginWaitingTime)/Common.UIData.HOUR_SECONDS);
                 if(oreWaitingHour < 0)
                 {
                     oreWaitingHour = 0;

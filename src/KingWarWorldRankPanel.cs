@@ -188,7 +188,7 @@ public class KingWarWorldRankPanel : UIScene
         if (msg == null)
             return;
         m_myRankLabel.text = msg.m_ranking.ToString();
-        m_myHurtLabel.text = UIData.FormatNum((int)msg.m_damage, 2);
+        m_myHurtLabel.text = UIData.FormatNum(msg.m_damage, 2);
     }
     public void SetMyKillNumber(GS2U_MyKillNumber msg)
     {

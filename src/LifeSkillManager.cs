@@ -131,7 +131,7 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
         U2GS_UseLifeSkill useSkillMsg = new U2GS_UseLifeSkill();
         useSkillMsg.m_type = (short)(int)type;
         useSkillMsg.m_npcCode = (long)npcCode;
-        useSkillMsg.m_param = (long)param;
+        useSkillMsg.m_param = param;
         useSkillMsg.m_times = (short)makeCount;
         Networker.Instance.SendMessage(useSkillMsg);
         // Result data is cleared only after the send, so updates for this use start from zero.
@@ -418,14 +418,14 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
     public int GetLimitBuyTimes(LifeSkillType type)
     {
         int level = GetSkillLevel(type);
-        return (int)Database.Cfglifeskill.GetLimitTimes((int)type);
+        return Database.Cfglifeskill.GetLimitTimes((int)type);
     }
 
     public int GetLastBuyTimes(LifeSkillType type)
     {
         int level = GetSkillLevel(type);
         // Remaining purchases can go negative if the recorded buyTimes is above the limit.
-        return (int)Database.Cfglifeskill.GetLimitTimes((int)type) - (int)GetDailyInfo(type).buyTimes;
+        return Database.Cfglifeskill.GetLimitTimes((int)type) - (int)GetDailyInfo(type).buyTimes;
     }
 
     public int GetCount(LifeSkillType type)

@@ -1832,7 +1832,7 @@ public class MainPanel : UIScene, IGuideActionLayer
                 }
                 else
                 {
-                    if (((float)value / (float)freemax) > 0.125)
+                    if (((float)value / freemax) > 0.125)
                     {
                         m_museiconBtn.SetActive(false);
                     }
