@@ -140,7 +140,7 @@ public class MateriaCopyPanel : UIScene
             }
         }
         m_MonsterNum.text = m_chapterInfo.m_curChapterMonsterKilled + "/" + m_chapterInfo.m_curChapterMonsterMax;
-        m_Progress.value = ((float)m_chapterInfo.m_headCount) / ((float)m_specialinstancehealth);
+        m_Progress.value = ((float)m_chapterInfo.m_headCount) / m_specialinstancehealth;
         m_Money.text = m_chapterInfo.m_materialVal.ToString();
         m_hpNumber.text = string.Format("{0}/{1}", m_chapterInfo.m_headCount, m_specialinstancehealth); ;
         if (m_materialInfo.m_towerList == null)
