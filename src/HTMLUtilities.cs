@@ -216,10 +216,10 @@ public class HTMLUtilities
         var atlas = UIResourPath.expression;
         if (atlas != null)
         {
-            List<UISpriteData> list = atlas.spriteList;
-            for (int i = 0; i < list.Count; ++i)
+            List<UISpriteData> spriteList = atlas.spriteList;
+            for (int i = 0; i < spriteList.Count; ++i)
             {
-                string temp = list[i].name;
+                string temp = spriteList[i].name;
                 string prefix = Prefix(ref temp);
                 char faceFlag = temp[0];
 

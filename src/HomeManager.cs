@@ -400,9 +400,9 @@ public class HomeManager : Singleton<HomeManager>
     {
         RolePropertyComponent roleProp = LPersistentData.props;
         // The key is per role so each character on a device keeps its own last-seen time.
-        string str = m_prefs + roleProp.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
+        string prefsKey = m_prefs + roleProp.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
         string time = GameTime.GetCurTime.ToString();
-        UnityEngine.PlayerPrefs.SetString(str, time);
+        UnityEngine.PlayerPrefs.SetString(prefsKey, time);
     }
 
     /// <summary>
@@ -430,23 +430,23 @@ public class HomeManager : Singleton<HomeManager>
 
     public string GetFurnitureDesByFunction(int function)
     {
-        string str = "";
+        string funcDesc = "";
         switch (function)
         {
             case (int)FurnitureFunctionType.Ornament:
             case (int)FurnitureFunctionType.Wallpaper:
-                str = TextManager.GetText_S(TextDef.furniture_function_desc3);
+                funcDesc = TextManager.GetText_S(TextDef.furniture_function_desc3);
                 break;
             case (int)FurnitureFunctionType.Digital:
-                str = TextManager.GetText_S(TextDef.furniture_function_desc2);
+                funcDesc = TextManager.GetText_S(TextDef.furniture_function_desc2);
                 break;
             case (int)FurnitureFunctionType.Utilities:
-                str = TextManager.GetText_S(TextDef.furniture_function_desc1);
+                funcDesc = TextManager.GetText_S(TextDef.furniture_function_desc1);
                 break;
             default:
                 break;
         }
-        return str;
+        return funcDesc;
     }
 
 
@@ -780,10 +780,10 @@ public class HomeManager : Singleton<HomeManager>
         if (homeInfopanel != null)
         {
             RolePropertyComponent roleProp = LPersistentData.props;
-            string str = m_prefs + roleProp.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
+            string prefsKey = m_prefs + roleProp.GetBaseProp<ulong>(RolebaseAttribute.RoleID);
             // The previous visit time must be read before SaveRecHistoryList overwrites it, so the
             // panel can mark records newer than the last visit.
-            string time = UnityEngine.PlayerPrefs.GetString(str);
+            string time = UnityEngine.PlayerPrefs.GetString(prefsKey);
             m_Recordshistorytime = System.Convert.ToUInt64(string.IsNullOrEmpty(time) ? "0" : time);
             homeInfopanel.UpdateRecordPanel();
             homeInfopanel.ShowNearMsg();

@@ -367,10 +367,10 @@ public class InsertPanel : UIScene
         {
             UISpriteAnimation anim = go.AddComponent<UISpriteAnimation>();
             var dict = HTMLUtilities.prefixSprs;
-            List<string> list = null;
-            if(dict.TryGetValue(face.m_prefix, out list))
+            List<string> spriteNames = null;
+            if(dict.TryGetValue(face.m_prefix, out spriteNames))
             {
-                anim.SetSprites(list);
+                anim.SetSprites(spriteNames);
             }
             anim.snap = false;
             anim.isLoop = true;

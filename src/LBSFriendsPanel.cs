@@ -260,8 +260,8 @@ public class LBSFriendsPanel : UIScene
             };
             ButtonInformation cancel = new ButtonInformation();
             cancel.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-            string str = TextManager.GetText_S(TextDef.lbs_strings_1);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, str, ok, cancel, 0, MsgPriority.Low, true, true);
+            string tipText = TextManager.GetText_S(TextDef.lbs_strings_1);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, tipText, ok, cancel, 0, MsgPriority.Low, true, true);
             return;
         }
         AMapPlugin.Interface.OpenMap(OpenMapDelegate);

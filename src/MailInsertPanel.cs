@@ -404,10 +404,10 @@ public class MailInsertPanel : MonoBehaviour
         {
             UISpriteAnimation anim = go.AddComponent<UISpriteAnimation>();
             Dictionary<string, List<string>> map = HTMLUtilities.prefixSprs;
-            List<string> list = null;
-            if (map.TryGetValue(face.m_prefix, out list))
+            List<string> spriteNames = null;
+            if (map.TryGetValue(face.m_prefix, out spriteNames))
             {
-                anim.SetSprites(list);
+                anim.SetSprites(spriteNames);
             }
             anim.snap = false;
             anim.isLoop = true;

@@ -105,8 +105,8 @@ public class Main_YMTalkFunction : MonoBehaviour
         // Picking the active channel only shows a prompt; no room is rejoined.
         if (Singleton<YMTalkManager>.Instance.CurChannel == channel)
         {
-            string str = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.voice_againenter), channelName);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, (int)0, MsgPriority.Low, true, true);
+            string tipText = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.voice_againenter), channelName);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tipText, null, null, (int)0, MsgPriority.Low, true, true);
         }
         else
         {

@@ -262,7 +262,7 @@ public class MyRoomPanel : UIScene
         ButtonInformation buttonOne = new ButtonInformation();
         ButtonInformation buttonTwo = new ButtonInformation();
 
-        string str = TextManager.GetText_S(TextDef.home_buildconfirm);
+        string confirmText = TextManager.GetText_S(TextDef.home_buildconfirm);
 
         // Only the confirm button has an action. Cancel just dismisses the message.
         buttonOne.buttonFunc = ()=>
@@ -273,7 +273,7 @@ public class MyRoomPanel : UIScene
         buttonOne.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
         buttonTwo.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
 
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, str, buttonOne, buttonTwo);
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, confirmText, buttonOne, buttonTwo);
     }
     // 打开等级界面
     void OnClickHomeLv(GameObject go)
