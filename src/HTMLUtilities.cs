@@ -188,7 +188,7 @@ public class HTMLUtilities
                         s_skinColor[(int)TLabelType.Position] = s_skinColor[i];
                         s_labelSkin[(int)TLabelType.Position] = s_labelSkin[i];
                     }
-                    else if ((int)i == (int)TLabelType.World)
+                    else if (i == (int)TLabelType.World)
                     { //HTMLUtilities.TLabelType.World的颜色给HTMLUtilities.TLabelType.Laba
                         s_skinColor[(int)TLabelType.Laba] = s_skinColor[i];
                         s_labelSkin[(int)TLabelType.Laba] = s_labelSkin[i];

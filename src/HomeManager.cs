@@ -194,8 +194,8 @@ public class HomeManager : Singleton<HomeManager>
         {
             if (listBreedPet[i].m_petID == id)
             {
-                DailyManager.Instance.GetDailyCounter(TDailyCounter.DailyType_Home_PutPetFarmingTime, (int)id);
-                int AdvanceTime = DailyManager.Instance.GetDailyCounter(TDailyCounter.DailyType_Homefarming_addTime, (int)id);
+                DailyManager.Instance.GetDailyCounter(TDailyCounter.DailyType_Home_PutPetFarmingTime, id);
+                int AdvanceTime = DailyManager.Instance.GetDailyCounter(TDailyCounter.DailyType_Homefarming_addTime, id);
                 // Server time minus start time, clamped at 0 so a clock behind the start can't
                 // give negative elapsed time.
                 long passedTime = (long)(GameTime.GetCurServeTime - listBreedPet[i].m_time);

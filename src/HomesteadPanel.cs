@@ -187,9 +187,9 @@ public class HomesteadPanel : UIScene {
 			if(furnitureBreed != null)
 			{
 				furnitureBreed.SetBreedInfo (HM.listBreedPet[i]);
-				if(!listBreedPet.ContainsKey((int)HM.listBreedPet[i].m_petID))
+				if(!listBreedPet.ContainsKey(HM.listBreedPet[i].m_petID))
 				{
-					listBreedPet.Add((int)HM.listBreedPet[i].m_petID,furnitureBreed);
+					listBreedPet.Add(HM.listBreedPet[i].m_petID,furnitureBreed);
 				}
 			}
 		}

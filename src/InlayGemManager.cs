@@ -132,7 +132,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
                     {
                         if(m_gemInfos[i][j] != null)
                         {
-                            Cfgitem item = Cfgitem.GetFromDict((int)m_gemInfos[i][j].m_info.m_gemID);
+                            Cfgitem item = Cfgitem.GetFromDict(m_gemInfos[i][j].m_info.m_gemID);
                             if(item != null)
                             {
                                 TotalLevel += item.useParam3;
@@ -238,7 +238,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
                     }
                     else
                     {
-                        Cfgitem item = Cfgitem.GetFromDict((int)gemInfo[i].m_info.m_gemID);
+                        Cfgitem item = Cfgitem.GetFromDict(gemInfo[i].m_info.m_gemID);
                         if (item != null)
                         {                            
                             // The red point shows if the bag holds a higher gem of the same color,
@@ -314,7 +314,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
                     {
                         if (gem != null && gem.m_info != null)
                         {
-                            Cfgitem gemItem = Cfgitem.GetFromDict((int)gem.m_info.m_gemID);
+                            Cfgitem gemItem = Cfgitem.GetFromDict(gem.m_info.m_gemID);
                             if (gemItem == null)
                             {
                                 return true;//可以直接镶嵌红点提示
@@ -344,7 +344,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
     {
         GemInfo gem = GetGemInfo(equipPos, holeIndex);
         if (gem == null || gem.m_info == null) return false;
-        return CheckMergeByID((int)gem.m_info.m_gemID, true);
+        return CheckMergeByID(gem.m_info.m_gemID, true);
     }
 
     /// <summary>
@@ -493,8 +493,8 @@ public class InlayGemManager : Singleton<InlayGemManager>
             }
             if (gemInfo.m_info.m_gemID != 0 && embedList[i] != null && embedList[i].m_gemID != 0)
             {
-                Cfgitem item = Cfgitem.GetFromDict((int)gemInfo.m_info.m_gemID);
-                Cfgitem gemItem = Cfgitem.GetFromDict((int)embedList[i].m_gemID);
+                Cfgitem item = Cfgitem.GetFromDict(gemInfo.m_info.m_gemID);
+                Cfgitem gemItem = Cfgitem.GetFromDict(embedList[i].m_gemID);
                 // Both ids are non-zero here, so their item configs are assumed to exist.
                 if(item.useParam3 < gemItem.useParam3)
                 {

@@ -101,7 +101,7 @@ public class InlayGemUpPanel : UIScene
         m_gemPos = gemPos;
         InlayGemManager.GemInfo info = InlayGemManager.Instance.GetGemInfo(m_equipPos, m_gemPos);
         // The gem to upgrade is the one currently set in this slot, not one from the bag.
-        m_itemID = (int)info.m_info.m_gemID;
+        m_itemID = info.m_info.m_gemID;
         m_career = Cfgplayer_desc.GetBaseCareer(LPersistentData.localPlayer.props.GetBaseProp<int>(RolebaseAttribute.Career));
         InitData();
     }

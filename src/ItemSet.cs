@@ -661,7 +661,7 @@ public class ItemSet
                 if (info != null && info.Length > gemPos && info[gemPos] != null && info[gemPos].m_info.m_gemID != 0)
                 {
                     spr.gameObject.SetActive(true);
-                    Cfgitem tmpitem = Cfgitem.GetFromDict((int)info[gemPos].m_info.m_gemID);
+                    Cfgitem tmpitem = Cfgitem.GetFromDict(info[gemPos].m_info.m_gemID);
                     if (tmpitem != null)
                     {
                         UIResourPath.SetAllIcon(ResourceType.Item, spr, tmpitem.iconPath.ToString());

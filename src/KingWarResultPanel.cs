@@ -327,7 +327,7 @@ public class KingWarResultPanel : UIScene
             {
                 // Only the weapon and breastplate from the winner's equipment are kept for the
                 // model. If an ID is listed more than once, the last one wins.
-                var item = Database.Cfgequipment.GetFromDict((int)msg.m_equipIDList[i].m_equipID);
+                var item = Database.Cfgequipment.GetFromDict(msg.m_equipIDList[i].m_equipID);
 
                 switch ((EquipmentDefine.EquipmentType)item.Type)
                 {
@@ -345,7 +345,7 @@ public class KingWarResultPanel : UIScene
             }
         }
 
-        m_playerModel = new PlayerSkinUI((int)msg.m_race, (int)msg.m_sex, (int)msg.m_career, msg.m_head, weaponID, armorID, msg.m_wingLevel, UniScene.LayerUtils.UIRole, "victory");
+        m_playerModel = new PlayerSkinUI(msg.m_race, msg.m_sex, msg.m_career, msg.m_head, weaponID, armorID, msg.m_wingLevel, UniScene.LayerUtils.UIRole, "victory");
 
         m_playerModel.SetFashion(msg.m_fashionIDs);
 
@@ -418,7 +418,7 @@ public class KingWarResultPanel : UIScene
 
             UILabel hurt = item.transform.Find("Hurt").GetComponent<UILabel>();
             // The value is cast to int before formatting, so a very large damage figure can wrap.
-            hurt.text = UIData.FormatNum((int)m_data[i].m_value);
+            hurt.text = UIData.FormatNum(m_data[i].m_value);
         }
 
         for (int i = m_data.Count; i < m_list.childCount; i++)

@@ -156,7 +156,7 @@ public class KingWarWorldRankPanel : UIScene
             rankLabel.text = (index + 1).ToString();
             node.Find("Name").GetComponent<UILabel>().text = rank.m_name;
             // The value is cast to int before formatting.
-            node.Find("Value").GetComponent<UILabel>().text = UIData.FormatNum((int)rank.m_value, 2);
+            node.Find("Value").GetComponent<UILabel>().text = UIData.FormatNum(rank.m_value, 2);
             index++;
         }
         // Rows left over from a longer earlier list are hidden rather than destroyed, so later

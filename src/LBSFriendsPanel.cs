@@ -169,12 +169,12 @@ public class LBSFriendsPanel : UIScene
             // Stripe background on every even row: rows 0, 2 and 4 show BgSpr.
             rowGo.transform.FindChild("BgSpr").gameObject.SetActive(i % 2 == 0);
             UISprite headIcon = rowGo.transform.FindChild("headBg/headIcon").GetComponent<UISprite>();
-            PlayerCareer.SetHeadIcon(data.m_race, data.m_sex, (int)data.m_career, data.m_head, headIcon);
+            PlayerCareer.SetHeadIcon(data.m_race, data.m_sex, data.m_career, data.m_head, headIcon);
             rowGo.transform.FindChild("headBg/lv").GetComponent<UILabel>().text = data.m_level.ToString();
             UISprite careerSpr = rowGo.transform.Find("detail/career").GetComponent<UISprite>();
             if (careerSpr != null)
             {
-                careerSpr.spriteName = PlayerCareer.GetCareerIcon((int)data.m_career, true);
+                careerSpr.spriteName = PlayerCareer.GetCareerIcon(data.m_career, true);
             }
             UISprite sexSpr = rowGo.transform.Find("detail/sex").GetComponent<UISprite>();
             if (sexSpr)
@@ -486,7 +486,7 @@ public class LBSFriendsPanel : UIScene
             if (roleHead == null)
             {
                 Log("对象" + data.m_name + "头像为空啦！此处在回调中使用！");
-                PlayerCareer.SetHeadIcon(data.m_race, data.m_sex, (int)data.m_career, data.m_head, mTemUsedSpriteByAMap);
+                PlayerCareer.SetHeadIcon(data.m_race, data.m_sex, data.m_career, data.m_head, mTemUsedSpriteByAMap);
                 if (mTemRT == null)
                 {
                     mTemRT = UISpriteEx.CreateRTfromSpriteSize(mTemUsedSpriteByAMap);
@@ -502,14 +502,14 @@ public class LBSFriendsPanel : UIScene
         }
         if (isCreate)
         {
-            AMapPlugin.Interface.CreateMarker(data.m_id, data.m_name, (data.m_id == GameUtil.GetLocalPlayer().code), Singleton<FriendsManager>.Instance.IsInFriend(data.m_id), (data.m_sex == 1), (int)data.m_level,
+            AMapPlugin.Interface.CreateMarker(data.m_id, data.m_name, (data.m_id == GameUtil.GetLocalPlayer().code), Singleton<FriendsManager>.Instance.IsInFriend(data.m_id), (data.m_sex == 1), data.m_level,
                                              data.m_dist, new Vector2(data.m_lat, data.m_lng), roleHead);//isfriend实时获取
 
             Log("创建完成目标：" + data.m_name + new Vector2(data.m_lat, data.m_lng));
         }
         else
         {
-            AMapPlugin.Interface.UpdateMarker(data.m_id, data.m_name, Singleton<FriendsManager>.Instance.IsInFriend(data.m_id), (int)data.m_level,
+            AMapPlugin.Interface.UpdateMarker(data.m_id, data.m_name, Singleton<FriendsManager>.Instance.IsInFriend(data.m_id), data.m_level,
                                              data.m_dist, new Vector2(data.m_lat, data.m_lng));
             Log("更新完成目标：" + data.m_name + new Vector2(data.m_lat, data.m_lng));
         }

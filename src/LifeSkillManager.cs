@@ -196,7 +196,7 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
         {
             // Indexed by the raw type value, so it must lie in 0..5, the size set in
             // EnterToLoginInitData.
-            m_lifeSkills[(int)msg.m_infos[i].m_type] = msg.m_infos[i];
+            m_lifeSkills[msg.m_infos[i].m_type] = msg.m_infos[i];
         }
     }
     void Recv_UpdateLifeSkill(GS2U_UpdateLifeSkill msg)

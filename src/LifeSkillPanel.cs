@@ -864,7 +864,7 @@ public class LifeSkillPanel : MaximizeBasePanel
                 weaponPath2 = m_toolModelRoot + "w_chuizi";
             }
 
-            m_playerModel = new PlayerSkinUI((int)player.GetProp_Race(), (int)player.GetProp_Sex(), (int)player.GetProp_Career(),
+            m_playerModel = new PlayerSkinUI(player.GetProp_Race(), player.GetProp_Sex(), (int)player.GetProp_Career(),
                 player.GetProp_BaseHead(), player.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin),
                 player.props.GetBaseProp<int>(RolebaseAttribute.Breastplate), player.props.GetBaseProp<int>(RolebaseAttribute.WingLevel),
                 LayerUtils.UIRole, normalAnim);

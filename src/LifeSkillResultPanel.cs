@@ -57,7 +57,7 @@ public class LifeSkillResultPanel : UIScene
             GameObject cell = new GameObject("Item" + item.m_itemID);
             cell.transform.parent = grid;
             cell.transform.localScale = Vector3.one;
-            ItemSet.SetItem(cell, (int)item.m_itemID, (uint)item.m_itemNum, false);
+            ItemSet.SetItem(cell, item.m_itemID, (uint)item.m_itemNum, false);
         }
         UIGrid uiGrid = grid.GetComponent<UIGrid>();
         if (uiGrid != null) uiGrid.Reposition();

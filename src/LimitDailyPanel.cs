@@ -313,7 +313,7 @@ public class LimitDailyPanel : UIScene {
         Cfgitem item=null;
         for (int i = 0; i < cIndex.main_output.Length; i++)
         {
-            item = Cfgitem.Get((int)cIndex.main_output[i]);
+            item = Cfgitem.Get(cIndex.main_output[i]);
             if (item == null)
             {
                 trans = awardGrid.transform.Find(i.ToString());

@@ -999,7 +999,7 @@ public class LoginLogic : Singleton<LoginLogic>
     /// </summary>
     private void OnAny_ChangeMap(Any_ChangeMap msg)
     {
-        Cfgmapsetting mapSettingData = Cfgmapsetting.Get((int)msg.m_mapId);
+        Cfgmapsetting mapSettingData = Cfgmapsetting.Get(msg.m_mapId);
         if (mapSettingData != null && loginInfo.isChangeGSLine)
         {           
 

@@ -600,7 +600,7 @@ public class MailInsertPanel : MonoBehaviour
                 {
                     goodGrid.gameObject.name = runs[i].m_runeUID.ToString();
                     Cfgrune rune = Cfgrune.Get((int)runs[i].m_runeID);
-                    goodGrid.Set(rune, (int)runs[i].m_level);
+                    goodGrid.Set(rune, runs[i].m_level);
                     goodGrid.SetBind(runs[i].m_isBind);
                     goodGrid.OnClick = eventDelegate;
                 }

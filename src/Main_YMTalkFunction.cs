@@ -106,7 +106,7 @@ public class Main_YMTalkFunction : MonoBehaviour
         if (Singleton<YMTalkManager>.Instance.CurChannel == channel)
         {
             string tipText = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.voice_againenter), channelName);
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tipText, null, null, (int)0, MsgPriority.Low, true, true);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tipText, null, null, 0, MsgPriority.Low, true, true);
         }
         else
         {

@@ -463,7 +463,7 @@ public class MakeResTemp : UIScene
         {
             if (equip == null)
             {
-                equip = GetEquipInBag((int)material.id);
+                equip = GetEquipInBag(material.id);
             }
 
             // With nothing usable in the bag, a preview piece is built only for display, and the
@@ -472,7 +472,7 @@ public class MakeResTemp : UIScene
             if (equip == null)
             {
                 // The -1 quality value is passed through unchanged.
-                equip = EquipProduced.ProduceEquip((int)material.id, -1, true);
+                equip = EquipProduced.ProduceEquip(material.id, -1, true);
                 haveInBag = false;
             }
             else if (!m_equpmentUIDList.Contains(equip.m_uid))
@@ -510,7 +510,7 @@ public class MakeResTemp : UIScene
                             }
                             SetEquipInfo(showInfo, material, info);
                         });
-                        Singleton<SinglePanelMgr>.Instance.EquipSelectpanel(del, SelectType.OtherEquips, GetCanReplaceEquip((int)material.id));
+                        Singleton<SinglePanelMgr>.Instance.EquipSelectpanel(del, SelectType.OtherEquips, GetCanReplaceEquip(material.id));
                     };
                     
                 }
