@@ -977,13 +977,13 @@ public class HTMLUtilities
                         }
                         // Face in the middle: the text before it becomes a new text node, followed
                         // by the image. The original node keeps only what follows the code.
-                        var node1 = Singleton<ChatManager>.Instance.GetTextNode(msg[index].m_param1.Substring(0, pos));
-                        msg.Insert(index, node1);
+                        var textNode = Singleton<ChatManager>.Instance.GetTextNode(msg[index].m_param1.Substring(0, pos));
+                        msg.Insert(index, textNode);
                         ++index;
-                        var node2 = Singleton<ChatManager>.Instance.GetFramesImage(value);
-                        node2.m_param1 = msg[index].m_param1.Substring(pos, blockLen);
-                        node2.m_param3 = value.loop;
-                        msg.Insert(index, node2);
+                        var faceNode = Singleton<ChatManager>.Instance.GetFramesImage(value);
+                        faceNode.m_param1 = msg[index].m_param1.Substring(pos, blockLen);
+                        faceNode.m_param3 = value.loop;
+                        msg.Insert(index, faceNode);
                         int idx1 = index + 1;
                         int removeLen1 = blockLen;
                         if (pos + blockLen + 2 <= msg[idx1].m_param1.Length && s_expresionSprs.Exists(o => o.Equals(msg[idx1].m_param1.Substring(pos, blockLen + 2))))

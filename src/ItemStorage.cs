@@ -107,12 +107,12 @@ public class ItemStorage : ItemManagement
         // Passing startBagIndex - 1 makes the loop in GetOpenBagMoney start at startBagIndex
         // itself.
         List<OpenBagMoney> openBagMoney = GetOpenBagMoney(startBagIndex - 1, index);
-        ButtonInformation button1 = new ButtonInformation();
-        button1.buttonName = TextManager.Instance.GetTextConfirm();
-        button1.buttonFunc = new EventDelegate.Callback(this.SureBtn);
-        ButtonInformation button2 = new ButtonInformation();
-        button2.buttonName = TextManager.Instance.GetTextCancel();
-        SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.goods_willCost), GetMoneyDesc(openBagMoney), openNum), button1, button2, 0, MsgPriority.Low, true, true);
+        ButtonInformation confirmBtn = new ButtonInformation();
+        confirmBtn.buttonName = TextManager.Instance.GetTextConfirm();
+        confirmBtn.buttonFunc = new EventDelegate.Callback(this.SureBtn);
+        ButtonInformation cancelBtn = new ButtonInformation();
+        cancelBtn.buttonName = TextManager.Instance.GetTextCancel();
+        SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.goods_willCost), GetMoneyDesc(openBagMoney), openNum), confirmBtn, cancelBtn, 0, MsgPriority.Low, true, true);
     }
 
     /// <summary>

@@ -447,12 +447,12 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
                 return false;
             for(int j = 0;j < data.product.Length;j ++)
             {
-                var data1 = Database.Cfglifeskill_info.Get(data.product[j]);
-                if(data1 != null && data1.target != null)
+                var productInfo = Database.Cfglifeskill_info.Get(data.product[j]);
+                if(productInfo != null && productInfo.target != null)
                 {
-                    for(int k = 0;k < data1.target.Length;k ++)
+                    for(int k = 0;k < productInfo.target.Length;k ++)
                     {
-                        if (data1.target[k] == npcID)
+                        if (productInfo.target[k] == npcID)
                             return true;
                     }
                 }

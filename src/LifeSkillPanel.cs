@@ -1003,17 +1003,17 @@ public class LifeSkillPanel : MaximizeBasePanel
             }
             else
             {
-                ButtonInformation button1 = new ButtonInformation();
-                ButtonInformation button2 = new ButtonInformation();
+                ButtonInformation buyBtn = new ButtonInformation();
+                ButtonInformation cancelBtn = new ButtonInformation();
 
                 string text = TextManager.GetText_S((m_curPage == LifeSkillType.Fishing ? TextDef.lifeskill_no_enough_1 : TextDef.lifeskill_no_enough_2));
-                button1.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
-                button1.buttonFunc = () =>
+                buyBtn.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
+                buyBtn.buttonFunc = () =>
                 {
                     LifeSkillBuyPanel.Open(m_curPage);
                 };
-                button2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, button1, button2, 0, MsgPriority.Low, true);
+                cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, buyBtn, cancelBtn, 0, MsgPriority.Low, true);
             }
         }
         else if (m_curPage == LifeSkillType.Hunting)
@@ -1035,18 +1035,18 @@ public class LifeSkillPanel : MaximizeBasePanel
                     }
                     else
                     {
-                        ButtonInformation action1 = new ButtonInformation();
-                        action1.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-                        action1.buttonFunc = () =>
+                        ButtonInformation confirmBtn = new ButtonInformation();
+                        confirmBtn.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
+                        confirmBtn.buttonFunc = () =>
                         {
                             // The current hunting task is given up before the new hunt starts.
                             task.GiveUp();
                             GoHunting();
                         };
-                        ButtonInformation action2 = new ButtonInformation();
-                        action2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+                        ButtonInformation cancelBtn = new ButtonInformation();
+                        cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
 
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.hunt_acceptother), action1, action2, 0, MsgPriority.Low, true);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.hunt_acceptother), confirmBtn, cancelBtn, 0, MsgPriority.Low, true);
                         return;
                     }
                 }
@@ -1057,17 +1057,17 @@ public class LifeSkillPanel : MaximizeBasePanel
             }
             else
             {
-                ButtonInformation button1 = new ButtonInformation();
-                ButtonInformation button2 = new ButtonInformation();
+                ButtonInformation buyBtn = new ButtonInformation();
+                ButtonInformation cancelBtn = new ButtonInformation();
 
                 string text = TextManager.GetText_S(TextDef.lifeskill_no_enough_3);
-                button1.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
-                button1.buttonFunc = () =>
+                buyBtn.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
+                buyBtn.buttonFunc = () =>
                 {
                     LifeSkillBuyPanel.Open(m_curPage);
                 };
-                button2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, button1, button2, 0, MsgPriority.Low, true);
+                cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, buyBtn, cancelBtn, 0, MsgPriority.Low, true);
             }
         }
     }

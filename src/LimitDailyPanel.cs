@@ -389,8 +389,8 @@ public class LimitDailyPanel : UIScene {
         for (int i = 0; i < grid.transform.childCount; i++)
         {
             GameObject go = grid.transform.GetChild(i).FindChild("BG").gameObject;
-            DailyInfo daily1 = UICustomDataHolder.Get(go).data as DailyInfo;
-            if (daily1.type == daily)
+            DailyInfo dailyInfo = UICustomDataHolder.Get(go).data as DailyInfo;
+            if (dailyInfo.type == daily)
             {
                 ClickDaily(go);
             }

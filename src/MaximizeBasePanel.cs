@@ -283,19 +283,19 @@ public abstract class MaximizeBasePanel : UIScene
             return;
         }
 
-        ButtonInformation btn0 = new ButtonInformation();
-        ButtonInformation btn1 = new ButtonInformation();
+        ButtonInformation okBtn = new ButtonInformation();
+        ButtonInformation cancelBtn = new ButtonInformation();
 
-        btn1.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
+        cancelBtn.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
 
         string szText = "";
         // Either diamond balance alone must cover the cost; otherwise the confirm button becomes a
         // recharge prompt.
         if (nVitCost <= nBindDiamond || nVitCost <= nDiamond)
         {
-            btn0.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
+            okBtn.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
 
-            btn0.buttonDelegate = delegate(GameObject o){
+            okBtn.buttonDelegate = delegate(GameObject o){
                 Network.Messages.U2GS_buy_action_point message = new Network.Messages.U2GS_buy_action_point();
                 Network.Networker.Instance.SendMessage(message);
             };
@@ -307,8 +307,8 @@ public abstract class MaximizeBasePanel : UIScene
         }
         else
         {
-            btn0.buttonName = Locale.TextManager.GetText_S(Locale.TextDef.recharge);
-            btn0.buttonDelegate = delegate(GameObject o)
+            okBtn.buttonName = Locale.TextManager.GetText_S(Locale.TextDef.recharge);
+            okBtn.buttonDelegate = delegate(GameObject o)
             {
                 RechargeData.RequstBuy("", TRechargeType.cash, true);
             };
@@ -317,7 +317,7 @@ public abstract class MaximizeBasePanel : UIScene
             szText = string.Format(szText, nVitCost);
         }
 
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, szText, btn0, btn1, 40);
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, szText, okBtn, cancelBtn, 40);
     }
     /// <summary> 点击上部活动力数量按钮 </summary>
     void OnClick_ShowVitalityDownCount(GameObject go)
