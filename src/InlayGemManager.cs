@@ -209,8 +209,8 @@ public class InlayGemManager : Singleton<InlayGemManager>
 
         foreach (KeyValuePair<int, GemInfo[]> pair in m_gemInfos)
         {
-            EquipInfo equipInfo2 = equipInfo[pair.Key]; 
-            if (equipInfo2 == null)
+            EquipInfo equip = equipInfo[pair.Key]; 
+            if (equip == null)
             {
                 continue;
             }
@@ -220,7 +220,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
             for (byte i = 1; i < gemInfo.Length; ++i)
             {
                 Cfggembox_info cfgEquipInlay = Cfggembox_info.GetFromDict(pair.Key, i);
-                Cfgequipment cfgEquipment = Cfgequipment.GetFromDict((int)equipInfo2.m_id);
+                Cfgequipment cfgEquipment = Cfgequipment.GetFromDict((int)equip.m_id);
                 if (cfgEquipment.EquipLevel >= cfgEquipInlay.level)//装备等级达到开孔等级
                 {
                     

@@ -303,8 +303,8 @@ public class ItemJumpPanel : UIScene
                         // The row index rides on the listener so the shared closure knows which
                         // route was clicked.
                         al.parameter = i;
-                        UIEventListener al1 = UIEventListener.Get(g);
-                        al1.onClick = _go =>
+                        UIEventListener clickListener = UIEventListener.Get(g);
+                        clickListener.onClick = _go =>
                         {
                             int _i = (int)UIEventListener.Get(_go).parameter;
                             // Closing first means the target menu opens on top without this panel

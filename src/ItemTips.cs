@@ -134,12 +134,12 @@ public class ItemTips : UIScene
 
 	private void SetName()
 	{
-		UILabel uILabel = this.topTrans.FindChild("Type/Name").GetComponent<UILabel>();
-		uILabel.text = TextManager.GetText_S(TextDef.tips_type);
-		UILabel uILabel2 = this.topTrans.FindChild("Level/Name").GetComponent<UILabel>();
-		uILabel2.text = TextManager.GetText_S(TextDef.A_11);
-		UILabel uILabel3 = this.m_offset.FindChild("Money/Name").GetComponent<UILabel>();
-		uILabel3.text = TextManager.GetText_S(TextDef.tips_price);
+		UILabel typeName = this.topTrans.FindChild("Type/Name").GetComponent<UILabel>();
+		typeName.text = TextManager.GetText_S(TextDef.tips_type);
+		UILabel levelName = this.topTrans.FindChild("Level/Name").GetComponent<UILabel>();
+		levelName.text = TextManager.GetText_S(TextDef.A_11);
+		UILabel priceName = this.m_offset.FindChild("Money/Name").GetComponent<UILabel>();
+		priceName.text = TextManager.GetText_S(TextDef.tips_price);
 	}
 
 	/// <summary>
@@ -230,7 +230,7 @@ public class ItemTips : UIScene
 	/// wrapped label plus twice its vertical inset, and y moves down by that plus the 10 spacing.
 	/// For example, a label 60 high at local y -8 gives a panel 76 high and moves y down by 86.
 	/// </summary>
-	private void SetAttribute(string str, UILabel text, UnityEngine.GameObject spriteObj)
+	private void SetAttribute(string str, UILabel label, UnityEngine.GameObject spriteObj)
 	{
 		UISprite bgSprite = spriteObj.transform.GetComponent<UISprite>();
 		if (str == null)
@@ -239,8 +239,8 @@ public class ItemTips : UIScene
 			return;
 		}
 		spriteObj.transform.localPosition = new UnityEngine.Vector3(0f, this.y, 0f);
-		WordwrapUtil.WrappedUILabel(text, str);
-		bgSprite.height = (text.height - 2 * (int)text.transform.localPosition.y);
+		WordwrapUtil.WrappedUILabel(label, str);
+		bgSprite.height = (label.height - 2 * (int)label.transform.localPosition.y);
 		this.y -= bgSprite.height + 10f;
 	}
 

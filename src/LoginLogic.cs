@@ -1758,10 +1758,10 @@ public class LoginLogic : Singleton<LoginLogic>
             IGameScene gameScene = gameSceneManager.GetCurrentTickScene();
             if (null != gameScene)
             {
-                GameStateBase gameState2 = gameScene.GetCurrentState() as GameStateBase;
-                if (null != gameState2)
+                GameStateBase currentState = gameScene.GetCurrentState() as GameStateBase;
+                if (null != currentState)
                 {
-                    GameStateId gameStateID = gameState2.GetStateId();
+                    GameStateId gameStateID = currentState.GetStateId();
                     if (gameStateID == gameState)
                     {
                         result = true;
@@ -1787,11 +1787,11 @@ public class LoginLogic : Singleton<LoginLogic>
             IGameScene gameScene = gameSceneManager.GetCurrentTickScene();
             if (null != gameScene)
             {
-                GameStateBase gameState2 = gameScene.GetCurrentState() as GameStateBase;
-                if (null != gameState2)
+                GameStateBase currentState = gameScene.GetCurrentState() as GameStateBase;
+                if (null != currentState)
                 {
                     gameSceneNotInited = false;
-                    GameStateId gameStateID = gameState2.GetStateId();
+                    GameStateId gameStateID = currentState.GetStateId();
                     if (gameStateID == gameState)
                     {
                         reallyIsTargetState = true;
