@@ -36,7 +36,7 @@ public class LifeSkillBuySpiritPanel : UIScene
 	{
 		LifeSkillBuySpiritPanel ret = UIManager.Instance.FindUISceneByType<LifeSkillBuySpiritPanel>();
 		if( ret == null )
-			ret = UIManager.Instance.OpenScene<LifeSkillBuySpiritPanel>("UI/Panel/LifeSkill/LifeSkillBuySpiritPanel") as LifeSkillBuySpiritPanel;
+			ret = UIManager.Instance.OpenScene<LifeSkillBuySpiritPanel>("UI/Panel/LifeSkill/LifeSkillBuySpiritPanel");
 		else ret.gameObject.SetActive(true);
 		// Init runs on every Open, so a reused panel refreshes its texts and affordability.
 		ret.Init(directBuy);
