@@ -133,12 +133,12 @@ public class HomesteadPanel : UIScene {
 					}
 					else if( trans.parent != null )
 					{
-						FurnitureComponent fur2 = trans.parent.GetComponent<FurnitureComponent>();
-						if( fur2 != null )
+						FurnitureComponent parentFur = trans.parent.GetComponent<FurnitureComponent>();
+						if( parentFur != null )
 						{
-							if( !FurnitureManager.Instance.Building && fur2.furniture.GetCanUse() )
+							if( !FurnitureManager.Instance.Building && parentFur.furniture.GetCanUse() )
 							{
-								fur2.furniture.OnFurnitureSelected();
+								parentFur.furniture.OnFurnitureSelected();
 								return true;
 							}
 						}
@@ -187,9 +187,9 @@ public class HomesteadPanel : UIScene {
 			if(furnitureBreed != null)
 			{
 				furnitureBreed.SetBreedInfo (HM.listBreedPet[i]);
-				if(!listBreedPet.ContainsKey((int)HM.listBreedPet[i].m_petID))
+				if(!listBreedPet.ContainsKey(HM.listBreedPet[i].m_petID))
 				{
-					listBreedPet.Add((int)HM.listBreedPet[i].m_petID,furnitureBreed);
+					listBreedPet.Add(HM.listBreedPet[i].m_petID,furnitureBreed);
 				}
 			}
 		}

@@ -132,10 +132,10 @@ public class InlayGemManager : Singleton<InlayGemManager>
                     {
                         if(m_gemInfos[i][j] != null)
                         {
-                            Cfgitem item = Cfgitem.GetFromDict((int)m_gemInfos[i][j].m_info.m_gemID);
+                            Cfgitem item = Cfgitem.GetFromDict(m_gemInfos[i][j].m_info.m_gemID);
                             if(item != null)
                             {
-                                TotalLevel += (int)item.useParam3;
+                                TotalLevel += item.useParam3;
                             }                            
                         }
                     }
@@ -195,9 +195,9 @@ public class InlayGemManager : Singleton<InlayGemManager>
                 {
                     if (_item.itemType == 4)
                     {
-                        if (gems[_item.useParam4] < (int)_item.useParam3)//记录背包中最高级的宝石
+                        if (gems[_item.useParam4] < _item.useParam3)//记录背包中最高级的宝石
                         {
-                            gems[_item.useParam4] = (int)_item.useParam3;
+                            gems[_item.useParam4] = _item.useParam3;
                             haveGem = true;
                         }
                     }
@@ -209,8 +209,8 @@ public class InlayGemManager : Singleton<InlayGemManager>
 
         foreach (KeyValuePair<int, GemInfo[]> pair in m_gemInfos)
         {
-            EquipInfo equipInfo2 = equipInfo[pair.Key]; 
-            if (equipInfo2 == null)
+            EquipInfo equip = equipInfo[pair.Key]; 
+            if (equip == null)
             {
                 continue;
             }
@@ -220,7 +220,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
             for (byte i = 1; i < gemInfo.Length; ++i)
             {
                 Cfggembox_info cfgEquipInlay = Cfggembox_info.GetFromDict(pair.Key, i);
-                Cfgequipment cfgEquipment = Cfgequipment.GetFromDict((int)equipInfo2.m_id);
+                Cfgequipment cfgEquipment = Cfgequipment.GetFromDict((int)equip.m_id);
                 if (cfgEquipment.EquipLevel >= cfgEquipInlay.level)//装备等级达到开孔等级
                 {
                     
@@ -238,7 +238,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
                     }
                     else
                     {
-                        Cfgitem item = Cfgitem.GetFromDict((int)gemInfo[i].m_info.m_gemID);
+                        Cfgitem item = Cfgitem.GetFromDict(gemInfo[i].m_info.m_gemID);
                         if (item != null)
                         {                            
                             // The red point shows if the bag holds a higher gem of the same color,
@@ -314,7 +314,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
                     {
                         if (gem != null && gem.m_info != null)
                         {
-                            Cfgitem gemItem = Cfgitem.GetFromDict((int)gem.m_info.m_gemID);
+                            Cfgitem gemItem = Cfgitem.GetFromDict(gem.m_info.m_gemID);
                             if (gemItem == null)
                             {
                                 return true;//可以直接镶嵌红点提示
@@ -344,7 +344,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
     {
         GemInfo gem = GetGemInfo(equipPos, holeIndex);
         if (gem == null || gem.m_info == null) return false;
-        return CheckMergeByID((int)gem.m_info.m_gemID, true);
+        return CheckMergeByID(gem.m_info.m_gemID, true);
     }
 
     /// <summary>
@@ -361,7 +361,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
             int itemNum = BackpackInfoManager.Instance.GetItemCountInBag(itemCfg.id) + (haveNumNeedAdd ? 1 : 0);
             if (itemNum >= UpGemCostNum)
             {
-                Cfggemproperty cfg = Cfggemproperty.GetFromDict(itemCfg.useParam4, (int)itemCfg.useParam3);
+                Cfggemproperty cfg = Cfggemproperty.GetFromDict(itemCfg.useParam4, itemCfg.useParam3);
                 if (cfg != null)
                 {
                     int coin = cfg.cost[0][1];
@@ -391,7 +391,7 @@ public class InlayGemManager : Singleton<InlayGemManager>
         {
             return;
         }
-        Cfggemproperty cfgproperty = Cfggemproperty.GetFromDict(itemCfgChoosed.useParam4, (int)itemCfgChoosed.useParam3);
+        Cfggemproperty cfgproperty = Cfggemproperty.GetFromDict(itemCfgChoosed.useParam4, itemCfgChoosed.useParam3);
         if (cfgproperty == null)
         {
             return;
@@ -493,8 +493,8 @@ public class InlayGemManager : Singleton<InlayGemManager>
             }
             if (gemInfo.m_info.m_gemID != 0 && embedList[i] != null && embedList[i].m_gemID != 0)
             {
-                Cfgitem item = Cfgitem.GetFromDict((int)gemInfo.m_info.m_gemID);
-                Cfgitem gemItem = Cfgitem.GetFromDict((int)embedList[i].m_gemID);
+                Cfgitem item = Cfgitem.GetFromDict(gemInfo.m_info.m_gemID);
+                Cfgitem gemItem = Cfgitem.GetFromDict(embedList[i].m_gemID);
                 // Both ids are non-zero here, so their item configs are assumed to exist.
                 if(item.useParam3 < gemItem.useParam3)
                 {

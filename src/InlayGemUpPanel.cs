@@ -101,7 +101,7 @@ public class InlayGemUpPanel : UIScene
         m_gemPos = gemPos;
         InlayGemManager.GemInfo info = InlayGemManager.Instance.GetGemInfo(m_equipPos, m_gemPos);
         // The gem to upgrade is the one currently set in this slot, not one from the bag.
-        m_itemID = (int)info.m_info.m_gemID;
+        m_itemID = info.m_info.m_gemID;
         m_career = Cfgplayer_desc.GetBaseCareer(LPersistentData.localPlayer.props.GetBaseProp<int>(RolebaseAttribute.Career));
         InitData();
     }
@@ -160,12 +160,12 @@ public class InlayGemUpPanel : UIScene
                     m_lackGem = true;
                     color = "[ff0000]";
                 }
-                UILabel num = m_preGemNode.Find("Num").GetComponent<UILabel>();
+                UILabel numLabel = m_preGemNode.Find("Num").GetComponent<UILabel>();
                 // NGUI colour markup: "[ff0000]1[-]/2" shows the held count in red followed by the
                 // required 2.
-                num.text = color + count + "[-]/" + 2;
+                numLabel.text = color + count + "[-]/" + 2;
 
-                Cfggemproperty gemInfo = Cfggemproperty.GetFromDict(cfg.useParam4, (int)cfg.useParam3);
+                Cfggemproperty gemInfo = Cfggemproperty.GetFromDict(cfg.useParam4, cfg.useParam3);
                 if (gemInfo != null)
                 {
                     // Only the first cost entry's second field is shown as the gold price.
@@ -205,16 +205,16 @@ public class InlayGemUpPanel : UIScene
                 }
 
                 // 升级后面板
-                Cfgitem cfg2 = Cfgitem.GetFromDict(cfg.useParam2);
+                Cfgitem nextCfg = Cfgitem.GetFromDict(cfg.useParam2);
                 icon = m_nextGemNode.Find("Icon").GetComponent<UISprite>();
-                UIResourPath.SetAllIcon(ResourceType.Item, icon, cfg2.iconPath.ToString());
+                UIResourPath.SetAllIcon(ResourceType.Item, icon, nextCfg.iconPath.ToString());
                 icon = m_nextGemNode.Find("BG").GetComponent<UISprite>();
-                UIResourPath.SetQualityBgGrid(icon, cfg2.quality);
+                UIResourPath.SetQualityBgGrid(icon, nextCfg.quality);
                 label = m_nextGemNode.Find("Name").GetComponent<UILabel>();
-                label.text = cfg2.name;
-                label.color = GoodsValue.GetColor(cfg2.quality);
-                label.effectColor = GoodsValue.GetEffectColor(cfg2.quality);
-                gemInfo = Cfggemproperty.GetFromDict(cfg2.useParam4, (int)cfg2.useParam3);
+                label.text = nextCfg.name;
+                label.color = GoodsValue.GetColor(nextCfg.quality);
+                label.effectColor = GoodsValue.GetEffectColor(nextCfg.quality);
+                gemInfo = Cfggemproperty.GetFromDict(nextCfg.useParam4, nextCfg.useParam3);
                 infoType = CfgbattlePropInfo.Get(gemInfo.pro[0][0]);
                 desc = m_nextGemNode.Find("Desc").GetComponent<UILabel>();
                 desc.text = "+" + gemInfo.pro[0][1];

@@ -40,22 +40,22 @@ public class ItemJumpPanel : UIScene
     /// <returns></returns>
     public static bool CheckItemAndJump(int itemId, int needNum, params UIPanelName[] panelName)
     {
-        uint num = 0;
+        uint heldNum = 0;
         // A positive id is a backpack item; a non-positive id is the negated WealthType of a
         // currency, counted through the other lookup and then mapped to its item id so the route
         // table can be found.
         if (itemId > 0)
         {
-            num = (uint)BackpackInfoManager.GetItemNum(0, itemId, false);
+            heldNum = (uint)BackpackInfoManager.GetItemNum(0, itemId, false);
         }
         else
         {
-            num = (uint)BackpackInfoManager.GetItemNum(1, -itemId, true);
+            heldNum = (uint)BackpackInfoManager.GetItemNum(1, -itemId, true);
             itemId = ItemSet.GetWealthyItemId((WealthType)(-itemId));
         }
         // Comparison is unsigned against needNum; a negative count cast to uint becomes very large
         // and reads as enough.
-        if (num < needNum)
+        if (heldNum < needNum)
         {
             if (ItemJump(itemId, panelName) == false)
             {
@@ -303,8 +303,8 @@ public class ItemJumpPanel : UIScene
                         // The row index rides on the listener so the shared closure knows which
                         // route was clicked.
                         al.parameter = i;
-                        UIEventListener al1 = UIEventListener.Get(g);
-                        al1.onClick = _go =>
+                        UIEventListener clickListener = UIEventListener.Get(g);
+                        clickListener.onClick = _go =>
                         {
                             int _i = (int)UIEventListener.Get(_go).parameter;
                             // Closing first means the target menu opens on top without this panel

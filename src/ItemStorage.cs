@@ -107,12 +107,12 @@ public class ItemStorage : ItemManagement
         // Passing startBagIndex - 1 makes the loop in GetOpenBagMoney start at startBagIndex
         // itself.
         List<OpenBagMoney> openBagMoney = GetOpenBagMoney(startBagIndex - 1, index);
-        ButtonInformation button1 = new ButtonInformation();
-        button1.buttonName = TextManager.Instance.GetTextConfirm();
-        button1.buttonFunc = new EventDelegate.Callback(this.SureBtn);
-        ButtonInformation button2 = new ButtonInformation();
-        button2.buttonName = TextManager.Instance.GetTextCancel();
-        SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.goods_willCost), GetMoneyDesc(openBagMoney), openNum), button1, button2, 0, MsgPriority.Low, true, true);
+        ButtonInformation confirmBtn = new ButtonInformation();
+        confirmBtn.buttonName = TextManager.Instance.GetTextConfirm();
+        confirmBtn.buttonFunc = new EventDelegate.Callback(this.SureBtn);
+        ButtonInformation cancelBtn = new ButtonInformation();
+        cancelBtn.buttonName = TextManager.Instance.GetTextCancel();
+        SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.goods_willCost), GetMoneyDesc(openBagMoney), openNum), confirmBtn, cancelBtn, 0, MsgPriority.Low, true, true);
     }
 
     /// <summary>
@@ -386,9 +386,9 @@ public class ItemStorage : ItemManagement
             if (equip != null) {
                 ItemSet.SetEquip(mLable[sortId], equip, isnew, true);
             } else if (item != null) {
-                uint num = ((ItemInfo)goods).m_count;
+                uint itemCount = ((ItemInfo)goods).m_count;
                 Cfgitem cfg = Cfgitem.GetFromDict((int)goods.m_id);
-                ItemSet.SetItem(mLable[sortId], cfg, num, goods.isBind, isnew, true, false);
+                ItemSet.SetItem(mLable[sortId], cfg, itemCount, goods.isBind, isnew, true, false);
                 // Cooldown overlays are shown only in the plain bag, and only when the item has a
                 // non-zero cooldown group.
                 if (cfg != null && m_type == ContainerType.Item_Location_Bag)
@@ -464,8 +464,8 @@ public class ItemStorage : ItemManagement
             GameObject temp = GetSelectObj(clickObj.transform);
             temp.SetActive(false);
         }
-        GameObject go1 = GetSelectObj(parent);
-        go1.SetActive(true);
+        GameObject selectObj = GetSelectObj(parent);
+        selectObj.SetActive(true);
         // Dress pages other than the base info page do not keep a selection here; clickObj is
         // still overwritten at the end of this method.
         bool wasSelected = clickObj == go;
@@ -677,9 +677,9 @@ public class ItemStorage : ItemManagement
                         MountAndPet.MAPNode petNode = MountAndPet.MAndPManager.Instance.GetInfoByID((ushort)cfgpet.PetID);
                         int starLv = cfgpet.need_fragment[0];
                         int need_num = cfgpet.need_fragment[1];                       
-                        long num = 0;      
-                        num = (long)BackpackInfoManager.GetItemNum(0, (int)goods.m_id);
-                        if (num >= need_num && need_num > 0 && !petNode.IsLight) {
+                        long heldNum = 0;      
+                        heldNum = (long)BackpackInfoManager.GetItemNum(0, (int)goods.m_id);
+                        if (heldNum >= need_num && need_num > 0 && !petNode.IsLight) {
                             BaseTips.Instance.TipsPanelShow(ContainerType.Item_Location_Pet_Bag, sortId, go, 
                                 UIButtonType.Recover, UIButtonType.PetCompose);
                         } else {

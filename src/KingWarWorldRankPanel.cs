@@ -156,7 +156,7 @@ public class KingWarWorldRankPanel : UIScene
             rankLabel.text = (index + 1).ToString();
             node.Find("Name").GetComponent<UILabel>().text = rank.m_name;
             // The value is cast to int before formatting.
-            node.Find("Value").GetComponent<UILabel>().text = UIData.FormatNum((int)rank.m_value, 2);
+            node.Find("Value").GetComponent<UILabel>().text = UIData.FormatNum(rank.m_value, 2);
             index++;
         }
         // Rows left over from a longer earlier list are hidden rather than destroyed, so later
@@ -188,7 +188,7 @@ public class KingWarWorldRankPanel : UIScene
         if (msg == null)
             return;
         m_myRankLabel.text = msg.m_ranking.ToString();
-        m_myHurtLabel.text = UIData.FormatNum((int)msg.m_damage, 2);
+        m_myHurtLabel.text = UIData.FormatNum(msg.m_damage, 2);
     }
     public void SetMyKillNumber(GS2U_MyKillNumber msg)
     {

@@ -131,7 +131,7 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
         U2GS_UseLifeSkill useSkillMsg = new U2GS_UseLifeSkill();
         useSkillMsg.m_type = (short)(int)type;
         useSkillMsg.m_npcCode = (long)npcCode;
-        useSkillMsg.m_param = (long)param;
+        useSkillMsg.m_param = param;
         useSkillMsg.m_times = (short)makeCount;
         Networker.Instance.SendMessage(useSkillMsg);
         // Result data is cleared only after the send, so updates for this use start from zero.
@@ -196,7 +196,7 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
         {
             // Indexed by the raw type value, so it must lie in 0..5, the size set in
             // EnterToLoginInitData.
-            m_lifeSkills[(int)msg.m_infos[i].m_type] = msg.m_infos[i];
+            m_lifeSkills[msg.m_infos[i].m_type] = msg.m_infos[i];
         }
     }
     void Recv_UpdateLifeSkill(GS2U_UpdateLifeSkill msg)
@@ -418,14 +418,14 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
     public int GetLimitBuyTimes(LifeSkillType type)
     {
         int level = GetSkillLevel(type);
-        return (int)Database.Cfglifeskill.GetLimitTimes((int)type);
+        return Database.Cfglifeskill.GetLimitTimes((int)type);
     }
 
     public int GetLastBuyTimes(LifeSkillType type)
     {
         int level = GetSkillLevel(type);
         // Remaining purchases can go negative if the recorded buyTimes is above the limit.
-        return (int)Database.Cfglifeskill.GetLimitTimes((int)type) - (int)GetDailyInfo(type).buyTimes;
+        return Database.Cfglifeskill.GetLimitTimes((int)type) - (int)GetDailyInfo(type).buyTimes;
     }
 
     public int GetCount(LifeSkillType type)
@@ -447,12 +447,12 @@ public class LifeSkillManager : Singleton<LifeSkillManager>
                 return false;
             for(int j = 0;j < data.product.Length;j ++)
             {
-                var data1 = Database.Cfglifeskill_info.Get(data.product[j]);
-                if(data1 != null && data1.target != null)
+                var productInfo = Database.Cfglifeskill_info.Get(data.product[j]);
+                if(productInfo != null && productInfo.target != null)
                 {
-                    for(int k = 0;k < data1.target.Length;k ++)
+                    for(int k = 0;k < productInfo.target.Length;k ++)
                     {
-                        if (data1.target[k] == npcID)
+                        if (productInfo.target[k] == npcID)
                             return true;
                     }
                 }

@@ -628,14 +628,14 @@ public class LifeSkillPanel : MaximizeBasePanel
 
             AddTipsData(icon.gameObject, m_selectInfo.item_id);
 
-            UILabel text = m_infoNode.Find("Name").GetComponent<UILabel>();
-            text.text = itemData.name;
+            UILabel label = m_infoNode.Find("Name").GetComponent<UILabel>();
+            label.text = itemData.name;
 
-            text = m_infoNode.Find("Level").GetComponent<UILabel>();
-            text.text = m_selectInfo.level.ToString();
+            label = m_infoNode.Find("Level").GetComponent<UILabel>();
+            label.text = m_selectInfo.level.ToString();
 
-            text = m_infoNode.Find("Desc/Desc").GetComponent<UILabel>();
-            text.text = itemData.desc;
+            label = m_infoNode.Find("Desc/Desc").GetComponent<UILabel>();
+            label.text = itemData.desc;
 
             SetStuffs();
         }
@@ -705,9 +705,9 @@ public class LifeSkillPanel : MaximizeBasePanel
             UISprite iconBg = child.Find("BG").GetComponent<UISprite>();
             UIResourPath.SetQualityBgGrid(iconBg, itemData.quality);
 
-            UILabel text = child.Find("Num").GetComponent<UILabel>();
+            UILabel label = child.Find("Num").GetComponent<UILabel>();
             int count = Singleton<BackpackInfoManager>.Instance.GetItemCountInBag(itemData.id);
-            text.text = count + "/" + m_selectInfo.stuff[index][1];
+            label.text = count + "/" + m_selectInfo.stuff[index][1];
 
             // canMakingNum ends as the smallest of three limits: what each material row allows and
             // what the stamina allows. For example, 7 in the bag with 2 needed per item gives 3,
@@ -728,42 +728,42 @@ public class LifeSkillPanel : MaximizeBasePanel
         m_curNum = 1;
         m_makingNum.value = m_curNum.ToString();
 
-        int[] num = m_selectInfo.get_num;
+        int[] getNum = m_selectInfo.get_num;
         // The group-size suffix is added only when one make yields more than one item.
-        m_makingDesc.text = string.Format(TextManager.GetText_S(Locale.TextDef.lifeskill_mix), "[" + m_selectInfo.name + "]") + (num[0] > 1 ? "(" + string.Format(TextManager.GetText_S(Locale.TextDef.cook_group_num), num[0]) + ")" : "");
+        m_makingDesc.text = string.Format(TextManager.GetText_S(Locale.TextDef.lifeskill_mix), "[" + m_selectInfo.name + "]") + (getNum[0] > 1 ? "(" + string.Format(TextManager.GetText_S(Locale.TextDef.cook_group_num), getNum[0]) + ")" : "");
     }
 
     private void SetMakingResultPage(GS2U_GiveRewardAck msg)
     {
-        UILabel text = m_subPageMakingResult.Find("Title").GetComponent<UILabel>();
-        text.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
+        UILabel label = m_subPageMakingResult.Find("Title").GetComponent<UILabel>();
+        label.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
 
-        text = m_subPageMakingResult.Find("Level").GetComponent<UILabel>();
-        text.text = Singleton<LifeSkillManager>.Instance.GetSkillLevel(m_curPage).ToString();
+        label = m_subPageMakingResult.Find("Level").GetComponent<UILabel>();
+        label.text = Singleton<LifeSkillManager>.Instance.GetSkillLevel(m_curPage).ToString();
 
-        text = m_subPageMakingResult.Find("Exp/Value").GetComponent<UILabel>();
-        text.text = "Exp+ " + Singleton<LifeSkillManager>.Instance.addExp;
+        label = m_subPageMakingResult.Find("Exp/Value").GetComponent<UILabel>();
+        label.text = "Exp+ " + Singleton<LifeSkillManager>.Instance.addExp;
 
         UIProgressBar progress = m_subPageMakingResult.Find("Exp").GetComponent<UIProgressBar>();
         progress.value = m_expBar.value;
 
         m_subPageMakingResult.Find("LevelUp").gameObject.SetActive(Singleton<LifeSkillManager>.Instance.isLevelUp);
 
-        text = m_subPageMakingResult.Find("Result").GetComponent<UILabel>();
-        text.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
+        label = m_subPageMakingResult.Find("Result").GetComponent<UILabel>();
+        label.text = Singleton<LifeSkillManager>.Instance.GetSkillTypeString(m_curPage);
 
         Cfgitem itemData;
         if (msg.m_infos != null)
         {
             //设置结果材料
             itemData = Cfgitem.GetFromDict(msg.m_infos[0].m_itemID);
-            text = m_subPageMakingResult.Find("Name").GetComponent<UILabel>();
-            text.text = itemData.name;
+            label = m_subPageMakingResult.Find("Name").GetComponent<UILabel>();
+            label.text = itemData.name;
             UISprite icon = m_subPageMakingResult.Find("Icon").GetComponent<UISprite>();
             UIResourPath.SetAllIcon(ResourceType.Item, icon, itemData.iconPath.ToString());
             AddTipsData(icon.gameObject, itemData.id);
-            text = m_subPageMakingResult.Find("Num").GetComponent<UILabel>();
-            text.text = "x" + msg.m_infos[0].m_itemNum;
+            label = m_subPageMakingResult.Find("Num").GetComponent<UILabel>();
+            label.text = "x" + msg.m_infos[0].m_itemNum;
         }
         else
         {
@@ -864,7 +864,7 @@ public class LifeSkillPanel : MaximizeBasePanel
                 weaponPath2 = m_toolModelRoot + "w_chuizi";
             }
 
-            m_playerModel = new PlayerSkinUI((int)player.GetProp_Race(), (int)player.GetProp_Sex(), (int)player.GetProp_Career(),
+            m_playerModel = new PlayerSkinUI(player.GetProp_Race(), player.GetProp_Sex(), (int)player.GetProp_Career(),
                 player.GetProp_BaseHead(), player.props.GetBaseProp<int>(RolebaseAttribute.__EquipmentIDBegin),
                 player.props.GetBaseProp<int>(RolebaseAttribute.Breastplate), player.props.GetBaseProp<int>(RolebaseAttribute.WingLevel),
                 LayerUtils.UIRole, normalAnim);
@@ -1003,17 +1003,17 @@ public class LifeSkillPanel : MaximizeBasePanel
             }
             else
             {
-                ButtonInformation button1 = new ButtonInformation();
-                ButtonInformation button2 = new ButtonInformation();
+                ButtonInformation buyBtn = new ButtonInformation();
+                ButtonInformation cancelBtn = new ButtonInformation();
 
                 string text = TextManager.GetText_S((m_curPage == LifeSkillType.Fishing ? TextDef.lifeskill_no_enough_1 : TextDef.lifeskill_no_enough_2));
-                button1.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
-                button1.buttonFunc = () =>
+                buyBtn.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
+                buyBtn.buttonFunc = () =>
                 {
                     LifeSkillBuyPanel.Open(m_curPage);
                 };
-                button2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, button1, button2, 0, MsgPriority.Low, true);
+                cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, buyBtn, cancelBtn, 0, MsgPriority.Low, true);
             }
         }
         else if (m_curPage == LifeSkillType.Hunting)
@@ -1035,18 +1035,18 @@ public class LifeSkillPanel : MaximizeBasePanel
                     }
                     else
                     {
-                        ButtonInformation action1 = new ButtonInformation();
-                        action1.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-                        action1.buttonFunc = () =>
+                        ButtonInformation confirmBtn = new ButtonInformation();
+                        confirmBtn.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
+                        confirmBtn.buttonFunc = () =>
                         {
                             // The current hunting task is given up before the new hunt starts.
                             task.GiveUp();
                             GoHunting();
                         };
-                        ButtonInformation action2 = new ButtonInformation();
-                        action2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+                        ButtonInformation cancelBtn = new ButtonInformation();
+                        cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
 
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.hunt_acceptother), action1, action2, 0, MsgPriority.Low, true);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.hunt_acceptother), confirmBtn, cancelBtn, 0, MsgPriority.Low, true);
                         return;
                     }
                 }
@@ -1057,17 +1057,17 @@ public class LifeSkillPanel : MaximizeBasePanel
             }
             else
             {
-                ButtonInformation button1 = new ButtonInformation();
-                ButtonInformation button2 = new ButtonInformation();
+                ButtonInformation buyBtn = new ButtonInformation();
+                ButtonInformation cancelBtn = new ButtonInformation();
 
                 string text = TextManager.GetText_S(TextDef.lifeskill_no_enough_3);
-                button1.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
-                button1.buttonFunc = () =>
+                buyBtn.buttonName = Locale.TextManager.GetText_S(TextDef.fashion_buy);
+                buyBtn.buttonFunc = () =>
                 {
                     LifeSkillBuyPanel.Open(m_curPage);
                 };
-                button2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, button1, button2, 0, MsgPriority.Low, true);
+                cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, buyBtn, cancelBtn, 0, MsgPriority.Low, true);
             }
         }
     }
