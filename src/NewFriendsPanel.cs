@@ -440,9 +440,9 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// on the rows already in the grid, not on the reply, so it reflects the state before the reply
     /// arrives.
     /// </summary>
-    private void RequestList(UnityEngine.GameObject obj, FriendsManager.CreatChat creatChat = null)
+    private void RequestList(UnityEngine.GameObject tab, FriendsManager.CreatChat creatChat = null)
     {
-        if (obj == this.clickFriendList)
+        if (tab == this.clickFriendList)
         {
             if (Singleton<FriendsManager>.Instance.friendListInfo != null)
             {
@@ -461,7 +461,7 @@ public class NewFriendsPanel : MaximizeBasePanel
             this.noFriendHint.SetActive(false);
             return;
         }
-        else if (obj == this.clickCrossFriendList)
+        else if (tab == this.clickCrossFriendList)
         {
             Singleton<FriendsManager>.Instance.RequestCrossFriendList();
             if (this.crossFriendListGrid.transform.childCount == 0)
@@ -473,7 +473,7 @@ public class NewFriendsPanel : MaximizeBasePanel
             this.noFriendHint.SetActive(false);
             return;
         }
-        else if (obj == this.clickTemporaryFriendList)
+        else if (tab == this.clickTemporaryFriendList)
         {
             if (Singleton<FriendsManager>.Instance.tempFriendListInfo != null)
             {
@@ -494,7 +494,7 @@ public class NewFriendsPanel : MaximizeBasePanel
         }
         else
         {
-            if (obj != this.clickBlackList)
+            if (tab != this.clickBlackList)
             {
                 // Any object that is not one of the four list headers is ignored.
                 return;
@@ -688,20 +688,20 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// Selects a row by its "select" child. The marker is switched on before
     /// InitCurrentChatFriendInfo, which may hide the previous one.
     /// </summary>
-    private void SetCurrentChatObj(Friend2InfoFormal info, UnityEngine.GameObject obj, TFriendType type)
+    private void SetCurrentChatObj(Friend2InfoFormal info, UnityEngine.GameObject row, TFriendType type)
     {
-        UnityEngine.GameObject gameObject = obj.transform.Find("select").gameObject;
-        gameObject.SetActive(true);
-        this.InitCurrentChatFriendInfo(info, gameObject, type);
-        this.currentSelectFriend = gameObject;
+        UnityEngine.GameObject selectMark = row.transform.Find("select").gameObject;
+        selectMark.SetActive(true);
+        this.InitCurrentChatFriendInfo(info, selectMark, type);
+        this.currentSelectFriend = selectMark;
     }
 
-    private void SetCurrentChatObj(Friend2InfoCross info, UnityEngine.GameObject obj, TFriendType type)
+    private void SetCurrentChatObj(Friend2InfoCross info, UnityEngine.GameObject row, TFriendType type)
     {
-        UnityEngine.GameObject gameObject = obj.transform.Find("select").gameObject;
-        gameObject.SetActive(true);
-        this.InitCurrentChatFriendInfo(info, gameObject, type);
-        this.currentSelectFriend = gameObject;
+        UnityEngine.GameObject selectMark = row.transform.Find("select").gameObject;
+        selectMark.SetActive(true);
+        this.InitCurrentChatFriendInfo(info, selectMark, type);
+        this.currentSelectFriend = selectMark;
     }
 
     /// <summary>
@@ -711,7 +711,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void UpdateFriendList(GS2U_Friend2FormalReset_Sync msg)
     {
-        UIScrollView component = this.friendListPanel.GetComponent<UIScrollView>();
+        UIScrollView scrollView = this.friendListPanel.GetComponent<UIScrollView>();
         System.Collections.Generic.List<Friend2InfoFormal> m_listInfo = msg.m_listInfo;
         if (Singleton<FriendsManager>.Instance.updateType == FriendUpdateType.Up)
         {
@@ -726,16 +726,16 @@ public class NewFriendsPanel : MaximizeBasePanel
                 {
                     this.friendOnLineCount++;
                 }
-                UnityEngine.GameObject gameObject = NGUITools.AddChild(this.friendGrid.gameObject, this.friendPanelTmp);
-                gameObject.SetActive(true);
-                UnityEngine.Transform transform = gameObject.transform;
-                transform.localPosition = new Vector3(0f, Singleton<FriendsManager>.Instance.friendTopPosY + (float)(95 * offset), 0f);
+                UnityEngine.GameObject itemObj = NGUITools.AddChild(this.friendGrid.gameObject, this.friendPanelTmp);
+                itemObj.SetActive(true);
+                UnityEngine.Transform itemTrans = itemObj.transform;
+                itemTrans.localPosition = new Vector3(0f, Singleton<FriendsManager>.Instance.friendTopPosY + (float)(95 * offset), 0f);
                 if (i == 0)
                 {
-                    Singleton<FriendsManager>.Instance.friendTopPosY = transform.localPosition.y;
+                    Singleton<FriendsManager>.Instance.friendTopPosY = itemTrans.localPosition.y;
                 }
-                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
-                newFriendsListComponent.SetData(friend2InfoFormal, TFriendType.EFriendType_Friend, component);
+                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
+                newFriendsListComponent.SetData(friend2InfoFormal, TFriendType.EFriendType_Friend, scrollView);
                 offset++;
             }
         }
@@ -759,13 +759,13 @@ public class NewFriendsPanel : MaximizeBasePanel
                     Singleton<FriendsManager>.Instance.friendBottomPosY = itemTrans.localPosition.y;
                 }
                 NewFriendsListComponent listComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
-                listComponent.SetData(friendInfo, TFriendType.EFriendType_Friend, component);
+                listComponent.SetData(friendInfo, TFriendType.EFriendType_Friend, scrollView);
             }
         }
         // Dragging is disabled only while page 0 is shown with fewer than 4 rows, the number that
         // fits. With more rows, or a later page, the user must be able to drag to reach more
         // pages.
-        component.disableDragIfFits = (msg.m_page == 0 && this.friendGrid.transform.childCount < 4);
+        scrollView.disableDragIfFits = (msg.m_page == 0 && this.friendGrid.transform.childCount < 4);
         Singleton<FriendsManager>.Instance.updateType = FriendUpdateType.None;
         if (this.friendGrid.transform.childCount == 0)
         {
@@ -783,7 +783,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void InitFriendList(GS2U_Friend2FormalReset_Sync msg)
     {
-        UIScrollView component = this.friendListPanel.GetComponent<UIScrollView>();
+        UIScrollView scrollView = this.friendListPanel.GetComponent<UIScrollView>();
         int i;
         // Destroy is deferred to the end of the frame, so childCount stays the same and
         // GetChild(i) stays valid for the whole loop.
@@ -833,30 +833,30 @@ public class NewFriendsPanel : MaximizeBasePanel
             {
                 this.friendOnLineCount++;
             }
-            UnityEngine.GameObject gameObject = NGUITools.AddChild(this.friendGrid.gameObject, this.friendPanelTmp);
-            gameObject.SetActive(true);
-            UnityEngine.Transform transform = gameObject.transform;
+            UnityEngine.GameObject itemObj = NGUITools.AddChild(this.friendGrid.gameObject, this.friendPanelTmp);
+            itemObj.SetActive(true);
+            UnityEngine.Transform itemTrans = itemObj.transform;
             // The background strip is on odd rows only, giving alternating row shading.
-            transform.FindChild("BgSpr").gameObject.SetActive(k % 2 != 0);
-            transform.localPosition = new Vector3(0f, (float)(-95 * k), 0f);
+            itemTrans.FindChild("BgSpr").gameObject.SetActive(k % 2 != 0);
+            itemTrans.localPosition = new Vector3(0f, (float)(-95 * k), 0f);
             // With a single row, only the top Y is set. The bottom Y keeps its earlier value.
             if (k == 0)
             {
-                Singleton<FriendsManager>.Instance.friendTopPosY = transform.localPosition.y;
+                Singleton<FriendsManager>.Instance.friendTopPosY = itemTrans.localPosition.y;
             }
             else if (k == m_listInfo.Count - 1)
             {
-                Singleton<FriendsManager>.Instance.friendBottomPosY = transform.localPosition.y;
+                Singleton<FriendsManager>.Instance.friendBottomPosY = itemTrans.localPosition.y;
             }
-            NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
-            newFriendsListComponent.SetData(friendInfo, TFriendType.EFriendType_Friend, component);
+            NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
+            newFriendsListComponent.SetData(friendInfo, TFriendType.EFriendType_Friend, scrollView);
             // With no player chosen yet, row 0 becomes the selection on the friend tab. Otherwise
             // the row whose ID matches currentChatID is selected, or row 0 when no row matches.
             if (NewFriendsPanel.currentChatID == 0uL)
             {
                 if (Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Friend && k == 0)
                 {
-                    this.SetCurrentChatObj(friendInfo, gameObject, TFriendType.EFriendType_Friend);
+                    this.SetCurrentChatObj(friendInfo, itemObj, TFriendType.EFriendType_Friend);
                     this.chat.InitChatGrid2((friendInfo == null) ? 0uL : friendInfo.m_base.m_simple.m_id);
                 }
             }
@@ -864,17 +864,17 @@ public class NewFriendsPanel : MaximizeBasePanel
             {
                 if (friendInfo.m_base.m_simple.m_id == NewFriendsPanel.currentChatID)
                 {
-                    this.SetCurrentChatObj(friendInfo, gameObject, TFriendType.EFriendType_Friend);
+                    this.SetCurrentChatObj(friendInfo, itemObj, TFriendType.EFriendType_Friend);
                     this.chat.InitChatGrid2((friendInfo == null) ? 0uL : friendInfo.m_base.m_simple.m_id);
                 }
                 else if (k == 0 && savedIndex < 0)
                 {
-                    this.SetCurrentChatObj(friendInfo, gameObject, TFriendType.EFriendType_Friend);
+                    this.SetCurrentChatObj(friendInfo, itemObj, TFriendType.EFriendType_Friend);
                     this.chat.InitChatGrid2((friendInfo == null) ? 0uL : friendInfo.m_base.m_simple.m_id);
                 }
             }
         }
-        component.disableDragIfFits = (msg.m_page == 0 && m_listInfo.Count < 4);
+        scrollView.disableDragIfFits = (msg.m_page == 0 && m_listInfo.Count < 4);
         if (m_listInfo.Count == 0 && Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Friend)
         {
             this.DestoryCurrentChat();
@@ -895,7 +895,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void UpdateTmpFriendList(GS2U_Friend2TempReset_Sync msg)
     {
-        UIScrollView component = this.temporaryFriendListPanel.GetComponent<UIScrollView>();
+        UIScrollView scrollView = this.temporaryFriendListPanel.GetComponent<UIScrollView>();
         System.Collections.Generic.List<Friend2InfoBase> m_listInfo = msg.m_listInfo;
         if (Singleton<FriendsManager>.Instance.updateType == FriendUpdateType.Up)
         {
@@ -908,19 +908,19 @@ public class NewFriendsPanel : MaximizeBasePanel
                 {
                     this.tmpFriendOnLineCount++;
                 }
-                UnityEngine.GameObject gameObject = NGUITools.AddChild(this.temporaryFriendGrid.gameObject, this.friendPanelTmp);
-                gameObject.SetActive(true);
-                UnityEngine.Transform transform = gameObject.transform;
-                transform.FindChild("BgSpr").gameObject.SetActive(i % 2 != 0);
-                transform.localPosition = new Vector3(0f, Singleton<FriendsManager>.Instance.tmpFriendTopPosY + (float)(95 * offset), 0f);
+                UnityEngine.GameObject itemObj = NGUITools.AddChild(this.temporaryFriendGrid.gameObject, this.friendPanelTmp);
+                itemObj.SetActive(true);
+                UnityEngine.Transform itemTrans = itemObj.transform;
+                itemTrans.FindChild("BgSpr").gameObject.SetActive(i % 2 != 0);
+                itemTrans.localPosition = new Vector3(0f, Singleton<FriendsManager>.Instance.tmpFriendTopPosY + (float)(95 * offset), 0f);
                 if (i == 0)
                 {
-                    Singleton<FriendsManager>.Instance.tmpFriendTopPosY = transform.localPosition.y;
+                    Singleton<FriendsManager>.Instance.tmpFriendTopPosY = itemTrans.localPosition.y;
                 }
-                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
+                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
                 Friend2InfoFormal friend = new Friend2InfoFormal();
                 friend.m_base = tmpFriend2InfoBase;
-                newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Temp, component);
+                newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Temp, scrollView);
                 offset++;
             }
         }
@@ -946,10 +946,10 @@ public class NewFriendsPanel : MaximizeBasePanel
                 NewFriendsListComponent listComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
                 Friend2InfoFormal friendInfo = new Friend2InfoFormal();
                 friendInfo.m_base = tmpFriend2InfoBase;
-                listComponent.SetData(friendInfo, TFriendType.EFriendType_Temp, component);
+                listComponent.SetData(friendInfo, TFriendType.EFriendType_Temp, scrollView);
             }
         }
-        component.disableDragIfFits = (msg.m_page == 0 && this.temporaryFriendGrid.transform.childCount < 4);
+        scrollView.disableDragIfFits = (msg.m_page == 0 && this.temporaryFriendGrid.transform.childCount < 4);
         Singleton<FriendsManager>.Instance.updateType = FriendUpdateType.None;
         if (this.temporaryFriendGrid.transform.childCount == 0)
         {
@@ -966,7 +966,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void InitTmpFriendList(GS2U_Friend2TempReset_Sync msg)
     {
-        UIScrollView component = this.temporaryFriendListPanel.GetComponent<UIScrollView>();
+        UIScrollView scrollView = this.temporaryFriendListPanel.GetComponent<UIScrollView>();
         for (int i = 0; i < this.temporaryFriendGrid.transform.childCount; i++)
         {
             UnityEngine.Object.Destroy(this.temporaryFriendGrid.transform.GetChild(i).gameObject);
@@ -1011,28 +1011,28 @@ public class NewFriendsPanel : MaximizeBasePanel
                 {
                     this.tmpFriendOnLineCount++;
                 }
-                UnityEngine.GameObject gameObject = NGUITools.AddChild(this.temporaryFriendGrid.gameObject, this.friendPanelTmp);
-                gameObject.SetActive(true);
-                UnityEngine.Transform transform = gameObject.transform;
-                transform.FindChild("BgSpr").gameObject.SetActive(k % 2 != 0);
-                transform.localPosition = new Vector3(0f, (float)(-95 * k), 0f);
+                UnityEngine.GameObject itemObj = NGUITools.AddChild(this.temporaryFriendGrid.gameObject, this.friendPanelTmp);
+                itemObj.SetActive(true);
+                UnityEngine.Transform itemTrans = itemObj.transform;
+                itemTrans.FindChild("BgSpr").gameObject.SetActive(k % 2 != 0);
+                itemTrans.localPosition = new Vector3(0f, (float)(-95 * k), 0f);
                 if (k == 0)
                 {
-                    Singleton<FriendsManager>.Instance.tmpFriendTopPosY = transform.localPosition.y;
+                    Singleton<FriendsManager>.Instance.tmpFriendTopPosY = itemTrans.localPosition.y;
                 }
                 else if (k == m_listInfo.Count - 1)
                 {
-                    Singleton<FriendsManager>.Instance.tmpFriendBottomPosY = transform.localPosition.y;
+                    Singleton<FriendsManager>.Instance.tmpFriendBottomPosY = itemTrans.localPosition.y;
                 }
-                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
+                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
                 Friend2InfoFormal friend = new Friend2InfoFormal();
                 friend.m_base = friend2InfoBase;
-                newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Temp, component);
+                newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Temp, scrollView);
                 if (NewFriendsPanel.currentChatID == 0uL)
                 {
                     if (Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Temp && k == 0)
                     {
-                        this.SetCurrentChatObj(friend, gameObject, TFriendType.EFriendType_Temp);
+                        this.SetCurrentChatObj(friend, itemObj, TFriendType.EFriendType_Temp);
                     }
                     this.chat.InitChatGrid2((friend == null) ? 0uL : friend.m_base.m_simple.m_id);
                 }
@@ -1040,17 +1040,17 @@ public class NewFriendsPanel : MaximizeBasePanel
                 {
                     if (friend.m_base.m_simple.m_id == NewFriendsPanel.currentChatID)
                     {
-                        this.SetCurrentChatObj(friend, gameObject, TFriendType.EFriendType_Temp);
+                        this.SetCurrentChatObj(friend, itemObj, TFriendType.EFriendType_Temp);
                         this.chat.InitChatGrid2((friend == null) ? 0uL : friend.m_base.m_simple.m_id);
                     }
                     else if (k == 0 && savedIndex < 0)
                     {
-                        this.SetCurrentChatObj(friend, gameObject, TFriendType.EFriendType_Temp);
+                        this.SetCurrentChatObj(friend, itemObj, TFriendType.EFriendType_Temp);
                         this.chat.InitChatGrid2((friend == null) ? 0uL : friend.m_base.m_simple.m_id);
                     }
                 }
             }
-            component.disableDragIfFits = (msg.m_page == 0 && m_listInfo.Count < 4);
+            scrollView.disableDragIfFits = (msg.m_page == 0 && m_listInfo.Count < 4);
             if (m_listInfo.Count == 0 && Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Temp)
             {
                 this.DestoryCurrentChat();
@@ -1086,7 +1086,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void InitCrossFriendList(System.Collections.Generic.List<Friend2InfoCross> list)
     {
-        UIScrollView component = this.crossFriendListPanel.GetComponent<UIScrollView>();
+        UIScrollView scrollView = this.crossFriendListPanel.GetComponent<UIScrollView>();
         for (int i = 0; i < this.crossFriendListGrid.transform.childCount; i++)
         {
             UnityEngine.Object.Destroy(this.crossFriendListGrid.transform.GetChild(i).gameObject);
@@ -1126,17 +1126,17 @@ public class NewFriendsPanel : MaximizeBasePanel
             {
                 this.friendOnLineCount++;
             }
-            UnityEngine.GameObject gameObject = NGUITools.AddChild(this.crossFriendListGrid.gameObject, this.friendPanelTmp);
-            gameObject.SetActive(true);
-            UnityEngine.Transform transform = gameObject.transform;
-            transform.localPosition = new Vector3(0f, (float)(-95 * k), 0f);
-            NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
-            newFriendsListComponent.SetData(crossInfo, TFriendType.EFriendType_Server, component);
+            UnityEngine.GameObject itemObj = NGUITools.AddChild(this.crossFriendListGrid.gameObject, this.friendPanelTmp);
+            itemObj.SetActive(true);
+            UnityEngine.Transform itemTrans = itemObj.transform;
+            itemTrans.localPosition = new Vector3(0f, (float)(-95 * k), 0f);
+            NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
+            newFriendsListComponent.SetData(crossInfo, TFriendType.EFriendType_Server, scrollView);
             if (NewFriendsPanel.currentChatID == 0uL)
             {
                 if (Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Server && k == 0)
                 {
-                    this.SetCurrentChatObj(crossInfo, gameObject, TFriendType.EFriendType_Server);
+                    this.SetCurrentChatObj(crossInfo, itemObj, TFriendType.EFriendType_Server);
                 }
                 this.chat.InitChatGrid2((crossInfo == null) ? 0uL : crossInfo.m_id);
             }
@@ -1144,12 +1144,12 @@ public class NewFriendsPanel : MaximizeBasePanel
             {
                 if (crossInfo.m_id == NewFriendsPanel.currentChatID)
                 {
-                    this.SetCurrentChatObj(crossInfo, gameObject, TFriendType.EFriendType_Server);
+                    this.SetCurrentChatObj(crossInfo, itemObj, TFriendType.EFriendType_Server);
                     this.chat.InitChatGrid2((crossInfo == null) ? 0uL : crossInfo.m_id);
                 }
                 else if (k == 0 && savedIndex < 0)
                 {
-                    this.SetCurrentChatObj(crossInfo, gameObject, TFriendType.EFriendType_Server);
+                    this.SetCurrentChatObj(crossInfo, itemObj, TFriendType.EFriendType_Server);
                     this.chat.InitChatGrid2((crossInfo == null) ? 0uL : crossInfo.m_id);
                 }
             }
@@ -1186,12 +1186,12 @@ public class NewFriendsPanel : MaximizeBasePanel
         }
         Friend2InfoFormal friend = new Friend2InfoFormal();
         friend.m_base = strangerInfo;
-        UnityEngine.Transform transform = uiscript.temporaryFriendGrid.transform.Find(strangerInfo.m_simple.m_id.ToString());
-        if (transform == null)
+        UnityEngine.Transform strangerTrans = uiscript.temporaryFriendGrid.transform.Find(strangerInfo.m_simple.m_id.ToString());
+        if (strangerTrans == null)
         {
-            transform = uiscript.CreatTmpFriend(friend);
+            strangerTrans = uiscript.CreatTmpFriend(friend);
         }
-        UnityEngine.Transform selectTrans = (transform == null) ? null : transform.Find("select");
+        UnityEngine.Transform selectTrans = (strangerTrans == null) ? null : strangerTrans.Find("select");
         UnityEngine.GameObject selectObj = (selectTrans == null) ? null : selectTrans.gameObject;
         uiscript.InitCurrentChatFriendInfo(friend, selectObj, TFriendType.EFriendType_Temp);
         uiscript.friendToggle.SetValue(true);
@@ -1205,16 +1205,16 @@ public class NewFriendsPanel : MaximizeBasePanel
     public UnityEngine.Transform CreatTmpFriend(Friend2InfoFormal finfo)
     {
         GS2U_Friend2TempReset_Sync tempFriendListInfo = Singleton<FriendsManager>.Instance.tempFriendListInfo;
-        UIScrollView component = this.temporaryFriendListPanel.GetComponent<UIScrollView>();
-        UnityEngine.GameObject gameObject = NGUITools.AddChild(this.temporaryFriendGrid.gameObject, this.friendPanelTmp);
-        gameObject.SetActive(true);
-        UnityEngine.Transform transform = gameObject.transform;
+        UIScrollView scrollView = this.temporaryFriendListPanel.GetComponent<UIScrollView>();
+        UnityEngine.GameObject itemObj = NGUITools.AddChild(this.temporaryFriendGrid.gameObject, this.friendPanelTmp);
+        itemObj.SetActive(true);
+        UnityEngine.Transform itemTrans = itemObj.transform;
         int count = (tempFriendListInfo != null && tempFriendListInfo.m_listInfo != null) ? tempFriendListInfo.m_listInfo.Count : 0;
-        transform.localPosition = new Vector3(0f, (float)(-95 * count), 0f);
-        Singleton<FriendsManager>.Instance.tmpFriendBottomPosY = transform.localPosition.y;
-        NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
-        newFriendsListComponent.SetData(finfo, TFriendType.EFriendType_Temp, component);
-        return transform;
+        itemTrans.localPosition = new Vector3(0f, (float)(-95 * count), 0f);
+        Singleton<FriendsManager>.Instance.tmpFriendBottomPosY = itemTrans.localPosition.y;
+        NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
+        newFriendsListComponent.SetData(finfo, TFriendType.EFriendType_Temp, scrollView);
+        return itemTrans;
     }
 
     /// <summary>
@@ -1222,7 +1222,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void UpdateBlackFriendList(GS2U_Friend2BlackReset_Sync msg)
     {
-        UIScrollView component = this.blackListPanel.GetComponent<UIScrollView>();
+        UIScrollView scrollView = this.blackListPanel.GetComponent<UIScrollView>();
         System.Collections.Generic.List<Friend2InfoBase> m_listInfo = msg.m_listInfo;
         if (Singleton<FriendsManager>.Instance.updateType == FriendUpdateType.Up)
         {
@@ -1235,18 +1235,18 @@ public class NewFriendsPanel : MaximizeBasePanel
                 {
                     this.blackOnlineCount++;
                 }
-                UnityEngine.GameObject gameObject = NGUITools.AddChild(this.blackGrid.gameObject, this.friendPanelTmp);
-                gameObject.SetActive(true);
-                UnityEngine.Transform transform = gameObject.transform;
-                transform.localPosition = new Vector3(0f, Singleton<FriendsManager>.Instance.blackFriendTopPosY + (float)(95 * offset), 0f);
+                UnityEngine.GameObject itemObj = NGUITools.AddChild(this.blackGrid.gameObject, this.friendPanelTmp);
+                itemObj.SetActive(true);
+                UnityEngine.Transform itemTrans = itemObj.transform;
+                itemTrans.localPosition = new Vector3(0f, Singleton<FriendsManager>.Instance.blackFriendTopPosY + (float)(95 * offset), 0f);
                 if (i == 0)
                 {
-                    Singleton<FriendsManager>.Instance.blackFriendTopPosY = transform.localPosition.y;
+                    Singleton<FriendsManager>.Instance.blackFriendTopPosY = itemTrans.localPosition.y;
                 }
-                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
+                NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
                 Friend2InfoFormal friend = new Friend2InfoFormal();
                 friend.m_base = tmpFriend2InfoBase;
-                newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Black, component);
+                newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Black, scrollView);
                 offset++;
             }
         }
@@ -1271,10 +1271,10 @@ public class NewFriendsPanel : MaximizeBasePanel
                 NewFriendsListComponent listComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
                 Friend2InfoFormal friendInfo = new Friend2InfoFormal();
                 friendInfo.m_base = tmpFriend2InfoBase;
-                listComponent.SetData(friendInfo, TFriendType.EFriendType_Black, component);
+                listComponent.SetData(friendInfo, TFriendType.EFriendType_Black, scrollView);
             }
         }
-        component.disableDragIfFits = (msg.m_page == 0 && this.blackGrid.transform.childCount < 4);
+        scrollView.disableDragIfFits = (msg.m_page == 0 && this.blackGrid.transform.childCount < 4);
         Singleton<FriendsManager>.Instance.updateType = FriendUpdateType.None;
         if (this.blackGrid.transform.childCount == 0)
         {
@@ -1291,7 +1291,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void InitBlackFriendList(GS2U_Friend2BlackReset_Sync msg)
     {
-        UIScrollView component = this.blackListPanel.GetComponent<UIScrollView>();
+        UIScrollView scrollView = this.blackListPanel.GetComponent<UIScrollView>();
         int i;
         for (i = 0; i < this.blackGrid.transform.childCount; i++)
         {
@@ -1330,28 +1330,28 @@ public class NewFriendsPanel : MaximizeBasePanel
             {
                 this.blackOnlineCount++;
             }
-            UnityEngine.GameObject gameObject = NGUITools.AddChild(this.blackGrid.gameObject, this.friendPanelTmp);
-            gameObject.SetActive(true);
-            UnityEngine.Transform transform = gameObject.transform;
-            transform.localPosition = new Vector3(0f, (float)(-95 * j), 0f);
+            UnityEngine.GameObject itemObj = NGUITools.AddChild(this.blackGrid.gameObject, this.friendPanelTmp);
+            itemObj.SetActive(true);
+            UnityEngine.Transform itemTrans = itemObj.transform;
+            itemTrans.localPosition = new Vector3(0f, (float)(-95 * j), 0f);
             if (j == 0)
             {
-                Singleton<FriendsManager>.Instance.blackFriendTopPosY = transform.localPosition.y;
+                Singleton<FriendsManager>.Instance.blackFriendTopPosY = itemTrans.localPosition.y;
             }
             else if (j == m_listInfo.Count - 1)
             {
-                Singleton<FriendsManager>.Instance.blackFriendBottomPosY = transform.localPosition.y;
+                Singleton<FriendsManager>.Instance.blackFriendBottomPosY = itemTrans.localPosition.y;
             }
-            NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(gameObject);
+            NewFriendsListComponent newFriendsListComponent = NGUITools.AddMissingComponent<NewFriendsListComponent>(itemObj);
             Friend2InfoFormal friend = new Friend2InfoFormal();
             friend.m_base = friend2InfoBase;
-            newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Black, component);
+            newFriendsListComponent.SetData(friend, TFriendType.EFriendType_Black, scrollView);
             if (Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Black && j == 0)
             {
-                this.SetCurrentChatObj(friend, gameObject, TFriendType.EFriendType_Black);
+                this.SetCurrentChatObj(friend, itemObj, TFriendType.EFriendType_Black);
             }
         }
-        component.disableDragIfFits = (msg.m_page == 0 && m_listInfo.Count < 4);
+        scrollView.disableDragIfFits = (msg.m_page == 0 && m_listInfo.Count < 4);
         if (m_listInfo.Count == 0 && Singleton<FriendsManager>.Instance.lastTFriendType == TFriendType.EFriendType_Black)
         {
             this.DestoryCurrentChat();
@@ -1377,10 +1377,10 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     public void UpdateAddPanel(ulong id)
     {
-        UnityEngine.Transform transform = this.addFriendGrid.transform.Find(id.ToString());
-        if (transform)
+        UnityEngine.Transform rowTrans = this.addFriendGrid.transform.Find(id.ToString());
+        if (rowTrans)
         {
-            UnityEngine.Object.Destroy(transform.gameObject);
+            UnityEngine.Object.Destroy(rowTrans.gameObject);
             this.addFriendGrid.repositionNow = true;
         }
     }
@@ -1410,9 +1410,9 @@ public class NewFriendsPanel : MaximizeBasePanel
         {
             Friend2InfoBase friend2InfoBase = list[j];
             int applyedFriendState = Singleton<FriendsManager>.Instance.GetApplyedFriendState(friend2InfoBase.m_simple.m_id);
-            UnityEngine.GameObject gameObject = NGUITools.AddChild(this.addFriendGrid.gameObject, this.addFriendTmp);
-            UnityEngine.Transform addBtnTrans = gameObject.transform.FindChild("addBtn");
-            UnityEngine.Transform applyedTrans = gameObject.transform.FindChild("applyed");
+            UnityEngine.GameObject itemObj = NGUITools.AddChild(this.addFriendGrid.gameObject, this.addFriendTmp);
+            UnityEngine.Transform addBtnTrans = itemObj.transform.FindChild("addBtn");
+            UnityEngine.Transform applyedTrans = itemObj.transform.FindChild("applyed");
             if (applyedFriendState > 0)
             {
                 addBtnTrans.gameObject.SetActive(false);
@@ -1423,9 +1423,9 @@ public class NewFriendsPanel : MaximizeBasePanel
                 applyedTrans.gameObject.SetActive(false);
                 addBtnTrans.gameObject.SetActive(true);
             }
-            gameObject.SetActive(true);
-            UnityEngine.Transform itemTrans = gameObject.transform;
-            NewCommendFriend newCommendFriend = NGUITools.AddMissingComponent<NewCommendFriend>(gameObject);
+            itemObj.SetActive(true);
+            UnityEngine.Transform itemTrans = itemObj.transform;
+            NewCommendFriend newCommendFriend = NGUITools.AddMissingComponent<NewCommendFriend>(itemObj);
             Friend2InfoFormal friend = new Friend2InfoFormal();
             friend.m_base = friend2InfoBase;
             newCommendFriend.SetData(friend, TFriendType.EFriendType_None);
@@ -1468,10 +1468,10 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// and goes back to 2. Clicking the other one turns that one on and the first one off. Every
     /// click fetches a new recommendation list.
     /// </summary>
-    private void ClickSelectSex(UnityEngine.GameObject obj)
+    private void ClickSelectSex(UnityEngine.GameObject sexBtn)
     {
-        this.selectFemaleFlag.SetActive(!this.selectFemaleFlag.activeSelf && obj == this.selectFemaleBtn && this.currentSelectSex != 0);
-        this.selectMaleFlag.SetActive(!this.selectMaleFlag.activeSelf && obj == this.selectMaleBtn && this.currentSelectSex != 1);
+        this.selectFemaleFlag.SetActive(!this.selectFemaleFlag.activeSelf && sexBtn == this.selectFemaleBtn && this.currentSelectSex != 0);
+        this.selectMaleFlag.SetActive(!this.selectMaleFlag.activeSelf && sexBtn == this.selectMaleBtn && this.currentSelectSex != 1);
         if (this.selectFemaleFlag.activeSelf)
         {
             this.currentSelectSex = 0;
@@ -1568,30 +1568,30 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// Shows a list without requesting it. It is used on load, where RequestAllList has already
     /// asked for every list.
     /// </summary>
-    private void ShowFriendList(UnityEngine.GameObject obj)
+    private void ShowFriendList(UnityEngine.GameObject tab)
     {
-        this.ActiveListPanel(obj);
+        this.ActiveListPanel(tab);
         //记录当前显示List
-        this.SaveLastShowType(obj);
-        this.currentList = obj;
+        this.SaveLastShowType(tab);
+        this.currentList = tab;
     }
 
     /// <summary>
     /// Clicking the tab already shown does nothing, so it does not clear the open chat. Any other
     /// tab clears the pane and re-requests its list.
     /// </summary>
-    private void ClickFriendList(UnityEngine.GameObject obj)
+    private void ClickFriendList(UnityEngine.GameObject tab)
     {
-        if (obj == this.currentList)
+        if (tab == this.currentList)
         {
             return;
         }
         //记录当前显示List
-        this.SaveLastShowType(obj);
-        this.ActiveListPanel(obj);
+        this.SaveLastShowType(tab);
+        this.ActiveListPanel(tab);
         this.DestoryCurrentChat();
-        this.RequestList(obj, null);
-        this.currentList = obj;
+        this.RequestList(tab, null);
+        this.currentList = tab;
     }
 
     public void ShowTmpFriendList(FriendsManager.CreatChat creatChat = null)
@@ -1617,24 +1617,24 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// lastTFriendType must be saved before a list is requested. The sync handlers and the paging
     /// requests use it to decide which tab owns the pane and the empty hint.
     /// </summary>
-    private void SaveLastShowType(UnityEngine.GameObject obj)
+    private void SaveLastShowType(UnityEngine.GameObject tab)
     {
-        if (obj == this.clickFriendList)
+        if (tab == this.clickFriendList)
         {
             Singleton<FriendsManager>.Instance.lastTFriendType = TFriendType.EFriendType_Friend;
             return;
         }
-        else if (obj == this.clickCrossFriendList)
+        else if (tab == this.clickCrossFriendList)
         {
             Singleton<FriendsManager>.Instance.lastTFriendType = TFriendType.EFriendType_Server;
             return;
         }
-        else if (obj == this.clickTemporaryFriendList)
+        else if (tab == this.clickTemporaryFriendList)
         {
             Singleton<FriendsManager>.Instance.lastTFriendType = TFriendType.EFriendType_Temp;
             return;
         }
-        else if (obj == this.clickBlackList)
+        else if (tab == this.clickBlackList)
         {
             Singleton<FriendsManager>.Instance.lastTFriendType = TFriendType.EFriendType_Black;
             return;
@@ -1644,14 +1644,14 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// <summary>
     /// Exactly one of the four list panels stays active.
     /// </summary>
-    private void ActiveListPanel(UnityEngine.GameObject obj)
+    private void ActiveListPanel(UnityEngine.GameObject tab)
     {
-        obj.GetComponent<UIToggle>().value = true;
-        this.friendListPanel.SetActive(obj == this.clickFriendList);
-        this.crossFriendListPanel.SetActive(obj == this.clickCrossFriendList);
-        this.temporaryFriendListPanel.SetActive(obj == this.clickTemporaryFriendList);
-        this.blackListPanel.SetActive(obj == this.clickBlackList);
-        obj.GetComponent<UIToggle>().SetValue(true);
+        tab.GetComponent<UIToggle>().value = true;
+        this.friendListPanel.SetActive(tab == this.clickFriendList);
+        this.crossFriendListPanel.SetActive(tab == this.clickCrossFriendList);
+        this.temporaryFriendListPanel.SetActive(tab == this.clickTemporaryFriendList);
+        this.blackListPanel.SetActive(tab == this.clickBlackList);
+        tab.GetComponent<UIToggle>().SetValue(true);
     }
 
     /// <summary>
@@ -1667,18 +1667,18 @@ public class NewFriendsPanel : MaximizeBasePanel
                 if (id == this.m_addFriendsList[i].sendId)
                 {
                     UnityEngine.Texture2D roleHeadPic = Singleton<Friends.RoleHeadPicManager>.Instance.GetRoleHeadPic(this.m_addFriendsList[i].sendId, true, true);
-                    UITexture component = this.m_addFriendsList[i].trans.FindChild("HeadTexture").GetComponent<UITexture>();
-                    UnityEngine.GameObject gameObject = this.m_addFriendsList[i].trans.FindChild("headIcon").gameObject;
-                    if (roleHeadPic != null && component != null)
+                    UITexture headTexture = this.m_addFriendsList[i].trans.FindChild("HeadTexture").GetComponent<UITexture>();
+                    UnityEngine.GameObject headIcon = this.m_addFriendsList[i].trans.FindChild("headIcon").gameObject;
+                    if (roleHeadPic != null && headTexture != null)
                     {
-                        gameObject.SetActive(false);
-                        component.gameObject.SetActive(true);
-                        component.mainTexture = roleHeadPic;
+                        headIcon.SetActive(false);
+                        headTexture.gameObject.SetActive(true);
+                        headTexture.mainTexture = roleHeadPic;
                     }
                     else
                     {
-                        gameObject.SetActive(true);
-                        component.gameObject.SetActive(false);
+                        headIcon.SetActive(true);
+                        headTexture.gameObject.SetActive(false);
                     }
                 }
             }
@@ -1691,13 +1691,13 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     private void OnFriendDragFinished()
     {
-        UnityEngine.Vector3 vector = this.friendScroll.panel.CalculateConstrainOffset(this.friendScroll.bounds.min, this.friendScroll.bounds.max);
-        if (vector.y < 0f)
+        UnityEngine.Vector3 constrainOffset = this.friendScroll.panel.CalculateConstrainOffset(this.friendScroll.bounds.min, this.friendScroll.bounds.max);
+        if (constrainOffset.y < 0f)
         {
             this.RequestListDown();
             return;
         }
-        if (vector.y > 0f)
+        if (constrainOffset.y > 0f)
         {
             this.RequestListUp();
         }
@@ -1705,13 +1705,13 @@ public class NewFriendsPanel : MaximizeBasePanel
 
     private void OnTmpFriendDragFinished()
     {
-        UnityEngine.Vector3 vector = this.tmpFriendScroll.panel.CalculateConstrainOffset(this.tmpFriendScroll.bounds.min, this.tmpFriendScroll.bounds.max);
-        if (vector.y < 0f)
+        UnityEngine.Vector3 constrainOffset = this.tmpFriendScroll.panel.CalculateConstrainOffset(this.tmpFriendScroll.bounds.min, this.tmpFriendScroll.bounds.max);
+        if (constrainOffset.y < 0f)
         {
             this.RequestListDown();
             return;
         }
-        if (vector.y > 0f)
+        if (constrainOffset.y > 0f)
         {
             this.RequestListUp();
         }
@@ -1719,13 +1719,13 @@ public class NewFriendsPanel : MaximizeBasePanel
 
     private void OnBlackFriendDragFinished()
     {
-        UnityEngine.Vector3 vector = this.blackFriendScroll.panel.CalculateConstrainOffset(this.blackFriendScroll.bounds.min, this.blackFriendScroll.bounds.max);
-        if (vector.y < 0f)
+        UnityEngine.Vector3 constrainOffset = this.blackFriendScroll.panel.CalculateConstrainOffset(this.blackFriendScroll.bounds.min, this.blackFriendScroll.bounds.max);
+        if (constrainOffset.y < 0f)
         {
             this.RequestListDown();
             return;
         }
-        if (vector.y > 0f)
+        if (constrainOffset.y > 0f)
         {
             this.RequestListUp();
         }
@@ -1890,11 +1890,11 @@ public class NewFriendsPanel : MaximizeBasePanel
             {
                 this.mailObj = Res.ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>("UI/Panel/NewFriend/mail", null);
             }
-            UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.mailObj) as UnityEngine.GameObject;
-            gameObject.transform.parent = this.mailPanel;
-            gameObject.transform.localPosition = UnityEngine.Vector3.zero;
-            gameObject.transform.localScale = UnityEngine.Vector3.one;
-            this.mail = UnityUtils.RequireComponent<MailPanel>(gameObject);
+            UnityEngine.GameObject mailRoot = UnityEngine.Object.Instantiate(this.mailObj) as UnityEngine.GameObject;
+            mailRoot.transform.parent = this.mailPanel;
+            mailRoot.transform.localPosition = UnityEngine.Vector3.zero;
+            mailRoot.transform.localScale = UnityEngine.Vector3.one;
+            this.mail = UnityUtils.RequireComponent<MailPanel>(mailRoot);
         }
     }
 
