@@ -746,7 +746,7 @@ public class NewTeamPanel : MaximizeBasePanel
             // then team size, then energy, entries, level, online state, and challenge stars.
             for (int i = 0; i < mgr.myTeamInfo.m_infos.Count; i++)
             {
-                bool flag = mgr.IsAssit(mgr.myTeamInfo.m_infos[i].m_playerID, (ushort)map.id);
+                bool isAssist = mgr.IsAssit(mgr.myTeamInfo.m_infos[i].m_playerID, (ushort)map.id);
                 otherMap = Cfgmapsetting.Get((int) (mgr.myTeamInfo.m_infos[i].m_mapID));
                 otherGroup = Cfgmapsetting.Get((int) (mgr.myTeamInfo.m_infos[i].m_groupID));
 
@@ -774,7 +774,7 @@ public class NewTeamPanel : MaximizeBasePanel
                     return;
                 }
                 //助战信息无体力判断
-                else if (!flag && map.useVitality > 0 &&
+                else if (!isAssist && map.useVitality > 0 &&
                          mgr.myTeamInfo.m_infos[i].m_actionPoint < map.useVitality)
                 {
                     errorString = mgr.myTeamInfo.m_infos[i].m_playerName +
@@ -784,7 +784,7 @@ public class NewTeamPanel : MaximizeBasePanel
                     return;
                 }
                 //助站信息无次数判断
-                else if (!flag && mgr.myTeamInfo.m_infos[i].m_copyMapLeftCount <= 0 &&
+                else if (!isAssist && mgr.myTeamInfo.m_infos[i].m_copyMapLeftCount <= 0 &&
                          map.daily_entercount != 9999)
                 {
                     errorString = mgr.myTeamInfo.m_infos[i].m_playerName +
@@ -1047,7 +1047,7 @@ public class NewTeamPanel : MaximizeBasePanel
 
     void CheckFriendBuff(List<Friend2InfoSimple> allFriends)
     {
-        bool flag = false;
+        bool hasFriend = false;
 
         GameObject friendFlag = null;
         GameObject guildFlag = null;
@@ -1073,7 +1073,7 @@ public class NewTeamPanel : MaximizeBasePanel
                 {
                     if (Singleton<FriendsManager>.Instance.IsMyFriendByRoleId(teamMemberInfo.m_playerID))
                     {
-                        flag = true;
+                        hasFriend = true;
                         friendFlag.SetActive(true);
                         guildFlag.SetActive(false);
                     }
@@ -1087,20 +1087,20 @@ public class NewTeamPanel : MaximizeBasePanel
             }
         }
 
-        friendBuffIcon.SetActive(flag);
+        friendBuffIcon.SetActive(hasFriend);
     }
 
     /// <summary>
     /// 显示不能加入队伍的提示
     /// </summary>
     /// <param name="info"></param>
-    string ShowCantEnterCopyTips(TeamMemberInfo info, int copyID, GameObject obj)
+    string ShowCantEnterCopyTips(TeamMemberInfo info, int copyID, GameObject tipObj)
     {
         // An m_code of 0 means the member cannot enter, and it takes priority. The tip is always
         // shown in that case and no further reasons are added.
         if (info.m_code == 0)
         {
-            obj.SetActive(true);
+            tipObj.SetActive(true);
             return Locale.TextManager.GetText_S(Locale.TextDef.team_string_19);
         }
 
@@ -1170,7 +1170,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
 
         // The tip object is shown only when at least one reason was gathered.
-        obj.SetActive(!string.IsNullOrEmpty(tipStr));
+        tipObj.SetActive(!string.IsNullOrEmpty(tipStr));
         return tipStr;
     }
 
@@ -1297,14 +1297,14 @@ public class NewTeamPanel : MaximizeBasePanel
 
     GameObject CreatCopyTittle(string objName, string name, int type)
     {
-        GameObject obj = NGUITools.AddChild(this.copyGrid.gameObject, copyTittleTmp);
-        obj.SetActive(true);
-        obj.name = objName;
-        obj.transform.Find("Label").GetComponent<UILabel>().text = name;
-        obj.transform.Find("tittleTmp/Label").GetComponent<UILabel>().text = name;
-        UICustomDataHolder.Get(obj).data = new TeamCopyInfo(true, 0, type, true, "");
-        UIEventListener.Get(obj).onClick = ClickCopyTittle;
-        return obj;
+        GameObject tittleObj = NGUITools.AddChild(this.copyGrid.gameObject, copyTittleTmp);
+        tittleObj.SetActive(true);
+        tittleObj.name = objName;
+        tittleObj.transform.Find("Label").GetComponent<UILabel>().text = name;
+        tittleObj.transform.Find("tittleTmp/Label").GetComponent<UILabel>().text = name;
+        UICustomDataHolder.Get(tittleObj).data = new TeamCopyInfo(true, 0, type, true, "");
+        UIEventListener.Get(tittleObj).onClick = ClickCopyTittle;
+        return tittleObj;
     }
 
     GameObject CreatCopyForHell(int starLevel, int level, Database.Cfgmapsetting map, string objName, int type)
@@ -1315,23 +1315,23 @@ public class NewTeamPanel : MaximizeBasePanel
         if (starLevel < map.rank || level < map.playerEnter_MinLevel)
             return null;
 
-        GameObject obj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
-        obj.SetActive(true);
-        obj.name = objName;
+        GameObject copyObj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
+        copyObj.SetActive(true);
+        copyObj.name = objName;
 
-        UILabel label = obj.transform.Find("Label").GetComponent<UILabel>();
-        UILabel labelOn = obj.transform.Find("select/Label").GetComponent<UILabel>();
-        UILabel labelLevel = obj.transform.Find("Level").GetComponent<UILabel>();
-        UILabel labelTime = obj.transform.Find("Time").GetComponent<UILabel>();
+        UILabel label = copyObj.transform.Find("Label").GetComponent<UILabel>();
+        UILabel labelOn = copyObj.transform.Find("select/Label").GetComponent<UILabel>();
+        UILabel labelLevel = copyObj.transform.Find("Level").GetComponent<UILabel>();
+        UILabel labelTime = copyObj.transform.Find("Time").GetComponent<UILabel>();
         label.text = map.show_name;
         labelOn.text = label.text;
         labelLevel.text = map.playerEnter_MinLevel.ToString();
         labelTime.text = Locale.TextManager.GetText_S(Locale.TextDef.common_wipe_infiniti);
 
-        UICustomDataHolder.Get(obj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
-        UIEventListener.Get(obj).onClick = ClickCopy;
+        UICustomDataHolder.Get(copyObj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
+        UIEventListener.Get(copyObj).onClick = ClickCopy;
 
-        return obj;
+        return copyObj;
     }
 
     /// <summary>
@@ -1343,21 +1343,21 @@ public class NewTeamPanel : MaximizeBasePanel
         if (level < map.playerEnter_MinLevel)
             return null;
 
-        GameObject obj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
-        obj.SetActive(true);
+        GameObject copyObj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
+        copyObj.SetActive(true);
 
         if (type == (int)TeamCopyType.UndergroundDate)
         {
             var appdata = Singleton<DateUndergroundManager>.Instance.GetAppointmentDataInfoByMap(map.id);
-            obj.transform.Find("lock").gameObject.SetActive(appdata == null || appdata.valid != 1);
+            copyObj.transform.Find("lock").gameObject.SetActive(appdata == null || appdata.valid != 1);
         }
 
-        obj.name = objName;
+        copyObj.name = objName;
 
-        UILabel label = obj.transform.Find("Label").GetComponent<UILabel>();
-        UILabel labelOn = obj.transform.Find("select/Label").GetComponent<UILabel>();
-        UILabel labelLevel = obj.transform.Find("Level").GetComponent<UILabel>();
-        UILabel labelTime = obj.transform.Find("Time").GetComponent<UILabel>();
+        UILabel label = copyObj.transform.Find("Label").GetComponent<UILabel>();
+        UILabel labelOn = copyObj.transform.Find("select/Label").GetComponent<UILabel>();
+        UILabel labelLevel = copyObj.transform.Find("Level").GetComponent<UILabel>();
+        UILabel labelTime = copyObj.transform.Find("Time").GetComponent<UILabel>();
         label.text = "【"+ map.playerEnter_MinLevel +levelStr + "】" + map.show_name;
         labelOn.text = label.text;
         labelLevel.text = map.playerEnter_MinLevel.ToString();
@@ -1385,10 +1385,10 @@ public class NewTeamPanel : MaximizeBasePanel
             }
         }
 
-        UICustomDataHolder.Get(obj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
-        UIEventListener.Get(obj).onClick = ClickCopy;
+        UICustomDataHolder.Get(copyObj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
+        UIEventListener.Get(copyObj).onClick = ClickCopy;
 
-        return obj;
+        return copyObj;
     }
 
     void SetCopyName(UILabel label, string text, GameObject obj)
@@ -1494,8 +1494,8 @@ public class NewTeamPanel : MaximizeBasePanel
                         continue;
                     }
 
-                    var obj = this.copyGrid.transform.Find(type.ToString());
-                    if (obj == null)
+                    var tittleTrans = this.copyGrid.transform.Find(type.ToString());
+                    if (tittleTrans == null)
                     {
                         CreatCopyTittle(type.ToString(), mgr.CopyTypeStr(type), type);
                     }
@@ -1563,8 +1563,8 @@ public class NewTeamPanel : MaximizeBasePanel
                     parentKey = cfgCopy.m_map.difficulty + ("" + cfgCopy.m_map.Instance_group);
                     type = cfgCopy.m_map.difficulty * 10 + cfgCopy.m_map.Instance_group;
 
-                    var obj = this.copyGrid.transform.Find(parentKey);
-                    if (obj == null)
+                    var tittleTrans = this.copyGrid.transform.Find(parentKey);
+                    if (tittleTrans == null)
                     {
                         tittleName = cfgCopy.m_map.desc +
                                     Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_6);
@@ -1680,21 +1680,21 @@ public class NewTeamPanel : MaximizeBasePanel
             // listed, joined with "、", in the prompt instead.
             if (appdata != null && appdata.valid == 0)
             {
-                var str = "";
+                var paramText = "";
                 var param = appdata.cfg.param;
                 for (int i = 0; i < param.Length; i++)
                 {
                     if (i == param.Length - 1)
                     {
-                        str += param[i];
+                        paramText += param[i];
                     }
                     else
                     {
-                        str += param[i] + "、";
+                        paramText += param[i] + "、";
                     }
                 }
 
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_53), str), null, null, 0,
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_53), paramText), null, null, 0,
                     MsgPriority.Low, true);
                 return;
             }
@@ -2086,12 +2086,12 @@ public class NewTeamPanel : MaximizeBasePanel
 
     #endregion
 
-    void ShowOverNumTips(int num)
+    void ShowOverNumTips(int maxMembers)
     {
         ButtonInformation okData = new ButtonInformation();
         okData.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
         Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
-            string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_35), num), okData, null, 0,
+            string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_35), maxMembers), okData, null, 0,
             MsgPriority.Low, true);
     }
 
