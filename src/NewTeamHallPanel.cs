@@ -649,7 +649,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
     #region
     private void InitCopy()
     {
-        int flag = 0;
+        int section = 0;
         int level = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
         //用来统计所有tittle以及其生成的位置，离顶部最大的tittle则作为相应的选项
         List<Transform> tittles = new List<Transform>();
@@ -660,35 +660,35 @@ public class NewTeamHallPanel : MaximizeBasePanel
         {
             mgr.InitDailyData(out dailysPVE, out dailysPVP, out dailysGod, out dailysDefence, out dailysSlime);
         }
-        // flag is 1 only for the PVE section, so with no saved choice and no last map, the first
+        // section is 1 only for the PVE section, so with no saved choice and no last map, the first
         // PVE dungeon is auto-selected.
-        flag++;
-        CreatDailyCopy(dailysPVE, TeamCopyType.NormalDaily, level, requestMapID, flag, out tittle);
+        section++;
+        CreatDailyCopy(dailysPVE, TeamCopyType.NormalDaily, level, requestMapID, section, out tittle);
         tittles.Add(tittle);
 
-        flag++;
-        CreatDailyCopy(dailysPVP, TeamCopyType.AthleticDaily, level, requestMapID, flag, out tittle);
+        section++;
+        CreatDailyCopy(dailysPVP, TeamCopyType.AthleticDaily, level, requestMapID, section, out tittle);
         tittles.Add(tittle);
 
-        flag++;
-        CreatDailyForDate(level, requestMapID, flag, out tittle);
+        section++;
+        CreatDailyForDate(level, requestMapID, section, out tittle);
         tittles.Add(tittle);
 
-        flag++;
-        CreatDailyCopy(dailysGod, TeamCopyType.God, level, requestMapID, flag, out tittle);
+        section++;
+        CreatDailyCopy(dailysGod, TeamCopyType.God, level, requestMapID, section, out tittle);
         tittles.Add(tittle);
-        flag++;
-        CreatDailyCopy(dailysDefence, TeamCopyType.ElementalDefense, level, requestMapID, flag, out tittle);
+        section++;
+        CreatDailyCopy(dailysDefence, TeamCopyType.ElementalDefense, level, requestMapID, section, out tittle);
         tittles.Add(tittle);
-        flag++;
-        CreatDailyCopy(dailysSlime, TeamCopyType.SlimeSecret, level, requestMapID, flag, out tittle);
-        tittles.Add(tittle);
-
-        CreatChallengeCopy(level, flag, out tittle);
+        section++;
+        CreatDailyCopy(dailysSlime, TeamCopyType.SlimeSecret, level, requestMapID, section, out tittle);
         tittles.Add(tittle);
 
+        CreatChallengeCopy(level, section, out tittle);
+        tittles.Add(tittle);
 
-        CreatHellCopy(level, flag, out tittle);
+
+        CreatHellCopy(level, section, out tittle);
         tittles.Add(tittle);
         // The requested map is used once; later rebuilds fall back to the saved selection.
         requestMapID = 0;
@@ -801,12 +801,12 @@ public class NewTeamHallPanel : MaximizeBasePanel
         return tmpObj;
     }
 
-    private void SetCopyName(UILabel label, string text, GameObject obj)
+    private void SetCopyName(UILabel label, string text, GameObject copyObj)
     {
         // The ellipsis marker shows when the label is narrower than characters × font size. For
         // example, 10 characters at size 20 need 200 px.
-        obj.transform.Find("point").gameObject.SetActive(label.width < text.ToCharArray().Length * label.fontSize);
-        obj.transform.Find("select/flag/point").gameObject.SetActive(label.width < text.ToCharArray().Length * label.fontSize);
+        copyObj.transform.Find("point").gameObject.SetActive(label.width < text.ToCharArray().Length * label.fontSize);
+        copyObj.transform.Find("select/flag/point").gameObject.SetActive(label.width < text.ToCharArray().Length * label.fontSize);
 
     }
 
@@ -815,7 +815,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
     /// </summary>
     /// <param name="dailys">该标签的副本信息</param>
     /// <param name="type">组队标签类型</param>
-    private void CreatDailyCopy(List<CfgDailyInterface> dailys, TeamCopyType type, int level, int mRequestMapID, int flag, out Transform targetTran)
+    private void CreatDailyCopy(List<CfgDailyInterface> dailys, TeamCopyType type, int level, int mRequestMapID, int section, out Transform targetTran)
     {
         targetTran = null;
         int typeInter = (int)type;
@@ -866,7 +866,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                             }
                             else
                             {
-                                if (flag == 1)
+                                if (section == 1)
                                 {
                                     ClickCopy(selObj);
                                 }
@@ -891,7 +891,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
         }
     }
 
-    private void CreatDailyForDate(int level, int mRequestMapID, int flag, out Transform targetTran)
+    private void CreatDailyForDate(int level, int mRequestMapID, int section, out Transform targetTran)
     {
         targetTran = null;
         int  type = (int)TeamCopyType.DateStage;
@@ -936,7 +936,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                         }
                         else
                         {
-                            if (flag == 1)
+                            if (section == 1)
                             {
                                 ClickCopy(selObj);
                             }
@@ -956,7 +956,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
             }
         }
     }
-    private void CreatChallengeCopy(int level, int flag, out Transform targetTran)
+    private void CreatChallengeCopy(int level, int section, out Transform targetTran)
     {
         targetTran = null;
         int type = (int)TeamCopyType.ChallengeCopy;
@@ -976,7 +976,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                     {
                         continue;
                     }
-                    flag++;
+                    section++;
                     // The challenge title is created on the first shown dungeon only, so it
                     // appears only when something passes the filters.
                     Transform tittle = copyGrid.transform.Find(type.ToString());
@@ -986,9 +986,9 @@ public class NewTeamHallPanel : MaximizeBasePanel
                     }
                     GameObject selObj = null;
 
-                    GameObject obj = CreatCopy(element.Key.ToString(), level, element.Value[i].m_map, type, out selObj);
+                    GameObject newCopy = CreatCopy(element.Key.ToString(), level, element.Value[i].m_map, type, out selObj);
 
-                    if (obj == null)
+                    if (newCopy == null)
                     {
                         continue;
                     }
@@ -996,7 +996,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                     {
                         if (mgr.quickMatchMapID.Count > 0)
                         {
-                            obj.transform.Find("select/flag").gameObject.SetActive(
+                            newCopy.transform.Find("select/flag").gameObject.SetActive(
                                 (level >= element.Value[i].m_map.playerEnter_MinLevel)
                                 && mgr.quickMatchMapID.Contains((ushort)element.Value[i].m_map.id));
                         }
@@ -1012,7 +1012,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                             }
                             else
                             {
-                                if (flag == 1)
+                                if (section == 1)
                                 {
                                     ClickCopy(selObj);
                                 }
@@ -1037,7 +1037,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
 
     }
 
-    private void CreatHellCopy(int level, int flag, out Transform targetTran)
+    private void CreatHellCopy(int level, int section, out Transform targetTran)
     {
         targetTran = null;
         var data = Database.Copy.InstanceGroup_RankCopyDic();
@@ -1072,7 +1072,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                 {
                     continue;
                 }
-                flag++;
+                section++;
 
                 // The title key joins difficulty and group as text, for example 2 and 3 give "23".
                 // The position key is 2*10+3 = 23 and is used as the copyType for folding.
@@ -1086,9 +1086,9 @@ public class NewTeamHallPanel : MaximizeBasePanel
                 }
                 GameObject selObj = null;
 
-                GameObject obj = CreatCopyForHell(tittleKey, starCount, level, copyData.m_map, tittlePosKey, out selObj);
+                GameObject newCopy = CreatCopyForHell(tittleKey, starCount, level, copyData.m_map, tittlePosKey, out selObj);
 
-                if (obj == null)
+                if (newCopy == null)
                 {
                     continue;
                 }
@@ -1096,7 +1096,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                 {
                     if (mgr.quickMatchMapID.Count > 0)
                     {
-                        obj.transform.Find("select/flag").gameObject.SetActive(
+                        newCopy.transform.Find("select/flag").gameObject.SetActive(
                             (level >= copyData.m_map.playerEnter_MinLevel)
                             && (starCount >= copyData.m_map.rank)
                             && mgr.quickMatchMapID.Contains((ushort)copyData.m_map.id));
@@ -1113,7 +1113,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                         }
                         else
                         {
-                            if (flag == 1)
+                            if (section == 1)
                             {
                                 ClickCopy(selObj);
                             }
