@@ -109,9 +109,9 @@ public class NewFriendsListComponent : MonoBehaviour
 			if (type == TFriendType.EFriendType_Connection)
 			{
 				charmLabel.gameObject.SetActive(true);
-				string str = "";
-				str += info.m_closeness;
-				charmLabel.text = str;
+				string closenessText = "";
+				closenessText += info.m_closeness;
+				charmLabel.text = closenessText;
 			}
 			else
 			{
@@ -327,28 +327,28 @@ public class NewFriendsListComponent : MonoBehaviour
 	}
 	private void OnAPGive(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			Singleton<FriendsManager>.Instance.RequestFriendOpration(id, 1, null, null);
 		}
 	}
 	private void OnGetPower(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			Singleton<FriendsManager>.Instance.RequestFriendOpration(id, 2, null, null);
 		}
 	}
 	private void OnChat(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			FriendsPanel friendsPanel = UIManager.Instance.FindUISceneByType<FriendsPanel>(false);
 			if (friendsPanel)
 			{
@@ -358,37 +358,37 @@ public class NewFriendsListComponent : MonoBehaviour
 	}
 	private void OnInfo(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			NewFriendInfoPanel.Open(this.m_data, this.m_type, true);
 		}
 	}
 	private void OnCrossInfo(GameObject go)
 	{
-		UIEventListener component = go.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			NewFriendInfoPanel.Open(this.m_dataCross, this.m_type, true);
 		}
 	}
 	private void OnAdd(GameObject obj)
 	{
-		UIEventListener component = obj.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = obj.GetComponent<UIEventListener>();
+		if (listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			Singleton<FriendsManager>.Instance.RequestAddFriend(id);
 		}
 	}
 	private void OnDelete(GameObject obj)
 	{
-		UIEventListener component = obj.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = obj.GetComponent<UIEventListener>();
+		if (listener)
 		{
-			ulong id = (ulong)component.parameter;
+			ulong id = (ulong)listener.parameter;
 			Singleton<FriendsManager>.Instance.RequestRemoveBlack(id);
 		}
 	}
@@ -399,12 +399,12 @@ public class NewFriendsListComponent : MonoBehaviour
 	private void OnDeleteCross(GameObject obj)
 	{
 		Network.Messages.Friend2InfoCross info = new Network.Messages.Friend2InfoCross();
-		UIEventListener component = obj.GetComponent<UIEventListener>();
-		if (component)
+		UIEventListener listener = obj.GetComponent<UIEventListener>();
+		if (listener)
 		{
 			// If the clicked object has no listener, info stays an empty record rather than null,
 			// so the dialog can still be built.
-			info = (component.parameter as Network.Messages.Friend2InfoCross);
+			info = (listener.parameter as Network.Messages.Friend2InfoCross);
 		}
 		ButtonInformation confirmButton = new ButtonInformation();
 		ButtonInformation cancelButton = new ButtonInformation();
@@ -414,8 +414,8 @@ public class NewFriendsListComponent : MonoBehaviour
 		{
 			Singleton<FriendsManager>.Instance.RequestDeleteCrossFriend(info.m_id);
 		};
-		string text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.friend_16), info.m_name);
-		Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
+		string message = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.friend_16), info.m_name);
+		Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
 	}
 	private void InfoChangedEvent(ulong friendid)
 	{
@@ -468,17 +468,17 @@ public class NewFriendsListComponent : MonoBehaviour
 		}
 		if (this.m_data.m_base.m_simple.m_id == info.m_base.m_simple.m_id)
 		{
-			UILabel component = base.transform.Find("detail/CharmLabel").GetComponent<UILabel>();
+			UILabel charmLabel = base.transform.Find("detail/CharmLabel").GetComponent<UILabel>();
 			if (this.m_type == TFriendType.EFriendType_Connection)
 			{
-				component.gameObject.SetActive(true);
-				string str = "";
-				str += info.m_closeness;
-				component.text = str;
+				charmLabel.gameObject.SetActive(true);
+				string closenessText = "";
+				closenessText += info.m_closeness;
+				charmLabel.text = closenessText;
 			}
 			else
 			{
-				component.gameObject.SetActive(false);
+				charmLabel.gameObject.SetActive(false);
 			}
 		}
 	}

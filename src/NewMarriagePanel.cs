@@ -467,10 +467,10 @@ public class NewMarriagePanel : UIScene
     /// 点击技能按钮
     /// </summary>
     /// <param name="obj"></param>
-    private void ClickSkillBtn(GameObject obj)
+    private void ClickSkillBtn(GameObject skillBtn)
     {
         // Reclicking the selected button does nothing, so the highlight is not toggled off.
-        if (obj == currentSelectSkillBtn)
+        if (skillBtn == currentSelectSkillBtn)
             return;
 
         if (currentSelectSkillBtn != null)
@@ -480,11 +480,11 @@ public class NewMarriagePanel : UIScene
             currentSelectSkillBtn.transform.parent.Find("select").gameObject.SetActive(false);
         }
 
-        currentSelectSkillBtn = obj;
+        currentSelectSkillBtn = skillBtn;
 
         currentSelectSkillBtn.transform.parent.Find("select").gameObject.SetActive(true);
 
-        currentSelectSkill = UICustomDataHolder.Get(obj).data as SkillInfoForMarraige;
+        currentSelectSkill = UICustomDataHolder.Get(skillBtn).data as SkillInfoForMarraige;
 
         UpdateCurrentSelectSkill(currentSelectSkill);
     }

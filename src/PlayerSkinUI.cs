@@ -123,14 +123,14 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		skin.equipDataForEntity._head = head;
 		// Both ids go through SetEquips. Each one is slotted by its config Type, not by its
 		// position in the list.
-		List<Network.Messages.visibleEquip> list = new List<Network.Messages.visibleEquip>();
+		List<Network.Messages.visibleEquip> equips = new List<Network.Messages.visibleEquip>();
 		Network.Messages.visibleEquip visibleEquip = new Network.Messages.visibleEquip();
 		visibleEquip.m_equipID = (uint)weapon;
-		list.Add(visibleEquip);
+		equips.Add(visibleEquip);
 		visibleEquip = new Network.Messages.visibleEquip();
 		visibleEquip.m_equipID = (uint)body;
-		list.Add(visibleEquip);
-		InitModel(list, null, null, wing);
+		equips.Add(visibleEquip);
+		InitModel(equips, null, null, wing);
 	}
 
 	public void Destroy()
@@ -146,12 +146,12 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		if (vfxName != null)
 		{
 			Dictionary<uint, string>.KeyCollection keys = vfxName.Keys;
-			foreach (uint item in keys)
+			foreach (uint vfxId in keys)
 			{
 				// Id 0 is never tracked, so it is skipped.
-				if (item != 0)
+				if (vfxId != 0)
 				{
-					Singleton<UniScene.VFXManager>.Instance.Unload(item);
+					Singleton<UniScene.VFXManager>.Instance.Unload(vfxId);
 				}
 			}
 		}
@@ -459,7 +459,7 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (fashionList != null && skin != null)
 		{
-			List<int> list = new List<int>();
+			List<int> fashionIds = new List<int>();
 			for (int i = 0; i < fashionList.Count; i++)
 			{
 				int iD = fashionList[i];
@@ -467,10 +467,10 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 				// Fashion ids with no config entry are dropped before the list is stored.
 				if (cfgfashion != null)
 				{
-					list.Add(iD);
+					fashionIds.Add(iD);
 				}
 			}
-			skin.equipDataForEntity.SetFashion(list);
+			skin.equipDataForEntity.SetFashion(fashionIds);
 			skin.SetSkinPath(UniScene.EntitySkinUtils.GetFashionPath(skin.equipDataForEntity), false);
 		}
 	}
@@ -479,17 +479,17 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (fashionList != null && skin != null)
 		{
-			List<int> list = new List<int>();
+			List<int> fashionIds = new List<int>();
 			for (int i = 0; i < fashionList.Count; i++)
 			{
 				int iD = fashionList[i];
 				Database.Cfgfashion cfgfashion = Database.Cfgfashion.Get(iD);
 				if (cfgfashion != null)
 				{
-					list.Add(iD);
+					fashionIds.Add(iD);
 				}
 			}
-			skin.equipDataForEntity.SetFashion(list);
+			skin.equipDataForEntity.SetFashion(fashionIds);
 			skin.SetSkinPath(UniScene.EntitySkinUtils.GetFashionPath(skin.equipDataForEntity), false);
 		}
 	}
@@ -498,17 +498,17 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (fashionList != null && skin != null)
 		{
-			List<int> list = new List<int>();
+			List<int> fashionIds = new List<int>();
 			for (int i = 0; i < fashionList.Count; i++)
 			{
 				int iD = (int)fashionList[i];
 				Database.Cfgfashion cfgfashion = Database.Cfgfashion.Get(iD);
 				if (cfgfashion != null)
 				{
-					list.Add(iD);
+					fashionIds.Add(iD);
 				}
 			}
-			skin.equipDataForEntity.SetFashion(list);
+			skin.equipDataForEntity.SetFashion(fashionIds);
 			skin.SetSkinPath(UniScene.EntitySkinUtils.GetFashionPath(skin.equipDataForEntity), false);
 		}
 	}
@@ -529,16 +529,16 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 
 	private void SetEnhance(List<Network.Messages.refineLevel> enhanceLvList)
 	{
-		int num = 0;
+		int minLevel = 0;
 		if (enhanceLvList != null && enhanceLvList.Count >= 8)
 		{
-			num = int.MaxValue;
+			minLevel = int.MaxValue;
 			for (int i = 0; i < enhanceLvList.Count; i++)
 			{
 				int level = enhanceLvList[i].m_level;
-				if (level < num)
+				if (level < minLevel)
 				{
-					num = level;
+					minLevel = level;
 				}
 			}
 		}
@@ -558,10 +558,10 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 			{
 				skin = this.skin.root;
 			}
-			Transform transform = UniScene.SlotTool.FindSlotTransform(skin, "slot_hit");
-			if (transform != null)
+			Transform hitSlot = UniScene.SlotTool.FindSlotTransform(skin, "slot_hit");
+			if (hitSlot != null)
 			{
-				SetShadowVFXClient(transform);
+				SetShadowVFXClient(hitSlot);
 			}
 		}
 	}
@@ -570,18 +570,18 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (clientTrans != null && Shadow != null)
 		{
-			Xft.EffectLayer component = Shadow.GetComponent<Xft.EffectLayer>();
-			if ((bool)component)
+			Xft.EffectLayer effectLayer = Shadow.GetComponent<Xft.EffectLayer>();
+			if ((bool)effectLayer)
 			{
 				// SetClient is used only when the effect's node lists exist. Otherwise only the
 				// client field is set.
-				if (component.ActiveENodes != null && component.AvailableENodes != null)
+				if (effectLayer.ActiveENodes != null && effectLayer.AvailableENodes != null)
 				{
-					component.SetClient(clientTrans);
+					effectLayer.SetClient(clientTrans);
 				}
 				else
 				{
-					component.ClientTransform = clientTrans;
+					effectLayer.ClientTransform = clientTrans;
 				}
 			}
 		}
@@ -591,10 +591,10 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if ((bool)Shadow)
 		{
-			Xft.EffectLayer component = Shadow.GetComponent<Xft.EffectLayer>();
-			if ((bool)component)
+			Xft.EffectLayer effectLayer = Shadow.GetComponent<Xft.EffectLayer>();
+			if ((bool)effectLayer)
 			{
-				component.SetClient(Shadow);
+				effectLayer.SetClient(Shadow);
 			}
 		}
 	}
@@ -678,22 +678,22 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	/// </summary>
 	public bool IsPlaying()
 	{
-		bool flag = true;
+		bool playing = true;
 		if (skin.mainAnimationPlayer != null)
 		{
-			flag &= skin.mainAnimationPlayer.IsPlaying();
+			playing &= skin.mainAnimationPlayer.IsPlaying();
 		}
-		return flag;
+		return playing;
 	}
 
 	public bool IsPlaying(string animName)
 	{
-		bool flag = true;
+		bool playing = true;
 		if (skin.mainAnimationPlayer != null)
 		{
-			flag &= skin.mainAnimationPlayer.IsPlaying(animName);
+			playing &= skin.mainAnimationPlayer.IsPlaying(animName);
 		}
-		return flag;
+		return playing;
 	}
 
 	public void Play(string animation, WrapMode mode = WrapMode.Once)
@@ -747,8 +747,8 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		// Effects are deduplicated by name plus slot. The same effect on the same slot is not
 		// started again while its instance still exists.
 		string saveName = name + slot;
-		bool flag = true;
-		List<uint> list = new List<uint>();
+		bool isNew = true;
+		List<uint> staleIds = new List<uint>();
 		// Ids whose VFX is gone are collected here and removed after the loop, because the
 		// dictionary cannot change while it is being enumerated.
 		foreach (uint key in vfxName.Keys)
@@ -756,19 +756,19 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 			VFXBase vFXBase = Singleton<UniScene.VFXManager>.Instance.Get(key);
 			if (vFXBase == null)
 			{
-				list.Add(key);
+				staleIds.Add(key);
 			}
 			else if (vfxName[key] == saveName)
 			{
-				flag = false;
+				isNew = false;
 				break;
 			}
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < staleIds.Count; i++)
 		{
-			vfxName.Remove(list[i]);
+			vfxName.Remove(staleIds[i]);
 		}
-		if (!flag)
+		if (!isNew)
 		{
 			return;
 		}
@@ -783,11 +783,11 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 			}
 			if (!(this == null) && skin != null && !skin.hideTransform)
 			{
-				uint num = skin.vfxPlayer.Play(name, true, trans, null, skin.root.gameObject.layer, 1f, trans.lossyScale.z, Vector3.zero);
+				uint vfxId = skin.vfxPlayer.Play(name, true, trans, null, skin.root.gameObject.layer, 1f, trans.lossyScale.z, Vector3.zero);
 				// An id of 0 means nothing was played, so it is not tracked.
-				if (num != 0)
+				if (vfxId != 0)
 				{
-					vfxName.Add(num, saveName);
+					vfxName.Add(vfxId, saveName);
 				}
 			}
 		});

@@ -120,22 +120,22 @@ public class PushFriendPanel : UIScene
             return;
         }
         var pushList = Singleton<FriendsManager>.Instance.pushListInfo;
-        int num = 0;       
+        int rowCount = 0;       
         for (int i = 0; i < pushList.Count; i++)
         {
             Friend2InfoBase friendInfo = pushList[i];
             if (friendInfo != null)
             {
                 //设置按钮事件
-                GameObject obj = NGUITools.AddChild(m_CommongridPanel.gameObject, m_clone.gameObject);
-                obj.SetActive(true);
-                obj.name = friendInfo.m_simple.m_id.ToString();
-                UnityEngine.Transform trans = obj.transform;
+                GameObject row = NGUITools.AddChild(m_CommongridPanel.gameObject, m_clone.gameObject);
+                row.SetActive(true);
+                row.name = friendInfo.m_simple.m_id.ToString();
+                UnityEngine.Transform trans = row.transform;
                 PlayerCareer.SetHeadIcon(friendInfo.m_simple.m_race, friendInfo.m_simple.m_sex, (int)friendInfo.m_simple.m_career, friendInfo.m_simple.m_head, trans.Find("headIcon").GetComponent<UISprite>());
                 // Rows are placed by hand 96 units apart, using a counter of rows built, so
                 // skipped null entries leave no gaps. For example, the third built row sits at y =
                 // -192.
-                trans.localPosition = new UnityEngine.Vector3(0, -96 * num);
+                trans.localPosition = new UnityEngine.Vector3(0, -96 * rowCount);
                 // The striped background follows the source index i, not the row count, so a
                 // skipped null entry can put two shaded rows next to each other.
                 trans.Find("Background").gameObject.SetActive((i % 2) == 0);
@@ -152,7 +152,7 @@ public class PushFriendPanel : UIScene
                 {
                     m_ChatInfoList.Add(tChatInfoTrans);
                 }
-                num++;
+                rowCount++;
             }
         }
         InitRoleHead();
@@ -196,7 +196,7 @@ public class PushFriendPanel : UIScene
             m_Nearesc.gameObject.SetActive(true);
             return;
         }
-        int num = 0;       
+        int rowCount = 0;       
         LBSRole lbsFriend;
         for (int i = 0; i < m_NearFriendsList.Count; i++)
         {           
@@ -204,13 +204,13 @@ public class PushFriendPanel : UIScene
             // Skips players on another server and players already in the friend list.
             if (lbsFriend != null && lbsFriend.m_server.Equals(m_mySvername) && !Singleton<FriendsManager>.Instance.IsInFriend(lbsFriend.m_id))
             {
-                GameObject obj = NGUITools.AddChild(m_NearGridPanel.gameObject, m_clone.gameObject);
-                obj.SetActive(true);
-                obj.name = lbsFriend.m_id.ToString();
-                UnityEngine.Transform trans = obj.transform;
-                trans.localPosition = new UnityEngine.Vector3(0, -96 * num);
+                GameObject row = NGUITools.AddChild(m_NearGridPanel.gameObject, m_clone.gameObject);
+                row.SetActive(true);
+                row.name = lbsFriend.m_id.ToString();
+                UnityEngine.Transform trans = row.transform;
+                trans.localPosition = new UnityEngine.Vector3(0, -96 * rowCount);
                 PlayerCareer.SetHeadIcon(lbsFriend.m_race, lbsFriend.m_sex, (int)lbsFriend.m_career, lbsFriend.m_head, trans.Find("headIcon").GetComponent<UISprite>());
-                trans.Find("Background").gameObject.SetActive((num % 2) == 0);
+                trans.Find("Background").gameObject.SetActive((rowCount % 2) == 0);
                 trans.Find("lv").GetComponent<UILabel>().text = lbsFriend.m_level.ToString();
                 trans.Find("detail/name").GetComponent<UILabel>().text = lbsFriend.m_name;
                 trans.Find("detail/career").GetComponent<UISprite>().spriteName = PlayerCareer.GetCareerIcon((int)lbsFriend.m_career, true);
@@ -228,7 +228,7 @@ public class PushFriendPanel : UIScene
                 {
                     m_ChatInfoNearList.Add(tChatInfoTrans);
                 }
-                num++;
+                rowCount++;
             }
         }
         // Reposition runs before the scroll view reset, so the scroll view resets against the
@@ -254,12 +254,12 @@ public class PushFriendPanel : UIScene
     /// that type. The button hides and its sibling "Added" shows, so each row can be sent only once
     /// from the UI.
     /// </summary>
-    void ClickAdd(GameObject obj)
+    void ClickAdd(GameObject agreeBtn)
     {
-        ulong id = (ulong)UICustomDataHolder.Get(obj).data;
+        ulong id = (ulong)UICustomDataHolder.Get(agreeBtn).data;
         Singleton<FriendsManager>.Instance.RequestAddFriend(id);
-        obj.SetActive(false);
-        obj.transform.parent.FindChild("Added").gameObject.SetActive(true); //加关注图片
+        agreeBtn.SetActive(false);
+        agreeBtn.transform.parent.FindChild("Added").gameObject.SetActive(true); //加关注图片
     }
     /// <summary>
     /// Sends a request for every child row under the common panel. A row already sent, whose add
