@@ -365,16 +365,16 @@ public class NPCShopPanel : UIScene
         // Multiplying as a long keeps uint overflow out of the product, but the cast to int can
         // still wrap when the cost is above int.MaxValue.
         int costNum = (int)(m_curNum * (long)m_price);
-        string str = "";
+        string moneyFormat = "";
         // Affordability is checked against Diamond for items of type 103 or 105, otherwise Gold.
         // Green means the player can afford it, red means they cannot.
         if (coinNum >= costNum)
-            str = "{0}/[00ff00]{1}[-]";
+            moneyFormat = "{0}/[00ff00]{1}[-]";
         else
-            str = "{0}/[ff0000]{1}[-]";
+            moneyFormat = "{0}/[ff0000]{1}[-]";
         // The result is "owned/cost", for example 1200 owned and a cost of 3 × 150 gives
         // "1200/[00ff00]450[-]".
-        m_needMoney.text = string.Format(str, UIData.GetStrNum((ulong)coinNum, 4), costNum);
+        m_needMoney.text = string.Format(moneyFormat, UIData.GetStrNum((ulong)coinNum, 4), costNum);
     }
 
     /// <summary>

@@ -290,13 +290,13 @@ public class NewFriendChatPanel : UIScene
 			// Slice numbers sent to the server start at 1.
 			index = (byte)(cur + 1);
 
-			List<byte> array = new List<byte> (endIndex);
+			List<byte> slice = new List<byte> (endIndex);
 			for (int i = startIndex; i < startIndex + endIndex; ++i)
 			{
-				array.Add (data [i]);
+				slice.Add (data [i]);
 			}
 
-			if (array != null)
+			if (slice != null)
 			{
 				// The key is sender + receiver + send time. Every slice overwrites the same entry
 				// with the same full-clip record, so CreatMyVoice finds it once under that key.
@@ -317,7 +317,7 @@ public class NewFriendChatPanel : UIScene
 					currentSendVoice.Add(key, audio);
 				}
 
-				FriendsManager.Instance.RequestSendFriendVoice (receiverID, curTime, count, index, array, len);
+				FriendsManager.Instance.RequestSendFriendVoice (receiverID, curTime, count, index, slice, len);
 			}
 
 			cur++;
@@ -690,12 +690,12 @@ public class NewFriendChatPanel : UIScene
 
 	private string GetTransferContent(List<ChatNode> msg)
 	{
-		string text = "";
+		string content = "";
 		for (int i = 0; i < msg.Count; ++i)
 		{
-			text += msg[i].GetTransferText();
+			content += msg[i].GetTransferText();
 		}
-		return text;
+		return content;
 	}
 
 	public void OnPressVoice(GameObject go, bool state)

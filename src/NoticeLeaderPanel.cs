@@ -132,11 +132,11 @@ public class NoticeLeaderPanel : UIScene
 
     string GetTimeStr(int time)
     {
-        string str = Locale.TextManager.GetText_S(Locale.TextDef.D_4);
+        string timeStr = Locale.TextManager.GetText_S(Locale.TextDef.D_4);
         // At zero, only the base text is shown, with no seconds part.
         if(time > 0)
-            str += string.Format(Locale.TextManager.GetText_S(Locale.TextDef.needforspeedtext5), time);
-        return str;
+            timeStr += string.Format(Locale.TextManager.GetText_S(Locale.TextDef.needforspeedtext5), time);
+        return timeStr;
     }
 
     void ClickOk(GameObject obj)
@@ -156,7 +156,7 @@ public class NoticeLeaderPanel : UIScene
                 AddActionPoint(null);
                 return;
             }
-            string str = "";
+            string errorString = "";
             Cfgmapsetting mapsetting = null;
             Cfgmapsetting mapGroup = null;
             // Checks run per member in this order. The first member and rule that fails shows a
@@ -168,14 +168,14 @@ public class NoticeLeaderPanel : UIScene
                 mapGroup = Cfgmapsetting.Get((int)mgr.myTeamInfo.m_infos[i].m_groupID);
                 if (mapsetting != null && mapsetting.type != 0)
                 {
-                    str = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_13);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                    errorString = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_13);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, errorString, null, null, 0, MsgPriority.Low, true, true);
                     return;
                 }
                 if (mapGroup != null && mapGroup.type == 2)
                 {
-                    str = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_14);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                    errorString = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_14);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, errorString, null, null, 0, MsgPriority.Low, true, true);
                     return;
                 }
                 // This does not depend on i, so it effectively runs on the first member. For
@@ -191,28 +191,28 @@ public class NoticeLeaderPanel : UIScene
                 {
                     if (map.useVitality > 0 && mgr.myTeamInfo.m_infos[i].m_actionPoint < (ulong)map.useVitality)
                     {
-                        str = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.skill_noEnoughEnergy);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                        errorString = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.skill_noEnoughEnergy);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, errorString, null, null, 0, MsgPriority.Low, true, true);
                         return;
                     }
                     // Maps whose daily_entercount is 9999 skip the entries-left check.
                     if (mgr.myTeamInfo.m_infos[i].m_copyMapLeftCount <= 0 && map.daily_entercount != 9999)
                     {
-                        str = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_15);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                        errorString = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_15);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, errorString, null, null, 0, MsgPriority.Low, true, true);
                         return;
                     }
                 }
                 if (map != null && mgr.myTeamInfo.m_infos[i].m_level < map.playerEnter_MinLevel)
                 {
-                    str = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.equipExchange_levelLower);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                    errorString = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.equipExchange_levelLower);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, errorString, null, null, 0, MsgPriority.Low, true, true);
                     return;
                 }
                 if (mgr.myTeamInfo.m_infos[i].m_code == 0)
                 {
-                    str = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_16);
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                    errorString = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_16);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, errorString, null, null, 0, MsgPriority.Low, true, true);
                     return;
                 }
             }

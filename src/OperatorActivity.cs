@@ -325,11 +325,11 @@ public class OperatorActivity : MonoBehaviour
     {
       _grid = GoodGrid.Create(_config, param);
       _grid.gameObject.name = id.ToString();
-      Transform obj = _grid.transform;
-      obj.parent = parent.transform;
-      obj.localPosition = Vector3.zero;
-      obj.localRotation = Quaternion.identity;
-      obj.localScale = Vector3.one;
+      Transform gridTrans = _grid.transform;
+      gridTrans.parent = parent.transform;
+      gridTrans.localPosition = Vector3.zero;
+      gridTrans.localRotation = Quaternion.identity;
+      gridTrans.localScale = Vector3.one;
 
       _grid.gameObject.layer = parent.gameObject.layer;
     }

@@ -349,8 +349,8 @@ public class PhotoSelectPanel:UIScene
         {
             ButtonInformation btnI_Confirm = new ButtonInformation();
             ButtonInformation btnI_Cancel = new ButtonInformation();
-            string text = Locale.TextManager.GetText_S(Locale.TextDef.C_4);
-            CommonHelper.UIHelps.ShowConfirmMessageBox(ref btnI_Confirm, text, (_go) =>
+            string confirmName = Locale.TextManager.GetText_S(Locale.TextDef.C_4);
+            CommonHelper.UIHelps.ShowConfirmMessageBox(ref btnI_Confirm, confirmName, (_go) =>
             {
                 CreatPicChoose(addTexture,obj, false);
             }, ref btnI_Cancel, Locale.TextManager.GetText_S(Locale.TextDef.D_4), (_go) =>

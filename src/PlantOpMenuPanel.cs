@@ -60,7 +60,7 @@ public class PlantOpMenuPanel : UIScene {
         updateDelta += 3;
 
         int type = GetPlantStatusType();
-        string str = "";
+        string stageText = "";
         switch (type) {
         case 0:
         case 1:
@@ -83,24 +83,24 @@ public class PlantOpMenuPanel : UIScene {
                 // Integer division rounds down. For example, 150 minutes left shows as 2 hours,
                 // and 60 or fewer minutes are shown as minutes.
                 int lastHour = needTime / 60;
-                str = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants1), lastHour);
+                stageText = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants1), lastHour);
             } else {
-                str = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants2), needTime);
+                stageText = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants2), needTime);
             }
             break;
         case 2:
             // Cases 2 and 3 read cfg.name, and line 83 does too, so a plant with no config entry
             // would throw here.
-            str = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants4), cfg.name);
+            stageText = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants4), cfg.name);
             break;
         case 3:
-            str = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants5), cfg.name);
+            stageText = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants5), cfg.name);
             break;
         }
 
         furnInfo.text = furniture.Name;
         plantInfo.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.home_plants6), cfg.name);
-        stageInfo.text = str;
+        stageInfo.text = stageText;
     }
 
     Network.Messages.Plant plant;

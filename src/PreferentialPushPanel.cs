@@ -265,8 +265,8 @@ public class PreferentialPushPanel : UIScene
         // Clear and rebuild from PlayerPrefs so that entries from an earlier day are dropped.
         s_disableDay.Clear();
         DateTime nt = DateTime.Now;
-        string str = PlayerPrefs.GetString(KeyOfPushSetting, "");
-        string[] data = str.Split(';');
+        string setting = PlayerPrefs.GetString(KeyOfPushSetting, "");
+        string[] data = setting.Split(';');
         for(int i = 0; i < data.Length; ++i)
         {
             string[] split = data[i].Split('_');
@@ -291,13 +291,13 @@ public class PreferentialPushPanel : UIScene
     {
         if(s_disableDay != null)
         {
-            string str = "";
+            string setting = "";
             foreach(var iter in s_disableDay)
             {
                 // Ids must not contain '_' or ';' because LoadSetting splits on both.
-                str += iter.Key + "_" + iter.Value + ";";
+                setting += iter.Key + "_" + iter.Value + ";";
             }
-            PlayerPrefs.SetString(KeyOfPushSetting, str);
+            PlayerPrefs.SetString(KeyOfPushSetting, setting);
         }
     }
     static protected void DisablePush(string id)

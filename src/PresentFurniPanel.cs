@@ -126,17 +126,17 @@ public class PresentFurniPanel : UIScene
 
     void UpdateItemInfo(Transform tran, Goods.GoodsInfoBase goods)
     {
-        var item = Database.Cfghome_furniture.Get((int)goods.m_id);
-        if (item == null)
+        var furniture = Database.Cfghome_furniture.Get((int)goods.m_id);
+        if (furniture == null)
             return;
-        nameLabel.text = item.name;
-        var lv_cfg = Database.Cfglifeskill_info.Get(item.poolid);
+        nameLabel.text = furniture.name;
+        var lv_cfg = Database.Cfglifeskill_info.Get(furniture.poolid);
         lv.text = (lv_cfg == null) ? "" : lv_cfg.level.ToString();
-        stylish.text = item.stylish.ToString();
-        infoLabel.text = Singleton<HomeManager>.Instance.GetFurnitureDesByFunction(item.function);
-        desc.text = item.home_level == 0 ? "" : string.Format(
+        stylish.text = furniture.stylish.ToString();
+        infoLabel.text = Singleton<HomeManager>.Instance.GetFurnitureDesByFunction(furniture.function);
+        desc.text = furniture.home_level == 0 ? "" : string.Format(
             Locale.TextManager.GetText_S(Locale.TextDef.furniture_function_desc4),
-            item.home_level);
+            furniture.home_level);
     }
 
     /// <summary>
@@ -182,13 +182,13 @@ public class PresentFurniPanel : UIScene
             return;
         var numLabel = tran.Find("num").GetComponent<UILabel>();
 
-        int num = 0;
-        int.TryParse(numLabel.text, out num);
-        num -= msg.m_num;
+        int remaining = 0;
+        int.TryParse(numLabel.text, out remaining);
+        remaining -= msg.m_num;
 
         var info = Singleton<Goods.BackpackInfoManager>.Instance.GetGoodsByID(Goods.ContainerType.Item_Location_Furniture, msg.m_itemID);
 
-        if (num <= 0)
+        if (remaining <= 0)
         {
             if (currentItem == tran.gameObject)
                 currentItem = null;
@@ -208,7 +208,7 @@ public class PresentFurniPanel : UIScene
         }
         else
         {
-            numLabel.text = num.ToString();
+            numLabel.text = remaining.ToString();
         }
     }
 
