@@ -254,8 +254,7 @@ public class PathHintMgr : MonoBehaviour
 			Vector2 konglongqiV2;
 			float konglongqiAngle;
 
-			Vector2 vector1 = (curPos - curNode.pos);
-			konglongqiV1 = vector1.normalized;
+			konglongqiV1 = (curPos - curNode.pos).normalized;
 			konglongqiV2 = (curPos - nextNode.pos).normalized;
 			konglongqiAngle = (Mathf.Acos(Vector2.Dot(konglongqiV1, konglongqiV2)) * 57.29578f);
 			// An angle over 90 between the directions to the current node and the next node means
