@@ -86,6 +86,6 @@ public class NeverStop : MonoBehaviour
     {
         gotExp = value;
         expGotLabel.text = value.ToString();
-        expProcessbar.value = (float)gotExp / (float)todayMaxExp;
+        expProcessbar.value = (float)gotExp / todayMaxExp;
     }
 }

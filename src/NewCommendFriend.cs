@@ -43,7 +43,7 @@ public class NewCommendFriend : MonoBehaviour
             UISprite headIcon = transform.FindChild("headIcon").GetComponent<UISprite>();
             if (headIcon != null)
             {
-                PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, (int)info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, headIcon);
+                PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, headIcon);
                 // A role with m_code 0 is drawn with a gray head.
                 headIcon.color = info.m_base.m_code != 0 ? Color.white : Color.gray;
             }
@@ -66,7 +66,7 @@ public class NewCommendFriend : MonoBehaviour
             UISprite careerSpr = transform.Find("detail/career").GetComponent<UISprite>();
             if (careerSpr != null)
             {
-                careerSpr.spriteName = PlayerCareer.GetCareerIcon((int)info.m_base.m_simple.m_career, true);
+                careerSpr.spriteName = PlayerCareer.GetCareerIcon(info.m_base.m_simple.m_career, true);
             }
 
             //性别icon

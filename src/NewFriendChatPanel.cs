@@ -566,7 +566,7 @@ public class NewFriendChatPanel : UIScene
 					Friend2InfoSimple cur = FriendsManager.Instance.friendListInfo.m_listInfo[i].m_base.m_simple;
 					if (id == cur.m_id)
 					{
-						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, ((int)cur.m_career), cur.m_head,
+						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, cur.m_career, cur.m_head,
 							tran.Find("headBg/headIcon").GetComponent<UISprite>());
 
 						tran.Find("headBg/lv").GetComponent<UILabel>().text = cur.m_level.ToString();
@@ -582,7 +582,7 @@ public class NewFriendChatPanel : UIScene
 					Friend2InfoSimple cur = FriendsManager.Instance.tempFriendListInfo.m_listInfo[i].m_simple;
 					if (id == cur.m_id)
 					{
-						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, ((int)cur.m_career), cur.m_head,
+						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, cur.m_career, cur.m_head,
 							tran.Find("headBg/headIcon").GetComponent<UISprite>());
 
 						tran.Find("headBg/lv").GetComponent<UILabel>().text = cur.m_level.ToString();
@@ -598,7 +598,7 @@ public class NewFriendChatPanel : UIScene
 					Friend2InfoCross cur = FriendsManager.Instance.crossFriendListInfo[i];
 					if (id == cur.m_id)
 					{
-						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, ((int)cur.m_career), cur.m_head,
+						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, cur.m_career, cur.m_head,
 							tran.Find("headBg/headIcon").GetComponent<UISprite>());
 						
 						tran.Find("headBg/lv").GetComponent<UILabel>().text = cur.m_level.ToString();

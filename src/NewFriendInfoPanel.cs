@@ -189,7 +189,7 @@ class NewFriendInfoPanel : UIScene
 			// 设置头像
 			
 			if (icon != null) {
-				PlayerCareer.SetHeadIcon (m_data.m_base.m_simple.m_race, (int)m_data.m_base.m_simple.m_sex, (int)m_data.m_base.m_simple.m_career, m_data.m_base.m_simple.m_head, icon);
+				PlayerCareer.SetHeadIcon (m_data.m_base.m_simple.m_race, m_data.m_base.m_simple.m_sex, m_data.m_base.m_simple.m_career, m_data.m_base.m_simple.m_head, icon);
 				if(icon.atlas != null)
 				{
 					UISpriteData data = icon.atlas.GetSprite(icon.spriteName);

@@ -63,7 +63,7 @@ public class NewFriendsListComponent : MonoBehaviour
 			UISprite headIcon = base.transform.FindChild("headIcon").GetComponent<UISprite>();
 			if (headIcon != null)
 			{
-				PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, (int)info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, headIcon);
+				PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, headIcon);
 				// A nonzero m_code is read as online: online friends get a white portrait, offline
 				// ones grey. The online label below uses the same test.
 				headIcon.color = ((info.m_base.m_code != 0uL) ? Color.white : Color.gray);
@@ -83,7 +83,7 @@ public class NewFriendsListComponent : MonoBehaviour
 			UISprite careerSprite = base.transform.Find("detail/career").GetComponent<UISprite>();
 			if (careerSprite != null)
 			{
-				careerSprite.spriteName = PlayerCareer.GetCareerIcon((int)info.m_base.m_simple.m_career, true);
+				careerSprite.spriteName = PlayerCareer.GetCareerIcon(info.m_base.m_simple.m_career, true);
 			}
 			GameObject serverLabelObject = base.transform.Find("detail/ServerLabel").gameObject;
 			GameObject selectServerLabelObject = base.transform.Find("select/ServerLabel").gameObject;
@@ -98,7 +98,7 @@ public class NewFriendsListComponent : MonoBehaviour
 			UILabel selectOnlineLabel = base.transform.Find("select/onlineLabel").GetComponent<UILabel>();
 			// m_timeLastOnline is a count of seconds after GameTime.beginAt. For example, 3600
 			// gives one hour after that base time.
-			DateTime lastOnLine = GameTime.beginAt.AddSeconds((double)info.m_base.m_timeLastOnline);
+			DateTime lastOnLine = GameTime.beginAt.AddSeconds(info.m_base.m_timeLastOnline);
 			onlineLabel.text = ((info.m_base.m_code != 0uL) ? Locale.TextManager.GetText_S(Locale.TextDef.guild_lobby_online) : FriendsManager.GetLastOnlineTip(lastOnLine));
 			// The online state is hidden for the block list, on both the row and its selected
 			// copy.
@@ -229,7 +229,7 @@ public class NewFriendsListComponent : MonoBehaviour
 			UISprite headIcon = base.transform.FindChild("headIcon").GetComponent<UISprite>();
 			if (headIcon != null)
 			{
-				PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, headIcon);
+				PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, headIcon);
 				// Cross-server rows use m_whereis instead of m_code for the online test; zero
 				// means offline.
 				headIcon.color = ((info.m_whereis != 0) ? Color.white : Color.gray);
@@ -249,7 +249,7 @@ public class NewFriendsListComponent : MonoBehaviour
 			UISprite careerSprite = base.transform.Find("detail/career").GetComponent<UISprite>();
 			if (careerSprite != null)
 			{
-				careerSprite.spriteName = PlayerCareer.GetCareerIcon((int)info.m_career, true);
+				careerSprite.spriteName = PlayerCareer.GetCareerIcon(info.m_career, true);
 			}
 			UISprite sexSprite = base.transform.Find("detail/sex").GetComponent<UISprite>();
 			if (sexSprite)

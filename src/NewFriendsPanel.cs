@@ -553,9 +553,9 @@ public class NewFriendsPanel : MaximizeBasePanel
             return;
         }
         this.chat.InitChatGrid2((info == null) ? 0uL : info.m_base.m_simple.m_id);
-        PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, (int)info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, this.currentChatHeadIcon);
+        PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, this.currentChatHeadIcon);
         this.currentChatName.text = info.m_base.m_simple.m_name;
-        this.currentChatCareer.spriteName = PlayerCareer.GetCareerIcon((int)info.m_base.m_simple.m_career, true);
+        this.currentChatCareer.spriteName = PlayerCareer.GetCareerIcon(info.m_base.m_simple.m_career, true);
         this.currentChatServerLabel.gameObject.SetActive(false);
         this.currentChatSex.spriteName = PlayerCareer.GetSexIcon(info.m_base.m_simple.m_sex);
         this.currentChatLv.text = info.m_base.m_simple.m_level.ToString();
@@ -649,10 +649,10 @@ public class NewFriendsPanel : MaximizeBasePanel
         }
         NewFriendsPanel.currentChatID = info.m_id;
         this.chat.InitChatGrid2((info == null) ? 0uL : info.m_id);
-        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, this.currentChatHeadIcon);
+        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, this.currentChatHeadIcon);
         this.currentChatGift.SetActive(type != TFriendType.EFriendType_Server && type != TFriendType.EFriendType_Black);
         this.currentChatName.text = info.m_name;
-        this.currentChatCareer.spriteName = PlayerCareer.GetCareerIcon((int)info.m_career, true);
+        this.currentChatCareer.spriteName = PlayerCareer.GetCareerIcon(info.m_career, true);
         this.currentChatServerLabel.gameObject.SetActive(true);
         this.currentChatServerLabel.text = info.m_server.ToString();
         this.currentChatSex.spriteName = PlayerCareer.GetSexIcon(info.m_sex);

@@ -87,7 +87,7 @@ public class NewMarriageManager : Singleton<NewMarriageManager>
     /// <summary>True when the role is the local player's spouse.</summary>
     public bool IsMyCouple(ulong roleId)
     {
-        return IsMarried() && (ulong)marrigaeInfo.m_id == roleId;
+        return IsMarried() && marrigaeInfo.m_id == roleId;
     }
 
     #region ring

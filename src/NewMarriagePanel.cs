@@ -710,7 +710,7 @@ public class NewMarriagePanel : UIScene
         UpdateRingProps(cfgRing);
         UpdateRingCost(cfgRing);
         UpdateRingModel(cfgRing);
-        UpdateRingProgress((int)ringInfo.m_expNew, cfgRing);
+        UpdateRingProgress(ringInfo.m_expNew, cfgRing);
     }
 
     private void InitRingPos()
@@ -781,7 +781,7 @@ public class NewMarriagePanel : UIScene
         UpdateRingProps(cfgRing);
         UpdateRingCost(cfgRing);
         UpdateRingModel(cfgRing);
-        UpdateRingProgress((int)ringInfo.m_expNew, cfgRing);
+        UpdateRingProgress(ringInfo.m_expNew, cfgRing);
 
         currentSkillMaxLevel.text = NewMarriageManager.Instance.GetRingTotalLevel() + TextManager.GetText_S(TextDef.level);
     }

@@ -601,7 +601,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
                 TeamMemberSnapshot info = team.m_members[i];
                 level.text = info.m_level.ToString();
               
-                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, icon);
+                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, icon);
                 NewFriendChatPanel.ChatInfoTrans tmpInfo = new NewFriendChatPanel.ChatInfoTrans(info.m_playerID, tran);
                 if (!list.Contains(tmpInfo))
                 {

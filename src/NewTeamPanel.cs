@@ -747,8 +747,8 @@ public class NewTeamPanel : MaximizeBasePanel
             for (int i = 0; i < mgr.myTeamInfo.m_infos.Count; i++)
             {
                 bool isAssist = mgr.IsAssit(mgr.myTeamInfo.m_infos[i].m_playerID, (ushort)map.id);
-                otherMap = Cfgmapsetting.Get((int) (mgr.myTeamInfo.m_infos[i].m_mapID));
-                otherGroup = Cfgmapsetting.Get((int) (mgr.myTeamInfo.m_infos[i].m_groupID));
+                otherMap = Cfgmapsetting.Get(mgr.myTeamInfo.m_infos[i].m_mapID);
+                otherGroup = Cfgmapsetting.Get(mgr.myTeamInfo.m_infos[i].m_groupID);
 
                 if (otherMap != null && otherMap.type != 0)
                 {
@@ -899,7 +899,7 @@ public class NewTeamPanel : MaximizeBasePanel
                 var button = o.GetComponent<UIButtonDefine>();
                 if (button != null)
                 {
-                    EventSound.play((int)button.type);
+                    EventSound.play(button.type);
                 }
 
                 NewTeamRecommendPanel.Open(0, 0);
@@ -1105,7 +1105,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
 
         string tipStr = "";
-        var mapCfg = Database.Cfgmapsetting.Get((int)info.m_mapID);
+        var mapCfg = Database.Cfgmapsetting.Get(info.m_mapID);
         bool isInTeamCopy = mapCfg != null && mapCfg.type != 0;
         // Members who are in a team copy (map type other than 0) or in a group get a single status
         // text, and the requirement checks are skipped for them.
@@ -1187,7 +1187,7 @@ public class NewTeamPanel : MaximizeBasePanel
                 if (item == null)
                     continue;
 
-                var itemCfg = Database.Cfgequipment.GetFromDict((int)item.m_equipID);
+                var itemCfg = Database.Cfgequipment.GetFromDict(item.m_equipID);
                 if (itemCfg == null)
                 {
                     continue;
@@ -1197,19 +1197,19 @@ public class NewTeamPanel : MaximizeBasePanel
                 // several items share a type, the last one in the list wins.
                 if (itemCfg.Type == 3)
                 {
-                    equipBody = (int)(itemCfg.ID);
+                    equipBody = itemCfg.ID;
                 }
 
                 if (itemCfg.Type == 0)
                 {
-                    equipWeapon = (int)(itemCfg.ID);
+                    equipWeapon = itemCfg.ID;
                 }
             }
         }
 
         PlayerSkinUI mModel = new PlayerSkinUI(info.m_race, info.m_sex, info.m_career,
-            (int) (info.m_head), (int) equipWeapon, (int) equipBody,
-            (int) info.m_wingLevel, UniScene.LayerUtils.UIRole, "");
+            info.m_head, equipWeapon, equipBody,
+            info.m_wingLevel, UniScene.LayerUtils.UIRole, "");
 
         if (hasHide)
             mModel.hideUIModel = true;

@@ -217,8 +217,8 @@ public class NewTeamRecommendPanel : UIScene
 
             UISprite icon = t.Find("head/icon").GetComponent<UISprite>();
             UISprite careerIcon = t.Find("careerIcon").GetComponent<UISprite>();
-            PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, icon);
-            careerIcon.spriteName = PlayerCareer.GetCareerIcon((int)info.m_career);
+            PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, icon);
+            careerIcon.spriteName = PlayerCareer.GetCareerIcon(info.m_career);
 
             t.Find("Name").GetComponent<UILabel>().text = info.m_playerName;
             t.Find("Power").GetComponent<UILabel>().text = String.Format(TextManager.GetText_S(TextDef.team_string_18), info.m_force);

@@ -75,7 +75,7 @@ public class NoticeLeaderPanel : UIScene
         noticeLabel = rootTransform.Find("notice").GetComponent<UILabel>();
         if (notice != null)
         {
-            map = Database.Cfgmapsetting.Get((int)notice.m_mapID);
+            map = Database.Cfgmapsetting.Get(notice.m_mapID);
             if (map != null)
             {
                 noticeLabel.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_48), notice.m_sendRoleName, map.show_name);
@@ -163,9 +163,9 @@ public class NoticeLeaderPanel : UIScene
             // message and aborts, and nothing is sent.
             for (int i = 0; i < mgr.myTeamInfo.m_infos.Count; i++)
             {
-                bool bAssit = mgr.IsAssit((ulong)mgr.myTeamInfo.m_infos[i].m_playerID, (ushort)map.id);
-                mapsetting = Cfgmapsetting.Get((int)mgr.myTeamInfo.m_infos[i].m_mapID);
-                mapGroup = Cfgmapsetting.Get((int)mgr.myTeamInfo.m_infos[i].m_groupID);
+                bool bAssit = mgr.IsAssit(mgr.myTeamInfo.m_infos[i].m_playerID, (ushort)map.id);
+                mapsetting = Cfgmapsetting.Get(mgr.myTeamInfo.m_infos[i].m_mapID);
+                mapGroup = Cfgmapsetting.Get(mgr.myTeamInfo.m_infos[i].m_groupID);
                 if (mapsetting != null && mapsetting.type != 0)
                 {
                     errorString = mgr.myTeamInfo.m_infos[i].m_playerName + Locale.TextManager.GetText_S(Locale.TextDef.team_string_13);

@@ -661,7 +661,7 @@ public class OtherHeadPanel : UIScene {
 
         // The bar colour cycles through the configured blood_colour list by bar count: with 3
         // colours, bar 4 reuses the first colour. An empty list makes this modulo divide by zero.
-        int index = (((int)count-1) % bloodColor.Length);
+        int index = ((count-1) % bloodColor.Length);
         m_bloodEffectSprite.gameObject.SetActive(true);
         m_bloodChangeBG.gameObject.SetActive(true);
         m_bloodNum.gameObject.SetActive(true);
@@ -669,7 +669,7 @@ public class OtherHeadPanel : UIScene {
         m_bloodChange.spriteName = string.Format("HP_Boss_{0}", bloodColor[index]);
         m_bloodEffectSprite.spriteName = string.Format("HP_Boss_{0}", bloodColor[index]);
         m_bloodEffectSprite.color = new Color(m_bloodChange.color.r / 2.0f, m_bloodChange.color.g / 2.0f, m_bloodChange.color.b / 2.0f);
-        m_bloodNum.SetStrContent(((int)count).ToString(), Color.white, (char)22);
+        m_bloodNum.SetStrContent(count.ToString(), Color.white, (char)22);
         // The background bar shows the colour of the next bar down, so depleting the top bar
         // reveals the one beneath it.
         index--;
@@ -840,7 +840,7 @@ public class OtherHeadPanel : UIScene {
             // The full duration in seconds is a base value plus a per-level step, in milliseconds.
             // The fill starts at remaining divided by total and tweens to 0 over the remaining
             // time.
-            double TotalTime = (buff.BuffDuration[0] + (double)buff.BuffDuration[1] * (double)(NowBuff.m_level - 1)) / 1000.0;
+            double TotalTime = (buff.BuffDuration[0] + (double)buff.BuffDuration[1] * (NowBuff.m_level - 1)) / 1000.0;
             float fRemainTime = (float)(node.m_remainTime / 1000.0);
             if (node.m_remainTime > 0)
             {
@@ -884,7 +884,7 @@ public class OtherHeadPanel : UIScene {
                 Buff NowBuff = m_character.buffCache.FindBuffByID(node.m_id);
                 if (NowBuff == null)
                     continue;
-                double TotalTime = (buff.BuffDuration[0] + (double)buff.BuffDuration[1] * (double)(NowBuff.m_level - 1)) / 1000.0;
+                double TotalTime = (buff.BuffDuration[0] + (double)buff.BuffDuration[1] * (NowBuff.m_level - 1)) / 1000.0;
                 float fRemainTime = (float)(node.m_remainTime / 1000.0);
                 if (node.m_remainTime > 0)
                 {

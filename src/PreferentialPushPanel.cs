@@ -475,12 +475,12 @@ public class PreferentialPushPanel : UIScene
                     if(tf.childCount > 0)
                     {
                         GoodGrid item = tf.GetChild(0).GetComponent<GoodGrid>();
-                        item.Set(cfg, (int)m_mallInfo.m_buyNumDefalut);
+                        item.Set(cfg, m_mallInfo.m_buyNumDefalut);
                         item.SetBind(false);
                     }
                     else
                     {
-                        GoodGrid item = GoodGrid.Create(cfg, (int)m_mallInfo.m_buyNumDefalut);
+                        GoodGrid item = GoodGrid.Create(cfg, m_mallInfo.m_buyNumDefalut);
                         item.SetBind(false);
                         item.gameObject.name = "Grid_" + i;
                         Transform itf = item.transform;

@@ -400,7 +400,7 @@ public class PresentPanel : UIScene {
     void InitFriend(Friend2InfoFormal info, Transform tran) {
         UISprite headIcon = tran.FindChild("headIcon").GetComponent<UISprite>();
         if (headIcon != null) {
-            PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, (int) info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, headIcon);
+            PlayerCareer.SetHeadIcon(info.m_base.m_simple.m_race, info.m_base.m_simple.m_sex, info.m_base.m_simple.m_career, info.m_base.m_simple.m_head, headIcon);
             headIcon.color = info.m_base.m_code != 0 ? Color.white : Color.gray;
         }
 
@@ -416,7 +416,7 @@ public class PresentPanel : UIScene {
 
         UISprite racePic = tran.Find("detail/Carrer").GetComponent<UISprite>();
         if (racePic != null) {
-            racePic.spriteName = PlayerCareer.GetCareerIcon((int) info.m_base.m_simple.m_career, true);
+            racePic.spriteName = PlayerCareer.GetCareerIcon(info.m_base.m_simple.m_career, true);
         }
 
         UISprite sexPic = tran.Find("detail/sex").GetComponent<UISprite>();

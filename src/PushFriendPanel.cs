@@ -131,7 +131,7 @@ public class PushFriendPanel : UIScene
                 row.SetActive(true);
                 row.name = friendInfo.m_simple.m_id.ToString();
                 UnityEngine.Transform trans = row.transform;
-                PlayerCareer.SetHeadIcon(friendInfo.m_simple.m_race, friendInfo.m_simple.m_sex, (int)friendInfo.m_simple.m_career, friendInfo.m_simple.m_head, trans.Find("headIcon").GetComponent<UISprite>());
+                PlayerCareer.SetHeadIcon(friendInfo.m_simple.m_race, friendInfo.m_simple.m_sex, friendInfo.m_simple.m_career, friendInfo.m_simple.m_head, trans.Find("headIcon").GetComponent<UISprite>());
                 // Rows are placed by hand 96 units apart, using a counter of rows built, so
                 // skipped null entries leave no gaps. For example, the third built row sits at y =
                 // -192.
@@ -141,7 +141,7 @@ public class PushFriendPanel : UIScene
                 trans.Find("Background").gameObject.SetActive((i % 2) == 0);
                 trans.Find("lv").GetComponent<UILabel>().text = friendInfo.m_simple.m_level.ToString();
                 trans.Find("detail/name").GetComponent<UILabel>().text = friendInfo.m_simple.m_name;
-                trans.Find("detail/career").GetComponent<UISprite>().spriteName = PlayerCareer.GetCareerIcon((int)friendInfo.m_simple.m_career, true);
+                trans.Find("detail/career").GetComponent<UISprite>().spriteName = PlayerCareer.GetCareerIcon(friendInfo.m_simple.m_career, true);
                 trans.Find("detail/fightValue").GetComponent<UILabel>().text = friendInfo.m_force.ToString();
                 trans.Find("detail/sex").GetComponent<UISprite>().spriteName = PlayerCareer.GetSexIcon(friendInfo.m_simple.m_sex);
                 GameObject btn = trans.Find("agreeBtn").gameObject;
@@ -209,11 +209,11 @@ public class PushFriendPanel : UIScene
                 row.name = lbsFriend.m_id.ToString();
                 UnityEngine.Transform trans = row.transform;
                 trans.localPosition = new UnityEngine.Vector3(0, -96 * rowCount);
-                PlayerCareer.SetHeadIcon(lbsFriend.m_race, lbsFriend.m_sex, (int)lbsFriend.m_career, lbsFriend.m_head, trans.Find("headIcon").GetComponent<UISprite>());
+                PlayerCareer.SetHeadIcon(lbsFriend.m_race, lbsFriend.m_sex, lbsFriend.m_career, lbsFriend.m_head, trans.Find("headIcon").GetComponent<UISprite>());
                 trans.Find("Background").gameObject.SetActive((rowCount % 2) == 0);
                 trans.Find("lv").GetComponent<UILabel>().text = lbsFriend.m_level.ToString();
                 trans.Find("detail/name").GetComponent<UILabel>().text = lbsFriend.m_name;
-                trans.Find("detail/career").GetComponent<UISprite>().spriteName = PlayerCareer.GetCareerIcon((int)lbsFriend.m_career, true);
+                trans.Find("detail/career").GetComponent<UISprite>().spriteName = PlayerCareer.GetCareerIcon(lbsFriend.m_career, true);
                 trans.Find("detail/fightValue").GetComponent<UILabel>().text = lbsFriend.m_maxForceAll.ToString();
                 trans.Find("detail/Distance").gameObject.SetActive(true);
                 // The distance is cast to int before formatting, so fractional parts are dropped.
