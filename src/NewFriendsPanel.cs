@@ -320,8 +320,7 @@ public class NewFriendsPanel : MaximizeBasePanel
     /// </summary>
     private void UpdateRedPoint(RedPointType type)
     {
-        RedPointType redPointType = type;
-        if (redPointType == RedPointType.Email)
+        if (type == RedPointType.Email)
         {
             this.emailRedPoint.localScale = ((!Singleton<RedPointManager>.Instance.GetRedPointState(new RedPointType[]
                 {
