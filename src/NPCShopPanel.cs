@@ -528,13 +528,13 @@ public class NPCShopPanel : UIScene
         PlayerInfo_Panel.PlayerInfoPanel playerInfoPanel = UIManager.Instance.FindUISceneByType<PlayerInfo_Panel.PlayerInfoPanel>(false);
         if (playerInfoPanel != null)
         {
-            U2GS_BuyItemAtShopIDRequest msg1 = new U2GS_BuyItemAtShopIDRequest();
-            msg1.m_itemid = m_curItem.m_itemid;
-            msg1.m_shopID = (ulong)Cfgglobalsetup.GetInt("nPC_Shop_ID");
+            U2GS_BuyItemAtShopIDRequest shopRequest = new U2GS_BuyItemAtShopIDRequest();
+            shopRequest.m_itemid = m_curItem.m_itemid;
+            shopRequest.m_shopID = (ulong)Cfgglobalsetup.GetInt("nPC_Shop_ID");
             // The count is sent as ushort; the cap keeps it within short range only when it comes
             // from the input box.
-            msg1.m_number = (ushort)m_curNum;
-            Network.Networker.Instance.SendMessage(msg1);
+            shopRequest.m_number = (ushort)m_curNum;
+            Network.Networker.Instance.SendMessage(shopRequest);
             EventSound.play(EventSound.TEvent.Buy, false);
             m_curNum = 1;
             

@@ -600,10 +600,10 @@ class NewFriendInfoPanel : UIScene
 	void OnCrossChat(GameObject go)
 	{
 		//关闭添加好友界面
-		NewFriendsPanel panel1 = Common.UIManager.Instance.FindUISceneByType<NewFriendsPanel> (false);
-		if (panel1 != null && panel1.AddFriendPanel != null)
+		NewFriendsPanel friendsPanel = Common.UIManager.Instance.FindUISceneByType<NewFriendsPanel> (false);
+		if (friendsPanel != null && friendsPanel.AddFriendPanel != null)
 		{
-			panel1.AddFriendPanel.SetActive (false);
+			friendsPanel.AddFriendPanel.SetActive (false);
 		}
 		OnClose ();
 
@@ -616,8 +616,8 @@ class NewFriendInfoPanel : UIScene
 			Transform trans = panel.crossFriendListGrid.transform.Find (m_Crossdata.m_id.ToString ());
 			if(trans == null)
 				return;
-			Transform image2 = trans == null ? null : trans.Find ("select");
-			GameObject image = image2 == null ? null : image2.gameObject;
+			Transform selectTrans = trans == null ? null : trans.Find ("select");
+			GameObject image = selectTrans == null ? null : selectTrans.gameObject;
 			panel.InitCurrentChatFriendInfo (m_Crossdata, image, m_type);
 			panel.friendToggle.SetValue (true);
 			ApplyFriendPanel apply = Common.UIManager.Instance.FindUISceneByType<ApplyFriendPanel> (false);
@@ -630,10 +630,10 @@ class NewFriendInfoPanel : UIScene
 	void OnChat(GameObject go)
 	{
 		//关闭添加好友界面
-		NewFriendsPanel panel1 = Common.UIManager.Instance.FindUISceneByType<NewFriendsPanel> (false);
-		if (panel1 != null && panel1.AddFriendPanel != null)
+		NewFriendsPanel friendsPanel = Common.UIManager.Instance.FindUISceneByType<NewFriendsPanel> (false);
+		if (friendsPanel != null && friendsPanel.AddFriendPanel != null)
 		{
-			panel1.AddFriendPanel.SetActive (false);
+			friendsPanel.AddFriendPanel.SetActive (false);
 		}
 
 		OnClose ();
@@ -669,8 +669,8 @@ class NewFriendInfoPanel : UIScene
 			if (trans == null) {
 				trans = panel.CreatTmpFriend (m_data);
 			}
-			Transform image2 = trans == null ? null : trans.Find ("select");
-			GameObject image = image2 == null ? null : image2.gameObject;
+			Transform selectTrans = trans == null ? null : trans.Find ("select");
+			GameObject image = selectTrans == null ? null : selectTrans.gameObject;
 			panel.InitCurrentChatFriendInfo (m_data, image, m_type);
 			panel.friendToggle.SetValue (true);
 			ApplyFriendPanel apply = Common.UIManager.Instance.FindUISceneByType<ApplyFriendPanel> (false);

@@ -178,16 +178,16 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		// the first or idle animation.
 		if (type == 1 || type == 2 || type == 3)
 		{
-			UniScene.SkinComponentsType skinComponentsType = (UniScene.SkinComponentsType)parm;
-			if (skinComponentsType == UniScene.SkinComponentsType.Body || skinComponentsType == UniScene.SkinComponentsType.Mount)
+			UniScene.SkinComponentsType changedPart = (UniScene.SkinComponentsType)parm;
+			if (changedPart == UniScene.SkinComponentsType.Body || changedPart == UniScene.SkinComponentsType.Mount)
 			{
-				Transform skin = this.skin.GetSkin(skinComponentsType);
-				if ((bool)skin)
+				Transform partSkin = this.skin.GetSkin(changedPart);
+				if ((bool)partSkin)
 				{
-					PelnoTra.RoleLoader.LoadNormalMaterial(skin);
+					PelnoTra.RoleLoader.LoadNormalMaterial(partSkin);
 				}
 			}
-			if (skinComponentsType == UniScene.SkinComponentsType.Body)
+			if (changedPart == UniScene.SkinComponentsType.Body)
 			{
 				this.skin.mainAnimationPlayer.cullingType = AnimationCullingType.AlwaysAnimate;
 				if (!string.IsNullOrEmpty(m_firstAnim))
@@ -209,8 +209,8 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		// makes this cast throw.
 		if (type != 4)
 		{
-			UniScene.SkinComponentsType skinComponentsType2 = (UniScene.SkinComponentsType)parm;
-			switch (skinComponentsType2)
+			UniScene.SkinComponentsType changedPart = (UniScene.SkinComponentsType)parm;
+			switch (changedPart)
 			{
 			case UniScene.SkinComponentsType.LeftHand:
 			case UniScene.SkinComponentsType.RightHand:
@@ -223,9 +223,9 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 				}
 				break;
 			case UniScene.SkinComponentsType.Head:
-				if (skin.HasSkinPath(skinComponentsType2) && skin.HasAnimationPlayer(skinComponentsType2))
+				if (skin.HasSkinPath(changedPart) && skin.HasAnimationPlayer(changedPart))
 				{
-					skin.GetAnimationPlayer(skinComponentsType2).Play("head_idle", WrapMode.Loop);
+					skin.GetAnimationPlayer(changedPart).Play("head_idle", WrapMode.Loop);
 				}
 				break;
 			case UniScene.SkinComponentsType.Wing:
@@ -233,13 +233,13 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 			case UniScene.SkinComponentsType.Hit:
 			case UniScene.SkinComponentsType.LeftFoot:
 			case UniScene.SkinComponentsType.RightFoot:
-				if (skin.HasSkinPath(skinComponentsType2) && skin.HasAnimationPlayer(skinComponentsType2))
+				if (skin.HasSkinPath(changedPart) && skin.HasAnimationPlayer(changedPart))
 				{
-					skin.GetAnimationPlayer(skinComponentsType2).Play("idle", WrapMode.Loop);
+					skin.GetAnimationPlayer(changedPart).Play("idle", WrapMode.Loop);
 				}
 				break;
 			case UniScene.SkinComponentsType.Mount:
-				if (skin.HasSkinPath(skinComponentsType2) && skin.HasAnimationPlayer(skinComponentsType2))
+				if (skin.HasSkinPath(changedPart) && skin.HasAnimationPlayer(changedPart))
 				{
 					Database.Cfgpet cfgpet = Database.Cfgpet.Get(skin.equipDataForEntity._mount);
 					if (cfgpet == null)
@@ -549,16 +549,16 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		if (skin != null && skin.root != null)
 		{
 			// The hit slot is looked for on the mount first, then the body, then the root.
-			Transform skin = this.skin.GetSkin(UniScene.SkinComponentsType.Mount);
-			if (skin == null)
+			Transform slotRoot = this.skin.GetSkin(UniScene.SkinComponentsType.Mount);
+			if (slotRoot == null)
 			{
-				skin = this.skin.GetSkin(UniScene.SkinComponentsType.Body);
+				slotRoot = this.skin.GetSkin(UniScene.SkinComponentsType.Body);
 			}
-			if (skin == null)
+			if (slotRoot == null)
 			{
-				skin = this.skin.root;
+				slotRoot = this.skin.root;
 			}
-			Transform hitSlot = UniScene.SlotTool.FindSlotTransform(skin, "slot_hit");
+			Transform hitSlot = UniScene.SlotTool.FindSlotTransform(slotRoot, "slot_hit");
 			if (hitSlot != null)
 			{
 				SetShadowVFXClient(hitSlot);
