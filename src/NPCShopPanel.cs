@@ -386,19 +386,19 @@ public class NPCShopPanel : UIScene
         if (info == null)
             return;
         m_curItem = info;
-        Cfgitem item = Cfgitem.GetFromDict(info.m_itemid);
+        Cfgitem itemCfg = Cfgitem.GetFromDict(info.m_itemid);
         Database.Cfgequipment equip = Database.Cfgequipment.GetFromDict(info.m_itemid);
         Color color = Goods.GoodsValue.GetColor(info.m_quality);
-        if (item != null)
+        if (itemCfg != null)
         {
-            UIResourPath.SetAllIcon(ResourceType.Item, m_itemPic, item.iconPath.ToString());
-            m_itemName.text = item.name;
-            itemMaxCount = item.maxAmount;
-            WordwrapUtil.WrappedUILabel(m_itemDescribe, item.desc);
+            UIResourPath.SetAllIcon(ResourceType.Item, m_itemPic, itemCfg.iconPath.ToString());
+            m_itemName.text = itemCfg.name;
+            itemMaxCount = itemCfg.maxAmount;
+            WordwrapUtil.WrappedUILabel(m_itemDescribe, itemCfg.desc);
             // Quantity limits come only from item config. Equipment is limited to one per purchase
             // below.
             SetMaxNum(itemMaxCount, m_curItem.m_type, m_curItem.m_value);
-            m_type.text = Goods.GoodsValue.GetItemType(item.itemType);
+            m_type.text = Goods.GoodsValue.GetItemType(itemCfg.itemType);
         }
         else if (equip != null)
         {

@@ -981,8 +981,8 @@ public class NewTeamManager : Singleton<NewTeamManager>
             // The confirm button sends the leave-team-to-copy op with the map ID as its target.
             RequestTeamOp((byte)TEAM_OP.TEAM_OP_LEAVE_TEAM_TO_COPY, mapID);
         };
-        string str = TextManager.GetText_S(TextDef.team_string_09);
-        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, str, button1, button2, 0, MsgPriority.Low, true, true);
+        string message = TextManager.GetText_S(TextDef.team_string_09);
+        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, message, button1, button2, 0, MsgPriority.Low, true, true);
     }
 
     /// <summary>

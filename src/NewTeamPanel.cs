@@ -1183,11 +1183,11 @@ public class NewTeamPanel : MaximizeBasePanel
         {
             for (int i = 0; i < equipList.Count; ++i)
             {
-                var item = equipList[i];
-                if (item == null)
+                var equip = equipList[i];
+                if (equip == null)
                     continue;
 
-                var itemCfg = Database.Cfgequipment.GetFromDict(item.m_equipID);
+                var itemCfg = Database.Cfgequipment.GetFromDict(equip.m_equipID);
                 if (itemCfg == null)
                 {
                     continue;
@@ -1438,12 +1438,12 @@ public class NewTeamPanel : MaximizeBasePanel
     {
         int type = (int) TeamCopyType.UndergroundDate;
 
-        var list = Singleton<DateUndergroundManager>.Instance.AppointmentDateInfos;
-        for (int i = 0; i < list.Count; i++)
+        var appointments = Singleton<DateUndergroundManager>.Instance.AppointmentDateInfos;
+        for (int i = 0; i < appointments.Count; i++)
         {
             // Returns at the first appointment above the player's level, so every later date
             // appointment is skipped as well. This relies on the list being ordered by level.
-            var mapid = list[i].cfg.mapid;
+            var mapid = appointments[i].cfg.mapid;
             var map = Database.Cfgmapsetting.Get(mapid);
 
             if (map.playerEnter_MinLevel > level)

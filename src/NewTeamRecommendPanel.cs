@@ -140,31 +140,31 @@ public class NewTeamRecommendPanel : UIScene
     /// Clicking the tab that is already active does nothing, so repeated clicks do not resend
     /// requests.
     /// </summary>
-    void ClickRequestRoleList(GameObject obj)
+    void ClickRequestRoleList(GameObject tabBtn)
     {
         int index = requestType;
-        if (obj == nearBtn)
+        if (tabBtn == nearBtn)
         {
             if (requestType != (int)DirectionType.Near)
             {
                 requestType = (int)DirectionType.Near;
             }
         }
-        else if (obj == recommendBtn)
+        else if (tabBtn == recommendBtn)
         {
             if (requestType != (int)DirectionType.Recommend)
             {
                 requestType = (int)DirectionType.Recommend;
             }
         }
-        else if (obj == friendBtn)
+        else if (tabBtn == friendBtn)
         {
             if (requestType != (int)DirectionType.Friend)
             {
                 requestType = (int)DirectionType.Friend;
             }
         }
-        else if (obj == guildBtn)
+        else if (tabBtn == guildBtn)
         {
             if (requestType != (int)DirectionType.Guild)
             {

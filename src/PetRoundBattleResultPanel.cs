@@ -273,9 +273,9 @@ public class PetRoundBattleResultPanel : UIScene
 						if (i < itemParent.childCount)
 						{
 							// 载入item
-							var item = result.m_itemList[i];
+							var prize = result.m_itemList[i];
 
-							LoadPrizeItem(itemParent.GetChild(i), item.m_id,item.m_num);
+							LoadPrizeItem(itemParent.GetChild(i), prize.m_id,prize.m_num);
 						}
 				
 					}

@@ -474,21 +474,21 @@ public class PreferentialPushPanel : UIScene
                 {
                     if(tf.childCount > 0)
                     {
-                        GoodGrid item = tf.GetChild(0).GetComponent<GoodGrid>();
-                        item.Set(cfg, m_mallInfo.m_buyNumDefalut);
-                        item.SetBind(false);
+                        GoodGrid goodGrid = tf.GetChild(0).GetComponent<GoodGrid>();
+                        goodGrid.Set(cfg, m_mallInfo.m_buyNumDefalut);
+                        goodGrid.SetBind(false);
                     }
                     else
                     {
-                        GoodGrid item = GoodGrid.Create(cfg, m_mallInfo.m_buyNumDefalut);
-                        item.SetBind(false);
-                        item.gameObject.name = "Grid_" + i;
-                        Transform itf = item.transform;
+                        GoodGrid goodGrid = GoodGrid.Create(cfg, m_mallInfo.m_buyNumDefalut);
+                        goodGrid.SetBind(false);
+                        goodGrid.gameObject.name = "Grid_" + i;
+                        Transform itf = goodGrid.transform;
                         itf.parent = tf;
                         itf.localPosition = Vector3.zero;
                         itf.localRotation = Quaternion.identity;
                         itf.localScale = Vector3.one;
-                        item.gameObject.layer = grid.gameObject.layer;
+                        goodGrid.gameObject.layer = grid.gameObject.layer;
                     }
                 }
 
@@ -573,21 +573,21 @@ public class PreferentialPushPanel : UIScene
                 {
                     if(tf.childCount > 0)
                     {
-                        GoodGrid item = tf.GetChild(0).GetComponent<GoodGrid>();
-                        item.Set(cfg, prop.m_itemNum);
-                        item.SetBind(prop.m_isBind);
+                        GoodGrid goodGrid = tf.GetChild(0).GetComponent<GoodGrid>();
+                        goodGrid.Set(cfg, prop.m_itemNum);
+                        goodGrid.SetBind(prop.m_isBind);
                     }
                     else
                     {
-                        GoodGrid item = GoodGrid.Create(cfg, prop.m_itemNum);
-                        item.SetBind(prop.m_isBind);
-                        item.gameObject.name = "Grid_" + i;
-                        Transform itf = item.transform;
+                        GoodGrid goodGrid = GoodGrid.Create(cfg, prop.m_itemNum);
+                        goodGrid.SetBind(prop.m_isBind);
+                        goodGrid.gameObject.name = "Grid_" + i;
+                        Transform itf = goodGrid.transform;
                         itf.parent = tf;
                         itf.localPosition = Vector3.zero;
                         itf.localRotation = Quaternion.identity;
                         itf.localScale = Vector3.one;
-                        item.gameObject.layer = grid.gameObject.layer;
+                        goodGrid.gameObject.layer = grid.gameObject.layer;
                     }
                 }
 
@@ -694,10 +694,10 @@ public class PreferentialPushPanel : UIScene
             string item_desc = "";
             TPropsInfo prop = null;
             m_data.m_props.TryGetValue(d.item, out prop);
-            Database.Cfgitem item = (prop == null) ? null : Database.Cfgitem.GetFromDict(prop.m_itemid);
-            if (item != null)
+            Database.Cfgitem itemCfg = (prop == null) ? null : Database.Cfgitem.GetFromDict(prop.m_itemid);
+            if (itemCfg != null)
             {
-                item_desc = string.Format("[{0}]{1}x{2}[-]", Goods.GoodsValue.GetRGBColor(item.quality), item.name, prop.m_itemNum);
+                item_desc = string.Format("[{0}]{1}x{2}[-]", Goods.GoodsValue.GetRGBColor(itemCfg.quality), itemCfg.name, prop.m_itemNum);
             }
 
             string msg = Singleton<TextManager>.Instance.GetText(TextDef.promotion_item);
