@@ -287,26 +287,26 @@ public class PhotoSelectPanel:UIScene
         }
     }
 
-    private void ClickTexture(GameObject obj)
+    private void ClickTexture(GameObject textureObj)
     {
         // An object that matches no slot keeps index 0, yet clears all three selection frames.
         int index = 0;
-        if (obj == textureObj1)
+        if (textureObj == textureObj1)
         {
             index = 0;
         }
-        else if (obj == textureObj2)
+        else if (textureObj == textureObj2)
         {
             index = 1;
         }
-        else if (obj == textureObj3)
+        else if (textureObj == textureObj3)
         {
             index = 2;
         }
-        textureSelect1.SetActive(obj== textureObj1);
-        textureSelect2.SetActive(obj == textureObj2);
-        textureSelect3.SetActive(obj == textureObj3);
-        currentClickTexture = obj;
+        textureSelect1.SetActive(textureObj== textureObj1);
+        textureSelect2.SetActive(textureObj == textureObj2);
+        textureSelect3.SetActive(textureObj == textureObj3);
+        currentClickTexture = textureObj;
         currentAddTexture = currentClickTexture.GetComponent<UITexture>();
         // Only a slot that already shows a photo is sent to EditFace, using that slot's checksum.
         if (currentAddTexture != null && currentAddTexture.mainTexture != null)
@@ -325,14 +325,14 @@ public class PhotoSelectPanel:UIScene
 
 
     }
-    private void ClickAdd(GameObject obj)
+    private void ClickAdd(GameObject addBtn)
     {
         UITexture addTexture=null;
-        if (obj == textureAdd1)
+        if (addBtn == textureAdd1)
         {
             addTexture = texture1;
         }
-        else if (obj == textureAdd2)
+        else if (addBtn == textureAdd2)
         {
             addTexture = texture2;
         }
@@ -352,7 +352,7 @@ public class PhotoSelectPanel:UIScene
             string confirmName = Locale.TextManager.GetText_S(Locale.TextDef.C_4);
             CommonHelper.UIHelps.ShowConfirmMessageBox(ref btnI_Confirm, confirmName, (_go) =>
             {
-                CreatPicChoose(addTexture,obj, false);
+                CreatPicChoose(addTexture,addBtn, false);
             }, ref btnI_Cancel, Locale.TextManager.GetText_S(Locale.TextDef.D_4), (_go) =>
             {
             });
@@ -360,24 +360,24 @@ public class PhotoSelectPanel:UIScene
         }
         else
         {
-            CreatPicChoose(addTexture,obj);
+            CreatPicChoose(addTexture,addBtn);
         }
         
     }
 
-    private void CreatPicChoose(UITexture texture ,GameObject obj=null,bool showCamera = true)
+    private void CreatPicChoose(UITexture texture ,GameObject addBtn=null,bool showCamera = true)
     {
-        // selectIndex is left unchanged when obj matches no add button, so it keeps the previous
+        // selectIndex is left unchanged when addBtn matches no add button, so it keeps the previous
         // choice.
-        if (obj == textureAdd1)
+        if (addBtn == textureAdd1)
         {
             selectIndex = 0;
         }
-        else if (obj == textureAdd2)
+        else if (addBtn == textureAdd2)
         {
             selectIndex = 1;
         }
-        else if (obj == textureAdd3)
+        else if (addBtn == textureAdd3)
         {
             selectIndex = 2;
         }
