@@ -384,7 +384,7 @@ public class PhotoSelectPanel:UIScene
 
         // The 256 by 256 size matches m_textureWidth and m_textureHight, which must agree with the
         // avatar size.
-        PlatformHelper.DevicesOperator.ShowPhotoChooseDialog(256, 256, selectIndex, 75, showCamera);
+        PlatformHelper.DevicesOperator.ShowPhotoChooseDialog(m_textureWidth, m_textureHight, selectIndex, 75, showCamera);
 
     }
 
