@@ -340,14 +340,14 @@ public class NewMarriagePanel : UIScene
     /// <summary>
     /// 技能升级按钮点击事件
     /// </summary>
-    /// <param name="obj"></param>
-    private void ClickSkillUp(GameObject obj)
+    /// <param name="upBtn"></param>
+    private void ClickSkillUp(GameObject upBtn)
     {
         if (currentSelectSkill == null)
             return;
 
         // Only buttons carrying UIButtonDefine play click sounds.
-        bool isEffect = obj.GetComponent<UIButtonDefine>() != null;
+        bool isEffect = upBtn.GetComponent<UIButtonDefine>() != null;
 
         float temp = 0;
         // The cost check uses the intimacy of the config matching the skill's current exp.
@@ -363,7 +363,7 @@ public class NewMarriagePanel : UIScene
         }
 
         // The single button spends one step's intimacy; one-key sends all current closeness.
-        if (obj == skillUpOneTimeBtn)
+        if (upBtn == skillUpOneTimeBtn)
         {
             NewMarriageManager.Instance.RequestSkillUp((uint)skillCfg.intimacy, (uint)skillCfg.group);
         }
@@ -466,7 +466,7 @@ public class NewMarriagePanel : UIScene
     /// <summary>
     /// 点击技能按钮
     /// </summary>
-    /// <param name="obj"></param>
+    /// <param name="skillBtn"></param>
     private void ClickSkillBtn(GameObject skillBtn)
     {
         // Reclicking the selected button does nothing, so the highlight is not toggled off.
@@ -1044,21 +1044,21 @@ public class NewMarriagePanel : UIScene
         }
     }
 
-    private void ClickItem(GameObject obj)
+    private void ClickItem(GameObject itemIcon)
     {
-        Cfgitem cfgItem = UICustomDataHolder.Get(obj).data as Cfgitem;
+        Cfgitem cfgItem = UICustomDataHolder.Get(itemIcon).data as Cfgitem;
 
         if (cfgItem != null)
         {
-            BaseTips.Instance.TipsPanelShow(cfgItem.id, obj, true, null, null, null, true);
+            BaseTips.Instance.TipsPanelShow(cfgItem.id, itemIcon, true, null, null, null, true);
         }
     }
 
-    private void ClickRingUpStar(GameObject obj)
+    private void ClickRingUpStar(GameObject upBtn)
     {
         if (ringInfo == null)
             return;
-        bool isEffect = obj.GetComponent<UIButtonDefine>() != null;
+        bool isEffect = upBtn.GetComponent<UIButtonDefine>() != null;
         Cfgweddingring cfgRing = NewMarriageManager.Instance.GetRingCfg(ringInfo.m_topNew, ringInfo.m_lvNew);
         if (cfgRing == null)
             return;
@@ -1073,7 +1073,7 @@ public class NewMarriagePanel : UIScene
             return;
         }
 
-        if (obj == ringOneTimeBtn)
+        if (upBtn == ringOneTimeBtn)
         {
             NewMarriageManager.Instance.RequestRingUp((uint)cfgRing.intimacy);
         }
@@ -1088,12 +1088,12 @@ public class NewMarriagePanel : UIScene
         }
     }
 
-    private void ClickRingUpStage(GameObject obj)
+    private void ClickRingUpStage(GameObject upBtn)
     {
         if (ringInfo == null)
             return;
 
-        bool isEffect = obj.GetComponent<UIButtonDefine>() != null;
+        bool isEffect = upBtn.GetComponent<UIButtonDefine>() != null;
         Cfgweddingring cfgRing = NewMarriageManager.Instance.GetRingCfg(ringInfo.m_topNew, ringInfo.m_lvNew);
         if (cfgRing == null)
             return;

@@ -636,9 +636,9 @@ public class NewTeamHallPanel : MaximizeBasePanel
         }
     }
 
-    private void ClickJoin(GameObject obj)
+    private void ClickJoin(GameObject joinBtn)
     {
-        TeamSnapshot info = UICustomDataHolder.Get(obj).data as TeamSnapshot;
+        TeamSnapshot info = UICustomDataHolder.Get(joinBtn).data as TeamSnapshot;
         if (info == null)
         {
             return;
@@ -1136,9 +1136,9 @@ public class NewTeamHallPanel : MaximizeBasePanel
     }
 
     #endregion
-    private void ClickCopyTittle(GameObject obj)
+    private void ClickCopyTittle(GameObject tittleObj)
     {
-        TeamCopyInfo tci = UICustomDataHolder.Get(obj).data as TeamCopyInfo;
+        TeamCopyInfo tci = UICustomDataHolder.Get(tittleObj).data as TeamCopyInfo;
         if (tci == null)
         {
             return;
@@ -1147,7 +1147,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
         // Folding hides or shows every non-title row whose copyType matches the title's type. The
         // arrow points down (180°) while the section is shown.
         ShowCopy(tci, !tci.isShow);
-        obj.transform.FindChild("arrow").localEulerAngles = tci.isShow ? new Vector3(0f, 0f, 180f) : new Vector3(0f, 0f, 0f);
+        tittleObj.transform.FindChild("arrow").localEulerAngles = tci.isShow ? new Vector3(0f, 0f, 180f) : new Vector3(0f, 0f, 0f);
         tci.isShow = !tci.isShow;
     }
 
@@ -1165,7 +1165,7 @@ public class NewTeamHallPanel : MaximizeBasePanel
     }
 
     private GameObject currentClickCopy;  //真正的副本选项
-    private void ClickCopy(GameObject obj)
+    private void ClickCopy(GameObject copyObj)
     {
         // Clicks are ignored while a team-list request is still pending, so the flag state and the
         // lists cannot drift apart mid-request.
@@ -1175,11 +1175,11 @@ public class NewTeamHallPanel : MaximizeBasePanel
         }
         ShowLoading(true); //选择副本，就出现loading界面
 
-        currentClickCopy = obj;
-        GameObject flag = obj.transform.Find("flag").gameObject;
+        currentClickCopy = copyObj;
+        GameObject flag = copyObj.transform.Find("flag").gameObject;
         bool flagState = flag.activeSelf;
 
-        TeamCopyInfo info = UICustomDataHolder.Get(obj).data as TeamCopyInfo;
+        TeamCopyInfo info = UICustomDataHolder.Get(copyObj).data as TeamCopyInfo;
         if (info == null)
         {
             return;

@@ -537,7 +537,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
     }
 
-    void ClickRecruit(GameObject obj)
+    void ClickRecruit(GameObject recruitBtn)
     {
         if (Singleton<NewTeamManager>.Instance.myTeamInfo.m_base.m_copyMapID == 0)
         {
@@ -546,7 +546,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
 
         //guild
-        if (obj == recruitToGuild)
+        if (recruitBtn == recruitToGuild)
         {
             if (Singleton<GuildManager>.Instance.guildID <= 0)
             {
@@ -564,7 +564,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
 
             //world
-        else if (obj == recruitToSys)
+        else if (recruitBtn == recruitToSys)
         {
             mgr.sysRecruitStartTime = Time.time;
             recruitToSys.GetComponent<UISprite>().color = Color.grey;
@@ -1618,9 +1618,9 @@ public class NewTeamPanel : MaximizeBasePanel
     }
 
     //点击副本类型
-    void ClickCopyTittle(GameObject obj)
+    void ClickCopyTittle(GameObject tittleObj)
     {
-        TeamCopyInfo tci = UICustomDataHolder.Get(obj).data as TeamCopyInfo;
+        TeamCopyInfo tci = UICustomDataHolder.Get(tittleObj).data as TeamCopyInfo;
         if (tci == null)
         {
             return;
@@ -1669,9 +1669,9 @@ public class NewTeamPanel : MaximizeBasePanel
         }
     }
 
-    void ClickCopy(GameObject obj)
+    void ClickCopy(GameObject copyObj)
     {
-        TeamCopyInfo tci = UICustomDataHolder.Get(obj).data as TeamCopyInfo;
+        TeamCopyInfo tci = UICustomDataHolder.Get(copyObj).data as TeamCopyInfo;
         //日常副本 约会
         if (tci != null && tci.copyType == (int)TeamCopyType.UndergroundDate)
         {
@@ -1704,7 +1704,7 @@ public class NewTeamPanel : MaximizeBasePanel
         {
             currentSelectCopyObj.transform.Find("select").gameObject.SetActive(false);
         }
-        currentSelectCopyObj = obj;
+        currentSelectCopyObj = copyObj;
         currentSelectCopyObj.transform.Find("select").gameObject.SetActive(true);
 
         // Reselecting the team's current map only closes the list.

@@ -349,11 +349,11 @@ public class NewTeamRecommendPanel : UIScene
     /// team mode with a map and no current team, it sends a map invite and closes. Otherwise it
     /// sends a plain team invite and disables that button to block repeat invites.
     /// </summary>
-    void ClickInvite(GameObject obj)
+    void ClickInvite(GameObject inviteBtn)
     {
         if (isFurnitureInvite)
         {
-            Player player = UICustomDataHolder.Get(obj).data as Player;
+            Player player = UICustomDataHolder.Get(inviteBtn).data as Player;
             if (null != player)
             {
                 Singleton<FurnitureDataManager>.Instance.ReqInviteUseFurniture(furnitureUid, player.props.id);
@@ -365,7 +365,7 @@ public class NewTeamRecommendPanel : UIScene
         }
         else
         {
-            OnlineMemberSnapshot teamInfo = UICustomDataHolder.Get(obj).data as OnlineMemberSnapshot;
+            OnlineMemberSnapshot teamInfo = UICustomDataHolder.Get(inviteBtn).data as OnlineMemberSnapshot;
             if (null == teamInfo)
             {
                 return;
@@ -377,8 +377,8 @@ public class NewTeamRecommendPanel : UIScene
                 return;
             }
             mgr.RequestTeamOp(TEAM_OP_C2S.INVITE_TO_TEAM_C2S, teamInfo.m_playerID, 0);
-            obj.GetComponent<UISprite>().color = Color.grey;
-            obj.GetComponent<BoxCollider>().enabled = false;
+            inviteBtn.GetComponent<UISprite>().color = Color.grey;
+            inviteBtn.GetComponent<BoxCollider>().enabled = false;
         }
     }
 

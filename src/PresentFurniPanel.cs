@@ -109,19 +109,19 @@ public class PresentFurniPanel : UIScene
 
     GameObject currentItem;
 
-    void ClickItem(GameObject obj)
+    void ClickItem(GameObject itemObj)
     {
         // Re-clicking the current entry does nothing, which avoids a needless refresh.
-        if (currentItem == obj)
+        if (currentItem == itemObj)
             return;
         if (currentItem != null)
         {
             currentItem.transform.Find("select").gameObject.SetActive(false);
         }
-        var info = Common.UICustomDataHolder.Get(obj).data as Goods.GoodsInfoBase;
-        currentItem = obj;
-        obj.transform.Find("select").gameObject.SetActive(true);
-        UpdateItemInfo(obj.transform, info);
+        var info = Common.UICustomDataHolder.Get(itemObj).data as Goods.GoodsInfoBase;
+        currentItem = itemObj;
+        itemObj.transform.Find("select").gameObject.SetActive(true);
+        UpdateItemInfo(itemObj.transform, info);
     }
 
     void UpdateItemInfo(Transform tran, Goods.GoodsInfoBase goods)
