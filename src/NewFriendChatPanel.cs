@@ -618,12 +618,12 @@ public class NewFriendChatPanel : UIScene
 			return;
 		}
 
-		string text = uiInput.value;
-		if(text == "")
+		string inputText = uiInput.value;
+		if(inputText == "")
 			return;
 
 
-        if (Database.Cfgoffstringingame.IsContainsSensitiveWord(text))
+        if (Database.Cfgoffstringingame.IsContainsSensitiveWord(inputText))
         {
             SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt,  Locale.TextManager.GetText_S(TextDef.pet_rename_has_invalid_word));
             return;

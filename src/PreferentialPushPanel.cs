@@ -118,7 +118,7 @@ public class PreferentialPushPanel : UIScene
                 data.m_props = new Dictionary<string, TPropsInfo>();
                 data.m_malls = null;
                 data.m_type = TPushType.Cash;
-                string str = "";
+                string boughtIds = "";
                 // Counts how often each id appears in the bought list. For example, ids [5,5,7]
                 // give {5:2, 7:1}.
                 Dictionary<int, int> iDList = new Dictionary<int, int>();
@@ -134,7 +134,7 @@ public class PreferentialPushPanel : UIScene
                     {
                         iDList[item_id] += 1;
                     }
-                    str += item_id + ",";
+                    boughtIds += item_id + ",";
                 }
                 for(int i = 0; i < rcData.Count; ++i)
                 {
