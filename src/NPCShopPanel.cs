@@ -365,16 +365,16 @@ public class NPCShopPanel : UIScene
         // Multiplying as a long keeps uint overflow out of the product, but the cast to int can
         // still wrap when the cost is above int.MaxValue.
         int costNum = (int)(m_curNum * (long)m_price);
-        string str = "";
+        string moneyFormat = "";
         // Affordability is checked against Diamond for items of type 103 or 105, otherwise Gold.
         // Green means the player can afford it, red means they cannot.
         if (coinNum >= costNum)
-            str = "{0}/[00ff00]{1}[-]";
+            moneyFormat = "{0}/[00ff00]{1}[-]";
         else
-            str = "{0}/[ff0000]{1}[-]";
+            moneyFormat = "{0}/[ff0000]{1}[-]";
         // The result is "owned/cost", for example 1200 owned and a cost of 3 × 150 gives
         // "1200/[00ff00]450[-]".
-        m_needMoney.text = string.Format(str, UIData.GetStrNum((ulong)coinNum, 4), costNum);
+        m_needMoney.text = string.Format(moneyFormat, UIData.GetStrNum((ulong)coinNum, 4), costNum);
     }
 
     /// <summary>
@@ -386,19 +386,19 @@ public class NPCShopPanel : UIScene
         if (info == null)
             return;
         m_curItem = info;
-        Cfgitem item = Cfgitem.GetFromDict(info.m_itemid);
+        Cfgitem itemCfg = Cfgitem.GetFromDict(info.m_itemid);
         Database.Cfgequipment equip = Database.Cfgequipment.GetFromDict(info.m_itemid);
         Color color = Goods.GoodsValue.GetColor(info.m_quality);
-        if (item != null)
+        if (itemCfg != null)
         {
-            UIResourPath.SetAllIcon(ResourceType.Item, m_itemPic, item.iconPath.ToString());
-            m_itemName.text = item.name;
-            itemMaxCount = item.maxAmount;
-            WordwrapUtil.WrappedUILabel(m_itemDescribe, item.desc);
+            UIResourPath.SetAllIcon(ResourceType.Item, m_itemPic, itemCfg.iconPath.ToString());
+            m_itemName.text = itemCfg.name;
+            itemMaxCount = itemCfg.maxAmount;
+            WordwrapUtil.WrappedUILabel(m_itemDescribe, itemCfg.desc);
             // Quantity limits come only from item config. Equipment is limited to one per purchase
             // below.
             SetMaxNum(itemMaxCount, m_curItem.m_type, m_curItem.m_value);
-            m_type.text = Goods.GoodsValue.GetItemType(item.itemType);
+            m_type.text = Goods.GoodsValue.GetItemType(itemCfg.itemType);
         }
         else if (equip != null)
         {
@@ -528,13 +528,13 @@ public class NPCShopPanel : UIScene
         PlayerInfo_Panel.PlayerInfoPanel playerInfoPanel = UIManager.Instance.FindUISceneByType<PlayerInfo_Panel.PlayerInfoPanel>(false);
         if (playerInfoPanel != null)
         {
-            U2GS_BuyItemAtShopIDRequest msg1 = new U2GS_BuyItemAtShopIDRequest();
-            msg1.m_itemid = m_curItem.m_itemid;
-            msg1.m_shopID = (ulong)Cfgglobalsetup.GetInt("nPC_Shop_ID");
+            U2GS_BuyItemAtShopIDRequest shopRequest = new U2GS_BuyItemAtShopIDRequest();
+            shopRequest.m_itemid = m_curItem.m_itemid;
+            shopRequest.m_shopID = (ulong)Cfgglobalsetup.GetInt("nPC_Shop_ID");
             // The count is sent as ushort; the cap keeps it within short range only when it comes
             // from the input box.
-            msg1.m_number = (ushort)m_curNum;
-            Network.Networker.Instance.SendMessage(msg1);
+            shopRequest.m_number = (ushort)m_curNum;
+            Network.Networker.Instance.SendMessage(shopRequest);
             EventSound.play(EventSound.TEvent.Buy, false);
             m_curNum = 1;
             

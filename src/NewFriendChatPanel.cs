@@ -290,13 +290,13 @@ public class NewFriendChatPanel : UIScene
 			// Slice numbers sent to the server start at 1.
 			index = (byte)(cur + 1);
 
-			List<byte> array = new List<byte> (endIndex);
+			List<byte> slice = new List<byte> (endIndex);
 			for (int i = startIndex; i < startIndex + endIndex; ++i)
 			{
-				array.Add (data [i]);
+				slice.Add (data [i]);
 			}
 
-			if (array != null)
+			if (slice != null)
 			{
 				// The key is sender + receiver + send time. Every slice overwrites the same entry
 				// with the same full-clip record, so CreatMyVoice finds it once under that key.
@@ -317,7 +317,7 @@ public class NewFriendChatPanel : UIScene
 					currentSendVoice.Add(key, audio);
 				}
 
-				FriendsManager.Instance.RequestSendFriendVoice (receiverID, curTime, count, index, array, len);
+				FriendsManager.Instance.RequestSendFriendVoice (receiverID, curTime, count, index, slice, len);
 			}
 
 			cur++;
@@ -566,7 +566,7 @@ public class NewFriendChatPanel : UIScene
 					Friend2InfoSimple cur = FriendsManager.Instance.friendListInfo.m_listInfo[i].m_base.m_simple;
 					if (id == cur.m_id)
 					{
-						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, ((int)cur.m_career), cur.m_head,
+						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, cur.m_career, cur.m_head,
 							tran.Find("headBg/headIcon").GetComponent<UISprite>());
 
 						tran.Find("headBg/lv").GetComponent<UILabel>().text = cur.m_level.ToString();
@@ -582,7 +582,7 @@ public class NewFriendChatPanel : UIScene
 					Friend2InfoSimple cur = FriendsManager.Instance.tempFriendListInfo.m_listInfo[i].m_simple;
 					if (id == cur.m_id)
 					{
-						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, ((int)cur.m_career), cur.m_head,
+						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, cur.m_career, cur.m_head,
 							tran.Find("headBg/headIcon").GetComponent<UISprite>());
 
 						tran.Find("headBg/lv").GetComponent<UILabel>().text = cur.m_level.ToString();
@@ -598,7 +598,7 @@ public class NewFriendChatPanel : UIScene
 					Friend2InfoCross cur = FriendsManager.Instance.crossFriendListInfo[i];
 					if (id == cur.m_id)
 					{
-						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, ((int)cur.m_career), cur.m_head,
+						PlayerCareer.SetHeadIcon(cur.m_race, cur.m_sex, cur.m_career, cur.m_head,
 							tran.Find("headBg/headIcon").GetComponent<UISprite>());
 						
 						tran.Find("headBg/lv").GetComponent<UILabel>().text = cur.m_level.ToString();
@@ -618,12 +618,12 @@ public class NewFriendChatPanel : UIScene
 			return;
 		}
 
-		string text = uiInput.value;
-		if(text == "")
+		string inputText = uiInput.value;
+		if(inputText == "")
 			return;
 
 
-        if (Database.Cfgoffstringingame.IsContainsSensitiveWord(text))
+        if (Database.Cfgoffstringingame.IsContainsSensitiveWord(inputText))
         {
             SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt,  Locale.TextManager.GetText_S(TextDef.pet_rename_has_invalid_word));
             return;
@@ -690,12 +690,12 @@ public class NewFriendChatPanel : UIScene
 
 	private string GetTransferContent(List<ChatNode> msg)
 	{
-		string text = "";
+		string content = "";
 		for (int i = 0; i < msg.Count; ++i)
 		{
-			text += msg[i].GetTransferText();
+			content += msg[i].GetTransferText();
 		}
-		return text;
+		return content;
 	}
 
 	public void OnPressVoice(GameObject go, bool state)

@@ -537,7 +537,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
     }
 
-    void ClickRecruit(GameObject obj)
+    void ClickRecruit(GameObject recruitBtn)
     {
         if (Singleton<NewTeamManager>.Instance.myTeamInfo.m_base.m_copyMapID == 0)
         {
@@ -546,7 +546,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
 
         //guild
-        if (obj == recruitToGuild)
+        if (recruitBtn == recruitToGuild)
         {
             if (Singleton<GuildManager>.Instance.guildID <= 0)
             {
@@ -564,7 +564,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
 
             //world
-        else if (obj == recruitToSys)
+        else if (recruitBtn == recruitToSys)
         {
             mgr.sysRecruitStartTime = Time.time;
             recruitToSys.GetComponent<UISprite>().color = Color.grey;
@@ -746,9 +746,9 @@ public class NewTeamPanel : MaximizeBasePanel
             // then team size, then energy, entries, level, online state, and challenge stars.
             for (int i = 0; i < mgr.myTeamInfo.m_infos.Count; i++)
             {
-                bool flag = mgr.IsAssit(mgr.myTeamInfo.m_infos[i].m_playerID, (ushort)map.id);
-                otherMap = Cfgmapsetting.Get((int) (mgr.myTeamInfo.m_infos[i].m_mapID));
-                otherGroup = Cfgmapsetting.Get((int) (mgr.myTeamInfo.m_infos[i].m_groupID));
+                bool isAssist = mgr.IsAssit(mgr.myTeamInfo.m_infos[i].m_playerID, (ushort)map.id);
+                otherMap = Cfgmapsetting.Get(mgr.myTeamInfo.m_infos[i].m_mapID);
+                otherGroup = Cfgmapsetting.Get(mgr.myTeamInfo.m_infos[i].m_groupID);
 
                 if (otherMap != null && otherMap.type != 0)
                 {
@@ -774,7 +774,7 @@ public class NewTeamPanel : MaximizeBasePanel
                     return;
                 }
                 //助战信息无体力判断
-                else if (!flag && map.useVitality > 0 &&
+                else if (!isAssist && map.useVitality > 0 &&
                          mgr.myTeamInfo.m_infos[i].m_actionPoint < map.useVitality)
                 {
                     errorString = mgr.myTeamInfo.m_infos[i].m_playerName +
@@ -784,7 +784,7 @@ public class NewTeamPanel : MaximizeBasePanel
                     return;
                 }
                 //助站信息无次数判断
-                else if (!flag && mgr.myTeamInfo.m_infos[i].m_copyMapLeftCount <= 0 &&
+                else if (!isAssist && mgr.myTeamInfo.m_infos[i].m_copyMapLeftCount <= 0 &&
                          map.daily_entercount != 9999)
                 {
                     errorString = mgr.myTeamInfo.m_infos[i].m_playerName +
@@ -899,7 +899,7 @@ public class NewTeamPanel : MaximizeBasePanel
                 var button = o.GetComponent<UIButtonDefine>();
                 if (button != null)
                 {
-                    EventSound.play((int)button.type);
+                    EventSound.play(button.type);
                 }
 
                 NewTeamRecommendPanel.Open(0, 0);
@@ -1047,7 +1047,7 @@ public class NewTeamPanel : MaximizeBasePanel
 
     void CheckFriendBuff(List<Friend2InfoSimple> allFriends)
     {
-        bool flag = false;
+        bool hasFriend = false;
 
         GameObject friendFlag = null;
         GameObject guildFlag = null;
@@ -1073,7 +1073,7 @@ public class NewTeamPanel : MaximizeBasePanel
                 {
                     if (Singleton<FriendsManager>.Instance.IsMyFriendByRoleId(teamMemberInfo.m_playerID))
                     {
-                        flag = true;
+                        hasFriend = true;
                         friendFlag.SetActive(true);
                         guildFlag.SetActive(false);
                     }
@@ -1087,25 +1087,25 @@ public class NewTeamPanel : MaximizeBasePanel
             }
         }
 
-        friendBuffIcon.SetActive(flag);
+        friendBuffIcon.SetActive(hasFriend);
     }
 
     /// <summary>
     /// 显示不能加入队伍的提示
     /// </summary>
     /// <param name="info"></param>
-    string ShowCantEnterCopyTips(TeamMemberInfo info, int copyID, GameObject obj)
+    string ShowCantEnterCopyTips(TeamMemberInfo info, int copyID, GameObject tipObj)
     {
         // An m_code of 0 means the member cannot enter, and it takes priority. The tip is always
         // shown in that case and no further reasons are added.
         if (info.m_code == 0)
         {
-            obj.SetActive(true);
+            tipObj.SetActive(true);
             return Locale.TextManager.GetText_S(Locale.TextDef.team_string_19);
         }
 
         string tipStr = "";
-        var mapCfg = Database.Cfgmapsetting.Get((int)info.m_mapID);
+        var mapCfg = Database.Cfgmapsetting.Get(info.m_mapID);
         bool isInTeamCopy = mapCfg != null && mapCfg.type != 0;
         // Members who are in a team copy (map type other than 0) or in a group get a single status
         // text, and the requirement checks are skipped for them.
@@ -1170,7 +1170,7 @@ public class NewTeamPanel : MaximizeBasePanel
         }
 
         // The tip object is shown only when at least one reason was gathered.
-        obj.SetActive(!string.IsNullOrEmpty(tipStr));
+        tipObj.SetActive(!string.IsNullOrEmpty(tipStr));
         return tipStr;
     }
 
@@ -1183,11 +1183,11 @@ public class NewTeamPanel : MaximizeBasePanel
         {
             for (int i = 0; i < equipList.Count; ++i)
             {
-                var item = equipList[i];
-                if (item == null)
+                var equip = equipList[i];
+                if (equip == null)
                     continue;
 
-                var itemCfg = Database.Cfgequipment.GetFromDict((int)item.m_equipID);
+                var itemCfg = Database.Cfgequipment.GetFromDict(equip.m_equipID);
                 if (itemCfg == null)
                 {
                     continue;
@@ -1197,19 +1197,19 @@ public class NewTeamPanel : MaximizeBasePanel
                 // several items share a type, the last one in the list wins.
                 if (itemCfg.Type == 3)
                 {
-                    equipBody = (int)(itemCfg.ID);
+                    equipBody = itemCfg.ID;
                 }
 
                 if (itemCfg.Type == 0)
                 {
-                    equipWeapon = (int)(itemCfg.ID);
+                    equipWeapon = itemCfg.ID;
                 }
             }
         }
 
         PlayerSkinUI mModel = new PlayerSkinUI(info.m_race, info.m_sex, info.m_career,
-            (int) (info.m_head), (int) equipWeapon, (int) equipBody,
-            (int) info.m_wingLevel, UniScene.LayerUtils.UIRole, "");
+            info.m_head, equipWeapon, equipBody,
+            info.m_wingLevel, UniScene.LayerUtils.UIRole, "");
 
         if (hasHide)
             mModel.hideUIModel = true;
@@ -1297,14 +1297,14 @@ public class NewTeamPanel : MaximizeBasePanel
 
     GameObject CreatCopyTittle(string objName, string name, int type)
     {
-        GameObject obj = NGUITools.AddChild(this.copyGrid.gameObject, copyTittleTmp);
-        obj.SetActive(true);
-        obj.name = objName;
-        obj.transform.Find("Label").GetComponent<UILabel>().text = name;
-        obj.transform.Find("tittleTmp/Label").GetComponent<UILabel>().text = name;
-        UICustomDataHolder.Get(obj).data = new TeamCopyInfo(true, 0, type, true, "");
-        UIEventListener.Get(obj).onClick = ClickCopyTittle;
-        return obj;
+        GameObject tittleObj = NGUITools.AddChild(this.copyGrid.gameObject, copyTittleTmp);
+        tittleObj.SetActive(true);
+        tittleObj.name = objName;
+        tittleObj.transform.Find("Label").GetComponent<UILabel>().text = name;
+        tittleObj.transform.Find("tittleTmp/Label").GetComponent<UILabel>().text = name;
+        UICustomDataHolder.Get(tittleObj).data = new TeamCopyInfo(true, 0, type, true, "");
+        UIEventListener.Get(tittleObj).onClick = ClickCopyTittle;
+        return tittleObj;
     }
 
     GameObject CreatCopyForHell(int starLevel, int level, Database.Cfgmapsetting map, string objName, int type)
@@ -1315,23 +1315,23 @@ public class NewTeamPanel : MaximizeBasePanel
         if (starLevel < map.rank || level < map.playerEnter_MinLevel)
             return null;
 
-        GameObject obj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
-        obj.SetActive(true);
-        obj.name = objName;
+        GameObject copyObj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
+        copyObj.SetActive(true);
+        copyObj.name = objName;
 
-        UILabel label = obj.transform.Find("Label").GetComponent<UILabel>();
-        UILabel labelOn = obj.transform.Find("select/Label").GetComponent<UILabel>();
-        UILabel labelLevel = obj.transform.Find("Level").GetComponent<UILabel>();
-        UILabel labelTime = obj.transform.Find("Time").GetComponent<UILabel>();
+        UILabel label = copyObj.transform.Find("Label").GetComponent<UILabel>();
+        UILabel labelOn = copyObj.transform.Find("select/Label").GetComponent<UILabel>();
+        UILabel labelLevel = copyObj.transform.Find("Level").GetComponent<UILabel>();
+        UILabel labelTime = copyObj.transform.Find("Time").GetComponent<UILabel>();
         label.text = map.show_name;
         labelOn.text = label.text;
         labelLevel.text = map.playerEnter_MinLevel.ToString();
         labelTime.text = Locale.TextManager.GetText_S(Locale.TextDef.common_wipe_infiniti);
 
-        UICustomDataHolder.Get(obj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
-        UIEventListener.Get(obj).onClick = ClickCopy;
+        UICustomDataHolder.Get(copyObj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
+        UIEventListener.Get(copyObj).onClick = ClickCopy;
 
-        return obj;
+        return copyObj;
     }
 
     /// <summary>
@@ -1343,21 +1343,21 @@ public class NewTeamPanel : MaximizeBasePanel
         if (level < map.playerEnter_MinLevel)
             return null;
 
-        GameObject obj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
-        obj.SetActive(true);
+        GameObject copyObj = NGUITools.AddChild(this.copyRightGrid.gameObject, copyTmp);
+        copyObj.SetActive(true);
 
         if (type == (int)TeamCopyType.UndergroundDate)
         {
             var appdata = Singleton<DateUndergroundManager>.Instance.GetAppointmentDataInfoByMap(map.id);
-            obj.transform.Find("lock").gameObject.SetActive(appdata == null || appdata.valid != 1);
+            copyObj.transform.Find("lock").gameObject.SetActive(appdata == null || appdata.valid != 1);
         }
 
-        obj.name = objName;
+        copyObj.name = objName;
 
-        UILabel label = obj.transform.Find("Label").GetComponent<UILabel>();
-        UILabel labelOn = obj.transform.Find("select/Label").GetComponent<UILabel>();
-        UILabel labelLevel = obj.transform.Find("Level").GetComponent<UILabel>();
-        UILabel labelTime = obj.transform.Find("Time").GetComponent<UILabel>();
+        UILabel label = copyObj.transform.Find("Label").GetComponent<UILabel>();
+        UILabel labelOn = copyObj.transform.Find("select/Label").GetComponent<UILabel>();
+        UILabel labelLevel = copyObj.transform.Find("Level").GetComponent<UILabel>();
+        UILabel labelTime = copyObj.transform.Find("Time").GetComponent<UILabel>();
         label.text = "【"+ map.playerEnter_MinLevel +levelStr + "】" + map.show_name;
         labelOn.text = label.text;
         labelLevel.text = map.playerEnter_MinLevel.ToString();
@@ -1385,10 +1385,10 @@ public class NewTeamPanel : MaximizeBasePanel
             }
         }
 
-        UICustomDataHolder.Get(obj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
-        UIEventListener.Get(obj).onClick = ClickCopy;
+        UICustomDataHolder.Get(copyObj).data = new TeamCopyInfo(false, map.id, type, false, map.show_name);
+        UIEventListener.Get(copyObj).onClick = ClickCopy;
 
-        return obj;
+        return copyObj;
     }
 
     void SetCopyName(UILabel label, string text, GameObject obj)
@@ -1438,12 +1438,12 @@ public class NewTeamPanel : MaximizeBasePanel
     {
         int type = (int) TeamCopyType.UndergroundDate;
 
-        var list = Singleton<DateUndergroundManager>.Instance.AppointmentDateInfos;
-        for (int i = 0; i < list.Count; i++)
+        var appointments = Singleton<DateUndergroundManager>.Instance.AppointmentDateInfos;
+        for (int i = 0; i < appointments.Count; i++)
         {
             // Returns at the first appointment above the player's level, so every later date
             // appointment is skipped as well. This relies on the list being ordered by level.
-            var mapid = list[i].cfg.mapid;
+            var mapid = appointments[i].cfg.mapid;
             var map = Database.Cfgmapsetting.Get(mapid);
 
             if (map.playerEnter_MinLevel > level)
@@ -1494,8 +1494,8 @@ public class NewTeamPanel : MaximizeBasePanel
                         continue;
                     }
 
-                    var obj = this.copyGrid.transform.Find(type.ToString());
-                    if (obj == null)
+                    var tittleTrans = this.copyGrid.transform.Find(type.ToString());
+                    if (tittleTrans == null)
                     {
                         CreatCopyTittle(type.ToString(), mgr.CopyTypeStr(type), type);
                     }
@@ -1563,8 +1563,8 @@ public class NewTeamPanel : MaximizeBasePanel
                     parentKey = cfgCopy.m_map.difficulty + ("" + cfgCopy.m_map.Instance_group);
                     type = cfgCopy.m_map.difficulty * 10 + cfgCopy.m_map.Instance_group;
 
-                    var obj = this.copyGrid.transform.Find(parentKey);
-                    if (obj == null)
+                    var tittleTrans = this.copyGrid.transform.Find(parentKey);
+                    if (tittleTrans == null)
                     {
                         tittleName = cfgCopy.m_map.desc +
                                     Locale.TextManager.GetText_S(Locale.TextDef.difficulty_strings_6);
@@ -1618,9 +1618,9 @@ public class NewTeamPanel : MaximizeBasePanel
     }
 
     //点击副本类型
-    void ClickCopyTittle(GameObject obj)
+    void ClickCopyTittle(GameObject tittleObj)
     {
-        TeamCopyInfo tci = UICustomDataHolder.Get(obj).data as TeamCopyInfo;
+        TeamCopyInfo tci = UICustomDataHolder.Get(tittleObj).data as TeamCopyInfo;
         if (tci == null)
         {
             return;
@@ -1669,9 +1669,9 @@ public class NewTeamPanel : MaximizeBasePanel
         }
     }
 
-    void ClickCopy(GameObject obj)
+    void ClickCopy(GameObject copyObj)
     {
-        TeamCopyInfo tci = UICustomDataHolder.Get(obj).data as TeamCopyInfo;
+        TeamCopyInfo tci = UICustomDataHolder.Get(copyObj).data as TeamCopyInfo;
         //日常副本 约会
         if (tci != null && tci.copyType == (int)TeamCopyType.UndergroundDate)
         {
@@ -1680,21 +1680,21 @@ public class NewTeamPanel : MaximizeBasePanel
             // listed, joined with "、", in the prompt instead.
             if (appdata != null && appdata.valid == 0)
             {
-                var str = "";
+                var paramText = "";
                 var param = appdata.cfg.param;
                 for (int i = 0; i < param.Length; i++)
                 {
                     if (i == param.Length - 1)
                     {
-                        str += param[i];
+                        paramText += param[i];
                     }
                     else
                     {
-                        str += param[i] + "、";
+                        paramText += param[i] + "、";
                     }
                 }
 
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_53), str), null, null, 0,
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_53), paramText), null, null, 0,
                     MsgPriority.Low, true);
                 return;
             }
@@ -1704,7 +1704,7 @@ public class NewTeamPanel : MaximizeBasePanel
         {
             currentSelectCopyObj.transform.Find("select").gameObject.SetActive(false);
         }
-        currentSelectCopyObj = obj;
+        currentSelectCopyObj = copyObj;
         currentSelectCopyObj.transform.Find("select").gameObject.SetActive(true);
 
         // Reselecting the team's current map only closes the list.
@@ -2086,12 +2086,12 @@ public class NewTeamPanel : MaximizeBasePanel
 
     #endregion
 
-    void ShowOverNumTips(int num)
+    void ShowOverNumTips(int maxMembers)
     {
         ButtonInformation okData = new ButtonInformation();
         okData.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
         Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
-            string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_35), num), okData, null, 0,
+            string.Format(Locale.TextManager.GetText_S(Locale.TextDef.team_string_35), maxMembers), okData, null, 0,
             MsgPriority.Low, true);
     }
 

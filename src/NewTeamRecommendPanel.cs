@@ -140,31 +140,31 @@ public class NewTeamRecommendPanel : UIScene
     /// Clicking the tab that is already active does nothing, so repeated clicks do not resend
     /// requests.
     /// </summary>
-    void ClickRequestRoleList(GameObject obj)
+    void ClickRequestRoleList(GameObject tabBtn)
     {
         int index = requestType;
-        if (obj == nearBtn)
+        if (tabBtn == nearBtn)
         {
             if (requestType != (int)DirectionType.Near)
             {
                 requestType = (int)DirectionType.Near;
             }
         }
-        else if (obj == recommendBtn)
+        else if (tabBtn == recommendBtn)
         {
             if (requestType != (int)DirectionType.Recommend)
             {
                 requestType = (int)DirectionType.Recommend;
             }
         }
-        else if (obj == friendBtn)
+        else if (tabBtn == friendBtn)
         {
             if (requestType != (int)DirectionType.Friend)
             {
                 requestType = (int)DirectionType.Friend;
             }
         }
-        else if (obj == guildBtn)
+        else if (tabBtn == guildBtn)
         {
             if (requestType != (int)DirectionType.Guild)
             {
@@ -217,8 +217,8 @@ public class NewTeamRecommendPanel : UIScene
 
             UISprite icon = t.Find("head/icon").GetComponent<UISprite>();
             UISprite careerIcon = t.Find("careerIcon").GetComponent<UISprite>();
-            PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, icon);
-            careerIcon.spriteName = PlayerCareer.GetCareerIcon((int)info.m_career);
+            PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, icon);
+            careerIcon.spriteName = PlayerCareer.GetCareerIcon(info.m_career);
 
             t.Find("Name").GetComponent<UILabel>().text = info.m_playerName;
             t.Find("Power").GetComponent<UILabel>().text = String.Format(TextManager.GetText_S(TextDef.team_string_18), info.m_force);
@@ -349,11 +349,11 @@ public class NewTeamRecommendPanel : UIScene
     /// team mode with a map and no current team, it sends a map invite and closes. Otherwise it
     /// sends a plain team invite and disables that button to block repeat invites.
     /// </summary>
-    void ClickInvite(GameObject obj)
+    void ClickInvite(GameObject inviteBtn)
     {
         if (isFurnitureInvite)
         {
-            Player player = UICustomDataHolder.Get(obj).data as Player;
+            Player player = UICustomDataHolder.Get(inviteBtn).data as Player;
             if (null != player)
             {
                 Singleton<FurnitureDataManager>.Instance.ReqInviteUseFurniture(furnitureUid, player.props.id);
@@ -365,7 +365,7 @@ public class NewTeamRecommendPanel : UIScene
         }
         else
         {
-            OnlineMemberSnapshot teamInfo = UICustomDataHolder.Get(obj).data as OnlineMemberSnapshot;
+            OnlineMemberSnapshot teamInfo = UICustomDataHolder.Get(inviteBtn).data as OnlineMemberSnapshot;
             if (null == teamInfo)
             {
                 return;
@@ -377,8 +377,8 @@ public class NewTeamRecommendPanel : UIScene
                 return;
             }
             mgr.RequestTeamOp(TEAM_OP_C2S.INVITE_TO_TEAM_C2S, teamInfo.m_playerID, 0);
-            obj.GetComponent<UISprite>().color = Color.grey;
-            obj.GetComponent<BoxCollider>().enabled = false;
+            inviteBtn.GetComponent<UISprite>().color = Color.grey;
+            inviteBtn.GetComponent<BoxCollider>().enabled = false;
         }
     }
 

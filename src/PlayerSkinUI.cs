@@ -123,14 +123,14 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		skin.equipDataForEntity._head = head;
 		// Both ids go through SetEquips. Each one is slotted by its config Type, not by its
 		// position in the list.
-		List<Network.Messages.visibleEquip> list = new List<Network.Messages.visibleEquip>();
+		List<Network.Messages.visibleEquip> equips = new List<Network.Messages.visibleEquip>();
 		Network.Messages.visibleEquip visibleEquip = new Network.Messages.visibleEquip();
 		visibleEquip.m_equipID = (uint)weapon;
-		list.Add(visibleEquip);
+		equips.Add(visibleEquip);
 		visibleEquip = new Network.Messages.visibleEquip();
 		visibleEquip.m_equipID = (uint)body;
-		list.Add(visibleEquip);
-		InitModel(list, null, null, wing);
+		equips.Add(visibleEquip);
+		InitModel(equips, null, null, wing);
 	}
 
 	public void Destroy()
@@ -146,12 +146,12 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		if (vfxName != null)
 		{
 			Dictionary<uint, string>.KeyCollection keys = vfxName.Keys;
-			foreach (uint item in keys)
+			foreach (uint vfxId in keys)
 			{
 				// Id 0 is never tracked, so it is skipped.
-				if (item != 0)
+				if (vfxId != 0)
 				{
-					Singleton<UniScene.VFXManager>.Instance.Unload(item);
+					Singleton<UniScene.VFXManager>.Instance.Unload(vfxId);
 				}
 			}
 		}
@@ -178,16 +178,16 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		// the first or idle animation.
 		if (type == 1 || type == 2 || type == 3)
 		{
-			UniScene.SkinComponentsType skinComponentsType = (UniScene.SkinComponentsType)parm;
-			if (skinComponentsType == UniScene.SkinComponentsType.Body || skinComponentsType == UniScene.SkinComponentsType.Mount)
+			UniScene.SkinComponentsType changedPart = (UniScene.SkinComponentsType)parm;
+			if (changedPart == UniScene.SkinComponentsType.Body || changedPart == UniScene.SkinComponentsType.Mount)
 			{
-				Transform skin = this.skin.GetSkin(skinComponentsType);
-				if ((bool)skin)
+				Transform partSkin = this.skin.GetSkin(changedPart);
+				if ((bool)partSkin)
 				{
-					PelnoTra.RoleLoader.LoadNormalMaterial(skin);
+					PelnoTra.RoleLoader.LoadNormalMaterial(partSkin);
 				}
 			}
-			if (skinComponentsType == UniScene.SkinComponentsType.Body)
+			if (changedPart == UniScene.SkinComponentsType.Body)
 			{
 				this.skin.mainAnimationPlayer.cullingType = AnimationCullingType.AlwaysAnimate;
 				if (!string.IsNullOrEmpty(m_firstAnim))
@@ -209,8 +209,8 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		// makes this cast throw.
 		if (type != 4)
 		{
-			UniScene.SkinComponentsType skinComponentsType2 = (UniScene.SkinComponentsType)parm;
-			switch (skinComponentsType2)
+			UniScene.SkinComponentsType changedPart = (UniScene.SkinComponentsType)parm;
+			switch (changedPart)
 			{
 			case UniScene.SkinComponentsType.LeftHand:
 			case UniScene.SkinComponentsType.RightHand:
@@ -223,9 +223,9 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 				}
 				break;
 			case UniScene.SkinComponentsType.Head:
-				if (skin.HasSkinPath(skinComponentsType2) && skin.HasAnimationPlayer(skinComponentsType2))
+				if (skin.HasSkinPath(changedPart) && skin.HasAnimationPlayer(changedPart))
 				{
-					skin.GetAnimationPlayer(skinComponentsType2).Play("head_idle", WrapMode.Loop);
+					skin.GetAnimationPlayer(changedPart).Play("head_idle", WrapMode.Loop);
 				}
 				break;
 			case UniScene.SkinComponentsType.Wing:
@@ -233,13 +233,13 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 			case UniScene.SkinComponentsType.Hit:
 			case UniScene.SkinComponentsType.LeftFoot:
 			case UniScene.SkinComponentsType.RightFoot:
-				if (skin.HasSkinPath(skinComponentsType2) && skin.HasAnimationPlayer(skinComponentsType2))
+				if (skin.HasSkinPath(changedPart) && skin.HasAnimationPlayer(changedPart))
 				{
-					skin.GetAnimationPlayer(skinComponentsType2).Play("idle", WrapMode.Loop);
+					skin.GetAnimationPlayer(changedPart).Play("idle", WrapMode.Loop);
 				}
 				break;
 			case UniScene.SkinComponentsType.Mount:
-				if (skin.HasSkinPath(skinComponentsType2) && skin.HasAnimationPlayer(skinComponentsType2))
+				if (skin.HasSkinPath(changedPart) && skin.HasAnimationPlayer(changedPart))
 				{
 					Database.Cfgpet cfgpet = Database.Cfgpet.Get(skin.equipDataForEntity._mount);
 					if (cfgpet == null)
@@ -459,7 +459,7 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (fashionList != null && skin != null)
 		{
-			List<int> list = new List<int>();
+			List<int> fashionIds = new List<int>();
 			for (int i = 0; i < fashionList.Count; i++)
 			{
 				int iD = fashionList[i];
@@ -467,10 +467,10 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 				// Fashion ids with no config entry are dropped before the list is stored.
 				if (cfgfashion != null)
 				{
-					list.Add(iD);
+					fashionIds.Add(iD);
 				}
 			}
-			skin.equipDataForEntity.SetFashion(list);
+			skin.equipDataForEntity.SetFashion(fashionIds);
 			skin.SetSkinPath(UniScene.EntitySkinUtils.GetFashionPath(skin.equipDataForEntity), false);
 		}
 	}
@@ -479,17 +479,17 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (fashionList != null && skin != null)
 		{
-			List<int> list = new List<int>();
+			List<int> fashionIds = new List<int>();
 			for (int i = 0; i < fashionList.Count; i++)
 			{
 				int iD = fashionList[i];
 				Database.Cfgfashion cfgfashion = Database.Cfgfashion.Get(iD);
 				if (cfgfashion != null)
 				{
-					list.Add(iD);
+					fashionIds.Add(iD);
 				}
 			}
-			skin.equipDataForEntity.SetFashion(list);
+			skin.equipDataForEntity.SetFashion(fashionIds);
 			skin.SetSkinPath(UniScene.EntitySkinUtils.GetFashionPath(skin.equipDataForEntity), false);
 		}
 	}
@@ -498,17 +498,17 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (fashionList != null && skin != null)
 		{
-			List<int> list = new List<int>();
+			List<int> fashionIds = new List<int>();
 			for (int i = 0; i < fashionList.Count; i++)
 			{
 				int iD = (int)fashionList[i];
 				Database.Cfgfashion cfgfashion = Database.Cfgfashion.Get(iD);
 				if (cfgfashion != null)
 				{
-					list.Add(iD);
+					fashionIds.Add(iD);
 				}
 			}
-			skin.equipDataForEntity.SetFashion(list);
+			skin.equipDataForEntity.SetFashion(fashionIds);
 			skin.SetSkinPath(UniScene.EntitySkinUtils.GetFashionPath(skin.equipDataForEntity), false);
 		}
 	}
@@ -529,16 +529,16 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 
 	private void SetEnhance(List<Network.Messages.refineLevel> enhanceLvList)
 	{
-		int num = 0;
+		int minLevel = 0;
 		if (enhanceLvList != null && enhanceLvList.Count >= 8)
 		{
-			num = int.MaxValue;
+			minLevel = int.MaxValue;
 			for (int i = 0; i < enhanceLvList.Count; i++)
 			{
 				int level = enhanceLvList[i].m_level;
-				if (level < num)
+				if (level < minLevel)
 				{
-					num = level;
+					minLevel = level;
 				}
 			}
 		}
@@ -549,19 +549,19 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		if (skin != null && skin.root != null)
 		{
 			// The hit slot is looked for on the mount first, then the body, then the root.
-			Transform skin = this.skin.GetSkin(UniScene.SkinComponentsType.Mount);
-			if (skin == null)
+			Transform slotRoot = this.skin.GetSkin(UniScene.SkinComponentsType.Mount);
+			if (slotRoot == null)
 			{
-				skin = this.skin.GetSkin(UniScene.SkinComponentsType.Body);
+				slotRoot = this.skin.GetSkin(UniScene.SkinComponentsType.Body);
 			}
-			if (skin == null)
+			if (slotRoot == null)
 			{
-				skin = this.skin.root;
+				slotRoot = this.skin.root;
 			}
-			Transform transform = UniScene.SlotTool.FindSlotTransform(skin, "slot_hit");
-			if (transform != null)
+			Transform hitSlot = UniScene.SlotTool.FindSlotTransform(slotRoot, "slot_hit");
+			if (hitSlot != null)
 			{
-				SetShadowVFXClient(transform);
+				SetShadowVFXClient(hitSlot);
 			}
 		}
 	}
@@ -570,18 +570,18 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if (clientTrans != null && Shadow != null)
 		{
-			Xft.EffectLayer component = Shadow.GetComponent<Xft.EffectLayer>();
-			if ((bool)component)
+			Xft.EffectLayer effectLayer = Shadow.GetComponent<Xft.EffectLayer>();
+			if ((bool)effectLayer)
 			{
 				// SetClient is used only when the effect's node lists exist. Otherwise only the
 				// client field is set.
-				if (component.ActiveENodes != null && component.AvailableENodes != null)
+				if (effectLayer.ActiveENodes != null && effectLayer.AvailableENodes != null)
 				{
-					component.SetClient(clientTrans);
+					effectLayer.SetClient(clientTrans);
 				}
 				else
 				{
-					component.ClientTransform = clientTrans;
+					effectLayer.ClientTransform = clientTrans;
 				}
 			}
 		}
@@ -591,10 +591,10 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	{
 		if ((bool)Shadow)
 		{
-			Xft.EffectLayer component = Shadow.GetComponent<Xft.EffectLayer>();
-			if ((bool)component)
+			Xft.EffectLayer effectLayer = Shadow.GetComponent<Xft.EffectLayer>();
+			if ((bool)effectLayer)
 			{
-				component.SetClient(Shadow);
+				effectLayer.SetClient(Shadow);
 			}
 		}
 	}
@@ -678,22 +678,22 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 	/// </summary>
 	public bool IsPlaying()
 	{
-		bool flag = true;
+		bool playing = true;
 		if (skin.mainAnimationPlayer != null)
 		{
-			flag &= skin.mainAnimationPlayer.IsPlaying();
+			playing &= skin.mainAnimationPlayer.IsPlaying();
 		}
-		return flag;
+		return playing;
 	}
 
 	public bool IsPlaying(string animName)
 	{
-		bool flag = true;
+		bool playing = true;
 		if (skin.mainAnimationPlayer != null)
 		{
-			flag &= skin.mainAnimationPlayer.IsPlaying(animName);
+			playing &= skin.mainAnimationPlayer.IsPlaying(animName);
 		}
-		return flag;
+		return playing;
 	}
 
 	public void Play(string animation, WrapMode mode = WrapMode.Once)
@@ -747,8 +747,8 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 		// Effects are deduplicated by name plus slot. The same effect on the same slot is not
 		// started again while its instance still exists.
 		string saveName = name + slot;
-		bool flag = true;
-		List<uint> list = new List<uint>();
+		bool isNew = true;
+		List<uint> staleIds = new List<uint>();
 		// Ids whose VFX is gone are collected here and removed after the loop, because the
 		// dictionary cannot change while it is being enumerated.
 		foreach (uint key in vfxName.Keys)
@@ -756,19 +756,19 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 			VFXBase vFXBase = Singleton<UniScene.VFXManager>.Instance.Get(key);
 			if (vFXBase == null)
 			{
-				list.Add(key);
+				staleIds.Add(key);
 			}
 			else if (vfxName[key] == saveName)
 			{
-				flag = false;
+				isNew = false;
 				break;
 			}
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < staleIds.Count; i++)
 		{
-			vfxName.Remove(list[i]);
+			vfxName.Remove(staleIds[i]);
 		}
-		if (!flag)
+		if (!isNew)
 		{
 			return;
 		}
@@ -783,11 +783,11 @@ public class PlayerSkinUI : UniScene.IAnimEventInterface, CinemaDirectorExtern.I
 			}
 			if (!(this == null) && skin != null && !skin.hideTransform)
 			{
-				uint num = skin.vfxPlayer.Play(name, true, trans, null, skin.root.gameObject.layer, 1f, trans.lossyScale.z, Vector3.zero);
+				uint vfxId = skin.vfxPlayer.Play(name, true, trans, null, skin.root.gameObject.layer, 1f, trans.lossyScale.z, Vector3.zero);
 				// An id of 0 means nothing was played, so it is not tracked.
-				if (num != 0)
+				if (vfxId != 0)
 				{
-					vfxName.Add(num, saveName);
+					vfxName.Add(vfxId, saveName);
 				}
 			}
 		});

@@ -118,7 +118,7 @@ public class PreferentialPushPanel : UIScene
                 data.m_props = new Dictionary<string, TPropsInfo>();
                 data.m_malls = null;
                 data.m_type = TPushType.Cash;
-                string str = "";
+                string boughtIds = "";
                 // Counts how often each id appears in the bought list. For example, ids [5,5,7]
                 // give {5:2, 7:1}.
                 Dictionary<int, int> iDList = new Dictionary<int, int>();
@@ -134,7 +134,7 @@ public class PreferentialPushPanel : UIScene
                     {
                         iDList[item_id] += 1;
                     }
-                    str += item_id + ",";
+                    boughtIds += item_id + ",";
                 }
                 for(int i = 0; i < rcData.Count; ++i)
                 {
@@ -265,8 +265,8 @@ public class PreferentialPushPanel : UIScene
         // Clear and rebuild from PlayerPrefs so that entries from an earlier day are dropped.
         s_disableDay.Clear();
         DateTime nt = DateTime.Now;
-        string str = PlayerPrefs.GetString(KeyOfPushSetting, "");
-        string[] data = str.Split(';');
+        string setting = PlayerPrefs.GetString(KeyOfPushSetting, "");
+        string[] data = setting.Split(';');
         for(int i = 0; i < data.Length; ++i)
         {
             string[] split = data[i].Split('_');
@@ -291,13 +291,13 @@ public class PreferentialPushPanel : UIScene
     {
         if(s_disableDay != null)
         {
-            string str = "";
+            string setting = "";
             foreach(var iter in s_disableDay)
             {
                 // Ids must not contain '_' or ';' because LoadSetting splits on both.
-                str += iter.Key + "_" + iter.Value + ";";
+                setting += iter.Key + "_" + iter.Value + ";";
             }
-            PlayerPrefs.SetString(KeyOfPushSetting, str);
+            PlayerPrefs.SetString(KeyOfPushSetting, setting);
         }
     }
     static protected void DisablePush(string id)
@@ -474,21 +474,21 @@ public class PreferentialPushPanel : UIScene
                 {
                     if(tf.childCount > 0)
                     {
-                        GoodGrid item = tf.GetChild(0).GetComponent<GoodGrid>();
-                        item.Set(cfg, (int)m_mallInfo.m_buyNumDefalut);
-                        item.SetBind(false);
+                        GoodGrid goodGrid = tf.GetChild(0).GetComponent<GoodGrid>();
+                        goodGrid.Set(cfg, m_mallInfo.m_buyNumDefalut);
+                        goodGrid.SetBind(false);
                     }
                     else
                     {
-                        GoodGrid item = GoodGrid.Create(cfg, (int)m_mallInfo.m_buyNumDefalut);
-                        item.SetBind(false);
-                        item.gameObject.name = "Grid_" + i;
-                        Transform itf = item.transform;
+                        GoodGrid goodGrid = GoodGrid.Create(cfg, m_mallInfo.m_buyNumDefalut);
+                        goodGrid.SetBind(false);
+                        goodGrid.gameObject.name = "Grid_" + i;
+                        Transform itf = goodGrid.transform;
                         itf.parent = tf;
                         itf.localPosition = Vector3.zero;
                         itf.localRotation = Quaternion.identity;
                         itf.localScale = Vector3.one;
-                        item.gameObject.layer = grid.gameObject.layer;
+                        goodGrid.gameObject.layer = grid.gameObject.layer;
                     }
                 }
 
@@ -573,21 +573,21 @@ public class PreferentialPushPanel : UIScene
                 {
                     if(tf.childCount > 0)
                     {
-                        GoodGrid item = tf.GetChild(0).GetComponent<GoodGrid>();
-                        item.Set(cfg, prop.m_itemNum);
-                        item.SetBind(prop.m_isBind);
+                        GoodGrid goodGrid = tf.GetChild(0).GetComponent<GoodGrid>();
+                        goodGrid.Set(cfg, prop.m_itemNum);
+                        goodGrid.SetBind(prop.m_isBind);
                     }
                     else
                     {
-                        GoodGrid item = GoodGrid.Create(cfg, prop.m_itemNum);
-                        item.SetBind(prop.m_isBind);
-                        item.gameObject.name = "Grid_" + i;
-                        Transform itf = item.transform;
+                        GoodGrid goodGrid = GoodGrid.Create(cfg, prop.m_itemNum);
+                        goodGrid.SetBind(prop.m_isBind);
+                        goodGrid.gameObject.name = "Grid_" + i;
+                        Transform itf = goodGrid.transform;
                         itf.parent = tf;
                         itf.localPosition = Vector3.zero;
                         itf.localRotation = Quaternion.identity;
                         itf.localScale = Vector3.one;
-                        item.gameObject.layer = grid.gameObject.layer;
+                        goodGrid.gameObject.layer = grid.gameObject.layer;
                     }
                 }
 
@@ -694,10 +694,10 @@ public class PreferentialPushPanel : UIScene
             string item_desc = "";
             TPropsInfo prop = null;
             m_data.m_props.TryGetValue(d.item, out prop);
-            Database.Cfgitem item = (prop == null) ? null : Database.Cfgitem.GetFromDict(prop.m_itemid);
-            if (item != null)
+            Database.Cfgitem itemCfg = (prop == null) ? null : Database.Cfgitem.GetFromDict(prop.m_itemid);
+            if (itemCfg != null)
             {
-                item_desc = string.Format("[{0}]{1}x{2}[-]", Goods.GoodsValue.GetRGBColor(item.quality), item.name, prop.m_itemNum);
+                item_desc = string.Format("[{0}]{1}x{2}[-]", Goods.GoodsValue.GetRGBColor(itemCfg.quality), itemCfg.name, prop.m_itemNum);
             }
 
             string msg = Singleton<TextManager>.Instance.GetText(TextDef.promotion_item);
