@@ -23,15 +23,15 @@ public class TitleSystemPanel : MonoBehaviour
         {
             for (int i = 0; i < 3; i++)
             {
-                Transform transform2 = transform.FindChild("Slot" + (i + 1));
-                if (transform2)
+                Transform slot = transform.FindChild("Slot" + (i + 1));
+                if (slot)
                 {
-                    UIEventListener uieventListener = UIEventListener.Get(transform2.gameObject);
+                    UIEventListener uieventListener = UIEventListener.Get(slot.gameObject);
                     uieventListener.parameter = i + 1;
                     uieventListener.onClick = new UIEventListener.VoidDelegate(this.OnClickSlot);
                 }
-                Transform transform3 = (transform2 == null) ? null : transform2.FindChild("Val");
-                this.m_titleLabel[i] = ((transform3 == null) ? null : transform3.GetComponent<UILabel>());
+                Transform slotVal = (slot == null) ? null : slot.FindChild("Val");
+                this.m_titleLabel[i] = ((slotVal == null) ? null : slotVal.GetComponent<UILabel>());
             }
         }
         if (TitleSystemPanel.s_info == null)
@@ -96,33 +96,33 @@ public class TitleSystemPanel : MonoBehaviour
         if (cfgtitlesystem != null && cfgtitlesystem.type1 == 1 && this.m_wordGrid != null)
         {
             Transform transform = this.m_wordGrid.transform;
-            Transform transform2 = transform.FindChild(cfgtitlesystem.id.ToString());
-            Transform transform3;
+            Transform wordCell = transform.FindChild(cfgtitlesystem.id.ToString());
+            Transform slotTransform;
             if (state > 0 && state <= 3 && this.m_titleLabel[state - 1] != null)
             {
-                transform3 = this.m_titleLabel[state - 1].transform;
+                slotTransform = this.m_titleLabel[state - 1].transform;
             }
             else
             {
-                transform3 = null;
+                slotTransform = null;
             }
             // A title that is already flying toward a slot is not started again. Labels are
             // matched by their title text.
-            UILabel uilabel = this.m_flyLabel.Find((UILabel o) => o.text == cfgtitlesystem.title);
-            if (transform2 != null && transform3 != null && uilabel == null)
+            UILabel flyingLabel = this.m_flyLabel.Find((UILabel o) => o.text == cfgtitlesystem.title);
+            if (wordCell != null && slotTransform != null && flyingLabel == null)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(transform2.FindChild("Val").gameObject) as GameObject;
+                GameObject gameObject = UnityEngine.Object.Instantiate(wordCell.FindChild("Val").gameObject) as GameObject;
                 gameObject.transform.parent = base.transform;
                 gameObject.transform.localRotation = Quaternion.identity;
                 gameObject.transform.localScale = Vector3.one;
-                gameObject.transform.position = transform2.position;
+                gameObject.transform.position = wordCell.position;
                 UILabel word = NGUITools.AddMissingComponent<UILabel>(gameObject);
                 word.text = cfgtitlesystem.title;
                 this.m_flyLabel.Add(word);
                 // The tween duration grows with distance at 0.5 seconds per world unit, so a gap
                 // of 2 units takes 1 second.
-                float num = Vector3.Distance(transform2.position, transform3.position);
-                TweenPosition tweenPosition = TweenPosition.Begin(gameObject, 0.5f * num, transform3.position, true);
+                float distance = Vector3.Distance(wordCell.position, slotTransform.position);
+                TweenPosition tweenPosition = TweenPosition.Begin(gameObject, 0.5f * distance, slotTransform.position, true);
                 // SetupEquiped is deferred until the label lands, so the slot text updates when
                 // the animation ends rather than when it starts. The early return below skips the
                 // immediate refresh.
@@ -189,25 +189,25 @@ public class TitleSystemPanel : MonoBehaviour
         // m_titleLabel entries may be null when a slot object is missing from the prefab. This
         // loop checks for that, but the next loop writes to the label of an empty slot without a
         // null check.
-        for (int num = 0; num < this.m_slotSetting.Length; num++)
+        for (int slot = 0; slot < this.m_slotSetting.Length; slot++)
         {
-            if (this.m_titleLabel[num] != null)
+            if (this.m_titleLabel[slot] != null)
             {
-                if (this.m_slotSetting[num] == 0)
+                if (this.m_slotSetting[slot] == 0)
                 {
-                    this.m_titleLabel[num].text = TextManager.GetText_S(TextDef.title_empty);
+                    this.m_titleLabel[slot].text = TextManager.GetText_S(TextDef.title_empty);
                 }
                 else
                 {
-                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(this.m_slotSetting[num]);
+                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(this.m_slotSetting[slot]);
                     if (cfgtitlesystem != null)
                     {
-                        this.m_titleLabel[num].text = cfgtitlesystem.title;
+                        this.m_titleLabel[slot].text = cfgtitlesystem.title;
                     }
                 }
             }
         }
-        string text = string.Empty;
+        string titleText = string.Empty;
         for (int i = 0; i < 3; i++)
         {
             if (this.m_slotSetting[i] == 0)
@@ -216,7 +216,7 @@ public class TitleSystemPanel : MonoBehaviour
             }
             else if (this.m_titleLabel[i] != null)
             {
-                text += this.m_titleLabel[i].text;
+                titleText += this.m_titleLabel[i].text;
             }
         }
         if (this.m_titleView)
@@ -227,17 +227,17 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 this.m_titleView.transform.parent.GetChild(j).gameObject.SetActive(false);
             }
-            this.m_titleView.text = text;
+            this.m_titleView.text = titleText;
             this.m_titleView.color = Color.white;
             this.m_titleView.transform.gameObject.SetActive(true);
             for (int k = 0; k < this.m_effectSetting.Length; k++)
             {
-                Cfgtitlesystem cfgtitlesystem2 = Cfgtitlesystem.Get(this.m_effectSetting[k]);
-                if (cfgtitlesystem2 != null)
+                Cfgtitlesystem effectCfg = Cfgtitlesystem.Get(this.m_effectSetting[k]);
+                if (effectCfg != null)
                 {
                     // The effect area is the label size plus 20 in width and 10 in height.
                     // SetupEffect uses that width to place left and right edge sprites.
-                    TitleSystemPanel.SetupEffect(cfgtitlesystem2, this.m_titleView.transform.parent.gameObject, text, 5, this.m_titleView.width + 20, this.m_titleView.height + 10, Color.white);
+                    TitleSystemPanel.SetupEffect(effectCfg, this.m_titleView.transform.parent.gameObject, titleText, 5, this.m_titleView.width + 20, this.m_titleView.height + 10, Color.white);
                 }
             }
         }
@@ -248,12 +248,12 @@ public class TitleSystemPanel : MonoBehaviour
         // Titles are split by whether the player owns them (the dictionary key). The first
         // dictionary holds words (type1 1) and the second holds effects (type1 2). Limited titles
         // (type1 3) appear in neither grid.
-        Dictionary<bool, List<Cfgtitlesystem>> dictionary = new Dictionary<bool, List<Cfgtitlesystem>>();
-        Dictionary<bool, List<Cfgtitlesystem>> dictionary2 = new Dictionary<bool, List<Cfgtitlesystem>>();
-        dictionary[true] = new List<Cfgtitlesystem>();
-        dictionary[false] = new List<Cfgtitlesystem>();
-        dictionary2[true] = new List<Cfgtitlesystem>();
-        dictionary2[false] = new List<Cfgtitlesystem>();
+        Dictionary<bool, List<Cfgtitlesystem>> wordTitles = new Dictionary<bool, List<Cfgtitlesystem>>();
+        Dictionary<bool, List<Cfgtitlesystem>> effectTitles = new Dictionary<bool, List<Cfgtitlesystem>>();
+        wordTitles[true] = new List<Cfgtitlesystem>();
+        wordTitles[false] = new List<Cfgtitlesystem>();
+        effectTitles[true] = new List<Cfgtitlesystem>();
+        effectTitles[false] = new List<Cfgtitlesystem>();
         Cfgtitlesystem[] all = Cfgtitlesystem.GetAll();
         for (int i = 0; i < all.Length; i++)
         {
@@ -261,20 +261,20 @@ public class TitleSystemPanel : MonoBehaviour
             bool key = TitleSystemPanel.s_info.m_titleInfoList.Exists((TitleInfo info) => info.m_titleID == title.id);
             if (title.type1 == 1)
             {
-                dictionary[key].Add(title);
+                wordTitles[key].Add(title);
             }
             else if (title.type1 == 2)
             {
-                dictionary2[key].Add(title);
+                effectTitles[key].Add(title);
             }
         }
         if (type == TitleSystemPanel.TType.Word || type == TitleSystemPanel.TType.End)
         {
-            this.SetupList(dictionary, this.m_wordGrid);
+            this.SetupList(wordTitles, this.m_wordGrid);
         }
         if (type == TitleSystemPanel.TType.Effect || type == TitleSystemPanel.TType.End)
         {
-            this.SetupList(dictionary2, this.m_effectGrid);
+            this.SetupList(effectTitles, this.m_effectGrid);
         }
     }
 
@@ -289,10 +289,10 @@ public class TitleSystemPanel : MonoBehaviour
                 Transform transform = grid.transform;
                 // The grid's first child serves as the prefab for extra cells, so the grid needs
                 // at least one child in the scene.
-                Transform transform2 = (transform == null) ? null : transform.GetChild(0);
+                Transform cellPrefab = (transform == null) ? null : transform.GetChild(0);
                 UIScrollView uiscrollView = (transform == null) ? null : transform.parent.GetComponent<UIScrollView>();
                 UIPanel uipanel = (transform == null) ? null : transform.parent.GetComponent<UIPanel>();
-                Vector2 vector = new Vector2((float)grid.cellWidth, (float)grid.cellHeight);
+                Vector2 cellSize = new Vector2((float)grid.cellWidth, (float)grid.cellHeight);
                 // The cell layout is anchored to the top edge of the scroll panel's clip region,
                 // so the first row starts half a clip height above the centre.
                 Vector2 zero = (uiscrollView == null) ? Vector2.zero : new Vector2(uipanel.finalClipRegion.z, uipanel.finalClipRegion.w);
@@ -302,7 +302,7 @@ public class TitleSystemPanel : MonoBehaviour
                 foreach (KeyValuePair<bool, List<Cfgtitlesystem>> keyValuePair in titles)
                 {
                     keyValuePair.Value.Sort(new Comparison<Cfgtitlesystem>(this.CompareRank));
-                    this.SetupTitle(transform, transform2.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref zero, ref vector, grid.maxPerLine);
+                    this.SetupTitle(transform, cellPrefab.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref zero, ref cellSize, grid.maxPerLine);
                 }
                 grid.Reposition();
             }
@@ -315,9 +315,9 @@ public class TitleSystemPanel : MonoBehaviour
         {
             for (int j = 0; j < titles.Count; j++)
             {
-                int num = i;
-                i = num + 1;
-                this.SetupGrid(parent, prefab, num, titles[j], isGeted, offy, ref scrollSize, ref gridSize, maxPerLine);
+                int cellIndex = i;
+                i = cellIndex + 1;
+                this.SetupGrid(parent, prefab, cellIndex, titles[j], isGeted, offy, ref scrollSize, ref gridSize, maxPerLine);
             }
         }
     }
@@ -363,90 +363,90 @@ public class TitleSystemPanel : MonoBehaviour
         if (title != null)
         {
             Transform transform = base.transform.FindChild("ItemDetail/Name");
-            UILabel uilabel = (transform == null) ? null : transform.GetComponent<UILabel>();
-            if (uilabel)
+            UILabel detailLabel = (transform == null) ? null : transform.GetComponent<UILabel>();
+            if (detailLabel)
             {
                 // A hidden title that the player does not own shows as "????". Its source
                 // description is still shown.
-                uilabel.text = ((isGeted || title.hide == 0) ? title.title : "????");
+                detailLabel.text = ((isGeted || title.hide == 0) ? title.title : "????");
             }
             transform = base.transform.FindChild("ItemDetail/From");
-            uilabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
-            if (uilabel)
+            detailLabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
+            if (detailLabel)
             {
-                uilabel.text = title.describe;
+                detailLabel.text = title.describe;
             }
             transform = base.transform.FindChild("ItemDetail/Time");
-            uilabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
-            if (uilabel)
+            detailLabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
+            if (detailLabel)
             {
                 // A time of zero or less means the title never expires. Any other value is shown
                 // as a number of hours.
                 if (title.time <= 0)
                 {
-                    uilabel.text = TextManager.GetText_S(TextDef.title_time_no_limit);
+                    detailLabel.text = TextManager.GetText_S(TextDef.title_time_no_limit);
                     return;
                 }
-                uilabel.text = title.time + TextManager.GetText_S(TextDef.hour);
+                detailLabel.text = title.time + TextManager.GetText_S(TextDef.hour);
             }
         }
     }
 
     private void OnClickTitle(GameObject go)
     {
-        UIEventListener component = go.GetComponent<UIEventListener>();
-        Title component2 = go.GetComponent<Title>();
-        Cfgtitlesystem cfgtitlesystem = (component == null) ? null : ((Cfgtitlesystem)component.parameter);
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        Title clickedTitle = go.GetComponent<Title>();
+        Cfgtitlesystem cfgtitlesystem = (listener == null) ? null : ((Cfgtitlesystem)listener.parameter);
         if (cfgtitlesystem != null)
         {
-            this.OnSelectTitle(cfgtitlesystem, component2.enable);
+            this.OnSelectTitle(cfgtitlesystem, clickedTitle.enable);
             // The grid to update is picked from the clicked title's type, and every Title in it is
             // told which one is now selected.
             Transform transform = (cfgtitlesystem.type1 == 1) ? this.m_wordGrid.transform : this.m_effectGrid.transform;
             for (int i = 0; i < transform.childCount; i++)
             {
-                Title component3 = transform.GetChild(i).GetComponent<Title>();
-                if (component3)
+                Title cellTitle = transform.GetChild(i).GetComponent<Title>();
+                if (cellTitle)
                 {
-                    component3.Select(component2);
+                    cellTitle.Select(clickedTitle);
                 }
             }
-            if (component2.enable)
+            if (clickedTitle.enable)
             {
                 Scene activeScene = WorldState.activeScene;
                 LocalPlayer localPlayer = (activeScene == null) ? null : activeScene.GetLocalPlayer();
-                int num = 0;
-                int num2 = this.m_selectSlot;
+                int equipedSlot = 0;
+                int slotAttr = this.m_selectSlot;
                 for (int j = 0; j < this.m_slotSetting.Length; j++)
                 {
                     if (this.m_slotSetting[j] == cfgtitlesystem.id)
                     {
-                        num = j + 1;
+                        equipedSlot = j + 1;
                     }
                 }
                 switch (cfgtitlesystem.type1)
                 {
                     case 1:
                         // When no slot is selected, the title goes into the first empty slot. If
-                        // all three are full, num2 stays 0 and the "select a slot" prompt is
+                        // all three are full, slotAttr stays 0 and the "select a slot" prompt is
                         // shown.
-                        if (num2 == 0)
+                        if (slotAttr == 0)
                         {
                             for (int k = 0; k < this.m_slotSetting.Length; k++)
                             {
                                 if (this.m_slotSetting[k] == 0)
                                 {
-                                    num2 = k + 1;
+                                    slotAttr = k + 1;
                                     break;
                                 }
                             }
                         }
-                        if (num2 > 0)
+                        if (slotAttr > 0)
                         {
                             // Turns the 1-based slot number into its attribute value, with slot 1
                             // becoming 9 (TitleSlot1). The hard-coded 12 and 13 below rely on the
                             // colour and edge slots being the attributes that follow.
-                            num2 += 8;
+                            slotAttr += 8;
                         }
                         break;
                     case 2:
@@ -457,18 +457,18 @@ public class TitleSystemPanel : MonoBehaviour
                             switch ((TitleSystemPanel.TSubType)cfgtitlesystem.type2)
                             {
                                 case TitleSystemPanel.TSubType.Color:
-                                    num2 = 12;
+                                    slotAttr = 12;
                                     break;
                                 case TitleSystemPanel.TSubType.Edge:
-                                    num2 = 13;
+                                    slotAttr = 13;
                                     break;
                                 case TitleSystemPanel.TSubType.Effect:
-                                    num2 = 0;
+                                    slotAttr = 0;
                                     break;
                             }
                             // Clicking the effect that is already applied for this subtype removes
-                            // it. The attribute is cleared and num2 is set to 0 so the write
-                            // further down is skipped. TSubType.Effect gives num2 0, so toggling
+                            // it. The attribute is cleared and slotAttr is set to 0 so the write
+                            // further down is skipped. TSubType.Effect gives slotAttr 0, so toggling
                             // it only changes the local array and no attribute.
                             if (this.m_effectSetting[cfgtitlesystem.type2] != cfgtitlesystem.id)
                             {
@@ -477,33 +477,33 @@ public class TitleSystemPanel : MonoBehaviour
                             else
                             {
                                 this.m_effectSetting[cfgtitlesystem.type2] = 0;
-                                localPlayer.props.SetBaseProp((RolebaseAttribute)num2, 0);
-                                num2 = 0;
+                                localPlayer.props.SetBaseProp((RolebaseAttribute)slotAttr, 0);
+                                slotAttr = 0;
                             }
                         }
                         break;
                 }
                 // With no slot selected, clicking a title that is already equipped only shows a
                 // prompt and changes nothing. To move a title, a slot has to be picked first.
-                if (num > 0 && this.m_selectSlot == 0)
+                if (equipedSlot > 0 && this.m_selectSlot == 0)
                 {
                     Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.title_equiped), null, null, 0, MsgPriority.Low, true, true);
                     return;
                 }
 
-                if (num > 0 && this.m_selectSlot != num && localPlayer != null)
+                if (equipedSlot > 0 && this.m_selectSlot != equipedSlot && localPlayer != null)
                 {
                     // Slot numbers are 1-based and TitleSlot1 is assumed to equal 9, so slot 2
                     // maps to attribute 10. This clears the slot that already holds the title
                     // before the title is written to the chosen slot, which keeps one title from
                     // sitting in two slots.
-                    localPlayer.props.SetBaseProp((RolebaseAttribute)(num - 1 + 9), 0);
+                    localPlayer.props.SetBaseProp((RolebaseAttribute)(equipedSlot - 1 + 9), 0);
                 }
-                if (num2 > 0)
+                if (slotAttr > 0)
                 {
                     if (localPlayer != null)
                     {
-                        localPlayer.props.SetBaseProp((RolebaseAttribute)num2, cfgtitlesystem.id);
+                        localPlayer.props.SetBaseProp((RolebaseAttribute)slotAttr, cfgtitlesystem.id);
                         return;
                     }
                 }
@@ -529,13 +529,13 @@ public class TitleSystemPanel : MonoBehaviour
 
     private void OnClickSlot(GameObject go)
     {
-        UIEventListener component = go.GetComponent<UIEventListener>();
-        if (component)
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        if (listener)
         {
-            int num = (int)component.parameter;
+            int slot = (int)listener.parameter;
             // Clicking the slot that is already selected deselects it. If it holds a title, that
             // title is unequipped as well, using the same base-9 attribute mapping.
-            if (this.m_selectSlot == num)
+            if (this.m_selectSlot == slot)
             {
                 if (this.m_selectSlot > 0 && this.m_selectSlot <= 3 && this.m_slotSetting[this.m_selectSlot - 1] > 0)
                 {
@@ -550,7 +550,7 @@ public class TitleSystemPanel : MonoBehaviour
             }
             else
             {
-                this.m_selectSlot = num;
+                this.m_selectSlot = slot;
             }
             for (int i = 0; i < 3; i++)
             {
@@ -633,12 +633,12 @@ public class TitleSystemPanel : MonoBehaviour
                 TitleInfo titleInfo = new TitleInfo();
                 titleInfo.m_titleID = info.m_titleID;
                 titleInfo.m_endTime = info.m_endTime;
-                string str = string.Empty;
+                string prompt = string.Empty;
                 // Limited titles notify TitleLimitePanel and do not trigger a grid rebuild. The
                 // prompt reuses the effect text for them.
                 if (cfgtitlesystem.type1 == 3)
                 {
-                    str = TextManager.GetText_S(TextDef.title_get_effect);
+                    prompt = TextManager.GetText_S(TextDef.title_get_effect);
                     TitleSystemPanel.s_limiyeInfo[(int)info.m_titleID] = titleInfo;
                     TitleLimitePanel.ChangeLimiteTitle(info.m_titleID, titleInfo);
                 }
@@ -646,16 +646,16 @@ public class TitleSystemPanel : MonoBehaviour
                 {
                     if (cfgtitlesystem.type1 == 1)
                     {
-                        str = TextManager.GetText_S(TextDef.title_get_word);
+                        prompt = TextManager.GetText_S(TextDef.title_get_word);
                     }
                     else
                     {
-                        str = TextManager.GetText_S(TextDef.title_get_effect);
+                        prompt = TextManager.GetText_S(TextDef.title_get_effect);
                     }
                     // A title gained a second time is not added again, but the prompt is still
                     // shown.
-                    TitleInfo titleInfo2 = TitleSystemPanel.s_info.m_titleInfoList.Find((TitleInfo o) => o.m_titleID == info.m_titleID);
-                    if (titleInfo2 == null)
+                    TitleInfo ownedInfo = TitleSystemPanel.s_info.m_titleInfoList.Find((TitleInfo o) => o.m_titleID == info.m_titleID);
+                    if (ownedInfo == null)
                     {
                         TitleSystemPanel.s_info.m_titleInfoList.Add(titleInfo);
                     }
@@ -664,8 +664,8 @@ public class TitleSystemPanel : MonoBehaviour
                         TitleSystemPanel._OnGetTitle((int)info.m_titleID, 0);
                     }
                 }
-                str = str + ": " + cfgtitlesystem.title;
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                prompt = prompt + ": " + cfgtitlesystem.title;
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true, true);
             }
             return;
         }
@@ -694,7 +694,7 @@ public class TitleSystemPanel : MonoBehaviour
     public static string GetTitle(out List<Cfgtitlesystem> effects)
     {
         effects = new List<Cfgtitlesystem>();
-        string[] array = new string[3];
+        string[] slotTitles = new string[3];
         Scene activeScene = WorldState.activeScene;
         LocalPlayer localPlayer = (activeScene == null) ? null : activeScene.GetLocalPlayer();
         if (localPlayer != null)
@@ -702,17 +702,17 @@ public class TitleSystemPanel : MonoBehaviour
             Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleSlot1));
             if (cfgtitlesystem != null)
             {
-                array[0] = cfgtitlesystem.title;
+                slotTitles[0] = cfgtitlesystem.title;
             }
             cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleSlot2));
             if (cfgtitlesystem != null)
             {
-                array[1] = cfgtitlesystem.title;
+                slotTitles[1] = cfgtitlesystem.title;
             }
             cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleSlot3));
             if (cfgtitlesystem != null)
             {
-                array[2] = cfgtitlesystem.title;
+                slotTitles[2] = cfgtitlesystem.title;
             }
             cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleColorSlot));
             if (cfgtitlesystem != null)
@@ -725,12 +725,12 @@ public class TitleSystemPanel : MonoBehaviour
                 effects.Add(cfgtitlesystem);
             }
         }
-        string text = string.Empty;
+        string joined = string.Empty;
         for (int i = 0; i < 3; i++)
         {
-            text += array[i];
+            joined += slotTitles[i];
         }
-        return text;
+        return joined;
     }
 
     public static void ClearTitleData()
@@ -762,55 +762,55 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 if (ttype == TitleSystemPanel.TSubType.Effect)
                 {
-                    Transform transform = go.transform.FindChild("effect");
-                    if (transform == null)
+                    Transform effectNode = go.transform.FindChild("effect");
+                    if (effectNode == null)
                     {
-                        GameObject gameObject = NGUITools.AddChild(go);
-                        gameObject.name = "effect";
-                        transform = gameObject.transform;
+                        GameObject effectObject = NGUITools.AddChild(go);
+                        effectObject.name = "effect";
+                        effectNode = effectObject.transform;
                     }
-                    transform.gameObject.SetActive(true);
-                    while (0 < transform.childCount)
+                    effectNode.gameObject.SetActive(true);
+                    while (0 < effectNode.childCount)
                     {
-                        UnityEngine.Object.DestroyImmediate(transform.GetChild(0).gameObject);
+                        UnityEngine.Object.DestroyImmediate(effectNode.GetChild(0).gameObject);
                     }
                     // The previous effect's children are destroyed first so that only one loaded
                     // effect stays under the "effect" node.
-                    UnityEngine.Object @object = ResManager.Instance.LoadAsset(effect.param, null, 0);
-                    if (@object != null)
+                    UnityEngine.Object effectAsset = ResManager.Instance.LoadAsset(effect.param, null, 0);
+                    if (effectAsset != null)
                     {
-                        NGUITools.AddChild(transform.gameObject, UnityEngine.Object.Instantiate(@object) as GameObject);
+                        NGUITools.AddChild(effectNode.gameObject, UnityEngine.Object.Instantiate(effectAsset) as GameObject);
                         return;
                     }
                 }
             }
             else
             {
-                string text2 = effect.param;
+                string spriteName = effect.param;
                 // Only the part after the first backslash, or after the first slash if there is
                 // none, is used as the sprite name in the title atlas.
-                int num = text2.IndexOf('\\');
-                if (num < 0)
+                int slash = spriteName.IndexOf('\\');
+                if (slash < 0)
                 {
-                    num = text2.IndexOf('/');
+                    slash = spriteName.IndexOf('/');
                 }
-                if (num >= 0)
+                if (slash >= 0)
                 {
-                    text2 = text2.Substring(num + 1);
+                    spriteName = spriteName.Substring(slash + 1);
                 }
-                Transform transform2 = go.transform.FindChild("edge");
-                if (transform2 == null)
+                Transform edge = go.transform.FindChild("edge");
+                if (edge == null)
                 {
-                    GameObject gameObject2 = NGUITools.AddChild(go);
-                    gameObject2.name = "edge";
-                    transform2 = gameObject2.transform;
+                    GameObject edgeObject = NGUITools.AddChild(go);
+                    edgeObject.name = "edge";
+                    edge = edgeObject.transform;
                 }
-                transform2.gameObject.SetActive(true);
-                UISprite uisprite = NGUITools.AddMissingComponent<UISprite>(transform2.gameObject);
-                UIResourPath.SetAllSprite(ResourceType.Tittle, uisprite, text2);
-                uisprite.depth = depth + 1;
-                uisprite.color = clr;
-                UISpriteData sprite = (uisprite.atlas == null) ? null : uisprite.atlas.GetSprite(text2);
+                edge.gameObject.SetActive(true);
+                UISprite edgeSprite = NGUITools.AddMissingComponent<UISprite>(edge.gameObject);
+                UIResourPath.SetAllSprite(ResourceType.Tittle, edgeSprite, spriteName);
+                edgeSprite.depth = depth + 1;
+                edgeSprite.color = clr;
+                UISpriteData sprite = (edgeSprite.atlas == null) ? null : edgeSprite.atlas.GetSprite(spriteName);
                 if (sprite == null)
                 {
                     return;
@@ -819,45 +819,45 @@ public class TitleSystemPanel : MonoBehaviour
                 {
                     case TitleSystemPanel.TShowType.Slide:
                         {
-                            uisprite.type = UIBasicSprite.Type.Sliced;
-                            uisprite.width = 30;
-                            uisprite.height = 30;
-                            transform2.transform.localPosition = new Vector3(0f, 0f, 0f);
+                            edgeSprite.type = UIBasicSprite.Type.Sliced;
+                            edgeSprite.width = 30;
+                            edgeSprite.height = 30;
+                            edge.transform.localPosition = new Vector3(0f, 0f, 0f);
                             break;
                         }
                     case TitleSystemPanel.TShowType.Left:
                         {
-                            uisprite.type = UIBasicSprite.Type.Simple;
+                            edgeSprite.type = UIBasicSprite.Type.Simple;
                             if (sprite != null)
                             {
-                                uisprite.width = 30;
-                                uisprite.height = 30;
+                                edgeSprite.width = 30;
+                                edgeSprite.height = 30;
                             }
                             // Integer halving places the sprite just outside the label. With w 120
                             // and a 30-wide sprite, x is -75.
-                            transform2.transform.localPosition = new Vector3((float)((-w - uisprite.width) / 2), 0f, 0f);
+                            edge.transform.localPosition = new Vector3((float)((-w - edgeSprite.width) / 2), 0f, 0f);
                             break;
                         }
                     case TitleSystemPanel.TShowType.Center:
                         {
-                            uisprite.type = UIBasicSprite.Type.Simple;
+                            edgeSprite.type = UIBasicSprite.Type.Simple;
                             if (sprite != null)
                             {
-                                uisprite.width = 30;
-                                uisprite.height = 30;
+                                edgeSprite.width = 30;
+                                edgeSprite.height = 30;
                             }
-                            transform2.transform.localPosition = new Vector3(0f, 0f, 0f);
+                            edge.transform.localPosition = new Vector3(0f, 0f, 0f);
                             break;
                         }
                     case TitleSystemPanel.TShowType.Right:
                         {
-                            uisprite.type = UIBasicSprite.Type.Simple;
+                            edgeSprite.type = UIBasicSprite.Type.Simple;
                             if (sprite != null)
                             {
-                                uisprite.width = 30;
-                                uisprite.height = 30;
+                                edgeSprite.width = 30;
+                                edgeSprite.height = 30;
                             }
-                            transform2.transform.localPosition = new Vector3((float)((w + uisprite.width) / 2), 0f, 0f);
+                            edge.transform.localPosition = new Vector3((float)((w + edgeSprite.width) / 2), 0f, 0f);
                             break;
                         }
                     default:
@@ -869,20 +869,20 @@ public class TitleSystemPanel : MonoBehaviour
         }
         else
         {
-            Transform transform3 = go.transform.FindChild("Val");
-            if (transform3 == null)
+            Transform valNode = go.transform.FindChild("Val");
+            if (valNode == null)
             {
-                GameObject gameObject3 = NGUITools.AddChild(go);
-                gameObject3.name = "Val";
-                transform3 = gameObject3.transform;
+                GameObject valObject = NGUITools.AddChild(go);
+                valObject.name = "Val";
+                valNode = valObject.transform;
             }
-            UILabel uilabel = NGUITools.AddMissingComponent<UILabel>(transform3.gameObject);
-            UIResourPath.SetNormalFont(uilabel, FontStyle.Normal);
-            uilabel.depth = depth + 20;
+            UILabel valLabel = NGUITools.AddMissingComponent<UILabel>(valNode.gameObject);
+            UIResourPath.SetNormalFont(valLabel, FontStyle.Normal);
+            valLabel.depth = depth + 20;
             // The param is wrapped as an NGUI colour tag around the text and closed with [-], so
             // param should hold a colour code the label markup accepts.
-            uilabel.text = "[" + effect.param + "]" + text + "[-]";
-            uilabel.color = clr;
+            valLabel.text = "[" + effect.param + "]" + text + "[-]";
+            valLabel.color = clr;
             return;
         }
     }
