@@ -251,8 +251,8 @@ class RankPanel : MaximizeBasePanel
         m_cache = rootTransform.FindChild("PanelOffset/Cache");
         if (m_cache == null)
         {
-            GameObject obj = NGUITools.AddChild(rootTransform.FindChild("PanelOffset").gameObject);
-            m_cache = obj.transform;
+            GameObject cacheObject = NGUITools.AddChild(rootTransform.FindChild("PanelOffset").gameObject);
+            m_cache = cacheObject.transform;
         }
         m_cache.gameObject.SetActive(false);
     }
@@ -295,8 +295,8 @@ class RankPanel : MaximizeBasePanel
             for (int i = 0; i < filterArray.Count; ++i)
             {
                 Cfgrank rank = filterArray[i];
-                GameObject obj = NGUITools.AddChild(typeList.gameObject, item);
-                SetupTypeItem(obj.transform, rank);
+                GameObject typeItem = NGUITools.AddChild(typeList.gameObject, item);
+                SetupTypeItem(typeItem.transform, rank);
 
                 // With no requested type, the first tab is selected. Otherwise the tab whose
                 // show_id matches the requested type's config is selected.
@@ -304,7 +304,7 @@ class RankPanel : MaximizeBasePanel
                 {
                     if (i == 0)
                     {
-                        Transform tran = obj.transform;
+                        Transform tran = typeItem.transform;
                         UIToggle toggle = tran.GetComponent<UIToggle>();
                         if (toggle)
                         {
@@ -317,7 +317,7 @@ class RankPanel : MaximizeBasePanel
                     Cfgrank expectRank = Cfgrank.Get((int)m_seleckRankType);
                     if (expectRank != null && expectRank.show_id == rank.show_id)
                     {
-                        Transform tran = obj.transform;
+                        Transform tran = typeItem.transform;
                         UIToggle toggle = tran.GetComponent<UIToggle>();
                         if (toggle)
                         {
@@ -365,17 +365,17 @@ class RankPanel : MaximizeBasePanel
             listener.onClick = System.Delegate.Combine(listener.onClick, (UIEventListener.VoidDelegate)delegate(GameObject go) { OnSelectType(go); }) as UIEventListener.VoidDelegate;
         }
         trans = item.FindChild("Name");
-        UILabel text;
-        text = trans == null ? null : trans.GetComponent<UILabel>();
-        if (text)
+        UILabel nameLabel;
+        nameLabel = trans == null ? null : trans.GetComponent<UILabel>();
+        if (nameLabel)
         {
-            text.text = rank.show_name;
+            nameLabel.text = rank.show_name;
         }
         trans = item.FindChild("NameSelected");
-        text = trans == null ? null : trans.GetComponent<UILabel>();
-        if (text)
+        nameLabel = trans == null ? null : trans.GetComponent<UILabel>();
+        if (nameLabel)
         {
-            text.text = rank.show_name;
+            nameLabel.text = rank.show_name;
         }
     }
 
@@ -390,8 +390,8 @@ class RankPanel : MaximizeBasePanel
                     ret = string.Format("{0}", info.m_rankValue1);
                     break;
                 case TRankType.WarriorTrial:
-                    string text = Locale.TextManager.GetText_S(Locale.TextDef.sl_time);
-                    ret = string.Format(text, info.m_rankValue1, info.m_rankValue2);
+                    string format = Locale.TextManager.GetText_S(Locale.TextDef.sl_time);
+                    ret = string.Format(format, info.m_rankValue1, info.m_rankValue2);
                     break;
                 case TRankType.GuildBattle:
                     ret = Locale.TextManager.GetText_S(Locale.TextDef.rank_guild_battle_disp);
@@ -464,12 +464,12 @@ class RankPanel : MaximizeBasePanel
 
             lab.text = rank.ToString();
         }
-        UILabel text;
+        UILabel label;
         trans = item.FindChild("Name");
-        text = trans == null ? null : trans.GetComponent<UILabel>();
-        if (text)
+        label = trans == null ? null : trans.GetComponent<UILabel>();
+        if (label)
         {
-            text.text = info.m_name;
+            label.text = info.m_name;
         }
         //设置称号显示
         trans = item.FindChild("Title");
@@ -485,7 +485,7 @@ class RankPanel : MaximizeBasePanel
                 }
                 if (info.m_title != null)
                 {
-                    text = trans.FindChild("Val").GetComponent<UILabel>();
+                    label = trans.FindChild("Val").GetComponent<UILabel>();
                     Cfgtitlesystem cfg1 = Cfgtitlesystem.Get((int)info.m_title.m_title1);
                     Cfgtitlesystem cfg2 = Cfgtitlesystem.Get((int)info.m_title.m_title2);
                     Cfgtitlesystem cfg3 = Cfgtitlesystem.Get((int)info.m_title.m_title3);
@@ -501,19 +501,19 @@ class RankPanel : MaximizeBasePanel
                         ntitle = Locale.TextManager.GetText_S(Locale.TextDef.title_has_nothing);
                     }
                     trans.localPosition = new Vector3(10, -22f, 0);
-                    text.gameObject.SetActive(true);
-                    text.text = ntitle;
+                    label.gameObject.SetActive(true);
+                    label.text = ntitle;
                     SetupEffect(clrcfg, trans.gameObject, ntitle, 10, 0, 0, Color.white);
                     // The color effect is applied first, at zero size. The background effect then
                     // gets the label's size so a right-aligned edge can sit past the text.
-                    SetupEffect(effectcfg, trans.gameObject, ntitle, 10, text.width, text.height, Color.white);
+                    SetupEffect(effectcfg, trans.gameObject, ntitle, 10, label.width, label.height, Color.white);
                 }
             }
         }
         //设置数值显示
         trans = item.FindChild("Value");
-        text = trans == null ? null : trans.GetComponent<UILabel>();
-        text.text = GetRankParam(type, ref info);
+        label = trans == null ? null : trans.GetComponent<UILabel>();
+        label.text = GetRankParam(type, ref info);
         //设置数值变化趋势显示
         trans = item.FindChild("Tendency");
         if (trans)
@@ -522,9 +522,9 @@ class RankPanel : MaximizeBasePanel
             // the up or down arrow while its absolute value is shown.
             trans.gameObject.SetActive(info.m_rankSortC == 0 ? false : true);
             Transform valTran = trans.FindChild("Val");
-            text = valTran == null ? null : valTran.GetComponent<UILabel>();
-            if (text)
-                text.text = Mathf.Abs(info.m_rankSortC).ToString();
+            label = valTran == null ? null : valTran.GetComponent<UILabel>();
+            if (label)
+                label.text = Mathf.Abs(info.m_rankSortC).ToString();
             Transform tendencyUpTran = trans.FindChild("TendencyUp");
             if (info.m_rankSortC > 0 && tendencyUpTran)
                 tendencyUpTran.gameObject.SetActive(true);
@@ -582,12 +582,12 @@ class RankPanel : MaximizeBasePanel
             case TitleSystemPanel.TSubType.Edge:
                 {
                     //显示效果
-                    string str = effect.param;
+                    string spriteName = effect.param;
                     // Only the part after the first backslash, or failing that the first slash, is
                     // kept as the sprite name. A param with no separator is used as is.
-                    int num = str.IndexOf('\\');
-                    if (num < 0) num = str.IndexOf('/');
-                    if (num >= 0) str = str.Substring(num + 1);
+                    int slash = spriteName.IndexOf('\\');
+                    if (slash < 0) slash = spriteName.IndexOf('/');
+                    if (slash >= 0) spriteName = spriteName.Substring(slash + 1);
 
                     Transform parentTran = go.transform.FindChild("edge");
                     if (parentTran == null)
@@ -598,10 +598,10 @@ class RankPanel : MaximizeBasePanel
                     }
                     parentTran.gameObject.SetActive(true);
                     UISprite spr = NGUITools.AddMissingComponent<UISprite>(parentTran.gameObject);
-                    UIResourPath.SetAllSprite(ResourceType.Tittle, spr, str);
+                    UIResourPath.SetAllSprite(ResourceType.Tittle, spr, spriteName);
                     spr.depth = depth + 1;
                     spr.color = clr;
-                    UISpriteData spd = (spr.atlas == null) ? null : spr.atlas.GetSprite(str);
+                    UISpriteData spd = (spr.atlas == null) ? null : spr.atlas.GetSprite(spriteName);
                     // When the atlas has no sprite by that name, the edge node stays active, but
                     // it is not sized or positioned.
                     if (spd == null)
@@ -836,12 +836,12 @@ class RankPanel : MaximizeBasePanel
             }
             else
             {
-                GameObject obj = NGUITools.AddChild(grid.gameObject, prefab);
-                item = obj.transform;
+                GameObject row = NGUITools.AddChild(grid.gameObject, prefab);
+                item = row.transform;
                 item.localPosition = new Vector3(0, -m_rankGrid.cellHeight * LoadIdex, 0);
                 item.localRotation = Quaternion.identity;
                 item.localScale = Vector3.one;
-                obj.layer = grid.gameObject.layer;
+                row.layer = grid.gameObject.layer;
             }
             item.gameObject.SetActive(true);
             // m_curType is read on every step, not captured at start. That is why a type switch

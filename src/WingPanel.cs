@@ -311,12 +311,12 @@ public class WingPanel : UIScene
     /// </summary>
     private void OnClick_SeeMoreSkill(GameObject go)
     {
-        GameObject obj = null;
+        GameObject moreSkillPanel = null;
         Object res = ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(moreSkillPanelPath);
         if (res != null)
         {
-            obj = Instantiate(res) as GameObject;
-            Transform tran = obj.transform;
+            moreSkillPanel = Instantiate(res) as GameObject;
+            Transform tran = moreSkillPanel.transform;
             tran.parent = m_skillPanelPoint;
             tran.localPosition = m_moreSkillPanelPos;
             tran.localScale = Vector3.one;
@@ -324,9 +324,9 @@ public class WingPanel : UIScene
             //点击空白处关闭面板
             UIEventListener.Get(NGUITools.FindChild(tran, "Mask").gameObject).onClick = btn =>
             {
-                Transform tran2 = btn.transform.parent;
-                tran2.parent = null;
-                Destroy(tran2.gameObject);
+                Transform panelRoot = btn.transform.parent;
+                panelRoot.parent = null;
+                Destroy(panelRoot.gameObject);
             };
 
             //填充属性列表
@@ -340,27 +340,27 @@ public class WingPanel : UIScene
     private void InitMoreSkillList(Transform parent)
     {
         int skillId = 0;
-        List<int> list = new List<int>();
+        List<int> skillIds = new List<int>();
         foreach (var wing in Cfgwing.GetAll())
         {
             for (int i = 0; wing != null && i < wing.wing_skillID.Length; i++)
             {
                 skillId = wing.wing_skillID[i];
-                if (skillId > 0 && !list.Contains(skillId))
+                if (skillId > 0 && !skillIds.Contains(skillId))
                 {
-                    list.Add(skillId);
+                    skillIds.Add(skillId);
                 }
             }
         }
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < skillIds.Count; i++)
         {
-            skillId = list[i];
-            GameObject obj = null;
+            skillId = skillIds[i];
+            GameObject skillItem = null;
             Object res = ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(skillPath);
             if (res != null)
             {
-                obj = Instantiate(res) as GameObject;
-                Transform tran = obj.transform;
+                skillItem = Instantiate(res) as GameObject;
+                Transform tran = skillItem.transform;
                 tran.parent = parent;
                 tran.localPosition = m_moreSkillInitPos - m_skillDisPos * i;
                 tran.localScale = Vector3.one;
@@ -368,7 +368,7 @@ public class WingPanel : UIScene
                 UILabel label = NGUITools.FindChildComponent<UILabel>(tran, "Desc");
                 label.width = skillShowWidth;
 
-                InitSkillItem(obj, skillId);
+                InitSkillItem(skillItem, skillId);
             }
         }
     }
@@ -378,12 +378,12 @@ public class WingPanel : UIScene
     /// </summary>
     private void OnClick_AddItem(GameObject go)
     {
-        GameObject obj = null;
+        GameObject selectPanel = null;
         Object res = ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(itemSelectPanelPath);
         if (res != null)
         {
-            obj = Instantiate(res) as GameObject;
-            Transform tran = obj.transform;
+            selectPanel = Instantiate(res) as GameObject;
+            Transform tran = selectPanel.transform;
             tran.parent = m_right;
             tran.localPosition = new Vector3(277, -228, 0);
 
@@ -419,19 +419,19 @@ public class WingPanel : UIScene
                 Destroy(trans.gameObject);
             }
         }
-        uint num = (uint)BackpackInfoManager.Instance.GetItemCountInBag(m_selectItemId);
-        GameObject temp = ItemSet.SetItem(m_addItemPoint.gameObject, m_selectItemId, num, false, false);
-        if (temp != null)
+        uint countInBag = (uint)BackpackInfoManager.Instance.GetItemCountInBag(m_selectItemId);
+        GameObject selectedItem = ItemSet.SetItem(m_addItemPoint.gameObject, m_selectItemId, countInBag, false, false);
+        if (selectedItem != null)
         {
-            temp.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
-            UnityUtils.RequireComponent<UIDragScrollView>(temp);
+            selectedItem.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
+            UnityUtils.RequireComponent<UIDragScrollView>(selectedItem);
 
-            temp.transform.localPosition = Vector3.zero;
-            temp.name = m_selectItemId.ToString();
+            selectedItem.transform.localPosition = Vector3.zero;
+            selectedItem.name = m_selectItemId.ToString();
 
-            VisualWhenItemZeroOrOne(num, temp.transform);
+            VisualWhenItemZeroOrOne(countInBag, selectedItem.transform);
 
-            UIEventListener.Get(temp).onClick = OnClick_AddItem;
+            UIEventListener.Get(selectedItem).onClick = OnClick_AddItem;
         }
     }
 
@@ -447,11 +447,11 @@ public class WingPanel : UIScene
                 Transform tran = m_itemList.GetChild(i);
                 Transform item = NGUITools.FindChild(tran, "Item");
                 int itemId = (int)Common.UICustomDataHolder.Get(item.gameObject).data;
-                uint num = (uint)BackpackInfoManager.Instance.GetItemCountInBag(itemId);
+                uint countInBag = (uint)BackpackInfoManager.Instance.GetItemCountInBag(itemId);
 
-                VisualWhenItemZeroOrOne(num, tran);
+                VisualWhenItemZeroOrOne(countInBag, tran);
 
-                NGUITools.FindChildComponent<UILabel>(tran, "Item/Num").text = num.ToString();
+                NGUITools.FindChildComponent<UILabel>(tran, "Item/Num").text = countInBag.ToString();
 
                 //添加到批量操作里面
                 if (i < m_batchOp.Length && m_batchOp[i] != null)
@@ -464,11 +464,11 @@ public class WingPanel : UIScene
 
                     item = NGUITools.FindChild(tran, "Item");
 
-                    num = (uint)BackpackInfoManager.Instance.GetItemCountInBag(itemId);
+                    countInBag = (uint)BackpackInfoManager.Instance.GetItemCountInBag(itemId);
 
-                    VisualWhenItemZeroOrOne(num, tran);
+                    VisualWhenItemZeroOrOne(countInBag, tran);
 
-                    NGUITools.FindChildComponent<UILabel>(tran, "Item/Num").text = num.ToString();
+                    NGUITools.FindChildComponent<UILabel>(tran, "Item/Num").text = countInBag.ToString();
 
 
                     Cfgitem itemInfo = Cfgitem.Get(itemId);
@@ -488,7 +488,7 @@ public class WingPanel : UIScene
 
         int wingLevel = WingPanelLogic.Instance.nowLevel;
         //统计批量使用的经验
-        int num = 0;
+        int batchExp = 0;
 
         Cfgwing wing = Cfgwing.Get(wingLevel);
         //添加可使用的物品列表
@@ -519,25 +519,25 @@ public class WingPanel : UIScene
                             m_batchOp[i].Find("Label").GetComponent<UILabel>().text = itemInfo.name;
                             // Batch experience adds each item's useParam1 times the held count;
                             // only the first three item slots have batch buttons.
-                            num += itemInfo.useParam1 * (int)itemNum;
+                            batchExp += itemInfo.useParam1 * (int)itemNum;
                         }
 
-                        GameObject obj = ItemSet.SetItem(itemBG, itemId, itemNum, false, false);
-                        if (obj != null)
+                        GameObject itemObject = ItemSet.SetItem(itemBG, itemId, itemNum, false, false);
+                        if (itemObject != null)
                         {
-                            obj.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
-                            UnityUtils.RequireComponent<UIDragScrollView>(obj);
-                            obj.name = "Item";
+                            itemObject.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
+                            UnityUtils.RequireComponent<UIDragScrollView>(itemObject);
+                            itemObject.name = "Item";
 
-                            Common.UICustomDataHolder.Get(obj).data = itemId;
+                            Common.UICustomDataHolder.Get(itemObject).data = itemId;
 
                             //选中物品状态
                             if (m_selectItemId == itemId)
                             {
-                                OnSelectState(obj);
+                                OnSelectState(itemObject);
                             }
 
-                            VisualWhenItemZeroOrOne(itemNum, obj.transform);
+                            VisualWhenItemZeroOrOne(itemNum, itemObject.transform);
 
                             UIEventListener.BoolDelegate dele = (GameObject _go, bool isPress) =>
                             {
@@ -558,14 +558,14 @@ public class WingPanel : UIScene
                                 }
                             };
 
-                            UIEventListener.Get(obj).onPress = dele;
+                            UIEventListener.Get(itemObject).onPress = dele;
                             int playerClosetExper = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.PriProp_ClosetScore);
                             Cfgitem itemMsg = Cfgitem.Get(itemId);
                             Cfgwing wingInfo = Cfgwing.Get(WingPanelLogic.Instance.nowLevel);
                             // Prompt shows when the batch experience of all held items in the
                             // first three slots covers what is still needed; max level (exp == -1)
                             // never shows it.
-                            m_itemSelect.Find("Prompt").gameObject.SetActive((wingInfo.exp == -1 || num < (wingInfo.exp - playerClosetExper)) ? false : true);
+                            m_itemSelect.Find("Prompt").gameObject.SetActive((wingInfo.exp == -1 || batchExp < (wingInfo.exp - playerClosetExper)) ? false : true);
                         }
                     }
                 }
@@ -606,17 +606,17 @@ public class WingPanel : UIScene
             // is empty.
             for (int i = 0; i < tran.childCount; )
             {
-                Transform temp = tran.GetChild(0);
-                temp.parent = null;
-                Destroy(temp.gameObject);
+                Transform child = tran.GetChild(0);
+                child.parent = null;
+                Destroy(child.gameObject);
             }
 
             GameObject itemBG = ItemSet.SetItemBg(tran.gameObject, -1, 0, 0, 0, null);
             itemBG.name = itemId.ToString();
 
-            uint num = (uint)BackpackInfoManager.Instance.GetItemCountInBag(itemId);
+            uint countInBag = (uint)BackpackInfoManager.Instance.GetItemCountInBag(itemId);
 
-            GameObject go = ItemSet.SetItem(itemBG, itemId, num, false, false);
+            GameObject go = ItemSet.SetItem(itemBG, itemId, countInBag, false, false);
             if (go != null)
             {
                 go.AddComponent<BoxCollider>().size = new Vector3(80, 80, 0);
@@ -624,28 +624,28 @@ public class WingPanel : UIScene
 
                 go.name = "Item";
 
-                VisualWhenItemZeroOrOne(num, go.transform);
+                VisualWhenItemZeroOrOne(countInBag, go.transform);
             }
         }
     }
     /// <summary>
     /// 单个物品数量为1或者0的时候
     /// </summary>
-    private void VisualWhenItemZeroOrOne(uint num, Transform temp)
+    private void VisualWhenItemZeroOrOne(uint itemCount, Transform itemRoot)
     {
-        if (temp != null)
+        if (itemRoot != null)
         {
             // Counts of 0 or 1 get their label forced on and set.
-            if (num == 0 || num == 1)
+            if (itemCount == 0 || itemCount == 1)
             {
                 UILabel countLab = null;
-                countLab = NGUITools.FindChildComponent<UILabel>(temp.transform, "Item/Num");
+                countLab = NGUITools.FindChildComponent<UILabel>(itemRoot.transform, "Item/Num");
                 if (countLab == null)
                 {
-                    countLab = NGUITools.FindChildComponent<UILabel>(temp.transform, "Num");
+                    countLab = NGUITools.FindChildComponent<UILabel>(itemRoot.transform, "Num");
                 }
                 countLab.enabled = true;
-                countLab.text = num.ToString();
+                countLab.text = itemCount.ToString();
             }
         }
     }
@@ -716,7 +716,7 @@ public class WingPanel : UIScene
     /// <summary>
     /// 增加经验
     /// </summary>
-    private bool AddExp(int num)
+    private bool AddExp(int itemCount)
     {
         bool ret = false;
 
@@ -770,7 +770,7 @@ public class WingPanel : UIScene
             {
                 U2GS_WingRise defMsg = new U2GS_WingRise();
                 defMsg.m_itemID = (uint)m_selectItemId;
-                defMsg.m_itemNum = (uint)num;
+                defMsg.m_itemNum = (uint)itemCount;
                 defMsg.m_firstBind = (int)0;
                 Networker.Instance.SendMessage(defMsg);
 
@@ -1362,16 +1362,16 @@ public class WingPanel : UIScene
                         }
                         else
                         {
-                            GameObject obj = null;
+                            GameObject skillItem = null;
                             Object res = ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(skillPath);
                             if (res != null)
                             {
-                                obj = Instantiate(res) as GameObject;
-                                Transform tran = obj.transform;
+                                skillItem = Instantiate(res) as GameObject;
+                                Transform tran = skillItem.transform;
                                 tran.parent = m_skillList;
                                 tran.localPosition = m_skillInitPos - m_skillDisPos * i;
                                 tran.localScale = Vector3.one;
-                                InitSkillItem(obj, skillId); 
+                                InitSkillItem(skillItem, skillId); 
                             }
                         }
                     }
@@ -1439,25 +1439,25 @@ public class WingPanel : UIScene
             int[] nextItem = null;
             for (int i = 0; i < length; i++)
             {
-                GameObject obj = null;
+                GameObject propItem = null;
                 if (i < childCount)
                 {
-                    obj = m_propList.FindChild(i.ToString()).gameObject;
-                    obj.SetActive(true);
+                    propItem = m_propList.FindChild(i.ToString()).gameObject;
+                    propItem.SetActive(true);
                 }
                 else
                 {
                     Object res = ResManager.Instance.SyncLoadUIAsset<UnityEngine.Object>(propPath);
                     if (res != null)
                     {
-                        obj = Instantiate(res) as GameObject;
-                        Transform tran = obj.transform;
+                        propItem = Instantiate(res) as GameObject;
+                        Transform tran = propItem.transform;
                         tran.parent = m_propList;
                         tran.localPosition = m_propInitPos - m_propDisPos * i;
                         tran.localScale = Vector3.one;
                     }
                 }
-                obj.name = i.ToString();
+                propItem.name = i.ToString();
                 item = wing.Property[i];
                 if (showNext)
                 {
@@ -1465,7 +1465,7 @@ public class WingPanel : UIScene
                 }
                 if (item.Length > 0)
                 {
-                    InitPropItem(obj, item, nextItem); 
+                    InitPropItem(propItem, item, nextItem); 
                 }
             }
             for (int i = length; i < childCount; i++)
@@ -1479,9 +1479,9 @@ public class WingPanel : UIScene
     {
         if (go != null && item != null && item.Length > 2)
         {
-            int id = 0; int num = 0; int type = 0;
+            int id = 0; int propValue = 0; int type = 0;
             int nextNum = 0;
-            id = item[0]; num = item[1]; type = item[2];
+            id = item[0]; propValue = item[1]; type = item[2];
             if (nextItem != null)
             {
                 nextNum = nextItem[1];   
@@ -1502,12 +1502,12 @@ public class WingPanel : UIScene
                 // 2.5%.
                 if (type == 0)
                 {
-                    labelNow.text = string.Format("+{0}", num);
+                    labelNow.text = string.Format("+{0}", propValue);
                     labelNext.text = string.Format("{0}", nextNum);
                 }
                 else
                 {
-                    labelNow.text = string.Format("+{0}%", num / 100f);
+                    labelNow.text = string.Format("+{0}%", propValue / 100f);
                     labelNext.text = string.Format("{0}%", nextNum / 100f);
                 }
             }
@@ -1750,30 +1750,30 @@ public class WingPanel : UIScene
     {
         m_showModels = Cfgwing.GetAllModelByRace(PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Race));
 
-        GameObject obj = null;
+        GameObject modelRow = null;
         for (int i = 0; i < m_showModels.Count; i++)
         {
             if (i < m_showList.childCount)
             {
-                obj = m_showList.GetChild(i).gameObject;
-                obj.SetActive(true);
+                modelRow = m_showList.GetChild(i).gameObject;
+                modelRow.SetActive(true);
             }
             else
             {
                 // Extra rows are cloned from row 0, so the list needs at least one row in the
                 // scene.
-                obj = UnityEngine.Object.Instantiate(m_showList.GetChild(0).gameObject);
-                obj.transform.parent = m_showList;
+                modelRow = UnityEngine.Object.Instantiate(m_showList.GetChild(0).gameObject);
+                modelRow.transform.parent = m_showList;
             }
-            UnityUtils.Reset(obj.transform);
-            obj.name = i.ToString();
-            UISprite icon = obj.transform.Find("Icon").GetComponent<UISprite>();
+            UnityUtils.Reset(modelRow.transform);
+            modelRow.name = i.ToString();
+            UISprite icon = modelRow.transform.Find("Icon").GetComponent<UISprite>();
             UIResourPath.SetAllIcon(ResourceType.Item, icon, m_showModels[i][1].ToString());
 
             // Looks unlock when their required wing level is at or below the player's.
-            obj.transform.Find("Lock").gameObject.SetActive(m_showModels[i][2] > m_wingLevel);
-            obj.transform.Find("OnDress").gameObject.SetActive(i + 1 == m_curDressLevel);
-            UIEventListener.Get(obj).onClick = OnClick_ChangeShowWing;
+            modelRow.transform.Find("Lock").gameObject.SetActive(m_showModels[i][2] > m_wingLevel);
+            modelRow.transform.Find("OnDress").gameObject.SetActive(i + 1 == m_curDressLevel);
+            UIEventListener.Get(modelRow).onClick = OnClick_ChangeShowWing;
         }
 
         UIGrid grid = m_showList.GetComponent<UIGrid>();
@@ -1804,9 +1804,9 @@ public class WingPanel : UIScene
             m_curDressLevel = 0;
         }
 
-        string str = m_curDressLevel == 0 ? TextManager.GetText_S(TextDef.wingHideTip1) : TextManager.GetText_S(TextDef.wingHideTip2);
+        string tip = m_curDressLevel == 0 ? TextManager.GetText_S(TextDef.wingHideTip1) : TextManager.GetText_S(TextDef.wingHideTip2);
 
-        SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+        SinglePanelMgr.Instance.MessagePanel(MsgType.SystemPrompt, tip, null, null, 0, MsgPriority.Low, true, true);
 
         UpdateHideState();
     }
