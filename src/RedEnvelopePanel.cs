@@ -192,14 +192,14 @@ public class RedEnvelopePanel : UIScene
 
     private void OnClickSend(GameObject go)
     {
-        uint num;
+        uint envelopeCount;
         uint money;
-        if (!uint.TryParse(m_num.value, out num) || num == 0 || !uint.TryParse(m_money.value, out money) || money < num)
+        if (!uint.TryParse(m_num.value, out envelopeCount) || envelopeCount == 0 || !uint.TryParse(m_money.value, out money) || money < envelopeCount)
         {
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.redenvelope_input), null, null);
             return;
         }
-        Singleton<RedEnvelopeManager>.Instance.SendRedEnvelope(NormalEnvelope, (int)s_type, s_targetID, num, money, m_wish.value);
+        Singleton<RedEnvelopeManager>.Instance.SendRedEnvelope(NormalEnvelope, (int)s_type, s_targetID, envelopeCount, money, m_wish.value);
         Close();
     }
 }

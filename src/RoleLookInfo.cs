@@ -190,7 +190,7 @@ public class RoleLookInfo : UIScene
         LocalPlayer self = WorldState.activeScene.GetLocalPlayer();
         // Starts from every child of the button grid; each hidden button below decrements it once,
         // so the count must match exactly what stays visible.
-        int num = m_btnInfoTrs.childCount;
+        int visibleCount = m_btnInfoTrs.childCount;
      
         //友情福袋选择
         int giveGift = Database.Cfgglobalsetup.GetInt("giveGiftLevel");
@@ -200,7 +200,7 @@ public class RoleLookInfo : UIScene
         if (!MainMenuPanel.IsMenuActive(TMenuType.Friend))
         {
             friend.SetActive(false);
-            num--;
+            visibleCount--;
         }
 
 
@@ -211,7 +211,7 @@ public class RoleLookInfo : UIScene
             self.GetProp_Level() < giveGift || m_isOtherServer)
         {
             inviteGift.SetActive(false);
-            num--;
+            visibleCount--;
         }
 
         //组队
@@ -219,14 +219,14 @@ public class RoleLookInfo : UIScene
             FriendsManager.Instance.IsInBlack(remotePlayer.props.GetBaseProp<ulong>(RolebaseAttribute.RoleID)))
         {
             team.SetActive(false);
-            num--;
+            visibleCount--;
         }
 
         //切磋
         if (self.GetProp_Level() < pkLev || m_isOtherServer) 
         {
             fight.SetActive(false);
-            num--;
+            visibleCount--;
         }
 
 
@@ -238,13 +238,13 @@ public class RoleLookInfo : UIScene
         if (!canMount || m_isOtherServer)
         {
             inviteMount.SetActive(false);
-            num--;
+            visibleCount--;
         }
         // The recruit button is hidden once in OnUIResLoaded, not here, so it is only counted off
-        // here to keep num in step with the grid.
+        // here to keep visibleCount in step with the grid.
         if (!inviteLegTrs.gameObject.activeSelf)
         { 
-            num--;
+            visibleCount--;
         }
 
         // Profile lookup is only kept for a player whose server name matches the local player's;
@@ -254,7 +254,7 @@ public class RoleLookInfo : UIScene
             remotePlayer.props.GetBaseProp<string>(RolebaseAttribute.MyServerName))
         {
             m_lookInfo.SetActive(false);
-            num--;
+            visibleCount--;
         }
         
         // Reposition must follow all SetActive calls so the grid packs only the buttons still
@@ -262,8 +262,8 @@ public class RoleLookInfo : UIScene
         m_grid.Reposition();
        
         // Two buttons per row: 7 visible buttons give CeilToInt(3.5) = 4 rows, so height = 4 * 80
-        // + 72 = 392. A wrong num leaves the background too short or too tall.
-        m_BgSpr.height = Mathf.CeilToInt(num / 2f) * 80 + 72;
+        // + 72 = 392. A wrong visibleCount leaves the background too short or too tall.
+        m_BgSpr.height = Mathf.CeilToInt(visibleCount / 2f) * 80 + 72;
 
        
     }

@@ -574,22 +574,22 @@ public class SevenDayTagertPanel : UIScene
                         {
                             // Types 1, 3 and 4 need every value in args1 to appear in the
                             // condition's args. For example, args1 {5,8} with args {5,8,9} gives
-                            // num 2, which counts as done.
+                            // matched 2, which counts as done.
                             if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 1 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 4 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 3)
                             {
                                 int k = 0;
-                                int num = 0;
+                                int matched = 0;
                                 for (k = 0; k < aim.args1.Length; k++)
                                 {
                                     for (int o = 0; o < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; o++)
                                     {
                                         if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[o] == aim.args1[k])
                                         {
-                                            num++;
+                                            matched++;
                                         }
                                     }
                                 }
-                                if (num >= aim.args1.Length)
+                                if (matched >= aim.args1.Length)
                                 {
                                     can = true;
                                 }
@@ -973,18 +973,18 @@ public class SevenDayTagertPanel : UIScene
                     if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 1 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 4 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 3)
                     {
                         int k = 0;
-                        int num = 0;
+                        int matched = 0;
                         for (k = 0; k < aim.args1.Length; k++)
                         {
                             for (int o = 0; o < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; o++)
                             {
                                 if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[o] == aim.args1[k])
                                 {
-                                    num++;
+                                    matched++;
                                 }
                             }
                         }
-                        if (num >= aim.args1.Length)
+                        if (matched >= aim.args1.Length)
                         {
                             can = true;
                         }

@@ -149,39 +149,39 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
         // slot.
         for (int i = 0; i < mCompletedTask.Count; i++)
         {
-            var temp = mCompletedTask[i];
-            if (temp.m_slot == slotId)
+            var completedSlot = mCompletedTask[i];
+            if (completedSlot.m_slot == slotId)
             {
-                temp.m_value |= 1UL << biteId;
+                completedSlot.m_value |= 1UL << biteId;
                 return;
             }
         }
-        var temp2 = new Network.Messages.SubmittedTaskInfo();
-        temp2.m_slot = (ushort)slotId;
-        temp2.m_value = 1UL << biteId;
+        var newSlot = new Network.Messages.SubmittedTaskInfo();
+        newSlot.m_slot = (ushort)slotId;
+        newSlot.m_value = 1UL << biteId;
         // This point is reached only when no entry has the slot, so a new entry holding just this
         // bit is appended.
         if (mCompletedTask.Count == 0)
         {
-            mCompletedTask.Add(temp2);
+            mCompletedTask.Add(newSlot);
         }
         else
         {
             var query = mCompletedTask.Find(item =>
             {
-                return item.m_slot == temp2.m_slot;
+                return item.m_slot == newSlot.m_slot;
             });
             if (query == null)
             {
-                mCompletedTask.Add(temp2);
+                mCompletedTask.Add(newSlot);
             }
             else
             {
                 mCompletedTask.ForEach(item => 
                 {
-                    if (item.m_slot == temp2.m_slot)
+                    if (item.m_slot == newSlot.m_slot)
                     {
-                        item.m_value = temp2.m_value;
+                        item.m_value = newSlot.m_value;
                     }
                 });
             }
@@ -782,19 +782,19 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
         mGuildTaskInfo.mSingleLoopProcessCount = 0;
         foreach (var item in msg.m_list)
         {
-            var temp = new TaskSys.sGuildTaskState();
+            var guildTaskState = new TaskSys.sGuildTaskState();
             // An active heap task is reused only for items in state 0. Otherwise a separate Task
             // is built from the message data.
             chooseTask = mTaskHeap.Find(task1 => task1.ID == item.m_task.m_taskID && item.m_state == 0);
-            temp.mTask = chooseTask != null ? chooseTask : new TaskSys.Task(item.m_task);
-            temp.mTaskState = (eGuildTaskState)item.m_state;
+            guildTaskState.mTask = chooseTask != null ? chooseTask : new TaskSys.Task(item.m_task);
+            guildTaskState.mTaskState = (eGuildTaskState)item.m_state;
 
             if (item.m_state == 1)
             {
                 ++mGuildTaskInfo.mSingleLoopProcessCount;
             }
 
-            mGuildTaskHeap.Add(temp);
+            mGuildTaskHeap.Add(guildTaskState);
         }
         // After the loop, chooseTask is whatever the last item matched, possibly null. The panel
         // opens only once after an accept that this client requested.
@@ -1151,9 +1151,9 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
     /// </summary>
     private void PushBranchTask()
     {
-        foreach(var temp in mTaskHeap)
+        foreach(var heapTask in mTaskHeap)
         {
-            if(temp.TaskType == eTaskType.Branch)
+            if(heapTask.TaskType == eTaskType.Branch)
             {
                 return;
             }

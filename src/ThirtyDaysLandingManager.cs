@@ -320,15 +320,15 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
             List<Goods.ShowItemInfo> infolist = new List<Goods.ShowItemInfo>();
             Goods.ShowItemInfo info = new Goods.ShowItemInfo();
             int id = 0;
-            int num = 0;
+            int rewardCount = 0;
             // Only the first row of rewardCoin and of rewardItem is shown. Each row is [id,
             // count], and the coin id is first mapped to an item id.
             if (cfg.rewardCoin.Length > 0)
             {
                 id = cfg.rewardCoin[0][0];
-                num = cfg.rewardCoin[0][1];
+                rewardCount = cfg.rewardCoin[0][1];
                 info.id = (uint)getCoinItemId(id);
-                info.num = (uint)num;
+                info.num = (uint)rewardCount;
                 info.quality = 0;
                 infolist.Add(info);
             }
@@ -336,9 +336,9 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
             {
                 info = new Goods.ShowItemInfo();
                 id = cfg.rewardItem[0][0];
-                num = cfg.rewardItem[0][1];
+                rewardCount = cfg.rewardItem[0][1];
                 info.id = (uint)id;
-                info.num = (uint)num;
+                info.num = (uint)rewardCount;
                 info.quality = 0;
                 infolist.Add(info);
                 Database.Cfgitem item = Database.Cfgitem.Get(cfg.rewardItem[0][0]);
@@ -413,18 +413,18 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                     if (m_conditions[i].m_type == 1 || m_conditions[i].m_type == 4 || m_conditions[i].m_type == 3)//需要全部
                     {
                         int j = 0;
-                        int num = 0;
+                        int matched = 0;
                         for (j = 0; j < cfg.args1.Length; j++)
                         {
                             for (int k = 0; k < m_conditions[i].m_args.Count; k++)
                             {
                                 if (m_conditions[i].m_args[k] == cfg.args1[j])
                                 {
-                                    num++;
+                                    matched++;
                                 }
                             }
                         }
-                        if (num >= cfg.args1.Length)
+                        if (matched >= cfg.args1.Length)
                         {
                             canReward = true;
                         }
@@ -458,7 +458,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                     else if (m_conditions[i].m_type == 102)
                     {
                         int quality = cfg.args2[0];
-                        int num = cfg.args2[1];
+                        int required = cfg.args2[1];
                         int index = 0;
                         for (int k = 0; k < Singleton<MountAndPet.MAndPManager>.Instance.MAPetList.Count; k++)
                         {
@@ -485,7 +485,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                     else if (m_conditions[i].m_type == 106)
                     {
                         int level = cfg.args2[0];
-                        int num = cfg.args2[1];
+                        int required = cfg.args2[1];
                         int index = 0;
                         // A value of -1 means any: all progress args are summed.
                         if (level == -1)
@@ -501,7 +501,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                             // args.
                             index = (int)m_conditions[i].m_args[level];
                         }
-                        if (index >= num)
+                        if (index >= required)
                         {
                             canReward = true;
                         }
@@ -576,7 +576,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                     else if (m_conditions[i].m_type == 203)
                     {
                         int part = cfg.args3[0];
-                        int num = cfg.args3[1];
+                        int required = cfg.args3[1];
                         int index = 0;
                         if (part == -1)
                         {
@@ -594,7 +594,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                                 index += (int)m_conditions[i].m_args[k];
                             }
                         }
-                        if (index >= num)
+                        if (index >= required)
                         {
                             canReward = true;
                         }

@@ -166,8 +166,8 @@ public class TreasurehousePanel : MaximizeBasePanel
         Transform specialt = m_Offset.Find("InnerPanelBg/Preview_1/Frame123/leftBox/ItemList");
         for (int i = 0; i < specialt.childCount; i++)
         {
-            string str = "Item" + (i + 1).ToString();
-            GameObject go = specialt.Find(str).gameObject;
+            string childName = "Item" + (i + 1).ToString();
+            GameObject go = specialt.Find(childName).gameObject;
             go.SetActive(false);
             m_specialtyList.Add(go);
         }
@@ -432,21 +432,21 @@ public class TreasurehousePanel : MaximizeBasePanel
         m_goblin_free_counts = Cfgglobalsetup.GetInt("goblin_free_counts");
         // Each config array is read as [single price, ten-draw price]. A missing array leaves the
         // prices at zero.
-        int[] temp = Cfgglobalsetup.GetIntArray("goblin_onceandten_money");
-        if (temp != null)
+        int[] prices = Cfgglobalsetup.GetIntArray("goblin_onceandten_money");
+        if (prices != null)
         {
-            m_gobOnce_price = temp[0];
+            m_gobOnce_price = prices[0];
             m_txtNeedGlod.text = m_gobOnce_price.ToString();
-            m_gobTen_price = temp[1];
+            m_gobTen_price = prices[1];
             m_txtTenNeedGlod.text = m_gobTen_price.ToString();
         }
 
         m_treasure_free_counts = Cfgglobalsetup.GetInt("treasure_free_counts");
-        temp = Cfgglobalsetup.GetIntArray("treasure_onceandten_money");
-        if (temp != null)
+        prices = Cfgglobalsetup.GetIntArray("treasure_onceandten_money");
+        if (prices != null)
         {
-            m_treasureOnce_price = temp[0];
-            m_treasureTen_price = temp[1];
+            m_treasureOnce_price = prices[0];
+            m_treasureTen_price = prices[1];
             m_txtTenLetteryDiamond.text = m_treasureTen_price.ToString();
         }
     }
@@ -546,11 +546,11 @@ public class TreasurehousePanel : MaximizeBasePanel
         int count = cfgSpecialtyList.Count > 3 ? 3 : cfgSpecialtyList.Count;
         for (int i = 0; i < count; i++)
         {
-            Cfgitem temp = Cfgitem.Get(cfgSpecialtyList[i].itemID);
-            UISprite temp1 = m_specialtyList[i].GetComponent<UISprite>();
-            UISprite temp2 = m_specialtyList[i].transform.Find("Bg").GetComponent<UISprite>();
-            UIResourPath.SetAllIcon(ResourceType.Item, temp1, temp.iconPath.ToString());
-            UIResourPath.SetQualityBgGrid(temp2, temp.quality);
+            Cfgitem itemCfg = Cfgitem.Get(cfgSpecialtyList[i].itemID);
+            UISprite iconSprite = m_specialtyList[i].GetComponent<UISprite>();
+            UISprite qualityBg = m_specialtyList[i].transform.Find("Bg").GetComponent<UISprite>();
+            UIResourPath.SetAllIcon(ResourceType.Item, iconSprite, itemCfg.iconPath.ToString());
+            UIResourPath.SetQualityBgGrid(qualityBg, itemCfg.quality);
             m_specialtyList[i].SetActive(true);
         }
     }
@@ -746,8 +746,8 @@ public class TreasurehousePanel : MaximizeBasePanel
         {
             hand.GetComponent<UISpriteAnimation>().enabled = true;
             hand.GetComponent<UISpriteAnimation>().framesPerSecond = 2;
-            List<string> temp = new List<string> { "Hand_0", "Hand_1", "Hand_3" };
-            hand.GetComponent<UISpriteAnimation>().SetSprites(temp);
+            List<string> handSprites = new List<string> { "Hand_0", "Hand_1", "Hand_3" };
+            hand.GetComponent<UISpriteAnimation>().SetSprites(handSprites);
             hand.GetComponent<UISpriteAnimation>().isLoop = true;
             hand.GetComponent<UISpriteAnimation>().Play();
         }
@@ -787,10 +787,10 @@ public class TreasurehousePanel : MaximizeBasePanel
 
         for (int i = 0; i < msg.m_award_item_list.Count; i++)
         {
-            Cfgitem temp = Cfgitem.Get((int)msg.m_award_item_list[i].m_itemID);
-            if (temp.itemType == 7)
+            Cfgitem itemCfg = Cfgitem.Get((int)msg.m_award_item_list[i].m_itemID);
+            if (itemCfg.itemType == 7)
             {
-                Cfgpet petCfg = Cfgpet.Get(temp.useParam1);
+                Cfgpet petCfg = Cfgpet.Get(itemCfg.useParam1);
                 if (petCfg.showpanel != 0)
                 {
                     // A pet counts as already owned only if it is both listed and lit in the
@@ -808,10 +808,10 @@ public class TreasurehousePanel : MaximizeBasePanel
 
         for (int i = 0; i < msg.m_award_item_list_sp.Count; i++)
         {
-            Cfgitem temp = Cfgitem.Get((int)msg.m_award_item_list_sp[i].m_itemID);
-            if (temp.itemType == 7)
+            Cfgitem itemCfg = Cfgitem.Get((int)msg.m_award_item_list_sp[i].m_itemID);
+            if (itemCfg.itemType == 7)
             {
-                Cfgpet petCfg = Cfgpet.Get(temp.useParam1);
+                Cfgpet petCfg = Cfgpet.Get(itemCfg.useParam1);
                 if (petCfg.showpanel != 0)
                 {
                     MAPNode owned = petList.Find((_a) => { if (_a.ID == petCfg.PetID && _a.IsLight) { return true; } return false; });
@@ -841,10 +841,10 @@ public class TreasurehousePanel : MaximizeBasePanel
         petList.Clear();
         for (int i = 0; i < MAndPManager.Instance.MAPetList.Count; i++)
         {
-            MAPNode temp = new MAPNode();
-            temp.ID = MAndPManager.Instance.MAPetList[i].ID;
-            temp.IsLight = MAndPManager.Instance.MAPetList[i].IsLight;
-            petList.Add(temp);
+            MAPNode petNode = new MAPNode();
+            petNode.ID = MAndPManager.Instance.MAPetList[i].ID;
+            petNode.IsLight = MAndPManager.Instance.MAPetList[i].IsLight;
+            petList.Add(petNode);
         }
     }
     public override void OnUpdate()
@@ -1131,10 +1131,10 @@ public class TreasurehousePanel : MaximizeBasePanel
         //抽完奖后消掉抽奖结果
         EventSound.play("other_gashapon01");
         bool isOnce = type == 4 || type == 7;
-        TreasurehouseRewardPanel temp = Common.UIManager.Instance.FindUISceneByType<TreasurehouseRewardPanel>(false);
-        if (temp != null)
+        TreasurehouseRewardPanel rewardPanel = Common.UIManager.Instance.FindUISceneByType<TreasurehouseRewardPanel>(false);
+        if (rewardPanel != null)
         {
-            Common.UIManager.Instance.CloseScene(temp);
+            Common.UIManager.Instance.CloseScene(rewardPanel);
         }
         // This guard runs before the flag is set, so a draw already in progress blocks a second
         // one. If it were moved below the next assignment, every draw would return here.

@@ -117,10 +117,10 @@ public class UseExpPanel : UIScene
                 }
                 if (!has)
                 {
-                    ItemInfo item1 = new ItemInfo();
-                    item1.m_id = (uint)cfgitem.id;
-                    item1.m_count = 0;
-                    tmplist.Add(item1);
+                    ItemInfo missingItem = new ItemInfo();
+                    missingItem.m_id = (uint)cfgitem.id;
+                    missingItem.m_count = 0;
+                    tmplist.Add(missingItem);
                 }
             }
         }
@@ -197,11 +197,11 @@ public class UseExpPanel : UIScene
             UICustomDataHolder.Get(icon.gameObject).data = item;
             UIEventListener.Get(icon.gameObject).onClick += ShowTips;
 
-            UILabel num = go.transform.FindChild("Icon/Label").GetComponent<UILabel>();
+            UILabel countLabel = go.transform.FindChild("Icon/Label").GetComponent<UILabel>();
             // The count only shows for owned items, and then the exp label moves aside to make
             // room.
-            num.gameObject.SetActive(item.m_count > 0 ? true : false);
-            num.text = item.m_count.ToString();
+            countLabel.gameObject.SetActive(item.m_count > 0 ? true : false);
+            countLabel.text = item.m_count.ToString();
 
             UILabel exp = go.transform.FindChild("Exp").GetComponent<UILabel>();
             exp.text = string.Format(itemData.useParam1.ToString() + "%");

@@ -41,16 +41,16 @@ public class WarriorTrialRewardPanel : UIScene
     void SetItemList()
     {
         // Each row's third element is an item id; rows beyond the six slots are ignored.
-        var array = Database.Cfgglobalsetup.GetIntArray_2d("shilianjiangli");
+        var rewardRows = Database.Cfgglobalsetup.GetIntArray_2d("shilianjiangli");
 
-        if (array != null)
+        if (rewardRows != null)
         {
-            for (int i = 0; i < array.Length && i < m_itemList.Count; ++i)
+            for (int i = 0; i < rewardRows.Length && i < m_itemList.Count; ++i)
             {
-                if (array[i] != null)
+                if (rewardRows[i] != null)
                 {
                     Transform itemTrans = m_itemList[i].transform;
-                    int id = array[i][2];
+                    int id = rewardRows[i][2];
       
                     Database.Cfgitem item = null;
                     GoodGrid normalGrid = null;
