@@ -277,7 +277,7 @@ public class RechargeMonthCard : UIScene
             {
                 // The bar fill is process divided by days per level, e.g. 15 of 30 gives 0.5. Days
                 // per level is never below 30 here, so there is no division by zero.
-                sprite.fillAmount = (float)((float)m_process / (float)m_daysPerLevel);
+                sprite.fillAmount = (float)m_process / m_daysPerLevel;
             }
         }
         {

@@ -346,7 +346,7 @@ public class RoleAttributePanel : UIScene
         {
             // The ratio is kept within -1 to 1; full == 0 skips the update to avoid dividing by
             // zero.
-            m_bloodChange.value =  Mathf.Clamp((float)cur / (float)full, -1, 1);
+            m_bloodChange.value =  Mathf.Clamp((float)cur / full, -1, 1);
             m_bloodChangeEffect.SetCurValueEffect(m_bloodChange.value, relativeValue);
         }
     }

@@ -985,9 +985,9 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
 
             Database.Cfgride ride;
             if (cfgnpc.type == (int)NpcType.NTYPE_GUARD)
-                ride = Database.Cfgride.GetCfgrideByAdiminNPCID((int)id);
+                ride = Database.Cfgride.GetCfgrideByAdiminNPCID(id);
             else
-                ride = Database.Cfgride.GetCfgride((int)id);
+                ride = Database.Cfgride.GetCfgride(id);
             if (ride == null) return;
 
             // A facility with open == 0 shows a prompt instead of talking.

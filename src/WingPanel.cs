@@ -771,7 +771,7 @@ public class WingPanel : UIScene
                 U2GS_WingRise defMsg = new U2GS_WingRise();
                 defMsg.m_itemID = (uint)m_selectItemId;
                 defMsg.m_itemNum = (uint)itemCount;
-                defMsg.m_firstBind = (int)0;
+                defMsg.m_firstBind = 0;
                 Networker.Instance.SendMessage(defMsg);
 
                 ret = true;
@@ -1490,7 +1490,7 @@ public class WingPanel : UIScene
             tran.parent = m_propList;
             tran.localScale = new Vector3(1, 1, 1);
             tran.gameObject.layer = m_propList.gameObject.layer;
-            Database.CfgbattlePropInfo prop = Database.CfgbattlePropInfo.Get((int)id);
+            Database.CfgbattlePropInfo prop = Database.CfgbattlePropInfo.Get(id);
             if (prop != null)
             {
                 NGUITools.FindChildComponent<UILabel>(tran, "Desc").text = prop.desc;

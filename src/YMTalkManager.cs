@@ -131,12 +131,12 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         if (id <= 0)
                         {
                             string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneguild);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, (int)0, MsgPriority.Low, true, true);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
                         curChannel = value;
                         string enter = Locale.TextManager.GetText_S(Locale.TextDef.voice_enterguild);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, (int)0, MsgPriority.Low, true, true);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, 0, MsgPriority.Low, true, true);
                         // Guild voice room id is the guild id, so all members share one room.
                         string roomId = id.ToString();
                         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
@@ -153,12 +153,12 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         if (myTeamInfo == null)
                         {
                             string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneteam);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, (int)0, MsgPriority.Low, true, true);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
                         curChannel = value;
                         string enter = Locale.TextManager.GetText_S(Locale.TextDef.voice_enterteam);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, (int)0, MsgPriority.Low, true, true);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, 0, MsgPriority.Low, true, true);
                         string roomId = myTeamInfo.m_base.m_teamID.ToString();
                         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
                         string roleId = (props == null) ? "0" : props.GetBaseProp<ulong>(RolebaseAttribute.RoleID).ToString();
@@ -173,7 +173,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         if (curAnchor == null)
                         {
                             string timeStr = GetAnchorStartToEndTime();
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, timeStr, null, null, (int)0, MsgPriority.Low, true, true);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, timeStr, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
 
@@ -211,7 +211,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         if (CurRoomId != "")
                         {
                             string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_esc);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, (int)0, MsgPriority.Low, true, true);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
                             PlatformInterface.LeaveTalkRoom();
                             CurRoomId = "";
                         }
