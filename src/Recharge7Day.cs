@@ -34,10 +34,10 @@ public class Recharge7Day : MonoBehaviour
 		Transform trans = null;
 
 		trans = transform.FindChild("Time");
-		m_time = (null == trans) ? null : (trans.GetComponent<UILabel>() as UILabel);
+		m_time = (null == trans) ? null : (trans.GetComponent<UILabel>());
 		
 		trans = transform.FindChild("Recharged");
-		m_recharged = (null == trans) ? null : (trans.GetComponent<UILabel>() as UILabel);
+		m_recharged = (null == trans) ? null : (trans.GetComponent<UILabel>());
 
 		trans = transform.FindChild("Recharge");
 		if( trans ) UIEventListener.Get(trans.gameObject).onClick = OnClickRecharge;
@@ -70,7 +70,7 @@ public class Recharge7Day : MonoBehaviour
 		Transform trans = null;
 
 		trans = transform.FindChild("Desc");		
-		UILabel text = (null == trans) ? null : (trans.GetComponent<UILabel>() as UILabel);
+		UILabel text = (null == trans) ? null : (trans.GetComponent<UILabel>());
 		if( text ) {
 			CfgRechargeFirst cfg3 = CfgRechargeFirst.Get( 3 );
 			CfgRechargeAccumulation cfgDay7 = CfgRechargeAccumulation.Get( 4 );
@@ -86,7 +86,7 @@ public class Recharge7Day : MonoBehaviour
 
 		// 加载配置列表
 		var trans_reward = transform.FindChild("Rewards/List/Grid");
-		UIGrid grid = (null == trans_reward) ? null : (trans_reward.GetComponent<UIGrid>() as UIGrid);
+		UIGrid grid = (null == trans_reward) ? null : (trans_reward.GetComponent<UIGrid>());
 		// The first existing child is the template for extra rows; rows already in the scene are
 		// reused before new ones are cloned.
 		var cell = (null == trans_reward) ? null : trans_reward.GetChild(0);
@@ -109,7 +109,7 @@ public class Recharge7Day : MonoBehaviour
 				yield return Common.Root.coro.StartCoroutine( SetupReward1(node, list[i]) );
 				if (this == null) yield break;
 				
-				UIScrollView scroll = trans_reward.parent.GetComponent<UIScrollView>() as UIScrollView;
+				UIScrollView scroll = trans_reward.parent.GetComponent<UIScrollView>();
 				grid.repositionNow = true;
 				if (scroll) scroll.ResetPosition();
 			}
@@ -131,7 +131,7 @@ public class Recharge7Day : MonoBehaviour
 		{
 			Transform trans2 = go.transform.FindChild("Text");
 			
-			UILabel text = (null == trans2) ? null : (trans2.GetComponent<UILabel>() as UILabel);
+			UILabel text = (null == trans2) ? null : (trans2.GetComponent<UILabel>());
 			if( text ) {
 				string text_desc = TextManager.GetText_S( TextDef.recharge_reward_need );
 				text_desc = string.Format(text_desc,"[ffff00]"+config.diamond+"[-]");
@@ -185,7 +185,7 @@ public class Recharge7Day : MonoBehaviour
 					// Reward slots already present under the row are reused in order, and new
 					// GoodGrids are created only for the rest.
 					if( trans2.childCount > index ) {
-						good = trans2.GetChild(index).GetComponent<GoodGrid>() as GoodGrid;
+						good = trans2.GetChild(index).GetComponent<GoodGrid>();
 						if( isItem ) good.Set(item, list[i].param);
 						else good.Set(equip, list[i].param);
 						good.gameObject.name = list[i].id.ToString();
@@ -344,7 +344,7 @@ public class Recharge7Day : MonoBehaviour
 	{
 		bool isGeted = false;
 		if( trans ) {
-			UIEventListener listener = trans.GetComponent<UIEventListener>() as UIEventListener;
+			UIEventListener listener = trans.GetComponent<UIEventListener>();
 			int nLevel = (null == listener) ? 0 : (int)listener.parameter;
 			// A row counts as claimed when the server tier is at least this row's config id, so
 			// tier ids must rise in the order they are earned.
@@ -368,10 +368,10 @@ public class Recharge7Day : MonoBehaviour
 				if( bOk ) listener.onClick =  OnClickGet;
 				else listener.onClick = OnClickUnGeteable;
 
-				UISprite sprite = trans.GetComponent<UISprite>() as UISprite;
+				UISprite sprite = trans.GetComponent<UISprite>();
 				if( sprite ) sprite.color = bOk ? Color.white : Color.gray;
 
-				UILabel label = trans.FindChild("Text").GetComponent<UILabel>() as UILabel;
+				UILabel label = trans.FindChild("Text").GetComponent<UILabel>();
 				if( label ) label.text = TextManager.GetText_S( bOk ? TextDef.recharge_reward__reward : TextDef.recharge_reward_not_enougth_recharge);
 			}
 		}

@@ -478,28 +478,28 @@ public class TeamPanel : UIScene
             }
 
             //头像
-            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
                 PlayerCareer.SetHeadIcon(simple.m_race, simple.m_sex, (int)(simple.m_career), simple.m_head, head);
             }
 
             //昵称
-            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
             if (name)
             {
                 name.text = simple.m_name;
             }
 
             //级别.心魄
-            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
             if (level)
             {
                 level.text = TextManager.GetText_S(TextDef.A_11) + "." + simple.m_level;
             }
 
             //职业
-            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>() as UILabel;
+            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>();
             if (career)
             {
                 career.text = PlayerCareer.GetCareerName((int)simple.m_career);
@@ -536,28 +536,28 @@ public class TeamPanel : UIScene
             listener.parameter = info.m_teamID;
 
             //头像
-            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
                 PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, head);
             }
 
             //昵称
-            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
             if (name)
             {
                 name.text = info.m_leaderName;
             }
 
             //级别.心魄
-            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
             if (level)
             {
                 level.text = TextManager.GetText_S(TextDef.A_11) + "." + info.m_leaderLevel;
             }
 
             //队员数量
-            UILabel teamNum = item.transform.FindChild("teamNum").GetComponent<UILabel>() as UILabel;
+            UILabel teamNum = item.transform.FindChild("teamNum").GetComponent<UILabel>();
             if (teamNum)
             {
                 teamNum.text = "" + info.m_numberOfTeam;
@@ -597,28 +597,28 @@ public class TeamPanel : UIScene
             }
 
             //头像
-            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
                 PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, head);
             }
 
             //昵称
-            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
             if (name)
             {
                 name.text = info.m_name;
             }
 
             //级别.心魄
-            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
             if (level)
             {
                 level.text = TextManager.GetText_S(TextDef.A_11) + "." + info.m_level;
             }
 
             //职业
-            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>() as UILabel;
+            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>();
             if (career)
             {
                 career.text = PlayerCareer.GetCareerName((int)info.m_career);
@@ -714,21 +714,21 @@ public class TeamPanel : UIScene
             }
         }
         //昵称
-        UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+        UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
         if (name)
         {
             name.text = info != null ? info.m_playerName : localPlayer.GetBaseProp<string>(RolebaseAttribute.Name);
         }
 
         //级别.心魄
-        UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+        UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
         if (level)
         {
             level.text = TextManager.GetText_S(TextDef.A_11) + "." + (info != null ? info.m_level.ToString() : localPlayer.GetBaseProp<int>(RolebaseAttribute.Level).ToString());
         }
 
         //是否队长标记
-        UISprite isLeaderLable = item.transform.FindChild("team").GetComponent<UISprite>() as UISprite;
+        UISprite isLeaderLable = item.transform.FindChild("team").GetComponent<UISprite>();
         if (null != isLeaderLable)
         {
             isLeaderLable.spriteName = isLeader ? "Sign_TeamLeader" : "Sign_TeamMember";
@@ -740,7 +740,7 @@ public class TeamPanel : UIScene
         int career = info != null ? info.m_career : localPlayer.GetBaseProp<int>(RolebaseAttribute.Career);
         int head = info != null ? info.m_head : localPlayer.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
 
-        UISprite headSprite = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+        UISprite headSprite = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
         if (headSprite)
         {
             PlayerCareer.SetHeadIcon(race, sex, career, head, headSprite);
@@ -749,7 +749,7 @@ public class TeamPanel : UIScene
         }
 
         //战斗力
-        UILabel forceLable = item.transform.FindChild("Force").GetComponent<UILabel>() as UILabel;
+        UILabel forceLable = item.transform.FindChild("Force").GetComponent<UILabel>();
         if (forceLable)
         {
             forceLable.text = (null == info) ? localForce.ToString() : info.m_force.ToString();
@@ -757,7 +757,7 @@ public class TeamPanel : UIScene
 
         if (info != null)
         {
-            UISprite memberSprite = item.transform.GetComponent<UISprite>() as UISprite;
+            UISprite memberSprite = item.transform.GetComponent<UISprite>();
             // A collider sized to the row sprite is added so the whole row can be clicked to open
             // the member options.
             BoxCollider collider = NGUITools.AddMissingComponent<BoxCollider>(item);
@@ -777,7 +777,7 @@ public class TeamPanel : UIScene
 
     private void OnClickMember(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener && TeamManager.Instance.m_teamInfo != null)
         {
             ulong id = Convert.ToUInt64(listener.parameter);
@@ -856,7 +856,7 @@ public class TeamPanel : UIScene
 
     private void OnInviteFriend(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             // The parameter must be a boxed ulong. Unboxing it as any other type throws.
@@ -867,7 +867,7 @@ public class TeamPanel : UIScene
 
     private void OnApplyInTeam(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             // The team id was stored as a boxed value in AddNearbyTeamToList. This unboxing cast
@@ -879,7 +879,7 @@ public class TeamPanel : UIScene
 
     private void OnGiveLeader(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             ButtonInformation button_ok = new ButtonInformation();
@@ -901,7 +901,7 @@ public class TeamPanel : UIScene
 
     private void OnRemoveMember(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             ButtonInformation button_ok = new ButtonInformation();
@@ -924,7 +924,7 @@ public class TeamPanel : UIScene
 
     private void OnLeaveTeamClick(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             ButtonInformation button_ok = new ButtonInformation();
