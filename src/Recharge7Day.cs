@@ -70,8 +70,8 @@ public class Recharge7Day : MonoBehaviour
 		Transform trans = null;
 
 		trans = transform.FindChild("Desc");		
-		UILabel text = (null == trans) ? null : (trans.GetComponent<UILabel>());
-		if( text ) {
+		UILabel descLabel = (null == trans) ? null : (trans.GetComponent<UILabel>());
+		if( descLabel ) {
 			CfgRechargeFirst cfg3 = CfgRechargeFirst.Get( 3 );
 			CfgRechargeAccumulation cfgDay7 = CfgRechargeAccumulation.Get( 4 );
 			
@@ -81,7 +81,7 @@ public class Recharge7Day : MonoBehaviour
 			
 			string text_desc = TextManager.GetText_S( TextDef.recharge_reward__7day_notice );
 			text_desc = string.Format(text_desc,nDiamonds);
-			text.text = text_desc; 
+			descLabel.text = text_desc; 
 		}
 
 		// 加载配置列表
@@ -129,21 +129,21 @@ public class Recharge7Day : MonoBehaviour
 	{
 		if (go != null && null != config)
 		{
-			Transform trans2 = go.transform.FindChild("Text");
+			Transform node = go.transform.FindChild("Text");
 			
-			UILabel text = (null == trans2) ? null : (trans2.GetComponent<UILabel>());
-			if( text ) {
+			UILabel descLabel = (null == node) ? null : (node.GetComponent<UILabel>());
+			if( descLabel ) {
 				string text_desc = TextManager.GetText_S( TextDef.recharge_reward_need );
 				text_desc = string.Format(text_desc,"[ffff00]"+config.diamond+"[-]");
-				text.text = text_desc; 
+				descLabel.text = text_desc; 
 			}
 			
-			trans2 = go.transform.FindChild("Get");
-			UIEventListener listener = (null == trans2) ? null : UIEventListener.Get(trans2.gameObject);	
+			node = go.transform.FindChild("Get");
+			UIEventListener listener = (null == node) ? null : UIEventListener.Get(node.gameObject);	
 			if( listener ) {
 				listener.parameter = config.id;
 				listener.onClick = OnClickGet;
-				SetButtonGet(trans2);
+				SetButtonGet(node);
 			}
 
 			Scene scene = WorldState.activeScene;
@@ -165,10 +165,10 @@ public class Recharge7Day : MonoBehaviour
 			
 			int nCareer = (int)p.GetProp_Career();
 			
-			trans2 = go.transform.FindChild("List/Grid");
+			node = go.transform.FindChild("List/Grid");
 			Database.CfgRechargeFirst.Reward[] list = config.reward;
 			int index = 0;
-			if (trans2 && null != list)
+			if (node && null != list)
 			{
 				for (int i = 0; i < list.Length; ++i)
 					if (0 == list[i].carrer || nCareer == list[i].carrer)
@@ -184,8 +184,8 @@ public class Recharge7Day : MonoBehaviour
 					GoodGrid good = null;
 					// Reward slots already present under the row are reused in order, and new
 					// GoodGrids are created only for the rest.
-					if( trans2.childCount > index ) {
-						good = trans2.GetChild(index).GetComponent<GoodGrid>();
+					if( node.childCount > index ) {
+						good = node.GetChild(index).GetComponent<GoodGrid>();
 						if( isItem ) good.Set(item, list[i].param);
 						else good.Set(equip, list[i].param);
 						good.gameObject.name = list[i].id.ToString();
@@ -198,16 +198,16 @@ public class Recharge7Day : MonoBehaviour
 						good.gameObject.name = list[i].id.ToString();
 						
 						Transform t = good.transform;
-						t.parent = trans2.transform;
+						t.parent = node.transform;
 						t.localPosition = Vector3.zero;
 						t.localRotation = Quaternion.identity;
 						t.localScale = Vector3.one;
 						
-						good.gameObject.layer = trans2.gameObject.layer;
+						good.gameObject.layer = node.gameObject.layer;
 					}
 					good.SetEffect( list[i].effect ? "UI/Skin/ItemEffect" : "" );
 
-					UIGrid grid = trans2.GetComponent<UIGrid>();
+					UIGrid grid = node.GetComponent<UIGrid>();
 					if (grid) grid.repositionNow = true;
 
 					++index;

@@ -464,25 +464,25 @@ public class RechargeDay : MonoBehaviour
                 // career sees it.
                 if (item.carrer == 0 || item.carrer == ItemCheck.GetCareer)
                 {
-                    GameObject obj = Res.ItemSet.SetTipsItem(list, item.id, (uint)(item.param), true, true, false);
-                    if(obj == null)
+                    GameObject rewardItem = Res.ItemSet.SetTipsItem(list, item.id, (uint)(item.param), true, true, false);
+                    if(rewardItem == null)
                     {
                         // Try an equipment item when no tips item could be made for this id.
-                        obj = Res.ItemSet.SetEquip(list, item.id, true, true, item.param, true);
+                        rewardItem = Res.ItemSet.SetEquip(list, item.id, true, true, item.param, true);
                     }
 
-                    if (obj != null)
+                    if (rewardItem != null)
                     {
                         // Lets a drag on a reward item scroll the list instead of being swallowed
                         // by the item.
-                        obj.AddComponent<UIDragScrollView>();
+                        rewardItem.AddComponent<UIDragScrollView>();
                         // index counts only items actually shown, so skipped rewards leave no gap.
                         // The third shown item sits at x = 180.
-                        obj.transform.localPosition = new Vector3(index * 90, 0, 0);
+                        rewardItem.transform.localPosition = new Vector3(index * 90, 0, 0);
                         index++;
                         if (item.effect && effectitem != null)
                         {
-                            GameObject effect = NGUITools.AddChild(obj, effectitem);
+                            GameObject effect = NGUITools.AddChild(rewardItem, effectitem);
                             // Raise the effect's depth so it draws over the item icon.
                             Common.UnityUtils.RequireComponent<UITexture>(effect).depth = 10;
                         }

@@ -309,11 +309,11 @@ public class RechargeFirstPanel : UIScene
                         }
                     };
                     grid.gameObject.name = rewards[i].id.ToString();
-                    Transform o = grid.transform;
-                    o.parent = RewardGrid.transform;
-                    o.localPosition = Vector3.zero;
-                    o.localRotation = Quaternion.identity;
-                    o.localScale = Vector3.one;
+                    Transform gridTransform = grid.transform;
+                    gridTransform.parent = RewardGrid.transform;
+                    gridTransform.localPosition = Vector3.zero;
+                    gridTransform.localRotation = Quaternion.identity;
+                    gridTransform.localScale = Vector3.one;
                     grid.gameObject.layer = RewardGrid.gameObject.layer;
                 }
                 grid.SetEffect(rewards[i].effect ? "UI/Skin/ItemEffect" : "");

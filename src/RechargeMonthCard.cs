@@ -448,11 +448,11 @@ public class RechargeMonthCard : UIScene
             Database.CfgMonthCard.Reward[] gift = month_card.GetReward(day);
 
             // 每日领取奖励
-            Transform t1 = rootTransform.FindChild("Rewards/List/Grid");
+            Transform rewardGrid = rootTransform.FindChild("Rewards/List/Grid");
             int index = 0; // 计算格子索引
             PelnoTra.LocalPlayer player = WorldState.activeScene.GetLocalPlayer();
             int career = (int)player.GetProp_Career();
-            if (t1 != null && gift != null)
+            if (rewardGrid != null && gift != null)
             {
                 for(int i=0;i<gift.Length;i++)
                 {
@@ -473,9 +473,9 @@ public class RechargeMonthCard : UIScene
                     GoodGrid grid = null;
                     // Existing grid cells are reused in order, and new ones are created only when
                     // the list is longer than before.
-                    if (t1.childCount > index)
+                    if (rewardGrid.childCount > index)
                     {
-                        grid = t1.GetChild(index).GetComponent<GoodGrid>();
+                        grid = rewardGrid.GetChild(index).GetComponent<GoodGrid>();
                         grid.gameObject.SetActive(true);
                         if (isitem)
                             grid.Set(config,gift[i].param);
@@ -491,11 +491,11 @@ public class RechargeMonthCard : UIScene
                             grid = GoodGrid.Create(configequip, gift[i].param);
                         grid.gameObject.name = gift[i].id.ToString();
                         Transform trans = grid.transform;
-                        trans.parent = t1.transform;
+                        trans.parent = rewardGrid.transform;
                         trans.localPosition = Vector3.zero;
                         trans.localRotation = Quaternion.identity;
                         trans.localScale = Vector3.one;
-                        grid.gameObject.layer = t1.gameObject.layer;
+                        grid.gameObject.layer = rewardGrid.gameObject.layer;
                     }
 
                     grid.SetEffect("VFX/ui/g_37");
@@ -503,25 +503,25 @@ public class RechargeMonthCard : UIScene
                 }
             }
 
-            if (t1 != null)
+            if (rewardGrid != null)
             {
-                for (int j = index; j < t1.childCount; j++)
+                for (int j = index; j < rewardGrid.childCount; j++)
                 {
-                    t1.GetChild(j).gameObject.SetActive(false);
+                    rewardGrid.GetChild(j).gameObject.SetActive(false);
                 }
             }
 
-            UIGrid t2 = t1.GetComponent<UIGrid>();
-            UIScrollView t3 = t1.parent.GetComponent<UIScrollView>();
-            if (t2)
+            UIGrid uiGrid = rewardGrid.GetComponent<UIGrid>();
+            UIScrollView scrollView = rewardGrid.parent.GetComponent<UIScrollView>();
+            if (uiGrid)
             {
                 // The grid is repositioned and the scroll view reset after refilling, so the
                 // reused and new cells are laid out from the start.
-                t2.repositionNow = true;
+                uiGrid.repositionNow = true;
             }
-            if (t3)
+            if (scrollView)
             {
-                t3.ResetPosition();
+                scrollView.ResetPosition();
             }
         }
     }

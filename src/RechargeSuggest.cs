@@ -363,10 +363,10 @@ public class RechargeSuggest : MonoBehaviour
 				spt.color = enable ? Color.white : Color.gray;
 			}
 
-			var text = t.FindChild("Text").GetComponent<UILabel>();
-			if (text)
+			var textLabel = t.FindChild("Text").GetComponent<UILabel>();
+			if (textLabel)
 			{
-				text.color = enable ? Color.white : Color.gray;
+				textLabel.color = enable ? Color.white : Color.gray;
 			}
 		}
 	}

@@ -254,7 +254,7 @@ public class RedEnvelopeDetailHistoryPanel : UIScene
         // in server is not ordered
         Transform item = null;
         takeHistory info = null;
-        UILabel text = null;
+        UILabel label = null;
         List<takeHistory> list = new List<takeHistory>();
         // Only moves an entry to the front when it beats the current front, so index 0 ends up as
         // the maximum and the rest stay roughly in arrival order. On ties the earlier entry stays
@@ -296,11 +296,11 @@ public class RedEnvelopeDetailHistoryPanel : UIScene
             }
             Common.UnityUtils.Reset(item);
 
-            text = item.Find("Name").GetComponent<UILabel>();
-            text.text = info.m_takeName;
+            label = item.Find("Name").GetComponent<UILabel>();
+            label.text = info.m_takeName;
 
-            text = item.Find("Money").GetComponent<UILabel>();
-            text.text = info.m_takeMoney.ToString();
+            label = item.Find("Money").GetComponent<UILabel>();
+            label.text = info.m_takeMoney.ToString();
 
             if (i == 0)
             {

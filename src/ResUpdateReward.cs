@@ -332,11 +332,11 @@ public class ResUpdateReward : MonoBehaviour
 		{
 			_grid = GoodGrid.Create(_config, param);
 			_grid.gameObject.name = id.ToString();
-			Transform obj = _grid.transform;
-			obj.parent = parent.transform;
-			obj.localPosition = Vector3.zero;
-			obj.localRotation = Quaternion.identity;
-			obj.localScale = Vector3.one;
+			Transform gridTransform = _grid.transform;
+			gridTransform.parent = parent.transform;
+			gridTransform.localPosition = Vector3.zero;
+			gridTransform.localRotation = Quaternion.identity;
+			gridTransform.localScale = Vector3.one;
 
 			_grid.gameObject.layer = parent.gameObject.layer;
 		}

@@ -62,7 +62,7 @@ public class ResolveSettingPanel : UIScene
         // Default 3 sets bits 0 and 1, so the two lowest quality tiers start selected.
         m_select = PlayerPrefs.GetInt(AutoSelectQuality, 3);
         Transform item = null;
-        UILabel text;
+        UILabel qualityLabel;
         // Exactly five tiers are shown. Rows missing from the prefab are cloned from the first
         // "Item" child.
         for (int i = 0; i < 5; i++)
@@ -79,9 +79,9 @@ public class ResolveSettingPanel : UIScene
             }
             item.gameObject.SetActive(true);
 
-            text = item.Find("Text").GetComponent<UILabel>();
-            text.text = Goods.GoodsValue.GetQualityColorName(i);
-            text.color = Goods.GoodsValue.GetColor(i);
+            qualityLabel = item.Find("Text").GetComponent<UILabel>();
+            qualityLabel.text = Goods.GoodsValue.GetQualityColorName(i);
+            qualityLabel.color = Goods.GoodsValue.GetColor(i);
 
             // Tier i is ticked only when bit i of the saved mask is set.
             item.GetComponent<UIToggle>().value = (m_select & (1 << i)) > 0;

@@ -988,16 +988,16 @@ public class RoleAttributePanel : UIScene
         // scaled to zero instead of being hidden, so their click listeners stay attached.
         for (i = 0; i < 6; i++)
         {
-            Transform t1 = m_buffGrid.transform.FindChild(i.ToString());
+            Transform buffSlot = m_buffGrid.transform.FindChild(i.ToString());
             if (bufnumList != null && bufnumList.Count >= (i + 1))
             {
                 BuffIconNode node = bufnumList[i];
 
                 Database.Cfgbuff db = Cfgbuff.Get(node.m_id);
 
-                t1.localScale = Vector3.one;
-                UISprite Spr1 = t1.FindChild("Icon").GetComponent<UISprite>();
-                UISprite Spr = t1.FindChild("BG").GetComponent<UISprite>();
+                buffSlot.localScale = Vector3.one;
+                UISprite Spr1 = buffSlot.FindChild("Icon").GetComponent<UISprite>();
+                UISprite Spr = buffSlot.FindChild("BG").GetComponent<UISprite>();
                 UIResourPath.SetAllIcon(ResourceType.Skill , Spr , db.BuffICON.ToString());
                 UIResourPath.SetAllIcon(ResourceType.Skill , Spr1 , db.BuffICON.ToString());
 
@@ -1028,7 +1028,7 @@ public class RoleAttributePanel : UIScene
             }
             else
             {
-                t1.localScale = Vector3.zero;
+                buffSlot.localScale = Vector3.zero;
             }
 
         }

@@ -298,8 +298,8 @@ public class ServerListPanel : UIScene
                     {
                         for (int j = i; j < servers.Count; ++j)
                         {
-                            LoginServerRecord record2 = LoginModuleEx.GetRecord(servers[j].id);
-                            if (record2 != null)
+                            LoginServerRecord laterRecord = LoginModuleEx.GetRecord(servers[j].id);
+                            if (laterRecord != null)
                             {
                                 ServerInfo temp = servers[j];
                                 servers[j] = servers[i];
@@ -571,15 +571,15 @@ public class ServerListPanel : UIScene
         // Its confirm button still goes on to log in.
         if (SystemInfo.systemMemorySize < 2560)
         {
-            ButtonInformation button2 = new ButtonInformation();
-            button2.buttonName = TextManager.GetText_S(TextDef.C_4);
-            button2.buttonFunc = null;
-            button2.buttonDelegate = delegate(GameObject _go)
+            ButtonInformation confirmButton = new ButtonInformation();
+            confirmButton.buttonName = TextManager.GetText_S(TextDef.C_4);
+            confirmButton.buttonFunc = null;
+            confirmButton.buttonDelegate = delegate(GameObject _go)
             {
                 DoLogin();
             };
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
-               TextManager.GetText_S(TextDef.low_Equipment_tips), button2, null,
+               TextManager.GetText_S(TextDef.low_Equipment_tips), confirmButton, null,
                0, MsgPriority.Low, true, true);
 
             // Only the confirm button is kept on the message box, so the warning can only be
@@ -616,14 +616,14 @@ public class ServerListPanel : UIScene
             {
                 // When the target is unavailable, a notice is shown whose button reopens this
                 // panel with the module's current server list.
-                ButtonInformation button2 = new ButtonInformation();
-                button2.buttonName = TextManager.GetText_S(TextDef.C_4);
-                button2.buttonDelegate = delegate(GameObject _go)
+                ButtonInformation confirmButton = new ButtonInformation();
+                confirmButton.buttonName = TextManager.GetText_S(TextDef.C_4);
+                confirmButton.buttonDelegate = delegate(GameObject _go)
                 {
                     ServerListPanel.Open(LoginModuleEx.servers);
                 };
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
-                    TextManager.GetText_S(TextDef.login_serverAccessUnavailable_Maintenance), button2, null,
+                    TextManager.GetText_S(TextDef.login_serverAccessUnavailable_Maintenance), confirmButton, null,
                     0, MsgPriority.Low, true, true);
             }
         }

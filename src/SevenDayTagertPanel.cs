@@ -512,8 +512,8 @@ public class SevenDayTagertPanel : UIScene
             Transform titleLbl = node.Find("tagert/tagetTitle");
             titleLbl.GetComponent<UILabel>().text = ary[j].show;
 
-            Transform text = node.Find("tagert/curtaget");
-            UILabel textlabel = text.GetComponent<UILabel>();
+            Transform curTargetNode = node.Find("tagert/curtaget");
+            UILabel textlabel = curTargetNode.GetComponent<UILabel>();
             // Starts as pending. Conditional then overwrites this with 1 or 3 where that applies.
             m_sortList.Add(ary[j].id, 2);
             textlabel.text = "";

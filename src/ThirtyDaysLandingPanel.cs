@@ -98,22 +98,22 @@ public class ThirtyDaysLandingPanel:MaximizeBasePanel
     {
         TextureLoader.AsyncLoadTexture(path, (retObject) =>
         {
-            Texture2D texture20 = retObject as Texture2D;
+            Texture2D texture = retObject as Texture2D;
 
             // Unity's overloaded != reports a destroyed panel as null. A texture that arrives
             // after the panel is gone is unloaded instead of being attached.
             if (this != null)
             {
                 UITexture texEffect = tex;
-                if (texEffect != null && texture20 != null)
+                if (texEffect != null && texture != null)
                 {
-                    texEffect.mainTexture = texture20;
+                    texEffect.mainTexture = texture;
                 }
-                AddDynaUsedTextures(texture20);
+                AddDynaUsedTextures(texture);
             }
             else
             {
-                TextureLoader.UnloadTexture(ref texture20);
+                TextureLoader.UnloadTexture(ref texture);
             }
         });
     }
@@ -398,8 +398,8 @@ public class ThirtyDaysLandingPanel:MaximizeBasePanel
                         continue;
 
                     Database.Cfgequipment equip = Database.Cfgequipment.Get(vo.rewards[i][1]);
-                    GameObject obj = ItemSet.SetEquip(rewardRoot.gameObject, equip.ID, true, false, equip.QualityType);
-                    Common.UnityUtils.RequireComponent<UIDragScrollView>(obj);
+                    GameObject equipItem = ItemSet.SetEquip(rewardRoot.gameObject, equip.ID, true, false, equip.QualityType);
+                    Common.UnityUtils.RequireComponent<UIDragScrollView>(equipItem);
                     
                     showItemCnt++;
                 }

@@ -351,8 +351,8 @@ public class TitleSystemPanel : MonoBehaviour
         }
         NGUITools.AddMissingComponent<UIDragScrollView>(gameObject);
         NGUITools.AddMissingComponent<BoxCollider>(gameObject).size = gridSize;
-        Title title2 = NGUITools.AddMissingComponent<Title>(gameObject);
-        title2.Setup(title, isGeted);
+        Title titleCell = NGUITools.AddMissingComponent<Title>(gameObject);
+        titleCell.Setup(title, isGeted);
         UIEventListener uieventListener = NGUITools.AddMissingComponent<UIEventListener>(gameObject);
         uieventListener.onClick = new UIEventListener.VoidDelegate(this.OnClickTitle);
         uieventListener.parameter = title;

@@ -507,8 +507,8 @@ public class TreasurehousePanel : MaximizeBasePanel
         var spAn = m_Title.GetComponent<UISpriteAnimation>();
         spAn.enabled = true;
         spAn.framesPerSecond = 2;
-        List<string> temp0 = new List<string> { "BgTitle_0", "BgTitle_1" };
-        spAn.SetSprites(temp0);
+        List<string> titleSprites = new List<string> { "BgTitle_0", "BgTitle_1" };
+        spAn.SetSprites(titleSprites);
         spAn.isLoop = true;
         spAn.Play();
         UITexture tex = m_Static.FindChild("BG").GetComponent<UITexture>();

@@ -333,16 +333,16 @@ public class VipCard : UIScene
         {
             panel.dailyListPanel.UpdateList();
         }
-        NewShopPanel panel2 = UIManager.Instance.FindUISceneByType<NewShopPanel>(false);
-        if (panel2 && panel2.m_SecretShop != null)
+        NewShopPanel shopPanel = UIManager.Instance.FindUISceneByType<NewShopPanel>(false);
+        if (shopPanel && shopPanel.m_SecretShop != null)
         {
-            panel2.m_SecretShop.UpdateManualRefresh();
+            shopPanel.m_SecretShop.UpdateManualRefresh();
         }
 
-        TreasurehousePanel panel3 = UIManager.Instance.FindUISceneByType<TreasurehousePanel>(false);
-        if(panel3)
+        TreasurehousePanel treasurePanel = UIManager.Instance.FindUISceneByType<TreasurehousePanel>(false);
+        if(treasurePanel)
         {
-            panel3.UpdateVipCard(true);
+            treasurePanel.UpdateVipCard(true);
         }
     }
 }

@@ -167,10 +167,10 @@ public class VipDetailPanel : UIScene
                 message += string.Format(effect.des, ((effect.Param1 - 1) * 100) + "%");
             }
 
-            GameObject tmp = NGUITools.AddChild(m_list.gameObject, m_clone);
-            tmp.SetActive(true);
-            tmp.GetComponent<UILabel>().text = message;
-            tmp.transform.FindChild("Icon").GetComponent<UISprite>().spriteName = CrownName[index];
+            GameObject line = NGUITools.AddChild(m_list.gameObject, m_clone);
+            line.SetActive(true);
+            line.GetComponent<UILabel>().text = message;
+            line.transform.FindChild("Icon").GetComponent<UISprite>().spriteName = CrownName[index];
         }
     }
 

@@ -505,13 +505,13 @@ public class WildBossPanel : MaximizeBasePanel
             {
                 return;
             }
-            Cfgmapsetting map1 = Cfgmapsetting.Get(scene.mapId);
-            if (map1 == null)
+            Cfgmapsetting mapSetting = Cfgmapsetting.Get(scene.mapId);
+            if (mapSetting == null)
             {
                 return;
             }
             // Travel is refused from any map whose type is not 0.
-            if (map1.type != 0)
+            if (mapSetting.type != 0)
             {
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.guildGrabNoJump), null, null, 0, MsgPriority.Low, true, true);
                 return;

@@ -857,8 +857,8 @@ public class WingPanel : UIScene
             int batchIndex = 0;
             if (int.TryParse(go.name, out batchIndex) && m_itemList != null && m_itemList.childCount > batchIndex)
             {
-                Transform temp = m_itemList.GetChild(batchIndex);
-                Transform item = NGUITools.FindChild(temp, "Item");
+                Transform batchRow = m_itemList.GetChild(batchIndex);
+                Transform item = NGUITools.FindChild(batchRow, "Item");
                 int itemId = (int)Common.UICustomDataHolder.Get(item.gameObject).data;
 
                 if (!ItemJumpPanel.CheckItemAndJump(wealthType, wing.cast_money,

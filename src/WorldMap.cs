@@ -1304,10 +1304,10 @@ public class WorldMap : UIScene
                         }
                         string strSignId = sighid;
                         nji.name = (nji.id == MBaseId) ? Database.Cfgnpc.Get(30027).refname : Database.Cfgnpc.Get(30028).refname;
-                        GameObject obj = MarkModAtMap(m_currentMapMod, nji, null, true, true, npcdrTypeLevel);
-                        UIResourPath.SetAllIcon(ResourceType.Guild, obj.transform.GetComponent<UISprite>(), "ArmySign_" + strSignId);
-                        obj.transform.GetComponent<UISprite>().width = 70;
-                        obj.transform.GetComponent<UISprite>().height = 70;
+                        GameObject signMark = MarkModAtMap(m_currentMapMod, nji, null, true, true, npcdrTypeLevel);
+                        UIResourPath.SetAllIcon(ResourceType.Guild, signMark.transform.GetComponent<UISprite>(), "ArmySign_" + strSignId);
+                        signMark.transform.GetComponent<UISprite>().width = 70;
+                        signMark.transform.GetComponent<UISprite>().height = 70;
                         continue;
                     }
                     MarkModAtMap(m_currentMapMod, nji, null, false, true, npcdrTypeLevel);
@@ -1342,10 +1342,10 @@ public class WorldMap : UIScene
                 if (tagModList[i].id == 11003) continue;
                 if(tagModList[i].id >= 11000 && tagModList[i].id <= 11002 && WorldState.activeScene.mapId == 7002)
                 {
-                    var obj = MarkModAtMap(m_currentMapMod, itemInfo, resizeX, true, drawPixelOffset, drawingLevel);
+                    var tagMark = MarkModAtMap(m_currentMapMod, itemInfo, resizeX, true, drawPixelOffset, drawingLevel);
                     GuildManager gmanager = Singleton<GuildManager>.Instance;
                     if(gmanager!= null)
-                        obj.transform.GetChild(0).GetComponent<UILabel>().text = gmanager.GetMapStringById((uint) tagModList[i].id);
+                        tagMark.transform.GetChild(0).GetComponent<UILabel>().text = gmanager.GetMapStringById((uint) tagModList[i].id);
                 }
                 else
                 {
