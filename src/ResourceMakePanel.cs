@@ -42,8 +42,7 @@ public class ResourceMakePanel : MaximizeBasePanel
 
     public static ResourceMakePanel OpenWithRune()
     {
-        ResourceMakePanel instance = Open( ResourcePage.Runes );
-        return instance;
+        return Open( ResourcePage.Runes );
     }
 
     public static void Close()

@@ -305,8 +305,7 @@ public class SinglePanelMgr : Singleton<SinglePanelMgr>
 
     public FixedEquipExchangePanel GetFixedEquipExchangePanel()
     {
-        FixedEquipExchangePanel panel = GlobalUI.sharedInstance.Get<FixedEquipExchangePanel>(GlobalUI.GroupId.Default);
-        return panel;
+        return GlobalUI.sharedInstance.Get<FixedEquipExchangePanel>(GlobalUI.GroupId.Default);
     }
 
     public MailPanel OpenWriteMailPanel(string senderName)

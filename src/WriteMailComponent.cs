@@ -48,8 +48,7 @@ public class WriteMailComponent : MonoBehaviour
     {
         get
         {
-            int m_maxWordCount = Goods.GoodsValue.GetInt("mail_content_max_length_" + Database.Localize.language,80);
-            return m_maxWordCount;
+            return Goods.GoodsValue.GetInt("mail_content_max_length_" + Database.Localize.language,80);
         }
     } 
 

@@ -298,8 +298,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
         string strBegin = anchorSectionList[0].GetFormatStrBeginTime();
         // Uses the last slot's end, e.g. slots 1900-2000 and 2100-2200 give "19:00" to "22:00".
         string strEnd = anchorSectionList[anchorSectionList.Count - 1].GetFormatStrEndTime();
-        string str = string.Format( Locale.TextManager.GetText_S(Locale.TextDef.voice_noneanchor), strBegin, strEnd);
-        return str;
+        return string.Format( Locale.TextManager.GetText_S(Locale.TextDef.voice_noneanchor), strBegin, strEnd);
     }
 
     public void AddGameTimeFunc()
