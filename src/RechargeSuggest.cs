@@ -184,7 +184,7 @@ public class RechargeSuggest : MonoBehaviour
         {
             var dbReward2 = Database.CfgRechargeFirstAD.GetAll();
             // Entries 0 to 2 belong to the first list; the rest go to the cumulative list.
-            for (int i = 3; i < dbReward2.Length; ++i)
+            for (int i = KReward1MaxNum; i < dbReward2.Length; ++i)
             {
                 var data = dbReward2[i];
                 var rewards = data.reward;

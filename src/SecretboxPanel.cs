@@ -133,8 +133,8 @@ public class SecretboxPanel : UIScene
         LoadTexture();
         // Counts come from the bag once here; after that they change only through updateBoxNum,
         // not by watching the bag.
-        m_boxNum = (uint)BackpackInfoManager.Instance.GetItemCountInBag(23000);
-        m_keyNum = (uint)BackpackInfoManager.Instance.GetItemCountInBag(23001);
+        m_boxNum = (uint)BackpackInfoManager.Instance.GetItemCountInBag(m_boxId);
+        m_keyNum = (uint)BackpackInfoManager.Instance.GetItemCountInBag(m_keyId);
         m_sex = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Sex);
         m_info = BackpackInfoManager.Instance.GetGoodsByID(ContainerType.Item_Location_Bag, m_boxId);
         m_bindDiamond.text = m_boxNum.ToString();

@@ -434,7 +434,7 @@ public class TeamFasterPanel : UIScene
             // Leave is shown only when no other member is listed.
             m_leaveTeam.SetActive(idx == 0);
             // Only the leader sees Add, and only while 1 to 3 other members are shown.
-            m_addMember.SetActive((isLeader && (idx > 0 && idx < 4)));
+            m_addMember.SetActive((isLeader && (idx > 0 && idx < MaxMemberNum)));
             if (m_addMember.activeSelf)
             {
                 // Placed just below the last filled slot, 70 units per row. For example, idx 2

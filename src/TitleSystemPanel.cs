@@ -21,7 +21,7 @@ public class TitleSystemPanel : MonoBehaviour
         transform = base.transform.FindChild("Slot");
         if (transform)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
             {
                 Transform slot = transform.FindChild("Slot" + (i + 1));
                 if (slot)
@@ -98,7 +98,7 @@ public class TitleSystemPanel : MonoBehaviour
             Transform transform = this.m_wordGrid.transform;
             Transform wordCell = transform.FindChild(cfgtitlesystem.id.ToString());
             Transform slotTransform;
-            if (state > 0 && state <= 3 && this.m_titleLabel[state - 1] != null)
+            if (state > 0 && state <= TitleSystemPanel.KMaxSlot && this.m_titleLabel[state - 1] != null)
             {
                 slotTransform = this.m_titleLabel[state - 1].transform;
             }
@@ -208,7 +208,7 @@ public class TitleSystemPanel : MonoBehaviour
             }
         }
         string titleText = string.Empty;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
         {
             if (this.m_slotSetting[i] == 0)
             {
@@ -537,7 +537,7 @@ public class TitleSystemPanel : MonoBehaviour
             // title is unequipped as well, using the same base-9 attribute mapping.
             if (this.m_selectSlot == slot)
             {
-                if (this.m_selectSlot > 0 && this.m_selectSlot <= 3 && this.m_slotSetting[this.m_selectSlot - 1] > 0)
+                if (this.m_selectSlot > 0 && this.m_selectSlot <= TitleSystemPanel.KMaxSlot && this.m_slotSetting[this.m_selectSlot - 1] > 0)
                 {
                     Scene activeScene = WorldState.activeScene;
                     LocalPlayer localPlayer = (activeScene == null) ? null : activeScene.GetLocalPlayer();
@@ -552,7 +552,7 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 this.m_selectSlot = slot;
             }
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
             {
                 Transform transform = (this.m_titleLabel[i] == null) ? null : this.m_titleLabel[i].transform.parent.FindChild("Sel");
                 if (transform)
@@ -694,7 +694,7 @@ public class TitleSystemPanel : MonoBehaviour
     public static string GetTitle(out List<Cfgtitlesystem> effects)
     {
         effects = new List<Cfgtitlesystem>();
-        string[] slotTitles = new string[3];
+        string[] slotTitles = new string[TitleSystemPanel.KMaxSlot];
         Scene activeScene = WorldState.activeScene;
         LocalPlayer localPlayer = (activeScene == null) ? null : activeScene.GetLocalPlayer();
         if (localPlayer != null)
@@ -726,7 +726,7 @@ public class TitleSystemPanel : MonoBehaviour
             }
         }
         string joined = string.Empty;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
         {
             joined += slotTitles[i];
         }
@@ -887,9 +887,9 @@ public class TitleSystemPanel : MonoBehaviour
         }
     }
 
-    private UILabel[] m_titleLabel = new UILabel[3];
+    private UILabel[] m_titleLabel = new UILabel[TitleSystemPanel.KMaxSlot];
 
-    private int[] m_slotSetting = new int[3];
+    private int[] m_slotSetting = new int[TitleSystemPanel.KMaxSlot];
 
     private int[] m_effectSetting = new int[4];
 
