@@ -1006,20 +1006,20 @@ public class SevenDayTagertPanel : UIScene
                 {
                     if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 101)
                     {
-                        string str = "";
+                        string goalText = "";
                         if (m_lplevel >= aim.args2[0])
                         {
                             // NGUI colour tags: green when the target is reached, red otherwise.
                             // [-] ends the colour.
-                            str = "[00ff00]" + aim.args2[0] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[0] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[0] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[0] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + m_lplevel + "/" + str + ")";
+                        textlabel.text = "(" + m_lplevel + "/" + goalText + ")";
                     }
                     else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 102)
                     {
@@ -1043,18 +1043,18 @@ public class SevenDayTagertPanel : UIScene
                                 }
                             }
                         }
-                        string str = "";
+                        string goalText = "";
                         if (_count >= aim.args2[1])
                         {
-                            str = "[00ff00]" + aim.args2[1] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[1] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[1] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[1] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + _count + "/" + str + ")";
+                        textlabel.text = "(" + _count + "/" + goalText + ")";
                     }
                     else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 106)
                     {
@@ -1072,18 +1072,18 @@ public class SevenDayTagertPanel : UIScene
                         {
                             _count = (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
                         }
-                        string str = "";
+                        string goalText = "";
                         if (_count >= aim.args2[1])
                         {
-                            str = "[00ff00]" + aim.args2[1] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[1] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[1] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[1] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + _count + "/" + str + ")";
+                        textlabel.text = "(" + _count + "/" + goalText + ")";
                     }
                     else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 105)
                     {
@@ -1105,18 +1105,18 @@ public class SevenDayTagertPanel : UIScene
                     }
                     else
                     {
-                        string str = "";
+                        string goalText = "";
                         if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[0] >= aim.args2[0])
                         {
-                            str = "[00ff00]" + aim.args2[0] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[0] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[0] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[0] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[0] + "/" + str + ")";
+                        textlabel.text = "(" + Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[0] + "/" + goalText + ")";
                     }
                 }
                 else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == aim.subType3)

@@ -792,9 +792,9 @@ public class TeamPanel : UIScene
                 }
                 // Bit 0 is set only for a player who is not a friend. The other bits are fixed
                 // flags that MutualPanel interprets.
-                uint flag = (uint)((bFriend) ? 0 : 1);
-                flag |= (uint)2 | (uint)4 | (uint)8 | (uint)0x200;
-                MutualPanel mutualPanel = MutualPanel.Open(member.m_playerName, id, member.m_code, flag, go, m_optEx);
+                uint mutualFlags = (uint)((bFriend) ? 0 : 1);
+                mutualFlags |= (uint)2 | (uint)4 | (uint)8 | (uint)0x200;
+                MutualPanel mutualPanel = MutualPanel.Open(member.m_playerName, id, member.m_code, mutualFlags, go, m_optEx);
                 mutualPanel.onOption = this.OnMutualOption;
             }
         }

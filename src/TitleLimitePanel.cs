@@ -236,21 +236,21 @@ public class TitleLimitePanel : MonoBehaviour
             return;
         }
 
-        string str = string.Empty;
+        string stateText = string.Empty;
         Color col = noGetColor;
         // With no entry the title is shown as not obtained in red; an entry that is not worn gets
         // empty text.
         if (info == null)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.characters_countdown1);
+            stateText = Locale.TextManager.GetText_S(Locale.TextDef.characters_countdown1);
             col = noGetColor;
         }
         else if(info.m_titleID == dressTitleId)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.common_dressed);
+            stateText = Locale.TextManager.GetText_S(Locale.TextDef.common_dressed);
             col = dressColor;
         }
-        lab.text = str;
+        lab.text = stateText;
         lab.color = col;
     }
 
@@ -286,19 +286,19 @@ public class TitleLimitePanel : MonoBehaviour
 
     string GetTimeDesc(int titleId)
     {
-        string str = string.Empty;
+        string timeDesc = string.Empty;
 
         Network.Messages.TitleInfo info = null;
         TitleSystemPanel.s_limiyeInfo.TryGetValue(titleId, out info);
 
         if (info != null && info.m_endTime > 0)
         {
-            str = UICommon.BaseTips.GetTimeDesc(info.m_endTime, 0L, false);
+            timeDesc = UICommon.BaseTips.GetTimeDesc(info.m_endTime, 0L, false);
         }
         else
-            str = Locale.TextManager.GetText_S(Locale.TextDef.characters_countdown1);
+            timeDesc = Locale.TextManager.GetText_S(Locale.TextDef.characters_countdown1);
 
-        return str;
+        return timeDesc;
     }
 
     /// <summary>

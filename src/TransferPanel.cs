@@ -309,8 +309,8 @@ public class TransferPanel : UIScene
         // Each show_para value must have a matching ItemN child, with the bar expecting 0..1.
         for (int i = 0; i < pData.show_para.Length; ++i)
         {
-            string temp = string.Format(template, i);
-            condition.Find(temp).GetComponent<UIProgressBar>().value = pData.show_para[i];
+            string barPath = string.Format(template, i);
+            condition.Find(barPath).GetComponent<UIProgressBar>().value = pData.show_para[i];
         }
 
         label = m_careerDesc.Find("Right/Transfer/Text").GetComponent<UILabel>();

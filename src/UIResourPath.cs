@@ -260,41 +260,41 @@ public class UIResourPath
         // Each decimal digit is shifted to a character starting at 'Q', so 0 becomes 'Q' and 9
         // becomes 'Z'; for example 105 becomes "RQV".
         string numStr = value.ToString();
-        string str = "";
+        string encoded = "";
         for (int i = 0; i < numStr.Length; i++)
         {
-            str += (char)('Q' + (numStr[i] - '0'));
+            encoded += (char)('Q' + (numStr[i] - '0'));
         }
-        return str;
+        return encoded;
     }
 
 
     public static void GetHeadByCareer(UISprite spr, int career)
     {
-        string str = null;
+        string spriteName = null;
         switch (career)
         {
             case 1:
-                str = "player_knight";
+                spriteName = "player_knight";
                 break;
             case 2:
-                str = "player_wizard";
+                spriteName = "player_wizard";
                 break;
             case 3:
-                str = "player_ass";
+                spriteName = "player_ass";
                 break;
             case 4:
-                str = "player_devil";
+                spriteName = "player_devil";
                 break;
             case 5:
-                str = "player_pn";
+                spriteName = "player_pn";
                 break;
             // Unknown careers leave the name null, and the sprite call then returns without
             // changing the sprite.
             default:
                 break;
         }
-        SetAllSprite(ResourceType.Public, spr, str);
+        SetAllSprite(ResourceType.Public, spr, spriteName);
     }
 
     public static void GetChatChannel(UISprite spr, ChatChannel chatType)
@@ -304,42 +304,42 @@ public class UIResourPath
 
     public static string GetChatChannel(ChatChannel chatType)
     {
-        string str = null;
+        string spriteName = null;
         switch (chatType)
         {
             case ChatChannel.ALL:
-                str = "player_knight";
+                spriteName = "player_knight";
                 break;
             case ChatChannel.WORLD:
-                str = "Chat_World";
+                spriteName = "Chat_World";
                 break;
             case ChatChannel.PRIVATE:
-                str = "player_ass";
+                spriteName = "player_ass";
                 break;
             case ChatChannel.TEAM:
-                str = "Chat_Team";
+                spriteName = "Chat_Team";
                 break;
             case ChatChannel.CLIQUE:
-                str = "Chat_Guild";
+                spriteName = "Chat_Guild";
                 break;
             case ChatChannel.SYSTEM:
-                str = "Chat_System";
+                spriteName = "Chat_System";
                 break;
             case ChatChannel.LABA:
-                str = "Chat_Laba";
+                spriteName = "Chat_Laba";
                 break;
             case ChatChannel.AREALABA:
-                str = "Chat_Laba";
+                spriteName = "Chat_Laba";
                 break;
             default:
                 break;
         }
-        return str;
+        return spriteName;
     }
 
     public static void SetTragetHead(TargetDefine role, UISprite sprite, PelnoTra.Character character = null)
     {
-        string str = null;
+        string spriteName = null;
         switch (role)
         {
             case TargetDefine.Warrior:
@@ -368,57 +368,57 @@ public class UIResourPath
                     int sex = character.props.GetBaseProp<int>(RolebaseAttribute.Sex);
                     int baseHeadId = character.props.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
                     Database.Cfgbasic_head baseData = Database.Cfgbasic_head.Get(baseHeadId);
-                    str = baseData.GetHeadIcon(race, sex).ToString();
+                    spriteName = baseData.GetHeadIcon(race, sex).ToString();
                 }
                 break;
             case TargetDefine.SoulReaper:
                 {
-                    str = PlayerCareer.GetCareerIcon(4, true);
+                    spriteName = PlayerCareer.GetCareerIcon(4, true);
                 }
                 break;
             case TargetDefine.Mechanic:
                 {
-                    str = PlayerCareer.GetCareerIcon(5, true);
+                    spriteName = PlayerCareer.GetCareerIcon(5, true);
                 }
                 break;
             case TargetDefine.Pet:
-                str = "Target_Pet";
+                spriteName = "Target_Pet";
                 break;
             case TargetDefine.Npc:
-                str = "Target_NPC";
+                spriteName = "Target_NPC";
                 break;
             case TargetDefine.Monster:
-                str = "Target_Monster";
+                spriteName = "Target_Monster";
                 break;
             case TargetDefine.Boss:
-                str = "Target_Boss";
+                spriteName = "Target_Boss";
                 break;
             case TargetDefine.Atcion:
-                str = "Target_Atcion";
+                spriteName = "Target_Atcion";
                 break;
             default:
                 break;
         }
-        SetAllSprite(ResourceType.Login, sprite, str);
+        SetAllSprite(ResourceType.Login, sprite, spriteName);
     }
 
     public static void GetQualityGrid(UISprite spr, int quality)
     {
         // The frame name is the quality number appended to a prefix, so quality 3 looks up
         // "Grid_3" in the public atlases.
-        string str = "Grid_" + quality;
-        SetAllSprite(ResourceType.Public, spr, str);
+        string spriteName = "Grid_" + quality;
+        SetAllSprite(ResourceType.Public, spr, spriteName);
     }
 
     public static void SetQualityBgGrid(UISprite spr, int quality)
     {
-        string str = "Gridbak_" + quality;
-        SetAllSprite(ResourceType.Public, spr, str);
+        string spriteName = "Gridbak_" + quality;
+        SetAllSprite(ResourceType.Public, spr, spriteName);
     }
     public static void SetEquipBgGrid(UISprite spr, int part)
     {
-        string str = "equipback_" + part;
-        SetAllSprite(ResourceType.Public, spr, str);
+        string spriteName = "equipback_" + part;
+        SetAllSprite(ResourceType.Public, spr, spriteName);
     }
 
     /// <summary>
@@ -493,31 +493,31 @@ public class UIResourPath
     {
         // Prefixes map a bare id to the sprite naming of each type, e.g. Item with "6001" becomes
         // "item_6001"; other types use the name as given.
-        string str = icon;
+        string spriteName = icon;
         switch (type)
         {
             case ResourceType.Item:
-                str = "item_" + icon;
+                spriteName = "item_" + icon;
                 break;
             case ResourceType.Equip:
-                str = "equip_" + icon;
+                spriteName = "equip_" + icon;
                 break;
             case ResourceType.Skill:
-                str = "Skill_" + icon;
+                spriteName = "Skill_" + icon;
                 break;
             case ResourceType.Rune:
-                str = "rune_" + icon;
+                spriteName = "rune_" + icon;
                 break;
             case ResourceType.Monster:
-                str = "m_" + icon;
+                spriteName = "m_" + icon;
                 break;
             case ResourceType.MainMenu:
-                str = "MenuIcon_" + icon;
+                spriteName = "MenuIcon_" + icon;
                 break;
             default:
                 break;
         }
-        return SetAllSprite(type, spr, str);
+        return SetAllSprite(type, spr, spriteName);
     }
     /// <summary>
     /// 根据货币类型，设置货币icon到UISprite
@@ -642,9 +642,9 @@ public class UIResourPath
 
                     // Setting the width to a different value and back forces the widget to reapply
                     // the new aspect ratio; writing the same value directly would have no effect.
-                    int temp = spr.width;
-                    spr.width = temp + 1;
-                    spr.width = temp;
+                    int oldWidth = spr.width;
+                    spr.width = oldWidth + 1;
+                    spr.width = oldWidth;
                 }
             }
 

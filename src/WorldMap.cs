@@ -366,24 +366,24 @@ public class WorldMap : UIScene
     /// </summary>
     static public bool OpenCheck()
     {
-        bool b = true;
+        bool canOpen = true;
         Scene scene = WorldState.activeScene;
         if (scene == null)
         {
-            b = false;
+            canOpen = false;
         }
         Database.Cfgmapsetting destMap = scene != null ? Database.Cfgmapsetting.Get(scene.mapId) : null;
         if (destMap == null)
         { 
-            b = false; 
+            canOpen = false; 
         }
-        b = destMap != null && !string.IsNullOrEmpty(destMap.useminimap);
-        if (!b)
+        canOpen = destMap != null && !string.IsNullOrEmpty(destMap.useminimap);
+        if (!canOpen)
         {
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.map_NoMinimap), null, null, 0, MsgPriority.Low, true, true);
         }
 
-        return b;
+        return canOpen;
     }
 
     /// <summary>

@@ -130,8 +130,8 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         // guildID is unsigned, so this is true only for 0, meaning no guild.
                         if (id <= 0)
                         {
-                            string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneguild);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                            string tip = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneguild);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tip, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
                         curChannel = value;
@@ -152,8 +152,8 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         GS2U_MyTeamInfo myTeamInfo = Singleton<NewTeamManager>.Instance.myTeamInfo;
                         if (myTeamInfo == null)
                         {
-                            string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneteam);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                            string tip = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneteam);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tip, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
                         curChannel = value;
@@ -210,8 +210,8 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         // LeaveTalkRoom once.
                         if (CurRoomId != "")
                         {
-                            string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_esc);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                            string tip = Locale.TextManager.GetText_S(Locale.TextDef.voice_esc);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tip, null, null, 0, MsgPriority.Low, true, true);
                             PlatformInterface.LeaveTalkRoom();
                             CurRoomId = "";
                         }
@@ -381,19 +381,19 @@ public class YMTalkManager : Singleton<YMTalkManager>
     /// </summary>
     public string GetAnchorNameByIndex(int index)
     {
-        string str = "Default";
+        string anchorName = "Default";
         if (index == 1)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_1);
+            anchorName = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_1);
         }
         else if(index == 2)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_2);
+            anchorName = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_2);
         }
         else if(index == 3)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_3);
+            anchorName = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_3);
         }
-        return str;
+        return anchorName;
     }
 }
