@@ -432,7 +432,7 @@ class RankPanel : MaximizeBasePanel
                 listener.onClick += OnSelectItem;
             }
         }
-        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, item.Find("head/icon").GetComponent<UISprite>());
+        PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, item.Find("head/icon").GetComponent<UISprite>());
         OnPicDownloadHandler(info.m_roleID, item);
 
         trans = item.FindChild("Rank");
@@ -486,11 +486,11 @@ class RankPanel : MaximizeBasePanel
                 if (info.m_title != null)
                 {
                     label = trans.FindChild("Val").GetComponent<UILabel>();
-                    Cfgtitlesystem cfg1 = Cfgtitlesystem.Get((int)info.m_title.m_title1);
-                    Cfgtitlesystem cfg2 = Cfgtitlesystem.Get((int)info.m_title.m_title2);
-                    Cfgtitlesystem cfg3 = Cfgtitlesystem.Get((int)info.m_title.m_title3);
-                    Cfgtitlesystem clrcfg = Cfgtitlesystem.Get((int)info.m_title.m_color);
-                    Cfgtitlesystem effectcfg = Cfgtitlesystem.Get((int)info.m_title.m_background);
+                    Cfgtitlesystem cfg1 = Cfgtitlesystem.Get(info.m_title.m_title1);
+                    Cfgtitlesystem cfg2 = Cfgtitlesystem.Get(info.m_title.m_title2);
+                    Cfgtitlesystem cfg3 = Cfgtitlesystem.Get(info.m_title.m_title3);
+                    Cfgtitlesystem clrcfg = Cfgtitlesystem.Get(info.m_title.m_color);
+                    Cfgtitlesystem effectcfg = Cfgtitlesystem.Get(info.m_title.m_background);
                     string ntitle = cfg1 == null ? "" : cfg1.title;
                     ntitle += cfg2 == null ? "" : cfg2.title;
                     ntitle += cfg3 == null ? "" : cfg3.title;
@@ -744,10 +744,10 @@ class RankPanel : MaximizeBasePanel
                 if (m_curType == (int)TRankType.Guild
                     && guildID != 0 && info.m_rankValue3 == (long)guildID)
                 {
-                    m_lpRank[m_curType] = (int)info.m_rankSort;
+                    m_lpRank[m_curType] = info.m_rankSort;
                 }else if (info.m_roleID == lpId)
                 {
-                    m_lpRank[m_curType] = (int)info.m_rankSort;
+                    m_lpRank[m_curType] = info.m_rankSort;
                 }
             }
 

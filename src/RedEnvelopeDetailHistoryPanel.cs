@@ -290,7 +290,7 @@ public class RedEnvelopeDetailHistoryPanel : UIScene
             }
             else
             {
-                GameObject itemObj = GameObject.Instantiate(m_takeList.transform.GetChild(0).gameObject) as GameObject;
+                GameObject itemObj = GameObject.Instantiate(m_takeList.transform.GetChild(0).gameObject);
                 item = itemObj.transform;
                 item.parent = m_takeList.transform;
             }

@@ -171,7 +171,7 @@ public class RedEnvelopePanel : UIScene
         }
         else
         {
-            row = ((GameObject)GameObject.Instantiate(page.GetChild(0).gameObject)).transform;
+            row = (GameObject.Instantiate(page.GetChild(0).gameObject)).transform;
             row.parent = page;
             row.localScale = Vector3.one;
         }

@@ -99,7 +99,7 @@ public class ResExchangeItem : MonoBehaviour
                         break;
                     // Scroll fraction from the offer's position; e.g. i = 2 with 10 offers gives
                     // (1 + 1) / 5 = 0.4.
-                    float percent = (float)((i + 1) / 2 + ((i + 1) % 2 == 0 ? 0 : 1)) / (float)((props.Count + 1) / 2);
+                    float percent = (float)((i + 1) / 2 + ((i + 1) % 2 == 0 ? 0 : 1)) / ((props.Count + 1) / 2);
                     resExchangePanel.SetPanelDrgAmount(0, percent);
                     clickObj = targetItemID.gameObject;
                     GameObject selected = clickObj.transform.Find("Selected").gameObject;

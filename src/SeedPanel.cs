@@ -83,7 +83,7 @@ public class SeedPanel : UIScene {
                 lblCount.text = Singleton<Goods.BackpackInfoManager>.Instance.GetItemCountInBag(cfgPlant.id).ToString();
                 price += RoleDefine.GetNameOfWealthyUseType(cfgPlant.buy_type);
                 lblCost.text = price;
-                GameObject item = GameObject.Instantiate(transItemClone.gameObject) as GameObject;
+                GameObject item = GameObject.Instantiate(transItemClone.gameObject);
                 item.SetActive(true);
                 item.transform.parent = transItemClone.parent;
                 // The position comes from the config index i, not from the count of shown items,

@@ -382,7 +382,7 @@ public class ServerListPanel : UIScene
             }
             else
             {
-                toggle = GameObject.Instantiate(m_toggleTrans.GetChild(0).gameObject, m_toggleTrans) as GameObject;
+                toggle = GameObject.Instantiate(m_toggleTrans.GetChild(0).gameObject, m_toggleTrans);
             }
             toggle.SetActive(true);
             UnityUtils.Reset(toggle.transform);
@@ -462,7 +462,7 @@ public class ServerListPanel : UIScene
             {
                 // Items beyond the pool are cloned from child 0. This requires the prefab to hold
                 // at least one item.
-                item = GameObject.Instantiate(m_serverTrans.GetChild(0).gameObject, m_serverTrans) as GameObject;
+                item = GameObject.Instantiate(m_serverTrans.GetChild(0).gameObject, m_serverTrans);
             }
 
             item.SetActive(true);

@@ -546,7 +546,7 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
 
             if (PelnoTra.LPersistentData.localPlayer != null)
             {
-                PelnoTra.LocalPlayer m_player = (PelnoTra.LPersistentData.localPlayer as PelnoTra.LocalPlayer);
+                PelnoTra.LocalPlayer m_player = (PelnoTra.LPersistentData.localPlayer);
                 if (m_player != null && m_player.props != null)
                 {
                     // Logs a mark only for players at level 15 or lower. The task ID is offset by
@@ -761,7 +761,7 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
             mListLevel= new List<int>();
             PelnoTra.LocalPlayer local = GameUtil.GetLocalPlayer();
             if (local != null)
-                mListLevel = new List<int>() { (int)local.GetProp_Level() };
+                mListLevel = new List<int>() { local.GetProp_Level() };
             panel.SetData(mListTaskID, mListLevel, true, msg.m_state == 9);
         }
 

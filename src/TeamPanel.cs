@@ -453,7 +453,7 @@ public class TeamPanel : UIScene
 
     private void AddFriendToList( Transform parent, GameObject prefab, Friend2InfoFormal info )
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if ( info != null && null != item)
         {
             item.transform.parent = parent;
@@ -520,7 +520,7 @@ public class TeamPanel : UIScene
 
     private void AddNearbyTeamToList(Transform parent, GameObject prefab, NearTeamInfo info)
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if (info != null && null != item)
         {
             item.transform.parent = parent;
@@ -573,7 +573,7 @@ public class TeamPanel : UIScene
 
     private void AddNearbyFriendToList(Transform parent, GameObject prefab, NotTeamMemberInfo info)
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if (info != null && null != item)
         {
             item.transform.parent = parent;
@@ -634,7 +634,7 @@ public class TeamPanel : UIScene
 
     private GameObject AddTeamMemberToList( Transform parent, GameObject prefab, TeamManager.TeamMember info, ulong leaderID, int idx )
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if (null != item)
         {
             item.transform.parent = parent;

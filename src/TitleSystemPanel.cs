@@ -111,7 +111,7 @@ public class TitleSystemPanel : MonoBehaviour
             UILabel flyingLabel = this.m_flyLabel.Find((UILabel o) => o.text == cfgtitlesystem.title);
             if (wordCell != null && slotTransform != null && flyingLabel == null)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(wordCell.FindChild("Val").gameObject) as GameObject;
+                GameObject gameObject = UnityEngine.Object.Instantiate(wordCell.FindChild("Val").gameObject);
                 gameObject.transform.parent = base.transform;
                 gameObject.transform.localRotation = Quaternion.identity;
                 gameObject.transform.localScale = Vector3.one;
@@ -292,7 +292,7 @@ public class TitleSystemPanel : MonoBehaviour
                 Transform cellPrefab = (transform == null) ? null : transform.GetChild(0);
                 UIScrollView uiscrollView = (transform == null) ? null : transform.parent.GetComponent<UIScrollView>();
                 UIPanel uipanel = (transform == null) ? null : transform.parent.GetComponent<UIPanel>();
-                Vector2 cellSize = new Vector2((float)grid.cellWidth, (float)grid.cellHeight);
+                Vector2 cellSize = new Vector2(grid.cellWidth, grid.cellHeight);
                 // The cell layout is anchored to the top edge of the scroll panel's clip region,
                 // so the first row starts half a clip height above the centre.
                 Vector2 zero = (uiscrollView == null) ? Vector2.zero : new Vector2(uipanel.finalClipRegion.z, uipanel.finalClipRegion.w);
@@ -587,12 +587,12 @@ public class TitleSystemPanel : MonoBehaviour
                 TitleInfo titleInfo = info.m_titleInfoList[i];
                 if (titleInfo != null)
                 {
-                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get((int)titleInfo.m_titleID);
+                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(titleInfo.m_titleID);
                     if (cfgtitlesystem != null)
                     {
                         if (cfgtitlesystem.type1 == (int)ttype)
                         {
-                            TitleSystemPanel.s_limiyeInfo[(int)titleInfo.m_titleID] = titleInfo;
+                            TitleSystemPanel.s_limiyeInfo[titleInfo.m_titleID] = titleInfo;
                         }
                         else
                         {
@@ -627,7 +627,7 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 TitleSystemPanel.s_info.m_titleInfoList = new List<TitleInfo>();
             }
-            Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get((int)info.m_titleID);
+            Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(info.m_titleID);
             if (cfgtitlesystem != null)
             {
                 TitleInfo titleInfo = new TitleInfo();
@@ -639,7 +639,7 @@ public class TitleSystemPanel : MonoBehaviour
                 if (cfgtitlesystem.type1 == 3)
                 {
                     prompt = TextManager.GetText_S(TextDef.title_get_effect);
-                    TitleSystemPanel.s_limiyeInfo[(int)info.m_titleID] = titleInfo;
+                    TitleSystemPanel.s_limiyeInfo[info.m_titleID] = titleInfo;
                     TitleLimitePanel.ChangeLimiteTitle(info.m_titleID, titleInfo);
                 }
                 else
@@ -661,7 +661,7 @@ public class TitleSystemPanel : MonoBehaviour
                     }
                     if (TitleSystemPanel._OnGetTitle != null)
                     {
-                        TitleSystemPanel._OnGetTitle((int)info.m_titleID, 0);
+                        TitleSystemPanel._OnGetTitle(info.m_titleID, 0);
                     }
                 }
                 prompt = prompt + ": " + cfgtitlesystem.title;
@@ -677,9 +677,9 @@ public class TitleSystemPanel : MonoBehaviour
         {
             TitleInfo titleInfo = null;
             // Only limited titles are removed here. Ids from the owned list are left untouched.
-            if (TitleSystemPanel.s_limiyeInfo.TryGetValue((int)info.m_titleID, out titleInfo))
+            if (TitleSystemPanel.s_limiyeInfo.TryGetValue(info.m_titleID, out titleInfo))
             {
-                TitleSystemPanel.s_limiyeInfo.Remove((int)info.m_titleID);
+                TitleSystemPanel.s_limiyeInfo.Remove(info.m_titleID);
                 TitleLimitePanel.ChangeLimiteTitle(info.m_titleID, null);
             }
             return;

@@ -137,7 +137,7 @@ public class TransferPanel : UIScene
         // and the wheel starts selecting entry 0.
         for (int i = 0; i < careerIDs.Count; ++i)
         {
-            GameObject careerGo = GameObject.Instantiate(m_careerToggleClone.gameObject) as GameObject;
+            GameObject careerGo = GameObject.Instantiate(m_careerToggleClone.gameObject);
             careerGo.SetActive(true);
             careerGo.transform.name = careerIDs[i].ToString();
             Quaternion q = Quaternion.Euler(0, 0, m_angel * i);
@@ -182,7 +182,7 @@ public class TransferPanel : UIScene
         // circle, which is why the skill drag code steps in units of 40.
         for (int i = 1; i < 9; ++i)
         {
-            GameObject skillGo = GameObject.Instantiate(mainSkillGo) as GameObject;
+            GameObject skillGo = GameObject.Instantiate(mainSkillGo);
             skillGo.transform.parent = m_skillList;
             skillGo.transform.Reset();
             Matrix4x4 _mat = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0, 0, 40 * i), Vector3.one);

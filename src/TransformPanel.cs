@@ -761,9 +761,9 @@ public class TransformPanel : UIScene
 			if (passiveSlot > curCardInfo.m_unlockStateMax) 
             {
                 int skillId = curStartPassiveSkills[passiveSlot - 1];
-				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName as String;
+				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName;
                 UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_skillIcon, Database.Cfgskill.Get(skillId).SkillIcon.ToString());
-				skillTips_skillDescribe.text = (Database.Cfgskill.Get(skillId).SkillInfo as String);
+				skillTips_skillDescribe.text = (Database.Cfgskill.Get(skillId).SkillInfo);
 				skillTips_nextLevelCondition.text = "";
 				skillTips_nextLevelDescribe.text = "";
 				skillTipsPanelOffset.localPosition += offSet_Lock;
@@ -774,7 +774,7 @@ public class TransformPanel : UIScene
             else 
             {
                 int skillId = curCardCfg.passiveSkills[passiveSlot - 1];
-				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName as String;
+				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName;
                 UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_skillIcon, Database.Cfgskill.Get(skillId).SkillIcon.ToString());
 				skillTipsPanelOffset.localPosition += offSet;
 				skillTips_Bg.height = 333;
@@ -800,7 +800,7 @@ public class TransformPanel : UIScene
 					skillTips_nextLevelCondition.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.transform_levellimit), nextLevelGoddessCfg.Level);
 					skillTips_nextSkillRoot.SetActive(true);
 					skillTips_nextLevelDescribe.text = nextSkillCfg.SkillInfo_sp;
-					skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName as String;
+					skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName;
                     UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_nextSkillIcon, nextSkillCfg.SkillIcon.ToString());
 				}
 			}
@@ -835,7 +835,7 @@ public class TransformPanel : UIScene
 				skillTips_nextLevelCondition.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.transform_levellimit), nextLevelGoddessCfg.Level);
 				skillTips_nextSkillRoot.SetActive(true);
 				skillTips_nextLevelDescribe.text = nextSkillCfg.SkillInfo_sp;
-				skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName as String;
+				skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName;
                 UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_nextSkillIcon, nextSkillCfg.SkillIcon.ToString());
 			}
 		}
@@ -872,7 +872,7 @@ public class TransformPanel : UIScene
 		if (curCardInfo.m_activeProgress > 100) 
         {
 			activeSkillBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
-			activeSkillBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.activeSkills[0]).SkillName as String;
+			activeSkillBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.activeSkills[0]).SkillName;
 		} 
         else 
         {
@@ -913,21 +913,21 @@ public class TransformPanel : UIScene
             {
                 UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillIcon.ToString());
 				passiveSkill_IBtn.transform.Find("lock").gameObject.SetActive(false);
-				passiveSkill_IBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName as String;
+				passiveSkill_IBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName;
 				passiveSkill_IBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
 			} 
             else if (i == 1) 
             {
                 UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IIBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillIcon.ToString());
 				passiveSkill_IIBtn.transform.Find("lock").gameObject.SetActive(false);
-				passiveSkill_IIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName as String;
+				passiveSkill_IIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName;
 				passiveSkill_IIBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
 			} 
             else if (i == 2) 
             {
                 UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IIIBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillIcon.ToString());
 				passiveSkill_IIIBtn.transform.Find("lock").gameObject.SetActive(false);
-				passiveSkill_IIIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName as String;
+				passiveSkill_IIIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName;
 				passiveSkill_IIIBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
 			}
 		}

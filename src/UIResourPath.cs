@@ -638,7 +638,7 @@ public class UIResourPath
                     // The ratio includes padding so it matches the full sprite frame; e.g. 60 wide
                     // with 2 padding on each side over 64 tall gives 1.0.
                     spr.aspectRatio = (float)(spriteData.width + spriteData.paddingLeft + spriteData.paddingRight) /
-                        (float)(spriteData.height + spriteData.paddingTop + spriteData.paddingBottom);
+                        (spriteData.height + spriteData.paddingTop + spriteData.paddingBottom);
 
                     // Setting the width to a different value and back forces the widget to reapply
                     // the new aspect ratio; writing the same value directly would have no effect.
@@ -731,7 +731,7 @@ public class UIResourPath
                                     // data, which changes them for every user of that atlas.
                                     if (index == (int)ResourceType.Tittle)
                                     {
-                                        UISpriteData sd = (atlas.spriteList[t] as UISpriteData);
+                                        UISpriteData sd = (atlas.spriteList[t]);
                                         sd.paddingBottom = 0;
                                         sd.paddingTop = 0;
                                         sd.paddingRight = 0;

@@ -525,7 +525,7 @@ public class WeaponImprovePanel : UIScene
         if (level == 0) {
             m_curLevel = curLevel;
         }
-        int career = (int)LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
+        int career = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
         // A player with no wake level yet still sees the level-1 weapon as a preview.
         int tLevel = (curLevel <= 0 ? 1:curLevel);
 
@@ -615,7 +615,7 @@ public class WeaponImprovePanel : UIScene
 			}
 		}
 			Cfgtransformspell.WeaponModleAdjustSP asp = new Cfgtransformspell.WeaponModleAdjustSP();
-        int career = (int)LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
+        int career = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
         int level = Singleton<WeaponImproveManager>.Instance.GetWakeSkillLv();
 
             // Scale comes from the player's own level (minimum 1), not from the browsed level, so
@@ -774,7 +774,7 @@ public class WeaponImprovePanel : UIScene
 
         int curLevel = wim.GetWakeSkillLv();
         //技能数据
-        int career = (int)LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
+        int career = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
         Cfgtransformspell.DataInfo db1 = Cfgtransformspell.GetDataByCareerAndLevel(career, curLevel);
         Cfgtransformspell.DataInfo db2 = Cfgtransformspell.GetDataByCareerAndLevel(career, curLevel + 1);
         //技能升级信息
@@ -838,7 +838,7 @@ public class WeaponImprovePanel : UIScene
         if (skill_effect == null)
             return;
         int buffID = 0;
-        buffID = (int)skill_effect.Param1;
+        buffID = skill_effect.Param1;
         if (buffID == 0)
             return;
         Cfgbuff buff = Cfgbuff.Get(buffID);
@@ -1111,127 +1111,127 @@ public class WeaponImprovePanel : UIScene
         switch (index)
         {
             case 1:
-                return (int)data.Index1;
+                return data.Index1;
             case 2:
-                return (int)data.Index2;
+                return data.Index2;
             case 3:
-                return (int)data.Index3;
+                return data.Index3;
             case 4:
-                return (int)data.Index4;
+                return data.Index4;
             case 5:
-                return (int)data.Index5;
+                return data.Index5;
             case 6:
-                return (int)data.Index6;
+                return data.Index6;
             case 7:
-                return (int)data.Index7;
+                return data.Index7;
             case 8:
-                return (int)data.Index8;
+                return data.Index8;
             case 9:
-                return (int)data.Index9;
+                return data.Index9;
             case 10:
-                return (int)data.Index10;
+                return data.Index10;
             case 11:
-                return (int)data.Index11;
+                return data.Index11;
             case 12:
-                return (int)data.Index12;
+                return data.Index12;
             case 13:
-                return (int)data.Index13;
+                return data.Index13;
             case 14:
-                return (int)data.Index14;
+                return data.Index14;
             case 15:
-                return (int)data.Index15;
+                return data.Index15;
             case 16:
-                return (int)data.Index16;
+                return data.Index16;
             case 17:
-                return (int)data.Index17;
+                return data.Index17;
             case 18:
-                return (int)data.Index18;
+                return data.Index18;
             case 19:
-                return (int)data.Index19;
+                return data.Index19;
             case 20:
-                return (int)data.Index20;
+                return data.Index20;
             case 21:
-                return (int)data.Index21;
+                return data.Index21;
             case 22:
-                return (int)data.Index22;
+                return data.Index22;
             case 23:
-                return (int)data.Index23;
+                return data.Index23;
             case 24:
-                return (int)data.Index24;
+                return data.Index24;
             case 25:
-                return (int)data.Index25;
+                return data.Index25;
             case 26:
-                return (int)data.Index26;
+                return data.Index26;
             case 27:
-                return (int)data.Index27;
+                return data.Index27;
             case 28:
-                return (int)data.Index28;
+                return data.Index28;
             case 29:
-                return (int)data.Index29;
+                return data.Index29;
             case 30:
-                return (int)data.Index30;
+                return data.Index30;
             case 31:
-                return (int)data.Index31;
+                return data.Index31;
             case 32:
-                return (int)data.Index32;
+                return data.Index32;
             case 33:
-                return (int)data.Index33;
+                return data.Index33;
             case 34:
-                return (int)data.Index34;
+                return data.Index34;
             case 35:
-                return (int)data.Index35;
+                return data.Index35;
             case 36:
-                return (int)data.Index36;
+                return data.Index36;
             case 37:
-                return (int)data.Index37;
+                return data.Index37;
             case 38:
-                return (int)data.Index38;
+                return data.Index38;
             case 39:
-                return (int)data.Index39;
+                return data.Index39;
             case 40:
-                return (int)data.Index40;
+                return data.Index40;
             case 41:
-                return (int)data.Index41;
+                return data.Index41;
             case 42:
-                return (int)data.Index42;
+                return data.Index42;
             case 43:
-                return (int)data.Index43;
+                return data.Index43;
             case 44:
-                return (int)data.Index44;
+                return data.Index44;
             case 45:
-                return (int)data.Index45;
+                return data.Index45;
             case 46:
-                return (int)data.Index46;
+                return data.Index46;
             case 47:
-                return (int)data.Index47;
+                return data.Index47;
             case 48:
-                return (int)data.Index48;
+                return data.Index48;
             case 49:
-                return (int)data.Index49;
+                return data.Index49;
             case 50:
-                return (int)data.Index50;
+                return data.Index50;
             case 51:
-                return (int)data.Index51;
+                return data.Index51;
             case 52:
-                return (int)data.Index52;
+                return data.Index52;
             case 53:
-                return (int)data.Index53;
+                return data.Index53;
             case 54:
-                return (int)data.Index54;
+                return data.Index54;
             case 55:
-                return (int)data.Index55;
+                return data.Index55;
             case 56:
-                return (int)data.Index56;
+                return data.Index56;
             case 57:
-                return (int)data.Index57;
+                return data.Index57;
             case 58:
-                return (int)data.Index58;
+                return data.Index58;
             case 59:
-                return (int)data.Index59;
+                return data.Index59;
             case 60:
-                return (int)data.Index60;
+                return data.Index60;
             case 61:
-                return (int)data.Index61;
+                return data.Index61;
         }
         return 0;
     }

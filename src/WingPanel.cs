@@ -1249,7 +1249,7 @@ public class WingPanel : UIScene
 
         if (wing != null)
         {
-            int race = (int)player.GetProp_Race();
+            int race = player.GetProp_Race();
             // Same model already shown, so no reload.
             if (m_wingModelIndex != 0 && m_wingModelIndex == wing.GetWingModelIDByRace(race))
             {
@@ -1261,7 +1261,7 @@ public class WingPanel : UIScene
                 m_wingModel.parent = null;
                 GameAssetsLoader.Unload(ref m_wingModel);
             }
-            string resPath = RoleLoader.EntityInfo.GetWingResourcePath(m_wingModelIndex, (int)player.GetProp_Race());
+            string resPath = RoleLoader.EntityInfo.GetWingResourcePath(m_wingModelIndex, player.GetProp_Race());
             if (ResourcesUtils.ExistAsset(resPath, AssetsUtils.m_extPrefab))
             {
                 ResManager.Instance.LoadAssetsFromPool(resPath, GameObjectPool.rolePool,

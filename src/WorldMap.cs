@@ -836,7 +836,7 @@ public class WorldMap : UIScene
                 if (npcSetting != null)
                 {
                     string npcModResPath = ms_npcResName_normal;
-                    if (ms_npcType_picName.TryGetValue((int)npcSetting.ncp_miniicon, out npcModResPath) == false)
+                    if (ms_npcType_picName.TryGetValue(npcSetting.ncp_miniicon, out npcModResPath) == false)
                     {
                         npcModResPath = WorldMap.ms_npcResName_normal;
                     }

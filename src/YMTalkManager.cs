@@ -248,7 +248,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
         if (msg != null && msg.m_args != null)
         {
             // Replaces the list with the message's own object, not a copy.
-            anchorChannelAnchorList = (List<long>)msg.m_args;
+            anchorChannelAnchorList = msg.m_args;
         }
     }
 
