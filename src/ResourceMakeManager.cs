@@ -49,7 +49,7 @@ public class ResourceMakeManager : Singleton<ResourceMakeManager>
     }
     void OnNetMessage(GS2U_EqupmentCombinAck msg)
     {
-        CfgItemTinker tinker = CfgItemTinker.Get((int)msg.m_combinID);
+        CfgItemTinker tinker = CfgItemTinker.Get(msg.m_combinID);
         if (tinker == null)
             return;
         // Source type 1 uses the equipment panel's mask. All other types use the items panel
@@ -74,7 +74,7 @@ public class ResourceMakeManager : Singleton<ResourceMakeManager>
             EventSound.play("ui_diput");
             if (panel != null)
             {
-                panel.UpdatePrompt((int)msg.m_combinID);
+                panel.UpdatePrompt(msg.m_combinID);
             }
         }
         // Red points refresh whether the craft succeeded or not.

@@ -243,7 +243,7 @@ public class RoleIDCard : MonoBehaviour
 
         cardPlayerLikeCount.text = card.m_like.ToString();
         cardPlayerCarrer.spriteName = PlayerCareer.GetCareerIcon(props.GetBaseProp<int>(RolebaseAttribute.Career), true);
-        cardPlayerCareerLabel.text = Database.Cfgplayer_desc.Get((int)card.m_career).name;
+        cardPlayerCareerLabel.text = Database.Cfgplayer_desc.Get(card.m_career).name;
         cardPlayerSexSprite.spriteName = PlayerCareer.GetSexIcon(props.GetBaseProp<int>(RolebaseAttribute.Sex));
         cardPlayerName.text = props.GetBaseProp<string>(RolebaseAttribute.Name);
         cardPlayerLv.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.equip_refining_level), props.GetBaseProp<int>(RolebaseAttribute.Level));

@@ -216,10 +216,10 @@ class SelectPlayerPanel : UIScene
             if (!isCreateRole)
             {
                 UISprite sp = roleIcon.GetComponent<UISprite>() ;
-                sp.spriteName = PlayerCareer.GetCareerIcon((int)m_playerInfoList[i].m_career, true);
+                sp.spriteName = PlayerCareer.GetCareerIcon(m_playerInfoList[i].m_career, true);
 
                 sp = roleIcon.Find("Check").GetComponent<UISprite>() ;
-                sp.spriteName = PlayerCareer.GetCareerIcon((int)m_playerInfoList[i].m_career, false);
+                sp.spriteName = PlayerCareer.GetCareerIcon(m_playerInfoList[i].m_career, false);
 
                 UILabel level = levelIcon.GetComponent<UILabel>() ;
                 level.text = m_playerInfoList[i].m_level.ToString();
@@ -356,8 +356,8 @@ class SelectPlayerPanel : UIScene
         PlayerPrefs.SetInt(m_lastSelectPlayer, m_selectPlayerIndex);
 
         UserPlayerData playerInfo = m_playerInfoList[m_selectPlayerIndex];
-        Database.Cfgmapsetting cfgmap = Database.Cfgmapsetting.Get((int)playerInfo.m_mapID);
-        Database.Cfgmapsetting cfgOldMap = Database.Cfgmapsetting.Get((int)playerInfo.m_oldMapID);
+        Database.Cfgmapsetting cfgmap = Database.Cfgmapsetting.Get(playerInfo.m_mapID);
+        Database.Cfgmapsetting cfgOldMap = Database.Cfgmapsetting.Get(playerInfo.m_oldMapID);
         Database.Cfgmapsetting cfginfo = cfgmap != null ? cfgmap : cfgOldMap;
         // When both the current and the previous map exist, the current map is used only if it is
         // a normal map; otherwise the role goes back to its previous map.
@@ -462,7 +462,7 @@ class SelectPlayerPanel : UIScene
             UISprite sp = role.FindChild("CareerIcon").GetComponent<UISprite>();
             if (null != sp)
             {
-                sp.spriteName = PlayerCareer.GetCareerIcon((int)m_playerInfoList[index].m_career, true);
+                sp.spriteName = PlayerCareer.GetCareerIcon(m_playerInfoList[index].m_career, true);
                 effects.Add(role.FindChild("CareerIcon").gameObject);
             }
 
@@ -564,7 +564,7 @@ class SelectPlayerPanel : UIScene
 
                 string desc;
                 int lv;
-                ErrorCode.GetCodeDesc((int)retData.m_errorCode, out desc, out lv);
+                ErrorCode.GetCodeDesc(retData.m_errorCode, out desc, out lv);
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
                                                                 desc,
                                                                 Button,
@@ -601,7 +601,7 @@ class SelectPlayerPanel : UIScene
 				string messageStr = null;
 				int lv;
 
-				if(ErrorCode.GetCodeDesc((int)retData.m_errorCode, out messageStr, out lv))
+				if(ErrorCode.GetCodeDesc(retData.m_errorCode, out messageStr, out lv))
                 {
         			ButtonInformation Button = new ButtonInformation();
 			        Button.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
@@ -661,13 +661,13 @@ class SelectPlayerPanel : UIScene
             // read at that index.
             if (-1 != m_selectPlayerIndex)
             {
-                Database.Cfgmapsetting cfg = Database.Cfgmapsetting.Get((int)retData.m_mapId);
+                Database.Cfgmapsetting cfg = Database.Cfgmapsetting.Get(retData.m_mapId);
 
                 if (null != cfg)
                 {
                     var curScene = GameSceneManager.curScene.GetCurrentState() as SelectPlayerState;
                     if (curScene != null)
-                        curScene.enterMapID = (int)retData.m_mapId;
+                        curScene.enterMapID = retData.m_mapId;
                 }
 
                 // The managers made now read the role's own settings (the chat colour under its id).
@@ -677,7 +677,7 @@ class SelectPlayerPanel : UIScene
 
                 PelnoTra.LPersistentData.lpRoleId = m_playerInfoList[m_selectPlayerIndex].m_roleID;
 
-                SceneLoadingState.SetfirstTimeToMap(false, 0, (int)retData.m_mapId, m_playerInfoList[m_selectPlayerIndex].m_level);
+                SceneLoadingState.SetfirstTimeToMap(false, 0, retData.m_mapId, m_playerInfoList[m_selectPlayerIndex].m_level);
             }
         }
         // Clears the enter-game mask whether or not the message was usable.

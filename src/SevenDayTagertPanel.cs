@@ -665,12 +665,12 @@ public class SevenDayTagertPanel : UIScene
                                 {
                                     for (int k = 0; k < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; k++)
                                     {
-                                        _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
+                                        _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
                                     }
                                 }
                                 else
                                 {
-                                    _count = (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
+                                    _count = Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
                                 }
                                 if (_count >= count)
                                 {
@@ -755,7 +755,7 @@ public class SevenDayTagertPanel : UIScene
                                 {
                                     for (int k = 0; k < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; k++)
                                     {
-                                        _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
+                                        _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
                                     }
                                 }
                                 else
@@ -764,7 +764,7 @@ public class SevenDayTagertPanel : UIScene
                                     // to the end. For example, item 3 sums args[2] onward.
                                     for (int k = item - 1; k < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; k++)
                                     {
-                                        _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
+                                        _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
                                     }
                                    
                                 }
@@ -1065,12 +1065,12 @@ public class SevenDayTagertPanel : UIScene
                         {
                             for (int j = 0; j < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; j++)
                             {
-                                _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
+                                _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
                             }
                         }
                         else
                         {
-                            _count = (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
+                            _count = Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
                         }
                         string goalText = "";
                         if (_count >= aim.args2[1])
@@ -1168,14 +1168,14 @@ public class SevenDayTagertPanel : UIScene
                         {
                             for (int j = 0; j < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; j++)
                             {
-                                _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
+                                _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
                             }
                         }
                         else
                         {
                             for (int j = item - 1; j < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; j++)
                             {
-                                _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
+                                _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
                             }
 
                         }

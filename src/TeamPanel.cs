@@ -481,7 +481,7 @@ public class TeamPanel : UIScene
             UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
-                PlayerCareer.SetHeadIcon(simple.m_race, simple.m_sex, (int)(simple.m_career), simple.m_head, head);
+                PlayerCareer.SetHeadIcon(simple.m_race, simple.m_sex, simple.m_career, simple.m_head, head);
             }
 
             //昵称
@@ -502,7 +502,7 @@ public class TeamPanel : UIScene
             UILabel career = item.transform.FindChild("career").GetComponent<UILabel>();
             if (career)
             {
-                career.text = PlayerCareer.GetCareerName((int)simple.m_career);
+                career.text = PlayerCareer.GetCareerName(simple.m_career);
             }
             NewFriendChatPanel.ChatInfoTrans m_friendTrans = new NewFriendChatPanel.ChatInfoTrans(simple.m_id, item.transform);
             // Contains relies on how ChatInfoTrans defines equality. Rows destroyed by a list
@@ -539,7 +539,7 @@ public class TeamPanel : UIScene
             UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
-                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, head);
+                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, head);
             }
 
             //昵称
@@ -600,7 +600,7 @@ public class TeamPanel : UIScene
             UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
-                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, head);
+                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, head);
             }
 
             //昵称
@@ -621,7 +621,7 @@ public class TeamPanel : UIScene
             UILabel career = item.transform.FindChild("career").GetComponent<UILabel>();
             if (career)
             {
-                career.text = PlayerCareer.GetCareerName((int)info.m_career);
+                career.text = PlayerCareer.GetCareerName(info.m_career);
             }
             NewFriendChatPanel.ChatInfoTrans m_friendTrans = new NewFriendChatPanel.ChatInfoTrans(info.m_id, item.transform);
             if (!this.m_teamList.Contains(m_friendTrans))

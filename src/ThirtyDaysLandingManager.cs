@@ -492,14 +492,14 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                         {
                             for (int k = 0; k < m_conditions[i].m_args.Count; k++)
                             {
-                                index += (int)m_conditions[i].m_args[k];
+                                index += m_conditions[i].m_args[k];
                             }
                         }
                         else
                         {
                             // Here level is used directly as a 0-based index into the progress
                             // args.
-                            index = (int)m_conditions[i].m_args[level];
+                            index = m_conditions[i].m_args[level];
                         }
                         if (index >= required)
                         {
@@ -582,7 +582,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                         {
                             for (int k = 0; k < m_conditions[i].m_args.Count; k++)
                             {
-                                index += (int)m_conditions[i].m_args[k];
+                                index += m_conditions[i].m_args[k];
                             }
                         }
                         else
@@ -591,7 +591,7 @@ public class ThirtyDaysLandingManager : Singleton<ThirtyDaysLandingManager>
                             // example, part 3 sums args[2], args[3] and so on.
                             for (int k = part - 1; k < m_conditions[i].m_args.Count; k++)
                             {
-                                index += (int)m_conditions[i].m_args[k];
+                                index += m_conditions[i].m_args[k];
                             }
                         }
                         if (index >= required)

@@ -35,7 +35,7 @@ public class TransferManager : Singleton<TransferManager>
         {
             // Setting the career raises the attribute-change signal, which rebuilds the skin in
             // CareerChanged.
-            LPersistentData.props.SetBaseProp(RolebaseAttribute.Career, (int)msg.m_newCareer);
+            LPersistentData.props.SetBaseProp(RolebaseAttribute.Career, msg.m_newCareer);
 
             TransferPanel trs = UIManager.Instance.FindUISceneByType<TransferPanel>();
             if (trs != null)

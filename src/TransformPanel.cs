@@ -387,7 +387,7 @@ public class TransformPanel : UIScene
 
 		// A state of 0 is shown as state 1. Model is indexed by state minus one, so state 2 uses
 		// Model[1].
-		int currState = curCardInfo.m_curState == 0 ? 1: (int)(curCardInfo.m_curState);
+		int currState = curCardInfo.m_curState == 0 ? 1: curCardInfo.m_curState;
 
 		ShowShapeModel("Prefab/role/monster/" + currCardCfg.Model[currState - 1]);
 		transModelRoot.gameObject.SetActive(isLookingShape);
@@ -886,7 +886,7 @@ public class TransformPanel : UIScene
 			if (i + 1 > curCardInfo.m_unlockStateMax) 
             {
 				//（锁定技能）绘制初始技能图标
-				Database.Cfgtransform tempCardCfg = Database.Cfgtransform.Get((int)curCardInfo.m_cardID, i + 1); //这里特殊取得下一级就行
+				Database.Cfgtransform tempCardCfg = Database.Cfgtransform.Get(curCardInfo.m_cardID, i + 1); //这里特殊取得下一级就行
 				if (i == 0 ) 
                 {
                     UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curStartPassiveSkills[i]).SkillIcon.ToString());

@@ -46,7 +46,7 @@ internal class VisitItem
 		lblCost.text = hv.m_closeness >= 0 ? hv.m_closeness.ToString() : "";
 		rootTrans.Find ("Btn/Label").GetComponent<UILabel>().text = hv.m_isdecorate ? Locale.TextManager.GetText_S(Locale.TextDef.home_building) : Locale.TextManager.GetText_S(Locale.TextDef.home_visit);
 		
-		InitHead(hv.m_race,hv.m_sex, (int)hv.m_career,hv.m_head, hv.m_roleID, rootTrans.Find("Icon").GetComponent<UISprite>(), rootTrans.Find("HeadTexture").GetComponent<UITexture>());
+		InitHead(hv.m_race,hv.m_sex, hv.m_career,hv.m_head, hv.m_roleID, rootTrans.Find("Icon").GetComponent<UISprite>(), rootTrans.Find("HeadTexture").GetComponent<UITexture>());
 
 		bool isFriend = Singleton<FriendsManager>.Instance.IsMyFriendByRoleId (hv.m_roleID);
 		bool isPartner = NewMarriageManager.Instance.marrigaeInfo != null ? NewMarriageManager.Instance.marrigaeInfo.m_id == hv.m_roleID : false;

@@ -120,7 +120,7 @@ public class WeaponImproveManager : Singleton<WeaponImproveManager>
         if (msg != null)
         {
             // GetWeaponInfoById creates missing entries, so info is never null here.
-            var info = GetWeaponInfoById((int)msg.m_weaponID);
+            var info = GetWeaponInfoById(msg.m_weaponID);
 
             //更新当前已经存在的武器
             info.weaponLv = msg.m_weaponLevel;
@@ -129,7 +129,7 @@ public class WeaponImproveManager : Singleton<WeaponImproveManager>
             GetWakeSkillLv();
 
             //更新最新的武器信息
-            m_lastUpdateWeaponInfo.id = (int)msg.m_weaponID;
+            m_lastUpdateWeaponInfo.id = msg.m_weaponID;
             m_lastUpdateWeaponInfo.weaponLv = msg.m_weaponLevel;
             m_lastUpdateWeaponInfo.skillLv = msg.m_weaponLevel;
 
