@@ -12,18 +12,18 @@ public class TitleSystemPanel : MonoBehaviour
 {
     private void Awake()
     {
-        Transform transform = base.transform.FindChild("Word/List/Grid");
-        this.m_wordGrid = ((transform == null) ? null : transform.GetComponent<UIGrid>());
-        transform = base.transform.FindChild("Effect/List/Grid");
-        this.m_effectGrid = ((transform == null) ? null : transform.GetComponent<UIGrid>());
-        transform = base.transform.FindChild("Title/Val");
-        this.m_titleView = ((transform == null) ? null : transform.GetComponent<UILabel>());
-        transform = base.transform.FindChild("Slot");
-        if (transform)
+        Transform node = base.transform.FindChild("Word/List/Grid");
+        this.m_wordGrid = ((node == null) ? null : node.GetComponent<UIGrid>());
+        node = base.transform.FindChild("Effect/List/Grid");
+        this.m_effectGrid = ((node == null) ? null : node.GetComponent<UIGrid>());
+        node = base.transform.FindChild("Title/Val");
+        this.m_titleView = ((node == null) ? null : node.GetComponent<UILabel>());
+        node = base.transform.FindChild("Slot");
+        if (node)
         {
             for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
             {
-                Transform slot = transform.FindChild("Slot" + (i + 1));
+                Transform slot = node.FindChild("Slot" + (i + 1));
                 if (slot)
                 {
                     UIEventListener uieventListener = UIEventListener.Get(slot.gameObject);
@@ -95,8 +95,8 @@ public class TitleSystemPanel : MonoBehaviour
         Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(id);
         if (cfgtitlesystem != null && cfgtitlesystem.type1 == 1 && this.m_wordGrid != null)
         {
-            Transform transform = this.m_wordGrid.transform;
-            Transform wordCell = transform.FindChild(cfgtitlesystem.id.ToString());
+            Transform gridTransform = this.m_wordGrid.transform;
+            Transform wordCell = gridTransform.FindChild(cfgtitlesystem.id.ToString());
             Transform slotTransform;
             if (state > 0 && state <= TitleSystemPanel.KMaxSlot && this.m_titleLabel[state - 1] != null)
             {
@@ -111,18 +111,18 @@ public class TitleSystemPanel : MonoBehaviour
             UILabel flyingLabel = this.m_flyLabel.Find((UILabel o) => o.text == cfgtitlesystem.title);
             if (wordCell != null && slotTransform != null && flyingLabel == null)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(wordCell.FindChild("Val").gameObject);
-                gameObject.transform.parent = base.transform;
-                gameObject.transform.localRotation = Quaternion.identity;
-                gameObject.transform.localScale = Vector3.one;
-                gameObject.transform.position = wordCell.position;
-                UILabel word = NGUITools.AddMissingComponent<UILabel>(gameObject);
+                GameObject flyObject = UnityEngine.Object.Instantiate(wordCell.FindChild("Val").gameObject);
+                flyObject.transform.parent = base.transform;
+                flyObject.transform.localRotation = Quaternion.identity;
+                flyObject.transform.localScale = Vector3.one;
+                flyObject.transform.position = wordCell.position;
+                UILabel word = NGUITools.AddMissingComponent<UILabel>(flyObject);
                 word.text = cfgtitlesystem.title;
                 this.m_flyLabel.Add(word);
                 // The tween duration grows with distance at 0.5 seconds per world unit, so a gap
                 // of 2 units takes 1 second.
                 float distance = Vector3.Distance(wordCell.position, slotTransform.position);
-                TweenPosition tweenPosition = TweenPosition.Begin(gameObject, 0.5f * distance, slotTransform.position, true);
+                TweenPosition tweenPosition = TweenPosition.Begin(flyObject, 0.5f * distance, slotTransform.position, true);
                 // SetupEquiped is deferred until the label lands, so the slot text updates when
                 // the animation ends rather than when it starts. The early return below skips the
                 // immediate refresh.
@@ -132,9 +132,9 @@ public class TitleSystemPanel : MonoBehaviour
                     {
                         this.SetupEquiped();
                     }
-                    if (gameObject != null)
+                    if (flyObject != null)
                     {
-                        UnityEngine.Object.DestroyImmediate(gameObject);
+                        UnityEngine.Object.DestroyImmediate(flyObject);
                     }
                     this.m_flyLabel.Remove(word);
                 }));
@@ -286,12 +286,12 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 int i = 0;
                 float offy = 0f;
-                Transform transform = grid.transform;
+                Transform gridTransform = grid.transform;
                 // The grid's first child serves as the prefab for extra cells, so the grid needs
                 // at least one child in the scene.
-                Transform cellPrefab = (transform == null) ? null : transform.GetChild(0);
-                UIScrollView uiscrollView = (transform == null) ? null : transform.parent.GetComponent<UIScrollView>();
-                UIPanel uipanel = (transform == null) ? null : transform.parent.GetComponent<UIPanel>();
+                Transform cellPrefab = (gridTransform == null) ? null : gridTransform.GetChild(0);
+                UIScrollView uiscrollView = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIScrollView>();
+                UIPanel uipanel = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIPanel>();
                 Vector2 cellSize = new Vector2(grid.cellWidth, grid.cellHeight);
                 // The cell layout is anchored to the top edge of the scroll panel's clip region,
                 // so the first row starts half a clip height above the centre.
@@ -302,7 +302,7 @@ public class TitleSystemPanel : MonoBehaviour
                 foreach (KeyValuePair<bool, List<Cfgtitlesystem>> keyValuePair in titles)
                 {
                     keyValuePair.Value.Sort(new Comparison<Cfgtitlesystem>(this.CompareRank));
-                    this.SetupTitle(transform, cellPrefab.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref zero, ref cellSize, grid.maxPerLine);
+                    this.SetupTitle(gridTransform, cellPrefab.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref zero, ref cellSize, grid.maxPerLine);
                 }
                 grid.Reposition();
             }
@@ -324,36 +324,36 @@ public class TitleSystemPanel : MonoBehaviour
 
     private void SetupGrid(Transform parent, GameObject prefab, int i, Cfgtitlesystem title, bool isGeted, float offy, ref Vector2 scrollSize, ref Vector2 gridSize, int maxPerline)
     {
-        GameObject gameObject = null;
+        GameObject cell = null;
         // Existing children are reused by index. Children past the current title count are never
         // hidden, so stale cells can remain if the title count goes down.
         if (i < parent.childCount)
         {
-            gameObject = parent.GetChild(i).gameObject;
+            cell = parent.GetChild(i).gameObject;
         }
         else
         {
-            gameObject = NGUITools.AddChild(parent.gameObject, prefab);
+            cell = NGUITools.AddChild(parent.gameObject, prefab);
         }
-        gameObject.SetActive(true);
-        gameObject.name = title.id.ToString();
+        cell.SetActive(true);
+        cell.name = title.id.ToString();
         if (maxPerline > 1)
         {
             // Columns are centred on x = 0. With maxPerLine 3 and cell width 100, columns land at
             // -100, 0 and 100. Rows step down one cell height from the top of the clip region.
-            gameObject.transform.localPosition = new Vector3(((float)(i % maxPerline) - (float)maxPerline / 2f + 0.5f) * gridSize.x, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
+            cell.transform.localPosition = new Vector3(((float)(i % maxPerline) - (float)maxPerline / 2f + 0.5f) * gridSize.x, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
         }
         else
         {
             // Here maxPerline is 1 or less. A value of 0 would cause a divide by zero in -i /
             // maxPerline.
-            gameObject.transform.localPosition = new Vector3(0f, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
+            cell.transform.localPosition = new Vector3(0f, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
         }
-        NGUITools.AddMissingComponent<UIDragScrollView>(gameObject);
-        NGUITools.AddMissingComponent<BoxCollider>(gameObject).size = gridSize;
-        Title titleCell = NGUITools.AddMissingComponent<Title>(gameObject);
+        NGUITools.AddMissingComponent<UIDragScrollView>(cell);
+        NGUITools.AddMissingComponent<BoxCollider>(cell).size = gridSize;
+        Title titleCell = NGUITools.AddMissingComponent<Title>(cell);
         titleCell.Setup(title, isGeted);
-        UIEventListener uieventListener = NGUITools.AddMissingComponent<UIEventListener>(gameObject);
+        UIEventListener uieventListener = NGUITools.AddMissingComponent<UIEventListener>(cell);
         uieventListener.onClick = new UIEventListener.VoidDelegate(this.OnClickTitle);
         uieventListener.parameter = title;
     }
@@ -362,22 +362,22 @@ public class TitleSystemPanel : MonoBehaviour
     {
         if (title != null)
         {
-            Transform transform = base.transform.FindChild("ItemDetail/Name");
-            UILabel detailLabel = (transform == null) ? null : transform.GetComponent<UILabel>();
+            Transform detailNode = base.transform.FindChild("ItemDetail/Name");
+            UILabel detailLabel = (detailNode == null) ? null : detailNode.GetComponent<UILabel>();
             if (detailLabel)
             {
                 // A hidden title that the player does not own shows as "????". Its source
                 // description is still shown.
                 detailLabel.text = ((isGeted || title.hide == 0) ? title.title : "????");
             }
-            transform = base.transform.FindChild("ItemDetail/From");
-            detailLabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
+            detailNode = base.transform.FindChild("ItemDetail/From");
+            detailLabel = ((detailNode == null) ? null : detailNode.GetComponent<UILabel>());
             if (detailLabel)
             {
                 detailLabel.text = title.describe;
             }
-            transform = base.transform.FindChild("ItemDetail/Time");
-            detailLabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
+            detailNode = base.transform.FindChild("ItemDetail/Time");
+            detailLabel = ((detailNode == null) ? null : detailNode.GetComponent<UILabel>());
             if (detailLabel)
             {
                 // A time of zero or less means the title never expires. Any other value is shown
@@ -402,10 +402,10 @@ public class TitleSystemPanel : MonoBehaviour
             this.OnSelectTitle(cfgtitlesystem, clickedTitle.enable);
             // The grid to update is picked from the clicked title's type, and every Title in it is
             // told which one is now selected.
-            Transform transform = (cfgtitlesystem.type1 == 1) ? this.m_wordGrid.transform : this.m_effectGrid.transform;
-            for (int i = 0; i < transform.childCount; i++)
+            Transform gridTransform = (cfgtitlesystem.type1 == 1) ? this.m_wordGrid.transform : this.m_effectGrid.transform;
+            for (int i = 0; i < gridTransform.childCount; i++)
             {
-                Title cellTitle = transform.GetChild(i).GetComponent<Title>();
+                Title cellTitle = gridTransform.GetChild(i).GetComponent<Title>();
                 if (cellTitle)
                 {
                     cellTitle.Select(clickedTitle);
@@ -554,10 +554,10 @@ public class TitleSystemPanel : MonoBehaviour
             }
             for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
             {
-                Transform transform = (this.m_titleLabel[i] == null) ? null : this.m_titleLabel[i].transform.parent.FindChild("Sel");
-                if (transform)
+                Transform selMark = (this.m_titleLabel[i] == null) ? null : this.m_titleLabel[i].transform.parent.FindChild("Sel");
+                if (selMark)
                 {
-                    transform.gameObject.SetActive(i == this.m_selectSlot - 1);
+                    selMark.gameObject.SetActive(i == this.m_selectSlot - 1);
                 }
             }
         }
