@@ -50,10 +50,10 @@ public class RoleAttributePanel : UIScene
     {
         get
         {
-            uint temp = 0;
+            uint hpUse = 0;
             // The fallback is 60 when the server has not sent this setting.
-            Singleton<GameSettingData>.Instance.TryGetServerDataFromDict((ushort)SystemSettingType.SST_HpUse, ref temp, 60u);
-            return temp / 100f;
+            Singleton<GameSettingData>.Instance.TryGetServerDataFromDict((ushort)SystemSettingType.SST_HpUse, ref hpUse, 60u);
+            return hpUse / 100f;
         }
     }
 
@@ -202,7 +202,7 @@ public class RoleAttributePanel : UIScene
 
             for (int i = 0; i < bufnumList.Count; i++)
             {
-                string str = null;
+                string remainText = null;
                 if (bufnumList[i].m_remainTime > 0)   
                 {
                     // remainTime is in milliseconds; each part divides by 1000 first. Example:
@@ -215,31 +215,31 @@ public class RoleAttributePanel : UIScene
 
                     if (day > 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_1), day, hour);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_1), day, hour);
                     }
                     else if (hour > 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_2), hour, minute);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_2), hour, minute);
                     }
                     else if (minute > 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_3), minute, second);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_3), minute, second);
                     }
                     else if (second >= 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_4), second);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_4), second);
                     }
                 }
                 else if (bufnumList[i].m_remainTime == -1)
                 {
-                    str = TextManager.GetText_S(TextDef.buff_eternal);
+                    remainText = TextManager.GetText_S(TextDef.buff_eternal);
                 }
 
                 // m_buffList and bufnumList are rebuilt together in UpdateIconPos, so index i
                 // names the same buff in both lists.
                 if (m_buffList[i] != null)
                 {
-                    m_buffList[i].transform.FindChild("time").GetComponent<UILabel>().text = str;
+                    m_buffList[i].transform.FindChild("time").GetComponent<UILabel>().text = remainText;
                 }
             }
         }       
@@ -254,11 +254,11 @@ public class RoleAttributePanel : UIScene
             for (int i = bufnumList.Count - 1; i >= 0; i--)
             {
                 BuffIconNode node = bufnumList[i];
-                Buff temp = getProps.owner.buffCache.FindBuffByID(node.m_id);
-                if (temp != null && node != null)
+                Buff buff = getProps.owner.buffCache.FindBuffByID(node.m_id);
+                if (buff != null && node != null)
                 {
-                    node.m_remainTime = temp.m_remainTime;
-                    node.m_runTime = temp.m_runTime;
+                    node.m_remainTime = buff.m_remainTime;
+                    node.m_runTime = buff.m_runTime;
                 }
                 else
                 {

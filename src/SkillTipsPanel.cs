@@ -136,12 +136,12 @@ public class SkillTipsPanel : UIScene
     private void setskilltittle(Cfgskill skill)
     {
         // SkillType 0 is shown as passive, and any other value as active.
-        string str = "【{0}】{1}";
+        string format = "【{0}】{1}";
         if (skill.SkillType != 0)
-            str = string.Format(str, TextManager.GetText_S(TextDef.skill_active_show), skill.SkillName);
+            format = string.Format(format, TextManager.GetText_S(TextDef.skill_active_show), skill.SkillName);
         else
-            str = string.Format(str, TextManager.GetText_S(TextDef.skill_passive_show), skill.SkillName);
-        m_tipsLab.text = str;
+            format = string.Format(format, TextManager.GetText_S(TextDef.skill_passive_show), skill.SkillName);
+        m_tipsLab.text = format;
     }
 
     private void SetSkillInfo(Cfgskill Skill, Transform trans)

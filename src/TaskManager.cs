@@ -621,8 +621,8 @@ public class TaskManager : Singleton<TaskManager>, ITaskManager,ITaskMangerInter
         {
             // The completed bit is recorded before the task is released and removed, while its
             // state can still be read.
-            var temp = this as ITaskMangerInternal;
-            temp.AddCompletedList(task);
+            var internalManager = this as ITaskMangerInternal;
+            internalManager.AddCompletedList(task);
 
             mUIModule.DeleteTaskUI(task);
             task.Release();

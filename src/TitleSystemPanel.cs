@@ -26,9 +26,9 @@ public class TitleSystemPanel : MonoBehaviour
                 Transform slot = node.FindChild("Slot" + (i + 1));
                 if (slot)
                 {
-                    UIEventListener uieventListener = UIEventListener.Get(slot.gameObject);
-                    uieventListener.parameter = i + 1;
-                    uieventListener.onClick = new UIEventListener.VoidDelegate(this.OnClickSlot);
+                    UIEventListener listener = UIEventListener.Get(slot.gameObject);
+                    listener.parameter = i + 1;
+                    listener.onClick = new UIEventListener.VoidDelegate(this.OnClickSlot);
                 }
                 Transform slotVal = (slot == null) ? null : slot.FindChild("Val");
                 this.m_titleLabel[i] = ((slotVal == null) ? null : slotVal.GetComponent<UILabel>());
@@ -290,19 +290,19 @@ public class TitleSystemPanel : MonoBehaviour
                 // The grid's first child serves as the prefab for extra cells, so the grid needs
                 // at least one child in the scene.
                 Transform cellPrefab = (gridTransform == null) ? null : gridTransform.GetChild(0);
-                UIScrollView uiscrollView = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIScrollView>();
-                UIPanel uipanel = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIPanel>();
+                UIScrollView scrollView = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIScrollView>();
+                UIPanel clipPanel = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIPanel>();
                 Vector2 cellSize = new Vector2(grid.cellWidth, grid.cellHeight);
                 // The cell layout is anchored to the top edge of the scroll panel's clip region,
                 // so the first row starts half a clip height above the centre.
-                Vector2 zero = (uiscrollView == null) ? Vector2.zero : new Vector2(uipanel.finalClipRegion.z, uipanel.finalClipRegion.w);
+                Vector2 scrollSize = (scrollView == null) ? Vector2.zero : new Vector2(clipPanel.finalClipRegion.z, clipPanel.finalClipRegion.w);
                 // The enumeration order of a Dictionary<bool, ...> is not guaranteed. In practice
                 // the order of the key insertions above, true then false, puts owned titles ahead
                 // of locked ones. The shared index i keeps both groups on one continuous grid.
                 foreach (KeyValuePair<bool, List<Cfgtitlesystem>> keyValuePair in titles)
                 {
                     keyValuePair.Value.Sort(new Comparison<Cfgtitlesystem>(this.CompareRank));
-                    this.SetupTitle(gridTransform, cellPrefab.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref zero, ref cellSize, grid.maxPerLine);
+                    this.SetupTitle(gridTransform, cellPrefab.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref scrollSize, ref cellSize, grid.maxPerLine);
                 }
                 grid.Reposition();
             }
@@ -353,9 +353,9 @@ public class TitleSystemPanel : MonoBehaviour
         NGUITools.AddMissingComponent<BoxCollider>(cell).size = gridSize;
         Title titleCell = NGUITools.AddMissingComponent<Title>(cell);
         titleCell.Setup(title, isGeted);
-        UIEventListener uieventListener = NGUITools.AddMissingComponent<UIEventListener>(cell);
-        uieventListener.onClick = new UIEventListener.VoidDelegate(this.OnClickTitle);
-        uieventListener.parameter = title;
+        UIEventListener listener = NGUITools.AddMissingComponent<UIEventListener>(cell);
+        listener.onClick = new UIEventListener.VoidDelegate(this.OnClickTitle);
+        listener.parameter = title;
     }
 
     private void SetupDetail(Cfgtitlesystem title, bool isGeted)

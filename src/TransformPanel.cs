@@ -371,13 +371,13 @@ public class TransformPanel : UIScene
 		TextureLoader.AsyncLoadTexture("Textures/UI/" + GetTexBgRes(), delegate(UnityEngine.Object retObject)
 		{
 			TransformPanel panel = Common.UIManager.Instance.FindUISceneByType<TransformPanel>(false);
-			Texture2D temp = retObject as Texture2D;
-			if (panel != null && temp != null) {
+			Texture2D texture = retObject as Texture2D;
+			if (panel != null && texture != null) {
 				if (texBg != null)
-					texBg.mainTexture = temp;
-				m_dynaUsedTextures.Add(temp);
+					texBg.mainTexture = texture;
+				m_dynaUsedTextures.Add(texture);
 			} else {
-				TextureLoader.UnloadTexture(ref temp);
+				TextureLoader.UnloadTexture(ref texture);
 			}
 		});
 		LoadBg();
@@ -516,13 +516,13 @@ public class TransformPanel : UIScene
 		TextureLoader.AsyncLoadTexture("Textures/UI/" + GetBgRes(), delegate(UnityEngine.Object retObject)
 		{
 			TransformPanel panel = Common.UIManager.Instance.FindUISceneByType<TransformPanel>(false);
-			Texture2D temp = retObject as Texture2D;
-			if (panel != null && temp != null) {
+			Texture2D texture = retObject as Texture2D;
+			if (panel != null && texture != null) {
 				if (bg != null)
-					bg.mainTexture = temp;
-				m_dynaUsedTextures.Add(temp);
+					bg.mainTexture = texture;
+				m_dynaUsedTextures.Add(texture);
 			} else {
-				TextureLoader.UnloadTexture(ref temp);
+				TextureLoader.UnloadTexture(ref texture);
 			}
 		});
 	}

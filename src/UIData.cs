@@ -33,7 +33,7 @@ public class UIData
     /// <param name="i">0整数1第一位小数2百分比3特殊类型 </param>
     public static string GetAttributrInfo(int i, float value, bool calcType = false)
     {
-        string str = null;
+        string formatted = null;
         if (calcType == true)
         {
             i = 2;
@@ -54,14 +54,14 @@ public class UIData
                 // Example: 0.1234 → 1234.001 → 1234 → 12.34 → "12.34%". 0.5 gives "50.00", which
                 // is trimmed to "50%".
                 value = (int)(10000 * value + 0.001f) / 100.0f;
-                str = AdjustStr(value.ToString("0.00"));
-                return str + "%";
+                formatted = AdjustStr(value.ToString("0.00"));
+                return formatted + "%";
             case 3:
                 // Truncated to 2 decimals but printed with one, so ToString rounds. Example:
                 // 0.1234 → 12.34 → "12.3%".
                 value = (int)(10000 * value + 0.001f) / 100.0f;
-                str = AdjustStr(value.ToString("0.0"));
-                return str + "%";
+                formatted = AdjustStr(value.ToString("0.0"));
+                return formatted + "%";
         }
         return null;
     }
@@ -99,7 +99,7 @@ public class UIData
 
     public static string GetStrNum(ulong num, int maxLength = 4)
     {
-        string str = null;
+        string formatted = null;
 
         switch ((NumShowType)curNumShowType)
         {
@@ -110,7 +110,7 @@ public class UIData
                     // Truncates to one decimal rather than rounding. Example: 123456789 → 1.2345 →
                     // 12 → 1.2. Division is in float, so large values lose precision.
                     double tempE = (int)(num / 100000000.0f * 10) / 10.0;
-                    str = AdjustStr(tempE.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
+                    formatted = AdjustStr(tempE.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_hundred_million);
                 }
                 else
                     //万
@@ -118,11 +118,11 @@ public class UIData
                 {
                     double tempW = (int)(num / 10000.0f * 10) / 10.0;
                     // Uses a fixed length of 6 here instead of maxLength.
-                    str = AdjustStr(tempW.ToString(), 6) + Locale.TextManager.GetText_S(Locale.TextDef.common_ten_thousand);
+                    formatted = AdjustStr(tempW.ToString(), 6) + Locale.TextManager.GetText_S(Locale.TextDef.common_ten_thousand);
                 }
                 else
                         //不足1万显示实际数
-                        str = num.ToString();
+                        formatted = num.ToString();
                 break;
 
             case NumShowType.Thousand:
@@ -131,29 +131,29 @@ public class UIData
                 {
                     // Greater than or equal, so exactly 1000000000 shows as 1 billion.
                     double tempT = (int)(num / 1000000000.0f * 10) / 10.0;
-                    str = AdjustStr(tempT.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_billion);
+                    formatted = AdjustStr(tempT.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_billion);
                 }
                 else
                     //百万
                     if (num >= 1000000)
                 {
                     double tempM = (int)(num / 1000000.0f * 10) / 10.0;
-                    str = AdjustStr(tempM.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_million);
+                    formatted = AdjustStr(tempM.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_million);
                 }
                 else
                         //千
                         if (num > 1000)
                 {
                     double tempKM = (int)(num / 1000.0f * 10) / 10.0;
-                    str = AdjustStr(tempKM.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_thousand);
+                    formatted = AdjustStr(tempKM.ToString(), maxLength) + Locale.TextManager.GetText_S(Locale.TextDef.common_thousand);
                 }
                 else
                             //不足1千显示实际数
-                            str = num.ToString();
+                            formatted = num.ToString();
                 break;
         }
 
-        return str;
+        return formatted;
     }
 
     /// <summary>

@@ -269,16 +269,16 @@ public class VoicePanel : MonoBehaviour
     // 语音按下
     public void OnPressVoice(GameObject go, bool state)
     {
-        string str = MARK_VOICEPANEL + "/" + (state ? "true" : "false");
+        string voiceMark = MARK_VOICEPANEL + "/" + (state ? "true" : "false");
         // Once permission has been granted for this press, the release is handled directly without
         // asking the platform again.
         if (m_VoicePermission)
         {
-            OnPressVoiceCore(true, PlatformInterface.AndroidPermission_RecordAudio, str);
+            OnPressVoiceCore(true, PlatformInterface.AndroidPermission_RecordAudio, voiceMark);
             return;
         }
 
-        PlatformInterface.RequestPermission(PlatformInterface.AndroidPermission_RecordAudio, str);
+        PlatformInterface.RequestPermission(PlatformInterface.AndroidPermission_RecordAudio, voiceMark);
     }
 
     private void OnPressVoiceCore(bool value, string permission, string mark)

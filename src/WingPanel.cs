@@ -737,8 +737,8 @@ public class WingPanel : UIScene
                 ButtonInformation button = new ButtonInformation();
                 button.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
 
-                string s = TextManager.GetText_S(TextDef.selectItem);
-                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, s, button,null, 0, MsgPriority.Low, true, true);
+                string tip = TextManager.GetText_S(TextDef.selectItem);
+                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, tip, button,null, 0, MsgPriority.Low, true, true);
                 return ret;
             }
 
@@ -750,8 +750,8 @@ public class WingPanel : UIScene
                     ButtonInformation button = new ButtonInformation();
                     button.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
 
-                    string s = TextManager.GetText_S(TextDef.levelNotEnoughToUseItem);
-                    SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, s, button, null,0, MsgPriority.Low, true, true);
+                    string tip = TextManager.GetText_S(TextDef.levelNotEnoughToUseItem);
+                    SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, tip, button, null,0, MsgPriority.Low, true, true);
                     return ret;
                 }
             }
@@ -760,8 +760,8 @@ public class WingPanel : UIScene
                 ButtonInformation button = new ButtonInformation();
                 button.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
 
-                string s = TextManager.GetText_S(TextDef.itemUnValid);
-                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, s, button, null,0, MsgPriority.Low, true, true);
+                string tip = TextManager.GetText_S(TextDef.itemUnValid);
+                SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, tip, button, null,0, MsgPriority.Low, true, true);
                 return ret;
             }
 
