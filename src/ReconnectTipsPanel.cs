@@ -125,8 +125,7 @@ public class ReconnectTipsPanel : UIScene
           {
               if (m_toCountDown)
               {
-                  string str = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.loing_reconnect_message1), (int)Mathf.Ceil(m_countDownTotalTime));
-                  setMessage = str;
+                  setMessage = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.loing_reconnect_message1), (int)Mathf.Ceil(m_countDownTotalTime));
               }
           });
         m_loopTimer.SetAlarm();
