@@ -296,7 +296,7 @@ public class RoleAttributePanel : UIScene
             Cfgworldlevel_exp worldinfo = Cfgworldlevel_exp.Get(worldlevel);
             if (worldinfo != null)
             {
-                worldexp = (int)(worldinfo.exp * 100);
+                worldexp = worldinfo.exp * 100;
             }
         }
 

@@ -787,7 +787,7 @@ public class TreasurehousePanel : MaximizeBasePanel
 
         for (int i = 0; i < msg.m_award_item_list.Count; i++)
         {
-            Cfgitem itemCfg = Cfgitem.Get((int)msg.m_award_item_list[i].m_itemID);
+            Cfgitem itemCfg = Cfgitem.Get(msg.m_award_item_list[i].m_itemID);
             if (itemCfg.itemType == 7)
             {
                 Cfgpet petCfg = Cfgpet.Get(itemCfg.useParam1);
@@ -808,7 +808,7 @@ public class TreasurehousePanel : MaximizeBasePanel
 
         for (int i = 0; i < msg.m_award_item_list_sp.Count; i++)
         {
-            Cfgitem itemCfg = Cfgitem.Get((int)msg.m_award_item_list_sp[i].m_itemID);
+            Cfgitem itemCfg = Cfgitem.Get(msg.m_award_item_list_sp[i].m_itemID);
             if (itemCfg.itemType == 7)
             {
                 Cfgpet petCfg = Cfgpet.Get(itemCfg.useParam1);

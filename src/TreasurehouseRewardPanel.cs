@@ -47,7 +47,7 @@ public class TreasurehouseRewardPanel : UIScene
         template.SetActive(false);
         for (int i = 0; s_awards != null && s_awards.m_award_item_list != null && i < s_awards.m_award_item_list.Count; i++)
         {
-            int itemID = (int)s_awards.m_award_item_list[i].m_itemID;
+            int itemID = s_awards.m_award_item_list[i].m_itemID;
             GameObject row = NGUITools.AddChild(grid.gameObject, template);
             row.SetActive(true);
             Cfgitem cfg = Cfgitem.Get(itemID);

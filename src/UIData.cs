@@ -101,7 +101,7 @@ public class UIData
     {
         string formatted = null;
 
-        switch ((NumShowType)curNumShowType)
+        switch (curNumShowType)
         {
             case NumShowType.TenThousand:
                 //亿

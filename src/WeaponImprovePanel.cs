@@ -383,7 +383,7 @@ public class WeaponImprovePanel : UIScene
 				itemDb = Cfgitem.GetFromDict(ItemSet.GetWealthyItemId((WealthType)materials[i].id));
 				// Money entries are passed as the negated wealth id. Any item shortage already
 				// recorded keeps priority over money.
-				if (UILabelTool.SetMaterial(lbl, (int)-materials[i].id, materials[i].needNum) && materialNoEnoughId == 0 && itemDb != null)
+				if (UILabelTool.SetMaterial(lbl, -materials[i].id, materials[i].needNum) && materialNoEnoughId == 0 && itemDb != null)
 					materialNoEnoughId = itemDb.id;
 			}
 			else
