@@ -247,7 +247,7 @@ public class RechargeFirstPanel : UIScene
             player = scene.GetLocalPlayer();
         }
         int Career = (int)player.GetProp_Career();
-        int num = 0;
+        int cellIndex = 0;
         var _cfg = Database.CfgRechargeFirst.Get(1);
         Database.CfgRechargeFirst.Reward[] rewards = _cfg.reward;
         Transform RewardGrid = rootTransform.FindChild("Reward/List/Grid");
@@ -272,9 +272,9 @@ public class RechargeFirstPanel : UIScene
                 GoodGrid grid = null;
                 // Existing grid children are reused in order. New cells are created only when the
                 // rewards outnumber them.
-                if (RewardGrid.childCount > num)
+                if (RewardGrid.childCount > cellIndex)
                 {
-                    grid = RewardGrid.GetChild(num).GetComponent<GoodGrid>();
+                    grid = RewardGrid.GetChild(cellIndex).GetComponent<GoodGrid>();
                     if (isNormalGood)
                     {
                         grid.Set(itemConf, rewards[i].param);
@@ -317,7 +317,7 @@ public class RechargeFirstPanel : UIScene
                     grid.gameObject.layer = RewardGrid.gameObject.layer;
                 }
                 grid.SetEffect(rewards[i].effect ? "UI/Skin/ItemEffect" : "");
-                num++;
+                cellIndex++;
                 // NGUI repositioning waits until the frame ends so the new cell is laid out. The
                 // scroll view is then reset to show the list from the start.
                 yield return new WaitForEndOfFrame();

@@ -191,14 +191,14 @@ public class SinglePanelMgr : Singleton<SinglePanelMgr>
     /// </summary>
     public ResExchangePanel GetResExchangePanel(ResExchangeType type, ResExchangeNormalChildType childType = ResExchangeNormalChildType.None)
     {
-        // flag records that the exchange data was empty and a request was just sent to the server.
+        // requestSent records that the exchange data was empty and a request was just sent to the server.
         // In that case UpdateAll is skipped below, since refreshing now would draw from an empty
         // list.
-        bool flag = false;
+        bool requestSent = false;
         if (EquipResolveManager.Instance.GetExchangeResource.Count == 0)
         {
             Network.Networker.Instance.SendMessage(new Network.Messages.U2GS_RequestExchangeResource());
-            flag = true;
+            requestSent = true;
         }
         NewShopPanel shopPanel = UIManager.Instance.FindUISceneByType<NewShopPanel>();
         // When an already open shop is showing a different exchange type, its old contents are
@@ -220,7 +220,7 @@ public class SinglePanelMgr : Singleton<SinglePanelMgr>
             // reads the new settings.
             shopPanel.m_ResExchange.SetPanelType(type);
             shopPanel.m_ResExchange.SetResExchangeNormalChildType(childType);
-            if ((flag == false) && shopPanel.m_ResExchange)
+            if ((requestSent == false) && shopPanel.m_ResExchange)
             {
                 shopPanel.m_ResExchange.UpdateAll();
             }

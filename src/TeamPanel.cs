@@ -226,10 +226,10 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
+        if (null != listGrid)
         {
-            foreach (Transform item in list)
+            foreach (Transform item in listGrid)
             {
                 GameObject.Destroy(item.gameObject);
             }
@@ -239,17 +239,17 @@ public class TeamPanel : UIScene
                 GameObject prefab = Res.ResManager.Instance.SyncLoadUIAsset<GameObject>("UI/Panel/Team/friendList");
                 for (int i = 0; i < data.m_list.Count; i++)
                 {
-                    AddNearbyFriendToList(list, prefab, data.m_list[i]);
+                    AddNearbyFriendToList(listGrid, prefab, data.m_list[i]);
                 }
             }
 
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.repositionNow = true;
             }
 
-            UIScrollView view = list.parent.GetComponent<UIScrollView>();
+            UIScrollView view = listGrid.parent.GetComponent<UIScrollView>();
             if (null != view)
             {
                 view.ResetPosition();
@@ -265,10 +265,10 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/nearbyTeamPanel/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/nearbyTeamPanel/Grid");
+        if (null != listGrid)
         {
-            foreach (Transform item in list)
+            foreach (Transform item in listGrid)
             {
                 GameObject.Destroy(item.gameObject);
             }
@@ -278,17 +278,17 @@ public class TeamPanel : UIScene
                 GameObject prefab = Res.ResManager.Instance.SyncLoadUIAsset<GameObject>("UI/Panel/Team/nearbyteamList");
                 for (int i = 0; i < data.m_teamInfoList.Count; i++)
                 {
-                    AddNearbyTeamToList(list, prefab, data.m_teamInfoList[i]);
+                    AddNearbyTeamToList(listGrid, prefab, data.m_teamInfoList[i]);
                 }
             }
 
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.repositionNow = true;
             }
 
-            UIScrollView view = list.parent.GetComponent<UIScrollView>();
+            UIScrollView view = listGrid.parent.GetComponent<UIScrollView>();
             if (null != view)
             {
                 view.ResetPosition();
@@ -335,8 +335,8 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/Members/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/Members/Grid");
+        if (null != listGrid)
         {
             // Zero means the whole team changed, and it is the value the panel passes when it
             // opens. The grid is rebuilt and the leave button is rebound.
@@ -353,7 +353,7 @@ public class TeamPanel : UIScene
                     eventListener.parameter = (ulong)(data != null ? data.m_leaderID : 0);
                 }
 
-                foreach (Transform item in list)
+                foreach (Transform item in listGrid)
                 {
                     // The row is deactivated first because Destroy only takes effect at the end of
                     // the frame. Without this, the old rows would still be laid out by the
@@ -375,7 +375,7 @@ public class TeamPanel : UIScene
                             // in list order, so the leader sorts first. With members [A, L, B] and
                             // L as leader, the names are A=1, L=0, B=2.
                             int memberIdx = (bLeader) ? 0 : idx++;
-                            AddTeamMemberToList(list, prefab, data.m_members[i], data.m_leaderID, memberIdx);
+                            AddTeamMemberToList(listGrid, prefab, data.m_members[i], data.m_leaderID, memberIdx);
                         }
                     }
                 }
@@ -384,14 +384,14 @@ public class TeamPanel : UIScene
             {
                 // This path refreshes one existing row in place, and it uses data without a null
                 // check. A non-zero whoChanged therefore requires a non-null data.
-                Transform trans = list.FindChild(whoChanged.ToString());
+                Transform trans = listGrid.FindChild(whoChanged.ToString());
                 TeamManager.TeamMember member = data.GetMember(whoChanged);
                 if (null != trans && member != null)
                 {
                     SetupMember(trans.gameObject, member, data.m_leaderID);
                 }
             }
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.Reposition();
@@ -409,10 +409,10 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/friendPanel/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/friendPanel/Grid");
+        if (null != listGrid)
         {
-            foreach (Transform item in list)
+            foreach (Transform item in listGrid)
             {
                 GameObject.Destroy(item.gameObject);
             }
@@ -424,18 +424,18 @@ public class TeamPanel : UIScene
                     // Only friends with a positive code are listed.
                     if (FriendsManager.Instance.friendListInfo.m_listInfo[i].m_base.m_code > 0)
                     {
-                        AddFriendToList(list, prefab, FriendsManager.Instance.friendListInfo.m_listInfo[i]);
+                        AddFriendToList(listGrid, prefab, FriendsManager.Instance.friendListInfo.m_listInfo[i]);
                     }
                 }
             }
 
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.repositionNow = true;
             }
 
-            UIScrollView view = list.parent.GetComponent<UIScrollView>();
+            UIScrollView view = listGrid.parent.GetComponent<UIScrollView>();
             if (null != view)
             {
                 view.ResetPosition();
@@ -1065,16 +1065,16 @@ public class TeamPanel : UIScene
     /// </summary>
     public override void OnUpdate()
     {
-        Transform list = rootTransform.FindChild("Anchor/friendPanel/Grid");
-        for (int i = 0; i < list.childCount; i++)
+        Transform listGrid = rootTransform.FindChild("Anchor/friendPanel/Grid");
+        for (int i = 0; i < listGrid.childCount; i++)
         {
-            SetState(list.GetChild(i));
+            SetState(listGrid.GetChild(i));
         }
 
-        list = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
-        for (int i = 0; i < list.childCount; i++)
+        listGrid = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
+        for (int i = 0; i < listGrid.childCount; i++)
         {
-            SetState(list.GetChild(i));
+            SetState(listGrid.GetChild(i));
         }
     }
 }
