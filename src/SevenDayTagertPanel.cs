@@ -1317,18 +1317,18 @@ public class SevenDayTagertPanel : UIScene
     /// Lays out coin rewards first and then item rewards, sharing one index so icons continue in a
     /// single row. Coin kinds are mapped to an item id first.
     /// </summary>
-    private void DisplayGift(Transform node, Cfgseven_day_aim or)
+    private void DisplayGift(Transform node, Cfgseven_day_aim aim)
     {
-        Transform list = node.Find("List");
+        Transform rewardList = node.Find("List");
         int index = 0;
-        for (int i = 0; i < or.rewardCoin.Length; i++)
+        for (int i = 0; i < aim.rewardCoin.Length; i++)
         {
-            showRewardItemList(list,Singleton<ThirtyDaysLandingManager>.Instance.getCoinItemId(or.rewardCoin[i][0]), (uint)or.rewardCoin[i][1], index);
+            showRewardItemList(rewardList,Singleton<ThirtyDaysLandingManager>.Instance.getCoinItemId(aim.rewardCoin[i][0]), (uint)aim.rewardCoin[i][1], index);
             index++;
         }
-        for (int i = 0; i < or.rewardItem.Length; i++)
+        for (int i = 0; i < aim.rewardItem.Length; i++)
         {
-            showRewardItemList(list, or.rewardItem[i][0], (uint)or.rewardItem[i][1], index);
+            showRewardItemList(rewardList, aim.rewardItem[i][0], (uint)aim.rewardItem[i][1], index);
             index++;
         }
     }
