@@ -93,7 +93,7 @@ public class TitleSystemPanel : MonoBehaviour
     private void OnStateChanged(int id, int state)
     {
         Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(id);
-        if (cfgtitlesystem != null && cfgtitlesystem.type1 == 1 && this.m_wordGrid != null)
+        if (cfgtitlesystem != null && cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word && this.m_wordGrid != null)
         {
             Transform gridTransform = this.m_wordGrid.transform;
             Transform wordCell = gridTransform.FindChild(cfgtitlesystem.id.ToString());
@@ -259,11 +259,11 @@ public class TitleSystemPanel : MonoBehaviour
         {
             Cfgtitlesystem title = all[i];
             bool key = TitleSystemPanel.s_info.m_titleInfoList.Exists((TitleInfo info) => info.m_titleID == title.id);
-            if (title.type1 == 1)
+            if (title.type1 == (int)TitleSystemPanel.TType.Word)
             {
                 wordTitles[key].Add(title);
             }
-            else if (title.type1 == 2)
+            else if (title.type1 == (int)TitleSystemPanel.TType.Effect)
             {
                 effectTitles[key].Add(title);
             }
@@ -402,7 +402,7 @@ public class TitleSystemPanel : MonoBehaviour
             this.OnSelectTitle(cfgtitlesystem, clickedTitle.enable);
             // The grid to update is picked from the clicked title's type, and every Title in it is
             // told which one is now selected.
-            Transform gridTransform = (cfgtitlesystem.type1 == 1) ? this.m_wordGrid.transform : this.m_effectGrid.transform;
+            Transform gridTransform = (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word) ? this.m_wordGrid.transform : this.m_effectGrid.transform;
             for (int i = 0; i < gridTransform.childCount; i++)
             {
                 Title cellTitle = gridTransform.GetChild(i).GetComponent<Title>();
@@ -426,7 +426,7 @@ public class TitleSystemPanel : MonoBehaviour
                 }
                 switch (cfgtitlesystem.type1)
                 {
-                    case 1:
+                    case (int)TitleSystemPanel.TType.Word:
                         // When no slot is selected, the title goes into the first empty slot. If
                         // all three are full, slotAttr stays 0 and the "select a slot" prompt is
                         // shown.
@@ -449,7 +449,7 @@ public class TitleSystemPanel : MonoBehaviour
                             slotAttr += 8;
                         }
                         break;
-                    case 2:
+                    case (int)TitleSystemPanel.TType.Effect:
                         // type2 indexes m_effectSetting, which has 4 entries, so only subtypes 1
                         // to 3 are accepted. Index 0 is never used.
                         if (0 < cfgtitlesystem.type2 && cfgtitlesystem.type2 < 4)
@@ -507,7 +507,7 @@ public class TitleSystemPanel : MonoBehaviour
                         return;
                     }
                 }
-                else if (cfgtitlesystem.type1 == 1)
+                else if (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word)
                 {
                     Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.title_select_slot), null, null, 0, MsgPriority.Low, true, true);
                     return;
@@ -515,7 +515,7 @@ public class TitleSystemPanel : MonoBehaviour
             }
             else
             {
-                string content = (cfgtitlesystem.type1 == 1) ? TextManager.GetText_S(TextDef.title_tips_ungeted_word) : TextManager.GetText_S(TextDef.title_tips_ungeted_effect);
+                string content = (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word) ? TextManager.GetText_S(TextDef.title_tips_ungeted_word) : TextManager.GetText_S(TextDef.title_tips_ungeted_effect);
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, content, null, null, 0, MsgPriority.Low, true, true);
             }
         }
@@ -636,7 +636,7 @@ public class TitleSystemPanel : MonoBehaviour
                 string prompt = string.Empty;
                 // Limited titles notify TitleLimitePanel and do not trigger a grid rebuild. The
                 // prompt reuses the effect text for them.
-                if (cfgtitlesystem.type1 == 3)
+                if (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Limite)
                 {
                     prompt = TextManager.GetText_S(TextDef.title_get_effect);
                     TitleSystemPanel.s_limiyeInfo[info.m_titleID] = titleInfo;
@@ -644,7 +644,7 @@ public class TitleSystemPanel : MonoBehaviour
                 }
                 else
                 {
-                    if (cfgtitlesystem.type1 == 1)
+                    if (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word)
                     {
                         prompt = TextManager.GetText_S(TextDef.title_get_word);
                     }
