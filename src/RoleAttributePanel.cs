@@ -970,16 +970,16 @@ public class RoleAttributePanel : UIScene
             UILabel des = t.FindChild("describe").GetComponent<UILabel>();
             des.text = db.BuffDescribe.ToString();
 
-            UILabel time1 = t.FindChild("time").GetComponent<UILabel>();
+            UILabel timeLabel = t.FindChild("time").GetComponent<UILabel>();
             if (db.BuffType == 0)
             {
                 name.color = Color.green;
-                time1.color = Color.green;
+                timeLabel.color = Color.green;
             }
             else
             {
                 name.color = Color.red;
-                time1.color = Color.red;
+                timeLabel.color = Color.red;
             }
         }
 

@@ -432,8 +432,8 @@ public class RolePetHead : UIScene
                         // HpPerecnt is a 0–100 percentage. For example, 45 gives 0.45 on the bar.
                         // Clamping keeps values outside that range inside the bar's 0–1 range.
                         float hpPer = lp.props.GetBaseProp<int>(RolebaseAttribute.HpPerecnt);
-                        float value1 = Mathf.Clamp(hpPer / 100.0f, 0.0f, 1.0f);
-                        ChangeBlood(value1, false);
+                        float hpRatio = Mathf.Clamp(hpPer / 100.0f, 0.0f, 1.0f);
+                        ChangeBlood(hpRatio, false);
                     }
                 }				
             }
@@ -451,8 +451,8 @@ public class RolePetHead : UIScene
                     if (lp.props != null && !lp.IsDead())
                     {
                         float hpPer = lp.props.GetBaseProp<int>(RolebaseAttribute.PerformanceHpPer);
-                        float value1 = Mathf.Clamp(hpPer / 100.0f, 0.0f, 1.0f);
-                        ChangeBlood(value1, false);
+                        float hpRatio = Mathf.Clamp(hpPer / 100.0f, 0.0f, 1.0f);
+                        ChangeBlood(hpRatio, false);
                     }
                 }
             }

@@ -184,10 +184,10 @@ public class SevenDayTagertPanel : UIScene
 
         // Day index = whole days elapsed + 1. For example, 100000 s after the start is day 2.
         // m_curDay stays 0 when no time has elapsed.
-        ulong time1 = GameTime.GetCurTime - Singleton<ThirtyDaysLandingManager>.Instance.m_timeBegin;
-        if (time1 > 0)
+        ulong elapsed = GameTime.GetCurTime - Singleton<ThirtyDaysLandingManager>.Instance.m_timeBegin;
+        if (elapsed > 0)
         {
-            time = time1;
+            time = elapsed;
             ulong day = time / 86400;
             m_curDay = (int)day + 1;
         }

@@ -128,10 +128,10 @@ public class WildBossPanel : MaximizeBasePanel
                 int canGetTime = getTimes <= getCount && getTimes != 0 ? (getCount - getTimes) : getCount;
                 int killTimes = Singleton<DailyManager>.Instance.GetDailyCounter(TDailyCounter.DailyType_WildBossEveryDay, 1);
                 int killCount = Database.Cfgglobalsetup.GetInt("wildboss_times");
-                int canGetTime2 = killTimes <= killCount && killTimes != 0 ? (killCount - killTimes) : killCount;
+                int killTimesLeft = killTimes <= killCount && killTimes != 0 ? (killCount - killTimes) : killCount;
                 // With both reward and kill attempts used up, travel still happens, but only after
                 // the confirmation box.
-                if (canGetTime2 > 0 || canGetTime > 0)
+                if (killTimesLeft > 0 || canGetTime > 0)
                 {
                     SendEnterMsg();
                     Common.UIManager.Instance.CloseScene(this, true);
@@ -252,8 +252,8 @@ public class WildBossPanel : MaximizeBasePanel
         //击杀BOSS次数
         int killTimes = Singleton<DailyManager>.Instance.GetDailyCounter(TDailyCounter.DailyType_WildBossEveryDay, 1);
         int killCount = Database.Cfgglobalsetup.GetInt("wildboss_times");
-        int canGetTime2 = killTimes <= killCount && killTimes != 0 ? (killCount - killTimes) : killCount;
-        m_KillBossLab.text = string.Format("{0}/{1}", canGetTime2.ToString(), killCount.ToString());
+        int killTimesLeft = killTimes <= killCount && killTimes != 0 ? (killCount - killTimes) : killCount;
+        m_KillBossLab.text = string.Format("{0}/{1}", killTimesLeft.ToString(), killCount.ToString());
         Cfgmonster boss = Cfgmonster.GetFromDict(wildBoss.wildBossDb.BossID);
         if (boss != null)
         {

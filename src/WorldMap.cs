@@ -1620,11 +1620,11 @@ public class WorldMap : UIScene
                     {
                         delay = needDelay - seconed;
                     }
-                    var sp1 = m_teleportBtnUIs.uiWidgets[0] as UISprite;
-                    if (sp1 != null)
+                    var teleportSprite = m_teleportBtnUIs.uiWidgets[0] as UISprite;
+                    if (teleportSprite != null)
                     {
-                        sp1.fillAmount = 1;
-                        sp1.color = delay > 0 ? Color.gray : Color.white;
+                        teleportSprite.fillAmount = 1;
+                        teleportSprite.color = delay > 0 ? Color.gray : Color.white;
                         if (m_teleportBtn != null)
                         {
                             var bc = m_teleportBtn.GetComponent<BoxCollider>();
@@ -1637,10 +1637,10 @@ public class WorldMap : UIScene
 
                     if (uiWidgetCount >= 2)
                     {
-                        var l1 = m_teleportBtnUIs.uiWidgets[1] as UILabel;
-                        if (l1 != null)
+                        var teleportLabel = m_teleportBtnUIs.uiWidgets[1] as UILabel;
+                        if (teleportLabel != null)
                         {
-                            l1.text = delay > 0 ? teleportStr + "(" + delay.ToString() + "s)" : teleportStr;
+                            teleportLabel.text = delay > 0 ? teleportStr + "(" + delay.ToString() + "s)" : teleportStr;
                         }
                     }
                 }
