@@ -80,10 +80,10 @@ public class WildBossSelectEd : MonoBehaviour
             StripVecAndScale.Add(currScale);
             // Step scale for distance i+1. Example: Scale 4 gives 0.8, 0.6, 0.4 for distances 1,
             // 2, 3; from distance 5 on the scale is 0 or below.
-            float s = (1 - 1 * 0.05f * (i + 1) * Scale);
+            float stepScale = (1 - 1 * 0.05f * (i + 1) * Scale);
             // The entry for distance d stores the cumulative offset in x and y and that step's
             // scale in z; distance 0 is the origin at full size.
-            currScale = new Vector3(currScale.x + spaceW / 2 * s, currScale.y + spaceH / 2 * s, s);
+            currScale = new Vector3(currScale.x + spaceW / 2 * stepScale, currScale.y + spaceH / 2 * stepScale, stepScale);
         }
         for (int j = 0; j < StripList.Count; j++)
         {
@@ -340,10 +340,10 @@ public class WildBossSelectEd : MonoBehaviour
     /// </summary>
     private void FindChildLayer(Transform trans)
     {
-        UIWidget uiw = trans.GetComponent<UIWidget>();
-        if (uiw != null)
+        UIWidget widget = trans.GetComponent<UIWidget>();
+        if (widget != null)
         {
-            m_MaxLayer = uiw.depth > m_MaxLayer ? uiw.depth : m_MaxLayer;
+            m_MaxLayer = widget.depth > m_MaxLayer ? widget.depth : m_MaxLayer;
         }
         if (trans.childCount == 0)
         {
