@@ -299,10 +299,10 @@ public class TitleSystemPanel : MonoBehaviour
                 // The enumeration order of a Dictionary<bool, ...> is not guaranteed. In practice
                 // the order of the key insertions above, true then false, puts owned titles ahead
                 // of locked ones. The shared index i keeps both groups on one continuous grid.
-                foreach (KeyValuePair<bool, List<Cfgtitlesystem>> keyValuePair in titles)
+                foreach (KeyValuePair<bool, List<Cfgtitlesystem>> titleGroup in titles)
                 {
-                    keyValuePair.Value.Sort(new Comparison<Cfgtitlesystem>(this.CompareRank));
-                    this.SetupTitle(gridTransform, cellPrefab.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref scrollSize, ref cellSize, grid.maxPerLine);
+                    titleGroup.Value.Sort(new Comparison<Cfgtitlesystem>(this.CompareRank));
+                    this.SetupTitle(gridTransform, cellPrefab.gameObject, ref i, titleGroup.Value, titleGroup.Key, offy, ref scrollSize, ref cellSize, grid.maxPerLine);
                 }
                 grid.Reposition();
             }
@@ -579,7 +579,7 @@ public class TitleSystemPanel : MonoBehaviour
             // replaces an earlier one. Other titles are appended to the owned list with no
             // duplicate check, so receiving the list twice without ClearTitleData adds every entry
             // again.
-            TitleSystemPanel.TType ttype = TitleSystemPanel.TType.Limite;
+            TitleSystemPanel.TType limiteType = TitleSystemPanel.TType.Limite;
             int i = 0;
             int count = info.m_titleInfoList.Count;
             while (i < count)
@@ -590,7 +590,7 @@ public class TitleSystemPanel : MonoBehaviour
                     Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(titleInfo.m_titleID);
                     if (cfgtitlesystem != null)
                     {
-                        if (cfgtitlesystem.type1 == (int)ttype)
+                        if (cfgtitlesystem.type1 == (int)limiteType)
                         {
                             TitleSystemPanel.s_limiyeInfo[titleInfo.m_titleID] = titleInfo;
                         }
@@ -755,12 +755,12 @@ public class TitleSystemPanel : MonoBehaviour
         {
             return;
         }
-        TitleSystemPanel.TSubType ttype = (TitleSystemPanel.TSubType)effect.type2;
-        if (ttype != TitleSystemPanel.TSubType.Color)
+        TitleSystemPanel.TSubType subType = (TitleSystemPanel.TSubType)effect.type2;
+        if (subType != TitleSystemPanel.TSubType.Color)
         {
-            if (ttype != TitleSystemPanel.TSubType.Edge)
+            if (subType != TitleSystemPanel.TSubType.Edge)
             {
-                if (ttype == TitleSystemPanel.TSubType.Effect)
+                if (subType == TitleSystemPanel.TSubType.Effect)
                 {
                     Transform effectNode = go.transform.FindChild("effect");
                     if (effectNode == null)
