@@ -99,7 +99,7 @@ public class ResourcesUtils
         using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read))
         {
             int readlen = 0, datalen = 0;
-            string record = "";
+            string recordText = "";
             string[] data = null;
             byte[] buf = new byte[4], databuf = null;
             while((readlen = fs.Read(buf, 0, 4)) > 0)
@@ -115,11 +115,11 @@ public class ResourcesUtils
                 {
                     break;
                 }
-                record = System.Text.Encoding.Default.GetString(databuf);
-                data = record.Split(',');
+                recordText = System.Text.Encoding.Default.GetString(databuf);
+                data = recordText.Split(',');
                 if (data == null || data.Length != 3)
                 {
-                    Debug.LogError("LoadImageConfigFromBin: data is broken!!!! data = " + record);
+                    Debug.LogError("LoadImageConfigFromBin: data is broken!!!! data = " + recordText);
                     return null;
                 }
                 ImageConfigInfo info = new ImageConfigInfo();
@@ -135,7 +135,7 @@ public class ResourcesUtils
                 }
                 else
                 {
-                    Debug.LogError("LoadImageConfigFromBin: data is broken!!!! data = " + record);
+                    Debug.LogError("LoadImageConfigFromBin: data is broken!!!! data = " + recordText);
                     return null;
                 }                
             }
