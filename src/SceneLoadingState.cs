@@ -835,8 +835,7 @@ public class SceneLoadingState : GameStateBase
                         int index = curIndex;
                         Res.ResManager.Instance.LoadAsset(list[curIndex], delegate(UnityEngine.Object obj, string path, object[] arr)
                         {
-                            Texture2D t = obj as Texture2D;
-                            lightmaps[index] = t;
+                            lightmaps[index] = obj as Texture2D;
 
                             loadedCount += 1;
                             // Set only when the last callback arrives. If a load never calls back,
