@@ -136,8 +136,8 @@ public class WeaponImprovePanel : UIScene
 
         // Steps forward only when a Cfgtransformspell entry exists four levels ahead, so the
         // preview cannot go past the last configured level.
-        Cfgtransformspell db2 = Cfgtransformspell.Get (m_curLevel + 4);
-        if (db2 != null) {
+        Cfgtransformspell nextCfg = Cfgtransformspell.Get (m_curLevel + 4);
+        if (nextCfg != null) {
 			m_curLevel += 4;
 			UpdateModel2 (m_curLevel);
 		}
@@ -280,41 +280,41 @@ public class WeaponImprovePanel : UIScene
 		if (info == null)
 			return;
 
-        Cfgshenqi db1 = Cfgshenqi.GetByIdAndLevel(info.id, info.weaponLv);
-		if (db1 == null)
+        Cfgshenqi curCfg = Cfgshenqi.GetByIdAndLevel(info.id, info.weaponLv);
+		if (curCfg == null)
 			return;
-        Cfgshenqi db2 = Cfgshenqi.GetByIdAndLevel(info.id, info.weaponLv + 1);
+        Cfgshenqi nextCfg = Cfgshenqi.GetByIdAndLevel(info.id, info.weaponLv + 1);
 
-		m_curShenQi = db1;
+		m_curShenQi = curCfg;
 		m_curWeaponInfo = info;
 		// An inactive weapon (level 0) shows the level-1 row as its stats, with no comparison
 		// column, plus the activation material panel.
 		if (info.weaponLv <= 0)
 		{
-			SetActiveInfo(db2, info, info.skillLv, null,info.weaponLv);
-			SetNoActiveInfo(db1);
+			SetActiveInfo(nextCfg, info, info.skillLv, null,info.weaponLv);
+			SetNoActiveInfo(curCfg);
 		}
         else
 		{
-			SetActiveInfo(db1, info, info.skillLv, db2,info.weaponLv);
+			SetActiveInfo(curCfg, info, info.skillLv, nextCfg,info.weaponLv);
 		}
-        WeaponUpPanel.Update(info, db1);
+        WeaponUpPanel.Update(info, curCfg);
 		//武器及技能的显示
 
-		UpdateInfo_jx (db1, info);
+		UpdateInfo_jx (curCfg, info);
         UpdateRedPoint(RedPointType.WeaponImprove);
     }
 
-	private void SetActiveInfo(Database.Cfgshenqi info, WeaponImproveManager.WeaponInfo weaponInfo, int skillLv, Database.Cfgshenqi db2,int weaponLv)
+	private void SetActiveInfo(Database.Cfgshenqi info, WeaponImproveManager.WeaponInfo weaponInfo, int skillLv, Database.Cfgshenqi nextCfg,int weaponLv)
 	{
 		SetObjActive (true);
 		// 武器名字
 		m_lblTitle.text = info.name;
         // The max-level suffix is shown only for an active weapon with no next row. An inactive
         // weapon with no level-1 row gets no suffix.
-        m_lblCurrLevel.text = TextManager.GetText_S(TextDef.A_11) + " " + skillLv +(((weaponLv > 0) && ( db2== null))?"[00ff00](" + TextManager.GetText_S(TextDef.got_max_level) + ")[-]":"");
-        m_goNextLevel.SetActive(db2 != null);
-		if (db2 == null)
+        m_lblCurrLevel.text = TextManager.GetText_S(TextDef.A_11) + " " + skillLv +(((weaponLv > 0) && ( nextCfg== null))?"[00ff00](" + TextManager.GetText_S(TextDef.got_max_level) + ")[-]":"");
+        m_goNextLevel.SetActive(nextCfg != null);
+		if (nextCfg == null)
 		{
 			m_lblCurrLevel.transform.localPosition = new Vector3 (0, 5, 0);
 			lvUpObj.SetActive(false);
@@ -330,11 +330,11 @@ public class WeaponImprovePanel : UIScene
 			// Reset before scanning costs. The first short material found (item first, then money)
 			// becomes the jump target on click.
 			materialNoEnoughId = 0;
-			SetMaterial(transCost2, db2.NeedItem, ref count, false); // 花费物品
-			SetMaterial (transCost1, db2.NeedMoney, ref count, true); // 花费金钱
+			SetMaterial(transCost2, nextCfg.NeedItem, ref count, false); // 花费物品
+			SetMaterial (transCost1, nextCfg.NeedMoney, ref count, true); // 花费金钱
 		}
 
-		ShowWeaponProps(WeaponImproveManager.GetAttributeByCareer(info, (Career) ItemCheck.GetCareer), db2 == null? null : WeaponImproveManager.GetAttributeByCareer(db2, (Career) ItemCheck.GetCareer), weaponLv);
+		ShowWeaponProps(WeaponImproveManager.GetAttributeByCareer(info, (Career) ItemCheck.GetCareer), nextCfg == null? null : WeaponImproveManager.GetAttributeByCareer(nextCfg, (Career) ItemCheck.GetCareer), weaponLv);
         {
             Database.Cfgskill db = Database.Cfgskill.Get(WeaponImproveManager.getSkillIDFromSkillIDs(info.skill));
             if (db != null) {
@@ -529,24 +529,24 @@ public class WeaponImprovePanel : UIScene
         // A player with no wake level yet still sees the level-1 weapon as a preview.
         int tLevel = (curLevel <= 0 ? 1:curLevel);
 
-        Database.Cfgtransformspell.DataInfo db1 = Database.Cfgtransformspell.GetDataByCareerAndLevel(career, (level > 0? level:tLevel));
-        Database.Cfgtransformspell.DataInfo db2 = Database.Cfgtransformspell.GetDataByCareerAndLevel(career, m_curLevel + 1);
+        Database.Cfgtransformspell.DataInfo curCfg = Database.Cfgtransformspell.GetDataByCareerAndLevel(career, (level > 0? level:tLevel));
+        Database.Cfgtransformspell.DataInfo nextCfg = Database.Cfgtransformspell.GetDataByCareerAndLevel(career, m_curLevel + 1);
         Database.Cfgtransformspell dbb = Database.Cfgtransformspell.Get(m_curLevel - 4);
         Database.Cfgtransformspell dbs = Database.Cfgtransformspell.Get(m_curLevel + 4);
-        if (db1 == null)
+        if (curCfg == null)
 			return;
         // Once the player reaches startLevel the level/progress block is shown. Below it, the name
         // label shows the unlock level instead.
-        if (curLevel >= db1.startLevel) {
+        if (curLevel >= curCfg.startLevel) {
 			m_Name.gameObject.SetActive (false);
 			m_weaponLevel.gameObject.SetActive (true);
 		}else{
 			m_weaponLevel.gameObject.SetActive (false);
 			m_Name.gameObject.SetActive (true);
-			m_Name.text = string.Format(TextManager.GetText_S(TextDef.transformskill_text1),db1.startLevel);
+			m_Name.text = string.Format(TextManager.GetText_S(TextDef.transformskill_text1),curCfg.startLevel);
 		}
 
-		string modelPath = db1.mainWeapon;
+		string modelPath = curCfg.mainWeapon;
 		if (m_model2 != null)
 		{
 			// Detaching before Unload keeps a pooled instance from returning to the pool still
@@ -572,13 +572,13 @@ public class WeaponImprovePanel : UIScene
 			});
 		}
 			
-		string effectpath = string.Format("VFX/{0}",db1.vfx);
+		string effectpath = string.Format("VFX/{0}",curCfg.vfx);
 		if (m_modelFX2 != null)
 		{
 			m_modelFX2.parent = null;
             GameAssetsLoader.Unload(ref m_modelFX2);
 		}
-		if (!string.IsNullOrEmpty(db1.vfx) && ResourcesUtils.ExistAsset(effectpath, AssetsUtils.m_extPrefab))
+		if (!string.IsNullOrEmpty(curCfg.vfx) && ResourcesUtils.ExistAsset(effectpath, AssetsUtils.m_extPrefab))
 		{
 			Res.ResManager.Instance.LoadAssetsFromPool(effectpath, GameObjectPool.rolePool, (trans, retPath, arr) => {
 				if (trans != null)
@@ -620,8 +620,8 @@ public class WeaponImprovePanel : UIScene
 
             // Scale comes from the player's own level (minimum 1), not from the browsed level, so
             // every browsed model uses the same ASP scale.
-            Cfgtransformspell.DataInfo db1 = Cfgtransformspell.GetDataByCareerAndLevel(career, (level <= 0 ? 1 : level));
-            asp = db1.ASP;
+            Cfgtransformspell.DataInfo curCfg = Cfgtransformspell.GetDataByCareerAndLevel(career, (level <= 0 ? 1 : level));
+            asp = curCfg.ASP;
             trans.parent = m_modelParent2;
 			// The layer is set recursively so both the model and its children are drawn by the
 			// UI-role camera.
@@ -660,12 +660,12 @@ public class WeaponImprovePanel : UIScene
 		// required item, rather than a direct send.
 		if(m_curShenQi.level <= 0)
 		{
-			Cfgshenqi db2 = Cfgshenqi.GetByIdAndLevel(m_curShenQi.id, m_curShenQi.level + 1);
-			if (db2 == null)
+			Cfgshenqi nextCfg = Cfgshenqi.GetByIdAndLevel(m_curShenQi.id, m_curShenQi.level + 1);
+			if (nextCfg == null)
 				return;
-			if (db2.NeedItem[0] == null)
+			if (nextCfg.NeedItem[0] == null)
 				return;
-			Cfgitem item = Cfgitem.GetFromDict(db2.NeedItem[0].id);
+			Cfgitem item = Cfgitem.GetFromDict(nextCfg.NeedItem[0].id);
 			if (item == null)
 				return;
 			Action action = () => {
@@ -683,7 +683,7 @@ public class WeaponImprovePanel : UIScene
             };
             _noCallback.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
-                            string.Format(TextManager.GetText_S(Locale.TextDef.godWeapon_toActive), db2.NeedItem[0].needNum, GoodsValue.GetRGBColor(item.quality), item.name),
+                            string.Format(TextManager.GetText_S(Locale.TextDef.godWeapon_toActive), nextCfg.NeedItem[0].needNum, GoodsValue.GetRGBColor(item.quality), item.name),
                             _yesCallback, _noCallback
                        );
 			return;
@@ -775,14 +775,14 @@ public class WeaponImprovePanel : UIScene
         int curLevel = wim.GetWakeSkillLv();
         //技能数据
         int career = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
-        Cfgtransformspell.DataInfo db1 = Cfgtransformspell.GetDataByCareerAndLevel(career, curLevel);
-        Cfgtransformspell.DataInfo db2 = Cfgtransformspell.GetDataByCareerAndLevel(career, curLevel + 1);
+        Cfgtransformspell.DataInfo curCfg = Cfgtransformspell.GetDataByCareerAndLevel(career, curLevel);
+        Cfgtransformspell.DataInfo nextCfg = Cfgtransformspell.GetDataByCareerAndLevel(career, curLevel + 1);
         //技能升级信息
         var SkillInfo = wim.GetActiveSkill();
         int skillExpLeft = SkillInfo.expLeft; //当前技能经验剩余
         float skillProgress = 0;
 
-        if (db2 == null)
+        if (nextCfg == null)
         {
             // At max level there is no next entry, so the bar is drawn at full length and the
             // label shows the max-level text instead of a count.
@@ -791,21 +791,21 @@ public class WeaponImprovePanel : UIScene
         }
         else
         {
-            if (db2.exp > 0)
+            if (nextCfg.exp > 0)
                 //经验条
-                skillProgress = m_jxSkillBarLength * skillExpLeft / db2.exp;
+                skillProgress = m_jxSkillBarLength * skillExpLeft / nextCfg.exp;
             // The bar sprite is hidden when the fill is 1 unit wide or less, so an empty or
             // near-empty bar never shows a sliver.
             m_jxSkillBar.gameObject.SetActive(skillProgress > 1f);
             m_jxSkillBar.SetRect(m_jxSkillBarTF.localPosition.x, m_jxSkillBarTF.localPosition.y, skillProgress, m_jxSkillBar.localSize.y);
-            m_jxSkillProgress.text = string.Format(m_jxSkillProgressFormat, skillExpLeft, db2.exp);
+            m_jxSkillProgress.text = string.Format(m_jxSkillProgressFormat, skillExpLeft, nextCfg.exp);
         }
 
         // At wake level 0 the skill is described from level 1, and the property block is replaced
         // by the "when open" label.
         if (curLevel == 0)
         {
-            db1 = Cfgtransformspell.GetDataByCareerAndLevel(career, 1);
+            curCfg = Cfgtransformspell.GetDataByCareerAndLevel(career, 1);
 			m_contantBinfo.FindChild ("Props").gameObject.SetActive (false);
 			m_whenOpen.SetActive (true);
 		}else{
@@ -814,9 +814,9 @@ public class WeaponImprovePanel : UIScene
 
 		}
 			
-        if (db1 == null)
+        if (curCfg == null)
             return;
-        int transformID = db1.transformId; //变身技能
+        int transformID = curCfg.transformId; //变身技能
         if (transformID == 0)
             return;
         Cfgskill sDb = Cfgskill.Get(transformID);
@@ -852,9 +852,9 @@ public class WeaponImprovePanel : UIScene
         //下一级属性
         CfgIndexGrowth data2 = null;
         SkillTipsInfo skilldata;
-        if (db2 != null)
+        if (nextCfg != null)
         {
-            Cfgskill sDb2 = Cfgskill.Get(db2.transformId);
+            Cfgskill sDb2 = Cfgskill.Get(nextCfg.transformId);
 
             string title = string.Format(TextManager.GetText_S(TextDef.godWeapon_nextlevel), sDb.SkillName, curLevel + 1);
             skilldata = new SkillTipsInfo(sDb, sDb.SkillInfo, sDb2.SkillInfo, title, false);
