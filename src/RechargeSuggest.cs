@@ -184,7 +184,7 @@ public class RechargeSuggest : MonoBehaviour
         {
             var dbReward2 = Database.CfgRechargeFirstAD.GetAll();
             // Entries 0 to 2 belong to the first list; the rest go to the cumulative list.
-            for (int i = 3; i < dbReward2.Length; ++i)
+            for (int i = KReward1MaxNum; i < dbReward2.Length; ++i)
             {
                 var data = dbReward2[i];
                 var rewards = data.reward;
@@ -363,10 +363,10 @@ public class RechargeSuggest : MonoBehaviour
 				spt.color = enable ? Color.white : Color.gray;
 			}
 
-			var text = t.FindChild("Text").GetComponent<UILabel>();
-			if (text)
+			var textLabel = t.FindChild("Text").GetComponent<UILabel>();
+			if (textLabel)
 			{
-				text.color = enable ? Color.white : Color.gray;
+				textLabel.color = enable ? Color.white : Color.gray;
 			}
 		}
 	}

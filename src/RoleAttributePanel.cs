@@ -50,10 +50,10 @@ public class RoleAttributePanel : UIScene
     {
         get
         {
-            uint temp = 0;
+            uint hpUse = 0;
             // The fallback is 60 when the server has not sent this setting.
-            Singleton<GameSettingData>.Instance.TryGetServerDataFromDict((ushort)SystemSettingType.SST_HpUse, ref temp, 60u);
-            return temp / 100f;
+            Singleton<GameSettingData>.Instance.TryGetServerDataFromDict((ushort)SystemSettingType.SST_HpUse, ref hpUse, 60u);
+            return hpUse / 100f;
         }
     }
 
@@ -202,7 +202,7 @@ public class RoleAttributePanel : UIScene
 
             for (int i = 0; i < bufnumList.Count; i++)
             {
-                string str = null;
+                string remainText = null;
                 if (bufnumList[i].m_remainTime > 0)   
                 {
                     // remainTime is in milliseconds; each part divides by 1000 first. Example:
@@ -215,31 +215,31 @@ public class RoleAttributePanel : UIScene
 
                     if (day > 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_1), day, hour);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_1), day, hour);
                     }
                     else if (hour > 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_2), hour, minute);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_2), hour, minute);
                     }
                     else if (minute > 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_3), minute, second);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_3), minute, second);
                     }
                     else if (second >= 0)
                     {
-                        str = string.Format(TextManager.GetText_S(TextDef.buff_4), second);
+                        remainText = string.Format(TextManager.GetText_S(TextDef.buff_4), second);
                     }
                 }
                 else if (bufnumList[i].m_remainTime == -1)
                 {
-                    str = TextManager.GetText_S(TextDef.buff_eternal);
+                    remainText = TextManager.GetText_S(TextDef.buff_eternal);
                 }
 
                 // m_buffList and bufnumList are rebuilt together in UpdateIconPos, so index i
                 // names the same buff in both lists.
                 if (m_buffList[i] != null)
                 {
-                    m_buffList[i].transform.FindChild("time").GetComponent<UILabel>().text = str;
+                    m_buffList[i].transform.FindChild("time").GetComponent<UILabel>().text = remainText;
                 }
             }
         }       
@@ -254,11 +254,11 @@ public class RoleAttributePanel : UIScene
             for (int i = bufnumList.Count - 1; i >= 0; i--)
             {
                 BuffIconNode node = bufnumList[i];
-                Buff temp = getProps.owner.buffCache.FindBuffByID(node.m_id);
-                if (temp != null && node != null)
+                Buff buff = getProps.owner.buffCache.FindBuffByID(node.m_id);
+                if (buff != null && node != null)
                 {
-                    node.m_remainTime = temp.m_remainTime;
-                    node.m_runTime = temp.m_runTime;
+                    node.m_remainTime = buff.m_remainTime;
+                    node.m_runTime = buff.m_runTime;
                 }
                 else
                 {
@@ -296,7 +296,7 @@ public class RoleAttributePanel : UIScene
             Cfgworldlevel_exp worldinfo = Cfgworldlevel_exp.Get(worldlevel);
             if (worldinfo != null)
             {
-                worldexp = (int)(worldinfo.exp * 100);
+                worldexp = worldinfo.exp * 100;
             }
         }
 
@@ -346,7 +346,7 @@ public class RoleAttributePanel : UIScene
         {
             // The ratio is kept within -1 to 1; full == 0 skips the update to avoid dividing by
             // zero.
-            m_bloodChange.value =  Mathf.Clamp((float)cur / (float)full, -1, 1);
+            m_bloodChange.value =  Mathf.Clamp((float)cur / full, -1, 1);
             m_bloodChangeEffect.SetCurValueEffect(m_bloodChange.value, relativeValue);
         }
     }
@@ -970,16 +970,16 @@ public class RoleAttributePanel : UIScene
             UILabel des = t.FindChild("describe").GetComponent<UILabel>();
             des.text = db.BuffDescribe.ToString();
 
-            UILabel time1 = t.FindChild("time").GetComponent<UILabel>();
+            UILabel timeLabel = t.FindChild("time").GetComponent<UILabel>();
             if (db.BuffType == 0)
             {
                 name.color = Color.green;
-                time1.color = Color.green;
+                timeLabel.color = Color.green;
             }
             else
             {
                 name.color = Color.red;
-                time1.color = Color.red;
+                timeLabel.color = Color.red;
             }
         }
 
@@ -988,16 +988,16 @@ public class RoleAttributePanel : UIScene
         // scaled to zero instead of being hidden, so their click listeners stay attached.
         for (i = 0; i < 6; i++)
         {
-            Transform t1 = m_buffGrid.transform.FindChild(i.ToString());
+            Transform buffSlot = m_buffGrid.transform.FindChild(i.ToString());
             if (bufnumList != null && bufnumList.Count >= (i + 1))
             {
                 BuffIconNode node = bufnumList[i];
 
                 Database.Cfgbuff db = Cfgbuff.Get(node.m_id);
 
-                t1.localScale = Vector3.one;
-                UISprite Spr1 = t1.FindChild("Icon").GetComponent<UISprite>();
-                UISprite Spr = t1.FindChild("BG").GetComponent<UISprite>();
+                buffSlot.localScale = Vector3.one;
+                UISprite Spr1 = buffSlot.FindChild("Icon").GetComponent<UISprite>();
+                UISprite Spr = buffSlot.FindChild("BG").GetComponent<UISprite>();
                 UIResourPath.SetAllIcon(ResourceType.Skill , Spr , db.BuffICON.ToString());
                 UIResourPath.SetAllIcon(ResourceType.Skill , Spr1 , db.BuffICON.ToString());
 
@@ -1028,7 +1028,7 @@ public class RoleAttributePanel : UIScene
             }
             else
             {
-                t1.localScale = Vector3.zero;
+                buffSlot.localScale = Vector3.zero;
             }
 
         }

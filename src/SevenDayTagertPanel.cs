@@ -184,10 +184,10 @@ public class SevenDayTagertPanel : UIScene
 
         // Day index = whole days elapsed + 1. For example, 100000 s after the start is day 2.
         // m_curDay stays 0 when no time has elapsed.
-        ulong time1 = GameTime.GetCurTime - Singleton<ThirtyDaysLandingManager>.Instance.m_timeBegin;
-        if (time1 > 0)
+        ulong elapsed = GameTime.GetCurTime - Singleton<ThirtyDaysLandingManager>.Instance.m_timeBegin;
+        if (elapsed > 0)
         {
-            time = time1;
+            time = elapsed;
             ulong day = time / 86400;
             m_curDay = (int)day + 1;
         }
@@ -512,8 +512,8 @@ public class SevenDayTagertPanel : UIScene
             Transform titleLbl = node.Find("tagert/tagetTitle");
             titleLbl.GetComponent<UILabel>().text = ary[j].show;
 
-            Transform text = node.Find("tagert/curtaget");
-            UILabel textlabel = text.GetComponent<UILabel>();
+            Transform curTargetNode = node.Find("tagert/curtaget");
+            UILabel textlabel = curTargetNode.GetComponent<UILabel>();
             // Starts as pending. Conditional then overwrites this with 1 or 3 where that applies.
             m_sortList.Add(ary[j].id, 2);
             textlabel.text = "";
@@ -574,22 +574,22 @@ public class SevenDayTagertPanel : UIScene
                         {
                             // Types 1, 3 and 4 need every value in args1 to appear in the
                             // condition's args. For example, args1 {5,8} with args {5,8,9} gives
-                            // num 2, which counts as done.
+                            // matched 2, which counts as done.
                             if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 1 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 4 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 3)
                             {
                                 int k = 0;
-                                int num = 0;
+                                int matched = 0;
                                 for (k = 0; k < aim.args1.Length; k++)
                                 {
                                     for (int o = 0; o < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; o++)
                                     {
                                         if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[o] == aim.args1[k])
                                         {
-                                            num++;
+                                            matched++;
                                         }
                                     }
                                 }
-                                if (num >= aim.args1.Length)
+                                if (matched >= aim.args1.Length)
                                 {
                                     can = true;
                                 }
@@ -665,12 +665,12 @@ public class SevenDayTagertPanel : UIScene
                                 {
                                     for (int k = 0; k < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; k++)
                                     {
-                                        _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
+                                        _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
                                     }
                                 }
                                 else
                                 {
-                                    _count = (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
+                                    _count = Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
                                 }
                                 if (_count >= count)
                                 {
@@ -755,7 +755,7 @@ public class SevenDayTagertPanel : UIScene
                                 {
                                     for (int k = 0; k < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; k++)
                                     {
-                                        _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
+                                        _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
                                     }
                                 }
                                 else
@@ -764,7 +764,7 @@ public class SevenDayTagertPanel : UIScene
                                     // to the end. For example, item 3 sums args[2] onward.
                                     for (int k = item - 1; k < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; k++)
                                     {
-                                        _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
+                                        _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[k];
                                     }
                                    
                                 }
@@ -973,18 +973,18 @@ public class SevenDayTagertPanel : UIScene
                     if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 1 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 4 || Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 3)
                     {
                         int k = 0;
-                        int num = 0;
+                        int matched = 0;
                         for (k = 0; k < aim.args1.Length; k++)
                         {
                             for (int o = 0; o < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; o++)
                             {
                                 if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[o] == aim.args1[k])
                                 {
-                                    num++;
+                                    matched++;
                                 }
                             }
                         }
-                        if (num >= aim.args1.Length)
+                        if (matched >= aim.args1.Length)
                         {
                             can = true;
                         }
@@ -1006,20 +1006,20 @@ public class SevenDayTagertPanel : UIScene
                 {
                     if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 101)
                     {
-                        string str = "";
+                        string goalText = "";
                         if (m_lplevel >= aim.args2[0])
                         {
                             // NGUI colour tags: green when the target is reached, red otherwise.
                             // [-] ends the colour.
-                            str = "[00ff00]" + aim.args2[0] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[0] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[0] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[0] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + m_lplevel + "/" + str + ")";
+                        textlabel.text = "(" + m_lplevel + "/" + goalText + ")";
                     }
                     else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 102)
                     {
@@ -1043,18 +1043,18 @@ public class SevenDayTagertPanel : UIScene
                                 }
                             }
                         }
-                        string str = "";
+                        string goalText = "";
                         if (_count >= aim.args2[1])
                         {
-                            str = "[00ff00]" + aim.args2[1] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[1] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[1] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[1] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + _count + "/" + str + ")";
+                        textlabel.text = "(" + _count + "/" + goalText + ")";
                     }
                     else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 106)
                     {
@@ -1065,25 +1065,25 @@ public class SevenDayTagertPanel : UIScene
                         {
                             for (int j = 0; j < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; j++)
                             {
-                                _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
+                                _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
                             }
                         }
                         else
                         {
-                            _count = (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
+                            _count = Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[item];
                         }
-                        string str = "";
+                        string goalText = "";
                         if (_count >= aim.args2[1])
                         {
-                            str = "[00ff00]" + aim.args2[1] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[1] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[1] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[1] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + _count + "/" + str + ")";
+                        textlabel.text = "(" + _count + "/" + goalText + ")";
                     }
                     else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == 105)
                     {
@@ -1105,18 +1105,18 @@ public class SevenDayTagertPanel : UIScene
                     }
                     else
                     {
-                        string str = "";
+                        string goalText = "";
                         if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[0] >= aim.args2[0])
                         {
-                            str = "[00ff00]" + aim.args2[0] + "[-]";
+                            goalText = "[00ff00]" + aim.args2[0] + "[-]";
                             can = true;
                         }
                         else
                         {
-                            str = "[ff0000]" + aim.args2[0] + "[-]";
+                            goalText = "[ff0000]" + aim.args2[0] + "[-]";
                             can = false;
                         }
-                        textlabel.text = "(" + Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[0] + "/" + str + ")";
+                        textlabel.text = "(" + Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[0] + "/" + goalText + ")";
                     }
                 }
                 else if (Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_type == aim.subType3)
@@ -1168,14 +1168,14 @@ public class SevenDayTagertPanel : UIScene
                         {
                             for (int j = 0; j < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; j++)
                             {
-                                _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
+                                _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
                             }
                         }
                         else
                         {
                             for (int j = item - 1; j < Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args.Count; j++)
                             {
-                                _count += (int)Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
+                                _count += Singleton<ThirtyDaysLandingManager>.Instance.m_conditions[i].m_args[j];
                             }
 
                         }
@@ -1317,18 +1317,18 @@ public class SevenDayTagertPanel : UIScene
     /// Lays out coin rewards first and then item rewards, sharing one index so icons continue in a
     /// single row. Coin kinds are mapped to an item id first.
     /// </summary>
-    private void DisplayGift(Transform node, Cfgseven_day_aim or)
+    private void DisplayGift(Transform node, Cfgseven_day_aim aim)
     {
-        Transform list = node.Find("List");
+        Transform rewardList = node.Find("List");
         int index = 0;
-        for (int i = 0; i < or.rewardCoin.Length; i++)
+        for (int i = 0; i < aim.rewardCoin.Length; i++)
         {
-            showRewardItemList(list,Singleton<ThirtyDaysLandingManager>.Instance.getCoinItemId(or.rewardCoin[i][0]), (uint)or.rewardCoin[i][1], index);
+            showRewardItemList(rewardList,Singleton<ThirtyDaysLandingManager>.Instance.getCoinItemId(aim.rewardCoin[i][0]), (uint)aim.rewardCoin[i][1], index);
             index++;
         }
-        for (int i = 0; i < or.rewardItem.Length; i++)
+        for (int i = 0; i < aim.rewardItem.Length; i++)
         {
-            showRewardItemList(list, or.rewardItem[i][0], (uint)or.rewardItem[i][1], index);
+            showRewardItemList(rewardList, aim.rewardItem[i][0], (uint)aim.rewardItem[i][1], index);
             index++;
         }
     }

@@ -226,10 +226,10 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
+        if (null != listGrid)
         {
-            foreach (Transform item in list)
+            foreach (Transform item in listGrid)
             {
                 GameObject.Destroy(item.gameObject);
             }
@@ -239,17 +239,17 @@ public class TeamPanel : UIScene
                 GameObject prefab = Res.ResManager.Instance.SyncLoadUIAsset<GameObject>("UI/Panel/Team/friendList");
                 for (int i = 0; i < data.m_list.Count; i++)
                 {
-                    AddNearbyFriendToList(list, prefab, data.m_list[i]);
+                    AddNearbyFriendToList(listGrid, prefab, data.m_list[i]);
                 }
             }
 
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.repositionNow = true;
             }
 
-            UIScrollView view = list.parent.GetComponent<UIScrollView>();
+            UIScrollView view = listGrid.parent.GetComponent<UIScrollView>();
             if (null != view)
             {
                 view.ResetPosition();
@@ -265,10 +265,10 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/nearbyTeamPanel/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/nearbyTeamPanel/Grid");
+        if (null != listGrid)
         {
-            foreach (Transform item in list)
+            foreach (Transform item in listGrid)
             {
                 GameObject.Destroy(item.gameObject);
             }
@@ -278,17 +278,17 @@ public class TeamPanel : UIScene
                 GameObject prefab = Res.ResManager.Instance.SyncLoadUIAsset<GameObject>("UI/Panel/Team/nearbyteamList");
                 for (int i = 0; i < data.m_teamInfoList.Count; i++)
                 {
-                    AddNearbyTeamToList(list, prefab, data.m_teamInfoList[i]);
+                    AddNearbyTeamToList(listGrid, prefab, data.m_teamInfoList[i]);
                 }
             }
 
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.repositionNow = true;
             }
 
-            UIScrollView view = list.parent.GetComponent<UIScrollView>();
+            UIScrollView view = listGrid.parent.GetComponent<UIScrollView>();
             if (null != view)
             {
                 view.ResetPosition();
@@ -335,8 +335,8 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/Members/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/Members/Grid");
+        if (null != listGrid)
         {
             // Zero means the whole team changed, and it is the value the panel passes when it
             // opens. The grid is rebuilt and the leave button is rebound.
@@ -353,7 +353,7 @@ public class TeamPanel : UIScene
                     eventListener.parameter = (ulong)(data != null ? data.m_leaderID : 0);
                 }
 
-                foreach (Transform item in list)
+                foreach (Transform item in listGrid)
                 {
                     // The row is deactivated first because Destroy only takes effect at the end of
                     // the frame. Without this, the old rows would still be laid out by the
@@ -375,7 +375,7 @@ public class TeamPanel : UIScene
                             // in list order, so the leader sorts first. With members [A, L, B] and
                             // L as leader, the names are A=1, L=0, B=2.
                             int memberIdx = (bLeader) ? 0 : idx++;
-                            AddTeamMemberToList(list, prefab, data.m_members[i], data.m_leaderID, memberIdx);
+                            AddTeamMemberToList(listGrid, prefab, data.m_members[i], data.m_leaderID, memberIdx);
                         }
                     }
                 }
@@ -384,14 +384,14 @@ public class TeamPanel : UIScene
             {
                 // This path refreshes one existing row in place, and it uses data without a null
                 // check. A non-zero whoChanged therefore requires a non-null data.
-                Transform trans = list.FindChild(whoChanged.ToString());
+                Transform trans = listGrid.FindChild(whoChanged.ToString());
                 TeamManager.TeamMember member = data.GetMember(whoChanged);
                 if (null != trans && member != null)
                 {
                     SetupMember(trans.gameObject, member, data.m_leaderID);
                 }
             }
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.Reposition();
@@ -409,10 +409,10 @@ public class TeamPanel : UIScene
             return;
         }
 
-        Transform list = rootTransform.FindChild("Anchor/friendPanel/Grid");
-        if (null != list)
+        Transform listGrid = rootTransform.FindChild("Anchor/friendPanel/Grid");
+        if (null != listGrid)
         {
-            foreach (Transform item in list)
+            foreach (Transform item in listGrid)
             {
                 GameObject.Destroy(item.gameObject);
             }
@@ -424,18 +424,18 @@ public class TeamPanel : UIScene
                     // Only friends with a positive code are listed.
                     if (FriendsManager.Instance.friendListInfo.m_listInfo[i].m_base.m_code > 0)
                     {
-                        AddFriendToList(list, prefab, FriendsManager.Instance.friendListInfo.m_listInfo[i]);
+                        AddFriendToList(listGrid, prefab, FriendsManager.Instance.friendListInfo.m_listInfo[i]);
                     }
                 }
             }
 
-            UIGrid ctrl = list.GetComponent<UIGrid>();
+            UIGrid ctrl = listGrid.GetComponent<UIGrid>();
             if (null != ctrl)
             {
                 ctrl.repositionNow = true;
             }
 
-            UIScrollView view = list.parent.GetComponent<UIScrollView>();
+            UIScrollView view = listGrid.parent.GetComponent<UIScrollView>();
             if (null != view)
             {
                 view.ResetPosition();
@@ -453,7 +453,7 @@ public class TeamPanel : UIScene
 
     private void AddFriendToList( Transform parent, GameObject prefab, Friend2InfoFormal info )
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if ( info != null && null != item)
         {
             item.transform.parent = parent;
@@ -478,31 +478,31 @@ public class TeamPanel : UIScene
             }
 
             //头像
-            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
-                PlayerCareer.SetHeadIcon(simple.m_race, simple.m_sex, (int)(simple.m_career), simple.m_head, head);
+                PlayerCareer.SetHeadIcon(simple.m_race, simple.m_sex, simple.m_career, simple.m_head, head);
             }
 
             //昵称
-            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
             if (name)
             {
                 name.text = simple.m_name;
             }
 
             //级别.心魄
-            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
             if (level)
             {
                 level.text = TextManager.GetText_S(TextDef.A_11) + "." + simple.m_level;
             }
 
             //职业
-            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>() as UILabel;
+            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>();
             if (career)
             {
-                career.text = PlayerCareer.GetCareerName((int)simple.m_career);
+                career.text = PlayerCareer.GetCareerName(simple.m_career);
             }
             NewFriendChatPanel.ChatInfoTrans m_friendTrans = new NewFriendChatPanel.ChatInfoTrans(simple.m_id, item.transform);
             // Contains relies on how ChatInfoTrans defines equality. Rows destroyed by a list
@@ -520,7 +520,7 @@ public class TeamPanel : UIScene
 
     private void AddNearbyTeamToList(Transform parent, GameObject prefab, NearTeamInfo info)
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if (info != null && null != item)
         {
             item.transform.parent = parent;
@@ -536,28 +536,28 @@ public class TeamPanel : UIScene
             listener.parameter = info.m_teamID;
 
             //头像
-            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
-                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, head);
+                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, head);
             }
 
             //昵称
-            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
             if (name)
             {
                 name.text = info.m_leaderName;
             }
 
             //级别.心魄
-            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
             if (level)
             {
                 level.text = TextManager.GetText_S(TextDef.A_11) + "." + info.m_leaderLevel;
             }
 
             //队员数量
-            UILabel teamNum = item.transform.FindChild("teamNum").GetComponent<UILabel>() as UILabel;
+            UILabel teamNum = item.transform.FindChild("teamNum").GetComponent<UILabel>();
             if (teamNum)
             {
                 teamNum.text = "" + info.m_numberOfTeam;
@@ -573,7 +573,7 @@ public class TeamPanel : UIScene
 
     private void AddNearbyFriendToList(Transform parent, GameObject prefab, NotTeamMemberInfo info)
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if (info != null && null != item)
         {
             item.transform.parent = parent;
@@ -597,31 +597,31 @@ public class TeamPanel : UIScene
             }
 
             //头像
-            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+            UISprite head = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
             if (head)
             {
-                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, (int)info.m_career, info.m_head, head);
+                PlayerCareer.SetHeadIcon(info.m_race, info.m_sex, info.m_career, info.m_head, head);
             }
 
             //昵称
-            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+            UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
             if (name)
             {
                 name.text = info.m_name;
             }
 
             //级别.心魄
-            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+            UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
             if (level)
             {
                 level.text = TextManager.GetText_S(TextDef.A_11) + "." + info.m_level;
             }
 
             //职业
-            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>() as UILabel;
+            UILabel career = item.transform.FindChild("career").GetComponent<UILabel>();
             if (career)
             {
-                career.text = PlayerCareer.GetCareerName((int)info.m_career);
+                career.text = PlayerCareer.GetCareerName(info.m_career);
             }
             NewFriendChatPanel.ChatInfoTrans m_friendTrans = new NewFriendChatPanel.ChatInfoTrans(info.m_id, item.transform);
             if (!this.m_teamList.Contains(m_friendTrans))
@@ -634,7 +634,7 @@ public class TeamPanel : UIScene
 
     private GameObject AddTeamMemberToList( Transform parent, GameObject prefab, TeamManager.TeamMember info, ulong leaderID, int idx )
     {
-        GameObject item = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if (null != item)
         {
             item.transform.parent = parent;
@@ -714,21 +714,21 @@ public class TeamPanel : UIScene
             }
         }
         //昵称
-        UILabel name = item.transform.FindChild("name").GetComponent<UILabel>() as UILabel;
+        UILabel name = item.transform.FindChild("name").GetComponent<UILabel>();
         if (name)
         {
             name.text = info != null ? info.m_playerName : localPlayer.GetBaseProp<string>(RolebaseAttribute.Name);
         }
 
         //级别.心魄
-        UILabel level = item.transform.FindChild("level").GetComponent<UILabel>() as UILabel;
+        UILabel level = item.transform.FindChild("level").GetComponent<UILabel>();
         if (level)
         {
             level.text = TextManager.GetText_S(TextDef.A_11) + "." + (info != null ? info.m_level.ToString() : localPlayer.GetBaseProp<int>(RolebaseAttribute.Level).ToString());
         }
 
         //是否队长标记
-        UISprite isLeaderLable = item.transform.FindChild("team").GetComponent<UISprite>() as UISprite;
+        UISprite isLeaderLable = item.transform.FindChild("team").GetComponent<UISprite>();
         if (null != isLeaderLable)
         {
             isLeaderLable.spriteName = isLeader ? "Sign_TeamLeader" : "Sign_TeamMember";
@@ -740,7 +740,7 @@ public class TeamPanel : UIScene
         int career = info != null ? info.m_career : localPlayer.GetBaseProp<int>(RolebaseAttribute.Career);
         int head = info != null ? info.m_head : localPlayer.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
 
-        UISprite headSprite = item.transform.FindChild("background/roleHead").GetComponent<UISprite>() as UISprite;
+        UISprite headSprite = item.transform.FindChild("background/roleHead").GetComponent<UISprite>();
         if (headSprite)
         {
             PlayerCareer.SetHeadIcon(race, sex, career, head, headSprite);
@@ -749,7 +749,7 @@ public class TeamPanel : UIScene
         }
 
         //战斗力
-        UILabel forceLable = item.transform.FindChild("Force").GetComponent<UILabel>() as UILabel;
+        UILabel forceLable = item.transform.FindChild("Force").GetComponent<UILabel>();
         if (forceLable)
         {
             forceLable.text = (null == info) ? localForce.ToString() : info.m_force.ToString();
@@ -757,7 +757,7 @@ public class TeamPanel : UIScene
 
         if (info != null)
         {
-            UISprite memberSprite = item.transform.GetComponent<UISprite>() as UISprite;
+            UISprite memberSprite = item.transform.GetComponent<UISprite>();
             // A collider sized to the row sprite is added so the whole row can be clicked to open
             // the member options.
             BoxCollider collider = NGUITools.AddMissingComponent<BoxCollider>(item);
@@ -777,7 +777,7 @@ public class TeamPanel : UIScene
 
     private void OnClickMember(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener && TeamManager.Instance.m_teamInfo != null)
         {
             ulong id = Convert.ToUInt64(listener.parameter);
@@ -792,9 +792,9 @@ public class TeamPanel : UIScene
                 }
                 // Bit 0 is set only for a player who is not a friend. The other bits are fixed
                 // flags that MutualPanel interprets.
-                uint flag = (uint)((bFriend) ? 0 : 1);
-                flag |= (uint)2 | (uint)4 | (uint)8 | (uint)0x200;
-                MutualPanel mutualPanel = MutualPanel.Open(member.m_playerName, id, member.m_code, flag, go, m_optEx);
+                uint mutualFlags = (uint)((bFriend) ? 0 : 1);
+                mutualFlags |= (uint)2 | (uint)4 | (uint)8 | (uint)0x200;
+                MutualPanel mutualPanel = MutualPanel.Open(member.m_playerName, id, member.m_code, mutualFlags, go, m_optEx);
                 mutualPanel.onOption = this.OnMutualOption;
             }
         }
@@ -856,7 +856,7 @@ public class TeamPanel : UIScene
 
     private void OnInviteFriend(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             // The parameter must be a boxed ulong. Unboxing it as any other type throws.
@@ -867,7 +867,7 @@ public class TeamPanel : UIScene
 
     private void OnApplyInTeam(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             // The team id was stored as a boxed value in AddNearbyTeamToList. This unboxing cast
@@ -879,7 +879,7 @@ public class TeamPanel : UIScene
 
     private void OnGiveLeader(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             ButtonInformation button_ok = new ButtonInformation();
@@ -901,7 +901,7 @@ public class TeamPanel : UIScene
 
     private void OnRemoveMember(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             ButtonInformation button_ok = new ButtonInformation();
@@ -924,7 +924,7 @@ public class TeamPanel : UIScene
 
     private void OnLeaveTeamClick(GameObject go)
     {
-        UIEventListener listener = go.GetComponent<UIEventListener>() as UIEventListener;
+        UIEventListener listener = go.GetComponent<UIEventListener>();
         if (listener)
         {
             ButtonInformation button_ok = new ButtonInformation();
@@ -1065,16 +1065,16 @@ public class TeamPanel : UIScene
     /// </summary>
     public override void OnUpdate()
     {
-        Transform list = rootTransform.FindChild("Anchor/friendPanel/Grid");
-        for (int i = 0; i < list.childCount; i++)
+        Transform listGrid = rootTransform.FindChild("Anchor/friendPanel/Grid");
+        for (int i = 0; i < listGrid.childCount; i++)
         {
-            SetState(list.GetChild(i));
+            SetState(listGrid.GetChild(i));
         }
 
-        list = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
-        for (int i = 0; i < list.childCount; i++)
+        listGrid = rootTransform.FindChild("Anchor/nearbyplayerPanel/Grid");
+        for (int i = 0; i < listGrid.childCount; i++)
         {
-            SetState(list.GetChild(i));
+            SetState(listGrid.GetChild(i));
         }
     }
 }

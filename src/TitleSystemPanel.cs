@@ -12,26 +12,26 @@ public class TitleSystemPanel : MonoBehaviour
 {
     private void Awake()
     {
-        Transform transform = base.transform.FindChild("Word/List/Grid");
-        this.m_wordGrid = ((transform == null) ? null : transform.GetComponent<UIGrid>());
-        transform = base.transform.FindChild("Effect/List/Grid");
-        this.m_effectGrid = ((transform == null) ? null : transform.GetComponent<UIGrid>());
-        transform = base.transform.FindChild("Title/Val");
-        this.m_titleView = ((transform == null) ? null : transform.GetComponent<UILabel>());
-        transform = base.transform.FindChild("Slot");
-        if (transform)
+        Transform node = base.transform.FindChild("Word/List/Grid");
+        this.m_wordGrid = ((node == null) ? null : node.GetComponent<UIGrid>());
+        node = base.transform.FindChild("Effect/List/Grid");
+        this.m_effectGrid = ((node == null) ? null : node.GetComponent<UIGrid>());
+        node = base.transform.FindChild("Title/Val");
+        this.m_titleView = ((node == null) ? null : node.GetComponent<UILabel>());
+        node = base.transform.FindChild("Slot");
+        if (node)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
             {
-                Transform transform2 = transform.FindChild("Slot" + (i + 1));
-                if (transform2)
+                Transform slot = node.FindChild("Slot" + (i + 1));
+                if (slot)
                 {
-                    UIEventListener uieventListener = UIEventListener.Get(transform2.gameObject);
-                    uieventListener.parameter = i + 1;
-                    uieventListener.onClick = new UIEventListener.VoidDelegate(this.OnClickSlot);
+                    UIEventListener listener = UIEventListener.Get(slot.gameObject);
+                    listener.parameter = i + 1;
+                    listener.onClick = new UIEventListener.VoidDelegate(this.OnClickSlot);
                 }
-                Transform transform3 = (transform2 == null) ? null : transform2.FindChild("Val");
-                this.m_titleLabel[i] = ((transform3 == null) ? null : transform3.GetComponent<UILabel>());
+                Transform slotVal = (slot == null) ? null : slot.FindChild("Val");
+                this.m_titleLabel[i] = ((slotVal == null) ? null : slotVal.GetComponent<UILabel>());
             }
         }
         if (TitleSystemPanel.s_info == null)
@@ -93,36 +93,36 @@ public class TitleSystemPanel : MonoBehaviour
     private void OnStateChanged(int id, int state)
     {
         Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(id);
-        if (cfgtitlesystem != null && cfgtitlesystem.type1 == 1 && this.m_wordGrid != null)
+        if (cfgtitlesystem != null && cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word && this.m_wordGrid != null)
         {
-            Transform transform = this.m_wordGrid.transform;
-            Transform transform2 = transform.FindChild(cfgtitlesystem.id.ToString());
-            Transform transform3;
-            if (state > 0 && state <= 3 && this.m_titleLabel[state - 1] != null)
+            Transform gridTransform = this.m_wordGrid.transform;
+            Transform wordCell = gridTransform.FindChild(cfgtitlesystem.id.ToString());
+            Transform slotTransform;
+            if (state > 0 && state <= TitleSystemPanel.KMaxSlot && this.m_titleLabel[state - 1] != null)
             {
-                transform3 = this.m_titleLabel[state - 1].transform;
+                slotTransform = this.m_titleLabel[state - 1].transform;
             }
             else
             {
-                transform3 = null;
+                slotTransform = null;
             }
             // A title that is already flying toward a slot is not started again. Labels are
             // matched by their title text.
-            UILabel uilabel = this.m_flyLabel.Find((UILabel o) => o.text == cfgtitlesystem.title);
-            if (transform2 != null && transform3 != null && uilabel == null)
+            UILabel flyingLabel = this.m_flyLabel.Find((UILabel o) => o.text == cfgtitlesystem.title);
+            if (wordCell != null && slotTransform != null && flyingLabel == null)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(transform2.FindChild("Val").gameObject) as GameObject;
-                gameObject.transform.parent = base.transform;
-                gameObject.transform.localRotation = Quaternion.identity;
-                gameObject.transform.localScale = Vector3.one;
-                gameObject.transform.position = transform2.position;
-                UILabel word = NGUITools.AddMissingComponent<UILabel>(gameObject);
+                GameObject flyObject = UnityEngine.Object.Instantiate(wordCell.FindChild("Val").gameObject);
+                flyObject.transform.parent = base.transform;
+                flyObject.transform.localRotation = Quaternion.identity;
+                flyObject.transform.localScale = Vector3.one;
+                flyObject.transform.position = wordCell.position;
+                UILabel word = NGUITools.AddMissingComponent<UILabel>(flyObject);
                 word.text = cfgtitlesystem.title;
                 this.m_flyLabel.Add(word);
                 // The tween duration grows with distance at 0.5 seconds per world unit, so a gap
                 // of 2 units takes 1 second.
-                float num = Vector3.Distance(transform2.position, transform3.position);
-                TweenPosition tweenPosition = TweenPosition.Begin(gameObject, 0.5f * num, transform3.position, true);
+                float distance = Vector3.Distance(wordCell.position, slotTransform.position);
+                TweenPosition tweenPosition = TweenPosition.Begin(flyObject, 0.5f * distance, slotTransform.position, true);
                 // SetupEquiped is deferred until the label lands, so the slot text updates when
                 // the animation ends rather than when it starts. The early return below skips the
                 // immediate refresh.
@@ -132,9 +132,9 @@ public class TitleSystemPanel : MonoBehaviour
                     {
                         this.SetupEquiped();
                     }
-                    if (gameObject != null)
+                    if (flyObject != null)
                     {
-                        UnityEngine.Object.DestroyImmediate(gameObject);
+                        UnityEngine.Object.DestroyImmediate(flyObject);
                     }
                     this.m_flyLabel.Remove(word);
                 }));
@@ -189,26 +189,26 @@ public class TitleSystemPanel : MonoBehaviour
         // m_titleLabel entries may be null when a slot object is missing from the prefab. This
         // loop checks for that, but the next loop writes to the label of an empty slot without a
         // null check.
-        for (int num = 0; num < this.m_slotSetting.Length; num++)
+        for (int slot = 0; slot < this.m_slotSetting.Length; slot++)
         {
-            if (this.m_titleLabel[num] != null)
+            if (this.m_titleLabel[slot] != null)
             {
-                if (this.m_slotSetting[num] == 0)
+                if (this.m_slotSetting[slot] == 0)
                 {
-                    this.m_titleLabel[num].text = TextManager.GetText_S(TextDef.title_empty);
+                    this.m_titleLabel[slot].text = TextManager.GetText_S(TextDef.title_empty);
                 }
                 else
                 {
-                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(this.m_slotSetting[num]);
+                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(this.m_slotSetting[slot]);
                     if (cfgtitlesystem != null)
                     {
-                        this.m_titleLabel[num].text = cfgtitlesystem.title;
+                        this.m_titleLabel[slot].text = cfgtitlesystem.title;
                     }
                 }
             }
         }
-        string text = string.Empty;
-        for (int i = 0; i < 3; i++)
+        string titleText = string.Empty;
+        for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
         {
             if (this.m_slotSetting[i] == 0)
             {
@@ -216,7 +216,7 @@ public class TitleSystemPanel : MonoBehaviour
             }
             else if (this.m_titleLabel[i] != null)
             {
-                text += this.m_titleLabel[i].text;
+                titleText += this.m_titleLabel[i].text;
             }
         }
         if (this.m_titleView)
@@ -227,17 +227,17 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 this.m_titleView.transform.parent.GetChild(j).gameObject.SetActive(false);
             }
-            this.m_titleView.text = text;
+            this.m_titleView.text = titleText;
             this.m_titleView.color = Color.white;
             this.m_titleView.transform.gameObject.SetActive(true);
             for (int k = 0; k < this.m_effectSetting.Length; k++)
             {
-                Cfgtitlesystem cfgtitlesystem2 = Cfgtitlesystem.Get(this.m_effectSetting[k]);
-                if (cfgtitlesystem2 != null)
+                Cfgtitlesystem effectCfg = Cfgtitlesystem.Get(this.m_effectSetting[k]);
+                if (effectCfg != null)
                 {
                     // The effect area is the label size plus 20 in width and 10 in height.
                     // SetupEffect uses that width to place left and right edge sprites.
-                    TitleSystemPanel.SetupEffect(cfgtitlesystem2, this.m_titleView.transform.parent.gameObject, text, 5, this.m_titleView.width + 20, this.m_titleView.height + 10, Color.white);
+                    TitleSystemPanel.SetupEffect(effectCfg, this.m_titleView.transform.parent.gameObject, titleText, 5, this.m_titleView.width + 20, this.m_titleView.height + 10, Color.white);
                 }
             }
         }
@@ -248,33 +248,33 @@ public class TitleSystemPanel : MonoBehaviour
         // Titles are split by whether the player owns them (the dictionary key). The first
         // dictionary holds words (type1 1) and the second holds effects (type1 2). Limited titles
         // (type1 3) appear in neither grid.
-        Dictionary<bool, List<Cfgtitlesystem>> dictionary = new Dictionary<bool, List<Cfgtitlesystem>>();
-        Dictionary<bool, List<Cfgtitlesystem>> dictionary2 = new Dictionary<bool, List<Cfgtitlesystem>>();
-        dictionary[true] = new List<Cfgtitlesystem>();
-        dictionary[false] = new List<Cfgtitlesystem>();
-        dictionary2[true] = new List<Cfgtitlesystem>();
-        dictionary2[false] = new List<Cfgtitlesystem>();
+        Dictionary<bool, List<Cfgtitlesystem>> wordTitles = new Dictionary<bool, List<Cfgtitlesystem>>();
+        Dictionary<bool, List<Cfgtitlesystem>> effectTitles = new Dictionary<bool, List<Cfgtitlesystem>>();
+        wordTitles[true] = new List<Cfgtitlesystem>();
+        wordTitles[false] = new List<Cfgtitlesystem>();
+        effectTitles[true] = new List<Cfgtitlesystem>();
+        effectTitles[false] = new List<Cfgtitlesystem>();
         Cfgtitlesystem[] all = Cfgtitlesystem.GetAll();
         for (int i = 0; i < all.Length; i++)
         {
             Cfgtitlesystem title = all[i];
             bool key = TitleSystemPanel.s_info.m_titleInfoList.Exists((TitleInfo info) => info.m_titleID == title.id);
-            if (title.type1 == 1)
+            if (title.type1 == (int)TitleSystemPanel.TType.Word)
             {
-                dictionary[key].Add(title);
+                wordTitles[key].Add(title);
             }
-            else if (title.type1 == 2)
+            else if (title.type1 == (int)TitleSystemPanel.TType.Effect)
             {
-                dictionary2[key].Add(title);
+                effectTitles[key].Add(title);
             }
         }
         if (type == TitleSystemPanel.TType.Word || type == TitleSystemPanel.TType.End)
         {
-            this.SetupList(dictionary, this.m_wordGrid);
+            this.SetupList(wordTitles, this.m_wordGrid);
         }
         if (type == TitleSystemPanel.TType.Effect || type == TitleSystemPanel.TType.End)
         {
-            this.SetupList(dictionary2, this.m_effectGrid);
+            this.SetupList(effectTitles, this.m_effectGrid);
         }
     }
 
@@ -286,23 +286,23 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 int i = 0;
                 float offy = 0f;
-                Transform transform = grid.transform;
+                Transform gridTransform = grid.transform;
                 // The grid's first child serves as the prefab for extra cells, so the grid needs
                 // at least one child in the scene.
-                Transform transform2 = (transform == null) ? null : transform.GetChild(0);
-                UIScrollView uiscrollView = (transform == null) ? null : transform.parent.GetComponent<UIScrollView>();
-                UIPanel uipanel = (transform == null) ? null : transform.parent.GetComponent<UIPanel>();
-                Vector2 vector = new Vector2((float)grid.cellWidth, (float)grid.cellHeight);
+                Transform cellPrefab = (gridTransform == null) ? null : gridTransform.GetChild(0);
+                UIScrollView scrollView = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIScrollView>();
+                UIPanel clipPanel = (gridTransform == null) ? null : gridTransform.parent.GetComponent<UIPanel>();
+                Vector2 cellSize = new Vector2(grid.cellWidth, grid.cellHeight);
                 // The cell layout is anchored to the top edge of the scroll panel's clip region,
                 // so the first row starts half a clip height above the centre.
-                Vector2 zero = (uiscrollView == null) ? Vector2.zero : new Vector2(uipanel.finalClipRegion.z, uipanel.finalClipRegion.w);
+                Vector2 scrollSize = (scrollView == null) ? Vector2.zero : new Vector2(clipPanel.finalClipRegion.z, clipPanel.finalClipRegion.w);
                 // The enumeration order of a Dictionary<bool, ...> is not guaranteed. In practice
                 // the order of the key insertions above, true then false, puts owned titles ahead
                 // of locked ones. The shared index i keeps both groups on one continuous grid.
-                foreach (KeyValuePair<bool, List<Cfgtitlesystem>> keyValuePair in titles)
+                foreach (KeyValuePair<bool, List<Cfgtitlesystem>> titleGroup in titles)
                 {
-                    keyValuePair.Value.Sort(new Comparison<Cfgtitlesystem>(this.CompareRank));
-                    this.SetupTitle(transform, transform2.gameObject, ref i, keyValuePair.Value, keyValuePair.Key, offy, ref zero, ref vector, grid.maxPerLine);
+                    titleGroup.Value.Sort(new Comparison<Cfgtitlesystem>(this.CompareRank));
+                    this.SetupTitle(gridTransform, cellPrefab.gameObject, ref i, titleGroup.Value, titleGroup.Key, offy, ref scrollSize, ref cellSize, grid.maxPerLine);
                 }
                 grid.Reposition();
             }
@@ -315,141 +315,141 @@ public class TitleSystemPanel : MonoBehaviour
         {
             for (int j = 0; j < titles.Count; j++)
             {
-                int num = i;
-                i = num + 1;
-                this.SetupGrid(parent, prefab, num, titles[j], isGeted, offy, ref scrollSize, ref gridSize, maxPerLine);
+                int cellIndex = i;
+                i = cellIndex + 1;
+                this.SetupGrid(parent, prefab, cellIndex, titles[j], isGeted, offy, ref scrollSize, ref gridSize, maxPerLine);
             }
         }
     }
 
     private void SetupGrid(Transform parent, GameObject prefab, int i, Cfgtitlesystem title, bool isGeted, float offy, ref Vector2 scrollSize, ref Vector2 gridSize, int maxPerline)
     {
-        GameObject gameObject = null;
+        GameObject cell = null;
         // Existing children are reused by index. Children past the current title count are never
         // hidden, so stale cells can remain if the title count goes down.
         if (i < parent.childCount)
         {
-            gameObject = parent.GetChild(i).gameObject;
+            cell = parent.GetChild(i).gameObject;
         }
         else
         {
-            gameObject = NGUITools.AddChild(parent.gameObject, prefab);
+            cell = NGUITools.AddChild(parent.gameObject, prefab);
         }
-        gameObject.SetActive(true);
-        gameObject.name = title.id.ToString();
+        cell.SetActive(true);
+        cell.name = title.id.ToString();
         if (maxPerline > 1)
         {
             // Columns are centred on x = 0. With maxPerLine 3 and cell width 100, columns land at
             // -100, 0 and 100. Rows step down one cell height from the top of the clip region.
-            gameObject.transform.localPosition = new Vector3(((float)(i % maxPerline) - (float)maxPerline / 2f + 0.5f) * gridSize.x, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
+            cell.transform.localPosition = new Vector3(((float)(i % maxPerline) - (float)maxPerline / 2f + 0.5f) * gridSize.x, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
         }
         else
         {
             // Here maxPerline is 1 or less. A value of 0 would cause a divide by zero in -i /
             // maxPerline.
-            gameObject.transform.localPosition = new Vector3(0f, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
+            cell.transform.localPosition = new Vector3(0f, scrollSize.y / 2f + ((float)(-i / maxPerline) - 0.5f) * gridSize.y - offy, 0f);
         }
-        NGUITools.AddMissingComponent<UIDragScrollView>(gameObject);
-        NGUITools.AddMissingComponent<BoxCollider>(gameObject).size = gridSize;
-        Title title2 = NGUITools.AddMissingComponent<Title>(gameObject);
-        title2.Setup(title, isGeted);
-        UIEventListener uieventListener = NGUITools.AddMissingComponent<UIEventListener>(gameObject);
-        uieventListener.onClick = new UIEventListener.VoidDelegate(this.OnClickTitle);
-        uieventListener.parameter = title;
+        NGUITools.AddMissingComponent<UIDragScrollView>(cell);
+        NGUITools.AddMissingComponent<BoxCollider>(cell).size = gridSize;
+        Title titleCell = NGUITools.AddMissingComponent<Title>(cell);
+        titleCell.Setup(title, isGeted);
+        UIEventListener listener = NGUITools.AddMissingComponent<UIEventListener>(cell);
+        listener.onClick = new UIEventListener.VoidDelegate(this.OnClickTitle);
+        listener.parameter = title;
     }
 
     private void SetupDetail(Cfgtitlesystem title, bool isGeted)
     {
         if (title != null)
         {
-            Transform transform = base.transform.FindChild("ItemDetail/Name");
-            UILabel uilabel = (transform == null) ? null : transform.GetComponent<UILabel>();
-            if (uilabel)
+            Transform detailNode = base.transform.FindChild("ItemDetail/Name");
+            UILabel detailLabel = (detailNode == null) ? null : detailNode.GetComponent<UILabel>();
+            if (detailLabel)
             {
                 // A hidden title that the player does not own shows as "????". Its source
                 // description is still shown.
-                uilabel.text = ((isGeted || title.hide == 0) ? title.title : "????");
+                detailLabel.text = ((isGeted || title.hide == 0) ? title.title : "????");
             }
-            transform = base.transform.FindChild("ItemDetail/From");
-            uilabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
-            if (uilabel)
+            detailNode = base.transform.FindChild("ItemDetail/From");
+            detailLabel = ((detailNode == null) ? null : detailNode.GetComponent<UILabel>());
+            if (detailLabel)
             {
-                uilabel.text = title.describe;
+                detailLabel.text = title.describe;
             }
-            transform = base.transform.FindChild("ItemDetail/Time");
-            uilabel = ((transform == null) ? null : transform.GetComponent<UILabel>());
-            if (uilabel)
+            detailNode = base.transform.FindChild("ItemDetail/Time");
+            detailLabel = ((detailNode == null) ? null : detailNode.GetComponent<UILabel>());
+            if (detailLabel)
             {
                 // A time of zero or less means the title never expires. Any other value is shown
                 // as a number of hours.
                 if (title.time <= 0)
                 {
-                    uilabel.text = TextManager.GetText_S(TextDef.title_time_no_limit);
+                    detailLabel.text = TextManager.GetText_S(TextDef.title_time_no_limit);
                     return;
                 }
-                uilabel.text = title.time + TextManager.GetText_S(TextDef.hour);
+                detailLabel.text = title.time + TextManager.GetText_S(TextDef.hour);
             }
         }
     }
 
     private void OnClickTitle(GameObject go)
     {
-        UIEventListener component = go.GetComponent<UIEventListener>();
-        Title component2 = go.GetComponent<Title>();
-        Cfgtitlesystem cfgtitlesystem = (component == null) ? null : ((Cfgtitlesystem)component.parameter);
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        Title clickedTitle = go.GetComponent<Title>();
+        Cfgtitlesystem cfgtitlesystem = (listener == null) ? null : ((Cfgtitlesystem)listener.parameter);
         if (cfgtitlesystem != null)
         {
-            this.OnSelectTitle(cfgtitlesystem, component2.enable);
+            this.OnSelectTitle(cfgtitlesystem, clickedTitle.enable);
             // The grid to update is picked from the clicked title's type, and every Title in it is
             // told which one is now selected.
-            Transform transform = (cfgtitlesystem.type1 == 1) ? this.m_wordGrid.transform : this.m_effectGrid.transform;
-            for (int i = 0; i < transform.childCount; i++)
+            Transform gridTransform = (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word) ? this.m_wordGrid.transform : this.m_effectGrid.transform;
+            for (int i = 0; i < gridTransform.childCount; i++)
             {
-                Title component3 = transform.GetChild(i).GetComponent<Title>();
-                if (component3)
+                Title cellTitle = gridTransform.GetChild(i).GetComponent<Title>();
+                if (cellTitle)
                 {
-                    component3.Select(component2);
+                    cellTitle.Select(clickedTitle);
                 }
             }
-            if (component2.enable)
+            if (clickedTitle.enable)
             {
                 Scene activeScene = WorldState.activeScene;
                 LocalPlayer localPlayer = (activeScene == null) ? null : activeScene.GetLocalPlayer();
-                int num = 0;
-                int num2 = this.m_selectSlot;
+                int equipedSlot = 0;
+                int slotAttr = this.m_selectSlot;
                 for (int j = 0; j < this.m_slotSetting.Length; j++)
                 {
                     if (this.m_slotSetting[j] == cfgtitlesystem.id)
                     {
-                        num = j + 1;
+                        equipedSlot = j + 1;
                     }
                 }
                 switch (cfgtitlesystem.type1)
                 {
-                    case 1:
+                    case (int)TitleSystemPanel.TType.Word:
                         // When no slot is selected, the title goes into the first empty slot. If
-                        // all three are full, num2 stays 0 and the "select a slot" prompt is
+                        // all three are full, slotAttr stays 0 and the "select a slot" prompt is
                         // shown.
-                        if (num2 == 0)
+                        if (slotAttr == 0)
                         {
                             for (int k = 0; k < this.m_slotSetting.Length; k++)
                             {
                                 if (this.m_slotSetting[k] == 0)
                                 {
-                                    num2 = k + 1;
+                                    slotAttr = k + 1;
                                     break;
                                 }
                             }
                         }
-                        if (num2 > 0)
+                        if (slotAttr > 0)
                         {
                             // Turns the 1-based slot number into its attribute value, with slot 1
                             // becoming 9 (TitleSlot1). The hard-coded 12 and 13 below rely on the
                             // colour and edge slots being the attributes that follow.
-                            num2 += 8;
+                            slotAttr += 8;
                         }
                         break;
-                    case 2:
+                    case (int)TitleSystemPanel.TType.Effect:
                         // type2 indexes m_effectSetting, which has 4 entries, so only subtypes 1
                         // to 3 are accepted. Index 0 is never used.
                         if (0 < cfgtitlesystem.type2 && cfgtitlesystem.type2 < 4)
@@ -457,18 +457,18 @@ public class TitleSystemPanel : MonoBehaviour
                             switch ((TitleSystemPanel.TSubType)cfgtitlesystem.type2)
                             {
                                 case TitleSystemPanel.TSubType.Color:
-                                    num2 = 12;
+                                    slotAttr = 12;
                                     break;
                                 case TitleSystemPanel.TSubType.Edge:
-                                    num2 = 13;
+                                    slotAttr = 13;
                                     break;
                                 case TitleSystemPanel.TSubType.Effect:
-                                    num2 = 0;
+                                    slotAttr = 0;
                                     break;
                             }
                             // Clicking the effect that is already applied for this subtype removes
-                            // it. The attribute is cleared and num2 is set to 0 so the write
-                            // further down is skipped. TSubType.Effect gives num2 0, so toggling
+                            // it. The attribute is cleared and slotAttr is set to 0 so the write
+                            // further down is skipped. TSubType.Effect gives slotAttr 0, so toggling
                             // it only changes the local array and no attribute.
                             if (this.m_effectSetting[cfgtitlesystem.type2] != cfgtitlesystem.id)
                             {
@@ -477,37 +477,37 @@ public class TitleSystemPanel : MonoBehaviour
                             else
                             {
                                 this.m_effectSetting[cfgtitlesystem.type2] = 0;
-                                localPlayer.props.SetBaseProp((RolebaseAttribute)num2, 0);
-                                num2 = 0;
+                                localPlayer.props.SetBaseProp((RolebaseAttribute)slotAttr, 0);
+                                slotAttr = 0;
                             }
                         }
                         break;
                 }
                 // With no slot selected, clicking a title that is already equipped only shows a
                 // prompt and changes nothing. To move a title, a slot has to be picked first.
-                if (num > 0 && this.m_selectSlot == 0)
+                if (equipedSlot > 0 && this.m_selectSlot == 0)
                 {
                     Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.title_equiped), null, null, 0, MsgPriority.Low, true, true);
                     return;
                 }
 
-                if (num > 0 && this.m_selectSlot != num && localPlayer != null)
+                if (equipedSlot > 0 && this.m_selectSlot != equipedSlot && localPlayer != null)
                 {
                     // Slot numbers are 1-based and TitleSlot1 is assumed to equal 9, so slot 2
                     // maps to attribute 10. This clears the slot that already holds the title
                     // before the title is written to the chosen slot, which keeps one title from
                     // sitting in two slots.
-                    localPlayer.props.SetBaseProp((RolebaseAttribute)(num - 1 + 9), 0);
+                    localPlayer.props.SetBaseProp((RolebaseAttribute)(equipedSlot - 1 + 9), 0);
                 }
-                if (num2 > 0)
+                if (slotAttr > 0)
                 {
                     if (localPlayer != null)
                     {
-                        localPlayer.props.SetBaseProp((RolebaseAttribute)num2, cfgtitlesystem.id);
+                        localPlayer.props.SetBaseProp((RolebaseAttribute)slotAttr, cfgtitlesystem.id);
                         return;
                     }
                 }
-                else if (cfgtitlesystem.type1 == 1)
+                else if (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word)
                 {
                     Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.title_select_slot), null, null, 0, MsgPriority.Low, true, true);
                     return;
@@ -515,7 +515,7 @@ public class TitleSystemPanel : MonoBehaviour
             }
             else
             {
-                string content = (cfgtitlesystem.type1 == 1) ? TextManager.GetText_S(TextDef.title_tips_ungeted_word) : TextManager.GetText_S(TextDef.title_tips_ungeted_effect);
+                string content = (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word) ? TextManager.GetText_S(TextDef.title_tips_ungeted_word) : TextManager.GetText_S(TextDef.title_tips_ungeted_effect);
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, content, null, null, 0, MsgPriority.Low, true, true);
             }
         }
@@ -529,15 +529,15 @@ public class TitleSystemPanel : MonoBehaviour
 
     private void OnClickSlot(GameObject go)
     {
-        UIEventListener component = go.GetComponent<UIEventListener>();
-        if (component)
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        if (listener)
         {
-            int num = (int)component.parameter;
+            int slot = (int)listener.parameter;
             // Clicking the slot that is already selected deselects it. If it holds a title, that
             // title is unequipped as well, using the same base-9 attribute mapping.
-            if (this.m_selectSlot == num)
+            if (this.m_selectSlot == slot)
             {
-                if (this.m_selectSlot > 0 && this.m_selectSlot <= 3 && this.m_slotSetting[this.m_selectSlot - 1] > 0)
+                if (this.m_selectSlot > 0 && this.m_selectSlot <= TitleSystemPanel.KMaxSlot && this.m_slotSetting[this.m_selectSlot - 1] > 0)
                 {
                     Scene activeScene = WorldState.activeScene;
                     LocalPlayer localPlayer = (activeScene == null) ? null : activeScene.GetLocalPlayer();
@@ -550,14 +550,14 @@ public class TitleSystemPanel : MonoBehaviour
             }
             else
             {
-                this.m_selectSlot = num;
+                this.m_selectSlot = slot;
             }
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
             {
-                Transform transform = (this.m_titleLabel[i] == null) ? null : this.m_titleLabel[i].transform.parent.FindChild("Sel");
-                if (transform)
+                Transform selMark = (this.m_titleLabel[i] == null) ? null : this.m_titleLabel[i].transform.parent.FindChild("Sel");
+                if (selMark)
                 {
-                    transform.gameObject.SetActive(i == this.m_selectSlot - 1);
+                    selMark.gameObject.SetActive(i == this.m_selectSlot - 1);
                 }
             }
         }
@@ -579,7 +579,7 @@ public class TitleSystemPanel : MonoBehaviour
             // replaces an earlier one. Other titles are appended to the owned list with no
             // duplicate check, so receiving the list twice without ClearTitleData adds every entry
             // again.
-            TitleSystemPanel.TType ttype = TitleSystemPanel.TType.Limite;
+            TitleSystemPanel.TType limiteType = TitleSystemPanel.TType.Limite;
             int i = 0;
             int count = info.m_titleInfoList.Count;
             while (i < count)
@@ -587,12 +587,12 @@ public class TitleSystemPanel : MonoBehaviour
                 TitleInfo titleInfo = info.m_titleInfoList[i];
                 if (titleInfo != null)
                 {
-                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get((int)titleInfo.m_titleID);
+                    Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(titleInfo.m_titleID);
                     if (cfgtitlesystem != null)
                     {
-                        if (cfgtitlesystem.type1 == (int)ttype)
+                        if (cfgtitlesystem.type1 == (int)limiteType)
                         {
-                            TitleSystemPanel.s_limiyeInfo[(int)titleInfo.m_titleID] = titleInfo;
+                            TitleSystemPanel.s_limiyeInfo[titleInfo.m_titleID] = titleInfo;
                         }
                         else
                         {
@@ -627,45 +627,45 @@ public class TitleSystemPanel : MonoBehaviour
             {
                 TitleSystemPanel.s_info.m_titleInfoList = new List<TitleInfo>();
             }
-            Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get((int)info.m_titleID);
+            Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(info.m_titleID);
             if (cfgtitlesystem != null)
             {
                 TitleInfo titleInfo = new TitleInfo();
                 titleInfo.m_titleID = info.m_titleID;
                 titleInfo.m_endTime = info.m_endTime;
-                string str = string.Empty;
+                string prompt = string.Empty;
                 // Limited titles notify TitleLimitePanel and do not trigger a grid rebuild. The
                 // prompt reuses the effect text for them.
-                if (cfgtitlesystem.type1 == 3)
+                if (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Limite)
                 {
-                    str = TextManager.GetText_S(TextDef.title_get_effect);
-                    TitleSystemPanel.s_limiyeInfo[(int)info.m_titleID] = titleInfo;
+                    prompt = TextManager.GetText_S(TextDef.title_get_effect);
+                    TitleSystemPanel.s_limiyeInfo[info.m_titleID] = titleInfo;
                     TitleLimitePanel.ChangeLimiteTitle(info.m_titleID, titleInfo);
                 }
                 else
                 {
-                    if (cfgtitlesystem.type1 == 1)
+                    if (cfgtitlesystem.type1 == (int)TitleSystemPanel.TType.Word)
                     {
-                        str = TextManager.GetText_S(TextDef.title_get_word);
+                        prompt = TextManager.GetText_S(TextDef.title_get_word);
                     }
                     else
                     {
-                        str = TextManager.GetText_S(TextDef.title_get_effect);
+                        prompt = TextManager.GetText_S(TextDef.title_get_effect);
                     }
                     // A title gained a second time is not added again, but the prompt is still
                     // shown.
-                    TitleInfo titleInfo2 = TitleSystemPanel.s_info.m_titleInfoList.Find((TitleInfo o) => o.m_titleID == info.m_titleID);
-                    if (titleInfo2 == null)
+                    TitleInfo ownedInfo = TitleSystemPanel.s_info.m_titleInfoList.Find((TitleInfo o) => o.m_titleID == info.m_titleID);
+                    if (ownedInfo == null)
                     {
                         TitleSystemPanel.s_info.m_titleInfoList.Add(titleInfo);
                     }
                     if (TitleSystemPanel._OnGetTitle != null)
                     {
-                        TitleSystemPanel._OnGetTitle((int)info.m_titleID, 0);
+                        TitleSystemPanel._OnGetTitle(info.m_titleID, 0);
                     }
                 }
-                str = str + ": " + cfgtitlesystem.title;
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, 0, MsgPriority.Low, true, true);
+                prompt = prompt + ": " + cfgtitlesystem.title;
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true, true);
             }
             return;
         }
@@ -677,9 +677,9 @@ public class TitleSystemPanel : MonoBehaviour
         {
             TitleInfo titleInfo = null;
             // Only limited titles are removed here. Ids from the owned list are left untouched.
-            if (TitleSystemPanel.s_limiyeInfo.TryGetValue((int)info.m_titleID, out titleInfo))
+            if (TitleSystemPanel.s_limiyeInfo.TryGetValue(info.m_titleID, out titleInfo))
             {
-                TitleSystemPanel.s_limiyeInfo.Remove((int)info.m_titleID);
+                TitleSystemPanel.s_limiyeInfo.Remove(info.m_titleID);
                 TitleLimitePanel.ChangeLimiteTitle(info.m_titleID, null);
             }
             return;
@@ -694,7 +694,7 @@ public class TitleSystemPanel : MonoBehaviour
     public static string GetTitle(out List<Cfgtitlesystem> effects)
     {
         effects = new List<Cfgtitlesystem>();
-        string[] array = new string[3];
+        string[] slotTitles = new string[TitleSystemPanel.KMaxSlot];
         Scene activeScene = WorldState.activeScene;
         LocalPlayer localPlayer = (activeScene == null) ? null : activeScene.GetLocalPlayer();
         if (localPlayer != null)
@@ -702,17 +702,17 @@ public class TitleSystemPanel : MonoBehaviour
             Cfgtitlesystem cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleSlot1));
             if (cfgtitlesystem != null)
             {
-                array[0] = cfgtitlesystem.title;
+                slotTitles[0] = cfgtitlesystem.title;
             }
             cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleSlot2));
             if (cfgtitlesystem != null)
             {
-                array[1] = cfgtitlesystem.title;
+                slotTitles[1] = cfgtitlesystem.title;
             }
             cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleSlot3));
             if (cfgtitlesystem != null)
             {
-                array[2] = cfgtitlesystem.title;
+                slotTitles[2] = cfgtitlesystem.title;
             }
             cfgtitlesystem = Cfgtitlesystem.Get(localPlayer.props.GetBaseProp<int>(RolebaseAttribute.TitleColorSlot));
             if (cfgtitlesystem != null)
@@ -725,12 +725,12 @@ public class TitleSystemPanel : MonoBehaviour
                 effects.Add(cfgtitlesystem);
             }
         }
-        string text = string.Empty;
-        for (int i = 0; i < 3; i++)
+        string joined = string.Empty;
+        for (int i = 0; i < TitleSystemPanel.KMaxSlot; i++)
         {
-            text += array[i];
+            joined += slotTitles[i];
         }
-        return text;
+        return joined;
     }
 
     public static void ClearTitleData()
@@ -755,62 +755,62 @@ public class TitleSystemPanel : MonoBehaviour
         {
             return;
         }
-        TitleSystemPanel.TSubType ttype = (TitleSystemPanel.TSubType)effect.type2;
-        if (ttype != TitleSystemPanel.TSubType.Color)
+        TitleSystemPanel.TSubType subType = (TitleSystemPanel.TSubType)effect.type2;
+        if (subType != TitleSystemPanel.TSubType.Color)
         {
-            if (ttype != TitleSystemPanel.TSubType.Edge)
+            if (subType != TitleSystemPanel.TSubType.Edge)
             {
-                if (ttype == TitleSystemPanel.TSubType.Effect)
+                if (subType == TitleSystemPanel.TSubType.Effect)
                 {
-                    Transform transform = go.transform.FindChild("effect");
-                    if (transform == null)
+                    Transform effectNode = go.transform.FindChild("effect");
+                    if (effectNode == null)
                     {
-                        GameObject gameObject = NGUITools.AddChild(go);
-                        gameObject.name = "effect";
-                        transform = gameObject.transform;
+                        GameObject effectObject = NGUITools.AddChild(go);
+                        effectObject.name = "effect";
+                        effectNode = effectObject.transform;
                     }
-                    transform.gameObject.SetActive(true);
-                    while (0 < transform.childCount)
+                    effectNode.gameObject.SetActive(true);
+                    while (0 < effectNode.childCount)
                     {
-                        UnityEngine.Object.DestroyImmediate(transform.GetChild(0).gameObject);
+                        UnityEngine.Object.DestroyImmediate(effectNode.GetChild(0).gameObject);
                     }
                     // The previous effect's children are destroyed first so that only one loaded
                     // effect stays under the "effect" node.
-                    UnityEngine.Object @object = ResManager.Instance.LoadAsset(effect.param, null, 0);
-                    if (@object != null)
+                    UnityEngine.Object effectAsset = ResManager.Instance.LoadAsset(effect.param, null, 0);
+                    if (effectAsset != null)
                     {
-                        NGUITools.AddChild(transform.gameObject, UnityEngine.Object.Instantiate(@object) as GameObject);
+                        NGUITools.AddChild(effectNode.gameObject, UnityEngine.Object.Instantiate(effectAsset) as GameObject);
                         return;
                     }
                 }
             }
             else
             {
-                string text2 = effect.param;
+                string spriteName = effect.param;
                 // Only the part after the first backslash, or after the first slash if there is
                 // none, is used as the sprite name in the title atlas.
-                int num = text2.IndexOf('\\');
-                if (num < 0)
+                int slash = spriteName.IndexOf('\\');
+                if (slash < 0)
                 {
-                    num = text2.IndexOf('/');
+                    slash = spriteName.IndexOf('/');
                 }
-                if (num >= 0)
+                if (slash >= 0)
                 {
-                    text2 = text2.Substring(num + 1);
+                    spriteName = spriteName.Substring(slash + 1);
                 }
-                Transform transform2 = go.transform.FindChild("edge");
-                if (transform2 == null)
+                Transform edge = go.transform.FindChild("edge");
+                if (edge == null)
                 {
-                    GameObject gameObject2 = NGUITools.AddChild(go);
-                    gameObject2.name = "edge";
-                    transform2 = gameObject2.transform;
+                    GameObject edgeObject = NGUITools.AddChild(go);
+                    edgeObject.name = "edge";
+                    edge = edgeObject.transform;
                 }
-                transform2.gameObject.SetActive(true);
-                UISprite uisprite = NGUITools.AddMissingComponent<UISprite>(transform2.gameObject);
-                UIResourPath.SetAllSprite(ResourceType.Tittle, uisprite, text2);
-                uisprite.depth = depth + 1;
-                uisprite.color = clr;
-                UISpriteData sprite = (uisprite.atlas == null) ? null : uisprite.atlas.GetSprite(text2);
+                edge.gameObject.SetActive(true);
+                UISprite edgeSprite = NGUITools.AddMissingComponent<UISprite>(edge.gameObject);
+                UIResourPath.SetAllSprite(ResourceType.Tittle, edgeSprite, spriteName);
+                edgeSprite.depth = depth + 1;
+                edgeSprite.color = clr;
+                UISpriteData sprite = (edgeSprite.atlas == null) ? null : edgeSprite.atlas.GetSprite(spriteName);
                 if (sprite == null)
                 {
                     return;
@@ -819,45 +819,45 @@ public class TitleSystemPanel : MonoBehaviour
                 {
                     case TitleSystemPanel.TShowType.Slide:
                         {
-                            uisprite.type = UIBasicSprite.Type.Sliced;
-                            uisprite.width = 30;
-                            uisprite.height = 30;
-                            transform2.transform.localPosition = new Vector3(0f, 0f, 0f);
+                            edgeSprite.type = UIBasicSprite.Type.Sliced;
+                            edgeSprite.width = 30;
+                            edgeSprite.height = 30;
+                            edge.transform.localPosition = new Vector3(0f, 0f, 0f);
                             break;
                         }
                     case TitleSystemPanel.TShowType.Left:
                         {
-                            uisprite.type = UIBasicSprite.Type.Simple;
+                            edgeSprite.type = UIBasicSprite.Type.Simple;
                             if (sprite != null)
                             {
-                                uisprite.width = 30;
-                                uisprite.height = 30;
+                                edgeSprite.width = 30;
+                                edgeSprite.height = 30;
                             }
                             // Integer halving places the sprite just outside the label. With w 120
                             // and a 30-wide sprite, x is -75.
-                            transform2.transform.localPosition = new Vector3((float)((-w - uisprite.width) / 2), 0f, 0f);
+                            edge.transform.localPosition = new Vector3((float)((-w - edgeSprite.width) / 2), 0f, 0f);
                             break;
                         }
                     case TitleSystemPanel.TShowType.Center:
                         {
-                            uisprite.type = UIBasicSprite.Type.Simple;
+                            edgeSprite.type = UIBasicSprite.Type.Simple;
                             if (sprite != null)
                             {
-                                uisprite.width = 30;
-                                uisprite.height = 30;
+                                edgeSprite.width = 30;
+                                edgeSprite.height = 30;
                             }
-                            transform2.transform.localPosition = new Vector3(0f, 0f, 0f);
+                            edge.transform.localPosition = new Vector3(0f, 0f, 0f);
                             break;
                         }
                     case TitleSystemPanel.TShowType.Right:
                         {
-                            uisprite.type = UIBasicSprite.Type.Simple;
+                            edgeSprite.type = UIBasicSprite.Type.Simple;
                             if (sprite != null)
                             {
-                                uisprite.width = 30;
-                                uisprite.height = 30;
+                                edgeSprite.width = 30;
+                                edgeSprite.height = 30;
                             }
-                            transform2.transform.localPosition = new Vector3((float)((w + uisprite.width) / 2), 0f, 0f);
+                            edge.transform.localPosition = new Vector3((float)((w + edgeSprite.width) / 2), 0f, 0f);
                             break;
                         }
                     default:
@@ -869,27 +869,27 @@ public class TitleSystemPanel : MonoBehaviour
         }
         else
         {
-            Transform transform3 = go.transform.FindChild("Val");
-            if (transform3 == null)
+            Transform valNode = go.transform.FindChild("Val");
+            if (valNode == null)
             {
-                GameObject gameObject3 = NGUITools.AddChild(go);
-                gameObject3.name = "Val";
-                transform3 = gameObject3.transform;
+                GameObject valObject = NGUITools.AddChild(go);
+                valObject.name = "Val";
+                valNode = valObject.transform;
             }
-            UILabel uilabel = NGUITools.AddMissingComponent<UILabel>(transform3.gameObject);
-            UIResourPath.SetNormalFont(uilabel, FontStyle.Normal);
-            uilabel.depth = depth + 20;
+            UILabel valLabel = NGUITools.AddMissingComponent<UILabel>(valNode.gameObject);
+            UIResourPath.SetNormalFont(valLabel, FontStyle.Normal);
+            valLabel.depth = depth + 20;
             // The param is wrapped as an NGUI colour tag around the text and closed with [-], so
             // param should hold a colour code the label markup accepts.
-            uilabel.text = "[" + effect.param + "]" + text + "[-]";
-            uilabel.color = clr;
+            valLabel.text = "[" + effect.param + "]" + text + "[-]";
+            valLabel.color = clr;
             return;
         }
     }
 
-    private UILabel[] m_titleLabel = new UILabel[3];
+    private UILabel[] m_titleLabel = new UILabel[TitleSystemPanel.KMaxSlot];
 
-    private int[] m_slotSetting = new int[3];
+    private int[] m_slotSetting = new int[TitleSystemPanel.KMaxSlot];
 
     private int[] m_effectSetting = new int[4];
 

@@ -137,7 +137,7 @@ public class TransferPanel : UIScene
         // and the wheel starts selecting entry 0.
         for (int i = 0; i < careerIDs.Count; ++i)
         {
-            GameObject careerGo = GameObject.Instantiate(m_careerToggleClone.gameObject) as GameObject;
+            GameObject careerGo = GameObject.Instantiate(m_careerToggleClone.gameObject);
             careerGo.SetActive(true);
             careerGo.transform.name = careerIDs[i].ToString();
             Quaternion q = Quaternion.Euler(0, 0, m_angel * i);
@@ -182,7 +182,7 @@ public class TransferPanel : UIScene
         // circle, which is why the skill drag code steps in units of 40.
         for (int i = 1; i < 9; ++i)
         {
-            GameObject skillGo = GameObject.Instantiate(mainSkillGo) as GameObject;
+            GameObject skillGo = GameObject.Instantiate(mainSkillGo);
             skillGo.transform.parent = m_skillList;
             skillGo.transform.Reset();
             Matrix4x4 _mat = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0, 0, 40 * i), Vector3.one);
@@ -309,8 +309,8 @@ public class TransferPanel : UIScene
         // Each show_para value must have a matching ItemN child, with the bar expecting 0..1.
         for (int i = 0; i < pData.show_para.Length; ++i)
         {
-            string temp = string.Format(template, i);
-            condition.Find(temp).GetComponent<UIProgressBar>().value = pData.show_para[i];
+            string barPath = string.Format(template, i);
+            condition.Find(barPath).GetComponent<UIProgressBar>().value = pData.show_para[i];
         }
 
         label = m_careerDesc.Find("Right/Transfer/Text").GetComponent<UILabel>();

@@ -371,13 +371,13 @@ public class TransformPanel : UIScene
 		TextureLoader.AsyncLoadTexture("Textures/UI/" + GetTexBgRes(), delegate(UnityEngine.Object retObject)
 		{
 			TransformPanel panel = Common.UIManager.Instance.FindUISceneByType<TransformPanel>(false);
-			Texture2D temp = retObject as Texture2D;
-			if (panel != null && temp != null) {
+			Texture2D texture = retObject as Texture2D;
+			if (panel != null && texture != null) {
 				if (texBg != null)
-					texBg.mainTexture = temp;
-				m_dynaUsedTextures.Add(temp);
+					texBg.mainTexture = texture;
+				m_dynaUsedTextures.Add(texture);
 			} else {
-				TextureLoader.UnloadTexture(ref temp);
+				TextureLoader.UnloadTexture(ref texture);
 			}
 		});
 		LoadBg();
@@ -387,7 +387,7 @@ public class TransformPanel : UIScene
 
 		// A state of 0 is shown as state 1. Model is indexed by state minus one, so state 2 uses
 		// Model[1].
-		int currState = curCardInfo.m_curState == 0 ? 1: (int)(curCardInfo.m_curState);
+		int currState = curCardInfo.m_curState == 0 ? 1: curCardInfo.m_curState;
 
 		ShowShapeModel("Prefab/role/monster/" + currCardCfg.Model[currState - 1]);
 		transModelRoot.gameObject.SetActive(isLookingShape);
@@ -516,13 +516,13 @@ public class TransformPanel : UIScene
 		TextureLoader.AsyncLoadTexture("Textures/UI/" + GetBgRes(), delegate(UnityEngine.Object retObject)
 		{
 			TransformPanel panel = Common.UIManager.Instance.FindUISceneByType<TransformPanel>(false);
-			Texture2D temp = retObject as Texture2D;
-			if (panel != null && temp != null) {
+			Texture2D texture = retObject as Texture2D;
+			if (panel != null && texture != null) {
 				if (bg != null)
-					bg.mainTexture = temp;
-				m_dynaUsedTextures.Add(temp);
+					bg.mainTexture = texture;
+				m_dynaUsedTextures.Add(texture);
 			} else {
-				TextureLoader.UnloadTexture(ref temp);
+				TextureLoader.UnloadTexture(ref texture);
 			}
 		});
 	}
@@ -761,9 +761,9 @@ public class TransformPanel : UIScene
 			if (passiveSlot > curCardInfo.m_unlockStateMax) 
             {
                 int skillId = curStartPassiveSkills[passiveSlot - 1];
-				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName as String;
+				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName;
                 UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_skillIcon, Database.Cfgskill.Get(skillId).SkillIcon.ToString());
-				skillTips_skillDescribe.text = (Database.Cfgskill.Get(skillId).SkillInfo as String);
+				skillTips_skillDescribe.text = (Database.Cfgskill.Get(skillId).SkillInfo);
 				skillTips_nextLevelCondition.text = "";
 				skillTips_nextLevelDescribe.text = "";
 				skillTipsPanelOffset.localPosition += offSet_Lock;
@@ -774,7 +774,7 @@ public class TransformPanel : UIScene
             else 
             {
                 int skillId = curCardCfg.passiveSkills[passiveSlot - 1];
-				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName as String;
+				skillTips_skillName.text = Database.Cfgskill.Get(skillId).SkillName;
                 UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_skillIcon, Database.Cfgskill.Get(skillId).SkillIcon.ToString());
 				skillTipsPanelOffset.localPosition += offSet;
 				skillTips_Bg.height = 333;
@@ -800,7 +800,7 @@ public class TransformPanel : UIScene
 					skillTips_nextLevelCondition.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.transform_levellimit), nextLevelGoddessCfg.Level);
 					skillTips_nextSkillRoot.SetActive(true);
 					skillTips_nextLevelDescribe.text = nextSkillCfg.SkillInfo_sp;
-					skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName as String;
+					skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName;
                     UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_nextSkillIcon, nextSkillCfg.SkillIcon.ToString());
 				}
 			}
@@ -835,7 +835,7 @@ public class TransformPanel : UIScene
 				skillTips_nextLevelCondition.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.transform_levellimit), nextLevelGoddessCfg.Level);
 				skillTips_nextSkillRoot.SetActive(true);
 				skillTips_nextLevelDescribe.text = nextSkillCfg.SkillInfo_sp;
-				skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName as String;
+				skillTips_nextSkillName.text = Database.Cfgskill.Get(nextSkillId).SkillName;
                 UIResourPath.SetAllIcon(ResourceType.Skill, skillTips_nextSkillIcon, nextSkillCfg.SkillIcon.ToString());
 			}
 		}
@@ -872,7 +872,7 @@ public class TransformPanel : UIScene
 		if (curCardInfo.m_activeProgress > 100) 
         {
 			activeSkillBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
-			activeSkillBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.activeSkills[0]).SkillName as String;
+			activeSkillBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.activeSkills[0]).SkillName;
 		} 
         else 
         {
@@ -886,7 +886,7 @@ public class TransformPanel : UIScene
 			if (i + 1 > curCardInfo.m_unlockStateMax) 
             {
 				//（锁定技能）绘制初始技能图标
-				Database.Cfgtransform tempCardCfg = Database.Cfgtransform.Get((int)curCardInfo.m_cardID, i + 1); //这里特殊取得下一级就行
+				Database.Cfgtransform tempCardCfg = Database.Cfgtransform.Get(curCardInfo.m_cardID, i + 1); //这里特殊取得下一级就行
 				if (i == 0 ) 
                 {
                     UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curStartPassiveSkills[i]).SkillIcon.ToString());
@@ -913,21 +913,21 @@ public class TransformPanel : UIScene
             {
                 UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillIcon.ToString());
 				passiveSkill_IBtn.transform.Find("lock").gameObject.SetActive(false);
-				passiveSkill_IBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName as String;
+				passiveSkill_IBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName;
 				passiveSkill_IBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
 			} 
             else if (i == 1) 
             {
                 UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IIBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillIcon.ToString());
 				passiveSkill_IIBtn.transform.Find("lock").gameObject.SetActive(false);
-				passiveSkill_IIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName as String;
+				passiveSkill_IIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName;
 				passiveSkill_IIBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
 			} 
             else if (i == 2) 
             {
                 UIResourPath.SetAllIcon(ResourceType.Skill, passiveSkill_IIIBtn.transform.Find("icon").GetComponent<UISprite>(), Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillIcon.ToString());
 				passiveSkill_IIIBtn.transform.Find("lock").gameObject.SetActive(false);
-				passiveSkill_IIIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName as String;
+				passiveSkill_IIIBtn.transform.Find("name").GetComponent<UILabel>().text = Database.Cfgskill.Get(curCardCfg.passiveSkills[i]).SkillName;
 				passiveSkill_IIIBtn.transform.Find("icon").GetComponent<UISprite>().color = Color.white;
 			}
 		}

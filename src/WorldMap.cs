@@ -366,24 +366,24 @@ public class WorldMap : UIScene
     /// </summary>
     static public bool OpenCheck()
     {
-        bool b = true;
+        bool canOpen = true;
         Scene scene = WorldState.activeScene;
         if (scene == null)
         {
-            b = false;
+            canOpen = false;
         }
         Database.Cfgmapsetting destMap = scene != null ? Database.Cfgmapsetting.Get(scene.mapId) : null;
         if (destMap == null)
         { 
-            b = false; 
+            canOpen = false; 
         }
-        b = destMap != null && !string.IsNullOrEmpty(destMap.useminimap);
-        if (!b)
+        canOpen = destMap != null && !string.IsNullOrEmpty(destMap.useminimap);
+        if (!canOpen)
         {
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, TextManager.GetText_S(TextDef.map_NoMinimap), null, null, 0, MsgPriority.Low, true, true);
         }
 
-        return b;
+        return canOpen;
     }
 
     /// <summary>
@@ -836,7 +836,7 @@ public class WorldMap : UIScene
                 if (npcSetting != null)
                 {
                     string npcModResPath = ms_npcResName_normal;
-                    if (ms_npcType_picName.TryGetValue((int)npcSetting.ncp_miniicon, out npcModResPath) == false)
+                    if (ms_npcType_picName.TryGetValue(npcSetting.ncp_miniicon, out npcModResPath) == false)
                     {
                         npcModResPath = WorldMap.ms_npcResName_normal;
                     }
@@ -1304,10 +1304,10 @@ public class WorldMap : UIScene
                         }
                         string strSignId = sighid;
                         nji.name = (nji.id == MBaseId) ? Database.Cfgnpc.Get(30027).refname : Database.Cfgnpc.Get(30028).refname;
-                        GameObject obj = MarkModAtMap(m_currentMapMod, nji, null, true, true, npcdrTypeLevel);
-                        UIResourPath.SetAllIcon(ResourceType.Guild, obj.transform.GetComponent<UISprite>(), "ArmySign_" + strSignId);
-                        obj.transform.GetComponent<UISprite>().width = 70;
-                        obj.transform.GetComponent<UISprite>().height = 70;
+                        GameObject signMark = MarkModAtMap(m_currentMapMod, nji, null, true, true, npcdrTypeLevel);
+                        UIResourPath.SetAllIcon(ResourceType.Guild, signMark.transform.GetComponent<UISprite>(), "ArmySign_" + strSignId);
+                        signMark.transform.GetComponent<UISprite>().width = 70;
+                        signMark.transform.GetComponent<UISprite>().height = 70;
                         continue;
                     }
                     MarkModAtMap(m_currentMapMod, nji, null, false, true, npcdrTypeLevel);
@@ -1342,10 +1342,10 @@ public class WorldMap : UIScene
                 if (tagModList[i].id == 11003) continue;
                 if(tagModList[i].id >= 11000 && tagModList[i].id <= 11002 && WorldState.activeScene.mapId == 7002)
                 {
-                    var obj = MarkModAtMap(m_currentMapMod, itemInfo, resizeX, true, drawPixelOffset, drawingLevel);
+                    var tagMark = MarkModAtMap(m_currentMapMod, itemInfo, resizeX, true, drawPixelOffset, drawingLevel);
                     GuildManager gmanager = Singleton<GuildManager>.Instance;
                     if(gmanager!= null)
-                        obj.transform.GetChild(0).GetComponent<UILabel>().text = gmanager.GetMapStringById((uint) tagModList[i].id);
+                        tagMark.transform.GetChild(0).GetComponent<UILabel>().text = gmanager.GetMapStringById((uint) tagModList[i].id);
                 }
                 else
                 {
@@ -1620,11 +1620,11 @@ public class WorldMap : UIScene
                     {
                         delay = needDelay - seconed;
                     }
-                    var sp1 = m_teleportBtnUIs.uiWidgets[0] as UISprite;
-                    if (sp1 != null)
+                    var teleportSprite = m_teleportBtnUIs.uiWidgets[0] as UISprite;
+                    if (teleportSprite != null)
                     {
-                        sp1.fillAmount = 1;
-                        sp1.color = delay > 0 ? Color.gray : Color.white;
+                        teleportSprite.fillAmount = 1;
+                        teleportSprite.color = delay > 0 ? Color.gray : Color.white;
                         if (m_teleportBtn != null)
                         {
                             var bc = m_teleportBtn.GetComponent<BoxCollider>();
@@ -1637,10 +1637,10 @@ public class WorldMap : UIScene
 
                     if (uiWidgetCount >= 2)
                     {
-                        var l1 = m_teleportBtnUIs.uiWidgets[1] as UILabel;
-                        if (l1 != null)
+                        var teleportLabel = m_teleportBtnUIs.uiWidgets[1] as UILabel;
+                        if (teleportLabel != null)
                         {
-                            l1.text = delay > 0 ? teleportStr + "(" + delay.ToString() + "s)" : teleportStr;
+                            teleportLabel.text = delay > 0 ? teleportStr + "(" + delay.ToString() + "s)" : teleportStr;
                         }
                     }
                 }

@@ -130,13 +130,13 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         // guildID is unsigned, so this is true only for 0, meaning no guild.
                         if (id <= 0)
                         {
-                            string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneguild);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, (int)0, MsgPriority.Low, true, true);
+                            string tip = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneguild);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tip, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
                         curChannel = value;
                         string enter = Locale.TextManager.GetText_S(Locale.TextDef.voice_enterguild);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, (int)0, MsgPriority.Low, true, true);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, 0, MsgPriority.Low, true, true);
                         // Guild voice room id is the guild id, so all members share one room.
                         string roomId = id.ToString();
                         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
@@ -152,13 +152,13 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         GS2U_MyTeamInfo myTeamInfo = Singleton<NewTeamManager>.Instance.myTeamInfo;
                         if (myTeamInfo == null)
                         {
-                            string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneteam);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, (int)0, MsgPriority.Low, true, true);
+                            string tip = Locale.TextManager.GetText_S(Locale.TextDef.voice_noneteam);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tip, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
                         curChannel = value;
                         string enter = Locale.TextManager.GetText_S(Locale.TextDef.voice_enterteam);
-                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, (int)0, MsgPriority.Low, true, true);
+                        Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, enter, null, null, 0, MsgPriority.Low, true, true);
                         string roomId = myTeamInfo.m_base.m_teamID.ToString();
                         PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
                         string roleId = (props == null) ? "0" : props.GetBaseProp<ulong>(RolebaseAttribute.RoleID).ToString();
@@ -173,7 +173,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         if (curAnchor == null)
                         {
                             string timeStr = GetAnchorStartToEndTime();
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, timeStr, null, null, (int)0, MsgPriority.Low, true, true);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, timeStr, null, null, 0, MsgPriority.Low, true, true);
                             return;
                         }
 
@@ -210,8 +210,8 @@ public class YMTalkManager : Singleton<YMTalkManager>
                         // LeaveTalkRoom once.
                         if (CurRoomId != "")
                         {
-                            string str = Locale.TextManager.GetText_S(Locale.TextDef.voice_esc);
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, str, null, null, (int)0, MsgPriority.Low, true, true);
+                            string tip = Locale.TextManager.GetText_S(Locale.TextDef.voice_esc);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, tip, null, null, 0, MsgPriority.Low, true, true);
                             PlatformInterface.LeaveTalkRoom();
                             CurRoomId = "";
                         }
@@ -248,7 +248,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
         if (msg != null && msg.m_args != null)
         {
             // Replaces the list with the message's own object, not a copy.
-            anchorChannelAnchorList = (List<long>)msg.m_args;
+            anchorChannelAnchorList = msg.m_args;
         }
     }
 
@@ -298,8 +298,7 @@ public class YMTalkManager : Singleton<YMTalkManager>
         string strBegin = anchorSectionList[0].GetFormatStrBeginTime();
         // Uses the last slot's end, e.g. slots 1900-2000 and 2100-2200 give "19:00" to "22:00".
         string strEnd = anchorSectionList[anchorSectionList.Count - 1].GetFormatStrEndTime();
-        string str = string.Format( Locale.TextManager.GetText_S(Locale.TextDef.voice_noneanchor), strBegin, strEnd);
-        return str;
+        return string.Format( Locale.TextManager.GetText_S(Locale.TextDef.voice_noneanchor), strBegin, strEnd);
     }
 
     public void AddGameTimeFunc()
@@ -382,19 +381,19 @@ public class YMTalkManager : Singleton<YMTalkManager>
     /// </summary>
     public string GetAnchorNameByIndex(int index)
     {
-        string str = "Default";
+        string anchorName = "Default";
         if (index == 1)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_1);
+            anchorName = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_1);
         }
         else if(index == 2)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_2);
+            anchorName = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_2);
         }
         else if(index == 3)
         {
-            str = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_3);
+            anchorName = Locale.TextManager.GetText_S(Locale.TextDef.voice_anchorname_3);
         }
-        return str;
+        return anchorName;
     }
 }
