@@ -261,19 +261,19 @@ namespace Bussiness
                     this.m_serverPage = (int) this.m_data.m_pageNumber;
                     // Absolute page number across server batches: local page 4 of server page 2
                     // shows as 4 + (2 - 1) * 10 = 14.
-                    int num = this.m_localPage + ((this.m_serverPage - 1) * this.m_eachRequestPageCount);
-                    this.m_page.text = num.ToString() + "/" + this.m_localTotalPage.ToString();
+                    int shownPage = this.m_localPage + ((this.m_serverPage - 1) * this.m_eachRequestPageCount);
+                    this.m_page.text = shownPage.ToString() + "/" + this.m_localTotalPage.ToString();
                     if (this.m_localTotalPage == 1)
                     {
                         this.m_prePageBtn.SetActive(false);
                         this.m_nextPageBtn.SetActive(false);
                     }
-                    else if (num == 1)
+                    else if (shownPage == 1)
                     {
                         this.m_prePageBtn.SetActive(false);
                         this.m_nextPageBtn.SetActive(true);
                     }
-                    else if (num == this.m_localTotalPage)
+                    else if (shownPage == this.m_localTotalPage)
                     {
                         this.m_prePageBtn.SetActive(true);
                         this.m_nextPageBtn.SetActive(false);
@@ -288,16 +288,16 @@ namespace Bussiness
                 {
                     this.m_goodsList.GetChild(i).gameObject.SetActive(false);
                 }
-                bool flag = ((this.m_data == null) || (this.m_data.m_queryTradeList == null)) || (this.m_data.m_queryTradeList.Count == 0);
-                this.m_tip.SetActive(flag);
-                if (!flag)
+                bool noGoods = ((this.m_data == null) || (this.m_data.m_queryTradeList == null)) || (this.m_data.m_queryTradeList.Count == 0);
+                this.m_tip.SetActive(noGoods);
+                if (!noGoods)
                 {
                     Transform child = null;
                     // Rows are sliced out of the cached server batch: local page 3 shows list
                     // indices 12 to 17, cut short at the batch's end.
-                    int num2 = (this.m_localPage - 1) * this.m_eachPageShowNumber;
-                    int num3 = Mathf.Min(this.m_localPage * this.m_eachPageShowNumber, this.m_data.m_queryTradeList.Count);
-                    for (int j = num2; j < num3; j++)
+                    int firstRow = (this.m_localPage - 1) * this.m_eachPageShowNumber;
+                    int endRow = Mathf.Min(this.m_localPage * this.m_eachPageShowNumber, this.m_data.m_queryTradeList.Count);
+                    for (int j = firstRow; j < endRow; j++)
                     {
                         // Row objects are looked up by list index j rather than by slot on the
                         // page, so later pages reuse or clone children past the first six; every
@@ -315,11 +315,11 @@ namespace Bussiness
                         child.gameObject.SetActive(true);
                         UnityUtils.Reset(child);
                         child.name = j.ToString();
-                        QueryTradeList list = iMsg.m_queryTradeList[j];
+                        QueryTradeList trade = iMsg.m_queryTradeList[j];
                         BussyItem goods = child.Find("BussyItem").GetComponent<BussyItem>();
                         UIEventListener listener = UIEventListener.Get(child.gameObject);
                         listener.onClick = new UIEventListener.VoidDelegate(this.OnClick_Goods);
-                        UIEventListener.Get(goods.gameObject).parameter = list;
+                        UIEventListener.Get(goods.gameObject).parameter = trade;
                         goods.UpdateData();
                         // The row may be reused, so its icon handler is cleared before adding a
                         // new one; otherwise one click would open a tip once for each earlier
@@ -340,21 +340,21 @@ namespace Bussiness
                                 Singleton<BaseTips>.Instance.TipsPanelShow((int) parameter.m_itemID, (int) parameter.m_quality, false, goods.transform.Find("Icon").gameObject);
                             }
                         }));
-                        UILabel component = child.Find("Price").GetComponent<UILabel>();
-                        if (list.m_pileCount > 0)
+                        UILabel label = child.Find("Price").GetComponent<UILabel>();
+                        if (trade.m_pileCount > 0)
                         {
                             // The division is done in integer arithmetic before the cast to float,
                             // so the unit price is truncated: 7 diamonds for 3 items shows 2, and
                             // 2 for 3 shows "< 1".
-                            float num5 = (float) (list.m_diamond / list.m_pileCount);
-                            component.text = (num5 >= 1f) ? num5.ToString("0") : "< 1";
+                            float unitPrice = (float) (trade.m_diamond / trade.m_pileCount);
+                            label.text = (unitPrice >= 1f) ? unitPrice.ToString("0") : "< 1";
                         }
                         else
                         {
-                            component.text = list.m_diamond.ToString();
+                            label.text = trade.m_diamond.ToString();
                         }
-                        component = child.Find("Total").GetComponent<UILabel>();
-                        component.text = list.m_diamond.ToString();
+                        label = child.Find("Total").GetComponent<UILabel>();
+                        label.text = trade.m_diamond.ToString();
                     }
                     UIGrid grid = this.m_goodsList.GetComponent<UIGrid>();
                     if (grid != null)
@@ -403,8 +403,8 @@ namespace Bussiness
                     this.m_subTitle.text = string.Format(TextManager.GetText_S(TextDef.bussy_choice), info.text);
                     // order / 10 gives the parent group used to fetch the children, e.g. order 32
                     // gives group 3, whose rows have their colour sprite hidden.
-                    int num = info.order / 10;
-                    List<Database.CfgbussyItemTree> subItems = Database.CfgbussyItemTree.GetSubItems(num);
+                    int parentGroup = info.order / 10;
+                    List<Database.CfgbussyItemTree> subItems = Database.CfgbussyItemTree.GetSubItems(parentGroup);
                     if (subItems == null)
                     {
                         subItems = new List<Database.CfgbussyItemTree>();
@@ -428,8 +428,8 @@ namespace Bussiness
                         UnityUtils.Reset(child);
                         child.transform.Find("Name").GetComponent<UILabel>().text = subItems[i].text;
                         UIResourPath.SetAllIcon(subItems[i].mainType == 1 ? ResourceType.Equip : ResourceType.Item, child.transform.Find("Icon").GetComponent<UISprite>(), subItems[i].icon.ToString());
-                        UISprite component = child.Find("Color").GetComponent<UISprite>();
-                        component.gameObject.SetActive(num != 3);
+                        UISprite colorSprite = child.Find("Color").GetComponent<UISprite>();
+                        colorSprite.gameObject.SetActive(parentGroup != 3);
                         UIEventListener listener = UIEventListener.Get(child.gameObject);
                         listener.onClick = new UIEventListener.VoidDelegate(this.OnClick_Type);
                         listener.parameter = subItems[i];
@@ -452,12 +452,12 @@ namespace Bussiness
             {
                 for (int i = 0; i < this.m_data.m_queryTradeList.Count; i++)
                 {
-                    QueryTradeList list = this.m_data.m_queryTradeList[i];
-                    if ((list != null) && (list.m_orderID == msg.m_orderID))
+                    QueryTradeList trade = this.m_data.m_queryTradeList[i];
+                    if ((trade != null) && (trade.m_orderID == msg.m_orderID))
                     {
                         // Removal while looping is fine only because the loop stops right after
                         // it.
-                        this.m_data.m_queryTradeList.Remove(list);
+                        this.m_data.m_queryTradeList.Remove(trade);
                         this.QueryTrade(this.m_data);
                         break;
                     }
@@ -483,16 +483,16 @@ namespace Bussiness
                 Cfgitem itemData = Cfgitem.GetFromDict((int) this.m_selectGoodsInfo.m_itemID);
                 Cfgequipment equipData = Cfgequipment.GetFromDict((int) this.m_selectGoodsInfo.m_itemID);
                 this.m_buySubPage.SetActive(true);
-                string str = "";
-                string str2 = "";
+                string displayName = "";
+                string iconName = "";
                 ResourceType bigType = ResourceType.Item;
                 this.m_goodsPiece.SetActive(false);
                 if (itemData != null)
                 {
                     // 0x1c is the item type that shows the piece marker.
                     this.m_goodsPiece.SetActive(itemData.itemType == 0x1c);
-                    str = itemData.name;
-                    str2 = itemData.iconPath.ToString();
+                    displayName = itemData.name;
+                    iconName = itemData.iconPath.ToString();
                     bigType = ResourceType.Item;
                     // The icon handler is reset before being added again so that reopening the
                     // panel does not stack tip popups.
@@ -503,8 +503,8 @@ namespace Bussiness
                 }
                 else if (equipData != null)
                 {
-                    str = equipData.Name;
-                    str2 = equipData.Icon.ToString();
+                    displayName = equipData.Name;
+                    iconName = equipData.Icon.ToString();
                     bigType = ResourceType.Equip;
                     UIEventListener.Get(this.m_goodsIcon.gameObject).onClick = null;
                     UIEventListener.Get(this.m_goodsIcon.gameObject).onClick = (UIEventListener.VoidDelegate) Delegate.Combine(UIEventListener.Get(this.m_goodsIcon.gameObject).onClick, new UIEventListener.VoidDelegate(delegate (GameObject go) {
@@ -519,8 +519,8 @@ namespace Bussiness
                     return;
                 }
                 UIResourPath.SetQualityBgGrid(this.m_goodsQuality, this.m_selectGoodsInfo.m_quality);
-                UIResourPath.SetAllIcon(bigType, this.m_goodsIcon, str2);
-                this.m_goodsName.text = str;
+                UIResourPath.SetAllIcon(bigType, this.m_goodsIcon, iconName);
+                this.m_goodsName.text = displayName;
                 if (this.m_selectGoodsInfo.m_pileCount > 0)
                 {
                     this.m_goodsNum.text = "X" + this.m_selectGoodsInfo.m_pileCount;

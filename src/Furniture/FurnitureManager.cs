@@ -128,18 +128,18 @@ namespace Furniture
 		public void Init()
 		{
 			m_mapIsHut = true;
-			GameObject gameObject = new GameObject("[Cursor]");
-			gameObject.transform.parent = myTrans.transform;
-			m_cursor = gameObject.transform;
-			GameObject gameObject2 = new GameObject("[Furniture]");
-			gameObject2.transform.parent = myTrans.transform;
-			m_furniture = gameObject2.transform;
-			GameObject gameObject3 = new GameObject("[Floor_Wall]");
-			gameObject3.transform.parent = myTrans.transform;
-			m_floor_wall = gameObject3.transform;
-			GameObject gameObject4 = new GameObject("[Barrier]");
-			gameObject4.transform.parent = myTrans.transform;
-			m_barrier = gameObject4.transform;
+			GameObject cursorRoot = new GameObject("[Cursor]");
+			cursorRoot.transform.parent = myTrans.transform;
+			m_cursor = cursorRoot.transform;
+			GameObject furnitureRoot = new GameObject("[Furniture]");
+			furnitureRoot.transform.parent = myTrans.transform;
+			m_furniture = furnitureRoot.transform;
+			GameObject floorWallRoot = new GameObject("[Floor_Wall]");
+			floorWallRoot.transform.parent = myTrans.transform;
+			m_floor_wall = floorWallRoot.transform;
+			GameObject barrierRoot = new GameObject("[Barrier]");
+			barrierRoot.transform.parent = myTrans.transform;
+			m_barrier = barrierRoot.transform;
 			CreaterBarrier();
 			m_cameraTargetobj = new GameObject("[CameraTarget]");
 			m_cameraTargetobj.transform.parent = myTrans.transform;
@@ -150,42 +150,42 @@ namespace Furniture
 
 		private void CreaterBarrier()
 		{
-			GameObject gameObject = new GameObject("Barrier1");
-			GameObject gameObject2 = new GameObject("Barrier2");
+			GameObject xBarrier = new GameObject("Barrier1");
+			GameObject zBarrier = new GameObject("Barrier2");
 			float houseSize = m_dataManager.m_houseSize;
 			float houseHeight = m_dataManager.m_houseHeight;
 			// Barrier1 runs along x at z = houseSize and Barrier2 along z at x = houseSize; with
 			// houseSize 10 and height 4 they sit at (5,2,10) and (10,2,5).
-			gameObject.transform.position = new Vector3(houseSize / 2f, houseHeight / 2f, houseSize);
-			gameObject2.transform.position = new Vector3(houseSize, houseHeight / 2f, houseSize / 2f);
-			gameObject.transform.parent = m_barrier;
-			gameObject2.transform.parent = m_barrier;
-			BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
-			BoxCollider boxCollider2 = gameObject2.AddComponent<BoxCollider>();
+			xBarrier.transform.position = new Vector3(houseSize / 2f, houseHeight / 2f, houseSize);
+			zBarrier.transform.position = new Vector3(houseSize, houseHeight / 2f, houseSize / 2f);
+			xBarrier.transform.parent = m_barrier;
+			zBarrier.transform.parent = m_barrier;
+			BoxCollider xCollider = xBarrier.AddComponent<BoxCollider>();
+			BoxCollider zCollider = zBarrier.AddComponent<BoxCollider>();
 			// Colliders here are one unit thick and one unit longer than the house, offset half a
 			// unit outward; UpdateBarrier later changes them to 0.1 thick and exactly house length
 			// without moving the centre.
-			boxCollider.size = new Vector3(houseSize + 1f, houseHeight, 1f);
-			boxCollider.center = new Vector3(0f, 0f, 0.5f);
-			boxCollider2.size = new Vector3(1f, houseHeight, houseSize + 1f);
-			boxCollider2.center = new Vector3(0.5f, 0f, 0f);
-			gameObject.layer = LayerUtils.SceneObject;
-			gameObject2.layer = LayerUtils.SceneObject;
+			xCollider.size = new Vector3(houseSize + 1f, houseHeight, 1f);
+			xCollider.center = new Vector3(0f, 0f, 0.5f);
+			zCollider.size = new Vector3(1f, houseHeight, houseSize + 1f);
+			zCollider.center = new Vector3(0.5f, 0f, 0f);
+			xBarrier.layer = LayerUtils.SceneObject;
+			zBarrier.layer = LayerUtils.SceneObject;
 		}
 
 		public void UpdateBarrier()
 		{
 			// Relies on CreaterBarrier having made both children by these names.
-			GameObject gameObject = m_barrier.FindChild("Barrier1").gameObject;
-			GameObject gameObject2 = m_barrier.FindChild("Barrier2").gameObject;
+			GameObject xBarrier = m_barrier.FindChild("Barrier1").gameObject;
+			GameObject zBarrier = m_barrier.FindChild("Barrier2").gameObject;
 			float houseSize = m_dataManager.m_houseSize;
 			float houseHeight = m_dataManager.m_houseHeight;
-			gameObject.transform.position = new Vector3(houseSize / 2f, houseHeight / 2f, houseSize);
-			gameObject2.transform.position = new Vector3(houseSize, houseHeight / 2f, houseSize / 2f);
-			BoxCollider component = gameObject.GetComponent<BoxCollider>();
-			BoxCollider component2 = gameObject2.GetComponent<BoxCollider>();
-			component.size = new Vector3(houseSize, houseHeight, 0.1f);
-			component2.size = new Vector3(0.1f, houseHeight, houseSize);
+			xBarrier.transform.position = new Vector3(houseSize / 2f, houseHeight / 2f, houseSize);
+			zBarrier.transform.position = new Vector3(houseSize, houseHeight / 2f, houseSize / 2f);
+			BoxCollider xCollider = xBarrier.GetComponent<BoxCollider>();
+			BoxCollider zCollider = zBarrier.GetComponent<BoxCollider>();
+			xCollider.size = new Vector3(houseSize, houseHeight, 0.1f);
+			zCollider.size = new Vector3(0.1f, houseHeight, houseSize);
 		}
 
 		public T NewFurnitureSkin<T>(int layer, FurnitureBase furn, Transform panrent = null) where T : FurnitureSkin, new()
@@ -237,10 +237,10 @@ namespace Furniture
 		public void UnloadAllSkin()
 		{
 			// Walks backwards so removal does not shift entries yet to be visited.
-			for (int num = m_allSkinList.Count - 1; num >= 0; num--)
+			for (int i = m_allSkinList.Count - 1; i >= 0; i--)
 			{
-				m_allSkinList[num].Unload();
-				m_allSkinList.Remove(m_allSkinList[num]);
+				m_allSkinList[i].Unload();
+				m_allSkinList.Remove(m_allSkinList[i]);
 			}
 		}
 
@@ -310,10 +310,10 @@ namespace Furniture
 		{
 			if (m_fakeWall != null && m_fakeWall.Count > 0)
 			{
-				for (int num = m_fakeWall.Count - 1; num >= 0; num--)
+				for (int i = m_fakeWall.Count - 1; i >= 0; i--)
 				{
-					GameAssetsLoader.Unload(m_fakeWall[num]);
-					m_fakeWall.RemoveAt(num);
+					GameAssetsLoader.Unload(m_fakeWall[i]);
+					m_fakeWall.RemoveAt(i);
 				}
 			}
 		}
@@ -377,15 +377,15 @@ namespace Furniture
 			position.y += 1f;
 			LayerMask layerMask = UnityUtils.GetLayerMask("MissionObj", "SceneObject");
 			RaycastHit hitInfo;
-			bool flag = false;
-			bool flag2 = false;
+			bool blockedX = false;
+			bool blockedZ = false;
 			if (Physics.Raycast(new Ray
 			{
 				origin = position,
 				direction = new Vector3(dir.x, 0f, 0f)
 			}, out hitInfo, 1f, layerMask))
 			{
-				flag = true;
+				blockedX = true;
 			}
 			if (Physics.Raycast(new Ray
 			{
@@ -393,15 +393,15 @@ namespace Furniture
 				direction = new Vector3(0f, 0f, dir.y)
 			}, out hitInfo, 1f, layerMask))
 			{
-				flag2 = true;
+				blockedZ = true;
 			}
 			// Blocked on both axes stops movement; blocked on one drops that component.
-			if (flag && flag2)
+			if (blockedX && blockedZ)
 			{
 				return false;
 			}
 			float sqrMagnitude = dir.sqrMagnitude;
-			dir = new Vector2(flag ? 0f : dir.x, flag2 ? 0f : dir.y);
+			dir = new Vector2(blockedX ? 0f : dir.x, blockedZ ? 0f : dir.y);
 			// Keeps the squared length, not the length, so an input of (1,1) blocked on x becomes
 			// (0,2).
 			dir = dir.normalized * sqrMagnitude;

@@ -586,11 +586,11 @@ namespace Closet.Model
             }
         }
 
-        private void SendMsg_OperateFashion(uint fashionID, bool flag)
+        private void SendMsg_OperateFashion(uint fashionID, bool dress)
         {
             U2GS_OperateFashion msg = new U2GS_OperateFashion();
             msg.m_fashionID = fashionID;
-            msg.m_flag = flag;
+            msg.m_flag = dress;
             Networker.Instance.SendMessage(msg);
         }
         private void SendMsg_BuyFashion(uint fashionID, uint time, byte type)
@@ -616,37 +616,37 @@ namespace Closet.Model
             int flagvalue = character.props.GetBaseProp<int>(RolebaseAttribute.FashionFlag);
             // Bit 0 of the fashion flag set means outfits are hidden, so every slot is equipped
             // with 0 instead of its id.
-            bool flag = (flagvalue & 1) == 0;
+            bool showFashion = (flagvalue & 1) == 0;
 
             switch (type)
             {
                 case RolebaseAttribute.FashionClothes:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionMajorHand:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionHead:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionWing:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionSpirit:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionExpression:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionFlag:
                     // A flag change reapplies all six slots at once, since the hide bit affects
                     // each of them.
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionClothes) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionMajorHand) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionHead) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionSpirit) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionWing) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionExpression) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionClothes) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionMajorHand) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionHead) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionSpirit) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionWing) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionExpression) : 0);
                     break;
             }
         }
@@ -677,10 +677,10 @@ namespace Closet.Model
             }
             else
             {
-                bool flag = false;
+                bool activatable = false;
                 if (checkValid(0))
                 {
-                    flag = flag || CouldBeAcivatedItem(cfg, true);
+                    activatable = activatable || CouldBeAcivatedItem(cfg, true);
                 }
                 // A timed option exists only when more than one duration is listed, and red points
                 // ignore it so they track permanent unlocks alone.
@@ -688,11 +688,11 @@ namespace Closet.Model
                 {
                     if (!isRedPoint)
                     {
-                        flag = flag || CouldBeAcivatedItem(cfg, false);
+                        activatable = activatable || CouldBeAcivatedItem(cfg, false);
                     }
                 }
 
-                return flag;
+                return activatable;
             }
         }
         private bool CouldBeAcivatedItem(Cfgfashion cfg, bool isForever)

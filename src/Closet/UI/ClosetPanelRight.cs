@@ -373,18 +373,18 @@ namespace Closet.UI {
 				timelImit.Sort((int a, int b) => { return a > b ? 1 : -1; });
 				foreach (int time in timelImit) {
 					var data = time;
-					var obj = GameObject.Instantiate(this.mTimeItem.gameObject) as GameObject;
-					obj.transform.SetParent(this.mTimeGrid.transform);
-					obj.SetActive(true);
-					obj.transform.localScale = Vector3.one;
-					obj.transform.localPosition = Vector3.zero;
-					var uisprite = obj.GetComponent<UISprite>();
-					uisprite.width = 50;
-					uisprite.height = 50;
-					uisprite.ResizeCollider();
-					UILabel label = GameUtil.GetComponent<UILabel>(obj, "Label");
+					var timeItem = GameObject.Instantiate(this.mTimeItem.gameObject) as GameObject;
+					timeItem.transform.SetParent(this.mTimeGrid.transform);
+					timeItem.SetActive(true);
+					timeItem.transform.localScale = Vector3.one;
+					timeItem.transform.localPosition = Vector3.zero;
+					var timeItemSprite = timeItem.GetComponent<UISprite>();
+					timeItemSprite.width = 50;
+					timeItemSprite.height = 50;
+					timeItemSprite.ResizeCollider();
+					UILabel label = GameUtil.GetComponent<UILabel>(timeItem, "Label");
 					label.text = (data == 0 ? this.STR_FOREVER : data + this.STR_DAY);
-					UILabel reward = GameUtil.GetComponent<UILabel>(obj, "reward");
+					UILabel reward = GameUtil.GetComponent<UILabel>(timeItem, "reward");
 					reward.gameObject.SetActive(data == 0);
 					if (this.mCurrentItem.fashionPoint > 0) {
 						reward.text = string.Format(this.STR_ADDPOINTS, this.mCurrentItem.fashionPoint);
@@ -392,7 +392,7 @@ namespace Closet.UI {
 					else {
 						reward.gameObject.SetActive(false);
 					}
-					UIToggle toggle = obj.GetComponent<UIToggle>();
+					UIToggle toggle = timeItem.GetComponent<UIToggle>();
 					// All period toggles share one group, so selecting one clears the others.
 					toggle.group = 123;
 					toggle.onChange.Add(new EventDelegate(delegate() {
@@ -408,7 +408,7 @@ namespace Closet.UI {
 						}
 					}));
 					this.mTimeItemList.Add(toggle);
-					this.mFirstTimeItem = obj;
+					this.mFirstTimeItem = timeItem;
 				}
 				this.mTimeGrid.repositionNow = true;
 				// Layout is requested again four frames later, because the new toggles may not
@@ -472,8 +472,8 @@ namespace Closet.UI {
 			Transform child = node == null ? NGUITools.AddChild(list, itemNode).transform : node;
 			child.gameObject.SetActive(true);
 			UISprite icon = child.Find("icon").GetComponent<UISprite>();
-			UILabel num = child.Find("num").GetComponent<UILabel>();
-			UILabelTool.SetMaterial(num, itemId, itemNum);
+			UILabel numLabel = child.Find("num").GetComponent<UILabel>();
+			UILabelTool.SetMaterial(numLabel, itemId, itemNum);
 			UIResourPath.SetAllIcon(ResourceType.Item, icon, cfg.iconPath.ToString());
 			UISprite iconBg = child.Find("iconBg").GetComponent<UISprite>();
 			UIResourPath.SetQualityBgGrid(iconBg, cfg.quality);
@@ -483,10 +483,10 @@ namespace Closet.UI {
 			Common.UICustomDataHolder.Get(iconBg.gameObject).data = config;
 			UIEventListener.Get(iconBg.gameObject).onClick = this.ClickItem;
 		}
-		private void ClickItem(GameObject obj) {
-			Goods.GoodsInfoBase info = Common.UICustomDataHolder.Get(obj).data as Goods.GoodsInfoBase;
+		private void ClickItem(GameObject clickedIcon) {
+			Goods.GoodsInfoBase info = Common.UICustomDataHolder.Get(clickedIcon).data as Goods.GoodsInfoBase;
 			if (info != null) {
-				Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, obj, true);
+				Singleton<UICommon.BaseTips>.Instance.TipsPanelShow((int)info.m_id, clickedIcon, true);
 			}
 		}
 
