@@ -207,9 +207,9 @@ namespace Daily
         /// Opens a confirm box for buying one more entry. The map id comes as a string stored in
         /// the button's data holder by InitContent.
         /// </summary>
-        private void ClickAddBtn(GameObject obj)
+        private void ClickAddBtn(GameObject addButton)
         {
-            string mapIdStr = Common.UICustomDataHolder.Get(obj).data as string;
+            string mapIdStr = Common.UICustomDataHolder.Get(addButton).data as string;
             int mapID = int.Parse(mapIdStr);
             Cfgmapsetting map = Cfgmapsetting.Get(mapID);
             if (map == null) { return; }
@@ -316,17 +316,17 @@ namespace Daily
             int count = Singleton<DailyManager>.Instance.GetMapEnterCountByType(type);
             int buyCount = Singleton<DailyManager>.Instance.GetBuyMapEnterTimesCount(Singleton<DailyManager>.Instance.GetMapIdByType(type), 106);
             if (data != null) {
-                this.m_openNum = ((Component)this.rootTransform.Find("OpenInfo/OpenNum")).GetComponent<UILabel>();
-                this.m_OpenNumObj = ((Component)this.rootTransform.Find("OpenInfo/OpenNum")).gameObject;
+                this.m_openNum = this.rootTransform.Find("OpenInfo/OpenNum").GetComponent<UILabel>();
+                this.m_OpenNumObj = this.rootTransform.Find("OpenInfo/OpenNum").gameObject;
                 this.m_OpenNumObj.SetActive(false);
                 if (data.num != 0) {
                     // Remaining entries = base entries + bought entries - entries used. Example: 3
                     // + 1 - 2 = 2.
-                    int num = data.num + buyCount - count;
+                    int remaining = data.num + buyCount - count;
                     Cfgmapsetting map = Cfgmapsetting.Get(Singleton<DailyManager>.Instance.GetMapIdByType(type));
                     this.InitBuyCopyEnterTimesData(map);
                     this.m_OpenNumObj.SetActive(true);
-                    this.m_openNum.text = num.ToString();
+                    this.m_openNum.text = remaining.ToString();
                 }
             }
         }
@@ -334,17 +334,17 @@ namespace Daily
         //初始化内容
         void InitContent()
         {
-            int num = this.m_type;
+            int typeId = this.m_type;
             DailyType type = (DailyType)this.m_type;
-            Database.CfgDailyInterface data = Database.CfgDailyInterface.Get(num);
+            Database.CfgDailyInterface data = Database.CfgDailyInterface.Get(typeId);
             int count = Singleton<DailyManager>.Instance.GetMapEnterCountByType(type);
             int buyCount = Singleton<DailyManager>.Instance.GetBuyMapEnterTimesCount(Singleton<DailyManager>.Instance.GetMapIdByType(type), 106);
             StringBuilder builder = StringUtils.newStringBuilder;
             if (data != null) {
-                this.m_openTime = ((Component)this.rootTransform.Find("OpenInfo/OpenTime")).GetComponent<UILabel>();
-                this.m_openLevel = ((Component)this.rootTransform.Find("OpenInfo/OpenLevel")).GetComponent<UILabel>();
-                this.m_openNum = ((Component)this.rootTransform.Find("OpenInfo/OpenNum")).GetComponent<UILabel>();
-                this.m_OpenNumObj = ((Component)this.rootTransform.Find("OpenInfo/OpenNum")).gameObject;
+                this.m_openTime = this.rootTransform.Find("OpenInfo/OpenTime").GetComponent<UILabel>();
+                this.m_openLevel = this.rootTransform.Find("OpenInfo/OpenLevel").GetComponent<UILabel>();
+                this.m_openNum = this.rootTransform.Find("OpenInfo/OpenNum").GetComponent<UILabel>();
+                this.m_OpenNumObj = this.rootTransform.Find("OpenInfo/OpenNum").gameObject;
                 Transform addTransform = this.rootTransform.Find("OpenInfo/OpenNum/add");
                 this.m_addBtn = addTransform.gameObject;
                 // Only the map id string is stored here. ClickAddBtn reads it back and parses it.
@@ -354,16 +354,16 @@ namespace Daily
                 this.m_openTime.text = data.time;
                 this.m_OpenNumObj.SetActive(false);
                 if (data.num != 0) {
-                    int num2 = data.num + buyCount - count;
+                    int remaining = data.num + buyCount - count;
                     Cfgmapsetting map = Cfgmapsetting.Get(Singleton<DailyManager>.Instance.GetMapIdByType(type));
                     this.InitBuyCopyEnterTimesData(map);
                     this.m_OpenNumObj.SetActive(true);
-                    this.m_openNum.text = num2.ToString();
+                    this.m_openNum.text = remaining.ToString();
                     // The add button is hidden once purchases reach the map's buytime limit, or
                     // when the map has no config.
                     this.m_addBtn.SetActive(map != null && buyCount < map.buytime);
                 }
-                if (num == (int)DailyType.KingWar && Singleton<DailyManager>.Instance.m_GS2U_AttackerDefenderQuotaNumberAck != null) {
+                if (typeId == (int)DailyType.KingWar && Singleton<DailyManager>.Instance.m_GS2U_AttackerDefenderQuotaNumberAck != null) {
                     int[][] arrayQuota = Cfgglobalsetup.GetIntArray_2d("fightall_attacker");
                     int onlineQuotaNumber = 0;
                     int attackNum = 1;
@@ -372,8 +372,8 @@ namespace Daily
                         // activity text fills slot {0} with 1 and slot {1} with this number.
                         onlineQuotaNumber = arrayQuota[0][0] - Singleton<DailyManager>.Instance.m_GS2U_AttackerDefenderQuotaNumberAck.m_acctackerQuotaNum;
                     }
-                    string text = string.Format(data.txt, attackNum, onlineQuotaNumber);
-                    builder.Append(text);
+                    string activityText = string.Format(data.txt, attackNum, onlineQuotaNumber);
+                    builder.Append(activityText);
                     this.m_content.text = builder.ToString();
                 }
                 else {
@@ -384,17 +384,17 @@ namespace Daily
                     this.m_isIMApplyStr = this.m_isIMApply.text;
                     this.m_queueNumberStr = this.m_queueNumber.text;
                 }
-                if (num == (int)DailyType.KingCity && Singleton<DailyManager>.Instance.m_QueueNumber != null) {
+                if (typeId == (int)DailyType.KingCity && Singleton<DailyManager>.Instance.m_QueueNumber != null) {
                     // Keeps the label text from the prefab as a format template before it is
                     // overwritten. SetKingworldNumer formats these stored templates again later.
                     this.m_isIMApplyStr = this.m_isIMApply.text;
                     this.m_queueNumberStr = this.m_queueNumber.text;
                     this.m_QueueNumberObj.SetActive(true);
-                    string text2 = string.Format(Singleton<DailyManager>.Instance.m_QueueNumber.m_isIMApply ? TextManager.GetText_S(TextDef.attack_3) : TextManager.GetText_S(TextDef.attack_4), new object[0]);
-                    this.m_isIMApply.text = string.Format(this.m_isIMApplyStr, text2);
+                    string applyState = string.Format(Singleton<DailyManager>.Instance.m_QueueNumber.m_isIMApply ? TextManager.GetText_S(TextDef.attack_3) : TextManager.GetText_S(TextDef.attack_4), new object[0]);
+                    this.m_isIMApply.text = string.Format(this.m_isIMApplyStr, applyState);
                     // The queue is shown against a fixed capacity of 20.
-                    string text3 = string.Format("{0}/{1}", Singleton<DailyManager>.Instance.m_QueueNumber.m_queueNumber, 20);
-                    this.m_queueNumber.text = string.Format(this.m_queueNumberStr, text3);
+                    string queueCount = string.Format("{0}/{1}", Singleton<DailyManager>.Instance.m_QueueNumber.m_queueNumber, 20);
+                    this.m_queueNumber.text = string.Format(this.m_queueNumberStr, queueCount);
                 }
                 else {
                     this.m_QueueNumberObj.SetActive(false);
@@ -567,8 +567,8 @@ namespace Daily
                 {
                     onlineQuotaNumber = arrayQuota[0][0] - DailyManager.Instance.m_GS2U_AttackerDefenderQuotaNumberAck.m_acctackerQuotaNum;
                 }
-                string text = string.Format(data.txt, attackNum, onlineQuotaNumber);
-                builder.Append(text);
+                string activityText = string.Format(data.txt, attackNum, onlineQuotaNumber);
+                builder.Append(activityText);
                 m_content.text = builder.ToString();
             }
             else
@@ -633,20 +633,20 @@ namespace Daily
             int hour = (int)(Math.Floor(currentTime / 3600f));
             int min = (int)(Math.Floor((currentTime - hour * 3600) / 60f));
             int sec = (int)(currentTime - hour * 3600 - min * 60);
-            string text = "";
+            string countDownText = "";
             if (hour > 0)
             {
-                text = string.Format(TextManager.GetText_S(TextDef.expMapDountDownLableHMS), hour, min, sec);
+                countDownText = string.Format(TextManager.GetText_S(TextDef.expMapDountDownLableHMS), hour, min, sec);
             }
             else if (min > 0)
             {
-                text = string.Format(TextManager.GetText_S(TextDef.expMapDountDownLableMS), min, sec);
+                countDownText = string.Format(TextManager.GetText_S(TextDef.expMapDountDownLableMS), min, sec);
             }
             else
             {
-                text = string.Format(TextManager.GetText_S(TextDef.expMapDountDownLableS), sec);
+                countDownText = string.Format(TextManager.GetText_S(TextDef.expMapDountDownLableS), sec);
             }
-            this.m_expMapTimeCountDown.GetComponent<UILabel>().text = text;
+            this.m_expMapTimeCountDown.GetComponent<UILabel>().text = countDownText;
         }
     }
 }

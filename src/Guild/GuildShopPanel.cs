@@ -277,10 +277,10 @@ namespace Guild
             contributeValue.text = GuildManager.Instance.selfContribute.ToString();
         }
 
-        private void ClickObj(GameObject obj)
+        private void ClickObj(GameObject clickedRow)
         {
             // Clicking the already selected row does nothing, so the chosen quantity is kept.
-            if (obj == currentClickItem)
+            if (clickedRow == currentClickItem)
                 return;
 
             // The highlight sits on a "select" sibling under the row's parent, not on the clicked
@@ -288,10 +288,10 @@ namespace Guild
             if (currentClickItem != null)
                 currentClickItem.transform.parent.Find("select").gameObject.SetActive(false);
 
-            currentClickItem = obj;
+            currentClickItem = clickedRow;
             currentClickItem.transform.parent.Find("select").gameObject.SetActive(true);
 
-            Cfgguildshop shop = UICustomDataHolder.Get(obj).data as Cfgguildshop;
+            Cfgguildshop shop = UICustomDataHolder.Get(clickedRow).data as Cfgguildshop;
             UICustomDataHolder.Get(currentClickItem).data = shop;
             ShowItemDesc(shop);
         }
@@ -465,16 +465,16 @@ namespace Guild
             if (shop == null)
                 return 1;
             ulong contribute = GuildManager.Instance.selfContribute;
-            ulong n1 = contribute / (ulong)shop.cost;
-            n1 = n1 <= 0 ? 1 : n1 >= MaxCount ? MaxCount : n1;
-            return n1;
+            ulong affordable = contribute / (ulong)shop.cost;
+            affordable = affordable <= 0 ? 1 : affordable >= MaxCount ? MaxCount : affordable;
+            return affordable;
         }
 
-        private void ClickItem(GameObject obj)
+        private void ClickItem(GameObject itemIcon)
         {
-            GoodsInfoBase goods = UICustomDataHolder.Get(obj).data as GoodsInfoBase;
+            GoodsInfoBase goods = UICustomDataHolder.Get(itemIcon).data as GoodsInfoBase;
             if (goods != null)
-                BaseTips.Instance.TipsPanelShow((int)goods.m_id, obj, true, null, null, null, true);
+                BaseTips.Instance.TipsPanelShow((int)goods.m_id, itemIcon, true, null, null, null, true);
         }
 
         private void OpenSkillPanel(GameObject obj)
