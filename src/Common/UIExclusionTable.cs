@@ -62,19 +62,19 @@ namespace Common
 				for (int j = 0; j < PanelCount; j++)
 				{
 					// The diagonal stays false, so reopening a panel does not close it.
-					bool flag = j != i;
-					bool flag2 = false;
+					bool isOther = j != i;
+					bool isExcepted = false;
 					for (int k = 0; k < exceptTypes.Length; k++)
 					{
 						if ((int)exceptTypes[k] == j)
 						{
-							flag2 = true;
+							isExcepted = true;
 							break;
 						}
 					}
 					// This overwrites the whole table, so it must run before any rule that only
 					// clears entries.
-					UIExclusionTable.m_exlusionTable[i, j] = ((!flag2) ? flag : false);
+					UIExclusionTable.m_exlusionTable[i, j] = ((!isExcepted) ? isOther : false);
 				}
 			}
 		}

@@ -135,11 +135,11 @@ namespace Common
                 GameSettingData.GameSettingType rewardBit = GameSettingData.GameSettingType.VIP_REWARD_BIT + level - 1;
                 for(int i = 0; i < m_rewardFlagList.Count; ++i)
                 {
-                    SwitchVariantInfo flag = m_rewardFlagList[i];
+                    SwitchVariantInfo rewardFlag = m_rewardFlagList[i];
 
-                    if (flag.m_bitIndex == (uint)rewardBit)
+                    if (rewardFlag.m_bitIndex == (uint)rewardBit)
                     {
-                        ret = flag.m_bitValue;
+                        ret = rewardFlag.m_bitValue;
                         break;
                     }
                 }

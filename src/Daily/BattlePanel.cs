@@ -166,11 +166,11 @@ namespace Daily{
 
             if (m_mainPanel != null)
             {
-                GameObject obj = m_mainPanel.activityPanel.buttonLeaveCopyMap;
-                if (obj != null)
+                GameObject leaveButton = m_mainPanel.activityPanel.buttonLeaveCopyMap;
+                if (leaveButton != null)
                 {
                     float scale = UIRoot.GetPixelSizeAdjustment(rootGameObject);
-                    Vector3 worldPos = UICamera.currentCamera.WorldToScreenPoint(obj.transform.position);
+                    Vector3 worldPos = UICamera.currentCamera.WorldToScreenPoint(leaveButton.transform.position);
                     // Offsets are in UI units, divided by the pixel adjustment so the screen
                     // offset matches the UI scale; this one moves right by 130.
                     worldPos.x = worldPos.x - -130 / scale;//偏移特效 用 鼠标拖动查看

@@ -351,10 +351,10 @@ namespace Daily
 					}
 
 					m_timeLabel.text = "";
-					string str1 = Locale.TextManager.GetText_S(Locale.TextDef.warriortrial_gotonext);
-					string str2 = Locale.TextManager.GetText_S(Locale.TextDef.C_4);
-					string str3 = Locale.TextManager.GetText_S(Locale.TextDef.D_4);
-					ConfirmPanel.OpenWith(str1, str2, str3, (bool isOk) =>
+					string message = Locale.TextManager.GetText_S(Locale.TextDef.warriortrial_gotonext);
+					string okText = Locale.TextManager.GetText_S(Locale.TextDef.C_4);
+					string cancelText = Locale.TextManager.GetText_S(Locale.TextDef.D_4);
+					ConfirmPanel.OpenWith(message, okText, cancelText, (bool isOk) =>
 					{
 						if (isOk)
 						{		

@@ -123,15 +123,15 @@ namespace Guild
 			grid.repositionNow = true;
 		}
 
-		private void ClickObj(GameObject obj)
+		private void ClickObj(GameObject clickedRow)
 		{
 			// Clicking the row that is already selected does nothing.
-			if (currentItem == obj) return;
+			if (currentItem == clickedRow) return;
 			if (currentItem != null) currentItem.transform.parent.Find("select").gameObject.SetActive(false);
-			currentItem = obj;
+			currentItem = clickedRow;
 			currentItem.transform.parent.Find("select").gameObject.SetActive(true);
 
-			Cfgguildexchange info = UICustomDataHolder.Get(obj).data as Cfgguildexchange;
+			Cfgguildexchange info = UICustomDataHolder.Get(clickedRow).data as Cfgguildexchange;
 			uint validLv = 0;
 			if (Singleton<GuildManager>.Instance.guildExchangeInfo.ContainsKey((uint)info.id))
 			{

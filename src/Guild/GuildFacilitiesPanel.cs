@@ -125,15 +125,15 @@ namespace Guild {
 			Common.UIManager.Instance.CloseScene( this );
 		}
 
-		void SelcetObject( GameObject obj)
+		void SelcetObject( GameObject clickedRow)
 		{
-			if (obj == currentSelect) return;
+			if (clickedRow == currentSelect) return;
 
 			// The new highlight is turned on before the old one is cleared; clicking the current
 			// choice changes nothing.
-			obj.transform.parent.Find("select").gameObject.SetActive(true);
+			clickedRow.transform.parent.Find("select").gameObject.SetActive(true);
 			if (currentSelect != null) currentSelect.transform.parent.Find("select").gameObject.SetActive(false);
-			currentSelect = obj;
+			currentSelect = clickedRow;
 
 		}
 

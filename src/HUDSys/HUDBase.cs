@@ -76,17 +76,16 @@ namespace HUDSys
 
             if (entity != null)
             {
-                var obj = entity;
-                if (obj.transform != null)
+                if (entity.transform != null)
                 {
-                    unitPos = obj.transform.position;
+                    unitPos = entity.transform.position;
 
-                    if (obj.body != null)
+                    if (entity.body != null)
                     {
                         // Head height is the larger of the collider diameter and its height,
                         // scaled by Y scale; e.g. radius 0.6, height 1.0, scale 2 gives +1.2*...
                         // here radius*2=1.2 > 1.0, so y += 0.6*2 = 1.2.
-                        unitPos.y += (obj.body.radius * 2 > obj.body.height ? obj.body.radius : obj.body.height) * obj.transform.localScale.y;
+                        unitPos.y += (entity.body.radius * 2 > entity.body.height ? entity.body.radius : entity.body.height) * entity.transform.localScale.y;
                     }
                     else
                     {

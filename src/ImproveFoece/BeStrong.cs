@@ -45,13 +45,13 @@ namespace ImproveFoece
         /// </summary>
         private void ComputeNext(ref int nextValue, int curValue, int startValue, int interval, int maxValue)
         {
-            int num = curValue - startValue;
+            int offset = curValue - startValue;
             // A current value below the start is mapped to -interval so the next step lands
             // exactly on startValue.
-            num = (num < 0) ? -interval : num;
+            offset = (offset < 0) ? -interval : offset;
             // Integer division already floors; the float cast and FloorToInt change nothing.
             // Example: start 10, interval 5, current 17 gives 7/5=1, so next is (1+1)*5+10 = 20.
-            nextValue = ((Mathf.FloorToInt((float) (num / interval)) + 1) * interval) + startValue;
+            nextValue = ((Mathf.FloorToInt((float) (offset / interval)) + 1) * interval) + startValue;
             nextValue = (nextValue > maxValue) ? maxValue : nextValue;
             // The clamp keeps the result inside startValue..maxValue; a value exactly on a step
             // still advances to the following step, so 20 becomes 25.
@@ -612,16 +612,16 @@ namespace ImproveFoece
         /// Running maximum with a tie count: a larger value resets the count to 1, an equal one
         /// increments it, a smaller one is ignored.
         /// </summary>
-        private void SetHaveInfo(ref int num, ref int curValue, int nextValue)
+        private void SetHaveInfo(ref int tieCount, ref int curValue, int nextValue)
         {
             if (nextValue > curValue)
             {
                 curValue = nextValue;
-                num = 1;
+                tieCount = 1;
             }
             else if (nextValue == curValue)
             {
-                num++;
+                tieCount++;
             }
         }
 

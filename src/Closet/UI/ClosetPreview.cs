@@ -190,9 +190,9 @@ namespace Closet.UI
                 Common.Root.coro.StopCoroutine(mCoroutineItem);
                 // Pieces from an interrupted build are destroyed at once, because the new
                 // coroutine's deferred Destroy would leave them in the grid for a frame.
-                foreach (GameObject item1 in mItemListPriview)
+                foreach (GameObject piece in mItemListPriview)
                 {
-                    GameObject.DestroyImmediate(item1);
+                    GameObject.DestroyImmediate(piece);
                 }
             }
             mCoroutineItem = Common.Root.coro.StartCoroutine(this.RefrashItemList(mManager.AllFasionSetData[set]));
@@ -252,15 +252,15 @@ namespace Closet.UI
             bool isFirst = true;
             foreach (Cfgfashion cfg in itemList)
             {
-                GameObject obj = AddRightItem(cfg);
-                mItemListPriview.Add(obj);
+                GameObject rightItem = AddRightItem(cfg);
+                mItemListPriview.Add(rightItem);
                 mItemGrid.Reposition();
                 // The scroll view is reset after each add so the list stays at its start while it
                 // grows.
                 scrollView.ResetPosition();
                 if (isFirst)
                 {
-                    SelectRight(obj);
+                    SelectRight(rightItem);
                     isFirst = !isFirst;
                 }
                 yield return true;
