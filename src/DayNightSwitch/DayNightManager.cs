@@ -369,9 +369,9 @@ namespace DayNightSwitch
             for (int i = 0; i < pathList.Count; i++)
             {
                 int tempIndex = i;
-                ResourcesUtils.AsyncLoadAndCallbackWithAsset<Texture2D>(pathList[i], delegate (UnityEngine.Object obj, AssetBundle bundle)
+                ResourcesUtils.AsyncLoadAndCallbackWithAsset<Texture2D>(pathList[i], delegate (UnityEngine.Object asset, AssetBundle bundle)
                  {
-                     Texture2D texture = obj as Texture2D;
+                     Texture2D texture = asset as Texture2D;
                      // A loaded map goes into the second half, after the current maps; indices
                      // past the array end are dropped.
                      int nIndex = tempIndex + lightData.Length;

@@ -82,17 +82,17 @@ namespace Furniture
 		{
 			get
 			{
-				int num = 0;
+				int emptySeats = 0;
 				for (int i = 0; i < m_slotInfoList.Count; i++)
 				{
 					// A seat counts as empty only when both the role id and the interaction info
 					// are cleared.
 					if (m_slotInfoList[i].roleId == 0L && m_slotInfoList[i].interactionInfo == null)
 					{
-						num++;
+						emptySeats++;
 					}
 				}
-				return num;
+				return emptySeats;
 			}
 		}
 

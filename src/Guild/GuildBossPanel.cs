@@ -405,10 +405,8 @@ namespace Guild
 
         string GetTimeString(ulong seconds)
         {
-            string str = "";
             // Example: 125 seconds gives "2分5秒".
-            str = string.Format("{0}分{1}秒", (int)seconds / 60, (int)seconds%60);
-            return str;
+            return string.Format("{0}分{1}秒", (int)seconds / 60, (int)seconds%60);
         }
         public void UpdatemyRank(GS2U_MyGuildBossRank info)
         {

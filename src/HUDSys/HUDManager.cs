@@ -553,38 +553,38 @@ namespace HUDSys
                 }
             }
 
-            string text = "";
+            string buffText = "";
             bool isCenter = true;
             switch (buffType)
             {
                 case BuffEffectType.BuffEffectFreeze:
                     {
-                        text = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.Frozen];
+                        buffText = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.Frozen];
                         isCenter = true;
                         break;
                     }
                 case BuffEffectType.BuffEffectSlowdown:
                     {
-                        text = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.Slow];
+                        buffText = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.Slow];
                         isCenter = true;
                         break;
                     }
                 case BuffEffectType.BuffEffectSilence:
                     {
-                        text = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.NoMagic];
+                        buffText = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.NoMagic];
                         isCenter = true;
                         break;
                     }
                 case BuffEffectType.BuffEffectDizzy:
                     {
-                        text = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.Dizziness];
+                        buffText = HUDConstVariable.HUDCombatMsgTypeResLib[eHUDCombatMsgType.Dizziness];
                         isCenter = true;
                         break;
                     }
 
             }
 
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(buffText))
             {
                 return;
             }
@@ -596,7 +596,7 @@ namespace HUDSys
                 // places the text on the left side.
                 combatMsgType = combatMsgType | eHUDCombatMsgType.OnUserLeft;
             }
-            SetCombatMsg(text, Color.white, target.code, combatMsgType);
+            SetCombatMsg(buffText, Color.white, target.code, combatMsgType);
         }
 
         /// <summary>
@@ -647,11 +647,11 @@ namespace HUDSys
                     {
                         att = (int)attackResult[index];
                     }
-                    string str = Singleton<HUDBase>.Instance.AnalyzeCombatMsg(damageHp[index], att, isModelPet);
+                    string combatText = Singleton<HUDBase>.Instance.AnalyzeCombatMsg(damageHp[index], att, isModelPet);
                     Color curColor = Singleton<HUDBase>.Instance.AnalyzerCombatMsgColor(damageHp[index], user, target, isModelPet, att);
                     // The attack result, the relationship to the target and the side are OR-ed
                     // into one flag value for the message.
-                    HUDManager.Instance.SetCombatMsg(str, curColor, target.code, ((eHUDCombatMsgType)att | type | leftRight));
+                    HUDManager.Instance.SetCombatMsg(combatText, curColor, target.code, ((eHUDCombatMsgType)att | type | leftRight));
                 }
             }
             else
@@ -661,9 +661,9 @@ namespace HUDSys
                     for (int i = 0; i < attackResult.Count; i++)
                     {
                         int att = (int)attackResult[i];
-                        string str = Singleton<HUDBase>.Instance.AnalyzeCombatMsg(0, (int)attackResult[i], isModelPet);
+                        string combatText = Singleton<HUDBase>.Instance.AnalyzeCombatMsg(0, (int)attackResult[i], isModelPet);
 						Color curColor = Singleton<HUDBase>.Instance.AnalyzerCombatMsgColor(0, user, target, isModelPet);
-                        HUDManager.Instance.SetCombatMsg(str, curColor, target.code, ((eHUDCombatMsgType)att | type | leftRight));
+                        HUDManager.Instance.SetCombatMsg(combatText, curColor, target.code, ((eHUDCombatMsgType)att | type | leftRight));
                     }
                 }
             }

@@ -169,8 +169,7 @@ namespace HUDSys
 			
 			public HUDObjWrap(HUDTemplate tem)
 			{
-				var obj = (GameObject.Instantiate(tem.gameObject) as GameObject);
-				mHUDObj = obj;
+				mHUDObj = GameObject.Instantiate(tem.gameObject) as GameObject;
 				mHUDObj.transform.parent = HUDPanel.Instance().UINodeCache;
 				mHUDObj.transform.localScale = Vector3.one;
 				

@@ -64,7 +64,6 @@ namespace ImproveFoece
         /// </summary>
         private string GetColorLabel(int star)
         {
-            string str = "";
             if ((star > 0) && (star <= 5))
             {
                 return TextManager.GetText_S(TextDef.color_yellow);
@@ -85,7 +84,7 @@ namespace ImproveFoece
             {
                 return TextManager.GetText_S(TextDef.bussy_quality_purple);
             }
-            return str;
+            return "";
         }
 
         private void OnEnable()
