@@ -166,21 +166,21 @@ namespace Common
 			// themselves.
 			UIExclusionTable.WhenOpenTypeDontCloseAll(UIExclusionTable.m_awaysOpen);
 			// The two NPC show panels survive opening of each panel listed below.
-			UIPanelName[] array = new UIPanelName[]
+			UIPanelName[] npcShowPanels = new UIPanelName[]
 			{
 				UIPanelName.NpcShowOnePanel,
 				UIPanelName.NpcShowTwoPanel
 			};
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.BlockedGuidePanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.AchievementPanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.NewNpcDialoguePanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.CopyResultPanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.BraveTrialsPanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.BattleRankPanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.CrossServerExploitPanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.ArenaPreparePanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.ArenaInfoPanel, array);
-			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.ArenaResultPanel, array);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.BlockedGuidePanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.AchievementPanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.NewNpcDialoguePanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.CopyResultPanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.BraveTrialsPanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.BattleRankPanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.CrossServerExploitPanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.ArenaPreparePanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.ArenaInfoPanel, npcShowPanels);
+			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.ArenaResultPanel, npcShowPanels);
 			UIExclusionTable.WhenOpenTypeDontClose(UIPanelName.FriendGiftPanel, new UIPanelName[]
 			{
 				UIPanelName.AllPeopleAnswerPanel,

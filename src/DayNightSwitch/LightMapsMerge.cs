@@ -131,13 +131,13 @@ namespace DayNightSwitch
             if (null == m_rt && null != m_lightMaps)
             {
                 m_rt = new RenderTexture[count];
-                int[] array = null;
-                m_settingDict.TryGetValue((int) setting, out array);
+                int[] rtSize = null;
+                m_settingDict.TryGetValue((int) setting, out rtSize);
                 for (var i = 0; i < m_rt.Length; i++)
                 {
-                    if (null != array && array.Length > 1)
+                    if (null != rtSize && rtSize.Length > 1)
                     {
-                        m_rt[i] = new RenderTexture(array[0], array[1], 0, RenderTextureFormat.ARGB32);
+                        m_rt[i] = new RenderTexture(rtSize[0], rtSize[1], 0, RenderTextureFormat.ARGB32);
                     }
                     else
                     {

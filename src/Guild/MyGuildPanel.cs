@@ -107,7 +107,7 @@ namespace Guild
 				}
 				ChangeGuildNoticePanel.Open();
 			};
-			GameObject gameObject = base.rootTransform.Find("BtnEnter").gameObject;
+			GameObject enterButton = base.rootTransform.Find("BtnEnter").gameObject;
 			// The travel button is hidden while already standing in a guild facilities map. The
 			// click handler below still reads WorldState.activeScene without a null check.
 			if (WorldState.activeScene != null)
@@ -115,10 +115,10 @@ namespace Guild
 				Database.Cfgmapsetting cfgmapsetting = Database.Cfgmapsetting.Get(WorldState.activeScene.mapId);
 				if (cfgmapsetting != null && Singleton<Daily.DailyManager>.Instance.IsGuildFacilitiesMap(cfgmapsetting))
 				{
-					gameObject.SetActive(false);
+					enterButton.SetActive(false);
 				}
 			}
-			UIEventListener.Get(gameObject).onClick = delegate(GameObject _go)
+			UIEventListener.Get(enterButton).onClick = delegate(GameObject _go)
 			{
 				Database.Cfgmapsetting currentMapSetting = Database.Cfgmapsetting.Get(WorldState.activeScene.mapId);
 				// A map whose type is non-zero asks for confirmation before travelling; type 0
@@ -381,10 +381,10 @@ namespace Guild
 				Texture2D tex2d = retObject as Texture2D;
 				if (tPanel != null)
 				{
-					UITexture component = base.rootTransform.FindChild("Texture").GetComponent<UITexture>();
-					if (component != null && tex2d != null)
+					UITexture bgTexture = base.rootTransform.FindChild("Texture").GetComponent<UITexture>();
+					if (bgTexture != null && tex2d != null)
 					{
-						component.mainTexture = tex2d;
+						bgTexture.mainTexture = tex2d;
 					}
 					this.m_dynaUsedTextures.Add(tex2d);
 				}

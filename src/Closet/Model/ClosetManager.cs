@@ -784,15 +784,15 @@ namespace Closet.Model
             // "+12+40" for ids 12 and 40.
             if (PlayerPrefs.HasKey(STR_LOCAL_REDPOINT_INFO + charName))
             {
-                string list = PlayerPrefs.GetString(STR_LOCAL_REDPOINT_INFO + charName);
-                if (string.IsNullOrEmpty(list)) return;
+                string savedIds = PlayerPrefs.GetString(STR_LOCAL_REDPOINT_INFO + charName);
+                if (string.IsNullOrEmpty(savedIds)) return;
                 // The leading plus yields an empty first part, which the loop skips; a non-numeric
                 // part makes int.Parse throw.
-                string[] strs = list.Split('+');
-                for (int i = 0; i < strs.Length; i++)
+                string[] idParts = savedIds.Split('+');
+                for (int i = 0; i < idParts.Length; i++)
                 {
-                    if (!string.IsNullOrEmpty(strs[i]))
-                        mCheckedList.Add(int.Parse(strs[i]));
+                    if (!string.IsNullOrEmpty(idParts[i]))
+                        mCheckedList.Add(int.Parse(idParts[i]));
                 }
             }
         }
@@ -800,13 +800,13 @@ namespace Closet.Model
         {
             if (mCheckedList == null) return;
 
-            string list = "";
-            mCheckedList.ForEach((temp) => list += "+" + temp.ToString());
+            string savedIds = "";
+            mCheckedList.ForEach((checkedId) => savedIds += "+" + checkedId.ToString());
             // An empty seen list writes nothing, so an older saved list is left in place.
-            if (string.IsNullOrEmpty(list)) return;
+            if (string.IsNullOrEmpty(savedIds)) return;
 
             string charName = PelnoTra.LPersistentData.localPlayer.props.GetBaseProp<string>(RolebaseAttribute.Name);
-            PlayerPrefs.SetString(STR_LOCAL_REDPOINT_INFO + charName, list);
+            PlayerPrefs.SetString(STR_LOCAL_REDPOINT_INFO + charName, savedIds);
             PlayerPrefs.Save();
         }
 
