@@ -52,7 +52,7 @@ namespace Bussiness
             if (panel != null && panel.M_Node != null)
             {
                 GameObject orginalItem = panel.M_Node as GameObject;
-                GameObject item = (GameObject)GameObject.Instantiate(orginalItem);
+                GameObject item = GameObject.Instantiate(orginalItem);
                 item.transform.parent = m_canSellList;
                 item.transform.localScale = Vector3.one;
                 item.transform.localPosition = Vector3.zero;

@@ -433,7 +433,7 @@ namespace Daily
 			m_time.text = m_curCount.ToString();
 			// Fraction of time left; m_allCount is non-zero here because m_curCount is positive
 			// only after a mission info message sets both.
-			m_slider.value = (float)m_curCount/(float)m_allCount;
+			m_slider.value = (float)m_curCount/m_allCount;
 		}
 		/// <summary>
 		/// 关闭界面

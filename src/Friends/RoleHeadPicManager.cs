@@ -533,7 +533,7 @@ namespace Friends
                 {
                     // Samples the source with bilinear filtering at normalized coordinates, so any
                     // source size maps onto the target grid.
-                    Color newColor = source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)result.height);
+                    Color newColor = source.GetPixelBilinear((float)j / result.width, (float)i / result.height);
                     result.SetPixel(j, i, newColor);
                 }
             }

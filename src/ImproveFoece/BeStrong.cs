@@ -314,7 +314,7 @@ namespace ImproveFoece
                 cloneTf.FindChild("Prompt").GetComponent<UILabel>().text = desc;
                 cloneTf.FindChild("Bar/Label").GetComponent<UILabel>().text = curPro + "/" + allPro;
                 // allPro of zero makes this float division give infinity or NaN rather than throw.
-                cloneTf.FindChild("Bar").GetComponent<UIProgressBar>().value = ((float) curPro) / ((float) allPro);
+                cloneTf.FindChild("Bar").GetComponent<UIProgressBar>().value = ((float) curPro) / allPro;
             }
             else
             {
@@ -322,7 +322,7 @@ namespace ImproveFoece
                 this.labelDesc.text = desc;
                 this.progressLab.text = curPro + "/" + allPro;
                 // Template labels are set before AddChild so the new row copies these values.
-                this.proGressSpr.value = ((float) curPro) / ((float) allPro);
+                this.proGressSpr.value = ((float) curPro) / allPro;
                 UIResourPath.SetAllIcon(ResourceType.Item, this.iconSpr, dbInfo.icon.ToString());
                 GameObject go = NGUITools.AddChild(this.parent, this.clone);
                 if (go != null)

@@ -256,7 +256,7 @@ namespace Closet.UI {
                     _this.m_opneItemId = 0;
                     // Drag amount is a 0..1 fraction of the list. The first three positions need
                     // no scroll. For example, index 9 of 20 items gives (9+1)/20 = 0.5.
-                    angle = i < 3 ? 0 : (float)(i+1) / (float)items.Count;
+                    angle = i < 3 ? 0 : (float)(i+1) / items.Count;
                 }
                 // Only the first tile added becomes mCurrentItem. After the move above, that is
                 // the worn piece when there is one.
