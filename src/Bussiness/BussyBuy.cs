@@ -99,7 +99,7 @@ namespace Bussiness
             else
             {
                 ButtonInformation cancelBtn = new ButtonInformation();
-                ButtonInformation information2 = new ButtonInformation {
+                ButtonInformation confirmBtn = new ButtonInformation {
                     buttonName = Singleton<TextManager>.Instance.GetTextConfirm(),
                     buttonFunc = delegate {
                         Singleton<BussyManager>.Instance.BuyGoods(this.m_selectGoodsInfo);
@@ -108,7 +108,7 @@ namespace Bussiness
                 };
                 cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
                 cancelBtn.buttonFunc = null;
-                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.trade_buyTip), information2, cancelBtn, 0, MsgPriority.Low, true, true);
+                Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, TextManager.GetText_S(TextDef.trade_buyTip), confirmBtn, cancelBtn, 0, MsgPriority.Low, true, true);
             }
         }
 

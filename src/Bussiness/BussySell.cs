@@ -128,7 +128,7 @@ namespace Bussiness
             var materialBag = Singleton<BackpackInfoManager>.Instance.GetBaseInfo(ContainerType.Item_Location_Material_Bag);
             var furBag = Singleton<BackpackInfoManager>.Instance.GetBaseInfo(ContainerType.Item_Location_Furniture);
             var runeBag = Singleton<RuneManager>.Instance.GetUnBindBagRuneInfoX();
-            List<GoodsInfoBase> temp = new List<GoodsInfoBase>();
+            List<GoodsInfoBase> sellableGoods = new List<GoodsInfoBase>();
             // StartCoroutine runs CreateList at once up to its first yield. So when the loop below
             // starts, m_index already holds the number of rows placed in that first pass.
             if (m_createList != null)
@@ -136,14 +136,14 @@ namespace Bussiness
                 StopCoroutine(m_createList);
             }
             m_index = 0;
-            temp.AddRange(equipBag);
-            temp.AddRange(bag);
-            temp.AddRange(petBag);
-            temp.AddRange(materialBag);
-            temp.AddRange(furBag);
-            temp.AddRange(runeBag);
+            sellableGoods.AddRange(equipBag);
+            sellableGoods.AddRange(bag);
+            sellableGoods.AddRange(petBag);
+            sellableGoods.AddRange(materialBag);
+            sellableGoods.AddRange(furBag);
+            sellableGoods.AddRange(runeBag);
 
-            m_createList = StartCoroutine(CreateList(temp));
+            m_createList = StartCoroutine(CreateList(sellableGoods));
 
             Transform go = null;
             // Rows from m_index up to the fixed total of 42 are filled as empty slots with no
@@ -383,8 +383,8 @@ namespace Bussiness
             {
                 for (int i = 0; i < m_data.m_queryTradeList.Count; i++)
                 {
-                    var temp = m_data.m_queryTradeList[i];
-                    if (temp != null && temp.m_orderID == msg.m_orderID)
+                    var trade = m_data.m_queryTradeList[i];
+                    if (trade != null && trade.m_orderID == msg.m_orderID)
                     {
                         QueryTrade(m_data);
                         break;

@@ -305,7 +305,7 @@ namespace Bussiness
 
                 // The first child is the row template. Extra rows are cloned from it and kept, so
                 // only the first list.Count rows are shown again.
-                GameObject tmp = m_otherList.GetChild(0).gameObject;
+                GameObject template = m_otherList.GetChild(0).gameObject;
                 for (int i = 0; i < list.Count; i++)
                 {
                     if (i < m_otherList.childCount)
@@ -314,7 +314,7 @@ namespace Bussiness
                     }
                     else
                     {
-                        item = GameObject.Instantiate(tmp, m_otherList).transform;
+                        item = GameObject.Instantiate(template, m_otherList).transform;
                     }
 
                     item.gameObject.SetActive(true);
@@ -453,9 +453,9 @@ namespace Bussiness
 
         void OnClick_UnShelf(GameObject go)
         {
-            ButtonInformation btn1 = new ButtonInformation();
-            btn1.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-            btn1.buttonFunc = () =>
+            ButtonInformation okBtn = new ButtonInformation();
+            okBtn.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
+            okBtn.buttonFunc = () =>
             {
                 // Read when the confirm button is pressed, so the offer selected at that moment is
                 // the one withdrawn.
@@ -469,11 +469,11 @@ namespace Bussiness
                 OnClick_Close(null);
             };
 
-            ButtonInformation btn2 = new ButtonInformation();
-            btn2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-            btn2.buttonFunc = null;
+            ButtonInformation cancelBtn = new ButtonInformation();
+            cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+            cancelBtn.buttonFunc = null;
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
-                TextManager.GetText_S(TextDef.trade_cancel), btn1, btn2);
+                TextManager.GetText_S(TextDef.trade_cancel), okBtn, cancelBtn);
         }
 
         void OnClick_SellSpecified(GameObject go)

@@ -91,7 +91,7 @@ namespace Bussiness
             Transform item = null;
             // The first child is the template. Rows past the current child count are cloned from
             // it and parented without keeping world position.
-            GameObject tmp = m_friendsList.GetChild(0).gameObject;
+            GameObject template = m_friendsList.GetChild(0).gameObject;
 
             for (int i = 0; i < list.Count; i++)
             {
@@ -101,7 +101,7 @@ namespace Bussiness
                 }
                 else
                 {
-                    item = GameObject.Instantiate(tmp).transform;
+                    item = GameObject.Instantiate(template).transform;
                     item.transform.SetParent(m_friendsList, false);
                 }
 
@@ -142,9 +142,9 @@ namespace Bussiness
 
         void OnClick_Sell(GameObject go)
         {
-            ButtonInformation btn1 = new ButtonInformation();
-            btn1.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
-            btn1.buttonFunc = () =>
+            ButtonInformation okBtn = new ButtonInformation();
+            okBtn.buttonName = Singleton<TextManager>.Instance.GetTextConfirm();
+            okBtn.buttonFunc = () =>
             {
                 // Hides the picker before invoking the callback. The name passed may be whatever
                 // the player typed, even an empty string.
@@ -153,11 +153,11 @@ namespace Bussiness
                     OnSpecifiedSell(m_friendName.value);
             };
 
-            ButtonInformation btn2 = new ButtonInformation();
-            btn2.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
-            btn2.buttonFunc = null;
+            ButtonInformation cancelBtn = new ButtonInformation();
+            cancelBtn.buttonName = Singleton<TextManager>.Instance.GetTextCancel();
+            cancelBtn.buttonFunc = null;
             Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg,
-                TextManager.GetText_S(TextDef.trade_agreeTrade), btn1, btn2);
+                TextManager.GetText_S(TextDef.trade_agreeTrade), okBtn, cancelBtn);
         }
 
         void OnClick_Friend(GameObject go)

@@ -21,10 +21,10 @@ namespace DayNightSwitch
         {
             get
             {
-                float temp = Cfgglobalsetup.GetFloat("day_night_interval");
-                if (temp != 0)
+                float configInterval = Cfgglobalsetup.GetFloat("day_night_interval");
+                if (configInterval != 0)
                 {
-                    return (ulong)temp;
+                    return (ulong)configInterval;
                 }
                 return _TimeInterval;
             }
@@ -36,10 +36,10 @@ namespace DayNightSwitch
         {
             get
             {
-                float temp = Cfgglobalsetup.GetFloat("day_night");
-                if (temp != 0)
+                float configRatio = Cfgglobalsetup.GetFloat("day_night");
+                if (configRatio != 0)
                 {
-                    return temp;
+                    return configRatio;
                 }
                 return _TimeRatio;
             }
@@ -640,10 +640,10 @@ namespace DayNightSwitch
                     time = m_openTime;
                 }
                 ulong gameTime = ConvertRealToGameTime(time);
-                TimeSpanType temp = FindTimeSpanTypeByTime((int)gameTime);
-                if (temp != null)
+                TimeSpanType timeSpan = FindTimeSpanTypeByTime((int)gameTime);
+                if (timeSpan != null)
                 {
-                    return temp.m_isDayLightMap;
+                    return timeSpan.m_isDayLightMap;
                 }
                 else
                 {

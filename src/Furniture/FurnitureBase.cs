@@ -443,7 +443,7 @@ namespace Furniture
         {
             List<CellData> result = new List<CellData>();
             int id = 0;
-            CellData temp = null;
+            CellData nearbyCell = null;
 
             switch (m_part)
             {
@@ -453,10 +453,10 @@ namespace Furniture
                         for (int i = 0; i < m_height; ++i)
                         {
                             id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_Floor, new Vector3(i, 0.0f, cell.m_pos.z));
-                            temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                            if (temp != null)
+                            nearbyCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                            if (nearbyCell != null)
                             {
-                                result.Add(temp);
+                                result.Add(nearbyCell);
                             }
                         }
                     }
@@ -466,10 +466,10 @@ namespace Furniture
                         for (int i = 0; i < m_height; ++i)
                         {
                             id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_X, new Vector3(i, cell.m_pos.y, 0.0f));
-                            temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                            if (temp != null)
+                            nearbyCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                            if (nearbyCell != null)
                             {
-                                result.Add(temp);
+                                result.Add(nearbyCell);
                             }
                         }
                     }
@@ -481,10 +481,10 @@ namespace Furniture
                         for (int i = 0; i < m_height; ++i)
                         {
                             id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_Z, new Vector3(0.0f, i, cell.m_pos.z));
-                            temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                            if (temp != null)
+                            nearbyCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                            if (nearbyCell != null)
                             {
-                                result.Add(temp);
+                                result.Add(nearbyCell);
                             }
                         }
                     }
@@ -494,10 +494,10 @@ namespace Furniture
                         for (int i = 0; i < m_height; ++i)
                         {
                             id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_X, new Vector3(cell.m_pos.x, i, 0.0f));
-                            temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                            if (temp != null)
+                            nearbyCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                            if (nearbyCell != null)
                             {
-                                result.Add(temp);
+                                result.Add(nearbyCell);
                             }
                         }
                     }
@@ -509,10 +509,10 @@ namespace Furniture
                         for (int i = 0; i < m_height; ++i)
                         {
                             id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_Z, new Vector3(0.0f, cell.m_pos.y, i));
-                            temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                            if (temp != null)
+                            nearbyCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                            if (nearbyCell != null)
                             {
-                                result.Add(temp);
+                                result.Add(nearbyCell);
                             }
                         }
                     }
@@ -522,10 +522,10 @@ namespace Furniture
                         for (int i = 0; i < m_height; ++i)
                         {
                             id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_Floor, new Vector3(cell.m_pos.x, 0.0f, i));
-                            temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                            if (temp != null)
+                            nearbyCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                            if (nearbyCell != null)
                             {
-                                result.Add(temp);
+                                result.Add(nearbyCell);
                             }
                         }
                     }
@@ -945,20 +945,20 @@ namespace Furniture
             {
                 Part = FurnitureConst.Part_X;
                 int id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_X, new Vector3((int)(m_furnitureCenter.x + 0.5f), mainPos.y, 0.0f));
-                CellData temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                if (temp != null)
+                CellData targetCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                if (targetCell != null)
                 {
-                    SetFurnitureTRS(temp);
+                    SetFurnitureTRS(targetCell);
                 }
             }
             else if (dir == MoveDir.Right && m_part == FurnitureConst.Part_X)
             {
                 Part = FurnitureConst.Part_Z;
                 int id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(FurnitureConst.Part_Z, new Vector3(0.0f, mainPos.y, (int)(m_furnitureCenter.z + 0.5f)));
-                CellData temp = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-                if (temp != null)
+                CellData targetCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
+                if (targetCell != null)
                 {
-                    SetFurnitureTRS(temp);
+                    SetFurnitureTRS(targetCell);
                 }
             }
         }

@@ -336,11 +336,11 @@ namespace Furniture
 			{
 				// Sex value 1 selects config entries 167 and 169, any other value 166 and 168.
 				bool isSexOne = player.props.GetBaseProp<int>(RolebaseAttribute.Sex) == 1;
-				Cfgfashion cfgfashion = Cfgfashion.Get(isSexOne ? 167 : 166);
-				Cfgfashion cfgfashion2 = Cfgfashion.Get(isSexOne ? 169 : 168);
+				Cfgfashion headFashion = Cfgfashion.Get(isSexOne ? 167 : 166);
+				Cfgfashion bodyFashion = Cfgfashion.Get(isSexOne ? 169 : 168);
 				player.SetFurniture(this);
-				player.skin.SetSkinPath(SkinComponentsType.Head, "Prefab/role/" + cfgfashion.GetModelName((int)equipDataForEntity._race, (int)equipDataForEntity._sex, (int)equipDataForEntity._career, false));
-				player.skin.SetSkinPath(SkinComponentsType.Body, "Prefab/role/" + cfgfashion2.GetModelName((int)equipDataForEntity._race, (int)equipDataForEntity._sex, (int)equipDataForEntity._career, false));
+				player.skin.SetSkinPath(SkinComponentsType.Head, "Prefab/role/" + headFashion.GetModelName((int)equipDataForEntity._race, (int)equipDataForEntity._sex, (int)equipDataForEntity._career, false));
+				player.skin.SetSkinPath(SkinComponentsType.Body, "Prefab/role/" + bodyFashion.GetModelName((int)equipDataForEntity._race, (int)equipDataForEntity._sex, (int)equipDataForEntity._career, false));
 				player.skin.HideSkinPart(SkinComponentsType.LeftHand, true);
 				player.skin.HideSkinPart(SkinComponentsType.RightHand, true);
 				player.skin.HideSkinPart(SkinComponentsType.Wing, true);

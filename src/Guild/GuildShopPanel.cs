@@ -440,15 +440,15 @@ namespace Guild
         {
             Cfgguildshop shop = new Cfgguildshop();
             ulong count = GetMaxCount(ref shop);
-            ulong count2 = 0;
-            if (ulong.TryParse(descItemCount.value, out count2))
+            ulong typedCount = 0;
+            if (ulong.TryParse(descItemCount.value, out typedCount))
             {
                 // Typed values are clamped to 1..GetMaxCount; unparsable text is left unchanged.
-                if (count2 < 1)
-                    count2 = 1;
-                else if (count2 > count)
-                    count2 = count;
-                descItemCount.value = count2.ToString();
+                if (typedCount < 1)
+                    typedCount = 1;
+                else if (typedCount > count)
+                    typedCount = count;
+                descItemCount.value = typedCount.ToString();
             }
         }
 

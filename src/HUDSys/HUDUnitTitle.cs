@@ -81,31 +81,31 @@ namespace HUDSys
 			float totalWidth = 0;
 			float totalHeight = 0;
 			
-			bool b1 = !string.IsNullOrEmpty(mTitleName);
-			bool b2 = !string.IsNullOrEmpty(mSpriteName);
-			if(b1)
+			bool hasTitle = !string.IsNullOrEmpty(mTitleName);
+			bool hasSprite = !string.IsNullOrEmpty(mSpriteName);
+			if(hasTitle)
 			{
 				totalWidth = totalWidth + mLabel.width;
 				totalHeight = mLabel.height;
 			}
-			if(b2)
+			if(hasSprite)
 			{
 				totalWidth = totalWidth + mSprite.width;
 				totalHeight = totalHeight >mSprite.height ? totalHeight : mSprite.height;
 			}
 			mUnitRoot.width = (int)totalWidth;
 			mUnitRoot.height = (int)totalHeight;
-			if(b1 && !b2)
+			if(hasTitle && !hasSprite)
 			{
 				mLabel.transform.localPosition = new Vector3(totalWidth /2 ,totalHeight /2,0); 
 			}
-			if(b1 && b2)
+			if(hasTitle && hasSprite)
 			{
 				mLabel.transform.localPosition = new Vector3(totalWidth /2,totalHeight /2,0);
 				mSprite.transform.localPosition = new Vector3(-totalWidth/2,totalHeight /2,0);
 			}
 			
-			if(b2 && !b1)
+			if(hasSprite && !hasTitle)
 			{
 				mSprite.transform.localPosition = new Vector3(-mSprite.width /2,totalHeight /2,0); 
 			}

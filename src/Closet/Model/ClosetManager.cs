@@ -104,11 +104,11 @@ namespace Closet.Model
                     int[] careers = cfg.career;
                     if (careers != null && careers.Length > 0)
                     {
-                        foreach (int temp in careers)
+                        foreach (int careerEntry in careers)
                         {
                             // SubType 6 passes on career regardless of the entry, so such configs
                             // are filtered by race and sex alone.
-                            career_pass = cfg.SubType == 6 || temp == 0 || temp == (int)careerProp;
+                            career_pass = cfg.SubType == 6 || careerEntry == 0 || careerEntry == (int)careerProp;
                             if (career_pass) break;
                         }
                     }
@@ -117,11 +117,11 @@ namespace Closet.Model
                     int[][] races = cfg.race;
                     if (races != null && races.Length > 0)
                     {
-                        foreach (int[] temp in races)
+                        foreach (int[] raceEntry in races)
                         {
                             // Each race entry is read as a pair of race then sex; an entry shorter
                             // than two elements throws here.
-                            race_pass = temp[0] == (int)raceProp && temp[1] == (int)sexProp;
+                            race_pass = raceEntry[0] == (int)raceProp && raceEntry[1] == (int)sexProp;
                             if (race_pass) break;
                         }
                     }

@@ -204,10 +204,10 @@ namespace Closet.UI
                         b.normalSprite = System.Text.RegularExpressions.Regex.Replace(b.normalSprite, @"\d$", 1.ToString());
                         b.GetComponent<UISprite>().spriteName = b.normalSprite;
 
-                        var sprite2 = GameUtil.GetComponent<UISprite>(b.gameObject, "Sprite");
+                        var labelBg = GameUtil.GetComponent<UISprite>(b.gameObject, "Sprite");
                         // LabelSprite still holds the unselected background name set at line 177,
                         // so the other tabs receive "Bg_lab_0".
-                        sprite2.spriteName = LabelSprite.spriteName;
+                        labelBg.spriteName = LabelSprite.spriteName;
                     }
                 }
             }
