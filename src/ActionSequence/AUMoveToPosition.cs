@@ -94,8 +94,7 @@ namespace ActionSequence
                     float sqrMagnitude = (ptlist[i + 1] - ptlist[i]).sqrMagnitude;
                     if (sqrMagnitude > 0f)
                     {
-                        float temp = Mathf.Sqrt(sqrMagnitude);
-                        dist += temp;
+                        dist += Mathf.Sqrt(sqrMagnitude);
                     }
                 }
                 if (dist >= MountDatas.datas.GetMinDistanceForMountUp())

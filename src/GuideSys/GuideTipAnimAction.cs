@@ -126,8 +126,8 @@ namespace GuideSys
                 {
                     string rep = Regex.Replace(str, "^4&", "");
                     string[] strs = rep.Split('&');
-                    string tmp = strs[0];
-                    switch (tmp)
+                    string setting = strs[0];
+                    switch (setting)
                     {
                         case "scale":
                             //动画缩放值

@@ -159,7 +159,7 @@ namespace Guild
                 return false;
             }
             List<GuildBattleInfo> list = info.m_list;            
-            Transform tmp = null;
+            Transform row = null;
             GuildBattleInfo tInfo = null;
             bool isReplyy = false;
             UISprite sp = item.transform.Find("bg").GetComponent<UISprite>();
@@ -174,19 +174,19 @@ namespace Guild
                 {
                     enemyInfo = tInfo;
                 }
-                tmp = NGUITools.AddChild(scroll.gameObject, item).transform;
-                tmp.gameObject.SetActive(true);
+                row = NGUITools.AddChild(scroll.gameObject, item).transform;
+                row.gameObject.SetActive(true);
                 // Rows are stacked downward by the template background height. For example, with a
                 // height of 50, row 3 sits at y = -150.
-                tmp.localPosition = new Vector3(0, -sp.height * i, 0);//创建条目，并排列排号
-                tmp.name = tInfo.m_guildID.ToString();
-                tmp.Find("Lbl1").GetComponent<UILabel>().text = tInfo.m_guildName;
-                tmp.Find("Lbl2").GetComponent<UILabel>().text = tInfo.m_leaderName;
-                tmp.Find("Lbl3").GetComponent<UILabel>().text = tInfo.m_fightForce.ToString();
-                tmp.Find("Lbl4").GetComponent<UILabel>().text = tInfo.m_guildLevel.ToString();
+                row.localPosition = new Vector3(0, -sp.height * i, 0);//创建条目，并排列排号
+                row.name = tInfo.m_guildID.ToString();
+                row.Find("Lbl1").GetComponent<UILabel>().text = tInfo.m_guildName;
+                row.Find("Lbl2").GetComponent<UILabel>().text = tInfo.m_leaderName;
+                row.Find("Lbl3").GetComponent<UILabel>().text = tInfo.m_fightForce.ToString();
+                row.Find("Lbl4").GetComponent<UILabel>().text = tInfo.m_guildLevel.ToString();
                 // Only odd rows show the background, which gives alternating row shading starting
                 // with an unshaded first row.
-                tmp.Find("bg").gameObject.SetActive(!(i % 2 == 0));
+                row.Find("bg").gameObject.SetActive(!(i % 2 == 0));
             }
 
             return isReplyy;

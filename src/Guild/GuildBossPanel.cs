@@ -235,10 +235,10 @@ namespace Guild
             // event, so one swipe can't move several levels.
             if (isDragOver)
             {
-                int temp = (int)(Math.Abs(para.x));
+                int dragDistance = (int)(Math.Abs(para.x));
                 // Deltas under 4 count as jitter and are ignored. A positive x, a swipe to the
                 // right, goes to the lower level.
-                if (temp >= 4)
+                if (dragDistance >= 4)
                 {
                     if (para.x > 0 && index > 1)
                     {

@@ -92,14 +92,14 @@ namespace Guild
         public void UpdateMembers()
         {
             Transform grid = rootTransform.Find("Anchor/MemberPage");
-            GameObject tmp = rootTransform.Find("Anchor/Tmp").gameObject;
+            GameObject rowTemplate = rootTransform.Find("Anchor/Tmp").gameObject;
             List<GuildMemberInfo> members = Singleton<GuildManager>.Instance.memberList;
             for (int i = 0; i < members.Count; i++)
             {
                 Transform row = grid.Find(i.ToString());
                 if (row == null)
                 {
-                    row = NGUITools.AddChild(grid.gameObject, tmp).transform;
+                    row = NGUITools.AddChild(grid.gameObject, rowTemplate).transform;
                     row.name = i.ToString();
                 }
                 row.gameObject.SetActive(true);

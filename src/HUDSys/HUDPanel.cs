@@ -29,19 +29,19 @@ namespace HUDSys
         public static IHUDUIModule Instance()
         {
             //HUD是否已打开
-            HUDPanel tmp = Common.UIManager.Instance.FindUISceneByType<HUDPanel>(false);
+            HUDPanel panel = Common.UIManager.Instance.FindUISceneByType<HUDPanel>(false);
             // Reuses an already open panel and reactivates it rather than opening a second copy;
             // mInstance always tracks the panel last returned.
-            if (tmp == null)
+            if (panel == null)
             {
-                tmp = Common.UIManager.Instance.OpenScene<HUDPanel>("UI/Panel/HUD/HUDPanel", false, true);
+                panel = Common.UIManager.Instance.OpenScene<HUDPanel>("UI/Panel/HUD/HUDPanel", false, true);
             }
             else
             {
-                tmp.gameObject.SetActive(true);
+                panel.gameObject.SetActive(true);
             }
-            mInstance = tmp;
-            return tmp;
+            mInstance = panel;
+            return panel;
         }
         /// <summary>
         /// Same lookup-or-open logic as Instance, but returns the concrete panel type instead of
@@ -49,17 +49,17 @@ namespace HUDSys
         /// </summary>
         public static HUDPanel GetIns()
         {
-            HUDPanel tmp = Common.UIManager.Instance.FindUISceneByType<HUDPanel>(false);
-            if (tmp == null)
+            HUDPanel panel = Common.UIManager.Instance.FindUISceneByType<HUDPanel>(false);
+            if (panel == null)
             {
-                tmp = Common.UIManager.Instance.OpenScene<HUDPanel>("UI/Panel/HUD/HUDPanel", false, true);
+                panel = Common.UIManager.Instance.OpenScene<HUDPanel>("UI/Panel/HUD/HUDPanel", false, true);
             }
             else
             {
-                tmp.gameObject.SetActive(true);
+                panel.gameObject.SetActive(true);
             }
-            mInstance = tmp;
-            return tmp;
+            mInstance = panel;
+            return panel;
         }
         public static void ShutDownPanel()
         {
