@@ -23,8 +23,7 @@ namespace ImproveFoece
 			starTmp = transform.Find ("starTmp").gameObject;
 			// The list is built once in Awake, so entries unlocked later appear only when this
 			// object is recreated.
-			var list = CheckValid();
-			Init(list);
+			Init(CheckValid());
 		}
 		#endregion
 
@@ -37,25 +36,25 @@ namespace ImproveFoece
 			int level = PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
 			var list = new List<Database.CfgAccessresources_exp> ();
             CfgDailyInterface daikyDb=null;
-			CfgAccessresources_exp d=null;
+			CfgAccessresources_exp entry=null;
 			DailyInfo info=null;
 			//遍历, 过滤出不属于当前等级的数据
             for (int i=1;i<=CfgAccessresources_exp.rowCount;i++) {
-				d=CfgAccessresources_exp.Get(i);
-				if(d==null)
+				entry=CfgAccessresources_exp.Get(i);
+				if(entry==null)
 					continue;
 
 				// ralation_ui[0] is the menu type and ralation_ui[1] the sub id; daily entries
 				// also need the daily config level reached and a valid daily info.
-				if(d.ralation_ui[0]==(int)TMenuType.DailyPanel)
+				if(entry.ralation_ui[0]==(int)TMenuType.DailyPanel)
 				{
-                    daikyDb= CfgDailyInterface.Get(d.ralation_ui[1]);
-					info=Singleton<DailyManager>.Instance.GetDailyInfo((DailyType)d.ralation_ui[1]);
+                    daikyDb= CfgDailyInterface.Get(entry.ralation_ui[1]);
+					info=Singleton<DailyManager>.Instance.GetDailyInfo((DailyType)entry.ralation_ui[1]);
 				    if(daikyDb!=null && level>=daikyDb.level && info!=null && info.isValid)
-						list.Add(d);
+						list.Add(entry);
 				}
-				else if(MainMenuPanel.IsMenuActive((TMenuType)d.ralation_ui[0])) //是否已开启对应的玩法面板
-					list.Add(d);
+				else if(MainMenuPanel.IsMenuActive((TMenuType)entry.ralation_ui[0])) //是否已开启对应的玩法面板
+					list.Add(entry);
 			}
 			return list;
 		}

@@ -57,11 +57,11 @@ namespace Closet.UI
                     EventSound.play(22);
                 }
             };
-            UISprite s = GameUtil.GetComponent<UISprite>(node, "Mask");
-            if ( s!= null)
+            UISprite mask = GameUtil.GetComponent<UISprite>(node, "Mask");
+            if ( mask!= null)
             {
-                s.width = GameUtil.GetUIScreenWidth();
-                s.height = GameUtil.GetUIScreenHeight();
+                mask.width = GameUtil.GetUIScreenWidth();
+                mask.height = GameUtil.GetUIScreenHeight();
             }
             // The model is hidden while the popup is open and shown again by the close button.
             panelCenter.ShowPlayer(false);

@@ -52,22 +52,22 @@ namespace Common.CommonHelper
         /// </summary>
         public static string FlagStrToCN(PKFlag flag)
         {
-            string s = Locale.TextManager.GetText_S(Locale.TextDef.skill_defaultMode);
+            string modeText = Locale.TextManager.GetText_S(Locale.TextDef.skill_defaultMode);
             switch (flag)
             {
                 case PKFlag.PeaceMode:
-                    s = Locale.TextManager.GetText_S(Locale.TextDef.skill_peaceMode);
+                    modeText = Locale.TextManager.GetText_S(Locale.TextDef.skill_peaceMode);
                     break;
 
                 case PKFlag.GuildMode:
-                    s = Locale.TextManager.GetText_S(Locale.TextDef.C_5);
+                    modeText = Locale.TextManager.GetText_S(Locale.TextDef.C_5);
                     break;
 
                 case PKFlag.TeamMode:
-                    s = Locale.TextManager.GetText_S(Locale.TextDef.skill_sSlaughteMode);
+                    modeText = Locale.TextManager.GetText_S(Locale.TextDef.skill_sSlaughteMode);
                     break;
             }
-            return s;
+            return modeText;
         }
 
         /// <summary>

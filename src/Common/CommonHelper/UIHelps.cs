@@ -410,7 +410,7 @@ public class UIHelps
             uiAtlas = UIResourPath.GetAtlas(ResourceType.Public, picName, defaultUIAtlasAssets);
         }
 
-        Vector2 v2 = Vector2.zero;
+        Vector2 spriteSize = Vector2.zero;
 
         UISprite uiSprite = go.RequireComponent<UISprite>();
         if (uiSprite != null && uiAtlas != null)
@@ -419,7 +419,7 @@ public class UIHelps
         }
         else
         {
-            return v2;
+            return spriteSize;
         }
 
         uiSprite.spriteName = picName;
@@ -429,8 +429,8 @@ public class UIHelps
             uiSprite.height = spr_data.height;
             uiSprite.width = spr_data.width;
 
-            v2.y = uiSprite.height;
-            v2.x = uiSprite.width;
+            spriteSize.y = uiSprite.height;
+            spriteSize.x = uiSprite.width;
         }
 
         if (setDepth >= 0)
@@ -439,7 +439,7 @@ public class UIHelps
         }
 
 
-        return v2;
+        return spriteSize;
     }
 
     /// <summary>
@@ -470,9 +470,9 @@ public class UIHelps
 
         if (resize.HasValue)
         {
-            var vec2 = resize.Value;
-            uiSprite.height = (int)vec2.y;
-            uiSprite.width = (int)vec2.x;
+            var newSize = resize.Value;
+            uiSprite.height = (int)newSize.y;
+            uiSprite.width = (int)newSize.x;
         }
         else
         {
