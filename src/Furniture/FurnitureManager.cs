@@ -52,10 +52,10 @@ namespace Furniture
 				// again.
 				if (_ins == null)
 				{
-					GameObject gameObject = new GameObject("[FurnitureManager]");
-					_ins = gameObject.AddComponent<FurnitureManager>();
-					_ins.myTrans = gameObject.transform;
-					UnityEngine.Object.DontDestroyOnLoad(gameObject);
+					GameObject managerObject = new GameObject("[FurnitureManager]");
+					_ins = managerObject.AddComponent<FurnitureManager>();
+					_ins.myTrans = managerObject.transform;
+					UnityEngine.Object.DontDestroyOnLoad(managerObject);
 				}
 				if (_ins != null)
 				{
@@ -194,8 +194,8 @@ namespace Furniture
 			FurnitureSkin furnitureSkin = new T();
 			if (furnitureSkin != null && furnitureSkin.Root == null)
 			{
-				GameObject gameObject = new GameObject("Furniture_" + furn.m_id);
-				furnitureSkin.Root = gameObject.transform;
+				GameObject skinRoot = new GameObject("Furniture_" + furn.m_id);
+				furnitureSkin.Root = skinRoot.transform;
 				if (panrent == null)
 				{
 					// Share types 1 and 2 go under the floor-and-wall root, everything else under
@@ -335,8 +335,8 @@ namespace Furniture
 				m_cameraTarget = m_cameraTargetobj.transform;
 				// This result is unused; the camera target keeps its previous position.
 				Singleton<FurnitureDataManager>.Instance.GetCenterCell(2);
-				HUDSys.HUDPanel hUDPanel = Common.UIManager.Instance.FindUISceneByType<HUDSys.HUDPanel>();
-				hUDPanel.gameObject.SetActive(value: false);
+				HUDSys.HUDPanel hudPanel = Common.UIManager.Instance.FindUISceneByType<HUDSys.HUDPanel>();
+				hudPanel.gameObject.SetActive(value: false);
 			}
 			else
 			{
@@ -345,8 +345,8 @@ namespace Furniture
 					instance.curViewType = ViewType.VIEW_FURNITURE;
 				}
 				instance.ResetViewSetting(modifyTimeScale: false);
-				HUDSys.HUDPanel hUDPanel2 = Common.UIManager.Instance.FindUISceneByType<HUDSys.HUDPanel>();
-				hUDPanel2.gameObject.SetActive(value: true);
+				HUDSys.HUDPanel hudPanel = Common.UIManager.Instance.FindUISceneByType<HUDSys.HUDPanel>();
+				hudPanel.gameObject.SetActive(value: true);
 			}
 		}
 

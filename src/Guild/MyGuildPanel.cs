@@ -186,9 +186,9 @@ namespace Guild
 					{
 						// Only the request is sent here; the level, the label and the upgrade
 						// effect change only once a later UpdateUI or ShowImproveVfx call is made.
-						Network.Messages.U2GS_Upgrade u2GS_Upgrade = new Network.Messages.U2GS_Upgrade();
-						u2GS_Upgrade.m_guildID = Singleton<GuildManager>.Instance.guildID;
-						Network.Networker.Instance.SendMessage(u2GS_Upgrade);
+						Network.Messages.U2GS_Upgrade upgradeRequest = new Network.Messages.U2GS_Upgrade();
+						upgradeRequest.m_guildID = Singleton<GuildManager>.Instance.guildID;
+						Network.Networker.Instance.SendMessage(upgradeRequest);
 					};
 					ButtonInformation button = new ButtonInformation
 					{
@@ -204,11 +204,11 @@ namespace Guild
 			};
 			UIEventListener.Get(base.rootTransform.Find("BtnQTSL").gameObject).onClick = delegate(GameObject _go)
 			{
-				Network.Messages.U2GS_GuildList u2GS_GuildList = new Network.Messages.U2GS_GuildList();
+				Network.Messages.U2GS_GuildList listRequest = new Network.Messages.U2GS_GuildList();
 				// The guild list is requested from page 1; the list screen opens from the reply,
 				// not from here.
-				u2GS_GuildList.m_requestPageNumber = 1u;
-				Network.Networker.Instance.SendMessage(u2GS_GuildList);
+				listRequest.m_requestPageNumber = 1u;
+				Network.Networker.Instance.SendMessage(listRequest);
 			};
 			UIEventListener.Get(base.rootTransform.Find("BtnRYGL").gameObject).onClick = delegate(GameObject _go)
 			{
