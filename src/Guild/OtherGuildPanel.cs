@@ -203,8 +203,8 @@ namespace Guild {
 			}
 		}
 		// 添加帮派申请
-		void ClickApply(GameObject obj) {
-			GuildInfo listInfo = Common.UICustomDataHolder.Get(obj).data as GuildInfo;
+		void ClickApply(GameObject applyButton) {
+			GuildInfo listInfo = Common.UICustomDataHolder.Get(applyButton).data as GuildInfo;
 			if(listInfo == null) {
 				return;
 			}

@@ -82,9 +82,9 @@ namespace ImproveFoece
 			}
 		}
 		
-		void ClickBtn(GameObject obj)
+		void ClickBtn(GameObject clickedButton)
 		{
-            var data=UICustomDataHolder.Get(obj).data as Database.CfgAccessresources_exp;
+            var data=UICustomDataHolder.Get(clickedButton).data as Database.CfgAccessresources_exp;
 			if(data==null)
 				return;
 			ImproveForcePanel.OpenOtherPanel ((TMenuType)(data.ralation_ui [0]), data.ralation_ui [1]);
