@@ -300,8 +300,7 @@ namespace Common
         public int GetLevelInfoCount()
         {
             // Levels are stored from 0, so 0..10 gives 11 entries and a result of 10.
-            int ret = m_levelInfoStore.Count-1;
-            return ret;
+            return m_levelInfoStore.Count-1;
         }
        
         public VipLevelInfo GetCurrentLevelInfo()

@@ -687,8 +687,7 @@ namespace Furniture
             }
 
             int id = Singleton<FurnitureDataManager>.Instance.CalculateCellIdByPosition(m_part, newMainCellPos);
-            CellData newMainCell = Singleton<FurnitureDataManager>.Instance.GetCellById(id);
-            return newMainCell;
+            return Singleton<FurnitureDataManager>.Instance.GetCellById(id);
         }
 
         /// <summary>

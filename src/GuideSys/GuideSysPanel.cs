@@ -322,8 +322,7 @@ namespace GuideSys
 
         bool IGuideUILayer.GuideUIActionIsWaiting()
         {
-            bool res = false;
-            return res;
+            return false;
         }
 
         /// <summary>

@@ -396,11 +396,9 @@ namespace Guild
         }
         public static string GetHurt(double value)
         {
-            string result = "";
             // Damage is cut to a whole number before formatting. The 4 is passed through to
             // UIData.GetStrNum.
-            result = UIData.GetStrNum((ulong)value, 4);
-            return result;
+            return UIData.GetStrNum((ulong)value, 4);
         }
 
         string GetTimeString(ulong seconds)

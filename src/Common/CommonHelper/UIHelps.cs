@@ -791,8 +791,7 @@ public class UIHelps
     public static Vector3 AutoScaleSuitScreen()
     {
         float vScale = activeScale;
-        Vector3 adjustScale = new Vector3(Mathf.Ceil(ScreenTool.width * vScale), Mathf.Ceil(ScreenTool.height * vScale), 0);
-        return adjustScale;
+        return new Vector3(Mathf.Ceil(ScreenTool.width * vScale), Mathf.Ceil(ScreenTool.height * vScale), 0);
     }
 
     /// <summary>
@@ -810,8 +809,7 @@ public class UIHelps
         float sizeX = finalValue / baseSize.x;
         float sizeY = finalValueY / baseSize.y;
         float scale = sizeX > sizeY ? sizeX : sizeY;
-        Vector3 adjustScale = new Vector3(baseSize.x * scale, baseSize.y * scale, 0);
-        return adjustScale;
+        return new Vector3(baseSize.x * scale, baseSize.y * scale, 0);
     }
 
     /// <summary>
@@ -966,8 +964,7 @@ public class UIHelps
             //当前窗口位置
             Vector3 srcUIWorldPos = uiPos;
             //UI摄像机 这个点在视口中的坐标
-            Vector3 viewportObjPoint = uiCamera.WorldToViewportPoint(srcUIWorldPos);
-            return viewportObjPoint;
+            return uiCamera.WorldToViewportPoint(srcUIWorldPos);
         }
         return null;
     }
@@ -981,8 +978,7 @@ public class UIHelps
 
         viewPortPos.z = z;
         //当前摄像机中的坐标
-        Vector3 objPositionInTagCamera = mainCamera.ViewportToWorldPoint(viewPortPos);
-        return objPositionInTagCamera;
+        return mainCamera.ViewportToWorldPoint(viewPortPos);
     }
 
     /// <summary>
@@ -1308,8 +1304,7 @@ public class UIHelps
             poorWeek = poorWeek + 1;
         }
         long exTicks = poorWeek * ticksOneWeek + tagTicks;
-        DateTime retTime = new DateTime(exTicks);
-        return retTime;
+        return new DateTime(exTicks);
     }
     private static long ticksOneWeek = 6048000000000L;
 
