@@ -30,7 +30,7 @@ namespace ActionSequence
                 mLP = GameUtil.GetLocalPlayer();
                 if (mLP != null)
                 {
-                    bool b = mLP.Action_MoveTo(mPosition, mRadiusDis, (code, ptlist) =>          // 寻路到指定位置
+                    bool pathFound = mLP.Action_MoveTo(mPosition, mRadiusDis, (code, ptlist) =>          // 寻路到指定位置
                     {
                         if (ptlist.Count == 0) { return; }
                         // The target is replaced by the last point of the path, so the arrival
@@ -39,7 +39,7 @@ namespace ActionSequence
                         PelnoTra.NetCmd.SendMessage_MoveTo(code, ptlist);
                         CheckRequsetMountUp(code, ptlist);      // 自动寻路中 骑乘
                     });
-                    mPos2D = b ? new Vector2(mPosition.x, mPosition.z) : mPos2D;
+                    mPos2D = pathFound ? new Vector2(mPosition.x, mPosition.z) : mPos2D;
                     return true;
                 }
                 return false;

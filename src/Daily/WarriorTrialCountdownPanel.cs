@@ -322,10 +322,10 @@ namespace Daily
 		                   	isShowFloatCountdown: true
 		               	);
 					}
-					string str = Locale.TextManager.GetText_S(Locale.TextDef.common_fight_completed);
+					string completedText = Locale.TextManager.GetText_S(Locale.TextDef.common_fight_completed);
 					// The completion message is sent whatever the player answers, because isOk is
 					// ignored.
-					ConfirmPanel.OpenWith(str, (bool isOk) =>
+					ConfirmPanel.OpenWith(completedText, (bool isOk) =>
 					{
                         Network.Messages.U2GS_CompleteWarriorTrail msgCom = new Network.Messages.U2GS_CompleteWarriorTrail();
                         msgCom.m_mapID = (ushort)m_mapId;

@@ -484,14 +484,14 @@ namespace Furniture
                     }
                     ButtonInformation confirmButton = new ButtonInformation();
                     ButtonInformation cancelButton = new ButtonInformation();
-                    string text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.sleep_invite), playerName, furn.Name);
+                    string inviteText = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.sleep_invite), playerName, furn.Name);
                     confirmButton.buttonFunc = delegate
                     {
                         this.ReqUseFurniture(msg.m_itemUID, true);
                     };
                     confirmButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
                     cancelButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
-                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
+                    Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, inviteText, confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
                     return;
                 }
             }
@@ -893,14 +893,14 @@ namespace Furniture
                         {
                             ButtonInformation confirmButton = new ButtonInformation();
                             ButtonInformation cancelButton = new ButtonInformation();
-                            string text = Locale.TextManager.GetText_S(furn.IsPlant ? Locale.TextDef.home_delete_plant_tips : Locale.TextDef.home_delete_breed_tips);
+                            string deleteTip = Locale.TextManager.GetText_S(furn.IsPlant ? Locale.TextDef.home_delete_plant_tips : Locale.TextDef.home_delete_breed_tips);
                             confirmButton.buttonFunc = delegate
                             {
                                 this.ReqDeleteFurniture(this.m_houseData[i].m_uid);
                             };
                             confirmButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextConfirm();
                             cancelButton.buttonName = Singleton<Locale.TextManager>.Instance.GetTextCancel();
-                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, text, confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
+                            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemMsg, deleteTip, confirmButton, cancelButton, 0, MsgPriority.Low, true, true);
                             return;
                         }
                         this.ReqDeleteFurniture(this.m_houseData[i].m_uid);
