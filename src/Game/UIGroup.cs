@@ -54,76 +54,76 @@ namespace Game
 		/// </summary>
 		public bool Remove(System.Type type, int index=0)
 		{
-			List<UIScene> list = null;
-			if(!m_dict.TryGetValue(type, out list)) 
+			List<UIScene> scenes = null;
+			if(!m_dict.TryGetValue(type, out scenes)) 
 				return false;
 			
-			if(index >= 0 && index < list.Count) 
+			if(index >= 0 && index < scenes.Count) 
 			{
-				if(list[index] != null) 
+				if(scenes[index] != null) 
 				{
-					UIManager.Instance.CloseScene(list[index], true);
-					list[index] = null;
+					UIManager.Instance.CloseScene(scenes[index], true);
+					scenes[index] = null;
 				}
 			}
 			
 			// remove from tail
 			int removeCount = 0;
-			for(int i=list.Count-1; i>=0; --i) 
+			for(int i=scenes.Count-1; i>=0; --i) 
 			{
-				if(list[i] != null)
+				if(scenes[i] != null)
 				    break;
 				
 				removeCount++;
 			}
 			
 			if(removeCount>0)
-			    list.RemoveRange(list.Count-removeCount, removeCount);
+			    scenes.RemoveRange(scenes.Count-removeCount, removeCount);
 			
 			return true;
 		}
 		
 		public bool Add(System.Type type, UIScene scene, int index=0)
 		{
-			List<UIScene> list = null;
+			List<UIScene> scenes = null;
 			
-			if(!m_dict.TryGetValue(type, out list)) 
+			if(!m_dict.TryGetValue(type, out scenes)) 
 			{
-			    list = new List<UIScene>();
-			    m_dict.Add(type, list);
+			    scenes = new List<UIScene>();
+			    m_dict.Add(type, scenes);
 			}
 			
 			// Pads with nulls so index is valid; slots may be sparse.
-			if(index + 1 > list.Count)
+			if(index + 1 > scenes.Count)
 			{
-			    for(int i=list.Count; i<(index+1); i++) 
+			    for(int i=scenes.Count; i<(index+1); i++) 
 			    {
-					list.Add(null);
+					scenes.Add(null);
 				}
 			}
 			
 			// A slot is free if empty, its object is gone, or it is on the Destroyed layer; an
 			// existing live scene is never replaced.
-			if (list[index] != null && list[index].gameObject != null && list[index].gameObject.layer != LayerUtils.Destroyed) 
+			if (scenes[index] != null && scenes[index].gameObject != null && scenes[index].gameObject.layer != LayerUtils.Destroyed) 
 			{
 				return false;
 			}
 
-			list[index] = scene;
+			scenes[index] = scene;
 			
 			return true;
 		}
 		
 		public T Get<T>(int index=0) where T: UIScene
 		{
-			List<UIScene> list = null;
+			List<UIScene> scenes = null;
 			
-			if(m_dict.TryGetValue(typeof(T), out list) && list != null) 
+			if(m_dict.TryGetValue(typeof(T), out scenes) && scenes != null) 
 			{
-			    if(index >= 0 && index < list.Count) 
+			    if(index >= 0 && index < scenes.Count) 
 			    {
 			 		// Returns null if the stored scene is not a T or the slot is empty.
-			 		return list[index] as T;
+			 		return scenes[index] as T;
 			    }			    				
 			}
 			
@@ -139,13 +139,13 @@ namespace Game
 
 			if(type != null) 
 			{
-			    List<UIScene> list = null;
+			    List<UIScene> scenes = null;
 			
-			    if(m_dict.TryGetValue(type, out list) && list != null) 
+			    if(m_dict.TryGetValue(type, out scenes) && scenes != null) 
 			    {
-				    if(index >= 0 && index < list.Count) 
+				    if(index >= 0 && index < scenes.Count) 
 				    {
-				 	    return list[index];
+				 	    return scenes[index];
 				    }
                 }				    				
 			}
