@@ -102,15 +102,15 @@ namespace ImproveFoece
             int curLv = dbInfo.allParameter[0];
             int lvCount = 0;
             int allCount = 3;
-            List<EquipRefineLevel> list = Singleton<EquipRefiningManager>.Instance.equipRefines;
-            if ((list != null) && (list.Count > 0))
+            List<EquipRefineLevel> equipRefines = Singleton<EquipRefiningManager>.Instance.equipRefines;
+            if ((equipRefines != null) && (equipRefines.Count > 0))
             {
                 curLv = dbInfo.allParameter[0];
                 curLv = (int) Mathf.Clamp((float) curLv, (float) dbInfo.allParameter[0], (float) dbInfo.allParameter[2]);
                 bool isBreak = false;
                 while (!isBreak)
                 {
-                    List<EquipRefineLevel> refines = list.FindAll(delegate (EquipRefineLevel a) {
+                    List<EquipRefineLevel> refines = equipRefines.FindAll(delegate (EquipRefineLevel a) {
                         return a.m_level >= improveLevel;
                     });
                     lvCount = refines.Count;
@@ -184,7 +184,7 @@ namespace ImproveFoece
         }
 
         /// <summary>
-        /// Sorting ascending makes list[0] the lowest refine level, which seeds the search. The
+        /// Sorting ascending makes equipRefines[0] the lowest refine level, which seeds the search. The
         /// comparer never returns 0, so equal levels are ordered arbitrarily.
         /// </summary>
         private void SetEquipRefine(Database.CfgImprovePower dbInfo)
@@ -193,18 +193,18 @@ namespace ImproveFoece
             int curLv = dbInfo.allParameter[0];
             int lvCount = 0;
             int allCount = 8;
-            List<EquipRefineLevel> list = Singleton<EquipRefiningManager>.Instance.equipRefines;
-            if ((list != null) && (list.Count > 0))
+            List<EquipRefineLevel> equipRefines = Singleton<EquipRefiningManager>.Instance.equipRefines;
+            if ((equipRefines != null) && (equipRefines.Count > 0))
             {
-                list.Sort(delegate (EquipRefineLevel a, EquipRefineLevel b) {
+                equipRefines.Sort(delegate (EquipRefineLevel a, EquipRefineLevel b) {
                     return (a.m_level <= b.m_level) ? -1 : 1;
                 });
-                curLv = list[0].m_level;
+                curLv = equipRefines[0].m_level;
                 curLv = (int) Mathf.Clamp((float) curLv, (float) dbInfo.allParameter[0], (float) dbInfo.allParameter[2]);
                 bool isBreak = false;
                 while (!isBreak)
                 {
-                    List<EquipRefineLevel> refines = list.FindAll(delegate (EquipRefineLevel item) {
+                    List<EquipRefineLevel> refines = equipRefines.FindAll(delegate (EquipRefineLevel item) {
                         return item.m_level >= curLv;
                     });
                     // The loop stops at the first threshold that fewer than eight refines reach;
@@ -264,15 +264,15 @@ namespace ImproveFoece
         /// </summary>
         private void SetGoddss(Database.CfgImprovePower dbInfo)
         {
-            List<WakeInfo> list = Singleton<TransformManager>.Instance.listWakeInfo;
+            List<WakeInfo> wakeInfos = Singleton<TransformManager>.Instance.listWakeInfo;
             int improveLevel = dbInfo.allParameter[0];
             int interval = dbInfo.allParameter[1];
             int maxLv = dbInfo.allParameter[2];
             int nextValue = dbInfo.allParameter[0];
             int curValue = 0;
-            if ((list != null) && (list.Count > 0))
+            if ((wakeInfos != null) && (wakeInfos.Count > 0))
             {
-                list.ForEach(delegate (WakeInfo a) {
+                wakeInfos.ForEach(delegate (WakeInfo a) {
                     if (a.m_activeProgress == 0x2710)
                     {
                         curValue += a.m_level;
@@ -349,15 +349,15 @@ namespace ImproveFoece
         /// </summary>
         private void SetPetGain(Database.CfgImprovePower dbInfo)
         {
-            List<MAPNode> list = Singleton<MAndPManager>.Instance.MAPetList;
+            List<MAPNode> pets = Singleton<MAndPManager>.Instance.MAPetList;
             int improveLevel = dbInfo.allParameter[0];
             int interval = dbInfo.allParameter[1];
             int maxLv = dbInfo.allParameter[2];
             int nextValue = dbInfo.allParameter[0];
             int curValue = improveLevel;
-            if ((list != null) && (list.Count > 0))
+            if ((pets != null) && (pets.Count > 0))
             {
-                list.Sort(delegate (MAPNode a, MAPNode b) {
+                pets.Sort(delegate (MAPNode a, MAPNode b) {
                     return (a.Quality <= b.Quality) ? -1 : 1;
                 });
                 bool isBreak = false;
@@ -366,10 +366,10 @@ namespace ImproveFoece
                     // curValue takes the previous target before it is tested, so nextValue ends
                     // one step ahead of the last tested quality.
                     curValue = nextValue;
-                    MAPNode mAPNode = list.Find(delegate (MAPNode item) {
+                    MAPNode petWithQuality = pets.Find(delegate (MAPNode item) {
                         return item.Quality == curValue;
                     });
-                    isBreak = mAPNode == null;
+                    isBreak = petWithQuality == null;
                     this.ComputeNext(ref nextValue, curValue, improveLevel, interval, maxLv);
                     // The exact-equality check against the cap is what stops the loop when every
                     // quality up to the cap is owned.
@@ -395,10 +395,10 @@ namespace ImproveFoece
             int curStar = improveStar;
             string colorLabel = "";
             int starCount = 0;
-            List<MAPNode> list = Singleton<MAndPManager>.Instance.MAPetList;
-            if (list != null)
+            List<MAPNode> pets = Singleton<MAndPManager>.Instance.MAPetList;
+            if (pets != null)
             {
-                List<MAPNode> lightList = list.FindAll(delegate (MAPNode item) {
+                List<MAPNode> lightList = pets.FindAll(delegate (MAPNode item) {
                     return item.IsLight;
                 });
                 if (lightList.Count > 0)
@@ -470,13 +470,13 @@ namespace ImproveFoece
             int nextValue = dbInfo.allParameter[0];
             int curValue = canCount;
             MAPNode infoData = Singleton<MAndPManager>.Instance.CurBattleInfo;
-            List<MAPNode> list = Singleton<MAndPManager>.Instance.MAPetList;
-            if ((list != null) && (list.Count > 0))
+            List<MAPNode> pets = Singleton<MAndPManager>.Instance.MAPetList;
+            if ((pets != null) && (pets.Count > 0))
             {
-                list.Sort(delegate (MAPNode a, MAPNode b) {
+                pets.Sort(delegate (MAPNode a, MAPNode b) {
                     return b.reBorn.CompareTo(a.reBorn);
                 });
-                MAPNode mapInfo = list[0];
+                MAPNode mapInfo = pets[0];
                 curValue = mapInfo.reBorn;
                 this.ComputeNext(ref nextValue, curValue, canCount, interval, maxCount);
             }
@@ -493,10 +493,10 @@ namespace ImproveFoece
             int curLv = dbInfo.allParameter[0];
             int lvCount = 0;
             int allCount = 4;
-            Dictionary<int, WeaponImproveManager.WeaponInfo> dictionary = Singleton<WeaponImproveManager>.Instance.m_weaponInfo;
-            if ((dictionary != null) && (dictionary.Count > 0))
+            Dictionary<int, WeaponImproveManager.WeaponInfo> weaponInfoById = Singleton<WeaponImproveManager>.Instance.m_weaponInfo;
+            if ((weaponInfoById != null) && (weaponInfoById.Count > 0))
             {
-                List<WeaponImproveManager.WeaponInfo> weaponInfos = new List<WeaponImproveManager.WeaponInfo>(dictionary.Values);
+                List<WeaponImproveManager.WeaponInfo> weaponInfos = new List<WeaponImproveManager.WeaponInfo>(weaponInfoById.Values);
                 weaponInfos.RemoveAll(delegate (WeaponImproveManager.WeaponInfo a) {
                     Database.Cfgshenqi cfg = Database.Cfgshenqi.GetByIdAndLevel(a.id, a.weaponLv);
                     return (cfg != null) && ((cfg.id == 5) || (cfg.id == 6));
@@ -537,10 +537,10 @@ namespace ImproveFoece
             int quality = 1;
             int curCount = 0;
             int allCount = WeaponImproveManager.weaponCount;
-            Dictionary<int, WeaponImproveManager.WeaponInfo> dictionary = Singleton<WeaponImproveManager>.Instance.m_weaponInfo;
-            if (dictionary != null)
+            Dictionary<int, WeaponImproveManager.WeaponInfo> weaponInfoById = Singleton<WeaponImproveManager>.Instance.m_weaponInfo;
+            if (weaponInfoById != null)
             {
-                foreach (WeaponImproveManager.WeaponInfo info in dictionary.Values)
+                foreach (WeaponImproveManager.WeaponInfo info in weaponInfoById.Values)
                 {
                     if (info != null)
                     {
@@ -560,10 +560,10 @@ namespace ImproveFoece
             int quality = 1;
             int curCount = 0;
             int allCount = WeaponImproveManager.weaponCount;
-            Dictionary<int, WeaponImproveManager.WeaponInfo> dictionary = Singleton<WeaponImproveManager>.Instance.m_weaponInfo;
-            if (dictionary != null)
+            Dictionary<int, WeaponImproveManager.WeaponInfo> weaponInfoById = Singleton<WeaponImproveManager>.Instance.m_weaponInfo;
+            if (weaponInfoById != null)
             {
-                foreach (WeaponImproveManager.WeaponInfo info in dictionary.Values)
+                foreach (WeaponImproveManager.WeaponInfo info in weaponInfoById.Values)
                 {
                     if (info != null)
                     {
