@@ -322,10 +322,10 @@ namespace Daily
 		                   	isShowFloatCountdown: true
 		               	);
 					}
-					string str = Locale.TextManager.GetText_S(Locale.TextDef.common_fight_completed);
+					string completedText = Locale.TextManager.GetText_S(Locale.TextDef.common_fight_completed);
 					// The completion message is sent whatever the player answers, because isOk is
 					// ignored.
-					ConfirmPanel.OpenWith(str, (bool isOk) =>
+					ConfirmPanel.OpenWith(completedText, (bool isOk) =>
 					{
                         Network.Messages.U2GS_CompleteWarriorTrail msgCom = new Network.Messages.U2GS_CompleteWarriorTrail();
                         msgCom.m_mapID = (ushort)m_mapId;
@@ -351,10 +351,10 @@ namespace Daily
 					}
 
 					m_timeLabel.text = "";
-					string str1 = Locale.TextManager.GetText_S(Locale.TextDef.warriortrial_gotonext);
-					string str2 = Locale.TextManager.GetText_S(Locale.TextDef.C_4);
-					string str3 = Locale.TextManager.GetText_S(Locale.TextDef.D_4);
-					ConfirmPanel.OpenWith(str1, str2, str3, (bool isOk) =>
+					string message = Locale.TextManager.GetText_S(Locale.TextDef.warriortrial_gotonext);
+					string okText = Locale.TextManager.GetText_S(Locale.TextDef.C_4);
+					string cancelText = Locale.TextManager.GetText_S(Locale.TextDef.D_4);
+					ConfirmPanel.OpenWith(message, okText, cancelText, (bool isOk) =>
 					{
 						if (isOk)
 						{		
@@ -433,7 +433,7 @@ namespace Daily
 			m_time.text = m_curCount.ToString();
 			// Fraction of time left; m_allCount is non-zero here because m_curCount is positive
 			// only after a mission info message sets both.
-			m_slider.value = (float)m_curCount/(float)m_allCount;
+			m_slider.value = (float)m_curCount/m_allCount;
 		}
 		/// <summary>
 		/// 关闭界面

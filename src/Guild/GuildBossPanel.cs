@@ -235,10 +235,10 @@ namespace Guild
             // event, so one swipe can't move several levels.
             if (isDragOver)
             {
-                int temp = (int)(Math.Abs(para.x));
+                int dragDistance = (int)(Math.Abs(para.x));
                 // Deltas under 4 count as jitter and are ignored. A positive x, a swipe to the
                 // right, goes to the lower level.
-                if (temp >= 4)
+                if (dragDistance >= 4)
                 {
                     if (para.x > 0 && index > 1)
                     {
@@ -396,19 +396,15 @@ namespace Guild
         }
         public static string GetHurt(double value)
         {
-            string result = "";
             // Damage is cut to a whole number before formatting. The 4 is passed through to
             // UIData.GetStrNum.
-            result = UIData.GetStrNum((ulong)value, 4);
-            return result;
+            return UIData.GetStrNum((ulong)value, 4);
         }
 
         string GetTimeString(ulong seconds)
         {
-            string str = "";
             // Example: 125 seconds gives "2分5秒".
-            str = string.Format("{0}分{1}秒", (int)seconds / 60, (int)seconds%60);
-            return str;
+            return string.Format("{0}分{1}秒", (int)seconds / 60, (int)seconds%60);
         }
         public void UpdatemyRank(GS2U_MyGuildBossRank info)
         {

@@ -107,7 +107,7 @@ namespace Guild
 				}
 				ChangeGuildNoticePanel.Open();
 			};
-			GameObject gameObject = base.rootTransform.Find("BtnEnter").gameObject;
+			GameObject enterButton = base.rootTransform.Find("BtnEnter").gameObject;
 			// The travel button is hidden while already standing in a guild facilities map. The
 			// click handler below still reads WorldState.activeScene without a null check.
 			if (WorldState.activeScene != null)
@@ -115,10 +115,10 @@ namespace Guild
 				Database.Cfgmapsetting cfgmapsetting = Database.Cfgmapsetting.Get(WorldState.activeScene.mapId);
 				if (cfgmapsetting != null && Singleton<Daily.DailyManager>.Instance.IsGuildFacilitiesMap(cfgmapsetting))
 				{
-					gameObject.SetActive(false);
+					enterButton.SetActive(false);
 				}
 			}
-			UIEventListener.Get(gameObject).onClick = delegate(GameObject _go)
+			UIEventListener.Get(enterButton).onClick = delegate(GameObject _go)
 			{
 				Database.Cfgmapsetting currentMapSetting = Database.Cfgmapsetting.Get(WorldState.activeScene.mapId);
 				// A map whose type is non-zero asks for confirmation before travelling; type 0
@@ -186,9 +186,9 @@ namespace Guild
 					{
 						// Only the request is sent here; the level, the label and the upgrade
 						// effect change only once a later UpdateUI or ShowImproveVfx call is made.
-						Network.Messages.U2GS_Upgrade u2GS_Upgrade = new Network.Messages.U2GS_Upgrade();
-						u2GS_Upgrade.m_guildID = Singleton<GuildManager>.Instance.guildID;
-						Network.Networker.Instance.SendMessage(u2GS_Upgrade);
+						Network.Messages.U2GS_Upgrade upgradeRequest = new Network.Messages.U2GS_Upgrade();
+						upgradeRequest.m_guildID = Singleton<GuildManager>.Instance.guildID;
+						Network.Networker.Instance.SendMessage(upgradeRequest);
 					};
 					ButtonInformation button = new ButtonInformation
 					{
@@ -204,11 +204,11 @@ namespace Guild
 			};
 			UIEventListener.Get(base.rootTransform.Find("BtnQTSL").gameObject).onClick = delegate(GameObject _go)
 			{
-				Network.Messages.U2GS_GuildList u2GS_GuildList = new Network.Messages.U2GS_GuildList();
+				Network.Messages.U2GS_GuildList listRequest = new Network.Messages.U2GS_GuildList();
 				// The guild list is requested from page 1; the list screen opens from the reply,
 				// not from here.
-				u2GS_GuildList.m_requestPageNumber = 1u;
-				Network.Networker.Instance.SendMessage(u2GS_GuildList);
+				listRequest.m_requestPageNumber = 1u;
+				Network.Networker.Instance.SendMessage(listRequest);
 			};
 			UIEventListener.Get(base.rootTransform.Find("BtnRYGL").gameObject).onClick = delegate(GameObject _go)
 			{
@@ -381,10 +381,10 @@ namespace Guild
 				Texture2D tex2d = retObject as Texture2D;
 				if (tPanel != null)
 				{
-					UITexture component = base.rootTransform.FindChild("Texture").GetComponent<UITexture>();
-					if (component != null && tex2d != null)
+					UITexture bgTexture = base.rootTransform.FindChild("Texture").GetComponent<UITexture>();
+					if (bgTexture != null && tex2d != null)
 					{
-						component.mainTexture = tex2d;
+						bgTexture.mainTexture = tex2d;
 					}
 					this.m_dynaUsedTextures.Add(tex2d);
 				}

@@ -104,11 +104,11 @@ namespace Closet.Model
                     int[] careers = cfg.career;
                     if (careers != null && careers.Length > 0)
                     {
-                        foreach (int temp in careers)
+                        foreach (int careerEntry in careers)
                         {
                             // SubType 6 passes on career regardless of the entry, so such configs
                             // are filtered by race and sex alone.
-                            career_pass = cfg.SubType == 6 || temp == 0 || temp == (int)careerProp;
+                            career_pass = cfg.SubType == 6 || careerEntry == 0 || careerEntry == (int)careerProp;
                             if (career_pass) break;
                         }
                     }
@@ -117,11 +117,11 @@ namespace Closet.Model
                     int[][] races = cfg.race;
                     if (races != null && races.Length > 0)
                     {
-                        foreach (int[] temp in races)
+                        foreach (int[] raceEntry in races)
                         {
                             // Each race entry is read as a pair of race then sex; an entry shorter
                             // than two elements throws here.
-                            race_pass = temp[0] == (int)raceProp && temp[1] == (int)sexProp;
+                            race_pass = raceEntry[0] == (int)raceProp && raceEntry[1] == (int)sexProp;
                             if (race_pass) break;
                         }
                     }
@@ -586,11 +586,11 @@ namespace Closet.Model
             }
         }
 
-        private void SendMsg_OperateFashion(uint fashionID, bool flag)
+        private void SendMsg_OperateFashion(uint fashionID, bool dress)
         {
             U2GS_OperateFashion msg = new U2GS_OperateFashion();
             msg.m_fashionID = fashionID;
-            msg.m_flag = flag;
+            msg.m_flag = dress;
             Networker.Instance.SendMessage(msg);
         }
         private void SendMsg_BuyFashion(uint fashionID, uint time, byte type)
@@ -616,37 +616,37 @@ namespace Closet.Model
             int flagvalue = character.props.GetBaseProp<int>(RolebaseAttribute.FashionFlag);
             // Bit 0 of the fashion flag set means outfits are hidden, so every slot is equipped
             // with 0 instead of its id.
-            bool flag = (flagvalue & 1) == 0;
+            bool showFashion = (flagvalue & 1) == 0;
 
             switch (type)
             {
                 case RolebaseAttribute.FashionClothes:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionMajorHand:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionHead:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionWing:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionSpirit:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionExpression:
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, flag ? value : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, showFashion ? value : 0);
                     break;
                 case RolebaseAttribute.FashionFlag:
                     // A flag change reapplies all six slots at once, since the hide bit affects
                     // each of them.
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionClothes) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionMajorHand) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionHead) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionSpirit) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionWing) : 0);
-                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, flag ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionExpression) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Body, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionClothes) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Weapon, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionMajorHand) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Head, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionHead) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Spirit, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionSpirit) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Wing, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionWing) : 0);
+                    character.EquipFashion(EquipmentDefine.FashionEquipType.Expression, showFashion ? character.props.GetBaseProp<int>(RolebaseAttribute.FashionExpression) : 0);
                     break;
             }
         }
@@ -677,10 +677,10 @@ namespace Closet.Model
             }
             else
             {
-                bool flag = false;
+                bool activatable = false;
                 if (checkValid(0))
                 {
-                    flag = flag || CouldBeAcivatedItem(cfg, true);
+                    activatable = activatable || CouldBeAcivatedItem(cfg, true);
                 }
                 // A timed option exists only when more than one duration is listed, and red points
                 // ignore it so they track permanent unlocks alone.
@@ -688,11 +688,11 @@ namespace Closet.Model
                 {
                     if (!isRedPoint)
                     {
-                        flag = flag || CouldBeAcivatedItem(cfg, false);
+                        activatable = activatable || CouldBeAcivatedItem(cfg, false);
                     }
                 }
 
-                return flag;
+                return activatable;
             }
         }
         private bool CouldBeAcivatedItem(Cfgfashion cfg, bool isForever)
@@ -784,15 +784,15 @@ namespace Closet.Model
             // "+12+40" for ids 12 and 40.
             if (PlayerPrefs.HasKey(STR_LOCAL_REDPOINT_INFO + charName))
             {
-                string list = PlayerPrefs.GetString(STR_LOCAL_REDPOINT_INFO + charName);
-                if (string.IsNullOrEmpty(list)) return;
+                string savedIds = PlayerPrefs.GetString(STR_LOCAL_REDPOINT_INFO + charName);
+                if (string.IsNullOrEmpty(savedIds)) return;
                 // The leading plus yields an empty first part, which the loop skips; a non-numeric
                 // part makes int.Parse throw.
-                string[] strs = list.Split('+');
-                for (int i = 0; i < strs.Length; i++)
+                string[] idParts = savedIds.Split('+');
+                for (int i = 0; i < idParts.Length; i++)
                 {
-                    if (!string.IsNullOrEmpty(strs[i]))
-                        mCheckedList.Add(int.Parse(strs[i]));
+                    if (!string.IsNullOrEmpty(idParts[i]))
+                        mCheckedList.Add(int.Parse(idParts[i]));
                 }
             }
         }
@@ -800,13 +800,13 @@ namespace Closet.Model
         {
             if (mCheckedList == null) return;
 
-            string list = "";
-            mCheckedList.ForEach((temp) => list += "+" + temp.ToString());
+            string savedIds = "";
+            mCheckedList.ForEach((checkedId) => savedIds += "+" + checkedId.ToString());
             // An empty seen list writes nothing, so an older saved list is left in place.
-            if (string.IsNullOrEmpty(list)) return;
+            if (string.IsNullOrEmpty(savedIds)) return;
 
             string charName = PelnoTra.LPersistentData.localPlayer.props.GetBaseProp<string>(RolebaseAttribute.Name);
-            PlayerPrefs.SetString(STR_LOCAL_REDPOINT_INFO + charName, list);
+            PlayerPrefs.SetString(STR_LOCAL_REDPOINT_INFO + charName, savedIds);
             PlayerPrefs.Save();
         }
 

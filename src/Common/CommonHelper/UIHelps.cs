@@ -410,7 +410,7 @@ public class UIHelps
             uiAtlas = UIResourPath.GetAtlas(ResourceType.Public, picName, defaultUIAtlasAssets);
         }
 
-        Vector2 v2 = Vector2.zero;
+        Vector2 spriteSize = Vector2.zero;
 
         UISprite uiSprite = go.RequireComponent<UISprite>();
         if (uiSprite != null && uiAtlas != null)
@@ -419,7 +419,7 @@ public class UIHelps
         }
         else
         {
-            return v2;
+            return spriteSize;
         }
 
         uiSprite.spriteName = picName;
@@ -429,8 +429,8 @@ public class UIHelps
             uiSprite.height = spr_data.height;
             uiSprite.width = spr_data.width;
 
-            v2.y = uiSprite.height;
-            v2.x = uiSprite.width;
+            spriteSize.y = uiSprite.height;
+            spriteSize.x = uiSprite.width;
         }
 
         if (setDepth >= 0)
@@ -439,7 +439,7 @@ public class UIHelps
         }
 
 
-        return v2;
+        return spriteSize;
     }
 
     /// <summary>
@@ -470,9 +470,9 @@ public class UIHelps
 
         if (resize.HasValue)
         {
-            var vec2 = resize.Value;
-            uiSprite.height = (int)vec2.y;
-            uiSprite.width = (int)vec2.x;
+            var newSize = resize.Value;
+            uiSprite.height = (int)newSize.y;
+            uiSprite.width = (int)newSize.x;
         }
         else
         {
@@ -791,8 +791,7 @@ public class UIHelps
     public static Vector3 AutoScaleSuitScreen()
     {
         float vScale = activeScale;
-        Vector3 adjustScale = new Vector3(Mathf.Ceil(ScreenTool.width * vScale), Mathf.Ceil(ScreenTool.height * vScale), 0);
-        return adjustScale;
+        return new Vector3(Mathf.Ceil(ScreenTool.width * vScale), Mathf.Ceil(ScreenTool.height * vScale), 0);
     }
 
     /// <summary>
@@ -810,8 +809,7 @@ public class UIHelps
         float sizeX = finalValue / baseSize.x;
         float sizeY = finalValueY / baseSize.y;
         float scale = sizeX > sizeY ? sizeX : sizeY;
-        Vector3 adjustScale = new Vector3(baseSize.x * scale, baseSize.y * scale, 0);
-        return adjustScale;
+        return new Vector3(baseSize.x * scale, baseSize.y * scale, 0);
     }
 
     /// <summary>
@@ -966,8 +964,7 @@ public class UIHelps
             //当前窗口位置
             Vector3 srcUIWorldPos = uiPos;
             //UI摄像机 这个点在视口中的坐标
-            Vector3 viewportObjPoint = uiCamera.WorldToViewportPoint(srcUIWorldPos);
-            return viewportObjPoint;
+            return uiCamera.WorldToViewportPoint(srcUIWorldPos);
         }
         return null;
     }
@@ -981,8 +978,7 @@ public class UIHelps
 
         viewPortPos.z = z;
         //当前摄像机中的坐标
-        Vector3 objPositionInTagCamera = mainCamera.ViewportToWorldPoint(viewPortPos);
-        return objPositionInTagCamera;
+        return mainCamera.ViewportToWorldPoint(viewPortPos);
     }
 
     /// <summary>
@@ -1308,8 +1304,7 @@ public class UIHelps
             poorWeek = poorWeek + 1;
         }
         long exTicks = poorWeek * ticksOneWeek + tagTicks;
-        DateTime retTime = new DateTime(exTicks);
-        return retTime;
+        return new DateTime(exTicks);
     }
     private static long ticksOneWeek = 6048000000000L;
 
