@@ -441,10 +441,10 @@ namespace Welfare
 
         /// <summary>
         /// Accepts exactly 11 characters that parse as a ulong and whose first three digits are in
-        /// mobileNum. num is written whenever parsing succeeds, even if the prefix is then
+        /// mobileNum. phoneNumber is written whenever parsing succeeds, even if the prefix is then
         /// rejected.
         /// </summary>
-        private bool MobileNumCheck(ref ulong num)
+        private bool MobileNumCheck(ref ulong phoneNumber)
         {
             // 检测输入框里面是不是十一位数字
             string content = m_mobileNumLab.text;
@@ -453,7 +453,7 @@ namespace Welfare
             {
                 // 检查十一位数字是不是真实的手机号码
                 // 用码段去验证
-                if (ulong.TryParse(content, out num))
+                if (ulong.TryParse(content, out phoneNumber))
                 {
                     int tNumHeader = Convert.ToInt32(content.Substring(0, 3));
                     if (Array.IndexOf(mobileNum, tNumHeader) != -1)
@@ -488,11 +488,11 @@ namespace Welfare
         /// <summary>
         /// 构造WWW请求去绑定手机
         /// </summary>
-        /// <param name="num">电话号码</param>
+        /// <param name="phoneNumber">电话号码</param>
         /// <param name="wwwDelegate">WWW请求回调方法</param>
         /// <returns></returns>
         private IEnumerator WWWMobileBind(
-            ulong num,
+            ulong phoneNumber,
             LoginModule.WWWDelegate wwwDelegate)
         {
             WWW www = null;
@@ -519,12 +519,12 @@ namespace Welfare
                     WWWForm postForm = new WWWForm();
                     postForm.AddField("access_token", token);
                     postForm.AddField("type", "bindphone");
-                    postForm.AddField("tell", num.ToString());
+                    postForm.AddField("tell", phoneNumber.ToString());
 
                     Common.ULogFile.sharedInstance.LogErrorEx(
                       Common.ULogFile.CommonLogType.csRunningLog, "WWW Dress : " + address);
                     Common.ULogFile.sharedInstance.LogErrorEx(
-                      Common.ULogFile.CommonLogType.csRunningLog, "tell : " + num);
+                      Common.ULogFile.CommonLogType.csRunningLog, "tell : " + phoneNumber);
 
                     www = new WWW(address, postForm);
 

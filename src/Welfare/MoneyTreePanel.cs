@@ -102,7 +102,7 @@ namespace Welfare
                 m_title.text = string.Format(stringEx, cfgData.coinAddition, m_MoneyTreeCount, m_maxNum);
             }
 
-            var uisprite = m_buttonThree.GetComponent<UISprite>();
+            var buttonSprite = m_buttonThree.GetComponent<UISprite>();
             var boxColider = m_buttonThree.GetComponent<BoxCollider>();
 
             // The first shake uses the gold-style button and shows no price. Later shakes show the
@@ -145,9 +145,9 @@ namespace Welfare
                     boxColider.enabled = false;
                 }
 
-                if (uisprite)
+                if (buttonSprite)
                 {
-                    uisprite.color = Color.gray;
+                    buttonSprite.color = Color.gray;
                 }
             }
             else
@@ -157,9 +157,9 @@ namespace Welfare
                     boxColider.enabled = true;
                 }
 
-                if (uisprite)
+                if (buttonSprite)
                 {
-                    uisprite.color = Color.white;
+                    buttonSprite.color = Color.white;
                 }
             }
         }

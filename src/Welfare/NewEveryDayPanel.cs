@@ -74,11 +74,11 @@ namespace Welfare
 			int day = GameTime.GetCurDateTime.Day;
 			// Bits 12-17 of the packed sign-in value hold a day of the month (0 means none); bits
 			// 6-11 hold the count of days signed this month.
-			int num = value >> 12 & 63;
+			int storedDay = value >> 12 & 63;
 			signAllDays = (value >> 6 & 63);
 			// Days still signable this month: today minus the stored day plus one, minus days
 			// already signed. Example: stored day 3, today 10, 5 signed gives 10 - 3 + 1 - 5 = 3.
-			canSignDays = ((num == 0) ? 0 : (day - num + 1 - signAllDays));
+			canSignDays = ((storedDay == 0) ? 0 : (day - storedDay + 1 - signAllDays));
 			// Low 6 bits zero means today is not yet signed; then one of the open days is today's
 			// free sign, so it is taken off the count left for paid make-up.
 			if ((value & 63) == 0 && canSignDays > 0)
@@ -131,21 +131,21 @@ namespace Welfare
 						PelnoTra.LocalPlayer localPlayer = WorldState.activeScene.GetLocalPlayer();
 						// 10 is the cost used when the "signInCost" value is not configured; the
 						// same key and default feed the confirm text below.
-						int @int = GoodsValue.GetInt("signInCost", 10);
-						int baseProp = localPlayer.props.GetBaseProp<int>(RolebaseAttribute.Diamond);
-						int baseProp2 = localPlayer.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond);
+						int cost = GoodsValue.GetInt("signInCost", 10);
+						int diamond = localPlayer.props.GetBaseProp<int>(RolebaseAttribute.Diamond);
+						int bindDiamond = localPlayer.props.GetBaseProp<int>(RolebaseAttribute.BindDiamond);
 						// Passes if either the diamond or the bound diamond balance alone covers
 						// the cost; the two are not added together.
-						if (@int <= baseProp || @int <= baseProp2)
+						if (cost <= diamond || cost <= bindDiamond)
 						{
 							Networker.Instance.SendMessage(new U2GS_SignIn());
 							this.SignItemShow();
 						}
 						else
 						{
-							string text = Locale.TextManager.GetText_S(Locale.TextDef.recharge_monthcard_buy_diamond_not_enought);
-							text = string.Format(text, @int);
-							Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, text, null, null, 0, MsgPriority.Low, true, true);
+							string prompt = Locale.TextManager.GetText_S(Locale.TextDef.recharge_monthcard_buy_diamond_not_enought);
+							prompt = string.Format(prompt, cost);
+							Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, prompt, null, null, 0, MsgPriority.Low, true, true);
 						}
 					};
 					ButtonInformation buttonInformation2 = new ButtonInformation();
@@ -320,14 +320,14 @@ namespace Welfare
 			{
 				// Bit (days - 1) of the reward value marks the reward for that total as claimed.
 				// Example: days 7 tests bit 6.
-				bool flag = ((value >> days - 1 & 1) == 1) ? true : false;
+				bool claimed = ((value >> days - 1 & 1) == 1) ? true : false;
 				// Throws KeyNotFoundException if no row was built for this total.
 				NewEveryDayPanel.RewardInfo rewardInfo = this.rewardInfos[days];
 				if (rewardInfo != null)
 				{
-					rewardInfo.getedLabelObj.SetActive(flag);
-					rewardInfo.getButtonObj.SetActive(!flag);
-					this.rewardInfos[days].geted = flag;
+					rewardInfo.getedLabelObj.SetActive(claimed);
+					rewardInfo.getButtonObj.SetActive(!claimed);
+					this.rewardInfos[days].geted = claimed;
 				}
 			}
 		}
@@ -335,12 +335,12 @@ namespace Welfare
 		private void InitSignReward()
 		{
 			List<SignItem> list = null;
-			int num = 0;
+			int todayEntry = 0;
 			// Entry 0 of m_checkInInfo holds today's sign-in reward; the method returns before
 			// clearing signItemList when it or its item list is missing, so the old list stays.
-			if (Singleton<WelfareManager>.Instance.m_checkInInfo != null && Singleton<WelfareManager>.Instance.m_checkInInfo[num] != null)
+			if (Singleton<WelfareManager>.Instance.m_checkInInfo != null && Singleton<WelfareManager>.Instance.m_checkInInfo[todayEntry] != null)
 			{
-				list = Singleton<WelfareManager>.Instance.m_checkInInfo[num].m_itemList;
+				list = Singleton<WelfareManager>.Instance.m_checkInInfo[todayEntry].m_itemList;
 				if (list == null)
 				{
 					return;
@@ -352,18 +352,18 @@ namespace Welfare
 			}
 			this.signItemList.Clear();
 			GameObject goodsObj = this.rootTransform.FindChild("SignReward/Goods").gameObject;
-			int num2 = 0;
+			int shownCount = 0;
 			if (list != null)
 			{
 				for (int i = 0; i < list.Count; i++)
 				{
-					GameObject gameObject = ItemSet.SetTipsItem(goodsObj, (int)list[i].m_itemID, (uint)list[i].m_itemNumber, false, true, false);
-					if (gameObject != null)
+					GameObject itemIcon = ItemSet.SetTipsItem(goodsObj, (int)list[i].m_itemID, (uint)list[i].m_itemNumber, false, true, false);
+					if (itemIcon != null)
 					{
 						// Icons that fail to build take no slot, so the shown ones stay 90 units
 						// apart with no gaps.
-						gameObject.transform.localPosition = new Vector3((float)(num2 * 90), 0f);
-						num2++;
+						itemIcon.transform.localPosition = new Vector3((float)(shownCount * 90), 0f);
+						shownCount++;
 					}
 					ShowItemInfo showItemInfo = new ShowItemInfo();
 					showItemInfo.id = (uint)list[i].m_itemID;
@@ -389,11 +389,11 @@ namespace Welfare
 
 		private void InitSignOtherReward()
 		{
-			GameObject gameObject = this.rootTransform.FindChild("SignOtherReward").gameObject;
-			GameObject gameObject2 = gameObject.transform.FindChild("Reward").gameObject;
+			GameObject rewardList = this.rootTransform.FindChild("SignOtherReward").gameObject;
+			GameObject rewardTemplate = rewardList.transform.FindChild("Reward").gameObject;
 			// The template row is hidden by scaling it to zero; its clones made below get their
 			// own scale.
-			gameObject2.transform.localScale = Vector3.zero;
+			rewardTemplate.transform.localScale = Vector3.zero;
 			PelnoTra.RolePropertyComponent props = PelnoTra.LPersistentData.props;
 			if (props != null)
 			{
@@ -431,48 +431,48 @@ namespace Welfare
 					Cfgmonthly_signinaward info = byMonth[l];
 					if (info != null)
 					{
-						GameObject gameObject3 = NGUITools.AddChild(gameObject, gameObject2);
-						if (gameObject3 != null)
+						GameObject rewardRow = NGUITools.AddChild(rewardList, rewardTemplate);
+						if (rewardRow != null)
 						{
 							int itemIndex = 0;
-							NewEveryDayPanel.RewardInfo rewardInfo = new NewEveryDayPanel.RewardInfo(gameObject3);
+							NewEveryDayPanel.RewardInfo rewardInfo = new NewEveryDayPanel.RewardInfo(rewardRow);
 							rewardInfo.day = info.total;
 							this.rewardInfos[info.total] = rewardInfo;
 							this.listRewardInfo.Add(rewardInfo);
 							rewardInfo.amountLab.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.checkIn_rewardDays), info.total.ToString());
-							UIEventListener uIEventListener = UIEventListener.Get(rewardInfo.getButtonObj);
+							UIEventListener getListener = UIEventListener.Get(rewardInfo.getButtonObj);
 							// Claiming is enabled only once the signed-day count reaches the row's
 							// total.
-							bool flag = (this.signAllDays >= info.total) ? true : false;
-							BoxCollider component = rewardInfo.getButtonObj.GetComponent<BoxCollider>();
-							UISprite component2 = rewardInfo.getButtonObj.GetComponent<UISprite>();
-							if (component != null)
+							bool canClaim = (this.signAllDays >= info.total) ? true : false;
+							BoxCollider getButtonCollider = rewardInfo.getButtonObj.GetComponent<BoxCollider>();
+							UISprite getButtonSprite = rewardInfo.getButtonObj.GetComponent<UISprite>();
+							if (getButtonCollider != null)
 							{
-								component.enabled = flag;
+								getButtonCollider.enabled = canClaim;
 							}
-							if (component2)
+							if (getButtonSprite)
 							{
-								component2.color = (flag ? Color.white : Color.gray);
+								getButtonSprite.color = (canClaim ? Color.white : Color.gray);
 							}
 							// The total is stored as a byte, so totals above 255 would wrap.
-							uIEventListener.parameter = (byte)info.total;
-							uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(delegate(GameObject _go)
+							getListener.parameter = (byte)info.total;
+							getListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(getListener.onClick, new UIEventListener.VoidDelegate(delegate(GameObject _go)
 							{
-								byte b = (byte)UIEventListener.Get(_go).parameter;
+								byte total = (byte)UIEventListener.Get(_go).parameter;
 								// Checked again at click time against the current signed-day
 								// count, since the button state may be stale.
-								if (b <= this.signAllDays)
+								if (total <= this.signAllDays)
 								{
 									Networker.Instance.SendMessage(new U2GS_AccuReward
 									{
-										m_id = b
+										m_id = total
 									});
 									this.OtherItemShow(info);
 								}
 								else
 								{
 									// The prompt shows how many more days must be signed.
-									Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.checkIn_rewardPrompt), (int)(b - this.signAllDays)), null, null, 0, MsgPriority.Low, true, true);
+									Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.checkIn_rewardPrompt), (int)(total - this.signAllDays)), null, null, 0, MsgPriority.Low, true, true);
 								}
 							}));
 							// Item slots with a zero id or count are skipped, and index only moves
@@ -488,17 +488,17 @@ namespace Welfare
 			}
 			this.SortAwardItem();
 			// Resets the scroll view after the rows are rebuilt and re-laid out.
-			gameObject.GetComponent<UIScrollView>().ResetPosition();
+			rewardList.GetComponent<UIScrollView>().ResetPosition();
 		}
 
 		private void AddItems(Transform parent, int itemId, int itemNum, int effect, ref int index)
 		{
 			if (itemId > 0 && itemNum > 0)
 			{
-				GameObject gameObject = ItemSet.SetTipsItem(parent.gameObject, itemId, (uint)itemNum, false, true, false);
-				if (gameObject != null)
+				GameObject itemIcon = ItemSet.SetTipsItem(parent.gameObject, itemId, (uint)itemNum, false, true, false);
+				if (itemIcon != null)
 				{
-					gameObject.transform.localPosition = new Vector3((float)(90 * index), 0f);
+					itemIcon.transform.localPosition = new Vector3((float)(90 * index), 0f);
 					index++;
 				}
 			}
@@ -526,15 +526,15 @@ namespace Welfare
 				// The count is cast to ushort, so values above 65535 wrap.
 				showItemInfo.num = (ushort)info.num1;
 				showItemInfo.isBind = 0;
-				int item = info.item1;
-				if (item < 30000)
+				int itemId = info.item1;
+				if (itemId < 30000)
 				{
-					Cfgitem fromDict = Cfgitem.GetFromDict(item);
+					Cfgitem fromDict = Cfgitem.GetFromDict(itemId);
 					showItemInfo.quality = (byte)fromDict.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict2 = Cfgequipment.GetFromDict(item);
+					Cfgequipment fromDict2 = Cfgequipment.GetFromDict(itemId);
 					showItemInfo.quality = (byte)fromDict2.QualityType;
 				}
 				list.Add(showItemInfo);
@@ -545,15 +545,15 @@ namespace Welfare
 				showItemInfo2.id = (uint)info.item2;
 				showItemInfo2.num = (ushort)info.num2;
 				showItemInfo2.isBind = 0;
-				int item2 = info.item2;
-				if (item2 < 30000)
+				int itemId = info.item2;
+				if (itemId < 30000)
 				{
-					Cfgitem fromDict3 = Cfgitem.GetFromDict(item2);
+					Cfgitem fromDict3 = Cfgitem.GetFromDict(itemId);
 					showItemInfo2.quality = (byte)fromDict3.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict4 = Cfgequipment.GetFromDict(item2);
+					Cfgequipment fromDict4 = Cfgequipment.GetFromDict(itemId);
 					showItemInfo2.quality = (byte)fromDict4.QualityType;
 				}
 				list.Add(showItemInfo2);
@@ -564,15 +564,15 @@ namespace Welfare
 				showItemInfo3.id = (uint)info.item3;
 				showItemInfo3.num = (ushort)info.num3;
 				showItemInfo3.isBind = 0;
-				int item3 = info.item3;
-				if (item3 < 30000)
+				int itemId = info.item3;
+				if (itemId < 30000)
 				{
-					Cfgitem fromDict5 = Cfgitem.GetFromDict(item3);
+					Cfgitem fromDict5 = Cfgitem.GetFromDict(itemId);
 					showItemInfo3.quality = (byte)fromDict5.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict6 = Cfgequipment.GetFromDict(item3);
+					Cfgequipment fromDict6 = Cfgequipment.GetFromDict(itemId);
 					showItemInfo3.quality = (byte)fromDict6.QualityType;
 				}
 				list.Add(showItemInfo3);
@@ -583,15 +583,15 @@ namespace Welfare
 				showItemInfo4.id = (uint)info.item4;
 				showItemInfo4.num = (ushort)info.num4;
 				showItemInfo4.isBind = 0;
-				int item4 = info.item4;
-				if (item4 < 30000)
+				int itemId = info.item4;
+				if (itemId < 30000)
 				{
-					Cfgitem fromDict7 = Cfgitem.GetFromDict(item4);
+					Cfgitem fromDict7 = Cfgitem.GetFromDict(itemId);
 					showItemInfo4.quality = (byte)fromDict7.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict8 = Cfgequipment.GetFromDict(item4);
+					Cfgequipment fromDict8 = Cfgequipment.GetFromDict(itemId);
 					showItemInfo4.quality = (byte)fromDict8.QualityType;
 				}
 				list.Add(showItemInfo4);
@@ -602,15 +602,15 @@ namespace Welfare
 				showItemInfo5.id = (uint)info.item5;
 				showItemInfo5.num = (ushort)info.num5;
 				showItemInfo5.isBind = 0;
-				int item5 = info.item5;
-				if (item5 < 30000)
+				int itemId = info.item5;
+				if (itemId < 30000)
 				{
-					Cfgitem fromDict9 = Cfgitem.GetFromDict(item5);
+					Cfgitem fromDict9 = Cfgitem.GetFromDict(itemId);
 					showItemInfo5.quality = (byte)fromDict9.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict10 = Cfgequipment.GetFromDict(item5);
+					Cfgequipment fromDict10 = Cfgequipment.GetFromDict(itemId);
 					showItemInfo5.quality = (byte)fromDict10.QualityType;
 				}
 				list.Add(showItemInfo5);

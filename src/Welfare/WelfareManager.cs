@@ -1155,16 +1155,16 @@ namespace Welfare
                 // that level appears in the received list.
                 if (lv >= index)
                 {
-                    bool flag = false;
+                    bool received = false;
                     for (int j = 0; m_levelRewardList != null && j < m_levelRewardList.Count; j++)
                     {
                         if (m_levelRewardList[j] == index)
                         {
-                            flag = true;
+                            received = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!received)
                     {
                         return WelfareShowType.ShowAndVfx;
                     }
