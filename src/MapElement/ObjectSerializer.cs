@@ -380,8 +380,8 @@ namespace MapElement
         {
             if (str.IndexOf('E') >= 0 || str.IndexOf('e') >= 0)
                 return float.Parse(str, NumberStyles.Float, CultureInfo.InvariantCulture);
-            float num = 0;
-            float num2 = 0;
+            float parsedValue = 0;
+            float placeValue = 0;
             bool isNegNumber = false;
 
             for (int i = 0; i < str.Length; i++)
@@ -397,29 +397,29 @@ namespace MapElement
                     float tempNum = (float)str[i] - 48;
                     if (tempChar != '.')
                     {
-                        if (num2 == 0)
+                        if (placeValue == 0)
                         {
-                            num = num * 10 + tempNum;
+                            parsedValue = parsedValue * 10 + tempNum;
                         }
                         else
                         {
-                            num += (tempNum * num2);
-                            num2 *= 0.1f;
+                            parsedValue += (tempNum * placeValue);
+                            placeValue *= 0.1f;
                         }
                     }
                     else
                     {
-                        num2 = 0.1f;
+                        placeValue = 0.1f;
                     }
                 }
             }
 
             if (isNegNumber)
             {
-                num *= -1;
+                parsedValue *= -1;
             }
 
-            return num;
+            return parsedValue;
         }
 
         static void DeserializeTransform(SecurityElement se, GameObject aCurObject)

@@ -397,10 +397,10 @@ namespace MountAndPet
         public void OnUpdateListAll(bool isNeedSelectGo = true)
         {
             float _height = 136;
-            int num = 0;
-            int num2 = 0;
+            int placedCount = 0;
+            int column = 0;
             List<MAPNode> list = Singleton<MAndPManager>.Instance.GetSortPet();
-            GameObject gameObject = null;
+            GameObject selectedNode = null;
             for (int i = 0; i < list.Count; i++)
             {
                 MAPNode cfgPetInfo = list[i];
@@ -411,7 +411,7 @@ namespace MountAndPet
                 // The first pet always reuses the template node. Pet i uses listTransNode[i - 1]
                 // once that many clones exist.
                 Transform tran = this.m_node;
-                if (num != 0)
+                if (placedCount != 0)
                 {
                     if ((listTransNode.Count >= i))
                     {
@@ -433,41 +433,41 @@ namespace MountAndPet
                 }
                 // Column counter wraps after three entries, and each new row moves 229 units down
                 // from the starting height of 136.
-                if (num2 > 2)
+                if (column > 2)
                 {
-                    num2 = 0;
+                    column = 0;
                     _height -= 229;
                 }
                 // Columns sit at x = 173 * (col - 1), so the three slots are -173, 0 and 173,
                 // centred on the list.
-                tran.localPosition = new Vector3((float)(173 * (num2 - 1)), _height, 0f);
-                num++;
-                num2++;
+                tran.localPosition = new Vector3((float)(173 * (column - 1)), _height, 0f);
+                placedCount++;
+                column++;
                 this.DisplayOne(cfgPetInfo, tran);
                 // m_data must already be set, by OnStart or an earlier selection, before this
                 // runs. A null m_data throws here.
                 if (this.m_data.ID == cfgPetInfo.ID)
                 {
-                    gameObject = tran.gameObject;
+                    selectedNode = tran.gameObject;
                 }
             }
-            m_node.gameObject.SetActive(num > 0);
-            UIScrollView component = m_list.GetComponent<UIScrollView>();
-            component.ResetPosition();
-            if (gameObject != null)
+            m_node.gameObject.SetActive(placedCount > 0);
+            UIScrollView scrollView = m_list.GetComponent<UIScrollView>();
+            scrollView.ResetPosition();
+            if (selectedNode != null)
             {
                 if (isNeedSelectGo)
                 {
                     // Clearing m_data makes OnSelected treat the item as a new pick, so it
                     // refreshes the info panel instead of opening the detail popup.
                     m_data = null;//强制update
-                    OnSelected(gameObject);
+                    OnSelected(selectedNode);
                 }
                 else
                 {
                     // Only the highlight moves. The preview model and info panel are left alone,
                     // as a refresh after a single-pet update needs.
-                    transSelectItemBg.localPosition = gameObject.transform.localPosition;
+                    transSelectItemBg.localPosition = selectedNode.transform.localPosition;
                 }
             }
         }
@@ -577,11 +577,11 @@ namespace MountAndPet
                 // its item id for later lookups.
                 int[] frag = load.need_fragment;
                 int id = 0;
-                int num2 = 0;
+                int needCount = 0;
                 if ((frag != null) && (frag.Length >= 2))
                 {
                     id = frag[0];
-                    num2 = frag[1];
+                    needCount = frag[1];
                     long data = 0L;
                     if (id > 0)
                     {
@@ -597,8 +597,8 @@ namespace MountAndPet
                     {
                         // NGUI colour tags: green when the held amount reaches the required count,
                         // red otherwise.
-                        text.text = $"[{(data >= num2 ? "00ff00" : "ff0000")}]{UIData.GetStrNum((ulong)data)}[-]/{UIData.GetStrNum((ulong)num2)}";
-                        if (data >= num2)
+                        text.text = $"[{(data >= needCount ? "00ff00" : "ff0000")}]{UIData.GetStrNum((ulong)data)}[-]/{UIData.GetStrNum((ulong)needCount)}";
+                        if (data >= needCount)
                         {
                             point.gameObject.SetActive(true);//背包中碎片数据大于合成碎片
                         }
@@ -610,7 +610,7 @@ namespace MountAndPet
                     // The bar uses the same count as the label above.
                     uint current = (uint)data;
                     // Clamped to full once enough is held. For example, 30 of 50 gives 0.6.
-                    progressbar.fillAmount = current >= num2 ? 1 : (float)current / (float)num2;
+                    progressbar.fillAmount = current >= needCount ? 1 : (float)current / (float)needCount;
                 }
                 goStar.gameObject.SetActive(false);
                 progress.gameObject.SetActive(true);

@@ -312,14 +312,14 @@ namespace OperationActivity
             node.transform.Find("BG").gameObject.SetActive(listId % 2 == 1);
             if (m_curType == OperationActivityType.CumulativeRecharge)
             {
-                string num = "(" + m_curPlayerInfo.m_claimGold + "/" + curBusiness.m_claimGold + ")";
+                string progressText = "(" + m_curPlayerInfo.m_claimGold + "/" + curBusiness.m_claimGold + ")";
                 // The tier description is a format string: {0} receives the threshold and {1}
                 // receives the "(current/threshold)" progress text.
-                node.transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text = string.Format(curBusiness.m_des, curBusiness.m_claimGold, num);
+                node.transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text = string.Format(curBusiness.m_des, curBusiness.m_claimGold, progressText);
             }
             else if (m_curType == OperationActivityType.RechargeRebate)
             {
-                string num;
+                string progressText;
                 {
                     uint value = 0;
                     if (m_curPlayerInfo.m_claimConsume != null)
@@ -332,9 +332,9 @@ namespace OperationActivity
                             }
                         });
                     }
-                    num = "(" + value + "/" + curBusiness.m_claimConsume + ")";
+                    progressText = "(" + value + "/" + curBusiness.m_claimConsume + ")";
                 }
-                node.transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text = string.Format(curBusiness.m_des, curBusiness.m_claimConsume, num);
+                node.transform.Find("LeftInfo/Describe").GetComponent<UILabel>().text = string.Format(curBusiness.m_des, curBusiness.m_claimConsume, progressText);
             }
             GameObject list = node.transform.Find("List").gameObject;
             // Hiding every slot first means slots left over from a previous tier with more rewards
@@ -395,8 +395,8 @@ namespace OperationActivity
             Transform itemNode = node == null ? NGUITools.AddChild(list, m_itemNode.gameObject).transform : node;
             itemNode.gameObject.SetActive(true);
             UISprite icon = itemNode.Find("icon").GetComponent<UISprite>();
-            UILabel num = itemNode.Find("num").GetComponent<UILabel>();
-            num.text = itemNum.ToString();
+            UILabel countLabel = itemNode.Find("num").GetComponent<UILabel>();
+            countLabel.text = itemNum.ToString();
             UIResourPath.SetAllIcon(ResourceType.Item, icon, item.iconPath.ToString());
             UISprite iconBg = itemNode.Find("iconBg").GetComponent<UISprite>();
             UIResourPath.SetQualityBgGrid(iconBg, item.quality);

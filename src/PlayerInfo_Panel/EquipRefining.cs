@@ -298,9 +298,9 @@ namespace PlayerInfo_Panel
                 {
                     if ((int)m_curLuckyCharmInfo[i][0] == m_lastLuckyCharmItemId)
                     {
-                        int num = BackpackInfoManager.GetItemNum(0, (int)m_curLuckyCharmInfo[i][0]);
+                        int heldCount = BackpackInfoManager.GetItemNum(0, (int)m_curLuckyCharmInfo[i][0]);
                         m_luckyCharmInfo = new LuckyCharmInfo((int)m_curLuckyCharmInfo[i][0],
-                                m_curLuckyCharmInfo[i][2], num, (int)m_curLuckyCharmInfo[i][1]);
+                                m_curLuckyCharmInfo[i][2], heldCount, (int)m_curLuckyCharmInfo[i][1]);
                     }
                 }
             }
@@ -604,10 +604,10 @@ namespace PlayerInfo_Panel
 
                         int materialId = nextItem.arrMaterialTransform[0] != null ? nextItem.arrMaterialTransform[0].id : 0;
                         int needNum = nextItem.arrMaterialTransform[0] != null ? nextItem.arrMaterialTransform[0].needNum : 0;
-                        var num = BackpackInfoManager.GetItemNum(0, materialId);
+                        var heldCount = BackpackInfoManager.GetItemNum(0, materialId);
                         // materialId 0 adds nothing, so the division is skipped when no transform
                         // material exists.
-                        count += materialId == 0 ? 0 : num / needNum;
+                        count += materialId == 0 ? 0 : heldCount / needNum;
                         if (count >= nextItem.arrMaterialcost.needNum)
                         {
                             needID = id;
@@ -646,8 +646,8 @@ namespace PlayerInfo_Panel
                 Database.Cfgitem cfg = Database.Cfgitem.GetFromDict(itemId);
                 item.transform.Find("Name").GetComponent<UILabel>().text = cfg.name;
                 UIResourPath.SetAllIcon(ResourceType.Item, icon, cfg.iconPath.ToString());
-                int num = BackpackInfoManager.GetItemNum(0, itemId);
-                item.transform.Find("Icon/Num").GetComponent<UILabel>().text = num.ToString();
+                int heldCount = BackpackInfoManager.GetItemNum(0, itemId);
+                item.transform.Find("Icon/Num").GetComponent<UILabel>().text = heldCount.ToString();
                 item.transform.Find("Value").GetComponent<UILabel>().text = string.Format(TextManager.GetText_S(Locale.TextDef.equip_inten_runeodd),
                     (int)(value * 100f) + "%");
                 if (m_curSelectLuckyCharm != 0)
@@ -658,7 +658,7 @@ namespace PlayerInfo_Panel
                 {
                     item.transform.Find("Select").gameObject.SetActive(false);
                 }
-                LuckyCharmInfo data = new LuckyCharmInfo(itemId, value, num, type);
+                LuckyCharmInfo data = new LuckyCharmInfo(itemId, value, heldCount, type);
                 UIEventListener.Get(item).parameter = data;
                 UIEventListener.Get(item).onClick = OnChoiceLuckyCharm;
             }

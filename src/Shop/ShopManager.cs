@@ -192,10 +192,10 @@ namespace Shop
                     }
                     case 1:
                     {
-                        List<LookInfoItem> list2 = msg.m_item_list;
-                        if (((Singleton<NPCShop>.Instance.m_npcCode != 0L) && (Singleton<NPCShop>.Instance.m_npcId != 0)) && (list2 != null))
+                        List<LookInfoItem> lookItems = msg.m_item_list;
+                        if (((Singleton<NPCShop>.Instance.m_npcCode != 0L) && (Singleton<NPCShop>.Instance.m_npcId != 0)) && (lookItems != null))
                         {
-                            list2.Sort((Comparison<LookInfoItem>) ((x, y) => (int) (x.m_sortid - y.m_sortid)));
+                            lookItems.Sort((Comparison<LookInfoItem>) ((x, y) => (int) (x.m_sortid - y.m_sortid)));
                         }
                         break;
                     }

@@ -479,15 +479,15 @@ namespace TaskSys
 				// Task 3001 can be executed only when marriage info exists with a non-zero id;
 				// otherwise a prompt is shown and execution stops.
 				case 3001:
-                    bool flag;
+                    bool canExecute;
 					if (Singleton<NewMarriageManager>.Instance.marrigaeInfo != null && Singleton<NewMarriageManager>.Instance.marrigaeInfo.m_id != 0)
-						flag = true;
+						canExecute = true;
 					else
 					{
-						flag = false;
+						canExecute = false;
 						Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.marriage_issingle), null, null, 0, MsgPriority.Low, true, true);
 					}
-					return flag;
+					return canExecute;
 			}
 
 			return true;
