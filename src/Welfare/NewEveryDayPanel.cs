@@ -374,13 +374,13 @@ namespace Welfare
 					// the equipment table.
 					if (itemID < 30000)
 					{
-						Cfgitem fromDict = Cfgitem.GetFromDict(itemID);
-						showItemInfo.quality = (byte)fromDict.quality;
+						Cfgitem itemCfg = Cfgitem.GetFromDict(itemID);
+						showItemInfo.quality = (byte)itemCfg.quality;
 					}
 					else
 					{
-						Cfgequipment fromDict2 = Cfgequipment.GetFromDict(itemID);
-						showItemInfo.quality = (byte)fromDict2.QualityType;
+						Cfgequipment equipCfg = Cfgequipment.GetFromDict(itemID);
+						showItemInfo.quality = (byte)equipCfg.QualityType;
 					}
 					this.signItemList.Add(showItemInfo);
 				}
@@ -529,91 +529,91 @@ namespace Welfare
 				int itemId = info.item1;
 				if (itemId < 30000)
 				{
-					Cfgitem fromDict = Cfgitem.GetFromDict(itemId);
-					showItemInfo.quality = (byte)fromDict.quality;
+					Cfgitem itemCfg = Cfgitem.GetFromDict(itemId);
+					showItemInfo.quality = (byte)itemCfg.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict2 = Cfgequipment.GetFromDict(itemId);
-					showItemInfo.quality = (byte)fromDict2.QualityType;
+					Cfgequipment equipCfg = Cfgequipment.GetFromDict(itemId);
+					showItemInfo.quality = (byte)equipCfg.QualityType;
 				}
 				list.Add(showItemInfo);
 			}
 			if (info.item2 != 0)
 			{
-				ShowItemInfo showItemInfo2 = new ShowItemInfo();
-				showItemInfo2.id = (uint)info.item2;
-				showItemInfo2.num = (ushort)info.num2;
-				showItemInfo2.isBind = 0;
+				ShowItemInfo showItemInfo = new ShowItemInfo();
+				showItemInfo.id = (uint)info.item2;
+				showItemInfo.num = (ushort)info.num2;
+				showItemInfo.isBind = 0;
 				int itemId = info.item2;
 				if (itemId < 30000)
 				{
-					Cfgitem fromDict3 = Cfgitem.GetFromDict(itemId);
-					showItemInfo2.quality = (byte)fromDict3.quality;
+					Cfgitem itemCfg = Cfgitem.GetFromDict(itemId);
+					showItemInfo.quality = (byte)itemCfg.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict4 = Cfgequipment.GetFromDict(itemId);
-					showItemInfo2.quality = (byte)fromDict4.QualityType;
+					Cfgequipment equipCfg = Cfgequipment.GetFromDict(itemId);
+					showItemInfo.quality = (byte)equipCfg.QualityType;
 				}
-				list.Add(showItemInfo2);
+				list.Add(showItemInfo);
 			}
 			if (info.item3 != 0)
 			{
-				ShowItemInfo showItemInfo3 = new ShowItemInfo();
-				showItemInfo3.id = (uint)info.item3;
-				showItemInfo3.num = (ushort)info.num3;
-				showItemInfo3.isBind = 0;
+				ShowItemInfo showItemInfo = new ShowItemInfo();
+				showItemInfo.id = (uint)info.item3;
+				showItemInfo.num = (ushort)info.num3;
+				showItemInfo.isBind = 0;
 				int itemId = info.item3;
 				if (itemId < 30000)
 				{
-					Cfgitem fromDict5 = Cfgitem.GetFromDict(itemId);
-					showItemInfo3.quality = (byte)fromDict5.quality;
+					Cfgitem itemCfg = Cfgitem.GetFromDict(itemId);
+					showItemInfo.quality = (byte)itemCfg.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict6 = Cfgequipment.GetFromDict(itemId);
-					showItemInfo3.quality = (byte)fromDict6.QualityType;
+					Cfgequipment equipCfg = Cfgequipment.GetFromDict(itemId);
+					showItemInfo.quality = (byte)equipCfg.QualityType;
 				}
-				list.Add(showItemInfo3);
+				list.Add(showItemInfo);
 			}
 			if (info.item4 != 0)
 			{
-				ShowItemInfo showItemInfo4 = new ShowItemInfo();
-				showItemInfo4.id = (uint)info.item4;
-				showItemInfo4.num = (ushort)info.num4;
-				showItemInfo4.isBind = 0;
+				ShowItemInfo showItemInfo = new ShowItemInfo();
+				showItemInfo.id = (uint)info.item4;
+				showItemInfo.num = (ushort)info.num4;
+				showItemInfo.isBind = 0;
 				int itemId = info.item4;
 				if (itemId < 30000)
 				{
-					Cfgitem fromDict7 = Cfgitem.GetFromDict(itemId);
-					showItemInfo4.quality = (byte)fromDict7.quality;
+					Cfgitem itemCfg = Cfgitem.GetFromDict(itemId);
+					showItemInfo.quality = (byte)itemCfg.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict8 = Cfgequipment.GetFromDict(itemId);
-					showItemInfo4.quality = (byte)fromDict8.QualityType;
+					Cfgequipment equipCfg = Cfgequipment.GetFromDict(itemId);
+					showItemInfo.quality = (byte)equipCfg.QualityType;
 				}
-				list.Add(showItemInfo4);
+				list.Add(showItemInfo);
 			}
 			if (info.item5 != 0)
 			{
-				ShowItemInfo showItemInfo5 = new ShowItemInfo();
-				showItemInfo5.id = (uint)info.item5;
-				showItemInfo5.num = (ushort)info.num5;
-				showItemInfo5.isBind = 0;
+				ShowItemInfo showItemInfo = new ShowItemInfo();
+				showItemInfo.id = (uint)info.item5;
+				showItemInfo.num = (ushort)info.num5;
+				showItemInfo.isBind = 0;
 				int itemId = info.item5;
 				if (itemId < 30000)
 				{
-					Cfgitem fromDict9 = Cfgitem.GetFromDict(itemId);
-					showItemInfo5.quality = (byte)fromDict9.quality;
+					Cfgitem itemCfg = Cfgitem.GetFromDict(itemId);
+					showItemInfo.quality = (byte)itemCfg.quality;
 				}
 				else
 				{
-					Cfgequipment fromDict10 = Cfgequipment.GetFromDict(itemId);
-					showItemInfo5.quality = (byte)fromDict10.QualityType;
+					Cfgequipment equipCfg = Cfgequipment.GetFromDict(itemId);
+					showItemInfo.quality = (byte)equipCfg.QualityType;
 				}
-				list.Add(showItemInfo5);
+				list.Add(showItemInfo);
 			}
 			// Always true here; an empty list still opens the show panel.
 			if (list != null)
