@@ -190,20 +190,20 @@ namespace MountAndPet
 				pet = canUp[i];
 				UpdatePetCount(1);
 				UpdatePetInBattle(pet,true);
-                GameObject obj2 = null;
+                GameObject listItem = null;
 				for (int j = 0; j < petGrid.transform.childCount; j++)
 				{
 					go = petGrid.transform.GetChild(j).gameObject;
 					info = UICustomDataHolder.Get(go).data as PetTerritoryInfo;
                     if(info != null && info.m_petID == pet.m_petID) 
 					{
-                        obj2 = go;
+                        listItem = go;
 						break;
 					}
 				}
                 // The matching list item is marked selected directly, because ClickPetList is
                 // bypassed here.
-                if (obj2 != null) obj2.transform.Find("select").gameObject.SetActive(true);
+                if (listItem != null) listItem.transform.Find("select").gameObject.SetActive(true);
 			}
 			UpdateFight();
 		}
@@ -220,17 +220,17 @@ namespace MountAndPet
 		{	
 			// Counts free slots by the pet attached to each slot button, not by
 			// currentPetInBattle; both are normally updated together.
-			int num = petBtnParent.childCount;
+			int freeSlots = petBtnParent.childCount;
 			PetTerritoryInfo pet = null;
 			for(int i=0;i<petBtnParent.childCount;i++)
 			{
 				pet = UICustomDataHolder.Get(petBtnParent.GetChild(i).Find("bg").gameObject).data as PetTerritoryInfo;
 				if(pet != null)
 				{
-					num--;
+					freeSlots--;
 				}
 			}
-			return num;
+			return freeSlots;
 		}
 
 
@@ -444,7 +444,7 @@ namespace MountAndPet
 
             bool pop = false;
 			PetTerritoryInfo currentPet;
-            Transform obj = null;
+            Transform petItem = null;
             UISprite iconImg = null;
             MAPNode mapInfo=null;
 			for(int i = 0 ; i < mgr.petTerritoryList.Count ; i++)
@@ -464,22 +464,22 @@ namespace MountAndPet
                 // List items are reused by name (the list index) and created from petTmp only when
                 // missing. Items for pets with no MAPNode are skipped, so their index gets no item
                 // and grid children may not line up with list indexes.
-                obj = petGrid.transform.Find(i.ToString());
-				if(obj == null) obj = NGUITools.AddChild(petGrid.gameObject,petTmp).transform;
-                obj.gameObject.SetActive(true);
-                obj.GetComponent<UIDragScrollView>().scrollView = petInListScroll;
-				obj.name = i.ToString();
-                iconImg = obj.Find("Icon").GetComponent<UISprite>();
+                petItem = petGrid.transform.Find(i.ToString());
+				if(petItem == null) petItem = NGUITools.AddChild(petGrid.gameObject,petTmp).transform;
+                petItem.gameObject.SetActive(true);
+                petItem.GetComponent<UIDragScrollView>().scrollView = petInListScroll;
+				petItem.name = i.ToString();
+                iconImg = petItem.Find("Icon").GetComponent<UISprite>();
 				UIResourPath.SetAllIcon(ResourceType.Item,iconImg,mapInfo.Icon.ToString()); //更新精灵头像
-                obj.Find("QualityBg").GetComponent<UISprite>().spriteName = "PetFrame" + mapInfo.Quality;
-                obj.transform.Find("select").gameObject.SetActive(pop);
-                SelectPetTerritoryPanel.SetPetStars(true, mapInfo.Star, obj.Find("stars"));
-				UICustomDataHolder.Get(obj.gameObject).data = currentPet;
-				UIEventListener.Get(obj.gameObject).onClick = ClickPetList;
+                petItem.Find("QualityBg").GetComponent<UISprite>().spriteName = "PetFrame" + mapInfo.Quality;
+                petItem.transform.Find("select").gameObject.SetActive(pop);
+                SelectPetTerritoryPanel.SetPetStars(true, mapInfo.Star, petItem.Find("stars"));
+				UICustomDataHolder.Get(petItem.gameObject).data = currentPet;
+				UIEventListener.Get(petItem.gameObject).onClick = ClickPetList;
 				
                 petInBattleTottleCount = pop ? petInBattleTottleCount+1 : petInBattleTottleCount;
 
-                obj.Find("lv/label").GetComponent<UILabel>().text = mapInfo.level.ToString();
+                petItem.Find("lv/label").GetComponent<UILabel>().text = mapInfo.level.ToString();
 
 			}
             petGrid.repositionNow = true;

@@ -896,12 +896,12 @@ namespace MountAndPet
             {
                 Database.Cfgpet cfg = Database.Cfgpet.Get(item.ID);
                 int libID = cfg.need_fragment[0];
-                int num = cfg.need_fragment[1];
+                int needCount = cfg.need_fragment[1];
                 //个人拥有的碎片数目 
                 var m_curNumber = (uint)Goods.BackpackInfoManager.GetItemNum(0, libID);
                 // Order: pets ready to light with enough fragments, then pets in or out of battle
                 // by status, then lit pets, then the rest. A need of zero never counts as ready.
-                if (m_curNumber >= num && num > 0 && !item.IsLight)
+                if (m_curNumber >= needCount && needCount > 0 && !item.IsLight)
                 {
                     tempListA.Add(item);
                 }

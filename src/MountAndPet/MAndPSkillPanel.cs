@@ -678,16 +678,16 @@ namespace MountAndPet
         }
 
         /// <summary>
-        /// Shows the button only when requirements are met (condition). When shown, flag sets both
+        /// Shows the button only when requirements are met (condition). When shown, clickable sets both
         /// its colour and whether its collider takes clicks.
         /// </summary>
-        private void SetBtnState(GameObject btn, bool flag, bool condition)
+        private void SetBtnState(GameObject btn, bool clickable, bool condition)
         {
             if (condition)
             {
                 btn.SetActive(true);
-                btn.GetComponent<UISprite>().color = flag ? Color.white : Color.grey;
-                btn.GetComponent<BoxCollider>().enabled = flag;
+                btn.GetComponent<UISprite>().color = clickable ? Color.white : Color.grey;
+                btn.GetComponent<BoxCollider>().enabled = clickable;
             }
             else
             {

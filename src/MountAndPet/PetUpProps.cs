@@ -186,8 +186,8 @@ namespace MountAndPet
 		        // When OpCdHandle returns false, the click is refused with the error sound and no
 		        // request is sent. This throttles one-time and ten-time upgrades through the same
 		        // 1.5s cooldown.
-		        bool flag = !OperateCD.OpCdHandle(0, true, 1.5f);
-		        if (flag)
+		        bool onCooldown = !OperateCD.OpCdHandle(0, true, 1.5f);
+		        if (onCooldown)
 		        {
 		            EventSound.play(EventSound.eSound.messagebox_button);
 		            return;
@@ -210,8 +210,8 @@ namespace MountAndPet
 		    // cannot overflow int. A count of 5 needs 50 items.
 		    if (m_stuffNumberAll >= (ulong)(10L * m_stuffNumber))
 		    {
-		        bool flag = !OperateCD.OpCdHandle(0, true, 1.5f);
-		        if (flag)
+		        bool onCooldown = !OperateCD.OpCdHandle(0, true, 1.5f);
+		        if (onCooldown)
 		        {
 		            EventSound.play(EventSound.eSound.messagebox_button);
 		            return;

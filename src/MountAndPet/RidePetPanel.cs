@@ -161,8 +161,8 @@ namespace MountAndPet
 
             UIEventListener.Get(btnState).onClick = delegate (GameObject go)
             {
-                UIEventListener uIEventListener = go.GetComponent<UIEventListener>();
-                ushort state = (ushort) uIEventListener.parameter;
+                UIEventListener listener = go.GetComponent<UIEventListener>();
+                ushort state = (ushort) listener.parameter;
                 RidePetAttributePanel.Open();
             };
 
@@ -533,27 +533,27 @@ namespace MountAndPet
             node.Find("Battle").gameObject.SetActive(info.Status == TState.BattleIn);
 
             UICustomDataHolder.Get(node.gameObject).data = info;
-            UIEventListener uIEventListener = UIEventListener.Get(node.gameObject);
+            UIEventListener listener = UIEventListener.Get(node.gameObject);
             // The node may be reused across refreshes, so the handler is only added if no delegate
             // named OnSelected is already attached. Adding it again would run selection twice per
             // click.
-            if (uIEventListener.onClick != null)
+            if (listener.onClick != null)
             {
                 bool _contain = false;
-                foreach (System.Delegate d in uIEventListener.onClick.GetInvocationList())
+                foreach (System.Delegate d in listener.onClick.GetInvocationList())
                 {
                     if (d.Method.Name == "OnSelected")
                         _contain = true;
                 }
                 if (!_contain)
-                    uIEventListener.onClick += OnSelected;
+                    listener.onClick += OnSelected;
             }
             else
-                uIEventListener.onClick = OnSelected;
+                listener.onClick = OnSelected;
 
             Transform progress = node.Find("progress");
             Transform point = progress.Find("Call");
-            UILabel text = node.Find("progress/text").GetComponent<UILabel>();
+            UILabel progressLabel = node.Find("progress/text").GetComponent<UILabel>();
             UISprite progressbar = progress.Find("progressbar").GetComponent<UISprite>();
             Transform goStar = node.transform.Find("Star");
             UILabel level = node.Find("lv").GetComponent<UILabel>();
@@ -593,11 +593,11 @@ namespace MountAndPet
                         id = (int)ItemSet.GetWealthyItemId((WealthType)(-id));
                     }
 
-                    if (text != null)
+                    if (progressLabel != null)
                     {
                         // NGUI colour tags: green when the held amount reaches the required count,
                         // red otherwise.
-                        text.text = $"[{(data >= needCount ? "00ff00" : "ff0000")}]{UIData.GetStrNum((ulong)data)}[-]/{UIData.GetStrNum((ulong)needCount)}";
+                        progressLabel.text = $"[{(data >= needCount ? "00ff00" : "ff0000")}]{UIData.GetStrNum((ulong)data)}[-]/{UIData.GetStrNum((ulong)needCount)}";
                         if (data >= needCount)
                         {
                             point.gameObject.SetActive(true);//背包中碎片数据大于合成碎片

@@ -466,9 +466,9 @@ namespace OperationActivity
                 UIResourPath.SetAllIcon(ResourceType.Item, tmp.Find("icon").GetComponent<UISprite>(), cfg.iconPath.ToString());
                 tmp.Find("name").GetComponent<UILabel>().text = cfg.name;
                 tmp.Find("desc").GetComponent<UILabel>().text = cfg.desc;
-                var num = info[i].itemNum;
+                var itemCount = info[i].itemNum;
                 // A count of zero or less shows no number.
-                tmp.Find("num").GetComponent<UILabel>().text = num > 0 ? num.ToString() : "";
+                tmp.Find("num").GetComponent<UILabel>().text = itemCount > 0 ? itemCount.ToString() : "";
                 UISprite bg = tmp.Find("bg").GetComponent<UISprite>();
                 UIResourPath.SetQualityBgGrid(bg, cfg.quality);
                 // The id is stored as a string and parsed back in ClickItem.

@@ -217,11 +217,11 @@ namespace OperationActivity
             ActivityNum playerinfo = null;
             if (info.m_claimNum != null)
             {
-                foreach (ActivityNum num in info.m_claimNum)
+                foreach (ActivityNum activityNum in info.m_claimNum)
                 {
-                    if (id == num.m_id)
+                    if (id == activityNum.m_id)
                     {
-                        playerinfo = num;
+                        playerinfo = activityNum;
                     }
                 }
             }

@@ -244,18 +244,18 @@ namespace PelnoTra {
             this.m_sceneVFXRoot = null;
             // Builds SceneRoot/scene_effect if it is missing, so that a VFX root always exists
             // before the LOD is applied.
-            UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("SceneRoot/scene_effect");
-            if (gameObject == null) {
-                UnityEngine.GameObject gameObject2 = UnityEngine.GameObject.Find("SceneRoot");
-                if (gameObject2 == null) {
-                    gameObject2 = new UnityEngine.GameObject("SceneRoot");
+            UnityEngine.GameObject effectRoot = UnityEngine.GameObject.Find("SceneRoot/scene_effect");
+            if (effectRoot == null) {
+                UnityEngine.GameObject sceneRoot = UnityEngine.GameObject.Find("SceneRoot");
+                if (sceneRoot == null) {
+                    sceneRoot = new UnityEngine.GameObject("SceneRoot");
                 }
-                gameObject = new UnityEngine.GameObject("scene_effect");
-                gameObject.transform.parent = gameObject2.transform;
+                effectRoot = new UnityEngine.GameObject("scene_effect");
+                effectRoot.transform.parent = sceneRoot.transform;
             }
 
-            if (gameObject != null) {
-                this.m_sceneVFXRoot = Common.UnityUtils.RequireComponent<SceneVFXRoot>(gameObject);
+            if (effectRoot != null) {
+                this.m_sceneVFXRoot = Common.UnityUtils.RequireComponent<SceneVFXRoot>(effectRoot);
                 if (this.m_sceneVFXRoot != null) {
                     this.m_sceneVFXRoot.gameObject.SetActive(true);
                     this.m_sceneVFXRoot.SetLOD(sceneVFXLOD);

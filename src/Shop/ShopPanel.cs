@@ -244,7 +244,7 @@ namespace Shop
             m_bg.gameObject.SetActive(!isFirstPage);
             m_bg2.gameObject.SetActive(isFirstPage);
             // Tab 1 fills m_list2; all other tabs fill m_list.
-            UnityEngine.Transform transform = m_curType != (System.SByte)SubType.DailyLimit ? m_list : m_list2;
+            UnityEngine.Transform listRoot = m_curType != (System.SByte)SubType.DailyLimit ? m_list : m_list2;
          
             if (isFirstPage)
             {
@@ -268,13 +268,13 @@ namespace Shop
                 }
                 // Cells are reused by name ("0", "1", ...), and new ones are cloned from the
                 // template only when missing.
-                UnityEngine.Transform _node = transform.Find(itemCount.ToString());
+                UnityEngine.Transform _node = listRoot.Find(itemCount.ToString());
                 if (_node == null)
                 {
                     UnityEngine.GameObject go = UnityEngine.Object.Instantiate(m_node.gameObject) as UnityEngine.GameObject;
                     _node = go.transform;
                     _node.name = itemCount.ToString();
-                    _node.parent = transform;
+                    _node.parent = listRoot;
                     _node.localScale = UnityEngine.Vector3.one;
                     // The grid has three columns 380 apart, and rows step down by 260. Example:
                     // cell 4 is column 1, row 1, so x=0, y=-75.
@@ -399,7 +399,7 @@ namespace Shop
             {
                 for (int index = 0; index < itemCount; index++)
                 {
-                    UnityEngine.Transform child = transform.GetChild(index);
+                    UnityEngine.Transform child = listRoot.GetChild(index);
                     MallInfo info = UICustomDataHolder.Get(child.gameObject).data as MallInfo;
                     if (info != null && info.m_itemid == m_openSelectItem)
                     {
@@ -465,8 +465,8 @@ namespace Shop
                 // Param1 is a multiplier. Example: Param1 1.2 displays "20%".
                 m_tips.text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.vip_everyday_discounts), (cfg.Param1 - 1) * 100 + "%");
                 int vipLevel = WelfareManager.Instance.GetVipLevelByEffectId(effectId);
-                int num = 0;
-                hasCurVip = WelfareManager.Instance.CheckVipOpen(vipLevel, out num);
+                int leftDay = 0;
+                hasCurVip = WelfareManager.Instance.CheckVipOpen(vipLevel, out leftDay);
                 m_vipBtnSprite.spriteName = WelfareManager.Instance.GetVipIconName(vipLevel);
                 // An inactive VIP card is shown grayed out, and clicking it opens the VIP card
                 // panel instead of the already-owned prompt.

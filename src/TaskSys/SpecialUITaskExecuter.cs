@@ -28,8 +28,8 @@ namespace TaskSys
             }
             if (player != null)
             {
-                ulong num = player.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID);
-                if (num == 0UL)
+                ulong guildId = player.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID);
+                if (guildId == 0UL)
                 {
                     U2GS_GuildList pkg = new U2GS_GuildList();
                     pkg.m_requestPageNumber = 1;

@@ -149,33 +149,33 @@ namespace TaskSys
 
 		static public string GetMainTaskTypeName(eTaskType type, bool needBracket = true)
 		{
-			Locale.TextDef text = Locale.TextDef.A_4;
+			Locale.TextDef textDef = Locale.TextDef.A_4;
 			switch (type)
 			{
 			case eTaskType.MainThread:
-				text = Locale.TextDef.MainThreadStr;
+				textDef = Locale.TextDef.MainThreadStr;
 				break;
 			case eTaskType.Branch:
-				text = Locale.TextDef.ElseStr;
+				textDef = Locale.TextDef.ElseStr;
 				break;
 			case eTaskType.Everyday:
-				text = Locale.TextDef.BranchStr;
+				textDef = Locale.TextDef.BranchStr;
 				break;
 			case eTaskType.Lovers:
-				text = Locale.TextDef.MarriageStr;
+				textDef = Locale.TextDef.MarriageStr;
 				break;
 			case eTaskType.HuntingTask:
-				text = Locale.TextDef.task_hunt;
+				textDef = Locale.TextDef.task_hunt;
 				break;
 			case eTaskType.FloatingStone:
-				text = Locale.TextDef.StoneStr;
+				textDef = Locale.TextDef.StoneStr;
 				break;
 			case eTaskType.PoetRequest:
-				text = Locale.TextDef.poet_request;
+				textDef = Locale.TextDef.poet_request;
 				break;
 			}
 
-			string res = Singleton<Locale.TextManager>.Instance.GetText(text);
+			string res = Singleton<Locale.TextManager>.Instance.GetText(textDef);
 			if (!needBracket)
 			{
 				// Drops the first and last character of the localized text, so the text is assumed

@@ -66,8 +66,8 @@ public static class AssetsLoader
     
     public static bool IsInPool(string filePath,SpawnPool pool)
     {
-        Transform transform = null;
-        if (pool.prefabs.TryGetValue(filePath,out transform) && transform != null)
+        Transform prefab = null;
+        if (pool.prefabs.TryGetValue(filePath,out prefab) && prefab != null)
         {
             return true;
         }
