@@ -616,7 +616,7 @@ namespace MountAndPet
                 this.itemCount.text = itemCount + "/" + itemCost;
                 // Fill fraction owned/required. For example, 3 of 10 pieces gives 0.3; owning more
                 // gives a value above 1.
-                itemProgress.value = (float)itemCount / (float)itemCost;
+                itemProgress.value = (float)itemCount / itemCost;
                 UIResourPath.SetAllIcon(ResourceType.Item, itemIcon, cfgitem.iconPath.ToString());
                 piece.SetActive(cfgitem.itemType == 28);//itemType28=Piece
 

@@ -299,7 +299,7 @@ namespace MountAndPet
             m_valueLable.text = string.Format(TextManager.GetText_S(TextDef.petSpriteUp), point, maxPoint);
             // If no config is found, maxPoint is 0 and the division gives NaN or infinity rather
             // than throwing.
-            m_slider.value = (float)point / (float)maxPoint;
+            m_slider.value = (float)point / maxPoint;
             m_level.text = level.ToString(); ;
 
             // 模型

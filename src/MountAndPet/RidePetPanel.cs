@@ -610,7 +610,7 @@ namespace MountAndPet
                     // The bar uses the same count as the label above.
                     uint current = (uint)data;
                     // Clamped to full once enough is held. For example, 30 of 50 gives 0.6.
-                    progressbar.fillAmount = current >= needCount ? 1 : (float)current / (float)needCount;
+                    progressbar.fillAmount = current >= needCount ? 1 : (float)current / needCount;
                 }
                 goStar.gameObject.SetActive(false);
                 progress.gameObject.SetActive(true);

@@ -651,8 +651,8 @@ namespace Rune
             int addedLevel = Cfgrune_level.GetAddedExpLevel(r.exp_group_id, eatRi.m_level, (int)newExp);
             // The bars show fractions of the current level's requirement. For exp 30 with 100
             // needed, the bar is 0.3. If the materials bring it to 150, the preview value is 1.5.
-            melt_sliderExp.value = (float)eatRi.m_exp / (float)needLv;
-            melt_sliderExpNext.value = (float)newExp / (float)needLv;
+            melt_sliderExp.value = (float)eatRi.m_exp / needLv;
+            melt_sliderExpNext.value = (float)newExp / needLv;
             // The gain is shown in green inside NGUI color tags. For 30 exp, 120 gained and 100
             // needed, the text reads "30[00ff00](+120)[-]/100". With no materials the middle part
             // is empty.

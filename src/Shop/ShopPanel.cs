@@ -404,7 +404,7 @@ namespace Shop
                     if (info != null && info.m_itemid == m_openSelectItem)
                     {
                         // This value is always replaced by one of the branches below.
-                        float v = (float)((index + 1) / 3 + ((index + 1) % 3 == 0 ? 0 : 1)) / (float)(itemCount / 3);
+                        float v = (float)((index + 1) / 3 + ((index + 1) % 3 == 0 ? 0 : 1)) / (itemCount / 3);
 
 						// Two rows fit on one page, so targets in the first six cells need no
 						// scrolling.
@@ -420,7 +420,7 @@ namespace Shop
 						{
 							// Example: index 7 with 12 items gives ceil(5/3)=2 over ceil(12/3)=4,
 							// so the list scrolls to 0.5.
-							v = (float)UnityEngine.Mathf.CeilToInt(((index + 1) - 3) / 3f) / (float)UnityEngine.Mathf.CeilToInt(itemCount / 3f);
+							v = (float)UnityEngine.Mathf.CeilToInt(((index + 1) - 3) / 3f) / UnityEngine.Mathf.CeilToInt(itemCount / 3f);
 						}
                         UIScrollView scollView = m_list.GetComponent<UIScrollView>();
                         scollView.SetDragAmount(0, v, false);//直接将拖动条拖动到选中位置

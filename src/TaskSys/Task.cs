@@ -1011,7 +1011,7 @@ namespace TaskSys
 		public string			Chapter { get { return ""; } }
 		public int				ChapterID { get { return mCfgData != null ? mCfgData.chapter : 0; } }
 		public int				ID { get { return mCfgData != null ? mCfgData.id : 0; } }
-		public float			RateOfProcess { get { return (float)mCurNumber / (float)(mMaxNumber == 0 ? 1 : mMaxNumber); } }
+		public float			RateOfProcess { get { return (float)mCurNumber / (mMaxNumber == 0 ? 1 : mMaxNumber); } }
 		public string			RateOfProcessStr { get { return mCurNumber + "/" + (mMaxNumber == 0 ? 1 : mMaxNumber); } }
 		private List<Cfgitem>.Enumerator Rewards { get { return mRewards.GetEnumerator(); } }
 		public SortIndex		SortIndex { get { return mSortIndex; } }
