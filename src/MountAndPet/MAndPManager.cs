@@ -1190,8 +1190,8 @@ namespace MountAndPet
             {
                 // Each cast entry maps an old skill id to a new one; only skills the pet still has
                 // under the old id are replaced.
-                Network.Messages.PetSkillBaseInfo info2 = info.SkillList.Find((o) => { return o.m_petSkillId == cast.m_oldSkillID; });
-                if (info2 != null)
+                Network.Messages.PetSkillBaseInfo castSkill = info.SkillList.Find((o) => { return o.m_petSkillId == cast.m_oldSkillID; });
+                if (castSkill != null)
                 {
                     // A new id the pet already had before the cast is not reported as added.
                     if (!exsited.Exists((a) => {return a == cast.m_newSkillID; }))
@@ -1201,13 +1201,13 @@ namespace MountAndPet
 
 					// An old id that is itself the target of another cast entry stays in the final
 					// set, so it is not reported as removed.
-					if (!m_castResult.m_skillList.Exists(a => a.m_newSkillID == info2.m_petSkillId))
+					if (!m_castResult.m_skillList.Exists(a => a.m_newSkillID == castSkill.m_petSkillId))
                     {
-                        removed.Add(info2.m_petSkillId);
+                        removed.Add(castSkill.m_petSkillId);
                     }
 
-                    info2.m_petSkillId = cast.m_newSkillID;
-                    info2.m_petSkillLv = (byte)cast.m_newSkillLevel;
+                    castSkill.m_petSkillId = cast.m_newSkillID;
+                    castSkill.m_petSkillLv = (byte)cast.m_newSkillLevel;
                 }
             }
             // The cast result is used once; clearing it means a repeated replace message finds

@@ -282,9 +282,9 @@ namespace PelnoTra {
                     cam_yaw = cfgmapsetting.cam_yaw;
                     cam_yawmove = cfgmapsetting.cam_yawmove;
                 } else {
-                    Database.Cfgmapsetting cfgmapsetting2 = Database.Cfgmapsetting.Get(cfgmapsetting.Belongto);
-                    if (cfgmapsetting2 != null) {
-                        cam_yaw = cfgmapsetting2.cam_yaw;
+                    Database.Cfgmapsetting parentSetting = Database.Cfgmapsetting.Get(cfgmapsetting.Belongto);
+                    if (parentSetting != null) {
+                        cam_yaw = parentSetting.cam_yaw;
                         cam_yawmove = cfgmapsetting.cam_yawmove;
                     } else {
                         ULogFile.sharedInstance.LogError("MapSetting config Belongto has Error! MapID = " + cfgmapsetting.id);

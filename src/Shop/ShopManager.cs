@@ -180,10 +180,10 @@ namespace Shop
                                 // order relies on it fitting in int.
                                 itemList.Sort((Comparison<LookInfoItem>) ((x, y) => (int) (x.m_sortid - y.m_sortid)));
                                 NPCShopContainerPanel.Open();
-                                NPCShopContainerPanel panel2 = UIManager.Instance.FindUISceneByType<NPCShopContainerPanel>(false);
-                                if (panel2 != null)
+                                NPCShopContainerPanel containerPanel = UIManager.Instance.FindUISceneByType<NPCShopContainerPanel>(false);
+                                if (containerPanel != null)
                                 {
-                                    panel2.SetNpcShopPanelParams(Singleton<NPCShop>.Instance.m_npcId, Singleton<NPCShop>.Instance.m_npcCode, itemList);
+                                    containerPanel.SetNpcShopPanelParams(Singleton<NPCShop>.Instance.m_npcId, Singleton<NPCShop>.Instance.m_npcCode, itemList);
                                 }
                             }
                             break;
@@ -192,10 +192,10 @@ namespace Shop
                     }
                     case 1:
                     {
-                        List<LookInfoItem> lookItems = msg.m_item_list;
-                        if (((Singleton<NPCShop>.Instance.m_npcCode != 0L) && (Singleton<NPCShop>.Instance.m_npcId != 0)) && (lookItems != null))
+                        List<LookInfoItem> itemList = msg.m_item_list;
+                        if (((Singleton<NPCShop>.Instance.m_npcCode != 0L) && (Singleton<NPCShop>.Instance.m_npcId != 0)) && (itemList != null))
                         {
-                            lookItems.Sort((Comparison<LookInfoItem>) ((x, y) => (int) (x.m_sortid - y.m_sortid)));
+                            itemList.Sort((Comparison<LookInfoItem>) ((x, y) => (int) (x.m_sortid - y.m_sortid)));
                         }
                         break;
                     }
@@ -277,10 +277,10 @@ namespace Shop
                     this.m_goodsList = list;
                     for (int j = 0; j < this.m_goodsList.Count; j++)
                     {
-                        MallInfo info2 = this.m_goodsList[j];
-                        if (info2.m_lefttime > 0)
+                        MallInfo goods = this.m_goodsList[j];
+                        if (goods.m_lefttime > 0)
                         {
-                            info2.m_lefttime = ((int) Time.unscaledTime) + info2.m_lefttime;
+                            goods.m_lefttime = ((int) Time.unscaledTime) + goods.m_lefttime;
                         }
                     }
                 }

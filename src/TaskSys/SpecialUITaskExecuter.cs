@@ -37,8 +37,8 @@ namespace TaskSys
                 }
                 else
                 {
-                    U2GS_OpenGuildForm form2 = new U2GS_OpenGuildForm();
-                    Network.Networker.Instance.SendMessage(form2);
+                    U2GS_OpenGuildForm formPkg = new U2GS_OpenGuildForm();
+                    Network.Networker.Instance.SendMessage(formPkg);
                 }
             }
         }

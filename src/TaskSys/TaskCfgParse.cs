@@ -45,21 +45,21 @@ namespace TaskSys
                         result = result.Replace("{2}", item.name);
                     break;
                 case eTaskSubType.Gather:
-                    Cfgitem item2 = Cfgitem.Get(cfg.target_conf[0]);//收集道具名称
-                    if (item2 != null)
-                        result = result.Replace("{2}", item2.name);
+                    Cfgitem gatherItem = Cfgitem.Get(cfg.target_conf[0]);//收集道具名称
+                    if (gatherItem != null)
+                        result = result.Replace("{2}", gatherItem.name);
                     // {1} takes the required quantity, target_conf[1].
                     result = result.Replace("{1}", cfg.target_conf[1].ToString());
                     break;
                 case eTaskSubType.UseItem:
-                    Cfgitem item3 = Cfgitem.Get(cfg.target_conf[0]);
-                    if (item3 != null)
-                        result = result.Replace("{1}", item3.name);
+                    Cfgitem usedItem = Cfgitem.Get(cfg.target_conf[0]);
+                    if (usedItem != null)
+                        result = result.Replace("{1}", usedItem.name);
                     break;
                 case eTaskSubType.DoSth:
-                    Cfgitem item4 = Cfgitem.Get(cfg.target_conf[0]);
-                    if (item4 != null)
-                        result = result.Replace("{1}", item4.name);
+                    Cfgitem targetItem = Cfgitem.Get(cfg.target_conf[0]);
+                    if (targetItem != null)
+                        result = result.Replace("{1}", targetItem.name);
                     break;
                 case eTaskSubType.HandIn:
                     // Hand-in items and the quality text use the colour of the last item's

@@ -155,10 +155,10 @@ namespace TaskSys
             m_level =  LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
             UIEventListener.Get(m_panelOffset.FindChild("Bg/Close").gameObject).onClick += go =>
             {
-                TaskPanel panel2 = UIManager.GetInstance().FindUISceneByType<TaskPanel>(false);
-                if (panel2 != null)
+                TaskPanel taskPanel = UIManager.GetInstance().FindUISceneByType<TaskPanel>(false);
+                if (taskPanel != null)
                 {
-                    UIManager.GetInstance().CloseScene(panel2);
+                    UIManager.GetInstance().CloseScene(taskPanel);
                 }
             };
             InitHandle();
