@@ -243,9 +243,9 @@ namespace MountAndPet
 				
 				if (node == null)
 				{
-					GameObject obj = (GameObject)GameObject.Instantiate(m_nodeEquip.gameObject);
+					GameObject clone = (GameObject)GameObject.Instantiate(m_nodeEquip.gameObject);
 					
-					node = obj.transform;
+					node = clone.transform;
 					
 					node.name = index.ToString();
 					
@@ -928,9 +928,9 @@ namespace MountAndPet
 					
 					if (node == null)
 					{
-						GameObject obj = (GameObject)GameObject.Instantiate(m_node.gameObject);
+						GameObject clone = (GameObject)GameObject.Instantiate(m_node.gameObject);
 						
-						node = obj.transform;
+						node = clone.transform;
 						
 						node.name = index.ToString();
 						

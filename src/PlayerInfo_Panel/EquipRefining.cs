@@ -380,7 +380,7 @@ namespace PlayerInfo_Panel
         //设置列表
         void SetAttributeList(Transform parent, bool isMax, TProperty[] curArray, TProperty[] nextArray)
         {
-            Transform obj = null;
+            Transform row = null;
             int i = 0;
             CfgbattlePropInfo prop = null;
             for (; i < curArray.Length; ++i)
@@ -388,15 +388,15 @@ namespace PlayerInfo_Panel
                 prop = CfgbattlePropInfo.Get(curArray[i].id);
                 if (i < parent.childCount)
                 {
-                    obj = parent.GetChild(i);
+                    row = parent.GetChild(i);
                 }
                 else
                 {
-                    obj = GameObject.Instantiate(parent.GetChild(0).gameObject, parent).transform;
+                    row = GameObject.Instantiate(parent.GetChild(0).gameObject, parent).transform;
                 }
-                obj.Reset();
-                obj.gameObject.SetActive(true);
-                UISprite icon = obj.Find("Icon").GetComponent<UISprite>();
+                row.Reset();
+                row.gameObject.SetActive(true);
+                UISprite icon = row.Find("Icon").GetComponent<UISprite>();
                 icon.spriteName = "Attribute_" + prop.propertyId;
                 UISpriteData spriteData = icon.GetAtlasSprite();
                 if (spriteData != null)
@@ -405,7 +405,7 @@ namespace PlayerInfo_Panel
                     icon.height = spriteData.height;
                 }
                 UILabel lbl = null;
-                Transform name = obj.Find("Name");
+                Transform name = row.Find("Name");
                 if (name != null)
                 {
                     lbl = name.GetComponent<UILabel>();
@@ -414,9 +414,9 @@ namespace PlayerInfo_Panel
                         lbl.text = prop.desc;
                     }
                 }
-                lbl = obj.Find("CurValue").GetComponent<UILabel>();
+                lbl = row.Find("CurValue").GetComponent<UILabel>();
                 lbl.text = "+" + UIData.GetAttributrInfo((UIData.AttriType)prop.display, curArray[i].value);
-                lbl = obj.Find("NextValue").GetComponent<UILabel>();
+                lbl = row.Find("NextValue").GetComponent<UILabel>();
                 if (isMax)
                 {
                     lbl.text = TextManager.GetText_S(Locale.TextDef.common_reach_top_level);
@@ -426,7 +426,7 @@ namespace PlayerInfo_Panel
                     lbl.text = "+" + UIData.GetAttributrInfo((UIData.AttriType)prop.display, nextArray[i].value);
                 }
 
-                name = obj.Find("BG");
+                name = row.Find("BG");
                 if (name != null)
                 {
                     name.gameObject.SetActive(i % 2 == 1);

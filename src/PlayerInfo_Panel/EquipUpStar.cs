@@ -932,11 +932,11 @@ namespace PlayerInfo_Panel
                 // has none, materialId stays 0 for the jump.
                 if(info != null && CheckPartMaterials(info.m_pos, out materialId))
                 {
-                    U2GS_EquipUpStar obj = new U2GS_EquipUpStar();
-                    obj.m_pos = (byte)part;
-                    obj.m_type = type;
+                    U2GS_EquipUpStar request = new U2GS_EquipUpStar();
+                    request.m_pos = (byte)part;
+                    request.m_type = type;
                     // 通知强化部位
-                    Networker.Instance.SendMessage(obj);
+                    Networker.Instance.SendMessage(request);
                 }
                 else
                 {
@@ -947,11 +947,11 @@ namespace PlayerInfo_Panel
             {
                 if (CheckPartMaterials(part, out materialId))
                 {
-                    U2GS_EquipUpStar obj = new U2GS_EquipUpStar();
-                    obj.m_pos = (byte)part;
-                    obj.m_type = type;
+                    U2GS_EquipUpStar request = new U2GS_EquipUpStar();
+                    request.m_pos = (byte)part;
+                    request.m_type = type;
                     // 通知强化部位
-                    Networker.Instance.SendMessage(obj);
+                    Networker.Instance.SendMessage(request);
                 }
                 else
                 {

@@ -265,11 +265,11 @@ namespace PelnoTra.PlayerBT
                                     for (int i = 0; i < scheduleInit.addcollect.Length; i++)
                                     {
                                         var list = o.owner.scene.entities.listCollection;
-                                        var obj = list.Find(x => { return x.id == scheduleInit.addcollect[i][0]; });
-                                        if (obj != null)
+                                        var collectable = list.Find(x => { return x.id == scheduleInit.addcollect[i][0]; });
+                                        if (collectable != null)
                                         {
-                                            o.Write_ObjectSelected(obj);
-											o.Write_ObjectSelected(obj);
+                                            o.Write_ObjectSelected(collectable);
+											o.Write_ObjectSelected(collectable);
 											bPathFinding = true;
 											break;
                                         }

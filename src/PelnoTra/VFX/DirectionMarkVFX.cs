@@ -75,10 +75,10 @@ namespace PelnoTra.VFX
         {
             if (m_bigRangeVfx == null)
             {
-                GameObject obj = Resources.Load("VFX/other/vfx_26_20") as GameObject;
-                if (obj != null)
+                GameObject prefab = Resources.Load("VFX/other/vfx_26_20") as GameObject;
+                if (prefab != null)
                 {
-                    m_bigRangeVfx = UnityEngine.Object.Instantiate(obj) as GameObject;
+                    m_bigRangeVfx = UnityEngine.Object.Instantiate(prefab) as GameObject;
                     m_bigRangeVfx.transform.parent = m_tran;
 
                     // Zero Y scale flattens the range effect onto the ground. The big ring is 4
@@ -90,10 +90,10 @@ namespace PelnoTra.VFX
             }
             if (m_smallRangeVfx == null)
             {
-                GameObject obj = Resources.Load("VFX/other/vfx_26_20") as GameObject;
-                if (obj != null)
+                GameObject prefab = Resources.Load("VFX/other/vfx_26_20") as GameObject;
+                if (prefab != null)
                 {
-                    m_smallRangeVfx = UnityEngine.Object.Instantiate(obj) as GameObject;
+                    m_smallRangeVfx = UnityEngine.Object.Instantiate(prefab) as GameObject;
                     m_smallRangeVfx.transform.parent = m_tran;
 
                     m_smallRangeVfx.transform.localScale = new Vector3(1.5f, 0f, 1.5f);
