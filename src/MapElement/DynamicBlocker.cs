@@ -350,9 +350,7 @@ namespace MapElement
 			if ( prefab == null )
 				return null;
 			
-			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(prefab);
-
-			return obj;
+			return UnityEngine.Object.Instantiate<GameObject>(prefab);
 		}
 
 		public void UpdateModelTransform()

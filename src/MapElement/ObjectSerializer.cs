@@ -73,8 +73,7 @@ namespace MapElement
 
                 // Any parse or type-resolution failure in the tree is caught below and logged, and
                 // null is returned in place of a partial tree.
-                GameObject root = DeserializeGameObject(parser.ToXml(), null);
-                return root;
+                return DeserializeGameObject(parser.ToXml(), null);
             }
             catch (Exception e)
             {

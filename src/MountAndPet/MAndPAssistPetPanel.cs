@@ -168,8 +168,7 @@ namespace MountAndPet
         {
             // Arguments are swapped (m2 against m1) to give descending order: BattleValue 900
             // sorts ahead of 500.
-            int tmp = m2.BattleValue.CompareTo(m1.BattleValue);
-            return tmp;
+            return m2.BattleValue.CompareTo(m1.BattleValue);
         }
 
         void Awake()

@@ -1587,8 +1587,7 @@ namespace MountAndPet
         }
         public float getPetQualityArg(int Quality)
         {
-            float f = Database.Cfgglobalsetup.GetFloat("petQuality" + Quality);
-            return f;
+            return Database.Cfgglobalsetup.GetFloat("petQuality" + Quality);
         }
         public float getPetTrunRaw(int groupID, int Raw)
         {

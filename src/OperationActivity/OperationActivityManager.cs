@@ -333,8 +333,7 @@ namespace OperationActivity
             if (!MainMenuPanel.IsMenuActive(TMenuType.OperationActivity))
                 return false;
             // The gift counts as available while today's claim counter is 0.
-            bool res = Daily.DailyManager.Instance.GetDailyCounter(Daily.TDailyCounter.DailySuperGiftAwardCount, 0) == 0;
-            return res;
+            return Daily.DailyManager.Instance.GetDailyCounter(Daily.TDailyCounter.DailySuperGiftAwardCount, 0) == 0;
         }
         /// <summary>
         /// 是否可领取荣耀赞赏

@@ -477,9 +477,7 @@ namespace PelnoTra
             if ((skillProto != null) && (skillProto.m_isAoe != AOEType.AOENone))
             {
                 List<Character> entities = user.scene.entities.listCharacter;
-                List<Character> secondTarget = GetSecondlyTargetList(entities, user, mainlyTarget, skillID);
-
-                return secondTarget;
+                return GetSecondlyTargetList(entities, user, mainlyTarget, skillID);
             }
 
             return null;
@@ -1804,8 +1802,7 @@ namespace PelnoTra
 
         private static bool CheckSkillNumber(Character user, SkillProtoClient skill)
         {
-            bool result = CheckSkillNumber(user, (uint)skill.m_baseData.SkillID);
-            return result;
+            return CheckSkillNumber(user, (uint)skill.m_baseData.SkillID);
         }
 
         public static bool CheckSkillNumber(Character user, uint id)

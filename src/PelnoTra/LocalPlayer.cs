@@ -901,9 +901,7 @@ namespace PelnoTra
 
         public virtual bool RequestPKModeChange(PKFlag newAggroFlag)
 		{
-            bool ret = true;
-
-			return ret;
+			return true;
 		}
 
         public void EnableUserInput( bool enable = true )

@@ -87,8 +87,7 @@ namespace PelnoTra
 
 		public override bool IsFinish()
 		{
-			bool ret = base.IsFinish();
-			return ret;
+			return base.IsFinish();
 		}
 
 		public override void OnBegin()

@@ -97,8 +97,7 @@ namespace PelnoTra
         //子状态自带的IsFinish
         public override bool IsFinish()
         {
-            var ret = base.IsFinish();
-            return ret;
+            return base.IsFinish();
         }
 
         public override void OnBegin()

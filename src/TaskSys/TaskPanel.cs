@@ -45,8 +45,7 @@ namespace TaskSys
 
         public static TaskPanel GetExistingTaskPanel()
         {
-            TaskPanel panel = UIManager.GetInstance().FindUISceneByType<TaskPanel>();
-            return panel;
+            return UIManager.GetInstance().FindUISceneByType<TaskPanel>();
         }
 
         public static void Close()

@@ -18,8 +18,7 @@ public static class GameAssetsLoader
 
 	public static Transform LoadModelFromFile(string prefabPath)
 	{
-        Transform target = Res.ResManager.Instance.LoadAssetsFromPool(prefabPath, GameObjectPool.rolePool);
-		return target;
+		return Res.ResManager.Instance.LoadAssetsFromPool(prefabPath, GameObjectPool.rolePool);
 	}
     
     /// <summary>
