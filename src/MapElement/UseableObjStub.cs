@@ -11,10 +11,10 @@ namespace MapElement
         /// there is no config entry; otherwise it returns what LoadPrefab returns.
         /// </summary>
         public bool LoadModel() {
-            Database.Cfgobject obj = Database.Cfgobject.Get(m_id);
-            if (obj == null)
+            Database.Cfgobject objectCfg = Database.Cfgobject.Get(m_id);
+            if (objectCfg == null)
                 return false;
-            return LoadPrefab("Prefab/object/" + obj.animation);
+            return LoadPrefab("Prefab/object/" + objectCfg.animation);
         }
 
         void Start()

@@ -667,14 +667,14 @@ namespace PlayerInfo_Panel
         void BreakSucceed(int level, int part)
         {
             //1. 属性
-            Database.TProperty[] arry1 = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level, part);
-            Database.TProperty[] arry2 = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level + 1, part);
-            if (arry1 != null && arry1.Length > 0)
+            Database.TProperty[] curBonus = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level, part);
+            Database.TProperty[] nextBonus = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level + 1, part);
+            if (curBonus != null && curBonus.Length > 0)
             {
                 m_breakPage.gameObject.SetActive(true);
                 m_breakEquipName.text = GoodsValue.GetEquipTypeName(part);
                 SetLevel(level + 1, m_breakLevel);
-                SetAttributeList(m_breakAttributeList, false, arry1, arry2, true);
+                SetAttributeList(m_breakAttributeList, false, curBonus, nextBonus, true);
                 UIScrollView sv = m_breakAttributeList.GetComponent<UIScrollView>();
                 if (sv != null)
                 {

@@ -169,21 +169,21 @@ namespace Res
 
         private void PrepareClip_Bundle(string path, Action<string> action = null)
         {
-            UnityEngine.Object obj = ResManager.Instance.SyncLoadAsset("action/" + path);
-            if (obj != null)
+            UnityEngine.Object asset = ResManager.Instance.SyncLoadAsset("action/" + path);
+            if (asset != null)
             {
-                dictClip[path] = obj as AnimationClip;
+                dictClip[path] = asset as AnimationClip;
                 Common.Root.RunAction<string>(action, path);
             }
         }
 
         private AnimationClip PrepareClip_Bundle_Pure(string path, Action<string> action = null)
         {
-            UnityEngine.Object obj = ResManager.Instance.SyncLoadAsset(path);
-            if (obj != null)
+            UnityEngine.Object asset = ResManager.Instance.SyncLoadAsset(path);
+            if (asset != null)
             {
                 Common.Root.RunAction<string>(action, path);
-                return obj as AnimationClip;
+                return asset as AnimationClip;
             }
             else
             {

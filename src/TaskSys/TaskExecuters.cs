@@ -118,9 +118,9 @@ namespace TaskSys
             {
                 Scene scene = global::WorldState.activeScene;
                 if (scene == null) return false;
-                UseableObject obj = scene.FindAll<UseableObject>().Find(o => o.id == id);
-                if (obj != null)
-                    TaskManager.GetInstance().RequestUseableObj(obj.code);
+                UseableObject useableObj = scene.FindAll<UseableObject>().Find(o => o.id == id);
+                if (useableObj != null)
+                    TaskManager.GetInstance().RequestUseableObj(useableObj.code);
                 return true;
             });
             this.AddAction_TaskOver();

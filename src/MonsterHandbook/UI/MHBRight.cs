@@ -136,19 +136,19 @@ namespace MonsterHandbook.UI
                 yield return true;
                 var grid = GameUtil.GetComponent<UIGrid>(node, "NodeBody");
                 var temItem = node.transform.FindChild("NodeBody/item").gameObject;
-                foreach (var item1 in data.Value)
+                foreach (var monsterFile in data.Value)
                 {
                     var go = UnityEngine.Object.Instantiate<GameObject>(temItem);
                     go.transform.SetParent(grid.transform);
                     go.SetActive(true);
                     go.transform.localScale = Vector3.one;
-                    mNodeDic.Add(item1, go);
-                    var cfg = Database.Cfgmonster.Get(item1.monster_id);
+                    mNodeDic.Add(monsterFile, go);
+                    var cfg = Database.Cfgmonster.Get(monsterFile.monster_id);
                     var logo = GameUtil.GetComponent<UISpriteEx>(go, "logo");
                     logo.spriteName = "Monster_" + ((cfg.MonsterType == 0) ? 0 : 2);
                     var icon = GameUtil.GetComponent<UISpriteEx>(go, "icon");
-                    icon.spriteName = "m_" + Database.Cfgmonster.Get(item1.monster_id).Icon;
-                    var book = mManager.GetMonsterBook(item1.monster_id);
+                    icon.spriteName = "m_" + Database.Cfgmonster.Get(monsterFile.monster_id).Icon;
+                    var book = mManager.GetMonsterBook(monsterFile.monster_id);
                     // Monsters with no book record are tinted to show they are not yet collected.
                     if (book == null)
                     {
@@ -163,27 +163,27 @@ namespace MonsterHandbook.UI
                      {
                      // Shows the reward tip first, then asks the manager to unlock; the result
                      // comes back through UnLockEvent.
-                     GetUIArea<MHBUnlockTips>().Open(item1);
-                         mManager.UnLock(item1.monster_id);
+                     GetUIArea<MHBUnlockTips>().Open(monsterFile);
+                         mManager.UnLock(monsterFile.monster_id);
                      };
                     UIEventListener.Get(go.transform.FindChild("btn").gameObject).onClick = (sender) =>
                     {
-                        OnSelectItem(item1, go);
+                        OnSelectItem(monsterFile, go);
                     };
-                if (mManager.GetMonsterBook(item1.monster_id) != null)
+                if (mManager.GetMonsterBook(monsterFile.monster_id) != null)
                     {
-                    go.transform.FindChild("unlock").gameObject.SetActive(mManager.GetMonsterBook(item1.monster_id).m_isReward);
+                    go.transform.FindChild("unlock").gameObject.SetActive(mManager.GetMonsterBook(monsterFile.monster_id).m_isReward);
                     }
                     // Reposition after each item so lastLocationItem's position is current when
                     // the next header is placed.
                     grid.Reposition();
                     lastLocationItem = go.transform;
-                    mTransNode.Add(item1.monster_id, go);
+                    mTransNode.Add(monsterFile.monster_id, go);
                     // Only the very first item built is selected automatically, so the side panels
                     // always show something after a rebuild.
                     if (bfirst)
                     {
-                        OnSelectItem(item1, go);
+                        OnSelectItem(monsterFile, go);
                         bfirst = !bfirst;
                     }
                     yield return true;
