@@ -539,7 +539,7 @@ namespace MountAndPet
                 item.GetDes = cfg.PutoutInfo;
                 item.Speed = cfg.MountSpeed;
                 item.IsLight = false;
-                item.StrongRate = (float)cfg.strongervalue;
+                item.StrongRate = cfg.strongervalue;
                 item.Time = 0;
                 item.IsSpecial = cfg.time > 0;
                 item.ConvertRate = (float)cfg.PetToMaster;
@@ -825,7 +825,7 @@ namespace MountAndPet
                     temp.Speed = cfg.MountSpeed;
                     temp.Status = TState.Rest;
                     temp.IsLight = false;
-                    temp.StrongRate = (float)cfg.strongervalue;
+                    temp.StrongRate = cfg.strongervalue;
                     temp.Time = 0;
                     temp.IsSpecial = cfg.time > 0;
                     temp.ConvertRate = (float)cfg.PetToMaster;
@@ -1508,7 +1508,7 @@ namespace MountAndPet
             }
             MAPNode info = GetInfoByID(petID);
             // Attributes use the pet's own level, not the player's level.
-            int petLevel = info != null ? (int)info.level : 0;
+            int petLevel = info != null ? info.level : 0;
             //宝宝不管是战斗 还是休息 还是助战 属性保持一致
             if (info == null || info.UpPropsList == null)
             {
@@ -1607,8 +1607,8 @@ namespace MountAndPet
             Database.CfgpetLevelProperty changePrp = Database.CfgpetLevelProperty.Get(2);
             float quaArg = getPetQualityArg(cfgPet.Petquality);
 
-            Database.Cfgpet_rebirth prrb = Database.Cfgpet_rebirth.GetRebirthByRebirthAndQuality((int)raw, cfgPet.Petquality);
-            Database.Cfgpet_star prsb = Database.Cfgpet_star.GetStarByStarAndQuality((int)star, cfgPet.Petquality);
+            Database.Cfgpet_rebirth prrb = Database.Cfgpet_rebirth.GetRebirthByRebirthAndQuality(raw, cfgPet.Petquality);
+            Database.Cfgpet_star prsb = Database.Cfgpet_star.GetStarByStarAndQuality(star, cfgPet.Petquality);
 
             //装备生效
             List<PropsDefine> tempList = new List<PropsDefine>();
@@ -1961,7 +1961,7 @@ namespace MountAndPet
 						{
 							for (int i = 0; i < list.Length; ++i)
 							{
-                        int id = (int)list[i];
+                        int id = list[i];
                         Network.Messages.PetEquipInfo data = new Network.Messages.PetEquipInfo();
                                 data.m_equipID = (byte)id;
                                 data.m_equipLv = 1;
@@ -2011,8 +2011,8 @@ namespace MountAndPet
                     }
                     else
                     {
-                        curNum = cfg.need_fragment[0] < 0 ? Goods.BackpackInfoManager.GetItemNum(1, -cfg.need_fragment[0]) : Goods.BackpackInfoManager.Instance.GetItemCountInBag((int)cfg.need_fragment[0]);
-                        needNum = (int)cfg.need_fragment[1];
+                        curNum = cfg.need_fragment[0] < 0 ? Goods.BackpackInfoManager.GetItemNum(1, -cfg.need_fragment[0]) : Goods.BackpackInfoManager.Instance.GetItemCountInBag(cfg.need_fragment[0]);
+                        needNum = cfg.need_fragment[1];
                         if (curNum >= needNum && needNum != 0 && curNum != 0)
                         {
                             return true;
@@ -2379,7 +2379,7 @@ namespace MountAndPet
                 // player's exact VIP level; the last matching row wins.
                 if (powerArray[i].powerid == 22 && powerArray[i].level == LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Vip))
                 {
-                    result = (int)powerArray[i].param1;
+                    result = powerArray[i].param1;
                 }
             }
             return result;

@@ -583,7 +583,7 @@ namespace MountAndPet
             PetTerritoryData data = resultList[0];
             resultDesc.text = string.Format(TextManager.GetText_S(TextDef.pet_manor_end),data.info.m_territoryID);
 
-            Cfgpet_territory_reward rewardItem = Cfgpet_territory_reward.Get((int)data.info.m_cfgReward);
+            Cfgpet_territory_reward rewardItem = Cfgpet_territory_reward.Get(data.info.m_cfgReward);
             // The two reward counts come from the server info. The item ids come from the first
             // entry of each row in the reward config, so the config needs at least two reward
             // rows.

@@ -590,7 +590,7 @@ namespace MountAndPet
                     else if (id < 0)
                     {
                         data = (uint)BackpackInfoManager.GetItemNum(1, -id);
-                        id = (int)ItemSet.GetWealthyItemId((WealthType)(-id));
+                        id = ItemSet.GetWealthyItemId((WealthType)(-id));
                     }
 
                     if (progressLabel != null)
@@ -818,7 +818,7 @@ namespace MountAndPet
             else if (needFragmentID < 0)
             {
                 data = (uint)BackpackInfoManager.GetItemNum(1, -needFragmentID);
-                needFragmentID = (int)ItemSet.GetWealthyItemId((WealthType)(-needFragmentID));
+                needFragmentID = ItemSet.GetWealthyItemId((WealthType)(-needFragmentID));
             }
 
             if (info.IsLight)//合成

@@ -95,7 +95,7 @@ namespace MountAndPet
                 row.transform.Find("Level").GetComponent<UILabel>().text = "LV." + skill.m_petSkillLv;
                 GameObject btn = row.transform.Find("BtnUp").gameObject;
                 UIEventListener.Get(btn).onClick = go =>
-                    Singleton<MAndPManager>.Instance.RequestPetSkill(OpUpgrade, s_pet.ID, (ushort)skill.m_petSkillId);
+                    Singleton<MAndPManager>.Instance.RequestPetSkill(OpUpgrade, s_pet.ID, skill.m_petSkillId);
             }
             UIGrid grid = m_grid.GetComponent<UIGrid>();
             if (grid != null)

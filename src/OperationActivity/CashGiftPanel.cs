@@ -304,9 +304,9 @@ namespace OperationActivity
                 // The text formats the bought count as argument 0 and the limit as argument 1.
                 OnePanel.FindChild("Des").GetComponent<UILabel>().text = string.Format(promotion1.m_des, GetPlayNumBylist(PlayerInfo.m_claimNum, (int)(promotion1.m_id)), promotion1.m_claimNum);
                 Transform award = OnePanel.FindChild("Award");
-                SetAwardItem(award.FindChild("1"), (int)(promotion1.m_item1), (int)(promotion1.m_num1));
-                SetAwardItem(award.FindChild("2"), (int)(promotion1.m_item2), (int)(promotion1.m_num2));
-                SetAwardItem(award.FindChild("3"), (int)(promotion1.m_item3), (int)(promotion1.m_num3));
+                SetAwardItem(award.FindChild("1"), promotion1.m_item1, promotion1.m_num1);
+                SetAwardItem(award.FindChild("2"), promotion1.m_item2, promotion1.m_num2);
+                SetAwardItem(award.FindChild("3"), promotion1.m_item3, promotion1.m_num3);
                 OnePanel.FindChild("BuyBtn/Label").GetComponent<UILabel>().text = string.Format(Locale.TextManager.GetText_S(Locale.TextDef.bussiness_money), promotion1.m_claimMoney.ToString());
                 // Buying sends the request and closes the panel straight away, without waiting for
                 // the reply.
@@ -418,7 +418,7 @@ namespace OperationActivity
                    ? string.Format(Locale.TextManager.GetText_S(Locale.TextDef.bussiness_money), ListPanelInfo[i].business.m_claimMoney) : temp;
 
                 itemobj = clone.transform.FindChild("item").gameObject;
-                ItemSet.SetTipsItem(itemobj, (int)(ListPanelInfo[i].business.m_rewardPackageID),1, false, false, false);
+                ItemSet.SetTipsItem(itemobj, ListPanelInfo[i].business.m_rewardPackageID,1, false, false, false);
                 UIEventListener.Get(itemobj).onClick += ClickItemObj;
                 // The whole activity info is stored so that the preview can read its item list on
                 // click.

@@ -598,7 +598,7 @@ namespace OperationActivity
                     for (int i = 0; i < msg.m_items.Count; i++)
                     {
                         item = msg.m_items[i];
-                        award = new AwardPanel.Award((int)item.m_itemID, (int)item.m_num);
+                        award = new AwardPanel.Award(item.m_itemID, item.m_num);
                         awards.Add(award);
                     }
                 }
@@ -610,7 +610,7 @@ namespace OperationActivity
                         CoinConsume coinConsume = msg.m_coins[i];
                         // Coins are shown as their wealth item id so they display alongside
                         // ordinary items.
-                        award = new AwardPanel.Award((int)ItemSet.GetWealthyItemId((WealthType)coinConsume.m_coinType), (int)coinConsume.m_value);
+                        award = new AwardPanel.Award(ItemSet.GetWealthyItemId((WealthType)coinConsume.m_coinType), (int)coinConsume.m_value);
                         awards.Add(award);
                     }
                 }
@@ -693,25 +693,25 @@ namespace OperationActivity
             // An item id of 0 marks an empty reward slot. Slots are read in order 1 to 10, so gaps
             // are skipped without reordering.
             if (info.m_item1 != 0)
-                list.Add(GetItem((int)info.m_item1, (int)info.m_num1));
+                list.Add(GetItem(info.m_item1, info.m_num1));
             if (info.m_item2 != 0)
-                list.Add(GetItem((int)info.m_item2, (int)info.m_num2));
+                list.Add(GetItem(info.m_item2, info.m_num2));
             if (info.m_item3 != 0)
-                list.Add(GetItem((int)info.m_item3, (int)info.m_num3));
+                list.Add(GetItem(info.m_item3, info.m_num3));
             if (info.m_item4 != 0)
-                list.Add(GetItem((int)info.m_item4, (int)info.m_num4));
+                list.Add(GetItem(info.m_item4, info.m_num4));
             if (info.m_item5 != 0)
-                list.Add(GetItem((int)info.m_item5, (int)info.m_num5));
+                list.Add(GetItem(info.m_item5, info.m_num5));
             if (info.m_item6 != 0)
-                list.Add(GetItem((int)info.m_item6, (int)info.m_num6));
+                list.Add(GetItem(info.m_item6, info.m_num6));
             if (info.m_item7 != 0)
-                list.Add(GetItem((int)info.m_item7, (int)info.m_num7));
+                list.Add(GetItem(info.m_item7, info.m_num7));
             if (info.m_item8 != 0)
-                list.Add(GetItem((int)info.m_item8, (int)info.m_num8));
+                list.Add(GetItem(info.m_item8, info.m_num8));
             if (info.m_item9 != 0)
-                list.Add(GetItem((int)info.m_item9, (int)info.m_num9));
+                list.Add(GetItem(info.m_item9, info.m_num9));
             if (info.m_item10 != 0)
-                list.Add(GetItem((int)info.m_item10, (int)info.m_num10));
+                list.Add(GetItem(info.m_item10, info.m_num10));
             return list;
         }
 

@@ -263,7 +263,7 @@ namespace PelnoTra
 			for (int i = 0; i < ary.Count; i++)
 			{
 				BuffInfo buff = BuffInfo.commonInstance;
-				buff.m_uid = (ulong)ary[i].m_buffUID;
+				buff.m_uid = ary[i].m_buffUID;
 				buff.m_id = (int)ary[i].m_buffID;
 				buff.m_skillID = 0;
 				// The list carries no skill or level, so level 1 and skill 0 are assumed.

@@ -36,7 +36,7 @@ namespace PlayerInfo_Panel
                 Transform hole = transform.Find("Holes/Hole" + i);
                 if (hole == null) continue;
                 int gemPos = i + 1;
-                int gemId = gems != null && gemPos < gems.Length && gems[gemPos] != null ? (int)gems[gemPos].m_info.m_gemID : 0;
+                int gemId = gems != null && gemPos < gems.Length && gems[gemPos] != null ? gems[gemPos].m_info.m_gemID : 0;
                 Transform icon = hole.Find("Icon");
                 if (icon != null)
                 {

@@ -233,7 +233,7 @@ namespace PlayerInfo_Panel
                 m_isEnough = true;
                 m_costItemID = 0;
                 m_costLabel.text = "-/-";
-                Database.CfgequipIntenLevel costItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, (int)m_selectPart);
+                Database.CfgequipIntenLevel costItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, m_selectPart);
                 if (costItem != null)
                 {
                     m_costItemID = costItem.arrMaterialcost.id;
@@ -242,7 +242,7 @@ namespace PlayerInfo_Panel
             else
             {
                 int count = 0;
-                CfgequipIntenLevel nextItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, (int)m_selectPart);
+                CfgequipIntenLevel nextItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, m_selectPart);
                 if (nextItem != null)
                 {
                     if (nextItem.arrMaterialcost != null)
@@ -261,7 +261,7 @@ namespace PlayerInfo_Panel
 
                 // SetMaterial returns true when the count falls short, so it is negated to mean
                 // enough.
-                m_isEnough = !UILabelTool.SetMaterial(m_costLabel, m_costItemID, m_cost, (int)count);
+                m_isEnough = !UILabelTool.SetMaterial(m_costLabel, m_costItemID, m_cost, count);
             }
 
             Database.Cfgitem item = Database.Cfgitem.GetFromDict(m_costItemID);
@@ -283,7 +283,7 @@ namespace PlayerInfo_Panel
             int career = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
             LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
             m_selectLevel = level.m_level;
-            curdata = CfgequipIntenLevel.GetDataByLevelAndPart(m_selectLevel, (int)m_selectPart);
+            curdata = CfgequipIntenLevel.GetDataByLevelAndPart(m_selectLevel, m_selectPart);
             m_curLuckyCharmInfo = curdata.rune_odd;
             // The remembered charm is read only on the first draw; later redraws keep whatever
             // m_luckyCharmInfo currently holds.
@@ -892,7 +892,7 @@ namespace PlayerInfo_Panel
             RolePropertyComponent comp = LPersistentData.props;
             int career = (comp != null ? comp.GetBaseProp<int>(RolebaseAttribute.Career) : 0);
             CfgequipIntenLevel cur = null, next = null;
-            CfgequipIntenLevel temp = CfgequipIntenLevel.GetDataByLevelAndPart(lowesLevel, (int)m_selectPart);
+            CfgequipIntenLevel temp = CfgequipIntenLevel.GetDataByLevelAndPart(lowesLevel, m_selectPart);
             // The set page opens only when the new lowest level unlocks a set tier; the previous
             // tier is looked up from one level lower.
             if (temp != null && temp.SuitIs == 1)

@@ -94,7 +94,7 @@ namespace Shop
                     // not refreshed for them.
                     if (info.m_leftcount > 0)
                     {
-                        info.m_leftcount -= (int) msg.m_buyCount;
+                        info.m_leftcount -= msg.m_buyCount;
                         NewShopPanel panel = UIManager.Instance.FindUISceneByType<NewShopPanel>(false);
                         if (null == panel)
                         {

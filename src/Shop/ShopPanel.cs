@@ -230,7 +230,7 @@ namespace Shop
             // rebuilds.
             if (UIToggle.current.value == true)
             {
-                m_curType = (sbyte)sbyte.Parse(UIToggle.current.name);
+                m_curType = sbyte.Parse(UIToggle.current.name);
                 this.UpdateList();
             }
         }

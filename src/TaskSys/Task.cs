@@ -648,7 +648,7 @@ namespace TaskSys
 				}
 
 				Res.ResManager.Instance.LoadAssetsFromPool(path + name, GameObjectPool.rolePool, (transObj, retPath, arr) => {
-					Transform trans = (Transform)transObj;
+					Transform trans = transObj;
 
 					if (trans != null)
 					{

@@ -651,7 +651,7 @@ namespace TaskSys
                 // 203 matches 201 but not 301.
                 if (info.reward_equips[i].Length == 2 && m_career / 100 == info.reward_equips[i][0] / 100)
                 {
-                    Cfgequipment cfgEquip = Cfgequipment.GetFromDict((int)info.reward_equips[i][1]);
+                    Cfgequipment cfgEquip = Cfgequipment.GetFromDict(info.reward_equips[i][1]);
                     int quality = cfgEquip != null ? cfgEquip.QualityType : 0;
                     ItemSet.SetEquip(m_mainItemGrid.gameObject, info.reward_equips[i][1], true, false, quality);
                 }

@@ -100,9 +100,9 @@ namespace Treasure
             var treasure = Database.Cfgitem.GetFromDict((int)m_treasureInfo.m_id);
             if (treasure != null)
             {
-                m_mapId = (int)treasure.useParam1;
-                m_posX = (int)treasure.useParam2;
-                m_posY = (int)treasure.useParam3;
+                m_mapId = treasure.useParam1;
+                m_posX = treasure.useParam2;
+                m_posY = treasure.useParam3;
                 // The item's second and third use parameters are world X and Z; Y is ignored.
                 m_treasurePos = new Vector3(m_posX, 0, m_posY);
             }

@@ -490,7 +490,7 @@ namespace UICommon
             two.buttonName = TextManager.GetText_S(TextDef.home_build_ahbuy);
             two.buttonFunc = () =>
             {
-                MainMenuPanel.MainMenuFunc((TMenuType)TMenuType.Bussy);
+                MainMenuPanel.MainMenuFunc(TMenuType.Bussy);
             };
 
             FurnitureTipsModel model = new FurnitureTipsModel();

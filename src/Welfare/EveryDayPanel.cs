@@ -212,7 +212,7 @@ namespace Welfare
             {
                 for (int i = 0; i < itemList.Count; i++)
                 {
-                    GameObject item = ItemSet.SetItem(m_goodsParent, (int)itemList[i].m_itemID, (uint)itemList[i].m_itemNumber);
+                    GameObject item = ItemSet.SetItem(m_goodsParent, itemList[i].m_itemID, itemList[i].m_itemNumber);
                     if (item != null)
                     {
                         // Counts the items on the current row, capped at MaxShowCount, so each row

@@ -357,7 +357,7 @@ namespace Welfare
 			{
 				for (int i = 0; i < list.Count; i++)
 				{
-					GameObject itemIcon = ItemSet.SetTipsItem(goodsObj, (int)list[i].m_itemID, (uint)list[i].m_itemNumber, false, true, false);
+					GameObject itemIcon = ItemSet.SetTipsItem(goodsObj, list[i].m_itemID, list[i].m_itemNumber, false, true, false);
 					if (itemIcon != null)
 					{
 						// Icons that fail to build take no slot, so the shown ones stay 90 units
@@ -369,7 +369,7 @@ namespace Welfare
 					showItemInfo.id = (uint)list[i].m_itemID;
 					showItemInfo.num = (ushort)list[i].m_itemNumber;
 					showItemInfo.isBind = 0;
-					int itemID = (int)list[i].m_itemID;
+					int itemID = list[i].m_itemID;
 					// Ids below 30000 are looked up in the item table for quality; all others in
 					// the equipment table.
 					if (itemID < 30000)
@@ -472,7 +472,7 @@ namespace Welfare
 								else
 								{
 									// The prompt shows how many more days must be signed.
-									Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.checkIn_rewardPrompt), (int)(total - this.signAllDays)), null, null, 0, MsgPriority.Low, true, true);
+									Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, string.Format(Locale.TextManager.GetText_S(Locale.TextDef.checkIn_rewardPrompt), total - this.signAllDays), null, null, 0, MsgPriority.Low, true, true);
 								}
 							}));
 							// Item slots with a zero id or count are skipped, and index only moves
