@@ -1439,7 +1439,7 @@ namespace MountAndPet
             CalcBaseProps(info.AttributeList, info.ID, info.Quality, info.Star, info.reBorn);
             for (int i = 0; i < info.AttributeList.Count; ++i)
             {
-                PropsDefine prop = (PropsDefine)info.AttributeList[i];
+                PropsDefine prop = info.AttributeList[i];
                 if (prop.key == ((int)AllBattleProp.PriProp_HP) || prop.key == ((int)AllBattleProp.PriProp_PhysicalAttack) 
                     || prop.key == ((int)AllBattleProp.PriProp_PhysicalDefence) || prop.key == ((int)AllBattleProp.PriProp_MagicAttack)
                     || prop.key == ((int)AllBattleProp.PriProp_MagicDefence))
@@ -1717,7 +1717,7 @@ namespace MountAndPet
             int i = 0;
             for (; i < ary.Count; i++)
             {
-                PropsDefine prop = (PropsDefine)ary[i];
+                PropsDefine prop = ary[i];
                 if (prop.key == key)
                 {
                     prop.value = value;
@@ -1773,7 +1773,7 @@ namespace MountAndPet
                     int t = 0;
                     for (; t < ary.Count; ++t)
                     {
-                        PropsDefine addpros = (PropsDefine)ary[t];
+                        PropsDefine addpros = ary[t];
                         if(addpros != null && addpros.key == key)
                         {
                             // Unlike AddPros, equipment values for the same key accumulate.

@@ -477,7 +477,7 @@ namespace MountAndPet
                 Transform find = m_list.Find(j.ToString());
                 if (find == null)
                 {
-                    GameObject go = (GameObject)Instantiate(m_node.gameObject);
+                    GameObject go = Instantiate(m_node.gameObject);
                     find = go.transform;
                     find.name = j.ToString();
                     find.parent = m_list;
@@ -506,7 +506,7 @@ namespace MountAndPet
             Transform find = m_list.Find("0");
             if (find == null)
             {
-                GameObject go = (GameObject)Instantiate(m_node.gameObject);
+                GameObject go = Instantiate(m_node.gameObject);
                 find = go.transform;
                 find.name = "0";
                 find.parent = m_list;

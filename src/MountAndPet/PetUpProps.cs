@@ -269,7 +269,7 @@ namespace MountAndPet
 				var node = m_list.Find(index.ToString());
 				if (node == null)
 				{
-					GameObject go = (GameObject)Instantiate(m_node.gameObject);
+					GameObject go = Instantiate(m_node.gameObject);
 					node = go.transform;
 					node.name = index.ToString();
 					node.parent = m_list;

@@ -243,7 +243,7 @@ namespace MountAndPet
 				
 				if (node == null)
 				{
-					GameObject clone = (GameObject)GameObject.Instantiate(m_nodeEquip.gameObject);
+					GameObject clone = GameObject.Instantiate(m_nodeEquip.gameObject);
 					
 					node = clone.transform;
 					
@@ -928,7 +928,7 @@ namespace MountAndPet
 					
 					if (node == null)
 					{
-						GameObject clone = (GameObject)GameObject.Instantiate(m_node.gameObject);
+						GameObject clone = GameObject.Instantiate(m_node.gameObject);
 						
 						node = clone.transform;
 						

@@ -957,7 +957,7 @@ namespace TaskSys
                         // table's last row. With 5 rows, a pay count of 2 gives row 1 and a count
                         // of 7 gives row 4. A count of 0 gives -1, which the next line raises to
                         // row 0.
-                        int index = (int)(tmpGuildTaskInfo.mPayRefrashCount > refrashCost.Length ? refrashCost.Length - 1 : (int)tmpGuildTaskInfo.mPayRefrashCount - 1);
+                        int index = tmpGuildTaskInfo.mPayRefrashCount > refrashCost.Length ? refrashCost.Length - 1 : (int)tmpGuildTaskInfo.mPayRefrashCount - 1;
                         index = index < 0 ? 0 : index;
                         SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(str, refrashCost[index][1], RoleDefine.GetNameOfWealthyUseType(refrashCost[index][0])), sureBtn, cancelBtn, 0, MsgPriority.Low, true);
                     }
@@ -992,7 +992,7 @@ namespace TaskSys
                 {
                     // Same clamping as the refresh price: the star count selects a row of the
                     // level-up cost table, and counts past the table's length reuse the last row.
-                    int index = (int)(tmpGuildTaskInfo.mStartCount > tmpre.Length ? tmpre.Length - 1 : (int)tmpGuildTaskInfo.mStartCount - 1);
+                    int index = tmpGuildTaskInfo.mStartCount > tmpre.Length ? tmpre.Length - 1 : (int)tmpGuildTaskInfo.mStartCount - 1;
                     index = index < 0 ? 0 : index;
                     SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.guildtask_ui_refreshfivestartxt), tmpre[index][1], RoleDefine.GetNameOfWealthyUseType(tmpre[index][0])), sureBtn, cancelBtn, 0, MsgPriority.Low, true);
                 }

@@ -193,7 +193,7 @@ namespace Welfare
                 Transform node = m_list.Find(ary[index].id.ToString());
                 if (node == null)
                 {
-                    GameObject tempGo = (GameObject)GameObject.Instantiate(m_node.gameObject);
+                    GameObject tempGo = GameObject.Instantiate(m_node.gameObject);
                     node = tempGo.transform;
                     node.name = ary[index].id.ToString();
                     node.parent = m_list;
