@@ -203,16 +203,16 @@ namespace MountAndPet
             for (int i = 0; i < msg.m_infoList.Count; i++)
 			{
                 // Duplicate slots in the init list are ignored; the first entry wins.
-                if (!petAssistInfoMap.ContainsKey((int)msg.m_infoList[i].m_slot))
-                petAssistInfoMap.Add((int)msg.m_infoList[i].m_slot, (int)msg.m_infoList[i].m_petID);
+                if (!petAssistInfoMap.ContainsKey(msg.m_infoList[i].m_slot))
+                petAssistInfoMap.Add(msg.m_infoList[i].m_slot, msg.m_infoList[i].m_petID);
 			}
         }
         void OnNetMessage(Network.Messages.GS2U_PetAssistUpdateSlot msg)
         {
-            if (petAssistInfoMap.ContainsKey((int)msg.m_slot))
-                petAssistInfoMap[(int)msg.m_slot] = (int)msg.m_petID;
+            if (petAssistInfoMap.ContainsKey(msg.m_slot))
+                petAssistInfoMap[msg.m_slot] = msg.m_petID;
             else
-                petAssistInfoMap.Add((int)msg.m_slot, (int)msg.m_petID);
+                petAssistInfoMap.Add(msg.m_slot, msg.m_petID);
 
             var ridePetPanel = Common.UIManager.Instance.FindUISceneByType<RidePetPanel>();
             if (ridePetPanel != null && ridePetPanel.ridePetAssistPanel != null)
@@ -283,7 +283,7 @@ namespace MountAndPet
                 Pet pet = scene.Find<Pet>(msg.m_code);
                 if (pet != null)
                 {
-                    pet.props.SetBaseProp(RolebaseAttribute.Level, (int)msg.m_level);
+                    pet.props.SetBaseProp(RolebaseAttribute.Level, msg.m_level);
                 }
             }
         }
@@ -679,7 +679,7 @@ namespace MountAndPet
                         temp.Status = (TState)item.m_status;
 						temp.SkillList = item.m_skillList;
 						temp.Time = item.m_petTime;
-                        temp.BattleValue = (int)item.m_petForce;
+                        temp.BattleValue = item.m_petForce;
                         temp.level = item.m_petLevel;
                         temp.exp = item.m_petExp;
                         if (temp.IsSpecial)
@@ -727,7 +727,7 @@ namespace MountAndPet
                     temp.Status = (TState)msg.m_info.m_status;
                     temp.SkillList = msg.m_info.m_skillList;
                     temp.Time = msg.m_info.m_petTime;
-                    temp.BattleValue = (int)msg.m_info.m_petForce;
+                    temp.BattleValue = msg.m_info.m_petForce;
                     temp.level = msg.m_info.m_petLevel;
                     temp.exp = msg.m_info.m_petExp;
 
@@ -1241,14 +1241,14 @@ namespace MountAndPet
 			if (m_equipList == null || msg.m_petEquipInfo == null)
 				return;
 
-			Database.CfgpetEquipment cfg = Database.CfgpetEquipment.Get((int)msg.m_petEquipInfo.m_equipID);
+			Database.CfgpetEquipment cfg = Database.CfgpetEquipment.Get(msg.m_petEquipInfo.m_equipID);
 			if (cfg == null)
 				return;
 			for (int i = 0; i < m_equipList.Count; i++)
 			{
 				Network.Messages.PetEquipInfo temp = m_equipList[i];
 
-				Database.CfgpetEquipment equip = Database.CfgpetEquipment.Get((int)temp.m_equipID);
+				Database.CfgpetEquipment equip = Database.CfgpetEquipment.Get(temp.m_equipID);
 				// Equipment is matched by slot (Parts), not id, because a strengthen can change
 				// the equipment id in that slot.
 				if (equip!=null && equip.Parts == cfg.Parts)
@@ -1620,7 +1620,7 @@ namespace MountAndPet
                 for (int i = 0; i < EquipList.Count; i++)
                 {
                     tempList.Clear();
-                    CalcEquipPros(tempList, (int)EquipList[i].m_equipID, (int)EquipList[i].m_equipLv);
+                    CalcEquipPros(tempList, EquipList[i].m_equipID, EquipList[i].m_equipLv);
                     for (int j = 0; j < tempList.Count; j++)
                     {
                         if (eqList.ContainsKey(tempList[j].key))
@@ -2330,7 +2330,7 @@ namespace MountAndPet
         private void OnNetMessage(Network.Messages.GS2U_FindTerritoryFailed_Ack msg)
         {
             int _outcount = 0;
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, GameLogic.PartialErrorDesc.GetErrorFullDesc((int)msg.m_errorCode, null, out _outcount), null, null, 0, MsgPriority.Low);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, GameLogic.PartialErrorDesc.GetErrorFullDesc(msg.m_errorCode, null, out _outcount), null, null, 0, MsgPriority.Low);
             PetTerritoryPanel panel = Common.UIManager.Instance.FindUISceneByType<PetTerritoryPanel>();
             if (panel != null && panel.TerritorySearchPanel != null && panel.TerritotySearch.activeSelf)
             {

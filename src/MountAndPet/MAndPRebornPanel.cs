@@ -465,7 +465,7 @@ namespace MountAndPet
             for (int i = 0; i < prev.Count; i++)
             {
                 PropsDefine ppi = prev[i];
-                CfgbattlePropInfo pi = CfgbattlePropInfo.Get((int)ppi.key);
+                CfgbattlePropInfo pi = CfgbattlePropInfo.Get(ppi.key);
                 // Attributes with no config entry or a value of zero or below get no row. Because
                 // of this, the row number j can fall behind i, and j (not i) names the row.
                 if (pi == null || ppi.value <= 0) continue;
@@ -553,7 +553,7 @@ namespace MountAndPet
             for (int i = 0; i < mCurAry.Count; ++i)
             {
                 PropsDefine ip1 = mCurAry[i];
-                CfgbattlePropInfo pi = CfgbattlePropInfo.Get((int)ip1.key);
+                CfgbattlePropInfo pi = CfgbattlePropInfo.Get(ip1.key);
                 if (pi == null || ip1.value <= 0) continue;
 
                 Transform find = m_list.Find(j.ToString());

@@ -383,7 +383,7 @@ namespace MountAndPet
 
             U2GS_RawPet msg = new U2GS_RawPet();
             // Pet ids are sent as ushort, so ids above 65535 would be truncated.
-            msg.m_petID = (ushort)m_data.ID;
+            msg.m_petID = m_data.ID;
 
             Network.Networker.Instance.SendMessage(msg);
         }

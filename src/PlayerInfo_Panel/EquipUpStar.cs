@@ -797,7 +797,7 @@ namespace PlayerInfo_Panel
             // the next row, which does not exist at max level.
             if (CheckPartFitLevel(m_selectPart))
             {
-                EquipUpStarInfo upInfo = Singleton<EquipUpStarManager>.Instance.GetInfoByType((byte)m_selectPart);
+                EquipUpStarInfo upInfo = Singleton<EquipUpStarManager>.Instance.GetInfoByType(m_selectPart);
                 Cfgequipstar nextLevel = Cfgequipstar.GetStarByLvAndPart(upInfo.m_level + 1, upInfo.m_pos);
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt,
                     string.Format(Locale.TextManager.GetText_S(Locale.TextDef.equip_inten_level),
