@@ -64,7 +64,7 @@ namespace MountAndPet
                 {
                     if (UpPropsList[j].Key == props[i].m_prop)
                     {
-                        UpPropsList[j].Value = (float)props[i].m_value;
+                        UpPropsList[j].Value = props[i].m_value;
                         break;
                     }
                 }

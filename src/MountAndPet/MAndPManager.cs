@@ -1050,7 +1050,7 @@ namespace MountAndPet
                 Network.Messages.BattleProp start = msg.m_battleProp[i];
                 PropsDefine node = new PropsDefine();
                 node.key = start.m_index;
-                node.value = (float)start.m_value;
+                node.value = start.m_value;
                 node.calcType = false;
                 info.AttributeList.Add(node);
             }
@@ -1301,7 +1301,7 @@ namespace MountAndPet
                         UpPropsNode node = info.UpPropsList[j];
                         if (node.Key == prop.m_prop)
                         {
-                            node.Value = (float)prop.m_value;
+                            node.Value = prop.m_value;
                             break;
                         }
                     }

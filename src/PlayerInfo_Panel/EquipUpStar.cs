@@ -369,7 +369,7 @@ namespace PlayerInfo_Panel
                 {
                     // The bless bonus is added in green using NGUI colour tags. It is shown
                     // whenever it is 0 or more, which means "+0%" appears too.
-                    upOdd = upOdd + " [6fbf00]+" + (int)info.m_bless + "%[-]";
+                    upOdd = upOdd + " [6fbf00]+" + info.m_bless + "%[-]";
                 }
                 m_equipUpOdds.text = upOdd;
                 if (isBreak)
@@ -418,7 +418,7 @@ namespace PlayerInfo_Panel
                         UILabel label = t.Find("Name").GetComponent<UILabel>();
                         label.text = GoodsValue.GetEquipTypeName(m_selectPart) + (i == 0 ? Locale.TextManager.GetText_S(Locale.TextDef.tips_baseAttribute) : Locale.TextManager.GetText_S(Locale.TextDef.randomattribute));
                         label = t.Find("CurValue").GetComponent<UILabel>();
-                        label.text = "+" + ((float)curArray[0].value1 * 100).ToString("0.0") + "%";
+                        label.text = "+" + (curArray[0].value1 * 100).ToString("0.0") + "%";
                         label = t.Find("NextValue").GetComponent<UILabel>();
                         if (isMaxLevel)
                         {
@@ -426,7 +426,7 @@ namespace PlayerInfo_Panel
                         }
                         else if (nextArray[i] != null)
                         {
-                            label.text = "+" + ((float)nextArray[0].value1 * 100).ToString("0.0") + "%";
+                            label.text = "+" + (nextArray[0].value1 * 100).ToString("0.0") + "%";
                         }
                     }
                 }
