@@ -538,22 +538,22 @@ namespace MountAndPet
                         child.gameObject.SetActive(true);
 
                         #region 填充
-                        var name = child.Find("Label").GetComponent<UILabel>();
+                        var nameLabel = child.Find("Label").GetComponent<UILabel>();
                         // Keys 135 and 157 get dedicated display names instead of the config
                         // description.
                         if (key_Value.key == 135)
                         {
-                            name.text = TextManager.GetText_S(TextDef.attribute_life_show);
+                            nameLabel.text = TextManager.GetText_S(TextDef.attribute_life_show);
 
                         }
                         else if (key_Value.key == 157)
                         {
-                            name.text = TextManager.GetText_S(TextDef.mount_speed_show);
+                            nameLabel.text = TextManager.GetText_S(TextDef.mount_speed_show);
 
                         }
                         else
                         {
-                            name.text = key.desc;
+                            nameLabel.text = key.desc;
                         }
                         // The value shown includes the rune bonus for this pet, added on top of
                         // the computed base value.

@@ -405,10 +405,10 @@ namespace PlayerInfo_Panel
                     icon.height = spriteData.height;
                 }
                 UILabel lbl = null;
-                Transform name = row.Find("Name");
-                if (name != null)
+                Transform childNode = row.Find("Name");
+                if (childNode != null)
                 {
-                    lbl = name.GetComponent<UILabel>();
+                    lbl = childNode.GetComponent<UILabel>();
                     if (lbl != null)
                     {
                         lbl.text = prop.desc;
@@ -426,10 +426,10 @@ namespace PlayerInfo_Panel
                     lbl.text = "+" + UIData.GetAttributrInfo((UIData.AttriType)prop.display, nextArray[i].value);
                 }
 
-                name = row.Find("BG");
-                if (name != null)
+                childNode = row.Find("BG");
+                if (childNode != null)
                 {
-                    name.gameObject.SetActive(i % 2 == 1);
+                    childNode.gameObject.SetActive(i % 2 == 1);
                 }
             }
             for (; i < parent.childCount; ++i)

@@ -253,8 +253,8 @@ namespace PlayerInfo_Panel
                     UILabel value = t.Find("Value").GetComponent<UILabel>();
                     value.text = CalculationBattleValue(infoItem, props.GetBattleProp((AllBattleProp)infoItem.propertyId), props);
 
-                    UILabel name = t.Find("Name").GetComponent<UILabel>();
-                    name.text = infoItem.desc;
+                    UILabel nameLabel = t.Find("Name").GetComponent<UILabel>();
+                    nameLabel.text = infoItem.desc;
 
                     UIEventListener e = UIEventListener.Get(go);
                     e.parameter = infoItem;

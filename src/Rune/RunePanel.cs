@@ -2017,7 +2017,7 @@ namespace Rune
                 {
                     spLocked.gameObject.SetActive(false);
                     UISprite item = trans.FindChild("SpItem").GetComponent<UISprite>();
-                    UILabel name = trans.FindChild("LblName").GetComponent<UILabel>();
+                    UILabel nameLabel = trans.FindChild("LblName").GetComponent<UILabel>();
                     UILabel lv = trans.FindChild("LblLv").GetComponent<UILabel>();
                     UISprite quality = trans.FindChild("SpQuality").GetComponent<UISprite>();
                     RuneInfo ri = RuneManager.Instance.GetRuneInfo((uint)pet_currSelectedPetId, i);
@@ -2026,7 +2026,7 @@ namespace Rune
                         spSelected.gameObject.SetActive(ri.m_runeUID == pet_currSelectedRuneUID);
                         Cfgrune r = Cfgrune.Get((int)ri.m_runeID);
                         UIResourPath.SetAllIcon(ResourceType.Rune, item, r.Icon.ToString());
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "LV." + ri.m_level;
                         UIResourPath.SetQualityBgGrid(quality, r.quality);
                         RuneManager.CollectBaseProps(ri.m_baseProps, listProps);
@@ -2046,7 +2046,7 @@ namespace Rune
                         // Empty mount slots use placeholder sprites runebak_11 to runebak_15, one
                         // for each slot.
                         UIResourPath.SetAllIcon(ResourceType.Public, item, "runebak_" + (i + 11));
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "";
                         quality.spriteName = "";
                     }
@@ -2317,7 +2317,7 @@ namespace Rune
                 {
                     spLocked.gameObject.SetActive(false);
                     UISprite item = trans.FindChild("SpItem").GetComponent<UISprite>();
-                    UILabel name = trans.FindChild("LblName").GetComponent<UILabel>();
+                    UILabel nameLabel = trans.FindChild("LblName").GetComponent<UILabel>();
                     UILabel lv = trans.FindChild("LblLv").GetComponent<UILabel>();
                     UISprite quality = trans.FindChild("SpQuality").GetComponent<UISprite>();
                     RuneInfo ri = RuneManager.Instance.GetRuneInfo(1, i);
@@ -2326,7 +2326,7 @@ namespace Rune
                         spSelected.gameObject.SetActive(ri.m_runeUID == player_currSelectedRuneUID);
                         Cfgrune r = Cfgrune.Get((int)ri.m_runeID);
                         UIResourPath.SetAllIcon(ResourceType.Rune, item, r.Icon.ToString());
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "LV." + ri.m_level;
                         UIResourPath.SetQualityBgGrid(quality, r.quality);
                         RuneManager.CollectBaseProps(ri.m_baseProps, listProps);
@@ -2344,7 +2344,7 @@ namespace Rune
                         spSelected.gameObject.SetActive(false);
                         // Empty player slots use placeholder sprites runebak_1 to runebak_6.
                         UIResourPath.SetAllIcon(ResourceType.Public, item, "runebak_" + (i + 1));
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "";
                         quality.spriteName = "";
                     }

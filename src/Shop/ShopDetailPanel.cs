@@ -70,9 +70,9 @@ namespace Shop
             if (s_info == null)
                 return;
             Cfgitem cfg = Cfgitem.GetFromDict((int)s_info.m_itemid);
-            UILabel name = rootTransform.Find("Anchor/Name").GetComponent<UILabel>();
-            name.text = cfg == null ? string.Empty : cfg.name;
-            name.color = Goods.GoodsValue.GetColor(cfg == null ? 0 : cfg.quality);
+            UILabel nameLabel = rootTransform.Find("Anchor/Name").GetComponent<UILabel>();
+            nameLabel.text = cfg == null ? string.Empty : cfg.name;
+            nameLabel.color = Goods.GoodsValue.GetColor(cfg == null ? 0 : cfg.quality);
             SetCount(1);
         }
 
