@@ -283,7 +283,7 @@ namespace MountAndPet
         {
             // Rebirth and star-up use the same cooldown type, so a click on either one blocks the
             // other for 1.5 seconds.
-            if (!OperateCD.OpCdHandle((byte)OperateCD.OpType.OpType_PetEnhancePromotion, true, 1.5f))
+            if (!OperateCD.OpCdHandle(OperateCD.OpType.OpType_PetEnhancePromotion, true, 1.5f))
             {
                 return;
             }
@@ -364,7 +364,7 @@ namespace MountAndPet
 
         void OnButtonUpdate(GameObject go)
         {
-            if (!OperateCD.OpCdHandle((byte)OperateCD.OpType.OpType_PetEnhancePromotion, true, 1.5f))
+            if (!OperateCD.OpCdHandle(OperateCD.OpType.OpType_PetEnhancePromotion, true, 1.5f))
             {
                 return;
             }
