@@ -93,7 +93,7 @@ namespace TaskSys
                 {
                     // Dictionary.Add throws if the same id appears twice in the pairs.
                     dicTypeId.Add(target_confs[i], target_confs[i + 1]);
-                    if (target_confs[i] <= 30000)
+                    if (target_confs[i] <= (int)ItemDefine.ITEM_EQUIP_START_TAG)
                     {
                         Cfgitem taskAwardItem = Cfgitem.Get(target_confs[i]);
                         if (taskAwardItem != null)
@@ -124,7 +124,7 @@ namespace TaskSys
                 for (int i = 0; i < target_confs.Length; i += 2)
                 {
                     dicTypeId.Add(target_confs[i], target_confs[i + 1]);
-                    if (target_confs[i] <= 30000)
+                    if (target_confs[i] <= (int)ItemDefine.ITEM_EQUIP_START_TAG)
                     {
                         Cfgitem taskAwardItem = Cfgitem.Get(target_confs[i]);
                         if (taskAwardItem != null)
