@@ -1980,7 +1980,7 @@ namespace MountAndPet
                 return false;
             MAPNode petInfo = null;
             Database.Cfgpet cfg = null;
-            Database.Cfgpetreborn cfg1 = null;
+            Database.Cfgpetreborn rebornCfg = null;
             bool IsCanReboun = false;
             for (int i = 0; i < m_mapetList.Count; i++)
             {
@@ -1997,10 +1997,10 @@ namespace MountAndPet
                     {
                         if (cfg != null && cfg.avatar != null)
                         {
-                            cfg1 = Singleton<MAndPManager>.Instance.GetCfgPetReborn(cfg.EnhCost, petInfo.reBorn + 1);
+                            rebornCfg = Singleton<MAndPManager>.Instance.GetCfgPetReborn(cfg.EnhCost, petInfo.reBorn + 1);
                             // Reborn is possible only when the next reborn row exists and the pet
                             // level has reached its limit_reborn.
-                            IsCanReboun = cfg1 == null ? false : petInfo.level < (uint)cfg1.limit_reborn ? false : true;
+                            IsCanReboun = rebornCfg == null ? false : petInfo.level < (uint)rebornCfg.limit_reborn ? false : true;
                             MAndPAttributePanel.GetStuffIDAndNumber(0, cfg.avatar, petInfo.reBorn, ref needNum, ref stuffID,1);
                             curNum = Goods.BackpackInfoManager.Instance.GetItemCountInBag(stuffID);
                             if (IsCanReboun && curNum >= needNum && needNum != 0 && curNum != 0)

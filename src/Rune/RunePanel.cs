@@ -2393,10 +2393,10 @@ namespace Rune
             }
             // Only slots 0 and 3 of the four worn-equipment ids are passed to the model.
             int[] equips = new int[4];
-            Career career1 = (Career)roleInfo.GetBaseProp<int>(RolebaseAttribute.Career);
-            Race race1 = (Race)roleInfo.GetBaseProp<int>(RolebaseAttribute.Race);
-            Sex sex1 = (Sex)roleInfo.GetBaseProp<int>(RolebaseAttribute.Sex);
-            int headid1 = roleInfo.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
+            Career career = (Career)roleInfo.GetBaseProp<int>(RolebaseAttribute.Career);
+            Race race = (Race)roleInfo.GetBaseProp<int>(RolebaseAttribute.Race);
+            Sex sex = (Sex)roleInfo.GetBaseProp<int>(RolebaseAttribute.Sex);
+            int headId = roleInfo.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
             {
                 Dictionary<byte, GoodsInfoBase> dictEquips = BackpackInfoManager.Instance.GetBackpackInfoByType(ContainerType.Item_Location_Dress).m_goodsOfIndex;
                 if (dictEquips != null)
@@ -2409,7 +2409,7 @@ namespace Rune
                     }
                 }
             }
-            player_roleSkin = new PlayerSkinUI((int)race1, (int)sex1, (int)career1, headid1, equips[0], equips[3], PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.WingLevel), 15, "");
+            player_roleSkin = new PlayerSkinUI((int)race, (int)sex, (int)career, headId, equips[0], equips[3], PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.WingLevel), 15, "");
             if (player_roleSkin.skin.root != null)
             {
                 player_roleSkin.skin.root.parent = player_transPlayerSkinRoot;
