@@ -829,8 +829,8 @@ namespace PelnoTra
 
             if (user != null && user.props != null)
             {
-                PKFlag flag = (PKFlag)user.props.GetBaseProp<int>(RolebaseAttribute.PKMode);
-                conditionPass = (flag == PKFlag.GuildMode) && IsInAssociation(user, target) && user.props.IsInGuildPVP;
+                PKFlag pkMode = (PKFlag)user.props.GetBaseProp<int>(RolebaseAttribute.PKMode);
+                conditionPass = (pkMode == PKFlag.GuildMode) && IsInAssociation(user, target) && user.props.IsInGuildPVP;
             }
 
             return conditionPass;
@@ -994,7 +994,7 @@ namespace PelnoTra
                         {
                             if (IsMapCanKill())
                             {
-                                PKFlag flag = (PKFlag)owner.props.GetBaseProp<int>(RolebaseAttribute.PKMode);
+                                PKFlag pkMode = (PKFlag)owner.props.GetBaseProp<int>(RolebaseAttribute.PKMode);
                                 if (IsInCounterAttack(owner, target))
                                 {
                                     return true;
@@ -1002,16 +1002,16 @@ namespace PelnoTra
 
                                 if (IsRedName(target))
                                 {
-                                    if (!(flag == PKFlag.GuildMode && IsInAssociation(owner, target)))
+                                    if (!(pkMode == PKFlag.GuildMode && IsInAssociation(owner, target)))
                                     {
                                         return true;
                                     }
                                 }
-                                if (flag == PKFlag.TeamMode)
+                                if (pkMode == PKFlag.TeamMode)
                                 {
                                     return true;
                                 }
-                                else if (flag == PKFlag.GuildMode)
+                                else if (pkMode == PKFlag.GuildMode)
                                 {
                                     if (!IsInAssociation(owner, target))
                                     {
