@@ -292,8 +292,7 @@ namespace PelnoTra {
                 }
             }
 
-            CameraControl instance = CameraControl.Instance;
-            instance.InitializeFromConfig(cam_yaw, true, cam_yawmove);
+            CameraControl.Instance.InitializeFromConfig(cam_yaw, true, cam_yawmove);
             SetCameraTarget(GetLocalPlayer());
         }
 
