@@ -438,7 +438,7 @@ namespace MountAndPet
                     // also recolours both buttons, and SetBtnState afterwards sets the final
                     // state.
                     bool limit = CheckConditionLimit(skill, upgrade);
-                    bool cost = CheckCost(upgrade);
+                    bool canAfford = CheckCost(upgrade);
 
                     // Unmet requirements show the requirement list; met requirements show the cost
                     // instead.
@@ -446,7 +446,7 @@ namespace MountAndPet
                     this.cost.SetActive(limit);
                     if (limit)
                     {
-                        if (cost)
+                        if (canAfford)
                         {
                             SetBtnState(unlockBtn, true, limit);
                             // When requirements and cost are both met, the unlock request waits
@@ -483,13 +483,13 @@ namespace MountAndPet
                         nextDesc.text = nextUpgrade.des;
 
                         bool limit = CheckConditionLimit(skill, nextUpgrade);
-                        bool cost = CheckCost(nextUpgrade);
+                        bool canAfford = CheckCost(nextUpgrade);
 
                         conditions.SetActive(!limit);
                         this.cost.SetActive(limit);
                         // Enabled only when requirements are met and the cost is affordable; when
                         // requirements are unmet, SetBtnState hides the button.
-                        SetBtnState(upgradeBtn, !limit ? false : cost, limit);
+                        SetBtnState(upgradeBtn, !limit ? false : canAfford, limit);
                     }
                 }
             }
@@ -606,17 +606,17 @@ namespace MountAndPet
 
             // With no item cost, itemID and itemCost are 0, and the required count of 0 is always
             // met.
-            int itemCount = BackpackInfoManager.GetItemNum(0, itemID);
-            bool itemFlag = itemCount >= itemCost;
+            int heldCount = BackpackInfoManager.GetItemNum(0, itemID);
+            bool itemFlag = heldCount >= itemCost;
 
             Cfgitem cfgitem = Cfgitem.Get(itemID);
             if (cfgitem != null)
             {
                 itemObj.SetActive(true);
-                this.itemCount.text = itemCount + "/" + itemCost;
+                this.itemCount.text = heldCount + "/" + itemCost;
                 // Fill fraction owned/required. For example, 3 of 10 pieces gives 0.3; owning more
                 // gives a value above 1.
-                itemProgress.value = (float)itemCount / itemCost;
+                itemProgress.value = (float)heldCount / itemCost;
                 UIResourPath.SetAllIcon(ResourceType.Item, itemIcon, cfgitem.iconPath.ToString());
                 piece.SetActive(cfgitem.itemType == 28);//itemType28=Piece
 
@@ -674,7 +674,7 @@ namespace MountAndPet
                 upgradeBtn.GetComponent<BoxCollider>().enabled = false;
             }
 
-            return itemCount >= itemCost && coinOwn >= coinCost;
+            return heldCount >= itemCost && coinOwn >= coinCost;
         }
 
         /// <summary>

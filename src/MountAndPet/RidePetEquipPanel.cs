@@ -227,7 +227,7 @@ namespace MountAndPet
 		{
 			List<PetEquipInfo> equipList = MAndPManager.Instance.EquipList;
 			
-			int index = 0;
+			int rowIndex = 0;
 			
 			// The template node is hidden here, but a created or reused node is then set active,
 			// so the node named "0" is both the template and the first row.
@@ -239,7 +239,7 @@ namespace MountAndPet
 				
 				// Nodes are reused by name and created from the template only when missing, so
 				// calling this again does not duplicate rows.
-				Transform node = m_listEquip.Find(index.ToString());
+				Transform node = m_listEquip.Find(rowIndex.ToString());
 				
 				if (node == null)
 				{
@@ -247,7 +247,7 @@ namespace MountAndPet
 					
 					node = clone.transform;
 					
-					node.name = index.ToString();
+					node.name = rowIndex.ToString();
 					
 					node.parent = m_listEquip;
 					
@@ -265,7 +265,7 @@ namespace MountAndPet
 				
 				UpdateEquipOne(data, node);
 				
-				index += 1;
+				rowIndex += 1;
 			}
 			
 			m_listEquip.GetComponent<UIGrid>().Reposition();
@@ -911,7 +911,7 @@ namespace MountAndPet
 				MAndPManager.Instance.CalcEquipPros(listNext, m_curEquip.m_equipID, m_curEquip.m_equipLv+1);
 			}
 			
-			int index = 0;
+			int rowIndex = 0;
 			
 			m_node.gameObject.SetActive(false);
 			BoxCollider nodeBox = m_node.GetComponent<BoxCollider>();
@@ -924,7 +924,7 @@ namespace MountAndPet
 				
 				if (item != null)
 				{
-					Transform node = m_list.Find(index.ToString());
+					Transform node = m_list.Find(rowIndex.ToString());
 					
 					if (node == null)
 					{
@@ -932,7 +932,7 @@ namespace MountAndPet
 						
 						node = clone.transform;
 						
-						node.name = index.ToString();
+						node.name = rowIndex.ToString();
 						
 						node.parent = m_list;
 						
@@ -943,7 +943,7 @@ namespace MountAndPet
 					// collider height as the row height; for example, with height 30 the third row
 					// sits 60 below the first.
 					node.localPosition = new Vector3(m_node.localPosition.x, 
-						m_firstNodeY-nodeBox.size.y*index, 0);
+						m_firstNodeY-nodeBox.size.y*rowIndex, 0);
 					
 					node.gameObject.SetActive(true);
 					
@@ -961,12 +961,12 @@ namespace MountAndPet
 					else
 						node.Find("To").GetComponent<UILabel>().text = TextManager.GetText_S(TextDef.godWeapon_upmax);
 					
-					index += 1;
+					rowIndex += 1;
 				}
 			}
 
 			// 删除多余
-			for (int i=m_list.childCount-1; i>=Math.Max(index, 1); i--)
+			for (int i=m_list.childCount-1; i>=Math.Max(rowIndex, 1); i--)
 			{
 				GameObject.Destroy(m_list.GetChild(i).gameObject);
 			}
