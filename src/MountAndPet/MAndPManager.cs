@@ -203,16 +203,16 @@ namespace MountAndPet
             for (int i = 0; i < msg.m_infoList.Count; i++)
 			{
                 // Duplicate slots in the init list are ignored; the first entry wins.
-                if (!petAssistInfoMap.ContainsKey((int)msg.m_infoList[i].m_slot))
-                petAssistInfoMap.Add((int)msg.m_infoList[i].m_slot, (int)msg.m_infoList[i].m_petID);
+                if (!petAssistInfoMap.ContainsKey(msg.m_infoList[i].m_slot))
+                petAssistInfoMap.Add(msg.m_infoList[i].m_slot, msg.m_infoList[i].m_petID);
 			}
         }
         void OnNetMessage(Network.Messages.GS2U_PetAssistUpdateSlot msg)
         {
-            if (petAssistInfoMap.ContainsKey((int)msg.m_slot))
-                petAssistInfoMap[(int)msg.m_slot] = (int)msg.m_petID;
+            if (petAssistInfoMap.ContainsKey(msg.m_slot))
+                petAssistInfoMap[msg.m_slot] = msg.m_petID;
             else
-                petAssistInfoMap.Add((int)msg.m_slot, (int)msg.m_petID);
+                petAssistInfoMap.Add(msg.m_slot, msg.m_petID);
 
             var ridePetPanel = Common.UIManager.Instance.FindUISceneByType<RidePetPanel>();
             if (ridePetPanel != null && ridePetPanel.ridePetAssistPanel != null)
@@ -283,7 +283,7 @@ namespace MountAndPet
                 Pet pet = scene.Find<Pet>(msg.m_code);
                 if (pet != null)
                 {
-                    pet.props.SetBaseProp(RolebaseAttribute.Level, (int)msg.m_level);
+                    pet.props.SetBaseProp(RolebaseAttribute.Level, msg.m_level);
                 }
             }
         }
@@ -539,7 +539,7 @@ namespace MountAndPet
                 item.GetDes = cfg.PutoutInfo;
                 item.Speed = cfg.MountSpeed;
                 item.IsLight = false;
-                item.StrongRate = (float)cfg.strongervalue;
+                item.StrongRate = cfg.strongervalue;
                 item.Time = 0;
                 item.IsSpecial = cfg.time > 0;
                 item.ConvertRate = (float)cfg.PetToMaster;
@@ -679,7 +679,7 @@ namespace MountAndPet
                         temp.Status = (TState)item.m_status;
 						temp.SkillList = item.m_skillList;
 						temp.Time = item.m_petTime;
-                        temp.BattleValue = (int)item.m_petForce;
+                        temp.BattleValue = item.m_petForce;
                         temp.level = item.m_petLevel;
                         temp.exp = item.m_petExp;
                         if (temp.IsSpecial)
@@ -727,7 +727,7 @@ namespace MountAndPet
                     temp.Status = (TState)msg.m_info.m_status;
                     temp.SkillList = msg.m_info.m_skillList;
                     temp.Time = msg.m_info.m_petTime;
-                    temp.BattleValue = (int)msg.m_info.m_petForce;
+                    temp.BattleValue = msg.m_info.m_petForce;
                     temp.level = msg.m_info.m_petLevel;
                     temp.exp = msg.m_info.m_petExp;
 
@@ -825,7 +825,7 @@ namespace MountAndPet
                     temp.Speed = cfg.MountSpeed;
                     temp.Status = TState.Rest;
                     temp.IsLight = false;
-                    temp.StrongRate = (float)cfg.strongervalue;
+                    temp.StrongRate = cfg.strongervalue;
                     temp.Time = 0;
                     temp.IsSpecial = cfg.time > 0;
                     temp.ConvertRate = (float)cfg.PetToMaster;
@@ -896,12 +896,12 @@ namespace MountAndPet
             {
                 Database.Cfgpet cfg = Database.Cfgpet.Get(item.ID);
                 int libID = cfg.need_fragment[0];
-                int num = cfg.need_fragment[1];
+                int needCount = cfg.need_fragment[1];
                 //个人拥有的碎片数目 
                 var m_curNumber = (uint)Goods.BackpackInfoManager.GetItemNum(0, libID);
                 // Order: pets ready to light with enough fragments, then pets in or out of battle
                 // by status, then lit pets, then the rest. A need of zero never counts as ready.
-                if (m_curNumber >= num && num > 0 && !item.IsLight)
+                if (m_curNumber >= needCount && needCount > 0 && !item.IsLight)
                 {
                     tempListA.Add(item);
                 }
@@ -1050,7 +1050,7 @@ namespace MountAndPet
                 Network.Messages.BattleProp start = msg.m_battleProp[i];
                 PropsDefine node = new PropsDefine();
                 node.key = start.m_index;
-                node.value = (float)start.m_value;
+                node.value = start.m_value;
                 node.calcType = false;
                 info.AttributeList.Add(node);
             }
@@ -1190,8 +1190,8 @@ namespace MountAndPet
             {
                 // Each cast entry maps an old skill id to a new one; only skills the pet still has
                 // under the old id are replaced.
-                Network.Messages.PetSkillBaseInfo info2 = info.SkillList.Find((o) => { return o.m_petSkillId == cast.m_oldSkillID; });
-                if (info2 != null)
+                Network.Messages.PetSkillBaseInfo castSkill = info.SkillList.Find((o) => { return o.m_petSkillId == cast.m_oldSkillID; });
+                if (castSkill != null)
                 {
                     // A new id the pet already had before the cast is not reported as added.
                     if (!exsited.Exists((a) => {return a == cast.m_newSkillID; }))
@@ -1201,13 +1201,13 @@ namespace MountAndPet
 
 					// An old id that is itself the target of another cast entry stays in the final
 					// set, so it is not reported as removed.
-					if (!m_castResult.m_skillList.Exists(a => a.m_newSkillID == info2.m_petSkillId))
+					if (!m_castResult.m_skillList.Exists(a => a.m_newSkillID == castSkill.m_petSkillId))
                     {
-                        removed.Add(info2.m_petSkillId);
+                        removed.Add(castSkill.m_petSkillId);
                     }
 
-                    info2.m_petSkillId = cast.m_newSkillID;
-                    info2.m_petSkillLv = (byte)cast.m_newSkillLevel;
+                    castSkill.m_petSkillId = cast.m_newSkillID;
+                    castSkill.m_petSkillLv = (byte)cast.m_newSkillLevel;
                 }
             }
             // The cast result is used once; clearing it means a repeated replace message finds
@@ -1241,14 +1241,14 @@ namespace MountAndPet
 			if (m_equipList == null || msg.m_petEquipInfo == null)
 				return;
 
-			Database.CfgpetEquipment cfg = Database.CfgpetEquipment.Get((int)msg.m_petEquipInfo.m_equipID);
+			Database.CfgpetEquipment cfg = Database.CfgpetEquipment.Get(msg.m_petEquipInfo.m_equipID);
 			if (cfg == null)
 				return;
 			for (int i = 0; i < m_equipList.Count; i++)
 			{
 				Network.Messages.PetEquipInfo temp = m_equipList[i];
 
-				Database.CfgpetEquipment equip = Database.CfgpetEquipment.Get((int)temp.m_equipID);
+				Database.CfgpetEquipment equip = Database.CfgpetEquipment.Get(temp.m_equipID);
 				// Equipment is matched by slot (Parts), not id, because a strengthen can change
 				// the equipment id in that slot.
 				if (equip!=null && equip.Parts == cfg.Parts)
@@ -1301,7 +1301,7 @@ namespace MountAndPet
                         UpPropsNode node = info.UpPropsList[j];
                         if (node.Key == prop.m_prop)
                         {
-                            node.Value = (float)prop.m_value;
+                            node.Value = prop.m_value;
                             break;
                         }
                     }
@@ -1439,7 +1439,7 @@ namespace MountAndPet
             CalcBaseProps(info.AttributeList, info.ID, info.Quality, info.Star, info.reBorn);
             for (int i = 0; i < info.AttributeList.Count; ++i)
             {
-                PropsDefine prop = (PropsDefine)info.AttributeList[i];
+                PropsDefine prop = info.AttributeList[i];
                 if (prop.key == ((int)AllBattleProp.PriProp_HP) || prop.key == ((int)AllBattleProp.PriProp_PhysicalAttack) 
                     || prop.key == ((int)AllBattleProp.PriProp_PhysicalDefence) || prop.key == ((int)AllBattleProp.PriProp_MagicAttack)
                     || prop.key == ((int)AllBattleProp.PriProp_MagicDefence))
@@ -1508,7 +1508,7 @@ namespace MountAndPet
             }
             MAPNode info = GetInfoByID(petID);
             // Attributes use the pet's own level, not the player's level.
-            int petLevel = info != null ? (int)info.level : 0;
+            int petLevel = info != null ? info.level : 0;
             //宝宝不管是战斗 还是休息 还是助战 属性保持一致
             if (info == null || info.UpPropsList == null)
             {
@@ -1587,8 +1587,7 @@ namespace MountAndPet
         }
         public float getPetQualityArg(int Quality)
         {
-            float f = Database.Cfgglobalsetup.GetFloat("petQuality" + Quality);
-            return f;
+            return Database.Cfgglobalsetup.GetFloat("petQuality" + Quality);
         }
         public float getPetTrunRaw(int groupID, int Raw)
         {
@@ -1608,8 +1607,8 @@ namespace MountAndPet
             Database.CfgpetLevelProperty changePrp = Database.CfgpetLevelProperty.Get(2);
             float quaArg = getPetQualityArg(cfgPet.Petquality);
 
-            Database.Cfgpet_rebirth prrb = Database.Cfgpet_rebirth.GetRebirthByRebirthAndQuality((int)raw, cfgPet.Petquality);
-            Database.Cfgpet_star prsb = Database.Cfgpet_star.GetStarByStarAndQuality((int)star, cfgPet.Petquality);
+            Database.Cfgpet_rebirth prrb = Database.Cfgpet_rebirth.GetRebirthByRebirthAndQuality(raw, cfgPet.Petquality);
+            Database.Cfgpet_star prsb = Database.Cfgpet_star.GetStarByStarAndQuality(star, cfgPet.Petquality);
 
             //装备生效
             List<PropsDefine> tempList = new List<PropsDefine>();
@@ -1621,7 +1620,7 @@ namespace MountAndPet
                 for (int i = 0; i < EquipList.Count; i++)
                 {
                     tempList.Clear();
-                    CalcEquipPros(tempList, (int)EquipList[i].m_equipID, (int)EquipList[i].m_equipLv);
+                    CalcEquipPros(tempList, EquipList[i].m_equipID, EquipList[i].m_equipLv);
                     for (int j = 0; j < tempList.Count; j++)
                     {
                         if (eqList.ContainsKey(tempList[j].key))
@@ -1718,7 +1717,7 @@ namespace MountAndPet
             int i = 0;
             for (; i < ary.Count; i++)
             {
-                PropsDefine prop = (PropsDefine)ary[i];
+                PropsDefine prop = ary[i];
                 if (prop.key == key)
                 {
                     prop.value = value;
@@ -1774,7 +1773,7 @@ namespace MountAndPet
                     int t = 0;
                     for (; t < ary.Count; ++t)
                     {
-                        PropsDefine addpros = (PropsDefine)ary[t];
+                        PropsDefine addpros = ary[t];
                         if(addpros != null && addpros.key == key)
                         {
                             // Unlike AddPros, equipment values for the same key accumulate.
@@ -1962,7 +1961,7 @@ namespace MountAndPet
 						{
 							for (int i = 0; i < list.Length; ++i)
 							{
-                        int id = (int)list[i];
+                        int id = list[i];
                         Network.Messages.PetEquipInfo data = new Network.Messages.PetEquipInfo();
                                 data.m_equipID = (byte)id;
                                 data.m_equipLv = 1;
@@ -1981,7 +1980,7 @@ namespace MountAndPet
                 return false;
             MAPNode petInfo = null;
             Database.Cfgpet cfg = null;
-            Database.Cfgpetreborn cfg1 = null;
+            Database.Cfgpetreborn rebornCfg = null;
             bool IsCanReboun = false;
             for (int i = 0; i < m_mapetList.Count; i++)
             {
@@ -1998,10 +1997,10 @@ namespace MountAndPet
                     {
                         if (cfg != null && cfg.avatar != null)
                         {
-                            cfg1 = Singleton<MAndPManager>.Instance.GetCfgPetReborn(cfg.EnhCost, petInfo.reBorn + 1);
+                            rebornCfg = Singleton<MAndPManager>.Instance.GetCfgPetReborn(cfg.EnhCost, petInfo.reBorn + 1);
                             // Reborn is possible only when the next reborn row exists and the pet
                             // level has reached its limit_reborn.
-                            IsCanReboun = cfg1 == null ? false : petInfo.level < (uint)cfg1.limit_reborn ? false : true;
+                            IsCanReboun = rebornCfg == null ? false : petInfo.level < (uint)rebornCfg.limit_reborn ? false : true;
                             MAndPAttributePanel.GetStuffIDAndNumber(0, cfg.avatar, petInfo.reBorn, ref needNum, ref stuffID,1);
                             curNum = Goods.BackpackInfoManager.Instance.GetItemCountInBag(stuffID);
                             if (IsCanReboun && curNum >= needNum && needNum != 0 && curNum != 0)
@@ -2012,8 +2011,8 @@ namespace MountAndPet
                     }
                     else
                     {
-                        curNum = cfg.need_fragment[0] < 0 ? Goods.BackpackInfoManager.GetItemNum(1, -cfg.need_fragment[0]) : Goods.BackpackInfoManager.Instance.GetItemCountInBag((int)cfg.need_fragment[0]);
-                        needNum = (int)cfg.need_fragment[1];
+                        curNum = cfg.need_fragment[0] < 0 ? Goods.BackpackInfoManager.GetItemNum(1, -cfg.need_fragment[0]) : Goods.BackpackInfoManager.Instance.GetItemCountInBag(cfg.need_fragment[0]);
+                        needNum = cfg.need_fragment[1];
                         if (curNum >= needNum && needNum != 0 && curNum != 0)
                         {
                             return true;
@@ -2331,7 +2330,7 @@ namespace MountAndPet
         private void OnNetMessage(Network.Messages.GS2U_FindTerritoryFailed_Ack msg)
         {
             int _outcount = 0;
-            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, GameLogic.PartialErrorDesc.GetErrorFullDesc((int)msg.m_errorCode, null, out _outcount), null, null, 0, MsgPriority.Low);
+            Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, GameLogic.PartialErrorDesc.GetErrorFullDesc(msg.m_errorCode, null, out _outcount), null, null, 0, MsgPriority.Low);
             PetTerritoryPanel panel = Common.UIManager.Instance.FindUISceneByType<PetTerritoryPanel>();
             if (panel != null && panel.TerritorySearchPanel != null && panel.TerritotySearch.activeSelf)
             {
@@ -2380,7 +2379,7 @@ namespace MountAndPet
                 // player's exact VIP level; the last matching row wins.
                 if (powerArray[i].powerid == 22 && powerArray[i].level == LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Vip))
                 {
-                    result = (int)powerArray[i].param1;
+                    result = powerArray[i].param1;
                 }
             }
             return result;

@@ -465,7 +465,7 @@ namespace MountAndPet
             for (int i = 0; i < prev.Count; i++)
             {
                 PropsDefine ppi = prev[i];
-                CfgbattlePropInfo pi = CfgbattlePropInfo.Get((int)ppi.key);
+                CfgbattlePropInfo pi = CfgbattlePropInfo.Get(ppi.key);
                 // Attributes with no config entry or a value of zero or below get no row. Because
                 // of this, the row number j can fall behind i, and j (not i) names the row.
                 if (pi == null || ppi.value <= 0) continue;
@@ -477,7 +477,7 @@ namespace MountAndPet
                 Transform find = m_list.Find(j.ToString());
                 if (find == null)
                 {
-                    GameObject go = (GameObject)Instantiate(m_node.gameObject);
+                    GameObject go = Instantiate(m_node.gameObject);
                     find = go.transform;
                     find.name = j.ToString();
                     find.parent = m_list;
@@ -506,7 +506,7 @@ namespace MountAndPet
             Transform find = m_list.Find("0");
             if (find == null)
             {
-                GameObject go = (GameObject)Instantiate(m_node.gameObject);
+                GameObject go = Instantiate(m_node.gameObject);
                 find = go.transform;
                 find.name = "0";
                 find.parent = m_list;
@@ -553,7 +553,7 @@ namespace MountAndPet
             for (int i = 0; i < mCurAry.Count; ++i)
             {
                 PropsDefine ip1 = mCurAry[i];
-                CfgbattlePropInfo pi = CfgbattlePropInfo.Get((int)ip1.key);
+                CfgbattlePropInfo pi = CfgbattlePropInfo.Get(ip1.key);
                 if (pi == null || ip1.value <= 0) continue;
 
                 Transform find = m_list.Find(j.ToString());

@@ -233,7 +233,7 @@ namespace PlayerInfo_Panel
                 m_isEnough = true;
                 m_costItemID = 0;
                 m_costLabel.text = "-/-";
-                Database.CfgequipIntenLevel costItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, (int)m_selectPart);
+                Database.CfgequipIntenLevel costItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, m_selectPart);
                 if (costItem != null)
                 {
                     m_costItemID = costItem.arrMaterialcost.id;
@@ -242,7 +242,7 @@ namespace PlayerInfo_Panel
             else
             {
                 int count = 0;
-                CfgequipIntenLevel nextItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, (int)m_selectPart);
+                CfgequipIntenLevel nextItem = Database.CfgequipIntenLevel.GetDataByLevelAndPart(level, m_selectPart);
                 if (nextItem != null)
                 {
                     if (nextItem.arrMaterialcost != null)
@@ -261,7 +261,7 @@ namespace PlayerInfo_Panel
 
                 // SetMaterial returns true when the count falls short, so it is negated to mean
                 // enough.
-                m_isEnough = !UILabelTool.SetMaterial(m_costLabel, m_costItemID, m_cost, (int)count);
+                m_isEnough = !UILabelTool.SetMaterial(m_costLabel, m_costItemID, m_cost, count);
             }
 
             Database.Cfgitem item = Database.Cfgitem.GetFromDict(m_costItemID);
@@ -283,7 +283,7 @@ namespace PlayerInfo_Panel
             int career = LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Career);
             LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
             m_selectLevel = level.m_level;
-            curdata = CfgequipIntenLevel.GetDataByLevelAndPart(m_selectLevel, (int)m_selectPart);
+            curdata = CfgequipIntenLevel.GetDataByLevelAndPart(m_selectLevel, m_selectPart);
             m_curLuckyCharmInfo = curdata.rune_odd;
             // The remembered charm is read only on the first draw; later redraws keep whatever
             // m_luckyCharmInfo currently holds.
@@ -298,9 +298,9 @@ namespace PlayerInfo_Panel
                 {
                     if ((int)m_curLuckyCharmInfo[i][0] == m_lastLuckyCharmItemId)
                     {
-                        int num = BackpackInfoManager.GetItemNum(0, (int)m_curLuckyCharmInfo[i][0]);
+                        int heldCount = BackpackInfoManager.GetItemNum(0, (int)m_curLuckyCharmInfo[i][0]);
                         m_luckyCharmInfo = new LuckyCharmInfo((int)m_curLuckyCharmInfo[i][0],
-                                m_curLuckyCharmInfo[i][2], num, (int)m_curLuckyCharmInfo[i][1]);
+                                m_curLuckyCharmInfo[i][2], heldCount, (int)m_curLuckyCharmInfo[i][1]);
                     }
                 }
             }
@@ -380,7 +380,7 @@ namespace PlayerInfo_Panel
         //设置列表
         void SetAttributeList(Transform parent, bool isMax, TProperty[] curArray, TProperty[] nextArray)
         {
-            Transform obj = null;
+            Transform row = null;
             int i = 0;
             CfgbattlePropInfo prop = null;
             for (; i < curArray.Length; ++i)
@@ -388,15 +388,15 @@ namespace PlayerInfo_Panel
                 prop = CfgbattlePropInfo.Get(curArray[i].id);
                 if (i < parent.childCount)
                 {
-                    obj = parent.GetChild(i);
+                    row = parent.GetChild(i);
                 }
                 else
                 {
-                    obj = GameObject.Instantiate(parent.GetChild(0).gameObject, parent).transform;
+                    row = GameObject.Instantiate(parent.GetChild(0).gameObject, parent).transform;
                 }
-                obj.Reset();
-                obj.gameObject.SetActive(true);
-                UISprite icon = obj.Find("Icon").GetComponent<UISprite>();
+                row.Reset();
+                row.gameObject.SetActive(true);
+                UISprite icon = row.Find("Icon").GetComponent<UISprite>();
                 icon.spriteName = "Attribute_" + prop.propertyId;
                 UISpriteData spriteData = icon.GetAtlasSprite();
                 if (spriteData != null)
@@ -405,18 +405,18 @@ namespace PlayerInfo_Panel
                     icon.height = spriteData.height;
                 }
                 UILabel lbl = null;
-                Transform name = obj.Find("Name");
-                if (name != null)
+                Transform childNode = row.Find("Name");
+                if (childNode != null)
                 {
-                    lbl = name.GetComponent<UILabel>();
+                    lbl = childNode.GetComponent<UILabel>();
                     if (lbl != null)
                     {
                         lbl.text = prop.desc;
                     }
                 }
-                lbl = obj.Find("CurValue").GetComponent<UILabel>();
+                lbl = row.Find("CurValue").GetComponent<UILabel>();
                 lbl.text = "+" + UIData.GetAttributrInfo((UIData.AttriType)prop.display, curArray[i].value);
-                lbl = obj.Find("NextValue").GetComponent<UILabel>();
+                lbl = row.Find("NextValue").GetComponent<UILabel>();
                 if (isMax)
                 {
                     lbl.text = TextManager.GetText_S(Locale.TextDef.common_reach_top_level);
@@ -426,10 +426,10 @@ namespace PlayerInfo_Panel
                     lbl.text = "+" + UIData.GetAttributrInfo((UIData.AttriType)prop.display, nextArray[i].value);
                 }
 
-                name = obj.Find("BG");
-                if (name != null)
+                childNode = row.Find("BG");
+                if (childNode != null)
                 {
-                    name.gameObject.SetActive(i % 2 == 1);
+                    childNode.gameObject.SetActive(i % 2 == 1);
                 }
             }
             for (; i < parent.childCount; ++i)
@@ -604,10 +604,10 @@ namespace PlayerInfo_Panel
 
                         int materialId = nextItem.arrMaterialTransform[0] != null ? nextItem.arrMaterialTransform[0].id : 0;
                         int needNum = nextItem.arrMaterialTransform[0] != null ? nextItem.arrMaterialTransform[0].needNum : 0;
-                        var num = BackpackInfoManager.GetItemNum(0, materialId);
+                        var heldCount = BackpackInfoManager.GetItemNum(0, materialId);
                         // materialId 0 adds nothing, so the division is skipped when no transform
                         // material exists.
-                        count += materialId == 0 ? 0 : num / needNum;
+                        count += materialId == 0 ? 0 : heldCount / needNum;
                         if (count >= nextItem.arrMaterialcost.needNum)
                         {
                             needID = id;
@@ -646,8 +646,8 @@ namespace PlayerInfo_Panel
                 Database.Cfgitem cfg = Database.Cfgitem.GetFromDict(itemId);
                 item.transform.Find("Name").GetComponent<UILabel>().text = cfg.name;
                 UIResourPath.SetAllIcon(ResourceType.Item, icon, cfg.iconPath.ToString());
-                int num = BackpackInfoManager.GetItemNum(0, itemId);
-                item.transform.Find("Icon/Num").GetComponent<UILabel>().text = num.ToString();
+                int heldCount = BackpackInfoManager.GetItemNum(0, itemId);
+                item.transform.Find("Icon/Num").GetComponent<UILabel>().text = heldCount.ToString();
                 item.transform.Find("Value").GetComponent<UILabel>().text = string.Format(TextManager.GetText_S(Locale.TextDef.equip_inten_runeodd),
                     (int)(value * 100f) + "%");
                 if (m_curSelectLuckyCharm != 0)
@@ -658,7 +658,7 @@ namespace PlayerInfo_Panel
                 {
                     item.transform.Find("Select").gameObject.SetActive(false);
                 }
-                LuckyCharmInfo data = new LuckyCharmInfo(itemId, value, num, type);
+                LuckyCharmInfo data = new LuckyCharmInfo(itemId, value, heldCount, type);
                 UIEventListener.Get(item).parameter = data;
                 UIEventListener.Get(item).onClick = OnChoiceLuckyCharm;
             }
@@ -892,7 +892,7 @@ namespace PlayerInfo_Panel
             RolePropertyComponent comp = LPersistentData.props;
             int career = (comp != null ? comp.GetBaseProp<int>(RolebaseAttribute.Career) : 0);
             CfgequipIntenLevel cur = null, next = null;
-            CfgequipIntenLevel temp = CfgequipIntenLevel.GetDataByLevelAndPart(lowesLevel, (int)m_selectPart);
+            CfgequipIntenLevel temp = CfgequipIntenLevel.GetDataByLevelAndPart(lowesLevel, m_selectPart);
             // The set page opens only when the new lowest level unlocks a set tier; the previous
             // tier is looked up from one level lower.
             if (temp != null && temp.SuitIs == 1)

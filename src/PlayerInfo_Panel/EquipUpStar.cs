@@ -369,7 +369,7 @@ namespace PlayerInfo_Panel
                 {
                     // The bless bonus is added in green using NGUI colour tags. It is shown
                     // whenever it is 0 or more, which means "+0%" appears too.
-                    upOdd = upOdd + " [6fbf00]+" + (int)info.m_bless + "%[-]";
+                    upOdd = upOdd + " [6fbf00]+" + info.m_bless + "%[-]";
                 }
                 m_equipUpOdds.text = upOdd;
                 if (isBreak)
@@ -418,7 +418,7 @@ namespace PlayerInfo_Panel
                         UILabel label = t.Find("Name").GetComponent<UILabel>();
                         label.text = GoodsValue.GetEquipTypeName(m_selectPart) + (i == 0 ? Locale.TextManager.GetText_S(Locale.TextDef.tips_baseAttribute) : Locale.TextManager.GetText_S(Locale.TextDef.randomattribute));
                         label = t.Find("CurValue").GetComponent<UILabel>();
-                        label.text = "+" + ((float)curArray[0].value1 * 100).ToString("0.0") + "%";
+                        label.text = "+" + (curArray[0].value1 * 100).ToString("0.0") + "%";
                         label = t.Find("NextValue").GetComponent<UILabel>();
                         if (isMaxLevel)
                         {
@@ -426,7 +426,7 @@ namespace PlayerInfo_Panel
                         }
                         else if (nextArray[i] != null)
                         {
-                            label.text = "+" + ((float)nextArray[0].value1 * 100).ToString("0.0") + "%";
+                            label.text = "+" + (nextArray[0].value1 * 100).ToString("0.0") + "%";
                         }
                     }
                 }
@@ -667,14 +667,14 @@ namespace PlayerInfo_Panel
         void BreakSucceed(int level, int part)
         {
             //1. 属性
-            Database.TProperty[] arry1 = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level, part);
-            Database.TProperty[] arry2 = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level + 1, part);
-            if (arry1 != null && arry1.Length > 0)
+            Database.TProperty[] curBonus = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level, part);
+            Database.TProperty[] nextBonus = Singleton<EquipUpStarManager>.Instance.GetBonusInfoByType(level + 1, part);
+            if (curBonus != null && curBonus.Length > 0)
             {
                 m_breakPage.gameObject.SetActive(true);
                 m_breakEquipName.text = GoodsValue.GetEquipTypeName(part);
                 SetLevel(level + 1, m_breakLevel);
-                SetAttributeList(m_breakAttributeList, false, arry1, arry2, true);
+                SetAttributeList(m_breakAttributeList, false, curBonus, nextBonus, true);
                 UIScrollView sv = m_breakAttributeList.GetComponent<UIScrollView>();
                 if (sv != null)
                 {
@@ -797,7 +797,7 @@ namespace PlayerInfo_Panel
             // the next row, which does not exist at max level.
             if (CheckPartFitLevel(m_selectPart))
             {
-                EquipUpStarInfo upInfo = Singleton<EquipUpStarManager>.Instance.GetInfoByType((byte)m_selectPart);
+                EquipUpStarInfo upInfo = Singleton<EquipUpStarManager>.Instance.GetInfoByType(m_selectPart);
                 Cfgequipstar nextLevel = Cfgequipstar.GetStarByLvAndPart(upInfo.m_level + 1, upInfo.m_pos);
                 Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt,
                     string.Format(Locale.TextManager.GetText_S(Locale.TextDef.equip_inten_level),
@@ -932,11 +932,11 @@ namespace PlayerInfo_Panel
                 // has none, materialId stays 0 for the jump.
                 if(info != null && CheckPartMaterials(info.m_pos, out materialId))
                 {
-                    U2GS_EquipUpStar obj = new U2GS_EquipUpStar();
-                    obj.m_pos = (byte)part;
-                    obj.m_type = type;
+                    U2GS_EquipUpStar request = new U2GS_EquipUpStar();
+                    request.m_pos = (byte)part;
+                    request.m_type = type;
                     // 通知强化部位
-                    Networker.Instance.SendMessage(obj);
+                    Networker.Instance.SendMessage(request);
                 }
                 else
                 {
@@ -947,11 +947,11 @@ namespace PlayerInfo_Panel
             {
                 if (CheckPartMaterials(part, out materialId))
                 {
-                    U2GS_EquipUpStar obj = new U2GS_EquipUpStar();
-                    obj.m_pos = (byte)part;
-                    obj.m_type = type;
+                    U2GS_EquipUpStar request = new U2GS_EquipUpStar();
+                    request.m_pos = (byte)part;
+                    request.m_type = type;
                     // 通知强化部位
-                    Networker.Instance.SendMessage(obj);
+                    Networker.Instance.SendMessage(request);
                 }
                 else
                 {

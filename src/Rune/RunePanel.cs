@@ -651,8 +651,8 @@ namespace Rune
             int addedLevel = Cfgrune_level.GetAddedExpLevel(r.exp_group_id, eatRi.m_level, (int)newExp);
             // The bars show fractions of the current level's requirement. For exp 30 with 100
             // needed, the bar is 0.3. If the materials bring it to 150, the preview value is 1.5.
-            melt_sliderExp.value = (float)eatRi.m_exp / (float)needLv;
-            melt_sliderExpNext.value = (float)newExp / (float)needLv;
+            melt_sliderExp.value = (float)eatRi.m_exp / needLv;
+            melt_sliderExpNext.value = (float)newExp / needLv;
             // The gain is shown in green inside NGUI color tags. For 30 exp, 120 gained and 100
             // needed, the text reads "30[00ff00](+120)[-]/100". With no materials the middle part
             // is empty.
@@ -2017,7 +2017,7 @@ namespace Rune
                 {
                     spLocked.gameObject.SetActive(false);
                     UISprite item = trans.FindChild("SpItem").GetComponent<UISprite>();
-                    UILabel name = trans.FindChild("LblName").GetComponent<UILabel>();
+                    UILabel nameLabel = trans.FindChild("LblName").GetComponent<UILabel>();
                     UILabel lv = trans.FindChild("LblLv").GetComponent<UILabel>();
                     UISprite quality = trans.FindChild("SpQuality").GetComponent<UISprite>();
                     RuneInfo ri = RuneManager.Instance.GetRuneInfo((uint)pet_currSelectedPetId, i);
@@ -2026,7 +2026,7 @@ namespace Rune
                         spSelected.gameObject.SetActive(ri.m_runeUID == pet_currSelectedRuneUID);
                         Cfgrune r = Cfgrune.Get((int)ri.m_runeID);
                         UIResourPath.SetAllIcon(ResourceType.Rune, item, r.Icon.ToString());
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "LV." + ri.m_level;
                         UIResourPath.SetQualityBgGrid(quality, r.quality);
                         RuneManager.CollectBaseProps(ri.m_baseProps, listProps);
@@ -2046,7 +2046,7 @@ namespace Rune
                         // Empty mount slots use placeholder sprites runebak_11 to runebak_15, one
                         // for each slot.
                         UIResourPath.SetAllIcon(ResourceType.Public, item, "runebak_" + (i + 11));
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "";
                         quality.spriteName = "";
                     }
@@ -2317,7 +2317,7 @@ namespace Rune
                 {
                     spLocked.gameObject.SetActive(false);
                     UISprite item = trans.FindChild("SpItem").GetComponent<UISprite>();
-                    UILabel name = trans.FindChild("LblName").GetComponent<UILabel>();
+                    UILabel nameLabel = trans.FindChild("LblName").GetComponent<UILabel>();
                     UILabel lv = trans.FindChild("LblLv").GetComponent<UILabel>();
                     UISprite quality = trans.FindChild("SpQuality").GetComponent<UISprite>();
                     RuneInfo ri = RuneManager.Instance.GetRuneInfo(1, i);
@@ -2326,7 +2326,7 @@ namespace Rune
                         spSelected.gameObject.SetActive(ri.m_runeUID == player_currSelectedRuneUID);
                         Cfgrune r = Cfgrune.Get((int)ri.m_runeID);
                         UIResourPath.SetAllIcon(ResourceType.Rune, item, r.Icon.ToString());
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "LV." + ri.m_level;
                         UIResourPath.SetQualityBgGrid(quality, r.quality);
                         RuneManager.CollectBaseProps(ri.m_baseProps, listProps);
@@ -2344,7 +2344,7 @@ namespace Rune
                         spSelected.gameObject.SetActive(false);
                         // Empty player slots use placeholder sprites runebak_1 to runebak_6.
                         UIResourPath.SetAllIcon(ResourceType.Public, item, "runebak_" + (i + 1));
-                        name.text = "";
+                        nameLabel.text = "";
                         lv.text = "";
                         quality.spriteName = "";
                     }
@@ -2393,10 +2393,10 @@ namespace Rune
             }
             // Only slots 0 and 3 of the four worn-equipment ids are passed to the model.
             int[] equips = new int[4];
-            Career career1 = (Career)roleInfo.GetBaseProp<int>(RolebaseAttribute.Career);
-            Race race1 = (Race)roleInfo.GetBaseProp<int>(RolebaseAttribute.Race);
-            Sex sex1 = (Sex)roleInfo.GetBaseProp<int>(RolebaseAttribute.Sex);
-            int headid1 = roleInfo.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
+            Career career = (Career)roleInfo.GetBaseProp<int>(RolebaseAttribute.Career);
+            Race race = (Race)roleInfo.GetBaseProp<int>(RolebaseAttribute.Race);
+            Sex sex = (Sex)roleInfo.GetBaseProp<int>(RolebaseAttribute.Sex);
+            int headId = roleInfo.GetBaseProp<int>(RolebaseAttribute.BaseHeadID);
             {
                 Dictionary<byte, GoodsInfoBase> dictEquips = BackpackInfoManager.Instance.GetBackpackInfoByType(ContainerType.Item_Location_Dress).m_goodsOfIndex;
                 if (dictEquips != null)
@@ -2409,7 +2409,7 @@ namespace Rune
                     }
                 }
             }
-            player_roleSkin = new PlayerSkinUI((int)race1, (int)sex1, (int)career1, headid1, equips[0], equips[3], PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.WingLevel), 15, "");
+            player_roleSkin = new PlayerSkinUI((int)race, (int)sex, (int)career, headId, equips[0], equips[3], PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.WingLevel), 15, "");
             if (player_roleSkin.skin.root != null)
             {
                 player_roleSkin.skin.root.parent = player_transPlayerSkinRoot;

@@ -28,8 +28,8 @@ namespace TaskSys
             }
             if (player != null)
             {
-                ulong num = player.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID);
-                if (num == 0UL)
+                ulong guildId = player.props.GetBaseProp<ulong>(RolebaseAttribute.GuildID);
+                if (guildId == 0UL)
                 {
                     U2GS_GuildList pkg = new U2GS_GuildList();
                     pkg.m_requestPageNumber = 1;
@@ -37,8 +37,8 @@ namespace TaskSys
                 }
                 else
                 {
-                    U2GS_OpenGuildForm form2 = new U2GS_OpenGuildForm();
-                    Network.Networker.Instance.SendMessage(form2);
+                    U2GS_OpenGuildForm formPkg = new U2GS_OpenGuildForm();
+                    Network.Networker.Instance.SendMessage(formPkg);
                 }
             }
         }

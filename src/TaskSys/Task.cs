@@ -149,33 +149,33 @@ namespace TaskSys
 
 		static public string GetMainTaskTypeName(eTaskType type, bool needBracket = true)
 		{
-			Locale.TextDef text = Locale.TextDef.A_4;
+			Locale.TextDef textDef = Locale.TextDef.A_4;
 			switch (type)
 			{
 			case eTaskType.MainThread:
-				text = Locale.TextDef.MainThreadStr;
+				textDef = Locale.TextDef.MainThreadStr;
 				break;
 			case eTaskType.Branch:
-				text = Locale.TextDef.ElseStr;
+				textDef = Locale.TextDef.ElseStr;
 				break;
 			case eTaskType.Everyday:
-				text = Locale.TextDef.BranchStr;
+				textDef = Locale.TextDef.BranchStr;
 				break;
 			case eTaskType.Lovers:
-				text = Locale.TextDef.MarriageStr;
+				textDef = Locale.TextDef.MarriageStr;
 				break;
 			case eTaskType.HuntingTask:
-				text = Locale.TextDef.task_hunt;
+				textDef = Locale.TextDef.task_hunt;
 				break;
 			case eTaskType.FloatingStone:
-				text = Locale.TextDef.StoneStr;
+				textDef = Locale.TextDef.StoneStr;
 				break;
 			case eTaskType.PoetRequest:
-				text = Locale.TextDef.poet_request;
+				textDef = Locale.TextDef.poet_request;
 				break;
 			}
 
-			string res = Singleton<Locale.TextManager>.Instance.GetText(text);
+			string res = Singleton<Locale.TextManager>.Instance.GetText(textDef);
 			if (!needBracket)
 			{
 				// Drops the first and last character of the localized text, so the text is assumed
@@ -479,15 +479,15 @@ namespace TaskSys
 				// Task 3001 can be executed only when marriage info exists with a non-zero id;
 				// otherwise a prompt is shown and execution stops.
 				case 3001:
-                    bool flag;
+                    bool canExecute;
 					if (Singleton<NewMarriageManager>.Instance.marrigaeInfo != null && Singleton<NewMarriageManager>.Instance.marrigaeInfo.m_id != 0)
-						flag = true;
+						canExecute = true;
 					else
 					{
-						flag = false;
+						canExecute = false;
 						Singleton<SinglePanelMgr>.Instance.MessagePanel(MsgType.SystemPrompt, Locale.TextManager.GetText_S(Locale.TextDef.marriage_issingle), null, null, 0, MsgPriority.Low, true, true);
 					}
-					return flag;
+					return canExecute;
 			}
 
 			return true;
@@ -648,7 +648,7 @@ namespace TaskSys
 				}
 
 				Res.ResManager.Instance.LoadAssetsFromPool(path + name, GameObjectPool.rolePool, (transObj, retPath, arr) => {
-					Transform trans = (Transform)transObj;
+					Transform trans = transObj;
 
 					if (trans != null)
 					{
@@ -1011,7 +1011,7 @@ namespace TaskSys
 		public string			Chapter { get { return ""; } }
 		public int				ChapterID { get { return mCfgData != null ? mCfgData.chapter : 0; } }
 		public int				ID { get { return mCfgData != null ? mCfgData.id : 0; } }
-		public float			RateOfProcess { get { return (float)mCurNumber / (float)(mMaxNumber == 0 ? 1 : mMaxNumber); } }
+		public float			RateOfProcess { get { return (float)mCurNumber / (mMaxNumber == 0 ? 1 : mMaxNumber); } }
 		public string			RateOfProcessStr { get { return mCurNumber + "/" + (mMaxNumber == 0 ? 1 : mMaxNumber); } }
 		private List<Cfgitem>.Enumerator Rewards { get { return mRewards.GetEnumerator(); } }
 		public SortIndex		SortIndex { get { return mSortIndex; } }

@@ -45,21 +45,21 @@ namespace TaskSys
                         result = result.Replace("{2}", item.name);
                     break;
                 case eTaskSubType.Gather:
-                    Cfgitem item2 = Cfgitem.Get(cfg.target_conf[0]);//收集道具名称
-                    if (item2 != null)
-                        result = result.Replace("{2}", item2.name);
+                    Cfgitem gatherItem = Cfgitem.Get(cfg.target_conf[0]);//收集道具名称
+                    if (gatherItem != null)
+                        result = result.Replace("{2}", gatherItem.name);
                     // {1} takes the required quantity, target_conf[1].
                     result = result.Replace("{1}", cfg.target_conf[1].ToString());
                     break;
                 case eTaskSubType.UseItem:
-                    Cfgitem item3 = Cfgitem.Get(cfg.target_conf[0]);
-                    if (item3 != null)
-                        result = result.Replace("{1}", item3.name);
+                    Cfgitem usedItem = Cfgitem.Get(cfg.target_conf[0]);
+                    if (usedItem != null)
+                        result = result.Replace("{1}", usedItem.name);
                     break;
                 case eTaskSubType.DoSth:
-                    Cfgitem item4 = Cfgitem.Get(cfg.target_conf[0]);
-                    if (item4 != null)
-                        result = result.Replace("{1}", item4.name);
+                    Cfgitem targetItem = Cfgitem.Get(cfg.target_conf[0]);
+                    if (targetItem != null)
+                        result = result.Replace("{1}", targetItem.name);
                     break;
                 case eTaskSubType.HandIn:
                     // Hand-in items and the quality text use the colour of the last item's
@@ -93,7 +93,7 @@ namespace TaskSys
                 {
                     // Dictionary.Add throws if the same id appears twice in the pairs.
                     dicTypeId.Add(target_confs[i], target_confs[i + 1]);
-                    if (target_confs[i] <= 30000)
+                    if (target_confs[i] <= (int)ItemDefine.ITEM_EQUIP_START_TAG)
                     {
                         Cfgitem taskAwardItem = Cfgitem.Get(target_confs[i]);
                         if (taskAwardItem != null)
@@ -124,7 +124,7 @@ namespace TaskSys
                 for (int i = 0; i < target_confs.Length; i += 2)
                 {
                     dicTypeId.Add(target_confs[i], target_confs[i + 1]);
-                    if (target_confs[i] <= 30000)
+                    if (target_confs[i] <= (int)ItemDefine.ITEM_EQUIP_START_TAG)
                     {
                         Cfgitem taskAwardItem = Cfgitem.Get(target_confs[i]);
                         if (taskAwardItem != null)

@@ -45,8 +45,7 @@ namespace TaskSys
 
         public static TaskPanel GetExistingTaskPanel()
         {
-            TaskPanel panel = UIManager.GetInstance().FindUISceneByType<TaskPanel>();
-            return panel;
+            return UIManager.GetInstance().FindUISceneByType<TaskPanel>();
         }
 
         public static void Close()
@@ -155,10 +154,10 @@ namespace TaskSys
             m_level =  LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level);
             UIEventListener.Get(m_panelOffset.FindChild("Bg/Close").gameObject).onClick += go =>
             {
-                TaskPanel panel2 = UIManager.GetInstance().FindUISceneByType<TaskPanel>(false);
-                if (panel2 != null)
+                TaskPanel taskPanel = UIManager.GetInstance().FindUISceneByType<TaskPanel>(false);
+                if (taskPanel != null)
                 {
-                    UIManager.GetInstance().CloseScene(panel2);
+                    UIManager.GetInstance().CloseScene(taskPanel);
                 }
             };
             InitHandle();
@@ -652,7 +651,7 @@ namespace TaskSys
                 // 203 matches 201 but not 301.
                 if (info.reward_equips[i].Length == 2 && m_career / 100 == info.reward_equips[i][0] / 100)
                 {
-                    Cfgequipment cfgEquip = Cfgequipment.GetFromDict((int)info.reward_equips[i][1]);
+                    Cfgequipment cfgEquip = Cfgequipment.GetFromDict(info.reward_equips[i][1]);
                     int quality = cfgEquip != null ? cfgEquip.QualityType : 0;
                     ItemSet.SetEquip(m_mainItemGrid.gameObject, info.reward_equips[i][1], true, false, quality);
                 }
@@ -958,7 +957,7 @@ namespace TaskSys
                         // table's last row. With 5 rows, a pay count of 2 gives row 1 and a count
                         // of 7 gives row 4. A count of 0 gives -1, which the next line raises to
                         // row 0.
-                        int index = (int)(tmpGuildTaskInfo.mPayRefrashCount > refrashCost.Length ? refrashCost.Length - 1 : (int)tmpGuildTaskInfo.mPayRefrashCount - 1);
+                        int index = tmpGuildTaskInfo.mPayRefrashCount > refrashCost.Length ? refrashCost.Length - 1 : (int)tmpGuildTaskInfo.mPayRefrashCount - 1;
                         index = index < 0 ? 0 : index;
                         SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(str, refrashCost[index][1], RoleDefine.GetNameOfWealthyUseType(refrashCost[index][0])), sureBtn, cancelBtn, 0, MsgPriority.Low, true);
                     }
@@ -993,7 +992,7 @@ namespace TaskSys
                 {
                     // Same clamping as the refresh price: the star count selects a row of the
                     // level-up cost table, and counts past the table's length reuse the last row.
-                    int index = (int)(tmpGuildTaskInfo.mStartCount > tmpre.Length ? tmpre.Length - 1 : (int)tmpGuildTaskInfo.mStartCount - 1);
+                    int index = tmpGuildTaskInfo.mStartCount > tmpre.Length ? tmpre.Length - 1 : (int)tmpGuildTaskInfo.mStartCount - 1;
                     index = index < 0 ? 0 : index;
                     SinglePanelMgr.Instance.MessagePanel(MsgType.SystemMsg, string.Format(TextManager.GetText_S(TextDef.guildtask_ui_refreshfivestartxt), tmpre[index][1], RoleDefine.GetNameOfWealthyUseType(tmpre[index][0])), sureBtn, cancelBtn, 0, MsgPriority.Low, true);
                 }
