@@ -325,38 +325,3 @@ namespace Common.BitMsger
         public object sender;
     }
 }
-
-namespace ACTNetwork.Message
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace PlatformDataConfig
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace ST
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace Constants
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace Module.UIExtension.UIDragItemToObj
-{
-    internal static class NamespaceMarker
-    {
-    }
-}

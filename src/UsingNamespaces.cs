@@ -3,6 +3,7 @@
 // .NET Framework. Declaring them lets those directives resolve; a nested one declares its parents.
 namespace Achievement { }
 namespace Activity { }
+namespace ACTNetwork.Message { }
 namespace ActorAttackTowerHammer.Data { }
 namespace ActorBilliards { }
 namespace ActorSkipTable.Data { }
@@ -44,6 +45,7 @@ namespace Common.Utility { }
 namespace Common.Utils { }
 namespace COM_BINGDING { }
 namespace Config.Global { }
+namespace Constants { }
 namespace Data { }
 namespace DBC.ResourceMgr.ResData { }
 namespace DebugSystem { }
@@ -109,6 +111,7 @@ namespace MeshVFX { }
 namespace MessageBox { }
 namespace MFSBaseCallback { }
 namespace Misc { }
+namespace Module.UIExtension.UIDragItemToObj { }
 namespace Multimedia { }
 namespace MyLog { }
 namespace myt { }
@@ -119,6 +122,7 @@ namespace Newbie { }
 namespace Newbie.NeedFunctionGuide { }
 namespace Notice { }
 namespace OpMap { }
+namespace PlatformDataConfig { }
 namespace PlayerInfo.perk { }
 namespace PlayerStore { }
 namespace PMessages { }
@@ -136,7 +140,9 @@ namespace Robust { }
 namespace SceneWidget { }
 namespace Sdk { }
 namespace Security { }
+namespace Selrifen.Update.Manager { }
 namespace Shared { }
+namespace ST { }
 namespace Stage { }
 namespace Staminas { }
 namespace Story { }

@@ -89,11 +89,3 @@ namespace Selrifen.Code.Logic
         }
     }
 }
-
-namespace Selrifen.Update.Manager
-{
-    // Imported by the resource code; no type of it is used.
-    internal static class NamespaceMarker
-    {
-    }
-}
