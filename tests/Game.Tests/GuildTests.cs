@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job58_BrowseGuildsAndApply()
+        public void BrowseGuildsAndApply()
         {
             NoGuildAndList();
             m_game.Server.Broadcast(new GS2U_OpenGuildForm { m_guildID = 7, m_guildName = "Knights", m_notice = "Hello", m_memberNumber = 3 });
@@ -136,7 +136,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job59_QuickJoin()
+        public void QuickJoin()
         {
             NoGuildAndList();
             Sends("U2GS_Guild_FastJoin_Request", () => Click("OtherGuildPanel/BtnJoin"));
@@ -149,7 +149,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job60_CreateGuild()
+        public void CreateGuild()
         {
             NoGuildAndList();
             Click("OtherGuildPanel/BtnCreate");
@@ -170,7 +170,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job61_ApplyFromRank()
+        public void ApplyFromRank()
         {
             CloseStray();
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
@@ -214,7 +214,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job62_AcceptRecruitInvite()
+        public void AcceptRecruitInvite()
         {
             CloseStray();
             m_game.Server.Broadcast(new GS2U_JoinGuild_Sync { m_guildID = 0 });
@@ -228,7 +228,7 @@ namespace Game.Tests
 
         /// <summary>The guild's president touches a player beside them; the player menu's recruit button asks the server.</summary>
         [Fact]
-        public void Job62_RecruitAPlayer()
+        public void RecruitAPlayer()
         {
             InGuild(1, 9);
             CloseStray();
@@ -245,7 +245,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job63_EditNotice()
+        public void EditNotice()
         {
             InGuild();
             Click("MyGuildPanel/Top/LblDesc");
@@ -259,7 +259,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job64_UpgradeGuild()
+        public void UpgradeGuild()
         {
             // In a guild, System, Guild asks for the guild's form; the answer opens the guild screen.
             CloseStray();
@@ -290,7 +290,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job65_EnterTerritory()
+        public void EnterTerritory()
         {
             InGuild();
             // From the start map (a field map) the player goes at once.
@@ -309,7 +309,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job66_GuildShopBuy()
+        public void GuildShopBuy()
         {
             InGuild();
             m_game.Server.Broadcast(new GS2U_Guild_ShopBuy_Ack { m_id = 0, m_contribute = 10 });
@@ -345,7 +345,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job67_GuildSkill()
+        public void GuildSkill()
         {
             InGuild();
             Click("MyGuildPanel/BtnSC");
@@ -372,7 +372,7 @@ namespace Game.Tests
         }
 
         [Fact, NoGameErrors]
-        public void Job68_GuildBoss()
+        public void GuildBoss()
         {
             InGuild();
             Sends("U2GS_RequestGuildBossInfo", () => Click("MyGuildPanel/BtnFB"));
@@ -450,7 +450,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job69_GuildBossBuff()
+        public void GuildBossBuff()
         {
             InGuild();
             CloseStray();
@@ -506,7 +506,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job70_GuildBattleSignUp()
+        public void GuildBattleSignUp()
         {
             InGuild();
             Any_UpdateBitVariant bits = new Any_UpdateBitVariant();
@@ -548,7 +548,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job78_AcceptGuildTask()
+        public void AcceptGuildTask()
         {
             GuildTestHelpers.SetLevel(m_game, 30);
             InGuild();
@@ -564,7 +564,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job75_AskForLoopTaskItem()
+        public void AskForLoopTaskItem()
         {
             GuildTestHelpers.SetLevel(m_game, 30);
             InGuild();
@@ -617,7 +617,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job79_GoddessBlessing()
+        public void GoddessBlessing()
         {
             InGuild();
             Click("MyGuildPanel/BtnNSZF");
@@ -630,7 +630,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job79_MemberList()
+        public void MemberList()
         {
             InGuild();
             Sends("U2GS_RequestLookMemberList", () => Click("MyGuildPanel/BtnRYGL"));
@@ -681,7 +681,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job71_SnowmanDonate()
+        public void SnowmanDonate()
         {
             InGuild();
             CloseStray();
@@ -707,7 +707,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job72_EnterGuildCopy()
+        public void EnterGuildCopy()
         {
             CloseStray();
             m_game.Server.Broadcast(new GS2U_Guild_SnowmanBegin_Sync());
@@ -722,7 +722,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job73_SetUpFacility()
+        public void SetUpFacility()
         {
             CloseStray();
             // The hero holds a swing set and talks to the fairground keeper.
@@ -748,7 +748,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job73_LeaveFacility()
+        public void LeaveFacility()
         {
             InGuild();
             // The server seats the hero on a facility: the ride screen opens.
@@ -762,7 +762,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job74_GiveMemberItems()
+        public void GiveMemberItems()
         {
             m_game.Server.Broadcast(new GS2U_AddNormalItemToBag { m_itemInfo = new NormalItemInfo { m_itemUID = 7401, m_itemID = 10001, m_number = 6, m_containerType = 1, m_index = 7 } });
             Wishes();
@@ -794,7 +794,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job76_DonationRecord()
+        public void DonationRecord()
         {
             Wishes();
             Shows("recordBtn/Label \"Record\"");
@@ -813,7 +813,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job77_WishForFragments()
+        public void WishForFragments()
         {
             // The hero has no wish of her own yet.
             Wishes(false);

@@ -35,7 +35,7 @@ namespace Game.Tests
         private const string SceneObjects = "[ProgramRoot]/[SceneRoot]/[SceneObjects]/";
 
         [Fact]
-        public void Job11_WalkThroughAPortal()
+        public void WalkThroughAPortal()
         {
             int mark = m_game.Mark();
             Assert.True(Host.Click(SceneObjects + "[TransferTrigger]/Portal_1"), "no portal in the scene");
@@ -49,7 +49,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job11_ThePortalFlightLandsFacingItsWay()
+        public void ThePortalFlightLandsFacingItsWay()
         {
             Assert.True(Host.Click(SceneObjects + "[TransferTrigger]/Portal_1"), "no portal in the scene");
             Assert.True(Host.RunUntil(() => Player.fsm.GetCurrentState() is PelnoTra.FlyTo, 10), "no flight");
@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job12_AttackAndCastASkill()
+        public void AttackAndCastASkill()
         {
             SkillsAndMonsters();
             Assert.True(Host.Find(SkillBar + "Skill_0/Button").activeInHierarchy);
@@ -165,7 +165,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job12_AutoFight()
+        public void AutoFight()
         {
             SkillsAndMonsters();
             const string hangUp = "MainPanel/BottomRight/SkillOffset/OtherBtns/HangUp";
@@ -192,7 +192,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job12_Dash()
+        public void Dash()
         {
             // A Warrior dashes its career's range (globalsetup knightrange 6) along its facing, at the roll speed.
             // Its 5 s cooldown counts from the last dash (the game's start at first).
@@ -209,7 +209,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job13_Dismount()
+        public void Dismount()
         {
             m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=1000 m_guestCode=0 m_petCode=0 m_petId=1");
             Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.GetLocalPlayer().mounted, 5), m_game.GameErrors);
@@ -221,7 +221,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job13_GiveUpAGiantForm()
+        public void GiveUpAGiantForm()
         {
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=2 m_buffUID=55 m_flag=0 m_level=1 m_endTime=60000");
             m_game.Server.Command("GS2U_BuffInfo m_code=" + Player.code + " m_buffID=3 m_buffUID=56 m_flag=0 m_level=1 m_endTime=3900000");
@@ -264,7 +264,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job14_ReviveAfterDeath()
+        public void ReviveAfterDeath()
         {
             ChangeMap(1);
             m_game.Server.Command("GS2U_PlayerDead m_code=" + Player.code + " m_revivaType=1 m_normalReviveCDTime=5");
@@ -283,7 +283,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job15_ChangePkMode()
+        public void ChangePkMode()
         {
             // A non-VIP's head shows the badge of knight level -1.
             Assert.Equal("vip0", Host.Find("MainPanel/TopLeft/MyHeadOffset/VIPIcon").GetComponent<UISprite>().spriteName);
@@ -333,7 +333,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job16_InspectAnotherPlayer()
+        public void InspectAnotherPlayer()
         {
             // A touched NPC's head reads its name and its level (NPC 1, Elder Rowan, npc_level 50), a touched pet's its kind.
             ChangeMap(1);
@@ -429,7 +429,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job17_ChallengeToADuel()
+        public void ChallengeToADuel()
         {
             m_game.Server.Command("GS2U_PlayerLevelUp m_code=" + Player.code + " m_level=30");
             Assert.True(Host.RunUntil(() => Player.GetProp_Level() == 30, 5));
@@ -452,7 +452,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job17_AcceptADuel()
+        public void AcceptADuel()
         {
             int mark = m_game.Mark();
             m_game.Server.Command("GS2U_BattleLearnRequest m_code=77 m_name=Rival");
@@ -478,7 +478,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job18_InviteToADoubleMount()
+        public void InviteToADoubleMount()
         {
             // The player rides the White Horse, which seats two (the server's answer to mounting).
             m_game.Server.Command("GS2U_OnMountPetAck m_ownerCode=" + Player.code + " m_guestCode=0 m_petCode=0 m_petId=1");
@@ -499,7 +499,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job18_AcceptADoubleMount()
+        public void AcceptADoubleMount()
         {
             int mark = m_game.Mark();
             m_game.Server.Command("GS2U_DoublePetMountInvite m_srcRoleID=1001 m_srcName=Rival m_petID=" + FirstPetId());
@@ -509,7 +509,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job19_SkipACutscene()
+        public void SkipACutscene()
         {
             m_game.Server.Command("GS2U_CopyMapSchedulePlayAnimation m_animationID=1");
             Assert.True(Host.RunUntil(() => m_game.IsOpen("CinemaPanel"), 5), Host.DescribeScreens() + m_game.GameErrors);
@@ -533,7 +533,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job20_UseASpecialEventSkill()
+        public void UseASpecialEventSkill()
         {
             const string skill = "SpecificEventPanel/UIAchor/Skill_Goddess/Button";
             WearWeapon(0);
@@ -562,7 +562,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job21_GatherAMissionObject()
+        public void GatherAMissionObject()
         {
             UnityEngine.Vector2 at = Player.position2d;
             m_game.Server.Broadcast(new Network.Messages.GS2U_MissionObjectList { m_missionObj_list = new List<Network.Messages.MissionObjInfo> {
@@ -602,7 +602,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job22_FlyToTheTreasureMap()
+        public void FlyToTheTreasureMap()
         {
             // A friend on the other map, then one back here: each flight lands and walks the hero up to the friend.
             int here = WorldState.activeScene.mapId;
@@ -618,7 +618,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job23_QuickUseANewItem()
+        public void QuickUseANewItem()
         {
             var props = PelnoTra.LPersistentData.props; // at the level cap, 50 exp short of the most
             int[] was = { props.GetBaseProp<int>(RolebaseAttribute.Level), props.GetBaseProp<int>(RolebaseAttribute.Exp), props.GetBaseProp<int>(RolebaseAttribute.MaxExp) };
