@@ -197,6 +197,8 @@ namespace Game.Tests
             // A Warrior dashes its career's range (globalsetup knightrange 6) along its facing, at the roll speed.
             // Its 5 s cooldown counts from the last dash (the game's start at first).
             Host.RunUntil(() => UnityEngine.Time.time - PelnoTra.FSM.Dash.DashLogic.lastDashTime >= 5, 6);
+            // It dashes from where it stands (not while still walking somewhere).
+            Assert.True(Host.RunUntil(() => Player.IsXState(UniScene.EntityState.Idle), 10), Player.fsm.GetCurrentState() + m_game.GameErrors);
             UnityEngine.Vector2 end = Player.position2d + Player.GetFacingDirection2d() * 6;
             Assert.True(Host.Click("MainPanel/BottomRight/SkillOffset/Dash/Button"));
             Assert.True(Host.RunUntil(() => Player.IsXState(UniScene.EntityState.Dash), 1), Player.fsm.GetCurrentState() + m_game.GameErrors);
