@@ -393,6 +393,8 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => m_game.Label(head + "Name") == "Green Slime", 5), m_game.Label(head + "Name") + m_game.GameErrors);
             Assert.True(System.Math.Abs(Host.Find(bar + "Change").GetComponent<UIProgressBar>().value - 0.4f) < 0.001f, "" + Host.Find(bar + "Change").GetComponent<UIProgressBar>().value);
             m_game.Server.Broadcast(new GS2U_BroadcastDisapear { m_code = new List<ulong> { 50101, 50102, 7004, 7001 } });
+            Assert.True(Host.RunUntil(() => PelnoTra.WorldState.activeScene.FindEntity(7001) == null && PelnoTra.WorldState.activeScene.FindEntity(7004) == null
+                && PelnoTra.WorldState.activeScene.FindEntity(50101) == null && PelnoTra.WorldState.activeScene.FindEntity(50102) == null, 3), m_game.GameErrors);
             OpenRivalMenu();
             Assert.Equal(1f, Host.Find(bar + "Change").GetComponent<UIProgressBar>().value); // Rival's head: whole
             // The menu's buttons say what they do.
