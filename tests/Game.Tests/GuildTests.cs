@@ -613,6 +613,7 @@ namespace Game.Tests
             Assert.DoesNotContain("TaskPanel", GuildTestHelpers.Errors(m_game));
             Click("TaskPanel/PanelOffset/Bg/Close");
             CloseStray();
+            m_game.Server.Command("GS2U_DeleteAcceptTask m_taskID=101");
             GuildTestHelpers.SetLevel(m_game, 1);
         }
 
