@@ -127,7 +127,7 @@ public class DevilRankPanel : UIScene
                 teamInfo = info.m_teamList[y];
 
                 // Existing rows are reused before new ones are cloned. Rows left over from an
-                // earlier, longer list are never hidden here.
+                // earlier, longer list are hidden after the loop.
                 if (rankNum < m_rankList.childCount)
                 {
                     child = m_rankList.GetChild(rankNum);
@@ -189,6 +189,9 @@ public class DevilRankPanel : UIScene
                 rankNum++;
             }
         }
+
+        for (int i = rankNum; i < m_rankList.childCount; i++)
+            m_rankList.GetChild(i).gameObject.SetActive(false);
 
         ResetGridOrScrollView(m_rankList);
     }

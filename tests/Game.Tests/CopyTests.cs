@@ -195,6 +195,14 @@ namespace Game.Tests
             Shows("Ranks/Item0(Clone)/Star \"2\"");
             Assert.DoesNotContain("Item0(Clone)/Members/M1", m_game.Host.DescribeScreens());
             Assert.NotEqual(m_game.Host.Find("DevilRankPanel/Ranks/Item0").transform.localPosition.y, m_game.Host.Find("DevilRankPanel/Ranks/Item0(Clone)").transform.localPosition.y); // the rows lie apart
+            // Asked again while open: a shorter list hides the rows past its teams, an empty one hides them all.
+            Sends("U2GS_QueryDevilCopyMapRankList", () => Click("CopyPanel/PanelOffset/Copy/PrevBG/ShowInfo/DevilStar/Rank"));
+            list.m_rankList = new List<CopyMapRankInfo> { Rank(3, "Fay") };
+            m_game.Server.Broadcast(list);
+            Shows("Ranks/Item0/Members/M0 \"Fay\"");
+            Assert.DoesNotContain("Bea", m_game.Host.DescribeScreens());
+            m_game.Server.Broadcast(new GS2U_DevilCopyMapRankList { m_instanceGroup = 2 });
+            Assert.True(m_game.Host.RunUntil(() => !m_game.Host.DescribeScreens().Contains("Fay"), 5), m_game.Host.DescribeScreens());
             foreach (UIScene scene in m_game.Host.OpenScreens())
                 if (scene is CopyPanel || scene is DevilRankPanel) Common.UIManager.Instance.CloseScene(scene);
         }
