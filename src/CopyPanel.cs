@@ -1240,7 +1240,7 @@ class CopyPanel : MaximizeBasePanel
                     break;
                 case GoodGrid.TDataType.EDType_Equipment:               //装备
                     if (grid.equip != null)
-                        Singleton<BaseTips>.Instance.TipsPanelShow(grid.item.id, go, false);
+                        Singleton<BaseTips>.Instance.TipsPanelShow(grid.equip.ID, grid.param, false, go);
                     break;
                 case GoodGrid.TDataType.EDType_GoodBaseInfo:            //物品基础信息
                     GoodsInfoBase info = grid.good;
