@@ -123,9 +123,8 @@ namespace Guild
                             : string.Format(TextManager.GetText_S(TextDef.guildboss_strings_11),GetIndexString(in_progress_index)),
                          button1_info, button2_info, 0, MsgPriority.Low, true, true);
             };
-            // The daily check only sets the initial state. UpdateLeftBottom later re-enables the
-            // button for any level at or below CurIndex, so this gray state lasts until the first
-            // index change.
+            // The daily check sets the initial state; UpdateLeftBottom checks it again on every
+            // index change, so the button stays off while the activity is not valid.
             if (!Singleton<DailyManager>.Instance.CheckValid(DailyType.GuildBoss))
             {
                 RightBottom.FindChild("EnterBtn").GetComponent<BoxCollider>().enabled = false;
@@ -591,7 +590,7 @@ namespace Guild
         {
             var list = LeftBottom.FindChild("ChangeBtn/list");
             list.GetChild(index -1 ).GetComponent<UIToggle>().value = true;
-            if (index > CurIndex)
+            if (index > CurIndex || !Singleton<DailyManager>.Instance.CheckValid(DailyType.GuildBoss))
             {
                 RightBottom.FindChild("EnterBtn").GetComponent<BoxCollider>().enabled = false;
                 RightBottom.FindChild("EnterBtn/bg").GetComponent<UISprite>().color = Color.gray;
