@@ -375,7 +375,9 @@ namespace Game.Tests
         public void GuildBoss()
         {
             InGuild();
-            GuildTestHelpers.SetLevel(m_game, 1); // below the guild boss's join level, 10
+            GuildTestHelpers.SetLevel(m_game, 1);
+            System.Reflection.FieldInfo joinLevel = typeof(Database.CfgDailyInterface).GetField("m_level", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            joinLevel.SetValue(Database.CfgDailyInterface.Get((int)Daily.DailyType.GuildBoss), 2); // the guild boss asks a level above the hero's
             Sends("U2GS_RequestGuildBossInfo", () => Click("MyGuildPanel/BtnFB"));
             // The guild beat the level 1 boss; the level 2 boss's damage rank has two players, the hero third.
             m_game.Server.Broadcast(new GS2U_MyGuildBossRank { m_rank = 3, m_myhurt = 200 });
@@ -411,7 +413,7 @@ namespace Game.Tests
             const string tabs = "GuildBossPanel/PanelOffset/LeftBottom/ChangeBtn/list/item(Clone)#";
             UnityEngine.BoxCollider enter = m_game.Host.Find("GuildBossPanel/PanelOffset/RightBottom/EnterBtn").GetComponent<UnityEngine.BoxCollider>();
             Assert.False(enter.enabled); // the hero is below the join level: Enter stays off on a level reached too
-            GuildTestHelpers.SetLevel(m_game, 10);
+            joinLevel.SetValue(Database.CfgDailyInterface.Get((int)Daily.DailyType.GuildBoss), 1);
             Click(tabs + "2");
             Shows("Des/Name/Index \"Level 3 boss\"");
             Assert.False(enter.enabled);
@@ -426,7 +428,6 @@ namespace Game.Tests
             Click("GuildBossPanel/PanelOffset/RightBottom/EnterBtn");
             Shows("Challenge the Level 2 boss?");
             Sends("U2GS_RequestEnterGuildBoss", () => Click("MessageBoxPanel/Anchor/Offset/Button"));
-            GuildTestHelpers.SetLevel(m_game, 1);
             CloseStray();
             // In the lair, the server sends the guild's result: the result screen reads its rank and damage.
             m_game.Server.Command("Any_ChangeMap m_mapId=2301 m_x=20 m_y=20 m_lineID=1");
