@@ -413,6 +413,12 @@ public class TransferPanel : UIScene
             lisener.onClick += OnClick_PlaySkill;
             lisener.parameter = i;
         }
+        // Slots a previous career filled beyond this one's skills are emptied again.
+        for (int i = count; i < m_skills.Count; ++i)
+        {
+            m_skills[i].Find("Icon").GetComponent<UISprite>().spriteName = string.Empty;
+            UIEventListener.Get(m_skills[i].gameObject).onClick -= OnClick_PlaySkill;
+        }
 
         if (isSkillTableCanTurn)
         {

@@ -904,6 +904,16 @@ namespace Game.Tests
                 Assert.Equal("Shield Wall", m_game.Label(Skill + "SkillDesc/SkillName"));
                 Assert.Equal("Active skill", m_game.Label(Skill + "SkillDesc/Type/Value"));
                 Assert.False(m_game.Host.Find(Skill + "SkillTurntable/SkillList/0").GetComponent<UIToggle>().value); // one skill selected at a time
+                // The Berserker's three skills, then the Knight's two: a tap on the third slot leaves the Knight's skill shown.
+                foreach (string career in new[] { "103 Cleave", "102 Guard Strike" })
+                {
+                    CharacterTestHelpers.Click(m_game, "TransferPanel/Trans/CareerTurntable/offset/CareerList/" + career.Split(' ')[0]);
+                    Assert.True(m_game.Host.RunUntil(() => m_game.Label(Skill + "SkillDesc/SkillName") == career.Substring(4), 3), m_game.Label(Skill + "SkillDesc/SkillName") + CharacterTestHelpers.Errors(m_game));
+                }
+                int shown = m_game.GameErrors.Length;
+                CharacterTestHelpers.Click(m_game, Skill + "SkillTurntable/SkillList/0(Clone)#1");
+                Assert.Equal("Guard Strike", m_game.Label(Skill + "SkillDesc/SkillName"));
+                Assert.Equal("", m_game.ErrorsSince(shown));
                 CharacterTestHelpers.Click(m_game, "TransferPanel/Trans/TopLeft/Back");
                 CharacterTestHelpers.Click(m_game, Desc + "Right/Transfer");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), CharacterTestHelpers.Errors(m_game));
