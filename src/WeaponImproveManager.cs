@@ -106,6 +106,8 @@ public class WeaponImproveManager : Singleton<WeaponImproveManager>
                 info.id = infos[i].m_weaponID;
                 info.skillLv = infos[i].m_skillLevel;
                 info.weaponLv = infos[i].m_weaponLevel;
+                Cfgshenqi data = Cfgshenqi.GetByIdAndLevel(info.id, info.weaponLv);
+                info.skillId = data != null ? (uint)getSkillIDFromSkillIDs(data.skill) : 0;
 
                 m_weaponInfo[info.id] = info;
 
@@ -126,6 +128,8 @@ public class WeaponImproveManager : Singleton<WeaponImproveManager>
             info.weaponLv = msg.m_weaponLevel;
             // The skill level tracks the weapon level.
             info.skillLv = msg.m_weaponLevel;
+            Cfgshenqi data = Cfgshenqi.GetByIdAndLevel(info.id, info.weaponLv);
+            info.skillId = data != null ? (uint)getSkillIDFromSkillIDs(data.skill) : 0;
             GetWakeSkillLv();
 
             //更新最新的武器信息

@@ -797,6 +797,7 @@ namespace Game.Tests
             Assert.Contains("m_weaponID=1", m_game.ServerLog);
             m_game.Server.Command("GS2U_LevelUpGodWeaponResult m_weaponID=1 m_weaponLevel=2");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Max level)[-]", 5), m_game.Label(Info + "Level") + CharacterTestHelpers.Errors(m_game));
+            Assert.True(PelnoTra.LPersistentData.skillStatus.Contains(40001u)); // the Sun Blade's skill is the role's
             CharacterTestHelpers.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
             Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
             Assert.Equal("Awaken", m_game.Label("WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn/Label"));
