@@ -201,6 +201,7 @@ public class CheckOtherFashionPanel : UIScene
     void InitFashionList()
     {
         List<FashionData> allFashionList = new List<FashionData>();
+        Career career = (Career)Database.Cfgplayer_desc.GetBaseCareer(roleInfo.m_career);
         // Builds one FashionData per config row. Time is copied from the inspected player's data;
         // an ID that player does not hold keeps the default Time.
         foreach (var config in Database.Cfgfashion.GetAll())
@@ -234,14 +235,14 @@ public class CheckOtherFashionPanel : UIScene
             }
 
 
-            // Each later Icon entry overwrites the earlier one, so the last available entry wins.
-            // With three entries the icon is Icon[2].
+            // Icon holds one entry per base career; the inspected player's career picks its own,
+            // and any other career keeps Icon[0].
             fashion.careerDate.Add(Career.Warrior, new FashionData.CareerData());
             if (config.Icon.Length >= 1) fashion.Icon = config.Icon[0];
             fashion.careerDate.Add(Career.Magician, new FashionData.CareerData());
-            if (config.Icon.Length >= 2) fashion.Icon = config.Icon[1];
+            if (config.Icon.Length >= 2 && career == Career.Magician) fashion.Icon = config.Icon[1];
             fashion.careerDate.Add(Career.Bravo, new FashionData.CareerData());
-            if (config.Icon.Length >= 3) fashion.Icon = config.Icon[2];
+            if (config.Icon.Length >= 3 && career == Career.Bravo) fashion.Icon = config.Icon[2];
 
 
             allFashionList.Add(fashion);

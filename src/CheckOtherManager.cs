@@ -106,10 +106,12 @@ public class CheckOtherManager : Singleton<CheckOtherManager>
     }
 
     /// <summary>
-    /// The fashion reply is not stored here, so fashionInfo keeps whatever value it had before.
+    /// The fashion reply is kept for the fashion page, which reads it when it opens.
     /// </summary>
     void OnNetMessage(GS2U_LookRPInfo_Fashion msg)
     {
+        if (msg == null) return;
+        fashionInfo = msg;
     }
 
     void OnNetMessage(GS2U_LookRPInfo_Pet msg)

@@ -432,6 +432,24 @@ namespace Game.Tests
             Host.Click("CheckOtherPanel/BtnClose");
         }
 
+        /// <summary>A looked-at mage's Fashion tab lists the owned set with the mage's own icons (fashion Icon [warrior, mage, ranger]).</summary>
+        [Fact]
+        public void InspectAMagesFashion()
+        {
+            var owned = new GS2U_LookRPInfo_Fashion();
+            foreach (int id in new[] { 101, 103 }) owned.m_datas.Add(new LookFashionData { m_fashionID = id, m_time = 1 });
+            m_game.Server.Broadcast(owned);
+            m_game.Server.Broadcast(new GS2U_LookRPInfo_Result { m_roleID = 2002, m_roleName = "Mira", m_career = 202, m_race = 1, m_sex = 0, m_level = 30, m_head = 1 });
+            Assert.True(Host.RunUntil(() => m_game.IsOpen("CheckOtherAttributePanel"), 5), m_game.GameErrors);
+            Assert.True(Host.Click("CheckOtherPanel/Tabs/Fashion"), Host.DescribeScreens());
+            const string row = "CheckOtherFashionPanel/single/items/cloth/panel/grid/0/";
+            Assert.True(Host.RunUntil(() => m_game.Label(row + "Label") == "Rose Hood", 5), Host.DescribeScreens() + m_game.GameErrors);
+            // The icon each piece's cell holds (the item atlas is art, not here).
+            foreach (var (part, icon) in new[] { ("head", 12), ("cloth", 22) })
+                Assert.Equal(icon, ((Fashion.FashionData)Host.Find(row + "Grid/" + part + "/BG").GetComponent<UICustomDataHolder>().data).Icon);
+            Host.Click("CheckOtherPanel/BtnClose");
+        }
+
         [Fact]
         public void ChallengeToADuel()
         {
