@@ -797,6 +797,7 @@ namespace Game.Tests
             Assert.Contains("m_weaponID=1", m_game.ServerLog);
             m_game.Server.Command("GS2U_LevelUpGodWeaponResult m_weaponID=1 m_weaponLevel=2");
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(Info + "Level") == "Level  2[00ff00](Max level)[-]", 5), m_game.Label(Info + "Level") + CharacterTestHelpers.Errors(m_game));
+            Assert.True(PelnoTra.LPersistentData.skillStatus.Contains(40001u)); // the Sun Blade's skill is the role's
             CharacterTestHelpers.Click(m_game, "WeaponImprovePanel/Anchor/Offset/ChangeButton/Clone2");
             Assert.Equal("Moon Staff", m_game.Label(Info + "Skill/Title"));
             Assert.Equal("Awaken", m_game.Label("WeaponImprovePanel/Anchor/Offset/Content/BaseDesc/ActiveBtn/Label"));
@@ -904,6 +905,16 @@ namespace Game.Tests
                 Assert.Equal("Shield Wall", m_game.Label(Skill + "SkillDesc/SkillName"));
                 Assert.Equal("Active skill", m_game.Label(Skill + "SkillDesc/Type/Value"));
                 Assert.False(m_game.Host.Find(Skill + "SkillTurntable/SkillList/0").GetComponent<UIToggle>().value); // one skill selected at a time
+                // The Berserker's three skills, then the Knight's two: a tap on the third slot leaves the Knight's skill shown.
+                foreach (string career in new[] { "103 Cleave", "102 Guard Strike" })
+                {
+                    CharacterTestHelpers.Click(m_game, "TransferPanel/Trans/CareerTurntable/offset/CareerList/" + career.Split(' ')[0]);
+                    Assert.True(m_game.Host.RunUntil(() => m_game.Label(Skill + "SkillDesc/SkillName") == career.Substring(4), 3), m_game.Label(Skill + "SkillDesc/SkillName") + CharacterTestHelpers.Errors(m_game));
+                }
+                int shown = m_game.GameErrors.Length;
+                CharacterTestHelpers.Click(m_game, Skill + "SkillTurntable/SkillList/0(Clone)#1");
+                Assert.Equal("Guard Strike", m_game.Label(Skill + "SkillDesc/SkillName"));
+                Assert.Equal("", m_game.ErrorsSince(shown));
                 CharacterTestHelpers.Click(m_game, "TransferPanel/Trans/TopLeft/Back");
                 CharacterTestHelpers.Click(m_game, Desc + "Right/Transfer");
                 Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("MessageBoxPanel/Anchor/Offset/Button") != null, 5), CharacterTestHelpers.Errors(m_game));
