@@ -153,7 +153,7 @@ public class SevenDayTagertPanel : UIScene
 
         m_Residualtime_0.text = beginPicicStr + "--" + endPicicStr;
 
-        if (timeEnd - GameTime.GetCurTime > 0)
+        if (timeEnd > GameTime.GetCurTime)
         {
             m_lastTime = timeEnd - GameTime.GetCurTime;
         }
@@ -392,12 +392,12 @@ public class SevenDayTagertPanel : UIScene
         }
         UIEventListener _btnClickLister = go.GetComponent<UIEventListener>();
         int day = (int)_btnClickLister.parameter;
-        m_curSelectDayList.Clear();
-        this.listNode.Clear();
-        this.m_sortList.Clear();
 
         if (day <= m_curDay)
         {
+            m_curSelectDayList.Clear();
+            this.listNode.Clear();
+            this.m_sortList.Clear();
             int i = 0;
             // Resets the category tabs so that category 1 is highlighted for the new day.
             for (i = 0; i < 3; i++)
