@@ -152,7 +152,8 @@ public class GloryPraisePanel : MonoBehaviour
 
     /// <summary>
     /// An entry is Getted once its claimed count reaches the configured m_claimNum. Otherwise it is
-    /// CanGet when the player's m_claimGold meets the threshold.
+    /// CanGet when the player's m_claimGold meets the threshold, or for the spend type when the
+    /// player's spending in the entry's coin type meets m_claimConsume.
     /// </summary>
     public static ActivityState GetActivityState(Business curBusiness, OperationActivity.OperationActivityType type)
     {
@@ -179,7 +180,7 @@ public class GloryPraisePanel : MonoBehaviour
             else
                 return ActivityState.CannotGet;
         }
-        else if (type == OperationActivity.OperationActivityType.GloryPraise)
+        else if (type == OperationActivity.OperationActivityType.RechargeRebate)
         {
             uint value = 0;
             if (m_curPlayerInfo.m_claimConsume != null)
