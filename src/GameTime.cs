@@ -265,8 +265,7 @@ public static class GameTime
 
     /// <summary>
     /// Weekly variant: first run on the given weekday of the current Monday-based week (the next one
-    /// if already passed), yet addTime
-    /// stays one day so later runs repeat daily.
+    /// if already passed), then every seven days.
     /// </summary>
     public static void AddFunc(ActionType type, ulong setTime, System.Action action, string time,DayOfWeek day)
     {
@@ -299,6 +298,7 @@ public static class GameTime
             ta.type = type;
             // A target already passed wraps to the same weekday of the next week.
             ta.time = CheckTime((resultTime - curDate).TotalSeconds, oneDaySecond * 7) + GetCurTime;
+            ta.addTime = oneDaySecond * 7;
             actions.Add(ta);
         }
     }
