@@ -423,6 +423,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GloryPraiseShowsSpendRewardsByTheSpending()
+        {
+            Any_UpdateBitVariant on = new Any_UpdateBitVariant();
+            on.m_updateVariantList.Add(new BitVariantInfo { m_bitIndex = 1673674u, m_bitValue = true });
+            m_game.Server.Broadcast(on);
+            GS2U_BusinessInfo rewards = new GS2U_BusinessInfo();
+            for (byte id = 1; id <= 2; id++)
+                rewards.m_lists.Add(new Business { m_activityType = (byte)OperationActivity.OperationActivityType.RechargeRebate, m_id = id, m_des = "Spend {0} diamonds {1}", m_claimConsume = id == 1 ? 100u : 500u, m_claimConsumeType = 2, m_claimNum = 1, m_item1 = 10001, m_num1 = 2, m_pic = "Title_1|Title_0", m_startTime = GameTime.GetCurTime, m_endTime = GameTime.GetCurTime + 86400 });
+            m_game.Server.Broadcast(rewards);
+            m_game.Server.Broadcast(new GS2U_SignIn());
+            int mark = m_game.Mark();
+            OpenWelfareTab("GloryPraise");
+            Assert.True(m_game.WaitForClientMessage("U2GS_RequestBusinessInfo", mark), HomeTestHelpers.Errors(m_game));
+            // The spend-type answer comes first: 150 spent in coin 2 reaches the first entry only.
+            GS2U_BusinessPlayerInfo mine = new GS2U_BusinessPlayerInfo { m_activityType = (int)OperationActivity.OperationActivityType.RechargeRebate };
+            mine.m_claimConsume.Add(new CoinConsume { m_coinType = 2, m_value = 150 });
+            m_game.Server.Broadcast(mine);
+            List<GameObject> rows = null;
+            Assert.True(m_game.Host.RunUntil(() => (rows = HomeTestHelpers.Rows(m_game, "WelfarePanel/Anchor/GloryPraise/Rewards/List")).Count == 2, 3), HomeTestHelpers.Errors(m_game));
+            Assert.True(rows[0].transform.Find("LeftInfo/NotGet").gameObject.activeSelf, "the reached entry offers no claim");
+            Assert.False(rows[1].transform.Find("LeftInfo/NotGet").gameObject.activeSelf);
+            HomeTestHelpers.Sends(m_game, "U2GS_RequestGetGift m_id=1", () => HomeTestHelpers.ClickObject(m_game, rows[0].transform.Find("LeftInfo/NotGet").gameObject));
+        }
+
+        [Fact]
         public void ExchangeItemsInAnExchangeActivity()
         {
             for (byte id = 1; id <= 2; id++)

@@ -420,6 +420,40 @@ namespace Game.Tests
             m_game.CloseScreens();
         }
         [Fact]
+        public void SevenDayAimsAfterAPreviewAndAfterTheEnd()
+        {
+            const string rows = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Rewards/List/";
+            const string left = "SevenDayTagertPanel/Anchor/Offset/Content/SevendayTarget/Residualtime";
+            // Day 1 of the aims (day 2 is still a preview); the player has 4 kills (condition 5).
+            GS2U_SevenDayAimState_Sync state = new GS2U_SevenDayAimState_Sync { m_timeBegin = (uint)GameTime.GetCurTime - 60 };
+            state.m_alreadyReward.Add(99);
+            SevenDayAimUpdate kills = new SevenDayAimUpdate { m_type = 5 };
+            kills.m_args.Add(4);
+            state.m_conditions.Add(kills);
+            m_game.Server.Broadcast(state);
+            SetProp(RolebaseAttribute.Level, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level));
+            Click(Menu + "MenuOne/6");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("SevenDayTagertPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
+            m_game.Host.Frames(2); // the tabs' first frame
+            Click("SevenDayTagertPanel/Anchor/Offset/ChangeButton/2");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("AwardsShowPanel"), 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
+            Click("AwardsShowPanel/Bg");
+            Sends("U2GS_SevenDayAimReward_Request", rows + "1/LeftInfo/CanGet");
+            m_game.Server.Command("GS2U_SevenDayAimReward_Ack m_id=1");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/LeftInfo/Geted").activeInHierarchy, 5), m_game.Host.DescribeScreens() + WelfareTestHelpers.Errors(m_game));
+            m_game.CloseScreens();
+            // The aims end two seconds on, while the menu still offers them.
+            state.m_timeBegin = (uint)GameTime.GetCurTime + 2 - 604800;
+            m_game.Server.Broadcast(state);
+            SetProp(RolebaseAttribute.Level, PelnoTra.LPersistentData.props.GetBaseProp<int>(RolebaseAttribute.Level));
+            m_game.Host.RunUntil(() => m_game.Host.Find(Menu + "MenuOne/6").activeInHierarchy, 3);
+            m_game.Host.Seconds(2.5f);
+            Click(Menu + "MenuOne/6");
+            See(left, "The seven-day aims are over.");
+            Assert.Null(m_game.Host.Find(rows + "1"));
+            m_game.CloseScreens();
+        }
+        [Fact]
         public void ThirtyDayLogin()
         {
             const string rows = "ThirtyDaysLandingPanel/PanelOffset/Anchor/Offset/ChangeButton/";
