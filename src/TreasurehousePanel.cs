@@ -570,8 +570,8 @@ public class TreasurehousePanel : MaximizeBasePanel
 
     /// <summary>
     /// A featured row with an empty start or end date applies on its weekday; Sunday is passed as
-    /// 7. Dated rows compare year, month and day separately. A range that crosses a month boundary,
-    /// such as the 25th to the 5th, therefore never matches.
+    /// 7. A dated row applies from its start date to its end date, both included, even across a
+    /// month or year boundary.
     /// </summary>
     private List<Cfglottery_store> GetSpecialtyList(int week)
     {
@@ -601,7 +601,7 @@ public class TreasurehousePanel : MaximizeBasePanel
                         rList.Add(list[i]);
                     }
                 }
-                else if (startTime.Length > 0 && EndTime.Length > 0 && (year >= startTime[0] && year <= EndTime[0] && month >= startTime[1] && month <= EndTime[1] && day >= startTime[2] && day <= EndTime[2]))
+                else if (startTime.Length > 0 && EndTime.Length > 0 && (year * 10000 + month * 100 + day >= startTime[0] * 10000 + startTime[1] * 100 + startTime[2] && year * 10000 + month * 100 + day <= EndTime[0] * 10000 + EndTime[1] * 100 + EndTime[2]))
                 {
                     rList.Add(list[i]);
                 }

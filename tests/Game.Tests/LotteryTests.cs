@@ -81,7 +81,9 @@ namespace Game.Tests
             Click(Left + "List1/Static/BG0");
             Assert.Equal(new[] { "10013", "10003", "10001" }, Prizes(Left + "List1/list/grid"));
             Click("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/List2/Static/BG0");
-            Assert.Equal(new[] { "10018", "10015", "10014" }, Prizes("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/List2/list/grid"));
+            // The diamond machine's featured prize, dated across a year's end (25 Dec 2020 to 5 Jan 2099), shows today and leads its list.
+            Assert.Equal(new[] { "10016", "10018", "10015", "10014" }, Prizes("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/List2/list/grid"));
+            Assert.True(m_game.Host.Find("TreasurehousePanel/PanelOffset/Offset/InnerPanelBg/Preview_1/Frame123/leftBox/ItemList/Item1").activeInHierarchy);
             m_game.Server.Command("GS2U_lottery_sys_info m_goblin_lottery_last_free_times=1 m_goblin_lottery_free_cd=0");
             Shows("Preview_0/free \"Free\n1/1\"");
             // A cooldown past an hour counts on from 59:59; a short one runs out into the free draw, with nothing sent.
