@@ -303,7 +303,7 @@ public class RedEnvelopeManager : Singleton<RedEnvelopeManager>
                 baseInfo = new redEnvelopeBaseInfo();
                 UInt64.TryParse(rec[m++], out baseInfo.m_redUID);
                 UInt64.TryParse(rec[m++], out baseInfo.m_creatorRoleID);
-                baseInfo.m_luckContent = rec[m++];
+                baseInfo.m_luckContent = Uri.UnescapeDataString(rec[m++]);
                 baseInfo.m_creatorName = rec[m++];
                 byte.TryParse(rec[m++], out baseInfo.m_targetType);
                 UInt32.TryParse(rec[m++], out baseInfo.m_creatorCareer);
@@ -342,7 +342,7 @@ public class RedEnvelopeManager : Singleton<RedEnvelopeManager>
             baseInfo = redInfo.m_baseInfo;
             strDetialHistory += baseInfo.m_redUID.ToString() + "/";
             strDetialHistory += baseInfo.m_creatorRoleID.ToString() + "/";
-            strDetialHistory += baseInfo.m_luckContent.ToString() + "/";
+            strDetialHistory += Uri.EscapeDataString(baseInfo.m_luckContent) + "/";
             strDetialHistory += baseInfo.m_creatorName.ToString() + "/";
             strDetialHistory += baseInfo.m_targetType.ToString() + "/";
             strDetialHistory += baseInfo.m_creatorCareer.ToString() + "/";
