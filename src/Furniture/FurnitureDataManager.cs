@@ -779,10 +779,13 @@ namespace Furniture
                     CellData cell = this.GetCellById(info.m_gridID);
                     if (cell != null)
                     {
-                        // If creation fails this returns null, and the next call would throw on
-                        // it.
+                        // Creation fails (null) for an item without config or a piece that does
+                        // not fit; that row is skipped.
                         FurnitureBase furniture = this.CreateFurniture(info.m_itemID, info.m_roleID, info.m_uid, info.m_rotationY, cell, true);
-                        furniture.OnFurniturePut();
+                        if (furniture != null)
+                        {
+                            furniture.OnFurniturePut();
+                        }
                     }
                 }
             }
