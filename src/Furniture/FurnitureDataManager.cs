@@ -507,14 +507,14 @@ namespace Furniture
         }
 
         /// <summary>
-        /// When nothing is pending, the floor is unchanged and the wall is either unchanged or the
-        /// default (1), success with noChange is reported locally and no request is sent.
+        /// When nothing is pending, the floor is unchanged and the wall is unchanged (the default
+        /// wall 1 is saved as 0), success with noChange is reported locally and no request is sent.
         /// </summary>
         public void ReqSaveFurnitureInfo()
         {
             if (this.m_tmpAddList.Count == 0 && this.m_tmpChangeList.Count == 0 && this.m_curFloor == this.m_houseFloor)
             {
-                if (this.m_curWall == this.m_houseWall || this.m_curWall == 1)
+                if (this.m_curWall == this.m_houseWall || this.m_curWall == 1 && this.m_houseWall == 0)
                 {
                     if (this.GetSaveResult != null)
                     {

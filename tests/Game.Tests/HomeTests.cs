@@ -622,5 +622,39 @@ namespace Game.Tests
             Assert.DoesNotContain("has not been spawned", m_game.GameErrors.Substring(errors));
             LeaveHome(at);
         }
+
+        /// <summary>A saved piece whose item has no furniture config is passed over and the rest of the
+        /// layout stands; a brick wall saved, going back to the plain wall asks the server to save it.</summary>
+        [Fact]
+        public void LoadALayoutWithAnUnknownPieceAndSaveThePlainWallBack()
+        {
+            Vector2 at = GameUtil.GetLocalPlayer().position2d;
+            GS2U_InitItem bag = new GS2U_InitItem { m_bagType = 11, m_maxNum = 30, m_openNum = 30 };
+            bag.m_itemList.Add(new NormalItemInfo { m_containerType = 11, m_index = 0, m_itemID = 24101, m_itemUID = 9311, m_number = 1 });
+            m_game.Server.Broadcast(bag);
+            OpenHome(0x10007);
+            m_game.Server.FindRole(LPersistentData.lpRoleId).Furniture = new List<HomeLayoutInfo> {
+                new HomeLayoutInfo { m_uid = 509, m_roleID = LPersistentData.lpRoleId, m_itemID = 24999, m_gridID = 3, m_type = 1 },
+                new HomeLayoutInfo { m_uid = 501, m_roleID = LPersistentData.lpRoleId, m_itemID = 24001, m_gridID = 1, m_type = 1 } };
+            HomeTestHelpers.Sends(m_game, "U2GS_EnterHome", () => HomeTestHelpers.Click(m_game, "HomeInfoPanel/info/BtnEnter"));
+            InHome(LPersistentData.lpRoleId);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find("[FurnitureManager]/[Furniture]/Furniture_24001") != null, 3), HomeTestHelpers.Errors(m_game));
+            foreach (int wall in new[] { 24101, 1 })
+            {
+                HomeTestHelpers.Click(m_game, "MyRoomPanel/Anchor/TopRight/DecorationBtn");
+                HomeTestHelpers.Sends(m_game, "U2GS_ChangedecorateModel", () => HomeTestHelpers.Click(m_game, "MessageBoxPanel/Anchor/Offset/Button"));
+                Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("BuildRoomPanel"), 3), HomeTestHelpers.Errors(m_game));
+                HomeTestHelpers.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/ClassPanel/2");
+                HomeTestHelpers.Click(m_game, "BuildRoomPanel/Anchor/BottomRight/FurnPanel/Class/FurnPanel/" + wall);
+                HomeTestHelpers.Click(m_game, "BuildRoomPanel/Anchor/TopRight/ReturnBtn");
+                int mark = m_game.Mark();
+                HomeTestHelpers.Click(m_game, "BuildRoomPanel/Anchor/Center/2/LevelLine/SureBtn");
+                Assert.True(m_game.WaitForClientMessage("U2GS_SaveFurniTrueScheme", mark, 5f), "no save asked for wall " + wall + "; " + HomeTestHelpers.Errors(m_game));
+                Assert.Contains("m_change_wallID=" + (wall == 1 ? 0 : wall), m_game.ServerLog.Substring(mark));
+                m_game.Server.Broadcast(new GS2U_SaveFurniTrueResult_Sync { m_isSucc = true, m_change_wallID = (ushort)(wall == 1 ? 0 : wall) });
+                Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("BuildRoomPanel") && m_game.IsOpen("HUDPanel"), 3), HomeTestHelpers.Errors(m_game));
+            }
+            LeaveHome(at);
+        }
     }
 }
