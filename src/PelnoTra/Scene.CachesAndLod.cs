@@ -672,6 +672,14 @@ namespace PelnoTra
             {
                 List<int> showOneList = new List<int>();
                 List<int> showTwoList = new List<int>();
+                if (alltaskList[i].show_type1 != (int)Cfgtask_new.ShowType.None)
+                {
+                    showOneList.Add(alltaskList[i].show_type1);
+                }
+                if (alltaskList[i].show_type2 != (int)Cfgtask_new.ShowType.None)
+                {
+                    showTwoList.Add(alltaskList[i].show_type2);
+                }
                 // Dictionary.Add throws if two maps list the same task id.
                 allDic.Add(alltaskList[i].id, new TaskItem(
                     alltaskList[i],
