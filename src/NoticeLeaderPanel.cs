@@ -110,9 +110,10 @@ public class NoticeLeaderPanel : UIScene
                 cancelLabel.text = GetTimeStr(0);
             }
             // On timeout, a team left in the TEAM_MEMBER_CAN_BE_CANNOT state is switched back.
-            // This goes through NewTeamPanel.ClickMatch when that panel is open. Otherwise a
-            // request is sent and the local flag is set directly.
-            if (mgr != null && mgr.myTeamInfo.m_base.m_canBeSearched == (byte)TmemberCanbeSearched.TEAM_MEMBER_CAN_BE_CANNOT)
+            // This goes through NewTeamPanel.ClickMatch when that panel is open. Otherwise the
+            // request ClickMatch sends to turn searching on goes out and the local flag is set
+            // directly. A team that is gone by then has nothing to switch.
+            if (mgr != null && mgr.myTeamInfo != null && mgr.myTeamInfo.m_base.m_canBeSearched == (byte)TmemberCanbeSearched.TEAM_MEMBER_CAN_BE_CANNOT)
             {
                 NewTeamPanel panel = UIManager.Instance.FindUISceneByType<NewTeamPanel>(false);
                 if (panel != null)
@@ -121,7 +122,7 @@ public class NoticeLeaderPanel : UIScene
                 }
                 else
                 {
-                    mgr.RequestTeamOp((byte)TeamOp.TEAMOP_SET_CANNOT_BE_SEARCHED, 0, 0);
+                    mgr.RequestTeamOp(9, 1, 0);
                     mgr.myTeamInfo.m_base.m_canBeSearched = (byte)TmemberCanbeSearched.TEAM_MEMBER_CAN_BE_SEARCHED;
                 }
             }

@@ -476,6 +476,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANoticeLeftUnansweredOpensTheTeamToSearch()
+        {
+            Begin();
+            // The player leads a team closed to search, the team view shut; Mate's notice runs out unanswered.
+            m_game.Server.Broadcast(Team(Me));
+            Assert.True(m_game.Host.RunUntil(() => NewTeamManager.Instance.myTeamInfo != null, 5));
+            if (m_game.IsOpen("NewTeamPanel")) Assert.True(m_game.Host.Click("NewTeamPanel/PublicUI/TopLeft/Close"));
+            m_game.Server.Command("GS2U_ReceiveNotice m_mapID=2012 m_sendRoleName=Mate");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticeLeaderPanel") && !m_game.IsOpen("NewTeamPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            int mark = m_game.Mark();
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NoticeLeaderPanel"), 35), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            Assert.True(m_game.WaitForClientMessage("U2GS_TeamOp", mark), m_game.GameErrors);
+            Assert.Contains("m_operateType=9 m_operatedID=1 ", m_game.ServerLog.Substring(mark));
+            // A notice whose team breaks up before it runs out closes all the same.
+            m_game.Server.Command("GS2U_ReceiveNotice m_mapID=2012 m_sendRoleName=Mate");
+            Assert.True(m_game.Host.RunUntil(() => m_game.IsOpen("NoticeLeaderPanel"), 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
+            m_game.Server.Command("GS2U_TeamReset m_reason=0");
+            Assert.True(m_game.Host.RunUntil(() => !m_game.IsOpen("NoticeLeaderPanel"), 35), m_game.Host.DescribeScreens() + m_game.GameErrors);
+        }
+
+        [Fact]
         public void ViewATeammatesEquipment()
         {
             int mark = m_game.Mark();
