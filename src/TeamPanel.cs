@@ -298,10 +298,12 @@ public class TeamPanel : UIScene
 
     /// <summary>
     /// Applies a downloaded portrait to every tracked row with that id. The same player can appear
-    /// in several lists. When there is no picture, the class icon sprite is shown instead.
+    /// in several lists. When there is no picture, the class icon sprite is shown instead. Rows
+    /// that a list refresh destroyed are dropped first.
     /// </summary>
     private void OnPicDownloadHandler(ulong id)
     {
+        m_teamList.RemoveAll(row => row.trans == null);
         if (m_teamList.Count > 0)
         {
             for (int i = 0; i < m_teamList.Count; i++)
@@ -383,8 +385,17 @@ public class TeamPanel : UIScene
             else
             {
                 // This path refreshes one existing row in place, and it uses data without a null
-                // check. A non-zero whoChanged therefore requires a non-null data.
-                Transform trans = listGrid.FindChild(whoChanged.ToString());
+                // check. A non-zero whoChanged therefore requires a non-null data. Rows are named
+                // by slot, so the row is found by the player id its click carries.
+                Transform trans = null;
+                foreach (Transform item in listGrid)
+                {
+                    UIEventListener rowListener = item.GetComponent<UIEventListener>();
+                    if (null != rowListener && Convert.ToUInt64(rowListener.parameter) == whoChanged)
+                    {
+                        trans = item;
+                    }
+                }
                 TeamManager.TeamMember member = data.GetMember(whoChanged);
                 if (null != trans && member != null)
                 {
@@ -506,8 +517,7 @@ public class TeamPanel : UIScene
             }
             NewFriendChatPanel.ChatInfoTrans m_friendTrans = new NewFriendChatPanel.ChatInfoTrans(simple.m_id, item.transform);
             // Contains relies on how ChatInfoTrans defines equality. Rows destroyed by a list
-            // refresh are never removed from m_teamList, so it keeps growing while the panel is
-            // open.
+            // refresh stay in m_teamList until the next portrait update drops them.
             if (!this.m_teamList.Contains(m_friendTrans))
             {
                 this.m_teamList.Add(m_friendTrans);
@@ -642,9 +652,8 @@ public class TeamPanel : UIScene
             item.transform.localScale = Vector3.one;
             item.layer = parent.gameObject.layer;
 
-            // The row is named by its slot index, not by the player id. A partial refresh that
-            // looks a row up by id in the member grid will find nothing unless an id happens to
-            // match an index.
+            // The row is named by its slot index, not by the player id. A partial refresh finds
+            // the row by the player id that SetupMember puts on its click.
             item.name = idx.ToString();
 
             SetupMember(item, info, leaderID);

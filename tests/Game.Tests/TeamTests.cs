@@ -590,6 +590,17 @@ namespace Game.Tests
             Assert.EndsWith("25", m_game.Label(nearTeams + "Chief/level"));
             Assert.Equal("Invite to team", m_game.Label(near + "97/Button/Label"));
             Assert.Equal("Join the team", m_game.Label(nearTeams + "Chief/Button/Label"));
+            // The same answer again makes the rows anew; Buddy's portrait then comes and shows on the new row.
+            m_game.Server.Broadcast(players);
+            m_game.Host.Frames(2);
+            U2GS2U_RequestRoleHeadPic heads = new U2GS2U_RequestRoleHeadPic();
+            heads.m_heads.Add(new RoleHeadPic { m_roleID = 97, m_md5 = { 9, 7 } });
+            m_game.Server.Broadcast(heads);
+            GS2U_IdentityPicDownloadData_Sync picture = new GS2U_IdentityPicDownloadData_Sync { m_count = 1, m_md5 = { 9, 7 } };
+            picture.m_data.AddRange(new UnityEngine.Texture2D(2, 2).EncodeToPNG());
+            m_game.Server.Broadcast(picture);
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(near + "97/background/Texture").activeSelf, 5), m_game.GameErrors);
+            Assert.False(m_game.Host.Find(near + "97/background/roleHead").activeSelf);
             // The screen opens on the nearby teams; the players' tab shows the players in their place.
             Assert.False(m_game.Host.Find("TeamPanel/Anchor/nearbyplayerPanel").activeInHierarchy);
             Assert.Equal("Players nearby", m_game.Label("TeamPanel/Anchor/Toggle_player/Label"));
@@ -622,6 +633,9 @@ namespace Game.Tests
             const string rows = "TeamPanel/Anchor/Members/Grid/";
             Assert.True(m_game.Host.RunUntil(() => m_game.Label(rows + "1/name") == "Mate", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
             Assert.Equal("Hero", m_game.Label(rows + "0/name"));
+            // The server says Mate went offline: Mate's head turns gray.
+            m_game.Server.Command("GS2U_TeamMemberOffline m_playerID=71");
+            Assert.True(m_game.Host.RunUntil(() => m_game.Host.Find(rows + "1/background/roleHead").GetComponent<UISprite>().color == UnityEngine.Color.gray, 5), m_game.GameErrors);
             // The mate's give-leader button asks first, naming the mate.
             Assert.True(m_game.Host.Click(rows + "1/giveTeam"), m_game.Host.DescribeScreens());
             Assert.True(m_game.Host.RunUntil(() => m_game.Label("MessageBoxPanel/Anchor/Offset/Label") == "Make Mate the team leader?", 5), m_game.Host.DescribeScreens() + m_game.GameErrors);
